@@ -14,307 +14,36 @@ namespace AppFrameWork
         /// </summary>
         [Description("Fail")]
         FAIL = 0,
-        [Description("Fail")]
-        Fail = FAIL,
-        [Description("Fail")]
-        Failed = FAIL,
-        [Description("Fail")]
-        TestFail = FAIL,
-        [Description("Fail")]
-        TEST_RESULT_FAIL = FAIL,
-        [Description("Fail")]
-        FAILED = FAIL,
-        [Description("Fail")]
-        FAILURE = FAIL,
-        [Description("Fail")]
-        Failure = FAIL,
-        [Description("Fail")]
-        TestFailed = FAIL,
-        [Description("Fail")]
-        TEST_FAILED = FAIL,
-        [Description("Fail")]
-        Test_Failed = FAIL,
-        [Description("Fail")]
-        FAIL_ = FAIL,
-        [Description("Fail")]
-        eFAIL = FAIL,
-        [Description("Fail")]
-        _Fail = FAIL,
-        [Description("Fail")]
-        TEST_RESULT_FAILED = FAIL,
-        [Description("Fail")]
-        eFail = FAIL,
-        [Description("Fail")]
-        NOK = FAIL,
-        [Description("Fail")]
-        Test_Result_Failed = FAIL,
-        [Description("Fail")]
-        RESULT_FAIL = FAIL,
-        [Description("Fail")]
-        TEST_FAIL = FAIL,
-        [Description("Fail")]
-        Test_FAILED = FAIL,
-        [Description("Fail")]
-        fAIL = FAIL,
-        [Description("Fail")]
-        failure = FAIL,
-        [Description("Fail")]
-        Test_Fail = FAIL,
-        [Description("Fail")]
-        NOTOK = FAIL,
-        [Description("Fail")]
-        eFailed = FAIL,
-        [Description("Fail")]
-        FAIL_TEST_RESULT = FAIL,
-        [Description("Fail")]
-        _FAIL = FAIL,
-        [Description("Fail")]
-        _Failed = FAIL,
-        [Description("Fail")]
-        TestFailure = FAIL,
-        [Description("Fail")]
-        TestResult_Fail = FAIL,
-        [Description("Fail")]
-        EnumFailed = FAIL,
-        [Description("Fail")]
-        eTest_Failed = FAIL,
-        [Description("Fail")]
-        Result_Fail = FAIL,
         [Description("INCOMPLETE")]
         INCOMPLETE = 1,
-        [Description("INCOMPLETE")]
-        Incomplete = INCOMPLETE,
-        [Description("INCOMPLETE")]
-        InComplete = INCOMPLETE,
-        [Description("INCOMPLETE")]
-        TestIncomplete = INCOMPLETE,
-        [Description("INCOMPLETE")]
-        INC = INCOMPLETE,
-        [Description("INCOMPLETE")]
-        eIncomplete = INCOMPLETE,
-        [Description("INCOMPLETE")]
-        Test_Incomplete = INCOMPLETE,
-        [Description("INCOMPLETE")]
-        TEST_RESULT_INCOMPLETE = INCOMPLETE,
-        [Description("INCOMPLETE")]
-        TEST_RESULT_INC = INCOMPLETE,
         [Description("SKIPPED ")]
         SKIPPED = 2,
-        [Description("SKIPPED ")]
-        SKIP_RESULT = SKIPPED,
-        [Description("SKIPPED ")]
-        RESULT_SKIP = SKIPPED,
-        [Description("SKIPPED ")]
-        _SKIP = SKIPPED,
-        [Description("SKIPPED ")]
-        skip = SKIPPED,
         [Description("Pass")]
         PASS = 4,
-        [Description("Pass")]
-        Pass = PASS,
-        [Description("Pass")]
-        Passed = PASS,
-        [Description("Pass")]
-        TestPass = PASS,
-        [Description("Pass")]
-        TEST_RESULT_PASS = PASS,
-        [Description("Pass")]
-        PASSED = PASS,
-        [Description("Pass")]
-        SUCCESS = PASS,
-        [Description("Pass")]
-        TEST_PASSED = PASS,
-        [Description("Pass")]
-        pass = PASS,
-        [Description("Pass")]
-        Test_Passed = PASS,
-        [Description("Pass")]
-        PASS_RESULT = PASS,
-        [Description("Pass")]
-        TestPassed = PASS,
-        [Description("Pass")]
-        _Pass = PASS,
-        [Description("Pass")]
-        TEST_RESULT_PASSED = PASS,
-        [Description("Pass")]
-        eSuccess = PASS,
-        [Description("Pass")]
-        OK = PASS,
-        [Description("Pass")]
-        RESULT_PASS = PASS,
-        [Description("Pass")]
-        Test_Result_Passed = PASS,
-        [Description("Pass")]
-        TEST_SUCCESS = PASS,
-        [Description("Pass")]
-        Success = PASS,
-        [Description("Pass")]
-        ePass = PASS,
-        [Description("Pass")]
-        TEST_PASS = PASS,
-        [Description("Pass")]
-        Test_PASSED = PASS,
-        [Description("Pass")]
-        pASS = PASS,
-        [Description("Pass")]
-        Test_Pass = PASS,
-        [Description("Pass")]
-        ePassed = PASS,
-        [Description("Pass")]
-        PASS_TEST_RESULT = PASS,
-        [Description("Pass")]
-        _PASS = PASS,
-        [Description("Pass")]
-        TestResult_Pass = PASS,
-        [Description("Pass")]
-        TestSucceeded = PASS,
-        [Description("Pass")]
-        Pass_ = PASS,
-        [Description("Pass")]
-        eTest_Passed = PASS,
-        [Description("Pass")]
-        Result_Pass = PASS,
         [Description("RUNNING")]
         RUNNING = 6,
-        [Description("RUNNING")]
-        Running = RUNNING,
         [Description("RESERVED")]
         RESERVED = 7,
-        [Description("RESERVED")]
-        Reserved = RESERVED,
         [Description("NotRun")]
         NOT_RUN = 9,
-        [Description("NotRun")]
-        Not_Requested = NOT_RUN,
         [Description("Inconclusive")]
         INCONCLUSIVE = 11,
-        [Description("Inconclusive")]
-        Inconclusive = INCONCLUSIVE,
-        [Description("Inconclusive")]
-        testInconclusive = INCONCLUSIVE,
-        [Description("Inconclusive")]
-        inconclusive = INCONCLUSIVE,
-        [Description("Inconclusive")]
-        TEST_INCONCLUSIVE = INCONCLUSIVE,
-        [Description("Inconclusive")]
-        Test_Inconclusive = INCONCLUSIVE,
-        [Description("Inconclusive")]
-        TEST_RESULT_INCONCLUSIVE = INCONCLUSIVE,
-        [Description("Inconclusive")]
-        INCONCLUSIVE_TEST_RESULT = INCONCLUSIVE,
-        [Description("Inconclusive")]
-        InconclusiveTestResult = INCONCLUSIVE,
-        [Description("Inconclusive")]
-        Result_Inconclusive = INCONCLUSIVE,
         [Description("NOT EXECUTED")]
         NOT_EXECUTED = 8,
-        [Description("NOT EXECUTED")]
-        NotExecuted = NOT_EXECUTED,
-        [Description("NA")]
-        NotApplicable = NA,
-        [Description("NOT EXECUTED")]
-        Not_Executed = NOT_EXECUTED,
-        [Description("NOT EXECUTED")]
-        Notexecuted = NOT_EXECUTED,
-        [Description("NA")]
-        N_A = NA,
-        [Description("NA")]
-        Not_Applicable = NA,
-        [Description("NA")]
-        Na = NA,
-        [Description("NA")]
-        TestNotApplicable = NA,
-        [Description("NOT EXECUTED")]
-        TestNotExecuted = NOT_EXECUTED,
-        [Description("NA")]
-        TEST_NOT_APPLICABLE = NA,
-        [Description("NA")]
-        _Na = NA,
-        [Description("NOT EXECUTED")]
-        TEST_NOT_EXECUTED = NOT_EXECUTED,
-        [Description("NA")]
-        notApplicable = NA,
-        [Description("NOT EXECUTED")]
-        Test_Not_Executed = NOT_EXECUTED,
-        [Description("NA")]
-        na = NA,
-        [Description("NA")]
-        eNA = NA,
-        [Description("NOT EXECUTED")]
-        TEST_RESULT_NOT_EXECUTED = NOT_EXECUTED,
-        [Description("NA")]
-        _NA = NA,
-        [Description("NA")]
-        eNotApplicable = NA,
-        [Description("NOT EXECUTED")]
-        NOTEXECUTED = NOT_EXECUTED,
         [Description("NA")]
         NA = 5
-        , ERROR = Error
-        , [Description("NA")] NOT_APPLICABLE = NA
-        , TestError = Error
-        , Test_Error = Error
-        , [Description("Pass")] TestSuccess = PASS
-        , ERROR_RESULT = Error
-        , TEST_ERROR = Error
-        , [Description("Fail")] FAIL_RESULT = FAIL
-        , ERR = Error
-        , TEST_RESULT_ERROR = Error
-        , _ERROR = Error
-        , eError = Error
-        , Err = Error
         , Blocked = 13
-        , NOT_TESTED = NotTested
-        , Test_Blocked = Blocked
         , FwError = 14
         , NotTested = 15
-        , TEST_RESULT_NOT_TESTED = NotTested
-        , Not_Tested = NotTested
-        , NOTTESTED = NotTested
-        , [Description("NA")] RESULT_NOT_APPLICABLE = NA
         , ValidationError = 39
-        , Nottested = NotTested
-        , eNotTested = NotTested
         , Troubleshoot = 16
         , Warning = 17
-        , Test_Aborted = Aborted
-        , WARNING = Warning
-        , BLOCKED = Blocked
-        , Warnings = Warning
-        , TEST_RESULT_WARNING = Warning
-        , RESULT_WARNING = Warning
-        , eWARNING = Warning
         , TestCriteriaNotMet = 117
-        , WARN = Warning
-        , TestWarning = Warning
-        , Test_WARNING = Warning
-        , eWarning = Warning
-        , Warn = Warning
-        , _WARNING = Warning
         , Aborted = 18
-        , TEST_ABORTED = Aborted
-        , ABORT = Aborted
-        , TestAbort = Aborted
-        , ABORTED = Aborted
-        , TEST_ABORT = Aborted
-        , Abort = Aborted
-        , [Description("NotRun")] Not_Run = NOT_RUN
-        , Result_Aborted = Aborted
-        , eABORTED = Aborted
-        , AbortedTest = Aborted
-        , [Description("NA")] TEST_RESULT_NA = NA
-        , TestPhase_Aborted = Aborted
         , Comp_Fail = 53
         , NotDone = 66
         , Inprogress = 19
-        , TEST_RESULT_NONE = NONE
-        , TR_Incomplete = TR_INCOMPLETE
-        , INPROGRESS = Inprogress
         , INFORMATION_ONLY = 20
-        , INVALID = Invalid
-        , UnableToTest = Unable_To_Test
-        , ValidationFailed = ValidationFail
-        , Other = Test_Other
         , ALLPASS = 156
         , ADDITIONAL_INFO = 22
         , AnalyzingExistingData = 23
@@ -322,46 +51,29 @@ namespace AppFrameWork
         , Compliant = 25
         , Started = 26
         , FAR_FAIL = 44
-        , aborted = Aborted
         , Informative = 28
-        , eInvalid = Invalid
-        , Not_Completed = NotCompleted
         , TEST_ERROR_UNSPECIFIED = 155
-        , NON_COMPLIANT = NonCompliant
         , ONGOING = 80
         , OPTIONAL = 132
         , IDEnm_Result_ERROR = 55
         , TEST_RESULT_ERRORED = 29
         , HardFail = 30
         , Test_Could_Not_Be_Verified = 68
-        , TimeOut = TIME_OUT
         , ManualCheck = 31
-        , NOT_DONE = NotDone
         , NONE = 33
         , TR_INCONCLUSIVE = 252
         , NoMessagesCapturedInReceiver = 101
-        , None = NONE
-        , _None = NONE
-        , Not_performed = NOT_PERFORMED
-        , NOT_COMPLETED = NotCompleted
-        , MSG_NOT_FOUND = ResultNotFound
         , UN = 36
         , Overridden_Fail = 154
         , DigitalPingRetry_Exceeded = 153
         , TestProcedureError = 38
         , Undefined = 40
-        , UNKNOWN = Undefined
-        , TEST_UNDEFINED = Undefined
-        , RESULT_UNKNOWN = Undefined
         , NotAssessed = 61
         , Completed = 102
-        , Not_Done = NotDone
-        , TR_Passed = TR_PASS
         , FAR_PASS = 43
         , Indeterminate = 45
         , BSUTnotinitiatedDigitalPing = 190
         , NI = 182
-        , NOT_AVAILABLE = NotAvailable
         , GreenInformative = 133
         , TestInvalidated = 49
         , Comp_ERROR = 51
@@ -372,7 +84,6 @@ namespace AppFrameWork
         , EXECUTED = 81
         , NotCompleted = 34
         , Abort_Flow = 145
-        , Not_Supported = TestNotSupported
         , NOT_PERFORMED = 67
         , EQS_FORCE_STOP = 149
         , IDEnm_Result_FAIL = 57
@@ -380,58 +91,35 @@ namespace AppFrameWork
         , MissingMessage = 91
         , TUT_TESTPASSED = 59
         , TUT_TESTFAILED = 60
-        , Manual = MANUAL
         , RETEST = 94
         , NotAvailable = 62
-        , INDETERMINATE = Indeterminate
-        , SETUP_ERROR = SetupError
         , SkippedByUser = 99
         , ManualRequired = 65
-        , TestNotDone = NotDone
-        , Not_Performed = NOT_PERFORMED
-        , NotPerformed = NOT_PERFORMED
         , Sk = 103
         , Ps = 104
-        , TestNotPerformed = NOT_PERFORMED
         , TR_INCOMPLETE = 71
         , TR_PASS = 72
-        , Exception = TEST_EXCEPTION
         , CANTELL = 241
         , COMMUNICATION_ERROR = 119
         , NotTest = 336
-        , TR_Failed = TR_FAIL
         , QI_Abort = 178
         , eBSUT_NonResponsive = 303
-        , INFO = Info
         , INV = 165
-        , Test_Info = Info
         , ValidationFail = 75
         , NO_RESULTCODE = 235
         , NotSelected = 100
-        , VALIDATION_FAILURE = ValidationFail
         , QINotEntered = 584
         , ValidationPass = 76
         , FieldNA = 77
-        , eTimeOut = TIME_OUT
         , NOTDEFINED = 79
         , TESTRESULT_PASS = 127
         , Unable_To_Test = 188
-        , EnumExecuted = EXECUTED
-        , Fail_Inconclusive = FAIL_INCONCLUSIVE
         , TestRunIncomplete = 82
         , TestRerunManually = 96
         , SKip = 107
-        , Information = Info
-        , tr_Fail = TR_FAIL
-        , [Description("Pass")] _Passed = PASS
         , NO_TEST_MSGS_AVAILABLE = 184
-        , Conditional_Pass = CONDITIONAL_PASS
-        , Null = NONE
-        , [Description("NA")] RESULT_NA = NA
-        , Pending = PENDING
         , EQS_INVALID = 151
         , NotSure = 433
-        , NOT_VALIDATED = NotValidated
         , Failed_due_to_undefined = 87
         , FailedCritical_FC = 572
         , EndTestWithError = 93
@@ -444,9 +132,6 @@ namespace AppFrameWork
         , NOT_STARTED = 330
         , FailNonCrit = 173
         , NoTestExecuted = 135
-        , Terminated = TERMINATED
-        , TEST_COMPLETED = Completed
-        , tr_Pass = TR_PASS
         , TestCriteriaMet = 118
         , UserDefinedStop = 619
         , TESTRESULT_SKIP = 124
@@ -457,34 +142,24 @@ namespace AppFrameWork
         , Fluctuation = 224
         , FailedToMeasure = 206
         , FAIL_CRITICAL = 110
-        , TesterFailed = Tester_Fail
-        , TesterFailure = Tester_Fail
         , Missing = 129
-        , CommunicationError = COMMUNICATION_ERROR
         , InconclusiveManual = 113
         , NotTested_NotSelected = 111
         , NOT_EXECUTED_YET_RESULT = 114
-        , [Description("INCOMPLETE")] TEST_INCOMPLETE = INCOMPLETE
         , InformationalFail = 131
-        , NOT_SELECTED = NotSelected
         , WR_SCRIPT_ERROR = 175
-        , [Description("NotRun")] NotRun = NOT_RUN
         , NotValidated = 123
         , No_Load = 225
         , RUN_FAIL = 180
-        , Notapplicable = NOTAPPLICABLE
-        , [Description("NA")] NOT_APPLICABLE_RESULT = NA
         , PRE_MATURE_TEST_END = 254
         , Resul_Cancelled = 194
         , Testresult_LegacyPowerIssue = 143
         , TESTRESULT_FAILED = 128
         , NOT_COMPLETE = 239
-        , AbortTest = Aborted
         , UnExpectedOutput = 169
         , Test_Other = 244
         , LostCommunication = 219
         , Error_No_Data_Captured = 493
-        , REVIEW = Review
         , COMPLIES = 139
         , APPROVED = 137
         , TestResultinConclusive = 242
@@ -494,16 +169,11 @@ namespace AppFrameWork
         , CONDITIONAL_PASS = 146
         , NOTSELECTED = 457
         , FT = 250
-        , Informational = Info
         , FAR_INTERNAL_PROC_ERR = 42
-        , [Description("SKIPPED ")] Skip = SKIPPED
-        , TEST_RESULT_NOT_AVAILABLE = NotAvailable
         , TestErrorMaxReTries = 164
         , FAILED_Default = 402
-        , Fail_Critical = FAIL_CRITICAL
         , Invalid = 21
         , ERRTR = 166
-        , UnableToRun = Unable_to_run
         , BENCH_ERROR = 160
         , Questionable = 170
         , STOP = 198
@@ -513,7 +183,6 @@ namespace AppFrameWork
         , TestEngieerReview = 337
         , RUN_PASS = 179
         , PT = 249
-        , TestException = TEST_EXCEPTION
         , Verify_Manually = 46
         , FAIL_CANNOT_EVALUATE = 83
         , Tester_Fail = 186
@@ -521,18 +190,15 @@ namespace AppFrameWork
         , WR_NA = 174
         , SystemError = 162
         , NO_RESPONSE_FROM_BSUT = 138
-        , TesterFail = Tester_Fail
         , PENDING = 86
         , CompliancePass = 530
         , TR_NOTE = 253
-        , Unknown = Undefined
         , ForceSkip = 108
         , ToBeVerified = 187
         , Fl = 105
         , MANUAL = 89
         , SkipPass = 115
         , TIMEOUT = 168
-        , COMPLIANT = Compliant
         , Failt = 27
         , Observed = 200
         , Info_11 = 41
@@ -540,45 +206,33 @@ namespace AppFrameWork
         , FAIL_FINISHED = 191
         , NotExecute = 70
         , DNF = 90
-        , TEST_NOT_AVAILABLE = NotAvailable
         , OutOfScope = 193
         , Gray = 85
         , Resul_ManualCheck = 196
         , TESTRESULT_UNSPECIFIED = 125
         , TIME_OUT = 78
-        , FailedToRun = FAILED_TO_RUN
         , Check_Manually = 204
-        , CheckManually = Check_Manually
-        , TEST_RESULT_NOT_COMPLETED = NotCompleted
         , RedInformative = 134
         , Attention = 205
         , OUTCOME_NA = 215
         , Observation = 208
-        , ToolError = Tool_Error
         , Testresult_FOD_Not_Detected = 144
         , Tester_Abort = 466
         , EM_Timing_Unsatisfied = 595
-        , FailAbortedTest = Failed_AbortedTest
         , Fail_C = 209
         , InconclusiveProcedural = 227
-        , Not_Selected = NotSelected
         , Tested_Passed = 541
         , Fail_H = 211
         , ReAttention = 192
-        , UNDEFINED = Undefined
         , FATALERROR = 181
         , ALLFAIL = 158
         , INF_ValidationComplete = 213
         , FailCrit = 172
         , EquipmentError = 218
-        , TestEquipmentError = EquipmentError
         , Torn_off = 501
-        , Not_Complete = NOT_COMPLETE
         , TESTERROR = 220
-        , InvalidTest = Invalid
         , OptionalNotPassed = 177
         , APSkipped = 201
-        , NotSupported = TestNotSupported
         , OUTCOME_FAIL = 216
         , FAILED_TO_RUN = 428
         , DONT_KNOW = 122
@@ -590,29 +244,18 @@ namespace AppFrameWork
         , Tester_ErrorHandling = 223
         , CAPTURE_ERR = 448
         , WrtCx = 183
-        , [Description("SKIPPED ")] Skipped = SKIPPED
         , _Wr = 207
         , Not_Evaluated = 226
-        , Not_complete = NOT_COMPLETE
-        , NotEvaluated = Not_Evaluated
-        , INFORMATION = Info
-        , Hard_Fail = HardFail
-        , Testresult_Failed = TESTRESULT_FAILED
         , FailOther = 228
-        , MANUAL_VERIFY = ManualVerify
         , UNVERIFIED = 197
         , CouldntDetermine = 230
-        , ComplianceTestResultPass = CompliancePass
         , FailedPing = 236
-        , Failed_Inconclusive = FAIL_INCONCLUSIVE
         , EQS_PASS = 152
-        , NotComplete = NOT_COMPLETE
         , TestRerunRequired = 84
         , Invalid_Test_Operator_Aborted = 246
         , PARTIAL = 161
         , OVERRIDE = 185
         , Halt = 171
-        , Not_Available = NotAvailable
         , WARNING_TEST_INCOMPLETE = 637
         , Tr = 106
         , IDLE_VAL = 452
@@ -620,8 +263,6 @@ namespace AppFrameWork
         , FAIL_ValidationFailure = 214
         , Unavailable = 48
         , ResultNotFound = 35
-        , TestRerun = RERUN
-        , COMPLETED = Completed
         , TERMINATED = 32
         , TR_FAIL = 73
         , 을_PASSED = 257
@@ -635,11 +276,9 @@ namespace AppFrameWork
         , Need_Inputs = 281
         , TEST_FAIL_5 = 319
         , UserInputWaitTimeout = 247
-        , FailInconclusive = FAIL_INCONCLUSIVE
         , F = 290
         , NO_DATA = 306
         , R_FAILED = 409
-        , UnableToExecute = UNABLE_TO_EXECUTE
         , SetupValidationFailed = 271
         , ChecksumError = 506
         , Incorrect_Behaviour_Inferred = 536
@@ -647,18 +286,14 @@ namespace AppFrameWork
         , FailedAll = 579
         , INVALID_DATA_RECEIVED = 594
         , FunctionalError = 558
-        , [Description("Pass")] TEST_SUCCESSFUL = PASS
         , inconclusiveType2 = 623
         , NEETODEBUG = 662
         , ManualOverride = 341
-        , FAIL1 = Fail1
         , INCON = 441
         , Tested = 516
         , Tool_Error = 357
         , FailRetest = 517
         , Logo = 203
-        , QI_RESULT_FAIL = QiFail
-        , [Description("NotRun")] Notrun = NOT_RUN
         , Yes = 518
         , UserIntervention = 499
         , FAIL_INC = 644
@@ -676,7 +311,6 @@ namespace AppFrameWork
         , SkipByTester = 120
         , NoConfig = 340
         , Test_Was_Not_Run = 314
-        , InvalidData = INVALID_DATA
         , NonApplicable = 304
         , IC = 576
         , Commented = 343
@@ -685,7 +319,6 @@ namespace AppFrameWork
         , Testcase_Ineffective = 394
         , UI = 277
         , CasseInconclusive = 643
-        , Retest = RETEST
         , Review = 311
         , Error = 12
         , ToBeManuallyDecided = 597
@@ -720,7 +353,6 @@ namespace AppFrameWork
         , NOT_EXECUTED_NOT_QUALIFIED = 404
         , BLOCK = 148
         , TEST_PROCEDURE_NOT_EVALUATED = 574
-        , Fail_Manual = FailedManual
         , TEST_FAILED_TECHNICAL = 603
         , BrivatraNotSupported = 469
         , Verified_Fail = 432
@@ -728,12 +360,10 @@ namespace AppFrameWork
         , COMPLETE_CORRECT = 565
         , R_NOT_APPL = 405
         , Needs_Review = 276
-        , SETUP_FAIL = TEST_SETUP_FAIL
         , Positive = 647
         , Undetermined = 414
         , Exclude = 589
         , SubTestA = 398
-        , _BLANK = BLANK
         , NotAccessible = 613
         , IS = 278
         , ComplianceTestResultIndeterminate = 528
@@ -749,7 +379,6 @@ namespace AppFrameWork
         , ManualVerify = 229
         , NOTAVAILABLE = 666
         , COIL_NOT_POSITIONED = 465
-        , eTestError = Error
         , Failed_Dont_Use = 630
         , Tester_Validation_Fail = 395
         , TEST_Invalid_3 = 318
@@ -757,7 +386,6 @@ namespace AppFrameWork
         , eTCExecutionError = 459
         , Resul_Fail = 195
         , USER_ABORT = 384
-        , UserAbort = USER_ABORT
         , TestHalted = 401
         , R_PASSED = 410
         , TestExecutedandFailed = 486
@@ -777,7 +405,6 @@ namespace AppFrameWork
         , FAIL_NO_MSGS = 273
         , Admin_Stop = 487
         , TagTestLog = 390
-        , TEST_INFO = Info
         , ConfigErr = 562
         , PARTIALLY_COMPLETE = 274
         , TC_FAIL = 426
@@ -785,7 +412,6 @@ namespace AppFrameWork
         , NT = 63
         , COMM_ERROR = 468
         , NotCompliant = 467
-        , Not_Verified = NotVerified
         , Completewitherrors = 351
         , Complete = 333
         , TP = 538
@@ -807,7 +433,6 @@ namespace AppFrameWork
         , TP_FAIL = 580
         , MessageException = 616
         , Justification_Rejected = 348
-        , TestNotSelected = NotSelected
         , ToolFailed = 620
         , FailedByTimeOut = 346
         , Testing_Passed = 626
@@ -833,7 +458,6 @@ namespace AppFrameWork
         , tr_MarginalPass = 429
         , Negative = 648
         , eUnableToRunCompleteTest = 383
-        , FailedCritical = FAIL_CRITICAL
         , TC = 537
         , INFO_SKIPPED = 458
         , BSUT_Not_Supported = 585
@@ -842,7 +466,6 @@ namespace AppFrameWork
         , Tested_Failed = 540
         , E_TestFailNotDeterminded = 329
         , ENGINEER_REVIEW_NEEDED = 476
-        , NOT_DETECTED = NotDetected
         , FailedTechnicalReasons = 672
         , Regression_WOW = 233
         , Unable_to_Complete = 95
@@ -851,11 +474,9 @@ namespace AppFrameWork
         , IN_VALID = 388
         , NA_ForCOMP = 379
         , COLLECTEDSUCCESFULLY = 163
-        , TestAborted = Aborted
         , InconclusiveWithERR = 602
         , Not_Tested_NT = 570
         , COMPLIANCE = 295
-        , NoTestResult = NoResult
         , TestCasepassed = 370
         , TR_UNKNOWN_ERR = 635
         , TestCasePassed = 325
@@ -863,12 +484,9 @@ namespace AppFrameWork
         , Could_not_validate = 470
         , PassedAll = 578
         , EnumExecutionStopped = 582
-        , [Description("Inconclusive")] InConclusive = INCONCLUSIVE
         , Wrn_Rerun_Required = 300
-        , eTest_InProgress = InProgress
         , Log = 593
         , STATUS_TEST_EXCLUDED = 264
-        , e_Fail = E_Fail_
         , PassedWithObservation = 296
         , IncompleteData = 667
         , FailContinue = 491
@@ -887,17 +505,14 @@ namespace AppFrameWork
         , tTestSuccess = 439
         , ExpectedTimeout = 364
         , N_T = 471
-        , [Description("SKIPPED ")] SKIP = SKIPPED
         , LateStop = 363
         , Tester_Error = 419
         , Pass_2 = 320
         , Exempted = 557
         , TESTNOTSTARTED = 496
-        , FATAL_ERROR = FatalError
         , Progress = 512
         , Indeterminate_NoStatement = 411
         , INVALID_SETUP = 378
-        , TestResult_Warning = Warning
         , TestCaseFailed = 326
         , Passed_Warning = 445
         , TpTata__ErrorNeedToRerun = 661
@@ -913,7 +528,6 @@ namespace AppFrameWork
         , FailedToExecute = 484
         , TR_ABORTED = 649
         , FA = 478
-        , QiPass = QI_PASS
         , QC_TSTATUS_UI = 554
         , MethodError = 438
         , Noticed = 315
@@ -928,14 +542,10 @@ namespace AppFrameWork
         , Tester_Internal_Errors = 551
         , Repair = 321
         , Pass_C = 210
-        , [Description("Fail")] fail = FAIL
         , TD_Valid_Failed = 639
         , USP = 601
-        , PartiallyPassed = PartiallyPass
-        , [Description("NA")] TEST_NA = NA
         , Name_UnPopulated = 598
         , TEST_RESULT_NOT_TESTED_NOT_EXECUTED = 97
-        , ComplianceTestResultFail = ComplianceFail
         , FORCE_PASS = 618
         , RunMustFollow = 367
         , TEST_EXCEPTION = 64
@@ -955,10 +565,8 @@ namespace AppFrameWork
         , NACCPTBL = 423
         , _Error_Not_Executed = 599
         , DASH = 577
-        , TestResultNotCompliant = NotCompliant
         , Tester_Problem = 586
         , Asked_To_Stop = 505
-        , LogError = eLogError
         , Explicit_Pass = 568
         , TagFailed = 391
         , FAILED_NORESPONSEAFTERMAXRETRY = 280
@@ -967,9 +575,7 @@ namespace AppFrameWork
         , Complied = 480
         , ER = 477
         , tTestFailed = 440
-        , QI_RESULT_PASS = QI_PASS
         , TR_Not_Tested = 309
-        , No = NoResult
         , Manual_Certification_Test = 442
         , comp_risk = 275
         , TESTNOTCOMPLETED = 157
@@ -986,18 +592,15 @@ namespace AppFrameWork
         , _Error_from_BSUT = 600
         , TestCase_Aborted = 617
         , eLogError = 427
-        , Blank = BLANK
         , Text_Success = 365
         , TC_N_E = 545
         , STOPPED_BY_USER = 573
         , TesterHwFailure = 510
-        , [Description("NotRun")] NOTRUN = NOT_RUN
         , TestCaseIsNotApplicable = 324
         , DoesNotConformToQi = 293
         , Empty = 98
         , Pass1 = 420
         , DoManually = 386
-        , UserAborted = USER_ABORT
         , CLOSED = 159
         , ManualCheckFailed = 460
         , EXEC_FAILED = 513
@@ -1023,7 +626,6 @@ namespace AppFrameWork
         , Tst_NeedsVer = 521
         , Terminate = 369
         , TPT_ERROR = 655
-        , NOT_IMPLEMENTED = NotImplemented
         , Warning_Investigate = 393
         , e_Skip = 297
         , QI_PASS = 284
@@ -1031,25 +633,20 @@ namespace AppFrameWork
         , InformativeResults = 681
         , Test_Conditionally_Pass = 387
         , UT = 307
-        , [Description("SKIPPED ")] TestSkipped = SKIPPED
         , UnKnown = 488
         , FailedNoResponseReceived = 323
-        , QI_FAIL = QiFail
         , Test_BSUT_Does_Not_Meet_Spec_Criteria = 454
         , TR_FAIL_COMM = 434
         , MarkForReview = 583
-        , Manual_Pass = MANUAL_PASS
         , TEST = 251
         , FAIL_EQUIP_PROC_ERROR = 567
         , InCompleteOperation = 575
-        , Test_Tool_Error = Tool_Error
         , Tool_Problem = 417
         , TD_Valid_Passed = 640
         , NON_CRITICAL_FAIL = 607
         , Test_CouldNotBeExecuted = 611
         , WorksAsExpected = 614
         , NotVerified = 335
-        , UNABLE_TO_TEST = Unable_To_Test
         , ErrorFindings = 301
         , NC = 497
         , TS_ARTIFACT = 636
@@ -1059,12 +656,10 @@ namespace AppFrameWork
         , EQS_FAIL = 150
         , Done = 587
         , Not_Conducted = 453
-        , TOOL_ERROR = Tool_Error
         , FailedAuto = 524
         , UnSelected = 628
         , FAILDUETOINVALIDDATA = 332
         , TestVerificationPending = 543
-        , NO_RESPONSE = NoResponse
         , COMPLETE_NOT_TESTED = 566
         , E_Fail_ = 299
         , TEST_NORESULT = 605
@@ -1075,30 +670,24 @@ namespace AppFrameWork
         , Critical_Fail = 659
         , SkippedTestcase = 385
         , PassWithNote = 675
-        , E_PassTest = e_Pass
         , TC_pass = 425
         , Comment = 416
-        , TEST_EXECUTED = EXECUTED
         , ToBeRetested = 646
-        , eTCFail = TC_FAIL
         , QiFail = 285
         , Aborted_by_tester = 498
         , NonCompliant = 37
         , INCOMP = 651
         , ATS_Failed = 660
-        , TEST_PASS_2 = Pass_2
         , Testerfailure = 621
         , Verified_Pass = 431
         , Disabled = 421
         , INFORMATIVE_PASS = 359
         , AUTO_FAIL = 588
         , VALID = 389
-        , Pass_1 = Pass1
         , Could_Not_Test = 310
         , False = 443
         , Blocker = 509
         , FTR_Fail = 665
-        , E_FailedTest = E_Fail_
         , TestErrorOccured = 592
         , SetupError = 88
         , ComplianceFail = 529
@@ -1111,11 +700,8 @@ namespace AppFrameWork
         , SRV_INVALIDTEST = 490
         , NEEDS_RECHECK = 552
         , Fail_No_or_Incomplete_Data_Capture = 349
-        , Fail_to_run = FAILED_TO_RUN
         , Cant_Measure_Inconclusive = 624
-        , TR_NOT_TESTED = TR_Not_Tested
         , Passed_Informational = 542
-        , Selected = SELECTED
         , NoCapture = 527
     }
 

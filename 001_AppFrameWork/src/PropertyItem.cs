@@ -180,7 +180,7 @@ namespace AppFrameWork
         , C3_DATA_AVAILABILE = 164
         , QI_IP_ADDRESS = 165
         , QI_PORT_ADDRESS = 166
-        , CalibrationDate = 167
+        , CalibrationDate = C3_CalibrationData
         , CALIBRATION_DATE = CalibrationDate
         , ThermistorPlacementOutsideDUTEnable = 270
         , C3_BB_FW_VERSION = 169
@@ -460,9 +460,9 @@ namespace AppFrameWork
         , SaveCurrentMeasure = 441
         , ENABLE_LOGGER_FEATURE = 442
         , GFOPointsCount = 443
-        , ChipVersion = 444
-        , DeviceId = 445
-        , CalibrationExpiryDate = 446
+        , ChipVersion = ELoadandPPSVersion
+        , DeviceId = CS_SerialNumber
+        , CalibrationExpiryDate = C3_CalibrationDueData
         , TestLabLocation = 139
         , HiddePacketinHTML = 447
         , BundleSelectedAppMode = 448

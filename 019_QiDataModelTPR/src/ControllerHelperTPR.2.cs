@@ -41,7 +41,7 @@ namespace QiDataModelTPR
                 {
                     DisplayString = (aa != "NONE") ? aa : testCaseDetails.MoiEnumValue.ToString(),
                     Id = testCaseDetails.MoiEnumValue.ToString(),
-                    Result = TestResult.NotExecuted,
+                    Result = TestResult.NOT_EXECUTED,
                     Children = new List<TestResultsModel>(),
                     TestNotificationInfo = TestNotification.NONE,
                     CaptureFileName = FWAppObj.FWHost.DirSignalPath + "SignalFile.grltrace",
@@ -59,7 +59,7 @@ namespace QiDataModelTPR
                 {
                     if(CommonHelper.PresentExecuTestEnum == testCaseDetails.TestCaseEnum)
                     {
-                        moiTestRun.Result = TestResult.Running;
+                        moiTestRun.Result = TestResult.RUNNING;
                     }
                     
                 }
@@ -68,15 +68,15 @@ namespace QiDataModelTPR
                     moiTestRun.TestNotificationInfo = testCaseDetails.TestResultObject.Testnotification;
                 // Same bucketing as the results-keeper path. A run marked Running adds to no
                 // count, so the total can be zero while a test executes.
-                if (moiTestRun.Result == TestResult.Pass)
+                if (moiTestRun.Result == TestResult.PASS)
                     passcount++;
-                else if (moiTestRun.Result == TestResult.Fail)
+                else if (moiTestRun.Result == TestResult.FAIL)
                     failcount++;
                 else if (moiTestRun.Result == TestResult.Error)
                     errorCount++;
-                else if (moiTestRun.Result == TestResult.NotExecuted)
+                else if (moiTestRun.Result == TestResult.NOT_EXECUTED)
                     notexecutedcount++;
-                else if (moiTestRun.Result != TestResult.Running)
+                else if (moiTestRun.Result != TestResult.RUNNING)
                     warningCount++;
               
                 // The chapter takes the run's result directly, since it has exactly one child.
@@ -124,7 +124,7 @@ namespace QiDataModelTPR
                     {
                         Id = appMode.ToString(),
                         DisplayString = (aa != "NONE") ? aa : appMode.ToString(),
-                        Result = TestResult.NotExecuted,
+                        Result = TestResult.NOT_EXECUTED,
                         Children = new List<TestResultsModel>(),
                     };
 
@@ -146,15 +146,15 @@ namespace QiDataModelTPR
                             
                             // Running is counted in no bucket, so a test still in progress is left
                             // out of the total. Any result not named here is counted as a warning.
-                            if (moiTestRun.Result == TestResult.Pass)
+                            if (moiTestRun.Result == TestResult.PASS)
                                 passcount++;
-                            else if (moiTestRun.Result == TestResult.Fail)
+                            else if (moiTestRun.Result == TestResult.FAIL)
                                 failcount++;
                             else if (moiTestRun.Result == TestResult.Error)
                                 errorCount++;
-                            else if (moiTestRun.Result == TestResult.NotExecuted)
+                            else if (moiTestRun.Result == TestResult.NOT_EXECUTED)
                                 notexecutedcount++;
-                            else if (moiTestRun.Result != TestResult.Running)
+                            else if (moiTestRun.Result != TestResult.RUNNING)
                                 warningCount++;
 
                             moiNode.Result = UpdateMoiTestResult(moiNode.Result, moiTestRun.Result);
@@ -199,17 +199,17 @@ namespace QiDataModelTPR
         /// </summary>
         public TestResult UpdateMoiTestResult(TestResult moiNode, TestResult childResult)
         {
-            if (moiNode == TestResult.Fail) { }
+            if (moiNode == TestResult.FAIL) { }
             else if (moiNode == TestResult.Error)
             {
-                if (childResult == TestResult.Fail)
+                if (childResult == TestResult.FAIL)
                     moiNode = childResult;
                 else
                     moiNode = TestResult.Error;
             }
-            else if (moiNode == TestResult.Pass)
+            else if (moiNode == TestResult.PASS)
             {
-                if (childResult != TestResult.NotApplicable)
+                if (childResult != TestResult.NA)
                     moiNode = childResult;
             }
             else

@@ -346,7 +346,7 @@ namespace QiDataModelTPR
                             // RUNNING give 3, 1 and 1, for a total of 5.
                             if (childNode.Result == TestResult.PASS) passcount++;
                             else if (childNode.Result == TestResult.FAIL) failcount++;
-                            else if (childNode.Result == TestResult.BLOCKED) incsocount++;                            
+                            else if (childNode.Result == TestResult.Blocked) incsocount++;                            
                             else if (childNode.Result == TestResult.NOT_EXECUTED) notExecutedCount++;                            
                             else othercount++;
 

@@ -92,7 +92,7 @@ namespace QiDataModelTPR
         /// </summary>
         public TestResult PlotFSKEyeDiagram(EyeSignalDataFSK eyeSignalData, double HalfBitCycles)
         {
-            TestResult tRetVal = TestResult.Pass;
+            TestResult tRetVal = TestResult.PASS;
 
             try
             {
@@ -151,7 +151,7 @@ namespace QiDataModelTPR
                         }
                         else
                         {
-                            tRetVal = TestResult.Pass;
+                            tRetVal = TestResult.PASS;
                         }
                     }
                 }

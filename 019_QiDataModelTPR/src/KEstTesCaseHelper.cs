@@ -75,7 +75,7 @@ namespace QiDataModelTPR
                         else if (VerifyResponseforGetRequestPacket(this.QiPktData.qIMsgs, getrequestMsg, out getresponse) == null)
                         {
                             itest1.UpdateTestDesc("PTx failed to respond to Get Request PTx [Estimated K]",-1);
-                            itest1.UpdateTestResult(TestResult.Fail);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                         }
                         else
                         {
@@ -181,9 +181,9 @@ namespace QiDataModelTPR
                     Kest_err = (Math.Abs(Ki_actual - KestValue) / Ki_actual);
 
                     if (Kest_err > 0.06)
-                        itest1.UpdateTestResult(TestResult.Fail);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     else
-                        itest1.UpdateTestResult(TestResult.Pass);
+                        itest1.UpdateTestResult(TestResult.PASS);
 
                     this.ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, EstimatedK,
                         $"k value from SDF is {Ki_actual}\n" +
@@ -196,7 +196,7 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     this.ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, EstimatedK, "PTx failed to respond with Estimated K packet");
                 }
             }

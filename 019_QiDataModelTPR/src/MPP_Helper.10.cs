@@ -30,7 +30,7 @@ namespace QiDataModelTPR
                         Verify_tResponse_timeout(qIPhase_360Negphase.qIMsgs, itest, msgGetReq, MsgDecodedEnum.StartTime_31, m_MeasurementObj, $"as G{paramvalue.ToString()}");
                     else
                     {
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                         UpdateTestResultswithMapping(itest, response, $"Response message found for Get Request with parameter value {paramvalue} at {StaticHelpers.FormatTime(response.dStartTime, Units.Second)}");
                     }
                 }
@@ -47,27 +47,27 @@ namespace QiDataModelTPR
                                 Verify_tResponse_timeout(qIPhase_360Negphase.qIMsgs, itest, msgGetReq, MsgDecodedEnum.StartTime_31, m_MeasurementObj, $"as G{paramvalue.ToString()}");
                             else
                             {
-                                itest.UpdateTestResult(TestResult.Pass);
+                                itest.UpdateTestResult(TestResult.PASS);
                                 UpdateTestResultswithMapping(itest, response, "Power_Transmitter_Data_Not_Available response message found for Get Request at " + StaticHelpers.FormatTime(response.dStartTime, Units.Second));
                             }
                         }
                         else
                         {
-                            itest.UpdateTestResult(noresponseResultInconclusive ? TestResult.Inconclusive : TestResult.Fail);
+                            itest.UpdateTestResult(noresponseResultInconclusive ? TestResult.INCONCLUSIVE : TestResult.FAIL);
                             UpdateTestResultswithMapping(itest, msgGetReq, $"Response message for Get Request with parameter value {paramvalue} was not found");
                         }
 
                     }
                     else
                     {
-                        itest.UpdateTestResult(noresponseResultInconclusive ? TestResult.Inconclusive : TestResult.Fail);
+                        itest.UpdateTestResult(noresponseResultInconclusive ? TestResult.INCONCLUSIVE : TestResult.FAIL);
                         UpdateTestResultswithMapping(itest, msgGetReq, $"Response message for Get Request with parameter value {paramvalue} was not found");
                     }
                 }
             }
             else
             {
-                itest.UpdateTestResult(TestResult.Inconclusive);
+                itest.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest.UpdateTestDesc($"Get Request with parameter value {paramvalue} was not found in protocol sequence, Verify setup and rerun");
             }
 
@@ -248,12 +248,12 @@ namespace QiDataModelTPR
                     if (isUpdateItestForPass)
                     {
                         UpdateTestResultswithMapping(itest, expectedPT.qIMsgs.FirstOrDefault(), $"Power transfer Phase was observed");
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                     }
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.Inconclusive);
+                    itest.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest.UpdateTestDesc(tempExpectedPT == null ? "Power transfer Phase was not found." : $"{ExcptedMsgType} was not observed in Power transfer Phase" + "  Verify setup and rerun.");
                 }
             }
@@ -316,7 +316,7 @@ namespace QiDataModelTPR
                 if (electricalMetrics == ElectricalMetrics.Power || electricalMetrics == ElectricalMetrics.All)
                     appendItestDesc += $", measured power is {power}W, ";
 
-                TestResult testResult = TestResult.Unknown;
+                TestResult testResult = TestResult.Undefined;
                 // A stabilised run writes nothing unless isUpdateItestForPass is set, leaving
                 // testResult Unknown.
                 if (StabilizeSequenceObserved && isStabilized && Msg != null)
@@ -324,24 +324,24 @@ namespace QiDataModelTPR
                     if (isUpdateItestForPass)
                     {
                         testDesc = $"Power Stabilises at {Msg.dStartTime}{appendItestDesc}S";
-                        testResult = TestResult.Pass;
+                        testResult = TestResult.PASS;
                     }
                 }
                 else if (StabilizeSequenceObserved && !isStabilized && Msg != null)
                 {
                     testDesc = $"Power does not Stabilise at {Msg.dStartTime}{appendItestDesc}S";
-                    testResult = isfail ? TestResult.Fail : TestResult.Inconclusive;
+                    testResult = isfail ? TestResult.FAIL : TestResult.INCONCLUSIVE;
                 }
                 else if (Msg == null)
                 {
                     testDesc = $"Power does not Stabilized";
-                    testResult = isfail ? TestResult.Fail : TestResult.Inconclusive;
+                    testResult = isfail ? TestResult.FAIL : TestResult.INCONCLUSIVE;
                 }
                 
                 // With isUpdateItestForPass set, a result of Unknown can still be written, for
                 // example when the sequence is observed with a message but isStabilized is false
                 // and the branch above is skipped.
-                if (isUpdateItestForPass || testResult != TestResult.Unknown)
+                if (isUpdateItestForPass || testResult != TestResult.Undefined)
                 {
                     itest.UpdateTestResult(testResult);
                     // Non-short-circuit AND; both operands are plain bools, so the result is the
@@ -541,7 +541,7 @@ namespace QiDataModelTPR
 
             if (PtPhase == null)
             {
-                itest.UpdateTestResult(TestResult.Inconclusive);
+                itest.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest.UpdateTestDesc("Power transfer phase not found.");
                 return msgs;
             }
@@ -553,7 +553,7 @@ namespace QiDataModelTPR
 
                 if (phs?.Count == 0)
                 {
-                    itest.UpdateTestResult(TestResult.Inconclusive);
+                    itest.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest.UpdateTestDesc("128kHz Ping phase sequence was not found");
                     return msgs;
                 }
@@ -599,7 +599,7 @@ namespace QiDataModelTPR
 
             // Limit is inclusive: exactly 19 V passes. With no windows measured the maximum stays
             // 0 and the test passes without a mapping.
-            itest.UpdateTestResult(measure.maxVrect > 19 ? TestResult.Fail : TestResult.Pass);
+            itest.UpdateTestResult(measure.maxVrect > 19 ? TestResult.FAIL : TestResult.PASS);
             if (measure.msg != null)
                 UpdateTestResultswithMapping(itest, measure.msg.GlobalPktIndex, measure.StartTime, measure.EndTime, "Measured maximum Vrect throughout the test is " + measure.maxVrect.ToString("##.###") + "V, Limit [<= 19V]");
         }

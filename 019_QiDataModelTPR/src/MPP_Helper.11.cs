@@ -170,13 +170,13 @@ namespace QiDataModelTPR
                     // Both failure paths mark the test aborted and record a reason against
                     // XCEIDeal; Prect and PLAAftrXCEIdeal are left as passed in when nothing is
                     // found.
-                    itest.UpdateTestResult(TestResult.Test_Aborted);
+                    itest.UpdateTestResult(TestResult.Aborted);
                     UpdateTestResultswithMapping(itest, XCEIDeal, "Unable to Record the TPR Prect from PLA_2 data packet");
                 }
             }
             else
             {
-                itest.UpdateTestResult(TestResult.Test_Aborted);
+                itest.UpdateTestResult(TestResult.Aborted);
                 UpdateTestResultswithMapping(itest, XCEIDeal, "Power control was not stabilized");
             }
             return isPrectFound;
@@ -546,14 +546,14 @@ namespace QiDataModelTPR
                         }
                     }
                     MaximumGainPosition_25W = maxGainIndex;
-                    testobj.UpdateTestResult(TestResult.Passed);
+                    testobj.UpdateTestResult(TestResult.PASS);
                     // The same index fills both the Vrect_ref suffix and the millimetre value, so
                     // index 2 reads as Vrect_ref_2 at Zmax_gain 2mm.
                     testobj.UpdateTestDesc($"Position at which maximum Vrect_ref achieved is at Vrect_ref_{maxGainIndex} at Zmax_gain {maxGainIndex}mm.");
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Test_Aborted);
+                    testobj.UpdateTestResult(TestResult.Aborted);
                     testobj.UpdateTestDesc($"Expected number of data packet not found. Verify setup and rerun");
                 }
 
@@ -617,18 +617,18 @@ namespace QiDataModelTPR
                         double start = Vr_refMaxValue_QiMssg.dStartTime - 0.011;
                         double end = Vr_refMaxValue_QiMssg.dStartTime - 0.011 + 0.002;
                         UpdateTestResultswithMapping(testobj, Vr_refMaxValue_QiMssg.GlobalPktIndex, start, end, $"Measured maximum VRECT is {Vrect_refMaxValue.ToString(dec)}V at {StaticHelpers.FormatTime(start, Units.Microseconds)}.");
-                        testobj.UpdateTestResult(TestResult.Passed);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     // Not Found
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Test_Aborted);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("Unable to measure Vrect. Verify setup and rerun.");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Test_Aborted);
+                    testobj.UpdateTestResult(TestResult.Aborted);
                     testobj.UpdateTestDesc($"Sufficient data packets are not found. Verify setup and rerun.");
                 }
                 // Returns -1 when too few packets were found or no positive value was measured.

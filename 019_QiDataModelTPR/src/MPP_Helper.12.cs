@@ -161,8 +161,8 @@ namespace QiDataModelTPR
                             // The limit is in seconds, to match the dStartTime and dStopTime
                             // units; 0.5 s is the same 500 ms shown in the description.
                             double expectedtrestart_afterDetachAttach = 0.5;//500ms limit
-                            if (trestart_afterDetachAttach <= expectedtrestart_afterDetachAttach) resObj.UpdateTestResult(TestResult.Pass);
-                            else resObj.UpdateTestResult(TestResult.Fail);
+                            if (trestart_afterDetachAttach <= expectedtrestart_afterDetachAttach) resObj.UpdateTestResult(TestResult.PASS);
+                            else resObj.UpdateTestResult(TestResult.FAIL);
 
                             UpdateTestResultswithMapping(resObj, detachCoilAssertMsg.GlobalPktIndex,
                                                         detachCoilStartTime, attachCoilStartTime,
@@ -235,7 +235,7 @@ namespace QiDataModelTPR
                 double tres_ms = tres * 1000;
                 // Example: tres = 0.0275 s gives tres_ms = 27.5, which passes; 0.0281 s gives
                 // 28.1, which fails.
-                itest.UpdateTestResult(tres_ms <= 28 ? TestResult.Pass : TestResult.Fail);
+                itest.UpdateTestResult(tres_ms <= 28 ? TestResult.PASS : TestResult.FAIL);
                 var measDesc = EnumHelper.GetEnumDescription(MeasurmentType.MasterPowerShutdownTime, true);
                 string newDescription = $"Measured {measDesc} is {StaticHelpers.FormatTime(tres)}, Limit[ {measDesc} ≤ 28ms] ";
                 // A zero result has no interval to show, so it is mapped to the shutdown packet
@@ -311,8 +311,8 @@ namespace QiDataModelTPR
                     FWAppObj.FWHost.RTDataManager.GetAverageValue(channelNumber: 2, dStartTime: exptstartTime + 0.005, dDuration: exptduration, dWholeWindowsAvg: out double vrectdResult, dSelectedWindowAvg: out measuredVrect);
                     measuredVrect = Math.Round(measuredVrect, 3);
 
-                    if (measuredVrect <= VRECT_Limit) itest.UpdateTestResult(TestResult.Pass);
-                    else itest.UpdateTestResult(TestResult.Fail);
+                    if (measuredVrect <= VRECT_Limit) itest.UpdateTestResult(TestResult.PASS);
+                    else itest.UpdateTestResult(TestResult.FAIL);
 
                     UpdateTestResultswithMapping(itest, coilpkpkAssert.GlobalPktIndex,
                                                   exptstartTime, exptStoptime,
@@ -359,10 +359,10 @@ namespace QiDataModelTPR
                         // becomes 127.5 and then fails the exclusive lower bound.
                         var measvalue = Math.Round(fopMeasInfo.F_operatingFreq_kHz, 1);
 
-                        if ((measvalue > negativeTolerance) && (measvalue < positiveTolerance)) itest.UpdateTestResult(TestResult.Pass);
-                        else itest.UpdateTestResult(TestResult.Fail);
+                        if ((measvalue > negativeTolerance) && (measvalue < positiveTolerance)) itest.UpdateTestResult(TestResult.PASS);
+                        else itest.UpdateTestResult(TestResult.FAIL);
 
-                        if (itest.TestResult == TestResult.Pass) UpdateTestResultswithMapping(itest, fopMeasInfo,
+                        if (itest.TestResult == TestResult.PASS) UpdateTestResultswithMapping(itest, fopMeasInfo,
                                              $"Measured operating frequency: {measvalue}kHz and limit [{negativeTolerance}kHz ~ {positiveTolerance}kHz]");
                         else UpdateTestResultswithMapping(itest, fopMeasInfo,
                                               $"Measured operating frequency is not in expected range {measvalue}kHz, limit [{negativeTolerance}kHz ~ {positiveTolerance}kHz]");

@@ -349,7 +349,7 @@ namespace QiDataModelTPR
             if (t_terminate * 1000 <= 28)
                 qITest.UpdateTestResult(TestResult.PASS);
             else
-                qITest.UpdateTestResult(isFail ? TestResult.FAIL : TestResult.INFO);
+                qITest.UpdateTestResult(isFail ? TestResult.FAIL : TestResult.Info);
 
             UpdateTestResultswithMapping(qITest, Detach.GlobalPktIndex, Detach.dStopTime, Illegal_pkt.dStopTime, "Measured " + EnumHelper.GetEnumDescription(MeasurmentType.Duration, true) + $" (t1) {StaticHelpers.FormatTime(t_terminate)}, Limit[ {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.Tterminate, true)} ≤ 28ms] ");
 
@@ -370,7 +370,7 @@ namespace QiDataModelTPR
             if (t_terminate * 1000 <= 28)
                 qITest.UpdateTestResult(TestResult.PASS);
             else
-                qITest.UpdateTestResult(isFail ? TestResult.FAIL : TestResult.INFO);
+                qITest.UpdateTestResult(isFail ? TestResult.FAIL : TestResult.Info);
 
             UpdateTestResultswithMapping(qITest, Detach.GlobalPktIndex, Detach.dStopTime, Illegal_pkt.dStopTime, "Measured " + EnumHelper.GetEnumDescription(MeasurmentType.Duration, true) + $" (t1) {StaticHelpers.FormatTime(t_terminate)}, Limit[ {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.Tterminate, true)} ≤ 28ms] ");
 
@@ -501,7 +501,7 @@ namespace QiDataModelTPR
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.INFO);
+                testobj.UpdateTestResult(TestResult.Info);
                 testobj.UpdateTestDesc(string.Format("PTx failed to send response to {0} packet", msg.msgType), -1);
             }
 
@@ -553,7 +553,7 @@ namespace QiDataModelTPR
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.INFO);
+                testobj.UpdateTestResult(TestResult.Info);
                 testobj.UpdateTestDesc(string.Format("PTx failed to send response to {0} packet", msg.msgType), -1);
                 return null;
             }
@@ -588,7 +588,7 @@ namespace QiDataModelTPR
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.INFO);
+                testobj.UpdateTestResult(TestResult.Info);
                 testobj.UpdateTestDesc(string.Format("PTx failed to send response to {0} packet", msg.msgType), -1);
                 return null;
             }

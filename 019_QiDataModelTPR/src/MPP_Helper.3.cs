@@ -74,7 +74,7 @@ namespace QiDataModelTPR
                     // to 0.00525. A measured 0.005249 rounds to 0.0052 and passes. Only this
                     // in-range branch sets the return value to true.
                     if (rounded_Timetaken < (desiredval_sec - tol) || rounded_Timetaken > (desiredval_sec + tol))
-                    { Qitestobj.UpdateTestResult(TestResult.NOTRUN); }
+                    { Qitestobj.UpdateTestResult(TestResult.NOT_RUN); }
                     else
                     {
                         bstatus = true;
@@ -96,7 +96,7 @@ namespace QiDataModelTPR
                 else
                 {
                     // A missing start or stop message records NOTRUN, not FAIL, and returns false.
-                    Qitestobj.UpdateTestResult(TestResult.NOTRUN);
+                    Qitestobj.UpdateTestResult(TestResult.NOT_RUN);
                     Qitestobj.UpdateTestDesc("TPR unable to send Expected messages, verify capture and re-run if required");
                 }
             }
@@ -166,7 +166,7 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.NOTRUN);
+                    testobj.UpdateTestResult(TestResult.NOT_RUN);
                     UpdateTestResultswithMapping(testobj, CE_Msg[i], string.Format("PTx failed to initiated MPP ACK response for {0} packet", CE_Msg[i].msgType));
                     bCheckAllResponse = false;
                     break;
@@ -220,7 +220,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field, Expected :" + Reserved_B0.ToString());
                     }
@@ -242,7 +242,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid g_coil_Rx field, Expected :" + g_coil_Rx.ToString());
                     }
@@ -262,7 +262,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved_B3_B4 field, Expected :" + Reserved_B3_B4.ToString());
                     }
@@ -305,7 +305,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in B0 Byte of ECAP packet, Expected :" + Reserved_B0.ToString());
                     }
@@ -325,7 +325,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in B1 Byte of ECAP packet, Expected :" + Reserved_B1.ToString());
                     }
@@ -344,7 +344,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in B3 Byte of ECAP packet, Expected :" + Reserved_B3.ToString());
                     }
@@ -363,7 +363,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in B5 Byte of ECAP packet, Expected :" + Reserved_B5.ToString());
                     }
@@ -382,7 +382,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in B6 Byte of ECAP packet, Expected :" + Reserved_B6.ToString());
                     }
@@ -402,7 +402,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in B7_B8 Byte of ECAP packet, Expected :" + Reserved_B7_B8.ToString());
                     }
@@ -424,7 +424,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Potential Load Power field in ECAP packet, Expected :" + Potential_Load_Power.ToString());
                     }
@@ -443,7 +443,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Negotiable Load Power field in ECAP packet, Expected :" + Negotiable_Load_power.ToString());
                     }
@@ -464,7 +464,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Dual Role field in ECAP packet, Expected :" + Dual_Role.ToString());
                     }
@@ -483,7 +483,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Battery field in ECAP packet, Expected :" + Battery.ToString());
                     }
@@ -502,7 +502,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Tether field in ECAP packet, Expected :" + Tether.ToString());
                     }
@@ -542,7 +542,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Family Collection field of PTx XID packet, Expected :" + Family_Collection.ToString());
                     }
@@ -562,7 +562,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Reference Design field field of PTx XID packet, Expected :" + Reference_Design.ToString());
                     }
@@ -582,7 +582,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Device Identifier field of PTx XID packet, Expected :" + DeviceIdentifier.ToString());
                     }
@@ -603,7 +603,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Mfg Rsvd field of PTx XID packet, Expected :" + Mfg_Rsvd.ToString());
                     }
@@ -623,7 +623,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in Byte B2 and B3 of PTx XID packet, Expected :" + Reserved_B2_B3.ToString());
                     }
@@ -644,7 +644,7 @@ namespace QiDataModelTPR
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOTRUN);
+                            testobj.UpdateTestResult(TestResult.NOT_RUN);
 
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in Byte B0 of PTx XID packet, Expected :" + Reserved_B0.ToString());
                     }

@@ -75,12 +75,12 @@ namespace QiDataModelTPR
                 }
                 if (Header == 0x12)
                 {
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     UpdateTestResultswithMapping(itest2, SADT2, "Certificate response starts with header 0x12");
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     UpdateTestResultswithMapping(itest2, SADT2, "Certificate response does not starts with header 0x12");
                 }
             }
@@ -132,7 +132,7 @@ namespace QiDataModelTPR
                 
                 var measured = EDSPacket[responseIndx].dStartTime - EDSPacket[i].dStartTime;
                 itest = new QITestResult("verify Tdts sequence");
-                itest.UpdateTestResult(measured< 5? TestResult.Pass : TestResult.Fail);
+                itest.UpdateTestResult(measured< 5? TestResult.PASS : TestResult.FAIL);
                 UpdateTestResultswithMapping(itest, EDSPacket[i].GlobalPktIndex, EDSPacket[i].dStartTime, EDSPacket[responseIndx].dStartTime,
                         $"{EDSPacket[i].msgType} - {EDSPacket[responseIndx].msgType} Measured Tdts= {StaticHelpers.FormatTime(measured, Units.Second)} ");
                 test.AddTest(itest);
@@ -235,19 +235,19 @@ namespace QiDataModelTPR
                     
                 if (eop != null)
                 {
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                     return cloakPhase;
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("PTX sent EOP/Cloak packet was not found, verify & rerun");
                     return null;
                 }
             }
             else
             {
-                itest.UpdateTestResult(TestResult.Fail);
+                itest.UpdateTestResult(TestResult.FAIL);
                 itest.UpdateTestDesc("PTX sent cloak phase was not found, verify & rerun");
                 return null;
             }
@@ -271,7 +271,7 @@ namespace QiDataModelTPR
                     responsePattern = getPTXResponsePattern(phase.qIMsgs, PRX_ASK);
                     if (responsePattern == null)
                     {
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
                         UpdateTestResultswithMapping(itest,responsePattern,"Response for Cloak packet was not found"+ StaticHelpers.FormatTime(PRX_ASK.dStartTime, Units.Second));
                         return false;
                     }
@@ -285,9 +285,9 @@ namespace QiDataModelTPR
             }
             // The result is read back from itest, so a Fail set on itest before this call stops a
             // pass from being written here.
-            if (itest.TestResult != TestResult.Fail)
+            if (itest.TestResult != TestResult.FAIL)
             {
-                itest.UpdateTestResult(TestResult.Pass);
+                itest.UpdateTestResult(TestResult.PASS);
                 UpdateTestResultswithMapping(itest, responsePattern?? PRX_ASK ?? pRXCLoakPhases[0].qIMsgs.First(), "PTx Responded for ASK CLOAK");
                 return true; ;
             }
@@ -307,7 +307,7 @@ namespace QiDataModelTPR
                 var atn = GetQImessageResponse(exitCloakPhase.qIMsgs, MsgType.PowerCommand, 0);
                 if (atn != null)
                 {
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                     UpdateTestResultswithMapping(itest, atn, "ATN response for EOP Packet found");
                     return true;
                 }
@@ -350,7 +350,7 @@ namespace QiDataModelTPR
 
                         if (response_GetPTXID_Request != null && response_GetPTXID_Request.msgType == MsgType.PTXid)
                         {
-                            itest.UpdateTestResult(TestResult.Pass);
+                            itest.UpdateTestResult(TestResult.PASS);
 
                             return true;
                         }

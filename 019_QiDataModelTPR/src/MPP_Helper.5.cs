@@ -276,20 +276,20 @@ namespace QiDataModelTPR
                             int slot_GET_CERTIFICATE1 = (int)auth_cetificate.msgElements.GetMsgElement(MsgDecodedEnum.ELEMENT_CERTIFICATE_SLOT_NUMBER).DecodedVal;
                             if (slot_GET_CERTIFICATE1 != slot_GET_CERTIFICATE)
                             {
-                                qITest1_GET_CERTIFICATE.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                                qITest1_GET_CERTIFICATE.UpdateTestResult(TestResult.Warning);
                                 qITest1_GET_CERTIFICATE.UpdateTestDesc(string.Format("GET_CERTIFICATE Slot number was not set to {0}", slot_GET_CERTIFICATE));
                             }
                             else
-                                qITest1_GET_CERTIFICATE.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                qITest1_GET_CERTIFICATE.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
-                            qITest1_GET_CERTIFICATE.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                            qITest1_GET_CERTIFICATE.UpdateTestResult(TestResult.Warning);
                             qITest1_GET_CERTIFICATE.UpdateTestDesc("Slot Number data was not found in  Get Certificate sequence");
                         }
                     }
                     else
-                        qITest1_GET_CERTIFICATE.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        qITest1_GET_CERTIFICATE.UpdateTestResult(TestResult.PASS);
                     // The mapping end uses dStartTime of the last message, while the other
                     // validators use dStopTime.
                     UpdateTestResultswithMapping(qITest1_GET_CERTIFICATE, auth_cetificate.QiMsgs.First().GlobalPktIndex, 
@@ -318,20 +318,20 @@ namespace QiDataModelTPR
                             int slot_CERTIFICATE1 = (int)auth_cetificate.msgElements.GetMsgElement(MsgDecodedEnum.ELEMENT_CERTIFICATE_SLOT_NUMBER).DecodedVal;
                             if (slot_CERTIFICATE1 != slot_CERTIFICATE)
                             {
-                                qITest2_CERTIFICATE.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                                qITest2_CERTIFICATE.UpdateTestResult(TestResult.Warning);
                                 qITest2_CERTIFICATE.UpdateTestDesc(string.Format("CERTIFICATE Slot number was not set to {0}", slot_CERTIFICATE));
                             }
                             else
-                                qITest2_CERTIFICATE.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                qITest2_CERTIFICATE.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
-                            qITest2_CERTIFICATE.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                            qITest2_CERTIFICATE.UpdateTestResult(TestResult.Warning);
                             qITest2_CERTIFICATE.UpdateTestDesc("Slot Number data was not found in Certificate sequence");
                         }
                     }
                     else
-                        qITest2_CERTIFICATE.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        qITest2_CERTIFICATE.UpdateTestResult(TestResult.PASS);
                     UpdateTestResultswithMapping(qITest2_CERTIFICATE, auth_cetificate.QiMsgs.First().GlobalPktIndex,
                         auth_cetificate.QiMsgs.First().dStartTime, auth_cetificate.QiMsgs.Last().dStopTime);
 
@@ -356,20 +356,20 @@ namespace QiDataModelTPR
                             int slot_CHALLENGE1 = (int)auth_Challenge.msgElements.GetMsgElement(MsgDecodedEnum.ELEMENT_CERTIFICATE_SLOT_NUMBER).DecodedVal;
                             if (slot_CHALLENGE1 != slot_CHALLENGE)
                             {
-                                qITest3_CHALLENGE.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                                qITest3_CHALLENGE.UpdateTestResult(TestResult.Warning);
                                 qITest3_CHALLENGE.UpdateTestDesc(string.Format("CHALLENGE Slot number was not set to {0}", slot_CHALLENGE));
                             }
                             else
-                                qITest3_CHALLENGE.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                qITest3_CHALLENGE.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
-                            qITest3_CHALLENGE.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                            qITest3_CHALLENGE.UpdateTestResult(TestResult.Warning);
                             qITest3_CHALLENGE.UpdateTestDesc("Slot Number data was not found in Challenge sequence");
                         }
                     }
                     else
-                        qITest3_CHALLENGE.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        qITest3_CHALLENGE.UpdateTestResult(TestResult.PASS);
                     UpdateTestResultswithMapping(qITest3_CHALLENGE, auth_Challenge.QiMsgs.First().GlobalPktIndex, auth_Challenge.QiMsgs.First().dStartTime, auth_Challenge.QiMsgs.Last().dStopTime);
 
                 }
@@ -394,20 +394,20 @@ namespace QiDataModelTPR
                             int slotCHALLENGE_AUTH1 = (int)auth_ChallengeAuth.msgElements.GetMsgElement(MsgDecodedEnum.ELEMENT_CERTIFICATE_SLOT_NUMBER).DecodedVal;
                             if (slotCHALLENGE_AUTH1 != slotCHALLENGE_AUTH)
                             {
-                                qITest4_CHALLENGE_AUTH.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                                qITest4_CHALLENGE_AUTH.UpdateTestResult(TestResult.Warning);
                                 qITest4_CHALLENGE_AUTH.UpdateTestDesc(string.Format("CHALLENGE AUTH Slot number was not set to {0}", slotCHALLENGE_AUTH));
                             }
                             else
-                                qITest4_CHALLENGE_AUTH.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                qITest4_CHALLENGE_AUTH.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
-                            qITest4_CHALLENGE_AUTH.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                            qITest4_CHALLENGE_AUTH.UpdateTestResult(TestResult.Warning);
                             qITest4_CHALLENGE_AUTH.UpdateTestDesc("Slot Number data was not found in Challenge Auth sequence");
                         }
                     }
                     else
-                        qITest4_CHALLENGE_AUTH.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        qITest4_CHALLENGE_AUTH.UpdateTestResult(TestResult.PASS);
                     UpdateTestResultswithMapping(qITest4_CHALLENGE_AUTH, auth_ChallengeAuth.QiMsgs.First().GlobalPktIndex, auth_ChallengeAuth.QiMsgs.First().dStartTime, auth_ChallengeAuth.QiMsgs.Last().dStopTime);
                 }
             }
@@ -507,7 +507,7 @@ namespace QiDataModelTPR
                     if (!testerACKResponseCheck)
                     {
                         qITest.UpdateTestDesc(string.Format("{0} sequence found in protocol at {1}", expectedmsg, StaticHelpers.FormatTime(target.dStartTime)));
-                        qITest.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        qITest.UpdateTestResult(TestResult.PASS);
                     }else
                     {
                         // When the ACK check is requested, finding one of these response messages
@@ -518,12 +518,12 @@ namespace QiDataModelTPR
                         if (tester_isAck == null)
                         {
                             qITest.UpdateTestDesc(string.Format("{0} sequence found in protocol at {1}", expectedmsg, StaticHelpers.FormatTime(target.dStartTime)));
-                            qITest.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                            qITest.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
                             qITest.UpdateTestDesc(string.Format("{0} is observed  {1}", tester_isAck.msgType, StaticHelpers.FormatTime(target.dStartTime)));
-                            qITest.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                            qITest.UpdateTestResult(TestResult.Warning);
                         }
                     }
                 }
@@ -533,9 +533,9 @@ namespace QiDataModelTPR
             {               
                 qITest.UpdateTestDesc(string.Format("{0} sequence was not found in protocol", expectedmsg));
                 if(IstesterInitiatedMsg)                
-                    qITest.UpdateTestResult(TestResult.TEST_RESULT_WARNING);                
+                    qITest.UpdateTestResult(TestResult.Warning);                
                 else
-                    qITest.UpdateTestResult(TestResult.TEST_RESULT_FAIL);                
+                    qITest.UpdateTestResult(TestResult.FAIL);                
             }
             return target;
         }
@@ -587,18 +587,18 @@ namespace QiDataModelTPR
 
                     if (result)
                     {
-                        _qITest.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        _qITest.UpdateTestResult(TestResult.PASS);
                         UpdateTestResultswithMapping(_qITest, targetQimsg, "");
                     }
                     else
                     {
-                        _qITest.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                        _qITest.UpdateTestResult(TestResult.Warning);
                         _qITest.UpdateTestDesc(string.Format("Complete {0} sequence was not found, Verify setup and rerun", authMsgTyp));
                     }
                 }
                 else
                 {
-                    _qITest.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                    _qITest.UpdateTestResult(TestResult.Warning);
                     _qITest.UpdateTestDesc(string.Format("Complete {0} sequence was not found, Verify setup and rerun", authMsgTyp));
                 }
 
@@ -646,7 +646,7 @@ namespace QiDataModelTPR
             {
                 string itestecs = expQimsg.iMsgElements.GetMsgElement(msgdecode).ElementDes;
                 //update test results
-                itest.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                itest.UpdateTestResult(TestResult.PASS);
                 if(Temp_descr=="")
                     itest.UpdateTestDesc(expQimsg.msgType.GetEnumDescription() + " packet- " + itestecs + " found");                
                 else
@@ -657,7 +657,7 @@ namespace QiDataModelTPR
             }
             else
             {                
-                itest.UpdateTestResult(isfail ? TestResult.TEST_RESULT_FAIL : TestResult.TEST_RESULT_WARNING);
+                itest.UpdateTestResult(isfail ? TestResult.FAIL : TestResult.Warning);
                 if(Temp_descr == "")
                     itest.UpdateTestDesc(string.Format("{0} [{1}= {2}] not found", expectedMsg.GetEnumDescription(), msgdecode.ToString(), expectedValue));
                 else

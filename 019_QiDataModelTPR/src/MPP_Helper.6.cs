@@ -45,14 +45,14 @@ namespace QiDataModelTPR
                     ResponseMsgDesc = (temproraryExpectedPacketDesc != "" ? temporaryResponseDesc : EnumHelper.GetEnumDescription(MsgModeCap.msgType, true));
                     // A response exists here, but the result is Pass only when its type equals
                     // expectedResponse. Any other response type fails.
-                    itest.UpdateTestResult(expectedResponse == MsgModeCap.msgType ? TestResult.Pass : TestResult.Fail);
+                    itest.UpdateTestResult(expectedResponse == MsgModeCap.msgType ? TestResult.PASS : TestResult.FAIL);
                     UpdateTestResultswithMapping(itest, MsgModeCap, ResponseMsgDesc + " response was observed for " + MsgDesc + ExtraDesc);
                 }
                 else
                 {
                     // A missing response is Fail only when the caller passes isfail; otherwise it
                     // is not applicable.
-                    itest.UpdateTestResult(isfail ? TestResult.Fail : TestResult.NA);
+                    itest.UpdateTestResult(isfail ? TestResult.FAIL : TestResult.NA);
                     UpdateTestResultswithMapping(itest, msg, "Expected " + ResponseMsgDesc + " response not observed for " + MsgDesc + ExtraDesc);
                 }
             }
@@ -60,7 +60,7 @@ namespace QiDataModelTPR
             {
                 // The same isfail rule applies when the request itself is missing. No packet is
                 // mapped because there is nothing to point to.
-                itest.UpdateTestResult(isfail ? TestResult.Fail : TestResult.NA);
+                itest.UpdateTestResult(isfail ? TestResult.FAIL : TestResult.NA);
                 itest.UpdateTestDesc(MsgDesc + ExtraDesc + " was not observed");
             }
 
@@ -106,12 +106,12 @@ namespace QiDataModelTPR
                     // isParamVal reports the raw ParamValue instead of DecodedVal in the
                     // description.
                     var tempExpecteddecode = isParamVal ? validatedmsg.iMsgElements.GetMsgElement(msgdecode).ParamValue : validatedmsg.iMsgElements.GetMsgElement(msgdecode).DecodedVal;
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                     itest.UpdateTestDesc($"{msgdecode.ToString()} in {MsgDesc} packet is set to {tempExpecteddecode} {Limit}");
                 }
                 else
                 {
-                    itest.UpdateTestResult(isfail ? TestResult.Fail : TestResult.NA);
+                    itest.UpdateTestResult(isfail ? TestResult.FAIL : TestResult.NA);
                     itest.UpdateTestDesc($"{msgdecode.ToString()} in {MsgDesc} packet is not set to {expectedValue}");
                 }
 
@@ -151,15 +151,15 @@ namespace QiDataModelTPR
             {
                 QIMsg MsgCalResp;
                 if ((MsgCalResp = GetQImessageResponse(MPP_PtPhase_Delt_Ploss_calib, CalOpRsp, MsgDecodedEnum.Result)) == null)
-                    UpdateTestResultDescWithMapping(itest, TestResult.Fail, $"PTx-DUT failed to send CAL_OP_RSP for {CalOpRsp.msgType}", CalOpRsp);
+                    UpdateTestResultDescWithMapping(itest, TestResult.FAIL, $"PTx-DUT failed to send CAL_OP_RSP for {CalOpRsp.msgType}", CalOpRsp);
                 else
                 {
                     var status = MsgCalResp.iMsgElements.GetMsgElement(MsgDecodedEnum.Status).DecodedVal;
                     // Status 0 means ACCEPTED; every other status value fails.
                     if (status == 0)
-                        UpdateTestResultDescWithMapping(itest, TestResult.Pass, $"PTx-DUT sent CAL_OP_RSP[Status = ACCEPTED(0)] at " + StaticHelpers.FormatTime(MsgCalResp.dStartTime, Units.Unit_Sec), MsgCalResp);
+                        UpdateTestResultDescWithMapping(itest, TestResult.PASS, $"PTx-DUT sent CAL_OP_RSP[Status = ACCEPTED(0)] at " + StaticHelpers.FormatTime(MsgCalResp.dStartTime, Units.Unit_Sec), MsgCalResp);
                     else
-                        UpdateTestResultDescWithMapping(itest, TestResult.Fail, $"PTx-DUT failed to send CAL_OP_RSP[Status = ACCEPTED(0)] at " + StaticHelpers.FormatTime(MsgCalResp.dStartTime, Units.Unit_Sec), MsgCalResp);
+                        UpdateTestResultDescWithMapping(itest, TestResult.FAIL, $"PTx-DUT failed to send CAL_OP_RSP[Status = ACCEPTED(0)] at " + StaticHelpers.FormatTime(MsgCalResp.dStartTime, Units.Unit_Sec), MsgCalResp);
                 }
             }
             else
@@ -208,7 +208,7 @@ namespace QiDataModelTPR
                         {
                             // A missing PTX_STATIC fails by default through isFail. A missing
                             // renegotiation or poll below is always not applicable.
-                            itest.UpdateTestResult(isFail ? TestResult.Fail : TestResult.NA);
+                            itest.UpdateTestResult(isFail ? TestResult.FAIL : TestResult.NA);
                             itest.UpdateTestDesc(desc);
                         }
                     }
@@ -257,13 +257,13 @@ namespace QiDataModelTPR
                     // a caller fold the check into a larger result.
                     if (isUpdateItestForPass)
                     {
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                         itest.UpdateTestDesc($"DP Loss Status found");
                     }
                 }
                 else
                 {
-                    itest.UpdateTestResult(isfail ? TestResult.Fail : TestResult.NA);
+                    itest.UpdateTestResult(isfail ? TestResult.FAIL : TestResult.NA);
                     itest.UpdateTestDesc($"DP Loss Status not found");
                 }
 
@@ -308,7 +308,7 @@ namespace QiDataModelTPR
                     var desc = (shutDown != null) ? $"PTx removed the power signal." : $"PTx does not remove the power signal after applying the offset";
                     // Pass when seeing or not seeing the EPT matches shutDownExpected, so the same
                     // check serves both expectations.
-                    itest.UpdateTestResult((shutDownExpected && shutDown != null) || (!shutDownExpected && shutDown == null) ? TestResult.Pass : TestResult.Fail);
+                    itest.UpdateTestResult((shutDownExpected && shutDown != null) || (!shutDownExpected && shutDown == null) ? TestResult.PASS : TestResult.FAIL);
                     if (shutDown == null)
                         itest.UpdateTestDesc($"{desc}");
                     else
@@ -407,7 +407,7 @@ namespace QiDataModelTPR
                 // compares against the limit, and any other value is not applicable.
                 if (State == 0)//“Measurement success”
                 {
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     UpdateTestResultswithMapping(itest1, tempInfo.GlobalPktIndex, ExecutionStart.dStartTime, tempInfo.dStopTime,
                     $"Measured T_FO {tFo}°C does not exceeds the maximum temperature limit [{MaxTempLimit}°C]");
                 }
@@ -420,7 +420,7 @@ namespace QiDataModelTPR
                     var TestConditionStart = tempInfo.dStartTime - 300;
                     if (TestConditionStart < ExecutionStart?.dStartTime)
                         TestConditionStart = tempInfo.dStartTime;
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     UpdateTestResultswithMapping(itest1, tempInfo.GlobalPktIndex, TestConditionStart, tempInfo.dStopTime,
                     $"Test Condition :TFO stabilises to ±1 °C from the average in a 5 minute period is satisfied\n" +
                     $"Measured TFO is {tFo}°C");
@@ -432,14 +432,14 @@ namespace QiDataModelTPR
                     var TestConditionStart = tempInfo.dStartTime - (600);
                     if (TestConditionStart < ExecutionStart?.dStartTime)
                         TestConditionStart = tempInfo.dStartTime;
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     UpdateTestResultswithMapping(itest1, tempInfo.GlobalPktIndex, TestConditionStart, tempInfo.dStopTime,
                     $"Test Condition :TFO < 80% of the RFO's temperature limit after 10 minutes have elapsed is satisfied\n" +
                     $"Measured TFO is {tFo}°C, RFO's temperature limit [<{MaxTempLimit * 0.8}°C]");
                 }
                 else if (tempInfo.assertionMsgElements.GetMsgElement(MsgDecodedEnum.State).DecodedVal == 4)
                 {
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     UpdateTestResultswithMapping(itest1, tempInfo.GlobalPktIndex, ExecutionStart.dStartTime, tempInfo.dStopTime,
                    $"Measured temperature {tFo}°C exceeds maximum temperature limit [{MaxTempLimit}°C]");
                 }
@@ -452,7 +452,7 @@ namespace QiDataModelTPR
                 else if (tempInfo.assertionMsgElements.GetMsgElement(MsgDecodedEnum.State).DecodedVal == 5)
                 {
                     // Strictly above the limit fails; equal to the limit passes.
-                    itest1.UpdateTestResult(tFo > MaxTempLimit ? TestResult.Fail : TestResult.Pass);
+                    itest1.UpdateTestResult(tFo > MaxTempLimit ? TestResult.FAIL : TestResult.PASS);
                     UpdateTestResultswithMapping(itest1, tempInfo.GlobalPktIndex, tempInfo.dStartTime - 3, tempInfo.dStopTime,
                         $"Test case terminated due to power signal removal.\n" +
                         $"Measured temperature during shutdown is {tFo}°C, Limit [{MaxTempLimit}°C]");

@@ -46,7 +46,7 @@ namespace QiDataModelTPR
             }
             else if (actualMsgcount <= limit)
             {
-                itest1.UpdateTestResult(TestResult.Pass);
+                itest1.UpdateTestResult(TestResult.PASS);
 
                 // The list cannot be empty in this branch, so FirstOrDefault and LastOrDefault
                 // give real packets. The mapping spans from the first XCE start to the last XCE
@@ -55,7 +55,7 @@ namespace QiDataModelTPR
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Fail);
+                itest1.UpdateTestResult(TestResult.FAIL);
                 UpdateTestResultswithMapping(itest1, xceMessages.FirstOrDefault().GlobalPktIndex, xceMessages.FirstOrDefault().dStartTime, xceMessages.LastOrDefault().dStopTime, $" Final number of XCE count: {actualMsgcount} is > {limit} packets");
 
             }
@@ -178,15 +178,15 @@ namespace QiDataModelTPR
                         // pingAfter holds the result from the last group, and it can be null if
                         // that detach had no following ping.
                         UpdateTestResultswithMapping(itest, cLoakSeq[i - 1].GlobalPktIndex, cLoakSeq[i - 1].dStartTime, pingAfter.dStartTime, "");
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                     }
-                    else itest.UpdateTestResult(TestResult.Fail);
+                    else itest.UpdateTestResult(TestResult.FAIL);
                     return true;
                 }
             }
             // This is reached only when the list is shorter than 15 but its length is a multiple
             // of 3, so the condition at the top keeps passing until the loop ends.
-            itest.UpdateTestResult(TestResult.Fail);
+            itest.UpdateTestResult(TestResult.FAIL);
             return false;
         }
 
@@ -240,10 +240,10 @@ namespace QiDataModelTPR
                 {
                     if (!bresult)
                     {
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                         UpdateTestResultswithMapping(itest, cLoakSeq[i - 1].GlobalPktIndex, cLoakSeq[i - 1].dStartTime, detach.dStartTime, "");
                     }
-                    else itest.UpdateTestResult(TestResult.Fail);
+                    else itest.UpdateTestResult(TestResult.FAIL);
 
                     return true;
                 }

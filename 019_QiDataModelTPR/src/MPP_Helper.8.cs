@@ -67,7 +67,7 @@ namespace QiDataModelTPR {
                                 // to the same response.
                                 if (ele_NegoLoadPow.DecodedVal < ele_potentialLoadPow.DecodedVal)
                                 {
-                                    ecapCheck.UpdateTestResult(TestResult.Fail);
+                                    ecapCheck.UpdateTestResult(TestResult.FAIL);
                                     UpdateTestResultswithMapping(ecapCheck, msg, $"Observed Negotiable load power {ele_NegoLoadPow.DecodedVal}W is less than Potential load power {ele_potentialLoadPow.DecodedVal}W");
                                     VerifyLoadPowerisAboveThreshold(ecapCheck, msg, ele_NegoLoadPow); 
                                     testObj.AddTest(ecapCheck, true);
@@ -78,7 +78,7 @@ namespace QiDataModelTPR {
                                     VerifyLoadPowerisAboveThreshold(ecapCheck, msg, ele_NegoLoadPow);
                                     // A passing result is not added to testObj; only failures are
                                     // reported.
-                                    if (ecapCheck.TestResult == TestResult.Fail)
+                                    if (ecapCheck.TestResult == TestResult.FAIL)
                                         testObj.AddTest(ecapCheck, true);
                                     break;
                                 }
@@ -134,7 +134,7 @@ namespace QiDataModelTPR {
                                 // Stops at the first mismatch, so one failure is reported per run.
                                 if (ele.DecodedVal != potentialPower)
                                 {
-                                    potentialpwrCheck.UpdateTestResult(TestResult.Fail);
+                                    potentialpwrCheck.UpdateTestResult(TestResult.FAIL);
                                     UpdateTestResultswithMapping(potentialpwrCheck, msg, $"Observed Potential Load Power : {ele.DecodedVal}W. Potential Power in ESDF : [{potentialPower}W]");
                                     testObj.AddTest(potentialpwrCheck, true);
                                     break;
@@ -165,7 +165,7 @@ namespace QiDataModelTPR {
             //15W
             if (ele_NegoLoadPow.DecodedVal > 15)
             {
-                ecapCheck.UpdateTestResult(TestResult.Fail);
+                ecapCheck.UpdateTestResult(TestResult.FAIL);
                 UpdateTestResultswithMapping(ecapCheck, msg, $"Observed Negotiable load power is more than 15W, Observed value: {ele_NegoLoadPow.DecodedVal}W");
             }
         }
@@ -557,7 +557,7 @@ namespace QiDataModelTPR {
                         else
                         {
                             isValid = false;
-                            testres.UpdateTestResult(TestResult.Fail);
+                            testres.UpdateTestResult(TestResult.FAIL);
                             UpdateTestResultswithMapping(testres, msgList[i], string.Format("Preamble bit length for ASK packet {0} is not set to {1} bits at {2}", msgList[i].msgType, preambleCount, msgList[i].dStartTime.FormatTime(Units.MilliSec)));
                             break;
                         }
@@ -567,7 +567,7 @@ namespace QiDataModelTPR {
                 // with no PRU packets returns false without any result.
                 if (isValid)
                 {
-                    testres.UpdateTestResult(TestResult.Pass);
+                    testres.UpdateTestResult(TestResult.PASS);
                     UpdateTestResultswithMapping(testres, msgList.First().GlobalPktIndex, msgList.First().dStartTime, msgList.Last().dStartTime, string.Format("All ASK Packets's Preamble length is set to {0}", preambleCount));
                 }
 

@@ -103,7 +103,7 @@ namespace QiDataModelTPR
                                     getMinAndMaxVoltageLimit(initialVolt, out supportedMinVoltage, out supportedMaxVoltage);
                                     bool isVoltageWithinLimit = Vrect >= supportedMinVoltage && Vrect <= supportedMaxVoltage;
 
-                                    itest.UpdateTestResult(isVoltageWithinLimit ? TestResult.Pass : TestResult.EndTestWithError);
+                                    itest.UpdateTestResult(isVoltageWithinLimit ? TestResult.PASS : TestResult.EndTestWithError);
 
                                     // The mapped marker spans 8 ms to 5 ms before the stabilising
                                     // packet, a 3 ms window.
@@ -217,7 +217,7 @@ namespace QiDataModelTPR
                                     getMinAndMaxVoltageLimit(initialVolt, out supportedMinVoltage, out supportedMaxVoltage);
                                     bool isVoltageWithinLimit = Vrect >= supportedMinVoltage && Vrect <= supportedMaxVoltage;
 
-                                    itest.UpdateTestResult(isVoltageWithinLimit ? TestResult.Pass : TestResult.EndTestWithError);
+                                    itest.UpdateTestResult(isVoltageWithinLimit ? TestResult.PASS : TestResult.EndTestWithError);
 
                                     UpdateTestResultswithMapping(itest, xce_stabilize.GlobalPktIndex, xce_stabilize.dStartTime - 8E-3, xce_stabilize.dStartTime - 8E-3 + 3E-3, "Measured  " + voltage + "  = " + Vrect.ToString(printFormat) + "V, " + current + " = " + Irect.ToString(printFormat) + "A,  " + power + "= " + Prect_initial.ToString(printFormat) + "W at power stablized");
                                 }
@@ -346,7 +346,7 @@ namespace QiDataModelTPR
                             // than an exception, since this is double division.
                             g_calculatedValue = measuredVrect / inverterVoltage;
                             UpdateTestResultswithMapping(itest, inverterResponse.GlobalPktIndex, inverterResponse.dStartTime - startMarker, inverterResponse.dStartTime - startMarker + measuringDuration, " " + Vinv + "=" + inverterVoltage.ToString(printFormat) + ", measured " + VRECT + " is  " + measuredVrect.ToString(printFormat) + "V found at: " + StaticHelpers.FormatTime(inverterResponse.dStartTime - startMarker, Units.mSec) + ",Calculated " + G_value + " = " + g_calculatedValue.ToString(printFormat));
-                            itest.UpdateTestResult(TestResult.Pass);
+                            itest.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
@@ -504,9 +504,9 @@ namespace QiDataModelTPR
                         AssersionMsg switchingCycle = GetFOP_msgAfterFSK_Packet(CHG_or_Command_or_GetResponse, switchingAssersions, fromList, packet_mss.iMsgInd == filteredASk.LastOrDefault().iMsgInd ? nextPhase : null);
                         if (switchingCycle != null)
                         {
-                            itest.UpdateTestResult(switchingCycle.F_switchingCycle == switchcycle ? TestResult.Pass : TestResult.Fail);
+                            itest.UpdateTestResult(switchingCycle.F_switchingCycle == switchcycle ? TestResult.PASS : TestResult.FAIL);
                             string description = packet_mss.MsgDesc.Replace("{", "").Replace("}", "");
-                            UpdateTestResultswithMapping(itest, CHG_or_Command_or_GetResponse, string.Format("Response message of {0}[{1}] {2}", packet_mss.msgType, description, itest.TestResult == TestResult.Pass ? "encoded" : "was not encode") + " in 128 cycles");
+                            UpdateTestResultswithMapping(itest, CHG_or_Command_or_GetResponse, string.Format("Response message of {0}[{1}] {2}", packet_mss.msgType, description, itest.TestResult == TestResult.PASS ? "encoded" : "was not encode") + " in 128 cycles");
                         }
                         else
                         {

@@ -64,11 +64,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementXID != null && qiMsgElementXID.ParamValue == XIDSelector)
                     {
                         testobj.UpdateTestDesc("XID Selector field value: " + qiMsgElementXID.ParamValue + ", expected : " + XIDSelector, -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Expected XID Selector field value: " + (XIDSelector) + " is not found", -1);
                     }
                 }
@@ -81,11 +81,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementRestricted != null && qiMsgElementRestricted.ParamValue == Restricted)
                     {
                         testobj.UpdateTestDesc("Restricted field value: " + qiMsgElementRestricted.ParamValue + ", expected : " + (Restricted), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Expected Restricted field value: " + (Restricted) + " is not found", -1);
                     }
                 }
@@ -99,11 +99,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementChime != null && qiMsgElementChime.ParamValue == Chime)
                     {
                         testobj.UpdateTestDesc("Chime field value: " + qiMsgElementChime.ParamValue + ", expected : " + (Chime), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Expected Chime field value: " + (Chime) + " is not found", -1);
                     }
                 }
@@ -118,11 +118,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementRsvd != null && qiMsgElementRsvd.ParamValue == MsgRsvd_B1)
                     {
                         testobj.UpdateTestDesc("Mfg Rsvd field value in byte1: " + qiMsgElementRsvd.ParamValue + ", expected : " + (MsgRsvd_B1), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Mfg Rsvd Reserved field value in byte1 " + (MsgRsvd_B1) + " is not found", -1);
                     }
                 }
@@ -135,11 +135,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementFamilyCollection != null && qiMsgElementFamilyCollection.ParamValue == FamilyCollection)
                     {
                         testobj.UpdateTestDesc("Family Collection field value: " + qiMsgElementFamilyCollection.ParamValue + ", expected : " + (FamilyCollection), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Expected Family Collection field value " + (FamilyCollection) + " is not found", -1);
                     }
                 }
@@ -152,11 +152,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementFreqMask != null && qiMsgElementFreqMask.ParamValue == Freq_Mask)
                     {
                         testobj.UpdateTestDesc("Frequency Mask field value: " + qiMsgElementFreqMask.ParamValue + ", expected : " + (Freq_Mask), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Expected Frequency Mask value " + (Freq_Mask) + " is not found", -1);
                     }
                 }
@@ -171,11 +171,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementVrect != null && qiMsgElementVrect.DecodedVal == Vrect)
                     {
                         testobj.UpdateTestDesc("VRECT field value: " + qiMsgElementVrect.DecodedVal + ", expected : " + (Vrect), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Expected VRECT field value " + (Vrect) + " is not found", -1);
                     }
                 }
@@ -188,11 +188,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementAlpha0_Rx != null && qiMsgElementAlpha0_Rx.ParamValue == Alpha0_Rx)
                     {
                         testobj.UpdateTestDesc("Alpha0 Rx field value: " + qiMsgElementAlpha0_Rx.ParamValue + ", expected : " + (Alpha0_Rx), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Expected Alpha0 Rx field value" + (Alpha0_Rx) + " is not found", -1);
                     }
                 }
@@ -205,11 +205,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementAlpha1_Rx != null && qiMsgElementAlpha1_Rx.ParamValue == Alpha1_Rx)
                     {
                         testobj.UpdateTestDesc("Alpha1 Rx field value: " + qiMsgElementAlpha1_Rx.ParamValue + ", expected : " + (Alpha1_Rx), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Expected Alpha1 Rx field value" + (Alpha1_Rx) + " is not found", -1);
                     }
                 }
@@ -222,11 +222,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementAlphaKth_Rx != null && qiMsgElementAlphaKth_Rx.ParamValue == AlphaKth_Rx)
                     {
                         testobj.UpdateTestDesc("Alpha-Kth Rx field value: " + qiMsgElementAlphaKth_Rx.ParamValue + ", expected : " + (AlphaKth_Rx), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Expected Alpha-Kth Rx field value " + (AlphaKth_Rx) + " is not found", -1);
                     }
                 }
@@ -241,11 +241,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementRsvd != null && qiMsgElementRsvd.ParamValue == MsgRsvd_B2)
                     {
                         testobj.UpdateTestDesc("Mfg Rsvd field value in byte2: " + qiMsgElementRsvd.ParamValue + ", expected : " + (MsgRsvd_B2), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Mfg Rsvd field value in byte2: " + (MsgRsvd_B2) + " is not found", -1);
                     }
                 }
@@ -260,11 +260,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementRsvd != null && qiMsgElementRsvd.ParamValue == MsgRsvd_B7)
                     {
                         testobj.UpdateTestDesc("Mfg Rsvd field value in byte7: " + qiMsgElementRsvd.ParamValue + ", expected : " + (MsgRsvd_B7), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Mfg Rsvd field value in byte7: " + (MsgRsvd_B7) + " is not found", -1);
                     }
                 }
@@ -308,11 +308,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementMajorVer != null && qiMsgElementMajorVer.ParamValue == majorVer)
                     {
                         testobj.UpdateTestDesc("Major Version field value: " + qiMsgElementMajorVer.ParamValue + ", expected : " + (majorVer), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Major Version field value: " + (majorVer) + " is not found", -1);
                     }
                 }
@@ -325,11 +325,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementMinorVer != null && qiMsgElementMinorVer.ParamValue == minorVer)
                     {
                         testobj.UpdateTestDesc("Minor Version field value: " + qiMsgElementMinorVer.ParamValue + ", expected : " + (minorVer), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Minor Version field value: " + (minorVer) + " is not found", -1);
                     }
                 }
@@ -344,11 +344,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementExt != null && qiMsgElementExt.ParamValue == Ext)
                     {
                         testobj.UpdateTestDesc("Ext field value: " + qiMsgElementExt.ParamValue + ", expected : " + (Ext), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Ext field in Identification message, Expected Ext field value" + (Ext) + " is not found", -1);
                     }
                 }
@@ -361,11 +361,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementRandomIdentifier != null && qiMsgElementRandomIdentifier.ParamValue == RandomIdentifier)
                     {
                         testobj.UpdateTestDesc("Random Identifier field value: " + qiMsgElementRandomIdentifier.ParamValue + ", expected : " + (RandomIdentifier), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Random Identifier field in Identification message, Expected Random Identifier field value " + (RandomIdentifier) + " is not found", -1);
                     }
                 }
@@ -378,11 +378,11 @@ namespace QiDataModelTPR
                     if (qiMsgElementReserved != null && qiMsgElementReserved.ParamValue == Reserved)
                     {
                         testobj.UpdateTestDesc("Reserved field value: " + qiMsgElementReserved.ParamValue + ", expected : " + (Reserved), -1);
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Expected Reserved field value " + (Reserved) + " is not found", -1);
                     }
                 }
@@ -408,9 +408,9 @@ namespace QiDataModelTPR
             if (streamBitMask != -1 && qiMsgElementstreamBitMask != null)
             {
                 if (qiMsgElementstreamBitMask.ParamValue == streamBitMask)
-                    testobj.UpdateTestResult(TestResult.Pass);
+                    testobj.UpdateTestResult(TestResult.PASS);
                 else
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
 
                 // The description is added after the Pass or Fail, and it always names the
                 // received mask, not the expected one.
@@ -750,12 +750,12 @@ namespace QiDataModelTPR
             {
                 // No Get request means no response lookup, and the result is not mapped to any
                 // packet.
-                UpdateTestResultDescWithOutMapping(itest3, TestResult.Fail, "Get Request: [PTx Extended Capabilities] not found");
+                UpdateTestResultDescWithOutMapping(itest3, TestResult.FAIL, "Get Request: [PTx Extended Capabilities] not found");
                 return isECAPCALsupported;
             }
             QIMsg respmsg = GetQImessageResponse(mssgs, getmsg, MsgDecodedEnum.MSG_READ_EXT_CAP_RESPONSE);
             if (respmsg == null)
-                UpdateTestResultDescWithOutMapping(itest3, TestResult.Fail, "PTx does not respond to Get Request: [PTx Extended Capabilities]");
+                UpdateTestResultDescWithOutMapping(itest3, TestResult.FAIL, "PTx does not respond to Get Request: [PTx Extended Capabilities]");
             else
             {
 
@@ -769,18 +769,18 @@ namespace QiDataModelTPR
                 {
                     if (ecapcalibsupport.DecodedVal == 0)
                     {
-                        UpdateTestResultDescWithMapping(itest3, TestResult.Pass, "ECAP[CAL = 0 (Calibration not supported)]", respmsg);
+                        UpdateTestResultDescWithMapping(itest3, TestResult.PASS, "ECAP[CAL = 0 (Calibration not supported)]", respmsg);
                         isECAPCALsupported = true;
                     }
                     else
-                        UpdateTestResultDescWithMapping(itest3, TestResult.Pass, $" ECAP[CAL = 1 (Calibration supported)]", respmsg);
+                        UpdateTestResultDescWithMapping(itest3, TestResult.PASS, $" ECAP[CAL = 1 (Calibration supported)]", respmsg);
                     // The power check adds a second result to the same test after the CAL result.
                     if (verifyPotentialLoadPower)
                     {
                         // The power is compared with exact equality on the decoded value, so it
                         // must match Powerval exactly.
                         if (ecapPotentialpower != null && ecapPotentialpower.DecodedVal == Powerval)
-                            UpdateTestResultDescWithMapping(itest3, TestResult.Pass, string.Format("ECAP: Potential Load Power equal to {0}W", Powerval), respmsg);
+                            UpdateTestResultDescWithMapping(itest3, TestResult.PASS, string.Format("ECAP: Potential Load Power equal to {0}W", Powerval), respmsg);
                         else
                             UpdateTestResultDescWithMapping(itest3, TestResult.NotTested, string.Format("ECAP: Potential Load Power not equal to {0}W", Powerval), respmsg);
 
@@ -801,7 +801,7 @@ namespace QiDataModelTPR
             double startTime = mssgs.FirstOrDefault().dStartTime;
             offsetaAsersion = assersions.Find(x => x.dStartTime > startTime && x.msgType == MsgType.QI_SETGETPRIVMSG_RES);
             if (offsetaAsersion == null)
-                UpdateTestResultDescWithOutMapping(itest, TestResult.Fail, "Offset not applied");
+                UpdateTestResultDescWithOutMapping(itest, TestResult.FAIL, "Offset not applied");
             return offsetaAsersion;
         }
 

@@ -72,7 +72,7 @@ namespace QiDataModelTPR
                 if (qIvalidationhelpers.Count > 0) ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify the setup and rerun.");
                 }
                 return status;
@@ -118,7 +118,7 @@ namespace QiDataModelTPR
                                     {
                                         // ACK is the only answer that passes. Any other response
                                         // type is downgraded to Warning, not Fail.
-                                        testobj2.UpdateTestResult((int)responsePacket.msgType == (int)MsgType.ACK ? TestResult.Pass : TestResult.Warning);
+                                        testobj2.UpdateTestResult((int)responsePacket.msgType == (int)MsgType.ACK ? TestResult.PASS : TestResult.Warning);
                                         if (testobj2.TestResult == TestResult.Warning)
                                         {
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj2, responsePacket, $@"{responsePacket.msgType} response for Prop Packet was not found");
@@ -127,7 +127,7 @@ namespace QiDataModelTPR
                                     }
                                     else
                                     {
-                                        testobj2.UpdateTestResult(TestResult.Fail);
+                                        testobj2.UpdateTestResult(TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj2, propPacket, "Response for Prop Packet in Negotiation phase was not found");
                                         break;
                                     }
@@ -135,12 +135,12 @@ namespace QiDataModelTPR
                             }
                             else
                             {
-                                testobj2.UpdateTestResult(TestResult.Fail);
+                                testobj2.UpdateTestResult(TestResult.FAIL);
                                 testobj2.UpdateTestDesc($@"Expected PROP Packet was not found in Negotiation phase");
                             }
                             // This block is reached only when every injected packet got an ACK.
                             // The mapping spans from the first injected packet to the last one.
-                            if (testobj2.TestResult == TestResult.Pass)
+                            if (testobj2.TestResult == TestResult.PASS)
                             {
                                 testobj2.UpdateTestDesc("ND response for Prop Packet in negotiation phase was found");
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj2,
@@ -178,18 +178,18 @@ namespace QiDataModelTPR
                                         // Pass is set again on every iteration, but the break
                                         // above leaves a Warning in place. So a result stays Pass
                                         // only if all 10 packets had no response.
-                                        testobj3.UpdateTestResult(TestResult.Pass);
+                                        testobj3.UpdateTestResult(TestResult.PASS);
                                     }
                                 }
                                 else
                                 {
-                                    testobj3.UpdateTestResult(TestResult.Fail);
+                                    testobj3.UpdateTestResult(TestResult.FAIL);
                                     // For example, if 7 packets are captured, the message reads "7
                                     // ... Expected : 10" and the check fails.
                                     testobj3.UpdateTestDesc($"{listofQiMassages?.Count} Power Reciever {illegalMsgtype} data packets was found. Expected : 10");
                                 }
 
-                                if (testobj3.TestResult == TestResult.Pass)
+                                if (testobj3.TestResult == TestResult.PASS)
                                 {
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj3,
                                         listofQiMassages.First().GlobalPktIndex,
@@ -204,21 +204,21 @@ namespace QiDataModelTPR
                                 // When a phase is missing, the failure is recorded on testobj1,
                                 // the phase check. Any sub-check already added stays in the
                                 // result.
-                                testobj1.UpdateTestResult(TestResult.Fail);
+                                testobj1.UpdateTestResult(TestResult.FAIL);
                                 testobj1.UpdateTestDesc("360kHz Power transfer phase was not found, verify setup and rerun");
                                 testobj.AddTest(testobj1);
                             }
                         }
                         else
                         {
-                            testobj1.UpdateTestResult(TestResult.Fail);
+                            testobj1.UpdateTestResult(TestResult.FAIL);
                             testobj1.UpdateTestDesc("360kHz Negotiation phase was not found, verify setup and rerun");
                             testobj.AddTest(testobj1);
                         }
                     }
                     else
                     {
-                        testobj1.UpdateTestResult(TestResult.Fail);
+                        testobj1.UpdateTestResult(TestResult.FAIL);
                         testobj1.UpdateTestDesc("128kHz Power transfer Phase was not found, verify setup and rerun");
                         testobj.AddTest(testobj1);
                     }

@@ -59,7 +59,7 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
                 }
                 return status;
@@ -95,7 +95,7 @@ namespace QiDataModelTPR
                                 // comparison always fails.
                                 if (elmnt.ParamValue == expectedStreminPower)
                                 {
-                                    testobj2.UpdateTestResult(TestResult.Pass);
+                                    testobj2.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj2, srqPCP, $@"SRQ/pcp packet with B1/b0 = {expectedStreminPower} was found in negotiation phase at {srqPCP.dStartTime.FormatTime(Units.ms)}.");
                                     testobj.AddTest(testobj2);
 
@@ -107,7 +107,7 @@ namespace QiDataModelTPR
                                         // and never a Fail.
                                         if (responsePacket.msgType == MsgType.ND || responsePacket.msgType == MsgType.NAK)
                                         {
-                                            testobj3.UpdateTestResult(TestResult.Pass);
+                                            testobj3.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
@@ -126,7 +126,7 @@ namespace QiDataModelTPR
                                 }
                                 else
                                 {
-                                    testobj2.UpdateTestResult(TestResult.Fail);
+                                    testobj2.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj2, srqPCP, $@"SRQ/pcp packet with B1/b0 = {expectedStreminPower} was not found in negotiation phase at {srqPCP.dStartTime.FormatTime(Units.ms)}.");
                                     testobj.AddTest(testobj2);
                                 }
@@ -136,21 +136,21 @@ namespace QiDataModelTPR
                                 // This also covers an SRQ that was found but had no decodable B0B1
                                 // element, so the description wording here is broader than the
                                 // actual cause.
-                                testobj2.UpdateTestResult(TestResult.Fail);
+                                testobj2.UpdateTestResult(TestResult.FAIL);
                                 testobj2.UpdateTestDesc($@"SRQ/pcp packet was not found. Verify setup and rerun.");
                                 testobj.AddTest(testobj2);
                             }
                         }
                         else
                         {
-                            testobj2.UpdateTestResult(TestResult.Fail);
+                            testobj2.UpdateTestResult(TestResult.FAIL);
                             testobj2.UpdateTestDesc($"SRQ/pcp packet was not found. Verify setup and rerun.");
                             testobj.AddTest(testobj2);
                         }
                     }
                     else
                     {
-                        testobj1.UpdateTestResult(TestResult.Fail);
+                        testobj1.UpdateTestResult(TestResult.FAIL);
                         testobj1.UpdateTestDesc("PTx did not enter negotiation phase at 360kHz operating frequency. Verify setup and rerun.");
                         testobj.AddTest(testobj1);
                     }
@@ -219,7 +219,7 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
                 }
                 return status;

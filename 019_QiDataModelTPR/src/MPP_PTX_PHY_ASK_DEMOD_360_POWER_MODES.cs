@@ -151,11 +151,11 @@ namespace QiDataModelTPR
                     // the target is ignored.
                     if (FinalPrect >= tolerance)
                     {
-                        itest2.UpdateTestResult(TestResult.Pass);
+                        itest2.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.Fail);
+                        itest2.UpdateTestResult(TestResult.FAIL);
                     }
                     strVerifyStr = $"Calculated {Temp} = {FinalPrect}W, Limits [\u2265 {tolerance}W]";
                 }
@@ -165,11 +165,11 @@ namespace QiDataModelTPR
                     // passes at 14 W or more.
                     if (FinalPrect >= PrectTarget - tolerance)
                     {
-                        itest2.UpdateTestResult(TestResult.Pass);
+                        itest2.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.Fail);
+                        itest2.UpdateTestResult(TestResult.FAIL);
                     }
                     strVerifyStr = $"Calculated {Temp} = {FinalPrect}W, Limits [\u2265 {PrectTarget}W - {tolerance}W]";
                 }
@@ -194,11 +194,11 @@ namespace QiDataModelTPR
                 double MaxLimit = VrectTarget + Vrect1_2Tolerance;
                 if (FinalVrect >= MinLimit && FinalVrect <= MaxLimit)
                 {
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                 }
                 this.ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, firstMsg.GlobalPktIndex, startind, stopind, $"Calculated {Temp} = {FinalVrect}V, Limits [{VrectTarget}V \u00B1 {Vrect1_2Tolerance}V]");
 

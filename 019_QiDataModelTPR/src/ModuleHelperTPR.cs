@@ -495,7 +495,7 @@ namespace QiDataModelTPR
         {
             tempTestInfo.TestId = testDetails.m_TestDetailsfromSpecVersion._testID;
             tempTestInfo.TestName = EnumHelper.GetEnumDescription(testDetails.TestCaseEnum, true).Replace(tempTestInfo.TestId, "").Trim();
-            tempTestInfo.TestResult = EnumHelper.GetEnumDescription(TestResult.NotRun, false);
+            tempTestInfo.TestResult = EnumHelper.GetEnumDescription(TestResult.NOT_RUN, false);
             tempTestInfo.TestStartTime = "0";
             tempTestInfo.TestEndTime = "0";
             tempTestInfo.ManufacturerCode = "";

@@ -98,7 +98,7 @@ namespace QiDataModelTPR
 					else
 					{
 						testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication", -1);
-						testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+						testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
 					}
 					return status;
 				}
@@ -114,7 +114,7 @@ namespace QiDataModelTPR
 						status = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
 						testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
 					}
-					else if (testCase.TestResultObject.TestResult != TestResult.Fail && isExecutionskipped == false)
+					else if (testCase.TestResultObject.TestResult != TestResult.FAIL && isExecutionskipped == false)
 					{
 						testCase.TestResultObject.UpdateTestResult(TestResult.Unable_to_Complete);
 						testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
@@ -139,25 +139,25 @@ namespace QiDataModelTPR
 							{
 								if (objerrResponse.AuthMsgType == AuthenticationMsgType.AuthenticationError)
 								{
-									verifyChallenge.UpdateTestResult(TestResult.Pass);
+									verifyChallenge.UpdateTestResult(TestResult.PASS);
 									verifyChallenge.UpdateTestDesc("PTx initiated Error response for CHALLENGE", -1);
 									qITest.AddTest(verifyChallenge, true);
-									verifyErrorCode.UpdateTestResult(TestResult.Pass);
+									verifyErrorCode.UpdateTestResult(TestResult.PASS);
 									// Any decoded error code other than 1 fails the subtest. If
 									// the ERROR_CODE element is absent, the exception is caught
 									// and only logged.
 									if (objerrResponse.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_CODE).DecodedVal != 1)
 									{
-										verifyErrorCode.TestResult = TestResult.Fail;
+										verifyErrorCode.TestResult = TestResult.FAIL;
 										verifyErrorCode.UpdateTestDesc("Error code not set to 0x01", -1);
 									}
-									if (verifyErrorCode.TestResult == TestResult.Pass)
+									if (verifyErrorCode.TestResult == TestResult.PASS)
 										verifyErrorCode.UpdateTestDesc("Error code set to 0x01", -1);
 									qITest.AddTest(verifyErrorCode, true);
 								}
 								else
 								{
-									verifyChallenge.UpdateTestResult(TestResult.Fail);
+									verifyChallenge.UpdateTestResult(TestResult.FAIL);
 									verifyChallenge.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE", -1);
 									qITest.AddTest(verifyChallenge, true);
 								}
@@ -165,7 +165,7 @@ namespace QiDataModelTPR
 
 							else
 							{
-								verifyChallenge.UpdateTestResult(TestResult.Fail);
+								verifyChallenge.UpdateTestResult(TestResult.FAIL);
 								verifyChallenge.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE", -1);
 								qITest.AddTest(verifyChallenge, true);
 							}

@@ -2703,7 +2703,7 @@ namespace QiDataModelTPR
                                 else
                                 {
                                     UnitTestcaseResult msg = new UnitTestcaseResult();
-                                    msg.Result = TestResult.Pass;
+                                    msg.Result = TestResult.PASS;
                                     msg.StrModifiedData = "Pass case, NO Modifications";
                                     actualResultValues.Add(msg);
                                 }

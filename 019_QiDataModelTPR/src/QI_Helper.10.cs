@@ -49,12 +49,12 @@ namespace QiDataModelTPR
                                 // Each enabled check calls UpdateTestResult and UpdateTestDesc on
                                 // its own. Their order is field_1, then field_2, then field_3. How
                                 // repeated calls combine is decided by testobj.
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_SUCCESSFUL);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Change count field , Tester set field :" + ModeObjField.ParamValue.ToString() + " Expected : " + FieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 // ModeObjField can be null here. In that case the ?. operator
                                 // yields null, and the concatenation prints nothing after "Tester
                                 // set field :".
@@ -79,12 +79,12 @@ namespace QiDataModelTPR
                             // one off fails.
                             if (ReservedField != null && (ReservedField.ParamValue == ReservedFieldVal))
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_SUCCESSFUL);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field , Tester set field :" + ReservedField.ParamValue.ToString() + " Expected : " + ReservedFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + ReservedField?.ParamValue.ToString() + " Expected:" + ReservedFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                         }
@@ -93,12 +93,12 @@ namespace QiDataModelTPR
                             QIMsgElement RequestedPower = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.RequestedLoadPowerField);
                             if (RequestedPower != null && (RequestedPower.ParamValue == RequestedPowerFieldVal))
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_SUCCESSFUL);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Requested Load Power field , Tester set field :" + RequestedPower.ParamValue.ToString() + " Expected : " + RequestedPowerFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 testobj.UpdateTestDesc("Tester initiated Requested Load Power field, Tester set field :" + RequestedPower?.ParamValue.ToString() + " Expected:" + RequestedPowerFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                         }
@@ -114,12 +114,12 @@ namespace QiDataModelTPR
                             QIMsgElement ReceivedField = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.ReceivedPowerField);
                             if (ReceivedField != null && (ReceivedField.ParamValue == ReceivedFieldVal))
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_SUCCESSFUL);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Received Power field , Tester set field :" + ReceivedField.ParamValue.ToString() + " Expected : " + ReceivedFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 testobj.UpdateTestDesc("Tester initiated Received Power field, Tester set field :" + ReceivedField?.ParamValue.ToString() + " Expected:" + ReceivedFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                         }
@@ -137,12 +137,12 @@ namespace QiDataModelTPR
                             QIMsgElement ReservedField = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.ReservedField);
                             if (ReservedField != null && (ReservedField.ParamValue == ReservedFieldVal))
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_SUCCESSFUL);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field , Tester set field :" + ReservedField.ParamValue.ToString() + " Expected : " + ReservedFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + ReservedField?.ParamValue.ToString() + " Expected:" + ReservedFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                         }
@@ -151,12 +151,12 @@ namespace QiDataModelTPR
                             QIMsgElement PolarityField = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.PolarityField);
                             if (PolarityField != null && (PolarityField.ParamValue == PolarityFieldVal))
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_SUCCESSFUL);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated polarity field , Tester set field :" + PolarityField.ParamValue.ToString() + " Expected : " + PolarityFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 testobj.UpdateTestDesc("Tester initiated polarity field, Tester set field :" + PolarityField?.ParamValue.ToString() + " Expected:" + PolarityFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                         }
@@ -165,12 +165,12 @@ namespace QiDataModelTPR
                             QIMsgElement DepthField = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.DepthField);
                             if (DepthField != null && (DepthField.ParamValue == DepthFieldVal))
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_SUCCESSFUL);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated depth field , Tester set field :" + DepthField.ParamValue.ToString() + " Expected : " + DepthFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 testobj.UpdateTestDesc("Tester initiated depth field, Tester set field :" + DepthField?.ParamValue.ToString() + " Expected:" + DepthFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                         }
@@ -185,12 +185,12 @@ namespace QiDataModelTPR
                             QIMsgElement ReservedField = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.ReservedField);
                             if (ReservedField != null && (ReservedField.ParamValue == ReservedFieldVal))
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_SUCCESSFUL);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field , Tester set field :" + ReservedField.ParamValue.ToString() + " Expected : " + ReservedFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + ReservedField?.ParamValue.ToString() + " Expected:" + ReservedFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                         }
@@ -200,12 +200,12 @@ namespace QiDataModelTPR
                             QIMsgElement NewReferenceField = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.NewReferencePowerField);
                             if (NewReferenceField != null && (NewReferenceField.ParamValue == NewReferenceFieldVal))
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_SUCCESSFUL);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated New Reference Power field , Tester set field :" + NewReferenceField.ParamValue.ToString() + " Expected : " + NewReferenceFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 testobj.UpdateTestDesc("Tester initiated New Reference Power field, Tester set field :" + NewReferenceField?.ParamValue.ToString() + " Expected:" + NewReferenceFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                         }
@@ -220,12 +220,12 @@ namespace QiDataModelTPR
                             QIMsgElement ReservedField = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.ReservedField);
                             if (ReservedField != null && (ReservedField.ParamValue == ReservedFieldVal))
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_SUCCESSFUL);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field , Tester set field :" + ReservedField.ParamValue.ToString() + " Expected : " + ReservedFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + ReservedField?.ParamValue.ToString() + " Expected:" + ReservedFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                         }
@@ -234,12 +234,12 @@ namespace QiDataModelTPR
                             QIMsgElement RePingField = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.ReStartRePingField);
                             if (RePingField != null && (RePingField.ParamValue == RePingFieldVal))
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_SUCCESSFUL);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Re-Ping field , Tester set field :" + RePingField.ParamValue.ToString() + " Expected : " + RePingFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 testobj.UpdateTestDesc("Tester initiated Re-Ping field, Tester set field :" + RePingField?.ParamValue.ToString() + " Expected:" + RePingFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                         }
@@ -254,12 +254,12 @@ namespace QiDataModelTPR
                             QIMsgElement ReservedField = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.ReservedField);
                             if (ReservedField != null && (ReservedField.ParamValue == ReservedFieldVal))
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_SUCCESSFUL);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field , Tester set field :" + ReservedField.ParamValue.ToString() + " Expected : " + ReservedFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + ReservedField?.ParamValue.ToString() + " Expected:" + ReservedFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                         }
@@ -275,12 +275,12 @@ namespace QiDataModelTPR
                             QIMsgElement ReservedField = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.ReservedField);
                             if (ReservedField != null && (ReservedField.ParamValue == ReservedFieldVal))
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_SUCCESSFUL);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field , Tester set field :" + ReservedField.ParamValue.ToString() + " Expected : " + ReservedFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field, Tester set field :" + ReservedField?.ParamValue.ToString() + " Expected:" + ReservedFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                         }
@@ -296,12 +296,12 @@ namespace QiDataModelTPR
                             QIMsgElement ProprietaryField = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.ProprietaryField);
                             if (ProprietaryField != null && (ProprietaryField.ParamValue == ProprietaryFieldVal))
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_SUCCESSFUL);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Proprietary field , Tester set field :" + ProprietaryField.ParamValue.ToString() + " Expected : " + ProprietaryFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 testobj.UpdateTestDesc("Tester initiated Proprietary field, Tester set field :" + ProprietaryField?.ParamValue.ToString() + " Expected:" + ProprietaryFieldVal.ToString() + " at " + AppFrameWork.StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             }
                         }
@@ -310,7 +310,7 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                    testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                     // The -1 passed here, as in every other description call, is handed to
                     // UpdateTestDesc unchanged.
                     testobj.UpdateTestDesc("Tester failed to send SRQ Packet with Request field " + Request.ToString() + " , verify setup and rerun.", -1);
@@ -318,7 +318,7 @@ namespace QiDataModelTPR
             }
             else
             {
-                testobj.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                testobj.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                 testobj.UpdateTestDesc("Tester failed to send SRQ Packet , verify setup and rerun.", -1);
             }
             return iretVal;

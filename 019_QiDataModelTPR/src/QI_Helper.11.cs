@@ -43,7 +43,7 @@ namespace QiDataModelTPR
                             QIMsgElement newChangeCount = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Change_Count);
                             if (newChangeCount != null && newChangeCount.ParamValue == field_1)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Change count field , Tester set field :" + newChangeCount.ParamValue.ToString() + " Expected : " + field_1.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -66,7 +66,7 @@ namespace QiDataModelTPR
                             QIMsgElement ReservedNoPower = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Reserved_No_Power);
                             if (ReservedNoPower != null && ReservedNoPower.ParamValue == field_1)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field , Tester set field :" + ReservedNoPower.ParamValue.ToString() + " Expected : " + field_1.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -80,7 +80,7 @@ namespace QiDataModelTPR
                             QIMsgElement RequestedLoadPower = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Requested_Load_Power);
                             if (RequestedLoadPower != null && RequestedLoadPower.ParamValue == field_2)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Requested Load Power field , Tester set field :" + RequestedLoadPower.ParamValue.ToString() + " Expected : " + field_2.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -100,7 +100,7 @@ namespace QiDataModelTPR
                             QIMsgElement ReceivedLoadPower = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Received_Power);
                             if (ReceivedLoadPower != null && ReceivedLoadPower.ParamValue == field_1)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Received Power field , Tester set field :" + ReceivedLoadPower.ParamValue.ToString() + " Expected : " + field_1.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -119,7 +119,7 @@ namespace QiDataModelTPR
                             QIMsgElement ReservedNoPower = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Reserved_No_Power);
                             if (ReservedNoPower != null && ReservedNoPower.ParamValue == field_1)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field , Tester set field :" + ReservedNoPower.ParamValue.ToString() + " Expected : " + field_1.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -133,7 +133,7 @@ namespace QiDataModelTPR
                             QIMsgElement Ncycles = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Ncycles);
                             if (Ncycles != null && Ncycles.ParamValue == field_2)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Ncycles field , Tester set field :" + Ncycles.ParamValue.ToString() + " Expected : " + field_2.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -147,7 +147,7 @@ namespace QiDataModelTPR
                             QIMsgElement polarity = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Polarity);
                             if (polarity != null && polarity.ParamValue == field_3)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated polarity field , Tester set field :" + polarity.ParamValue.ToString() + " Expected : " + field_3.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -161,7 +161,7 @@ namespace QiDataModelTPR
                             QIMsgElement depth = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Depth);
                             if (depth != null && depth.ParamValue == field_4)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated depth field , Tester set field :" + depth.ParamValue.ToString() + " Expected : " + field_4.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -180,7 +180,7 @@ namespace QiDataModelTPR
                             QIMsgElement ReservedNoPower = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Reserved_No_Power);
                             if (ReservedNoPower != null && ReservedNoPower.ParamValue == field_1)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field , Tester set field :" + ReservedNoPower.ParamValue.ToString() + " Expected : " + field_1.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -194,7 +194,7 @@ namespace QiDataModelTPR
                             QIMsgElement NewReferencePower = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.New_Reference_Power);
                             if (NewReferencePower != null && NewReferencePower.ParamValue == field_2)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated New Reference Power field , Tester set field :" + NewReferencePower.ParamValue.ToString() + " Expected : " + field_2.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -213,7 +213,7 @@ namespace QiDataModelTPR
                             QIMsgElement ReservedNoPower = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Reserved_No_Power);
                             if (ReservedNoPower != null && ReservedNoPower.ParamValue == field_1)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field , Tester set field :" + ReservedNoPower.ParamValue.ToString() + " Expected : " + field_1.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -227,7 +227,7 @@ namespace QiDataModelTPR
                             QIMsgElement Repinginterval = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.RePing_interval);
                             if (Repinginterval != null && Repinginterval.ParamValue == field_2)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Re-Ping field , Tester set field :" + Repinginterval.ParamValue.ToString() + " Expected : " + field_2.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -246,7 +246,7 @@ namespace QiDataModelTPR
                             QIMsgElement ReservedNoPower = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Reserved_No_Power);
                             if (ReservedNoPower != null && ReservedNoPower.ParamValue == field_1)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field , Tester set field :" + ReservedNoPower.ParamValue.ToString() + " Expected : " + field_1.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -266,7 +266,7 @@ namespace QiDataModelTPR
                             QIMsgElement ReservedNoPower = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Reserved_No_Power);
                             if (ReservedNoPower != null && ReservedNoPower.ParamValue == field_1)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Reserved field , Tester set field :" + ReservedNoPower.ParamValue.ToString() + " Expected : " + field_1.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -286,7 +286,7 @@ namespace QiDataModelTPR
                             QIMsgElement Proprietary = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Vendor_Defined_Proprietary_Request);
                             if (Proprietary != null && Proprietary.ParamValue == field_1)
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("Tester initiated Proprietary field , Tester set field :" + Proprietary.ParamValue.ToString() + " Expected : " + field_1.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime), -1);
                             }
                             else
@@ -330,7 +330,7 @@ namespace QiDataModelTPR
                     QIMsgElement request_field = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.ADC_Request);
                     if (request_field != null && request_field.ParamValue == request)
                     {
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester initiated request field , Tester set field :" + request_field.ParamValue.ToString() + " Expected : " + request.ToString(), -1);
                     }
                     else
@@ -345,7 +345,7 @@ namespace QiDataModelTPR
                     QIMsgElement parameter_field = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Start_Stop_Parameter);
                     if (parameter_field != null && parameter_field.ParamValue == parameter)
                     {
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester initiated parameter field , Tester set field :" + parameter_field.ParamValue.ToString() + " Expected : " + parameter.ToString(), -1);
                     }
                     else
@@ -379,9 +379,9 @@ namespace QiDataModelTPR
                 {
                     QIMsgElement el_r = GetQIdecodedElement(xcap.iMsgElements, MsgDecodedEnum.Reserved_No_Power);
                     if (el_r != null && el_r.ParamValue == reserved)
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     else
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                     // The description is written whether the field matched or not, so every
                     // checked field leaves a line in the report.
                     testobj.UpdateTestDesc("Reserved field set to :" + el_r?.ParamValue.ToString() + " Expected : " + reserved.ToString(), -1);
@@ -391,18 +391,18 @@ namespace QiDataModelTPR
                 {
                     QIMsgElement el_t1 = GetQIdecodedElement(xcap.iMsgElements, MsgDecodedEnum.Advertised_Min_Time_Preamble);
                     if (el_t1 != null && el_t1.ParamValue == tps)
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     else
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("TPS field set to :" + el_t1?.ParamValue.ToString() + " Expected : " + tps.ToString(), -1);
                 }
                 if (tde >= 0)
                 {
                     QIMsgElement el_t2 = GetQIdecodedElement(xcap.iMsgElements, MsgDecodedEnum.Advertised_Max_Time_Extended_Power);
                     if (el_t2 != null && el_t2.ParamValue == tde)
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     else
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("TDE field set to :" + el_t2?.ParamValue.ToString() + " Expected : " + tde.ToString(), -1);
 
                 }
@@ -410,9 +410,9 @@ namespace QiDataModelTPR
                 {
                     QIMsgElement el_t3 = GetQIdecodedElement(xcap.iMsgElements, MsgDecodedEnum.Advertised_Max_Time_Shutdown);
                     if (el_t3 != null && el_t3.ParamValue == tds)
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     else
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("TDS field set to :" + el_t3?.ParamValue.ToString() + " Expected : " + tds.ToString(), -1);
                 }
 
@@ -452,17 +452,17 @@ namespace QiDataModelTPR
                         foreach (QIMsgElement msg in FieldVal)
                         {
                             if (msg.ParamValue == val)
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.Fail);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                                 testobj.UpdateTestDesc(string.Format("Tester failed to set {0} field to {1}", decodedEnum, val), -1);
                                 break;
                             }
                         }
                         // The pass description is added only when the stored result reads Pass
                         // after the loop, so a failure leaves just the failure text.
-                        if (testobj.TestResult == TestResult.Pass)
+                        if (testobj.TestResult == TestResult.PASS)
                             if (byteInd != ByteInd.None)
                                 testobj.UpdateTestDesc(string.Format("Tester set {0} field to {1} in Byte {2}", decodedEnum, val, byteInd), -1);
                             else

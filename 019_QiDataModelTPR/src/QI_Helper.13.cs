@@ -19,7 +19,7 @@ namespace QiDataModelTPR
         /// Checks timing from the last DAT8SL packet before the first msgType packet to that
         /// packet, and checks the manufacturer code in the last IDH packet. itest1 is added only
         /// when both timing packets exist; itest2 is added only when it no longer holds
-        /// TestResult.Na.
+        /// TestResult.NA.
         /// </summary>
         public void Validate8_2_21_VMC_EPPTestcase(QiDataResultsModel.QITestResult qITest, QIvalidationhelper qIvalidationhelper,
                                         QITestResult itest1, QITestResult itest2, int expectedtimediff, uint manCode, 
@@ -50,9 +50,9 @@ namespace QiDataModelTPR
                     // limit fails.
                     double TimeDiff = RPDatapkt.dStartTime - SubDatapkt.dStartTime;
                     if (TimeDiff < expectedtimediff)
-                        itest1.UpdateTestResult(TestResult.Pass);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.Fail);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(String.Format("Received {0} data packet at {1} sec from the digital ping, Limit [< {2} sec from digital ping]",
                         rp, TimeDiff, expectedtimediff));
 
@@ -68,20 +68,20 @@ namespace QiDataModelTPR
                 // why, so the result is Inconclusive.
                 if (Idpacket != null)
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     itest2.UpdateTestDesc("TPR sent ID data packet but was unable to send "+ rp +" data packet");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(itest2, Idpacket.GlobalPktIndex, Idpacket.dStartTime, Idpacket.dStopTime);
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Inconclusive);
+                    itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest2.UpdateTestDesc("BSUT detached before the tester could send the ID packet");
                 }
 
             }
             // VerifyManufacturerCode may already have set itest2. If neither that call nor the
             // branches above set a result, itest2 stays Na and is left out of the report.
-            if (itest2.TestResult != TestResult.Na)
+            if (itest2.TestResult != TestResult.NA)
                 qITest.AddTest(itest2);
         }
 
@@ -130,14 +130,14 @@ namespace QiDataModelTPR
                 // phase leaves nothing to measure.
                 if (Cfg_end == null)
                 {
-                    itest3.UpdateTestResult(TestResult.Inconclusive);
+                    itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest3.UpdateTestDesc("BSUT detached before proceeding to the configuration phase.");
                     return;
                 }
 
                 if (PTEnd == null)
                 {
-                    itest3.UpdateTestResult(TestResult.Inconclusive);
+                    itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest3.UpdateTestDesc("BSUT detached before proceeding to the power transfer phase.");
                     return;
                 }
@@ -145,13 +145,13 @@ namespace QiDataModelTPR
                 double PTDuration = PTEnd.dStopTime - Cfg_end.dStopTime;
                 if (PTDuration >= requiredDuration)
                 {
-                    itest3.UpdateTestResult(TestResult.Pass);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     itest3.UpdateTestDesc(string.Format("BSUT stayed in the PT Phase for {0:0.##} seconds",
                                                         PTDuration));
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.Fail);
+                    itest3.UpdateTestResult(TestResult.FAIL);
                     itest3.UpdateTestDesc(string.Format("BSUT stayed in the PT Phase for only {0:0.##} seconds, which is less than the required {1:0.##} seconds",
                                                         PTDuration, requiredDuration));
                 }
@@ -179,14 +179,14 @@ namespace QiDataModelTPR
                 if (ConfigPkt != null)
                 {
                     ModuleHelperTPR.Map_TestResult_Index_Timing(itest1, ConfigPkt.GlobalPktIndex, ConfigPkt.dStartTime, ConfigPkt.dStopTime);
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc("Tester sent Configuration packet at " +
                                                StaticHelpers.FormatTime(ConfigPkt.dStartTime, Units.SEC));
                     qITest.AddTest(itest1);
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc("Tester failed to send Configuration packet");
                     qITest.AddTest(itest1);
                 }
@@ -201,9 +201,9 @@ namespace QiDataModelTPR
                     // These manufacturer codes are reported as Inconclusive instead of Pass. Any
                     // other code passes.
                     if (mancode == 0 || mancode == 36 || mancode == 51914 || mancode == ushort.MaxValue)
-                        itest3.UpdateTestResult(TestResult.Inconclusive);
+                        itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                     else
-                        itest3.UpdateTestResult(TestResult.Pass);
+                        itest3.UpdateTestResult(TestResult.PASS);
 
                     // Codes up to 255 get "00" in front so that small codes read as four hex
                     // digits. For example, 0x2A is shown as 0x002A.
@@ -218,14 +218,14 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Inconclusive);
+                    itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest2.UpdateTestDesc("Tester failed to send ID packet, Verify the setup and rerun");
                     qITest.AddTest(itest2);
                 }
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Fail);
+                itest1.UpdateTestResult(TestResult.FAIL);
                 itest1.UpdateTestDesc("Tester failed to send configuration packet,verify the setup and rerun");
                 qITest.AddTest(itest1);
             }
@@ -267,7 +267,7 @@ namespace QiDataModelTPR
                 {
                     qITest.UpdateTestDesc(string.Format( "{0} message found in protocol sequence at {1}", expectedmsg, StaticHelpers.FormatTime(async_resonse.dStartTime, Units.AUTO)));
                     ModuleHelperTPR.Map_TestResult_Timing(qITest, async_resonse.QiMsgs.First().dStartTime, async_resonse.QiMsgs.Last().dStopTime);
-                qITest.UpdateTestResult(TestResult.Pass);
+                qITest.UpdateTestResult(TestResult.PASS);
                 }
             }
             else
@@ -277,9 +277,9 @@ namespace QiDataModelTPR
                 // the device under test cannot be blamed for it. Any other missing message is
                 // Fail.
                 if (IstesterInitiatedMsg)
-                    qITest.UpdateTestResult(TestResult.Inconclusive);
+                    qITest.UpdateTestResult(TestResult.INCONCLUSIVE);
                 else
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
             }
             return async_resonse;
         }
@@ -341,7 +341,7 @@ namespace QiDataModelTPR
             if (msg == null)
             {
                 //Get hash packet is not found
-                itest.UpdateTestResult(TestResult.Inconclusive);
+                itest.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest.UpdateTestDesc(string.Format("{0} message is not found in protocol sequence {1}", msgName,seqIndex));
                 if (GETRequestMsg != null)
                 {
@@ -385,17 +385,17 @@ namespace QiDataModelTPR
                     // An empty list also falls through to Inconclusive here, because no state
                     // matched.
                     if (isEOSfound)
-                        _qITest.UpdateTestResult(TestResult.Pass);
+                        _qITest.UpdateTestResult(TestResult.PASS);
                     else
                     {
-                        _qITest.UpdateTestResult(TestResult.Inconclusive);
+                        _qITest.UpdateTestResult(TestResult.INCONCLUSIVE);
                         _qITest.UpdateTestDesc(string.Format("Complete {0} sequence was not found, Verify setup and rerun", authMsgTyp));
                     }
                     
                 }
                 else
                 {
-                    _qITest.UpdateTestResult(TestResult.Inconclusive);
+                    _qITest.UpdateTestResult(TestResult.INCONCLUSIVE);
                     _qITest.UpdateTestDesc(string.Format("Complete {0} sequence was not found, Verify setup and rerun", authMsgTyp));
                 }
                   
@@ -464,12 +464,12 @@ namespace QiDataModelTPR
                                     if (ActionType.ParamValue == (int)ADT_ActionType.DIGEST_QUERY)
                                     {
                                         qITest.UpdateTestDesc("Get_Digest sequence found in protocol.");
-                                        qITest.UpdateTestResult(TestResult.Pass);
+                                        qITest.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
                                         qITest.UpdateTestDesc(string.Format("First Request doesn't contains Get_Digest parameter in {0} packet", ADT_getDigest.msgType));
-                                        qITest.UpdateTestResult(TestResult.Fail);
+                                        qITest.UpdateTestResult(TestResult.FAIL);
                                     }
                                     // The response type is matched as RSP_ADT shifted into the
                                     // upper 16 bits, combined with the DIGEST_QUERY action in the
@@ -479,27 +479,27 @@ namespace QiDataModelTPR
                                     {
                                         End_of_Seqeunce = ADT_ResponseForgetDigest.GlobalPktIndex;
                                         qITest.UpdateTestDesc("Get_Digest sequence End found in protocol");
-                                        qITest.UpdateTestResult(TestResult.Pass);
+                                        qITest.UpdateTestResult(TestResult.PASS);
                                         isGetCertValidationSucessful = true;
                                     }
                                     else
                                     {
                                         qITest.UpdateTestDesc("Get_Digest sequence End is not found in protocol");
-                                        qITest.UpdateTestResult(TestResult.Fail);
+                                        qITest.UpdateTestResult(TestResult.FAIL);
                                         break;
                                     }
                                 }
                                 else
                                 {
                                     qITest.UpdateTestDesc("First ADT message is not GET_DIEGEST in protocol sequence");
-                                    qITest.UpdateTestResult(TestResult.Fail);
+                                    qITest.UpdateTestResult(TestResult.FAIL);
                                     break;
                                 }
                             }
                             else
                             {
                                 qITest.UpdateTestDesc("Get_Digest sequence End is not found");
-                                qITest.UpdateTestResult(TestResult.Fail);
+                                qITest.UpdateTestResult(TestResult.FAIL);
                                 break;
                             }
                         }
@@ -548,13 +548,13 @@ namespace QiDataModelTPR
                             if (ActionType != null && ActionType.ParamValue == (int)ADT_ActionType.CERT_CHAIN_REQ)
                             {
                                 qITest.UpdateTestDesc("Get_Certificate sequence was found in protocol");
-                                qITest.UpdateTestResult(TestResult.Pass);
+                                qITest.UpdateTestResult(TestResult.PASS);
                                 isGetCertValidationSucessful = true;
                             }
                             else
                             {
                                 qITest.UpdateTestDesc(string.Format("First Request doesn't contains Get_Certificate parameter in {0} packet", ADT_getCert.msgType));
-                                qITest.UpdateTestResult(TestResult.Fail);
+                                qITest.UpdateTestResult(TestResult.FAIL);
                                 break;
                             }
                             // The first ack of any of these types in the phase counts as the end.
@@ -569,14 +569,14 @@ namespace QiDataModelTPR
                             if (ADT_ResponseForgetCert != null)
                             {
                                 qITest.UpdateTestDesc("Get_Certificate sequence End was found in protocol");
-                                qITest.UpdateTestResult(TestResult.Pass);
+                                qITest.UpdateTestResult(TestResult.PASS);
                                 isGetCertValidationSucessful = true;
                                 break;
                             }
                             else
                             {
                                 qITest.UpdateTestDesc("Get_Certificate sequence End is not found");
-                                qITest.UpdateTestResult(TestResult.Fail);
+                                qITest.UpdateTestResult(TestResult.FAIL);
                                 break;
                             }
 
@@ -584,7 +584,7 @@ namespace QiDataModelTPR
                         else
                         {
                             qITest.UpdateTestDesc(string.Format("Get_Certificate sequence is not found after {0} packet", qIPhase.qIMsgs[iIndex].msgType));
-                            qITest.UpdateTestResult(TestResult.Fail);
+                            qITest.UpdateTestResult(TestResult.FAIL);
                             break;
                         }
                     }
@@ -594,7 +594,7 @@ namespace QiDataModelTPR
                 if (!query_digest)
                 {
                     qITest.UpdateTestDesc("Start of Get_Certificate sequence is not found");
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                 }
 
             }
@@ -627,7 +627,7 @@ namespace QiDataModelTPR
                             {
                                 first_request_Found = true;
                                 qITest.UpdateTestDesc("Start of Certification chain found in protocol");
-                                qITest.UpdateTestResult(TestResult.Pass);
+                                qITest.UpdateTestResult(TestResult.PASS);
 
                                 // The response is looked up by request type and packet index, and
                                 // only adds detail to the description. It does not decide the
@@ -637,12 +637,12 @@ namespace QiDataModelTPR
                                 {
                                     QIMsgElement ADT_Total = GetQIdecodedElement(qIPhase.qIMsgs[iIndex].iMsgElements, MsgDecodedEnum.ADT_TOTAL);
                                     qITest.UpdateTestDesc(String.Format("Received DSR/Poll response at {0}, obtained total byte value is: {1}", ADT_Response.GlobalPktIndex, ADT_Total.ParamValue));
-                                    qITest.UpdateTestResult(TestResult.Pass);
+                                    qITest.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
                                     qITest.UpdateTestDesc(String.Format("Response message for DSR/Poll was not found at packet index {0}", qIPhase.qIMsgs[iIndex].GlobalPktIndex));
-                                    qITest.UpdateTestResult(TestResult.Fail);
+                                    qITest.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
 
@@ -664,7 +664,7 @@ namespace QiDataModelTPR
                                         if (ADT_ResponseForgetCert.msgType == MsgType.RSP_ADT_READ_ACK)
                                         {
                                             qITest.UpdateTestDesc(String.Format("End of Certificate chain observed at packet index {0}", ADT_ResponseForgetCert.GlobalPktIndex));
-                                            qITest.UpdateTestResult(TestResult.Pass);
+                                            qITest.UpdateTestResult(TestResult.PASS);
                                             isCertificateChainValidate = true;
                                         }
                                     }
@@ -672,7 +672,7 @@ namespace QiDataModelTPR
                                 else
                                 {
                                     qITest.UpdateTestDesc(String.Format("Observed unexpected DSR packets in Certificate chain at packet index {0}", qIPhase.qIMsgs[iIndex].GlobalPktIndex));
-                                    qITest.UpdateTestResult(TestResult.Fail);
+                                    qITest.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                         }

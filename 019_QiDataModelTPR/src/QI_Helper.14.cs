@@ -162,7 +162,7 @@ namespace QiDataModelTPR
 				// counting as differing signatures.
 				if (!payload1.Count.Equals(payload2.Count))
 				{
-					qITest.UpdateTestResult(TestResult.Fail);
+					qITest.UpdateTestResult(TestResult.FAIL);
 					qITest.UpdateTestDesc("The " + signatureType + " payload count does not match. Verify the setup and rerun.");
 					return false;
 				}
@@ -251,7 +251,7 @@ namespace QiDataModelTPR
 							{
 								message = $"Note : SS Value is not within 5% of SSVMAX({AppController.currentTestcaseOCP.value}) obtained SS value({ssmax})";
 								rslt = new QITestResult(message != null ? message : "", 0);
-								rslt.UpdateTestResult(TestResult.Information);
+								rslt.UpdateTestResult(TestResult.Info);
 								testcase.AddTest(rslt, true);
 							}
 						}
@@ -384,8 +384,8 @@ namespace QiDataModelTPR
 										ss3 = "No valid pings are observed";
 									FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, $"{ss3}RectVoltofSS: {ssAssersionMsgs?.RectVoltofSS}" +
 										$"Value from table {AppController.currentTestcaseOCP.value}Message time {ssAssersionMsgs?.dStartTime}");
-									rslt = new QITestResult(ss3 != null ? ss3 : "", (int)TestResult.Fail);
-									rslt.UpdateTestResult(TestResult.Fail);
+									rslt = new QITestResult(ss3 != null ? ss3 : "", (int)TestResult.FAIL);
+									rslt.UpdateTestResult(TestResult.FAIL);
 									testcase.AddTest(rslt, RunVal.Reversechk);
 								}
 								else
@@ -395,8 +395,8 @@ namespace QiDataModelTPR
 										ss3 += $"\nNote: Please check if the test case was executed in Digital Ping 2. If so, please rerun it.";
 									// Created with the Fail code but then set to Information, so
 									// the note does not fail the test.
-									rslt = new QITestResult(ss3 != null ? ss3 : "", (int)TestResult.Fail);
-									rslt.UpdateTestResult(TestResult.Information);
+									rslt = new QITestResult(ss3 != null ? ss3 : "", (int)TestResult.FAIL);
+									rslt.UpdateTestResult(TestResult.Info);
 									testcase.AddTest(rslt, RunVal.Reversechk);
 								}
 							}
@@ -619,7 +619,7 @@ namespace QiDataModelTPR
 						else
 						{
 							testcase.m_TestResults.UpdateTestDesc("Power Transmitter does not withstand Digital Ping", -1);
-							testcase.m_TestResults.UpdateTestResult(TestResult.Fail);
+							testcase.m_TestResults.UpdateTestResult(TestResult.FAIL);
 							ispass = false;
 						}
 					}
@@ -636,10 +636,10 @@ namespace QiDataModelTPR
 						if (testcase.m_TestResults.TestResult != TestResult.RunMustFollow)
 						{
 							testcase.m_TestResults.TestDesc = "";
-							testcase.m_TestResults.TestResult = TestResult.Fail;
+							testcase.m_TestResults.TestResult = TestResult.FAIL;
 						}
 						testcase.m_TestResults.UpdateTestDesc("Power Transmitter does not initiate a Digital Ping", -1);
-						testcase.m_TestResults.UpdateTestResult(TestResult.Fail);
+						testcase.m_TestResults.UpdateTestResult(TestResult.FAIL);
 						ispass = false;
 					}
 				}
@@ -669,7 +669,7 @@ namespace QiDataModelTPR
 				// Throws on an empty helper list; the catch logs it and false is returned.
 				if (qIvalidationhelpers[0].FWassersionMsgs.Find(x => x.MsgDesc == TestStatus.ErrorOccuredStoppingTest.ToString()) != null)
 				{
-					testResult.UpdateTestResult(TestResult.Fail);
+					testResult.UpdateTestResult(TestResult.FAIL);
 					testResult.UpdateTestDesc("TPR cannot receive a complete data transport stream");
 				}
 				else

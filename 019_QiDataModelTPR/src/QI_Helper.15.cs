@@ -814,14 +814,14 @@ namespace QiDataModelTPR
                     certificateFieldElements = certificateFieldElements.FindAll(x => x.ErrorMessage != string.Empty);
                     foreach(CertificateFieldElement error in certificateFieldElements)
                     {
-                        qITest.UpdateTestResult(TestResult.Fail);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         if (error.ErrorMessage != string.Empty)
                             qITest.UpdateTestDescWithoutDecimalRounding(error.ErrorMessage ?? string.Empty);
                     }
                     // Update error message if the length exceeds the maximum limit for that particular field
                     if (productCert.ErrorMessage != string.Empty)
                     {
-                        qITest.UpdateTestResult(TestResult.Fail);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         if (productCert.ErrorMessage != string.Empty)
                             qITest.UpdateTestDescWithoutDecimalRounding(productCert.ErrorMessage ?? string.Empty);
                     }

@@ -567,7 +567,7 @@ namespace QiDataModelTPR
                                     if (dControlErrorRectVoltage > (dRectifedVoltage - dtolerance) &&
                                        dControlErrorRectVoltage < (dRectifedVoltage + dtolerance))
                                     {
-                                        Qitestobj.UpdateTestResult(TestResult.RESULT_PASS);
+                                        Qitestobj.UpdateTestResult(TestResult.PASS);
                                         Qitestobj.UpdateTestDesc("TPR Established a communciation with BSUT.Measured regulated Voltage is " + StaticHelpers.FormatVolt(dControlErrorRectVoltage, Units.VOLT, 3)
                                                                   + ", measured at :" + StaticHelpers.FormatTime(qIMsg.dStopTime, Units.VOLT)
                                                                 );
@@ -579,7 +579,7 @@ namespace QiDataModelTPR
                                     }
                                     else
                                     {
-                                        Qitestobj.UpdateTestResult(TestResult.RESULT_FAIL);
+                                        Qitestobj.UpdateTestResult(TestResult.FAIL);
                                         Qitestobj.UpdateTestDesc("TPR Control Error value of Control Error message is : " + qIMsgElement.ParamValue.ToString()
                                                                   + ", TPR voltage is :" + StaticHelpers.FormatVolt(dControlErrorRectVoltage, Units.VOLT, 3)
                                                                   + " , desired Voltage is " + StaticHelpers.FormatVolt(dRectifedVoltage, Units.VOLT, 3)
@@ -602,7 +602,7 @@ namespace QiDataModelTPR
                                     if (dControlErrorRectVoltage > (dRectifedVoltage - dtolerance) &&
                                        dControlErrorRectVoltage < (dRectifedVoltage + dtolerance))
                                     {
-                                        Qitestobj.UpdateTestResult(TestResult.RESULT_PASS);
+                                        Qitestobj.UpdateTestResult(TestResult.PASS);
                                         Qitestobj.UpdateTestDesc("TPR Established a communciation with BSUT.Measured regulated Voltage is " + StaticHelpers.FormatVolt(dControlErrorRectVoltage, Units.VOLT, 3)
                                                                   + ", measured at :" + StaticHelpers.FormatTime(qIMsg.dStopTime, Units.VOLT)
                                                                 );
@@ -614,7 +614,7 @@ namespace QiDataModelTPR
                                     }
                                     else
                                     {
-                                        Qitestobj.UpdateTestResult(TestResult.RESULT_FAIL);
+                                        Qitestobj.UpdateTestResult(TestResult.FAIL);
                                         Qitestobj.UpdateTestDesc("TPR Control Error value of Control Error message is : " + qIMsgElement.ParamValue.ToString()
                                                                   + ", TPR voltage is :" + StaticHelpers.FormatVolt(dControlErrorRectVoltage, Units.VOLT, 3)
                                                                   + " , desired Voltage is " + StaticHelpers.FormatVolt(dRectifedVoltage, Units.VOLT, 3)
@@ -640,7 +640,7 @@ namespace QiDataModelTPR
                 // even though no packet was measured.
                 if (!isControlpacketTested)
                 {
-                    Qitestobj.UpdateTestResult(TestResult.RESULT_FAIL);
+                    Qitestobj.UpdateTestResult(TestResult.FAIL);
                     Qitestobj.UpdateTestDesc("TPR Control Error value of Control Error message is non Zero");
                     iResult = false;
                 }

@@ -77,12 +77,12 @@ namespace QiDataModelTPR
                     // 0.00025, any rounded gap from 0.00475 to 0.00525 s passes.
                     if (TIMINGROUNDED < desiredval_sec - tol || TIMINGROUNDED > desiredval_sec + tol)
                     {
-                        Qitestobj.UpdateTestResult(TestResult.Test_Fail);
+                        Qitestobj.UpdateTestResult(TestResult.FAIL);
                     }
                     else
                     {
                         bretval = true;
-                        Qitestobj.UpdateTestResult(TestResult.Test_Pass);
+                        Qitestobj.UpdateTestResult(TestResult.PASS);
                     }
                     // The description shows the unrounded gap. The "at" time is always
                     // startMsg.dStartTime, whichever timing mode was used.
@@ -98,7 +98,7 @@ namespace QiDataModelTPR
                 {
                     // A null on either side counts as a failure, because the expected messages are
                     // absent from the capture.
-                    Qitestobj.UpdateTestResult(TestResult.Test_Fail);
+                    Qitestobj.UpdateTestResult(TestResult.FAIL);
                     Qitestobj.UpdateTestDesc("TPR unable to send Expected messages, verify capture and re-run if required");
                 }
             }
@@ -621,7 +621,7 @@ namespace QiDataModelTPR
         public void Updatemissingpackettotestcase(QITestResult QitestObj, List<MsgType> msgTypes)
         {
 
-            QitestObj.UpdateTestResult(TestResult.Test_Fail);
+            QitestObj.UpdateTestResult(TestResult.FAIL);
             for (int i1 = 0; i1 < msgTypes.Count; i1++)
             {
                 QitestObj.UpdateTestDesc("Tester failed to send " + $"{msgTypes[i1]}" + ", Verify setup and re-run again.");

@@ -165,9 +165,9 @@ namespace QiDataModelTPR
                 validPRMC.Add(0x010E);
             // A code found in the list is marked Skipped; any other code is marked Pass.
             if (validPRMC.Contains(mancode))
-                itest1.UpdateTestResult(TestResult.Skipped);
+                itest1.UpdateTestResult(TestResult.SKIPPED);
             else
-                itest1.UpdateTestResult(TestResult.Pass);
+                itest1.UpdateTestResult(TestResult.PASS);
             // The code is printed as uppercase hex without padding. For example, 0x24 prints as
             // "0x24".
             itest1.UpdateTestDesc("Tester set PRMC field is 0x" + mancode.ToString("X").ToUpper(), -1);
@@ -207,7 +207,7 @@ namespace QiDataModelTPR
             if (dT_terminate <= 0.028)
             {
                 qITest.UpdateTestDesc("Measured " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_Terminate, true) + " is " + UnitFormatter.FormatValue(Math.Round(dT_terminate * 1000, 3), Measurement_Unit.us) + " [Limit ≤ 28ms]", -1);
-                qITest.UpdateTestResult(TestResult.Pass);
+                qITest.UpdateTestResult(TestResult.PASS);
                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest, Illegal_pkt.GlobalPktIndex, Detach.dStartTime, Illegal_pkt.dStopTime);
                 Measurement_obj?.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Terminate, Illegal_pkt?.dStartTime.ToString(), dT_terminate * 1000, Measurement_Unit.ms, Measurement_Unit_Prefix.m));
             }
@@ -242,19 +242,19 @@ namespace QiDataModelTPR
                     if (dT_terminate > 0.028)
                     {
                         qITest.UpdateTestDesc("Measured  " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_Terminate, true) + " is " + UnitFormatter.FormatValue(Math.Round(dT_terminate * 1000, 3), Measurement_Unit.us) + " [Limit ≤ 28ms]", -1);
-                        qITest.UpdateTestResult(TestResult.Fail);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                     }
                     else
                     {
                         qITest.UpdateTestDesc("Measured " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_Terminate, true) + " is " + UnitFormatter.FormatValue(Math.Round(dT_terminate * 1000, 3), Measurement_Unit.us) + " [Limit ≤ 28ms]", -1);
-                        qITest.UpdateTestResult(TestResult.Pass);
+                        qITest.UpdateTestResult(TestResult.PASS);
                     }
                 }
                 else
                 {
                     dT_terminate = 0;
                     qITest.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet", -1);
-                    qITest.UpdateTestResult(TestResult.Pass);
+                    qITest.UpdateTestResult(TestResult.PASS);
                 }
             }
             return dT_terminate;
@@ -276,15 +276,15 @@ namespace QiDataModelTPR
             if (dT_terminate < 0)
             {
                 dT_terminate = 0.0F;
-                qITest.UpdateTestResult(TestResult.Pass);
+                qITest.UpdateTestResult(TestResult.PASS);
                 qITest.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet, T_terminate = 0ms", -1);
             }
             else
             {
                 if (dT_terminate <= 0.028)
-                    qITest.UpdateTestResult(TestResult.Pass);
+                    qITest.UpdateTestResult(TestResult.PASS);
                 else
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                 qITest.UpdateTestDesc("Measured " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_Terminate, true) + " is " + UnitFormatter.FormatValue(Math.Round(dT_terminate * 1000, 3), Measurement_Unit.us) + " [Limit ≤ 28ms]", -1);
                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest, Illegal_pkt.GlobalPktIndex, coilvtgpkpk.dStartTime, Illegal_pkt.dStopTime);
             }
@@ -382,12 +382,12 @@ namespace QiDataModelTPR
                 {
                     if (qIPhase.qIMsgs[0].msgType != MsgType.QI_ANALOACQTNPLGPM_PING)
                     {
-                        Qitestobj.UpdateTestResult(TestResult.Skipped);
+                        Qitestobj.UpdateTestResult(TestResult.SKIPPED);
                         Qitestobj.UpdateTestDesc("Tester failed to send Digital Ping", -1);
                     }
                     if (qIPhase.qIMsgs[1].msgType != MsgType.QI_SIG)
                     {
-                        Qitestobj.UpdateTestResult(TestResult.Skipped);
+                        Qitestobj.UpdateTestResult(TestResult.SKIPPED);
                         Qitestobj.UpdateTestDesc("Tester failed to send Signal Strength", -1);
                     }
                     // A later UpdateTestResult call replaces the Skipped result set by the checks
@@ -401,7 +401,7 @@ namespace QiDataModelTPR
                         // just above 39.75 ms to just below 40.25 ms.
                         if ((dtimediff > (twakeTime_ms - itol)) && (dtimediff < (twakeTime_ms + itol)))
                         {
-                            Qitestobj.UpdateTestResult(TestResult.Pass);
+                            Qitestobj.UpdateTestResult(TestResult.PASS);
                             // A non-default tolerance is written into the limit text; the default
                             // shows only the nominal time.
                             if (itol != 0.25)
@@ -412,27 +412,27 @@ namespace QiDataModelTPR
                         }
                         else
                         {
-                            Qitestobj.UpdateTestResult(TestResult.Skipped);
+                            Qitestobj.UpdateTestResult(TestResult.SKIPPED);
                             Qitestobj.UpdateTestDesc("Tester failed to send Signal Strength packet with in Twake time interval, measured time is  :" + StaticHelpers.FormatTime(dtimediff / 1000, Units.usec) + " Expected is :" + twakeTime_ms.ToString() + "ms.", -1);
                         }
                         CommonHelper.Map_TestResult_Index_Timing(Qitestobj, qIPhase.qIMsgs[1].GlobalPktIndex, qIPhase.qIMsgs[0].dStopTime, qIPhase.qIMsgs[1].dStartheaderTime);
                     }
                     else
                     {
-                        Qitestobj.UpdateTestResult(TestResult.Skipped);
+                        Qitestobj.UpdateTestResult(TestResult.SKIPPED);
                         Qitestobj.UpdateTestDesc("BSUT is not detected.", -1);
                     }
                 }
                 else
                 {
-                    Qitestobj.UpdateTestResult(TestResult.Skipped);
+                    Qitestobj.UpdateTestResult(TestResult.SKIPPED);
                     Qitestobj.UpdateTestDesc("Insufficient messages in ping phase.", -1);
                     Qitestobj.UpdateTestDesc("BSUT could not enter into ping phase.", -1);
                 }
             }
             else
             {
-                Qitestobj.UpdateTestResult(TestResult.Skipped);
+                Qitestobj.UpdateTestResult(TestResult.SKIPPED);
                 Qitestobj.UpdateTestDesc("BSUT could not enter into ping phase.", -1);
             }
             return iStatus;
@@ -457,14 +457,14 @@ namespace QiDataModelTPR
                     // returns false.
                     if (qIPhase.qIMsgs[i].PreambleCount != preamblebits)
                     {
-                        Qitestobj.UpdateTestResult(TestResult.Skipped);
+                        Qitestobj.UpdateTestResult(TestResult.SKIPPED);
                         Qitestobj.UpdateTestDesc("Message preamble count is not matching, sent preamble count is :" + qIPhase.qIMsgs[i].PreambleCount.ToString() +$" Expected count is {preamblebits.ToString()}", -1);
                         CommonHelper.Map_TestResult_Index_Timing(Qitestobj, qIPhase.qIMsgs[i].GlobalPktIndex, qIPhase.qIMsgs[i].dStartTime, qIPhase.qIMsgs[i].dStopTime);
                         break;
                     }
                     else
                     {
-                        Qitestobj.UpdateTestResult(TestResult.Pass);
+                        Qitestobj.UpdateTestResult(TestResult.PASS);
                         Qitestobj.UpdateTestDesc("Message Preamble Count is :" + qIPhase.qIMsgs[i].PreambleCount.ToString() + $" Expected count is {preamblebits.ToString()}", -1);
                         CommonHelper.Map_TestResult_Index_Timing(Qitestobj, qIPhase.qIMsgs[i].GlobalPktIndex, qIPhase.qIMsgs[i].dStartTime, qIPhase.qIMsgs[i].dStopTime);
                         iStatus = true;
@@ -514,7 +514,7 @@ namespace QiDataModelTPR
                     }
                     else
                     {
-                        Qitestobj.UpdateTestResult(TestResult.Skipped);
+                        Qitestobj.UpdateTestResult(TestResult.SKIPPED);
                         Qitestobj.UpdateTestDesc("Tester Sent Unexpected message :" + qIPhase.qIMsgs[j].msgType.ToString() + ", expected message is :" + expectedmsgs[k].ToString(), -1);
                         CommonHelper.Map_TestResult_Index_Timing(Qitestobj, qIPhase.qIMsgs[j].GlobalPktIndex, qIPhase.qIMsgs[j].dStartTime, qIPhase.qIMsgs[j].dStopTime);
                         break;
@@ -524,7 +524,7 @@ namespace QiDataModelTPR
             else
             {
                 // An empty phase is a Fail here, whereas the other checks use Skipped.
-                Qitestobj.UpdateTestResult(TestResult.Fail);
+                Qitestobj.UpdateTestResult(TestResult.FAIL);
                 Qitestobj.UpdateTestDesc("BSUT could not enter into Idenification and configuration phase", -1);
             }
             return iStatus;
@@ -580,7 +580,7 @@ namespace QiDataModelTPR
                         ikind++;
                         if (qIphases[i].PhaseType != PhaseTypes[PhaseTypes.Count - ikind])
                         {
-                            Qitestobj.UpdateTestResult(TestResult.Skipped);
+                            Qitestobj.UpdateTestResult(TestResult.SKIPPED);
                             Qitestobj.UpdateTestDesc("BSUT entered into Power transfer Phase with out, " + PhaseTypes[PhaseTypes.Count - ikind].ToString(), -1);
                             break;
                         }
@@ -590,13 +590,13 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    Qitestobj.UpdateTestResult(TestResult.Skipped);
+                    Qitestobj.UpdateTestResult(TestResult.SKIPPED);
                     Qitestobj.UpdateTestDesc("BSUT entered power transfer message with improper Phase sequence.", -1);
                 }
             }
             else
             {
-                Qitestobj.UpdateTestResult(TestResult.Skipped);
+                Qitestobj.UpdateTestResult(TestResult.SKIPPED);
                 Qitestobj.UpdateTestDesc("BSUT could not enter into Power transfer Phase.", -1);
 
             }

@@ -23,7 +23,7 @@ namespace QiDataModelTPR
                 if (Shutdownafterillegal == null)
                 {
                     itest.UpdateTestDesc($"Unable to measure trestart_after_illegal as BSUT did not remove the power signal", -1);
-                    itest.UpdateTestResult(AppFrameWork.TestResult.Incomplete);
+                    itest.UpdateTestResult(AppFrameWork.TestResult.INCOMPLETE);
                     return false;
                 }
 
@@ -33,7 +33,7 @@ namespace QiDataModelTPR
                 if (vping == null)
                 {
                     itest.UpdateTestDesc($"Unable to measure trestart_after_illegal as no valid Ping was detected after Shutdown", -1);
-                    itest.UpdateTestResult(AppFrameWork.TestResult.Incomplete);
+                    itest.UpdateTestResult(AppFrameWork.TestResult.INCOMPLETE);
                     return false;
                 }
 
@@ -44,11 +44,11 @@ namespace QiDataModelTPR
                 if (t_restart_ms <= 500)
                 {
                     // A value of exactly 500 ms passes, because the limit is inclusive.
-                    itest.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                    itest.UpdateTestResult(AppFrameWork.TestResult.PASS);
                 }
                 else
                 {
-                    itest.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                    itest.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                 }
 
                 // Update the test description

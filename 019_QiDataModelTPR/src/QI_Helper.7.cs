@@ -310,7 +310,7 @@ namespace QiDataModelTPR
                             {
                                 // A reply outside a non-empty expected list is recorded as SKIP,
                                 // not FAIL.
-                                testobj.UpdateTestResult(TestResult.SKIP);
+                                testobj.UpdateTestResult(TestResult.SKIPPED);
                                 testobj.UpdateTestDesc("Received un-expected message for " + qIMsg.msgType + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.STRING) +
                                     ", received response is " + qIMsgresp.msgType + " not matches with Expected Response as per spec: " + string.Join(" or ", expectedresps),-1);
                             }

@@ -178,7 +178,7 @@ namespace QiDataModelTPR
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.INFO);
+                            testobj.UpdateTestResult(TestResult.Info);
                             // string.Join gets a single enum value here, so the description lists
                             // just that one type.
                             testobj.UpdateTestDesc($"Received un-expected message for {requestmsg.msgType.ToString()}, received response is {Responsemsg.msgType.ToString()} not matches with Expected Response as per spec: {string.Join($" or ", expectedresps)}");
@@ -194,7 +194,7 @@ namespace QiDataModelTPR
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.INFO);
+                            testobj.UpdateTestResult(TestResult.Info);
                             testobj.UpdateTestDesc($"BSUT could not sent the response for {requestmsg.msgType.ToString()} message");
                         }
                     }
@@ -450,7 +450,7 @@ namespace QiDataModelTPR
                 // That gap can then fall inside the limits.
                 double dtimediff = Math.Abs( qIMsgs[1].dStartTime - qIMsgs[0].dStopTime);
                 if (dtimediff < dTimeMin || dtimediff > dtimemax)
-                    qITestResult.UpdateTestResult(TestResult.INFO);
+                    qITestResult.UpdateTestResult(TestResult.Info);
                 else
                     qITestResult.UpdateTestResult(TestResult.PASS);
                 qITestResult.UpdateTestDesc($"TPR set timing in between {qIMsgs[0].msgType.ToString()} and {qIMsgs[1].msgType.ToString()} message type is" +
@@ -629,7 +629,7 @@ namespace QiDataModelTPR
                     // The ?. operators let a missing element count as a mismatch. The description
                     // below still dereferences both elements, so each one must be present.
                     if (Guarenteedpow?.DecodedVal != PowerTransrequirementhigh?.DecodedVal)
-                        testResult.UpdateTestResult(TestResult.INFO);
+                        testResult.UpdateTestResult(TestResult.Info);
                     else
                         testResult.UpdateTestResult(TestResult.PASS);
 

@@ -38,11 +38,11 @@ namespace QiDataModelTPR
                     if ((ele != null) && (ele.ParamValue == Extfield))
                     {
                         testobj.UpdateTestDesc("Tester initiated Ext field in Identification message, Tester set Extension field is "  + ele.ParamValue.ToString() + ", expected : " + Extfield.ToString(), -1);
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Ext field in Identification message, Tester set Extension field is " + ele.ParamValue.ToString() + ", expected : " + Extfield.ToString(), -1);
                     }
                 }
@@ -53,11 +53,11 @@ namespace QiDataModelTPR
                     if ((ele != null) && (ele.ParamValue == MajorVersionField))
                     {
                         testobj.UpdateTestDesc("Tester initiated Major Version field in Identification message, Tester set Major version field is " + ele.ParamValue.ToString() + ", expected : " + MajorVersionField.ToString(), -1);
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Major Version field in Identification message, Tester set Major version field is " + ele.ParamValue.ToString() + ", expected : " + MajorVersionField.ToString(), -1);
                     }
                 }
@@ -68,11 +68,11 @@ namespace QiDataModelTPR
                     if ((ele != null) && (ele.ParamValue == MinorVersionField))
                     {
                         testobj.UpdateTestDesc("Tester initiated Minor Version field in Identification message, Tester set Minor version field is " + ele.ParamValue.ToString() + ", expected : " + MinorVersionField.ToString(), -1);
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Minor Version field in Identification message, Tester set Minor version field is " + ele.ParamValue.ToString() + ", expected : " + MinorVersionField.ToString(), -1);
                     }
                 }
@@ -94,11 +94,11 @@ namespace QiDataModelTPR
                             testobj.UpdateTestDesc("Tester set PRMC field is 0x" + Convert.ToUInt16(ele.ParamValue).ToString("X").ToUpper(), -1);
                         else testobj.UpdateTestDesc("Tester set PRMC field is 0x00" + ele.ParamValue.ToString("X").ToUpper(), -1);
 
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         // PadLeft pads with spaces, not zeros. A decoded 0x1A is recorded as "0x
                         // 1A", and an expected 0x1234 stays "0x1234".
                         testobj.UpdateTestDesc("Tester initiated invalid PRMC field in Identification message, Tester set PRMC field is 0x" + ele.ParamValue.ToString("X").ToUpper().PadLeft(4) + ", expected : 0x" + uiPRMCcode.ToString("X").ToUpper().PadLeft(4), -1);
@@ -107,7 +107,7 @@ namespace QiDataModelTPR
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.NOTOK);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc("Tester failed to send identification packet, verify setup and rerun.", -1);
             }
 
@@ -127,12 +127,12 @@ namespace QiDataModelTPR
             {
                 // The result is set before the frame index and timing are mapped. Nothing between
                 // the two calls reads either one.
-                testobj.UpdateTestResult(TestResult.OK);
+                testobj.UpdateTestResult(TestResult.PASS);
                 CommonHelper.Map_TestResult_Index_Timing(testobj, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.NOTOK);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc("Tester Could not initiated Extended identification message after identification message.", -1);
             }
 
@@ -162,11 +162,11 @@ namespace QiDataModelTPR
                     {
                         testobj.UpdateTestDesc("Tester initiated Power Control Hold Off Packet, Tester set field :" + ele.ParamValue.ToString() +
                             " Expected:" + PowerControlHoldOffTimefield.ToString(), -1);
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Power Control Hold Off Packet, Tester set field :" + ele.ParamValue.ToString() +
                             " Expected:" + PowerControlHoldOffTimefield.ToString(), -1);
                     }
@@ -176,13 +176,13 @@ namespace QiDataModelTPR
                 {
                     // With no expected hold-off value, receiving the packet alone counts as a
                     // pass.
-                    testobj.UpdateTestResult(TestResult.OK);
+                    testobj.UpdateTestResult(TestResult.PASS);
                 }
 
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.NOTOK);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc("Tester failed to send Power Control Hold Off packet, verify setup and rerun.", -1);
             }
 
@@ -210,13 +210,13 @@ namespace QiDataModelTPR
                     QIMsgElement ele = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.QIdecodedEnum_Count);
                     if ((ele != null) && (ele.ParamValue == CountField))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester set Count field in Configuration message :" + ele.ParamValue.ToString() +
                                     " Expected :" + CountField.ToString(), -1);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Count field in Configuration message, tester set :" + ele.ParamValue.ToString() +
                              " Expected :" + CountField.ToString(), -1);
                     }
@@ -227,13 +227,13 @@ namespace QiDataModelTPR
                     QIMsgElement ele = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.QIdecodedEnum_Prop);
                     if ((ele != null) && (ele.ParamValue == PropField))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester set Prop field in Configuration message :" + ele.ParamValue.ToString() +
                              " Expected :" + PropField.ToString(), -1);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Prop Field in configuration message, tester Set :" + ele.ParamValue.ToString() +
                              " Expected :" + PropField.ToString(), -1);
                     }
@@ -244,13 +244,13 @@ namespace QiDataModelTPR
                     QIMsgElement ele = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.QIdecodedEnum_Neg);
                     if ((ele != null) && (ele.ParamValue == NegField))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester set Neg field in Configuration message :" + ele.ParamValue.ToString() +
                             " Expected :" + NegField.ToString(), -1);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Neg Field in configuration message, tester Set :" + ele.ParamValue.ToString() +
                              " Expected :" + NegField.ToString(), -1);
                     }
@@ -261,13 +261,13 @@ namespace QiDataModelTPR
                     QIMsgElement ele = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.QIdecodedEnum_Pol);
                     if ((ele != null) && (ele.ParamValue == PolField))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester set polarity field in Configuration message :" + ele.ParamValue.ToString() +
                              " Expected :" + PolField.ToString(), -1);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Polarity Field in configuration message, tester Set :" + ele.ParamValue.ToString() +
                              " Expected :" + PolField.ToString(), -1);
                     }
@@ -278,13 +278,13 @@ namespace QiDataModelTPR
                     QIMsgElement ele = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.QIdecodedEnum_Depth);
                     if ((ele != null) && (ele.ParamValue == DepthField))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester set Depth field in Configuration message :" + ele.ParamValue.ToString() +
                              " Expected :" + DepthField.ToString(), -1);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Depth Field in configuration message, tester Set :" + ele.ParamValue.ToString() +
                              " Expected :" + DepthField.ToString(), -1);
                     }
@@ -298,13 +298,13 @@ namespace QiDataModelTPR
                     QIMsgElement ele = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.QIdecodedEnum_Reserved);
                     if ((ele != null) && (ele.ParamValue == Reservedbits))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester set Reserved field in Configuration message :" + ele.ParamValue.ToString() +
                              " Expected :" + Reservedbits.ToString(), -1);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Reserved Field in configuration message, tester Set :" + ele.ParamValue.ToString() +
                              " Expected :" + Reservedbits.ToString(), -1);
                     }
@@ -316,13 +316,13 @@ namespace QiDataModelTPR
 
                     if ((ele != null) && (ele.ParamValue == ZERObit))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester set Zero field in Configuration message :" + ele.ParamValue.ToString() +
                         " Expected :" + ZERObit.ToString(), -1);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Zero field in Configuration message, tester set :" + ele.ParamValue.ToString() +
                         " Expected :" + ZERObit.ToString(), -1);
                     }
@@ -336,26 +336,26 @@ namespace QiDataModelTPR
 
                     if ((ele != null) && (ele.ParamValue == AI))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester set AI field in Configuration message :" + ele.ParamValue.ToString() +
                         " Expected :" + AI.ToString(), -1);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid AI field in Configuration message, tester set :" + ele.ParamValue.ToString() +
                         " Expected :" + AI.ToString(), -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.OK);
+                    testobj.UpdateTestResult(TestResult.PASS);
                 }
 
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.NOTOK);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc("Tester failed to send Configuration packet, verify setup and rerun.", -1);
             }
 
@@ -381,17 +381,17 @@ namespace QiDataModelTPR
                     // The looked-up element is not compared against ProprietaryVal.
                     QIMsgElement ele = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.QIdecodedEnum_ProprietaryField);
 
-                    testobj.UpdateTestResult(TestResult.OK);
+                    testobj.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.OK);
+                    testobj.UpdateTestResult(TestResult.PASS);
                 }
 
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.NOTOK);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc("Tester failed to send Proprietary packet, Verify the setup and rerun", -1);
             }
 
@@ -417,26 +417,26 @@ namespace QiDataModelTPR
 
                     if ((ele!=null) && (ele.ParamValue == EndPowerTransferCode))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester initiated End_Power_Transfer_Code field , Tester set field :" + ele.ParamValue.ToString() +
                             " Expected : " + EndPowerTransferCode.ToString(), -1);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid End_Power_Transfer_Code field, Tester set field :" + ele.ParamValue.ToString() +
                             " Expected:" + EndPowerTransferCode.ToString(), -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.OK);
+                    testobj.UpdateTestResult(TestResult.PASS);
                 }
 
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.NOTOK);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc("Tester failed to send End Power Transfer Packet , verify setup and rerun.", -1);
             }
 
@@ -463,26 +463,26 @@ namespace QiDataModelTPR
 
                     if ((ele != null) && (ele.ParamValue == ChargeStatusValue))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester initiated Charge Status Value field , Tester set field : 0x" + ele.ParamValue.ToString("X") +
                             " Expected : 0x" + ChargeStatusValue.ToString("X"), -1);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Charge Status Value field, Tester set field : 0x" + ele.ParamValue.ToString("X") +
                             " Expected: 0x" + ChargeStatusValue.ToString("X"), -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.OK);
+                    testobj.UpdateTestResult(TestResult.PASS);
                 }
 
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.NOTOK);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc("Tester failed to send Charge Status Packet , verify setup and rerun.", -1);
             }
 
@@ -512,13 +512,13 @@ namespace QiDataModelTPR
 
                     if ((ele != null) && (ele.ParamValue == Reserved))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester initiated Reserved field , Tester set field :" + ele.ParamValue.ToString() +
                             " Expected : " + Reserved.ToString(), -1);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid Reserved field, Tester set field :" + ele.ParamValue.ToString() +
                             " Expected:" + Reserved.ToString(), -1);
                     }
@@ -559,13 +559,13 @@ namespace QiDataModelTPR
 
                         if ((ele != null) && (ele.ParamValue == Type))
                         {
-                            testobj.UpdateTestResult(TestResult.OK);
+                            testobj.UpdateTestResult(TestResult.PASS);
                             testobj.UpdateTestDesc("Tester initiated Type field , Tester set field :" + ele.ParamValue.ToString() +
                                 " Expected : " + Type.ToString(), -1);
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.NOTOK);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("Tester initiated invalid Type field, Tester set field :" + ele.ParamValue.ToString() +
                                 " Expected:" + Type.ToString(), -1);
                         }
@@ -581,13 +581,13 @@ namespace QiDataModelTPR
 
                         if ((ele != null) && (ele.ParamValue == Type))
                         {
-                            testobj.UpdateTestResult(TestResult.OK);
+                            testobj.UpdateTestResult(TestResult.PASS);
                             testobj.UpdateTestDesc("Tester initiated Mode field , Tester set field :" + ele.ParamValue.ToString() +
                                 " Expected : " + Type.ToString(), -1);
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.NOTOK);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("Tester initiated invalid Mode field, Tester set field :" + ele?.ParamValue.ToString() +
                                 " Expected:" + Type.ToString(), -1);
                         }
@@ -600,26 +600,26 @@ namespace QiDataModelTPR
                     QIMsgElement ele = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.QIdecodedEnum_FODParams);
                     if ((ele != null) && (ele.ParamValue == FOD_Value))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester initiated FOD_Value field , Tester set field :" + ele.ParamValue.ToString() +
                             " Expected : " + FOD_Value.ToString(), -1);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid FOD_Value field, Tester set field :" + ele.ParamValue.ToString() +
                             " Expected:" + FOD_Value.ToString(), -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.OK);
+                    testobj.UpdateTestResult(TestResult.PASS);
                 }
 
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.NOTOK);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc("Tester failed to send FOD Packet , verify setup and rerun.", -1);
             }
 
@@ -647,13 +647,13 @@ namespace QiDataModelTPR
                     // which fall to a failure branch.
                     if ((ele != null) && (ele.ParamValue == WPIDSegment))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester initiated WPIDSegment field , Tester set field : 0x" + ele.ParamValue.ToString("X") +
                             " Expected : 0x" + WPIDSegment.ToString("X"), -1);
                     }
                     else if ((ele != null) && (ele.ParamValue != WPIDSegment))
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         // Only the tester's value carries the "0x" prefix in this message. The
                         // expected value is printed as bare hex digits.
                         testobj.UpdateTestDesc("Tester initiated invalid WPIDSegment field, Tester set field : 0x" + ele.ParamValue.ToString("X") +
@@ -668,13 +668,13 @@ namespace QiDataModelTPR
 
                     if ((ele != null) && (ele.ParamValue == CRC))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester initiated CRC field , Tester set field : 0x" + ele.ParamValue.ToString("X") +
                             " Expected : 0x" + CRC.ToString("X"), -1);
                     }
                     else if ((ele != null) && (ele.ParamValue != CRC))
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid CRC field, Tester set field : 0x" + ele.ParamValue.ToString("X") +
                             " Expected: 0x" + CRC.ToString("X"), -1);
                     }
@@ -682,7 +682,7 @@ namespace QiDataModelTPR
 
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.OK);
+                    testobj.UpdateTestResult(TestResult.PASS);
                 }
 
                 // The frame index and timing are mapped a second time after the field checks, with
@@ -691,7 +691,7 @@ namespace QiDataModelTPR
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.NOTOK);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc("Tester failed to send WPID Packet , verify setup and rerun.", -1);
             }
 
@@ -717,13 +717,13 @@ namespace QiDataModelTPR
 
                     if ((ele != null) && (ele.ParamValue == request))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester initiated request field , Tester set field :" + ele.ParamValue.ToString() +
                             " Expected : " + request.ToString(), -1);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester initiated invalid request field, Tester set field :" + ele.ParamValue.ToString() +
                             " Expected:" + request.ToString(), -1);
                     }
@@ -731,7 +731,7 @@ namespace QiDataModelTPR
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.NOTOK);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc("Tester failed to send GRQ Packet , verify setup and rerun.", -1);
             }
 
@@ -757,13 +757,13 @@ namespace QiDataModelTPR
 
                     if ((ele != null) && (ele.ParamValue == imode))
                     {
-                        testobj.UpdateTestResult(TestResult.OK);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester initiated mode field , Tester set field :" + ele.ParamValue.ToString() +
                             " Expected : " + imode.ToString(), -1);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NOTOK);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         // Unlike the other checks, the failure description here names the 16-bit
                         // Received Power packet and omits both the decoded and expected values.
                         testobj.UpdateTestDesc("Tester unable to configure required mode in 16 bit Received Power packet", -1);
@@ -772,7 +772,7 @@ namespace QiDataModelTPR
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.NOTOK);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc("Tester failed to send RP Packet , verify setup and rerun.", -1);
             }
 

@@ -175,7 +175,7 @@ namespace QiDataModelTPR
                         QIPhaseControl identificationPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.ID, 0);
                         if (identificationPhase != null)
                         {
-                            identification.UpdateTestResult(TestResult.Pass);
+                            identification.UpdateTestResult(TestResult.PASS);
                             identification.UpdateTestDesc("Tester entered identification and configuration phase.", -1);
                             QIMsg msgIDpkt = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, MsgType.ID, MsgDecodedEnum.ID, -1);
                             if (msgIDpkt != null)
@@ -211,7 +211,7 @@ namespace QiDataModelTPR
                                             // choice.
                                             if (preferredFreq.ParamValue == 1)
                                             {
-                                                preferredF.UpdateTestResult(TestResult.Pass);
+                                                preferredF.UpdateTestResult(TestResult.PASS);
                                                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(preferredF, freqPacketCapture, "Tester sent SRQ/freqsel set to 360kHz  at " + StaticHelpers.FormatTime(freqPacketCapture.dStartTime, Units.s) + ".");
                                                 testobj.AddTest(preferredF, true);
                                                 // The response is looked up relative to the
@@ -226,7 +226,7 @@ namespace QiDataModelTPR
                                                     // not as Fail.
                                                     if (AckStatus1.msgType == MsgType.ACK)
                                                     {
-                                                        AfterAck.UpdateTestResult(TestResult.Pass);
+                                                        AfterAck.UpdateTestResult(TestResult.PASS);
                                                         m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AfterAck, AckStatus1, string.Format("PTx sent {0} at {1}.", AckStatus1.msgType, StaticHelpers.FormatTime(AckStatus1.dStartTime, Units.s)));
                                                         testobj.AddTest(AfterAck, true);
                                                         // The end negotiation request is looked up
@@ -258,7 +258,7 @@ namespace QiDataModelTPR
                                                                             // reverse of the other steps. Both happen before
                                                                             // AddTest, so the recorded subtest has both.
                                                                             m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(sendgood, msgerror, string.Format("Tester sent {0} packet at {1}.", msgerror.msgType, StaticHelpers.FormatTime(msgerror.dStartTime, Units.s)));
-                                                                            sendgood.UpdateTestResult(TestResult.Pass);
+                                                                            sendgood.UpdateTestResult(TestResult.PASS);
                                                                             testobj.AddTest(sendgood, true);
                                                                             // The search for the second identification phase
                                                                             // starts from the power transfer phase index. This
@@ -399,7 +399,7 @@ namespace QiDataModelTPR
                                             }
                                             else
                                             {
-                                                preferredF.UpdateTestResult(TestResult.Fail);
+                                                preferredF.UpdateTestResult(TestResult.FAIL);
                                                 preferredF.UpdateTestDesc("Preferred frequency not set to 360kHz in SRQ/freqsel packet. Verify setup and rerun.", -1);
                                                 testobj.AddTest(preferredF, true);
                                             }

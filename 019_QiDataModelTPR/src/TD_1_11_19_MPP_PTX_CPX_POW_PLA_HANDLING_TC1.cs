@@ -91,7 +91,7 @@ namespace QiDataModelTPR
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                     }
                     return testResult;
@@ -125,7 +125,7 @@ namespace QiDataModelTPR
                                 if (PLA_Packets.Count > 0)
                                 {
                                     //valid PLA is found
-                                    PLA_packets.UpdateTestResult(TestResult.PASSED);
+                                    PLA_packets.UpdateTestResult(TestResult.PASS);
                                     testobj.AddTest(PLA_packets);
                                     double intPower = 0;
                                     double endPower = 0;
@@ -151,7 +151,7 @@ namespace QiDataModelTPR
                                     // 1000 = 90 W, which is below 100 and passes.
                                     double rms = (intPower - endPower) / 1000; //mw->w
                                     if (rms < 100)
-                                        Time_Diff.UpdateTestResult(TestResult.PASSED);
+                                        Time_Diff.UpdateTestResult(TestResult.PASS);
                                     else
                                         Time_Diff.UpdateTestResult(TestResult.FAIL);
                                     Time_Diff.UpdateTestDesc("Difference between measured Uro1− Uro2 is " + rms.FormatTime(Units.Watt));
@@ -161,7 +161,7 @@ namespace QiDataModelTPR
                                 else
                                 {
                                     //PLA packet is not received or improper captures
-                                    PLA_packets.UpdateTestResult(TestResult.FAILED);
+                                    PLA_packets.UpdateTestResult(TestResult.FAIL);
                                     PLA_packets.UpdateTestDesc(" Insufficient PLA packet was found with expected value, Verify setup and rerun");
                                     testobj.AddTest(PLA_packets);
                                 }
@@ -170,7 +170,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 //target load setup is not properly setup in 360kHz , Error in PLA Packet handling 
-                                Target_Load.UpdateTestResult(TestResult.FAILED);
+                                Target_Load.UpdateTestResult(TestResult.FAIL);
                                 Target_Load.UpdateTestDesc(" Target load configuration was failed, Verify setup and rerun");
                                 testobj.AddTest(Target_Load);
                             }
@@ -178,7 +178,7 @@ namespace QiDataModelTPR
                         else
                         {
                             //Power transfer phase not found in 360kHz , Error in commnunication of 360 khz mode
-                            MPP_Tc1.UpdateTestResult(TestResult.FAILED);
+                            MPP_Tc1.UpdateTestResult(TestResult.FAIL);
                             MPP_Tc1.UpdateTestDesc("BSUT failed to enter Power transfer phase in 360khz, verify setup and rerun");
                             testobj.AddTest(MPP_Tc1);
                         }

@@ -81,7 +81,7 @@ namespace QiDataModelTPR
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                     }
                     return testResult;
@@ -122,7 +122,7 @@ namespace QiDataModelTPR
                                         if (powPhase != null)
                                         {
                                             //valid BSUT power signals are captured update the testStep as passed 
-                                            Power_signals.UpdateTestResult(TestResult.PASSED);
+                                            Power_signals.UpdateTestResult(TestResult.PASS);
                                             testobj.AddTest(Power_signals);
                                             //once BSUT sends PLA packet, It waits for Ttimeout before removing Power signals, So ideally Ttimeout should be seen between PLA and Start_headertime of Power holdoff phase
                                             QIMsg pkt2 = powPhase.qIMsgs.Find(x => x.msgType == MsgType.EndPowerTransfer);
@@ -134,7 +134,7 @@ namespace QiDataModelTPR
                                             // The bounds are exclusive, so exactly 7600 or 8400
                                             // fails.
                                             if ((deltaTime > 7600) && (deltaTime < 8400))
-                                                Time_Diff.UpdateTestResult(TestResult.PASSED);
+                                                Time_Diff.UpdateTestResult(TestResult.PASS);
                                             else
                                                 Time_Diff.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Time_Diff, PLAPackets[0].GlobalPktIndex, PLAPackets[0].dStartTime, pkt2.dStopTime, "Measured pla_timeout is " + deltaTime.FormatTime(Units.Microsecond));
@@ -144,7 +144,7 @@ namespace QiDataModelTPR
                                         {
                                             //BSUT power signals are not captured
                                             Power_signals.UpdateTestDesc("BSUT failed to remove Power Signal");
-                                            Power_signals.UpdateTestResult(TestResult.FAILED);
+                                            Power_signals.UpdateTestResult(TestResult.FAIL);
                                             testobj.AddTest(Power_signals);
                                         }
                                     }
@@ -156,14 +156,14 @@ namespace QiDataModelTPR
                                         // result below is set whatever the gap is.
                                         if (deltaTime >= 9000)
                                         Power_signals.UpdateTestDesc("BSUT failed to remove Power Signal within Ttimeout");
-                                        Power_signals.UpdateTestResult(TestResult.FAILED);
+                                        Power_signals.UpdateTestResult(TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Power_signals, PLAPackets[0].GlobalPktIndex, PLAPackets[0].dStartTime, PLAPackets[1].dStartheaderTime, "Measured timing between PLA packets is " + deltaTime.FormatTime(Units.Microsecond));
                                         testobj.AddTest(Power_signals);
                                     }
                                 }
                                 else
                                 {
-                                    MPP_Tc1.UpdateTestResult(TestResult.FAILED);
+                                    MPP_Tc1.UpdateTestResult(TestResult.FAIL);
                                     MPP_Tc1.UpdateTestDesc("Insufficient PLAPX Packet, verify setup and rerun");
                                     testobj.AddTest(MPP_Tc1);
                                 }
@@ -171,14 +171,14 @@ namespace QiDataModelTPR
                             }
                             else
                             {
-                                Target_Load.UpdateTestResult(TestResult.FAILED);
+                                Target_Load.UpdateTestResult(TestResult.FAIL);
                                 Target_Load.UpdateTestDesc(" Target load configuration was failed, Verify setup and rerun");
                                 testobj.AddTest(Target_Load);
                             }
                         }
                         else
                         {
-                            MPP_Tc1.UpdateTestResult(TestResult.FAILED);
+                            MPP_Tc1.UpdateTestResult(TestResult.FAIL);
                             MPP_Tc1.UpdateTestDesc("360khz PT Phase missing, verify setup and rerun");
                             testobj.AddTest(MPP_Tc1);
                         }

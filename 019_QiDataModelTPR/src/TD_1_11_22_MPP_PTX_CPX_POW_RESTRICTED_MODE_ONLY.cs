@@ -81,7 +81,7 @@ namespace QiDataModelTPR
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                     }
                     return testResult;
@@ -125,7 +125,7 @@ namespace QiDataModelTPR
                                     // present in the phase.
                                     if (PowHoldMsg == null)
                                     {
-                                        MPP_Tc1.UpdateTestResult(TestResult.PASSED);
+                                        MPP_Tc1.UpdateTestResult(TestResult.PASS);
                                         testobj.AddTest(MPP_Tc1);
                                         //find identification phase in 360khz
                                         QIPhaseControl MPP_Power360KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Restricted, ExpectedmsginPhase: MsgType.MPPConfiguration, SwitchFrequency: 1);
@@ -151,20 +151,20 @@ namespace QiDataModelTPR
                                                         QIMsg Power_invalidation1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_phase.qIMsgs, MsgType.id, MsgDecodedEnum.DeviceCategory);
                                                         if (Power_invalidation1 != null)
                                                         {
-                                                            Target_Load.UpdateTestResult(TestResult.PASSED);
+                                                            Target_Load.UpdateTestResult(TestResult.PASS);
                                                             testobj.AddTest(Target_Load);
                                                             //find PowerTransfer phase in 360kHz
                                                             QIPhaseControl PowerTransfer = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, ExpectedmsginPhase: MsgType.ReceivedPowerTransferError);
                                                             if (PowerTransfer != null)
                                                             {
-                                                                ID_Packet.UpdateTestResult(TestResult.PASSED);
+                                                                ID_Packet.UpdateTestResult(TestResult.PASS);
                                                                 testobj.AddTest(ID_Packet);
                                                                 //find Cev vallues for above 360kHz phase
                                                                 QIMsg CEV_Packets = PowerTransfer.qIMsgs.Find(x => x.msgType == MsgType.ReceivedPowerTransferError && (x.iMsgElements.GetMsgElement(MsgDecodedEnum.ReceivedPowerChange).DecodedVal <= 3 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.ReceivedPowerChange).DecodedVal >= -3));
                                                                 if (CEV_Packets != null)
                                                                 {
                                                                     //valid_CEV packets are captured 
-                                                                    CEV_Packet.UpdateTestResult(TestResult.PASSED);
+                                                                    CEV_Packet.UpdateTestResult(TestResult.PASS);
                                                                     testobj.AddTest(CEV_Packet);
                                                                     //checked targetRange of Fop, find within all the asserts after the CEV
                                                                     AssersionMsg Fop = QiPktData.FWassersionMsgs.Find(x =>  x.iMsgInd > CEV_Packets.iMsgInd && x.msgType == MsgType.TestStep100 && !(x.MsgDesc.Contains("Depth")));
@@ -179,7 +179,7 @@ namespace QiDataModelTPR
                                                                         if (Fop.F_operatingFreq_KHz >= 359.46 && Fop.F_operatingFreq_KHz <= 360.54)
                                                                         {
                                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(FOP_Value, Fop, string.Format("Measured operating frequency  {0}KHz in expected Range (359.46KHz to 360.54KHz)",operatingfrequency));
-                                                                            FOP_Value.UpdateTestResult(TestResult.PASSED);
+                                                                            FOP_Value.UpdateTestResult(TestResult.PASS);
                                                                         }
                                                                         else
                                                                         {
@@ -192,7 +192,7 @@ namespace QiDataModelTPR
                                                                         if (FSK_patternDetected == null)
                                                                         {
                                                                             //FSK_Pattern not detected within Control error or power control values change from 360khz Power Transfer 
-                                                                            FSK_Packet.UpdateTestResult(TestResult.PASSED);
+                                                                            FSK_Packet.UpdateTestResult(TestResult.PASS);
                                                                             FSK_Packet.UpdateTestDesc("MPP FSK patter not observed after CEV's ");
                                                                         }
                                                                         else
@@ -205,21 +205,21 @@ namespace QiDataModelTPR
                                                                     else
                                                                     {
                                                                         //FOP values not found in expected sequence
-                                                                        FOP_Value.UpdateTestResult(TestResult.FAILED);
+                                                                        FOP_Value.UpdateTestResult(TestResult.FAIL);
                                                                         FOP_Value.UpdateTestDesc("FOP packet was not found , verify & rerun");
                                                                         testobj.AddTest(FOP_Value);
                                                                     }
                                                                 }
                                                                 else
                                                                 {
-                                                                    CEV_Packet.UpdateTestResult(TestResult.FAILED);
+                                                                    CEV_Packet.UpdateTestResult(TestResult.FAIL);
                                                                     CEV_Packet.UpdateTestDesc("Control error packet was not found up to + or - 1 value");
                                                                     testobj.AddTest(CEV_Packet);
                                                                 }
                                                             }
                                                             else
                                                             {
-                                                                ID_Packet.UpdateTestResult(TestResult.FAILED);
+                                                                ID_Packet.UpdateTestResult(TestResult.FAIL);
                                                                 ID_Packet.UpdateTestDesc("Power Transfer Phase was not found, verify setup and rerun");
                                                                 testobj.AddTest(ID_Packet);
                                                             }
@@ -227,7 +227,7 @@ namespace QiDataModelTPR
                                                         else
                                                         {
                                                             //Identification packet was not found
-                                                            Target_Load.UpdateTestResult(TestResult.FAILED);
+                                                            Target_Load.UpdateTestResult(TestResult.FAIL);
                                                             Target_Load.UpdateTestDesc("Configuration packet was not found, verify setup and rerun");
                                                             testobj.AddTest(Target_Load);
                                                         }
@@ -235,7 +235,7 @@ namespace QiDataModelTPR
                                                     else
                                                     {
                                                         //Identification phase PowerControlHoldoff was requested
-                                                        Target_Load.UpdateTestResult(TestResult.FAILED);
+                                                        Target_Load.UpdateTestResult(TestResult.FAIL);
                                                         Target_Load.UpdateTestDesc("PowerControlHoldoff was sent in Identification packet");
                                                         testobj.AddTest(Target_Load);
                                                     }
@@ -243,7 +243,7 @@ namespace QiDataModelTPR
                                                 else
                                                 {
                                                     //Extended Identification packet was not found in 360khz sequence
-                                                    Target_Load.UpdateTestResult(TestResult.FAILED);
+                                                    Target_Load.UpdateTestResult(TestResult.FAIL);
                                                     Target_Load.UpdateTestDesc("Extended Identification packet was not found in 360Khz Sequence, verify setup and rerun");
                                                     testobj.AddTest(Target_Load);
                                                 }
@@ -251,7 +251,7 @@ namespace QiDataModelTPR
                                             else
                                             {
                                                 //Identification packet was not found in 360khz sequence
-                                                Target_Load.UpdateTestResult(TestResult.FAILED);
+                                                Target_Load.UpdateTestResult(TestResult.FAIL);
                                                 Target_Load.UpdateTestDesc("Identification packet was not found in 360Khz Sequence, verify setup and rerun");
                                                 testobj.AddTest(Target_Load);
                                             }
@@ -259,7 +259,7 @@ namespace QiDataModelTPR
                                         else
                                         {
                                             //identification phase was not found in 360khz
-                                            Target_Load.UpdateTestResult(TestResult.FAILED);
+                                            Target_Load.UpdateTestResult(TestResult.FAIL);
                                             Target_Load.UpdateTestDesc("Identification phase in 360khz sequence is missing, verify setup and rerun");
                                             testobj.AddTest(Target_Load);
                                         }
@@ -267,7 +267,7 @@ namespace QiDataModelTPR
                                     else
                                     {
                                         //PowerControlHoldoff sent in 128khz
-                                        MPP_Tc1.UpdateTestResult(TestResult.FAILED);
+                                        MPP_Tc1.UpdateTestResult(TestResult.FAIL);
                                         MPP_Tc1.UpdateTestDesc("PowerControlHoldoff sent in identification phase");
                                         testobj.AddTest(MPP_Tc1);
                                     }
@@ -275,7 +275,7 @@ namespace QiDataModelTPR
                                 else
                                 {
                                     //Extended Identification packet not found 
-                                    MPP_Tc1.UpdateTestResult(TestResult.FAILED);
+                                    MPP_Tc1.UpdateTestResult(TestResult.FAIL);
                                     MPP_Tc1.UpdateTestDesc("Extended Identification packet was not found, verify setup and rerun");
                                     testobj.AddTest(MPP_Tc1);
                                 }
@@ -283,7 +283,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 //Identification packet was not found
-                                MPP_Tc1.UpdateTestResult(TestResult.FAILED);
+                                MPP_Tc1.UpdateTestResult(TestResult.FAIL);
                                 MPP_Tc1.UpdateTestDesc("Identification packet was not found, verify setup and rerun");
                                 testobj.AddTest(MPP_Tc1);
                             }
@@ -291,7 +291,7 @@ namespace QiDataModelTPR
                         else
                         {
                             //Tester failed to enter mpp and identification packet
-                            MPP_Tc1.UpdateTestResult(TestResult.FAILED);
+                            MPP_Tc1.UpdateTestResult(TestResult.FAIL);
                             MPP_Tc1.UpdateTestDesc("Tester failed to enter Identification and Configuration Phase, verify setup and rerun");
                             testobj.AddTest(MPP_Tc1);
                         }

@@ -81,9 +81,9 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.Passed)
+                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.FailAbortedTest);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Failed_AbortedTest);
                         testCase.TestResultObject.UpdateTestDesc(string.Format("Could not capture complete messages, Verify the setup and rerun"));
                     }
                 }
@@ -119,27 +119,27 @@ namespace QiDataModelTPR
                         {
                             if (Rcvdmsg.AuthMsgType == AuthenticationMsgType.AUTH_ERROR)
                             {
-                                qITest1.UpdateTestResult(TestResult.Passed);
+                                qITest1.UpdateTestResult(TestResult.PASS);
                                 qITest1.UpdateTestDesc("PTx initiated Error response for CHALLENGE");
                                 qITest.AddTest(qITest1);
 
-                                qITest2.UpdateTestResult(TestResult.Passed);
+                                qITest2.UpdateTestResult(TestResult.PASS);
                                 // The error code is read only after the response type is confirmed
                                 // as ERROR.
                                 if (Rcvdmsg.msgElements.GetMsgElement(MsgDecodedEnum.INDIVIDUAL_ERR_AUTH_IX).DecodedVal != 0x01)
                                 {
-                                    qITest2.TestResult = TestResult.Failed;
+                                    qITest2.TestResult = TestResult.FAIL;
                                     qITest2.UpdateTestDesc("Error code not set to 0x01");
                                 }
 
-                                if (qITest2.TestResult == TestResult.Passed)
+                                if (qITest2.TestResult == TestResult.PASS)
                                     qITest2.UpdateTestDesc("Error code set to 0x01");
 
                                 qITest.AddTest(qITest2);
                             }
                             else
                             {
-                                qITest1.UpdateTestResult(TestResult.Failed);
+                                qITest1.UpdateTestResult(TestResult.FAIL);
                                 qITest1.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE");
                                 qITest.AddTest(qITest1);
 
@@ -147,7 +147,7 @@ namespace QiDataModelTPR
                         }
                         else
                         {
-                            qITest1.UpdateTestResult(TestResult.Failed);
+                            qITest1.UpdateTestResult(TestResult.FAIL);
                             qITest1.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE");
                             qITest.AddTest(qITest1);
 
@@ -157,7 +157,7 @@ namespace QiDataModelTPR
                     {
                         // A missing CHALLENGE means the tester never sent it, so the result is
                         // FailAbortedTest, not Failed.
-                        qITest1.UpdateTestResult(TestResult.FailAbortedTest);
+                        qITest1.UpdateTestResult(TestResult.Failed_AbortedTest);
                         qITest1.UpdateTestDesc("Tester unable to initiate CHALLENGE");
                         qITest.AddTest(qITest1);
 

@@ -71,9 +71,9 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.Passed)
+                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.FailAbortedTest);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Failed_AbortedTest);
                         testCase.TestResultObject.UpdateTestDesc(string.Format("Could not capture complete messages, Verify the setup and rerun"));
                     }
                 }
@@ -112,24 +112,24 @@ namespace QiDataModelTPR
                             if (resp_msg != null && resp_msg.AuthMsgType == AuthenticationMsgType.AUTH_ERROR)
                             {
                                 qITest1.UpdateTestDesc(string.Format("PTx responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request"));
-                                qITest1.UpdateTestResult(TestResult.Passed);
+                                qITest1.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 qITest1.UpdateTestDesc(string.Format("PTx didnot responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request"));
-                                qITest1.UpdateTestResult(TestResult.Failed);
+                                qITest1.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             qITest1.UpdateTestDesc(string.Format("PTx didnot responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request"));
-                            qITest1.UpdateTestResult(TestResult.Failed);
+                            qITest1.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         // No GET_CERTIFICATE was captured, so the result is FailAbortedTest.
-                        qITest1.UpdateTestResult(TestResult.FailAbortedTest);
+                        qITest1.UpdateTestResult(TestResult.Failed_AbortedTest);
                         qITest1.UpdateTestDesc("Tester unable to initiate GET_CERTIFICATE");
                     }
 

@@ -65,9 +65,9 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.Passed)
+                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.FailAbortedTest);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Failed_AbortedTest);
                         testCase.TestResultObject.UpdateTestDesc(string.Format("Could not capture complete messages, Verify the setup and rerun"));
                     }
                 }
@@ -132,12 +132,12 @@ namespace QiDataModelTPR
                                 // matches the "expected is 3" text.
                                 if (aa == 2)
                                 {
-                                    subqiTest3.UpdateTestResult(TestResult.Passed);
+                                    subqiTest3.UpdateTestResult(TestResult.PASS);
                                     subqiTest3.UpdateTestDesc(string.Format("Received Leaf Certificate Version is {0} expected is 3", aa));
                                 }
                                 else
                                 {
-                                    subqiTest3.UpdateTestResult(TestResult.Failed);
+                                    subqiTest3.UpdateTestResult(TestResult.FAIL);
                                     subqiTest3.UpdateTestDesc(string.Format("Received Leaf Certificate Version is {0} expected is 3", aa));
                                 }
 
@@ -153,7 +153,7 @@ namespace QiDataModelTPR
                             // the structure message.
                             if (qITest1.TestResult == TestResult.HalfBacked)
                             {
-                                qITest1.UpdateTestResult(TestResult.Passed);
+                                qITest1.UpdateTestResult(TestResult.PASS);
                                 qITest1.UpdateTestDesc(string.Format("Leaf certificate of the certificate chain contains the correct ASN.1 DER encoding for a X.509 certificate with version 3 structure"));
                             }
 
@@ -231,19 +231,19 @@ namespace QiDataModelTPR
                         // names only 0x30, 0x82.
                         if (!Validtag)
                         {
-                            qITest.UpdateTestResult(TestResult.Failed);
+                            qITest.UpdateTestResult(TestResult.FAIL);
                             qITest.UpdateTestDesc(string.Format("The first two bytes of Certificate does not contain 0x30, 0x82"));
                         }
                         else
                         {
-                            qITest.UpdateTestResult(TestResult.Passed);
+                            qITest.UpdateTestResult(TestResult.PASS);
                             qITest.UpdateTestDesc(string.Format("The first two bytes of Certificate contain 0x" + Tag.ToString("X").PadLeft(2,'0').ToUpper() + ", 0x" + tag_length_1.ToString("X").PadLeft(2, '0').ToUpper()));
                         }
 
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Failed);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         qITest.UpdateTestDesc(string.Format("The first two bytes of Certificate does not contain 0x30 or 0x31"));
                         return RawCertificateData;
                     }

@@ -101,7 +101,7 @@ namespace QiDataModelTPR
                     // sees a non-empty list and turns Skip into NE.
                     if (QiDataResultsModel.CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
 
@@ -131,7 +131,7 @@ namespace QiDataModelTPR
                     QITestResult SubTest4 = testCase.TestResultObject;
                     // A skipped case becomes NE (not evaluated) instead of being validated against
                     // partial traffic.
-                    if (SubTest4.TestResult == TestResult.Skip)
+                    if (SubTest4.TestResult == TestResult.SKIPPED)
                     {
                         SubTest4.TestResult = TestResult.NE;
                     }
@@ -194,7 +194,7 @@ namespace QiDataModelTPR
                     IdpktIDCnfPhase = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.SignalStrength, 1);
                     if (IdpktIDCnfPhase != null)
                     {
-                        SubTest4_1_3.UpdateTestResult(TestResult.Pass);
+                        SubTest4_1_3.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
@@ -241,7 +241,7 @@ namespace QiDataModelTPR
                         // An out-of-window Tstart is recorded as Error, not Fail; the window is 15
                         // ms ± 0.25 ms.
                         if (Tstart < 0.01475 || Tstart > 0.01525) SubTest4_1_7.UpdateTestResult(TestResult.Error);
-                        else SubTest4_1_7.UpdateTestResult(TestResult.Pass);
+                        else SubTest4_1_7.UpdateTestResult(TestResult.PASS);
                         SubTest4_1_7.UpdateTestDesc("Measured T_start between Signal Strength to Configuration packet is :" + StaticHelpers.FormatTime(Tstart, Units.Milliseconds) + " Limit [14.75ms ~ 15.25ms]", -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SubTest4_1_7, IdpktIDCnfPhase.GlobalPktIndex, IdpktIDCnfPhase.dStopTime, ConfigpktCnfPhase.dStartheaderTime);
                         testobj.AddTest(SubTest4_1_7, true);
@@ -268,8 +268,8 @@ namespace QiDataModelTPR
 
                         // Lower bound is inclusive and upper bound exclusive: 0.201 s passes,
                         // 0.239 s fails.
-                        if (RPP >= 0.201 && RPP < 0.239) SubTest4_3.UpdateTestResult(TestResult.Pass);
-                        else SubTest4_3.UpdateTestResult(TestResult.Fail);
+                        if (RPP >= 0.201 && RPP < 0.239) SubTest4_3.UpdateTestResult(TestResult.PASS);
+                        else SubTest4_3.UpdateTestResult(TestResult.FAIL);
                         SubTest4_3.UpdateTestDesc(" Time interval (Tcountlow) of AC signal is " + StaticHelpers.FormatTime(RPP, Units.Milliseconds) + "Limit [201ms ~ 239ms]", -1);
                         // The measurement is stored in seconds even though the description shows
                         // milliseconds.
@@ -280,7 +280,7 @@ namespace QiDataModelTPR
                     }
                     else
                     {
-                        SubTest4_3.UpdateTestResult(TestResult.Fail);
+                        SubTest4_3.UpdateTestResult(TestResult.FAIL);
                         SubTest4_3.UpdateTestDesc("BSUT could not terminate power.", -1);
                         testobj.AddTest(SubTest4_3, true);
                     }

@@ -93,7 +93,7 @@ namespace QiDataModelTPR
                     // Skipped runs still store their capture; ValidateTest then maps Skip to NE.
                     if (QiDataResultsModel.CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
 
@@ -116,7 +116,7 @@ namespace QiDataModelTPR
                 {
                     //For Subtest 5-------------------------------------------
                     QITestResult SubTest5 = testCase.TestResultObject;
-                    if (SubTest5.TestResult == TestResult.Skip)
+                    if (SubTest5.TestResult == TestResult.SKIPPED)
                     {
                         SubTest5.TestResult = TestResult.NE;
                     }
@@ -175,7 +175,7 @@ namespace QiDataModelTPR
                     IdpktIDCnfPhase1 = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.SignalStrength, 1);
                     if (IdpktIDCnfPhase1 != null)
                     {
-                        SubTest5_1_3.UpdateTestResult(TestResult.Pass);
+                        SubTest5_1_3.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SubTest5_1_3, IdpktIDCnfPhase1.GlobalPktIndex, IdpktIDCnfPhase1.dStartTime, IdpktIDCnfPhase1.dStopTime);
                     }
                     else
@@ -216,7 +216,7 @@ namespace QiDataModelTPR
                         double Tstart = IdpktIDCnfPhase2.dStartheaderTime - IdpktIDCnfPhase1.dStopTime;
                         // Outside 14.75–15.25 ms is recorded as Error rather than Fail.
                         if (Tstart < 0.01475 || Tstart > 0.01525) SubTest5_1_6.UpdateTestResult(TestResult.Error);
-                        else SubTest5_1_6.UpdateTestResult(TestResult.Pass);
+                        else SubTest5_1_6.UpdateTestResult(TestResult.PASS);
 
                         SubTest5_1_6.UpdateTestDesc("Measured T_start between Signal Strength to Configuration packet is :" + StaticHelpers.FormatTime(Tstart, Units.Milliseconds) + " Limit [14.75ms ~ 15.25ms]", -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SubTest5_1_6, IdpktIDCnfPhase1.GlobalPktIndex, IdpktIDCnfPhase1.dStopTime, IdpktIDCnfPhase2.dStartheaderTime);
@@ -236,11 +236,11 @@ namespace QiDataModelTPR
                     Phase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.PwrTransfer, 0, 3);
                     if (Phase != null )
                     {
-                       SubTest5_3.UpdateTestResult(TestResult.Pass);
+                       SubTest5_3.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        SubTest5_3.UpdateTestResult(TestResult.Fail);
+                        SubTest5_3.UpdateTestResult(TestResult.FAIL);
                         SubTest5_3.UpdateTestDesc("BSUT couldnot transmitt at least 3 control error packets",-1);
                     }
                     testobj.AddTest(SubTest5_3, true);

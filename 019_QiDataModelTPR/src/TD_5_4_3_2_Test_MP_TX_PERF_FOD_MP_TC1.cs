@@ -78,7 +78,7 @@ namespace QiDataModelTPR
                 {
                     // Non-EPP profiles are marked as passed without running anything.
                     // ExecuteTestcase always returns false, whatever the outcome.
-                    testObj.TestResultObject.UpdateTestResult(TestResult.ePassed);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                     testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.");
                 }
                 return iRet;
@@ -134,7 +134,7 @@ namespace QiDataModelTPR
                             if (ModuleHelperTPR.fodReachedMaxTemp)
                             {
                                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                                qITestResult.UpdateTestResult(TestResult.eFailed);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                                 return false;
                             }
@@ -144,7 +144,7 @@ namespace QiDataModelTPR
                                 // The digital-ping retry flag is cleared here, so the next test
                                 // starts without it.
                                 CommonHelper.DigitalPingMaxRetry = false;
-                                qITestResult.UpdateTestResult(TestResult.eTestError);
+                                qITestResult.UpdateTestResult(TestResult.Error);
                                 qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                                 return false;
                             }
@@ -173,12 +173,12 @@ namespace QiDataModelTPR
                                         double max = itempvalues.Values.Max();
                                         if (max<= maxtemp)
                                         {
-                                            qITestResult.UpdateTestResult(TestResult.ePassed);
+                                            qITestResult.UpdateTestResult(TestResult.PASS);
                                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == max).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                         }
                                         else
                                         {
-                                            qITestResult.UpdateTestResult(TestResult.eFailed);
+                                            qITestResult.UpdateTestResult(TestResult.FAIL);
                                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == max).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
 
                                         }
@@ -209,13 +209,13 @@ namespace QiDataModelTPR
                                 double max = itempvalues.Values.Max();
                                 if (max <= maxtemp)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.ePassed);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == max).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
 
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.eFailed);
+                                    qITestResult.UpdateTestResult(TestResult.FAIL);
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == max).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
 
                                 }
@@ -226,7 +226,7 @@ namespace QiDataModelTPR
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.eTestError);
+                            qITestResult.UpdateTestResult(TestResult.Error);
                             qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                             break;
                         }

@@ -116,7 +116,7 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIP);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
                 return blStatus;
@@ -213,7 +213,7 @@ namespace QiDataModelTPR
                         }
                         if (mostDominantOperatingFrequencymsg == null)
                         {
-                            OperatingFreqtestresult.UpdateTestResult(TestResult.SKIP);
+                            OperatingFreqtestresult.UpdateTestResult(TestResult.SKIPPED);
                             OperatingFreqtestresult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                             qITestResult.AddTest(OperatingFreqtestresult);
                             return blstatus;
@@ -223,7 +223,7 @@ namespace QiDataModelTPR
                         // as SKIP rather than checked against the limits.
                         if (OperatingFreq == -1)
                         {
-                            OperatingFreqtestresult.UpdateTestResult(TestResult.SKIP);
+                            OperatingFreqtestresult.UpdateTestResult(TestResult.SKIPPED);
                             OperatingFreqtestresult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                             qITestResult.AddTest(OperatingFreqtestresult);
                             return blstatus;
@@ -293,7 +293,7 @@ namespace QiDataModelTPR
                     }
                     else
                     {
-                        OperatingFreqtestresult.UpdateTestResult(TestResult.SKIP);
+                        OperatingFreqtestresult.UpdateTestResult(TestResult.SKIPPED);
                         OperatingFreqtestresult.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.");
                         qITestResult.AddTest(OperatingFreqtestresult);
                     }
@@ -380,7 +380,7 @@ namespace QiDataModelTPR
                         }
                         if (mostDominantOperatingFrequencymsg == null)
                         {
-                            OperatingFreqtestresult.UpdateTestResult(TestResult.SKIP);
+                            OperatingFreqtestresult.UpdateTestResult(TestResult.SKIPPED);
                             OperatingFreqtestresult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                             qITestResult.AddTest(OperatingFreqtestresult);
                             return blstatus;
@@ -388,7 +388,7 @@ namespace QiDataModelTPR
                         OperatingFreq = mostDominantOperatingFrequencymsg.F_operatingFreq_KHz;
                         if (OperatingFreq == -1)
                         {
-                            OperatingFreqtestresult.UpdateTestResult(TestResult.SKIP);
+                            OperatingFreqtestresult.UpdateTestResult(TestResult.SKIPPED);
                             OperatingFreqtestresult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                             qITestResult.AddTest(OperatingFreqtestresult);
                             return blstatus;
@@ -450,7 +450,7 @@ namespace QiDataModelTPR
                     }
                     else
                     {
-                        OperatingFreqtestresult.UpdateTestResult(TestResult.SKIP);
+                        OperatingFreqtestresult.UpdateTestResult(TestResult.SKIPPED);
                         OperatingFreqtestresult.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.");
                         qITestResult.AddTest(OperatingFreqtestresult);
                     }
@@ -544,7 +544,7 @@ namespace QiDataModelTPR
                         }
                         else
                         {
-                            OperatingFreqtestresult.UpdateTestResult(TestResult.SKIP);
+                            OperatingFreqtestresult.UpdateTestResult(TestResult.SKIPPED);
                             OperatingFreqtestresult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                             qITestResult.AddTest(OperatingFreqtestresult);
                         }
@@ -614,14 +614,14 @@ namespace QiDataModelTPR
                         }
                         else
                         {
-                            OperatingFreqtestresult.UpdateTestResult(TestResult.SKIP);
+                            OperatingFreqtestresult.UpdateTestResult(TestResult.SKIPPED);
                             OperatingFreqtestresult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                             qITestResult.AddTest(OperatingFreqtestresult);
                         }
                     }
                     else
                     {
-                        OperatingFreqtestresult.UpdateTestResult(TestResult.SKIP);
+                        OperatingFreqtestresult.UpdateTestResult(TestResult.SKIPPED);
                         OperatingFreqtestresult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(OperatingFreqtestresult);
                     }

@@ -108,7 +108,7 @@ namespace QiDataModelTPR
                 {
                     var Obj1 = testCase.TestResultObject;
                     var Obj2 = qIvalidationhelpers[0];
-                    if(Obj1.TestResult == TestResult.UserAbort)
+                    if(Obj1.TestResult == TestResult.USER_ABORT)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.SkippedTestcase);
                         testCase.TestResultObject.UpdateTestDesc("User Skipped the Testcase.");
@@ -118,7 +118,7 @@ namespace QiDataModelTPR
                 }
                 else if (testCase.TestResultObject.TestResult != TestResult.SkippedTestcase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
                 }
@@ -145,7 +145,7 @@ namespace QiDataModelTPR
                var ListofMsgs = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 600);
                 if(ListofMsgs != null)
                 {
-                    TC1.UpdateTestResult(TestResult.Pass);
+                    TC1.UpdateTestResult(TestResult.PASS);
                     testobj.AddTest(TC1);
 
                     // The 820 ohm load assertion in resistance mode, which anchors every later
@@ -159,7 +159,7 @@ namespace QiDataModelTPR
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TC2, AssertionPktOfExpectedLoad.GlobalPktIndex, AssertionPktOfExpectedLoad.dStartTime, AssertionPktOfExpectedLoad.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", AssertionPktOfExpectedLoad.dStartTime.ToString(), 820.ToString(), Measurement_Unit.ohm, "None"));
 
-                        TC2.UpdateTestResult(TestResult.Pass);
+                        TC2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(TC2);
 
                         var vr = 0.0;
@@ -189,7 +189,7 @@ namespace QiDataModelTPR
                                 if (vr > 11)
                                 {
                                     TC3.UpdateTestDesc("BSUT exceeded 11V measured Vr is " + AppFrameWork.StaticHelpers.FormatVolt(vr, AppFrameWork.Units.Milli, 3) + " at " + AppFrameWork.StaticHelpers.FormatTime(item.dStartTime + 0.01, AppFrameWork.Units.Milli));
-                                    TC3.UpdateTestResult(TestResult.Fail);
+                                    TC3.UpdateTestResult(TestResult.FAIL);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TC3, AssertionPktOfExpectedLoad.GlobalPktIndex, item.dStartTime, item.dStartTime);
                                     m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", item.dStartTime.ToString(), vr.ToString(), Measurement_Unit.volt, "None"));
                                     testobj.AddTest(TC3);
@@ -200,9 +200,9 @@ namespace QiDataModelTPR
                         }
 
                         // With no breach, or an empty window, TC3 passes.
-                        if (TC3.TestResult != TestResult.Fail)
+                        if (TC3.TestResult != TestResult.FAIL)
                         {
-                            TC3.UpdateTestResult(TestResult.Pass);
+                            TC3.UpdateTestResult(TestResult.PASS);
                             TC3.UpdateTestDesc("BSUT doesnot exceeded 11V while switching to 820Ohm.");
                             testobj.AddTest(TC3);
                         }
@@ -226,9 +226,9 @@ namespace QiDataModelTPR
                         // Requires at least 600 positive requests, matching the count passed to
                         // the wait in RUN_6_2_18.
                         if (filtered_Ce.Count >= 600)
-                            TC4.UpdateTestResult(TestResult.Pass);
+                            TC4.UpdateTestResult(TestResult.PASS);
                         else
-                            TC4.UpdateTestResult(TestResult.Fail);
+                            TC4.UpdateTestResult(TestResult.FAIL);
                         TC4.UpdateTestDesc("Tester sent " + filtered_Ce.Count.ToString() + " Positive valued Control error packets");
                         testobj.AddTest(TC4);
 
@@ -258,14 +258,14 @@ namespace QiDataModelTPR
 
                         if (TC6.TestResult != TestResult.Warning)
                         {
-                            TC6.UpdateTestResult(TestResult.Pass);
+                            TC6.UpdateTestResult(TestResult.PASS);
                             TC6.UpdateTestDesc("BSUT doesnot exceeded 14V through out the test.");
                             testobj.AddTest(TC6);
                         }
                     }
                     else
                     {
-                        TC2.UpdateTestResult(TestResult.Fail);
+                        TC2.UpdateTestResult(TestResult.FAIL);
                         TC2.UpdateTestDesc("TPR_1E could not switched its load to 820 ohms.verify setup and re-run.");
                         testobj.AddTest(TC2);
                     }
@@ -290,7 +290,7 @@ namespace QiDataModelTPR
                         }
                         else
                         {
-                            TC1.UpdateTestResult(TestResult.Fail);
+                            TC1.UpdateTestResult(TestResult.FAIL);
                             TC1.UpdateTestDesc("Tester unable to send 600 Control error packets in final step");
                         }
                     }
@@ -300,7 +300,7 @@ namespace QiDataModelTPR
                         // UpdateTestDesc.
                         TC1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with 600 Control error packets");
                         TC1.UpdateTestDesc("TPR failed to switch 820 Ohm");
-                        TC1.UpdateTestResult(TestResult.Fail);
+                        TC1.UpdateTestResult(TestResult.FAIL);
                     }
 
                     testobj.AddTest(TC1);

@@ -99,7 +99,7 @@ namespace QiDataModelTPR
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Pass);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.PASS);
                         testCase.TestResultObject.UpdateTestDesc("Test Case is not applicable to Base Power Profile BSUT.",-1);
                     }
 
@@ -118,7 +118,7 @@ namespace QiDataModelTPR
                 {
                     var Obj1 = testCase.TestResultObject;
                     var Obj2 = qIvalidationhelpers[0];
-                    if(Obj1.TestResult == TestResult.UserAbort)
+                    if(Obj1.TestResult == TestResult.USER_ABORT)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.SkippedTestcase);
                         testCase.TestResultObject.UpdateTestDesc("User Skipped the Testcase.",-1);
@@ -153,7 +153,7 @@ namespace QiDataModelTPR
                 var ListofMsgs = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 240);
                 if (ListofMsgs != null)
                 {
-                    TC1.UpdateTestResult(TestResult.Pass);
+                    TC1.UpdateTestResult(TestResult.PASS);
                     testobj.AddTest(TC1);
 
                     // Finds the firmware assertion where the tester load switched to 820 ohms in
@@ -167,7 +167,7 @@ namespace QiDataModelTPR
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TC2, AssertionPktOfExpectedLoad.GlobalPktIndex, AssertionPktOfExpectedLoad.dStartTime, AssertionPktOfExpectedLoad.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", AssertionPktOfExpectedLoad.dStartTime.ToString(), 820.ToString(), Measurement_Unit.ohm, "None"));
 
-                        TC2.UpdateTestResult(TestResult.Pass);
+                        TC2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(TC2);
 
                         double vr = 0;
@@ -199,7 +199,7 @@ namespace QiDataModelTPR
                                 if (vr > 15)
                                 {
                                     TC3.UpdateTestDesc("BSUT exceeded 15V measured Vr is " + AppFrameWork.StaticHelpers.FormatVolt(vr, AppFrameWork.Units.Milli, 3) + " at " + AppFrameWork.StaticHelpers.FormatTime(item.dStartTime + 0.01, AppFrameWork.Units.Milli));
-                                    TC3.UpdateTestResult(TestResult.Fail);
+                                    TC3.UpdateTestResult(TestResult.FAIL);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TC3, item.GlobalPktIndex, item.dStopTime + 0.1, item.dStopTime + 0.1);
                                     m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", item.dStartTime.ToString(), vr.ToString(), Measurement_Unit.volt, "None"));
                                     testobj.AddTest(TC3);
@@ -211,9 +211,9 @@ namespace QiDataModelTPR
 
                         // If no sample exceeded the limit, or the window held no packets, TC3
                         // passes.
-                        if(TC3.TestResult != TestResult.Fail)
+                        if(TC3.TestResult != TestResult.FAIL)
                         {
-                            TC3.UpdateTestResult(TestResult.Pass);
+                            TC3.UpdateTestResult(TestResult.PASS);
                             TC3.UpdateTestDesc("BSUT doesnot exceeded 15V while switching to 820Ohm.");
                             testobj.AddTest(TC3);
                         }
@@ -238,9 +238,9 @@ namespace QiDataModelTPR
                         // Requires at least 240 positive requests, the same count the capture
                         // waits for in RUN_6_2_19.
                         if (filtered_Ce.Count >= 240)
-                            TC4.UpdateTestResult(TestResult.Pass);
+                            TC4.UpdateTestResult(TestResult.PASS);
                         else
-                            TC4.UpdateTestResult(TestResult.Fail);
+                            TC4.UpdateTestResult(TestResult.FAIL);
                         TC4.UpdateTestDesc("Tester sent " + filtered_Ce.Count.ToString() + " Positive valued Control error packets");
                         testobj.AddTest(TC4);
 
@@ -270,14 +270,14 @@ namespace QiDataModelTPR
 
                         if (TC6.TestResult != TestResult.Warning)
                         {
-                            TC6.UpdateTestResult(TestResult.Pass);
+                            TC6.UpdateTestResult(TestResult.PASS);
                             TC6.UpdateTestDesc("BSUT doesnot exceeded 20V through out the test.");
                             testobj.AddTest(TC6);
                         }
                     }
                     else
                     {
-                        TC2.UpdateTestResult(TestResult.Fail);
+                        TC2.UpdateTestResult(TestResult.FAIL);
                         TC2.UpdateTestDesc("TPR_MP1B could not switched its load to 820 ohms.verify setup and re-run.");
                         testobj.AddTest(TC2);
                     }
@@ -301,7 +301,7 @@ namespace QiDataModelTPR
                         }
                         else
                         {
-                            TC1.UpdateTestResult(TestResult.Fail);
+                            TC1.UpdateTestResult(TestResult.FAIL);
                             TC1.UpdateTestDesc("Tester unable to send 240 Control error packets in final step");
                         }
                     }
@@ -311,7 +311,7 @@ namespace QiDataModelTPR
                         // replaced or appended depends on UpdateTestDesc.
                         TC1.UpdateTestDesc("BSUT couldnot enter into Power Transfer Phase with 240 Control error packets");
                         TC1.UpdateTestDesc("TPR failed to switch 820 Ohm");
-                        TC1.UpdateTestResult(TestResult.Fail);
+                        TC1.UpdateTestResult(TestResult.FAIL);
                     }
 
                     testobj.AddTest(TC1);

@@ -149,7 +149,7 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testObj.TestResultObject.UpdateTestDesc("Test case is applicable to EPP with PTx having potential load power ≥15W.");
                 }
                 return bRetVal;
@@ -162,13 +162,13 @@ namespace QiDataModelTPR
                 {
                     // A test skipped in ExecuteTestcase is marked for manual execution instead of
                     // being left as Skipped.
-                    if (testObj.TestResultObject.TestResult == TestResult.Skipped)
+                    if (testObj.TestResultObject.TestResult == TestResult.SKIPPED)
                     {
                         testObj.TestResultObject.TestResult = TestResult.DoManually;
                         return bRetVal;
                     }
                     // A result that is already Passed is kept and nothing is revalidated.
-                    if (testObj.TestResultObject.TestResult != TestResult.Passed)
+                    if (testObj.TestResultObject.TestResult != TestResult.PASS)
                     {
                         QITestResult teststep1 = new QITestResult("TD_7_2_6 : Difference of the average cycle lengths", 1);
                         QITestResult teststep2 = new QITestResult("TD_7_2_6 : standard deviation of f_op", 2);
@@ -217,13 +217,13 @@ namespace QiDataModelTPR
                                                     bFSKSupport = true;
                                                     //Step 1: If each of the data bits in the RP/1 response to the SRQ/fsk packet is set to ‘1’b, 
                                                     //            the tester shall evaluate the FSK parameter compliance requirements – Cv+ presence.
-                                                    teststep4.UpdateTestResult(TestResult.Passed);
+                                                    teststep4.UpdateTestResult(TestResult.PASS);
 
                                                 }
                                                 else
                                                 {
                                                     bFSKSupport = false;
-                                                    teststep4.UpdateTestResult(TestResult.Failed);
+                                                    teststep4.UpdateTestResult(TestResult.FAIL);
 
                                                 }
 
@@ -232,7 +232,7 @@ namespace QiDataModelTPR
                                             else
                                             {
                                                 bFSKSupport = false;
-                                                teststep4.UpdateTestResult(TestResult.Failed);
+                                                teststep4.UpdateTestResult(TestResult.FAIL);
                                                 teststep4.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                             }
 
@@ -278,7 +278,7 @@ namespace QiDataModelTPR
                                                             else
                                                             {
                                                                 var _t1 = new QITestResult("Tester failed to calculate measurements");
-                                                                _t1.UpdateTestResult(TestResult.TesterFailed);
+                                                                _t1.UpdateTestResult(TestResult.Tester_Fail);
                                                                 testObj.TestResultObject.AddTest(_t1);
                                                                 return bRetVal;
                                                             }
@@ -286,7 +286,7 @@ namespace QiDataModelTPR
                                                         else
                                                         {
                                                             var _t1 = new QITestResult("Tester failed to calculate measurements");
-                                                            _t1.UpdateTestResult(TestResult.TesterFailed);
+                                                            _t1.UpdateTestResult(TestResult.Tester_Fail);
                                                             testObj.TestResultObject.AddTest(_t1);
                                                             return bRetVal;
                                                         }
@@ -304,24 +304,24 @@ namespace QiDataModelTPR
                                                     // 249.0 ns and 282.0 ns pass, and 282.01 ns fails.
                                                     if (tby2 >= 249 && tby2 <= 282)
 
-                                                        teststep1.UpdateTestResult(TestResult.Passed);
+                                                        teststep1.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        teststep1.UpdateTestResult(TestResult.Failed);
+                                                        teststep1.UpdateTestResult(TestResult.FAIL);
                                                     teststep1.UpdateTestDesc("Difference of the average cycle lengths is :" + tby2.ToString("#0.0#") + "ns" + ", Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
 
 
                                                     // Inclusive upper limit: 20.0 ns passes, and 20.01
                                                     // ns fails.
                                                     if (fop <= 20)
-                                                        teststep2.UpdateTestResult(TestResult.Passed);
+                                                        teststep2.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        teststep2.UpdateTestResult(TestResult.Failed);
+                                                        teststep2.UpdateTestResult(TestResult.FAIL);
                                                     teststep2.UpdateTestDesc("standard deviation of f_op is :" + fop.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                                     if (fmod <= 20)
-                                                        teststep3.UpdateTestResult(TestResult.Passed);
+                                                        teststep3.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        teststep3.UpdateTestResult(TestResult.Failed);
+                                                        teststep3.UpdateTestResult(TestResult.FAIL);
                                                     teststep3.UpdateTestDesc("standard deviation of f_mod is :" + fmod.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                                     //Add it to the main process
@@ -334,7 +334,7 @@ namespace QiDataModelTPR
                                                     // so the same teststep objects are graded and added
                                                     // again.
                                                     if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.ModeOfRun_InternalScope)
-                                                        if (testCase.TestResultObject.TestResult != TestResult.Passed)
+                                                        if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                                         {
                                                             testObj.TestResultObject.ResetTestResults();
                                                             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Critical, $"{testCase.TestCaseEnum} using CoilFullSample Data");
@@ -367,7 +367,7 @@ namespace QiDataModelTPR
                                                                     else
                                                                     {
                                                                         var _t1 = new QITestResult("Tester failed to calculate measurements");
-                                                                        _t1.UpdateTestResult(TestResult.TesterFailed);
+                                                                        _t1.UpdateTestResult(TestResult.Tester_Fail);
                                                                         testObj.TestResultObject.AddTest(_t1);
                                                                         return bRetVal;
                                                                     }
@@ -375,7 +375,7 @@ namespace QiDataModelTPR
                                                                 else
                                                                 {
                                                                     var _t1 = new QITestResult("Tester failed to calculate measurements");
-                                                                    _t1.UpdateTestResult(TestResult.TesterFailed);
+                                                                    _t1.UpdateTestResult(TestResult.Tester_Fail);
                                                                     testObj.TestResultObject.AddTest(_t1);
                                                                     return bRetVal;
                                                                 }
@@ -385,23 +385,23 @@ namespace QiDataModelTPR
                                                                 // the signal now sits in sLane.
                                                                 sLane.GetFrequencyModulationDepth(125, out tby2, out fop, out fmod, ModeOfRunningScope.ModeOfRun_SampleData);
                                                                 if (tby2 >= 249 && tby2 <= 282)
-                                                                    teststep1.UpdateTestResult(TestResult.Passed);
+                                                                    teststep1.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    teststep1.UpdateTestResult(TestResult.Failed);
+                                                                    teststep1.UpdateTestResult(TestResult.FAIL);
 
                                                                 teststep1.UpdateTestDesc("Difference of the average cycle lengths is :" + tby2.ToString("#0.0#") + "ns" + ", Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
 
                                                                 if (fop <= 20)
-                                                                    teststep2.UpdateTestResult(TestResult.Passed);
+                                                                    teststep2.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    teststep2.UpdateTestResult(TestResult.Failed);
+                                                                    teststep2.UpdateTestResult(TestResult.FAIL);
 
                                                                 teststep2.UpdateTestDesc("standard deviation of f_op is :" + fop.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                                                 if (fmod <= 20)
-                                                                    teststep3.UpdateTestResult(TestResult.Passed);
+                                                                    teststep3.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    teststep3.UpdateTestResult(TestResult.Failed);
+                                                                    teststep3.UpdateTestResult(TestResult.FAIL);
 
                                                                 teststep3.UpdateTestDesc("standard deviation of f_mod is :" + fmod.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
@@ -413,7 +413,7 @@ namespace QiDataModelTPR
                                                             else
                                                             {
                                                                 var _t1 = new QITestResult("Tester failed to calculate measurements");
-                                                                _t1.UpdateTestResult(TestResult.TesterFailed);
+                                                                _t1.UpdateTestResult(TestResult.Tester_Fail);
                                                                 testObj.TestResultObject.AddTest(_t1);
                                                                 return bRetVal;
                                                             }
@@ -423,7 +423,7 @@ namespace QiDataModelTPR
                                                 {
                                                     // Without RP/1 there is no window to measure, so
                                                     // steps 1 to 3 are never added.
-                                                    testObj.TestResultObject.UpdateTestResult(TestResult.TesterFailed);
+                                                    testObj.TestResultObject.UpdateTestResult(TestResult.Tester_Fail);
                                                     testObj.TestResultObject.UpdateTestDesc("Unable to find RP/1 data packet.");
                                                 }
                                             }
@@ -432,37 +432,37 @@ namespace QiDataModelTPR
                                                 // The device answered without an ACK, or did not
                                                 // answer at all. Either way the test fails instead
                                                 // of reporting a tester problem.
-                                                testObj.TestResultObject.UpdateTestResult(TestResult.Failed);
+                                                testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                                 testObj.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                             }
                                         }
                                         else
                                         {
-                                            testObj.TestResultObject.UpdateTestResult(TestResult.TesterFailed);
+                                            testObj.TestResultObject.UpdateTestResult(TestResult.Tester_Fail);
                                             testObj.TestResultObject.UpdateTestDesc("Unable to find SRQ/fsk data packet");
                                         }
                                     }
                                     else
                                     {
-                                        testObj.TestResultObject.UpdateTestResult(TestResult.TesterFailed);
+                                        testObj.TestResultObject.UpdateTestResult(TestResult.Tester_Fail);
                                         testObj.TestResultObject.UpdateTestDesc("Unable to find SRQ/rpr data packet");
                                     }
                                 }
                                 else
                                 {
-                                    testObj.TestResultObject.UpdateTestResult(TestResult.TesterFailed);
+                                    testObj.TestResultObject.UpdateTestResult(TestResult.Tester_Fail);
                                     testObj.TestResultObject.UpdateTestDesc("Unable to enter Negotiation phase.");
                                 }
                             }
-                            else if (testCase.TestResultObject.TestResult != TestResult.Passed)
+                            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                             {
-                                testObj.TestResultObject.UpdateTestResult(TestResult.TesterFailed);
+                                testObj.TestResultObject.UpdateTestResult(TestResult.Tester_Fail);
                                 testObj.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");
                             }
                         }
                         else
                         {
-                            testObj.TestResultObject.UpdateTestResult(TestResult.TesterFailed);
+                            testObj.TestResultObject.UpdateTestResult(TestResult.Tester_Fail);
                             testObj.TestResultObject.UpdateTestDesc("Unable to enter Calibration phase.");
                         }
                     }
@@ -474,7 +474,7 @@ namespace QiDataModelTPR
                     // Any exception during validation is logged with the test id and reported as
                     // TesterFailed.
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Critical, testCase.TestId + " -> ValidateTest()" + ex);
-                    testObj.TestResultObject.UpdateTestResult(TestResult.TesterFailed);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.Tester_Fail);
                     testObj.TestResultObject.UpdateTestDesc("Invalid Data received, Unable to calculate required measurements");
 
                 }

@@ -114,7 +114,7 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_NOT_EXECUTED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
                 return lreval;
@@ -142,7 +142,7 @@ namespace QiDataModelTPR
                         QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(AuxdatatransportPhase, MsgType.Auxiliary_Data_Transport_6e, 1);
                         if (Illegal_pkt != null)
                         {
-                            qITest1.UpdateTestResult(TestResult.TEST_PASSED);
+                            qITest1.UpdateTestResult(TestResult.PASS);
                             qITest1.UpdateTestDesc("Tester sent ADT/6e packet at " + Illegal_pkt.dStartTime.FormatTime());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
 
@@ -199,7 +199,7 @@ namespace QiDataModelTPR
                                 if (TimeDiff > 60)
                                 {
                                     qITest2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    qITest2.UpdateTestResult(TestResult.TEST_NOT_EXECUTED);
+                                    qITest2.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, temp.GlobalPktIndex, temp.dStartTime, prevcfg.dStartTime
                                   );
                                 }
@@ -208,14 +208,14 @@ namespace QiDataModelTPR
                             else
                             {
                                 qITest2.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                                qITest2.UpdateTestResult(TestResult.TEST_FAILED);
+                                qITest2.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITest2);
                             }
 
                         }
                         else
                         {
-                            qITest1.UpdateTestResult(TestResult.TEST_NOT_EXECUTED);
+                            qITest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                             qITest1.UpdateTestDesc("Tester unable to send Auxiliary Data Transport packet ,Verify the setup and rerun");
                             qITest.AddTest(qITest1);
                         }
@@ -241,18 +241,18 @@ namespace QiDataModelTPR
                         // ADT packet took its place.
                         if (Validpkt == null)
                         {
-                            qITest3.UpdateTestResult(TestResult.TEST_PASSED);
+                            qITest3.UpdateTestResult(TestResult.PASS);
                             qITest3.UpdateTestDesc("SRQ/GP packet is replaced with ADT packet");
                         }
                         else
                         {
-                            qITest3.UpdateTestResult(TestResult.TEST_NOT_EXECUTED);
+                            qITest3.UpdateTestResult(TestResult.NOT_EXECUTED);
                         }
                         qITest.AddTest(qITest3);
                     }
                     else
                     {
-                        qITest1.UpdateTestResult(TestResult.TEST_NOT_EXECUTED);
+                        qITest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITest1.UpdateTestDesc("Tester unable to send Auxiliary Data Transport/6e packet ,Verify the setup and rerun");
                         qITest.AddTest(qITest1);
                     }

@@ -97,7 +97,7 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Test_Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
                 return bRet;
@@ -124,14 +124,14 @@ namespace QiDataModelTPR
                     if (phaseControl != null)
                     {
                         phaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_4e);
-                        testresult__Vl_ADT_4E_Packet.UpdateTestResult(TestResult.Test_Pass);
+                        testresult__Vl_ADT_4E_Packet.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(testresult__Vl_ADT_4E_Packet, true);
 
                         // The last argument, 1, asks for the first ADT/4e in the chosen phase.
                         QIMsg msg = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl, MsgType.ADT_4e, 1);
                         if (msg != null)
                         {
-                            testresult__Vl_Rx_FOD_Status.UpdateTestResult(TestResult.Test_Pass);
+                            testresult__Vl_Rx_FOD_Status.UpdateTestResult(TestResult.PASS);
                             testresult__Vl_Rx_FOD_Status.UpdateTestDesc("Tester sent ADT/4e packet at " + StaticHelpers.FormatTime(msg.dStartTime));
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testresult__Vl_Rx_FOD_Status, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime);
@@ -164,12 +164,12 @@ namespace QiDataModelTPR
                                         // text.
                                         if (byte22b.ParamValue == 0)
                                         {
-                                            testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.Test_Pass);
+                                            testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.PASS);
                                             testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(retsequence.First().dStartTime));
                                         }
                                         else
                                         {
-                                            testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.Test_Fail);
+                                            testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.FAIL);
                                             testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestDesc("Tester sent RP/" + byte22b.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(retsequence.First().dStartTime));
                                         }
                                     }
@@ -178,10 +178,10 @@ namespace QiDataModelTPR
                                     // retmsgseq holding at most one entry the subtest always ends
                                     // as Pass, even after a failed RP/0 check.
                                     if (retmsgseq.Count > 1)
-                                    { testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.Test_Fail); testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4e"); }
+                                    { testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.FAIL); testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4e"); }
                                     else
                                     {
-                                        testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.Test_Pass);
+                                        testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.PASS);
                                         testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/4e at " + StaticHelpers.FormatTime(retsequence.First().dStartTime));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult__Vl_FOD_STAT_DECODE_ACTIVE, retsequence.First().GlobalPktIndex, retsequence.First().dStartTime, retsequence.First().dStopTime);
                                     }
@@ -198,7 +198,7 @@ namespace QiDataModelTPR
                                             // it was first created, though it is still described
                                             // and mapped.
                                             if (ret.msgType == MsgType.AS || ret.msgType == MsgType.SF)
-                                                testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestResult(TestResult.Test_Pass);
+                                                testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestResult(TestResult.PASS);
                                             else if (ret.msgType == MsgType.NAK || ret.msgType == MsgType.ND)
                                                 testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestResult(TestResult.Test_Conditionally_Pass);
 
@@ -207,17 +207,17 @@ namespace QiDataModelTPR
                                         }
                                         else
                                         {
-                                            testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestResult(TestResult.Test_Fail);
+                                            testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestResult(TestResult.FAIL);
                                             testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestDesc("No Response is observed for ADT/4e packet at " + StaticHelpers.FormatTime(verdata.dStartTime));
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.Test_Fail); testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4e for " + StaticHelpers.nthDescription(index + 1) + " time.");
+                                    testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.FAIL); testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4e for " + StaticHelpers.nthDescription(index + 1) + " time.");
                                     // A missing sequence also fails the response subtest, so every
                                     // pass adds both results.
-                                    testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestResult(TestResult.Test_Fail);
+                                    testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(testresult__Vl_FOD_STAT_DECODE_ACTIVE, true);
                                 qITest.AddTest(testresult__Vl_FOD_FAULT_STATUS_Flags, true);
@@ -226,14 +226,14 @@ namespace QiDataModelTPR
                         }
                         else
                         {
-                            testresult__Vl_Rx_FOD_Status.UpdateTestResult(TestResult.Test_Fail);
+                            testresult__Vl_Rx_FOD_Status.UpdateTestResult(TestResult.FAIL);
                             testresult__Vl_Rx_FOD_Status.UpdateTestDesc("Tester unable to send ADT/4e data packet.");
                             qITest.AddTest(testresult__Vl_Rx_FOD_Status, true);
                         }
                     }
                     else
                     {
-                        testresult__Vl_ADT_4E_Packet.UpdateTestResult(TestResult.Test_Fail);
+                        testresult__Vl_ADT_4E_Packet.UpdateTestResult(TestResult.FAIL);
                         testresult__Vl_ADT_4E_Packet.UpdateTestDesc("Tester unable to send ADT/4e data packet.");
                         qITest.AddTest(testresult__Vl_ADT_4E_Packet, true);
                     }

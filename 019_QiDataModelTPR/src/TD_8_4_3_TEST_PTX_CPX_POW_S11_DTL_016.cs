@@ -93,7 +93,7 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Test_Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
                 return bRet;
@@ -119,14 +119,14 @@ namespace QiDataModelTPR
                     if (phaseControl != null)
                     {
                         phaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_4o);
-                        testresult__Vl_ADT_4O_Packet.UpdateTestResult(TestResult.Test_Pass);
+                        testresult__Vl_ADT_4O_Packet.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(testresult__Vl_ADT_4O_Packet, true);
 
                         // Asks for the first ADT/4o in that phase.
                         QIMsg msg = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl, MsgType.ADT_4o, 1);
                         if (msg != null)
                         {
-                            testresult__Vl_Rx_FOD_Status.UpdateTestResult(TestResult.Test_Pass);
+                            testresult__Vl_Rx_FOD_Status.UpdateTestResult(TestResult.PASS);
                             testresult__Vl_Rx_FOD_Status.UpdateTestDesc("Tester sent ADT/4o packet at " + StaticHelpers.FormatTime(msg.dStartTime));
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testresult__Vl_Rx_FOD_Status, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime);
@@ -156,12 +156,12 @@ namespace QiDataModelTPR
                                         // fails and shows the decoded value.
                                         if (byte22b.ParamValue == 0)
                                         {
-                                            testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.Test_Pass);
+                                            testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.PASS);
                                             testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(retsequence.First().dStartTime));
                                         }
                                         else
                                         {
-                                            testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.Test_Fail);
+                                            testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.FAIL);
                                             testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestDesc("Tester sent RP/" + byte22b.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(retsequence.First().dStartTime));
                                         }
                                     }
@@ -169,10 +169,10 @@ namespace QiDataModelTPR
                                     // This overrides the RP/0 result above. A retmsgseq of at most
                                     // one entry yields Pass, even when RP/0 failed.
                                     if (retmsgseq.Count > 1)
-                                    { testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.Test_Fail); testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4o"); }
+                                    { testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.FAIL); testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4o"); }
                                     else
                                     {
-                                        testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.Test_Pass);
+                                        testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.PASS);
                                         testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/4o at " + StaticHelpers.FormatTime(retsequence.First().dStartTime));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult__Vl_FOD_STAT_DECODE_ACTIVE, retsequence.First().GlobalPktIndex, retsequence.First().dStartTime, retsequence.First().dStopTime);
                                     }
@@ -188,7 +188,7 @@ namespace QiDataModelTPR
                                             // pass. Other types keep the initial result but are
                                             // still described.
                                             if (ret.msgType == MsgType.AS || ret.msgType == MsgType.SF)
-                                                testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestResult(TestResult.Test_Pass);
+                                                testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestResult(TestResult.PASS);
                                             else if (ret.msgType == MsgType.NAK || ret.msgType == MsgType.ND)
                                                 testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestResult(TestResult.Test_Conditionally_Pass);
 
@@ -197,17 +197,17 @@ namespace QiDataModelTPR
                                         }
                                         else
                                         {
-                                            testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestResult(TestResult.Test_Fail);
+                                            testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestResult(TestResult.FAIL);
                                             testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestDesc("No Response is observed for ADT/4o packet at " + StaticHelpers.FormatTime(verdata.dStartTime));
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.Test_Fail); testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4o for "+StaticHelpers.nthDescription(index+1)+ " time.");
+                                    testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestResult(TestResult.FAIL); testresult__Vl_FOD_STAT_DECODE_ACTIVE.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4o for "+StaticHelpers.nthDescription(index+1)+ " time.");
                                     // The response subtest fails too, so both results are always
                                     // added for each pass.
-                                    testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestResult(TestResult.Test_Fail);
+                                    testresult__Vl_FOD_FAULT_STATUS_Flags.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(testresult__Vl_FOD_STAT_DECODE_ACTIVE, true);
                                 qITest.AddTest(testresult__Vl_FOD_FAULT_STATUS_Flags, true);
@@ -216,14 +216,14 @@ namespace QiDataModelTPR
                         }
                         else
                         {
-                            testresult__Vl_Rx_FOD_Status.UpdateTestResult(TestResult.Test_Fail);
+                            testresult__Vl_Rx_FOD_Status.UpdateTestResult(TestResult.FAIL);
                             testresult__Vl_Rx_FOD_Status.UpdateTestDesc("Tester unable to send ADT/4o data packet.");
                             qITest.AddTest(testresult__Vl_Rx_FOD_Status, true);
                         }
                     }
                     else
                     {
-                        testresult__Vl_ADT_4O_Packet.UpdateTestResult(TestResult.Test_Fail);
+                        testresult__Vl_ADT_4O_Packet.UpdateTestResult(TestResult.FAIL);
                         testresult__Vl_ADT_4O_Packet.UpdateTestDesc("Tester unable to send ADT/4o data packet.");
                         qITest.AddTest(testresult__Vl_ADT_4O_Packet, true);
                     }

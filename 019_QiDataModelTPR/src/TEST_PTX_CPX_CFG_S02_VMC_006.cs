@@ -96,13 +96,13 @@ namespace QiDataModelTPR
 							if (CFGpkt != null)
 							{
 								ModuleHelperTPR.Map_TestResult_Index_Timing(ConfigurationPacket, CFGpkt.GlobalPktIndex, CFGpkt.dStartTime, CFGpkt.dStopTime);
-								ConfigurationPacket.UpdateTestResult(TestResult.Pass);
+								ConfigurationPacket.UpdateTestResult(TestResult.PASS);
 								ConfigurationPacket.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(CFGpkt.dStartTime, Units.MilliSec), -1);
 								qITest.AddTest(ConfigurationPacket, true);
 							}
 							else
 							{
-								ConfigurationPacket.UpdateTestResult(TestResult.Fail);
+								ConfigurationPacket.UpdateTestResult(TestResult.FAIL);
 								ConfigurationPacket.UpdateTestDesc("Tester failed to send Configuration packet", -1);
 								qITest.AddTest(ConfigurationPacket, true);
 							}
@@ -118,7 +118,7 @@ namespace QiDataModelTPR
 								if (prmCode == 0X0000 || prmCode == 0X0024 || prmCode == 0Xcaca || prmCode == 0xFFFF)
 									PRMCversion.UpdateTestResult(TestResult.Unable_to_Complete);
 								else
-									PRMCversion.UpdateTestResult(TestResult.Pass);
+									PRMCversion.UpdateTestResult(TestResult.PASS);
 								// Pads the code to four hex digits only when it fits in one byte.
 								// For example, 0x2B prints as 0x002B, but 0xA prints as 0x00A.
 								if (prmCode > 0xFF)
@@ -137,7 +137,7 @@ namespace QiDataModelTPR
 						}
 						else
 						{
-							ConfigurationPacket.UpdateTestResult(TestResult.Fail);
+							ConfigurationPacket.UpdateTestResult(TestResult.FAIL);
 							ConfigurationPacket.UpdateTestDesc("Tester failed to send configuration packet,verify the setup and rerun", -1);
 							qITest.AddTest(ConfigurationPacket, true);
 						}

@@ -92,13 +92,13 @@ namespace QiDataModelTPR
 							if (CFGpkt != null)
 							{
 								ModuleHelperTPR.Map_TestResult_Index_Timing(ConfigurationPacket, CFGpkt.GlobalPktIndex, CFGpkt.dStartTime, CFGpkt.dStopTime);
-								ConfigurationPacket.UpdateTestResult(TestResult.Pass);
+								ConfigurationPacket.UpdateTestResult(TestResult.PASS);
 								ConfigurationPacket.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(CFGpkt.dStartTime, Units.MilliSec), -1);
 								qITest.AddTest(ConfigurationPacket, true);
 							}
 							else
 							{
-								ConfigurationPacket.UpdateTestResult(TestResult.Fail);
+								ConfigurationPacket.UpdateTestResult(TestResult.FAIL);
 								ConfigurationPacket.UpdateTestDesc("Tester failed to send Configuration packet", -1);
 								qITest.AddTest(ConfigurationPacket, true);
 							}
@@ -114,7 +114,7 @@ namespace QiDataModelTPR
 								if (prmCode == 0X0000 || prmCode == 0X0024 || prmCode == 0Xcaca || prmCode == 0xFFFF)
 									PRMCversion.UpdateTestResult(TestResult.Unable_to_Complete);
 								else
-									PRMCversion.UpdateTestResult(TestResult.Pass);
+									PRMCversion.UpdateTestResult(TestResult.PASS);
 								// Pads only one-byte codes. For example, 0x2B prints as 0x002B,
 								// but 0xA prints as 0x00A.
 								if (prmCode > 0xFF)
@@ -133,7 +133,7 @@ namespace QiDataModelTPR
 						}
 						else
 						{
-							ConfigurationPacket.UpdateTestResult(TestResult.Fail);
+							ConfigurationPacket.UpdateTestResult(TestResult.FAIL);
 							ConfigurationPacket.UpdateTestDesc("Tester failed to send configuration packet,verify the setup and rerun", -1);
 							qITest.AddTest(ConfigurationPacket, true);
 						}

@@ -94,7 +94,7 @@ namespace QiDataModelTPR
                             }
                             else
                             {
-                                testCase.TestResultObject.UpdateTestResult(TestResult.INFORMATION);
+                                testCase.TestResultObject.UpdateTestResult(TestResult.Info);
                                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                             }
                             return bRet;
@@ -159,7 +159,7 @@ namespace QiDataModelTPR
                                             {
                                                 // Out-of-window timing gives INFORMATION rather than
                                                 // FAIL.
-                                                qITestRTransReserved.UpdateTestResult(TestResult.INFORMATION);
+                                                qITestRTransReserved.UpdateTestResult(TestResult.Info);
                                             }
                                             qITestRTransReserved.UpdateTestDesc("Tester sent Reserved packet at " + StaticHelpers.FormatTime(listReservedMessages.First().dStartTime, Units.USec) + " Limits[ " + StaticHelpers.FormatTime(controlerrorPacket.dStartTime + 2, Units.USec) + "~" + StaticHelpers.FormatTime(controlerrorPacket.dStartTime + 8, Units.USec) + " ]", -1);
                                             // The list checked is every reserved-named message in
@@ -168,7 +168,7 @@ namespace QiDataModelTPR
                                         }
                                         else
                                         {
-                                            qITestRTransReserved.UpdateTestResult(TestResult.INFORMATION);
+                                            qITestRTransReserved.UpdateTestResult(TestResult.Info);
                                             qITestRTransReserved.UpdateTestDesc("Tester failed to send Reserved Packet .", -1);
                                         }
 
@@ -181,7 +181,7 @@ namespace QiDataModelTPR
                                     }
                                     else
                                     {
-                                        qITestControlerr.UpdateTestResult(TestResult.INFORMATION);
+                                        qITestControlerr.UpdateTestResult(TestResult.Info);
                                         qITestControlerr.UpdateTestDesc("Tester failed to send Control error Packet .", -1);
                                         qITest.AddTest(qITestControlerr);
                                     }
@@ -189,7 +189,7 @@ namespace QiDataModelTPR
                                 else
                                 {
                                     qITestControlerr.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Random Reserved Packets packets.", -1);
-                                    qITestControlerr.UpdateTestResult(TestResult.INFORMATION);
+                                    qITestControlerr.UpdateTestResult(TestResult.Info);
                                     qITest.AddTest(qITestControlerr);
                                 }
                             }

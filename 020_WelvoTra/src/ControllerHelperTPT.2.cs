@@ -208,7 +208,7 @@ namespace WelvoTra
                             {
                                 DisplayString = MOIDisplayName != "NONE" ? MOIDisplayName : objTest.MoiEnumValue.ToString(),
                                 Id = objTest.MoiEnumValue.ToString(),
-                                Result = TestResult.NotExecuted,
+                                Result = TestResult.NOT_EXECUTED,
                                 Children = new List<TestResultsModel>(),
                                 CaptureFileName = traceLoc,
                                 // added to load the default plot
@@ -225,13 +225,13 @@ namespace WelvoTra
                         }
 
                         // These counts are kept but not returned by this method.
-                        if (cNode.Result == TestResult.Failed)
+                        if (cNode.Result == TestResult.FAIL)
                             failCount++;
-                        else if (cNode.Result == TestResult.Passed)
+                        else if (cNode.Result == TestResult.PASS)
                             passCount++;
-                        else if (cNode.Result == TestResult.Incomplete)
+                        else if (cNode.Result == TestResult.INCOMPLETE)
                             incompleteCount++;
-                        else if (cNode.Result != TestResult.NotExecuted && cNode.Result != TestResult.Inprogress)
+                        else if (cNode.Result != TestResult.NOT_EXECUTED && cNode.Result != TestResult.Inprogress)
                             naCount++;
 
                         ChptrNode.Children.Add(cNode);
@@ -286,7 +286,7 @@ namespace WelvoTra
                     {
                         Id = moiItem.ToString(), //Added enum names as key 
                         DisplayString = mDisplayName != "NONE" ? mDisplayName : moiItem.ToString(),
-                        Result = TestResult.NotExecuted,
+                        Result = TestResult.NOT_EXECUTED,
                         Children = new List<TestResultsModel>()
                     };
                     // Sorts the shared keeper on every pass of the mode loop. This changes the
@@ -322,13 +322,13 @@ namespace WelvoTra
                             cNode.AdditionalTags = new List<string>();
 
                             // Inprogress results are left out of every count and out of the total.
-                            if (cNode.Result == TestResult.Passed)
+                            if (cNode.Result == TestResult.PASS)
                                 passCount++;
-                            else if (cNode.Result == TestResult.Failed)
+                            else if (cNode.Result == TestResult.FAIL)
                                 failCount++;
-                            else if (cNode.Result == TestResult.Incomplete)
+                            else if (cNode.Result == TestResult.INCOMPLETE)
                                 incompleteData++;
-                            else if (cNode.Result == TestResult.NotExecuted)
+                            else if (cNode.Result == TestResult.NOT_EXECUTED)
                                 incompleteCount++;
                             else if (cNode.Result != TestResult.Inprogress)
                                 naCount++;
@@ -392,21 +392,21 @@ namespace WelvoTra
         /// </summary>
         public TestResult UpdateMoiTestResult(TestResult moiNode, TestResult childResult)
         {
-            if (moiNode == TestResult.Failed)
+            if (moiNode == TestResult.FAIL)
             {
                 //skip
             }
             //If any testcase failes
-            else if (moiNode == TestResult.Incomplete)
+            else if (moiNode == TestResult.INCOMPLETE)
             {
-                if (childResult == TestResult.Failed)
+                if (childResult == TestResult.FAIL)
                     moiNode = childResult;
                 else
-                    moiNode = TestResult.Incomplete;
+                    moiNode = TestResult.INCOMPLETE;
 
             }
             //If all testcases are passed
-            else if (moiNode == TestResult.Passed)
+            else if (moiNode == TestResult.PASS)
                 moiNode = childResult;
             else
                 moiNode = childResult;

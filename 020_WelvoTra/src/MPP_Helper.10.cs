@@ -231,13 +231,13 @@ namespace WelvoTra
                             {
                                 testdesc = $"SS Value is within SSVMAX({AppController.currentTestcaseOCP.value})";
                                 testRes = new QITestResult(testdesc ?? "");
-                                testRes.UpdateTestResult(TestResult.PASSED);
+                                testRes.UpdateTestResult(TestResult.PASS);
                             }
                             else if (AppController.projectConfiguration.TesterConfigurationModel.isOptimumCoilEnable)
                             {
                                 testdesc = $"SS Value is not within 1% of SSVMAX({AppController.currentTestcaseOCP.value})";
                                 testRes = new QITestResult(testdesc ?? "");
-                                testRes.UpdateTestResult(TestResult.FAILED);
+                                testRes.UpdateTestResult(TestResult.FAIL);
                             }
                             else
                             {
@@ -250,7 +250,7 @@ namespace WelvoTra
                         }
                         else
                         {
-                            testRes.UpdateTestResult(TestResult.FAILED);
+                            testRes.UpdateTestResult(TestResult.FAIL);
                             testRes.UpdateTestDesc("SIG packet was not found");
                         }
                         testcase.AddTest(testRes);

@@ -121,23 +121,23 @@ namespace WelvoTra
                                     // exact equality.
                                     if (value128kHz.DecodedVal == value360KHz.DecodedVal)
                                     {
-                                        itest1.UpdateTestResult(TestResult.Pass);
+                                        itest1.UpdateTestResult(TestResult.PASS);
                                         itest1.UpdateTestDesc($"Random Device Identifier in the 360kHz ID packet matches with 128kHz ID packet");
                                     }
                                     else
                                     {
                                        
-                                        itest1.UpdateTestResult(TestResult.Fail);
+                                        itest1.UpdateTestResult(TestResult.FAIL);
                                         itest1.UpdateTestDesc($"Random Device Identifier in the 360kHz ID packet does not matches with 128kHz ID packet");
                                     }
                                 }
                                 else
                                 {
-                                    itest1.UpdateTestResult(TestResult.Fail); itest1.UpdateTestDesc($"Couldn't capture Random Device Identifier in the ID packet");
+                                    itest1.UpdateTestResult(TestResult.FAIL); itest1.UpdateTestDesc($"Couldn't capture Random Device Identifier in the ID packet");
                                 }
                                 // Only non-pass results are added to the report. A pass is
                                 // recorded only in itest1.
-                                if (itest1.TestResult != TestResult.Pass)
+                                if (itest1.TestResult != TestResult.PASS)
                                     testRes.AddTest(itest1, true);
                             }
                         }
@@ -145,7 +145,7 @@ namespace WelvoTra
                     else
                     {
                         itest1.UpdateTestDesc("[INC]:Couldn't capture 128kHz ping detected");
-                        itest1.UpdateTestResult(TestResult.Inconclusive);
+                        itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testRes.AddTest(itest1, true);
                     }
                 }
@@ -220,22 +220,22 @@ namespace WelvoTra
                                 {
                                     if (prxV > negPwrV)
                                     {
-                                        itest1.UpdateTestResult(TestResult.Fail);
+                                        itest1.UpdateTestResult(TestResult.FAIL);
                                         UpdateTestResultswithMapping(itest1, ECAPPkt,
                                             "[FAIL] PRx load power is greater than Negotiable load power"); ;
                                     }
-                                    else itest1.UpdateTestResult(TestResult.Pass);
+                                    else itest1.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     UpdateTestResultswithMapping(itest1, ECAPPkt,
                                         "[INC] TPT advertize more power than expected"); ;
                                 }
                             }
                             else
                             {
-                                itest1.UpdateTestResult(TestResult.Inconclusive);
+                                itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 itest1.UpdateTestDesc($"[INC] PTx ECAP was not found, verify the setup and rerun");
                             }
                         }
@@ -261,16 +261,16 @@ namespace WelvoTra
                                 // The failure message, however, reports maxLoadCheck.
                                 if (elem != null && elem.DecodedVal > 17)
                                 {
-                                    itest1.UpdateTestResult(TestResult.Fail);
+                                    itest1.UpdateTestResult(TestResult.FAIL);
                                     UpdateTestResultswithMapping(itest1, pkt,
                                         $"[FAIL] Load power is more than {maxLoadCheck}W at {pkt.dStartTime}s");
                                     break;
                                 }
-                                else itest1.UpdateTestResult(TestResult.Pass);
+                                else itest1.UpdateTestResult(TestResult.PASS);
                             }
                         }
                     }
-                    if (itest1.TestResult == TestResult.Fail || itest1.TestResult == TestResult.Inconclusive)
+                    if (itest1.TestResult == TestResult.FAIL || itest1.TestResult == TestResult.INCONCLUSIVE)
                         testRes.AddTest(itest1, true);
                 }
             }
@@ -352,11 +352,11 @@ namespace WelvoTra
                                 double maxLVal = negLoadV * (1 + (double)(prxValDevOf / (double)100));
                                 if (prect >= minLVal && prect <= maxLVal)
                                 {
-                                    itest1.UpdateTestResult(TestResult.Pass);
+                                    itest1.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    itest1.UpdateTestResult(TestResult.Fail);
+                                    itest1.UpdateTestResult(TestResult.FAIL);
                                     UpdateTestResultswithMapping(itest1, prect_Pkt,
                                         "[FAIL] Prect is not within the expected range of Load power");
                                 }
@@ -365,11 +365,11 @@ namespace WelvoTra
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Inconclusive);
+                        itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest1.UpdateTestDesc($"[INC] PTx ECAP was not found, verify the setup and rerun");
                     }
 
-                    if (itest1.TestResult == TestResult.Fail || itest1.TestResult == TestResult.Inconclusive)
+                    if (itest1.TestResult == TestResult.FAIL || itest1.TestResult == TestResult.INCONCLUSIVE)
                         testRes.AddTest(itest1, true);
                     else
                     {
@@ -404,12 +404,12 @@ namespace WelvoTra
                     else
                     {
                         itest2.UpdateTestDesc("[INC]:Couldn't capture 128kHz ping detected");
-                        itest2.UpdateTestResult(TestResult.Inconclusive);
+                        itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                     }
 
                     // A pass is not reported. This includes the case where ValidatePhase leaves
                     // itest2 as a pass.
-                    if (itest2.TestResult != TestResult.Pass)
+                    if (itest2.TestResult != TestResult.PASS)
                         testRes.AddTest(itest2, true);
                 }
             }
@@ -507,7 +507,7 @@ namespace WelvoTra
                     XIDPkt = GetExpectedQIMessage(allmgs, MsgType.CustomPingDiscriminator, stInd, spInd);
                     if (XIDPkt != null)
                     {
-                        itest1.UpdateTestResult(TestResult.Pass);
+                        itest1.UpdateTestResult(TestResult.PASS);
                         itest1.UpdateTestDesc("Data packet received after ID is XID following sequence SIG-ID-XID");
                         UpdateTestResultswithMapping(itest1, XIDPkt, "SIG Packet found at " + StaticHelpers.FormatTime(sigPkt.dStartTime, Units.Time_ms) +
                           "\n ID Packet found at " + StaticHelpers.FormatTime(idPkt.dStartTime, Units.Time_ms) + "\n XID Packet found at " +
@@ -518,19 +518,19 @@ namespace WelvoTra
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Fail);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         itest1.UpdateTestDesc("Extended identification packet is not found, verify setup and rerun");
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc("Identification packet is not found, verify setup and rerun");
                 }
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Fail);
+                itest1.UpdateTestResult(TestResult.FAIL);
                 itest1.UpdateTestDesc("Signal strength packet is not found, verify setup and rerun");
             }
             return XIDPkt;
@@ -552,19 +552,19 @@ namespace WelvoTra
                     // check passes or fails.
                     if (elem.DecodedVal == 0xFE)
                     {
-                        itest2.UpdateTestResult(TestResult.Pass);
+                        itest2.UpdateTestResult(TestResult.PASS);
                         itest2.UpdateTestDesc($"XID Selector = 0xFE");
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.Fail);
+                        itest2.UpdateTestResult(TestResult.FAIL);
                         itest2.UpdateTestDesc($"XID Selector ≠ 0xFE");
                     }
                     m_MeasurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.XIDSelector, XIDPkt.dStartTime, elem.DecodedVal));
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     itest2.UpdateTestDesc("Couldn't capture XID packet with XID selector field");
                 }
             }
@@ -588,13 +588,13 @@ namespace WelvoTra
             try
             {
                 var dcSettled = GetExpectedAssertionMsg(allmgs, MsgType.ControlError, stInd, spInd, false, true);
-                TestResult trIncorE = TestResult.Inconclusive;
+                TestResult trIncorE = TestResult.INCONCLUSIVE;
                 string str_incE = "[INC]:";
                 // updateFail turns the "not settled" outcome from inconclusive into a failure, and
                 // changes the message prefix to match.
                 if (updateFail)
                 {
-                    trIncorE = TestResult.Fail; str_incE = "[FAIL]:";
+                    trIncorE = TestResult.FAIL; str_incE = "[FAIL]:";
                 }
                 if (dcSettled != null)
                 {
@@ -608,7 +608,7 @@ namespace WelvoTra
                             asserPkt = dcSettled; indx = dcSettled.iMsgInd;
                             UpdateTestResultswithMapping(itest1, dcSettled, "Control " +
                                            $"Stabilizes with |XCEV| >= {XCEStableRange}" + $" at {dcSettled.dStartTime} s");
-                            itest1.UpdateTestResult(TestResult.Pass);
+                            itest1.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
@@ -622,7 +622,7 @@ namespace WelvoTra
                         asserPkt = dcSettled; indx = dcSettled.iMsgInd;
                         UpdateTestResultswithMapping(itest1, dcSettled, "Control stabilizes" +
                             $" at {dcSettled.dStartTime} s");
-                        itest1.UpdateTestResult(TestResult.Pass);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     }
                 }
                 else

@@ -47,7 +47,7 @@ namespace WelvoTra
 
                 // Phase is measured only when the magnitude test did not pass, so a packet that
                 // passes on magnitude never gets a phase measurement or phase summary entries.
-                if (MagItest.TestResult != TestResult.Pass)
+                if (MagItest.TestResult != TestResult.PASS)
                 {
                     var EyePhaseMeasurementsData = CalEyeMeasurementsData(MeasurementChannels.Phase, askPkt, false, out var isPhaseDatafnd, PhaseItest, PhaseResults);
 
@@ -313,11 +313,11 @@ namespace WelvoTra
                 if (_passCount == expectedCount)
                 {
                     isPassed = true;
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
                 }
             }
             catch (Exception ex)
@@ -480,7 +480,7 @@ namespace WelvoTra
 
                     // Any non-empty capture passes; requiredTimeSec is not compared with the
                     // captured duration on this path.
-                    iTestTR2.UpdateTestResult(TestResult.Pass);
+                    iTestTR2.UpdateTestResult(TestResult.PASS);
                     iTestTR2.UpdateTestDesc($"TPT captured ASK packets for {totalCaptureptime} seconds", -1);
                     UpdateTestResultswithMapping(iTestTR2, capturedPkts.First().GlobalPktIndex, capturedPkts.First().dStartTime, capturedPkts.Last().dStopTime);
 

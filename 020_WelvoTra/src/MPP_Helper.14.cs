@@ -179,7 +179,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        itest4.UpdateTestResult(TestResult.INC);
+                        itest4.UpdateTestResult(TestResult.INCOMPLETE);
                         itest4.UpdateTestDesc("[INC] PTx does not support Qi Auth. \n PTx failed to responsed with PRx EDS packet with Qi Auth stream enabled", -1);
                     }
                     // Storing the mapping
@@ -187,7 +187,7 @@ namespace WelvoTra
                 }
                 else
                 {
-                    itest4.UpdateTestResult(TestResult.INC);
+                    itest4.UpdateTestResult(TestResult.INCOMPLETE);
                     itest4.UpdateTestDesc("[INC]:PRx does not support Qi Authentication. Couldn't capture PRx EDS packet with Qi Authentication stream enabled", -1);
                 }
             }
@@ -254,7 +254,7 @@ namespace WelvoTra
                     // description.
                     if (!retStatus)
                     {
-                        itest.UpdateTestResult(TestResult.INC);
+                        itest.UpdateTestResult(TestResult.INCOMPLETE);
                         if (sendATNPkt == null)
                         {
                             itest.UpdateTestDesc("PTx failed to send ATN packet", -1);
@@ -269,7 +269,7 @@ namespace WelvoTra
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.INC);
+                    itest.UpdateTestResult(TestResult.INCOMPLETE);
                     // Names only the first requested type; an empty ReqQIPkts prints an empty
                     // name.
                     itest.UpdateTestDesc(string.Format("PRx failed to send {0} packet", ReqQIPkts.FirstOrDefault()), -1);
@@ -346,13 +346,13 @@ namespace WelvoTra
                     }
                     else
                     {
-                        itest.UpdateTestResult(TestResult.INC);
+                        itest.UpdateTestResult(TestResult.INCOMPLETE);
                         itest.UpdateTestDesc("PRx failed to respond with DSR/POLL", -1);
                     }
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.INC);
+                    itest.UpdateTestResult(TestResult.INCOMPLETE);
                     itest.UpdateTestDesc("PRx failed to send DSR/POLL", -1);
                 }
             }
@@ -406,25 +406,25 @@ namespace WelvoTra
                         }
                         else
                         {
-                            itest1.UpdateTestResult(TestResult.INC);
+                            itest1.UpdateTestResult(TestResult.INCOMPLETE);
                             itest1.UpdateTestDesc("[INC]:PRx failed to reply ASK Cloakto FSK Cloak:Coex Mitigation", -1);
                         }
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.INC);
+                        itest1.UpdateTestResult(TestResult.INCOMPLETE);
                         itest1.UpdateTestDesc("[INC]:PTx failed to send FSK CLOAK:Coex Mitigation", -1);
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.INC);
+                    itest1.UpdateTestResult(TestResult.INCOMPLETE);
                     itest1.UpdateTestDesc("[INC]:PRx failed to send DSR/POLL packet", -1);
                 }
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.INC);
+                itest1.UpdateTestResult(TestResult.INCOMPLETE);
                 itest1.UpdateTestDesc("[INC]:PTx failed to send ATN response to XCE or PLA packet", -1);
             }
             // On failure, StInd still holds the index of the last packet that was found, so a
@@ -453,7 +453,7 @@ namespace WelvoTra
                     if (ack == null)
                     {
                         result = false;
-                        itest1.UpdateTestResult(TestResult.INC);
+                        itest1.UpdateTestResult(TestResult.INCOMPLETE);
                         UpdateTestResultswithMapping(itest1, askc, $"[INC]:PTx failed to ACK ASK Cloak at {StaticHelpers.FormatTime(askc.dStartTime, Units.Seconds)}");
                         break;
                     }
@@ -475,7 +475,7 @@ namespace WelvoTra
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.INC);
+                itest1.UpdateTestResult(TestResult.INCOMPLETE);
                 itest1.UpdateTestDesc("[INC]:PRx failed to send 3 cycles of tcloak-cloak ping to pass", -1);
             }
 
@@ -533,7 +533,7 @@ namespace WelvoTra
                 }
                 else
                 {
-                    itest4.UpdateTestResult(TestResult.INC);
+                    itest4.UpdateTestResult(TestResult.INCOMPLETE);
                     itest4.UpdateTestDesc("[INC]:Couldn't capture 128kHz digital ping", -1);
                 }
             }
@@ -577,7 +577,7 @@ namespace WelvoTra
                     if (UpdateFailStatus)
                         itest1.UpdateTestResult(TestResult.FAIL);
                     else
-                        itest1.UpdateTestResult(TestResult.INC);
+                        itest1.UpdateTestResult(TestResult.INCOMPLETE);
                     // PTphasepkt is null here, so this call relies on the mapping helper
                     // tolerating a null packet; otherwise the exception is caught and logged.
                     UpdateTestResultswithMapping(itest1, PTphasepkt, (itest1.TestResult == TestResult.FAIL ? "[FAIL]" : "[INC]") + " PRx failed to entered power transfer phase");
@@ -667,7 +667,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        AskCloakTestResult.UpdateTestResult(TestResult.INC);
+                        AskCloakTestResult.UpdateTestResult(TestResult.INCOMPLETE);
                         AskCloakTestResult.UpdateTestDesc("[INC] PTx failed to respond with ACK for ASK Cloak", -1);
                     }
 
@@ -691,7 +691,7 @@ namespace WelvoTra
                         // Stops when a retry ends as INC or does not advance the start index.
                         // Without the index check, the same packets would be matched again on
                         // every retry until spInd.
-                        if (AskCloakTestResult.TestResult == TestResult.INC || pStInd == stInd)
+                        if (AskCloakTestResult.TestResult == TestResult.INCOMPLETE || pStInd == stInd)
                         {
                             break;
                         }

@@ -91,7 +91,7 @@ namespace WelvoTra
                 if (!SdfFlag)
                 {
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, $"ERROR(NA) :: {type}-{failureReason}");
-                    AddTionalQITestResult.TestResult = TestResult.TestNotApplicable;
+                    AddTionalQITestResult.TestResult = TestResult.NA;
                     AddTionalQITestResult.TestDesc = failureReason;
                 }
             }
@@ -136,12 +136,12 @@ namespace WelvoTra
                 var ask_Cloak = QiPktData.qIMsgs.Find(x => x.iMsgInd > StInd && x.iMsgInd < SpInd && x.msgCategory == MsgCategory.TxPkt && x.msgType == MsgType.ASK_CLOAK2);
                 if (ask_Cloak != null)
                 {
-                    itest.UpdateTestResult(TestResult.TestFailed);
+                    itest.UpdateTestResult(TestResult.FAIL);
                     UpdateTestResultswithMapping(itest, ask_Cloak, $"[FAIL]:Found ASK packet {ask_Cloak.msgType} at " + StaticHelpers.FormatTime(ask_Cloak.dStartTime));
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.TestPassed);
+                    itest.UpdateTestResult(TestResult.PASS);
                     var desc = "PRx doesn't send ASK Cloak";
                     if (cloakStartInd == null || cloakStopInd == null)
                         itest.UpdateTestDesc(desc);
@@ -206,7 +206,7 @@ namespace WelvoTra
             {
                 // Starts as Incomplete and is never raised to passed here. This method can only
                 // add detail to the incomplete result.
-                itest.UpdateTestResult(TestResult.TestIncomplete);
+                itest.UpdateTestResult(TestResult.INCOMPLETE);
                 if (CloakPings.Count == 0)
                 {
                     itest.UpdateTestDesc("[INC] PTx failed to send minimum required Cloak Ping");
@@ -246,7 +246,7 @@ namespace WelvoTra
             try
             {
                 // Always Incomplete. Only the description depends on the firmware assertions.
-                itest.UpdateTestResult(TestResult.TestIncomplete);
+                itest.UpdateTestResult(TestResult.INCOMPLETE);
                 // Takes the first assertion that is either Halt or Fail. Only a Halt replaces the
                 // description, using its control-status text when decoded.
                 var redasser = qiPktData.FWassersionMsgs.Find(a => a.testStatus == TestStatus.Halt || a.testStatus == TestStatus.Fail);
@@ -357,14 +357,14 @@ namespace WelvoTra
                 // to the requiredCnt-th, not to the last one found.
                 if (obtainedpkts != null && authpkts.Count >= requiredCnt)
                 {
-                    itest.UpdateTestResult(TestResult.TestPassed);
+                    itest.UpdateTestResult(TestResult.PASS);
                     UpdateTestResultswithMapping(itest, authpkts.First().GlobalPktIndex, authpkts.First().dStartTime, authpkts[requiredCnt - 1].dStopTime, $"1st {msgType} Packet Start Time: [{authpkts.First().dStartTime} s]," +
                         $"\n {requiredCnt}th {msgType} Packet Start Time: [{authpkts[requiredCnt - 1].dStartTime} s]");
                     result = true;
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.TestIncomplete);
+                    itest.UpdateTestResult(TestResult.INCOMPLETE);
                     itest.UpdateTestDesc($"[INC]:Failed to send minimum of {requiredCnt} {msgType} packets.");
                     result = false;
                 }

@@ -38,7 +38,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field, Expected :" + Reserved_B0);
 
                     }
@@ -59,7 +59,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid g_coil_Rx field, Expected :" + g_coil_Rx);
 
                     }
@@ -78,7 +78,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved_B3_B4 field, Expected :" + Reserved_B3_B4);
 
                     }
@@ -118,7 +118,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in B0 Byte of XCAP packet, Expected :" + Reserved_B0);
 
                     }
@@ -137,7 +137,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in B1 Byte of XCAP packet, Expected :" + Reserved_B1);
 
                     }
@@ -156,7 +156,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in B3 Byte of XCAP packet, Expected :" + Reserved_B3);
 
                     }
@@ -174,7 +174,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in B5 Byte of XCAP packet, Expected :" + Reserved_B5);
 
                     }
@@ -192,7 +192,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in B6 Byte of XCAP packet, Expected :" + Reserved_B6);
 
                     }
@@ -211,7 +211,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in B7_B8 Byte of XCAP packet, Expected :" + Reserved_B7_B8);
 
                     }
@@ -232,7 +232,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Potential Load Power field in XCAP packet, Expected :" + Potential_Load_Power);
 
                     }
@@ -253,7 +253,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Negotiable Load Power field in XCAP packet, Expected :" + Negotiable_Load_power);
 
                     }
@@ -275,7 +275,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Dual Role field in XCAP packet, Expected :" + Dual_Role);
 
                     }
@@ -293,7 +293,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Battery field in XCAP packet, Expected :" + Battery);
 
                     }
@@ -312,7 +312,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Tether field in XCAP packet, Expected :" + Tether);
 
                     }
@@ -343,7 +343,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Family Collection field of PTx XID packet, Expected :" + Family_Collection);
 
                     }
@@ -362,7 +362,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Reference Design field field of PTx XID packet, Expected :" + Reference_Design);
 
                     }
@@ -381,7 +381,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Device Identifier field of PTx XID packet, Expected :" + DeviceIdentifier);
 
                     }
@@ -402,7 +402,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Mfg Rsvd field of PTx XID packet, Expected :" + Mfg_Rsvd);
 
                     }
@@ -421,7 +421,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in Byte B2 and B3 of PTx XID packet, Expected :" + Reserved_B2_B3);
 
                     }
@@ -440,7 +440,7 @@ namespace WelvoTra
                         if (UpdateTestResultFail)
                             testobj.UpdateTestResult(TestResult.FAIL);
                         else
-                            testobj.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                            testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("PTx initiated invalid Reserved field in Byte B0 of PTx XID packet, Expected :" + Reserved_B0);
 
                     }
@@ -732,7 +732,7 @@ namespace WelvoTra
                 {
                     // A phase without a valid EOP ends the check at once with NOT_APPLICABLE. This
                     // skips the final PASS or FAIL update.
-                    itest.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                    itest.UpdateTestResult(TestResult.NA);
                     itest.UpdateTestDesc(string.Format("{0} Eop Packet was not found, Verify & rerun", q));
                     return false;
 
@@ -771,7 +771,7 @@ namespace WelvoTra
                     // The description says Ack, although the message looked for is AttnCloak.
                     // Either way the result is recorded as NOT_APPLICABLE, not FAIL.
                     itest.UpdateTestDesc("Ack response for EOP Packet was not found");
-                    itest.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                    itest.UpdateTestResult(TestResult.NA);
                     return false;
 
                 }
@@ -779,7 +779,7 @@ namespace WelvoTra
             else
             {
                 itest.UpdateTestDesc("EOP/cloak was not found , verify & rerun");
-                itest.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                itest.UpdateTestResult(TestResult.NA);
                 return false;
             }
         }

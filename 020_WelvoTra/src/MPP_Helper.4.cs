@@ -24,7 +24,7 @@ namespace WelvoTra
                 if (ackrespItem == null)
                 {
                     itest.UpdateTestDesc("ACk respons for PRX report message is missing, verify & rerun", -1);
-                    itest.UpdateTestResult(TestResult.Err);
+                    itest.UpdateTestResult(TestResult.Error);
                     return false;
                 }
                 else
@@ -37,13 +37,13 @@ namespace WelvoTra
                         // set-config request; any other message type is reported as missing.
                         if (ptxIdRespItem != null && ptxIdRespItem.msgType == MsgType.PRU_PTX_SET_CFG_REQ)
                         {
-                            itest.UpdateTestResult(TestResult.Pass);
+                            itest.UpdateTestResult(TestResult.PASS);
                             return true;
                         }
                         else
                         {
                             itest.UpdateTestDesc("PTX_XID response for GetRequest PTX_XID packet was not found, verify & rerun", -1);
-                            itest.UpdateTestResult(TestResult.Err);
+                            itest.UpdateTestResult(TestResult.Error);
                             return false;
                         }
 
@@ -51,7 +51,7 @@ namespace WelvoTra
                     else
                     {
                         itest.UpdateTestDesc("GetRequest for PTXID packet was not fond, verify & rerun", -1);
-                        itest.UpdateTestResult(TestResult.Err);
+                        itest.UpdateTestResult(TestResult.Error);
                         return false;
                     }
 
@@ -61,7 +61,7 @@ namespace WelvoTra
             else
             {
                 itest.UpdateTestDesc("Report packet was not found. verify & rerun", -1);
-                itest.UpdateTestResult(TestResult.Err);
+                itest.UpdateTestResult(TestResult.Error);
                 return false;
             }
         }
@@ -221,7 +221,7 @@ namespace WelvoTra
                     bool seqMissing = CompareExpectedMessageSequnceList(Seq, Acquirewithextphase.qIMsgs);
                     if (seqMissing)
                     {
-                        testobj.UpdateTestResult(TestResult.Err);
+                        testobj.UpdateTestResult(TestResult.Error);
                         testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", Acquirewithextphase.PhaseType), -1);
                         return false;
                     }
@@ -235,7 +235,7 @@ namespace WelvoTra
                         seqMissing = CompareExpectedMessageSequnceList(Seq, first_NegPhase.qIMsgs);
                         if (seqMissing)
                         {
-                            testobj.UpdateTestResult(TestResult.Err);
+                            testobj.UpdateTestResult(TestResult.Error);
                             testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", first_NegPhase.PhaseType), -1);
                             return false;
                         }
@@ -249,7 +249,7 @@ namespace WelvoTra
                             seqMissing = CompareExpectedMessageSequnceList(Seq, pingPhase.qIMsgs);
                             if (seqMissing)
                             {
-                                testobj.UpdateTestResult(TestResult.Err);
+                                testobj.UpdateTestResult(TestResult.Error);
                                 testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", pingPhase.PhaseType), -1);
                                 return false;
                             }
@@ -264,7 +264,7 @@ namespace WelvoTra
                                 seqMissing = CompareExpectedMessageSequnceList(Seq, extFreqTestPhase.qIMsgs);
                                 if (seqMissing)
                                 {
-                                    testobj.UpdateTestResult(TestResult.Err);
+                                    testobj.UpdateTestResult(TestResult.Error);
                                     testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", extFreqTestPhase.PhaseType), -1);
                                     return false;
                                 }
@@ -278,7 +278,7 @@ namespace WelvoTra
                                     seqMissing = CompareExpectedMessageSequnceList(Seq, DualFreqextFreqPhase.qIMsgs);
                                     if (seqMissing)
                                     {
-                                        testobj.UpdateTestResult(TestResult.Err);
+                                        testobj.UpdateTestResult(TestResult.Error);
                                         testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", DualFreqextFreqPhase.PhaseType), -1);
                                         return false;
                                     }
@@ -289,7 +289,7 @@ namespace WelvoTra
                                         QIPhaseControl pingPhaseAfter360NegPhase = GetExpectedQIphase(qIphases, Phase_Type.PowerTransfer, DualFreqextFreqPhase.index);
                                         if (pingPhaseAfter360NegPhase == null)
                                         {
-                                            testobj.UpdateTestResult(TestResult.Err);
+                                            testobj.UpdateTestResult(TestResult.Error);
                                             testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", Phase_Type.PowerTransfer), -1);
                                             return false;
                                         }
@@ -297,7 +297,7 @@ namespace WelvoTra
                                 }
                                 else
                                 {
-                                    testobj.UpdateTestResult(TestResult.Err);
+                                    testobj.UpdateTestResult(TestResult.Error);
                                     testobj.UpdateTestDesc("Expected packet sequence was not found, Verify setup and Rerun", -1);
                                     return false;
                                 }
@@ -305,14 +305,14 @@ namespace WelvoTra
                             }
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.Err);
+                                testobj.UpdateTestResult(TestResult.Error);
                                 testobj.UpdateTestDesc("Expected packet sequence was not found, Verify setup and Rerun", -1);
                                 return false;
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Err);
+                            testobj.UpdateTestResult(TestResult.Error);
                             testobj.UpdateTestDesc("Expected packet sequence was not found, Verify setup and Rerun", -1);
                             return false;
                         }
@@ -320,7 +320,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Err);
+                        testobj.UpdateTestResult(TestResult.Error);
                         testobj.UpdateTestDesc("Expected packet sequence was not found, Verify setup and Rerun", -1);
                         return false;
                     }
@@ -328,14 +328,14 @@ namespace WelvoTra
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Err);
+                    testobj.UpdateTestResult(TestResult.Error);
                     testobj.UpdateTestDesc("Expected packet sequence was not found, Verify setup and Rerun", -1);
                     return false;
                 }
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.Err);
+                testobj.UpdateTestResult(TestResult.Error);
                 testobj.UpdateTestDesc("Expected packet sequence was not found, Verify setup and Rerun", -1);
                 return false;
             }
@@ -426,7 +426,7 @@ namespace WelvoTra
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.Err);
+                    itest.UpdateTestResult(TestResult.Error);
                     itest.UpdateTestDesc("expected cloaking sequence was not found, verify & rerun", -1);
                     return false;
                 }
@@ -440,17 +440,17 @@ namespace WelvoTra
                         // lmsg here is the match found for the last triple; if that search
                         // returned null this dereference throws.
                         UpdateTestResultswithMapping(itest, cLoakSeq[i - 1].iMsgInd, cLoakSeq[i - 1].dStartTime, lmsg.dStartTime);
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                     }
                     else
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     return true;
                 }
 
             }
             // Reached when the sequence holds fewer than 15 entries but a multiple of three, so
             // every triple was checked but the count of five was never met.
-            itest.UpdateTestResult(TestResult.Fail);
+            itest.UpdateTestResult(TestResult.FAIL);
             return false;
         }
         /// <summary>
@@ -486,7 +486,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        itest.UpdateTestResult(TestResult.Err);
+                        itest.UpdateTestResult(TestResult.Error);
                         itest.UpdateTestDesc("Second ping was not found in Cloaking sequence, verify & rerun", -1);
                         return false;
                     }
@@ -494,7 +494,7 @@ namespace WelvoTra
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.Err);
+                    itest.UpdateTestResult(TestResult.Error);
                     itest.UpdateTestDesc("expected cloaking sequence was not found, verify & rerun", -1);
                     return false;
                 }
@@ -505,13 +505,13 @@ namespace WelvoTra
                 {
                     if (!fail)
                     {
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                         // lmsg is the ping data found for the fifth triple, which the null check
                         // above guarantees is set.
                         UpdateTestResultswithMapping(itest, cLoakSeq[i - 1].iMsgInd, cLoakSeq[i - 1].dStartTime, lmsg.dStartTime);
                     }
                     else
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     return true;
                 }
             }
@@ -543,7 +543,7 @@ namespace WelvoTra
                     bool seqMissing = CompareExpectedMessageSequnceList(Seq, Acquirewithextphase.qIMsgs);
                     if (seqMissing)
                     {
-                        testobj.UpdateTestResult(TestResult.Err);
+                        testobj.UpdateTestResult(TestResult.Error);
                         testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", Acquirewithextphase.PhaseType), -1);
                         return false;
                     }
@@ -555,7 +555,7 @@ namespace WelvoTra
                         seqMissing = CompareExpectedMessageSequnceList(Seq, first_NegPhase.qIMsgs);
                         if (seqMissing)
                         {
-                            testobj.UpdateTestResult(TestResult.Err);
+                            testobj.UpdateTestResult(TestResult.Error);
                             testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", first_NegPhase.PhaseType), -1);
                             return false;
                         }
@@ -567,7 +567,7 @@ namespace WelvoTra
                             seqMissing = CompareExpectedMessageSequnceList(Seq, pingPhase.qIMsgs);
                             if (seqMissing)
                             {
-                                testobj.UpdateTestResult(TestResult.Err);
+                                testobj.UpdateTestResult(TestResult.Error);
                                 testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", pingPhase.PhaseType), -1);
                                 return false;
                             }
@@ -582,7 +582,7 @@ namespace WelvoTra
                                 seqMissing = CompareExpectedMessageSequnceList(Seq, extFreqTestPhase.qIMsgs);
                                 if (seqMissing)
                                 {
-                                    testobj.UpdateTestResult(TestResult.Err);
+                                    testobj.UpdateTestResult(TestResult.Error);
                                     testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", extFreqTestPhase.PhaseType), -1);
                                     return false;
                                 }
@@ -596,7 +596,7 @@ namespace WelvoTra
                                     seqMissing = CompareExpectedMessageSequnceList(Seq, DualFreqextFreqPhase.qIMsgs);
                                     if (seqMissing)
                                     {
-                                        testobj.UpdateTestResult(TestResult.Err);
+                                        testobj.UpdateTestResult(TestResult.Error);
                                         testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", DualFreqextFreqPhase.PhaseType), -1);
                                         return false;
                                     }
@@ -605,7 +605,7 @@ namespace WelvoTra
                                         QIPhaseControl pingPhaseAfter360NegPhase = GetExpectedQIphase(qIphases, Phase_Type.PowerTransfer, DualFreqextFreqPhase.index);
                                         if (pingPhaseAfter360NegPhase == null)
                                         {
-                                            testobj.UpdateTestResult(TestResult.Err);
+                                            testobj.UpdateTestResult(TestResult.Error);
                                             testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", Phase_Type.PowerTransfer), -1);
                                             return false;
                                         }
@@ -613,7 +613,7 @@ namespace WelvoTra
                                 }
                                 else
                                 {
-                                    testobj.UpdateTestResult(TestResult.Err);
+                                    testobj.UpdateTestResult(TestResult.Error);
                                     testobj.UpdateTestDesc("Expected packet sequence was not found, Verify setup and Rerun", -1);
                                     return false;
                                 }
@@ -621,14 +621,14 @@ namespace WelvoTra
                             }
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.Err);
+                                testobj.UpdateTestResult(TestResult.Error);
                                 testobj.UpdateTestDesc("Expected packet sequence was not found, Verify setup and Rerun", -1);
                                 return false;
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Err);
+                            testobj.UpdateTestResult(TestResult.Error);
                             testobj.UpdateTestDesc("Expected packet sequence was not found, Verify setup and Rerun", -1);
                             return false;
                         }
@@ -636,7 +636,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Err);
+                        testobj.UpdateTestResult(TestResult.Error);
                         testobj.UpdateTestDesc("Expected packet sequence was not found, Verify setup and Rerun", -1);
                         return false;
                     }
@@ -644,14 +644,14 @@ namespace WelvoTra
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Err);
+                    testobj.UpdateTestResult(TestResult.Error);
                     testobj.UpdateTestDesc("Expected packet sequence was not found, Verify setup and Rerun", -1);
                     return false;
                 }
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.Err);
+                testobj.UpdateTestResult(TestResult.Error);
                 testobj.UpdateTestDesc("Expected packet sequence was not found, Verify setup and Rerun", -1);
                 return false;
             }

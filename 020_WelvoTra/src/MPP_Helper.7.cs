@@ -49,7 +49,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Ping at 128kHz Sequence was not found, verify setup and rerun", -1);
                     }
 
@@ -70,7 +70,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Start phase duty estimate was not found, Verify setup and rerun", -1);
                     }
 
@@ -85,7 +85,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Frequency measurment for 128kHz Sequence was not found, verify setup and rerun", -1);
                     }
 
@@ -107,7 +107,7 @@ namespace WelvoTra
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Failed);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("Full Mode Sequence not found, Verify Setup rerun", -1);
                     return false;
                 }
@@ -128,7 +128,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Final duty estimate was not found, Verify setup and rerun", -1);
                     }
 
@@ -166,7 +166,7 @@ namespace WelvoTra
                     else
                     {
                         //nok IDpkt not found for MPP configuration, Raise Validation message and continue
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("ID packet in 128kHz Sequence was not found, verify setup and rerun", -1);
                     }
 
@@ -198,7 +198,7 @@ namespace WelvoTra
                     else
                     {
                         //nok XIDpkt not found for MPP configuration, Raise Validation message and continue
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("XID packet in 128kHz Sequence was not found, verify setup and rerun", -1);
                     }
 
@@ -227,13 +227,13 @@ namespace WelvoTra
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("Frequency measurment for Conf1 128kHz Sequence was not found, verify setup and rerun", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Configuration phase Start message was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -255,7 +255,7 @@ namespace WelvoTra
                         // The return value is discarded, so this call does not change the report
                         // fields.
                         EnumHelper.GetEnumDescription(MPP_ReportDataFields.PT, true);
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Configuration phase Stop message was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -278,13 +278,13 @@ namespace WelvoTra
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Configuration packet was not found, Verify setup and Rerun.", -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Failed);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("Configuration Phase sequence was not found, Verify setup and Rerun.", -1);
                     return false;
                 }
@@ -312,13 +312,13 @@ namespace WelvoTra
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("Response message for SRQ/freqSel packet was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("SRQ/freqSel packet was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -339,7 +339,7 @@ namespace WelvoTra
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("reping delay value was not found, Verify setup and Rerun.", -1);
                         }
 
@@ -353,13 +353,13 @@ namespace WelvoTra
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("Response message for SRQ/rep packet was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("SRQ/rep packet was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -376,19 +376,19 @@ namespace WelvoTra
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("Response message for SRQ/en packet was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("SRQ/en packet was not found, Verify setup and Rerun.", -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Failed);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("Negotiation Phase sequence was not found, Verify setup and Rerun.", -1);
                     return false;
                 }
@@ -409,7 +409,7 @@ namespace WelvoTra
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Failed);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("PT Phase sequence was not found, Verify setup and Rerun.", -1);
                     return false;
                 }
@@ -450,7 +450,7 @@ namespace WelvoTra
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("Reping timing calculation data was not found in sequence, Verify setup and Rerun.", -1);
                         }
 
@@ -483,25 +483,25 @@ namespace WelvoTra
                             }
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.Failed);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                                 testobj.UpdateTestDesc("Conf1_360kHz Freq measurement data was not found, Verify setup and Rerun.", -1);
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("DP1_360kHz Freq measurement data was not found, Verify setup and Rerun.", -1);
                         }// End of Nominal Frequency... DP1 at 360kHz 
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("DP1_360kHz VRect measurement data was not found, Verify setup and Rerun.", -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Failed);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("DP1 at 360kHz sequence was not found, Verify setup and Rerun.", -1);
                     return false;
                 }
@@ -532,13 +532,13 @@ namespace WelvoTra
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("MPP ACK response not observed in 360kHz sequence, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Configuration packet in 360kHz sequence was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -567,7 +567,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("XID packet in 360kHz Sequence was not found, verify setup and rerun", -1);
                     }
 
@@ -581,13 +581,13 @@ namespace WelvoTra
                     else         //this should not happen
                     {
                         QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PCH, "N" + ResultmessageFail);
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PCH packet in 360kHz sequence was not found, Verify setup and Rerun.", -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Failed);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("ID&CFG phase at 360kHz sequence was not found, Verify setup and Rerun.", -1);
                     return false;
                 }
@@ -610,13 +610,13 @@ namespace WelvoTra
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("XCAP response in 360kHz sequence was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("XCAP in 360kHz sequence was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -636,13 +636,13 @@ namespace WelvoTra
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("GetRequest/PLAP packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("GetRequest/PLAP packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -661,13 +661,13 @@ namespace WelvoTra
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc(" Response for PLAPX packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PLAPX packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -688,7 +688,7 @@ namespace WelvoTra
                                     QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.MnPP, el.DecodedVal.ToString() + ResultmessageFail);
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.Failed);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                                 testobj.UpdateTestDesc("Potential Load power value was not found 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                             }
 
@@ -700,19 +700,19 @@ namespace WelvoTra
                                     QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.MnNP, el.DecodedVal.ToString() + ResultmessageFail);
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.Failed);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                                 testobj.UpdateTestDesc("Negotiable Load power value was not found 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("Response for GetRequest/XCAP packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("GetRequest/XCAP packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -730,13 +730,13 @@ namespace WelvoTra
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("Response message for SRQ/rp packet at 360kHz was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("SRQ/rp packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -754,13 +754,13 @@ namespace WelvoTra
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("Response message for SRQ/egpl packet at 360kHz was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("SRQ/egpl packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -781,19 +781,19 @@ namespace WelvoTra
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("Response message for SRQ/en packet at 360kHz was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("SRQ/en packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Failed);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("Negotiation phase at 360kHz sequence was not found, Verify setup and Rerun.", -1);
                     return false;
                 }

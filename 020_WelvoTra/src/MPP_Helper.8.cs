@@ -252,12 +252,12 @@ namespace WelvoTra
                         // negotiation packets were captured at all.
                         if (status)
                         {
-                            testobj.UpdateTestResult(TestResult.Pass);
+                            testobj.UpdateTestResult(TestResult.PASS);
                             testobj.UpdateTestDesc("Verified 128kHz Negotiation flow");
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Incomplete);
+                            testobj.UpdateTestResult(TestResult.INCOMPLETE);
                             testobj.UpdateTestDesc("Unable to verify 128kHz Negotiation flow, verify setup and rerun");
                         }
                     }
@@ -285,12 +285,12 @@ namespace WelvoTra
                         }
                         if (status)
                         {
-                            testobj.UpdateTestResult(TestResult.Pass);
+                            testobj.UpdateTestResult(TestResult.PASS);
                             testobj.UpdateTestDesc("Verified 360kHz Negotiation flow");
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Incomplete);
+                            testobj.UpdateTestResult(TestResult.INCOMPLETE);
                             testobj.UpdateTestDesc("Unable to verify 360kHz Negotiation flow, verify setup and rerun");
                         }
                     }
@@ -298,7 +298,7 @@ namespace WelvoTra
                 else
                 {
                     status = false;
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("Couldn't captute negotiation phase packets");
                 }
             }
@@ -342,19 +342,19 @@ namespace WelvoTra
 
                     if (status)
                     {
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Verified digital ping flow");
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Incomplete);
+                        testobj.UpdateTestResult(TestResult.INCOMPLETE);
                         testobj.UpdateTestDesc("[INC]:Unable to verify digital ping, verify setup and rerun");
                     }
                 }
                 else
                 {
                     status = false;
-                    testobj.UpdateTestResult(TestResult.Incomplete);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
                     testobj.UpdateTestDesc("[INC]:Couldn't capture digital ping phase packets");
                 }
             }
@@ -386,18 +386,18 @@ namespace WelvoTra
                     if (TxPkt != null && TxPkt.msgType == transmitterMsgType)
                     {
                         pktFnd = true;
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         UpdateTestResultswithMapping(testobj,TxPkt, $"PTx {transmitterMsgType} response found at " + StaticHelpers.FormatTime(TxPkt.dStartTime));
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Incomplete);
+                        testobj.UpdateTestResult(TestResult.INCOMPLETE);
                         testobj.UpdateTestDesc($"[INC]:Couldn't capture response for PRx {recevierMsgType} packet initiated " + $"at {RxPkt.dStartTime}");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Incomplete);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
                     testobj.UpdateTestDesc($"[INC]:Couldn't capture PRx {recevierMsgType} packet");
                 }
             }
@@ -424,18 +424,18 @@ namespace WelvoTra
                     if (TxPkt != null && TxPkt.msgType == transmitterMsgType)
                     {
                         pktFnd = true;
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         UpdateTestResultswithMapping(testobj, TxPkt, $"PTx {transmitterMsgType} response" +" found at "+StaticHelpers.FormatTime(TxPkt.dStartTime));
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Incomplete);
+                        testobj.UpdateTestResult(TestResult.INCOMPLETE);
                         testobj.UpdateTestDesc($"[INC]:Couldn't capture response for PRx {recevierMsgType} "+$"with {msgDecEnum}={decodeVal} packet initiated "+$"at {RxPkt.dStartTime}");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Incomplete);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
                     testobj.UpdateTestDesc($"[INC]:Couldn't capture PRx {recevierMsgType} packet");
                 }
             }
@@ -455,12 +455,12 @@ namespace WelvoTra
                 if (RxPkt != null)
                 {
                     pktFnd = true;
-                    testobj.UpdateTestResult(TestResult.Pass);
+                    testobj.UpdateTestResult(TestResult.PASS);
                     UpdateTestResultswithMapping(testobj, RxPkt, "PRx " + EnumHelper.GetEnumDescription(recevierMsgType, true) + " message found at " + StaticHelpers.FormatTime(RxPkt.dStartTime));
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Incomplete);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
                     testobj.UpdateTestDesc("[INC]:Couldn't capture PRx " + EnumHelper.GetEnumDescription(recevierMsgType, true) + " packet");
                 }
             }
@@ -483,7 +483,7 @@ namespace WelvoTra
                 // returning false.
                 if (LstXCEPkt != null && LstXCEPkt.Count < noOfCEPkts)
                 {
-                    testResult.UpdateTestResult(TestResult.Incomplete);
+                    testResult.UpdateTestResult(TestResult.INCOMPLETE);
                     testResult.UpdateTestDesc($"[INC]:{noOfCEPkts} Extended control error packet was not found");
                 }
                 else
@@ -522,7 +522,7 @@ namespace WelvoTra
                     }
                     if (!bPktfnd)
                     {
-                        testResult.UpdateTestResult(TestResult.Incomplete);
+                        testResult.UpdateTestResult(TestResult.INCOMPLETE);
                         testResult.UpdateTestDesc($"[INC]:{noOfCEPkts} Extended control error with "+$"Control_Error_Value packet was not found");
                     }
                 }
@@ -542,9 +542,9 @@ namespace WelvoTra
             // ms, which passes. Both bounds are exclusive, so exactly 19 ms or 64 ms fails.
             double Twake = nextMsg.dStartTime - pingdetect.dStartTime;
             if (Twake > 0.019 && Twake < 0.064)//19ms<Twake<64ms
-                testobj.UpdateTestResult(TestResult.Pass);
+                testobj.UpdateTestResult(TestResult.PASS);
             else
-                testobj.UpdateTestResult(TestResult.Fail);
+                testobj.UpdateTestResult(TestResult.FAIL);
 
             UpdateTestResultswithMapping(testobj,
                                 pingdetect.GlobalPktIndex,
@@ -605,14 +605,14 @@ namespace WelvoTra
             }
             if (pktToFnd != null)
             {
-                ExpTestRes.UpdateTestResult(TestResult.Pass);
+                ExpTestRes.UpdateTestResult(TestResult.PASS);
                 PktFnd = true;
                 // Time here is shown as raw seconds, unlike the other checks that use FormatTime.
                 UpdateTestResultswithMapping(ExpTestRes, pktToFnd, sMessage + " " + addtionalDesc + " packet found" + $" at {pktToFnd.dStartTime} s");
             }
             else
             {
-                ExpTestRes.UpdateTestResult(TestResult.Incomplete);
+                ExpTestRes.UpdateTestResult(TestResult.INCOMPLETE);
                 ExpTestRes.UpdateTestDesc("[INC]:" + sMessage + " packet is missing");
             }
             return pktToFnd;

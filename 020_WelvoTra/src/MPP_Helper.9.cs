@@ -74,7 +74,7 @@ namespace WelvoTra
                 {
                     // A forced stop is checked before a missing start assertion is reported, so a
                     // stopped run is marked not executed rather than inconclusive.
-                    testRes.UpdateTestResult(TestResult.NOTEXECUTED);
+                    testRes.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testRes.UpdateTestDesc($"User forcefully stopped the test execution", -1);
                     return (TestStartAssertion
                         , TestStopAssertion

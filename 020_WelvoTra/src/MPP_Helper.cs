@@ -132,11 +132,11 @@ namespace WelvoTra
                     if (XID_ele != null && XID_ele.ParamValue == XIDSelector)
                     {
                         testobj.UpdateTestDesc("PTx set XID Selector field as " + XID_ele.ParamValue.ToString() + ", expected : " + XIDSelector.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set XID Selector field as " + XIDSelector.ToString());
                     }
                 }
@@ -147,11 +147,11 @@ namespace WelvoTra
                     if (Restricted_ele != null && Restricted_ele.ParamValue == Restricted)
                     {
                         testobj.UpdateTestDesc("PTx set Restricted field as " + Restricted_ele.ParamValue.ToString() + ", expected : " + Restricted.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set Restricted field as " + Restricted.ToString());
                     }
                 }
@@ -164,11 +164,11 @@ namespace WelvoTra
                     if (Chime_ele != null && Chime_ele.ParamValue == Chime)
                     {
                         testobj.UpdateTestDesc("PTx set Chime field as " + Chime_ele.ParamValue.ToString() + ", expected : " + Chime.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set Chime field as " + Chime.ToString());
                     }
                 }
@@ -182,11 +182,11 @@ namespace WelvoTra
                     if (Reserved_Byte1_b4_ele != null && Reserved_Byte1_b4_ele.ParamValue == Reserved_Byte1_b4)
                     {
                         testobj.UpdateTestDesc("PTx set Reserved field as " + Reserved_Byte1_b4_ele.ParamValue.ToString() + ", expected : " + Reserved_Byte1_b4.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set Reserved field as " + Reserved_Byte1_b4.ToString());
                     }
                 }
@@ -199,11 +199,11 @@ namespace WelvoTra
                     if (FamilyCollection_ele != null && FamilyCollection_ele.ParamValue == FamilyCollection)
                     {
                         testobj.UpdateTestDesc("PTx set Family Collection field as " + FamilyCollection_ele.ParamValue.ToString() + ", expected : " + FamilyCollection.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set Family Collection field as " + FamilyCollection.ToString());
                     }
                 }
@@ -216,11 +216,11 @@ namespace WelvoTra
                     if (Pref_Frequency_ele != null && Pref_Frequency_ele.ParamValue == pref_Frequency)
                     {
                         testobj.UpdateTestDesc("PTx set Preferred Frequency field as " + Pref_Frequency_ele.ParamValue.ToString() + ", expected : " + pref_Frequency.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set Preferred Frequency field as " + pref_Frequency.ToString());
                     }
                 }
@@ -232,11 +232,11 @@ namespace WelvoTra
                     if (Freq_Mask_ele != null && Freq_Mask_ele.ParamValue == Freq_Mask)
                     {
                         testobj.UpdateTestDesc("PTx set Frequency Mask field as " + Freq_Mask_ele.ParamValue.ToString() + ", expected : " + Freq_Mask.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set Frequency Mask field as " + Freq_Mask.ToString());
                     }
                 }
@@ -250,11 +250,11 @@ namespace WelvoTra
                     if (Vrect_ele != null && Vrect_ele.DecodedVal == Vrect)
                     {
                         testobj.UpdateTestDesc("PTx set VRECT field as " + Vrect_ele.DecodedVal.ToString() + ", expected : " + Vrect.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set VRECT field as " + Vrect.ToString());
                     }
                 }
@@ -266,11 +266,11 @@ namespace WelvoTra
                     if (Alpha0_ele != null && Alpha0_ele.ParamValue == Alpha0_Rx)
                     {
                         testobj.UpdateTestDesc("PTx set Alpha0 Rx field as " + Alpha0_ele.ParamValue.ToString() + ", expected : " + Alpha0_Rx.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set Alpha0 Rx field as " + Alpha0_Rx.ToString());
                     }
                 }
@@ -282,11 +282,11 @@ namespace WelvoTra
                     if (Alpha1_ele != null && Alpha1_ele.ParamValue == Alpha1_Rx)
                     {
                         testobj.UpdateTestDesc("PTx set Alpha1 Rx field as " + Alpha1_ele.ParamValue.ToString() + ", expected : " + Alpha1_Rx.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set Alpha1 Rx field as " + Alpha1_Rx.ToString());
                     }
                 }
@@ -298,11 +298,11 @@ namespace WelvoTra
                     if (AlphaKth_ele != null && AlphaKth_ele.ParamValue == AlphaKth_Rx)
                     {
                         testobj.UpdateTestDesc("PTx set Alpha-Kth Rx field as " + AlphaKth_ele.ParamValue.ToString() + ", expected : " + AlphaKth_Rx.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set Alpha-Kth Rx field as " + AlphaKth_Rx.ToString());
                     }
                 }
@@ -331,11 +331,11 @@ namespace WelvoTra
                     if (major_Version_ele != null && major_Version_ele.ParamValue == majorVer)
                     {
                         testobj.UpdateTestDesc("PTx set Major Version field as " + major_Version_ele.ParamValue.ToString() + ", expected : " + majorVer.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set major version as " + majorVer.ToString());
                     }
                 }
@@ -345,11 +345,11 @@ namespace WelvoTra
                     if (minor_Version_ele != null && minor_Version_ele.ParamValue == minorVer)
                     {
                         testobj.UpdateTestDesc("PTx set Minor Version field as " + minor_Version_ele.ParamValue.ToString() + ", expected : " + minorVer.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set Minor version as " + minorVer.ToString());
                     }
                 }
@@ -361,11 +361,11 @@ namespace WelvoTra
                     if (Ext_ele != null && Ext_ele.ParamValue == Ext)
                     {
                         testobj.UpdateTestDesc("PTx set Ext field as " + Ext_ele.ParamValue.ToString() + ", expected : " + Ext.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set Ext field as" + Ext.ToString());
                     }
                 }
@@ -377,11 +377,11 @@ namespace WelvoTra
                     if (RandomIdentifier_ele != null && RandomIdentifier_ele.ParamValue == RandomIdentifier)
                     {
                         testobj.UpdateTestDesc("PTx set Random Identifier field as" + RandomIdentifier_ele.ParamValue.ToString() + ", expected : " + RandomIdentifier.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set Random Identifier field as" + RandomIdentifier.ToString());
                     }
                 }
@@ -393,20 +393,20 @@ namespace WelvoTra
                     if (Reserved_ele != null && Reserved_ele.ParamValue == Reserved)
                     {
                         testobj.UpdateTestDesc("PTx set Reserved field as" + Reserved_ele.ParamValue.ToString() + ", expected : " + Reserved.ToString());
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx failed to set Reserved field as " + Reserved.ToString());
                     }
                 }
-                if (testobj.TestResult == TestResult.Pass)
+                if (testobj.TestResult == TestResult.PASS)
                     status_ind = true;
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.Unknown);
+                testobj.UpdateTestResult(TestResult.Undefined);
                 testobj.UpdateTestDesc("Identification packet was not found");
             }
 
@@ -621,7 +621,7 @@ namespace WelvoTra
                             if (ele.ParamValue > 0)
                             {
                                 isAnyBadPkt = true;
-                                testRes.UpdateTestResult(TestResult.Fail);
+                                testRes.UpdateTestResult(TestResult.FAIL);
                                 UpdateTestResultswithMapping(testRes, msg, msg.msgType.GetPacketShortForm() + ": Reserve bit was set to 1 at " + msg.dStartTime.FormatTime(Units.ms));
                                 break;
                             }

@@ -836,7 +836,7 @@ namespace WelvoTra
             tempTestInfo.TestId = testDetails.m_TestDetailsfromSpecVersion._testID;
             string tempTestinfoName = EnumHelper.GetEnumDescription(testDetails.TestCaseEnum, true);
             tempTestInfo.TestName = tempTestinfoName.Replace(tempTestInfo.TestId, "").Trim();
-            tempTestInfo.TestResult = EnumHelper.GetEnumDescription(TestResult.NotRun, false);
+            tempTestInfo.TestResult = EnumHelper.GetEnumDescription(TestResult.NOT_RUN, false);
             tempTestInfo.TestStartTime = "0";
             tempTestInfo.TestEndTime = "0";
             tempTestInfo.ManufacturerCode = "";
@@ -1348,7 +1348,7 @@ namespace WelvoTra
                 {
                     CheckBPPProtocol(protocolSeqCheck, mainTest, qIval);
 
-                    if (protocolSeqCheck.TestResult == TestResult.Fail)
+                    if (protocolSeqCheck.TestResult == TestResult.FAIL)
                         mainTest.TestResultObject.AddTest(protocolSeqCheck, true);
                 }
             }
@@ -1370,7 +1370,7 @@ namespace WelvoTra
             if (qIval.qIMsgs.Count < 1)
             {
                 commonCheck.UpdateTestDesc("PRx unable to make communication with TPT", -1);
-                commonCheck.TestResult = TestResult.Fail;
+                commonCheck.TestResult = TestResult.FAIL;
             }
 
             // With no PCH-to-abort session there is nothing to check by phase.
@@ -1380,14 +1380,14 @@ namespace WelvoTra
             {
                 CheckPingPhase(commonCheck, mainTest, attachDetachPairs);
 
-                if (commonCheck.TestResult == TestResult.Fail) return;
+                if (commonCheck.TestResult == TestResult.FAIL) return;
             }
 
             if (testSpecificPhaseCheck.configPhaseCheck)
             {
                 CheckPingPhase(commonCheck, mainTest, attachDetachPairs);
                 CheckConfigPhase(commonCheck, mainTest, attachDetachPairs);
-                if (commonCheck.TestResult == TestResult.Fail) return;
+                if (commonCheck.TestResult == TestResult.FAIL) return;
             }
 
             if (testSpecificPhaseCheck.pTPhaseCheck)
@@ -1396,7 +1396,7 @@ namespace WelvoTra
                 CheckConfigPhase(commonCheck, mainTest, attachDetachPairs);
                 CheckPtPhase(commonCheck, mainTest, attachDetachPairs);
 
-                if (commonCheck.TestResult == TestResult.Fail) return;
+                if (commonCheck.TestResult == TestResult.FAIL) return;
             }
 
             if (testSpecificPhaseCheck.negPhaseCheck)
@@ -1405,7 +1405,7 @@ namespace WelvoTra
                 CheckConfigPhase(commonCheck, mainTest, attachDetachPairs);
                 CheckNegPhase(commonCheck, mainTest, attachDetachPairs);
 
-                if (commonCheck.TestResult == TestResult.Fail) return;
+                if (commonCheck.TestResult == TestResult.FAIL) return;
             }
         }
 
@@ -1432,7 +1432,7 @@ namespace WelvoTra
                             {
                                 commonCheck.UpdateTestDesc($"Protocol Failed : TPT logged {nextQimesg.msgType} instead of Signal Strength", -1);
                                 Map_TestResult_Timing(commonCheck, item[i].dStartTime, nextQimesg.dStopTime);
-                                commonCheck.TestResult = TestResult.Fail;
+                                commonCheck.TestResult = TestResult.FAIL;
                                 return;
                             }
                     }
@@ -1493,7 +1493,7 @@ namespace WelvoTra
                             {
                                 commonCheck.UpdateTestDesc($"Protocol Failed : TPT logged {item[i].msgType} in Configuration Phase", -1);
                                 Map_TestResult_Timing(commonCheck, item[i].dStartTime, item[i].dStopTime);
-                                commonCheck.TestResult = TestResult.Fail;
+                                commonCheck.TestResult = TestResult.FAIL;
                                 return;
                             }
                         }
@@ -1508,7 +1508,7 @@ namespace WelvoTra
                                 {
                                     commonCheck.UpdateTestDesc($"Protocol Failed : TPT logged {nextQimesg.msgType} instead of Identification Packet", -1);
                                     Map_TestResult_Timing(commonCheck, item[i].dStartTime, nextQimesg.dStopTime);
-                                    commonCheck.TestResult = TestResult.Fail;
+                                    commonCheck.TestResult = TestResult.FAIL;
                                     return;
                                 }
                         }
@@ -1532,7 +1532,7 @@ namespace WelvoTra
                     {
                         commonCheck.UpdateTestDesc($"Protocol Failed : Observed Configuration Count set to {maxThreshold} and data packets logged are {configList.Count}", -1);
                         Map_TestResult_Timing(commonCheck, tempGrouping.First().dStartTime, tempGrouping.Last().dStopTime);
-                        commonCheck.TestResult = TestResult.Fail;
+                        commonCheck.TestResult = TestResult.FAIL;
                         return;
                     }
                 }
@@ -1544,7 +1544,7 @@ namespace WelvoTra
                     if (xidPacket == null)
                     {
                         commonCheck.UpdateTestDesc($"Protocol Failed : Observed Identification packet, Ext set to 1 and XID packet is not logged", -1);
-                        commonCheck.TestResult = TestResult.Fail;
+                        commonCheck.TestResult = TestResult.FAIL;
                         return;
                     }
                 }
@@ -1597,7 +1597,7 @@ namespace WelvoTra
 
                             if (tempChecklist.Any())
                             {
-                                commonCheck.TestResult = TestResult.Fail;
+                                commonCheck.TestResult = TestResult.FAIL;
                                 commonCheck.UpdateTestDesc("TPT failed to log " + string.Join(", ", tempChecklist) + " packets", -1);
                                 return;
                             }
@@ -1624,7 +1624,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        commonCheck.TestResult = TestResult.Fail;
+                        commonCheck.TestResult = TestResult.FAIL;
                         commonCheck.UpdateTestDesc("TPT didn't logged FOD/qf packet", -1);
                         return;
                     }
@@ -1634,7 +1634,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        commonCheck.TestResult = TestResult.Fail;
+                        commonCheck.TestResult = TestResult.FAIL;
                         commonCheck.UpdateTestDesc("TPT didn't logged FOD/rf packet", -1);
                         return;
                     }
@@ -1644,7 +1644,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        commonCheck.TestResult = TestResult.Fail;
+                        commonCheck.TestResult = TestResult.FAIL;
                         commonCheck.UpdateTestDesc("TPT didn't logged SRQ/rpr packet", -1);
                         return;
                     }
@@ -1682,7 +1682,7 @@ namespace WelvoTra
                             {
                                 commonCheck.UpdateTestDesc($"Protocol Failed : TPT logged {item[i].msgType} in Power Transfer Phase", -1);
                                 Map_TestResult_Timing(commonCheck, item[i].dStartTime, item[i].dStopTime);
-                                commonCheck.TestResult = TestResult.Fail;
+                                commonCheck.TestResult = TestResult.FAIL;
                                 return;
                             }
                         }
@@ -1697,7 +1697,7 @@ namespace WelvoTra
                                 {
                                     commonCheck.UpdateTestDesc($"Protocol Failed : TPT logged {nextQimesg.msgType} instead of Control error packet", -1);
                                     Map_TestResult_Timing(commonCheck, item[i].dStartTime, nextQimesg.dStopTime);
-                                    commonCheck.TestResult = TestResult.Fail;
+                                    commonCheck.TestResult = TestResult.FAIL;
                                     return;
                                 }
                         }
@@ -1769,12 +1769,12 @@ namespace WelvoTra
 
                         if (allQIATNMsgs.Count < expectedATN)
                         {
-                            itest1.UpdateTestResult(TestResult.Fail);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                             itest1.UpdateTestDesc($"Tester failed to send {expectedATN} ATN Response Patterns", -1);
                         }
                         else
                         {
-                            itest1.UpdateTestResult(TestResult.Fail);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                             itest1.UpdateTestDesc($"The test is inconclusive as the TPT has not transmitted {minCnt}" + " " + EnumHelper.GetEnumDescription(msgType, true) + " data packets");
                         }
 
@@ -1849,21 +1849,21 @@ namespace WelvoTra
                                             dsrString = DSR_Response.DSR_100.ToString();
                                             break;
                                     }
-                                    itest1.UpdateTestResult(TestResult.WARN);
+                                    itest1.UpdateTestResult(TestResult.Warning);
                                     itest1.UpdateTestDesc("UUT sent DSR/" + dsrString + " for the " + EnumHelper.GetEnumDescription(msgType, true) + " data packet at " + StaticHelpers.FormatTime(tempDSRMsg.dStartTime));
                                     Map_TestResult_Index_Timing(itest1, tempDSRMsg?.GlobalPktIndex ?? 0, tempDSRMsg?.dStartTime ?? 0, tempDSRMsg?.dStopTime ?? 0);
                                     cntDSR++;
                                 }
                                 else
                                 {
-                                    itest1.UpdateTestResult(TestResult.Pass);
+                                    itest1.UpdateTestResult(TestResult.PASS);
                                     cntDSR++;
                                 }
                                 break;
                             }
                             else if (tempDSRMsg.msgType == _addtionalPkt)
                             {
-                                itest1.UpdateTestResult(TestResult.Pass);
+                                itest1.UpdateTestResult(TestResult.PASS);
                                 cntDSR++;
                             }
                         }
@@ -1874,11 +1874,11 @@ namespace WelvoTra
                     // it expects at least one to have been found.
                     if (cntDSR == 0)
                     {
-                        itest1.UpdateTestResult(TestResult.Fail);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         itest1.UpdateTestDesc("UUT didn't transmit DSR packet for the " + EnumHelper.GetEnumDescription(allQIADTMsgs[0].msgType, true) + " data packet");
                         Map_TestResult_Timing(itest1, allQIADTMsgs[0].dStartTime, allQIADTMsgs[0].dStopTime);
                     }
-                    else if (itest1.TestResult == TestResult.Pass)
+                    else if (itest1.TestResult == TestResult.PASS)
                     {
                         var orExDsrPkt = _addtionalPkt != MsgType.NULL ? $"or {_addtionalPkt}" : "";
                         itest1.UpdateTestDesc($"UUT sent DSR/{(DSR_Response)DSRResp} {orExDsrPkt} for the {EnumHelper.GetEnumDescription(msgType, true)} data packet");
@@ -1887,7 +1887,7 @@ namespace WelvoTra
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc("PRx failed to enter power transfer phase");
                 }
             }
@@ -2043,7 +2043,7 @@ namespace WelvoTra
                     subTest.UpdateTestDesc($"PCH packet is not logged, Tdelay set to 5ms");
                 }
 
-                subTest.UpdateTestResult(TestResult.Pass);
+                subTest.UpdateTestResult(TestResult.PASS);
                 measurementObj?.Add(UpdateMeasurementObj(MeasurementType_TPT.Measured_PCH_Duration, tempStoreIndex, tdelay, Measurement_Unit.Second, Measurement_Unit_Prefix.Milli));
             }
             catch (Exception ex)

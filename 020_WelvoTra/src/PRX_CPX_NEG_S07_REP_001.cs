@@ -62,7 +62,7 @@ namespace WelvoTra
 				}
 				else
 				{
-					testCase.TestResultObject.UpdateTestResult(TestResult.Failure);
+					testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
 					testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 				}
 
@@ -122,13 +122,13 @@ namespace WelvoTra
 									}
 									else
 									{
-										subtest.UpdateTestResult(TestResult.Pass);
+										subtest.UpdateTestResult(TestResult.PASS);
 									}
 
 								}
 								// The Pass summary is added only if no packet was zero, because
 								// the warning path has already added the subtest.
-								if (subtest.TestResult == TestResult.Pass)
+								if (subtest.TestResult == TestResult.PASS)
 								{
 									subtest.UpdateTestDesc("TPT logged all Re-ping delay values of SRQ/rep data packets are 1 or higher");
 									testobj.AddTest(subtest);
@@ -143,12 +143,12 @@ namespace WelvoTra
 						var sqq_rep = QiPktData.QIPhaseControl.Find(x => x.PhaseType == Phase_Type.Power_Transfer);
 						if (sqq_rep != null)
 						{
-							subtest.UpdateTestResult(TestResult.Pass);
+							subtest.UpdateTestResult(TestResult.PASS);
 							ObjComm.objhelper.UpdateTestResultswithMapping(subtest, sqq_rep.qIMsgs.First().GlobalPktIndex, sqq_rep.qIMsgs.First().dStartTime, sqq_rep.qIMsgs.Last().dStopTime, "The TPT has not logged an SRQ/rep data packet");
 						}
 						else
 						{
-							subtest.UpdateTestResult(TestResult.Failure);
+							subtest.UpdateTestResult(TestResult.FAIL);
 							subtest.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
 						}
 						testobj.AddTest(subtest);

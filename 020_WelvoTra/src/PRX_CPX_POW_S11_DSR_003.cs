@@ -47,7 +47,7 @@ namespace WelvoTra
 					}
 					else
 					{
-						testCase.TestResultObject.UpdateTestResult(TestResult.Failure);
+						testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
 						testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 					}
 				}
@@ -92,7 +92,7 @@ namespace WelvoTra
 							if (dsrs.Count >= noDSRtosendminimum)
 							{
 								dsrs = dsrs.Take(noDSRtosendminimum).ToList();
-								subtest_DSR.UpdateTestResult(TestResult.Pass);
+								subtest_DSR.UpdateTestResult(TestResult.PASS);
 							}
 							else
 							{
@@ -102,7 +102,7 @@ namespace WelvoTra
 								// Failure. Fewer patterns give a Warning.
 								if (respattern?.Count > retryCount)
 								{
-									subtest_DSR.UpdateTestResult(TestResult.Failure);
+									subtest_DSR.UpdateTestResult(TestResult.FAIL);
 									subtest_DSR.UpdateTestDesc("TPT failed to log minimum of 40 DSR. \n " + string.Format("Even after waiting for more than {0} response patterns", retryCount));
 								}
 								else
@@ -131,7 +131,7 @@ namespace WelvoTra
 										case (int)DSRData.DSR_response.nak:
 										case (int)DSRData.DSR_response.poll:
 										case (int)DSRData.DSR_response.nd:
-											subtest_DSR_Response.UpdateTestResult(TestResult.Pass);
+											subtest_DSR_Response.UpdateTestResult(TestResult.PASS);
 											break;
 										default:
 										{
@@ -150,21 +150,21 @@ namespace WelvoTra
 							// unexpected response.
 							if (nonresponsecount == 0)
 							{
-								subtest_DSR_Response.UpdateTestResult(TestResult.Pass);
+								subtest_DSR_Response.UpdateTestResult(TestResult.PASS);
 								ObjComm.objhelper.UpdateTestResultswithMapping(subtest_DSR_Response, dsrs.First().GlobalPktIndex, dsrs.First().dStartTime, dsrs.Last().dStopTime, "PRx sent DSR in a set of {DSR/poll, DSR/ack, DSR/nak, DSR/nd}");
 							}
 							testobj.AddTest(subtest_DSR_Response);
 						}
 						else
 						{
-							subtest_DSR.UpdateTestResult(TestResult.Failure);
+							subtest_DSR.UpdateTestResult(TestResult.FAIL);
 							subtest_DSR.UpdateTestDesc("TPT failed to log DSR data packets");
 							testobj.AddTest(subtest_DSR);
 						}
 					}
 					else
 					{
-						testobj.UpdateTestResult(TestResult.Failure);
+						testobj.UpdateTestResult(TestResult.FAIL);
 						testobj.UpdateTestDesc("Tester failed to enter power transfer phase, verify the setup and rerun");
 					}
 				}

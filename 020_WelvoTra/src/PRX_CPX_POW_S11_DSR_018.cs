@@ -53,7 +53,7 @@ namespace WelvoTra
 					}
 					else
 					{
-						testCase.TestResultObject.UpdateTestResult(TestResult.Failure);
+						testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
 						testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 					}
 				}

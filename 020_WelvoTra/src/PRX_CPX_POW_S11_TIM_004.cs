@@ -78,7 +78,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                         testCase.TestResultObject.UpdateTestDesc(string.Format(
                             "Could not capture complete messages, Verify the setup and rerun"));
                     }
@@ -112,12 +112,12 @@ namespace WelvoTra
                     if (MsgPktsList.Count >= 500)
                     {
                         MsgPktsList = MsgPktsList.Take(500).ToList();
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                         FailureMessage = "TPT logged more than 500 data packets";
                     }
                     else
                     {
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
                         FailureMessage = string.Format("TPT logged {0} data packets", MsgPktsList.Count);
                     }
 
@@ -204,7 +204,7 @@ namespace WelvoTra
                     {
                         // Having no matching packets counts as a pass for this group, while group
                         // two fails in the same case.
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                         itest.UpdateTestDesc("No RP/4, CHS, and/or PROP data packet identified");
                     }
 
@@ -238,7 +238,7 @@ namespace WelvoTra
                 {
                     if (responseCnt)
                     {
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
                         itest.UpdateTestDesc(string.Format("TPT failed to log response " +
                             "for all data packets logged"));
                     }
@@ -288,7 +288,7 @@ namespace WelvoTra
                     isSeq1Fail = true;
                     // Each call overwrites the result, so a later passing gap may set Pass again.
                     // seq1Failed holds the failure for the description.
-                    itest0.UpdateTestResult(TestResult.Abort);
+                    itest0.UpdateTestResult(TestResult.Aborted);
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest0,
                         CurrentQimsg.GlobalPktIndex, CurrentQimsg.dStopTime, NextQimsg.dStartTime);
                     seq1FailureCaseStrBuilder.Append("["
@@ -299,7 +299,7 @@ namespace WelvoTra
                 {
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest0, CurrentQimsg);
                     // Pass is written on every passing gap.
-                    itest0.UpdateTestResult(TestResult.Pass);
+                    itest0.UpdateTestResult(TestResult.PASS);
                 }
 
             }
@@ -388,7 +388,7 @@ namespace WelvoTra
                     else
                     {
                         // No matching packet fails this group, unlike group one.
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
                         itest.UpdateTestDesc("No ADC, ADT, DSR, NEGO, RP/0, RP/1, or RP/2 data packet identified");
                     }
 

@@ -64,7 +64,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                         testCase.TestResultObject.UpdateTestDesc(string.Format(
                             "Could not capture complete messages, Verify the setup and rerun"));
                     }
@@ -126,14 +126,14 @@ namespace WelvoTra
                         // and the minimum-count subtest fails.
                         if (data_reportedRP2s.Count >= 50)
                         {
-                            itest4.UpdateTestResult(TestResult.Pass);
+                            itest4.UpdateTestResult(TestResult.PASS);
 
                             OrderedList = data_reportedRP2s.GetRange(0, 50);
                             FailureMessage = "TPT logged more than 50 RP8 packets";
                         }
                         else
                         {
-                            itest4.UpdateTestResult(TestResult.Fail);
+                            itest4.UpdateTestResult(TestResult.FAIL);
 
                             OrderedList.AddRange(data_reportedRP2s);
                             FailureMessage = string.Format("TPT logged {0} RP8 packets", data_reportedRP2s.Count);
@@ -206,7 +206,7 @@ namespace WelvoTra
                                     // the RP8 intervals are still measured. The min and max then
                                     // start at 0.
                                     itest5.UpdateTestDesc("TPT didn't logged CFG packet");
-                                    itest5.UpdateTestResult(TestResult.Fail);
+                                    itest5.UpdateTestResult(TestResult.FAIL);
                                     testobj.AddTest(itest5, true);
                                 }
 
@@ -262,14 +262,14 @@ namespace WelvoTra
                                 if (resultOut > 5)
                                 {
                                     value = resultOut;
-                                    itest3.UpdateTestResult(TestResult.Abort);
+                                    itest3.UpdateTestResult(TestResult.Aborted);
                                     itest3.UpdateTestDesc(String.Format("More than 5% of the measured time intervals satisfy treceived > 4050 ms."));
                                 }
 
                                 else
                                 {
                                     value = resultin;
-                                    itest3.UpdateTestResult(TestResult.Pass);
+                                    itest3.UpdateTestResult(TestResult.PASS);
                                     itest3.UpdateTestDesc(String.Format("More than 95% of the measured time intervals satisfy  treceived ≤ 4050 ms."));
                                 }
 
@@ -305,14 +305,14 @@ namespace WelvoTra
 
                             else
                             {
-                                itest3.UpdateTestResult(TestResult.Fail);
+                                itest3.UpdateTestResult(TestResult.FAIL);
                                 itest3.UpdateTestDesc(String.Format("TPT didn't logged any Configuration phase packets"));
                                 testobj.AddTest(itest3, true);
                             }
                         }
                         else
                         {
-                            itest3.UpdateTestResult(TestResult.Fail);
+                            itest3.UpdateTestResult(TestResult.FAIL);
                             itest3.UpdateTestDesc(String.Format("TPT didn't logged atleast two RP8 data packet for measuring treceived"));
                             testobj.AddTest(itest3, true);
                         }
@@ -320,7 +320,7 @@ namespace WelvoTra
                     else
                     {
                         // Only this path reports the general power transfer subtest.
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
                         itest.UpdateTestDesc(String.Format("TPT didn't logged atleast one RP8 data packet"));
                         testobj.AddTest(itest, true);
                     }

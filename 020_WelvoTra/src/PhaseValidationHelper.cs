@@ -335,12 +335,12 @@ namespace WelvoTra
                 // This adds only the final verdict.
                 if (!pingPhaseSeqValid)
                 {
-                    testRes.UpdateTestResult(TestResult.Failed);
+                    testRes.UpdateTestResult(TestResult.FAIL);
                 }
                 else
                 {
                     retValue = true;
-                    testRes.UpdateTestResult(TestResult.Passed);
+                    testRes.UpdateTestResult(TestResult.PASS);
                     testRes.UpdateTestDesc("Captured valid phase sequence", -1);
                 }
 
@@ -349,7 +349,7 @@ namespace WelvoTra
             }
             catch (Exception ex)
             {
-                testRes.UpdateTestResult(TestResult.Failed);
+                testRes.UpdateTestResult(TestResult.FAIL);
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Direct, ex.ToString());
             }
 
@@ -585,7 +585,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        testRes.UpdateTestResult(TestResult.Failed);
+                        testRes.UpdateTestResult(TestResult.FAIL);
                         testRes.UpdateTestDesc("[INC]:Couldn't capture expected packets in " + EnumHelper.GetEnumDescription(compPhasePktLst.FreqMode) + " " + EnumHelper.GetEnumDescription(compPhasePktLst.PhaseType), -1);
                         testRes.UpdateTestDesc("XCE/PLA packets are missing", -1);
                         
@@ -676,7 +676,7 @@ namespace WelvoTra
                     strFskPktNotFnd = strFskPktNotFnd + pkt.PktDesc + ", ";
                 } 
             }
-            testRes.UpdateTestResult(TestResult.Failed);
+            testRes.UpdateTestResult(TestResult.FAIL);
             testRes.UpdateTestDesc("[INC]:Couldn't capture expected packets in " + EnumHelper.GetEnumDescription(compPhasePktLst.FreqMode) + " " + EnumHelper.GetEnumDescription(compPhasePktLst.PhaseType), -1);
             if (strAskPktNotFnd != "")
                 testRes.UpdateTestDesc("ASK packets missing: " + strAskPktNotFnd, -1);

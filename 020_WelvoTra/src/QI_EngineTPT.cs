@@ -188,7 +188,7 @@ namespace WelvoTra
                 // A test that never reached validation is marked Not_Run. Otherwise its partial
                 // verdict would stay in the report.
                 if (!CommonHelper.IsTestcaseEnteredValidation)
-                    TestOb.TestResultObject.UpdateTestResult(TestResult.Not_Run);
+                    TestOb.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                 // CLI mode writes no debug entry and no temp or parent report here.
                 if (FWAppObj.FWHost.AppMode != AppModule.CLI)
                     objtesterComm.DebugLogging(TestOb.DisplayName, false,
@@ -263,7 +263,7 @@ namespace WelvoTra
                             testCase = CommonHelper.AllMoiTestList[key][testcasecnt];
                             if (testCase.TestExecutionStatus != TestRunningStatus.Executed)
                             {
-                                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Run);
+                                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                                 testCase.TestResultObject.UpdateTestDesc(strErrReason, -1);
                             }
                         }
@@ -1842,7 +1842,7 @@ namespace WelvoTra
                                 CommonHelper.resultsKeeper[resIter].updatedPath = FWAppObj.FWHost.DirSignalPath + tracesfileName + ".grltrace";
                                 CommonHelper.resultsKeeper[resIter].currentFilePath = FWAppObj.FWHost.DirTempreport + "\\" + tmpGrpFolderName + "\\" + tracesfileName + ".grltrace";
                                 CommonHelper.resultsKeeper[resIter].individualTestFolderPath = FWAppObj.FWHost.DirTempreport + "\\" + tmpGrpFolderName;
-                                if (testObj.TestResultObject.TestResult == TestResult.Not_Run)
+                                if (testObj.TestResultObject.TestResult == TestResult.NOT_RUN)
                                 {
                                     ModuleHelperTPT.UpdateNotRunTestinformationForResultKeeper(CommonHelper.resultsKeeper[resIter].QiTestinfo, testObj);
                                 }
@@ -2435,7 +2435,7 @@ namespace WelvoTra
 
                                     // A folder without Modifications.json is expected to pass
                                     // unchanged.
-                                    modifiedData.Add(new UnitTestcaseResult { Result = TestResult.Pass, StrModifiedData = "Pass case, NO Modifications" });
+                                    modifiedData.Add(new UnitTestcaseResult { Result = TestResult.PASS, StrModifiedData = "Pass case, NO Modifications" });
                                 }
 
                                 // The decoder is fed only when both message lists are non-empty.

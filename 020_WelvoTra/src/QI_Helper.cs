@@ -585,9 +585,9 @@ namespace WelvoTra
                 {
                     QIMsgElement currQIMsgElem = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.X_field);
                     if ((currQIMsgElem != null) && (currQIMsgElem.ParamValue == Extfield))
-                        tempTest.UpdateTestResult(TestResult.Pass);
+                        tempTest.UpdateTestResult(TestResult.PASS);
                     else
-                        tempTest.UpdateTestResult(TestResult.Fail);
+                        tempTest.UpdateTestResult(TestResult.FAIL);
 
                     // currQIMsgElem is dereferenced in the description even when it is null, so a
                     // missing field throws after the fail result is recorded; the same applies to
@@ -599,9 +599,9 @@ namespace WelvoTra
 
                     QIMsgElement currQIMsgElem = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Minor_Version_Number_3_field);
                     if ((currQIMsgElem != null) && (currQIMsgElem.ParamValue == MinorVersionField))
-                        tempTest.UpdateTestResult(TestResult.Pass);
+                        tempTest.UpdateTestResult(TestResult.PASS);
                     else
-                        tempTest.UpdateTestResult(TestResult.Fail);
+                        tempTest.UpdateTestResult(TestResult.FAIL);
 
                     tempTest.UpdateTestDesc("TPT received Minor version field as " + currQIMsgElem.ParamValue + ", expected : " + MinorVersionField);
 
@@ -611,9 +611,9 @@ namespace WelvoTra
                 {
                     QIMsgElement currQIMsgElem = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Major_Version_Number_3_field);
                     if ((currQIMsgElem != null) && (currQIMsgElem.ParamValue == MajorVersionField))
-                        tempTest.UpdateTestResult(TestResult.Pass);
+                        tempTest.UpdateTestResult(TestResult.PASS);
                     else
-                        tempTest.UpdateTestResult(TestResult.Fail);
+                        tempTest.UpdateTestResult(TestResult.FAIL);
 
                     tempTest.UpdateTestDesc("TPT received Major version field as " + currQIMsgElem.ParamValue + ", expected : " + MajorVersionField);
 
@@ -625,9 +625,9 @@ namespace WelvoTra
                 {
                     QIMsgElement currQIMsgElem = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.PRMC_Code);
                     if ((currQIMsgElem?.ParamValue) == uiPRMCcode)
-                        tempTest.UpdateTestResult(TestResult.Pass);
+                        tempTest.UpdateTestResult(TestResult.PASS);
                     else
-                        tempTest.UpdateTestResult(TestResult.Fail);
+                        tempTest.UpdateTestResult(TestResult.FAIL);
 
                     // PRMC values above 255 are formatted as 16-bit hex; smaller values get a
                     // "0x00" prefix to look two bytes wide, e.g. 0x5A shows as 0x005A.
@@ -646,7 +646,7 @@ namespace WelvoTra
 
                     if (fromSdf)
                     {
-                        if (tempTest.TestResult == TestResult.Pass)
+                        if (tempTest.TestResult == TestResult.PASS)
                             tempTest.UpdateTestDesc("PRMC is set to the value in the Self-Declaration Form");
                         else
                             tempTest.UpdateTestDesc("PRMC is not set to the value in the Self-Declaration Form");
@@ -658,7 +658,7 @@ namespace WelvoTra
             }
             else
             {
-                tempTest.UpdateTestResult(TestResult.TestRerun);
+                tempTest.UpdateTestResult(TestResult.RERUN);
                 tempTest.UpdateTestDesc("TPT failed to receive identification packet, verify setup and rerun.");
             }
 
@@ -995,7 +995,7 @@ namespace WelvoTra
                                         {
                                             msg = string.Format($"SS Value is not within 5% of SSVMAX({AppController.currentTestcaseOCP.value})");
                                             itest = new QITestResult(msg);
-                                            itest.UpdateTestResult(TestResult.Fail);
+                                            itest.UpdateTestResult(TestResult.FAIL);
                                             testcase.TestResultObject.AddTest(itest);
                                         }
                                         else
@@ -1011,7 +1011,7 @@ namespace WelvoTra
                                 {
                                     msg = $"PRx unable to send Signal strength packet";
                                     itest = new QITestResult(msg);
-                                    itest.UpdateTestResult(TestResult.TestRerun);
+                                    itest.UpdateTestResult(TestResult.RERUN);
                                     testcase.TestResultObject.AddTest(itest);
 
                                 }
@@ -1049,15 +1049,15 @@ namespace WelvoTra
                 if (ack_Response != null)
                 {
                     retVal = true;
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     UpdateTestResultswithMapping(itest1, ack_Response, "PRx entered power transfer phase at " + StaticHelpers.FormatTime(ack_Response.dStartTime, Units.Sec));
                 }
                 else
                 {
                     if (UpdateFailStatus)
-                        itest1.UpdateTestResult(TestResult.Fail);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     else
-                        itest1.UpdateTestResult(TestResult.TestRerun);
+                        itest1.UpdateTestResult(TestResult.RERUN);
 
                     itest1.UpdateTestDesc("PRx failed to entered power transfer phase");
                 }
@@ -1118,7 +1118,7 @@ namespace WelvoTra
             // the empty-response check below.
             if (filteredPktList == null)
             {
-                itest.UpdateTestResult(TestResult.TestRerun);
+                itest.UpdateTestResult(TestResult.RERUN);
                 itest.UpdateTestDesc("TPT failed to log RP/0 data packets");
                 return respMessages;
             }
@@ -1148,7 +1148,7 @@ namespace WelvoTra
 
             if (respMessages.Count == 0)
             {
-                itest.UpdateTestResult(TestResult.TestRerun);
+                itest.UpdateTestResult(TestResult.RERUN);
                 itest.UpdateTestDesc("TPT failed to transmit ATN response pattern");
             }
 
@@ -1174,21 +1174,21 @@ namespace WelvoTra
                         }
                         else
                         {
-                            itest.UpdateTestResult(TestResult.TestRerun);
+                            itest.UpdateTestResult(TestResult.RERUN);
                             itest.UpdateTestDesc($"PRx doesn't support power level greater than {GuarantedLoadPowerLevel}W");
                         }
 
                     }
                     else
                     {
-                        itest.UpdateTestResult(TestResult.TestRerun);
+                        itest.UpdateTestResult(TestResult.RERUN);
                         itest.UpdateTestDesc("TPT failed to log SRQ/GP data packet");
                     }
 
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.TestRerun);
+                    itest.UpdateTestResult(TestResult.RERUN);
                     itest.UpdateTestDesc("Tester failed to enter negotiation phase, verify the setup and rerun");
                 }
             }
@@ -1216,7 +1216,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.TestRerun);
+                        itest1.UpdateTestResult(TestResult.RERUN);
                         itest1.UpdateTestDesc("TPT failed to log SRQ/en after data packet");
                     }
                 }
@@ -1224,7 +1224,7 @@ namespace WelvoTra
 
             if (!isNEGOPktFound)
             {
-                itest1.UpdateTestResult(TestResult.TestRerun);
+                itest1.UpdateTestResult(TestResult.RERUN);
                 if (ATNResPatList.Count > 0)
                     UpdateTestResultswithMapping(itest1, ATNResPatList.Last().GlobalPktIndex, ATNResPatList.First().dStartTime, ATNResPatList.Last().dStopTime);
                 // A mapping is attached only when ATN patterns were logged; the message reports
@@ -1257,13 +1257,13 @@ namespace WelvoTra
 
                 if (interval <= ExpectedInterval)
                 {
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc($"PRx follows the {expectedMsgytype} transmission rate during renegotiation phase");
 
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc($"PRx failed to follow the {expectedMsgytype} transmission rate during renegotiation phase");
                 }
 
@@ -1272,7 +1272,7 @@ namespace WelvoTra
             else
             {
 
-                itest1.UpdateTestResult(TestResult.TestRerun);
+                itest1.UpdateTestResult(TestResult.RERUN);
                 itest1.UpdateTestDesc(twindow_Start == null ? $"PRx failed to log {expectedMsgytype} data packet before NEGO" : $"PRx failed to log {expectedMsgytype} data packet after SRQ/en");
 
 
@@ -1298,13 +1298,13 @@ namespace WelvoTra
                 if ((ptPhase.qIMsgs.Last().dStopTime - ACK_Response.dStopTime) > timeCheck)
                 {
                     itest1.UpdateTestDesc($"PRx stayed in Power Transfer Phase for atleast {defaultTimeCheck}min");
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
 
                 }
                 else
                 {
                     itest1.UpdateTestDesc($"PRx failed to stay Power Transfer Phase for atleast {defaultTimeCheck}min");
-                    itest1.UpdateTestResult(TestResult.TestRerun);
+                    itest1.UpdateTestResult(TestResult.RERUN);
                 }
 
                 ModuleHelperTPT.Map_TestResult_Timing(itest1, ACK_Response.dStopTime, ptPhase.qIMsgs.Last().dStopTime);
@@ -1493,7 +1493,7 @@ namespace WelvoTra
             bool isFail = false;
             if (testobj != null)
             {
-                itest.UpdateTestResult(TestResult.Fail);
+                itest.UpdateTestResult(TestResult.FAIL);
                 if (Pr < Pt)
                 {
                     itest.UpdateTestDesc($"Logged Estimated Transmitter Power and Estimated Received Power levels satisfied the relation of :\n Pr({Pr}W) < Pt({Pt}W) at {StaticHelpers.FormatTime(currEtpv.dStartTime, Units.Sec)}");
@@ -1532,7 +1532,7 @@ namespace WelvoTra
         {
             if (currEtpv != null)
             {
-                itest.UpdateTestResult(TestResult.Pass);
+                itest.UpdateTestResult(TestResult.PASS);
                 itest.UpdateTestDesc($"Logged Estimated Transmitted Power and Estimated Received Power levels satisfied the relation of :\n Pt ≤ Pr ≤ Pt + {(delta_Pr) * 1000}mW");
 
                 testobj.AddTest(itest);
@@ -1579,14 +1579,14 @@ namespace WelvoTra
                         var Confphase = GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Configuration, ptPhase.index);
                         if (Confphase != null)
                         {
-                            itest1.UpdateTestResult(TestResult.Pass);
+                            itest1.UpdateTestResult(TestResult.PASS);
                             itest1.UpdateTestDesc($"TPT proceeds to the power transfer phase of the Extended Protocol");
                             ModuleHelperTPT.Map_TestResult_Index_Timing(itest1, ptPhase.qIMsgs[0].GlobalPktIndex, ptPhase.qIMsgs[0].dStartTime, ptPhase.qIMsgs[0].dStopTime);
                             testobj.AddTest(itest1);
                         }
                         else
                         {
-                            itest1.UpdateTestResult(TestResult.TestRerun);
+                            itest1.UpdateTestResult(TestResult.RERUN);
                             itest1.UpdateTestDesc($"TPT does not proceeds to the Configuration Phase");
                             testobj.AddTest(itest1);
                         }
@@ -1594,7 +1594,7 @@ namespace WelvoTra
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.TestRerun);
+                        itest1.UpdateTestResult(TestResult.RERUN);
                         itest1.UpdateTestDesc($"TPT does not proceeds to the Negotiation Phase");
                         testobj.AddTest(itest1);
                     }
@@ -1602,7 +1602,7 @@ namespace WelvoTra
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.TestRerun);
+                    itest1.UpdateTestResult(TestResult.RERUN);
                     itest1.UpdateTestDesc($"TPT does not proceeds to the Calibration Phase");
                     testobj.AddTest(itest1);
                 }
@@ -1610,7 +1610,7 @@ namespace WelvoTra
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Fail);
+                itest1.UpdateTestResult(TestResult.FAIL);
                 itest1.UpdateTestDesc($"TPT does not proceeds to the power transfer phase of the Extended Protocol");
                 testobj.AddTest(itest1);
             }
@@ -1622,7 +1622,7 @@ namespace WelvoTra
             {
                 if (lsQIMsg == null || lsQIMsg.Count < 2)
                 {
-                    itest2.UpdateTestResult(TestResult.TestRerun);
+                    itest2.UpdateTestResult(TestResult.RERUN);
                     itest2.UpdateTestDesc("Insufficient Control error packets for measuring tinterval");
                     return;
                 }
@@ -1690,13 +1690,13 @@ namespace WelvoTra
                     double passPercentage = (passCount * 100) / cnt;
                     if (passPercentage >= 95)
                     {
-                        itest2.UpdateTestResult(TestResult.Pass);
+                        itest2.UpdateTestResult(TestResult.PASS);
                         itest2.UpdateTestDesc($"More than 95% of the measured time intervals satisfy tinterval ≤ {reqTimingInterval} ms");
 
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.Fail);
+                        itest2.UpdateTestResult(TestResult.FAIL);
                         itest2.UpdateTestDesc($"More than 5% of the measured time intervals satisfy tinterval > {reqTimingInterval} ms");
 
                     }
@@ -1714,7 +1714,7 @@ namespace WelvoTra
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.TestRerun);
+                    itest2.UpdateTestResult(TestResult.RERUN);
                     itest2.UpdateTestDesc("Insufficient Control error packets for measuring tinterval");
                 }
             }
@@ -1771,7 +1771,7 @@ namespace WelvoTra
                     if (deltaTime < tdelayPlus25)
                     {
                         isAllPktsInTimeInterval = false;
-                        itest1.UpdateTestResult(TestResult.Fail);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         itest1.UpdateTestDesc($"Measured time interval doesn't satisfy (tdelay + tcontrol){deltaTime} ms ≥ (tdelay({Tdelay_S} ms) + 24ms){tdelayPlus25} ms");
                         itest1.UpdateTestDesc($"Measured tdelay is {tdelay.ToString("0.###")}ms");
                         ModuleHelperTPT.Map_TestResult_Index_Timing(itest1, CEPkts[i].GlobalPktIndex, CEPkts[i].dStopTime, nextaskPkt.dStartTime);
@@ -1787,7 +1787,7 @@ namespace WelvoTra
             // line, and setting it false here is seen only inside this method.
             if (isAllPktsInTimeInterval)
             {
-                itest1.UpdateTestResult(TestResult.Pass);
+                itest1.UpdateTestResult(TestResult.PASS);
                 itest1.UpdateTestDesc("All Measured time interval satisfies (tdelay + tcontrol) ≥ (tdelay + 24) ms");
                 itest1.UpdateTestDesc($"Measured tdelay is {tdelay.ToString("0.###")}ms");
                 if (minTsilent != 0)
@@ -1852,13 +1852,13 @@ namespace WelvoTra
                         // Once cond1 has failed, every later packet goes to the cond2 branch
                         // regardless of the preceding packet type, and the loop breaks on the
                         // first failure of either condition.
-                        if (currAskpkt.msgType == MsgType.Control_Error_Packet && cond1.TestResult != TestResult.Fail)
+                        if (currAskpkt.msgType == MsgType.Control_Error_Packet && cond1.TestResult != TestResult.FAIL)
                         {
                             if (deltaTime_MS >= mianTestCondition)
-                                cond1.UpdateTestResult(TestResult.Pass);
+                                cond1.UpdateTestResult(TestResult.PASS);
                             else
                             {
-                                cond1.UpdateTestResult(TestResult.Fail);
+                                cond1.UpdateTestResult(TestResult.FAIL);
                                 UpdateTestResultswithMapping(cond1, rp8Pkt[i]?.GlobalPktIndex ?? 0, currAskpkt?.dStopTime ?? 0, rp8Pkt[i]?.dStartheaderTime ?? 0, $"The directly preceding data packet is a CE data packet and tmeasured({StaticHelpers.FormatTime(deltaTime, Units.Sec)}) < (tdelay + twindow + toffset + 24){mianTestCondition} ms");
                                 break;
                             }
@@ -1868,10 +1868,10 @@ namespace WelvoTra
                         {
                             Condtion1NotPass = true;
                             if (deltaTime_MS >= dataPacketcheck)
-                                cond2.UpdateTestResult(TestResult.Pass);
+                                cond2.UpdateTestResult(TestResult.PASS);
                             else
                             {
-                                cond2.UpdateTestResult(TestResult.Fail);
+                                cond2.UpdateTestResult(TestResult.FAIL);
                                 UpdateTestResultswithMapping(cond2, rp8Pkt[i]?.GlobalPktIndex ?? 0, currAskpkt?.dStopTime ?? 0, rp8Pkt[i]?.dStartheaderTime ?? 0, $"The directly preceding data packet is not a CE data packet and tmeasured({StaticHelpers.FormatTime(deltaTime, Units.Sec)}) < (twindow + toffset + 6{dataPacketcheck}ms");
                                 break;
                             }
@@ -1882,7 +1882,7 @@ namespace WelvoTra
                     measurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.TMeasured_Min, minPair?.FirstOrDefault()?.dStopTime ?? 0, minTsilent * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.Milli));
                     measurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.TMeasured_Max, maxPair?.FirstOrDefault()?.dStopTime ?? 0, maxTsilent * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.Milli));
 
-                    if (cond1.TestResult == TestResult.Pass)
+                    if (cond1.TestResult == TestResult.PASS)
                     {
                         cond1.UpdateTestDesc($"All the directly preceding data packet if they are CE data packet Satisfied tmeasured ≥ (tdelay + twindow + toffset) + 24 ms");
                         UpdateTestResultswithMapping(cond1, minRp8Packets?.FirstOrDefault()?.GlobalPktIndex ?? 0, minRp8Packets?.FirstOrDefault()?.dStartTime ?? 0, minRp8Packets?.LastOrDefault()?.dStopTime ?? 0);
@@ -1913,8 +1913,8 @@ namespace WelvoTra
         {
             // Precedence is cond2 over cond1: a non-blank cond2 result overrides cond1, and when
             // both are blank the combined result is Pass.
-            maxMinMapping.TestResult = cond1.TestResult != TestResult.Blank ? cond1.TestResult : TestResult.Pass;
-            maxMinMapping.TestResult = cond2.TestResult != TestResult.Blank ? cond2.TestResult : maxMinMapping.TestResult;
+            maxMinMapping.TestResult = cond1.TestResult != TestResult.BLANK ? cond1.TestResult : TestResult.PASS;
+            maxMinMapping.TestResult = cond2.TestResult != TestResult.BLANK ? cond2.TestResult : maxMinMapping.TestResult;
         }
 
         public void Treceived_MinMax(QITestResult testobj, List<double> TreceivedIntervallst, double PassPercent, List<QIMsg> minPair, List<QIMsg> maxPair)

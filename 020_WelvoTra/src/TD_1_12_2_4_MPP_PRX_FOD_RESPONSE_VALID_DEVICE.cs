@@ -125,7 +125,7 @@ namespace WelvoTra
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc(Constants_MPP_TPT.FailureMsg_EmptyValidationHelper, -1);
                 }
                 return retValue;
@@ -310,14 +310,14 @@ namespace WelvoTra
                                 }
                                 else
                                 {
-                                    itest3.UpdateTestResult(TestResult.INC);
+                                    itest3.UpdateTestResult(TestResult.INCOMPLETE);
                                     itest3.UpdateTestDesc(string.Format("[INC]:Couldn't measure PinTx power  at {0}", ePktData.dStartTime), -1);
                                 }
 
                             }
                             else
                             {
-                                itest3.UpdateTestResult(TestResult.INC);
+                                itest3.UpdateTestResult(TestResult.INCOMPLETE);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, qIMsg,
                                 "[INC]:Couldn't capture MPLA Loss assertion for PLA packet at " +
                                 StaticHelpers.FormatTime(qIMsg.dStartTime));

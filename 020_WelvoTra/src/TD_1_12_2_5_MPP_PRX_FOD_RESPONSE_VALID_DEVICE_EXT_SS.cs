@@ -108,7 +108,7 @@ namespace WelvoTra
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc(Constants_MPP_TPT.FailureMsg_EmptyValidationHelper, -1);
                 }
                 return retValue;
@@ -206,7 +206,7 @@ namespace WelvoTra
                             }
                             else
                             {
-                                itestins1.UpdateTestResult(TestResult.INC);
+                                itestins1.UpdateTestResult(TestResult.INCOMPLETE);
                                 itestins1.UpdateTestDesc($"[INC]:System failed to entert power transfer phase. " +
                                     $"Couldn't capture XCE packet", -1);
                             }
@@ -293,7 +293,7 @@ namespace WelvoTra
                     // whatever packets were found.
                     if (qIMsgs1.Count < 10)
                     {
-                        itest3.UpdateTestResult(TestResult.INC);
+                        itest3.UpdateTestResult(TestResult.INCOMPLETE);
                         itest3.UpdateTestDesc($"[INC]:Couldn't capture 10 PLA packets. Obtained {qIMsgs1.Count} PLA packets", -1);
                     }
                     else
@@ -334,13 +334,13 @@ namespace WelvoTra
                                 }
                                 else
                                 {
-                                    itest3.UpdateTestResult(TestResult.INC);
+                                    itest3.UpdateTestResult(TestResult.INCOMPLETE);
                                     itest3.UpdateTestDesc(string.Format("[INC]:Couldn't measure PinTx power at {0}", ePktData.dStartTime), -1);
                                 }
                             }
                             else
                             {
-                                itest3.UpdateTestResult(TestResult.INC);
+                                itest3.UpdateTestResult(TestResult.INCOMPLETE);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, qIMsg,
                                 "[INC]:Couldn't capture MPLA Loss assertion for PLA packet at " +
                                 StaticHelpers.FormatTime(qIMsg.dStartTime));

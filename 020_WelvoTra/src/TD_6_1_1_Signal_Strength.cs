@@ -100,7 +100,7 @@ namespace WelvoTra
                                     }
                                     else
                                     {
-                                        testCase.TestResultObject.UpdateTestResult(TestResult.eTest_Failed);
+                                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                                     }
 
@@ -205,19 +205,19 @@ namespace WelvoTra
                                                                 var opcheck = lastEdge.dStartTime - s18Qimsg.dStopTime;
 
                                                                 if (opcheck < 0.02)
-                                                                    shutdown_s18.UpdateTestResult(TestResult.eTest_Passed);
+                                                                    shutdown_s18.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    shutdown_s18.UpdateTestResult(TestResult.eTest_Failed);
+                                                                    shutdown_s18.UpdateTestResult(TestResult.FAIL);
                                                                
                                                                 ObjComm.objhelper.UpdateTestResultswithTimeMapping(shutdown_s18, s18Qimsg.dStopTime, lastEdge.dStartTime, string.Format("TPT took {0} to remove the Power Signal after S18", StaticHelpers.FormatTime(opcheck, Units.mSec)));
                                                             }
                                                             else
                                                             {
-                                                                shutdown_s18.UpdateTestResult(TestResult.eTest_Failed);
+                                                                shutdown_s18.UpdateTestResult(TestResult.FAIL);
                                                                 shutdown_s18.UpdateTestDesc("TPT unable to send shutdown after S18");
                                                             }
 
-                                                            voltage_s18.UpdateTestResult(TestResult.eTest_Passed);
+                                                            voltage_s18.UpdateTestResult(TestResult.PASS);
                                                             ObjComm.objhelper.UpdateTestResultswithMapping(voltage_s18, FirstQiMsg_On18, string.Format("TPT is set to {0} at {1}", StaticHelpers.FormatVolt(Cur_Time, Units.mV, 3), StaticHelpers.FormatTime(assersionmsg.dStartTime, Units.mSec)));
                                                             // The S18 value is read from the CE_Error element of
                                                             // the PowerLoss message, and that raw decoded value
@@ -228,9 +228,9 @@ namespace WelvoTra
                                                             // rather than failed. Any other value, including 0,
                                                             // counts as logged.
                                                             if (actual_s18 == 255)
-                                                                signalstrength_s18.UpdateTestResult(TestResult.eTest_InProgress);
+                                                                signalstrength_s18.UpdateTestResult(TestResult.InProgress);
                                                             else
-                                                                signalstrength_s18.UpdateTestResult(TestResult.eTest_Passed);
+                                                                signalstrength_s18.UpdateTestResult(TestResult.PASS);
 
                                                             ObjComm.objhelper.UpdateTestResultswithMapping(signalstrength_s18, s18Qimsg, string.Format("Measured s18 is {0}", actual_s18));
 
@@ -259,26 +259,26 @@ namespace WelvoTra
                                                                 var opcheck = lastEdge.dStartTime - S20Qimsg.dStopTime;
 
                                                                 if (opcheck < 0.02)
-                                                                    shutdown_s20.UpdateTestResult(TestResult.eTest_Passed);
+                                                                    shutdown_s20.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    shutdown_s20.UpdateTestResult(TestResult.eTest_Failed);
+                                                                    shutdown_s20.UpdateTestResult(TestResult.FAIL);
 
                                                                 ObjComm.objhelper.UpdateTestResultswithTimeMapping(shutdown_s20, S20Qimsg.dStopTime, lastEdge.dStartTime, string.Format("TPT took {0} to remove the Power Signal after S20", StaticHelpers.FormatTime(opcheck, Units.mSec)));
                                                             }
                                                             else
                                                             {
-                                                                shutdown_s20.UpdateTestResult(TestResult.eTest_Failed);
+                                                                shutdown_s20.UpdateTestResult(TestResult.FAIL);
                                                                 shutdown_s20.UpdateTestDesc("TPT unable to send shutdown after S20");
                                                             }
 
-                                                            voltage_s20.UpdateTestResult(TestResult.eTest_Passed);
+                                                            voltage_s20.UpdateTestResult(TestResult.PASS);
                                                             ObjComm.objhelper.UpdateTestResultswithMapping(voltage_s20, FirstQiMsg_On20, string.Format("TPT is set to {0} at {1}", StaticHelpers.FormatVolt(Cur_Time, Units.mV, 3), StaticHelpers.FormatTime(assersionmsg.dStartTime, Units.mSec)));
                                                             actual_s20 = S20Qimsg.iMsgElements.GetMsgElement(MsgDecodedEnum.CE_Error).DecodedVal;
 
                                                             if (actual_s20 == 255)
-                                                                signalstrength_s20.UpdateTestResult(TestResult.eTest_InProgress);
+                                                                signalstrength_s20.UpdateTestResult(TestResult.InProgress);
                                                             else
-                                                                signalstrength_s20.UpdateTestResult(TestResult.eTest_Passed);
+                                                                signalstrength_s20.UpdateTestResult(TestResult.PASS);
 
                                                             ObjComm.objhelper.UpdateTestResultswithMapping(signalstrength_s20, S20Qimsg, string.Format("Measured s20 is {0}", actual_s20));
 
@@ -295,15 +295,15 @@ namespace WelvoTra
                                         // recorded as failed here. In that case only this failure
                                         // is added, because the shutdown and reading results for
                                         // S18 were never added.
-                                        if (voltage_s18.TestResult != TestResult.eTest_Passed)
+                                        if (voltage_s18.TestResult != TestResult.PASS)
                                         {
-                                            voltage_s18.UpdateTestResult(TestResult.eTest_Failed);
+                                            voltage_s18.UpdateTestResult(TestResult.FAIL);
                                             voltage_s18.UpdateTestDesc("TPT didn't logged S18 packet");
                                             testobj.AddTest(voltage_s18);
                                         }
-                                        if (voltage_s20.TestResult != TestResult.eTest_Passed)
+                                        if (voltage_s20.TestResult != TestResult.PASS)
                                         {
-                                            voltage_s20.UpdateTestResult(TestResult.eTest_Failed);
+                                            voltage_s20.UpdateTestResult(TestResult.FAIL);
                                             voltage_s20.UpdateTestDesc("TPT didn't logged S20 packet");
                                             testobj.AddTest(voltage_s20);
                                         }
@@ -325,18 +325,18 @@ namespace WelvoTra
                                                     // cover both readings.
                                                     if (actual_s20 < 255)
                                                     {
-                                                        comparison.UpdateTestResult(TestResult.eTest_Passed);
+                                                        comparison.UpdateTestResult(TestResult.PASS);
                                                         comparison.UpdateTestDesc("S18 < S20 < 255");
                                                     }
                                                     else
                                                     {
-                                                        comparison.UpdateTestResult(TestResult.eTest_InProgress);
+                                                        comparison.UpdateTestResult(TestResult.InProgress);
                                                         comparison.UpdateTestDesc("S20 >= 255");
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    comparison.UpdateTestResult(TestResult.eTest_InProgress);
+                                                    comparison.UpdateTestResult(TestResult.InProgress);
                                                     comparison.UpdateTestDesc("S18 >= S20");
                                                 }    
                                                 // mapping
@@ -346,14 +346,14 @@ namespace WelvoTra
                                             }
                                             else
                                             {
-                                                signalstrength_s20.UpdateTestResult(TestResult.eTest_Failed);
+                                                signalstrength_s20.UpdateTestResult(TestResult.FAIL);
                                                 signalstrength_s20.UpdateTestDesc("TPT didn't logged S20 packet");
                                                 testobj.AddTest(signalstrength_s20);
                                             }
                                         }
                                         else
                                         {
-                                            signalstrength_s18.UpdateTestResult(TestResult.eTest_Failed);
+                                            signalstrength_s18.UpdateTestResult(TestResult.FAIL);
                                             signalstrength_s18.UpdateTestDesc("TPT didn't logged S18 packet");
                                             testobj.AddTest(signalstrength_s18);
                                         }
@@ -361,13 +361,13 @@ namespace WelvoTra
                                     else
                                     {
                                         testobj.UpdateTestDesc("TPT unable to send the digital pings");
-                                        testobj.UpdateTestResult(TestResult.eTest_Failed);
+                                        testobj.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 else
                                 {
                                     testobj.UpdateTestDesc("TPT unable to send the digital pings");
-                                    testobj.UpdateTestResult(TestResult.eTest_Failed);
+                                    testobj.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             catch (Exception Ex)

@@ -345,13 +345,13 @@ namespace QiDataResultsModel
                 // toward TOTAL and NOT RUN but appears in none of the tables or summaries below.
                 for (int i = 0; i < testCaseDetailsList.Count; i++)
                 {
-                    if (testCaseDetailsList[i].TestResultObject.TestResult == TestResult.Pass)
+                    if (testCaseDetailsList[i].TestResultObject.TestResult == TestResult.PASS)
                         passTestCaseDetailsList.Add(testCaseDetailsList[i]);
-                    else if (testCaseDetailsList[i].TestResultObject.TestResult == TestResult.Fail)
+                    else if (testCaseDetailsList[i].TestResultObject.TestResult == TestResult.FAIL)
                         failTestCaseDetailsList.Add(testCaseDetailsList[i]);
-                    else if (testCaseDetailsList[i].TestResultObject.TestResult == TestResult.Inconclusive)
+                    else if (testCaseDetailsList[i].TestResultObject.TestResult == TestResult.INCONCLUSIVE)
                         incTestCaseDetailsList.Add(testCaseDetailsList[i]);
-                    else if (testCaseDetailsList[i].TestResultObject.TestResult == TestResult.NotRun)
+                    else if (testCaseDetailsList[i].TestResultObject.TestResult == TestResult.NOT_RUN)
                         notRunTestCaseDetailsList.Add(testCaseDetailsList[i]);
                 }
 

@@ -572,7 +572,7 @@ namespace QiDataResultsModel
                         string strHtmlTempValue = "";
                         rows = new List<HtmlColumn>();
                         string temtHtmlString = AddSpace(objHtmlDetailResult.ObjhtmlTitleAndLinkDetail.HeadDetailData, 0);
-                        if (objHtmlDetailResult.ObjhtmlTitleAndLinkDetail.TestResultDetails != TestResult.Not_Available)
+                        if (objHtmlDetailResult.ObjhtmlTitleAndLinkDetail.TestResultDetails != TestResult.NotAvailable)
                         {
                             // The anchor name "PKT" + TestId matches the link target set for the
                             // same test in the Result Summary rows, so the summary entry jumps to

@@ -35,7 +35,7 @@ namespace QiDataResultsModel
                 else if (testCaselst[TestCaseIndex].TestResultObject.TestResult == TestResult.FAIL)
                     iFailCount = iFailCount + 1;
                 //Inconclusive
-                else if (testCaselst[TestCaseIndex].TestResultObject.TestResult == TestResult.Inconclusive)
+                else if (testCaselst[TestCaseIndex].TestResultObject.TestResult == TestResult.INCONCLUSIVE)
                     iInconclusiveCount = iInconclusiveCount + 1;
                 //N/E (Not Executed)
                 else if (testCaselst[TestCaseIndex].TestResultObject.TestResult == TestResult.NE)

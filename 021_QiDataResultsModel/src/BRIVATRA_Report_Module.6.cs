@@ -517,7 +517,7 @@ namespace QiDataResultsModel
                             // Inconclusive results get no trace link. targetstring and linkvalue
                             // therefore keep the values from the last case that was not
                             // inconclusive, or stay empty.
-                            if (SubTestobject.ObjhtmlTitleAndLinkDetail.TestResultDetails != TestResult.Inconclusive)
+                            if (SubTestobject.ObjhtmlTitleAndLinkDetail.TestResultDetails != TestResult.INCONCLUSIVE)
                             {
                                 linkvalue = SubTestobject.ObjhtmlTitleAndLinkDetail.Linkdatavalue;
                                 targetstring = SubTestobject.ObjhtmlTitleAndLinkDetail.Linktargetvalue;
@@ -611,7 +611,7 @@ namespace QiDataResultsModel
 
                     // When the primary test is inconclusive, no captured messages are listed, and
                     // only the header row of the packet table is written.
-                    if (testobj.TestResultObject.TestResult != TestResult.Inconclusive)
+                    if (testobj.TestResultObject.TestResult != TestResult.INCONCLUSIVE)
                         _allmsgslist.AddRange(ALlmsgslist);
 
                     int repindex = 1;

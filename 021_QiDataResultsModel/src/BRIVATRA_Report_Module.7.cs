@@ -268,9 +268,9 @@ namespace QiDataResultsModel
             {
                 var objLineDetail = TocheckLineIndex(testResult.TestDesc, testResult.ProtCaptureIndex);
                 // Description lines are indented by the primary-test prefix and carry
-                // TestResult.None, so they show no coloured result label.
+                // TestResult.NONE, so they show no coloured result label.
                 objLineDetail.NoOfSpaces = _mIPrimTestPrefix;
-                objLineDetail.TestResultDetails = TestResult.None;
+                objLineDetail.TestResultDetails = TestResult.NONE;
                 HtmlLines.Add(objLineDetail);
             }
             foreach (var testQuantity in testResult.TestList)
@@ -327,12 +327,12 @@ namespace QiDataResultsModel
         {
             Color colour;
             string strResult;
-            if (resultdetail == TestResult.Pass)
+            if (resultdetail == TestResult.PASS)
             {
                 colour = Color.Green;
                 strResult = resultdetail.ToString();
             }
-            else if (resultdetail == TestResult.Fail)
+            else if (resultdetail == TestResult.FAIL)
             {
                 colour = Color.Red;
                 strResult = resultdetail.ToString();

@@ -488,22 +488,22 @@ namespace QiDataResultsModel
                 // in the "Others" percentage.
                 for (int i = 0; i < filterListTestCases.Count; i++)
                 {
-                    if (filterListTestCases[i].TestResultObject.TestResult == TestResult.Passed)
+                    if (filterListTestCases[i].TestResultObject.TestResult == TestResult.PASS)
                     {
                         lstPassQi12.Add(filterListTestCases[i]);
                         passQi12 = passQi12 + filterListTestCases[i].TestId + "\n";
                     }
-                    if (filterListTestCases[i].TestResultObject.TestResult == TestResult.Failed)
+                    if (filterListTestCases[i].TestResultObject.TestResult == TestResult.FAIL)
                     {
                         lstFailQi12.Add(filterListTestCases[i]);
                         failQi12 = failQi12 + filterListTestCases[i].TestId + "\n";
                     }
-                    if (filterListTestCases[i].TestResultObject.TestResult == TestResult.Inconclusive)
+                    if (filterListTestCases[i].TestResultObject.TestResult == TestResult.INCONCLUSIVE)
                     {
                         lstInconclusiveQi12.Add(filterListTestCases[i]);
                         inconclusiveQi12 = inconclusiveQi12 + filterListTestCases[i].TestId + "\n";
                     }
-                    if (filterListTestCases[i].TestResultObject.TestResult == TestResult.NotRun)
+                    if (filterListTestCases[i].TestResultObject.TestResult == TestResult.NOT_RUN)
                     {
                         lstNotRunQi12.Add(filterListTestCases[i]);
                         notrunQi12 = notrunQi12 + filterListTestCases[i].TestId + "\n";

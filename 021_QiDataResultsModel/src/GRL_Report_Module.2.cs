@@ -412,18 +412,18 @@ namespace QiDataResultsModel {
                 // Results are sorted into buckets by exact outcome; outcomes other than these four
                 // appear only in the overview's Others percentage and are not listed.
                 for (int i = 0; i < tempResultsKeeper.Count; i++) {
-                    if (tempResultsKeeper[i].TestResultObject.TestResult == TestResult.Pass) {
+                    if (tempResultsKeeper[i].TestResultObject.TestResult == TestResult.PASS) {
                         pass.Add(tempResultsKeeper[i]);
                     }
-                    if (tempResultsKeeper[i].TestResultObject.TestResult == TestResult.Fail) {
+                    if (tempResultsKeeper[i].TestResultObject.TestResult == TestResult.FAIL) {
                         fail.Add(tempResultsKeeper[i]);
 
                     }
-                    if (tempResultsKeeper[i].TestResultObject.TestResult == TestResult.Inconclusive) {
+                    if (tempResultsKeeper[i].TestResultObject.TestResult == TestResult.INCONCLUSIVE) {
                         inconclusive.Add(tempResultsKeeper[i]);
 
                     }
-                    if (tempResultsKeeper[i].TestResultObject.TestResult == TestResult.NotRun) {
+                    if (tempResultsKeeper[i].TestResultObject.TestResult == TestResult.NOT_RUN) {
                         notRun.Add(tempResultsKeeper[i]);
 
                     }

@@ -15,7 +15,7 @@ namespace QiDataResultsModel
     {
         //Public Members
         public string TestName = "";
-        public TestResult TestResult = AppFrameWork.TestResult.INVALID;
+        public TestResult TestResult = AppFrameWork.TestResult.Invalid;
         public string TestDesc = "";
         public List<QITestResult> TestList = new List<QITestResult>();
 
@@ -70,7 +70,7 @@ namespace QiDataResultsModel
         private void Init(string testName, int testInd)
         {
             TestName = testName;
-            TestResult = AppFrameWork.TestResult.INVALID;
+            TestResult = AppFrameWork.TestResult.Invalid;
             TestDesc = "";
             TestList = new List<QITestResult>();
             m_SubtestEnum = ComplianceSubtestEnum.NOT_DEFINED;
@@ -86,7 +86,7 @@ namespace QiDataResultsModel
         {
             try
             {
-                TestResult = AppFrameWork.TestResult.INVALID;
+                TestResult = AppFrameWork.TestResult.Invalid;
                 TestDesc = "";
                 // Only the direct sub-tests are removed; their own results are left as they are.
                 TestList.Clear();
@@ -102,7 +102,7 @@ namespace QiDataResultsModel
         {
             try
             {
-                TestResult = AppFrameWork.TestResult.INVALID;
+                TestResult = AppFrameWork.TestResult.Invalid;
                 TestDesc = "";
                 // Goes through the whole sub-test tree, marking every result INVALID, and then
                 // empties each list.
@@ -118,7 +118,7 @@ namespace QiDataResultsModel
         {
             try
             {
-                test.TestResult = AppFrameWork.TestResult.INVALID;
+                test.TestResult = AppFrameWork.TestResult.Invalid;
                 test.TestDesc = "";
                 foreach (QITestResult subTest in test.TestList)
                 {
@@ -148,7 +148,7 @@ namespace QiDataResultsModel
                     TestResult = AppFrameWork.TestResult.PASS;
 
             }
-            else if (TestResult == AppFrameWork.TestResult.SKIP)
+            else if (TestResult == AppFrameWork.TestResult.SKIPPED)
             {
                 TestResult = res;
             }

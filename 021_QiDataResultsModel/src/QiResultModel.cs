@@ -17,14 +17,14 @@ namespace QiDataResultsModel
         public double StopTime;
         public string TestName = "";
         public string TestDesc = "";
-        private TestResult TestResult = TestResult.Not_Requested;
+        private TestResult TestResult = TestResult.NOT_RUN;
         public List<QISecTest> TestList = new List<QISecTest>();
         public List<int> MsgRefList = null;
         public int ProtCaptureIndex = -1;
         /// <summary>
         /// Child list and message reference list always start empty, never null.
         /// </summary>
-        public QISecTest(string name, string desc, TestResult res = TestResult.Not_Requested)
+        public QISecTest(string name, string desc, TestResult res = TestResult.NOT_RUN)
         {
             this.TestName = name;
             this.TestDesc = desc;
@@ -83,7 +83,7 @@ namespace QiDataResultsModel
         {
             // Once a section's result is Not_Tested it is never overwritten, so any later child or
             // update cannot change it.
-            if (this.TestResult == TestResult.Not_Tested)
+            if (this.TestResult == TestResult.NotTested)
                 return;
             else
                 this.TestResult = res;

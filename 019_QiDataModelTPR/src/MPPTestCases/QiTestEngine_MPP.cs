@@ -135,7 +135,7 @@ namespace QiDataModelTPR.MPPTestCases
                                                 QITestResult res = new QITestResult("", 0);
                                                 string resMessage = "Note : The Optimum Coil position is Disabled";
                                                 res = new QITestResult(resMessage, 0);
-                                                res.UpdateTestResult(TestResult.Na);
+                                                res.UpdateTestResult(TestResult.NA);
                                                 item.TestResultObject.AddTest(res, true);
                                             }
                                             testCase.ValidateTest();

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCases
                         ObjComm.waitforvalidMsgs(10, 30, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         if (CommonHelper.IsSkip_testCase)
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.TestSkipped);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                             testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", (int)TestSeqNumber.First);
                         }
                     }
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Extended Power Profile BSUT's.", (int)TestSeqNumber.Last);
             }
             return blnRetVal;
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCases
                 // non-Extended unit.
                 if (LordeLix.QIHelper._dutProfile == DutProfile.Extended)
                 {
-                    if (testobj.TestResult == TestResult.TestSkipped)
+                    if (testobj.TestResult == TestResult.SKIPPED)
                         testobj.TestResult = TestResult.TestRerunManually;
                     else
                     {
@@ -113,9 +113,9 @@ namespace QiDataModelTPR.QITestCases
                 }
             }
 
-            else if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestAbort);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", (int)TestSeqNumber.Last);
             }
             return blnRetVal;
@@ -155,15 +155,15 @@ namespace QiDataModelTPR.QITestCases
                 QIMsg retPktTime = ObjComm.objhelper.GetQImessageResponse(QipktData.qIMsgs, recvdpkt1, MsgDecodedEnum.DataCompositeActions);
                 if (retPktTime != null)
                 {
-                    subtest4.UpdateTestResult(TestResult.TestPass);
+                    subtest4.UpdateTestResult(TestResult.PASS);
                     // The gap runs from the end of the configuration packet to the start of the
                     // response, in seconds; 0.06 corresponds to 60 ms, so a reply 0.045 s later
                     // marks subtest3 NotApplicable.
                     double iTotalTime1 = (retPktTime.dStartTime - recvdpkt1.dStopTime);
                     if (iTotalTime1 > 0.06)  // is it >60 msecs
-                        subtest3.UpdateTestResult(TestResult.TestPass);
+                        subtest3.UpdateTestResult(TestResult.PASS);
                     else
-                        subtest3.UpdateTestResult(TestResult.NotApplicable);
+                        subtest3.UpdateTestResult(TestResult.NA);
 
                     // subtest3 is added only when a response exists; with no response it never
                     // appears in the results.
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCases
                 else
                 {
                     // A missing response is recorded as NotApplicable rather than a failure.
-                    subtest4.UpdateTestResult(TestResult.NotApplicable);
+                    subtest4.UpdateTestResult(TestResult.NA);
                     subtest4.UpdateTestDesc("BSUT not responded for Configuration message");
                 }
 
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.TestAbort);
+                testobj.UpdateTestResult(TestResult.Aborted);
                 testobj.UpdateTestDesc("BSUT could not enter Identification and configuration phase, verify setup and re-run", (int)TestSeqNumber.Last);
             }
 

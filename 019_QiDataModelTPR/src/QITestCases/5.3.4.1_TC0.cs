@@ -78,7 +78,7 @@ namespace QiDataModelTPR.QITestCases
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.TestSkipped);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", (int)TestSeqNumber.First);
                     }
                     // The capture is stored even when the case was skipped, so ValidateTest still
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.", (int)TestSeqNumber.Last);
             }
 
@@ -115,14 +115,14 @@ namespace QiDataModelTPR.QITestCases
                 if (qIvalidationhelpers.Count > 0)
                 {
                     testobj = testCase.TestResultObject; ;
-                    if (testobj.TestResult == TestResult.TestSkipped)
+                    if (testobj.TestResult == TestResult.SKIPPED)
                         testobj.TestResult = TestResult.TestRerunManually;
                     else
                         ValidateSubtest2(testobj, qIvalidationhelpers[0]);
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+                else if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TestAbort);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", (int)TestSeqNumber.Last);
                 }
             }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCases
                 {
                     // Reaching Negotiation is recorded as NotApplicable, which keeps this
                     // informational subtest from counting toward the pass or fail result.
-                    subtest2.UpdateTestResult(TestResult.NotApplicable);
+                    subtest2.UpdateTestResult(TestResult.NA);
                     subtest2.UpdateTestDesc("BSUT entered into Negotiation phase");
                     testobj.AddTest(subtest2);
 
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCases
                 else
                 {
                     subtest2.UpdateTestDesc("BSUT couldnot entered into Negotiation Phase,Verify the setup and re-run");
-                    subtest2.UpdateTestResult(TestResult.TestAbort);
+                    subtest2.UpdateTestResult(TestResult.Aborted);
                     testobj.AddTest(subtest2);
                 }
 
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCases
             else
             {
                 subtest2.UpdateTestDesc("BSUT couldnot entered into Negotiation Phase with expected messages,Verify the setup and re-run");
-                subtest2.UpdateTestResult(TestResult.TestAbort);
+                subtest2.UpdateTestResult(TestResult.Aborted);
                 testobj.AddTest(subtest2);
             }
 

@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCases
                             // NOT_TESTED_NOT_EXECUTED instead of FAIL.
                             if (CommonHelper.IsSkip_testCase)
                             {
-                                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_NOT_TESTED);
+                                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                                 testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                             }
                             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), coil));
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.", DEFAULT_PARAMETERS.NONE);
             }
             return bRtn;
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCases
                 QITestResult testobj = testCase.TestResultObject;
                 if (QIHelper._dutProfile == DutProfile.BPPBSUT)
                 {
-                    if (testobj.TestResult == TestResult.TEST_RESULT_NOT_TESTED)
+                    if (testobj.TestResult == TestResult.NotTested)
                         testobj.TestResult = TestResult.TEST_RESULT_NOT_TESTED_NOT_EXECUTED;//test is not blocking
                     else
                     {
@@ -180,9 +180,9 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.TEST_RESULT_PASS)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", DEFAULT_PARAMETERS.NONE);
                 }
             }
@@ -217,15 +217,15 @@ namespace QiDataModelTPR.QITestCases
                     if (fskmsg != null)
                     {
                         Test1.UpdateTestDesc("BSUT is responded with FSK message", DEFAULT_PARAMETERS.NONE);
-                        Test1.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        Test1.UpdateTestResult(TestResult.PASS);
                         CommonHelper.Map_TestResult_Index_Timing(Test1, fskmsg.GlobalPktIndex, fskmsg.dStartTime, fskmsg.dStopTime);
                     }
                     else
                     {
                         Test1.UpdateTestDesc("BSUT is not responding", DEFAULT_PARAMETERS.NONE);
-                        Test1.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                        Test1.UpdateTestResult(TestResult.FAIL);
                     }
-                    Test1.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                    Test1.UpdateTestResult(TestResult.PASS);
                     testobj.AddTest(Test1);
 
                     if (fskmsg != null)
@@ -238,9 +238,9 @@ namespace QiDataModelTPR.QITestCases
                         // WARNING, not a FAIL.
                         measuredTime = fskmsg.dStartTime - holdPkt.dStopTime;
                         if(measuredTime<=0.010)
-                            Test2.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                            Test2.UpdateTestResult(TestResult.PASS);
                         else
-                            Test2.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                            Test2.UpdateTestResult(TestResult.Warning);
                         Test2.UpdateTestDesc("Measured Tinbetween is " + StaticHelpers.FormatTime(measuredTime, AppFrameWork.Units.ms) + " at " + StaticHelpers.FormatTime(holdPkt.dStopTime, AppFrameWork.Units.ms), DEFAULT_PARAMETERS.NONE);
                         CommonHelper.Map_TestResult_Index_Timing(Test2, holdPkt.GlobalPktIndex, holdPkt.dStopTime, fskmsg.dStartTime);
                         // Stored in seconds as raw ToString values, while the description above
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.QITestCases
                     else
                     {
                         Test2.UpdateTestDesc("BSUT is not responding", DEFAULT_PARAMETERS.NONE);
-                        Test2.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                        Test2.UpdateTestResult(TestResult.FAIL);
                     }
                     testobj.AddTest(Test2);
                     // Test3 depends on the waveform file. A missing file fails the whole case
@@ -301,14 +301,14 @@ namespace QiDataModelTPR.QITestCases
                                             // stays -1 and the result is FAIL.
                                             cycles = (Int32)(eye.BitList[0].StopBitIndex - eye.BitList[0].StartBitIndex);  // Assuming only 1 element in the List logically.
                                             if (cycles >= 253 && cycles <= 259)
-                                                Test3.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                                Test3.UpdateTestResult(TestResult.PASS);
                                             else
-                                                Test3.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                                                Test3.UpdateTestResult(TestResult.Warning);
                                             Test3.UpdateTestDesc("BSUT responds with an Acknowledge Response,where both frequencies are maintained for " + cycles.ToString() + "cycles, Limit[253 to 259 cycles]", DEFAULT_PARAMETERS.NONE);
                                         }
                                         else
                                         {
-                                            Test3.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                            Test3.UpdateTestResult(TestResult.FAIL);
                                             Test3.UpdateTestDesc("Tester unable to measure the Power cycles", DEFAULT_PARAMETERS.NONE);
                                         }
                                         testobj.AddTest(Test3);
@@ -320,7 +320,7 @@ namespace QiDataModelTPR.QITestCases
                                         // ValidateTest passed in as testobj.
                                         QITestResult Test4 = new QITestResult("Tester failed to calculate measurements", 0);
 
-                                        Test4.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                        Test4.UpdateTestResult(TestResult.FAIL);
                                         testObj.TestResultObject.AddTest(Test4);
                                         return bRtn;
                                     }
@@ -329,7 +329,7 @@ namespace QiDataModelTPR.QITestCases
                                 {
                                     QITestResult Test4 = new QITestResult("Tester failed to calculate measurements", 0);
 
-                                    Test4.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                    Test4.UpdateTestResult(TestResult.FAIL);
                                     testObj.TestResultObject.AddTest(Test4);
                                     return bRtn;
                                 }
@@ -338,7 +338,7 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                Test3.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                Test3.UpdateTestResult(TestResult.FAIL);
                                 Test3.UpdateTestDesc("Tester unable to measure the frequencies", DEFAULT_PARAMETERS.NONE);
                                 testobj.AddTest(Test3);
                             }
@@ -356,14 +356,14 @@ namespace QiDataModelTPR.QITestCases
                             if (cycles != -1)
                             {
                                 if (cycles >= 253 && cycles <= 259)
-                                    Test3.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                    Test3.UpdateTestResult(TestResult.PASS);
                                 else
-                                    Test3.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                                    Test3.UpdateTestResult(TestResult.Warning);
                                 Test3.UpdateTestDesc("BSUT responds with an Acknowledge Response,where both frequencies are maintained for " + cycles.ToString() + "cycles, Limit[253 to 259 cycles]", DEFAULT_PARAMETERS.NONE);
                             }
                             else
                             {
-                                Test3.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                Test3.UpdateTestResult(TestResult.FAIL);
                                 Test3.UpdateTestDesc("Tester unable to measure the frequencies", DEFAULT_PARAMETERS.NONE);
                             }                                  
                             testobj.AddTest(Test3);
@@ -371,13 +371,13 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");
                     }
                 }
                 else
                 {
-                    Test1.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                    Test1.UpdateTestResult(TestResult.FAIL);
                     Test1.UpdateTestDesc("BSUT could not enter Identification and configuration phase with response, verify setup and re-run", DEFAULT_PARAMETERS.NONE);
                     testobj.AddTest(Test1);
                 }

@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCases
             else
             {
                 //Update test result to NA for EPP WPC1.2
-                testObj.TestResultObject.UpdateTestResult(TestResult.Passed);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.");
             }
             return bRetVal;
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCases
                     else
                         ValidateSubtest(testcase, qIvalidationhelpers[0]);
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Passed)
+                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCases
             }
             if (power_transfer_phase != null)
             {
-                testcase.UpdateTestResult(TestResult.Passed);
+                testcase.UpdateTestResult(TestResult.PASS);
                 testcase.UpdateTestDesc("BSUT entered into Power Transfer Phase");
                 qITest.AddTest(testcase, true);
                 // Only packets whose RpPacketNum decodes to 4 count. Other RP packets in the phase
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.QITestCases
                     // the scan. Without the check, testcase2 would also be added twice.
                     if (testcase2.TestResult != TestResult.Error)
                     {
-                        testcase2.UpdateTestResult(TestResult.Passed);
+                        testcase2.UpdateTestResult(TestResult.PASS);
                         testcase2.UpdateTestDesc("BSUT didnot sent any response for RP4 data packets.");
                         qITest.AddTest(testcase2, true);
                     }
@@ -369,7 +369,7 @@ namespace QiDataModelTPR.QITestCases
             else
             {
                 //Update test result to NA for EPP WPC1.2
-                testObj.TestResultObject.UpdateTestResult(TestResult.Passed);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.");
             }
             return bRetVal;
@@ -388,7 +388,7 @@ namespace QiDataModelTPR.QITestCases
                     else
                         ValidateSubtest(testcase, qIvalidationhelpers[0]);
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Passed)
+                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -430,7 +430,7 @@ namespace QiDataModelTPR.QITestCases
             }
             if (power_transfer_phase != null)
             {
-                testcase.UpdateTestResult(TestResult.Passed);
+                testcase.UpdateTestResult(TestResult.PASS);
                 testcase.UpdateTestDesc("BSUT entered into Power Transfer Phase");
                 qITest.AddTest(testcase, true);
                 List<QIMsg> RPData = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(power_transfer_phase.qIMsgs, MsgType.RP);
@@ -456,7 +456,7 @@ namespace QiDataModelTPR.QITestCases
                 {
                     if (testcase2.TestResult != TestResult.Error)
                     {
-                        testcase2.UpdateTestResult(TestResult.Passed);
+                        testcase2.UpdateTestResult(TestResult.PASS);
                         testcase2.UpdateTestDesc("BSUT didnot sent any response for RP4 data packets.");
                         qITest.AddTest(testcase2, true);
                     }
@@ -480,7 +480,7 @@ namespace QiDataModelTPR.QITestCases
                     // give 68.5, which is more than 60, so the check passes.
                     double cnt = EPT.dStartTime - RP.dStartTime;
                     if (cnt > 60)
-                        testcase3.UpdateTestResult(TestResult.Passed);
+                        testcase3.UpdateTestResult(TestResult.PASS);
                     else
                         testcase3.UpdateTestResult(TestResult.Error);
 
@@ -491,7 +491,7 @@ namespace QiDataModelTPR.QITestCases
                     var eachdecodedval = ObjComm.objhelper.GetQIdecodedElement(EPT.iMsgElements, MsgDecodedEnum.EPT_bm);
                     if (eachdecodedval != null && eachdecodedval.DecodedVal == 11)
                     {
-                        testcase3.UpdateTestResult(TestResult.Passed);
+                        testcase3.UpdateTestResult(TestResult.PASS);
                         testcase3.UpdateTestDesc("Tester sent EPT packet with 0x0B.");
                         qITest.AddTest(testcase3, true);
                     }
@@ -521,9 +521,9 @@ namespace QiDataModelTPR.QITestCases
                     // under 0.5, so the check passes. Only this subtest uses Failed rather than
                     // Error.
                     if (cnt < 0.5)
-                        testcase4.UpdateTestResult(TestResult.Passed);
+                        testcase4.UpdateTestResult(TestResult.PASS);
                     else
-                        testcase4.UpdateTestResult(TestResult.Failed);
+                        testcase4.UpdateTestResult(TestResult.FAIL);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(testcase4, dp.GlobalPktIndex, dp.dStartTime, EPT.dStartTime);
                     testcase4.UpdateTestDesc("BSUT took " + StaticHelpers.FormatTime(cnt, Units.Sec) + " for responding to digital ping");
                     qITest.AddTest(testcase4, true);

@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCases
                         QIMsg iPackets = ObjComm.objhelper.GetExpectedPacketfromPhase(pingsphase, MsgType.End_Power_Transfer_Packet);
                         if (iPackets != null)
                         {
-                            tobj.UpdateTestResult(TestResult.Pass);
+                            tobj.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            testResObj.UpdateTestResult(TestResult.Pass);
+                            testResObj.UpdateTestResult(TestResult.PASS);
                             testResObj.UpdateTestDesc("Tester sent End Power packet in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dactualPingterm1, Units.Micro) + ", Limit :" + dPingterm1.ToString() + "ms.");
                         }
 
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCases
                         // found.
                         if (rep != null && rep.ParamValue == 0x01)
                         {
-                            tobj.UpdateTestResult(TestResult.Pass);
+                            tobj.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
@@ -238,11 +238,11 @@ namespace QiDataModelTPR.QITestCases
                             // seconds.
                             if ((d50stablepercent > 0) && (d50stablepercent < 0.029))
                             {
-                                ftestobj.UpdateTestResult(TestResult.Pass);
+                                ftestobj.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
-                                ftestobj.UpdateTestResult(TestResult.Fail);
+                                ftestobj.UpdateTestResult(TestResult.FAIL);
                             }
                             ftestobj.UpdateTestDesc(" Time interval (Tpingterm3) of AC signal is " + StaticHelpers.FormatTime(d50stablepercent, Units.Micro) + ", Limit : 29 ms.");
 
@@ -429,7 +429,7 @@ namespace QiDataModelTPR.QITestCases
                         QIMsg iPackets = ObjComm.objhelper.GetExpectedPacketfromPhase(pingsphase, MsgType.Control_Error_Packet);
                         if (iPackets != null)
                         {
-                            tobj.UpdateTestResult(TestResult.Pass);
+                            tobj.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
@@ -452,7 +452,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            testResObj.UpdateTestResult(TestResult.Pass);
+                            testResObj.UpdateTestResult(TestResult.PASS);
                             testResObj.UpdateTestDesc("Tester sent Control error packet in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dactualPingterm1, Units.Micro) + ", Limit :" + dPingterm1.ToString() + "ms.");
                         }
 
@@ -489,11 +489,11 @@ namespace QiDataModelTPR.QITestCases
                             // Same window as Tpingterm3: strictly above 0 and below 0.029 s.
                             if ((dpingTerm4 > 0) && (dpingTerm4 < 0.029))
                             {
-                                ftestobj.UpdateTestResult(TestResult.Pass);
+                                ftestobj.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
-                                ftestobj.UpdateTestResult(TestResult.Fail);
+                                ftestobj.UpdateTestResult(TestResult.FAIL);
                             }
                             ftestobj.UpdateTestDesc(" Time interval (Tpingterm4) of AC signal is " + StaticHelpers.FormatTime(dpingTerm4, Units.Micro) + ", Limit : 29 ms.");
 
@@ -509,7 +509,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             // A missing FOD phase is reported as Fail here, while the End Power
                             // Transfer variant reports it as NoMessagesCapturedInReceiver.
-                            ftestobj.UpdateTestResult(TestResult.Fail);
+                            ftestobj.UpdateTestResult(TestResult.FAIL);
                             ftestobj.UpdateTestDesc("BSUT could not terminated, verify capture and re-run if required.");
                             testObj.AddTest(ftestobj, true);
                         }

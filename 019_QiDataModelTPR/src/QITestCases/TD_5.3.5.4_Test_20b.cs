@@ -79,7 +79,7 @@ namespace QiDataModelTPR.QITestCases
               // sees the Skipped state and marks the case Completed instead of grading it.
               if (QiDataResultsModel.CommonHelper.IsSkip_testCase)
               {
-                  testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                  testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                   testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
               }
               qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), subtest, CoilActionType));
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCases
               {
                   QiDataResultsModel.QITestResult testobj = testCase.TestResultObject;
 
-                  if (testobj.TestResult != TestResult.Skipped)
+                  if (testobj.TestResult != TestResult.SKIPPED)
                       ValidateSubtest2(testobj, qIvalidationhelpers[0]);
                   else
                       testobj.TestResult = TestResult.Completed;
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCases
               }
               else
               {
-                  testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                  testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                   testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",
                                                             -1);
               }
@@ -213,12 +213,12 @@ namespace QiDataModelTPR.QITestCases
                   QiDataResultsModel.QITestResult SignalStrengthResult = VerifySignalStrengthPacket;
                   if (SSmsgs != null)
                   {
-                      SignalStrengthResult.UpdateTestResult(TestResult.Passed);
+                      SignalStrengthResult.UpdateTestResult(TestResult.PASS);
                       testobj.AddTest(SignalStrengthResult, true);
                   }
                   else
                   {
-                      SignalStrengthResult.UpdateTestResult(TestResult.Not_Tested);
+                      SignalStrengthResult.UpdateTestResult(TestResult.NotTested);
                       SignalStrengthResult.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run.",
                                                           -1);
                       testobj.AddTest(SignalStrengthResult, true);
@@ -335,7 +335,7 @@ namespace QiDataModelTPR.QITestCases
                       // This result is marked Passed as soon as a valid -60/0 pairing is found.
                       // The descriptions only report the voltage averaged over 50 ms from each
                       // packet's start.
-                      VerifyControlerror.UpdateTestResult(TestResult.Passed);
+                      VerifyControlerror.UpdateTestResult(TestResult.PASS);
                       VerifyControlerror.UpdateTestDesc("Control error packet with value -60 is measured at : " + StaticHelpers.FormatTime(CE_m60_RecvMsg.dStartTime)
                                                       + " measured value is " + StaticHelpers.FormatVolt(FWAppObj.FWHost.RTDataManager
                                                                                     .GetAverageValue(2, CE_m60_RecvMsg.dStartTime, 0.05), Units.VOLTS, 3),
@@ -349,46 +349,46 @@ namespace QiDataModelTPR.QITestCases
                       // V1 limits are 7.0 V ± 2%, from 6.86 V to 7.14 V.
                       if ((V1 < 6.86) || (V1 > 7.14))
                       {
-                          MeasureVoutV1.UpdateTestResult(TestResult.Failed);
+                          MeasureVoutV1.UpdateTestResult(TestResult.FAIL);
                       }
                       else
-                          MeasureVoutV1.UpdateTestResult(TestResult.Passed);
+                          MeasureVoutV1.UpdateTestResult(TestResult.PASS);
 
                       if ((V2 < 5.0) || (V2 > 6.8))
                       {
-                          MeasureVoutV2.UpdateTestResult(TestResult.Failed);
+                          MeasureVoutV2.UpdateTestResult(TestResult.FAIL);
                       }
                       else
-                          MeasureVoutV2.UpdateTestResult(TestResult.Passed);
+                          MeasureVoutV2.UpdateTestResult(TestResult.PASS);
 
 
                       // V3 must stay within ±2% of V2. For example, V2 = 6.0 V gives a range of
                       // 5.88 V to 6.12 V.
                       if ((V3 < (V2 - ((V2 * 2) / 100))) || (V3 > (V2 + (((V2 * 2) / 100)))))
                       {
-                          MeasureVoutV3.UpdateTestResult(TestResult.Failed);
+                          MeasureVoutV3.UpdateTestResult(TestResult.FAIL);
                       }
                       else
-                          MeasureVoutV3.UpdateTestResult(TestResult.Passed);
+                          MeasureVoutV3.UpdateTestResult(TestResult.PASS);
 
 
                       // Vmin may fall below V2 by at most a quarter of the V1–V2 drop. For
                       // example, V1 = 7.0 V and V2 = 6.0 V give a range of 5.75 V to 6.0 V.
                       if ((minValue < (V2 - ((V1 - V2) / 4.0))) || (minValue > V2))
                       {
-                          MeasureVoutVmin.UpdateTestResult(TestResult.Failed);
+                          MeasureVoutVmin.UpdateTestResult(TestResult.FAIL);
                       }
                       else
-                          MeasureVoutVmin.UpdateTestResult(TestResult.Passed);
+                          MeasureVoutVmin.UpdateTestResult(TestResult.PASS);
 
                       // Vmax must lie between V2 and V1 + 2%. For example, V1 = 7.0 V and V2 = 6.0
                       // V give a range of 6.0 V to 7.14 V.
                       if ((maxvalue < V2) || (maxvalue > V1 + ((V1 * 2) / 100.0)))
                       {
-                          MeasureVoutVmax.UpdateTestResult(TestResult.Failed);
+                          MeasureVoutVmax.UpdateTestResult(TestResult.FAIL);
                       }
                       else
-                          MeasureVoutVmax.UpdateTestResult(TestResult.Passed);
+                          MeasureVoutVmax.UpdateTestResult(TestResult.PASS);
 
                       // The limits shown in these descriptions repeat the formulas used in the
                       // checks above. Change both together.
@@ -443,7 +443,7 @@ namespace QiDataModelTPR.QITestCases
                   else
                   {
 
-                      VerifyControlerror.UpdateTestResult(TestResult.Not_Tested);
+                      VerifyControlerror.UpdateTestResult(TestResult.NotTested);
                       VerifyControlerror.UpdateTestDesc("Tester could send Control Error Message with Control Error value -60.",
                                                         -1);
                       testobj.AddTest(VerifyControlerror, true);
@@ -458,7 +458,7 @@ namespace QiDataModelTPR.QITestCases
           }
           else
           {
-              ValidateBSUT_Established.UpdateTestResult(TestResult.Not_Tested);
+              ValidateBSUT_Established.UpdateTestResult(TestResult.NotTested);
               ValidateBSUT_Established.UpdateTestDesc("Tester could not establish connection to power transfer phase,Verify setup and re-run again.",
                           -1);
 

@@ -68,7 +68,7 @@ namespace QiDataModelTPR.QITestCases
               // into Completed without grading.
               if (QiDataResultsModel.CommonHelper.IsSkip_testCase)
               {
-                  testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                  testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                   testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
               }
               qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), subtest, CoilActionType));
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCases
               {
                   QiDataResultsModel.QITestResult testobj = testCase.TestResultObject;
 
-                  if (testobj.TestResult != TestResult.Skipped)
+                  if (testobj.TestResult != TestResult.SKIPPED)
                       ValidateSubtest3(testobj, qIvalidationhelpers[0]);
                   else
                       testobj.TestResult = TestResult.Completed;
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCases
               }
               else
               {
-                  testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                  testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                   testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",
                                                             -1);
               }
@@ -271,21 +271,21 @@ namespace QiDataModelTPR.QITestCases
                       // passes, while 0.090 s and 0.230 s both fail.
                       if (tstabilize < (0.100))
                       {
-                          rslt.UpdateTestResult(TestResult.Failed);
+                          rslt.UpdateTestResult(TestResult.FAIL);
                           rslt.UpdateTestDesc("BSUT unable to set Tstabilize time, Measured Tstabilize time is " + StaticHelpers.FormatTime(tstabilize)
                               + "at : " + StaticHelpers.FormatTime(ctrlerrorChnged60.dStopTime) + " Expected is : >=100mS", -1);
                       }
 
                       else if (tstabilize > (0.22))
                       {
-                          rslt.UpdateTestResult(TestResult.Failed);
+                          rslt.UpdateTestResult(TestResult.FAIL);
                           rslt.UpdateTestDesc("BSUT unable to regulate 7.2V, Measured Tstabilize time is 0ms, " +
                               "Limits : >=100mS", -1);
 
                       }
                       else
                       {
-                          rslt.UpdateTestResult(TestResult.Passed);
+                          rslt.UpdateTestResult(TestResult.PASS);
                           rslt.UpdateTestDesc("Measured BSUT time is " + StaticHelpers.FormatTime(tstabilize)
                               + " Limits : >=100mS", -1);
 
@@ -295,7 +295,7 @@ namespace QiDataModelTPR.QITestCases
                   }
                   else
                   {
-                      rslt.UpdateTestResult(TestResult.Not_Tested);
+                      rslt.UpdateTestResult(TestResult.NotTested);
                       rslt.UpdateTestDesc("Tester could send Control Error Message with Control Error value +60.",
                                                         -1);
                   }
@@ -311,7 +311,7 @@ namespace QiDataModelTPR.QITestCases
               {
                   // When establishment fails, that result itself is not added here. Only the
                   // Tstabilize step is reported, as Not_Tested.
-                  VerifyTstart.UpdateTestResult(TestResult.Not_Tested);
+                  VerifyTstart.UpdateTestResult(TestResult.NotTested);
                   VerifyTstart.UpdateTestDesc("Since BSUT could not able to regulate 7.2Volts, we cannot measure Tstabilize",
                       -1);
                   testobj.AddTest(VerifyTstart, true);
@@ -322,7 +322,7 @@ namespace QiDataModelTPR.QITestCases
           }
           else
           {
-              ValidateBSUT_Established.UpdateTestResult(TestResult.Not_Tested);
+              ValidateBSUT_Established.UpdateTestResult(TestResult.NotTested);
               ValidateBSUT_Established.UpdateTestDesc("Tester could not establish connection to power transfer phase,Verify setup and re-run again.",
                           -1);
 

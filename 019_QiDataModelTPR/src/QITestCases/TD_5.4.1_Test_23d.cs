@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCases
                     QITestResult testResultobj = testCase.TestResultObject;
                     if (testResultobj.TestResult == TestResult.Sk)
                     {
-                        testResultobj.TestResult = TestResult.NotExecuted;
+                        testResultobj.TestResult = TestResult.NOT_EXECUTED;
                     }
                     else
                     {
@@ -415,7 +415,7 @@ namespace QiDataModelTPR.QITestCases
                     QITestResult testResultobj = testCase.TestResultObject;
                     if (testResultobj.TestResult == TestResult.Sk)
                     {
-                        testResultobj.TestResult = TestResult.NotExecuted;
+                        testResultobj.TestResult = TestResult.NOT_EXECUTED;
                     }
                     else
                     {

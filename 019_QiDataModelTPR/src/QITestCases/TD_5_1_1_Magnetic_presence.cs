@@ -42,7 +42,7 @@ namespace QiDataModelTPR.QITestCases
                 // default(TestResult), and the TryParse result is ignored.
                 Enum.TryParse(wbreply.SelectedComboBoxValue, out res);
                 testResultObj.TestResult = res;
-                if (testResultObj.TestResult == TestResult.Pass)
+                if (testResultObj.TestResult == TestResult.PASS)
                 {
                     // Both branches set an empty description.
                     testResultObj.UpdateTestDesc("", (int)CommonHelper.TestDescResultIndex.FREE_TEXT);

@@ -53,7 +53,7 @@ namespace QiDataModelTPR.QITestCases
                 ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 if (CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped at 1st run", 1);
                     ObjComm.Stop_Service(testObj.TestId, null, false);
                     return result;
@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCases
                 ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 if (CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped at 2nd run", 1);
                     ObjComm.Stop_Service(testObj.TestId, null, false);
                     return result;
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.QITestCases
                 ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 if (CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped at 3rd run", 1);
                     ObjComm.Stop_Service(testObj.TestId, null, false);
                     return result;
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.QITestCases
 
             #region TestCase_Validation
             // A skipped test is reported as Empty rather than Skip.
-            if (testCase.TestResultObject.TestResult == TestResult.Skip)
+            if (testCase.TestResultObject.TestResult == TestResult.SKIPPED)
                 testCase.TestResultObject.TestResult = TestResult.Empty;
             else
             {

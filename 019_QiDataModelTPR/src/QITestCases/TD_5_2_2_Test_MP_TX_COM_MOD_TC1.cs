@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCases
                 // A skip set during execution becomes not applicable and no measurement runs.
                 if (testObj.TestResultObject.TestResult == TestResult.SKip)
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                     return retVal;
                 }
                 QITestResult AverageCycleLengthDifference = new QITestResult("TD_5.2.2(1): Difference of the average cycle lengths", 1);
@@ -215,19 +215,19 @@ namespace QiDataModelTPR.QITestCases
                                 // Pass band is inclusive at both ends: -63.25 ns and -30.25 ns
                                 // both pass, -30.2 ns fails, -63.3 ns fails.
                                 if (tcycle_diff >= -63.25 && tcycle_diff <= -30.25)
-                                    AverageCycleLengthDifference.UpdateTestResult(TestResult.Pass);
+                                    AverageCycleLengthDifference.UpdateTestResult(TestResult.PASS);
                                 else
-                                    AverageCycleLengthDifference.UpdateTestResult(TestResult.Fail);
+                                    AverageCycleLengthDifference.UpdateTestResult(TestResult.FAIL);
                                 AverageCycleLengthDifference.UpdateTestDesc("Difference of the average cycle lengths is :" + tcycle_diff.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
                                 if (fop_stddiv <= 8d)
-                                    standarddeviationoffop.UpdateTestResult(TestResult.Pass);
+                                    standarddeviationoffop.UpdateTestResult(TestResult.PASS);
                                 else
-                                    standarddeviationoffop.UpdateTestResult(TestResult.Fail);
+                                    standarddeviationoffop.UpdateTestResult(TestResult.FAIL);
                                 standarddeviationoffop.UpdateTestDesc("standard deviation of f_op is :" + fop_stddiv.ToString("#0.0#") + "ns Limit :[<=8ns]");
                                 if (fMOD_division <= 8d)
-                                    standarddeviationoffmod.UpdateTestResult(TestResult.Pass);
+                                    standarddeviationoffmod.UpdateTestResult(TestResult.PASS);
                                 else
-                                    standarddeviationoffmod.UpdateTestResult(TestResult.Fail);
+                                    standarddeviationoffmod.UpdateTestResult(TestResult.FAIL);
                                 standarddeviationoffmod.UpdateTestDesc("standard deviation of f_mod is :" + fMOD_division.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                                 testObj.TestResultObject.AddTest(AverageCycleLengthDifference);
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCases
                                 {
                                     // The retry runs when any grade above is not a pass, and it
                                     // throws those three results away before regrading.
-                                    if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                     {
 
                                         // Results are cleared so the regraded measures replace the
@@ -317,19 +317,19 @@ namespace QiDataModelTPR.QITestCases
                                             // both attempts are judged on one scale.
                                             tcycle_diff = -tcycle_diff;
                                             if (tcycle_diff >= -63.25 && tcycle_diff <= -30.25)
-                                                AverageCycleLengthDifference.UpdateTestResult(TestResult.Pass);
+                                                AverageCycleLengthDifference.UpdateTestResult(TestResult.PASS);
                                             else
-                                                AverageCycleLengthDifference.UpdateTestResult(TestResult.Fail);
+                                                AverageCycleLengthDifference.UpdateTestResult(TestResult.FAIL);
                                             AverageCycleLengthDifference.UpdateTestDesc("Difference of the average cycle lengths is :" + tcycle_diff.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
                                             if (fop_stddiv <= 8d)
-                                                standarddeviationoffop.UpdateTestResult(TestResult.Pass);
+                                                standarddeviationoffop.UpdateTestResult(TestResult.PASS);
                                             else
-                                                standarddeviationoffop.UpdateTestResult(TestResult.Fail);
+                                                standarddeviationoffop.UpdateTestResult(TestResult.FAIL);
                                             standarddeviationoffop.UpdateTestDesc("standard deviation of f_op is :" + fop_stddiv.ToString("#0.0#") + "ns Limit :[<=8ns]");
                                             if (fMOD_division <= 8d)
-                                                standarddeviationoffmod.UpdateTestResult(TestResult.Pass);
+                                                standarddeviationoffmod.UpdateTestResult(TestResult.PASS);
                                             else
-                                                standarddeviationoffmod.UpdateTestResult(TestResult.Fail);
+                                                standarddeviationoffmod.UpdateTestResult(TestResult.FAIL);
                                             standarddeviationoffmod.UpdateTestDesc("standard deviation of f_mod is :" + fMOD_division.ToString("#0.0#") + "ns Limit :[<=8ns]");
                                             testObj.TestResultObject.AddTest(AverageCycleLengthDifference);
                                             testObj.TestResultObject.AddTest(standarddeviationoffop);
@@ -363,7 +363,7 @@ namespace QiDataModelTPR.QITestCases
                         testObj.TestResultObject.UpdateTestDesc("Unable to enter Configuration Phase");
                     }
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     testObj.TestResultObject.UpdateTestResult(TestResult.Error);
                     testObj.TestResultObject.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");

@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 // RetVal is never set to true, so callers learn the outcome from TestResultObject,
                 // not from the return value.
-                testObj.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
             }
 
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 // A not-applicable result from ExecuteTestcase is turned into Aborted here and no
                 // measurement is attempted.
-                if (testObj.TestResultObject.TestResult == TestResult.NotApplicable)
+                if (testObj.TestResultObject.TestResult == TestResult.NA)
                 {
                     testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                     return RetVal;
@@ -306,7 +306,7 @@ namespace QiDataModelTPR.QITestCases
                                     else
                                     {
                                         var Error = new QITestResult("Tester failed to calculate measurements");
-                                        Error.UpdateTestResult(TestResult.NotExecuted);
+                                        Error.UpdateTestResult(TestResult.NOT_EXECUTED);
                                         testObj.TestResultObject.AddTest(Error, true);
                                         return RetVal;
                                     }
@@ -330,26 +330,26 @@ namespace QiDataModelTPR.QITestCases
                                 // Limits are inclusive. A cycle-length difference of 265.3 ns
                                 // passes, while 248.9 ns or 282.1 ns fails.
                                 if (diffcyclelength >= 249 && diffcyclelength <= 282)
-                                    subtest1.UpdateTestResult(TestResult.Pass);
+                                    subtest1.UpdateTestResult(TestResult.PASS);
                                 else
-                                    subtest1.UpdateTestResult(TestResult.Fail);
+                                    subtest1.UpdateTestResult(TestResult.FAIL);
 
                                 subtest1.UpdateTestDesc($"Difference of the average cycle lengths is :{diffcyclelength.ToString("#0.0#")}ns, Limit: [249.0 ns ≤ 𝑇1 − 𝑇2 ≤ 282.0 ns]");
 
                                 // Both standard deviations use an inclusive 20 ns limit, so
                                 // exactly 20.0 ns passes.
                                 if (Pstdev <= 20)
-                                    subtest2.UpdateTestResult(TestResult.Pass);
+                                    subtest2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    subtest2.UpdateTestResult(TestResult.Fail);
+                                    subtest2.UpdateTestResult(TestResult.FAIL);
 
                                 subtest2.UpdateTestDesc($"standard deviation of f_op is :{Pstdev.ToString("#0.0#")}ns Limit :[<=20ns]");
 
 
                                 if (modPeriodstdDev <= 20)
-                                    subtest3.UpdateTestResult(TestResult.Pass);
+                                    subtest3.UpdateTestResult(TestResult.PASS);
                                 else
-                                    subtest3.UpdateTestResult(TestResult.Fail);
+                                    subtest3.UpdateTestResult(TestResult.FAIL);
 
                                 subtest3.UpdateTestDesc($"standard deviation of f_mod is :{modPeriodstdDev.ToString("#0.0#")}ns Limit :[<=20ns]");
 
@@ -368,7 +368,7 @@ namespace QiDataModelTPR.QITestCases
                                 // capture. Scope mode gets no second pass.
                                 if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.Tester_CMD)
                                 {
-                                    if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                     {
                                         // Earlier subtest entries are cleared so that the retry
                                         // results replace the first pass and are not added next to
@@ -429,7 +429,7 @@ namespace QiDataModelTPR.QITestCases
                                                 else
                                                 {
                                                     var Error = new QITestResult("Tester failed to calculate measurements");
-                                                    Error.UpdateTestResult(TestResult.NotExecuted);
+                                                    Error.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                     testObj.TestResultObject.AddTest(Error, true);
                                                     return RetVal;
                                                 }
@@ -437,7 +437,7 @@ namespace QiDataModelTPR.QITestCases
                                             else
                                             {
                                                 var Error = new QITestResult("Tester failed to calculate measurements");
-                                                Error.UpdateTestResult(TestResult.NotExecuted);
+                                                Error.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                 testObj.TestResultObject.AddTest(Error, true);
                                                 return RetVal;
                                             }
@@ -450,24 +450,24 @@ namespace QiDataModelTPR.QITestCases
                                             #region CheckthelimitsS1andUpdate
 
                                             if (diffcyclelength >= 249 && diffcyclelength <= 282)
-                                                subtest1.UpdateTestResult(TestResult.Pass);
+                                                subtest1.UpdateTestResult(TestResult.PASS);
                                             else
-                                                subtest1.UpdateTestResult(TestResult.Fail);
+                                                subtest1.UpdateTestResult(TestResult.FAIL);
 
                                             subtest1.UpdateTestDesc($"Difference of the average cycle lengths is :{diffcyclelength.ToString("#0.0#")}ns, Limit: [249.0 ns ≤ 𝑇1 − 𝑇2 ≤ 282.0 ns]");
 
                                             if (Pstdev <= 20)
-                                                subtest2.UpdateTestResult(TestResult.Pass);
+                                                subtest2.UpdateTestResult(TestResult.PASS);
                                             else
-                                                subtest2.UpdateTestResult(TestResult.Fail);
+                                                subtest2.UpdateTestResult(TestResult.FAIL);
 
                                             subtest2.UpdateTestDesc($"standard deviation of f_op is :{Pstdev.ToString("#0.0#")}ns Limit :[<=20ns]");
 
 
                                             if (modPeriodstdDev <= 20)
-                                                subtest3.UpdateTestResult(TestResult.Pass);
+                                                subtest3.UpdateTestResult(TestResult.PASS);
                                             else
-                                                subtest3.UpdateTestResult(TestResult.Fail);
+                                                subtest3.UpdateTestResult(TestResult.FAIL);
 
                                             subtest3.UpdateTestDesc($"standard deviation of f_mod is :{modPeriodstdDev.ToString("#0.0#")}ns Limit :[<=20ns]");
 
@@ -481,7 +481,7 @@ namespace QiDataModelTPR.QITestCases
                                         else
                                         {
                                             var Error = new QITestResult("Tester failed to calculate measurements");
-                                            Error.UpdateTestResult(TestResult.NotExecuted);
+                                            Error.UpdateTestResult(TestResult.NOT_EXECUTED);
                                             testObj.TestResultObject.AddTest(Error, true);
                                             return RetVal;
                                         }
@@ -490,28 +490,28 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                testObj.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                                testObj.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 testObj.TestResultObject.UpdateTestDesc("Tester failed to calculate measurements");
                             }
 
                         }
                         else
                         {
-                            testObj.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                            testObj.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                             testObj.TestResultObject.UpdateTestDesc("Unable to find Configuration packet, verify setup and rerun");
                         }
                     }
                     else
                     {
-                        testObj.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                        testObj.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                         testObj.TestResultObject.UpdateTestDesc("Unable to enter Identification and configuration phase");
                     }
                 }
                 else
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+                    if (testCase.TestResultObject.TestResult != TestResult.NA)
                     {
-                        testObj.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                        testObj.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                         testObj.TestResultObject.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");
                     }
                 }

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCases
         public bool ValidateTest()
         {
             bool bRes = false;
-            if (testCase.TestResultObject.TestResult == TestResult.ForceSkip) { testCase.TestResultObject.TestResult = TestResult.Skip; }
+            if (testCase.TestResultObject.TestResult == TestResult.ForceSkip) { testCase.TestResultObject.TestResult = TestResult.SKIPPED; }
             else
             {
                 ValidateTest(testCase.TestResultObject);
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCases
 
                     if (ObjComm.objhelper.GetFWAssertionMsg(qIvalidationhelpers[0].FWassersionMsgs, TestAction.ECA_ChannelConfiguration) != null)
                     {
-                        te.UpdateTestResult(TestResult.Pass);
+                        te.UpdateTestResult(TestResult.PASS);
                         te.UpdateTestDesc("BSUT set to draw power from 2.5W USB power Supply.", -1);
                     }
                     else
@@ -140,12 +140,12 @@ namespace QiDataModelTPR.QITestCases
                                 // power is written into the description.
                                 if (current > 0.20)
                                 {
-                                    TestRes2.UpdateTestResult(TestResult.Pass);
+                                    TestRes2.UpdateTestResult(TestResult.PASS);
                                     TestRes2.UpdateTestDesc("TPR_1A Switched its load to 16ohms. Measured power is :" + (current * voltage).ToString("#0.##") + "w", -1);
                                 }
                                 else
                                 {
-                                    TestRes2.UpdateTestResult(TestResult.Pass);
+                                    TestRes2.UpdateTestResult(TestResult.PASS);
                                 }
                             }
                             else
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            TestRes2.UpdateTestResult(TestResult.Fail_Critical);
+                            TestRes2.UpdateTestResult(TestResult.FAIL_CRITICAL);
                             TestRes2.UpdateTestDesc("TPR_1A failed to load 16ohms.verify setup and re-run.", -1);
                         }
                         qITest.AddTest(TestRes2, true);
@@ -169,12 +169,12 @@ namespace QiDataModelTPR.QITestCases
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assermsg8ohms.dStartTime.ToString(),
                                                              "8", Measurement_Unit.Ohms, "None"));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TestRes3, assermsg8ohms.GlobalPktIndex, assermsg8ohms.dStartTime, assermsg8ohms.dStopTime);
-                            TestRes3.UpdateTestResult(TestResult.Pass);
+                            TestRes3.UpdateTestResult(TestResult.PASS);
                             TestRes3.UpdateTestDesc("TPR_1A Switched its load to 8ohms.", -1);
                         }
                         else
                         {
-                            TestRes3.UpdateTestResult(TestResult.Fail_Critical);
+                            TestRes3.UpdateTestResult(TestResult.FAIL_CRITICAL);
                             TestRes3.UpdateTestDesc("TPR_1A failed to load 8ohms.verify setup and re-run.", -1);
                         }
                         qITest.AddTest(TestRes3, true);
@@ -188,12 +188,12 @@ namespace QiDataModelTPR.QITestCases
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assermsg4ohms.dStartTime.ToString(),
                                  "3.5", Measurement_Unit.Ohms, "None"));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TestRes5, assermsg4ohms.GlobalPktIndex, assermsg4ohms.dStartTime, assermsg4ohms.dStopTime);
-                            TestRes5.UpdateTestResult(TestResult.Pass);
+                            TestRes5.UpdateTestResult(TestResult.PASS);
                             TestRes5.UpdateTestDesc("TPR_1A Switched its load to 3.5ohms.", -1);
                         }
                         else
                         {
-                            TestRes5.UpdateTestResult(TestResult.Fail_Critical);
+                            TestRes5.UpdateTestResult(TestResult.FAIL_CRITICAL);
                             TestRes5.UpdateTestDesc("TPR_1A failed to load 3.5ohms.verify setup and re-run.", -1);
                         }
                         qITest.AddTest(TestRes5, true);
@@ -209,18 +209,18 @@ namespace QiDataModelTPR.QITestCases
                             // which the failure text reports as 0x08 (No Response).
                             if (ElmEptReason!=null && (ElmEptReason.ParamValue == 8))
                             {
-                                TestRes6.UpdateTestResult(TestResult.Pass);
+                                TestRes6.UpdateTestResult(TestResult.PASS);
                                 TestRes6.UpdateTestDesc("TPR_1A sent End Power transfer packet.", -1);
                             }
                             else
                             {
-                                TestRes6.UpdateTestResult(TestResult.Fail_Critical);
+                                TestRes6.UpdateTestResult(TestResult.FAIL_CRITICAL);
                                 TestRes6.UpdateTestDesc("TPR_1A Could not set 0x08(No Response) on End Power transfer packet.", -1);
                             }
                         }
                         else
                         {
-                            TestRes6.UpdateTestResult(TestResult.Fail_Critical);
+                            TestRes6.UpdateTestResult(TestResult.FAIL_CRITICAL);
                             TestRes6.UpdateTestDesc("TPR_1A could not send End Power transfer packet.verify setup and re-run.", -1);
                             // Without an end-power-transfer packet the restart check below has no
                             // starting point, so the method records this failure and returns
@@ -263,14 +263,14 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                TestRes7.UpdateTestResult(TestResult.Pass);
+                                TestRes7.UpdateTestResult(TestResult.PASS);
                                 TestRes7.UpdateTestDesc("BSUT entered into Power transfer Phase for " + iCount.ToString("##") + " times", -1);
                             }
                             qITest.AddTest(TestRes7, true);
                         }
                         else
                         {
-                            TestRes7.UpdateTestResult(TestResult.Pass);
+                            TestRes7.UpdateTestResult(TestResult.PASS);
                             TestRes7.UpdateTestDesc("Power transmitter refrained entering Power transfer Phase", -1);
                             qITest.AddTest(TestRes7, true);
                         }

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.QITestCases
                             // A skip is recorded here, but the captured messages are still added
                             // below, so ValidateTest has to check for Skip before it looks at
                             // them.
-                            testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                             testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                         }
                         // ValidateTest reads only element 0, so this single entry is the only data
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult qITest = testCase.TestResultObject;
-                if (qITest.TestResult == TestResult.Skip)
+                if (qITest.TestResult == TestResult.SKIPPED)
                     qITest.TestResult = TestResult.Empty;
                 else
                 {
@@ -188,9 +188,9 @@ namespace QiDataModelTPR.QITestCases
                     // Both limits are strict, so a frequency exactly at dMinvalue or dmaxvalue
                     // fails. The limits depend on CommonHelper.transmitterType.
                     if (dMeasuredFrequency > m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dMeasuredFrequency < m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
-                        testFreqMeasurement.UpdateTestResult(TestResult.Pass);
+                        testFreqMeasurement.UpdateTestResult(TestResult.PASS);
                     else
-                        testFreqMeasurement.UpdateTestResult(TestResult.Fail);
+                        testFreqMeasurement.UpdateTestResult(TestResult.FAIL);
                     testFreqMeasurement.UpdateTestDesc("Transmitter Operating Frequency is : " + dMeasuredFrequency.ToString("###.##") + "kHz, Limit[" + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " kHz ~" + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]. Measured at " + StaticHelpers.FormatTime(amsg_Frequency.dStartTime, Units.Second), (int)CommonHelper.TestDescResultIndex.FREE_TEXT);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(testFreqMeasurement, amsg_Frequency.GlobalPktIndex, amsg_Frequency.dStartTime, amsg_Frequency.dStopTime);
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Operating Frequency", amsg_Frequency.dStartTime.ToString(), dMeasuredFrequency.ToString(), Measurement_Unit.KHz, "K"));
@@ -207,12 +207,12 @@ namespace QiDataModelTPR.QITestCases
                             // The limits are inclusive: 3 V and 9 V both pass.
                             if (prefvol < 3 || prefvol > 9)
                             {
-                                qiRectvolatge.UpdateTestResult(TestResult.Fail);
+                                qiRectvolatge.UpdateTestResult(TestResult.FAIL);
                                 qiRectvolatge.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(prefvol, Units.Volt, 3) + "Measured at " + StaticHelpers.FormatTime(tp_mVR.Item2, Units.Second), (int)CommonHelper.TestDescResultIndex.FREE_TEXT);
                             }
                             else
                             {
-                                qiRectvolatge.UpdateTestResult(TestResult.Pass);
+                                qiRectvolatge.UpdateTestResult(TestResult.PASS);
                                 qiRectvolatge.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(prefvol, Units.Volt, 3) + "Measured at " + StaticHelpers.FormatTime(tp_mVR.Item2, Units.Second), (int)CommonHelper.TestDescResultIndex.FREE_TEXT);
                             }
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", tp_mVR.Item2.ToString(), prefvol.ToString(), Measurement_Unit.V, "None"));

@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCases
                         // then turns Skipped into NotTested_NotSelected rather than validating.
                         if (CommonHelper.IsSkip_testCase)
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                             testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                         }
 
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCases
 
                 QITestResult qITestResult = testCase.TestResultObject;
 
-                if (qITestResult.TestResult == TestResult.Skipped)
+                if (qITestResult.TestResult == TestResult.SKIPPED)
                     qITestResult.TestResult = TestResult.NotTested_NotSelected;
                 else
                 {
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Error);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retStatus;
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.QITestCases
                         // the voltage result is added.
                         if (dOperfreq == -1)
                         {
-                            qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Test_Error);
+                            qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Error);
                             qITestResult_m_OperatingFreq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                             qITestResult.AddTest(qITestResult_m_OperatingFreq, true);
                             return false;
@@ -268,10 +268,10 @@ namespace QiDataModelTPR.QITestCases
 
                         // Both bounds are exclusive, so a frequency exactly at a limit fails.
                         if (dOperfreq > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dOperfreq < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
-                            qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Test_Passed);
+                            qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.PASS);
 
                         else
-                            qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Test_Failed);
+                            qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.FAIL);
 
                         qITestResult_m_OperatingFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dOperfreq.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]. Measured at " + StaticHelpers.FormatTime(ackMsg.dStartTime, Units.Second), -1);
 
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Test_Error);
+                        qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Error);
                         qITestResult_m_OperatingFreq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                         qITestResult.AddTest(qITestResult_m_OperatingFreq, true);
                         return false;
@@ -306,13 +306,13 @@ namespace QiDataModelTPR.QITestCases
                             if (vr < 3 || vr > 9)
                             {
 
-                                qITestResult_m_RctVoltage.UpdateTestResult(TestResult.Test_Failed);
+                                qITestResult_m_RctVoltage.UpdateTestResult(TestResult.FAIL);
                                 qITestResult_m_RctVoltage.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(vr, Units.Voltage, 3) + "Measured at " + StaticHelpers.FormatTime(ackMsg.dStartTime, Units.Second), -1);
                             }
                             else
                             {
 
-                                qITestResult_m_RctVoltage.UpdateTestResult(TestResult.Test_Passed);
+                                qITestResult_m_RctVoltage.UpdateTestResult(TestResult.PASS);
                                 qITestResult_m_RctVoltage.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(vr, Units.Voltage, 3) + "Measured at " + StaticHelpers.FormatTime(ackMsg.dStartTime, Units.Second), -1);
                             }
 
@@ -329,7 +329,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Test_Error);
+                    qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Error);
                     qITestResult_m_OperatingFreq.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.", -1);
                     qITestResult.AddTest(qITestResult_m_OperatingFreq, true);
                 }

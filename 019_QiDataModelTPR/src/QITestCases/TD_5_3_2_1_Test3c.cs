@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCases
                         // Skipped to NotTested_NotSelected.
                         if (CommonHelper.IsSkip_testCase)
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                             testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                         }
 
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCases
 
                 QITestResult qITestResult = testCase.TestResultObject;
 
-                if (qITestResult.TestResult == TestResult.Skipped)
+                if (qITestResult.TestResult == TestResult.SKIPPED)
                     qITestResult.TestResult = TestResult.NotTested_NotSelected;
                 else
                 {
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Error);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retStatus;
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.QITestCases
                         // result entirely.
                         if (dOperfreq == -1)
                         {
-                            qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Test_Error);
+                            qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Error);
                             qITestResult_m_OperatingFreq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                             qITestResult.AddTest(qITestResult_m_OperatingFreq, true);
                             return false;
@@ -256,10 +256,10 @@ namespace QiDataModelTPR.QITestCases
 
                         // Exclusive bounds: a frequency equal to either table limit fails.
                         if (dOperfreq > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dOperfreq < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
-                            qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Test_Passed);
+                            qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.PASS);
 
                         else
-                            qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Test_Failed);
+                            qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.FAIL);
 
                         qITestResult_m_OperatingFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dOperfreq.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]. Measured at " + StaticHelpers.FormatTime(ackMsg.dStartTime, Units.Second), -1);
 
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Test_Error);
+                        qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Error);
                         qITestResult_m_OperatingFreq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                         qITestResult.AddTest(qITestResult_m_OperatingFreq, true);
                         return false;
@@ -292,13 +292,13 @@ namespace QiDataModelTPR.QITestCases
                             if (vr < 3 || vr > 15)
                             {
 
-                                qITestResult_m_RctVoltage.UpdateTestResult(TestResult.Test_Failed);
+                                qITestResult_m_RctVoltage.UpdateTestResult(TestResult.FAIL);
                                 qITestResult_m_RctVoltage.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(vr, Units.Voltage, 3) + "Measured at " + StaticHelpers.FormatTime(ackMsg.dStartTime, Units.Second), -1);
                             }
                             else
                             {
 
-                                qITestResult_m_RctVoltage.UpdateTestResult(TestResult.Test_Passed);
+                                qITestResult_m_RctVoltage.UpdateTestResult(TestResult.PASS);
                                 qITestResult_m_RctVoltage.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(vr, Units.Voltage, 3) + "Measured at " + StaticHelpers.FormatTime(ackMsg.dStartTime, Units.Second), -1);
                             }
                         }
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Test_Error);
+                    qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.Error);
                     qITestResult_m_OperatingFreq.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.", -1);
                     qITestResult.AddTest(qITestResult_m_OperatingFreq, true);
                 }

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCases
                         // below, so ValidateTest turns this into InconclusiveImplementation.
                         if (QiDataResultsModel.CommonHelper.IsSkip_testCase==true)
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                             testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                         }
                             // Only the first helper is read during validation; this add happens
@@ -93,7 +93,7 @@ FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.HostAPI, testCase.TestId + " ->
                 QITestResult qITestResult = testCase.TestResultObject;
                 // A test marked Skipped during execution is reported as InconclusiveImplementation
                 // and is not validated.
-                if (qITestResult.TestResult == TestResult.Skipped)
+                if (qITestResult.TestResult == TestResult.SKIPPED)
                     qITestResult.TestResult = TestResult.InconclusiveImplementation;
                 else
                 { 
@@ -202,9 +202,9 @@ FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.HostAPI, testCase.TestId + " ->
                     // fails. The limits come from the lookup entry for the current transmitter
                     // type.
                     if ((dmeasuredFreq > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue) && (dmeasuredFreq < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue))
-                        qITest_FOp.UpdateTestResult(TestResult.Passed);
+                        qITest_FOp.UpdateTestResult(TestResult.PASS);
                     else
-                        qITest_FOp.UpdateTestResult(TestResult.Failed);
+                        qITest_FOp.UpdateTestResult(TestResult.FAIL);
                     qITest_FOp.UpdateTestDesc("Transmitter Operating Frequency is : " + dmeasuredFreq.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]. Measured at " + StaticHelpers.FormatTime(TxMsg.dStartTime, Units.s));
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Operating Frequency", TxMsg.dStartTime.ToString(), dmeasuredFreq.ToString(), Measurement_Unit.KHz, "K"));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_FOp, TxMsg.GlobalPktIndex, TxMsg.dStartTime, TxMsg.dStopTime);
@@ -228,12 +228,12 @@ FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.HostAPI, testCase.TestId + " ->
                             // no value was read, it falls below 3 and fails.
                             if (tempvr < 3 || tempvr > 9)
                             {
-                                qITest_Vr.UpdateTestResult(TestResult.Failed);
+                                qITest_Vr.UpdateTestResult(TestResult.FAIL);
                                 qITest_Vr.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(tempvr, Units.s, 3) + "Measured at " + StaticHelpers.FormatTime(TxMsg.dStartTime, Units.s));
                             }
                             else
                             { 
-                                qITest_Vr.UpdateTestResult(TestResult.Passed);
+                                qITest_Vr.UpdateTestResult(TestResult.PASS);
                             qITest_Vr.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(tempvr, Units.s, 3) + "Measured at " + StaticHelpers.FormatTime(TxMsg.dStartTime, Units.s));
                             }
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", TxMsg.dStartTime.ToString(), tempvr.ToString(), Measurement_Unit.V, "None"));

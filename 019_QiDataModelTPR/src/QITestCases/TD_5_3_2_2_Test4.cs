@@ -58,13 +58,13 @@ namespace QiDataModelTPR.QITestCases
             bool bRes = false;
             if (qIvalidationhelpers.Count > 0)
             {
-                if (testCase.TestResultObject.TestResult == TestResult.ForceSkip) testCase.TestResultObject.TestResult = TestResult.Skip;
+                if (testCase.TestResultObject.TestResult == TestResult.ForceSkip) testCase.TestResultObject.TestResult = TestResult.SKIPPED;
                 else
                     ValidateTest(testCase.TestResultObject);
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail_Critical);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_CRITICAL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bRes;
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCases
                                 // and 0.098 fails. The value is in seconds, because the limit is
                                 // compared as 0.098.
                                 if (stabltime > 0 && stabltime < 0.098)
-                                    TestRes2.UpdateTestResult(TestResult.Pass);
+                                    TestRes2.UpdateTestResult(TestResult.PASS);
                                 else
                                     TestRes2.UpdateTestResult(TestResult.Fail_NonCritical);
                                 TestRes2.UpdateTestDesc(" Time interval (Tpingtest) of AC signal is " + AppFrameWork.StaticHelpers.FormatTime(stabltime, Units.Mili_Sec) + ", Measured at: " + AppFrameWork.StaticHelpers.FormatTime(popmsg.dStartTime, Units.Mili_Sec) + ", Limit [𝑡pingtest <98mS]", -1);
@@ -120,27 +120,27 @@ namespace QiDataModelTPR.QITestCases
                                 // A missing remove-ping packet is reported with the same text as a
                                 // missing enable-ping packet, because the interval cannot be
                                 // measured without both.
-                                TestRes2.UpdateTestResult(TestResult.Fail_Critical);
+                                TestRes2.UpdateTestResult(TestResult.FAIL_CRITICAL);
                                 TestRes2.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.", -1);
                                 qITest.AddTest(TestRes2, true);
                             }
                         }
                         else
                         {
-                            TestRes2.UpdateTestResult(TestResult.Fail_Critical);
+                            TestRes2.UpdateTestResult(TestResult.FAIL_CRITICAL);
                             TestRes2.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.", -1);
                             qITest.AddTest(TestRes2, true);
                         }
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Fail_Critical);
+                        qITest.UpdateTestResult(TestResult.FAIL_CRITICAL);
                         qITest.UpdateTestDesc("Could not find digital ping, verify setup and re-run", -1);
                     }
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Fail_Critical);
+                    qITest.UpdateTestResult(TestResult.FAIL_CRITICAL);
                     qITest.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                 }
             }

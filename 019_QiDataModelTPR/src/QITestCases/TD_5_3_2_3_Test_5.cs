@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.NOT_APPLICABLE_RESULT);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                     testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
                 }
             }
@@ -138,13 +138,13 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 if (testCase.TestResultObject.TestResult == TestResult.NOT_EXECUTED_YET_RESULT)
-                    testCase.TestResultObject.TestResult = TestResult.SKIP_RESULT;
+                    testCase.TestResultObject.TestResult = TestResult.SKIPPED;
                 else
                     ValidateTest(qiTestResult, qIvalidationhelpers[0]);
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR_RESULT);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bTestPassed;
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCases
                         assersionMsg= m_ObjComm.objhelper.GetFrequencymsg(qIvalidationhelper.FWassersionMsgs, objQimsg.iMsgInd,out fFrequency, MsgType.Frequency);
                         if (assersionMsg == null) 
                         {
-                            test4.UpdateTestResult(TestResult.ERROR_RESULT);
+                            test4.UpdateTestResult(TestResult.Error);
                             test4.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                             qITest.AddTest(test4, true);
                             return false;
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCases
                         // -1 is the sentinel for a frequency entry that held no measurement.
                         if (dOperatingfrequency == -1)
                         {
-                            test4.UpdateTestResult(TestResult.ERROR_RESULT);
+                            test4.UpdateTestResult(TestResult.Error);
                             test4.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                             qITest.AddTest(test4, true);
                             return false;
@@ -220,9 +220,9 @@ namespace QiDataModelTPR.QITestCases
                         // dmaxvalue fails.
                         if (dOperatingfrequency > m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue &&
                             dOperatingfrequency < m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
-                            test4.UpdateTestResult(TestResult.PASS_RESULT);
+                            test4.UpdateTestResult(TestResult.PASS);
                         else
-                            test4.UpdateTestResult(TestResult.FAIL_RESULT);
+                            test4.UpdateTestResult(TestResult.FAIL);
 
                         test4.UpdateTestDesc("Transmitter Operating Frequency is : " + dOperatingfrequency.ToString("###.##") + "kHz, Limit [" + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() +
                             " kHz ~ " + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]. Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
@@ -236,12 +236,12 @@ namespace QiDataModelTPR.QITestCases
                         // Vr passes from 3 V to 9 V inclusive; 2.99 V or 9.01 V fails.
                         if ((dRectifiedvoltage < 3) || (dRectifiedvoltage > 9))
                         {
-                            test5.UpdateTestResult(TestResult.FAIL_RESULT);
+                            test5.UpdateTestResult(TestResult.FAIL);
                             test5.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRectifiedvoltage) + "Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                         }
                         else
                         {
-                            test5.UpdateTestResult(TestResult.PASS_RESULT);
+                            test5.UpdateTestResult(TestResult.PASS);
                             test5.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRectifiedvoltage) + "Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                         }
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", assersionMsg.dStartTime.ToString(), dRectifiedvoltage.ToString(), Measurement_Unit.V, "None"));
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.QITestCases
                     {
                         // Reached when no BSUT phase precedes the CommandSSE phase; test3 is
                         // marked but not added to qITest, so this result is not recorded.
-                        test3.UpdateTestResult(TestResult.ERROR_RESULT);
+                        test3.UpdateTestResult(TestResult.Error);
                         test3.UpdateTestDesc("BSUT not entered into Ping phase, verify setup and re-run");
                     }
                 }
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.QITestCases
                 {
                     // No CommandSSE phase was found; only test1 is added and the later tests are
                     // not reported.
-                    test1.UpdateTestResult(TestResult.ERROR_RESULT);
+                    test1.UpdateTestResult(TestResult.Error);
                     test1.UpdateTestDesc("BSUT not entered into Identification and Configuration phase, verify setup and re-run");
                     qITest.AddTest(test1, true);
                 }

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.NOT_APPLICABLE_RESULT);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                     testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
                 }
             }
@@ -135,13 +135,13 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 if (testCase.TestResultObject.TestResult == TestResult.NOT_EXECUTED_YET_RESULT)
-                    testCase.TestResultObject.TestResult = TestResult.SKIP_RESULT;
+                    testCase.TestResultObject.TestResult = TestResult.SKIPPED;
                 else
                     ValidateTest(qiTestResult, qIvalidationhelpers[0]);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NOT_APPLICABLE_RESULT)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR_RESULT);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bTestPassed;
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCases
                         assersionMsg = m_ObjComm.objhelper.GetFrequencymsg(qIvalidationhelper.FWassersionMsgs, objQimsg.iMsgInd, out fFrequency, MsgType.Frequency);
                         if (assersionMsg == null)
                         {
-                            test4.UpdateTestResult(TestResult.ERROR_RESULT);
+                            test4.UpdateTestResult(TestResult.Error);
                             test4.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                             qITest.AddTest(test4, true);
                             return false;
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCases
                         // through without returning, and test5 is not added.
                         if (dOperatingfrequency == -1)
                         {
-                            test4.UpdateTestResult(TestResult.ERROR_RESULT);
+                            test4.UpdateTestResult(TestResult.Error);
                             test4.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                             qITest.AddTest(test4, true);
                         }
@@ -208,9 +208,9 @@ namespace QiDataModelTPR.QITestCases
                             // Exclusive limits: a frequency equal to either table bound fails.
                             if (dOperatingfrequency > m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue &&
                                 dOperatingfrequency < m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
-                                test4.UpdateTestResult(TestResult.PASS_RESULT);
+                                test4.UpdateTestResult(TestResult.PASS);
                             else
-                                test4.UpdateTestResult(TestResult.FAIL_RESULT);
+                                test4.UpdateTestResult(TestResult.FAIL);
 
                             test4.UpdateTestDesc("Transmitter Operating Frequency is : " + dOperatingfrequency.ToString("###.##") + "kHz, Limit [" + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue +
                                 " kHz ~ " + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue + " kHz]. Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
@@ -223,12 +223,12 @@ namespace QiDataModelTPR.QITestCases
                             dRectifiedvoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)TEKSCOPESIGNALTYPE.Rectified_Voltage, fFrequency, 0.002);
                             if ((dRectifiedvoltage < 3) || (dRectifiedvoltage > 9))
                             {
-                                test5.UpdateTestResult(TestResult.FAIL_RESULT);
+                                test5.UpdateTestResult(TestResult.FAIL);
                                 test5.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRectifiedvoltage) + "Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                             }
                             else
                             {
-                                test5.UpdateTestResult(TestResult.PASS_RESULT);
+                                test5.UpdateTestResult(TestResult.PASS);
                                 test5.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRectifiedvoltage) + "Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                             }
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", assersionMsg.dStartTime.ToString(), dRectifiedvoltage.ToString(), Measurement_Unit.V, "None"));
@@ -240,13 +240,13 @@ namespace QiDataModelTPR.QITestCases
                     {
                         // test3 is marked but never added to qITest, so this outcome is not
                         // recorded.
-                        test3.UpdateTestResult(TestResult.ERROR_RESULT);
+                        test3.UpdateTestResult(TestResult.Error);
                         test3.UpdateTestDesc("BSUT not entered into Ping phase, verify setup and re-run");
                     }
                 }
                 else
                 {
-                    test1.UpdateTestResult(TestResult.ERROR_RESULT);
+                    test1.UpdateTestResult(TestResult.Error);
                     test1.UpdateTestDesc("BSUT not entered into Identification and Configuration phase, verify setup and re-run");
                     qITest.AddTest(test1, true);
                 }

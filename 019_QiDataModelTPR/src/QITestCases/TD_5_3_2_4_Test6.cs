@@ -80,7 +80,7 @@ System.Environment.NewLine;
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs6());
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", (int)resultDescType.TestNotExecuted);
                     }
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Tx_Coil_L1));
@@ -98,14 +98,14 @@ System.Environment.NewLine;
             {
                 QITestResult ptestobj = testCase.TestResultObject;
                 //validate test case
-                if (ptestobj.TestResult == TestResult.Skip)
+                if (ptestobj.TestResult == TestResult.SKIPPED)
                     ptestobj.TestResult = TestResult.SkipPass;
                 else
                     ValidateSubtest1(ptestobj, qIvalidationhelpers[0]);
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Unknown);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Undefined);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", (int)resultDescType.MessageNotReceived);
 
             }
@@ -153,12 +153,12 @@ System.Environment.NewLine;
                         QIMsg qimsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.ProprietaryPacket28);
                         if (qimsg != null)
                         {
-                            stest3.UpdateTestResult(TestResult.Pass);
+                            stest3.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(stest3, qimsg.GlobalPktIndex, qimsg.dStartTime, qimsg.dStopTime);
                         }
                         else
                         {
-                            stest3.UpdateTestResult(TestResult.Unknown);
+                            stest3.UpdateTestResult(TestResult.Undefined);
                             stest3.UpdateTestDesc("Tester could not send Proprietary packet 0x28.", (int)resultDescType.MessageNotReceived);
                             testObj.AddTest(stest3);
                             // Returns early so that the timing and Tpingterm1 steps, which need
@@ -171,12 +171,12 @@ System.Environment.NewLine;
                         double pktdelay = 40;
                         if (time < (pktdelay*0.001) - errorband || time > (pktdelay * 0.001) + errorband)
                         {
-                            stest1.UpdateTestResult(TestResult.Unknown);
+                            stest1.UpdateTestResult(TestResult.Undefined);
                             stest1.UpdateTestDesc("Tester failed to send proprietary packet with in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(time, Units.m) + " , Measured at: " + StaticHelpers.FormatTime(qimsg.dStartTime, Units.m) + "Expected is :" + pktdelay.ToString() + "ms.");
                         }
                         else
                         {
-                            stest1.UpdateTestResult(TestResult.Pass); 
+                            stest1.UpdateTestResult(TestResult.PASS); 
                             stest1.UpdateTestDesc("Tester sent proprietary packet in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(time, Units.m) + "Limit :" + pktdelay.ToString() + "ms.");
 
                         }
@@ -207,9 +207,9 @@ System.Environment.NewLine;
                             // Strict bounds in seconds: 0 < T < 0.048. A result of -1 or 0 from
                             // Get50perStabletime is a Fail, not an Unknown.
                             if ((Tping_term_1 > 0) && (Tping_term_1 < 0.048))
-                                stest4.UpdateTestResult(TestResult.Pass);
+                                stest4.UpdateTestResult(TestResult.PASS);
                             else
-                                stest4.UpdateTestResult(TestResult.Fail);
+                                stest4.UpdateTestResult(TestResult.FAIL);
 
                             stest4.UpdateTestDesc(" Time interval (Tpingterm1) of AC signal is " + StaticHelpers.FormatTime(Tping_term_1, Units.m) + " , Measured at: " + StaticHelpers.FormatTime(qIMsgP5.dStartTime, Units.m) + "Limit : 48 ms.");
                             // Recorded with unit v even though the value is a time in seconds, and
@@ -222,14 +222,14 @@ System.Environment.NewLine;
                         }
                         else
                         {
-                            stest4.UpdateTestResult(TestResult.Unknown);
+                            stest4.UpdateTestResult(TestResult.Undefined);
                             stest4.UpdateTestDesc("BSUT could not terminated, verify capture and re-run if required.", (int)resultDescType.MessageNotReceived);
                             testObj.AddTest(stest4);
                         }
                     }
                     else
                     {
-                        stest1.UpdateTestResult(TestResult.Unknown);
+                        stest1.UpdateTestResult(TestResult.Undefined);
                         stest1.UpdateTestDesc("Tester could not initiate Proprietary 0x28 packet, verify setup and re-run again.", (int)resultDescType.MessageNotReceived);
                         testObj.AddTest(stest1);
                         return false;
@@ -238,7 +238,7 @@ System.Environment.NewLine;
                 }
                 else
                 {
-                    stest1.UpdateTestResult(TestResult.Unknown);
+                    stest1.UpdateTestResult(TestResult.Undefined);
                     stest1.UpdateTestDesc("BSUT could not initiate digital ping , verify setup and re-run again..", (int)resultDescType.MessageNotReceived);
                     testObj.AddTest(stest1);
                     return false;

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.QITestCases
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs6a());
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
                     // One helper is added per run, and ValidateTest reads only index 0. Running
@@ -109,14 +109,14 @@ namespace QiDataModelTPR.QITestCases
                 QITestResult testResult = testCase.TestResultObject;
                 // A skipped run is reported as not executed, and none of the subtests are
                 // validated.
-                if (testResult.TestResult == TestResult.Skipped)
-                    testResult.TestResult = TestResult.TestNotExecuted;
+                if (testResult.TestResult == TestResult.SKIPPED)
+                    testResult.TestResult = TestResult.NOT_EXECUTED;
                 else
                     ValidateSubtest2(testResult, qIvalidationhelpers[0]);
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -162,12 +162,12 @@ namespace QiDataModelTPR.QITestCases
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testcase2a, msg2.GlobalPktIndex, msg1.dStartTime, msg2.dStartheaderTime);
                                 if (dSSTime < (expTimeMS * 0.001 - PRM) || dSSTime > (expTimeMS * 0.001 + PRM))
                                 {
-                                    testcase2a.UpdateTestResult(TestResult.Fail);
+                                    testcase2a.UpdateTestResult(TestResult.FAIL);
                                     testcase2a.UpdateTestDesc("Tester failed to send Signal strength packet with in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dSSTime, Units.msec) + "Expected is :" + expTimeMS.ToString() + "ms.");
                                 }
                                 else
                                 {
-                                    testcase2a.UpdateTestResult(TestResult.Pass);
+                                    testcase2a.UpdateTestResult(TestResult.PASS);
                                     testcase2a.UpdateTestDesc("Tester sent Signal strength packet in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dSSTime, Units.msec) + ", Limit :" + expTimeMS.ToString() + "ms.");
                                 }
                                 testObj.AddTest(testcase2a);
@@ -184,17 +184,17 @@ namespace QiDataModelTPR.QITestCases
                                     // between the computed and sent values is therefore the pass
                                     // case.
                                     if (crc != msg2.Checksum)
-                                        testcase2c.UpdateTestResult(TestResult.Pass);
+                                        testcase2c.UpdateTestResult(TestResult.PASS);
                                     else
                                     {
-                                        testcase2c.UpdateTestResult(TestResult.Fail);
+                                        testcase2c.UpdateTestResult(TestResult.FAIL);
                                         testcase2c.UpdateTestDesc("Tester fails to set incorrect Checksum, verify setup and re-run");
                                     }
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(testcase2c, msg2.GlobalPktIndex, msg2.dStartTime, msg2.dStartheaderTime);
                                 }
                                 else
                                 {
-                                    testcase2c.UpdateTestResult(TestResult.Fail);
+                                    testcase2c.UpdateTestResult(TestResult.FAIL);
                                     testcase2c.UpdateTestDesc("Tester could not initiate Signal Strength messsage, verify setup and re-run");
                                     testObj.AddTest(testcase2c);
                                     return false;
@@ -216,23 +216,23 @@ namespace QiDataModelTPR.QITestCases
                                     // The limit is 0.048 s. A result of -1 (nothing measured) or 0
                                     // counts as a failure.
                                     if (st5per > 0 && st5per < 0.048)
-                                        testcase3.UpdateTestResult(TestResult.Pass);
+                                        testcase3.UpdateTestResult(TestResult.PASS);
                                     else
-                                        testcase3.UpdateTestResult(TestResult.Failed);
+                                        testcase3.UpdateTestResult(TestResult.FAIL);
                                     testcase3.UpdateTestDesc(" Time interval (Tpingterm4) of AC signal is " + StaticHelpers.FormatTime(st5per, Units.msec) + ", Limit : 48 ms. measured at " + StaticHelpers.FormatTime(msg2.dStartheaderTime, Units.msec));
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tpingterm4", msg2.dStartTime.ToString(), st5per.ToString(), Measurement_Unit.ms, "None"));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(testcase3, msg2.GlobalPktIndex, msg2.dStartheaderTime, msg2.dStartheaderTime);
                                 }
                                 else
                                 {
-                                    testcase3.UpdateTestResult(TestResult.Failed);
+                                    testcase3.UpdateTestResult(TestResult.FAIL);
                                     testcase3.UpdateTestDesc("BSUT could not terminated, verify capture and re-run if required.");
                                 }
                                 testObj.AddTest(testcase3);
                             }
                             else
                             {
-                                testcase2a.UpdateTestResult(TestResult.Fail);
+                                testcase2a.UpdateTestResult(TestResult.FAIL);
                                 testcase2a.UpdateTestDesc("Tester could not initiated Signal strength, verify setup and re-run again.");
                                 testObj.AddTest(testcase2a);
                                 return false;
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        testcase2a.UpdateTestResult(TestResult.Fail);
+                        testcase2a.UpdateTestResult(TestResult.FAIL);
                         testcase2a.UpdateTestDesc("Tester could not initiated Signal strength, verify setup and re-run again.");
                         testObj.AddTest(testcase2a);
                     }

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCases
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs7a());
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
                     // ValidateTest reads only the first helper, so repeated runs leave their
@@ -102,14 +102,14 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult testResult = testCase.TestResultObject;
-                if (testResult.TestResult == TestResult.Skipped)
-                    testResult.TestResult = TestResult.TestNotExecuted;
+                if (testResult.TestResult == TestResult.SKIPPED)
+                    testResult.TestResult = TestResult.NOT_EXECUTED;
                 else
                     ValidateSubtest3(testResult, qIvalidationhelpers[0]);
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -142,12 +142,12 @@ namespace QiDataModelTPR.QITestCases
                         QIMsg prop = ObjComm.objhelper.GetExpectedPacketfromPhase(navigate, MsgType.Prop0x18);
                         if(prop!=null)
                         {
-                            testcase2b.UpdateTestResult(TestResult.Pass);
+                            testcase2b.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testcase2b, prop.GlobalPktIndex, prop.dStartTime, prop.dStopTime);
                         }
                         else
                         {
-                            testcase2b.UpdateTestResult(TestResult.Fail);
+                            testcase2b.UpdateTestResult(TestResult.FAIL);
                             testcase2b.UpdateTestDesc("Tester could not send Proprietary packet 0x18.");
                             testObj.AddTest(testcase2b);
                             return false;
@@ -158,12 +158,12 @@ namespace QiDataModelTPR.QITestCases
                         double expTimeMS = 40;
                         if (dSSTime < (expTimeMS * 0.001 - PRM) || dSSTime > (expTimeMS * 0.001 + PRM))
                         {
-                            testcase2a.UpdateTestResult(TestResult.Fail);
+                            testcase2a.UpdateTestResult(TestResult.FAIL);
                             testcase2a.UpdateTestDesc("Tester failed to send proprietary packet with in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dSSTime, Units.msec) + "Expected is :" + expTimeMS.ToString() + "ms.");
                         }
                         else
                         {
-                            testcase2a.UpdateTestResult(TestResult.Pass);
+                            testcase2a.UpdateTestResult(TestResult.PASS);
                             testcase2a.UpdateTestDesc("Tester sent proprietary packet in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dSSTime, Units.msec) + ", Limit :" + expTimeMS.ToString() + "ms.");
                         }
 
@@ -190,23 +190,23 @@ namespace QiDataModelTPR.QITestCases
                             // The limit here is 0.029 s, tighter than 6a's 0.048 s. A value of 0
                             // or below fails.
                             if (st5per > 0 && st5per < 0.029)
-                                testcase3.UpdateTestResult(TestResult.Pass);
+                                testcase3.UpdateTestResult(TestResult.PASS);
                             else
-                                testcase3.UpdateTestResult(TestResult.Failed);
+                                testcase3.UpdateTestResult(TestResult.FAIL);
                             testcase3.UpdateTestDesc(" Time interval (Tpingterm2) of AC signal is " + StaticHelpers.FormatTime(st5per, Units.msec) + ", Limit : 29 ms.");
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tpingterm2", prop.dStartTime.ToString(), st5per.ToString(), Measurement_Unit.ms, "None"));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testcase3, prop.GlobalPktIndex, prop.dStartTime, eot.dStartheaderTime);
                         }
                         else
                         {
-                            testcase3.UpdateTestResult(TestResult.Failed);
+                            testcase3.UpdateTestResult(TestResult.FAIL);
                             testcase3.UpdateTestDesc("BSUT could not terminated, verify capture and re-run if required.");
                         }
                         testObj.AddTest(testcase3);
                     }
                     else
                     {
-                        testcase2b.UpdateTestResult(TestResult.Fail);
+                        testcase2b.UpdateTestResult(TestResult.FAIL);
                         testcase2b.UpdateTestDesc("Tester could not initiated Proprietary 0x18 packet, verify setup and re-run again.");
                         testObj.AddTest(testcase2b);
                         return false;
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    testcase2a.UpdateTestResult(TestResult.Fail);
+                    testcase2a.UpdateTestResult(TestResult.FAIL);
                     testcase2a.UpdateTestDesc("Tester could not initiated Digital Ping, verify setup and re-run again.");
                     testObj.AddTest(testcase2a);
                     return false;

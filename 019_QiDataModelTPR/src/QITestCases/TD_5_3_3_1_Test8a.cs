@@ -64,7 +64,7 @@ namespace QiDataModelTPR.QITestCases
 
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
 
@@ -87,8 +87,8 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult testResult = testCase.TestResultObject;
-                if (testResult.TestResult == TestResult.NotExecuted)
-                    testResult.TestResult = TestResult.Skipped;
+                if (testResult.TestResult == TestResult.NOT_EXECUTED)
+                    testResult.TestResult = TestResult.SKIPPED;
                 else
                     ValidateSubtest1(testResult, qIvalidationhelpers[0]);
             }
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCases
             }
             if (val)
             {
-                qITest.UpdateTestResult(TestResult.Pass);
+                qITest.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCases
                     testobj.AddTest(TPR_res1, true);
                     if (StrengthPhaseMessage != null)
                     {
-                        TPR_res1b.UpdateTestResult(TestResult.Pass);
+                        TPR_res1b.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TPR_res1b, StrengthPhaseMessage.GlobalPktIndex, StrengthPhaseMessage.dStartTime, StrengthPhaseMessage.dStopTime);
                     }
                     else
@@ -212,8 +212,8 @@ namespace QiDataModelTPR.QITestCases
                             // direction. For example, 5.10 V against 5.25 V gives a difference of
                             // 0.15 V, which passes.
                             if (Math.Abs(avgVrect) <= 0.2)
-                                Rectifiedvoltage.UpdateTestResult(TestResult.Pass);
-                            else Rectifiedvoltage.UpdateTestResult(TestResult.Fail);
+                                Rectifiedvoltage.UpdateTestResult(TestResult.PASS);
+                            else Rectifiedvoltage.UpdateTestResult(TestResult.FAIL);
                             Rectifiedvoltage.UpdateTestDesc("Measured Rectified voltage of DC signal is V1: " + StaticHelpers.FormatVolt(Math.Abs(Vr1), Units.m_Volt, 3) + ", V2 :" + StaticHelpers.FormatVolt(Math.Abs(Vr2), Units.m_Volt, 3) +
                                 ", Difference [V1~V2]:" + StaticHelpers.FormatVolt(Math.Abs(avgVrect), Units.m_Volt, 3) + "Limit: [200mV], Measured Timing at" + StrengthPhaseMessage.dStopTime.ToString() + "S and " + (UUT_Confmsg.dStopTime + 0.03).ToString() + "S.");
                             // This is the sum of both timestamps and is used as the mapping time

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCases
                     // non-empty list and turns Skip into Ignore.
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
                     // Only one helper is ever added per run; validation reads index 0.
@@ -79,14 +79,14 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult TestCaseResult = testCase.TestResultObject;
-                if (TestCaseResult.TestResult == TestResult.Skip)
+                if (TestCaseResult.TestResult == TestResult.SKIPPED)
                     TestCaseResult.TestResult = TestResult.Ignore;
                 else
                     ValidateSubtest2(TestCaseResult, qIvalidationhelpers[0]);
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return isSuccess;
@@ -104,9 +104,9 @@ namespace QiDataModelTPR.QITestCases
             }
             if (b1)
             {
-                qITest.UpdateTestResult(TestResult.Pass);
+                qITest.UpdateTestResult(TestResult.PASS);
             }
-            else { qITest.UpdateTestResult(TestResult.Failed); qITest.UpdateTestDesc("Tester failed to set Proprietary Packets message bytes to 0x00."); }
+            else { qITest.UpdateTestResult(TestResult.FAIL); qITest.UpdateTestDesc("Tester failed to set Proprietary Packets message bytes to 0x00."); }
         }
         /// <summary>
         /// Each check becomes a numbered sub-result added to testobj; the Timpropersequence
@@ -137,10 +137,10 @@ namespace QiDataModelTPR.QITestCases
                 preamblepkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.SignalStrength);
                 if (preamblepkt != null)
                 {
-                    qITestResult3.UpdateTestResult(TestResult.Pass);
+                    qITestResult3.UpdateTestResult(TestResult.PASS);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult3, Decimal.ToInt32(preamblepkt.GlobalPktIndex), preamblepkt.dStartTime, preamblepkt.dStopTime);
                 }
-                else { qITestResult3.UpdateTestResult(TestResult.Failed); qITestResult3.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run."); }
+                else { qITestResult3.UpdateTestResult(TestResult.FAIL); qITestResult3.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run."); }
 
                 // Re-anchors on the configuration phase after the ping phase index before reading
                 // the config packet.
@@ -159,9 +159,9 @@ namespace QiDataModelTPR.QITestCases
                     // Window 18.75 to 19.25 ms, both ends inclusive; e.g. config header at 1.0190
                     // s minus Signal Strength stop at 1.0000 s gives 19.0 ms, a pass.
                     if (Tdiff < 0.01875 || Tdiff > 0.01925)
-                        qITestResult5.UpdateTestResult(TestResult.Failed);
+                        qITestResult5.UpdateTestResult(TestResult.FAIL);
                     else
-                        qITestResult5.UpdateTestResult(TestResult.Pass);
+                        qITestResult5.UpdateTestResult(TestResult.PASS);
                     qITestResult5.UpdateTestDesc("Measured T_start between Signal Strength to Configuration packet is :" + Tdiff.FormatTime(Units.U_mS) + " Limit [18.75ms ~ 19.25ms]");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult5, Decimal.ToInt32(preamblepkt.GlobalPktIndex), preamblepkt.dStopTime, configpkt.dStartheaderTime);
                     testobj.AddTest(qITestResult5);
@@ -177,9 +177,9 @@ namespace QiDataModelTPR.QITestCases
                     Timpropersequenceparam = ObjComm.objhelper.Get50perStabletime(sspkt, chargestatus, false);
                     // Lower bound inclusive, upper exclusive: 0.080 s passes, 0.145 s fails.
                     if (Timpropersequenceparam >= (double)0.080 && Timpropersequenceparam < (double)0.145)
-                        qITestResult6.UpdateTestResult(TestResult.Pass);
+                        qITestResult6.UpdateTestResult(TestResult.PASS);
                     else
-                        qITestResult6.UpdateTestResult(TestResult.Fail);
+                        qITestResult6.UpdateTestResult(TestResult.FAIL);
                     qITestResult6.UpdateTestDesc(" Time interval (Timpropersequence) of AC signal is " + Timpropersequenceparam.FormatTime(Units.U_mS) + "Limit [80ms ~ 145ms]");
                     // Stored in seconds as a raw string, while the description shows milliseconds.
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Timpropersequence", "", Timpropersequenceparam.ToString(), Measurement_Unit.s));
@@ -191,14 +191,14 @@ namespace QiDataModelTPR.QITestCases
                 {
                     // No Power Transfer phase after configuration is treated as a failure of
                     // result 6.
-                    qITestResult6.UpdateTestResult(TestResult.Fail);
+                    qITestResult6.UpdateTestResult(TestResult.FAIL);
                     qITestResult6.UpdateTestDesc("BSUT could not terminate power.");
                     testobj.AddTest(qITestResult6);
                 }
             }
             else
             {
-                qITestResult1.UpdateTestResult(TestResult.Failed);
+                qITestResult1.UpdateTestResult(TestResult.FAIL);
                 qITestResult1.UpdateTestDesc("BSUT Could not enter into Identificaiton and Configuration Phase, verify setup and re-run");
                 testobj.AddTest(qITestResult1);
                 return isSuccess;

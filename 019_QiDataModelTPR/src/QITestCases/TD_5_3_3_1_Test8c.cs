@@ -46,7 +46,7 @@ namespace QiDataModelTPR.QITestCases
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs8c());
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
                     // Stored even on skip so validation can report Ignore instead of Failed.
@@ -64,14 +64,14 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult TestCaseResult = testCase.TestResultObject;
-                if (TestCaseResult.TestResult == TestResult.Skip)
+                if (TestCaseResult.TestResult == TestResult.SKIPPED)
                     TestCaseResult.TestResult = TestResult.Ignore;
                 else
                     ValidateSubtest3(TestCaseResult, qIvalidationhelpers[0]);
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return isSuccess;
@@ -85,9 +85,9 @@ namespace QiDataModelTPR.QITestCases
             }
             if (b1)
             {
-                qITest.UpdateTestResult(TestResult.Pass);
+                qITest.UpdateTestResult(TestResult.PASS);
             }
-            else { qITest.UpdateTestResult(TestResult.Failed); qITest.UpdateTestDesc("Tester failed to set Proprietary Packets message bytes to 0x00."); }
+            else { qITest.UpdateTestResult(TestResult.FAIL); qITest.UpdateTestDesc("Tester failed to set Proprietary Packets message bytes to 0x00."); }
         }
         /// <summary>
         /// Results 4 to 8 are only added when the identification and configuration packet order
@@ -115,11 +115,11 @@ namespace QiDataModelTPR.QITestCases
                 preamblepkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.SignalStrength);
                 if (preamblepkt != null)
                 {
-                    qITestResult3.UpdateTestResult(TestResult.Pass);
+                    qITestResult3.UpdateTestResult(TestResult.PASS);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult3, Decimal.ToInt32(preamblepkt.GlobalPktIndex), preamblepkt.dStartTime, preamblepkt.dStopTime);
                 }
                 else
-                { qITestResult3.UpdateTestResult(TestResult.Failed); qITestResult3.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run."); }
+                { qITestResult3.UpdateTestResult(TestResult.FAIL); qITestResult3.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run."); }
                 // Searches for the configuration phase after the ping phase, with 9 matching the
                 // nine-entry expected order below.
                 qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Identification_and_Configuration, qIPhase.index, 9);
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCases
                                     {
                                         if (mElement1.ParamValue == 0)
                                         {
-                                            qITestResult8.UpdateTestResult(TestResult.Pass);
+                                            qITestResult8.UpdateTestResult(TestResult.PASS);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult8, Decimal.ToInt32(qIMsg.GlobalPktIndex), qIMsg.dStartTime, qIMsg.dStopTime);
                                             break;
                                         }
@@ -176,14 +176,14 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            qITestResult8.UpdateTestResult(TestResult.Fail);
+                            qITestResult8.UpdateTestResult(TestResult.FAIL);
                             qITestResult8.UpdateTestDesc("BSUT not allowed to power transfer phase with minimum control Error packets with Value 0.");
                         }
                         // Covers the case where the phase exists but no zero value was found,
                         // since the loop only ever sets Pass.
-                        if (qITestResult8.TestResult != TestResult.Pass)
+                        if (qITestResult8.TestResult != TestResult.PASS)
                         {
-                            qITestResult8.UpdateTestResult(TestResult.Failed);
+                            qITestResult8.UpdateTestResult(TestResult.FAIL);
                             qITestResult8.UpdateTestDesc("BSUT not allowed to power transfer phase with control Error Value 0.");
                         }
                         testobj.AddTest(qITestResult8);
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCases
                 {
                     // Both 2 and 3 are added so the report still lists the preamble and Signal
                     // Strength results.
-                    qITestResult2.UpdateTestResult(TestResult.Failed);
+                    qITestResult2.UpdateTestResult(TestResult.FAIL);
                     qITestResult2.UpdateTestDesc("BSUT could not enter into Identification Phase with required sequence of packets, verify setup and re-run");
                     testobj.AddTest(qITestResult2);
                     testobj.AddTest(qITestResult3);
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.QITestCases
             else
             {
                 // Reached when the first required phase is never found; only result 1 is reported.
-                qITestResult1.UpdateTestResult(TestResult.Failed);
+                qITestResult1.UpdateTestResult(TestResult.FAIL);
                 qITestResult1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with atleast 3 control error packets, verify setup and re-run");
                 testobj.AddTest(qITestResult1);
                 return isSuccess;

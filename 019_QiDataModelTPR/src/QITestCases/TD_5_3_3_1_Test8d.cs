@@ -99,7 +99,7 @@ System.Environment.NewLine +
                     // is not empty and ValidateTest sees the Skip.
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", (int)resultDescType.TestNotExecuted);
                     }
                     // Only one capture is stored, and ValidateTest reads it at index 0.
@@ -120,7 +120,7 @@ System.Environment.NewLine +
             {
                 QITestResult ptestobj = testCase.TestResultObject;
                 //validate test case
-                if (ptestobj.TestResult == TestResult.Skip)
+                if (ptestobj.TestResult == TestResult.SKIPPED)
                     ptestobj.TestResult = TestResult.SkipPass;
                 else
                     ValidateSubtest4(ptestobj, qIvalidationhelpers[0]);
@@ -129,7 +129,7 @@ System.Environment.NewLine +
             {
                 // Unknown rather than Fail, because missing data is treated as a setup problem,
                 // not a device failure.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Unknown);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Undefined);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", (int)resultDescType.MessageNotReceived);
 
             }
@@ -147,10 +147,10 @@ System.Environment.NewLine +
                     falg = false;
             }
             if (falg)
-                qITest.UpdateTestResult(TestResult.Pass);
+                qITest.UpdateTestResult(TestResult.PASS);
             else
             {
-                qITest.UpdateTestResult(TestResult.Unknown);
+                qITest.UpdateTestResult(TestResult.Undefined);
                 qITest.UpdateTestDesc("Tester failed to set Proprietary Packets message bytes to 0x00.");
             }
 
@@ -194,12 +194,12 @@ System.Environment.NewLine +
                 qimsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.SignalStrengthPacket);
                 if (qimsg != null)
                 {
-                    stest3.UpdateTestResult(TestResult.Pass);
+                    stest3.UpdateTestResult(TestResult.PASS);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(stest3, qimsg.GlobalPktIndex, qimsg.dStartTime, qimsg.dStopTime);
                 }
                 else
                 {
-                    stest3.UpdateTestResult(TestResult.Unknown);
+                    stest3.UpdateTestResult(TestResult.Undefined);
                     stest3.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run.", (int)resultDescType.MessageNotReceived);
 
                 }
@@ -254,7 +254,7 @@ System.Environment.NewLine +
                                     if (qIMsgElement.ParamValue == 0)
                                     {
                                         //update the test 
-                                        stest8.UpdateTestResult(TestResult.Pass);
+                                        stest8.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(stest8, t.GlobalPktIndex, t.dStartTime, t.dStopTime);
                                         // One Control Error packet with value 0 is enough to pass.
                                         // The first match sets the index and timing reported for
@@ -267,9 +267,9 @@ System.Environment.NewLine +
                         }
                         // Reached when no Control Error packet, or none with value 0, was found in
                         // that phase.
-                        if (stest8.TestResult != TestResult.Pass)
+                        if (stest8.TestResult != TestResult.PASS)
                         {
-                            stest8.UpdateTestResult(TestResult.Unknown);
+                            stest8.UpdateTestResult(TestResult.Undefined);
                             stest8.UpdateTestDesc("BSUT not allowed to power transfer phase with control Error Value 0.");
                         }
                         testobj.AddTest(stest8);
@@ -282,7 +282,7 @@ System.Environment.NewLine +
                 }
                 else
                 {
-                    stest2.UpdateTestResult(TestResult.Unknown);
+                    stest2.UpdateTestResult(TestResult.Undefined);
                     stest2.UpdateTestDesc("BSUT could not enter into Identification Phase with required sequence of packets, verify setup and re-run", (int)resultDescType.MessageNotReceived);
                     testobj.AddTest(stest2);
                     testobj.AddTest(stest3);
@@ -291,7 +291,7 @@ System.Environment.NewLine +
             }
             else
             {
-                stest1.UpdateTestResult(TestResult.Unknown);
+                stest1.UpdateTestResult(TestResult.Undefined);
                 stest1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with atleast 3 control error packets, verify setup and re-run", (int)resultDescType.MessageNotReceived);
                 testobj.AddTest(stest1);
                 return retval;

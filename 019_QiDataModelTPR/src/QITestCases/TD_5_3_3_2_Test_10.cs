@@ -41,7 +41,7 @@ namespace QiDataModelTPR.QITestCases
             ObjComm.Start_Service(testObj.TestId, null, false, 0x00DF);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testCase.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testCase.TestResultObject.UpdateTestDesc("5.3.3.2 Test #10 is not defined in V1.2.4 Spec", 1);
             }
             ObjComm.Stop_Service(testObj.TestId);

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.QITestCases
                 // below. ValidateTest then turns NotExecuted into Skipped.
                 if (CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                 }
 
@@ -84,8 +84,8 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult testResult = testCase.TestResultObject;
-                if (testResult.TestResult == TestResult.NotExecuted)
-                    testResult.TestResult = TestResult.Skipped;
+                if (testResult.TestResult == TestResult.NOT_EXECUTED)
+                    testResult.TestResult = TestResult.SKIPPED;
                 else
                     ValidateSubtest1(testResult, qIvalidationhelpers[0], -1);
             }
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCases
                 if (StrengthPhaseMessage != null)
                 {
                     ModuleHelperTPR.Map_TestResult_Index_Timing(TPR_res1b, StrengthPhaseMessage.GlobalPktIndex, StrengthPhaseMessage.dStartTime, StrengthPhaseMessage.dStopTime);
-                    TPR_res1b.UpdateTestResult(TestResult.Pass);
+                    TPR_res1b.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCases
                     double avgVrect = IdenPhaseMessage.dStartheaderTime - StrengthPhaseMessage.dStopTime;
                     if (avgVrect < 0.02575 || avgVrect > 0.02625)
                         TPR_res3.UpdateTestResult(TestResult.Error);
-                    else TPR_res3.UpdateTestResult(TestResult.Pass);
+                    else TPR_res3.UpdateTestResult(TestResult.PASS);
                     TPR_res3.UpdateTestDesc("Measured T_start between Signal Strength to Configuration packet is :" + StaticHelpers.FormatTime(avgVrect, Units.m_Second)
                         + " Limit [25.75ms ~ 26.25ms]" );
                     ModuleHelperTPR.Map_TestResult_Index_Timing(TPR_res3, StrengthPhaseMessage.GlobalPktIndex,IdenPhaseMessage.dStartheaderTime, StrengthPhaseMessage.dStopTime);
@@ -180,8 +180,8 @@ namespace QiDataModelTPR.QITestCases
                     // The lower limit is inclusive and the upper limit exclusive. For example,
                     // 0.077 s passes and 0.110 s fails.
                     if (AvgTpkttiming >= 0.077 && AvgTpkttiming < 0.110)
-                        TpackettimingResult.UpdateTestResult(TestResult.Pass);
-                    else TpackettimingResult.UpdateTestResult(TestResult.Fail);
+                        TpackettimingResult.UpdateTestResult(TestResult.PASS);
+                    else TpackettimingResult.UpdateTestResult(TestResult.FAIL);
                     TpackettimingResult.UpdateTestDesc(" Time interval (Tpackettiming) of AC signal is " + StaticHelpers.FormatTime(AvgTpkttiming, Units.m_Second) +
                          "Limit [77ms ~ 110ms]");
                     // This dereferences PingPhaseMessage and NHPhaseMessage, so both lookups must
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    TpackettimingResult.UpdateTestResult(TestResult.Fail);
+                    TpackettimingResult.UpdateTestResult(TestResult.FAIL);
                     TpackettimingResult.UpdateTestDesc("BSUT could not terminate power.");
                     testobj.AddTest(TpackettimingResult, true);
                 }
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.QITestCases
                     StrengthPhaseMessage = pingSequence[1];
 
                     if (StrengthPhaseMessage != null)
-                        TPR_res1b.UpdateTestResult(TestResult.Pass);
+                        TPR_res1b.UpdateTestResult(TestResult.PASS);
                     else
                     {
                         TPR_res1b.UpdateTestResult(TestResult.Error);
@@ -284,8 +284,8 @@ namespace QiDataModelTPR.QITestCases
                         AvgTpkttiming = ObjComm.objhelper.Get50perStabletime(PingPhaseMessage, NHPhaseMessage);
 
                         if (AvgTpkttiming >= 0.077 && AvgTpkttiming < 0.110)
-                            TpackettimingResult.UpdateTestResult(TestResult.Pass);
-                        else TpackettimingResult.UpdateTestResult(TestResult.Fail);
+                            TpackettimingResult.UpdateTestResult(TestResult.PASS);
+                        else TpackettimingResult.UpdateTestResult(TestResult.FAIL);
                         TpackettimingResult.UpdateTestDesc(" Time interval (Tpackettiming) of AC signal is " + StaticHelpers.FormatTime(AvgTpkttiming, Units.m_Second) +
                              "Limit [77ms ~ 110ms],Measured at " + StaticHelpers.FormatTime(PingPhaseMessage.dStartTime, Units.m_Second));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TpackettimingResult, PingPhaseMessage.GlobalPktIndex, PingPhaseMessage.dStartTime, NHPhaseMessage.dStopTime);
@@ -293,7 +293,7 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        TpackettimingResult.UpdateTestResult(TestResult.Fail);
+                        TpackettimingResult.UpdateTestResult(TestResult.FAIL);
                         TpackettimingResult.UpdateTestDesc("BSUT could not terminate power.");
                         testobj.AddTest(TpackettimingResult, true);
                     }

@@ -41,7 +41,7 @@ namespace QiDataModelTPR.QITestCases
             ObjComm.Start_Service(testObj.TestId, null, false, 223);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                testCase.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testCase.TestResultObject.UpdateTestDesc("5.3.3.4 Test#12 is not defined in V1.2.4 Spec", 1);
 
             }

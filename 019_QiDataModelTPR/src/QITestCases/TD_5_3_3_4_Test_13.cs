@@ -53,7 +53,7 @@ namespace QiDataModelTPR.QITestCases
                 // NOT_TESTED_NOT_EXECUTED.
                 if (CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_NOT_TESTED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                 }
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), CoilType.Official));
@@ -72,14 +72,14 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult testobj = testCase.TestResultObject;
-                if (testobj.TestResult == TestResult.TEST_RESULT_NOT_TESTED)
+                if (testobj.TestResult == TestResult.NotTested)
                     testobj.TestResult = TestResult.TEST_RESULT_NOT_TESTED_NOT_EXECUTED;//test is not blocking
                 else
                     ValidateSubtest1(testobj, qIvalidationhelpers[0]);
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", DEFAULT_PARAMETERS.NONE);
             }
             return bRtn;
@@ -114,12 +114,12 @@ namespace QiDataModelTPR.QITestCases
                 Signalmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(Initiationphase, MsgType.SIGNAL_STRENGH);
                 if (Signalmsg != null)
                 {
-                    Test3.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                    Test3.UpdateTestResult(TestResult.PASS);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(Test3, Signalmsg.GlobalPktIndex, Signalmsg.dStartTime, Signalmsg.dStopTime);
                 }
                 else
                 {
-                    Test3.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                    Test3.UpdateTestResult(TestResult.FAIL);
                     Test3.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run.", DEFAULT_PARAMETERS.NONE);
                 }                
                 // Moves forward again to the ID/config phase that follows the ping phase, for the
@@ -154,16 +154,16 @@ namespace QiDataModelTPR.QITestCases
                     // The window runs from 0.149 s inclusive to 0.239 s exclusive, so exactly
                     // 0.239 s gives a WARNING.
                     if (perStable >= 0.149 && perStable < 0.239)
-                        Test8.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        Test8.UpdateTestResult(TestResult.PASS);
                     else
-                        Test8.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                        Test8.UpdateTestResult(TestResult.Warning);
                     Test8.UpdateTestDesc(" Time interval (Toutofrange) of AC signal is " + StaticHelpers.FormatTime(perStable, AppFrameWork.Units.ms) + "Limit [149ms ~ 239ms]", DEFAULT_PARAMETERS.NONE);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(Test8, Digitpinginitmsg.GlobalPktIndex, Digitpinginitmsg.dStartTime, chrgholdpkt.dStopTime);
                     testobj.AddTest(Test8);
                 }
                 else
                 {
-                    Test8.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
+                    Test8.UpdateTestResult(TestResult.Warning);
                     Test8.UpdateTestDesc("BSUT could not terminate power.", DEFAULT_PARAMETERS.NONE);
                     testobj.AddTest(Test8);
                 }                
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 // When no ID/config phase is found, no subtests are added and the whole case
                 // fails.
-                testobj.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc("Tester failed to enter Identification and Configuration phase with expected packets, Verify the setup and rerun");
             }
             return bRtn;

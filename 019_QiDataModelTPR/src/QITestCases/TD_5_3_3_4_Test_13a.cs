@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCases
                 /* Validate the subtest 1 */
                 if (Test_Results.TestResult == TestResult.NotTested)
                 {
-                    Test_Results.TestResult = TestResult.NotExecuted;
+                    Test_Results.TestResult = TestResult.NOT_EXECUTED;
                     return Function_res;
                 }
                 // Only the first capture is validated; the Toutofrange parameter is left at its
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.CommunicationError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.COMMUNICATION_ERROR);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
             }
 
@@ -209,12 +209,12 @@ namespace QiDataModelTPR.QITestCases
                 var tmp = m_ObjComm.objhelper.GetExpectedPacketfromPhase(DigitalPingPhase1, MsgType.SSHeader);
                 if (tmp != null)
                 {
-                    testcase_signalstrength.UpdateTestResult(TestResult.Passed);
+                    testcase_signalstrength.UpdateTestResult(TestResult.PASS);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(testcase_signalstrength, tmp.GlobalPktIndex, tmp.dStartTime, tmp.dStopTime);
                 }
                 else
                 {
-                    testcase_signalstrength.UpdateTestResult(TestResult.CommunicationError);
+                    testcase_signalstrength.UpdateTestResult(TestResult.COMMUNICATION_ERROR);
                     testcase_signalstrength.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run.");
                 }
 
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.QITestCases
                 // transmitting, which fails Toutofrange.
                 if (DigitalPingPhase1 == null)
                 {
-                    testcase_Toutofrange.UpdateTestResult(TestResult.Failed);
+                    testcase_Toutofrange.UpdateTestResult(TestResult.FAIL);
                     testcase_Toutofrange.UpdateTestDesc("BSUT could not terminate power.");
                     testobj.AddTest(testcase_Toutofrange);
                 }
@@ -284,9 +284,9 @@ namespace QiDataModelTPR.QITestCases
 
                     // Lower bound inclusive, upper bound exclusive: 0.149 passes and 0.239 fails.
                     if (time_percent >= 0.149 && time_percent < 0.239)
-                        testcase_Toutofrange.UpdateTestResult(TestResult.Passed);
+                        testcase_Toutofrange.UpdateTestResult(TestResult.PASS);
                     else
-                        testcase_Toutofrange.UpdateTestResult(TestResult.Failed);
+                        testcase_Toutofrange.UpdateTestResult(TestResult.FAIL);
 
                     testcase_Toutofrange.UpdateTestDesc(" Time interval (Toutofrange) of AC signal is " + (StaticHelpers.FormatTime(time_percent, Units.Second)) + "Limit [149ms ~ 239ms]");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(testcase_Toutofrange, Sspacket.GlobalPktIndex, Sspacket.dStartTime, AcEnd_Packet.dStopTime);
@@ -314,12 +314,12 @@ namespace QiDataModelTPR.QITestCases
                     var tmp = ObjComm.objhelper.GetExpectedPacketfromPhase(DigitalPingPhase1, MsgType.SSHeader);
                     if (tmp != null)
                     {
-                        testcase_signalstrength.UpdateTestResult(TestResult.Passed);
+                        testcase_signalstrength.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testcase_signalstrength, tmp.GlobalPktIndex, tmp.dStartTime, tmp.dStopTime);
                     }
                     else
                     {
-                        testcase_signalstrength.UpdateTestResult(TestResult.CommunicationError);
+                        testcase_signalstrength.UpdateTestResult(TestResult.COMMUNICATION_ERROR);
                         testcase_signalstrength.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run.");
                     }
 
@@ -355,7 +355,7 @@ namespace QiDataModelTPR.QITestCases
                     DigitalPingPhase1 = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.BSUT_Power_Removed, DigitalPingPhase1.index, 0);
                     if (DigitalPingPhase1 == null)
                     {
-                        testcase_Toutofrange.UpdateTestResult(TestResult.Failed);
+                        testcase_Toutofrange.UpdateTestResult(TestResult.FAIL);
                         testcase_Toutofrange.UpdateTestDesc("BSUT could not terminate power.");
                         testobj.AddTest(testcase_Toutofrange);
                     }
@@ -365,9 +365,9 @@ namespace QiDataModelTPR.QITestCases
                         double time_percent = ObjComm.objhelper.Get50perStabletime(Sspacket, AcEnd_Packet, false, false);
 
                         if (time_percent >= 0.149 && time_percent < 0.239)
-                            testcase_Toutofrange.UpdateTestResult(TestResult.Passed);
+                            testcase_Toutofrange.UpdateTestResult(TestResult.PASS);
                         else
-                            testcase_Toutofrange.UpdateTestResult(TestResult.Failed);
+                            testcase_Toutofrange.UpdateTestResult(TestResult.FAIL);
 
                         testcase_Toutofrange.UpdateTestDesc(" Time interval (Toutofrange) of AC signal is " + (StaticHelpers.FormatTime(time_percent, Units.Second)) + "Limit [149ms ~ 239ms]");
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Toutofrange", Sspacket.dStartTime.ToString(), time_percent.ToString(), Measurement_Unit.Second, "None"));
@@ -380,7 +380,7 @@ namespace QiDataModelTPR.QITestCases
 
                     // With no power phase found by either search, only the ping subtest is added,
                     // as a communication error; the other seven are left out of testobj.
-                    testcase_Avg_Ping_freq.UpdateTestResult(TestResult.CommunicationError);
+                    testcase_Avg_Ping_freq.UpdateTestResult(TestResult.COMMUNICATION_ERROR);
                     testcase_Avg_Ping_freq.UpdateTestDesc("BSUT could not enter into Identificaiton and Configuration Phase, verify setup and re-run");
                     testobj.AddTest(testcase_Avg_Ping_freq);
                     return Function_res;

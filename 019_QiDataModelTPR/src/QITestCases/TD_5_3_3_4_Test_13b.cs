@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCases
                 /* Validate the subtest 1 */
                 if (Test_Results.TestResult == TestResult.NotTested)
                 {
-                    Test_Results.TestResult = TestResult.NotExecuted;
+                    Test_Results.TestResult = TestResult.NOT_EXECUTED;
                     return Function_res;
                 }
                 // Only the first capture is validated; the Tcountlow parameter is left at its
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.CommunicationError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.COMMUNICATION_ERROR);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -182,11 +182,11 @@ namespace QiDataModelTPR.QITestCases
                if (tmp != null)
                {
                    ModuleHelperTPR.Map_TestResult_Index_Timing(testcase_signalstrength, tmp.GlobalPktIndex, tmp.dStartTime, tmp.dStopTime);
-                   testcase_signalstrength.UpdateTestResult(TestResult.Passed);
+                   testcase_signalstrength.UpdateTestResult(TestResult.PASS);
                }
                else
                {
-                   testcase_signalstrength.UpdateTestResult(TestResult.CommunicationError);
+                   testcase_signalstrength.UpdateTestResult(TestResult.COMMUNICATION_ERROR);
                    testcase_signalstrength.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run.");
                }
 
@@ -234,10 +234,10 @@ namespace QiDataModelTPR.QITestCases
                   // Failed.
                   if (T_start < (0.01475) || T_start > (0.01525))
                   {
-                      testcase_Tstart_Configuration.UpdateTestResult(TestResult.CommunicationError);
+                      testcase_Tstart_Configuration.UpdateTestResult(TestResult.COMMUNICATION_ERROR);
                   }
                   else
-                      testcase_Tstart_Configuration.UpdateTestResult(TestResult.Passed);
+                      testcase_Tstart_Configuration.UpdateTestResult(TestResult.PASS);
                   testcase_Tstart_Configuration.UpdateTestDesc("Measured T_start between Signal Strength to Configuration packet is :" + (StaticHelpers.FormatTime(T_start, Units.Second)) + " Limit [14.75ms ~ 15.25ms]");
 
                   ModuleHelperTPR.Map_TestResult_Index_Timing(testcase_Tstart_Configuration, tmp.GlobalPktIndex, tmp.dStopTime, ID_1ST_Packet.dStartheaderTime);
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    testcase_Tstart_Configuration.UpdateTestResult(TestResult.CommunicationError);
+                    testcase_Tstart_Configuration.UpdateTestResult(TestResult.COMMUNICATION_ERROR);
                     testcase_Tstart_Configuration.UpdateTestDesc("TPR unable to send Identification or configuration packet, verify setup and re-run again.");
                     testobj.AddTest(testcase_Tstart_Configuration);
                 }
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.QITestCases
                 DigitalPingPhase3 = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.BSUT_Power_Removed, DigitalPingPhase3.index, 0);
                 if (DigitalPingPhase3 == null)
                 {
-                    testcase_Tcountlow.UpdateTestResult(TestResult.Failed);
+                    testcase_Tcountlow.UpdateTestResult(TestResult.FAIL);
                     testcase_Tcountlow.UpdateTestDesc("BSUT could not terminate power.");
                     testobj.AddTest(testcase_Tcountlow);
                 }
@@ -274,9 +274,9 @@ namespace QiDataModelTPR.QITestCases
                     // 0.201 passes and 0.239 fails; this window is narrower than the 149 ms lower
                     // limit in 13a.
                     if (time_percent >= 0.201 && time_percent < 0.239)
-                        testcase_Tcountlow.UpdateTestResult(TestResult.Passed);
+                        testcase_Tcountlow.UpdateTestResult(TestResult.PASS);
                     else
-                        testcase_Tcountlow.UpdateTestResult(TestResult.Failed);
+                        testcase_Tcountlow.UpdateTestResult(TestResult.FAIL);
 
                     testcase_Tcountlow.UpdateTestDesc(" Time interval (Tcountlow) of AC signal is " + (StaticHelpers.FormatTime(time_percent, Units.Second)) + "Limit [201ms ~ 239ms]");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(testcase_Tcountlow, Sspacket.GlobalPktIndex, Sspacket.dStartTime, AcEnd_Packet.dStopTime);
@@ -294,7 +294,7 @@ namespace QiDataModelTPR.QITestCases
                  * Identification phase is not available
                  */
 
-                testcase_Avg_Ping_freq.UpdateTestResult(TestResult.CommunicationError);
+                testcase_Avg_Ping_freq.UpdateTestResult(TestResult.COMMUNICATION_ERROR);
                 testcase_Avg_Ping_freq.UpdateTestDesc("BSUT could not enter into Identificaiton and Configuration Phase, verify setup and re-run");
                 testobj.AddTest(testcase_Avg_Ping_freq);
                 return Function_res;

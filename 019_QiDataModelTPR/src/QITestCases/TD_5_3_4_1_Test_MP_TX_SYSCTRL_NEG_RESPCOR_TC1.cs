@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCases
 
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
                     // ValidateTest uses only index 0, so repeated runs on one instance keep
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.", -1);
 
             }
@@ -98,20 +98,20 @@ namespace QiDataModelTPR.QITestCases
             {
                 if (qIvalidationhelpers.Count > 0)
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.Skip)
+                    if (testCase.TestResultObject.TestResult != TestResult.SKIPPED)
                     {
                         // Only a non-Skip result reaches the subtests. A Skip is turned into
                         // Unknown.
                         ValidateSubtest1(testCase.TestResultObject, qIvalidationhelpers[0]);
                     }
                     else
-                        testCase.TestResultObject.TestResult = TestResult.Unknown;
+                        testCase.TestResultObject.TestResult = TestResult.Undefined;
                 }
                 else
                 {
                     // A prior Pass, set for non-MPP devices, survives. Otherwise a missing capture
                     // is reported as NA.
-                    if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCases
             //validate BSUT Entered into NEGO
             if (negotiationphase != null)
             {
-                t1.UpdateTestResult(TestResult.Pass);
+                t1.UpdateTestResult(TestResult.PASS);
                 t1.UpdateTestDesc("BSUT entered into Negotiation phase", -1);
                 testobj.AddTest(t1, true);
 
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCases
                 // first check keeps its text for the second call to append to or overwrite.
                 ObjComm.objhelper.ValidateSpecificRequest(negotiationphase, t12, new List<MsgType> { MsgType.Grp_0xAAE7 }, MsgDecodedEnum.ReqPolarity_Depth, 0, false); //st_1_12   
 
-                if (t12.TestResult == TestResult.Pass)
+                if (t12.TestResult == TestResult.PASS)
                     t12.TestDesc = "";
                 ObjComm.objhelper.ValidateSpecificRequest(negotiationphase,t12, new List<MsgType> { MsgType.Grp_0xAAE7 }, MsgDecodedEnum.ReqDepth, 1, false); //st_1_12   
                 testobj.AddTest(t12, true);
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCases
                 ObjComm.objhelper.ValidateSpecificRequest(negotiationphase,t17, new List<MsgType> { MsgType.Grp_0xAAE9 }, MsgDecodedEnum.ReqPolarity_Depth, 0, false, 1); //st_1_17
                 // t17 uses the same two-stage polarity and depth pattern as t12, against the
                 // Grp_0xAAE9 packet with occurrence 1.
-                if (t17.TestResult == TestResult.Pass)
+                if (t17.TestResult == TestResult.PASS)
                     t17.TestDesc = "";
                 ObjComm.objhelper.ValidateSpecificRequest(negotiationphase,t17, new List<MsgType> { MsgType.Grp_0xAAE9 }, MsgDecodedEnum.ReqDepth, 1, false, 1); 
                 testobj.AddTest(t17, true);

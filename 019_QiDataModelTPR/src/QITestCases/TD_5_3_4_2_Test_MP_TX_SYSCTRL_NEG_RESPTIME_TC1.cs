@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCases
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     if (CommonHelper.IsSkip_testCase == true)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
                     // The capture is stored even when skipped, so ValidateTest sees one entry and
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCases
                 {
                     QITestResult tctestobj = testCase.TestResultObject;
                     {
-                        if (tctestobj.TestResult == TestResult.Skipped)
+                        if (tctestobj.TestResult == TestResult.SKIPPED)
                             tctestobj.TestResult = TestResult.ManualCheck;
                         else
                             ValidateSubtest1(tctestobj, qIvalidationhelpers[0]);

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCases
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped");
                     }
                     // The capture is stored even when skipped, so that validation can report
@@ -99,14 +99,14 @@ namespace QiDataModelTPR.QITestCases
                 if (qIvalidationhelpers.Count > 0)
                 {
                     QiDataResultsModel.QITestResult testobj = testCase.TestResultObject;
-                    if (testobj.TestResult != TestResult.Skip)
+                    if (testobj.TestResult != TestResult.SKIPPED)
                         ValidateSubtest1(testobj, qIvalidationhelpers[0]);
                     else
                         testobj.TestResult = TestResult.SkipByTester;
                 }
                 else if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
                 return blnRes;
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCases
                 m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.PT, 0);
             if (qIPTPhase != null)
             {
-                miniSubTest1.UpdateTestResult(TestResult.Pass);
+                miniSubTest1.UpdateTestResult(TestResult.PASS);
                 testobj.AddTest(miniSubTest1);
 
                 //miniSubTest2 subtest observation : End power transfer code 
@@ -181,9 +181,9 @@ namespace QiDataModelTPR.QITestCases
                         dTterminate = (qiPCT.dStartTime - qiEPT.dStopTime);
                         // The limit is strict: exactly 28 ms fails.
                         if (dTterminate < 0.0280)
-                            miniSubTest4.UpdateTestResult(TestResult.Pass);
+                            miniSubTest4.UpdateTestResult(TestResult.PASS);
                         else
-                            miniSubTest4.UpdateTestResult(TestResult.Fail);
+                            miniSubTest4.UpdateTestResult(TestResult.FAIL);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(miniSubTest4, qiEPT.GlobalPktIndex, qiEPT.dStopTime, qiPCT.dStartTime);
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tterminate", qiEPT.dStopTime.ToString(), dTterminate.ToString(), Measurement_Unit.Seconds, "None"));
                         miniSubTest4.UpdateTestDesc("Measured BSUT Tterminate time interval is " + StaticHelpers.FormatTime(dTterminate, Units.Mili_Seconds) + ", Limits : < 28ms .");
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCases
                     else
                     {
                         miniSubTest4.UpdateTestDesc("BSUT could not remove power signal after End power transfer packet");
-                        miniSubTest4.UpdateTestResult(TestResult.Fail);
+                        miniSubTest4.UpdateTestResult(TestResult.FAIL);
                     }
                     testobj.AddTest(miniSubTest4);
                 }
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCases
                 {
                     //Update the Test results
                     miniSubTest2.UpdateTestDesc("Tester could not sent End power Transfer packet, Verify the setup and rerun.");
-                    miniSubTest2.UpdateTestResult(TestResult.Fail);
+                    miniSubTest2.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(miniSubTest2);
                 }
             }
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCases
                 // The text blames the End Power Transfer packet, but this branch is reached
                 // whenever no power transfer phase was found.
                 miniSubTest1.UpdateTestDesc("Tester unable to send End Power Transfer packet, Verify the setup and rerun.");
-                miniSubTest1.UpdateTestResult(TestResult.Fail);
+                miniSubTest1.UpdateTestResult(TestResult.FAIL);
                 testobj.AddTest(miniSubTest1);
                 return blnRes;
             }

@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCases
                     // result and resets it to Unknown instead of validating.
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
                     // ValidateTest reads only the first entry. A second run on the same instance
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 // Non-MPP devices are marked Pass with an explanation. ValidateTest then leaves
                 // the Pass intact when no capture exists.
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.", -1);
 
             }
@@ -109,18 +109,18 @@ namespace QiDataModelTPR.QITestCases
                 // An empty list means either the case was never run or the profile is not MPP.
                 if (qIvalidationhelpers.Count > 0)
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.Skip)
+                    if (testCase.TestResultObject.TestResult != TestResult.SKIPPED)
                     {
                         ValidateSubtest2(testCase.TestResultObject, qIvalidationhelpers[0]);
                     }
                     else
-                        testCase.TestResultObject.TestResult = TestResult.Unknown;
+                        testCase.TestResultObject.TestResult = TestResult.Undefined;
                 }
                 else
                 {
                     // Only an earlier Pass, the not-applicable branch, is preserved. Any other
                     // state becomes NA.
-                    if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
@@ -154,14 +154,14 @@ namespace QiDataModelTPR.QITestCases
             //validate BSUT entered into Calibration phase
             if (calibrationphase != null)
             {
-                t1.UpdateTestResult(TestResult.Pass);
+                t1.UpdateTestResult(TestResult.PASS);
                 testobj.AddTest(t1, true);
                 
                 //validate BSUT entered into Negotiation phase
                 QIPhaseControl negotiationphase = m_ObjComm.objhelper.GetPreviousQIPhase(qiPktdata.QIPhaseControl, Phase_Type.Neg,calibrationphase.index);
                 if (negotiationphase != null)
                 {
-                    t2.UpdateTestResult(TestResult.Pass);
+                    t2.UpdateTestResult(TestResult.PASS);
                     testobj.AddTest(t2, true);
 
                     //validate SRQ/en packet
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCases
                     // rather than Fail.
                     if (ssrpkt == null)
                     {
-                        t3.UpdateTestResult(TestResult.Pass);
+                        t3.UpdateTestResult(TestResult.PASS);
                         t3.UpdateTestDesc("BSUT entered Calibration Phase without sending SRQ/en data packet.", -1);
                         // With no request packet to point at, the result is anchored on the last
                         // Negotiation packet, with start and stop set to the same time.
@@ -192,9 +192,9 @@ namespace QiDataModelTPR.QITestCases
                                 // 12.4 minus 11.1 gives 1.3 s, which passes. Exactly 2.0 s fails.
                                 double estimatedtime = lsg.dStartTime - negotiationphase.qIMsgs.Last().dStopTime;
                                 if (estimatedtime < 2)
-                                    t4.UpdateTestResult(TestResult.Pass);
+                                    t4.UpdateTestResult(TestResult.PASS);
                                 else
-                                    t4.UpdateTestResult(TestResult.Fail);
+                                    t4.UpdateTestResult(TestResult.FAIL);
                                 t4.UpdateTestDesc(string.Format("BSUT removed power signal at {0}, Limit is <2Sec", StaticHelpers.FormatTime(estimatedtime, Units.SEC)), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(t4, negotiationphase.qIMsgs.Last().GlobalPktIndex, negotiationphase.qIMsgs.Last().dStopTime, lsg.dStartTime);
                                 testobj.AddTest(t4, true);
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            t4.UpdateTestResult(TestResult.Fail);
+                            t4.UpdateTestResult(TestResult.FAIL);
                             t4.UpdateTestDesc("BSUT could not terminate Power.", -1);
                             testobj.AddTest(t4, true);
                         }

@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
             }
 
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCases
             // advances so later keys stay in sequence.
             if (CommonHelper.IsSkip_testCase)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
             }
 
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.QITestCases
 
             if (CommonHelper.IsSkip_testCase)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
             }
 
@@ -269,12 +269,12 @@ namespace QiDataModelTPR.QITestCases
                 if (qIvalidationhelpers.Count > 0)
                 {
                     QITestResult TestResults = testCase.TestResultObject;
-                    if (TestResults.TestResult == TestResult.Skip)
+                    if (TestResults.TestResult == TestResult.SKIPPED)
                         TestResults.TestResult = TestResult.Recommended_Skip;
                     else
                         ValidateSubtest1(TestResults, qIvalidationhelpers[0]);
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -413,28 +413,28 @@ namespace QiDataModelTPR.QITestCases
                 // Each UpdateTestResult call replaces the last, so the final verdict depends on
                 // the f_mod check; the description lines build up instead.
                 if (dValue >= -63.25 && dValue <= -30.25)
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                 else
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
 
                 itest.UpdateTestDesc("Difference of the average cycle lengths is :" + dValue.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
 
                 if (dOp <= 8)
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                 else
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
 
                 itest.UpdateTestDesc("standard deviation of f_op is :" + dOp.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                 if (dModValue <= 8)
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                 else
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
 
                 itest.UpdateTestDesc("standard deviation of f_mod is :" + dModValue.ToString("#0.0#") + "ns Limit :[<=8ns]");
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
             {
                 itest.UpdateTestResult(TestResult.Error);
                 itest.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");
@@ -504,28 +504,28 @@ namespace QiDataModelTPR.QITestCases
 
                 // Example: 260 ns lies within 249 to 282 and passes this check; 240 ns fails it.
                 if (dValue >= (200 + 49) && dValue <= (200 + 82))
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                 else
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
 
                 itest.UpdateTestDesc("Difference of the average cycle lengths is :" + dValue.ToString("#0.0#") + "ns, Limit: [249.0 ns ≤ 𝑇1 − 𝑇2 ≤ 282.0 ns]");
 
 
                 if (dOp <= 20)
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                 else
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
 
                 itest.UpdateTestDesc("standard deviation of f_op is :" + dOp.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                 if (dModValue <= 20)
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                 else
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
 
                 itest.UpdateTestDesc("standard deviation of f_mod is :" + dModValue.ToString("#0.0#") + "ns Limit :[<=20ns]");
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
             {
                 itest.UpdateTestResult(TestResult.Error);
                 itest.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");

@@ -68,7 +68,7 @@ namespace QiDataModelTPR.QITestCases
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs3());
                     if (QiDataResultsModel.CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIP);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.A, NegCoil));
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCases
                 if (qIvalidationhelpers.Count > 0)
                 {
                     QITestResult testObj = testCase.TestResultObject;
-                    if (testObj.TestResult == TestResult.SKIP)
+                    if (testObj.TestResult == TestResult.SKIPPED)
                         testObj.TestResult = TestResult.DONT_KNOW;
                     /* Update sub test results with expected results */
                     else
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                 }
             }
@@ -148,21 +148,21 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        Subtest2Res.UpdateTestResult(TestResult.INVALID);
+                        Subtest2Res.UpdateTestResult(TestResult.Invalid);
                         Subtest2Res.UpdateTestDesc("BSUT not responded with Power_Transmitter_Capability Message.", -1);
                         testobj.AddTest(Subtest2Res, true);
                     }
                 }
                 else
                 {
-                    Subtest2Res.UpdateTestResult(TestResult.INVALID);
+                    Subtest2Res.UpdateTestResult(TestResult.Invalid);
                     Subtest2Res.UpdateTestDesc("BSUT not responded for General request Message.", -1);
                     testobj.AddTest(Subtest2Res, true);
                 }
             }
             else
             {
-                Subtest1Res.UpdateTestResult(TestResult.INVALID);
+                Subtest1Res.UpdateTestResult(TestResult.Invalid);
                 Subtest1Res.UpdateTestDesc("BSUT could not entered into Negotiation Phase with expected messages.", -1);
                 testobj.AddTest(Subtest1Res, true);
             }

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCases
                     // so ValidateTest sees a non-empty list and turns Skip into SkipByTester.
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped");
                     }
                     // Only the first stored capture is validated; running this again without
@@ -102,14 +102,14 @@ namespace QiDataModelTPR.QITestCases
                 if (qIvalidationhelpers.Count > 0)
                 {
                     QITestResult testobj = testCase.TestResultObject;
-                    if (testobj.TestResult != TestResult.Skip)
+                    if (testobj.TestResult != TestResult.SKIPPED)
                         ValidateSubtest4(testobj, qIvalidationhelpers[0]);
                     else
                         testobj.TestResult = TestResult.SkipByTester;
                 }
                 else if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
 
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCases
             if (qINegotiationPhase != null)
             {
                 //miniSubTest1 subtest observation 
-                miniSubTest1.UpdateTestResult(TestResult.Pass);
+                miniSubTest1.UpdateTestResult(TestResult.PASS);
                 testobj.AddTest(miniSubTest1);
 
                 //miniSubTest2 : Verify the General Request packet
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCases
                     else
                     {
                         //miniSubTest2 : Update the Res
-                        miniSubTest2.UpdateTestResult(TestResult.Fail);
+                        miniSubTest2.UpdateTestResult(TestResult.FAIL);
                         miniSubTest2.UpdateTestDesc("BSUT not responded with Power_Transmitter_Capability Message.");
                     }
 
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCases
                 else
                 {
                     //miniSubTest2 : Update the Res
-                    miniSubTest2.UpdateTestResult(TestResult.Fail);
+                    miniSubTest2.UpdateTestResult(TestResult.FAIL);
                     miniSubTest2.UpdateTestDesc("BSUT not responded for General request Message.");
 
                 }
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCases
             else
             {
                 //miniSubTest1 : Update the Result
-                miniSubTest1.UpdateTestResult(TestResult.Fail);
+                miniSubTest1.UpdateTestResult(TestResult.FAIL);
                 miniSubTest1.UpdateTestDesc("BSUT could not entered into Negotiation Phase with expected messages.");
                 testobj.AddTest(miniSubTest1);
             }

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.QITestCases
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs5());
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped");
                     }
                     // Stored even when skipped, so that ValidateTest can map Skip to SkipByTester.
@@ -88,14 +88,14 @@ namespace QiDataModelTPR.QITestCases
                 if (qIvalidationhelpers.Count > 0)
                 {
                     QITestResult testobj = testCase.TestResultObject;
-                    if (testobj.TestResult != TestResult.Skip)
+                    if (testobj.TestResult != TestResult.SKIPPED)
                         ValidateSubtest5(testobj, qIvalidationhelpers[0]);
                     else
                         testobj.TestResult = TestResult.SkipByTester;
                 }
                 else if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
 
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCases
             {
 
                 //miniSubTest1 subtest observation 
-                miniSubTest1.UpdateTestResult(TestResult.Pass);
+                miniSubTest1.UpdateTestResult(TestResult.PASS);
                 testobj.AddTest(miniSubTest1);
 
                 //miniSubTest2 : Verify the General Request packet
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCases
                     {
                         // miniSubTest2 is added a second time here, because it was already added
                         // after ValidateGeneralRequest.
-                        miniSubTest2.UpdateTestResult(TestResult.Fail);
+                        miniSubTest2.UpdateTestResult(TestResult.FAIL);
                         miniSubTest2.UpdateTestDesc("BSUT not responded with Power_Transmitter_Capability Message.");
                         testobj.AddTest(miniSubTest2);
                     }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCases
                 else
                 {
                     //miniSubTest2 : Update the Res
-                    miniSubTest2.UpdateTestResult(TestResult.Fail);
+                    miniSubTest2.UpdateTestResult(TestResult.FAIL);
                     miniSubTest2.UpdateTestDesc("BSUT not responded for General request Message.");
                     testobj.AddTest(miniSubTest2);
 
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCases
             else
             {
                 //miniSubTest1 : Update the Result
-                miniSubTest1.UpdateTestResult(TestResult.Fail);
+                miniSubTest1.UpdateTestResult(TestResult.FAIL);
                 miniSubTest1.UpdateTestDesc("BSUT could not entered into Negotiation Phase with expected messages.");
                 testobj.AddTest(miniSubTest1);
             }

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.QITestCases
                 // instead of reporting an empty capture.
                 if (CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                 }
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()));
@@ -75,9 +75,9 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult test = testCase.TestResultObject;
-                if (test.TestResult == TestResult.Skip)
+                if (test.TestResult == TestResult.SKIPPED)
                 {
-                    test.TestResult = TestResult.Skipped;
+                    test.TestResult = TestResult.SKIPPED;
                 }
                 else
                 {
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestFail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retval;
@@ -127,10 +127,10 @@ namespace QiDataModelTPR.QITestCases
                 m_ObjComm.objhelper.ValidatepingPhase(qiTest1, pingphase, 40);
                 testobj.AddTest(qiTest1);
                 if (receivesth != null)
-                { qiTest3.UpdateTestResult(TestResult.Pass); }
+                { qiTest3.UpdateTestResult(TestResult.PASS); }
                 else
                 {
-                    qiTest3.UpdateTestResult(TestResult.TestFail);
+                    qiTest3.UpdateTestResult(TestResult.FAIL);
                     qiTest3.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run.", -1);
                 }
                 // The preamble is checked on the PTtr phase, but the signal strength packet comes
@@ -164,9 +164,9 @@ namespace QiDataModelTPR.QITestCases
                     // Both limits are exclusive and in seconds, so 0.201 and 0.239 themselves fail
                     // while 0.220 passes.
                     if (dtimeinterval > 0.201 && dtimeinterval< 0.239)
-                        qiTest8.UpdateTestResult(TestResult.Pass);
+                        qiTest8.UpdateTestResult(TestResult.PASS);
                     else
-                        qiTest8.UpdateTestResult(TestResult.Fail);
+                        qiTest8.UpdateTestResult(TestResult.FAIL);
                     qiTest8.UpdateTestDesc(" Time interval (Tpowerpacket) of AC signal is "+ StaticHelpers.FormatTime(dtimeinterval, Units.Seconds) + "Limit [201ms ~ 239ms]", -1);
                     testobj.AddTest(qiTest8);
                 }
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCases
                 {
                     // No TF phase after the anchor means no detach was captured; this is flagged
                     // as a tester failure for the operator to confirm.
-                    qiTest8.UpdateTestResult(TestResult.TestFail);
+                    qiTest8.UpdateTestResult(TestResult.FAIL);
                     qiTest8.UpdateTestDesc("BSUT failed to detach, Verify capture and confirm failure.", -1);
                     testobj.AddTest(qiTest8);
                 }
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                qiTest1.UpdateTestResult(TestResult.TestFail);
+                qiTest1.UpdateTestResult(TestResult.FAIL);
                 qiTest1.UpdateTestDesc("Tester failed to send PCH data packet, Verify the setup and rerun", -1);
                 testobj.AddTest(qiTest1);
                 

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.QITestCases
                 // A skip still stores the capture so that ValidateTest can map Skip to Skipped.
                 if (CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                 }
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()));
@@ -67,9 +67,9 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult test = testCase.TestResultObject;
-                if (test.TestResult == TestResult.Skip)
+                if (test.TestResult == TestResult.SKIPPED)
                 {
-                    test.TestResult = TestResult.Skipped;
+                    test.TestResult = TestResult.SKIPPED;
                 }
                 else
                 {
@@ -79,7 +79,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestFail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retval;
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCases
             if (PTphase != null)
             {
                 // Reaching that phase is itself the pass condition for subtest 1.
-                qiTest1.UpdateTestResult(TestResult.Pass);
+                qiTest1.UpdateTestResult(TestResult.PASS);
                 testobj.AddTest(qiTest1);
                 //Validation of Control error messages.
                 validatePropPacketwithControlError(qiTest3, PTphase);
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             { 
-                qiTest1.UpdateTestResult(TestResult.TestFail);
+                qiTest1.UpdateTestResult(TestResult.FAIL);
                 qiTest1.UpdateTestDesc("Tester failed to sustain communication to power transfer phase with Proprietary packets,Verify setup and re-run again.",-1);
                 testobj.AddTest(qiTest1);
             }
@@ -153,17 +153,17 @@ namespace QiDataModelTPR.QITestCases
                 QIMsg multiplepingmsg = ObjComm.objhelper.GetImmediateQImsg(qimsgs, msg, true, MsgDecodedEnum.CRC);
                 if (multiplepingmsg != null)
                 {
-                    qITest.UpdateTestResult(TestResult.Pass);
+                    qITest.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.TestFail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("Tester unable to send Control Error message, verfy capture and confirm failure", -1);
                 }
             }
             else
             {
-                qITest.UpdateTestResult(TestResult.TestFail);
+                qITest.UpdateTestResult(TestResult.FAIL);
                 qITest.UpdateTestDesc("Tester unable to send Proprietary message, verfy capture and confirm failure", -1);
             }
             

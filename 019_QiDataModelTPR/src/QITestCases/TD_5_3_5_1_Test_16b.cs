@@ -80,7 +80,7 @@ namespace QiDataModelTPR.QITestCases
                 // below, so ValidateTest sees a non-empty list and turns SKIP into DONT_KNOW.
                 if (QiDataResultsModel.CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIP);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                 }
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.A, CoilType.MP_A11_PTx));
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult testObj = testCase.TestResultObject;
-                if (testObj.TestResult == TestResult.SKIP)
+                if (testObj.TestResult == TestResult.SKIPPED)
                     testObj.TestResult = TestResult.DONT_KNOW;
                 /* Update sub test results with expected results */
                 else
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retResult;
@@ -175,14 +175,14 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        Subtest2Res.UpdateTestResult(TestResult.INVALID);
+                        Subtest2Res.UpdateTestResult(TestResult.Invalid);
                         Subtest2Res.UpdateTestDesc("Tester established connection to power transfer phase without Proprietary packets ,Verify setup and re-run again.", -1);
                         testobj.AddTest(Subtest2Res, true);
                     }
                 }
                 else
                 {
-                    Subtest1Res.UpdateTestResult(TestResult.INVALID);
+                    Subtest1Res.UpdateTestResult(TestResult.Invalid);
                     Subtest1Res.UpdateTestDesc("Tester could not establish connection to power transfer phase with Proprietary packets ,Verify setup and re-run again.", -1);
                     testobj.AddTest(Subtest1Res, true);
                 }

@@ -65,7 +65,7 @@ namespace QiDataModelTPR.QITestCases
                 // of validating.
                 if (CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                 }
                 // Only the first helper is validated later, so running ExecuteTestcase twice on
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult Retestobj = testCase.TestResultObject;
-                if (Retestobj.TestResult == TestResult.Skipped )
+                if (Retestobj.TestResult == TestResult.SKIPPED )
                 {
                     Retestobj.TestResult = TestResult.NotAvailable;
                 }
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCases
 
                 /* Verify Sigstrength message & if we get the message we have to consider it as  testpass , id message doent come due to caplibrity issue */
                 if (SigMsg != null)
-                    QI_Test_SigStrengthMsgasFirst_3.UpdateTestResult(TestResult.Pass);
+                    QI_Test_SigStrengthMsgasFirst_3.UpdateTestResult(TestResult.PASS);
                 else
                 {
                     QI_Test_SigStrengthMsgasFirst_3.UpdateTestResult(TestResult.NotValidated);
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCases
                         // Both ends are inclusive: exactly 0.700 or 1.828 s passes.
                         if (ValueinSec < 0.700 || ValueinSec > 1.828)
                         {
-                            QI_Test_Configtodetach_8.UpdateTestResult(TestResult.Fail);
+                            QI_Test_Configtodetach_8.UpdateTestResult(TestResult.FAIL);
                             if (ValueinSec > 1.828)
                                 QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
                                     + ", Limit: [700ms ~ 1828ms]");
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            QI_Test_Configtodetach_8.UpdateTestResult(TestResult.Pass);
+                            QI_Test_Configtodetach_8.UpdateTestResult(TestResult.PASS);
                             QI_Test_Configtodetach_8.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
                                 + ", Limit: [700ms ~ 1828ms]");
                         }
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        QI_Test_Configtodetach_8.UpdateTestResult(TestResult.Fail);
+                        QI_Test_Configtodetach_8.UpdateTestResult(TestResult.FAIL);
                         QI_Test_Configtodetach_8.UpdateTestDesc("BSUT could not able to detach.");
                     } 
                 testobj.AddTest(QI_Test_Configtodetach_8, true);
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.QITestCases
                             //Verify Sigstrength message
                             testobj.AddTest(QI_Test_PreamblecheckTime_2, true);
                             if (SigMsg != null)
-                                QI_Test_SigStrengthMsgasFirst_3.UpdateTestResult(TestResult.Pass);
+                                QI_Test_SigStrengthMsgasFirst_3.UpdateTestResult(TestResult.PASS);
                             else
                             {
                                 QI_Test_SigStrengthMsgasFirst_3.UpdateTestResult(TestResult.NotValidated);
@@ -288,7 +288,7 @@ namespace QiDataModelTPR.QITestCases
                                 double ValueinSec = Msg.dStartTime - ConfigMsg.dStartheaderTime;
                                 if (ValueinSec < 0.700 || ValueinSec > 1.828)
                                 {
-                                    QI_Test_Configtodetach_8.UpdateTestResult(TestResult.Fail);
+                                    QI_Test_Configtodetach_8.UpdateTestResult(TestResult.FAIL);
                                     if (ValueinSec > 1.828)
                                         QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
                                             + ", Limit: [700ms ~ 1828ms]");
@@ -298,14 +298,14 @@ namespace QiDataModelTPR.QITestCases
                                 }
                                 else
                                 {
-                                    QI_Test_Configtodetach_8.UpdateTestResult(TestResult.Pass);
+                                    QI_Test_Configtodetach_8.UpdateTestResult(TestResult.PASS);
                                     QI_Test_Configtodetach_8.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
                                         + ", Limit: [700ms ~ 1828ms]");
                                 }
                             }
                             else
                             {
-                                QI_Test_Configtodetach_8.UpdateTestResult(TestResult.Fail);
+                                QI_Test_Configtodetach_8.UpdateTestResult(TestResult.FAIL);
                                 QI_Test_Configtodetach_8.UpdateTestDesc("BSUT could not able to detach.");
                             }
                         testobj.AddTest(QI_Test_Configtodetach_8, true);
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.QITestCases
                         listofmsgs = ObjComm.objhelper.GetDetachtoPreviousMsg(QipktData.qIMsgs, qIMsgs0);
                         if (listofmsgs.Count == 4)
                         {
-                            QI_Test_DigitalPingtoPreamble_1.UpdateTestResult(TestResult.Fail);
+                            QI_Test_DigitalPingtoPreamble_1.UpdateTestResult(TestResult.FAIL);
                             QI_Test_DigitalPingtoPreamble_1.UpdateTestDesc("BUST could not able to detach");
                             testobj.AddTest(QI_Test_DigitalPingtoPreamble_1, true);
                         }

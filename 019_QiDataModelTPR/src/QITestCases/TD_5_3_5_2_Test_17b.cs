@@ -53,7 +53,7 @@ namespace QiDataModelTPR.QITestCases
                 // NotAvailable instead of validating.
                 if (CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                 }
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TD_5_3_5_2_Test17, CoilType.Normal));
@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult Retestobj = testCase.TestResultObject;
-                if (Retestobj.TestResult == TestResult.Skipped)
+                if (Retestobj.TestResult == TestResult.SKIPPED)
                 {
                     Retestobj.TestResult = TestResult.NotAvailable;
                 }
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCases
 
                 /* Verify Sigstrength message & if we get the message we have to consider it as  testpass , id message doent come due to caplibrity issue */
                     if (SigMsg != null)
-                    QI_Test_SigStrengthMsgasFirst_b.UpdateTestResult(TestResult.Pass);
+                    QI_Test_SigStrengthMsgasFirst_b.UpdateTestResult(TestResult.PASS);
                 else
                 {
                     QI_Test_SigStrengthMsgasFirst_b.UpdateTestResult(TestResult.NotValidated);
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCases
                     double ValueinSec = DetachMsg.dStartTime - SControlEMsg.dStartheaderTime;
                     if (ValueinSec < 0.700 || ValueinSec > 1.828)
                     {
-                        QI_Test_Configtodetach_8.UpdateTestResult(TestResult.Fail);
+                        QI_Test_Configtodetach_8.UpdateTestResult(TestResult.FAIL);
                         if (ValueinSec > 1.828)
                             QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
                                 + ", Limit: [700ms ~ 1828ms] , measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.Seconds));
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        QI_Test_Configtodetach_8.UpdateTestResult(TestResult.Pass);
+                        QI_Test_Configtodetach_8.UpdateTestResult(TestResult.PASS);
                         QI_Test_Configtodetach_8.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
                             + ", Limit: [700ms ~ 1828ms], measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.Seconds));
                     }
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCases
 
                             /* Verify Sigstrength message & if we get the message we have to consider it as  testpass , id message doent come due to caplibrity issue */
                             if (SigMsg != null)
-                                QI_Test_SigStrengthMsgasFirst_b.UpdateTestResult(TestResult.Pass);
+                                QI_Test_SigStrengthMsgasFirst_b.UpdateTestResult(TestResult.PASS);
                             else
                             {
                                 QI_Test_SigStrengthMsgasFirst_b.UpdateTestResult(TestResult.NotValidated);
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.QITestCases
                             double ValueinSec = lastMsg.dStartTime - SControlEMsg.dStartheaderTime;
                             if (ValueinSec < 0.700 || ValueinSec > 1.828)
                             {
-                                QI_Test_Configtodetach_8.UpdateTestResult(TestResult.Fail);
+                                QI_Test_Configtodetach_8.UpdateTestResult(TestResult.FAIL);
                                 if (ValueinSec > 1.828)
                                     QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
                                         + ", Limit: [700ms ~ 1828ms] , measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.Seconds));
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                QI_Test_Configtodetach_8.UpdateTestResult(TestResult.Pass);
+                                QI_Test_Configtodetach_8.UpdateTestResult(TestResult.PASS);
                                 QI_Test_Configtodetach_8.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
                                     + ", Limit: [700ms ~ 1828ms], measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.Seconds));
                             }
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCases
                     {
                         // Reached when neither the 7- nor the 6-message sequence ends in a detach;
                         // reported as a failure to remove power.
-                        QI_Test_DigitalPingtoPreamble_b.UpdateTestResult(TestResult.Fail);
+                        QI_Test_DigitalPingtoPreamble_b.UpdateTestResult(TestResult.FAIL);
                         QI_Test_DigitalPingtoPreamble_b.UpdateTestDesc("BUST could not able to detach , Verify and re-run the setup");
                         testobj.AddTest(QI_Test_DigitalPingtoPreamble_b, true);
                     }

@@ -52,7 +52,7 @@ namespace QiDataModelTPR.QITestCases
                 // ValidateTest sees a non-empty list and turns Skip into Skipped.
                 if (CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                 }
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()));
@@ -76,9 +76,9 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult test = testCase.TestResultObject;
-                if (test.TestResult == TestResult.Skip)
+                if (test.TestResult == TestResult.SKIPPED)
                 {
-                    test.TestResult = TestResult.Skipped;
+                    test.TestResult = TestResult.SKIPPED;
                 }
                 else
                 {
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestFail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             // Always returns false; the outcome is carried only in the TestResultObject.
@@ -126,10 +126,10 @@ namespace QiDataModelTPR.QITestCases
                 m_ObjComm.objhelper.ValidatepingPhase(qiTest1, qIPhase, 40);
                 testobj.AddTest(qiTest1);
                 if (receivesth != null)
-                { qiTest3.UpdateTestResult(TestResult.Pass); }
+                { qiTest3.UpdateTestResult(TestResult.PASS); }
                 else
                 {
-                    qiTest3.UpdateTestResult(TestResult.TestFail);
+                    qiTest3.UpdateTestResult(TestResult.FAIL);
                     qiTest3.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run.", -1);
                 }
                 testobj.AddTest(qiTest3);
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCases
                         // window shown to the operator.
                         if (timingdiff < 8 || timingdiff > 24.028)
                         {
-                            qiTest9.UpdateTestResult(TestResult.Fail);
+                            qiTest9.UpdateTestResult(TestResult.FAIL);
                             if (timingdiff > 24.028)
                                 qiTest9.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(timingdiff, Units.Seconds) + ", Limit: [8Sec ~ 24.028Sec]", -1);
                             else if (timingdiff < 8)
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            qiTest9.UpdateTestResult(TestResult.Pass);
+                            qiTest9.UpdateTestResult(TestResult.PASS);
                             qiTest9.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(timingdiff, Units.Seconds) + ", Limit: [8Sec ~ 24.028Sec]", -1);
 
                         }
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCases
                     else { 
                     // A configuration packet without a later status packet means the BSUT did not
                     // detach, so this is a device failure, not a setup failure.
-                    qiTest9.UpdateTestResult(TestResult.Fail);
+                    qiTest9.UpdateTestResult(TestResult.FAIL);
                     qiTest9.UpdateTestDesc("BSUT could not able to detach.", -1);
                     }
                 }
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCases
                 {
                     // Without a configuration packet there is no reference time, so the result is
                     // a tester failure.
-                    qiTest9.UpdateTestResult(TestResult.TestFail);
+                    qiTest9.UpdateTestResult(TestResult.FAIL);
                     qiTest9.UpdateTestDesc("Tester unable to send Configuration message, Verify setup and re-run.", -1);
                 }
                 testobj.AddTest(qiTest9);
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 // No power transfer phase at all means nothing else can be checked, so only
                 // subtest 1 is reported.
-                qiTest1.UpdateTestResult(TestResult.TestFail);
+                qiTest1.UpdateTestResult(TestResult.FAIL);
                 qiTest1.UpdateTestDesc("Tester could not enter into power transfer phase , Verify and re-run the setup",-1);
                 testobj.AddTest(qiTest1);
             }

@@ -34,7 +34,7 @@ namespace QiDataModelTPR.QITestCases
 
             // Marked Pass with a note so that an undefined test does not show up as a failure in
             // the report.
-            testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+            testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
             testObj.TestResultObject.UpdateTestDesc("5.3.5.3 Test#19 is not defined V1.2.4 Spec");
 
             return bResult;

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.QITestCases
 
                     if (QiDataResultsModel.CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
 
@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("This test case is applicable only to EPP's.", -1);
             }
             // This always returns false. The outcome is carried by testCase.TestResultObject.
@@ -87,13 +87,13 @@ namespace QiDataModelTPR.QITestCases
                     QiDataResultsModel.QITestResult testobj = testCase.TestResultObject;
                     // A skip recorded during execution is reported as NotApplicable, and no
                     // validation runs.
-                    if (testobj.TestResult == TestResult.Skip)
-                        testobj.TestResult = TestResult.NotApplicable;
+                    if (testobj.TestResult == TestResult.SKIPPED)
+                        testobj.TestResult = TestResult.NA;
                     else
                         ValidateSubtestEPP1(testobj,qIvalidationhelpers[0]);
                 
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+                else if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -148,13 +148,13 @@ namespace QiDataModelTPR.QITestCases
 
                 //Step 1. Establish communication with BSUT to a rectified voltage Vr=7V.
                 if (m_ObjComm.objhelper.ValidateBSUT_PTC(test1, QipktData.QIPhaseControl, 7.0, 0, true, false))
-                    test1.UpdateTestResult(TestResult.Pass);
+                    test1.UpdateTestResult(TestResult.PASS);
                 else test1.UpdateTestResult(TestResult.Error);
                 testobj.AddTest(test1);
 
                 //Step 2. Verify Signal strength packet
                 if (sigstrenth != null)
-                    test2.UpdateTestResult(TestResult.Pass);
+                    test2.UpdateTestResult(TestResult.PASS);
                 else
                 {
                     test2.UpdateTestResult(TestResult.Error);
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.QITestCases
                 //test Started here!
                 if (controlError != null)
                 {
-                    test12.UpdateTestResult(TestResult.Pass);
+                    test12.UpdateTestResult(TestResult.PASS);
                     test12.UpdateTestDesc("Control error packet with value +60 is measured at : " + StaticHelpers.FormatTime(controlError.dStartTime));
                     // controlErrorminus is always set together with controlError in the loop, so
                     // it is non-null here.
@@ -262,17 +262,17 @@ namespace QiDataModelTPR.QITestCases
                     // update vr1 status.
                     {
                         if (vr1 < 6.9 || vr1 > 7.1)
-                            test7.UpdateTestResult(TestResult.Fail);
+                            test7.UpdateTestResult(TestResult.FAIL);
                         else
-                            test7.UpdateTestResult(TestResult.Pass);
+                            test7.UpdateTestResult(TestResult.PASS);
                     }
 
                     // update vr2 status.
                     {
                         if (vr2 < 7.2 || vr2 > 9.0)
-                            test8.UpdateTestResult(TestResult.Fail);
+                            test8.UpdateTestResult(TestResult.FAIL);
                         else
-                            test8.UpdateTestResult(TestResult.Pass);
+                            test8.UpdateTestResult(TestResult.PASS);
                     }
 
                     //update vr3 status.
@@ -281,9 +281,9 @@ namespace QiDataModelTPR.QITestCases
                         // 8.16 V, so V3 is judged against the measured V2, not against a fixed
                         // limit.
                         if (vr3 < (vr2 - vr2 * 0.02) || vr3 > (vr2 + vr2 * 0.02))
-                            test9.UpdateTestResult(TestResult.Fail);
+                            test9.UpdateTestResult(TestResult.FAIL);
                         else
-                            test9.UpdateTestResult(TestResult.Pass);
+                            test9.UpdateTestResult(TestResult.PASS);
                     }
 
                     //update dvrmin status.
@@ -291,9 +291,9 @@ namespace QiDataModelTPR.QITestCases
                         // Vmin is taken over the same window as V1 onward, so it fails whenever
                         // the voltage dips below V1 after the +60 step.
                         if (dvrmin < vr1)
-                            test10.UpdateTestResult(TestResult.Fail);
+                            test10.UpdateTestResult(TestResult.FAIL);
                         else
-                            test10.UpdateTestResult(TestResult.Pass);
+                            test10.UpdateTestResult(TestResult.PASS);
                     }
 
                     //update dvrmax status
@@ -302,9 +302,9 @@ namespace QiDataModelTPR.QITestCases
                         // the V1-to-V2 step; e.g. V1=7.0 V and V2=8.0 V give an allowed band of
                         // 8.0 V to 8.25 V.
                         if (dvrmax < vr2 || dvrmax > vr2+(vr2-vr1)/4)
-                            test11.UpdateTestResult(TestResult.Fail);
+                            test11.UpdateTestResult(TestResult.FAIL);
                         else
-                            test11.UpdateTestResult(TestResult.Pass);
+                            test11.UpdateTestResult(TestResult.PASS);
                     }
                     test7.UpdateTestDesc("Measured Rectified Voltage V1 is " + StaticHelpers.FormatVolt(vr1) + " at " + (controlError.dStopTime + time1).ToString("##.####") + "S , Limits:[6.9V ~7.1V]");
                     test8.UpdateTestDesc("Measured Rectified Voltage V2 is " + StaticHelpers.FormatVolt(vr2) + " at " + (controlError.dStopTime + time2).ToString("##.####") + "S , Limits: [7.2V ~ 9.0V]");

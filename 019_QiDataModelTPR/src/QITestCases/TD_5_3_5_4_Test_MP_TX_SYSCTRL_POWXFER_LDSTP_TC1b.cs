@@ -48,7 +48,7 @@ namespace QiDataModelTPR.QITestCases
             // sees an empty helper list.
             if (QIHelper._dutProfile != AppFrameWork.DutProfile.Wireless_Source || QIHelper.PotentialPowerValue < 15)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("This test case is applicable only to EPP's with Potential Power >=15W.", -1);
                 return qiStatus;
             }
@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCases
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgsTC2a());
                 if (CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Skipped);
+                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                 }
                 // The captured messages are stored even when the run was skipped. ValidateTest
@@ -93,11 +93,11 @@ namespace QiDataModelTPR.QITestCases
                 if (qIvalidationhelpers.Count > 0)
                 {
                     QITestResult testobj = testCase.TestResultObject;
-                    if (testobj.TestResult == AppFrameWork.TestResult.Skipped)
+                    if (testobj.TestResult == AppFrameWork.TestResult.SKIPPED)
                     {
                         // A skipped run is reported as not applicable, and its packets are not
                         // validated.
-                        testobj.TestResult = AppFrameWork.TestResult.NotApplicable;
+                        testobj.TestResult = AppFrameWork.TestResult.NA;
                         return qiStatus;
                     }
                     ValidateSubtestEPP2(testobj, qIvalidationhelpers[0]);
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.QITestCases
                 {
                     // An empty list after a not-applicable run is expected, so Missing is reported
                     // only for runs that did start.
-                    if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+                    if (testCase.TestResultObject.TestResult != TestResult.NA)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.Missing);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
@@ -169,13 +169,13 @@ namespace QiDataModelTPR.QITestCases
                     mSrQIPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(SelQIPhase, MsgType.SIGNAL_STRENTH_PACKET, 1);
 
                     if (ObjComm.objhelper.ValidateBSUT_PTC(SubTest_TX_SYSCTRL_POWXFER_LDSTP_TC1b_CIC, QipktData.QIPhaseControl, 12, 0))
-                        SubTest_TX_SYSCTRL_POWXFER_LDSTP_TC1b_CIC.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                        SubTest_TX_SYSCTRL_POWXFER_LDSTP_TC1b_CIC.UpdateTestResult(AppFrameWork.TestResult.PASS);
                     else
                         SubTest_TX_SYSCTRL_POWXFER_LDSTP_TC1b_CIC.UpdateTestResult(AppFrameWork.TestResult.Missing);
                     testobj.AddTest(SubTest_TX_SYSCTRL_POWXFER_LDSTP_TC1b_CIC, true);//1
 
                     if (mSrQIPacket != null)
-                        SubTest_Verify_Pckt_SignalStrength.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                        SubTest_Verify_Pckt_SignalStrength.UpdateTestResult(AppFrameWork.TestResult.PASS);
                     else
                     {
                         SubTest_Verify_Pckt_SignalStrength.UpdateTestResult(AppFrameWork.TestResult.Missing);
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.QITestCases
                     // appear together.
                     if (desiredQIMsg != null)
                     {
-                        Subtest_Verify_PWCTRLError.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                        Subtest_Verify_PWCTRLError.UpdateTestResult(AppFrameWork.TestResult.PASS);
                         Subtest_Verify_PWCTRLError.UpdateTestDesc("Control error packet with value +60 is measured at : " + StaticHelpers.FormatTime(desiredQIMsg.dStartTime), -1);
                         Subtest_Verify_PWCTRLError.UpdateTestDesc("Control error packet with value 0 is measured at : " + StaticHelpers.FormatTime(lstCE60.dStartTime), -1);
 
@@ -287,37 +287,37 @@ namespace QiDataModelTPR.QITestCases
                         FWAppObj.FWHost.RTDataManager.GetAverageValue(2, desiredQIMsg.dStopTime + 0.025, 0.048, out min, out max, out mintime, out maxtime, 10);
 
                         if (v1 < 11.4 || v1 > 12.6)
-                            SubTest_VerifyRectifiedVoltage_V1.UpdateTestResult(TestResult.Fail);
+                            SubTest_VerifyRectifiedVoltage_V1.UpdateTestResult(TestResult.FAIL);
                         else
-                            SubTest_VerifyRectifiedVoltage_V1.UpdateTestResult(TestResult.Pass);
+                            SubTest_VerifyRectifiedVoltage_V1.UpdateTestResult(TestResult.PASS);
 
                         if (v2 < 13 || v2 > 16)
-                            SubTest_VerifyRectifiedVoltage_V2.UpdateTestResult(TestResult.Fail);
+                            SubTest_VerifyRectifiedVoltage_V2.UpdateTestResult(TestResult.FAIL);
                         else
-                            SubTest_VerifyRectifiedVoltage_V2.UpdateTestResult(TestResult.Pass);
+                            SubTest_VerifyRectifiedVoltage_V2.UpdateTestResult(TestResult.PASS);
 
                         // V3 must sit within ±2% of V2, i.e. the voltage has settled by 173 ms.
                         // Example: with V2 = 14.0 V the window is 13.72 V to 14.28 V.
                         if (v3 < (v2 - v2 * 0.02) || (v3 > (v2 + v2 * 0.02)))
-                            SubTest_VerifyRectifiedVoltage_V3.UpdateTestResult(TestResult.Fail);
+                            SubTest_VerifyRectifiedVoltage_V3.UpdateTestResult(TestResult.FAIL);
                         else
-                            SubTest_VerifyRectifiedVoltage_V3.UpdateTestResult(TestResult.Pass);
+                            SubTest_VerifyRectifiedVoltage_V3.UpdateTestResult(TestResult.PASS);
 
                         // Vmin is compared against V1 itself rather than a fixed limit, so the
                         // voltage must not dip below its level 25 ms after the step at any point
                         // in the 48 ms window.
                         if (min < v1)
-                            SubTest_VerifyRectifiedVoltage_Vmin.UpdateTestResult(TestResult.Fail);
+                            SubTest_VerifyRectifiedVoltage_Vmin.UpdateTestResult(TestResult.FAIL);
                         else
-                            SubTest_VerifyRectifiedVoltage_Vmin.UpdateTestResult(TestResult.Pass);
+                            SubTest_VerifyRectifiedVoltage_Vmin.UpdateTestResult(TestResult.PASS);
 
                         // Vmax must reach at least V2 and may overshoot it by no more than a
                         // quarter of the V1-to-V2 step. Example: V1 = 12.0 V and V2 = 14.0 V give
                         // an upper limit of 14.0 + 2.0/4 = 14.5 V.
                         if ((max < v2) || (max > (v2 + (v2 - v1) / 4)))
-                            SubTest_VerifyRectifiedVoltage_Vmax.UpdateTestResult(TestResult.Fail);
+                            SubTest_VerifyRectifiedVoltage_Vmax.UpdateTestResult(TestResult.FAIL);
                         else
-                            SubTest_VerifyRectifiedVoltage_Vmax.UpdateTestResult(TestResult.Pass);
+                            SubTest_VerifyRectifiedVoltage_Vmax.UpdateTestResult(TestResult.PASS);
 
                         SubTest_VerifyRectifiedVoltage_V1.UpdateTestDesc("Measured Rectified Voltage V1 is " + StaticHelpers.FormatVolt(v1, Units.VOLTS_mV) + " at " + (desiredQIMsg.dStopTime + 0.025).ToString("##.####") + "S , Limits: [11.4V ~ 12.6V]", -1);
                         SubTest_VerifyRectifiedVoltage_V2.UpdateTestDesc("Measured Rectified Voltage V2 is " + StaticHelpers.FormatVolt(v2, Units.VOLTS_mV) + " at " + (desiredQIMsg.dStopTime + 0.073).ToString("##.####") + "S , Limits: [13.0V ~ 16.0V]", -1);
@@ -364,7 +364,7 @@ namespace QiDataModelTPR.QITestCases
             else
             {
                 SubTest_TX_SYSCTRL_POWXFER_LDSTP_TC1b_CIC.UpdateTestDesc("Potential Power value should be greater than or equal to 15W, Reported Potential Power is: " + QIHelper.PotentialPowerValue.ToString() + "W", -1);
-                SubTest_TX_SYSCTRL_POWXFER_LDSTP_TC1b_CIC.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                SubTest_TX_SYSCTRL_POWXFER_LDSTP_TC1b_CIC.UpdateTestResult(AppFrameWork.TestResult.PASS);
 
                 testobj.AddTest(SubTest_TX_SYSCTRL_POWXFER_LDSTP_TC1b_CIC, true);//1
                 return qiStatus;

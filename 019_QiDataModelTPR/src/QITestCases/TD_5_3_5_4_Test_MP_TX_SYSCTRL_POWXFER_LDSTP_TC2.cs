@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCases
                     // SKIP result into NOT_COMPLETED.
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIP);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilpresent));
@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_COMPLETED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotCompleted);
                 testCase.TestResultObject.UpdateTestDesc("This test case is applicable only to EPP's.", -1);
             }
             return retStat;
@@ -96,16 +96,16 @@ namespace QiDataModelTPR.QITestCases
                 {
                     QITestResult parentTestResult = testCase.TestResultObject;
                     // Only the first captured set is validated.
-                    if (parentTestResult.TestResult == TestResult.SKIP) { parentTestResult.TestResult = TestResult.NOT_COMPLETED; }
+                    if (parentTestResult.TestResult == TestResult.SKIPPED) { parentTestResult.TestResult = TestResult.NotCompleted; }
                     else { ValidateSubtestEPP3(parentTestResult, qIvalidationhelpers[0]); }                    
                 }
                 else
                 {
                     // An empty capture is reported as aborted unless ExecuteTestcase has already
                     // marked the test NOT_COMPLETED, so the reason given for that result is kept.
-                    if (testCase.TestResultObject.TestResult != TestResult.NOT_COMPLETED)
+                    if (testCase.TestResultObject.TestResult != TestResult.NotCompleted)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.ABORTED);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                     }
                 }
@@ -141,14 +141,14 @@ namespace QiDataModelTPR.QITestCases
                 if (m_ObjComm.objhelper.ValidateBSUT_PTC(phase0, QipktData.QIPhaseControl, 7))
                     phase0.UpdateTestResult(TestResult.PASS);
                 else
-                    phase0.UpdateTestResult(TestResult.ABORTED);
+                    phase0.UpdateTestResult(TestResult.Aborted);
                 testobj.AddTest(phase0);
 
                 if (sigStrMsg != null)
                     phase2.UpdateTestResult(TestResult.PASS);
                 else
                 {
-                    phase2.UpdateTestResult(TestResult.ABORTED);
+                    phase2.UpdateTestResult(TestResult.Aborted);
                     phase2.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run.", -1);
                 }
                 testobj.AddTest(phase2);
@@ -322,14 +322,14 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    phase4.UpdateTestResult(TestResult.ABORTED);
+                    phase4.UpdateTestResult(TestResult.Aborted);
                     phase4.UpdateTestDesc("Tester unable to send Control Error Message with Control Error value -60.",-1);
                     testobj.AddTest(phase4);
                 }
             }
             else
             {
-                phase0.UpdateTestResult(TestResult.ABORTED);
+                phase0.UpdateTestResult(TestResult.Aborted);
                 phase0.UpdateTestDesc("Tester unable to send Control Error Message with Control Error value -60.", -1);
                 testobj.AddTest(phase0);
             }

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCases
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgsTC2a());
                     if (IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
                     //Adding to testcase 
@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("This test case is applicable only to EPP's with Potential Power >=15.", -1);
             }
             // The return value is always false, so callers must read the outcome from
@@ -99,8 +99,8 @@ namespace QiDataModelTPR.QITestCases
                     QITestResult TestResultObject = testCase.TestResultObject;
                     // A skipped run is reported as NotApplicable rather than Skip at the
                     // validation stage.
-                    if (TestResultObject.TestResult == TestResult.Skip)
-                        TestResultObject.TestResult = TestResult.NotApplicable;
+                    if (TestResultObject.TestResult == TestResult.SKIPPED)
+                        TestResultObject.TestResult = TestResult.NA;
                     else
                         ValidateSubtestEPP4(TestResultObject, qIvalidationhelpers[0]);
                 }
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.QITestCases
                 {
                     // Without captured data, a NotApplicable result from ExecuteTestcase is kept
                     // and any other result becomes NoEvaluation.
-                    if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+                    if (testCase.TestResultObject.TestResult != TestResult.NA)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.NoEvaluation);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
@@ -157,12 +157,12 @@ namespace QiDataModelTPR.QITestCases
                     QIPhaseControl ppPhase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Power_xfer_ReCfg_Phase_2, ptPhase.index);
                     eQiMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(ppPhase, MsgType.Signal_Strength_Packet, 1);
                     if (m_ObjComm.objhelper.ValidateBSUT_PTC(TestResultObject, QipktData.QIPhaseControl, 12, (int)0, true, false))
-                        TestResultObject.UpdateTestResult(TestResult.Pass);
+                        TestResultObject.UpdateTestResult(TestResult.PASS);
                     else
                         TestResultObject.UpdateTestResult(TestResult.NoEvaluation);
                     testobj.AddTest(TestResultObject);
                     if (eQiMsg != null)
-                        SignalStrengthQiMsgObj.UpdateTestResult(TestResult.Pass);
+                        SignalStrengthQiMsgObj.UpdateTestResult(TestResult.PASS);
                     else
                     {
                         SignalStrengthQiMsgObj.UpdateTestResult(TestResult.NoEvaluation);
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.QITestCases
                     // recorded, as NoEvaluation.
                     if (ceQiMsg != null && dummyQiMsg != null)
                     {
-                        QiMsgObj.UpdateTestResult(TestResult.Pass);
+                        QiMsgObj.UpdateTestResult(TestResult.PASS);
                         QiMsgObj.UpdateTestDesc("Control error packet with value -60 is measured at : " + StaticHelpers.FormatTime(ceQiMsg.dStartTime), -1);
                         QiMsgObj.UpdateTestDesc("Control error packet with value 0 is measured at : " + StaticHelpers.FormatTime(dummyQiMsg.dStartTime), -1);
 
@@ -275,24 +275,24 @@ namespace QiDataModelTPR.QITestCases
                         // 12.24.
                         if (v1_avg < 11.76 || v1_avg > 12.24)
                         {
-                            TestResultObjectV1.UpdateTestResult(TestResult.Fail);
+                            TestResultObjectV1.UpdateTestResult(TestResult.FAIL);
                             TestResultObjectV1.UpdateTestDesc("Measured Rectified Voltage V1 is " + StaticHelpers.FormatVolt(v1_avg) + " at " + (ceQiMsg.dStopTime + 0.025).ToString("##.####") + "S , Limits: [11.76V ~ 12.24V]");
                         }
                         else
                         {
-                            TestResultObjectV1.UpdateTestResult(TestResult.Pass);
+                            TestResultObjectV1.UpdateTestResult(TestResult.PASS);
                             TestResultObjectV1.UpdateTestDesc("Measured Rectified Voltage V1 is " + StaticHelpers.FormatVolt(v1_avg) + " at " + (ceQiMsg.dStopTime + 0.025).ToString("##.####") + "S , Limits: [11.76V ~ 12.24V]");
                         }
                         // V2 is taken 73ms after the packet and is checked against a fixed window
                         // of 7.0V to 11.0V. V3, Vmin and Vmax are all judged relative to it.
                         if (v2_avg < 7.00 || v2_avg > 11.0)
                         {
-                            TestResultObjectV2.UpdateTestResult(TestResult.Fail);
+                            TestResultObjectV2.UpdateTestResult(TestResult.FAIL);
                             TestResultObjectV2.UpdateTestDesc("Measured Rectified Voltage V2 is " + StaticHelpers.FormatVolt(v2_avg) + " at " + (ceQiMsg.dStopTime + 0.073).ToString("##.####") + "S , Limits: [7.0V ~ 11.0V]");
                         }
                         else
                         {
-                            TestResultObjectV2.UpdateTestResult(TestResult.Pass);
+                            TestResultObjectV2.UpdateTestResult(TestResult.PASS);
                             TestResultObjectV2.UpdateTestDesc("Measured Rectified Voltage V2 is " + StaticHelpers.FormatVolt(v2_avg) + " at " + (ceQiMsg.dStopTime + 0.073).ToString("##.####") + "S , Limits: [7.0V ~ 11.0V]");
                         }
                         // V3 is taken 173ms after the packet and must stay within ±2% of V2, so
@@ -300,12 +300,12 @@ namespace QiDataModelTPR.QITestCases
                         // the window is [8.82V ~ 9.18V].
                         if (v3_avg < v2_avg - (v2_avg * 0.02) || v3_avg > v2_avg + (v2_avg * 0.02))
                         {
-                            TestResultObjectV3.UpdateTestResult(TestResult.Fail);
+                            TestResultObjectV3.UpdateTestResult(TestResult.FAIL);
                             TestResultObjectV3.UpdateTestDesc("Measured Rectified Voltage V3 is " + StaticHelpers.FormatVolt(v3_avg) + " at " + (ceQiMsg.dStopTime + 0.173).ToString("##.####") + "S , Limits: [" + (v2_avg - (v2_avg * 0.02)).ToString("##.####") + "V ~ " + (v2_avg + (v2_avg * 0.02)).ToString("##.####") + "V]");
                         }
                         else
                         {
-                            TestResultObjectV3.UpdateTestResult(TestResult.Pass);
+                            TestResultObjectV3.UpdateTestResult(TestResult.PASS);
                             TestResultObjectV3.UpdateTestDesc("Measured Rectified Voltage V3 is " + StaticHelpers.FormatVolt(v3_avg) + " at " + (ceQiMsg.dStopTime + 0.173).ToString("##.####") + "S , Limits: [" + (v2_avg - (v2_avg * 0.02)).ToString("##.####") + "V ~ " + (v2_avg + (v2_avg * 0.02)).ToString("##.####") + "V]");
                         }
                         // Vmin must lie between V2 minus a quarter of the V1-to-V2 drop and V2
@@ -314,24 +314,24 @@ namespace QiDataModelTPR.QITestCases
                         // above V2, so no value can pass.
                         if (train_aveg_vmin < v2_avg - (v1_avg - v2_avg) / 4 || train_aveg_vmin > v2_avg)//V6782 WPC1.4.3 lowest limit
                         {
-                            TestResultObjectVmin.UpdateTestResult(TestResult.Fail);
+                            TestResultObjectVmin.UpdateTestResult(TestResult.FAIL);
                             TestResultObjectVmin.UpdateTestDesc("Measured Rectified Voltage Vmin is " + StaticHelpers.FormatVolt(train_aveg_vmin) + " at " + train_aveg_vmin_index.ToString("##.####") + "S , Limits: [" + (v2_avg - (v1_avg - v2_avg) / 4).ToString("##.####") + "V ~ " + v2_avg.ToString("##.####") + "V]");
                         }
                         else
                         {
-                            TestResultObjectVmin.UpdateTestResult(TestResult.Pass);
+                            TestResultObjectVmin.UpdateTestResult(TestResult.PASS);
                             TestResultObjectVmin.UpdateTestDesc("Measured Rectified Voltage Vmin is " + StaticHelpers.FormatVolt(train_aveg_vmin) + " at " + train_aveg_vmin_index.ToString("##.####") + "S , Limits: [" + (v2_avg - (v1_avg - v2_avg) / 4).ToString("##.####") + "V ~ " + v2_avg.ToString("##.####") + "V]");
                         }
                         // Vmax must lie between V2 and V1 plus 2%. For example, with V1 = 12.0,
                         // the window runs from V2 up to 12.24V.
                         if (train_aveg_vmax < v2_avg || train_aveg_vmax > v1_avg + (v1_avg * 2) / 100)
                         {
-                            TestResultObjectVmax.UpdateTestResult(TestResult.Fail);
+                            TestResultObjectVmax.UpdateTestResult(TestResult.FAIL);
                             TestResultObjectVmax.UpdateTestDesc("Measured Rectified Voltage Vmax is " + StaticHelpers.FormatVolt(train_aveg_vmax) + " at " + train_aveg_vmax_index.ToString("##.####") + "S , Limits: [" + v2_avg.ToString("##.####") + "V ~ " + (v1_avg + (v1_avg * 2) / 100).ToString("##.####") + "V]");
                         }
                         else
                         {
-                            TestResultObjectVmax.UpdateTestResult(TestResult.Pass);
+                            TestResultObjectVmax.UpdateTestResult(TestResult.PASS);
                             TestResultObjectVmax.UpdateTestDesc("Measured Rectified Voltage Vmax is " + StaticHelpers.FormatVolt(train_aveg_vmax) + " at " + train_aveg_vmax_index.ToString("##.####") + "S , Limits: [" + v2_avg.ToString("##.####") + "V ~ " + (v1_avg + (v1_avg * 2) / 100).ToString("##.####") + "V]");
                         }
 
@@ -371,7 +371,7 @@ namespace QiDataModelTPR.QITestCases
             else
             {
                 TestResultObject.UpdateTestDesc("Potential Power value should be greater than or equal to 15W, Reported Potential Power is: " + QIHelper.PotentialPowerValue + "W", -1);
-                TestResultObject.UpdateTestResult(TestResult.Pass);
+                TestResultObject.UpdateTestResult(TestResult.PASS);
                 testobj.AddTest(TestResultObject);
                 return retflag;
             }

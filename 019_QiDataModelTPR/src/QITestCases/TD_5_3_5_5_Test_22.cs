@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCases
                 {
                     // A skip still falls through to store the capture and stop the service, so
                     // ValidateTest sees a helper and maps Skipped to Incomplete.
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                 }
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.FullComplianceTest_0, CoilType.Flat_Coil));
@@ -102,8 +102,8 @@ namespace QiDataModelTPR.QITestCases
             {
                 QITestResult testResult;
                 testResult = testCase.TestResultObject;
-                if (testResult.TestResult == TestResult.Skipped)
-                    testResult.TestResult = TestResult.Incomplete;
+                if (testResult.TestResult == TestResult.SKIPPED)
+                    testResult.TestResult = TestResult.INCOMPLETE;
                 else
                     ValidateSubtest1(testResult, qIvalidationhelpers[0]);
 
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCases
             else
             {
 
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
 
             }
@@ -156,10 +156,10 @@ namespace QiDataModelTPR.QITestCases
                 m_ObjComm.objhelper.ValidatepingPhase(ping_40ms_result, qIPhase, 40, 0.25);
                 testobj.AddTest(ping_40ms_result, true);
                 if (SigStrn_Pkt_Chk != null)
-                    SS_First.UpdateTestResult(TestResult.Pass);
+                    SS_First.UpdateTestResult(TestResult.PASS);
                 else
                 {
-                    SS_First.UpdateTestResult(TestResult.Fail);
+                    SS_First.UpdateTestResult(TestResult.FAIL);
                     SS_First.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run.", -1);
                 }
                 qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.IDNT_CFG_PHASE_4, qIPhase.index, 0);
@@ -193,12 +193,12 @@ namespace QiDataModelTPR.QITestCases
                 double val = EPPPkt_Det.dStopTime - EPPPkt_Chk.dStopTime;
                 if (val <= 0.028)
                 {
-                    TEndPower.UpdateTestResult(TestResult.Pass);
+                    TEndPower.UpdateTestResult(TestResult.PASS);
                     TEndPower.UpdateTestDesc("Measured Tendpower value is: " + StaticHelpers.FormatTime(val, Units.mS) + ", Limit : <=28mS", -1);
                 }
                 else
                 {
-                    TEndPower.UpdateTestResult(TestResult.Failed);
+                    TEndPower.UpdateTestResult(TestResult.FAIL);
                     TEndPower.UpdateTestDesc("Tendpower is greater than 28ms, measured value is " + StaticHelpers.FormatTime(val, Units.mS), -1);
 
                 }
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                EPP_Vrfy.UpdateTestResult(TestResult.Fail);
+                EPP_Vrfy.UpdateTestResult(TestResult.FAIL);
                 EPP_Vrfy.UpdateTestDesc("BSUT could not enter into Power Transfer Phase, Verify the setup and re-run again.", -1);
                 testobj.AddTest(EPP_Vrfy, true);
             }

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCases
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgsTC());
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.FullComplianceTest_0, usedcoil));
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
             }
 
@@ -105,8 +105,8 @@ namespace QiDataModelTPR.QITestCases
             {
                 QITestResult testResult;
                 testResult = testCase.TestResultObject;
-                if (testResult.TestResult == TestResult.Skipped)
-                    testResult.TestResult = TestResult.Incomplete;
+                if (testResult.TestResult == TestResult.SKIPPED)
+                    testResult.TestResult = TestResult.INCOMPLETE;
                 else
                 {
                     // This throws when nothing was captured, for example for a non-BPP DUT; the
@@ -135,14 +135,14 @@ namespace QiDataModelTPR.QITestCases
             QIPhaseControl qIPhase_PWR_TRX = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.RenegotiationPhase_7, AppFrameWork.MsgType.RENEG_9, -1, MsgDecodedEnum.RESERVED);
             if (qIPhase_PWR_TRX != null)
             {
-                pwrtransfer.UpdateTestResult(TestResult.Pass);
+                pwrtransfer.UpdateTestResult(TestResult.PASS);
                 pwrtransfer.UpdateTestDesc("BSUT entered into Renegotiation phase", -1);
                 testobj.AddTest(pwrtransfer, true);
                 // The specific-request checks run only after the renegotiation phase validates
                 // with a Specific Request present.
                 m_ObjComm.objhelper.ValidateRenegotiationPhase(qIPhase_PWR_TRX, Subtest1, new List<MsgType>() { MsgType.Specific_Request_10705 });
                 testobj.AddTest(Subtest1, true);
-                if (Subtest1.TestResult == TestResult.Pass)
+                if (Subtest1.TestResult == TestResult.PASS)
                 {
                     // The expected value is 28 while the subtest label says 14 W; the raw field
                     // value may be in half-watt steps, but that depends on
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCases
             else
             {
                 pwrtransfer.UpdateTestDesc("BSUT couldnot enter into Renegotiation phase,Verify the setup and re-run it again.", -1);
-                pwrtransfer.UpdateTestResult(TestResult.Fail);
+                pwrtransfer.UpdateTestResult(TestResult.FAIL);
                 testobj.AddTest(pwrtransfer, true);
             }
 

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Pass);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.PASS);
                     testCase.TestResultObject.UpdateTestDesc("Test Case is not applicable to Base Power Profile BSUT.");
                 }
             }
@@ -105,17 +105,17 @@ namespace QiDataModelTPR.QITestCases
                 {
                     QITestResult testResult;
                     testResult = testCase.TestResultObject;
-                    if (testResult.TestResult == TestResult.Skipped)
-                        testResult.TestResult = TestResult.Incomplete;
+                    if (testResult.TestResult == TestResult.SKIPPED)
+                        testResult.TestResult = TestResult.INCOMPLETE;
                     else
                         ValidateSubtestEPP1(testResult, qIvalidationhelpers[0]);
 
 
                 }
-                else if (!(testCase.TestResultObject.TestResult == TestResult.Pass))
+                else if (!(testCase.TestResultObject.TestResult == TestResult.PASS))
                 {
 
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
 
                 }
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCases
             QIPhaseControl qIPhase_PWR_TRX = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransferPhase_6, 0, 10);
             if (qIPhase_PWR_TRX != null)
             {
-                ppt_reached.UpdateTestResult(TestResult.Pass);
+                ppt_reached.UpdateTestResult(TestResult.PASS);
                 testobj.AddTest(ppt_reached, true);
 
                 // Finds the framework assertion that marks the 820 Ω load switch; all voltage
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCases
                     double rectifiedVoltage_0 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, LoadMsg.dStartTime + 1, 0.5);
                     double voutvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, LoadMsg.dStartTime + 1, 0.5);
 
-                    set_load.UpdateTestResult(TestResult.Pass);
+                    set_load.UpdateTestResult(TestResult.PASS);
                     testobj.AddTest(set_load, true);
 
                     double Vr_chk = 0, time = 0;
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCases
                                 time = qim.dStartTime + 0.01;
                                 Crossed_15V.UpdateTestDesc("Load voltage exceeded 15V measured Vr is " + StaticHelpers.FormatVolt(Vr_chk, Units.mS, 3) + " at " + StaticHelpers.FormatTime((qim.dStartTime + 0.01), Units.mS), -1);
                                 ModuleHelperTPR.Map_TestResult_Timing(Crossed_15V, time, time);
-                                Crossed_15V.UpdateTestResult(TestResult.Fail);
+                                Crossed_15V.UpdateTestResult(TestResult.FAIL);
                                 testobj.AddTest(Crossed_15V, true);
                                 break;
                             }
@@ -192,9 +192,9 @@ namespace QiDataModelTPR.QITestCases
                     }
 
 
-                    if (!(Crossed_15V.TestResult == TestResult.Fail))
+                    if (!(Crossed_15V.TestResult == TestResult.FAIL))
                     {
-                        Crossed_15V.UpdateTestResult(TestResult.Pass);
+                        Crossed_15V.UpdateTestResult(TestResult.PASS);
                         Crossed_15V.UpdateTestDesc("Load voltage does not exceed 15V while switching to 820Ohm.");
                         ModuleHelperTPR.Map_TestResult_Timing(Crossed_15V, time, time);
                         // This records the last sampled Vr and time, or zeros if no packet was in
@@ -221,9 +221,9 @@ namespace QiDataModelTPR.QITestCases
 
                     // At least 240 are needed, the same count passed to waitforvalidMsgs_5_4_10.
                     if (index_fd.Count >= 240)
-                        stay_load_test.UpdateTestResult(TestResult.Pass);
+                        stay_load_test.UpdateTestResult(TestResult.PASS);
                     else
-                        stay_load_test.UpdateTestResult(TestResult.Failed);
+                        stay_load_test.UpdateTestResult(TestResult.FAIL);
                     stay_load_test.UpdateTestDesc("Tester sent " + index_fd.Count.ToString() + " Positive valued Control error packets");
                     testobj.AddTest(stay_load_test, true);
 
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCases
                             if (rectifiedVoltage_0 > 20)
                             {
                                 Less_20V.UpdateTestDesc("Load voltage exceeded 20V measured Vr is " + StaticHelpers.FormatVolt(rectifiedVoltage_0, Units.mS, 3) + " at " + StaticHelpers.FormatTime((qim.dStartTime + 0.01), Units.mS), -1);
-                                Less_20V.UpdateTestResult(TestResult.Failed);
+                                Less_20V.UpdateTestResult(TestResult.FAIL);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Less_20V, qim.GlobalPktIndex, qim.dStartTime, qim.dStopTime);
                                 testobj.AddTest(Less_20V, true);
 
@@ -248,16 +248,16 @@ namespace QiDataModelTPR.QITestCases
                         }
                     }
 
-                    if (Less_20V.TestResult != TestResult.Failed)
+                    if (Less_20V.TestResult != TestResult.FAIL)
                     {
-                        Less_20V.UpdateTestResult(TestResult.Pass);
+                        Less_20V.UpdateTestResult(TestResult.PASS);
                         Less_20V.UpdateTestDesc("Load voltage does not exceed 20V through out the test.", -1);
                         testobj.AddTest(Less_20V, true);
                     }
                 }
                 else
                 {
-                    set_load.UpdateTestResult(TestResult.Fail);
+                    set_load.UpdateTestResult(TestResult.FAIL);
                     set_load.UpdateTestDesc("TPR_MP1B could not switched its load to 820 ohms.verify setup and re-run.", -1);
                     testobj.AddTest(set_load, true);
                 }
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.QITestCases
             else
             {
                 ppt_reached.UpdateTestDesc("BSUT couldnot enter into Power Transfer Phase", -1);
-                ppt_reached.UpdateTestResult(TestResult.Fail);
+                ppt_reached.UpdateTestResult(TestResult.FAIL);
                 testobj.AddTest(ppt_reached, true);
             }
 

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Passed);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test Case is not applicable to Base Power Profile BSUT.");
             }
             return bStatus;
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCases
                     QITestResult testobj = testCase.TestResultObject;
                     // A result already marked Failed during capture is downgraded to
                     // InformationalFail, and the subtests are not evaluated.
-                    if (testobj.TestResult == TestResult.Failed)
+                    if (testobj.TestResult == TestResult.FAIL)
                     {
                         testobj.TestResult = TestResult.InformationalFail;
                       
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.Passed)
+                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCases
             QIPhaseControl newQIphase = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhasePowerTransfer, 0, 10, MsgType.CcMsg);
             if (newQIphase != null)
             {
-                powerTransferResult.UpdateTestResult(TestResult.Passed);
+                powerTransferResult.UpdateTestResult(TestResult.PASS);
                 testobj.AddTest(powerTransferResult, true);
 
                 double AssignedLoad = QIHelper.PotentialPowerValue;
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCases
                 if (FirstLoadMsg1 != null)
                 {
                     setTestResult.UpdateTestDesc("TPR_MP1A switched its load to " + AssignedLoad.ToString() + " ohm.");
-                    setTestResult.UpdateTestResult(TestResult.Passed);
+                    setTestResult.UpdateTestResult(TestResult.PASS);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(setTestResult, FirstLoadMsg1.GlobalPktIndex, FirstLoadMsg1.dStartTime, FirstLoadMsg1.dStopTime);
                     testobj.AddTest(setTestResult, true);
 
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCases
                     if(FirstLoadMsg2400!= null)
                     {
                         setTestResult2400.UpdateTestDesc("TPR_MP1A switched its load to 2.4K ohm, Observed at " + StaticHelpers.FormatTime(FirstLoadMsg2400.dStartTime, Units.MicroUnit));
-                        setTestResult2400.UpdateTestResult(TestResult.Passed);
+                        setTestResult2400.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(setTestResult2400, FirstLoadMsg2400.GlobalPktIndex, FirstLoadMsg2400.dStartTime, FirstLoadMsg2400.dStopTime);
                         this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance",
                       FirstLoadMsg2400.dStartTime.ToString(), "2400", Measurement_Unit.Ohm, "None"));
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCases
                         if (ControlErrorCount >= 10)
                         {
 
-                            msgResult.UpdateTestResult(TestResult.Passed);
+                            msgResult.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(msgResult, similar.First().GlobalPktIndex, similar.First().dStartTime, similar.Last().dStartTime);
                         }
                         else
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.QITestCases
                                     {
                                         ts = item.dStartTime + 0.010;
                                         rectVoltageResult.UpdateTestDesc("Load voltage exceeded 20V measured Vr is " + StaticHelpers.FormatVolt(rectVoltage2400, Units.MicroUnit, 3) + " at " + StaticHelpers.FormatTime(item.dStartTime + 0.010, Units.MicroUnit));
-                                        rectVoltageResult.UpdateTestResult(TestResult.NotApplicable);
+                                        rectVoltageResult.UpdateTestResult(TestResult.NA);
                                         ModuleHelperTPR.Map_TestResult_Timing(rectVoltageResult, ts, ts);
                                         this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage",
                                         ts.ToString(), rectVoltage2400.ToString(), Measurement_Unit.Volts, "None"));
@@ -260,9 +260,9 @@ namespace QiDataModelTPR.QITestCases
                             // When no sample went above 20 V, ts is still 0 and rectVoltage2400
                             // holds the last sample taken, or 0 if the list is empty. These values
                             // are what get recorded.
-                            if (rectVoltageResult.TestResult != TestResult.NotApplicable)
+                            if (rectVoltageResult.TestResult != TestResult.NA)
                             {
-                                rectVoltageResult.UpdateTestResult(TestResult.Passed);
+                                rectVoltageResult.UpdateTestResult(TestResult.PASS);
                                 rectVoltageResult.UpdateTestDesc("Load voltage does not exceed 20V through out the test.");
                                 ModuleHelperTPR.Map_TestResult_Timing(rectVoltageResult, ts, ts);
                                 this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage",
@@ -291,14 +291,14 @@ namespace QiDataModelTPR.QITestCases
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(rectVoltageResult2400, item.GlobalPktIndex, item.dStartTime + 0.010, item.dStartTime + 0.010);
                                         this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage",
                         (item.dStartTime + 0.010).ToString(), rectVoltage2400.ToString(), Measurement_Unit.Volts, "None"));
-                                        rectVoltageResult2400.UpdateTestResult(TestResult.NotApplicable);
+                                        rectVoltageResult2400.UpdateTestResult(TestResult.NA);
                                         break;
                                     }
                                 }
                             }
-                            if (rectVoltageResult2400.TestResult != TestResult.NotApplicable)
+                            if (rectVoltageResult2400.TestResult != TestResult.NA)
                             {
-                                rectVoltageResult2400.UpdateTestResult(TestResult.Passed);
+                                rectVoltageResult2400.UpdateTestResult(TestResult.PASS);
                                 rectVoltageResult2400.UpdateTestDesc("Load voltage does not exceed 16V in between packets after switching load to 2.4K ohm.");
 
                             }
@@ -316,7 +316,7 @@ namespace QiDataModelTPR.QITestCases
                         // The limit is 1 ms, with times in seconds. A result that is zero or
                         // negative also passes.
                         if (timeResult <= 0.001)
-                            TimingResult2400.UpdateTestResult(TestResult.Passed);
+                            TimingResult2400.UpdateTestResult(TestResult.PASS);
                         else
                             TimingResult2400.UpdateTestResult(TestResult.Error);
                         TimingResult2400.UpdateTestDesc("Tester Took " + StaticHelpers.FormatTime(timeResult, Units.MicroUnit) + " to switch from " + AssignedLoad.ToString() + " ohm to 2.4K ohm. Limit [ < 1ms ]");
@@ -333,7 +333,7 @@ namespace QiDataModelTPR.QITestCases
                         // Passed.
                         voltageatV1 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, (FirstLoadMsg2400.dStartTime - 1), 0.1);
                         voltageatV2 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, (FirstLoadMsg2400.dStartTime + 1), 0.1);
-                        RectifiedVoltageResult2400.UpdateTestResult(TestResult.Passed);
+                        RectifiedVoltageResult2400.UpdateTestResult(TestResult.PASS);
                         RectifiedVoltageResult2400.UpdateTestDesc("Measured V1 and V2 are " + StaticHelpers.FormatVolt(voltageatV1, Units.MicroUnit, 3) + " and " + StaticHelpers.FormatVolt(voltageatV2, Units.MicroUnit, 3) + " 1Sec before and after switching to 2.4K ohm");
 
                         ModuleHelperTPR.Map_TestResult_Timing(RectifiedVoltageResult2400, (FirstLoadMsg2400.dStartTime - 1), (FirstLoadMsg2400.dStartTime + 1));

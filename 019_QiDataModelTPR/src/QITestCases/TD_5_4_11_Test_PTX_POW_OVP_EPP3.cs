@@ -78,7 +78,7 @@ namespace QiDataModelTPR.QITestCases
                     QITestResult testobj = testCase.TestResultObject;
 
                     // A skipped test is reported as OPTIONAL rather than being validated.
-                    if (testobj.TestResult == TestResult.SKIP)
+                    if (testobj.TestResult == TestResult.SKIPPED)
                         testobj.TestResult = TestResult.OPTIONAL;
                     else
                         ValidateSubtestEPP3(testobj, qIvalidationhelpers[0]);
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.QITestCases
                                     {
                                         Q_5_4_11_vRstatus20.UpdateTestDesc("Load voltage exceeded 20V measured Vr is " + StaticHelpers.FormatVolt(TPR_voltage,Units.mSec, 3) + " at " +
                                             StaticHelpers.FormatTime(kvp.dStartTime + .01, Units.mSec), -1);
-                                        Q_5_4_11_vRstatus20.UpdateTestResult(TestResult.ERROR);
+                                        Q_5_4_11_vRstatus20.UpdateTestResult(TestResult.Error);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Q_5_4_11_vRstatus20, kvp.GlobalPktIndex, kvp.dStartTime + 0.01, kvp.dStartTime + 0.01);
                                         testobj.AddTest(Q_5_4_11_vRstatus20, true);
                                         break;
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.QITestCases
                             }
                             // When no ERROR was recorded, the subtest is added here as PASS. The
                             // ERROR path already added it inside the loop.
-                            if (Q_5_4_11_vRstatus20.TestResult != TestResult.ERROR)
+                            if (Q_5_4_11_vRstatus20.TestResult != TestResult.Error)
                             {
                                 Q_5_4_11_vRstatus20.UpdateTestResult(TestResult.PASS);
                                 Q_5_4_11_vRstatus20.UpdateTestDesc("Load voltage does not exceed 20V through out the test.", -1);
@@ -279,12 +279,12 @@ namespace QiDataModelTPR.QITestCases
                                         Q_5_4_11_VrStatus2.UpdateTestDesc("Load voltage exceeded 16V measured Vr is " + StaticHelpers.FormatVolt(TPR_voltage, Units.mSec, 3) + " at " +
                                             StaticHelpers.FormatTime(kvp.dStartTime + .01, Units.mSec), -1);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Q_5_4_11_VrStatus2, kvp.GlobalPktIndex, kvp.dStartTime + 0.01, kvp.dStartTime + 0.01);
-                                        Q_5_4_11_VrStatus2.UpdateTestResult(TestResult.ERROR);
+                                        Q_5_4_11_VrStatus2.UpdateTestResult(TestResult.Error);
                                         break;
                                     }
                                 }
                             }
-                            if (Q_5_4_11_VrStatus2.TestResult != TestResult.ERROR)
+                            if (Q_5_4_11_VrStatus2.TestResult != TestResult.Error)
                             {
                                 Q_5_4_11_VrStatus2.UpdateTestResult(TestResult.PASS);
                                 Q_5_4_11_VrStatus2.UpdateTestDesc("Load voltage does not exceed 16V in between packets after switching load to 2.4K ohm.", -1);

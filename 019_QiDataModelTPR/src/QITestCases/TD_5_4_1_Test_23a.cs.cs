@@ -98,7 +98,7 @@ namespace QiDataModelTPR.QITestCases
 
                 if (CommonHelper.IsSkip_testCase)//check termination request & skip condition
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
 
                 }
@@ -125,14 +125,14 @@ namespace QiDataModelTPR.QITestCases
                 if (qIvalidationhelpers.Count > 0)
                 {
                     QITestResult testResult = testCase.TestResultObject;
-                    if (testResult.TestResult == TestResult.Skip)
+                    if (testResult.TestResult == TestResult.SKIPPED)
                         testResult.TestResult = TestResult.NA;
                     else
                         ValidateSubtest1(testResult, qIvalidationhelpers[0]);
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", - 1);
                 }
             }
@@ -172,19 +172,19 @@ namespace QiDataModelTPR.QITestCases
                     // Pass.
                     AssersionMsg assertmsg = m_ObjComm.objhelper.ValidateLoad(strResult_100Load, appropiatePkts, 16.0, 8.0, CoilType.PrimaryCoil_42mm_Resonant);
                     string strDesc = "Load Resistance";
-                    if (strResult_100Load.TestResult == TestResult.Pass &&  assertmsg!=null)
+                    if (strResult_100Load.TestResult == TestResult.PASS &&  assertmsg!=null)
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(strDesc, assertmsg.dStartTime.ToString(), "16", Measurement_Unit.Ohm, "None"));
                    
                     testobj.AddTest(strResult_100Load, true);
 
                     assertmsg = m_ObjComm.objhelper.ValidateLoad(strResult_55Load, appropiatePkts, 8.0, 3.5, CoilType.PrimaryCoil_42mm_Resonant);
-                    if (strResult_55Load.TestResult == TestResult.Pass && assertmsg != null)
+                    if (strResult_55Load.TestResult == TestResult.PASS && assertmsg != null)
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(strDesc, assertmsg.dStartTime.ToString(), "8", Measurement_Unit.Ohm, "None"));
 
                     testobj.AddTest(strResult_55Load, true);
 
                     assertmsg = m_ObjComm.objhelper.ValidateLoad(strResult_30Load, appropiatePkts, 3.5, -1.0, CoilType.PrimaryCoil_42mm_Resonant);
-                    if (strResult_30Load.TestResult == TestResult.Pass && assertmsg != null)
+                    if (strResult_30Load.TestResult == TestResult.PASS && assertmsg != null)
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(strDesc, assertmsg.dStartTime.ToString(), "3.5", Measurement_Unit.Ohm, "None"));
 
                     testobj.AddTest(strResult_30Load, true);
@@ -228,19 +228,19 @@ namespace QiDataModelTPR.QITestCases
                                 // out-of-range reading is reported.
                                 if (samples != 0)
                                 {
-                                    strResult_Vr.UpdateTestResult(TestResult.Fail);
+                                    strResult_Vr.UpdateTestResult(TestResult.FAIL);
                                     strResult_Vr.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 4.2V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(samples, Units.Milli) + " Limits [4.12V ~ 4.28V]",  - 1);
                                 }
                                 else
                                 {
-                                    strResult_Vr.UpdateTestResult(TestResult.Incomplete);
+                                    strResult_Vr.UpdateTestResult(TestResult.INCOMPLETE);
                                     strResult_Vr.UpdateTestDesc("Tester unable to measure rectified voltage after 2 minutes",  - 1);
                                 }
                             }
                             else
                             {
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(strResult_Vr, requiredpktind.GlobalPktIndex, requiredpktind.dStopTime + 0.01, requiredpktind.dStopTime + 0.01);
-                                strResult_Vr.UpdateTestResult(TestResult.Pass);
+                                strResult_Vr.UpdateTestResult(TestResult.PASS);
 
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (requiredpktind.dStopTime + 0.01).ToString(),  samples.ToString(), Measurement_Unit.V, "None"));
 
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.QITestCases
                         else
                         {
                             strResult_Vr.UpdateTestDesc("BSUT could not regulate voltage and control error value were not in limits",  - 1);
-                            strResult_Vr.UpdateTestResult(TestResult.Fail);
+                            strResult_Vr.UpdateTestResult(TestResult.FAIL);
                         }
 
                         testobj.AddTest(strResult_Vr, true);
@@ -260,14 +260,14 @@ namespace QiDataModelTPR.QITestCases
                 else
                 {
                     strResult_Vr.UpdateTestDesc("BSUT detacahed abruptly and tester unable to monitor for 2 minutes", - 1);
-                    strResult_Vr.UpdateTestResult(TestResult.Incomplete);
+                    strResult_Vr.UpdateTestResult(TestResult.INCOMPLETE);
                     testobj.AddTest(strResult_Vr, true);
                 }
 
             }
             else
             {
-                strResult_ET.UpdateTestResult(TestResult.Incomplete);
+                strResult_ET.UpdateTestResult(TestResult.INCOMPLETE);
                 strResult_ET.UpdateTestDesc("Tester could not establish communication with BSUT with Vr= 4.2V ",  - 1);
                 testobj.AddTest(strResult_ET, true);
             }

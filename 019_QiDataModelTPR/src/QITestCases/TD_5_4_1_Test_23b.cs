@@ -49,7 +49,7 @@ namespace QiDataModelTPR.QITestCases
                 // A skip is flagged on the result here, and ValidateTest later turns it into NA.
                 if (QiDataResultsModel.CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", TestResultDescrptnPrefix.Message);
                 }
                 // Exactly one helper is added per run; ValidateTest reads only index 0.
@@ -73,7 +73,7 @@ namespace QiDataModelTPR.QITestCases
                 if (qIvalidationhelpers.Count>0)
                 {
                     var testobj = testCase.TestResultObject;
-                    if (testobj.TestResult == TestResult.Skip)
+                    if (testobj.TestResult == TestResult.SKIPPED)
                     {
                         testobj.TestResult = TestResult.NA;
                     }
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", TestResultDescrptnPrefix.Comment);
                 }
             }
@@ -121,13 +121,13 @@ namespace QiDataModelTPR.QITestCases
                     // resistance is recorded only when that step passed and an assertion packet
                     // was returned.
                     var assertnPacket = m_ObjComm.objhelper.ValidateLoad(ProtocolCompliance_16, iPackets, 16, 8.7, CoilType.B);
-                    if (ProtocolCompliance_16.TestResult == TestResult.Passed && assertnPacket!=null)
+                    if (ProtocolCompliance_16.TestResult == TestResult.PASS && assertnPacket!=null)
                     {
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assertnPacket.dStartTime.ToString(), "16", Measurement_Unit.Ohm, "None"));
                     }
                     testobj.AddTest(ProtocolCompliance_16);
                     assertnPacket = m_ObjComm.objhelper.ValidateLoad(ProtocolCompliance_8_7, iPackets, 8.7, -1, CoilType.B);
-                    if (ProtocolCompliance_8_7.TestResult == TestResult.Passed && assertnPacket != null)
+                    if (ProtocolCompliance_8_7.TestResult == TestResult.PASS && assertnPacket != null)
                     {
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assertnPacket.dStartTime.ToString(), "8.7", Measurement_Unit.Ohm, "None"));
                     }
@@ -174,12 +174,12 @@ namespace QiDataModelTPR.QITestCases
                                 // voltage rather than a regulation failure.
                                 if (RectifiedV_Value != 0)
                                 {
-                                    ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.Fail);
+                                    ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.FAIL);
                                     ProtocolCompliance_120s_RectifiedVolt.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 7V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(RectifiedV_Value) + " Limits [6.86V ~7.14V]", TestResultDescrptnPrefix.Comment);
                                 }
                                 else
                                 {
-                                    ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.Failed);
+                                    ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.FAIL);
                                     ProtocolCompliance_120s_RectifiedVolt.UpdateTestDesc("Tester unable to measure rectified voltage after 2 minutes", TestResultDescrptnPrefix.Comment);
                                 }
 
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCases
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(ProtocolCompliance_120s_RectifiedVolt, QiMsg_RectifiedV.GlobalPktIndex, QiMsg_RectifiedV.dStopTime + 0.01, QiMsg_RectifiedV.dStopTime + 0.01);
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (QiMsg_RectifiedV.dStopTime + 0.01).ToString(), RectifiedV_Value.ToString(), Measurement_Unit.Volt, "None"));
 
-                                ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.Passed);
+                                ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.PASS);
                                 ProtocolCompliance_120s_RectifiedVolt.UpdateTestDesc("TPR regulated Rectified voltage Vr to 7V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(RectifiedV_Value) + " Limits [6.86V ~ 7.14V], Measured time is: " + StaticHelpers.FormatTime(QiMsg_RectifiedV.dStopTime + 0.01), TestResultDescrptnPrefix.Comment);
 
                             }
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCases
                         else
                         {
                             ProtocolCompliance_120s_RectifiedVolt.UpdateTestDesc("BSUT could not regulate voltage and control error value were not in limits ", TestResultDescrptnPrefix.Comment);
-                            ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.Fail);
+                            ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.FAIL);
                         }
                         testobj.AddTest(ProtocolCompliance_120s_RectifiedVolt);
 
@@ -210,13 +210,13 @@ namespace QiDataModelTPR.QITestCases
                 else
                 {
                     ProtocolCompliance_120s_RectifiedVolt.UpdateTestDesc("BSUT detacahed abruptly and tester unable to monitor for 2 minutes", TestResultDescrptnPrefix.Comment);
-                    ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.Failed);
+                    ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(ProtocolCompliance_120s_RectifiedVolt);
                 }
             }
             else
             {
-                ProtocolCompliance_7V.UpdateTestResult(TestResult.Failed);
+                ProtocolCompliance_7V.UpdateTestResult(TestResult.FAIL);
                 ProtocolCompliance_7V.UpdateTestDesc("Tester could not establish communication with BSUT with Vr= 7V ", TestResultDescrptnPrefix.Comment);
                 // On a failed 7 V check, no load or voltage subtests are added.
                 testobj.AddTest(ProtocolCompliance_7V); return false;

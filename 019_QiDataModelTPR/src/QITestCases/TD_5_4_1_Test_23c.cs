@@ -45,7 +45,7 @@ namespace QiDataModelTPR.QITestCases
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs_C());
                 if (QiDataResultsModel.CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", TestResultDescrptnPrefix.Message);
                 }
                 // Exactly one helper is added per run; ValidateTest reads only index 0.
@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCases
                 if (qIvalidationhelpers.Count > 0)
                 {
                     var testobj = testCase.TestResultObject;
-                    if (testobj.TestResult == TestResult.Skip)
+                    if (testobj.TestResult == TestResult.SKIPPED)
                     {
                         // A skip flagged during execution is reported as NA here.
                         testobj.TestResult = TestResult.NA;
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", TestResultDescrptnPrefix.Comment);
                 }
             }
@@ -116,22 +116,22 @@ namespace QiDataModelTPR.QITestCases
                     // The second load argument is the next step's load, 64 to 32 to 16 to 10; the
                     // last step passes -1 because no step follows.
                     var assertnPacket = m_ObjComm.objhelper.ValidateLoad(ProtocolCompliance_64, iPackets, 64, 32, CoilType.C);
-                    if (ProtocolCompliance_64.TestResult == TestResult.Passed && assertnPacket != null)
+                    if (ProtocolCompliance_64.TestResult == TestResult.PASS && assertnPacket != null)
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assertnPacket.dStartTime.ToString(), "64", Measurement_Unit.Ohm, "None"));
 
                     testobj.AddTest(ProtocolCompliance_64);
                     assertnPacket = m_ObjComm.objhelper.ValidateLoad(ProtocolCompliance_32, iPackets, 32, 16, CoilType.C);
-                    if (ProtocolCompliance_32.TestResult == TestResult.Passed && assertnPacket != null)
+                    if (ProtocolCompliance_32.TestResult == TestResult.PASS && assertnPacket != null)
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assertnPacket.dStartTime.ToString(), "32", Measurement_Unit.Ohm, "None"));
 
                     testobj.AddTest(ProtocolCompliance_32);
                     assertnPacket = m_ObjComm.objhelper.ValidateLoad(ProtocolCompliance_16, iPackets, 16, 10, CoilType.C);
-                    if (ProtocolCompliance_16.TestResult == TestResult.Passed && assertnPacket != null)
+                    if (ProtocolCompliance_16.TestResult == TestResult.PASS && assertnPacket != null)
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assertnPacket.dStartTime.ToString(), "16", Measurement_Unit.Ohm, "None"));
 
                     testobj.AddTest(ProtocolCompliance_16);
                     assertnPacket = m_ObjComm.objhelper.ValidateLoad(ProtocolCompliance_10, iPackets, 10, -1, CoilType.C);
-                    if (ProtocolCompliance_10.TestResult == TestResult.Passed && assertnPacket != null)
+                    if (ProtocolCompliance_10.TestResult == TestResult.PASS && assertnPacket != null)
                     {
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assertnPacket.dStartTime.ToString(), "10", Measurement_Unit.Ohm, "None"));
                     }
@@ -171,12 +171,12 @@ namespace QiDataModelTPR.QITestCases
                                 // sampled.
                                 if (RectifiedV_Value != 0)
                                 {
-                                    ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.Fail);
+                                    ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.FAIL);
                                     ProtocolCompliance_120s_RectifiedVolt.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 4.2V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(RectifiedV_Value) + " Limits [4.12V ~ 4.28]", TestResultDescrptnPrefix.Comment);
                                 }
                                 else
                                 {
-                                    ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.Failed);
+                                    ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.FAIL);
                                     ProtocolCompliance_120s_RectifiedVolt.UpdateTestDesc("Tester unable to measure rectified voltage after 2 minutes", TestResultDescrptnPrefix.Comment);
                                 }
 
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCases
                                 // on pass, only the result timing.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(ProtocolCompliance_120s_RectifiedVolt, QiMsg_RectifiedV.GlobalPktIndex, QiMsg_RectifiedV.dStopTime + 0.01, QiMsg_RectifiedV.dStopTime + 0.01);
 
-                                ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.Passed);
+                                ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.PASS);
                                 ProtocolCompliance_120s_RectifiedVolt.UpdateTestDesc("TPR regulated Rectified voltage Vr to 4.2V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(RectifiedV_Value) + " Limits [4.12V ~ 4.28V], Measured at: " + StaticHelpers.FormatTime(QiMsg_RectifiedV.dStopTime + 0.01), TestResultDescrptnPrefix.Comment);
 
                             }
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCases
                         else
                         {
                             ProtocolCompliance_120s_RectifiedVolt.UpdateTestDesc("BSUT could not regulate voltage and control error value were not in limits", TestResultDescrptnPrefix.Comment);
-                            ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.Fail);
+                            ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.FAIL);
                         }
                         testobj.AddTest(ProtocolCompliance_120s_RectifiedVolt);
 
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCases
                 else
                 {
                     ProtocolCompliance_120s_RectifiedVolt.UpdateTestDesc("BSUT detacahed abruptly and tester unable to monitor for 2 minutes", TestResultDescrptnPrefix.Comment);
-                    ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.Failed);
+                    ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(ProtocolCompliance_120s_RectifiedVolt);
                 }
             }
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCases
                 // On a failed 4.2 V check, the establishment result and a failed voltage result
                 // are added, but no load subtests.
                 testobj.AddTest(ProtocolCompliance_4_2V);
-                ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.Failed);
+                ProtocolCompliance_120s_RectifiedVolt.UpdateTestResult(TestResult.FAIL);
                 ProtocolCompliance_120s_RectifiedVolt.UpdateTestDesc("Tester Could not establish Communication after full load.verify setup and re-run.", TestResultDescrptnPrefix.Comment);
                 testobj.AddTest(ProtocolCompliance_120s_RectifiedVolt);
                 return false;

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCases
                     // so ValidateTest has to look for Skipped itself.
                     if (CommonHelper.IsSkip_testCase == true)
                     {
-                        this.testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                        this.testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         this.testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
                     // Exactly one helper is added per run; ValidateTest reads only index 0.
@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                this.testObj.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                this.testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 this.testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.", -1);
             }
             return qRet;
@@ -101,12 +101,12 @@ namespace QiDataModelTPR.QITestCases
                 if (this.qIvalidationhelpers.Count > 0)
                 {
                     QITestResult qIRslt = this.testCase.TestResultObject;
-                    if (qIRslt.TestResult == TestResult.Skipped)
-                        qIRslt.TestResult = TestResult.Not_Tested;
+                    if (qIRslt.TestResult == TestResult.SKIPPED)
+                        qIRslt.TestResult = TestResult.NotTested;
                     else
                         ValidateSubtest4(qIRslt, this.qIvalidationhelpers[0]);
                 }
-                else if (!(this.testCase.TestResultObject.TestResult == TestResult.Not_Applicable))
+                else if (!(this.testCase.TestResultObject.TestResult == TestResult.NA))
                 {
                     this.testCase.TestResultObject.UpdateTestResult(TestResult.GreenInformative);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             // Not_Applicable is the result used for a pass here, the same as in
                             // the FOD steps.
-                            qiTst2.UpdateTestResult(TestResult.Not_Applicable);
+                            qiTst2.UpdateTestResult(TestResult.NA);
                             qiTst2.UpdateTestDesc("TPR regulated Rectified voltage Vr to 7.5V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(_rectvolt) +" Limits [7.35V ~ 7.65V] , Measured at : " + StaticHelpers.FormatTime(selectqiMsg.dStopTime+0.01), -1);
 
 

@@ -53,7 +53,7 @@ namespace QiDataModelTPR.QITestCases
                
                 if (CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                 }
                 // The captured messages are always stored, even when the run is skipped, so
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCases
                     QITestResult qITestResult = testCase.TestResultObject;
                     // A skipped run is recorded as not executed instead of being validated.
                     // Skipped is set in ExecuteTestcase.
-                    if (qITestResult.TestResult == TestResult.Skipped)
+                    if (qITestResult.TestResult == TestResult.SKIPPED)
                         qITestResult.TestResult = TestResult.NoTestExecuted;
                     else
                         ValidateSubtest6(qITestResult, qIvalidationhelpers[0]);
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCases
                 {
 
                     AssersionMsg assStartmsg = m_ObjComm.objhelper.ValidateLoad(loadchng16ohms, QiPackets, 16, 8, CoilType.TPR);
-                    if (loadchng16ohms.TestResult == TestResult.Pass && assStartmsg != null)
+                    if (loadchng16ohms.TestResult == TestResult.PASS && assStartmsg != null)
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assStartmsg.dStartTime.ToString(), "16", Measurement_Unit.Ohms, "None"));
 
                     testobj.AddTest(loadchng16ohms, true);
@@ -131,13 +131,13 @@ namespace QiDataModelTPR.QITestCases
                     // The third argument is the expected load in ohms. The fourth appears to be
                     // the load that follows it; the last load passes -1.
                     assStartmsg = m_ObjComm.objhelper.ValidateLoad(loadchng8ohms, QiPackets, 8, 5, CoilType.TPR);
-                    if (loadchng8ohms.TestResult == TestResult.Pass && assStartmsg != null)
+                    if (loadchng8ohms.TestResult == TestResult.PASS && assStartmsg != null)
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assStartmsg.dStartTime.ToString(), "8", Measurement_Unit.Ohms, "None"));
 
                     testobj.AddTest(loadchng8ohms, true);
 
                     assStartmsg = m_ObjComm.objhelper.ValidateLoad(loadchng5ohms, QiPackets, 5, -1, CoilType.TPR);
-                    if (loadchng5ohms.TestResult == TestResult.Pass && assStartmsg != null)
+                    if (loadchng5ohms.TestResult == TestResult.PASS && assStartmsg != null)
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assStartmsg.dStartTime.ToString(), "5", Measurement_Unit.Ohms, "None"));
 
                     testobj.AddTest(loadchng5ohms, true);
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCases
                                 // as a regulation failure.
                                 if (regulatedvoltage != 0)
                                 {
-                                    Rectifiedvoltage.UpdateTestResult(TestResult.Fail);
+                                    Rectifiedvoltage.UpdateTestResult(TestResult.FAIL);
                                     Rectifiedvoltage.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 5V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(regulatedvoltage, Units.None, 3) + " Limits [4.9V ~5.1V]", -1);
                                 }
                                 else
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                Rectifiedvoltage.UpdateTestResult(TestResult.Pass);
+                                Rectifiedvoltage.UpdateTestResult(TestResult.PASS);
                                 // The reported time is 0.01 s after the matching packet stops, and
                                 // the same value is used for the index mapping and the
                                 // measurement.
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCases
                         else
                         {
                             Rectifiedvoltage.UpdateTestDesc("BSUT could not regulate voltage and control error value were not in limits", -1);
-                            Rectifiedvoltage.UpdateTestResult(TestResult.Fail);
+                            Rectifiedvoltage.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else

@@ -74,7 +74,7 @@ namespace QiDataModelTPR.QITestCases
 
                         if (CommonHelper.IsSkip_testCase)
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                             testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", CollectionEnum._1);
                         }
 
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCases
 
                     // Writes the property directly instead of calling UpdateTestResult, so the
                     // skip description set during execution stays.
-                    if (testObj.TestResult == TestResult.Skip)
+                    if (testObj.TestResult == TestResult.SKIPPED)
                         testObj.TestResult = TestResult.NA;
                     else
                         ValidateSubtestEPP3(testObj, qIvalidationhelpers[0]);
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.QITestCases
                             double exp240vrmeastime = tpr240.dStartTime + 1;
                             double exp240vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp240vrmeastime, QIConstants.Const_500milei);
                             double exp240vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp240vrmeastime, QIConstants.Const_500milei);
-                            s2.UpdateTestResult(TestResult.Pass);
+                            s2.UpdateTestResult(TestResult.PASS);
                             s2.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 240ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp240vrmeasvalue * exp240vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp240vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s2, tpr240.GlobalPktIndex, tpr240.dStartTime, tpr240.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr240.dStartTime.ToString(), "240", Measurement_Unit.Ohms, "None"));
@@ -269,7 +269,7 @@ namespace QiDataModelTPR.QITestCases
                             double exp120vrmeastime = tpr120.dStartTime + 1;
                             double exp120vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp120vrmeastime, QIConstants.Const_500milei);
                             double exp120vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp120vrmeastime, QIConstants.Const_500milei);
-                            s3.UpdateTestResult(TestResult.Pass);
+                            s3.UpdateTestResult(TestResult.PASS);
                             s3.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 120ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp120vrmeasvalue * exp120vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp120vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s3, tpr120.GlobalPktIndex, tpr120.dStartTime, tpr120.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr120.dStartTime.ToString(), "120", Measurement_Unit.Ohms, "None"));
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.QITestCases
                             double exp82vrmeastime = tpr82.dStartTime + 1;
                             double exp82vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp82vrmeastime, QIConstants.Const_500milei);
                             double exp82vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp82vrmeastime, QIConstants.Const_500milei);
-                            s4.UpdateTestResult(TestResult.Pass);
+                            s4.UpdateTestResult(TestResult.PASS);
                             s4.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 82ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp82vrmeasvalue * exp82vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp82vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s4, tpr82.GlobalPktIndex, tpr82.dStartTime, tpr82.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr82.dStartTime.ToString(), "82", Measurement_Unit.Ohms, "None"));
@@ -350,7 +350,7 @@ namespace QiDataModelTPR.QITestCases
                             double exp42vrmeastime = tpr42.dStartTime + 1;
                             double exp42vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp42vrmeastime, QIConstants.Const_500milei);
                             double exp42vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp42vrmeastime, QIConstants.Const_500milei);
-                            s5.UpdateTestResult(TestResult.Pass);
+                            s5.UpdateTestResult(TestResult.PASS);
                             s5.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 42ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp42vrmeasvalue * exp42vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp42vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s5, tpr42.GlobalPktIndex, tpr42.dStartTime, tpr42.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr42.dStartTime.ToString(), "42", Measurement_Unit.Ohms, "None"));
@@ -389,7 +389,7 @@ namespace QiDataModelTPR.QITestCases
                             double exp27vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp27vrmeastime, QIConstants.Const_500milei);
                             double exp27vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp27vrmeastime, QIConstants.Const_500milei);
 
-                            s6.UpdateTestResult(TestResult.Pass);
+                            s6.UpdateTestResult(TestResult.PASS);
                             s6.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 27ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp27vrmeasvalue * exp27vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp27vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s6, tpr27.GlobalPktIndex, tpr27.dStartTime, tpr27.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr27.dStartTime.ToString(), "27", Measurement_Unit.Ohms, "None"));
@@ -428,7 +428,7 @@ namespace QiDataModelTPR.QITestCases
                             double exp20vrmeastime = tpr20.dStartTime + 1;
                             double exp20vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp20vrmeastime, QIConstants.Const_500milei);
                             double exp20vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp20vrmeastime, QIConstants.Const_500milei);
-                            s7.UpdateTestResult(TestResult.Pass);
+                            s7.UpdateTestResult(TestResult.PASS);
                             s7.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 20ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp20vrmeasvalue * exp20vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp20vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s7, tpr20.GlobalPktIndex, tpr20.dStartTime, tpr20.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr20.dStartTime.ToString(), "20", Measurement_Unit.Ohms, "None"));
@@ -466,7 +466,7 @@ namespace QiDataModelTPR.QITestCases
                             double exp16vrmeastime = tpr16.dStartTime + 1;
                             double exp16vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp16vrmeastime, QIConstants.Const_500milei);
                             double exp16vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp16vrmeastime, QIConstants.Const_500milei);
-                            s8.UpdateTestResult(TestResult.Pass);
+                            s8.UpdateTestResult(TestResult.PASS);
                             s8.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 16ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp16vrmeasvalue * exp16vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp16vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s8, tpr16.GlobalPktIndex, tpr16.dStartTime, tpr16.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr16.dStartTime.ToString(), "16", Measurement_Unit.Ohms, "None"));
@@ -504,7 +504,7 @@ namespace QiDataModelTPR.QITestCases
                             double exp144vrmeastime = tpr144.dStartTime + 1;
                             double exp144vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp144vrmeastime, QIConstants.Const_500milei);
                             double exp144vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp144vrmeastime, QIConstants.Const_500milei);
-                            s9.UpdateTestResult(TestResult.Pass);
+                            s9.UpdateTestResult(TestResult.PASS);
                             s9.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 14.4ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp144vrmeasvalue * exp144vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp144vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s9, tpr144.GlobalPktIndex, tpr144.dStartTime, tpr144.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr144.dStartTime.ToString(), "14.4", Measurement_Unit.Ohms, "None"));
@@ -543,7 +543,7 @@ namespace QiDataModelTPR.QITestCases
                             double exp12vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp12vrmeastime, QIConstants.Const_500milei);
                             double exp12vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp12vrmeastime, QIConstants.Const_500milei);
 
-                            s10.UpdateTestResult(TestResult.Pass);
+                            s10.UpdateTestResult(TestResult.PASS);
                             s10.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 12ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp12vrmeasvalue * exp12vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp12vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s10, tpr12ohms.GlobalPktIndex, tpr12ohms.dStartTime, tpr12ohms.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr12ohms.dStartTime.ToString(), "12", Measurement_Unit.Ohms, "None"));
@@ -610,7 +610,7 @@ namespace QiDataModelTPR.QITestCases
                                     if (bestsequnceofcontrolerrpkts.Count >= QIConstants._10)
                                     {
                                         s20.UpdateTestDesc("Tester sent Sequence of Control Error packets with 0, -1, +1 sent after applying 12ohm", CollectionEnum.neg1);
-                                        s20.UpdateTestResult(TestResult.Pass);
+                                        s20.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(s20, bestsequnceofcontrolerrpkts.First().GlobalPktIndex, bestsequnceofcontrolerrpkts.First().dStartTime, bestsequnceofcontrolerrpkts.Last().dStopTime);
 
                                         double rippleVal = 0;
@@ -639,7 +639,7 @@ namespace QiDataModelTPR.QITestCases
                                                 // Error, not Fail.
                                                 if (rippleVal < 11.4 || rippleVal > 12.6)
                                                     s11.UpdateTestResult(TestResult.Error);
-                                                else s11.UpdateTestResult(TestResult.Pass);
+                                                else s11.UpdateTestResult(TestResult.PASS);
 
                                                 s11.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(rippleVal, Units.milli) + " ,at " + StaticHelpers.FormatTime(timeofmeasurement, Units.milli) + " Limits" + "[" + "11.4" + "v" + " ~ " + "12.6" + "v" + "]", CollectionEnum.neg1);
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(s11, lastcontroldmsgAfterAcceptingUserPkts.GlobalPktIndex, timeofmeasurement, timeofmeasurement);
@@ -657,7 +657,7 @@ namespace QiDataModelTPR.QITestCases
                                     else
                                     {
                                         s20.UpdateTestDesc("Tester failed to send 10 Control Error packets with 0, -1, +1 after applying 12ohm", CollectionEnum.neg1);
-                                        s20.UpdateTestResult(TestResult.Fail);
+                                        s20.UpdateTestResult(TestResult.FAIL);
                                     }
 
 
@@ -665,21 +665,21 @@ namespace QiDataModelTPR.QITestCases
                                 else
                                 {
                                     s20.UpdateTestDesc("Tester failed to send 10 Control Error packets with 0, -1, +1 after applying 12ohm", CollectionEnum.neg1);
-                                    s20.UpdateTestResult(TestResult.Fail);
+                                    s20.UpdateTestResult(TestResult.FAIL);
                                 }
 
                             }
                             else
                             {
                                 s20.UpdateTestDesc("Tester failed to send 10 Control Error packets with 0, -1, +1 after applying 12ohm", CollectionEnum.neg1);
-                                s20.UpdateTestResult(TestResult.Fail);
+                                s20.UpdateTestResult(TestResult.FAIL);
                             }
 
                         }
                         else
                         {
                             s20.UpdateTestDesc("Tester failed to apply 12ohm", CollectionEnum.neg1);
-                            s20.UpdateTestResult(TestResult.Fail);
+                            s20.UpdateTestResult(TestResult.FAIL);
                         }
                         testobj.AddTest(s20);
 

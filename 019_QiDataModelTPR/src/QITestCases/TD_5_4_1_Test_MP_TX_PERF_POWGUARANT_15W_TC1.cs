@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCases
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs_MP1B());
                         if (CommonHelper.IsSkip_testCase)
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                             testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                         }
                         // The capture is stored even if the case was skipped. ValidateTest then
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCases
                 if (qIvalidationhelpers.Count > 0)
                 {
                     QITestResult ParentTest = testCase.TestResultObject;
-                    if (ParentTest.TestResult == TestResult.Skip)
+                    if (ParentTest.TestResult == TestResult.SKIPPED)
                         ParentTest.TestResult = TestResult.NA;
                     else
                         ValidateSubtestEPP2(ParentTest, qIvalidationhelpers[0]);
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCases
                             // the reported power.
                             double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assstartMsg192ohms.dStartTime + 1, 0.5);
                             double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assstartMsg192ohms.dStartTime + 1, 0.5);
-                            ttestrload192.UpdateTestResult(TestResult.Pass);
+                            ttestrload192.UpdateTestResult(TestResult.PASS);
                             ttestrload192.UpdateTestDesc("TPR_MP1B Switched its load to 192ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime((assstartMsg192ohms.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload192, assstartMsg192ohms.GlobalPktIndex, assstartMsg192ohms.dStartTime, assstartMsg192ohms.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assstartMsg192ohms.dStartTime.ToString()), "192", Measurement_Unit.Ohm_, "None"));
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload96.dStartTime + 1, 0.5);
                             double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload96.dStartTime + 1, 0.5);
-                            ttestrload96.UpdateTestResult(TestResult.Pass);
+                            ttestrload96.UpdateTestResult(TestResult.PASS);
                             ttestrload96.UpdateTestDesc("TPR_MP1B Switched its load to 96ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload96.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload96, assload96.GlobalPktIndex, assload96.dStartTime, assload96.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload96.dStartTime.ToString()), "96", Measurement_Unit.Ohm_, "None"));
@@ -302,7 +302,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload82.dStartTime + 1, 0.5);
                             double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload82.dStartTime + 1, 0.5);
-                            ttestrload82.UpdateTestResult(TestResult.Pass);
+                            ttestrload82.UpdateTestResult(TestResult.PASS);
                             ttestrload82.UpdateTestDesc("TPR_MP1B Switched its load to 82ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload82.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload82, assload82.GlobalPktIndex, assload82.dStartTime, assload82.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload82.dStartTime.ToString()), "82", Measurement_Unit.Ohm_, "None"));
@@ -338,7 +338,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload42.dStartTime + 1, 0.5);
                             double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload42.dStartTime + 1, 0.5);
-                            ttestrload42.UpdateTestResult(TestResult.Pass);
+                            ttestrload42.UpdateTestResult(TestResult.PASS);
                             ttestrload42.UpdateTestDesc("TPR_MP1B Switched its load to 42ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload42.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload42, assload42.GlobalPktIndex, assload42.dStartTime, assload42.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload42.dStartTime.ToString()), "42", Measurement_Unit.Ohm_, "None"));
@@ -375,7 +375,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload27.dStartTime + 1, 0.5);
                             double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload27.dStartTime + 1, 0.5);
-                            ttestrload27.UpdateTestResult(TestResult.Pass);
+                            ttestrload27.UpdateTestResult(TestResult.PASS);
                             ttestrload27.UpdateTestDesc("TPR_MP1B Switched its load to 27ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload27.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload27, assload27.GlobalPktIndex, assload27.dStartTime, assload27.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload27.dStartTime.ToString()), "27", Measurement_Unit.Ohm_, "None"));
@@ -411,7 +411,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload20.dStartTime + 1, 0.5);
                             double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload20.dStartTime + 1, 0.5);
-                            ttestrload20.UpdateTestResult(TestResult.Pass);
+                            ttestrload20.UpdateTestResult(TestResult.PASS);
                             ttestrload20.UpdateTestDesc("TPR_MP1B Switched its load to 20ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload20.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload20, assload20.GlobalPktIndex, assload20.dStartTime, assload20.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload20.dStartTime.ToString()), "20", Measurement_Unit.Ohm_, "None"));
@@ -446,7 +446,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload16.dStartTime + 1, 0.5);
                             double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload16.dStartTime + 1, 0.5);
-                            ttestrload16.UpdateTestResult(TestResult.Pass);
+                            ttestrload16.UpdateTestResult(TestResult.PASS);
                             ttestrload16.UpdateTestDesc("TPR_MP1B Switched its load to 16ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload16.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload16, assload16.GlobalPktIndex, assload16.dStartTime, assload16.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload16.dStartTime.ToString()), "16", Measurement_Unit.Ohm_, "None"));
@@ -482,7 +482,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload13.dStartTime + 1, 0.5);
                             double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload13.dStartTime + 1, 0.5);
-                            ttestrload13.UpdateTestResult(TestResult.Pass);
+                            ttestrload13.UpdateTestResult(TestResult.PASS);
                             ttestrload13.UpdateTestDesc("TPR_MP1B Switched its load to 13ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload13.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload13, assload13.GlobalPktIndex, assload13.dStartTime, assload13.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload13.dStartTime.ToString()), "13", Measurement_Unit.Ohm_, "None"));
@@ -518,7 +518,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload11.dStartTime + 1, 0.5);
                             double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload11.dStartTime + 1, 0.5);
-                            ttestrload11.UpdateTestResult(TestResult.Pass);
+                            ttestrload11.UpdateTestResult(TestResult.PASS);
                             // Unlike the other steps, the 11-ohm step is given no index/timing
                             // mapping and no load-resistance measurement.
                             ttestrload11.UpdateTestDesc("TPR_MP1B Switched its load to 11ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload11.dStartTime + 1), Units.Milli), -1);
@@ -553,7 +553,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, asr906ohms.dStartTime + 1, 0.5);
                             double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, asr906ohms.dStartTime + 1, 0.5);
-                            ttestrload96ohms.UpdateTestResult(TestResult.Pass);
+                            ttestrload96ohms.UpdateTestResult(TestResult.PASS);
                             ttestrload96ohms.UpdateTestDesc("TPR_MP1B Switched its load to 9.6ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((asr906ohms.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload96ohms, asr906ohms.GlobalPktIndex, asr906ohms.dStartTime, asr906ohms.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (asr906ohms.dStartTime.ToString()), "9.6", Measurement_Unit.Ohm_, "None"));
@@ -611,7 +611,7 @@ namespace QiDataModelTPR.QITestCases
                                     if (_matchSeqMsgs.Count >= 10)
                                     {
                                         testCEAfter96.UpdateTestDesc("Tester sent Sequence of Control Error packets with 0, -1, +1 sent after applying 9.6ohm", -1);
-                                        testCEAfter96.UpdateTestResult(TestResult.Pass);
+                                        testCEAfter96.UpdateTestResult(TestResult.PASS);
                                         double dAvgVrectFinal = 0;
                                         if (asr906ohms != null)
                                         {
@@ -627,7 +627,7 @@ namespace QiDataModelTPR.QITestCases
                                                 // inclusive. A value outside it is reported as
                                                 // Error, not Fail.
                                                 if (dAvgVrectFinal >= 11.4 && dAvgVrectFinal <= 12.6)
-                                                    ttestVr.UpdateTestResult(TestResult.Pass);
+                                                    ttestVr.UpdateTestResult(TestResult.PASS);
                                                 else
                                                     ttestVr.UpdateTestResult(TestResult.Error);
                                                 ttestVr.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(dAvgVrectFinal, Units.Milli, 3) + " ,at " + StaticHelpers.FormatTime(msg.dStopTime + 0.05, Units.Milli) + " Limits[11.4v ~ 12.6v]", -1);
@@ -645,26 +645,26 @@ namespace QiDataModelTPR.QITestCases
                                     else
                                     {
                                         testCEAfter96.UpdateTestDesc("Tester failed to send 10 Control Error packets with 0, -1, +1 after applying 9.6ohm", -1);
-                                        testCEAfter96.UpdateTestResult(TestResult.Fail);
+                                        testCEAfter96.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 else
                                 {
                                     testCEAfter96.UpdateTestDesc("Tester failed to send 10 Control Error packets with 0, -1, +1 after applying 9.6ohm", -1);
-                                    testCEAfter96.UpdateTestResult(TestResult.Fail);
+                                    testCEAfter96.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 testCEAfter96.UpdateTestDesc("Tester failed to send 10 Control Error packets with 0, -1, +1 after applying 9.6ohm", -1);
-                                testCEAfter96.UpdateTestResult(TestResult.Fail);
+                                testCEAfter96.UpdateTestResult(TestResult.FAIL);
                             }
 
                         }
                         else
                         {
                             testCEAfter96.UpdateTestDesc("Tester failed to apply 9.6ohm", -1);
-                            testCEAfter96.UpdateTestResult(TestResult.Fail);
+                            testCEAfter96.UpdateTestResult(TestResult.FAIL);
                         }
                         testobj.AddTest(testCEAfter96);
                     }

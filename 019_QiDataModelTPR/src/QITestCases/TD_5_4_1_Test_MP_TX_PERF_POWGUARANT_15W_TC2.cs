@@ -86,7 +86,7 @@ namespace QiDataModelTPR.QITestCases
                         // ValidateTest then turns SKIP into NOT_EXECUTED instead of validating.
                         if (CommonHelper.IsSkip_testCase)
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.SKIP);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                             testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                         }
                         // Only one helper entry is added per run. ValidateTest reads index 0, so
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCases
                 if (qIvalidationhelpers.Count > 0)
                 {
                     QITestResult testResultObject = testCase.TestResultObject;
-                    if (testResultObject.TestResult == TestResult.SKIP)
+                    if (testResultObject.TestResult == TestResult.SKIPPED)
                         testResultObject.TestResult = TestResult.NOT_EXECUTED;
                     else
                         ValidateSubtestEPP4(testResultObject, qIvalidationhelpers[0]);
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCases
                 {
                     if (!(testCase.TestResultObject.TestResult == TestResult.NOT_EXECUTED))
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
                 }
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            subTestResult2.UpdateTestResult(TestResult.INVALID);
+                            subTestResult2.UpdateTestResult(TestResult.Invalid);
                             subTestResult2.UpdateTestDesc("TPR_MP3 could not switched its load to 192ohms." + "verify setup and re-run.");
                         }
                         testobj.AddTest(subTestResult2);
@@ -260,13 +260,13 @@ namespace QiDataModelTPR.QITestCases
                             else
                             {
                                 subTestResult23.UpdateTestDesc("Load 192 ohms was not applied");
-                                subTestResult23.UpdateTestResult(TestResult.INVALID);
+                                subTestResult23.UpdateTestResult(TestResult.Invalid);
                             }
                         }
                         else
                         {
                             subTestResult23.UpdateTestDesc("Calibration load was not applied");
-                            subTestResult23.UpdateTestResult(TestResult.INVALID);
+                            subTestResult23.UpdateTestResult(TestResult.Invalid);
                         }
 
 
@@ -283,7 +283,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            subTestResult3.UpdateTestResult(TestResult.INVALID);
+                            subTestResult3.UpdateTestResult(TestResult.Invalid);
                             subTestResult3.UpdateTestDesc("TPR_MP3 could not switched its load to 96ohms." + "verify setup and re-run.");
                         }
                         testobj.AddTest(subTestResult3);
@@ -298,13 +298,13 @@ namespace QiDataModelTPR.QITestCases
                             else
                             {
                                 subTestResult13.UpdateTestDesc("Load 96ohms was not applied");
-                                subTestResult13.UpdateTestResult(TestResult.INVALID);
+                                subTestResult13.UpdateTestResult(TestResult.Invalid);
                             }
                         }
                         else
                         {
                             subTestResult13.UpdateTestDesc("Load 192ohms was not applied");
-                            subTestResult13.UpdateTestResult(TestResult.INVALID);
+                            subTestResult13.UpdateTestResult(TestResult.Invalid);
                         }
 
                         AssersionMsg loadmsg82ohms = m_ObjComm.objhelper.GetloadMessage(fullLoadAssersphackets, 82, EloadMode.ABOVE, 96);
@@ -320,7 +320,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            subTestResult4.UpdateTestResult(TestResult.INVALID);
+                            subTestResult4.UpdateTestResult(TestResult.Invalid);
                             subTestResult4.UpdateTestDesc("TPR_MP3 could not switched its load to 82ohms." + "verify setup and re-run.");
                         }
                         testobj.AddTest(subTestResult4);
@@ -331,13 +331,13 @@ namespace QiDataModelTPR.QITestCases
                             else
                             {
                                 subTestResult14.UpdateTestDesc("Load 82ohms was not applied");
-                                subTestResult14.UpdateTestResult(TestResult.INVALID);
+                                subTestResult14.UpdateTestResult(TestResult.Invalid);
                             }
                         }
                         else
                         {
                             subTestResult14.UpdateTestDesc("Load 96ohms was not applied");
-                            subTestResult14.UpdateTestResult(TestResult.INVALID);
+                            subTestResult14.UpdateTestResult(TestResult.Invalid);
                         }
 
 
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            subTestResult5.UpdateTestResult(TestResult.INVALID);
+                            subTestResult5.UpdateTestResult(TestResult.Invalid);
                             subTestResult5.UpdateTestDesc("TPR_MP3 could not switched its load to 42ohms." + "verify setup and re-run.");
                         }
                         testobj.AddTest(subTestResult5);
@@ -366,13 +366,13 @@ namespace QiDataModelTPR.QITestCases
                             else
                             {
                                 subTestResult15.UpdateTestDesc("Load 42ohms was not applied");
-                                subTestResult15.UpdateTestResult(TestResult.INVALID);
+                                subTestResult15.UpdateTestResult(TestResult.Invalid);
                             }
                         }
                         else
                         {
                             subTestResult15.UpdateTestDesc("Load 82ohms was not applied");
-                            subTestResult15.UpdateTestResult(TestResult.INVALID);
+                            subTestResult15.UpdateTestResult(TestResult.Invalid);
                         }
 
 
@@ -389,7 +389,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            subTestResult6.UpdateTestResult(TestResult.INVALID);
+                            subTestResult6.UpdateTestResult(TestResult.Invalid);
                             subTestResult6.UpdateTestDesc("TPR_MP3 could not switched its load to 27ohms." + "verify setup and re-run.");
                         }
                         testobj.AddTest(subTestResult6);
@@ -400,13 +400,13 @@ namespace QiDataModelTPR.QITestCases
                             else
                             {
                                 subTestResult16.UpdateTestDesc("Load 27ohms was not applied");
-                                subTestResult16.UpdateTestResult(TestResult.INVALID);
+                                subTestResult16.UpdateTestResult(TestResult.Invalid);
                             }
                         }
                         else
                         {
                             subTestResult16.UpdateTestDesc("Load 42ohms was not applied");
-                            subTestResult16.UpdateTestResult(TestResult.INVALID);
+                            subTestResult16.UpdateTestResult(TestResult.Invalid);
                         }
 
 
@@ -425,7 +425,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            subTestResult7.UpdateTestResult(TestResult.INVALID);
+                            subTestResult7.UpdateTestResult(TestResult.Invalid);
                             subTestResult7.UpdateTestDesc("TPR_MP3 could not switched its load to 20ohms." + "verify setup and re-run.");
                         }
                         testobj.AddTest(subTestResult7);
@@ -436,13 +436,13 @@ namespace QiDataModelTPR.QITestCases
                             else
                             {
                                 subTestResult17.UpdateTestDesc("Load 20ohms was not applied");
-                                subTestResult17.UpdateTestResult(TestResult.INVALID);
+                                subTestResult17.UpdateTestResult(TestResult.Invalid);
                             }
                         }
                         else
                         {
                             subTestResult17.UpdateTestDesc("Load 27ohms was not applied");
-                            subTestResult17.UpdateTestResult(TestResult.INVALID);
+                            subTestResult17.UpdateTestResult(TestResult.Invalid);
                         }
 
 
@@ -460,7 +460,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            subTestResult8.UpdateTestResult(TestResult.INVALID);
+                            subTestResult8.UpdateTestResult(TestResult.Invalid);
                             subTestResult8.UpdateTestDesc("TPR_MP3 could not switched its load to 16ohms." + "verify setup and re-run.");
                         }
                         testobj.AddTest(subTestResult8);
@@ -472,13 +472,13 @@ namespace QiDataModelTPR.QITestCases
                             else
                             {
                                 subTestResult18.UpdateTestDesc("Load 16ohms was not applied");
-                                subTestResult18.UpdateTestResult(TestResult.INVALID);
+                                subTestResult18.UpdateTestResult(TestResult.Invalid);
                             }
                         }
                         else
                         {
                             subTestResult18.UpdateTestDesc("Load 20ohms was not applied");
-                            subTestResult18.UpdateTestResult(TestResult.INVALID);
+                            subTestResult18.UpdateTestResult(TestResult.Invalid);
                         }
 
 
@@ -496,7 +496,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            subTestResult9.UpdateTestResult(TestResult.INVALID);
+                            subTestResult9.UpdateTestResult(TestResult.Invalid);
                             subTestResult9.UpdateTestDesc("TPR_MP3 could not switched its load to 13ohms." + "verify setup and re-run.");
                         }
                         testobj.AddTest(subTestResult9);
@@ -507,13 +507,13 @@ namespace QiDataModelTPR.QITestCases
                             else
                             {
                                 subTestResult19.UpdateTestDesc("Load 13ohms was not applied");
-                                subTestResult19.UpdateTestResult(TestResult.INVALID);
+                                subTestResult19.UpdateTestResult(TestResult.Invalid);
                             }
                         }
                         else
                         {
                             subTestResult19.UpdateTestDesc("Load 16ohms was not applied");
-                            subTestResult19.UpdateTestResult(TestResult.INVALID);
+                            subTestResult19.UpdateTestResult(TestResult.Invalid);
                         }
 
 
@@ -531,7 +531,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            subTestResult10.UpdateTestResult(TestResult.INVALID);
+                            subTestResult10.UpdateTestResult(TestResult.Invalid);
                             subTestResult10.UpdateTestDesc("TPR_MP3 could not switched its load to 11ohms." + "verify setup and re-run.");
                         }
                         testobj.AddTest(subTestResult10);
@@ -542,13 +542,13 @@ namespace QiDataModelTPR.QITestCases
                             else
                             {
                                 subTestResult20.UpdateTestDesc("Load 11ohms was not applied");
-                                subTestResult20.UpdateTestResult(TestResult.INVALID);
+                                subTestResult20.UpdateTestResult(TestResult.Invalid);
                             }
                         }
                         else
                         {
                             subTestResult20.UpdateTestDesc("Load 13ohms was not applied");
-                            subTestResult20.UpdateTestResult(TestResult.INVALID);
+                            subTestResult20.UpdateTestResult(TestResult.Invalid);
                         }
 
 
@@ -569,7 +569,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            subTestResult11.UpdateTestResult(TestResult.INVALID);
+                            subTestResult11.UpdateTestResult(TestResult.Invalid);
                             subTestResult11.UpdateTestDesc("TPR_MP3 could not switched its load to 9.6ohms." + "verify setup and re-run.");
                         }
                         testobj.AddTest(subTestResult11);
@@ -580,13 +580,13 @@ namespace QiDataModelTPR.QITestCases
                             else
                             {
                                 subTestResult21.UpdateTestDesc("Load 9.6ohms was not applied");
-                                subTestResult21.UpdateTestResult(TestResult.INVALID);
+                                subTestResult21.UpdateTestResult(TestResult.Invalid);
                             }
                         }
                         else
                         {
                             subTestResult21.UpdateTestDesc("Load 11ohms was not applied");
-                            subTestResult21.UpdateTestResult(TestResult.INVALID);
+                            subTestResult21.UpdateTestResult(TestResult.Invalid);
                         }
 
                         // The control-error sub-tests are added only after all load steps,
@@ -637,7 +637,7 @@ namespace QiDataModelTPR.QITestCases
                                             // 0.95 = 11.4, 12 x 1.05 = 12.6). A value exactly on a
                                             // limit counts as approved.
                                             if (vrectvolt < 11.4 || vrectvolt > 12.6)
-                                                subTestResult12.UpdateTestResult(TestResult.INVALID);
+                                                subTestResult12.UpdateTestResult(TestResult.Invalid);
                                             else
                                                 subTestResult12.UpdateTestResult(TestResult.APPROVED);
 
@@ -650,27 +650,27 @@ namespace QiDataModelTPR.QITestCases
                                         else
                                         {
                                             subTestResult12.UpdateTestDesc("BSUT could not regulate voltage at Final load");
-                                            subTestResult12.UpdateTestResult(TestResult.INVALID);
+                                            subTestResult12.UpdateTestResult(TestResult.Invalid);
                                         }
                                     }
                                 }
                                 else
                                 {
                                     subTestResult22.UpdateTestDesc("Tester failed to send 10 Control Error packets with 0, -1, +1 after applying 9.6ohm");
-                                    subTestResult22.UpdateTestResult(TestResult.FAILED);
+                                    subTestResult22.UpdateTestResult(TestResult.FAIL);
 
                                 }
                             }
                             else
                             {
                                 subTestResult22.UpdateTestDesc("Tester failed to send 10 Control Error packets with 0, -1, +1 after applying 9.6ohm");
-                                subTestResult22.UpdateTestResult(TestResult.FAILED);
+                                subTestResult22.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             subTestResult22.UpdateTestDesc("Tester failed to apply 9.6ohm");
-                            subTestResult22.UpdateTestResult(TestResult.FAILED);
+                            subTestResult22.UpdateTestResult(TestResult.FAIL);
                         }
                         testobj.AddTest(subTestResult22);
                     }
@@ -679,21 +679,21 @@ namespace QiDataModelTPR.QITestCases
                         // If no power-transfer window of the required length exists, the test is
                         // reported as power being removed before the final 9.6 ohm load. Only
                         // sub-tests 1 and 11 appear in that case.
-                        subTestResult11.UpdateTestResult(TestResult.INVALID);
+                        subTestResult11.UpdateTestResult(TestResult.Invalid);
                         subTestResult11.UpdateTestDesc("BSUT removed power signal before applying final 9.6 ohms load");
                         testobj.AddTest(subTestResult11);
                     }
                 }
                 else
                 {
-                    subTestResult1.UpdateTestResult(TestResult.INVALID);
+                    subTestResult1.UpdateTestResult(TestResult.Invalid);
                     subTestResult1.UpdateTestDesc("BSUT could not enter into Power transfer phase, Verify the setup and re-run");
                     testobj.AddTest(subTestResult1);
                 }
             }
             else
             {
-                subTestResult1.UpdateTestResult(TestResult.INVALID);
+                subTestResult1.UpdateTestResult(TestResult.Invalid);
                 subTestResult1.UpdateTestDesc("Tester could not establish communication with BSUT with Vr= 12V ");
                 testobj.AddTest(subTestResult1);
             }

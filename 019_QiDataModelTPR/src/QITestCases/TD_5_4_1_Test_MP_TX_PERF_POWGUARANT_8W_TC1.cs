@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCases
                         // into not applicable.
                         if (CommonHelper.IsSkip_testCase)
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.TEST_NOT_APPLICABLE);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                             testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                         }
                         // The capture is stored even when the run was skipped, so ValidateTest can
@@ -70,13 +70,13 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                     testObj.TestResultObject.UpdateTestDesc("Testcase is applicable to BSUT's with Potential Power greater than or equal to 8W", -1);
                 }
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.", -1);
             }
             return isPassed;
@@ -98,14 +98,14 @@ namespace QiDataModelTPR.QITestCases
                     QITestResult m_TestRes = this.testCase.TestResultObject;
                     // TEST_NOT_APPLICABLE is the mark set by a skip, and it is turned into the
                     // final NOT_APPLICABLE result.
-                    if (m_TestRes.TestResult == TestResult.TEST_NOT_APPLICABLE)
-                        m_TestRes.TestResult = TestResult.NOT_APPLICABLE;
+                    if (m_TestRes.TestResult == TestResult.NA)
+                        m_TestRes.TestResult = TestResult.NA;
                     else
                         ValidateSubtestEPP1(m_TestRes, qIvalidationhelpers[0]);
                 }
                 else
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.NOT_APPLICABLE)
+                    if (testCase.TestResultObject.TestResult != TestResult.NA)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.NO_RESPONSE_FROM_BSUT);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);

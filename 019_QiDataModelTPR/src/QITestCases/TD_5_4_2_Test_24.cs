@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCases {
                                         // any power transfer.
                                         if (webres.ResponseButton == ResponseButton.CANCEL)
                                         {
-                                            testCase.TestResultObject.TestResult = TestResult.TEST_ABORT;
+                                            testCase.TestResultObject.TestResult = TestResult.Aborted;
                                             testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/Coil temperatures are not in the limits (22-25°C).", -1);
                                             break;
                                         }                                     
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.QITestCases {
                 }
             }
             else {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ABORT);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
            
@@ -302,7 +302,7 @@ namespace QiDataModelTPR.QITestCases {
                                 // and 4.35 aborts.
                                 if (RecVoltage < 4.1 || RecVoltage > 4.3)
                                 {
-                                    Resultdata1.UpdateTestResult(TestResult.TEST_ABORT);
+                                    Resultdata1.UpdateTestResult(TestResult.Aborted);
                                     Resultdata1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [4.1 ~ 4.2V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(RecVoltage, Units.BASE, 3), -1);                                  
 
                                 }
@@ -315,7 +315,7 @@ namespace QiDataModelTPR.QITestCases {
                         }
                         else
                         {
-                            Resultdata1.UpdateTestResult(TestResult.TEST_ABORT);
+                            Resultdata1.UpdateTestResult(TestResult.Aborted);
                             Resultdata1.UpdateTestDesc("TPR Failed to establish communication with BSUT, missing Control error Messages. verify setup and try again.", -1);
                         }
 
@@ -342,7 +342,7 @@ namespace QiDataModelTPR.QITestCases {
                             }
                             else
                             {
-                                Resultdata2.UpdateTestResult(TestResult.TEST_ABORT);
+                                Resultdata2.UpdateTestResult(TestResult.Aborted);
                                 Resultdata2.UpdateTestDesc("Tester Could not draw current, please verify setup and run it again.", -1);
                             }
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Resultdata2, assersion_msg2.GlobalPktIndex, assersion_msg2.dStartTime + 1, assersion_msg2.dStartTime + 1);
@@ -352,7 +352,7 @@ namespace QiDataModelTPR.QITestCases {
                         }
                         else
                         {
-                            Resultdata2.UpdateTestResult(TestResult.TEST_ABORT);
+                            Resultdata2.UpdateTestResult(TestResult.Aborted);
                             Resultdata2.UpdateTestDesc("TPR_1 could not switched its load to 16ohms.verify setup and re-run.", -1);
                         }
 
@@ -375,7 +375,7 @@ namespace QiDataModelTPR.QITestCases {
                             }
                             else
                             {
-                                Resultdata3.UpdateTestResult(TestResult.TEST_ABORT);
+                                Resultdata3.UpdateTestResult(TestResult.Aborted);
                                 Resultdata3.UpdateTestDesc("Tester Could not draw current, please verify setup and run it again.", -1);
                             }
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Resultdata3, assersion_msg3.GlobalPktIndex, assersion_msg3.dStartTime + 1, assersion_msg3.dStartTime + 1);
@@ -383,7 +383,7 @@ namespace QiDataModelTPR.QITestCases {
                         }
                         else
                         {
-                            Resultdata3.UpdateTestResult(TestResult.TEST_ABORT);
+                            Resultdata3.UpdateTestResult(TestResult.Aborted);
                             Resultdata3.UpdateTestDesc("TPR_1 could not switched its load to 8ohms.verify setup and re-run.", -1);
                         }
                         qITest.AddTest(Resultdata3);
@@ -405,7 +405,7 @@ namespace QiDataModelTPR.QITestCases {
                             }
                             else
                             {
-                                Resultdata4.UpdateTestResult(TestResult.TEST_ABORT);
+                                Resultdata4.UpdateTestResult(TestResult.Aborted);
                                 Resultdata4.UpdateTestDesc("Tester Could not draw current, please verify setup and run it again.", -1);
                             }
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Resultdata4, assersion_msg4.GlobalPktIndex, assersion_msg4.dStartTime + 1, assersion_msg4.dStartTime + 1);
@@ -413,7 +413,7 @@ namespace QiDataModelTPR.QITestCases {
                         }
                         else
                         {
-                            Resultdata4.UpdateTestResult(TestResult.TEST_ABORT);
+                            Resultdata4.UpdateTestResult(TestResult.Aborted);
                             Resultdata4.UpdateTestDesc("TPR_1 could not switched its load to 3.5ohms.verify setup and re-run.", -1);
                         }
                         qITest.AddTest(Resultdata4);
@@ -446,7 +446,7 @@ namespace QiDataModelTPR.QITestCases {
                         }
                         else
                         {
-                            Resultdata5.UpdateTestResult(TestResult.TEST_ABORT);
+                            Resultdata5.UpdateTestResult(TestResult.Aborted);
                             
                             Resultdata5.UpdateTestDesc("Ambient temperature is not in limits [22deg ~ 25 deg].please make the setup with Ambient temperature 22~25 degs.", -1);
                             
@@ -462,13 +462,13 @@ namespace QiDataModelTPR.QITestCases {
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.TEST_ABORT);
+                        qITest.UpdateTestResult(TestResult.Aborted);
                         qITest.UpdateTestDesc("BSUT failed to maintain Power Transfer phase for 1 hour, verify setup and re-run", -1);
                     }
                     
                 }
                 else{
-                    qITest.UpdateTestResult(TestResult.TEST_ABORT);
+                    qITest.UpdateTestResult(TestResult.Aborted);
                     qITest.UpdateTestDesc("Tester unable to run the test case, verify setup and re-run", -1);
                 }
             }

@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCases
                                     // so ValidateTest later takes its empty-list branch.
                                     if (ModuleHelperTPR.fodReachedMaxTemp)
                                     {
-                                        testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                         testCase.TestResultObject.UpdateTestDesc("Tester force stopped the testcase, Temperature difference between Coil and Ambient crossed 12°C", -1);
                                         testCase.TestResultObject.UpdateTestDesc("Measured Coil temperature is : " + lastCoiltemp.ToString("##.##") + " deg.", -1);
                                         testCase.TestResultObject.UpdateTestDesc("Measured Ambient temperature is : " + lastAmbTemp.ToString("##.##") + " deg.", -1);
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCases
 
                                     if (CommonHelper.IsSkip_testCase)//check termination request & skip condition
                                     {
-                                        testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                                     
                                     }
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCases
                                         if(respond.ResponseButton==ResponseButton.BUTTONCANCEL)
                                         {
 
-                                            testCase.TestResultObject.TestResult = TestResult.Incomplete;
+                                            testCase.TestResultObject.TestResult = TestResult.INCOMPLETE;
                                             testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/Coil temperatures are not in the limits (22-25°C).", -1);
                                             break;
 
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.QITestCases
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult testResult = testCase.TestResultObject;
-                if (testResult.TestResult == TestResult.Skip)
+                if (testResult.TestResult == TestResult.SKIPPED)
                     testResult.TestResult = TestResult.NA;
                 else if (ModuleHelperTPR.fodReachedMaxTemp)
                     ModuleHelperTPR.fodReachedMaxTemp = false;
@@ -270,9 +270,9 @@ namespace QiDataModelTPR.QITestCases
             {
                 // With no captured messages and no Pass already recorded, the result is set to
                 // Incomplete.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",  - 1);
                 }
             }
@@ -335,13 +335,13 @@ namespace QiDataModelTPR.QITestCases
 
                             if (VrValue < 4.1 || VrValue > 4.3)
                             {
-                                VR.UpdateTestResult(TestResult.Incomplete);
+                                VR.UpdateTestResult(TestResult.INCOMPLETE);
                                 VR.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [4.1 ~ 4.2V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(VrValue, Units.Milli), -1);
 
                             }
                             else
                             {
-                                VR.UpdateTestResult(TestResult.Pass);
+                                VR.UpdateTestResult(TestResult.PASS);
                                 VR.UpdateTestDesc("TPR regulated Rectified voltage Vr",  - 1);
                             }
 
@@ -350,7 +350,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            VR.UpdateTestResult(TestResult.Incomplete);
+                            VR.UpdateTestResult(TestResult.INCOMPLETE);
                             VR.UpdateTestDesc("TPR Failed to establish communication with BSUT, missing Control error Messages. verify setup and try again.",  - 1);
                         }
                         qITest.AddTest(VR, true);
@@ -367,11 +367,11 @@ namespace QiDataModelTPR.QITestCases
                             // strictly less than 12.
                             if ((Math.Abs(lastCoiltemp - lastAmbTemp)) < 12)
                             {
-                                MSurfTemp2.UpdateTestResult(TestResult.Pass);
+                                MSurfTemp2.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
-                                MSurfTemp2.UpdateTestResult(TestResult.Fail);
+                                MSurfTemp2.UpdateTestResult(TestResult.FAIL);
                             }
                                 MSurfTemp2.UpdateTestDesc("Measured Ambient temperature is  :" + lastAmbTemp.ToString("##.##") + " deg.", -1);
                                 MSurfTemp2.UpdateTestDesc("Measured Coil temperature is  :" + lastCoiltemp.ToString("##.##") + " deg.", -1);
@@ -381,7 +381,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            MSurfTemp2.UpdateTestResult(TestResult.Incomplete);
+                            MSurfTemp2.UpdateTestResult(TestResult.INCOMPLETE);
                             MSurfTemp2.UpdateTestDesc("Ambient temperature is not in limits [22deg ~ 25 deg].please make the setup with Ambient temperature 22~25 degs.",  - 1);
                             MSurfTemp2.UpdateTestDesc("Measured Ambient temperature is  :" + lastAmbTemp.ToString("##.##") + " deg.", -1);
                             MSurfTemp2.UpdateTestDesc("Measured Coil temperature is  :" + lastCoiltemp.ToString("##.##") + " deg.", -1);
@@ -392,13 +392,13 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Incomplete);
+                        qITest.UpdateTestResult(TestResult.INCOMPLETE);
                         qITest.UpdateTestDesc("BSUT failed to maintain Power Transfer phase for 1 hour, verify setup and re-run",  - 1);
                     }
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Incomplete);
+                    qITest.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest.UpdateTestDesc("Tester unable to run the test case, verify setup and re-run",  - 1);
                 }
 

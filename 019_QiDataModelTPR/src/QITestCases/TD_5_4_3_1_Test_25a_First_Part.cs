@@ -112,14 +112,14 @@ namespace QiDataModelTPR.QITestCases
                         else if (ModuleHelperTPR.fodReachedMaxTemp)
                         {
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                            qITestResult.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                             qITestResult.UpdateTestDesc(String.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", AppFrameWork.FWAppObj.FWHost.RTDataManager.MaxTemperatureValue), -1);
                             return false;
                         }
                         else if (CommonHelper.DigitalPingMaxRetry)
                         {
                             CommonHelper.DigitalPingMaxRetry = false;
-                            qITestResult.UpdateTestResult(AppFrameWork.TestResult.Abort);
+                            qITestResult.UpdateTestResult(AppFrameWork.TestResult.Aborted);
                             qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded", -1);
                             return false; ;
                         }
@@ -149,12 +149,12 @@ namespace QiDataModelTPR.QITestCases
                                     var dmaxtemp = itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                                     }
                                     else
                                     {
-                                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                                     }
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(), Measurement_Unit.Celsius));
@@ -186,12 +186,12 @@ namespace QiDataModelTPR.QITestCases
                             var dmaxtemp = itempvalues.Values.Max();
                             if (dmaxtemp <= maxtemp)
                             {
-                                qITestResult.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                                qITestResult.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                                qITestResult.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                             }
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(), Measurement_Unit.Celsius));
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCases
                     // failure situation
                     else
                     {
-                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.Abort);
+                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.Aborted);
                         qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.", -1);
                         break;
                     }

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCases
                             ModuleHelperTPR.fodReachedMaxTemp = false;
 
                             // The FOD reached the max. Allowed temperature
-                            qITestResult.UpdateTestResult(TestResult.Testresult_Failed);
+                            qITestResult.UpdateTestResult(TestResult.TESTRESULT_FAILED);
                             qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
 
                             return false;
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCases
                                         }
                                         else
                                         {
-                                            qITestResult.UpdateTestResult(TestResult.Testresult_Failed);
+                                            qITestResult.UpdateTestResult(TestResult.TESTRESULT_FAILED);
                                         }
 
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + String.Format("{0:##.###}", dmaxtemp) + " °C in run" + itempvalues.FirstOrDefault(x=> x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.QITestCases
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Testresult_Failed);
+                                    qITestResult.UpdateTestResult(TestResult.TESTRESULT_FAILED);
                                 }
 
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + String.Format("{0:##.###}", dmaxtemp) + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");

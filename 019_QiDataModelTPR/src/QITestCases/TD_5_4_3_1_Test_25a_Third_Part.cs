@@ -98,7 +98,7 @@ namespace QiDataModelTPR.QITestCases
                         else if (CommonHelper.DigitalPingMaxRetry)
                         {
                             CommonHelper.DigitalPingMaxRetry = false;
-                            qITestResult.UpdateTestResult(TestResult.ERROR);
+                            qITestResult.UpdateTestResult(TestResult.Error);
                             qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                             return false;
                         }
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.ERROR);
+                                qITestResult.UpdateTestResult(TestResult.Error);
                                 qITestResult.UpdateTestDesc("Test aborted !");
                                 return ret;
                             }
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.ERROR);
+                        qITestResult.UpdateTestResult(TestResult.Error);
                         qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         break;
                     }

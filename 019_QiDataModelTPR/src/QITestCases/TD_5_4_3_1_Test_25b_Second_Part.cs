@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCases
             // is reported as ABORTED even when another flag is also set.
             if (CommonHelper.ForceStoptestCase)
             {
-              qITestResult.UpdateTestResult(TestResult.ABORTED);
+              qITestResult.UpdateTestResult(TestResult.Aborted);
               qITestResult.UpdateTestDesc("unable to run complete Test case.", -1);
 
               returnValue = false;
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCases
               // Shared static flag; it is cleared before reporting so later tests start clean.
               CommonHelper.DigitalPingMaxRetry = false;
 
-              qITestResult.UpdateTestResult(TestResult.N_A);
+              qITestResult.UpdateTestResult(TestResult.NA);
               qITestResult.UpdateTestDesc($"Digital Ping Retries Exceeded", -1);
               returnValue = false;
               break;
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCases
               }
               else
               {
-                qITestResult.UpdateTestResult(TestResult.ABORTED);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
                 qITestResult.UpdateTestDesc("Test aborted !", -1);
                 returnValue = bretVal;
                 break;
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCases
           }
           else
           {
-            qITestResult.UpdateTestResult(TestResult.N_A);
+            qITestResult.UpdateTestResult(TestResult.NA);
             qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.", -1);
             returnValue = bretVal;
             break;

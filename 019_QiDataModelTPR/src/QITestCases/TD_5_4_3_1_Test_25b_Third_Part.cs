@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCases
                         else if (ModuleHelperTPR.fodReachedMaxTemp)
                         {
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                             return functionReturnValue;
                         }
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCases
                                     }
                                     else
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Fail);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");
                                     }
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(), Measurement_Unit.Celcius, "None"));
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");
                             }
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(), Measurement_Unit.Celcius, "None"));

@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCases
                         // duration, so they override any pass or fail verdict.
                         if (CommonHelper.ForceStoptestCase)
                         {
-                            qITestResult.UpdateTestResult(TestResult.FAIL_);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc("unable to run complete Test case.");
                             return false;
                         }
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCases
                         if (CommonHelper.DigitalPingMaxRetry)
                         {
                             CommonHelper.DigitalPingMaxRetry = false;
-                            qITestResult.UpdateTestResult(TestResult.ABORT);
+                            qITestResult.UpdateTestResult(TestResult.Aborted);
                             qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                             return false;
                         }
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(AppFrameWork.TestResult.FAIL_);
+                                qITestResult.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("Test aborted !");
                                 return retval;
                             }
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.ABORT);
+                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.Aborted);
                         qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         break;
                     }

@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCases
                     {
                         if (CommonHelper.ForceStoptestCase)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Abort);
+                            qITestResult.UpdateTestResult(TestResult.Aborted);
                             qITestResult.UpdateTestDesc("unable to run complete Test case.");
                             return false;
                         }
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Abort);
+                                qITestResult.UpdateTestResult(TestResult.Aborted);
                                 qITestResult.UpdateTestDesc("Test aborted !");
                                 return finalresult;
                             }

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCases
                     {
                         if (ForceStoptestCase)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Skipped);
+                            qITestResult.UpdateTestResult(TestResult.SKIPPED);
                             qITestResult.UpdateTestDesc("unable to run complete Test case.", -1);
                             return false;
                         }
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCases
                             // The flag is shared state; it is cleared here so the next test case
                             // does not inherit the failure.
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({FWAppObj.FWHost.RTDataManager.MaxTemperatureValue}°C)", -1);
                             return false;
                         }
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCases
                                     }
                                     else
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Fail);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() +  ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                                     }
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", String.Empty, dmaxtemp.ToString(), Measurement_Unit.Celsius, "None"));
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Skipped);
+                                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                                 qITestResult.UpdateTestDesc("Test aborted !", -1);
                                 return result;
                             }
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                             }
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", String.Empty, dmaxtemp.ToString(), Measurement_Unit.Celsius, "None"));

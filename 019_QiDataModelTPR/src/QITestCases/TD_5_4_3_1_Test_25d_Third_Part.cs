@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCases
                         // The overheat and ping-retry flags are shared, so they are cleared here
                         // before the next test reads them.
                         ModuleHelperTPR.fodReachedMaxTemp = false;
-                        qITestResult.UpdateTestResult(TestResult.Failed);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({FWAppObj.FWHost.RTDataManager.MaxTemperatureValue}°C)");
                         return false;
                     }
@@ -182,14 +182,14 @@ namespace QiDataModelTPR.QITestCases
 
                                 if (dmaxtemp <= maxtemp)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Passed);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                     // The reported run is the first key whose stored peak equals
                                     // the maximum, so ties report the earliest run.
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Failed);
+                                    qITestResult.UpdateTestResult(TestResult.FAIL);
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                 }
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(), Measurement_Unit.Degree_Celcius));
@@ -223,12 +223,12 @@ namespace QiDataModelTPR.QITestCases
                         // prints maxtemp as the limit.
                         if (dmaxtemp <= 60)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Passed);
+                            qITestResult.UpdateTestResult(TestResult.PASS);
                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.Failed);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                         }
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(), Measurement_Unit.Degree_Celcius));

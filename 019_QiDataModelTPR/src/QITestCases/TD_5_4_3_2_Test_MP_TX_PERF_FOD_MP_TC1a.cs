@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.TEST_PASSED);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.");
             }
            
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCases
                     {
                         if (QiDataResultsModel.CommonHelper.ForceStoptestCase)
                         {
-                            qITestResult.UpdateTestResult(TestResult.TEST_ABORTED);
+                            qITestResult.UpdateTestResult(TestResult.Aborted);
                             qITestResult.UpdateTestDesc("unable to run complete Test case.");
                             return bReturnVal;
                         }
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCases
                             // The flag is shared static state, so it is cleared here before the
                             // next test case reads it.
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.TEST_FAILED);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                             return bReturnVal;
                         }
@@ -178,14 +178,14 @@ namespace QiDataModelTPR.QITestCases
                                     double dmaxtemp = itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.TEST_PASSED);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         // If two runs share the same maximum, FirstOrDefault
                                         // reports the first run with that value.
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                     }
                                     else
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.TEST_FAILED);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                     }
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(), Measurement_Unit.MEASUREUNIT_DEGREECELSIUS, "None"));
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.TEST_ABORTED);
+                                qITestResult.UpdateTestResult(TestResult.Aborted);
                                 qITestResult.UpdateTestDesc("Test aborted !");
                                 return bReturnVal;
                             }
@@ -214,12 +214,12 @@ namespace QiDataModelTPR.QITestCases
                             double dmaxtemp = itempvalues.Values.Max();
                             if (dmaxtemp <= maxtemp)
                             {
-                                qITestResult.UpdateTestResult(TestResult.TEST_PASSED);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.TEST_FAILED);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(), Measurement_Unit.MEASUREUNIT_DEGREECELSIUS, "None"));

@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCases
                         if (CommonHelper.DigitalPingMaxRetry)
                         {
                             CommonHelper.DigitalPingMaxRetry = false;
-                            qITestResult.UpdateTestResult(TestResult.NOTTESTED);
+                            qITestResult.UpdateTestResult(TestResult.NotTested);
                             qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                             return false;
                         }
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCases
 					}
 					else
 					{
-						qITestResult.UpdateTestResult(TestResult.NOTTESTED);
+						qITestResult.UpdateTestResult(TestResult.NotTested);
 						qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
 						break;
 					}

@@ -94,7 +94,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 // Only the Booster DUT profile runs this test. Every other profile is recorded as
                 // not applicable.
-                testObj.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.", -1);
             }
             // This always returns false. The verdict is carried only in TestResultObject.
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCases
 
                         if (CommonHelper.ForceStoptestCase)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Skip);
+                            qITestResult.UpdateTestResult(TestResult.SKIPPED);
                             qITestResult.UpdateTestDesc("unable to run complete Test case.", -1);
                             return false;
                         }
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCases
                         if (ModuleHelperTPR.fodReachedMaxTemp)
                         {
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue), -1);
                             return false;
                         }
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCases
                                     // shows the limit as "<".
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Pass);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         // The run number is the first key whose peak equals the
                                         // maximum. When runs tie, the earliest run is reported.
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :"
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCases
                                     }
                                     else
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Fail);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :"
                                         + dmaxtemp.ToString("##.###") + " °C in run"
                                         + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString()
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Skip);
+                                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                                 qITestResult.UpdateTestDesc("Test aborted !", -1);
                                 return bRetVal;
                             }
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.QITestCases
 
                             if (dmaxtemp <= maxtemp)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Pass);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :"
                                 + dmaxtemp.ToString("##.###") + " °C in run"
                                 + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString()
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.QITestCases
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :"
                                 + dmaxtemp.ToString("##.###") + " °C in run"
                                 + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString()

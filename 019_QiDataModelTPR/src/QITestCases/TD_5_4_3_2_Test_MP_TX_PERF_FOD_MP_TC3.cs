@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.UNDEFINED);
+                testObj.TestResultObject.UpdateTestResult(TestResult.Undefined);
                 testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.");
                 return ret;
             }
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCases
                                     var dmaxtemp = itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.UNDEFINED);
+                                        qITestResult.UpdateTestResult(TestResult.Undefined);
                                         // The run number reported is the first key whose value
                                         // equals the peak. Keys are the icount values of each
                                         // attempt, so they count across every RunFOD call on this
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.QITestCases
                             var dmaxtemp = itempvalues.Values.Max();
                             if (dmaxtemp <= maxtemp)
                             {
-                                qITestResult.UpdateTestResult(TestResult.UNDEFINED);
+                                qITestResult.UpdateTestResult(TestResult.Undefined);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");
                             }
                             else

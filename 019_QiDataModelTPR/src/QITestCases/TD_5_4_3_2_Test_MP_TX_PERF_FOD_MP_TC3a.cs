@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCases
                         if (CommonHelper.DigitalPingMaxRetry)
                         {
                             CommonHelper.DigitalPingMaxRetry = false;
-                            qITestResult.UpdateTestResult(TestResult.BLOCKED);
+                            qITestResult.UpdateTestResult(TestResult.Blocked);
                             qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                             return false;
                         }
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCases
                         // RunFODtestCase returns false when the temperature stream is off, when a
                         // force stop or skip was requested, or when the thermomux is not
                         // delivering data.
-                        qITestResult.UpdateTestResult(TestResult.BLOCKED);
+                        qITestResult.UpdateTestResult(TestResult.Blocked);
                         qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         return bRet;
                     }

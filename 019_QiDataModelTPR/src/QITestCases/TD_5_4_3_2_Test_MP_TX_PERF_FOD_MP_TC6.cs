@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.",-1);
 
             }
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             //reset flag for next testcase
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.Failed);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({FWAppObj.FWHost.RTDataManager.MaxTemperatureValue}°C)");
                             return false;
                         }
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.QITestCases
                                         var dmaxtemp = itempvalues.Values.Max();
                                         if (dmaxtemp <= (double)maxtemp)
                                         {
-                                            qITestResult.UpdateTestResult(TestResult.NotApplicable);
+                                            qITestResult.UpdateTestResult(TestResult.NA);
                                             // FirstOrDefault finds the run number of the peak. If
                                             // two runs recorded the same peak, the earlier run
                                             // number is reported.
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCases
                                         }
                                         else
                                         {
-                                            qITestResult.UpdateTestResult(TestResult.Failed);
+                                            qITestResult.UpdateTestResult(TestResult.FAIL);
                                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                         }
                                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(), Measurement_Unit.DEG_CENTIGRADE));
@@ -252,12 +252,12 @@ namespace QiDataModelTPR.QITestCases
                                 var dmaxtemp = itempvalues.Values.Max();
                                 if (dmaxtemp <= (double)maxtemp)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.NotApplicable);
+                                    qITestResult.UpdateTestResult(TestResult.NA);
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Failed);
+                                    qITestResult.UpdateTestResult(TestResult.FAIL);
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                 }
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(), Measurement_Unit.DEG_CENTIGRADE));

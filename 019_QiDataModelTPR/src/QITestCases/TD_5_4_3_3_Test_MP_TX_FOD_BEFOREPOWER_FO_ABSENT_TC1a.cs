@@ -172,12 +172,12 @@ namespace QiDataModelTPR.QITestCases
             QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 10);
             if (PowerTransferPhase != null)
             {
-                subtest1.UpdateTestResult(TestResult.Passed);
+                subtest1.UpdateTestResult(TestResult.PASS);
                 qitest.AddTest(subtest1);
                 QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, PowerTransferPhase.index);
                 if (NegotiationPhase != null)
                 {
-                    subtest2.UpdateTestResult(TestResult.Passed);
+                    subtest2.UpdateTestResult(TestResult.PASS);
                     qitest.AddTest(subtest2);
                     QIMsg FODStatus2 = ObjComm.objhelper.GetExpectedPacketfromPhase(NegotiationPhase, MsgType.FOD_STATUS, 1);
                     if (FODStatus2 != null)
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCases
                             if (ResponsefromBSUT.msgType == MsgType.ACK)
                             {
                                 subtest3.UpdateTestDesc("Received response is ACK");
-                                subtest3.UpdateTestResult(TestResult.Passed);
+                                subtest3.UpdateTestResult(TestResult.PASS);
                                 qitest.AddTest(subtest3);
                             }
                             else

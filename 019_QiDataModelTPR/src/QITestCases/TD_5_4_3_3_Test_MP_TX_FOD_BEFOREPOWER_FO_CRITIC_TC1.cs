@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.");
             }
             return CurrentTestResult;
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.Questionable);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 ObjComm.Stop_Service(testCase.TestId + icount.ToString());
                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                qITestResult.UpdateTestResult(TestResult.Fail);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", MaxTempList.Max()));
                 return true;
             }
@@ -278,12 +278,12 @@ namespace QiDataModelTPR.QITestCases
                     // shows the limit as "<".
                     if (TempDeltaValue <= maxtemp)
                     {
-                        qITestResult.UpdateTestResult(TestResult.Pass);
+                        qITestResult.UpdateTestResult(TestResult.PASS);
                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + TempDeltaValue.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Fail);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + TempDeltaValue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                     }
 
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Abort);
+                        qITestResult.UpdateTestResult(TestResult.Aborted);
                         qITestResult.UpdateTestDesc("Test aborted !");
                         IsTestMoretoRun = true;
                         return IsTestMoretoRun;
@@ -320,12 +320,12 @@ namespace QiDataModelTPR.QITestCases
 
                 if (TempDeltaValue <= maxtemp)
                 {
-                    qITestResult.UpdateTestResult(TestResult.Pass);
+                    qITestResult.UpdateTestResult(TestResult.PASS);
                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + TempDeltaValue.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                 }
                 else
                 {
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + TempDeltaValue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                 }
 

@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.");
             }
             return CurrentTestResult;
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    if (testObj.TestResultObject.TestResult != TestResult.Pass)
+                    if (testObj.TestResultObject.TestResult != TestResult.PASS)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.Questionable);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.QITestCases
                 // The static flag is cleared here so it cannot make a later test look
                 // force-stopped.
                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                qITestResult.UpdateTestResult(TestResult.Fail);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", MaxTempList.Max()));
                 return true;
             }
@@ -274,12 +274,12 @@ namespace QiDataModelTPR.QITestCases
                     // shows "<".
                     if (TempDeltaValue <= maxtemp)
                     {
-                        qITestResult.UpdateTestResult(TestResult.Pass);
+                        qITestResult.UpdateTestResult(TestResult.PASS);
                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + TempDeltaValue.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Fail);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + TempDeltaValue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                     }
 
@@ -298,7 +298,7 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Abort);
+                        qITestResult.UpdateTestResult(TestResult.Aborted);
                         qITestResult.UpdateTestDesc("Test aborted !");
                         IsTestMoretoRun = true;
                         return IsTestMoretoRun;
@@ -313,12 +313,12 @@ namespace QiDataModelTPR.QITestCases
 
                 if (TempDeltaValue <= maxtemp)
                 {
-                    qITestResult.UpdateTestResult(TestResult.Pass);
+                    qITestResult.UpdateTestResult(TestResult.PASS);
                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + TempDeltaValue.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                 }
                 else
                 {
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + TempDeltaValue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                 }
 

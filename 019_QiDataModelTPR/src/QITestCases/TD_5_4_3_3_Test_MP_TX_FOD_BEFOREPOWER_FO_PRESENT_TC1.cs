@@ -87,7 +87,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.");
             }
             return tcs;
@@ -105,10 +105,10 @@ namespace QiDataModelTPR.QITestCases
                 if (qIvalidationhelpers.Count > 0)
                 {
                     QITestResult qitest = testCase.TestResultObject;
-                    if (qitest.TestResult == TestResult.Abort) qitest.TestResult = TestResult.Halt;
+                    if (qitest.TestResult == TestResult.Aborted) qitest.TestResult = TestResult.Halt;
                     else ValidateSubtest3(qitest, qIvalidationhelpers[0]);
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.FailCrit);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCases
             QIPhaseControl phase_control = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Send, 0, 0);
             if (phase_control != null)
             {
-                negotiationphasesub.UpdateTestResult(TestResult.Pass);
+                negotiationphasesub.UpdateTestResult(TestResult.PASS);
                 qitest.AddTest(negotiationphasesub);
 
                 QIMsg pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase_control, MsgType.TPR_ACP9_FOD_Status, 1);
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCases
                         if (qImsgresp.msgType == MsgType.NAK)
                         {
                             FODstatussub.UpdateTestDesc("Received response is NAK");
-                            FODstatussub.UpdateTestResult(TestResult.Pass);
+                            FODstatussub.UpdateTestResult(TestResult.PASS);
                             qitest.AddTest(FODstatussub);
                         }
                         else {
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCases
                             // Anything under 10 passes. Being late is a non-critical fail, because
                             // the NAK has already been judged separately.
                             if (time < 10)
-                                timingsub.UpdateTestResult(TestResult.Pass);
+                                timingsub.UpdateTestResult(TestResult.PASS);
                             else
                                 timingsub.UpdateTestResult(TestResult.FailNonCrit);
                             timingsub.UpdateTestDesc("Tester removed power signal at " + StaticHelpers.FormatTime(time, Units.milli));

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.");
             }
             return tcs;
@@ -100,10 +100,10 @@ namespace QiDataModelTPR.QITestCases
                 if (qIvalidationhelpers.Count > 0)
                 {
                     QITestResult qitest = testCase.TestResultObject;
-                    if (qitest.TestResult == TestResult.Abort) qitest.TestResult = TestResult.Halt;
+                    if (qitest.TestResult == TestResult.Aborted) qitest.TestResult = TestResult.Halt;
                     else ValidateSubtest4(qitest, qIvalidationhelpers[0]);
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.FailCrit);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCases
             QIPhaseControl phase_control = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Send, 0, 0);
             if (phase_control != null)
             {
-                negotiationphasesub.UpdateTestResult(TestResult.Pass);
+                negotiationphasesub.UpdateTestResult(TestResult.PASS);
                 qitest.AddTest(negotiationphasesub);
 
                 QIMsg pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase_control, MsgType.TPR_ACP9_FOD_Status, 1);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCases
                         if (qImsgresp.msgType == MsgType.NAK)
                         {
                             FODstatussub.UpdateTestDesc("Received response is NAK");
-                            FODstatussub.UpdateTestResult(TestResult.Pass);
+                            FODstatussub.UpdateTestResult(TestResult.PASS);
                             qitest.AddTest(FODstatussub);
                         }
                         else
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCases
                             // 10 passes.
                             time = pNpkt.dStartTime - qImsgresp.dStopTime;
                             if (time < 10)
-                                timingsub.UpdateTestResult(TestResult.Pass);
+                                timingsub.UpdateTestResult(TestResult.PASS);
                             else
                                 timingsub.UpdateTestResult(TestResult.FailNonCrit);
                             timingsub.UpdateTestDesc("Tester removed power signal at " + StaticHelpers.FormatTime(time, Units.milli));

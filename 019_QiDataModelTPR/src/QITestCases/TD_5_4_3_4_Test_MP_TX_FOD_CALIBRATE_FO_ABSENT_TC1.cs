@@ -84,7 +84,7 @@ namespace QiDataModelTPR.QITestCases
 
                         QITestResult testobj = testCase.TestResultObject;
                 // A skipped test is reported as OPTIONAL rather than being validated.
-                if (testobj.TestResult == TestResult.SKIP)
+                if (testobj.TestResult == TestResult.SKIPPED)
                 testobj.TestResult = TestResult.OPTIONAL;
                 else
                 Run_5_4_3_4(testobj, qIvalidationhelpers[0]);
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCases
                             else
                             {
                                 t4_2.UpdateTestDesc("Response time from RPP with mode 1 to responnse of RPP with mode 2 is " + StaticHelpers.FormatTime(timediff, Units.mSec) + "Secs", -1);
-                                t4_2.UpdateTestResult(TestResult.ERROR);
+                                t4_2.UpdateTestResult(TestResult.Error);
                                 qITest.AddTest(t4_2, true);
                             }
                         

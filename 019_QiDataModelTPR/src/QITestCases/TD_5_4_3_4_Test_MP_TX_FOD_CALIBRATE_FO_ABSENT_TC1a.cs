@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCases
 
             if (PowerTransferPhase != null)
             {
-                subtest1.UpdateTestResult(TestResult.Passed);
+                subtest1.UpdateTestResult(TestResult.PASS);
                 qITest.AddTest(subtest1);
 
                 List<QIMsg> RP1_Mode = new List<QIMsg>();
@@ -264,13 +264,13 @@ namespace QiDataModelTPR.QITestCases
                         if (Timing < 10)
                         {
                             subtest2.UpdateTestDesc("Response time from RPP with mode 1 to responnse of RPP with mode 2 is " + StaticHelpers.FormatTime(Timing, Units.Second) + "Secs");
-                            subtest2.UpdateTestResult(TestResult.Passed);
+                            subtest2.UpdateTestResult(TestResult.PASS);
                             qITest.AddTest(subtest2);
                         }
                         else
                         {
                             subtest2.UpdateTestDesc("Response time from RPP with mode 1 to responnse of RPP with mode 2 is " + StaticHelpers.FormatTime(Timing, Units.Second) + "Secs");
-                            subtest2.UpdateTestResult(TestResult.Failed);
+                            subtest2.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(subtest2);
                         }
                     }

@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else //Update the test result message if the bsut is not epp
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.N_A);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.");
             }
 
@@ -143,8 +143,8 @@ namespace QiDataModelTPR.QITestCases
                     // A run already marked Failed is downgraded to Skipped and never validated.
                     // Only the first capture is validated, even though ExecuteTestcase adds
                     // another entry on every run.
-                    if (qITest.TestResult == TestResult.Failed)
-                        qITest.TestResult = TestResult.Skipped;
+                    if (qITest.TestResult == TestResult.FAIL)
+                        qITest.TestResult = TestResult.SKIPPED;
                     else
                         ValidateSubtest(qITest, qIvalidationhelpers[0]);
                 }
@@ -152,9 +152,9 @@ namespace QiDataModelTPR.QITestCases
                 {
                     // An N_A result set for non-EPP units is kept. Any other result with no
                     // capture becomes Skipped.
-                    if (testCase.TestResultObject.TestResult != TestResult.N_A)
+                    if (testCase.TestResultObject.TestResult != TestResult.NA)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
                 }
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCases
 
             if (Power_Transfer_phase != null)
             {
-                qITestResult1.UpdateTestResult(TestResult.Passed);
+                qITestResult1.UpdateTestResult(TestResult.PASS);
                 qITestResult1.UpdateTestDesc("BSUT entered into Power Transfer Phase");
                 qITest.AddTest(qITestResult1, true);
                 // Gets every TPRDataPacket4 message in the phase. Only those whose packet type
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCases
                         // stops there.
                         if (BSUTtprResponce != null)
                         {
-                            qITestResult2.UpdateTestResult(TestResult.Passed);
+                            qITestResult2.UpdateTestResult(TestResult.PASS);
                             qITestResult2.UpdateTestDesc("BSUT sent response for RP4 data packet at " + StaticHelpers.FormatTime(locMsg.dStartTime, Units.mSec));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, BSUTtprResponce.GlobalPktIndex, BSUTtprResponce.dStartTime, BSUTtprResponce.dStopTime);
                             qITest.AddTest(qITestResult2, true);
@@ -230,16 +230,16 @@ namespace QiDataModelTPR.QITestCases
                 // RP4 packets were seen at all, the result is Skipped.
                 if (RP4packetPassed != null && RP4packetPassed.Count > 0)
                 {
-                    if (qITestResult2.TestResult != TestResult.Passed)
+                    if (qITestResult2.TestResult != TestResult.PASS)
                     {
-                        qITestResult2.UpdateTestResult(TestResult.Failed);
+                        qITestResult2.UpdateTestResult(TestResult.FAIL);
                         qITestResult2.UpdateTestDesc("BSUT didnot sent any response for RP4 data packets.");
                         qITest.AddTest(qITestResult2, true);
                     }
                 }
                 else
                 {
-                    qITestResult2.UpdateTestResult(TestResult.Skipped);
+                    qITestResult2.UpdateTestResult(TestResult.SKIPPED);
                     qITestResult2.UpdateTestDesc("Tester failed to send RP4 data packets");
                     qITest.AddTest(qITestResult2, true);
                 }
@@ -257,9 +257,9 @@ namespace QiDataModelTPR.QITestCases
                     // and an EPT packet at 180 give 80, which passes.
                     double EPT_Tx = EPTpacket.dStartTime - RP3Packet.dStartTime;
                     if (EPT_Tx > 60)
-                        qITestResult3.UpdateTestResult(TestResult.Passed);
+                        qITestResult3.UpdateTestResult(TestResult.PASS);
                     else
-                        qITestResult3.UpdateTestResult(TestResult.Failed);
+                        qITestResult3.UpdateTestResult(TestResult.FAIL);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult3, EPTpacket.GlobalPktIndex, EPTpacket.dStartTime, RP3Packet.dStartTime);
                     qITestResult3.UpdateTestDesc("Tester sent EPT packet at " + StaticHelpers.FormatTime(EPT_Tx, Units.mSec) + " after entering into Power Transfer phase.");
                     // UpdateTestDesc is called a second time here. Whether this call adds to the
@@ -273,14 +273,14 @@ namespace QiDataModelTPR.QITestCases
                     // only affects the description and the mapped timing.
                     if (EPT_PACKETResult?.DecodedVal == 11)
                     {
-                        qITestResult3.UpdateTestResult(TestResult.Passed);
+                        qITestResult3.UpdateTestResult(TestResult.PASS);
                         qITestResult3.UpdateTestDesc("Tester sent EPT packet with 0x0B.");
 
                         qITest.AddTest(qITestResult3, true);
                     }
                     else
                     {
-                        qITestResult3.UpdateTestResult(TestResult.Failed);
+                        qITestResult3.UpdateTestResult(TestResult.FAIL);
                         qITestResult3.UpdateTestDesc("Tester failed to send EPT packet with 0x0B.");
 
                         qITest.AddTest(qITestResult3, true);
@@ -288,7 +288,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    qITestResult3.UpdateTestResult(TestResult.Skipped);
+                    qITestResult3.UpdateTestResult(TestResult.SKIPPED);
                     qITestResult3.UpdateTestDesc("Tester failed to send EPT data packets");
                     qITest.AddTest(qITestResult3, true);
                 }
@@ -308,7 +308,7 @@ namespace QiDataModelTPR.QITestCases
                     // The limit is 0.5 in the same units as the capture times. A slower digital
                     // ping is reported as OptionalNotPassed instead of Failed.
                     if(BSUTresponHandlingTime<0.5)
-                        qITestResult4.UpdateTestResult(TestResult.Passed);
+                        qITestResult4.UpdateTestResult(TestResult.PASS);
                     else
                         qITestResult4.UpdateTestResult(TestResult.OptionalNotPassed);
                     qITestResult4.UpdateTestDesc("BSUT took " + StaticHelpers.FormatTime(BSUTresponHandlingTime, Units.mSec) + " for responding to digital ping");
@@ -319,7 +319,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    qITestResult4.UpdateTestResult(TestResult.Skipped);
+                    qITestResult4.UpdateTestResult(TestResult.SKIPPED);
                     qITestResult4.UpdateTestDesc("BSUT failed to respond for Digital pings");
 
                     qITest.AddTest(qITestResult4, true);
@@ -335,7 +335,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    qITestResult5.UpdateTestResult(TestResult.Skipped);
+                    qITestResult5.UpdateTestResult(TestResult.SKIPPED);
                     qITestResult5.UpdateTestDesc("BSUT failed to enter into Negotiataion phase, verify the setup and rerun.");
                     qITest.AddTest(qITestResult5, true);
                 }
@@ -345,7 +345,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 // When no power transfer phase carries the EPT command, only subtest 1 is
                 // reported, and subtests 2 to 5 are never added.
-                qITestResult1.UpdateTestResult(TestResult.Failed);
+                qITestResult1.UpdateTestResult(TestResult.FAIL);
                 qITestResult1.UpdateTestDesc("Tester unable to send EPT data packet.");
                 qITest.AddTest(qITestResult1, true);
             }

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.");
             }
             return bIsAbort;
@@ -144,9 +144,9 @@ namespace QiDataModelTPR.QITestCases
                 // The limit is strict: a reading equal to MaxTemp, for example 80.0 against 80,
                 // fails.
                 if (dMaxTemp < MaxTemp)
-                    qITestResult.UpdateTestResult(TestResult.Pass);
+                    qITestResult.UpdateTestResult(TestResult.PASS);
                 else
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
 
                 qITestResult.UpdateTestDesc("FO's temperature is :" + dMaxTemp.ToString("##.###") + " °C, Spec Limit is [ <" + MaxTemp.ToString() + " °C]");
                 // The measurement entry records the limit MaxTemp, not the measured dMaxTemp.

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.");
             }
             return bIsAbort;
@@ -145,9 +145,9 @@ namespace QiDataModelTPR.QITestCases
                 itempvalues.Add(dMaxTemp);
                 // Strict comparison: a peak exactly at the limit fails.
                 if (dMaxTemp < MaxTemp)
-                    qITestResult.UpdateTestResult(TestResult.Pass);
+                    qITestResult.UpdateTestResult(TestResult.PASS);
                 else
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
 
                 qITestResult.UpdateTestDesc("FO's temperature is :" + dMaxTemp.ToString("##.###") + " °C, Spec Limit is [ <" + MaxTemp.ToString() + " °C]");
                 // The logged measurement value is the limit MaxTemp, not the measured peak.

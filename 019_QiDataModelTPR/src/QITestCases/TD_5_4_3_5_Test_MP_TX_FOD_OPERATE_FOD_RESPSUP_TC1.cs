@@ -84,7 +84,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.");
             }
             return bIsAbort;
@@ -102,11 +102,11 @@ namespace QiDataModelTPR.QITestCases
                     QITestResult mainTest = testCase.TestResultObject;
                     // An Error result is raised to Hard_Fail and the subtests are not evaluated.
                     if (mainTest.TestResult == TestResult.Error)
-                        mainTest.TestResult = TestResult.Hard_Fail;
+                        mainTest.TestResult = TestResult.HardFail;
                     else
                         ValidateSubtest(mainTest, qIvalidationhelpers[0]);
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.QI_Abort);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCases
 
             if (_qIPhaseControl != null)
             {
-                _qiTestT1.UpdateTestResult(TestResult.Pass);
+                _qiTestT1.UpdateTestResult(TestResult.PASS);
                 _qiTestT1.UpdateTestDesc("BSUT entered into Power Transfer Phase");
                 qITest.AddTest(_qiTestT1, true);
 
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCases
                 {
                     if (_qiTestT2.TestResult != TestResult.QI_Abort)
                     {
-                        _qiTestT2.UpdateTestResult(TestResult.Pass);
+                        _qiTestT2.UpdateTestResult(TestResult.PASS);
                         _qiTestT2.UpdateTestDesc("BSUT didnot sent any response for RP4 data packets.");
 
                         qITest.AddTest(_qiTestT2, true);

@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                this.testObj.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                this.testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 this.testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.", -1);
             }
             return qRet;
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCases
                     // The limit is strict: exactly 60°C fails.
                     if (maxtemp < MaxTemp)
                     {
-                        qITestResult.UpdateTestResult(TestResult.Not_Applicable);
+                        qITestResult.UpdateTestResult(TestResult.NA);
                     }
                     else
                     {

@@ -74,7 +74,7 @@ namespace QiDataModelTPR.QITestCases
             }
             else
             {
-                this.testObj.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                this.testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 this.testObj.TestResultObject.UpdateTestDesc("Test case is only applicable to EPP BSUT's.", -1);
             }
             return qRet;
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCases
                     // Not_Applicable.
                     if (maxtemp < MaxTemp)
                     {
-                        qITestResult.UpdateTestResult(TestResult.Not_Applicable);
+                        qITestResult.UpdateTestResult(TestResult.NA);
                     }
                     else
                     {

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.TEST_ERROR);
+                    testobj.UpdateTestResult(TestResult.Error);
                     testobj.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    objsubtest1.UpdateTestResult(TestResult.TEST_ERROR);
+                    objsubtest1.UpdateTestResult(TestResult.Error);
                     objsubtest1.UpdateTestDesc("Tester could not enter into power transfer phase , verify the setup and re-run.");
                     testobj.AddTest(objsubtest1);
                 }
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.TEST_ERROR);
+                    testobj.UpdateTestResult(TestResult.Error);
                     testobj.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -293,7 +293,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    objsubtest1.UpdateTestResult(TestResult.TEST_ERROR);
+                    objsubtest1.UpdateTestResult(TestResult.Error);
                     objsubtest1.UpdateTestDesc("Tester could not enter into power transfer phase,Verify the setup and re-run.");
                     testobj.AddTest(objsubtest1);
                 }
@@ -384,7 +384,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -427,7 +427,7 @@ namespace QiDataModelTPR.QITestCases
                     if (ObjComm.objhelper.ValidateBSUT_PTC(objsubtest1, qIvalidationhelpers[0].QIPhaseControl, 4.2, 2, false))
                         objsubtest1.UpdateTestResult(TestResult.RUN_PASS);
                     else
-                        objsubtest1.UpdateTestResult(TestResult.TEST_ERROR);
+                        objsubtest1.UpdateTestResult(TestResult.Error);
                     testobj.AddTest(objsubtest1);
 
                     testobj.AddTest(objsubtest2);
@@ -450,14 +450,14 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        objsubtest3.UpdateTestResult(TestResult.TEST_ERROR);
+                        objsubtest3.UpdateTestResult(TestResult.Error);
                         objsubtest3.UpdateTestDesc("BSUT could not terminate Power after END power transfer Packet");
                     }
                     testobj.AddTest(objsubtest3);
                 }
                 else
                 {
-                    objsubtest1.UpdateTestResult(TestResult.TEST_ERROR);
+                    objsubtest1.UpdateTestResult(TestResult.Error);
                     objsubtest1.UpdateTestDesc("Tester could not enter into power transfer phase , verify the setup and re-run.");
                     testobj.AddTest(objsubtest1);
                 }
@@ -554,7 +554,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -588,7 +588,7 @@ namespace QiDataModelTPR.QITestCases
                     if (ObjComm.objhelper.ValidateBSUT_PTC(objsubtest1, qIvalidationhelpers[0].QIPhaseControl, 4.2, 2, false))
                         objsubtest1.UpdateTestResult(TestResult.RUN_PASS);
                     else
-                        objsubtest1.UpdateTestResult(TestResult.TEST_ERROR);
+                        objsubtest1.UpdateTestResult(TestResult.Error);
                     testobj.AddTest(objsubtest1);
 
                     testobj.AddTest(objsubtest2);
@@ -611,14 +611,14 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        objsubtest3.UpdateTestResult(TestResult.TEST_ERROR);
+                        objsubtest3.UpdateTestResult(TestResult.Error);
                         objsubtest3.UpdateTestDesc("BSUT could not terminate Power after END power transfer Packet");
                     }
                     testobj.AddTest(objsubtest3);
                 }
                 else
                 {
-                    objsubtest1.UpdateTestResult(TestResult.TEST_ERROR);
+                    objsubtest1.UpdateTestResult(TestResult.Error);
                     objsubtest1.UpdateTestDesc("Tester could not enter into power transfer phase , verify the setup and re-run.");
                     testobj.AddTest(objsubtest1);
                 }

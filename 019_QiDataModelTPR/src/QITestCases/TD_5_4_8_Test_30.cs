@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCases
                     if (ObjComm.objhelper.ValidateBSUT_PTC(ptcResult, qIvalidationhelpers[0].QIPhaseControl, 4.2, 2))
                         ptcResult.UpdateTestResult(TestResult.PASS);
                     else
-                        ptcResult.UpdateTestResult(TestResult.ERROR);
+                        ptcResult.UpdateTestResult(TestResult.Error);
                     testobj.AddTest(ptcResult, true);
                     StatusWindow.Status = "Verify charging in progress indication from BSUT, then confirm fail / pass.";
                     // The charging indication has to be confirmed by the user, so this step is
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 else
                 {
-                    ptcResult.UpdateTestResult(TestResult.ERROR);
+                    ptcResult.UpdateTestResult(TestResult.Error);
                     ptcResult.UpdateTestDesc("Tester could not enter into power transfer phase , verify the setup and re-run.");
                     testobj.AddTest(ptcResult, true);
                 }

@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        LimitedPowerCfg.UpdateTestResult(TestResult.ERROR);
+                        LimitedPowerCfg.UpdateTestResult(TestResult.Error);
                         LimitedPowerCfg.UpdateTestDesc("BSUT could not set to draw power from 2.5W USB power Supply.verify setup and re-run.");
                     }
                     testobj.AddTest(LimitedPowerCfg, true);
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            SetLoad16ohms.UpdateTestResult(TestResult.ERROR);
+                            SetLoad16ohms.UpdateTestResult(TestResult.Error);
                             SetLoad16ohms.UpdateTestDesc("TPR_1A could not switched its load to 16ohms.verify setup and re-run.");
                         }
                         testobj.AddTest(SetLoad16ohms, true);
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            SetLoad8ohms.UpdateTestResult(TestResult.ERROR);
+                            SetLoad8ohms.UpdateTestResult(TestResult.Error);
                             SetLoad8ohms.UpdateTestDesc("TPR_1A could not switched its load to 8ohms.verify setup and re-run.");
                         }
                         testobj.AddTest(SetLoad8ohms, true);
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         else
                         {
-                            SetLoad35ohms.UpdateTestResult(TestResult.ERROR);
+                            SetLoad35ohms.UpdateTestResult(TestResult.Error);
                             SetLoad35ohms.UpdateTestDesc("TPR_1A could not switched its load to 3.5ohms.verify setup and re-run.");
                         }
                         // The 3.5 ohm result and the indication result are always added together,
@@ -297,14 +297,14 @@ namespace QiDataModelTPR.QITestCases
                     }
                     else
                     {
-                        LimitedPowerCfg.UpdateTestResult(TestResult.ERROR);
+                        LimitedPowerCfg.UpdateTestResult(TestResult.Error);
                         LimitedPowerCfg.UpdateTestDesc("Tester could not establish communication with BSUT with Vr= 4.2V ");
                         testobj.AddTest(LimitedPowerCfg, true);
                     }
                 }
                 else
                 {
-                    LimitedPowerCfg.UpdateTestResult(TestResult.ERROR);
+                    LimitedPowerCfg.UpdateTestResult(TestResult.Error);
                     LimitedPowerCfg.UpdateTestDesc("Tester could not enter into power transfer phase.");
                     testobj.AddTest(LimitedPowerCfg, true);
                 }

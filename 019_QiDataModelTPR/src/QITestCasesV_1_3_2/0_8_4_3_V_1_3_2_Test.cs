@@ -102,7 +102,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return status;
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // that phase, only sub test 1 is recorded as failed.
                 if (qiPhaseControl != null)
                 {
-                    qITestSub1.UpdateTestResult(TestResult.PASSED);
+                    qITestSub1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestSub1);
 
                     //Second Validation Sub
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // the power transfer phase.
                     if (sentHostPCK != null)
                     {
-                        qITestSub2.UpdateTestResult(TestResult.PASSED);
+                        qITestSub2.UpdateTestResult(TestResult.PASS);
                         qITestSub2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(sentHostPCK.dStartTime, Units.Milli));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub2, sentHostPCK.GlobalPktIndex, sentHostPCK.dStartTime, sentHostPCK.dStopTime);
                         qITest.AddTest(qITestSub2);
@@ -178,13 +178,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // reported with its decoded text as RP/<value>.
                                     if (inqimsgitm.ParamValue == 0)
                                     {
-                                        qITestSub3.UpdateTestResult(TestResult.PASSED);
+                                        qITestSub3.UpdateTestResult(TestResult.PASS);
                                         qITestSub3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.Milli));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub3, inqimsg.First().GlobalPktIndex, inqimsg.First().dStartTime, inqimsg.First().dStopTime);
                                     }
                                     else
                                     {
-                                        qITestSub3.UpdateTestResult(TestResult.FAILED);
+                                        qITestSub3.UpdateTestResult(TestResult.FAIL);
                                         qITestSub3.UpdateTestDesc("Tester sent RP/" + inqimsgitm.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.Milli));
                                     }
 
@@ -195,12 +195,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // sequence being sent.
                                 if (outmsgcheck.Count > 1)
                                 {
-                                    qITestSub3.UpdateTestResult(TestResult.FAILED);
+                                    qITestSub3.UpdateTestResult(TestResult.FAIL);
                                     qITestSub3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                 }
                                 else
                                 {
-                                    qITestSub3.UpdateTestResult(TestResult.PASSED);
+                                    qITestSub3.UpdateTestResult(TestResult.PASS);
                                     qITestSub3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.Milli));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub3, inqimsg.First().GlobalPktIndex, inqimsg.First().dStartTime, inqimsg.First().dStopTime);
                                 }
@@ -219,22 +219,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // the new object starts with, while the description still
                                         // names the reply type.
                                         if (inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.NAKPkt) || inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.ACKPkt))
-                                            qITestSub4.UpdateTestResult(TestResult.PASSED);
+                                            qITestSub4.UpdateTestResult(TestResult.PASS);
                                         else if (inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.NAKPkt2) || inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.ACKPkt2))
-                                            qITestSub4.UpdateTestResult(TestResult.NOTTESTED);
+                                            qITestSub4.UpdateTestResult(TestResult.NotTested);
                                         qITestSub4.UpdateTestDesc("BSUT generated " + inqimsgitm.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(inqimsgitm.dStartTime, Units.Milli));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub4, inqimsgitm.GlobalPktIndex, inqimsgitm.dStartTime, inqimsgitm.dStopTime);
                                     }
                                     else
                                     {
-                                        qITestSub4.UpdateTestResult(TestResult.FAILED);
+                                        qITestSub4.UpdateTestResult(TestResult.FAIL);
                                         qITestSub4.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(temp.dStartTime, Units.Milli));
                                     }
                                 }
                             }
                             else
                             {
-                                qITestSub3.UpdateTestResult(TestResult.FAILED);
+                                qITestSub3.UpdateTestResult(TestResult.FAIL);
                                 qITestSub3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (i1 + 1).ToString() + " time.");
                             }
                             qITest.AddTest(qITestSub3);
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITestSub2.UpdateTestResult(TestResult.FAILED);
+                        qITestSub2.UpdateTestResult(TestResult.FAIL);
                         qITestSub2.UpdateTestDesc("Tester failed to send PROP packet.");
                         qITest.AddTest(qITestSub2);
                     }
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    qITestSub1.UpdateTestResult(TestResult.FAILED);
+                    qITestSub1.UpdateTestResult(TestResult.FAIL);
                     qITestSub1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(qITestSub1);
                 }
@@ -374,7 +374,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return status;
@@ -397,14 +397,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer);
                 if (qiPhaseControl != null)
                 {
-                    qITestSub1.UpdateTestResult(TestResult.PASSED);
+                    qITestSub1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestSub1);
 
                     //Second Validation Sub
                     QIMsg sentHostPCK = ObjComm.objhelper.GetExpectedPacketfromPhase(qiPhaseControl, MsgType.V_1_3_PropDefinedPkt2);
                     if (sentHostPCK != null)
                     {
-                        qITestSub2.UpdateTestResult(TestResult.PASSED);
+                        qITestSub2.UpdateTestResult(TestResult.PASS);
                         qITestSub2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(sentHostPCK.dStartTime, Units.Milli));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub2, sentHostPCK.GlobalPktIndex, sentHostPCK.dStartTime, sentHostPCK.dStopTime);
                         qITest.AddTest(qITestSub2);
@@ -429,13 +429,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     var inqimsgitm = ObjComm.objhelper.GetQIdecodedElement(inqimsg[0].iMsgElements, MsgDecodedEnum.V_1_3_Restart_ModeOption);
                                     if (inqimsgitm.ParamValue == 0)
                                     {
-                                        qITestSub3.UpdateTestResult(TestResult.PASSED);
+                                        qITestSub3.UpdateTestResult(TestResult.PASS);
                                         qITestSub3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.Milli));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub3, inqimsg.First().GlobalPktIndex, inqimsg.First().dStartTime, inqimsg.First().dStopTime);
                                     }
                                     else
                                     {
-                                        qITestSub3.UpdateTestResult(TestResult.FAILED);
+                                        qITestSub3.UpdateTestResult(TestResult.FAIL);
                                         qITestSub3.UpdateTestDesc("Tester sent RP/" + inqimsgitm.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.Milli));
                                     }
 
@@ -444,12 +444,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // decides the final sub test 3 result for the pass.
                                 if (outmsgcheck.Count > 1)
                                 {
-                                    qITestSub3.UpdateTestResult(TestResult.FAILED);
+                                    qITestSub3.UpdateTestResult(TestResult.FAIL);
                                     qITestSub3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                 }
                                 else
                                 {
-                                    qITestSub3.UpdateTestResult(TestResult.PASSED);
+                                    qITestSub3.UpdateTestResult(TestResult.PASS);
                                     qITestSub3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.Milli));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub3, inqimsg.First().GlobalPktIndex, inqimsg.First().dStartTime, inqimsg.First().dStopTime);
                                 }
@@ -465,22 +465,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // type leaves the result unset but still records the
                                         // description and timing.
                                         if (inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.NAKPkt) || inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.ACKPkt))
-                                            qITestSub4.UpdateTestResult(TestResult.PASSED);
+                                            qITestSub4.UpdateTestResult(TestResult.PASS);
                                         else if (inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.NAKPkt2) || inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.ACKPkt2))
-                                            qITestSub4.UpdateTestResult(TestResult.NOTTESTED);
+                                            qITestSub4.UpdateTestResult(TestResult.NotTested);
                                         qITestSub4.UpdateTestDesc("BSUT generated " + inqimsgitm.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(inqimsgitm.dStartTime, Units.Milli));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub4, inqimsgitm.GlobalPktIndex, inqimsgitm.dStartTime, inqimsgitm.dStopTime);
                                     }
                                     else
                                     {
-                                        qITestSub4.UpdateTestResult(TestResult.FAILED);
+                                        qITestSub4.UpdateTestResult(TestResult.FAIL);
                                         qITestSub4.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(temp.dStartTime, Units.Milli));
                                     }
                                 }
                             }
                             else
                             {
-                                qITestSub3.UpdateTestResult(TestResult.FAILED);
+                                qITestSub3.UpdateTestResult(TestResult.FAIL);
                                 qITestSub3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (i1 + 1).ToString() + " time.");
                             }
                             qITest.AddTest(qITestSub3);
@@ -489,7 +489,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITestSub2.UpdateTestResult(TestResult.FAILED);
+                        qITestSub2.UpdateTestResult(TestResult.FAIL);
                         qITestSub2.UpdateTestDesc("Tester failed to send PROP packet.");
                         qITest.AddTest(qITestSub2);
                     }
@@ -497,7 +497,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    qITestSub1.UpdateTestResult(TestResult.FAILED);
+                    qITestSub1.UpdateTestResult(TestResult.FAIL);
                     qITestSub1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(qITestSub1);
                 }

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (Illegal_pkt.dStartTime < PTmsg.dStartTime + 8 && Illegal_pkt.dStartTime > PTmsg.dStartTime + 2)
                                 ADTtest.UpdateTestResult(TestResult.Info);
                             else
-                                ADTtest.UpdateTestResult(TestResult.Fail);
+                                ADTtest.UpdateTestResult(TestResult.FAIL);
 
                             ADTtest.UpdateTestDesc("Tester sent ADT/5e packet at " + Illegal_pkt.dStartTime.FormatTime(Units.ms) + " Limits[ " + (PTmsg.dStartTime + 2).FormatTime(Units.ms) + "~" + (PTmsg.dStartTime + 8).FormatTime(Units.ms) + " ]");
                             // Collects every ADT/5e packet inside the power transfer phase, in
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (dPowerTimeDiff > Timediff)
                                 {
                                     Ttest.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    Ttest.UpdateTestResult(TestResult.Fail);
+                                    Ttest.UpdateTestResult(TestResult.FAIL);
                                     if (RemovalMsg != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Ttest, Negotiation_Configure.GlobalPktIndex, Negotiation_Configure.dStartTime, RemovalMsg.dStartTime);
                                 }
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 Ttest.UpdateTestDesc("BSUT didn't removed power signal");
-                                Ttest.UpdateTestResult(TestResult.Fail);
+                                Ttest.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Ttest);
                             }
                         }
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 Ttest.UpdateTestDesc("BSUT didn't removed power signal");
-                                Ttest.UpdateTestResult(TestResult.Fail);
+                                Ttest.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(Ttest);
                         }
@@ -210,14 +210,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         CEtest.UpdateTestDesc("Tester unable to send CE packets with ADT/5e,Verify the setup and re run");
-                        CEtest.UpdateTestResult(TestResult.Fail);
+                        CEtest.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(CEtest);
                     }
                 }
                 else
                 {
                     CEtest.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADT/5e,Verify the setup and re run");
-                    CEtest.UpdateTestResult(TestResult.Fail);
+                    CEtest.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(CEtest);
                 }
             }
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -352,7 +352,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (Illegal_pkt.dStartTime < PTmsg.dStartTime + 8 && Illegal_pkt.dStartTime > PTmsg.dStartTime + 2)
                                 ADTtest.UpdateTestResult(TestResult.Info);
                             else
-                                ADTtest.UpdateTestResult(TestResult.Fail);
+                                ADTtest.UpdateTestResult(TestResult.FAIL);
 
                             ADTtest.UpdateTestDesc("Tester sent ADT/5o packet at " + Illegal_pkt.dStartTime.FormatTime(Units.ms) + " Limits[ " + (PTmsg.dStartTime + 2).FormatTime(Units.ms) + "~" + (PTmsg.dStartTime + 8).FormatTime(Units.ms) + " ]");
                             // The last ADT/5o packet becomes the reference for the termination
@@ -388,7 +388,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (dPowerTimeDiff > Timediff)
                                 {
                                     Ttest.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    Ttest.UpdateTestResult(TestResult.Fail);
+                                    Ttest.UpdateTestResult(TestResult.FAIL);
                                     if (RemovalMsg != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Ttest, Negotiation_Configure.GlobalPktIndex, Negotiation_Configure.dStartTime, RemovalMsg.dStartTime);
                                 }
@@ -397,7 +397,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 Ttest.UpdateTestDesc("BSUT didn't removed power signal");
-                                Ttest.UpdateTestResult(TestResult.Fail);
+                                Ttest.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Ttest);
                             }
                         }
@@ -417,7 +417,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 Ttest.UpdateTestDesc("BSUT didn't removed power signal");
-                                Ttest.UpdateTestResult(TestResult.Fail);
+                                Ttest.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(Ttest);
                         }
@@ -425,14 +425,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         CEtest.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        CEtest.UpdateTestResult(TestResult.Fail);
+                        CEtest.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(CEtest);
                     }
                 }
                 else
                 {
                     CEtest.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADT/5o,Verify the setup and re run");
-                    CEtest.UpdateTestResult(TestResult.Fail);
+                    CEtest.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(CEtest);
                 }
             }

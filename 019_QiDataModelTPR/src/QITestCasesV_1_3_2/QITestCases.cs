@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // packet, so the timing subtest fails outright and no time is
                                 // measured.
                                 qitest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qitest2.UpdateTestResult(TestResult.FAILED);
+                                qitest2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         // qitest2 is added on every branch above, including the failure branch.
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // No power-down is found after the packet, so the subtest fails
                                 // and nothing is measured.
                                 qitest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qitest2.UpdateTestResult(TestResult.FAILED);
+                                qitest2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qitest2);
@@ -478,7 +478,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // No power-down is seen after the packet, so the case fails
                                 // without a measured time.
                                 qitest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qitest2.UpdateTestResult(TestResult.FAILED);
+                                qitest2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qitest2);
@@ -642,7 +642,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // No power-down follows the packet, so the timing subtest fails.
                                 qitest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qitest2.UpdateTestResult(TestResult.FAILED);
+                                qitest2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qitest2);

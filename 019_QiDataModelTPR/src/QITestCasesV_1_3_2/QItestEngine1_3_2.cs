@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         if (QIHelper.stopTestCase_CoilDetectionMismatch)
                                         {
                                             testObj.TestResultObject.UpdateTestDesc("Test execution is stopped due to coil Mismatch");
-                                            testObj.TestResultObject.UpdateTestResult(TestResult.ERR);
+                                            testObj.TestResultObject.UpdateTestResult(TestResult.Error);
                                             // The flag is reset after use, so only this test is
                                             // marked ERR for the mismatch.
                                             QIHelper.stopTestCase_CoilDetectionMismatch = false;
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                testObj.TestResultObject.UpdateTestResult(TestResult.ERR);
+                                testObj.TestResultObject.UpdateTestResult(TestResult.Error);
                                 testObj.TestResultObject.UpdateTestDesc("Test case is not supported for :" + QIHelper._dutProfile.ToString() + " Power Profile");
                             }
                             ObjCommunication.DebugLogging(testObj.DisplayName, false, DateTime.Now.ToLongTimeString(),testObj);

@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                       
                         // Here, sending the ADT packet alone is a pass. Unlike the DSR, NEGO and
                         // GRQ cases, no payload field is checked.
-                        qitx_4_1.UpdateTestResult(TestResult.Pass);
+                        qitx_4_1.UpdateTestResult(TestResult.PASS);
                         qitx_4_1.UpdateTestDesc("Tester sent ADT/1o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
 
                         qITest.AddTest(qitx_4_1);
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // found after the illegal packet, the measurement is failed
                                 // outright. No time is recorded for it.
                                 qitx_3_5.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qitx_3_5.UpdateTestResult(TestResult.Fail);
+                                qitx_3_5.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                     
@@ -374,7 +374,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // NEGO and GRQ cases instead read DecodedVal of payload1.
                         if (QIe_opt_field.ParamValue == 255)
                         {
-                            qitx_4_1.UpdateTestResult(TestResult.Pass);
+                            qitx_4_1.UpdateTestResult(TestResult.PASS);
                             qitx_4_1.UpdateTestDesc("Tester sent DSR data packet with Type as 0xFF");
 
                             qITest.AddTest(qitx_4_1);
@@ -412,7 +412,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 qitx_3_5.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qitx_3_5.UpdateTestResult(TestResult.Fail);
+                                qitx_3_5.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 
@@ -593,7 +593,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // and the result is a warning, not a failure.
                         if (QIe_opt_field.DecodedVal == 0)
                         {
-                            qitx_4_1.UpdateTestResult(TestResult.Pass);
+                            qitx_4_1.UpdateTestResult(TestResult.PASS);
 
                             qitx_4_1.UpdateTestDesc("Tester sent NEGO data packet with payload as 0 at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
 
@@ -626,7 +626,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 qitx_3_5.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qitx_3_5.UpdateTestResult(TestResult.Fail);
+                                qitx_3_5.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 
@@ -812,7 +812,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // is reported as a warning.
                         if (QIe_opt_field.DecodedVal == 49)
                         {
-                            qitx_4_1.UpdateTestResult(TestResult.Pass);
+                            qitx_4_1.UpdateTestResult(TestResult.PASS);
                             qitx_4_1.UpdateTestDesc("Tester sent GRQ/cap data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
 
                             qITest.AddTest(qitx_4_1);
@@ -845,7 +845,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 qitx_3_5.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qitx_3_5.UpdateTestResult(TestResult.Fail);
+                                qitx_3_5.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                     

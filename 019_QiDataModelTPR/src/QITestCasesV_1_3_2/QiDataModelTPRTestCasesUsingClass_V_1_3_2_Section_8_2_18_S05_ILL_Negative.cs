@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // This Pass only records that the illegal packet was captured at all. The
                         // adjacency check further down overwrites it with the final verdict.
-                        Verify_ADT_packetTest.UpdateTestResult(TestResult.Pass);
+                        Verify_ADT_packetTest.UpdateTestResult(TestResult.PASS);
                         // The CFG packet is looked up in the ID phase that comes before the
                         // configuration phase found above, keyed by that phase's index.
                         QIPhaseControl prvQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID, QIphase.index);
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // tester did not inject as intended.
                                 if (immgPkt.msgType == Illegal_pkt.msgType)
                                 {
-                                    Verify_ADT_packetTest.UpdateTestResult(TestResult.Pass);
+                                    Verify_ADT_packetTest.UpdateTestResult(TestResult.PASS);
                                     Verify_ADT_packetTest.UpdateTestDesc("ADT/1e packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                                     qITest.AddTest(Verify_ADT_packetTest);
                                 }
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // is treated as never having ended power transfer, so this
                                         // subtest fails outright.
                                         measureTterminateTest.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        measureTterminateTest.UpdateTestResult(TestResult.Fail);
+                                        measureTterminateTest.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
 
@@ -372,7 +372,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Illegal_pkt != null)
                     {
                         // This Pass is provisional and is overwritten by the adjacency check.
-                        Verify_DSR_packetTest.UpdateTestResult(TestResult.Pass);
+                        Verify_DSR_packetTest.UpdateTestResult(TestResult.PASS);
                         // The CFG packet is taken from the ID phase that comes before the
                         // configuration phase.
                         QIPhaseControl prvQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID, QIphase.index);
@@ -389,7 +389,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // other type gives WrtCx, not Fail.
                                 if (immgPkt.msgType == Illegal_pkt.msgType)
                                 {
-                                    Verify_DSR_packetTest.UpdateTestResult(TestResult.Pass);
+                                    Verify_DSR_packetTest.UpdateTestResult(TestResult.PASS);
                                     Verify_DSR_packetTest.UpdateTestDesc("DSR packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                                     qITest.AddTest(Verify_DSR_packetTest);
                                 }
@@ -420,7 +420,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         // Neither marker was found, so this is a hard Fail.
                                         measureTterminateTest.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        measureTterminateTest.UpdateTestResult(TestResult.Fail);
+                                        measureTterminateTest.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
 
@@ -596,7 +596,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Illegal_pkt != null)
                     {
                         // Provisional Pass, replaced by the adjacency verdict below.
-                        Verify_V_1_3_NEGO_packetTest.UpdateTestResult(TestResult.Pass);
+                        Verify_V_1_3_NEGO_packetTest.UpdateTestResult(TestResult.PASS);
                         QIPhaseControl prvQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID, QIphase.index);
                         if (prvQIPhase != null)
                         {
@@ -611,7 +611,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // mismatch is a setup problem (WrtCx).
                                 if (immgPkt.msgType == Illegal_pkt.msgType)
                                 {
-                                    Verify_V_1_3_NEGO_packetTest.UpdateTestResult(TestResult.Pass);
+                                    Verify_V_1_3_NEGO_packetTest.UpdateTestResult(TestResult.PASS);
                                     Verify_V_1_3_NEGO_packetTest.UpdateTestDesc("NEGO packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                                     qITest.AddTest(Verify_V_1_3_NEGO_packetTest);
                                 }
@@ -643,7 +643,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         // Neither marker was found, so this is a hard Fail.
                                         measureTterminateTest.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        measureTterminateTest.UpdateTestResult(TestResult.Fail);
+                                        measureTterminateTest.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
 

@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // NotApplicable rather than Fail is used here. Nothing was captured, so the
                 // charger cannot be judged.
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return bRet;
@@ -186,14 +186,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // EPT/oc packet. The _007 and _008 classes expect 6 and 8 instead.
                         if (storedDecodedElement != null && storedDecodedElement.ParamValue == (long)5)
                         {
-                            qiTest_subTest1.UpdateTestResult(TestResult.Pass);
+                            qiTest_subTest1.UpdateTestResult(TestResult.PASS);
                             qiTest_subTest1.UpdateTestDesc("Tester sent EPT/oc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MilliSeconds), -1);
                         }
                         else
                         {
                             // A wrong or missing reason is reported as NotApplicable, not Fail.
                             // The packet comes from the tester, not from the charger under test.
-                            qiTest_subTest1.UpdateTestResult(TestResult.NotApplicable);
+                            qiTest_subTest1.UpdateTestResult(TestResult.NA);
                             qiTest_subTest1.UpdateTestDesc("Tester unable to send EPT/oc data packet.", -1);
                         }
                         // Links the subtest to the packet's global index and its start and stop
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // If neither marker is found after the last EPT packet, power is
                                 // taken as not stopped in time, and the subtest fails.
                                 qiTest_subTest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                qiTest_subTest2.UpdateTestResult(TestResult.Fail);
+                                qiTest_subTest2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         // The T-terminate subtest is added after subtest 3, whichever of the three
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qiTest_subTest1.UpdateTestResult(TestResult.NotApplicable);
+                        qiTest_subTest1.UpdateTestResult(TestResult.NA);
                         qiTest_subTest1.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run", -1);
                         qITest.AddTest(qiTest_subTest1);
                     }
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // No usable phase means no EPT traffic was seen. The case is reported as a
                     // setup problem.
                     qiTest_subTest1.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run", -1);
-                    qiTest_subTest1.UpdateTestResult(TestResult.NotApplicable);
+                    qiTest_subTest1.UpdateTestResult(TestResult.NA);
                     qITest.AddTest(qiTest_subTest1);
                 }
             }
@@ -408,7 +408,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return bRet;
@@ -447,12 +447,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // class.
                         if (storedDecodedElement != null && storedDecodedElement.ParamValue == (long)6)
                         {
-                            qiTest_subTest1.UpdateTestResult(TestResult.Pass);
+                            qiTest_subTest1.UpdateTestResult(TestResult.PASS);
                             qiTest_subTest1.UpdateTestDesc("Tester sent EPT/bf data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MilliSeconds), -1);
                         }
                         else
                         {
-                            qiTest_subTest1.UpdateTestResult(TestResult.NotApplicable);
+                            qiTest_subTest1.UpdateTestResult(TestResult.NA);
                             qiTest_subTest1.UpdateTestDesc("Tester unable to send EPT/bf data packet.", -1);
                         }
                         qITest.AddTest(qiTest_subTest1);
@@ -480,14 +480,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // No stop marker after the last EPT packet is recorded as Fail.
                                 qiTest_subTest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                qiTest_subTest2.UpdateTestResult(TestResult.Fail);
+                                qiTest_subTest2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qiTest_subTest2);
                     }
                     else
                     {
-                        qiTest_subTest1.UpdateTestResult(TestResult.NotApplicable);
+                        qiTest_subTest1.UpdateTestResult(TestResult.NA);
                         qiTest_subTest1.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run", -1);
                         qITest.AddTest(qiTest_subTest1);
                     }
@@ -495,7 +495,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     qiTest_subTest1.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run", -1);
-                    qiTest_subTest1.UpdateTestResult(TestResult.NotApplicable);
+                    qiTest_subTest1.UpdateTestResult(TestResult.NA);
                     qITest.AddTest(qiTest_subTest1);
                 }
             }
@@ -641,7 +641,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return bRet;
@@ -676,12 +676,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // class.
                         if (storedDecodedElement != null && storedDecodedElement.ParamValue == (long)8)
                         {
-                            qiTest_subTest1.UpdateTestResult(TestResult.Pass);
+                            qiTest_subTest1.UpdateTestResult(TestResult.PASS);
                             qiTest_subTest1.UpdateTestDesc("Tester sent EPT/nr data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MilliSeconds), -1);
                         }
                         else
                         {
-                            qiTest_subTest1.UpdateTestResult(TestResult.NotApplicable);
+                            qiTest_subTest1.UpdateTestResult(TestResult.NA);
                             qiTest_subTest1.UpdateTestDesc("Tester unable to send EPT/nr data packet.", -1);
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTest_subTest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -710,14 +710,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // With no stop marker after the last EPT packet, the case fails.
                                 qiTest_subTest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                qiTest_subTest2.UpdateTestResult(TestResult.Fail);
+                                qiTest_subTest2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qiTest_subTest2);
                     }
                     else
                     {
-                        qiTest_subTest1.UpdateTestResult(TestResult.NotApplicable);
+                        qiTest_subTest1.UpdateTestResult(TestResult.NA);
                         qiTest_subTest1.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run", -1);
                         qITest.AddTest(qiTest_subTest1);
                     }
@@ -725,7 +725,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     qiTest_subTest1.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run", -1);
-                    qiTest_subTest1.UpdateTestResult(TestResult.NotApplicable);
+                    qiTest_subTest1.UpdateTestResult(TestResult.NA);
                     qITest.AddTest(qiTest_subTest1);
                 }
             }

@@ -142,20 +142,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             carvalues = ObjComm.m_StrmSrv.FWAserMsgList[i].EloadValue;
                             if (carvalues == 1000)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Passed);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("TPR switched to target Load Power level");
                                 // Passed is overwritten with Failed when the warning arrives less
                                 // than 60 after the 1000 mA request ended.
                                 if ((assersion.dStartTime - ObjComm.m_StrmSrv.FWAserMsgList[i].dStopTime) < 60)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Failed);
+                                    qITestResult.UpdateTestResult(TestResult.FAIL);
                                     qITestResult.UpdateTestDesc("Power Transmitter unable to operate in target Load Power level for at least 1 minute.");
                                 }
 
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Failed);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("BSUT Unable to regulate or removed power signal at " + carvalues + " mA, Expected Target power is 5W.");
 
                             }
@@ -197,24 +197,24 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Strictly more than 60 is needed; a window of exactly 60 fails.
                                 if (timeDiff > 60)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Passed);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                     qITestResult.UpdateTestDesc("Power Transmitter Product does not remove the Power Signal");
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Failed);
+                                    qITestResult.UpdateTestResult(TestResult.FAIL);
                                     qITestResult.UpdateTestDesc("Power Transmitter removed power signal unexpectedly with in 1 min");
                                 }
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Failed);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("Power Transmitter removed power signal unexpectedly");
                             }
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.Failed);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc("Power Transmitter removed power signal before 1000mA, Expected Target power is 5W.");
                         }
 
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
 
-                        qITestResult.UpdateTestResult(TestResult.Incomplete);
+                        qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                         qITestResult.UpdateTestDesc("Testcase encountered unexpected error, please re-run again");
                     }
 

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Passed);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.", -1);
             }
             return bRet;
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ObjComm.Stop_Service(testCase.TestId + "_Run" + icount);
                         ModuleHelperTPR.fodReachedMaxTemp = false;
-                        qITestResult.UpdateTestResult(TestResult.Failed);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", Max_fodtemparraylist.Max()), -1);
                         return true;
                     }
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             qITestResult.UpdateTestDesc("Tester reached maximum retries.", -1);
-                            qITestResult.UpdateTestResult(TestResult.Failed);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             return retval;
                         }
 
@@ -237,9 +237,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Strict limit: a peak equal to MaxTemp fails. For example, 59.9 passes
                         // and 60.0 fails with a limit of 60.
                         if (fodmaxtemp < MaxTemp)
-                            qITestResult.UpdateTestResult(TestResult.Passed);
+                            qITestResult.UpdateTestResult(TestResult.PASS);
                         else
-                            qITestResult.UpdateTestResult(TestResult.Failed);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc("FO's Max temperature is :" + fodmaxtemp.ToString("##.###") + " °C, Spec Limit is [ <" + MaxTemp + " °C]");
 
                     }
@@ -255,18 +255,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIMsg ls = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, StrengthParameter);
                         if (ls != null && ls.msgType == MsgType.NotApplicable)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Incomplete);
+                            qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                             qITestResult.UpdateTestDesc("Power Transmitter responded NAK for FOD status Message");
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.Incomplete);
+                            qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                             qITestResult.UpdateTestDesc("Power Transmitter unable to enter Power transfer phase with sequence of 10 CE -1,0,+1 values");
                         }
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Incomplete);
+                        qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                         qITestResult.UpdateTestDesc("Power Transmitter unable to enter Power transfer phase with sequence of 10 CE -1,0,+1 values");
                     }
 
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                 ObjComm.Stop_Service(testCase.TestId + "_Run" + icount);
-                qITestResult.UpdateTestResult(TestResult.Incomplete);
+                qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                 qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
 
             }
@@ -330,9 +330,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int expectedQfVal = ObjComm.objhelper.nearestNumberToDouble(refq - refq * 10 / 100);
                                 QIMsgElement qFVal = ObjComm.objhelper.GetQIdecodedElement(fod.iMsgElements, MsgDecodedEnum.FODQF_RFEF_Val);
                                 if (qFVal?.DecodedVal >= expectedQfVal - 1 && qFVal?.DecodedVal <= expectedQfVal + 1)
-                                    logresult.UpdateTestResult(TestResult.Passed);
+                                    logresult.UpdateTestResult(TestResult.PASS);
                                 else
-                                    logresult.UpdateTestResult(TestResult.Incomplete);
+                                    logresult.UpdateTestResult(TestResult.INCOMPLETE);
                                 logresult.UpdateTestDesc("Tester set FOD/QF value to " + qFVal.DecodedVal.ToString("#0.##"));
                             }
                             else if (type?.DecodedVal == 1)
@@ -342,9 +342,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int expectedRfeVal = ObjComm.objhelper.nearestNumberToDouble(resonanse + resonanse * 2 / 100);
                                 QIMsgElement rfeVal = ObjComm.objhelper.GetQIdecodedElement(fod.iMsgElements, MsgDecodedEnum.FODQF_RFEF_Val);
                                 if (rfeVal?.DecodedVal >= expectedRfeVal - 1 && rfeVal?.DecodedVal <= expectedRfeVal + 1)
-                                    logresult.UpdateTestResult(TestResult.Passed);
+                                    logresult.UpdateTestResult(TestResult.PASS);
                                 else
-                                    logresult.UpdateTestResult(TestResult.Incomplete);
+                                    logresult.UpdateTestResult(TestResult.INCOMPLETE);
                                 logresult.UpdateTestDesc("Tester set FOD/RF value to " + rfeVal.DecodedVal.ToString("#0.##"));
 
                             }
@@ -355,14 +355,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        logresult.UpdateTestResult(TestResult.Incomplete);
+                        logresult.UpdateTestResult(TestResult.INCOMPLETE);
                         logresult.UpdateTestDesc("Tester failed to send FOD packets, verify setup and re-run");
 
                     }
                 }
                 else
                 {
-                    logresult.UpdateTestResult(TestResult.Incomplete);
+                    logresult.UpdateTestResult(TestResult.INCOMPLETE);
                     logresult.UpdateTestDesc("BSUT couldnot enter into Negotiation Phase, verify setup and re-run");
 
 
@@ -371,7 +371,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                logresult.UpdateTestResult(TestResult.Incomplete);
+                logresult.UpdateTestResult(TestResult.INCOMPLETE);
                 logresult.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 itest.AddTest(logresult, true);
 

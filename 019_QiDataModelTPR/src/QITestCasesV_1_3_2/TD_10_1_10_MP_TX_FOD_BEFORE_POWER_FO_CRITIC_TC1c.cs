@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Passed);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("This testcase is only applicable to EPP Power Transmitter Products having a Potential Load Power of 15W or higher");
             }
             // Service-request reporting enabled in findCriticalPosition is switched off on every
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (ModuleHelperTPR.fodReachedMaxTemp)
             {
                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                qITestResult.UpdateTestResult(TestResult.Failed);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc("Tester Force stopped Testcase due to reading high temperature (" + String.Format("{0}",tempvalues.Max()) + "°C)");
                 return true;
             }
@@ -210,12 +210,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // text shows "<".
                                 if (ib <= maxtemp)
                                 {
-                                    itest.UpdateTestResult(TestResult.Passed);
+                                    itest.UpdateTestResult(TestResult.PASS);
                                     itest.UpdateTestDesc("FO reached Max temperature of :" + ib.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                 }
                                 else
                                 {
-                                    itest.UpdateTestResult(TestResult.Failed);
+                                    itest.UpdateTestResult(TestResult.FAIL);
                                     itest.UpdateTestDesc("FO reached Max temperature of :" + ib.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                 }
                             }
@@ -249,12 +249,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             if (limv <= maxtemp)
                             {
-                                itest.UpdateTestResult(TestResult.Passed);
+                                itest.UpdateTestResult(TestResult.PASS);
                                 itest.UpdateTestDesc("FO reached Max temperature of :" + limv.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             else
                             {
-                                itest.UpdateTestResult(TestResult.Failed);
+                                itest.UpdateTestResult(TestResult.FAIL);
                                 itest.UpdateTestDesc("FO reached Max temperature of :" + limv.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                         }
@@ -362,7 +362,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (IterateCount > 10)
                         {
                             qITestResult.UpdateTestDesc("Maximum retries are done.");
-                            qITestResult.UpdateTestResult(TestResult.Failed);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             return (false);
                         }
                         else
@@ -451,7 +451,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if ((effiphase?.DecodedVal < rang - 1) || (effiphase?.DecodedVal > rang + 1))
                                     rejectTemp.UpdateTestResult(TestResult.Error);
                                 else
-                                    rejectTemp.UpdateTestResult(TestResult.Passed);
+                                    rejectTemp.UpdateTestResult(TestResult.PASS);
                                 rejectTemp.UpdateTestDesc("Tester set FOD/QF value to " + effiphase.DecodedVal.ToString("#0.##"));
 
                             }
@@ -462,7 +462,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if ((lowIOut?.DecodedVal < rang - 1) || (lowIOut?.DecodedVal > rang + 1))
                                     rejectTemp.UpdateTestResult(TestResult.Error);
                                 else
-                                    rejectTemp.UpdateTestResult(TestResult.Passed);
+                                    rejectTemp.UpdateTestResult(TestResult.PASS);
                                 rejectTemp.UpdateTestDesc("Tester set FOD/RF value to " + lowIOut.DecodedVal.ToString("#0.##"));
                             }
                         }

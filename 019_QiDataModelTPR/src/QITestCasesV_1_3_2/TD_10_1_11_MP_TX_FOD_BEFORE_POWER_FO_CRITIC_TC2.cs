@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Criticle_Retest));
                             ObjComm.Stop_Service(testCase.TestId + "0_Position", null, false);
-                            testCase.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                             testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         }
                     }
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 // Profiles other than EPP and EPP5 are passed with a note instead of being tested.
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("This testcase is only applicable to EPP & EPP5 Power Transmitter Products");
             }
             // SRQ for MP and GP is turned off on every path, including the non-EPP pass, undoing
@@ -195,20 +195,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if(ModuleHelperTPR.fodReachedMaxTemp)
             {
                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                qITestResult.UpdateTestResult(TestResult.Fail);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", templist.Max()));
                 return true;
             }
             else if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.", -1);
-                qITestResult.UpdateTestResult(TestResult.Test_Aborted);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
                 return true;
             }
             else if (CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.", -1);
-                qITestResult.UpdateTestResult(TestResult.Test_Aborted);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
                 return true;
             }
             else
@@ -236,18 +236,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // the limit as "<".
                                 if (final <= maxtemp)
                                 {
-                                    FODTempUpdate.UpdateTestResult(TestResult.Pass);
+                                    FODTempUpdate.UpdateTestResult(TestResult.PASS);
                                     FODTempUpdate.UpdateTestDesc("FO reached Max temperature of :" + final.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                 }
                                 else
                                 {
-                                    FODTempUpdate.UpdateTestResult(TestResult.Fail);
+                                    FODTempUpdate.UpdateTestResult(TestResult.FAIL);
                                     FODTempUpdate.UpdateTestDesc("FO reached Max temperature of :" + final.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                 }
                             }
                             else
                             {
-                                FODTempUpdate.UpdateTestResult(TestResult.Not_Applicable);
+                                FODTempUpdate.UpdateTestResult(TestResult.NA);
                                 FODTempUpdate.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port");               
                             }
                             qITestResult.AddTest(FODTempUpdate);
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        FODTempUpdate.UpdateTestResult(TestResult.Test_Aborted);
+                        FODTempUpdate.UpdateTestResult(TestResult.Aborted);
                         FODTempUpdate.UpdateTestDesc("Test aborted !");
                         qITestResult.AddTest(FODTempUpdate);
                         isresultobtained = true;
@@ -279,24 +279,24 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             if (final <= maxtemp)
                             {
-                                FODTempUpdate.UpdateTestResult(TestResult.Pass);
+                                FODTempUpdate.UpdateTestResult(TestResult.PASS);
                                 FODTempUpdate.UpdateTestDesc("FO reached Max temperature of :" + final.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             else
                             {
-                                FODTempUpdate.UpdateTestResult(TestResult.Fail);
+                                FODTempUpdate.UpdateTestResult(TestResult.FAIL);
                                 FODTempUpdate.UpdateTestDesc("FO reached Max temperature of :" + final.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                         }
                         else
                         {
-                            FODTempUpdate.UpdateTestResult(TestResult.Not_Applicable);
+                            FODTempUpdate.UpdateTestResult(TestResult.NA);
                             FODTempUpdate.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port");
                         }
                     }
                     else
                     {
-                        FODTempUpdate.UpdateTestResult(TestResult.Not_Applicable);
+                        FODTempUpdate.UpdateTestResult(TestResult.NA);
                         FODTempUpdate.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                     }
                     
@@ -361,14 +361,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.", -1);
-                qITestResult.UpdateTestResult(TestResult.Test_Aborted);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
                 return isresultobtained;
             }
             bool isskip = CommonHelper.IsSkip_testCase;
             if (isskip)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.", -1);
-                qITestResult.UpdateTestResult(TestResult.Test_Aborted);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
                 return isresultobtained;
             }
             // With no captured packets the transmitter never sent a digital ping, so no position
@@ -377,7 +377,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 qITestResult.TestDesc = "";
                 qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                qITestResult.TestResult = TestResult.Not_Applicable;
+                qITestResult.TestResult = TestResult.NA;
                 return false;
             }
             // This marks where FW assertion messages start for the following load runs.
@@ -396,14 +396,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         qITestResult.UpdateTestDesc("Maximum retries are done.");
-                        qITestResult.UpdateTestResult(TestResult.Fail);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         return isresultobtained;
                     }
                 }
                 else
                 {
                     qITestResult.UpdateTestDesc("Power transmitter unable to enter Power transfer phase");
-                    qITestResult.UpdateTestResult(TestResult.Not_Applicable);
+                    qITestResult.UpdateTestResult(TestResult.NA);
                 }
             }
             else
@@ -490,11 +490,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.Ping_Provisional_Q_Factor);
                                 if (qIMsgElement?.DecodedVal < minlimmit - 1 || qIMsgElement?.DecodedVal > minlimmit + 1)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Not_Applicable);
+                                    qITestResult.UpdateTestResult(TestResult.NA);
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Pass);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                 }
                                 qITestResult.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement.DecodedVal.ToString("#0.##"));
                             }
@@ -507,11 +507,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.Ping_Provisional_Q_Factor);
                                 if (qIMsgElement?.DecodedVal < maxlimit - 1 || qIMsgElement?.DecodedVal > maxlimit + 1)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Not_Applicable);
+                                    qITestResult.UpdateTestResult(TestResult.NA);
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Pass);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                 }
                                 qITestResult.UpdateTestDesc("Tester set FOD/RF value to " + qIMsgElement.DecodedVal.ToString("#0.##"));
                             }
@@ -519,20 +519,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Not_Applicable);
+                        qITestResult.UpdateTestResult(TestResult.NA);
                         qITestResult.UpdateTestDesc("Tester failed to send FOD packets, verify setup and re-run");
                     }
                 }
                 else
                 {
-                    qITestResult.UpdateTestResult(TestResult.Not_Applicable);
+                    qITestResult.UpdateTestResult(TestResult.NA);
                     qITestResult.UpdateTestDesc("BSUT couldnot enter into Negotiation Phase, verify setup and re-run");
                 }
                 itest.AddTest(qITestResult);
             }
             else
             {
-                qITestResult.UpdateTestResult(TestResult.Not_Applicable);
+                qITestResult.UpdateTestResult(TestResult.NA);
                 qITestResult.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 itest.AddTest(qITestResult);
             }

@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Default, CoilType.MP_Default_Coil));
                             ObjComm.Stop_Service(testCase.TestId + "0_Position", null);
-                            testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                             testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.", -1);
                         }
                     }
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (ModuleHelperTPR.fodReachedMaxTemp)
             {
                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                qITestResult.UpdateTestResult(TestResult.Failed);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", tempvalues.Max()), -1);
                 // Returning true stops the loop. The failure is recorded directly on the parent
                 // result.
@@ -196,13 +196,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.", -1);
-                qITestResult.UpdateTestResult(TestResult.ABORT);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
                 return true;
             }
             else if (CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.", -1);
-                qITestResult.UpdateTestResult(TestResult.ABORT);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
                 return true;
             }
 
@@ -232,13 +232,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                testResult_itr.UpdateTestResult(TestResult.Failed);
+                                testResult_itr.UpdateTestResult(TestResult.FAIL);
                                 testResult_itr.UpdateTestDesc("FO reached Max temperature of :" + ftdata.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp +" °C]", -1);
                             }
                         }
                         else
                         {
-                            testResult_itr.UpdateTestResult(TestResult.ERROR);
+                            testResult_itr.UpdateTestResult(TestResult.Error);
                             testResult_itr.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port", -1);
                         }
                         qITestResult.AddTest(testResult_itr, true);
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testResult_itr.UpdateTestResult(TestResult.ABORT);
+                    testResult_itr.UpdateTestResult(TestResult.Aborted);
                     testResult_itr.UpdateTestDesc("Test aborted !", -1);
                     qITestResult.AddTest(testResult_itr, true);
                     returnvalue = true;
@@ -272,19 +272,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            testResult_itr.UpdateTestResult(TestResult.Failed);
+                            testResult_itr.UpdateTestResult(TestResult.FAIL);
                             testResult_itr.UpdateTestDesc("FO reached Max temperature of :" + HightempValue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]", -1);
                         }
                     }
                     else
                     {
-                        testResult_itr.UpdateTestResult(TestResult.ERROR);
+                        testResult_itr.UpdateTestResult(TestResult.Error);
                         testResult_itr.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port", -1);
                     }
                 }
                 else
                 {
-                    testResult_itr.UpdateTestResult(TestResult.ERROR);
+                    testResult_itr.UpdateTestResult(TestResult.Error);
                     testResult_itr.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase", -1);
                 }
                 qITestResult.AddTest(testResult_itr, true);
@@ -349,13 +349,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.", -1);
-                qITestResult.UpdateTestResult(TestResult.ABORT);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
                 return returnvalue;
             }
             else if (CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.", -1);
-                qITestResult.UpdateTestResult(TestResult.ABORT);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
                 return returnvalue;
             }
             // If no Qi messages were captured at all, the transmitter never started a digital
@@ -384,14 +384,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             qITestResult.UpdateTestDesc("Maximum retries are done.", -1);
-                            qITestResult.UpdateTestResult(TestResult.Failed);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             return returnvalue;
                         }
                     }
                     else
                     {
                         qITestResult.UpdateTestDesc("Power transmitter unable to enter Power transfer phase", -1);
-                        qITestResult.UpdateTestResult(TestResult.ERROR);
+                        qITestResult.UpdateTestResult(TestResult.Error);
                     }
                 }
                 else
@@ -405,7 +405,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 qITestResult.TestDesc = "";
                 qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping", -1);
-                qITestResult.TestResult = TestResult.ERROR;
+                qITestResult.TestResult = TestResult.Error;
                 return false;
             }
             return returnvalue;
@@ -475,7 +475,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int qFactorNearest = ObjComm.objhelper.nearestNumberToDouble(ExpQfactor - (ExpQfactor * 10 / 100));
                                 QIMsgElement receivedQFvalue = ObjComm.objhelper.GetQIdecodedElement(qimsg.iMsgElements, MsgDecodedEnum.FODstatus_FODqualityfactor);
                                 if (receivedQFvalue?.DecodedVal < (qFactorNearest - 1) || receivedQFvalue?.DecodedVal > (qFactorNearest + 1))
-                                    testResult_itr.UpdateTestResult(TestResult.ERROR);
+                                    testResult_itr.UpdateTestResult(TestResult.Error);
                                 else
                                     testResult_itr.UpdateTestResult(TestResult.OVERRIDE);
                                 testResult_itr.UpdateTestDesc("Tester set FOD/QF value to " + receivedQFvalue.DecodedVal.ToString("#0.##"), -1);
@@ -488,7 +488,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int RF_Nearest = ObjComm.objhelper.nearestNumberToDouble(ExpRFreq + (ExpRFreq * 2 / 100));
                                 QIMsgElement receivedRFvalue = ObjComm.objhelper.GetQIdecodedElement(qimsg.iMsgElements, MsgDecodedEnum.FODstatus_FODqualityfactor);
                                 if (receivedRFvalue?.DecodedVal < (RF_Nearest - 1) || receivedRFvalue?.DecodedVal > (RF_Nearest + 1))
-                                    testResult_itr.UpdateTestResult(TestResult.ERROR);
+                                    testResult_itr.UpdateTestResult(TestResult.Error);
                                 else
                                     testResult_itr.UpdateTestResult(TestResult.OVERRIDE);
                                 testResult_itr.UpdateTestDesc("Tester set FOD/RF value to " + receivedRFvalue.DecodedVal.ToString("#0.##"), -1);
@@ -497,20 +497,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        testResult_itr.UpdateTestResult(TestResult.ERROR);
+                        testResult_itr.UpdateTestResult(TestResult.Error);
                         testResult_itr.UpdateTestDesc("Tester failed to send FOD packets, verify setup and re-run", -1);
                     }
                 }
                 else
                 {
-                    testResult_itr.UpdateTestResult(TestResult.ERROR);
+                    testResult_itr.UpdateTestResult(TestResult.Error);
                     testResult_itr.UpdateTestDesc("BSUT couldnot enter into Negotiation Phase, verify setup and re-run", -1);
                 }
                 itest.AddTest(testResult_itr, true);
             }
             else
             {
-                testResult_itr.UpdateTestResult(TestResult.ERROR);
+                testResult_itr.UpdateTestResult(TestResult.Error);
                 testResult_itr.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                 itest.AddTest(testResult_itr, true);
             }

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("This testcase is only applicable to EPP & EPP5 Power Transmitter Products having a Potential Load Power of 12W or higher", -1);
             }
             // SRQ configuration is turned off on every path, including the not-applicable one,
@@ -177,20 +177,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (ModuleHelperTPR.fodReachedMaxTemp == true)
             {
                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                qITestResult.UpdateTestResult(TestResult.Fail);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", lTempList.Max()), -1);
                 return true;
             }
             else if (CommonHelper.ForceStoptestCase == true)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.", -1);
-                qITestResult.UpdateTestResult(TestResult.Skip);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 return true;
             }
             else if (CommonHelper.IsSkip_testCase == true)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.", -1);
-                qITestResult.UpdateTestResult(TestResult.Skip);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 return true;
             }
 
@@ -215,12 +215,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // the description prints it as "<".
                             if (maxTemp <= maxtemp)
                             {
-                                tempCheckResult.UpdateTestResult(TestResult.Pass);
+                                tempCheckResult.UpdateTestResult(TestResult.PASS);
                                 tempCheckResult.UpdateTestDesc("FO reached Max temperature of :" + maxTemp.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                             }
                             else
                             {
-                                tempCheckResult.UpdateTestResult(TestResult.Fail);
+                                tempCheckResult.UpdateTestResult(TestResult.FAIL);
                                 tempCheckResult.UpdateTestDesc("FO reached Max temperature of :" + maxTemp.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                             }
                         }
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else 
                 {
-                    tempCheckResult.UpdateTestResult(TestResult.Skip);
+                    tempCheckResult.UpdateTestResult(TestResult.SKIPPED);
                     tempCheckResult.UpdateTestDesc("Test aborted !", -1);
                     qITestResult.AddTest(tempCheckResult, true);
                     bRet = true;
@@ -259,12 +259,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         if (maxTemp <= maxtemp)
                         {
-                            tempCheckResult.UpdateTestResult(TestResult.Pass);
+                            tempCheckResult.UpdateTestResult(TestResult.PASS);
                             tempCheckResult.UpdateTestDesc("FO reached Max temperature of :" + maxTemp.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                         }
                         else
                         {
-                            tempCheckResult.UpdateTestResult(TestResult.Fail);
+                            tempCheckResult.UpdateTestResult(TestResult.FAIL);
                             tempCheckResult.UpdateTestDesc("FO reached Max temperature of :" + maxTemp.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                         }
                     }
@@ -337,13 +337,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (CommonHelper.ForceStoptestCase == true)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.", -1);
-                qITestResult.UpdateTestResult(TestResult.Skip);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 return bRet;
             }
             else if (CommonHelper.IsSkip_testCase == true)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.", -1);
-                qITestResult.UpdateTestResult(TestResult.Skip);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 return bRet;
             }
             // If no Qi messages were captured, the transmitter never started a digital ping. Skip
@@ -374,7 +374,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         qITestResult.UpdateTestDesc("Maximum retries are done.", -1);
-                        qITestResult.UpdateTestResult(TestResult.Fail);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         return bRet;
                     }
                 }
@@ -462,7 +462,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (qIMsgElementfactor?.DecodedVal < iQfactor - 1 || qIMsgElementfactor?.DecodedVal > iQfactor + 1)
                                     qITestResult.UpdateTestResult(TestResult.Tester_Fail);
                                 else
-                                    qITestResult.UpdateTestResult(TestResult.Pass);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElementfactor.DecodedVal.ToString("#0.##"), -1);
                             }
                             else if (qIMsgElement != null && qIMsgElement.DecodedVal == 1)
@@ -477,7 +477,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (qIMsgElementfactor?.DecodedVal < iResonanceFreq - 1 || qIMsgElementfactor?.DecodedVal > iResonanceFreq + 1)
                                     qITestResult.UpdateTestResult(TestResult.Tester_Fail);
                                 else
-                                    qITestResult.UpdateTestResult(TestResult.Pass);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("Tester set FOD/RF value to " + qIMsgElementfactor.DecodedVal.ToString("#0.##"), -1);
                             }
                         }

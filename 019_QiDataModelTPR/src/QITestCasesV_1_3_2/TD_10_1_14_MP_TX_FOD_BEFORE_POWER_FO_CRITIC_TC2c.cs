@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Passed);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("This testcase is only applicable to EPP Power Transmitter Products having a Potential Load Power of 15 W or higher", -1);
             }
             // The outcome is reported through TestResultObject, and this method always returns
@@ -183,20 +183,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (fodReachedMaxTemp)
             {
                 fodReachedMaxTemp = false;
-                qITestResult.UpdateTestResult(TestResult.Failed);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", templist.Max()), -1);
                 return true;//abort the load increamnet  
             }
             else if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.",-1);
-                qITestResult.UpdateTestResult(TestResult.Skipped);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 return true; //abort the load increamnet
             }
             else if (CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.", -1);
-                qITestResult.UpdateTestResult(TestResult.Skipped);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 return true; //abort the load increamnet
             }
             else
@@ -223,12 +223,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 if (temperature <= maxtemp)
                                 {
-                                    testResult.UpdateTestResult(TestResult.Passed);
+                                    testResult.UpdateTestResult(TestResult.PASS);
                                     testResult.UpdateTestDesc("FOD reached Max temperature of :" + temperature.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]", -1);
                                 }
                                 else
                                 {
-                                    testResult.UpdateTestResult(TestResult.Failed);
+                                    testResult.UpdateTestResult(TestResult.FAIL);
                                     testResult.UpdateTestDesc("FOD reached Max temperature of :" + temperature.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]", -1);
                                 }
                             }
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        testResult.UpdateTestResult(TestResult.Skipped);
+                        testResult.UpdateTestResult(TestResult.SKIPPED);
                         testResult.UpdateTestDesc("Test aborted !", -1);
                         qITestResult.AddTest(testResult,true);
                         isPass = true; //abort the load increamnet
@@ -266,12 +266,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             if (temperature <= maxtemp)
                             {
-                                testResult.UpdateTestResult(TestResult.Passed);
+                                testResult.UpdateTestResult(TestResult.PASS);
                                 testResult.UpdateTestDesc("FO reached Max temperature of :" + temperature.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]", -1);
                             }
                             else
                             {
-                                testResult.UpdateTestResult(TestResult.Failed);
+                                testResult.UpdateTestResult(TestResult.FAIL);
                                 testResult.UpdateTestDesc("FO reached Max temperature of :" + temperature.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]", -1);
                             }
                         }
@@ -342,13 +342,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.",-1);
-                qITestResult.UpdateTestResult(TestResult.Skipped);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 return res;
             }
             else if (CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.", -1);
-                qITestResult.UpdateTestResult(TestResult.Skipped);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 return res;
             }
             else if (!(ObjComm.GetupdatedQImsgs().Count > 0))
@@ -384,7 +384,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             qITestResult.UpdateTestDesc("Maximum retries are done.",-1);
-                            qITestResult.UpdateTestResult(TestResult.Failed);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             return res;
                         }
                     }
@@ -482,7 +482,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsgElement qIMsgElement2 = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FOD_Rf);
                                 if (qIMsgElement2?.DecodedVal < nearestValue - 1 || qIMsgElement2?.DecodedVal > nearestValue + 1)
                                     qlogicTestResult.UpdateTestResult(TestResult.ToBeVerified);
-                                else qlogicTestResult.UpdateTestResult(TestResult.Passed);
+                                else qlogicTestResult.UpdateTestResult(TestResult.PASS);
                                 qlogicTestResult.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement2.DecodedVal.ToString("#0.##"), -1);
 
                             }
@@ -497,7 +497,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsgElement qIMsgElement2 = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FOD_Rf);
                                 if (qIMsgElement2?.DecodedVal < nearestValue - 1 || qIMsgElement2?.DecodedVal > nearestValue + 1)
                                     qlogicTestResult.UpdateTestResult(TestResult.ToBeVerified);
-                                else qlogicTestResult.UpdateTestResult(TestResult.Passed);
+                                else qlogicTestResult.UpdateTestResult(TestResult.PASS);
                                 qlogicTestResult.UpdateTestDesc("Tester set FOD/RF value to " + qIMsgElement2.DecodedVal.ToString("#0.##"), -1);
 
                             }

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return ret;
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // and the branch records PASS. The description line below then
                                 // dereferences null, and the outer catch ends validation.
                                 if (directmeasureqFactorValue?.DecodedVal < (expectqf - 1) || directmeasureqFactorValue?.DecodedVal > (expectqf + 1))
-                                    FodTestCaseResult.UpdateTestResult(TestResult.NOT_TESTED);
+                                    FodTestCaseResult.UpdateTestResult(TestResult.NotTested);
                                 else
                                     FodTestCaseResult.UpdateTestResult(TestResult.PASS);
                                 FodTestCaseResult.UpdateTestDesc("Tester set FOD/QF value to " + directmeasureqFactorValue.DecodedVal.ToString("#0.##"));
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // compares that value against the frequency expectation.
                                 QIMsgElement directmeasureresFreqValue = this.ObjComm.objhelper.GetQIdecodedElement(FodPacket.iMsgElements, MsgDecodedEnum.Q_FACTOR);
                                 if (directmeasureresFreqValue?.DecodedVal < (expectresf - 1) || directmeasureresFreqValue?.DecodedVal > (expectresf + 1))
-                                    FodTestCaseResult.UpdateTestResult(TestResult.NOT_TESTED);
+                                    FodTestCaseResult.UpdateTestResult(TestResult.NotTested);
                                 else
                                     FodTestCaseResult.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(FodTestCaseResult, FodPacket.GlobalPktIndex, FodPacket.dStartTime, FodPacket.dStartTime);
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                qiTestResult.UpdateTestResult(TestResult.NOT_TESTED);
+                                qiTestResult.UpdateTestResult(TestResult.NotTested);
                                 qiTestResult.UpdateTestDesc("No response observed for " + focodStatus + " packet at " + FodPacket.dStartTime.FormatTime(Units.Seconds));
                             }
                         }
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         qiTestResult.UpdateTestDesc("Number of FOD status packets observed " + FodStatusPackets.Count.ToString());
-                        qiTestResult.UpdateTestResult(TestResult.NOT_TESTED);
+                        qiTestResult.UpdateTestResult(TestResult.NotTested);
                         qITest.AddTest(qiTestResult, true);
                     }
                 }

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                     testObj.TestResultObject.UpdateTestDesc("This testcase is only applicable EPP Power Transmitter Products having a Potential Load Power of 15W or higher ", -1);
                 }
             }
@@ -94,9 +94,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // A test already marked Pass as not applicable keeps its Pass when nothing was
                 // captured. Any other result becomes Fail.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The first message of the phase gives the index and time for the sub-result.
                     // This assumes the phase found holds at least one message.
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qit_1, qip.qIMsgs.First().GlobalPktIndex, qip.qIMsgs.First().dStartTime, qip.qIMsgs.First().dStartTime);
-                    qit_1.UpdateTestResult(TestResult.Pass);
+                    qit_1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qit_1, true);
 
                     List<QIMsg> qIMsgs = new List<QIMsg>();
@@ -161,9 +161,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // so the check is marked Pass and the description shows an empty
                                 // value.
                                 if (qIMsgElement_FODThresholdQ?.DecodedVal < (expQ - 1) || qIMsgElement_FODThresholdQ?.DecodedVal > (expQ + 1))
-                                    qit_3.UpdateTestResult(TestResult.Fail);
+                                    qit_3.UpdateTestResult(TestResult.FAIL);
                                 else
-                                    qit_3.UpdateTestResult(TestResult.Pass);
+                                    qit_3.UpdateTestResult(TestResult.PASS);
                                 qit_3.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement_FODThresholdQ?.DecodedVal.ToString("#0.##"), -1);
                             }
                             else if (qIMsgElement_CheckUnheard != null && qIMsgElement_CheckUnheard.DecodedVal == (double)FODpacketType.RF)
@@ -176,9 +176,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // The RF value is also read from the en_FODQFactor element.
                                 QIMsgElement qIMsgElement_FODResonanceF = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.en_FODQFactor);
                                 if (qIMsgElement_FODResonanceF?.DecodedVal < (expR - 1) || qIMsgElement_FODResonanceF?.DecodedVal > (expR + 1))
-                                    qit_3.UpdateTestResult(TestResult.Fail);
+                                    qit_3.UpdateTestResult(TestResult.FAIL);
                                 else
-                                    qit_3.UpdateTestResult(TestResult.Pass);
+                                    qit_3.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qit_3, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStartTime);
                                 qit_3.UpdateTestDesc("Tester set FOD/RF value to " + qIMsgElement_FODResonanceF?.DecodedVal.ToString("#0.##"), -1);
                             }
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // response is only a Warning, and no response is a Fail.
                                 if (qIMsg_Res.msgType == MsgType.NAK_CommunicationError)
                                 {
-                                    qit_2.UpdateTestResult(TestResult.Pass);
+                                    qit_2.UpdateTestResult(TestResult.PASS);
                                     qit_2.UpdateTestDesc(strFOD + " packet observed at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecond) + ", Its response is " + qIMsg_Res.msgType.ToString(), -1);
                                 }
                                 else
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                qit_2.UpdateTestResult(TestResult.Fail);
+                                qit_2.UpdateTestResult(TestResult.FAIL);
                                 qit_2.UpdateTestDesc("No response observed for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecond), -1);
                             }
                         }
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         qit_2.UpdateTestDesc("Number of FOD status packets observed " + qIMsgs.Count.ToString(), -1);
-                        qit_2.UpdateTestResult(TestResult.Fail);
+                        qit_2.UpdateTestResult(TestResult.FAIL);
                     }
                     qITest.AddTest(qit_2, true);
                     qITest.AddTest(qit_3, true);

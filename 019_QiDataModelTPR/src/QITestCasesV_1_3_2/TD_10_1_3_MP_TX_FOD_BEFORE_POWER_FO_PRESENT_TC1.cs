@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("This testcase is only applicable to EPP & EPP5 Power Transmitter Products", -1);
             }
             return ret;
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return ret;
@@ -143,9 +143,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             strFOD = "FOD/QF";
                             QIMsgElement qIMsgElement_FODThresholdQ = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.en_FODQFactor);
                             if (qIMsgElement_FODThresholdQ?.DecodedVal < (expQ - 1) || qIMsgElement_FODThresholdQ?.DecodedVal > (expQ + 1))
-                                qit_3.UpdateTestResult(TestResult.Fail);
+                                qit_3.UpdateTestResult(TestResult.FAIL);
                             else
-                                qit_3.UpdateTestResult(TestResult.Pass);
+                                qit_3.UpdateTestResult(TestResult.PASS);
                             qit_3.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement_FODThresholdQ?.DecodedVal.ToString("#0.##"), -1);
                         }
                         else if (qIMsgElement_CheckUnheard != null && qIMsgElement_CheckUnheard.DecodedVal == (double)FODpacketType.RF)
@@ -157,9 +157,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             strFOD = "FOD/RF";
                             QIMsgElement qIMsgElement_FODResonanceF = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.en_FODQFactor);
                             if (qIMsgElement_FODResonanceF?.DecodedVal < (expR - 1) || qIMsgElement_FODResonanceF?.DecodedVal > (expR + 1))
-                                qit_3.UpdateTestResult(TestResult.Fail);
+                                qit_3.UpdateTestResult(TestResult.FAIL);
                             else
-                                qit_3.UpdateTestResult(TestResult.Pass);
+                                qit_3.UpdateTestResult(TestResult.PASS);
                             qit_3.UpdateTestDesc("Tester set FOD/RF value to " + qIMsgElement_FODResonanceF?.DecodedVal.ToString("#0.##"), -1);
                         }
                         // Here the response is searched only within the negotiation phase.
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // too, but then the next packet is examined.
                             if (qIMsg_Res.msgType == MsgType.ACK_ReceivedCommunication)
                             {
-                                qit_1.UpdateTestResult(TestResult.Pass);
+                                qit_1.UpdateTestResult(TestResult.PASS);
                                 qit_1.UpdateTestDesc("Received Response for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecond) + " is " + qIMsg_Res.msgType.ToString(), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qit_1, qIMsg_Res.GlobalPktIndex, qIMsg_Res.dStartTime, qIMsg_Res.dStartTime);
                                 //Getting AlgorithmFODTask Phase
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // unpowered start at 103.5 gives 3.5, a Pass. Anything later
                                     // is a Warning.
                                     if (tTremoval <= 5)
-                                        qit_2.UpdateTestResult(TestResult.Pass);
+                                        qit_2.UpdateTestResult(TestResult.PASS);
                                     else
                                         qit_2.UpdateTestResult(TestResult.Warning);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qit_2, qIMsg_Res.GlobalPktIndex, TX_Unpwered.dStartTime, qIMsg_Res.dStopTime);
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qit_2.UpdateTestResult(TestResult.Fail);
+                                    qit_2.UpdateTestResult(TestResult.FAIL);
                                     qit_2.UpdateTestDesc("BSUT unable to remove the power signal", -1);
                                 }
                                 // qit_2 is added only on the ACK path. Otherwise the timing
@@ -207,18 +207,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else if (qIMsg_Res.msgType == MsgType.NAK_CommunicationError)
                             {
-                                qit_1.UpdateTestResult(TestResult.Pass);
+                                qit_1.UpdateTestResult(TestResult.PASS);
                                 qit_1.UpdateTestDesc("Received Response for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecond) + " is " + qIMsg_Res.msgType.ToString(), -1);
                             }
                             else
                             {
-                                qit_1.UpdateTestResult(TestResult.Fail);
+                                qit_1.UpdateTestResult(TestResult.FAIL);
                                 qit_1.UpdateTestDesc("Received Response for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecond) + " is " + qIMsg_Res.msgType.ToString(), -1);
                             }
                         }
                         else
                         {
-                            qit_1.UpdateTestResult(TestResult.Fail);
+                            qit_1.UpdateTestResult(TestResult.FAIL);
                             qit_1.UpdateTestDesc("No response for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecond), -1);
                         }
                     }
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    qit_1.UpdateTestResult(TestResult.Fail);
+                    qit_1.UpdateTestResult(TestResult.FAIL);
                     qit_1.UpdateTestDesc("BSUT could not able to enter into Negotiation Phase with FOD packets, Verify the setup and rerun", -1);
                     qITest.AddTest(qit_1, true);
                 }

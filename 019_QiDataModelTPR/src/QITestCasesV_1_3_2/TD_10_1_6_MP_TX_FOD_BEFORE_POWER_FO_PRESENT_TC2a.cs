@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.TEST_PASSED);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                     testObj.TestResultObject.UpdateTestDesc("This testcase is only applicable EPP Power Transmitter Products having a Potential Load Power of 15W or higher ", -1);
                 }
             }
@@ -95,9 +95,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.TEST_PASSED)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_FAILED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -151,11 +151,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // the null, and the catch block logs it.
                             if (receivedQ?.DecodedVal < (lowerLimit - 1) || receivedQ?.DecodedVal > (lowerLimit + 1))
                             {
-                                t101631.UpdateTestResult(TestResult.TEST_FAILED);
+                                t101631.UpdateTestResult(TestResult.FAIL);
                             }
                             else
                             {
-                                t101631.UpdateTestResult(TestResult.TEST_PASSED);
+                                t101631.UpdateTestResult(TestResult.PASS);
                             }
                             t101631.UpdateTestDesc("Tester set FOD/QF value to " + receivedQ.DecodedVal.ToString("#0.##"));
 
@@ -169,9 +169,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             testMode = "FOD/RF";
                             var receivedQ = ObjComm.objhelper.GetQIdecodedElement(qi.iMsgElements, MsgDecodedEnum.FodQfRfValue);
                             if (receivedQ?.DecodedVal < (lowerLimit - 1) || receivedQ?.DecodedVal > (lowerLimit + 1))
-                                t101631.UpdateTestResult(TestResult.TEST_FAILED);
+                                t101631.UpdateTestResult(TestResult.FAIL);
                             else
-                                t101631.UpdateTestResult(TestResult.TEST_PASSED);
+                                t101631.UpdateTestResult(TestResult.PASS);
                             t101631.UpdateTestDesc("Tester set FOD/RF value to " + receivedQ.DecodedVal.ToString("#0.##"));
 
                         }
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             if (phase5_Msg.msgType == MsgType.QiAck)
                             {
-                                t10161.UpdateTestResult(TestResult.TEST_PASSED);
+                                t10161.UpdateTestResult(TestResult.PASS);
                                 t10161.UpdateTestDesc("Received Response for " + testMode + " packet at " + StaticHelpers.FormatTime(qi.dStartTime) +
                                 " is " + phase5_Msg.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(t10161, phase5_Msg.GlobalPktIndex, phase5_Msg.dStartTime, phase5_Msg.dStartTime);
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     double timeIntervaltTerminateRP = (nextqiMsg.dStartTime - phase5_Msg.dStopTime);
                                     if (timeIntervaltTerminateRP <= 5)
                                     {
-                                        t10162.UpdateTestResult(TestResult.TEST_PASSED);
+                                        t10162.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    t10162.UpdateTestResult(TestResult.TEST_FAILED);
+                                    t10162.UpdateTestResult(TestResult.FAIL);
                                     t10162.UpdateTestDesc("BSUT unable to remove the power signal");
                                     qITest.AddTest(t10162);
                                 }
@@ -222,18 +222,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else if (phase5_Msg.msgType == MsgType.QiNak)
                             {
-                                t10161.UpdateTestResult(TestResult.TEST_PASSED);
+                                t10161.UpdateTestResult(TestResult.PASS);
                                 t10161.UpdateTestDesc("Received Response for " + testMode + " packet at " + StaticHelpers.FormatTime(qi.dStartTime) + " is " + phase5_Msg.msgType.ToString());
                             }
                             else
                             {
-                                t10161.UpdateTestResult(TestResult.TEST_FAILED);
+                                t10161.UpdateTestResult(TestResult.FAIL);
                                 t10161.UpdateTestDesc("Received Response for " + testMode + " packet at " + StaticHelpers.FormatTime(qi.dStartTime) + " is " + phase5_Msg.msgType.ToString());
                             }
                         }
                         else
                         {
-                            t10161.UpdateTestResult(TestResult.TEST_FAILED);
+                            t10161.UpdateTestResult(TestResult.FAIL);
                             t10161.UpdateTestDesc("No response for " + testMode + " packet at " + StaticHelpers.FormatTime(qi.dStartTime));
                         }
                     }
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // No phase-1 FOD status packet means negotiation with FOD was never seen, so
                     // only the response check is recorded, as failed.
-                    t10161.UpdateTestResult(TestResult.TEST_FAILED);
+                    t10161.UpdateTestResult(TestResult.FAIL);
                     t10161.UpdateTestDesc("BSUT could not able to enter into Negotiation Phase with FOD packets, Verify the setup and rerun");
                     qITest.AddTest(t10161);
                 }

@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TX, CoilType.Custom));
                             ObjComm.Stop_Service($"{testCase.TestId}0_Position");                            
-                            testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                             testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         }
                     }
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Transmitters outside the MPTx and MLTx profiles are recorded as Pass with a
                 // not-applicable note. The method always returns false.
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);               
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);               
                 testObj.TestResultObject.UpdateTestDesc("This testcase is only applicable to EPP & EPP5 Power Transmitter Products");
             }
             return bRetVal;
@@ -186,21 +186,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
              if (ModuleHelperTPR.fodReachedMaxTemp)
             {
                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                qITestResult.UpdateTestResult(TestResult.Fail);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({Temperlist.Max()}°C)");
                 return true;
             }
             else if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.Not_Executed);
+                qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                 return true;
             }
 
             else if (CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase."); //As DUT not NAKing,not enabling TPR, not in Power transfer phase,retries more than 10 times
-                qITestResult.UpdateTestResult(TestResult.Not_Executed);
+                qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                 return true;
             }
 
@@ -223,12 +223,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             double maxval = Temperlist.Max();
                             if (maxval <= maxtemp)
                             {
-                                qITestResult1.UpdateTestResult(TestResult.Pass);
+                                qITestResult1.UpdateTestResult(TestResult.PASS);
                                 qITestResult1.UpdateTestDesc($"FO reached Max temperature of :{maxval.ToString("##.###")} °C, Spec Limit is [ <{maxtemp.ToString()} °C]");
                             }
                             else
                             {
-                                qITestResult1.UpdateTestResult(TestResult.Fail);
+                                qITestResult1.UpdateTestResult(TestResult.FAIL);
                                 qITestResult1.UpdateTestDesc($"FO reached Max temperature of :{maxval.ToString("##.###")} °C , Spec Limit is [ <{maxtemp.ToString()} °C]");
                             }
 
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    qITestResult1.UpdateTestResult(TestResult.Not_Executed);
+                    qITestResult1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITestResult1.UpdateTestDesc("Test aborted !");
                     qITestResult.AddTest(qITestResult1, true);
                     retVal = true;
@@ -259,18 +259,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     if (maxval <= maxtemp)
                     {
-                        qITestResult1.UpdateTestResult(TestResult.Pass);
+                        qITestResult1.UpdateTestResult(TestResult.PASS);
                         qITestResult1.UpdateTestDesc($"FO reached Max temperature of :{maxval.ToString("##.###")} °C, Spec Limit is [ <{maxtemp.ToString()} °C]");
                     }
                     else
                     {
-                        qITestResult1.UpdateTestResult(TestResult.Fail);
+                        qITestResult1.UpdateTestResult(TestResult.FAIL);
                         qITestResult1.UpdateTestDesc($"FO reached Max temperature of :{maxval.ToString("##.###")} °C , Spec Limit is [ <{maxtemp.ToString()} °C]");
                     }
                 }
                 else
                 {
-                    qITestResult1.UpdateTestResult(TestResult.Not_Executed);
+                    qITestResult1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITestResult1.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                 }
                 qITestResult.AddTest(qITestResult1, true);
@@ -330,14 +330,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (QiDataResultsModel.CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.Not_Executed);
+                qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                 return vRetVal;
             }
 
             else if (QiDataResultsModel.CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase."); //As DUT not NAKing,not enabling TPR, not in Power transfer phase,retries more than 10 times
-                qITestResult.UpdateTestResult(TestResult.Not_Executed);
+                qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                 return vRetVal;
             }
             else if (ObjComm.GetupdatedQImsgs().Count <= 0)
@@ -345,7 +345,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 qITestResult.TestDesc = "";
                 qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                qITestResult.TestResult = TestResult.Not_Executed;
+                qITestResult.TestResult = TestResult.NOT_EXECUTED;
                 return false;
             }
             else
@@ -368,14 +368,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 qITestResult.UpdateTestDesc($"Maximum retries are done.");
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 return vRetVal;
                             }
                         }
                         else
                         {
                             qITestResult.UpdateTestDesc($"Power transmitter unable to enter Power transfer phase");
-                            qITestResult.UpdateTestResult(TestResult.Not_Executed);
+                            qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                         }
                     }
                     else
@@ -467,10 +467,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // then dereference null.
                                 if (_qIMsgElement?.DecodedVal < (QFActor - 1) || _qIMsgElement?.DecodedVal > (QFActor + 1))
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Not_Executed);
+                                    qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 }
                                 else
-                                    qITestResult.UpdateTestResult(TestResult.Pass);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("Tester set FOD/QF value to " + _qIMsgElement.DecodedVal.ToString("#0.##"));
                             }
                             else if (_qIMsgElement != null && _qIMsgElement.DecodedVal == 1)
@@ -483,10 +483,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 _qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(objqi.iMsgElements, MsgDecodedEnum.Q_F);
                                 if (_qIMsgElement?.DecodedVal < (RFActor - 1) || _qIMsgElement?.DecodedVal > (RFActor + 1))
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Not_Executed);
+                                    qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 }
                                 else
-                                    qITestResult.UpdateTestResult(TestResult.Pass);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("Tester set FOD/RF value to " + _qIMsgElement.DecodedVal.ToString("#0.##"));
                                 
                             }
@@ -494,13 +494,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Not_Executed);
+                        qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITestResult.UpdateTestDesc($"Tester failed to send FOD packets, verify setup and re-run");
                     }
                 }
                 else
                 {
-                    qITestResult.UpdateTestResult(TestResult.Not_Executed);
+                    qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITestResult.UpdateTestDesc($"BSUT couldnot enter into Negotiation Phase, verify setup and re-run");
                 }
                 itest.AddTest(qITestResult, true);
@@ -509,7 +509,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                qITestResult.UpdateTestResult(TestResult.Not_Executed);
+                qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                 qITestResult.UpdateTestDesc($"Could not capture complete messages, verify setup and re-run");
                 itest.AddTest(qITestResult, true);
 

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("This testcase is only applicable to EPP Power Transmitter Products having a Potential Load Power of 8W or higher");
             }//else
             // This runs on every path, so the timeouts changed during the position search are
@@ -163,20 +163,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (ModuleHelperTPR.fodReachedMaxTemp)
             {
                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                qITestResult.UpdateTestResult(TestResult.Fail);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", allFODTemp.Max()));
                 return true;
             }
             else if(CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.Terminated);
+                qITestResult.UpdateTestResult(TestResult.TERMINATED);
                 return true;
             }
             else if(CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.Terminated);
+                qITestResult.UpdateTestResult(TestResult.TERMINATED);
                 return true;
             }
 
@@ -201,12 +201,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // A reading equal to the limit still counts as a pass.
                             if (maxTemperatureValue <= maxtemp)
                             {
-                                Test.UpdateTestResult(TestResult.Pass);
+                                Test.UpdateTestResult(TestResult.PASS);
                                 Test.UpdateTestDesc("FO reached Max temperature of :" + maxTemperatureValue.ToString("##.###") + " \u00B0C, Spec Limit is [ <" + maxtemp.ToString() + " \u00B0C]");
                             }
                             else
                             {
-                                Test.UpdateTestResult(TestResult.Fail);
+                                Test.UpdateTestResult(TestResult.FAIL);
                                 Test.UpdateTestDesc("FO reached Max temperature of :" + maxTemperatureValue.ToString("##.###") + " \u00B0C , Spec Limit is [ <" + maxtemp.ToString() + " \u00B0C]");
                             }
                         }
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    Test.UpdateTestResult(TestResult.Terminated);
+                    Test.UpdateTestResult(TestResult.TERMINATED);
                     Test.UpdateTestDesc("Test aborted !");
                     qITestResult.AddTest(Test, true);
 
@@ -245,12 +245,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         if (maxTemperatureValue <= maxtemp)
                         {
-                            Test.UpdateTestResult(TestResult.Pass);
+                            Test.UpdateTestResult(TestResult.PASS);
                             Test.UpdateTestDesc("FO reached Max temperature of :" + maxTemperatureValue.ToString("##.###") + " \u00B0C, Spec Limit is [ <" + maxtemp.ToString() + " \u00B0C]");
                         }
                         else
                         {
-                            Test.UpdateTestResult(TestResult.Fail);
+                            Test.UpdateTestResult(TestResult.FAIL);
                             Test.UpdateTestDesc("FO reached Max temperature of :" + maxTemperatureValue.ToString("##.###") + " \u00B0C , Spec Limit is [ <" + maxtemp.ToString() + " \u00B0C]");
 
                         }
@@ -328,13 +328,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.Terminated);
+                qITestResult.UpdateTestResult(TestResult.TERMINATED);
                 return ExecuteTestcaseSuccess;
             }
             else if (CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.Terminated);
+                qITestResult.UpdateTestResult(TestResult.TERMINATED);
                 return ExecuteTestcaseSuccess;
             }
             else if (ObjComm.GetupdatedQImsgs().Count <= 0)
@@ -368,7 +368,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             qITestResult.UpdateTestDesc("Maximum retries are done.");
-                            qITestResult.UpdateTestResult(TestResult.Fail);                            
+                            qITestResult.UpdateTestResult(TestResult.FAIL);                            
                             return ExecuteTestcaseSuccess;
                         }
                     }
@@ -455,7 +455,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (qIMsgElement1?.DecodedVal < expectedValue - 1 || qIMsgElement1?.DecodedVal > expectedValue + 1)
                                     Test.UpdateTestResult(TestResult.Error);
                                 else
-                                    Test.UpdateTestResult(TestResult.Pass);
+                                    Test.UpdateTestResult(TestResult.PASS);
                                 // When both packets are present, the later one in the loop
                                 // overwrites the result set by the first.
                                 Test.UpdateTestDesc("Tester set FOD/QF value to " + qIMsgElement1.DecodedVal.ToString("#0.##"));
@@ -470,7 +470,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (qIMsgElement1?.DecodedVal < expectedValue - 1 || qIMsgElement1?.DecodedVal > expectedValue + 1)
                                     Test.UpdateTestResult(TestResult.Error);
                                 else
-                                    Test.UpdateTestResult(TestResult.Pass);
+                                    Test.UpdateTestResult(TestResult.PASS);
                                 Test.UpdateTestDesc("Tester set FOD/RF value to " + qIMsgElement1.DecodedVal.ToString("#0.##"));
                             }
                         }

@@ -94,7 +94,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.FOD_data_packets__Return_and_Q__and_R_, CoilType.Coil_A1));
                             ObjComm.Stop_Service(testCase.TestId + "0_Position");
-                            testCase.TestResultObject.UpdateTestResult(TestResult.UnableToTest);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.Unable_To_Test);
                             testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         }
                     }
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("This testcase is only applicable to EPP Power Transmitter Products having a Potential Load Power of 12W or higher");
             }
             // The MP and GP SRQ settings enabled in findCriticalPosition are always disabled on
@@ -153,20 +153,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (ModuleHelperTPR.fodReachedMaxTemp)
             {
                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                qITestResult.UpdateTestResult(TestResult.Fail);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({m_TemperatureVals.Max()}°C)");
                 return true;
             }
             if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.Skipped);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 return true;
             }
             if (CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.Skipped);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 return true;
             }
             if (result1)
@@ -190,18 +190,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             if (tempvalue_1 <= maxtemp)
                             {
-                                qiTest.UpdateTestResult(TestResult.Pass);
+                                qiTest.UpdateTestResult(TestResult.PASS);
                                 qiTest.UpdateTestDesc("FO reached Max temperature of :" + tempvalue_1.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             else
                             {
-                                qiTest.UpdateTestResult(TestResult.Fail);
+                                qiTest.UpdateTestResult(TestResult.FAIL);
                                 qiTest.UpdateTestDesc("FO reached Max temperature of :" + tempvalue_1.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                         }
                         else
                         {
-                            qiTest.UpdateTestResult(TestResult.UnableToTest);
+                            qiTest.UpdateTestResult(TestResult.Unable_To_Test);
                             qiTest.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port");
                         }
                         qITestResult.AddTest(qiTest);
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    qiTest.UpdateTestResult(TestResult.Skipped);
+                    qiTest.UpdateTestResult(TestResult.SKIPPED);
                     qiTest.UpdateTestDesc("Test aborted !");
                     qITestResult.AddTest(qiTest);
                     returnvalue = true;
@@ -229,12 +229,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     if (endd > 0)
                     {
-                        if (endd <= maxtemp) { qiTest.UpdateTestResult(TestResult.Pass); qiTest.UpdateTestDesc("FO reached Max temperature of :" + endd.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]"); }
-                        else { qiTest.UpdateTestResult(TestResult.Fail); qiTest.UpdateTestDesc("FO reached Max temperature of :" + endd.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]"); }
+                        if (endd <= maxtemp) { qiTest.UpdateTestResult(TestResult.PASS); qiTest.UpdateTestDesc("FO reached Max temperature of :" + endd.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]"); }
+                        else { qiTest.UpdateTestResult(TestResult.FAIL); qiTest.UpdateTestDesc("FO reached Max temperature of :" + endd.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]"); }
                     }
-                    else { qiTest.UpdateTestResult(TestResult.UnableToTest); qiTest.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port"); }
+                    else { qiTest.UpdateTestResult(TestResult.Unable_To_Test); qiTest.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port"); }
                 }
-                else { qiTest.UpdateTestResult(TestResult.UnableToTest); qiTest.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase"); }
+                else { qiTest.UpdateTestResult(TestResult.Unable_To_Test); qiTest.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase"); }
                 qITestResult.AddTest(qiTest);
                 returnvalue = true;
                 return returnvalue;
@@ -290,13 +290,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (CommonHelper.ForceStoptestCase)
                 {
                     qITestResult.UpdateTestDesc("User Force stopped the testcase.");
-                    qITestResult.UpdateTestResult(TestResult.Skipped);
+                    qITestResult.UpdateTestResult(TestResult.SKIPPED);
                     return returnvalue;
                 }
                 if (CommonHelper.IsSkip_testCase)
                 {
                     qITestResult.UpdateTestDesc("User Skipped the testcase.");
-                    qITestResult.UpdateTestResult(TestResult.Skipped);
+                    qITestResult.UpdateTestResult(TestResult.SKIPPED);
                     return returnvalue;
                 }
                 // If no Qi messages arrived at all, the transmitter never started a digital ping,
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     qITestResult.TestDesc = "";
                     qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                    qITestResult.TestResult = TestResult.UnableToTest;
+                    qITestResult.TestResult = TestResult.Unable_To_Test;
                     return false;
                 }
                 iFWmsgCount = ObjComm.m_StrmSrv.FWAserMsgList.Count;
@@ -330,14 +330,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             qITestResult.UpdateTestDesc("Maximum retries are done.");
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             return returnvalue;
                         }
                     }
                     else
                     {
                         qITestResult.UpdateTestDesc("Power transmitter unable to enter Power transfer phase");
-                        qITestResult.UpdateTestResult(TestResult.UnableToTest);
+                        qITestResult.UpdateTestResult(TestResult.Unable_To_Test);
                     }
                 }
                 else
@@ -416,8 +416,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 var fod3Q = ObjComm.objhelper.GetQIdecodedElement(gp.iMsgElements, MsgDecodedEnum.FOD_Q_value);
                                 // A value outside the tolerance gives UnableToTest rather than
                                 // Fail, since the value was set by the tester.
-                                if (fod3Q?.DecodedVal < ta3 - 1 || fod3Q?.DecodedVal > ta3 + 1) { qiTest.UpdateTestResult(TestResult.UnableToTest); }
-                                else { qiTest.UpdateTestResult(TestResult.Pass); }
+                                if (fod3Q?.DecodedVal < ta3 - 1 || fod3Q?.DecodedVal > ta3 + 1) { qiTest.UpdateTestResult(TestResult.Unable_To_Test); }
+                                else { qiTest.UpdateTestResult(TestResult.PASS); }
                                 qiTest.UpdateTestDesc($"Tester set FOD/QF value to " + fod3Q.DecodedVal.ToString("#0.##"));
                             }
                             else if (InvalidCheckCondition?.DecodedVal == 1)
@@ -427,28 +427,28 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // is compared against the FOD_Q_value element.
                                 var ta2 = ObjComm.objhelper.nearestNumberToDouble((updated_r_value + (updated_r_value * 2 / 100)));
                                 var fod3R = ObjComm.objhelper.GetQIdecodedElement(gp.iMsgElements, MsgDecodedEnum.FOD_Q_value);
-                                if (fod3R?.DecodedVal < ta2 - 1 || fod3R?.DecodedVal > ta2 + 1) { qiTest.UpdateTestResult(TestResult.UnableToTest); }
-                                else { qiTest.UpdateTestResult(TestResult.Pass); }
+                                if (fod3R?.DecodedVal < ta2 - 1 || fod3R?.DecodedVal > ta2 + 1) { qiTest.UpdateTestResult(TestResult.Unable_To_Test); }
+                                else { qiTest.UpdateTestResult(TestResult.PASS); }
                                 qiTest.UpdateTestDesc($"Tester set FOD/RF value to " + fod3R.DecodedVal.ToString("#0.##"));
                             }
                         }
                     }
                     else
                     {
-                        qiTest.UpdateTestResult(TestResult.UnableToTest);
+                        qiTest.UpdateTestResult(TestResult.Unable_To_Test);
                         qiTest.UpdateTestDesc("Tester failed to send FOD packets, verify setup and re-run");
                     }
                 }
                 else
                 {
-                    qiTest.UpdateTestResult(TestResult.UnableToTest);
+                    qiTest.UpdateTestResult(TestResult.Unable_To_Test);
                     qiTest.UpdateTestDesc("BSUT couldnot enter into Negotiation Phase, verify setup and re-run");
                 }
                 itest.AddTest(qiTest);
             }
             else
             {
-                qiTest.UpdateTestResult(TestResult.UnableToTest);
+                qiTest.UpdateTestResult(TestResult.Unable_To_Test);
                 qiTest.UpdateTestDesc("Could not capture complete messages, verify setup and re-run"); itest.AddTest(qiTest);
             }
             return returnvalue;

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // transmitter.
                     if (CommonHelper.ForceStoptestCase)
                     {
-                        qITestResult.UpdateTestResult(TestResult.TesterFailure);
+                        qITestResult.UpdateTestResult(TestResult.Tester_Fail);
                         qITestResult.UpdateTestDesc("unable to run complete Test case.", -1);
                         return false;
                     }
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (CommonHelper.DigitalPingMaxRetry)
                         {
                             CommonHelper.DigitalPingMaxRetry = false;
-                            qITestResult.UpdateTestResult(TestResult.Pass);
+                            qITestResult.UpdateTestResult(TestResult.PASS);
                             qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded", -1);
                             return false;
                         }
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 double dmaxtemp = itempvalues.Values.Max();
                                 if (dmaxtemp <= maxtemp)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Pass);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                     // The run reported is the first one whose peak equals the
                                     // maximum, so ties report the earliest run.
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString()+", Spec Limit is [ <"+maxtemp.ToString()+" °C]", -1);
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.TesterFailure);
+                            qITestResult.UpdateTestResult(TestResult.Tester_Fail);
                             qITestResult.UpdateTestDesc("Test aborted !", -1);
                             return statusok;
                         }
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double dmaxtemp = itempvalues.Values.Max();
                         if (dmaxtemp <= maxtemp)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Pass);
+                            qITestResult.UpdateTestResult(TestResult.PASS);
                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                         }
                         else

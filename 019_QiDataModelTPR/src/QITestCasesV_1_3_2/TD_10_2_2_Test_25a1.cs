@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // static and are cleared here so they do not leak into the next test case.
             if (CommonHelper.ForceStoptestCase == true)
             {
-              qITestResult.UpdateTestResult(TestResult.TestError);
+              qITestResult.UpdateTestResult(TestResult.Error);
               qITestResult.UpdateTestDesc("unable to run complete Test case.");
               return false;
             }
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (ModuleHelperTPR.fodReachedMaxTemp == true)
             {
               ModuleHelperTPR.fodReachedMaxTemp = false;
-              qITestResult.UpdateTestResult(TestResult.TestFail);
+              qITestResult.UpdateTestResult(TestResult.FAIL);
               qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({FWAppObj.FWHost.RTDataManager.MaxTemperatureValue}°C)");
               return false;
             }
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (CommonHelper.DigitalPingMaxRetry == true)
             {
               CommonHelper.DigitalPingMaxRetry = false;
-              qITestResult.UpdateTestResult(TestResult.TestPass);
+              qITestResult.UpdateTestResult(TestResult.PASS);
               qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
               return false;
             }
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
               qITestResult.TestDesc = "";
               qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-              qITestResult.TestResult = TestResult.NotSupported;
+              qITestResult.TestResult = TestResult.TestNotSupported;
               return false;
             }
             else if (TestDuration > 0.00 && TestDuration < 550)
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                   if (dmaxtemp <= maxtemp)
                   {
-                    qITestResult.UpdateTestResult(TestResult.TestPass);
+                    qITestResult.UpdateTestResult(TestResult.PASS);
                     // If two runs share the same peak value, FirstOrDefault reports the first
                     // matching run number.
                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                   }
                   else
                   {
-                    qITestResult.UpdateTestResult(TestResult.TestFail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
 
                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
 
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
               }
               else
               {
-                qITestResult.UpdateTestResult(TestResult.TestError);
+                qITestResult.UpdateTestResult(TestResult.Error);
                 qITestResult.UpdateTestDesc("Test aborted !");
                 return bRes;
               }
@@ -197,13 +197,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
               if (dmaxtemp <= 60.0)
               {
-                qITestResult.UpdateTestResult(TestResult.TestPass);
+                qITestResult.UpdateTestResult(TestResult.PASS);
                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
 
               }
               else
               {
-                qITestResult.UpdateTestResult(TestResult.TestFail);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
 
                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
 
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
           }
           else
           {
-            qITestResult.UpdateTestResult(TestResult.NotSupported);
+            qITestResult.UpdateTestResult(TestResult.TestNotSupported);
             qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
             break;
           }

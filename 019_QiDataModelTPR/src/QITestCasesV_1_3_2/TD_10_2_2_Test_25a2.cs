@@ -87,7 +87,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // Clear the shared flags so the next test case does not inherit them.
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({FWAppObj.FWHost.RTDataManager.MaxTemperatureValue}°C)");
                             return false;
                         }
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if(dmaxtemp<=maxtemp)
                                         qITestResult.UpdateTestResult(TestResult.NA);
                                     else
-                                        qITestResult.UpdateTestResult(TestResult.Fail);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                     // The run number is found by matching the peak value back to
                                     // its key in itempvalues.
                                     qITestResult.UpdateTestDesc($"FO reached Max temperature of :{dmaxtemp.ToString("##.###")} °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp + " °C]");
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (dmaxtemp <= maxtemp)
                                 qITestResult.UpdateTestResult(TestResult.NA);
                             else
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc($"FO reached Max temperature of :{dmaxtemp.ToString("##.###")} °C in run"+ itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <"+maxtemp+" °C]");
                             return isValid;
                         }

@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // The flag is shared and static, so it is cleared here; otherwise the
                             // next test case would inherit the over-temperature stop.
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.Failed);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)",FWAppObj.FWHost.RTDataManager.MaxTemperatureValue), -1);
 
                             return false;
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                     else
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Failed);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + (dmaxtemp).ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                                     }
                                     return bresult;
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Failed);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + (dmaxtemp).ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                             }
                             return bresult;

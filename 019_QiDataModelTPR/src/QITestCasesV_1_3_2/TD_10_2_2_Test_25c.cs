@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else if (ModuleHelperTPR.fodReachedMaxTemp)
                         {
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.Failed);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({FWAppObj.FWHost.RTDataManager.MaxTemperatureValue}°C)");
 
                             return false;
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             qITestResult.TestDesc = "";
                             qITestResult.UpdateTestDesc($"BSUT doesnot initiate Digital Ping");
-                            qITestResult.TestResult = TestResult.Skipped;
+                            qITestResult.TestResult = TestResult.SKIPPED;
                             return false;
                         }
                         else if (TestDuration > 0 && TestDuration < 550)
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                     else
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Failed);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + maxtempvalue.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == maxtempvalue).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
 
                                     }
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Failed);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + maxtempvalue.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == maxtempvalue).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
 
                             }
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Skipped);
+                        qITestResult.UpdateTestResult(TestResult.SKIPPED);
                         qITestResult.UpdateTestDesc($"Unable to get Thermomux Data, Verify setup and re-run again.");
                         break;
 

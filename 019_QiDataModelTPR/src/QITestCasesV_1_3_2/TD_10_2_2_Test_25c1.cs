@@ -78,21 +78,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         if(CommonHelper.ForceStoptestCase)
                         {
-                            qITestResult.UpdateTestResult(TestResult.eABORTED);
+                            qITestResult.UpdateTestResult(TestResult.Aborted);
                             qITestResult.UpdateTestDesc(string.Format("unable to run complete Test case."));
                             break;
                         }
                         else if (ModuleHelperTPR.fodReachedMaxTemp)
                         {
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.eFAIL);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                             break;
                         }
                         else if (CommonHelper.DigitalPingMaxRetry)
                         {
                             CommonHelper.DigitalPingMaxRetry = false;
-                            qITestResult.UpdateTestResult(TestResult.eWARNING);
+                            qITestResult.UpdateTestResult(TestResult.Warning);
                             qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
 
                               break;
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             qITestResult.TestDesc = "";
                             qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                            qITestResult.TestResult = TestResult.eTimeOut;
+                            qITestResult.TestResult = TestResult.TIME_OUT;
                             break;
                         }
                         else
@@ -132,14 +132,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         double dmaxtemp = itempvalues.Values.Max();
                                         if (dmaxtemp <= maxtemp)
                                         {
-                                            qITestResult.UpdateTestResult(TestResult.eWARNING);
+                                            qITestResult.UpdateTestResult(TestResult.Warning);
                                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp + " °C]");
 
 
                                         }
                                         else
                                         {
-                                            qITestResult.UpdateTestResult(TestResult.eFAIL);
+                                            qITestResult.UpdateTestResult(TestResult.FAIL);
                                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp + " °C]");
                                         }
                                         break;
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.eABORTED);
+                                    qITestResult.UpdateTestResult(TestResult.Aborted);
                                     qITestResult.UpdateTestDesc("Test aborted !");
                                     break;
                                 }
@@ -170,14 +170,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 double dmaxtemp = itempvalues.Values.Max();
                                 if (dmaxtemp <= 60)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.eWARNING);
+                                    qITestResult.UpdateTestResult(TestResult.Warning);
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp + " °C]");
 
 
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.eFAIL);
+                                    qITestResult.UpdateTestResult(TestResult.FAIL);
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp + " °C]");
                                 }
                                 break;
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.eTimeOut);
+                        qITestResult.UpdateTestResult(TestResult.TIME_OUT);
                         qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         break;
                     }

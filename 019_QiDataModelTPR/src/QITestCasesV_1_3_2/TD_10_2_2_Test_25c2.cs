@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         if (CommonHelper.ForceStoptestCase)
                         {
-                            qITestResult.UpdateTestResult(TestResult.NotExecuted);
+                            qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                             qITestResult.UpdateTestDesc("unable to run complete Test case.", FormLabel.Result);
                             return false;
                         }
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (ModuleHelperTPR.fodReachedMaxTemp == true)
                         {
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue),  FormLabel.Result);
                             return false;
                         }
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Cleared for the same reason as the temperature flag, since later
                             // runs read the same static flag.
                             CommonHelper.DigitalPingMaxRetry = false;
-                            qITestResult.UpdateTestResult(TestResult.Inconclusive);
+                            qITestResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                             qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded", FormLabel.Result);
                             return false;
                         }
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             qITestResult.TestDesc = string.Empty;
                             qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping", FormLabel.Result);
-                            qITestResult.TestResult = TestResult.TimeOut;
+                            qITestResult.TestResult = TestResult.TIME_OUT;
                             return false;
                         }
 
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     double dmaxtemp = this.itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Inconclusive);
+                                        qITestResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         // The run number is found by searching for the peak value,
                                         // so when two runs share the same maximum the first stored
                                         // run is reported.
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                     else
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Fail);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + this.itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", FormLabel.Result);
                                     }
 
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.NotExecuted);
+                                qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 qITestResult.UpdateTestDesc("Test aborted !", FormLabel.Result);
                                 return result;
                             }
@@ -226,12 +226,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // only matches the message's spec limit while callers pass 60.
                             if (dmaxtemp <= 60)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Inconclusive);
+                                qITestResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + this.itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", FormLabel.Result);
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + this.itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", FormLabel.Result);
                             }
 
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.TimeOut);
+                        qITestResult.UpdateTestResult(TestResult.TIME_OUT);
                         qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.", FormLabel.Result);
                         break;
                     }

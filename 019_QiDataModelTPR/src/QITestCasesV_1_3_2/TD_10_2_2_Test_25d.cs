@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // reset here so that a later test case does not inherit them.
                         if (CommonHelper.ForceStoptestCase)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Not_Performed);
+                            qITestResult.UpdateTestResult(TestResult.NOT_PERFORMED);
                             qITestResult.UpdateTestDesc("unable to run complete Test case.");
                             return false;
                         }
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // Cancel in the cool-down prompt ends the whole step without a
                                 // temperature verdict.
-                                qITestResult.UpdateTestResult(TestResult.Not_Performed);
+                                qITestResult.UpdateTestResult(TestResult.NOT_PERFORMED);
                                 qITestResult.UpdateTestDesc("Test aborted !");
                                 return ret;
                             }

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // test case.
                         if (CommonHelper.ForceStoptestCase)
                         {
-                            qITestResult.UpdateTestResult(TestResult.ABORTED);
+                            qITestResult.UpdateTestResult(TestResult.Aborted);
                             qITestResult.UpdateTestDesc("unable to run complete Test case.");
                             return false;
                         }
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (CommonHelper.DigitalPingMaxRetry)
                         {
                             CommonHelper.DigitalPingMaxRetry = false;
-                            qITestResult.UpdateTestResult(TestResult.WARN);
+                            qITestResult.UpdateTestResult(TestResult.Warning);
                             qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                             return false;
                         }
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     double dmaxtemp = this.itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.WARN);
+                                        qITestResult.UpdateTestResult(TestResult.Warning);
                                         // FirstOrDefault finds the first run whose peak equals the
                                         // maximum. When two runs tie, the lower run number is
                                         // reported.
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.ABORTED);
+                                qITestResult.UpdateTestResult(TestResult.Aborted);
                                 qITestResult.UpdateTestDesc("Test aborted !");
                                 return iReturn;
                             }
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // description still prints maxtemp as the limit.
                             if (dmaxtemp <= 80)
                             {
-                                qITestResult.UpdateTestResult(TestResult.WARN);
+                                qITestResult.UpdateTestResult(TestResult.Warning);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             else

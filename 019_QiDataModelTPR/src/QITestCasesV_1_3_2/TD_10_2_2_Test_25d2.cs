@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // earlier text instead of being appended to it.
                             qITestResult.TestDesc = "";
                             qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                            qITestResult.TestResult = TestResult.UNDEFINED;
+                            qITestResult.TestResult = TestResult.Undefined;
                             return blnRetValue;
                         }
 
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // RunFODtestCase returns false when thermomux streaming is unavailable,
                         // and also on a force stop or skip.
-                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.UNDEFINED);
+                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.Undefined);
                         qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         break;
                     }

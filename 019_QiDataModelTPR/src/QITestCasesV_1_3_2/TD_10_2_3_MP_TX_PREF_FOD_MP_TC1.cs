@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
             }
             // Always false; the outcome is carried in the test result objects.
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     ModuleHelperTPR.fodReachedMaxTemp = false;
                     ObjComm.Stop_Service(String.Format("{0}_Run" + icount, testCase.TestId));
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc(String.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                     return true;
                 }
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Static flag, reset here so it does not leak into the next run or test.
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(String.Format("{0}_Run" + icount, testCase.TestId));
-                    qITestResult.TestResult = TestResult.Pass;
+                    qITestResult.TestResult = TestResult.PASS;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;
                 }
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     qITestResult.TestDesc = "";
                     qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                    qITestResult.TestResult = TestResult.TEST_NA;
+                    qITestResult.TestResult = TestResult.NA;
                     ObjComm.Stop_Service(String.Format("{0}_Run" + icount, testCase.TestId));
                     return true;
                 }
@@ -205,12 +205,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // the compare and the text consistent if either changes.
                         if (high <= maxtemp)
                         {
-                            testqimsgs_finalresult.UpdateTestResult(TestResult.Pass);
+                            testqimsgs_finalresult.UpdateTestResult(TestResult.PASS);
                             testqimsgs_finalresult.UpdateTestDesc("FO reached Max temperature of :" + high.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         else
                         {
-                            testqimsgs_finalresult.UpdateTestResult(TestResult.Fail);
+                            testqimsgs_finalresult.UpdateTestResult(TestResult.FAIL);
                             testqimsgs_finalresult.UpdateTestDesc("FO reached Max temperature of :" + high.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         qITestResult.AddTest(testqimsgs_finalresult, true);
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            testqimsgs_finalresult.UpdateTestResult(TestResult.Abort);
+                            testqimsgs_finalresult.UpdateTestResult(TestResult.Aborted);
                             testqimsgs_finalresult.UpdateTestDesc("Test aborted !");
                             qITestResult.AddTest(testqimsgs_finalresult, true);
                             IsComplete = true;
@@ -266,12 +266,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double high = fodTemp.Max();
                         if (high <= maxtemp)
                         {
-                            testqimsgs_finalresult.UpdateTestResult(TestResult.Pass);
+                            testqimsgs_finalresult.UpdateTestResult(TestResult.PASS);
                             testqimsgs_finalresult.UpdateTestDesc("FO reached Max temperature of :" + high.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         else
                         {
-                            testqimsgs_finalresult.UpdateTestResult(TestResult.Fail);
+                            testqimsgs_finalresult.UpdateTestResult(TestResult.FAIL);
                             testqimsgs_finalresult.UpdateTestDesc("FO reached Max temperature of :" + high.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
                     }
@@ -282,9 +282,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // not entering power transfer counts as a pass, because the FO was never
                         // heated.
                         if (readtimeOutmsg != null)
-                            testqimsgs_finalresult.UpdateTestResult(TestResult.TEST_NA);
+                            testqimsgs_finalresult.UpdateTestResult(TestResult.NA);
                         else
-                            testqimsgs_finalresult.UpdateTestResult(TestResult.Pass);
+                            testqimsgs_finalresult.UpdateTestResult(TestResult.PASS);
                         testqimsgs_finalresult.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
 
                     }
@@ -298,7 +298,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 IsComplete = true;
                 ObjComm.Stop_Service(String.Format("{0}_Run" + icount, testCase.TestId));
-                qITestResult.UpdateTestResult(TestResult.TEST_NA);
+                qITestResult.UpdateTestResult(TestResult.NA);
                 qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                 return IsComplete;
             }
@@ -385,9 +385,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // result becomes Pass. The description line below then
                                 // dereferences it.
                                 if (FODElement?.DecodedVal < lowerlimitFOD - 1 || FODElement?.DecodedVal > lowerlimitFOD + 1)
-                                    CommandTest_RET_ST.UpdateTestResult(TestResult.TEST_NA);
+                                    CommandTest_RET_ST.UpdateTestResult(TestResult.NA);
                                 else
-                                    CommandTest_RET_ST.UpdateTestResult(TestResult.Pass);
+                                    CommandTest_RET_ST.UpdateTestResult(TestResult.PASS);
                                 CommandTest_RET_ST.UpdateTestDesc("Tester set FOD/QF value to " + FODElement.DecodedVal.ToString("#0.##"));
                             }
                             else if (temptype != null && temptype.DecodedVal == 1)
@@ -399,29 +399,29 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int lowerlimitFOD = ObjComm.objhelper.nearestNumberToDouble((IntrinsicResonenseFreq + IntrinsicResonenseFreq * 2 / 100));
                                 QIMsgElement rfElement = ObjComm.objhelper.GetQIdecodedElement(itm.iMsgElements, MsgDecodedEnum.CTL_DECODED_DATA_NEGOTIATED_Q_FACTOR_VALUE);
                                 if (rfElement?.DecodedVal < lowerlimitFOD - 1 || rfElement?.DecodedVal > lowerlimitFOD + 1)
-                                    CommandTest_RET_ST.UpdateTestResult(TestResult.TEST_NA);
+                                    CommandTest_RET_ST.UpdateTestResult(TestResult.NA);
                                 else
-                                    CommandTest_RET_ST.UpdateTestResult(TestResult.Pass);
+                                    CommandTest_RET_ST.UpdateTestResult(TestResult.PASS);
                                 CommandTest_RET_ST.UpdateTestDesc("Tester set FOD/RF value to " + rfElement.DecodedVal.ToString("#0.##"));
                             }
                         }
                     }
                     else
                     {
-                        CommandTest_RET_ST.UpdateTestResult(TestResult.TEST_NA);
+                        CommandTest_RET_ST.UpdateTestResult(TestResult.NA);
                         CommandTest_RET_ST.UpdateTestDesc("Tester failed to send FOD packets, verify setup and re-run");
                     }
                 }
                 else
                 {
-                    CommandTest_RET_ST.UpdateTestResult(TestResult.TEST_NA);
+                    CommandTest_RET_ST.UpdateTestResult(TestResult.NA);
                     CommandTest_RET_ST.UpdateTestDesc("BSUT couldnot enter into Negotiation Phase, verify setup and re-run");
                 }
                 itest.AddTest(CommandTest_RET_ST,true);
             }
             else
             {
-                CommandTest_RET_ST.UpdateTestResult(TestResult.TEST_NA);
+                CommandTest_RET_ST.UpdateTestResult(TestResult.NA);
                 CommandTest_RET_ST.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 itest.AddTest(CommandTest_RET_ST,true);
             }

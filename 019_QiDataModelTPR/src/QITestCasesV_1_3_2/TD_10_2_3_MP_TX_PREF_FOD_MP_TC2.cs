@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Only the MP Ax4W profile runs this test. Every other profile is recorded as
                 // passed and not applicable.
-                testObj.TestResultObject.UpdateTestResult(TestResult.TestPassed);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.",-1);
             }
             return i;
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.TestResult = TestResult.TestPassed;
+                    qITestResult.TestResult = TestResult.PASS;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded",-1);
                     return true;
                 }
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     qITestResult.TestDesc = "";
                     qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping",-1);
-                    qITestResult.TestResult = TestResult.TestFailed;
+                    qITestResult.TestResult = TestResult.FAIL;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
                     return true;
                 }
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // "<". A peak exactly equal to the limit passes.
                         if (maxtemp1 <= maxtemp)
                         {
-                            qITestResult1.UpdateTestResult(TestResult.TestPassed);
+                            qITestResult1.UpdateTestResult(TestResult.PASS);
                             qITestResult1.UpdateTestDesc("FO reached Max temperature of :" + maxtemp1.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]",-1);
                         }
                         else
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qITestResult1.UpdateTestResult(TestResult.TestSkipped);
+                            qITestResult1.UpdateTestResult(TestResult.SKIPPED);
                             qITestResult1.UpdateTestDesc("Test aborted !",-1);
                             qITestResult.AddTest(qITestResult1, true);
                             flag = true;
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double maxtemp1 = lstTemperatureValues.Max();
                         if (maxtemp1 <= maxtemp)
                         {
-                            qITestResult1.UpdateTestResult(TestResult.TestPassed);
+                            qITestResult1.UpdateTestResult(TestResult.PASS);
                             qITestResult1.UpdateTestDesc("FO reached Max temperature of :" + maxtemp1.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]",-1);
                         }
                         else
@@ -251,9 +251,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         var datafound = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.MsgDesc == TestStatus.FAIL_Neg_not_completed.ToString());
                         if (datafound != null)
-                            qITestResult1.UpdateTestResult(TestResult.TestFailed);
+                            qITestResult1.UpdateTestResult(TestResult.FAIL);
                         else
-                            qITestResult1.UpdateTestResult(TestResult.TestPassed);
+                            qITestResult1.UpdateTestResult(TestResult.PASS);
                         qITestResult1.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase",-1);
 
 
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 flag = true;
                 ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                qITestResult.UpdateTestResult(TestResult.TestFailed);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.",-1);
             }
             return flag;
@@ -367,9 +367,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // false, so the packet is marked passed. The description line
                                     // then dereferences the null element.
                                     if (currentprop?.DecodedVal < (min - 1) || currentprop?.DecodedVal > (min + 1))
-                                        qITestResult.UpdateTestResult(TestResult.TestFailed);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                     else
-                                        qITestResult.UpdateTestResult(TestResult.TestPassed);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                     qITestResult.UpdateTestDesc("Tester set FOD/QF value to " + currentprop.DecodedVal.ToString("#0.##"),-1);
                                     continue;
                                 }
@@ -382,9 +382,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     QIMsgElement currentprop = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.CurrentProp);
 
                                     if (currentprop?.DecodedVal < (Resonenefreqto - 1) || currentprop?.DecodedVal > (Resonenefreqto + 1))
-                                        qITestResult.UpdateTestResult(TestResult.TestFailed);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                     else
-                                        qITestResult.UpdateTestResult(TestResult.TestPassed);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                     qITestResult.UpdateTestDesc("Tester set FOD/RF value to " + currentprop.DecodedVal.ToString("#0.##"),-1);
                                     continue;
                                 }
@@ -397,21 +397,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.TestFailed);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc("Tester failed to send FOD packets, verify setup and re-run",-1);
                     }
 
                 }
                 else
                 {
-                    qITestResult.UpdateTestResult(TestResult.TestFailed);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc("BSUT couldnot enter into Negotiation Phase, verify setup and re-run",-1);
                 }
                 itest.AddTest(qITestResult, true);
             }
             else
             {
-                qITestResult.UpdateTestResult(TestResult.TestFailed);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
                 itest.AddTest(qITestResult, true);
             }

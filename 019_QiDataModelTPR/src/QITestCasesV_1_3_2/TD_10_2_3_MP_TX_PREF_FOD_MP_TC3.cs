@@ -84,7 +84,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Non-Extender profiles are marked Pass as not applicable, and no hardware is
                 // touched.
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.",-1);
                 return status;
             }
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     ModuleHelperTPR.fodReachedMaxTemp = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString(), null, false);
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue),-1);
                     return true;
 
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     QiDataResultsModel.CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString(), null, false);
-                    qITestResult.TestResult = TestResult.Pass;
+                    qITestResult.TestResult = TestResult.PASS;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded",-1);
                     return true;
                 }
@@ -183,14 +183,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         var maxtemprature = temperatures.Max();
                         if (maxtemprature <= maxtemp)
                         {
-                            itest.UpdateTestResult(TestResult.Pass);
+                            itest.UpdateTestResult(TestResult.PASS);
                             // The pass message says "<" limit, but a peak exactly equal to maxtemp
                             // is counted as a pass because the test uses <=.
                             itest.UpdateTestDesc("FO reached Max temperature of :" + maxtemprature.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                         }
                         else
                         {
-                            itest.UpdateTestResult(TestResult.Fail);
+                            itest.UpdateTestResult(TestResult.FAIL);
                             itest.UpdateTestDesc("FO reached Max temperature of :" + maxtemprature.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                         }
                         qITestResult.AddTest(itest, true);
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            itest.UpdateTestResult(TestResult.Abort);
+                            itest.UpdateTestResult(TestResult.Aborted);
                             itest.UpdateTestDesc("Test aborted !");
                             qITestResult.AddTest(itest, true);
                             status = true;
@@ -244,12 +244,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         var maxtemprature = temperatures.Max();
                         if (maxtemprature <= maxtemp)
                         {
-                            itest.UpdateTestResult(TestResult.Pass);
+                            itest.UpdateTestResult(TestResult.PASS);
                             itest.UpdateTestDesc("FO reached Max temperature of :" + maxtemprature.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                         }
                         else
                         {
-                            itest.UpdateTestResult(TestResult.Fail);
+                            itest.UpdateTestResult(TestResult.FAIL);
                             itest.UpdateTestDesc("FO reached Max temperature of :" + maxtemprature.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                         }
                     }
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (assertmsg != null)
                             itest.UpdateTestResult(TestResult.NA);
                         else
-                            itest.UpdateTestResult(TestResult.Pass);
+                            itest.UpdateTestResult(TestResult.PASS);
                         itest.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
 
                     }
@@ -386,7 +386,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (tollFODMsg?.DecodedVal < tollFOD - 1 || tollFODMsg?.DecodedVal > (tollFOD + 1))
                                     QINegoChk.UpdateTestResult(TestResult.NA);
                                 else
-                                    QINegoChk.UpdateTestResult(TestResult.Pass);
+                                    QINegoChk.UpdateTestResult(TestResult.PASS);
                                 QINegoChk.UpdateTestDesc("Tester set FOD/QF value to " + tollFODMsg.DecodedVal.ToString("#0.##"));
                             }
                             else if (Objtypemsg != null && Objtypemsg.DecodedVal == (int)FOD_NAK_ObjectTypeEnum.RF)
@@ -399,7 +399,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (tollMsg?.DecodedVal < toll - 1 || tollMsg?.DecodedVal > toll + 1)
                                     QINegoChk.UpdateTestResult(TestResult.NA);
                                 else
-                                    QINegoChk.UpdateTestResult(TestResult.Pass);
+                                    QINegoChk.UpdateTestResult(TestResult.PASS);
                                 QINegoChk.UpdateTestDesc("Tester set FOD/RF value to " + tollMsg.DecodedVal.ToString("#0.##"));
                             }
                         }

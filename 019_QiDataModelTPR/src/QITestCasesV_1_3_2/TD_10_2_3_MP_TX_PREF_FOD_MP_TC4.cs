@@ -94,7 +94,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
             }
             // Results are reported through TestResultObject; the return value stays false.
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     ModuleHelperTPR.fodReachedMaxTemp = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     // This reads MaxTemperatureValue again after tracking was turned off, to
                     // report the value at which the tester stopped the run.
                     qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.TestResult = TestResult.Pass;
+                    qITestResult.TestResult = TestResult.PASS;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;
                 }
@@ -190,12 +190,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             double highest = listtemperature.Max();
                             if (highest <= maxtemp)
                             {
-                                itest1.UpdateTestResult(TestResult.Pass);
+                                itest1.UpdateTestResult(TestResult.PASS);
                                 itest1.UpdateTestDesc("FO reached Max temperature of :" + highest.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             else
                             {
-                                itest1.UpdateTestResult(TestResult.Fail);
+                                itest1.UpdateTestResult(TestResult.FAIL);
                                 itest1.UpdateTestDesc("FO reached Max temperature of :" + highest.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             qITestResult.AddTest(itest1, true);
@@ -246,12 +246,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             double highest = listtemperature.Max();
                             if (highest <= maxtemp)
                             {
-                                itest1.UpdateTestResult(TestResult.Pass);
+                                itest1.UpdateTestResult(TestResult.PASS);
                                 itest1.UpdateTestDesc("FO reached Max temperature of :" + highest.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             else
                             {
-                                itest1.UpdateTestResult(TestResult.Fail);
+                                itest1.UpdateTestResult(TestResult.FAIL);
                                 itest1.UpdateTestDesc("FO reached Max temperature of :" + highest.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                         }
@@ -260,8 +260,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // When no power transfer happened, the result is Skip if the framework
                             // logged a failed status message, and Pass otherwise.
                             var add = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.MsgDesc == TestStatus.Fail.ToString());
-                            if (add != null) itest1.UpdateTestResult(TestResult.Skip);
-                            else itest1.UpdateTestResult(TestResult.Pass);
+                            if (add != null) itest1.UpdateTestResult(TestResult.SKIPPED);
+                            else itest1.UpdateTestResult(TestResult.PASS);
                             itest1.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                         }
                         qITestResult.AddTest(itest1, true);
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qITestResult.TestDesc = "";
                     qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.TestResult = TestResult.Skip;
+                    qITestResult.TestResult = TestResult.SKIPPED;
                     return true;
                 }
             }
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // the retry loop.
                 bresult = true;
                 ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                qITestResult.UpdateTestResult(TestResult.Skip);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                 return bresult;
             }
@@ -379,9 +379,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // A value outside ±1 of the expected value is recorded as Skip,
                                 // not Fail.
                                 if (QFactDev?.DecodedVal < (txpingfreqCal - 1) || QFactDev?.DecodedVal > (txpingfreqCal + 1))
-                                    itest1.UpdateTestResult(TestResult.Skip);
+                                    itest1.UpdateTestResult(TestResult.SKIPPED);
                                 else
-                                    itest1.UpdateTestResult(TestResult.Pass);
+                                    itest1.UpdateTestResult(TestResult.PASS);
                                 itest1.UpdateTestDesc("Tester set FOD/QF value to " + QFactDev.DecodedVal.ToString("#0.##"));
                             }
                             else if (decobj1 != null && decobj1.DecodedVal == 1)
@@ -392,29 +392,29 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int InitialPingFO = ObjComm.objhelper.nearestNumberToDouble(savedFreqvalue + (savedFreqvalue * 2 / 100));
                                 QIMsgElement InitialPingFrquency = ObjComm.objhelper.GetQIdecodedElement(obj.iMsgElements, MsgDecodedEnum.TxPingFreq);
                                 if (InitialPingFrquency?.DecodedVal < (InitialPingFO - 1) || InitialPingFrquency?.DecodedVal > (InitialPingFO + 1))
-                                    itest1.UpdateTestResult(TestResult.Skip);
+                                    itest1.UpdateTestResult(TestResult.SKIPPED);
                                 else
-                                    itest1.UpdateTestResult(TestResult.Pass);
+                                    itest1.UpdateTestResult(TestResult.PASS);
                                 itest1.UpdateTestDesc("Tester set FOD/RF value to " + InitialPingFrquency.DecodedVal.ToString("#0.##"));
                             }
                         }
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Skip);
+                        itest1.UpdateTestResult(TestResult.SKIPPED);
                         itest1.UpdateTestDesc("Tester failed to send FOD packets, verify setup and re-run");
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Skip);
+                    itest1.UpdateTestResult(TestResult.SKIPPED);
                     itest1.UpdateTestDesc("BSUT couldnot enter into Negotiation Phase, verify setup and re-run");
                 }
                 itest.AddTest(itest1, true);
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Skip);
+                itest1.UpdateTestResult(TestResult.SKIPPED);
                 itest1.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 itest.AddTest(itest1, true);
             }

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Na);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
             }
             
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // every retry keeps its own capture. The fodReachedMaxTemp flag is cleared
                     // first so the next test case does not see it.
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                     return true;
                 }
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     QiDataResultsModel.CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
-                    qITestResult.TestResult = TestResult.Na;
+                    qITestResult.TestResult = TestResult.NA;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;
                 }
@@ -168,12 +168,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // check is "<=". The report text shows the limit as "<".
                         if (MaxTemp <= maxtemp)
                         {
-                            innerqItest.UpdateTestResult(TestResult.Na);
+                            innerqItest.UpdateTestResult(TestResult.NA);
                             innerqItest.UpdateTestDesc(String.Format("FO reached Max temperature of :{0} °C, Spec Limit is [ <{1} °C]", MaxTemp.ToString("##.###"), maxtemp));
                         }
                         else
                         {
-                            innerqItest.UpdateTestResult(TestResult.Fail);
+                            innerqItest.UpdateTestResult(TestResult.FAIL);
                             innerqItest.UpdateTestDesc(String.Format("FO reached Max temperature of :{0} °C , Spec Limit is [ <{1} °C]", MaxTemp.ToString("##.###"), maxtemp));
                         }
                         qITestResult.AddTest(innerqItest, true);
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            innerqItest.UpdateTestResult(TestResult.Skip);
+                            innerqItest.UpdateTestResult(TestResult.SKIPPED);
                             innerqItest.UpdateTestDesc("Test aborted !");
                             qITestResult.AddTest(innerqItest, true);
                             bRunTest = true;
@@ -229,12 +229,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             
                             if (MaxTemp <= maxtemp)
                             {
-                                innerqItest.UpdateTestResult(TestResult.Na);
+                                innerqItest.UpdateTestResult(TestResult.NA);
                                 innerqItest.UpdateTestDesc(String.Format("FO reached Max temperature of :{0} °C, Spec Limit is [ <{1} °C]", MaxTemp.ToString("##.###"), maxtemp));
                             }
                             else
                             {
-                                innerqItest.UpdateTestResult(TestResult.Fail);
+                                innerqItest.UpdateTestResult(TestResult.FAIL);
                                 innerqItest.UpdateTestDesc(String.Format("FO reached Max temperature of :{0} °C , Spec Limit is [ <{1} °C]", MaxTemp.ToString("##.###"), maxtemp));
                             }
                         }
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (asmsg1 != null)
                                 innerqItest.UpdateTestResult(TestResult.Warning);
                             else
-                                innerqItest.UpdateTestResult(TestResult.Na);
+                                innerqItest.UpdateTestResult(TestResult.NA);
                             innerqItest.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                         }
                         qITestResult.AddTest(innerqItest, true);
@@ -362,7 +362,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if ((innerElement1?.DecodedVal < (minQF - 1)) || (innerElement1?.DecodedVal > (minQF + 1)))
                                     validationReportItem.UpdateTestResult(TestResult.Warning);
                                 else
-                                    validationReportItem.UpdateTestResult(TestResult.Na);
+                                    validationReportItem.UpdateTestResult(TestResult.NA);
                                 validationReportItem.UpdateTestDesc("Tester set FOD/QF value to " + innerElement1?.DecodedVal.ToString("#0.##"));
                             }
                             else if (innerElement?.DecodedVal == 1)
@@ -376,7 +376,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if ((innerElement1?.DecodedVal < (maxFreqRF - 1)) || (innerElement1?.DecodedVal > (maxFreqRF + 1)))
                                     validationReportItem.UpdateTestResult(TestResult.Warning);
                                 else
-                                    validationReportItem.UpdateTestResult(TestResult.Na);
+                                    validationReportItem.UpdateTestResult(TestResult.NA);
                                 validationReportItem.UpdateTestDesc("Tester set FOD/RF value to " + innerElement1?.DecodedVal.ToString("#0.##"));
                             }
                         }

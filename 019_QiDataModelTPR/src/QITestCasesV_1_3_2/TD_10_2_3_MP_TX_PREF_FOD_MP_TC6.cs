@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
             }
             return bStatus;
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     ModuleHelperTPR.fodReachedMaxTemp = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.UpdateTestResult(TestResult.Failed);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({FWAppObj.FWHost.RTDataManager.MaxTemperatureValue}°C)");
                     return true;
 
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.TestResult = TestResult.Not_Tested;
+                    qITestResult.TestResult = TestResult.NotTested;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;
 
@@ -171,13 +171,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // text shows the limit as "<".
                         if (pkTemp <= maxtemp)
                         {
-                            QITestResultFODTemp.UpdateTestResult(TestResult.Not_Tested);
+                            QITestResultFODTemp.UpdateTestResult(TestResult.NotTested);
                             QITestResultFODTemp.UpdateTestDesc("FO reached Max temperature of :" + pkTemp.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
 
                         }
                         else
                         {
-                            QITestResultFODTemp.UpdateTestResult(TestResult.Failed);
+                            QITestResultFODTemp.UpdateTestResult(TestResult.FAIL);
                             QITestResultFODTemp.UpdateTestDesc("FO reached Max temperature of :" + pkTemp.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                         }
                          
@@ -233,13 +233,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double pkTemp = maxValueList.Max();
                         if (pkTemp <= maxtemp)
                         {
-                            QITestResultFODTemp.UpdateTestResult(TestResult.Not_Tested);
+                            QITestResultFODTemp.UpdateTestResult(TestResult.NotTested);
                             QITestResultFODTemp.UpdateTestDesc("FO reached Max temperature of :" + pkTemp.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
 
                         }
                         else
                         {
-                            QITestResultFODTemp.UpdateTestResult(TestResult.Failed);
+                            QITestResultFODTemp.UpdateTestResult(TestResult.FAIL);
                             QITestResultFODTemp.UpdateTestDesc("FO reached Max temperature of :" + pkTemp.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                         }
                     }
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (assertionpkt is not null)
                             QITestResultFODTemp.UpdateTestResult(TestResult.Observed);
                         else
-                            QITestResultFODTemp.UpdateTestResult(TestResult.Not_Tested);
+                            QITestResultFODTemp.UpdateTestResult(TestResult.NotTested);
                         QITestResultFODTemp.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
 
 
@@ -369,7 +369,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (mainele?.DecodedVal < min - 1 || mainele?.DecodedVal > min + 1)
                                     QITestResultInitial.UpdateTestResult(TestResult.Observed);
                                 else
-                                    QITestResultInitial.UpdateTestResult(TestResult.Not_Tested);
+                                    QITestResultInitial.UpdateTestResult(TestResult.NotTested);
                                 QITestResultInitial.UpdateTestDesc($"Tester set FOD/QF value to {mainele.DecodedVal:#0.##}");
                             }
                             else if (pktenum is not null && pktenum.DecodedVal == 1)
@@ -382,7 +382,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (mainele?.DecodedVal < max - 1 || mainele?.DecodedVal > max + 1)
                                     QITestResultInitial.UpdateTestResult(TestResult.Observed);
                                 else
-                                    QITestResultInitial.UpdateTestResult(TestResult.Not_Tested);
+                                    QITestResultInitial.UpdateTestResult(TestResult.NotTested);
                                 QITestResultInitial.UpdateTestDesc($"Tester set FOD/RF value to {mainele.DecodedVal:#0.##}");
                             }
                         }

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Passed);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.", -1);
             }
             return status;
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     ModuleHelperTPR.fodReachedMaxTemp = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.UpdateTestResult(TestResult.Failed);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({FWAppObj.FWHost.RTDataManager.MaxTemperatureValue}°C)", -1);
                     return true;
                 }
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.TestResult = TestResult.Passed;
+                    qITestResult.TestResult = TestResult.PASS;
                     qITestResult.UpdateTestDesc($"Digital Ping Retries Exceeded", -1);
                     return true;
                 }
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     qITestResult.TestDesc = "";
                     qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping", -1);
-                    qITestResult.TestResult = TestResult.Skipped;
+                    qITestResult.TestResult = TestResult.SKIPPED;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
                     return true;
                 }
@@ -158,12 +158,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double endvalu = temp.Max();
                         if (endvalu <= maxtemp)
                         {
-                            qres.UpdateTestResult(TestResult.Passed);
+                            qres.UpdateTestResult(TestResult.PASS);
                             qres.UpdateTestDesc("FO reached Max temperature of :" + endvalu.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                         }
                         else
                         {
-                            qres.UpdateTestResult(TestResult.Failed);
+                            qres.UpdateTestResult(TestResult.FAIL);
                             qres.UpdateTestDesc("FO reached Max temperature of :" + endvalu.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                         }
                         qITestResult.AddTest(qres, true);
@@ -209,12 +209,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         var endval = temp.Max();
                         if (endval <= maxtemp)
                         {
-                            qres.UpdateTestResult(TestResult.Passed);
+                            qres.UpdateTestResult(TestResult.PASS);
                             qres.UpdateTestDesc("FO reached Max temperature of :" + endval.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                         }
                         else
                         {
-                            qres.UpdateTestResult(TestResult.Failed);
+                            qres.UpdateTestResult(TestResult.FAIL);
                             qres.UpdateTestDesc("FO reached Max temperature of :" + endval.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                         }
                     }
@@ -224,9 +224,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // is marked skipped rather than passed.
                         var assertcheck = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.MsgDesc == TestStatus.Unable_to_send_correct_FOD.ToString());
                         if(assertcheck != null)
-                            qres.UpdateTestResult(TestResult.Skipped);
+                            qres.UpdateTestResult(TestResult.SKIPPED);
                         else
-                            qres.UpdateTestResult(TestResult.Passed);
+                            qres.UpdateTestResult(TestResult.PASS);
                         qres.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase", -1);
                     }
                     qITestResult.AddTest(qres, true);
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 status = true;
                 ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                qITestResult.UpdateTestResult(TestResult.Skipped);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.", -1);
                 return status;
             }
@@ -331,9 +331,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // the result becomes Passed, and the description line below then
                                 // dereferences null.
                                 if (FOD_QF?.DecodedVal < refVal - 1 || FOD_QF?.DecodedVal > refVal + 1)
-                                    _testres.UpdateTestResult(TestResult.Skipped);
+                                    _testres.UpdateTestResult(TestResult.SKIPPED);
                                 else
-                                    _testres.UpdateTestResult(TestResult.Passed);
+                                    _testres.UpdateTestResult(TestResult.PASS);
                                 _testres.UpdateTestDesc("Tester set FOD/QF value to " + FOD_QF.DecodedVal.ToString("#0.##"), -1);
                             }
                             else if (selectionFactor != null && selectionFactor.DecodedVal == 1)
@@ -343,9 +343,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 Int32 refVal = ObjComm.objhelper.nearestNumberToDouble(Rfvalue + (Rfvalue * 2 / 100));
                                 QIMsgElement FOD_QF = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.GP_SRQ_PENDING);
                                 if (FOD_QF?.DecodedVal < refVal - 1 || FOD_QF?.DecodedVal > refVal + 1)
-                                    _testres.UpdateTestResult(TestResult.Skipped);
+                                    _testres.UpdateTestResult(TestResult.SKIPPED);
                                 else
-                                    _testres.UpdateTestResult(TestResult.Passed);
+                                    _testres.UpdateTestResult(TestResult.PASS);
                                 _testres.UpdateTestDesc("Tester set FOD/RF value to " + FOD_QF.DecodedVal.ToString("#0.##"), -1);
                             }
 
@@ -353,13 +353,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        _testres.UpdateTestResult(TestResult.Skipped);
+                        _testres.UpdateTestResult(TestResult.SKIPPED);
                         _testres.UpdateTestDesc("Tester failed to send FOD packets, verify setup and re-run", -1);
                     }
                 }
                 else
                 {
-                    _testres.UpdateTestResult(TestResult.Skipped);
+                    _testres.UpdateTestResult(TestResult.SKIPPED);
                     _testres.UpdateTestDesc("BSUT couldnot enter into Negotiation Phase, verify setup and re-run", -1);
                 }
 
@@ -368,7 +368,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                _testres.UpdateTestResult(TestResult.Skipped);
+                _testres.UpdateTestResult(TestResult.SKIPPED);
                 _testres.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
 
                 itest.AddTest(_testres, true);

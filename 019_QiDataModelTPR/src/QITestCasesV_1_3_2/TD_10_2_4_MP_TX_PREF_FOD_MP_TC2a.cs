@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
             }
            
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     ModuleHelperTPR.fodReachedMaxTemp = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
-                    qITestResult.UpdateTestResult(TestResult.Failed);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({FWAppObj.FWHost.RTDataManager.MaxTemperatureValue}°C)");
                     // Returning true ends the outer loop. The result is written on the parent
                     // result directly, and the temperature subtest is not added.
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
-                    qITestResult.TestResult = TestResult.NotApplicable;
+                    qITestResult.TestResult = TestResult.NA;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;
                 }
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     qITestResult.TestDesc = "";
                     qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                    qITestResult.TestResult = TestResult.Inconclusive;
+                    qITestResult.TestResult = TestResult.INCONCLUSIVE;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
                     return true;
                 }
@@ -202,12 +202,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // ExecuteTestcase.
                         if (MaxValue <= maxtemp)
                         {
-                            test3.UpdateTestResult(TestResult.NotApplicable);
+                            test3.UpdateTestResult(TestResult.NA);
                             test3.UpdateTestDesc("FO reached Max temperature of :" + MaxValue.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         else
                         {
-                            test3.UpdateTestResult(TestResult.Failed);
+                            test3.UpdateTestResult(TestResult.FAIL);
                             test3.UpdateTestDesc("FO reached Max temperature of :" + MaxValue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         qITestResult.AddTest(test3, true);
@@ -266,12 +266,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double MaxValue = valTemp.Max();
                         if (MaxValue <= maxtemp)
                         {
-                            test3.UpdateTestResult(TestResult.NotApplicable);
+                            test3.UpdateTestResult(TestResult.NA);
                             test3.UpdateTestDesc("FO reached Max temperature of :" + MaxValue.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         else
                         {
-                            test3.UpdateTestResult(TestResult.Failed);
+                            test3.UpdateTestResult(TestResult.FAIL);
                             test3.UpdateTestDesc("FO reached Max temperature of :" + MaxValue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
 
@@ -282,9 +282,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // logged an Inconclusive assertion; otherwise it is NotApplicable.
                         var AssertionMessage = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.MsgDesc == TestStatus.Inconclusive.ToString());
                         if (AssertionMessage != null)
-                            test3.UpdateTestResult(TestResult.Inconclusive);
+                            test3.UpdateTestResult(TestResult.INCONCLUSIVE);
                         else
-                            test3.UpdateTestResult(TestResult.NotApplicable);
+                            test3.UpdateTestResult(TestResult.NA);
 
                         test3.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                     }
@@ -296,7 +296,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 brtn = true;
                 ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
-                qITestResult.UpdateTestResult(TestResult.Inconclusive);
+                qITestResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                 qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                 
                 
@@ -401,9 +401,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // comparisons are false and the result is NotApplicable. The
                                     // description line that follows then dereferences null.
                                     if (qFodValue?.DecodedVal < coilqFactor - 1 | qFodValue?.DecodedVal > coilqFactor + 1)
-                                        test1.UpdateTestResult(TestResult.Inconclusive);
+                                        test1.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     else
-                                        test1.UpdateTestResult(TestResult.NotApplicable);
+                                        test1.UpdateTestResult(TestResult.NA);
 
                                     // With both record types present, the result and description
                                     // of the later packet are also applied to test1; whether they
@@ -421,9 +421,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     var qFodValue = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FOD_COEFFICIENT);
 
                                     if (qFodValue?.DecodedVal < coilFResonanse - 1 | qFodValue?.DecodedVal > coilFResonanse + 1)
-                                        test1.UpdateTestResult(TestResult.Inconclusive);
+                                        test1.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     else
-                                        test1.UpdateTestResult(TestResult.NotApplicable);
+                                        test1.UpdateTestResult(TestResult.NA);
 
                                     test1.UpdateTestDesc("Tester set FOD/RF value to " + qFodValue.DecodedVal.ToString("#0.##"));
                                 }
@@ -433,20 +433,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        test1.UpdateTestResult(TestResult.Inconclusive);
+                        test1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         test1.UpdateTestDesc("Tester failed to send FOD packets, verify setup and re-run");
                     }
                 }
                 else
                 {
-                    test1.UpdateTestResult(TestResult.Inconclusive);
+                    test1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     test1.UpdateTestDesc("BSUT couldnot enter into Negotiation Phase, verify setup and re-run");
                 }
                 itest.AddTest(test1, true);
             }
             else
             {
-                test1.UpdateTestResult(TestResult.Inconclusive);
+                test1.UpdateTestResult(TestResult.INCONCLUSIVE);
                 test1.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 itest.AddTest(test1, true);
             }

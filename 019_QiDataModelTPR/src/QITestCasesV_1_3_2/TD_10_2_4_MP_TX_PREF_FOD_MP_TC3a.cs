@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
 
                 var message = "Test case is not Applicable to Base Power Profile BSUT's.";
                 testObj.TestResultObject.UpdateTestDesc(message, -1);
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ModuleHelperTPR.fodReachedMaxTemp = false;
 
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString(), null, false);
-                    qITestResult.UpdateTestResult(TestResult.Failed);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)",
                         FWAppObj.FWHost.RTDataManager.MaxTemperatureValue), -1);
                     Istestdone = true;
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString(), null, false);
-                    qITestResult.TestResult = TestResult.NotApplicable;
+                    qITestResult.TestResult = TestResult.NA;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded", -1);
                     Istestdone = true;
                     return Istestdone;
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     qITestResult.TestDesc = "";
                     qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping", -1);
-                    qITestResult.TestResult = TestResult.Skip;
+                    qITestResult.TestResult = TestResult.SKIPPED;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString(), null, false);
                     Istestdone = true;
                     return Istestdone;
@@ -234,13 +234,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double maxtemperatureRFO = listmaxtemp.Max();
                         if (maxtemperatureRFO <= maxtemp)
                         {
-                            itest.UpdateTestResult(TestResult.NotApplicable);
+                            itest.UpdateTestResult(TestResult.NA);
                             itest.UpdateTestDesc(string.Concat("FO reached Max temperature of :", maxtemperatureRFO.ToString("##.###")
                                 + " °C, Spec Limit is [ <", maxtemp.ToString(), " °C]"), -1);
                         }
                         else
                         {
-                            itest.UpdateTestResult(TestResult.Failed);
+                            itest.UpdateTestResult(TestResult.FAIL);
                             itest.UpdateTestDesc(string.Concat("FO reached Max temperature of :", maxtemperatureRFO.ToString("##.###") + " °C , Spec Limit is [ <", maxtemp.ToString(), " °C]"), -1);
                         }
                         qITestResult.AddTest(itest, true);
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            itest.UpdateTestResult(TestResult.Abort);
+                            itest.UpdateTestResult(TestResult.Aborted);
                             itest.UpdateTestDesc("Test aborted !", -1);
                             qITestResult.AddTest(itest, true);
                             Istestdone = true;
@@ -297,12 +297,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double maxtemperatureRFO = listmaxtemp.Max();
                         if (maxtemperatureRFO <= maxtemp)
                         {
-                            itest.UpdateTestResult(TestResult.NotApplicable);
+                            itest.UpdateTestResult(TestResult.NA);
                             itest.UpdateTestDesc(string.Concat("FO reached Max temperature of :", maxtemperatureRFO.ToString("##.###") + " °C, Spec Limit is [ <", maxtemp.ToString(), " °C]"), -1);
                         }
                         else
                         {
-                            itest.UpdateTestResult(TestResult.Failed);
+                            itest.UpdateTestResult(TestResult.FAIL);
                             itest.UpdateTestDesc(string.Concat("FO reached Max temperature of :", maxtemperatureRFO.ToString("##.###") + " °C , Spec Limit is [ <", maxtemp.ToString(), " °C]"), -1);
                         }
                     }
@@ -314,9 +314,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                         if (Assmsg1 != null)
-                            itest.UpdateTestResult(TestResult.Skip);
+                            itest.UpdateTestResult(TestResult.SKIPPED);
                         else
-                            itest.UpdateTestResult(TestResult.NotApplicable);
+                            itest.UpdateTestResult(TestResult.NA);
 
                         itest.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase", -1);
                     }
@@ -329,7 +329,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 Istestdone = true;
                 ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString(), null, false);
-                qITestResult.UpdateTestResult(TestResult.Skip);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.", -1);
                 return Istestdone;
             }
@@ -436,11 +436,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 QIMsgElement element1 = ObjComm.objhelper.GetQIdecodedElement(instance.iMsgElements, MsgDecodedEnum.QFactor);
                                 if (element1?.DecodedVal < converted_value - 1)
-                                    test1.UpdateTestResult(TestResult.Skip);
+                                    test1.UpdateTestResult(TestResult.SKIPPED);
                                 else if (element1?.DecodedVal > converted_value + 1)
-                                    test1.UpdateTestResult(TestResult.Skip);
+                                    test1.UpdateTestResult(TestResult.SKIPPED);
                                 else
-                                    test1.UpdateTestResult(TestResult.NotApplicable);
+                                    test1.UpdateTestResult(TestResult.NA);
 
                                 test1.UpdateTestDesc("Tester set FOD/QF value to " + element1.DecodedVal.ToString("#0.##"));
 
@@ -454,11 +454,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 QIMsgElement element1 = ObjComm.objhelper.GetQIdecodedElement(instance.iMsgElements, MsgDecodedEnum.QFactor);
                                 if (element1?.DecodedVal < converted_value - 1)
-                                    test1.UpdateTestResult(TestResult.Skip);
+                                    test1.UpdateTestResult(TestResult.SKIPPED);
                                 else if (element1?.DecodedVal > converted_value + 1)
-                                    test1.UpdateTestResult(TestResult.Skip);
+                                    test1.UpdateTestResult(TestResult.SKIPPED);
                                 else
-                                    test1.UpdateTestResult(TestResult.NotApplicable);
+                                    test1.UpdateTestResult(TestResult.NA);
 
                                 test1.UpdateTestDesc("Tester set FOD/RF value to " + element1.DecodedVal.ToString("#0.##"));
 
@@ -467,13 +467,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        test1.UpdateTestResult(TestResult.Skip);
+                        test1.UpdateTestResult(TestResult.SKIPPED);
                         test1.UpdateTestDesc("Tester failed to send FOD packets, verify setup and re-run");
                     }
                 }
                 else
                 {
-                    test1.UpdateTestResult(TestResult.Skip);
+                    test1.UpdateTestResult(TestResult.SKIPPED);
                     test1.UpdateTestDesc("BSUT couldnot enter into Negotiation Phase, verify setup and re-run");
                 }
 
@@ -481,7 +481,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                test1.UpdateTestResult(TestResult.Skip);
+                test1.UpdateTestResult(TestResult.SKIPPED);
                 test1.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 itest.AddTest(test1, true);
             }

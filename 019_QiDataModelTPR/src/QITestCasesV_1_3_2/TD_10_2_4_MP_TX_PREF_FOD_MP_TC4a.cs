@@ -226,7 +226,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            tresult.UpdateTestResult(TestResult.TEST_ABORTED);
+                            tresult.UpdateTestResult(TestResult.Aborted);
                             tresult.UpdateTestDesc("Test aborted !");
                             qITestResult.AddTest(tresult, true);
                             qucikstop = true;

@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     ModuleHelperTPR.fodReachedMaxTemp = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue), -1);
                     return true;
                 }
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            itest.UpdateTestResult(TestResult.Fail);
+                            itest.UpdateTestResult(TestResult.FAIL);
                             itest.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]", -1);
                         }
                         qITestResult.AddTest(itest, true);
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         else
                         {
-                            itest.UpdateTestResult(TestResult.Fail);
+                            itest.UpdateTestResult(TestResult.FAIL);
                             itest.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]", -1);
                         }
                     }

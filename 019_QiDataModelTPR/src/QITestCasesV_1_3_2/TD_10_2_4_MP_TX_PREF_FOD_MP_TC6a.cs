@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                this.testObj.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                this.testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 this.testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
             }
 
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     ModuleHelperTPR.fodReachedMaxTemp = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc("Tester Force stopped Testcase due to reading high temperature (" + FWAppObj.FWHost.RTDataManager.MaxTemperatureValue + "°C)");
                     return true;
                 }
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.TestResult = TestResult.NotApplicable;
+                    qITestResult.TestResult = TestResult.NA;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;
                 }
@@ -196,12 +196,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         if (MaxTemp <= maxtemp)
                         {
-                            testTemp.UpdateTestResult(TestResult.NotApplicable);
+                            testTemp.UpdateTestResult(TestResult.NA);
                             testTemp.UpdateTestDesc("FO reached Max temperature of :" + MaxTemp.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         else
                         {
-                            testTemp.UpdateTestResult(TestResult.Fail);
+                            testTemp.UpdateTestResult(TestResult.FAIL);
                             testTemp.UpdateTestDesc("FO reached Max temperature of :" + MaxTemp.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
 
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            testTemp.UpdateTestResult(TestResult.Abort);
+                            testTemp.UpdateTestResult(TestResult.Aborted);
                             testTemp.UpdateTestDesc("Test aborted !");
                             qITestResult.AddTest(testTemp);
                             blnResult = true;
@@ -254,12 +254,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double MaxTemp = tooltip.Max();
                         if (MaxTemp <= maxtemp)
                         {
-                            testTemp.UpdateTestResult(TestResult.NotApplicable);
+                            testTemp.UpdateTestResult(TestResult.NA);
                             testTemp.UpdateTestDesc("FO reached Max temperature of :" + MaxTemp.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         else
                         {
-                            testTemp.UpdateTestResult(TestResult.Fail);
+                            testTemp.UpdateTestResult(TestResult.FAIL);
                             testTemp.UpdateTestDesc("FO reached Max temperature of :" + MaxTemp.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
                     }
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (Mode != null)
                             testTemp.UpdateTestResult(TestResult.Error);
                         else
-                            testTemp.UpdateTestResult(TestResult.NotApplicable);
+                            testTemp.UpdateTestResult(TestResult.NA);
                         testTemp.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                     }
                     qITestResult.AddTest(testTemp);
@@ -373,7 +373,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (qFactor?.DecodedVal < hex - 1 || qFactor?.DecodedVal > hex + 1)
                                     _testcasea.UpdateTestResult(TestResult.Error);
                                 else
-                                    _testcasea.UpdateTestResult(TestResult.NotApplicable);
+                                    _testcasea.UpdateTestResult(TestResult.NA);
                                 _testcasea.UpdateTestDesc("Tester set FOD/QF value to " + qFactor.DecodedVal.ToString("#0.##"));
                             }
                             else if (ubd != null && ubd.DecodedVal == 1)
@@ -386,7 +386,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (Frequency?.DecodedVal < hexFreq - 1 || Frequency?.DecodedVal > hexFreq + 1)
                                     _testcasea.UpdateTestResult(TestResult.Error);
                                 else
-                                    _testcasea.UpdateTestResult(TestResult.NotApplicable);
+                                    _testcasea.UpdateTestResult(TestResult.NA);
                                 _testcasea.UpdateTestDesc("Tester set FOD/RF value to " + Frequency.DecodedVal.ToString("#0.##"));
                             }
                         }

@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.InComplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return iRetVal;
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Step 1 is tagged with the first packet of the phase, using its start time
                     // for both time bounds.
                     Map_TestResult_Index_Timing(step1, calibratephase.qIMsgs.First().GlobalPktIndex, calibratephase.qIMsgs.First().dStartTime, calibratephase.qIMsgs.First().dStartTime);
-                    step1.UpdateTestResult(TestResult.Pass);
+                    step1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(step1, true);
                     QIMsg RP_33 = null;
                     QIMsg SrqEnRes = null;
@@ -191,14 +191,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // T_calibrate.
                         if (ACK_RP2 != null)
                         {
-                            step3.UpdateTestResult(TestResult.Pass);
+                            step3.UpdateTestResult(TestResult.PASS);
                             step3.UpdateTestDesc("Response generated for RP/2 data packet at " + ACK_RP2.dStartTime.FormatTime(Units.mS) + " is " + ACK_RP2.msgType.ToString(), -1);
                             Map_TestResult_Index_Timing(step3, ACK_RP2.GlobalPktIndex, ACK_RP2.dStartTime, ACK_RP2.dStartTime);
                             qITest.AddTest(step3, true);
                         }
                         else
                         {
-                            step3.UpdateTestResult(TestResult.InComplete);
+                            step3.UpdateTestResult(TestResult.INCOMPLETE);
                             step3.UpdateTestDesc("No ACK response is generated for RP/2 data packet ", -1);
                             qITest.AddTest(step3, true);
                         }
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         step3.UpdateTestDesc("Tester unable to send RP/2 data packet, Verify the setup and rerun", -1);
-                        step3.UpdateTestResult(TestResult.InComplete);
+                        step3.UpdateTestResult(TestResult.INCOMPLETE);
                         qITest.AddTest(step3, true);
                     }
                     //Step -1 :Get the MPP_Operating_Phase
@@ -225,16 +225,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Any response other than ACK fails step 2, but it is still used
                                 // as the start point for the T_calibrate measurement.
                                 if (SrqEnRes.msgType == MsgType.ACK)
-                                    step2.UpdateTestResult(TestResult.Pass);
+                                    step2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    step2.UpdateTestResult(TestResult.Fail);
+                                    step2.UpdateTestResult(TestResult.FAIL);
                                 Map_TestResult_Index_Timing(step2, SrqEnRes.GlobalPktIndex, SrqEnRes.dStartTime, SrqEnRes.dStartTime);
                                 step2.UpdateTestDesc("Response generated for SRQ/en data packet at " + SrqEnRes.dStartTime.FormatTime(Units.mS) + " is " + SrqEnRes.msgType.ToString(), -1);
                                 qITest.AddTest(step2, true);
                             }
                             else
                             {
-                                step2.UpdateTestResult(TestResult.InComplete);
+                                step2.UpdateTestResult(TestResult.INCOMPLETE);
                                 step2.UpdateTestDesc("No response generated for SRQ/en data packet", -1);
                                 qITest.AddTest(step2, true);
                             }
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             step2.UpdateTestDesc("Tester unable to send SRQ/en data packet, Verify the setup and rerun", -1);
-                            step2.UpdateTestResult(TestResult.InComplete);
+                            step2.UpdateTestResult(TestResult.INCOMPLETE);
                             qITest.AddTest(step2, true);
                         }
 
@@ -258,15 +258,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             DTCalibrate = ACK_RP2.dStopTime - SrqEnRes.dStopTime;
                             // The limit is inclusive; a value exactly equal to t_Calibrate passes.
                             if (DTCalibrate > ObjComm.QITimingParameters.t_Calibrate)
-                                step4.UpdateTestResult(TestResult.Fail);
+                                step4.UpdateTestResult(TestResult.FAIL);
                             else
-                                step4.UpdateTestResult(TestResult.Pass);
+                                step4.UpdateTestResult(TestResult.PASS);
                             step4.UpdateTestDesc("Measured T_calibrate is " + DTCalibrate.FormatTime(Units.mS), -1);
                             qITest.AddTest(step4, true);
                         }
                         else
                         {
-                            step4.UpdateTestResult(TestResult.InComplete);
+                            step4.UpdateTestResult(TestResult.INCOMPLETE);
                             step4.UpdateTestDesc("Unable to measure T_calibrate", -1);
                             qITest.AddTest(step4, true);
                         }
@@ -276,14 +276,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // With no preceding ThermalPhase, step 2 is reported InComplete and step 4
                         // is never added.
                         step2.UpdateTestDesc("Tester unable to send SRQ/en data packet, Verify the setup and rerun", -1);
-                        step2.UpdateTestResult(TestResult.InComplete);
+                        step2.UpdateTestResult(TestResult.INCOMPLETE);
                         qITest.AddTest(step2, true);
                     }
                 }
                 else
                 {
                     step1.UpdateTestDesc("BSUT couldnot enter into Calibration phase, Verify the setup and rerun", -1);
-                    step1.UpdateTestResult(TestResult.InComplete);
+                    step1.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest.AddTest(step1, true);
                 }
             }

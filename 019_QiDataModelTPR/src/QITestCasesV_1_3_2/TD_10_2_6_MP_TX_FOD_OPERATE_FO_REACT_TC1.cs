@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.InComplete);
+                    qITest.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest.UpdateTestDesc(("Could not capture complete messages, verify setup and re-run"), -1);
                 }
                 qITest.AddTest(step1, true);
@@ -184,16 +184,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (ModuleHelperTPR.fodReachedMaxTemp)
                     {
                         ModuleHelperTPR.fodReachedMaxTemp = false;
-                        qITestResult.UpdateTestResult(TestResult.Fail);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue), -1);
                     }
                     else
                     {
                         // The comparison is strict: a peak equal to MaxTemp fails.
                         if (TMaxvalue < MaxTemp)
-                            qITestResult.UpdateTestResult(TestResult.Pass);
+                            qITestResult.UpdateTestResult(TestResult.PASS);
                         else
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc("FO's temperature is :" + TMaxvalue.ToString("##.###") + " °C, Spec Limit is [ <" + MaxTemp.ToString() + " °C]", -1);
                     }
                 }
@@ -208,18 +208,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIMsg res = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, foreignobjectstats, false, MsgDecodedEnum.ResponsePacketType);
                         if (res != null && res.msgType == MsgType.NAK)
                         {
-                            qITestResult.UpdateTestResult(TestResult.InComplete);
+                            qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                             qITestResult.UpdateTestDesc("Power Transmitter responded NAK for FOD status Message", -1);
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.InComplete);
+                            qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                             qITestResult.UpdateTestDesc("Power Transmitter unable to enter Power transfer phase with sequence of 10 CE -1,0,+1 values", -1);
                         }
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.InComplete);
+                        qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                         qITestResult.UpdateTestDesc("Power Transmitter unable to enter Power transfer phase with sequence of 10 CE -1,0,+1 values", -1);
                     }
                 }
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 stop= true;                
                 ObjComm.Stop_Service(testCase.TestId);                
-                qITestResult.UpdateTestResult(TestResult.InComplete);
+                qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                 qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.", -1);
             }
             // Returns true only when thermomux data was unavailable.

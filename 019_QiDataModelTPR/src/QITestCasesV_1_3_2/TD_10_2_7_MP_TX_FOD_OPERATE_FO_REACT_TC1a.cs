@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.", -1);
             }
             return retValue;
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Unknown);
+                    qITest.UpdateTestResult(TestResult.Undefined);
                     qITest.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                 }
 
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if(ModuleHelperTPR.fodReachedMaxTemp)
                     {
                         ModuleHelperTPR.fodReachedMaxTemp = false;
-                        qITestResult.UpdateTestResult(TestResult.Fail);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue), -1);
                     }
                     else
@@ -295,9 +295,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // 80, 79.999 °C is below the limit and 80.0 °C fails. A reading below the
                         // limit is recorded as Not_Applicable, not as a pass.
                         if (dtemp < MaxTemp)
-                            qITestResult.UpdateTestResult(TestResult.Not_Applicable);
+                            qITestResult.UpdateTestResult(TestResult.NA);
                         else
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
 
                         qITestResult.UpdateTestDesc("FO's temperature is :" + dtemp.ToString("##.###") + " °C, Spec Limit is [ <" + MaxTemp + " °C]", -1);
                     }
@@ -312,18 +312,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIMsg qIMsg1 = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, qiMsg, false, MsgDecodedEnum.Ok);
                         if (qIMsg1 != null && qIMsg1.msgType == MsgType.NAK)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Unknown);
+                            qITestResult.UpdateTestResult(TestResult.Undefined);
                             qITestResult.UpdateTestDesc("Power Transmitter responded NAK for FOD status Message", -1);
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.Unknown);
+                            qITestResult.UpdateTestResult(TestResult.Undefined);
                             qITestResult.UpdateTestDesc("Power Transmitter unable to enter Power transfer phase with sequence of 10 CE -1,0,+1 values", -1);
                         }
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Unknown);
+                        qITestResult.UpdateTestResult(TestResult.Undefined);
                         qITestResult.UpdateTestDesc("Power Transmitter unable to enter Power transfer phase with sequence of 10 CE -1,0,+1 values", -1);
                     }
                 }
@@ -335,7 +335,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 TestCaseStatus = true;
                 ObjComm.Stop_Service(testCase.TestId);
-                qITestResult.UpdateTestResult(TestResult.Unknown);
+                qITestResult.UpdateTestResult(TestResult.Undefined);
                 qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.", -1);
             }
             return TestCaseStatus;

@@ -221,19 +221,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIMsg qIMsg = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, ngdQimsg, false, MsgDecodedEnum.NA);
                         if (qIMsg != null && qIMsg.msgType == MsgType.NAK)
                         {
-                            qITestResult.UpdateTestResult(TestResult.INFO);
+                            qITestResult.UpdateTestResult(TestResult.Info);
                             qITestResult.UpdateTestDesc("Power Transmitter responded NAK for FOD status Message", -1);
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.INFO);
+                            qITestResult.UpdateTestResult(TestResult.Info);
                             qITestResult.UpdateTestDesc("Power Transmitter unable to enter Power transfer phase with sequence of 10 CE -1,0,+1 values", -1);
                         }
 
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.INFO);
+                        qITestResult.UpdateTestResult(TestResult.Info);
                         qITestResult.UpdateTestDesc("Power Transmitter unable to enter Power transfer phase with sequence of 10 CE -1,0,+1 values", -1);
                     }
 
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 isTerminate = true;
                 ObjComm.Stop_Service(testCase.TestId + "_Run" + (icount).ToString(), null, false);
-                qITestResult.UpdateTestResult(TestResult.INFO);
+                qITestResult.UpdateTestResult(TestResult.Info);
                 qITestResult.UpdateTestDesc($"Unable to get Thermomux Data, Verify setup and re-run again.", -1);
             }
 
@@ -300,7 +300,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // and the result is PASS, but the description line after it
                                 // dereferences the element.
                                 if (Fod_1stqfactor?.DecodedVal < nearestNumber - 1 || Fod_1stqfactor?.DecodedVal > nearestNumber + 1)
-                                    Item_FOD_Resu.UpdateTestResult(TestResult.INFO);
+                                    Item_FOD_Resu.UpdateTestResult(TestResult.Info);
                                 else
                                     Item_FOD_Resu.UpdateTestResult(TestResult.PASS);
                                 Item_FOD_Resu.UpdateTestDesc("Tester set FOD/QF value to " + Fod_1stqfactor.DecodedVal.ToString("#0.##"), -1);
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int nearestNumber = ObjComm.objhelper.nearestNumberToDouble(updatedFo + (updatedFo * 2 / 100));
                                 QIMsgElement FOD_1stqfactor = ObjComm.objhelper.GetQIdecodedElement(item_Fod.iMsgElements, MsgDecodedEnum.FOD_ExpQFreceived);
                                 if (FOD_1stqfactor?.DecodedVal < nearestNumber - 1 || FOD_1stqfactor?.DecodedVal > nearestNumber + 1)
-                                    Item_FOD_Resu.UpdateTestResult(TestResult.INFO);
+                                    Item_FOD_Resu.UpdateTestResult(TestResult.Info);
                                 else
                                     Item_FOD_Resu.UpdateTestResult(TestResult.PASS);
                                 Item_FOD_Resu.UpdateTestDesc("Tester set FOD/RF value to " + FOD_1stqfactor.DecodedVal.ToString("#0.##"), -1);
@@ -321,13 +321,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        Item_FOD_Resu.UpdateTestResult(TestResult.INFO);
+                        Item_FOD_Resu.UpdateTestResult(TestResult.Info);
                         Item_FOD_Resu.UpdateTestDesc("Tester failed to send FOD packets, verify setup and re-run", -1);
                     }
                 }
                 else
                 {
-                    Item_FOD_Resu.UpdateTestResult(TestResult.INFO);
+                    Item_FOD_Resu.UpdateTestResult(TestResult.Info);
                     Item_FOD_Resu.UpdateTestDesc("BSUT couldnot enter into Negotiation Phase, verify setup and re-run", -1);
                 }
                 // The FOD sub-result is attached whether it passed or not, so the report always
@@ -337,7 +337,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                Item_FOD_Resu.UpdateTestResult(TestResult.INFO);
+                Item_FOD_Resu.UpdateTestResult(TestResult.Info);
                 Item_FOD_Resu.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                 itest.AddTest(Item_FOD_Resu, true);
             }

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // leaves the default enum value.
                 Enum.TryParse(reply.SelectedComboBoxValue, out newStatusInCOmboOrNew);
                 qITest.TestResult = newStatusInCOmboOrNew;
-                if (qITest.TestResult == TestResult.Pass)
+                if (qITest.TestResult == TestResult.PASS)
                     qITest.UpdateTestDesc("");
                 else
                     qITest.UpdateTestDesc("");

@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // flag instead of an empty list.
                                     if (ModuleHelperTPR.fodReachedMaxTemp)
                                     {
-                                        testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                         testCase.TestResultObject.UpdateTestDesc("Tester force stopped the testcase, Temperature difference between Coil and Ambient crossed 12°C");
                                         testCase.TestResultObject.UpdateTestDesc("Measured Coil temperature is : " + lastCoiltemp.ToString("##.##") + " deg.");
                                         testCase.TestResultObject.UpdateTestDesc("Measured Ambient temperature is : " + lastAmbTemp.ToString("##.##") + " deg.");
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         WebUIMessageReply eUserResponse = FWAppObj.FWHost.ShowMessage("Recorded Ambient temperature is " + string.Format("{0}  & coil temperature is {1} Limit :(18-28°C)\n ", Tamb, Tcoil) + "Click OK to give some time to cool down Coil temperature\n Click cancel to abort execution", "", "", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                                         if (eUserResponse.ResponseButton == ResponseButton.Cancel)
                                         {
-                                            testCase.TestResultObject.TestResult = TestResult.Skipped;
+                                            testCase.TestResultObject.TestResult = TestResult.SKIPPED;
                                             testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/Coil temperatures are not in the limits (18-28°C).");
                                             break;
                                         }
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -246,18 +246,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // and 4.31 V is skipped.
                         if (perfVrect < 4.1 || perfVrect > 4.3)
                         {
-                            result_1.UpdateTestResult(TestResult.Skipped);
+                            result_1.UpdateTestResult(TestResult.SKIPPED);
                             result_1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [4.1 ~ 4.2V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(perfVrect, Units.Milli));
                         }
                         else
                         {
-                            result_1.UpdateTestResult(TestResult.Passed);
+                            result_1.UpdateTestResult(TestResult.PASS);
                             result_1.UpdateTestDesc("TPR regulated Rectified voltage Vr");
                         }
                     }
                     else
                     {
-                        result_1.UpdateTestResult(TestResult.Skipped);
+                        result_1.UpdateTestResult(TestResult.SKIPPED);
                         result_1.UpdateTestDesc("TPR Failed to establish communication with BSUT, missing Control error Messages. verify setup and try again.");
                     }
                     qITest.AddTest(result_1);
@@ -269,12 +269,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // transient; power is shown as their product.
                         double loadvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LoadProfile, asrtload.dStartTime + 1, 0.05);
                         double current = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.I_out, asrtload.dStartTime + 1, 0.05);
-                        result_2.UpdateTestResult(TestResult.Passed);
+                        result_2.UpdateTestResult(TestResult.PASS);
                         result_2.UpdateTestDesc("TPR_5W Switched its load to 16ohms. Measured power is :" + StaticHelpers.FormatPower(loadvalue * current, Units.Milli) + ", at " + StaticHelpers.FormatTime(asrtload.dStartTime + 1, Units.Milli));
                     }
                     else
                     {
-                        result_2.UpdateTestResult(TestResult.Skipped);
+                        result_2.UpdateTestResult(TestResult.SKIPPED);
                         result_2.UpdateTestDesc("TPR_5W could not switched its load to 16ohms.verify setup and re-run.");
                     }
                     qITest.AddTest(result_2);
@@ -284,12 +284,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         double loadvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LoadProfile, asrtload.dStartTime + 1, 0.05);
                         double current = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.I_out, asrtload.dStartTime + 1, 0.05);
-                        result_3.UpdateTestResult(TestResult.Passed);
+                        result_3.UpdateTestResult(TestResult.PASS);
                         result_3.UpdateTestDesc("TPR_5W Switched its load to 8ohms. Measured power is :" + StaticHelpers.FormatPower(loadvalue * current, Units.Milli) + ", at " + StaticHelpers.FormatTime(asrtload.dStartTime + 1, Units.Milli));
                     }
                     else
                     {
-                        result_3.UpdateTestResult(TestResult.Skipped);
+                        result_3.UpdateTestResult(TestResult.SKIPPED);
                         result_3.UpdateTestDesc("TPR_5W could not switched its load to 8ohms.verify setup and re-run.");
                     }
                     qITest.AddTest(result_3);
@@ -299,12 +299,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         double loadvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LoadProfile, asr3ohms.dStartTime + 1, 0.05);
                         double current = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.I_out, asr3ohms.dStartTime + 1, 0.05);
-                        test_4.UpdateTestResult(TestResult.Passed);
+                        test_4.UpdateTestResult(TestResult.PASS);
                         test_4.UpdateTestDesc("TPR_5W Switched its load to 3.5ohms. Measured power is :" + StaticHelpers.FormatPower(loadvalue * current, Units.Milli) + ", at " + StaticHelpers.FormatTime(asr3ohms.dStartTime + 1, Units.Milli));
                     }
                     else
                     {
-                        test_4.UpdateTestResult(TestResult.Skipped);
+                        test_4.UpdateTestResult(TestResult.SKIPPED);
                         test_4.UpdateTestDesc("TPR_5W could not switched its load to 3.5ohms.verify setup and re-run.");
                     }
                     qITest.AddTest(test_4);
@@ -314,11 +314,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // 12 and fails, matching the forced-stop threshold.
                     if (Math.Abs(lastCoiltemp - lastAmbTemp) < 12)
                     {
-                        test_6.UpdateTestResult(TestResult.Passed);
+                        test_6.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        test_6.UpdateTestResult(TestResult.Failed);
+                        test_6.UpdateTestResult(TestResult.FAIL);
                     }
                     test_6.UpdateTestDesc("Measured Coil temperature is : " + lastCoiltemp.ToString("##.##") + " deg.");
                     test_6.UpdateTestDesc("Measured Ambient temperature is : " + lastAmbTemp.ToString("##.##") + " deg.");
@@ -348,10 +348,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // 1.14 to 1.26 is 1.2 A ± 5%; the first out-of-range sample
                                     // marks the subtest and stops the scan.
                                     if (read <= (1.26) && read >= (1.14))
-                                        test_7.UpdateTestResult(TestResult.Passed);
+                                        test_7.UpdateTestResult(TestResult.PASS);
                                     else
                                     {
-                                        test_7.UpdateTestResult(TestResult.Skipped);
+                                        test_7.UpdateTestResult(TestResult.SKIPPED);
                                         test_7.UpdateTestDesc("Load current is not within (1200mA ±5%) at " + StaticHelpers.FormatTime(qIMsg.dStopTime + 0.1, Units.Milli));
                                         ModuleHelperTPR.Map_TestResult_Timing(test_7, qIMsg.dStopTime, qIMsg.dStopTime + 0.1);
                                         break;
@@ -361,31 +361,31 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             // No sample out of range, including no large control errors at all,
                             // leaves the result Pending, so it is promoted to Passed here.
-                            if (test_7.TestResult == TestResult.Pending) //Qi-15820 said never update ongoing state
+                            if (test_7.TestResult == TestResult.PENDING) //Qi-15820 said never update ongoing state
                             {
-                                test_7.UpdateTestResult(TestResult.Passed);
+                                test_7.UpdateTestResult(TestResult.PASS);
                             }
-                            if (test_7.TestResult == TestResult.Passed)
+                            if (test_7.TestResult == TestResult.PASS)
                             {
                                 test_7.UpdateTestDesc("Load current is within (1200±5%)mA");
                             }
                         }
                         else
                         {
-                            test_7.UpdateTestResult(TestResult.Skipped);
+                            test_7.UpdateTestResult(TestResult.SKIPPED);
                             test_7.UpdateTestDesc("Load current is not within (1200mA ±5%)");
                         }
                     }
                     else
                     {
-                        test_7.UpdateTestResult(TestResult.Skipped);
+                        test_7.UpdateTestResult(TestResult.SKIPPED);
                         test_7.UpdateTestDesc("TPR_5W could not switched its load to 3.5ohms.verify setup and re-run.");
                     }
                     qITest.AddTest(test_7);
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Skipped);
+                    qITest.UpdateTestResult(TestResult.SKIPPED);
                     qITest.UpdateTestDesc("BSUT failed to maintain Power Transfer phase for 1 hour, verify setup and re-run");
                 }
 

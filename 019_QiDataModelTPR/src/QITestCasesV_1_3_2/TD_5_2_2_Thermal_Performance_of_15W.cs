@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     WebUIMessageReply reply = FWAppObj.FWHost.ShowMessage(string.Format("Recorded Ambient temperature is {0}  & coil temperature is {1} Limit :(18-28°C)\n ", amb_temp, coil_temp) + "Click OK to give some time to cool down Coil temperature\n Click cancel to abort execution", "", "", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                                     if (reply.ResponseButton == ResponseButton.Cancel)
                                     {
-                                        testCase.TestResultObject.TestResult = TestResult.NOT_TESTED;
+                                        testCase.TestResultObject.TestResult = TestResult.NotTested;
                                         testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/Coil temperatures are not in the limits (18-28°C).");
                                         break;
                                     }
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double vrect = this.ObjComm.objhelper.VerifyRectifiedVoltage(qIMsgs, 12, 0.05);
                         if (vrect < 11.4 || vrect > 12.6)
                         {
-                            RectifiedVoltageAssertion.UpdateTestResult(TestResult.NOT_TESTED);
+                            RectifiedVoltageAssertion.UpdateTestResult(TestResult.NotTested);
                             RectifiedVoltageAssertion.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [11.4 ~ 12.6V], Measured regulated Voltage is " + vrect.FormatVolt(Units.Volts));
                         }
                         else
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        RectifiedVoltageAssertion.UpdateTestResult(TestResult.NOT_TESTED);
+                        RectifiedVoltageAssertion.UpdateTestResult(TestResult.NotTested);
                         RectifiedVoltageAssertion.UpdateTestDesc("TPR Failed to establish communication with BSUT, missing Control error Messages. verify setup and try again.");
                     }
                     qITest.AddTest(RectifiedVoltageAssertion, true);
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 LoadVoltageAssertion.UpdateTestResult(TestResult.PASS);//ControlError message
                             else
                             {
-                                LoadVoltageAssertion.UpdateTestResult(TestResult.NOT_TESTED);
+                                LoadVoltageAssertion.UpdateTestResult(TestResult.NotTested);
                                 LoadVoltageAssertion.UpdateTestDesc("PTx could not regulate to a Load voltage of (12 ± 5 %)V at " + StaticHelpers.FormatTime(controlError.dStartTime + 0.1));
                                 ModuleHelperTPR.Map_TestResult_Timing(LoadVoltageAssertion, controlError.dStartTime, controlError.dStartTime + 0.1);
                                 break;
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        LoadVoltageAssertion.UpdateTestResult(TestResult.NOT_TESTED);
+                        LoadVoltageAssertion.UpdateTestResult(TestResult.NotTested);
                         LoadVoltageAssertion.UpdateTestDesc("PTx couldnot regulated to a Load voltage of (12 ± 5 %)V continuously");
                     }
 
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.NOT_TESTED);
+                    qITest.UpdateTestResult(TestResult.NotTested);
                     qITest.UpdateTestDesc("BSUT failed to maintain Power Transfer phase for 1 hour.");
                 }
             }

@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ValidateSubtest1(testobj);
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Skipped);
+                    testobj.UpdateTestResult(TestResult.SKIPPED);
                     testobj.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
 
@@ -138,13 +138,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // identification packet; e.g. 10.20 s to 10.62 s gives 0.42 s, which passes
                     // since the limit of 0.5 s is inclusive.
                     double Tindicationval = checkpointmsg2.dStartTime - checkpointmsg1.dStartTime; //diff should be less than 0.5sec
-                    if (Tindicationval <= 0.5) result_1.UpdateTestResult(TestResult.Passed); else result_1.UpdateTestResult(TestResult.Failed);
+                    if (Tindicationval <= 0.5) result_1.UpdateTestResult(TestResult.PASS); else result_1.UpdateTestResult(TestResult.FAIL);
                     result_1.UpdateTestDesc("BSUT measured Tindication : " + StaticHelpers.FormatTime(Tindicationval, Units.Milli) + " Tobjectdetected :  " + StaticHelpers.FormatTime(checkpointmsg1.dStartTime, Units.Milli) + " Tidentified : " + StaticHelpers.FormatTime(checkpointmsg2.dStartTime, Units.Milli));
                     testobj.AddTest(result_1);
                 }
                 else
                 {
-                    result_1.UpdateTestResult(TestResult.Skipped);
+                    result_1.UpdateTestResult(TestResult.SKIPPED);
                     result_1.UpdateTestDesc("Tester could not enter into power transfer phase , verify the setup and re-run.");
                     testobj.AddTest(result_1);
                 }

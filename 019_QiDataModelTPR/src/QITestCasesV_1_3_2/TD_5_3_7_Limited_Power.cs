@@ -172,12 +172,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     var AppVersionAssertion = ObjComm.objhelper.GetFWAssertionMsg(qIvalidationhelpers[0].FWassersionMsgs, TestAction.TURN_ON_SUPPLY);
                     if (AppVersionAssertion != null)
                     {
-                        st1.UpdateTestResult(TestResult.Pass);
+                        st1.UpdateTestResult(TestResult.PASS);
                         st1.UpdateTestDesc("BSUT set to draw power from 2.5W USB power Supply.", -1);
                     }
                     else
                     {
-                        st1.UpdateTestResult(TestResult.Fail);
+                        st1.UpdateTestResult(TestResult.FAIL);
                         st1.UpdateTestDesc("BSUT could not set to draw power from 2.5W USB power Supply.verify setup and re-run.", -1);
                     }
                     // st1 is added before the communication check, so the failure branch below
@@ -202,17 +202,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Either branch passes st3; only a value above 0.2 adds the measured
                             // power and time to the description.
                             if (RX_PowerDdrop > 0.2)
-                            { st3.UpdateTestResult(TestResult.Pass);
+                            { st3.UpdateTestResult(TestResult.PASS);
                                 st3.UpdateTestDesc("TPR_1A Switched its load to 16ohms. Measured power is :" + StaticHelpers.FormatPower(RX_PowerDdrop*RX_VRECT,Units.UnitLess) + "Measured time:" + StaticHelpers.FormatTime(loadChangeAssertion.dStartTime + 0.1, Units.UnitLess),-1);
                             }
                             else
                             {
-                                st3.UpdateTestResult(TestResult.Pass);
+                                st3.UpdateTestResult(TestResult.PASS);
                             }
                         }
                         else
                         {
-                            st3.UpdateTestResult(TestResult.NotExecuted);
+                            st3.UpdateTestResult(TestResult.NOT_EXECUTED);
                             st3.UpdateTestDesc("TPR_1A could not switched its load to 16ohms.verify setup and re-run.", -1);
                         }
                         testobj.AddTest(st3, true);
@@ -230,17 +230,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // passes with no description.
                             if (RX_PowerDdrop1 > 0.4)
                             {
-                                st4.UpdateTestResult(TestResult.Pass);
+                                st4.UpdateTestResult(TestResult.PASS);
                                 st4.UpdateTestDesc("TPR_1A Switched its load to 8ohms. Measured power is :" + StaticHelpers.FormatPower(RX_PowerDdrop1 * RX_VRECT1, Units.UnitLess) + "Measured time:" + StaticHelpers.FormatTime(loadChangeAssertion1.dStartTime + 0.1, Units.UnitLess), -1);
                             }
                             else
                             {
-                                st4.UpdateTestResult(TestResult.Pass);
+                                st4.UpdateTestResult(TestResult.PASS);
                             }
                         }
                         else
                         {
-                            st4.UpdateTestResult(TestResult.NotExecuted);
+                            st4.UpdateTestResult(TestResult.NOT_EXECUTED);
                             st4.UpdateTestDesc("TPR_1A could not switched its load to 8ohms.verify setup and re-run.", -1);
                         }
                         testobj.AddTest(st4, true);
@@ -257,12 +257,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // no description.
                             if (RX_PowerDdrop2 > 0.9)
                             {
-                                st5.UpdateTestResult(TestResult.Pass);
+                                st5.UpdateTestResult(TestResult.PASS);
                                 st5.UpdateTestDesc("TPR_1A Switched its load to 3.5ohms. Measured power is :" + StaticHelpers.FormatPower(RX_PowerDdrop2 * RX_VRECT2, Units.UnitLess) + "Measured time:" + StaticHelpers.FormatTime(loadChangeAssertion2.dStartTime + 0.1, Units.UnitLess), -1);
                             }
                             else
                             {
-                                st5.UpdateTestResult(TestResult.Pass);
+                                st5.UpdateTestResult(TestResult.PASS);
                             }
 
                             //Check Limited power error message at BSUT
@@ -301,12 +301,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Any such packet fails st7; none found passes it.
                             if (found)
                             {
-                                st7.UpdateTestResult(TestResult.Fail);
+                                st7.UpdateTestResult(TestResult.FAIL);
                                 st7.UpdateTestDesc("BSUT could not enabled limited Power, received Control Error value : 0,1,-1", -1);
                             }
                             else
                             {
-                                st7.UpdateTestResult(TestResult.Pass);
+                                st7.UpdateTestResult(TestResult.PASS);
                             }
 
 
@@ -315,7 +315,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // When the 3.5 ohm step is missing, st7 is still added below without
                             // any result set.
-                            st5.UpdateTestResult(TestResult.NotExecuted);
+                            st5.UpdateTestResult(TestResult.NOT_EXECUTED);
                             st5.UpdateTestDesc("TPR_1A could not switched its load to 3.5ohms.verify setup and re-run.", -1);
                         }
                         testobj.AddTest(st5, true);
@@ -323,13 +323,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        st1.UpdateTestResult(TestResult.Fail);
+                        st1.UpdateTestResult(TestResult.FAIL);
                         st1.UpdateTestDesc("Tester could not establish communication with BSUT with Vr= 4.2V ", -1);
                     }
                 }
                 else
                 {
-                    st1.UpdateTestResult(TestResult.NotExecuted);
+                    st1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     st1.UpdateTestDesc("Tester could not enter into power transfer phase.", -1);
                     testobj.AddTest(st1, true);
                 }

@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     if (freqMsg == null)
                     {
-                        operFreq.UpdateTestResult(TestResult.ERROR);
+                        operFreq.UpdateTestResult(TestResult.Error);
                         operFreq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                         qITestResult.AddTest(operFreq, true);
                         bRetStatus = false;
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // is an ERROR, not an out-of-limit FAIL.
                     if (dOpfreq == -1)
                     {
-                        operFreq.UpdateTestResult(TestResult.ERROR);
+                        operFreq.UpdateTestResult(TestResult.Error);
                         operFreq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                         qITestResult.AddTest(operFreq, true);
                         bRetStatus = false;
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    operFreq.UpdateTestResult(TestResult.ERROR);
+                    operFreq.UpdateTestResult(TestResult.Error);
                     operFreq.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.", -1);
                     qITestResult.AddTest(operFreq, true);
                 }
@@ -417,7 +417,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // A missing eye-data window records ERROR but does not stop the other
                         // sequences from being analysed.
-                        operFreq.UpdateTestResult(TestResult.ERROR);
+                        operFreq.UpdateTestResult(TestResult.Error);
                         operFreq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                         qITestResult.AddTest(operFreq, true);
                     }
@@ -488,7 +488,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // No sequence produced a frequency. This ERROR is set on operFreq but is not
                     // added to qITestResult.
-                    operFreq.UpdateTestResult(TestResult.ERROR);
+                    operFreq.UpdateTestResult(TestResult.Error);
                     operFreq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                 }
             }
@@ -568,7 +568,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (freqMsg == null)
                     {
-                        operFreq.UpdateTestResult(TestResult.ERROR);
+                        operFreq.UpdateTestResult(TestResult.Error);
                         operFreq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                         qITestResult.AddTest(operFreq, true);
                         bRetStatus = false;
@@ -582,7 +582,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (dOpfreq == -1)
                     {
-                        operFreq.UpdateTestResult(TestResult.ERROR);
+                        operFreq.UpdateTestResult(TestResult.Error);
                         operFreq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                         qITestResult.AddTest(operFreq, true);
                         bRetStatus = false;
@@ -645,7 +645,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    operFreq.UpdateTestResult(TestResult.ERROR);
+                    operFreq.UpdateTestResult(TestResult.Error);
                     operFreq.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.", -1);
                     qITestResult.AddTest(operFreq, true);
                 }

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bRetval;
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // early return.
                     if (objfreq == null)
                     {
-                        testStep_s_1.UpdateTestResult(TestResult.NOT_TESTED);
+                        testStep_s_1.UpdateTestResult(TestResult.NotTested);
                         testStep_s_1.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required",-1);
                         qITestResult.AddTest(testStep_s_1, true);
                         return false;
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // same way as having no message.
                     if (dMeasFreq == -1)
                     {
-                        testStep_s_1.UpdateTestResult(TestResult.NOT_TESTED);
+                        testStep_s_1.UpdateTestResult(TestResult.NotTested);
                         testStep_s_1.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required",-1);
                         qITestResult.AddTest(testStep_s_1, true);
                         return false;
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testStep_s_1.UpdateTestResult(TestResult.NOT_TESTED);
+                    testStep_s_1.UpdateTestResult(TestResult.NotTested);
                     testStep_s_1.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.",-1);
                     qITestResult.AddTest(testStep_s_1, true);
                 }
@@ -327,7 +327,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     if (objfreq == null)
                     {
-                        testStep_s_1.UpdateTestResult(TestResult.NOT_TESTED);
+                        testStep_s_1.UpdateTestResult(TestResult.NotTested);
                         testStep_s_1.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required",-1);
                         qITestResult.AddTest(testStep_s_1, true);
                         return false;
@@ -335,7 +335,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     dMeasFreq = objfreq.F_operatingFreq_KHz;
                     if (dMeasFreq == -1)
                     {
-                        testStep_s_1.UpdateTestResult(TestResult.NOT_TESTED);
+                        testStep_s_1.UpdateTestResult(TestResult.NotTested);
                         testStep_s_1.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required",-1);
                         qITestResult.AddTest(testStep_s_1, true);
                         return false;
@@ -389,7 +389,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testStep_s_1.UpdateTestResult(TestResult.NOT_TESTED);
+                    testStep_s_1.UpdateTestResult(TestResult.NotTested);
                     testStep_s_1.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.",-1);
                     qITestResult.AddTest(testStep_s_1, true);
                 }
@@ -479,7 +479,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // A NOT_TESTED step is added for each sequence that has no eye data, so
                         // several of these can appear alongside a later result.
-                        testStep_s_1.UpdateTestResult(TestResult.NOT_TESTED);
+                        testStep_s_1.UpdateTestResult(TestResult.NotTested);
                         testStep_s_1.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required",-1);
                         qITestResult.AddTest(testStep_s_1, true);
                     }
@@ -546,14 +546,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        testStep_s_1.UpdateTestResult(TestResult.NOT_TESTED);
+                        testStep_s_1.UpdateTestResult(TestResult.NotTested);
                         testStep_s_1.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required",-1);
                         qITestResult.AddTest(testStep_s_1, true);
                     }
                 }
                 else
                 {
-                    testStep_s_1.UpdateTestResult(TestResult.NOT_TESTED);
+                    testStep_s_1.UpdateTestResult(TestResult.NotTested);
                     testStep_s_1.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required",-1);
                     qITestResult.AddTest(testStep_s_1, true);
                 }

@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.CheckManually);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Check_Manually);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return blnRetVal;
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (objAssersionMsg1 == null)
                     {
-                        _qiFreqval1.UpdateTestResult(TestResult.CheckManually);
+                        _qiFreqval1.UpdateTestResult(TestResult.Check_Manually);
                         _qiFreqval1.UpdateTestDesc(string.Concat("Tester Failed to measure Frequency, Verify signal and re-run if required"));
                         qITestResult.AddTest(_qiFreqval1);
                         return false;
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (dfreq == -1)
                     {
-                        _qiFreqval1.UpdateTestResult(TestResult.CheckManually);
+                        _qiFreqval1.UpdateTestResult(TestResult.Check_Manually);
                         _qiFreqval1.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(_qiFreqval1);
                         return false;
@@ -216,9 +216,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (QIHelper.QIAppmode == QIAppMode.WPCTesting)
                     {
                         if ((dfreq >= 87) && (dfreq <= 205))
-                            _qiFreqval1.UpdateTestResult(TestResult.Pass);
+                            _qiFreqval1.UpdateTestResult(TestResult.PASS);
                         else
-                            _qiFreqval1.UpdateTestResult(TestResult.Fail);
+                            _qiFreqval1.UpdateTestResult(TestResult.FAIL);
 
 
                         _qiFreqval1.UpdateTestDesc("Transmitter Operating Frequency is : " + dfreq.ToString("###.##") + "KHz, Limit[ 87 KHz ~ 205 KHz]. Measured at " + StaticHelpers.FormatTime(objAssersionMsg1.dStartTime));
@@ -226,9 +226,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         if ((dfreq >= m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue) && (dfreq <= m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue))
-                            _qiFreqval1.UpdateTestResult(TestResult.Pass);
+                            _qiFreqval1.UpdateTestResult(TestResult.PASS);
                         else
-                            _qiFreqval1.UpdateTestResult(TestResult.Fail);
+                            _qiFreqval1.UpdateTestResult(TestResult.FAIL);
 
                         _qiFreqval1.UpdateTestDesc("Transmitter Operating Frequency is : " + dfreq.ToString("###.##") + "KHz, Limit[" + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " KHz ~" + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " KHz]. Measured at " + StaticHelpers.FormatTime(objAssersionMsg1.dStartTime));
                     }
@@ -247,12 +247,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double voltage = ValidatedVoltage.Item1;
                         if ((voltage < 3) || (voltage > 15))
                         {
-                            _qiVolatgeval1.UpdateTestResult(TestResult.Fail);
+                            _qiVolatgeval1.UpdateTestResult(TestResult.FAIL);
                             _qiVolatgeval1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(voltage, Units.Base, 3) + "Measured at " + StaticHelpers.FormatTime(objAssersionMsg1.dStartTime, Units.Base));
                         }
                         else
                         {
-                            _qiVolatgeval1.UpdateTestResult(TestResult.Pass);
+                            _qiVolatgeval1.UpdateTestResult(TestResult.PASS);
                             _qiVolatgeval1.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(voltage, Units.Base, 3) + "Measured at " + StaticHelpers.FormatTime(objAssersionMsg1.dStartTime, Units.Base));
                         }
 
@@ -264,7 +264,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    _qiFreqval1.UpdateTestResult(TestResult.CheckManually);
+                    _qiFreqval1.UpdateTestResult(TestResult.Check_Manually);
                     _qiFreqval1.UpdateTestDesc(string.Concat("BSUT could not initiated Digital Ping, verify capture and re-run if required."));
                     qITestResult.AddTest(_qiFreqval1);
                 }
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // This is the second stage of the chain, reached from ValidateSubtest. A frequency
                 // fail again clears the results and hands off to the raw-data check, so the
                 // published result is the one from the last stage that ran.
-                if (_qiFreqval1.TestResult == TestResult.Fail)
+                if (_qiFreqval1.TestResult == TestResult.FAIL)
                 {
                     // The results are cleared first so the fallback's results replace this pass's
                     // results instead of adding to them. Measurements already added to
@@ -359,7 +359,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (objAssersionMsg1 == null)
                     {
-                        _qiFreqval1.UpdateTestResult(TestResult.CheckManually);
+                        _qiFreqval1.UpdateTestResult(TestResult.Check_Manually);
                         _qiFreqval1.UpdateTestDesc(string.Concat("Tester Failed to measure Frequency, Verify signal and re-run if required"));
                         qITestResult.AddTest(_qiFreqval1);
                         return false;
@@ -371,7 +371,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // value.
                     if (dfreq == -1)
                     {
-                        _qiFreqval1.UpdateTestResult(TestResult.CheckManually);
+                        _qiFreqval1.UpdateTestResult(TestResult.Check_Manually);
                         _qiFreqval1.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(_qiFreqval1);
                         return false;
@@ -386,9 +386,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (QIHelper.QIAppmode == QIAppMode.WPCTesting)
                     {
                         if ((dfreq >= 87) && (dfreq <= 205))
-                            _qiFreqval1.UpdateTestResult(TestResult.Pass);
+                            _qiFreqval1.UpdateTestResult(TestResult.PASS);
                         else
-                            _qiFreqval1.UpdateTestResult(TestResult.Fail);
+                            _qiFreqval1.UpdateTestResult(TestResult.FAIL);
 
 
                         _qiFreqval1.UpdateTestDesc("Transmitter Operating Frequency is : " + dfreq.ToString("###.##") + "KHz, Limit[ 87 KHz ~ 205 KHz]. Measured at " + StaticHelpers.FormatTime(objAssersionMsg1.dStartTime));
@@ -396,9 +396,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         if ((dfreq >= m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue) && (dfreq <= m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue))
-                            _qiFreqval1.UpdateTestResult(TestResult.Pass);
+                            _qiFreqval1.UpdateTestResult(TestResult.PASS);
                         else
-                            _qiFreqval1.UpdateTestResult(TestResult.Fail);
+                            _qiFreqval1.UpdateTestResult(TestResult.FAIL);
 
                         _qiFreqval1.UpdateTestDesc("Transmitter Operating Frequency is : " + dfreq.ToString("###.##") + "KHz, Limit[" + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " KHz ~" + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " KHz]. Measured at " + StaticHelpers.FormatTime(objAssersionMsg1.dStartTime));
                     }
@@ -417,12 +417,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double voltage = ValidatedVoltage.Item1;
                         if ((voltage < 3) || (voltage > 15))
                         {
-                            _qiVolatgeval1.UpdateTestResult(TestResult.Fail);
+                            _qiVolatgeval1.UpdateTestResult(TestResult.FAIL);
                             _qiVolatgeval1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(voltage, Units.Base, 3) + "Measured at " + StaticHelpers.FormatTime(objAssersionMsg1.dStartTime, Units.Base));
                         }
                         else
                         {
-                            _qiVolatgeval1.UpdateTestResult(TestResult.Pass);
+                            _qiVolatgeval1.UpdateTestResult(TestResult.PASS);
                             _qiVolatgeval1.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(voltage, Units.Base, 3) + "Measured at " + StaticHelpers.FormatTime(objAssersionMsg1.dStartTime, Units.Base));
                         }
 
@@ -436,7 +436,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    _qiFreqval1.UpdateTestResult(TestResult.CheckManually);
+                    _qiFreqval1.UpdateTestResult(TestResult.Check_Manually);
                     _qiFreqval1.UpdateTestDesc(string.Concat("BSUT could not initiated Digital Ping, verify capture and re-run if required."));
                     qITestResult.AddTest(_qiFreqval1);
                 }
@@ -444,7 +444,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // A frequency fail here is not final. The results are cleared and the whole check
                 // is run again from FSK_From_BSUT messages. That pass can in turn fall back to raw
                 // coil data. Only a Fail triggers this, not CheckManually.
-                if (_qiFreqval1.TestResult == TestResult.Fail)
+                if (_qiFreqval1.TestResult == TestResult.FAIL)
                 {
                     qITestResult.ResetTestResults();
                     ReValidateSubtest(qITestResult, QIpacketcollector, coilType, dRefVolt, doperFreq);
@@ -529,7 +529,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        _qiFreqval1.UpdateTestResult(TestResult.CheckManually);
+                        _qiFreqval1.UpdateTestResult(TestResult.Check_Manually);
                         _qiFreqval1.UpdateTestDesc(string.Concat("Tester Failed to measure Frequency, Verify signal and re-run if required"));
                         qITestResult.AddTest(_qiFreqval1);
                     }
@@ -559,9 +559,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (QIHelper.QIAppmode == QIAppMode.WPCTesting)
                         {
                             if ((lstofoperatingfreqs[emsgs] >= 87) && (lstofoperatingfreqs[emsgs] <= 205))
-                                _qiFreqval1.UpdateTestResult(TestResult.Pass);
+                                _qiFreqval1.UpdateTestResult(TestResult.PASS);
                             else
-                                _qiFreqval1.UpdateTestResult(TestResult.Fail);
+                                _qiFreqval1.UpdateTestResult(TestResult.FAIL);
 
 
                             _qiFreqval1.UpdateTestDesc("Transmitter Operating Frequency is : " + lstofoperatingfreqs[emsgs].ToString("###.##") + "KHz, Limit[ 87 KHz ~ 205 KHz]. Measured at " + StaticHelpers.FormatTime(emsgs.dStartTime));
@@ -569,9 +569,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             if ((lstofoperatingfreqs[emsgs] >= m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue) && (lstofoperatingfreqs[emsgs] <= m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue))
-                                _qiFreqval1.UpdateTestResult(TestResult.Pass);
+                                _qiFreqval1.UpdateTestResult(TestResult.PASS);
                             else
-                                _qiFreqval1.UpdateTestResult(TestResult.Fail);
+                                _qiFreqval1.UpdateTestResult(TestResult.FAIL);
 
                             _qiFreqval1.UpdateTestDesc("Transmitter Operating Frequency is : " + lstofoperatingfreqs[emsgs].ToString("###.##") + "KHz, Limit[" + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " KHz ~" + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " KHz]  Measured at " + StaticHelpers.FormatTime(emsgs.dStartTime));
                         }
@@ -583,12 +583,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // is logged on this path.
                         if ((VoltageRegulated < 3) || (VoltageRegulated > 9))
                         {
-                            _qiVolatgeval1.UpdateTestResult(TestResult.Fail);
+                            _qiVolatgeval1.UpdateTestResult(TestResult.FAIL);
                             _qiVolatgeval1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(VoltageRegulated, Units.Base, 3) + " Measured at " + StaticHelpers.FormatTime(emsgs.dStartTime, Units.Base));
                         }
                         else
                         {
-                            _qiVolatgeval1.UpdateTestResult(TestResult.Pass);
+                            _qiVolatgeval1.UpdateTestResult(TestResult.PASS);
                             _qiVolatgeval1.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(VoltageRegulated, Units.Base, 3) + " Measured at " + StaticHelpers.FormatTime(emsgs.dStartTime, Units.Base));
                         }
                         qITestResult.AddTest(_qiVolatgeval1);
@@ -597,7 +597,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        _qiFreqval1.UpdateTestResult(TestResult.CheckManually);
+                        _qiFreqval1.UpdateTestResult(TestResult.Check_Manually);
                         _qiFreqval1.UpdateTestDesc(string.Concat("Tester Failed to measure Frequency, Verify signal and re-run if required"));
                         qITestResult.AddTest(_qiFreqval1);
                     }
@@ -605,7 +605,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    _qiFreqval1.UpdateTestResult(TestResult.CheckManually);
+                    _qiFreqval1.UpdateTestResult(TestResult.Check_Manually);
                     _qiFreqval1.UpdateTestDesc(string.Concat("Tester Failed to measure Frequency, Verify signal and re-run if required"));
                     qITestResult.AddTest(_qiFreqval1);
                 }

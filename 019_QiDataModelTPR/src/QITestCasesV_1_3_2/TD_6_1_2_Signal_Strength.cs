@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // This branch can never run, because the outer if already tested the same
                         // flag.
-                        testObj.TestResultObject.TestList[1].UpdateTestResult(TestResult.NotApplicable);
+                        testObj.TestResultObject.TestList[1].UpdateTestResult(TestResult.NA);
                         testObj.TestResultObject.TestList[1].UpdateTestDesc("Test case is Applicable to All Power Profile BSUT's.");
                     }
 
@@ -109,9 +109,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                if (!(testCase.TestResultObject.TestResult == TestResult.NotApplicable))
+                if (!(testCase.TestResultObject.TestResult == TestResult.NA))
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TestIncomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg am_freq = m_ObjComm.objhelper.GetFrequencymsg(qIvalidationhelper.FWassersionMsgs, q_SS.iMsgInd, out T_start, MsgType.AperiodicTransmitterDataMessageV3);
                         if (am_freq == null)
                         {
-                            measureActualF_opping.UpdateTestResult(TestResult.TestIncomplete);
+                            measureActualF_opping.UpdateTestResult(TestResult.INCOMPLETE);
                             measureActualF_opping.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                             qITest.AddTest(measureActualF_opping, true);
                             return false;
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                     else
                                     {
-                                        measureActualF_opping.UpdateTestResult(TestResult.TestIncomplete);
+                                        measureActualF_opping.UpdateTestResult(TestResult.INCOMPLETE);
                                         measureActualF_opping.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                                         qITest.AddTest(measureActualF_opping, true);
                                         return false;
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    measureActualF_opping.UpdateTestResult(TestResult.TestIncomplete);
+                                    measureActualF_opping.UpdateTestResult(TestResult.INCOMPLETE);
                                     measureActualF_opping.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                                     qITest.AddTest(measureActualF_opping, true);
                                     return false;
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // source produced a frequency.
                         if (dactualopfreq == -1)
                         {
-                            measureActualF_opping.UpdateTestResult(TestResult.TestIncomplete);
+                            measureActualF_opping.UpdateTestResult(TestResult.INCOMPLETE);
                             measureActualF_opping.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                             qITest.AddTest(measureActualF_opping, true);
                             return false;
@@ -273,11 +273,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             if ((dactualopfreq > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue) && (dactualopfreq < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue))
                             {
-                                measureActualF_opping.UpdateTestResult(TestResult.Passed);
+                                measureActualF_opping.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
-                                measureActualF_opping.UpdateTestResult(TestResult.Failed);
+                                measureActualF_opping.UpdateTestResult(TestResult.FAIL);
                             }
                             measureActualF_opping.UpdateTestDesc("Transmitter Operating Frequency is : " + dactualopfreq.ToString("###.##") + "KHz, Limit [" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue + " KHz ~ " + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue + " KHz]. Measured at " + StaticHelpers.FormatTime(am_freq.dStartTime, Units.AUTO));
                             m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Operating Frequency", am_freq.dStartTime.ToString(), dactualopfreq.ToString(), Measurement_Unit.kHz, "K"));
@@ -293,12 +293,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // outside it fail.
                         if (dmeasuredvrect < 3 || dmeasuredvrect > 9)
                         {
-                            measureActualVrping.UpdateTestResult(TestResult.Failed);
+                            measureActualVrping.UpdateTestResult(TestResult.FAIL);
                             measureActualVrping.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dmeasuredvrect, Units.AUTO, 3) + " Measured at " + StaticHelpers.FormatTime(am_freq.dStartTime, Units.AUTO));
                         }
                         else
                         {
-                            measureActualVrping.UpdateTestResult(TestResult.Passed);
+                            measureActualVrping.UpdateTestResult(TestResult.PASS);
                             measureActualVrping.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dmeasuredvrect, Units.AUTO, 3) + " Measured at " + StaticHelpers.FormatTime(am_freq.dStartTime, Units.AUTO));
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(measureActualVrping, am_freq.GlobalPktIndex, am_freq.dStartTime, am_freq.dStopTime);
@@ -317,11 +317,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         if (diffy >= 0.009 && diffy <= 0.011)
                         {
-                            measureFreqpacketping.UpdateTestResult(TestResult.Passed);
+                            measureFreqpacketping.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
-                            measureFreqpacketping.UpdateTestResult(TestResult.Failed);
+                            measureFreqpacketping.UpdateTestResult(TestResult.FAIL);
                         }
                         measureFreqpacketping.UpdateTestDesc("Tester sent Freq packet at " + StaticHelpers.FormatTime(diffy, Units.AUTO) + " after stop bit of SS packet at " + StaticHelpers.FormatTime(q_SS.dStopTime, Units.AUTO));
                         qITest.AddTest(measureFreqpacketping, true);
@@ -329,7 +329,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        measureActualF_opping.UpdateTestResult(TestResult.TestIncomplete);
+                        measureActualF_opping.UpdateTestResult(TestResult.INCOMPLETE);
                         measureActualF_opping.UpdateTestDesc("BSUT not entered into Ping phase, verify setup and re-run");
                         qITest.AddTest(measureActualF_opping, true);
                         return false;
@@ -337,7 +337,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    t_SS_Timing.UpdateTestResult(TestResult.TestIncomplete);
+                    t_SS_Timing.UpdateTestResult(TestResult.INCOMPLETE);
                     t_SS_Timing.UpdateTestDesc("BSUT not entered into Identification and Configuration phase, verify setup and re-run");
                     qITest.AddTest(t_SS_Timing, true);
                     return false;

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                     testObj.TestResultObject.UpdateTestDesc("Test case is applicable only to PTx supports EPP & EPP5 with potential load power < 8W.");
                 }
             }
@@ -116,9 +116,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Not_Applicable)
+                if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         if (fSKfreqMsg == null)
                         {
-                            tQiTestResult2.UpdateTestResult(TestResult.NotExecuted);
+                            tQiTestResult2.UpdateTestResult(TestResult.NOT_EXECUTED);
                             tQiTestResult2.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                             qITest.AddTest(tQiTestResult2, true);
                             return tbValidate;
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         }
                                         else
                                         {
-                                            tQiTestResult2.UpdateTestResult(TestResult.NotExecuted);
+                                            tQiTestResult2.UpdateTestResult(TestResult.NOT_EXECUTED);
                                             tQiTestResult2.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                                             qITest.AddTest(tQiTestResult2, true);
                                             return tbValidate;
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                     else
                                     {
-                                        tQiTestResult2.UpdateTestResult(TestResult.NotExecuted);
+                                        tQiTestResult2.UpdateTestResult(TestResult.NOT_EXECUTED);
                                         tQiTestResult2.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                                         qITest.AddTest(tQiTestResult2, true);
                                         return tbValidate;
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // produced a frequency.
                         if (dfreqKHZ == -1)
                         {
-                            tQiTestResult2.UpdateTestResult(TestResult.NotExecuted);
+                            tQiTestResult2.UpdateTestResult(TestResult.NOT_EXECUTED);
                             tQiTestResult2.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                             qITest.AddTest(tQiTestResult2, true);
                             return tbValidate;
@@ -276,8 +276,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Both limits are exclusive, so a frequency exactly equal to dMinvalue
                             // or dmaxvalue fails.
                             if (dfreqKHZ > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dfreqKHZ < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
-                                tQiTestResult2.UpdateTestResult(TestResult.Passed);
-                            else tQiTestResult2.UpdateTestResult(TestResult.Failed);
+                                tQiTestResult2.UpdateTestResult(TestResult.PASS);
+                            else tQiTestResult2.UpdateTestResult(TestResult.FAIL);
 
                             tQiTestResult2.UpdateTestDesc("Transmitter Operating Frequency is : " + dfreqKHZ.ToString("###.##") + "KHz, Limit ["
                             + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " KHz ~ "
@@ -294,12 +294,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The pass window is 3 V to 9 V inclusive at both ends.
                         if (dregulatedvolt < 3 || dregulatedvolt > 9)
                         {
-                            tQiTestResult3.UpdateTestResult(TestResult.Failed);
+                            tQiTestResult3.UpdateTestResult(TestResult.FAIL);
                             tQiTestResult3.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dregulatedvolt, Units.ms) + " Measured at " + StaticHelpers.FormatTime(fSKfreqMsg.dStartTime, Units.ms));
                         }
                         else
                         {
-                            tQiTestResult3.UpdateTestResult(TestResult.Passed);
+                            tQiTestResult3.UpdateTestResult(TestResult.PASS);
                             tQiTestResult3.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dregulatedvolt, Units.ms) + " Measured at " + StaticHelpers.FormatTime(fSKfreqMsg.dStartTime, Units.ms));
                         }
 
@@ -315,22 +315,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // 0.0105 s passes and 0.0112 s fails.
                         double dFreqPacketStartTime = fSKfreqMsg.dStartTime - pingRespData.dStopTime;
                         if (dFreqPacketStartTime >= 0.009 && dFreqPacketStartTime <= 0.011)
-                            tQiTestResult4.UpdateTestResult(TestResult.Passed);
-                        else tQiTestResult4.UpdateTestResult(TestResult.Failed);
+                            tQiTestResult4.UpdateTestResult(TestResult.PASS);
+                        else tQiTestResult4.UpdateTestResult(TestResult.FAIL);
 
                         tQiTestResult4.UpdateTestDesc("Tester sent Freq packet at " + StaticHelpers.FormatTime(dFreqPacketStartTime, Units.ms) + " after stop bit of SS packet at " + StaticHelpers.FormatTime(pingRespData.dStopTime, Units.ms));
                         qITest.AddTest(tQiTestResult4, true);
                     }
                     else
                     {
-                        tQiTestResult2.UpdateTestResult(TestResult.NotExecuted);
+                        tQiTestResult2.UpdateTestResult(TestResult.NOT_EXECUTED);
                         tQiTestResult2.UpdateTestDesc("BSUT not entered into Ping phase, verify setup and re-run");
                         qITest.AddTest(tQiTestResult2, true);
                     }
                 }
                 else
                 {
-                    tQiTestResult1.UpdateTestResult(TestResult.NotExecuted);
+                    tQiTestResult1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     tQiTestResult1.UpdateTestDesc("BSUT not entered into Identification and Configuration phase, verify setup and re-run");
                     qITest.AddTest(tQiTestResult1, true);
                 }

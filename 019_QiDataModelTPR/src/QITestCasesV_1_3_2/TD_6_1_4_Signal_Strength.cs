@@ -81,13 +81,13 @@ public class TD_6_1_4_Signal_Strength:iTestCase
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.Skip);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testObj.TestResultObject.UpdateTestDesc("Test case is applicable only to PTx supports EPP with potential load power >= 8W.");
                 }
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Skip);
+                testObj.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testObj.TestResultObject.UpdateTestDesc("Test case is applicable only to PTx supports EPP with potential load power >= 8W.");
             }
         }
@@ -110,7 +110,7 @@ public class TD_6_1_4_Signal_Strength:iTestCase
             bRes = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
             testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
         }
-        else if (testCase.TestResultObject.TestResult != TestResult.Skip)
+        else if (testCase.TestResultObject.TestResult != TestResult.SKIPPED)
         {
             testCase.TestResultObject.UpdateTestResult(TestResult.Attention);
             testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -260,7 +260,7 @@ public class TD_6_1_4_Signal_Strength:iTestCase
                     // result is added for them, while the voltage and timing checks still run.
                     if (dMsgdata > 0)
                     {
-                        if (dMsgdata > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dMsgdata < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue) testOperationFreq.UpdateTestResult(TestResult.Pass); else testOperationFreq.UpdateTestResult(TestResult.Fail);
+                        if (dMsgdata > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dMsgdata < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue) testOperationFreq.UpdateTestResult(TestResult.PASS); else testOperationFreq.UpdateTestResult(TestResult.FAIL);
                         testOperationFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dMsgdata.ToString("###.##") + "KHz, Limit [" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " KHz ~ " + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " KHz]. Measured at " + StaticHelpers.FormatTime(frAssertion.dStartTime, Units.milliseconds));
                         ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Operating Frequency", frAssertion.dStartTime.ToString(), dMsgdata.ToString(), Measurement_Unit.KHz, "K"));
                         qITest.AddTest(testOperationFreq);
@@ -272,12 +272,12 @@ public class TD_6_1_4_Signal_Strength:iTestCase
                     String useranserMsg = StaticHelpers.FormatVolt(mVaverage, Units.milivolt);
                     if (mVaverage < (double)3 || mVaverage > (double)9)
                     {
-                        vRTest.UpdateTestResult(TestResult.Fail);
+                        vRTest.UpdateTestResult(TestResult.FAIL);
                         vRTest.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + useranserMsg + " Measured at " + StaticHelpers.FormatTime(frAssertion.dStartTime, Units.milliseconds));
                     }
                     else
                     {
-                        vRTest.UpdateTestResult(TestResult.Pass);
+                        vRTest.UpdateTestResult(TestResult.PASS);
                         vRTest.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + useranserMsg + " Measured at " + StaticHelpers.FormatTime(frAssertion.dStartTime, Units.milliseconds));
                     }
                     ModuleHelperTPR.Map_TestResult_Index_Timing(vRTest, frAssertion.GlobalPktIndex, frAssertion.dStartTime, frAssertion.dStopTime);
@@ -291,7 +291,7 @@ public class TD_6_1_4_Signal_Strength:iTestCase
                     // the frequency message, in seconds; it passes only between 9 and 11 ms
                     // inclusive, for example 0.0102 s gives 10.2 ms.
                     double dTime = frAssertion.dStartTime - ssmsgTPR.dStopTime;
-                    if (dTime >= 0.009 && dTime <= 0.011) Ptime.UpdateTestResult(TestResult.Pass); else Ptime.UpdateTestResult(TestResult.Fail);
+                    if (dTime >= 0.009 && dTime <= 0.011) Ptime.UpdateTestResult(TestResult.PASS); else Ptime.UpdateTestResult(TestResult.FAIL);
                     Ptime.UpdateTestDesc("Tester sent Freq packet at " + StaticHelpers.FormatTime((dTime), Units.milliseconds) + " after stop bit of SS packet at " + StaticHelpers.FormatTime(ssmsgTPR.dStopTime, Units.milliseconds));
 
                     qITest.AddTest(Ptime);

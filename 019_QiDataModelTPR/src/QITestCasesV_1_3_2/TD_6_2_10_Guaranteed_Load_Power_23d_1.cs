@@ -86,7 +86,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -127,14 +127,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (asr127ohms != null)
                     {
-                        set_TPR_tp_127ohms.UpdateTestResult(TestResult.Passed);
+                        set_TPR_tp_127ohms.UpdateTestResult(TestResult.PASS);
                         set_TPR_tp_127ohms.UpdateTestDesc("TPR_1D Switched its load to 127ohms at: " + StaticHelpers.FormatTime(asr127ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(set_TPR_tp_127ohms, asr127ohms.GlobalPktIndex, asr127ohms.dStartTime, asr127ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr127ohms.dStartTime.ToString(), "127", Measurement_Unit.Ohm, "None"));
                     }
                     else
                     {
-                        set_TPR_tp_127ohms.UpdateTestResult(TestResult.Failed);
+                        set_TPR_tp_127ohms.UpdateTestResult(TestResult.FAIL);
                         set_TPR_tp_127ohms.UpdateTestDesc("TPR_1D could not switched its load to 127ohms.verify setup and re-run.");
                     }
 
@@ -155,13 +155,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (chk10packetcount.Count >= 10)
                             {
                                 verify_CE_72ppacket_127ohms.UpdateTestDesc("Sequence of Control Error packets with -1, 0, +1 sent before " + asr127ohms.MsgDesc);
-                                verify_CE_72ppacket_127ohms.UpdateTestResult(TestResult.Passed);
+                                verify_CE_72ppacket_127ohms.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(verify_CE_72ppacket_127ohms, chk10packetcount.First().GlobalPktIndex, chk10packetcount.First().dStartTime, chk10packetcount.Last().dStopTime);
                             }
                             else
                             {
                                 verify_CE_72ppacket_127ohms.UpdateTestDesc("Control Error packets with -1, 0, +1 count before " + asr127ohms.MsgDesc + " load is less than 10");
-                                verify_CE_72ppacket_127ohms.UpdateTestResult(TestResult.Failed);
+                                verify_CE_72ppacket_127ohms.UpdateTestResult(TestResult.FAIL);
                                 // When the check fails, the result is mapped to the load switch
                                 // instant, with a zero-length span at its start time.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(verify_CE_72ppacket_127ohms, asr127ohms.GlobalPktIndex, asr127ohms.dStartTime, asr127ohms.dStartTime);
@@ -170,14 +170,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             verify_CE_72ppacket_127ohms.UpdateTestDesc("10 Control Error packets with -1, 0, +1  was not found before " + asr127ohms.MsgDesc);
-                            verify_CE_72ppacket_127ohms.UpdateTestResult(TestResult.Failed);
+                            verify_CE_72ppacket_127ohms.UpdateTestResult(TestResult.FAIL);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(verify_CE_72ppacket_127ohms, asr127ohms.GlobalPktIndex, asr127ohms.dStartTime, asr127ohms.dStartTime);
                         }
                     }
                     else
                     {
                         verify_CE_72ppacket_127ohms.UpdateTestDesc("Load 127ohms was not applied");
-                        verify_CE_72ppacket_127ohms.UpdateTestResult(TestResult.Failed);
+                        verify_CE_72ppacket_127ohms.UpdateTestResult(TestResult.FAIL);
                     }
 
                     // The trailing 127 is passed in addition to the 75 ohm target, so the 75 ohm
@@ -186,14 +186,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (asr75ohms != null)
                     {
-                        set_TPR_to_75ohms.UpdateTestResult(TestResult.Passed);
+                        set_TPR_to_75ohms.UpdateTestResult(TestResult.PASS);
                         set_TPR_to_75ohms.UpdateTestDesc("TPR_1D Switched its load to 75ohms at:" + StaticHelpers.FormatTime(asr75ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(set_TPR_to_75ohms, asr75ohms.GlobalPktIndex, asr75ohms.dStartTime, asr75ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr75ohms.dStartTime.ToString(), "75", Measurement_Unit.Ohm, "None"));
                     }
                     else
                     {
-                        set_TPR_to_75ohms.UpdateTestResult(TestResult.Failed);
+                        set_TPR_to_75ohms.UpdateTestResult(TestResult.FAIL);
                         set_TPR_to_75ohms.UpdateTestDesc("TPR_1D could not switched its load to 75ohms.verify setup and re-run.");
                     }
 
@@ -210,14 +210,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             verify_CE_packet_between_Loads.UpdateTestDesc("Load 75ohms was not applied");
-                            verify_CE_packet_between_Loads.UpdateTestResult(TestResult.Failed);
+                            verify_CE_packet_between_Loads.UpdateTestResult(TestResult.FAIL);
                         }
 
                     }
                     else
                     {
                         verify_CE_packet_between_Loads.UpdateTestDesc("Load 127ohms was not applied");
-                        verify_CE_packet_between_Loads.UpdateTestResult(TestResult.Failed);
+                        verify_CE_packet_between_Loads.UpdateTestResult(TestResult.FAIL);
                     }
 
                     // These two results are added only after the 75 ohm load has been looked up,
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(verify_CE_After75ohms, chk10packetcount.Last().GlobalPktIndex, chk10packetcount.First().dStartTime, chk10packetcount.Last().dStopTime);
                                     verify_CE_After75ohms.UpdateTestDesc("Tester sent Sequence of Control Error packets with -1, 0, +1 sent after applying 75ohms");
-                                    verify_CE_After75ohms.UpdateTestResult(TestResult.Passed);
+                                    verify_CE_After75ohms.UpdateTestResult(TestResult.PASS);
 
                                     // Scanning starts at the first message whose start time is at
                                     // or after the tenth good control error packet following the
@@ -278,7 +278,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         if (SetpointachievedForfirstLoad != null)
                                         {
-                                            measure_Vr.UpdateTestResult(TestResult.Passed);
+                                            measure_Vr.UpdateTestResult(TestResult.PASS);
                                             measure_Vr.UpdateTestDesc("TPR regulated Rectified voltage Vr to 7.5V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(OutputVoltage) + " Limits [7.35V ~ 7.65V], Measured time is: " + StaticHelpers.FormatTime(SetpointachievedForfirstLoad.dStopTime+0.1));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(measure_Vr, SetpointachievedForfirstLoad.GlobalPktIndex, SetpointachievedForfirstLoad.dStartTime, SetpointachievedForfirstLoad.dStopTime);
                                             m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", SetpointachievedForfirstLoad.dStartTime.ToString(), OutputVoltage.ToString(), Measurement_Unit.Volt, "None"));
@@ -291,13 +291,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // own failure text.
                                             if (OutputVoltage != 0)
                                             {
-                                                measure_Vr.UpdateTestResult(TestResult.Fail);
+                                                measure_Vr.UpdateTestResult(TestResult.FAIL);
                                                 measure_Vr.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 7.5V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(OutputVoltage) + " Limits [7.35V ~ 7.65V]");
                                                 m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", rectifiedVoltage2toEnd.Last().dStartTime.ToString(), OutputVoltage.ToString(), Measurement_Unit.Volt, "None"));
                                             }
                                             else
                                             {
-                                                measure_Vr.UpdateTestResult(TestResult.Failed);
+                                                measure_Vr.UpdateTestResult(TestResult.FAIL);
                                                 measure_Vr.UpdateTestDesc("Tester unable to measure rectified voltage");
                                             }
                                         }
@@ -308,27 +308,27 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     verify_CE_After75ohms.UpdateTestDesc(
                                         "Measured Load voltage UL does not comply with the CTS specified values, Limits[7.35V ~ 7.65V]");
-                                    verify_CE_After75ohms.UpdateTestResult(TestResult.Fail);
+                                    verify_CE_After75ohms.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 verify_CE_After75ohms.UpdateTestDesc(
                                     "Measured Load voltage UL does not comply with the CTS specified values, Limits[7.35V ~ 7.65V]");
-                                verify_CE_After75ohms.UpdateTestResult(TestResult.Fail);
+                                verify_CE_After75ohms.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             verify_CE_After75ohms.UpdateTestDesc(
                                 "Measured Load voltage UL does not comply with the CTS specified values, Limits[7.35V ~ 7.65V]");
-                            verify_CE_After75ohms.UpdateTestResult(TestResult.Fail);
+                            verify_CE_After75ohms.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         verify_CE_After75ohms.UpdateTestDesc("Tester failed to apply 75ohms");
-                        verify_CE_After75ohms.UpdateTestResult(TestResult.Failed);
+                        verify_CE_After75ohms.UpdateTestResult(TestResult.FAIL);
                     }
 
                     testobj.AddTest(verify_CE_After75ohms);
@@ -337,7 +337,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                validate_7_5_Volts.UpdateTestResult(TestResult.Failed);
+                validate_7_5_Volts.UpdateTestResult(TestResult.FAIL);
                 validate_7_5_Volts.UpdateTestDesc("Tester could not establish communication with BSUT with Vr= 7.5V ");
                 testobj.AddTest(validate_7_5_Volts);
 

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
             }
             // The return value is always false. Results are reported only through the test result
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // A Pass set earlier, such as the not-applicable path for base-power stations, is
                 // kept when nothing was captured.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.FailedToMeasure);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // The result is mapped from the first packet of the run to the last,
                             // so the trace shows the whole steady control-error window.
                             ModuleHelperTPR.Map_TestResult_Index_Timing(subtestobj3, controlerror.Last().GlobalPktIndex, controlerror.First().dStartTime, controlerror.Last().dStopTime);
-                            subtestobj3.UpdateTestResult(TestResult.Pass);
+                            subtestobj3.UpdateTestResult(TestResult.PASS);
                             //Verify rectified voltage Ur regulated to 7.5V 
                             //7.5*0.98 = 7.35, 7.5*1.02 = 7.65
                             double vrect = 0;
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // FailedToMeasure and not Fail.
                                     if (vrect != 0)
                                     {
-                                        subtestobj2.UpdateTestResult(TestResult.Fail);
+                                        subtestobj2.UpdateTestResult(TestResult.FAIL);
                                         subtestobj2.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 7.5V, " +
                                             "Measured regulated Voltage is " + StaticHelpers.FormatVolt(vrect) + " Limits [7.35V ~ 7.65V]");
 
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    subtestobj2.UpdateTestResult(TestResult.Pass);
+                                    subtestobj2.UpdateTestResult(TestResult.PASS);
                                     subtestobj2.UpdateTestDesc("TPR regulated Rectified voltage Vr to 7.5V, " +
                                            "Measured regulated Voltage is " + StaticHelpers.FormatVolt(vrect) + " Limits [7.35V ~ 7.65V], Measured time is: " + StaticHelpers.FormatTime(matchedmsg.dStopTime + 0.1));
                                     //Mapping the test result to Graph and digital trace as theres no msgs present in the Test log

@@ -74,7 +74,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // An empty list means the test was not selected or capture produced nothing; both
                 // are reported as Incomplete.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun", -1);
             }
 
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (asr16ohms != null)
                     {
                         // Adding Sucessful Result
-                        Subtest2.UpdateTestResult(TestResult.Pass);
+                        Subtest2.UpdateTestResult(TestResult.PASS);
                         Subtest2.UpdateTestDesc($"TPR_1E Switched its load to 16ohms at: {StaticHelpers.FormatTime(asr16ohms.dStartTime, Units.milliseconds)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest2, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr16ohms.dStartTime.ToString(), "16", Measurement_Unit.Ohms, "None"));
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        Subtest2.UpdateTestResult(TestResult.Incomplete);
+                        Subtest2.UpdateTestResult(TestResult.INCOMPLETE);
                         Subtest2.UpdateTestDesc($"TPR_1E could not switched its load to 16ohms.verify setup and re-run.");
                     }
                     testobj.AddTest(Subtest2, true);
@@ -141,14 +141,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // Add Result
                                 Subtest6.UpdateTestDesc($"Sequence of Control Error packets with -1, 0, +1 sent before {asr16ohms.MsgDesc}");
-                                Subtest6.UpdateTestResult(TestResult.Pass);
+                                Subtest6.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest6, qica16ohms.First().GlobalPktIndex, qica16ohms.First().dStartTime, qica16ohms.Last().dStopTime);
 
                             }
                             else
                             {
                                 Subtest6.UpdateTestDesc($"Control Error packets with -1, 0, +1 count before {asr16ohms.MsgDesc} load is less than 10");
-                                Subtest6.UpdateTestResult(TestResult.Incomplete);
+                                Subtest6.UpdateTestResult(TestResult.INCOMPLETE);
                                 // Without a qualifying run, the result is pinned to the 16 ohm
                                 // switch instant as a zero-length window.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest6, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStartTime);
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             Subtest6.UpdateTestDesc($"10 Control Error packets with -1, 0, +1  was not found before {asr16ohms.MsgDesc}");
-                            Subtest6.UpdateTestResult(TestResult.Incomplete);
+                            Subtest6.UpdateTestResult(TestResult.INCOMPLETE);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest6, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStartTime);
                         }
 
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         Subtest6.UpdateTestDesc($"Load 16ohms was not applied");
-                        Subtest6.UpdateTestResult(TestResult.Incomplete);
+                        Subtest6.UpdateTestResult(TestResult.INCOMPLETE);
                     }
                     // The trailing argument is the preceding load, so the 8 ohm switch is searched
                     // for as a step from 16 ohms, and the 5 ohm switch below as a step from 8
@@ -174,14 +174,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (asr8ohms != null)
                     {
                         // Adding Sucessful Result
-                        Subtest3.UpdateTestResult(TestResult.Pass);
+                        Subtest3.UpdateTestResult(TestResult.PASS);
                         Subtest3.UpdateTestDesc($"TPR_1E Switched its load to 8ohms at:{StaticHelpers.FormatTime(asr8ohms.dStartTime, Units.milliseconds)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest3, asr8ohms.GlobalPktIndex, asr8ohms.dStartTime, asr8ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr8ohms.dStartTime.ToString(), "8", Measurement_Unit.Ohms, "None"));
                     }
                     else
                     {
-                        Subtest3.UpdateTestResult(TestResult.Incomplete);
+                        Subtest3.UpdateTestResult(TestResult.INCOMPLETE);
                         Subtest3.UpdateTestDesc($"TPR_1E could not switched its load to 8ohms.verify setup and re-run.");
                     }
                     testobj.AddTest(Subtest3, true);
@@ -198,13 +198,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             Subtest7.UpdateTestDesc($"Load 8ohms was not applied");
-                            Subtest7.UpdateTestResult(TestResult.Incomplete);
+                            Subtest7.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                     }
                     else
                     {
                         Subtest7.UpdateTestDesc($"Load 16ohms was not applied");
-                        Subtest7.UpdateTestResult(TestResult.Incomplete);
+                        Subtest7.UpdateTestResult(TestResult.INCOMPLETE);
                     }
 
                     var asr5ohms = m_ObjComm.objhelper.GetloadMessage(asr, 5, EloadMode.Rectifier_Regulation, 8);
@@ -212,14 +212,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Adding Sucessful Result
 
-                        Subtest4.UpdateTestResult(TestResult.Pass);
+                        Subtest4.UpdateTestResult(TestResult.PASS);
                         Subtest4.UpdateTestDesc($"TPR_1E Switched its load to 5ohms at:{StaticHelpers.FormatTime(asr5ohms.dStartTime, Units.milliseconds)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest4, asr5ohms.GlobalPktIndex, asr5ohms.dStartTime, asr5ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr5ohms.dStartTime.ToString(), "5", Measurement_Unit.Ohms, "None"));
                     }
                     else
                     {
-                        Subtest4.UpdateTestResult(TestResult.Incomplete);
+                        Subtest4.UpdateTestResult(TestResult.INCOMPLETE);
                         Subtest4.UpdateTestDesc($"TPR_1E could not switched its load to 5ohms.verify setup and re-run.");
                     }
                     testobj.AddTest(Subtest4, true);
@@ -233,13 +233,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             Subtest8.UpdateTestDesc($"Load 5ohms was not applied");
-                            Subtest8.UpdateTestResult(TestResult.Incomplete);
+                            Subtest8.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                     }
                     else
                     {
                         Subtest8.UpdateTestDesc($"Load 8ohms was not applied");
-                        Subtest8.UpdateTestResult(TestResult.Incomplete);
+                        Subtest8.UpdateTestResult(TestResult.INCOMPLETE);
                     }
 
                     // Order is made purposely,it may not be in order of test id
@@ -269,7 +269,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // packet of the run while the window spans from first to last.
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest9, qimax5CE.Last().GlobalPktIndex, qimax5CE.First().dStartTime, qimax5CE.Last().dStopTime);
                                     Subtest9.UpdateTestDesc($"Tester sent Sequence of Control Error packets with -1, 0, +1  sent after applying 5ohms");
-                                    Subtest9.UpdateTestResult(TestResult.Pass);
+                                    Subtest9.UpdateTestResult(TestResult.PASS);
                                     // Now you have qixthmsg to get the corresponding power packet which is sent 0.1 Secs after qimax5ce msg.
                                     // get the corresponding QiDatapacket afetr 10 CEs with -1,0,1
                                     var qiindex = Getindexofmsgaftertime(qigarenteedpowermsgs, qimax5CE.Last().dStartTime);
@@ -305,19 +305,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // initialisation.
                                             if (vr != 0)
                                             {
-                                                Subtest5.UpdateTestResult(TestResult.Fail);
+                                                Subtest5.UpdateTestResult(TestResult.FAIL);
                                                 Subtest5.UpdateTestDesc($"TPR Could not regulate Rectified voltage Vr to 5V, Measured regulated Voltage is {StaticHelpers.FormatVolt(vr, Units.millivolts)} Limits [4.9V ~ 5.1V]");
                                                 m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", qixthmsgstmp.Last().dStartTime.ToString(), vr.ToString(), Measurement_Unit.Volt, "None"));
                                             }
                                             else
                                             {
-                                                Subtest5.UpdateTestResult(TestResult.Incomplete);
+                                                Subtest5.UpdateTestResult(TestResult.INCOMPLETE);
                                                 Subtest5.UpdateTestDesc($"Tester unable to measure rectified");
                                             }
                                         }
                                         else
                                         {
-                                            Subtest5.UpdateTestResult(TestResult.Pass);
+                                            Subtest5.UpdateTestResult(TestResult.PASS);
                                             Subtest5.UpdateTestDesc($"TPR regulated Rectified voltage Vr to 5V, Measured regulated Voltage is {StaticHelpers.FormatVolt(vr, Units.millivolts)} Limits [4.9V ~ 5.1V], Measured time is: {StaticHelpers.FormatTime(qimmsg.dStopTime + 0.1, Units.milliseconds)}");
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest5, qimmsg.GlobalPktIndex, qimmsg.dStartTime, qimmsg.dStopTime);
                                             m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", qimmsg.dStartTime.ToString(), vr.ToString(), Measurement_Unit.Volt, "None"));
@@ -330,32 +330,32 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     Subtest9.UpdateTestDesc($"Measured Load voltage UL does not comply with the CTS specified values, Limits[4.9V ~ 5.1V]");
-                                    Subtest9.UpdateTestResult(TestResult.Fail);
+                                    Subtest9.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 Subtest9.UpdateTestDesc($"Measured Load voltage UL does not comply with the CTS specified values, Limits[4.9V ~ 5.1V]");
-                                Subtest9.UpdateTestResult(TestResult.Fail);
+                                Subtest9.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             Subtest9.UpdateTestDesc($"Measured Load voltage UL does not comply with the CTS specified values, Limits[4.9V ~ 5.1V]");
-                            Subtest9.UpdateTestResult(TestResult.Fail);
+                            Subtest9.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         Subtest9.UpdateTestDesc($"Tester failed to apply 5ohms");
-                        Subtest9.UpdateTestResult(TestResult.Incomplete);
+                        Subtest9.UpdateTestResult(TestResult.INCOMPLETE);
                     }
                     testobj.AddTest(Subtest9, true);
                 }
             }
             else
             {
-                Subtest1.UpdateTestResult(TestResult.Incomplete);
+                Subtest1.UpdateTestResult(TestResult.INCOMPLETE);
                 Subtest1.UpdateTestDesc($"Tester could not establish communication with BSUT with Vr= 5V ");
                 testobj.AddTest(Subtest1, true);
             }

@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     #region Validate load 16ohms  
                     if (asr16ohms!=null)
                     {
-                        Subtest_2.UpdateTestResult(TestResult.Pass);
+                        Subtest_2.UpdateTestResult(TestResult.PASS);
                         Subtest_2.UpdateTestDesc("TPR_6 Switched its load to 16ohms at: " + asr16ohms.dStartTime.FormatTime(Units.sec));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest_2, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr16ohms.dStartTime.ToString(), "16", Measurement_Unit.ohm, Measurement_Flag.None.ToString()));
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (listofmsgs.Count >= 10)
                             {
                                 Subtest_6.UpdateTestDesc("Sequence of Control Error packets with -1, 0, +1 sent before " + asr16ohms.MsgDesc);
-                                Subtest_6.UpdateTestResult(TestResult.Pass);
+                                Subtest_6.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest_6, listofmsgs.First().GlobalPktIndex, listofmsgs.First().dStartTime, listofmsgs.Last().dStopTime);
                             }
                             else
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AssersionMsg asr8ohms = ObjComm.objhelper.GetloadMessage(asrgtemsgs, 8, EloadMode.load_Op, 16);
                     if (asr8ohms != null)
                     {
-                        Subtest_3.UpdateTestResult(TestResult.Pass);
+                        Subtest_3.UpdateTestResult(TestResult.PASS);
                         Subtest_3.UpdateTestDesc("TPR_6 Switched its load to 8ohms at:" + asr8ohms.dStartTime.FormatTime(Units.sec));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest_3, asr8ohms.GlobalPktIndex, asr8ohms.dStartTime, asr8ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr8ohms.dStartTime.ToString(), "8", Measurement_Unit.ohm, Measurement_Flag.None.ToString()));
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AssersionMsg asr5ohms = ObjComm.objhelper.GetloadMessage(asrgtemsgs, 5, EloadMode.load_Op, 8);
                     if (asr5ohms != null)
                     {
-                        Subtest_4.UpdateTestResult(TestResult.Pass);
+                        Subtest_4.UpdateTestResult(TestResult.PASS);
                         Subtest_4.UpdateTestDesc("TPR_6 Switched its load to 5ohms at:" + asr5ohms.dStartTime.FormatTime(Units.sec));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest_4, asr5ohms.GlobalPktIndex, asr5ohms.dStartTime, asr5ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr5ohms.dStartTime.ToString(), "5", Measurement_Unit.ohm, Measurement_Flag.None.ToString()));
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest_9, mixedCE.Last().GlobalPktIndex, mixedCE.First().dStartTime, mixedCE.Last().dStopTime);
                                     Subtest_9.UpdateTestDesc("Tester sent Sequence of Control Error packets with -1, 0, +1 sent after applying 5ohms");
-                                    Subtest_9.UpdateTestResult(TestResult.Pass);
+                                    Subtest_9.UpdateTestResult(TestResult.PASS);
                                     
                                     QIMsg qinew = null;
                                     // The scan starts at the first message whose start time is at
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // reading outside the limits gives Fail.
                                             if(dActualVal!=0)
                                             {
-                                                Subtest_5.UpdateTestResult(TestResult.Fail);
+                                                Subtest_5.UpdateTestResult(TestResult.FAIL);
                                                 Subtest_5.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 5V, Measured regulated Voltage is " + dActualVal.FormatVolt(Units.Volt) + " Limits [4.9V ~ 5.1V]");
                                                 m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", qilistcetillpowertransferstop.Last().dStartTime.ToString(), dActualVal.ToString(), Measurement_Unit.V, Measurement_Flag.None.ToString()));
                                             }
@@ -304,7 +304,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         }
                                         else
                                         {
-                                            Subtest_5.UpdateTestResult(TestResult.Pass);
+                                            Subtest_5.UpdateTestResult(TestResult.PASS);
                                             Subtest_5.UpdateTestDesc("TPR regulated Rectified voltage Vr to 5V, Measured regulated Voltage is " + dActualVal.FormatVolt(Units.Volt) + " Limits [4.9V ~ 5.1V], Measured time is: " + (qinew.dStopTime+ 0.1).FormatTime(Units.sec));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest_5, qinew.GlobalPktIndex, qinew.dStartTime, qinew.dStopTime);
                                             m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", qinew.dStartTime.ToString(), dActualVal.ToString(), Measurement_Unit.V, Measurement_Flag.None.ToString()));
@@ -315,20 +315,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     Subtest_9.UpdateTestDesc("Measured Load voltage UL does not comply with the CTS specified values, Limits[4.9V ~ 5.1V]");
-                                    Subtest_9.UpdateTestResult(TestResult.Fail);
+                                    Subtest_9.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 Subtest_9.UpdateTestDesc("Measured Load voltage UL does not comply with the CTS specified values, Limits[4.9V ~ 5.1V]");
-                                Subtest_9.UpdateTestResult(TestResult.Fail);
+                                Subtest_9.UpdateTestResult(TestResult.FAIL);
                             }
 
                         }
                         else
                         {
                             Subtest_9.UpdateTestDesc("Measured Load voltage UL does not comply with the CTS specified values, Limits[4.9V ~ 5.1V]");
-                            Subtest_9.UpdateTestResult(TestResult.Fail);
+                            Subtest_9.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else

@@ -87,13 +87,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult._Na);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                     testObj.TestResultObject.UpdateTestDesc("Testcase is applicable to BSUT's with Potential Power greater than or equal to 8W", -1);
                 }
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult._Na);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.", -1);
             }
 
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Re-applies the result that was aggregated while the subtests were being added.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult._Na)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult._Wr);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // recorded.
                         double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Ir, asr84ohms.dStartTime + 1.00, 0.50);
                         double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, asr84ohms.dStartTime + 1.00, 0.50);
-                        testresult_Set84.UpdateTestResult(TestResult._Pass);
+                        testresult_Set84.UpdateTestResult(TestResult.PASS);
                         testresult_Set84.UpdateTestDesc("TPR_MP1A Switched its load to 84ohms at: " + StaticHelpers.FormatTime(asr84ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set84, asr84ohms.GlobalPktIndex, asr84ohms.dStartTime, asr84ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr84ohms.dStartTime.ToString(), "84", Measurement_Unit._ohm));
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Ir, asr42ohms.dStartTime + 1.00, 0.50);
                         double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, asr42ohms.dStartTime + 1.00, 0.50);
-                        testresult_Set42.UpdateTestResult(TestResult._Pass);
+                        testresult_Set42.UpdateTestResult(TestResult.PASS);
                         testresult_Set42.UpdateTestDesc("TPR_MP1A Switched its load to 42ohms at:" + StaticHelpers.FormatTime(asr42ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set42, asr42ohms.GlobalPktIndex, asr42ohms.dStartTime, asr42ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr42ohms.dStartTime.ToString(), "42", Measurement_Unit._ohm));
@@ -285,7 +285,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Ir, asr24ohms.dStartTime + 1.00, 0.50);
                         double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, asr24ohms.dStartTime + 1.00, 0.50);
-                        testresult_Set24.UpdateTestResult(TestResult._Pass);
+                        testresult_Set24.UpdateTestResult(TestResult.PASS);
                         testresult_Set24.UpdateTestDesc("TPR_MP1A Switched its load to 24ohms at:" + StaticHelpers.FormatTime(asr24ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set24, asr24ohms.GlobalPktIndex, asr24ohms.dStartTime, asr24ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr24ohms.dStartTime.ToString(), "24", Measurement_Unit._ohm));
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Ir, asr11ohms.dStartTime + 1.00, 0.50);
                         double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, asr11ohms.dStartTime + 1.00, 0.50);
-                        testresult_Set11.UpdateTestResult(TestResult._Pass);
+                        testresult_Set11.UpdateTestResult(TestResult.PASS);
                         testresult_Set11.UpdateTestDesc("TPR_MP1A Switched its load to 11ohms at:" + StaticHelpers.FormatTime(asr11ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set11, asr11ohms.GlobalPktIndex, asr11ohms.dStartTime, asr11ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr11ohms.dStartTime.ToString(), "11", Measurement_Unit._ohm));
@@ -363,7 +363,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Ir, asr6_8ohms.dStartTime + 1.00, 0.50);
                         double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, asr6_8ohms.dStartTime + 1.00, 0.50);
-                        testresult_Set6_8.UpdateTestResult(TestResult._Pass);
+                        testresult_Set6_8.UpdateTestResult(TestResult.PASS);
                         testresult_Set6_8.UpdateTestDesc("TPR_MP1A Switched its load to 6.8ohms at:" + StaticHelpers.FormatTime(asr6_8ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set6_8, asr6_8ohms.GlobalPktIndex, asr6_8ohms.dStartTime, asr6_8ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr6_8ohms.dStartTime.ToString(), "6.8", Measurement_Unit._ohm));
@@ -402,7 +402,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Ir, asr5_1ohms.dStartTime + 1.00, 0.50);
                         double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, asr5_1ohms.dStartTime + 1.00, 0.50);
-                        testresult_Set5_1.UpdateTestResult(TestResult._Pass);
+                        testresult_Set5_1.UpdateTestResult(TestResult.PASS);
                         testresult_Set5_1.UpdateTestDesc("TPR_MP1A Switched its load to 5.1ohms at:" + StaticHelpers.FormatTime(asr5_1ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set5_1, asr5_1ohms.GlobalPktIndex, asr5_1ohms.dStartTime, asr5_1ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr5_1ohms.dStartTime.ToString(), "5.1", Measurement_Unit._ohm));
@@ -441,7 +441,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Ir, asr4_2ohms.dStartTime + 1.00, 0.50);
                         double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, asr4_2ohms.dStartTime + 1.00, 0.50);
-                        testresult_Set4_2.UpdateTestResult(TestResult._Pass);
+                        testresult_Set4_2.UpdateTestResult(TestResult.PASS);
                         testresult_Set4_2.UpdateTestDesc("TPR_MP1A Switched its load to 4.2ohms at:" + StaticHelpers.FormatTime(asr4_2ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set4_2, asr4_2ohms.GlobalPktIndex, asr4_2ohms.dStartTime, asr4_2ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr4_2ohms.dStartTime.ToString(), "4.2", Measurement_Unit._ohm));
@@ -509,7 +509,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(teststep13final, cesequence.Last().GlobalPktIndex, cesequence.First().dStartTime, cesequence.Last().dStopTime);
                                     teststep13final.UpdateTestDesc("Tester sent Sequence of Control Error packets with -1, 0, +1 sent after applying 4.2ohm", -1);
-                                    teststep13final.UpdateTestResult(TestResult._Pass);
+                                    teststep13final.UpdateTestResult(TestResult.PASS);
 
                                     #region Validate Rectified Volatge after Sequence Control Error Packets
                                     double dBVrectifierFinalLoad = 0.00;
@@ -532,7 +532,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 if (dBVrectifierFinalLoad < 5.51 || dBVrectifierFinalLoad > 6.09)
                                                     testresult_MeasureVr.UpdateTestResult(TestResult._Wr);
                                                 else
-                                                    testresult_MeasureVr.UpdateTestResult(TestResult._Pass);
+                                                    testresult_MeasureVr.UpdateTestResult(TestResult.PASS);
                                                     
                                                 testresult_MeasureVr.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(dBVrectifierFinalLoad, Units._volt) + " ,at " + StaticHelpers.FormatTime(operatinglastmsg.dStartTime - 0.04) + " Limits[5.51v ~ 6.09v]", -1);
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_MeasureVr, operatinglastmsg.GlobalPktIndex, operatinglastmsg.dStartTime - 0.04, operatinglastmsg.dStopTime - 0.04);
@@ -550,19 +550,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     teststep13final.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 4.2ohm", -1);
-                                    teststep13final.UpdateTestResult(TestResult._Fail);
+                                    teststep13final.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 teststep13final.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 4.2ohm", -1);
-                                teststep13final.UpdateTestResult(TestResult._Fail);
+                                teststep13final.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             teststep13final.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 4.2ohm", -1);
-                            teststep13final.UpdateTestResult(TestResult._Fail);
+                            teststep13final.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else

@@ -103,13 +103,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                     testObj.TestResultObject.UpdateTestDesc("Testcase is applicable to BSUT's with Potential Power greater than or equal to 15W");
                 }
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
             }
             return flag;
@@ -128,9 +128,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // UpdateTestResult act on the aggregated value.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Not_Applicable)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return flag;
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        QITestResult2.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult2.UpdateTestResult(TestResult.INCOMPLETE);
                         QITestResult2.UpdateTestDesc("TPR_MP1B could not switched its load to 192ohms.verify setup and re-run.");
                     }
 
@@ -256,14 +256,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             QITestResult23.UpdateTestDesc("Load 192 ohms was not applied");
-                            QITestResult23.UpdateTestResult(TestResult.Incomplete);
+                            QITestResult23.UpdateTestResult(TestResult.INCOMPLETE);
                         }
 
                     }
                     else
                     {
                         QITestResult23.UpdateTestDesc("Calibration load was not applied");
-                        QITestResult23.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult23.UpdateTestResult(TestResult.INCOMPLETE);
                     }
 
                     // Each step follows the same pattern. It finds the assertion, records an
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        QITestResult3.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult3.UpdateTestResult(TestResult.INCOMPLETE);
                         QITestResult3.UpdateTestDesc("TPR_MP1B could not switched its load to 96ohms.verify setup and re-run.");
                     }
                    
@@ -302,14 +302,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             QITestResult13.UpdateTestDesc("Load 96ohms was not applied");
-                            QITestResult13.UpdateTestResult(TestResult.Incomplete);
+                            QITestResult13.UpdateTestResult(TestResult.INCOMPLETE);
                         }
 
                     }
                     else
                     {
                         QITestResult13.UpdateTestDesc("Load 192ohms was not applied");
-                        QITestResult13.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult13.UpdateTestResult(TestResult.INCOMPLETE);
                     }
 
                     AssersionMsg Loadassersionmsg82ohms = m_ObjComm.objhelper.GetloadMessage(FWassersionMsgs, 82, EloadMode.Load,96);
@@ -328,7 +328,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        QITestResult4.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult4.UpdateTestResult(TestResult.INCOMPLETE);
                         QITestResult4.UpdateTestDesc("TPR_MP1B could not switched its load to 82ohms.verify setup and re-run.");
                     }
 
@@ -343,13 +343,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             QITestResult14.UpdateTestDesc("Load 82ohms was not applied");
-                            QITestResult14.UpdateTestResult(TestResult.Incomplete);
+                            QITestResult14.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                     }
                     else
                     {
                         QITestResult14.UpdateTestDesc("Load 96ohms was not applied");
-                        QITestResult14.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult14.UpdateTestResult(TestResult.INCOMPLETE);
                     }
 
                     AssersionMsg Loadassersionmsg42ohms = m_ObjComm.objhelper.GetloadMessage(FWassersionMsgs, 42, EloadMode.Load,82);
@@ -367,7 +367,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        QITestResult5.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult5.UpdateTestResult(TestResult.INCOMPLETE);
                         QITestResult5.UpdateTestDesc("TPR_MP1B could not switched its load to 42ohms.verify setup and re-run.");
                     }
 
@@ -382,13 +382,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             QITestResult15.UpdateTestDesc("Load 42ohms was not applied");
-                            QITestResult15.UpdateTestResult(TestResult.Incomplete);
+                            QITestResult15.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                     }
                     else
                     {
                         QITestResult15.UpdateTestDesc("Load 82ohms was not applied");
-                        QITestResult15.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult15.UpdateTestResult(TestResult.INCOMPLETE);
                     }
 
                     AssersionMsg Loadassersionmsg27ohms = m_ObjComm.objhelper.GetloadMessage(FWassersionMsgs, 27, EloadMode.Load,42);
@@ -407,7 +407,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        QITestResult6.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult6.UpdateTestResult(TestResult.INCOMPLETE);
                         QITestResult6.UpdateTestDesc("TPR_MP1B could not switched its load to 27ohms.verify setup and re-run.");
                     }
 
@@ -422,13 +422,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             QITestResult16.UpdateTestDesc("Load 27ohms was not applied");
-                            QITestResult16.UpdateTestResult(TestResult.Incomplete);
+                            QITestResult16.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                     }
                     else
                     {
                         QITestResult16.UpdateTestDesc("Load 42ohms was not applied");
-                        QITestResult16.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult16.UpdateTestResult(TestResult.INCOMPLETE);
                     }
 
                     AssersionMsg Loadassersionmsg20ohms = m_ObjComm.objhelper.GetloadMessage(FWassersionMsgs, 20, EloadMode.Load,27);
@@ -447,7 +447,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        QITestResult7.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult7.UpdateTestResult(TestResult.INCOMPLETE);
                         QITestResult7.UpdateTestDesc("TPR_MP1B could not switched its load to 20ohms.verify setup and re-run.");
                     }
 
@@ -462,13 +462,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             QITestResult17.UpdateTestDesc("Load 20ohms was not applied");
-                            QITestResult17.UpdateTestResult(TestResult.Incomplete);
+                            QITestResult17.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                     }
                     else
                     {
                         QITestResult17.UpdateTestDesc("Load 27ohms was not applied");
-                        QITestResult17.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult17.UpdateTestResult(TestResult.INCOMPLETE);
                     }
 
                     AssersionMsg Loadassersionmsg16ohms = m_ObjComm.objhelper.GetloadMessage(FWassersionMsgs, 16, EloadMode.Load,20);
@@ -487,7 +487,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        QITestResult8.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult8.UpdateTestResult(TestResult.INCOMPLETE);
                         QITestResult8.UpdateTestDesc("TPR_MP1B could not switched its load to 16ohms.verify setup and re-run.");
                     }
 
@@ -502,13 +502,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             QITestResult18.UpdateTestDesc("Load 16ohms was not applied");
-                            QITestResult18.UpdateTestResult(TestResult.Incomplete);
+                            QITestResult18.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                     }
                     else
                     {
                         QITestResult18.UpdateTestDesc("Load 20ohms was not applied");
-                        QITestResult18.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult18.UpdateTestResult(TestResult.INCOMPLETE);
                     }
 
                     AssersionMsg Loadassersionmsg13ohms = m_ObjComm.objhelper.GetloadMessage(FWassersionMsgs, 13, EloadMode.Load,16);
@@ -527,7 +527,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        QITestResult9.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult9.UpdateTestResult(TestResult.INCOMPLETE);
                         QITestResult9.UpdateTestDesc("TPR_MP1B could not switched its load to 13ohms.verify setup and re-run.");
                     }
 
@@ -542,13 +542,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             QITestResult19.UpdateTestDesc("Load 13ohms was not applied");
-                            QITestResult19.UpdateTestResult(TestResult.Incomplete);
+                            QITestResult19.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                     }
                     else
                     {
                         QITestResult19.UpdateTestDesc("Load 16ohms was not applied");
-                        QITestResult19.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult19.UpdateTestResult(TestResult.INCOMPLETE);
                     }
 
                     AssersionMsg Loadassersionmsg11ohms = m_ObjComm.objhelper.GetloadMessage(FWassersionMsgs, 11, EloadMode.Load,13);
@@ -567,7 +567,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        QITestResult10.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult10.UpdateTestResult(TestResult.INCOMPLETE);
                         QITestResult10.UpdateTestDesc("TPR_MP1B could not switched its load to 11ohms.verify setup and re-run.");
                     }
 
@@ -582,13 +582,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             QITestResult20.UpdateTestDesc("Load 11ohms was not applied");
-                            QITestResult20.UpdateTestResult(TestResult.Incomplete);
+                            QITestResult20.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                     }
                     else
                     {
                         QITestResult20.UpdateTestDesc("Load 13ohms was not applied");
-                        QITestResult20.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult20.UpdateTestResult(TestResult.INCOMPLETE);
                     }
 
                     AssersionMsg asr906ohms = m_ObjComm.objhelper.GetloadMessage(FWassersionMsgs, 9.6, EloadMode.Load,11);
@@ -607,7 +607,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        QITestResult11.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult11.UpdateTestResult(TestResult.INCOMPLETE);
                         QITestResult11.UpdateTestDesc("TPR_MP1B could not switched its load to 9.6ohms.verify setup and re-run.");
                     }
 
@@ -622,13 +622,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             QITestResult21.UpdateTestDesc("Load 9.6ohms was not applied");
-                            QITestResult21.UpdateTestResult(TestResult.Incomplete);
+                            QITestResult21.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                     }
                     else
                     {
                         QITestResult21.UpdateTestDesc("Load 11ohms was not applied");
-                        QITestResult21.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult21.UpdateTestResult(TestResult.INCOMPLETE);
                     }
 
                     // CE sub-tests are added after all load sub-tests, with 23 (before 192 ohms)
@@ -680,7 +680,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // to 12.6 V inclusive. An out-of-window value is
                                             // reported as Incomplete, not Failed.
                                             if (val_12 < 11.4 || val_12 > 12.6)
-                                                QITestResult12.UpdateTestResult(TestResult.Incomplete);
+                                                QITestResult12.UpdateTestResult(TestResult.INCOMPLETE);
                                             else
                                                 QITestResult12.UpdateTestResult(TestResult.Observation);
 
@@ -698,7 +698,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else
                                         {
                                             QITestResult12.UpdateTestDesc("BSUT could not regulate voltage at Final load");
-                                            QITestResult12.UpdateTestResult(TestResult.Incomplete);
+                                            QITestResult12.UpdateTestResult(TestResult.INCOMPLETE);
                                         }
 
                                     }
@@ -706,26 +706,26 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     QITestResult22.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 9.6ohm");
-                                    QITestResult22.UpdateTestResult(TestResult.Failed);
+                                    QITestResult22.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 QITestResult22.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 9.6ohm");
-                                QITestResult22.UpdateTestResult(TestResult.Failed);
+                                QITestResult22.UpdateTestResult(TestResult.FAIL);
                             }
 
                         }
                         else
                         {
                             QITestResult22.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 9.6ohm");
-                            QITestResult22.UpdateTestResult(TestResult.Failed);
+                            QITestResult22.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         QITestResult22.UpdateTestDesc("Tester failed to apply 9.6ohm");
-                        QITestResult22.UpdateTestResult(TestResult.Incomplete);
+                        QITestResult22.UpdateTestResult(TestResult.INCOMPLETE);
                     }
 
                     // Sub-test 22 is added before 12 because the voltage measurement depends on
@@ -739,14 +739,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // An empty packet window is reported on sub-test 11 only. Sub-tests 2 to 10
                     // and 12 to 23 are not added.
-                    QITestResult11.UpdateTestResult(TestResult.Incomplete);
+                    QITestResult11.UpdateTestResult(TestResult.INCOMPLETE);
                     QITestResult11.UpdateTestDesc("BSUT removed power signal before applying final 9.6 ohms load");
                     testobj.AddTest(QITestResult11);
                 }
             }
             else
             {
-                QITestResult1.UpdateTestResult(TestResult.Incomplete);
+                QITestResult1.UpdateTestResult(TestResult.INCOMPLETE);
                 QITestResult1.UpdateTestDesc("Tester could not establish communication with BSUT with Vr= 12V ");
                 testobj.AddTest(QITestResult1);
             }

@@ -87,14 +87,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.SKIP);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testObj.TestResultObject.UpdateTestDesc("Testcase is applicable to BSUT's with Potential Power greater than or equal to 12W");
 
                 }
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.SKIP);
+                testObj.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Base Power Profile BSUT's.");
 
             }
@@ -116,9 +116,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ValidateSubtestEPP3(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.SKIP)
+            else if (testCase.TestResultObject.TestResult != TestResult.SKIPPED)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
             }
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        SetTPRLoad240ohms.UpdateTestResult(TestResult.ERROR);
+                        SetTPRLoad240ohms.UpdateTestResult(TestResult.Error);
                         SetTPRLoad240ohms.UpdateTestDesc("TPR_MP1C could not switched its load to 240ohms." + "verify setup and re-run.");
                     }
                     testobj.AddTest(SetTPRLoad240ohms, true);
@@ -243,13 +243,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             FinalMonitors.UpdateTestDesc("Load 240ohms was not applied");
-                            FinalMonitors.UpdateTestResult(TestResult.ERROR);
+                            FinalMonitors.UpdateTestResult(TestResult.Error);
                         }
                     }
                     else
                     {
                         FinalMonitors.UpdateTestDesc("Calibration load was not applied");
-                        FinalMonitors.UpdateTestResult(TestResult.ERROR);
+                        FinalMonitors.UpdateTestResult(TestResult.Error);
                     }
 
 
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        SetTPRLoad120ohms.UpdateTestResult(TestResult.ERROR);
+                        SetTPRLoad120ohms.UpdateTestResult(TestResult.Error);
                         SetTPRLoad120ohms.UpdateTestDesc("TPR_MP1C could not switched its load to 120ohms." + "verify setup and re-run.");
                     }
                     testobj.AddTest(SetTPRLoad120ohms, true);
@@ -288,13 +288,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             BSUT_Monitors.UpdateTestDesc("Load 120ohms was not applied");
-                            BSUT_Monitors.UpdateTestResult(TestResult.ERROR);
+                            BSUT_Monitors.UpdateTestResult(TestResult.Error);
                         }
                     }
                     else
                     {
                         BSUT_Monitors.UpdateTestDesc("Load 240ohms was not applied");
-                        BSUT_Monitors.UpdateTestResult(TestResult.ERROR);
+                        BSUT_Monitors.UpdateTestResult(TestResult.Error);
                     }
 
 
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        SetTPRLoad82ohms.UpdateTestResult(TestResult.ERROR);
+                        SetTPRLoad82ohms.UpdateTestResult(TestResult.Error);
                         SetTPRLoad82ohms.UpdateTestDesc("TPR_MP1C could not switched its load to 82ohms." + "verify setup and re-run.");
                     }
                     testobj.AddTest(SetTPRLoad82ohms, true);
@@ -326,13 +326,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             BSUT_Monitors1.UpdateTestDesc("Load 82ohms was not applied");
-                            BSUT_Monitors1.UpdateTestResult(TestResult.ERROR);
+                            BSUT_Monitors1.UpdateTestResult(TestResult.Error);
                         }
                     }
                     else
                     {
                         BSUT_Monitors1.UpdateTestDesc("Load 120ohms was not applied");
-                        BSUT_Monitors1.UpdateTestResult(TestResult.ERROR);
+                        BSUT_Monitors1.UpdateTestResult(TestResult.Error);
                     }
 
 
@@ -350,7 +350,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        SetTPRLoad42ohms.UpdateTestResult(TestResult.ERROR);
+                        SetTPRLoad42ohms.UpdateTestResult(TestResult.Error);
                         SetTPRLoad42ohms.UpdateTestDesc("TPR_MP1C could not switched its load to 42ohms." + "verify setup and re-run.");
                     }
                     testobj.AddTest(SetTPRLoad42ohms, true);
@@ -364,14 +364,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             BSUT_Monitors2.UpdateTestDesc("Load 42ohms was not applied");
-                            BSUT_Monitors2.UpdateTestResult(TestResult.ERROR);
+                            BSUT_Monitors2.UpdateTestResult(TestResult.Error);
                         }
 
                     }
                     else
                     {
                         BSUT_Monitors2.UpdateTestDesc("Load 82ohms was not applied");
-                        BSUT_Monitors2.UpdateTestResult(TestResult.ERROR);
+                        BSUT_Monitors2.UpdateTestResult(TestResult.Error);
                     }
 
 
@@ -390,7 +390,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        SetTPRLoad27ohms.UpdateTestResult(TestResult.ERROR);
+                        SetTPRLoad27ohms.UpdateTestResult(TestResult.Error);
                         SetTPRLoad27ohms.UpdateTestDesc("TPR_MP1C could not switched its load to 27ohms." + "verify setup and re-run.");
                     }
                     testobj.AddTest(SetTPRLoad27ohms, true);
@@ -404,14 +404,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             BSUT_Monitors3.UpdateTestDesc("Load 27ohms was not applied");
-                            BSUT_Monitors3.UpdateTestResult(TestResult.ERROR);
+                            BSUT_Monitors3.UpdateTestResult(TestResult.Error);
                         }
 
                     }
                     else
                     {
                         BSUT_Monitors3.UpdateTestDesc("Load 42ohms was not applied");
-                        BSUT_Monitors3.UpdateTestResult(TestResult.ERROR);
+                        BSUT_Monitors3.UpdateTestResult(TestResult.Error);
                     }
 
 
@@ -429,7 +429,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        SetTPRLoad20ohms.UpdateTestResult(TestResult.ERROR);
+                        SetTPRLoad20ohms.UpdateTestResult(TestResult.Error);
                         SetTPRLoad20ohms.UpdateTestDesc("TPR_MP1C could not switched its load to 20ohms." + "verify setup and re-run.");
                     }
                     testobj.AddTest(SetTPRLoad20ohms, true);
@@ -443,14 +443,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             BSUT_Monitors4.UpdateTestDesc("Load 20ohms was not applied");
-                            BSUT_Monitors4.UpdateTestResult(TestResult.ERROR);
+                            BSUT_Monitors4.UpdateTestResult(TestResult.Error);
                         }
 
                     }
                     else
                     {
                         BSUT_Monitors4.UpdateTestDesc("Load 27ohms was not applied");
-                        BSUT_Monitors4.UpdateTestResult(TestResult.ERROR);
+                        BSUT_Monitors4.UpdateTestResult(TestResult.Error);
                     }
 
 
@@ -468,7 +468,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        SetTPRLoad16ohms.UpdateTestResult(TestResult.ERROR);
+                        SetTPRLoad16ohms.UpdateTestResult(TestResult.Error);
                         SetTPRLoad16ohms.UpdateTestDesc("TPR_MP1C could not switched its load to 16ohms." + "verify setup and re-run.");
                     }
                     testobj.AddTest(SetTPRLoad16ohms, true);
@@ -482,14 +482,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             BSUT_Monitors5.UpdateTestDesc("Load 16ohms was not applied");
-                            BSUT_Monitors5.UpdateTestResult(TestResult.ERROR);
+                            BSUT_Monitors5.UpdateTestResult(TestResult.Error);
                         }
 
                     }
                     else
                     {
                         BSUT_Monitors5.UpdateTestDesc("Load 20ohms was not applied");
-                        BSUT_Monitors5.UpdateTestResult(TestResult.ERROR);
+                        BSUT_Monitors5.UpdateTestResult(TestResult.Error);
                     }
 
                     AssersionMsg m_Load14dot4 = m_ObjComm.objhelper.GetloadMessage(assersionmgs, 14.4, EloadMode.RESISTIVE, 16);
@@ -505,7 +505,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        SetTPRLoad14dot4ohms.UpdateTestResult(TestResult.ERROR);
+                        SetTPRLoad14dot4ohms.UpdateTestResult(TestResult.Error);
                         SetTPRLoad14dot4ohms.UpdateTestDesc("TPR_MP1C could not switched its load to 14.4ohms." + "verify setup and re-run.");
                     }
                     testobj.AddTest(SetTPRLoad14dot4ohms, true);
@@ -519,14 +519,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             BSUT_Monitors6.UpdateTestDesc("Load 14.4ohms was not applied");
-                            BSUT_Monitors6.UpdateTestResult(TestResult.ERROR);
+                            BSUT_Monitors6.UpdateTestResult(TestResult.Error);
                         }
 
                     }
                     else
                     {
                         BSUT_Monitors6.UpdateTestDesc("Load 16ohms was not applied");
-                        BSUT_Monitors6.UpdateTestResult(TestResult.ERROR);
+                        BSUT_Monitors6.UpdateTestResult(TestResult.Error);
                     }
 
                     AssersionMsg m_load12 = m_ObjComm.objhelper.GetloadMessage(assersionmgs, 12, EloadMode.RESISTIVE, 14.4);
@@ -543,7 +543,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        SetTPRLoad12ohms.UpdateTestResult(TestResult.ERROR);
+                        SetTPRLoad12ohms.UpdateTestResult(TestResult.Error);
                         SetTPRLoad12ohms.UpdateTestDesc("TPR_MP1C could not switched its load to 12ohms." + "verify setup and re-run.");
                     }
                     testobj.AddTest(SetTPRLoad12ohms, true);
@@ -557,14 +557,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             BSUT_Monitors7.UpdateTestDesc("Load 12ohms was not applied");
-                            BSUT_Monitors7.UpdateTestResult(TestResult.ERROR);
+                            BSUT_Monitors7.UpdateTestResult(TestResult.Error);
                         }
 
                     }
                     else
                     {
                         BSUT_Monitors7.UpdateTestDesc("Load 14.4ohms was not applied");
-                        BSUT_Monitors7.UpdateTestResult(TestResult.ERROR);
+                        BSUT_Monitors7.UpdateTestResult(TestResult.Error);
                     }
 
                     // Attach order sets report order: the load steps first, then FinalMonitors and
@@ -623,7 +623,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // The recorded time is the packet start, while the
                                             // description and mapping use the start minus 0.04 s.
                                             if (dvrecq < 11.4 || dvrecq > 12.6)
-                                                RectivierVoltage.UpdateTestResult(TestResult.ERROR);
+                                                RectivierVoltage.UpdateTestResult(TestResult.Error);
                                             else
                                                 RectivierVoltage.UpdateTestResult(TestResult.PASS);
                                             RectivierVoltage.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(dvrecq) + " ,at " + StaticHelpers.FormatTime(CEmess.dStartTime - 0.04) + " Limits[11.4v ~ 12.6v]");
@@ -633,7 +633,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else
                                         {
                                             RectivierVoltage.UpdateTestDesc("BSUT could not regulate voltage at Final load");
-                                            RectivierVoltage.UpdateTestResult(TestResult.ERROR);
+                                            RectivierVoltage.UpdateTestResult(TestResult.Error);
                                         }
                                     }
                                 }
@@ -662,7 +662,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         FinalMonitors1.UpdateTestDesc("Tester failed to apply 12ohm");
-                        FinalMonitors1.UpdateTestResult(TestResult.ERROR);
+                        FinalMonitors1.UpdateTestResult(TestResult.Error);
                     }
                     testobj.AddTest(FinalMonitors1, true);
                     testobj.AddTest(RectivierVoltage, true);
@@ -671,14 +671,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // This branch covers no packets from the guaranteed-power phase. It reuses the
                     // 12 ohm sub-result to report the loss, so no other load step is attached.
-                    SetTPRLoad12ohms.UpdateTestResult(TestResult.ERROR);
+                    SetTPRLoad12ohms.UpdateTestResult(TestResult.Error);
                     SetTPRLoad12ohms.UpdateTestDesc("BSUT removed power signal before applying final 12 ohms load");
                     testobj.AddTest(SetTPRLoad12ohms, true);
                 }
             }
             else
             {
-                InitialResToBSUT.UpdateTestResult(TestResult.ERROR);
+                InitialResToBSUT.UpdateTestResult(TestResult.Error);
                 InitialResToBSUT.UpdateTestDesc("Tester could not establish communication with BSUT with Vr= 12V ");
                 testobj.AddTest(InitialResToBSUT, true);
             }

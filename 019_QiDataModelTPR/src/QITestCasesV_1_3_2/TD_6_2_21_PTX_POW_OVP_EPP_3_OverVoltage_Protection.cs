@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestEquipmentError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.EquipmentError);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return boolVal;
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_Transfer_Phase, 0, 0, 2400) is QIPhaseControl Status_msg_Did_Phase)
             {
 
-                qiTestcasePhase.UpdateTestResult(TestResult.Pass);
+                qiTestcasePhase.UpdateTestResult(TestResult.PASS);
 
                 testobj.AddTest(qiTestcasePhase);
                 // The load defaults to the potential power value; when a MaxHoldOffTime packet
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, load, EloadMode.CR, -1) is AssersionMsg asrload)
                 {
 
-                    qiTestcaseLoad1.UpdateTestResult(TestResult.Pass);
+                    qiTestcaseLoad1.UpdateTestResult(TestResult.PASS);
                     qiTestcaseLoad1.UpdateTestDesc($"TPR_MP1A Switched its load to {load} ohms. observed at {asrload.dStartTime.FormatTime(Units.ms)}");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestcaseLoad1, asrload.GlobalPktIndex, asrload.dStartTime, asrload.dStopTime);
                     m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Load_Resistance, asrload.dStartTime.ToString(), load.ToString(), Measurement_Unit.ohm, DataSource.None));
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // set load on 2400
                     if (ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, 2400, EloadMode.CR, load) is AssersionMsg asr2400)
                     {
-                        qiTestcaseLoad2400.UpdateTestResult(TestResult.Pass);
+                        qiTestcaseLoad2400.UpdateTestResult(TestResult.PASS);
 
                         qiTestcaseLoad2400.UpdateTestDesc($"TPR_MP1A Switched its load to 2.4Kohms. Observed at {asr2400.dStartTime.FormatTime(Units.ms)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestcaseLoad2400, asr2400.GlobalPktIndex, asr2400.dStartTime, asr2400.dStopTime);
@@ -173,12 +173,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         FWAppObj.FWHost.RTDataManager.GetAverageValue((int)Waveform_Type.Vrect, asr2400.dStartTime - 1, asr2400.dStartTime + 1, out double mindv, out double avedv);
                         if (avedv >= 20)
                         {
-                            qiTestcaseRect1.UpdateTestResult(TestResult.Pass);
+                            qiTestcaseRect1.UpdateTestResult(TestResult.PASS);
                             qiTestcaseRect1.UpdateTestDesc($"TPR regulated Rectified voltage Vr to [20V], Measured regulated Voltage is {avedv.FormatVolt(Units.V, 3)}");
                         }
                         else
                         {
-                            qiTestcaseRect1.UpdateTestResult(TestResult.TestFail);
+                            qiTestcaseRect1.UpdateTestResult(TestResult.FAIL);
                             qiTestcaseRect1.UpdateTestDesc($"TPR Could not regulate Rectified voltage Vr to [20V], Measured regulated Voltage is {avedv.FormatVolt(Units.V, 3)}");
                         }
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Rectified_Voltage, (asr2400.dStartTime - 1).ToString(), avedv.ToString(), Measurement_Unit.Volt, DataSource.None));
@@ -203,11 +203,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             if (count >= 10)
                             {
-                                qiTestcaseCE.UpdateTestResult(TestResult.Pass);
+                                qiTestcaseCE.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
-                                qiTestcaseCE.UpdateTestResult(TestResult.TestEquipmentError);
+                                qiTestcaseCE.UpdateTestResult(TestResult.EquipmentError);
                             }
                             qiTestcaseCE.UpdateTestDesc($"Tester sent {count} CE's with -1,0 and 1 CE values before applying 2.4K ohm.");
                             testobj.AddTest(qiTestcaseCE);
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (avedv > 16)
                                     {
                                         qiTestcaseRect2.UpdateTestDesc($"Load voltage exceeded 16V measured Vr is {avedv.FormatVolt(Units.V, 3)} at {(item.dStartTime + 0.01).FormatTime(Units.ms)}");
-                                        qiTestcaseRect2.UpdateTestResult(TestResult.Pass);
+                                        qiTestcaseRect2.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestcaseRect2, item.GlobalPktIndex, item.dStartTime, item.dStartTime);
                                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Rectified_Voltage, item.dStartTime.ToString(), avedv.ToString(), Measurement_Unit.Volt, DataSource.None));
                                         break;
@@ -253,15 +253,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             // If no sample reached 16 V, including when no packet fell inside the
                             // 0.5 to 1 s window, the result is a fail.
-                            if (qiTestcaseRect2.TestResult != TestResult.Pass)
+                            if (qiTestcaseRect2.TestResult != TestResult.PASS)
                             {
-                                qiTestcaseRect2.UpdateTestResult(TestResult.TestFail);
+                                qiTestcaseRect2.UpdateTestResult(TestResult.FAIL);
                                 qiTestcaseRect2.UpdateTestDesc($"Load voltage does not exceed 16V at any time in between data packets from 500 ms after switching to 2.4Kohms");
                             }
                         }
                         else
                         {
-                            qiTestcaseRect2.UpdateTestResult(TestResult.TestFail);
+                            qiTestcaseRect2.UpdateTestResult(TestResult.FAIL);
                             qiTestcaseRect2.UpdateTestDesc($"BSUT detached after applying 2.4K ohm.");
                         }
                         testobj.AddTest(qiTestcaseRect2);
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // When the 2400 ohm switch is not found, the equipment error is recorded
                         // on the Vrect result.
-                        qiTestcaseRect1.UpdateTestResult(TestResult.TestEquipmentError);
+                        qiTestcaseRect1.UpdateTestResult(TestResult.EquipmentError);
                         qiTestcaseRect1.UpdateTestDesc("TPR_MP1A could not switched its load to 2400 ohms.verify setup and re-run.");
                         testobj.AddTest(qiTestcaseRect1);
 
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    qiTestcaseLoad1.UpdateTestResult(TestResult.TestEquipmentError);
+                    qiTestcaseLoad1.UpdateTestResult(TestResult.EquipmentError);
                     qiTestcaseLoad1.UpdateTestDesc($"Tester failed to apply  {load} ohm.verify setup and re-run.");
                     testobj.AddTest(qiTestcaseLoad1);
 
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 qiTestcasePhase.UpdateTestDesc("Power Transmitter failed to enter Power transfer phase with load of 2400 ohms.\"");
-                qiTestcasePhase.UpdateTestResult(TestResult.TestEquipmentError);
+                qiTestcasePhase.UpdateTestResult(TestResult.EquipmentError);
                 testobj.AddTest(qiTestcasePhase);
 
             }

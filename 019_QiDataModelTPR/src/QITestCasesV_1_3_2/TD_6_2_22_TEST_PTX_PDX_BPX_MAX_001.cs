@@ -78,7 +78,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestEquipmentError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.EquipmentError);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return boolVal;
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // GetExpectedQIphaseWithLoad, with an 8.7 ohm load.
                 if (m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(qIvalidationhelper, Phase_Type.Power_Transfer_Phase, 0, 70, 8.7) is QIPhaseControl qIPhase)
                 {
-                    qiTestcasePhase.UpdateTestResult(TestResult.Pass);
+                    qiTestcasePhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qiTestcasePhase);
                     // Only load switches after the start of the phase are searched, so an 8.7 ohm
                     // step from an earlier phase is not matched.
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // These 1 ms averages are computed but not reported.
                         double load87 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)Waveform_Type.Vinv, loadMsg.dStartTime, 0.001);
                         double load87volt = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)Waveform_Type.Vrect, loadMsg.dStartTime, 0.001);
-                        qiTestcase2024.UpdateTestResult(TestResult.Pass);
+                        qiTestcase2024.UpdateTestResult(TestResult.PASS);
                         qiTestcase2024.UpdateTestDesc($"TPR_1B Switched its load to 8.7ohms at {loadMsg.dStartTime.FormatTime(Units.ms)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestcase2024, loadMsg.GlobalPktIndex, loadMsg.dStartTime, loadMsg.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Load_Resistance, loadMsg.dStartTime.ToString(), "8.7", Measurement_Unit.ohm, DataSource.None));
@@ -125,13 +125,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             if (CElist.Count >= 40)
                             {
-                                qiTestcaseCE.UpdateTestResult(TestResult.Pass);
+                                qiTestcaseCE.UpdateTestResult(TestResult.PASS);
                                 qiTestcaseCE.UpdateTestDesc("Tester sent 40 CE packets containing -1,0,1");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestcaseCE, CElist.First().GlobalPktIndex, CElist.First().dStartTime, CElist.Last().dStopTime);
                             }
                             else
                             {
-                                qiTestcaseCE.UpdateTestResult(TestResult.TestEquipmentError);
+                                qiTestcaseCE.UpdateTestResult(TestResult.EquipmentError);
                                 qiTestcaseCE.UpdateTestDesc("Tester unable to send atleast 40 CE packets containing -1,0,1");
                             }
                             qITest.AddTest(qiTestcaseCE);
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // and can overwrite that result with a pass or fail.
                                 if (qIPhase.qIMsgs.Last().dStopTime - CeInRange.dStartTime < 2 * 60)
                                 {
-                                    measureVR.UpdateTestResult(TestResult.TestEquipmentError);
+                                    measureVR.UpdateTestResult(TestResult.EquipmentError);
                                     measureVR.UpdateTestDesc("BSUT detached while regulating voltage in final step");
                                 }
                                 if (qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.SignalStrengthPacket && x.dStartTime > CeInRange.dStartTime) is List<QIMsg> recMsgs)
@@ -158,15 +158,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         if (avevrect > 7.5)
                                         {
                                             measureVR.UpdateTestDesc($"BSUT exceeded 7.5V measured Vr is {avevrect.ToString("0.0000")}V at {(item.dStopTime + .1).FormatTime(Units.ms)}");
-                                            measureVR.UpdateTestResult(TestResult.Pass);
+                                            measureVR.UpdateTestResult(TestResult.PASS);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(measureVR, item.GlobalPktIndex, item.dStartTime, item.dStopTime);
                                             m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Rectified_Voltage, item.dStopTime.ToString(), avevrect.ToString(), Measurement_Unit.Volt, DataSource.None));
                                             break;
                                         }
                                     }
-                                    if (measureVR.TestResult != TestResult.Pass)
+                                    if (measureVR.TestResult != TestResult.PASS)
                                     {
-                                        measureVR.UpdateTestResult(TestResult.TestFail);
+                                        measureVR.UpdateTestResult(TestResult.FAIL);
                                         measureVR.UpdateTestDesc($"BSUT does not exceeded 7.5V in Step5.");
                                         // On a fail, the last sampled value is recorded; this
                                         // throws when recMsgs is empty.
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                measureVR.UpdateTestResult(TestResult.TestEquipmentError);
+                                measureVR.UpdateTestResult(TestResult.EquipmentError);
                                 measureVR.UpdateTestDesc("TPR unable to send CE's with (0 ~ 3) for attempting Ul");
                             }
                             qITest.AddTest(measureVR);
@@ -187,14 +187,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
 
                     {
-                        qiTestcase2024.UpdateTestResult(TestResult.TestEquipmentError);
+                        qiTestcase2024.UpdateTestResult(TestResult.EquipmentError);
                         qiTestcase2024.UpdateTestDesc("TPR_1B unable to switch its load to 8.7 ohms.verify setup and re-run.");
                         qITest.AddTest(qiTestcase2024);
                     }
                 }
                 else
                 {
-                    qiTestcasePhase.UpdateTestResult(TestResult.TestEquipmentError);
+                    qiTestcasePhase.UpdateTestResult(TestResult.EquipmentError);
                     qiTestcasePhase.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with minimum CE packets and unable to switch to Target load power, Verify the setup and rerun");
                     qITest.AddTest(qiTestcasePhase);
                 }

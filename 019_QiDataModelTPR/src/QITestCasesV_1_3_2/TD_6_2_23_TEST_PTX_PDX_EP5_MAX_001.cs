@@ -94,7 +94,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Test Case is applicable to EPP5 Transmitters.");
 
             }
@@ -114,9 +114,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);// we are using MRA coil #0 index to validate.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Manual);
+                testCase.TestResultObject.UpdateTestResult(TestResult.MANUAL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         //Verify Power transfer phase & potential load power
                         {
-                            TD6_2_Verify_Transfer_Phase.UpdateTestResult(TestResult.Pass);
+                            TD6_2_Verify_Transfer_Phase.UpdateTestResult(TestResult.PASS);
                             qITest.AddTest(TD6_2_Verify_Transfer_Phase, true);
                         }
 
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             double dsign = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataSource.Isense, loadmsgobj.dStartTime, 0.001, "");
                             double dVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataSource.Vrect, loadmsgobj.dStartTime, 0.001, "");
-                            TD6_2_Step_to_Target_LoadPower.UpdateTestResult(TestResult.Pass);
+                            TD6_2_Step_to_Target_LoadPower.UpdateTestResult(TestResult.PASS);
                             TD6_2_Step_to_Target_LoadPower.UpdateTestDesc("TPR_1F Switched its load to 8.7ohms at " + StaticHelpers.FormatTime(loadmsgobj.dStartTime, Units.MS));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TD6_2_Step_to_Target_LoadPower, loadmsgobj.GlobalPktIndex, loadmsgobj.dStartTime, loadmsgobj.dStopTime);
                             // Records the configured 8.7 ohm value at the switch time, not a
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             List<AppFrameWork.QIMsg> qimsgs = ObjComm.objhelper.GetCEMsgswithExpectedValues(qIPhase.qIMsgs, qIPhase.qIMsgs.First().iMsgInd, new List<int>() { -1, 0, 1 }, 40);
                             if (qimsgs.Count >= 40)
                             {
-                                TD6_2_Verify_CE_packets.UpdateTestResult(TestResult.Pass);
+                                TD6_2_Verify_CE_packets.UpdateTestResult(TestResult.PASS);
                                 TD6_2_Verify_CE_packets.UpdateTestDesc("Tester sent 40 CE packets containing -1,0,1");
                                 // The mapped range runs from the first to the last qualifying CE
                                 // packet.
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                TD6_2_Verify_CE_packets.UpdateTestResult(TestResult.Manual);
+                                TD6_2_Verify_CE_packets.UpdateTestResult(TestResult.MANUAL);
                                 TD6_2_Verify_CE_packets.UpdateTestDesc("Tester unable to send atleast 40 CE packets containing -1,0,1");
                             }
                             qITest.AddTest(TD6_2_Verify_CE_packets, true);
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // 110 s, which is Manual.
                                 if (qIPhase.qIMsgs.Last().dStopTime - CeInRange.dStartTime < 120)
                                 {
-                                    TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.Manual);
+                                    TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.MANUAL);
                                     TD6_2_Monitor_Load_voltage.UpdateTestDesc("BSUT detached while regulating voltage in final step");
                                 }
                                 // Only Identification packets after the command are sampled. Vrect
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (dVlmid > 7.5)
                                     {
                                         TD6_2_Monitor_Load_voltage.UpdateTestDesc("BSUT exceeded 7.5V measured Vr is " + dVlmid.ToString("0.0000") + "V at " + StaticHelpers.FormatTime(obj.dStopTime + 0.1, Units.MS));
-                                        TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.Fail);
+                                        TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.FAIL);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(TD6_2_Monitor_Load_voltage, obj.GlobalPktIndex, obj.dStartTime, obj.dStopTime);
                                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", obj.dStopTime.ToString(), dVlmid.ToString(), (Measurement_Unit)2, "None"));
                                         break;
@@ -235,9 +235,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 // When nothing exceeded the limit, the last sample taken is stored
                                 // as the measurement.
-                                if (TD6_2_Monitor_Load_voltage.TestResult != TestResult.Fail)
+                                if (TD6_2_Monitor_Load_voltage.TestResult != TestResult.FAIL)
                                 {
-                                    TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.Pass);
+                                    TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.PASS);
                                     TD6_2_Monitor_Load_voltage.UpdateTestDesc("BSUT does not exceeded 7.5V in Step5.");
                                     m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (qIMsgs.Last().dStopTime + 0.1).ToString(), dVlmid.ToString(), (Measurement_Unit)2, "None"));
                                 }
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // With no WiPowerCommand inside the phase, the voltage cannot be
                                 // judged, so the result is Manual.
-                                TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.Manual);
+                                TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.MANUAL);
                                 TD6_2_Monitor_Load_voltage.UpdateTestDesc("TPR unable to send CE's with (0 ~ 3) for attempting Ul");
                             }
 
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             /// TPR_1F unable to swithc its load after BSUT trasfered power/Bsut detched while switching load in seek steps
-                            TD6_2_Step_to_Target_LoadPower.UpdateTestResult(TestResult.Manual);
+                            TD6_2_Step_to_Target_LoadPower.UpdateTestResult(TestResult.MANUAL);
                             TD6_2_Step_to_Target_LoadPower.UpdateTestDesc("TPR_1F unable to switch its load to 8.7 ohms.verify setup and re-run.");
                             qITest.AddTest(TD6_2_Step_to_Target_LoadPower, true);
 
@@ -264,7 +264,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        TD6_2_Verify_Transfer_Phase.UpdateTestResult(TestResult.Manual);
+                        TD6_2_Verify_Transfer_Phase.UpdateTestResult(TestResult.MANUAL);
                         TD6_2_Verify_Transfer_Phase.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with minimum CE packets and unable to switch to Target load power, Verify the setup and rerun.");
                         qITest.AddTest(TD6_2_Verify_Transfer_Phase, true);
                     }

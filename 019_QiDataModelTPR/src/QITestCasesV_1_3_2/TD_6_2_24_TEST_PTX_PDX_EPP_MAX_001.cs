@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Manual);
+                testCase.TestResultObject.UpdateTestResult(TestResult.MANUAL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
 
                         //Verify Power transfer phase & potential load power
-                        TD6_2_Verify_Transfer_Phase.UpdateTestResult(TestResult.Pass);
+                        TD6_2_Verify_Transfer_Phase.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(TD6_2_Verify_Transfer_Phase, true);
 
 
@@ -169,16 +169,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Manual, not Fail.
                             if ((msgele.DecodedVal / 2d) == QIHelper.PotentialPowerValue)
                             {
-                                TD6_2_Verify_Potential_Load_Power.UpdateTestResult(TestResult.Pass);
+                                TD6_2_Verify_Potential_Load_Power.UpdateTestResult(TestResult.PASS);
                                 TD6_2_Verify_Potential_Load_Power.UpdateTestDesc($"The potential Load power retrieved from PT is [{(msgele.DecodedVal / 2d)}W] equal to the advertised Potential Load Power level [{QIHelper.PotentialPowerValue}W]");
                             }
                             else
                             {
-                                TD6_2_Verify_Potential_Load_Power.UpdateTestResult(TestResult.Manual);
+                                TD6_2_Verify_Potential_Load_Power.UpdateTestResult(TestResult.MANUAL);
                                 TD6_2_Verify_Potential_Load_Power.UpdateTestDesc($"The potential Load power retrieved from PT is [{(msgele.DecodedVal / 2d)}W] not equal to the advertised Potential Load Power level [{QIHelper.PotentialPowerValue}W]");
                             }
                         }
-                        else { TD6_2_Verify_Potential_Load_Power.UpdateTestResult(TestResult.Manual); TD6_2_Verify_Potential_Load_Power.UpdateTestDesc("Tester unable to send SRQ/gp packet."); }
+                        else { TD6_2_Verify_Potential_Load_Power.UpdateTestResult(TestResult.MANUAL); TD6_2_Verify_Potential_Load_Power.UpdateTestDesc("Tester unable to send SRQ/gp packet."); }
                         // The potential power result is added whether or not the packet was found,
                         // before the load-switch check.
                         qITest.AddTest(TD6_2_Verify_Potential_Load_Power, true);
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             double dsign = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataSource.Isense, loadmsgobj.dStartTime, 0.001, "");
                             double dVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataSource.Vrect, loadmsgobj.dStartTime, 0.001, "");
-                            TD6_2_Step_to_Target_LoadPower.UpdateTestResult(TestResult.Pass);
+                            TD6_2_Step_to_Target_LoadPower.UpdateTestResult(TestResult.PASS);
                             // The load is printed to two decimals at most, so 9.6 ohms appears as
                             // "9.6ohms".
                             TD6_2_Step_to_Target_LoadPower.UpdateTestDesc("TPR_MP1B Switched its load to " + TargetPowerValue.ToString("0.##") + "ohms at " + StaticHelpers.FormatTime(loadmsgobj.dStartTime, Units.MS));
@@ -206,13 +206,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             List<AppFrameWork.QIMsg> qimsgs = ObjComm.objhelper.GetCEMsgswithExpectedValues(qIPhase.qIMsgs, qIPhase.qIMsgs.First().iMsgInd, new List<int>() { -1, 0, 1 }, 40);
                             if (qimsgs.Count >= 40)
                             {
-                                TD6_2_Verify_CE_packets.UpdateTestResult(TestResult.Pass);
+                                TD6_2_Verify_CE_packets.UpdateTestResult(TestResult.PASS);
                                 TD6_2_Verify_CE_packets.UpdateTestDesc("Tester sent 40 CE packets containing -1,0,1");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(TD6_2_Verify_CE_packets, qimsgs.First().GlobalPktIndex, qimsgs.First().dStartTime, qimsgs.Last().dStopTime);
                             }
                             else
                             {
-                                TD6_2_Verify_CE_packets.UpdateTestResult(TestResult.Manual);
+                                TD6_2_Verify_CE_packets.UpdateTestResult(TestResult.MANUAL);
                                 TD6_2_Verify_CE_packets.UpdateTestDesc("Tester unable to send atleast 40 CE packets containing -1,0,1");
                             }
                             qITest.AddTest(TD6_2_Verify_CE_packets, true);
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // A shorter span means the BSUT left before regulation finished.
                                 if (qIPhase.qIMsgs.Last().dStopTime - CeInRange.dStartTime < 117.6)
                                 {
-                                    TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.Manual);
+                                    TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.MANUAL);
                                     TD6_2_Monitor_Load_voltage.UpdateTestDesc("BSUT detached while regulating voltage in final step");
                                 }
                                 // Vrect is sampled 0.1 s after each Identification packet that
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (dVlmid > 13.7)
                                     {
                                         TD6_2_Monitor_Load_voltage.UpdateTestDesc("BSUT exceeded 13.7V measured Vr is " + dVlmid.ToString("0.0000") + "V at " + StaticHelpers.FormatTime(obj.dStopTime + 0.1, Units.MS));
-                                        TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.Fail);
+                                        TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.FAIL);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(TD6_2_Monitor_Load_voltage, obj.GlobalPktIndex, obj.dStartTime, obj.dStopTime);
                                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", obj.dStopTime.ToString(), dVlmid.ToString(), (Measurement_Unit)2, "None"));
                                         break;
@@ -252,9 +252,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 // When no sample exceeded the limit, the last value sampled is
                                 // stored as the measurement.
-                                if (TD6_2_Monitor_Load_voltage.TestResult != TestResult.Fail)
+                                if (TD6_2_Monitor_Load_voltage.TestResult != TestResult.FAIL)
                                 {
-                                    TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.Pass);
+                                    TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.PASS);
                                     TD6_2_Monitor_Load_voltage.UpdateTestDesc("BSUT does not exceeded 13.7V in Step6.");
                                     m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (qIMsgs.Last().dStopTime + 0.1).ToString(), dVlmid.ToString(), (Measurement_Unit)2, "None"));
                                 }
@@ -264,7 +264,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // With no WiPowerCommand inside the phase, the voltage cannot be
                                 // judged, so the result is Manual.
-                                TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.Manual);
+                                TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.MANUAL);
                                 TD6_2_Monitor_Load_voltage.UpdateTestDesc("TPR unable to send CE's with (0 ~ 3) for attempting Ul");
                             }
 
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else //TPR_1F unable to swithc its load after BSUT trasfered power/Bsut detched while switching load in seek steps
                         {
-                            TD6_2_Step_to_Target_LoadPower.UpdateTestResult(TestResult.Manual);
+                            TD6_2_Step_to_Target_LoadPower.UpdateTestResult(TestResult.MANUAL);
                             TD6_2_Step_to_Target_LoadPower.UpdateTestDesc("TPR_MP1B unable to switch its load to " + TargetPowerValue.ToString("0.##") + "ohms.verify setup and re-run.");
                             qITest.AddTest(TD6_2_Step_to_Target_LoadPower, true);
 
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        TD6_2_Verify_Transfer_Phase.UpdateTestResult(TestResult.Manual);
+                        TD6_2_Verify_Transfer_Phase.UpdateTestResult(TestResult.MANUAL);
                         TD6_2_Verify_Transfer_Phase.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with minimum CE packets and unable to switch to Target load power.");
                         qITest.AddTest(TD6_2_Verify_Transfer_Phase, true);
                     }

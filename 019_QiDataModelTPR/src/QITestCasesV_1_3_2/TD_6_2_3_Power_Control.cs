@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, verify setup and re-run", -1);
             }
             // Always returns false, because the pass or fail state is held in
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // this fails, only this entry is added and no other subtest runs.
                 m_ObjComm.objhelper.validateVR(digitalmesgrslt, phase.qIMsgs, 7.0, 2);
 
-                if (digitalmesgrslt.TestResult == TestResult.Pass)
+                if (digitalmesgrslt.TestResult == TestResult.PASS)
                 {
                     testobj.AddTest(digitalmesgrslt, true);
 
@@ -137,12 +137,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     var signalstrength = m_ObjComm.objhelper.GetExpectedPacketfromPhase(prevphase, MsgType.SIG_STR, 1);
                     if (signalstrength != null)
                     {
-                        signalstrengthpktref.UpdateTestResult(TestResult.Pass);
+                        signalstrengthpktref.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(signalstrengthpktref, signalstrength.GlobalPktIndex, signalstrength.dStartTime, signalstrength.dStopTime);
                     }
                     else
                     {
-                        signalstrengthpktref.UpdateTestResult(TestResult.Incomplete);
+                        signalstrengthpktref.UpdateTestResult(TestResult.INCOMPLETE);
                         signalstrengthpktref.UpdateTestDesc($"Tester Could not sent Signal Strength message, verify setup and re-run.", -1);
                     }
 
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // CE passes as soon as a qualifying packet is found. Its description
                         // states the ten-packet sequence, but only the single neighbouring packet
                         // on each side is checked here.
-                        CE.UpdateTestResult(TestResult.Pass);
+                        CE.UpdateTestResult(TestResult.PASS);
                         CE.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/-60 data packet, and ten CE/0 data packets at " + StaticHelpers.FormatTime(Ceqimsgval.dStartTime, Units.ms), -1);
 
                         testobj.AddTest(CE, true);
@@ -274,50 +274,50 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         //V1 should be 7.0V +/- 2%
                         if (mlv1opencondition < 6.86 || mlv1opencondition > 7.14)
                         {
-                            Vrec_1.UpdateTestResult(TestResult.Fail);
+                            Vrec_1.UpdateTestResult(TestResult.FAIL);
                         }                      
                         else
                         {
-                            Vrec_1.UpdateTestResult(TestResult.Pass);
+                            Vrec_1.UpdateTestResult(TestResult.PASS);
                         }
 
                         //V2 should be within 5.0V ~ 6.8V
                         if (mlv1closecondition < 5.0 || mlv1closecondition > 6.8)
                         {
-                            Vrec_2.UpdateTestResult(TestResult.Fail);
+                            Vrec_2.UpdateTestResult(TestResult.FAIL);
                         }
                         else
                         {
-                            Vrec_2.UpdateTestResult(TestResult.Pass);
+                            Vrec_2.UpdateTestResult(TestResult.PASS);
                         }
 
                         if (computepoweratvrec < minlimit || computepoweratvrec > maxlimit)
                         {
-                            Vrec_3.UpdateTestResult(TestResult.Fail);
+                            Vrec_3.UpdateTestResult(TestResult.FAIL);
                         }
                         else
                         {
-                            Vrec_3.UpdateTestResult(TestResult.Pass);
+                            Vrec_3.UpdateTestResult(TestResult.PASS);
                         }
 
                         // Vmin is bounded above by V2 and Vmax below by V2, so an ordinary drop
                         // places V2 between the two extremes.
                         if (_voltagedouble1 < vrec_min_limit || _voltagedouble1 > mlv1closecondition)
                         {
-                            Vrec_min.UpdateTestResult(TestResult.Fail);
+                            Vrec_min.UpdateTestResult(TestResult.FAIL);
                         }
                         else
                         {
-                            Vrec_min.UpdateTestResult(TestResult.Pass);
+                            Vrec_min.UpdateTestResult(TestResult.PASS);
                         }
 
                         if (_voltagedouble2 < mlv1closecondition || _voltagedouble2 > vrec_max_limit)
                         {
-                            Vrec_max.UpdateTestResult(TestResult.Fail);
+                            Vrec_max.UpdateTestResult(TestResult.FAIL);
                         }
                         else
                         {
-                            Vrec_max.UpdateTestResult(TestResult.Pass);
+                            Vrec_max.UpdateTestResult(TestResult.PASS);
                         }
 
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V1",
@@ -355,7 +355,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        CE.UpdateTestResult(TestResult.Incomplete);
+                        CE.UpdateTestResult(TestResult.INCOMPLETE);
                         CE.UpdateTestDesc($"Tester unable to send Control Error Message with Control Error value -60.", -1);
                         testobj.AddTest(CE, true);
                     }
@@ -365,7 +365,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                CE.UpdateTestResult(TestResult.Incomplete);
+                CE.UpdateTestResult(TestResult.INCOMPLETE);
                 CE.UpdateTestDesc($"Tester could not sent CE -60 packet,Verify setup and re-run again.", -1);
                 testobj.AddTest(CE, true);
             }

@@ -87,7 +87,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The 7 and 2 are passed to the helper's rectified voltage check; the later steps
                 // run only when this item passes.
                 m_ObjComm.objhelper.validateVR(qIitem1, ptphase.qIMsgs, 7, 2, false);
-                if (qIitem1.TestResult == TestResult.Pass)
+                if (qIitem1.TestResult == TestResult.PASS)
                 {
                     testobj.AddTest(qIitem1, true);
                     QIPhaseControl objPreviousPC = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.IdentificationPhase, ptphase.index);
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     if (objCEOFF != null)
                     {
-                        qIitemCEMinus60.UpdateTestResult(TestResult.Pass);
+                        qIitemCEMinus60.UpdateTestResult(TestResult.PASS);
                         qIitemCEMinus60.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/+60 data packet, and ten CE/0 data packets at " +
                         StaticHelpers.FormatTime(objCEOFF.dStartTime, AppFrameWork.Units.s), -1);
 
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Passing needs a Tstabilize from 100ms to 200ms; under 100ms fails.
                         if (TstableTime < 0.1)
                         {
-                            qIitemTstabl.UpdateTestResult(TestResult.Fail);
+                            qIitemTstabl.UpdateTestResult(TestResult.FAIL);
                             if (TstableTime == 0)
                                 qIitemTstabl.UpdateTestDesc("Voltage not regulated to 7.2V after sending CE with +60, Unable to measure Tstabilize time");
                             else
@@ -177,12 +177,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // lower limit.
                             if (TstableTime > 0.2)
                             {
-                                qIitemTstabl.UpdateTestResult(TestResult.Fail);
+                                qIitemTstabl.UpdateTestResult(TestResult.FAIL);
                                 qIitemTstabl.UpdateTestDesc("BSUT unable to regulate 7.2V, Measured Tstabilize time is 0ms, Limits : >=100mS");
                             }
                             else
                             {
-                                qIitemTstabl.UpdateTestResult(TestResult.Pass);
+                                qIitemTstabl.UpdateTestResult(TestResult.PASS);
                                 qIitemTstabl.UpdateTestDesc("Measured BSUT time is " + StaticHelpers.FormatTime(TstableTime, AppFrameWork.Units.s) + " Limits : >=100mS");
                             }
                         }

@@ -102,14 +102,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The first item passes only if the receiver reached a rectified voltage of 7V in
                 // the captured phases.
                 if (m_ObjComm.objhelper.ValidateBSUT_PTC(qIitem1, QipktData.QIPhaseControl, 7, 0, true))
-                    qIitem1.UpdateTestResult(TestResult.Pass);
+                    qIitem1.UpdateTestResult(TestResult.PASS);
                 else
                     qIitem1.UpdateTestResult(TestResult.LostCommunication);
                 testobj.AddTest(qIitem1, true);
 
                 if (objSSmsg != null)
                 {
-                    qIitemSigStrength.UpdateTestResult(TestResult.Pass);
+                    qIitemSigStrength.UpdateTestResult(TestResult.PASS);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qIitemSigStrength, objSSmsg.GlobalPktIndex, objSSmsg.dStartTime, objSSmsg.dStopTime);
                 }
                 else
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 if (objCEOFF != null)
                 {
-                    qIitemCEMinus60.UpdateTestResult(TestResult.Pass);
+                    qIitemCEMinus60.UpdateTestResult(TestResult.PASS);
                     qIitemCEMinus60.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/-60 data packet, and ten CE/0 data packets at " +
                         StaticHelpers.FormatTime(objCEOFF.dStartTime, AppFrameWork.Units.s), -1);
                     testobj.AddTest(qIitemCEMinus60, true);
@@ -217,28 +217,28 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // V1 must be 7V plus or minus 2% before the step takes effect.
                     if (V1 < 6.86 || V1 > 7.14)
-                        qIitemV1.UpdateTestResult(TestResult.Fail);
+                        qIitemV1.UpdateTestResult(TestResult.FAIL);
                     else
-                        qIitemV1.UpdateTestResult(TestResult.Pass);
+                        qIitemV1.UpdateTestResult(TestResult.PASS);
                     // After the -60 step, V2 must have dropped into the range from 5.0V to 6.8V.
                     if (V2 < 5 || V2 > 6.8)
-                        qIitemV2.UpdateTestResult(TestResult.Fail);
+                        qIitemV2.UpdateTestResult(TestResult.FAIL);
                     else
-                        qIitemV2.UpdateTestResult(TestResult.Pass);
+                        qIitemV2.UpdateTestResult(TestResult.PASS);
                     if (V3 < V3Low || V3 > V3High)
-                        qIitemV3.UpdateTestResult(TestResult.Fail);
+                        qIitemV3.UpdateTestResult(TestResult.FAIL);
                     else
-                        qIitemV3.UpdateTestResult(TestResult.Pass);
+                        qIitemV3.UpdateTestResult(TestResult.PASS);
                     // Vmin and Vmax are checked against V2, so each pass depends on the V2 sample
                     // as well as on its own window.
                     if (Vmin < VminLow || Vmin > V2)
-                        qIitemVmin.UpdateTestResult(TestResult.Fail);
+                        qIitemVmin.UpdateTestResult(TestResult.FAIL);
                     else
-                        qIitemVmin.UpdateTestResult(TestResult.Pass);
+                        qIitemVmin.UpdateTestResult(TestResult.PASS);
                     if (Vmax < V2 || Vmax > VmaxHigh)
-                        qIitemVmax.UpdateTestResult(TestResult.Fail);
+                        qIitemVmax.UpdateTestResult(TestResult.FAIL);
                     else
-                        qIitemVmax.UpdateTestResult(TestResult.Pass);
+                        qIitemVmax.UpdateTestResult(TestResult.PASS);
 
                     qIitemV1.UpdateTestDesc(string.Format("Measured Rectified Voltage V1 is {0}V at {1}S , Limits: [6.86V ~ 7.14V]", V1, (objCEOFF.dStopTime + 0.044).ToString("##.####")), -1);
                     qIitemV2.UpdateTestDesc(string.Format("Measured Rectified Voltage V2 is {0}V at {1}S , Limits: [5.0V ~ 6.8V]", V2, (objCEOFF.dStopTime + 0.074).ToString("##.####")), -1);

@@ -52,7 +52,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    this.testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                    this.testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                     this.testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP devices having Potential Load Power value >= 15W", -1);
                 }
             }
@@ -76,9 +76,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // A NotApplicable result from ExecuteTestcase is kept. Only an applicable run with
                 // no captured data becomes a failure.
-                if (testObj.TestResultObject.TestResult != TestResult.NotApplicable)
+                if (testObj.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testObj.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -112,19 +112,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 primsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(_phasebeforepower, MsgType.SignalStrengthPacket); // signalstrength packet 
                 // 12 is the target rectified voltage, matching the Vr = 12 V setup.
                 if (m_ObjComm.objhelper.ValidateBSUT_PTC(_pTx9_2Passed, QipktData.QIPhaseControl, 12, 0, true))
-                    _pTx9_2Passed.UpdateTestResult(TestResult.Pass);
+                    _pTx9_2Passed.UpdateTestResult(TestResult.PASS);
                 else
-                    _pTx9_2Passed.UpdateTestResult(TestResult.Fail);
+                    _pTx9_2Passed.UpdateTestResult(TestResult.FAIL);
                 testobj.AddTest(_pTx9_2Passed);
 
                 if (primsg != null)
                 {
-                    _signalstrength.UpdateTestResult(TestResult.Pass);
+                    _signalstrength.UpdateTestResult(TestResult.PASS);
                     Map_TestResult_Index_Timing(_signalstrength, primsg.GlobalPktIndex, primsg.dStartTime, primsg.dStopTime);
                 }
                 else
                 {
-                    _signalstrength.UpdateTestResult(TestResult.Fail);
+                    _signalstrength.UpdateTestResult(TestResult.FAIL);
                     _signalstrength.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run.", -1);
                 }
                 testobj.AddTest(_signalstrength);
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // the CE failure is reported.
                 if (_fopt_ten_Packet != null)
                 {
-                    _ctrlerr.UpdateTestResult(TestResult.Pass);
+                    _ctrlerr.UpdateTestResult(TestResult.PASS);
                     _ctrlerr.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/-60 data packet, and ten CE/0 data packets at " + StaticHelpers.FormatTime(_fopt_ten_Packet.dStartTime, Units.S), -1);
 
                     double _min1 = 0;
@@ -241,39 +241,39 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // operating point set up in ExecuteTestcase.
                     if (_Average_rectv1 < 11.76 || _Average_rectv1 > 12.24)
                     {
-                        _minmax1.UpdateTestResult(TestResult.Failed);
+                        _minmax1.UpdateTestResult(TestResult.FAIL);
                     }
                     else
-                        _minmax1.UpdateTestResult(TestResult.Pass);
+                        _minmax1.UpdateTestResult(TestResult.PASS);
                     // V2 uses a fixed absolute window rather than one relative to V1.
                     if (_Average_rectv2 < 7 || _Average_rectv2 > 11)
                     {
-                        _minmax2.UpdateTestResult(TestResult.Failed);
+                        _minmax2.UpdateTestResult(TestResult.FAIL);
                     }
                     else
-                        _minmax2.UpdateTestResult(TestResult.Pass);
+                        _minmax2.UpdateTestResult(TestResult.PASS);
                     if (_Average_rectv3 < _limit1 || _Average_rectv3 > _limit2)
                     {
-                        _minmax3.UpdateTestResult(TestResult.Failed);
+                        _minmax3.UpdateTestResult(TestResult.FAIL);
                     }
                     else
-                        _minmax3.UpdateTestResult(TestResult.Pass);
+                        _minmax3.UpdateTestResult(TestResult.PASS);
                     // Vmin is bounded above by V2 itself, so a dip that never goes below V2 still
                     // passes.
                     if (_min1 < _limit3 || _min1 > _Average_rectv2)
                     {
-                        _minmax4.UpdateTestResult(TestResult.Failed);
+                        _minmax4.UpdateTestResult(TestResult.FAIL);
                     }
                     else
-                        _minmax4.UpdateTestResult(TestResult.Pass);
+                        _minmax4.UpdateTestResult(TestResult.PASS);
                     // Vmax is bounded below by V2, so the window must contain at least one sample
                     // at or above V2.
                     if (_max1 < _Average_rectv2 || _max1 > _limit4)
                     {
-                        _minmax5.UpdateTestResult(TestResult.Failed);
+                        _minmax5.UpdateTestResult(TestResult.FAIL);
                     }
                     else
-                        _minmax5.UpdateTestResult(TestResult.Pass);
+                        _minmax5.UpdateTestResult(TestResult.PASS);
 
                     _minmax1.UpdateTestDesc(string.Format("Measured Rectified Voltage V1 is {0}V at {1}S , Limits: [11.76V ~ 12.24V]", _Average_rectv1, (_fopt_ten_Packet.dStopTime + 0.044).ToString("##.#####")), -1);
                     _minmax2.UpdateTestDesc(string.Format("Measured Rectified Voltage V2 is {0}V at {1}S , Limits: [7V ~ 11V]", _Average_rectv2, (_fopt_ten_Packet.dStopTime + 0.074).ToString("##.#####")), -1);
@@ -300,14 +300,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    _ctrlerr.UpdateTestResult(TestResult.Fail);
+                    _ctrlerr.UpdateTestResult(TestResult.FAIL);
                     _ctrlerr.UpdateTestDesc("Tester unable to send Control Error Message with Control Error value -60.", -1);
                     testobj.AddTest(_ctrlerr);
                 }
             }
             else
             {
-                _pTx9_2Passed.UpdateTestResult(TestResult.Fail);
+                _pTx9_2Passed.UpdateTestResult(TestResult.FAIL);
                 _pTx9_2Passed.UpdateTestDesc("Power Transmitter not entered into power transfer phase with Control Error value -60.", -1);
                 testobj.AddTest(_pTx9_2Passed);
             }

@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
             else {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bResult;
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr64ohms.dStartTime.ToString(), "64", Measurement_Unit.Ohms, "None"));
                     }
                     else {
-                        _eSetload64ohms.UpdateTestResult(TestResult.INVALID);
+                        _eSetload64ohms.UpdateTestResult(TestResult.Invalid);
                         _eSetload64ohms.UpdateTestDesc("TPR_1C could not switched its load to 64ohms.verify setup and re-run.");
                     }
                     testobj.AddTest(_eSetload64ohms, true);
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                             }
                             else {
                                 _eCheckCEbetvween64and32.UpdateTestDesc("Control Error packets with -1, 0, +1 count before " + asr64ohms.MsgDesc + " load is less than 10");
-                                _eCheckCEbetvween64and32.UpdateTestResult(TestResult.INVALID);
+                                _eCheckCEbetvween64and32.UpdateTestResult(TestResult.Invalid);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(_eCheckCEbetvween64and32, asr64ohms.GlobalPktIndex,
                              asr64ohms.dStartTime, asr64ohms.dStartTime);
                             }
@@ -134,14 +134,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                         }
                         else {
                             _eCheckCEbetvween64and32.UpdateTestDesc("10 Control Error packets with -1, 0, +1 was not found before " + asr64ohms.MsgDesc);
-                            _eCheckCEbetvween64and32.UpdateTestResult(TestResult.INVALID);
+                            _eCheckCEbetvween64and32.UpdateTestResult(TestResult.Invalid);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(_eCheckCEbetvween64and32, asr64ohms.GlobalPktIndex,
                            asr64ohms.dStartTime, asr64ohms.dStartTime);
                         }
                     }
                     else {
                         _eCheckCEbetvween64and32.UpdateTestDesc("Load 64ohms was not applied");
-                        _eCheckCEbetvween64and32.UpdateTestResult(TestResult.INVALID);
+                        _eCheckCEbetvween64and32.UpdateTestResult(TestResult.Invalid);
                     }
                     // Each later load lookup also passes the load it steps down from (64, then 32,
                     // then 16), so the switches are matched in order.
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr32ohms.dStartTime.ToString(), "32", Measurement_Unit.Ohms, "None"));
                     }
                     else {
-                        _eSetload32ohms.UpdateTestResult(TestResult.INVALID);
+                        _eSetload32ohms.UpdateTestResult(TestResult.Invalid);
                         _eSetload32ohms.UpdateTestDesc("TPR_1C could not switched its load to 32ohms.verify setup and re-run.");
                     }
                     testobj.AddTest(_eSetload32ohms, true);
@@ -166,12 +166,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                         }
                         else {
                             _eCheckCEbetvween32and16.UpdateTestDesc("Load 32ohms was not applied");
-                            _eCheckCEbetvween32and16.UpdateTestResult(TestResult.INVALID);
+                            _eCheckCEbetvween32and16.UpdateTestResult(TestResult.Invalid);
                         }
                     }
                     else {
                         _eCheckCEbetvween32and16.UpdateTestDesc("Load 64ohms was not applied");
-                        _eCheckCEbetvween32and16.UpdateTestResult(TestResult.INVALID);
+                        _eCheckCEbetvween32and16.UpdateTestResult(TestResult.Invalid);
                     }
                     var asr16ohms = ObjComm.objhelper.GetloadMessage(asr, 16, EloadMode.ResistiveLoad, 32);
                     if (asr16ohms != null) {
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr16ohms.dStartTime.ToString(), "16", Measurement_Unit.Ohms, "None"));
                     }
                     else {
-                        _eSetload16ohms.UpdateTestResult(TestResult.INVALID);
+                        _eSetload16ohms.UpdateTestResult(TestResult.Invalid);
                         _eSetload16ohms.UpdateTestDesc("TPR_1C could not switched its load to 16ohms.verify setup and re-run.");
                     }
                     testobj.AddTest(_eSetload16ohms, true);
@@ -193,12 +193,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                         }
                         else {
                             _eCheckCEbetvween16and10.UpdateTestDesc("Load 16ohms was not applied");
-                            _eCheckCEbetvween16and10.UpdateTestResult(TestResult.INVALID);
+                            _eCheckCEbetvween16and10.UpdateTestResult(TestResult.Invalid);
                         }
                     }
                     else {
                         _eCheckCEbetvween16and10.UpdateTestDesc("Load 32ohms was not applied");
-                        _eCheckCEbetvween16and10.UpdateTestResult(TestResult.INVALID);
+                        _eCheckCEbetvween16and10.UpdateTestResult(TestResult.Invalid);
                     }
                     var asr10ohms = ObjComm.objhelper.GetloadMessage(asr, 10, EloadMode.ResistiveLoad, 16);
                     if (asr10ohms != null) {
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr10ohms.dStartTime.ToString(), "10", Measurement_Unit.Ohms, "None"));
                     }
                     else {
-                        _eSetload10ohms.UpdateTestResult(TestResult.INVALID);
+                        _eSetload10ohms.UpdateTestResult(TestResult.Invalid);
                         _eSetload10ohms.UpdateTestDesc("TPR_1C could not switched its load to 10ohms.verify setup and re-run.");
                     }
                     testobj.AddTest(_eSetload10ohms, true);
@@ -220,12 +220,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                         }
                         else {
                             _eCheckCEbetvween10andNextPwrTran.UpdateTestDesc("Load 10ohms was not applied");
-                            _eCheckCEbetvween10andNextPwrTran.UpdateTestResult(TestResult.INVALID);
+                            _eCheckCEbetvween10andNextPwrTran.UpdateTestResult(TestResult.Invalid);
                         }
                     }
                     else {
                         _eCheckCEbetvween10andNextPwrTran.UpdateTestDesc("Load 16ohms was not applied");
-                        _eCheckCEbetvween10andNextPwrTran.UpdateTestResult(TestResult.INVALID);
+                        _eCheckCEbetvween10andNextPwrTran.UpdateTestResult(TestResult.Invalid);
                     }
                     // The four control error results are added together after all load results, so
                     // they show after the load steps in the report.
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                                                 m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", asqigarenteedpowermsgs.Last().dStartTime.ToString(), dVLML.ToString(), Measurement_Unit.Volts, "None"));
                                             }
                                             else {
-                                                _eMeasuredload10ohms.UpdateTestResult(TestResult.INVALID);
+                                                _eMeasuredload10ohms.UpdateTestResult(TestResult.Invalid);
                                                 _eMeasuredload10ohms.UpdateTestDesc("Tester unable to measure rectified voltage");
                                             }
                                         }
@@ -317,14 +317,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                     }
                     else {
                         _eCheckafter10ohmsapplied.UpdateTestDesc("Tester failed to apply 10ohms");
-                        _eCheckafter10ohmsapplied.UpdateTestResult(TestResult.INVALID);
+                        _eCheckafter10ohmsapplied.UpdateTestResult(TestResult.Invalid);
                     }
                     testobj.AddTest(_eCheckafter10ohmsapplied, true);
                 }
                 #endregion
             }
             else {
-                _eTCommunication.UpdateTestResult(TestResult.INVALID);
+                _eTCommunication.UpdateTestResult(TestResult.Invalid);
                 _eTCommunication.UpdateTestDesc("Tester could not establish communication with BSUT with Vr= 4.2V ");
                 testobj.AddTest(_eTCommunication, true);
             }

@@ -185,12 +185,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // the comparison is strict.
                 if (dTimeLapse > (30 - 0.5))
                 {
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                     itest.UpdateTestDesc("BSUT maintained Power Transfer Phase for 30sec");
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("BSUT failed to maintain Power Transfer Phase for atleast 30sec");
                 }
             }

@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.TestResult = TestResult.NotApplicable;
+                testObj.TestResultObject.TestResult = TestResult.NA;
                 testObj.TestResultObject.UpdateTestDesc("Test case is applicable to EPP with PTx having potential load power <15W or EPP5 BSUT's.");
             }
             // Always returns false; the outcome is recorded only in the test result object.
@@ -173,14 +173,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // A charger marked NotApplicable during execution is reported as Skip here instead
                 // of being validated.
-                if (testObj.TestResultObject.TestResult == TestResult.NotApplicable)
+                if (testObj.TestResultObject.TestResult == TestResult.NA)
                 {
-                    testObj.TestResultObject.TestResult = TestResult.Skip;
+                    testObj.TestResultObject.TestResult = TestResult.SKIPPED;
                     return false;
                 }
                 
                 // Test should be executed, Tester should have sent/received atleast 1 packets
-                if (testObj.TestResultObject.TestResult != TestResult.Pass)
+                if (testObj.TestResultObject.TestResult != TestResult.PASS)
                 {
                     //Add Test results, if required.(Create New test results while reading various properties from testService)
                     QITestResult testResult1 = new QITestResult("TD_7_2_1 : Difference of the average cycle lengths", 1);
@@ -253,16 +253,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // a raw 45.5 ns becomes -45.5 ns and passes the [-63.25,
                                     // -30.25] window.
                                     avgT1 = avgT1 * -1;
-                                    if (avgT1 >= -63.25 && avgT1 <= -30.25) testResult1.UpdateTestResult(TestResult.Pass);
-                                    else testResult1.UpdateTestResult(TestResult.Fail);
+                                    if (avgT1 >= -63.25 && avgT1 <= -30.25) testResult1.UpdateTestResult(TestResult.PASS);
+                                    else testResult1.UpdateTestResult(TestResult.FAIL);
                                     testResult1.UpdateTestDesc("Difference of the average cycle lengths is :" + avgT1.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
 
-                                    if (fopSDev <= 8) testResult2.UpdateTestResult(TestResult.Pass);
-                                    else testResult2.UpdateTestResult(TestResult.Fail);
+                                    if (fopSDev <= 8) testResult2.UpdateTestResult(TestResult.PASS);
+                                    else testResult2.UpdateTestResult(TestResult.FAIL);
                                     testResult2.UpdateTestDesc("standard deviation of f_op is :" + fopSDev.ToString("#0.0#") + "ns Limit :[<=8ns]");
-                                    if (fmodSDev <= 8) testResult3.UpdateTestResult(TestResult.Pass);
-                                    else testResult3.UpdateTestResult(TestResult.Fail);
+                                    if (fmodSDev <= 8) testResult3.UpdateTestResult(TestResult.PASS);
+                                    else testResult3.UpdateTestResult(TestResult.FAIL);
                                     testResult3.UpdateTestDesc("standard deviation of f_mod is :" + fmodSDev.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
 
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // Only in PICOScope mode, a result that is not Pass is not
                                         // final: the streamed eye data is discarded and the three
                                         // limits are evaluated again on the full coil sample.
-                                        if(testCase.TestResultObject.TestResult != TestResult.Pass)
+                                        if(testCase.TestResultObject.TestResult != TestResult.PASS)
                                         {
                                             // Clears the results added just above so the retry's
                                             // results replace them instead of appearing twice in
@@ -343,16 +343,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 // instead of streamed period data.
                                                 signalLane.GetFrequencyModulationDepth(-15, out avgT1, out fopSDev, out fmodSDev, ModeOfRunningScope.FullSampling);
                                                 avgT1 = avgT1 * -1;
-                                                if (avgT1 >= -63.25 && avgT1 <= -30.25) testResult1.UpdateTestResult(TestResult.Pass);
-                                                else testResult1.UpdateTestResult(TestResult.Fail);
+                                                if (avgT1 >= -63.25 && avgT1 <= -30.25) testResult1.UpdateTestResult(TestResult.PASS);
+                                                else testResult1.UpdateTestResult(TestResult.FAIL);
                                                 testResult1.UpdateTestDesc("Difference of the average cycle lengths is :" + avgT1.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
 
-                                                if (fopSDev <= 8) testResult2.UpdateTestResult(TestResult.Pass);
-                                                else testResult2.UpdateTestResult(TestResult.Fail);
+                                                if (fopSDev <= 8) testResult2.UpdateTestResult(TestResult.PASS);
+                                                else testResult2.UpdateTestResult(TestResult.FAIL);
                                                 testResult2.UpdateTestDesc("standard deviation of f_op is :" + fopSDev.ToString("#0.0#") + "ns Limit :[<=8ns]");
-                                                if (fmodSDev <= 8) testResult3.UpdateTestResult(TestResult.Pass);
-                                                else testResult3.UpdateTestResult(TestResult.Fail);
+                                                if (fmodSDev <= 8) testResult3.UpdateTestResult(TestResult.PASS);
+                                                else testResult3.UpdateTestResult(TestResult.FAIL);
                                                 testResult3.UpdateTestDesc("standard deviation of f_mod is :" + fmodSDev.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
 
@@ -391,7 +391,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         
                     }
-                    else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                    else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                     {
                         testObj.TestResultObject.UpdateTestResult(TestResult.Fluctuation);
                         testObj.TestResultObject.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");

@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 // Not_Applicable is remapped to No_Load in ValidateTest.
-                testObj.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is applicable to EPP with PTx having potential load power ≥15W.", -1);
             }
 
@@ -157,13 +157,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             try
             {
                 // Not_Applicable is converted to No_Load here and validation stops.
-                if (testObj.TestResultObject.TestResult == TestResult.Not_Applicable)
+                if (testObj.TestResultObject.TestResult == TestResult.NA)
                 {
                     testObj.TestResultObject.TestResult = TestResult.No_Load;
                     return isValidate;
                 }
                 // An existing Pass is left untouched and no subtests are added.
-                if (testObj.TestResultObject.TestResult == TestResult.Pass)
+                if (testObj.TestResultObject.TestResult == TestResult.PASS)
                 {
                     return isValidate;
                 }
@@ -235,24 +235,24 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             //REached doundaires
                             value = -value;
                             if (value >= -63.25 && value <= -30.25)
-                                itestDiffAvgcycles.UpdateTestResult(TestResult.Pass);
+                                itestDiffAvgcycles.UpdateTestResult(TestResult.PASS);
                             else
-                                itestDiffAvgcycles.UpdateTestResult(TestResult.Fail);
+                                itestDiffAvgcycles.UpdateTestResult(TestResult.FAIL);
                             itestDiffAvgcycles.UpdateTestDesc("Difference of the average cycle lengths is :" + value.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
                             // Both standard deviations pass at 8 ns or less. A value of exactly 8
                             // passes.
                             if (value1 <= 8)
-                                itestStddevFop.UpdateTestResult(TestResult.Pass);
+                                itestStddevFop.UpdateTestResult(TestResult.PASS);
                             else
-                                itestStddevFop.UpdateTestResult(TestResult.Fail);
+                                itestStddevFop.UpdateTestResult(TestResult.FAIL);
                             itestStddevFop.UpdateTestDesc("standard deviation of f_op is :" + value1.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
 
                             if (Davgvalue <= 8)
-                                itestStddevFmod.UpdateTestResult(TestResult.Pass);
+                                itestStddevFmod.UpdateTestResult(TestResult.PASS);
                             else
-                                itestStddevFmod.UpdateTestResult(TestResult.Fail);
+                                itestStddevFmod.UpdateTestResult(TestResult.FAIL);
                             itestStddevFmod.UpdateTestDesc("standard deviation of f_mod is :" + Davgvalue.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                             testObj.TestResultObject.AddTest(itestDiffAvgcycles);
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // In data-streamer mode a non-Pass overall result leads to a
                                 // second attempt. Previous results are cleared, and the coil
                                 // voltage samples are re-analysed as an offline signal.
-                                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                 {
                                     testObj.TestResultObject.ResetTestResults();
                                     //Offline simulation
@@ -330,22 +330,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                     value = -value;
                                     if (value >= -63.25 && value <= -30.25)
-                                        itestDiffAvgcycles.UpdateTestResult(TestResult.Pass);
+                                        itestDiffAvgcycles.UpdateTestResult(TestResult.PASS);
                                     else
-                                        itestDiffAvgcycles.UpdateTestResult(TestResult.Fail);
+                                        itestDiffAvgcycles.UpdateTestResult(TestResult.FAIL);
                                     itestDiffAvgcycles.UpdateTestDesc("Difference of the average cycle lengths is :" + value.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
                                     if (value1 <= 8)
-                                        itestStddevFop.UpdateTestResult(TestResult.Pass);
+                                        itestStddevFop.UpdateTestResult(TestResult.PASS);
                                     else
-                                        itestStddevFop.UpdateTestResult(TestResult.Fail);
+                                        itestStddevFop.UpdateTestResult(TestResult.FAIL);
                                     itestStddevFop.UpdateTestDesc("standard deviation of f_op is :" + value1.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
 
                                     if (Davgvalue <= 8)
-                                        itestStddevFmod.UpdateTestResult(TestResult.Pass);
+                                        itestStddevFmod.UpdateTestResult(TestResult.PASS);
                                     else
-                                        itestStddevFmod.UpdateTestResult(TestResult.Fail);
+                                        itestStddevFmod.UpdateTestResult(TestResult.FAIL);
                                     itestStddevFmod.UpdateTestDesc("standard deviation of f_mod is :" + Davgvalue.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                                     // The same QITestResult objects are added again after the
@@ -369,7 +369,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         testObj.TestResultObject.UpdateTestResult(TestResult.Tester_ErrorHandling);
                         testObj.TestResultObject.UpdateTestDesc("Unable to enter Negotiation Phase");
                     }
-                }else if(testCase.TestResultObject.TestResult != TestResult.Pass)
+                }else if(testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     testObj.TestResultObject.UpdateTestResult(TestResult.Tester_ErrorHandling);
                     testObj.TestResultObject.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");

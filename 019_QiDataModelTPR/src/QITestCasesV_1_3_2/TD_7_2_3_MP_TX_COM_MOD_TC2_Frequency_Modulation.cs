@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is applicable to EPP with PTx having potential load power <15W or EPP5 BSUT's.");
             }
             return bstatus;
@@ -157,15 +157,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // A Not_Applicable result from ExecuteTestcase is turned into Not_Tested, and
                 // validation stops there.
-                if (testObj.TestResultObject.TestResult == TestResult.Not_Applicable)
+                if (testObj.TestResultObject.TestResult == TestResult.NA)
                 {
-                    testObj.TestResultObject.TestResult = TestResult.Not_Tested;
+                    testObj.TestResultObject.TestResult = TestResult.NotTested;
                     return false;
                 }
 
                 // Validation only runs when the test has not already passed, so a passed test is
                 // not measured a second time.
-                if (testObj.TestResultObject.TestResult != TestResult.Pass)
+                if (testObj.TestResultObject.TestResult != TestResult.PASS)
                 {
                     QITestResult objResultant = new QITestResult("TD_7_2_3 : Difference of the average cycle lengths", 1);
                     QITestResult fop_std = new QITestResult("TD_7_2_3 : standard deviation of f_op", 2);
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         QITestResult dummy = new QITestResult("Tester failed to calculate measurements", 0);
-                                        dummy.UpdateTestResult(TestResult.Abort);
+                                        dummy.UpdateTestResult(TestResult.Aborted);
                                         testObj.TestResultObject.AddTest(dummy, true);
                                         return bstatus;
                                     }
@@ -224,21 +224,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // T1 − T2 must lie in the closed range 249 to 282 ns; both ends
                                 // count as a pass.
                                 if (frqdiff >= 249 && frqdiff <= 282)
-                                    objResultant.UpdateTestResult(TestResult.Pass);
+                                    objResultant.UpdateTestResult(TestResult.PASS);
                                 else
-                                    objResultant.UpdateTestResult(TestResult.Fail);
+                                    objResultant.UpdateTestResult(TestResult.FAIL);
                                 objResultant.UpdateTestDesc("Difference of the average cycle lengths is :" + frqdiff.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                 // The f_op and f_mod standard deviations share the same limit: 20
                                 // ns or less passes.
                                 if (fop_stddev <= 20)
-                                    fop_std.UpdateTestResult(TestResult.Pass);
+                                    fop_std.UpdateTestResult(TestResult.PASS);
                                 else
-                                    fop_std.UpdateTestResult(TestResult.Fail);
+                                    fop_std.UpdateTestResult(TestResult.FAIL);
                                 fop_std.UpdateTestDesc("standard deviation of f_op is :" + fop_stddev.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                 if (mod_stddev <= 20)
-                                    fmod_std.UpdateTestResult(TestResult.Pass);
+                                    fmod_std.UpdateTestResult(TestResult.PASS);
                                 else
-                                    fmod_std.UpdateTestResult(TestResult.Fail);
+                                    fmod_std.UpdateTestResult(TestResult.FAIL);
                                 fmod_std.UpdateTestDesc("standard deviation of f_mod is :" + mod_stddev.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                 testObj.TestResultObject.AddTest(objResultant, true);
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // overall pass, the results are cleared and measured again
                                     // from the raw coil samples, so the earlier sub-results never
                                     // stay alongside the retry.
-                                    if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                     {
                                         testObj.TestResultObject.ResetTestResults();
                                         FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, string.Format("{0} using CoilFullSample Data", testCase.TestCaseEnum));
@@ -289,7 +289,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 else
                                                 {
                                                     QITestResult dummy = new QITestResult("Tester failed to calculate measurements", 0);
-                                                    dummy.UpdateTestResult(TestResult.Abort);
+                                                    dummy.UpdateTestResult(TestResult.Aborted);
                                                     testObj.TestResultObject.AddTest(dummy, true);
                                                     return bstatus;
                                                 }
@@ -297,7 +297,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             else
                                             {
                                                 QITestResult dummy = new QITestResult("Tester failed to calculate measurements", 0);
-                                                dummy.UpdateTestResult(TestResult.Abort);
+                                                dummy.UpdateTestResult(TestResult.Aborted);
                                                 testObj.TestResultObject.AddTest(dummy, true);
                                                 return bstatus;
                                             }
@@ -307,19 +307,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // data; the same limits are then applied again.
                                             qisignal.GetFrequencyModulationDepth(125, out frqdiff, out fop_stddev, out mod_stddev, ModeOfRunningScope.Unable_To_Connect);
                                             if (frqdiff >= 249 && frqdiff <= 282)
-                                                objResultant.UpdateTestResult(TestResult.Pass);
+                                                objResultant.UpdateTestResult(TestResult.PASS);
                                             else
-                                                objResultant.UpdateTestResult(TestResult.Fail);
+                                                objResultant.UpdateTestResult(TestResult.FAIL);
                                             objResultant.UpdateTestDesc("Difference of the average cycle lengths is :" + frqdiff.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                             if (fop_stddev <= 20)
-                                                fop_std.UpdateTestResult(TestResult.Pass);
+                                                fop_std.UpdateTestResult(TestResult.PASS);
                                             else
-                                                fop_std.UpdateTestResult(TestResult.Fail);
+                                                fop_std.UpdateTestResult(TestResult.FAIL);
                                             fop_std.UpdateTestDesc("standard deviation of f_op is :" + fop_stddev.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                             if (mod_stddev <= 20)
-                                                fmod_std.UpdateTestResult(TestResult.Pass);
+                                                fmod_std.UpdateTestResult(TestResult.PASS);
                                             else
-                                                fmod_std.UpdateTestResult(TestResult.Fail);
+                                                fmod_std.UpdateTestResult(TestResult.FAIL);
                                             fmod_std.UpdateTestDesc("standard deviation of f_mod is :" + mod_stddev.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                             testObj.TestResultObject.AddTest(objResultant, true);
@@ -329,7 +329,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else
                                         {
                                             QITestResult dummy = new QITestResult("Tester failed to calculate measurements", 0);
-                                            dummy.UpdateTestResult(TestResult.Abort);
+                                            dummy.UpdateTestResult(TestResult.Aborted);
                                             testObj.TestResultObject.AddTest(dummy, true);
                                             return bstatus;
                                         }
@@ -338,20 +338,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                testObj.TestResultObject.UpdateTestResult(TestResult.Abort);
+                                testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                                 testObj.TestResultObject.UpdateTestDesc("Unable to enter Identification phase");
                             }
                         }
                         else
                         {
-                            testObj.TestResultObject.UpdateTestResult(TestResult.Abort);
+                            testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                             testObj.TestResultObject.UpdateTestDesc("Unable to enter Negotiation phase");
                         }
                     }
                     else
-                        if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                        if (testCase.TestResultObject.TestResult != TestResult.PASS)
                     {
-                        testObj.TestResultObject.UpdateTestResult(TestResult.Abort);
+                        testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                         testObj.TestResultObject.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");
                     }
                 }

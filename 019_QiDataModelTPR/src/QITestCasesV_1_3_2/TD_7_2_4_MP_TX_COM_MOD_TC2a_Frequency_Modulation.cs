@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.NOT_SELECTED);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NotSelected);
                 testObj.TestResultObject.UpdateTestDesc("Test case is applicable to EPP with PTx having potential load power ≥15W.", -1);
             }
             return blnRetValue;
@@ -152,14 +152,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             try
             {
                 // NOT_SELECTED is set only by the eligibility check in ExecuteTestcase.
-                if (testObj.TestResultObject.TestResult == TestResult.NOT_SELECTED)
+                if (testObj.TestResultObject.TestResult == TestResult.NotSelected)
                 {
-                    testObj.TestResultObject.TestResult = TestResult.NOT_APPLICABLE;
+                    testObj.TestResultObject.TestResult = TestResult.NA;
                     return blnRetValue;
                 }
 
                 // A result already marked PASSED is not re-graded.
-                if (testObj.TestResultObject.TestResult != TestResult.PASSED)
+                if (testObj.TestResultObject.TestResult != TestResult.PASS)
                 {
                     QITestResult fop = new QITestResult("TD_7_2_4 : Difference of the average cycle lengths", 1);
                     QITestResult fopstd = new QITestResult("TD_7_2_4 : standard deviation of f_op", 2);
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         QITestResult fopf = new QITestResult("Tester failed to calculate measurements", 0);
-                                        fopf.UpdateTestResult(TestResult.BLOCKED);
+                                        fopf.UpdateTestResult(TestResult.Blocked);
                                         testObj.TestResultObject.AddTest(fopf);
                                         return blnRetValue;
                                     }
@@ -214,22 +214,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Both bounds are inclusive. For example, 282.0 ns passes and
                                 // 282.01 ns fails.
                                 if (Fstep >= 249 && Fstep <= 282)
-                                    fop.UpdateTestResult(TestResult.PASSED);
+                                    fop.UpdateTestResult(TestResult.PASS);
                                 else
-                                    fop.UpdateTestResult(TestResult.FAILED);
+                                    fop.UpdateTestResult(TestResult.FAIL);
                                 fop.UpdateTestDesc("Difference of the average cycle lengths is :" + Fstep.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
 
                                 // Inclusive limit: exactly 20 ns passes.
                                 if (Tstep <= 20)
-                                    fopstd.UpdateTestResult(TestResult.PASSED);
+                                    fopstd.UpdateTestResult(TestResult.PASS);
                                 else
-                                    fopstd.UpdateTestResult(TestResult.FAILED);
+                                    fopstd.UpdateTestResult(TestResult.FAIL);
                                 fopstd.UpdateTestDesc("standard deviation of f_op is :" + Tstep.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                 if (FDev <= 20)
-                                    fmoddiv.UpdateTestResult(TestResult.PASSED);
+                                    fmoddiv.UpdateTestResult(TestResult.PASS);
                                 else
-                                    fmoddiv.UpdateTestResult(TestResult.FAILED);
+                                    fmoddiv.UpdateTestResult(TestResult.FAIL);
                                 fmoddiv.UpdateTestDesc("standard deviation of f_mod is :" + FDev.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                 testObj.TestResultObject.AddTest(fop);
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // clears the first set of results first, so only one set remains.
                                 if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.Manual_Scope)
                                 {
-                                    if (testCase.TestResultObject.TestResult != TestResult.PASSED)
+                                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                     {
                                         testObj.TestResultObject.ResetTestResults();
                                         FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.RelDebug, string.Format("{0} using CoilFullSample Data", testCase.TestCaseEnum));
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 else
                                                 {
                                                     QITestResult fopfail = new QITestResult("Tester failed to calculate measurements", 0);
-                                                    fopfail.UpdateTestResult(TestResult.BLOCKED);
+                                                    fopfail.UpdateTestResult(TestResult.Blocked);
                                                     testObj.TestResultObject.AddTest(fopfail);
                                                     return blnRetValue;
                                                 }
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             else
                                             {
                                                 QITestResult fopf = new QITestResult("Tester failed to calculate measurements", 0);
-                                                fopf.UpdateTestResult(TestResult.BLOCKED);
+                                                fopf.UpdateTestResult(TestResult.Blocked);
                                                 testObj.TestResultObject.AddTest(fopf);
                                                 return blnRetValue;
                                             }
@@ -302,21 +302,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // Same inclusive limits as the first pass, so both
                                             // passes grade identically.
                                             if (Fstep >= 249 && Fstep <= 282)
-                                                fop.UpdateTestResult(TestResult.PASSED);
+                                                fop.UpdateTestResult(TestResult.PASS);
                                             else
-                                                fop.UpdateTestResult(TestResult.FAILED);
+                                                fop.UpdateTestResult(TestResult.FAIL);
                                             fop.UpdateTestDesc("Difference of the average cycle lengths is :" + Fstep.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
 
                                             if (Tstep <= 20)
-                                                fopstd.UpdateTestResult(TestResult.PASSED);
+                                                fopstd.UpdateTestResult(TestResult.PASS);
                                             else
-                                                fopstd.UpdateTestResult(TestResult.FAILED);
+                                                fopstd.UpdateTestResult(TestResult.FAIL);
                                             fopstd.UpdateTestDesc("standard deviation of f_op is :" + Tstep.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                             if (FDev <= 20)
-                                                fmoddiv.UpdateTestResult(TestResult.PASSED);
+                                                fmoddiv.UpdateTestResult(TestResult.PASS);
                                             else
-                                                fmoddiv.UpdateTestResult(TestResult.FAILED);
+                                                fmoddiv.UpdateTestResult(TestResult.FAIL);
                                             fmoddiv.UpdateTestDesc("standard deviation of f_mod is :" + FDev.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                             // The same result objects are added again after the
@@ -328,7 +328,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else
                                         {
                                             QITestResult fopf = new QITestResult("Tester failed to calculate measurements", 0);
-                                            fopf.UpdateTestResult(TestResult.BLOCKED);
+                                            fopf.UpdateTestResult(TestResult.Blocked);
                                             testObj.TestResultObject.AddTest(fopf);
                                             return blnRetValue;
                                         }
@@ -337,13 +337,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                testObj.TestResultObject.UpdateTestResult(TestResult.BLOCKED);
+                                testObj.TestResultObject.UpdateTestResult(TestResult.Blocked);
                                 testObj.TestResultObject.UpdateTestDesc("Unable to enter Identification Phase");
                             }
                         }
                         else
                         {
-                            testObj.TestResultObject.UpdateTestResult(TestResult.BLOCKED);
+                            testObj.TestResultObject.UpdateTestResult(TestResult.Blocked);
                             testObj.TestResultObject.UpdateTestDesc("Unable to enter Negotiation Phase");
                         }
                     }
@@ -351,9 +351,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Blocks only when no prior pass exists. The check is redundant given the
                         // outer check, but it keeps a PASSED result from being overwritten.
-                        if (testCase.TestResultObject.TestResult != TestResult.PASSED)
+                        if (testCase.TestResultObject.TestResult != TestResult.PASS)
                         {
-                            testObj.TestResultObject.UpdateTestResult(TestResult.BLOCKED);
+                            testObj.TestResultObject.UpdateTestResult(TestResult.Blocked);
                             testObj.TestResultObject.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");
                         }
 

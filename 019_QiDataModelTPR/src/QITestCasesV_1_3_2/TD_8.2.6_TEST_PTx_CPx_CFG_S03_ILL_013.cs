@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QI_Illegalpacket, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Unlike the FOD and SRQ cases, no field is decoded; finding the packet at
                         // all is a Pass.
-                        QI_Illegalpacket.UpdateTestResult(TestResult.Pass);
+                        QI_Illegalpacket.UpdateTestResult(TestResult.PASS);
                         QI_Illegalpacket.UpdateTestDesc("Tester sent Prop/1o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milli));
                         qITest.AddTest(QI_Illegalpacket, true);
                         QIMsg IdenphasePkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ExpectedQIphase_config, MsgType.ID);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 QI_TerminationTime.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                QI_TerminationTime.UpdateTestResult(TestResult.Fail);
+                                QI_TerminationTime.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(QI_TerminationTime, true);

@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // sent something else.
                             if (requestElement.DecodedVal == 1)
                             {
-                                QI_Illegalpacket.UpdateTestResult(TestResult.Pass);
+                                QI_Illegalpacket.UpdateTestResult(TestResult.PASS);
                                 QI_Illegalpacket.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + requestElement.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milli), -1);
                                 qITest.AddTest(QI_Illegalpacket, true);
                             }
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     QI_TerminationTime.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    QI_TerminationTime.UpdateTestResult(TestResult.Fail);
+                                    QI_TerminationTime.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             qITest.AddTest(QI_TerminationTime, true);

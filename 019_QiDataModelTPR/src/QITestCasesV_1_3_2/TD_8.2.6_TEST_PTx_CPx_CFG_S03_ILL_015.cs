@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // rather than Fail, since it reflects the tester, not the transmitter.
                             if (fodElement.DecodedVal == 57)
                             {
-                                QI_Illegalpacket.UpdateTestResult(TestResult.Pass);
+                                QI_Illegalpacket.UpdateTestResult(TestResult.PASS);
                                 QI_Illegalpacket.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + fodElement.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milli), -1);
                                 qITest.AddTest(QI_Illegalpacket, true);
                             }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Reaching here means neither a voltage drop nor a termination
                                     // packet followed the illegal packet.
                                     QI_TerminationTime.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    QI_TerminationTime.UpdateTestResult(TestResult.Fail);
+                                    QI_TerminationTime.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             qITest.AddTest(QI_TerminationTime, true);

@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Steps, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                            Steps.UpdateTestResult(TestResult.Pass);
+                            Steps.UpdateTestResult(TestResult.PASS);
                             Steps.UpdateTestDesc("Tester sent Reserved data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.SEC));
                             qITest.AddTest(Steps);
                             //Validate Ext field of Identificaiton packet

@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         if (prop48res.msgType == MsgType.ACK_00 || prop48res.msgType == MsgType.NAK_0A)
                                             qIValidatepropResp.UpdateTestResult(TestResult.PASS);
                                         else if (prop48res.msgType == MsgType.Timeout || prop48res.msgType == MsgType.FRAGMENT_08)
-                                            qIValidatepropResp.UpdateTestResult(TestResult.MANUAL_VERIFY);
+                                            qIValidatepropResp.UpdateTestResult(TestResult.ManualVerify);
                                         qIValidatepropResp.UpdateTestDesc("BSUT generated " + prop48res.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(prop48res.dStartTime));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidatepropResp, (int)prop48res.GlobalPktIndex, prop48res.dStartTime, prop48res.dStopTime);
                                     }

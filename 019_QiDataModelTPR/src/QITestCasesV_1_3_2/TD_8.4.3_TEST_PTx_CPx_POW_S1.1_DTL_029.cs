@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         if (prop58res.msgType == MsgType.ACK_00 || prop58res.msgType == MsgType.NAK_0A)
                                             qIValidatepropResp.UpdateTestResult(TestResult.PASS);
                                         else if (prop58res.msgType == MsgType.Timeout || prop58res.msgType == MsgType.FRAGMENT_08)
-                                            qIValidatepropResp.UpdateTestResult(TestResult.MANUAL_VERIFY);
+                                            qIValidatepropResp.UpdateTestResult(TestResult.ManualVerify);
                                         qIValidatepropResp.UpdateTestDesc("BSUT generated " + prop58res.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(prop58res.dStartTime));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidatepropResp, (int)prop58res.GlobalPktIndex, prop58res.dStartTime, prop58res.dStopTime);
                                     }

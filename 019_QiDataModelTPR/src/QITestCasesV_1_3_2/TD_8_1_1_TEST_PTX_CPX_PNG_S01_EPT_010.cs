@@ -80,7 +80,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {           
-               testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.TEST_ABORT);
+               testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Aborted);
                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun" );
             }
                 return retValue;

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return result;

@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Completed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotCompleted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return bResult;

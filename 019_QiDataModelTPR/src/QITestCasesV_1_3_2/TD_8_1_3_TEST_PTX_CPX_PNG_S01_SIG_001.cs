@@ -98,7 +98,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_NOT_COMPLETED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotCompleted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bRetVal;
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg expectedmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ID);
                     if (expectedmsg != null)
                     {
-                        qITestPhase.UpdateTestResult(TestResult.TEST_RESULT_PASSED);
+                        qITestPhase.UpdateTestResult(TestResult.PASS);
                         qITestPhase.UpdateTestDesc("Tester sent ID data packet at " + StaticHelpers.FormatTime(expectedmsg.dStartTime, Units.Milliseconds));
                         // Ties the pass to the index and timing of the captured packet, so the
                         // report can point to the exact message.
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITestPhase.UpdateTestResult(TestResult.TEST_RESULT_FAILED);
+                        qITestPhase.UpdateTestResult(TestResult.FAIL);
                         qITestPhase.UpdateTestDesc("Tester unable to send ID packet, Verify the setup and re-run.");
                     }
                 }
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // A missing phase is reported as a failure rather than as not completed,
                     // because the device was connected but never reached the phase.
                     qITestPhase.UpdateTestDesc("BSUT unable to enter into Identification and configuration phase , verify the setup and re-run.");
-                    qITestPhase.UpdateTestResult(TestResult.TEST_RESULT_FAILED);
+                    qITestPhase.UpdateTestResult(TestResult.FAIL);
                 }
                 qITest.AddTest(qITestPhase);
 

@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Accepted window is 63.8 ms to 64.0 ms inclusive after rounding;
                             // anything outside is recorded as an execution failure, not a plain
                             // Fail.
-                            if (diff >= 0.0638 && diff <= 0.064) wake_power.UpdateTestResult(TestResult.Pass); else wake_power.UpdateTestResult((TestResult)CommonTestErrCodes.Fail_TEST_CASE_EXE);
+                            if (diff >= 0.0638 && diff <= 0.064) wake_power.UpdateTestResult(TestResult.PASS); else wake_power.UpdateTestResult((TestResult)CommonTestErrCodes.Fail_TEST_CASE_EXE);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(wake_power, thetime.GlobalPktIndex, thetime.dStartTime, idpacket.dStartheaderTime);
                             wake_power.UpdateTestDesc("Tester set Twake as " + StaticHelpers.FormatTime(diff, Units.msec));
                             qITest.AddTest(wake_power);
@@ -133,14 +133,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg id = ObjComm.objhelper.GetExpectedPacketfromPhase(SPpower, MsgType.Identification, 1);
                     if (id != null)
                     {
-                        id_Packet.UpdateTestResult(TestResult.Pass);
+                        id_Packet.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(id_Packet, id.GlobalPktIndex, id.dStartTime, id.dStopTime);
                         id_Packet.UpdateTestDesc("Tester sent ID data packet at " + StaticHelpers.FormatTime(id.dStartTime, Units.msec));
                         qITest.AddTest(id_Packet);
                     }
                     else
                     {
-                        id_Packet.UpdateTestResult(TestResult.Fail);
+                        id_Packet.UpdateTestResult(TestResult.FAIL);
                         id_Packet.UpdateTestDesc("TPR fails to send ID packet.");
                         qITest.AddTest(id_Packet);
                     }
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Without a power phase only the ID result is recorded, and no wake result is
                     // added.
                     id_Packet.UpdateTestDesc("TPR fails to send ID packet.");
-                    id_Packet.UpdateTestResult(TestResult.Fail);
+                    id_Packet.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(id_Packet);
 
                 }

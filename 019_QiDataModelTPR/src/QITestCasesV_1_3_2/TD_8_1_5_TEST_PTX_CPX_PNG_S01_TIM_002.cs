@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestIncomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return ret;
@@ -127,13 +127,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     var sigqmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Receiver, 1);
                     if(sigqmsg!=null)
                     {
-                        sig.UpdateTestResult(TestResult.Pass);
+                        sig.UpdateTestResult(TestResult.PASS);
                         sig.UpdateTestDesc("TPR sent SIG data packet at " + StaticHelpers.FormatTime( sigqmsg.dStartTime,Units.MilliSeconds));
                         qITest.AddTest(sig);
                     }
                     else
                     {
-                        sig.UpdateTestResult( TestResult.Fail);
+                        sig.UpdateTestResult( TestResult.FAIL);
                         sig.UpdateTestDesc( "TPR cannot send its SIG data packet");
                         qITest.AddTest(sig);
                     }
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     sig.UpdateTestDesc("TPR cannot send its SIG data packet");
-                    sig.UpdateTestResult(TestResult.Fail);
+                    sig.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(sig);
                 }
             }

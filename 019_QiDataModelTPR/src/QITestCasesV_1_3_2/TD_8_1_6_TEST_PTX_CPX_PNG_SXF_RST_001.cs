@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (qipwr_phase!=null)
                     {
-                        QI_DATA.UpdateTestResult(TestResult.Pass);
+                        QI_DATA.UpdateTestResult(TestResult.PASS);
                         QI_DATA.UpdateTestDesc("No Data Packets are sent after ID Packet");
                         qITest.AddTest(QI_DATA);
                         /* For TFR ERR packet.
@@ -121,9 +121,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             dtnopower = qiping.dStartTime - qimsg_errpacket.dStopTime;
                             // The limit is exclusive: exactly 32 ms fails.
                             if (dtnopower >= 0.032)
-                                QI_T_nopower.UpdateTestResult(TestResult.Fail);
+                                QI_T_nopower.UpdateTestResult(TestResult.FAIL);
                             else
-                                QI_T_nopower.UpdateTestResult(TestResult.Pass);
+                                QI_T_nopower.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QI_T_nopower, qimsg_errpacket.GlobalPktIndex, qimsg_errpacket.dStopTime, qiping.dStartTime);
                             QI_T_nopower.UpdateTestDesc("Measured T_nopower is " + StaticHelpers.FormatTime(dtnopower, Units.mSec));
                             qITest.AddTest(QI_T_nopower);
@@ -138,20 +138,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 double dt = assersionMsg_ping.dStartTime - qimsg_errpacket.dStopTime;
                                 if (dt >= 0.032)
                                 {
-                                    QI_T_nopower.UpdateTestResult(TestResult.Fail);
+                                    QI_T_nopower.UpdateTestResult(TestResult.FAIL);
                                     QI_T_nopower.UpdateTestDesc("Tnopower is > 32ms");
                                     qITest.AddTest(QI_T_nopower);
                                 }
                                 else
                                 {
-                                    QI_T_nopower.UpdateTestResult(TestResult.Pass);
+                                    QI_T_nopower.UpdateTestResult(TestResult.PASS);
                                     QI_T_nopower.UpdateTestDesc("Tnopower is < 32ms");
                                     qITest.AddTest(QI_T_nopower);
                                 }
                             }
                             else
                             {
-                                QI_T_nopower.UpdateTestResult(TestResult.Fail);
+                                QI_T_nopower.UpdateTestResult(TestResult.FAIL);
                                 QI_T_nopower.UpdateTestDesc("BSUT could not enter into Ping Phase after stopping data packets from ID packet");
                                 qITest.AddTest(QI_T_nopower);
                             }

@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // 13.5.
                             if (NEGOquiet.dStartTime < (CFGMsg.dStopTime + 3.5) && NEGOquiet.dStartTime > (CFGMsg.dStopTime + 2.5))
                             {
-                                TimerController.UpdateTestResult(TestResult.Pass);
+                                TimerController.UpdateTestResult(TestResult.PASS);
 
                             }
                             else
@@ -160,11 +160,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 if (T_nopower_time >= 0.032)
                                 {
-                                    T_nopower.UpdateTestResult(TestResult.Pass);
+                                    T_nopower.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    T_nopower.UpdateTestResult(TestResult.Fail);
+                                    T_nopower.UpdateTestResult(TestResult.FAIL);
                                 }
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(T_nopower, CCPmsg.GlobalPktIndex, CCPmsg.dStopTime, LastRtdMsg.dStartTime);
                                 T_nopower.UpdateTestDesc("Measured T_nopower is " + StaticHelpers.FormatTime(T_nopower_time));
@@ -179,12 +179,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     double NextPing = FWassersion.dStartTime - CCPmsg.dStopTime;
                                     if (NextPing >= 0.032)
                                     {
-                                        T_nopower.UpdateTestResult(TestResult.Pass);
+                                        T_nopower.UpdateTestResult(TestResult.PASS);
                                         T_nopower.UpdateTestDesc("Tnopower is > 32ms");
                                     }
                                     else
                                     {
-                                        T_nopower.UpdateTestResult(TestResult.Fail);
+                                        T_nopower.UpdateTestResult(TestResult.FAIL);
                                         T_nopower.UpdateTestDesc("Tnopower is < 32ms");
                                     }
                                 }
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     // No ping and no passing assertion still records Pass.
                                     T_nopower.UpdateTestDesc("BSUT could not enter Ping phase after tester stops sending data packet");
-                                    T_nopower.UpdateTestResult(TestResult.Pass);
+                                    T_nopower.UpdateTestResult(TestResult.PASS);
                                 }
                             }
                             // The T_nopower result is added before the timing result, and this

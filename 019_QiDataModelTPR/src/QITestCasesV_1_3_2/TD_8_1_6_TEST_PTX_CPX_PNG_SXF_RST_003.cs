@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // Finding a power transfer phase sets Pass, which replaces any
                             // Regression_WOW set above.
-                            QI_DATA.UpdateTestResult(TestResult.Pass);
+                            QI_DATA.UpdateTestResult(TestResult.PASS);
                             QI_DATA.UpdateTestDesc("No Data Packets are sent after GRQ/cap Packet");
                             qITest.AddTest(QI_DATA);
                             /* For TFR ERR packet.
@@ -130,9 +130,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // 2.125 s gives 25 ms, which passes.
                                 dtnopower = qiping.dStartTime - qimsg_errpacket.dStopTime;
                                 if (dtnopower >= 0.032)
-                                    QI_T_nopower.UpdateTestResult(TestResult.Fail);
+                                    QI_T_nopower.UpdateTestResult(TestResult.FAIL);
                                 else
-                                    QI_T_nopower.UpdateTestResult(TestResult.Pass);
+                                    QI_T_nopower.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QI_T_nopower, qimsg_errpacket.GlobalPktIndex, qimsg_errpacket.dStopTime, qiping.dStartTime);
                                 QI_T_nopower.UpdateTestDesc("Measured T_nopower is " + StaticHelpers.FormatTime(dtnopower, Units.mSec));
                                 qITest.AddTest(QI_T_nopower);
@@ -147,20 +147,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     double dt = assersionMsg_ping.dStartTime - qimsg_errpacket.dStopTime;
                                     if (dt >= 0.032)
                                     {
-                                        QI_T_nopower.UpdateTestResult(TestResult.Fail);
+                                        QI_T_nopower.UpdateTestResult(TestResult.FAIL);
                                         QI_T_nopower.UpdateTestDesc("Tnopower is > 32ms");
                                         qITest.AddTest(QI_T_nopower);
                                     }
                                     else
                                     {
-                                        QI_T_nopower.UpdateTestResult(TestResult.Pass);
+                                        QI_T_nopower.UpdateTestResult(TestResult.PASS);
                                         QI_T_nopower.UpdateTestDesc("Tnopower is < 32ms");
                                         qITest.AddTest(QI_T_nopower);
                                     }
                                 }
                                 else
                                 {
-                                    QI_T_nopower.UpdateTestResult(TestResult.Fail);
+                                    QI_T_nopower.UpdateTestResult(TestResult.FAIL);
                                     QI_T_nopower.UpdateTestDesc("BSUT could not enter Ping phase after tester stops sending data packets from GRQ/cap packet");
                                     qITest.AddTest(QI_T_nopower);
                                 }

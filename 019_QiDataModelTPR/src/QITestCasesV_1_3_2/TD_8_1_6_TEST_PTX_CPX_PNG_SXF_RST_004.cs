@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // marks Fail, and anything else marks Regression_WOW. For example,
                             // with the stop at 10.0 s, the window runs from 12.5 s to 13.5 s.
                             if (qidata_msg.dStartTime < qicfg_msg.dStopTime + 3.500 && qidata_msg.dStartTime > qicfg_msg.dStopTime + 2.500)
-                                QI_T_DATA.UpdateTestResult(TestResult.Fail);
+                                QI_T_DATA.UpdateTestResult(TestResult.FAIL);
                             else
                                 QI_T_DATA.UpdateTestResult(TestResult.Regression_WOW);
                             QI_T_DATA.UpdateTestDesc("Tester stopped sending data packets from " + StaticHelpers.FormatTime(qidata_msg.dStartTime, AppFrameWork.Units.mSec) + " Limits[ " + StaticHelpers.FormatTime((qicfg_msg.dStopTime + 2.500), AppFrameWork.Units.mSec) + "~" + StaticHelpers.FormatTime((qicfg_msg.dStopTime +3.500), AppFrameWork.Units.mSec) + " ]");
@@ -143,9 +143,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // 5.020 s gives 0.020 s, which passes; 0.032 s or more fails.
                                 dtnopower = qiping.dStartTime - qimsg_errpacket.dStopTime;
                                 if (dtnopower >= 0.032)
-                                    QI_T_nopower.UpdateTestResult(TestResult.Fail);
+                                    QI_T_nopower.UpdateTestResult(TestResult.FAIL);
                                 else
-                                    QI_T_nopower.UpdateTestResult(TestResult.Pass);
+                                    QI_T_nopower.UpdateTestResult(TestResult.PASS);
                                 QI_T_nopower.UpdateTestDesc("Measured T_nopower is " + StaticHelpers.FormatTime(dtnopower, Units.mSec));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QI_T_nopower, qimsg_errpacket.GlobalPktIndex, qimsg_errpacket.dStopTime, qiping.dStartTime);
 
@@ -161,19 +161,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     double dt = assersionMsg_ping.dStartTime - qimsg_errpacket.dStopTime;
                                     if (dt >= 0.032)
                                     {
-                                        QI_T_nopower.UpdateTestResult(TestResult.Fail);
+                                        QI_T_nopower.UpdateTestResult(TestResult.FAIL);
                                         QI_T_nopower.UpdateTestDesc("Tnopower is > 32ms");
                                     }
                                     else
                                     {
-                                        QI_T_nopower.UpdateTestResult(TestResult.Pass);
+                                        QI_T_nopower.UpdateTestResult(TestResult.PASS);
                                         QI_T_nopower.UpdateTestDesc("Tnopower is < 32ms");
                                     }
                                 }
                                 else
                                 {
                                     QI_T_nopower.UpdateTestDesc("BSUT could not enter Ping phase after tester stops sending data packet");
-                                    QI_T_nopower.UpdateTestResult(TestResult.Fail);
+                                    QI_T_nopower.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             // Both results are added only when a power transfer phase exists.

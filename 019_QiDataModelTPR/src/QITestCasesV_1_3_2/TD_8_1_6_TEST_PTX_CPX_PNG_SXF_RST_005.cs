@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.WARNING);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return retVal;
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (prevPkt.dStartTime < (exptdPkt.dStopTime + 3.5) && prevPkt.dStartTime > (exptdPkt.dStopTime + 2.5))
                                 level3_2.UpdateTestResult(TestResult.PASS);
                             else
-                                level3_2.UpdateTestResult(TestResult.WARNING);
+                                level3_2.UpdateTestResult(TestResult.Warning);
                             level3_2.UpdateTestDesc("Tester stopped sending data packets from " + prevPkt.dStopTime.FormatTime() + " Limits[ " + (exptdPkt.dStopTime + 2.5).FormatTime() + "~" + (exptdPkt.dStopTime + 3.5).FormatTime() + " ]");
                             // Looks for the next valid ping on channel A after the data packet,
                             // with window arguments of 0.07 and 4 s.
@@ -177,21 +177,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            level3_2.UpdateTestResult(TestResult.WARNING);
+                            level3_2.UpdateTestResult(TestResult.Warning);
                             level3_2.UpdateTestDesc("BSUT failed to detach, Verify the setup and re run");
                             qITest.AddTest(level3_2);
                         }
                     }
                     else
                     {
-                        level3_1.UpdateTestResult(TestResult.WARNING);
+                        level3_1.UpdateTestResult(TestResult.Warning);
                         level3_1.UpdateTestDesc("Tester unable to send SRQ/en data packet, Verify the setup and rerun");
                         qITest.AddTest(level3_1);
                     }
                 }
                 else
                 {
-                    level3_1.UpdateTestResult(TestResult.WARNING);
+                    level3_1.UpdateTestResult(TestResult.Warning);
                     level3_1.UpdateTestDesc("BSUT could not enter into negotiation phase with SRQ/en packet,Verify the setup and rerun");
                     qITest.AddTest(level3_1);
                 }

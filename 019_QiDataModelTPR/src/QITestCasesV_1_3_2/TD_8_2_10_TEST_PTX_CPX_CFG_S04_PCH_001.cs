@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (parameters_measured <= 0.028)
                             {
                                 childtestResult_Timing.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(parameters_measured,Units.mSec) + " Limit is <=28 mS", -1);
-                                childtestResult_Timing.UpdateTestResult(TestResult.Pass);                                   
+                                childtestResult_Timing.UpdateTestResult(TestResult.PASS);                                   
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(childtestResult_Timing, power_Off_Illegal_State.GlobalPktIndex,
                                                                    power_Off_Illegal_State.dStartTime,
                                                                    expqi_Transpkt_Illegal_Pkt.dStopTime);
@@ -158,13 +158,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (parameters_measured > 0.028)
                                     {
                                         childtestResult_Timing.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(parameters_measured, Units.mSec) + " Limit is <=28 mS", -1);
-                                        childtestResult_Timing.UpdateTestResult(TestResult.Fail);
+                                        childtestResult_Timing.UpdateTestResult(TestResult.FAIL);
                                         qITest.AddTest(childtestResult_Timing, true);
                                     }
                                     else
                                     {
                                         childtestResult_Timing.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(parameters_measured, Units.mSec) + " Limit is <=28 mS", -1);
-                                        childtestResult_Timing.UpdateTestResult(TestResult.Pass);
+                                        childtestResult_Timing.UpdateTestResult(TestResult.PASS);
                                         qITest.AddTest(childtestResult_Timing, true);
                                     }
                                     // The timing marker is attached after the child has been
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // the case passes with zero time.
                                     parameters_measured = 0.0;
                                     childtestResult_Timing.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet", -1);
-                                    childtestResult_Timing.UpdateTestResult(TestResult.Pass);                                       
+                                    childtestResult_Timing.UpdateTestResult(TestResult.PASS);                                       
                                     qITest.AddTest(childtestResult_Timing, true);
                                 }
                             }
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (parameters_measured <= 0.028)
                                 {
                                     childtestResult_Timing.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(parameters_measured,Units.mSec) + " Limit is <=28 mS", -1);
-                                    childtestResult_Timing.UpdateTestResult(TestResult.Pass);                                       
+                                    childtestResult_Timing.UpdateTestResult(TestResult.PASS);                                       
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(childtestResult_Timing, expqi_PingpktFirst.GlobalPktIndex,
                                                                        expqi_PingpktFirst.dStartTime,
                                                                        expqi_Transpkt_Illegal_Pkt.dStopTime);
@@ -221,13 +221,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         if (parameters_measured > 0.028)
                                         {
                                             childtestResult_Timing.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(parameters_measured, Units.mSec) + " Limit is <=28 mS", -1);
-                                            childtestResult_Timing.UpdateTestResult(TestResult.Fail);                                                
+                                            childtestResult_Timing.UpdateTestResult(TestResult.FAIL);                                                
                                             qITest.AddTest(childtestResult_Timing, true);
                                         }
                                         else
                                         {
                                             childtestResult_Timing.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(parameters_measured, Units.mSec) + " Limit is <=28 mS", -1);
-                                            childtestResult_Timing.UpdateTestResult(TestResult.Pass); 
+                                            childtestResult_Timing.UpdateTestResult(TestResult.PASS); 
                                             qITest.AddTest(childtestResult_Timing, true);
                                         }
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(childtestResult_Timing, expqi_PingpktFirst.GlobalPktIndex,
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         parameters_measured = 0.0;
                                         childtestResult_Timing.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet", -1);
-                                        childtestResult_Timing.UpdateTestResult(TestResult.Pass);                                            
+                                        childtestResult_Timing.UpdateTestResult(TestResult.PASS);                                            
                                         qITest.AddTest(childtestResult_Timing, true);
                                     }
                                 }
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // With neither a Power_off assertion nor a later ping phase, the
                                 // charger never stopped power, so the case fails.
                                 childtestResult_Timing.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                childtestResult_Timing.UpdateTestResult(TestResult.Fail);                                    
+                                childtestResult_Timing.UpdateTestResult(TestResult.FAIL);                                    
                                 qITest.AddTest(childtestResult_Timing, true);
                             }
                         }
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (expqi_Configpkt != null)
                     {
                         childtestResult_QIpkt2.UpdateTestDesc("Tester sent Configuration packet", -1);
-                        childtestResult_QIpkt2.UpdateTestResult(TestResult.Pass);
+                        childtestResult_QIpkt2.UpdateTestResult(TestResult.PASS);
                         ObjComm.objhelper.VerifyConfigurationPacket(childtestResult_QIpkt2, expqi_Configpkt);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(childtestResult_QIpkt2, expqi_Configpkt.GlobalPktIndex,
                                                                          expqi_Configpkt.dStartTime,
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // A missing configuration packet still passes, because it means the
                         // charger detached after the low value.
-                        childtestResult_QIpkt2.UpdateTestResult(TestResult.Pass);
+                        childtestResult_QIpkt2.UpdateTestResult(TestResult.PASS);
                         childtestResult_QIpkt2.UpdateTestDesc("BSUT detached after sending PCH data packet with low value", -1);
                     }
                     qITest.AddTest(childtestResult_QIpkt2, true);

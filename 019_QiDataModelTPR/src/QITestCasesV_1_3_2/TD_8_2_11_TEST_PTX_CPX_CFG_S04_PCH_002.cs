@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (parameters_measured <= 0.028)
                             {
                                 childtestResult_Timing.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(parameters_measured,Units.mSec), -1);
-                                childtestResult_Timing.UpdateTestResult(TestResult.Pass);
+                                childtestResult_Timing.UpdateTestResult(TestResult.PASS);
                                 // On this direct path the measurement is recorded only when the
                                 // result passes.
                                 m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(ParameterName.T_terminate.ToString(), power_Off_Illegal_State.dStartTime.ToString(), parameters_measured.ToString(), Measurement_Unit._ms, Bench.None.ToString()));
@@ -165,13 +165,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (parameters_measured > 0.028)
                                     {
                                         childtestResult_Timing.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(parameters_measured, Units.mSec), -1);
-                                        childtestResult_Timing.UpdateTestResult(TestResult.Fail);
+                                        childtestResult_Timing.UpdateTestResult(TestResult.FAIL);
                                         qITest.AddTest(childtestResult_Timing, true);
                                     }
                                     else
                                     {
                                         childtestResult_Timing.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(parameters_measured,Units.mSec), -1);
-                                        childtestResult_Timing.UpdateTestResult(TestResult.Pass);                                            
+                                        childtestResult_Timing.UpdateTestResult(TestResult.PASS);                                            
                                         qITest.AddTest(childtestResult_Timing, true);                                            
                                     }
                                 }
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // the case passes with zero time.
                                     parameters_measured = 0.0;
                                     childtestResult_Timing.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet", -1);
-                                    childtestResult_Timing.UpdateTestResult(TestResult.Pass);                                        
+                                    childtestResult_Timing.UpdateTestResult(TestResult.PASS);                                        
                                     qITest.AddTest(childtestResult_Timing, true);
                                 }
                             }
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (parameters_measured <= 0.028)
                                 {
                                     childtestResult_Timing.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(parameters_measured,Units.mSec), -1);
-                                    childtestResult_Timing.UpdateTestResult(TestResult.Pass);                                       
+                                    childtestResult_Timing.UpdateTestResult(TestResult.PASS);                                       
                                     m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(ParameterName.T_terminate.ToString(), expqi_PingpktFirst.dStartTime.ToString(), parameters_measured.ToString(), Measurement_Unit._ms, Bench.None.ToString()));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(childtestResult_Timing, expqi_PingpktFirst.GlobalPktIndex,
                                                                        expqi_PingpktFirst.dStartTime,
@@ -226,13 +226,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         if (parameters_measured > 0.028)
                                         {
                                             childtestResult_Timing.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(parameters_measured, Units.mSec), -1);
-                                            childtestResult_Timing.UpdateTestResult(TestResult.Fail);                                                
+                                            childtestResult_Timing.UpdateTestResult(TestResult.FAIL);                                                
                                             qITest.AddTest(childtestResult_Timing, true);
                                         }
                                         else
                                         {
                                             childtestResult_Timing.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(parameters_measured, Units.mSec), -1);
-                                            childtestResult_Timing.UpdateTestResult(TestResult.Pass);                                               
+                                            childtestResult_Timing.UpdateTestResult(TestResult.PASS);                                               
                                             qITest.AddTest(childtestResult_Timing, true);
                                         }
                                     }
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         parameters_measured = 0.0;
                                         childtestResult_Timing.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet", -1);
-                                        childtestResult_Timing.UpdateTestResult(TestResult.Pass);                                            
+                                        childtestResult_Timing.UpdateTestResult(TestResult.PASS);                                            
                                         qITest.AddTest(childtestResult_Timing, true);
                                     }
                                 }
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // With neither a Power_off assertion nor a later ping phase, the
                                 // charger never stopped power, so the case fails.
                                 childtestResult_Timing.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                childtestResult_Timing.UpdateTestResult(TestResult.Fail);                                    
+                                childtestResult_Timing.UpdateTestResult(TestResult.FAIL);                                    
                                 qITest.AddTest(childtestResult_Timing, true);
                             }
                         }
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (expqi_Configpkt != null)
                     {
                         childtestResult_QIpkt2.UpdateTestDesc("Tester sent Configuration packet", -1);
-                        childtestResult_QIpkt2.UpdateTestResult(TestResult.Pass);                        
+                        childtestResult_QIpkt2.UpdateTestResult(TestResult.PASS);                        
                         ObjComm.objhelper.VerifyConfigurationPacket(childtestResult_QIpkt2, expqi_Configpkt);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(childtestResult_QIpkt2, expqi_Configpkt.GlobalPktIndex,
                                                                            expqi_Configpkt.dStartTime,
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // A missing configuration packet still passes, because it means the
                         // charger detached after the high value.
-                        childtestResult_QIpkt2.UpdateTestResult(TestResult.Pass);                        
+                        childtestResult_QIpkt2.UpdateTestResult(TestResult.PASS);                        
                         childtestResult_QIpkt2.UpdateTestDesc("BSUT detached after sending PCH data packet with high value", -1);
                     }
                     qITest.AddTest(childtestResult_QIpkt2, true);

@@ -116,14 +116,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if (expqi_PT_Phase != null)
                 {
-                    childtestResult_QIpkt.UpdateTestResult(TestResult.Pass);
+                    childtestResult_QIpkt.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(childtestResult_QIpkt, true);
                     // Two or more messages in the phase count as repeated control packets. A phase
                     // with one message fails.
                     if (expqi_PT_Phase.qIMsgs.Count >= 2)
                     {
                         
-                            childtestResult_MinPackets.UpdateTestResult(TestResult.Pass);
+                            childtestResult_MinPackets.UpdateTestResult(TestResult.PASS);
                             childtestResult_MinPackets.UpdateTestDesc("BSUT entered into Power Transfer phase with more than one CE packet", -1);
                             // The timing marker spans from the start of the first message to the
                             // stop of the last one.
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        childtestResult_MinPackets.UpdateTestResult(TestResult.Fail);
+                        childtestResult_MinPackets.UpdateTestResult(TestResult.FAIL);
                         childtestResult_MinPackets.UpdateTestDesc("BSUT unable to enter into Power Transfer phase with atleast two CE packet", -1);
                        
                     }

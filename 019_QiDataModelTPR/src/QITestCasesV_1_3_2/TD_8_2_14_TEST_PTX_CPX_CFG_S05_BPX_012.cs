@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (Powertransfer != null)
                 {
                     //TestPoint 1
-                    qITest1.UpdateTestResult(TestResult.Passed);
+                    qITest1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest1, true);
 
                     List<QIMsg> RP8_pkts = new List<QIMsg>();  // get all RP8 packets
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     //TestPoint 2
                     if (RP8_pkts.Count >= 2)
                     {
-                        qITest2.UpdateTestResult(TestResult.Passed);
+                        qITest2.UpdateTestResult(TestResult.PASS);
                         // Index 1 is the second RP8 in capture order; the count check above
                         // guarantees it exists.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, RP8_pkts[1].GlobalPktIndex, RP8_pkts[1].dStartTime, RP8_pkts[1].dStopTime);
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITest2.UpdateTestResult(TestResult.Failed);
+                        qITest2.UpdateTestResult(TestResult.FAIL);
                         qITest2.UpdateTestDesc("Tester unable to send second RP8 packet");
                         qITest.AddTest(qITest2, true);
                     }

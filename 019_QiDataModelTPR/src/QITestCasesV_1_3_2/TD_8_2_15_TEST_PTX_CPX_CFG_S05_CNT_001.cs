@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 qITest2.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(teminateVal) + " Limit is <=28 mS");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, _Interfcae.GlobalPktIndex, _Interfcae.dStartTime, Config_pkt.dStopTime);
                                 m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", _Interfcae.dStartTime.ToString(), teminateVal.ToString(), Measurement_Unit.Seconds));
-                                qITest2.UpdateTestResult(TestResult.Passed);
+                                qITest2.UpdateTestResult(TestResult.PASS);
                                 qITest.AddTest(qITest2, true);
                             }
                             else
@@ -171,12 +171,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (teminateVal > 0.028)
                                     {
                                         qITest2.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(teminateVal) + " Limit is <=28 mS");
-                                        qITest2.UpdateTestResult(TestResult.Failed);
+                                        qITest2.UpdateTestResult(TestResult.FAIL);
                                     }
                                     else
                                     {
                                         qITest2.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(teminateVal) + " Limit is <=28 mS");
-                                        qITest2.UpdateTestResult(TestResult.Passed);
+                                        qITest2.UpdateTestResult(TestResult.PASS);
                                     }
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, Config_pkt.GlobalPktIndex, Coilval, Config_pkt.dStopTime);
                                     qITest.AddTest(qITest2, true);
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // so the sub-test passes with no time recorded.
                                     teminateVal = 0;
                                     qITest2.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet");   
-                                    qITest2.UpdateTestResult(TestResult.Passed);
+                                    qITest2.UpdateTestResult(TestResult.PASS);
                                     qITest.AddTest(qITest2, true);
                                 }
                             }
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     qITest2.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(teminateVal) + " Limit is <=28 mS");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, _EOI.GlobalPktIndex, _EOI.dStartTime, Config_pkt.dStopTime);
                                     m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", _EOI.dStartTime.ToString(), teminateVal.ToString(), Measurement_Unit.Seconds));
-                                    qITest2.UpdateTestResult(TestResult.Passed);
+                                    qITest2.UpdateTestResult(TestResult.PASS);
                                     qITest.AddTest(qITest2, true);
                                 }
                                 else
@@ -223,12 +223,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         if (teminateVal > 0.028)
                                         {
                                             qITest2.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(teminateVal) + " Limit is <=28 mS");
-                                            qITest2.UpdateTestResult(TestResult.Failed);
+                                            qITest2.UpdateTestResult(TestResult.FAIL);
                                         }
                                         else
                                         {
                                             qITest2.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(teminateVal) + " Limit is <=28 mS");
-                                            qITest2.UpdateTestResult(TestResult.Passed);
+                                            qITest2.UpdateTestResult(TestResult.PASS);
                                         }
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, Config_pkt.GlobalPktIndex, Coilval, Config_pkt.dStopTime);
                                         qITest.AddTest(qITest2, true);
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         teminateVal = 0;
                                         qITest2.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet");
-                                        qITest2.UpdateTestResult(TestResult.Passed);
+                                        qITest2.UpdateTestResult(TestResult.PASS);
                                         qITest.AddTest(qITest2, true);
                                     }
                                 }
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // base is taken as never detaching, which is reported as exceeding
                                 // the limit.
                                 qITest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITest2.UpdateTestResult(TestResult.Failed);
+                                qITest2.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITest2, true);
                             }
 

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -122,13 +122,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // values.
                                 if ((qIMsgElement_WPID != null) && (qIMsgElement_WPID.ParamValue == 0x238EA1) && (qIMsgElement_WPID_CRC != null) && (qIMsgElement_WPID_CRC.ParamValue == 0x53C6))
                                 {
-                                    Subtest_WPID.UpdateTestResult(TestResult.Passed);
+                                    Subtest_WPID.UpdateTestResult(TestResult.PASS);
                                     Subtest_WPID.UpdateTestDesc("Tester sent WPID data packet is " + qIMsgElement_WPID.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_msg.dStartTime, Units.us));
                                     Subtest_WPID.UpdateTestDesc("Tester sent WPID packet With CRC value " + qIMsgElement_WPID_CRC.ParamValue.ToString());
                                 }
                                 else
                                 {
-                                    Subtest_WPID.UpdateTestResult(TestResult.Failed);
+                                    Subtest_WPID.UpdateTestResult(TestResult.FAIL);
                                     // The null-conditional operator prints an empty value for an
                                     // undecoded element instead of throwing.
                                     Subtest_WPID.UpdateTestDesc("Tester sent WPID data packet is " + qIMsgElement_WPID?.ParamValue + " at " + StaticHelpers.FormatTime(Illegal_msg.dStartTime, Units.us));
@@ -140,14 +140,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     // This result overwrites the data check's result, whichever
                                     // way it went.
-                                    Subtest_WPID.UpdateTestResult(TestResult.Passed);
+                                    Subtest_WPID.UpdateTestResult(TestResult.PASS);
                                     Subtest_WPID.UpdateTestDesc("WPID packet is sent next immediate to CFG packet");
                                     qITest.AddTest(Subtest_WPID);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest_WPID, qIMsg_Next.GlobalPktIndex, qIMsg_Next.dStartTime, qIMsg_Next.dStopTime);
                                 }
                                 else
                                 {
-                                    Subtest_WPID.UpdateTestResult(TestResult.Failed);
+                                    Subtest_WPID.UpdateTestResult(TestResult.FAIL);
                                     Subtest_WPID.UpdateTestDesc("WPID packet is not sent next immediate to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(Subtest_WPID);
                                 }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // Reached only when nothing after the illegal packet shows
                                         // power being cut.
                                         T_terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        T_terminate.UpdateTestResult(TestResult.Fail);
+                                        T_terminate.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(T_terminate);
@@ -184,21 +184,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                Subtest_CFG.UpdateTestResult(TestResult.Failed);
+                                Subtest_CFG.UpdateTestResult(TestResult.FAIL);
                                 Subtest_CFG.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
                                 qITest.AddTest(Subtest_CFG);
                             }
                         }
                         else
                         {
-                            Subtest_CFG.UpdateTestResult(TestResult.Failed);
+                            Subtest_CFG.UpdateTestResult(TestResult.FAIL);
                             Subtest_CFG.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                             qITest.AddTest(Subtest_CFG);
                         }
                     }
                     else
                     {
-                        Subtest_WPID.UpdateTestResult(TestResult.Failed);
+                        Subtest_WPID.UpdateTestResult(TestResult.FAIL);
                         Subtest_WPID.UpdateTestDesc("Tester unable to send WPID/lo packet");
                         qITest.AddTest(Subtest_WPID);
                     }

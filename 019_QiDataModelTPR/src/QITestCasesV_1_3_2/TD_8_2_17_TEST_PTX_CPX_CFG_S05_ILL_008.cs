@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -121,12 +121,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // ExecuteTestcase; a missing element fails the check.
                                 if ((qIMsgElement != null) && (qIMsgElement.ParamValue == 0x3a12))
                                 {
-                                    Subtest_RPP.UpdateTestResult(TestResult.Passed);
+                                    Subtest_RPP.UpdateTestResult(TestResult.PASS);
                                     Subtest_RPP.UpdateTestDesc("Tester sent RP data packet with payload as 0x" + qIMsgElement.ParamValue.ToString("X"));
                                 }
                                 else
                                 {
-                                    Subtest_RPP.UpdateTestResult(TestResult.Failed);
+                                    Subtest_RPP.UpdateTestResult(TestResult.FAIL);
                                     // The null-conditional operator yields an empty value when the
                                     // payload was not decoded.
                                     Subtest_RPP.UpdateTestDesc("Tester sent RP data packet with payload as 0x" + qIMsgElement?.ParamValue.ToString("X"));
@@ -137,14 +137,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // fails.
                                 if (qIMsg_Next?.msgType == Illegal_msg.msgType)
                                 {
-                                    Subtest_RPP.UpdateTestResult(TestResult.Passed);
+                                    Subtest_RPP.UpdateTestResult(TestResult.PASS);
                                     Subtest_RPP.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
                                     qITest.AddTest(Subtest_RPP);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest_RPP, qIMsg_Next.GlobalPktIndex, qIMsg_Next.dStartTime, qIMsg_Next.dStopTime);
                                 }
                                 else
                                 {
-                                    Subtest_RPP.UpdateTestResult(TestResult.Failed);
+                                    Subtest_RPP.UpdateTestResult(TestResult.FAIL);
                                     Subtest_RPP.UpdateTestDesc("RP packet is not sent next immediate to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(Subtest_RPP);
                                 }
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // No termination evidence at all after the RP/0 packet is
                                         // recorded as a T_terminate failure.
                                         T_terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        T_terminate.UpdateTestResult(TestResult.Fail);
+                                        T_terminate.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(T_terminate);
@@ -183,21 +183,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                Subtest_CFG.UpdateTestResult(TestResult.Failed);
+                                Subtest_CFG.UpdateTestResult(TestResult.FAIL);
                                 Subtest_CFG.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
                                 qITest.AddTest(Subtest_CFG);
                             }
                         }
                         else
                         {
-                            Subtest_CFG.UpdateTestResult(TestResult.Failed);
+                            Subtest_CFG.UpdateTestResult(TestResult.FAIL);
                             Subtest_CFG.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                             qITest.AddTest(Subtest_CFG);
                         }
                     }
                     else
                     {
-                        Subtest_RPP.UpdateTestResult(TestResult.Failed);
+                        Subtest_RPP.UpdateTestResult(TestResult.FAIL);
                         Subtest_RPP.UpdateTestDesc("Tester unable to send RP/0 packet");
                         qITest.AddTest(Subtest_RPP);
                     }

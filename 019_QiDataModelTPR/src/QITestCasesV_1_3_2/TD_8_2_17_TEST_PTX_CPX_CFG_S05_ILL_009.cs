@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -139,12 +139,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // null-conditional.
                                 if (pload_element != null && pload_element.ParamValue == 14866)
                                 {
-                                    primResult.UpdateTestResult(TestResult.Pass);
+                                    primResult.UpdateTestResult(TestResult.PASS);
                                     primResult.UpdateTestDesc("Tester sent RP data packet with payload as 0x" + pload_element.ParamValue.ToString("X"));
                                 }
                                 else
                                 {
-                                    primResult.UpdateTestResult(TestResult.Inconclusive);
+                                    primResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     primResult.UpdateTestDesc("Tester sent RP data packet with payload as 0x" + pload_element?.ParamValue.ToString("X"));
                                 }
 
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // message type, so it falls to the Inconclusive branch.
                                 if (immedateRP?.msgType == Illegal_pkt.msgType)
                                 {
-                                    primResult.UpdateTestResult(TestResult.Pass);
+                                    primResult.UpdateTestResult(TestResult.PASS);
                                     primResult.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
                                     qITest.AddTest(primResult);
                                     // Maps the result to the packet index and time span only when
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    primResult.UpdateTestResult(TestResult.Inconclusive);
+                                    primResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     primResult.UpdateTestDesc("RP packet is not sent next immediate to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(primResult);
                                 }
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // With no sign of power removal at all, the case fails
                                         // outright rather than being marked Inconclusive.
                                         terresult.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        terresult.UpdateTestResult(TestResult.Fail);
+                                        terresult.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(terresult);
@@ -199,21 +199,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                CFGresult.UpdateTestResult(TestResult.Inconclusive);
+                                CFGresult.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 CFGresult.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
                                 qITest.AddTest(CFGresult);
                             }
                         }
                         else
                         {
-                            CFGresult.UpdateTestResult(TestResult.Inconclusive);
+                            CFGresult.UpdateTestResult(TestResult.INCONCLUSIVE);
                             CFGresult.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                             qITest.AddTest(CFGresult);
                         }
                     }
                     else
                     {
-                        primResult.UpdateTestResult(TestResult.Inconclusive);
+                        primResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                         primResult.UpdateTestDesc("Tester unable to send RP/1 packet");
                         qITest.AddTest(primResult);
                     }

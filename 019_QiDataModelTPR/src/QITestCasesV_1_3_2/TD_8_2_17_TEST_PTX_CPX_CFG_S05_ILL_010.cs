@@ -68,7 +68,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -111,12 +111,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // well. It must equal 14866 (0x3A12) for Pass.
                                 if (pload_element != null && pload_element.ParamValue == 14866)
                                 {
-                                    primResult.UpdateTestResult(TestResult.Pass);
+                                    primResult.UpdateTestResult(TestResult.PASS);
                                     primResult.UpdateTestDesc("Tester sent RP data packet with payload as 0x" + pload_element.ParamValue.ToString("X"));
                                 }
                                 else
                                 {
-                                    primResult.UpdateTestResult(TestResult.Inconclusive);
+                                    primResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     primResult.UpdateTestDesc("Tester sent RP data packet with payload as 0x" + pload_element?.ParamValue.ToString("X"));
                                 }
 
@@ -124,14 +124,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsg immedateRP = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, ExpectedCFG, true, MsgDecodedEnum.P_PTU_RESPONSE_COMMON_OpCode);
                                 if (immedateRP?.msgType == Illegal_pkt.msgType)
                                 {
-                                    primResult.UpdateTestResult(TestResult.Pass);
+                                    primResult.UpdateTestResult(TestResult.PASS);
                                     primResult.UpdateTestDesc("RP packet is sent next immediate to CFG packet");
                                     qITest.AddTest(primResult);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(primResult, immedateRP.GlobalPktIndex, immedateRP.dStartTime, immedateRP.dStopTime);
                                 }
                                 else
                                 {
-                                    primResult.UpdateTestResult(TestResult.Inconclusive);
+                                    primResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     primResult.UpdateTestDesc("RP packet is not sent next immediate to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(primResult);
                                 }
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // With neither kind of evidence, the case fails rather
                                         // than being marked Inconclusive.
                                         terresult.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        terresult.UpdateTestResult(TestResult.Fail);
+                                        terresult.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(terresult);
@@ -165,21 +165,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                CFGresult.UpdateTestResult(TestResult.Inconclusive);
+                                CFGresult.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 CFGresult.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
                                 qITest.AddTest(CFGresult);
                             }
                         }
                         else
                         {
-                            CFGresult.UpdateTestResult(TestResult.Inconclusive);
+                            CFGresult.UpdateTestResult(TestResult.INCONCLUSIVE);
                             CFGresult.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                             qITest.AddTest(CFGresult);
                         }
                     }
                     else
                     {
-                        primResult.UpdateTestResult(TestResult.Inconclusive);
+                        primResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                         primResult.UpdateTestDesc("Tester unable to send RP/2 packet");
                         qITest.AddTest(primResult);
                     }

@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         qInterTerminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
                                         // NOT_TESTED rather than FAIL when neither a termination
                                         // assertion nor a detach packet is found.
-                                        qInterTerminate.UpdateTestResult(TestResult.NOT_TESTED);
+                                        qInterTerminate.UpdateTestResult(TestResult.NotTested);
                                     }
                                 }
                                 qITest.AddTest(qInterTerminate);

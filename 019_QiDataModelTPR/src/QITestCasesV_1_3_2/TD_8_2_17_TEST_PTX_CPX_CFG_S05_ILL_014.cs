@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         qInterTerminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
                                         // NOT_TESTED when no termination evidence is found.
-                                        qInterTerminate.UpdateTestResult(TestResult.NOT_TESTED);
+                                        qInterTerminate.UpdateTestResult(TestResult.NotTested);
                                     }
                                 }
                                 qITest.AddTest(qInterTerminate);

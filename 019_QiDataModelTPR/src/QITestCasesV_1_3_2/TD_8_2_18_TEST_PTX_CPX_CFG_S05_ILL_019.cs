@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return returnVal;
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.ERROR);
+                                    qITestResult.UpdateTestResult(TestResult.Error);
                                     qITestResult.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + support_data.ParamValue.ToString("X") + ", expected is 0x39", -1);
                                 }
 
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.ERROR);
+                                    qITestResult.UpdateTestResult(TestResult.Error);
                                     qITestResult.UpdateTestDesc("FOD packet is not sent next after to CFG packet, Verify the setup and rerun", -1);
                                     qITest.AddTest(qITestResult);
                                 }
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                CFGpkt.UpdateTestResult(TestResult.ERROR);
+                                CFGpkt.UpdateTestResult(TestResult.Error);
                                 CFGpkt.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.", -1);
                                 qITest.AddTest(CFGpkt);
                             }
@@ -183,14 +183,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            CFGpkt.UpdateTestResult(TestResult.ERROR);
+                            CFGpkt.UpdateTestResult(TestResult.Error);
                             CFGpkt.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun", -1);
                             qITest.AddTest(CFGpkt);
                         }
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.ERROR);
+                        qITestResult.UpdateTestResult(TestResult.Error);
                         qITestResult.UpdateTestDesc("Tester unable to send FOD/qf packet", -1);
                         qITest.AddTest(qITestResult);
                     }

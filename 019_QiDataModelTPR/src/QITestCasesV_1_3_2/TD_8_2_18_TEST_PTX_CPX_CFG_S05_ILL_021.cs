@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return returnVal;
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.ERROR);
+                                    qITestResult.UpdateTestResult(TestResult.Error);
                                     qITestResult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDelement.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime), -1);
                                     qITestResult.UpdateTestDesc("Tester sent WPID packet With CRC value " + CRCelement.ParamValue.ToString(), -1);
                                 }
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.ERROR);
+                                    qITestResult.UpdateTestResult(TestResult.Error);
                                     qITestResult.UpdateTestDesc("WPID packet is not sent next after to CFG packet, Verify the setup and rerun", -1);
                                     qITest.AddTest(qITestResult);
                                 }
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                CFGpkt.UpdateTestResult(TestResult.ERROR);
+                                CFGpkt.UpdateTestResult(TestResult.Error);
                                 CFGpkt.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.", -1);
                                 qITest.AddTest(CFGpkt);
                             }
@@ -207,14 +207,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            CFGpkt.UpdateTestResult(TestResult.ERROR);
+                            CFGpkt.UpdateTestResult(TestResult.Error);
                             CFGpkt.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun", -1);
                             qITest.AddTest(CFGpkt);
                         }
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.ERROR);
+                        qITestResult.UpdateTestResult(TestResult.Error);
                         qITestResult.UpdateTestDesc("Tester unable to send WPID/lo data packet", -1);
                         qITest.AddTest(qITestResult);
                     }

@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsgElement qelement = ObjComm.objhelper.GetQIdecodedElement(objIllegalpkt.iMsgElements, MsgDecodedEnum.Illegal_2);
                                 if (qelement.ParamValue == (int)createConfig_Parameters.illegal_Mod_to_Extpower)
                                 {
-                                    qITestRes1.UpdateTestResult(TestResult.Pass);
+                                    qITestRes1.UpdateTestResult(TestResult.PASS);
                                     qITestRes1.UpdateTestDesc("Tester sent RP data packet with mode as " + qelement.ParamValue.ToString());
                                 }
                                 else
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsg objImmmsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, objConfigPkt, true, MsgDecodedEnum.PowerTransfer);
                                 if (objImmmsg.msgType == objIllegalpkt.msgType)
                                 {
-                                    qITestRes1.UpdateTestResult(TestResult.Pass);
+                                    qITestRes1.UpdateTestResult(TestResult.PASS);
                                     qITestRes1.UpdateTestDesc("RP packet is sent next after to CFG packet");
                                     qITest.AddTest(qITestRes1);
 
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         qITestRes2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        qITestRes2.UpdateTestResult(TestResult.Fail);
+                                        qITestRes2.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(qITestRes2);

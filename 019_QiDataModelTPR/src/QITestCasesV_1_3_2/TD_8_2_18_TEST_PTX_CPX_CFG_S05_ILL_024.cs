@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsgElement qelement = ObjComm.objhelper.GetQIdecodedElement(objIllegalpkt.iMsgElements, MsgDecodedEnum.Illegal_2);
                                 if (qelement.ParamValue == 2)
                                 {
-                                    qITestRes1.UpdateTestResult(TestResult.Pass);
+                                    qITestRes1.UpdateTestResult(TestResult.PASS);
                                     qITestRes1.UpdateTestDesc("Tester sent RP data packet with mode as " + qelement.ParamValue.ToString());
                                 }
                                 else
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsg objImmmsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, objConfigPkt, true, MsgDecodedEnum.PowerTransfer);
                                 if (objImmmsg.msgType == objIllegalpkt.msgType)
                                 {
-                                    qITestRes1.UpdateTestResult(TestResult.Pass);
+                                    qITestRes1.UpdateTestResult(TestResult.PASS);
                                     qITestRes1.UpdateTestDesc("RP packet is sent next after to CFG packet");
                                     qITest.AddTest(qITestRes1);
 
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // The 28 ms in this text is only a message; the timing
                                         // limits themselves are applied in the helper calls above.
                                         qITestRes2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        qITestRes2.UpdateTestResult(TestResult.Fail);
+                                        qITestRes2.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(qITestRes2);

@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // mode fails point 1 as a setup failure.
                                 if (RP_mode.ParamValue == 4)
                                 {
-                                    qITest1.UpdateTestResult(TestResult.Passed);
+                                    qITest1.UpdateTestResult(TestResult.PASS);
                                     qITest1.UpdateTestDesc("Tester sent RP data packet with mode as " + RP_mode.ParamValue.ToString());
                                 }
                                 else
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // ends validation through the catch.
                                 if(check.msgType == Illegal_pkt.msgType)
                                 {
-                                    qITest1.UpdateTestResult(TestResult.Passed);
+                                    qITest1.UpdateTestResult(TestResult.PASS);
                                     qITest1.UpdateTestDesc("RP packet is sent next after to CFG packet");
                                     // qITest1 is added only here, so its result is the later of
                                     // the mode and order checks.
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         qITest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                      qITest2.UpdateTestResult(TestResult.Failed);
+                                      qITest2.UpdateTestResult(TestResult.FAIL);
 
                                     }
                                 }

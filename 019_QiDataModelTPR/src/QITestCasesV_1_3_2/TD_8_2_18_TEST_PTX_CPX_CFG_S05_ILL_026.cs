@@ -68,7 +68,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Pass is set as soon as the packet is found. A later order check can
                         // lower it to Inconclusive before the result is added.
-                        primResult.UpdateTestResult(TestResult.Pass);
+                        primResult.UpdateTestResult(TestResult.PASS);
 
                         //Verify configuration
                         QIPhaseControl Expected_CFGphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ANALOG_PING, expected_rp_phase.index);
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsg immedateRP = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, ExpectedCFG, true, MsgDecodedEnum.P_PTU_RESPONSE_COMMON_OpCode);
                                 if (immedateRP?.msgType == Illegal_pkt.msgType)
                                 {
-                                    primResult.UpdateTestResult(TestResult.Pass);
+                                    primResult.UpdateTestResult(TestResult.PASS);
                                     // The reported time is the ADC packet's start, shown in
                                     // milliseconds.
                                     primResult.UpdateTestDesc("ADC packet is sent next after to CFG packet at " + Illegal_pkt.dStartTime.FormatTime(Units.MSEC));
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    primResult.UpdateTestResult(TestResult.Inconclusive);
+                                    primResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     primResult.UpdateTestDesc("ADC packet is not sent next after to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(primResult);
                                 }
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // No evidence of termination after the packet counts as a
                                         // Fail.
                                         terresult.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        terresult.UpdateTestResult(TestResult.Fail);
+                                        terresult.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(terresult);
@@ -153,21 +153,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                CFGresult.UpdateTestResult(TestResult.Inconclusive);
+                                CFGresult.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 CFGresult.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
                                 qITest.AddTest(CFGresult);
                             }
                         }
                         else
                         {
-                            CFGresult.UpdateTestResult(TestResult.Inconclusive);
+                            CFGresult.UpdateTestResult(TestResult.INCONCLUSIVE);
                             CFGresult.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                             qITest.AddTest(CFGresult);
                         }
                     }
                     else
                     {
-                        primResult.UpdateTestResult(TestResult.Inconclusive);
+                        primResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                         primResult.UpdateTestDesc("Tester unable to send ADC/auth data packet");
                         qITest.AddTest(primResult);
                     }

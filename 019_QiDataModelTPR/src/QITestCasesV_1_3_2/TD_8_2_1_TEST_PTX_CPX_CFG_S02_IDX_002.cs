@@ -94,7 +94,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     var config = ObjComm.objhelper.GetExpectedPacketfromPhase(Config_phase, MsgType.ConfigurationPacket, 1);
                     if (config != null)
                     {
-                        subTestCase.UpdateTestResult(TestResult.Pass);
+                        subTestCase.UpdateTestResult(TestResult.PASS);
 
                         // Reports the start time of the packet that was found, also mapped to its
                         // index for the results view.

@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Pass only needs the control-error packet to be present; its contents are
                         // not checked.
-                        subTestCase.UpdateTestResult(TestResult.Pass);
+                        subTestCase.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(subTestCase, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITest.AddTest(subTestCase);
 
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        subTestCase.UpdateTestResult(TestResult.Fail);
+                        subTestCase.UpdateTestResult(TestResult.FAIL);
                         subTestCase.UpdateTestDesc("Tester unable to send CE packet ,Verify the setup and rerun");
                         qITest.AddTest(subTestCase);
                     }

@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -157,13 +157,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // ParamValue, so the reported hex can differ from the value compared.
                         if (tc252.DecodedVal == 0xE2)
                         {
-                            subTestCase.UpdateTestResult(TestResult.Pass);
+                            subTestCase.UpdateTestResult(TestResult.PASS);
                             subTestCase.UpdateTestDesc("Tester sent Signal Strength data packet is 0x" + tc252.ParamValue.ToString("X"));
                             qITest.AddTest(subTestCase);
                         }
                         else
                         {
-                            subTestCase.UpdateTestResult(TestResult.Fail);
+                            subTestCase.UpdateTestResult(TestResult.FAIL);
                             subTestCase.UpdateTestDesc("Tester sent Signal Strength data packet is 0x" + tc252.ParamValue.ToString("X") + ", expected is 0xE2");
                             qITest.AddTest(subTestCase);
                         }
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        subTestCase.UpdateTestResult(TestResult.Fail);
+                        subTestCase.UpdateTestResult(TestResult.FAIL);
                         subTestCase.UpdateTestDesc("Tester unable to send SS packet in place of ID packet,Verify the setup and rerun ");
                         qITest.AddTest(subTestCase);
                     }

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestFailed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -134,14 +134,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The packet passes only when the reserved value is zero.
                         if (element.ParamValue == 0)
                         {
-                                tr.UpdateTestResult(TestResult.TestPassed);
+                                tr.UpdateTestResult(TestResult.PASS);
                                 tr.UpdateTestDesc("Tester sent EPT/null data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.timer_1ms_tick));
                                 qITest.AddTest(tr);
 
                             }
                             else
                             {
-                                tr.UpdateTestResult(TestResult.TestFailed);
+                                tr.UpdateTestResult(TestResult.FAIL);
                                 tr.UpdateTestDesc("Tester unable to send EPT/null data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.timer_1ms_tick));
                                 qITest.AddTest(tr);
 
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        tr.UpdateTestResult(TestResult.TestFailed);
+                        tr.UpdateTestResult(TestResult.FAIL);
                         tr.UpdateTestDesc("Tester unable to send EPT packet,Verify the setup and re run ");
                         qITest.AddTest(tr);
 

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestFailed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -132,14 +132,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The packet passes only when the decoded TX state equals 0x63.
                         if (element.ParamValue == 0x63)
                            {
-                                tr.UpdateTestResult(TestResult.TestPassed);
+                                tr.UpdateTestResult(TestResult.PASS);
                                 tr.UpdateTestDesc("Tester sent RP8 data packet with payload as 0x63 at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.timer_1ms_tick));
                                 qITest.AddTest(tr);
 
                             }
                             else
                             {
-                                tr.UpdateTestResult(TestResult.TestFailed);
+                                tr.UpdateTestResult(TestResult.FAIL);
                                 tr.UpdateTestDesc("Tester unable to send RP8 data packet with 0x63 as payload at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.timer_1ms_tick));
                                 qITest.AddTest(tr);
 
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                       }
                     else
                     {
-                        tr.UpdateTestResult(TestResult.TestFailed);
+                        tr.UpdateTestResult(TestResult.FAIL);
                         tr.UpdateTestDesc("Tester unable to send RP8 data packet,Verify the setup and re run.");
                         qITest.AddTest(tr);
 

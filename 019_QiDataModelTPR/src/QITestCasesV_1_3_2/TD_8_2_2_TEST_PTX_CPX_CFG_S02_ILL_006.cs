@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestFailed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -145,14 +145,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // The packet passes only when its decoded PCH time equals 0x0A.
                             if (element.ParamValue == 0x0A)
                             {
-                                tr.UpdateTestResult(TestResult.TestPassed);
+                                tr.UpdateTestResult(TestResult.PASS);
                                 tr.UpdateTestDesc("Tester sent PCH data packet with PCH time as 0x0A at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.timer_1ms_tick));
                                 qITest.AddTest(tr);
 
                             }
                             else
                             {
-                                tr.UpdateTestResult(TestResult.TestFailed);
+                                tr.UpdateTestResult(TestResult.FAIL);
                                 tr.UpdateTestDesc("Tester unable to send PCH data packet with PCH time as 0x0A at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.timer_1ms_tick));
                                 qITest.AddTest(tr);
 
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        tr.UpdateTestResult(TestResult.TestFailed);
+                        tr.UpdateTestResult(TestResult.FAIL);
                         tr.UpdateTestDesc("Tester unable to send PCH data packet,Verify the set up and re run");
                         qITest.AddTest(tr);
 

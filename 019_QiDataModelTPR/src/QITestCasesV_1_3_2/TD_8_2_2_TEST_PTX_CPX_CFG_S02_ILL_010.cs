@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // phase is enough for a pass.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testchild_IDPkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
 
-                            testchild_IDPkt.UpdateTestResult(TestResult.Pass);
+                            testchild_IDPkt.UpdateTestResult(TestResult.PASS);
                             testchild_IDPkt.UpdateTestDesc("Tester sent ADT/1e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
 
                             qITest.AddTest(testchild_IDPkt);
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 testchild_term.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                testchild_term.UpdateTestResult(TestResult.Fail);
+                                testchild_term.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 

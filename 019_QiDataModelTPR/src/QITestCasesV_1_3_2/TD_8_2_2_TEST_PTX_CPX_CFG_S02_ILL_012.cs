@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (decoded.DecodedVal == (int)MsgType.Proprietary_Ext_1e)
                         {
 
-                            testchild_IDPkt.UpdateTestResult(TestResult.Pass);
+                            testchild_IDPkt.UpdateTestResult(TestResult.PASS);
                             testchild_IDPkt.UpdateTestDesc("Tester sent Prop/1e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
 
                             qITest.AddTest(testchild_IDPkt);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 testchild_term.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                testchild_term.UpdateTestResult(TestResult.Fail);
+                                testchild_term.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (decoded.DecodedVal == (int)MsgType.Proprietary_Ext_1o)
                         {
 
-                            testchild_IDPkt.UpdateTestResult(TestResult.Pass);
+                            testchild_IDPkt.UpdateTestResult(TestResult.PASS);
                             testchild_IDPkt.UpdateTestDesc("Tester sent Prop/1o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
 
                             qITest.AddTest(testchild_IDPkt);
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 testchild_term.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                testchild_term.UpdateTestResult(TestResult.Fail);
+                                testchild_term.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 

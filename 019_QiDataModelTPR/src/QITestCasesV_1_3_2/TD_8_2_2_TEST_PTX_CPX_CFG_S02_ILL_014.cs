@@ -89,7 +89,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // tester-side problem, so it is marked Error, not Fail.
                         if (QTM.DecodedVal == 1.0)
                         {
-                            tR.UpdateTestResult(TestResult.Pass);
+                            tR.UpdateTestResult(TestResult.PASS);
                             tR.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + QTM.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MilliSecond), -1);
                             qITest.AddTest(tR, true);
                         }
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // With neither marker found after the packet, the transmitter is
                                 // treated as never having terminated.
                                 res.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                res.UpdateTestResult(TestResult.Fail);
+                                res.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         // The timing sub-test is recorded even when the packet content check gave

@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // because it points at the tester setup, not the transmitter.
                         if (QTM.DecodedVal == 0x39)
                         {
-                            tR.UpdateTestResult(TestResult.Pass);
+                            tR.UpdateTestResult(TestResult.PASS);
                             tR.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + QTM.ParamValue.ToString("X"), -1);
                             qITest.AddTest(tR, true);
                         }
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // No end marker after the packet is recorded as Fail against the
                                 // transmitter.
                                 res.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                res.UpdateTestResult(TestResult.Fail);
+                                res.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         // Added in both outcomes of the support data check, so a report can hold

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // No payload field is decoded here; the packet being present is enough for
                         // Pass.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tR, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        tR.UpdateTestResult(TestResult.Pass);
+                        tR.UpdateTestResult(TestResult.PASS);
                         tR.UpdateTestDesc("Tester sent ADC packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MilliSecond), -1);
                         qITest.AddTest(tR, true);
                         // T_terminate is measured from the first out-of-regulation assertion after
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Neither marker was found after the packet, so the transmitter is
                                 // taken to have kept power on.
                                 res.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                res.UpdateTestResult(TestResult.Fail);
+                                res.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(res, true);

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Pass only means the packet was seen; its payload is not compared with
                         // the one sent.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tR, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        tR.UpdateTestResult(TestResult.Pass);
+                        tR.UpdateTestResult(TestResult.PASS);
                         tR.UpdateTestDesc("Tester sent ADT/2e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MilliSecond), -1);
                         qITest.AddTest(tR, true);
                         // The earliest out-of-regulation assertion starting after the packet is
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // Fail when no later marker exists at all.
                                 res.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                res.UpdateTestResult(TestResult.Fail);
+                                res.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(res, true);

@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // No sign of termination after the injection, so the charger
                                 // fails.
                                 termtestResult.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                termtestResult.UpdateTestResult(TestResult.Fail, -1);
+                                termtestResult.UpdateTestResult(TestResult.FAIL, -1);
                             }
                         }
                         qITest.AddTest(termtestResult, true);

@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // No termination evidence after the injection, so the charger
                                 // fails the timing limit.
                                 termtestResult.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                termtestResult.UpdateTestResult(TestResult.Fail, -1);
+                                termtestResult.UpdateTestResult(TestResult.FAIL, -1);
                             }
                         }
                         // The termination sub-test is added whatever the subtype check above

@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 								// Neither kind of evidence appeared after the injection, so the
 								// charger is treated as having failed to stop in time.
 								qitestResult2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-								qitestResult2.UpdateTestResult(TestResult.Fail, -1);
+								qitestResult2.UpdateTestResult(TestResult.FAIL, -1);
 							}
 						}
 						qITest.AddTest(qitestResult2, true);

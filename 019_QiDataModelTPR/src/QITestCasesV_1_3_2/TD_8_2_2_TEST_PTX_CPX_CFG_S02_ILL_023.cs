@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return Status;
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Tester side failure is INC, not FAIL, since the transmitter never
                         // received the packet.
-                        overAllADT_3Illegl_Pkt.UpdateTestResult(TestResult.INC);
+                        overAllADT_3Illegl_Pkt.UpdateTestResult(TestResult.INCOMPLETE);
                         overAllADT_3Illegl_Pkt.UpdateTestDesc("Tester failed to send Auxiliary Data Transport packet,Verify the setup and rerun");
                         qITest.AddTest(overAllADT_3Illegl_Pkt, true);
                     }

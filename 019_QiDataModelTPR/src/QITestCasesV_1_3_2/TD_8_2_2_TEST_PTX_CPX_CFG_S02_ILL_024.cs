@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }           
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return Status;
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Tester side failure is INC, not FAIL, since the transmitter never
                         // received the packet.
-                        overAllAUX_Illegl_Pkt.UpdateTestResult(TestResult.INC);
+                        overAllAUX_Illegl_Pkt.UpdateTestResult(TestResult.INCOMPLETE);
                         overAllAUX_Illegl_Pkt.UpdateTestDesc("Tester failed to send Proprietary packet,Verify the setup and rerun");
                         qITest.AddTest(overAllAUX_Illegl_Pkt, true);
                     }

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // INC marks the run as inconclusive rather than failed, because no captured data
                 // exists to judge the transmitter.
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return Status;
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Tester side failure is INC, not FAIL, since the transmitter was never
                         // given the illegal packet.
-                        overAllADT_4Illegl_Pkt.UpdateTestResult(TestResult.INC);
+                        overAllADT_4Illegl_Pkt.UpdateTestResult(TestResult.INCOMPLETE);
                         overAllADT_4Illegl_Pkt.UpdateTestDesc("Tester failed to send Auxiliary Data Transport packet,Verify the setup and rerun");
                         qITest.AddTest(overAllADT_4Illegl_Pkt, true);
                     }

@@ -98,7 +98,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        qITest1.UpdateTestResult(TestResult.Test_Passed);
+                        qITest1.UpdateTestResult(TestResult.PASS);
                         qITest1.UpdateTestDesc("Tester sent ADT/5e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MilliSeconds));
                         qITest.AddTest(qITest1, true);
 
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // If neither event follows the illegal packet, the subtest is
                                 // recorded as a termination failure.
                                 t_terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                t_terminate.UpdateTestResult(TestResult.Test_Failed);
+                                t_terminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(t_terminate, true);

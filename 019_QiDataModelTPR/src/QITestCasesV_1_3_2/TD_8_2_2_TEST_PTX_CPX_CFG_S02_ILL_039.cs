@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        testResult.UpdateTestResult(TestResult.Pass);
+                        testResult.UpdateTestResult(TestResult.PASS);
                         testResult.UpdateTestDesc("Tester sent Prop/7 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
                         qITest.AddTest(testResult, true);
 
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Neither assertion after the packet means the base did not end
                                 // the link.
                                 testtermiantion.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                testtermiantion.UpdateTestResult(TestResult.Fail);
+                                testtermiantion.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 

@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Diff_NonQualified_Pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult, Diff_NonQualified_Pkt.GlobalPktIndex, Diff_NonQualified_Pkt.dStartTime, Diff_NonQualified_Pkt.dStopTime);
-                        testResult.UpdateTestResult(TestResult.Pass);
+                        testResult.UpdateTestResult(TestResult.PASS);
                         testResult.UpdateTestDesc("Tester sent XID packet at " + StaticHelpers.FormatTime(Diff_NonQualified_Pkt.dStartTime, Units.ms));
                         qITest.AddTest(testResult, true);
 
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // No re-establish and no termination after the packet is reported
                                 // as a failure to detach.
                                 testtermiantion.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                testtermiantion.UpdateTestResult(TestResult.Fail);
+                                testtermiantion.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         // Added on every path once the packet is found, so the report always holds

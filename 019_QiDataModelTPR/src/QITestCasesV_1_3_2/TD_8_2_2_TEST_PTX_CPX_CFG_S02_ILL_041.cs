@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        testResult.UpdateTestResult(TestResult.Pass);
+                        testResult.UpdateTestResult(TestResult.PASS);
                         testResult.UpdateTestDesc("Tester sent Prop/8 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
                         qITest.AddTest(testResult, true);
 
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // No link-ending event after the packet counts as a failure to
                                 // detach.
                                 testtermiantion.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                testtermiantion.UpdateTestResult(TestResult.Fail);
+                                testtermiantion.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(testtermiantion, true);

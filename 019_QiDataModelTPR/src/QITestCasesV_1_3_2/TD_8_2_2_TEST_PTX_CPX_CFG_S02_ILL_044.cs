@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotRun);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestRes_TestIllegalidpacket, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        qITestRes_TestIllegalidpacket.UpdateTestResult(TestResult.Pass);
+                        qITestRes_TestIllegalidpacket.UpdateTestResult(TestResult.PASS);
                         qITestRes_TestIllegalidpacket.UpdateTestDesc("Tester sent Prop/20 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.uSec));
                         qITest.AddTest(qITestRes_TestIllegalidpacket, true);
 
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Nothing followed the packet, so termination is recorded as a
                                 // fail.
                                 qITestRes_TestCheckingTerminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestRes_TestCheckingTerminate.UpdateTestResult(TestResult.Fail);
+                                qITestRes_TestCheckingTerminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qITestRes_TestCheckingTerminate, true);
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         // The packet was absent, so only a not-run packet result is added.
-                        qITestRes_TestIllegalidpacket.UpdateTestResult(TestResult.NotRun);
+                        qITestRes_TestIllegalidpacket.UpdateTestResult(TestResult.NOT_RUN);
                         qITestRes_TestIllegalidpacket.UpdateTestDesc("Tester unable to send Proprietary packet,Verify the setup and rerun");
                         qITest.AddTest(qITestRes_TestIllegalidpacket, true);
                     }

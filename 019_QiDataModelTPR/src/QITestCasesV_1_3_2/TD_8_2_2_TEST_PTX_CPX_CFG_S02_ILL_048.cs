@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotRun);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestRes_TestIllegalidpacket, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        qITestRes_TestIllegalidpacket.UpdateTestResult(TestResult.Pass);
+                        qITestRes_TestIllegalidpacket.UpdateTestResult(TestResult.PASS);
                         qITestRes_TestIllegalidpacket.UpdateTestDesc("Tester sent Reserved packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.uSec));
                         qITest.AddTest(qITestRes_TestIllegalidpacket, true);
 
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Neither an assertion nor a power-control message followed the
                                 // packet, so termination is recorded as a fail.
                                 qITestRes_TestCheckingTerminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestRes_TestCheckingTerminate.UpdateTestResult(TestResult.Fail);
+                                qITestRes_TestCheckingTerminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qITestRes_TestCheckingTerminate, true);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // The packet was not found in the power-transfer phase, so only the packet
                         // sub-result is added, as not run, and no terminate result.
-                        qITestRes_TestIllegalidpacket.UpdateTestResult(TestResult.NotRun);
+                        qITestRes_TestIllegalidpacket.UpdateTestResult(TestResult.NOT_RUN);
                         qITestRes_TestIllegalidpacket.UpdateTestDesc("Tester unable to send Reserved packet,Verify the setup and rerun");
                         qITest.AddTest(qITestRes_TestIllegalidpacket, true);
                     }

@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.SETUP_ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SetupError);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The values 0, 36, 51914 and 65535 are treated as setup errors. Any other
                         // PRMC passes without being compared to the captured packet.
                         if (!((mancode != 0) && (mancode != 36) && (mancode != 51914)) || mancode == 65535)
-                            VfyManufacturerCode.UpdateTestResult(TestResult.SETUP_ERROR);
+                            VfyManufacturerCode.UpdateTestResult(TestResult.SetupError);
                         else VfyManufacturerCode.UpdateTestResult(TestResult.PASS);
                         // Codes of 255 or less get a "00" prefix so the text shows four hex
                         // digits. For example, 0x3A is shown as 0x003A.
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // When the ID packet is missing, the manufacturer code sub-test is not
                         // recorded at all.
-                        VfyVerMinorversion.UpdateTestResult(TestResult.SETUP_ERROR);
+                        VfyVerMinorversion.UpdateTestResult(TestResult.SetupError);
                         VfyVerMinorversion.UpdateTestDesc("Tester failed to send ID packet, Verify the setup and rerun");
                         qITest.AddTest(VfyVerMinorversion);
                     }

@@ -144,14 +144,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (cfg_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIT_CFGpkt, cfg_pkt.GlobalPktIndex, cfg_pkt.dStartTime, cfg_pkt.dStopTime);
-                        qIT_CFGpkt.UpdateTestResult(TestResult.Pass);
+                        qIT_CFGpkt.UpdateTestResult(TestResult.PASS);
                         qIT_CFGpkt.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(cfg_pkt.dStartTime));
                         qITest.AddTest(qIT_CFGpkt);//1
 
                     }
                     else
                     {
-                        qIT_CFGpkt.UpdateTestResult(TestResult.Fail);
+                        qIT_CFGpkt.UpdateTestResult(TestResult.FAIL);
                         qIT_CFGpkt.UpdateTestDesc("Tester failed to send Configuration packet");
                         qITest.AddTest(qIT_CFGpkt);//2
                     }
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qIT_MC.UpdateTestResult(TestResult.Pass);
+                            qIT_MC.UpdateTestResult(TestResult.PASS);
                         }
                         // Codes up to 255 get "00" padding so 0x1A prints as "0x001A". Larger
                         // codes print as they are.
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    qIT_CFGpkt.UpdateTestResult(TestResult.Fail);
+                    qIT_CFGpkt.UpdateTestResult(TestResult.FAIL);
                     qIT_CFGpkt.UpdateTestDesc("Tester failed to send configuration packet,verify the setup and rerun");
                     qITest.AddTest(qIT_CFGpkt);//3
                 }

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
       }
       else
       {
-        this.testCase.TestResultObject.UpdateTestResult(TestResult.TestAborted);
+        this.testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
         this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
       }
       return flag;
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // from the number compared.
                 if (element.DecodedVal == 226.0)
                 {
-                  qiTestResult1.UpdateTestResult(TestResult.TestPassed);
+                  qiTestResult1.UpdateTestResult(TestResult.PASS);
                   qiTestResult1.UpdateTestDesc("Tester sent Signal Strength data packet with payload 0x" + element.ParamValue.ToString("X") + " at " + ILLecalMsg.dStartTime.FormatTime(Units.Milli_seconds));
                   qITest.AddTest(qiTestResult1);
                 }
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                   // A wrong payload aborts the case, because the tester misbehaved rather than the
                   // transmitter.
-                  qiTestResult1.UpdateTestResult(TestResult.TestAborted);
+                  qiTestResult1.UpdateTestResult(TestResult.Aborted);
                   qiTestResult1.UpdateTestDesc("Tester sent Signal Strength data packet with payload 0x" + element.ParamValue.ToString("X") + " at " + ILLecalMsg.dStartTime.FormatTime(Units.Milli_seconds));
                   qITest.AddTest(qiTestResult1);
                 }
@@ -152,14 +152,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // With neither event, the transmitter never ended power transfer, and
                     // subresult 3 fails.
                     qiTestResult3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                    qiTestResult3.UpdateTestResult(TestResult.TestFailed);
+                    qiTestResult3.UpdateTestResult(TestResult.FAIL);
                   }
                 }
                 qITest.AddTest(qiTestResult3);
               }
               else
               {
-                qiTestResult1.UpdateTestResult(TestResult.TestAborted);
+                qiTestResult1.UpdateTestResult(TestResult.Aborted);
                 qiTestResult1.UpdateTestDesc("Tester unable to send Signal Strength packet, Verify the setup and rerun");
                 qITest.AddTest(qiTestResult1);
               }
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         }
         else
         {
-          qiTestResult1.UpdateTestResult(TestResult.TestAborted);
+          qiTestResult1.UpdateTestResult(TestResult.Aborted);
           qiTestResult1.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
           qITest.AddTest(qiTestResult1);
         }

@@ -74,7 +74,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
       }
       else
       {
-        this.testCase.TestResultObject.UpdateTestResult(TestResult.TestAborted);
+        this.testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
         this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
       }
       return flag;
@@ -105,13 +105,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
               // tester sent the wrong packet.
               if (element.DecodedVal == 0.0)
               {
-                qiTestResult1.UpdateTestResult(TestResult.TestPassed);
+                qiTestResult1.UpdateTestResult(TestResult.PASS);
                 qiTestResult1.UpdateTestDesc("Tester sent EPT/null data packet at " + ILLecalMsg.dStartTime.FormatTime(Units.Milli_seconds));
                 qITest.AddTest(qiTestResult1);
               }
               else
               {
-                qiTestResult1.UpdateTestResult(TestResult.TestAborted);
+                qiTestResult1.UpdateTestResult(TestResult.Aborted);
                 qiTestResult1.UpdateTestDesc("Tester unable to send EPT/null data packet at " + ILLecalMsg.dStartTime.FormatTime(Units.Milli_seconds));
                 qITest.AddTest(qiTestResult1);
               }
@@ -139,14 +139,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                   // With neither event, the transmitter never ended power transfer, and subresult
                   // 3 fails.
                   qiTestResult3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                  qiTestResult3.UpdateTestResult(TestResult.TestFailed);
+                  qiTestResult3.UpdateTestResult(TestResult.FAIL);
                 }
               }
               qITest.AddTest(qiTestResult3);
             }
             else
             {
-              qiTestResult1.UpdateTestResult(TestResult.TestAborted);
+              qiTestResult1.UpdateTestResult(TestResult.Aborted);
               qiTestResult1.UpdateTestDesc("Tester unable to send EPT packet, Verify the setup and rerun");
               qITest.AddTest(qiTestResult1);
             }
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         }
         else
         {
-          qiTestResult1.UpdateTestResult(TestResult.TestAborted);
+          qiTestResult1.UpdateTestResult(TestResult.Aborted);
           qiTestResult1.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
           qITest.AddTest(qiTestResult1);
         }

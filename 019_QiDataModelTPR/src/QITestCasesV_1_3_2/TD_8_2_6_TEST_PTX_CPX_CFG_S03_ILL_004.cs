@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
       }
       else
       {
-        this.testCase.TestResultObject.UpdateTestResult(TestResult.TestAborted);
+        this.testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
         this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
       }
       return flag;
@@ -112,13 +112,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
               // the wrong packet, so the result is aborted, not failed.
               if (element.ParamValue == 99)
               {
-                qiTestResult1.UpdateTestResult(TestResult.TestPassed);
+                qiTestResult1.UpdateTestResult(TestResult.PASS);
                 qiTestResult1.UpdateTestDesc("Tester sent RP8 data packet with payload as 0x" + element.ParamValue.ToString("X") + "at " + ILLecalMsg.dStartTime.FormatTime(Units.Milli_seconds));
                 qITest.AddTest(qiTestResult1);
               }
               else
               {
-                qiTestResult1.UpdateTestResult(TestResult.TestAborted);
+                qiTestResult1.UpdateTestResult(TestResult.Aborted);
                 qiTestResult1.UpdateTestDesc("Tester sent RP8 data packet with payload as 0x" + element.ParamValue.ToString("X"));
                 qITest.AddTest(qiTestResult1);
               }
@@ -147,14 +147,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                   // With neither event after the packet, the transmitter never ended power
                   // transfer, and subresult 3 fails.
                   qiTestResult3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                  qiTestResult3.UpdateTestResult(TestResult.TestFailed);
+                  qiTestResult3.UpdateTestResult(TestResult.FAIL);
                 }
               }
               qITest.AddTest(qiTestResult3);
             }
             else
             {
-              qiTestResult1.UpdateTestResult(TestResult.TestAborted);
+              qiTestResult1.UpdateTestResult(TestResult.Aborted);
               qiTestResult1.UpdateTestDesc("Tester unable to send RP8 packet, Verify the setup and rerun");
               qITest.AddTest(qiTestResult1);
             }
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         }
         else
         {
-          qiTestResult1.UpdateTestResult(TestResult.TestAborted);
+          qiTestResult1.UpdateTestResult(TestResult.Aborted);
           qiTestResult1.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
           qITest.AddTest(qiTestResult1);
         }

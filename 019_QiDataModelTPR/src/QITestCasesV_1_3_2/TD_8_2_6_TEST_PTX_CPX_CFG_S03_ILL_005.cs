@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
             }
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // The payload must be exactly 0x52 to pass.
                             if (chsvalue.ParamValue == 0x52)
                             {
-                                TestCHSpkt.UpdateTestResult(TestResult.Pass);
+                                TestCHSpkt.UpdateTestResult(TestResult.PASS);
                                 // The pass text adds the send time, so a reader can match the
                                 // packet to the trace.
                                 TestCHSpkt.UpdateTestDesc("Tester sent CHS data packet with payload as 0x" + chsvalue.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.sec));
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                TestCHSpkt.UpdateTestResult(TestResult.Fail);
+                                TestCHSpkt.UpdateTestResult(TestResult.FAIL);
                                 TestCHSpkt.UpdateTestDesc("Tester sent CHS data packet with payload as 0x" + chsvalue.ParamValue.ToString("X"));
                                 qITest.AddTest(TestCHSpkt, true);
                             }
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            TestCHSpkt.UpdateTestResult(TestResult.Fail);
+                            TestCHSpkt.UpdateTestResult(TestResult.FAIL);
                             TestCHSpkt.UpdateTestDesc("Tester unable to send CHS packet, Verify the setup and rerun");
                             qITest.AddTest(TestCHSpkt, true);
                         }
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without a configuration phase none of the packet checks can run, so only the
                     // CHS subtest is recorded, as Fail.
-                    TestCHSpkt.UpdateTestResult(TestResult.Fail);
+                    TestCHSpkt.UpdateTestResult(TestResult.FAIL);
                     TestCHSpkt.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                     qITest.AddTest(TestCHSpkt, true);
                 }

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
             }
@@ -144,13 +144,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The payload must be exactly 0x0A to pass.
                         if (pchvalue.ParamValue == 0x0A)
                         {
-                            TestCHSpkt.UpdateTestResult(TestResult.Pass);
+                            TestCHSpkt.UpdateTestResult(TestResult.PASS);
                             TestCHSpkt.UpdateTestDesc("Tester sent PCH data packet with payload as 0x" + pchvalue.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.sec));
                             qITest.AddTest(TestCHSpkt, true);
                         }
                         else
                         {
-                            TestCHSpkt.UpdateTestResult(TestResult.Fail);
+                            TestCHSpkt.UpdateTestResult(TestResult.FAIL);
                             TestCHSpkt.UpdateTestDesc("Tester sent PCH data packet with payload as 0x" + pchvalue.ParamValue.ToString("X"));
                             qITest.AddTest(TestCHSpkt, true);
                         }
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        TestCHSpkt.UpdateTestResult(TestResult.Fail);
+                        TestCHSpkt.UpdateTestResult(TestResult.FAIL);
                         TestCHSpkt.UpdateTestDesc("Tester unable to send PCH packet, Verify the setup and rerun");
                         qITest.AddTest(TestCHSpkt, true);
                     }

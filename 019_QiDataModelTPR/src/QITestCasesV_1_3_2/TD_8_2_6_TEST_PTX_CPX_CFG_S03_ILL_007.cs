@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
             }
@@ -148,14 +148,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // differ.
                             if (grqpostcon.DecodedVal == 49)
                             {
-                                TestGeneralReq.UpdateTestResult(TestResult.Pass);
+                                TestGeneralReq.UpdateTestResult(TestResult.PASS);
                                 TestGeneralReq.UpdateTestDesc("Tester sent GRQ data packet with payload as 0x" + grqpostcon.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.sec));
                                 qITest.AddTest(TestGeneralReq, true);
 
                             }
                             else
                             {
-                                TestGeneralReq.UpdateTestResult(TestResult.Fail);
+                                TestGeneralReq.UpdateTestResult(TestResult.FAIL);
                                 TestGeneralReq.UpdateTestDesc("Tester sent GRQ data packet with payload as 0x" + grqpostcon.ParamValue.ToString("X"));
                                 qITest.AddTest(TestGeneralReq, true);
                             }
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            TestGeneralReq.UpdateTestResult(TestResult.Fail);
+                            TestGeneralReq.UpdateTestResult(TestResult.FAIL);
                             TestGeneralReq.UpdateTestDesc("Tester unable to send GRQ packet, Verify the setup and rerun");
                             qITest.AddTest(TestGeneralReq, true);
                         }
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without a configuration phase, only the General Request subtest is recorded,
                     // as Fail.
-                    TestGeneralReq.UpdateTestResult(TestResult.Fail);
+                    TestGeneralReq.UpdateTestResult(TestResult.FAIL);
                     TestGeneralReq.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                     qITest.AddTest(TestGeneralReq, true);
                 }

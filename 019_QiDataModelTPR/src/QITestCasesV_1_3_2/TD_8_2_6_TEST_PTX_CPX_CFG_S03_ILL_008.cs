@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // ParamValue.
                             if (qINegoProtocol.DecodedVal == 0x00) //ack is 0x01 ,0x00 is NEGO, 0xFF for DSR
                             {
-                                qITestNEGO.UpdateTestResult(TestResult.Pass);
+                                qITestNEGO.UpdateTestResult(TestResult.PASS);
                                 // The "0x0" prefix pads a one-digit hex value, so 0 prints as
                                 // "0x00".
                                 qITestNEGO.UpdateTestDesc("Tester sent NEGO data packet with payload as 0x0" + qINegoProtocol.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qIT_Tter.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    qIT_Tter.UpdateTestResult(TestResult.Fail);
+                                    qIT_Tter.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             qITest.AddTest(qIT_Tter);

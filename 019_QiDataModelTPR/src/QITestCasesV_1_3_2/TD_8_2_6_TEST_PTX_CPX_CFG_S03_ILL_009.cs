@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // the result is NA, not a transmitter failure.
                                 if (qIDSRProtocol.ParamValue == 0xFF)
                                 {
-                                    qITestDSR.UpdateTestResult(TestResult.Pass);
+                                    qITestDSR.UpdateTestResult(TestResult.PASS);
                                     qITestDSR.UpdateTestDesc("Tester sent DSR data packet with payload as 0x" + qIDSRProtocol.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                                     qITest.AddTest(qITestDSR);
                                 }
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         qIT_Tter.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        qIT_Tter.UpdateTestResult(TestResult.Fail);
+                                        qIT_Tter.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(qIT_Tter);

@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // With no termination event found, the check fails without a
                                 // measured time.
                                 TTerminate_Tst.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                TTerminate_Tst.UpdateTestResult(TestResult.Fail);
+                                TTerminate_Tst.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(TTerminate_Tst);

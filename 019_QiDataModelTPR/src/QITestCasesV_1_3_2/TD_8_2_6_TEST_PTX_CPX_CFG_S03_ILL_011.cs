@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // No termination event at all is a Fail, not Invalid, since the
                                 // packet was sent but power never stopped.
                                 TTerminate_Tst.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                TTerminate_Tst.UpdateTestResult(TestResult.Fail);
+                                TTerminate_Tst.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(TTerminate_Tst);

@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // stopped power, so the check fails outright with no measured
                                 // time.
                                 TTerminate_Tst.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                TTerminate_Tst.UpdateTestResult(TestResult.Fail);
+                                TTerminate_Tst.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(TTerminate_Tst);

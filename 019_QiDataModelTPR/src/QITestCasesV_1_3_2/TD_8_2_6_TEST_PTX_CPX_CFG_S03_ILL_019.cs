@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_2_6_Qi_1_10, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Seeing the packet is enough to pass. Its content is not inspected.
-                        TD_8_2_6_Qi_1_10.UpdateTestResult(TestResult.Pass);
+                        TD_8_2_6_Qi_1_10.UpdateTestResult(TestResult.PASS);
                         TD_8_2_6_Qi_1_10.UpdateTestDesc("Tester sent Prop/2e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milli));
                         qITest.AddTest(TD_8_2_6_Qi_1_10, true);
                         QIMsg identification = ObjComm.objhelper.GetExpectedPacketfromPhase(negophase, MsgType.Identification, 1);
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Neither marker appeared after the packet, so termination was not
                                 // seen and the subtest fails.
                                 TD_8_2_6_Qi_1_12.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                TD_8_2_6_Qi_1_12.UpdateTestResult(TestResult.Fail);
+                                TD_8_2_6_Qi_1_12.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(TD_8_2_6_Qi_1_12, true);

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_2_6_Qi_1_11, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Pass here only means the packet was seen on the bus. Its content is not
                         // checked, unlike the Received Power value in case 021.
-                        TD_8_2_6_Qi_1_11.UpdateTestResult(TestResult.Pass);
+                        TD_8_2_6_Qi_1_11.UpdateTestResult(TestResult.PASS);
                         TD_8_2_6_Qi_1_11.UpdateTestDesc("Tester sent Prop/2o data packet with at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milli));
                         qITest.AddTest(TD_8_2_6_Qi_1_11, true);
                         QIMsg identification = ObjComm.objhelper.GetExpectedPacketfromPhase(negophase, MsgType.Identification, 1);
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 TD_8_2_6_Qi_1_13.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                TD_8_2_6_Qi_1_13.UpdateTestResult(TestResult.Fail);
+                                TD_8_2_6_Qi_1_13.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(TD_8_2_6_Qi_1_13, true);

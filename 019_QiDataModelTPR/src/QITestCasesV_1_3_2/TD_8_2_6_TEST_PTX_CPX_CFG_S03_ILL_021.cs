@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // result is aborted rather than failed.
                             if (rpvalue == 0x7463)
                             {
-                                TD_8_2_6_Qi_1_9.UpdateTestResult(TestResult.Pass);
+                                TD_8_2_6_Qi_1_9.UpdateTestResult(TestResult.PASS);
                                 TD_8_2_6_Qi_1_9.UpdateTestDesc("Tester sent RP data packet with estimated received power value as 0x" + rpvalue.ToString("X") + "at " + StaticHelpers.FormatTime (Illegal_pkt.dStartTime, Units.milli));
                                 qITest.AddTest(TD_8_2_6_Qi_1_9, true);
                             }
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // With neither marker after the illegal packet, power was
                                     // never seen to stop, so the limit is reported as exceeded.
                                     TD_8_2_6_Qi_1_13.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    TD_8_2_6_Qi_1_13.UpdateTestResult(TestResult.Fail);
+                                    TD_8_2_6_Qi_1_13.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             qITest.AddTest(TD_8_2_6_Qi_1_13, true);

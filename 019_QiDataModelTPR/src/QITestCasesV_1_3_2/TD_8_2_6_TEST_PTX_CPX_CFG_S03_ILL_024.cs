@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITestPktsRetransmission, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
 
-                        QITestPktsRetransmission.UpdateTestResult(TestResult.Pass);
+                        QITestPktsRetransmission.UpdateTestResult(TestResult.PASS);
 
                         QITestPktsRetransmission.UpdateTestDesc("Tester sent Prop/3 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms), -1);
 
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // If neither end point is found, the sub-test fails with the 28 ms
                                 // bound in its text.
                                 Tterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                Tterminate.UpdateTestResult(TestResult.Fail);
+                                Tterminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.eInvalid);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 this.testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, verify setup and re-run");
             }
             return bStaus;
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qItest1,
                                 ADP_4E_exp.GlobalPktIndex, ADP_4E_exp.dStartTime, ADP_4E_exp.dStopTime);
-                            qItest1.UpdateTestResult(TestResult.eSuccess);
+                            qItest1.UpdateTestResult(TestResult.PASS);
                             qItest1.UpdateTestDesc($"Tester sent ADT/4e data packet at {StaticHelpers.FormatTime(ADP_4E_exp.dStartTime)}");
                             qITest.AddTest(qItest1, true);
 
@@ -137,14 +137,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qItest3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    qItest3.UpdateTestResult(TestResult.eFail);
+                                    qItest3.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             qITest.AddTest(qItest3, true);
                         }
                         else
                         {
-                            qItest1.UpdateTestResult(TestResult.eInvalid);
+                            qItest1.UpdateTestResult(TestResult.Invalid);
                             qItest1.UpdateTestDesc("Tester unable to send ADT/4e packet, Verify the setup and rerun");
                             qITest.AddTest(qItest1, true);
                         }
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // Without a configuration phase the whole case is invalid.
-                    qItest1.UpdateTestResult(TestResult.eInvalid);
+                    qItest1.UpdateTestResult(TestResult.Invalid);
                     qItest1.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                     qITest.AddTest(qItest1, true);
                 }

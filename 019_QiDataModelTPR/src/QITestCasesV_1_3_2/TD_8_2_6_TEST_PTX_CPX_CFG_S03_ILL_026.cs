@@ -73,7 +73,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.eInvalid);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 this.testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, verify setup and re-run");
             }
             return bStaus;
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qItest1,
                                 ADP_4o_exp.GlobalPktIndex, ADP_4o_exp.dStartTime, ADP_4o_exp.dStopTime);
-                            qItest1.UpdateTestResult(TestResult.eSuccess);
+                            qItest1.UpdateTestResult(TestResult.PASS);
                             qItest1.UpdateTestDesc($"Tester sent ADT/4o data packet at {StaticHelpers.FormatTime(ADP_4o_exp.dStartTime)}");
                             qITest.AddTest(qItest1, true);
 
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Neither a detach nor a power cut was seen after the packet,
                                     // so the result is a fail.
                                     qItest3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    qItest3.UpdateTestResult(TestResult.eFail);
+                                    qItest3.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             qITest.AddTest(qItest3, true);
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // The data phase exists but the packet is missing, so the result is
                             // invalid, not a device fail.
-                            qItest1.UpdateTestResult(TestResult.eInvalid);
+                            qItest1.UpdateTestResult(TestResult.Invalid);
                             qItest1.UpdateTestDesc("Tester unable to send ADT/4o packet, Verify the setup and rerun");
                             qITest.AddTest(qItest1, true);
                         }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Without a configuration phase there is nothing to test, so the result is
                     // invalid; this differs from 027 and 028, which run the termination check
                     // here.
-                    qItest1.UpdateTestResult(TestResult.eInvalid);
+                    qItest1.UpdateTestResult(TestResult.Invalid);
                     qItest1.UpdateTestDesc("BSUT unable to enter into configuration phase, Verify the setup and rerun");
                     qITest.AddTest(qItest1, true);
                 }

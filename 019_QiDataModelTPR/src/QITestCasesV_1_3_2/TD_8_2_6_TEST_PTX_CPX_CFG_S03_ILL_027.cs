@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.eInvalid);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 this.testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, verify setup and re-run");
             }
             return bStaus;
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (ICN_pkt_exp != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qItest1, ICN_pkt_exp.GlobalPktIndex, ICN_pkt_exp.dStartTime, ICN_pkt_exp.dStopTime);
-                        qItest1.UpdateTestResult(TestResult.eSuccess);
+                        qItest1.UpdateTestResult(TestResult.PASS);
                         qItest1.UpdateTestDesc($"Tester sent Prop/4 data packet at {StaticHelpers.FormatTime(ICN_pkt_exp.dStartTime)}");
                         qITest.AddTest(qItest1, true);
 
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // With no FOD assertion and no later detach, the device is treated
                                 // as never terminating, which is a fail.
                                 qItest3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qItest3.UpdateTestResult(TestResult.eFail);
+                                qItest3.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qItest3, true);
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // The phase was found but the tester packet was not, which points to the
                         // setup rather than the device, so the result is invalid, not fail.
-                        qItest1.UpdateTestResult(TestResult.eInvalid);
+                        qItest1.UpdateTestResult(TestResult.Invalid);
                         qItest1.UpdateTestDesc("Tester unable to send Prop/4 packet, Verify the setup and rerun");
                         qITest.AddTest(qItest1, true);
                     }

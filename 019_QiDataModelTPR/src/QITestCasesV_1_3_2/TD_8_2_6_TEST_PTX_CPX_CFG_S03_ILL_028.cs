@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.eInvalid);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 this.testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, verify setup and re-run");
             }
             return bStaus;
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qItest1,
                             Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        qItest1.UpdateTestResult(TestResult.eSuccess);
+                        qItest1.UpdateTestResult(TestResult.PASS);
                         qItest1.UpdateTestDesc($"Tester sent CFG data packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime)}");
                         qITest.AddTest(qItest1, true);
 
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Neither power removal nor a detach was found after the packet,
                                 // so the result is a fail.
                                 qItest3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qItest3.UpdateTestResult(TestResult.eFail);
+                                qItest3.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qItest3, true);
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // The missing packet is blamed on the tester setup, so the result is
                         // invalid.
-                        qItest1.UpdateTestResult(TestResult.eInvalid);
+                        qItest1.UpdateTestResult(TestResult.Invalid);
                         qItest1.UpdateTestDesc("Tester unable to send CFG packet, Verify the setup and rerun");
                         qITest.AddTest(qItest1, true);
                     }

@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // same constants appear in file 029.
                             if ((WPIDvalue.ParamValue == 2330273) & (CRCvalue.ParamValue == 0x53C6))
                             {
-                                QITestResult_19.UpdateTestResult(TestResult.Pass);
+                                QITestResult_19.UpdateTestResult(TestResult.PASS);
                                 QITestResult_19.UpdateTestDesc("Tester sent WPID data packet is " + WPIDvalue.ParamValue.ToString() + " at " + Illegal_pkt.dStartTime.FormatTime(Units.ms));
                                 QITestResult_19.UpdateTestDesc("Tester sent WPID packet With CRC value " + CRCvalue.ParamValue.ToString());
                                 qITest.AddTest(QITestResult_19);
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // With no stop signal captured, the case fails. The 28 ms
                                     // limit appears only in the text.
                                     QITestResult_22.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    QITestResult_22.UpdateTestResult(TestResult.Fail);
+                                    QITestResult_22.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             // Sub-results 2 and 3 are reported only when the illegal packet was

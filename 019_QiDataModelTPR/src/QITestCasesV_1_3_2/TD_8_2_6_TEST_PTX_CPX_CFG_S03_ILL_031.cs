@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QITestResult_19, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                            QITestResult_19.UpdateTestResult(TestResult.Pass);//Update misc index 
+                            QITestResult_19.UpdateTestResult(TestResult.PASS);//Update misc index 
                             QITestResult_19.UpdateTestDesc("Tester sent ADT/5e data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.ms));
                             qITest.AddTest(QITestResult_19);
     
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // With neither stop signal captured, the case fails. The 28 ms
                                     // limit is only part of the text.
                                     QITestResult_22.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    QITestResult_22.UpdateTestResult(TestResult.Fail);
+                                    QITestResult_22.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             // Sub-results 2 and 3 are added only when the illegal packet was

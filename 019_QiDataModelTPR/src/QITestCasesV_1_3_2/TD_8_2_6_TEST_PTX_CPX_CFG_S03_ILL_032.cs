@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return (iret);
@@ -160,14 +160,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Neither marker after the packet means the transmitter kept
                                     // power, so the test fails.
                                     Timepass.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    Timepass.UpdateTestResult(TestResult.Failed);
+                                    Timepass.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             qITest.AddTest(Timepass, true);
                         }
                         else
                         {
-                            IllegalPacketPass.UpdateTestResult(TestResult.Not_Applicable);
+                            IllegalPacketPass.UpdateTestResult(TestResult.NA);
                             IllegalPacketPass.UpdateTestDesc("Tester unable to send ADT/5o packet, Verify the setup and rerun");
                             qITest.AddTest(IllegalPacketPass, true);
                         }
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // A missing identification phase gives "not applicable", not a failure.
-                    IllegalPacketPass.UpdateTestResult(TestResult.Not_Applicable);
+                    IllegalPacketPass.UpdateTestResult(TestResult.NA);
                     IllegalPacketPass.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                     qITest.AddTest(IllegalPacketPass, true);
                 }

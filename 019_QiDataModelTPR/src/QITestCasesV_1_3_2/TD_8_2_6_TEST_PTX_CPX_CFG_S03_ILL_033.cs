@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return (iret);
@@ -157,14 +157,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // No end marker after the illegal packet means power was not cut,
                                 // so this is a failure and not "not applicable".
                                 Timepass.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                Timepass.UpdateTestResult(TestResult.Failed);
+                                Timepass.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(Timepass, true);
                     }
                     else
                     {
-                        IllegalPacketPass.UpdateTestResult(TestResult.Not_Applicable);
+                        IllegalPacketPass.UpdateTestResult(TestResult.NA);
                         IllegalPacketPass.UpdateTestDesc("Tester unable to send Prop/5 packet, Verify the setup and rerun");
                         qITest.AddTest(IllegalPacketPass, true);
                     }

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return (iret);
@@ -170,14 +170,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // With neither marker found, power is assumed never cut within
                                     // the window and the test is marked failed.
                                     Timepass.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    Timepass.UpdateTestResult(TestResult.Failed);
+                                    Timepass.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             qITest.AddTest(Timepass, true);
                         }
                         else
                         {
-                            IllegalPacketPass.UpdateTestResult(TestResult.Not_Applicable);
+                            IllegalPacketPass.UpdateTestResult(TestResult.NA);
                             IllegalPacketPass.UpdateTestDesc("Tester unable to send ADT/6e packet, Verify the setup and rerun");
                             qITest.AddTest(IllegalPacketPass, true);
                         }
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    IllegalPacketPass.UpdateTestResult(TestResult.Not_Applicable);
+                    IllegalPacketPass.UpdateTestResult(TestResult.NA);
                     IllegalPacketPass.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                     qITest.AddTest(IllegalPacketPass, true);
                 }

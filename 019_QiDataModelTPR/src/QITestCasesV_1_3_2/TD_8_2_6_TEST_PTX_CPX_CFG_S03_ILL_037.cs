@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestIDPkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        qITestIDPkt.UpdateTestResult(TestResult.INFO);
+                        qITestIDPkt.UpdateTestResult(TestResult.Info);
                         qITestIDPkt.UpdateTestDesc("Tester sent ID data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.second));
                         ObjComm.objhelper.VerifyIdentificationPacket(qITestIDPkt, Illegal_pkt, -1, 3, (int)CoilType.ptx);
                         // A randomly drawn PRMC equal to 0 or one of the listed INVALID values
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (!(mancode != (int)BSUTPRMCFWTsts.INVALID_36d && mancode != (int)BSUTPRMCFWTsts.INVALID_51914d && mancode != (int)BSUTPRMCFWTsts.INVALID_65535d && mancode != 0))
                             qITestIDPkt.UpdateTestResult(TestResult.FRPA);
                         else
-                            qITestIDPkt.UpdateTestResult(TestResult.INFO);
+                            qITestIDPkt.UpdateTestResult(TestResult.Info);
                         // Prints the PRMC in hex, for example 4660 becomes 0x1234.
                         qITestIDPkt.UpdateTestDesc("Tester set PRMC field is 0x" + mancode.ToString("X").ToUpper());
                         qITest.AddTest(qITestIDPkt);

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bResult;
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testresult1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                            testresult1.UpdateTestResult(TestResult.INFO);
+                            testresult1.UpdateTestResult(TestResult.Info);
                             testresult1.UpdateTestDesc("Tester sent ADT/7e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.uSec));
                             qITest.AddTest(testresult1);
                             // The identification packet is read from the beacon phase that came
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            testresult1.UpdateTestResult(TestResult.INVALID);
+                            testresult1.UpdateTestResult(TestResult.Invalid);
                             testresult1.UpdateTestDesc("Tester unable to send ADT/7e packet, Verify the setup and rerun");
                             qITest.AddTest(testresult1);
                         }
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // INVALID, not FAIL: with no beacon phase the configuration phase was never
                     // reached.
-                    testresult1.UpdateTestResult(TestResult.INVALID);
+                    testresult1.UpdateTestResult(TestResult.Invalid);
                     testresult1.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                     qITest.AddTest(testresult1);
                 }

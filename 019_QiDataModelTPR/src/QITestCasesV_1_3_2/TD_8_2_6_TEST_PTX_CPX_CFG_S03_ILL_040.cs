@@ -90,7 +90,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bResult;
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        testresult1.UpdateTestResult(TestResult.INFO);
+                        testresult1.UpdateTestResult(TestResult.Info);
                         testresult1.UpdateTestDesc("Tester sent Prop/7 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.uSec));
                         qITest.AddTest(testresult1);
                         // The identification packet is taken from the same phase as the injected
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        testresult1.UpdateTestResult(TestResult.INVALID);
+                        testresult1.UpdateTestResult(TestResult.Invalid);
                         testresult1.UpdateTestDesc("Tester unable to send Prop/7 packet, Verify the setup and rerun");
                         qITest.AddTest(testresult1);
                     }

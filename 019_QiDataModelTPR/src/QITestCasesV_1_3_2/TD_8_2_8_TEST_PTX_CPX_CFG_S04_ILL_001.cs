@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Links the sub-result to the packet's index and timing so the report can
                         // point at it.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        testResult.UpdateTestResult(TestResult.Pass);
+                        testResult.UpdateTestResult(TestResult.PASS);
                         testResult.UpdateTestDesc("Tester sent CE data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC_MILLI), (int)Phases.UnKonwn);
                         qITest.AddTest(testResult, true);
 
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Neither a later assertion nor a VCELL2_501 message was found, so
                                 // the device is taken as never ending power transfer.
                                 testResult2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", (int)Phases.UnKonwn);
-                                testResult2.UpdateTestResult(TestResult.Fail);
+                                testResult2.UpdateTestResult(TestResult.FAIL);
                             }
 
                         }

@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             //Validate the payload is 226
                             if (SSPayload.DecodedVal == 226)
                             {
-                                testResult.UpdateTestResult(TestResult.Pass);
+                                testResult.UpdateTestResult(TestResult.PASS);
                                 testResult.UpdateTestDesc("Tester sent SS data packet with payload as 0x" + SSPayload.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC_MILLI), (int)Phases.UnKonwn);
                             }
                             else
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // With no later assertion or VCELL2_501 message, the device is
                                     // taken as never ending power transfer.
                                     testResult2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", (int)Phases.UnKonwn);
-                                    testResult2.UpdateTestResult(TestResult.Fail);
+                                    testResult2.UpdateTestResult(TestResult.FAIL);
                                 }
 
                             }

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         //Validate the payload is equal to 0
                         if (EPTPayload.DecodedVal == 0)
                         {
-                            testResult.UpdateTestResult(TestResult.Pass);
+                            testResult.UpdateTestResult(TestResult.PASS);
                             testResult.UpdateTestDesc("Tester sent EPT/null data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC_MILLI), (int)Phases.UnKonwn);
                         }
                         else
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // With no later assertion or trigger message, the device is taken
                                 // as never ending power transfer.
                                 testResult2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", (int)Phases.UnKonwn);
-                                testResult2.UpdateTestResult(TestResult.Fail);
+                                testResult2.UpdateTestResult(TestResult.FAIL);
                             }
 
                         }

@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         //Validate the payload is 99
                         if (RP8Payload.ParamValue == 99)
                         {
-                            testResult.UpdateTestResult(TestResult.Pass);
+                            testResult.UpdateTestResult(TestResult.PASS);
                             testResult.UpdateTestDesc("Tester sent RP8 data packet with payload as 0x" + RP8Payload.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC_MILLI), (int)Phases.UnKonwn);
                         }
                         else
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // With no later assertion or VCELL2_501 message, the device is
                                 // taken as never ending power transfer.
                                 testResult2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", (int)Phases.UnKonwn);
-                                testResult2.UpdateTestResult(TestResult.Fail);
+                                testResult2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(testResult2, true);

@@ -106,7 +106,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bretval;
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // data.
                         if (CBC_Invalid_32.DecodedVal == 0x52)
                         {
-                            Illegal_subtest.UpdateTestResult(TestResult.Pass);
+                            Illegal_subtest.UpdateTestResult(TestResult.PASS);
 
 
                             Illegal_subtest.UpdateTestDesc("Tester sent CHS data packet with payload as 0x" + CBC_Invalid_32.ParamValue.ToString("X") +
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            Illegal_subtest.UpdateTestResult(TestResult.Inconclusive);
+                            Illegal_subtest.UpdateTestResult(TestResult.INCONCLUSIVE);
 
                             Illegal_subtest.UpdateTestDesc("Tester sent CHS data packet with payload as 0x" + CBC_Invalid_32.ParamValue.ToString("X") +
                                 "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microseconds));
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // If neither message appears after the packet, power was never
                                 // seen to stop, so this is a Fail.
                                 Tterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                Tterminate.UpdateTestResult(TestResult.Fail);
+                                Tterminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        Illegal_subtest.UpdateTestResult(TestResult.Inconclusive);
+                        Illegal_subtest.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Illegal_subtest.UpdateTestDesc("Tester unable to send CHS packet,Verify the setup and rerun");
                         qITest.AddTest(Illegal_subtest, true);
                     }

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bretval;
@@ -138,13 +138,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // gives Inconclusive, not Fail.
                         if (Illegal_payload.DecodedVal == 0x31)
                         {
-                            Illegal_subtest.UpdateTestResult(TestResult.Pass);
+                            Illegal_subtest.UpdateTestResult(TestResult.PASS);
                             Illegal_subtest.UpdateTestDesc("Tester sent GRQ data packet with payload as 0x" + Illegal_payload.ParamValue.ToString("X") +
                                 "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microseconds));
                         }
                         else
                         {
-                            Illegal_subtest.UpdateTestResult(TestResult.Inconclusive);
+                            Illegal_subtest.UpdateTestResult(TestResult.INCONCLUSIVE);
                             Illegal_subtest.UpdateTestDesc("Tester sent GRQ data packet with payload as 0x" + Illegal_payload.ParamValue.ToString("X") +
                                 "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microseconds));
                         }
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // No termination evidence after the packet means the station did
                                 // not detach, which is recorded as a Fail.
                                 Tterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                Tterminate.UpdateTestResult(TestResult.Fail);
+                                Tterminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        Illegal_subtest.UpdateTestResult(TestResult.Inconclusive);
+                        Illegal_subtest.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Illegal_subtest.UpdateTestDesc("Tester unable to send GRQ packet,Verify the setup and rerun");
                         qITest.AddTest(Illegal_subtest, true);
                     }

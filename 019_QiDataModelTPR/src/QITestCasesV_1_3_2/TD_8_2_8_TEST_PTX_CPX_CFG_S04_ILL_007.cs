@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bretval;
@@ -144,13 +144,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // digit prints it as "0x00".
                         if (Illegal_payload.DecodedVal == 0)
                         {
-                            Illegal_subtest.UpdateTestResult(TestResult.Pass);
+                            Illegal_subtest.UpdateTestResult(TestResult.PASS);
                             Illegal_subtest.UpdateTestDesc("Tester sent NEGO data packet with payload as 0x0" + Illegal_payload.ParamValue.ToString("X") +
                                 "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microseconds));
                         }
                         else
                         {
-                            Illegal_subtest.UpdateTestResult(TestResult.Inconclusive);
+                            Illegal_subtest.UpdateTestResult(TestResult.INCONCLUSIVE);
                             // Unlike the Pass text, this description leaves out the packet time.
                             Illegal_subtest.UpdateTestDesc("Tester sent NEGO data packet with payload as 0x0" + Illegal_payload.ParamValue.ToString("X"));
                         }
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // No termination message after the packet counts as Fail.
                                 Tterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                Tterminate.UpdateTestResult(TestResult.Fail);
+                                Tterminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        Illegal_subtest.UpdateTestResult(TestResult.Inconclusive);
+                        Illegal_subtest.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Illegal_subtest.UpdateTestDesc("Tester unable to send NEGO packet,Verify the setup and rerun");
                         qITest.AddTest(Illegal_subtest, true);
                     }

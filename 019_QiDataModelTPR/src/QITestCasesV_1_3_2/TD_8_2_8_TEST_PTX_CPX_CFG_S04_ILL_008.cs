@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bretval;
@@ -142,12 +142,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // value.
                         if (Illegal_payload.DecodedVal == 0xFF)
                         {
-                            Illegal_subtest.UpdateTestResult(TestResult.Pass);
+                            Illegal_subtest.UpdateTestResult(TestResult.PASS);
                             Illegal_subtest.UpdateTestDesc("Tester sent DSR data packet with payload as 0xFF at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microseconds));
                         }
                         else
                         {
-                            Illegal_subtest.UpdateTestResult(TestResult.Inconclusive);
+                            Illegal_subtest.UpdateTestResult(TestResult.INCONCLUSIVE);
                             // A mismatch still shows 0xFF in the text, not the value actually
                             // sent, and is marked Inconclusive.
                             Illegal_subtest.UpdateTestDesc("Tester unable to send DSR data packet with payload as 0xFF at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microseconds));
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // With neither message after the packet, the station is recorded
                                 // as failing to detach.
                                 Tterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                Tterminate.UpdateTestResult(TestResult.Fail);
+                                Tterminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        Illegal_subtest.UpdateTestResult(TestResult.Inconclusive);
+                        Illegal_subtest.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Illegal_subtest.UpdateTestDesc("Tester unable to send DSR packet,Verify the setup and rerun");
                         qITest.AddTest(Illegal_subtest, true);
                     }

@@ -98,7 +98,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return mbb_Passed;
@@ -133,12 +133,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // measured below.
                         if (payload.ParamValue == 0x7463)
                         {
-                            pktchk.UpdateTestResult(TestResult.Passed);
+                            pktchk.UpdateTestResult(TestResult.PASS);
                             pktchk.UpdateTestDesc("Tester sent RP data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.eMilliSec), -1);
                         }
                         else
                         {
-                            pktchk.UpdateTestResult(TestResult.Inconclusive);
+                            pktchk.UpdateTestResult(TestResult.INCONCLUSIVE);
                             pktchk.UpdateTestDesc("Tester sent RP data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.eMilliSec), -1);
                         }
                         qITest.AddTest(pktchk, true);
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // If neither a power loss nor a detach follows the packet, power
                                 // never stopped, which fails the check.
                                 tterminatechk.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                tterminatechk.UpdateTestResult(TestResult.Failed);
+                                tterminatechk.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(tterminatechk, true);
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // If no padding packet is found, the tester may not have sent it, so the
                         // result is Inconclusive rather than a device failure.
-                        pktchk.UpdateTestResult(TestResult.Inconclusive);
+                        pktchk.UpdateTestResult(TestResult.INCONCLUSIVE);
                         pktchk.UpdateTestDesc("Tester unable to send RP data packet,Verify the setup and rerun", -1);
                         qITest.AddTest(pktchk, true);
                     }

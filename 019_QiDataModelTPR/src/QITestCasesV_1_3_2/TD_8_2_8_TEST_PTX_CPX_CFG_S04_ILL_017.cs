@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return mbb_Passed;
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(pktchk, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        pktchk.UpdateTestResult(TestResult.Passed);
+                        pktchk.UpdateTestResult(TestResult.PASS);
                         pktchk.UpdateTestDesc("Tester sent ADT/3e data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.eMilliSec), -1);
                         qITest.AddTest(pktchk, true);
                         // Only power-loss events after the illegal packet's start count. The first
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // If neither a power loss nor a detach follows the packet, power
                                 // never stopped, which fails the check.
                                 tterminatechk.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                tterminatechk.UpdateTestResult(TestResult.Failed);
+                                tterminatechk.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(tterminatechk, true);
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // If the packet is missing, the tester may not have sent it, so the result
                         // is Inconclusive rather than a device failure.
-                        pktchk.UpdateTestResult(TestResult.Inconclusive);
+                        pktchk.UpdateTestResult(TestResult.INCONCLUSIVE);
                         pktchk.UpdateTestDesc("Tester unable to send ADT/3e packet,Verify the setup and rerun",-1);
                         qITest.AddTest(pktchk, true);
                     }

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Pass here only confirms that the packet was sent; no field values are
                         // checked for this packet.
-                        qITestResult.UpdateTestResult(TestResult.Pass);
+                        qITestResult.UpdateTestResult(TestResult.PASS);
                         qITestResult.UpdateTestDesc("Tester sent ADT/4o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                         qITest.AddTest(qITestResult);
 
@@ -140,14 +140,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // No stop event after the packet counts as not ending power within
                                 // 28 ms.
                                 qITestResultTterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestResultTterminate.UpdateTestResult(TestResult.Fail);
+                                qITestResultTterminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qITestResultTterminate);
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Incomplete);
+                        qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                         qITestResult.UpdateTestDesc("Tester unable to send ADT/4o packet,Verify the setup and rerun");
                         qITest.AddTest(qITestResult);
 

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -123,14 +123,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // transmitter.
                         if (panel_WPID.ParamValue == 0x238EA1 && panel_CRC.ParamValue == 0x53C6)//correct data for serial Number (in this Configurtaion)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Pass);
+                            qITestResult.UpdateTestResult(TestResult.PASS);
                             qITestResult.UpdateTestDesc("Tester sent WPID data packet is 0x" + panel_WPID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                             qITestResult.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + panel_CRC.ParamValue.ToString("X"));
 
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.Incomplete);
+                            qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                             qITestResult.UpdateTestDesc("Tester sent WPID data packet is 0x" + panel_WPID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                             qITestResult.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + panel_CRC.ParamValue.ToString("X"));
 
@@ -160,14 +160,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // No stop event after the packet is treated as a failure to end
                                 // power within 28 ms.
                                 qITestResultTterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestResultTterminate.UpdateTestResult(TestResult.Fail);
+                                qITestResultTterminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qITestResultTterminate);
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Incomplete);
+                        qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                         qITestResult.UpdateTestDesc("Tester unable to send WPID/hi packet,Verify the setup and rerun");
                         qITest.AddTest(qITestResult);
 

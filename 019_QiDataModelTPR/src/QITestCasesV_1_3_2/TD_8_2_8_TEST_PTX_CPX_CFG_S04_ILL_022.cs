@@ -87,7 +87,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -129,14 +129,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // sent, not how the transmitter behaved.
                         if (panel_WPID.ParamValue == 0x238EA1 && panel_CRC.ParamValue == 0x53C6)//correct data for serial Number (in this Configurtaion)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Pass);
+                            qITestResult.UpdateTestResult(TestResult.PASS);
                             qITestResult.UpdateTestDesc("Tester sent WPID data packet is 0x" + panel_WPID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                             qITestResult.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + panel_CRC.ParamValue.ToString("X"));
 
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.Incomplete);
+                            qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                             qITestResult.UpdateTestDesc("Tester sent WPID data packet is 0x" + panel_WPID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                             qITestResult.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + panel_CRC.ParamValue.ToString("X"));
 
@@ -167,14 +167,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // If neither reference appears after the packet, power was never
                                 // seen to stop, so the result is a Fail against the 28 ms limit.
                                 qITestResultTterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestResultTterminate.UpdateTestResult(TestResult.Fail);
+                                qITestResultTterminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qITestResultTterminate);
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Incomplete);
+                        qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                         qITestResult.UpdateTestDesc("Tester unable to send WPID/lo packet,Verify the setup and rerun");
                         qITest.AddTest(qITestResult);
 

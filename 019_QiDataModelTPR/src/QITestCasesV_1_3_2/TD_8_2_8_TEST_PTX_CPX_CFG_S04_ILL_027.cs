@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (!(mancode != 0x0000 && mancode != 0x0024 && mancode != 0x0000CACA) || mancode == 0xFFFF)
                             _subtestResults_SubTest1.UpdateTestResult(TestResult.Invalid);
                         else
-                            _subtestResults_SubTest1.UpdateTestResult(TestResult.Pass);
+                            _subtestResults_SubTest1.UpdateTestResult(TestResult.PASS);
                         // Shows the code sent in hex, for example 0x1A2B gives "0x1A2B".
                         _subtestResults_SubTest1.UpdateTestDesc("Tester set PRMC field is 0x"+mancode.ToString("X").ToUpper());
                         qITest.AddTest(_subtestResults_SubTest1);
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 _subtestResults_SubTest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                _subtestResults_SubTest2.UpdateTestResult(TestResult.Fail);
+                                _subtestResults_SubTest2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(_subtestResults_SubTest2);

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_subtestResults_SubTest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        _subtestResults_SubTest1.UpdateTestResult(TestResult.Pass);
+                        _subtestResults_SubTest1.UpdateTestResult(TestResult.PASS);
                         _subtestResults_SubTest1.UpdateTestDesc("Tester sent ADT/7e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
                         qITest.AddTest(_subtestResults_SubTest1);
 
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 _subtestResults_SubTest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                _subtestResults_SubTest2.UpdateTestResult(TestResult.Fail);
+                                _subtestResults_SubTest2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(_subtestResults_SubTest2);

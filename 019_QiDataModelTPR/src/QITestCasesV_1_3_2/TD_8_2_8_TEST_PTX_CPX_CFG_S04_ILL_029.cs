@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_subtestResults_SubTest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        _subtestResults_SubTest1.UpdateTestResult(TestResult.Pass);
+                        _subtestResults_SubTest1.UpdateTestResult(TestResult.PASS);
                         _subtestResults_SubTest1.UpdateTestDesc("Tester sent ADT/7o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
                         qITest.AddTest(_subtestResults_SubTest1);
 
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // When neither a voltage nor a phase event follows, the
                                 // transmitter is treated as never terminating.
                                 _subtestResults_SubTest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                _subtestResults_SubTest2.UpdateTestResult(TestResult.Fail);
+                                _subtestResults_SubTest2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(_subtestResults_SubTest2);

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl CE_Phase_CPX_BLM = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping);
                 if (CE_Phase_CPX_BLM != null)
                 {
-                    qITest_CE_Pkt.UpdateTestResult(TestResult.Pass);
+                    qITest_CE_Pkt.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest_CE_Pkt);
 
                     // The Configuration and Negotiation phases are searched backwards from the CE
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     qITest_CE_Pkt.UpdateTestDesc("BSUT detached before sending CE packet,Verify the setup and re run");
-                    qITest_CE_Pkt.UpdateTestResult(TestResult.Fail);
+                    qITest_CE_Pkt.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITest_CE_Pkt);
                 }
             }

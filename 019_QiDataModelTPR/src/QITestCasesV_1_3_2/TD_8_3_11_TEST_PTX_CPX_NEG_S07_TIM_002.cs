@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     //1.1. Power level (PTX) requirements = CPX << BLM. 
                     //→ Verify that Tester send Identification (IDN) and Configuration (CFG) messages.
 
-                    qITest_idPhase.UpdateTestResult(TestResult.Pass);
+                    qITest_idPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest_idPhase);
 
                     // Takes the first CFG inside the Identification phase; later CFGs are ignored.
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIMsg CFG_Response = ObjComm.objhelper.GetQImessageResponse(Identification_Phase.qIMsgs, CFG, MsgDecodedEnum.Response_Received);
                         if (CFG_Response != null && CFG_Response.msgCategory == MsgCategory.Response)
                         {
-                            qITest_cfg.UpdateTestResult(TestResult.Pass);
+                            qITest_cfg.UpdateTestResult(TestResult.PASS);
                             qITest_cfg.UpdateTestDesc("Response received for CFG packet is " + CFG_Response.msgType);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_cfg, CFG_Response.GlobalPktIndex, CFG_Response.dStartTime, CFG_Response.dStopTime);
                             qITest.AddTest(qITest_cfg);
@@ -141,9 +141,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // The limit is the sum t_Negotiate + t_Terminate; for example, 0.3
                                 // s and 0.2 s allow a T_total of at most 0.5 s.
                                 if (deltatiming > (ObjComm.QITimingParameters.t_Negotiate + ObjComm.QITimingParameters.t_Terminate))
-                                    qITest_T_Total.UpdateTestResult(TestResult.Fail);
+                                    qITest_T_Total.UpdateTestResult(TestResult.FAIL);
                                 else
-                                    qITest_T_Total.UpdateTestResult(TestResult.Pass);
+                                    qITest_T_Total.UpdateTestResult(TestResult.PASS);
                                 qITest_T_Total.UpdateTestDesc("Measured T_total is " + StaticHelpers.FormatTime(deltatiming, Units.Microseconds));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_T_Total, CFG_Response.GlobalPktIndex, CPQ_Pkt.dStartTime, CFG_Response.dStopTime);
                                 m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_total", CPQ_Pkt.dStartTime.ToString(), deltatiming.ToString(), Measurement_Unit.s, "None"));
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // No Negotiation phase after Identification means no re-entry was
                                 // seen, which is recorded as a failure to detach.
                                 qITest_T_Total.UpdateTestDesc("BSUT failed to Detach,Verify the setup and re run");
-                                qITest_T_Total.UpdateTestResult(TestResult.Fail);
+                                qITest_T_Total.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITest_T_Total);
                             }
                         }

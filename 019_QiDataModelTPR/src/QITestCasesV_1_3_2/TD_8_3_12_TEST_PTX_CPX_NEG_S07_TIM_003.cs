@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // - Verify that BSUT enters into Negotiation Phase
                     //2.2 Verify that Tester sends packet type GRQ
 
-                    qITest_TotalPhase.UpdateTestResult(TestResult.Pass);
+                    qITest_TotalPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest_TotalPhase);
 
                     QIMsg GRQ = ObjComm.objhelper.GetExpectedQIMessage(Negotiaiton_Phase.qIMsgs, MsgType.GRQ, MsgDecodedEnum.Direct, GrlLoggerAPI.EnmMessageId.MsgId_QiGlobalPacket_49);
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // through to Invalid, as the BSUT should answer GRQ only with RSP.
                         if (GRQ_Response != null && GRQ_Response.msgCategory == MsgCategory.Response)
                         {
-                            qITest_GRQ.UpdateTestResult(TestResult.Pass);
+                            qITest_GRQ.UpdateTestResult(TestResult.PASS);
                             qITest_GRQ.UpdateTestDesc("Response received for GRQ packet is " + GRQ_Response.msgType);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_GRQ, GRQ_Response.GlobalPktIndex, GRQ_Response.dStartTime, GRQ_Response.dStopTime);
                             qITest.AddTest(qITest_GRQ);
@@ -162,9 +162,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // t_Negotiate + t_Terminate.
                                 delta = CPQ.dStartTime - GRQ_Response.dStopTime;// measured = total time
                                 if (delta > (ObjComm.QITimingParameters.t_Negotiate + ObjComm.QITimingParameters.t_Terminate))
-                                    qITest_TTotal.UpdateTestResult(TestResult.Fail);
+                                    qITest_TTotal.UpdateTestResult(TestResult.FAIL);
                                 else
-                                    qITest_TTotal.UpdateTestResult(TestResult.Pass);
+                                    qITest_TTotal.UpdateTestResult(TestResult.PASS);
 
                                 qITest_TTotal.UpdateTestDesc("Measured T_total is " + StaticHelpers.FormatTime(delta, Units.Microseconds));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_TTotal, GRQ_Response.GlobalPktIndex, CPQ.dStartTime, GRQ_Response.dStopTime);
@@ -190,9 +190,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // no timing sub-test.
                                     delta = CFG.dStartTime - GRQ_Response.dStopTime;// measured = total time
                                     if (delta > (ObjComm.QITimingParameters.t_Negotiate + ObjComm.QITimingParameters.t_Terminate))
-                                        qITest_TTotal.UpdateTestResult(TestResult.Fail);
+                                        qITest_TTotal.UpdateTestResult(TestResult.FAIL);
                                     else
-                                        qITest_TTotal.UpdateTestResult(TestResult.Pass);
+                                        qITest_TTotal.UpdateTestResult(TestResult.PASS);
                                     qITest_TTotal.UpdateTestDesc("Measured T_total is " + StaticHelpers.FormatTime(delta, Units.Microseconds));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_TTotal, GRQ_Response.GlobalPktIndex, CFG.dStartTime, GRQ_Response.dStopTime);
                                     m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_total", CFG.dStartTime.ToString(), delta.ToString(), Measurement_Unit.s, "None"));
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // seen, so the BSUT is judged as not having detached and the
                                     // timing fails.
                                     qITest_TTotal.UpdateTestDesc("BSUT failed to Detach,Verify the setup and re run");
-                                    qITest_TTotal.UpdateTestResult(TestResult.Fail);
+                                    qITest_TTotal.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(qITest_TTotal);
                                 }
                             }

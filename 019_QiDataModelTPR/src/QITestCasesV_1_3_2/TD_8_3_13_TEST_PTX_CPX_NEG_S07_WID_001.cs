@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (PTStart_CE_2Pkts != null)
                 {
 
-                    _CEpackets.UpdateTestResult(TestResult.Pass);
+                    _CEpackets.UpdateTestResult(TestResult.PASS);
                     _CEpackets.UpdateTestDesc("Tester sent 2 CE packets");
                     qITest.AddTest(_CEpackets, true);
                     QIPhaseControl NPStart = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NP, PTStart_CE_2Pkts.index);
@@ -153,9 +153,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // Either ACK or NAK passes. Any other response type
                                             // fails.
                                             if (WPID_Resp_Pkt.msgType == MsgType.ACK || WPID_Resp_Pkt.msgType == MsgType.NAK)
-                                                _TestWPIDResp.UpdateTestResult(TestResult.Pass);
+                                                _TestWPIDResp.UpdateTestResult(TestResult.PASS);
                                             else
-                                                _TestWPIDResp.UpdateTestResult(TestResult.Fail);
+                                                _TestWPIDResp.UpdateTestResult(TestResult.FAIL);
                                             _TestWPIDResp.UpdateTestDesc("Response for WPID packet is " + WPID_Resp_Pkt.msgType.ToString());
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(_TestWPIDResp, WPID_Resp_Pkt.GlobalPktIndex, WPID_Resp_Pkt.dStartTime, WPID_Resp_Pkt.dStopTime);
                                         }
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     _CEpackets.UpdateTestDesc("Tester failed to send atleast 2 CE packets,Verify the setup and rerun");
                     // Too few CE packets counts as Fail, not Fail_Tester_Action.
-                    _CEpackets.UpdateTestResult(TestResult.Fail);
+                    _CEpackets.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(_CEpackets, true);
                 }
 

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (PTStart_CE_2Pkts != null)
                 {
 
-                    _CEpackets.UpdateTestResult(TestResult.Pass);
+                    _CEpackets.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(_CEpackets, true);
                     QIPhaseControl NPStart = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NP, PTStart_CE_2Pkts.index);
                     if (NPStart != null)
@@ -167,8 +167,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         // Pass is set before verification so that VerifyWPIDPacket
                                         // can downgrade it if the values do not match.
-                                        _VerifyWPIDHi.UpdateTestResult(TestResult.Pass);
-                                        _VerifyWPIDLo.UpdateTestResult(TestResult.Pass);
+                                        _VerifyWPIDHi.UpdateTestResult(TestResult.PASS);
+                                        _VerifyWPIDLo.UpdateTestResult(TestResult.PASS);
                                         // The expected values for WPID/hi and WPID/lo are passed
                                         // as pairs of numbers.
                                         ObjComm.objhelper.VerifyWPIDPacket(_VerifyWPIDHi, WPID_HI_Pkt, 6223930, 22962);
@@ -195,9 +195,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // Either ACK or NAK counts as a pass. Only a missing
                                         // response or some other message type fails.
                                         if (WPID_Hi_Resp_Pkt.msgType == MsgType.ACK || WPID_Hi_Resp_Pkt.msgType == MsgType.NAK)
-                                            _TestWPIDResp.UpdateTestResult(TestResult.Pass);
+                                            _TestWPIDResp.UpdateTestResult(TestResult.PASS);
                                         else
-                                            _TestWPIDResp.UpdateTestResult(TestResult.Fail);
+                                            _TestWPIDResp.UpdateTestResult(TestResult.FAIL);
                                         _TestWPIDResp.UpdateTestDesc("Response for WPID/hi packet is " + WPID_Hi_Resp_Pkt.msgType.ToString());
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(_TestWPIDResp, WPID_Hi_Resp_Pkt.GlobalPktIndex, WPID_Hi_Resp_Pkt.dStartTime, WPID_Hi_Resp_Pkt.dStopTime);
 
@@ -212,12 +212,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         if (WPID_Lo_Resp_Pkt.msgType == MsgType.ACK || WPID_Lo_Resp_Pkt.msgType == MsgType.NAK)
                                         {
-                                            _TestWPIDResp.UpdateTestResult(TestResult.Pass);
+                                            _TestWPIDResp.UpdateTestResult(TestResult.PASS);
                                             _TestWPIDResp.UpdateTestDesc("Response for WPID/lo packet is " + WPID_Lo_Resp_Pkt.msgType.ToString());
                                         }
                                         else
                                         {
-                                            _TestWPIDResp.UpdateTestResult(TestResult.Fail);
+                                            _TestWPIDResp.UpdateTestResult(TestResult.FAIL);
                                             _TestWPIDResp.UpdateTestDesc("Response for WPID/lo packet is " + WPID_Lo_Resp_Pkt.msgType.ToString());
                                         }
 
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     _CEpackets.UpdateTestDesc("Tester failed to send atleast 2 CE packets,Verify the setup and rerun");
                     // Here the result is Fail rather than Fail_Tester_Action, unlike the other
                     // failure branches.
-                    _CEpackets.UpdateTestResult(TestResult.Fail);
+                    _CEpackets.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(_CEpackets, true);
                 }
 

@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // then anchors the search backward for negotiation and ping.
                 if (ControlErrorPhase != null)
                 {
-                    QiPhaseResult.UpdateTestResult(TestResult.Passed);
+                    QiPhaseResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(QiPhaseResult, true);
 
                     // The negotiation phase is taken as the one before the control phase found, so
@@ -168,8 +168,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                     if (verificationmssgs.Count == 0)
                                     {
-                                        verifyCFGpacketWPIDhi.UpdateTestResult(TestResult.Passed);
-                                        verifyCFGpacketWPIDlo.UpdateTestResult(TestResult.Passed);
+                                        verifyCFGpacketWPIDhi.UpdateTestResult(TestResult.PASS);
+                                        verifyCFGpacketWPIDlo.UpdateTestResult(TestResult.PASS);
 
                                         // WPID/hi and WPID/lo are checked against their own
                                         // expected values and can overwrite the Passed set just
@@ -200,9 +200,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (responseMsgOfWPID_hi != null)
                                     {
                                         if (responseMsgOfWPID_hi.msgType== MsgType.sCMD_RPR || responseMsgOfWPID_hi.msgType == MsgType.sNACK_RPR)
-                                            verifyResponseMessages.UpdateTestResult(TestResult.Passed);
+                                            verifyResponseMessages.UpdateTestResult(TestResult.PASS);
                                         else
-                                            verifyResponseMessages.UpdateTestResult(TestResult.Failed);
+                                            verifyResponseMessages.UpdateTestResult(TestResult.FAIL);
 
                                         verifyResponseMessages.UpdateTestDesc("Response for WPID/hi packet is " + responseMsgOfWPID_hi.msgType.ToString());
                                         // Only the WPID/hi reply is mapped to a packet index and
@@ -223,9 +223,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (responseMsgOfWPID_lo != null)
                                     {
                                         if (responseMsgOfWPID_lo.msgType == MsgType.sCMD_RPR || responseMsgOfWPID_lo.msgType == MsgType.sNACK_RPR)
-                                            verifyResponseMessages.UpdateTestResult(TestResult.Passed);
+                                            verifyResponseMessages.UpdateTestResult(TestResult.PASS);
                                         else
-                                            verifyResponseMessages.UpdateTestResult(TestResult.Failed);
+                                            verifyResponseMessages.UpdateTestResult(TestResult.FAIL);
 
                                         verifyResponseMessages.UpdateTestDesc("Response for WPID/lo packet is " + responseMsgOfWPID_lo.msgType.ToString());
                                     }
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Too few control error packets is marked failed, not unable to test as the
                     // other missing-packet paths are.
                     QiPhaseResult.UpdateTestDesc("Tester failed to send atleast 2 CE packets,Verify the setup and rerun");
-                    QiPhaseResult.UpdateTestResult(TestResult.Failed);
+                    QiPhaseResult.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(QiPhaseResult, true);
                 }
                 //implementation of code for the current Testcase ends here

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return IsSccess;
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            _FOD1.UpdateTestResult(TestResult.INVALID);
+                            _FOD1.UpdateTestResult(TestResult.Invalid);
                             _FOD1.UpdateTestDesc("Tester unable to send the seqence of QImessages i.e, FOD/rf FOD2 FOD3");
                         }
                         qITest.AddTest(_FOD1); 
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            _resfod2.UpdateTestResult(TestResult.INVALID);
+                            _resfod2.UpdateTestResult(TestResult.Invalid);
                             _resfod2.UpdateTestDesc("No response was generated for FOD/2 packet, verify the setup and rerun");
                         }
                         qITest.AddTest(_resfod2);
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            _resfod3.UpdateTestResult(TestResult.INVALID);
+                            _resfod3.UpdateTestResult(TestResult.Invalid);
                             _resfod3.UpdateTestDesc("No response was generated for FOD/3 packet, verify the setup and rerun");
                         }
                         qITest.AddTest(_resfod3);
@@ -166,19 +166,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // so at most one sub-result is added on this path.
                         if( fr_msg ==null)
                         {
-                            _FOD1.UpdateTestResult(TestResult.INVALID);
+                            _FOD1.UpdateTestResult(TestResult.Invalid);
                             _FOD1.UpdateTestDesc("Tester unable to send FOD/1 packet,Verify the set up and rerun");
                             qITest.AddTest(_FOD1);
                         }
                         else if( fod2_msg == null)
                         {
-                            _resfod2.UpdateTestResult(TestResult.INVALID);
+                            _resfod2.UpdateTestResult(TestResult.Invalid);
                             _resfod2.UpdateTestDesc("Tester unable to send FOD/2 packet,Verify the set up and rerun");
                             qITest.AddTest(_resfod2);
                         }
                         else if(fod3_msg == null)
                         {
-                            _resfod3.UpdateTestResult(TestResult.INVALID);
+                            _resfod3.UpdateTestResult(TestResult.Invalid);
                             _resfod3.UpdateTestDesc("Tester unable to send FOD/3 packet,Verify the set up and rerun");
                             qITest.AddTest(_resfod3);
                         }
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    _FOD1.UpdateTestResult(TestResult.INVALID);
+                    _FOD1.UpdateTestResult(TestResult.Invalid);
                     _FOD1.UpdateTestDesc("Tester unable to send sequnce of FOD/rf - FOD/2 - FOD/3 packets, Verify the setup and rerun");
                     qITest.AddTest(_FOD1);
                 }              

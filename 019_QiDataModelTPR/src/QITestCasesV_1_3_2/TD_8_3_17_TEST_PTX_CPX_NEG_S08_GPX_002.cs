@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (responseMsg.msgType == MsgType.AcknowledgeRenegotiation)
                                     GQRresp.UpdateTestResult(TestResult.SELECTED);
                                 else if (responseMsg.msgType == MsgType.PT_NEG_OVER || responseMsg.msgType == MsgType.POWER_TRANSFER || responseMsg.msgType==MsgType.CONFIG)
-                                    GQRresp.UpdateTestResult(TestResult.NOT_SELECTED);
+                                    GQRresp.UpdateTestResult(TestResult.NotSelected);
 
                                 GQRresp.UpdateTestDesc("Response for SRQ/GP packet is " + responseMsg.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(GQRresp, responseMsg.GlobalPktIndex, responseMsg.dStartTime, responseMsg.dStopTime);

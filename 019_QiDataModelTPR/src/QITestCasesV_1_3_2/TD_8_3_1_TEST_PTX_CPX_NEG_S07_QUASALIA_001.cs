@@ -87,7 +87,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 flag = ValidateTest1(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Pass) 
+            else if (testCase.TestResultObject.TestResult != TestResult.PASS) 
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -109,14 +109,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     List<QIMsg> RP8_pkts = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QphaseFlag.qIMsgs, MsgType.baserp_8);
                     if (RP8_pkts.Count >= 2)
                     {
-                        SecondRP8result.UpdateTestResult(TestResult.Pass);
+                        SecondRP8result.UpdateTestResult(TestResult.PASS);
                         SecondRP8result.UpdateTestDesc("Tester sent second RP8 packet at " + RP8_pkts[1].dStartTime.FormatTime(Units.msec));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SecondRP8result, RP8_pkts[1].GlobalPktIndex, RP8_pkts[1].dStartTime, RP8_pkts[1].dStopTime);
                         qITest.AddTest(SecondRP8result, true);
                     }
                     else
                     {
-                        SecondRP8result.UpdateTestResult(TestResult.Fail);
+                        SecondRP8result.UpdateTestResult(TestResult.FAIL);
                         SecondRP8result.UpdateTestDesc("Tester unable to send atleast 2 RP8 packets,Verify the setup and rerun");
                         if (RP8_pkts.Count > 0)
                             ModuleHelperTPR.Map_TestResult_Index_Timing(SecondRP8result, RP8_pkts.First().GlobalPktIndex,
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsgElement eleNEGflag = ObjComm.objhelper.GetQIdecodedElement(cfg_Pkt.iMsgElements, MsgDecodedEnum.NegotiatedPowerSupport);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(configresult, cfg_Pkt.GlobalPktIndex, cfg_Pkt.dStartTime, cfg_Pkt.dStopTime);
                             if (eleNEGflag.ParamValue == 1)
-                                configresult.UpdateTestResult(TestResult.Pass);
+                                configresult.UpdateTestResult(TestResult.PASS);
                             else
                                 configresult.UpdateTestResult(TestResult.NotTested);
                             configresult.UpdateTestDesc("Tester send configuration packet with NEG bit as " + eleNEGflag.ParamValue.ToString());
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        SecondRP8result.UpdateTestResult(TestResult.Fail);
+                        SecondRP8result.UpdateTestResult(TestResult.FAIL);
                         SecondRP8result.UpdateTestDesc("Tester entered PT phase and unable to send atleast 2 RP8 packets.");
                     }
                     qITest.AddTest(SecondRP8result, true);

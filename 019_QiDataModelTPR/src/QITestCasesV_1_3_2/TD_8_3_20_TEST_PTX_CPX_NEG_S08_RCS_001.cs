@@ -82,7 +82,7 @@ internal class TD_8_3_20_TEST_PTX_CPX_NEG_S08_RCS_001 : iTestCase
         }
         else
         {
-            testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+            testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
         }
         return end;
@@ -107,7 +107,7 @@ internal class TD_8_3_20_TEST_PTX_CPX_NEG_S08_RCS_001 : iTestCase
 
             if (qipxrSR6test != null)
             {
-                qITestneg.UpdateTestResult(TestResult.Pass);
+                qITestneg.UpdateTestResult(TestResult.PASS);
                 qITest.AddTest(qITestneg, true);
                 QIMsg inspktneg = null;
                 // Within that phase, the CLR_EN with TX_POW_SRC 49 is the anchor and a ping with
@@ -131,7 +131,7 @@ internal class TD_8_3_20_TEST_PTX_CPX_NEG_S08_RCS_001 : iTestCase
                             if (qIMsg50ele.DecodedVal == 6)
                             {
                                 inspktneg = ggpxrneg50test;
-                                qIstgrqtest.UpdateTestResult(TestResult.Pass);
+                                qIstgrqtest.UpdateTestResult(TestResult.PASS);
                                 qIstgrqtest.UpdateTestDesc("SRQ/rcs is sent next immediate to GRQ packet");
                                 QIMsg imsspntst1 = ObjComm.objhelper.GetImmediateQImsg(qipxrSR6test.qIMsgs, inspktneg, true, MsgDecodedEnum.TX_POW_SRC);
 
@@ -144,25 +144,25 @@ internal class TD_8_3_20_TEST_PTX_CPX_NEG_S08_RCS_001 : iTestCase
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qIstgrqtest, imsspntst1.GlobalPktIndex, imsspntst1.dStartTime, imsspntst1.dStopTime);
                                     if (qIMsgSpn.DecodedVal == 4)
                                     {
-                                        qIstgrqtest.UpdateTestResult(TestResult.Pass);
+                                        qIstgrqtest.UpdateTestResult(TestResult.PASS);
                                         qIstgrqtest.UpdateTestDesc("SRQ/rp is sent next immediate to SRQ/RCS packet");
                                     }
                                     else
                                     {
-                                        qIstgrqtest.UpdateTestResult(TestResult.NotApplicable);
+                                        qIstgrqtest.UpdateTestResult(TestResult.NA);
                                         qIstgrqtest.UpdateTestDesc("SRQ/rp is not sent next immediate to SRQ/RCS packet");
                                     }
                                 }
                             }
                             else
                             {
-                                qIstgrqtest.UpdateTestResult(TestResult.NotApplicable);
+                                qIstgrqtest.UpdateTestResult(TestResult.NA);
                                 qIstgrqtest.UpdateTestDesc("SRQ/rcs is not sent next immediate to GRQ packet");
                             }
                         }
                         else
                         {
-                            qIstgrqtest.UpdateTestResult(TestResult.NotApplicable);
+                            qIstgrqtest.UpdateTestResult(TestResult.NA);
                             if (ggpxrneg50test != null)
                                 qIstgrqtest.UpdateTestDesc("Tester sent " + (ggpxrneg50test.msgType).ToString() + " as next immediate to SRQ/en packet");
 
@@ -179,10 +179,10 @@ internal class TD_8_3_20_TEST_PTX_CPX_NEG_S08_RCS_001 : iTestCase
                                 // and any other type keeps the result as it was before, with only
                                 // the description set.
                                 if (qispkt.msgType == MsgType.SRQ_ACK_CON_RSP)
-                                    qITestgrqrsp.UpdateTestResult(TestResult.Pass);
+                                    qITestgrqrsp.UpdateTestResult(TestResult.PASS);
                                 else if (qispkt.msgType == MsgType.SRQ_PROP_DATA || qispkt.msgType == MsgType.SRQ_EN || qispkt.msgType == MsgType._NA_)
                                 {
-                                    qITestgrqrsp.UpdateTestResult(TestResult.Fail);
+                                    qITestgrqrsp.UpdateTestResult(TestResult.FAIL);
                                 }
 
                                 qITestgrqrsp.UpdateTestDesc("Response for SRQ/rcs packet is " + qispkt.msgType);
@@ -190,14 +190,14 @@ internal class TD_8_3_20_TEST_PTX_CPX_NEG_S08_RCS_001 : iTestCase
                             }
                             else
                             {
-                                qITestgrqrsp.UpdateTestResult(TestResult.NotApplicable);
+                                qITestgrqrsp.UpdateTestResult(TestResult.NA);
                                 qITestgrqrsp.UpdateTestDesc("No response was generated for SRQ/rcs packet, verify the setup and rerun");
                             }
                         }
                         else
                         {
                             qITestgrqrsp.UpdateTestDesc("Tester unable to send SRQ/rcs packet ,Verify the setup and rerun");
-                            qITestgrqrsp.UpdateTestResult(TestResult.NotApplicable);
+                            qITestgrqrsp.UpdateTestResult(TestResult.NA);
                         }
                         qITest.AddTest(qITestgrqrsp, true);
 
@@ -205,14 +205,14 @@ internal class TD_8_3_20_TEST_PTX_CPX_NEG_S08_RCS_001 : iTestCase
                     else
                     {
                         qIstgrqtest.UpdateTestDesc("Tester unable to send SRQ/RP packet, Verify the setup and rerun");
-                        qIstgrqtest.UpdateTestResult(TestResult.NotApplicable);
+                        qIstgrqtest.UpdateTestResult(TestResult.NA);
                         qITest.AddTest(qIstgrqtest, true);
                     }
                 }
                 else
                 {
                     qIstgrqtest.UpdateTestDesc("Tester unable to send General request packet,Verify the set up and rerun");
-                    qIstgrqtest.UpdateTestResult(TestResult.NotApplicable);
+                    qIstgrqtest.UpdateTestResult(TestResult.NA);
                     qITest.AddTest(qIstgrqtest, true);
 
                 }
@@ -220,7 +220,7 @@ internal class TD_8_3_20_TEST_PTX_CPX_NEG_S08_RCS_001 : iTestCase
             else
             {
                 qITestneg.UpdateTestDesc("Could not find SRQ/rcs packet");
-                qITestneg.UpdateTestResult(TestResult.NotApplicable);
+                qITestneg.UpdateTestResult(TestResult.NA);
                 qITest.AddTest(qITestneg, true);
             }
         }

@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOK);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return isvalidated;
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if (qiphase != null)
                 {
-                    qITestPhase.UpdateTestResult(TestResult.OK);
+                    qITestPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestPhase);
                     QIMsg specficReq = null;
                     // Finds the SpecificRequest whose StopCharging_RepingTime decodes to 2. The
@@ -192,13 +192,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // is NOK, but the message is still used for the response check.
                                 if (srqrepingval.DecodedVal == 62)
                                 {
-                                    qiQESR.UpdateTestResult(TestResult.OK);
+                                    qiQESR.UpdateTestResult(TestResult.PASS);
                                     qiQESR.UpdateTestDesc("Tester sent SRQ/rep reping value is " + srqrepingval.DecodedVal.ToString() + " observed at " + StaticHelpers.FormatTime(specficReq.dStartTime));
 
                                 }
                                 else
                                 {
-                                    qiQESR.UpdateTestResult(TestResult.NOK);
+                                    qiQESR.UpdateTestResult(TestResult.FAIL);
                                     qiQESR.UpdateTestDesc("Tester unable to set SRQ/rep reping value as 62 ," + "at " + StaticHelpers.FormatTime(specficReq.dStartTime));
 
                                 }
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                qiQESR.UpdateTestResult(TestResult.NOK);
+                                qiQESR.UpdateTestResult(TestResult.FAIL);
                                 qiQESR.UpdateTestDesc("SRQ/rep is not sent next immediate to SRQ/rpr packet");
 
                             }
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qiQESR.UpdateTestResult(TestResult.NOK);
+                            qiQESR.UpdateTestResult(TestResult.FAIL);
                             qiQESR.UpdateTestDesc("Tester sent " + impQImsg.msgType + " as next immediate to SRQ/rpr packet");
 
                         }
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // packet needs review. Any other message type leaves the result
                                 // untouched, but its type is still written to the description.
                                 if (Response.msgType == MsgType.ACK)
-                                    qiESRQ.UpdateTestResult(TestResult.OK);
+                                    qiESRQ.UpdateTestResult(TestResult.PASS);
                                 else if (Response.msgType == MsgType.NAK || Response.msgType == MsgType.ReceivedPowerPacket || Response.msgType == MsgType.InvalidCRCPacket)
                                     qiESRQ.UpdateTestResult(TestResult.ReviewRequired);
 
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                qiESRQ.UpdateTestResult(TestResult.NOK);
+                                qiESRQ.UpdateTestResult(TestResult.FAIL);
                                 qiESRQ.UpdateTestDesc("No response was generated for SRQ/rep packet, verify the setup and rerun");
                             }
                             qITest.AddTest(qiESRQ);
@@ -259,14 +259,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             qiESRQ.UpdateTestDesc("Tester unable to send SRQ/rep packet ,Verify the setup and rerun");
-                            qiESRQ.UpdateTestResult(TestResult.NOK);
+                            qiESRQ.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(qiESRQ);
                         }
                     }
                     else
                     {
                         qiQESR.UpdateTestDesc("Tester unable to send Specific request packet,Verify the set up and rerun");
-                        qiQESR.UpdateTestResult(TestResult.NOK);
+                        qiQESR.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qiQESR);
                     }
 
@@ -274,7 +274,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     qITestPhase.UpdateTestDesc("Could not find SRQ/rep packet");
-                    qITestPhase.UpdateTestResult(TestResult.NOK);
+                    qITestPhase.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITestPhase);
                 }
 

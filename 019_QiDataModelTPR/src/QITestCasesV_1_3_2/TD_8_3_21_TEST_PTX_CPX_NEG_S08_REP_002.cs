@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (ohandoffphase != null)
                 {
                     //Add oQITestResult_Nego and Update Result as success.
-                    oQITestResult_Nego_Phase.UpdateTestResult(TestResult.Pass);
+                    oQITestResult_Nego_Phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(oQITestResult_Nego_Phase);
 
                     QIMsg oSRQPacket = null;
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // still evaluated.
                                 if (repingvalueele.DecodedVal == 0)
                                 {
-                                    oQITestResult_SRQ_Packet.UpdateTestResult(TestResult.Pass);
+                                    oQITestResult_SRQ_Packet.UpdateTestResult(TestResult.PASS);
                                     oQITestResult_SRQ_Packet.UpdateTestDesc("Tester sent SRQ/rep reping value is " + repingvalueele.DecodedVal.ToString() + " observed at " + StaticHelpers.FormatTime(oSRQPacket.dStartTime, Units.SECONDS));
                                 }
                                 else
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(oQITestResult_SRQ_Packet, oSRQPacket.GlobalPktIndex, oSRQPacket.dStartTime, oSRQPacket.dStopTime);
                                 // This sets Pass after the reping check above, whatever that check
                                 // set.
-                                oQITestResult_SRQ_Packet.UpdateTestResult(TestResult.Pass);
+                                oQITestResult_SRQ_Packet.UpdateTestResult(TestResult.PASS);
                                 oQITestResult_SRQ_Packet.UpdateTestDesc("SRQ/rep is sent next immediate to SRQ/rpr packet");
                             }
                             else
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // review, and other types leave the result unchanged.
                                 if ((int)(oReplyPackets.msgType) == 0xAAE8)
                                 {
-                                    oQITestResult_SRQ_Response.UpdateTestResult(TestResult.Pass);
+                                    oQITestResult_SRQ_Response.UpdateTestResult(TestResult.PASS);
                                 }
                                 else if ((int)(oReplyPackets.msgType) == 0xAAFF || (int)(oReplyPackets.msgType) == 0xAAE9 || (int)(oReplyPackets.msgType) == 0xAAE7)
                                 {

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // An empty helper list means ExecuteTestcase never captured messages, usually
                 // because the case was not selected.
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return IsSccess;
@@ -135,14 +135,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else if (resmsg.msgType == MsgType.Data || resmsg.msgType == MsgType.NoAuthentication || resmsg.msgType == MsgType.NotSupported)
                             _resfod2.UpdateTestResult(TestResult.FAIL);
                         else
-                            _resfod2.UpdateTestResult(TestResult.INVALID);
+                            _resfod2.UpdateTestResult(TestResult.Invalid);
                         _resfod2.UpdateTestDesc("Response for Reserved packet is "+ resmsg.msgType.ToString());
                         
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_resfod2, resmsg.GlobalPktIndex, resmsg.dStartTime,resmsg.dStopTime);
                     }
                     else
                     {
-                        _resfod2.UpdateTestResult(TestResult.INVALID);
+                        _resfod2.UpdateTestResult(TestResult.Invalid);
                         _resfod2.UpdateTestDesc("No response was generated for Reserved packet, verify the setup and rerun");
                     }
                     qITest.AddTest(_resfod2);
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     _rpr.UpdateTestDesc("Could not find Reserved data packet next immediate to SRQ/rpr packet");
-                    _rpr.UpdateTestResult(TestResult.INVALID);
+                    _rpr.UpdateTestResult(TestResult.Invalid);
                     qITest.AddTest(_rpr);
                 }
                  

@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 if (pkt != null)
                 {
-                    extestcase6_4_1_10.UpdateTestResult(TestResult.Passed);
+                    extestcase6_4_1_10.UpdateTestResult(TestResult.PASS);
                     extestcase6_4_1_10.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(pkt.dStartTime, Units.Seconds));
                     // Looked up again only for wording, which tells whether the packet came
                     // straight after the RPP.
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Mapping: NRPP passes, ACK/NINITPP/STOPPP is an error, and anything else
                         // is excluded.
                         if (response.msgType == MsgType.NRPP)
-                            extestcase6_5_9.UpdateTestResult(TestResult.Passed);
+                            extestcase6_5_9.UpdateTestResult(TestResult.PASS);
                         else if (response.msgType == MsgType.ACK || response.msgType == MsgType.NINITPP || response.msgType == MsgType.STOPPP)
                             extestcase6_5_9.UpdateTestResult(TestResult.Error);
                         else

@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 if (resPkt != null)
                 {
-                    extestcase6_4_1_10.UpdateTestResult(TestResult.Passed);
+                    extestcase6_4_1_10.UpdateTestResult(TestResult.PASS);
                     extestcase6_4_1_10.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(resPkt.dStartTime, Units.Seconds));
                     // Second lookup only selects the description text; the first sub-test is
                     // already Passed.
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Only NRPP passes. ACK, NINITPP and STOPPP mean the transmitter accepted
                         // the reserved packet. Other replies are excluded.
                         if (response.msgType == MsgType.NRPP)
-                            extestcase6_5_9.UpdateTestResult(TestResult.Passed);
+                            extestcase6_5_9.UpdateTestResult(TestResult.PASS);
                         else if (response.msgType == MsgType.ACK || response.msgType == MsgType.NINITPP || response.msgType == MsgType.STOPPP)
                             extestcase6_5_9.UpdateTestResult(TestResult.Error);
                         else

@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // When every proprietary packet is supported, NOT_TESTED is recorded here, and
                     // ValidateTest checks for it and skips validation.
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                     testCase.TestResultObject.UpdateTestDesc("BSUT Supports all Proprietary Packets");
                 }
             }
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public bool ValidateTest()
         {
             bool isvalidated = false;
-            if (testCase.TestResultObject.TestResult != TestResult.NOT_TESTED)
+            if (testCase.TestResultObject.TestResult != TestResult.NotTested)
             {
                 if (qIvalidationhelpers.Count > 0)
                 {
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -168,27 +168,27 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else if ((resp.msgType == MsgType.NAK) || (resp.msgType == MsgType.rpr) || (resp.msgType == MsgType.BST))
                                 vrfyResponseToProp.UpdateTestResult(TestResult.FAIL);
                             else
-                                vrfyResponseToProp.UpdateTestResult(TestResult.NOT_TESTED);
+                                vrfyResponseToProp.UpdateTestResult(TestResult.NotTested);
                             vrfyResponseToProp.UpdateTestDesc("Response for Proprietary packet is " + resp.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(vrfyResponseToProp, (uint)resp.GlobalPktIndex, resp.dStartTime, resp.dStopTime);
                         }
                         else
                         {
-                            vrfyResponseToProp.UpdateTestResult(TestResult.NOT_TESTED);
+                            vrfyResponseToProp.UpdateTestResult(TestResult.NotTested);
                             vrfyResponseToProp.UpdateTestDesc("No response was generated for Proprietary packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         vrfyResponseToProp.UpdateTestDesc("Tester unable to send Proprietary packet ,Verify the setup and rerun");
-                        vrfyResponseToProp.UpdateTestResult(TestResult.NOT_TESTED);
+                        vrfyResponseToProp.UpdateTestResult(TestResult.NotTested);
                     }
                     qITest.AddTest(vrfyResponseToProp, true);
                 }
                 else
                 {
                     vrfyproprietaryPkt.UpdateTestDesc("Could not find Proprietary data packet next immediate to SRQ/rpr packet");
-                    vrfyproprietaryPkt.UpdateTestResult(TestResult.NOT_TESTED);
+                    vrfyproprietaryPkt.UpdateTestResult(TestResult.NotTested);
                     qITest.AddTest(vrfyproprietaryPkt, true);
                 }
             }

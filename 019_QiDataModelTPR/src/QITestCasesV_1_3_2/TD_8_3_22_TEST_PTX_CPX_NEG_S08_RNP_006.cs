@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 if (PropPkt != null)
                 {
-                extestcase6_4_1_10.UpdateTestResult(TestResult.Passed);
+                extestcase6_4_1_10.UpdateTestResult(TestResult.PASS);
                 extestcase6_4_1_10.UpdateTestDesc("Tester sent Proprietary data packet at " + StaticHelpers.FormatTime(PropPkt.dStartTime, Units.Seconds));
                    
                     // Repeats the lookup from the chosen packet only to word the description; it
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // was taken and is an error. Any other reply is excluded as
                             // inconclusive.
                             if (response.msgType == MsgType.NRPP)
-                                extestcase6_5_9.UpdateTestResult(TestResult.Passed);
+                                extestcase6_5_9.UpdateTestResult(TestResult.PASS);
                             else if (response.msgType == MsgType.ACK || response.msgType == MsgType.NINITPP || response.msgType == MsgType.STOPPP)
                                 extestcase6_5_9.UpdateTestResult(TestResult.Error);
                             else

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOK);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return isvalidated;
@@ -137,13 +137,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Digital_Ping, MsgType.SpecificRequest, Convert.ToDouble(2), MsgDecodedEnum.StopCharging_RepingTime, false);
                 if (qiphase != null)
                 {
-                    qITestPhase.UpdateTestResult(TestResult.OK);
+                    qITestPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestPhase);
 
                     QIMsg specficReq = ObjComm.objhelper.GetExpectedQIMessage(qiphase.qIMsgs, MsgType.SpecificRequest, MsgDecodedEnum.StopCharging_RepingTime, Convert.ToDouble(2));
                     if (specficReq != null)
                     {
-                        qiQERPR.UpdateTestResult(TestResult.OK);
+                        qiQERPR.UpdateTestResult(TestResult.PASS);
                         qiQERPR.UpdateTestDesc("Tester sent SRQ/rpr at " + StaticHelpers.FormatTime(specficReq.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiQERPR, specficReq.GlobalPktIndex, specficReq.dStartTime, specficReq.dStopTime);
 
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // ACK passes. NAK, a received power packet or an invalid CRC packet
                             // needs review. Any other type leaves the result as it was.
                             if (Response.msgType == MsgType.ACK)
-                                qiQESRP.UpdateTestResult(TestResult.OK);
+                                qiQESRP.UpdateTestResult(TestResult.PASS);
                             else if (Response.msgType == MsgType.NAK || Response.msgType == MsgType.ReceivedPowerPacket || Response.msgType == MsgType.InvalidCRCPacket)
                                 qiQESRP.UpdateTestResult(TestResult.ReviewRequired);
 
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qiQESRP.UpdateTestResult(TestResult.NOK);
+                            qiQESRP.UpdateTestResult(TestResult.FAIL);
                             qiQESRP.UpdateTestDesc("No response was generated for SRQ/RPR packet, verify the setup and rerun");
 
 
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         qiQERPR.UpdateTestDesc("Tester unable to send Specific request packet,Verify the set up and rerun");
-                        qiQERPR.UpdateTestResult(TestResult.NOK);
+                        qiQERPR.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qiQERPR);
                     }
 
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     qITestPhase.UpdateTestDesc("Could not find SRQ/rpr packet");
-                    qITestPhase.UpdateTestResult(TestResult.NOK);
+                    qITestPhase.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITestPhase);
 
                 }

@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOK);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return isvalidated;
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Digital_Ping, MsgType.SpecificRequest, Convert.ToDouble(20), MsgDecodedEnum.PTMax, false);
                 if (qiphase != null)
                 {
-                    qITestPhase.UpdateTestResult(TestResult.OK);
+                    qITestPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestPhase);
 
                                        // Selects the request by its StopCharging_RepingTime value
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // OK is set as soon as the packet is found and is then overwritten by the
                         // PTMax check below.
-                        qirpx.UpdateTestResult(TestResult.OK);
+                        qirpx.UpdateTestResult(TestResult.PASS);
                         qirpx.UpdateTestDesc("Tester sent SRQ/rp at " + StaticHelpers.FormatTime(findsrqrp.dStartTime));
                         
                         QIMsgElement nextrepingtime = ObjComm.objhelper.GetQIdecodedElement(findsrqrp.iMsgElements, MsgDecodedEnum.PTMax);
@@ -163,9 +163,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // A missing PTMax element, or any value other than 20, marks this step
                         // NOK.
                         if (nextrepingtime != null && nextrepingtime.DecodedVal == 20)
-                            qirpx.UpdateTestResult(TestResult.OK);
+                            qirpx.UpdateTestResult(TestResult.PASS);
                         else
-                            qirpx.UpdateTestResult(TestResult.NOK);
+                            qirpx.UpdateTestResult(TestResult.FAIL);
 
                         // "#0.##" prints at least one integer digit and up to two decimals, so 20
                         // prints as "20" and 19.5 prints as "19.5".
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // ACK passes. NAK, a received power packet or an invalid CRC packet
                             // needs review. Any other type keeps the result that was there before.
                             if (Response.msgType == MsgType.ACK)
-                                qiresponse.UpdateTestResult(TestResult.OK);
+                                qiresponse.UpdateTestResult(TestResult.PASS);
                             else if (Response.msgType == MsgType.NAK || Response.msgType == MsgType.ReceivedPowerPacket || Response.msgType == MsgType.InvalidCRCPacket)
                                 qiresponse.UpdateTestResult(TestResult.ReviewRequired);
 
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qiresponse.UpdateTestResult(TestResult.NOK);
+                            qiresponse.UpdateTestResult(TestResult.FAIL);
                             qiresponse.UpdateTestDesc("No response was generated for SRQ/RP packet, verify the setup and rerun");
 
                             
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         qirpx.UpdateTestDesc("Tester unable to send Specific request packet,Verify the set up and rerun");
-                        qirpx.UpdateTestResult(TestResult.NOK);
+                        qirpx.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qirpx);
                     }
 
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     qITestPhase.UpdateTestDesc("Could not find SRQ/rp with New Reference Power value set to 20W");
-                    qITestPhase.UpdateTestResult(TestResult.NOK);
+                    qITestPhase.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITestPhase);
 
                 }

@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }              
             return isvalidated;
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // this packet is meant to use, so a match here makes the check
                             // NOT_TESTED rather than a pass.
                             if (element.DecodedVal >= 0 && element.DecodedVal <= 6 || (element.DecodedVal >= 240 && element.DecodedVal <= 255))
-                                vrfyInsertedPackets.UpdateTestResult(TestResult.NOT_TESTED);
+                                vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                             else
                                 vrfyInsertedPackets.UpdateTestResult(TestResult.PASS);
                             vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x"+ element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq1.dStartTime, Units.ms));
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                vrfyResponses.UpdateTestResult(TestResult.NOT_TESTED);
+                                vrfyResponses.UpdateTestResult(TestResult.NotTested);
                                 vrfyResponses.UpdateTestDesc("No response was generated for SRQ_1 packet, verify the setup and rerun");
                             }
                             msgsrq2 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Requestfield, randomSrqReservedHeaders[1]);
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 element = ObjComm.objhelper.GetQIdecodedElement(msgsrq2.iMsgElements, MsgDecodedEnum.Requestfield);
                                 if (element.DecodedVal >= 0 && element.DecodedVal <= 6 || (element.DecodedVal >= 240 && element.DecodedVal <= 255))
-                                    vrfyInsertedPackets.UpdateTestResult(TestResult.NOT_TESTED);
+                                    vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                                 else
                                     vrfyInsertedPackets.UpdateTestResult(TestResult.PASS); 
                                 vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x"+ element.ParamValue.ToString("X") +" at " + StaticHelpers.FormatTime(msgsrq2.dStartTime, Units.ms));
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    vrfyResponses.UpdateTestResult(TestResult.NOT_TESTED);
+                                    vrfyResponses.UpdateTestResult(TestResult.NotTested);
                                     vrfyResponses.UpdateTestDesc("No response was generated for SRQ_2 packet, verify the setup and rerun");
                                 }
                                 msgsrq3 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Requestfield, randomSrqReservedHeaders[2]);
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     element = ObjComm.objhelper.GetQIdecodedElement(msgsrq3.iMsgElements, MsgDecodedEnum.Requestfield);
                                     if (element.DecodedVal >= 0 && element.DecodedVal <= 6 || (element.DecodedVal >= 240 && element.DecodedVal <= 255))
-                                        vrfyInsertedPackets.UpdateTestResult(TestResult.NOT_TESTED);
+                                        vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                                     else
                                         vrfyInsertedPackets.UpdateTestResult(TestResult.PASS);
                                     vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq3.dStartTime, Units.ms));
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                     else
                                     {
-                                        vrfyResponses.UpdateTestResult(TestResult.NOT_TESTED);
+                                        vrfyResponses.UpdateTestResult(TestResult.NotTested);
                                         vrfyResponses.UpdateTestDesc("No response was generated for SRQ_3 packet, verify the setup and rerun");
                                     }
                                     msgsrq4 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Requestfield, randomSrqReservedHeaders[3]);
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         element = ObjComm.objhelper.GetQIdecodedElement(msgsrq4.iMsgElements, MsgDecodedEnum.Requestfield);
                                         if (element.DecodedVal >= 0 && element.DecodedVal <= 6 || (element.DecodedVal >= 240 && element.DecodedVal <= 255))
-                                            vrfyInsertedPackets.UpdateTestResult(TestResult.NOT_TESTED);
+                                            vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                                         else
                                             vrfyInsertedPackets.UpdateTestResult(TestResult.PASS);
                                         vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq4.dStartTime, Units.ms));
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         }
                                         else
                                         {
-                                            vrfyResponses.UpdateTestResult(TestResult.NOT_TESTED);
+                                            vrfyResponses.UpdateTestResult(TestResult.NotTested);
                                             vrfyResponses.UpdateTestDesc("No response was generated for SRQ_4 packet, verify the setup and rerun");
                                         }
                                         msgsrq5 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Requestfield, randomSrqPropHeaders[0]);
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             if (element.DecodedVal >= 240 && element.DecodedVal <= 255)
                                                 vrfyInsertedPackets.UpdateTestResult(TestResult.PASS);
                                             else
-                                                vrfyInsertedPackets.UpdateTestResult(TestResult.NOT_TESTED);
+                                                vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                                             vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq5.dStartTime, Units.ms));
                                             resp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, msgsrq5, MsgDecodedEnum.RequestData_Reserved);
                                             if (resp != null)
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             }
                                             else
                                             {
-                                                vrfyResponses.UpdateTestResult(TestResult.NOT_TESTED);
+                                                vrfyResponses.UpdateTestResult(TestResult.NotTested);
                                                 vrfyResponses.UpdateTestDesc("No response was generated for SRQ_5 packet, verify the setup and rerun");
                                             }
                                             msgsrq6 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Requestfield, randomSrqPropHeaders[1]);
@@ -323,7 +323,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(vrfyInsertedPackets, (uint)msgsrq6.GlobalPktIndex, msgsrq6.dStartTime, msgsrq6.dStopTime);
                                                 }
                                                 else
-                                                    vrfyInsertedPackets.UpdateTestResult(TestResult.NOT_TESTED);
+                                                    vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                                                 vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq6.dStartTime, Units.ms));
                                                 resp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, msgsrq6, MsgDecodedEnum.RequestData_Reserved);
                                                 if (resp != null)
@@ -336,63 +336,63 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 }
                                                 else
                                                 {
-                                                    vrfyResponses.UpdateTestResult(TestResult.NOT_TESTED);
+                                                    vrfyResponses.UpdateTestResult(TestResult.NotTested);
                                                     vrfyResponses.UpdateTestDesc("No response was generated for SRQ_6 packet, verify the setup and rerun");                                                   
                                                 }
                                             }
                                             else
                                             {
-                                                vrfyInsertedPackets.UpdateTestResult(TestResult.NOT_TESTED);
-                                                vrfyPktsequence.UpdateTestResult(TestResult.NOT_TESTED);
+                                                vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
+                                                vrfyPktsequence.UpdateTestResult(TestResult.NotTested);
                                                 vrfyInsertedPackets.UpdateTestDesc("Tester unable to send sequence of messages, Verify the setup and rerun");
                                             }
                                         }
                                         else
                                         {
-                                            vrfyPktsequence.UpdateTestResult(TestResult.NOT_TESTED);
-                                            vrfyInsertedPackets.UpdateTestResult(TestResult.NOT_TESTED);
+                                            vrfyPktsequence.UpdateTestResult(TestResult.NotTested);
+                                            vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                                             vrfyInsertedPackets.UpdateTestDesc("Tester unable to send sequence of messages, Verify the setup and rerun");
                                         }
                                     }
                                     else
                                     {
-                                        vrfyPktsequence.UpdateTestResult(TestResult.NOT_TESTED);
-                                        vrfyInsertedPackets.UpdateTestResult(TestResult.NOT_TESTED);
+                                        vrfyPktsequence.UpdateTestResult(TestResult.NotTested);
+                                        vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                                         vrfyInsertedPackets.UpdateTestDesc("Tester unable to send sequence of messages, Verify the setup and rerun");
                                     }
                                 }
                                 else
                                 {
-                                    vrfyPktsequence.UpdateTestResult(TestResult.NOT_TESTED);
-                                    vrfyInsertedPackets.UpdateTestResult(TestResult.NOT_TESTED);
+                                    vrfyPktsequence.UpdateTestResult(TestResult.NotTested);
+                                    vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                                     vrfyInsertedPackets.UpdateTestDesc("Tester unable to send sequence of messages, Verify the setup and rerun");
                                 }
                             }
                             else
                             {
-                                vrfyPktsequence.UpdateTestResult(TestResult.NOT_TESTED);
-                                vrfyInsertedPackets.UpdateTestResult(TestResult.NOT_TESTED);
+                                vrfyPktsequence.UpdateTestResult(TestResult.NotTested);
+                                vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                                 vrfyInsertedPackets.UpdateTestDesc("Tester unable to send sequence of messages, Verify the setup and rerun");
                             }
                         }
                         else 
                         {
-                            vrfyPktsequence.UpdateTestResult(TestResult.NOT_TESTED);                           
-                            vrfyInsertedPackets.UpdateTestResult(TestResult.NOT_TESTED);
+                            vrfyPktsequence.UpdateTestResult(TestResult.NotTested);                           
+                            vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                             vrfyInsertedPackets.UpdateTestDesc("Tester unable to send sequence of messages, Verify the setup and rerun");
                         }
                     }
                     else 
                     {                       
-                        vrfyPktsequence.UpdateTestResult(TestResult.NOT_TESTED);
+                        vrfyPktsequence.UpdateTestResult(TestResult.NotTested);
                         vrfyPktsequence.UpdateTestDesc("Tester unable to send SRQ/rpr packet, Verify the setup and rerun.");
                     }
                     // Any sub-result never touched on the path taken is reported as NOT_TESTED
                     // rather than NOT_SELECTED.
-                    if (vrfyNegotiation.TestResult == TestResult.NOT_SELECTED) vrfyNegotiation.TestResult = TestResult.NOT_TESTED;
-                    if (vrfyPktsequence.TestResult == TestResult.NOT_SELECTED) vrfyPktsequence.TestResult = TestResult.NOT_TESTED;
-                    if (vrfyInsertedPackets.TestResult == TestResult.NOT_SELECTED) vrfyInsertedPackets.TestResult = TestResult.NOT_TESTED;
-                    if (vrfyResponses.TestResult == TestResult.NOT_SELECTED) vrfyResponses.TestResult = TestResult.NOT_TESTED;
+                    if (vrfyNegotiation.TestResult == TestResult.NotSelected) vrfyNegotiation.TestResult = TestResult.NotTested;
+                    if (vrfyPktsequence.TestResult == TestResult.NotSelected) vrfyPktsequence.TestResult = TestResult.NotTested;
+                    if (vrfyInsertedPackets.TestResult == TestResult.NotSelected) vrfyInsertedPackets.TestResult = TestResult.NotTested;
+                    if (vrfyResponses.TestResult == TestResult.NotSelected) vrfyResponses.TestResult = TestResult.NotTested;
                     qITest.AddTest(vrfyNegotiation, true);
                     qITest.AddTest(vrfyPktsequence, true);
                     qITest.AddTest(vrfyInsertedPackets, true);
@@ -400,7 +400,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    vrfyNegotiation.UpdateTestResult(TestResult.NOT_TESTED);
+                    vrfyNegotiation.UpdateTestResult(TestResult.NotTested);
                     vrfyNegotiation.UpdateTestDesc("BSUT could not able to enter into Negotiation phase with expected messages, Verify the setup and rerun.");
                     qITest.AddTest(vrfyNegotiation, true);
                 }

@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting WPID functionality");
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             }
 
             return returnStatus;
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 // Without this check, a skipped case would be overwritten with NoResult.
-                if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+                if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.NoResult);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (ohandoffphase != null)
                 {
                     //Add oQITestResult_Nego and Update Result as success.
-                    oQITestResult_Nego_Phase.UpdateTestResult(TestResult.Pass);
+                    oQITestResult_Nego_Phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(oQITestResult_Nego_Phase);
 
                     QIMsg oWPIDPacket = null;
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if ((dataelement.ParamValue == 5206620) && (packetcrc.ParamValue == 54738))
                             {
                                 //Add oQITestResult_WPID_Packet and Update Result as success.
-                                oQITestResult_WPID_Packet.UpdateTestResult(TestResult.Pass);
+                                oQITestResult_WPID_Packet.UpdateTestResult(TestResult.PASS);
                                 oQITestResult_WPID_Packet.UpdateTestDesc("Tester sent WPID/hi data packet is 0x" + dataelement.ParamValue.ToString("X") + " observed at " + (StaticHelpers.FormatTime(nextpackt.dStartTime, Units.SECONDS)));
                                 oQITestResult_WPID_Packet.UpdateTestDesc("Tester sent WPID/hi packet With CRC value 0x" + packetcrc.ParamValue.ToString("X"));
                             }
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Other types leave the result unchanged.
                                 if ((int)(oReplyPackets.msgType) == 0xAAE7)
                                 {
-                                    oQITestResult_WPID_Response.UpdateTestResult(TestResult.Pass);
+                                    oQITestResult_WPID_Response.UpdateTestResult(TestResult.PASS);
                                 }
                                 else if ((int)(oReplyPackets.msgType) == 0xAAFF || (int)(oReplyPackets.msgType) == 0xAAE9 || (int)(oReplyPackets.msgType) == 0xAAE8)
                                 {

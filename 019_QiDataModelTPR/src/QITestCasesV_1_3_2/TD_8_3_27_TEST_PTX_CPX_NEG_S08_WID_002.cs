@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting WPID functionality");
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             }
 
             return returnStatus;
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 // Without this check, a skipped case would be turned into NoResult.
-                if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+                if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.NoResult);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (ohandoffphase != null)
                 {
                     //Add oQITestResult_Nego and Update Result as success.
-                    oQITestResult_Nego_Phase.UpdateTestResult(TestResult.Pass);
+                    oQITestResult_Nego_Phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(oQITestResult_Nego_Phase);
 
                     QIMsg oWPIDPacket = null;
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if ((dataelement.ParamValue == 5206620) && (packetcrc.ParamValue == 54739))
                             {
                                 //Add oQITestResult_WPID_Packet and Update Result as success.
-                                oQITestResult_WPID_Packet.UpdateTestResult(TestResult.Pass);
+                                oQITestResult_WPID_Packet.UpdateTestResult(TestResult.PASS);
                                 oQITestResult_WPID_Packet.UpdateTestDesc("Tester sent WPID/hi data packet is 0x" + dataelement.ParamValue.ToString("X") + " observed at " + (StaticHelpers.FormatTime(nextpackt.dStartTime, Units.SECONDS)));
                                 oQITestResult_WPID_Packet.UpdateTestDesc("Tester sent WPID/hi packet With CRC value 0x" + packetcrc.ParamValue.ToString("X"));
                             }
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // type is still reported.
                                 if ((int)(oReplyPackets.msgType) == 0xAAE8)
                                 {
-                                    oQITestResult_WPID_Response.UpdateTestResult(TestResult.Pass);
+                                    oQITestResult_WPID_Response.UpdateTestResult(TestResult.PASS);
                                 }
                                 else if ((int)(oReplyPackets.msgType) == 0xAAFF || (int)(oReplyPackets.msgType) == 0xAAE9 || (int)(oReplyPackets.msgType) == 0xAAE7)
                                 {

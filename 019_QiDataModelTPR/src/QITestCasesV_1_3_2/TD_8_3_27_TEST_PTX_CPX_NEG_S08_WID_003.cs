@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qi_PhaseControl_negotiation = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER_0, MsgType.WPIDlo, 15509298, MsgDecodedEnum.SPECIFIED_OPERATING_POINT_SETPOINT_CURRENT, false);
                 if (qi_PhaseControl_negotiation != null)
                 {
-                    qi_Negotiation.UpdateTestResult(TestResult.Pass);
+                    qi_Negotiation.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qi_Negotiation);
 
                     QIMsg qiPingPkt = null;
@@ -228,13 +228,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // values are logged in hex either way.
                             if (qi_data.ParamValue == 15509298 & qi_CRC.ParamValue == 22180)
                             {
-                                qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.Pass);
+                                qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.PASS);
                                 qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo data packet is 0x{qi_data.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(qiPingPkt.dStartTime, Units.Seconds)}");
                                 qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo packet With CRC value 0x{qi_CRC.ParamValue.ToString("X")}");
                             }
                             else
                             {
-                                qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.Fail);
+                                qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.FAIL);
                                 qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo data packet is 0x{qi_data.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(qiPingPkt.dStartTime, Units.Seconds)}");
                                 qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo packet With CRC value 0x{qi_CRC.ParamValue.ToString("X")}");
                             }
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.Fail);
+                            qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.FAIL);
                             qi_Insert_WPID_lo_packet.UpdateTestDesc($"WPID/lo is not sent next immediate to SRQ/rpr packet");
                             qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent {qiNextIMmediatePktsPkt?.msgType.ToString()} as next immediate to SRQ/rpr packet");
                         }
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // With a valid CRC, only SSTATUSLO passes. SRQ, PROP or an
                                 // invalid-CRC error packet give a warning.
                                 if (qiSRQ.msgType == MsgType.SSTATUSLO)
-                                    qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.Pass);
+                                    qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.PASS);
                                 else if (qiSRQ.msgType == MsgType.SRQ || qiSRQ.msgType == MsgType.PROP || qiSRQ.msgType == MsgType.ERRORPACKETRECEIVEDINVALIDCRC)
                                     qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.Warning);
 
@@ -269,14 +269,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.Fail);
+                                qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.FAIL);
                                 qi_Verify_WPID_lo_packet_Response.UpdateTestDesc($"No response was generated for WPID/lo packet, verify the setup and rerun");
                             }
                         }
                         else
                         {
                             qi_Verify_WPID_lo_packet_Response.UpdateTestDesc("Tester unable to send WPID/lo packet ,Verify the setup and rerun");
-                            qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.Fail);
+                            qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.FAIL);
                         }
                         qITest.AddTest(qi_Verify_WPID_lo_packet_Response);
                     }
@@ -284,14 +284,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Without a Specific Request, sub-test 3 is never added to the report.
                         qi_Insert_WPID_lo_packet.UpdateTestDesc("Tester unable to send Specific request packet,Verify the set up and rerun");
-                        qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.Fail);
+                        qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qi_Insert_WPID_lo_packet);
                     }
                 }
                 else
                 {
                     qi_Negotiation.UpdateTestDesc("Could not find expected WPID/lo packet");
-                    qi_Negotiation.UpdateTestResult(TestResult.Fail);
+                    qi_Negotiation.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qi_Negotiation);
                 }
             }

@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qi_PhaseControl_negotiation = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER_0, MsgType.WPIDlo, 15509298, MsgDecodedEnum.SPECIFIED_OPERATING_POINT_SETPOINT_CURRENT, false);
                 if (qi_PhaseControl_negotiation != null)
                 {
-                    qi_Negotiation.UpdateTestResult(TestResult.Pass);
+                    qi_Negotiation.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qi_Negotiation);
 
                     QIMsg qiPingPkt = null;
@@ -239,13 +239,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // comparison.
                             if (qi_data.ParamValue == 15509298 & qi_CRC.ParamValue == 30372)
                             {
-                                qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.Pass);
+                                qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.PASS);
                                 qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo data packet is 0x{qi_data.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(qiPingPkt.dStartTime, Units.Seconds)}");
                                 qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo packet With CRC value 0x{qi_CRC.ParamValue.ToString("X")}");
                             }
                             else
                             {
-                                qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.Fail);
+                                qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.FAIL);
                                 qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo data packet is 0x{qi_data.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(qiPingPkt.dStartTime, Units.Seconds)}");
                                 qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo packet With CRC value 0x{qi_CRC.ParamValue.ToString("X")}");
                             }
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.Fail);
+                            qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.FAIL);
                             qi_Insert_WPID_lo_packet.UpdateTestDesc($"WPID/lo is not sent next immediate to SRQ/rpr packet");
                             qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent {qiNextIMmediatePktsPkt?.msgType.ToString()} as next immediate to SRQ/rpr packet");
                         }
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // SSTATUSLO only rate a warning, since the PTx accepted or ignored
                                 // a packet with a bad CRC.
                                 if (qiSRQ.msgType == MsgType.ERRORPACKETRECEIVEDINVALIDCRC)
-                                    qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.Pass);                                
+                                    qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.PASS);                                
                                 else if (qiSRQ.msgType == MsgType.SRQ || qiSRQ.msgType == MsgType.PROP || qiSRQ.msgType == MsgType.SSTATUSLO)
                                     qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.Warning);
 
@@ -281,14 +281,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.Fail);
+                                qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.FAIL);
                                 qi_Verify_WPID_lo_packet_Response.UpdateTestDesc($"No response was generated for WPID/lo packet, verify the setup and rerun");
                             }
                         }
                         else
                         {
                             qi_Verify_WPID_lo_packet_Response.UpdateTestDesc("Tester unable to send WPID/lo packet ,Verify the setup and rerun");
-                            qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.Fail);
+                            qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.FAIL);
                         }
                         qITest.AddTest(qi_Verify_WPID_lo_packet_Response);
                     }
@@ -297,14 +297,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Without a Specific Request, sub-test 3 is never added. The report then
                         // holds only sub-tests 1 and 2.
                         qi_Insert_WPID_lo_packet.UpdateTestDesc("Tester unable to send Specific request packet,Verify the set up and rerun");
-                        qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.Fail);
+                        qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qi_Insert_WPID_lo_packet);
                     }
                 }
                 else
                 {
                     qi_Negotiation.UpdateTestDesc("Could not find expected WPID/lo packet");
-                    qi_Negotiation.UpdateTestResult(TestResult.Fail);
+                    qi_Negotiation.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qi_Negotiation);
                 }
             }

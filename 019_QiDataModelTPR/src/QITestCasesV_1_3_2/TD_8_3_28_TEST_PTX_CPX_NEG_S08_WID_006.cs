@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (responseMsg.msgType == MsgType.CONFIG)
                                     WPIDresponse.UpdateTestResult(TestResult.SELECTED);
                                 else if (responseMsg.msgType == MsgType.PT_NEG_OVER || responseMsg.msgType == MsgType.POWER_TRANSFER || responseMsg.msgType == MsgType.AcknowledgeRenegotiation)
-                                    WPIDresponse.UpdateTestResult(TestResult.NOT_SELECTED);
+                                    WPIDresponse.UpdateTestResult(TestResult.NotSelected);
                                 WPIDresponse.UpdateTestDesc("Response for WPID/lo packet is " + responseMsg.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(WPIDresponse, responseMsg.GlobalPktIndex, responseMsg.dStartTime, responseMsg.dStopTime);
                             }

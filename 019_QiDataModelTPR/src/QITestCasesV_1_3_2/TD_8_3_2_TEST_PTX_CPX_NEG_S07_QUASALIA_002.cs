@@ -113,13 +113,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // only guards against the helper returning a different list.
                     if (RP8_pkts.Count >= 2)
                     {
-                        SecondRP8result.UpdateTestResult(TestResult.Pass);
+                        SecondRP8result.UpdateTestResult(TestResult.PASS);
                         SecondRP8result.UpdateTestDesc("Second RP packet is observed at " + RP8_pkts[1].dStartTime.FormatTime(Units.msec));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SecondRP8result, RP8_pkts[1].GlobalPktIndex, RP8_pkts[1].dStartTime, RP8_pkts[1].dStopTime);
                     }
                     else
                     {
-                        SecondRP8result.UpdateTestResult(TestResult.Fail);
+                        SecondRP8result.UpdateTestResult(TestResult.FAIL);
                         if (RP8_pkts.Count > 0)
                             ModuleHelperTPR.Map_TestResult_Index_Timing(SecondRP8result, RP8_pkts.First().GlobalPktIndex,
                         RP8_pkts.First().dStartTime, RP8_pkts.First().dStopTime);
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // NEG bit 0 means the tester was not set up for negotiation, so the
                             // result is NotTested rather than a device failure.
                             if (eleNEGflag.ParamValue == 1)
-                                configresult.UpdateTestResult(TestResult.Pass);
+                                configresult.UpdateTestResult(TestResult.PASS);
                             else
                                 configresult.UpdateTestResult(TestResult.NotTested);
                             configresult.UpdateTestDesc("Tester send configuration packet with NEG bit as " + eleNEGflag.ParamValue.ToString());
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qImsgList.Count > 1 && qImsgList[1]?.msgType == MsgType.baserp_8)
                             {
                                 FirstRP8result.UpdateTestDesc("RP8 packet is sent after CFG packet");
-                                FirstRP8result.UpdateTestResult(TestResult.Pass);
+                                FirstRP8result.UpdateTestResult(TestResult.PASS);
                                 // Always true inside this branch; note that the timing mapped is
                                 // the CFG packet at element 0, not the RP8 packet.
                                 if (qImsgList.Count > 0)
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 FirstRP8result.UpdateTestDesc("RP8 packet is not sent immediately after CFG packet, Verify the setup and rerun");
-                                FirstRP8result.UpdateTestResult(TestResult.Fail);
+                                FirstRP8result.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(FirstRP8result, true);
                             #endregion
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QphasewithmodulationFlag = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.baserp_8);
                     if (QphasewithmodulationFlag != null)
                     {
-                        SecondRP8result.UpdateTestResult(TestResult.Fail);
+                        SecondRP8result.UpdateTestResult(TestResult.FAIL);
                         SecondRP8result.UpdateTestDesc("Tester entered PT phase and unable to send atleast 2 RP8 packets.");
                     }
                     else

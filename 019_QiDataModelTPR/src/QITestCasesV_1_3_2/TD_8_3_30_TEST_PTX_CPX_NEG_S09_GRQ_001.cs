@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if (strtQImsg != null) //Pass
                 {
-                    Test1.UpdateTestResult(TestResult.Pass);
+                    Test1.UpdateTestResult(TestResult.PASS);
                     Test1.UpdateTestDesc($"Tester sent GRQ/null data packet at {StaticHelpers.FormatTime(strtQImsg.dStartTime)}", -1);
                     
                     // Repeats the same lookup the loop already did for this message, so on this
@@ -147,9 +147,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (responseQIMsg != null)
                         {
                             if (responseQIMsg.msgType == MsgType.CSRP)
-                                Test2.UpdateTestResult( TestResult.Pass);
+                                Test2.UpdateTestResult( TestResult.PASS);
                             else
-                                Test2.UpdateTestResult( TestResult.Fail);
+                                Test2.UpdateTestResult( TestResult.FAIL);
                             Test2.UpdateTestDesc($"Response for GRQ/null packet is {responseQIMsg.msgType.ToString()}", -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Test2, responseQIMsg.GlobalPktIndex, responseQIMsg.dStartTime, responseQIMsg.dStopTime);
                         }

@@ -66,13 +66,13 @@ public bool ExecuteTestcase()
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("BSUT Supports all Proprietary Packets");
             }
         }
         else
         {
-            testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+            testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             testCase.TestResultObject.UpdateTestDesc("BSUT Supports all Proprietary Packets");
         }
     }
@@ -85,7 +85,7 @@ public bool ValidateTest()
     bool end = false;
 
     // NotApplicable set during execution stops any grading here.
-    if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+    if (testCase.TestResultObject.TestResult != TestResult.NA)
     {
         if (qIvalidationhelpers.Count > 0)
         {
@@ -94,7 +94,7 @@ public bool ValidateTest()
         }
         else
         {
-            testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+            testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
         }
     }
@@ -139,7 +139,7 @@ public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhel
 
         if (grqPropPkt != null)
         {
-            qITestgrq.UpdateTestResult(TestResult.Pass);
+            qITestgrq.UpdateTestResult(TestResult.PASS);
             qITestgrq.UpdateTestDesc("Tester sent GRQ/Prop data packet at " + StaticHelpers.FormatTime(grqPropPkt.dStartTime, Units.ms));
 
             QIMsg immprevspn = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.SRQ_PING_RPR, MsgCategory.TRANSMITTER_MESSAGES, 0, grqPropPkt.iMsgInd);
@@ -161,30 +161,30 @@ public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhel
                 {
                     // Only SRQ_PROP_DATA passes; a missing reply is not applicable.
                     if (appMsg.msgType == MsgType.SRQ_PROP_DATA)
-                        qITestResp.UpdateTestResult(TestResult.Pass);
+                        qITestResp.UpdateTestResult(TestResult.PASS);
                     else
-                        qITestResp.UpdateTestResult(TestResult.Fail);
+                        qITestResp.UpdateTestResult(TestResult.FAIL);
 
                     qITestResp.UpdateTestDesc("Response for GRQ/Prop packet is " + appMsg.msgType.ToString());
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResp, appMsg.GlobalPktIndex, appMsg.dStartTime, appMsg.dStopTime);
                 }
                 else
                 {
-                    qITestResp.UpdateTestResult(TestResult.NotApplicable);
+                    qITestResp.UpdateTestResult(TestResult.NA);
                     qITestResp.UpdateTestDesc("No response was generated for GRQ/Prop packet");
                 }
             }
             else
             {
                 qITestResp.UpdateTestDesc("Tester unable to send GRQ/Prop packet ,Verify the setup and rerun");
-                qITestResp.UpdateTestResult(TestResult.NotApplicable);
+                qITestResp.UpdateTestResult(TestResult.NA);
             }
             qITest.AddTest(qITestResp, true);
         }
         else
         {
             qITestgrq.UpdateTestDesc("Tester unable to send GRQ/Prop data packet next immediate to SRQ/rpr packet, Verfy the setup and rerun.");
-            qITestgrq.UpdateTestResult(TestResult.NotApplicable);
+            qITestgrq.UpdateTestResult(TestResult.NA);
             qITest.AddTest(qITestgrq, true);
         }
     }

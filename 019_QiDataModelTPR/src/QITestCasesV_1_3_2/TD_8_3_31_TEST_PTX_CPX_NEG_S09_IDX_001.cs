@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QPP_Identification, MsgType.MSG_DATA, 48, MsgDecodedEnum._GRQ_cap, false);
                 if (qiphase != null)
                 {
-                    qITest_1.UpdateTestResult(TestResult.Pass);
+                    qITest_1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest_1);
 
                     List<QIMsg> lstNonDataQIMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qiphase.qIMsgs, MsgType.MSG_DATA);
@@ -108,14 +108,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITest_2.UpdateTestResult(TestResult.Pass);
+                        qITest_2.UpdateTestResult(TestResult.PASS);
                         qITest_2.UpdateTestDesc("No GRQ_cap data packet is observed.", -1);
                     }
                     qITest.AddTest(qITest_2);
                     if (grqmsg_id != null)
                     {
                         qITest_3.UpdateTestDesc($"GRQ/id data packet is observed at {StaticHelpers.FormatTime(grqmsg_id.dStartTime, Units.milliseconds)}", -1);
-                        qITest_3.UpdateTestResult(TestResult.Pass);
+                        qITest_3.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_3, grqmsg_id.GlobalPktIndex, grqmsg_id.dStartTime, grqmsg_id.dStopTime);
                         qITest.AddTest(qITest_3);
 
@@ -125,22 +125,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (responsemsg != null)
                         {
                             if (responsemsg.msgType == MsgType.MSG_CEP)
-                                qITest_4.UpdateTestResult(TestResult.Pass);
+                                qITest_4.UpdateTestResult(TestResult.PASS);
                             else
-                                qITest_4.UpdateTestResult(TestResult.Fail);
+                                qITest_4.UpdateTestResult(TestResult.FAIL);
                             QIMsgElement qiElement = ObjComm.objhelper.GetQIdecodedElement(responsemsg.iMsgElements, MsgDecodedEnum.Major_version);
                             // The identification reply must report version 1.3, that is, major
                             // version 1 and minor version 3.
                             if (qiElement.ParamValue == 1)
-                                qITest_4.UpdateTestResult(TestResult.Pass);
+                                qITest_4.UpdateTestResult(TestResult.PASS);
                             else
-                                qITest_4.UpdateTestResult(TestResult.Fail);
+                                qITest_4.UpdateTestResult(TestResult.FAIL);
                             qITest_4.UpdateTestDesc($"Major version of Power Transmitter identification packet is {qiElement.DecodedVal} Expected is 1", -1);
                             qiElement = ObjComm.objhelper.GetQIdecodedElement(responsemsg.iMsgElements, MsgDecodedEnum.Minor_version);
                             if (qiElement.ParamValue == 3)
-                                qITest_4.UpdateTestResult(TestResult.Pass);
+                                qITest_4.UpdateTestResult(TestResult.PASS);
                             else
-                                qITest_4.UpdateTestResult(TestResult.Fail);
+                                qITest_4.UpdateTestResult(TestResult.FAIL);
                             qITest_4.UpdateTestDesc($"Minor version of Power Transmitter identification packet is {qiElement.DecodedVal} Expected is 3", -1);
                             qiElement = ObjComm.objhelper.GetQIdecodedElement(responsemsg.iMsgElements, MsgDecodedEnum.PTMC);
                             // An empty SDF manufacturer code leaves nothing to compare against, so
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 int PTMC = Convert.ToInt32(LordeLix.QIHelper.objgetCap.manufacturerCode.Replace("0x", ""), 16);
                                 if (PTMC == qiElement.ParamValue)
                                 {
-                                    qITest_4.UpdateTestResult(TestResult.Pass);
+                                    qITest_4.UpdateTestResult(TestResult.PASS);
                                     // The decoded value is shown as lowercase hex with a "0x"
                                     // prefix, so 26 prints as "0x1a". The conversion to UInt16
                                     // throws if the value is outside 0 to 65535.
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qITest_4.UpdateTestResult(TestResult.Fail);
+                                    qITest_4.UpdateTestResult(TestResult.FAIL);
                                     qITest_4.UpdateTestDesc($"Manufacturer code of Power Transmitter identification packet is {"0x" + Convert.ToUInt16(qiElement.DecodedVal).ToString("x")} not mentioned in SDF data", -1);
                                 }
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_4, responsemsg.GlobalPktIndex, responsemsg.dStartTime, responsemsg.dStopTime);

@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper,Phase_Type.NEGOTIATION, MsgType.PT2PR_MSG_SRQ);
                 if (qIPhaseControl != null)
                 {
-                    qITestResult1.UpdateTestResult(TestResult.TEST_PASSED);
+                    qITestResult1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestResult1, true);
 
                     // This is a lower bound on how many messages the phase holds. It is checked
@@ -288,7 +288,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                                                                 // Step 2 passes only after all eight packets, from
                                                                                                 // header 48 through the fourth reserved header, have
                                                                                                 // been matched.
-                                                                                                qITestResult2.UpdateTestResult(TestResult.TEST_PASSED);
+                                                                                                qITestResult2.UpdateTestResult(TestResult.PASS);
                                                                                                 qITestResult2.UpdateTestDesc($"Tester sent packet sequence i.e, SRQ/rpr-GRQ/id-GRQ/null-GRQ/prop-GRQ/prop-GRQ/reserved-GRQ/reserved-GRQ/reserved-GRQ/reserved",-1);
                                                                                                 qITest.AddTest(qITestResult2, true);
 
@@ -452,11 +452,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         // This runs once per packet, so the result is updated for
                                         // every GRQ rather than decided once.
-                                        qITestResult3.UpdateTestResult(TestResult.TEST_PASSED);
+                                        qITestResult3.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
-                                        qITestResult3.UpdateTestResult(TestResult.TEST_FAILED);
+                                        qITestResult3.UpdateTestResult(TestResult.FAIL);
                                     }
                                     qITestResult3.UpdateTestDesc($"T_response for GRQ packet observed at {StaticHelpers.FormatTime(getQIMsg.dStartTime)} is {StaticHelpers.FormatTime(time_val)}",-1);
                                 }

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc(string.Format("Could not capture complete messages, Verify the setup and rerun"));
                 }
             }
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if (qINegotiation != null)
                 {
-                    qITest_Neg.UpdateTestResult(TestResult.Passed);
+                    qITest_Neg.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest_Neg, true);
 
                    List<QIMsg> lstAllFWM_Neg = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qINegotiation.qIMsgs, MsgType.SRQ_rp);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg_1st_SRQ = ObjComm.objhelper.GetExpectedQIMessage(qINegotiation.qIMsgs, MsgType.SRQ_rp, MsgDecodedEnum.TXON_Ack_Nack_S10, 3);
                     if (QIMsg_1st_SRQ != null && QIMsg_1st_SRQ.msgType == MsgType.SRQ_rp)
                     {
-                        qITest_Ack_3.UpdateTestResult(TestResult.Passed);
+                        qITest_Ack_3.UpdateTestResult(TestResult.PASS);
                         qITest_Ack_3.UpdateTestDesc(string.Format("Tester sent SRQ/fsk packet at {0}", StaticHelpers.FormatTime(QIMsg_1st_SRQ.dStartTime)));
                         // Validate this packet                        
                         ObjComm.objhelper.VerifySpecificRequest(qITest_Ack_3_val, QIMsg_1st_SRQ, 3, -1, 0, 0);
@@ -191,37 +191,37 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         }
                                         else
                                         {
-                                            qITest_Ack_3.UpdateTestResult(TestResult.Incomplete);
+                                            qITest_Ack_3.UpdateTestResult(TestResult.INCOMPLETE);
                                             qITest_Ack_3.UpdateTestDesc(string.Format("Tester unable to send SRQ/en, Verify the setup and rerun"));
                                         }
                                     }
                                     else
                                     {
-                                        qITest_Ack_3.UpdateTestResult(TestResult.Incomplete);
+                                        qITest_Ack_3.UpdateTestResult(TestResult.INCOMPLETE);
                                         qITest_Ack_3.UpdateTestDesc(string.Format("Tester unable to send SRQ/rpr, Verify the setup and rerun"));
                                     }
                                 }
                                 else
                                 {
-                                    qITest_Ack_3.UpdateTestResult(TestResult.Incomplete);
+                                    qITest_Ack_3.UpdateTestResult(TestResult.INCOMPLETE);
                                     qITest_Ack_3.UpdateTestDesc(string.Format("Tester unable to send SRQ/rp, Verify the setup and rerun"));
                                 }
                             }
                             else
                             {
-                                qITest_Ack_3.UpdateTestResult(TestResult.Incomplete);
+                                qITest_Ack_3.UpdateTestResult(TestResult.INCOMPLETE);
                                 qITest_Ack_3.UpdateTestDesc(string.Format("Tester unable to send SRQ/rep, Verify the setup and rerun"));
                             }
                         }
                         else
                         {
-                            qITest_Ack_3.UpdateTestResult(TestResult.Incomplete);
+                            qITest_Ack_3.UpdateTestResult(TestResult.INCOMPLETE);
                             qITest_Ack_3.UpdateTestDesc(string.Format("Tester unable to send SRQ/gp, Verify the setup and rerun"));
                         }
                     }
                     else
                     {
-                        qITest_Ack_3.UpdateTestResult(TestResult.Incomplete);
+                        qITest_Ack_3.UpdateTestResult(TestResult.INCOMPLETE);
                         qITest_Ack_3.UpdateTestDesc(string.Format("Tester unable to send SRQ/fsk, Verify the setup and rerun"));
                     }
 
@@ -236,27 +236,27 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (QIMsg_Response != null)
                         {
                             if (QIMsg_Response.msgType == MsgType.SRQ_counter_ping_ack)
-                                qITest_End.UpdateTestResult(TestResult.Passed);
+                                qITest_End.UpdateTestResult(TestResult.PASS);
                             else
-                                qITest_End.UpdateTestResult(TestResult.Failed);
+                                qITest_End.UpdateTestResult(TestResult.FAIL);
                             qITest_End.UpdateTestDesc(string.Format("Response obtained for SRQ/en data packet is {0}", Convert.ToString(QIMsg_Response.msgType)));
                         }
                         else
                         {
-                            qITest_End.UpdateTestResult(TestResult.Incomplete);
+                            qITest_End.UpdateTestResult(TestResult.INCOMPLETE);
                             qITest_End.UpdateTestDesc(string.Format("No Response obtained for SRQ/en data packet"));
                         }
                     }
                     else
                     {
-                        qITest_End.UpdateTestResult(TestResult.Incomplete);
+                        qITest_End.UpdateTestResult(TestResult.INCOMPLETE);
                         qITest_End.UpdateTestDesc(string.Format("Tester unable to send SRQ/en data packet with expected sequence."));
                     }
                     qITest.AddTest(qITest_End, true);
                 }
                 else
                 {
-                    qITest_Neg.UpdateTestResult(TestResult.Incomplete);
+                    qITest_Neg.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest_Neg.UpdateTestDesc(string.Format("BSUT could not enter into Negotiation phase with SRQ/en packet, Verify the setup and rerun."));
                     qITest.AddTest(qITest_Neg, true);
                 }

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Testecase is applicable to EPP PTx with Potential load power >= 8W");
             }
             return bResult;
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                if (testCase.TestResultObject.TestResult !=TestResult.Pass)
+                if (testCase.TestResultObject.TestResult !=TestResult.PASS)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.NotDetected);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The header passes once any negotiation phase is found, before any packet is
                     // checked.
-                    qITestResultHeader.UpdateTestResult(TestResult.Pass);
+                    qITestResultHeader.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestResultHeader, true);
 
                     //enter into neg phase
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // qITest1 is set to Pass only here. Any later missing packet overwrites it
                         // with NotDetected.
-                        qITest1.UpdateTestResult(TestResult.Pass);
+                        qITest1.UpdateTestResult(TestResult.PASS);
                         qITest1.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(qiMessage_SRQ_FSK_2_ld.dStartTime, Units.TIME_ms));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, qiMessage_SRQ_FSK_2_ld.GlobalPktIndex, qiMessage_SRQ_FSK_2_ld.dStartTime, qiMessage_SRQ_FSK_2_ld.dStopTime);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, qiMessage_SRQ_FSK_2_ld.GlobalPktIndex, qiMessage_SRQ_FSK_2_ld.dStartTime, qiMessage_SRQ_FSK_2_ld.dStopTime);
@@ -356,9 +356,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Only an SRQ_fsk answer counts as Pass. Any other decoded type fails
                             // and is named in the description.
                             if (QImeesageEn.msgType == MsgType.SRQ_fsk)
-                                qITest3.UpdateTestResult(TestResult.Pass);
+                                qITest3.UpdateTestResult(TestResult.PASS);
                             else
-                                qITest3.UpdateTestResult(TestResult.Fail);
+                                qITest3.UpdateTestResult(TestResult.FAIL);
                             qITest3.UpdateTestDesc("Response obtained for SRQ/en data packet is " + QImeesageEn.msgType.ToString());
                         }
 

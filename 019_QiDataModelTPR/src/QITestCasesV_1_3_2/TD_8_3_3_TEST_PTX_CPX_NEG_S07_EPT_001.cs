@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // other value is a setup problem (NotTested), not a device failure.
                         if (Eptresult.ParamValue == 0)
                         {
-                            indextestresult.UpdateTestResult(TestResult.Pass);
+                            indextestresult.UpdateTestResult(TestResult.PASS);
                             indextestresult.UpdateTestDesc("Tester sent EPT/null data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.msec));
                         }
                         else
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // means power never visibly stopped, so the case fails with the 28
                                 // ms T-terminate limit in the description.
                                 T_terminate_result.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                T_terminate_result.UpdateTestResult(TestResult.Fail);
+                                T_terminate_result.UpdateTestResult(TestResult.FAIL);
                             }
 
                         }

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // failure.
                         if (iElement.ParamValue == 1) //EPT/cc is '1'
                         {
-                            m_QITestCase_8_3_3_EPT_cc.UpdateTestResult(TestResult.Pass);
+                            m_QITestCase_8_3_3_EPT_cc.UpdateTestResult(TestResult.PASS);
                             m_QITestCase_8_3_3_EPT_cc.UpdateTestDesc("Tester sent EPT/cc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
                         }
                         else
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // No power-off marker after the last EPT is treated as a
                                 // transmitter fail.
                                 m_QITestCase_8_3_3_Tterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                m_QITestCase_8_3_3_Tterminate.UpdateTestResult(TestResult.Fail);
+                                m_QITestCase_8_3_3_Tterminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(m_QITestCase_8_3_3_Tterminate);

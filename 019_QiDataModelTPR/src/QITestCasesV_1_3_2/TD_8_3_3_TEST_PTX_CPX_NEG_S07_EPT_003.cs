@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // setup failure, not a fail.
                         if (iElement.ParamValue == 2) //EPT/if is '2'
                         {
-                            m_QITestCase_8_3_3_EPT_if.UpdateTestResult(TestResult.Pass);
+                            m_QITestCase_8_3_3_EPT_if.UpdateTestResult(TestResult.PASS);
                             m_QITestCase_8_3_3_EPT_if.UpdateTestDesc("Tester sent EPT/if data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
                         }
                         else
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // With no power-loss marker after the last EPT, the transmitter is
                                 // failed.
                                 m_QITestCase_8_3_3_Tterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                m_QITestCase_8_3_3_Tterminate.UpdateTestResult(TestResult.Fail);
+                                m_QITestCase_8_3_3_Tterminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(m_QITestCase_8_3_3_Tterminate);

@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // tester, not the transmitter, went wrong, so it is a setup failure.
                         if (iElement.ParamValue == 13) //EPT/nfc is '13'
                         {
-                            m_QITestCase_8_3_3_EPT_nfc.UpdateTestResult(TestResult.Pass);
+                            m_QITestCase_8_3_3_EPT_nfc.UpdateTestResult(TestResult.PASS);
                             m_QITestCase_8_3_3_EPT_nfc.UpdateTestDesc("Tester sent EPT/nfc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
                         }
                         else
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Neither marker after the last EPT means power was never seen to
                                 // stop, so the result is a plain fail.
                                 m_QITestCase_8_3_3_Tterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                m_QITestCase_8_3_3_Tterminate.UpdateTestResult(TestResult.Fail);
+                                m_QITestCase_8_3_3_Tterminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(m_QITestCase_8_3_3_Tterminate);

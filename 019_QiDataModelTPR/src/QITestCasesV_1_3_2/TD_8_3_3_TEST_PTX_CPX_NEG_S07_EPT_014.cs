@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // transmitter.
                         if (qiMsgElement.ParamValue == payload)
                         {
-                            qITestRes.UpdateTestResult(TestResult.Pass);
+                            qITestRes.UpdateTestResult(TestResult.PASS);
                             qITestRes.UpdateTestDesc("Tester sent EPT/reserved data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MilliSec));
                         }
                         else
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // transmitter is treated as never removing power, so the result is
                                 // Fail rather than Info.
                                 qITestT_term.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestT_term.UpdateTestResult(TestResult.Fail);
+                                qITestT_term.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 

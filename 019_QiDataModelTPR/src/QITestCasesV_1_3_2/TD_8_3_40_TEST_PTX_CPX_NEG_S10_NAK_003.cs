@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //Negotiation phase
                 if (negphase != null)
                 {
-                    TD_8_3_46.UpdateTestResult(TestResult.Pass);
+                    TD_8_3_46.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(TD_8_3_46, true);
 
                     // The trailing 2 selects a later SRQ occurrence in the phase, taken here as
@@ -115,9 +115,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Pass only on NAK; any other reply is a device fail with its type
                             // written to the description.
                             if (responsetime.msgType == MsgType.NAK)
-                                TD_8_3_46_TR_1.UpdateTestResult(TestResult.Pass);
+                                TD_8_3_46_TR_1.UpdateTestResult(TestResult.PASS);
                             else
-                                TD_8_3_46_TR_1.UpdateTestResult(TestResult.Fail);
+                                TD_8_3_46_TR_1.UpdateTestResult(TestResult.FAIL);
 
                             TD_8_3_46_TR_1.UpdateTestDesc("Logged response for SRQ/en data packet is " + responsetime.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_3_46_TR_1, responsetime.GlobalPktIndex, responsetime.dStartTime, responsetime.dStopTime);
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        TD_8_3_46_TR_2.UpdateTestResult(TestResult.Pass);
+                        TD_8_3_46_TR_2.UpdateTestResult(TestResult.PASS);
                         TD_8_3_46_TR_2.UpdateTestDesc("Tester haven't sent SRQ_rpr data packet.");
                     }
                     qITest.AddTest(TD_8_3_46_TR_2, true);

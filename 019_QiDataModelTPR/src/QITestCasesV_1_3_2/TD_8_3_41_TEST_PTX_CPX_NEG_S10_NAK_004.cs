@@ -98,7 +98,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //Negotiation phase
                 if (negphase != null)
                 {
-                    TD_8_3_47.UpdateTestResult(TestResult.Pass);
+                    TD_8_3_47.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(TD_8_3_47, true);
 
                     // Unlike NAK_005, no occurrence number is given, so any FOD REPORT_VALUE
@@ -117,9 +117,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Any reply other than NAK fails; the actual type is recorded in the
                             // description.
                             if (responsetime.msgType == MsgType.NAK)
-                                TD_8_3_47_TR_1.UpdateTestResult(TestResult.Pass);
+                                TD_8_3_47_TR_1.UpdateTestResult(TestResult.PASS);
                             else
-                                TD_8_3_47_TR_1.UpdateTestResult(TestResult.Fail);
+                                TD_8_3_47_TR_1.UpdateTestResult(TestResult.FAIL);
 
                             TD_8_3_47_TR_1.UpdateTestDesc("Logged response for SRQ/en data packet is " + responsetime.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_3_47_TR_1, responsetime.GlobalPktIndex, responsetime.dStartTime, responsetime.dStopTime);
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        TD_8_3_47_TR_2.UpdateTestResult(TestResult.Pass);
+                        TD_8_3_47_TR_2.UpdateTestResult(TestResult.PASS);
                         TD_8_3_47_TR_2.UpdateTestDesc("Tester haven't sent FOD/qf data packet.");
                     }
                     qITest.AddTest(TD_8_3_47_TR_2, true);

@@ -106,7 +106,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //Negotiation phase
                 if (negphase != null)
                 {
-                    TD_8_3_48.UpdateTestResult(TestResult.Pass);
+                    TD_8_3_48.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(TD_8_3_48, true);
 
                     // The SRQ/en and FOD lookups are limited to the chosen negotiation phase, but
@@ -126,9 +126,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Only a NAK passes; any other reply type is a device failure, and its
                             // type is written to the description.
                             if (responsetime.msgType == MsgType.NAK)
-                                TD_8_3_48_TR_1.UpdateTestResult(TestResult.Pass);
+                                TD_8_3_48_TR_1.UpdateTestResult(TestResult.PASS);
                             else
-                                TD_8_3_48_TR_1.UpdateTestResult(TestResult.Fail);
+                                TD_8_3_48_TR_1.UpdateTestResult(TestResult.FAIL);
 
                             TD_8_3_48_TR_1.UpdateTestDesc("Logged response for SRQ/en data packet is " + responsetime.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_3_48_TR_1, responsetime.GlobalPktIndex, responsetime.dStartTime, responsetime.dStopTime);
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        TD_8_3_48_TR_2.UpdateTestResult(TestResult.Pass);
+                        TD_8_3_48_TR_2.UpdateTestResult(TestResult.PASS);
                         TD_8_3_48_TR_2.UpdateTestDesc("Tester haven't sent FOD/rf data packet.");
                     }
                     qITest.AddTest(TD_8_3_48_TR_2, true);

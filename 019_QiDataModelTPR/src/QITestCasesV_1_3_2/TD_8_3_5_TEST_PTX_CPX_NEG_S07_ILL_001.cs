@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Passes only if the decoded Signal Strength value is exactly 0xe2.
                         if (qIMsgElement.DecodedVal == 0xe2)
                         {
-                            QI_test1.UpdateTestResult(TestResult.pass);
+                            QI_test1.UpdateTestResult(TestResult.PASS);
                             QI_test1.UpdateTestDesc("Tester sent illegal Signal Strength data packet at " + StaticHelpers.FormatTime(qiexpIllegalpackets.dStartTime, Units.s));
                         }
                         else
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             QI_test2.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                            QI_test2.UpdateTestResult(TestResult.fail);
+                            QI_test2.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(QI_test2, true);
                         }
                         // This check runs only when an SS packet was found. Finding any
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QI_test3.UpdateTestResult(TestResult.comp_risk);
                         else
                         {
-                            QI_test3.UpdateTestResult(TestResult.pass);
+                            QI_test3.UpdateTestResult(TestResult.PASS);
                             QI_test3.UpdateTestDesc("SRQ/GP packet is replaced with SS packet");
                         }
                         qITest.AddTest(QI_test3, true);

@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // description prints ParamValue, which may differ from DecodedVal.
                         if (qIMsgElement.DecodedVal == 0x52)
                         {
-                            QI_test1.UpdateTestResult(TestResult.pass);
+                            QI_test1.UpdateTestResult(TestResult.PASS);
                             QI_test1.UpdateTestDesc("Tester sent Charge status data packet at " + StaticHelpers.FormatTime(qiexpIllegalpackets.dStartTime, Units.s)
                             + " with payload as 0x" + qIMsgElement.ParamValue.ToString("X"));
                         }
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             QI_test2.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                            QI_test2.UpdateTestResult(TestResult.fail);
+                            QI_test2.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(QI_test2, true);
                         }
                     }
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QI_test3.UpdateTestResult(TestResult.comp_risk);
                     else
                     {
-                        QI_test3.UpdateTestResult(TestResult.pass);
+                        QI_test3.UpdateTestResult(TestResult.PASS);
                         QI_test3.UpdateTestDesc("SRQ/GP packet is replaced with CHS packet");
                     }
                     qITest.AddTest(QI_test3, true);

@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.ValidationFailed);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.ValidationFail);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
             }
@@ -160,12 +160,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // Failed here records that the tester did send the packet; the
                                 // device's reaction is judged in the later steps.
-                                TD_8_3_5_1_1.UpdateTestResult(TestResult.Failed);
+                                TD_8_3_5_1_1.UpdateTestResult(TestResult.FAIL);
                                 TD_8_3_5_1_1.UpdateTestDesc("Tester sent PCH data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s) + " with payload as 0x"+PCHpayload.ParamValue.ToString("X"));
                             }
                             else
                             {
-                                TD_8_3_5_1_1.UpdateTestResult(TestResult.ValidationFailed);
+                                TD_8_3_5_1_1.UpdateTestResult(TestResult.ValidationFail);
                                 TD_8_3_5_1_1.UpdateTestDesc("Tester unable to send PCH data packet with payload as 0x0A.");
                             }
 
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if ((startcmd.dStartTime - EPTmessage?.dStartTime) > 60)
                                 {
                                     TD_8_3_5_1_2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    TD_8_3_5_1_2.UpdateTestResult(TestResult.ValidationFailed);
+                                    TD_8_3_5_1_2.UpdateTestResult(TestResult.ValidationFail);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_3_5_1_2, startcmd.GlobalPktIndex, startcmd.dStartTime, EPTmessage.dStartTime);
                                 }
                                 qITest.AddTest(TD_8_3_5_1_2, true);
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Without a validation phase after negotiation, this branch is
                                 // recorded as Passed.
                                 TD_8_3_5_1_2.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                                TD_8_3_5_1_2.UpdateTestResult(TestResult.Passed);
+                                TD_8_3_5_1_2.UpdateTestResult(TestResult.PASS);
                                 qITest.AddTest(TD_8_3_5_1_2, true);
                             }
                             var SRQmsg = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIvalidationhelper.qIMsgs, MsgType.SRQ_GP_Pkt);
@@ -246,32 +246,32 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // which this code records as Failed.
                             if (qIMsgb == null)
                             {
-                                TD_8_3_5_1_3.UpdateTestResult(TestResult.Failed);
+                                TD_8_3_5_1_3.UpdateTestResult(TestResult.FAIL);
                                 TD_8_3_5_1_3.UpdateTestDesc("SRQ/GP packet is replaced with PCH packet");
                             }
                             else
                             {
-                                TD_8_3_5_1_3.UpdateTestResult(TestResult.ValidationFailed);
+                                TD_8_3_5_1_3.UpdateTestResult(TestResult.ValidationFail);
                             }
                                 qITest.AddTest(TD_8_3_5_1_3, true);
                         }
                         else
                         {
                             TD_8_3_5_1_1.UpdateTestDesc("Tester unable to send PCH data packet , Verify the setup and rerun");
-                            TD_8_3_5_1_1.UpdateTestResult(TestResult.ValidationFailed);
+                            TD_8_3_5_1_1.UpdateTestResult(TestResult.ValidationFail);
                             qITest.AddTest(TD_8_3_5_1_1, true);
                         }
                     }
                     else
                     {
-                        TD_8_3_5_1_1.UpdateTestResult(TestResult.ValidationFailed);
+                        TD_8_3_5_1_1.UpdateTestResult(TestResult.ValidationFail);
                         TD_8_3_5_1_1.UpdateTestDesc("Tester unable to send PCH data packet in place of SRQ packet");
                         qITest.AddTest(TD_8_3_5_1_1, true);
                     }
                 }
                 else
                 {
-                    TD_8_3_5_1_1.UpdateTestResult(TestResult.ValidationFailed);
+                    TD_8_3_5_1_1.UpdateTestResult(TestResult.ValidationFail);
                     TD_8_3_5_1_1.UpdateTestDesc("BSUT could not enter into Negotiation phase,Verify the setup and rerun");
                     qITest.AddTest(TD_8_3_5_1_1, true);
                 }

@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return _isvalidatedretval;
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (disttfw > tt_limit)
                             {
                                 tc_T_terminate1.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                tc_T_terminate1.UpdateTestResult(TestResult.Not_Tested);
+                                tc_T_terminate1.UpdateTestResult(TestResult.NotTested);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(tc_T_terminate1, cfg_pkt.GlobalPktIndex, cfg_pkt.dStartTime, prev_sec11_pkt.dStartTime);
                             }
                             qITest.AddTest(tc_T_terminate1);
@@ -234,13 +234,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             //if BSUT fails to detach by start of Results phase,
                             tc_T_terminate1.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                            tc_T_terminate1.UpdateTestResult(TestResult.Failed);
+                            tc_T_terminate1.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(tc_T_terminate1);
                         }
                     }
                     else
                     {
-                        tc_AUXPKT1.UpdateTestResult(TestResult.Not_Tested);
+                        tc_AUXPKT1.UpdateTestResult(TestResult.NotTested);
                         tc_AUXPKT1.UpdateTestDesc("Tester unable to send Auxiliary Data Transport packet ,Verify the setup and rerun");
                         qITest.AddTest(tc_AUXPKT1);
                     }
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                     }
                     if (ilegal_SRQgp_pkt != null)
-                        tc_Check_SRQpkt.UpdateTestResult(TestResult.Not_Tested);
+                        tc_Check_SRQpkt.UpdateTestResult(TestResult.NotTested);
                     else
                     {
                         // If no such SRQ packet is found, the ADT packet is taken to have replaced
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    tc_AUXPKT1.UpdateTestResult(TestResult.Not_Tested);
+                    tc_AUXPKT1.UpdateTestResult(TestResult.NotTested);
                     tc_AUXPKT1.UpdateTestDesc("Tester unable to send Auxiliary Data Transport/1o packet ,Verify the setup and rerun");
                     qITest.AddTest(tc_AUXPKT1);
                 }

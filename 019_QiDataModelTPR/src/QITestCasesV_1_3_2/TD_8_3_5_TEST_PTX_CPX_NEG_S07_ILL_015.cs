@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retValue;
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         if (Illegal_pkt != null)
                         {
-                            testresult1.UpdateTestResult(TestResult.Passed);
+                            testresult1.UpdateTestResult(TestResult.PASS);
                             testresult1.UpdateTestDesc("Tester sent CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testresult1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             qITest.AddTest(testresult1, true);
@@ -279,7 +279,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (removalPacket.dStartTime - prevCfgPacket?.dStartTime > 60)
                                 {
                                     testresult2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    testresult2.UpdateTestResult(TestResult.Inconclusive);
+                                    testresult2.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(testresult2, removalPacket.GlobalPktIndex, removalPacket.dStartTime, prevCfgPacket.dStartTime);
                                 }
                                 qITest.AddTest(testresult2, true);
@@ -289,7 +289,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Having no ping phase after ID/Config is treated as a failure to
                                 // detach.
                                 testresult2.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                                testresult2.UpdateTestResult(TestResult.Failed);
+                                testresult2.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(testresult2, true);
                             }
 
@@ -311,17 +311,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // A real SRQ/GP request means the CFG packets did not fully replace
                             // it, so the step is Inconclusive rather than Failed.
                             if (srqPacket != null)
-                                testresult3.UpdateTestResult(TestResult.Inconclusive);
+                                testresult3.UpdateTestResult(TestResult.INCONCLUSIVE);
                             else
                             {
-                                testresult3.UpdateTestResult(TestResult.Passed);
+                                testresult3.UpdateTestResult(TestResult.PASS);
                                 testresult3.UpdateTestDesc("SRQ/GP packet is replaced with CFG packet");
                             }
                             qITest.AddTest(testresult3, true);
                         }
                         else
                         {
-                            testresult1.UpdateTestResult(TestResult.Inconclusive);
+                            testresult1.UpdateTestResult(TestResult.INCONCLUSIVE);
                             testresult1.UpdateTestDesc("Tester unable to send Configuration packet after negotiation phase");
                             qITest.AddTest(testresult1, true);
 
@@ -330,7 +330,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        testresult1.UpdateTestResult(TestResult.Inconclusive);
+                        testresult1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testresult1.UpdateTestDesc("BSUT could not enter into Identification and configuration phase after Negotiation Phase ,Verify the setup and rerun");
                         qITest.AddTest(testresult1, true);
                     }
@@ -339,7 +339,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testresult1.UpdateTestResult(TestResult.Inconclusive);
+                    testresult1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testresult1.UpdateTestDesc("BSUT could not enter into Negotiation phase,Verify the setup and rerun");
                     qITest.AddTest(testresult1, true);
                 }

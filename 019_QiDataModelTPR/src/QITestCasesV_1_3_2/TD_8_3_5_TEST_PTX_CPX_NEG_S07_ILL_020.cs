@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retValue;
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         if (Illegal_pkt != null)
                         {
-                            testresult1.UpdateTestResult(TestResult.Passed);
+                            testresult1.UpdateTestResult(TestResult.PASS);
                             testresult1.UpdateTestDesc("Tester sent illegal ID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testresult1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
 
@@ -246,9 +246,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // VerifyIdentificationPacket set; the four listed codes give
                             // Inconclusive.
                             if (mancode != 0x0000 && mancode != 0x0024 && mancode != 0xCAB2 && mancode != 0xFFFF)
-                                testresult1.UpdateTestResult(TestResult.Passed);
+                                testresult1.UpdateTestResult(TestResult.PASS);
                             else
-                                testresult1.UpdateTestResult(TestResult.Inconclusive);
+                                testresult1.UpdateTestResult(TestResult.INCONCLUSIVE);
                             // The description uses the stored code in hexadecimal with no leading
                             // zeros; 0x0A5 is shown as A5.
                             testresult1.UpdateTestDesc("Tester set PRMC field is 0x" + mancode.ToString("X").ToUpper());
@@ -297,7 +297,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (removalPacket.dStartTime - prevCfgPacket?.dStartTime > 60)
                                 {
                                     testresult2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    testresult2.UpdateTestResult(TestResult.Inconclusive);
+                                    testresult2.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(testresult2, removalPacket.GlobalPktIndex, removalPacket.dStartTime, prevCfgPacket.dStartTime);
                                 }
                                 qITest.AddTest(testresult2, true);
@@ -307,14 +307,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Having no ping phase after ID/Config is treated as a failure to
                                 // detach.
                                 testresult2.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                                testresult2.UpdateTestResult(TestResult.Failed);
+                                testresult2.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(testresult2, true);
                             }
 
                         }
                         else
                         {
-                            testresult1.UpdateTestResult(TestResult.Inconclusive);
+                            testresult1.UpdateTestResult(TestResult.INCONCLUSIVE);
                             testresult1.UpdateTestDesc("Tester unable to send Identification packet after negotiation Phase");
                             qITest.AddTest(testresult1, true);
 
@@ -338,10 +338,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // A real SRQ/GP request means the ID packets did not fully replace it, so
                         // the step is Inconclusive rather than Failed.
                         if (srqPacket != null)
-                            testresult3.UpdateTestResult(TestResult.Inconclusive);
+                            testresult3.UpdateTestResult(TestResult.INCONCLUSIVE);
                         else
                         {
-                            testresult3.UpdateTestResult(TestResult.Passed);
+                            testresult3.UpdateTestResult(TestResult.PASS);
                             testresult3.UpdateTestDesc("SRQ/GP packet is replaced with ID packet");
                         }
                         qITest.AddTest(testresult3, true);
@@ -349,7 +349,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        testresult1.UpdateTestResult(TestResult.Inconclusive);
+                        testresult1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testresult1.UpdateTestDesc("BSUT could not enter into Identification and configuration phase after Negotiation Phase ,Verify the setup and rerun");
                         qITest.AddTest(testresult1, true);
                     }
@@ -357,7 +357,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testresult1.UpdateTestResult(TestResult.Inconclusive);
+                    testresult1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testresult1.UpdateTestDesc("BSUT could not enter into Negotiation phase,Verify the setup and rerun");
                     qITest.AddTest(testresult1, true);
                 }

@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // The packet being sent gives only WARN, because it proves the tester sent
                         // it, not how the device reacted.
-                        QiTest_ILLPacket.UpdateTestResult(TestResult.WARN);
+                        QiTest_ILLPacket.UpdateTestResult(TestResult.Warning);
                         QiTest_ILLPacket.UpdateTestDesc("Tester sent ADT/7e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, (Units)3));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QiTest_ILLPacket, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
                         qITest.AddTest(QiTest_ILLPacket);
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // With no such CFG the result is WARN; finding one gives only NA, never PASS.
                     if (ActualMsg == null)
                     {
-                        QiTest_SRQ_GP.UpdateTestResult(TestResult.WARN);
+                        QiTest_SRQ_GP.UpdateTestResult(TestResult.Warning);
                         QiTest_SRQ_GP.UpdateTestDesc("SRQ/GP packet is replaced with ADT packet");
                     }
                     else QiTest_SRQ_GP.UpdateTestResult(TestResult.NA);

@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // The packet being sent is only a WARN, since it shows the tester's action
                         // and not the device's response.
-                        QiTest_ILLPacket.UpdateTestResult(TestResult.WARN);
+                        QiTest_ILLPacket.UpdateTestResult(TestResult.Warning);
                         QiTest_ILLPacket.UpdateTestDesc("Tester sent ADT/7o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, (Units)3));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QiTest_ILLPacket, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
                         qITest.AddTest(QiTest_ILLPacket);
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Missing SRQ/GP gives WARN; present gives NA, never PASS.
                     if (ActualMsg == null)
                     {
-                        QiTest_SRQ_GP.UpdateTestResult(TestResult.WARN);
+                        QiTest_SRQ_GP.UpdateTestResult(TestResult.Warning);
                         QiTest_SRQ_GP.UpdateTestDesc("SRQ/GP packet is replaced with ADT packet");
                     }
                     else QiTest_SRQ_GP.UpdateTestResult(TestResult.NA);

@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.ValidationFailed);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.ValidationFail);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
             }
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Failed here records that the tester did send the XID packet; the
                             // verdict comes from how the device reacts, checked in the steps
                             // below.
-                            TD_8_3_5_2_1.UpdateTestResult(TestResult.Failed);
+                            TD_8_3_5_2_1.UpdateTestResult(TestResult.FAIL);
                             TD_8_3_5_2_1.UpdateTestDesc("Tester sent XID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_3_5_2_1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
 
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if ((startcmd.dStartTime - EPTmessage?.dStartTime) > 60)
                                 {
                                     TD_8_3_5_2_2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    TD_8_3_5_2_2.UpdateTestResult(TestResult.ValidationFailed);
+                                    TD_8_3_5_2_2.UpdateTestResult(TestResult.ValidationFail);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_3_5_2_2, startcmd.GlobalPktIndex, startcmd.dStartTime, EPTmessage.dStartTime);
                                 }
                                 qITest.AddTest(TD_8_3_5_2_2, true);
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Without a validation phase after negotiation this branch records
                                 // Passed.
                                 TD_8_3_5_2_2.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                                TD_8_3_5_2_2.UpdateTestResult(TestResult.Passed);
+                                TD_8_3_5_2_2.UpdateTestResult(TestResult.PASS);
                                 qITest.AddTest(TD_8_3_5_2_2, true);
                             }
                             var SRQmsg = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIvalidationhelper.qIMsgs, MsgType.SRQ_GP_Pkt);
@@ -243,32 +243,32 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // packet as intended, which this code records as Failed.
                             if (qIMsgb == null)
                             {
-                                TD_8_3_5_2_3.UpdateTestResult(TestResult.Failed);
+                                TD_8_3_5_2_3.UpdateTestResult(TestResult.FAIL);
                                 TD_8_3_5_2_3.UpdateTestDesc("SRQ/GP packet is replaced with XID packet");
                             }
                             else
                             {
-                               TD_8_3_5_2_3.UpdateTestResult(TestResult.ValidationFailed);
+                               TD_8_3_5_2_3.UpdateTestResult(TestResult.ValidationFail);
                             }
                                 qITest.AddTest(TD_8_3_5_2_3, true);
                         }
                         else
                         {
                             TD_8_3_5_2_1.UpdateTestDesc("Tester unable to send XID packet , Verify the setup and rerun");
-                            TD_8_3_5_2_1.UpdateTestResult(TestResult.ValidationFailed);
+                            TD_8_3_5_2_1.UpdateTestResult(TestResult.ValidationFail);
                             qITest.AddTest(TD_8_3_5_2_1, true);
                         }
                     }
                     else
                     {
-                        TD_8_3_5_2_1.UpdateTestResult(TestResult.ValidationFailed);
+                        TD_8_3_5_2_1.UpdateTestResult(TestResult.ValidationFail);
                         TD_8_3_5_2_1.UpdateTestDesc("Tester unable to send XID packet in place of SRQ packet");
                         qITest.AddTest(TD_8_3_5_2_1, true);
                     }
                 }
                 else
                 {
-                    TD_8_3_5_2_1.UpdateTestResult(TestResult.ValidationFailed);
+                    TD_8_3_5_2_1.UpdateTestResult(TestResult.ValidationFail);
                     TD_8_3_5_2_1.UpdateTestDesc("BSUT could not enter into Negotiation phase,Verify the setup and rerun");
                     qITest.AddTest(TD_8_3_5_2_1, true);
                 }

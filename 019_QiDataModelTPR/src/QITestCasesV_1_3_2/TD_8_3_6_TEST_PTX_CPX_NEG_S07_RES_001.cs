@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                                                                   MsgType.QI_VAL_SPECIFIC_REQUEST_P, (int)156, MsgDecodedEnum.INDEX);
                 if (iNegoPhase != null)
                 {
-                    qINego.UpdateTestResult(TestResult.Passed);
+                    qINego.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qINego, true);
                     QIMsg iSRQgp = ObjComm.objhelper.GetExpectedQIMessage(iNegoPhase.qIMsgs, MsgType.QI_VAL_SPECIFIC_REQUEST_GP, MsgDecodedEnum.DECODED_DATA_REQUEST);
                     QIMsg iFODqf = null;
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // before.
                                 if(iifodResponse.msgType == MsgType.QI_VAL_SRQ_RESP_ACK_ACTION_TERMINATE ||
                                     iifodResponse.msgType == MsgType.QI_VAL_SRQ_RESP_RESPONSE_TERM_NO_SERVICE)
-                                    qIResponse.UpdateTestResult(TestResult.Passed);
+                                    qIResponse.UpdateTestResult(TestResult.PASS);
                                 else if (iifodResponse.msgType == MsgType.QI_VAL_ACK_RESPONSE_NCS || 
                                     iifodResponse.msgType == MsgType.QI_VAL_RESPONSE_TERMINATE_NCS)
                                     qIResponse.UpdateTestResult(TestResult.Warning);

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (NegotiationPhase != null)
                 {   //critical test point 
 
-                    QiPhaseResult.UpdateTestResult(TestResult.Passed);
+                    QiPhaseResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(QiPhaseResult, true);
 
                     //2. Critical/Mandatory test point
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // VerifySpecificRequest recorded.
                                 ObjComm.objhelper.VerifySpecificRequest(verifyMessages, SRQ_fsk, 3, 31);
                                 
-                                verifyMessages.UpdateTestResult(TestResult.Passed);
+                                verifyMessages.UpdateTestResult(TestResult.PASS);
                                 verifyMessages.UpdateTestDesc("Tester sent SRQ/fsk data packet at " + StaticHelpers.FormatTime(SRQ_fsk.dStartTime, Units.mS));
                                 verifyMessages.UpdateTestDesc("SRQ/fsk is sent next immediate to SRQ/rpr packet");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(verifyMessages, SRQ_fsk.GlobalPktIndex, SRQ_fsk.dStartTime, SRQ_fsk.dStartTime);
@@ -157,9 +157,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // Only NACK passes; EOT, CMD or ACK fails; other types leave the
                                 // result unset.
-                                if (responseGP.msgType == MsgType.sNACK_RPR) verifyResponseMessage.UpdateTestResult(TestResult.Passed);
+                                if (responseGP.msgType == MsgType.sNACK_RPR) verifyResponseMessage.UpdateTestResult(TestResult.PASS);
                                 else if (responseGP.msgType == MsgType.sEOT || responseGP.msgType == MsgType.sCMD_RPR || responseGP.msgType == MsgType.sACK_RPR)
-                                    verifyResponseMessage.UpdateTestResult(TestResult.Failed);
+                                    verifyResponseMessage.UpdateTestResult(TestResult.FAIL);
 
                                 verifyResponseMessage.UpdateTestDesc("Response for SRQ/fsk packet is " + responseGP.msgType);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(verifyResponseMessage, responseGP.GlobalPktIndex, responseGP.dStartTime, responseGP.dStartTime);

@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (NegotiationPhase != null)
                 {   //critical test point 
 
-                    QiPhaseResult.UpdateTestResult(TestResult.Passed);
+                    QiPhaseResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(QiPhaseResult, true);
 
                     //2. Critical/Mandatory test point
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                    SRQ_gp = SpecificRequestMsg;
 
-                                    verifyMessages.UpdateTestResult(TestResult.Passed);
+                                    verifyMessages.UpdateTestResult(TestResult.PASS);
 
                                     // Passed is set first so that VerifySpecificRequest can
                                     // overwrite it if the packet fields do not match the given
@@ -181,9 +181,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // NACK is the only passing reply. EOT, CMD or ACK fails, and any
                                 // other reply type keeps the prior result while still being
                                 // described.
-                                if (responseGP.msgType == MsgType.sNACK_RPR) verifyResponseMessage.UpdateTestResult(TestResult.Passed);
+                                if (responseGP.msgType == MsgType.sNACK_RPR) verifyResponseMessage.UpdateTestResult(TestResult.PASS);
                                 else if (responseGP.msgType == MsgType.sEOT || responseGP.msgType == MsgType.sCMD_RPR || responseGP.msgType== MsgType.sACK_RPR)
-                                    verifyResponseMessage.UpdateTestResult(TestResult.Failed);
+                                    verifyResponseMessage.UpdateTestResult(TestResult.FAIL);
 
                                 verifyResponseMessage.UpdateTestDesc("Response for SRQ/gp packet is " + responseGP.msgType);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(verifyResponseMessage, responseGP.GlobalPktIndex, responseGP.dStartTime, responseGP.dStartTime);

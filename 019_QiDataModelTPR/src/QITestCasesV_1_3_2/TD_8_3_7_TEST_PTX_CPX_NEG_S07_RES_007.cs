@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (negPhase != null)
                 {
                     //Test1
-                    Test1.UpdateTestResult( TestResult.Pass); qITest.AddTest(Test1);
+                    Test1.UpdateTestResult( TestResult.PASS); qITest.AddTest(Test1);
 
                     // Test2
                     QIMsg lstQImsg = null;
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // VerifySpecificRequest runs before Pass is set, so if it records
                                 // its own result the Pass below overwrites it.
                                 ObjComm.objhelper.VerifySpecificRequest(Test2, strtQIMsg, 4, 3, 10);
-                                Test2.UpdateTestResult(TestResult.Pass);
+                                Test2.UpdateTestResult(TestResult.PASS);
                                 Test2.UpdateTestDesc($"Tester sent SRQ/rp data packet at {StaticHelpers.FormatTime(strtQIMsg.dStartTime)}", -1);
                                 Test2.UpdateTestDesc("SRQ/rp is sent next immediate to SRQ/rpr packet", -1); 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Test2, strtQIMsg.GlobalPktIndex, strtQIMsg.dStartTime, strtQIMsg.dStartTime);
@@ -142,9 +142,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Any SRP error form fails here; an unlisted reply type sets no
                                 // result but still records the description and timing.
                                 if (responseQIMsg.msgType == MsgType.SRP)
-                                    Test3.UpdateTestResult(TestResult.Pass);
+                                    Test3.UpdateTestResult(TestResult.PASS);
                                 else if (responseQIMsg.msgType == MsgType.SRPvERR || responseQIMsg.msgType == MsgType.SRPxERR || responseQIMsg.msgType == MsgType.SRPunsupported)
-                                    Test3.UpdateTestResult( TestResult.Fail);
+                                    Test3.UpdateTestResult( TestResult.FAIL);
                                 Test3.UpdateTestDesc($"Response for SRQ/rp packet is {responseQIMsg.msgType.ToString()}", -1);
                                 // Start time is used for both ends of the timing span, as for
                                 // Test2.

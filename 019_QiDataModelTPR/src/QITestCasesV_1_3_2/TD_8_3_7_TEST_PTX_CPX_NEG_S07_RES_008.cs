@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (negPhase != null)
                 {
                     //Test1
-                    Test1.UpdateTestResult( TestResult.Pass); qITest.AddTest(Test1);
+                    Test1.UpdateTestResult( TestResult.PASS); qITest.AddTest(Test1);
 
                     // Test2
                     QIMsg lstQImsg = null;
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qIMsgExtP.DecodedVal == 5)
                             {
                                 strtQIMsg = strtQImsg;
-                                Test2.UpdateTestResult( TestResult.Pass);
+                                Test2.UpdateTestResult( TestResult.PASS);
                                 //Global Rule S07-009 : Verify the Protocol Extensions value of the packet and ECR Specific Request field in the SRQ Packet
                                 ObjComm.objhelper.VerifySpecificRequest(Test2, strtQIMsg, 5, 3, 1);
                                 Test2.UpdateTestDesc($"Tester sent SRQ/rep data packet at {StaticHelpers.FormatTime(strtQIMsg.dStartTime)}", -1);
@@ -143,9 +143,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // SRPxERR counts as a pass here but as a fail in RES_007; a reply
                                 // type outside both lists leaves Test3 with no result set.
                                 if (responseQIMsg.msgType == MsgType.SRP || responseQIMsg.msgType == MsgType.SRPxERR)
-                                    Test3.UpdateTestResult( TestResult.Pass);
+                                    Test3.UpdateTestResult( TestResult.PASS);
                                 else if (responseQIMsg.msgType == MsgType.SRPvERR || responseQIMsg.msgType == MsgType.SRPunsupported)
-                                    Test3.UpdateTestResult( TestResult.Fail);
+                                    Test3.UpdateTestResult( TestResult.FAIL);
                                 Test3.UpdateTestDesc($"Response for SRQ/rep packet is {responseQIMsg.msgType.ToString()}", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Test3, responseQIMsg.GlobalPktIndex, responseQIMsg.dStartTime, responseQIMsg.dStartTime);
                             }

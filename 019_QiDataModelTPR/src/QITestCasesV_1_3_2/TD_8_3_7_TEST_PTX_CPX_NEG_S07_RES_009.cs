@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                   Phase_Type.SPEC_REQ_RESPONSE_PHASE, MsgType.Specific, 0x06, MsgDecodedEnum.REQUESTED_POWER_MW, false);
                 if (qIPhaseControl != null)
                 {
-                    qITestNeg.UpdateTestResult(TestResult.Pass);
+                    qITestNeg.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestNeg, true);
 
                     QIMsg sr = null;
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 srCap = sr1;
 
-                                qITestSRQ.UpdateTestResult(TestResult.Pass);
+                                qITestSRQ.UpdateTestResult(TestResult.PASS);
                                 qITestSRQ.UpdateTestDesc("Tester sent SRQ/rcs data packet at " + StaticHelpers.FormatTime(srCap.dStartTime, Units.MilliSec));
                                 qITestSRQ.UpdateTestDesc("SRQ/rcs is sent next immediate to SRQ/rpr packet");
                                 // The stop time is set to the start time, so the reported timing
@@ -144,9 +144,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // The verdict is the reverse of TD_8_3_8: AckAttach3_64 passes and
                                 // NAK fails. Any other type leaves the result unset.
                                 if (resp.msgType == MsgType.AckAttach3_64)
-                                    qITestType.UpdateTestResult(TestResult.Pass);
+                                    qITestType.UpdateTestResult(TestResult.PASS);
                                 else if (resp.msgType == MsgType.NAK || resp.msgType == MsgType.NAK3_64 || resp.msgType == MsgType.RenegotiationInProcessAckAttach3_64)
-                                    qITestType.UpdateTestResult(TestResult.Fail);
+                                    qITestType.UpdateTestResult(TestResult.FAIL);
 
                                 qITestType.UpdateTestDesc("Response for SRQ/rcs packet is " + resp.msgType);
                                 // The stop time is again set to the start time.

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIPhaseControl qIpow = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.SPEC_REQ_RESPONSE_PHASE, qIPhaseControl.index);
                     if (qIpow != null)
                     {
-                        qITestNeg.UpdateTestResult(TestResult.Pass);
+                        qITestNeg.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(qITestNeg, true);
                         // Finds a GRQ whose requested-power element decodes to 49. SRQ/rpr must be
                         // the packet that directly follows it.
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     qiSPR = sr;
 
-                                    qITestSRQ.UpdateTestResult(TestResult.Pass);
+                                    qITestSRQ.UpdateTestResult(TestResult.PASS);
                                     qITestSRQ.UpdateTestDesc("Tester sent SRQ/rpr data packet at " + StaticHelpers.FormatTime(qiSPR.dStartTime, Units.MilliSec));
                                     qITestSRQ.UpdateTestDesc("SRQ/rpr is sent next immediate to GRQ/cap packet");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSRQ, qiSPR.GlobalPktIndex, qiSPR.dStartTime, qiSPR.dStopTime);
@@ -153,9 +153,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // other response type leaves the result unset and only records
                                     // the description.
                                     if (qi.msgType == MsgType.NAK)
-                                        qITestType.UpdateTestResult(TestResult.Pass);
+                                        qITestType.UpdateTestResult(TestResult.PASS);
                                     else if (qi.msgType == MsgType.AckAttach3_64 || qi.msgType == MsgType.NAK3_64 || qi.msgType == MsgType.RenegotiationInProcessAckAttach3_64)
-                                        qITestType.UpdateTestResult(TestResult.Fail);
+                                        qITestType.UpdateTestResult(TestResult.FAIL);
 
                                     qITestType.UpdateTestDesc("Response for SRQ/rpr packet is " + qi.msgType);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestType, qi.GlobalPktIndex, qi.dStartTime, qi.dStopTime);
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     qITestNeg.UpdateTestDesc("Tester failed to send atleat 2 CE packets,Verify the setup and rerun");
-                    qITestNeg.UpdateTestResult(TestResult.Fail);
+                    qITestNeg.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITestNeg, true);
                 }
             }

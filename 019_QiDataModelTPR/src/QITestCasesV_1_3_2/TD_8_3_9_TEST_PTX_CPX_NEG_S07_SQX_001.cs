@@ -79,7 +79,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.WARNING);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            level3_1.UpdateTestResult(TestResult.WARNING);
+                            level3_1.UpdateTestResult(TestResult.Warning);
                             level3_1.UpdateTestDesc("Tester unable to send FOD/qf data packet with support data as 0x" + fodSupport.ToString("X"));
                         }
                     }
@@ -155,13 +155,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else if (response.msgType == MsgType.OSQISR || response.msgType == MsgType.Assertion)
                             level3_2.UpdateTestResult(TestResult.FAIL);
                         else
-                            level3_2.UpdateTestResult(TestResult.WARNING);
+                            level3_2.UpdateTestResult(TestResult.Warning);
                         level3_2.UpdateTestDesc("Response for FOD packet is " + response.msgType);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(level3_2, response.GlobalPktIndex, response.dStartTime, response.dStopTime);
                     }
                     else
                     {
-                        level3_2.UpdateTestResult(TestResult.WARNING);
+                        level3_2.UpdateTestResult(TestResult.Warning);
                         level3_2.UpdateTestDesc("No response was generated for FOD packet, verify the setup and rerun");
                     }
                     qITest.AddTest(level3_2);
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     level3_1.UpdateTestDesc("Tester unable to send FOD data packet next immediate to CFG/ep, Verfy the setup and rerun.");
-                    level3_1.UpdateTestResult(TestResult.WARNING);
+                    level3_1.UpdateTestResult(TestResult.Warning);
                     qITest.AddTest(level3_1);
                 }
 

@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // found it always takes the Passed branch.
                     if (iSRQgpReqRP.DecodedVal == 0x01 && iSRQgpPwrLvl?.DecodedVal == 0x05)
                     {
-                        qITestedTest.UpdateTestResult(TestResult.Passed);
+                        qITestedTest.UpdateTestResult(TestResult.PASS);
                         qITestedTest.UpdateTestDesc($"Tester sent SRQ/gp data packet with payload as 0x{iSRQgpPwrLvl.ParamValue.ToString("X")} at {StaticHelpers.FormatTime(iSRQgp.dStartTime, Units.ms)}", -1);
                     }
                     else
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // NCS reply is a Warning; any other reply is an Error.
                             if (iifodResponse.msgType == MsgType.QI_VAL_SRQ_RESP_ACK_ACTION_TERMINATE ||
                                 iifodResponse.msgType == MsgType.QI_VAL_SRQ_RESP_RESPONSE_TERM_NO_SERVICE)
-                                qIResponse.UpdateTestResult(TestResult.Passed);
+                                qIResponse.UpdateTestResult(TestResult.PASS);
                             else if (iifodResponse.msgType == MsgType.QI_VAL_ACK_RESPONSE_NCS ||
                                 iifodResponse.msgType == MsgType.QI_VAL_RESPONSE_TERMINATE_NCS)
                                 qIResponse.UpdateTestResult(TestResult.Warning);

@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // this branch is the one taken.
                     if (CPX_REQUEST != null && CPX_REQUEST.DecodedVal == 2 && CPX_REQUEST_DATA_VALUE != null && CPX_REQUEST_DATA_VALUE.DecodedVal == 0x31)
                     {
-                        test_step_1.UpdateTestResult(TestResult.PASSED);
+                        test_step_1.UpdateTestResult(TestResult.PASS);
                         test_step_1.UpdateTestDesc("Tester sent SRQ/rpr data packet with payload as 0x" + CPX_REQUEST_DATA_VALUE.ParamValue.ToString("X") + " observed at "+ StaticHelpers.FormatTime(qIMsg.dStartTime,Units.MS));
                     }
                     else
@@ -183,11 +183,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // configuration packet meaning the session restarted, counts as a
                             // warning; anything else fails.
                             if (qImessage.msgType == MsgType.ODSP_TO_CPP_NOTIFICATION)
-                                test_step_2.UpdateTestResult(TestResult.PASSED);
+                                test_step_2.UpdateTestResult(TestResult.PASS);
                             else if (qImessage.msgType == MsgType.DTC && qImessage.msgCategory == MsgCategory.TX_MSG || qImessage.msgType == MsgType.AT_CX_BYTE_COLLECTION)
-                                test_step_2.UpdateTestResult(TestResult.WARN);
+                                test_step_2.UpdateTestResult(TestResult.Warning);
                             else
-                                test_step_2.UpdateTestResult(TestResult.FAILED);
+                                test_step_2.UpdateTestResult(TestResult.FAIL);
 
                             test_step_2.UpdateTestDesc("Response for SRQ/rpr packet is " + qImessage.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test_step_2, qImessage.GlobalPktIndex, qImessage.dStartTime, qImessage.dStopTime);

@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Passed branch.
                     if (qIMsgElement1 != null && qIMsgElement1.DecodedVal == 3 && qIMsgElement2 != null && qIMsgElement2.DecodedVal == 1)
                     {
-                        m_TestResult1.UpdateTestResult(TestResult.Passed);
+                        m_TestResult1.UpdateTestResult(TestResult.PASS);
                         // The status field's ParamValue is shown in hex. For example, a value of 1
                         // prints as "0x1".
                         m_TestResult1.UpdateTestDesc("Tester sent SRQ/fsk data packet with payload as 0x" + qIMsgElement2.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.ms));
@@ -159,9 +159,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Here an authenticated WAK passes. Not-authenticated WAK,
                             // motion-detected and rr replies are not applicable.
                             if (qResponse.msgType == MsgType.CFG_WAK_Authenticated)
-                                m_TestResult2.UpdateTestResult(TestResult.Passed);
+                                m_TestResult2.UpdateTestResult(TestResult.PASS);
                             else if (qResponse.msgType == MsgType.CFG_WAK_Not_Authenticated || qResponse.msgType == MsgType.GENERAL_SEC_A2_motion_detected || qResponse.msgType == MsgType.CFG_rr)
-                                m_TestResult2.UpdateTestResult(TestResult.Not_Applicable);
+                                m_TestResult2.UpdateTestResult(TestResult.NA);
                             else
                                 m_TestResult2.UpdateTestResult(TestResult.Need_Inputs);
                             m_TestResult2.UpdateTestDesc("Response for SRQ/fsk packet is " + qResponse.msgType.ToString());

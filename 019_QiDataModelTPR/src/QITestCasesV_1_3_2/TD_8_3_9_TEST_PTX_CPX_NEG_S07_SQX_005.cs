@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return blnResult;
@@ -131,12 +131,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // reaches the PASSED branch.
                     if (decodeBufferId != null && decodeBufferId.DecodedVal == 0x4 && payload != null && payload.DecodedVal == 0x5)
                     {
-                        test_step1.UpdateTestResult(TestResult.PASSED);
+                        test_step1.UpdateTestResult(TestResult.PASS);
                         test_step1.UpdateTestDesc("Tester sent SRQ/rp data packet with payload as 0x" + payload.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(specificrp.dStartTime, Units.Second));
                     }
                     else
                     {
-                        test_step1.UpdateTestResult(TestResult.FAILED);
+                        test_step1.UpdateTestResult(TestResult.FAIL);
                         test_step1.UpdateTestDesc("Tester unable to send SRQ/rp data packet");
                     }
                     ModuleHelperTPR.Map_TestResult_Index_Timing(test_step1, specificrp.GlobalPktIndex, specificrp.dStartTime, specificrp.dStopTime);
@@ -157,31 +157,31 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // For this packet 0xAAE7 passes, which differs from the proprietary
                             // cases that pass on 0xAAE9; 0xAAFF, 0xAAE9 and 0xAAE8 give a warning.
                             if (nextmsg.msgType == (MsgType)0xAAE7)
-                                test_step2.UpdateTestResult(TestResult.PASSED);
+                                test_step2.UpdateTestResult(TestResult.PASS);
                             else if (nextmsg.msgType == (MsgType)0xAAFF || nextmsg.msgType == (MsgType)0xAAE9 || nextmsg.msgType == (MsgType)0xAAE8)
-                                test_step2.UpdateTestResult(TestResult.WARNING);
+                                test_step2.UpdateTestResult(TestResult.Warning);
                             else
-                                test_step2.UpdateTestResult(TestResult.FAILED);
+                                test_step2.UpdateTestResult(TestResult.FAIL);
                             test_step2.UpdateTestDesc("Response for SRQ/rp packet is " + nextmsg.msgType);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test_step2, nextmsg.GlobalPktIndex, nextmsg.dStartTime, nextmsg.dStopTime);
                         }
                         else
                         {
-                            test_step2.UpdateTestResult(TestResult.FAILED);
+                            test_step2.UpdateTestResult(TestResult.FAIL);
                             test_step2.UpdateTestDesc("No response was generated for SRQ/rp packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         test_step2.UpdateTestDesc("Tester unable to send SRQ/rp packet ,Verify the setup and rerun");
-                        test_step2.UpdateTestResult(TestResult.FAILED);
+                        test_step2.UpdateTestResult(TestResult.FAIL);
                     }
                     qITest.AddTest(test_step2);
                 }
                 else
                 {
                     test_step1.UpdateTestDesc("Tester unable to send SRQ/rp data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    test_step1.UpdateTestResult(TestResult.FAILED);
+                    test_step1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(test_step1);
                 }
             }

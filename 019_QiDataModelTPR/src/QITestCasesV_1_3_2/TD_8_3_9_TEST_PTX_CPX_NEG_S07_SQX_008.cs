@@ -102,7 +102,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.VALIDATION_FAILURE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.ValidationFail);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return stat;
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        testResult.UpdateTestResult(TestResult.VALIDATION_FAILURE);
+                        testResult.UpdateTestResult(TestResult.ValidationFail);
                         testResult.UpdateTestDesc("Tester unable to send SRQ data packet");
                     }
 
@@ -176,14 +176,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else if (resPkt.msgType == MsgType.NoResponse || resPkt.msgType == MsgType.InvalidResponse || resPkt.msgType == MsgType.ResponseTimeout)
                                 testResult1.UpdateTestResult(TestResult.FAIL);
                             else
-                                testResult1.UpdateTestResult(TestResult.VALIDATION_FAILURE);
+                                testResult1.UpdateTestResult(TestResult.ValidationFail);
 
                             testResult1.UpdateTestDesc("Response for SRQ packet is " + resPkt.msgType); ;
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testResult1, resPkt.GlobalPktIndex, resPkt.dStartTime, resPkt.dStopTime);
                         }
                         else
                         {
-                            testResult1.UpdateTestResult(TestResult.VALIDATION_FAILURE);
+                            testResult1.UpdateTestResult(TestResult.ValidationFail);
                             testResult1.UpdateTestDesc("No response was generated for SRQ packet, verify the setup and rerun");
                         }
                     }
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         testResult1.UpdateTestDesc("Tester unable to send SRQ packet ,Verify the setup and rerun");
-                        testResult1.UpdateTestResult(TestResult.VALIDATION_FAILURE);
+                        testResult1.UpdateTestResult(TestResult.ValidationFail);
                     }
 
                     qITest.AddTest(testResult1, true);
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     testResult.UpdateTestDesc("Tester unable to send SRQ data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    testResult.UpdateTestResult(TestResult.VALIDATION_FAILURE);
+                    testResult.UpdateTestResult(TestResult.ValidationFail);
                     qITest.AddTest(testResult, true);
                 }
             }

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.WARNING);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        level3_1.UpdateTestResult(TestResult.WARNING);
+                        level3_1.UpdateTestResult(TestResult.Warning);
                         level3_1.UpdateTestDesc("Tester unable to send SRQ/prop data packet");
                     }
                     ModuleHelperTPR.Map_TestResult_Index_Timing(level3_1, Actpkt.GlobalPktIndex, Actpkt.dStartTime, Actpkt.dStopTime);
@@ -159,20 +159,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else if (response.msgType == MsgType.Assertion || response.msgType == MsgType.NotSupp || response.msgType == MsgType.SpecificNotSup)
                                 level3_2.UpdateTestResult(TestResult.FAIL);
                             else
-                                level3_2.UpdateTestResult(TestResult.WARNING);
+                                level3_2.UpdateTestResult(TestResult.Warning);
                             level3_2.UpdateTestDesc("Response for SRQ/prop packet is " + response.msgType);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(level3_2, response.GlobalPktIndex, response.dStartTime, response.dStopTime);
                         }
                         else
                         {
-                            level3_2.UpdateTestResult(TestResult.WARNING);
+                            level3_2.UpdateTestResult(TestResult.Warning);
                             level3_2.UpdateTestDesc("No response was generated for SRQ/prop packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         level3_2.UpdateTestDesc("Tester unable to send SRQ/prop packet ,Verify the setup and rerun");
-                        level3_2.UpdateTestResult(TestResult.WARNING);
+                        level3_2.UpdateTestResult(TestResult.Warning);
                     }
 
                     qITest.AddTest(level3_2);
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // No 0xF1 packet directly after CFG was found, so the response sub-test is not
                     // reported at all.
                     level3_1.UpdateTestDesc("Tester unable to send SRQ/prop data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    level3_1.UpdateTestResult(TestResult.WARNING);
+                    level3_1.UpdateTestResult(TestResult.Warning);
                     qITest.AddTest(level3_1);
                 }
 

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // required 0xF2.
                     if (iSRQgpReqRP.DecodedVal == 0xF2)
                     {
-                        qITestedTest.UpdateTestResult(TestResult.Passed);
+                        qITestedTest.UpdateTestResult(TestResult.PASS);
                         qITestedTest.UpdateTestDesc($"Tester sent SRQ/prop data packet with request field as 0x{iSRQgpReqRP.ParamValue.ToString("X")} at {StaticHelpers.FormatTime(iSRQprop.dStartTime, Units.ms)}", -1);
                     }
                     else
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // terminate or no-service reply gives a Warning, and anything else is
                             // an Error.
                             if (iifodResponse.msgType == MsgType.QI_VAL_RESPONSE_TERMINATE_NCS)
-                                qIResponse.UpdateTestResult(TestResult.Passed);
+                                qIResponse.UpdateTestResult(TestResult.PASS);
                             else if (iifodResponse.msgType == MsgType.QI_VAL_ACK_RESPONSE_NCS ||
                                 iifodResponse.msgType == MsgType.QI_VAL_SRQ_RESP_ACK_ACTION_TERMINATE||
                                 iifodResponse.msgType == MsgType.QI_VAL_SRQ_RESP_RESPONSE_TERM_NO_SERVICE)

@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if ((MsgType)Rspmsg.msgType == MsgType.ACK_SUCCESS_EXTENDED_STATUS_VOLATILE_MEMORY_WRITTEN)
                                 objtstep2.UpdateTestResult(TestResult.PASS);
                             else if ((MsgType)Rspmsg.msgType == MsgType.NACK_EXTENDED_STATUS_VOLATILE_MEMORY_WRITTEN || (MsgType)Rspmsg.msgType == MsgType.NACK_NONSPECIFIC_MEMORY_FAILURE || (MsgType)Rspmsg.msgType == MsgType.NACK_NONSPECIFIC_NOT_ALLOWED)
-                                objtstep2.UpdateTestResult(TestResult.WARNING);
+                                objtstep2.UpdateTestResult(TestResult.Warning);
                             else
                                 objtstep2.UpdateTestResult(TestResult.FAIL);
 

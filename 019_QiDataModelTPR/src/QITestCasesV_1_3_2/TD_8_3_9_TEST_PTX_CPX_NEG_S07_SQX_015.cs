@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.RESULT_NOT_APPLICABLE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return iRetVal;
@@ -171,12 +171,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     var QIMsgElement = ObjComm.objhelper.GetQIdecodedElement(TestMsg.iMsgElements, MsgDecodedEnum.Request_Field);
                     if (QIMsgElement.DecodedVal == 246)
                     {
-                        qITest1.UpdateTestResult(TestResult.RESULT_PASS);
+                        qITest1.UpdateTestResult(TestResult.PASS);
                         qITest1.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + QIMsgElement.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(TestMsg.dStartTime, Units.mSec));
                     }
                     else
                     {
-                        qITest1.UpdateTestResult(TestResult.RESULT_NOT_APPLICABLE);
+                        qITest1.UpdateTestResult(TestResult.NA);
                         qITest1.UpdateTestDesc("Tester unable to send SRQ/prop data packet");
                     }
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, TestMsg.GlobalPktIndex, TestMsg.dStartTime, TestMsg.dStopTime);
@@ -196,11 +196,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // status means the exchange was disturbed, so it is skipped rather
                             // than judged.
                             if (Narrowband_Response.msgType == MsgType.MSG_ACK)
-                                qITest2.UpdateTestResult(TestResult.RESULT_PASS);
+                                qITest2.UpdateTestResult(TestResult.PASS);
                             else if(Narrowband_Response.msgType == MsgType.COIL_CHANGED_FOLLOWOPERATE || Narrowband_Response.msgType==MsgType.MSG_UNKNOWN_PKT || Narrowband_Response.msgType == MsgType.STARTUP_STATUS_MSG)
-                                qITest2.UpdateTestResult(TestResult.RESULT_SKIP);
+                                qITest2.UpdateTestResult(TestResult.SKIPPED);
                             else 
-                                qITest2.UpdateTestResult(TestResult.RESULT_NOT_APPLICABLE);
+                                qITest2.UpdateTestResult(TestResult.NA);
                             qITest2.UpdateTestDesc("Response for SRQ/prop packet is " + Narrowband_Response.msgType);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, Narrowband_Response.GlobalPktIndex, Narrowband_Response.dStartTime, Narrowband_Response.dStopTime);
 
@@ -208,14 +208,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             // A missing reply is reported as a setup problem, not a failure.
-                            qITest2.UpdateTestResult(TestResult.RESULT_NOT_APPLICABLE);
+                            qITest2.UpdateTestResult(TestResult.NA);
                             qITest2.UpdateTestDesc("No response was generated for SRQ/prop packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         qITest2.UpdateTestDesc("Tester unable to send SRQ/prop packet ,Verify the setup and rerun");
-                        qITest2.UpdateTestResult(TestResult.RESULT_NOT_APPLICABLE);
+                        qITest2.UpdateTestResult(TestResult.NA);
                     }
                     qITest.AddTest(qITest2, true);
 
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // With no qualifying packet, only sub-test 1 is recorded and the response
                     // check is left out.
                     qITest1.UpdateTestDesc("Tester unable to send SRQ/prop data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    qITest1.UpdateTestResult(TestResult.RESULT_NOT_APPLICABLE);
+                    qITest1.UpdateTestResult(TestResult.NA);
                     qITest.AddTest(qITest1, true);
                 }
             }

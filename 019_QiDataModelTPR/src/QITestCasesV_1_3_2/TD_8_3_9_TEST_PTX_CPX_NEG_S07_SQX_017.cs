@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.RESULT_NOT_APPLICABLE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return iRetVal;
@@ -152,12 +152,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     var QIMsgElement = ObjComm.objhelper.GetQIdecodedElement(TestMsg.iMsgElements, MsgDecodedEnum.Request_Field);
                     if (QIMsgElement.DecodedVal == 248)
                     {
-                        qITest1.UpdateTestResult(TestResult.RESULT_PASS);
+                        qITest1.UpdateTestResult(TestResult.PASS);
                         qITest1.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + QIMsgElement.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(TestMsg.dStartTime, Units.mSec));
                     }
                     else
                     {
-                        qITest1.UpdateTestResult(TestResult.RESULT_NOT_APPLICABLE);
+                        qITest1.UpdateTestResult(TestResult.NA);
                         qITest1.UpdateTestDesc("Tester unable to send SRQ/prop data packet");
                     }
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, TestMsg.GlobalPktIndex, TestMsg.dStartTime, TestMsg.dStopTime);
@@ -176,11 +176,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // An ACK passes. A coil change, an unknown packet or a startup status
                             // is skipped. Any other reply is not applicable.
                             if (Narrowband_Response.msgType == MsgType.MSG_ACK)
-                                qITest2.UpdateTestResult(TestResult.RESULT_PASS);
+                                qITest2.UpdateTestResult(TestResult.PASS);
                             else if(Narrowband_Response.msgType == MsgType.COIL_CHANGED_FOLLOWOPERATE || Narrowband_Response.msgType==MsgType.MSG_UNKNOWN_PKT || Narrowband_Response.msgType == MsgType.STARTUP_STATUS_MSG)
-                                qITest2.UpdateTestResult(TestResult.RESULT_SKIP);
+                                qITest2.UpdateTestResult(TestResult.SKIPPED);
                             else 
-                                qITest2.UpdateTestResult(TestResult.RESULT_NOT_APPLICABLE);
+                                qITest2.UpdateTestResult(TestResult.NA);
                             qITest2.UpdateTestDesc("Response for SRQ/prop packet is " + Narrowband_Response.msgType);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, Narrowband_Response.GlobalPktIndex, Narrowband_Response.dStartTime, Narrowband_Response.dStopTime);
 
@@ -188,14 +188,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             // No reply is treated as a setup issue.
-                            qITest2.UpdateTestResult(TestResult.RESULT_NOT_APPLICABLE);
+                            qITest2.UpdateTestResult(TestResult.NA);
                             qITest2.UpdateTestDesc("No response was generated for SRQ/prop packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         qITest2.UpdateTestDesc("Tester unable to send SRQ/prop packet ,Verify the setup and rerun");
-                        qITest2.UpdateTestResult(TestResult.RESULT_NOT_APPLICABLE);
+                        qITest2.UpdateTestResult(TestResult.NA);
                     }
                     qITest.AddTest(qITest2, true);
 
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without a qualifying packet, only sub-test 1 is recorded.
                     qITest1.UpdateTestDesc("Tester unable to send SRQ/prop data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    qITest1.UpdateTestResult(TestResult.RESULT_NOT_APPLICABLE);
+                    qITest1.UpdateTestResult(TestResult.NA);
                     qITest.AddTest(qITest1, true);
                 }
             }

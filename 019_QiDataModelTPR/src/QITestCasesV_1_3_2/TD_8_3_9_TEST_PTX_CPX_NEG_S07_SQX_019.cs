@@ -68,7 +68,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.TEST_NOT_EXECUTED);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return breturn;
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITest_SQX_019.UpdateTestResult(TestResult.TEST_NOT_EXECUTED);
+                        qITest_SQX_019.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITest_SQX_019.UpdateTestDesc("Tester unable to send SRQ/prop data packet");
                     }
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_SQX_019, specific_Req.GlobalPktIndex, specific_Req.dStartTime, specific_Req.dStopTime);
@@ -137,22 +137,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 qITest_Response.UpdateTestResult(TestResult.PASS);
                             else
                             if (resp.msgType == MsgType.PROP_DATA || resp.msgType == MsgType.SRQ_DATA || resp.msgType == MsgType.NAK)
-                                qITest_Response.UpdateTestResult(TestResult.INFO);
+                                qITest_Response.UpdateTestResult(TestResult.Info);
                             else
-                                qITest_Response.UpdateTestResult(TestResult.TEST_NOT_EXECUTED);
+                                qITest_Response.UpdateTestResult(TestResult.NOT_EXECUTED);
                             qITest_Response.UpdateTestDesc("Response for SRQ/prop packet is " + resp.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Response, resp.GlobalPktIndex, resp.dStartTime, resp.dStopTime);
                         }
                         else
                         {
-                            qITest_Response.UpdateTestResult(TestResult.TEST_NOT_EXECUTED);
+                            qITest_Response.UpdateTestResult(TestResult.NOT_EXECUTED);
                             qITest_Response.UpdateTestDesc("No response was generated for SRQ/prop packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         qITest_Response.UpdateTestDesc("Tester unable to send SRQ/prop packet ,Verify the setup and rerun");
-                        qITest_Response.UpdateTestResult(TestResult.TEST_NOT_EXECUTED);
+                        qITest_Response.UpdateTestResult(TestResult.NOT_EXECUTED);
                     }
 
                     qITest.AddTest(qITest_Response);
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     qITest_SQX_019.UpdateTestDesc("Tester unable to send SRQ/prop data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    qITest_SQX_019.UpdateTestResult(TestResult.TEST_NOT_EXECUTED);
+                    qITest_SQX_019.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITest.AddTest(qITest_SQX_019);
                 }
             }

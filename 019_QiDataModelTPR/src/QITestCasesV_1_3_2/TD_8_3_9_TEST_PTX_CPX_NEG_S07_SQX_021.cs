@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // if decoding gave a different result the second time.
                     if (SRQ_data.DecodedVal == 252)
                     {
-                        test_step_1.UpdateTestResult(TestResult.PASSED);
+                        test_step_1.UpdateTestResult(TestResult.PASS);
                         test_step_1.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + SRQ_data.ParamValue.ToString("X") + " at "+ StaticHelpers.FormatTime(qIMsg.dStartTime,Units.MS));
                     }
                     else
@@ -170,11 +170,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // configuration packet meaning the session restarted, counts as a
                             // warning.
                             if (qImessage.msgType == MsgType.DTC)
-                                test_step_2.UpdateTestResult(TestResult.PASSED);
+                                test_step_2.UpdateTestResult(TestResult.PASS);
                             else if (qImessage.msgType == MsgType.ODSP_TO_CPP_NOTIFICATION || qImessage.msgType == MsgType.AT_CX_BYTE_COLLECTION)
-                                test_step_2.UpdateTestResult(TestResult.WARN);
+                                test_step_2.UpdateTestResult(TestResult.Warning);
                             else
-                                test_step_2.UpdateTestResult(TestResult.FAILED);
+                                test_step_2.UpdateTestResult(TestResult.FAIL);
                             test_step_2.UpdateTestDesc("Response for SRQ/prop packet is " + qImessage.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test_step_2, qImessage.GlobalPktIndex, qImessage.dStartTime, qImessage.dStopTime);
                         }

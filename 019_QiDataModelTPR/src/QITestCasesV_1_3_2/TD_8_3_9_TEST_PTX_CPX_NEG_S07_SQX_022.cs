@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     var SRQ_data = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
                     if (SRQ_data.DecodedVal == 253)
                     {
-                        test_step_1.UpdateTestResult(TestResult.PASSED);
+                        test_step_1.UpdateTestResult(TestResult.PASS);
                         test_step_1.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + SRQ_data.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MS));
                     }
                     else
@@ -164,11 +164,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Grading is the reverse of the 0xFC case: a notification passes,
                             // while a DTC or a fresh configuration packet only warns.
                             if (qImessage.msgType == MsgType.ODSP_TO_CPP_NOTIFICATION)
-                                test_step_2.UpdateTestResult(TestResult.PASSED);
+                                test_step_2.UpdateTestResult(TestResult.PASS);
                             else if(qImessage.msgType == MsgType.DTC|| qImessage.msgType == MsgType.AT_CX_BYTE_COLLECTION)
-                                test_step_2.UpdateTestResult(TestResult.WARN);
+                                test_step_2.UpdateTestResult(TestResult.Warning);
                             else
-                                test_step_2.UpdateTestResult(TestResult.FAILED);
+                                test_step_2.UpdateTestResult(TestResult.FAIL);
                             test_step_2.UpdateTestDesc("Response for SRQ/prop packet is " + qImessage.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test_step_2, qImessage.GlobalPktIndex, qImessage.dStartTime, qImessage.dStopTime);
                         }

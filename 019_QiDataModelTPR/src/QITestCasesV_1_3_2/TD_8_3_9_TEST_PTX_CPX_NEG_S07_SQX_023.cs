@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Already true from the search loop, so this re-check always passes here.
                     if (SRQRequestValue.DecodedVal == 254)
                     {
-                        _result.UpdateTestResult(TestResult.Pass);
+                        _result.UpdateTestResult(TestResult.PASS);
                         _result.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + SRQRequestValue.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(qimsg.dStartTime));
                     }
                     else
@@ -146,10 +146,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Alert counts as Pass; abort or link failure is recorded as NotRun;
                             // any other reply type is NotAvailable.
                             if (msgresponse.msgType == MsgType.RMAlert)
-                                _result2.UpdateTestResult(TestResult.Pass);
+                                _result2.UpdateTestResult(TestResult.PASS);
                             else if (msgresponse.msgType == MsgType.TPT_Link_EstablishmentAbort || msgresponse.msgType == MsgType.TPT_PwrRmvl_EstablishmentAbort
                                 || msgresponse.msgType == MsgType.TPT_Link_EstablishmentFailure)
-                                _result2.UpdateTestResult(TestResult.NotRun);
+                                _result2.UpdateTestResult(TestResult.NOT_RUN);
                             else
                                 _result2.UpdateTestResult(TestResult.NotAvailable);
                             _result2.UpdateTestDesc("Response for SRQ/prop packet is " + msgresponse.msgType.ToString());

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Guaranteed by the search loop, so the Pass branch is always taken.
                     if (SRQRequestValue.DecodedVal == 255)
                     {
-                        _result.UpdateTestResult(TestResult.Pass);
+                        _result.UpdateTestResult(TestResult.PASS);
                         _result.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + SRQRequestValue.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qimsg.dStartTime));
                     }
                     else
@@ -138,10 +138,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Alert is Pass; abort or link failure is NotRun; any other reply is
                             // NotAvailable.
                             if (msgresponse.msgType == MsgType.RMAlert)
-                                _result2.UpdateTestResult(TestResult.Pass);
+                                _result2.UpdateTestResult(TestResult.PASS);
                             else if (msgresponse.msgType == MsgType.TPT_Link_EstablishmentAbort || msgresponse.msgType == MsgType.TPT_PwrRmvl_EstablishmentAbort
                                 || msgresponse.msgType == MsgType.TPT_Link_EstablishmentFailure)
-                                _result2.UpdateTestResult(TestResult.NotRun);
+                                _result2.UpdateTestResult(TestResult.NOT_RUN);
                             else
                                 _result2.UpdateTestResult(TestResult.NotAvailable);
                             _result2.UpdateTestDesc("Response for SRQ/prop packet is " + msgresponse.msgType.ToString());

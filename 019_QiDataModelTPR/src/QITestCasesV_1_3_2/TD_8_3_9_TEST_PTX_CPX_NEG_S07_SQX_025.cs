@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // packet found but NotAvailable.
                         if (request.DecodedVal == 1 && rfu.DecodedVal == 0x6F)
                         {
-                            _result.UpdateTestResult(TestResult.Pass);
+                            _result.UpdateTestResult(TestResult.PASS);
                             _result.UpdateTestDesc("Tester sent FOD/rf data packet at " + StaticHelpers.FormatTime(qimsg.dStartTime));
                         }
                         else
@@ -140,9 +140,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Reverse of the SRQ cases: an abort is Pass, while an alert or link
                         // failure is NotRun.
                         if (msgresponse.msgType == MsgType.TPT_Link_EstablishmentAbort || msgresponse.msgType == MsgType.TPT_PwrRmvl_EstablishmentAbort)
-                            _result2.UpdateTestResult(TestResult.Pass);
+                            _result2.UpdateTestResult(TestResult.PASS);
                         else if (msgresponse.msgType == MsgType.RMAlert || msgresponse.msgType == MsgType.TPT_Link_EstablishmentFailure)
-                            _result2.UpdateTestResult(TestResult.NotRun);
+                            _result2.UpdateTestResult(TestResult.NOT_RUN);
                         else
                             _result2.UpdateTestResult(TestResult.NotAvailable);
                         _result2.UpdateTestDesc("Response for FOD/rf packet is " + msgresponse.msgType.ToString());

@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if (qIMsg != null)
                 {
-                    m_TestResult1.UpdateTestResult(TestResult.Passed);
+                    m_TestResult1.UpdateTestResult(TestResult.PASS);
                     m_TestResult1.UpdateTestDesc("Tester sent Proprietary/1o data packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.ms));
                     // Same lookup as in the loop, so in practice this always finds CFG/ep and
                     // takes the "next immediate" branch.
@@ -138,9 +138,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Motion-detected is the expected response. WAK and rr replies mark
                             // the check not applicable, and any other reply asks for inputs.
                             if (qResponse.msgType == MsgType.GENERAL_SEC_A2_motion_detected)
-                                m_TestResult2.UpdateTestResult(TestResult.Passed);
+                                m_TestResult2.UpdateTestResult(TestResult.PASS);
                             else if (qResponse.msgType == MsgType.CFG_WAK_Not_Authenticated || qResponse.msgType == MsgType.CFG_WAK_Authenticated || qResponse.msgType == MsgType.CFG_rr)
-                                m_TestResult2.UpdateTestResult(TestResult.Not_Applicable);
+                                m_TestResult2.UpdateTestResult(TestResult.NA);
                             else
                                 m_TestResult2.UpdateTestResult(TestResult.Need_Inputs);
                             m_TestResult2.UpdateTestDesc("Response for Proprietary/1o packet is " + qResponse.msgType.ToString());

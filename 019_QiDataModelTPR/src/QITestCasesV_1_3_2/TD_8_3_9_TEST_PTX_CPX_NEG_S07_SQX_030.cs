@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if (qIMsg != null)
                 {
-                    m_TestResult1.UpdateTestResult(TestResult.Passed);
+                    m_TestResult1.UpdateTestResult(TestResult.PASS);
                     m_TestResult1.UpdateTestDesc("Tester sent Proprietary/2e data packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.ms));
                     // Repeats the loop's lookup for the chosen packet, so the "next immediate"
                     // text is the one normally written.
@@ -133,9 +133,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Motion-detected passes. WAK and rr replies are not applicable, and
                             // anything else needs inputs.
                             if (qResponse.msgType == MsgType.GENERAL_SEC_A2_motion_detected)
-                                m_TestResult2.UpdateTestResult(TestResult.Passed);
+                                m_TestResult2.UpdateTestResult(TestResult.PASS);
                             else if (qResponse.msgType == MsgType.CFG_WAK_Not_Authenticated || qResponse.msgType == MsgType.CFG_WAK_Authenticated || qResponse.msgType == MsgType.CFG_rr)
-                                m_TestResult2.UpdateTestResult(TestResult.Not_Applicable);
+                                m_TestResult2.UpdateTestResult(TestResult.NA);
                             else
                                 m_TestResult2.UpdateTestResult(TestResult.Need_Inputs);
                             m_TestResult2.UpdateTestDesc("Response for Proprietary/2e packet is " + qResponse.msgType.ToString());

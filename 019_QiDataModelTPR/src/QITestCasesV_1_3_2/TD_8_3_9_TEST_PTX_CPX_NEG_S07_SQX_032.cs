@@ -62,7 +62,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.notApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
             }
             return _result;
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 
                 if (_msg != null)
                 {
-                    qITestResult1.UpdateTestResult(TestResult.pass);
+                    qITestResult1.UpdateTestResult(TestResult.PASS);
                     qITestResult1.UpdateTestDesc("Tester sent Proprietary/3 data packet at " + StaticHelpers.FormatTime(_msg.dStartTime, Units.ms), -1);
                     var _mss = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PRx_Cfg_Response_23, MsgCategory.PrUc, 0, _msg.iMsgInd);
                     // Uses the same lookup as the loop, so in practice the "not sent" text appears
@@ -112,24 +112,24 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // A DLSS2o data reply passes. ACK, NAK and RTR fail. Other responses
                             // are not applicable.
                             if (_msgres.msgType == MsgType.PRx_DataDLSS2o)
-                                qITestResult2.UpdateTestResult(TestResult.pass);
+                                qITestResult2.UpdateTestResult(TestResult.PASS);
                             else if (_msgres.msgType == MsgType.PRx_R2o_ACK_26 || _msgres.msgType == MsgType.PRx_R2o_NAK_27 || _msgres.msgType == MsgType.PRx_R2o_RTR_28)
-                                qITestResult2.UpdateTestResult(TestResult.fail);
+                                qITestResult2.UpdateTestResult(TestResult.FAIL);
                             else
-                                qITestResult2.UpdateTestResult(TestResult.notApplicable);
+                                qITestResult2.UpdateTestResult(TestResult.NA);
                             qITestResult2.UpdateTestDesc("Response for Proprietary/3 packet is " + _msgres.msgType.ToString(), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, _msgres.GlobalPktIndex, _msgres.dStartTime, _msgres.dStopTime);
                         }
                         else
                         {
-                            qITestResult2.UpdateTestResult(TestResult.notApplicable);
+                            qITestResult2.UpdateTestResult(TestResult.NA);
                             qITestResult2.UpdateTestDesc("No response was generated for Proprietary/3 packet, verify the setup and rerun", -1);
                         }
                     }
                     else
                     {
                         qITestResult2.UpdateTestDesc("Tester unable to send Proprietary/3 packet ,Verify the setup and rerun", -1);
-                        qITestResult2.UpdateTestResult(TestResult.notApplicable);
+                        qITestResult2.UpdateTestResult(TestResult.NA);
                     }
                     qITest.AddTest(qITestResult2);
                 }
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // No PTx_ResponseRequest followed a configuration response, so only sub-test
                     // one is reported.
                     qITestResult1.UpdateTestDesc("Tester unable to send Proprietary/3 data packet next immediate to CFG/ep packet, Verfy the setup and rerun.", -1);
-                    qITestResult1.UpdateTestResult(TestResult.notApplicable);
+                    qITestResult1.UpdateTestResult(TestResult.NA);
                     qITest.AddTest(qITestResult1);
                     
                 }

@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.notApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
             }
             return _result;
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 
                 if (_msg != null)
                 {
-                    qITestResult1.UpdateTestResult(TestResult.pass);
+                    qITestResult1.UpdateTestResult(TestResult.PASS);
                     qITestResult1.UpdateTestDesc("Tester sent Proprietary/4 data packet at " + StaticHelpers.FormatTime(_msg.dStartTime, Units.ms), -1);
                     var _mss = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PRx_Cfg_Response_23, MsgCategory.PrUc, 0, _msg.iMsgInd);
                     // _mss is dereferenced without a null check. If it is null, the exception is
@@ -111,24 +111,24 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Pass only on a DLSS2o reply. ACK, NAK or RTR gives fail. Anything
                             // else gives not applicable.
                             if (_msgres.msgType == MsgType.PRx_DataDLSS2o)
-                                qITestResult2.UpdateTestResult(TestResult.pass);
+                                qITestResult2.UpdateTestResult(TestResult.PASS);
                             else if (_msgres.msgType == MsgType.PRx_R2o_ACK_26 || _msgres.msgType == MsgType.PRx_R2o_NAK_27 || _msgres.msgType == MsgType.PRx_R2o_RTR_28)
-                                qITestResult2.UpdateTestResult(TestResult.fail);
+                                qITestResult2.UpdateTestResult(TestResult.FAIL);
                             else
-                                qITestResult2.UpdateTestResult(TestResult.notApplicable);
+                                qITestResult2.UpdateTestResult(TestResult.NA);
                             qITestResult2.UpdateTestDesc("Response for Proprietary/4 packet is " + _msgres.msgType.ToString(), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, _msgres.GlobalPktIndex, _msgres.dStartTime, _msgres.dStopTime);
                         }
                         else
                         {
-                            qITestResult2.UpdateTestResult(TestResult.notApplicable);
+                            qITestResult2.UpdateTestResult(TestResult.NA);
                             qITestResult2.UpdateTestDesc("No response was generated for Proprietary/4 packet, verify the setup and rerun", -1);
                         }
                     }
                     else
                     {
                         qITestResult2.UpdateTestDesc("Tester unable to send Proprietary/4 packet ,Verify the setup and rerun", -1);
-                        qITestResult2.UpdateTestResult(TestResult.notApplicable);
+                        qITestResult2.UpdateTestResult(TestResult.NA);
                     }
                     qITest.AddTest(qITestResult2);
                 }
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Reached when no PowerTransferStatus packet has a configuration response
                     // before it.
                     qITestResult1.UpdateTestDesc("Tester unable to send Proprietary/4 data packet next immediate to CFG/ep packet, Verfy the setup and rerun.", -1);
-                    qITestResult1.UpdateTestResult(TestResult.notApplicable);
+                    qITestResult1.UpdateTestResult(TestResult.NA);
                     qITest.AddTest(qITestResult1);
                     
                 }

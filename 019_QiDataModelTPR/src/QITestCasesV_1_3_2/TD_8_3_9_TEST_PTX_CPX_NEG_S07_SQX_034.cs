@@ -191,13 +191,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // passes here; the Fail branch is not reached from the loop above.
                         if (vendorID.ParamValue == 0x239A61 && subHeader.ParamValue == 0x53C6)
                         {
-                            TD_8_3_9_QSPEED.UpdateTestResult(TestResult.Pass);
+                            TD_8_3_9_QSPEED.UpdateTestResult(TestResult.PASS);
                             TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID data packet is 0x" + vendorID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.ms));
                             TD_8_3_9_QSPEED.UpdateTestDesc("Received WPID packet With CRC value 0x" + subHeader.ParamValue.ToString("X"));
                         }
                         else
                         {
-                            TD_8_3_9_QSPEED.UpdateTestResult(TestResult.Fail);
+                            TD_8_3_9_QSPEED.UpdateTestResult(TestResult.FAIL);
                             TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID data packet is 0x" + vendorID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.ms));
                             TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + subHeader.ParamValue.ToString("X"));
                         }
@@ -215,15 +215,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // responses are graded as Skip, and any other type fails.
                             if (nextmsg.msgType == MsgType.BusyHeader || nextmsg.msgType == MsgType.RXAcknowledgement)
                             {
-                                TD_8_3_9_QPING.UpdateTestResult(TestResult.Pass);
+                                TD_8_3_9_QPING.UpdateTestResult(TestResult.PASS);
                             }
                             else if (nextmsg.msgType == MsgType.eopHeader || nextmsg.msgType == MsgType.RXNegotiationResponse)
                             {
-                                TD_8_3_9_QPING.UpdateTestResult(TestResult.Skip);
+                                TD_8_3_9_QPING.UpdateTestResult(TestResult.SKIPPED);
                             }                           
                             else
                             {
-                                TD_8_3_9_QPING.UpdateTestResult(TestResult.Fail);
+                                TD_8_3_9_QPING.UpdateTestResult(TestResult.FAIL);
                             }
                             TD_8_3_9_QPING.UpdateTestDesc("Response for WPID/hi packet is " + nextmsg.msgType);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_3_9_QPING, nextmsg.GlobalPktIndex, nextmsg.dStartTime, nextmsg.dStopTime);
@@ -231,14 +231,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             // No response after the packet is a failure, not a skip.
-                            TD_8_3_9_QPING.UpdateTestResult(TestResult.Fail);
+                            TD_8_3_9_QPING.UpdateTestResult(TestResult.FAIL);
                             TD_8_3_9_QPING.UpdateTestDesc("No response was generated for WPID/hi packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         TD_8_3_9_QPING.UpdateTestDesc("Tester unable to send WPID/hi packet ,Verify the setup and rerun");
-                        TD_8_3_9_QPING.UpdateTestResult(TestResult.Fail);
+                        TD_8_3_9_QPING.UpdateTestResult(TestResult.FAIL);
                     }
                     qITest.AddTest(TD_8_3_9_QPING, true);
                 }
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // When no packet follows CFG, only step 1 is reported, as Fail, and the
                     // response step is left out.
                     TD_8_3_9_QSPEED.UpdateTestDesc("Tester unable to send WPID/hi data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    TD_8_3_9_QSPEED.UpdateTestResult(TestResult.Fail);
+                    TD_8_3_9_QSPEED.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(TD_8_3_9_QSPEED, true);
 
                 }

@@ -160,13 +160,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // passes step 1.
                         if (vendorID.ParamValue == 0x239A61 && subHeader.ParamValue == 0x53C6)
                         {
-                            TD_8_3_9_QSPEED.UpdateTestResult(TestResult.Pass);
+                            TD_8_3_9_QSPEED.UpdateTestResult(TestResult.PASS);
                             TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID data packet is 0x" + vendorID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.ms));
                             TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID packet with CRC value 0x" + subHeader.ParamValue.ToString("X"));
                         }
                         else
                         {
-                            TD_8_3_9_QSPEED.UpdateTestResult(TestResult.Fail);
+                            TD_8_3_9_QSPEED.UpdateTestResult(TestResult.FAIL);
                             TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID data packet is 0x" + vendorID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.ms));
                             TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + subHeader.ParamValue.ToString("X"));
                         }
@@ -182,15 +182,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Skip; any other reply fails.
                             if (nextmsg.msgType == MsgType.BusyHeader || nextmsg.msgType == MsgType.RXAcknowledgement)
                             {
-                                TD_8_3_9_QPING.UpdateTestResult(TestResult.Pass);
+                                TD_8_3_9_QPING.UpdateTestResult(TestResult.PASS);
                             }
                             else if (nextmsg.msgType == MsgType.eopHeader || nextmsg.msgType == MsgType.RXNegotiationResponse)
                             {
-                                TD_8_3_9_QPING.UpdateTestResult(TestResult.Skip);
+                                TD_8_3_9_QPING.UpdateTestResult(TestResult.SKIPPED);
                             }
                             else
                             {
-                                TD_8_3_9_QPING.UpdateTestResult(TestResult.Fail);
+                                TD_8_3_9_QPING.UpdateTestResult(TestResult.FAIL);
                             }
                             TD_8_3_9_QPING.UpdateTestDesc("Response for WPID/lo packet is " + nextmsg.msgType);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_3_9_QPING, nextmsg.GlobalPktIndex, nextmsg.dStartTime, nextmsg.dStopTime);
@@ -198,14 +198,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             // When no reply is found after the packet, step 2 fails.
-                            TD_8_3_9_QPING.UpdateTestResult(TestResult.Fail);
+                            TD_8_3_9_QPING.UpdateTestResult(TestResult.FAIL);
                             TD_8_3_9_QPING.UpdateTestDesc("No response was generated for WPID/lo packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         TD_8_3_9_QPING.UpdateTestDesc("Tester unable to send WPID/lo packet ,Verify the setup and rerun");
-                        TD_8_3_9_QPING.UpdateTestResult(TestResult.Fail);
+                        TD_8_3_9_QPING.UpdateTestResult(TestResult.FAIL);
                     }
                     qITest.AddTest(TD_8_3_9_QPING, true);
                 }
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // If no packet follows a CFG packet, only a failed step 1 is recorded.
                     TD_8_3_9_QSPEED.UpdateTestDesc("Tester unable to send WPID/lo data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    TD_8_3_9_QSPEED.UpdateTestResult(TestResult.Fail);
+                    TD_8_3_9_QSPEED.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(TD_8_3_9_QSPEED, true);
 
                 }

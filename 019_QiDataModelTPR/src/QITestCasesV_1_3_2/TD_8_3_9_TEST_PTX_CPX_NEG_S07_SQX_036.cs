@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Step 1 passes as soon as a packet after CFG is found, because no content is
                     // checked.
-                    TD_8_3_9_QSPEED.UpdateTestResult(TestResult.Pass);
+                    TD_8_3_9_QSPEED.UpdateTestResult(TestResult.PASS);
                     TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent Proprietary/5 data packet at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.ms));
                     var QMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RXCfg, MsgCategory.DIGITALPING, 0, tx_Exid.iMsgInd);
                     // QMsg is used without a null check, and any exception from it is only logged
@@ -163,15 +163,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Skip together with negotiation responses and end of power.
                             if (nextmsg.msgType == MsgType.RXAcknowledgement)
                             {
-                                TD_8_3_9_QPING.UpdateTestResult(TestResult.Pass);
+                                TD_8_3_9_QPING.UpdateTestResult(TestResult.PASS);
                             }
                            else if (nextmsg.msgType == MsgType.BusyHeader || nextmsg.msgType == MsgType.RXNegotiationResponse || nextmsg.msgType == MsgType.eopHeader)
                             {
-                                TD_8_3_9_QPING.UpdateTestResult(TestResult.Skip);
+                                TD_8_3_9_QPING.UpdateTestResult(TestResult.SKIPPED);
                             }                            
                             else
                             {
-                                TD_8_3_9_QPING.UpdateTestResult(TestResult.Fail);
+                                TD_8_3_9_QPING.UpdateTestResult(TestResult.FAIL);
                             }
                             TD_8_3_9_QPING.UpdateTestDesc("Response for Proprietary/5 packet is " + nextmsg.msgType);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_3_9_QPING, nextmsg.GlobalPktIndex, nextmsg.dStartTime, nextmsg.dStopTime);
@@ -179,14 +179,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             // When no reply is found after the packet, step 2 fails.
-                            TD_8_3_9_QPING.UpdateTestResult(TestResult.Fail);
+                            TD_8_3_9_QPING.UpdateTestResult(TestResult.FAIL);
                             TD_8_3_9_QPING.UpdateTestDesc("No response was generated for Proprietary/5 packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         TD_8_3_9_QPING.UpdateTestDesc("Tester unable to send Proprietary/5 packet ,Verify the setup and rerun");
-                        TD_8_3_9_QPING.UpdateTestResult(TestResult.Fail);
+                        TD_8_3_9_QPING.UpdateTestResult(TestResult.FAIL);
                     }
                     qITest.AddTest(TD_8_3_9_QPING, true);
                 }
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // If no packet follows a CFG packet, only step 1 is reported, as Fail.
                     TD_8_3_9_QSPEED.UpdateTestDesc("Tester unable to send Proprietary/5 data packet next immediate to CFG/ep packet" +
                         ", Verfy the setup and rerun.");
-                    TD_8_3_9_QSPEED.UpdateTestResult(TestResult.Fail);
+                    TD_8_3_9_QSPEED.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(TD_8_3_9_QSPEED, true);
 
                 }

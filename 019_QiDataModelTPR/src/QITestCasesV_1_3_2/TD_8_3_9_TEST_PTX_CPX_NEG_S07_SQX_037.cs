@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return blnstatus;
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 if (Filteredmsg != null)
                 {
-                    tcQimesssagecheck_0.UpdateTestResult(TestResult.Pass);
+                    tcQimesssagecheck_0.UpdateTestResult(TestResult.PASS);
                     tcQimesssagecheck_0.UpdateTestDesc("Tester sent Proprietary/6 data packet at " + StaticHelpers.FormatTime(Filteredmsg.dStartTime, Units.ms), -1);
 
                     var Prev1 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG_EP, MsgCategory.TypeI, FWConstants.zeroIndex, Filteredmsg.iMsgInd);
@@ -163,25 +163,25 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Only the incorrect CRC NAK passes. An ACK or the other two NAK types
                             // fail, and any other response is Inconclusive.
                             if (queriedMsgresp.msgType == MsgType.NAK_Incorrect_CRC)
-                                tcvalidatedresponse_0.UpdateTestResult(TestResult.Pass);
+                                tcvalidatedresponse_0.UpdateTestResult(TestResult.PASS);
                             else if ((queriedMsgresp.msgType == MsgType.NAK_Invalid_Msg_Content) || (queriedMsgresp.msgType == MsgType.NAK_Invalid_Msg_Type) || (queriedMsgresp.msgType == MsgType.ACK))
-                                tcvalidatedresponse_0.UpdateTestResult(TestResult.Fail);
+                                tcvalidatedresponse_0.UpdateTestResult(TestResult.FAIL);
                             else
-                                tcvalidatedresponse_0.UpdateTestResult(TestResult.Inconclusive);
+                                tcvalidatedresponse_0.UpdateTestResult(TestResult.INCONCLUSIVE);
                             tcvalidatedresponse_0.UpdateTestDesc("Response for Proprietary/6 packet is " + queriedMsgresp.msgType, -1);
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(tcvalidatedresponse_0, queriedMsgresp.GlobalPktIndex, queriedMsgresp.dStartTime, queriedMsgresp.dStopTime);
                         }
                         else
                         {
-                            tcvalidatedresponse_0.UpdateTestResult(TestResult.Inconclusive);
+                            tcvalidatedresponse_0.UpdateTestResult(TestResult.INCONCLUSIVE);
                             tcvalidatedresponse_0.UpdateTestDesc("No response was generated for Proprietary/6 packet, verify the setup and rerun", -1);
                         }
                     }
                     else
                     {
                         tcvalidatedresponse_0.UpdateTestDesc("Tester unable to send Proprietary/6 packet ,Verify the setup and rerun", -1);
-                        tcvalidatedresponse_0.UpdateTestResult(TestResult.Inconclusive);
+                        tcvalidatedresponse_0.UpdateTestResult(TestResult.INCONCLUSIVE);
                     }
                     qITest.AddTest(tcvalidatedresponse_0, true);
                 }
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // When no 0x68 packet follows a CFG/ep packet, only the first sub-result is
                     // added, and no response result is recorded.
                     tcQimesssagecheck_0.UpdateTestDesc("Tester unable to send Proprietary/6 data packet next immediate to CFG/ep packet, Verfy the setup and rerun.", -1);
-                    tcQimesssagecheck_0.UpdateTestResult(TestResult.Inconclusive);
+                    tcQimesssagecheck_0.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest.AddTest(tcQimesssagecheck_0, true);
                 }
             }

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return blnResult;
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 if (punsolinResp != null)
                 {
-                    test_step1.UpdateTestResult(TestResult.PASSED);
+                    test_step1.UpdateTestResult(TestResult.PASS);
                     test_step1.UpdateTestDesc("Tester sent Proprietary/16 data packet at " + StaticHelpers.FormatTime(punsolinResp.dStartTime, Units.Second));
                     QIMsg prevMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AIAG_Command, MsgCategory.RequestCommand, 0, punsolinResp.iMsgInd);
                     if (prevMsg.msgType == MsgType.AIAG_Command)
@@ -128,31 +128,31 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // 0xAAE9 passes; 0xAAFF, 0xAAE7 and 0xAAE8 give a warning; any other
                             // reply fails.
                             if (nextmsg.msgType == (MsgType)0xAAE9)
-                                test_step2.UpdateTestResult(TestResult.PASSED);
+                                test_step2.UpdateTestResult(TestResult.PASS);
                             else if (nextmsg.msgType == (MsgType)0xAAFF || nextmsg.msgType == (MsgType)0xAAE7 || nextmsg.msgType == (MsgType)0xAAE8)
-                                test_step2.UpdateTestResult(TestResult.WARNING);
+                                test_step2.UpdateTestResult(TestResult.Warning);
                             else
-                                test_step2.UpdateTestResult(TestResult.FAILED);
+                                test_step2.UpdateTestResult(TestResult.FAIL);
                             test_step2.UpdateTestDesc("Response for Proprietary/16 packet is " + nextmsg.msgType);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test_step2, nextmsg.GlobalPktIndex, nextmsg.dStartTime, nextmsg.dStopTime);
                         }
                         else
                         {
-                            test_step2.UpdateTestResult(TestResult.FAILED);
+                            test_step2.UpdateTestResult(TestResult.FAIL);
                             test_step2.UpdateTestDesc("No response was generated for Proprietary/16 packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         test_step2.UpdateTestDesc("Tester unable to send Proprietary/16 packet ,Verify the setup and rerun");
-                        test_step2.UpdateTestResult(TestResult.FAILED);
+                        test_step2.UpdateTestResult(TestResult.FAIL);
                     }
                     qITest.AddTest(test_step2);
                 }
                 else
                 {
                     test_step1.UpdateTestDesc("Tester unable to send Proprietary/16 data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    test_step1.UpdateTestResult(TestResult.FAILED);
+                    test_step1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(test_step1);
                 }
             }

@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if(qInextCFgmsg!=null)
                 {
-                    testobj_PTX_0xE2.UpdateTestResult(TestResult.Pass);
+                    testobj_PTX_0xE2.UpdateTestResult(TestResult.PASS);
                     testobj_PTX_0xE2.UpdateTestDesc("Tester sent Proprietary/20 data packet at "+ StaticHelpers.FormatTime(qInextCFgmsg.dStartTime), -1);
 
                     // This repeats the lookup used in the search loop, so for a packet that was
@@ -161,9 +161,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // proprietary acknowledgement mark the case not applicable, and any
                             // other reply cannot be judged.
                             if (qIresponse.msgType == MsgType.UnSupported_Data_Negative_Ack_AF)
-                                testobj_msgresp.UpdateTestResult(TestResult.Pass);
+                                testobj_msgresp.UpdateTestResult(TestResult.PASS);
                             else if (qIresponse.msgType == MsgType.Event_Notification_Response_61 || qIresponse.msgType == MsgType.Event_Notification_Request_41 || qIresponse.msgType == MsgType.Proprietary_Data_Acknowledgement_E1)
-                                testobj_msgresp.UpdateTestResult(TestResult.Not_Applicable);
+                                testobj_msgresp.UpdateTestResult(TestResult.NA);
                             else
                                 testobj_msgresp.UpdateTestResult(TestResult.Cannot_Determine);
 

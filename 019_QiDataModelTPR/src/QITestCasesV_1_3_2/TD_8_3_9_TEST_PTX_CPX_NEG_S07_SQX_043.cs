@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if(qInextCFgmsg!=null)
                 {
-                    testobj_PTX_0xE3.UpdateTestResult(TestResult.Pass);
+                    testobj_PTX_0xE3.UpdateTestResult(TestResult.PASS);
                     testobj_PTX_0xE3.UpdateTestDesc("Tester sent Reserved data packet at "+ StaticHelpers.FormatTime(qInextCFgmsg.dStartTime), -1);
 
                     // Same lookup as in the loop, so for a match the "sent next" text is always
@@ -169,9 +169,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // proprietary acknowledgement mean not applicable; anything else
                             // cannot be determined.
                             if (qIresponse.msgType == MsgType.UnSupported_Data_Negative_Ack_AF)
-                                testobj_msgresp.UpdateTestResult(TestResult.Pass);
+                                testobj_msgresp.UpdateTestResult(TestResult.PASS);
                             else if (qIresponse.msgType == MsgType.Event_Notification_Response_61 || qIresponse.msgType == MsgType.Event_Notification_Request_41 || qIresponse.msgType == MsgType.Proprietary_Data_Acknowledgement_E1)
-                                testobj_msgresp.UpdateTestResult(TestResult.Not_Applicable);
+                                testobj_msgresp.UpdateTestResult(TestResult.NA);
                             else
                                 testobj_msgresp.UpdateTestResult(TestResult.Cannot_Determine);
 

@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return isTestPassed;
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (obj != null)
                 {
                     //Populate 
-                    tSubTest1.UpdateTestResult(TestResult.Pass);
+                    tSubTest1.UpdateTestResult(TestResult.PASS);
                     tSubTest1.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(obj.dStartTime, Units.mSec));
 
                     // Check to make sure the next immediate packet to SRQ/rep is CFG/ep
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // while any timed NAK class is recorded only as Info.
                             if (objresp.msgType == MsgType.Nack_NoResp)
                             {
-                                tSubTest2.UpdateTestResult(TestResult.Pass);
+                                tSubTest2.UpdateTestResult(TestResult.PASS);
                             }
                             else if(objresp.msgType == MsgType.Nack_LT4ms || objresp.msgType == MsgType.Nack_5msto1s || objresp.msgType == MsgType.Nack_GT4ms)
                             {
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // A reply of any type outside the NAK classes leaves the subtest
                                 // Not_Tested, but its type is still written to the description
                                 // below.
-                                tSubTest2.UpdateTestResult(TestResult.Not_Tested);
+                                tSubTest2.UpdateTestResult(TestResult.NotTested);
                             }
                             tSubTest2.UpdateTestDesc("Response for Reserved packet is " + objresp.msgType.ToString());
 
@@ -233,14 +233,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            tSubTest2.UpdateTestResult(TestResult.Not_Tested);
+                            tSubTest2.UpdateTestResult(TestResult.NotTested);
                             tSubTest2.UpdateTestDesc("No response was generated for Reserved packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         tSubTest2.UpdateTestDesc("Tester unable to send Reserved packet ,Verify the setup and rerun");
-                        tSubTest2.UpdateTestResult(TestResult.Not_Tested);
+                        tSubTest2.UpdateTestResult(TestResult.NotTested);
                     }
 
                     //Update sub test result
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     tSubTest1.UpdateTestDesc("Tester unable to send Reserved data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    tSubTest1.UpdateTestResult(TestResult.Not_Tested);
+                    tSubTest1.UpdateTestResult(TestResult.NotTested);
                     //Update sub test result
                     qITest.AddTest(tSubTest1);
                 }
@@ -388,7 +388,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return isTestPassed;
@@ -428,7 +428,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (obj != null)
                 {
                     //Populate 
-                    tSubTest1.UpdateTestResult(TestResult.Pass);
+                    tSubTest1.UpdateTestResult(TestResult.PASS);
                     tSubTest1.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(obj.dStartTime, Units.mSec));
 
                     // Check to make sure the next immediate packet to SRQ/rep is CFG/ep
@@ -458,7 +458,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // while any timed NAK class is recorded only as Info.
                             if (objresp.msgType == MsgType.Nack_NoResp)
                             {
-                                tSubTest2.UpdateTestResult(TestResult.Pass);
+                                tSubTest2.UpdateTestResult(TestResult.PASS);
                             }
                             else if (objresp.msgType == MsgType.Nack_LT4ms || objresp.msgType == MsgType.Nack_5msto1s || objresp.msgType == MsgType.Nack_GT4ms)
                             {
@@ -466,7 +466,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                tSubTest2.UpdateTestResult(TestResult.Not_Tested);
+                                tSubTest2.UpdateTestResult(TestResult.NotTested);
                             }
                             tSubTest2.UpdateTestDesc("Response for Reserved packet is " + objresp.msgType.ToString());
 
@@ -475,14 +475,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            tSubTest2.UpdateTestResult(TestResult.Not_Tested);
+                            tSubTest2.UpdateTestResult(TestResult.NotTested);
                             tSubTest2.UpdateTestDesc("No response was generated for Reserved packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         tSubTest2.UpdateTestDesc("Tester unable to send Reserved packet ,Verify the setup and rerun");
-                        tSubTest2.UpdateTestResult(TestResult.Not_Tested);
+                        tSubTest2.UpdateTestResult(TestResult.NotTested);
                     }
 
                     //Update sub test result
@@ -492,7 +492,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     tSubTest1.UpdateTestDesc("Tester unable to send Reserved data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    tSubTest1.UpdateTestResult(TestResult.Not_Tested);
+                    tSubTest1.UpdateTestResult(TestResult.NotTested);
                     //Update sub test result
                     qITest.AddTest(tSubTest1);
                 }
@@ -623,7 +623,7 @@ Note:This test requires that the PTx and PRx prerequisite tests have been run an
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return isTestPassed;
@@ -669,12 +669,12 @@ Note:This test requires that the PTx and PRx prerequisite tests have been run an
                     if (compVal.DecodedVal == 0x05 && payload.DecodedVal == 0x01)
                     {
                         //Populate 
-                        tSubTest1.UpdateTestResult(TestResult.Pass);
+                        tSubTest1.UpdateTestResult(TestResult.PASS);
                         tSubTest1.UpdateTestDesc("Tester sent SRQ/rep data packet with payload as 0x" + payload.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(obj.dStartTime, Units.mSec));
                     }
                     else
                     {
-                        tSubTest1.UpdateTestResult(TestResult.Not_Tested);
+                        tSubTest1.UpdateTestResult(TestResult.NotTested);
                         tSubTest1.UpdateTestDesc("Tester unable to send SRQ/rep data packet.");
                     }
 
@@ -709,7 +709,7 @@ Note:This test requires that the PTx and PRx prerequisite tests have been run an
                             // is Info.
                             if (objresp.msgType == MsgType.Nack_5msto1s || objresp.msgType == MsgType.Nack_GT4ms)
                             {
-                                tSubTest2.UpdateTestResult(TestResult.Pass);
+                                tSubTest2.UpdateTestResult(TestResult.PASS);
                             }
                             else if (objresp.msgType == MsgType.Nack_LT4ms || objresp.msgType == MsgType.Nack_NoResp)
                             {
@@ -717,7 +717,7 @@ Note:This test requires that the PTx and PRx prerequisite tests have been run an
                             }
                             else
                             {
-                                tSubTest2.UpdateTestResult(TestResult.Not_Tested);
+                                tSubTest2.UpdateTestResult(TestResult.NotTested);
                             }
                             tSubTest2.UpdateTestDesc("Response for SRQ/rep packet is " + objresp.msgType.ToString());
 
@@ -727,14 +727,14 @@ Note:This test requires that the PTx and PRx prerequisite tests have been run an
                         }
                         else
                         {
-                            tSubTest2.UpdateTestResult(TestResult.Not_Tested);
+                            tSubTest2.UpdateTestResult(TestResult.NotTested);
                             tSubTest2.UpdateTestDesc("No response was generated for SRQ/rep packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         tSubTest2.UpdateTestDesc("Tester unable to send SRQ/rep packet ,Verify the setup and rerun");
-                        tSubTest2.UpdateTestResult(TestResult.Not_Tested);
+                        tSubTest2.UpdateTestResult(TestResult.NotTested);
                     }
 
 
@@ -745,7 +745,7 @@ Note:This test requires that the PTx and PRx prerequisite tests have been run an
                 else
                 {
                     tSubTest1.UpdateTestDesc("Tester unable to send SRQ/rep data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    tSubTest1.UpdateTestResult(TestResult.Not_Tested);
+                    tSubTest1.UpdateTestResult(TestResult.NotTested);
                     //Update sub test result
                     qITest.AddTest(tSubTest1);
                 }

@@ -87,7 +87,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, ExpectedmsginPhase: MsgType.FullMatch);
                 if (PTPhase != null)
                 {
-                    test1.UpdateTestResult(TestResult.Pass);
+                    test1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(test1, true);
 
                     //Check for RP/0
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Pass, and none gives Error.
                     if (lstrp.Count > 1)
                     {
-                        test2.UpdateTestResult(TestResult.None);
+                        test2.UpdateTestResult(TestResult.NONE);
                         test2.UpdateTestDesc("Tester sent " + lstrp.Count + " RP/0 packets");
                         // Only the last consecutive gap decides test3. It must lie strictly
                         // between 23.994 s and 24.016 s. For example, packets at 10.000 s and
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             timeelapsed = lstrp[i + 1].dStartTime - lstrp[i].dStartTime;
                             if (timeelapsed > 23.994 && timeelapsed < 24.016)
-                                test3.UpdateTestResult(TestResult.Pass);
+                                test3.UpdateTestResult(TestResult.PASS);
                             else
                                 test3.UpdateTestResult(TestResult.Error);
                             test3.UpdateTestDesc("Measured T_received is " + StaticHelpers.FormatTime(timeelapsed) + " observed at " + StaticHelpers.FormatTime(lstrp[i].dStartTime));
@@ -123,9 +123,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else if (lstrp.Count == 1)
                     {
-                        test2.UpdateTestResult(TestResult.Pass);
+                        test2.UpdateTestResult(TestResult.PASS);
                         test2.UpdateTestDesc("Tester sent one RP/0 packet");
-                        test3.UpdateTestResult(TestResult.Pass);
+                        test3.UpdateTestResult(TestResult.PASS);
                         test3.UpdateTestDesc("Tester sent only one RP/0 packet");
                     }
                     else

@@ -102,7 +102,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer,10);
                 if (PTPhase != null)
                 {
-                    test1.UpdateTestResult(TestResult.Pass);
+                    test1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(test1,true);
 
                     //Check for RP/4
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // At least 15 RP/4 packets are required, written here as 10+5.
                     if (lstrp.Count >= (10+5))
                     {
-                        test2.UpdateTestResult(TestResult.Pass);
+                        test2.UpdateTestResult(TestResult.PASS);
                         test2.UpdateTestDesc("tester sent " + lstrp.Count + " RP/4 packets");
                         qITest.AddTest(test2,true);
 
@@ -139,13 +139,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // Every packet overwrites test3, so only the result for the 15th
                                 // packet remains.
-                                test3.UpdateTestResult(TestResult.Pass);
+                                test3.UpdateTestResult(TestResult.PASS);
                                 test3.UpdateTestDesc("No response is observed for RP/4 packet at " + StaticHelpers.FormatTime(rpex.dStartTime));
                             }
                             else
                             {
                                 // A reply records None (neutral), not Error.
-                                test3.UpdateTestResult(TestResult.None);
+                                test3.UpdateTestResult(TestResult.NONE);
                                 test3.UpdateTestDesc("Response obtained for RP/4 packet at " + StaticHelpers.FormatTime(rpex.dStartTime) + " is " + rprxmsg.msgType.ToString());
                             }
                         }
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        test2.UpdateTestResult(TestResult.None);
+                        test2.UpdateTestResult(TestResult.NONE);
                         test2.UpdateTestDesc("Tester unable to send atleast 15 RP4 data packets");
                         qITest.AddTest(test2,true);
                     }

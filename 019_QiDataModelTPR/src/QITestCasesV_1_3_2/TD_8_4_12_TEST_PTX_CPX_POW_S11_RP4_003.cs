@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 5);
                     if (PTPhase != null)
                     {
-                        test1.UpdateTestResult(TestResult.Pass);
+                        test1.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(test1, true);
 
                         //Check for RP/4
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // between consecutive pairs.
                         if (lstrp.Count > 1)
                         {
-                            test2.UpdateTestResult(TestResult.Pass);
+                            test2.UpdateTestResult(TestResult.PASS);
                             test2.UpdateTestDesc("tester sent " + lstrp.Count + " RP/4 packets");
                             qITest.AddTest(test2, true);
 
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // 7.957 s and 7.977 s.
                                 if (elapsedtime > 7.957 && elapsedtime < 7.977)
                                 {
-                                    test3.UpdateTestResult(TestResult.Pass);
+                                    test3.UpdateTestResult(TestResult.PASS);
                                     test3.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(lstrp[i].dStartTime) + " is " + StaticHelpers.FormatTime(elapsedtime) + "Limits[7.957S ~ 7.977S]");
                                 }
                                 else
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            test2.UpdateTestResult(TestResult.None);
+                            test2.UpdateTestResult(TestResult.NONE);
                             test2.UpdateTestDesc("Tester unable to send 2 RP4 data packets");
                             qITest.AddTest(test2, true);
                         }

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // passes with a note that nothing could be measured.
                     if (CFGMessages.Count >= 2)
                     {
-                        SENT_RP8_TEST.UpdateTestResult(TestResult.QI_FAIL);
+                        SENT_RP8_TEST.UpdateTestResult(TestResult.QiFail);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SENT_RP8_TEST, CFGMessages.First().GlobalPktIndex, CFGMessages.First().dStartTime, CFGMessages.First().dStopTime);
                         qITest.AddTest(SENT_RP8_TEST);
                         double Treceived = 0;

@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                     // Four RPs in a row means the base station's stream
                                                     // did not carry the RP8 in the fourth slot, so this
                                                     // is a fail, not invalid.
-                                                    SENT_RP8_TEST.UpdateTestResult(TestResult.QI_FAIL);
+                                                    SENT_RP8_TEST.UpdateTestResult(TestResult.QiFail);
                                                     SENT_RP8_TEST.UpdateTestDesc("RP8 packet is not inserted in place of fourth RP packet");
                                                     SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP, at " + StaticHelpers.FormatTime(CurruptedPackets[i].dStartTime, Units.Sec));
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(SENT_RP8_TEST, CurruptedPackets[i].GlobalPktIndex, CurruptedPackets[i].dStartTime, CurruptedPackets[i].dStopTime);
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 }
                                                 else
                                                 {
-                                                    SENT_RP8_TEST.UpdateTestResult(TestResult.QI_FAIL);
+                                                    SENT_RP8_TEST.UpdateTestResult(TestResult.QiFail);
                                                     SENT_RP8_TEST.UpdateTestDesc("RP8 packet is not inserted in place of fourth RP packet");
                                                     SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence is RP-RP-RP-RP, at " + StaticHelpers.FormatTime(CurruptedPackets[i + 1].dStartTime, Units.Sec));
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(SENT_RP8_TEST, CurruptedPackets[i+1].GlobalPktIndex, CurruptedPackets[i+1].dStartTime, CurruptedPackets[i+1].dStopTime);
@@ -288,7 +288,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             if (Tterminate > 28 * 0.001)
                                             {
                                                 MEAS_TTERMINATE.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tterminate, Units.Sec) + " Limit is <=28 mS");
-                                                MEAS_TTERMINATE.UpdateTestResult(TestResult.QI_FAIL);
+                                                MEAS_TTERMINATE.UpdateTestResult(TestResult.QiFail);
                                             }
                                             else
                                             {
@@ -361,7 +361,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 if (Tterminate > 28 * 0.001)
                                                 {
                                                     MEAS_TTERMINATE.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tterminate, Units.Sec) + " Limit is <=28 mS");
-                                                    MEAS_TTERMINATE.UpdateTestResult(TestResult.QI_FAIL);
+                                                    MEAS_TTERMINATE.UpdateTestResult(TestResult.QiFail);
                                                 }
                                                 else
                                                 {

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl nptc_8_4_18_PTInd = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Ind_Duty_cycle, 0, 0, MsgType.RST);
                 if (nptc_8_4_18_PTInd != null)
                 {
-                    nptc_8_4_18_1.UpdateTestResult(TestResult.Pass);
+                    nptc_8_4_18_1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(nptc_8_4_18_1, true);
                     //NPTC 8.4.18- Test Steps 3-5 : Verify EPT packet
                     QIMsg nptc_8_4_18_RP = ObjComm.objhelper.GetExpectedPacketfromPhase(nptc_8_4_18_PTInd, MsgType.CE, 1);
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // at 10.0 s, EPT must start after 12.0 s and before 18.0 s. Outside the
                         // window the result is Error, not Fail.
                         if (nptc_8_4_18_EPT.dStartTime < nptc_8_4_18_RP.dStartTime + 8 && nptc_8_4_18_EPT.dStartTime > (nptc_8_4_18_RP.dStartTime + 2))
-                            nptc_8_4_18_2.UpdateTestResult(TestResult.Pass);
+                            nptc_8_4_18_2.UpdateTestResult(TestResult.PASS);
                         else
                             nptc_8_4_18_2.UpdateTestResult(TestResult.Error);
 
@@ -133,8 +133,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // T nextping runs from the end of EPT to the start of the next ping,
                             // with both limits inclusive: 0.06 to 0.5 s. An EPT stop at 20.00 s
                             // and a ping at 20.25 s gives 0.25 s, which passes.
-                            if (nptc_8_4_18_time >= 0.06 && nptc_8_4_18_time <= 0.500) nptc_8_4_18_3.UpdateTestResult(TestResult.Pass);
-                            else nptc_8_4_18_3.UpdateTestResult(TestResult.Fail);
+                            if (nptc_8_4_18_time >= 0.06 && nptc_8_4_18_time <= 0.500) nptc_8_4_18_3.UpdateTestResult(TestResult.PASS);
+                            else nptc_8_4_18_3.UpdateTestResult(TestResult.FAIL);
                             // The time printed in this message is the EPT start time, while the
                             // measurement itself runs from the EPT stop time.
                             nptc_8_4_18_3.UpdateTestDesc("Measured T nextping is " + StaticHelpers.FormatTime(nptc_8_4_18_time, Units._sec) + " at " + StaticHelpers.FormatTime(nptc_8_4_18_EPT.dStartTime, Units._sec) + " Limits[60 mS ~ 500 mS]", -1);

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl nptc_8_4_19_calbr = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, 0, 0, MsgType.RP);
                 if (nptc_8_4_19_calbr != null)
                 {
-                    nptc_8_4_19_1.UpdateTestResult(TestResult.Pass);
+                    nptc_8_4_19_1.UpdateTestResult(TestResult.PASS);
                     // This Find cannot come back null, because the calibration phase was looked up
                     // by its RP message.
                     nptc_8_4_19_1.UpdateTestDesc("Tester sent RP data packet at " + StaticHelpers.FormatTime(nptc_8_4_19_calbr.qIMsgs.Find(x => x.msgType == MsgType.RP).dStartTime, Units._sec), -1);
@@ -131,16 +131,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // timing.
                                     nptc_8_4_19_3.UpdateTestDesc("Response observed for SRQ packet at " + StaticHelpers.FormatTime(nptc_8_4_19_versPackts[nptc_8_4_19_i].dStartTime, Units._sec) + " is " + nptc_8_4_19_response.msgType.ToString(), -1);
                                     if (nptc_8_4_19_response?.msgType == MsgType.UTP)
-                                        nptc_8_4_19_3.UpdateTestResult(TestResult.Pass);
+                                        nptc_8_4_19_3.UpdateTestResult(TestResult.PASS);
                                     else
-                                        nptc_8_4_19_3.UpdateTestResult(TestResult.Fail);
+                                        nptc_8_4_19_3.UpdateTestResult(TestResult.FAIL);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(nptc_8_4_19_3, nptc_8_4_19_response.GlobalPktIndex, nptc_8_4_19_response.dStartTime, nptc_8_4_19_response.dStopTime);
                                 }
                                 else
                                 {
                                     // A missing response is scored as a pass; only a response of
                                     // any type other than UTP is a fail.
-                                    nptc_8_4_19_3.UpdateTestResult(TestResult.Pass);
+                                    nptc_8_4_19_3.UpdateTestResult(TestResult.PASS);
                                     nptc_8_4_19_3.UpdateTestDesc("No response is observed for SRQ/en data packet at " + StaticHelpers.FormatTime(nptc_8_4_19_versPackts[nptc_8_4_19_i].dStartTime, Units._sec), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(nptc_8_4_19_3, nptc_8_4_19_versPackts[nptc_8_4_19_i].GlobalPktIndex, nptc_8_4_19_versPackts[nptc_8_4_19_i].dStartTime, nptc_8_4_19_versPackts[nptc_8_4_19_i].dStopTime);
                                 }
@@ -153,9 +153,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Sub-result 2 passes only when at least two of the SRQ packets counted
                         // above got a response; with one response or none it fails.
                         if (nptc_8_4_19_srqPackets.Count < 2)
-                            nptc_8_4_19_2.UpdateTestResult(TestResult.Fail);
+                            nptc_8_4_19_2.UpdateTestResult(TestResult.FAIL);
                         else
-                            nptc_8_4_19_2.UpdateTestResult(TestResult.Pass);
+                            nptc_8_4_19_2.UpdateTestResult(TestResult.PASS);
                         if (nptc_8_4_19_srqPackets.Count > 0)
                             ModuleHelperTPR.Map_TestResult_Index_Timing(nptc_8_4_19_2, nptc_8_4_19_srqNotsupported.First().GlobalPktIndex, nptc_8_4_19_srqNotsupported.First().dStartTime, nptc_8_4_19_srqNotsupported.First().dStopTime);
                         nptc_8_4_19_2.UpdateTestDesc("Tester sent " + nptc_8_4_19_srqNotsupported.Count.ToString() + " SRQ/en packets.", -1);

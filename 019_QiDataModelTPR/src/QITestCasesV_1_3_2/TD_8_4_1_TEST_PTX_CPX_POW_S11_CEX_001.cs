@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    TestD_8_4_1.UpdateTestResult(TestResult.PASSED);
+                    TestD_8_4_1.UpdateTestResult(TestResult.PASS);
                     TestD_8_4_1.UpdateTestDesc("Tester unable to send atleast two CE packets.");
                     qITest.AddTest(TestD_8_4_1, true);
                 }

@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // passes.
                                     double deltaValue = (Math.Abs(Math.Round(Uro, 3) - Math.Round(Vro, 3)));
                                     if (deltaValue > 0.1)
-                                        qItestVerifyVoltageUro_Vro.UpdateTestResult(TestResult.WARNING);
+                                        qItestVerifyVoltageUro_Vro.UpdateTestResult(TestResult.Warning);
                                     else
                                         qItestVerifyVoltageUro_Vro.UpdateTestResult(TestResult.PASS);
                                     // The difference entry is linked to the -60 packet, not to the

@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // mV step, above 0.1 V, so the result is WARNING.
                                     double deltaValue = Math.Abs(Math.Round(Uro,3) - Math.Round(Vro,3));
                                     if (deltaValue >0.1)
-                                        qItestVerifyVoltageUro_Vro.UpdateTestResult(TestResult.WARNING);
+                                        qItestVerifyVoltageUro_Vro.UpdateTestResult(TestResult.Warning);
                                     else
                                         qItestVerifyVoltageUro_Vro.UpdateTestResult(TestResult.PASS);
                                     // The volt difference is scaled by 1000 so it is shown in

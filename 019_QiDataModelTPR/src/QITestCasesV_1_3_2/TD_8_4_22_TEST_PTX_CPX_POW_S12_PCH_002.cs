@@ -68,7 +68,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return nBreak;
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (VoltageRegulationAfter35R != null)
                         {
                             qIMsgs = qIPhaseControl.qIMsgs.FindAll(x => x.dStartTime > VoltageRegulationAfter35R.dStartTime);
-                            qITest_TPhase.UpdateTestResult(TestResult.Passed);
+                            qITest_TPhase.UpdateTestResult(TestResult.PASS);
                             qITest.AddTest(qITest_TPhase);
 
                             List<MsgType> listofmsgs = new List<MsgType>();
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                qITest_interval.UpdateTestResult(TestResult.Incomplete);
+                                qITest_interval.UpdateTestResult(TestResult.INCOMPLETE);
                                 qITest_interval.UpdateTestDesc("TPR unable to send atleast 2 CE packets");
                             }
                             qITest.AddTest(qITest_interval);
@@ -149,10 +149,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             if (qIMsgs_CE.Count >= 5)
                             {
-                                qITest_gainedExpCE.UpdateTestResult(TestResult.Passed);
+                                qITest_gainedExpCE.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_gainedExpCE, qIMsgs_CE.First().GlobalPktIndex, qIMsgs_CE.First().dStartTime, qIMsgs_CE.Last().dStartTime);
                             }
-                            else qITest_gainedExpCE.UpdateTestResult(TestResult.Incomplete);
+                            else qITest_gainedExpCE.UpdateTestResult(TestResult.INCOMPLETE);
                             qITest_gainedExpCE.UpdateTestDesc("Tester sent " + qIMsgs_CE.Count.ToString() + " CE packets with -60 value");
                             qITest.AddTest(qITest_gainedExpCE);
                             int count = 0;
@@ -184,12 +184,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
 
 
-                                    qITest_gainURo.UpdateTestResult(TestResult.Passed);
+                                    qITest_gainURo.UpdateTestResult(TestResult.PASS);
                                     qITest_gainURo.UpdateTestDesc(string.Format("Measured Uro{0} is ", count) + StaticHelpers.FormatVolt(Uro, Units.VoltMilli, 3) + " at " + StaticHelpers.FormatTime(qIMsgs[i].dStartTime - 0.01));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_gainURo, qIMsgs[i].GlobalPktIndex, qIMsgs[i].dStartTime - 0.01, qIMsgs[i].dStartTime - 0.01);
 
                                     m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Uro", (qIMsgs[i].dStartTime - 0.01).ToString(), Uro.ToString(), Measurement_Unit.mV, "None"));
-                                    qITest_gainVRo.UpdateTestResult(TestResult.Passed);
+                                    qITest_gainVRo.UpdateTestResult(TestResult.PASS);
                                     qITest_gainVRo.UpdateTestDesc(string.Format("Measured Vro{0} is ", count) + StaticHelpers.FormatVolt(Vro, Units.VoltMilli, 3) + " at " + StaticHelpers.FormatTime(qIMsgs[i].dStopTime + 0.0995));
                                     // The mapped Vro timing and the recorded Vro timestamp are
                                     // taken from the start time, not the stop time used for
@@ -202,8 +202,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // difference above 0.1 fails. For example, 5.123 and 5.010
                                     // give 0.113, which fails.
                                     double Vdelta = Math.Abs(Math.Round(Uro, 3) - Math.Round(Vro, 3));
-                                    if (Vdelta > 0.1) qITest_calcDelta.UpdateTestResult(TestResult.Failed);
-                                    else qITest_calcDelta.UpdateTestResult(TestResult.Passed);
+                                    if (Vdelta > 0.1) qITest_calcDelta.UpdateTestResult(TestResult.FAIL);
+                                    else qITest_calcDelta.UpdateTestResult(TestResult.PASS);
                                     // The stored difference is multiplied by 1000 only for
                                     // display.
                                     qITest_calcDelta.UpdateTestDesc(string.Format("Measured Voltage difference Uro{0} - Vro{1} is ", count, count) + StaticHelpers.FormatVolt(Vdelta * 1000, Units.Microvolt, 3));
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qITest_TPhase.UpdateTestResult(TestResult.Incomplete);
+                            qITest_TPhase.UpdateTestResult(TestResult.INCOMPLETE);
                             qITest_TPhase.UpdateTestDesc("TPR unable to regulate the power level to its target operating point.");
                             qITest.AddTest(qITest_TPhase);
 
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITest_TPhase.UpdateTestResult(TestResult.Incomplete);
+                        qITest_TPhase.UpdateTestResult(TestResult.INCOMPLETE);
                         qITest_TPhase.UpdateTestDesc("TPR unable to regulate the power level to its target operating point.");
                         qITest.AddTest(qITest_TPhase);
 
@@ -249,14 +249,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITest_gainPCH.UpdateTestResult(TestResult.Incomplete);
+                        qITest_gainPCH.UpdateTestResult(TestResult.INCOMPLETE);
                         qITest_gainPCH.UpdateTestDesc("Tester failed to send PCH packet.");
                         qITest.AddTest(qITest_gainPCH);
                     }
                 }
                 else
                 {
-                    qITest_TPhase.UpdateTestResult(TestResult.Incomplete);
+                    qITest_TPhase.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest_TPhase.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with CE -60.");
                     qITest.AddTest(qITest_TPhase);
                 }

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 PTx's not supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             }
             return nBreak;
         }
@@ -99,9 +99,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // published.
             testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (qIPhaseControl != null)
                 {
                     {
-                        qITest_TPhase.UpdateTestResult(TestResult.Passed);
+                        qITest_TPhase.UpdateTestResult(TestResult.PASS);
                         QIMsg expectedQIpacket_ADCout = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.ADC_authenticationcontrol, MsgDecodedEnum.AdCAuthneticationResult, 0);
                         // 0x02 selects ADC packets by their upper four bits; the lower bits are
                         // then checked separately.
@@ -144,9 +144,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(expectedQIpacket.iMsgElements, MsgDecodedEnum.ADCLowerbits);
                             if (qIMsgElement == null || qIMsgElement.DecodedVal != 0x0F)
-                                qITest_reqained_adc_0F.UpdateTestResult(TestResult.Incomplete);
+                                qITest_reqained_adc_0F.UpdateTestResult(TestResult.INCOMPLETE);
                             else
-                                qITest_reqained_adc_0F.UpdateTestResult(TestResult.Passed);
+                                qITest_reqained_adc_0F.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_reqained_adc_0F, expectedQIpacket.GlobalPktIndex, expectedQIpacket.dStartTime, expectedQIpacket.dStopTime);
                             // The description shows the parameter value while the pass check uses
                             // DecodedVal; "NA" is printed when the element is missing.
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qITest_reqained_adc_0F.UpdateTestResult(TestResult.Incomplete);
+                            qITest_reqained_adc_0F.UpdateTestResult(TestResult.INCOMPLETE);
                             qITest_reqained_adc_0F.UpdateTestDesc("Tester failed to send ADC data packet.");
                             // This adds the REQ2 result, and the add after the phase branch adds
                             // the same object again.
@@ -166,9 +166,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // strictly between 1 and 5 time units after the authentication-control
                             // packet; with control at 10.0 only 11.0 to 15.0 exclusive passes.
                             if (expectedQIpacket.dStartTime > expectedQIpacket_ADCout.dStartTime + 1 && expectedQIpacket.dStartTime < expectedQIpacket_ADCout.dStartTime + 5)
-                                qITest_reqained_adc_0F.UpdateTestResult(TestResult.Passed);
+                                qITest_reqained_adc_0F.UpdateTestResult(TestResult.PASS);
                             else
-                                qITest_reqained_adc_0F.UpdateTestResult(TestResult.Incomplete);
+                                qITest_reqained_adc_0F.UpdateTestResult(TestResult.INCOMPLETE);
                             qITest_reqained_adc_0F.UpdateTestDesc("ADC packet is observed at " + StaticHelpers.FormatTime(expectedQIpacket.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(expectedQIpacket_ADCout.dStartTime + 1) + "~" + StaticHelpers.FormatTime(expectedQIpacket_ADCout.dStartTime + 5) + " ]");
                         }
 
@@ -198,15 +198,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Both Status and End Power Transfer replies count as a pass;
                                     // any other response type fails.
                                     if (expectedQIpacket_resp != null && expectedQIpacket_resp.msgType == MsgType.Status || ((expectedQIpacket_resp != null) && (expectedQIpacket_resp.msgType == MsgType.EndPowerTransfer)))
-                                        qITest_reqained_adc_ACK.UpdateTestResult(TestResult.Passed);
+                                        qITest_reqained_adc_ACK.UpdateTestResult(TestResult.PASS);
                                     else
-                                        qITest_reqained_adc_ACK.UpdateTestResult(TestResult.Failed);
+                                        qITest_reqained_adc_ACK.UpdateTestResult(TestResult.FAIL);
                                     qITest_reqained_adc_ACK.UpdateTestDesc("Response generated for ADC/auth data packet is " + expectedQIpacket_resp.msgType.ToString() + " at " + StaticHelpers.FormatTime(expectedQIpacket_resp.dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_reqained_adc_ACK, expectedQIpacket_resp.GlobalPktIndex, expectedQIpacket_resp.dStartTime, expectedQIpacket_resp.dStopTime);
                                 }
                                 else
                                 {
-                                    qITest_reqained_adc_ACK.UpdateTestResult(TestResult.Incomplete);
+                                    qITest_reqained_adc_ACK.UpdateTestResult(TestResult.INCOMPLETE);
                                     qITest_reqained_adc_ACK.UpdateTestDesc("No response is generated for ADC/auth data packet at " + StaticHelpers.FormatTime(qIMsgs[i].dStartTime));
                                 }
                                 qITest.AddTest(qITest_reqained_adc_ACK);
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 qITest_reqained_adc_ACK = new QITestResult("TD_8_4_24 : Verify Response of ADC/auth packet", (int)RequirementEnum.REQ3);
                             }
 
-                            qITest_reqained_adc_ACK.UpdateTestResult(TestResult.Incomplete);
+                            qITest_reqained_adc_ACK.UpdateTestResult(TestResult.INCOMPLETE);
                             qITest_reqained_adc_ACK.UpdateTestDesc("Tester unable to send atleast 5 ADC packets to take the responses.");
                             qITest.AddTest(qITest_reqained_adc_ACK);
                         }
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    qITest_TPhase.UpdateTestResult(TestResult.Incomplete);
+                    qITest_TPhase.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest_TPhase.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADC packet.");
                 }
 

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
            }
            else
            {
-            testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+            testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
            }            
             return ReturnValue;
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // the most ADT/4o messages, so a short or aborted power phase does not decide
                     // the later checks.
                     Power_Transfer_Check = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Type_Power, MsgType.T_Neg_ADT_OR_MSG_ADT);
-                    PowerTransferPhase.UpdateTestResult(TestResult.Pass);
+                    PowerTransferPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PowerTransferPhase);                      
                     // The ping frame inside the chosen power phase is the time reference for the
                     // ADT start window below.
@@ -131,14 +131,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // window of 11.0 to 15.0 s, and both bounds are exclusive, so exactly
                             // 11.0 or 15.0 fails.
                             if (ADT_Check.dStartTime < ping_Msg1.dStartTime + 5 && ADT_Check.dStartTime > ping_Msg1.dStartTime + 1)
-                                Validate_ADT_Packet.UpdateTestResult(TestResult.Pass);
+                                Validate_ADT_Packet.UpdateTestResult(TestResult.PASS);
                             else
-                                Validate_ADT_Packet.UpdateTestResult(TestResult.Fail);
+                                Validate_ADT_Packet.UpdateTestResult(TestResult.FAIL);
                             Validate_ADT_Packet.UpdateTestDesc($"ADT/4o packet is sent at {StaticHelpers.FormatTime(ADT_Check.dStartTime)}  Limits[ {StaticHelpers.FormatTime(ping_Msg1.dStartTime + 1)}~{StaticHelpers.FormatTime(ping_Msg1.dStartTime + 5)} ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Validate_ADT_Packet, ADT_Check.GlobalPktIndex, ADT_Check.dStartTime, ADT_Check.dStopTime);
                             qITest.AddTest(Validate_ADT_Packet);
                         }
-                        else { Validate_ADT_Packet.UpdateTestResult(TestResult.Fail); Validate_ADT_Packet.UpdateTestDesc($"Tester failed to send ADT/4o data packet."); qITest.AddTest(Validate_ADT_Packet); }
+                        else { Validate_ADT_Packet.UpdateTestResult(TestResult.FAIL); Validate_ADT_Packet.UpdateTestDesc($"Tester failed to send ADT/4o data packet."); qITest.AddTest(Validate_ADT_Packet); }
 
                         //Validate_Response timing and estimation
                         var QIADTMessages = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(Power_Transfer_Check.qIMsgs, MsgType.T_Neg_ADT_OR_MSG_ADT);
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // other decoded response still counts as received but is only
                                     // a warning, not a fail.
                                     if ((ADT_Resp_Check != null && ADT_Resp_Check.msgType == MsgType.T_OR_MSG_Config) || (ADT_Resp_Check != null && ADT_Resp_Check.msgType == MsgType.T_EPT_MSG))
-                                        Verify_Response_Packet.UpdateTestResult(TestResult.Pass); 
+                                        Verify_Response_Packet.UpdateTestResult(TestResult.PASS); 
                                     else
                                         Verify_Response_Packet.UpdateTestResult(TestResult.Warning);                                    
                                     Verify_Response_Packet.UpdateTestDesc($"Response generated for ADT/4o data packet is {ADT_Resp_Check.msgType.ToString()} at {StaticHelpers.FormatTime(ADT_Resp_Check.dStartTime)}");
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    Verify_Response_Packet.UpdateTestResult(TestResult.Fail);
+                                    Verify_Response_Packet.UpdateTestResult(TestResult.FAIL);
                                     Verify_Response_Packet.UpdateTestDesc($"No response is generated for ADT/4o data packet at {StaticHelpers.FormatTime(QIADTMessages[noofadt_cnt].dStartTime)}");
                                 }
                                 qITest.AddTest(Verify_Response_Packet);
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     Response_Pkt_Timings.UpdateTestDesc("5 responses not received within 60 sec");
-                                    Response_Pkt_Timings.UpdateTestResult(TestResult.Fail);
+                                    Response_Pkt_Timings.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(Response_Pkt_Timings);
                                 }
 
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {                                                               
                                 Response_Pkt_Timings.UpdateTestDesc("5 responses not received within 60 sec");
-                                Response_Pkt_Timings.UpdateTestResult(TestResult.Fail);
+                                Response_Pkt_Timings.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Response_Pkt_Timings);
                             }
                         }
@@ -225,18 +225,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if ((QIHelper.QIAppmode == QIAppMode.QI_1_3_V_Integrated) || (QIHelper.QIAppmode == QIAppMode.QI_1_3_V_Integrated_PTXonlyv1_3_v1_v6_v7))
                                 Verify_Response_Packet = new QiDataResultsModel.QITestResult("TD_8_4_25 : Verify Response of ADT/4o packet", 3);
 
-                            Verify_Response_Packet.UpdateTestResult(TestResult.Fail);
+                            Verify_Response_Packet.UpdateTestResult(TestResult.FAIL);
                             Verify_Response_Packet.UpdateTestDesc($"Tester unable to send atleast 5 ADT/4o packets");
                             qITest.AddTest(Verify_Response_Packet);
 
                         }
 
                     }
-                    else { Validate_ADT_Packet.UpdateTestResult(TestResult.Fail); Validate_ADT_Packet.UpdateTestDesc($"Tester failed to send RP/0 data packet."); qITest.AddTest(Validate_ADT_Packet); }
+                    else { Validate_ADT_Packet.UpdateTestResult(TestResult.FAIL); Validate_ADT_Packet.UpdateTestDesc($"Tester failed to send RP/0 data packet."); qITest.AddTest(Validate_ADT_Packet); }
                 }
                 else
                 {
-                    PowerTransferPhase.UpdateTestResult(TestResult.Fail);
+                    PowerTransferPhase.UpdateTestResult(TestResult.FAIL);
                     PowerTransferPhase.UpdateTestDesc($"BSUT could not enter into Power Transfer Phase with ADT/4o packets.");
                     qITest.AddTest(PowerTransferPhase);                    
                 }
@@ -327,7 +327,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
            }
            else
            {
-            testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+            testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
            }            
             return ReturnValue;
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (Power_Transfer_Check != null)
                 {
                     Power_Transfer_Check = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Type_Power, MsgType.T_ADT_5e_MSG);
-                    PowerTransferPhase.UpdateTestResult(TestResult.Pass);
+                    PowerTransferPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PowerTransferPhase);                      
                     QIMsg ping_Msg1 = ObjComm.objhelper.GetExpectedQIMessage(Power_Transfer_Check.qIMsgs, MsgType.T_PING_FRAME_MSG, MsgDecodedEnum.PingFrame, 0);
                     if (ping_Msg1 != null)
@@ -366,14 +366,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // case; e.g. ping at 10.0 s allows 11.0 to 15.0 s, both bounds
                             // excluded.
                             if (ADT_Check.dStartTime < ping_Msg1.dStartTime + 5 && ADT_Check.dStartTime > ping_Msg1.dStartTime + 1)
-                                Validate_ADT_Packet.UpdateTestResult(TestResult.Pass);
+                                Validate_ADT_Packet.UpdateTestResult(TestResult.PASS);
                             else
-                                Validate_ADT_Packet.UpdateTestResult(TestResult.Fail);
+                                Validate_ADT_Packet.UpdateTestResult(TestResult.FAIL);
                             Validate_ADT_Packet.UpdateTestDesc($"ADT/5e packet is sent at {StaticHelpers.FormatTime(ADT_Check.dStartTime)}  Limits[ {StaticHelpers.FormatTime(ping_Msg1.dStartTime + 1)}~{StaticHelpers.FormatTime(ping_Msg1.dStartTime + 5)} ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Validate_ADT_Packet, ADT_Check.GlobalPktIndex, ADT_Check.dStartTime, ADT_Check.dStopTime);
                             qITest.AddTest(Validate_ADT_Packet);
                         }
-                        else { Validate_ADT_Packet.UpdateTestResult(TestResult.Fail); Validate_ADT_Packet.UpdateTestDesc($"Tester failed to send ADT/5e data packet."); qITest.AddTest(Validate_ADT_Packet); }
+                        else { Validate_ADT_Packet.UpdateTestResult(TestResult.FAIL); Validate_ADT_Packet.UpdateTestDesc($"Tester failed to send ADT/5e data packet."); qITest.AddTest(Validate_ADT_Packet); }
 
                         //Validate_Response timing and estimation
                         var QIADTMessages = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(Power_Transfer_Check.qIMsgs, MsgType.T_ADT_5e_MSG);
@@ -394,7 +394,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (ADT_Resp_Check != null)
                                 {
                                     if ((ADT_Resp_Check != null && ADT_Resp_Check.msgType == MsgType.T_OR_MSG_Config) || (ADT_Resp_Check != null && ADT_Resp_Check.msgType == MsgType.T_EPT_MSG))
-                                        Verify_Response_Packet.UpdateTestResult(TestResult.Pass); 
+                                        Verify_Response_Packet.UpdateTestResult(TestResult.PASS); 
                                     else
                                         Verify_Response_Packet.UpdateTestResult(TestResult.Warning);                                    
                                     Verify_Response_Packet.UpdateTestDesc($"Response generated for ADT/5e data packet is {ADT_Resp_Check.msgType.ToString()} at {StaticHelpers.FormatTime(ADT_Resp_Check.dStartTime)}");
@@ -402,7 +402,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    Verify_Response_Packet.UpdateTestResult(TestResult.Fail);
+                                    Verify_Response_Packet.UpdateTestResult(TestResult.FAIL);
                                     Verify_Response_Packet.UpdateTestDesc($"No response is generated for ADT/5e data packet at {StaticHelpers.FormatTime(QIADTMessages[noofadt_cnt].dStartTime)}");
                                 }
                                 qITest.AddTest(Verify_Response_Packet);
@@ -426,7 +426,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     Response_Pkt_Timings.UpdateTestDesc("5 responses not received within 60 sec");
-                                    Response_Pkt_Timings.UpdateTestResult(TestResult.Fail);
+                                    Response_Pkt_Timings.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(Response_Pkt_Timings);
                                 }
 
@@ -434,7 +434,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {                                                               
                                 Response_Pkt_Timings.UpdateTestDesc("5 responses not received within 60 sec");
-                                Response_Pkt_Timings.UpdateTestResult(TestResult.Fail);
+                                Response_Pkt_Timings.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Response_Pkt_Timings);
                             }
                         }
@@ -444,18 +444,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if ((QIHelper.QIAppmode == QIAppMode.QI_1_3_V_Integrated) || (QIHelper.QIAppmode == QIAppMode.QI_1_3_V_Integrated_PTXonlyv1_3_v1_v6_v7))
                                 Verify_Response_Packet = new QiDataResultsModel.QITestResult("TD_8_4_25 : Verify Response of ADT/5e packet", 3);
 
-                            Verify_Response_Packet.UpdateTestResult(TestResult.Fail);
+                            Verify_Response_Packet.UpdateTestResult(TestResult.FAIL);
                             Verify_Response_Packet.UpdateTestDesc($"Tester unable to send atleast 5 ADT/5e packets");
                             qITest.AddTest(Verify_Response_Packet);
 
                         }
 
                     }
-                    else { Validate_ADT_Packet.UpdateTestResult(TestResult.Fail); Validate_ADT_Packet.UpdateTestDesc($"Tester failed to send RP/0 data packet."); qITest.AddTest(Validate_ADT_Packet); }
+                    else { Validate_ADT_Packet.UpdateTestResult(TestResult.FAIL); Validate_ADT_Packet.UpdateTestDesc($"Tester failed to send RP/0 data packet."); qITest.AddTest(Validate_ADT_Packet); }
                 }
                 else
                 {
-                    PowerTransferPhase.UpdateTestResult(TestResult.Fail);
+                    PowerTransferPhase.UpdateTestResult(TestResult.FAIL);
                     PowerTransferPhase.UpdateTestDesc($"BSUT could not enter into Power Transfer Phase with ADT/5e packets.");
                     qITest.AddTest(PowerTransferPhase);                    
                 }

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", (int)TDA9_Constants.TDA9ModuleErrorCodes.DATA_ERROR);
             }
             return ret;
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The phase with the most ADT/1e messages is used for every later check.
                     PolPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PTX, MsgType.ADT_1E);
-                    Pol_testCase.UpdateTestResult(TestResult.PASSED);
+                    Pol_testCase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Pol_testCase, true);
                     QIMsg modeMsg = ObjComm.objhelper.GetExpectedQIMessage(PolPhase.qIMsgs, MsgType.Control, MsgDecodedEnum.DecodedCTL, 0);
                     if (modeMsg != null)
@@ -129,16 +129,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Exclusive window: control at 10.0 s means the packet must fall
                             // strictly between 11.0 and 15.0 s.
                             if (CommonModeInfoMsg.dStartTime < modeMsg.dStartTime + 5.0 && CommonModeInfoMsg.dStartTime > modeMsg.dStartTime + 1.0)
-                                ADTtestCase.UpdateTestResult(TestResult.PASSED);
+                                ADTtestCase.UpdateTestResult(TestResult.PASS);
                             else
-                                ADTtestCase.UpdateTestResult(TestResult.FAILED);
+                                ADTtestCase.UpdateTestResult(TestResult.FAIL);
                             ADTtestCase.UpdateTestDesc("ADT/1e packet is sent at " + StaticHelpers.FormatTime(CommonModeInfoMsg.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(modeMsg.dStartTime + 1.0) + "~" + StaticHelpers.FormatTime(modeMsg.dStartTime + 5.0) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ADTtestCase, CommonModeInfoMsg.GlobalPktIndex, CommonModeInfoMsg.dStartTime, CommonModeInfoMsg.dStopTime);
                             qITest.AddTest(ADTtestCase);
                         }
                         else
                         {
-                            ADTtestCase.UpdateTestResult(TestResult.FAILED);
+                            ADTtestCase.UpdateTestResult(TestResult.FAIL);
                             ADTtestCase.UpdateTestDesc("Tester failed to send ADT/1e data packet.");
                             qITest.AddTest(ADTtestCase);
                         }
@@ -166,14 +166,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     // ACK or NAK passes; any other reply type is Not_Determined.
                                     if (reply != null && (reply.msgType == (int)MsgType.ACK || reply.msgType == (int)MsgType.NAK))
-                                        ADTrespTestCase.UpdateTestResult(TestResult.PASSED);
+                                        ADTrespTestCase.UpdateTestResult(TestResult.PASS);
                                     else ADTrespTestCase.UpdateTestResult(TestResult.Not_Determined);
                                     ADTrespTestCase.UpdateTestDesc("Response generated for ADT/1e data packet is " + reply.msgType.ToString() + " at " + StaticHelpers.FormatTime(reply.dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(ADTrespTestCase, reply.GlobalPktIndex, reply.dStartTime, reply.dStopTime);
                                 }
                                 else
                                 {
-                                    ADTrespTestCase.UpdateTestResult(TestResult.FAILED);
+                                    ADTrespTestCase.UpdateTestResult(TestResult.FAIL);
                                     ADTrespTestCase.UpdateTestDesc("No response is generated for ADT/1e data packet at " + StaticHelpers.FormatTime(commoninfoPackets[i].dStartTime));
                                 }
                                 qITest.AddTest(ADTrespTestCase);
@@ -194,14 +194,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     ADTrespTimeTestCase.UpdateTestDesc("5 responses not received within 60 sec");
-                                    ADTrespTimeTestCase.UpdateTestResult(TestResult.FAILED);
+                                    ADTrespTimeTestCase.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(ADTrespTimeTestCase, true);
                                 }
                             }
                             else
                             {
                                 ADTrespTimeTestCase.UpdateTestDesc("5 responses not received within 60 sec");
-                                ADTrespTimeTestCase.UpdateTestResult(TestResult.FAILED);
+                                ADTrespTimeTestCase.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(ADTrespTimeTestCase, true);
                             }
                         }
@@ -212,14 +212,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 ADTrespTestCase = new QITestResult("TD_8_4_25 : Verify Response of ADT/1e packet", (int)ComplianceSubtestEnum.FSK_ADTResponse);
                             }
-                            ADTrespTestCase.UpdateTestResult(TestResult.FAILED);
+                            ADTrespTestCase.UpdateTestResult(TestResult.FAIL);
                             ADTrespTestCase.UpdateTestDesc("Tester unable to send atleast 5 ADT/1e packets");
                             qITest.AddTest(ADTrespTestCase);
                         }
                     }
                     else
                     {
-                        ADTtestCase.UpdateTestResult(TestResult.FAILED);
+                        ADTtestCase.UpdateTestResult(TestResult.FAIL);
                         // The message names RP/0 while the missing item is the reference control
                         // packet.
                         ADTtestCase.UpdateTestDesc("Tester failed to send RP/0 data packet.");
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    Pol_testCase.UpdateTestResult(TestResult.FAILED);
+                    Pol_testCase.UpdateTestResult(TestResult.FAIL);
                     Pol_testCase.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/1e packets.");
                     qITest.AddTest(Pol_testCase);
                 }

@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Result_Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // lookups use this phase, not the first match.
                     qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType._0x27_);
                     // set qiTests result
-                    qiPowerTransferPhasePresent.UpdateTestResult(TestResult.Test_Result_Passed);
+                    qiPowerTransferPhasePresent.UpdateTestResult(TestResult.PASS);
                     
                     // add to master
                     qITest.AddTest(qiPowerTransferPhasePresent, true);
@@ -189,9 +189,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // timing check
                             if (adt.dStartTime < pingExp.dStartTime + 5 && adt.dStartTime > pingExp.dStartTime + 1)
-                                qiCheckADTPacket.UpdateTestResult(TestResult.Test_Result_Passed);
+                                qiCheckADTPacket.UpdateTestResult(TestResult.PASS);
                             else
-                                qiCheckADTPacket.UpdateTestResult(TestResult.Test_Result_Failed);
+                                qiCheckADTPacket.UpdateTestResult(TestResult.FAIL);
 
                             // The limits are printed as absolute times so the report shows the
                             // window the packet fell outside.
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             // could not find ADT packet, bail out
-                            qiCheckADTPacket.UpdateTestResult(TestResult.Test_Result_Failed);
+                            qiCheckADTPacket.UpdateTestResult(TestResult.FAIL);
                             qiCheckADTPacket.UpdateTestDesc("Tester failed to send ADT/2o data packet.");
                             qITest.AddTest(qiCheckADTPacket, true);
                         }
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Only 0xAAFF and 0xAAE9 pass. Any other response is reported
                                     // as DNP, not as a failure.
                                     if ((int)respif.msgType == 0xAAFF || (int)respif.msgType == 0xAAE9)
-                                        qiCheckResponse.UpdateTestResult(TestResult.Test_Result_Passed);
+                                        qiCheckResponse.UpdateTestResult(TestResult.PASS);
                                     else
                                         qiCheckResponse.UpdateTestResult(TestResult.Test_Result_DNP);
                                     qiCheckResponse.UpdateTestDesc("Response generated for ADT/2o data packet is " + respif.msgType.ToString() + " at " + StaticHelpers.FormatTime(respif.dStartTime, Units.TimeInSec));
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qiCheckResponse.UpdateTestResult(TestResult.Test_Result_Failed);
+                                    qiCheckResponse.UpdateTestResult(TestResult.FAIL);
                                     qiCheckResponse.UpdateTestDesc("No response is generated for ADT/2o data packet at " + StaticHelpers.FormatTime(adts[it].dStartTime, Units.TimeInSec));
 
                                 }
@@ -286,14 +286,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                else
                                 {
                                     qicheckTimingbetweenResponses.UpdateTestDesc("5 responses not received within 60 sec");
-                                    qicheckTimingbetweenResponses.UpdateTestResult(TestResult.Test_Result_Failed);
+                                    qicheckTimingbetweenResponses.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(qicheckTimingbetweenResponses, true);
                                 }
                             }
                             else
                             {
                                 qicheckTimingbetweenResponses.UpdateTestDesc("5 responses not received within 60 sec");
-                                qicheckTimingbetweenResponses.UpdateTestResult(TestResult.Test_Result_Failed);
+                                qicheckTimingbetweenResponses.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qicheckTimingbetweenResponses, true);
                             }
                         }
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 qiCheckResponse = new QITestResult("TD_8_4_25 : Verify Response of ADT/2o packet", 3);
                             }
-                            qiCheckResponse.UpdateTestResult(TestResult.Test_Result_Failed);
+                            qiCheckResponse.UpdateTestResult(TestResult.FAIL);
                             qiCheckResponse.UpdateTestDesc("Tester unable to send atleast 5 ADT/2o packets");
                             qITest.AddTest(qiCheckResponse, true);
                         }
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         // could not find RP0 packet, bail out
-                        qiCheckADTPacket.UpdateTestResult(TestResult.Test_Result_Failed);
+                        qiCheckADTPacket.UpdateTestResult(TestResult.FAIL);
                         qiCheckADTPacket.UpdateTestDesc("Tester failed to send RP/0 data packet.");
                         qITest.AddTest(qiCheckADTPacket, true);
                     }
@@ -322,7 +322,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    qiPowerTransferPhasePresent.UpdateTestResult(TestResult.Test_Result_Failed);
+                    qiPowerTransferPhasePresent.UpdateTestResult(TestResult.FAIL);
                     qiPowerTransferPhasePresent.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/2o packets.");
                     qITest.AddTest(qiPowerTransferPhasePresent, true);
                 }

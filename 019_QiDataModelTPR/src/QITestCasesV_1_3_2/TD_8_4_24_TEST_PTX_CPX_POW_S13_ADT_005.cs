@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Result_Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Later checks use the power transfer phase holding the most 0x36 messages.
                     qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType._0x36_);
                     // set qiTests result
-                    qiPowerTransferPhasePresent.UpdateTestResult(TestResult.Test_Result_Passed);
+                    qiPowerTransferPhasePresent.UpdateTestResult(TestResult.PASS);
 
                     // add to master
                     qITest.AddTest(qiPowerTransferPhasePresent, true);
@@ -179,9 +179,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // timing check
                             if (adt.dStartTime < pingExp.dStartTime + 5 && adt.dStartTime > pingExp.dStartTime + 1)
-                                qiCheckADTPacket.UpdateTestResult(TestResult.Test_Result_Passed);
+                                qiCheckADTPacket.UpdateTestResult(TestResult.PASS);
                             else
-                                qiCheckADTPacket.UpdateTestResult(TestResult.Test_Result_Failed);
+                                qiCheckADTPacket.UpdateTestResult(TestResult.FAIL);
 
                             qiCheckADTPacket.UpdateTestDesc("ADT/3e packet is sent at " + StaticHelpers.FormatTime(adt.dStartTime, Units.TimeInSec) + " Limits[ " + StaticHelpers.FormatTime(pingExp.dStartTime + 1, Units.TimeInSec) + "~" + StaticHelpers.FormatTime(pingExp.dStartTime + 5, Units.TimeInSec) + " ]");
 
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             // could not find ADT packet, bail out
-                            qiCheckADTPacket.UpdateTestResult(TestResult.Test_Result_Failed);
+                            qiCheckADTPacket.UpdateTestResult(TestResult.FAIL);
                             qiCheckADTPacket.UpdateTestDesc("Tester failed to send ADT/3e data packet.");
                             qITest.AddTest(qiCheckADTPacket, true);
                         }
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // A response other than 0xAAFF or 0xAAE9 is reported as DNP,
                                     // not as a failure.
                                     if ((int)respif.msgType == 0xAAFF || (int)respif.msgType == 0xAAE9)
-                                        qiCheckResponse.UpdateTestResult(TestResult.Test_Result_Passed);
+                                        qiCheckResponse.UpdateTestResult(TestResult.PASS);
                                     else
                                         qiCheckResponse.UpdateTestResult(TestResult.Test_Result_DNP);
                                     qiCheckResponse.UpdateTestDesc("Response generated for ADT/3e data packet is " + respif.msgType.ToString() + " at " + StaticHelpers.FormatTime(respif.dStartTime, Units.TimeInSec));
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qiCheckResponse.UpdateTestResult(TestResult.Test_Result_Failed);
+                                    qiCheckResponse.UpdateTestResult(TestResult.FAIL);
                                     qiCheckResponse.UpdateTestDesc("No response is generated for ADT/3e data packet at " + StaticHelpers.FormatTime(adts[it].dStartTime, Units.TimeInSec));
 
                                 }
@@ -268,14 +268,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qicheckTimingbetweenResponses.UpdateTestDesc("5 responses not received within 60 sec");
-                                    qicheckTimingbetweenResponses.UpdateTestResult(TestResult.Test_Result_Failed);
+                                    qicheckTimingbetweenResponses.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(qicheckTimingbetweenResponses, true);
                                 }
                             }
                             else
                             {
                                 qicheckTimingbetweenResponses.UpdateTestDesc("5 responses not received within 60 sec");
-                                qicheckTimingbetweenResponses.UpdateTestResult(TestResult.Test_Result_Failed);
+                                qicheckTimingbetweenResponses.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qicheckTimingbetweenResponses, true);
                             }
                         }
@@ -287,7 +287,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 qiCheckResponse = new QITestResult("TD_8_4_25 : Verify Response of ADT/3e packet", 3);
                             }
-                            qiCheckResponse.UpdateTestResult(TestResult.Test_Result_Failed);
+                            qiCheckResponse.UpdateTestResult(TestResult.FAIL);
                             qiCheckResponse.UpdateTestDesc("Tester unable to send atleast 5 ADT/3e packets");
                             qITest.AddTest(qiCheckResponse, true);
                         }
@@ -296,7 +296,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         // could not find RP0 packet, bail out
-                        qiCheckADTPacket.UpdateTestResult(TestResult.Test_Result_Failed);
+                        qiCheckADTPacket.UpdateTestResult(TestResult.FAIL);
                         qiCheckADTPacket.UpdateTestDesc("Tester failed to send RP/0 data packet.");
                         qITest.AddTest(qiCheckADTPacket, true);
                     }
@@ -304,7 +304,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    qiPowerTransferPhasePresent.UpdateTestResult(TestResult.Test_Result_Failed);
+                    qiPowerTransferPhasePresent.UpdateTestResult(TestResult.FAIL);
                     qiPowerTransferPhasePresent.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/3e packets.");
                     qITest.AddTest(qiPowerTransferPhasePresent, true);
                 }

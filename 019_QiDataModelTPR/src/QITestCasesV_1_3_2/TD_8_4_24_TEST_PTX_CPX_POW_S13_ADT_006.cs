@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qIPhase = m_ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Int_PowerTransfer_ID, MsgType.ADTResponse);
 
                     // Power transfer counts as reached here, before any packet timing is checked.
-                    qITestResulttd24_1.UpdateTestResult(TestResult.Pass);
+                    qITestResulttd24_1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestResulttd24_1);
                     // The INCOMPLETE message is the time reference: the first ADT packet must
                     // start more than 1 and less than 5 time units after it.
@@ -207,9 +207,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Both bounds are strict, so 1.0 and 5.0 exactly fail; e.g. reference
                             // 10.0 passes only 11.0 < t < 15.0.
                             if (RPPacket.dStartTime < incompletelowerbound.dStartTime + 5 && RPPacket.dStartTime > incompletelowerbound.dStartTime + 1)
-                                qITestResult.UpdateTestResult(TestResult.Pass);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                             else
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
 
                             qITestResult.UpdateTestDesc("ADT/3o packet is sent at " + StaticHelpers.FormatTime(RPPacket.dStartTime) + " Limits[ " +
                                 StaticHelpers.FormatTime((incompletelowerbound.dStartTime + 1)) + "~" + StaticHelpers.FormatTime((incompletelowerbound.dStartTime + 5)) + " ]");
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // On this branch the failed result is not added to qITest, so the
                             // missing first ADT packet is never reported.
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc("Tester failed to send ADT/3o data packet.");
                         }
                         // At least five ADT packets in the phase are needed; only the first five
@@ -268,9 +268,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // A response that is neither SST nor CE_SST is marked
                                     // TestNotSelected, not Fail.
                                     if (qiSSTRENresp?.msgType == MessageEnum.CommandSST || qiSSTRENresp?.msgType == MessageEnum.CommandCE_SST)
-                                        qITestResult.UpdateTestResult(TestResult.Pass);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                     else
-                                        qITestResult.UpdateTestResult(TestResult.TestNotSelected);
+                                        qITestResult.UpdateTestResult(TestResult.NotSelected);
 
                                     qITestResult.UpdateTestDesc("Response generated for ADT/3o data packet is " + qiSSTRENresp.msgType.ToString() + " at " + StaticHelpers.FormatTime(qiSSTRENresp.dStartTime));
                                     /*To map validated testcase result with the Received messages packets index in the log file*/
@@ -279,7 +279,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Fail);
+                                    qITestResult.UpdateTestResult(TestResult.FAIL);
                                     qITestResult.UpdateTestDesc("No response is generated for ADT/3o data packet at " + StaticHelpers.FormatTime((qIadt[j].dStartTime))); ;
                                 }
                                 qITest.AddTest(qITestResult);
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
 
                                     qITestResult.UpdateTestDesc("5 responses not received within 60 sec");
-                                    qITestResult.UpdateTestResult(TestResult.Fail);
+                                    qITestResult.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(qITestResult);
                                 }
                             }
@@ -339,7 +339,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
 
                                 qITestResult.UpdateTestDesc("5 responses not received within 60 sec");
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITestResult);
                             }
                         }
@@ -358,7 +358,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                       (int)QiValidationIDs_V_1_3_2.Result_ID4);
 
                             }
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc("Tester unable to send atleast 5 ADT/3o packets");
                             qITest.AddTest(qITestResult);
                         }
@@ -367,14 +367,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Reached when no INCOMPLETE reference exists in the phase; the result is
                         // reported against the power transfer sub-result.
-                        qITestResulttd24_1.UpdateTestResult(TestResult.Fail);
+                        qITestResulttd24_1.UpdateTestResult(TestResult.FAIL);
                         qITestResulttd24_1.UpdateTestDesc("Tester failed to send RP/0 data packet.");
                         qITest.AddTest(qITestResulttd24_1);
                     }
                 }
                 else
                 {
-                    qITestResulttd24_1.UpdateTestResult(TestResult.Fail);
+                    qITestResulttd24_1.UpdateTestResult(TestResult.FAIL);
                     qITestResulttd24_1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/3o packets.");
                     qITest.AddTest(qITestResulttd24_1);
                 }

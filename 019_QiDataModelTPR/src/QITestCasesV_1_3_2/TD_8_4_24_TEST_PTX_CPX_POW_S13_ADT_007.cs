@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     //Get Phase with Max packets in GATPR14.1 based on Max Doc pkts received.
                     qIPhase = m_ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Int_PowerTransfer_ID, MsgType.ADT4eResponse);
 
-                    qITestResulttd24_1.UpdateTestResult(TestResult.Pass);
+                    qITestResulttd24_1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestResulttd24_1);
                     // The INCOMPLETE message anchors the timing window for the first ADT/4e
                     // packet.
@@ -203,9 +203,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // The window is strict on both ends; e.g. reference 20.0 passes only
                             // 21.0 < t < 25.0.
                             if (RPPacket.dStartTime < incompletelowerbound.dStartTime + 5 && RPPacket.dStartTime > incompletelowerbound.dStartTime + 1)
-                                qITestResult.UpdateTestResult(TestResult.Pass);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                             else
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
 
                             qITestResult.UpdateTestDesc("ADT/4e packet is sent at " + StaticHelpers.FormatTime(RPPacket.dStartTime) + " Limits[ " +
                                 StaticHelpers.FormatTime((incompletelowerbound.dStartTime + 1)) + "~" + StaticHelpers.FormatTime((incompletelowerbound.dStartTime + 5)) + " ]");
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             // Here, unlike the ADT/3o case, the failure is added to qITest.
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc("Tester failed to send ADT/4e data packet.");
                             qITest.AddTest(qITestResult);
                         }
@@ -261,9 +261,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Responses other than SST or CE_SST become TestNotSelected
                                     // instead of Fail.
                                     if (qiSSTRENresp?.msgType == MessageEnum.CommandSST || qiSSTRENresp?.msgType == MessageEnum.CommandCE_SST)
-                                        qITestResult.UpdateTestResult(TestResult.Pass);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                     else
-                                        qITestResult.UpdateTestResult(TestResult.TestNotSelected);
+                                        qITestResult.UpdateTestResult(TestResult.NotSelected);
 
                                     qITestResult.UpdateTestDesc("Response generated for ADT/4e data packet is " + qiSSTRENresp.msgType.ToString() + " at " + StaticHelpers.FormatTime(qiSSTRENresp.dStartTime));
                                     /*To map validated testcase result with the Received messages packets index in the log file*/
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Fail);
+                                    qITestResult.UpdateTestResult(TestResult.FAIL);
                                     qITestResult.UpdateTestDesc("No response is generated for ADT/4e data packet at " + StaticHelpers.FormatTime((qIadt[j].dStartTime))); ;
                                 }
                                 qITest.AddTest(qITestResult);
@@ -310,7 +310,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                     }
                                     qITestResult.UpdateTestDesc("5 responses not received within 60 sec");
-                                    qITestResult.UpdateTestResult(TestResult.Fail);
+                                    qITestResult.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(qITestResult);
                                 }
                             }
@@ -330,7 +330,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
 
                                 qITestResult.UpdateTestDesc("5 responses not received within 60 sec");
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITestResult);
                             }
                         }
@@ -348,7 +348,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 qITestResult = new QITestResult(QiDataResultsModel.TestIDCollectionNew.TD_8_4_25_4,
                                       (int)QiValidationIDs_V_1_3_2.Result_ID4);
                             }
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc("Tester unable to send atleast 5 ADT/4e packets");
                             qITest.AddTest(qITestResult);
                         }
@@ -357,14 +357,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // No INCOMPLETE reference in the phase is reported as a failure to send
                         // RP/0.
-                        qITestResulttd24_1.UpdateTestResult(TestResult.Fail);
+                        qITestResulttd24_1.UpdateTestResult(TestResult.FAIL);
                         qITestResulttd24_1.UpdateTestDesc("Tester failed to send RP/0 data packet.");
                         qITest.AddTest(qITestResulttd24_1);
                     }
                 }
                 else
                 {
-                    qITestResulttd24_1.UpdateTestResult(TestResult.Fail);
+                    qITestResulttd24_1.UpdateTestResult(TestResult.FAIL);
                     qITestResulttd24_1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/4e packets.");
                     qITest.AddTest(qITestResulttd24_1);
                 }

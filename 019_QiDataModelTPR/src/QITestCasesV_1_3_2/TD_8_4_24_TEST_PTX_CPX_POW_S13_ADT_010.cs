@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             #endregion
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The phase located above is only a presence check; the phase with the most
                     // ADT/5o messages is what the later checks use.
                     MainQIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.Msg_ADT_5o);
-                    tcres1.UpdateTestResult(TestResult.Pass);
+                    tcres1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(tcres1, true);
 
                    
@@ -161,16 +161,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Both bounds are exclusive: with the event at 10.0 s, 11.0 and 15.0
                             // fail and anything strictly between passes.
                             if (msg.dStartTime < (DigPingmsg.dStartTime + 5) && msg.dStartTime > (DigPingmsg.dStartTime + 1))
-                                tcres2.UpdateTestResult(TestResult.Pass);
+                                tcres2.UpdateTestResult(TestResult.PASS);
                             else
-                                tcres2.UpdateTestResult(TestResult.Fail);
+                                tcres2.UpdateTestResult(TestResult.FAIL);
                             tcres2.UpdateTestDesc("ADT/5o packet is sent at " + StaticHelpers.FormatTime(msg.dStartTime) +  " Limits[ "+ StaticHelpers.FormatTime(DigPingmsg.dStartTime + 1) + "~" +StaticHelpers.FormatTime(DigPingmsg.dStartTime + 5) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(tcres2, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime);
                             qITest.AddTest(tcres2, true);
                         }
                         else
                         {
-                            tcres2.UpdateTestResult(TestResult.Fail);
+                            tcres2.UpdateTestResult(TestResult.FAIL);
                             tcres2.UpdateTestDesc("Tester failed to send ADT/5o data packet.");
                             qITest.AddTest(tcres2, true);
                         }
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Either ACK/FF or ACK/03 passes; any other response type is
                                     // recorded as Info, not Fail.
                                     if (ackmsg != null && (MsgType)ackmsg.msgType == MsgType.Msg_ACK_FF || (ackmsg != null && (MsgType)ackmsg.msgType == MsgType.Msg_Ack_03))
-                                        tcres3.UpdateTestResult(TestResult.Pass);
+                                        tcres3.UpdateTestResult(TestResult.PASS);
                                     else
                                         tcres3.UpdateTestResult(TestResult.Info);
                                     
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    tcres3.UpdateTestResult(TestResult.Fail);
+                                    tcres3.UpdateTestResult(TestResult.FAIL);
                                     tcres3.UpdateTestDesc("No response is generated for ADT/5o data packet at " + StaticHelpers.FormatTime(lstADT[ch].dStartTime));
                                     
                                 }
@@ -239,14 +239,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     tcres4.UpdateTestDesc("5 responses not received within 60 sec");
-                                    tcres4.UpdateTestResult(TestResult.Fail);
+                                    tcres4.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(tcres4, true);
                                 }
                             }
                             else
                             {
                                 tcres4.UpdateTestDesc("5 responses not received within 60 sec");
-                                tcres4.UpdateTestResult(TestResult.Fail);
+                                tcres4.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(tcres4, true);
                             }
                         }                        
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 tcres3 = new QITestResult("TD_8_4_25 : Verify Response of ADT/5o packet", 3);
 
 
-                            tcres3.UpdateTestResult(TestResult.Fail);
+                            tcres3.UpdateTestResult(TestResult.FAIL);
                             tcres3.UpdateTestDesc("Tester unable to send atleast 5 ADT/5o packets");
                             qITest.AddTest(tcres3, true);
                         }
@@ -265,14 +265,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        tcres2.UpdateTestResult(TestResult.Fail);
+                        tcres2.UpdateTestResult(TestResult.FAIL);
                         tcres2.UpdateTestDesc("Tester failed to send RP/0 data packet.");
                         qITest.AddTest(tcres2, true);
                     }                  
                 }
                 else
                 {
-                    tcres1.UpdateTestResult(TestResult.Fail);
+                    tcres1.UpdateTestResult(TestResult.FAIL);
                     tcres1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/5o packets.");
                     qITest.AddTest(tcres1, true);
                 }

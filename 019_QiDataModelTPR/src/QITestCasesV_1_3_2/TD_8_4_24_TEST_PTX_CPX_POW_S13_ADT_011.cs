@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             #endregion
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Replaces the found phase with the one holding the most ADT/6e messages;
                     // later checks read only that phase.
                     MainQIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.Msg_ADT_6e);
-                    tcres1.UpdateTestResult(TestResult.Pass);
+                    tcres1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(tcres1, true);
 
                    
@@ -150,16 +150,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Exclusive window from 1 s to 5 s after the event: event at 20.0 s
                             // allows 21.0 < t < 25.0.
                             if (msg.dStartTime < (DigPingmsg.dStartTime + 5) && msg.dStartTime > (DigPingmsg.dStartTime + 1))
-                                tcres2.UpdateTestResult(TestResult.Pass);
+                                tcres2.UpdateTestResult(TestResult.PASS);
                             else
-                                tcres2.UpdateTestResult(TestResult.Fail);
+                                tcres2.UpdateTestResult(TestResult.FAIL);
                             tcres2.UpdateTestDesc("ADT/6e packet is sent at " + StaticHelpers.FormatTime(msg.dStartTime) +  " Limits[ "+ StaticHelpers.FormatTime(DigPingmsg.dStartTime + 1) + "~" +StaticHelpers.FormatTime(DigPingmsg.dStartTime + 5) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(tcres2, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime);
                             qITest.AddTest(tcres2, true);
                         }
                         else
                         {
-                            tcres2.UpdateTestResult(TestResult.Fail);
+                            tcres2.UpdateTestResult(TestResult.FAIL);
                             tcres2.UpdateTestDesc("Tester failed to send ADT/6e data packet.");
                             qITest.AddTest(tcres2, true);
                         }
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // ACK/FF and ACK/03 both count as Pass; another response
                                         // type is Info only.
                                         if (ackmsg != null && (MsgType)ackmsg.msgType == MsgType.Msg_ACK_FF || (ackmsg != null && (MsgType)ackmsg.msgType == MsgType.Msg_Ack_03))
-                                            tcres3.UpdateTestResult(TestResult.Pass);
+                                            tcres3.UpdateTestResult(TestResult.PASS);
                                         else
                                             tcres3.UpdateTestResult(TestResult.Info);
 
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    tcres3.UpdateTestResult(TestResult.Fail);
+                                    tcres3.UpdateTestResult(TestResult.FAIL);
                                     tcres3.UpdateTestDesc("No response is generated for ADT/6e data packet at " + StaticHelpers.FormatTime(lstADT[ch].dStartTime));
                                     
                                 }
@@ -228,14 +228,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     tcres4.UpdateTestDesc("5 responses not received within 60 sec");
-                                    tcres4.UpdateTestResult(TestResult.Fail);
+                                    tcres4.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(tcres4, true);
                                 }
                             }
                             else
                             {
                                 tcres4.UpdateTestDesc("5 responses not received within 60 sec");
-                                tcres4.UpdateTestResult(TestResult.Fail);
+                                tcres4.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(tcres4, true);
                             }
                         }
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 tcres3 = new QITestResult("TD_8_4_25 : Verify Response of ADT/6e packet", 3);
 
 
-                            tcres3.UpdateTestResult(TestResult.Fail);
+                            tcres3.UpdateTestResult(TestResult.FAIL);
                             tcres3.UpdateTestDesc("Tester unable to send atleast 5 ADT/6e packets");
                             qITest.AddTest(tcres3, true);
                         }
@@ -254,14 +254,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        tcres2.UpdateTestResult(TestResult.Fail);
+                        tcres2.UpdateTestResult(TestResult.FAIL);
                         tcres2.UpdateTestDesc("Tester failed to send RP/0 data packet.");
                         qITest.AddTest(tcres2, true);
                     }                  
                 }
                 else
                 {
-                    tcres1.UpdateTestResult(TestResult.Fail);
+                    tcres1.UpdateTestResult(TestResult.FAIL);
                     tcres1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/6e packets.");
                     qITest.AddTest(tcres1, true);
                 }

@@ -87,7 +87,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_DETECTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotDetected);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retrn;
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The phase object is replaced with the power-transfer phase holding the most
                     // ADT/7e messages; later lookups depend on this.
                     qITmp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.POWER_TRANSFER, MsgType.ADT_7e);
-                    qt1.UpdateTestResult(TestResult.TEST_SUCCESS);
+                    qt1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qt1);
                     QIMsg qm = ObjComm.objhelper.GetExpectedQIMessage(qITmp.qIMsgs,
                         MsgType.QI_POWR_Entry, MsgDecodedEnum.DATA_COLLECTED_EPP5);
@@ -131,9 +131,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // power entry; for example, entry at 20 s passes only for a start
                             // between 21 and 25 s exclusive.
                             if ((qmt.dStartTime < (qm.dStartTime + 5)) && (qmt.dStartTime > (qm.dStartTime + 1)))
-                                qt2.UpdateTestResult(TestResult.TEST_SUCCESS);
+                                qt2.UpdateTestResult(TestResult.PASS);
                             else
-                                qt2.UpdateTestResult(TestResult.NOT_DETECTED);
+                                qt2.UpdateTestResult(TestResult.NotDetected);
                             qt2.UpdateTestDesc("ADT/7e packet is sent at " + StaticHelpers.FormatTime(qmt.dStartTime, Units.SECONDS) +
                         " Limits[ " + StaticHelpers.FormatTime(qm.dStartTime + 1, Units.SECONDS)
                         + "~" + StaticHelpers.FormatTime(qm.dStartTime + 5, Units.SECONDS) + " ]");
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qt2.UpdateTestResult(TestResult.NOT_DETECTED);
+                            qt2.UpdateTestResult(TestResult.NotDetected);
                             qt2.UpdateTestDesc("Tester failed to send ADT/7e data packet.");
                             qITest.AddTest(qt2);
                         }
@@ -168,16 +168,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Only response types 0xAAFF or 0xAAE9 pass; any other
                                     // response fails this packet.
                                     if (qmTmp != null && ((int)qmTmp.msgType == 0xAAFF || (int)qmTmp.msgType == 0xAAE9))
-                                        qt3.UpdateTestResult(TestResult.TEST_SUCCESS);
+                                        qt3.UpdateTestResult(TestResult.PASS);
                                     else
-                                        qt3.UpdateTestResult(TestResult.TEST_FAILED);
+                                        qt3.UpdateTestResult(TestResult.FAIL);
                                     qt3.UpdateTestDesc("Response generated for ADT/7e data packet is "
                                         + qmTmp.msgType.ToString() + " at " + StaticHelpers.FormatTime(qmTmp.dStartTime, Units.SECONDS));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qt3, qmTmp.GlobalPktIndex, qmTmp.dStartTime, qmTmp.dStopTime);
                                 }
                                 else
                                 {
-                                    qt3.UpdateTestResult(TestResult.NOT_DETECTED);
+                                    qt3.UpdateTestResult(TestResult.NotDetected);
                                     qt3.UpdateTestDesc("No response is generated for ADT/7e data packet at " + StaticHelpers.FormatTime(qTmp[temp - 1].dStartTime, Units.SECONDS));
                                 }
                                 qITest.AddTest(qt3);
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if ((resTm[4].dStartTime - resTm[0].dStartTime) >= 60)
                                 {
                                     qt4.UpdateTestDesc("5 responses not received within 60 sec");
-                                    qt4.UpdateTestResult(TestResult.NOT_DETECTED);
+                                    qt4.UpdateTestResult(TestResult.NotDetected);
                                     qITest.AddTest(qt4);
                                 }
                             }
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
 
                                 qt4.UpdateTestDesc("5 responses not received within 60 sec");
-                                qt4.UpdateTestResult(TestResult.NOT_DETECTED);
+                                qt4.UpdateTestResult(TestResult.NotDetected);
                                 qITest.AddTest(qt4);
                             }
                         }
@@ -218,21 +218,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             qt3 = new QITestResult("TD_8_4_24 : Verify Response of ADT/7e packet", 3);
                             if (QIHelper.QIAppmode == QIAppMode.QI_L2 || QIHelper.QIAppmode == QIAppMode.QI_L2_EPP)
                                 qt3 = new QITestResult("TD_8_4_25 : Verify Response of ADT/7e packet", 3);
-                            qt3.UpdateTestResult(TestResult.NOT_DETECTED);
+                            qt3.UpdateTestResult(TestResult.NotDetected);
                             qt3.UpdateTestDesc("Tester unable to send atleast 5 ADT/7e packets");
                             qITest.AddTest(qt3);
                         }
                     }
                     else
                     {
-                        qt2.UpdateTestResult(TestResult.NOT_DETECTED);
+                        qt2.UpdateTestResult(TestResult.NotDetected);
                         qt2.UpdateTestDesc("Tester failed to send RP/0 data packet.");
                         qITest.AddTest(qt2);
                     } 
                 }
                 else
                 {
-                    qt1.UpdateTestResult(TestResult.NOT_DETECTED);
+                    qt1.UpdateTestResult(TestResult.NotDetected);
                     qt1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/7e packets.");
                     qITest.AddTest(qt1);
                 }

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", (int)TDA9_Constants.TDA9ModuleErrorCodes.DATA_ERROR);
             }
             return ret;
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Once a power transfer phase carrying ADT/7o is known to exist, the phase
                     // with the most messages is the one used for all later checks.
                     PolPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PTX, MsgType.ADT_7O);
-                    Pol_testCase.UpdateTestResult(TestResult.PASSED);
+                    Pol_testCase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Pol_testCase, true);
                     // The first control packet in the phase is the reference time for the first
                     // ADT/7o packet.
@@ -140,16 +140,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Both bounds are exclusive: with the control packet at 10.0 s, a
                             // packet at 11.0 or 15.0 fails and 11.2 passes.
                             if (CommonModeInfoMsg.dStartTime < modeMsg.dStartTime + 5.0 && CommonModeInfoMsg.dStartTime > modeMsg.dStartTime + 1.0)
-                                ADTtestCase.UpdateTestResult(TestResult.PASSED);
+                                ADTtestCase.UpdateTestResult(TestResult.PASS);
                             else
-                                ADTtestCase.UpdateTestResult(TestResult.FAILED);
+                                ADTtestCase.UpdateTestResult(TestResult.FAIL);
                             ADTtestCase.UpdateTestDesc("ADT/7o packet is sent at " + StaticHelpers.FormatTime(CommonModeInfoMsg.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(modeMsg.dStartTime + 1.0) + "~" + StaticHelpers.FormatTime(modeMsg.dStartTime + 5.0) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ADTtestCase, CommonModeInfoMsg.GlobalPktIndex, CommonModeInfoMsg.dStartTime, CommonModeInfoMsg.dStopTime);
                             qITest.AddTest(ADTtestCase);
                         }
                         else
                         {
-                            ADTtestCase.UpdateTestResult(TestResult.FAILED);
+                            ADTtestCase.UpdateTestResult(TestResult.FAIL);
                             ADTtestCase.UpdateTestDesc("Tester failed to send ADT/7o data packet.");
                             qITest.AddTest(ADTtestCase);
                         }
@@ -182,14 +182,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Either ACK or NAK counts as a reply; any other packet type
                                     // is Not_Determined, not Failed.
                                     if (reply != null && (reply.msgType == (int)MsgType.ACK || reply.msgType == (int)MsgType.NAK))
-                                        ADTrespTestCase.UpdateTestResult(TestResult.PASSED);
+                                        ADTrespTestCase.UpdateTestResult(TestResult.PASS);
                                     else ADTrespTestCase.UpdateTestResult(TestResult.Not_Determined);
                                     ADTrespTestCase.UpdateTestDesc("Response generated for ADT/7o data packet is " + reply.msgType.ToString() + " at " + StaticHelpers.FormatTime(reply.dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(ADTrespTestCase, reply.GlobalPktIndex, reply.dStartTime, reply.dStopTime);
                                 }
                                 else
                                 {
-                                    ADTrespTestCase.UpdateTestResult(TestResult.FAILED);
+                                    ADTrespTestCase.UpdateTestResult(TestResult.FAIL);
                                     ADTrespTestCase.UpdateTestDesc("No response is generated for ADT/7o data packet at " + StaticHelpers.FormatTime(commoninfoPackets[i].dStartTime));
                                 }
                                 qITest.AddTest(ADTrespTestCase);
@@ -211,14 +211,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     ADTrespTimeTestCase.UpdateTestDesc("5 responses not received within 60 sec");
-                                    ADTrespTimeTestCase.UpdateTestResult(TestResult.FAILED);
+                                    ADTrespTimeTestCase.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(ADTrespTimeTestCase, true);
                                 }
                             }
                             else
                             {
                                 ADTrespTimeTestCase.UpdateTestDesc("5 responses not received within 60 sec");
-                                ADTrespTimeTestCase.UpdateTestResult(TestResult.FAILED);
+                                ADTrespTimeTestCase.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(ADTrespTimeTestCase, true);
                             }
                         }
@@ -229,14 +229,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 ADTrespTestCase = new QITestResult("TD_8_4_25 : Verify Response of ADT/7o packet", (int)ComplianceSubtestEnum.FSK_ADTResponse);
                             }
-                            ADTrespTestCase.UpdateTestResult(TestResult.FAILED);
+                            ADTrespTestCase.UpdateTestResult(TestResult.FAIL);
                             ADTrespTestCase.UpdateTestDesc("Tester unable to send atleast 5 ADT/7o packets");
                             qITest.AddTest(ADTrespTestCase);
                         }
                     }
                     else
                     {
-                        ADTtestCase.UpdateTestResult(TestResult.FAILED);
+                        ADTtestCase.UpdateTestResult(TestResult.FAIL);
                         // The text names RP/0 although the missing packet here is the control
                         // packet used as the time reference.
                         ADTtestCase.UpdateTestDesc("Tester failed to send RP/0 data packet.");
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    Pol_testCase.UpdateTestResult(TestResult.FAILED);
+                    Pol_testCase.UpdateTestResult(TestResult.FAIL);
                     Pol_testCase.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/7o packets.");
                     qITest.AddTest(Pol_testCase);
                 }

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return passed;
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qIPowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CalibrationPhase, 0, 16, MsgType.Unknown);
                 if (qIPowerTransferPhase != null)
                 {
-                    qiPowerTrasfer.UpdateTestResult(TestResult.Passed);
+                    qiPowerTrasfer.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qiPowerTrasfer);
                     List<QIMsg> qIMsgs = new List<QIMsg>();
                     List<QIMsg> qIMsg = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPowerTransferPhase.qIMsgs, MsgType.ReceivedPowerDataPacket_MPP);
@@ -110,9 +110,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Five is the least number of RP/0 packets that passes. For example, four
                     // packets fails this check, yet all four still get response rows.
                     if (qIMsgs.Count >= 5)
-                        qIRPpacket.UpdateTestResult(TestResult.Passed);
+                        qIRPpacket.UpdateTestResult(TestResult.PASS);
                     else
-                        qIRPpacket.UpdateTestResult(TestResult.Failed);
+                        qIRPpacket.UpdateTestResult(TestResult.FAIL);
                         qIRPpacket.UpdateTestDesc("Tester sent " + qIMsgs.Count.ToString() + " RP/0 packets", -1);
                     if (qIMsgs.Count > 0)
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIRPpacket, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Unlike RP/1 and RP/2, here a no-response packet counts as a pass
                                 // and only a NAK gives InProgress.
                                 if (qIMsgResponse.msgType == MsgType.ACK || qIMsgResponse.msgType == MsgType.NoResponsePacket_ACK_NAK || qIMsgResponse.msgType == MsgType.WaitACK)
-                                    qIRPpacketResponse.UpdateTestResult(TestResult.Passed);
+                                    qIRPpacketResponse.UpdateTestResult(TestResult.PASS);
                                 else if (qIMsgResponse.msgType == MsgType.NAK)
                                     qIRPpacketResponse.UpdateTestResult(TestResult.InProgress);
                                 qIRPpacketResponse.UpdateTestDesc("Response observed for RP packet at " + StaticHelpers.FormatTime(qIMsg1.dStartTime) + " is " + qIMsgResponse.msgType.ToString());
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                qIRPpacketResponse.UpdateTestResult(TestResult.Failed);
+                                qIRPpacketResponse.UpdateTestResult(TestResult.FAIL);
                                 qIRPpacketResponse.UpdateTestDesc("No response observed for RP packet at " + StaticHelpers.FormatTime(qIMsg1.dStartTime));
                             }
                             qITest.AddTest(qIRPpacketResponse);
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     qiPowerTrasfer.UpdateTestDesc("BSUT could not able to enter into Power Transfer phase with atleast 5 RP packets..", -1);
-                    qiPowerTrasfer.UpdateTestResult(TestResult.Failed);
+                    qiPowerTrasfer.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qiPowerTrasfer);
                 }
             }

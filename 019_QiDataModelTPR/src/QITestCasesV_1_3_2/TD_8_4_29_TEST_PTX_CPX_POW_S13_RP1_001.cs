@@ -89,7 +89,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return passed;
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qIPowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 4, MsgType.Unknown);
                 if (qIPowerTransferPhase != null)
                 {
-                    qiPowerTrasfer.UpdateTestResult(TestResult.Passed);
+                    qiPowerTrasfer.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qiPowerTrasfer);
                     List<QIMsg> qIMsgs = new List<QIMsg>();
                     List<QIMsg> qIMsg = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPowerTransferPhase.qIMsgs, MsgType.ReceivedPowerDataPacket_MPP);
@@ -128,15 +128,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             qIMsgs.Add(QI);
                     }
                     if (qIMsgs.Count >= 1)
-                        qIRPpacket.UpdateTestResult(TestResult.Passed);
+                        qIRPpacket.UpdateTestResult(TestResult.PASS);
                     else
-                        qIRPpacket.UpdateTestResult(TestResult.Failed);
+                        qIRPpacket.UpdateTestResult(TestResult.FAIL);
                         qIRPpacket.UpdateTestDesc("Tester sent " + qIMsgs.Count.ToString() + " RP/1 packets", -1);
                     // The first RP/1 packet anchors the timing of the packet-count result.
                     if (qIMsgs.Count > 0)
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIRPpacket, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                     qITest.AddTest(qIRPpacket);
-                    if (qIRPpacket.TestResult == TestResult.Passed)
+                    if (qIRPpacket.TestResult == TestResult.PASS)
                     {
                         foreach (QIMsg qIMsg1 in qIMsgs)
                         {
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qIMsgResponse != null)
                             {
                                 if (qIMsgResponse.msgType == MsgType.ACK || qIMsgResponse.msgType == MsgType.WaitACK)
-                                    qIRPpacketResponse.UpdateTestResult(TestResult.Passed);
+                                    qIRPpacketResponse.UpdateTestResult(TestResult.PASS);
                                 else if (qIMsgResponse.msgType == MsgType.NAK || qIMsgResponse.msgType == MsgType.NoResponsePacket_ACK_NAK)
                                     qIRPpacketResponse.UpdateTestResult(TestResult.InProgress);//NR for items which shows no response for NAK
                                 qIRPpacketResponse.UpdateTestDesc("Response observed for RP/1 packet at " + StaticHelpers.FormatTime(qIMsg1.dStartTime) + " is " + qIMsgResponse.msgType.ToString());
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                qIRPpacketResponse.UpdateTestResult(TestResult.Failed);
+                                qIRPpacketResponse.UpdateTestResult(TestResult.FAIL);
                                 qIRPpacketResponse.UpdateTestDesc("No response observed for RP/1 packet at " + StaticHelpers.FormatTime(qIMsg1.dStartTime));
                             }
                             qITest.AddTest(qIRPpacketResponse);
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     qiPowerTrasfer.UpdateTestDesc("BSUT could not able to enter into Power Transfer phase..");
-                    qiPowerTrasfer.UpdateTestResult(TestResult.Failed);
+                    qiPowerTrasfer.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qiPowerTrasfer);
                 }
             }

@@ -129,7 +129,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // count of 0 or 1 ends as inconclusive.
                     if (CountCE.Count > 1)
                     {
-                        TestD_8_4_2.UpdateTestResult(TestResult.PASSED);
+                        TestD_8_4_2.UpdateTestResult(TestResult.PASS);
                         TestD_8_4_2.UpdateTestDesc("Tester sent second Control error packets");
                     }
                     else

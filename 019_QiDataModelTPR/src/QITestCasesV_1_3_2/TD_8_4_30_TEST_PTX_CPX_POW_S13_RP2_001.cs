@@ -79,7 +79,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return passed;
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qInegotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, MsgType.ReceivedPowerDataPacket_MPP, 2, MsgDecodedEnum.Power_Adjustment);
                 if (qInegotiationPhase != null)
                 {
-                    qIfoptimizationPhaseResult.UpdateTestResult(TestResult.Passed);
+                    qIfoptimizationPhaseResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qIfoptimizationPhaseResult);
                     List<QIMsg> qIMsgs = new List<QIMsg>();
                     List<QIMsg> qIMsg =ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qInegotiationPhase.qIMsgs, MsgType.ReceivedPowerDataPacket_MPP);
@@ -125,9 +125,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             qIMsgs.Add(QI);
                     }
                     if (qIMsgs.Count >= 1)
-                        qIRPpacket.UpdateTestResult(TestResult.Passed);
+                        qIRPpacket.UpdateTestResult(TestResult.PASS);
                     else
-                        qIRPpacket.UpdateTestResult(TestResult.Failed);
+                        qIRPpacket.UpdateTestResult(TestResult.FAIL);
                         // The description is set whether the check passed or failed, so a count of
                         // 0 is reported as well.
                         qIRPpacket.UpdateTestDesc("Tester sent " + qIMsgs.Count.ToString() + " RP/2 packets", -1);
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (qIMsgs.Count > 1)
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIRPpacket, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                     qITest.AddTest(qIRPpacket);
-                    if (qIRPpacket.TestResult == TestResult.Passed)
+                    if (qIRPpacket.TestResult == TestResult.PASS)
                     {
                         qIRPpacketResponse = new QITestResult("TD_8_4_30 : Verify Response of RP/2 packets", 3);
                         if (QIHelper.QIAppmode == QIAppMode.PTx_CPC || QIHelper.QIAppmode == QIAppMode.PTx_MPC)
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qIMsgResponse != null)
                             {
                                 if(qIMsgResponse.msgType == MsgType.ACK || qIMsgResponse.msgType == MsgType.WaitACK)
-                                    qIRPpacketResponse.UpdateTestResult(TestResult.Passed);
+                                    qIRPpacketResponse.UpdateTestResult(TestResult.PASS);
                                 else if (qIMsgResponse.msgType == MsgType.NAK || qIMsgResponse.msgType == MsgType.NoResponsePacket_ACK_NAK)
                                     qIRPpacketResponse.UpdateTestResult(TestResult.InProgress);//NR for items which shows no response for NAK
                                 qIRPpacketResponse.UpdateTestDesc("Response observed for RP/2 packet at "+StaticHelpers.FormatTime(qIMsg1.dStartTime) + " is " + qIMsgResponse.msgType.ToString());
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     qIfoptimizationPhaseResult.UpdateTestDesc("BSUT could not enter into Calibration phase with atleast one RP/2 packet..",-1);
-                    qIfoptimizationPhaseResult.UpdateTestResult(TestResult.Failed);
+                    qIfoptimizationPhaseResult.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qIfoptimizationPhaseResult);
                 }
             }

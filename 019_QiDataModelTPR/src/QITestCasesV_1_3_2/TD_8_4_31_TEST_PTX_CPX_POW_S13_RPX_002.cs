@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Once the phase exists, checks run on the power-transfer phase with the most
                     // RP messages, which may not be the phase found above.
                     qIPhase = this.ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PTx_Phase, MsgType.RP);
-                    Phasetest.UpdateTestResult(TestResult.Pass);
+                    Phasetest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Phasetest, true);
                     ReplacementOfRPPacket(RPPackettest, qIPhase, 0, 5, qITest);
 
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // warns. Each pass overwrites the result, so the earliest of the
                                 // five packets sets the final status.
                                 if (qmsg != null && qmsg.msgType == MsgType.NAK || (qmsg != null && qmsg.msgType == MsgType.UNDEFINED))
-                                    RPResponsetest.UpdateTestResult(TestResult.Pass);
+                                    RPResponsetest.UpdateTestResult(TestResult.PASS);
                                 else
                                     RPResponsetest.UpdateTestResult(TestResult.Warning);
                                 RPResponsetest.UpdateTestDesc("Response observed for RP/5 packet at " + qmsg.dStartTime.FormatTime(Units.mSec) + " is " + qmsg.msgType);
@@ -174,14 +174,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                RPResponsetest.UpdateTestResult(TestResult.Fail);
+                                RPResponsetest.UpdateTestResult(TestResult.FAIL);
                                 RPResponsetest.UpdateTestDesc("BSUT failed to send response for RP/5 packet at " + Filltermsgs[i-1].dStartTime.FormatTime(Units.mSec));
                             }
                         }
                     }
                     else
                     {
-                        RPResponsetest.UpdateTestResult(TestResult.Fail);
+                        RPResponsetest.UpdateTestResult(TestResult.FAIL);
                         RPResponsetest.UpdateTestDesc("Tester failed to send atleast 5 RP/5 data packets.");
                     }
 
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    Phasetest.UpdateTestResult(TestResult.Fail);
+                    Phasetest.UpdateTestResult(TestResult.FAIL);
                     Phasetest.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with atleast one RP/5 packet.");
                     qITest.AddTest(Phasetest, true);
                 }
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsgElement nextMsgElements = this.ObjComm.objhelper.GetQIdecodedElement(Rpmsgs[i + 1].iMsgElements, MsgDecodedEnum.ReceivedPowerPacketValueRP_5);
                     if (nextMsgElements != null && nextMsgElements.DecodedVal == Second_Mode)
                     {
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc("Tester sent RP/" + Second_Mode + " at " + Rpmsgs[i + 1].dStartTime.FormatTime(Units.mSec));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testobj, Rpmsgs[i + 1].GlobalPktIndex, Rpmsgs[i + 1].dStartTime, Rpmsgs[i + 1].dStopTime);
                         // Skips the Second_Mode packet so it is not checked again as a start
@@ -237,13 +237,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Tester failed to send RP/" + Second_Mode + " packet, Verify the set up and rerun.");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("Tester failed to send RP/" + First_Mode + " packet, Verify the set up and rerun.");
                 }
                 maintestObj.AddTest(testobj, true);

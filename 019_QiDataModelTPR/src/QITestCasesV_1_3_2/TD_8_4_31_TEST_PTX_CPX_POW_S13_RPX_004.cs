@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // RefPingRes or RefPingReq_AE counts as a pass; any other reply
                                 // only gives a warning.
                                 if (ref_alert.msgType == MsgType.RefPingRes || ref_alert.msgType == MsgType.RefPingReq_AE) testobjfinal.UpdateTestResult(TestResult.PASS);
-                                else testobjfinal.UpdateTestResult(TestResult.WARNING);
+                                else testobjfinal.UpdateTestResult(TestResult.Warning);
                                 testobjfinal.UpdateTestDesc("Response observed for RP/7 packet at " + StaticHelpers.FormatTime(ref_alert.dStartTime) + " is " + ref_alert.msgType);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testobjfinal, ref_alert.GlobalPktIndex, ref_alert.dStartTime, ref_alert.dStopTime);
                             }

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (msgElem?.ParamValue == 0x12)
                                     Inserted_Sequence.UpdateTestResult(TestResult.Completed);
                                 else
-                                    Inserted_Sequence.UpdateTestResult(TestResult.Failed);
+                                    Inserted_Sequence.UpdateTestResult(TestResult.FAIL);
                                 // The hex text comes from ParamValue.ToString("X"), so 0x12 is
                                 // shown as "12" after the literal "0x".
                                 Inserted_Sequence.UpdateTestDesc("Tester set ADC/auth parameter as 0x" + (msgElem != null ? msgElem.ParamValue.ToString("X") : "") + " , expected is 0x12");
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // sequence, even when three messages were matched.
                                 if (ActualMsgs.Count > 1)
                                 {
-                                    Inserted_Sequence.UpdateTestResult(TestResult.Failed);
+                                    Inserted_Sequence.UpdateTestResult(TestResult.FAIL);
                                     Inserted_Sequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADC/auth");
                                 }
                                 else
@@ -172,15 +172,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    T_Response_ADC_auth_Packet.UpdateTestResult(TestResult.Failed);
+                                    T_Response_ADC_auth_Packet.UpdateTestResult(TestResult.FAIL);
                                     T_Response_ADC_auth_Packet.UpdateTestDesc("No Response is observed for ADC/auth packet at " + StaticHelpers.FormatTime(qimsgs.Last().dStartTime));
                                 }
                             }
                             else
                             {
-                                Inserted_Sequence.UpdateTestResult(TestResult.Failed);
+                                Inserted_Sequence.UpdateTestResult(TestResult.FAIL);
                                 Inserted_Sequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADC/auth for " + (count + 1).ToString() + " time.");
-                                T_Response_ADC_auth_Packet.UpdateTestResult(TestResult.Failed);
+                                T_Response_ADC_auth_Packet.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(Inserted_Sequence, true);
                             qITest.AddTest(T_Response_ADC_auth_Packet, true);
@@ -207,27 +207,27 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if ((AllResponses[4].dStartTime - AllResponses[0].dStartTime) >= 60.0)
                             {
                                 ADC_auth_Response_Packets_Timing.UpdateTestDesc("5 responses not received within 60 sec");
-                                ADC_auth_Response_Packets_Timing.UpdateTestResult(TestResult.Failed);
+                                ADC_auth_Response_Packets_Timing.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(ADC_auth_Response_Packets_Timing, true);
                             }
                         }
                         else
                         {
                             ADC_auth_Response_Packets_Timing.UpdateTestDesc("5 responses not received within 60 sec");
-                            ADC_auth_Response_Packets_Timing.UpdateTestResult(TestResult.Failed);
+                            ADC_auth_Response_Packets_Timing.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(ADC_auth_Response_Packets_Timing, true);
                         }
                     }
                     else
                     {
-                        ADC_auth_Packet.UpdateTestResult(TestResult.Failed);
+                        ADC_auth_Packet.UpdateTestResult(TestResult.FAIL);
                         ADC_auth_Packet.UpdateTestDesc("Tester unable to send ADC/auth data packet.");
                         qITest.AddTest(ADC_auth_Packet, true);
                     }
                 }
                 else
                 {
-                    TestPhase_Info.UpdateTestResult(TestResult.Failed);
+                    TestPhase_Info.UpdateTestResult(TestResult.FAIL);
                     TestPhase_Info.UpdateTestDesc("Tester unable to send ADC/auth data packet.");
                     qITest.AddTest(TestPhase_Info, true);
                 }

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // in ActualMsgs is reported as a failed sequence.
                                 if (ActualMsgs.Count > 1)
                                 {
-                                    Inserted_Sequence.UpdateTestResult(TestResult.Failed);
+                                    Inserted_Sequence.UpdateTestResult(TestResult.FAIL);
                                     Inserted_Sequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/1e");
                                 }
                                 else
@@ -167,15 +167,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    T_Response_ADT_1e_Packet.UpdateTestResult(TestResult.Failed);
+                                    T_Response_ADT_1e_Packet.UpdateTestResult(TestResult.FAIL);
                                     T_Response_ADT_1e_Packet.UpdateTestDesc("No Response is observed for ADT/1e packet at " + StaticHelpers.FormatTime(qimsgs.Last().dStartTime));
                                 }
                             }
                             else
                             {
-                                Inserted_Sequence.UpdateTestResult(TestResult.Failed);
+                                Inserted_Sequence.UpdateTestResult(TestResult.FAIL);
                                 Inserted_Sequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/1e for " + (count+1).ToString() + " time.");
-                                T_Response_ADT_1e_Packet.UpdateTestResult(TestResult.Failed);
+                                T_Response_ADT_1e_Packet.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(Inserted_Sequence, true);
                             qITest.AddTest(T_Response_ADT_1e_Packet, true);
@@ -204,27 +204,27 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if ((AllResponses[4].dStartTime - AllResponses[0].dStartTime) >= 60.0)
                             {
                                 ADT_1e_Response_Packets_Timing.UpdateTestDesc("5 responses not received within 60 sec");
-                                ADT_1e_Response_Packets_Timing.UpdateTestResult(TestResult.Failed);
+                                ADT_1e_Response_Packets_Timing.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(ADT_1e_Response_Packets_Timing, true);
                             }
                         }
                         else
                         {
                             ADT_1e_Response_Packets_Timing.UpdateTestDesc("5 responses not received within 60 sec");
-                            ADT_1e_Response_Packets_Timing.UpdateTestResult(TestResult.Failed);
+                            ADT_1e_Response_Packets_Timing.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(ADT_1e_Response_Packets_Timing, true);
                         }
                     }
                     else
                     {
-                        ADT_1e_Packet.UpdateTestResult(TestResult.Failed);
+                        ADT_1e_Packet.UpdateTestResult(TestResult.FAIL);
                         ADT_1e_Packet.UpdateTestDesc("Tester unable to send ADT/1e data packet.");
                         qITest.AddTest(ADT_1e_Packet, true);
                     }
                 }
                 else
                 {
-                    TestPhase_Info.UpdateTestResult(TestResult.Failed);
+                    TestPhase_Info.UpdateTestResult(TestResult.FAIL);
                     TestPhase_Info.UpdateTestDesc("Tester unable to send ADT/1e data packet.");
                     qITest.AddTest(TestPhase_Info, true);
                 }

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Unknown);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Undefined);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -131,12 +131,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The first lookup only confirms that a power transfer phase containing ADT/2e
                     // exists. The phase used from here on is the one returned by GetMaxPhaseMsgs.
                     qIPhasePow = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_2E_MSG);
-                    PowerTransfer.UpdateTestResult(TestResult.Pass);
+                    PowerTransfer.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PowerTransfer);
                     QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePow, MsgType.ADT_2E_MSG, 1);
                     if (qIMsg != null)
                     {
-                        ADTpacket.UpdateTestResult(TestResult.Pass);
+                        ADTpacket.UpdateTestResult(TestResult.PASS);
                         ADTpacket.UpdateTestDesc("Tester sent ADT/2e packet at " + qIMsg.dStartTime.FormatTime(Units.SecsTime));
                         QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(ADTpacket, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                         qITest.AddTest(ADTpacket);
@@ -167,12 +167,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // response time is still measured after this.
                                 if (inputSeq.Count > 1)
                                 {
-                                    Insertedsequence.UpdateTestResult(TestResult.Unknown);
+                                    Insertedsequence.UpdateTestResult(TestResult.Undefined);
                                     Insertedsequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2e");
                                 }
                                 else
                                 {
-                                    Insertedsequence.UpdateTestResult(TestResult.Pass);
+                                    Insertedsequence.UpdateTestResult(TestResult.PASS);
                                     Insertedsequence.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/2e at " + qIMsgs.First().dStartTime.FormatTime(Units.SecsTime));
                                     QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Insertedsequence, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                                 }
@@ -186,24 +186,24 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // 0.010 s. Both limits are inclusive.
                                     var tmecalc = resp.dStartTime - qIMsgs.Last().dStopTime;
                                     if (tmecalc >= ObjComm.QITimingParameters.t_Response_min && tmecalc <= ObjComm.QITimingParameters.t_Response_max)
-                                        Tresponse.UpdateTestResult(TestResult.Pass);
+                                        Tresponse.UpdateTestResult(TestResult.PASS);
                                     else
-                                        Tresponse.UpdateTestResult(TestResult.Fail);
+                                        Tresponse.UpdateTestResult(TestResult.FAIL);
 
                                     Tresponse.UpdateTestDesc("Measured Tresponse is " + tmecalc.FormatTime(Units.SecsTime) + " at " + resp.dStartTime.FormatTime(Units.SecsTime));
                                     QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Tresponse, resp.GlobalPktIndex, resp.dStartTime, resp.dStopTime);
                                 }
                                 else
                                 {
-                                    Tresponse.UpdateTestResult(TestResult.Unknown);
+                                    Tresponse.UpdateTestResult(TestResult.Undefined);
                                     Tresponse.UpdateTestDesc("No Response is observed for ADT/2e packet at " + qIMsgs.Last().dStartTime.FormatTime(Units.SecsTime));
                                 }
                             }
                             else
                             {
-                                Insertedsequence.UpdateTestResult(TestResult.Unknown);
+                                Insertedsequence.UpdateTestResult(TestResult.Undefined);
                                 Insertedsequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2e for " + (i + 1).ToString() + " time.");
-                                Tresponse.UpdateTestResult(TestResult.Unknown);
+                                Tresponse.UpdateTestResult(TestResult.Undefined);
                             }
                             qITest.AddTest(Insertedsequence);
                             qITest.AddTest(Tresponse);
@@ -231,14 +231,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 TresponseTiming.UpdateTestDesc("5 responses not received within 60 sec");
-                                TresponseTiming.UpdateTestResult(TestResult.Unknown);
+                                TresponseTiming.UpdateTestResult(TestResult.Undefined);
                                 qITest.AddTest(TresponseTiming);
                             }
                         }
                         else
                         {
                             TresponseTiming.UpdateTestDesc("5 responses not received within 60 sec");
-                            TresponseTiming.UpdateTestResult(TestResult.Unknown);
+                            TresponseTiming.UpdateTestResult(TestResult.Undefined);
                             qITest.AddTest(TresponseTiming);
                         }
 
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        ADTpacket.UpdateTestResult(TestResult.Unknown);
+                        ADTpacket.UpdateTestResult(TestResult.Undefined);
                         ADTpacket.UpdateTestDesc("Tester unable to send ADT/2e data packet.");
                         qITest.AddTest(ADTpacket);
                     }
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    PowerTransfer.UpdateTestResult(TestResult.Unknown);
+                    PowerTransfer.UpdateTestResult(TestResult.Undefined);
                     PowerTransfer.UpdateTestDesc("Tester unable to send ADT/2e data packet.");
                     qITest.AddTest(PowerTransfer);
                 }

@@ -87,7 +87,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Unknown);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Undefined);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -126,12 +126,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // After the phase is confirmed to exist, the phase returned by GetMaxPhaseMsgs
                     // is the one inspected.
                     qIPhasePow = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_2O_OLD_MSG);
-                    PowerTransfer.UpdateTestResult(TestResult.Pass);
+                    PowerTransfer.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PowerTransfer);
                     QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePow, MsgType.ADT_2O_OLD_MSG, 1);
                     if (qIMsg != null)
                     {
-                        ADTpacket.UpdateTestResult(TestResult.Pass);
+                        ADTpacket.UpdateTestResult(TestResult.PASS);
                         ADTpacket.UpdateTestDesc("Tester sent ADT/2o packet at " + qIMsg.dStartTime.FormatTime(Units.SecsTime));
                         QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(ADTpacket, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                         qITest.AddTest(ADTpacket);
@@ -160,12 +160,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // the response is still measured.
                                 if (inputSeq.Count > 1)
                                 {
-                                    Insertedsequence.UpdateTestResult(TestResult.Unknown);
+                                    Insertedsequence.UpdateTestResult(TestResult.Undefined);
                                     Insertedsequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2o");
                                 }
                                 else
                                 {
-                                    Insertedsequence.UpdateTestResult(TestResult.Pass);
+                                    Insertedsequence.UpdateTestResult(TestResult.PASS);
                                     Insertedsequence.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/2o at " + qIMsgs.First().dStartTime.FormatTime(Units.SecsTime));
                                     QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Insertedsequence, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                                 }
@@ -178,24 +178,24 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // 5.215 s give 0.015 s. Both limits are inclusive.
                                     var tmecalc = resp.dStartTime - qIMsgs.Last().dStopTime;
                                     if (tmecalc >= ObjComm.QITimingParameters.t_Response_min && tmecalc <= ObjComm.QITimingParameters.t_Response_max)
-                                        Tresponse.UpdateTestResult(TestResult.Pass);
+                                        Tresponse.UpdateTestResult(TestResult.PASS);
                                     else
-                                        Tresponse.UpdateTestResult(TestResult.Fail);
+                                        Tresponse.UpdateTestResult(TestResult.FAIL);
 
                                     Tresponse.UpdateTestDesc("Measured Tresponse is " + tmecalc.FormatTime(Units.SecsTime) + " at " + resp.dStartTime.FormatTime(Units.SecsTime));
                                     QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Tresponse, resp.GlobalPktIndex, resp.dStartTime, resp.dStopTime);
                                 }
                                 else
                                 {
-                                    Tresponse.UpdateTestResult(TestResult.Unknown);
+                                    Tresponse.UpdateTestResult(TestResult.Undefined);
                                     Tresponse.UpdateTestDesc("No Response is observed for ADT/2o packet at " + qIMsgs.Last().dStartTime.FormatTime(Units.SecsTime));
                                 }
                             }
                             else
                             {
-                                Insertedsequence.UpdateTestResult(TestResult.Unknown);
+                                Insertedsequence.UpdateTestResult(TestResult.Undefined);
                                 Insertedsequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2o for " + (i + 1).ToString() + " time.");
-                                Tresponse.UpdateTestResult(TestResult.Unknown);
+                                Tresponse.UpdateTestResult(TestResult.Undefined);
                             }
                             qITest.AddTest(Insertedsequence);
                             qITest.AddTest(Tresponse);
@@ -223,14 +223,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 TresponseTiming.UpdateTestDesc("5 responses not received within 60 sec");
-                                TresponseTiming.UpdateTestResult(TestResult.Unknown);
+                                TresponseTiming.UpdateTestResult(TestResult.Undefined);
                                 qITest.AddTest(TresponseTiming);
                             }
                         }
                         else
                         {
                             TresponseTiming.UpdateTestDesc("5 responses not received within 60 sec");
-                            TresponseTiming.UpdateTestResult(TestResult.Unknown);
+                            TresponseTiming.UpdateTestResult(TestResult.Undefined);
                             qITest.AddTest(TresponseTiming);
                         }
 
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        ADTpacket.UpdateTestResult(TestResult.Unknown);
+                        ADTpacket.UpdateTestResult(TestResult.Undefined);
                         ADTpacket.UpdateTestDesc("Tester unable to send ADT/2o data packet.");
                         qITest.AddTest(ADTpacket);
                     }
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    PowerTransfer.UpdateTestResult(TestResult.Unknown);
+                    PowerTransfer.UpdateTestResult(TestResult.Undefined);
                     PowerTransfer.UpdateTestDesc("Tester unable to send ADT/2o data packet.");
                     qITest.AddTest(PowerTransfer);
                 }

@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bRetVal;
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     PowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.SetParameter_0);
 
-                    Outer.UpdateTestResult(TestResult.Passed);
+                    Outer.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Outer);
 
                     // Takes the first SetParameter_0 packet from the selected phase. A null here
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg ADT_3e = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhase, MsgType.SetParameter_0, 1);
                     if (ADT_3e != null)
                     {
-                        ADT_3e_sucess.UpdateTestResult(TestResult.Passed);
+                        ADT_3e_sucess.UpdateTestResult(TestResult.PASS);
                         ADT_3e_sucess.UpdateTestDesc("Tester sent ADT/3e packet at " + StaticHelpers.FormatTime(ADT_3e.dStartTime, Units.mS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADT_3e_sucess, ADT_3e.GlobalPktIndex, ADT_3e.dStartTime, ADT_3e.dStopTime);
                         qITest.AddTest(ADT_3e_sucess);
@@ -195,12 +195,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 if (_ActualMsgs.Count > 1)
                                 {
-                                    IP.UpdateTestResult(TestResult.NotExecuted);
+                                    IP.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     IP.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/3e");
                                 }
                                 else
                                 {
-                                    IP.UpdateTestResult(TestResult.Passed);
+                                    IP.UpdateTestResult(TestResult.PASS);
                                     IP.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/3e at " + StaticHelpers.FormatTime(_temp2.First().dStartTime, Units.mS));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(IP, _temp2.First().GlobalPktIndex, _temp2.First().dStartTime, _temp2.First().dStopTime);
                                 }
@@ -217,23 +217,23 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                                     if (Tres >= ObjComm.QITimingParameters.t_Response_min && Tres <= ObjComm.QITimingParameters.t_Response_max)
-                                        Tresp.UpdateTestResult(TestResult.Passed);
+                                        Tresp.UpdateTestResult(TestResult.PASS);
                                     else
-                                        Tresp.UpdateTestResult(TestResult.Failed);
+                                        Tresp.UpdateTestResult(TestResult.FAIL);
                                     Tresp.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(Tres, Units.mS) + " at " + StaticHelpers.FormatTime(rpsrespond.dStartTime, Units.mS));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Tresp, rpsrespond.GlobalPktIndex, rpsrespond.dStartTime, rpsrespond.dStopTime);
                                 }
                                 else
                                 {
-                                    Tresp.UpdateTestResult(TestResult.NotExecuted);
+                                    Tresp.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     Tresp.UpdateTestDesc("No Response is observed for ADT/3e packet at " + StaticHelpers.FormatTime(_temp2.Last().dStartTime, Units.mS));
                                 }
                             }
                             else
                             {
-                                IP.UpdateTestResult(TestResult.NotExecuted);
+                                IP.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 IP.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/3e for " + (i + 1).ToString() + " time.");
-                                Tresp.UpdateTestResult(TestResult.NotExecuted);
+                                Tresp.UpdateTestResult(TestResult.NOT_EXECUTED);
                             }
                             qITest.AddTest(IP);
                             qITest.AddTest(Tresp);
@@ -260,27 +260,27 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 Tresp_resp.UpdateTestDesc("5 responses not received within 60 sec");
-                                Tresp_resp.UpdateTestResult(TestResult.NotExecuted);
+                                Tresp_resp.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 qITest.AddTest(Tresp_resp);
                             }
                         }
                         else
                         {
                             Tresp_resp.UpdateTestDesc("5 responses not received within 60 sec");
-                            Tresp_resp.UpdateTestResult(TestResult.NotExecuted);
+                            Tresp_resp.UpdateTestResult(TestResult.NOT_EXECUTED);
                             qITest.AddTest(Tresp_resp);
                         }
                     }
                     else
                     {
-                        ADT_3e_sucess.UpdateTestResult(TestResult.NotExecuted);
+                        ADT_3e_sucess.UpdateTestResult(TestResult.NOT_EXECUTED);
                         ADT_3e_sucess.UpdateTestDesc("Tester unable to send ADT/3e data packet.");
                         qITest.AddTest(ADT_3e_sucess);
                     }
                 }
                 else
                 {
-                    Outer.UpdateTestResult(TestResult.NotExecuted);
+                    Outer.UpdateTestResult(TestResult.NOT_EXECUTED);
                     Outer.UpdateTestDesc("Tester unable to send ADT/3e data packet.");
                     qITest.AddTest(Outer);
                 }

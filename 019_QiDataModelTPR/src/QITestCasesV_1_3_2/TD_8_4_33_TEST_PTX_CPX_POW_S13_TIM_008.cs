@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bRetVal;
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     PowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.SetParameter_1);
 
-                    Outer.UpdateTestResult(TestResult.Passed);
+                    Outer.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Outer);
 
                     // Takes the first SetParameter_1 packet from the selected phase. A null here
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg ADT_3o = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhase, MsgType.SetParameter_1, 1);
                     if (ADT_3o != null)
                     {
-                        ADT_3o_success.UpdateTestResult(TestResult.Passed);
+                        ADT_3o_success.UpdateTestResult(TestResult.PASS);
                         ADT_3o_success.UpdateTestDesc("Tester sent ADT packet at " + StaticHelpers.FormatTime(ADT_3o.dStartTime, Units.mS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADT_3o_success, ADT_3o.GlobalPktIndex, ADT_3o.dStartTime, ADT_3o.dStopTime);
                         qITest.AddTest(ADT_3o_success);
@@ -193,12 +193,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 if (_ActualMsgs.Count > 1)
                                 {
-                                    IP.UpdateTestResult(TestResult.NotExecuted);
+                                    IP.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     IP.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/3o");
                                 }
                                 else
                                 {
-                                    IP.UpdateTestResult(TestResult.Passed);
+                                    IP.UpdateTestResult(TestResult.PASS);
                                     IP.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/3o at " + StaticHelpers.FormatTime(_temp2.First().dStartTime, Units.mS));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(IP, _temp2.First().GlobalPktIndex, _temp2.First().dStartTime, _temp2.First().dStopTime);
                                 }
@@ -215,24 +215,24 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                                     if (Tres >= ObjComm.QITimingParameters.t_Response_min && Tres <= ObjComm.QITimingParameters.t_Response_max)
-                                        Tresp.UpdateTestResult(TestResult.Passed);
+                                        Tresp.UpdateTestResult(TestResult.PASS);
                                     else
-                                        Tresp.UpdateTestResult(TestResult.Failed);
+                                        Tresp.UpdateTestResult(TestResult.FAIL);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Tresp, rpsrespond.GlobalPktIndex, rpsrespond.dStartTime, rpsrespond.dStopTime);
 
                                     Tresp.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(Tres, Units.mS) + " at " + StaticHelpers.FormatTime(rpsrespond.dStartTime, Units.mS));
                                 }
                                 else
                                 {
-                                    Tresp.UpdateTestResult(TestResult.NotExecuted);
+                                    Tresp.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     Tresp.UpdateTestDesc("No Response is observed for ADT/3o packet at " + StaticHelpers.FormatTime(_temp2.Last().dStartTime, Units.mS));
                                 }
                             }
                             else
                             {
-                                IP.UpdateTestResult(TestResult.NotExecuted);
+                                IP.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 IP.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/3o for " + (i + 1).ToString() + " time.");
-                                Tresp.UpdateTestResult(TestResult.NotExecuted);
+                                Tresp.UpdateTestResult(TestResult.NOT_EXECUTED);
                             }
 
                             qITest.AddTest(IP);
@@ -261,27 +261,27 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 Tresp_resp.UpdateTestDesc("5 responses not received within 60 sec");
-                                Tresp_resp.UpdateTestResult(TestResult.NotExecuted);
+                                Tresp_resp.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 qITest.AddTest(Tresp_resp);
                             }
                         }
                         else
                         {
                             Tresp_resp.UpdateTestDesc("5 responses not received within 60 sec");
-                            Tresp_resp.UpdateTestResult(TestResult.NotExecuted);
+                            Tresp_resp.UpdateTestResult(TestResult.NOT_EXECUTED);
                             qITest.AddTest(Tresp_resp);
                         }
                     }
                     else
                     {
-                        ADT_3o_success.UpdateTestResult(TestResult.NotExecuted);
+                        ADT_3o_success.UpdateTestResult(TestResult.NOT_EXECUTED);
                         ADT_3o_success.UpdateTestDesc("Tester unable to send ADT/3o data packet.");
                         qITest.AddTest(ADT_3o_success);
                     }
                 }
                 else
                 {
-                    Outer.UpdateTestResult(TestResult.NotExecuted);
+                    Outer.UpdateTestResult(TestResult.NOT_EXECUTED);
                     Outer.UpdateTestDesc("Tester unable to send ADT/3o data packet.");
                     qITest.AddTest(Outer);
                 }

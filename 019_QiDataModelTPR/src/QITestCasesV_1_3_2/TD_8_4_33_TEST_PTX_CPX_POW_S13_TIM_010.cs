@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (qIp != null) //Get the power phase
                     {
                     qIp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.POWER_TRANSFER, MsgType.ADT4o);
-                    qIT1.UpdateTestResult(TestResult.Passed);
+                    qIT1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qIT1);
 
                     //Power Transfer Phase
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg qIMsg=ObjComm.objhelper.GetExpectedPacketfromPhase(qIp,MsgType.ADT4o, 1);//First instance of ADT/4o
                     if (qIMsg != null)
                     {
-                        qIT2.UpdateTestResult(TestResult.Passed);
+                        qIT2.UpdateTestResult(TestResult.PASS);
                         qIT2.UpdateTestDesc("Tester sent ADT/4o packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.ms));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIT2, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                         qITest.AddTest(qIT2);
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qIT3.UpdateTestResult(TestResult.Passed);
+                                    qIT3.UpdateTestResult(TestResult.PASS);
                                     qIT3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/4o at " + StaticHelpers.FormatTime(qImsg.First().dStartTime, Units.ms));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qIT3, qImsg.First().GlobalPktIndex, qImsg.First().dStartTime, qImsg.First().dStopTime);
                                 }
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     double time=qIMsg1.dStartTime - qImsg.Last().dStopTime;
                                     // Both limits are inclusive.
                                     if ((time >= ObjComm.QITimingParameters.t_Response_min) && (time <= ObjComm.QITimingParameters.t_Response_max))
-                                        qIT4.UpdateTestResult(TestResult.Passed);
+                                        qIT4.UpdateTestResult(TestResult.PASS);
                                     else
                                         qIT4.UpdateTestResult(TestResult.DoesNotConformToQi);
                                     qIT4.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(time, Units.ms) + " at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.ms));

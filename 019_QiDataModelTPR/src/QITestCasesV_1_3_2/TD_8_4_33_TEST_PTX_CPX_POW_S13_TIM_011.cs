@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // With no captured messages the test is reported as ERROR, not as a failure, and
                 // the user is asked to check the setup.
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // measured.
                                 if (_msgSeqreceived.Count > 1)
                                 {
-                                    _123.UpdateTestResult(TestResult.ERROR);
+                                    _123.UpdateTestResult(TestResult.Error);
                                     _123.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/5e");
                                 }
                                 else
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    _124.UpdateTestResult(TestResult.ERROR);
+                                    _124.UpdateTestResult(TestResult.Error);
                                     _124.UpdateTestDesc($"No Response is observed for ADT/5e packet at {StaticHelpers.FormatTime(_qimsgs.Last().dStartTime, Units.ms)}");
                                 }
                             }
@@ -229,9 +229,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // The k + 1 in the message gives the occurrence number counted
                                 // from one, so it matches how the user counts.
-                                _123.UpdateTestResult(TestResult.ERROR);
+                                _123.UpdateTestResult(TestResult.Error);
                                 _123.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/5e for {k + 1} time.");
-                                _124.UpdateTestResult(TestResult.ERROR);
+                                _124.UpdateTestResult(TestResult.Error);
                             }
                             // Both rows are added on every pass, so a full run adds five pairs of
                             // rows 3 and 4.
@@ -264,14 +264,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 _125.UpdateTestDesc($"5 responses not received within 60 sec");
-                                _125.UpdateTestResult(TestResult.ERROR);
+                                _125.UpdateTestResult(TestResult.Error);
                                 qITest.AddTest(_125, true);
                             }
                         }
                         else
                         {
                             _125.UpdateTestDesc($"5 responses not received within 60 sec");
-                            _125.UpdateTestResult(TestResult.ERROR);
+                            _125.UpdateTestResult(TestResult.Error);
                             qITest.AddTest(_125, true);
                         }
                     }
@@ -279,7 +279,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // The packet could not be found in the chosen phase, so no sequence or
                         // timing rows are added.
-                        _122.UpdateTestResult(TestResult.ERROR);
+                        _122.UpdateTestResult(TestResult.Error);
                         _122.UpdateTestDesc($"Tester unable to send ADT/5e data packet.");
                         qITest.AddTest(_122, true);
                     }
@@ -287,7 +287,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // No power transfer phase with an ADT/5e was captured. Only row 1 is reported.
-                    _121.UpdateTestResult(TestResult.ERROR);
+                    _121.UpdateTestResult(TestResult.Error);
                     _121.UpdateTestDesc($"Tester unable to send ADT/5e data packet.");
                     qITest.AddTest(_121, true);
                 }

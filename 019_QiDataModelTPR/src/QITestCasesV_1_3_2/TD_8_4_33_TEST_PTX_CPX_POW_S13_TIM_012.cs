@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // A missing capture is reported as ERROR with advice to check the setup, not as a
                 // failure.
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // time is still measured after it.
                                 if (_msgSeqreceived.Count > 1)
                                 {
-                                    _133.UpdateTestResult(TestResult.ERROR);
+                                    _133.UpdateTestResult(TestResult.Error);
                                     _133.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/5o");
                                 }
                                 else
@@ -210,16 +210,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    _134.UpdateTestResult(TestResult.ERROR);
+                                    _134.UpdateTestResult(TestResult.Error);
                                     _134.UpdateTestDesc($"No Response is observed for ADT/5o packet at {StaticHelpers.FormatTime(_qimsgs.Last().dStartTime, Units.ms)}");
                                 }
                             }
                             else
                             {
-                                _133.UpdateTestResult(TestResult.ERROR);
+                                _133.UpdateTestResult(TestResult.Error);
                                 // The occurrence number in the message is counted from one.
                                 _133.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/5o for {k + 1} time.");
-                                _134.UpdateTestResult(TestResult.ERROR);
+                                _134.UpdateTestResult(TestResult.Error);
                             }
                             // One pair of rows is added on each pass, so five pairs in total.
                             qITest.AddTest(_133, true);
@@ -250,21 +250,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 _135.UpdateTestDesc($"5 responses not received within 60 sec");
-                                _135.UpdateTestResult(TestResult.ERROR);
+                                _135.UpdateTestResult(TestResult.Error);
                                 qITest.AddTest(_135, true);
                             }
                         }
                         else
                         {
                             _135.UpdateTestDesc($"5 responses not received within 60 sec");
-                            _135.UpdateTestResult(TestResult.ERROR);
+                            _135.UpdateTestResult(TestResult.Error);
                             qITest.AddTest(_135, true);
                         }
                     }
                     else
                     {
                         // No ADT/5o in the chosen phase, so no sequence or timing rows are added.
-                        _132.UpdateTestResult(TestResult.ERROR);
+                        _132.UpdateTestResult(TestResult.Error);
                         _132.UpdateTestDesc($"Tester unable to send ADT/5o data packet.");
                         qITest.AddTest(_132, true);
                     }
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // No power transfer phase with an ADT/5o was found. Only row 1 is reported.
-                    _131.UpdateTestResult(TestResult.ERROR);
+                    _131.UpdateTestResult(TestResult.Error);
                     _131.UpdateTestDesc($"Tester unable to send ADT/5o data packet.");
                     qITest.AddTest(_131, true);
                 }

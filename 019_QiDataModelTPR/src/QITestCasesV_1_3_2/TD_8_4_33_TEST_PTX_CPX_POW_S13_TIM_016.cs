@@ -132,13 +132,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_7O);
 
 
-                    Pt1_Test.UpdateTestResult(TestResult.Passed);
+                    Pt1_Test.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Pt1_Test, true);
                     QIMsg qIMsg_ADT = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ADT_7O);
 
                     if (qIMsg_ADT != null)
                     {
-                        Pt2_Test.UpdateTestResult(TestResult.Passed);
+                        Pt2_Test.UpdateTestResult(TestResult.PASS);
                         Pt2_Test.UpdateTestDesc("Tester sent ADT/7o packet at " + StaticHelpers.FormatTime(qIMsg_ADT.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Pt2_Test, qIMsg_ADT.GlobalPktIndex, qIMsg_ADT.dStartTime, qIMsg_ADT.dStopTime);
                         qITest.AddTest(Pt2_Test, true);
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    Pt3_Test.UpdateTestResult(TestResult.Passed);
+                                    Pt3_Test.UpdateTestResult(TestResult.PASS);
                                     Pt3_Test.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/7o at " + StaticHelpers.FormatTime(fNpQIMsg.First().dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Pt3_Test, fNpQIMsg.First().GlobalPktIndex, fNpQIMsg.First().dStartTime, fNpQIMsg.First().dStopTime);
                                 }
@@ -187,9 +187,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     double tReponse = expQIMsgResponse.dStartTime - fNpQIMsg.Last().dStopTime;
 
                                     if (tReponse >= ObjComm.QITimingParameters.t_Response_min && tReponse <= ObjComm.QITimingParameters.t_Response_max)
-                                        Pt4_Test.UpdateTestResult(TestResult.Passed);
+                                        Pt4_Test.UpdateTestResult(TestResult.PASS);
                                     else
-                                        Pt4_Test.UpdateTestResult(TestResult.Failed);
+                                        Pt4_Test.UpdateTestResult(TestResult.FAIL);
 
                                     Pt4_Test.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(tReponse) + " at " + StaticHelpers.FormatTime(expQIMsgResponse.dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Pt4_Test, expQIMsgResponse.GlobalPktIndex, expQIMsgResponse.dStartTime, expQIMsgResponse.dStopTime);

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Selected);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotSelected);
             }
             return TestExecution;
         }
@@ -114,9 +114,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
 
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Not_Selected)
+            else if (testCase.TestResultObject.TestResult != TestResult.NotSelected)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestIncomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     msgResp = ObjComm.objhelper.ValidateAuthExpectedMsgs(testGetCertificate0Only, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE_RESPONSE, cntChallenges);
                     // A failed sub-check is not added; only Pass or incomplete results are
                     // recorded.
-                    if (testGetCertificate0Only.TestResult == TestResult.TestIncomplete || testGetCertificate0Only.TestResult == TestResult.Pass)
+                    if (testGetCertificate0Only.TestResult == TestResult.INCOMPLETE || testGetCertificate0Only.TestResult == TestResult.PASS)
                         testobj.AddTest(testGetCertificate0Only);
                    
                     // From the second request on, results are titled GET_CERTIFICATE_1, _2 and so
@@ -219,9 +219,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // last packet with a decoded field sets the final result, because
                                 // every later packet overwrites the earlier result.
                                 if (msgelem.ParamValue == 0 || msgelem.ParamValue == 2 || msgelem.ParamValue == 5 || (msgelem.ParamValue > 16 && msgelem.ParamValue < 31))
-                                    testChallengePTX.UpdateTestResult( TestResult.Fail);
+                                    testChallengePTX.UpdateTestResult( TestResult.FAIL);
                                 else
-                                    testChallengePTX.UpdateTestResult(TestResult.Pass);
+                                    testChallengePTX.UpdateTestResult(TestResult.PASS);
                                 testChallengePTX.UpdateTestDesc(string.Format("Logged ADC packet with Request field value is: {0}, observed at {1}", msgelem.ParamValue, StaticHelpers.FormatTime(adcmsginlist[i].dStartTime, Units.Seconds)));
                             }
                         }
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        testChallengePTX.UpdateTestResult( TestResult.TestIncomplete);
+                        testChallengePTX.UpdateTestResult( TestResult.INCOMPLETE);
                         testChallengePTX.UpdateTestDesc("Failed to receive atleast 10 PTx ADC data packet");
                         testobj.AddTest(testChallengePTX);
                     }
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testGetCertificate0Only.UpdateTestResult(TestResult.TestIncomplete);
+                    testGetCertificate0Only.UpdateTestResult(TestResult.INCOMPLETE);
                     testGetCertificate0Only.UpdateTestDesc("Get_Certificate sequence was not initiated.");
                     testobj.AddTest(testGetCertificate0Only);
                 }
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
 
-                testPowerTranf.UpdateTestResult(TestResult.TestIncomplete);
+                testPowerTranf.UpdateTestResult(TestResult.INCOMPLETE);
                 testPowerTranf.UpdateTestDesc("BSUT could not enter into Power Trasfer phase..");
                 testobj.AddTest(testPowerTranf);
             }
@@ -294,28 +294,28 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (msgSlot?.ParamValue != 0)
             {
                 testRes.UpdateTestDesc("Slot number was not updated as 0 Get_Certificate");
-                testRes.UpdateTestResult( TestResult.TestIncomplete);
+                testRes.UpdateTestResult( TestResult.INCOMPLETE);
             }
             if (msgOffset70?.ParamValue != 0)
             {
                 testRes.UpdateTestDesc("Offset70 was not updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult( TestResult.TestIncomplete);
+                testRes.UpdateTestResult( TestResult.INCOMPLETE);
             }
             if (msgOffset98?.ParamValue != 0)
             {
                 testRes.UpdateTestDesc("Offset98 was not updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.TestIncomplete);
+                testRes.UpdateTestResult(TestResult.INCOMPLETE);
             }
             if (msgLength98?.ParamValue != 0)
             {
                 testRes.UpdateTestDesc("Length98 was not updated as 0");
-                testRes.UpdateTestResult(TestResult.TestIncomplete);
+                testRes.UpdateTestResult(TestResult.INCOMPLETE);
             }
             // Length70 must be 16, the 0x10 given in the list above; all other fields must be 0.
             if (msgLength70?.ParamValue != 16)
             {
                 testRes.UpdateTestDesc("Length70 was not updated as 16");
-                testRes.UpdateTestResult(TestResult.TestIncomplete);
+                testRes.UpdateTestResult(TestResult.INCOMPLETE);
             }
 
         }

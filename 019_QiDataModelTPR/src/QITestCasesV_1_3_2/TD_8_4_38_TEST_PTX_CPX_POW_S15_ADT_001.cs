@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     // The per-request result is added only on Fail or NotTested, so passing
                     // requests add nothing to the report.
-                    if (get_cert_Result.TestResult == TestResult.Fail || get_cert_Result.TestResult == TestResult.NotTested)
+                    if (get_cert_Result.TestResult == TestResult.FAIL || get_cert_Result.TestResult == TestResult.NotTested)
                         testobj.AddTest(get_cert_Result, true);
                     // getcertwindex has already gone up, so the next title uses index plus one:
                     // after the first request the next is named GET_CERTIFICATE_2.
@@ -206,9 +206,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Each packet sets the result again, so the last packet decides Pass
                             // or Fail; the description keeps one line for every packet.
                             if (ADTpktsgot[d].msgType == MsgType.PTRx_ADT || ADTpktsgot[d].msgType == MsgType.PER_TRx_ADT || ADTpktsgot[d].msgType == MsgType.EPP_PTRx_ADT_1 || ADTpktsgot[d].msgType == MsgType.EPP_PTRx_ADT_2 || ADTpktsgot[d].msgType == MsgType.EPP_PTRx_ADT_3 || ADTpktsgot[d].msgType == MsgType.EPP_PTRx_ADT_4 || ADTpktsgot[d].msgType == MsgType.EPP_PTRx_ADT_5)
-                                ADT_datachk.UpdateTestResult(TestResult.Pass);
+                                ADT_datachk.UpdateTestResult(TestResult.PASS);
                             else
-                                ADT_datachk.UpdateTestResult(TestResult.Fail);
+                                ADT_datachk.UpdateTestResult(TestResult.FAIL);
                             ADT_datachk.UpdateTestDesc(string.Format("{0} was found after ADC/auth packet at {1}", ADTpktsgot[d].msgType, StaticHelpers.FormatTime(ADTpktsgot[d].dStartTime, Units.Sec)));
                         }
                         ADT_datachk.UpdateTestDesc(string.Format("Total number of ADT packets logged and validated from Certificate_Chain is: {0}", ADTpktsgot.Count));
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (SlotN != null && SlotN.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Slot number was updated as 0 Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (Offset70 != null && Offset70.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Offset70 field was updated as 0 in Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (Offset98 != null && Offset98.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Offset98 field was updated as 0 in Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -300,7 +300,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (Length98 != null && Length98.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Length98 field was updated as 0"));
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -310,7 +310,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (Length70 != null && Length70.ParamValue == 16)
             {
                 testRes.UpdateTestDesc(string.Format("Length70 field was updated as 16"));
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {

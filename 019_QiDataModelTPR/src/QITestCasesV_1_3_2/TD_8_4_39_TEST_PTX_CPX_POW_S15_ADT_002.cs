@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (getcertackmsg != null)
                         validateGetCertElements(getcertackmsg, get_cert_Result);
                     AuthMsg respmesg = ObjComm.objhelper.ValidateAuthExpectedMsgs(get_cert_Result, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE, getcertwindex, true);
-                    if (get_cert_Result.TestResult == TestResult.Fail || get_cert_Result.TestResult == TestResult.NotTested)
+                    if (get_cert_Result.TestResult == TestResult.FAIL || get_cert_Result.TestResult == TestResult.NotTested)
                         testobj.AddTest(get_cert_Result, true);
                     // The title is built before the increment, so the second request is named
                     // GET_CERTIFICATE_0, then _1 and so on.
@@ -202,35 +202,35 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 // mismatch text stays in the description.
                                                 if (adtMsg.PktByteList[b] == adtResponse.PktByteList[b])
                                                 {
-                                                    ADT_datachk.UpdateTestResult(TestResult.Pass);
+                                                    ADT_datachk.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 else
                                                 {
-                                                    ADT_datachk.UpdateTestResult(TestResult.Fail);
+                                                    ADT_datachk.UpdateTestResult(TestResult.FAIL);
                                                     ADT_datachk.UpdateTestDesc(string.Format("Byte {0} mismatches between logged ADT packets at {1} and {2}", b, StaticHelpers.FormatTime(adtMsg.dStartTime, Units.Sec), StaticHelpers.FormatTime(adtResponse.dStartTime, Units.Sec)));
                                                 }
                                             }
                                             // The "identical" line is written only for the first
                                             // five requests.
-                                            if (getcertwindex <= 5 && ADT_datachk.TestResult == TestResult.Pass)
+                                            if (getcertwindex <= 5 && ADT_datachk.TestResult == TestResult.PASS)
                                                 ADT_datachk.UpdateTestDesc("Logged ADT packets at " + StaticHelpers.FormatTime(adtMsg.dStartTime, Units.Sec) + " and " + StaticHelpers.FormatTime(adtResponse.dStartTime, Units.Sec) + " are identical.");
                                             // Stops after the first compared pair, so later DSRs
                                             // in this response are not checked.
                                             break;
                                         }
-                                        ADT_datachk.UpdateTestResult(TestResult.Fail);
+                                        ADT_datachk.UpdateTestResult(TestResult.FAIL);
                                         ADT_datachk.UpdateTestDesc("Number of bytes between logged ADT packets are not matching in Certificate chain.");
                                     }
                                     else
                                     {
-                                        ADT_datachk.UpdateTestResult(TestResult.Fail);
+                                        ADT_datachk.UpdateTestResult(TestResult.FAIL);
                                         ADT_datachk.UpdateTestDesc("ADT response not found for DSR[NAK] packet.");
                                     }
                                 }
                             }
                             else
                             {
-                                ADT_datachk.UpdateTestResult(TestResult.Fail);
+                                ADT_datachk.UpdateTestResult(TestResult.FAIL);
                                 ADT_datachk.UpdateTestDesc("ADT was not found before DSR[NAK] packet.");
                             }
                         }
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (SlotN != null && SlotN.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Slot number was updated as 0 Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (Offset70 != null && Offset70.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Offset70 field was updated as 0 in Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -300,7 +300,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (Offset98 != null && Offset98.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Offset98 field was updated as 0 in Get_Certificate"));
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -310,7 +310,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (Length98 != null && Length98.ParamValue == 0)
             {
                 testRes.UpdateTestDesc(string.Format("Length98 field was updated as 0"));
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -320,7 +320,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (Length70 != null && Length70.ParamValue == 16)
             {
                 testRes.UpdateTestDesc(string.Format("Length70 field was updated as 16"));
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {

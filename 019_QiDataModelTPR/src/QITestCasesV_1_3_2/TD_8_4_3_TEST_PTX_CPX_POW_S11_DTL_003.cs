@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is not supported for EPP5 with Authentication support.");
                 }
             }
@@ -125,9 +125,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 // A result already marked passed is left alone; anything else is forced to failed.
-                if (testCase.TestResultObject.TestResult != TestResult.Passed)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -157,13 +157,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Switches to the phase with the most alert messages, so the sequence search
                     // sees every injected packet.
                     _phasectrl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PTx_Configuration_Phase, MsgType.ADC_Authentication_ALERT);
-                    _resPowtrans.UpdateTestResult(TestResult.Passed);
+                    _resPowtrans.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(_resPowtrans, true);
 
                     QIMsg _objlongpress_uevent_data = ObjComm.objhelper.GetExpectedPacketfromPhase(_phasectrl, MsgType.ADC_Authentication_ALERT, ConstantsProvider.INT_ONE);
                     if (_objlongpress_uevent_data != null)
                     {
-                        _resadcallertoalertdata.UpdateTestResult(TestResult.Passed);
+                        _resadcallertoalertdata.UpdateTestResult(TestResult.PASS);
                         _resadcallertoalertdata.UpdateTestDesc("Tester sent ADC/auth packet at " + StaticHelpers.FormatTime(_objlongpress_uevent_data.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_resadcallertoalertdata, _objlongpress_uevent_data.GlobalPktIndex, _objlongpress_uevent_data.dStartTime, _objlongpress_uevent_data.dStopTime);
                         qITest.AddTest(_resadcallertoalertdata, true);
@@ -194,12 +194,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                     if (decode.ParamValue == ConstantsProvider.INT_ZERO)
                                     {
-                                        _resadcalert.UpdateTestResult(TestResult.Passed);
+                                        _resadcalert.UpdateTestResult(TestResult.PASS);
                                         _resadcalert.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(sequencelist.First().dStartTime));
                                     }
                                     else
                                     {
-                                        _resadcalert.UpdateTestResult(TestResult.Failed);
+                                        _resadcalert.UpdateTestResult(TestResult.FAIL);
                                         _resadcalert.UpdateTestDesc("Tester sent RP/" + decode.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(sequencelist.First().dStartTime));
                                     }
                                 }
@@ -211,12 +211,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // requested when the phase was selected.
                                     if (decode != null && decode.ParamValue == ConstantsProvider.INT_TWO)
                                     {
-                                        _resadcalert.UpdateTestResult(TestResult.Passed);
+                                        _resadcalert.UpdateTestResult(TestResult.PASS);
                                         _resadcalert.UpdateTestDesc("Tester sent ADC/auth in the sequence, at " + StaticHelpers.FormatTime(sequencelist[ConstantsProvider.INT_TWO].dStartTime));
                                     }
                                     else
                                     {
-                                        _resadcalert.UpdateTestResult(TestResult.Failed);
+                                        _resadcalert.UpdateTestResult(TestResult.FAIL);
                                         _resadcalert.UpdateTestDesc("Tester unable to send ADC/auth in the sequence, at " + StaticHelpers.FormatTime(sequencelist[ConstantsProvider.INT_TWO].dStartTime));
 
                                     }
@@ -226,12 +226,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // of this sub-result. A single stray element is tolerated.
                                 if (unOrderedElements.Count > ConstantsProvider.INT_ONE)
                                 {
-                                    _resadcalert.UpdateTestResult(TestResult.Failed);
+                                    _resadcalert.UpdateTestResult(TestResult.FAIL);
                                     _resadcalert.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADC/auth");
                                 }
                                 else
                                 {
-                                    _resadcalert.UpdateTestResult(TestResult.Passed);
+                                    _resadcalert.UpdateTestResult(TestResult.PASS);
                                     _resadcalert.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC/auth at " + StaticHelpers.FormatTime(sequencelist.First().dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(_resadcalert, sequencelist.First().GlobalPktIndex, sequencelist.First().dStartTime, sequencelist.First().dStopTime);
                                 }
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // Without authentication, SRQ_UEVENT or Goodbye counts as
                                         // a pass. Other replies pass with an observation.
                                         if (getresp.msgType == MsgType.SRQ_UEVENT || getresp.msgType == MsgType.Goodbye)
-                                            _resadcalertresp.UpdateTestResult(TestResult.Passed);
+                                            _resadcalertresp.UpdateTestResult(TestResult.PASS);
                                         else
                                             _resadcalertresp.UpdateTestResult(TestResult.PassedWithObservation);
 
@@ -254,16 +254,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                     else
                                     {
-                                        _resadcalertresp.UpdateTestResult(TestResult.Failed);
+                                        _resadcalertresp.UpdateTestResult(TestResult.FAIL);
                                         _resadcalertresp.UpdateTestDesc("No Response is observed for ADC/auth packet at " + StaticHelpers.FormatTime(alertdata.dStartTime));
                                     }
                                 }
                             }
                             else
                             {
-                                _resadcalert.UpdateTestResult(TestResult.Failed);
+                                _resadcalert.UpdateTestResult(TestResult.FAIL);
                                 _resadcalert.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADC/auth for " + StaticHelpers.nthDescription(i + ConstantsProvider.INT_ONE) + " time.");
-                                _resadcalertresp.UpdateTestResult(TestResult.Failed);
+                                _resadcalertresp.UpdateTestResult(TestResult.FAIL);
                             }
 
                             // Both sub-results are added on every iteration, giving four pairs
@@ -274,14 +274,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        _resadcallertoalertdata.UpdateTestResult(TestResult.Failed);
+                        _resadcallertoalertdata.UpdateTestResult(TestResult.FAIL);
                         _resadcallertoalertdata.UpdateTestDesc("Tester unable to send ADC/auth data packet.");
                         qITest.AddTest(_resadcallertoalertdata, true);
                     }
                 }
                 else
                 {
-                    _resPowtrans.UpdateTestResult(TestResult.Failed);
+                    _resPowtrans.UpdateTestResult(TestResult.FAIL);
                     _resPowtrans.UpdateTestDesc("Tester unable to send ADC/auth data packet.");
                     qITest.AddTest(_resPowtrans, true);
                 }

@@ -234,7 +234,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (msgCond_Ans.msgType == MsgType.ADC_Rst_Ack || msgCond_Ans.msgType == MsgType.CommandComplete)
                                         qITest_CaseE.UpdateTestResult(TestResult.e_Pass);
                                     else
-                                                qITest_CaseE.UpdateTestResult(TestResult.e_Fail);
+                                                qITest_CaseE.UpdateTestResult(TestResult.E_Fail_);
 
                                     qITest_CaseE.UpdateTestDesc("BSUT generated " + msgCond_Ans.msgType + " response for ADC/rst packet at " + StaticHelpers.FormatTime(msgCond_Ans.dStartTime, Units.ms));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_CaseE, msgCond_Ans.GlobalPktIndex, msgCond_Ans.dStartTime, msgCond_Ans.dStopTime);

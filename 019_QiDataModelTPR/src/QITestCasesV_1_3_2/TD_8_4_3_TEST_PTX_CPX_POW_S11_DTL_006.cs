@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // When no unsupported ID exists there is nothing to send, so the case passes
                     // directly and no capture is stored; ValidateTest would otherwise fail on the
                     // empty list.
-                    testObj.TestResultObject.UpdateTestResult(TestResult.Passed);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                     testObj.TestResultObject.UpdateTestDesc("BSUT supports all ADC/Prop packets", -1);
                 }
             }
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return validate;
@@ -159,12 +159,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (pPhaseControl != null)
                 {
                     pPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADC_Prop);
-                    testResult.UpdateTestResult(TestResult.Passed);
+                    testResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(testResult);
                     QIMsg expTest = ObjComm.objhelper.GetExpectedPacketfromPhase(pPhaseControl, MsgType.ADC_Prop);
                     if (expTest != null)
                     {
-                        testResult1.UpdateTestResult(TestResult.Passed);
+                        testResult1.UpdateTestResult(TestResult.PASS);
                         testResult1.UpdateTestDesc("Tester sent ADC/prop packet at " + StaticHelpers.FormatTime(expTest.dStartTime, Units.mSec));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult1, expTest.GlobalPktIndex, expTest.dStartTime, expTest.dStopTime);
                         qITest.AddTest(testResult1);
@@ -191,12 +191,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // sequence.
                                     if (idmsgelement.ParamValue == 0)
                                     {
-                                        testResult2.UpdateTestResult(TestResult.Passed);
+                                        testResult2.UpdateTestResult(TestResult.PASS);
                                         testResult2.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(seqList.First().dStartTime, Units.mSec));
                                     }
                                     else
                                     {
-                                        testResult2.UpdateTestResult(TestResult.Failed);
+                                        testResult2.UpdateTestResult(TestResult.FAIL);
                                         testResult2.UpdateTestDesc("Tester sent RP/" + idmsgelement.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(seqList.First().dStartTime, Units.mSec));
 
                                     }
@@ -211,12 +211,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // unequal and records a failure rather than throwing.
                                     if (idmsgelement?.ParamValue == unSupportedADCProp.First())
                                     {
-                                        testResult2.UpdateTestResult(TestResult.Passed);
+                                        testResult2.UpdateTestResult(TestResult.PASS);
                                         testResult2.UpdateTestDesc("Tester sent ADC/prop in the sequence, at " + StaticHelpers.FormatTime(seqList[2].dStartTime, Units.mSec));
                                     }
                                     else
                                     {
-                                        testResult2.UpdateTestResult(TestResult.Failed);
+                                        testResult2.UpdateTestResult(TestResult.FAIL);
                                         testResult2.UpdateTestDesc("Tester unable to send ADC/prop in the sequence, at " + StaticHelpers.FormatTime(seqList[2].dStartTime, Units.mSec));
                                     }
                                 }
@@ -225,12 +225,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // sequenceFound.
                                 if (sequenceFound.Count > 1)
                                 {
-                                    testResult2.UpdateTestResult(TestResult.Failed);
+                                    testResult2.UpdateTestResult(TestResult.FAIL);
                                     testResult2.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADC/prop");
                                 }
                                 else
                                 {
-                                    testResult2.UpdateTestResult(TestResult.Passed);
+                                    testResult2.UpdateTestResult(TestResult.PASS);
                                     testResult2.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC/prop at " + StaticHelpers.FormatTime(seqList.First().dStartTime, Units.mSec));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(testResult2, seqList.First().GlobalPktIndex, seqList.First().dStartTime, seqList.First().dStopTime);
                                 }
@@ -245,25 +245,25 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // to the unsupported packet; any other response type
                                         // fails.
                                         if (msgresp.msgType == MsgType.DownMessageAck || msgresp.msgType == MsgType.DownMessageNackInvalid)
-                                            testResult3.UpdateTestResult(TestResult.Passed);
+                                            testResult3.UpdateTestResult(TestResult.PASS);
                                         else
-                                            testResult3.UpdateTestResult(TestResult.Failed);
+                                            testResult3.UpdateTestResult(TestResult.FAIL);
                                         testResult3.UpdateTestDesc("BSUT generated " + msgresp.msgType.ToString() + " response for ADC/prop packet at " + StaticHelpers.FormatTime(msgresp.dStartTime, Units.mSec));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult3, msgresp.GlobalPktIndex, msgresp.dStartTime, msgresp.dStopTime);
 
                                     }
                                     else
                                     {
-                                        testResult3.UpdateTestResult(TestResult.Failed);
+                                        testResult3.UpdateTestResult(TestResult.FAIL);
                                         testResult3.UpdateTestDesc("No Response is observed for ADC/prop packet at " + StaticHelpers.FormatTime(adcpacket.dStartTime, Units.mSec));
                                     }
                                 }
                             }
                             else
                             {
-                                testResult2.UpdateTestResult(TestResult.Failed);
+                                testResult2.UpdateTestResult(TestResult.FAIL);
                                 testResult2.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADC/prop for " + StaticHelpers.nthDescription(i + 1) + " time.");
-                                testResult3.UpdateTestResult(TestResult.Failed);
+                                testResult3.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(testResult2);
                             qITest.AddTest(testResult3);
@@ -271,14 +271,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        testResult1.UpdateTestResult(TestResult.Failed);
+                        testResult1.UpdateTestResult(TestResult.FAIL);
                         testResult1.UpdateTestDesc("Tester unable to send ADC/prop data packet.");
                         qITest.AddTest(testResult1);
                     }
                 }
                 else
                 {
-                    testResult.UpdateTestResult(TestResult.Failed);
+                    testResult.UpdateTestResult(TestResult.FAIL);
                     testResult.UpdateTestDesc("Tester unable to send ADC/prop data packet.");
                     qITest.AddTest(testResult);
                 }

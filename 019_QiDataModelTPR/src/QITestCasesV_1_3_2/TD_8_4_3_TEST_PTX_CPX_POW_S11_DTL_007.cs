@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return validate;
@@ -135,12 +135,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (pPhaseControl != null)
                 {
                     pPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADC_Prop);
-                    testResult.UpdateTestResult(TestResult.Passed);
+                    testResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(testResult);
                     QIMsg expTest = ObjComm.objhelper.GetExpectedPacketfromPhase(pPhaseControl, MsgType.ADC_Prop);
                     if (expTest != null)
                     {
-                        testResult1.UpdateTestResult(TestResult.Passed);
+                        testResult1.UpdateTestResult(TestResult.PASS);
                         testResult1.UpdateTestDesc("Tester sent ADC/reserved packet at " + StaticHelpers.FormatTime(expTest.dStartTime, Units.mSec));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult1, expTest.GlobalPktIndex, expTest.dStartTime, expTest.dStopTime);
                         qITest.AddTest(testResult1);
@@ -164,12 +164,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // part of the check.
                                     if (idmsgelement.ParamValue == 0)
                                     {
-                                        testResult2.UpdateTestResult(TestResult.Passed);
+                                        testResult2.UpdateTestResult(TestResult.PASS);
                                         testResult2.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(seqList.First().dStartTime, Units.mSec));
                                     }
                                     else
                                     {
-                                        testResult2.UpdateTestResult(TestResult.Failed);
+                                        testResult2.UpdateTestResult(TestResult.FAIL);
                                         testResult2.UpdateTestDesc("Tester sent RP/" + idmsgelement.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(seqList.First().dStartTime, Units.mSec));
                                     }
                                 }
@@ -178,13 +178,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // broken sequence.
                                 if (sequenceFound.Count > 1)
                                 {
-                                    testResult2.UpdateTestResult(TestResult.Failed);
+                                    testResult2.UpdateTestResult(TestResult.FAIL);
                                     testResult2.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADC");
                                 }
                                 else
                                 {
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(testResult2, seqList.First().GlobalPktIndex, seqList.First().dStartTime, seqList.First().dStopTime);
-                                    testResult2.UpdateTestResult(TestResult.Passed);
+                                    testResult2.UpdateTestResult(TestResult.PASS);
                                     testResult2.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC at " + StaticHelpers.FormatTime(seqList.First().dStartTime, Units.mSec));
                                 }
                                 // to verify the response for ADC/prop packet
@@ -198,27 +198,27 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // correct handling of the reserved header; any other
                                         // response type fails.
                                         if (msgresp.msgType == MsgType.DownMessageAck || msgresp.msgType == MsgType.DownMessageNackInvalid)
-                                            testResult3.UpdateTestResult(TestResult.Passed);
+                                            testResult3.UpdateTestResult(TestResult.PASS);
                                         else
-                                            testResult3.UpdateTestResult(TestResult.Failed);
+                                            testResult3.UpdateTestResult(TestResult.FAIL);
                                         testResult3.UpdateTestDesc("BSUT generated " + msgresp.msgType.ToString() + " response for ADC packet at " + StaticHelpers.FormatTime(msgresp.dStartTime, Units.mSec));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult3, msgresp.GlobalPktIndex, msgresp.dStartTime, msgresp.dStopTime);
 
                                     }
                                     else
                                     {
-                                        testResult3.UpdateTestResult(TestResult.Failed);
+                                        testResult3.UpdateTestResult(TestResult.FAIL);
                                         testResult3.UpdateTestDesc("No Response is observed for ADC packet at " + StaticHelpers.FormatTime(adcpacket.dStartTime, Units.mSec));
                                     }
                                 }
                             }
                             else
                             {
-                                testResult2.UpdateTestResult(TestResult.Failed);
+                                testResult2.UpdateTestResult(TestResult.FAIL);
                                 testResult2.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADC for " + StaticHelpers.nthDescription(i + 1) + " time.");
                                 // A missing sequence also fails the response check, because there
                                 // is no ADC packet to pair a reply with.
-                                testResult3.UpdateTestResult(TestResult.Failed);
+                                testResult3.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(testResult2);
                             qITest.AddTest(testResult3);
@@ -226,14 +226,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        testResult1.UpdateTestResult(TestResult.Failed);
+                        testResult1.UpdateTestResult(TestResult.FAIL);
                         testResult1.UpdateTestDesc("Tester unable to send ADC/reserved data packet.");
                         qITest.AddTest(testResult1);
                     }
                 }
                 else
                 {
-                    testResult.UpdateTestResult(TestResult.Failed);
+                    testResult.UpdateTestResult(TestResult.FAIL);
                     testResult.UpdateTestDesc("Tester unable to send ADC/reserved data packet.");
                     qITest.AddTest(testResult);
                 }

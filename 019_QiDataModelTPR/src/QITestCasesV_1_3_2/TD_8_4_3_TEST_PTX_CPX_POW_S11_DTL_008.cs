@@ -88,7 +88,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return toReturn;
@@ -113,12 +113,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // taken from the phase returned by GetMaxPhaseMsgs, presumably the one holding
                     // the most of them.
                     qiphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADC_RESERVED);
-                    powertransferphase.UpdateTestResult(TestResult.Pass);
+                    powertransferphase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(powertransferphase, true);
                     var adcmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qiphase, MsgType.ADC_RESERVED);
                     if (adcmsg != null)
                     {
-                        adctestdata.UpdateTestResult(TestResult.Pass);
+                        adctestdata.UpdateTestResult(TestResult.PASS);
                         adctestdata.UpdateTestDesc("Tester sent ADC/reserved packet at " + adcmsg.dStartTime.FormatTime(Units.Microsecond));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(adctestdata, adcmsg.GlobalPktIndex, adcmsg.dStartTime, adcmsg.dStopTime);
                         qITest.AddTest(adctestdata, true);
@@ -146,23 +146,23 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // this result, so the last check decides the step.
                                     if (rpval.ParamValue == 0)
                                     {
-                                        adcsequencetestdata.UpdateTestResult(TestResult.Pass);
+                                        adcsequencetestdata.UpdateTestResult(TestResult.PASS);
                                         adcsequencetestdata.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
                                     }
                                     else
                                     {
-                                        adcsequencetestdata.UpdateTestResult(TestResult.Fail);
+                                        adcsequencetestdata.UpdateTestResult(TestResult.FAIL);
                                         adcsequencetestdata.UpdateTestDesc("Tester sent RP/" + rpval.DecodedVal + " in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
                                     }
                                 }
                                 if (msgseq.Count > 1)
                                 {
-                                    adcsequencetestdata.UpdateTestResult(TestResult.Fail);
+                                    adcsequencetestdata.UpdateTestResult(TestResult.FAIL);
                                     adcsequencetestdata.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADC");
                                 }
                                 else
                                 {
-                                    adcsequencetestdata.UpdateTestResult(TestResult.Pass);
+                                    adcsequencetestdata.UpdateTestResult(TestResult.PASS);
                                     adcsequencetestdata.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(adcsequencetestdata, msgadcseq.First().GlobalPktIndex, msgadcseq.First().dStartTime, msgadcseq.First().dStopTime);
                                 }
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         if (adcstrength.msgType == MsgType.POWER_CONTROL || adcstrength.msgType == MsgType.CONFIGURATION)
                                         {
-                                            adcresponsetestdata.UpdateTestResult(TestResult.Pass);
+                                            adcresponsetestdata.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
@@ -189,16 +189,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                     else
                                     {
-                                        adcresponsetestdata.UpdateTestResult(TestResult.Fail);
+                                        adcresponsetestdata.UpdateTestResult(TestResult.FAIL);
                                         adcresponsetestdata.UpdateTestDesc("No Response is observed for ADC packet at " + msgresp.dStartTime.FormatTime(Units.Microsecond));
                                     }
                                 }
                             }
                             else
                             {
-                                adcsequencetestdata.UpdateTestResult(TestResult.Fail);
+                                adcsequencetestdata.UpdateTestResult(TestResult.FAIL);
                                 adcsequencetestdata.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADC for " + (i + 1).nthDescription() + " time.");
-                                adcresponsetestdata.UpdateTestResult(TestResult.Fail);
+                                adcresponsetestdata.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(adcsequencetestdata, true);
                             qITest.AddTest(adcresponsetestdata, true);
@@ -206,14 +206,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        adctestdata.UpdateTestResult(TestResult.Fail);
+                        adctestdata.UpdateTestResult(TestResult.FAIL);
                         adctestdata.UpdateTestDesc("Tester unable to send ADC/reserved data packet.");
                         qITest.AddTest(adctestdata, true);
                     }
                 }
                 else
                 {
-                    powertransferphase.UpdateTestResult(TestResult.Fail);
+                    powertransferphase.UpdateTestResult(TestResult.FAIL);
                     powertransferphase.UpdateTestDesc("Tester unable to send ADC/reserved data packet.");
                     qITest.AddTest(powertransferphase, true);
                 }

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return toReturn;
@@ -98,12 +98,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // from the phase chosen by GetMaxPhaseMsgs.
                     qiphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADT);
 
-                    powertransferphase.UpdateTestResult(TestResult.Pass);
+                    powertransferphase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(powertransferphase, true);
                     var adcmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qiphase, MsgType.ADT);
                     if (adcmsg != null)
                     {
-                        adctestdata.UpdateTestResult(TestResult.Pass);
+                        adctestdata.UpdateTestResult(TestResult.PASS);
                         adctestdata.UpdateTestDesc("Tester sent ADT/1e packet at " + adcmsg.dStartTime.FormatTime(Units.Microsecond));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(adctestdata, adcmsg.GlobalPktIndex, adcmsg.dStartTime, adcmsg.dStopTime);
                         qITest.AddTest(adctestdata, true);
@@ -129,23 +129,23 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // that follows.
                                     if (rpval.ParamValue == 0)
                                     {
-                                        adcsequencetestdata.UpdateTestResult(TestResult.Pass);
+                                        adcsequencetestdata.UpdateTestResult(TestResult.PASS);
                                         adcsequencetestdata.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
                                     }
                                     else
                                     {
-                                        adcsequencetestdata.UpdateTestResult(TestResult.Fail);
+                                        adcsequencetestdata.UpdateTestResult(TestResult.FAIL);
                                         adcsequencetestdata.UpdateTestDesc("Tester sent RP/" + rpval.DecodedVal + " in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
                                     }
                                 }
                                 if (msgseq.Count > 1)
                                 {
-                                    adcsequencetestdata.UpdateTestResult(TestResult.Fail);
+                                    adcsequencetestdata.UpdateTestResult(TestResult.FAIL);
                                     adcsequencetestdata.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/1e");
                                 }
                                 else
                                 {
-                                    adcsequencetestdata.UpdateTestResult(TestResult.Pass);
+                                    adcsequencetestdata.UpdateTestResult(TestResult.PASS);
                                     adcsequencetestdata.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/1e at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
                                 }
 
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // still written.
                                         if (adcstrength.msgType == MsgType.CONFIGURATION || adcstrength.msgType == MsgType.POWER_CONTROL)
                                         {
-                                            adcresponsetestdata.UpdateTestResult(TestResult.Pass);
+                                            adcresponsetestdata.UpdateTestResult(TestResult.PASS);
                                         }
                                         else if (adcstrength.msgType == MsgType.COMMID || adcstrength.msgType == MsgType.POWERPROFILE)
                                         {
@@ -177,16 +177,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                     else
                                     {
-                                        adcresponsetestdata.UpdateTestResult(TestResult.Fail);
+                                        adcresponsetestdata.UpdateTestResult(TestResult.FAIL);
                                         adcresponsetestdata.UpdateTestDesc("No Response is observed for ADT/1e packet at " + msgresp.dStartTime.FormatTime(Units.Microsecond));
                                     }
                                 }
                             }
                             else
                             {
-                                adcsequencetestdata.UpdateTestResult(TestResult.Fail);
+                                adcsequencetestdata.UpdateTestResult(TestResult.FAIL);
                                 adcsequencetestdata.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/1e for " + (i + 1).nthDescription() + " time.");
-                                adcresponsetestdata.UpdateTestResult(TestResult.Fail);
+                                adcresponsetestdata.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(adcsequencetestdata, true);
                             qITest.AddTest(adcresponsetestdata, true);
@@ -194,14 +194,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        adctestdata.UpdateTestResult(TestResult.Fail);
+                        adctestdata.UpdateTestResult(TestResult.FAIL);
                         adctestdata.UpdateTestDesc("Tester unable to send ADT/1e data packet.");
                         qITest.AddTest(adctestdata, true);
                     }
                 }
                 else
                 {
-                    powertransferphase.UpdateTestResult(TestResult.Fail);
+                    powertransferphase.UpdateTestResult(TestResult.FAIL);
                     powertransferphase.UpdateTestDesc("Tester unable to send ADT/1e data packet.");
                     qITest.AddTest(powertransferphase, true);
                 }

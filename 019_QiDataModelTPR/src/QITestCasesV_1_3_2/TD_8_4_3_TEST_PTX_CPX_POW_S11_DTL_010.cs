@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -98,14 +98,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if(analysephase != null)
                 {
                 analysephase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADT);
-                qITestCase.UpdateTestResult(TestResult.Success);
+                qITestCase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestCase);
                         // The ADT packet is looked for in the power transfer phase itself, not in
                         // a power control phase.
                         qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(analysephase, MsgType.ADT, 1);
                         if (qIMsg != null)
                         {
-                            qiADTPKt.UpdateTestResult(TestResult.Success);
+                            qiADTPKt.UpdateTestResult(TestResult.PASS);
                             qiADTPKt.UpdateTestDesc("Tester sent ADT/1o packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Second));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiADTPKt, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                             qITest.AddTest(qiADTPKt);
@@ -131,12 +131,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiSeq, qIMsgs[0].GlobalPktIndex, qIMsgs[0].dStartTime, qIMsgs[0].dStopTime);
                                         if (qIMsgElement.ParamValue == 0)
                                         {
-                                            qiSeq.UpdateTestResult(TestResult.Success);
+                                            qiSeq.UpdateTestResult(TestResult.PASS);
                                             qiSeq.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.Second));
                                         }
                                         else
                                         {
-                                            qiSeq.UpdateTestResult(TestResult.Fail);
+                                            qiSeq.UpdateTestResult(TestResult.FAIL);
                                             qiSeq.UpdateTestDesc("Tester sent RP/" + qIMsgElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.Second));
                                         }
                                     }
@@ -144,12 +144,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // RP value other than 0 alone does not leave the step failed.
                                     if (errorcntrlpkts.Count > 1)
                                     {
-                                        qiSeq.UpdateTestResult(TestResult.Fail);
+                                        qiSeq.UpdateTestResult(TestResult.FAIL);
                                         qiSeq.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/1o");
                                     }
                                     else
                                     {
-                                        qiSeq.UpdateTestResult(TestResult.Success);
+                                        qiSeq.UpdateTestResult(TestResult.PASS);
                                         qiSeq.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/1o at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.Second));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiSeq, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                                     }
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         if (ObjComm.objhelper.GetQImessageResponse(analysephase.qIMsgs, qIMsg) is QIMsg qIMsg1)
                                         {
                                             if (qIMsg1.msgType == MsgType.FC_ACK || qIMsg1.msgType == MsgType.LD_ON_STATUS)
-                                                qiResponse.UpdateTestResult(TestResult.Success);
+                                                qiResponse.UpdateTestResult(TestResult.PASS);
                                             else if (qIMsg1.msgType == MsgType.LD_ACK || qIMsg1.msgType == MsgType.AC_MISSING)
                                                 qiResponse.UpdateTestResult(TestResult.Warning);
 
@@ -170,18 +170,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         }
                                         else
                                         {
-                                            qiResponse.UpdateTestResult(TestResult.Fail);
+                                            qiResponse.UpdateTestResult(TestResult.FAIL);
                                             qiResponse.UpdateTestDesc("No Response is observed for ADT packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Second));
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    qiSeq.UpdateTestResult(TestResult.Fail);
+                                    qiSeq.UpdateTestResult(TestResult.FAIL);
                                     qiSeq.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/1o for " + StaticHelpers.nthDescription(count + 1) + " time.");
                                     // A missing sequence also fails its response, so the response
                                     // entry is never left without a result in this branch.
-                                    qiResponse.UpdateTestResult(TestResult.Fail);
+                                    qiResponse.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(qiSeq);
                                 qITest.AddTest(qiResponse);
@@ -189,14 +189,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qiADTPKt.UpdateTestResult(TestResult.Fail);
+                            qiADTPKt.UpdateTestResult(TestResult.FAIL);
                             qiADTPKt.UpdateTestDesc("Tester unable to send ADT/1o data packet.");
                             qITest.AddTest(qiADTPKt);
                         }
                 }
                 else
                 {
-                    qITestCase.UpdateTestResult(TestResult.Fail);
+                    qITestCase.UpdateTestResult(TestResult.FAIL);
                     // Reached when no power transfer phase holds an ADT packet, so sub-test 1
                     // records the missing packet itself.
                     qITestCase.UpdateTestDesc("Tester unable to send ADT/1o data packet.");

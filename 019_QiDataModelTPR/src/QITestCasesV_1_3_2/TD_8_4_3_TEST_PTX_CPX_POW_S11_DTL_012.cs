@@ -89,7 +89,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // all later searches run on that phase instead of the first match.
                     Phase_Control = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper,
                     AppFrameWork.Phase_Type.Power_Transfer, AppFrameWork.MsgType.ADT_2o);
-                    qITest1_Verify_Phase.UpdateTestResult(TestResult.Pass);
+                    qITest1_Verify_Phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest1_Verify_Phase);
 
                     expected_ADT2o_PTX = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase_Control,
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (expected_ADT2o_PTX != null)
                     {
-                        qITest2_VerifyRetransmitedQIpktsSent.UpdateTestResult(TestResult.Pass);
+                        qITest2_VerifyRetransmitedQIpktsSent.UpdateTestResult(TestResult.PASS);
                         qITest2_VerifyRetransmitedQIpktsSent.UpdateTestDesc("Tester sent ADT/2o packet at " +
                             StaticHelpers.FormatTime(expected_ADT2o_PTX.dStartTime, Units.fSEC));
                         MODULE.ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2_VerifyRetransmitedQIpktsSent,
@@ -180,13 +180,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // its decoded value.
                                     if (pkt_QMD_PTXelement.ParamValue == 0)
                                     {
-                                        qITest3_Verify_SequenceOfPkt.UpdateTestResult(TestResult.Pass);
+                                        qITest3_Verify_SequenceOfPkt.UpdateTestResult(TestResult.PASS);
                                         qITest3_Verify_SequenceOfPkt.UpdateTestDesc("Tester sent RP/0 in the sequence, at " +
                                             StaticHelpers.FormatTime(sequence.First().dStartTime, Units.fSEC));
                                     }
                                     else
                                     {
-                                        qITest3_Verify_SequenceOfPkt.UpdateTestResult(TestResult.Fail);
+                                        qITest3_Verify_SequenceOfPkt.UpdateTestResult(TestResult.FAIL);
                                         qITest3_Verify_SequenceOfPkt.UpdateTestDesc("Tester sent RP/" + pkt_QMD_PTXelement.DecodedVal + " in the sequence, at " +
                                             StaticHelpers.FormatTime(sequence.First().dStartTime, Units.fSEC));
                                     }
@@ -196,13 +196,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // one or fewer reported messages means pass, more means fail.
                                 if (recv_msg_sequence.Count > 1)
                                 {
-                                    qITest3_Verify_SequenceOfPkt.UpdateTestResult(TestResult.Fail);
+                                    qITest3_Verify_SequenceOfPkt.UpdateTestResult(TestResult.FAIL);
                                     qITest3_Verify_SequenceOfPkt.UpdateTestDesc("Tester failed to send the sequence " +
                                         "of packets i.e, RP/0 CE ADT/2o");
                                 }
                                 else
                                 {
-                                    qITest3_Verify_SequenceOfPkt.UpdateTestResult(TestResult.Pass);
+                                    qITest3_Verify_SequenceOfPkt.UpdateTestResult(TestResult.PASS);
                                     qITest3_Verify_SequenceOfPkt.UpdateTestDesc("Tester sent the sequence " +
                                         "of packets i.e, RP/0 CE ADT/2o at " +
                                         StaticHelpers.FormatTime(sequence.First().dStartTime, Units.fSEC));
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // unset but still records its description and timing.
                                         if (pkt_QMD_PTXresponse.msgType == MsgType.ATR
                                             || pkt_QMD_PTXresponse.msgType == MsgType.NAK_Unrecognized_Msg)
-                                            qITest_Verify_RESPONSE_PTX.UpdateTestResult(TestResult.Pass);
+                                            qITest_Verify_RESPONSE_PTX.UpdateTestResult(TestResult.PASS);
                                         else if (pkt_QMD_PTXresponse.msgType == MsgType.AMD_2h || pkt_QMD_PTXresponse.msgType == MsgType.NAK_Unexpected_Msg)
                                             qITest_Verify_RESPONSE_PTX.UpdateTestResult(TestResult.Wrn_Rerun_Required);
 
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                     else
                                     {
-                                        qITest_Verify_RESPONSE_PTX.UpdateTestResult(TestResult.Fail);
+                                        qITest_Verify_RESPONSE_PTX.UpdateTestResult(TestResult.FAIL);
                                         qITest_Verify_RESPONSE_PTX.UpdateTestDesc("No Response is observed for ADT/2o packet at " +
                                             StaticHelpers.FormatTime(pkt_QMD_PTX.dStartTime, Units.fSEC));
                                     }
@@ -247,10 +247,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // A missing or short sequence fails both this step and the
                                 // response step for this occurrence.
-                                qITest3_Verify_SequenceOfPkt.UpdateTestResult(TestResult.Fail);
+                                qITest3_Verify_SequenceOfPkt.UpdateTestResult(TestResult.FAIL);
                                 qITest3_Verify_SequenceOfPkt.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2o for " +
                                     StaticHelpers.nthDescription(i + 1) + " time.");
-                                qITest_Verify_RESPONSE_PTX.UpdateTestResult(TestResult.Fail);
+                                qITest_Verify_RESPONSE_PTX.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(qITest3_Verify_SequenceOfPkt);
                             qITest.AddTest(qITest_Verify_RESPONSE_PTX);
@@ -258,14 +258,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITest2_VerifyRetransmitedQIpktsSent.UpdateTestResult(TestResult.Fail);
+                        qITest2_VerifyRetransmitedQIpktsSent.UpdateTestResult(TestResult.FAIL);
                         qITest2_VerifyRetransmitedQIpktsSent.UpdateTestDesc("Tester unable to send ADT/2o data packet.");
                         qITest.AddTest(qITest2_VerifyRetransmitedQIpktsSent);
                     }
                 }
                 else
                 {
-                    qITest1_Verify_Phase.UpdateTestResult(TestResult.Fail);
+                    qITest1_Verify_Phase.UpdateTestResult(TestResult.FAIL);
                     qITest1_Verify_Phase.UpdateTestDesc("Tester unable to send ADT/2o data packet.");
                     qITest.AddTest(qITest1_Verify_Phase);
                 }

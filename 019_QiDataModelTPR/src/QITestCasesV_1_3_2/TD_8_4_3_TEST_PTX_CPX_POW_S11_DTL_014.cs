@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (qIPhasePp != null)
                 {
                     qIPhasePp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, (MsgType)0x37);
-                    PPtest.UpdateTestResult(TestResult.Passed);
+                    PPtest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PPtest, true);
 
                     #region Sec-1(Test related messages)
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     var expected_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePp, (MsgType)0x37, 1);
                     if (expected_msg != null)
                     {
-                        uadt.UpdateTestResult(TestResult.Passed);
+                        uadt.UpdateTestResult(TestResult.PASS);
                         uadt.UpdateTestDesc($"Tester sent ADT/3o packet at { StaticHelpers.FormatTime(expected_msg.dStartTime, Units.SI_Unit)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(uadt, expected_msg.GlobalPktIndex, expected_msg.dStartTime, expected_msg.dStopTime);
                         qITest.AddTest(uadt, true);
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Ipkttest, lineo[0].GlobalPktIndex, lineo[0].dStartTime, lineo[0].dStopTime);
                                     if (dec.ParamValue == (byte)RPTester_Value0.SEND_RP_AS_FAST_AS_POSSIBLE)
                                     {
-                                        Ipkttest.UpdateTestResult(TestResult.Passed);
+                                        Ipkttest.UpdateTestResult(TestResult.PASS);
 
                                         Ipkttest.UpdateTestDesc($"Tester sent RP/0 in the sequence, at { StaticHelpers.FormatTime(lineo.First().dStartTime, Units.SI_Unit)}");
 
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Ipkttest, lineo.First().GlobalPktIndex, lineo.First().dStartTime, lineo.First().dStopTime);
 
-                                    Ipkttest.UpdateTestResult(TestResult.Passed);
+                                    Ipkttest.UpdateTestResult(TestResult.PASS);
                                     Ipkttest.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/3o at { StaticHelpers.FormatTime(lineo.First().dStartTime, Units.SI_Unit)}");
                                 }
                                 // sec-3
@@ -220,9 +220,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // result unset, though the description and timing are
                                         // still recorded.
                                         if (response.msgType == MsgType.NAK1 || response.msgType == MsgType.NAK)
-                                            Respon.UpdateTestResult(TestResult.Passed);
+                                            Respon.UpdateTestResult(TestResult.PASS);
                                         else if (response.msgType == MsgType.BC || response.msgType == MsgType.BC1)
-                                            Respon.UpdateTestResult(TestResult.Failed);
+                                            Respon.UpdateTestResult(TestResult.FAIL);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Respon, response.GlobalPktIndex, response.dStartTime, response.dStopTime);
                                         Respon.UpdateTestDesc($"BSUT generated {response.msgType.ToString()} response for ADT/3o packet at{ StaticHelpers.FormatTime(response.dStartTime, Units.SI_Unit)}");
                                     }

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bRetVal;
@@ -112,12 +112,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     qiphaseFwd = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PWE, MsgType.ADT_6E);
 
-                    _QITest1.UpdateTestResult(TestResult.Pass); qITest.AddTest(_QITest1);
+                    _QITest1.UpdateTestResult(TestResult.PASS); qITest.AddTest(_QITest1);
 
                     var qimsg2 = ObjComm.objhelper.GetExpectedPacketfromPhase(qiphaseFwd, MsgType.ADT_6E);
                     if (qimsg2 != null)
                     {
-                        _QITest2.UpdateTestResult(TestResult.Pass); _QITest2.UpdateTestDesc("Tester sent ADT/6e packet at " + StaticHelpers.FormatTime(qimsg2.dStartTime));
+                        _QITest2.UpdateTestResult(TestResult.PASS); _QITest2.UpdateTestDesc("Tester sent ADT/6e packet at " + StaticHelpers.FormatTime(qimsg2.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_QITest2, qimsg2.GlobalPktIndex, qimsg2.dStartTime, qimsg2.dStopTime);
 
                         qITest.AddTest(_QITest2);
@@ -148,16 +148,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // as a fail, using its decoded value.
                                     if (extenedmsg2.ParamValue == 0)
                                     {
-                                        _QIDetailTest1.UpdateTestResult(TestResult.Pass); _QIDetailTest1.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(lstqimsg.First().dStartTime));
+                                        _QIDetailTest1.UpdateTestResult(TestResult.PASS); _QIDetailTest1.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(lstqimsg.First().dStartTime));
                                     }
                                     else {
-                                        _QIDetailTest1.UpdateTestResult(TestResult.Fail); _QIDetailTest1.UpdateTestDesc("Tester sent RP/" + extenedmsg2.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(lstqimsg.First().dStartTime)); }
+                                        _QIDetailTest1.UpdateTestResult(TestResult.FAIL); _QIDetailTest1.UpdateTestDesc("Tester sent RP/" + extenedmsg2.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(lstqimsg.First().dStartTime)); }
                                 }
                                 // This check runs after the RP/0 check and overrides its result
                                 // and text. So a non-zero RP can still end up as Pass when
                                 // iRetmsgs holds at most one entry.
-                                if (iRetmsgs.Count > 1) { _QIDetailTest1.UpdateTestResult(TestResult.Fail); _QIDetailTest1.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/6e"); }
-                                else { _QIDetailTest1.UpdateTestResult(TestResult.Pass); _QIDetailTest1.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/6e at " + StaticHelpers.FormatTime(lstqimsg.First().dStartTime)); ModuleHelperTPR.Map_TestResult_Index_Timing(_QIDetailTest1, lstqimsg.First().GlobalPktIndex, lstqimsg.First().dStartTime, lstqimsg.First().dStopTime); }
+                                if (iRetmsgs.Count > 1) { _QIDetailTest1.UpdateTestResult(TestResult.FAIL); _QIDetailTest1.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/6e"); }
+                                else { _QIDetailTest1.UpdateTestResult(TestResult.PASS); _QIDetailTest1.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/6e at " + StaticHelpers.FormatTime(lstqimsg.First().dStartTime)); ModuleHelperTPR.Map_TestResult_Index_Timing(_QIDetailTest1, lstqimsg.First().GlobalPktIndex, lstqimsg.First().dStartTime, lstqimsg.First().dStopTime); }
                                 //Verify response of Main ADT msg
                                 var mainmsg = lstqimsg.Find(x => x.msgType == MsgType.ADT_6E);
                                 if (mainmsg != null)
@@ -169,21 +169,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // RLQ_STRQ count as NotSupported. Any other response type
                                         // leaves the result unset but still records the
                                         // description and timing.
-                                        if (respMsg.msgType == MsgType.RLQ_STR || respMsg.msgType == MsgType.RLQ) _QIDetailTest2.UpdateTestResult(TestResult.Pass);
-                                        else if (respMsg.msgType == MsgType.RLQ_STRNG || respMsg.msgType == MsgType.RLQ_STRQ) _QIDetailTest2.UpdateTestResult(TestResult.NotSupported);
+                                        if (respMsg.msgType == MsgType.RLQ_STR || respMsg.msgType == MsgType.RLQ) _QIDetailTest2.UpdateTestResult(TestResult.PASS);
+                                        else if (respMsg.msgType == MsgType.RLQ_STRNG || respMsg.msgType == MsgType.RLQ_STRQ) _QIDetailTest2.UpdateTestResult(TestResult.TestNotSupported);
                                         _QIDetailTest2.UpdateTestDesc("BSUT generated " + respMsg.msgType.ToString() + " response for ADT/6e packet at" + StaticHelpers.FormatTime(respMsg.dStartTime));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(_QIDetailTest2, respMsg.GlobalPktIndex, respMsg.dStartTime, respMsg.dStopTime);
                                     }
                                     else {
-                                        _QIDetailTest2.UpdateTestResult(TestResult.Fail);
+                                        _QIDetailTest2.UpdateTestResult(TestResult.FAIL);
                                         _QIDetailTest2.UpdateTestDesc("No Response is observed for ADT/6e packet at "+ StaticHelpers.FormatTime(mainmsg.dStartTime));
                                     }
                                 }
                             }
                             else {
-                                _QIDetailTest1.UpdateTestResult(TestResult.Fail);
+                                _QIDetailTest1.UpdateTestResult(TestResult.FAIL);
                                 _QIDetailTest1.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/6e for " + StaticHelpers.nthDescription(i + 1) + " time.");
-                                _QIDetailTest2.UpdateTestResult(TestResult.Fail);                              
+                                _QIDetailTest2.UpdateTestResult(TestResult.FAIL);                              
                             }
                             qITest.AddTest(_QIDetailTest1);
                             qITest.AddTest(_QIDetailTest2);
@@ -191,13 +191,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     }
                     else {
-                        _QITest2.UpdateTestResult(TestResult.Fail);
+                        _QITest2.UpdateTestResult(TestResult.FAIL);
                         _QITest2.UpdateTestDesc("Tester unable to send ADT/6e data packet.");
                         qITest.AddTest(_QITest2);
                     }
                 }
                 else {
-                    _QITest1.UpdateTestResult(TestResult.Fail);
+                    _QITest1.UpdateTestResult(TestResult.FAIL);
                     _QITest1.UpdateTestDesc("Tester unable to send ADT/6e data packet.");
                     qITest.AddTest(_QITest1);
                 }

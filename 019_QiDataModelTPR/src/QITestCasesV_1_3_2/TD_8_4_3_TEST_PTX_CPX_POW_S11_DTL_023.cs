@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // No captured messages means nothing can be checked, so the whole case fails
                 // rather than staying unset.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bReturn;
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 analysephase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer);
                 if (analysephase != null)
                 {
-                    qITestCase.UpdateTestResult(TestResult.Success);
+                    qITestCase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestCase);
                     // The power control phase is searched starting at the power transfer phase
                     // index, so an earlier one is not picked up.
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(analysephase1, MsgType.PROP_1n, 1);
                         if (qIMsg != null)
                         {
-                            qiPropPKt.UpdateTestResult(TestResult.Success);
+                            qiPropPKt.UpdateTestResult(TestResult.PASS);
                             qiPropPKt.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Second));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiPropPKt, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                             qITest.AddTest(qiPropPKt);
@@ -149,12 +149,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // overwrites that result.
                                         if (qIMsgElement.ParamValue == 0)
                                         {
-                                            qiSeq.UpdateTestResult(TestResult.Success);
+                                            qiSeq.UpdateTestResult(TestResult.PASS);
                                             qiSeq.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.Second));
                                         }
                                         else
                                         {
-                                            qiSeq.UpdateTestResult(TestResult.Fail);
+                                            qiSeq.UpdateTestResult(TestResult.FAIL);
                                             qiSeq.UpdateTestDesc("Tester sent RP/" + qIMsgElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.Second));
                                         }
                                     }
@@ -163,12 +163,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // tolerated; two or more fail it.
                                     if (errorcntrlpkts.Count > 1)
                                     {
-                                        qiSeq.UpdateTestResult(TestResult.Fail);
+                                        qiSeq.UpdateTestResult(TestResult.FAIL);
                                         qiSeq.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                     }
                                     else
                                     {
-                                        qiSeq.UpdateTestResult(TestResult.Success);
+                                        qiSeq.UpdateTestResult(TestResult.PASS);
                                         qiSeq.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.Second));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiSeq, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                                     }
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         if(ObjComm.objhelper.GetQImessageResponse(analysephase.qIMsgs, qIMsg) is QIMsg qIMsg1)
                                         {
                                             if (qIMsg1.msgType == MsgType.FC_ACK || qIMsg1.msgType == MsgType.LD_ON_STATUS)
-                                                qiResponse.UpdateTestResult(TestResult.Success);
+                                                qiResponse.UpdateTestResult(TestResult.PASS);
                                             else if (qIMsg1.msgType == MsgType.LD_ACK || qIMsg1.msgType == MsgType.AC_MISSING)
                                                 qiResponse.UpdateTestResult(TestResult.Warning);
                                             qiResponse.UpdateTestDesc("BSUT generated " + qIMsg1.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.Second));
@@ -190,14 +190,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         }
                                         else
                                         {
-                                            qiResponse.UpdateTestResult(TestResult.Fail);
+                                            qiResponse.UpdateTestResult(TestResult.FAIL);
                                             qiResponse.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Second));
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    qiSeq.UpdateTestResult(TestResult.Fail);
+                                    qiSeq.UpdateTestResult(TestResult.FAIL);
                                     qiSeq.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (count + 1).ToString() + " time.");
                                 }
                                 qITest.AddTest(qiSeq);
@@ -210,21 +210,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qiPropPKt.UpdateTestResult(TestResult.Fail);
+                            qiPropPKt.UpdateTestResult(TestResult.FAIL);
                             qiPropPKt.UpdateTestDesc("Tester failed to send PROP packet.");
                             qITest.AddTest(qiPropPKt);
                         }
                     }
                     else
                     {
-                        qiPropPKt.UpdateTestResult(TestResult.Fail);
+                        qiPropPKt.UpdateTestResult(TestResult.FAIL);
                         qiPropPKt.UpdateTestDesc("Tester failed to send Proprietary packet.");
                         qITest.AddTest(qiPropPKt);
                     }
                 }
                 else
                 {
-                    qITestCase.UpdateTestResult(TestResult.Fail);
+                    qITestCase.UpdateTestResult(TestResult.FAIL);
                     qITestCase.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(qITestCase);
                 }

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return _passTest;
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 				QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT);
 				if (qIPhaseControl != null)
 				{
-					QITest1.UpdateTestResult(TestResult.Pass);
+					QITest1.UpdateTestResult(TestResult.PASS);
 					qITest.AddTest(QITest1);
 
                     //Validation 2 :
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg ChkQImsg_1 = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.PROP_0x28, 1);
 					if (ChkQImsg_1 != null)
 					{
-						QITest2.UpdateTestResult(TestResult.Pass);
+						QITest2.UpdateTestResult(TestResult.PASS);
 						QITest2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(ChkQImsg_1.dStartTime));
 						ModuleHelperTPR.Map_TestResult_Index_Timing(QITest2, ChkQImsg_1.GlobalPktIndex, ChkQImsg_1.dStartTime, ChkQImsg_1.dStopTime);
 						qITest.AddTest(QITest2);
@@ -165,13 +165,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 									// value is reported in the description.
 									if (qIdecodedElement.ParamValue == 0)
 									{
-										QITest3.UpdateTestResult(TestResult.Pass);
+										QITest3.UpdateTestResult(TestResult.PASS);
 										QITest3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(ChkQImsgs_3.First().dStartTime));
 										ModuleHelperTPR.Map_TestResult_Index_Timing(QITest3, ChkQImsgs_3.First().GlobalPktIndex, ChkQImsgs_3.First().dStartTime, ChkQImsgs_3.First().dStopTime);
 									}
 									else
 									{
-										QITest3.UpdateTestResult(TestResult.Fail);
+										QITest3.UpdateTestResult(TestResult.FAIL);
 										QITest3.UpdateTestDesc("Tester sent RP/" + qIdecodedElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(ChkQImsgs_3.First().dStartTime));
 									}
 								}
@@ -179,12 +179,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 								// one inserted packet passes; two or more fail.
 								if (insertedPkts_3.Count > 1)
 								{
-									QITest3.UpdateTestResult(TestResult.Fail);
+									QITest3.UpdateTestResult(TestResult.FAIL);
 									QITest3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
 								}
 								else
 								{
-									QITest3.UpdateTestResult(TestResult.Pass);
+									QITest3.UpdateTestResult(TestResult.PASS);
 									QITest3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(ChkQImsgs_3.First().dStartTime));
 									ModuleHelperTPR.Map_TestResult_Index_Timing(QITest3, ChkQImsgs_3.First().GlobalPktIndex, ChkQImsgs_3.First().dStartTime, ChkQImsgs_3.First().dStopTime);
 								}
@@ -202,22 +202,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 										// Inconclusive. Other types leave the result unset, but
 										// the description and timing are still recorded.
 										if (qiMessageResponse.msgType == MsgType.RP_RESP || qiMessageResponse.msgType == MsgType.RPROP)
-											QITest4.UpdateTestResult(TestResult.Pass);
+											QITest4.UpdateTestResult(TestResult.PASS);
 										else if (qiMessageResponse.msgType == MsgType.ST || qiMessageResponse.msgType == MsgType.SPROP)
-											QITest4.UpdateTestResult(TestResult.Inconclusive);
+											QITest4.UpdateTestResult(TestResult.INCONCLUSIVE);
 										QITest4.UpdateTestDesc("BSUT generated " + qiMessageResponse.msgType + " response for PROP packet at " + StaticHelpers.FormatTime(qiMessageResponse.dStartTime));
 										ModuleHelperTPR.Map_TestResult_Index_Timing(QITest4, qiMessageResponse.GlobalPktIndex, qiMessageResponse.dStartTime, qiMessageResponse.dStopTime);
 									}
 									else
 									{
-										QITest4.UpdateTestResult(TestResult.Fail);
+										QITest4.UpdateTestResult(TestResult.FAIL);
 										QITest4.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(QImessage.dStartTime));
 									}
 								}
 							}
 							else
 							{
-								QITest3.UpdateTestResult(TestResult.Fail);
+								QITest3.UpdateTestResult(TestResult.FAIL);
 								QITest3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (occr + 1).ToString() + " time.");
 							}
 
@@ -229,14 +229,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 					}
 					else
 					{
-						QITest2.UpdateTestResult(TestResult.Fail);
+						QITest2.UpdateTestResult(TestResult.FAIL);
 						QITest2.UpdateTestDesc("Tester failed to send PROP packet.");
 						qITest.AddTest(QITest2);
 					}
 				}
 				else
 				{
-					QITest1.UpdateTestResult(TestResult.Fail);
+					QITest1.UpdateTestResult(TestResult.FAIL);
 					QITest1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
 					qITest.AddTest(QITest1);
 				}

@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if (qIphase != null)
                 {
-                    qITestResult.UpdateTestResult(TestResult.Passed);
+                    qITestResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestResult);
 
                     // The first 0x68 packet in the phase shows the tester inserted the proprietary
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg PktMessage = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphase, MsgType.COILDET_PROP_0x68, 1);
                     if (PktMessage != null)
                     {
-                        qITestResult1.UpdateTestResult(TestResult.Passed);
+                        qITestResult1.UpdateTestResult(TestResult.PASS);
                         qITestResult1.UpdateTestDesc("Tester sent Proprietary packet at " + PktMessage.dStartTime.FormatTime(Units._Milli_));
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult1, PktMessage.GlobalPktIndex, PktMessage.dStartTime, PktMessage.dStopTime);
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // decoded text.
                                     if (resp.ParamValue == 0)
                                     {
-                                        qITestResult2.UpdateTestResult(TestResult.Passed);
+                                        qITestResult2.UpdateTestResult(TestResult.PASS);
                                         qITestResult2.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + seqmessages.First().dStartTime.FormatTime(Units._Milli_));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, seqmessages.First().GlobalPktIndex, seqmessages.First().dStartTime, seqmessages.First().dStopTime);
                                     }
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qITestResult2.UpdateTestResult(TestResult.Passed);
+                                    qITestResult2.UpdateTestResult(TestResult.PASS);
                                     qITestResult2.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + seqmessages.First().dStartTime.FormatTime(Units._Milli_));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, seqmessages.First().GlobalPktIndex, seqmessages.First().dStartTime, seqmessages.First().dStopTime);
                                 }
@@ -239,9 +239,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // other type keeps its default result, but the description
                                         // is still set.
                                         if (qIResp.msgType == MsgType.PROP_PROT_RESP_TYPE4 || qIResp.msgType == MsgType.PROP_PROT_RESP_TYPE2)
-                                            qITestResult3.UpdateTestResult(TestResult.Passed);
+                                            qITestResult3.UpdateTestResult(TestResult.PASS);
                                         else if (qIResp.msgType == MsgType.PROP_PROT_RESP_TYPE3 || qIResp.msgType == MsgType.PROP_PROT_RESP_TYPE1)
-                                            qITestResult3.UpdateTestResult(TestResult.Failed);
+                                            qITestResult3.UpdateTestResult(TestResult.FAIL);
 
                                         qITestResult3.UpdateTestDesc("BSUT generated " + qIResp.msgType.ToString() + " response for PROP packet at " + qIResp.dStartTime.FormatTime(Units._Milli_));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult3, qIResp.GlobalPktIndex, qIResp.dStartTime, qIResp.dStopTime);

@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
             else
                 {
-                testCase.TestResultObject.UpdateTestResult(TestResult.RESULT_FAIL);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             return flag;
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (Phase != null)
                     {
                     //Power Transfer Phase
-                    tempres1.UpdateTestResult(TestResult.RESULT_PASS);
+                    tempres1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(tempres1);
 
                     //Packets
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // packet was found in the phase.
                     if (commandPacket != null)
                         {
-                        tempres2.UpdateTestResult(TestResult.RESULT_PASS);
+                        tempres2.UpdateTestResult(TestResult.PASS);
                         tempres2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(commandPacket.dStartTime, Units.mSec));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tempres2, commandPacket.GlobalPktIndex, commandPacket.dStartTime, commandPacket.dStopTime);
 
@@ -202,13 +202,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // failure with the decoded value in the text.
                                     if (element0.ParamValue == 0)
                                         {
-                                        tempres3.UpdateTestResult(TestResult.RESULT_PASS);
+                                        tempres3.UpdateTestResult(TestResult.PASS);
                                         tempres3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(Ltemp.First().dStartTime, Units.mSec));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(tempres3, Ltemp.First().GlobalPktIndex, Ltemp.First().dStartTime, Ltemp.First().dStopTime);
                                         }
                                     else
                                         {
-                                        tempres3.UpdateTestResult(TestResult.RESULT_FAIL);
+                                        tempres3.UpdateTestResult(TestResult.FAIL);
                                         tempres3.UpdateTestDesc("Tester sent RP/" + element0.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(Ltemp.First().dStartTime, Units.mSec));
                                         }
                                     }
@@ -216,12 +216,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // one set above. Zero or one entry in err counts as a pass.
                                 if (err.Count > 1)
                                     {
-                                    tempres3.UpdateTestResult(TestResult.RESULT_FAIL);
+                                    tempres3.UpdateTestResult(TestResult.FAIL);
                                     tempres3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                     }
                                 else
                                     {
-                                    tempres3.UpdateTestResult(TestResult.RESULT_PASS);
+                                    tempres3.UpdateTestResult(TestResult.PASS);
                                     tempres3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(Ltemp.First().dStartTime, Units.mSec));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(tempres3, Ltemp.First().GlobalPktIndex, Ltemp.First().dStartTime, Ltemp.First().dStopTime);
                                     }
@@ -243,9 +243,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // gives a warning. Any other reply type keeps the result's
                                         // previous state, but its description is still written.
                                         if (Responsetocommandpacket.msgType == MsgType.REQUEST_PACKET_0x3f || Responsetocommandpacket.msgType == MsgType.RP_PACKET)
-                                            tempres4.UpdateTestResult(TestResult.RESULT_PASS);
+                                            tempres4.UpdateTestResult(TestResult.PASS);
                                         else if (Responsetocommandpacket.msgType == MsgType.ACK_PACKET || Responsetocommandpacket.msgType == MsgType.ACK_MSG_PACKET)
-                                            tempres4.UpdateTestResult(TestResult.RESULT_WARNING);
+                                            tempres4.UpdateTestResult(TestResult.Warning);
                                         tempres4.UpdateTestDesc("BSUT generated " + Responsetocommandpacket.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(Responsetocommandpacket.dStartTime, Units.mSec));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(tempres4, Responsetocommandpacket.GlobalPktIndex, Responsetocommandpacket.dStartTime, Responsetocommandpacket.dStopTime);
                                         }
@@ -253,14 +253,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         {
                                         // If there is no reply, the command's own start time is
                                         // reported, because there is no reply packet to time.
-                                        tempres4.UpdateTestResult(TestResult.RESULT_FAIL);
+                                        tempres4.UpdateTestResult(TestResult.FAIL);
                                         tempres4.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(SpecificPingResponsepacket.dStartTime, Units.mSec));
                                         }
                                     }
                                 }
                             else
                                 {
-                                tempres3.UpdateTestResult(TestResult.RESULT_FAIL);
+                                tempres3.UpdateTestResult(TestResult.FAIL);
                                 // The text gives the 1-based attempt number. For example, i = 0 is
                                 // reported as the 1st time.
                                 tempres3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (i + 1) + " time.");
@@ -274,7 +274,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                     else
                         {
-                        tempres2.UpdateTestResult(TestResult.RESULT_FAIL);
+                        tempres2.UpdateTestResult(TestResult.FAIL);
                         tempres2.UpdateTestDesc("Tester failed to send PROP packet.");
                         qITest.AddTest(tempres2);
                         }
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                 else
                     {
-                    tempres1.UpdateTestResult(TestResult.RESULT_FAIL);
+                    tempres1.UpdateTestResult(TestResult.FAIL);
                     tempres1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(tempres1);
                     }

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // An empty helper list means ExecuteTestcase never captured messages, for example
                 // when the case was not selected.
-                testCase.TestResultObject.UpdateTestResult(TestResult.eFail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return reValue;
@@ -122,14 +122,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer);
                 if (qiphase != null)
                 {
-                    phasetest.UpdateTestResult(TestResult.ePass);
+                    phasetest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(phasetest);
 
                     //Step 2: Verify Proprietary 0xC4 Packet
                     QIMsg regQIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qiphase, MsgType.PROP_C4);
                     if (regQIMsg != null)
                     {
-                        prop_c4_test.UpdateTestResult(TestResult.ePass);
+                        prop_c4_test.UpdateTestResult(TestResult.PASS);
                         prop_c4_test.UpdateTestDesc("Tester sent Proprietary packet at " + regQIMsg.dStartTime.FormatTime(Units.ms));
                         prop_c4_test.Map_TestResult_Index_Timing(regQIMsg.GlobalPktIndex, regQIMsg.dStartTime, regQIMsg.dStopTime);
                         qITest.AddTest(prop_c4_test);
@@ -160,13 +160,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // failure text shows the decoded value that was actually sent.
                                     if (rpvalue.ParamValue == 0)
                                     {
-                                        sequenceTest.UpdateTestResult(TestResult.ePass);
+                                        sequenceTest.UpdateTestResult(TestResult.PASS);
                                         sequenceTest.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + sequenceFoundOrder.First().dStartTime.FormatTime(Units.ms));
                                         sequenceTest.Map_TestResult_Index_Timing(sequenceFoundOrder.First().GlobalPktIndex, sequenceFoundOrder.First().dStartTime, sequenceFoundOrder.First().dStopTime);
                                     }
                                     else
                                     {
-                                        sequenceTest.UpdateTestResult(TestResult.eFail);
+                                        sequenceTest.UpdateTestResult(TestResult.FAIL);
                                         sequenceTest.UpdateTestDesc("Tester sent RP/" + rpvalue.DecodedVal.ToString() + " in the sequence, at " + sequenceFoundOrder.First().dStartTime.FormatTime(Units.ms));
                                     }
 
@@ -176,12 +176,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // an RP value other than 0 can still end as a pass.
                                 if (tempOrder.Count > 1)
                                 {
-                                    sequenceTest.UpdateTestResult(TestResult.eFail);
+                                    sequenceTest.UpdateTestResult(TestResult.FAIL);
                                     sequenceTest.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                 }
                                 else
                                 {
-                                    sequenceTest.UpdateTestResult(TestResult.ePass);
+                                    sequenceTest.UpdateTestResult(TestResult.PASS);
                                     sequenceTest.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + sequenceFoundOrder.First().dStartTime.FormatTime(Units.ms));
                                     sequenceTest.Map_TestResult_Index_Timing(sequenceFoundOrder.First().GlobalPktIndex, sequenceFoundOrder.First().dStartTime, sequenceFoundOrder.First().dStopTime);
                                 }
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // other type keeps whatever default result the object has,
                                         // but still gets a description.
                                         if (responsemsg.msgType == MsgType.Proprietary_C4_0_Respons || responsemsg.msgType == MsgType.Proprietary_C4_1_Response)
-                                            qIRTest_1.UpdateTestResult(TestResult.ePass);
+                                            qIRTest_1.UpdateTestResult(TestResult.PASS);
                                         else if (responsemsg.msgType == MsgType.Proprietary_C4_0 || responsemsg.msgType == MsgType.Prop_C4_1)
                                             qIRTest_1.UpdateTestResult(TestResult.eBSUT_NonResponsive);
 
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                     else
                                     {
-                                        qIRTest_1.UpdateTestResult(TestResult.eFail);
+                                        qIRTest_1.UpdateTestResult(TestResult.FAIL);
                                         qIRTest_1.UpdateTestDesc("No Response is observed for PROP packet at " + tempqimsg.dStartTime.FormatTime(Units.ms));
                                     }
                                 }
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                sequenceTest.UpdateTestResult(TestResult.eFail);
+                                sequenceTest.UpdateTestResult(TestResult.FAIL);
                                 sequenceTest.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (i + 1).ToString() + " time.");
                             }
                             qITest.AddTest(sequenceTest);
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        prop_c4_test.UpdateTestResult(TestResult.eFail);
+                        prop_c4_test.UpdateTestResult(TestResult.FAIL);
                         prop_c4_test.UpdateTestDesc("Tester failed to send PROP packet.");
                         qITest.AddTest(prop_c4_test);
 
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    phasetest.UpdateTestResult(TestResult.eFail);
+                    phasetest.UpdateTestResult(TestResult.FAIL);
                     phasetest.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(phasetest);
                 }

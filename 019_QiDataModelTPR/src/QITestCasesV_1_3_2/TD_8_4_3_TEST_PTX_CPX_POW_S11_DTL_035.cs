@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // An empty helper list means ExecuteTestcase never captured messages, for example
                 // when the case was not selected.
-                testCase.TestResultObject.UpdateTestResult(TestResult.eFail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return reValue;
@@ -119,14 +119,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer);
                 if (qiphase != null)
                 {
-                    phasetest.UpdateTestResult(TestResult.ePass);
+                    phasetest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(phasetest);
 
                     //Step 2: Verify Proprietary 0xE2 Packet
                     QIMsg regQIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qiphase, MsgType.PROP_E2);
                     if (regQIMsg != null)
                     {
-                        prop_e2_test.UpdateTestResult(TestResult.ePass);
+                        prop_e2_test.UpdateTestResult(TestResult.PASS);
                         prop_e2_test.UpdateTestDesc("Tester sent Proprietary packet at " + regQIMsg.dStartTime.FormatTime(Units.ms));
                         prop_e2_test.Map_TestResult_Index_Timing(regQIMsg.GlobalPktIndex, regQIMsg.dStartTime, regQIMsg.dStopTime);
                         qITest.AddTest(prop_e2_test);
@@ -153,13 +153,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // failure text shows the decoded value that was actually sent.
                                     if (rpvalue.ParamValue == 0)
                                     {
-                                        sequenceTest.UpdateTestResult(TestResult.ePass);
+                                        sequenceTest.UpdateTestResult(TestResult.PASS);
                                         sequenceTest.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + sequenceFoundOrder.First().dStartTime.FormatTime(Units.ms));
                                         sequenceTest.Map_TestResult_Index_Timing(sequenceFoundOrder.First().GlobalPktIndex, sequenceFoundOrder.First().dStartTime, sequenceFoundOrder.First().dStopTime);
                                     }
                                     else
                                     {
-                                        sequenceTest.UpdateTestResult(TestResult.eFail);
+                                        sequenceTest.UpdateTestResult(TestResult.FAIL);
                                         sequenceTest.UpdateTestDesc("Tester sent RP/" + rpvalue.DecodedVal.ToString() + " in the sequence, at " + sequenceFoundOrder.First().dStartTime.FormatTime(Units.ms));
                                     }
 
@@ -169,12 +169,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // an RP value other than 0 can still end as a pass.
                                 if ( tempOrder.Count>1)
                                 {
-                                    sequenceTest.UpdateTestResult(TestResult.eFail);
+                                    sequenceTest.UpdateTestResult(TestResult.FAIL);
                                     sequenceTest.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                 }
                                 else
                                 {
-                                    sequenceTest.UpdateTestResult(TestResult.ePass);
+                                    sequenceTest.UpdateTestResult(TestResult.PASS);
                                     sequenceTest.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP for at " + sequenceFoundOrder.First().dStartTime.FormatTime(Units.ms));
                                     sequenceTest.Map_TestResult_Index_Timing(sequenceFoundOrder.First().GlobalPktIndex, sequenceFoundOrder.First().dStartTime, sequenceFoundOrder.First().dStopTime);
                                 }
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // even though this case sends 0xE2; only the two response
                                         // types count as a pass.
                                         if (responsemsg.msgType == MsgType.Proprietary_C4_0_Respons || responsemsg.msgType == MsgType.Proprietary_C4_1_Response)
-                                            qIRTest_1.UpdateTestResult(TestResult.ePass);
+                                            qIRTest_1.UpdateTestResult(TestResult.PASS);
                                         else if (responsemsg.msgType == MsgType.Proprietary_C4_0 || responsemsg.msgType == MsgType.Prop_C4_1)
                                             qIRTest_1.UpdateTestResult(TestResult.eBSUT_NonResponsive);
 
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                     else
                                     {
-                                        qIRTest_1.UpdateTestResult(TestResult.eFail);
+                                        qIRTest_1.UpdateTestResult(TestResult.FAIL);
                                         qIRTest_1.UpdateTestDesc("No Response is observed for PROP packetat " + tempqimsg.dStartTime.FormatTime(Units.ms));
                                     }
                                 }
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                sequenceTest.UpdateTestResult(TestResult.eFail);
+                                sequenceTest.UpdateTestResult(TestResult.FAIL);
                                 sequenceTest.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (i + 1).ToString() + " time.");
                             }
                             qITest.AddTest(sequenceTest);
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        prop_e2_test.UpdateTestResult(TestResult.eFail);
+                        prop_e2_test.UpdateTestResult(TestResult.FAIL);
                         prop_e2_test.UpdateTestDesc("Tester failed to send PROP packet.");
                         qITest.AddTest(prop_e2_test);
 
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    phasetest.UpdateTestResult(TestResult.eFail);
+                    phasetest.UpdateTestResult(TestResult.FAIL);
                     phasetest.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(phasetest);
                 }

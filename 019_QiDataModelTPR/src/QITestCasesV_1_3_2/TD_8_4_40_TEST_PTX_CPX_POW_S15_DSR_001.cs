@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var qipc_powtransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 10);
                 if (qipc_powtransfer != null)
                 {
-                    itest1.UpdateTestResult(TestResult.Passed);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(itest1, true);
                     var QI_EPT_0 = ObjComm.objhelper.GetExpectedQIMessage(qipc_powtransfer.qIMsgs, MsgType.EPT, MsgDecodedEnum.Resaon, 0);
                     var qimsgg = ObjComm.objhelper.GetExpectedQIMessage(qipc_powtransfer.qIMsgs, MsgType.control, MsgDecodedEnum.ResponseCode, 0x033);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // is Aborted, not Failed.
                             if (qimsgg.dStartTime < QI_EPT_0.dStartTime + 5 && 
                                 qimsgg.dStartTime > QI_EPT_0.dStartTime + 1)
-                                itest2.UpdateTestResult(TestResult.Passed);
+                                itest2.UpdateTestResult(TestResult.PASS);
                             else
                                 itest2.UpdateTestResult(TestResult.Aborted);
 
@@ -185,9 +185,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (qiresponse != null && qiresponse.msgType == MsgType.EHHO_Start
                                     || qiresponse != null && qiresponse.msgType == MsgType.EHHO_End ||
                                     qiresponse != null && qiresponse.msgType == MsgType.EHHO_2 || qiresponse != null && qiresponse.msgType == MsgType.EHHO_1)
-                                    itest3.UpdateTestResult(TestResult.Failed);
+                                    itest3.UpdateTestResult(TestResult.FAIL);
                                 else
-                                    itest3.UpdateTestResult(TestResult.Passed);
+                                    itest3.UpdateTestResult(TestResult.PASS);
 
                                 itest3.UpdateTestDesc("Response generated for DSR/Poll data packet is "
                                     + qiresponse.msgType.ToString() + " at " + StaticHelpers.FormatTime(qiresponse.dStartTime,

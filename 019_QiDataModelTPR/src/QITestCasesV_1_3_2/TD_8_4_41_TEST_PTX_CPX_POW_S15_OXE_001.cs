@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else if (testCase.TestResultObject.TestResult != TestResult.NonApplicable)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return _teststate;
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AuthMsg getCertMsg = ObjComm.objhelper.ValidateAuthExpectedMsgs(authGetCert, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CertificateList, certCounter);
                     // authGetCert is reported only when it failed or is incomplete; passing
                     // requests are not listed individually.
-                    if (authGetCert.TestResult == TestResult.Fail || authGetCert.TestResult == TestResult.Incomplete)
+                    if (authGetCert.TestResult == TestResult.FAIL || authGetCert.TestResult == TestResult.INCOMPLETE)
                     {
                         testobj.AddTest(authGetCert);
                     }
@@ -248,12 +248,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         prevADTPwrtrsf.UpdateTestDesc("Power Transmitter Data transport stream is not initialized");
-                        prevADTPwrtrsf.UpdateTestResult(TestResult.Incomplete);
+                        prevADTPwrtrsf.UpdateTestResult(TestResult.INCOMPLETE);
                     }
                 }
                 // A passing sequence gets its summary text here, because the sequence checkers set
                 // only the result on success.
-                if (prevADTPwrtrsf.TestResult == TestResult.Pass)
+                if (prevADTPwrtrsf.TestResult == TestResult.PASS)
                     prevADTPwrtrsf.UpdateTestDesc("Logged ADT packets in Data transport streams are alternatingly in Even and Odd set");
                 // No ADT result is reported if no GET_CERTIFICATE was found at all.
                 if (certCounter > 0)
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // next-index result is reported as Incomplete.
                 if(certCounter<5)
                 {
-                    authGetCert.UpdateTestResult(TestResult.Incomplete);
+                    authGetCert.UpdateTestResult(TestResult.INCOMPLETE);
                     authGetCert.UpdateTestDesc("Data transport stream opened less than 5 times");
                     testobj.AddTest(authGetCert);
                 }
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                QIphase.UpdateTestResult(TestResult.Incomplete);
+                QIphase.UpdateTestResult(TestResult.INCOMPLETE);
                 QIphase.UpdateTestDesc("BSUT could not enter into Power Trasfer phase..");
                 testobj.AddTest(QIphase);
             }
@@ -314,47 +314,47 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (slotNo?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Slot number in Get_Certificate was updated as 0 ");
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
                 testRes.UpdateTestDesc("Slot number was not updated as 0 Get_Certificate");
-                testRes.UpdateTestResult(TestResult.Incomplete);
+                testRes.UpdateTestResult(TestResult.INCOMPLETE);
             }
 
             if (offset70?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Offset70 field in Get_Certificate was updated as 0");
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
                 testRes.UpdateTestDesc("Offset70 was not updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.Incomplete);
+                testRes.UpdateTestResult(TestResult.INCOMPLETE);
             }
 
             if (offset98?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Offset98 field in Get_Certificate was updated as 0");
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
 
             }
             else
             {
                 testRes.UpdateTestDesc("Offset98 was not updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.Incomplete);
+                testRes.UpdateTestResult(TestResult.INCOMPLETE);
             }
 
             if (length98?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Length98 field in Get_Certificate was updated as 0");
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
 
             }
             else
             {
                 testRes.UpdateTestDesc("Length98 was not updated as 0");
-                testRes.UpdateTestResult(TestResult.Incomplete);
+                testRes.UpdateTestResult(TestResult.INCOMPLETE);
             }
 
 
@@ -362,13 +362,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (length70?.ParamValue == 32)
             {
                 testRes.UpdateTestDesc("Length70 field in Get_Certificate was updated as 32");
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
 
             }
             else
             {
                 testRes.UpdateTestDesc("Length70 was not updated as 32");
-                testRes.UpdateTestResult(TestResult.Incomplete);
+                testRes.UpdateTestResult(TestResult.INCOMPLETE);
             }
 
         }
@@ -395,11 +395,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                          msgList[i].msgType == MsgType.DPTDataPacket_ADT_SET2_Last ||
                                             msgList[i].msgType == MsgType.DPTDataPacket_ADT_SET3)
                     {
-                        testObj.UpdateTestResult(TestResult.Pass);
+                        testObj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testObj.UpdateTestResult(TestResult.Fail);
+                        testObj.UpdateTestResult(TestResult.FAIL);
                         testObj.UpdateTestDesc("ADT mismatch found in Even and Odd sequence, Observed at " + StaticHelpers.FormatTime(msgList[i].dStartTime, Units.Milli));
                         break;
 
@@ -415,11 +415,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                          msgList[i].msgType == MsgType.DPTDataPacket_ADT_SET2_Last_Chunked ||
                                             msgList[i].msgType == MsgType.DPTDataPacket_ADT_SET3_Chunked)
                     {
-                        testObj.UpdateTestResult(TestResult.Pass);
+                        testObj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testObj.UpdateTestResult(TestResult.Fail);
+                        testObj.UpdateTestResult(TestResult.FAIL);
                         testObj.UpdateTestDesc("ADT mismatch found in Even and Odd sequence, Observed at " + StaticHelpers.FormatTime(msgList[i].dStartTime, Units.Milli));
                         break;
 
@@ -448,11 +448,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                          msgList[i].msgType == MsgType.DPTDataPacket_ADT_SET2_Last_Chunked ||
                                             msgList[i].msgType == MsgType.DPTDataPacket_ADT_SET3_Chunked)
                     {
-                        testObj.UpdateTestResult(TestResult.Pass);
+                        testObj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testObj.UpdateTestResult(TestResult.Fail);
+                        testObj.UpdateTestResult(TestResult.FAIL);
                         testObj.UpdateTestDesc("ADT mismatch found in Even Odd sequence");
                         break;
 
@@ -468,11 +468,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                          msgList[i].msgType == MsgType.DPTDataPacket_ADT_SET2_Last ||
                                             msgList[i].msgType == MsgType.DPTDataPacket_ADT_SET3)
                     {
-                        testObj.UpdateTestResult(TestResult.Pass);
+                        testObj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testObj.UpdateTestResult(TestResult.Fail);
+                        testObj.UpdateTestResult(TestResult.FAIL);
                         testObj.UpdateTestDesc("ADT mismatch found in Even Odd sequence");
                         break;
 

@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return status;
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PWRTRANSFERPHASE);
                 if (qiPhase != null)
                 {
-                    testPowerTransitionPhase.UpdateTestResult(TestResult.PASSED);
+                    testPowerTransitionPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(testPowerTransitionPhase);
 
                     QIMsg qiMsg = ObjComm.objhelper.GetExpectedQIMessage(qiPhase.qIMsgs, MsgType.MSG_ANY, MsgDecodedEnum.FW_MSG_SIG_STRENGTH);
@@ -196,21 +196,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // time units after the signal-strength message; e.g. with that message
                             // at 100, a poll at 101 or 105 fails and 103 passes.
                             if (dspkt.dStartTime < qiMsg.dStartTime + 5 && dspkt.dStartTime > qiMsg.dStartTime + 1)
-                                testRP0.UpdateTestResult(TestResult.PASSED);
+                                testRP0.UpdateTestResult(TestResult.PASS);
                             else
-                                testRP0.UpdateTestResult(TestResult.FAILED);
+                                testRP0.UpdateTestResult(TestResult.FAIL);
                             testRP0.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(dspkt.dStartTime, Units.UNIT_MS) + " Limits[ " + StaticHelpers.FormatTime((qiMsg.dStartTime + 1), Units.UNIT_MS) + "~" + StaticHelpers.FormatTime((qiMsg.dStartTime + 5), Units.UNIT_MS) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testRP0, dspkt.GlobalPktIndex, dspkt.dStartTime, dspkt.dStopTime);
                         }
                         else
                         {
-                            testRP0.UpdateTestResult(TestResult.FAILED);
+                            testRP0.UpdateTestResult(TestResult.FAIL);
                             testRP0.UpdateTestDesc("Tester unable to send DSR/Poll data packet .");
                         }
                     }
                     else
                     {
-                        testRP0.UpdateTestResult(TestResult.FAILED);
+                        testRP0.UpdateTestResult(TestResult.FAIL);
                         testRP0.UpdateTestDesc("Tester unable to send RP/0 data packet .");
                     }
 
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // indexes 0 to 4 without further bounds checks.
                     if (rp0pkts.Count < 5)
                     {
-                        testRP0Timing.UpdateTestResult(TestResult.FAILED);
+                        testRP0Timing.UpdateTestResult(TestResult.FAIL);
                         testRP0Timing.UpdateTestDesc("Tester failed to send atleast 5 DSR/Poll data packets");
                         qITest.AddTest(testRP0Timing);
                     }
@@ -254,16 +254,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // QIProtocolTimeParams.
                                 T_Response = qiresponsepkt.dStartTime - rp0pkts[i].dStopTime;
                                 if (T_Response <= qIProtocolTimeParams.t_Response_max && T_Response >= qIProtocolTimeParams.t_Response_min)
-                                    testRP0Timing.UpdateTestResult(TestResult.PASSED);
+                                    testRP0Timing.UpdateTestResult(TestResult.PASS);
                                 else
-                                    testRP0Timing.UpdateTestResult(TestResult.FAILED);
+                                    testRP0Timing.UpdateTestResult(TestResult.FAIL);
                                 testRP0Timing.UpdateTestDesc("Measured T_response for DSR/poll packet is " + StaticHelpers.FormatTime(T_Response, Units.UNIT_MS) + " at " + StaticHelpers.FormatTime(rp0pkts[i].dStartTime, Units.UNIT_MS));
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testRP0Timing, qiresponsepkt.GlobalPktIndex, qiresponsepkt.dStartTime, qiresponsepkt.dStopTime);
                             }
                             else
                             {
-                                testRP0Timing.UpdateTestResult(TestResult.FAILED);
+                                testRP0Timing.UpdateTestResult(TestResult.FAIL);
                                 testRP0Timing.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(rp0pkts[i].dStartTime, Units.UNIT_MS));
 
                             }
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    testPowerTransitionPhase.UpdateTestResult(TestResult.FAILED);
+                    testPowerTransitionPhase.UpdateTestResult(TestResult.FAIL);
                     testPowerTransitionPhase.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(testPowerTransitionPhase);
                 }

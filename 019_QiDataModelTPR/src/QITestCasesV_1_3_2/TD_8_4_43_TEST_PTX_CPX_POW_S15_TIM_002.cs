@@ -73,7 +73,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting Authentication", -1);
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
             }
             // Always returns false; the outcome is carried in TestResultObject instead.
             return blnRetVal;
@@ -90,9 +90,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // A case already marked NOT_TESTED because the operator answered No is left as it
                 // is instead of being set to BLOCKED.
-                if (testCase.TestResultObject.TestResult != TestResult.NOT_TESTED)
+                if (testCase.TestResultObject.TestResult != TestResult.NotTested)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.BLOCKED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Blocked);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                 }
             }
@@ -129,13 +129,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     msgGetCertFirst = ObjComm.objhelper.ValidateAuthExpectedMsgs(qITemp, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE, AuthCount);
                     if (msgGetCertFirst != null)
                         validateGetCertElements(msgGetCertFirst, qITest1);
-                    if (qITest1.TestResult == TestResult.FAIL || qITest1.TestResult == TestResult.BLOCKED)
+                    if (qITest1.TestResult == TestResult.FAIL || qITest1.TestResult == TestResult.Blocked)
                         testobj.AddTest(qITest1, true);
 
                     // Reuses qITest1, so a missing CERT_CHAIN is reported under the
                     // GET_CERTIFICATE sub-test as well.
                     AuthMsg CurrAuthMsg = ObjComm.objhelper.ValidateAuthExpectedMsgs(qITest1, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERT_CHAIN, AuthCount);
-                    if (qITest1.TestResult == TestResult.FAIL || qITest1.TestResult == TestResult.BLOCKED)
+                    if (qITest1.TestResult == TestResult.FAIL || qITest1.TestResult == TestResult.Blocked)
                         testobj.AddTest(qITest1, true);
                     if (CurrAuthMsg != null)
                     {
@@ -198,13 +198,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qITest2.UpdateTestResult(TestResult.BLOCKED);
+                            qITest2.UpdateTestResult(TestResult.Blocked);
                             qITest2.UpdateTestDesc("ADT/ADC packets are not found in Data Transport Stream");
                         }
                         }
                         else
                         {
-                            qITest2.UpdateTestResult(TestResult.BLOCKED);
+                            qITest2.UpdateTestResult(TestResult.Blocked);
                             qITest2.UpdateTestDesc("No Certificate chain sent from BSUT");
                         }
                     
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                qITest.UpdateTestResult(TestResult.BLOCKED);
+                qITest.UpdateTestResult(TestResult.Blocked);
                 qITest.UpdateTestDesc("BSUT could not enter into Power Trasfer phase..");
                 testobj.AddTest(qITest, true);
             }
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testRes.UpdateTestDesc($"Slot number was not updated as 0 Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.BLOCKED);
+                testRes.UpdateTestResult(TestResult.Blocked);
             }
             if (offSet70msgElement?.ParamValue == 0x00)
             {
@@ -268,7 +268,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testRes.UpdateTestDesc($"Offset70 was not updated as 0 in Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.BLOCKED);
+                testRes.UpdateTestResult(TestResult.Blocked);
             }
             if (offSet98msgElement?.ParamValue == 0x00)
             {
@@ -278,7 +278,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testRes.UpdateTestDesc($"Offset98 was not updated as 0 in Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.BLOCKED);
+                testRes.UpdateTestResult(TestResult.Blocked);
             }
             if (length98msgElement?.ParamValue == 0x00)
             {
@@ -288,7 +288,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testRes.UpdateTestDesc($"Length98 was not updated as 0", -1);
-                testRes.UpdateTestResult(TestResult.BLOCKED);
+                testRes.UpdateTestResult(TestResult.Blocked);
             }
             if (length70msgElement?.ParamValue == 0x40)
             {
@@ -298,7 +298,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 testRes.UpdateTestDesc($"Length70 was not updated as 64", -1);
-                testRes.UpdateTestResult(TestResult.BLOCKED);
+                testRes.UpdateTestResult(TestResult.Blocked);
             }
         }
     }

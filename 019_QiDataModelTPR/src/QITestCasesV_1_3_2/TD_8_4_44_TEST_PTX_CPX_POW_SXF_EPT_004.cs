@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // the tester did not send the stimulus this case needs.
                         if (ePTPofPkt.ParamValue == (int)eptpkt.oc)
                         {
-                            verifyEPTpkt.UpdateTestResult(TestResult.Pass);
+                            verifyEPTpkt.UpdateTestResult(TestResult.PASS);
                             verifyEPTpkt.UpdateTestDesc("Tester sent EPT/oc data packet at " + StaticHelpers.FormatTime(endPowMsg.dStartTime, Units.S));
                         }
                         else
@@ -190,14 +190,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                measure_detachTime.UpdateTestResult(TestResult.Pass);
+                                measure_detachTime.UpdateTestResult(TestResult.PASS);
                                 measure_detachTime.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.");
                             }
                             qITest.AddTest(measure_detachTime);
                         }
                         else
                         {
-                            measure_detachTime.UpdateTestResult(TestResult.Fail);
+                            measure_detachTime.UpdateTestResult(TestResult.FAIL);
                             measure_detachTime.UpdateTestDesc("Power transmitter failed to detach");
                             qITest.AddTest(measure_detachTime);
                         }
@@ -212,8 +212,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // classification phase: a ping at 12.5 s after an EPT ending at 10.0 s
                             // gives 2.5 s, a pass.
                             NextPingPeriod = NextPing.dStartTime - endPowMsg.dStopTime;
-                            if (NextPingPeriod >= 1) { measure_NextPing.UpdateTestResult(TestResult.Pass); }
-                            else { measure_NextPing.UpdateTestResult(TestResult.Fail); }
+                            if (NextPingPeriod >= 1) { measure_NextPing.UpdateTestResult(TestResult.PASS); }
+                            else { measure_NextPing.UpdateTestResult(TestResult.FAIL); }
                             measure_NextPing.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(NextPingPeriod, Units.S) + ", Limit : >=1s");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(measure_NextPing, NextPing.GlobalPktIndex, NextPing.dStartTime, NextPing.dStartTime);
                         }
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 if (Tnextping >= 1.0)
                                 {
-                                    measure_NextPing.UpdateTestResult(TestResult.Pass);
+                                    measure_NextPing.UpdateTestResult(TestResult.PASS);
                                     measure_NextPing.UpdateTestDesc("T_nextping is > 1sec");
                                 }
                                 else
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                measure_NextPing.UpdateTestResult(TestResult.Fail);
+                                measure_NextPing.UpdateTestResult(TestResult.FAIL);
                                 measure_NextPing.UpdateTestDesc("Power transmitter failed to detach");
                             }
                         }

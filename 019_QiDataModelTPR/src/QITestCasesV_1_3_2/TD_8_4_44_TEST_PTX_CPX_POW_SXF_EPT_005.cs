@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // result is Invalid.
                         if (ePTPofPkt.ParamValue == (int)eptpkt.bf)
                         {
-                            verifyEPTpkt.UpdateTestResult(TestResult.Pass);
+                            verifyEPTpkt.UpdateTestResult(TestResult.PASS);
                             verifyEPTpkt.UpdateTestDesc("Tester sent EPT/bf data packet at " + StaticHelpers.FormatTime(endPowMsg.dStartTime, Units.S));
                         }
                         else
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                measure_detachTime.UpdateTestResult(TestResult.Pass);
+                                measure_detachTime.UpdateTestResult(TestResult.PASS);
                                 measure_detachTime.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.");
                             }
                             // Unlike the over-current case, both the start and end timing use the
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            measure_detachTime.UpdateTestResult(TestResult.Fail);
+                            measure_detachTime.UpdateTestResult(TestResult.FAIL);
                             measure_detachTime.UpdateTestDesc("Power transmitter failed to detach");
                             qITest.AddTest(measure_detachTime);
                         }
@@ -197,8 +197,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             NextPingPeriod = NextPing.dStartTime - endPowMsg.dStopTime;
                             // Battery-full requires at least 600 s: an EPT ending at 20.0 s and a
                             // ping at 630.0 s gives 610 s, a pass.
-                            if (NextPingPeriod >= 600) { measure_NextPing.UpdateTestResult(TestResult.Pass); }
-                            else { measure_NextPing.UpdateTestResult(TestResult.Fail); }
+                            if (NextPingPeriod >= 600) { measure_NextPing.UpdateTestResult(TestResult.PASS); }
+                            else { measure_NextPing.UpdateTestResult(TestResult.FAIL); }
                             measure_NextPing.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(NextPingPeriod, Units.S) + ", Limit : >=600s");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(measure_NextPing, NextPing.GlobalPktIndex, NextPing.dStartTime, NextPing.dStartTime);
                         }
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // no timing is mapped here, unlike the over-current case.
                                 if (Tnextping >= 600.0)
                                 {
-                                    measure_NextPing.UpdateTestResult(TestResult.Pass);
+                                    measure_NextPing.UpdateTestResult(TestResult.PASS);
                                     measure_NextPing.UpdateTestDesc("T_nextping is > 600sec");
                                 }
                                 else
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                measure_NextPing.UpdateTestResult(TestResult.Fail);
+                                measure_NextPing.UpdateTestResult(TestResult.FAIL);
                                 measure_NextPing.UpdateTestDesc("Power transmitter failed to detach");
                             }
                         }

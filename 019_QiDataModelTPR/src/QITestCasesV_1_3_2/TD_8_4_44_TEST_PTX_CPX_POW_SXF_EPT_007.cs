@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // send what was asked.
                         if (eptdata.ParamValue == EPTrand)
                         {
-                            EPTpayload.UpdateTestResult(TestResult.Pass);
+                            EPTpayload.UpdateTestResult(TestResult.PASS);
                             EPTpayload.UpdateTestDesc("Tester sent EPT/reserved data packet at " + StaticHelpers.FormatTime(endpowerpkttime.dStartTime, Units.us));
                         }
                         else
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 //test pass
-                                Shutdowntimemeasure.UpdateTestResult(TestResult.Pass);
+                                Shutdowntimemeasure.UpdateTestResult(TestResult.PASS);
                                 Shutdowntimemeasure.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.");
                             }
                             if (cfgpktpreceding != null)
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            Shutdowntimemeasure.UpdateTestResult(TestResult.Fail);
+                            Shutdowntimemeasure.UpdateTestResult(TestResult.FAIL);
                             Shutdowntimemeasure.UpdateTestDesc("BSUT failed to detach");
                             qITest.AddTest(Shutdowntimemeasure, true);
                         }
@@ -194,9 +194,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             tnextping = pingphase.dStartTime - endpowerpkttime.dStopTime;
 
                             if (tnextping >= 600)
-                                timemeasure.UpdateTestResult(TestResult.Pass);
+                                timemeasure.UpdateTestResult(TestResult.PASS);
                             else
-                                timemeasure.UpdateTestResult(TestResult.Fail);
+                                timemeasure.UpdateTestResult(TestResult.FAIL);
 
                             timemeasure.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(tnextping, Units.us) + ", Limit : >=600s");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(timemeasure, pingphase.GlobalPktIndex, pingphase.dStartTime, pingphase.dStartTime);
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // after the end-power packet without one.
                                 if (tnextpingdetached >= 600)
                                 {
-                                    timemeasure.UpdateTestResult(TestResult.Pass);
+                                    timemeasure.UpdateTestResult(TestResult.PASS);
                                     timemeasure.UpdateTestDesc("T_nextping is > 600sec");
                                 }
                                 else
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                timemeasure.UpdateTestResult(TestResult.Fail);
+                                timemeasure.UpdateTestResult(TestResult.FAIL);
                                 timemeasure.UpdateTestDesc("BSUT failed to detach");
                             }
 

@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // A wrong payload is Error, since the tester side failed to send it.
                         if (eptdata.ParamValue == eptrand)
                         {
-                            EPTpayload.UpdateTestResult(TestResult.Pass);
+                            EPTpayload.UpdateTestResult(TestResult.PASS);
                             EPTpayload.UpdateTestDesc("Tester sent EPT/reserved data packet at " + StaticHelpers.FormatTime(endpowerpkttime.dStartTime, Units.us));
                         }
                         else
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 //test pass
-                                Shutdowntimemeasure.UpdateTestResult(TestResult.Pass);
+                                Shutdowntimemeasure.UpdateTestResult(TestResult.PASS);
                                 Shutdowntimemeasure.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.");
                             }
                             if (cfgpktpreceding != null)
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            Shutdowntimemeasure.UpdateTestResult(TestResult.Fail);
+                            Shutdowntimemeasure.UpdateTestResult(TestResult.FAIL);
                             Shutdowntimemeasure.UpdateTestDesc("Power transmitter failed to detach");
                             qITest.AddTest(Shutdowntimemeasure, true);
                         }
@@ -186,9 +186,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             tnextping = pingphase.dStartTime - endpowerpkttime.dStopTime;
 
                             if (tnextping >= 600)
-                                timemeasure.UpdateTestResult(TestResult.Pass);
+                                timemeasure.UpdateTestResult(TestResult.PASS);
                             else
-                                timemeasure.UpdateTestResult(TestResult.Fail);
+                                timemeasure.UpdateTestResult(TestResult.FAIL);
 
                             timemeasure.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(tnextping, Units.us) + ", Limit : >=600s");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(timemeasure, pingphase.GlobalPktIndex, pingphase.dStartTime, pingphase.dStartTime);
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // without one.
                                 if (tnextpingdetached >= 600)
                                 {
-                                    timemeasure.UpdateTestResult(TestResult.Pass);
+                                    timemeasure.UpdateTestResult(TestResult.PASS);
                                     timemeasure.UpdateTestDesc("T_nextping is > 600sec");
                                 }
                                 else
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                timemeasure.UpdateTestResult(TestResult.Fail);
+                                timemeasure.UpdateTestResult(TestResult.FAIL);
                                 timemeasure.UpdateTestDesc("Power transmitter failed to detach");
                             }
 

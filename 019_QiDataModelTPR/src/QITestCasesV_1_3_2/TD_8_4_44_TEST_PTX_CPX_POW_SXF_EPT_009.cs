@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            test_1.UpdateTestResult(TestResult.ERROR);
+                            test_1.UpdateTestResult(TestResult.Error);
                             test_1.UpdateTestDesc("Tester unable to send EPT/null data packet");
                         }
                         qITest.AddTest(test_1, true);
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (test_4_total_T - test_3_total_T > 60)
                             {
                                 test_3.UpdateTestDesc($"BSUT failed to detach within 1min after the start of CFG packet");
-                                test_3.UpdateTestResult(TestResult.ERROR);
+                                test_3.UpdateTestResult(TestResult.Error);
                             }
                             else
                             {
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    test_2.UpdateTestResult(TestResult.ERROR);
+                                    test_2.UpdateTestResult(TestResult.Error);
                                     test_2.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet");
                                 }
                             }
@@ -295,7 +295,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        test_1.UpdateTestResult(TestResult.ERROR);
+                        test_1.UpdateTestResult(TestResult.Error);
                         test_1.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
                         qITest.AddTest(test_1, true);
                     }
@@ -303,7 +303,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     test_1.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
-                    test_1.UpdateTestResult(TestResult.ERROR);
+                    test_1.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(test_1, true);
                 }
 
@@ -465,7 +465,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -518,7 +518,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            test_1.UpdateTestResult(TestResult.ERROR);
+                            test_1.UpdateTestResult(TestResult.Error);
                             test_1.UpdateTestDesc("Tester unable to send EPT/if data packet");
                         }
                         qITest.AddTest(test_1, true);
@@ -541,7 +541,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (test_4_total_T - test_3_total_T > 60)
                             {
                                 test_3.UpdateTestDesc($"BSUT failed to detach within 1min after the start of CFG packet");
-                                test_3.UpdateTestResult(TestResult.ERROR);
+                                test_3.UpdateTestResult(TestResult.Error);
                             }
                             else
                             {
@@ -606,7 +606,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    test_2.UpdateTestResult(TestResult.ERROR);
+                                    test_2.UpdateTestResult(TestResult.Error);
                                     test_2.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet");
                                 }
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(test_2, test_3_qiMsg.GlobalPktIndex, test_3_qiMsg.dStartTime, test_3_qiMsg.dStartTime);
@@ -621,7 +621,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        test_1.UpdateTestResult(TestResult.ERROR);
+                        test_1.UpdateTestResult(TestResult.Error);
                         test_1.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
                         qITest.AddTest(test_1, true);
                     }
@@ -629,7 +629,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     test_1.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
-                    test_1.UpdateTestResult(TestResult.ERROR);
+                    test_1.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(test_1, true);
                 }
 

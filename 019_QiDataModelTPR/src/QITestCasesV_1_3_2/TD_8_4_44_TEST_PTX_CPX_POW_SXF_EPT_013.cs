@@ -73,7 +73,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Nottested);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bRetVal;
@@ -113,12 +113,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult_8_4_44, CCmsg.GlobalPktIndex, CCmsg.dStartTime, CCmsg.dStartTime);
                         if ((int)DecodedElement.ParamValue == 8)// 8 is for EPT/Nr
                         {
-                            qITestResult_8_4_44.UpdateTestResult(TestResult.Passed);
+                            qITestResult_8_4_44.UpdateTestResult(TestResult.PASS);
                             qITestResult_8_4_44.UpdateTestDesc("Tester sent EPT/nr data packet at " + StaticHelpers.FormatTime(CCmsg.dStartTime, Units.Seconds));
                         }
                         else
                         {
-                            qITestResult_8_4_44.UpdateTestResult(TestResult.Nottested);
+                            qITestResult_8_4_44.UpdateTestResult(TestResult.NotTested);
                             qITestResult_8_4_44.UpdateTestDesc("Tester unable to send EPT/nr data packet");
                         }
                         qITest.AddTest(qITestResult_8_4_44, true);
@@ -138,11 +138,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (diff > limit && diff != null)
                             {
                                 qiTestResult_shutdownTime.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                qiTestResult_shutdownTime.UpdateTestResult(TestResult.Nottested);
+                                qiTestResult_shutdownTime.UpdateTestResult(TestResult.NotTested);
                             }
                             else
                             {
-                                qiTestResult_shutdownTime.UpdateTestResult(TestResult.Passed);
+                                qiTestResult_shutdownTime.UpdateTestResult(TestResult.PASS);
                                 qiTestResult_shutdownTime.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.");
                             }
                             if (PrevPowCtrlMsg != null)
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            qiTestResult_shutdownTime.UpdateTestResult(TestResult.Failed);
+                            qiTestResult_shutdownTime.UpdateTestResult(TestResult.FAIL);
                             qiTestResult_shutdownTime.UpdateTestDesc("Power transmitter failed to detach");
                             qITest.AddTest(qiTestResult_shutdownTime, true);
                         }
@@ -164,9 +164,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // passes the 60 ms limit.
                             dnextpingtime = ptxdinMsg.dStartTime - CCmsg.dStopTime;
                             if (dnextpingtime >= 0.060)
-                                qiTestResult_T_nextping.UpdateTestResult(TestResult.Passed);
+                                qiTestResult_T_nextping.UpdateTestResult(TestResult.PASS);
                             else
-                                qiTestResult_T_nextping.UpdateTestResult(TestResult.Failed);
+                                qiTestResult_T_nextping.UpdateTestResult(TestResult.FAIL);
                             qiTestResult_T_nextping.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(dnextpingtime, Units.Seconds) + ", Limit : >=60ms");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestResult_T_nextping, ptxdinMsg.GlobalPktIndex, ptxdinMsg.dStartTime, ptxdinMsg.dStartTime);
                         }
@@ -191,19 +191,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // With no ping detected, it passes if at least 60 ms went by.
                                 if (diff >= 0.060)
                                 {
-                                    qiTestResult_T_nextping.UpdateTestResult(TestResult.Passed);
+                                    qiTestResult_T_nextping.UpdateTestResult(TestResult.PASS);
                                     qiTestResult_T_nextping.UpdateTestDesc("T_nextping is > 60ms");
                                 }
                                 else
                                 {
-                                    qiTestResult_T_nextping.UpdateTestResult(TestResult.Nottested);
+                                    qiTestResult_T_nextping.UpdateTestResult(TestResult.NotTested);
                                     qiTestResult_T_nextping.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet");
                                 }
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestResult_T_nextping, CCmsg.GlobalPktIndex, CCmsg.dStartTime, CCmsg.dStartTime);
                             }
                             else
                             {
-                                qiTestResult_T_nextping.UpdateTestResult(TestResult.Failed);
+                                qiTestResult_T_nextping.UpdateTestResult(TestResult.FAIL);
                                 qiTestResult_T_nextping.UpdateTestDesc("Power transmitter failed to detach");
                             }
                         }
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        qITestResult_8_4_44.UpdateTestResult(TestResult.Nottested);
+                        qITestResult_8_4_44.UpdateTestResult(TestResult.NotTested);
                         qITestResult_8_4_44.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
                         qITest.AddTest(qITestResult_8_4_44, true);
                     }
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     qITestResult_8_4_44.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
-                    qITestResult_8_4_44.UpdateTestResult(TestResult.Nottested);
+                    qITestResult_8_4_44.UpdateTestResult(TestResult.NotTested);
                     qITest.AddTest(qITestResult_8_4_44, true);
                 }
             }

@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 
                 // Starts as Failed so that the later check can tell whether an ACK was ever found.
-                itest4.TestResult = TestResult.Failed;
+                itest4.TestResult = TestResult.FAIL;
                 // Each group holds the messages up to one shutdown. An empty list means power
                 // transfer was never reached.
                 List<List<QIMsg>> lstQImsg = ObjComm.objhelper.GetAttachToShutdownGroups(qIvalidationhelper, out List<QIMsg> lstQStop);
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     qIMsg = lstQImsg[s].Find(x => x.msgType == MsgType.CE || x.msgType == MsgType.EPT);
                                 
                                     if (qIMsg != null)
-                                        itest1.UpdateTestResult(TestResult.Passed);
+                                        itest1.UpdateTestResult(TestResult.PASS);
                                     else
                                     {
                                         itest1.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
@@ -218,13 +218,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // overwrite that result.
                                 if (CE != null && CE.DecodedVal == 3 && RT != null && RT.DecodedVal == 0 && Mod != null && Mod.DecodedVal == 3)
                                 {
-                                    itest2.UpdateTestResult(TestResult.Passed);
+                                    itest2.UpdateTestResult(TestResult.PASS);
                                     var QImsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, SRQ_CE, MsgDecodedEnum.Any);
                                     // Only an EHHO_1 reply counts as the ACK. The first one found
                                     // ends the loop.
                                     if (QImsg != null && QImsg.msgType == MsgType.EHHO_1)
                                     {
-                                        itest4.TestResult = TestResult.Passed;
+                                        itest4.TestResult = TestResult.PASS;
                                         itest4.UpdateTestDesc("Response generated for SRQ/fsk packet at " + StaticHelpers.FormatTime(QImsg.dStartTime, Units.ms) + " is ACK.");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(itest4, QImsg.GlobalPktIndex, QImsg.dStartTime, QImsg.dStartTime);
                                         qITest.AddTest(itest4, true);
@@ -241,14 +241,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(itest2, true);
                         // itest4 has been added only if an ACK was found. Otherwise it is added
                         // here with a failure note.
-                        if (itest4.TestResult != TestResult.Passed)
+                        if (itest4.TestResult != TestResult.PASS)
                         {
-                            itest4.UpdateTestResult(TestResult.Failed);
+                            itest4.UpdateTestResult(TestResult.FAIL);
                             itest4.UpdateTestDesc("TPR unable to log atleast one ACK Response for SRQ/fsk packet");
                             qITest.AddTest(itest4, true);
                         }
 
-                        itest3.UpdateTestResult(TestResult.Passed);
+                        itest3.UpdateTestResult(TestResult.PASS);
                         itest3.UpdateTestDesc("Tester sent sequence of messages i.e, NEGO SRQ/Fsk CE for " + Sequences_List.Count + " times.");
                         qITest.AddTest(itest3, true);
 
@@ -263,15 +263,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 double val = assersions[i].F_operatingFreq_KHz;
                                     if (val > -75.25 && val < -15.25)
-                                    { itest5.UpdateTestResult(TestResult.Passed); }
+                                    { itest5.UpdateTestResult(TestResult.PASS); }
                                     else
                                     {
-                                        itest5.UpdateTestResult(TestResult.Failed);
+                                        itest5.UpdateTestResult(TestResult.FAIL);
                                         itest5.UpdateTestDesc("Measured modulation depth is not in limits at " + StaticHelpers.FormatTime(assersions[i].dStartTime, Units.ms));
                                         break;
                                     }
                             }
-                            if (itest5.TestResult == TestResult.Passed)
+                            if (itest5.TestResult == TestResult.PASS)
                                     itest5.UpdateTestDesc("FSK modulation depth of the first five Response Patterns following data packets following the last inserted data packet sequence are in the limits[-63.25ns ~ -30.25ns]");
                         }
                         else
@@ -332,27 +332,27 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // becomes -45, which lies inside [-63.25, -30.25].
                     cycletime = -cycletime;
                     if (cycletime >= -63.25 && cycletime <= -30.25)
-                        itest.UpdateTestResult(TestResult.Passed);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.Failed);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("Difference of the average cycle lengths is :" + cycletime.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
                     if (fOP <= 8)
-                        itest.UpdateTestResult(TestResult.Passed);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.Failed);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("standard deviation of f_op is :" + fOP.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                     if (fMod <= 8)
-                        itest.UpdateTestResult(TestResult.Passed);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.Failed);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("standard deviation of f_mod is :" + fMod.ToString("#0.0#") + "ns Limit :[<=8ns]");
                 }
                 else
                     success = false;
             }
-            else if(testCase.TestResultObject.TestResult != TestResult.Passed)
+            else if(testCase.TestResultObject.TestResult != TestResult.PASS)
             {
                 itest.UpdateTestResult(TestResult.Aborted);
                 itest.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");

@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 // Set to Fail first, so when no sequence produces an ACK the check below still
                 // reports Fail.
-                Sr_respense.UpdateTestResult(TestResult.Fail);
+                Sr_respense.UpdateTestResult(TestResult.FAIL);
                 // The helper splits the captured messages into attach-to-shutdown groups; when
                 // there are none, only the Power Transfer Phase result is added, as Aborted.
                 var lstfirstset = ObjComm.objhelper.GetAttachToShutdownGroups(qIvalidationhelper, out List<QIMsg> sendrecmessages);
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // the sequence filter.
                                 var v_QIMsgs1st = lstfirstset[imsgcount].Find(x => ((x.msgType == MsgType.qi_msg_ID || x.msgType == (MsgType)64561)));
                                 if (v_QIMsgs1st != null)
-                                    PTXphase.UpdateTestResult(TestResult.Pass);
+                                    PTXphase.UpdateTestResult(TestResult.PASS);
                                 else
                                 {
                                     PTXphase.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
@@ -215,14 +215,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         var Modelement = ObjComm.objhelper.GetQIdecodedElement(lastseq.iMsgElements, MsgDecodedEnum.Mode);
                                         if (Modelement != null && Modelement.DecodedVal == 0) //RP packet=0
                                         {
-                                            SRQfsk_RPdata.UpdateTestResult(TestResult.Pass);
+                                            SRQfsk_RPdata.UpdateTestResult(TestResult.PASS);
                                             SRqfskmsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, Negoqimsgs);
                                             // Only an ACK response passes. The first sequence
                                             // whose SRQ/fsk is acknowledged ends the loop, so
                                             // later sequences are not inspected.
                                             if (SRqfskmsg != null && SRqfskmsg.msgType == (MsgType)43751) //ACK
                                             {
-                                                Sr_respense.TestResult = TestResult.Pass;
+                                                Sr_respense.TestResult = TestResult.PASS;
                                                 Sr_respense.UpdateTestDesc("Response generated for SRQ/fsk packet at " + StaticHelpers.FormatTime(SRqfskmsg.dStartTime) + " is ACK.");
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Sr_respense, SRqfskmsg.GlobalPktIndex, SRqfskmsg.dStartTime, SRqfskmsg.dStartTime);
                                                 qITest.AddTest(Sr_respense);
@@ -251,12 +251,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(SRQfsk_RPdata);
                         // TestResult is assigned directly on the ACK path, so only that path
                         // leaves the result at Pass.
-                        if (Sr_respense.TestResult != TestResult.Pass)
+                        if (Sr_respense.TestResult != TestResult.PASS)
                         {
-                            Sr_respense.UpdateTestResult(TestResult.Fail);
+                            Sr_respense.UpdateTestResult(TestResult.FAIL);
                             Sr_respense.UpdateTestDesc("TPR unable to log atleast one ACK Response for SRQ/fsk packet");
                         }
-                        Sequence.UpdateTestResult(TestResult.Pass);
+                        Sequence.UpdateTestResult(TestResult.PASS);
                         Sequence.UpdateTestDesc("Tester sent sequence of messages i.e, NEGO SRQ/Fsk RP/0 for " + Sequences_List.Count + " times.");
                         qITest.AddTest(Sequence);
                         // Only firmware modulation responses logged after the end of the third
@@ -273,18 +273,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // stops the loop, so later responses are not examined.
                                 if ((F_operatingFreq > -75.25 && F_operatingFreq < -15.25))
                                 {
-                                    FSKmoderesponse.UpdateTestResult(TestResult.Pass);
+                                    FSKmoderesponse.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    FSKmoderesponse.UpdateTestResult(TestResult.Fail);
+                                    FSKmoderesponse.UpdateTestResult(TestResult.FAIL);
                                     FSKmoderesponse.UpdateTestDesc("Measured modulation depth is not in limits at " + StaticHelpers.FormatTime(modulationresponses[i].dStartTime));
                                     break;
                                 }
                             }
                             // Pass here means all five responses were in range, because any
                             // failure breaks out of the loop with the result set to Fail.
-                            if (FSKmoderesponse.TestResult == TestResult.Pass)
+                            if (FSKmoderesponse.TestResult == TestResult.PASS)
                                 FSKmoderesponse.UpdateTestDesc("FSK modulation depth of the first five Response Patterns following data packets following the last inserted data packet sequence are in the limits[-63.25ns ~ -30.25ns]");
                         }
                         else
@@ -338,28 +338,28 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // 45 becomes -45, which lies inside [-63.25, -30.25] and passes.
                     mean = -mean;
                     if (mean >= -63.25 && mean <= -30.25)
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("Difference of the average cycle lengths is :" + mean.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
                     // The three checks run one after another on the same result, so each later
                     // check replaces the earlier one; the last (the f_mod deviation) decides the
                     // final result.
                     if (standarddevsum <= 8)
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("standard deviation of f_op is :" + standarddevsum.ToString("#0.0#") + "ns Limit :[<=8ns]");
                     if (MvepStandarddev <= 8)
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("standard deviation of f_mod is :" + MvepStandarddev.ToString("#0.0#") + "ns Limit :[<=8ns]");
                 }
                 else
                     retVal = false;
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
             {
                 itest.UpdateTestResult(TestResult.Aborted);
                 itest.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");

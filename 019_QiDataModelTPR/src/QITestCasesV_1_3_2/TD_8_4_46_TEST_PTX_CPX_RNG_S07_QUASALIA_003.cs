@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestWarning);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return Status;
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 // Preset to failed so the check after the sequence loop can tell whether an ACK
                 // was ever found. Only the ACK branch sets it to passed.
-                qIreSponseofSRQFSK.TestResult = TestResult.TestFailed;
+                qIreSponseofSRQFSK.TestResult = TestResult.FAIL;
                 // Messages are grouped per power transfer contract. The renegotiation sequences
                 // must all fall inside one group.
                 List<List<QIMsg>> lstofQIMsgs = ObjComm.objhelper.GetAttachToShutdownGroups(qIvalidationhelper, out List<QIMsg> Lastresponses);
@@ -128,12 +128,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 var id = lstofQIMsgs[i].Find(x => x.msgType == MsgType.PowerTrasContractEstablished || (int)x.msgType == (int)MsgType.RPId);
                                 if (id != null)
                                 {
-                                    qIPowerphase.UpdateTestResult(TestResult.TestPassed);
+                                    qIPowerphase.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
                                     qIPowerphase.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
-                                    qIPowerphase.UpdateTestResult(TestResult.TestWarning);
+                                    qIPowerphase.UpdateTestResult(TestResult.Warning);
                                 }
                                 break;
                             }
@@ -177,14 +177,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 // the RP/0 of the test title.
                                                 if (W != null && W.DecodedVal == 0x0 && W1.DecodedVal == 0x1F)
                                                 {
-                                                    qIAllDataPackets.UpdateTestResult(TestResult.TestPassed);
+                                                    qIAllDataPackets.UpdateTestResult(TestResult.PASS);
                                                     // The BSUT response to the SRQ/fsk packet is looked
                                                     // up in the full message log, not only in this
                                                     // group.
                                                     _ACKmsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, _2ndmsg, MsgDecodedEnum.AckNackResId);
                                                     if (_ACKmsg != null && (int)_ACKmsg.msgType == (int)MsgType.ACKId)
                                                     {
-                                                        qIreSponseofSRQFSK.TestResult = TestResult.TestPassed;
+                                                        qIreSponseofSRQFSK.TestResult = TestResult.PASS;
                                                         qIreSponseofSRQFSK.UpdateTestDesc("Response generated for SRQ/fsk packet at " + StaticHelpers.FormatTime(_ACKmsg.dStartTime) + " is ACK.");
                                                         ModuleOps.Map_TestResult_Index_Timing(qIreSponseofSRQFSK, _ACKmsg.GlobalPktIndex, _ACKmsg.dStartTime, _ACKmsg.dStartTime);
                                                         qITest.AddTest(qIreSponseofSRQFSK);
@@ -196,14 +196,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 }
                                                 else
                                                 {
-                                                    qIAllDataPackets.UpdateTestResult(TestResult.TestWarning);
+                                                    qIAllDataPackets.UpdateTestResult(TestResult.Warning);
                                                     qIAllDataPackets.UpdateTestDesc("Tester failed to set Mode field in RP packet as 0.");
                                                 }
                                             }
                                         }
                                         else
                                         {
-                                            qIAllDataPackets.UpdateTestResult(TestResult.TestWarning);
+                                            qIAllDataPackets.UpdateTestResult(TestResult.Warning);
                                             qIAllDataPackets.UpdateTestDesc("Tester failed to set requred fields in SRQ/fsk.");
                                         }
                                     }
@@ -211,27 +211,27 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    qIAllDataPackets.UpdateTestResult(TestResult.TestWarning);
+                                    qIAllDataPackets.UpdateTestResult(TestResult.Warning);
                                     qIAllDataPackets.UpdateTestDesc("Tester failed to enable Reserve bits in Renegotiation packet.");
                                 }
                             }
                             else
                             {
-                                qIAllDataPackets.UpdateTestResult(TestResult.TestWarning);
+                                qIAllDataPackets.UpdateTestResult(TestResult.Warning);
                                 qIAllDataPackets.UpdateTestDesc("Tester failed to send Re-Negotiate packet.");
                             }
                         }
                         qITest.AddTest(qIAllDataPackets);
                         //qIreSponseofSRQFSK
-                        if (qIreSponseofSRQFSK.TestResult != TestResult.TestPassed)
+                        if (qIreSponseofSRQFSK.TestResult != TestResult.PASS)
                         {
-                            qIreSponseofSRQFSK.UpdateTestResult(TestResult.TestFailed);
+                            qIreSponseofSRQFSK.UpdateTestResult(TestResult.FAIL);
                             qIreSponseofSRQFSK.UpdateTestDesc("TPR unable to log atleast one ACK Response for SRQ/fsk packet");
                             qITest.AddTest(qIreSponseofSRQFSK);
                         }
                         // Reaching this point means three or more sequences were found, so the
                         // sequence check always passes. The count in the text shows how many.
-                        qISequencefreq.UpdateTestResult(TestResult.TestPassed);
+                        qISequencefreq.UpdateTestResult(TestResult.PASS);
                         qISequencefreq.UpdateTestDesc("Tester sent sequence of messages i.e, NEGO SRQ/Fsk RP/0 for " + Sequences_List.Count.ToString() + " times.");
                         qITest.AddTest(qISequencefreq);
 
@@ -249,22 +249,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // result failed, with that packet's time.
                                 if (actualval > -75.25 && actualval < -15.25 )
                                 {
-                                    qIFMD.UpdateTestResult(TestResult.TestPassed);
+                                    qIFMD.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    qIFMD.UpdateTestResult(TestResult.TestFailed);
+                                    qIFMD.UpdateTestResult(TestResult.FAIL);
                                     qIFMD.UpdateTestDesc("Measured modulation depth is not in limits at "+ StaticHelpers.FormatTime(assmsg[i].dStartTime));
                                     break;
                                 }
                             }//for loop
                             // The in-limits text is written only when all five values passed.
-                            if(qIFMD.TestResult == TestResult.TestPassed)
+                            if(qIFMD.TestResult == TestResult.PASS)
                             qIFMD.UpdateTestDesc("FSK modulation depth of the first five Response Patterns following data packets following the last inserted data packet sequence are in the limits[-63.25ns ~ -30.25ns]");
                         }
                         else
                         {
-                            qIFMD.UpdateTestResult(TestResult.TestWarning);
+                            qIFMD.UpdateTestResult(TestResult.Warning);
                             qIFMD.UpdateTestDesc("BSUT failed to send atleast 5 Response patterns after last inserted data packet");
                         }
                         qITest.AddTest(qIFMD);
@@ -272,14 +272,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         qISequencefreq.UpdateTestDesc("Tester unable to send sequence of messages i.e, NEGO SRQ/Fsk RP/0 for 3 times in single Power transfer contract.");
-                        qISequencefreq.UpdateTestResult(TestResult.TestWarning);
+                        qISequencefreq.UpdateTestResult(TestResult.Warning);
                         qITest.AddTest(qISequencefreq);
                     }
                 }
                 else
                 {
                     qIPowerphase.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
-                    qIPowerphase.UpdateTestResult(TestResult.TestWarning);
+                    qIPowerphase.UpdateTestResult(TestResult.Warning);
                     qITest.AddTest(qIPowerphase);
                 }
             }
@@ -321,23 +321,23 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     averageTop = -averageTop;
                     if (averageTop >= -63.25 && averageTop <= -30.25)
                     {
-                        itest.UpdateTestResult(TestResult.TestPassed);
+                        itest.UpdateTestResult(TestResult.PASS);
                     }
                     else
-                        itest.UpdateTestResult(TestResult.TestFailed);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("Difference of the average cycle lengths is :" + averageTop.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
                     // Both standard deviation limits are inclusive: 8 ns passes.
                     if (avaverageBottom <= 8)
-                        itest.UpdateTestResult(TestResult.TestPassed);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.TestFailed);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("standard deviation of f_op is :" + avaverageBottom.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                     if (avaverageModulation <= 8)
-                        itest.UpdateTestResult(TestResult.TestPassed);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.TestFailed);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("standard deviation of f_mod is :" + avaverageModulation.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                 }
@@ -346,9 +346,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // A missing capture gives a warning only when the overall test has not already
                 // passed, so a passed result is never downgraded for lack of a file.
-                if (testCase.TestResultObject.TestResult != TestResult.TestPassed)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    itest.UpdateTestResult(TestResult.TestWarning);
+                    itest.UpdateTestResult(TestResult.Warning);
                     itest.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");
                 }
             }

@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // If no group gave a reply, the result stays TR_NOT_TESTED, and it is
                         // turned into a fail here.
-                        if (qItestSrqRunSeqResp.TestResult == TestResult.TR_NOT_TESTED)
+                        if (qItestSrqRunSeqResp.TestResult == TestResult.TR_Not_Tested)
                         {
                             qItestSrqRunSeqResp.UpdateTestResult(TestResult.TR_FAIL);
                             qItestSrqRunSeqResp.UpdateTestDesc("No Response was generated for SRQ/rpr packet");
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                 }
 
-                                if (qItestSrqRunSeqResp.TestResult == TestResult.TR_NOT_TESTED)
+                                if (qItestSrqRunSeqResp.TestResult == TestResult.TR_Not_Tested)
                                 {
                                     qItestSrqRunSeqResp.UpdateTestResult(TestResult.TR_FAIL);
                                     qItestSrqRunSeqResp.UpdateTestDesc("No Response was generated for SRQ/rpr packet");

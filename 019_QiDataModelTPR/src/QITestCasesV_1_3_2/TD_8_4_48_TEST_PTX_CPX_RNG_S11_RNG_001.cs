@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                     // Unlike TD 8_4_43, this always sets BLOCKED, because this case has no
                     // NOT_TESTED path.
-                    testCase.TestResultObject.UpdateTestResult(TestResult.BLOCKED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Blocked);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return blnRetVal;
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                qITest3.UpdateTestResult(TestResult.BLOCKED);
+                                qITest3.UpdateTestResult(TestResult.Blocked);
                                 qITest3.UpdateTestDesc(String.Format("Tester failed to send NEGO - SRQ/fsk - SRQ/en sequence for 5 times."));
                             }
                         }
@@ -250,14 +250,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                    else
                                 {
                                    qITest1.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
-                                   qITest1.UpdateTestResult(TestResult.BLOCKED);
+                                   qITest1.UpdateTestResult(TestResult.Blocked);
                                    qITest.AddTest(qITest1, true);
                                }
                        }
                               else
                            {
                             qITest1.UpdateTestDesc("Tester unable to send Sequence of data Packets, Verify the setup and re run.");
-                            qITest1.UpdateTestResult(TestResult.BLOCKED);
+                            qITest1.UpdateTestResult(TestResult.Blocked);
                             qITest.AddTest(qITest1, true);
                           }
                      }

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // GetAttachToShutdownGroups returns.
                         ObjComm.objhelper.GetAttachToShutdownGroups(qIvalidationhelper, out lstQIMgsPT);
 
-                        testResult1.UpdateTestResult(TestResult.Pass);
+                        testResult1.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(testResult1, true);
 
                         List<List<QIMsg>> lstQIMsgs = new List<List<QIMsg>>();
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // groups fall through to the NEG count check.
                         if (lstQIMsgPT.Count > 4)
                         {
-                            testResult3.UpdateTestResult(TestResult.Pass);
+                            testResult3.UpdateTestResult(TestResult.PASS);
                             testResult3.UpdateTestDesc("Tester sent NEGO - SRQ/gp - SRQ/en sequence for 5 times.");
 
                             List<List<QIMsg>> msgPT1 = new List<List<QIMsg>>();
@@ -188,14 +188,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (msgPT1[0].Count > 1)
                                 {
                                     if (msgPT1[0][1].msgType != MsgType.EN_ACK && msgPT1[0][1].msgType != MsgType.EN_ACK_ATN)
-                                        testResult2.UpdateTestResult(TestResult.Fail);
+                                        testResult2.UpdateTestResult(TestResult.FAIL);
                                     else
-                                        testResult2.UpdateTestResult(TestResult.Pass);
+                                        testResult2.UpdateTestResult(TestResult.PASS);
                                     testResult2.UpdateTestDesc(string.Format("Logged Response for 1st inserted SRQ/en is {0}", msgPT1[0][1].msgType));
                                 }
                                 else
                                 {
-                                    testResult2.UpdateTestResult(TestResult.Fail);
+                                    testResult2.UpdateTestResult(TestResult.FAIL);
                                     testResult2.UpdateTestDesc(string.Format("No response for 1st inserted SRQ/en data packet"));
                                 }
 
@@ -215,17 +215,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 if (colo4 > 1)
                                 {
-                                    testResult3.UpdateTestResult(TestResult.Fail);
+                                    testResult3.UpdateTestResult(TestResult.FAIL);
                                     testResult3.UpdateTestDesc("Tester seen more then 1 ACK response");
                                 }
                                 else if(colo4 == 0)
                                 {
-                                    testResult3.UpdateTestResult(TestResult.Fail);
+                                    testResult3.UpdateTestResult(TestResult.FAIL);
                                     testResult3.UpdateTestDesc(string.Format("No ACK Response is observed"));
                                 }
                                 else
                                 {
-                                    testResult3.UpdateTestResult(TestResult.Pass);
+                                    testResult3.UpdateTestResult(TestResult.PASS);
                                     testResult3.UpdateTestDesc(string.Format("Tester seen {0} ACK response",colo4));
                                 }
                                 
@@ -243,12 +243,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 if (colo5 < 4)
                                 {
-                                    testResult4.UpdateTestResult(TestResult.Fail);
+                                    testResult4.UpdateTestResult(TestResult.FAIL);
                                     testResult4.UpdateTestDesc("Tester seen less than 4 NAK responses");
                                 }
                                 else
                                 {
-                                    testResult4.UpdateTestResult(TestResult.Pass);
+                                    testResult4.UpdateTestResult(TestResult.PASS);
                                     testResult4.UpdateTestDesc(string.Format("Tester seen upto {0} NAK responses", colo5));
                                 }
                             }
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             var lstnegomessages = lstQIMgsPT.FindAll(x => x.msgType == MsgType.NEG);
                             if (lstnegomessages.Count > 4)
                             {
-                                testResult3.UpdateTestResult(TestResult.Fail);
+                                testResult3.UpdateTestResult(TestResult.FAIL);
                                 testResult3.UpdateTestDesc("Tester failed to receive ACK/ATN and upto 4 NAK sequence.");
                             }
                             else

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -114,12 +114,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // was sent.
                             if (Rxt_source.ParamValue == 1)
                             {
-                                TerminationTest.UpdateTestResult(TestResult.Passed);
+                                TerminationTest.UpdateTestResult(TestResult.PASS);
                                 TerminationTest.UpdateTestDesc("Tester sent EPT/CC data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Milli_Seconds));
                             }
                             else
                             {
-                                TerminationTest.UpdateTestResult(TestResult.Failed);
+                                TerminationTest.UpdateTestResult(TestResult.FAIL);
                                 TerminationTest.UpdateTestDesc("Tester unable to send EPT/CC data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Milli_Seconds)); ;
                             }
                             qITest.AddTest(TerminationTest,true);
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (ppswtime > TimeinSec && ppswtime != null)
                                     {
                                         TerminationTest0.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                        TerminationTest0.UpdateTestResult(TestResult.Failed);
+                                        TerminationTest0.UpdateTestResult(TestResult.FAIL);
                                         if (PWRmsg != null)
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(TerminationTest0, AppsPwrMsg.GlobalPktIndex, AppsPwrMsg.dStartTime, PWRmsg.dStartTime);                              
                                     }
@@ -182,13 +182,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // A missing termination phase after data transfer is treated
                                     // as power not removed.
                                     TerminationTest0.UpdateTestDesc("BSUT didn't removed power signal");
-                                    TerminationTest0.UpdateTestResult(TestResult.Failed);
+                                    TerminationTest0.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(TerminationTest0, true);
                                 }
                         }
                         else
                         {
-                            TerminationTest.UpdateTestResult(TestResult.Not_Executed);
+                            TerminationTest.UpdateTestResult(TestResult.NOT_EXECUTED);
                             TerminationTest.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
                             qITest.AddTest(TerminationTest, true);
                         }
@@ -196,14 +196,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         TerminationTest.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
-                        TerminationTest.UpdateTestResult(TestResult.Not_Executed);
+                        TerminationTest.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITest.AddTest(TerminationTest, true);
                     }
                 }
                 else
                 {
                     TerminationTest.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
-                    TerminationTest.UpdateTestResult(TestResult.Not_Executed);
+                    TerminationTest.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITest.AddTest(TerminationTest, true);
                 }
             }

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
             }
@@ -138,13 +138,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // the tester sent the wrong packet.
                             if (ept.ParamValue == 3)
                             {
-                                qIIllegalTest.UpdateTestResult(TestResult.TEST_PASS);
+                                qIIllegalTest.UpdateTestResult(TestResult.PASS);
                                 qIIllegalTest.UpdateTestDesc("Tester sent EPT/ot data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
 
                             }
                             else
                             {
-                                qIIllegalTest.UpdateTestResult(TestResult.TEST_ERROR);
+                                qIIllegalTest.UpdateTestResult(TestResult.Error);
                                 qIIllegalTest.UpdateTestDesc("Tester unable to send EPT/ot data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             }
                             qITest.AddTest(qIIllegalTest);
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (CalculatedT_DetachwithinTime > DetachTimeLimit)
                                 {
                                     qITTest.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    qITTest.UpdateTestResult(TestResult.TEST_ERROR);
+                                    qITTest.UpdateTestResult(TestResult.Error);
                                     if (StartCfgTime != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITTest, TPreq.GlobalPktIndex, TPreq.dStartTime, StartCfgTime.dStartTime);
 
@@ -209,14 +209,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 qITTest.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITTest.UpdateTestResult(TestResult.TEST_ERROR);
+                                qITTest.UpdateTestResult(TestResult.Error);
                                 qITest.AddTest(qITTest);
 
                             }
                         }
                         else
                         {
-                            qIIllegalTest.UpdateTestResult(TestResult.TEST_ERROR);
+                            qIIllegalTest.UpdateTestResult(TestResult.Error);
                             qIIllegalTest.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
                             qITest.AddTest(qIIllegalTest);
                         }
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         qIIllegalTest.UpdateTestDesc("Tester unable to send EPT packets,Verify the setup and re run");
-                        qIIllegalTest.UpdateTestResult(TestResult.TEST_ERROR);
+                        qIIllegalTest.UpdateTestResult(TestResult.Error);
                         qITest.AddTest(qIIllegalTest);
 
                     }
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     qIIllegalTest.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
-                    qIIllegalTest.UpdateTestResult(TestResult.TEST_ERROR);
+                    qIIllegalTest.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(qIIllegalTest);
                 }
                 #endregion

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
             }
@@ -143,13 +143,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // means the tester did not send the intended packet.
                             if (ept.ParamValue == 4)
                             {
-                                qIIllegalTest.UpdateTestResult( TestResult.TEST_PASS);
+                                qIIllegalTest.UpdateTestResult( TestResult.PASS);
                                 qIIllegalTest.UpdateTestDesc("Tester sent EPT/ov data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
 
                             }
                             else
                             {
-                                qIIllegalTest.UpdateTestResult(TestResult.TEST_ERROR);
+                                qIIllegalTest.UpdateTestResult(TestResult.Error);
                                 qIIllegalTest.UpdateTestDesc("Tester unable to send EPT/ov data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             }
                             qITest.AddTest(qIIllegalTest);
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (CalculatedT_DetachwithinTime > DetachTimeLimit)
                                 {
                                     qITTest.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    qITTest.UpdateTestResult( TestResult.TEST_ERROR);
+                                    qITTest.UpdateTestResult( TestResult.Error);
                                     if (StartCfgTime != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITTest, TPreq.GlobalPktIndex, TPreq.dStartTime, StartCfgTime.dStartTime);
 
@@ -218,14 +218,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 qITTest.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITTest.UpdateTestResult( TestResult.TEST_ERROR);
+                                qITTest.UpdateTestResult( TestResult.Error);
                                 qITest.AddTest(qITTest);
 
                             }
                         }
                         else
                         {
-                            qIIllegalTest.UpdateTestResult( TestResult.TEST_ERROR);
+                            qIIllegalTest.UpdateTestResult( TestResult.Error);
                             qIIllegalTest.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
                             qITest.AddTest(qIIllegalTest);
                         }
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         qIIllegalTest.UpdateTestDesc("Tester unable to send EPT packets,Verify the setup and re run");
-                        qIIllegalTest.UpdateTestResult(TestResult.TEST_ERROR);
+                        qIIllegalTest.UpdateTestResult(TestResult.Error);
                         qITest.AddTest(qIIllegalTest);
 
                     }
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     qIIllegalTest.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
-                    qIIllegalTest.UpdateTestResult(TestResult.TEST_ERROR);
+                    qIIllegalTest.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(qIIllegalTest);
                 }
                 #endregion

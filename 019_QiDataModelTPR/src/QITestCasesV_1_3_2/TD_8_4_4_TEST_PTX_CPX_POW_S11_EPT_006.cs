@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // ExecuteTestcase.
                             if (ept_oc.ParamValue == 5)//reason =5->oc
                             {
-                                qEPT_oc.UpdateTestResult(TestResult.Passed);
+                                qEPT_oc.UpdateTestResult(TestResult.PASS);
                                 qEPT_oc.UpdateTestDesc("Tester sent EPT/oc data packet at "+StaticHelpers.FormatTime(qi.dStartTime,Units.Milliseconds), -1);
                             }
                             else

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // ExecuteTestcase.
                             if (ept_oc.ParamValue == 6)//reason:6->bf
                             {
-                                qEPT_bf.UpdateTestResult(TestResult.Passed);
+                                qEPT_bf.UpdateTestResult(TestResult.PASS);
                                 qEPT_bf.UpdateTestDesc("Tester sent EPT/bf data packet at " + StaticHelpers.FormatTime(qi.dStartTime, Units.Milliseconds), -1);
                             }
                             else

@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.REVIEW);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.Review);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-								testSubstep1.UpdateTestResult(TestResult.REVIEW);
+								testSubstep1.UpdateTestResult(TestResult.Review);
                                 testSubstep1.UpdateTestDesc($"Tester unable to send EPT/an data packet at { StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units._mSecs)}");
                             }
 							qITest.AddTest(testSubstep1, true);
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (Delay_duration > Max_duration)
                                 {
                                     testSubstep2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-									testSubstep2.UpdateTestResult(TestResult.REVIEW);
+									testSubstep2.UpdateTestResult(TestResult.Review);
                                     if(PrevQImessage!=null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(testSubstep2, ChargeCompleteQIMsg.GlobalPktIndex, ChargeCompleteQIMsg.dStartTime, PrevQImessage.dStartTime);
                                 }
@@ -227,13 +227,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 							else
 							{
 								testSubstep2.UpdateTestDesc("BSUT didn't removed power signal");
-								testSubstep2.UpdateTestResult(TestResult.REVIEW);
+								testSubstep2.UpdateTestResult(TestResult.Review);
 								qITest.AddTest(testSubstep2, true);
 							}
 						}
 						else
 						{
-							testSubstep1.UpdateTestResult(TestResult.REVIEW);
+							testSubstep1.UpdateTestResult(TestResult.Review);
 							testSubstep1.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
 							qITest.AddTest(testSubstep1, true);
 						}
@@ -241,14 +241,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 					else
 					{
 						testSubstep1.UpdateTestDesc("Tester unable to send EPT packets,Verify the setup and re run");
-						testSubstep1.UpdateTestResult(TestResult.REVIEW);
+						testSubstep1.UpdateTestResult(TestResult.Review);
 						qITest.AddTest(testSubstep1, true);
 					}
 				}
 				else
 				{
 					testSubstep1.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
-					testSubstep1.UpdateTestResult(TestResult.REVIEW);
+					testSubstep1.UpdateTestResult(TestResult.Review);
 					qITest.AddTest(testSubstep1, true);
 				}
 

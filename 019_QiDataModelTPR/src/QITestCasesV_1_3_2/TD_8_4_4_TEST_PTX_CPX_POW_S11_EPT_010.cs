@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (EPTReason.ParamValue == (int)QiBaseConstants.EPT_Reason_type.centering_verification_fail)
                             {
 
-                                reqITest1.UpdateTestResult(TestResult.Pass);
+                                reqITest1.UpdateTestResult(TestResult.PASS);
                                 reqITest1.UpdateTestDesc("Tester sent EPT/rst data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.us));
                             }
                             else

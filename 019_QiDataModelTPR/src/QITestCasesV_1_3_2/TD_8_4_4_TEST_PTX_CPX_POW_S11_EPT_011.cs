@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (EPTReason.ParamValue == (int)QiBaseConstants.EPT_Reason_type.end_power_tr)
                             {
 
-                                reqITest1.UpdateTestResult(TestResult.Pass);
+                                reqITest1.UpdateTestResult(TestResult.PASS);
                                 reqITest1.UpdateTestDesc("Tester sent EPT/rep data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.us));
                             }
                             else

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -118,12 +118,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // A null decoded element throws here and ends in the catch.
                             if (EPTvalue.ParamValue== 0x0D) // we knw this value bcs we setted it to EPT response
                             {
-                                qITestPrimary.UpdateTestResult(TestResult.TEST_RESULT_PASS);// since we got expected packet
+                                qITestPrimary.UpdateTestResult(TestResult.PASS);// since we got expected packet
                                 qITestPrimary.UpdateTestDesc("Tester sent EPT/nfc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.TIME_MS));// since we got expected packet
                             }
                             else
                             {
-                                qITestPrimary.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                qITestPrimary.UpdateTestResult(TestResult.FAIL);
                                 qITestPrimary.UpdateTestDesc("Tester unable to send EPT/nfc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.TIME_MS));
                             }                      
                             qITest.AddTest(qITestPrimary, true);                                               
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (T_Terminate > 60)
                                 {
                                     qITestSecondary.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    qITestSecondary.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                    qITestSecondary.UpdateTestResult(TestResult.FAIL);
                                     if (pkt != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSecondary, cfg.GlobalPktIndex, cfg.dStartTime, pkt.dStartTime);
                                 }
@@ -173,14 +173,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 qITestSecondary.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITestSecondary.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                qITestSecondary.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITestSecondary, true);
                             }
 
                         }
                         else
                         {
-                            qITestPrimary.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                            qITestPrimary.UpdateTestResult(TestResult.FAIL);
                             qITestPrimary.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
                             qITest.AddTest(qITestPrimary, true);
                         }                        
@@ -188,14 +188,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         qITestPrimary.UpdateTestDesc("Tester unable to send EPT packets,Verify the setup and re run");
-                        qITestPrimary.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                        qITestPrimary.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qITestPrimary, true);
                     }
                 }
                 else
                 {
                     qITestPrimary.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
-                    qITestPrimary.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                    qITestPrimary.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITestPrimary, true);
                 }
             }

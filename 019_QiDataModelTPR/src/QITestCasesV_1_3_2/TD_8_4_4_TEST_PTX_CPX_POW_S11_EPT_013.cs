@@ -102,7 +102,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -138,12 +138,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // this run.
                             if(EPTvalue.ParamValue== eptRandom) // we knw this value bcs we setted it to EPT response
                             {
-                                qITestPrimary.UpdateTestResult(TestResult.TEST_RESULT_PASS);// since we got expected packet
+                                qITestPrimary.UpdateTestResult(TestResult.PASS);// since we got expected packet
                                 qITestPrimary.UpdateTestDesc("Tester sent EPT/resreved data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.TIME_MS));// since we got expected packet
                             }
                             else
                             {
-                                qITestPrimary.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                qITestPrimary.UpdateTestResult(TestResult.FAIL);
                                 qITestPrimary.UpdateTestDesc("Tester unable to send EPT/resreved data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.TIME_MS));
                             }
                            qITest.AddTest(qITestPrimary, true);                           
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (T_Terminate > 60)
                                 {
                                     qITestSecondary.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    qITestSecondary.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                    qITestSecondary.UpdateTestResult(TestResult.FAIL);
                                     if (pkt != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSecondary, cfg.GlobalPktIndex, cfg.dStartTime, pkt.dStartTime);
                                 }
@@ -197,14 +197,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 qITestSecondary.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITestSecondary.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                qITestSecondary.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITestSecondary, true);
                             }
 
                         }
                         else
                         {
-                            qITestPrimary.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                            qITestPrimary.UpdateTestResult(TestResult.FAIL);
                             qITestPrimary.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
                             qITest.AddTest(qITestPrimary, true);
                         }                        
@@ -212,14 +212,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         qITestPrimary.UpdateTestDesc("Tester unable to send EPT packets,Verify the setup and re run");
-                        qITestPrimary.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                        qITestPrimary.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qITestPrimary, true);
                     }
                 }
                 else
                 {
                     qITestPrimary.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
-                    qITestPrimary.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                    qITestPrimary.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITestPrimary, true);
                 }
             }

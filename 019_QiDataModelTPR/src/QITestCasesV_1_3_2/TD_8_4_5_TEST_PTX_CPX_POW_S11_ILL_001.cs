@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIMsg CE_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol, MsgType.CE, 1);
                         if (CE_pkt != null)
                         {
-                            qITest1.UpdateTestResult(TestResult.Pass);
+                            qITest1.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, CE_pkt.GlobalPktIndex, CE_pkt.dStartTime, CE_pkt.dStartTime);
                             qITest.AddTest(qITest1);
 
@@ -127,9 +127,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // example, with CE at 500 the packet must start after 502 and
                                     // before 508.
                                     if (Illegal_pkt.dStartTime < CE_pkt.dStartTime + 8 && Illegal_pkt.dStartTime > CE_pkt.dStartTime + 2)
-                                        qITest2.UpdateTestResult(TestResult.Pass);
+                                        qITest2.UpdateTestResult(TestResult.PASS);
                                     else
-                                        qITest2.UpdateTestResult(TestResult.Fail);
+                                        qITest2.UpdateTestResult(TestResult.FAIL);
                                     qITest2.UpdateTestDesc("Signal strength packet is observed at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(CE_pkt.dStartTime + 2) + "~" + StaticHelpers.FormatTime(CE_pkt.dStartTime + 8) + " ]");
 
                                     List<QIMsg> qIMsgSS = new List<QIMsg>();
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         if (t_termin > dTimeLimit)
                                         {
                                             qITest3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                            qITest3.UpdateTestResult(TestResult.Fail);
+                                            qITest3.UpdateTestResult(TestResult.FAIL);
                                             if (Prev_CFG_Msg != null)
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest3, EPT_Msg.GlobalPktIndex, EPT_Msg.dStartTime, Prev_CFG_Msg.dStartTime);
                                         }
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         qITest3.UpdateTestDesc("BSUT didn't removed power signal");
-                                        qITest3.UpdateTestResult(TestResult.Fail);
+                                        qITest3.UpdateTestResult(TestResult.FAIL);
                                         qITest.AddTest(qITest3);
                                     }
                                 }
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         qITest3.UpdateTestDesc("BSUT didn't removed power signal");
-                                        qITest3.UpdateTestResult(TestResult.Fail);
+                                        qITest3.UpdateTestResult(TestResult.FAIL);
                                     }
                                     qITest.AddTest(qITest3);
                                 }
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qITest3.UpdateTestDesc("BSUT didn't removed power signal");
-                                    qITest3.UpdateTestResult(TestResult.Fail);
+                                    qITest3.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(qITest3);
                             }
@@ -246,14 +246,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             qITest1.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                            qITest1.UpdateTestResult(TestResult.Fail);
+                            qITest1.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(qITest1);
                         }
                     }
                     else
                     {
                         qITest1.UpdateTestDesc("BSUT unable to enter Power Transfer phase,Verify the setup and re run");
-                        qITest1.UpdateTestResult(TestResult.Fail);
+                        qITest1.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qITest1);
                     }
                 }

@@ -98,7 +98,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (CE_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, CE_pkt.GlobalPktIndex, CE_pkt.dStartTime, CE_pkt.dStartTime);
-                            qITest1.UpdateTestResult(TestResult.Pass);
+                            qITest1.UpdateTestResult(TestResult.PASS);
                             qITest.AddTest(qITest1);
 
                             // The PCH packet is searched in the Ping_Neg phase after the power
@@ -144,9 +144,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // milliseconds. For example, with CE at 1000 the window runs
                                     // from 1002 to 1008.
                                     if (Illegal_pkt.dStartTime < CE_pkt.dStartTime + 8 && Illegal_pkt.dStartTime > CE_pkt.dStartTime + 2)
-                                        qITest2.UpdateTestResult(TestResult.Pass);
+                                        qITest2.UpdateTestResult(TestResult.PASS);
                                     else
-                                        qITest2.UpdateTestResult(TestResult.Fail);
+                                        qITest2.UpdateTestResult(TestResult.FAIL);
                                     qITest2.UpdateTestDesc("Power Control Hold off packet is observed at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(CE_pkt.dStartTime + 2) + "~" + StaticHelpers.FormatTime(CE_pkt.dStartTime + 8) + " ]");
 
                                     List<QIMsg> qIMsgPCH = new List<QIMsg>();
@@ -193,12 +193,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // This overwrites the Pass or Fail set by the timing
                                         // window and by ValidateConsecutivePacketTiming, so the
                                         // hold-off value alone decides qITest2.
-                                        qITest2.UpdateTestResult(TestResult.Pass);
+                                        qITest2.UpdateTestResult(TestResult.PASS);
                                         qITest2.UpdateTestDesc("Received Power Control Hold off data packet is " + PCHValue.ParamValue);
                                     }
                                     else
                                     {
-                                        qITest2.UpdateTestResult(TestResult.Fail);
+                                        qITest2.UpdateTestResult(TestResult.FAIL);
                                         qITest2.UpdateTestDesc("Received Power Control Hold off data packet is " + PCHValue.ParamValue);
                                     }
                                     qITest.AddTest(qITest2);
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         if (t_termin > dTimeLimit)
                                         {
                                             qITest3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                            qITest3.UpdateTestResult(TestResult.Fail);
+                                            qITest3.UpdateTestResult(TestResult.FAIL);
                                             if (Prev_CFG_Msg != null)
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest3, EPT_Msg.GlobalPktIndex, EPT_Msg.dStartTime, Prev_CFG_Msg.dStartTime);
                                         }
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         qITest3.UpdateTestDesc("BSUT didn't removed power signal");
-                                        qITest3.UpdateTestResult(TestResult.Fail);
+                                        qITest3.UpdateTestResult(TestResult.FAIL);
                                         qITest.AddTest(qITest3);
                                     }
                                 }
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         qITest3.UpdateTestDesc("BSUT didn't removed power signal");
-                                        qITest3.UpdateTestResult(TestResult.Fail);
+                                        qITest3.UpdateTestResult(TestResult.FAIL);
                                     }
                                     qITest.AddTest(qITest3);
                                 }
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qITest3.UpdateTestDesc("BSUT didn't removed power signal");
-                                    qITest3.UpdateTestResult(TestResult.Fail);
+                                    qITest3.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(qITest3);
                             }
@@ -286,14 +286,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // This branch records a CE failure on qITest2, the PCH sub-result,
                             // while the other case records it on qITest1.
                             qITest2.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                            qITest2.UpdateTestResult(TestResult.Fail);
+                            qITest2.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(qITest2);
                         }
                     }
                     else
                     {
                         qITest1.UpdateTestDesc("BSUT could not enter into power transfer with PCH packet,Verify the setup and re run");
-                        qITest1.UpdateTestResult(TestResult.Fail);
+                        qITest1.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qITest1);
                     }
                 }

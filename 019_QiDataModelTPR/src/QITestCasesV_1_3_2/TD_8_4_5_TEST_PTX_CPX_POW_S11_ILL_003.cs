@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
            
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (eleprop != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_CTRLerror, eleprop.GlobalPktIndex, eleprop.dStartTime, eleprop.dStartTime);
-                        qITest_CTRLerror.UpdateTestResult(TestResult.Pass);
+                        qITest_CTRLerror.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(qITest_CTRLerror, true);
 
                         var elem1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTx_Phase, elem.index, 1);
@@ -147,9 +147,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // The window is strict on both ends. A control error at 10.0
                                 // requires the request strictly between 12.0 and 18.0.
                                 if (eleprop1.dStartTime < (eleprop.dStartTime + 8) && eleprop1.dStartTime > (eleprop.dStartTime + 2))
-                                    qITest_GRQ.UpdateTestResult(TestResult.Pass);
+                                    qITest_GRQ.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITest_GRQ.UpdateTestResult(TestResult.Fail);
+                                    qITest_GRQ.UpdateTestResult(TestResult.FAIL);
                                 qITest_GRQ.UpdateTestDesc("General Request packet is observed at " + StaticHelpers.FormatTime(eleprop1.dStartTime) + " Limits[ " + StaticHelpers.FormatTime((eleprop.dStartTime + 2)) + "~" + StaticHelpers.FormatTime((eleprop.dStartTime + 8)) + " ]");
 
                                 List<QIMsg> qIMsgs = new List<QIMsg>();
@@ -185,12 +185,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // window.
                                 if (elemintial.ParamValue == 0x31)
                                 {
-                                    qITest_GRQ.UpdateTestResult(TestResult.Pass);
+                                    qITest_GRQ.UpdateTestResult(TestResult.PASS);
                                     qITest_GRQ.UpdateTestDesc("Tester sent General Request data packet as 0x" + elemintial.ParamValue.ToString("X"));
                                 }
                                 else
                                 {
-                                    qITest_GRQ.UpdateTestResult(TestResult.Fail);
+                                    qITest_GRQ.UpdateTestResult(TestResult.FAIL);
                                     qITest_GRQ.UpdateTestDesc("Tester sent General Request data packet as 0x" + elemintial.ParamValue.ToString("X"));
                                 }
                                 qITest.AddTest(qITest_GRQ, true);
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (deviation > limit)
                                     {
                                         qITest_Tdetatch.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                        qITest_Tdetatch.UpdateTestResult(TestResult.Fail);
+                                        qITest_Tdetatch.UpdateTestResult(TestResult.FAIL);
                                         if ((ParentTemination != null))
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Tdetatch, tmnt.GlobalPktIndex, tmnt.dStartTime, ParentTemination.dStartTime); //setting detach time
 
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qITest_Tdetatch.UpdateTestDesc("BSUT didn't removed power signal");
-                                    qITest_Tdetatch.UpdateTestResult(TestResult.Fail);
+                                    qITest_Tdetatch.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(qITest_Tdetatch, true);
                                 }
                             }
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qITest_Tdetatch.UpdateTestDesc("BSUT didn't removed power signal");
-                                    qITest_Tdetatch.UpdateTestResult(TestResult.Fail);
+                                    qITest_Tdetatch.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(qITest_Tdetatch, true);
                             }
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 qITest_Tdetatch.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITest_Tdetatch.UpdateTestResult(TestResult.Fail);
+                                qITest_Tdetatch.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(qITest_Tdetatch, true);
                         }
@@ -282,14 +282,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         qITest_CTRLerror.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        qITest_CTRLerror.UpdateTestResult(TestResult.Fail);
+                        qITest_CTRLerror.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qITest_CTRLerror, true);
                     }
                 }
                 else
                 {
                     qITest_CTRLerror.UpdateTestDesc("BSUT could not enter into Power Transfer phase with GRQ/Cap packet,Verify the setup and re run");
-                    qITest_CTRLerror.UpdateTestResult(TestResult.Fail);
+                    qITest_CTRLerror.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITest_CTRLerror, true);
                 }
             }

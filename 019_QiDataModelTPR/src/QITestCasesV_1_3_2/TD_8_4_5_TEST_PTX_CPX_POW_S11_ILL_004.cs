@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
            
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Start and end timing are both the control error packet's start time,
                         // which marks a single instant.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_CTRLerror, eleprop.GlobalPktIndex, eleprop.dStartTime, eleprop.dStartTime);
-                        qITest_CTRLerror.UpdateTestResult(TestResult.Pass);
+                        qITest_CTRLerror.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(qITest_CTRLerror,true);
 
                         var elem1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTx_Phase, elem.index, 1);
@@ -158,9 +158,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // request passes only between 12.0 and 18.0 exclusive. A packet at
                                 // exactly 12.0 fails.
                                 if (eleprop1.dStartTime < (eleprop.dStartTime + 8) && eleprop1.dStartTime > (eleprop.dStartTime + 2))
-                                    qITest_SRQgp.UpdateTestResult(TestResult.Pass);
+                                    qITest_SRQgp.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITest_SRQgp.UpdateTestResult(TestResult.Fail);
+                                    qITest_SRQgp.UpdateTestResult(TestResult.FAIL);
                                 qITest_SRQgp.UpdateTestDesc("Tester sent Specific Request packet at " + StaticHelpers.FormatTime(eleprop1.dStartTime) + " Limits[ " + StaticHelpers.FormatTime((eleprop.dStartTime + 2)) + "~" + StaticHelpers.FormatTime((eleprop.dStartTime + 8)) + " ]");
 
                                 List<QIMsg> qIMsgs = new List<QIMsg>();
@@ -196,12 +196,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // window above.
                                 if (elemintial.ParamValue == 0x01)
                                 {
-                                    qITest_SRQgp.UpdateTestResult(TestResult.Pass);
+                                    qITest_SRQgp.UpdateTestResult(TestResult.PASS);
                                     qITest_SRQgp.UpdateTestDesc("Tester sent Specific Request data packet as " + elemintial.ParamValue);
                                 }
                                 else
                                 {
-                                    qITest_SRQgp.UpdateTestResult(TestResult.Fail);
+                                    qITest_SRQgp.UpdateTestResult(TestResult.FAIL);
                                     qITest_SRQgp.UpdateTestDesc("Tester sent Specific Request data packet as " + elemintial.ParamValue);
                                 }
                                 qITest.AddTest(qITest_SRQgp,true);
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (deviation > limit)
                                     {
                                         qITest_Tdetatch.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                        qITest_Tdetatch.UpdateTestResult(TestResult.Fail);
+                                        qITest_Tdetatch.UpdateTestResult(TestResult.FAIL);
                                         if ((ParentTemination != null))
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Tdetatch, tmnt.GlobalPktIndex, tmnt.dStartTime, ParentTemination.dStartTime); //setting detach time
 
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qITest_Tdetatch.UpdateTestDesc("BSUT didn't removed power signal");
-                                    qITest_Tdetatch.UpdateTestResult(TestResult.Fail);
+                                    qITest_Tdetatch.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(qITest_Tdetatch, true);
                                 }
                             }
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qITest_Tdetatch.UpdateTestDesc("BSUT didn't removed power signal");
-                                    qITest_Tdetatch.UpdateTestResult(TestResult.Fail);
+                                    qITest_Tdetatch.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(qITest_Tdetatch, true);
                             }
@@ -287,7 +287,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 qITest_Tdetatch.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITest_Tdetatch.UpdateTestResult(TestResult.Fail);
+                                qITest_Tdetatch.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(qITest_Tdetatch, true);
                         }
@@ -296,14 +296,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         qITest_CTRLerror.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        qITest_CTRLerror.UpdateTestResult(TestResult.Fail);
+                        qITest_CTRLerror.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qITest_CTRLerror, true);
                     }
                 }
                 else
                 {
                     qITest_CTRLerror.UpdateTestDesc("BSUT could not enter into Power Transfer phase with SRQ/gp packet,Verify the setup and re run");
-                    qITest_CTRLerror.UpdateTestResult(TestResult.Fail);
+                    qITest_CTRLerror.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITest_CTRLerror, true);
                 }
             }

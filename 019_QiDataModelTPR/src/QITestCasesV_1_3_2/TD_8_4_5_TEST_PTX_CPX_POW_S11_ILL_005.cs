@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bretVal;
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The control error step records one time point, the CCD start, as both
                         // start and end.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(CE_Test, lastmsg.GlobalPktIndex, lastmsg.dStartTime, lastmsg.dStartTime);
-                        CE_Test.UpdateTestResult(TestResult.PASSED);
+                        CE_Test.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(CE_Test);
                         //Get current IPP phase from previous phase
                         ILLphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Activation, phase.index, 1, MsgType.OD);
@@ -119,9 +119,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Exclusive window measured from the CCD start. With CCD at 100,
                                 // the FOD start must lie strictly between 102 and 108.
                                 if ((Illegal_pkt.dStartTime > lastmsg.dStartTime + 2) && (Illegal_pkt.dStartTime < lastmsg.dStartTime + 8))
-                                    fod_test.UpdateTestResult(TestResult.PASSED);
+                                    fod_test.UpdateTestResult(TestResult.PASS);
                                 else
-                                    fod_test.UpdateTestResult(TestResult.FAILED);
+                                    fod_test.UpdateTestResult(TestResult.FAIL);
                                 fod_test.UpdateTestDesc("Tester sent FOD packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime,Units.ms) + " Limits[ " +
                                 StaticHelpers.FormatTime(lastmsg.dStartTime + 2, Units.ms) + "~" + StaticHelpers.FormatTime(lastmsg.dStartTime + 8, Units.ms) + " ]");
                                 //Validate consecutive FOD packet
@@ -157,12 +157,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // correct 0x39 passes fod_test even if the timing check failed.
                                 if (dataElement?.ParamValue == 0x39) //Support Data
                                 {
-                                    fod_test.UpdateTestResult(TestResult.PASSED);
+                                    fod_test.UpdateTestResult(TestResult.PASS);
                                     fod_test.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + dataElement.ParamValue.ToString("X"));
                                 }
                                 else
                                 {
-                                    fod_test.UpdateTestResult(TestResult.FAILED);
+                                    fod_test.UpdateTestResult(TestResult.FAIL);
                                     // A missing element prints an empty value because of the
                                     // null-conditional.
                                     fod_test.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + dataElement?.ParamValue.ToString("X"));
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if ((EOT_msg.dStartTime - DET_msg?.dStartTime) > 60)
                                     {
                                         Transition_Test.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                        Transition_Test.UpdateTestResult(TestResult.FAILED);
+                                        Transition_Test.UpdateTestResult(TestResult.FAIL);
                                         if(DET_msg!=null)
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Transition_Test, EOT_msg.GlobalPktIndex, EOT_msg.dStartTime, DET_msg.dStartTime);
                                     }
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     Transition_Test.UpdateTestDesc("BSUT didn't removed power signal");
-                                    Transition_Test.UpdateTestResult(TestResult.FAILED);
+                                    Transition_Test.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(Transition_Test);
                                 }
                             }
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     Transition_Test.UpdateTestDesc("BSUT didn't removed power signal");
-                                    Transition_Test.UpdateTestResult(TestResult.FAILED);
+                                    Transition_Test.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(Transition_Test);
                             }
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 Transition_Test.UpdateTestDesc("BSUT didn't removed power signal");
-                                Transition_Test.UpdateTestResult(TestResult.FAILED);
+                                Transition_Test.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(Transition_Test);
                         }
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         CE_Test.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        CE_Test.UpdateTestResult(TestResult.FAILED);
+                        CE_Test.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(CE_Test);
                     }
                 }
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Reached when no control error phase exists; the text describes this as a FOD
                     // send failure.
                     CE_Test.UpdateTestDesc("Tester unable to send FOD/qf packet,Verify the setup and re run");
-                    CE_Test.UpdateTestResult(TestResult.FAILED);
+                    CE_Test.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(CE_Test);
                 }
             }

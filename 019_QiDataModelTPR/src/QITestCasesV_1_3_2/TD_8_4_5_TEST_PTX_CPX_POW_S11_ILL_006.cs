@@ -80,7 +80,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bretVal;
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Start and end time are both the CCD packet's start time, so the control
                         // error step records one point in time.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(CE_Test, lastmsg.GlobalPktIndex, lastmsg.dStartTime, lastmsg.dStartTime);
-                        CE_Test.UpdateTestResult(TestResult.PASSED);
+                        CE_Test.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(CE_Test);
                         //Get current IPP phase from previous phase
                         ILLphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.IPP, phase.index, 1, MsgType.OD);
@@ -127,9 +127,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // CCD at 100, the CFG start must fall strictly between 102 and
                                 // 108.
                                 if ((Illegal_pkt.dStartTime > lastmsg.dStartTime + 2) && (Illegal_pkt.dStartTime < lastmsg.dStartTime + 8))
-                                    cfg_test.UpdateTestResult(TestResult.PASSED);
+                                    cfg_test.UpdateTestResult(TestResult.PASS);
                                 else
-                                    cfg_test.UpdateTestResult(TestResult.FAILED);
+                                    cfg_test.UpdateTestResult(TestResult.FAIL);
                                 cfg_test.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime,Units.ms) + " Limits[ " +
                                 StaticHelpers.FormatTime(lastmsg.dStartTime + 2, Units.ms) + "~" + StaticHelpers.FormatTime(lastmsg.dStartTime + 8, Units.ms) + " ]");
                                 //Validate consecutive Configuration packet
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if ((EOT_msg.dStartTime - DET_msg?.dStartTime) > 60)
                                     {
                                         Transition_Test.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                        Transition_Test.UpdateTestResult(TestResult.FAILED);
+                                        Transition_Test.UpdateTestResult(TestResult.FAIL);
                                         if (DET_msg != null)
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Transition_Test, EOT_msg.GlobalPktIndex, EOT_msg.dStartTime, DET_msg.dStartTime);
                                     }
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     Transition_Test.UpdateTestDesc("BSUT didn't removed power signal");
-                                    Transition_Test.UpdateTestResult(TestResult.FAILED);
+                                    Transition_Test.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(Transition_Test);
                                 }
                             }
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     Transition_Test.UpdateTestDesc("BSUT didn't removed power signal");
-                                    Transition_Test.UpdateTestResult(TestResult.FAILED);
+                                    Transition_Test.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(Transition_Test);
                             }
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 Transition_Test.UpdateTestDesc("BSUT didn't removed power signal");
-                                Transition_Test.UpdateTestResult(TestResult.FAILED);
+                                Transition_Test.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(Transition_Test);
                         }
@@ -243,14 +243,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         CE_Test.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        CE_Test.UpdateTestResult(TestResult.FAILED);
+                        CE_Test.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(CE_Test);
                     }
                 }
                 else
                 {
                     CE_Test.UpdateTestDesc("BSUT could not enter into power transfer with CFG packet,Verify the setup and re run");
-                    CE_Test.UpdateTestResult(TestResult.FAILED);
+                    CE_Test.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(CE_Test);
                 }
             }

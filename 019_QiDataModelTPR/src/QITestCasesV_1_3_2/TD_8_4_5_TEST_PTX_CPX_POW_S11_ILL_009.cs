@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bTestResult;
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Updating Test Result
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult,
                                 expectedCE.GlobalPktIndex, expectedCE.dStartTime, expectedCE.dStartTime);
-                        testResult.UpdateTestResult(TestResult.Passed);
+                        testResult.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(testResult, true);
                         // for getting timing parameter
                         var iIllegalPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ILLEGAL_PTx_TO_PTx_ID1,
@@ -154,11 +154,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // description keeps this outcome.
                                 if (mancode == 0 || mancode == 0x24 || mancode == 0xCACA || mancode == 0xFFFF)
                                 {
-                                    idtestResult.UpdateTestResult(TestResult.Failed);
+                                    idtestResult.UpdateTestResult(TestResult.FAIL);
                                 }
                                 else
                                 {
-                                    idtestResult.UpdateTestResult(TestResult.Passed);
+                                    idtestResult.UpdateTestResult(TestResult.PASS);
                                 }
                                 idtestResult.UpdateTestDesc("Tester set PRMC field is 0x" + mancode.ToString("X").ToUpper(), -1);
                                 #endregion verify PRMC +FWversion
@@ -167,11 +167,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // 12.5 s. This result replaces the manufacturer code result.
                                 if (Illegal_pkt.dStartTime < expectedCE.dStartTime + 8 && Illegal_pkt.dStartTime > expectedCE.dStartTime + 2)
                                 {
-                                    idtestResult.UpdateTestResult(TestResult.Passed);
+                                    idtestResult.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    idtestResult.UpdateTestResult(TestResult.Failed);
+                                    idtestResult.UpdateTestResult(TestResult.FAIL);
                                 }
 
                                 idtestResult.UpdateTestDesc("Tester sent Identification packet at " +
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (pkt.dStartTime - pktCfg?.dStartTime > 60)
                                     {
                                         testResult1.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet", -1);
-                                        testResult1.UpdateTestResult(TestResult.Failed);
+                                        testResult1.UpdateTestResult(TestResult.FAIL);
                                         if (pktCfg != null)
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(testResult1,
                                             pkt.GlobalPktIndex, pkt.dStartTime, pktCfg.dStartTime);
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     testResult1.UpdateTestDesc("BSUT didn't removed power signal", -1);
-                                    testResult1.UpdateTestResult(TestResult.Failed);
+                                    testResult1.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(testResult1, true);
                                 }
                             }
@@ -268,7 +268,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     testResult1.UpdateTestDesc("BSUT didn't removed power signal", -1);
-                                    testResult1.UpdateTestResult(TestResult.Failed);
+                                    testResult1.UpdateTestResult(TestResult.FAIL);
                                 }
 
                                 qITest.AddTest(testResult1, true);
@@ -288,7 +288,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 testResult1.UpdateTestDesc("BSUT didn't removed power signal", -1);
-                                testResult1.UpdateTestResult(TestResult.Failed);
+                                testResult1.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(testResult1, true);
                         }
@@ -298,14 +298,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Control error phase found but no control error packet taken from it;
                         // only sub-result 0x01 is added.
                         testResult.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run", -1);
-                        testResult.UpdateTestResult(TestResult.Failed);
+                        testResult.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(testResult, true);
                     }
                 }
                 else
                 {
                     testResult.UpdateTestDesc("BSUT could not enter into power transfer Phase with ID packet,Verify the setup and re run", -1);
-                    testResult.UpdateTestResult(TestResult.Failed);
+                    testResult.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(testResult, true);
                 }
             }

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bTestResult;
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Updating Test Result
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult,
                                 expectedCE.GlobalPktIndex, expectedCE.dStartTime, expectedCE.dStartTime);
-                        testResult.UpdateTestResult(TestResult.Passed);
+                        testResult.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(testResult, true);
                         // for getting timing parameter
                         var iIllegalPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ILLEGAL_PTx_TO_PTx_XID1,
@@ -152,11 +152,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // 18.0 s; 12.0 itself fails.
                                 if (Illegal_pkt.dStartTime < expectedCE.dStartTime + 8 && Illegal_pkt.dStartTime > expectedCE.dStartTime + 2)
                                 {
-                                    xidtestResult.UpdateTestResult(TestResult.Passed);
+                                    xidtestResult.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    xidtestResult.UpdateTestResult(TestResult.Failed);
+                                    xidtestResult.UpdateTestResult(TestResult.FAIL);
                                 }
 
                                 xidtestResult.UpdateTestDesc("Tester sent Extended Identification packet at " +
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (pkt.dStartTime - pktCfg?.dStartTime > 60)
                                     {
                                         testResult1.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet", -1);
-                                        testResult1.UpdateTestResult(TestResult.Failed);
+                                        testResult1.UpdateTestResult(TestResult.FAIL);
                                         if (pktCfg != null)
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(testResult1,
                                             pkt.GlobalPktIndex, pkt.dStartTime, pktCfg.dStartTime);
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     testResult1.UpdateTestDesc("BSUT didn't removed power signal", -1);
-                                    testResult1.UpdateTestResult(TestResult.Failed);
+                                    testResult1.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(testResult1, true);
                                 }
                             }
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     testResult1.UpdateTestDesc("BSUT didn't removed power signal", -1);
-                                    testResult1.UpdateTestResult(TestResult.Failed);
+                                    testResult1.UpdateTestResult(TestResult.FAIL);
                                 }
 
                                 qITest.AddTest(testResult1, true);
@@ -278,7 +278,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 testResult1.UpdateTestDesc("BSUT didn't removed power signal", -1);
-                                testResult1.UpdateTestResult(TestResult.Failed);
+                                testResult1.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(testResult1, true);
                         }
@@ -288,14 +288,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Control error phase found but no control error packet taken from it;
                         // only the first sub-result is added.
                         testResult.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run", -1);
-                        testResult.UpdateTestResult(TestResult.Failed);
+                        testResult.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(testResult, true);
                     }
                 }
                 else
                 {
                     testResult.UpdateTestDesc("BSUT could not able to enter into power transfer with Extended Identification packet,Verify the setup and re run", -1);
-                    testResult.UpdateTestResult(TestResult.Failed);
+                    testResult.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(testResult, true);
                 }
             }

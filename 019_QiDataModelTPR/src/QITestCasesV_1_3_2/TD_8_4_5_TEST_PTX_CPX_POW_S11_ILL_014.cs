@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bflag;
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (prevMsg != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tc_1, prevMsg.GlobalPktIndex, prevMsg.dStartTime, prevMsg.dStartTime);
-                        tc_1.UpdateTestResult(TestResult.Pass);
+                        tc_1.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(tc_1);
 
                         // Check other illegal packet reception. if not get's the ping packet
@@ -164,9 +164,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // after the Control Error packet. For example, a CE packet at 100 s
                             // allows 102 to 108 s exclusive.
                             if ((Illegal_pkt.dStartTime < prevMsg.dStartTime + 8) && (Illegal_pkt.dStartTime > prevMsg.dStartTime + 2))
-                                tc_2.UpdateTestResult(TestResult.Pass);
+                                tc_2.UpdateTestResult(TestResult.PASS);
                             else
-                                tc_2.UpdateTestResult(TestResult.Fail);
+                                tc_2.UpdateTestResult(TestResult.FAIL);
 
                             // This description is replaced by the consecutive-count text written a
                             // few lines below.
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if ((T_termination > limit) && (T_termination != null))
                                 {
                                     tc_3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    tc_3.UpdateTestResult(TestResult.Fail);
+                                    tc_3.UpdateTestResult(TestResult.FAIL);
 
                                     if (rwm != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(tc_3, sigTerminate.GlobalPktIndex, sigTerminate.dStartTime, rwm.dStartTime);
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 tc_3.UpdateTestDesc("BSUT didn't removed power signal");
-                                tc_3.UpdateTestResult(TestResult.Fail);
+                                tc_3.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(tc_3);
                             }
                         }
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {                             
                                 tc_3.UpdateTestDesc("BSUT didn't removed power signal");
-                                tc_3.UpdateTestResult(TestResult.Fail);
+                                tc_3.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(tc_3);
                                                        
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // With no Control Error packet found, the failure is recorded on sub-test
                         // 2, and sub-test 1 is never added.
                         tc_2.UpdateTestDesc("BSUT could not enter into Negotiation after Power Transfer phase,Verify the setup and re run");
-                        tc_2.UpdateTestResult(TestResult.Fail);
+                        tc_2.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(tc_2);
                     }
                 }
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // With no Power Transfer phase in the first 20 entries, the failure is
                     // recorded on sub-test 1 only.
                     tc_1.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                    tc_1.UpdateTestResult(TestResult.Fail);
+                    tc_1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(tc_1);
                 }
 

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 //no data captured
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return ret;
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (iMsg != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tr1, iMsg.GlobalPktIndex, iMsg.dStartTime, iMsg.dStartTime);
-                        tr1.UpdateTestResult(TestResult.Pass);
+                        tr1.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(tr1);
                         QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.ADC);
                         if (Illegal_pkt != null)
@@ -136,9 +136,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Both bounds are exclusive. Example: CE at 10.0 means ADC must start
                             // strictly between 12.0 and 18.0.
                             if (Illegal_pkt.dStartTime < iMsg.dStartTime + 8 && Illegal_pkt.dStartTime > iMsg.dStartTime + 2)
-                                tr2.UpdateTestResult(TestResult.Pass);
+                                tr2.UpdateTestResult(TestResult.PASS);
                             else
-                                tr2.UpdateTestResult(TestResult.Fail);
+                                tr2.UpdateTestResult(TestResult.FAIL);
                             //Mandatory to Support Consecutive Cmd packet from Tester, 
                             tr2.UpdateTestDesc("Tester sent ADC packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime) + " Limits[ " +
                                 StaticHelpers.FormatTime(iMsg.dStartTime + 2) + "~" + StaticHelpers.FormatTime(iMsg.dStartTime + 8) + " ]");
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (diff > 60)
                                 {
                                     tr3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    tr3.UpdateTestResult(TestResult.Fail);
+                                    tr3.UpdateTestResult(TestResult.FAIL);
                                     if (frcKT != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(tr3, nqmsg.GlobalPktIndex, nqmsg.dStartTime, frcKT.dStartTime);
                                 }
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 tr3.UpdateTestDesc("BSUT didn't removed power signal");
-                                tr3.UpdateTestResult(TestResult.Fail);
+                                tr3.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(tr3);
 
 
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 tr3.UpdateTestDesc("BSUT didn't removed power signal");
-                                tr3.UpdateTestResult(TestResult.Fail);
+                                tr3.UpdateTestResult(TestResult.FAIL);
 
                             }
                             qITest.AddTest(tr3);
@@ -229,14 +229,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         tr1.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        tr1.UpdateTestResult(TestResult.Fail);
+                        tr1.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(tr1);
                     }
                 }
                 else
                 {
                     tr1.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADC packet,Verify the setup and re run");
-                    tr1.UpdateTestResult(TestResult.Fail);
+                    tr1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(tr1);
                 }
             }

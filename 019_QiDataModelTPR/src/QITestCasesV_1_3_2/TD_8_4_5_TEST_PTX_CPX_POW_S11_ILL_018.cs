@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal;
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (signalstrength_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_ControlError, signalstrength_pkt.GlobalPktIndex, signalstrength_pkt.dStartTime, signalstrength_pkt.dStartTime);
-                        QITest_ControlError.UpdateTestResult(TestResult.Pass);
+                        QITest_ControlError.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(QITest_ControlError,true);
 
                         var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ce_phase, MsgType.msgRp_127D,1);
@@ -147,9 +147,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Both bounds are exclusive. With signal strength at 10.0 s, only 12.0
                             // < t < 18.0 passes.
                             if (Illegal_pkt.dStartTime < (signalstrength_pkt.dStartTime + 8) && Illegal_pkt.dStartTime > (signalstrength_pkt.dStartTime + 2))
-                                QITest_Illegal_Packet.UpdateTestResult(TestResult.Pass);
+                                QITest_Illegal_Packet.UpdateTestResult(TestResult.PASS);
                             else
-                                QITest_Illegal_Packet.UpdateTestResult(TestResult.Fail);
+                                QITest_Illegal_Packet.UpdateTestResult(TestResult.FAIL);
                             
                             QITest_Illegal_Packet.UpdateTestDesc(  "Tester sent RP packet at " + Illegal_pkt.dStartTime.FormatTime(Units.mSec) +" Limits[ " + (signalstrength_pkt.dStartTime + 2).FormatTime(Units.mSec) + "~" + (signalstrength_pkt.dStartTime + 8).FormatTime(Units.mSec)+" ]", -1);
 
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (delta > t_max)
                                 {
                                     Tracker_T_terminate.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet", -1);
-                                    Tracker_T_terminate.UpdateTestResult(TestResult.Fail);
+                                    Tracker_T_terminate.UpdateTestResult(TestResult.FAIL);
                                     if (QIMsg_99_2 != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Tracker_T_terminate, Expected_End_pkt.GlobalPktIndex, Expected_End_pkt.dStartTime, QIMsg_99_2.dStartTime);
                                 }
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 Tracker_T_terminate.UpdateTestDesc("BSUT didn't removed power signal", -1);
-                                Tracker_T_terminate.UpdateTestResult(TestResult.Fail);
+                                Tracker_T_terminate.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Tracker_T_terminate, true);
                             }
                         }
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 Tracker_T_terminate.UpdateTestDesc("BSUT didn't removed power signal", -1);
-                                Tracker_T_terminate.UpdateTestResult(TestResult.Fail);
+                                Tracker_T_terminate.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(Tracker_T_terminate, true);
                         }
@@ -238,14 +238,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         QITest_ControlError.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run", -1);
-                        QITest_ControlError.UpdateTestResult(TestResult.Fail);
+                        QITest_ControlError.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(QITest_ControlError, true);
                     }
                 }
                 else
                 {
                     QITest_ControlError.UpdateTestDesc("BSUT could not enter into Power Transfer phase with RP,Verify the setup and re run", -1);
-                    QITest_ControlError.UpdateTestResult(TestResult.Fail);
+                    QITest_ControlError.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(QITest_ControlError, true);
                 }
                 #endregion

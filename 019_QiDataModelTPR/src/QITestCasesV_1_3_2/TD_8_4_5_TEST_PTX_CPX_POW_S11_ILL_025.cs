@@ -94,7 +94,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retValue;
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (CEpkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_4_5_CE, CEpkt.GlobalPktIndex, CEpkt.dStartTime, CEpkt.dStartTime);
-                        TD_8_4_5_CE.UpdateTestResult(TestResult.Test_Passed);
+                        TD_8_4_5_CE.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(TD_8_4_5_CE);
                         QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PTphase, MsgType.ADT_Packet_control_point_6e);
                         if (Illegal_pkt != null)
@@ -131,9 +131,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // must start strictly between 12.0 and 18.0; anything outside is
                             // inconclusive rather than failed.
                             if ((Illegal_pkt.dStartTime) < (CEpkt.dStartTime + 8) && (Illegal_pkt.dStartTime) > (CEpkt.dStartTime + 2))
-                                TD_8_4_5_Pkt_validate.UpdateTestResult(TestResult.Test_Passed);
+                                TD_8_4_5_Pkt_validate.UpdateTestResult(TestResult.PASS);
                             else
-                                TD_8_4_5_Pkt_validate.UpdateTestResult(TestResult.Test_Inconclusive);
+                                TD_8_4_5_Pkt_validate.UpdateTestResult(TestResult.INCONCLUSIVE);
 
                             TD_8_4_5_Pkt_validate.UpdateTestDesc("Tester sent ADT/6e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(CEpkt.dStartTime + 2) + "~" + StaticHelpers.FormatTime(CEpkt.dStartTime + 8) + " ]");
                             // From here Illegal_pkt is the last ADT/6e in the phase, so
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if ((t_1 > currentVal) && t_1 != null)
                                 {
                                     TD_8_4_5_T_term.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    TD_8_4_5_T_term.UpdateTestResult(TestResult.Test_Inconclusive);
+                                    TD_8_4_5_T_term.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     if (SS_dt != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_4_5_T_term, PT_terminate.GlobalPktIndex, PT_terminate.dStartTime, SS_dt.dStartTime);
                                 }
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 TD_8_4_5_T_term.UpdateTestDesc("BSUT didn't removed power signal");
-                                TD_8_4_5_T_term.UpdateTestResult(TestResult.Test_Inconclusive);
+                                TD_8_4_5_T_term.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 qITest.AddTest(TD_8_4_5_T_term);
                             }
                         }
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 TD_8_4_5_T_term.UpdateTestDesc("BSUT didn't removed power signal");
-                                TD_8_4_5_T_term.UpdateTestResult(TestResult.Test_Inconclusive);
+                                TD_8_4_5_T_term.UpdateTestResult(TestResult.INCONCLUSIVE);
                             }
                             qITest.AddTest(TD_8_4_5_T_term);
                         }
@@ -215,14 +215,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else //CE pkt not found
                     {
                         TD_8_4_5_CE.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        TD_8_4_5_CE.UpdateTestResult(TestResult.Test_Inconclusive);
+                        TD_8_4_5_CE.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITest.AddTest(TD_8_4_5_CE);
                     }
                 }
                 else
                 {
                     TD_8_4_5_CE.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADT/6e,Verify the setup and re run");
-                    TD_8_4_5_CE.UpdateTestResult(TestResult.Test_Inconclusive);
+                    TD_8_4_5_CE.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest.AddTest(TD_8_4_5_CE);
                 }
             }

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retValue;
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (CEpkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_4_5_CE, CEpkt.GlobalPktIndex, CEpkt.dStartTime, CEpkt.dStartTime);
-                        TD_8_4_5_CE.UpdateTestResult(TestResult.Test_Passed);
+                        TD_8_4_5_CE.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(TD_8_4_5_CE);
                         QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PTphase, MsgType.ADT_Packet_control_point_6o);
                         if (Illegal_pkt != null)
@@ -118,9 +118,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Exclusive window in seconds after the first CE start: CE at 4.5
                             // allows only starts between 6.5 and 12.5.
                             if ((Illegal_pkt.dStartTime) < (CEpkt.dStartTime + 8) && (Illegal_pkt.dStartTime) > (CEpkt.dStartTime + 2))
-                                TD_8_4_5_Pkt_validate.UpdateTestResult(TestResult.Test_Passed);
+                                TD_8_4_5_Pkt_validate.UpdateTestResult(TestResult.PASS);
                             else
-                                TD_8_4_5_Pkt_validate.UpdateTestResult(TestResult.Test_Inconclusive);
+                                TD_8_4_5_Pkt_validate.UpdateTestResult(TestResult.INCONCLUSIVE);
 
                             TD_8_4_5_Pkt_validate.UpdateTestDesc("Tester sent ADT/6o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(CEpkt.dStartTime + 2) + "~" + StaticHelpers.FormatTime(CEpkt.dStartTime + 8) + " ]");
                             // Illegal_pkt is replaced by the last ADT/6o found, so later timing is
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if ((t_1 > currentVal) && t_1 != null)
                                 {
                                     TD_8_4_5_T_term.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    TD_8_4_5_T_term.UpdateTestResult(TestResult.Test_Inconclusive);
+                                    TD_8_4_5_T_term.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     if (SS_dt != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_4_5_T_term, PT_terminate.GlobalPktIndex, PT_terminate.dStartTime, SS_dt.dStartTime);
                                 }
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 TD_8_4_5_T_term.UpdateTestDesc("BSUT didn't removed power signal");
-                                TD_8_4_5_T_term.UpdateTestResult(TestResult.Test_Inconclusive);
+                                TD_8_4_5_T_term.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 qITest.AddTest(TD_8_4_5_T_term);
                             }
                         }
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 TD_8_4_5_T_term.UpdateTestDesc("BSUT didn't removed power signal");
-                                TD_8_4_5_T_term.UpdateTestResult(TestResult.Test_Inconclusive);
+                                TD_8_4_5_T_term.UpdateTestResult(TestResult.INCONCLUSIVE);
                             }
                             qITest.AddTest(TD_8_4_5_T_term);
                         }
@@ -198,14 +198,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else //CE pkt not found
                     {
                         TD_8_4_5_CE.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        TD_8_4_5_CE.UpdateTestResult(TestResult.Test_Inconclusive);
+                        TD_8_4_5_CE.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITest.AddTest(TD_8_4_5_CE);
                     }
                 }
                 else
                 {
                     TD_8_4_5_CE.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADT/60,Verify the setup and re run");
-                    TD_8_4_5_CE.UpdateTestResult(TestResult.Test_Inconclusive);
+                    TD_8_4_5_CE.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest.AddTest(TD_8_4_5_CE);
                 }
             }

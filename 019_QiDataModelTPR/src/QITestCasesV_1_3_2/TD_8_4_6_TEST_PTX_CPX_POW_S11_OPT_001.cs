@@ -94,7 +94,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return functionReturnValue;
@@ -121,14 +121,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     var last_Cont_Error = ObjComm.objhelper.GetExpectedPacketfromPhase(power_transfer_phase, MsgType.Control_Error);
                     if (last_Cont_Error != null)
                     {
-                        tstSt_PwrCon.UpdateTestResult(TestResult.Pass);
+                        tstSt_PwrCon.UpdateTestResult(TestResult.PASS);
                         tstSt_PwrCon.Map_TestResult_Index_Timing(last_Cont_Error.GlobalPktIndex, last_Cont_Error.dStartTime, last_Cont_Error.dStartTime);
                         var trnsmtd_CHS = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(power_transfer_phase.qIMsgs, MsgType.ChargeStatus);
                         // Fewer than five charge status packets is a Warning, not a Fail, and the
                         // count is still written to the description.
                         if (trnsmtd_CHS.Count >= 5)
                         {
-                            tstSt_CHS.UpdateTestResult(TestResult.Pass);
+                            tstSt_CHS.UpdateTestResult(TestResult.PASS);
                             tstSt_CHS.Map_TestResult_Index_Timing(trnsmtd_CHS.First().GlobalPktIndex, trnsmtd_CHS.First().dStartTime, trnsmtd_CHS.First().dStartTime);
                         }
                         else
@@ -146,9 +146,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // packet at 12.0 or 18.0 fails, and 12.1 through 17.9 passes.
                             if (trnsmtd_CHS_optional.dStartTime < (last_Cont_Error.dStartTime + 8.00d) &&
                                 trnsmtd_CHS_optional.dStartTime > (last_Cont_Error.dStartTime + 2.00d))
-                            { tstSt_PwrConCHS.UpdateTestResult(TestResult.Pass); }
+                            { tstSt_PwrConCHS.UpdateTestResult(TestResult.PASS); }
                             else
-                            { tstSt_PwrConCHS.UpdateTestResult(TestResult.Fail); }
+                            { tstSt_PwrConCHS.UpdateTestResult(TestResult.FAIL); }
                             tstSt_PwrConCHS.UpdateTestDesc("Tester sent CHS packet at " + StaticHelpers.FormatTime(trnsmtd_CHS_optional.dStartTime) +
                                 " Limits[ " + StaticHelpers.FormatTime(last_Cont_Error.dStartTime + 2.00d) + "~" + StaticHelpers.FormatTime(last_Cont_Error.dStartTime + 8.00d) + " ]");
 
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            tstSt_PwrConCHS.UpdateTestResult(TestResult.Fail);
+                            tstSt_PwrConCHS.UpdateTestResult(TestResult.FAIL);
                             tstSt_PwrConCHS.UpdateTestDesc("Tester failed to send Charge Status Packet .");
                         }
                         // All three subtests are recorded only when a control error packet was
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        tstSt_PwrCon.UpdateTestResult(TestResult.Fail);
+                        tstSt_PwrCon.UpdateTestResult(TestResult.FAIL);
                         tstSt_PwrCon.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(tstSt_PwrCon);
                     }
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     tstSt_PwrCon.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 CHS packets.");
-                    tstSt_PwrCon.UpdateTestResult(TestResult.Fail);
+                    tstSt_PwrCon.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(tstSt_PwrCon);
                 }
             }

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return functionReturnValue;
@@ -128,13 +128,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (last_Cont_Error != null)
                     {
                         tstSt_PwrCon.Map_TestResult_Index_Timing(last_Cont_Error.GlobalPktIndex, last_Cont_Error.dStartTime, last_Cont_Error.dStartTime);
-                        tstSt_PwrCon.UpdateTestResult(TestResult.Pass);
+                        tstSt_PwrCon.UpdateTestResult(TestResult.PASS);
                         var trnsmtd_1e = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(power_transfer_phase.qIMsgs, MsgType.Proprietary);
                         // Fewer than five proprietary packets is a Warning, not a Fail, and the
                         // count is still written to the description.
                         if (trnsmtd_1e.Count >= 5)
                         {
-                            tstSt_Prop18.UpdateTestResult(TestResult.Pass);
+                            tstSt_Prop18.UpdateTestResult(TestResult.PASS);
                             tstSt_Prop18.Map_TestResult_Index_Timing(trnsmtd_1e.First().GlobalPktIndex, trnsmtd_1e.First().dStartTime, trnsmtd_1e.First().dStartTime);
                         }
                         else
@@ -148,9 +148,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // packet at 12.0 or 18.0 fails, and 12.1 through 17.9 passes.
                             if (trnsmtd_1e_optional.dStartTime < (last_Cont_Error.dStartTime + 8.00d) &&
                                 trnsmtd_1e_optional.dStartTime > (last_Cont_Error.dStartTime + 2.00d))
-                            { tstSt_PwrCon_1e.UpdateTestResult(TestResult.Pass); }
+                            { tstSt_PwrCon_1e.UpdateTestResult(TestResult.PASS); }
                             else
-                            { tstSt_PwrCon_1e.UpdateTestResult(TestResult.Fail); }
+                            { tstSt_PwrCon_1e.UpdateTestResult(TestResult.FAIL); }
                             tstSt_PwrCon_1e.UpdateTestDesc("Tester sent Proprietary/1e packet at " + StaticHelpers.FormatTime(trnsmtd_1e_optional.dStartTime) +
                                 " Limits[ " + StaticHelpers.FormatTime(last_Cont_Error.dStartTime + 2.00d) + "~" + StaticHelpers.FormatTime(last_Cont_Error.dStartTime + 8.00d) + " ]");
 
@@ -164,18 +164,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // description set by the count check.
                             if (Prop_Header.ParamValue == 0x18)
                             {
-                                tstSt_Prop18.UpdateTestResult(TestResult.Pass);
+                                tstSt_Prop18.UpdateTestResult(TestResult.PASS);
                                 tstSt_Prop18.UpdateTestDesc("Tester sent " + trnsmtd_1e_optional.msgType.ToString() + " at " + StaticHelpers.FormatTime(trnsmtd_1e_optional.dStartTime));
                             }
                             else
                             {
-                                tstSt_Prop18.UpdateTestResult(TestResult.Fail);
+                                tstSt_Prop18.UpdateTestResult(TestResult.FAIL);
                                 tstSt_Prop18.UpdateTestDesc("Tester unable to send Prop 0x18 data packet");
                             }
                         }
                         else
                         {
-                            tstSt_PwrCon_1e.UpdateTestResult(TestResult.Fail);
+                            tstSt_PwrCon_1e.UpdateTestResult(TestResult.FAIL);
                             tstSt_PwrCon_1e.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
                         // All three subtests are recorded only when a control error packet was
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        tstSt_PwrCon.UpdateTestResult(TestResult.Fail);
+                        tstSt_PwrCon.UpdateTestResult(TestResult.FAIL);
                         tstSt_PwrCon.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(tstSt_PwrCon);
                     }
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The proprietary subtest is not added when no matching phase is found.
                     tstSt_PwrCon.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x18 packets.");
-                    tstSt_PwrCon.UpdateTestResult(TestResult.Fail);
+                    tstSt_PwrCon.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(tstSt_PwrCon);
                 }
             }

@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             #endregion
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (prop0x19RxQIMsg.dStartTime < (prop0x19QIMsg.dStartTime + 8.0) && prop0x19RxQIMsg.dStartTime > (prop0x19QIMsg.dStartTime + 2.0))
                                 testProp0x19Interval.UpdateTestResult(TestResult.PASS);
                             else
-                                testProp0x19Interval.UpdateTestResult(TestResult.TEST_ERROR);
+                                testProp0x19Interval.UpdateTestResult(TestResult.Error);
 
                             testProp0x19Interval.UpdateTestDesc("Tester sent Proprietary/1o packet at " + StaticHelpers.FormatTime(prop0x19RxQIMsg.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(prop0x19QIMsg.dStartTime + 2.0) + "~" + StaticHelpers.FormatTime(prop0x19QIMsg.dStartTime + 8.0) + " ]");
                             #region Validating consecutive packet timing
@@ -185,13 +185,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                testKeepAlifeReq.UpdateTestResult(TestResult.TEST_ERROR);
+                                testKeepAlifeReq.UpdateTestResult(TestResult.Error);
                                 testKeepAlifeReq.UpdateTestDesc("Tester unable to send Prop 0x19 data packet");
                             }
                         }
                         else
                         {
-                            testProp0x19Interval.UpdateTestResult(TestResult.TEST_ERROR);
+                            testProp0x19Interval.UpdateTestResult(TestResult.Error);
                             testProp0x19Interval.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
                         #endregion
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        testControlErrorPac.UpdateTestResult(TestResult.TEST_ERROR);
+                        testControlErrorPac.UpdateTestResult(TestResult.Error);
                         testControlErrorPac.UpdateTestDesc("Tester failed to send Control error Packet .");
 
                         qITest.AddTest(testControlErrorPac);
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     testControlErrorPac.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x19 packets.");
-                    testControlErrorPac.UpdateTestResult(TestResult.TEST_ERROR);
+                    testControlErrorPac.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(testControlErrorPac);
                 }
             }

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             #endregion
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (prop0x28RxQIMsg.dStartTime < (prop0x28QIMsg.dStartTime + 8.0) && prop0x28RxQIMsg.dStartTime > (prop0x28QIMsg.dStartTime + 2.0))
                                 testProp0x28Interval.UpdateTestResult(TestResult.PASS);
                             else
-                                testProp0x28Interval.UpdateTestResult(TestResult.TEST_ERROR);
+                                testProp0x28Interval.UpdateTestResult(TestResult.Error);
 
                             testProp0x28Interval.UpdateTestDesc("Tester sent Proprietary/2e packet at " + StaticHelpers.FormatTime(prop0x28RxQIMsg.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(prop0x28QIMsg.dStartTime + 2.0) + "~" + StaticHelpers.FormatTime(prop0x28QIMsg.dStartTime + 8.0) + " ]");
 
@@ -191,13 +191,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                testKeepAlifeReq.UpdateTestResult(TestResult.TEST_ERROR);
+                                testKeepAlifeReq.UpdateTestResult(TestResult.Error);
                                 testKeepAlifeReq.UpdateTestDesc("Tester unable to send Prop 0x28 data packet");
                             }
                         }
                         else
                         {
-                            testProp0x28Interval.UpdateTestResult(TestResult.TEST_ERROR);
+                            testProp0x28Interval.UpdateTestResult(TestResult.Error);
                             testProp0x28Interval.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
                         #endregion
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        testControlErrorPac.UpdateTestResult(TestResult.TEST_ERROR);
+                        testControlErrorPac.UpdateTestResult(TestResult.Error);
                         testControlErrorPac.UpdateTestDesc("Tester failed to send Control error Packet .");
 
                         qITest.AddTest(testControlErrorPac);
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     testControlErrorPac.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Proprietary Packet .");
-                    testControlErrorPac.UpdateTestResult(TestResult.TEST_ERROR);
+                    testControlErrorPac.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(testControlErrorPac);
                 }
             }

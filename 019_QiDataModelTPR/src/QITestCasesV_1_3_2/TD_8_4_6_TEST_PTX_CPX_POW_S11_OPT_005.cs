@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (lastcepkt.dStartTime < (lastprop.dStartTime + 8.000) && lastcepkt.dStartTime > (lastprop.dStartTime + 2.000))
                                 packet3.UpdateTestResult(TestResult.PASS);
                             else
-                                packet3.UpdateTestResult(TestResult.ERROR);
+                                packet3.UpdateTestResult(TestResult.Error);
 
                             packet3.UpdateTestDesc("Tester sent Proprietary/2o packet at " + StaticHelpers.FormatTime(lastcepkt.dStartTime,Units.MS) + " Limits[ " + StaticHelpers.FormatTime(lastprop.dStartTime + 2.000, Units.MS) + "~" + StaticHelpers.FormatTime(lastprop.dStartTime + 8.000, Units.MS) + " ]");
 
@@ -219,13 +219,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                packet1.UpdateTestResult(TestResult.ERROR);
+                                packet1.UpdateTestResult(TestResult.Error);
                                 packet1.UpdateTestDesc("Tester unable to send Prop 0x29 data packet");
                             }
                         }
                         else
                         {
-                            packet3.UpdateTestResult(TestResult.ERROR);
+                            packet3.UpdateTestResult(TestResult.Error);
                             packet3.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
 
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Without a CE packet there is no timing reference, so only packet2 is
                         // reported.
-                        packet2.UpdateTestResult(TestResult.ERROR);
+                        packet2.UpdateTestResult(TestResult.Error);
                         packet2.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(packet2, true);
                     }
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The missing phase is reported under packet2, the only sub-result added on
                     // this path.
                     packet2.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x29 packets.");
-                    packet2.UpdateTestResult(TestResult.ERROR);
+                    packet2.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(packet2, true);
                 }
             }

@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             #endregion
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (prop0x38RxQIMsg.dStartTime < (prop0x38QIMsg.dStartTime + 8.0) && prop0x38RxQIMsg.dStartTime > (prop0x38QIMsg.dStartTime + 2.0))
                                 testProp0x38Interval.UpdateTestResult(TestResult.PASS);
                             else
-                                testProp0x38Interval.UpdateTestResult(TestResult.TEST_ERROR);
+                                testProp0x38Interval.UpdateTestResult(TestResult.Error);
 
                             testProp0x38Interval.UpdateTestDesc("Tester sent Proprietary/3 packet at " + StaticHelpers.FormatTime(prop0x38RxQIMsg.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(prop0x38QIMsg.dStartTime + 2.0) + "~" + StaticHelpers.FormatTime(prop0x38QIMsg.dStartTime + 8.0) + " ]");
 
@@ -208,13 +208,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                testKeepAlifeReq.UpdateTestResult(TestResult.TEST_ERROR);
+                                testKeepAlifeReq.UpdateTestResult(TestResult.Error);
                                 testKeepAlifeReq.UpdateTestDesc("Tester unable to send Prop 0x38 data packet");
                             }
                         }
                         else
                         {
-                            testProp0x38Interval.UpdateTestResult(TestResult.TEST_ERROR);
+                            testProp0x38Interval.UpdateTestResult(TestResult.Error);
                             testProp0x38Interval.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
                         #endregion
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        testControlErrorPac.UpdateTestResult(TestResult.TEST_ERROR);
+                        testControlErrorPac.UpdateTestResult(TestResult.Error);
                         testControlErrorPac.UpdateTestDesc("Tester failed to send Control error Packet .");
 
                         qITest.AddTest(testControlErrorPac);
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     testControlErrorPac.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x38 packets.");
-                    testControlErrorPac.UpdateTestResult(TestResult.TEST_ERROR);
+                    testControlErrorPac.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(testControlErrorPac);
                 }
             }

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (lastcepkt.dStartTime < (lastprop.dStartTime + 8.000) && lastcepkt.dStartTime > (lastprop.dStartTime + 2.000))
                                 packet3.UpdateTestResult(TestResult.PASS);
                             else
-                                packet3.UpdateTestResult(TestResult.ERROR);
+                                packet3.UpdateTestResult(TestResult.Error);
 
                             packet3.UpdateTestDesc("Tester sent Proprietary/5 packet at " + StaticHelpers.FormatTime(lastcepkt.dStartTime,Units.MS) + " Limits[ " + StaticHelpers.FormatTime(lastprop.dStartTime + 2.000, Units.MS) + "~" + StaticHelpers.FormatTime(lastprop.dStartTime + 8.000, Units.MS) + " ]");
 
@@ -224,13 +224,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                packet1.UpdateTestResult(TestResult.ERROR);
+                                packet1.UpdateTestResult(TestResult.Error);
                                 packet1.UpdateTestDesc("Tester unable to send Prop 0x58 data packet");
                             }
                         }
                         else
                         {
-                            packet3.UpdateTestResult(TestResult.ERROR);
+                            packet3.UpdateTestResult(TestResult.Error);
                             packet3.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
 
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Without a CE packet no timing reference exists, so only packet2 is
                         // reported and packet1 and packet3 are left out.
-                        packet2.UpdateTestResult(TestResult.ERROR);
+                        packet2.UpdateTestResult(TestResult.Error);
                         packet2.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(packet2, true);
                     }
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // When the phase is missing, the error is put under packet2 because it is the
                     // only sub-result added on this path.
                     packet2.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x58 packets.");
-                    packet2.UpdateTestResult(TestResult.ERROR);
+                    packet2.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(packet2, true);
                 }
             }

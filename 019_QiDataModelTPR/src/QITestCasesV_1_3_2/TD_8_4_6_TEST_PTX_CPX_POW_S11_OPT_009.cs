@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return blnrestult;
@@ -107,14 +107,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (compliant68pkt != null)
                     {
                         QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(p2, compliant68pkt.GlobalPktIndex, compliant68pkt.dStartTime, compliant68pkt.dStartTime);
-                        p2.UpdateTestResult(TestResult.Pass);
+                        p2.UpdateTestResult(TestResult.PASS);
                         List<QIMsg> lstPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(expectedQIphase.qIMsgs, MsgType.PROPRIETARY_TYPE_6);
                         // Fewer than 5 packets gives ManualVerify; the header check can still
                         // replace this verdict.
                         if (lstPackets.Count >= 5)
                         {
                             QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(p1, lstPackets.First().GlobalPktIndex, lstPackets.First().dStartTime, lstPackets.First().dStartTime);
-                            p1.UpdateTestResult(TestResult.Pass);
+                            p1.UpdateTestResult(TestResult.PASS);
                         }
                         else
                             p1.UpdateTestResult(TestResult.ManualVerify);
@@ -125,9 +125,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Exclusive window, for example control error at 10: a packet at 12
                             // fails, 11.5 fails, and 15 passes.
                             if ((expectedPacket.dStartTime < (compliant68pkt.dStartTime + 8)) && expectedPacket.dStartTime > (compliant68pkt.dStartTime + 2))
-                                p3.UpdateTestResult(TestResult.Pass);
+                                p3.UpdateTestResult(TestResult.PASS);
                             else
-                                p3.UpdateTestResult(TestResult.Fail);
+                                p3.UpdateTestResult(TestResult.FAIL);
 
                             p3.UpdateTestDesc("Tester sent Proprietary/6 packet at " + StaticHelpers.FormatTime(expectedPacket.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(compliant68pkt.dStartTime + 2) + "~" + StaticHelpers.FormatTime(compliant68pkt.dStartTime + 8) + " ]");
                             List<QIMsg> lstnackes = expectedQIphase.qIMsgs.FindAll(x => x.msgType == MsgType.PROPRIETARY_TYPE_6);
@@ -139,18 +139,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // verdict.
                             if (msgele.ParamValue == 0x68)
                             {
-                                p1.UpdateTestResult(TestResult.Pass);
+                                p1.UpdateTestResult(TestResult.PASS);
                                 p1.UpdateTestDesc("Tester sent " + expectedPacket.msgType + " at " + StaticHelpers.FormatTime(expectedPacket.dStartTime));
                             }
                             else
                             {
-                                p1.UpdateTestResult(TestResult.Fail);
+                                p1.UpdateTestResult(TestResult.FAIL);
                                 p1.UpdateTestDesc("Tester unable to send Prop 0x68 data packet");
                             }
                         }
                         else
                         {
-                            p3.UpdateTestResult(TestResult.Fail);
+                            p3.UpdateTestResult(TestResult.FAIL);
                             p3.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
 
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        p2.UpdateTestResult(TestResult.Fail);
+                        p2.UpdateTestResult(TestResult.FAIL);
                         p2.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(p2);
                     }
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     p2.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x68 packets.");
-                    p2.UpdateTestResult(TestResult.Fail);
+                    p2.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(p2);
                 }
             }

@@ -87,7 +87,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return blnrestult;
@@ -109,13 +109,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (compliant78pkt != null)
                     {
                         QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(p2, compliant78pkt.GlobalPktIndex, compliant78pkt.dStartTime, compliant78pkt.dStartTime);
-                        p2.UpdateTestResult(TestResult.Pass);
+                        p2.UpdateTestResult(TestResult.PASS);
                         List<QIMsg> lstPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(expectedQIphase.qIMsgs, MsgType.PROPRIETARY_TYPE_7);
                         // Fewer than 5 packets gives ManualVerify; the header check below can
                         // still set p1 to Pass or Fail.
                         if (lstPackets.Count >= 5)
                         {
-                            p1.UpdateTestResult(TestResult.Pass);
+                            p1.UpdateTestResult(TestResult.PASS);
                             QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(p1, lstPackets.First().GlobalPktIndex, lstPackets.First().dStartTime, lstPackets.First().dStartTime);
                         }
                         else
@@ -128,9 +128,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // example, with the control error at 50, a packet at 52 fails and one
                             // at 57 passes.
                             if ((expectedPacket.dStartTime < (compliant78pkt.dStartTime + 8)) && expectedPacket.dStartTime > (compliant78pkt.dStartTime + 2))
-                                p3.UpdateTestResult(TestResult.Pass);
+                                p3.UpdateTestResult(TestResult.PASS);
                             else
-                                p3.UpdateTestResult(TestResult.Fail);
+                                p3.UpdateTestResult(TestResult.FAIL);
 
                             p3.UpdateTestDesc("Tester sent Proprietary/7 packet at " + StaticHelpers.FormatTime(expectedPacket.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(compliant78pkt.dStartTime + 2) + "~" + StaticHelpers.FormatTime(compliant78pkt.dStartTime + 8) + " ]");
                             List<QIMsg> lstnackes = expectedQIphase.qIMsgs.FindAll(x => x.msgType == MsgType.PROPRIETARY_TYPE_7);
@@ -141,18 +141,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // 120 is 0x78, the header looped in ExecuteTestcase.
                             if (msgele.ParamValue == 120)
                             {
-                                p1.UpdateTestResult(TestResult.Pass);
+                                p1.UpdateTestResult(TestResult.PASS);
                                 p1.UpdateTestDesc("Tester sent " + expectedPacket.msgType + " at " + StaticHelpers.FormatTime(expectedPacket.dStartTime));
                             }
                             else
                             {
-                                p1.UpdateTestResult(TestResult.Fail);
+                                p1.UpdateTestResult(TestResult.FAIL);
                                 p1.UpdateTestDesc("Tester unable to send Prop 0x78 data packet");
                             }
                         }
                         else
                         {
-                            p3.UpdateTestResult(TestResult.Fail);
+                            p3.UpdateTestResult(TestResult.FAIL);
                             p3.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
 
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        p2.UpdateTestResult(TestResult.Fail);
+                        p2.UpdateTestResult(TestResult.FAIL);
                         p2.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(p2);
                     }
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     p2.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x78 packets.");
-                    p2.UpdateTestResult(TestResult.Fail);
+                    p2.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(p2);
                 }
             }

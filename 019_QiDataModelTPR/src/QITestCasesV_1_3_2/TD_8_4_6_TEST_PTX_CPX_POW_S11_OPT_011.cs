@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return blnrestult;
@@ -115,13 +115,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (compliant84pkt != null)
                     {
                         QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(p2, compliant84pkt.GlobalPktIndex, compliant84pkt.dStartTime, compliant84pkt.dStartTime);
-                        p2.UpdateTestResult(TestResult.Pass);
+                        p2.UpdateTestResult(TestResult.PASS);
                         List<QIMsg> lstPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(expectedQIphase.qIMsgs, MsgType.PROPRIETARY_TYPE_8);
                         // Fewer than 5 proprietary packets gives ManualVerify rather than Fail,
                         // though a good header below still overwrites p1 with Pass.
                         if (lstPackets.Count >= 5)
                         {
-                            p1.UpdateTestResult(TestResult.Pass);
+                            p1.UpdateTestResult(TestResult.PASS);
                             QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(p1, lstPackets.First().GlobalPktIndex, lstPackets.First().dStartTime, lstPackets.First().dStartTime);
                         }
                         else
@@ -134,9 +134,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // packet at 100, a first proprietary packet at 101 fails and one at
                             // 105 passes; the Limits text shows 102~108.
                             if ((expectedPacket.dStartTime < (compliant84pkt.dStartTime + 8))  && expectedPacket.dStartTime > (compliant84pkt.dStartTime + 2))
-                                p3.UpdateTestResult(TestResult.Pass);
+                                p3.UpdateTestResult(TestResult.PASS);
                             else
-                                p3.UpdateTestResult(TestResult.Fail);
+                                p3.UpdateTestResult(TestResult.FAIL);
 
                             p3.UpdateTestDesc("Tester sent Proprietary/8 packet at " + StaticHelpers.FormatTime(expectedPacket.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(compliant84pkt.dStartTime + 2) + "~" + StaticHelpers.FormatTime(compliant84pkt.dStartTime + 8) + " ]");
                             List<QIMsg> lstnackes = expectedQIphase.qIMsgs.FindAll(x => x.msgType == MsgType.PROPRIETARY_TYPE_8);
@@ -148,18 +148,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // this result replaces the count-based p1 verdict and description.
                             if (msgele.ParamValue == 0x84)
                             {
-                                p1.UpdateTestResult(TestResult.Pass);
+                                p1.UpdateTestResult(TestResult.PASS);
                                 p1.UpdateTestDesc("Tester sent " + expectedPacket.msgType + " at " + StaticHelpers.FormatTime(expectedPacket.dStartTime));
                             }
                             else
                             {
-                                p1.UpdateTestResult(TestResult.Fail);
+                                p1.UpdateTestResult(TestResult.FAIL);
                                 p1.UpdateTestDesc("Tester unable to send Prop 0x84 data packet");
                             }
                         }
                         else
                         {
-                            p3.UpdateTestResult(TestResult.Fail);
+                            p3.UpdateTestResult(TestResult.FAIL);
                             p3.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
 
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        p2.UpdateTestResult(TestResult.Fail);
+                        p2.UpdateTestResult(TestResult.FAIL);
                         p2.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(p2);
                     }
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     p2.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x84 packets.");
-                    p2.UpdateTestResult(TestResult.Fail);
+                    p2.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(p2);
                 }
             }

@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             testCase1.UpdateTestResult(TestResult.PASS);
                         }
                         else
-                            testCase1.UpdateTestResult(TestResult.WARNING);
+                            testCase1.UpdateTestResult(TestResult.Warning);
                         testCase1.UpdateTestDesc("Tester sent " + prop.Count.ToString() + " PROP packets");
 
                         var prop_Reply = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransfer, MsgType.Proprietary_12, 1);

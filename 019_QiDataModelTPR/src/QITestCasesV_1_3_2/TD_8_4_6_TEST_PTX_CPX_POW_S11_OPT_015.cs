@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return testStatus;
@@ -171,14 +171,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (lowermsgs.First().dStartTime < exceptedPacket.dStartTime + 8 && lowermsgs.First().dStartTime > exceptedPacket.dStartTime + 2)
                                 TD_8_4_6_timming.UpdateTestResult(TestResult.PASS);
                             else
-                                TD_8_4_6_timming.UpdateTestResult(TestResult.INVALID);
+                                TD_8_4_6_timming.UpdateTestResult(TestResult.Invalid);
 
                             TD_8_4_6_timming.UpdateTestDesc("Tester sent Reserved packet at " + lowermsgs.First().dStartTime.FormatTime() + " Limits[ " + (exceptedPacket.dStartTime + 2).FormatTime() + "~" + (exceptedPacket.dStartTime + 8).FormatTime() + " ]");
                             ObjComm.objhelper.ValidateConsecutivePacketTiming(TD_8_4_6_timming, lowermsgs, 5000, 3000);
                         }
                         else
                         {
-                            TD_8_4_6_timming.UpdateTestResult(TestResult.INVALID);
+                            TD_8_4_6_timming.UpdateTestResult(TestResult.Invalid);
                             TD_8_4_6_timming.UpdateTestDesc("Tester failed to send Reserved Packet .");
                         }
 
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        TD_9_3_4.UpdateTestResult(TestResult.INVALID);
+                        TD_9_3_4.UpdateTestResult(TestResult.Invalid);
                         TD_9_3_4.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(TD_9_3_4);
                     }
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     TD_9_3_4.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Random Reserved Packets packets.");
-                    TD_9_3_4.UpdateTestResult(TestResult.INVALID);
+                    TD_9_3_4.UpdateTestResult(TestResult.Invalid);
                     qITest.AddTest(TD_9_3_4);
                 }
             }

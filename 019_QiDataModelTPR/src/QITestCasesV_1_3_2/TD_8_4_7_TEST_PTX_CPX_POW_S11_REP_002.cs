@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if (ReceivedPhase != null)
                 {
-                    k1_EPT_2s_Test.UpdateTestResult(TestResult.Passed);
+                    k1_EPT_2s_Test.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(k1_EPT_2s_Test);
 
                     QIMsg firstCE = m_ObjComm.objhelper.GetExpectedPacketfromPhase(ReceivedPhase, MsgType.CE, 1);
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // this sub-test Not Run rather than Failed.
                                 if ((PPmins != null) && (PPmins.DecodedVal == 5) && (RePing != null) && (RePing.DecodedVal == 62))
                                 {
-                                    k1_SRQ_rep_2s_Test.UpdateTestResult(TestResult.Passed);
+                                    k1_SRQ_rep_2s_Test.UpdateTestResult(TestResult.PASS);
                                     k1_SRQ_rep_2s_Test.UpdateTestDesc("Tester sent SRQ/rep data packet request is " + PPmins.ParamValue.ToString() + " with re-ping value " + RePing.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Repreqlasmsg.dStartTime));
                                 }
                                 else { k1_SRQ_rep_2s_Test.UpdateTestResult(AppFrameWork.TestResult.Test_Was_Not_Run); }
@@ -219,10 +219,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (repreqackresponse != null)
                                 {
                                     if (repreqackresponse.msgType == MsgType.Alt_Rep_Ack_GrQiStrp)
-                                        K2_ACK_Response_Test.UpdateTestResult(TestResult.Passed);
+                                        K2_ACK_Response_Test.UpdateTestResult(TestResult.PASS);
 
                                     else
-                                        K2_ACK_Response_Test.UpdateTestResult(TestResult.Failed);
+                                        K2_ACK_Response_Test.UpdateTestResult(TestResult.FAIL);
 
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(K2_ACK_Response_Test, repreqackresponse.GlobalPktIndex, repreqackresponse.dStartTime, repreqackresponse.dStartTime);
                                     K2_ACK_Response_Test.UpdateTestDesc("Response generated for SRQ/rep is " + repreqackresponse.msgType.ToString());
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         repreqEndService = m_ObjComm.objhelper.GetExpectedQIMessage(QiphasetoReview.qIMsgs, MsgType.Alt_Rep, MsgDecodedEnum.PowEndNegotiation, 2);
                         if (repreqEndService != null)
                         {
-                            k2_SRQ_en_Test.UpdateTestResult(TestResult.Passed);
+                            k2_SRQ_en_Test.UpdateTestResult(TestResult.PASS);
                             k2_SRQ_en_Test.UpdateTestDesc("Tester sent SRQ/en data packet , observed at " + StaticHelpers.FormatTime(repreqEndService.dStartTime));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(k2_SRQ_en_Test, repreqEndService.GlobalPktIndex, repreqEndService.dStartTime, repreqEndService.dStartTime);
                         }
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // EPT/rep.
                             if ((Reason != null) && (Reason.ParamValue == 12))
                             {
-                                k2_EPT_5s_Test.UpdateTestResult(TestResult.Passed);
+                                k2_EPT_5s_Test.UpdateTestResult(TestResult.PASS);
                                 k2_EPT_5s_Test.UpdateTestDesc("Tester sent EPT/rep data packet at " + StaticHelpers.FormatTime(EPT.dStartTime));
                             }
                             else
@@ -295,7 +295,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // first CE in the re-power phase, i.e. 5 s ± 3 s; this overwrites the
                             // reason-code result set just above, so a correct reason code alone
                             // does not make this sub-test pass.
-                            if ((EPT.dStartTime < (msg.dStartTime + 8)) && (EPT.dStartTime > (msg.dStartTime + 2))) k2_EPT_5s_Test.UpdateTestResult(TestResult.Passed);
+                            if ((EPT.dStartTime < (msg.dStartTime + 8)) && (EPT.dStartTime > (msg.dStartTime + 2))) k2_EPT_5s_Test.UpdateTestResult(TestResult.PASS);
                             else k2_EPT_5s_Test.UpdateTestResult(TestResult.Test_Was_Not_Run);
 
                             double time = EPT.dStartTime - msg.dStartTime;
@@ -349,8 +349,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Inclusive window: 9.9 s and 14.9 s both pass; for example, a
                                 // ping 12.0 s after End Negotiation stops passes, while one at
                                 // 15.0 s fails.
-                                if (TimeT_NextPing >= 9.9 && TimeT_NextPing <= 14.9) k2_next_ping_Test.UpdateTestResult(TestResult.Passed);
-                                else k2_next_ping_Test.UpdateTestResult(TestResult.Failed);
+                                if (TimeT_NextPing >= 9.9 && TimeT_NextPing <= 14.9) k2_next_ping_Test.UpdateTestResult(TestResult.PASS);
+                                else k2_next_ping_Test.UpdateTestResult(TestResult.FAIL);
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(k2_next_ping_Test, msg1.GlobalPktIndex, msg1.dStartTime, msg1.dStartTime);
                                 k2_next_ping_Test.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(TimeT_NextPing) + " Limts[9.9 Sec ~ 14.9 Sec]");
@@ -423,7 +423,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (SRQ_Response.msgType != MsgType.Alt_Rep_Ack_GrQiStrp)
                         {
                             k1_EPT_2s_Test.UpdateTestDesc(String.Format("Transmitter sent {0} response for SRQ/rep data packet.", SRQ_Response.msgType));
-                            k1_EPT_2s_Test.UpdateTestResult(TestResult.Failed);
+                            k1_EPT_2s_Test.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(k1_EPT_2s_Test);
                         }
                         else

@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var objNeg = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase_Negotiation, 0, 0, MsgType.RecPkts);
                 if (objNeg != null)
                 {
-                    TSTrep_rx_01.UpdateTestResult(TestResult.Pass);
+                    TSTrep_rx_01.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(TSTrep_rx_01);
                     // This value is overwritten before it is read.
                     var objrep = ObjComm.objhelper.GetExpectedPacketfromPhase(objNeg, MsgType.ErrChk, 1);
@@ -162,13 +162,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // step fails without a description.
                                 if (objsrqRepVal != null && objsrqRepVal.DecodedVal == 5 && objsrqRepEndNegValue != null && objsrqRepEndNegValue.DecodedVal == 25)
                                 {
-                                    TSTrep_rx_02.UpdateTestResult(TestResult.Pass);
+                                    TSTrep_rx_02.UpdateTestResult(TestResult.PASS);
                                     TSTrep_rx_02.UpdateTestDesc("Tester sent SRQ/rep data packet request is " + objsrqRepVal.ParamValue.ToString() + " with re-ping value " + objsrqRepEndNegValue.ParamValue.ToString()
                                         + " at " + StaticHelpers.FormatTime(objsrppkt.dStartTime, Units.MilliSec));
                                 }
                                 else
                                 {
-                                    TSTrep_rx_02.UpdateTestResult(TestResult.Fail);
+                                    TSTrep_rx_02.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(TSTrep_rx_02);
 
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Any response other than ACK is still recorded, but only as
                                     // Info.
                                     if (objRsppkt.msgType == MsgType.ACK)
-                                        TSTrep_rx_03.UpdateTestResult(TestResult.Pass);
+                                        TSTrep_rx_03.UpdateTestResult(TestResult.PASS);
                                     else
                                         TSTrep_rx_03.UpdateTestResult(TestResult.Info);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TSTrep_rx_03, objRsppkt.GlobalPktIndex, objRsppkt.dStartTime, objRsppkt.dStartTime);
@@ -186,21 +186,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 else
                                 {
-                                    TSTrep_rx_03.UpdateTestResult(TestResult.Fail);
+                                    TSTrep_rx_03.UpdateTestResult(TestResult.FAIL);
                                     TSTrep_rx_03.UpdateTestDesc("No response is observed for SRQ/rep data packet");
                                 }
                                 qITest.AddTest(TSTrep_rx_03);
                             }
                             else
                             {
-                                TSTrep_rx_02.UpdateTestResult(TestResult.Fail);
+                                TSTrep_rx_02.UpdateTestResult(TestResult.FAIL);
                                 TSTrep_rx_02.UpdateTestDesc("Tester failed to send SRQ/rep packet.");
                                 qITest.AddTest(TSTrep_rx_02);
                             }
                         }
                         else
                         {
-                            TSTrep_rx_02.UpdateTestResult(TestResult.Fail);
+                            TSTrep_rx_02.UpdateTestResult(TestResult.FAIL);
                             TSTrep_rx_02.UpdateTestDesc("Tester unable to send SRQ/rep packet.");
                             qITest.AddTest(TSTrep_rx_02);
                         }
@@ -210,13 +210,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         objSrqen = ObjComm.objhelper.GetExpectedQIMessage(objcalreq.qIMsgs, MsgType.SendPkts, MsgDecodedEnum.VD_1024, 2);
                         if (objSrqen != null)
                         {
-                            TSTrep_rx_04.UpdateTestResult(TestResult.Pass);
+                            TSTrep_rx_04.UpdateTestResult(TestResult.PASS);
                             TSTrep_rx_04.UpdateTestDesc("Tester sent SRQ/en data packet ,observed at " + StaticHelpers.FormatTime(objSrqen.dStartTime, Units.MilliSec));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TSTrep_rx_04, objSrqen.GlobalPktIndex, objSrqen.dStartTime, objSrqen.dStartTime);
                         }
                         else
                         {
-                            TSTrep_rx_04.UpdateTestResult(TestResult.Fail);
+                            TSTrep_rx_04.UpdateTestResult(TestResult.FAIL);
                             TSTrep_rx_04.UpdateTestDesc("Tester unable to send SRQ/en packet with end negotiation value as 2.");
                         }
                         qITest.AddTest(TSTrep_rx_04);
@@ -229,12 +229,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // in ExecuteTestcase.
                             if (decodedNego != null && decodedNego.ParamValue == 12)
                             {
-                                TSTrep_rx_05.UpdateTestResult(TestResult.Pass);
+                                TSTrep_rx_05.UpdateTestResult(TestResult.PASS);
                                 TSTrep_rx_05.UpdateTestDesc("Tester sent EPT/rep data packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.MilliSec));
                             }
                             else
                             {
-                                TSTrep_rx_05.UpdateTestResult(TestResult.Fail);
+                                TSTrep_rx_05.UpdateTestResult(TestResult.FAIL);
                                 TSTrep_rx_05.UpdateTestDesc("Tester unable to send EPT/rep data packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.MilliSec));
                             }
 
@@ -249,9 +249,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // with objrep starting at 10, an EPT at 12 or 18 fails and one at 15
                             // passes. A later step can still overwrite this result.
                             if (EPT.dStartTime < objrep.dStartTime + 8d && EPT.dStartTime > objrep.dStartTime + 2d)
-                                TSTrep_rx_05.UpdateTestResult(TestResult.Pass);
+                                TSTrep_rx_05.UpdateTestResult(TestResult.PASS);
                             else
-                                TSTrep_rx_05.UpdateTestResult(TestResult.Fail);
+                                TSTrep_rx_05.UpdateTestResult(TestResult.FAIL);
                             var eptTimeDiff = EPT.dStartTime - objrep.dStartTime;
                             TSTrep_rx_05.UpdateTestDesc("Tester sent EPT/rep packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.MilliSec) + " and " + StaticHelpers.FormatTime(eptTimeDiff, Units.MilliSec)
                                 + " after first CE data packet, Limit is [5 ± 3]Sec");
@@ -295,7 +295,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Both limits are inclusive. A value outside 4 to 6 is reported as
                                 // Info, not Fail, and only a missing next ping fails this step.
                                 if (msgTypeTimeDiffInSec >= 4d && msgTypeTimeDiffInSec <= 6d)
-                                    TSTrep_rx_06.UpdateTestResult(TestResult.Pass);
+                                    TSTrep_rx_06.UpdateTestResult(TestResult.PASS);
                                 else
                                     TSTrep_rx_06.UpdateTestResult(TestResult.Info);
 
@@ -303,14 +303,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             else
                             {
-                                TSTrep_rx_06.UpdateTestResult(TestResult.Fail);
+                                TSTrep_rx_06.UpdateTestResult(TestResult.FAIL);
                                 TSTrep_rx_06.UpdateTestDesc("BSUT could not attach after EPT packet.");
                             }
                             qITest.AddTest(TSTrep_rx_06);
                         }
                         else
                         {
-                            TSTrep_rx_05.UpdateTestResult(TestResult.Fail);
+                            TSTrep_rx_05.UpdateTestResult(TestResult.FAIL);
                             TSTrep_rx_05.UpdateTestDesc("Tester unable to send EPT packet..");
                             qITest.AddTest(TSTrep_rx_05);
                         }
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         TSTrep_rx_01.UpdateTestDesc("BSUT could not enter into Negotiation phase..");
-                        TSTrep_rx_01.UpdateTestResult(TestResult.Fail);
+                        TSTrep_rx_01.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(TSTrep_rx_01);
                     }
 
@@ -367,14 +367,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             TSTrep_rx_01.UpdateTestDesc("Tester unable to send EPT/rep data packet with SRQ/Rep - ACK response.");
-                            TSTrep_rx_01.UpdateTestResult(TestResult.Fail);
+                            TSTrep_rx_01.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(TSTrep_rx_01);
                         }
                     }
                     else
                     {
                         TSTrep_rx_01.UpdateTestDesc("Tester unable to send EPT/rep data packet..");
-                        TSTrep_rx_01.UpdateTestResult(TestResult.Fail);
+                        TSTrep_rx_01.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(TSTrep_rx_01);
                     }
                 }

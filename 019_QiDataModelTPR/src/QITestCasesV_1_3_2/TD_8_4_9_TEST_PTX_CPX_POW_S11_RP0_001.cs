@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // An empty capture list means nothing was recorded, so the whole case fails rather
                 // than staying unset.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bflag;
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // reported, as Fail.
                 if (qIPhaseObj != null)
                 {
-                    tc_1.UpdateTestResult(TestResult.Pass);
+                    tc_1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(tc_1);
 
                     // Getting all the RP/0 packets filter in Power Transfer Phase
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else if (qIList_Dup.Count > 1)
                     {
-                        tc_2.UpdateTestResult(TestResult.Pass);
+                        tc_2.UpdateTestResult(TestResult.PASS);
                         tc_2.UpdateTestDesc("Tester sent " + qIList_Dup.Count.ToString() + " RP/0 packets");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tc_2, qIList_Dup.First().GlobalPktIndex, qIList_Dup.First().dStartTime, qIList_Dup.First().dStartTime);
                         // Every adjacent pair is checked, but each pass overwrites the result and
@@ -185,9 +185,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Both limits are exclusive, so an interval of exactly 7.957 s or
                             // 7.977 s fails.
                             if ((T_recieved > 7.957) && (T_recieved < 7.977))
-                                tc_3.UpdateTestResult(TestResult.Pass);
+                                tc_3.UpdateTestResult(TestResult.PASS);
                             else
-                                tc_3.UpdateTestResult(TestResult.Fail);
+                                tc_3.UpdateTestResult(TestResult.FAIL);
 
                             tc_3.UpdateTestDesc("Measured T_received is " + StaticHelpers.FormatTime(T_recieved, Units.SEC)
                                 + " observed at " + StaticHelpers.FormatTime(qIList_Dup[i].dStartTime, Units.SEC) + "Limits[7.957S ~ 7.977S]");
@@ -199,14 +199,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // No RP/0 packet reached the Power Transfer phase, so sub-test 2 fails and
                         // sub-test 3 is omitted.
-                        tc_2.UpdateTestResult(TestResult.Fail);
+                        tc_2.UpdateTestResult(TestResult.FAIL);
                         tc_2.UpdateTestDesc("Tester unable to send RP/0 packets.");
                         qITest.AddTest(tc_2);
                     }
                 }
                 else
                 {
-                    tc_1.UpdateTestResult(TestResult.Fail);
+                    tc_1.UpdateTestResult(TestResult.FAIL);
                     tc_1.UpdateTestDesc("BSUT failed to be in PT phase atleast 8 seconds.");
                     qITest.AddTest(tc_1);
                 }

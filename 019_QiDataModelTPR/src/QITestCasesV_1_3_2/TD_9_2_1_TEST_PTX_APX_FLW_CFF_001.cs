@@ -87,7 +87,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QITestResult testobj = testCase.TestResultObject;
                     // A MAN result already here is turned into ERR instead of being validated.
                     if (testobj.TestResult == TestResult.MAN) // TestResult Man is set in case of script generation fails
-                        testobj.TestResult = TestResult.ERR;
+                        testobj.TestResult = TestResult.Error;
                     else
                         ValidateSubTest1(testobj, qIvalidationhelpers[0]);
 

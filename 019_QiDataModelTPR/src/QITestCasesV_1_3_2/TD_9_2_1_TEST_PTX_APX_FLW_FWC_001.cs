@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // A PTx without authentication support is recorded as Fail, not skipped, and no
                 // helper is added, so ValidateTest then leaves that Fail in place.
                 this.testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting Authentication", -1);
-                this.testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                this.testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.FAIL);
             }
             
             return retVal;
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // A Warning result is only reset to Running here and the subtest is not
                     // validated on that run, so no sub-results are added.
                     if (testobj.TestResult == TestResult.Warning)
-                        testobj.TestResult = TestResult.Running;
+                        testobj.TestResult = TestResult.RUNNING;
                     else
                         ValidateSubTest1(testobj, qIvalidationhelpers[0]);
 
@@ -185,9 +185,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // A Fail set earlier in ExecuteTestcase (no authentication support) is kept;
                     // only other results are downgraded to Inconclusive.
-                    if (this.testCase.TestResultObject.TestResult != TestResult.Fail)
+                    if (this.testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
-                        this.testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                        this.testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                         this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                     }
                 }
@@ -247,16 +247,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Pass is given only for Auth_Status.Validated; every other status fails,
                         // and the status text is copied into the description.
                         if (CHALLENGE_AUTHSign.AuthStat == Auth_Status.Validated)
-                            QiTestResultChallengeAuthSignature.UpdateTestResult(TestResult.Pass);
+                            QiTestResultChallengeAuthSignature.UpdateTestResult(TestResult.PASS);
                         else
-                            QiTestResultChallengeAuthSignature.UpdateTestResult(TestResult.Fail);
+                            QiTestResultChallengeAuthSignature.UpdateTestResult(TestResult.FAIL);
 
                         QiTestResultChallengeAuthSignature.UpdateTestDesc(string.Format("Signature contained in Challenge_Auth is {0}", CHALLENGE_AUTHSign.AuthStat.ToString()));
                         testobj.AddTest(QiTestResultChallengeAuthSignature, true);
                     }
                     else
                     {
-                        QiTestResultChallengeAuthSignature.UpdateTestResult(TestResult.Fail);
+                        QiTestResultChallengeAuthSignature.UpdateTestResult(TestResult.FAIL);
                         QiTestResultChallengeAuthSignature.UpdateTestDesc("Challenge_Auth signature was not found");
                         testobj.AddTest(QiTestResultChallengeAuthSignature, true);
                     }
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // A PTx that never reaches power transfer is treated as a setup problem
                 // (Inconclusive), not as a fault of the device.
-                QiTestReultPowerTransfer.UpdateTestResult(TestResult.Inconclusive);
+                QiTestReultPowerTransfer.UpdateTestResult(TestResult.INCONCLUSIVE);
                 QiTestReultPowerTransfer.UpdateTestDesc("BSUT could not enter into Power Trasfer phase, Verify the setup and rerun.");
                 testobj.AddTest(QiTestReultPowerTransfer, true);
 

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 			else
 			{
 				testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting Authentication", -1);
-				testCase.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+				testCase.TestResultObject.UpdateTestResult(TestResult.NA);
 			}
             return blRetVal;
         }
@@ -100,14 +100,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (qIvalidationhelpers.Count > 0)
                 {
                     QITestResult testobj = testCase.TestResultObject;
-                    if (testobj.TestResult == TestResult.Not_Tested)
-                        testobj.TestResult = TestResult.Not_Supported;
+                    if (testobj.TestResult == TestResult.NotTested)
+                        testobj.TestResult = TestResult.TestNotSupported;
                     else
                         ValidateSubTest1(testobj, qIvalidationhelpers[0]);
                 }
                 else
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.Not_Applicable)
+                    if (testCase.TestResultObject.TestResult != TestResult.NA)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.Failure_Tester);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
@@ -159,16 +159,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (objAssersions != null)
                     {
                         if (objAssersions.AuthStat == Auth_Status.Happened)
-                            testobjby_reference_Sub3.UpdateTestResult(TestResult.Pass);
+                            testobjby_reference_Sub3.UpdateTestResult(TestResult.PASS);
                         else
-                            testobjby_reference_Sub3.UpdateTestResult(TestResult.Not_Applicable);
+                            testobjby_reference_Sub3.UpdateTestResult(TestResult.NA);
 
                         testobjby_reference_Sub3.UpdateTestDesc(string.Format("Signature contained in Challenge_Auth is {0}", objAssersions.AuthStat), -1);
                         testobj.AddTest(testobjby_reference_Sub3);
                     }
                     else
                     {
-                        testobjby_reference_Sub3.UpdateTestResult(TestResult.Not_Applicable);
+                        testobjby_reference_Sub3.UpdateTestResult(TestResult.NA);
                         testobjby_reference_Sub3.UpdateTestDesc("Challenge_Auth signature was not found", -1);
                         testobj.AddTest(testobjby_reference_Sub3);
                     }

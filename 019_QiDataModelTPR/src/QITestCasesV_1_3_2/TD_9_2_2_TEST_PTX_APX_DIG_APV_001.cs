@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Without authentication support the case is marked Fail, and ValidateTest then
                 // keeps that Fail instead of changing it to Inconclusive.
                 this.testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting Authentication", -1);
-                this.testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                this.testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.FAIL);
             }
 
             return retVal;
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Warning is only turned back to Running and no subtest grading is done on
                     // this call.
                     if (testobj.TestResult == TestResult.Warning)
-                        testobj.TestResult = TestResult.Running;
+                        testobj.TestResult = TestResult.RUNNING;
                     else
                         ValidateSubTest1(testobj, qIvalidationhelpers[0]);
 
@@ -179,9 +179,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // An earlier Fail is kept; only other states are changed to Inconclusive.
-                    if (this.testCase.TestResultObject.TestResult != TestResult.Fail)
+                    if (this.testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
-                        this.testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                        this.testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                         this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                     }
                 }
@@ -242,13 +242,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // The Pass condition is an exact ParamValue of 1; any other value,
                             // higher or lower, fails.
-                            QiTestResultDigestAuthPrtVersion.UpdateTestResult(TestResult.Pass);
+                            QiTestResultDigestAuthPrtVersion.UpdateTestResult(TestResult.PASS);
                             QiTestResultDigestAuthPrtVersion.UpdateTestDesc("Authentication Protocol version is updated as 1 in DIGESTS response.");
                             testobj.AddTest(QiTestResultDigestAuthPrtVersion, true);
                         }
                         else
                         {
-                            QiTestResultDigestAuthPrtVersion.UpdateTestResult(TestResult.Fail);
+                            QiTestResultDigestAuthPrtVersion.UpdateTestResult(TestResult.FAIL);
                             QiTestResultDigestAuthPrtVersion.UpdateTestDesc("Authentication Protocol version is not updated as 1 in DIGESTS response.");
                             testobj.AddTest(QiTestResultDigestAuthPrtVersion, true);
                         }
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // A missing DIGEST response is graded Fail because GET_DIGEST was already
                         // confirmed above.
-                        QiTestReultFlowWithCaching.UpdateTestResult(TestResult.Fail);
+                        QiTestReultFlowWithCaching.UpdateTestResult(TestResult.FAIL);
                         QiTestReultFlowWithCaching.UpdateTestDesc("DIGESTS response was not found in protocol.");
                         testobj.AddTest(QiTestReultFlowWithCaching, true);
                     }
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Failing to reach power transfer is treated as a setup problem and graded
                 // Inconclusive.
-                QiTestReultPowerTransfer.UpdateTestResult(TestResult.Inconclusive);
+                QiTestReultPowerTransfer.UpdateTestResult(TestResult.INCONCLUSIVE);
                 QiTestReultPowerTransfer.UpdateTestDesc("BSUT could not enter into Power Trasfer phase, Verify the setup and rerun.");
                 testobj.AddTest(QiTestReultPowerTransfer, true);
                 return retVal; // this steps validates for power phase if power phase not found then abort the test step

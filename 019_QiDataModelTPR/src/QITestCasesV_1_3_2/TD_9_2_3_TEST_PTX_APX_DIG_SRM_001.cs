@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QITestResult testResult = testCase.TestResultObject;
                     // A result already set to MANUAL is turned into SKIP and not validated.
                     if (testResult.TestResult == TestResult.MANUAL)
-                        testResult.TestResult = TestResult.SKIP;
+                        testResult.TestResult = TestResult.SKIPPED;
                     else
                         ValidateSubTest1(testResult, qIvalidationhelpers[0]);
                 }
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // is kept instead of being replaced by NOT_TESTED.
                     if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
                 }
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Returned Mask" wording.
                             if (DigestCapability.ParamValue == 1)
                             {
-                                SlotReturnedMaskResult.UpdateTestResult(TestResult.INFO);
+                                SlotReturnedMaskResult.UpdateTestResult(TestResult.Info);
                                 SlotReturnedMaskResult.UpdateTestDesc("Slot Returned Mask in DIGESTS message is updated as 1");
                             }
                             else
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // This overwrites the result set by the DigestCapability check, so
                                 // the slot-populated verdict is the one that remains when both
                                 // elements are present.
-                                SlotReturnedMaskResult.UpdateTestResult(TestResult.INFO);
+                                SlotReturnedMaskResult.UpdateTestResult(TestResult.Info);
                                 SlotReturnedMaskResult.UpdateTestDesc("Slot Populated Mask[Bit-4] in DIGESTS message is updated as 1");
                             }
                             else
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         // The result stays SKIP when neither element was decoded, and in that case
                         // it is not added.
-                        if (SlotReturnedMaskResult.TestResult != TestResult.SKIP)
+                        if (SlotReturnedMaskResult.TestResult != TestResult.SKIPPED)
                             testobj.AddTest(SlotReturnedMaskResult);
                     }
                 }
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                PwrTransfer.UpdateTestResult(TestResult.NOT_TESTED);
+                PwrTransfer.UpdateTestResult(TestResult.NotTested);
                 PwrTransfer.UpdateTestDesc("BSUT could not enter into Power Trasfer phase, Verify the setup and rerun.");
                 testobj.AddTest(PwrTransfer);
             }

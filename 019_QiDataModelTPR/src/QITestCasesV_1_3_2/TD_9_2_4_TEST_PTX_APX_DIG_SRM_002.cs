@@ -88,7 +88,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 			else
 			{
 				testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting Authentication", -1);
-				testCase.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+				testCase.TestResultObject.UpdateTestResult(TestResult.NA);
 			}
             return blRetVal;
         }
@@ -103,14 +103,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (qIvalidationhelpers.Count > 0)
                 {
                     QITestResult testobj = testCase.TestResultObject;
-                    if (testobj.TestResult == TestResult.Not_Tested)
-                        testobj.TestResult = TestResult.Not_Supported;
+                    if (testobj.TestResult == TestResult.NotTested)
+                        testobj.TestResult = TestResult.TestNotSupported;
                     else
                         ValidateSubTest1(testobj, qIvalidationhelpers[0]);
                 }
                 else
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.Not_Applicable)
+                    if (testCase.TestResultObject.TestResult != TestResult.NA)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.Failure_Tester);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
@@ -191,13 +191,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Both masks are compared as whole values, not bit by bit.
                             if (objSlotReturnedMask.ParamValue == objSlotPopulatedMask.ParamValue)
                             {
-                                testobjby_reference_Sub3.UpdateTestResult(TestResult.Pass);
+                                testobjby_reference_Sub3.UpdateTestResult(TestResult.PASS);
                                 testobjby_reference_Sub3.UpdateTestDesc("Observed value in Slot Returned Mask and Slot Populated Mask are equal", -1);
                                 testobj.AddTest(testobjby_reference_Sub3);
                             }
                             else
                             {
-                                testobjby_reference_Sub3.UpdateTestResult(TestResult.Not_Applicable);
+                                testobjby_reference_Sub3.UpdateTestResult(TestResult.NA);
                                 testobjby_reference_Sub3.UpdateTestDesc(string.Format("Observed value in Slot Returned Mask and Slot Populated Mask are mismatching, obtained value in Slot Populdated mask: {0}, obtained value in Slot Returned mask: {1}", objSlotPopulatedMask.ParamValue, objSlotReturnedMask.ParamValue), -1);
                                 testobj.AddTest(testobjby_reference_Sub3);
                             }

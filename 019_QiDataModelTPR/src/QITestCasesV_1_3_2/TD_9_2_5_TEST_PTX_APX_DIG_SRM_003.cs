@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Without authentication support the case is marked Fail, and ValidateTest keeps
                 // it that way.
                 this.testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting Authentication", -1);
-                this.testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                this.testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.FAIL);
             }
 
             return retVal;
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QITestResult testobj = this.testCase.TestResultObject;
                     // Warning is only reset to Running; no sub-results are added on this call.
                     if (testobj.TestResult == TestResult.Warning)
-                        testobj.TestResult = TestResult.Running;
+                        testobj.TestResult = TestResult.RUNNING;
                     else
                         ValidateSubTest1(testobj, qIvalidationhelpers[0]);
 
@@ -185,9 +185,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // A Fail already set is kept; other states become Inconclusive.
-                    if (this.testCase.TestResultObject.TestResult != TestResult.Fail)
+                    if (this.testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
-                        this.testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                        this.testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                         this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                     }
                 }
@@ -244,13 +244,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         int payLoadSize = DIGEST.Payload.Count;
                         if (payLoadSize == 2)
                         {
-                            QiTestResultDigestByteCount.UpdateTestResult(TestResult.Pass);
+                            QiTestResultDigestByteCount.UpdateTestResult(TestResult.PASS);
                             QiTestResultDigestByteCount.UpdateTestDesc("DIGESTS response is having 2 Bytes");
                             testobj.AddTest(QiTestResultDigestByteCount, true);
                         }
                         else
                         {
-                            QiTestResultDigestByteCount.UpdateTestResult(TestResult.Fail);
+                            QiTestResultDigestByteCount.UpdateTestResult(TestResult.FAIL);
                             QiTestResultDigestByteCount.UpdateTestDesc(string.Format("DIGESTS response is having {0} Bytes", payLoadSize));
                             testobj.AddTest(QiTestResultDigestByteCount, true);
                         }
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             else
             {
                 // Not reaching power transfer is graded as a setup issue (Inconclusive).
-                QiTestReultPowerTransfer.UpdateTestResult(TestResult.Inconclusive);
+                QiTestReultPowerTransfer.UpdateTestResult(TestResult.INCONCLUSIVE);
                 QiTestReultPowerTransfer.UpdateTestDesc("BSUT could not enter into Power Trasfer phase, Verify the setup and rerun.");
                 testobj.AddTest(QiTestReultPowerTransfer, true);
                 return retVal; // this steps validates for power phase if power phase not found then abort the test step

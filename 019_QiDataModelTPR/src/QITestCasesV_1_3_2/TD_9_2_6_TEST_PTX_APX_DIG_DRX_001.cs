@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 			else
 			{
 				testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting Authentication", -1);
-				testCase.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+				testCase.TestResultObject.UpdateTestResult(TestResult.NA);
 			}
             // This always returns false. The outcome is recorded in the test result object
             // instead.
@@ -114,14 +114,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QITestResult testobj = testCase.TestResultObject;
                     // A result still at Not_Tested after capture is turned into Not_Supported and
                     // the message checks are skipped.
-                    if (testobj.TestResult == TestResult.Not_Tested)
-                        testobj.TestResult = TestResult.Not_Supported;
+                    if (testobj.TestResult == TestResult.NotTested)
+                        testobj.TestResult = TestResult.TestNotSupported;
                     else
                         ValidateTest(testobj, qIvalidationhelpers[0]);
                 }
                 else
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.Not_Applicable)
+                    if (testCase.TestResultObject.TestResult != TestResult.NA)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.Failure_Tester);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             iSlotCount = objSlotReturnedMask.ParamValue;
                             if (iSlotCount == 0)
                             {
-                                testobjby_reference_Sub2.UpdateTestResult(TestResult.Not_Applicable);
+                                testobjby_reference_Sub2.UpdateTestResult(TestResult.NA);
                                 testobjby_reference_Sub2.UpdateTestDesc("Slot Returned Mask in DIGESTS is not set to ONE", -1);
                                 testobj.AddTest(testobjby_reference_Sub2);
                             }
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            testobjby_reference_Sub2.UpdateTestResult(TestResult.Not_Applicable);
+                            testobjby_reference_Sub2.UpdateTestResult(TestResult.NA);
                             testobjby_reference_Sub2.UpdateTestDesc("Slot Returned Mask is not found in DIGESTS response", -1);
                             testobj.AddTest(testobjby_reference_Sub2);
                         }
@@ -240,13 +240,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // mask value.
                             if (iSlotCount == iDigestByteCount)
                             {
-                                testobjby_reference_Sub2.UpdateTestResult(TestResult.Pass);
+                                testobjby_reference_Sub2.UpdateTestResult(TestResult.PASS);
                                 testobjby_reference_Sub2.UpdateTestDesc(string.Format("Number of bytes in DIGESTS response [{0}] is matching with Slot Returned Mask [{1}]", iDigestByteCount, iSlotCount), -1);
                                 testobj.AddTest(testobjby_reference_Sub2);
                             }
                             else
                             {
-                                testobjby_reference_Sub2.UpdateTestResult(TestResult.Not_Applicable);
+                                testobjby_reference_Sub2.UpdateTestResult(TestResult.NA);
                                 testobjby_reference_Sub2.UpdateTestDesc(string.Format("Number of bytes in DIGESTS response [{0}] is not matching with Slot Returned Mask [{1}]", iDigestByteCount, iSlotCount), -1);
                                 testobj.AddTest(testobjby_reference_Sub2);
                             }

@@ -86,7 +86,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     QITestResult testResult = testCase.TestResultObject;
                     if (testResult.TestResult == TestResult.MANUAL)
-                        testResult.TestResult = TestResult.SKIP;
+                        testResult.TestResult = TestResult.SKIPPED;
                     else
                         ValidateTest(testResult, qIvalidationhelpers[0]);
                 }
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
                 }
@@ -143,13 +143,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             if (challengeauthreschallenge1 != null)
                 {
-                ChallangeAuthSequenceFound.UpdateTestResult(TestResult.INFO);
+                ChallangeAuthSequenceFound.UpdateTestResult(TestResult.Info);
                 ChallangeAuthSequenceFound.UpdateTestDesc("Challenge Auth response sequence 1 found at "
                                                             + StaticHelpers.FormatTime(challengeauthreschallenge1.dStartTime, Units._us));
                 }
                 else
                 {
-                    ChallangeAuthSequenceFound.UpdateTestResult(TestResult.NOT_TESTED);
+                    ChallangeAuthSequenceFound.UpdateTestResult(TestResult.NotTested);
                     ChallangeAuthSequenceFound.UpdateTestDesc("Challenge Auth response sequence 1 was not found.");
                 }
 
@@ -157,13 +157,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                 // Sequence 2 overwrites the sequence 1 outcome in the same result, so the verdict
                 // added reflects only the second response.
-                ChallangeAuthSequenceFound.UpdateTestResult(TestResult.INFO);
+                ChallangeAuthSequenceFound.UpdateTestResult(TestResult.Info);
                 ChallangeAuthSequenceFound.UpdateTestDesc("Challenge Auth response sequence 2 found at "
                                                             + StaticHelpers.FormatTime(challengeauthreschallenge2.dStartTime, Units._us));
                 }
                 else
                 {
-                    ChallangeAuthSequenceFound.UpdateTestResult(TestResult.NOT_TESTED);
+                    ChallangeAuthSequenceFound.UpdateTestResult(TestResult.NotTested);
                     ChallangeAuthSequenceFound.UpdateTestDesc("Challenge Auth response sequence 2 was not found.");
                 }
                 testobj.AddTest(ChallangeAuthSequenceFound);
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 index = index + 1;
                                 if (iChallangeAuthMsgs[i].AuthStat == Auth_Status.OKPASS)
                                 {
-                                    ChallengeAuthResponseSignatureCheck.UpdateTestResult(TestResult.INFO);
+                                    ChallengeAuthResponseSignatureCheck.UpdateTestResult(TestResult.Info);
                                     ChallengeAuthResponseSignatureCheck.UpdateTestDesc(string.Format("Observed signature in Challenge Auth response {0} is valid in protocol sequence", index));
                                    
                                 }
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        ChallengeAuthResponseSignatureCheck.UpdateTestResult(TestResult.NOT_TESTED);
+                        ChallengeAuthResponseSignatureCheck.UpdateTestResult(TestResult.NotTested);
                         ChallengeAuthResponseSignatureCheck.UpdateTestDesc("Challenge Auth response was not observed two times, Verify the setup and rerun.");
                     }
                     testobj.AddTest(ChallengeAuthResponseSignatureCheck);
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                PwrTransfer.UpdateTestResult(TestResult.NOT_TESTED);
+                PwrTransfer.UpdateTestResult(TestResult.NotTested);
                 PwrTransfer.UpdateTestDesc("BSUT could not enter into Power Trasfer phase, Verify the setup and rerun.");
                 testobj.AddTest(PwrTransfer);
             }

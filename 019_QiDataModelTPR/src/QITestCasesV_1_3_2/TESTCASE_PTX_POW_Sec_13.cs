@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // An empty helper list means ExecuteTestcase stored nothing, usually because the
                 // case was not selected.
-                testCase.TestResultObject.UpdateTestResult(TestResult.eNotTested);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
                 
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl  findQIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ePower_Transfer, 0, 0, MsgType.ePowerControlHold);
                 if(findQIPhase != null)
                 {
-                    pres.UpdateTestResult(TestResult.ePass);
+                    pres.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(pres);
                     List<QIMsg>  PTx =  ObjComm.objhelper.GetListOfSimilarPacketsinPhase(findQIPhase.qIMsgs,MsgType.ePowerControlHold);
                     // The previous-phase lookup is used without a null check. A null phase throws
@@ -216,9 +216,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // t_Response_min..t_Response_max inclusive.
                             duration = RPDataRsp.dStartTime - LDRPDataMsg[0][0].dStopTime;
                             if (duration <= QIProtocolTimeParams.t_Response_max && duration >= QIProtocolTimeParams.t_Response_min)
-                                RPReceived.UpdateTestResult(TestResult.ePass);
+                                RPReceived.UpdateTestResult(TestResult.PASS);
                             else
-                                RPReceived.UpdateTestResult(TestResult.eFail);
+                                RPReceived.UpdateTestResult(TestResult.FAIL);
                             RPReceived.UpdateTestDesc("Measured Tresponse for RP/0 packet is " + duration.FormatTime(Units.ms) + " at " + LDRPDataMsg[0][0].dStopTime.FormatTime());
                             RPReceived.UpdateTestDesc("Response received for RP/0 packet is " + RPDataRsp.msgType.ToString() + " at " + RPDataRsp.dStartTime.FormatTime());
 
@@ -226,13 +226,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            RPReceived.UpdateTestResult(TestResult.eNotTested);
+                            RPReceived.UpdateTestResult(TestResult.NotTested);
                             RPReceived.UpdateTestDesc("No response received for RP/0 packet at " + LDRPDataMsg[0][0].dStartTime.FormatTime());
                         }
                     }
                     else
                     {
-                        RPReceived.UpdateTestResult(TestResult.eNotTested);
+                        RPReceived.UpdateTestResult(TestResult.NotTested);
                         RPReceived.UpdateTestDesc("No RP/0 packet is sent .");
                     }
 
@@ -243,22 +243,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             duration = RPDataRsp.dStartTime - MDRPDataMsg[0][0].dStopTime;
                             if (duration <= QIProtocolTimeParams.t_Response_max && duration >= QIProtocolTimeParams.t_Response_min)
-                                RPReceived.UpdateTestResult(TestResult.ePass);
+                                RPReceived.UpdateTestResult(TestResult.PASS);
                             else
-                                RPReceived.UpdateTestResult(TestResult.eFail);
+                                RPReceived.UpdateTestResult(TestResult.FAIL);
                             RPReceived.UpdateTestDesc("Measured response for RP/1 packet is " + duration.FormatTime(Units.ms) + " at " + MDRPDataMsg[0][0].dStopTime.FormatTime());
                             RPReceived.UpdateTestDesc("Response received for RP/1 packet is " + RPDataRsp.msgType.ToString() + " at " + RPDataRsp.dStartTime.FormatTime());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(RPReceived, RPDataRsp.GlobalPktIndex, RPDataRsp.dStartTime, RPDataRsp.dStopTime);
                         }
                         else
                         {
-                            RPReceived.UpdateTestResult(TestResult.eNotTested);
+                            RPReceived.UpdateTestResult(TestResult.NotTested);
                             RPReceived.UpdateTestDesc("No response received for RP/1 packet at " + MDRPDataMsg[0][0].dStartTime.FormatTime());
                         }
                     }
                     else
                     {
-                        RPReceived.UpdateTestResult(TestResult.eNotTested);
+                        RPReceived.UpdateTestResult(TestResult.NotTested);
                         RPReceived.UpdateTestDesc("No RP/1 packet is sent .");
                     }
 
@@ -269,9 +269,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             duration = RPDataRsp.dStartTime - ADRPDataMsg[0][0].dStopTime;
                             if (duration <= QIProtocolTimeParams.t_Response_max && duration >= QIProtocolTimeParams.t_Response_min)
-                                RPReceived.UpdateTestResult(TestResult.ePass);
+                                RPReceived.UpdateTestResult(TestResult.PASS);
                             else
-                                RPReceived.UpdateTestResult(TestResult.eFail);
+                                RPReceived.UpdateTestResult(TestResult.FAIL);
                             RPReceived.UpdateTestDesc("Measured response for RP/2 packet is " + duration.FormatTime(Units.ms) + " at " + ADRPDataMsg[0][0].dStopTime.FormatTime());
                             RPReceived.UpdateTestDesc("Response received for RP/2 packet is " + RPDataRsp.msgType.ToString() + " at " + RPDataRsp.dStartTime.FormatTime());
 
@@ -279,13 +279,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            RPReceived.UpdateTestResult(TestResult.eNotTested);
+                            RPReceived.UpdateTestResult(TestResult.NotTested);
                             RPReceived.UpdateTestDesc("No response received for RP/2 packet at " + ADRPDataMsg[0][0].dStartTime.FormatTime());
                         }
                     }
                     else
                     {
-                        RPReceived.UpdateTestResult(TestResult.eNotTested);
+                        RPReceived.UpdateTestResult(TestResult.NotTested);
                         RPReceived.UpdateTestDesc("No RP/2 packet is sent .");
                     }
 
@@ -303,22 +303,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             duration = RPDataRsp.dStartTime - lstLDRPDataMsg[0].dStopTime;
                             if (duration <= QIProtocolTimeParams.t_Response_max && duration >= QIProtocolTimeParams.t_Response_min)
-                                RPReceived.UpdateTestResult(TestResult.ePass);
+                                RPReceived.UpdateTestResult(TestResult.PASS);
                             else
-                                RPReceived.UpdateTestResult(TestResult.eFail);
+                                RPReceived.UpdateTestResult(TestResult.FAIL);
                             RPReceived.UpdateTestDesc("Measured response for RP/2 packet is " + duration.FormatTime(Units.ms) + " at " + lstLDRPDataMsg[0].dStopTime.FormatTime());
                             RPReceived.UpdateTestDesc("Response received for RP/2 packet is " + RPDataRsp.msgType.ToString() + " at " + RPDataRsp.dStartTime.FormatTime());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(RPReceived, RPDataRsp.GlobalPktIndex, RPDataRsp.dStartTime, RPDataRsp.dStopTime);
                         }
                         else
                         {
-                            RPReceived.UpdateTestResult(TestResult.eNotTested);
+                            RPReceived.UpdateTestResult(TestResult.NotTested);
                             RPReceived.UpdateTestDesc("No response received for RP/2 packet at " + lstLDRPDataMsg[0].dStartTime.FormatTime());
                         }
                     }
                     else
                     {
-                        RPReceived.UpdateTestResult(TestResult.eNotTested);
+                        RPReceived.UpdateTestResult(TestResult.NotTested);
                         RPReceived.UpdateTestDesc("No RP/2 packet is sent .");
                     }
                     qITest.AddTest(RPReceived);
@@ -326,7 +326,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     pres.UpdateTestDesc("BSUT could not able to enter into Power Transfer phase with atleast 1 RP/0 packet..");
-                    pres.UpdateTestResult(TestResult.eNotTested);
+                    pres.UpdateTestResult(TestResult.NotTested);
                     qITest.AddTest(pres);
                 }
             }
@@ -430,7 +430,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.eNotTested);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -467,7 +467,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg LPMsg = ObjComm.objhelper.GetExpectedQIMessage(findQIPhase.qIMsgs, MsgType.eEPT, MsgDecodedEnum.eEPTReason, 0);
                     if (LPMsg != null)
                     {
-                        LPof.UpdateTestResult(TestResult.ePass);
+                        LPof.UpdateTestResult(TestResult.PASS);
                         LPof.UpdateTestDesc("SRQ/en packet is observed at " + LPMsg.dStartTime.FormatTime());
                         ModuleHelperTPR.Map_TestResult_Index_Timing(LPof, LPMsg.GlobalPktIndex, LPMsg.dStartTime, LPMsg.dStopTime);
                         double duration = 0;
@@ -480,9 +480,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // inclusive t_Response bounds.
                             duration = qIMsg.dStartTime - LPMsg.dStopTime;
                             if (duration <= QIProtocolTimeParams.t_Response_max && duration >= QIProtocolTimeParams.t_Response_min)
-                                PofLPof.UpdateTestResult(TestResult.ePass);
+                                PofLPof.UpdateTestResult(TestResult.PASS);
                             else
-                                PofLPof.UpdateTestResult(TestResult.eFail);
+                                PofLPof.UpdateTestResult(TestResult.FAIL);
                             PofLPof.UpdateTestDesc("Measured T_response for SRQ/en packet is " + duration.FormatTime(Units.ms));
                             // The timestamp shown here is when the EPT packet started, not when
                             // the response arrived.
@@ -491,7 +491,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            PofLPof.UpdateTestResult(TestResult.eNotTested);
+                            PofLPof.UpdateTestResult(TestResult.NotTested);
                             PofLPof.UpdateTestDesc("No response observed for SRQ/en packet at " + LPMsg.dStartTime.FormatTime());
                         }
                         // The response result is added before the packet result, so it appears
@@ -501,7 +501,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        LPof.UpdateTestResult(TestResult.eNotTested);
+                        LPof.UpdateTestResult(TestResult.NotTested);
                         LPof.UpdateTestDesc("Tester unable to send SRQ/en packet.");
                     }
                     qITest.AddTest(LPof);
@@ -509,7 +509,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     LPof.UpdateTestDesc("Tester unable to send SRQ/en packet.");
-                    LPof.UpdateTestResult(TestResult.eNotTested);
+                    LPof.UpdateTestResult(TestResult.NotTested);
                     qITest.AddTest(LPof);
                 }
             }

@@ -101,19 +101,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if(dialog == DialogResult.Yes)
                     {
                         qITestStep_1.UpdateTestDesc("EPT packets are observed");
-                        qITestStep_1.UpdateTestResult(TestResult.Pass);
+                        qITestStep_1.UpdateTestResult(TestResult.PASS);
                     }
                     if (dialog == DialogResult.No)
                     {
                         qITestStep_1.UpdateTestDesc("EPT packets are not observed");
-                        qITestStep_1.UpdateTestResult(TestResult.Fail);
+                        qITestStep_1.UpdateTestResult(TestResult.FAIL);
                     }
                     //TPR4 1
                     qITest.AddTest(qITestStep_1, true);
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("could not capture complete messages, verify the setup and rerun");
                     qITest.AddTest(qITestStep_1, true);
                 }

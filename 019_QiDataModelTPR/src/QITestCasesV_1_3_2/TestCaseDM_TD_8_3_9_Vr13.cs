@@ -190,7 +190,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (fodresponse.msgType == MsgType.ACK_42_201)
                             FODResponsedata.UpdateTestResult(TestResult.TEST_FAIL_5);
                         else if (fodresponse.msgType == MsgType.NAK_02 || fodresponse.msgType == MsgType.NAK_00 || fodresponse.msgType == MsgType.NAK_01)
-                            FODResponsedata.UpdateTestResult(TestResult.TEST_PASS_2);
+                            FODResponsedata.UpdateTestResult(TestResult.Pass_2);
                         else
                             FODResponsedata.UpdateTestResult(TestResult.TEST_Invalid_3);
                         FODResponsedata.UpdateTestDesc("Response for FOD/2 packet is " + fodresponse.msgType.ToString());
@@ -395,7 +395,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (fodresponse.msgType == MsgType.ACK_42_201)
                             FODResponsedata.UpdateTestResult(TestResult.TEST_FAIL_5);
                         else if (fodresponse.msgType == MsgType.NAK_02 || fodresponse.msgType == MsgType.NAK_00 || fodresponse.msgType == MsgType.NAK_01)
-                            FODResponsedata.UpdateTestResult(TestResult.TEST_PASS_2);
+                            FODResponsedata.UpdateTestResult(TestResult.Pass_2);
                         else
                             FODResponsedata.UpdateTestResult(TestResult.TEST_Invalid_3);
                         FODResponsedata.UpdateTestDesc("Response for FOD/3 packet is " + fodresponse.msgType.ToString());
@@ -584,7 +584,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (propresponse.msgType == MsgType.ACK_42_201)
                                 ProprietaryResponsedata.UpdateTestResult(TestResult.TEST_FAIL_5);
                             else if (propresponse.msgType == MsgType.NAK_02 || propresponse.msgType == MsgType.NAK_00 || propresponse.msgType == MsgType.NAK_01)
-                                ProprietaryResponsedata.UpdateTestResult(TestResult.TEST_PASS_2);
+                                ProprietaryResponsedata.UpdateTestResult(TestResult.Pass_2);
                             else
                                 ProprietaryResponsedata.UpdateTestResult(TestResult.TEST_Invalid_3);
                             ProprietaryResponsedata.UpdateTestDesc("Response for Proprietary/1e packet is " + propresponse.msgType.ToString());

@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                                         if(QIHelper.stopTestCase_CoilDetectionMismatch)
                                         {
                                             testObj.TestResultObject.UpdateTestDesc("Test execution is stopped due to coil Mismatch");
-                                            testObj.TestResultObject.UpdateTestResult(TestResult.ERR);
+                                            testObj.TestResultObject.UpdateTestResult(TestResult.Error);
                                             // The mismatch flag is cleared once consumed, so it
                                             // affects only this test.
                                             QIHelper.stopTestCase_CoilDetectionMismatch = false;
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             {
                                 // Tests needing a profile the device lacks are marked ERR without
                                 // running.
-                                testObj.TestResultObject.UpdateTestResult(TestResult.ERR);
+                                testObj.TestResultObject.UpdateTestResult(TestResult.Error);
                                 testObj.TestResultObject.UpdateTestDesc("Test case is not supported for :" + QIHelper._dutProfile.ToString() + " Power Profile");
                             }
                             ObjCommunication.DebugLogging(testObj.DisplayName, false, DateTime.Now.ToLongTimeString(), testObj);

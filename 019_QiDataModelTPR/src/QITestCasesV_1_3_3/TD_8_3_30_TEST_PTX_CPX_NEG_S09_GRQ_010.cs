@@ -86,7 +86,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC object protection and supports GRQ/xcap packet");
             }
                 return bResult;
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive );
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE );
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bResult;
@@ -192,14 +192,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         }
                         else
                         {
-                            H_16_14_2_GRQ_Res.UpdateTestResult(TestResult.Inconclusive);
+                            H_16_14_2_GRQ_Res.UpdateTestResult(TestResult.INCONCLUSIVE);
                             H_16_14_2_GRQ_Res.UpdateTestDesc("No response was generated for GRQ/xcap packet");
                         }
                     }
                     else
                     {
                         H_16_14_2_GRQ_Res.UpdateTestDesc("Tester unable to send GRQ/xcap packet ,Verify the setup and rerun");
-                        H_16_14_2_GRQ_Res.UpdateTestResult(TestResult.Inconclusive);
+                        H_16_14_2_GRQ_Res.UpdateTestResult(TestResult.INCONCLUSIVE);
                     }
 
                     qITest.AddTest(H_16_14_2_GRQ_Res, true);
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 else
                 {
                     H_1_19_1_Response.UpdateTestDesc("Tester unable to send GRQ/xcap data packet next immediate to SRQ/rpr packet, Verfy the setup and rerun.");
-                    H_1_19_1_Response.UpdateTestResult(TestResult.Inconclusive);
+                    H_1_19_1_Response.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest.AddTest(H_1_19_1_Response, true);
                 }                
             }

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                 isSuccess = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             } else if (testObj.TestResultObject.TestResult != TestResult.NA) {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return isSuccess;
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                 // stops any further checks.
                 QIMsg grqcap = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GenericRequest && x.iMsgElements[0].ParamValue == (int)ReqCodeValue.CAP);
                 if (grqcap == null) {
-                    qITest_GRQ_CAP.UpdateTestResult(TestResult.Pass);
+                    qITest_GRQ_CAP.UpdateTestResult(TestResult.PASS);
                     qITest_GRQ_CAP.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                     qITest.AddTest(qITest_GRQ_CAP);
 
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                         QIMsg rsp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, gRQMsg, MsgDecodedEnum.QI1_7_XCAP_Support);
                         if (rsp != null) {
                             if (rsp.msgType == MsgType.Xcap) {
-                                qITest_GRQ_XCAP_Response.UpdateTestResult(TestResult.Pass);
+                                qITest_GRQ_XCAP_Response.UpdateTestResult(TestResult.PASS);
                                 qITest_GRQ_XCAP_Response.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(rsp.dStartTime, Units.uSec));
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qITest_GRQ_XCAP_Reserved, rsp, 0, MsgDecodedEnum.PwrCtrlData_Reserved, ByteInd._1st_Byte);
                                 qITest.AddTest(qITest_GRQ_XCAP_Reserved);
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                                 qITest.AddTest(qITest_GRQ_XCAP_TPS);
                                 // TDE always passes here. Its value is only recorded, and a
                                 // missing element shows up as blank in the description.
-                                qITest_GRQ_XCAP_TDE.UpdateTestResult(TestResult.Pass);
+                                qITest_GRQ_XCAP_TDE.UpdateTestResult(TestResult.PASS);
                                 qITest_GRQ_XCAP_TDE.UpdateTestDesc(string.Format("TDE field set to {0}", ObjComm.objhelper.GetQIdecodedElement(rsp.iMsgElements, MsgDecodedEnum.PwrCtrlData_TDE)?.ParamValue));
                                 qITest.AddTest(qITest_GRQ_XCAP_TDE);
                                 // TDS must still be 0 in this case.
@@ -132,19 +132,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_GRQ_XCAP_Response, rsp.GlobalPktIndex, rsp.dStartTime, rsp.dStopTime);
                             qITest.AddTest(qITest_GRQ_XCAP_Response);
                         } else {
-                            qITest_GRQ_XCAP_Response.UpdateTestResult(TestResult.Fail);
+                            qITest_GRQ_XCAP_Response.UpdateTestResult(TestResult.FAIL);
                             qITest_GRQ_XCAP_Response.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(gRQMsg.dStartTime, Units.uSec));
                             // With no reply, the request's timing is attached instead.
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_GRQ_XCAP_Response, gRQMsg.GlobalPktIndex, gRQMsg.dStartTime, gRQMsg.dStopTime);
                             qITest.AddTest(qITest_GRQ_XCAP_Response);
                         }
                     } else {
-                        qITest_GRQ_XCAP_Response.UpdateTestResult(TestResult.Fail);
+                        qITest_GRQ_XCAP_Response.UpdateTestResult(TestResult.FAIL);
                         qITest_GRQ_XCAP_Response.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                         qITest.AddTest(qITest_GRQ_XCAP_Response);
                     }
                 } else {
-                    qITest_GRQ_CAP.UpdateTestResult(TestResult.Fail);
+                    qITest_GRQ_CAP.UpdateTestResult(TestResult.FAIL);
                     qITest_GRQ_CAP.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(grqcap.dStartTime, Units.uSec));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_GRQ_CAP, grqcap.GlobalPktIndex, grqcap.dStartTime, grqcap.dStopTime);
                     qITest.AddTest(qITest_GRQ_CAP);

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                 isSuccess = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             } else if (testObj.TestResultObject.TestResult != TestResult.NA) {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return isSuccess;
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                 // with the checks added so far.
                 QIMsg grqcap = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GenericRequest && x.iMsgElements[0].ParamValue == (int)ReqCodeValue.CAP);
                 if (grqcap == null) {
-                    qITest_GRQ_CAP.UpdateTestResult(TestResult.Pass);
+                    qITest_GRQ_CAP.UpdateTestResult(TestResult.PASS);
                     qITest_GRQ_CAP.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                     qITest.AddTest(qITest_GRQ_CAP);
 
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                         QIMsg rsp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, gRQMsg, MsgDecodedEnum.QI1_7_XCAP_Support);
                         if (rsp != null) {
                             if (rsp.msgType == MsgType.Xcap) {
-                                qITest_GRQ_XCAP_Response.UpdateTestResult(TestResult.Pass);
+                                qITest_GRQ_XCAP_Response.UpdateTestResult(TestResult.PASS);
                                 qITest_GRQ_XCAP_Response.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(rsp.dStartTime, Units.uSec));
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qITest_GRQ_XCAP_Reserved, rsp, 0, MsgDecodedEnum.PwrCtrlData_Reserved, ByteInd._1st_Byte);
                                 qITest.AddTest(qITest_GRQ_XCAP_Reserved);
@@ -145,19 +145,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_GRQ_XCAP_Response, rsp.GlobalPktIndex, rsp.dStartTime, rsp.dStopTime);
                             qITest.AddTest(qITest_GRQ_XCAP_Response);
                         } else {
-                            qITest_GRQ_XCAP_Response.UpdateTestResult(TestResult.Fail);
+                            qITest_GRQ_XCAP_Response.UpdateTestResult(TestResult.FAIL);
                             qITest_GRQ_XCAP_Response.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(gRQMsg.dStartTime, Units.uSec));
                             // With no reply, the request's timing is attached instead.
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_GRQ_XCAP_Response, gRQMsg.GlobalPktIndex, gRQMsg.dStartTime, gRQMsg.dStopTime);
                             qITest.AddTest(qITest_GRQ_XCAP_Response);
                         }
                     } else {
-                        qITest_GRQ_XCAP_Response.UpdateTestResult(TestResult.Fail);
+                        qITest_GRQ_XCAP_Response.UpdateTestResult(TestResult.FAIL);
                         qITest_GRQ_XCAP_Response.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                         qITest.AddTest(qITest_GRQ_XCAP_Response);
                     }
                 } else {
-                    qITest_GRQ_CAP.UpdateTestResult(TestResult.Fail);
+                    qITest_GRQ_CAP.UpdateTestResult(TestResult.FAIL);
                     qITest_GRQ_CAP.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(grqcap.dStartTime, Units.uSec));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_GRQ_CAP, grqcap.GlobalPktIndex, grqcap.dStartTime, grqcap.dStopTime);
                     qITest.AddTest(qITest_GRQ_CAP);

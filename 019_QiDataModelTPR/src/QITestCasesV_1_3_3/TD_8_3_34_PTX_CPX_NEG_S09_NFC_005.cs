@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 this.testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC object protection and GRQ/xcap packet", -1);
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             {
                 // An empty helper list counts as a failure unless the operator marked the case not
                 // applicable, or the case was unselected without that status.
-                if (this.testObj.TestResultObject.TestResult != TestResult.NotApplicable)
+                if (this.testObj.TestResultObject.TestResult != TestResult.NA)
                 {
                     this.testCase.TestResultObject.UpdateTestResult(TestResult.FailedWithDiscrepancy);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 QIMsg cAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QMESSAGE7 && x.iMsgElements[0].ParamValue == 0x31);
                 if (cAP == null)
                 {
-                    qiparentTest.UpdateTestResult(TestResult.Passed);
+                    qiparentTest.UpdateTestResult(TestResult.PASS);
                     qiparentTest.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP", -1);
                     qITest.AddTest(qiparentTest);
                     // Only the first extended request (ID 0x32) is used. Later repeats are
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         {
                             if (XCAP.msgType == MsgType.NFC_EPP_REQUEST)
                             {
-                                qiparentTest1.UpdateTestResult(TestResult.Passed);
+                                qiparentTest1.UpdateTestResult(TestResult.PASS);
                                 qiparentTest1.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(XCAP.dStartTime, Units.Seconds), -1);
 
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qiparentTest2, XCAP, 0, MsgDecodedEnum.RESERVED, ByteInd.FirstByte);

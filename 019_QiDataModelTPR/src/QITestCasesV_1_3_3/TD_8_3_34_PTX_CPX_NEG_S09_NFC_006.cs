@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 // feature is absent.
                 if (testObj.TestResultObject.TestResult != TestResult.TestCaseIsNotApplicable)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TestIncomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         }
                         else
                         {
-                            Step4_2.UpdateTestResult(TestResult.TestIncomplete);
+                            Step4_2.UpdateTestResult(TestResult.INCOMPLETE);
                             Step4_2.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xcapmsg.dStartTime));
                             // With no reply there is no packet to point at, so the timing falls
                             // back to the request packet.
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     }
                     else
                     {
-                        Step4_2.UpdateTestResult(TestResult.TestIncomplete);
+                        Step4_2.UpdateTestResult(TestResult.INCOMPLETE);
                         Step4_2.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                         qITest.AddTest(Step4_2, true);
                     }
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 }
                 else
                 {
-                    Step4_1.UpdateTestResult(TestResult.TestIncomplete);
+                    Step4_1.UpdateTestResult(TestResult.INCOMPLETE);
                     Step4_1.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(grqmsg.dStartTime));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(Step4_1, grqmsg.GlobalPktIndex, grqmsg.dStartTime, grqmsg.dStopTime);
                     qITest.AddTest(Step4_1, true);

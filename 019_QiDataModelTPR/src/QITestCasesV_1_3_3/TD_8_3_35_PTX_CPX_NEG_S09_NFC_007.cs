@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 // not applicable.
                 if (testObj.TestResultObject.TestResult != TestResult.TestCaseIsNotApplicable)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TestIncomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         }
                         else
                         {
-                            Step4_2.UpdateTestResult(TestResult.TestIncomplete);
+                            Step4_2.UpdateTestResult(TestResult.INCOMPLETE);
                             Step4_2.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xcapmsg.dStartTime));
                             // When there is no reply, the report is anchored to the request packet
                             // instead.
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     }
                     else
                     {
-                        Step4_2.UpdateTestResult(TestResult.TestIncomplete);
+                        Step4_2.UpdateTestResult(TestResult.INCOMPLETE);
                         Step4_2.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                         qITest.AddTest(Step4_2, true);
                     }
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 }
                 else
                 {
-                    Step4_1.UpdateTestResult(TestResult.TestIncomplete);
+                    Step4_1.UpdateTestResult(TestResult.INCOMPLETE);
                     Step4_1.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(grqmsg.dStartTime));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(Step4_1, grqmsg.GlobalPktIndex, grqmsg.dStartTime, grqmsg.dStopTime);
                     qITest.AddTest(Step4_1, true);

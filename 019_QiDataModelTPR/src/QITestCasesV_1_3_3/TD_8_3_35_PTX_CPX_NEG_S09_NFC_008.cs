@@ -79,7 +79,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             {
                 // Marking the case Skipped here stops ValidateTest from later overwriting it with
                 // Incomplete when nothing was captured.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC object protection and GRQ/xcap packet");
 
             }
@@ -101,9 +101,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             }
             else
             {
-                if (testObj.TestResultObject.TestResult != TestResult.Skipped)
+                if (testObj.TestResultObject.TestResult != TestResult.SKIPPED)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 QIMsg Grqcap = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 49);
                 if (Grqcap == null)
                 {
-                    TestStep.UpdateTestResult(TestResult.Pass);
+                    TestStep.UpdateTestResult(TestResult.PASS);
                     TestStep.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                     qITest.AddTest(TestStep);
 
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         {
                             if (ResponseGRQxcap.msgType == MsgType.XCAP)
                             {
-                                ResGRQ_XCAP.UpdateTestResult(TestResult.Pass);
+                                ResGRQ_XCAP.UpdateTestResult(TestResult.PASS);
                                 ResGRQ_XCAP.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(ResponseGRQxcap.dStartTime));
 
                                 // Byte B5 of the XCAP reserved field must be 0x00.
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             }
                             else
                             {
-                                ResGRQ_XCAP.UpdateTestResult(TestResult.Fail);
+                                ResGRQ_XCAP.UpdateTestResult(TestResult.FAIL);
                                 ResGRQ_XCAP.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(GRQxcap.dStartTime));
                             }
                             // Reached for both the XCAP and non-XCAP response, so the timing
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         }
                         else
                         {
-                            ResGRQ_XCAP.UpdateTestResult(TestResult.Incomplete);
+                            ResGRQ_XCAP.UpdateTestResult(TestResult.INCOMPLETE);
                             ResGRQ_XCAP.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(GRQxcap.dStartTime));
                             // With no response, the timing falls back to the GRQ/XCAP request
                             // packet.
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     }
                     else
                     {
-                        ResGRQ_XCAP.UpdateTestResult(TestResult.Incomplete);
+                        ResGRQ_XCAP.UpdateTestResult(TestResult.INCOMPLETE);
                         ResGRQ_XCAP.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                         qITest.AddTest(ResGRQ_XCAP);
                     }
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 }
                 else
                 {
-                    TestStep.UpdateTestResult(TestResult.Incomplete);
+                    TestStep.UpdateTestResult(TestResult.INCOMPLETE);
                     TestStep.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(Grqcap.dStartTime));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(TestStep, Grqcap.GlobalPktIndex, Grqcap.dStartTime, Grqcap.dStopTime);
                     qITest.AddTest(TestStep);

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             {
                 // A Skipped result keeps the no-capture branch of ValidateTest from replacing it
                 // with Incomplete.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC object protection and GRQ/xcap packet");
 
             }
@@ -102,9 +102,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             {
                 // No capture and no skip means the setup did not deliver the messages, so the case
                 // is Incomplete.
-                if (testObj.TestResultObject.TestResult != TestResult.Skipped)
+                if (testObj.TestResultObject.TestResult != TestResult.SKIPPED)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 QIMsg Grqcap = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 49);
                 if (Grqcap == null)
                 {
-                    TestStep.UpdateTestResult(TestResult.Pass);
+                    TestStep.UpdateTestResult(TestResult.PASS);
                     TestStep.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                     qITest.AddTest(TestStep);
 
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         {
                             if (ResponseGRQxcap.msgType == MsgType.XCAP)
                             {
-                                ResGRQ_XCAP.UpdateTestResult(TestResult.Pass);
+                                ResGRQ_XCAP.UpdateTestResult(TestResult.PASS);
                                 ResGRQ_XCAP.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(ResponseGRQxcap.dStartTime));
 
                                 // The reserved byte B5 of the XCAP must read 0x00.
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             }
                             else
                             {
-                                ResGRQ_XCAP.UpdateTestResult(TestResult.Fail);
+                                ResGRQ_XCAP.UpdateTestResult(TestResult.FAIL);
                                 ResGRQ_XCAP.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(GRQxcap.dStartTime));
                             }
                             // Runs for both the XCAP and non-XCAP response types, so the reported
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         }
                         else
                         {
-                            ResGRQ_XCAP.UpdateTestResult(TestResult.Incomplete);
+                            ResGRQ_XCAP.UpdateTestResult(TestResult.INCOMPLETE);
                             ResGRQ_XCAP.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(GRQxcap.dStartTime));
                             // With no response, the timing is taken from the request packet
                             // instead.
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     }
                     else
                     {
-                        ResGRQ_XCAP.UpdateTestResult(TestResult.Incomplete);
+                        ResGRQ_XCAP.UpdateTestResult(TestResult.INCOMPLETE);
                         ResGRQ_XCAP.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                         qITest.AddTest(ResGRQ_XCAP);
                     }
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 }
                 else
                 {
-                    TestStep.UpdateTestResult(TestResult.Incomplete);
+                    TestStep.UpdateTestResult(TestResult.INCOMPLETE);
                     TestStep.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(Grqcap.dStartTime));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(TestStep, Grqcap.GlobalPktIndex, Grqcap.dStartTime, Grqcap.dStopTime);
                     qITest.AddTest(TestStep);

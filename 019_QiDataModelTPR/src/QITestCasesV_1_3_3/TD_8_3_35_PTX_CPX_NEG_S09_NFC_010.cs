@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 QIMsg GRQ_CAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QI_IDENTIFICATION && x.iMsgElements[0].ParamValue == 0x31);
                 if (GRQ_CAP == null)
                 {
-                    test1.UpdateTestResult(TestResult.PASSED);
+                    test1.UpdateTestResult(TestResult.PASS);
                     test1.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP", -1);
                     qITest.AddTest(test1);
 
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         {
                             if (xcap_pkt.msgType == MsgType.XCAP)
                             {
-                                test2.UpdateTestResult(TestResult.PASSED);
+                                test2.UpdateTestResult(TestResult.PASS);
                                 test2.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(xcap_pkt.dStartTime), -1);
 
                                 #region TD_8_3_35 : Verify Reserved bits in XCAP
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             }
                             else
                             {
-                                test2.UpdateTestResult(TestResult.FAILED);
+                                test2.UpdateTestResult(TestResult.FAIL);
                                 test2.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(GRQ_XCAP.dStartTime), -1);
 
                             }

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             }
             else if (!testObj.TestResultObject.TestResult.Equals(TestResult.NotSelected))
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -145,13 +145,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 {
                     if (EPTs.Count >= 10)
                     {
-                        ts1.UpdateTestResult(TestResult.Pass);
+                        ts1.UpdateTestResult(TestResult.PASS);
                         ts1.UpdateTestDesc(string.Format("Tester sent {0} EPT/ptxnfc packets before SS packet at ", EPTs.Count) + EPTs.First().dStartTime.FormatTime(Units.ms));
                         qITest.AddTest(ts1);
                     }
                     else
                     {
-                        ts1.UpdateTestResult(TestResult.Fail);
+                        ts1.UpdateTestResult(TestResult.FAIL);
                         ts1.UpdateTestDesc("Tester failed to send 10 EPT/ptxnfc packets before SS packet");
                         qITest.AddTest(ts1);
                     }
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 #endregion
 
                 #region Step 2
-                if (ts1.TestResult == TestResult.Pass)
+                if (ts1.TestResult == TestResult.PASS)
                 {
                     // GRQ/CAP is identified by a first element of 49 and GRQ/XCAP by 50. Only the
                     // first match of each is used.
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
                         if (GRQ_XCAP != null)
                         {
-                            ts2.UpdateTestResult(TestResult.Pass);
+                            ts2.UpdateTestResult(TestResult.PASS);
                             ts2.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                             qITest.AddTest(ts2);
 
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             {
                                 if (GRQ_XCAP_Response.msgType == MsgType.MSG_XCAP)
                                 {
-                                    ts3.UpdateTestResult(TestResult.Pass);
+                                    ts3.UpdateTestResult(TestResult.PASS);
                                     ts3.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + GRQ_XCAP_Response.dStartTime.FormatTime(Units.ms));
 
                                     //Validate the reserved bits are 0 here
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             }
                             else
                             {
-                                ts3.UpdateTestResult(TestResult.Fail);
+                                ts3.UpdateTestResult(TestResult.FAIL);
                                 ts3.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + GRQ_XCAP.dStartTime.FormatTime(Units.ms));
 
                                 #region sendtoips
@@ -229,14 +229,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         }
                         else
                         {
-                            ts3.UpdateTestResult(TestResult.Fail);
+                            ts3.UpdateTestResult(TestResult.FAIL);
                             ts3.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                             qITest.AddTest(ts3);
                         }
                     }
                     else
                     {
-                        ts2.UpdateTestResult(TestResult.Fail);
+                        ts2.UpdateTestResult(TestResult.FAIL);
                         ts2.UpdateTestDesc("GRQ/CAP is observed at " + GRQ_CAP.dStartTime.FormatTime(Units.ms));
 
                         #region sendtoips
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 else
                 {
                     ts1.UpdateTestDesc("Tester failed to send sequence of 10 EPT/ptxnfc packets");
-                    ts1.UpdateTestResult(TestResult.Fail);
+                    ts1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(ts1);
                 }
                 #endregion

@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         // test1 INCONCLUSIVE, but the remaining checks still run.
                         if (epttype.ParamValue == 0x0E)
                         {
-                            test1.UpdateTestResult(TestResult.PASSED);
+                            test1.UpdateTestResult(TestResult.PASS);
                             test1.UpdateTestDesc("Tester sent EPT/ptxnfc data packet at " +
                                 StaticHelpers.FormatTime(Illegal_pkt.dStartTime), -1);
                         }
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                                 // the EPT, the base station is taken to have never removed power,
                                 // and test2 fails.
                                 test2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                test2.UpdateTestResult(TestResult.FAILED);
+                                test2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(test2);

@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bRetval;
@@ -162,12 +162,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             // tester loaded as payload before starting.
                             if (EPT_HDR.ParamValue == 0x0E)
                             {
-                                qITestResult1.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                                qITestResult1.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 qITestResult1.UpdateTestDesc("Tester sent EPT/ptxnfc data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.m_Sec));
                             }
                             else
                             {
-                                qITestResult1.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                                qITestResult1.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 qITestResult1.UpdateTestDesc("Tester unable to send EPT/ptxnfc data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.m_Sec));
                             }
                             qITest.AddTest(qITestResult1);
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                                 if (dblDetachTime > 60)
                                 {
                                     qITestResult2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    qITestResult2.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                                    qITestResult2.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                     if (SetStateDetachedMsg != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, TermMsg.GlobalPktIndex, TermMsg.dStartTime, SetStateDetachedMsg.dStartTime);
                                 }
@@ -227,13 +227,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             else
                             {
                                 qITestResult2.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITestResult2.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                                qITestResult2.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 qITest.AddTest(qITestResult2);
                             }
                         }
                         else
                         {
-                            qITestResult1.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                            qITestResult1.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                             qITestResult1.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
                             qITest.AddTest(qITestResult1);
                         }
@@ -241,14 +241,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     else
                     {
                         qITestResult1.UpdateTestDesc("Tester unable to send EPT packets,Verify the setup and re run");
-                        qITestResult1.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                        qITestResult1.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                         qITest.AddTest(qITestResult1);
                     }
                 }
                 else
                 {
                     qITestResult1.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
-                    qITestResult1.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                    qITestResult1.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                     qITest.AddTest(qITestResult1);
                 }
             }

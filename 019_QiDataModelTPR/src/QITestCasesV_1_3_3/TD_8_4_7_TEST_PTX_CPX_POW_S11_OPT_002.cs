@@ -84,7 +84,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.TEST_INCOMPLETE);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal;
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 {
                     // Marked completed before the packet lookup; the branch below downgrades it to
                     // failed if the packet is missing.
-                    qITest1.UpdateTestResult(TestResult.TEST_COMPLETED);
+                    qITest1.UpdateTestResult(TestResult.Completed);
                     QIMsg qIMsg_RP = this.ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_Power, MsgType.MPP_RP0, 1);
                     if (qIMsg_RP != null)
                     {
@@ -129,13 +129,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         // incomplete, not failed.
                         if (listCHSPwr.Count >= 3)
                         {
-                            qITest2.UpdateTestResult(TestResult.TEST_COMPLETED);
+                            qITest2.UpdateTestResult(TestResult.Completed);
                             // Uses the first CHS packet's index and time for both the start and
                             // the end of the marker.
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, listCHSPwr.First().GlobalPktIndex, listCHSPwr.First().dStartTime, listCHSPwr.First().dStartTime);
                         }
                         else
-                            qITest2.UpdateTestResult(TestResult.TEST_INCOMPLETE);
+                            qITest2.UpdateTestResult(TestResult.INCOMPLETE);
 
                         qITest2.UpdateTestDesc("Tester sent " + listCHSPwr.Count.ToString() + " CHS packets", -1);
                         qITest.AddTest(qITest2, true);
@@ -146,12 +146,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         else
                         {
                             qITest3.UpdateTestDesc("BSUT could not enter into Configuration Phase.", -1);
-                            qITest3.UpdateTestResult(TestResult.TEST_INCOMPLETE);
+                            qITest3.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                         qITest.AddTest(qITest3, true);
                     }
                     else{
-                        qITest1.UpdateTestResult(TestResult.TEST_FAILED);
+                        qITest1.UpdateTestResult(TestResult.FAIL);
                         qITest1.UpdateTestDesc("Tester failed to send RP/0 Packet .", -1);
                         qITest.AddTest(qITest1, true);
                     }
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 else {
 
                     qITest1.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.", -1);
-                    qITest1.UpdateTestResult(TestResult.TEST_FAILED);
+                    qITest1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITest1, true);
                 }
 

@@ -80,7 +80,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.TEST_INCOMPLETE);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal;
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 {
                     // Marked completed first; it becomes failed below if the RP/0 packet is
                     // missing.
-                    qITest1.UpdateTestResult(TestResult.TEST_COMPLETED);
+                    qITest1.UpdateTestResult(TestResult.Completed);
                     QIMsg qIMsg_RP = this.ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_Power, MsgType.MPP_RP0, 1);
                     if (qIMsg_RP != null)
                     {
@@ -123,11 +123,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             // incomplete, not failed.
                             if (listProp1O.Count >= 3)
                             {
-                                qITest2.UpdateTestResult(TestResult.TEST_COMPLETED);
+                                qITest2.UpdateTestResult(TestResult.Completed);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, listProp1O.First().GlobalPktIndex, listProp1O.First().dStartTime, listProp1O.First().dStartTime);
                             }
                             else
-                                qITest2.UpdateTestResult(TestResult.TEST_INCOMPLETE);
+                                qITest2.UpdateTestResult(TestResult.INCOMPLETE);
 
                             qITest2.UpdateTestDesc("Tester sent " + listProp1O.Count.ToString() + " PROP/1o packets", -1);
                         }
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             qITest2.UpdateTestDesc("BSUT could not enter into Calibration Phase.", -1);
                             // A missing calibration phase makes the step incomplete, because the
                             // packet count could not be checked.
-                            qITest2.UpdateTestResult(TestResult.TEST_INCOMPLETE);
+                            qITest2.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                         qITest.AddTest(qITest2, true);
 
@@ -146,13 +146,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         else
                         {
                             qITest3.UpdateTestDesc("BSUT could not enter into Configuration Phase.", -1);
-                            qITest3.UpdateTestResult(TestResult.TEST_INCOMPLETE);
+                            qITest3.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                         qITest.AddTest(qITest3, true);
                     }
                     else
                     {
-                        qITest1.UpdateTestResult(TestResult.TEST_FAILED);
+                        qITest1.UpdateTestResult(TestResult.FAIL);
                         qITest1.UpdateTestDesc("Tester failed to send RP/0 Packet .", -1);
                         qITest.AddTest(qITest1, true);
                     }
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 {
 
                     qITest1.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.", -1);
-                    qITest1.UpdateTestResult(TestResult.TEST_FAILED);
+                    qITest1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITest1, true);
                 }
 

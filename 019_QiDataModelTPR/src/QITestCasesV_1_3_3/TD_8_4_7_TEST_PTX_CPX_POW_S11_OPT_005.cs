@@ -108,7 +108,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 if (RP_0sentphase != null)
                 {
                     //1.Verify RP/0 packet
-                    phaseResult.UpdateTestResult(TestResult.Passed);
+                    phaseResult.UpdateTestResult(TestResult.PASS);
                     QIMsg powertransferpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(RP_0sentphase, MsgType.RP_0);
                     if (powertransferpkt != null)
                     {
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             // two PROP_40 packets report "Tester sent 2 PROP/2e packets" with NA.
                             if (matchingPackets.Count >= 3)
                             {
-                                subtest1.UpdateTestResult(TestResult.Passed);
+                                subtest1.UpdateTestResult(TestResult.PASS);
                                 // Start and end timing are both set to the first matching packet's
                                 // start time.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subtest1, matchingPackets.First().GlobalPktIndex, matchingPackets.First().dStartTime, matchingPackets.First().dStartTime);
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     }
                     else
                     {
-                        phaseResult.UpdateTestResult(TestResult.Failed);
+                        phaseResult.UpdateTestResult(TestResult.FAIL);
                         phaseResult.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(phaseResult, true);
                     }
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 else
                 {
                     phaseResult.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    phaseResult.UpdateTestResult(TestResult.Failed);
+                    phaseResult.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(phaseResult, true);
                 }
             }

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 if (RP_0sentphase != null)
                 {
                     //1.Verify RP/0 packet
-                    phaseResult.UpdateTestResult(TestResult.Passed);
+                    phaseResult.UpdateTestResult(TestResult.PASS);
                     QIMsg powertransferpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(RP_0sentphase, MsgType.RP_0);
                     if (powertransferpkt != null)
                     {
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             // count is still reported in the description.
                             if (matchingPackets.Count >= 3)
                             {
-                                subtest1.UpdateTestResult(TestResult.Passed);
+                                subtest1.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subtest1, matchingPackets.First().GlobalPktIndex, matchingPackets.First().dStartTime, matchingPackets.First().dStartTime);
                             }
                             else
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     }
                     else
                     {
-                        phaseResult.UpdateTestResult(TestResult.Failed);
+                        phaseResult.UpdateTestResult(TestResult.FAIL);
                         phaseResult.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(phaseResult, true);
                     }
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 else
                 {
                     phaseResult.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    phaseResult.UpdateTestResult(TestResult.Failed);
+                    phaseResult.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(phaseResult, true);
                 }
             }

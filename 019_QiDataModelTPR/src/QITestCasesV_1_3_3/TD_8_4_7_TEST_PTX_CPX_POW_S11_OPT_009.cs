@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 var qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 0, MsgType.Resonant_Freq_Phase_RP0);
                 if (qIPhaseControl != null)
                 {
-                    qITestResult.UpdateTestResult(TestResult.Pass);
+                    qITestResult.UpdateTestResult(TestResult.PASS);
                     var packet = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Resonant_Freq_Phase_RP0);
                     if (packet != null)
                     {
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             // reported.
                             if (allprops5.Count >= 3)
                             {
-                                qITestResult2.UpdateTestResult(TestResult.Pass);
+                                qITestResult2.UpdateTestResult(TestResult.PASS);
                                 // Start and end timing both use the first PROP/5 packet's start
                                 // time, pointing the result at that single packet.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, allprops5.First().GlobalPktIndex, allprops5.First().dStartTime, allprops5.First().dStartTime);
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Fail);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(qITestResult);
                     }
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 else
                 {
                     qITestResult.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITestResult);
                 }
             }

@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(test01, qisCount.First().GlobalPktIndex, qisCount.First().dStartTime, qisCount.First().dStartTime);
                             }
                             else
-                                test01.UpdateTestResult(TestResult.INVALID);
+                                test01.UpdateTestResult(TestResult.Invalid);
 
                             // The count is reported whether the check passed or not.
                             test01.UpdateTestDesc("Tester sent " + qisCount.Count().ToString() + " Reserved packets", -1);
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         else
                         {
                             test01.UpdateTestDesc("BSUT could not enter into Calibration Phase.", -1);
-                            test01.UpdateTestResult(TestResult.INVALID);
+                            test01.UpdateTestResult(TestResult.Invalid);
                         }
                         qITest.AddTest(test01, true);
                         //Verify ID Packet
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         else
                         {
                             test02.UpdateTestDesc("BSUT could not enter into Configuration Phase.", -1);
-                            test02.UpdateTestResult(TestResult.INVALID);
+                            test02.UpdateTestResult(TestResult.Invalid);
                         }
                         qITest.AddTest(test02, true);
                     }

@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 {
                     // Marked failed first. The else branch overwrites this with a pass when the
                     // phase has no RP packet.
-                    verifyRP.UpdateTestResult(TestResult.E_FailedTest);
+                    verifyRP.UpdateTestResult(TestResult.E_Fail_);
                     QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(powtransphase, MsgType.RP, 1);
                     if (qIMsg != null)
                     {
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             // the outcome cannot be judged, so it is not determined.
                             if (qIMsgs.Count >= 3)
                             {
-                                verifyReservedpkts.UpdateTestResult(TestResult.E_FailedTest);
+                                verifyReservedpkts.UpdateTestResult(TestResult.E_Fail_);
                                 // Points the result at the first reserved packet. Its start time
                                 // is passed as both the start and the end of the marked span.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(verifyReservedpkts, qIMsgs.First().GlobalPktIndex,qIMsgs.First().dStartTime, qIMsgs.First().dStartTime);
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     }
                     else
                     {
-                        verifyRP.UpdateTestResult(TestResult.E_PassTest);
+                        verifyRP.UpdateTestResult(TestResult.e_Pass);
                         verifyRP.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(verifyRP, true);
                     }
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 else
                 {
                     verifyRP.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    verifyRP.UpdateTestResult(TestResult.E_PassTest);
+                    verifyRP.UpdateTestResult(TestResult.e_Pass);
                     qITest.AddTest(verifyRP, true);
                 }
 
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 // Entering power transfer with RP is the failing case. Its absence passes.
                 if (powtransphase != null)
                 {
-                    verifyRP.UpdateTestResult(TestResult.E_FailedTest);
+                    verifyRP.UpdateTestResult(TestResult.E_Fail_);
                     QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(powtransphase, MsgType.RP, 1);
                     if (qIMsg != null)
                     {
@@ -321,7 +321,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             // Fewer gives "not determined".
                             if (qIMsgs.Count >= 3)
                             {
-                                verifyReservedpkts.UpdateTestResult(TestResult.E_FailedTest);
+                                verifyReservedpkts.UpdateTestResult(TestResult.E_Fail_);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(verifyReservedpkts,qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStartTime);
                             }
                             else
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     }
                     else
                     {
-                        verifyRP.UpdateTestResult(TestResult.E_PassTest);
+                        verifyRP.UpdateTestResult(TestResult.e_Pass);
                         verifyRP.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(verifyRP, true);
                     }
@@ -363,7 +363,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 else
                 {
                     verifyRP.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    verifyRP.UpdateTestResult(TestResult.E_PassTest);
+                    verifyRP.UpdateTestResult(TestResult.e_Pass);
                     qITest.AddTest(verifyRP, true);
                 }
 
@@ -485,7 +485,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 // Entering power transfer with RP is the failing case. Its absence passes.
                 if (powtransphase != null)
                 {
-                    verifyRP.UpdateTestResult(TestResult.E_FailedTest);
+                    verifyRP.UpdateTestResult(TestResult.E_Fail_);
                     QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(powtransphase, MsgType.RP, 1);
                     if (qIMsg != null)
                     {
@@ -501,7 +501,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             // Fewer gives "not determined".
                             if (qIMsgs.Count >= 3)
                             {
-                                verifyReservedpkts.UpdateTestResult(TestResult.E_FailedTest);
+                                verifyReservedpkts.UpdateTestResult(TestResult.E_Fail_);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(verifyReservedpkts,qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStartTime);
                             }
                             else
@@ -534,7 +534,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     }
                     else
                     {
-                        verifyRP.UpdateTestResult(TestResult.E_PassTest);
+                        verifyRP.UpdateTestResult(TestResult.e_Pass);
                         verifyRP.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(verifyRP, true);
                     }
@@ -543,7 +543,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 else
                 {
                     verifyRP.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    verifyRP.UpdateTestResult(TestResult.E_PassTest);
+                    verifyRP.UpdateTestResult(TestResult.e_Pass);
                     qITest.AddTest(verifyRP, true);
                 }
 

@@ -46,7 +46,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // default.
                 Enum.TryParse(property.SelectedComboBoxValue, out TestResult result);
                 rawpackettest.TestResult = result;
-                if (rawpackettest.TestResult == TestResult.Passed) rawpackettest.UpdateTestDesc("");
+                if (rawpackettest.TestResult == TestResult.PASS) rawpackettest.UpdateTestDesc("");
                 else rawpackettest.UpdateTestDesc("");
 
                 testCase.TestResultObject.AddTest(rawpackettest);

@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testObj.TestResultObject.TestResult = TestResult.NOT_SELECTED;
+                testObj.TestResultObject.TestResult = TestResult.NotSelected;
                 testObj.TestResultObject.UpdateTestDesc("Test case is applicable to EPP with PTx having potential load power <15W or EPP5 BSUT's.",-1);
             }
             return bRetVal;
@@ -163,12 +163,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                 // NOT_SELECTED, set by ExecuteTestcase for unsupported profiles, is reset to
                 // NOT_STARTED here, and validation returns without grading.
-                if (testObj.TestResultObject.TestResult == TestResult.NOT_SELECTED)//test is not applicable
+                if (testObj.TestResultObject.TestResult == TestResult.NotSelected)//test is not applicable
                 {
                     testObj.TestResultObject.TestResult = TestResult.NOT_STARTED;
                     return false;
                 }
-                else if (testObj.TestResultObject.TestResult != TestResult.PASSED)
+                else if (testObj.TestResultObject.TestResult != TestResult.PASS)
                 {
                     QITestResult SRQ_FskMax = new QITestResult("TD_7_2_1 : Difference of the average cycle lengths", 1);
                     QITestResult STDEV_op = new QITestResult("TD_7_2_1 : standard deviation of f_op", 2);
@@ -218,12 +218,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             if (QirespFSK.msgType == MsgType.NAK)//Nak Received
                                             {
                                                 FskresponseResult = true;
-                                                SRQFskPacketValidation.UpdateTestResult(TestResult.PASSED);
+                                                SRQFskPacketValidation.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 FskresponseResult = false;
-                                                SRQFskPacketValidation.UpdateTestResult(TestResult.FAILED);
+                                                SRQFskPacketValidation.UpdateTestResult(TestResult.FAIL);
                                             }
                                             SRQFskPacketValidation.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", QirespFSK.msgType, StaticHelpers.FormatTime(QirespFSK.dStartTime, Units.USecs)));
 
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         else
                                         {
                                             FskresponseResult = false;
-                                            SRQFskPacketValidation.UpdateTestResult(TestResult.FAILED);
+                                            SRQFskPacketValidation.UpdateTestResult(TestResult.FAIL);
                                             SRQFskPacketValidation.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
                                         testObj.TestResultObject.AddTest(SRQFskPacketValidation);
@@ -317,25 +317,25 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // result of 45.0 becomes -45.0 and passes, while a
                                                 // raw -45.0 becomes 45.0 and fails.
                                                 if (TA1a >= -63.25 && TA1a <= -30.25)
-                                                    SRQ_FskMax.UpdateTestResult(TestResult.PASSED);
+                                                    SRQ_FskMax.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    SRQ_FskMax.UpdateTestResult(TestResult.FAILED);
+                                                    SRQ_FskMax.UpdateTestResult(TestResult.FAIL);
 
                                                 SRQ_FskMax.UpdateTestDesc("Difference of the average cycle lengths is :" + TA1a.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
 
                                                 if (STDEV_f_op <= 8)
-                                                    STDEV_op.UpdateTestResult(TestResult.PASSED);
+                                                    STDEV_op.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    STDEV_op.UpdateTestResult(TestResult.FAILED);
+                                                    STDEV_op.UpdateTestResult(TestResult.FAIL);
 
                                                 STDEV_op.UpdateTestDesc("standard deviation of f_op is :" + STDEV_f_op.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
 
                                                 if (STDEV_f_mod <= 8)
-                                                    STDEV_mod.UpdateTestResult(TestResult.PASSED);
+                                                    STDEV_mod.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    STDEV_mod.UpdateTestResult(TestResult.FAILED);
+                                                    STDEV_mod.UpdateTestResult(TestResult.FAIL);
 
                                                 STDEV_mod.UpdateTestDesc("standard deviation of f_mod is :" + STDEV_f_mod.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
@@ -349,7 +349,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // PASSED after the first grading. Other modes keep
                                                 // the first result as final.
                                                 if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.TPUT_MIRROR_8200)
-                                                    if (testCase.TestResultObject.TestResult != TestResult.PASSED)
+                                                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                                     {
                                                         //as decoder did not fetch proper data , may be waveform is saved before finishing acquisiton, so retry once
                                                         testObj.TestResultObject.ResetTestResults();
@@ -419,25 +419,25 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                             // value at either bound, such as exactly -63.25 or
                                                             // -30.25, passes.
                                                             if (TA1a >= -63.25 && TA1a <= -30.25)
-                                                                SRQ_FskMax.UpdateTestResult(TestResult.PASSED);
+                                                                SRQ_FskMax.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                SRQ_FskMax.UpdateTestResult(TestResult.FAILED);
+                                                                SRQ_FskMax.UpdateTestResult(TestResult.FAIL);
 
                                                             SRQ_FskMax.UpdateTestDesc("Difference of the average cycle lengths is :" + TA1a.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
 
                                                             if (STDEV_f_op <= 8)
-                                                                STDEV_op.UpdateTestResult(TestResult.PASSED);
+                                                                STDEV_op.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                STDEV_op.UpdateTestResult(TestResult.FAILED);
+                                                                STDEV_op.UpdateTestResult(TestResult.FAIL);
 
                                                             STDEV_op.UpdateTestDesc("standard deviation of f_op is :" + STDEV_f_op.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
 
                                                             if (STDEV_f_mod <= 8)
-                                                                STDEV_mod.UpdateTestResult(TestResult.PASSED);
+                                                                STDEV_mod.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                STDEV_mod.UpdateTestResult(TestResult.FAILED);
+                                                                STDEV_mod.UpdateTestResult(TestResult.FAIL);
 
                                                             STDEV_mod.UpdateTestDesc("standard deviation of f_mod is :" + STDEV_f_mod.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
@@ -463,7 +463,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         }
                                         else
                                         {
-                                            testObj.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                                            testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testObj.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
@@ -485,7 +485,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 testObj.TestResultObject.UpdateTestDesc("Unable to enter Negotiation phase.");
                             }
                         }
-                        else if (testCase.TestResultObject.TestResult != TestResult.PASSED)
+                        else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                         {
                             testObj.TestResultObject.UpdateTestResult(TestResult.INVALID_DATA);
                             testObj.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

@@ -253,7 +253,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // A not-applicable case is reported as SKIP and is never evaluated.
                 if (testObj.TestResultObject.TestResult == TestResult.NOTAPPLICABLE)
-                    testObj.TestResultObject.TestResult = TestResult.SKIP;
+                    testObj.TestResultObject.TestResult = TestResult.SKIPPED;
                 else
                 {
                     // A result that is already PASS is not evaluated again.

@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testObj.TestResultObject.TestResult = TestResult.NotApplicable;
+                testObj.TestResultObject.TestResult = TestResult.NA;
                 testObj.TestResultObject.UpdateTestDesc("Test case is applicable to EPP with PTx having potential load power <15W or EPP5 BSUT's.");
             }
             return returnval;
@@ -213,12 +213,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         public bool ValidateTest()
         {
             bool returnval = false;
-            if (testObj.TestResultObject.TestResult == TestResult.NotApplicable)
+            if (testObj.TestResultObject.TestResult == TestResult.NA)
             {
                 testObj.TestResultObject.TestResult = TestResult.Complete;
                 return returnval;
             }
-            if (testObj.TestResultObject.TestResult == TestResult.Pass)
+            if (testObj.TestResultObject.TestResult == TestResult.PASS)
             {
                 return returnval;
             }
@@ -257,19 +257,19 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         if (msgresponse.msgType == MsgType.ACK)
                                         {
                                             response_recevied = true;
-                                            result3.UpdateTestResult(TestResult.Pass);
+                                            result3.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
                                             response_recevied = false;
-                                            result3.UpdateTestResult(TestResult.Fail);
+                                            result3.UpdateTestResult(TestResult.FAIL);
                                         }
                                         result3.UpdateTestDesc(String.Format("Received {0} response for SRQ/fsk packet at {1}", msgresponse.msgType, StaticHelpers.FormatTime(msgresponse.dStartTime, FWUnits.TimeStampUnitInms)));
                                     }
                                     else
                                     {
                                         response_recevied = false;
-                                        result3.UpdateTestResult(TestResult.Fail);
+                                        result3.UpdateTestResult(TestResult.FAIL);
                                         result3.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                     }
                                     testObj.TestResultObject.AddTest(result3, true);
@@ -335,21 +335,21 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             // lies within [-63.25, -30.25].
                                             TimeDiff = -TimeDiff;
                                             if (TimeDiff >= -63.25 && TimeDiff <= -30.25)
-                                                result.UpdateTestResult(TestResult.Pass);
+                                                result.UpdateTestResult(TestResult.PASS);
                                             else
-                                                result.UpdateTestResult(TestResult.Fail);
+                                                result.UpdateTestResult(TestResult.FAIL);
                                             result.UpdateTestDesc("Difference of the average cycle lengths is :" + TimeDiff.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
                                             if (f_op_sd <= 8)
-                                                result1.UpdateTestResult(TestResult.Pass);
+                                                result1.UpdateTestResult(TestResult.PASS);
                                             else
-                                                result1.UpdateTestResult(TestResult.Fail);
+                                                result1.UpdateTestResult(TestResult.FAIL);
                                             result1.UpdateTestDesc("standard deviation of f_op is :" + f_op_sd.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                                             if (f_mod_sd <= 8)
-                                                result2.UpdateTestResult(TestResult.Pass);
+                                                result2.UpdateTestResult(TestResult.PASS);
                                             else
-                                                result2.UpdateTestResult(TestResult.Fail);
+                                                result2.UpdateTestResult(TestResult.FAIL);
                                             result2.UpdateTestDesc("standard deviation of f_mod is :" + f_mod_sd.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                                             testObj.TestResultObject.AddTest(result, true);
@@ -362,7 +362,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // is measured a second time from the raw coil
                                                 // samples. ResetTestResults clears the first set of
                                                 // results so that only the retry is reported.
-                                                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                                 {
                                                     testObj.TestResultObject.ResetTestResults();
                                                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestCaseEnum + " using CoilFullSample Data");
@@ -408,21 +408,21 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                                             TimeDiff = -TimeDiff;
                                                             if (TimeDiff >= -63.25 && TimeDiff <= -30.25)
-                                                                result.UpdateTestResult(TestResult.Pass);
+                                                                result.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                result.UpdateTestResult(TestResult.Fail);
+                                                                result.UpdateTestResult(TestResult.FAIL);
                                                             result.UpdateTestDesc("Difference of the average cycle lengths is :" + TimeDiff.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
                                                             if (f_op_sd <= 8)
-                                                                result1.UpdateTestResult(TestResult.Pass);
+                                                                result1.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                result1.UpdateTestResult(TestResult.Fail);
+                                                                result1.UpdateTestResult(TestResult.FAIL);
                                                             result1.UpdateTestDesc("standard deviation of f_op is :" + f_op_sd.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                                                             if (f_mod_sd <= 8)
-                                                                result2.UpdateTestResult(TestResult.Pass);
+                                                                result2.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                result2.UpdateTestResult(TestResult.Fail);
+                                                                result2.UpdateTestResult(TestResult.FAIL);
                                                             result2.UpdateTestDesc("standard deviation of f_mod is :" + f_mod_sd.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                                                             testObj.TestResultObject.AddTest(result, true);
@@ -455,7 +455,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     }
                                     else
                                     {
-                                        testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                        testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                         testObj.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                     }
                                 }
@@ -481,7 +481,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     {
                         // When the log is missing, a result that has already passed is kept, and
                         // anything else is marked Invalid.
-                        if(testCase.TestResultObject.TestResult != TestResult.Pass)
+                        if(testCase.TestResultObject.TestResult != TestResult.PASS)
                             {
                             testObj.TestResultObject.UpdateTestResult(TestResult.Invalid);
                             testObj.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once");

@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testObj.TestResultObject.TestResult = TestResult.NotApplicable;
+                testObj.TestResultObject.TestResult = TestResult.NA;
                 testObj.TestResultObject.UpdateTestDesc("Test case is applicable to EPP with PTx having potential load power <15W or EPP5 BSUT's.");
             }
             return result;
@@ -201,11 +201,11 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             bool result = false;
             try
             {
-                if (testObj.TestResultObject.TestResult != TestResult.NotApplicable)
+                if (testObj.TestResultObject.TestResult != TestResult.NA)
                 {
                     // A result that is already Pass skips every check, and a later branch sets
                     // Pass again and returns false.
-                    if (testObj.TestResultObject.TestResult != TestResult.Pass)
+                    if (testObj.TestResultObject.TestResult != TestResult.PASS)
                     {
                         // The numbers 1 to 4 give the sub-result ids. SRQfskResult is always
                         // added, while the three timing results are added only once timing has
@@ -253,19 +253,19 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 if (SRQFSKResmsg.msgType == MsgType.Negotiation_Complete_Packet)
                                                 {
                                                     isSRQFSKSucess = true;
-                                                    SRQfskResult.UpdateTestResult(TestResult.Pass);
+                                                    SRQfskResult.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 else
                                                 {
                                                     isSRQFSKSucess = false;
-                                                    SRQfskResult.UpdateTestResult(TestResult.Fail);
+                                                    SRQfskResult.UpdateTestResult(TestResult.FAIL);
                                                 }
                                                 SRQfskResult.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", SRQFSKResmsg.msgType, StaticHelpers.FormatTime(SRQFSKResmsg.dStartTime, Units.MiliSecond_ms)));
                                             }
                                             else
                                             {
                                                 isSRQFSKSucess = false;
-                                                SRQfskResult.UpdateTestResult(TestResult.Fail);
+                                                SRQfskResult.UpdateTestResult(TestResult.FAIL);
                                                 SRQfskResult.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                             }
                                             testObj.TestResultObject.AddTest(SRQfskResult);
@@ -338,25 +338,25 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                     // T1 - T2 must lie between -63.25 ns and -30.25 ns,
                                                     // both ends included.
                                                     if (diff >= -63.25 && diff <= -30.25)
-                                                        diffTest.UpdateTestResult(TestResult.Pass);
+                                                        diffTest.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        diffTest.UpdateTestResult(TestResult.Fail);
+                                                        diffTest.UpdateTestResult(TestResult.FAIL);
 
                                                     diffTest.UpdateTestDesc("Difference of the average cycle lengths is :" + diff.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
                                                     // Both standard deviations, in ns, pass at 8 or
                                                     // less.
                                                     if (op_std <= 8)
-                                                        Stdfop.UpdateTestResult(TestResult.Pass);
+                                                        Stdfop.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        Stdfop.UpdateTestResult(TestResult.Fail);
+                                                        Stdfop.UpdateTestResult(TestResult.FAIL);
 
                                                     Stdfop.UpdateTestDesc("standard deviation of f_op is :" + op_std.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                                                     if (RX_Std <= 8)
-                                                        Stdfmod.UpdateTestResult(TestResult.Pass);
+                                                        Stdfmod.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        Stdfmod.UpdateTestResult(TestResult.Fail);
+                                                        Stdfmod.UpdateTestResult(TestResult.FAIL);
 
                                                     Stdfmod.UpdateTestDesc("standard deviation of f_mod is :" + RX_Std.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
@@ -370,7 +370,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                     // samples.
                                                     if(ModuleHelperTPR.scopeModeOfRun==ModeOfRunningScope.HardWare)
                                                     {
-                                                        if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                                        if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                                         {
                                                             
                                                             // Clears the sub-results added above, so the retry
@@ -434,23 +434,23 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                                 qISignalLane.GetFrequencyModulationDepth(-15, out diff, out op_std, out RX_Std, ModeOfRunningScope.CoilFullSample, null);
                                                                 diff = -diff;
                                                                 if (diff >= -63.25 && diff <= -30.25)
-                                                                    diffTest.UpdateTestResult(TestResult.Pass);
+                                                                    diffTest.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    diffTest.UpdateTestResult(TestResult.Fail);
+                                                                    diffTest.UpdateTestResult(TestResult.FAIL);
 
                                                                 diffTest.UpdateTestDesc("Difference of the average cycle lengths is :" + diff.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
                                                                 if (op_std <= 8)
-                                                                    Stdfop.UpdateTestResult(TestResult.Pass);
+                                                                    Stdfop.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    Stdfop.UpdateTestResult(TestResult.Fail);
+                                                                    Stdfop.UpdateTestResult(TestResult.FAIL);
 
                                                                 Stdfop.UpdateTestDesc("standard deviation of f_op is :" + op_std.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                                                                 if (RX_Std <= 8)
-                                                                    Stdfmod.UpdateTestResult(TestResult.Pass);
+                                                                    Stdfmod.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    Stdfmod.UpdateTestResult(TestResult.Fail);
+                                                                    Stdfmod.UpdateTestResult(TestResult.FAIL);
 
                                                                 Stdfmod.UpdateTestDesc("standard deviation of f_mod is :" + RX_Std.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
@@ -477,7 +477,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             }
                                             else
                                             {
-                                                testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                                testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                                 testObj.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                             }
                                         }
@@ -499,7 +499,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     testObj.TestResultObject.UpdateTestDesc("Unable to enter Negotiation phase.");
                                 }
                             }
-                            else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                             {
                                 testObj.TestResultObject.UpdateTestResult(TestResult.Error);
                                 testObj.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once");
@@ -515,7 +515,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     {
                         // A result that is already Pass is kept, and the method returns false
                         // without checking.
-                        testObj.TestResultObject.TestResult = TestResult.Pass;
+                        testObj.TestResultObject.TestResult = TestResult.PASS;
                         return false;
                     }
                 }

@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.NotApplicable);
+                testObj.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is applicable to EPP with PTx having potential load power ≥15W.");
             }
             return returnValue;
@@ -191,14 +191,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
             try
             {
-                if (testObj.TestResultObject.TestResult == AppFrameWork.TestResult.NotApplicable)
+                if (testObj.TestResultObject.TestResult == AppFrameWork.TestResult.NA)
                 {
                     // NotApplicable becomes NotExecuted, so a skipped case is not reported as
                     // measured.
-                    testObj.TestResultObject.TestResult = AppFrameWork.TestResult.NotExecuted;
+                    testObj.TestResultObject.TestResult = AppFrameWork.TestResult.NOT_EXECUTED;
                     return false;
                 }
-                if (testObj.TestResultObject.TestResult != AppFrameWork.TestResult.Passed)
+                if (testObj.TestResultObject.TestResult != AppFrameWork.TestResult.PASS)
                 {
                     #region TestSteps declaration
 
@@ -246,12 +246,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             if (FSKParamSupport.msgType == AppFrameWork.MsgType.FSK_parameter_support_data_packet)
                                             {
                                                 ssit = true;
-                                                stepextenedPacket.UpdateTestResult(AppFrameWork.TestResult.Passed);
+                                                stepextenedPacket.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                             }
                                             else
                                             {
                                                 ssit = false;
-                                                stepextenedPacket.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                                stepextenedPacket.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                             }
 
                                             stepextenedPacket.UpdateTestDesc("Received " + FSKParamSupport.msgType + " response for SRQ/fsk packet at " + AppFrameWork.StaticHelpers.FormatTime(FSKParamSupport.dStartTime));
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         else
                                         {
                                             ssit = false;
-                                            stepextenedPacket.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                            stepextenedPacket.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                             stepextenedPacket.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
 
@@ -325,8 +325,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // T2 limit. Example: a result of 45 becomes -45 ns,
                                                 // which lies inside [-63.25, -30.25] and passes.
                                                 average = -(average);
-                                                if (average >= (-63.25) && average <= (-30.25)) step1.UpdateTestResult(AppFrameWork.TestResult.Passed);
-                                                else step1.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                                if (average >= (-63.25) && average <= (-30.25)) step1.UpdateTestResult(AppFrameWork.TestResult.PASS);
+                                                else step1.UpdateTestResult(AppFrameWork.TestResult.FAIL);
 
                                                 step1.UpdateTestDesc("Difference of the average cycle lengths is :" + average.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
@@ -334,14 +334,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                                 // Both standard deviations pass up to and including
                                                 // 8 ns. Example: 8.0 passes, 8.01 fails.
-                                                if (deviationOp <= 8) step2.UpdateTestResult(AppFrameWork.TestResult.Passed);
-                                                else step2.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                                if (deviationOp <= 8) step2.UpdateTestResult(AppFrameWork.TestResult.PASS);
+                                                else step2.UpdateTestResult(AppFrameWork.TestResult.FAIL);
 
                                                 step2.UpdateTestDesc("standard deviation of f_op is :" + deviationOp.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
 
-                                                if (devioationFMod <= 8) step3.UpdateTestResult(AppFrameWork.TestResult.Passed);
-                                                else step3.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                                if (devioationFMod <= 8) step3.UpdateTestResult(AppFrameWork.TestResult.PASS);
+                                                else step3.UpdateTestResult(AppFrameWork.TestResult.FAIL);
 
                                                 step3.UpdateTestDesc("standard deviation of f_mod is :" + devioationFMod.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
@@ -356,7 +356,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                     // the streamed data is discarded and the raw
                                                     // coil-voltage samples from the same fskdata are
                                                     // measured again.
-                                                    if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.Passed)
+                                                    if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.PASS)
                                                     {
                                                         // reset results
                                                         testObj.TestResultObject.ResetTestResults();
@@ -415,21 +415,21 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                             signlane.GetFrequencyModulationDepth(-15, out average, out deviationOp, out devioationFMod, AppFrameWork.ModeOfRunningScope.Manual);
 
                                                             average = -(average);
-                                                            if (average >= (-63.25) && average <= (-30.25)) step1.UpdateTestResult(AppFrameWork.TestResult.Passed);
-                                                            else step1.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                                            if (average >= (-63.25) && average <= (-30.25)) step1.UpdateTestResult(AppFrameWork.TestResult.PASS);
+                                                            else step1.UpdateTestResult(AppFrameWork.TestResult.FAIL);
 
                                                             step1.UpdateTestDesc("Difference of the average cycle lengths is :" + average.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
 
 
-                                                            if (deviationOp <= 8) step2.UpdateTestResult(AppFrameWork.TestResult.Passed);
-                                                            else step2.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                                            if (deviationOp <= 8) step2.UpdateTestResult(AppFrameWork.TestResult.PASS);
+                                                            else step2.UpdateTestResult(AppFrameWork.TestResult.FAIL);
 
                                                             step2.UpdateTestDesc("standard deviation of f_op is :" + deviationOp.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
 
-                                                            if (devioationFMod <= 8) step3.UpdateTestResult(AppFrameWork.TestResult.Passed);
-                                                            else step3.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                                            if (devioationFMod <= 8) step3.UpdateTestResult(AppFrameWork.TestResult.PASS);
+                                                            else step3.UpdateTestResult(AppFrameWork.TestResult.FAIL);
 
                                                             step3.UpdateTestDesc("standard deviation of f_mod is :" + devioationFMod.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
@@ -465,7 +465,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         }
                                         else
                                         {
-                                            testObj.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                            testObj.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                             testObj.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
@@ -475,7 +475,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         testObj.TestResultObject.UpdateTestDesc("Unable to find SRQ/fsk data packet");
                                     }
                                 }
-                                else if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.Passed)
+                                else if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.PASS)
                                 {
                                     testObj.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.InvalidMeasurements);
                                     testObj.TestResultObject.UpdateTestDesc("Unable to find SRQ/rpr data packet.");
@@ -487,7 +487,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 testObj.TestResultObject.UpdateTestDesc("Unable to enter Negotiation Phase");
                             }
                         }
-                        else if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.Passed)
+                        else if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.PASS)
                         {
                             testObj.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.InvalidMeasurements);
                             testObj.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

@@ -195,12 +195,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // validated.
                 if (testObj.TestResultObject.TestResult == TestResult.NA)
                 {
-                    testObj.TestResultObject.TestResult = TestResult.Skip;
+                    testObj.TestResultObject.TestResult = TestResult.SKIPPED;
                     blnRetValue = false;
                     return blnRetValue;
                 }
                 // Validation runs only when the result is not already Pass.
-                if (testObj.TestResultObject.TestResult != TestResult.Pass)
+                if (testObj.TestResultObject.TestResult != TestResult.PASS)
                 {
                     QITestResult TR_1 = new QITestResult("TD_7_2_2 : Difference of the average cycle lengths", 1);
                     QITestResult TR_2 = new QITestResult("TD_7_2_2 : standard deviation of f_op", 2);
@@ -243,12 +243,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             if (resp.msgType == MsgType.FSK)
                                             {
                                                 isparameterssupported = true;
-                                                TR_4.UpdateTestResult(TestResult.Pass);
+                                                TR_4.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 isparameterssupported = false;
-                                                TR_4.UpdateTestResult(TestResult.Fail);
+                                                TR_4.UpdateTestResult(TestResult.FAIL);
                                             }
 
                                             TR_4.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", resp.msgType, StaticHelpers.FormatTime(resp.dStartTime, AppFrameWork.Units.millisecond)));
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         else
                                         {
                                             isparameterssupported = false;
-                                            TR_4.UpdateTestResult(TestResult.Fail);
+                                            TR_4.UpdateTestResult(TestResult.FAIL);
                                             TR_4.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
 
                                         }
@@ -328,17 +328,17 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 average = -average;
                                                 // Both bounds are inclusive. -63.25 and -30.25 pass,
                                                 // while -30.24 or -63.26 fail.
-                                                if (average >= -63.25 && average <= -30.25) TR_1.UpdateTestResult(TestResult.Pass);
-                                                else TR_1.UpdateTestResult(TestResult.Fail);
+                                                if (average >= -63.25 && average <= -30.25) TR_1.UpdateTestResult(TestResult.PASS);
+                                                else TR_1.UpdateTestResult(TestResult.FAIL);
                                                 TR_1.UpdateTestDesc("Difference of the average cycle lengths is :" + average.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
                                                 // The limit is inclusive, so a deviation of exactly
                                                 // 8 ns passes.
-                                                if (FminDeviation <= 8) TR_2.UpdateTestResult(TestResult.Pass);
-                                                else TR_2.UpdateTestResult(TestResult.Fail);
+                                                if (FminDeviation <= 8) TR_2.UpdateTestResult(TestResult.PASS);
+                                                else TR_2.UpdateTestResult(TestResult.FAIL);
                                                 TR_2.UpdateTestDesc("standard deviation of f_op is :" + FminDeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
-                                                if (FmaxDeviation <= 8) TR_3.UpdateTestResult(TestResult.Pass);
-                                                else TR_3.UpdateTestResult(TestResult.Fail);
+                                                if (FmaxDeviation <= 8) TR_3.UpdateTestResult(TestResult.PASS);
+                                                else TR_3.UpdateTestResult(TestResult.FAIL);
                                                 TR_3.UpdateTestDesc("standard deviation of f_mod is :" + FmaxDeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                                                 testObj.TestResultObject.AddTest(TR_1);
@@ -352,7 +352,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                     // overall Pass. The first-pass results are reset
                                                     // before the raw coil-voltage samples are measured
                                                     // again.
-                                                    if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                                     {
                                                         testObj.TestResultObject.ResetTestResults();
                                                         FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, string.Format("{0} using CoilFullSample Data", testCase.TestCaseEnum));
@@ -409,15 +409,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                             // the buffer loaded above and not eyedata.
                                                             LaneChannel.GetFrequencyModulationDepth(-15, out average, out FminDeviation, out FmaxDeviation, ModeOfRunningScope.Playback);
                                                             average = -average;
-                                                            if (average >= -63.25 && average <= -30.25) TR_1.UpdateTestResult(TestResult.Pass);
-                                                            else TR_1.UpdateTestResult(TestResult.Fail);
+                                                            if (average >= -63.25 && average <= -30.25) TR_1.UpdateTestResult(TestResult.PASS);
+                                                            else TR_1.UpdateTestResult(TestResult.FAIL);
                                                             TR_1.UpdateTestDesc("Difference of the average cycle lengths is :" + average.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
-                                                            if (FminDeviation <= 8) TR_2.UpdateTestResult(TestResult.Pass);
-                                                            else TR_2.UpdateTestResult(TestResult.Fail);
+                                                            if (FminDeviation <= 8) TR_2.UpdateTestResult(TestResult.PASS);
+                                                            else TR_2.UpdateTestResult(TestResult.FAIL);
                                                             TR_2.UpdateTestDesc("standard deviation of f_op is :" + FminDeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
-                                                            if (FmaxDeviation <= 8) TR_3.UpdateTestResult(TestResult.Pass);
-                                                            else TR_3.UpdateTestResult(TestResult.Fail);
+                                                            if (FmaxDeviation <= 8) TR_3.UpdateTestResult(TestResult.PASS);
+                                                            else TR_3.UpdateTestResult(TestResult.FAIL);
                                                             TR_3.UpdateTestDesc("standard deviation of f_mod is :" + FmaxDeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
                                                             testObj.TestResultObject.AddTest(TR_1);
                                                             testObj.TestResultObject.AddTest(TR_2);
@@ -442,7 +442,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         }
                                         else
                                         {
-                                            testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                            testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testObj.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
@@ -454,7 +454,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 }
                                 else
                                 {
-                                    if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                     {
                                         testObj.TestResultObject.UpdateTestResult(TestResult.NotVerified);
                                         testObj.TestResultObject.UpdateTestDesc("Unable to find SRQ/rpr data packet.");
@@ -469,7 +469,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         }
                         else
                         {
-                            if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                            if (testCase.TestResultObject.TestResult != TestResult.PASS)
                             {
                                 testObj.TestResultObject.UpdateTestResult(TestResult.NotVerified);
                                 testObj.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

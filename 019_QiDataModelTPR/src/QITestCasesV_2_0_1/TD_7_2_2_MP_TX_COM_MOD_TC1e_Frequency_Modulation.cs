@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is applicable to EPP with PTx having potential load power ≥15W.");
             }
             // This always returns false; the outcome is carried in the test result object.
@@ -171,13 +171,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                 // A NotApplicable result from ExecuteTestcase is turned into NotTest here, so
                 // validation never adds subtests for an ineligible unit.
-                if (testObj.TestResultObject.TestResult == TestResult.NotApplicable)
+                if (testObj.TestResultObject.TestResult == TestResult.NA)
                 {
                     testObj.TestResultObject.TestResult = TestResult.NotTest;
                     return finalResult;
                 }
                 // An already passed test is not validated again.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     //Creation of new test result and subtests
                     QITestResult Result1 = new QITestResult("TD_7_2_2 : Difference of the average cycle lengths", 1);
@@ -226,19 +226,19 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             if (Response.msgType == MsgType_Str._0xAB07)
                                             {
                                                 nerrocount = true;
-                                                Result4.UpdateTestResult(TestResult.Pass);
+                                                Result4.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 nerrocount = false;
-                                                Result4.UpdateTestResult(TestResult.Fail);
+                                                Result4.UpdateTestResult(TestResult.FAIL);
                                             }
                                             Result4.UpdateTestDesc($"Received {Response.msgType} response for SRQ/fsk packet at {StaticHelpers.FormatTime(Response.dStartTime, Units.Nanoseconds)}");
                                         }
                                         else
                                         {
                                             nerrocount = false;
-                                            Result4.UpdateTestResult(TestResult.Fail);
+                                            Result4.UpdateTestResult(TestResult.FAIL);
                                             Result4.UpdateTestDesc($"No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
 
@@ -312,23 +312,23 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // Both ends of the window are inclusive; for example
                                                 // -30.25 passes while -30.24 fails.
                                                 if (_cycleLengthDiff >= -63.25 && _cycleLengthDiff <= -30.25)
-                                                    Result1.UpdateTestResult(TestResult.Pass);
+                                                    Result1.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    Result1.UpdateTestResult(TestResult.Fail);
+                                                    Result1.UpdateTestResult(TestResult.FAIL);
                                                 Result1.UpdateTestDesc("Difference of the average cycle lengths is :" + _cycleLengthDiff.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
                                                 // The two deviation limits are inclusive, so exactly
                                                 // 8 passes.
                                                 if (_stddev_fop <= 8)
-                                                    Result2.UpdateTestResult(TestResult.Pass);
+                                                    Result2.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    Result2.UpdateTestResult(TestResult.Fail);
+                                                    Result2.UpdateTestResult(TestResult.FAIL);
                                                 Result2.UpdateTestDesc("standard deviation of f_op is :" + _stddev_fop.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                                                 if (_frequencyMod <= 8)
-                                                    Result3.UpdateTestResult(TestResult.Pass);
+                                                    Result3.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    Result3.UpdateTestResult(TestResult.Fail);
+                                                    Result3.UpdateTestResult(TestResult.FAIL);
                                                 Result3.UpdateTestDesc($"standard deviation of f_mod is :" + _frequencyMod.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
 
@@ -343,7 +343,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // pass is reported.
                                                 if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.mode3)
                                                 {
-                                                    if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                                     {
                                                         testObj.TestResultObject.ResetTestResults();
                                                         FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, $"{testCase.TestCaseEnum} using CoilFullSample Data");
@@ -414,21 +414,21 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
 
                                                             if (_cycleLengthDiff >= -63.25 && _cycleLengthDiff <= -30.25)
-                                                                Result1.UpdateTestResult(TestResult.Pass);
+                                                                Result1.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                Result1.UpdateTestResult(TestResult.Fail);
+                                                                Result1.UpdateTestResult(TestResult.FAIL);
                                                             Result1.UpdateTestDesc("Difference of the average cycle lengths is :" + _cycleLengthDiff.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
                                                             if (_stddev_fop <= 8)
-                                                                Result2.UpdateTestResult(TestResult.Pass);
+                                                                Result2.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                Result2.UpdateTestResult(TestResult.Fail);
+                                                                Result2.UpdateTestResult(TestResult.FAIL);
                                                             Result2.UpdateTestDesc("standard deviation of f_op is :" + _stddev_fop.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                                                             if (_frequencyMod <= 8)
-                                                                Result3.UpdateTestResult(TestResult.Pass);
+                                                                Result3.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                Result3.UpdateTestResult(TestResult.Fail);
+                                                                Result3.UpdateTestResult(TestResult.FAIL);
                                                             Result3.UpdateTestDesc($"standard deviation of f_mod is :" + _frequencyMod.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
 
@@ -455,7 +455,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         }
                                         else
                                         {
-                                            testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                            testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testObj.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
 
                                         }
@@ -469,7 +469,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 }
                                 else
                                 {
-                                    if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                     {
                                         testObj.TestResultObject.UpdateTestResult(TestResult.TestEngieerReview);
                                         testObj.TestResultObject.UpdateTestDesc("Unable to find SRQ/rpr data packet.");
@@ -485,7 +485,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         else
                         {
-                            if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                            if (testCase.TestResultObject.TestResult != TestResult.PASS)
                             {
                                 testObj.TestResultObject.UpdateTestResult(TestResult.TestEngieerReview);
                                 testObj.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

@@ -267,12 +267,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 if (testObj.TestResultObject.TestResult == TestResult.MarkedAsSkipped)
                 {
                     //As cleanuptest marks test case as MarkedAsSkipped, remark testcase as notexecuted
-                    testObj.TestResultObject.TestResult = TestResult.NotExecuted;
+                    testObj.TestResultObject.TestResult = TestResult.NOT_EXECUTED;
                     return bRetVal;
                 }
 
                 // A result that has already passed is kept as it is and is not evaluated again.
-                if (testObj.TestResultObject.TestResult == TestResult.Pass)
+                if (testObj.TestResultObject.TestResult == TestResult.PASS)
                 {
                     // Nothing to do
                     return bRetVal;
@@ -321,20 +321,20 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         if (msgfskResponse.msgType == MsgType.RP_ACK)
                                         {
                                             bfskstatus = true;
-                                            fskresult.UpdateTestResult(TestResult.Pass);
+                                            fskresult.UpdateTestResult(TestResult.PASS);
                                             fskresult.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", msgfskResponse.msgType, StaticHelpers.FormatTime(msgfskResponse.dStartTime)));
                                         }
                                         else
                                         {
                                             bfskstatus = false;
-                                            fskresult.UpdateTestResult(TestResult.Fail);
+                                            fskresult.UpdateTestResult(TestResult.FAIL);
                                             fskresult.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", msgfskResponse.msgType, StaticHelpers.FormatTime(msgfskResponse.dStartTime)));
                                         }
                                     }
                                     else
                                     {
                                         bfskstatus = false;
-                                        fskresult.UpdateTestResult(TestResult.Fail);
+                                        fskresult.UpdateTestResult(TestResult.FAIL);
                                         fskresult.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                     }
 
@@ -413,9 +413,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             // -30.25].
                                             TimeDifference = -TimeDifference;
                                             if (TimeDifference >= -63.25 && TimeDifference <= -30.25)
-                                                voutput.UpdateTestResult(TestResult.Pass);
+                                                voutput.UpdateTestResult(TestResult.PASS);
                                             else
-                                                voutput.UpdateTestResult(TestResult.Fail);
+                                                voutput.UpdateTestResult(TestResult.FAIL);
                                             voutput.UpdateTestDesc("Difference of the average cycle lengths is :" + TimeDifference.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
 
@@ -424,17 +424,17 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             // Both standard deviations have an 8 ns limit, and the
                                             // limit is inclusive.
                                             if (TimeDifferenceSda <= 8)
-                                                firstresult.UpdateTestResult(TestResult.Pass);
+                                                firstresult.UpdateTestResult(TestResult.PASS);
                                             else
-                                                firstresult.UpdateTestResult(TestResult.Fail);
+                                                firstresult.UpdateTestResult(TestResult.FAIL);
                                             firstresult.UpdateTestDesc("standard deviation of f_op is :" + TimeDifferenceSda.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
 
 
                                             if (TimeDifferenceSdp <= 8)
-                                                secondresult.UpdateTestResult(TestResult.Pass);
+                                                secondresult.UpdateTestResult(TestResult.PASS);
                                             else
-                                                secondresult.UpdateTestResult(TestResult.Fail);
+                                                secondresult.UpdateTestResult(TestResult.FAIL);
                                             secondresult.UpdateTestDesc("standard deviation of f_mod is :" + TimeDifferenceSdp.ToString("#0.0#") + "ns Limit :[<=8ns]");
                                             testObj.TestResultObject.AddTest(voutput);
                                             testObj.TestResultObject.AddTest(firstresult);
@@ -445,7 +445,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             // and all earlier sub-results are cleared first,
                                             // including the FSK one.
                                             if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.Simulator)
-                                                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                                 {
                                                     //resetTestResults of exisiting coilfullsample and reevaluate coilfullsamplewidh CV parameters
                                                     testObj.TestResultObject.ResetTestResults();
@@ -510,26 +510,26 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                                         TimeDifference = -TimeDifference;
                                                         if (TimeDifference >= -63.25 && TimeDifference <= -30.25)
-                                                            voutput.UpdateTestResult(TestResult.Pass);
+                                                            voutput.UpdateTestResult(TestResult.PASS);
                                                         else
-                                                            voutput.UpdateTestResult(TestResult.Fail);
+                                                            voutput.UpdateTestResult(TestResult.FAIL);
                                                         voutput.UpdateTestDesc("Difference of the average cycle lengths is :" + TimeDifference.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
 
 
 
                                                         if (TimeDifferenceSda <= 8)
-                                                            firstresult.UpdateTestResult(TestResult.Pass);
+                                                            firstresult.UpdateTestResult(TestResult.PASS);
                                                         else
-                                                            firstresult.UpdateTestResult(TestResult.Fail);
+                                                            firstresult.UpdateTestResult(TestResult.FAIL);
                                                         firstresult.UpdateTestDesc("standard deviation of f_op is :" + TimeDifferenceSda.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
 
 
                                                         if (TimeDifferenceSdp <= 8)
-                                                            secondresult.UpdateTestResult(TestResult.Pass);
+                                                            secondresult.UpdateTestResult(TestResult.PASS);
                                                         else
-                                                            secondresult.UpdateTestResult(TestResult.Fail);
+                                                            secondresult.UpdateTestResult(TestResult.FAIL);
                                                         secondresult.UpdateTestDesc("standard deviation of f_mod is :" + TimeDifferenceSdp.ToString("#0.0#") + "ns Limit :[<=8ns]");
                                                         // The sub-results are added again because
                                                         // ResetTestResults removed the earlier ones.
@@ -555,7 +555,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     }
                                     else
                                     {
-                                        testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                        testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                         testObj.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                     }
 
@@ -566,7 +566,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     testObj.TestResultObject.UpdateTestDesc("Unable to find SRQ/fsk data packet");
                                 }
                                 }
-                                else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                 {
                                 testObj.TestResultObject.UpdateTestResult(TestResult.FailedBecauseOfAnotherReason);
                                 testObj.TestResultObject.UpdateTestDesc("Unable to find SRQ/rpr data packet.");
@@ -578,7 +578,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             testObj.TestResultObject.UpdateTestDesc("Unable to enter Negotiation Phase");
                         }
                     }
-                    else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                    else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                     {
                         testObj.TestResultObject.UpdateTestResult(TestResult.FailedBecauseOfAnotherReason);
                         testObj.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Skip);
+                testObj.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testObj.TestResultObject.UpdateTestDesc("Test case is applicable to EPP with PTx having potential load power <15W.");
             }
 
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             try
             {
                 //check result from executetestcase if executed, return test result to skipped 
-                if (testObj.TestResultObject.TestResult == TestResult.Skip)
+                if (testObj.TestResultObject.TestResult == TestResult.SKIPPED)
                 {
                     testObj.TestResultObject.TestResult = TestResult.NoConfig;
                     return false;
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                
 
                 //Nothing to validate when the test case already passed
-                if (testObj.TestResultObject.TestResult == TestResult.Pass)
+                if (testObj.TestResultObject.TestResult == TestResult.PASS)
                 {
                     return Decreed;
                 }
@@ -278,19 +278,19 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         {
                                             SRQfsktest = true;
                                            
-                                            mediateds3Result3.UpdateTestResult(TestResult.Pass);
+                                            mediateds3Result3.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
                                             SRQfsktest = false;
-                                            mediateds3Result3.UpdateTestResult(TestResult.Fail);
+                                            mediateds3Result3.UpdateTestResult(TestResult.FAIL);
                                         }
                                         mediateds3Result3.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", mediatedsResponseMessage.msgType, (StaticHelpers.FormatTime(mediatedsResponseMessage.dStartTime))));
                                     }
                                     else
                                     {
                                         SRQfsktest = false;
-                                        mediateds3Result3.UpdateTestResult(TestResult.Fail);
+                                        mediateds3Result3.UpdateTestResult(TestResult.FAIL);
                                         mediateds3Result3.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                     }
                                     
@@ -365,21 +365,21 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             }
                                             //reflect test results on diff of the average cycle lengths
                                             if (cycletoCycleavgtime >= 249 && cycletoCycleavgtime <= 282)
-                                                mediateds3Result.UpdateTestResult(TestResult.Pass);
+                                                mediateds3Result.UpdateTestResult(TestResult.PASS);
                                             else
-                                                mediateds3Result.UpdateTestResult(TestResult.Fail);
+                                                mediateds3Result.UpdateTestResult(TestResult.FAIL);
                                             mediateds3Result.UpdateTestDesc("Difference of the average cycle lengths is :" + cycletoCycleavgtime.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                             //reflect test results on standard deviation of f_op
                                             if (od_OP <= 20)
-                                                mediateds3Result1.UpdateTestResult(TestResult.Pass);
+                                                mediateds3Result1.UpdateTestResult(TestResult.PASS);
                                             else
-                                                mediateds3Result1.UpdateTestResult(TestResult.Fail);
+                                                mediateds3Result1.UpdateTestResult(TestResult.FAIL);
                                             mediateds3Result1.UpdateTestDesc("standard deviation of f_op is :" + od_OP.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                             //reflect test results on standard deviation of f_mod
                                             if (od_Mod <= 20)
-                                                mediateds3Result2.UpdateTestResult(TestResult.Pass);
+                                                mediateds3Result2.UpdateTestResult(TestResult.PASS);
                                             else
-                                                mediateds3Result2.UpdateTestResult(TestResult.Fail);
+                                                mediateds3Result2.UpdateTestResult(TestResult.FAIL);
                                             mediateds3Result2.UpdateTestDesc("standard deviation of f_mod is :" + od_Mod.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                            
@@ -397,7 +397,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // ResetTestResults clears the sub-results added just
                                                 // above, so the recomputed results below replace
                                                 // them instead of sitting next to them.
-                                                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                                 {
                                                     testObj.TestResultObject.ResetTestResults();
                                                     //To Redo the testing using coilfullsample data
@@ -462,21 +462,21 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                         mediatedsODYTDLane.GetFrequencyModulationDepth(125, out cycletoCycleavgtime, out od_OP, out od_Mod,ModeOfRunningScope.Scope);
                                                         //reflect test results on diff of the average cycle lengths
                                                         if (cycletoCycleavgtime >= 249 && cycletoCycleavgtime <= 282)
-                                                            mediateds3Result.UpdateTestResult(TestResult.Pass);
+                                                            mediateds3Result.UpdateTestResult(TestResult.PASS);
                                                         else
-                                                            mediateds3Result.UpdateTestResult(TestResult.Fail);
+                                                            mediateds3Result.UpdateTestResult(TestResult.FAIL);
                                                         mediateds3Result.UpdateTestDesc("Difference of the average cycle lengths is :" + cycletoCycleavgtime.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                                         //reflect test results on standard deviation of f_op
                                                         if (od_OP <= 20)
-                                                            mediateds3Result1.UpdateTestResult(TestResult.Pass);
+                                                            mediateds3Result1.UpdateTestResult(TestResult.PASS);
                                                         else
-                                                            mediateds3Result1.UpdateTestResult(TestResult.Fail);
+                                                            mediateds3Result1.UpdateTestResult(TestResult.FAIL);
                                                         mediateds3Result1.UpdateTestDesc("standard deviation of f_op is :" + od_OP.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                         //reflect test results on standard deviation of f_mod
                                                         if (od_Mod <= 20)
-                                                            mediateds3Result2.UpdateTestResult(TestResult.Pass);
+                                                            mediateds3Result2.UpdateTestResult(TestResult.PASS);
                                                         else
-                                                            mediateds3Result2.UpdateTestResult(TestResult.Fail);
+                                                            mediateds3Result2.UpdateTestResult(TestResult.FAIL);
                                                         mediateds3Result2.UpdateTestDesc("standard deviation of f_mod is :" + od_Mod.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                                         //Add results to result tree
@@ -507,7 +507,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         // If the FSK parameters are rejected, the whole case
                                         // fails, and the SRQ/fsk sub-result above holds the
                                         // details.
-                                        testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                        testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                         testObj.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                     }
                                 }
@@ -531,7 +531,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         }
                     }
-                    else if (!(testCase.TestResultObject.TestResult == TestResult.Pass))
+                    else if (!(testCase.TestResultObject.TestResult == TestResult.PASS))
                     {
                         testObj.TestResultObject.UpdateTestResult(TestResult.NotTested);
                         testObj.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

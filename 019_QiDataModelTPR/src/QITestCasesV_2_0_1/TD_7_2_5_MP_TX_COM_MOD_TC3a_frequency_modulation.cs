@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is applicable to EPP with PTx having potential load power <15W.");
             }
             // Both ExecuteTestcase and ValidateTest always return false. Outcomes are reported
@@ -195,12 +195,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             try
             {
                 // A NotApplicable result is reported as NotExecuted and nothing is validated.
-                if (testObj.TestResultObject.TestResult == TestResult.NotApplicable)
+                if (testObj.TestResultObject.TestResult == TestResult.NA)
                 {
-                    testObj.TestResultObject.TestResult = TestResult.NotExecuted;
+                    testObj.TestResultObject.TestResult = TestResult.NOT_EXECUTED;
                     return false;
                 }
-                else if (testObj.TestResultObject.TestResult != TestResult.Pass)
+                else if (testObj.TestResultObject.TestResult != TestResult.PASS)
                 {
                     QITestResult _7255testResult = new QITestResult("TD_7_2_5 : Difference of the average cycle lengths", 1);
                     QITestResult _7255testResult2 = new QITestResult("TD_7_2_5 : standard deviation of f_op", 2);
@@ -242,12 +242,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             if (SFI_resp.msgType == MsgType.Acknowledgement)
                                             {
                                                 isSFIExpected = true;
-                                                _7255testResult4.UpdateTestResult(TestResult.Pass);
+                                                _7255testResult4.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 isSFIExpected = false;
-                                                _7255testResult4.UpdateTestResult(TestResult.Fail);
+                                                _7255testResult4.UpdateTestResult(TestResult.FAIL);
                                             }
                                             //Upate test results and results message
                                             _7255testResult4.UpdateTestDesc(String.Format("Received {0} response for SRQ/fsk packet at {1}", SFI_resp.msgType, StaticHelpers.FormatTime(SFI_resp.dStartTime,  Units.Seconds)));
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         else
                                         {
                                             isSFIExpected = false;
-                                            _7255testResult4.UpdateTestResult(TestResult.Fail);
+                                            _7255testResult4.UpdateTestResult(TestResult.FAIL);
                                             _7255testResult4.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
                                         testObj.TestResultObject.AddTest(_7255testResult4);
@@ -326,21 +326,21 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                                 //1
                                                 if (dTotalAverageOp >= 249 && dTotalAverageOp <= 282)
-                                                    _7255testResult.UpdateTestResult(TestResult.Pass);
+                                                    _7255testResult.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    _7255testResult.UpdateTestResult(TestResult.Fail);
+                                                    _7255testResult.UpdateTestResult(TestResult.FAIL);
                                                 _7255testResult.UpdateTestDesc("Difference of the average cycle lengths is :" + dTotalAverageOp.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                                 //2
                                                 if (dCyclestd <= 20)
-                                                    _7255testResult2.UpdateTestResult(TestResult.Pass);
+                                                    _7255testResult2.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    _7255testResult2.UpdateTestResult(TestResult.Fail);
+                                                    _7255testResult2.UpdateTestResult(TestResult.FAIL);
                                                 _7255testResult2.UpdateTestDesc("standard deviation of f_op is :" + dCyclestd.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                 //3
                                                 if (dFmodstd <= 20)
-                                                    _7255testResult3.UpdateTestResult(TestResult.Pass);
+                                                    _7255testResult3.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    _7255testResult3.UpdateTestResult(TestResult.Fail);
+                                                    _7255testResult3.UpdateTestResult(TestResult.FAIL);
                                                 _7255testResult3.UpdateTestDesc("standard deviation of f_mod is :" + dFmodstd.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                                 testObj.TestResultObject.AddTest(_7255testResult);
@@ -350,7 +350,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // add the results using full sample data
                                                 if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.OfflineMode )
                                                 {
-                                                    if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                                     {
                                                         testObj.TestResultObject.ResetTestResults();
                                                         FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Normal, String.Format("{0} using CoilFullSample Data", testCase.TestCaseEnum));
@@ -411,21 +411,21 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                                             //1
                                                             if (dTotalAverageOp >= 249 && dTotalAverageOp <= 282)
-                                                                _7255testResult.UpdateTestResult(TestResult.Pass);
+                                                                _7255testResult.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                _7255testResult.UpdateTestResult(TestResult.Fail);
+                                                                _7255testResult.UpdateTestResult(TestResult.FAIL);
                                                             _7255testResult.UpdateTestDesc("Difference of the average cycle lengths is :" + dTotalAverageOp.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                                             //2
                                                             if (dCyclestd <= 20)
-                                                                _7255testResult2.UpdateTestResult(TestResult.Pass);
+                                                                _7255testResult2.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                _7255testResult2.UpdateTestResult(TestResult.Fail);
+                                                                _7255testResult2.UpdateTestResult(TestResult.FAIL);
                                                             _7255testResult2.UpdateTestDesc("standard deviation of f_op is :" + dCyclestd.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                             //3
                                                             if (dFmodstd <= 20)
-                                                                _7255testResult3.UpdateTestResult(TestResult.Pass);
+                                                                _7255testResult3.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                _7255testResult3.UpdateTestResult(TestResult.Fail);
+                                                                _7255testResult3.UpdateTestResult(TestResult.FAIL);
                                                             _7255testResult3.UpdateTestDesc("standard deviation of f_mod is :" + dFmodstd.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                                             testObj.TestResultObject.AddTest(_7255testResult);
@@ -450,7 +450,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         }
                                         else
                                         {
-                                            testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                            testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testObj.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
@@ -476,7 +476,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         }
                         else
                         {
-                            if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                            if (testCase.TestResultObject.TestResult != TestResult.PASS)
                             {
                                 testObj.TestResultObject.UpdateTestResult(TestResult.ManualOverride);
                                 testObj.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             if (testObj.TestResultObject.TestResult != TestResult.NA)
             {
               
-                    if (testObj.TestResultObject.TestResult != TestResult.Pass)
+                    if (testObj.TestResultObject.TestResult != TestResult.PASS)
                     {
                         QITestResult Dutyfm1 = new QITestResult("TD_7_2_5 : Difference of the average cycle lengths", 1);
                         QITestResult Dutyfm2 = new QITestResult("TD_7_2_5 : standard deviation of f_op", 2);
@@ -235,19 +235,19 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 if (Res.msgType == MsgType.ACK)
                                                 {
                                                     issupported = true;
-                                                    Dutyfm4.UpdateTestResult(TestResult.Pass);
+                                                    Dutyfm4.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 else
                                                 {
                                                     issupported = false;
-                                                    Dutyfm4.UpdateTestResult(TestResult.Fail);
+                                                    Dutyfm4.UpdateTestResult(TestResult.FAIL);
                                                 }
                                                 Dutyfm4.UpdateTestDesc("Received " + Res.msgType + " response for SRQ/fsk packet at " + StaticHelpers.FormatTime(Res.dStartTime));
                                             }
                                             else
                                             {
                                                 issupported = false;
-                                                Dutyfm4.UpdateTestResult(TestResult.Fail);
+                                                Dutyfm4.UpdateTestResult(TestResult.FAIL);
                                                 Dutyfm4.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                             }
                                             testObj.TestResultObject.AddTest(Dutyfm4);
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                             else
                                                             {
                                                                 QITestResult ekitid = new QITestResult("Tester failed to calculate measurements", 0);
-                                                                ekitid.UpdateTestResult(TestResult.Abort);
+                                                                ekitid.UpdateTestResult(TestResult.Aborted);
                                                                 testObj.TestResultObject.AddTest(ekitid);
                                                                 return ok;
                                                             }
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                         else
                                                         {
                                                             QITestResult ekitid = new QITestResult("Tester failed to calculate measurements", 0);
-                                                            ekitid.UpdateTestResult(TestResult.Abort);
+                                                            ekitid.UpdateTestResult(TestResult.Aborted);
                                                             testObj.TestResultObject.AddTest(ekitid);
                                                             return ok;
                                                         }
@@ -316,26 +316,26 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                     // captured-data re-run further down, so a change
                                                     // here has to be made in all of them.
                                                     if (frequency >= 249 && frequency <= 282)
-                                                        Dutyfm1.UpdateTestResult(TestResult.Pass);
+                                                        Dutyfm1.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        Dutyfm1.UpdateTestResult(TestResult.Fail);
+                                                        Dutyfm1.UpdateTestResult(TestResult.FAIL);
                                                     Dutyfm1.UpdateTestDesc("Difference of the average cycle lengths is :" + frequency.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                                     if (sd_of_f_op <= 20)
-                                                        Dutyfm2.UpdateTestResult(TestResult.Pass);
+                                                        Dutyfm2.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        Dutyfm2.UpdateTestResult(TestResult.Fail);
+                                                        Dutyfm2.UpdateTestResult(TestResult.FAIL);
                                                     Dutyfm2.UpdateTestDesc("standard deviation of f_op is :" + sd_of_f_op.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                     if (sd_of_f_mod <= 20)
-                                                        Dutyfm3.UpdateTestResult(TestResult.Pass);
+                                                        Dutyfm3.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        Dutyfm3.UpdateTestResult(TestResult.Fail);
+                                                        Dutyfm3.UpdateTestResult(TestResult.FAIL);
                                                     Dutyfm3.UpdateTestDesc("standard deviation of f_mod is :" + sd_of_f_mod.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                     testObj.TestResultObject.AddTest(Dutyfm1);
                                                     testObj.TestResultObject.AddTest(Dutyfm2);
                                                     testObj.TestResultObject.AddTest(Dutyfm3);
                                                     if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.UseCapturedData)
                                                     {
-                                                        if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                                        if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                                         {
                                                             // In captured-data mode, the results added above are
                                                             // kept only when the overall result is already Pass.
@@ -377,7 +377,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                                     else
                                                                     {
                                                                         QITestResult ekitid = new QITestResult("Tester failed to calculate measurements", 0);
-                                                                        ekitid.UpdateTestResult(TestResult.Abort);
+                                                                        ekitid.UpdateTestResult(TestResult.Aborted);
                                                                         testObj.TestResultObject.AddTest(ekitid);
                                                                         return ok;
                                                                     }
@@ -385,7 +385,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                                 else
                                                                 {
                                                                     QITestResult ekitid = new QITestResult("Tester failed to calculate measurements", 0);
-                                                                    ekitid.UpdateTestResult(TestResult.Abort);
+                                                                    ekitid.UpdateTestResult(TestResult.Aborted);
                                                                     testObj.TestResultObject.AddTest(ekitid);
                                                                     return ok;
                                                                 }
@@ -398,19 +398,19 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                                 // judged against the same limits.
                                                                 eyepoints.GetFrequencyModulationDepth(125, out frequency, out sd_of_f_op, out sd_of_f_mod, ModeOfRunningScope.CaptureSignalLog);
                                                                 if (frequency >= 249 && frequency <= 282)
-                                                                    Dutyfm1.UpdateTestResult(TestResult.Pass);
+                                                                    Dutyfm1.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    Dutyfm1.UpdateTestResult(TestResult.Fail);
+                                                                    Dutyfm1.UpdateTestResult(TestResult.FAIL);
                                                                 Dutyfm1.UpdateTestDesc("Difference of the average cycle lengths is :" + frequency.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                                                 if (sd_of_f_op <= 20)
-                                                                    Dutyfm2.UpdateTestResult(TestResult.Pass);
+                                                                    Dutyfm2.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    Dutyfm2.UpdateTestResult(TestResult.Fail);
+                                                                    Dutyfm2.UpdateTestResult(TestResult.FAIL);
                                                                 Dutyfm2.UpdateTestDesc("standard deviation of f_op is :" + sd_of_f_op.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                                 if (sd_of_f_mod <= 20)
-                                                                    Dutyfm3.UpdateTestResult(TestResult.Pass);
+                                                                    Dutyfm3.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    Dutyfm3.UpdateTestResult(TestResult.Fail);
+                                                                    Dutyfm3.UpdateTestResult(TestResult.FAIL);
                                                                 Dutyfm3.UpdateTestDesc("standard deviation of f_mod is :" + sd_of_f_mod.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                                 testObj.TestResultObject.AddTest(Dutyfm1);
                                                                 testObj.TestResultObject.AddTest(Dutyfm2);
@@ -419,7 +419,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                             else
                                                             {
                                                                 QITestResult ekitid = new QITestResult("Tester failed to calculate measurements", 0);
-                                                                ekitid.UpdateTestResult(TestResult.Abort);
+                                                                ekitid.UpdateTestResult(TestResult.Aborted);
                                                                 testObj.TestResultObject.AddTest(ekitid);
                                                                 return ok;
                                                             }
@@ -429,13 +429,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 }
                                                 else
                                                 {
-                                                    testObj.TestResultObject.UpdateTestResult(TestResult.Abort);
+                                                    testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                                                     testObj.TestResultObject.UpdateTestDesc("Unable to find RP/1 data packet.");
                                                 }
                                             }
                                             else
                                             {
-                                                testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                                testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                                 testObj.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                             }
 
@@ -444,46 +444,46 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         }
                                         else
                                         {
-                                            testObj.TestResultObject.UpdateTestResult(TestResult.Abort);
+                                            testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                                             testObj.TestResultObject.UpdateTestDesc("Unable to find SRQ/fsk data packet");
                                         }
                                     }
                                     else
                                     {
-                                        testObj.TestResultObject.UpdateTestResult(TestResult.Abort);
+                                        testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                                         testObj.TestResultObject.UpdateTestDesc("Unable to find SRQ/rpr data packet");
                                     }
                                 }
                                 else
                                 {
-                                    testObj.TestResultObject.UpdateTestResult(TestResult.Abort);
+                                    testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                                     testObj.TestResultObject.UpdateTestDesc("Unable to enter Negotiation phase.");
                                 }
                             }
-                            else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                             {
-                                testObj.TestResultObject.UpdateTestResult(TestResult.Abort);
+                                testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                                 testObj.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");
 
                             }
                         }
                         else
                         {
-                            testObj.TestResultObject.UpdateTestResult(TestResult.Abort);
+                            testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                             testObj.TestResultObject.UpdateTestDesc("Unable to enter Calibration phase.");
                         }
                     }
                 }
                 else
                 {
-                    testObj.TestResultObject.TestResult = TestResult.Skip;
+                    testObj.TestResultObject.TestResult = TestResult.SKIPPED;
                     return false;
                 }
             }
             catch (Exception e)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, testCase.TestId + " -> ValidateTest()" + e);
-                testObj.TestResultObject.UpdateTestResult(TestResult.Abort);
+                testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testObj.TestResultObject.UpdateTestDesc("Invalid Data received, Unable to calculate required measurements");
             }
             return ok;

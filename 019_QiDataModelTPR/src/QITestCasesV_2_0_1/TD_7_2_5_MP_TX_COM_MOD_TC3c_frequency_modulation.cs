@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is applicable to EPP with PTx having potential load power <15W.");
             }
             
@@ -174,13 +174,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                 // A NotApplicable set by ExecuteTestcase is turned into OptionalNIY here, and no
                 // validation runs.
-                if (testObj.TestResultObject.TestResult == TestResult.NotApplicable)
+                if (testObj.TestResultObject.TestResult == TestResult.NA)
                 {
                     testObj.TestResultObject.TestResult = TestResult.OptionalNIY;
                     return false;
                 }
                 // When the overall result is already Pass, nothing is validated again or appended.
-                if(testObj.TestResultObject.TestResult != TestResult.Pass)
+                if(testObj.TestResultObject.TestResult != TestResult.PASS)
                 {
                     QITestResult Test_1 = new QITestResult("TD_7_2_5 : Difference of the average cycle lengths", 1);
                     QITestResult Test_1a1 = new QITestResult("TD_7_2_5 : standard deviation of f_op", 2);
@@ -216,19 +216,19 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             if (response.msgType == MsgType.MSG_RPE)
                                             {
                                                 _eCoilResponse = true;
-                                                Test_2.UpdateTestResult(TestResult.Pass);
+                                                Test_2.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 _eCoilResponse = false;
-                                                Test_2.UpdateTestResult(TestResult.Fail);
+                                                Test_2.UpdateTestResult(TestResult.FAIL);
                                             }
                                             Test_2.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", response.msgType, StaticHelpers.FormatTime(response.dStartTime, Units.ms)));
                                         }
                                         else
                                         {
                                             _eCoilResponse = false;
-                                            Test_2.UpdateTestResult(TestResult.Fail);
+                                            Test_2.UpdateTestResult(TestResult.FAIL);
                                             Test_2.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
                                         testObj.TestResultObject.AddTest(Test_2);
@@ -298,15 +298,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                                 // Both bounds are inclusive. For example, 249.0 and
                                                 // 282.0 pass, but 248.9 and 282.1 fail.
-                                                if (averagecycles >= 249 && averagecycles <= 282) Test_1.UpdateTestResult(TestResult.Pass); else Test_1.UpdateTestResult(TestResult.Fail);
+                                                if (averagecycles >= 249 && averagecycles <= 282) Test_1.UpdateTestResult(TestResult.PASS); else Test_1.UpdateTestResult(TestResult.FAIL);
                                                 Test_1.UpdateTestDesc("Difference of the average cycle lengths is :"+averagecycles.ToString("#0.0#")+"ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
 
                                                 // The f_op and f_mod deviations both pass at exactly
                                                 // 20 and fail above it.
-                                                if (opfreq <= 20) Test_1a1.UpdateTestResult(TestResult.Pass); else Test_1a1.UpdateTestResult(TestResult.Fail);
+                                                if (opfreq <= 20) Test_1a1.UpdateTestResult(TestResult.PASS); else Test_1a1.UpdateTestResult(TestResult.FAIL);
                                                 Test_1a1.UpdateTestDesc("standard deviation of f_op is :" + opfreq.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
-                                                if (fopstdev <= 20) Test_1a2.UpdateTestResult(TestResult.Pass); else Test_1a2.UpdateTestResult(TestResult.Fail);
+                                                if (fopstdev <= 20) Test_1a2.UpdateTestResult(TestResult.PASS); else Test_1a2.UpdateTestResult(TestResult.FAIL);
                                                 Test_1a2.UpdateTestDesc("standard deviation of f_mod is :" + fopstdev.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                                 testObj.TestResultObject.AddTest(Test_1);
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                     // after the first measurement, the results are
                                                     // cleared. The check is then repeated on the raw
                                                     // coil-voltage samples carried in fskEye.
-                                                    if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                                     {
                                                         // This clears the results just added, so only the
                                                         // second, sample-based set of Test_1, Test_1a1 and
@@ -383,13 +383,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                             // the log-mode fskEye path.
                                                             signalLane.GetFrequencyModulationDepth(125, out averagecycles, out opfreq, out fopstdev, ModeOfRunningScope.Default);
 
-                                                            if (averagecycles >= 249 && averagecycles <= 282) Test_1.UpdateTestResult(TestResult.Pass); else Test_1.UpdateTestResult(TestResult.Fail);
+                                                            if (averagecycles >= 249 && averagecycles <= 282) Test_1.UpdateTestResult(TestResult.PASS); else Test_1.UpdateTestResult(TestResult.FAIL);
                                                             Test_1.UpdateTestDesc("Difference of the average cycle lengths is :" + averagecycles.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
 
-                                                            if (opfreq <= 20) Test_1a1.UpdateTestResult(TestResult.Pass); else Test_1a1.UpdateTestResult(TestResult.Fail);
+                                                            if (opfreq <= 20) Test_1a1.UpdateTestResult(TestResult.PASS); else Test_1a1.UpdateTestResult(TestResult.FAIL);
                                                             Test_1a1.UpdateTestDesc("standard deviation of f_op is :" + opfreq.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
-                                                            if (fopstdev <= 20) Test_1a2.UpdateTestResult(TestResult.Pass); else Test_1a2.UpdateTestResult(TestResult.Fail);
+                                                            if (fopstdev <= 20) Test_1a2.UpdateTestResult(TestResult.PASS); else Test_1a2.UpdateTestResult(TestResult.FAIL);
                                                             Test_1a2.UpdateTestDesc("standard deviation of f_mod is :" + fopstdev.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                             testObj.TestResultObject.AddTest(Test_1);
                                                             testObj.TestResultObject.AddTest(Test_1a1);
@@ -413,7 +413,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         }
                                         else
                                         {
-                                            testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                            testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testObj.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
@@ -438,7 +438,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         else
                         {
                             // A missing file is reported only when the result is not already Pass.
-                            if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                            if (testCase.TestResultObject.TestResult != TestResult.PASS)
                             {
                                 testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                                 testObj.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

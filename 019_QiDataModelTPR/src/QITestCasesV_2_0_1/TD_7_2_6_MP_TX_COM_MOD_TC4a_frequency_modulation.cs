@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testObj.TestResultObject.UpdateTestResult(TestResult.NA);
                 testObj.TestResultObject.UpdateTestDesc("Test case is applicable to EPP with PTx having potential load power ≥15W.");
             }
             return ret;
@@ -137,12 +137,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                 // A case marked not applicable by ExecuteTestcase becomes Commented here. No
                 // measurement is attempted for it.
-                if (testObj.TestResultObject.TestResult == TestResult.NotApplicable)
+                if (testObj.TestResultObject.TestResult == TestResult.NA)
                 {
                     testObj.TestResultObject.TestResult = TestResult.Commented;
                     return false;
                 }
-                else if (testObj.TestResultObject.TestResult != TestResult.Passed)
+                else if (testObj.TestResultObject.TestResult != TestResult.PASS)
                 {
                     QITestResult qiTest1 = new QITestResult("TD_7_2_6 : Difference of the average cycle lengths", 1);
                     QITestResult qiTest2 = new QITestResult("TD_7_2_6 : standard deviation of f_op", 2);
@@ -188,19 +188,19 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             if (RQUEST_RESPONSE_P.msgType == MsgType.ACK)
                                             {
                                                 isValid = true;
-                                                qiTest4.UpdateTestResult(TestResult.Passed);
+                                                qiTest4.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 isValid = false;
-                                                qiTest4.UpdateTestResult(TestResult.Failed);
+                                                qiTest4.UpdateTestResult(TestResult.FAIL);
                                             }
                                             qiTest4.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", RQUEST_RESPONSE_P.msgType, StaticHelpers.FormatTime(RQUEST_RESPONSE_P.dStartTime)));
                                         }
                                         else
                                         {
                                             isValid = false;
-                                            qiTest4.UpdateTestResult(TestResult.Failed);
+                                            qiTest4.UpdateTestResult(TestResult.FAIL);
                                             qiTest4.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
                                         // qiTest4 is added before the measurement tests. It
@@ -271,22 +271,22 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // and 282.0 ns pass, while 248.9 ns or 282.1 ns
                                                 // fail.
                                                 if (fopav >= 249 && fopav <= 282)
-                                                    qiTest1.UpdateTestResult(TestResult.Passed);
+                                                    qiTest1.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    qiTest1.UpdateTestResult(TestResult.Failed);
+                                                    qiTest1.UpdateTestResult(TestResult.FAIL);
                                                 qiTest1.UpdateTestDesc("Difference of the average cycle lengths is :" + fopav.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                                 // The limit is inclusive, so exactly 20 ns passes
                                                 // and 20.01 ns fails. The same applies to f_mod
                                                 // below.
                                                 if (foptsd <= 20)
-                                                    qiTest2.UpdateTestResult(TestResult.Passed);
+                                                    qiTest2.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    qiTest2.UpdateTestResult(TestResult.Failed);
+                                                    qiTest2.UpdateTestResult(TestResult.FAIL);
                                                 qiTest2.UpdateTestDesc("standard deviation of f_op is :" + foptsd.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                 if (fmtsd <= 20)
-                                                    qiTest3.UpdateTestResult(TestResult.Passed);
+                                                    qiTest3.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    qiTest3.UpdateTestResult(TestResult.Failed);
+                                                    qiTest3.UpdateTestResult(TestResult.FAIL);
                                                 qiTest3.UpdateTestDesc("standard deviation of f_mod is :" + fmtsd.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                 testObj.TestResultObject.AddTest(qiTest1);
                                                 testObj.TestResultObject.AddTest(qiTest2);
@@ -296,7 +296,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // measurement is repeated from the raw coil voltage
                                                 // samples of the same FSK eye data.
                                                 if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.Semi_Auto)
-                                                    if (testCase.TestResultObject.TestResult != TestResult.Passed)
+                                                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                                     {
                                                         // Clearing here drops qiTest1 to qiTest3 as they
                                                         // were just added. Without it, the retry would leave
@@ -356,19 +356,19 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                             // semi-auto call.
                                                             qISignalLane.GetFrequencyModulationDepth(125, out fopav, out foptsd, out fmtsd, ModeOfRunningScope.Auto);
                                                             if (fopav >= 249 && fopav <= 282)
-                                                                qiTest1.UpdateTestResult(TestResult.Passed);
+                                                                qiTest1.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                qiTest1.UpdateTestResult(TestResult.Failed);
+                                                                qiTest1.UpdateTestResult(TestResult.FAIL);
                                                             qiTest1.UpdateTestDesc("Difference of the average cycle lengths is :" + fopav.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                                             if (foptsd <= 20)
-                                                                qiTest2.UpdateTestResult(TestResult.Passed);
+                                                                qiTest2.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                qiTest2.UpdateTestResult(TestResult.Failed);
+                                                                qiTest2.UpdateTestResult(TestResult.FAIL);
                                                             qiTest2.UpdateTestDesc("standard deviation of f_op is :" + foptsd.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                             if (fmtsd <= 20)
-                                                                qiTest3.UpdateTestResult(TestResult.Passed);
+                                                                qiTest3.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                qiTest3.UpdateTestResult(TestResult.Failed);
+                                                                qiTest3.UpdateTestResult(TestResult.FAIL);
                                                             qiTest3.UpdateTestDesc("standard deviation of f_mod is :" + fmtsd.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                             testObj.TestResultObject.AddTest(qiTest1);
                                                             testObj.TestResultObject.AddTest(qiTest2);
@@ -392,7 +392,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         }
                                         else
                                         {
-                                            testObj.TestResultObject.UpdateTestResult(TestResult.Failed);
+                                            testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testObj.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
@@ -419,7 +419,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         {
                             // Passed cases never reach this branch, because of the check above. So
                             // this always records a missing-file failure.
-                            if (testCase.TestResultObject.TestResult != TestResult.Passed)
+                            if (testCase.TestResultObject.TestResult != TestResult.PASS)
                             {
                                 testObj.TestResultObject.UpdateTestResult(TestResult.FailedDataNotValid);
                                 testObj.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

@@ -487,7 +487,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    testObj.TestResultObject.TestResult = TestResult.SKIP;
+                    testObj.TestResultObject.TestResult = TestResult.SKIPPED;
                     return false;
                 }
             }

@@ -174,10 +174,10 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // attempted.
                 if (testObj.TestResultObject.TestResult == TestResult.NA)
                 {
-                    testObj.TestResultObject.TestResult = TestResult.NotApplicable;
+                    testObj.TestResultObject.TestResult = TestResult.NA;
                     return bRet;
                 }
-                else if (testCase.TestResultObject.TestResult == TestResult.Pass)
+                else if (testCase.TestResultObject.TestResult == TestResult.PASS)
                 {
                 }
                 else
@@ -220,19 +220,19 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             if (resp.msgType == MsgType.Data_Packet_FSKTransmit_Window_In_Send)
                                             {
                                                 bRetVal = true;
-                                                DelayValidation.UpdateTestResult(TestResult.Pass);
+                                                DelayValidation.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 bRetVal = false;
-                                                DelayValidation.UpdateTestResult(TestResult.Fail);
+                                                DelayValidation.UpdateTestResult(TestResult.FAIL);
                                             }
                                             DelayValidation.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", resp.msgType, StaticHelpers.FormatTime(resp.dStartTime, Units.MicroSeconds)));
                                         }
                                         else
                                         {
                                             bRetVal = false;
-                                            DelayValidation.UpdateTestResult(TestResult.Fail);
+                                            DelayValidation.UpdateTestResult(TestResult.FAIL);
                                             DelayValidation.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
                                         testObj.TestResultObject.AddTest(DelayValidation);
@@ -300,23 +300,23 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // For example, 265.4 ns passes and 282.01 ns fails.
                                                 // The result is labelled T1 − T2 in the description.
                                                 if (difavcyclelen >= 249 && difavcyclelen <= 282)
-                                                    BSUTSRQDataPacket.UpdateTestResult(TestResult.Pass);
+                                                    BSUTSRQDataPacket.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    BSUTSRQDataPacket.UpdateTestResult(TestResult.Fail);
+                                                    BSUTSRQDataPacket.UpdateTestResult(TestResult.FAIL);
                                                 BSUTSRQDataPacket.UpdateTestDesc("Difference of the average cycle lengths is :" + difavcyclelen.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
 
                                                 // Both standard deviations must be at most 20 ns,
                                                 // inclusive.
                                                 if (stddefop <= 20)
-                                                    TrueFWDelayDataPACKET.UpdateTestResult(TestResult.Pass);
+                                                    TrueFWDelayDataPACKET.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    TrueFWDelayDataPACKET.UpdateTestResult(TestResult.Fail);
+                                                    TrueFWDelayDataPACKET.UpdateTestResult(TestResult.FAIL);
                                                 TrueFWDelayDataPACKET.UpdateTestDesc("standard deviation of f_op is :" + stddefop.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                                 if (stddefmod <= 20)
-                                                    FWDelayDataPACKET.UpdateTestResult(TestResult.Pass);
+                                                    FWDelayDataPACKET.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    FWDelayDataPACKET.UpdateTestResult(TestResult.Fail);
+                                                    FWDelayDataPACKET.UpdateTestResult(TestResult.FAIL);
                                                 FWDelayDataPACKET.UpdateTestDesc("standard deviation of f_mod is :" + stddefmod.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                 testObj.TestResultObject.AddTest(BSUTSRQDataPacket);
                                                 testObj.TestResultObject.AddTest(TrueFWDelayDataPACKET);
@@ -328,7 +328,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // coil voltage in data, with the online computation
                                                 // path.
                                                 if (ModeOfRunningScope.OofflineDataAlert == ModuleHelperTPR.scopeModeOfRun)
-                                                    if (!(testCase.TestResultObject.TestResult == TestResult.Pass))
+                                                    if (!(testCase.TestResultObject.TestResult == TestResult.PASS))
                                                     {
                                                         // The earlier sub-results are cleared here so that
                                                         // only the retry's three measurements stay in the
@@ -395,21 +395,21 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                             // the streamed time periods.
                                                             SignalA.GetFrequencyModulationDepth(125, out difavcyclelen, out stddefop, out stddefmod, ModeOfRunningScope.Online, null);
                                                             if (difavcyclelen >= 249 && difavcyclelen <= 282)
-                                                                BSUTSRQDataPacket.UpdateTestResult(TestResult.Pass);
+                                                                BSUTSRQDataPacket.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                BSUTSRQDataPacket.UpdateTestResult(TestResult.Fail);
+                                                                BSUTSRQDataPacket.UpdateTestResult(TestResult.FAIL);
                                                             BSUTSRQDataPacket.UpdateTestDesc("Difference of the average cycle lengths is :" + difavcyclelen.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
 
                                                             if (stddefop <= 20)
-                                                                TrueFWDelayDataPACKET.UpdateTestResult(TestResult.Pass);
+                                                                TrueFWDelayDataPACKET.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                TrueFWDelayDataPACKET.UpdateTestResult(TestResult.Fail);
+                                                                TrueFWDelayDataPACKET.UpdateTestResult(TestResult.FAIL);
                                                             TrueFWDelayDataPACKET.UpdateTestDesc("standard deviation of f_op is :" + stddefop.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                                             if (stddefmod <= 20)
-                                                                FWDelayDataPACKET.UpdateTestResult(TestResult.Pass);
+                                                                FWDelayDataPACKET.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                FWDelayDataPACKET.UpdateTestResult(TestResult.Fail);
+                                                                FWDelayDataPACKET.UpdateTestResult(TestResult.FAIL);
                                                             FWDelayDataPACKET.UpdateTestDesc("standard deviation of f_mod is :" + stddefmod.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                             testObj.TestResultObject.AddTest(BSUTSRQDataPacket);
                                                             testObj.TestResultObject.AddTest(TrueFWDelayDataPACKET);
@@ -433,7 +433,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         }
                                         else
                                         {
-                                            testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                            testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testObj.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
@@ -455,7 +455,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 testObj.TestResultObject.UpdateTestDesc("Unable to enter Negotiation phase.");
                             }
                         }
-                        else if (!(testCase.TestResultObject.TestResult == TestResult.Pass))
+                        else if (!(testCase.TestResultObject.TestResult == TestResult.PASS))
                         {
                             testObj.TestResultObject.UpdateTestResult(TestResult.Error);
                             testObj.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bRres;
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 QIPhaseControl negotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.SRQ, 1, MsgDecodedEnum.IsNegotiationMsg, false);
                 if (negotiationPhase != null)
                 {
-                    qITestnegotiation.UpdateTestResult(TestResult.Pass);
+                    qITestnegotiation.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestnegotiation);
                     // Finds the specific request that sits before the inserted packet; the packet
                     // right after it is the one under test.
@@ -151,13 +151,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                qITestMiscsrqpkt.UpdateTestResult(TestResult.Fail);
+                                qITestMiscsrqpkt.UpdateTestResult(TestResult.FAIL);
                                 qITestMiscsrqpkt.UpdateTestDesc("SRQ/fsk is not sent next immediate to SRQ/rpr packet");
                             }
                         }
                         else
                         {
-                            qITestMiscsrqpkt.UpdateTestResult(TestResult.Fail);
+                            qITestMiscsrqpkt.UpdateTestResult(TestResult.FAIL);
                             qITestMiscsrqpkt.UpdateTestDesc("Tester sent " + immediatprsrqMisc?.msgType + " as next immediate packet to SRQ/rpr packet");
                         }
                         // The response is checked whenever a next packet exists, even if the
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // applicable. Any other type sets no result here and only writes
                                 // the description.
                                 if (resp.msgType == MsgType.FSK)
-                                    qITestMiscsrqresponce.UpdateTestResult(TestResult.Pass);
+                                    qITestMiscsrqresponce.UpdateTestResult(TestResult.PASS);
                                 else
                                 if (resp.msgType == MsgType.NoChange || resp.msgType == MsgType.CRR || resp.msgType == MsgType.CRq)
                                     qITestMiscsrqresponce.UpdateTestResult(TestResult.NA);
@@ -180,14 +180,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                qITestMiscsrqresponce.UpdateTestResult(TestResult.Fail);
+                                qITestMiscsrqresponce.UpdateTestResult(TestResult.FAIL);
                                 qITestMiscsrqresponce.UpdateTestDesc("No response was generated for SRQ/FSK packet, verify the setup and rerun");
                             }
                         }
                         else
                         {
                             qITestMiscsrqpkt.UpdateTestDesc("Tester unable to send SRQ/FSK packet ,Verify the setup and rerun");
-                            qITestMiscsrqpkt.UpdateTestResult(TestResult.Fail);
+                            qITestMiscsrqpkt.UpdateTestResult(TestResult.FAIL);
                         }
                         // Both sub-tests are added only when the specific request was found.
                         qITest.AddTest(qITestMiscsrqpkt);
@@ -196,14 +196,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     else
                     {
                         qITestMiscsrqpkt.UpdateTestDesc("Tester unable to send Specific request packet,Verify the set up and rerun");
-                        qITestMiscsrqpkt.UpdateTestResult(TestResult.Fail);
+                        qITestMiscsrqpkt.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qITestMiscsrqpkt);
                     }
                 }
                 else
                 {
                     qITestnegotiation.UpdateTestDesc("Tester unable to send SRQ/FSK data packet, Verify the setup and rerun");
-                    qITestnegotiation.UpdateTestResult(TestResult.Fail);
+                    qITestnegotiation.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITestnegotiation);
                 }
             }

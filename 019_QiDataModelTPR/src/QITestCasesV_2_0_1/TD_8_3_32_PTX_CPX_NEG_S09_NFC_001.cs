@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                 if (testObj.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
 
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 if (bsutQImsg == null)
                 {
-                    oriTest_GRQ.UpdateTestResult(TestResult.Pass);
+                    oriTest_GRQ.UpdateTestResult(TestResult.PASS);
                     oriTest_GRQ.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP", -1);
                     qITest.AddTest(oriTest_GRQ, true);
 
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // fails, yet its index and timing are still mapped below.
                             if (bsutXCAP.msgType == MsgType.SysInfo_XcAP_Catalog)
                             {
-                                oChkRes_res.UpdateTestResult(TestResult.Pass);
+                                oChkRes_res.UpdateTestResult(TestResult.PASS);
 
                                 oChkRes_res.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(bsutXCAP.dStartTime), -1);
 
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                oChkRes_res.UpdateTestResult(TestResult.Fail);
+                                oChkRes_res.UpdateTestResult(TestResult.FAIL);
 
                                 oChkRes_res.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(testerQIMsg.dStartTime), -1);
 
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         }
                         else
                         {
-                            oChkRes_res.UpdateTestResult(TestResult.Incomplete);
+                            oChkRes_res.UpdateTestResult(TestResult.INCOMPLETE);
                             oChkRes_res.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(testerQIMsg.dStartTime), -1);
 
                             // When there is no reply, the result points at the tester's request
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     else
                     {
-                        oChkRes_res.UpdateTestResult(TestResult.Incomplete);
+                        oChkRes_res.UpdateTestResult(TestResult.INCOMPLETE);
                         oChkRes_res.UpdateTestDesc("Tester failed to send GRQ/XCAP packet", -1);
                         qITest.AddTest(oChkRes_res, true);
                     }
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 else
                 {
 
-                    oriTest_GRQ.UpdateTestResult(TestResult.Incomplete);
+                    oriTest_GRQ.UpdateTestResult(TestResult.INCOMPLETE);
                     oriTest_GRQ.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(bsutQImsg.dStartTime), -1);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(oriTest_GRQ, bsutQImsg.GlobalPktIndex, bsutQImsg.dStartTime, bsutQImsg.dStopTime);
                     qITest.AddTest(oriTest_GRQ, true);

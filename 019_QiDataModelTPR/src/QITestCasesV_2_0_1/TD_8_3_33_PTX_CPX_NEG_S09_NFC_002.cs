@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x31);
                 if (qIMsg == null)
                 {
-                    ObjTR001.UpdateTestResult(TestResult.Passed);
+                    ObjTR001.UpdateTestResult(TestResult.PASS);
                     ObjTR001.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                     qITest.AddTest(ObjTR001, true);
 
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // mapped below.
                             if(ObjQIMsgResponse.msgType==MsgType.XCAP)
                             {
-                                ObjTR002.UpdateTestResult(TestResult.Passed);
+                                ObjTR002.UpdateTestResult(TestResult.PASS);
                                 ObjTR002.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(ObjQIMsgResponse.dStartTime, Units.SECOND));
 
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(ObjTR003, ObjQIMsgResponse, 0, MsgDecodedEnum.XCAP_MessageType, ByteInd.B0); 
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // TDE is not checked against a value here. It always passes and
                                 // just records the reported value, or an empty value if the
                                 // element is missing.
-                                ObjTR006.UpdateTestResult(TestResult.Passed);
+                                ObjTR006.UpdateTestResult(TestResult.PASS);
                                 ObjTR006.UpdateTestDesc(string.Format("TDE field set to {0}", ObjComm.objhelper.GetQIdecodedElement(ObjQIMsgResponse.iMsgElements, MsgDecodedEnum.XCAP_TDE)?.ParamValue));
                                 qITest.AddTest(ObjTR006, true);
 
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                ObjTR002.UpdateTestResult(TestResult.Failed);
+                                ObjTR002.UpdateTestResult(TestResult.FAIL);
                                 ObjTR002.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(ObjQiMsg.dStartTime, Units.SECOND));
                             }
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ObjTR002, ObjQIMsgResponse.GlobalPktIndex, ObjQIMsgResponse.dStartTime, ObjQIMsgResponse.dStopTime);

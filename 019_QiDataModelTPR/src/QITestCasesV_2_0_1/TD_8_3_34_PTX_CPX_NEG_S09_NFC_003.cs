@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x31);
                 if (qIMsg == null)
                 {
-                    ObjTR001.UpdateTestResult(TestResult.Passed);
+                    ObjTR001.UpdateTestResult(TestResult.PASS);
                     ObjTR001.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                     qITest.AddTest(ObjTR001, true);
 
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         {
                             if (ObjQIMsgResponse.msgType == MsgType.XCAP)
                             {
-                                ObjTR002.UpdateTestResult(TestResult.Passed);
+                                ObjTR002.UpdateTestResult(TestResult.PASS);
                                 ObjTR002.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(ObjQIMsgResponse.dStartTime, Units.SECOND));
 
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(ObjTR003, ObjQIMsgResponse, 0, MsgDecodedEnum.XCAP_MessageType, ByteInd.B0);
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                ObjTR002.UpdateTestResult(TestResult.Failed);
+                                ObjTR002.UpdateTestResult(TestResult.FAIL);
                                 ObjTR002.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(ObjQiMsg.dStartTime, Units.SECOND));
                             }
                             // Timing is mapped from the response packet whether or not it is XCAP,

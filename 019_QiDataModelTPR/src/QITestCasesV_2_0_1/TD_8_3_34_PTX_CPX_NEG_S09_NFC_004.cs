@@ -89,7 +89,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else if (testObj.TestResultObject.TestResult != TestResult.Justification_Accepted)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Not_Executed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return blnTestValidated;
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                qiTestResult1.UpdateTestResult(TestResult.Fail);
+                                qiTestResult1.UpdateTestResult(TestResult.FAIL);
                                 qiTestResult1.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xcapObj.dStartTime));
                             }
                             // The timing mapped here is the reply's, on both the XCAP and the
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         }
                         else
                         {
-                            qiTestResult1.UpdateTestResult(TestResult.Test_Not_Executed);
+                            qiTestResult1.UpdateTestResult(TestResult.NOT_EXECUTED);
                             qiTestResult1.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xcapObj.dStartTime));
                             // With no reply, the request packet's index and timing are mapped, so
                             // the report still points at a packet.
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     else
                     {
-                        qiTestResult1.UpdateTestResult(TestResult.Test_Not_Executed);
+                        qiTestResult1.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qiTestResult1.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                         qITest.AddTest(qiTestResult1);
                     }
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    qiTestResult.UpdateTestResult(TestResult.Test_Not_Executed);
+                    qiTestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qiTestResult.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(capObj.dStartTime));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestResult, capObj.GlobalPktIndex, capObj.dStartTime, capObj.dStopTime);
                     qITest.AddTest(qiTestResult);

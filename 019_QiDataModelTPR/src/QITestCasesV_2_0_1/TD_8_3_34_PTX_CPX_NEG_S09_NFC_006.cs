@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 if (testObj.TestResultObject.TestResult != TestResult.Info)
                 {
 
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
                 }
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 if (GRCAPmsg == null)
                 {
 
-                    qITest1.UpdateTestResult(TestResult.Pass);
+                    qITest1.UpdateTestResult(TestResult.PASS);
                     qITest1.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                     qITest.AddTest(qITest1);
 
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             if (XCAPMsg.msgType == MsgType.pTxExtendedCapabilities)
                             {
 
-                                qITest2.UpdateTestResult(TestResult.Pass);
+                                qITest2.UpdateTestResult(TestResult.PASS);
                                 qITest2.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(XCAPMsg.dStartTime, Units.MILLI_SECS));
 
 
@@ -363,7 +363,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                 // A reply of another packet type is only a conditional pass, and
                                 // sub-tests 3 to 6 are not run.
-                                qITest2.UpdateTestResult(TestResult.Conditional_Pass);
+                                qITest2.UpdateTestResult(TestResult.CONDITIONAL_PASS);
                                 qITest2.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(GRXCAP.dStartTime, Units.MILLI_SECS));
 
                             }
@@ -381,7 +381,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         else
                         {
 
-                            qITest2.UpdateTestResult(TestResult.Fail);
+                            qITest2.UpdateTestResult(TestResult.FAIL);
                             qITest2.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(GRXCAP.dStartTime, Units.MILLI_SECS));
                             // With no reply, timing is recorded from the request packet itself.
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, GRXCAP.GlobalPktIndex, GRXCAP.dStartTime, GRXCAP.dStopTime);
@@ -394,7 +394,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     else
                     {
 
-                        qITest2.UpdateTestResult(TestResult.Fail);
+                        qITest2.UpdateTestResult(TestResult.FAIL);
                         qITest2.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                         qITest.AddTest(qITest2);
 
@@ -410,7 +410,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 else
                 {
 
-                    qITest1.UpdateTestResult(TestResult.Fail);
+                    qITest1.UpdateTestResult(TestResult.FAIL);
                     qITest1.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(GRCAPmsg.dStartTime, Units.MILLI_SECS));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, GRCAPmsg.GlobalPktIndex, GRCAPmsg.dStartTime, GRCAPmsg.dStopTime);
                     qITest.AddTest(qITest1);

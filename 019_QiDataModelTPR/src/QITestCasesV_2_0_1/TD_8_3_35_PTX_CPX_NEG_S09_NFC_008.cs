@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC object protection and GRQ/xcap packet");
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
@@ -136,9 +136,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // Re-applies the overall result after the sub-results have been added.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testObj.TestResultObject.TestResult != TestResult.Not_Applicable)
+            else if (testObj.TestResultObject.TestResult != TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bAppRes;
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 var GRQ_CAP_MSGS = qIvalidationhelper.qIMsgs.Find(Msg => Msg.msgType == MsgType.GRQ && Msg.iMsgElements[0].ParamValue == 49);
                 if (null == GRQ_CAP_MSGS)
                 {
-                    GRQ_CAP.UpdateTestResult(TestResult.Pass);
+                    GRQ_CAP.UpdateTestResult(TestResult.PASS);
                     GRQ_CAP.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                     qITest.AddTest(GRQ_CAP);
 
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // field checks below run.
                             if (BSUT_GRQ_XCPS_Response.msgType == (MsgType)Msg.XCAPPacket)
                             {
-                                Tester_GRQ_XCPS.UpdateTestResult(TestResult.Pass);
+                                Tester_GRQ_XCPS.UpdateTestResult(TestResult.PASS);
                                 Tester_GRQ_XCPS.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " +
                              StaticHelpers.FormatTime(BSUT_GRQ_XCPS_Response.dStartTime));
 
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             else
                             {
                                 // Uses Fail here, while other failure branches use Failed.
-                                Tester_GRQ_XCPS.UpdateTestResult(TestResult.Fail);
+                                Tester_GRQ_XCPS.UpdateTestResult(TestResult.FAIL);
                                 Tester_GRQ_XCPS.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " +
                                 StaticHelpers.FormatTime(Tester_GRQ_XCPS_MSG.dStartTime));
                             }
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         }
                         else
                         {
-                            Tester_GRQ_XCPS.UpdateTestResult(TestResult.Failed);
+                            Tester_GRQ_XCPS.UpdateTestResult(TestResult.FAIL);
                             Tester_GRQ_XCPS.UpdateTestDesc("No Response received for GRQ/XCAP packet at " +
                             StaticHelpers.FormatTime(Tester_GRQ_XCPS_MSG.dStartTime));
                             // With no answer, the step is tied to the request packet's index and
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     else
                     {
-                        Tester_GRQ_XCPS.UpdateTestResult(TestResult.Failed);
+                        Tester_GRQ_XCPS.UpdateTestResult(TestResult.FAIL);
                         Tester_GRQ_XCPS.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                         qITest.AddTest(Tester_GRQ_XCPS);
                     }
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    GRQ_CAP.UpdateTestResult(TestResult.Failed);
+                    GRQ_CAP.UpdateTestResult(TestResult.FAIL);
                     GRQ_CAP.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(GRQ_CAP_MSGS.dStartTime));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(GRQ_CAP, GRQ_CAP_MSGS.GlobalPktIndex,
                                                       GRQ_CAP_MSGS.dStartTime, GRQ_CAP_MSGS.dStopTime);

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC object protection and GRQ/xcap packet");
 
             }
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                if (testObj.TestResultObject.TestResult != TestResult.NotApplicable)
+                if (testObj.TestResultObject.TestResult != TestResult.NA)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // are recorded.
                 if (_QIMsgGRQCAP == null)
                 {
-                    qIGRQCAPTest.UpdateTestResult(TestResult.Pass);
+                    qIGRQCAPTest.UpdateTestResult(TestResult.PASS);
                     qIGRQCAPTest.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                     qITest.AddTest(qIGRQCAPTest);
                     // The XCAP request is a GRQ whose first element is 0x32; the first match is
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         {
                             if (_qiXCAPResponsepkt.msgType == MsgType.XCAP)
                             {
-                                qIGRQXCAPTest.UpdateTestResult(TestResult.Pass);
+                                qIGRQXCAPTest.UpdateTestResult(TestResult.PASS);
                                 qIGRQXCAPTest.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(_qiXCAPResponsepkt.dStartTime, Units.us));
 
                                 // Byte 0 of the XCAP response is expected to be 0 for the
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                qIGRQXCAPTest.UpdateTestResult(TestResult.Fail);
+                                qIGRQXCAPTest.UpdateTestResult(TestResult.FAIL);
                                 qIGRQXCAPTest.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(_QIMsgGRQXCAP.dStartTime, Units.us));
 
                             }

@@ -89,7 +89,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC object protection");
 
             }
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                if (testObj.TestResultObject.TestResult != TestResult.NotApplicable)
+                if (testObj.TestResultObject.TestResult != TestResult.NA)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // example, 9 EPTs give Error and 12 give Pass.
                     if (EPTPktcollection.Count >= 10)
                     {
-                        qIEPTTest1.UpdateTestResult(TestResult.Pass);
+                        qIEPTTest1.UpdateTestResult(TestResult.PASS);
                         qIEPTTest1.UpdateTestDesc("Tester sent " + EPTPktcollection.Count + " EPT/ptxnfc packets before SS packet at " + StaticHelpers.FormatTime(EPTPktcollection.First().dStartTime, Units.us));
                         qITest.AddTest(qIEPTTest1);
                     }
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 // The XCAP checks run only after the EPT check passes; otherwise only the EPT
                 // Error is recorded.
-                if (qIEPTTest1.TestResult == TestResult.Pass)
+                if (qIEPTTest1.TestResult == TestResult.PASS)
                 {
 
                     QIMsg _QIMsgGRQCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x31);
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // actually found.
                         if (_QIMsgGRQXCAP != null)
                         {
-                            qIGRQCAPTest.UpdateTestResult(TestResult.Pass);
+                            qIGRQCAPTest.UpdateTestResult(TestResult.PASS);
                             qIGRQCAPTest.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                             qITest.AddTest(qIGRQCAPTest);
 
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 if (_qiXCAPResponsepkt.msgType == MsgType.XCAP)
                                 {
-                                    qIGRQXCAPTest.UpdateTestResult(TestResult.Pass);
+                                    qIGRQXCAPTest.UpdateTestResult(TestResult.PASS);
                                     qIGRQXCAPTest.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(_qiXCAPResponsepkt.dStartTime, Units.us));
 
                                     // Byte 0 of the response is expected to be 0 as the
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 }
                                 else
                                 {
-                                    qIGRQXCAPTest.UpdateTestResult(TestResult.Fail);
+                                    qIGRQXCAPTest.UpdateTestResult(TestResult.FAIL);
                                     qIGRQXCAPTest.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(_QIMsgGRQXCAP.dStartTime, Units.us));
                                 }
                                 // Maps the response packet's position and timing whether or not it

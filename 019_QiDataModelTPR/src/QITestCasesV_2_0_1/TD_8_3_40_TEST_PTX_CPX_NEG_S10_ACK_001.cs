@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 if (SrqPhaseActive != null)
                 {
-                    negotiaionTest.UpdateTestResult(TestResult.Pass);
+                    negotiaionTest.UpdateTestResult(TestResult.PASS);
                   
                     // Added before the packet checks so the phase result appears on the report
                     // even if a later step throws.
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     srqFskPkt = ObjComm.objhelper.GetExpectedQIMessage(SrqPhaseActive.qIMsgs, MsgType.SpecRevision, MsgDecodedEnum.TranstionFromNegotiateToSSRP, 3.0);
                     if (srqFskPkt != null && srqFskPkt.msgType == MsgType.SpecRevision)
                     {
-                        insertedPktSeq.UpdateTestResult(TestResult.Pass);
+                        insertedPktSeq.UpdateTestResult(TestResult.PASS);
                         insertedPktSeq.UpdateTestDesc("Tester sent SRQ/fsk packet at " + StaticHelpers.FormatTime(srqFskPkt.dStartTime, Units.ms), -1);
                         ObjComm.objhelper.VerifySpecificRequest_V2_0(insertedPktValid, srqFskPkt, 3, -1, 3, 0, 0);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(insertedPktSeq, srqFskPkt.GlobalPktIndex, srqFskPkt.dStartTime, srqFskPkt.dStopTime);
@@ -253,10 +253,10 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 if (dataPktRes != null)
                                                 {
                                                     if (dataPktRes.msgType == MsgType.DACK)
-                                                        dataPktValid.UpdateTestResult(TestResult.Pass);
+                                                        dataPktValid.UpdateTestResult(TestResult.PASS);
                                                     else
                                                     {
-                                                        dataPktValid.UpdateTestResult(TestResult.Fail);
+                                                        dataPktValid.UpdateTestResult(TestResult.FAIL);
                                                     }
                                                     dataPktValid.UpdateTestDesc("Response obtained for SRQ/en data packet is " + dataPktRes.msgType.ToString(), -1);
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(dataPktValid, dataPktRes.GlobalPktIndex, dataPktRes.dStartTime, dataPktRes.dStopTime);

@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Undefined);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return rFlag;
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 if (NegoQIphase != null)
                 {
 
-                    NegoResult.UpdateTestResult(TestResult.TEST_PASS);
+                    NegoResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NegoResult, true);
                     // SRQs and msgTypes are built here but never read afterwards in this method.
                     List<QIMsg> SRQs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(NegoQIphase.qIMsgs, MsgType.Sequence);
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // after the index of the one before it, so the order is enforced.
                     if (QI_fsk != null && QI_fsk.msgType == MsgType.Sequence)
                     {
-                        InsertedPacket.UpdateTestResult(TestResult.TEST_PASS);
+                        InsertedPacket.UpdateTestResult(TestResult.PASS);
                         InsertedPacket.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(QI_fsk.dStartTime), -1);
                         // Each request is checked against its expected field values, and any
                         // failure lands on InsertedPacketValidated. InsertedPacket only reports
@@ -235,15 +235,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                                 // counts as a fail; no response at all leaves the
                                                                 // result undefined.
                                                                 if (enResp.msgType == MsgType.CapabilityResponse)
-                                                                    LastDataResponse.UpdateTestResult(TestResult.TEST_PASS);
+                                                                    LastDataResponse.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    LastDataResponse.UpdateTestResult(TestResult.TEST_FAIL);
+                                                                    LastDataResponse.UpdateTestResult(TestResult.FAIL);
                                                                 LastDataResponse.UpdateTestDesc("Response obtained for SRQ/en data packet is " + enResp.msgType, -1);
                                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(LastDataResponse, enResp.GlobalPktIndex, enResp.dStartTime, enResp.dStopTime);
                                                             }
                                                             else
                                                             {
-                                                                LastDataResponse.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                                                LastDataResponse.UpdateTestResult(TestResult.Undefined);
                                                                 LastDataResponse.UpdateTestDesc("No Response obtained for SRQ/en data packet", -1);
                                                             }
                                                             // LastDataResponse is added only when the whole
@@ -253,62 +253,62 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                         }
                                                         else
                                                         {
-                                                            InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                                            InsertedPacket.UpdateTestResult(TestResult.Undefined);
                                                             InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/en, Verify the setup and rerun", -1);
                                                         }
 
                                                     }
                                                     else
                                                     {
-                                                        InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                                        InsertedPacket.UpdateTestResult(TestResult.Undefined);
                                                         InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/rep, Verify the setup and rerun", -1);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    InsertedPacketValidated.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                                    InsertedPacketValidated.UpdateTestResult(TestResult.Undefined);
                                                     InsertedPacketValidated.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet", -1);
                                                 }
                                             }
                                             else
                                             {
-                                                InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                                InsertedPacket.UpdateTestResult(TestResult.Undefined);
                                                 InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/fsk, Verify the setup and rerun", -1);
                                             }
                                         }
                                         else
                                         {
-                                            InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                            InsertedPacket.UpdateTestResult(TestResult.Undefined);
                                             InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/rpr, Verify the setup and rerun", -1);
                                         }
                                     }
                                     else
                                     {
-                                        InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                        InsertedPacket.UpdateTestResult(TestResult.Undefined);
                                         InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/rp, Verify the setup and rerun", -1);
                                     }
                                 }
                                 else
                                 {
-                                    InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                    InsertedPacket.UpdateTestResult(TestResult.Undefined);
                                     InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/rep, Verify the setup and rerun", -1);
                                 }
                             }
                             else
                             {
-                                InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                InsertedPacket.UpdateTestResult(TestResult.Undefined);
                                 InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/gp, Verify the setup and rerun", -1);
                             }
                         }
                         else
                         {
-                            InsertedPacketValidated.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                            InsertedPacketValidated.UpdateTestResult(TestResult.Undefined);
                             InsertedPacketValidated.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet", -1);
                         }
                     }
                     else
                     {
-                        InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                        InsertedPacket.UpdateTestResult(TestResult.Undefined);
                         InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/fsk, Verify the setup and rerun", -1);
                     }
                     // These two are added whatever happened in the chain, so missing packets still
@@ -320,7 +320,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 {
                     // Without a negotiation phase no sequence checks run, and only this sub-result
                     // is reported.
-                    NegoResult.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                    NegoResult.UpdateTestResult(TestResult.Undefined);
                     NegoResult.UpdateTestDesc("BSUT could not enter into Negotiation phase with SRQ/en packet, Verify the setup and rerun.", -1);
                     qITest.AddTest(NegoResult, true);
                 }

@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_NOT_APPLICABLE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Testecase is applicable to EPP PTx with Potential load power >= 8W", -1);
             }
 
@@ -115,9 +115,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                 // Keeps a not-applicable verdict set in ExecuteTestcase from being overwritten as
                 // undefined, since no capture is expected in that case.
-                if (testCase.TestResultObject.TestResult != TestResult.TEST_NOT_APPLICABLE)
+                if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Undefined);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
 
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 if (NegoQIphase != null)
                 {
 
-                    NegoResult.UpdateTestResult(TestResult.TEST_PASS);
+                    NegoResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NegoResult, true);
                     // SRQs and msgTypes are computed but not used.
                     List<QIMsg> SRQs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(NegoQIphase.qIMsgs, MsgType.Sequence);
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     QI_fsk = ObjComm.objhelper.GetExpectedQIMessage(NegoQIphase.qIMsgs, MsgType.Sequence, MsgDecodedEnum.Sequence_SRQ, 3);
                     if (QI_fsk != null && QI_fsk.msgType == MsgType.Sequence)
                     {
-                        InsertedPacket.UpdateTestResult(TestResult.TEST_PASS);
+                        InsertedPacket.UpdateTestResult(TestResult.PASS);
                         InsertedPacket.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(QI_fsk.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(InsertedPacket, QI_fsk.GlobalPktIndex, QI_fsk.dStartTime, QI_fsk.dStopTime);
                         // Timing is mapped onto both sub-results, so the validation entry also
@@ -215,15 +215,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                     if (enResp != null)
                                                     {
                                                         if (enResp.msgType == MsgType.CapabilityResponse)
-                                                            LastDataResponse.UpdateTestResult(TestResult.TEST_PASS);
+                                                            LastDataResponse.UpdateTestResult(TestResult.PASS);
                                                         else
-                                                            LastDataResponse.UpdateTestResult(TestResult.TEST_FAIL);
+                                                            LastDataResponse.UpdateTestResult(TestResult.FAIL);
                                                         LastDataResponse.UpdateTestDesc("Response obtained for SRQ/en data packet is " + enResp.msgType, -1);
                                                         ModuleHelperTPR.Map_TestResult_Index_Timing(LastDataResponse, enResp.GlobalPktIndex, enResp.dStartTime, enResp.dStopTime);
                                                     }
                                                     else
                                                     {
-                                                        LastDataResponse.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                                        LastDataResponse.UpdateTestResult(TestResult.Undefined);
                                                         LastDataResponse.UpdateTestDesc("No Response obtained for SRQ/en data packet", -1);
                                                     }
                                                     // Added only after a full chain; otherwise
@@ -232,49 +232,49 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 }
                                                 else
                                                 {
-                                                    InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                                    InsertedPacket.UpdateTestResult(TestResult.Undefined);
                                                     InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/en, Verify the setup and rerun", -1);
                                                 }
                                             }
                                             else
                                             {
-                                                InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                                InsertedPacket.UpdateTestResult(TestResult.Undefined);
                                                 InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/gp, Verify the setup and rerun", -1);
                                             }
                                         }
                                         else
                                         {
-                                            InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                            InsertedPacket.UpdateTestResult(TestResult.Undefined);
                                             InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/rpr, Verify the setup and rerun", -1);
                                         }
                                     }
                                     else
                                     {
-                                        InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                        InsertedPacket.UpdateTestResult(TestResult.Undefined);
                                         InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/rp, Verify the setup and rerun", -1);
                                     }
                                 }
                                 else
                                 {
-                                    InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                    InsertedPacket.UpdateTestResult(TestResult.Undefined);
                                     InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/rep, Verify the setup and rerun", -1);
                                 }
                             }
                             else
                             {
-                                InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                                InsertedPacket.UpdateTestResult(TestResult.Undefined);
                                 InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/gp, Verify the setup and rerun", -1);
                             }
                         }
                         else
                         {
-                            InsertedPacketValidated.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                            InsertedPacketValidated.UpdateTestResult(TestResult.Undefined);
                             InsertedPacketValidated.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet", -1);
                         }
                     }
                     else
                     {
-                        InsertedPacket.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                        InsertedPacket.UpdateTestResult(TestResult.Undefined);
                         InsertedPacket.UpdateTestDesc("Tester unable to send SRQ/fsk, Verify the setup and rerun", -1);
                     }
                     // Always added, so incomplete sequences still report undefined entries with
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    NegoResult.UpdateTestResult(TestResult.TEST_UNDEFINED);
+                    NegoResult.UpdateTestResult(TestResult.Undefined);
                     NegoResult.UpdateTestDesc("BSUT could not enter into Negotiation phase with SRQ/en packet, Verify the setup and rerun.", -1);
                     qITest.AddTest(NegoResult, true);
                 }

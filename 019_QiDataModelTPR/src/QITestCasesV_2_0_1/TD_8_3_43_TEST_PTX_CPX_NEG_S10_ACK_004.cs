@@ -88,7 +88,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else //If testcase is not relevnt for PTX
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.SKIP);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.UpdateTestDesc("Testecase is applicable to EPP PTx with Potential load power >= 8W");
             }
             return status;
@@ -111,9 +111,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.SKIP)
+                if (testCase.TestResultObject.TestResult != TestResult.SKIPPED)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                     }
                                                     else
                                                     {
-                                                        testdescresp.UpdateTestResult(TestResult.ERROR);
+                                                        testdescresp.UpdateTestResult(TestResult.Error);
                                                         testdescresp.UpdateTestDesc("No Response obtained for SRQ/en data packet");
                                                     }
 
@@ -256,49 +256,49 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 }
                                                 else
                                                 {
-                                                    testdesc_negotiation.UpdateTestResult(TestResult.ERROR);
+                                                    testdesc_negotiation.UpdateTestResult(TestResult.Error);
                                                     testdesc_negotiation.UpdateTestDesc("Tester unable to send SRQ/en, Verify the setup and rerun");
                                                 }
                                             }
                                             else
                                             {
-                                                testdesc_negotiation.UpdateTestResult(TestResult.ERROR);
+                                                testdesc_negotiation.UpdateTestResult(TestResult.Error);
                                                     testdesc_negotiation.UpdateTestDesc("Tester unable to send SRQ/gp_2, Verify the setup and rerun");
                                                 }
                                         }
                                         else
                                         {
-                                            testdesc_negotiation.UpdateTestResult(TestResult.ERROR);
+                                            testdesc_negotiation.UpdateTestResult(TestResult.Error);
                                             testdesc_negotiation.UpdateTestDesc("Tester unable to send SRQ/rpr, Verify the setup and rerun");
                                         }
                                     }
                                     else
                                     {
-                                        testdesc_negotiation.UpdateTestResult(TestResult.ERROR);
+                                        testdesc_negotiation.UpdateTestResult(TestResult.Error);
                                         testdesc_negotiation.UpdateTestDesc("Tester unable to send SRQ/rp, Verify the setup and rerun");
                                     }
                                 }
                                 else
                                 {
-                                    testdesc_negotiation.UpdateTestResult(TestResult.ERROR);
+                                    testdesc_negotiation.UpdateTestResult(TestResult.Error);
                                     testdesc_negotiation.UpdateTestDesc("Tester unable to send SRQ/rep, Verify the setup and rerun");
                                 }
                             }
                             else
                             {
-                                testdesc_negotiation.UpdateTestResult(TestResult.ERROR);
+                                testdesc_negotiation.UpdateTestResult(TestResult.Error);
                                 testdesc_negotiation.UpdateTestDesc("Tester unable to send SRQ/gp, Verify the setup and rerun");
                             }
                         }
                         else
                         {
-                            testdesc_Inserted.UpdateTestResult(TestResult.ERROR);
+                            testdesc_Inserted.UpdateTestResult(TestResult.Error);
                             testdesc_Inserted.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                         }
                     }
                     else
                     {
-                        testdesc_negotiation.UpdateTestResult(TestResult.ERROR);
+                        testdesc_negotiation.UpdateTestResult(TestResult.Error);
                         testdesc_negotiation.UpdateTestDesc("Tester unable to send SRQ/fsk, Verify the setup and rerun");
                     }
                     // These two sub-results are added after the chain ends whatever step failed,
@@ -308,7 +308,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    testCase_Negotiation_Phase.UpdateTestResult(TestResult.ERROR);
+                    testCase_Negotiation_Phase.UpdateTestResult(TestResult.Error);
                     testCase_Negotiation_Phase.UpdateTestDesc("BSUT could not enter into Negotiation phase with SRQ/en packet, Verify the setup and rerun.");
                     qITest.AddTest(testCase_Negotiation_Phase);
 

@@ -86,7 +86,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 }
                                                 else
                                                 {
-                                                    testdescresp.UpdateTestResult(TestResult.ERROR);
+                                                    testdescresp.UpdateTestResult(TestResult.Error);
                                                     testdescresp.UpdateTestDesc("No Response obtained for SRQ/en data packet");
                                                 }
                                                 qITest.AddTest(testdescresp);
@@ -211,43 +211,43 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // In this case a missing step marks the
                                                 // inserted-packets result, while ACK_004 marks the
                                                 // sequence result for most of the same failures.
-                                                testdesc_Inserted.UpdateTestResult(TestResult.ERROR);
+                                                testdesc_Inserted.UpdateTestResult(TestResult.Error);
                                                 testdesc_Inserted.UpdateTestDesc("Tester unable to send SRQ/en, Verify the setup and rerun");
                                             }
                                         }
                                         else
                                         {
-                                            testdesc_Inserted.UpdateTestResult(TestResult.ERROR);
+                                            testdesc_Inserted.UpdateTestResult(TestResult.Error);
                                             testdesc_Inserted.UpdateTestDesc("Tester unable to send SRQ/rpr, Verify the setup and rerun");
                                         }
                                     }
                                     else
                                     {
-                                        testdesc_Inserted.UpdateTestResult(TestResult.ERROR);
+                                        testdesc_Inserted.UpdateTestResult(TestResult.Error);
                                         testdesc_Inserted.UpdateTestDesc("Tester unable to send SRQ/rp, Verify the setup and rerun");
                                     }
                                 }
                                 else
                                 {
-                                    testdesc_Inserted.UpdateTestResult(TestResult.ERROR);
+                                    testdesc_Inserted.UpdateTestResult(TestResult.Error);
                                     testdesc_Inserted.UpdateTestDesc("Tester unable to send SRQ/rep, Verify the setup and rerun");
                                 }
                             }
                             else
                             {
-                                testdesc_Inserted.UpdateTestResult(TestResult.ERROR);
+                                testdesc_Inserted.UpdateTestResult(TestResult.Error);
                                 testdesc_Inserted.UpdateTestDesc("Tester unable to send SRQ/gp, Verify the setup and rerun");
                             }
                         }
                         else
                         {
-                            testdesc_Inserted.UpdateTestResult(TestResult.ERROR);
+                            testdesc_Inserted.UpdateTestResult(TestResult.Error);
                             testdesc_Inserted.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                         }
                     }
                     else
                     {
-                        testdesc_Inserted.UpdateTestResult(TestResult.ERROR);
+                        testdesc_Inserted.UpdateTestResult(TestResult.Error);
                         testdesc_Inserted.UpdateTestDesc("Tester unable to send SRQ/fsk, Verify the setup and rerun");
                     }
                     qITest.AddTest(testdesc_negotiation);
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    testCase_Negotiation_Phase.UpdateTestResult(TestResult.ERROR);
+                    testCase_Negotiation_Phase.UpdateTestResult(TestResult.Error);
                     testCase_Negotiation_Phase.UpdateTestDesc("BSUT couldnot enter into negotiation phase with SRQ/en packet, Verify the setup and rerun");
                     qITest.AddTest(testCase_Negotiation_Phase);
 

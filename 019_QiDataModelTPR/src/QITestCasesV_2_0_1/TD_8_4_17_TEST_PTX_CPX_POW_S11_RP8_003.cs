@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // between neighbouring packets.
                     if(RP8packets.Count >= 2)
                     {
-                        qITestRP8.UpdateTestResult(TestResult.Pass);
+                        qITestRP8.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestRP8, RP8packets.First().GlobalPktIndex, RP8packets.First().dStartTime, RP8packets.First().dStopTime);
                         qITest.AddTest(qITestRP8, true);
 

@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Error);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bRetVal;
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // with no timing sub-test added.
                     if (QIMessage_FSK.Count > 1)
                     {
-                        SecondCommErroRTestresult.UpdateTestResult(TestResult.Test_Info);
+                        SecondCommErroRTestresult.UpdateTestResult(TestResult.Info);
                         SecondCommErroRTestresult.UpdateTestDesc($"Tester sent second Control error packets");
                         qITest.AddTest(SecondCommErroRTestresult, true);
 
@@ -162,9 +162,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // range 1.826 to 1.829. Exactly 1.826 or 1.829 fails.
                         IntervalTime = QIMessage_FSK[1].dStartTime - QIMessage_FSK[0].dStartTime;
                         if (IntervalTime > 1.826 && IntervalTime < 1.829)
-                            SecondPacketResult.UpdateTestResult(TestResult.Test_Passed);
+                            SecondPacketResult.UpdateTestResult(TestResult.PASS);
                         else
-                            SecondPacketResult.UpdateTestResult(TestResult.Test_Error);
+                            SecondPacketResult.UpdateTestResult(TestResult.Error);
                         SecondPacketResult.UpdateTestDesc("Measured T_interval is " + StaticHelpers.FormatTime(IntervalTime, Units.Milli) + ", Limits (1,828 ± 0.1)ms");
                         // The timing span is mapped from the first packet's start to the second
                         // packet's stop, so the displayed window covers both packets.
@@ -173,14 +173,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     else
                     {
-                        SecondCommErroRTestresult.UpdateTestResult(TestResult.Test_Passed);
+                        SecondCommErroRTestresult.UpdateTestResult(TestResult.PASS);
                         SecondCommErroRTestresult.UpdateTestDesc($"Tester cannot send second Control error packet");
                         qITest.AddTest(SecondCommErroRTestresult, true);
                     }
                 }
                 else
                 {
-                    SecondCommErroRTestresult.UpdateTestResult(TestResult.Test_Error);
+                    SecondCommErroRTestresult.UpdateTestResult(TestResult.Error);
                     SecondCommErroRTestresult.UpdateTestDesc($"BSUT couldn't enter Power Transfer Phase.");
                     qITest.AddTest(SecondCommErroRTestresult, true);
                 }

@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Error);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bRetVal;
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 if (PTx_Siq != null)
                 {
-                    Power_Transfer_Phase.UpdateTestResult(TestResult.Test_Passed);
+                    Power_Transfer_Phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Power_Transfer_Phase, true);
 
                     // The Negotiation phase is searched backwards from the chosen power-transfer
@@ -174,35 +174,35 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     // Only a NAK_PCH response to the SRQ/fsk passes. Any other
                                     // response type is an error.
                                     if (Response.msgType == MsgType.MsgType_Data_NAK_PCH)
-                                        Inserted_Packet.UpdateTestResult(TestResult.Test_Passed);
+                                        Inserted_Packet.UpdateTestResult(TestResult.PASS);
                                     else
-                                        Inserted_Packet.UpdateTestResult(TestResult.Test_Error);
+                                        Inserted_Packet.UpdateTestResult(TestResult.Error);
                                     Inserted_Packet.UpdateTestDesc($"Received {Response.msgType} response for SRQ/fsk packet at {StaticHelpers.FormatTime(Response.dStartTime, Units.Milli)}");
                                 }
                                 else
                                 {
                                     Inserted_Packet.UpdateTestDesc($"No response received for SRQ/fsk data packet");
-                                    Inserted_Packet.UpdateTestResult(TestResult.Test_Error);
+                                    Inserted_Packet.UpdateTestResult(TestResult.Error);
                                 }
                                 qITest.AddTest(Inserted_Packet, true);
                             }
                             else
                             {
-                                Inserted_Packet.UpdateTestResult(TestResult.Test_Error);
+                                Inserted_Packet.UpdateTestResult(TestResult.Error);
                                 Inserted_Packet.UpdateTestDesc("Tester failed to send SRQ/fsk packet");
                                 qITest.AddTest(Inserted_Packet, true);
                             }
                         }
                         else
                         {
-                            Inserted_Packet.UpdateTestResult(TestResult.Test_Error);
+                            Inserted_Packet.UpdateTestResult(TestResult.Error);
                             Inserted_Packet.UpdateTestDesc("Tester failed to send SRQ/rpr packet");
                             qITest.AddTest(Inserted_Packet, true);
                         }
                     }
                     else
                     {
-                        Inserted_Packet.UpdateTestResult(TestResult.Test_Error);
+                        Inserted_Packet.UpdateTestResult(TestResult.Error);
                         Inserted_Packet.UpdateTestDesc($"BSUT failed to enter Negotiation phase");
                         qITest.AddTest(Inserted_Packet, true);
                     }
@@ -220,16 +220,16 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             RP1_Packets.Add(item);
                     }
                     if (RP1_Packets.Count >= 1)
-                        Verify_RP1_Packets.UpdateTestResult(TestResult.Test_Passed);
+                        Verify_RP1_Packets.UpdateTestResult(TestResult.PASS);
                     else
-                        Verify_RP1_Packets.UpdateTestResult(TestResult.Test_Error);
+                        Verify_RP1_Packets.UpdateTestResult(TestResult.Error);
                     Verify_RP1_Packets.UpdateTestDesc("Tester sent " + RP1_Packets.Count + " RP/1 packets");
                     if (RP1_Packets.Count >= 1)
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_RP1_Packets, RP1_Packets.First().GlobalPktIndex, RP1_Packets.First().dStartTime, RP1_Packets.First().dStopTime);
                     qITest.AddTest(Verify_RP1_Packets, true);
 
                     // Per-packet response checks run only when at least one RP/1 packet was found.
-                    if (Verify_RP1_Packets.TestResult == TestResult.Test_Passed)
+                    if (Verify_RP1_Packets.TestResult == TestResult.PASS)
                     {
                         foreach (var item in RP1_Packets)
                         {
@@ -244,15 +244,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // A NAK passes and an ACK is informational. Any other response
                                 // type leaves the result unset.
                                 if (Response.msgType == MsgType.MsgType_Data_NAK_PCH || Response.msgType == MsgType.MsgType_Data_NAK_CH)
-                                    Verify_RP1_Responses_FOD.UpdateTestResult(TestResult.Test_Passed);
+                                    Verify_RP1_Responses_FOD.UpdateTestResult(TestResult.PASS);
                                 else if (Response.msgType == MsgType.MsgType_Data_ACK_PCH || Response.msgType == MsgType.MsgType_Data_ACK_CH)
-                                    Verify_RP1_Responses_FOD.UpdateTestResult(TestResult.Test_Info);
+                                    Verify_RP1_Responses_FOD.UpdateTestResult(TestResult.Info);
                                 Verify_RP1_Responses_FOD.UpdateTestDesc($"Response observed for RP/1 packet at {StaticHelpers.FormatTime(item.dStartTime, Units.Milli)} is {Response.msgType}");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_RP1_Responses_FOD, Response.GlobalPktIndex, Response.dStartTime, Response.dStopTime);
                             }
                             else
                             {
-                                Verify_RP1_Responses_FOD.UpdateTestResult(TestResult.Test_Error);
+                                Verify_RP1_Responses_FOD.UpdateTestResult(TestResult.Error);
                                 Verify_RP1_Responses_FOD.UpdateTestDesc($"No response observed for RP/1 packet at {StaticHelpers.FormatTime(item.dStartTime, Units.Milli)}");
                             }
                             qITest.AddTest(Verify_RP1_Responses_FOD, true);
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 else
                 {
                     Power_Transfer_Phase.UpdateTestDesc("BSUT could not able to enter into Power Transfer phase");
-                    Power_Transfer_Phase.UpdateTestResult(TestResult.Test_Error);
+                    Power_Transfer_Phase.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(Power_Transfer_Phase, true);
                 }
             }

@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 QIPhaseControl phaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CalibrationPhase, 0, 4);
                 if(phaseControl1!=null)
                 {
-                    NegotiationPhase.UpdateTestResult(TestResult.Pass);
+                    NegotiationPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NegotiationPhase);
                     QIPhaseControl ComPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.CommunicationPhase, phaseControl1.index);
 
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 if (srqfsk_reply_msg != null)
                                 {
                                     if (srqfsk_reply_msg.msgType == (int)MsgType.In_Ack)
-                                        _SRQ_FSK_Packet.UpdateTestResult(TestResult.Pass);
+                                        _SRQ_FSK_Packet.UpdateTestResult(TestResult.PASS);
                                     else
                                         _SRQ_FSK_Packet.UpdateTestResult(TestResult.Completewitherrors);
                                     _SRQ_FSK_Packet.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", srqfsk_reply_msg.msgType, srqfsk_reply_msg.dStartTime.FormatTime(Units.Millisec)));
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // run.
                     if (RP1PacketsList.Count >= 1)
                     {
-                        RP1Packets.UpdateTestResult(TestResult.Pass);
+                        RP1Packets.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ModuleHelperTPR.Map_TestResult_Index_Timing(RP1Packets, RP1PacketsList.First().GlobalPktIndex, RP1PacketsList.First().dStartTime, RP1PacketsList.First().dStopTime);
 
                     qITest.AddTest(RP1Packets);
-                    if (RP1Packets.TestResult == TestResult.Pass)
+                    if (RP1Packets.TestResult == TestResult.PASS)
                     {
 
                         // Adds a fresh subresult for each RP/1 packet, all with the same name and
@@ -221,9 +221,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // other response type leaves the result unset but still records
                                 // the description.
                                 if (bsutmsg.msgType == (int)MsgType.In_Ack || bsutmsg.msgType == (int)MsgType.In_AckSpecified)
-                                    ResponsePackets.UpdateTestResult(TestResult.Pass);
+                                    ResponsePackets.UpdateTestResult(TestResult.PASS);
                                 else if (bsutmsg.msgType == (int)MsgType.In_Nak || bsutmsg.msgType == (int)MsgType.In_AkhPrime)
-                                    ResponsePackets.UpdateTestResult(TestResult.Fail);
+                                    ResponsePackets.UpdateTestResult(TestResult.FAIL);
                                 ResponsePackets.UpdateTestDesc("Response observed for RP/1 packet at " + RP1PacketsList[i].dStartTime.FormatTime(Units.Millisec) + " is " + bsutmsg.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(ResponsePackets, bsutmsg.GlobalPktIndex, bsutmsg.dStartTime, bsutmsg.dStopTime);
 

@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 QIPhaseControl powerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.RP);
                 if (powerTransferPhase != null)
                 {
-                    powerTransferTest.UpdateTestResult(TestResult.Passed);
+                    powerTransferTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(powerTransferTest, true);
 
                     // Searches before the Power Transfer phase's index, so only a Negotiation
@@ -178,28 +178,28 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     // NOT_TESTED rather than Failed, and its type still goes into
                                     // the description.
                                     if (fskResponse.msgType == MsgType.ACK)
-                                        srqFskTest.UpdateTestResult(TestResult.Passed);
+                                        srqFskTest.UpdateTestResult(TestResult.PASS);
                                     else
-                                        srqFskTest.UpdateTestResult(TestResult.NOT_TESTED);
+                                        srqFskTest.UpdateTestResult(TestResult.NotTested);
                                     srqFskTest.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", fskResponse.msgType, StaticHelpers.FormatTime(fskResponse.dStartTime, Units.ms)), -1);
                                 }
                                 else
                                 {
                                     srqFskTest.UpdateTestDesc("No response received for SRQ/fsk data packet", -1);
-                                    srqFskTest.UpdateTestResult(TestResult.NOT_TESTED);
+                                    srqFskTest.UpdateTestResult(TestResult.NotTested);
                                 }
                                 qITest.AddTest(srqFskTest, true);
                             }
                             else
                             {
-                                srqFskTest.UpdateTestResult(TestResult.NOT_TESTED);
+                                srqFskTest.UpdateTestResult(TestResult.NotTested);
                                 srqFskTest.UpdateTestDesc("Tester failed to send SRQ/fsk packet", -1);
                                 qITest.AddTest(srqFskTest, true);
                             }
                         }
                         else
                         {
-                            srqFskTest.UpdateTestResult(TestResult.NOT_TESTED);
+                            srqFskTest.UpdateTestResult(TestResult.NotTested);
                             srqFskTest.UpdateTestDesc("Tester failed to send SRQ/rpr packet", -1);
                             qITest.AddTest(srqFskTest, true);
                         }
@@ -274,22 +274,22 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 responseTime = rp0Response.dStartTime - rp0Pairs[0][0].dStopTime;
                                 if (responseTime <= timeParams.t_Response_max && responseTime >= timeParams.t_Response_min)
-                                    rpResponseTest.UpdateTestResult(TestResult.Passed);
+                                    rpResponseTest.UpdateTestResult(TestResult.PASS);
                                 else
-                                    rpResponseTest.UpdateTestResult(TestResult.Failed);
+                                    rpResponseTest.UpdateTestResult(TestResult.FAIL);
                                 rpResponseTest.UpdateTestDesc("Measured Tresponse for RP/0 packet is " + StaticHelpers.FormatTime(responseTime, Units.ms) + " at " + StaticHelpers.FormatTime(rp0Pairs[0][0].dStopTime, Units.ms), -1);
                                 rpResponseTest.UpdateTestDesc("Response received for RP/0 packet is " + rp0Response.msgType.ToString() + " at " + StaticHelpers.FormatTime(rp0Response.dStartTime, Units.ms), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(rpResponseTest, rp0Response.GlobalPktIndex, rp0Response.dStartTime, rp0Response.dStopTime);
                             }
                             else
                             {
-                                rpResponseTest.UpdateTestResult(TestResult.NOT_TESTED);
+                                rpResponseTest.UpdateTestResult(TestResult.NotTested);
                                 rpResponseTest.UpdateTestDesc("No response received for RP/0 packet at " + StaticHelpers.FormatTime(rp0Pairs[0][0].dStartTime, Units.ms), -1);
                             }
                         }
                         else
                         {
-                            rpResponseTest.UpdateTestResult(TestResult.NOT_TESTED);
+                            rpResponseTest.UpdateTestResult(TestResult.NotTested);
                             rpResponseTest.UpdateTestDesc("No RP/0 packet is sent .", -1);
                         }
 
@@ -301,22 +301,22 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 responseTime = rp1Response.dStartTime - rp1Pairs[0][0].dStopTime;
                                 if (responseTime <= timeParams.t_Response_max && responseTime >= timeParams.t_Response_min)
-                                    rpResponseTest.UpdateTestResult(TestResult.Passed);
+                                    rpResponseTest.UpdateTestResult(TestResult.PASS);
                                 else
-                                    rpResponseTest.UpdateTestResult(TestResult.Failed);
+                                    rpResponseTest.UpdateTestResult(TestResult.FAIL);
                                 rpResponseTest.UpdateTestDesc("Measured response for RP/1 packet is " + StaticHelpers.FormatTime(responseTime, Units.ms) + " at " + StaticHelpers.FormatTime(rp1Pairs[0][0].dStopTime, Units.ms), -1);
                                 rpResponseTest.UpdateTestDesc("Response received for RP/1 packet is " + rp1Response.msgType.ToString() + " at " + StaticHelpers.FormatTime(rp1Response.dStartTime, Units.ms), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(rpResponseTest, rp1Response.GlobalPktIndex, rp1Response.dStartTime, rp1Response.dStopTime);
                             }
                             else
                             {
-                                rpResponseTest.UpdateTestResult(TestResult.NOT_TESTED);
+                                rpResponseTest.UpdateTestResult(TestResult.NotTested);
                                 rpResponseTest.UpdateTestDesc("No response received for RP/1 packet at " + StaticHelpers.FormatTime(rp1Pairs[0][0].dStartTime, Units.ms), -1);
                             }
                         }
                         else
                         {
-                            rpResponseTest.UpdateTestResult(TestResult.NOT_TESTED);
+                            rpResponseTest.UpdateTestResult(TestResult.NotTested);
                             rpResponseTest.UpdateTestDesc("No RP/1 packet is sent .", -1);
                         }
 
@@ -328,22 +328,22 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 responseTime = rp2Response.dStartTime - rp2Pairs[0][0].dStopTime;
                                 if (responseTime <= timeParams.t_Response_max && responseTime >= timeParams.t_Response_min)
-                                    rpResponseTest.UpdateTestResult(TestResult.Passed);
+                                    rpResponseTest.UpdateTestResult(TestResult.PASS);
                                 else
-                                    rpResponseTest.UpdateTestResult(TestResult.Failed);
+                                    rpResponseTest.UpdateTestResult(TestResult.FAIL);
                                 rpResponseTest.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(responseTime, Units.ms) + " at " + StaticHelpers.FormatTime(rp2Pairs[0][0].dStopTime, Units.ms), -1);
                                 rpResponseTest.UpdateTestDesc("Response received for RP/2 packet is " + rp2Response.msgType.ToString() + " at " + StaticHelpers.FormatTime(rp2Response.dStartTime, Units.ms), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(rpResponseTest, rp2Response.GlobalPktIndex, rp2Response.dStartTime, rp2Response.dStopTime);
                             }
                             else
                             {
-                                rpResponseTest.UpdateTestResult(TestResult.NOT_TESTED);
+                                rpResponseTest.UpdateTestResult(TestResult.NotTested);
                                 rpResponseTest.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(rp2Pairs[0][0].dStartTime, Units.ms), -1);
                             }
                         }
                         else
                         {
-                            rpResponseTest.UpdateTestResult(TestResult.NOT_TESTED);
+                            rpResponseTest.UpdateTestResult(TestResult.NotTested);
                             rpResponseTest.UpdateTestDesc("No RP/2 packet is sent .", -1);
                         }
 
@@ -358,22 +358,22 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 responseTime = secondResponse.dStartTime - secondPair[0].dStopTime;
                                 if (responseTime <= timeParams.t_Response_max && responseTime >= timeParams.t_Response_min)
-                                    rpResponseTest.UpdateTestResult(TestResult.Passed);
+                                    rpResponseTest.UpdateTestResult(TestResult.PASS);
                                 else
-                                    rpResponseTest.UpdateTestResult(TestResult.Failed);
+                                    rpResponseTest.UpdateTestResult(TestResult.FAIL);
                                 rpResponseTest.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(responseTime, Units.ms) + " at " + StaticHelpers.FormatTime(secondPair[0].dStopTime, Units.ms), -1);
                                 rpResponseTest.UpdateTestDesc("Response received for RP/2 packet is " + secondResponse.msgType.ToString() + " at " + StaticHelpers.FormatTime(secondResponse.dStartTime, Units.ms), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(rpResponseTest, secondResponse.GlobalPktIndex, secondResponse.dStartTime, secondResponse.dStopTime);
                             }
                             else
                             {
-                                rpResponseTest.UpdateTestResult(TestResult.NOT_TESTED);
+                                rpResponseTest.UpdateTestResult(TestResult.NotTested);
                                 rpResponseTest.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(secondPair[0].dStartTime, Units.ms), -1);
                             }
                         }
                         else
                         {
-                            rpResponseTest.UpdateTestResult(TestResult.NOT_TESTED);
+                            rpResponseTest.UpdateTestResult(TestResult.NotTested);
                             rpResponseTest.UpdateTestDesc("No RP/2 packet is sent .", -1);
                         }
                         // rpResponseTest is added only on this path; when Negotiation is missing,
@@ -382,7 +382,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     else
                     {
-                        srqFskTest.UpdateTestResult(TestResult.NOT_TESTED);
+                        srqFskTest.UpdateTestResult(TestResult.NotTested);
                         srqFskTest.UpdateTestDesc("BSUT failed to enter Negotiation phase", -1);
                         qITest.AddTest(srqFskTest, true);
                     }
@@ -390,7 +390,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 else
                 {
                     powerTransferTest.UpdateTestDesc("BSUT could not able to enter into Power Transfer phase with atleast 1 RP/0 packet..", -1);
-                    powerTransferTest.UpdateTestResult(TestResult.NOT_TESTED);
+                    powerTransferTest.UpdateTestResult(TestResult.NotTested);
                     qITest.AddTest(powerTransferTest, true);
                 }
             }

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 QIPhaseControl PowerTxph = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.PTXPOWER);
                 if(PowerTxph != null)
                 {
-                    subTest1.UpdateTestResult(TestResult.Pass);
+                    subTest1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(subTest1);
 
                     // The negotiation phase is searched for backwards from the power transfer
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     // Only an RP0 reply to the SRQ/fsk packet counts as a pass.
                                     // Any other reply type is recorded as an error, not a fail.
                                     if (RPrespmsg.msgType == MsgType.RP0)
-                                        subTest3.UpdateTestResult(TestResult.Pass);
+                                        subTest3.UpdateTestResult(TestResult.PASS);
                                     else
                                         subTest3.UpdateTestResult(TestResult.Error);
                                     subTest3.UpdateTestDesc("Received " + RPrespmsg.msgType + " response for SRQ/fsk packet at " + StaticHelpers.FormatTime(RPrespmsg.dStartTime));
@@ -226,9 +226,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // check updates the result and description left by the earlier
                                 // ones.
                                 if ((timeDiffResp <= protocolTime.t_Response_max) && (timeDiffResp >= protocolTime.t_Response_min))
-                                    subTest2.UpdateTestResult(TestResult.Pass);
+                                    subTest2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    subTest2.UpdateTestResult(TestResult.Fail);
+                                    subTest2.UpdateTestResult(TestResult.FAIL);
                                 subTest2.UpdateTestDesc("Measured Tresponse for RP/0 packet is " + StaticHelpers.FormatTime(timeDiffResp) + " at " + StaticHelpers.FormatTime(allRP0resp[0][0].dStopTime));
                                 subTest2.UpdateTestDesc("Response received for RP/0 packet is " + rp0resp.msgType.ToString() + " at " + StaticHelpers.FormatTime(rp0resp.dStartTime));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subTest2, rp0resp.GlobalPktIndex, rp0resp.dStartTime, rp0resp.dStopTime);
@@ -251,9 +251,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 timeDiffResp = rp1resp.dStartTime - allRP1resp[0][0].dStopTime;
                                 if ((timeDiffResp <= protocolTime.t_Response_max) && (timeDiffResp >= protocolTime.t_Response_min))
-                                    subTest2.UpdateTestResult(TestResult.Pass);
+                                    subTest2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    subTest2.UpdateTestResult(TestResult.Fail);
+                                    subTest2.UpdateTestResult(TestResult.FAIL);
                                 subTest2.UpdateTestDesc("Measured response for RP/1 packet is " + StaticHelpers.FormatTime(timeDiffResp) + " at " + StaticHelpers.FormatTime(allRP1resp[0][0].dStopTime));
                                 subTest2.UpdateTestDesc("Response received for RP/1 packet is " + rp1resp.msgType.ToString() + " at " + StaticHelpers.FormatTime(rp1resp.dStartTime));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subTest2, rp1resp.GlobalPktIndex, rp1resp.dStartTime, rp1resp.dStopTime);
@@ -276,9 +276,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 timeDiffResp = rp2resp.dStartTime - allRP2resp[0][0].dStopTime;
                                 if ((timeDiffResp <= protocolTime.t_Response_max) && (timeDiffResp >= protocolTime.t_Response_min))
-                                    subTest2.UpdateTestResult(TestResult.Pass);
+                                    subTest2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    subTest2.UpdateTestResult(TestResult.Fail);
+                                    subTest2.UpdateTestResult(TestResult.FAIL);
                                 subTest2.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(timeDiffResp) + " at " + StaticHelpers.FormatTime(allRP2resp[0][0].dStopTime));
                                 subTest2.UpdateTestDesc("Response received for RP/2 packet is " + rp2resp.msgType.ToString() + " at " + StaticHelpers.FormatTime(rp2resp.dStartTime));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subTest2, rp2resp.GlobalPktIndex, rp2resp.dStartTime, rp2resp.dStopTime);
@@ -306,9 +306,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 timeDiffResp = rpResp.dStartTime - finResplist[0].dStopTime;
                                 if ((timeDiffResp <= protocolTime.t_Response_max) && (timeDiffResp >= protocolTime.t_Response_min))
-                                    subTest2.UpdateTestResult(TestResult.Pass);
+                                    subTest2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    subTest2.UpdateTestResult(TestResult.Fail);
+                                    subTest2.UpdateTestResult(TestResult.FAIL);
                                 subTest2.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(timeDiffResp) + " at " + StaticHelpers.FormatTime(finResplist[0].dStopTime));
                                 subTest2.UpdateTestDesc("Response received for RP/2 packet is " + rpResp.msgType.ToString() + " at " + StaticHelpers.FormatTime(rpResp.dStartTime));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subTest2, rpResp.GlobalPktIndex, rpResp.dStartTime, rpResp.dStopTime);

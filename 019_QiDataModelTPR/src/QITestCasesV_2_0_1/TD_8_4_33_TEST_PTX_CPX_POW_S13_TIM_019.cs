@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
             }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     Phase_Type.Phase_StartofPowerTransfer, 0, 0, MsgType.RPP);
                 if (PTPhaseStart != null)
                 {
-                    QITest.UpdateTestResult(TestResult.Test_PASSED);
+                    QITest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(QITest, true);
 
                     // Looks backwards from the power transfer start for the preceding phase. Note
@@ -199,23 +199,23 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 if (Responsepacket != null)
                                 {
                                     if (Responsepacket.msgType == MsgType.NAK)
-                                        QITest3.UpdateTestResult(TestResult.Test_PASSED);
+                                        QITest3.UpdateTestResult(TestResult.PASS);
                                     else
-                                        QITest3.UpdateTestResult(TestResult.Test_FAILED);
+                                        QITest3.UpdateTestResult(TestResult.FAIL);
 
                                     QITest3.UpdateTestDesc($"Received {Responsepacket.msgType} response for SRQ/fsk packet at {StaticHelpers.FormatTime(Responsepacket.dStartTime, Units.unit_ms)}");
                                 }
                                 else
                                 {
                                     QITest3.UpdateTestDesc("No response received for SRQ/fsk data packet");
-                                    QITest3.UpdateTestResult(TestResult.Test_FAILED);
+                                    QITest3.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(QITest3, true);
 
                             }
                             else
                             {
-                                QITest3.UpdateTestResult(TestResult.Test_FAILED);
+                                QITest3.UpdateTestResult(TestResult.FAIL);
                                 QITest3.UpdateTestDesc("Tester failed to send SRQ/fsk packet");
                                 qITest.AddTest(QITest3, true);
                             }
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         }
                         else
                         {
-                            QITest3.UpdateTestResult(TestResult.Test_FAILED);
+                            QITest3.UpdateTestResult(TestResult.FAIL);
                             QITest3.UpdateTestDesc("Tester failed to send SRQ/rpr packet");
                             qITest.AddTest(QITest3, true);
                         }
@@ -338,9 +338,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 resp = correpondingresp.dStartTime - PositiveSRQRPs[0][0].dStopTime;
                                 if (resp <= ProtocolParams.t_Response_max && resp >= ProtocolParams.t_Response_min)
-                                    QITest2.UpdateTestResult(TestResult.Test_PASSED);
+                                    QITest2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    QITest2.UpdateTestResult(TestResult.Test_WARNING);
+                                    QITest2.UpdateTestResult(TestResult.Warning);
 
                                 QITest2.UpdateTestDesc("Measured Tresponse for RP/0 packet is " + StaticHelpers.FormatTime(resp, Units.unit_ms) + " at " +
                                 StaticHelpers.FormatTime(PositiveSRQRPs[0][0].dStopTime, Units.unit_ms));
@@ -351,7 +351,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                QITest2.UpdateTestResult(TestResult.Test_FAILED);
+                                QITest2.UpdateTestResult(TestResult.FAIL);
                                 QITest2.UpdateTestDesc("No response received for RP/0 packet at " + StaticHelpers.FormatTime(PositiveSRQRPs[0][0].dStartTime, Units.unit_ms));
 
                             }
@@ -360,7 +360,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         else
                         {
-                            QITest2.UpdateTestResult(TestResult.Test_FAILED);
+                            QITest2.UpdateTestResult(TestResult.FAIL);
                             QITest2.UpdateTestDesc("No RP/0 packet is sent .");
 
                         }
@@ -372,9 +372,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 resp = correpondingresp.dStartTime - NegativeSRQRPs[0][0].dStopTime;
                                 if (resp <= ProtocolParams.t_Response_max && resp >= ProtocolParams.t_Response_min)
-                                    QITest2.UpdateTestResult(TestResult.Test_PASSED);
+                                    QITest2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    QITest2.UpdateTestResult(TestResult.Test_WARNING);
+                                    QITest2.UpdateTestResult(TestResult.Warning);
 
                                 QITest2.UpdateTestDesc("Measured response for RP/1 packet is " + StaticHelpers.FormatTime(resp, Units.unit_ms) + " at " +
                                 StaticHelpers.FormatTime(NegativeSRQRPs[0][0].dStopTime, Units.unit_ms));
@@ -385,7 +385,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                QITest2.UpdateTestResult(TestResult.Test_FAILED);
+                                QITest2.UpdateTestResult(TestResult.FAIL);
                                 QITest2.UpdateTestDesc("No response received for RP/1 packet at " + StaticHelpers.FormatTime(NegativeSRQRPs[0][0].dStartTime, Units.unit_ms));
 
                             }
@@ -394,7 +394,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         else
                         {
-                            QITest2.UpdateTestResult(TestResult.Test_FAILED);
+                            QITest2.UpdateTestResult(TestResult.FAIL);
                             QITest2.UpdateTestDesc("No RP/1 packet is sent .");
 
                         }
@@ -406,9 +406,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 resp = correpondingresp.dStartTime - NeutralSRQRPs[0][0].dStopTime;
                                 if (resp <= ProtocolParams.t_Response_max && resp >= ProtocolParams.t_Response_min)
-                                    QITest2.UpdateTestResult(TestResult.Test_PASSED);
+                                    QITest2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    QITest2.UpdateTestResult(TestResult.Test_WARNING);
+                                    QITest2.UpdateTestResult(TestResult.Warning);
 
                                 QITest2.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(resp, Units.unit_ms) + " at " +
                                 StaticHelpers.FormatTime(NeutralSRQRPs[0][0].dStopTime, Units.unit_ms));
@@ -418,7 +418,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                QITest2.UpdateTestResult(TestResult.Test_FAILED);
+                                QITest2.UpdateTestResult(TestResult.FAIL);
                                 QITest2.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(NeutralSRQRPs[0][0].dStartTime, Units.unit_ms));
 
                             }
@@ -426,7 +426,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         }
                         else
                         {
-                            QITest2.UpdateTestResult(TestResult.Test_FAILED);
+                            QITest2.UpdateTestResult(TestResult.FAIL);
                             QITest2.UpdateTestDesc("No RP/2 packet is sent .");
                         }
 
@@ -443,9 +443,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 resp = correpondingresp.dStartTime - CopyOfSRQRPs[0].dStopTime;
                                 if (resp <= ProtocolParams.t_Response_max && resp >= ProtocolParams.t_Response_min)
-                                    QITest2.UpdateTestResult(TestResult.Test_PASSED);
+                                    QITest2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    QITest2.UpdateTestResult(TestResult.Test_WARNING);
+                                    QITest2.UpdateTestResult(TestResult.Warning);
 
                                 QITest2.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(resp, Units.unit_ms) + " at " +
                                 StaticHelpers.FormatTime(CopyOfSRQRPs[0].dStopTime, Units.unit_ms));
@@ -455,7 +455,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                QITest2.UpdateTestResult(TestResult.Test_FAILED);
+                                QITest2.UpdateTestResult(TestResult.FAIL);
                                 QITest2.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(CopyOfSRQRPs[0].dStartTime, Units.unit_ms));
 
                             }
@@ -463,7 +463,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         }
                         else
                         {
-                            QITest2.UpdateTestResult(TestResult.Test_FAILED);
+                            QITest2.UpdateTestResult(TestResult.FAIL);
                             QITest2.UpdateTestDesc("No RP/2 packet is sent .");
                         }
                         qITest.AddTest(QITest2, true);
@@ -471,7 +471,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     else
                     {
-                        QITest3.UpdateTestResult(TestResult.Test_FAILED);
+                        QITest3.UpdateTestResult(TestResult.FAIL);
                         QITest3.UpdateTestDesc("BSUT failed to enter Negotiation phase");
 
                         qITest.AddTest(QITest3, true);
@@ -482,7 +482,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 else
                 {
                     QITest.UpdateTestDesc("BSUT could not able to enter into Power Transfer phase with atleast 1 RP/0 packet..");
-                    QITest.UpdateTestResult(TestResult.Test_FAILED);
+                    QITest.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(QITest, true);
 
                 }

@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 if (phaseControl != null)
                 {
-                    NegotiationPhase.UpdateTestResult(TestResult.Pass);
+                    NegotiationPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NegotiationPhase);
 
                     // Reads qIvalidationhelpers[0] rather than the parameter; both are the same
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     // Only an ACK passes; any other reply marks the inserted
                                     // packet Completewitherrors instead of Fail.
                                     if (srqfsk_reply_msg.msgType == (int)MsgType.In_Ack)
-                                        SRQ_FSK_Packet.UpdateTestResult(TestResult.Pass);
+                                        SRQ_FSK_Packet.UpdateTestResult(TestResult.PASS);
                                     else
                                         SRQ_FSK_Packet.UpdateTestResult(TestResult.Completewitherrors);
                                     SRQ_FSK_Packet.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", srqfsk_reply_msg.msgType, srqfsk_reply_msg.dStartTime.FormatTime(Units.Millisec)));
@@ -285,8 +285,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 t_Response = (rp_0[0][1].dStartTime - rp_0[0][0].dStopTime);
                                 if (t_Response <= ObjQIProtocolTimeParams.t_Response_max && t_Response >= ObjQIProtocolTimeParams.t_Response_min)
-                                    RespondPackets.UpdateTestResult(TestResult.Pass);
-                                else RespondPackets.UpdateTestResult(TestResult.Fail);
+                                    RespondPackets.UpdateTestResult(TestResult.PASS);
+                                else RespondPackets.UpdateTestResult(TestResult.FAIL);
                                 RespondPackets.UpdateTestDesc("Measured Tresponse for RP/0 packet is " + t_Response.FormatTime(Units.Millisec) + " at " + rp_0[0][0].dStopTime.FormatTime(Units.Millisec));
                                 RespondPackets.UpdateTestDesc("Response received for RP/0 packet is " + rp_0[0][1].msgType.ToString() + " at " + rp_0[0][1].dStartTime.FormatTime(Units.Millisec));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(RespondPackets, rp_0[0][1].GlobalPktIndex, rp_0[0][1].dStartTime, rp_0[0][1].dStopTime);
@@ -311,8 +311,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 t_Response = (rp_1[0][1].dStartTime - rp_1[0][0].dStopTime);
                                 if (t_Response <= ObjQIProtocolTimeParams.t_Response_max && t_Response >= ObjQIProtocolTimeParams.t_Response_min)
-                                    RespondPackets.UpdateTestResult(TestResult.Pass);
-                                else RespondPackets.UpdateTestResult(TestResult.Fail);
+                                    RespondPackets.UpdateTestResult(TestResult.PASS);
+                                else RespondPackets.UpdateTestResult(TestResult.FAIL);
                                 RespondPackets.UpdateTestDesc("Measured response for RP/1 packet is " + t_Response.FormatTime(Units.Millisec) + " at " + rp_1[0][0].dStopTime.FormatTime(Units.Millisec));
                                 RespondPackets.UpdateTestDesc("Response received for RP/1 packet is " + rp_1[0][1].msgType.ToString() + " at " + rp_1[0][1].dStartTime.FormatTime(Units.Millisec));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(RespondPackets, rp_1[0][1].GlobalPktIndex, rp_1[0][1].dStartTime, rp_1[0][1].dStopTime);
@@ -337,8 +337,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             if (rp_2[0][1] != null)
                             {
                                 t_Response = (rp_2[0][1].dStartTime - rp_2[0][0].dStopTime);
-                                if (t_Response <= ObjQIProtocolTimeParams.t_Response_max && t_Response >= ObjQIProtocolTimeParams.t_Response_min) RespondPackets.UpdateTestResult(TestResult.Pass);
-                                else RespondPackets.UpdateTestResult(TestResult.Fail);
+                                if (t_Response <= ObjQIProtocolTimeParams.t_Response_max && t_Response >= ObjQIProtocolTimeParams.t_Response_min) RespondPackets.UpdateTestResult(TestResult.PASS);
+                                else RespondPackets.UpdateTestResult(TestResult.FAIL);
                                 RespondPackets.UpdateTestDesc("Measured response for RP/2 packet is " + t_Response.FormatTime(Units.Millisec) + " at " + rp_2[0][0].dStopTime.FormatTime(Units.Millisec));
                                 RespondPackets.UpdateTestDesc("Response received for RP/2 packet is " + rp_2[0][1].msgType.ToString() + " at " + rp_2[0][1].dStartTime.FormatTime(Units.Millisec));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(RespondPackets, rp_2[0][1].GlobalPktIndex, rp_2[0][1].dStartTime, rp_2[0][1].dStopTime);
@@ -376,9 +376,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 t_Response = (final_RPPacket[1][1].dStartTime - final_RPPacket[1][0].dStopTime);
                                 if (t_Response <= ObjQIProtocolTimeParams.t_Response_max && t_Response >= ObjQIProtocolTimeParams.t_Response_min)
-                                    RespondPackets.UpdateTestResult(TestResult.Pass);
+                                    RespondPackets.UpdateTestResult(TestResult.PASS);
                                 else
-                                    RespondPackets.UpdateTestResult(TestResult.Fail);
+                                    RespondPackets.UpdateTestResult(TestResult.FAIL);
                                 RespondPackets.UpdateTestDesc("Measured response for RP/2 packet is " + t_Response.FormatTime(Units.Millisec) + " at " + final_RPPacket[1][0].dStopTime.FormatTime(Units.Millisec));
                                 RespondPackets.UpdateTestDesc("Response received for RP/2 packet is " + final_RPPacket[1][1].msgType.ToString() + " at " + final_RPPacket[1][1].dStartTime.FormatTime(Units.Millisec));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(RespondPackets, final_RPPacket[1][1].GlobalPktIndex, final_RPPacket[1][1].dStartTime, final_RPPacket[1][1].dStopTime);

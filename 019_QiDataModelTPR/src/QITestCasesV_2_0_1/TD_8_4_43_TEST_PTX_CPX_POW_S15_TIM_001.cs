@@ -129,7 +129,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FailedCritical);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_CRITICAL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 if (controlPhase != null)
                 {
-                    ostest.UpdateTestResult(TestResult.Passed);
+                    ostest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ostest);
 
                     // Searches for the Negotiation phase that comes before the power transfer
@@ -184,11 +184,11 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     // critical failure.
                                     if (qIRes.msgType == MsgType.COMMINPROP_ACK)
                                     {
-                                        srq_verify.UpdateTestResult(TestResult.Passed);
+                                        srq_verify.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
-                                        srq_verify.UpdateTestResult(TestResult.FailedCritical);
+                                        srq_verify.UpdateTestResult(TestResult.FAIL_CRITICAL);
                                     }
 
                                     srq_verify.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", qIRes.msgType, StaticHelpers.FormatTime(qIRes.dStartTime)));
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 else
                                 {
                                     srq_verify.UpdateTestDesc("No response received for SRQ/fsk data packet");
-                                    srq_verify.UpdateTestResult(TestResult.FailedCritical);
+                                    srq_verify.UpdateTestResult(TestResult.FAIL_CRITICAL);
                                 }
 
 
@@ -205,14 +205,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                srq_verify.UpdateTestResult(TestResult.FailedCritical);
+                                srq_verify.UpdateTestResult(TestResult.FAIL_CRITICAL);
                                 srq_verify.UpdateTestDesc("Tester failed to send SRQ/fsk packet");
                                 qITest.AddTest(srq_verify);
                             }
                         }
                         else
                         {
-                            srq_verify.UpdateTestResult(TestResult.FailedCritical);
+                            srq_verify.UpdateTestResult(TestResult.FAIL_CRITICAL);
                             srq_verify.UpdateTestDesc("Tester failed to send SRQ/rpr packet");
                             qITest.AddTest(srq_verify);
 
@@ -229,9 +229,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // null negotiation message. For example, if that message is at 10,
                                 // the DSR must fall inside the open range from 11 to 15.
                                 if (dsrpktmsg.dStartTime < (mNQmsg.dStartTime + 5) && dsrpktmsg.dStartTime > (mNQmsg.dStartTime + 1))
-                                    predicttest.UpdateTestResult(TestResult.Passed);
+                                    predicttest.UpdateTestResult(TestResult.PASS);
                                 else
-                                    predicttest.UpdateTestResult(TestResult.FailedCritical);
+                                    predicttest.UpdateTestResult(TestResult.FAIL_CRITICAL);
                                 predicttest.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(dsrpktmsg.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(mNQmsg.dStartTime + 1) + "~" + StaticHelpers.FormatTime(mNQmsg.dStartTime + 5) + " ]");
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(predicttest, dsrpktmsg.GlobalPktIndex, dsrpktmsg.dStartTime, dsrpktmsg.dStopTime);
@@ -239,13 +239,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             else
                             {
 
-                                predicttest.UpdateTestResult(TestResult.FailedCritical);
+                                predicttest.UpdateTestResult(TestResult.FAIL_CRITICAL);
                                 predicttest.UpdateTestDesc("Tester unable to send DSR/Poll data packet .");
                             }
                         }
                         else
                         {
-                            predicttest.UpdateTestResult(TestResult.FailedCritical);
+                            predicttest.UpdateTestResult(TestResult.FAIL_CRITICAL);
                             predicttest.UpdateTestDesc("Tester unable to send RP/0 data packet .");
 
                         }
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     // both endpoints.
                                     measuredtime = rP.dStartTime - lstDPmessages[i].dStopTime;
                                     if (measuredtime <= ProtocolTime.t_Response_max && measuredtime >= ProtocolTime.t_Response_min)
-                                        resp_test.UpdateTestResult(TestResult.Passed);
+                                        resp_test.UpdateTestResult(TestResult.PASS);
                                     else
                                         resp_test.UpdateTestResult(TestResult.FailedMajor);
 
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 }
                                 else
                                 {
-                                    resp_test.UpdateTestResult(TestResult.FailedCritical);
+                                    resp_test.UpdateTestResult(TestResult.FAIL_CRITICAL);
                                     resp_test.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(lstDPmessages[i].dStartTime));
                                 }
 
@@ -296,7 +296,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         }
                         else
                         {
-                            resp_test.UpdateTestResult(TestResult.FailedCritical);
+                            resp_test.UpdateTestResult(TestResult.FAIL_CRITICAL);
                             resp_test.UpdateTestDesc("Tester failed to send atleast 5 DSR/Poll data packets");
                             qITest.AddTest(resp_test);
                         }
@@ -306,14 +306,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     {
                         // The SRQ result is also used to report a missing negotiation phase, so
                         // the DSR timing checks and response checks are skipped in that case.
-                        srq_verify.UpdateTestResult(TestResult.FailedCritical);
+                        srq_verify.UpdateTestResult(TestResult.FAIL_CRITICAL);
                         srq_verify.UpdateTestDesc("BSUT failed to enter Negotiation phase");
                         qITest.AddTest(srq_verify);
                     }
                 }
                 else
                 {
-                    ostest.UpdateTestResult(TestResult.FailedCritical);
+                    ostest.UpdateTestResult(TestResult.FAIL_CRITICAL);
                     ostest.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(ostest);
                 }

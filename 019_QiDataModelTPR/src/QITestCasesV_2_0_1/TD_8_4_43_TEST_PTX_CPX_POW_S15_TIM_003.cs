@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
             }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                    Phase_Type.Phase_StartofPowerTransfer, 0, 10);
                 if (PTPhaseStart != null)
                 {
-                    QITest.UpdateTestResult(TestResult.Test_PASSED);
+                    QITest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(QITest, true);
                     AppFrameWork.QIPhaseControl NegotiationtPhaseStart = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl,
                         Phase_Type.Phase_EndofPowerTransfer, PTPhaseStart.index);
@@ -197,23 +197,23 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 if (Responsepacket != null)
                                 {
                                     if (Responsepacket.msgType == MsgType.NAK)
-                                        QITest4.UpdateTestResult(TestResult.Test_PASSED);
+                                        QITest4.UpdateTestResult(TestResult.PASS);
                                     else
-                                        QITest4.UpdateTestResult(TestResult.Test_FAILED);
+                                        QITest4.UpdateTestResult(TestResult.FAIL);
 
                                     QITest4.UpdateTestDesc($"Received {Responsepacket.msgType} response for SRQ/fsk packet at {StaticHelpers.FormatTime( Responsepacket.dStartTime, Units.unit_ms)}");
                                 }
                                 else
                                 {
                                     QITest4.UpdateTestDesc("No response received for SRQ/fsk data packet");
-                                    QITest4.UpdateTestResult(TestResult.Test_FAILED);
+                                    QITest4.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(QITest4, true);
 
                             }
                             else
                             {
-                                QITest4.UpdateTestResult(TestResult.Test_FAILED);
+                                QITest4.UpdateTestResult(TestResult.FAIL);
                                 QITest4.UpdateTestDesc("Tester failed to send SRQ/fsk packet");
                                 qITest.AddTest(QITest4, true);
                             }
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         }
                         else
                         {
-                            QITest4.UpdateTestResult(TestResult.Test_FAILED);
+                            QITest4.UpdateTestResult(TestResult.FAIL);
                             QITest4.UpdateTestDesc("Tester failed to send SRQ/rpr packet");
                             qITest.AddTest(QITest4, true);
                         }
@@ -240,9 +240,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // after the mode 0 RP starts. Both bounds are excluded. Given the
                                 // unit_ms formatting, an RP at 200 gives a window of (201, 205).
                                 if ((DsrPackets.dStartTime < PingRpp.dStartTime + 5) && DsrPackets.dStartTime > PingRpp.dStartTime + 1)
-                                    QITest2.UpdateTestResult(TestResult.Test_PASSED);
+                                    QITest2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    QITest2.UpdateTestResult(TestResult.Test_FAILED);
+                                    QITest2.UpdateTestResult(TestResult.FAIL);
 
                                 QITest2.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(DsrPackets.dStartTime, Units.unit_ms) +
                                     " Limits[ " + StaticHelpers.FormatTime(PingRpp.dStartTime + 1, Units.unit_ms) + "~" + StaticHelpers.FormatTime(PingRpp.dStartTime + 5, Units.unit_ms) + " ]");
@@ -250,14 +250,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                QITest2.UpdateTestResult(TestResult.Test_FAILED);
+                                QITest2.UpdateTestResult(TestResult.FAIL);
                                 QITest2.UpdateTestDesc("Tester unable to send DSR/Poll data packet .");
 
                             }
                         }
                         else
                         {
-                            QITest2.UpdateTestResult(TestResult.Test_FAILED);
+                            QITest2.UpdateTestResult(TestResult.FAIL);
                             QITest2.UpdateTestDesc("Tester unable to send RP/0 data packet .");
                         }
 
@@ -291,9 +291,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 {
                                     resp = correpondingresp.dStartTime - DsrPackets1[i].dStopTime;
                                     if (resp <= ProtocolParams.t_Response_max && resp >= ProtocolParams.t_Response_min)
-                                        QITest3.UpdateTestResult(TestResult.Test_PASSED);
+                                        QITest3.UpdateTestResult(TestResult.PASS);
                                     else
-                                        QITest3.UpdateTestResult(TestResult.Test_WARNING);
+                                        QITest3.UpdateTestResult(TestResult.Warning);
 
                                     QITest3.UpdateTestDesc("Measured T_response for DSR/poll packet is " + StaticHelpers.FormatTime(resp, Units.unit_ms) + " at " +
                                         StaticHelpers.FormatTime(DsrPackets1[i].dStartTime, Units.unit_ms));
@@ -303,7 +303,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 }
                                 else
                                 {
-                                    QITest3.UpdateTestResult(TestResult.Test_FAILED);
+                                    QITest3.UpdateTestResult(TestResult.FAIL);
                                     QITest3.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(DsrPackets1[i].dStartTime, Units.unit_ms));
 
                                 }
@@ -313,7 +313,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         }
                         else
                         {
-                            QITest3.UpdateTestResult(TestResult.Test_FAILED);
+                            QITest3.UpdateTestResult(TestResult.FAIL);
                             QITest3.UpdateTestDesc("Tester failed to send atleast 5 DSR/Poll data packets");
 
                             qITest.AddTest(QITest3, true);
@@ -323,7 +323,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     else
                     {
-                        QITest4.UpdateTestResult(TestResult.Test_FAILED);
+                        QITest4.UpdateTestResult(TestResult.FAIL);
                         QITest4.UpdateTestDesc("BSUT failed to enter Negotiation phase");
 
                         qITest.AddTest(QITest4, true);
@@ -333,7 +333,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 else
                 {
-                    QITest.UpdateTestResult(TestResult.Test_FAILED);
+                    QITest.UpdateTestResult(TestResult.FAIL);
                     QITest.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(QITest, true);
 

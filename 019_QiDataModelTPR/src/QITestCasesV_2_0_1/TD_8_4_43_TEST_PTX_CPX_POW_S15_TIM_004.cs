@@ -217,7 +217,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     if (timediff <= time.t_Response_max && timediff >= time.t_Response_min)
                                         rp2100response.UpdateTestResult(TestResult.PASS);
                                     else
-                                        rp2100response.UpdateTestResult(TestResult.BLOCKED);
+                                        rp2100response.UpdateTestResult(TestResult.Blocked);
                                     rp2100response.UpdateTestDesc("Measured T_response for DSR/poll packet is " + StaticHelpers.FormatTime(timediff) + " at " + StaticHelpers.FormatTime(extinfochk[i].dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(rp2100response, DataResponse.GlobalPktIndex, DataResponse.dStartTime, DataResponse.dStopTime);
                                 }

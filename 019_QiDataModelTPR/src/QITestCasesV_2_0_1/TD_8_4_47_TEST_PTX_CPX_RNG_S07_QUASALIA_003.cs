@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INCONCLUSIVE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }          
             return _ret;
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 ModulationDepthCheck = new QITestResult("TD_8_4_47 : Verify FSK modulation depth for first five response patterns", 5);
                 // Starts as FAIL so that the check after the loop can tell whether any sequence
                 // got an ACK.
-                SRQResponseCheck.TestResult = TestResult.TEST_RESULT_FAIL;
+                SRQResponseCheck.TestResult = TestResult.FAIL;
                 List<QIMsg> shutdownMsgs;
                 // Each group holds the messages of one power transfer contract, from attach to
                 // shutdown.
@@ -157,12 +157,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 QIMsg PowerTransferPkt = PowerTransferGroups[grp].Find(x => x.msgType == MsgType.MSG_CE || x.msgType == MsgType.MSG_RP_0);
                                 if (PowerTransferPkt != null)
                                 {
-                                    requiredtransferandmode.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                    requiredtransferandmode.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
                                     requiredtransferandmode.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
-                                    requiredtransferandmode.UpdateTestResult(TestResult.TEST_RESULT_INCONCLUSIVE);
+                                    requiredtransferandmode.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 }
                                 break;
                             }
@@ -208,11 +208,11 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // RP/0 must carry mode 0 and header 31.
                                                 if (ModeElement != null && ModeElement.DecodedVal == 0 && RPHeaderElement.DecodedVal == 31)
                                                 {
-                                                    RenegotiateCheck.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                                    RenegotiateCheck.UpdateTestResult(TestResult.PASS);
                                                     ResponsePkt = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, SRQPkt, MsgDecodedEnum.MSG_DEC_M_RESPONSE);
                                                     if (ResponsePkt != null && ResponsePkt.msgType == MsgType.MSG_ACK)
                                                     {
-                                                        SRQResponseCheck.TestResult = TestResult.TEST_RESULT_PASS;
+                                                        SRQResponseCheck.TestResult = TestResult.PASS;
                                                         SRQResponseCheck.UpdateTestDesc("Response generated for SRQ/fsk packet at " + StaticHelpers.FormatTime(ResponsePkt.dStartTime, Units.MilliSec) + " is ACK.");
                                                         ModuleHelperTPR.Map_TestResult_Index_Timing(SRQResponseCheck, ResponsePkt.GlobalPktIndex, ResponsePkt.dStartTime, ResponsePkt.dStartTime);
                                                         qITest.AddTest(SRQResponseCheck, true);
@@ -223,27 +223,27 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 }
                                                 else
                                                 {
-                                                    RenegotiateCheck.UpdateTestResult(TestResult.TEST_RESULT_INCONCLUSIVE);
+                                                    RenegotiateCheck.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                     RenegotiateCheck.UpdateTestDesc("Tester failed to set Mode field in RP packet as 0.");
                                                 }
                                             }
                                         }
                                         else
                                         {
-                                            RenegotiateCheck.UpdateTestResult(TestResult.TEST_RESULT_INCONCLUSIVE);
+                                            RenegotiateCheck.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             RenegotiateCheck.UpdateTestDesc("Tester failed to set requred fields in SRQ/fsk.");
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    RenegotiateCheck.UpdateTestResult(TestResult.TEST_RESULT_INCONCLUSIVE);
+                                    RenegotiateCheck.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     RenegotiateCheck.UpdateTestDesc("Tester failed to enable Reserve bits in Renegotiation packet.");
                                 }
                             }
                             else
                             {
-                                RenegotiateCheck.UpdateTestResult(TestResult.TEST_RESULT_INCONCLUSIVE);
+                                RenegotiateCheck.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 RenegotiateCheck.UpdateTestDesc("Tester failed to send Re-Negotiate packet.");
                             }
                         }
@@ -251,14 +251,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         // Reached only when no sequence got an ACK, because the ACK path has
                         // already added this sub-result as PASS.
-                        if (SRQResponseCheck.TestResult != TestResult.TEST_RESULT_PASS)
+                        if (SRQResponseCheck.TestResult != TestResult.PASS)
                         {
-                            SRQResponseCheck.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                            SRQResponseCheck.UpdateTestResult(TestResult.FAIL);
                             SRQResponseCheck.UpdateTestDesc("TPR unable to log atleast one ACK Response for SRQ/fsk packet");
                             qITest.AddTest(SRQResponseCheck, true);
                         }
 
-                        SequenceCheck.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        SequenceCheck.UpdateTestResult(TestResult.PASS);
                         SequenceCheck.UpdateTestDesc("Tester sent sequence of messages i.e, NEGO SRQ/Fsk RP/0 for " + Sequences_List.Count.ToString() + " times.");
 
                         // Only response patterns logged after the third sequence ends (index 2)
@@ -276,23 +276,23 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // narrower than what is checked.
                                 if (ModulationDepth > -75.25 && ModulationDepth < -15.25)
                                 {
-                                    ModulationDepthCheck.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                    ModulationDepthCheck.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    ModulationDepthCheck.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                    ModulationDepthCheck.UpdateTestResult(TestResult.FAIL);
                                     ModulationDepthCheck.UpdateTestDesc("Measured modulation depth is not in limits at " + StaticHelpers.FormatTime(ResponsePatterns[pat].dStartTime, Units.MilliSec));
                                     // The first value outside the window ends the check as FAIL;
                                     // any later patterns are not checked.
                                     break;
                                 }
                             }
-                            if (ModulationDepthCheck.TestResult == TestResult.TEST_RESULT_PASS)
+                            if (ModulationDepthCheck.TestResult == TestResult.PASS)
                                 ModulationDepthCheck.UpdateTestDesc("FSK modulation depth of the first five Response Patterns following data packets following the last inserted data packet sequence are in the limits[-63.25ns ~ -30.25ns]");
                         }
                         else
                         {
-                            ModulationDepthCheck.UpdateTestResult(TestResult.TEST_RESULT_INCONCLUSIVE);
+                            ModulationDepthCheck.UpdateTestResult(TestResult.INCONCLUSIVE);
                             ModulationDepthCheck.UpdateTestDesc("BSUT failed to send atleast 5 Response patterns after last inserted data packet");
                         }
                         qITest.AddTest(ModulationDepthCheck, true);
@@ -300,14 +300,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     else
                     {
                         SequenceCheck.UpdateTestDesc("Tester unable to send sequence of messages i.e, NEGO SRQ/Fsk RP/0 for 3 times in single Power transfer contract.");
-                        SequenceCheck.UpdateTestResult(TestResult.TEST_RESULT_INCONCLUSIVE);
+                        SequenceCheck.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITest.AddTest(SequenceCheck, true);
                     }
                 }
                 else
                 {
                     requiredtransferandmode.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
-                    requiredtransferandmode.UpdateTestResult(TestResult.TEST_RESULT_INCONCLUSIVE);
+                    requiredtransferandmode.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest.AddTest(requiredtransferandmode, true);
                 }
             }
@@ -345,23 +345,23 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // -40, which lies inside [-63.25, -30.25].
                     modulationDepth = -modulationDepth;
                     if (modulationDepth >= -63.25 && modulationDepth <= -30.25)
-                        itest.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("Difference of the average cycle lengths is :" + modulationDepth.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
                     // Each later UpdateTestResult call replaces the earlier one, so the final
                     // result follows the f_mod standard deviation alone.
                     if (stdDevOperating <= 8)
-                        itest.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("standard deviation of f_op is :" + stdDevOperating.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                     if (stdDevModulated <= 8)
-                        itest.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("standard deviation of f_mod is :" + stdDevModulated.ToString("#0.0#") + "ns Limit :[<=8ns]");
                 }
                 else
@@ -369,9 +369,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     _ret = false;
                 }
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.TEST_RESULT_PASS)
+            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
             {
-                itest.UpdateTestResult(TestResult.TEST_RESULT_INCONCLUSIVE);
+                itest.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");
             }
             return _ret;

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.NotPerformed);
+                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.NOT_PERFORMED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return retVal;
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         else
                             qiMessages = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= ptPhase.qIMsgs.First().dStartTime);
                         ObjComm.objhelper.GetAttachToShutdownGroups(qIvalidationhelper, out qiMessages);
-                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.Passed);
+                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.PASS);
 
                         qITest.AddTest(qITestResult, true);
 
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // the number the test asks the tester to send.
                         if (renegotiateS.Count > 4)
                         {
-                            qITestResult2.UpdateTestResult(AppFrameWork.TestResult.Passed);
+                            qITestResult2.UpdateTestResult(AppFrameWork.TestResult.PASS);
                             qITestResult2.UpdateTestDesc("Tester sent NEGO - SRQ/fsk - SRQ/en sequence for 5 times.");
 
                             // Every sequence that carries an FSK configuration message writes the
@@ -130,13 +130,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     {
                                         // Any reply other than ACK is marked not performed rather
                                         // than failed.
-                                        if (RespMsg.msgType == AppFrameWork.MsgType.ACK) qITestResult5.UpdateTestResult(AppFrameWork.TestResult.Passed);
-                                        else qITestResult5.UpdateTestResult(AppFrameWork.TestResult.NotPerformed);
+                                        if (RespMsg.msgType == AppFrameWork.MsgType.ACK) qITestResult5.UpdateTestResult(AppFrameWork.TestResult.PASS);
+                                        else qITestResult5.UpdateTestResult(AppFrameWork.TestResult.NOT_PERFORMED);
                                         qITestResult5.UpdateTestDesc(String.Format("Received {0} response for SRQ/fsk packet at {1}", RespMsg.msgType, AppFrameWork.StaticHelpers.FormatTime(RespMsg.dStartTime)));
                                     }
                                     else
                                     {
-                                        qITestResult5.UpdateTestResult(AppFrameWork.TestResult.NotPerformed);
+                                        qITestResult5.UpdateTestResult(AppFrameWork.TestResult.NOT_PERFORMED);
                                         qITestResult5.UpdateTestDesc("No response received for SRQ/fsk data packet");
                                     }
                                 }
@@ -178,13 +178,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     // ACK and ACK with transition to a stronger power source both
                                     // count as accepting the first power request.
                                     if (inerneg[0][1].msgType == AppFrameWork.MsgType.ACK || inerneg[0][1].msgType == AppFrameWork.MsgType.ACKTransitiontostrongerPowerSource)
-                                        qITestResult1.UpdateTestResult(AppFrameWork.TestResult.Passed);
-                                    else qITestResult1.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                        qITestResult1.UpdateTestResult(AppFrameWork.TestResult.PASS);
+                                    else qITestResult1.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                     qITestResult1.UpdateTestDesc(String.Format("Logged Response for 1st inserted SRQ/en is {0}", inerneg[0][1].msgType));
                                 }
                                 else
                                 {
-                                    qITestResult1.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                    qITestResult1.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                     qITestResult1.UpdateTestDesc("No response for 1st inserted SRQ/en data packet");
                                 }
 
@@ -203,17 +203,17 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // also accepted.
                                 if (ACKcount > 1)
                                 {
-                                    qITestResult2.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                    qITestResult2.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                     qITestResult2.UpdateTestDesc("Tester seen more then 1 ACK response");
                                 }
                                 else if (ACKcount == 0)
                                 {
-                                    qITestResult2.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                    qITestResult2.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                     qITestResult2.UpdateTestDesc("No ACK Response is observed");
                                 }
                                 else
                                 {
-                                    qITestResult2.UpdateTestResult(AppFrameWork.TestResult.Passed);
+                                    qITestResult2.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                     qITestResult2.UpdateTestDesc(String.Format("Tester seen {0} ACK response", ACKcount));
                                 }
 
@@ -231,12 +231,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 }
                                 if (NAKcount < 4)
                                 {
-                                    qITestResult4.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                    qITestResult4.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                     qITestResult4.UpdateTestDesc("Tester seen less than 4 NAK responses");
                                 }
                                 else
                                 {
-                                    qITestResult4.UpdateTestResult(AppFrameWork.TestResult.Passed);
+                                    qITestResult4.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                     qITestResult4.UpdateTestDesc(String.Format("Tester seen upto {0} NAK responses", NAKcount));
                                 }
                             }
@@ -252,12 +252,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             var ACKforATN_seenonandafterpkt11 = qiMessages.FindAll(x => x.msgType == AppFrameWork.MsgType.EndPowerTransfer);
                             if (ACKforATN_seenonandafterpkt11.Count > 4)
                             {
-                                qITestResult2.UpdateTestResult(AppFrameWork.TestResult.Failed);
+                                qITestResult2.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 qITestResult2.UpdateTestDesc("Tester failed to receive ACK/ATN and upto 4 NAK sequence.");
                             }
                             else
                             {
-                                qITestResult2.UpdateTestResult(AppFrameWork.TestResult.NotPerformed);
+                                qITestResult2.UpdateTestResult(AppFrameWork.TestResult.NOT_PERFORMED);
                                 qITestResult2.UpdateTestDesc("Tester failed to send NEGO - SRQ/fsk - SRQ/en sequence for 5 times.");
                             }
                         }
@@ -266,14 +266,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     else
                     {
                         qITestResult.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
-                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.NotPerformed);
+                        qITestResult.UpdateTestResult(AppFrameWork.TestResult.NOT_PERFORMED);
                         qITest.AddTest(qITestResult, true);
                     }
                 }
                 else
                 {
                     qITestResult.UpdateTestDesc("Tester unable to send Sequence of data Packets, Verify the setup and re run.");
-                    qITestResult.UpdateTestResult(AppFrameWork.TestResult.NotPerformed);
+                    qITestResult.UpdateTestResult(AppFrameWork.TestResult.NOT_PERFORMED);
                     qITest.AddTest(qITestResult, true);
                 }
             }

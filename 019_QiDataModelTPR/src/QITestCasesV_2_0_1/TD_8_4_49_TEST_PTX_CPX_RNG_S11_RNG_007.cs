@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestException);
+                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_EXCEPTION);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return retValue;
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // not carry through.
                         ObjComm.objhelper.GetAttachToShutdownGroups(qIvalidationhelper, out qIDPMsgs);
 
-                        eQIPhasing.UpdateTestResult(TestResult.Passed);
+                        eQIPhasing.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(eQIPhasing, true);
 
                         // check for sending Nego Phase sequence
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // More than 4 means at least 5 renegotiation sequences.
                         if (activeNego.Count > 4)
                         {
-                            eQIDataPacketSequnce.UpdateTestResult(TestResult.Passed);
+                            eQIDataPacketSequnce.UpdateTestResult(TestResult.PASS);
                             eQIDataPacketSequnce.UpdateTestDesc("Tester sent NEGO - SRQ/fsk - SRQ/en sequence for 5 times.");
                             #region validate prop response from sequences
 
@@ -167,15 +167,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     if (qimsgres != null)
                                     {
                                         if (qimsgres.msgType == MsgType.Acknowledgement)
-                                            eQIPacket.UpdateTestResult(TestResult.Passed);
+                                            eQIPacket.UpdateTestResult(TestResult.PASS);
                                         else
-                                            eQIPacket.UpdateTestResult(TestResult.TestException);
+                                            eQIPacket.UpdateTestResult(TestResult.TEST_EXCEPTION);
 
                                         eQIPacket.UpdateTestDesc($"Received {qimsgres.msgType} response for SRQ/fsk packet at { StaticHelpers.FormatTime(qimsgres.dStartTime,Units.s) }");
                                     }
                                     else
                                     {
-                                        eQIPacket.UpdateTestResult(TestResult.TestException);
+                                        eQIPacket.UpdateTestResult(TestResult.TEST_EXCEPTION);
                                         eQIPacket.UpdateTestDesc("No response received for SRQ/fsk data packet");
 
                                     }
@@ -213,15 +213,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 if (activeNegotiateSequences[0].Count > 1)
                                 {
                                     if (activeNegotiateSequences[0][1].msgType == MsgType.Acknowledgement || activeNegotiateSequences[0][1].msgType == MsgType.Attention)
-                                        eQIFSKSRQ.UpdateTestResult(TestResult.Passed);
+                                        eQIFSKSRQ.UpdateTestResult(TestResult.PASS);
                                     else
-                                        eQIFSKSRQ.UpdateTestResult(TestResult.Failed);
+                                        eQIFSKSRQ.UpdateTestResult(TestResult.FAIL);
 
                                     eQIFSKSRQ.UpdateTestDesc($"Logged Response for 1st inserted SRQ/en is {activeNegotiateSequences[0][1].msgType}");
                                 }
                                 else
                                 {
-                                    eQIFSKSRQ.UpdateTestResult(TestResult.Failed);
+                                    eQIFSKSRQ.UpdateTestResult(TestResult.FAIL);
                                     eQIFSKSRQ.UpdateTestDesc("No response for 1st inserted SRQ/en data packet");
                                 }
 
@@ -241,17 +241,17 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // eQIDataPacketSequnce.
                                 if (ackcount > 1)
                                 {
-                                    eQIDataPacketSequnce.UpdateTestResult(TestResult.Failed);
+                                    eQIDataPacketSequnce.UpdateTestResult(TestResult.FAIL);
                                     eQIDataPacketSequnce.UpdateTestDesc("Tester seen more then 1 ACK response");
                                 }
                                 else if (ackcount == 0)
                                 {
-                                    eQIDataPacketSequnce.UpdateTestResult(TestResult.Failed);
+                                    eQIDataPacketSequnce.UpdateTestResult(TestResult.FAIL);
                                     eQIDataPacketSequnce.UpdateTestDesc("No ACK Response is observed");
                                 }
                                 else
                                 {
-                                    eQIDataPacketSequnce.UpdateTestResult(TestResult.Passed);
+                                    eQIDataPacketSequnce.UpdateTestResult(TestResult.PASS);
                                     eQIDataPacketSequnce.UpdateTestDesc($"Tester seen {ackcount} ACK response");
                                 }
 
@@ -269,12 +269,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                 if (nackcount < 4)
                                 {
-                                    eQINSQ.UpdateTestResult(TestResult.Failed);
+                                    eQINSQ.UpdateTestResult(TestResult.FAIL);
                                     eQINSQ.UpdateTestDesc("Tester seen less than 4 NAK responses");
                                 }
                                 else
                                 {
-                                    eQINSQ.UpdateTestResult(TestResult.Passed);
+                                    eQINSQ.UpdateTestResult(TestResult.PASS);
                                     eQINSQ.UpdateTestDesc($"Tester seen upto {nackcount} NAK responses");
                                 }
                             }
@@ -289,12 +289,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             var qims = qIDPMsgs.FindAll(x => x.msgType == MsgType.Negotiate_Request);
                             if (qims.Count > 4)
                             {
-                                eQIDataPacketSequnce.UpdateTestResult(TestResult.Failed);
+                                eQIDataPacketSequnce.UpdateTestResult(TestResult.FAIL);
                                 eQIDataPacketSequnce.UpdateTestDesc("Tester failed to receive ACK/ATN and upto 4 NAK sequence.");
                             }
                             else
                             {
-                                eQIDataPacketSequnce.UpdateTestResult(TestResult.TestException);
+                                eQIDataPacketSequnce.UpdateTestResult(TestResult.TEST_EXCEPTION);
                                 eQIDataPacketSequnce.UpdateTestDesc("Tester failed to send NEGO - SRQ/fsk - SRQ/en sequence for 5 times.");
                             }
                         }
@@ -304,14 +304,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     else
                     {
                         eQIPhasing.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
-                        eQIPhasing.UpdateTestResult(TestResult.TestException);
+                        eQIPhasing.UpdateTestResult(TestResult.TEST_EXCEPTION);
                         qITest.AddTest(eQIPhasing, true);
                     }
                 }
                 else
                 {
                     eQIPhasing.UpdateTestDesc("Tester unable to send Sequence of data Packets, Verify the setup and re run.");
-                    eQIPhasing.UpdateTestResult(TestResult.TestException);
+                    eQIPhasing.UpdateTestResult(TestResult.TEST_EXCEPTION);
                     qITest.AddTest(eQIPhasing, true);
                 }
             }

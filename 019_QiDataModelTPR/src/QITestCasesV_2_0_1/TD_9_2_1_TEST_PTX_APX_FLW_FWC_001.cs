@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Always returns false. The results live in testCase.TestResultObject.
             return ret;
@@ -108,14 +108,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     QITestResult testobj = testCase.TestResultObject;
                     // A NotSupported result set during execution is mapped to Not_Applicable and
                     // skips validation entirely.
-                    if (testobj.TestResult == TestResult.NotSupported) testobj.TestResult = TestResult.Not_Applicable;
+                    if (testobj.TestResult == TestResult.TestNotSupported) testobj.TestResult = TestResult.NA;
                     else ValidateSubTest1(testobj, qIvalidationhelpers[0]);
                 }
                 else
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                    if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
                 }
@@ -161,15 +161,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         var _msg = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.CHALLNG_AUTHSIG);
                         if (_msg != null)
                         {
-                            if (_msg.AuthStat == Auth_Status.VALID) CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.Pass);
-                            else CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.Fail);
+                            if (_msg.AuthStat == Auth_Status.VALID) CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.PASS);
+                            else CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.FAIL);
                             CHALLNG_AUTHSIGstatus.UpdateTestDesc(string.Format("Signature contained in Challenge_Auth is {0}", _msg.AuthStat));
                             ModuleHelperTPR.Map_TestResult_Timing(CHALLNG_AUTHSIGstatus, _msg.dStartTime, _msg.dStopTime);
                             testobj.AddTest(CHALLNG_AUTHSIGstatus);
                         }
                         else
                         {
-                            CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.Fail);
+                            CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.FAIL);
                             CHALLNG_AUTHSIGstatus.UpdateTestDesc("Challenge_Auth signature was not found");
                             testobj.AddTest(CHALLNG_AUTHSIGstatus);
                         }
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    TestSubResult1.UpdateTestResult(TestResult.Not_Executed);
+                    TestSubResult1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     TestSubResult1.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
                     testobj.AddTest(TestSubResult1);
                 }

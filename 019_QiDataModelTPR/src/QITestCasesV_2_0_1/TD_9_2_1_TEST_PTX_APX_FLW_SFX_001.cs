@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
                 // Marked Failed, not Incomplete, so ValidateTest does not overwrite this result
                 // with Incomplete when nothing was captured.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
 
             }
 
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     QITestResult QTRrslts = testCase.TestResultObject;
                     // An aborted run is recorded as NotImplemented and its messages are not
                     // checked.
-                    if (QTRrslts.TestResult == TestResult.Abort)
+                    if (QTRrslts.TestResult == TestResult.Aborted)
                         QTRrslts.TestResult = TestResult.NotImplemented;
 
                     else
@@ -182,9 +182,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 {
                     // Keeps a Failed result from ExecuteTestcase instead of downgrading it to
                     // Incomplete.
-                    if (testCase.TestResultObject.TestResult != TestResult.Failed)
+                    if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
                 }
@@ -241,9 +241,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         {
 
                             if (challngAuthMsg.AuthStat == Auth_Status.Valid)
-                                Test_Flow2.UpdateTestResult(TestResult.Passed);
+                                Test_Flow2.UpdateTestResult(TestResult.PASS);
                             else
-                                Test_Flow2.UpdateTestResult(TestResult.Failed);
+                                Test_Flow2.UpdateTestResult(TestResult.FAIL);
                             Test_Flow2.UpdateTestDesc(string.Format("Signature contained in Challenge_Auth is {0}", challngAuthMsg.AuthStat));
                             ModuleHelperTPR.Map_TestResult_Timing(Test_Flow2, challngAuthMsg.dStartTime, challngAuthMsg.dStopTime);
                             testobj.AddTest(Test_Flow2);
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         else
                         {
 
-                            Test_Flow2.UpdateTestResult(TestResult.Failed);
+                            Test_Flow2.UpdateTestResult(TestResult.FAIL);
                             Test_Flow2.UpdateTestDesc("Challenge_Auth signature was not found");
                             testobj.AddTest(Test_Flow2);
                         }
@@ -268,7 +268,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    Test_PowertransferPhase.UpdateTestResult(TestResult.Incomplete);
+                    Test_PowertransferPhase.UpdateTestResult(TestResult.INCOMPLETE);
                     Test_PowertransferPhase.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
                     testobj.AddTest(Test_PowertransferPhase);
                 }

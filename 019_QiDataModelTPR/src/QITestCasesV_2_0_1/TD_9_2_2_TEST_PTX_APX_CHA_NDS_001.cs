@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // The description is set before the Skipped result. ValidateTest keeps Skipped
                 // untouched when nothing was captured.
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Skipped);
+                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.SKIPPED);
             }
             return bReturn;
         }
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                     QiDataResultsModel.QITestResult qITestResult = testCase.TestResultObject;
                     if (qITestResult.TestResult == TestResult.PUA)
-                        qITestResult.TestResult = TestResult.Fail;
+                        qITestResult.TestResult = TestResult.FAIL;
                     else
                         ValidateTest(qITestResult, qIvalidationhelpers[0]);
                 }
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 {
                     // No captured helper and not skipped means the capture itself failed, so the
                     // result is Error rather than Fail.
-                    if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.Skipped)
+                    if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.SKIPPED)
                     {
                         testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Error);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     //Validate Challege auth rsp sequence
                     if (chal_auth_1 != null)
                     {
-                        qiTestChallAuth.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                        qiTestChallAuth.UpdateTestResult(AppFrameWork.TestResult.PASS);
                         qiTestChallAuth.UpdateTestDesc($"Challenge Auth response sequence 1 found at {AppFrameWork.StaticHelpers.FormatTime(chal_auth_1.dStartTime)}");
                     }
                     else
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // even when the first passed.
                     if (chal_auth_2 != null)
                     {
-                        qiTestChallAuth.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                        qiTestChallAuth.UpdateTestResult(AppFrameWork.TestResult.PASS);
                         qiTestChallAuth.UpdateTestDesc($"Challenge Auth response sequence 2 found at {AppFrameWork.StaticHelpers.FormatTime(chal_auth_2.dStartTime)}");
                     }
                     else
@@ -273,19 +273,19 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     cnt += 1;
                                     if (signmsg[i].AuthStat == Auth_Status.AUTH_SUCCESS)
                                     {
-                                        qiTestSignAuth.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                                        qiTestSignAuth.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                         qiTestSignAuth.UpdateTestDesc($"Observed signature in Challenge Auth response {cnt} is valid in protocol sequence");
                                     }
                                     else
                                     {
                                         qiTestSignAuth.UpdateTestDesc($"Observed signature in Challenge Auth response {cnt} is not valid in protocol sequence");
-                                        qiTestSignAuth.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                                        qiTestSignAuth.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                     }
                                 }
                             }
                             // Timing is mapped only when a verdict was reached. It spans the first
                             // to the last Challenge Auth, including entries that were not judged.
-                            if (qiTestSignAuth.TestResult == TestResult.Pass || qiTestSignAuth.TestResult == TestResult.Fail)
+                            if (qiTestSignAuth.TestResult == TestResult.PASS || qiTestSignAuth.TestResult == TestResult.FAIL)
                             {
                                 ModuleHelperTPR.Map_TestResult_Timing(qiTestSignAuth, signmsg.First().dStartTime, signmsg.Last().dStopTime);
 
@@ -299,7 +299,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // With no Challenge Auth at all, the flow-sequence result becomes Fail and
                         // is added to testobj a second time.
                         qiTestfsq.UpdateTestDesc("Challenge Auth response is not found in the protocol sequence");
-                        qiTestfsq.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                        qiTestfsq.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                         testobj.AddTest(qiTestfsq);
                     }
                 }

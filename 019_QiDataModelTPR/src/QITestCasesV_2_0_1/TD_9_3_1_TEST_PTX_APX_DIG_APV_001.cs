@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
                 // Failed rather than Incomplete, so ValidateTest keeps this result when no
                 // messages were captured.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
 
             }
 
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 if (qIvalidationhelpers.Count > 0)
                 {
                     QITestResult QTRrslts = testCase.TestResultObject;
-                    if (QTRrslts.TestResult == TestResult.Abort)
+                    if (QTRrslts.TestResult == TestResult.Aborted)
                         QTRrslts.TestResult = TestResult.NotImplemented;
 
                     else
@@ -176,9 +176,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.Failed)
+                    if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
                 }
@@ -248,12 +248,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // as a wrong value.
                             if (element != null && element.ParamValue == 1)
                             {
-                                Test_Flow2.UpdateTestResult(TestResult.Passed);
+                                Test_Flow2.UpdateTestResult(TestResult.PASS);
                                 Test_Flow2.UpdateTestDesc("Authentication Protocol version is updated as 1 in DIGESTS response.");
                             }
                             else
                             {
-                                Test_Flow2.UpdateTestResult(TestResult.Failed);
+                                Test_Flow2.UpdateTestResult(TestResult.FAIL);
                                 Test_Flow2.UpdateTestDesc("Authentication Protocol version is not updated as 1 in DIGESTS response.");
                             }
                             // The timing spans from the first packet of the DIGESTS response to
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         {
                             // A missing DIGESTS response fails Flow1 rather than Flow2, and Flow2
                             // is not recorded at all.
-                            Test_Flow1.UpdateTestResult(TestResult.Failed);
+                            Test_Flow1.UpdateTestResult(TestResult.FAIL);
                             Test_Flow1.UpdateTestDesc("DIGESTS response was not found in protocol.");
                             testobj.AddTest(Test_Flow1);
                         }
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    Test_PowertransferPhase.UpdateTestResult(TestResult.Incomplete);
+                    Test_PowertransferPhase.UpdateTestResult(TestResult.INCOMPLETE);
                     Test_PowertransferPhase.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
                     testobj.AddTest(Test_PowertransferPhase);
                 }

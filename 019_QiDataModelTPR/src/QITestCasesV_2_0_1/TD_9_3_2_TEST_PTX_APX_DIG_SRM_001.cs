@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 else
                     if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.FAIL)
                 {
-                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.ERROR);
+                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 else
                 if (phasecontrol == null)
                 {
-                    m_TestResult.UpdateTestResult(AppFrameWork.TestResult.ERROR);
+                    m_TestResult.UpdateTestResult(AppFrameWork.TestResult.Error);
                     m_TestResult.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
                     testobj.AddTest(m_TestResult);
                 }

@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 else
                     if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.FAIL)
                 {
-                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.ERROR);
+                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // can appear twice.
                             if(slotReturnedmask == null || slotReturnedmask.ParamValue != 15)
                             {
-                                m_AuthResult.UpdateTestResult(AppFrameWork.TestResult.ERROR);
+                                m_AuthResult.UpdateTestResult(AppFrameWork.TestResult.Error);
                                 m_AuthResult.UpdateTestDesc($"Slot Mask in GET_DIEGESTS is not set to 0xF");
                                 testobj.AddTest(m_AuthResult);
                             }
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 else
                 if (phasecontrol == null)
                 {
-                    m_TestResult.UpdateTestResult(AppFrameWork.TestResult.ERROR);
+                    m_TestResult.UpdateTestResult(AppFrameWork.TestResult.Error);
                     m_TestResult.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
                     testobj.AddTest(m_TestResult);
                 }

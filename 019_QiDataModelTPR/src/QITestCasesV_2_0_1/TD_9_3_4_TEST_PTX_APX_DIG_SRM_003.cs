@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // Without authentication support the result is forced to Fail here; ValidateTest
                 // then leaves that Fail alone because no helper was captured.
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // The return value is always false; the outcome is carried in
             // testCase.TestResultObject.
@@ -186,14 +186,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // A result already marked Observation is reported as Not_Applicable and no sub
                     // tests are run.
                     if (result1.TestResult == TestResult.Observation)
-                        result1.TestResult = TestResult.Not_Applicable;
+                        result1.TestResult = TestResult.NA;
                     else
                         ValidateSubTest1(result1, qIvalidationhelpers[0]);
                 }
                 else
-                    if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                    if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -249,12 +249,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // digests.
                             if (iDigestCount == 2)
                             {
-                                result3.UpdateTestResult(TestResult.Pass);
+                                result3.UpdateTestResult(TestResult.PASS);
                                 result3.UpdateTestDesc("DIGESTS response is having 2 Bytes");
                             }
                             else
                             {
-                                result3.UpdateTestResult(TestResult.Fail);
+                                result3.UpdateTestResult(TestResult.FAIL);
                                 result3.UpdateTestDesc(string.Format("DIGESTS response is having {0} Bytes", iDigestCount));
                             }
                             // Timing spans from the first to the last raw message making up the
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    result1.UpdateTestResult(TestResult.Inconclusive);
+                    result1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     result1.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
                     testobj.AddTest(result1);
                 }

@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Skipped);
+                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.SKIPPED);
             }
             return bReturn;
         }
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.Skipped)
+                if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.SKIPPED)
                 {
                     testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -160,12 +160,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // Fail.
                         if (setdigestres.Payload.Count == 2)    //2 byte payload
                         {
-                            qiTest1.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                            qiTest1.UpdateTestResult(AppFrameWork.TestResult.PASS);
                             qiTest1.UpdateTestDesc("DIGESTS authentication response consists of two bytes only");
                         }
                         else
                         {
-                            qiTest1.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                            qiTest1.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                             qiTest1.UpdateTestDesc("DIGESTS authentication response does not consists of two bytes");
                         }
                         ModuleHelperTPR.Map_TestResult_Timing(qiTest1, setdigestres.QiMsgs.First().dStartTime, setdigestres.QiMsgs.Last().dStopTime);

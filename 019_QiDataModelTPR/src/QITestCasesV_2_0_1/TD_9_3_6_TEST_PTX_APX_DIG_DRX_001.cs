@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // Without authentication support the result is forced to Fail; ValidateTest keeps
                 // that Fail because no helper was captured.
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // The return value is always false; the outcome is carried in
             // testCase.TestResultObject.
@@ -172,14 +172,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // A result already marked Observation is reported as Not_Applicable and no sub
                     // tests are run.
                     if (result1.TestResult == TestResult.Observation)
-                        result1.TestResult = TestResult.Not_Applicable;
+                        result1.TestResult = TestResult.NA;
                     else
                         ValidateTest(result1, qIvalidationhelpers[0]);
                 }
                 else
-                    if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                    if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // treated as not equal to 15.
                             if (digestslotmask?.ParamValue != 15)
                             {
-                                result2.UpdateTestResult(TestResult.Inconclusive);
+                                result2.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 result2.UpdateTestDesc("Slot Mask in GET_DIEGESTS is not set to 0xF");
                                 // result2 can be added twice, once here and again after the flow
                                 // checks.
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 digestslotcount = digestslotmaskelem.ParamValue;
                                 if (digestslotcount == 0)
                                 {
-                                    result3.UpdateTestResult(TestResult.Fail);
+                                    result3.UpdateTestResult(TestResult.FAIL);
                                     result3.UpdateTestDesc("Slot Returned Mask in DIGESTS is not set to ONE");
                                 }
                                 else
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                result3.UpdateTestResult(TestResult.Fail);
+                                result3.UpdateTestResult(TestResult.FAIL);
                                 result3.UpdateTestDesc("Slot Returned Mask is not found in DIGESTS response");
                             }
                             
@@ -284,12 +284,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 digestslotcount = digestslotcount * 32 + 2;
                                 if (digestslotcount == iDigestCount)
                                 {
-                                    result3.UpdateTestResult(TestResult.Pass);
+                                    result3.UpdateTestResult(TestResult.PASS);
                                     result3.UpdateTestDesc(string.Format("Number of bytes in DIGESTS response [{0}] is matching with Slot Returned Mask [{1}]", iDigestCount, digestslotcount));
                                 }
                                 else
                                 {
-                                    result3.UpdateTestResult(TestResult.Fail);
+                                    result3.UpdateTestResult(TestResult.FAIL);
                                     result3.UpdateTestDesc(string.Format("Number of bytes in DIGESTS response [{0}] is not matching with Slot Returned Mask [{1}]", iDigestCount, digestslotcount));
                                 }
                             }
@@ -306,7 +306,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    result1.UpdateTestResult(TestResult.Inconclusive);
+                    result1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     result1.UpdateTestDesc("BSUT could not enter into Power Trasfer phase, Verify the setup and rerun.");
                     testobj.AddTest(result1);
                 }

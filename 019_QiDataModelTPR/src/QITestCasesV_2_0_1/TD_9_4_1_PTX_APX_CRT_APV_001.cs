@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Skipped);
+                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.SKIPPED);
             }
             return bReturn;
         }
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.Skipped)
+                if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.SKIPPED)
                 {
                     testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -144,12 +144,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // than Error.
                     if (version?.DecodedVal == 1)
                     {
-                        qiTest_1.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                        qiTest_1.UpdateTestResult(AppFrameWork.TestResult.PASS);
                         qiTest_1.UpdateTestDesc("Authentication Protocol Version in the CERTIFICATE authentication response is 0x1");
                     }
                     else
                     {
-                        qiTest_1.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                        qiTest_1.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                         qiTest_1.UpdateTestDesc("Authentication Protocol Version in the CERTIFICATE authentication response is not 0x1");
 
                     }

@@ -175,12 +175,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // decoded value; for example 3 payload bytes pass and 0 or 65 fail.
                     if (cert != null && cert.PayloadBytes.Count >= 1 && cert?.PayloadBytes.Count <= 64)
                     {
-                        test1.UpdateTestResult(TestResult.Passed);
+                        test1.UpdateTestResult(TestResult.PASS);
                         test1.UpdateTestDesc($"Length of Certificate Chain Segment is {cert?.PayloadBytes.Count}");
                     }
                     else
                     {
-                        test1.UpdateTestResult(TestResult.Failed);
+                        test1.UpdateTestResult(TestResult.FAIL);
                         test1.UpdateTestDesc("Length of Certificate Chain Segment is not in between 1 and 64");
                     }
                     // Timing spans from the start of the first raw message to the end of the last

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.fAIL);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return result;
         }
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 returnval = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.fAIL)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.BSUT_ERROR);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -135,12 +135,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // fails, and 16 bytes passes.
                     if (Certificate_Chain_Segment != null && (Certificate_Chain_Segment.PayloadBytes.Count >= 1 && Certificate_Chain_Segment.PayloadBytes.Count <= 16))
                     {
-                        TestResultObject.UpdateTestResult(TestResult.pASS);
+                        TestResultObject.UpdateTestResult(TestResult.PASS);
                         TestResultObject.UpdateTestDesc(string.Format("Length of Certificate Chain Segment is {0}", Certificate_Chain_Segment?.PayloadBytes.Count));
                     }
                     else
                     {
-                        TestResultObject.UpdateTestResult(TestResult.fAIL);
+                        TestResultObject.UpdateTestResult(TestResult.FAIL);
                         TestResultObject.UpdateTestDesc("Length of Certificate Chain Segment is not in between 1 and 16");
                     }
                     TestResultObject.Map_TestResult_Timing(SEND_CERTIFICATE.QiMsgs.First().dStartTime, SEND_CERTIFICATE.QiMsgs.Last().dStopTime);

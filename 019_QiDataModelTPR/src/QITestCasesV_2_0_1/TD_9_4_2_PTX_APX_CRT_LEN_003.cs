@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return ret;
         }
@@ -130,9 +130,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -164,14 +164,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // 257 bytes fails, and 256 passes.
                     if (Certificate_segment_Element != null && Certificate_segment_Element.PayloadBytes.Count >= 1 && Certificate_segment_Element?.PayloadBytes.Count <= 256)
                     {
-                        QItest_Certificate_Length.UpdateTestResult(TestResult.Pass);
+                        QItest_Certificate_Length.UpdateTestResult(TestResult.PASS);
                         QItest_Certificate_Length.UpdateTestDesc(string.Format("Length of Certificate Chain Segment is {0}", Certificate_segment_Element?.PayloadBytes.Count));
 
 
                     }
                     else
                     {
-                        QItest_Certificate_Length.UpdateTestResult(TestResult.Fail);
+                        QItest_Certificate_Length.UpdateTestResult(TestResult.FAIL);
                         QItest_Certificate_Length.UpdateTestDesc("Length of Certificate Chain Segment is not in between 1 and 256");
                         // Timing is mapped only on failure. It assumes the Cert message has at
                         // least one raw message, otherwise First() throws and the catch logs it.
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    QItest_Certificate_Length.UpdateTestResult(TestResult.Not_Executed);
+                    QItest_Certificate_Length.UpdateTestResult(TestResult.NOT_EXECUTED);
                     // A missing Cert counts as Not_Executed, not Fail.
                     QItest_Certificate_Length.UpdateTestDesc("BSUT failed to send Certificate");
                 }

@@ -98,7 +98,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.fAIL);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return result;
         }
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 returnval = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.fAIL)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.BSUT_ERROR);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // BSUT_ERROR rather than a transmitter failure.
                     if (final_offset == (0x600))
                     {
-                        TestResultObject.UpdateTestResult(TestResult.pASS);
+                        TestResultObject.UpdateTestResult(TestResult.PASS);
                         TestResultObject.UpdateTestDesc("GET CERTIFICATE message with offset set to 0x600 was found at " + GET_DIGEST_REQ_1.dStartTime.FormatTime(Units.milliseconds));
                         TestResultObject.Map_TestResult_Timing(GET_DIGEST_REQ_1.QiMsgs.First().dStartTime, GET_DIGEST_REQ_1.QiMsgs.Last().dStopTime);
                         qITest.AddTest(TestResultObject);
@@ -164,12 +164,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // throws, and the catch logs it without adding this sub-result.
                             if ((AuthenticationMsgType_off.PayloadBytes[0] == 0x30 && AuthenticationMsgType_off.PayloadBytes[1] == 0x82) || (AuthenticationMsgType_off.PayloadBytes[0] == 0x31 && AuthenticationMsgType_off.PayloadBytes[1] == 0x82))
                             {
-                                TestResultObject1.UpdateTestResult(TestResult.pASS);
+                                TestResultObject1.UpdateTestResult(TestResult.PASS);
                                 TestResultObject1.UpdateTestDesc("Certificate response contains requested part of product unit certificate");
                             }
                             else
                             {
-                                TestResultObject1.UpdateTestResult(TestResult.fAIL);
+                                TestResultObject1.UpdateTestResult(TestResult.FAIL);
                                 TestResultObject1.UpdateTestDesc("Certificate response does not contains requested part of product unit certificate");
                             }
                             // Already known to be non-null here, because the element above was

@@ -205,7 +205,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     // first response.
                                     if (len_1 == cnt.DecodedVal)
                                     {
-                                        test2.TestResult = TestResult.Passed;
+                                        test2.TestResult = TestResult.PASS;
                                         test2.UpdateTestDesc("Offset of GET CERTIFICATE 2 set to Certificate 1 length");
                                     }
                                     else
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 int len_value = (len.ParamValue << 8) | slot_number.ParamValue;
                                 if (len_value == 1)
                                 {
-                                    test3.TestResult = TestResult.Passed;
+                                    test3.TestResult = TestResult.PASS;
                                     test3.UpdateTestDesc("Length of GET CERTIFICATE 2 set to 1");
                                 }
                                 else
@@ -250,47 +250,47 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     // Each of the three checks that follow overwrites the result
                                     // and description, so only the error data check decides the
                                     // final state of test 4.
-                                    test4.UpdateTestResult(TestResult.Passed);
+                                    test4.UpdateTestResult(TestResult.PASS);
 
                                     // The first payload byte must be the header 0x17.
                                     if (Rsp_GetCertificate2.Payload[0] == 0x17)
                                     {
-                                        test4.TestResult = TestResult.Passed;
+                                        test4.TestResult = TestResult.PASS;
                                         test4.UpdateTestDesc("Authentication Message header set to 0x17");
                                     }
                                     else
                                     {
-                                        test4.TestResult = TestResult.Failed;
+                                        test4.TestResult = TestResult.FAIL;
                                         test4.UpdateTestDesc("Authentication Message header not set to 0x17");
                                     }
 
                                     // The decoded error code must be 1.
                                     if (Rsp_GetCertificate2.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_CODE).DecodedVal == 1)
                                     {
-                                        test4.TestResult = TestResult.Passed;
+                                        test4.TestResult = TestResult.PASS;
                                         test4.UpdateTestDesc("Error code set to 0x01");
                                     }
                                     else
                                     {
-                                        test4.TestResult = TestResult.Failed;
+                                        test4.TestResult = TestResult.FAIL;
                                         test4.UpdateTestDesc("Error code not set to 0x01");
                                     }
 
                                     // The decoded error data must be 0.
                                     if (Rsp_GetCertificate2.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_DATA).DecodedVal == 0)
                                     {
-                                        test4.TestResult = TestResult.Passed;
+                                        test4.TestResult = TestResult.PASS;
                                         test4.UpdateTestDesc("Error data set to 0x00");
                                     }
                                     else
                                     {
-                                        test4.TestResult = TestResult.Failed;
+                                        test4.TestResult = TestResult.FAIL;
                                         test4.UpdateTestDesc("Error data not set to 0x00");
                                     }
                                 }
                                 else
                                 {
-                                    test4.UpdateTestResult(TestResult.Failed);
+                                    test4.UpdateTestResult(TestResult.FAIL);
                                     test4.UpdateTestDesc("PTx unable to initiate Error response for GET_CERTIFICATE 2");
                                 }
 

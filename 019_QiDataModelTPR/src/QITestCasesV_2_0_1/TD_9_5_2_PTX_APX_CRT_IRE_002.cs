@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             #endregion
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    qITestRes.UpdateTestResult(TestResult.NOT_TESTED);
+                    qITestRes.UpdateTestResult(TestResult.NotTested);
                     qITestRes.UpdateTestDesc("Tester unable to initiate GET_CERTIFICATE");
                 }
                 // Added in every branch except an exception, including NOT_TESTED when no request

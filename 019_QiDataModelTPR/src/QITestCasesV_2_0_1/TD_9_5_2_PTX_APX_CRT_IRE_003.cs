@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.fAIL);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return result;
         }
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 returnval = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.fAIL)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.BSUT_ERROR);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -161,25 +161,25 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             if ((Response.msgElements.GetMsgElement(MsgDecodedEnum.Response_Code_ErrorResponse).DecodedVal == 1 && Response.msgElements.GetMsgElement(MsgDecodedEnum.Offending_Message_Type_ErrorResponse).DecodedVal == 0))
                             {
                                 TestResultObject.UpdateTestDesc("PTx responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                                TestResultObject.UpdateTestResult(TestResult.pASS);
+                                TestResultObject.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 TestResultObject.UpdateTestDesc("PTx failed to respond with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                                TestResultObject.UpdateTestResult(TestResult.fAIL);
+                                TestResultObject.UpdateTestResult(TestResult.FAIL);
                             }
                             ModuleHelperTPR.Map_TestResult_Timing(TestResultObject, Response.QiMsgs.First().dStartTime, Response.QiMsgs.Last().dStopTime);
                         }
                         else
                         {
                             TestResultObject.UpdateTestDesc("PTx didnot responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                            TestResultObject.UpdateTestResult(TestResult.fAIL);
+                            TestResultObject.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         TestResultObject.UpdateTestDesc("PTx didnot responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                        TestResultObject.UpdateTestResult(TestResult.fAIL);
+                        TestResultObject.UpdateTestResult(TestResult.FAIL);
                     }
                 }
                 else

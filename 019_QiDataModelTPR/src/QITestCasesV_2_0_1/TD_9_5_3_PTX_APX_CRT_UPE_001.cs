@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             #endregion
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    qITestRes.UpdateTestResult(TestResult.NOT_TESTED);
+                    qITestRes.UpdateTestResult(TestResult.NotTested);
                     qITestRes.UpdateTestDesc("Tester unable to initiate GET_DIGESTS");
                     qITest.AddTest(qITestRes);
                     // Returns early with the same false value as the normal path; only the

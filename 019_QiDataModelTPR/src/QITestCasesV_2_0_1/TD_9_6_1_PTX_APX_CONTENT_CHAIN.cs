@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Always false; the verdict is recorded on TestResultObject, not returned.
             return retResult;
@@ -137,9 +137,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 retResult = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ToolError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Tool_Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return retResult;
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // foreach, which the catch logs.
                 if ((qICertMsg?.Count) < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.ToolError);
+                    qITest.UpdateTestResult(TestResult.Tool_Error);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
                 }
 
@@ -198,12 +198,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         int certLength = (qICertificateMsg.Payload[1] << 8) | qICertificateMsg.Payload[2];//Certificate_Chain_Length
                         if (certLength == qICertificateMsg.Payload.Count - 1)
                         {
-                            subtest_9_6_2_1.UpdateTestResult(TestResult.Pass);
+                            subtest_9_6_2_1.UpdateTestResult(TestResult.PASS);
                             subtest_9_6_2_1.UpdateTestDesc($"Certificate Chain length[{ qICertificateMsg.Payload.Count - 1}] matches with first 2 bytes[{certLength}]");
                         }
                         else
                         {
-                            subtest_9_6_2_1.UpdateTestResult(TestResult.Fail);
+                            subtest_9_6_2_1.UpdateTestResult(TestResult.FAIL);
                             subtest_9_6_2_1.UpdateTestDesc($"Certificate Chain length[{ qICertificateMsg.Payload.Count - 1}] not matched with first 2 bytes[{certLength}]");
                         }
                         // Skip the two length bytes already read from Payload, leaving the queue
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Fail);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         qITest.UpdateTestDesc(string.Format($"Tester unable to find Certificate{lastIndex}", lastIndex));
                     }
                 }
@@ -263,14 +263,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                 if (ChainRootHash[i] != RootCA[i])
                 {
-                    qitest.UpdateTestResult(TestResult.Fail);
+                    qitest.UpdateTestResult(TestResult.FAIL);
                     qitest.UpdateTestDesc("Root CA Certificate is different from Root Certificate Hash");
                     break;
                 }
                 else
-                    qitest.UpdateTestResult(TestResult.Pass);
+                    qitest.UpdateTestResult(TestResult.PASS);
             }
-            if (qitest.TestResult == TestResult.Pass)
+            if (qitest.TestResult == TestResult.PASS)
                 qitest.UpdateTestDesc("Root CA Certificate and Root Certificate Hash are equal");
         }
 
@@ -305,18 +305,18 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     if (!isValid)
                     {
-                        qITest.UpdateTestResult(TestResult.Fail);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Pass);
+                        qITest.UpdateTestResult(TestResult.PASS);
                         qITest.UpdateTestDesc("The first two bytes of Certificate contain 0x" + byte1.ToString("X").PadLeft(2, '0').ToUpper() + ", 0x" + byte2.ToString("X").PadLeft(2, '0').ToUpper());
                     }
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                 }
 

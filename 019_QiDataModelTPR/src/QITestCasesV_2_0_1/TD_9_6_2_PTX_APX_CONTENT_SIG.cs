@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Always false; the verdict lives on TestResultObject.
             return retResult;
@@ -121,9 +121,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 retResult = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ToolError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Tool_Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return retResult;
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // list throws in foreach and is logged by the catch.
                 if ((qICertMsg?.Count) < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.ToolError);
+                    qITest.UpdateTestResult(TestResult.Tool_Error);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
                 }
 
@@ -193,21 +193,21 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // A failed assertion overrides any result from the field validation above.
                         if (certificateChain.AuthStat == Auth_Status.Fail)
                         {
-                            subtest_9_6_2_1.UpdateTestResult(TestResult.Fail);
+                            subtest_9_6_2_1.UpdateTestResult(TestResult.FAIL);
                             subtest_9_6_2_1.UpdateTestDesc("Failed to validate manufacturer certificate against WPC production root CA certificate");
                             subtest_9_6_2_1.UpdateTestDesc("Failed to validate leaf certificate against manufacturer certificate");
                         }
                     }
                     else
                     {
-                        subtest_9_6_2_1.UpdateTestResult(TestResult.ToolError);
+                        subtest_9_6_2_1.UpdateTestResult(TestResult.Tool_Error);
                         subtest_9_6_2_1.UpdateTestDesc(string.Format($"Tester unable to find Certificate {lastIndex}", lastIndex));
                     }
                     // PassCriteriaNotMet means nothing above set a verdict, so the subtest is
                     // reported as Pass.
                     if (subtest_9_6_2_1.TestResult == TestResult.PassCriteriaNotMet)
                     {
-                        subtest_9_6_2_1.UpdateTestResult(TestResult.Pass);
+                        subtest_9_6_2_1.UpdateTestResult(TestResult.PASS);
                         subtest_9_6_2_1.UpdateTestDesc("Validated manufacturer certificate against WPC production root CA certificate");
                         subtest_9_6_2_1.UpdateTestDesc("Validated leaf certificate against manufacturer certificate");
                     }
@@ -271,18 +271,18 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     if (!isValid)
                     {
-                        qITest.UpdateTestResult(TestResult.Fail);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Pass);
+                        qITest.UpdateTestResult(TestResult.PASS);
                         qITest.UpdateTestDesc("The first two bytes of Certificate contain 0x" + byte1.ToString("X").PadLeft(2, '0').ToUpper() + ", 0x" + byte2.ToString("X").PadLeft(2, '0').ToUpper());
                     }
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                 }
 

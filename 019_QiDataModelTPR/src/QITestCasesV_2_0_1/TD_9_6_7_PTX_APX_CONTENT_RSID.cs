@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else if((int)testCase.TestResultObject.TestResult != (int)TestResult.FAIL)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TOOL_ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Tool_Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun" );
             }            
             return ret;
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 {
                     // Fewer than two certificates does not return here; the loop still reports
                     // each one, and the compare step below repeats the TOOL_ERROR.
-                    qITest.UpdateTestResult(TestResult.TOOL_ERROR);
+                    qITest.UpdateTestResult(TestResult.Tool_Error);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
 
                 }
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     else
                     {
-                        qICertificateFormatCheck.UpdateTestResult(TestResult.TOOL_ERROR);
+                        qICertificateFormatCheck.UpdateTestResult(TestResult.Tool_Error);
                         qICertificateFormatCheck.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", nCertCount));
                     }
 
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // operator confirms the RSID value shown.
                     if (qICertificateFormatCheck.TestResult == TestResult.PASS)
                     {
-                        qICertificateFormatCheck.UpdateTestResult(TestResult.REVIEW);
+                        qICertificateFormatCheck.UpdateTestResult(TestResult.Review);
                         qICertificateFormatCheck.UpdateTestDesc(string.Format("RSID value is {0}", certElement.DecodedData));
                     }
                     qITest.AddTest(qICertificateFormatCheck, true);
@@ -258,13 +258,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     else
                     {
-                        CmpRSID.UpdateTestResult(TestResult.REVIEW);
+                        CmpRSID.UpdateTestResult(TestResult.Review);
                         CmpRSID.UpdateTestDesc("RSID of Leafs are Unique");
                     }
                 }
                 else
                 {
-                    CmpRSID.UpdateTestResult(TestResult.TOOL_ERROR);
+                    CmpRSID.UpdateTestResult(TestResult.Tool_Error);
                     CmpRSID.UpdateTestDesc("Tester unable to find two Certificates");
                 }
                 qITest.AddTest(CmpRSID, true);
@@ -337,7 +337,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     else
                     {
                         //1.The first two bytes of the certificate message field contains 30 82 or 31 82 
-                        qITest.UpdateTestResult(TestResult.REVIEW);
+                        qITest.UpdateTestResult(TestResult.Review);
                         qITest.UpdateTestDesc("The first two bytes of Certificate contain 0x" + len1.ToString("X").PadLeft(2, '0').ToUpper() + ", 0x" + len2.ToString("X").PadLeft(2, '0').ToUpper());
                     }
                 }

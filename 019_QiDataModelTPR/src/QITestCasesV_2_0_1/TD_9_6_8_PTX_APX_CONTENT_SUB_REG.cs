@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else if ((int)testCase.TestResultObject.TestResult != (int)TestResult.FAIL)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TOOL_ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Tool_Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return ret;
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // skipped; the foreach would then throw into the outer catch.
                 if (CertAuthMsgList?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.TOOL_ERROR);
+                    qITest.UpdateTestResult(TestResult.Tool_Error);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
 
                 }
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     pTMCintestcase = QIHelper.objgetCap.manufacturerCode.Remove(0, 2);
                                 else
                                 {
-                                    qITestPMTC.UpdateTestResult(TestResult.TOOL_ERROR);
+                                    qITestPMTC.UpdateTestResult(TestResult.Tool_Error);
                                     qITestPMTC.UpdateTestDesc("PTMC field is empty in SDF, Verify and Rerun testcase");
                                 }
                             }
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // value.
                             if (pTMCintestcase == leafPTMC)
                             {
-                                qITestPMTC.UpdateTestResult(TestResult.REVIEW);
+                                qITestPMTC.UpdateTestResult(TestResult.Review);
                                 qITestPMTC.UpdateTestDesc("PTMC value from Leaf Issuer field matches with PTx's PTMC");
                             }
                             else
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         }
                         else
                         {
-                            qITestPMTC.UpdateTestResult(TestResult.TOOL_ERROR);
+                            qITestPMTC.UpdateTestResult(TestResult.Tool_Error);
                             qITestPMTC.UpdateTestDesc("PTMC value from Leaf Issuer field is improper");
                         }
 
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // have no leading zeros and no padding to match.
                         if (decodedLeafQiId == QIHelper.qIConfiguration.qiID)
                         {
-                            qITestQi_ID.UpdateTestResult(TestResult.REVIEW);
+                            qITestQi_ID.UpdateTestResult(TestResult.Review);
                             qITestQi_ID.UpdateTestDesc("Qi-ID value from Leaf SubjectDN field (" + QIIDCert + ") matches with Qi-ID in SDF (" + QIHelper.qIConfiguration.qiID + ")");
                         }
                         else
@@ -297,14 +297,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     else
                     {
-                        qICertificateFormatCheck.UpdateTestResult(TestResult.TOOL_ERROR);
+                        qICertificateFormatCheck.UpdateTestResult(TestResult.Tool_Error);
                         qICertificateFormatCheck.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", nCertCount));
                     }
                     // A PASS becomes REVIEW, so the operator must check the values against the
                     // registration form.
                     if (qICertificateFormatCheck.TestResult == TestResult.PASS)
                     {
-                        qICertificateFormatCheck.UpdateTestResult(TestResult.REVIEW);
+                        qICertificateFormatCheck.UpdateTestResult(TestResult.Review);
                         qICertificateFormatCheck.UpdateTestDesc("PTMC and QI-ID are present in WPC Qi product registration form.");
                     }
                     // Three sub-results are added per certificate, in the order format check,
@@ -378,7 +378,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     else
                     {
                         //1.The first two bytes of the certificate message field contains 30 82 or 31 82 
-                        qITest.UpdateTestResult(TestResult.REVIEW);
+                        qITest.UpdateTestResult(TestResult.Review);
                         qITest.UpdateTestDesc("The first two bytes of Certificate contain 0x" + len1.ToString("X").PadLeft(2, '0').ToUpper() + ", 0x" + len2.ToString("X").PadLeft(2, '0').ToUpper());
                     }
                 }

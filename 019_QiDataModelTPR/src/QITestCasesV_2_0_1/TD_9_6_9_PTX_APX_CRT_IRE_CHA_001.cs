@@ -175,12 +175,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     {
                         if (response.AuthMsgType == AuthenticationMsgType.ERROR_Response)
                         {
-                            qITest_ChallengeResponseError.UpdateTestResult(TestResult.Passed);
+                            qITest_ChallengeResponseError.UpdateTestResult(TestResult.PASS);
                             qITest_ChallengeResponseError.UpdateTestDesc("PTx initiated Error response for CHALLENGE", -1);
                             qITest.AddTest(qITest_ChallengeResponseError, true);
 
                             //Validate Error Code
-                            qITest_ErrorCode.UpdateTestResult(TestResult.Passed);
+                            qITest_ErrorCode.UpdateTestResult(TestResult.PASS);
                             double dErrorCode = response.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal;
                             // Any error code other than 1 is reported as NotTested instead of
                             // Failed.
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 qITest_ErrorCode.TestResult = TestResult.NotTested;
                                 qITest_ErrorCode.UpdateTestDesc("Error code not set to 0x01", -1);
                             }
-                            if (qITest_ErrorCode.TestResult == TestResult.Passed)
+                            if (qITest_ErrorCode.TestResult == TestResult.PASS)
                                 qITest_ErrorCode.UpdateTestDesc("Error code set to 0x01", -1);
 
                             qITest.AddTest(qITest_ErrorCode, true);

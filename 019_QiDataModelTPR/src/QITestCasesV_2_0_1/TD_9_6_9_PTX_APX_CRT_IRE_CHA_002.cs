@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
                 // Fail is set here so that ValidateTest, which only writes Null when the result is
                 // not Fail, keeps this outcome.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return result;
         }
@@ -190,9 +190,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // pushed through UpdateTestResult.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Null);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NONE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -224,23 +224,23 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // PTx responds with ERROR message
                         if (GetQMsg.AuthMsgType == AuthenticationMsgType.ERROR)
                         {
-                            testResponse.UpdateTestResult(TestResult.Pass);
+                            testResponse.UpdateTestResult(TestResult.PASS);
                             testResponse.UpdateTestDesc("PTx initiated Error response for CHALLENGE");
                             qITest.AddTest(testResponse);
 
                             // Pass the test case
-                            testErrorCode.UpdateTestResult(TestResult.Pass);
+                            testErrorCode.UpdateTestResult(TestResult.PASS);
 
                             // DecodedVal is a double, so the enum is cast to double for the
                             // comparison. Only this one check can turn the error code sub-test to
                             // Fail.
                             if (GetQMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_ErrorCode).DecodedVal != (double)ErrorCode.UnsupportedTransactionID)
                             {
-                                testErrorCode.TestResult = TestResult.Fail;
+                                testErrorCode.TestResult = TestResult.FAIL;
                                 testErrorCode.UpdateTestDesc("Error code not set to 0x01");
                             }
 
-                            if (testErrorCode.TestResult == TestResult.Pass)
+                            if (testErrorCode.TestResult == TestResult.PASS)
                                 testErrorCode.UpdateTestDesc("Error code set to 0x01");
 
                             qITest.AddTest(testErrorCode);
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         else
                         {
                             // Fail the test case to response
-                            testResponse.UpdateTestResult(TestResult.Fail);
+                            testResponse.UpdateTestResult(TestResult.FAIL);
                             testResponse.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE");
                             qITest.AddTest(testResponse);
                         }
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     else
                     {
                         // PTx did not send any response.
-                        testResponse.UpdateTestResult(TestResult.Fail);
+                        testResponse.UpdateTestResult(TestResult.FAIL);
                         testResponse.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE");
                         qITest.AddTest(testResponse);
                     }
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 else
                 {
                     // Fail the test case to response
-                    testResponse.UpdateTestResult(TestResult.Null);
+                    testResponse.UpdateTestResult(TestResult.NONE);
                     testResponse.UpdateTestDesc("Tester unable to initiate CHALLENGE");
                     qITest.AddTest(testResponse);
                 }

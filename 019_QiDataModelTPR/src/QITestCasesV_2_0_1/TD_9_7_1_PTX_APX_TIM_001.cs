@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         double dDigestProtoVersion = Digest.msgElements.GetMsgElement(MsgDecodedEnum.Authentication_Protocol_Version_In_Response_Supported_Auth_Protocol_Version_DIGESTS).DecodedVal;
                         // A DIGESTS protocol version other than 1 is reported as NotTested.
                         if (dDigestProtoVersion == 1)
-                            qITest_GETDIGEST.UpdateTestResult(TestResult.Passed);
+                            qITest_GETDIGEST.UpdateTestResult(TestResult.PASS);
                         else
                             qITest_GETDIGEST.UpdateTestResult(TestResult.NotTested);
                         qITest_GETDIGEST.UpdateTestDesc(string.Format("Authentication protocol version in DIGESTS is set to {0}", dDigestProtoVersion), -1);
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // 3.2 minus 1.0 gives 2.2, which passes against the limit of 3.
                             double dReactTime = GetAuthState.dStartTime - AdcEnd.dStopTime;
                             if (dReactTime <= 3)
-                                qITest_digestready.UpdateTestResult(TestResult.Passed);
+                                qITest_digestready.UpdateTestResult(TestResult.PASS);
                             else
                                 qITest_digestready.UpdateTestResult(TestResult.NotTested);
                             qITest_digestready.UpdateTestDesc($"Measured t_DigestReady is {StaticHelpers.FormatTime(dReactTime)}", -1);

@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // Here the expected protocol version is 2, unlike the DIGESTS check; any
                         // other value is reported as NotTested.
                         if (dCertProtoVersion == 2)
-                            qITest_GETCERT.UpdateTestResult(TestResult.Passed);
+                            qITest_GETCERT.UpdateTestResult(TestResult.PASS);
                         else
                             qITest_GETCERT.UpdateTestResult(TestResult.NotTested);
                         qITest_GETCERT.UpdateTestDesc(string.Format("Authentication protocol version in Certificate is set to {0}", dCertProtoVersion), -1);
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // NotTested.
                             double dReactTime = GetAuthState.dStartTime - AdcEnd.dStopTime;
                             if (dReactTime <= 3)
-                                qITest_CERTReady.UpdateTestResult(TestResult.Passed);
+                                qITest_CERTReady.UpdateTestResult(TestResult.PASS);
                             else
                                 qITest_CERTReady.UpdateTestResult(TestResult.NotTested);
                             qITest_CERTReady.UpdateTestDesc($"Measured t_CertReady is {StaticHelpers.FormatTime(dReactTime)}", -1);

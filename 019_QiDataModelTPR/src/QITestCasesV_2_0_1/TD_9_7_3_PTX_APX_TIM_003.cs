@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else if (this.testCase.TestResultObject.TestResult != TestResult.NONE)
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, "
                         + "Verify the setup and rerun");
             }
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 // Reported as Incomplete because without both messages no delay
                                 // can be measured.
-                                qITestcase2.UpdateTestResult(TestResult.Incomplete);
+                                qITestcase2.UpdateTestResult(TestResult.INCOMPLETE);
                                 qITestcase2.UpdateTestDesc("Unable to measure required timing measurements, verify setup and rerun");
 
                                 qITest.AddTest(qITestcase2);
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     else
                     {
-                        qITestcase1.UpdateTestResult(TestResult.Incomplete);
+                        qITestcase1.UpdateTestResult(TestResult.INCOMPLETE);
                         qITestcase1.UpdateTestDesc("PTx failed to initiate CHALLENGE_AUTH");
 
                         qITest.AddTest(qITestcase1);
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    qITestcase1.UpdateTestResult(TestResult.Incomplete);
+                    qITestcase1.UpdateTestResult(TestResult.INCOMPLETE);
                     qITestcase1.UpdateTestDesc("Tester unable to initiate CHALLENGE");
 
                     qITest.AddTest(qITestcase1);

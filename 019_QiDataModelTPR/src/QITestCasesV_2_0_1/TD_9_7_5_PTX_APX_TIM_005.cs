@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             else if (this.testCase.TestResultObject.TestResult != TestResult.NONE)
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, "
                         + "Verify the setup and rerun");
             }
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     }
                     else
                     {
-                        qITestcase1.UpdateTestResult(TestResult.Incomplete);
+                        qITestcase1.UpdateTestResult(TestResult.INCOMPLETE);
                         qITestcase1.UpdateTestDesc("PTx failed to initiate CERTIFICATE");
 
                         qITest.AddTest(qITestcase1);
@@ -264,7 +264,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 }
                 else
                 {
-                    qITestcase1.UpdateTestResult(TestResult.Incomplete);
+                    qITestcase1.UpdateTestResult(TestResult.INCOMPLETE);
                     qITestcase1.UpdateTestDesc("Tester unable to initiate GET_CERTIFICATE");
 
                     qITest.AddTest(qITestcase1);

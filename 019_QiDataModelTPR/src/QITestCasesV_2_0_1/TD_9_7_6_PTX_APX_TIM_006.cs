@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication",-1);
-                testCase.TestResultObject.UpdateTestResult(TestResult.failure);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
 
             return isAbort;
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // Unlike the other cases, the result is only kept when it is already a failure.
                 // This preserves the failure set by ExecuteTestcase when authentication is
                 // unsupported.
-                if (testCase.TestResultObject.TestResult != TestResult.failure)
+                if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.unabletotest);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
@@ -202,9 +202,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // The protocol version decoded from the CHALLENGE response must equal 3 to
                         // pass.
                         if (msgdata == 3)
-                            challengeTest.UpdateTestResult(TestResult.pass);
+                            challengeTest.UpdateTestResult(TestResult.PASS);
                         else
-                            challengeTest.UpdateTestResult(TestResult.failure);
+                            challengeTest.UpdateTestResult(TestResult.FAIL);
 
                         challengeTest.UpdateTestDesc(string.Format("Authentication protocol version in CHALLENGE is set to {0}", msgdata));
                         qITest.AddTest(challengeTest);
@@ -231,9 +231,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // example, a stop at 100 and a start at 102.5 gives 2.5, which passes.
                         double time = auth_req.dStartTime - AdcEnd.dStopTime;
                         if (time <= 3)
-                            ChallengeAuthReady.UpdateTestResult(TestResult.pass);
+                            ChallengeAuthReady.UpdateTestResult(TestResult.PASS);
                         else
-                            ChallengeAuthReady.UpdateTestResult(TestResult.failure);
+                            ChallengeAuthReady.UpdateTestResult(TestResult.FAIL);
 
 
 

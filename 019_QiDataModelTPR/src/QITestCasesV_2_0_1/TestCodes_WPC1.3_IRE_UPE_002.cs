@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
                 // Fail is set here so that ValidateTest's Null branch, which skips results already
                 // Fail, leaves it in place.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
 
             return result;
@@ -165,9 +165,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // Re-applies the result left by the overload's sub-tests through UpdateTestResult.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Null);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NONE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -204,46 +204,46 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // PTx responds with ERROR message
                         if (GetQMsg.AuthMsgType == AuthenticationMsgType.ERROR)
                         {
-                            testResponse.UpdateTestResult(TestResult.Pass);
+                            testResponse.UpdateTestResult(TestResult.PASS);
                             testResponse.UpdateTestDesc("PTx initiated Error response for GET_CERTIFICATE");
                             qITest.AddTest(testResponse);
 
                             // Pass the test case
-                            testErrorCode.UpdateTestResult(TestResult.Pass);
+                            testErrorCode.UpdateTestResult(TestResult.PASS);
 
                             // Verify the msg header value
                             if (GetQMsg.Payload[0] == 0x17)
                             {
-                                testErrorCode.TestResult = TestResult.Pass;
+                                testErrorCode.TestResult = TestResult.PASS;
                                 testErrorCode.UpdateTestDesc("Authentication Message header set to 0x17");
                             }
                             else
                             {
-                                testErrorCode.TestResult = TestResult.Fail;
+                                testErrorCode.TestResult = TestResult.FAIL;
                                 testErrorCode.UpdateTestDesc("Authentication Message header not set to 0x17");
                             }
 
                             // Verify the Error Code value
                             if (GetQMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_ErrorCode).DecodedVal == (double)ErrorCode.InvalidMsg)
                             {
-                                testErrorCode.TestResult = TestResult.Pass;
+                                testErrorCode.TestResult = TestResult.PASS;
                                 testErrorCode.UpdateTestDesc("Error code set to 0x02");
                             }
                             else
                             {
-                                testErrorCode.TestResult = TestResult.Fail;
+                                testErrorCode.TestResult = TestResult.FAIL;
                                 testErrorCode.UpdateTestDesc("Error code not set to 0x02");
                             }
 
                             // Verify the Error Data value
                             if (GetQMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_ErrorData).DecodedVal == 0x01)
                             {
-                                testErrorCode.TestResult = TestResult.Pass;
+                                testErrorCode.TestResult = TestResult.PASS;
                                 testErrorCode.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
                             {
-                                testErrorCode.TestResult = TestResult.Fail;
+                                testErrorCode.TestResult = TestResult.FAIL;
                                 testErrorCode.UpdateTestDesc("Error data not set to 0x01");
                             }
                             // The error sub-test is timed from the response's own first and last
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         else
                         {
                             // Fail the test case to response
-                            testResponse.UpdateTestResult(TestResult.Fail);
+                            testResponse.UpdateTestResult(TestResult.FAIL);
                             testResponse.UpdateTestDesc("PTx unable to initiate Error response for GET_CERTIFICATE");
                             qITest.AddTest(testResponse);
                         }
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     else
                     {
                         // PTx did not send any response.
-                        testResponse.UpdateTestResult(TestResult.Fail);
+                        testResponse.UpdateTestResult(TestResult.FAIL);
                         testResponse.UpdateTestDesc("PTx unable to initiate Error response for GET_CERTIFICATE");
                         qITest.AddTest(testResponse);
                     }
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 else
                 {
                     // Fail the test case to response
-                    testResponse.UpdateTestResult(TestResult.Null);
+                    testResponse.UpdateTestResult(TestResult.NONE);
                     testResponse.UpdateTestDesc("Tester unable to initiate GET_CERTIFICATE");
                     qITest.AddTest(testResponse);
                 }

@@ -218,7 +218,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 // into the branch below.
                                 if (PwrfreDeviation >= -63.25 && PwrfreDeviation <= -30.25)
                                 {
-                                    tc.UpdateTestResult(TestResult.Passed);
+                                    tc.UpdateTestResult(TestResult.PASS);
                                     tc.UpdateTestDesc("Difference of the average cycle lengths is :" + PwrfreDeviation.ToString("#0.0#") +
                                         "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
                                 }
@@ -294,9 +294,9 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                             // are compared against the same window.
                                             PwrfreDeviation = -PwrfreDeviation;
                                             if (PwrfreDeviation >= -63.25 && PwrfreDeviation <= -30.25)
-                                                tc.UpdateTestResult(TestResult.Passed);
+                                                tc.UpdateTestResult(TestResult.PASS);
                                             else
-                                                tc.UpdateTestResult(TestResult.Failed);
+                                                tc.UpdateTestResult(TestResult.FAIL);
 
                                             tc.UpdateTestDesc("Difference of the average cycle lengths is :" + PwrfreDeviation.ToString("#0.0#") +
                                                 "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
@@ -311,7 +311,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     }
                                     else
                                     {
-                                        tc.UpdateTestResult(TestResult.Failed);
+                                        tc.UpdateTestResult(TestResult.FAIL);
                                         tc.UpdateTestDesc("Difference of the average cycle lengths is :" + PwrfreDeviation.ToString("#0.0#") +
                                             "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
                                     }
@@ -336,7 +336,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     }
 
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Passed)
+                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     tc.UpdateTestResult(TestResult.NI);
                     tc.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.WARNING);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }   
 
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 }
                                 else
                                 {
-                                    TC1_Verify10ConsecutiveControlErrorPackets.UpdateTestResult(TestResult.WARNING);
+                                    TC1_Verify10ConsecutiveControlErrorPackets.UpdateTestResult(TestResult.Warning);
                                     TC1_Verify10ConsecutiveControlErrorPackets.UpdateTestDesc("Tester failed to send 10 consequent control error packets");
                                     qITest.AddTest(TC1_Verify10ConsecutiveControlErrorPackets, true);
                                 }
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     }
                                     else
                                     {
-                                        TC1_Verify40ConsecutiveControlErrorPackets.UpdateTestResult(TestResult.WARNING);
+                                        TC1_Verify40ConsecutiveControlErrorPackets.UpdateTestResult(TestResult.Warning);
                                         TC1_Verify40ConsecutiveControlErrorPackets.UpdateTestDesc("Tester failed to send 40 consecutive control error packets");
                                         qITest.AddTest(TC1_Verify40ConsecutiveControlErrorPackets, true);
                                     }
@@ -221,27 +221,27 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                             StaticHelpers.FormatTime(asr10V.dStartTime, Units.Milli_units)));
                                     }else
                                     {
-                                        TC1_Regulateto10V.UpdateTestResult(TestResult.WARNING);
+                                        TC1_Regulateto10V.UpdateTestResult(TestResult.Warning);
                                         TC1_Regulateto10V.UpdateTestDesc(string.Format("TPR voltage is not regulated to {0}V.", 10));
                                     }
                                     qITest.AddTest(TC1_Regulateto10V, true);
                                 }
                                 else
                                 {
-                                    TC1_Verify_PP_SET.UpdateTestResult(TestResult.WARNING);
+                                    TC1_Verify_PP_SET.UpdateTestResult(TestResult.Warning);
                                     TC1_Verify_PP_SET.UpdateTestDesc("Tester failed to send PP_SET, verify the setup and rerun.");
                                     qITest.AddTest(TC1_Verify_PP_SET, true);
                                 }
                             }
                             else
                             {
-                                TC1_Verify_Request_PP_TX.UpdateTestResult(TestResult.WARNING);
+                                TC1_Verify_Request_PP_TX.UpdateTestResult(TestResult.Warning);
                                 TC1_Verify_Request_PP_TX.UpdateTestDesc(string.Format("Tester failed to send Request_PP_TX packet, verify the setup and rerun."));
                                 qITest.AddTest(TC1_Verify_Request_PP_TX, true);
                             }
                         }else
                         {
-                            TC1_Switch_to_500mA.UpdateTestResult(TestResult.WARNING);
+                            TC1_Switch_to_500mA.UpdateTestResult(TestResult.Warning);
                             TC1_Switch_to_500mA.UpdateTestDesc(string.Format("Tester failed to apply 500mA load current, Verify the setup and rerun."));
                             qITest.AddTest(TC1_Switch_to_500mA, true);
 
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     // When no phase is found, step a is recorded as a WARNING with a PP_SET
                     // message.
                     TC1_Regulateto5V.UpdateTestDesc(string.Format("Tester failed to send PP_SET, Verify the setup and rerun."));
-                    TC1_Regulateto5V.UpdateTestResult(TestResult.WARNING);
+                    TC1_Regulateto5V.UpdateTestResult(TestResult.Warning);
                     qITest.AddTest(TC1_Regulateto5V);
                 }
             }

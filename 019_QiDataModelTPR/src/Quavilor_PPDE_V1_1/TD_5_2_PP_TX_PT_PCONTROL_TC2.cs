@@ -72,7 +72,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.WARNING);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }   
 
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 }
                                 else
                                 {
-                                    TC1_Verify10ConsecutiveControlErrorPackets.UpdateTestResult(TestResult.WARNING);
+                                    TC1_Verify10ConsecutiveControlErrorPackets.UpdateTestResult(TestResult.Warning);
                                     TC1_Verify10ConsecutiveControlErrorPackets.UpdateTestDesc("Tester failed to send 10 consequent control error packets");
                                     qITest.AddTest(TC1_Verify10ConsecutiveControlErrorPackets, true);
                                 }
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     }
                                     else
                                     {
-                                        TC1_Verify40ConsecutiveControlErrorPackets.UpdateTestResult(TestResult.WARNING);
+                                        TC1_Verify40ConsecutiveControlErrorPackets.UpdateTestResult(TestResult.Warning);
                                         TC1_Verify40ConsecutiveControlErrorPackets.UpdateTestDesc("Tester failed to send 40 consecutive control error packets");
                                         qITest.AddTest(TC1_Verify40ConsecutiveControlErrorPackets, true);
                                     }
@@ -189,14 +189,14 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     }
                                     else
                                     {
-                                        TC1_Regulateto10V.UpdateTestResult(TestResult.WARNING);
+                                        TC1_Regulateto10V.UpdateTestResult(TestResult.Warning);
                                         TC1_Regulateto10V.UpdateTestDesc(string.Format("TPR voltage is not regulated to {0}V.", 10));
                                     }
                                     qITest.AddTest(TC1_Regulateto10V, true);
                                 }
                                 else
                                 {
-                                    TC1_Verify_PP_SET.UpdateTestResult(TestResult.WARNING);
+                                    TC1_Verify_PP_SET.UpdateTestResult(TestResult.Warning);
                                     TC1_Verify_PP_SET.UpdateTestDesc("Tester failed to send PP_SET(Prop 28 06 2C), verify the setup and rerun.");
                                     qITest.AddTest(TC1_Verify_PP_SET, true);
                                 }
@@ -245,35 +245,35 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                         }
                                         else
                                         {
-                                            TC1_Regulateto5V_2.UpdateTestResult(TestResult.WARNING);
+                                            TC1_Regulateto5V_2.UpdateTestResult(TestResult.Warning);
                                             TC1_Regulateto5V_2.UpdateTestDesc(string.Format("TPR voltage is not regulated to {0}V.", 5));
                                         }
                                         qITest.AddTest(TC1_Regulateto5V_2, true);
                                     }
                                     else
                                     {
-                                        TC1_Verify_PP_SET_5V.UpdateTestResult(TestResult.WARNING);
+                                        TC1_Verify_PP_SET_5V.UpdateTestResult(TestResult.Warning);
                                         TC1_Verify_PP_SET_5V.UpdateTestDesc("Tester failed to send PP_SET(Prop 28 06 05), verify the setup and rerun.");
                                         qITest.AddTest(TC1_Verify_PP_SET_5V, true);
                                     }
                                 }
                                 else
                                 {
-                                    TC1_Switch_to_200mA.UpdateTestResult(TestResult.WARNING);
+                                    TC1_Switch_to_200mA.UpdateTestResult(TestResult.Warning);
                                     TC1_Switch_to_200mA.UpdateTestDesc(string.Format("Tester failed to apply 200mA load current, Verify the setup and rerun."));
                                     qITest.AddTest(TC1_Switch_to_200mA, true);
                                 }
                             }
                             else
                             {
-                                TC1_Verify_Request_PP_TX.UpdateTestResult(TestResult.WARNING);
+                                TC1_Verify_Request_PP_TX.UpdateTestResult(TestResult.Warning);
                                 TC1_Verify_Request_PP_TX.UpdateTestDesc(string.Format("Tester failed to send Request_PP_TX, verify the setup and rerun."));
                                 qITest.AddTest(TC1_Verify_Request_PP_TX, true);
                             }
                         }
                         else
                         {
-                            TC1_Switch_to_500mA.UpdateTestResult(TestResult.WARNING);
+                            TC1_Switch_to_500mA.UpdateTestResult(TestResult.Warning);
                             // This description mentions the 10 ohm load, although the step checks
                             // for the 500 mA assertion.
                             TC1_Switch_to_500mA.UpdateTestDesc(string.Format("Tester failed to apply 10 ohm load, Verify the setup and rerun."));
@@ -285,7 +285,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 else
                 {
                     TC1_Regulateto5V.UpdateTestDesc(string.Format("Tester failed to send PP_SET, Verify the setup and rerun."));
-                    TC1_Regulateto5V.UpdateTestResult(TestResult.WARNING);
+                    TC1_Regulateto5V.UpdateTestResult(TestResult.Warning);
                     qITest.AddTest(TC1_Regulateto5V);
                 }
             }

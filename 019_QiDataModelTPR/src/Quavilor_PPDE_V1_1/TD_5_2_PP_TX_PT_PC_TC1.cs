@@ -107,7 +107,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     qITest.AddTest(objTestResult1, true);
                     // When regulation does not pass, every later sub-result is skipped, so only
                     // result 1 is reported.
-                    if (objTestResult1.TestResult == TestResult.Pass)
+                    if (objTestResult1.TestResult == TestResult.PASS)
                     {
                         //Pass
                         AssersionMsg objAssertionMsg = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 500, EloadMode.CCmode, -1, 0);
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         if (objAssertionMsg != null)
                         {
                             //Pass
-                            objTestResult2.UpdateTestResult(TestResult.Pass);
+                            objTestResult2.UpdateTestResult(TestResult.PASS);
                             objTestResult2.UpdateTestDesc(@"Tester applied 500mA load current at " + objAssertionMsg.dStartTime.FormatTime(Units.seconds),-1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(objTestResult2, objAssertionMsg.GlobalPktIndex, objAssertionMsg.dStartTime, objAssertionMsg.dStopTime);
                             qITest.AddTest(objTestResult2, true);
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 //here Tester Sent atleast 10 continous packets
                                 if (objConsequentsCntrErrPktToRequestPP.Count >= 10)
                                 {
-                                    objTestResult280001.UpdateTestResult(TestResult.Pass);
+                                    objTestResult280001.UpdateTestResult(TestResult.PASS);
                                     objTestResult280001.UpdateTestDesc(@"Tester sent 10 consequent control error packets before sending Request_PPTX", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(objTestResult280001, objConsequentsCntrErrPktToRequestPP.First().GlobalPktIndex, objConsequentsCntrErrPktToRequestPP.First().dStartTime, objConsequentsCntrErrPktToRequestPP.Last().dStopTime);
                                     qITest.AddTest(objTestResult280001, true);
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     objTestResult280001.UpdateTestDesc(@"Tester failed to send 10 consequent control error packets before sending Request_PP_TX", -1);
                                     qITest.AddTest(objTestResult280001, true);
                                 }
-                                objTestResult28280D01.UpdateTestResult(TestResult.Pass);
+                                objTestResult28280D01.UpdateTestResult(TestResult.PASS);
                                 objTestResult28280D01.UpdateTestDesc("Tester sent Request_PP_TX at " + objExpectProprPacket28280D.dStartTime.FormatTime(Units.seconds), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(objTestResult28280D01, objExpectProprPacket28280D.GlobalPktIndex, objExpectProprPacket28280D.dStartTime, objExpectProprPacket28280D.dStopTime);
                                 qITest.AddTest(objTestResult28280D01, true);
@@ -162,12 +162,12 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     // request's start time counts as received after the request.
                                     if(PP_TX_Packet.dStartTime < objExpectProprPacket28280D.dStartTime)
                                     {
-                                        objTestResult11.UpdateTestResult(TestResult.Fail);
+                                        objTestResult11.UpdateTestResult(TestResult.FAIL);
                                         objTestResult11.UpdateTestDesc("Received PP_TX from BSUT, before Request_PP_TX is sent from Tester", -1);
                                     }
                                     else
                                     {
-                                        objTestResult11.UpdateTestResult(TestResult.Pass);
+                                        objTestResult11.UpdateTestResult(TestResult.PASS);
                                         objTestResult11.UpdateTestDesc("Received PP_TX from BSUT, After sending Request_PP_TX from Tester", -1);
                                     }
                                     qITest.AddTest(objTestResult11, true);
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 //here Tester Sent atleast 10 continous packets
                                 if (ConsequentCtrlErrAfterRequestpptx.Count >= 10)
                                 {
-                                    objTestResult9.UpdateTestResult(TestResult.Pass);
+                                    objTestResult9.UpdateTestResult(TestResult.PASS);
                                     objTestResult9.UpdateTestDesc(@"Tester sent 10 consequent control error packets inbetween Proprietary packets", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(objTestResult9, ConsequentCtrlErrAfterRequestpptx.First().GlobalPktIndex, ConsequentCtrlErrAfterRequestpptx.First().dStartTime, ConsequentCtrlErrAfterRequestpptx.Last().dStopTime);
                                     qITest.AddTest(objTestResult9, true);
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     objTestResult9.UpdateTestDesc(@"Tester failed to send 10 consequent control error packets inbetween Proprietary packets", -1);
                                     qITest.AddTest(objTestResult9, true);
                                 }
-                                objTestResult280201.UpdateTestResult(TestResult.Pass);
+                                objTestResult280201.UpdateTestResult(TestResult.PASS);
                                 objTestResult280201.UpdateTestDesc("Tester sent Request_TX_Type at " + objExpectProprPacket2802.dStartTime.FormatTime(Units.seconds), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(objTestResult280201, objExpectProprPacket2802.GlobalPktIndex, objExpectProprPacket2802.dStartTime, objExpectProprPacket2802.dStopTime);
                                 qITest.AddTest(objTestResult280201, true);
@@ -227,9 +227,9 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             else
                             {
                                 if (objExpectProprPacket.msgType == MsgType.MSG_PP_TX)
-                                    objTestResult1020801.UpdateTestResult(TestResult.Pass);
+                                    objTestResult1020801.UpdateTestResult(TestResult.PASS);
                                 else
-                                    objTestResult1020801.UpdateTestResult(TestResult.Fail);
+                                    objTestResult1020801.UpdateTestResult(TestResult.FAIL);
                                 objTestResult1020801.UpdateTestDesc(string.Format(@"Response observed for Request_PP_TX is {0} at {1}", objExpectProprPacket.msgType, objExpectProprPacket.dStartTime.FormatTime(Units.seconds)), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(objTestResult1020801, objExpectProprPacket.GlobalPktIndex, objExpectProprPacket.dStartTime, objExpectProprPacket.dStopTime);
                             }
@@ -249,9 +249,9 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 else
                                 {
                                     if(objExpectProprPacket2801.msgType == MsgType.MSG_CAPABILITY || objExpectProprPacket2801.msgType == MsgType.MSG_PP_TX)
-                                        objTestResult10.UpdateTestResult(TestResult.Pass);
+                                        objTestResult10.UpdateTestResult(TestResult.PASS);
                                     else
-                                        objTestResult10.UpdateTestResult(TestResult.Fail);
+                                        objTestResult10.UpdateTestResult(TestResult.FAIL);
                                     objTestResult10.UpdateTestDesc(string.Format(@"Response observed for Request_TX_Type is {0} at {1}", objExpectProprPacket2801.msgType, objExpectProprPacket2801.dStartTime.FormatTime(Units.seconds)), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(objTestResult10, objExpectProprPacket2801.GlobalPktIndex, objExpectProprPacket2801.dStartTime, objExpectProprPacket2801.dStopTime);
                                 }
@@ -262,13 +262,13 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
                                 if (objExpectProprPacket2801 == null)
                                 {
-                                    objTestResult10.UpdateTestResult(TestResult.Pass);
+                                    objTestResult10.UpdateTestResult(TestResult.PASS);
                                     objTestResult10.UpdateTestDesc(@"No Response is observed for Request_TX_Type", -1);
                                 }
                                 else
                                 {
                                     if(objExpectProprPacket2801.msgType == MsgType.MSG_CAPABILITY || objExpectProprPacket2801.msgType == MsgType.MSG_PP_TX)
-                                        objTestResult10.UpdateTestResult(TestResult.Fail);
+                                        objTestResult10.UpdateTestResult(TestResult.FAIL);
                                     else
                                         objTestResult10.UpdateTestResult(TestResult.Undefined);
                                     objTestResult10.UpdateTestDesc(string.Format(@"Response observed for Request_TX_Type is {0} at {1}", objExpectProprPacket2801.msgType, objExpectProprPacket2801.dStartTime.FormatTime(Units.seconds)), -1);

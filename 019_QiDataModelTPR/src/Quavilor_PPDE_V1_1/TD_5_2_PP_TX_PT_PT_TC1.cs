@@ -86,7 +86,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 {
                     ObjComm.objhelper.validateVR(objTestResult1, objsecondphase.qIMsgs, 5.0, 5, true);
                     qITest.AddTest(objTestResult1, true);
-                    if (objTestResult1.TestResult == TestResult.Pass)
+                    if (objTestResult1.TestResult == TestResult.PASS)
                     {
                         //Pass
                         AssersionMsg objAssertionMsg = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 500, EloadMode.CCmode, -1, 0);
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         if (objAssertionMsg != null)
                         {
                             //Pass
-                            objTestResult2.UpdateTestResult(TestResult.Pass);
+                            objTestResult2.UpdateTestResult(TestResult.PASS);
                             objTestResult2.UpdateTestDesc(@"Tester applied 500mA load current at " + objAssertionMsg.dStartTime.FormatTime(Units.seconds), -1);
                             qITest.AddTest(objTestResult2, true);
 
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 List<QIMsg> objConsequentsCntrErrPktToRequestPP = objsecondphase.qIMsgs.FindAll(x => x.dStartTime >= objAssertionMsg.dStartTime && x.dStartTime <= objExpectProprPacket28280C.dStartTime && x.msgType == MsgType.MSG_CTRL_ERR);
                                 if (objConsequentsCntrErrPktToRequestPP.Count >= 10)
                                 {
-                                    objTestResult280001.UpdateTestResult(TestResult.Pass);
+                                    objTestResult280001.UpdateTestResult(TestResult.PASS);
                                     objTestResult280001.UpdateTestDesc(@"Tester sent 10 consequent control error packets", -1);
                                     qITest.AddTest(objTestResult280001, true);
                                 }
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 }
                                 // Request_PP_TX is graded Pass whenever it is found, whatever the
                                 // control error count was.
-                                objTestResult28280C00.UpdateTestResult(TestResult.Pass);
+                                objTestResult28280C00.UpdateTestResult(TestResult.PASS);
                                 objTestResult28280C00.UpdateTestDesc("Tester sent Request_PP_TX at " + objExpectProprPacket28280C.dStartTime.FormatTime(Units.seconds), -1);
                                 qITest.AddTest(objTestResult28280C00, true);
                                 // Observed PP_Tx from response to Request_PPTX in Column "Verify Request_PP_TX(0x28 0x0C 0x00)".
@@ -141,9 +141,9 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     // with times in seconds. For example, a stop at 1.200 and a
                                     // start at 1.206 gives 0.006, which passes.
                                     if (dTime <= 0.01 && dTime >= 0.003)
-                                        objTestResult5.UpdateTestResult(TestResult.Pass);
+                                        objTestResult5.UpdateTestResult(TestResult.PASS);
                                     else
-                                        objTestResult5.UpdateTestResult(TestResult.Fail);
+                                        objTestResult5.UpdateTestResult(TestResult.FAIL);
                                     // The reported time is the request's stop time, not the time
                                     // of the response.
                                     objTestResult5.UpdateTestDesc("Measured Tfskdelay is " + dTime.FormatTime(Units.seconds) + " , at " + objExpectProprPacket28280C.dStopTime.FormatTime(Units.seconds), -1);

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             else
             {
                 // Extended Power Profile transmitters are marked Pass with a not-applicable note.
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Extended Power Profile BSUT's.");
             }
             return val;
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             // Reset here because the flag is static and would otherwise fail the
                             // next test case that reads it.
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                             return false;
                         }                                                
@@ -149,12 +149,12 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     double dmaxtemp = itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Pass);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");
                                     }
                                     else
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Fail);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");
                                     }
                                     return result;
@@ -180,12 +180,12 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             double dmaxtemp = itempvalues.Values.Max();
                             if (dmaxtemp <= 60)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Pass);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");
                             }
                             return result;
@@ -393,7 +393,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     // Re-applies the parent's current result after sub-tests are added.
                     testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -435,7 +435,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     //VRvalidation
                     ObjComm.objhelper.validateVR(qITest_CE as QITestResult, qIphase_CE.qIMsgs, 5.0, 5);
                     qITest.AddTest(qITest_CE);
-                    if (qITest_CE.TestResult == TestResult.Pass)
+                    if (qITest_CE.TestResult == TestResult.PASS)
                     {
                         // Load searches start at the VloadDataStart marker, so earlier load
                         // messages are ignored.
@@ -449,7 +449,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
                         if (asr100mA != null)
                         {
-                            qITest_100mA.UpdateTestResult(TestResult.Pass);
+                            qITest_100mA.UpdateTestResult(TestResult.PASS);
                             qITest_100mA.UpdateTestDesc("Tester applied 100mA load current at " + StaticHelpers.FormatTime(asr100mA.dStartTime));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_100mA, asr100mA.GlobalPktIndex, asr100mA.dStartTime, asr100mA.dStopTime);
                             qITest.AddTest(qITest_100mA);
@@ -464,7 +464,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 var Prop28list = qIphase_CE.qIMsgs.FindAll(x => x.dStartTime >= asr100mA.dStartTime && x.dStartTime <= Prop28.dStartTime && x.msgType == MsgType.CEofSig);
                                 if (Prop28list.Count >= 10)
                                 {
-                                    qITest_Prop28.UpdateTestResult(TestResult.Pass);
+                                    qITest_Prop28.UpdateTestResult(TestResult.PASS);
                                     qITest_Prop28.UpdateTestDesc("Tester sent 10 consequent control error packets");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Prop28, Prop28list.First().GlobalPktIndex, Prop28list.First().dStartTime, Prop28list.Last().dStopTime);
                                     
@@ -477,7 +477,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     qITest.AddTest(qITest_Prop28);
                                 }
 
-                                qITest_Prop2806.UpdateTestResult(TestResult.Pass);
+                                qITest_Prop2806.UpdateTestResult(TestResult.PASS);
                                 qITest_Prop2806.UpdateTestDesc("Tester sent Request_PP_TX at " + StaticHelpers.FormatTime(Prop28.dStartTime));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Prop2806, Prop28.GlobalPktIndex, Prop28.dStartTime, Prop28.dStopTime);
                                 qITest.AddTest(qITest_Prop2806);
@@ -491,7 +491,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     var Prop28062Clist = qIphase_CE.qIMsgs.FindAll(x => x.dStartTime >= Prop28.dStartTime && x.dStartTime <= Prop28062C.dStartTime && x.msgType == MsgType.CEofSig);
                                     if (Prop28062Clist.Count >= 40)
                                     {
-                                        qITest_Prop28062C.UpdateTestResult(TestResult.Pass);
+                                        qITest_Prop28062C.UpdateTestResult(TestResult.PASS);
                                         qITest_Prop28062C.UpdateTestDesc("Tester sent 40 consecutive control error packets");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Prop28062C, Prop28062Clist.First().GlobalPktIndex, Prop28062Clist.First().dStartTime, Prop28062Clist.Last().dStopTime);
 
@@ -504,7 +504,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                         qITest.AddTest(qITest_Prop28062C);
                                     }
 
-                                    qITest_Prop28062Cvalue2C.UpdateTestResult(TestResult.Pass);
+                                    qITest_Prop28062Cvalue2C.UpdateTestResult(TestResult.PASS);
                                     qITest_Prop28062Cvalue2C.UpdateTestDesc("Tester sent PP_SET at " + StaticHelpers.FormatTime(Prop28062C.dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Prop28062Cvalue2C, Prop28062C.GlobalPktIndex, Prop28062C.dStartTime, Prop28062C.dStopTime);
                                     qITest.AddTest(qITest_Prop28062Cvalue2C);

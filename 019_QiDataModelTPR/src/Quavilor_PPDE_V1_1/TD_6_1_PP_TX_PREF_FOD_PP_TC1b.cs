@@ -95,7 +95,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Extended Power Profile BSUT's.");
             }
             return isSuccess;
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         else if (ModuleHelperTPR.fodReachedMaxTemp)
                         {
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)",FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                             break;
                         }
@@ -160,13 +160,13 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     double dmaxtemp= itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Pass);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");
                                        
                                     }
                                     else
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Fail);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");
                                     }
 
@@ -199,12 +199,12 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             // does.
                             if (dmaxtemp <= 60)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Pass);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key + ", Spec Limit is [ <" + maxtemp + " °C]");
                             }
                             break;
@@ -403,7 +403,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     isSuccess = ValidateTest1(testCase.TestResultObject, qIvalidationhelpers[0]);
                     testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -445,7 +445,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
                     #region 100mA Validation
 
-                    if (VINRegRequest.TestResult == TestResult.Pass)
+                    if (VINRegRequest.TestResult == TestResult.PASS)
                     {
                         int index = qIvalidationhelper.FWassersionMsgs.FindIndex(x => (int)x.msgType == (int)BrivatraBoardMsgType.Start_Power_Transfer);
                         // The 100 mA step is searched for after Start_Power_Transfer. An exact
@@ -457,7 +457,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
                         if (asr100mA != null)
                         {
-                            Eload100mARequest.UpdateTestResult(TestResult.Pass);
+                            Eload100mARequest.UpdateTestResult(TestResult.PASS);
                             Eload100mARequest.UpdateTestDesc("Tester applied 100mA load current at " + asr100mA.dStartTime.FormatTime(Units.Msec));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Eload100mARequest, asr100mA.GlobalPktIndex, asr100mA.dStartTime, asr100mA.dStopTime);
                             qITest.AddTest(Eload100mARequest, true);
@@ -473,7 +473,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 var pecords = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= asr100mA.dStartTime && x.dStartTime <= Prop28.dStartTime && x.msgType == MsgType.ERR__Signal_Strength);
                                 if (pecords.Count >= 10)
                                 {
-                                    Reply_NAK_REQ_PP_TX.UpdateTestResult(TestResult.Pass);
+                                    Reply_NAK_REQ_PP_TX.UpdateTestResult(TestResult.PASS);
                                     Reply_NAK_REQ_PP_TX.UpdateTestDesc("Tester sent 10 consequent control error packets");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Reply_NAK_REQ_PP_TX, pecords.First().GlobalPktIndex, pecords.First().dStartTime, pecords.Last().dStopTime);
                                     qITest.AddTest(Reply_NAK_REQ_PP_TX, true);
@@ -485,7 +485,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     qITest.AddTest(Reply_NAK_REQ_PP_TX, true);
                                 }
 
-                                ReqPP_TX.UpdateTestResult(TestResult.Pass);
+                                ReqPP_TX.UpdateTestResult(TestResult.PASS);
                                 ReqPP_TX.UpdateTestDesc("Tester sent Request_PP_TX at " + Prop28.dStartTime.FormatTime(Units.Msec) + "");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(ReqPP_TX, Prop28.GlobalPktIndex, Prop28.dStartTime, Prop28.dStopTime);
                                 qITest.AddTest(ReqPP_TX, true);
@@ -498,7 +498,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     var pecordss = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= Prop28.dStartTime && x.dStartTime <= Prop28062C.dStartTime && x.msgType == MsgType.ERR__Signal_Strength);
                                     if (pecordss.Count >= 40)
                                     {
-                                        Reply_NAK_PP_SET.UpdateTestResult(TestResult.Pass);
+                                        Reply_NAK_PP_SET.UpdateTestResult(TestResult.PASS);
                                         Reply_NAK_PP_SET.UpdateTestDesc("Tester sent 40 consecutive control error packets");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Reply_NAK_PP_SET, pecordss.First().GlobalPktIndex, pecordss.First().dStartTime, pecordss.Last().dStopTime);
                                         qITest.AddTest(Reply_NAK_PP_SET, true);
@@ -510,7 +510,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                         qITest.AddTest(Reply_NAK_PP_SET, true);
                                     }
 
-                                    PP_SET.UpdateTestResult(TestResult.Pass);
+                                    PP_SET.UpdateTestResult(TestResult.PASS);
                                     PP_SET.UpdateTestDesc("Tester sent PP_SET at " + Prop28062C.dStartTime.FormatTime(Units.Msec) + "");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(PP_SET, Prop28062C.GlobalPktIndex, Prop28062C.dStartTime, Prop28062C.dStopTime);
                                     qITest.AddTest(PP_SET, true);

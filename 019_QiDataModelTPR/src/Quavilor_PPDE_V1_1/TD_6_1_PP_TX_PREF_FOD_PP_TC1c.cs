@@ -84,7 +84,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             {
                 // Only the standard power profile is tested; any other profile is passed with an
                 // explanation.
-                testObj.TestResultObject.UpdateTestResult(TestResult.PASSED);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Extended Power Profile BSUT's.");
             }
             return status;
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     // against maxtemp.
                                     double dmaxtemp = itempvalues.Values.Max();
                                     if(dmaxtemp<=maxtemp)
-                                    qITestResult.UpdateTestResult(TestResult.PASSED);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                     else
                                      qITestResult.UpdateTestResult(TestResult.IS_FAILED);
                                     // The run number shown is the key of the first entry whose
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             // the description still prints maxtemp. The two only agree while
                             // callers pass 60.
                             if (dmaxtemp <= 60)
-                                qITestResult.UpdateTestResult(TestResult.PASSED);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                             else
                                 qITestResult.UpdateTestResult(TestResult.IS_FAILED);
                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
@@ -356,7 +356,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 {
                     // When nothing was captured, a temperature PASSED already set by RunFOD is
                     // kept. Any other result becomes skipped.
-                    if(testCase.TestResultObject.TestResult!=TestResult.PASSED)
+                    if(testCase.TestResultObject.TestResult!=TestResult.PASS)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.IS_SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -390,7 +390,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 {
                     ObjComm.objhelper.validateVR(ControlAdjustRegulateto5V_Result, tmpPhase_CE.qIMsgs, 5, 5, true);
                     qITest.AddTest(ControlAdjustRegulateto5V_Result, true);
-                    if (ControlAdjustRegulateto5V_Result.TestResult == TestResult.PASSED)
+                    if (ControlAdjustRegulateto5V_Result.TestResult == TestResult.PASS)
                     {
                         // The load search starts at the first 0xFF5 assertion. An exact 100 mA
                         // sink is tried first, then anything from 98 to 102 mA.
@@ -401,7 +401,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             asrLoad100mA = ObjComm.objhelper.GetloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 98, 102, EloadMode.SINK, iFodInd);
                         if (asrLoad100mA != null)
                         {
-                            SwitchLoadto100mA_Result.UpdateTestResult(TestResult.PASSED);
+                            SwitchLoadto100mA_Result.UpdateTestResult(TestResult.PASS);
                             SwitchLoadto100mA_Result.UpdateTestDesc("Tester applied 100mA load at " + asrLoad100mA.dStartTime.FormatTime(Units.mSec));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(SwitchLoadto100mA_Result, asrLoad100mA.GlobalPktIndex, asrLoad100mA.dStartTime, asrLoad100mA.dStopTime);
                             qITest.AddTest(SwitchLoadto100mA_Result, true);
@@ -414,7 +414,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 List<QIMsg> ControlErrorPktsBefore28PP = tmpPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= asrLoad100mA.dStartTime && x.dStartTime <= qiMsg28PP.dStartTime && x.msgType == MsgType.CONTROL_ERROR);
                                 if (ControlErrorPktsBefore28PP.Count >= 10)
                                 {
-                                    TestCEpkt10_Result.UpdateTestResult(TestResult.PASSED);
+                                    TestCEpkt10_Result.UpdateTestResult(TestResult.PASS);
                                     TestCEpkt10_Result.UpdateTestDesc("Tester sent 10 consequent control error packets");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TestCEpkt10_Result,ControlErrorPktsBefore28PP.First().GlobalPktIndex, ControlErrorPktsBefore28PP.First().dStartTime, ControlErrorPktsBefore28PP.Last().dStopTime);
                                     qITest.AddTest(TestCEpkt10_Result, true);
@@ -425,7 +425,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     TestCEpkt10_Result.UpdateTestDesc("Tester failed to send 10 consequent control error packets");
                                     qITest.AddTest(TestCEpkt10_Result, true);
                                 }
-                                GetPPTXpkt_Result.UpdateTestResult(TestResult.PASSED);
+                                GetPPTXpkt_Result.UpdateTestResult(TestResult.PASS);
                                 GetPPTXpkt_Result.UpdateTestDesc("Tester sent Request_PP_TX at " + qiMsg28PP.dStartTime.FormatTime(Units.mSec));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(GetPPTXpkt_Result, qiMsg28PP.GlobalPktIndex, qiMsg28PP.dStartTime, qiMsg28PP.dStopTime);
                                 qITest.AddTest(GetPPTXpkt_Result, true);
@@ -438,7 +438,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     List<QIMsg> ControlErrorPktsBefore28062C = tmpPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= qiMsg28PP.dStartTime  && x.dStartTime <= qiMsg28062C.dStartTime && x.msgType == MsgType.CONTROL_ERROR);
                                     if (ControlErrorPktsBefore28062C.Count >= 40)
                                     {
-                                        TestCEpkt40_Result.UpdateTestResult(TestResult.PASSED);
+                                        TestCEpkt40_Result.UpdateTestResult(TestResult.PASS);
                                         TestCEpkt40_Result.UpdateTestDesc("Tester sent 40 consecutive control error packets");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(TestCEpkt40_Result, ControlErrorPktsBefore28062C.First().GlobalPktIndex, ControlErrorPktsBefore28062C.First().dStartTime, ControlErrorPktsBefore28062C.Last().dStopTime);
                                         qITest.AddTest(TestCEpkt40_Result, true);
@@ -449,7 +449,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                         TestCEpkt40_Result.UpdateTestDesc("Tester failed to send 40 consecutive control error packets");
                                         qITest.AddTest(TestCEpkt40_Result, true);
                                     }
-                                    Confirm28062C_Result.UpdateTestResult(TestResult.PASSED);
+                                    Confirm28062C_Result.UpdateTestResult(TestResult.PASS);
                                     Confirm28062C_Result.UpdateTestDesc("Tester sent Request_PP_TX(0x28 0x0C 0x00) at " + qiMsg28062C.dStartTime.FormatTime(Units.mSec));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Confirm28062C_Result, qiMsg28062C.GlobalPktIndex, qiMsg28062C.dStartTime, qiMsg28062C.dStopTime);
                                     qITest.AddTest(Confirm28062C_Result, true);

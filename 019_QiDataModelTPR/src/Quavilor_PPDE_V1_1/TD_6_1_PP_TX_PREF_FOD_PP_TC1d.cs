@@ -102,7 +102,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             }
             else
             {
-                testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                 testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Extended Power Profile BSUT's.", -1);
 
             }
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     // reading exactly at the limit passes.
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Pass);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                                     }
                                     else
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             var dmaxtemp = itempvalues.Values.Max();
                             if (dmaxtemp <= maxtemp)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Pass);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                             }
                             else
@@ -392,7 +392,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
                     
                 }
-                else if ((testCase.TestResultObject.TestResult != TestResult.Pass))
+                else if ((testCase.TestResultObject.TestResult != TestResult.PASS))
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
@@ -433,7 +433,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
                     ObjComm.objhelper.validateVR(qITestResult1, qIPhase_CE.qIMsgs, 5, 5, true);
                     qITest.AddTest(qITestResult1);
-                    if (qITestResult1.TestResult == TestResult.Pass)
+                    if (qITestResult1.TestResult == TestResult.PASS)
                     {
                         int index = qIvalidationhelper.FWassersionMsgs.FindIndex(x => (int)x.msgType == (int)MsgDecodedEnum.SS_LoadData);
 
@@ -446,7 +446,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
                         if (asr100mA != null)
                         {
-                            qITestResult2.UpdateTestResult(TestResult.Pass);
+                            qITestResult2.UpdateTestResult(TestResult.PASS);
                             qITestResult2.UpdateTestDesc("Tester applied 100mA load current at " + asr100mA.dStartTime.FormatTime(Units.mS), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, asr100mA.GlobalPktIndex, asr100mA.dStartTime, asr100mA.dStopTime);
                             qITest.AddTest(qITestResult2);
@@ -459,7 +459,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 var lqIMsgs_CCE = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= asr100mA.dStartTime && x.dStartTime <= qIProp28.dStartTime && x.msgType == MsgType.CoControlError);
                                 if (lqIMsgs_CCE.Count >= 10)
                                 {
-                                    qITestResult3.UpdateTestResult(TestResult.Pass);
+                                    qITestResult3.UpdateTestResult(TestResult.PASS);
                                     qITestResult3.UpdateTestDesc("Tester sent 10 consequent control error packets", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult3, lqIMsgs_CCE.First().GlobalPktIndex, lqIMsgs_CCE.First().dStartTime, lqIMsgs_CCE.Last().dStopTime);
                                     qITest.AddTest(qITestResult3);
@@ -473,7 +473,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 // Request_PP_TX is reported as Pass even when the control error
                                 // count before it falls short. That shortfall is recorded
                                 // separately as Aborted.
-                                qITestResult4.UpdateTestResult(TestResult.Pass);
+                                qITestResult4.UpdateTestResult(TestResult.PASS);
                                 qITestResult4.UpdateTestDesc("Tester sent Request_PP_TX at " + qIProp28.dStartTime.FormatTime(Units.mS), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult4, qIProp28.GlobalPktIndex, qIProp28.dStartTime, qIProp28.dStopTime);
                                 qITest.AddTest(qITestResult4);
@@ -483,7 +483,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     var lqIMsgs_CCE_40 = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= qIProp28.dStartTime && x.dStartTime <= qIProp2806.dStartTime && x.msgType == MsgType.CoControlError);
                                     if (lqIMsgs_CCE_40.Count >= 40)
                                     {
-                                        qITestResult5.UpdateTestResult(TestResult.Pass);
+                                        qITestResult5.UpdateTestResult(TestResult.PASS);
                                         qITestResult5.UpdateTestDesc("Tester sent 40 consecutive control error packets", -1);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult5, lqIMsgs_CCE_40.First().GlobalPktIndex, lqIMsgs_CCE_40.First().dStartTime, lqIMsgs_CCE_40.Last().dStopTime);
                                         qITest.AddTest(qITestResult5);
@@ -494,7 +494,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                         qITestResult5.UpdateTestDesc("Tester failed to send 40 consecutive control error packets", -1);
                                         qITest.AddTest(qITestResult5);
                                     }
-                                    qITestResult6.UpdateTestResult(TestResult.Pass);
+                                    qITestResult6.UpdateTestResult(TestResult.PASS);
                                     qITestResult6.UpdateTestDesc("Tester sent PP_SET at " + qIProp2806.dStartTime.FormatTime(Units.mS), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult6, qIProp2806.GlobalPktIndex, qIProp2806.dStartTime, qIProp2806.dStopTime);
                                     qITest.AddTest(qITestResult6);

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 {
                     // The unselected branch is marked Pass with a not-applicable note, so it never
                     // shows up as a failure.
-                    testObj.TestResultObject.UpdateTestResult(TestResult.Pass);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.PASS);
                     testObj.TestResultObject.UpdateTestDesc("Test case is not Applicable to Extended Power Profile BSUT's.", -1);
                 }
             }
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         // digital ping retry overrides any load-based verdict.
                         if (CommonHelper.ForceStoptestCase)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Manual);
+                            qITestResult.UpdateTestResult(TestResult.MANUAL);
                             qITestResult.UpdateTestDesc("unable to run complete Test case.");
                             return false;
                         }
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             // The retry flag is cleared here so that the next test case does not
                             // report the same failure.
                             CommonHelper.DigitalPingMaxRetry = false;
-                            qITestResult.UpdateTestResult(TestResult.Manual);
+                            qITestResult.UpdateTestResult(TestResult.MANUAL);
                             qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                             return false;
                         }
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         if (dDetachcoilcurrent < 1000)
                         {
 
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             // -1 is set by RunFODtestCase when the last 0x0FEC message was in
                             // CC_CV load mode.
                             if (dDetachcoilcurrent != -1)
@@ -122,12 +122,12 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.Pass);
+                            qITestResult.UpdateTestResult(TestResult.PASS);
                             qITestResult.UpdateTestDesc("Power Transmitter Product does not remove the Power Signal");
                         }
                         return bres;
                     }
-                    qITestResult.UpdateTestResult(TestResult.Manual);
+                    qITestResult.UpdateTestResult(TestResult.MANUAL);
                     qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                     break;
                 } while (true);
@@ -278,9 +278,9 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     // ValidateTest1 roll up into the case result.
                     testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Manual);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.MANUAL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
 
@@ -326,7 +326,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     // Only a Pass here goes on to the load checks.
                     ObjComm.objhelper.validateVR(tR28062C, qIPhase_CExt28062C.qIMsgs, 5.0, 5, true);
                     qITest.AddTest(tR28062C, true);
-                    if (tR28062C.TestResult == TestResult.Pass)
+                    if (tR28062C.TestResult == TestResult.PASS)
                     {
                         // The load search is bounded by the first assertion message with type code
                         // 0x0FF5. If there is none, FindIndex gives -1.
@@ -339,7 +339,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
                         if (FWAM100mA != null)
                         {
-                            tR28062C100.UpdateTestResult(TestResult.Pass);
+                            tR28062C100.UpdateTestResult(TestResult.PASS);
                             tR28062C100.UpdateTestDesc("Tester applied 100mA load current at " + StaticHelpers.FormatTime((double)FWAM100mA.dStartTime, Units.milliSec));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(tR28062C100, FWAM100mA.GlobalPktIndex, FWAM100mA.dStartTime, FWAM100mA.dStopTime);
                             qITest.AddTest(tR28062C100, true);
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 var matchingQImsgs = qIPhase_CExt28062C.qIMsgs.FindAll(x => x.dStartTime >= (FWAM100mA.dStartTime) && x.dStartTime <= fWAM28062C.dStartTime && x.msgType == MsgType.ReceivedPkt3);
                                 if (matchingQImsgs.Count >= 10)
                                 {
-                                    tR28062C10.UpdateTestResult(TestResult.Pass);
+                                    tR28062C10.UpdateTestResult(TestResult.PASS);
                                     tR28062C10.UpdateTestDesc("Tester sent 10 consequent control error packets");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(tR28062C10, matchingQImsgs.First().GlobalPktIndex, matchingQImsgs.First().dStartTime,
                                         matchingQImsgs.Last().dStopTime);
@@ -362,14 +362,14 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 }
                                 else
                                 {
-                                    tR28062C10.UpdateTestResult(TestResult.Manual);
+                                    tR28062C10.UpdateTestResult(TestResult.MANUAL);
                                     tR28062C10.UpdateTestDesc("Tester failed to send 10 consequent control error packets");
                                     qITest.AddTest(tR28062C10, true);
                                 }
 
                                 // The request sub-test passes just because the 0x0C packet was
                                 // found, whatever the count check above decided.
-                                tR28062C_1.UpdateTestResult(TestResult.Pass);
+                                tR28062C_1.UpdateTestResult(TestResult.PASS);
                                 tR28062C_1.UpdateTestDesc("Tester sent Request_PP_TX at " + StaticHelpers.FormatTime((double)fWAM28062C.dStartTime, Units.milliSec));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(tR28062C_1, fWAM28062C.GlobalPktIndex, fWAM28062C.dStartTime, fWAM28062C.dStopTime);
                                 qITest.AddTest(tR28062C_1, true);
@@ -382,7 +382,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     var matchingQImsgsce40 = qIPhase_CExt28062C.qIMsgs.FindAll(x => x.dStartTime >= (fWAM28062C.dStartTime) && x.dStartTime <= fWAM28062c40.dStartTime && x.msgType == MsgType.ReceivedPkt3);
                                     if (matchingQImsgsce40.Count >= 40)
                                     {
-                                        tR28062C40.UpdateTestResult(TestResult.Pass);
+                                        tR28062C40.UpdateTestResult(TestResult.PASS);
                                         tR28062C40.UpdateTestDesc("Tester sent 40 consecutive control error packets");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(tR28062C40, matchingQImsgsce40.First().GlobalPktIndex, matchingQImsgsce40.First().dStartTime,
                                             matchingQImsgsce40.Last().dStopTime);
@@ -390,13 +390,13 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     }
                                     else
                                     {
-                                        tR28062C40.UpdateTestResult(TestResult.Manual);
+                                        tR28062C40.UpdateTestResult(TestResult.MANUAL);
                                         tR28062C40.UpdateTestDesc("Tester failed to send 40 consecutive control error packets");
                                         qITest.AddTest(tR28062C40, true);
                                     }
 
 
-                                    tR28062C_2.UpdateTestResult(TestResult.Pass);
+                                    tR28062C_2.UpdateTestResult(TestResult.PASS);
                                     tR28062C_2.UpdateTestDesc("Tester sent PP_SET at " + StaticHelpers.FormatTime((double)fWAM28062c40.dStartTime, Units.milliSec));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(tR28062C_2, fWAM28062c40.GlobalPktIndex, fWAM28062c40.dStartTime, fWAM28062c40.dStopTime);
                                     qITest.AddTest(tR28062C_2, true);
@@ -409,27 +409,27 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 }
                                 else
                                 {
-                                    tR28062C_2.UpdateTestResult(TestResult.Manual);
+                                    tR28062C_2.UpdateTestResult(TestResult.MANUAL);
                                     tR28062C_2.UpdateTestDesc("Tester failed to send PP_SET, verify the setup and rerun.");
                                     qITest.AddTest(tR28062C_2, true);
                                 }
                             }
                             else
                             {
-                                tR28062C_1.UpdateTestResult(TestResult.Manual);
+                                tR28062C_1.UpdateTestResult(TestResult.MANUAL);
                                 tR28062C_1.UpdateTestDesc("Tester failed to send Request_PP_TX, verify the setup and rerun.");
                                 qITest.AddTest(tR28062C_1, true);
                             }
                         }
                         else
                         {
-                            tR28062C100.UpdateTestResult(TestResult.Manual);
+                            tR28062C100.UpdateTestResult(TestResult.MANUAL);
                             tR28062C100.UpdateTestDesc("Tester failed to apply 100mA load current, Verify the setup and rerun.");
                             qITest.AddTest(tR28062C100, true);
                         }
                     }
                 }
-                else { tR28062C.UpdateTestDesc("Tester failed to send Request_PP_TX, Verify the setup and rerun."); tR28062C.UpdateTestResult(TestResult.Manual); qITest.AddTest(tR28062C, true); }
+                else { tR28062C.UpdateTestDesc("Tester failed to send Request_PP_TX, Verify the setup and rerun."); tR28062C.UpdateTestResult(TestResult.MANUAL); qITest.AddTest(tR28062C, true); }
             }
             catch (Exception ee)
             {

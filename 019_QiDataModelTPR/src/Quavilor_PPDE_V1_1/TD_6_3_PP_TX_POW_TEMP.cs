@@ -127,7 +127,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 // that case.
                                 if (ModuleHelperTPR.fodReachedMaxTemp)
                                 {
-                                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                     testCase.TestResultObject.UpdateTestDesc($"Tester force stopped the testcase, Temperature difference between Coil and Ambient crossed 12°C",-1);
                                     testCase.TestResultObject.UpdateTestDesc("Measured Coil temperature is : " + lastCoiltemp.ToString("##.##") + " deg.",-1);
                                     testCase.TestResultObject.UpdateTestDesc("Measured Ambient temperature is : " + lastAmbTemp.ToString("##.##") + " deg.",-1);
@@ -215,13 +215,13 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         }
                         else
                         {
-                            qITestStep_1.UpdateTestResult(TestResult.Pass);
+                            qITestStep_1.UpdateTestResult(TestResult.PASS);
                             qITestStep_1.UpdateTestDesc("TPR regulated Rectified voltage Vr");
                         }
                     }
                     else
                     {
-                        qITestStep_1.UpdateTestResult(TestResult.Fail);
+                        qITestStep_1.UpdateTestResult(TestResult.FAIL);
                         qITestStep_1.UpdateTestDesc("TPR Failed to establish communication with BSUT, missing Control error Messages. verify setup and try again.");
                     }
                     //TD_6_3.2
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     double Avg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Iload, qIPhaseCE_PPs[i].dStartTime, 0.1, "");
                                     if (Avg >= (requiredLoadPower - approximateVal) && Avg <= (requiredLoadPower + approximateVal))
                                     {
-                                        qITestStep_2.UpdateTestResult(TestResult.Pass);
+                                        qITestStep_2.UpdateTestResult(TestResult.PASS);
                                         qITestStep_2.UpdateTestDesc("PTx regulated to a Load voltage of (12 ± 5 %)V at a Load within 5% of Negotiable Load Power at " + StaticHelpers.FormatTime(qIPhaseCE_PPs[i].dStartTime, Units.Characteristic_Units));
                                         break;
                                     }
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 }
                                 // Also covers a phase that has no CE packets, since the result
                                 // then stays unset.
-                                if (!(qITestStep_2.TestResult == TestResult.Pass))
+                                if (!(qITestStep_2.TestResult == TestResult.PASS))
                                 {
                                     qITestStep_2.UpdateTestResult(TestResult.Fail_NC);
                                     qITestStep_2.UpdateTestDesc("PTx couldnot regulate to a Load voltage of (12 ± 5 %)V at a Load within 5% of Negotiable Load Power");
@@ -286,11 +286,11 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     // Rise limit is strictly under 12°C; a difference of exactly 12 fails.
                     if (Math.Abs(lastCoiltemp - lastAmbTemp) < 12)
                     {
-                        qITestStep_3.UpdateTestResult(TestResult.Pass);
+                        qITestStep_3.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        qITestStep_3.UpdateTestResult(TestResult.Fail);
+                        qITestStep_3.UpdateTestResult(TestResult.FAIL);
                     }
                     qITestStep_3.UpdateTestDesc("Measured Coil temperature is : " + lastCoiltemp.ToString("##.##") + " deg.");
                     qITestStep_3.UpdateTestDesc("Measured Ambient temperature is : " + lastAmbTemp.ToString("##.##") + " deg.");
@@ -316,7 +316,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     {
                         ObjComm.objhelper.validateVR(qITestStep_4_1, qIPhase_CE.qIMsgs, 5, 5);
                         qITest.AddTest(qITestStep_4_1, true);
-                        if (qITestStep_4_1.TestResult == TestResult.Pass)
+                        if (qITestStep_4_1.TestResult == TestResult.PASS)
                         {
                             // An exact 500 mA constant-current load step is preferred; otherwise
                             // any step in 490-510 mA is accepted.
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 asr500mA = ObjComm.objhelper.GetloadMessageIn_mA(FWAssersionMsgs, 490, 510, EloadMode.CC, -1);
                             if (asr500mA != null)
                             {
-                                qITestStep_4_2.UpdateTestResult(TestResult.Pass);
+                                qITestStep_4_2.UpdateTestResult(TestResult.PASS);
                                 qITestStep_4_2.UpdateTestDesc("Tester applied 500mA load current at " + StaticHelpers.FormatTime(asr500mA.dStartTime, Units.Characteristic_Units));
                                 qITest.AddTest(qITestStep_4_2, true);
 
@@ -338,7 +338,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     List<QIMsg> controlerrorpackets = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= Prop28.dStartTime && x.msgType == MsgType.CE);
                                     if (controlerrorpackets.Count >= 10)
                                     {
-                                        qITestStep_4_3.UpdateTestResult(TestResult.Pass);
+                                        qITestStep_4_3.UpdateTestResult(TestResult.PASS);
                                         qITestStep_4_3.UpdateTestDesc("Tester sent 10 consequent control error packets");
                                         qITest.AddTest(qITestStep_4_3, true);
                                     }
@@ -350,7 +350,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     }
                                     // Request_PP_TX is marked Pass once found, whatever the CE
                                     // count result was.
-                                    qITestStep_4_4.UpdateTestResult(TestResult.Pass);
+                                    qITestStep_4_4.UpdateTestResult(TestResult.PASS);
                                     qITestStep_4_4.UpdateTestDesc("Tester sent Request_PP_TX at "+StaticHelpers.FormatTime(Prop28.dStartTime,Units.Characteristic_Units));
                                     qITest.AddTest(qITestStep_4_4, true);
 
@@ -360,7 +360,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                         List<QIMsg> controlerrorpackets1 = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= Prop28.dStartTime && x.dStartTime <= Prop28062C.dStartTime && x.msgType == MsgType.CE);
                                         if (controlerrorpackets1.Count >= 40)
                                         {
-                                            qITestStep_4_5.UpdateTestResult(TestResult.Pass);
+                                            qITestStep_4_5.UpdateTestResult(TestResult.PASS);
                                             qITestStep_4_5.UpdateTestDesc("Tester sent 40 consecutive control error packets");
                                             qITest.AddTest(qITestStep_4_5, true);
                                         }
@@ -370,7 +370,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                             qITestStep_4_5.UpdateTestDesc("Tester failed to send 40 consecutive control error packets");
                                             qITest.AddTest(qITestStep_4_5, true);
                                         }
-                                        qITestStep_4_6.UpdateTestResult(TestResult.Pass);
+                                        qITestStep_4_6.UpdateTestResult(TestResult.PASS);
                                         qITestStep_4_6.UpdateTestDesc("Tester sent PP_SET at " + StaticHelpers.FormatTime(Prop28062C.dStartTime, Units.Characteristic_Units));
                                         qITest.AddTest(qITestStep_4_6, true);
 

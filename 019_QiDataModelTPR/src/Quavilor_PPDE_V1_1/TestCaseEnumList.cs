@@ -87,7 +87,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     // result list holds just this entry.
                     qITest.AddTest(TD_6_2_2_1);
 
-                    if (TD_6_2_2_1.TestResult == TestResult.Passed)
+                    if (TD_6_2_2_1.TestResult == TestResult.PASS)
                     {
                         //Switch load current to 500mA
                         var asr500mA = ObjComm.objhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 500);
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             asr500mA = ObjComm.objhelper.GetloadMessageIn_mA(QiPktData.FWassersionMsgs, 500 - (500 * 0.02), 500 + (500 * 0.02));
                         if (asr500mA != null)
                         {
-                            TD_6_2_2_2.UpdateTestResult(TestResult.Passed);
+                            TD_6_2_2_2.UpdateTestResult(TestResult.PASS);
                             TD_6_2_2_2.UpdateTestDesc("Tester applied 500mA load current at " + asr500mA.dStartTime.FormatTime(), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TD_6_2_2_2, asr500mA.GlobalPktIndex, asr500mA.dStartTime, asr500mA.dStopTime);
                             qITest.AddTest(TD_6_2_2_2);
@@ -112,13 +112,13 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 var packets = phaseCE.qIMsgs.FindAll(x => x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= Prop28.dStartTime && x.msgType == MsgType.ControlError);
                                 if (packets.Count >= 10)
                                 {
-                                    TD_6_2_2_3.UpdateTestResult(TestResult.Passed);
+                                    TD_6_2_2_3.UpdateTestResult(TestResult.PASS);
                                     TD_6_2_2_3.UpdateTestDesc("Tester sent 10 consequent control error packets", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TD_6_2_2_3, packets.First().GlobalPktIndex, packets.First().dStartTime, packets.Last().dStopTime);
                                 }
                                 else
                                 {
-                                    TD_6_2_2_3.UpdateTestResult(TestResult.Failed);
+                                    TD_6_2_2_3.UpdateTestResult(TestResult.FAIL);
                                     TD_6_2_2_3.UpdateTestDesc("Tester failed to send 10 consequent control error packets", -1);
                                 }
                                 // Steps 3 to 13 are only reached when Request_PP_TX was found. If
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 qITest.AddTest(TD_6_2_2_3);
 
                                 //Prop Validation
-                                TD_6_2_2_4.UpdateTestResult(TestResult.Passed);
+                                TD_6_2_2_4.UpdateTestResult(TestResult.PASS);
                                 TD_6_2_2_4.UpdateTestDesc("Tester sent Request_PP_TX at " + Prop28.dStartTime.FormatTime(), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(TD_6_2_2_4, Prop28.GlobalPktIndex, Prop28.dStartTime, Prop28.dStopTime);
                                 qITest.AddTest(TD_6_2_2_4);
@@ -143,21 +143,21 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     var Prop28toSet = phaseCE.qIMsgs.FindAll(x => x.dStartTime >= Prop28.dStartTime && x.dStartTime <= Prop28062C.dStartTime && x.msgType == MsgType.ControlError);
                                     if (Prop28toSet.Count >= 40)
                                     {
-                                        TD_6_2_2_6.UpdateTestResult(TestResult.Passed);
+                                        TD_6_2_2_6.UpdateTestResult(TestResult.PASS);
                                         TD_6_2_2_6.UpdateTestDesc("Tester sent 40 consecutive control error packets", -1);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(TD_6_2_2_6, Prop28toSet.First().GlobalPktIndex, Prop28toSet.First().dStartTime, Prop28toSet.Last().dStopTime);
                                         qITest.AddTest(TD_6_2_2_6);
                                     }
                                     else
                                     {
-                                        TD_6_2_2_6.UpdateTestResult(TestResult.Failed);
+                                        TD_6_2_2_6.UpdateTestResult(TestResult.FAIL);
                                         TD_6_2_2_6.UpdateTestDesc("Tester failed to send 40 consecutive control error packets", -1);
                                         qITest.AddTest(TD_6_2_2_6);
                                     }
 
 
                                     //Set PP
-                                    TD_6_2_2_7.UpdateTestResult(TestResult.Passed);
+                                    TD_6_2_2_7.UpdateTestResult(TestResult.PASS);
                                     TD_6_2_2_7.UpdateTestDesc("Tester sent PP_SET at " + Prop28062C.dStartTime.FormatTime(), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TD_6_2_2_7, Prop28062C.GlobalPktIndex, Prop28062C.dStartTime, Prop28062C.dStopTime);
                                     qITest.AddTest(TD_6_2_2_7);
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 }
                                 else
                                 {
-                                    TD_6_2_2_7.UpdateTestResult(TestResult.Failed);
+                                    TD_6_2_2_7.UpdateTestResult(TestResult.FAIL);
                                     TD_6_2_2_7.UpdateTestDesc("Tester failed to send PP_SET, verify the setup and rerun.", -1);
                                     qITest.AddTest(TD_6_2_2_7);
                                 }
@@ -179,14 +179,14 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     asr1000mA = ObjComm.objhelper.GetloadMessageIn_mA(QiPktData.FWassersionMsgs, 1000 - (1000 * 0.02), 1000 + (1000 * 0.02));
                                 if (asr1000mA != null)
                                 {
-                                    TD_6_2_2_9.UpdateTestResult(TestResult.Passed);
+                                    TD_6_2_2_9.UpdateTestResult(TestResult.PASS);
                                     TD_6_2_2_9.UpdateTestDesc("Tester applied 1000mA load current at " + asr1000mA.dStartTime.FormatTime(), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TD_6_2_2_9, asr1000mA.GlobalPktIndex, asr1000mA.dStartTime, asr1000mA.dStopTime);
                                     qITest.AddTest(TD_6_2_2_9);
                                 }
                                 else
                                 {
-                                    TD_6_2_2_9.UpdateTestResult(TestResult.Failed);
+                                    TD_6_2_2_9.UpdateTestResult(TestResult.FAIL);
                                     TD_6_2_2_9.UpdateTestDesc("Tester failed to apply 1000mA load current, Verify the setup and rerun.", -1);
                                     qITest.AddTest(TD_6_2_2_9);
                                 }
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
                                         if (pktsWrtEP.Count >= 10)
                                         {
-                                            TD_6_2_2_10.UpdateTestResult(TestResult.Passed);
+                                            TD_6_2_2_10.UpdateTestResult(TestResult.PASS);
                                             TD_6_2_2_10.UpdateTestDesc("Tester sent 10 consequent control error packets with [-1, 0, 1]", -1);
                                             // The reported span covers every control error between
                                             // the two load steps, not only the filtered near-zero
@@ -221,20 +221,20 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                         }
                                         else
                                         {
-                                            TD_6_2_2_10.UpdateTestResult(TestResult.Failed);
+                                            TD_6_2_2_10.UpdateTestResult(TestResult.FAIL);
                                             TD_6_2_2_10.UpdateTestDesc("Tester failed to send 10 consequent control error packets", -1);
                                             qITest.AddTest(TD_6_2_2_10);
                                         }
                                     }
                                     else
                                     {
-                                        TD_6_2_2_10.UpdateTestResult(TestResult.Failed);
+                                        TD_6_2_2_10.UpdateTestResult(TestResult.FAIL);
                                         TD_6_2_2_10.UpdateTestDesc("Tester failed to send 10 consequent control error packets", -1);
                                         qITest.AddTest(TD_6_2_2_10);
                                     }
 
                                     //Switch load current to 820ohm
-                                    TD_6_2_2_11.UpdateTestResult(TestResult.Passed);
+                                    TD_6_2_2_11.UpdateTestResult(TestResult.PASS);
                                     TD_6_2_2_11.UpdateTestDesc("Tester applied 820 ohm load at " + asr820.dStartTime.FormatTime(), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TD_6_2_2_11, asr820.GlobalPktIndex, asr820.dStartTime, asr820.dStopTime);
                                     qITest.AddTest(TD_6_2_2_11);
@@ -259,13 +259,13 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                         }
                                         else
                                         {
-                                            TD_6_2_2_12.UpdateTestResult(TestResult.Passed);
+                                            TD_6_2_2_12.UpdateTestResult(TestResult.PASS);
                                         }
                                     }
 
                                     // An empty packet list never enters the loop, so the result
                                     // keeps its initial value and this description is not written.
-                                    if (TD_6_2_2_12.TestResult == TestResult.Passed)
+                                    if (TD_6_2_2_12.TestResult == TestResult.PASS)
                                         TD_6_2_2_12.UpdateTestDesc("Load voltage haven't crossed 20V through out the recording", -1);
                                     qITest.AddTest(TD_6_2_2_12);
 
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                         // default result and stops the loop.
                                         if (vrmeasured < 16)
                                         {
-                                            TD_6_2_2_13.UpdateTestResult(TestResult.Passed);
+                                            TD_6_2_2_13.UpdateTestResult(TestResult.PASS);
                                             continue;
                                         }
                                         else
@@ -295,27 +295,27 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     // Here Passed means Vr stayed under 16 V, yet the text written
                                     // says the transmitter could not regulate to 16 V. Keep the
                                     // result and the description consistent if either one changes.
-                                    if (TD_6_2_2_13.TestResult == TestResult.Passed)
+                                    if (TD_6_2_2_13.TestResult == TestResult.PASS)
                                         TD_6_2_2_13.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [16V]", -1);
                                     qITest.AddTest(TD_6_2_2_13);
                                 }
                                 else
                                 {
-                                    TD_6_2_2_11.UpdateTestResult(TestResult.Failed);
+                                    TD_6_2_2_11.UpdateTestResult(TestResult.FAIL);
                                     TD_6_2_2_11.UpdateTestDesc("Tester failed to apply 820 ohm load, Verify the setup and rerun.", -1);
                                     qITest.AddTest(TD_6_2_2_11);
                                 }
                             }
                             else
                             {
-                                TD_6_2_2_4.UpdateTestResult(TestResult.Failed);
+                                TD_6_2_2_4.UpdateTestResult(TestResult.FAIL);
                                 TD_6_2_2_4.UpdateTestDesc("Tester failed to send Request_PP_TX, verify the setup and rerun.", -1);
                                 qITest.AddTest(TD_6_2_2_4);
                             }
                         }
                         else
                         {
-                            TD_6_2_2_2.UpdateTestResult(TestResult.Failed);
+                            TD_6_2_2_2.UpdateTestResult(TestResult.FAIL);
                             TD_6_2_2_2.UpdateTestDesc("Tester failed to apply 500mA load current, Verify the setup and rerun.", -1);
                             qITest.AddTest(TD_6_2_2_2);
                         }
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 else
                 {
                     TD_6_2_2_1.UpdateTestDesc("Tester failed to send PP_SET in Power Transfer phase, Verify the setup and rerun.");
-                    TD_6_2_2_1.UpdateTestResult(TestResult.Failed);
+                    TD_6_2_2_1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(TD_6_2_2_1); ;
                 }
             }
@@ -459,7 +459,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             }
                             else
                             {
-                                testObj.TestResultObject.UpdateTestResult(TestResult.NotSupported);
+                                testObj.TestResultObject.UpdateTestResult(TestResult.TestNotSupported);
                                 testObj.TestResultObject.UpdateTestDesc("Test case is not supported for :" + LordeLix.QIHelper._dutProfile.ToString() + " Power Profile", -1);
                             }
                             ObjCommunication.DebugLogging(testObj.DisplayName, false, DateTime.Now.ToLongTimeString(), testObj);

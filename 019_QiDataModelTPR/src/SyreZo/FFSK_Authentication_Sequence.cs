@@ -130,7 +130,7 @@ namespace QiDataModelTPR.SyreZo
 
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.unabletotest);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);

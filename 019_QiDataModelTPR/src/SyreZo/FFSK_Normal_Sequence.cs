@@ -123,7 +123,7 @@ namespace QiDataModelTPR.SyreZo
             else
             {
                 // Missing capture data only overrides a result that is not already a pass.
-                if (testCase.TestResultObject.TestResult != TestResult.pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.unabletotest);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);

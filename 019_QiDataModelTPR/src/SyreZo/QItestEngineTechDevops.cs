@@ -129,7 +129,7 @@ namespace QiDataModelTPR.SyreZo
                                         if (QIHelper.stopTestCase_CoilDetectionMismatch)
                                         {
                                             testObj.TestResultObject.UpdateTestDesc("Test execution is stopped due to coil Mismatch", -1);
-                                            testObj.TestResultObject.UpdateTestResult(TestResult.aborted);
+                                            testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                                             QIHelper.stopTestCase_CoilDetectionMismatch = false; //setting it back to false
                                         }
                                         else if (ObjCommunication.objhelper.CheckPingInTrace(testObj.TestResultObject, testCase.qIvalidationhelpers))
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.SyreZo
                             {
                                 // A case whose power profile is not supported is marked aborted
                                 // without running, but it is still logged as finished below.
-                                testObj.TestResultObject.UpdateTestResult(TestResult.aborted);
+                                testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                                 testObj.TestResultObject.UpdateTestDesc("Test case is not supported for :" + QIHelper._dutProfile.ToString() + " Power Profile", -1);
                             }
 

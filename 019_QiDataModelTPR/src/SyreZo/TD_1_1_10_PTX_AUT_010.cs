@@ -98,7 +98,7 @@ namespace QiDataModelTPR.SyreZo
                 // test record.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if(testCase.TestResultObject.TestResult != TestResult.Pass)
+            else if(testCase.TestResultObject.TestResult != TestResult.PASS)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.NotVerified);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -183,12 +183,12 @@ namespace QiDataModelTPR.SyreZo
                         // comparison fails.
                         if (ptxPTMC == leafPTMC)
                         {
-                            PTMC_Verification.UpdateTestResult(TestResult.Pass);
+                            PTMC_Verification.UpdateTestResult(TestResult.PASS);
                             PTMC_Verification.UpdateTestDesc("PTMC value from Leaf Issuer field matches with PTx's PTMC");
                         }
                         else
                         {
-                            PTMC_Verification.UpdateTestResult(TestResult.Fail);
+                            PTMC_Verification.UpdateTestResult(TestResult.FAIL);
                             PTMC_Verification.UpdateTestDesc("PTMC value from Leaf Issuer field doesn't match with PTx's PTMC");
                         }
 
@@ -202,12 +202,12 @@ namespace QiDataModelTPR.SyreZo
                         leafQiID = Encoding.UTF8.GetString(qiIdBytes.ToArray());
                         if (leafQiID == QIHelper.qIConfiguration.qiID)
                         {
-                            QiID_Verification.UpdateTestResult(TestResult.Pass);
+                            QiID_Verification.UpdateTestResult(TestResult.PASS);
                             QiID_Verification.UpdateTestDesc("Qi-ID value from Leaf SubjectDN field matches with Qi-ID in SDF");
                         }
                         else
                         {
-                            QiID_Verification.UpdateTestResult(TestResult.Fail);
+                            QiID_Verification.UpdateTestResult(TestResult.FAIL);
                             QiID_Verification.UpdateTestDesc("Qi-ID value from Leaf SubjectDN field doesn't matches with Qi-ID in SDF");
                         }
                     }
@@ -218,9 +218,9 @@ namespace QiDataModelTPR.SyreZo
                     }
 
                     // Incomplete is treated as no failure found, so it is promoted to Pass.
-                    if (Certificate_Verification.TestResult == TestResult.Incomplete)
+                    if (Certificate_Verification.TestResult == TestResult.INCOMPLETE)
                     {
-                        Certificate_Verification.UpdateTestResult(TestResult.Pass);
+                        Certificate_Verification.UpdateTestResult(TestResult.PASS);
                         Certificate_Verification.UpdateTestDesc("PTMC and QI-ID are present in WPC Qi product registration form.");
                     }
                     // Results are added in the order certificate, PTMC, Qi-ID for each leaf.
@@ -293,18 +293,18 @@ namespace QiDataModelTPR.SyreZo
                     // Other length forms are consumed as two header bytes only and marked Fail.
                     if (!isHeadBytesCorrected)
                     {
-                        qITest.UpdateTestResult(TestResult.Fail);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Pass);
+                        qITest.UpdateTestResult(TestResult.PASS);
                         qITest.UpdateTestDesc("The first two bytes of Certificate contain 0x" + CertificatebyteValue.ToString("X").PadLeft(2, '0').ToUpper() + ", 0x" + CertificateNextbyteValue.ToString("X").PadLeft(2, '0').ToUpper());
                     }
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                 }
             }

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.SyreZo
                 retval = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if(testCase.TestResultObject.TestResult != TestResult.Pass)
+            else if(testCase.TestResultObject.TestResult != TestResult.PASS)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.NotVerified);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -112,12 +112,12 @@ namespace QiDataModelTPR.SyreZo
                     // NotVerified.
                     if (AuthencertType?.DecodedVal == 1)
                     {
-                        Certificate_Version.UpdateTestResult(TestResult.Pass);
+                        Certificate_Version.UpdateTestResult(TestResult.PASS);
                         Certificate_Version.UpdateTestDesc("Certificate Version is set to 1");
                     }
                     else
                     {
-                        Certificate_Version.UpdateTestResult(TestResult.Fail);
+                        Certificate_Version.UpdateTestResult(TestResult.FAIL);
                         Certificate_Version.UpdateTestDesc("Certificate Version is not set to 1");
                     }
                 }

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.SyreZo
                 retval = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.NotVerified);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.SyreZo
                                     // the second.
                                     if (offsetValueinReq2 == offsetElement.DecodedVal)
                                     {
-                                        OffsetinCertificateRetrieva2_Authentication.TestResult = TestResult.Pass;
+                                        OffsetinCertificateRetrieva2_Authentication.TestResult = TestResult.PASS;
                                         OffsetinCertificateRetrieva2_Authentication.UpdateTestDesc("Offset of GET CERTIFICATE 2 set to Certificate 1 length");
                                     }
                                     else
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.SyreZo
                                 var lengthValueofCert2 = (LargestElementOfCert2.ParamValue << 8) | LengthOfCert2.ParamValue;
                                 if (lengthValueofCert2 == 1)
                                 {
-                                    LengthinCertificateRetrieva2_Authentication.TestResult = TestResult.Pass;
+                                    LengthinCertificateRetrieva2_Authentication.TestResult = TestResult.PASS;
                                     LengthinCertificateRetrieva2_Authentication.UpdateTestDesc("Length of GET CERTIFICATE 2 set to 1");
                                 }
                                 else
@@ -175,45 +175,45 @@ namespace QiDataModelTPR.SyreZo
                                 {
                                     // Each of the three checks below overwrites the result and
                                     // description, so the last one decides what is shown.
-                                    ErrorResponseforInvalidQuery.UpdateTestResult(TestResult.Pass);
+                                    ErrorResponseforInvalidQuery.UpdateTestResult(TestResult.PASS);
 
                                     // 0x17 is the expected header byte of the error message.
                                     if (ErrorResponse.Payload[0] == 0x17)
                                     {
-                                        ErrorResponseforInvalidQuery.TestResult = TestResult.Pass;
+                                        ErrorResponseforInvalidQuery.TestResult = TestResult.PASS;
                                         ErrorResponseforInvalidQuery.UpdateTestDesc("Authentication Message header set to 0x17");
                                     }
                                     else
                                     {
-                                        ErrorResponseforInvalidQuery.TestResult = TestResult.Fail;
+                                        ErrorResponseforInvalidQuery.TestResult = TestResult.FAIL;
                                         ErrorResponseforInvalidQuery.UpdateTestDesc("Authentication Message header not set to 0x17");
                                     }
 
                                     if (ErrorResponse.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_CODE).DecodedVal == 0x01)
                                     {
-                                        ErrorResponseforInvalidQuery.TestResult = TestResult.Pass;
+                                        ErrorResponseforInvalidQuery.TestResult = TestResult.PASS;
                                         ErrorResponseforInvalidQuery.UpdateTestDesc("Error code set to 0x01");
                                     }
                                     else
                                     {
-                                        ErrorResponseforInvalidQuery.TestResult = TestResult.Fail;
+                                        ErrorResponseforInvalidQuery.TestResult = TestResult.FAIL;
                                         ErrorResponseforInvalidQuery.UpdateTestDesc("Error code not set to 0x01");
                                     }
 
                                     if (ErrorResponse.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_DATA).DecodedVal == 0x00)
                                     {
-                                        ErrorResponseforInvalidQuery.TestResult = TestResult.Pass;
+                                        ErrorResponseforInvalidQuery.TestResult = TestResult.PASS;
                                         ErrorResponseforInvalidQuery.UpdateTestDesc("Error data set to 0x00");
                                     }
                                     else
                                     {
-                                        ErrorResponseforInvalidQuery.TestResult = TestResult.Fail;
+                                        ErrorResponseforInvalidQuery.TestResult = TestResult.FAIL;
                                         ErrorResponseforInvalidQuery.UpdateTestDesc("Error data not set to 0x00");
                                     }
                                 }
                                 else
                                 {
-                                    ErrorResponseforInvalidQuery.UpdateTestResult(TestResult.Fail);
+                                    ErrorResponseforInvalidQuery.UpdateTestResult(TestResult.FAIL);
                                     ErrorResponseforInvalidQuery.UpdateTestDesc("PTx unable to initiate Error response for GET_CERTIFICATE 2");
                                 }
                                 qITest.AddTest(ErrorResponseforInvalidQuery);

@@ -99,9 +99,9 @@ namespace QiDataModelTPR.SyreZo
             {
                 // A result already set to Pass is left alone; any other result becomes Exception
                 // with a setup hint.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Exception);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_EXCEPTION);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -133,26 +133,26 @@ namespace QiDataModelTPR.SyreZo
                         // sub test.
                         if (digest.Payload.Count == 2)
                         {
-                            qiSubTest.UpdateTestResult(TestResult.Pass);
+                            qiSubTest.UpdateTestResult(TestResult.PASS);
                             qiSubTest.UpdateTestDesc("DIGESTS authnetication response consists of two bytes only");
                         }
                         else
                         {
-                            qiSubTest.UpdateTestResult(TestResult.Fail);
+                            qiSubTest.UpdateTestResult(TestResult.FAIL);
                             qiSubTest.UpdateTestDesc("DIGESTS authnetication response doest not consists of two bytes");
                         }
                         qITest.AddTest(qiSubTest, true);
                     }
                     else
                     {
-                        qiSubTest.UpdateTestResult(TestResult.Exception);
+                        qiSubTest.UpdateTestResult(TestResult.TEST_EXCEPTION);
                         qiSubTest.UpdateTestDesc("PTx failed to initiate DIGESTS");
                         qITest.AddTest(qiSubTest, true);
                     }
                 }
                 else
                 {
-                    qiSubTest.UpdateTestResult(TestResult.Exception);
+                    qiSubTest.UpdateTestResult(TestResult.TEST_EXCEPTION);
                     qiSubTest.UpdateTestDesc("Tester unable to initiate GET_DIGEST");
                     qITest.AddTest(qiSubTest, true);
                 }

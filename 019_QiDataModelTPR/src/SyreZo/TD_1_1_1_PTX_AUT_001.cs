@@ -82,9 +82,9 @@ namespace QiDataModelTPR.SyreZo
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Exception);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_EXCEPTION);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.SyreZo
                 // result.
                 if (CertificateMessages.Count == 0)
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("No Certificates sent by BSUT");
                 }
 
@@ -161,12 +161,12 @@ namespace QiDataModelTPR.SyreZo
                         //Certificate Chain length amtches with first 2 bytes
                         if (CertificateChain == (Cert.Payload.Count - 1))
                         {
-                            qiSubTest0.UpdateTestResult(TestResult.Pass);
+                            qiSubTest0.UpdateTestResult(TestResult.PASS);
                             qiSubTest0.UpdateTestDesc("Certificate Chain length[" + (Cert.Payload.Count - 1).ToString() + "] matches with first 2 bytes[" + CertificateChain.ToString() + "]");
                         }
                         else
                         {
-                            qiSubTest0.UpdateTestResult(TestResult.Fail);
+                            qiSubTest0.UpdateTestResult(TestResult.FAIL);
                             qiSubTest0.UpdateTestDesc("Certificate Chain length[" + (Cert.Payload.Count - 1).ToString() + "] not matched with first 2 bytes[" + CertificateChain.ToString() + "]");
                         }
 
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.SyreZo
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Fail);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         qITest.UpdateTestDesc(string.Format("Tester unable to find Certificate{0}", ActualCertificateCount));
                     }
                 }
@@ -230,15 +230,15 @@ namespace QiDataModelTPR.SyreZo
             {
                 if (ChainRootHash[i] != RootCA[i])
                 {
-                    qitest.UpdateTestResult(TestResult.Fail);
+                    qitest.UpdateTestResult(TestResult.FAIL);
                     qitest.UpdateTestDesc("Root CA Certificate is different from Root Certificate Hash");
                     break;
                 }
                 // Pass is set again after each matching byte, so a digest that fully matches ends
                 // with Pass and any mismatch keeps Fail.
-                qitest.UpdateTestResult(TestResult.Pass);
+                qitest.UpdateTestResult(TestResult.PASS);
             }
-            if (qitest.TestResult == TestResult.Pass)
+            if (qitest.TestResult == TestResult.PASS)
                 qitest.UpdateTestDesc("Root CA Certificate and Root Certificate Hash are equal");
         }
 
@@ -288,18 +288,18 @@ namespace QiDataModelTPR.SyreZo
                     }
                     if (!is82)
                     {
-                        qITest.UpdateTestResult(TestResult.Fail);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Pass);
+                        qITest.UpdateTestResult(TestResult.PASS);
                         qITest.UpdateTestDesc("The first two bytes of Certificate contain 0x" + Sequence.ToString("X").PadLeft(2,'0').ToUpper() + ", 0x" + Base.ToString("X").PadLeft(2, '0').ToUpper());
                     }
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                 }
             }

@@ -80,9 +80,9 @@ namespace QiDataModelTPR.SyreZo
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Exception);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_EXCEPTION);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -117,9 +117,9 @@ namespace QiDataModelTPR.SyreZo
                         // Only version 1 passes, and the sub test description records the value
                         // that was actually seen.
                         if (AuthVersion == 1)
-                            qiSubTest0.UpdateTestResult(TestResult.Pass);
+                            qiSubTest0.UpdateTestResult(TestResult.PASS);
                         else
-                            qiSubTest0.UpdateTestResult(TestResult.Fail);
+                            qiSubTest0.UpdateTestResult(TestResult.FAIL);
 
                         qiSubTest0.UpdateTestDesc(string.Format("Authentication protocol version in DIGESTS is set to {0}", AuthVersion));
 
@@ -142,9 +142,9 @@ namespace QiDataModelTPR.SyreZo
                         // milliseconds for the description: a gap of 2.5 passes and a gap of 3
                         // fails.
                         if (t_DigestReady < 3)
-                            qiSubTest150.UpdateTestResult(TestResult.Pass);
+                            qiSubTest150.UpdateTestResult(TestResult.PASS);
                         else
-                            qiSubTest150.UpdateTestResult(TestResult.Fail);
+                            qiSubTest150.UpdateTestResult(TestResult.FAIL);
 
                         qiSubTest150.UpdateTestDesc("Measured t_DigestReady is " + StaticHelpers.FormatTime(t_DigestReady, Units.milliseconds));
 
@@ -153,22 +153,22 @@ namespace QiDataModelTPR.SyreZo
                         // Verify t_DigestTimeout Time
                         var t_DigestTimeout = digest.dStopTime - digestsStart.dStartTime;
                         if (t_DigestTimeout < 43)
-                            qiSubTest151.UpdateTestResult(TestResult.Pass);
+                            qiSubTest151.UpdateTestResult(TestResult.PASS);
                         else
-                            qiSubTest151.UpdateTestResult(TestResult.Fail);
+                            qiSubTest151.UpdateTestResult(TestResult.FAIL);
                         qiSubTest151.UpdateTestDesc("Measured t_DigestTimeout is " + StaticHelpers.FormatTime(t_DigestTimeout, Units.milliseconds));
                         qITest.AddTest(qiSubTest151, true);
                     }
                     else
                     {
-                        qiSubTest0.UpdateTestResult(TestResult.Exception);
+                        qiSubTest0.UpdateTestResult(TestResult.TEST_EXCEPTION);
                         qiSubTest0.UpdateTestDesc("PTx failed to initiate DIGESTS");
                         qITest.AddTest(qiSubTest0, true);
                     }
                 }
                 else
                 {
-                    qiSubTest0.UpdateTestResult(TestResult.Exception);
+                    qiSubTest0.UpdateTestResult(TestResult.TEST_EXCEPTION);
                     qiSubTest0.UpdateTestDesc("Tester unable to initiate GET_DIGEST");
                     qITest.AddTest(qiSubTest0, true);
                 }

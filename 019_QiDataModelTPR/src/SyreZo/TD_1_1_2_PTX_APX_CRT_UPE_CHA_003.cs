@@ -102,9 +102,9 @@ namespace QiDataModelTPR.SyreZo
             {
                 // A result that is already Pass is left untouched. Any other result becomes
                 // Not_Executed with a setup hint, because nothing was captured.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.SyreZo
                         // in that case the error-code subtest is never added.
                         if (errMsgRsp.AuthMsgType == AuthenticationMsgType.Error_RS)
                         {
-                            qiSubTest.UpdateTestResult(TestResult.Pass);
+                            qiSubTest.UpdateTestResult(TestResult.PASS);
                             qiSubTest.UpdateTestDesc("PTx initiated Error response for CHALLENGE");
                             qITest.AddTest(qiSubTest);
 
@@ -154,60 +154,60 @@ namespace QiDataModelTPR.SyreZo
                             // The result is set to Pass first, and each of the three checks below
                             // then assigns TestResult again. With this order, the outcome of the
                             // ERROR_Data check is the one that stays in TestResult.
-                            qiSubTest2.UpdateTestResult(TestResult.Pass);
+                            qiSubTest2.UpdateTestResult(TestResult.PASS);
                             // Payload[0] is the authentication message header byte. The check
                             // expects it to equal 0x17.
                             if (errMsgRsp.Payload[0] == 0x17)
                             {
-                                qiSubTest2.TestResult = TestResult.Pass;
+                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Authentication Message header set to 0x17");
                             }
                             else
                             {
-                                qiSubTest2.TestResult = TestResult.Fail;
+                                qiSubTest2.TestResult = TestResult.FAIL;
                                 qiSubTest2.UpdateTestDesc("Authentication Message header not set to 0x17");
                             }
                             //Error code set to 0x02 for Challenge hence Error data set to 0x01                    
                             if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_Code).DecodedVal == 2)
                             {
-                                qiSubTest2.TestResult = TestResult.Pass;
+                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error code set to 0x02");
                             }
                             else
                             {
-                                qiSubTest2.TestResult = TestResult.Fail;
+                                qiSubTest2.TestResult = TestResult.FAIL;
                                 qiSubTest2.UpdateTestDesc("Error code not set to 0x02");
                             }
 
                             if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_Data).DecodedVal == 1)
                             {
-                                qiSubTest2.TestResult = TestResult.Pass;
+                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
                             {
-                                qiSubTest2.TestResult = TestResult.Fail;
+                                qiSubTest2.TestResult = TestResult.FAIL;
                                 qiSubTest2.UpdateTestDesc("Error data not set to 0x01");
                             }
                             qITest.AddTest(qiSubTest2);
                         }
                         else
                         {
-                            qiSubTest.UpdateTestResult(TestResult.Fail);
+                            qiSubTest.UpdateTestResult(TestResult.FAIL);
                             qiSubTest.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE");
                             qITest.AddTest(qiSubTest);
                         }
                     }
                     else
                     {
-                        qiSubTest.UpdateTestResult(TestResult.Fail);
+                        qiSubTest.UpdateTestResult(TestResult.FAIL);
                         qiSubTest.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE");
                         qITest.AddTest(qiSubTest);
                     }
                 }
                 else
                 {
-                    qiSubTest.UpdateTestResult(TestResult.Not_Executed);
+                    qiSubTest.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qiSubTest.UpdateTestDesc("Tester unable to initiate CHALLENGE");
                     qITest.AddTest(qiSubTest);
                 }
@@ -306,9 +306,9 @@ namespace QiDataModelTPR.SyreZo
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -341,63 +341,63 @@ namespace QiDataModelTPR.SyreZo
                     {
                         if (errMsgRsp.AuthMsgType == AuthenticationMsgType.Error_RS)
                         {
-                            qiSubTest.UpdateTestResult(TestResult.Pass);
+                            qiSubTest.UpdateTestResult(TestResult.PASS);
                             qiSubTest.UpdateTestDesc("PTx initiated Error response for GET_CERTIFICATE");
                             qITest.AddTest(qiSubTest);
 
 
-                            qiSubTest2.UpdateTestResult(TestResult.Pass);
+                            qiSubTest2.UpdateTestResult(TestResult.PASS);
                             if (errMsgRsp.Payload[0] == 0x17)
                             {
-                                qiSubTest2.TestResult = TestResult.Pass;
+                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Authentication Message header set to 0x17");
                             }
                             else
                             {
-                                qiSubTest2.TestResult = TestResult.Fail;
+                                qiSubTest2.TestResult = TestResult.FAIL;
                                 qiSubTest2.UpdateTestDesc("Authentication Message header not set to 0x17");
                             }
                             //Error code set to 0x02 for Challenge hence Error data set to 0x01                    
                             if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_Code).DecodedVal == 2)
                             {
-                                qiSubTest2.TestResult = TestResult.Pass;
+                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error code set to 0x02");
                             }
                             else
                             {
-                                qiSubTest2.TestResult = TestResult.Fail;
+                                qiSubTest2.TestResult = TestResult.FAIL;
                                 qiSubTest2.UpdateTestDesc("Error code not set to 0x02");
                             }
 
                             if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_Data).DecodedVal == 1)
                             {
-                                qiSubTest2.TestResult = TestResult.Pass;
+                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
                             {
-                                qiSubTest2.TestResult = TestResult.Fail;
+                                qiSubTest2.TestResult = TestResult.FAIL;
                                 qiSubTest2.UpdateTestDesc("Error data not set to 0x01");
                             }
                             qITest.AddTest(qiSubTest2);
                         }
                         else
                         {
-                            qiSubTest.UpdateTestResult(TestResult.Fail);
+                            qiSubTest.UpdateTestResult(TestResult.FAIL);
                             qiSubTest.UpdateTestDesc("PTx unable to initiate Error response for GET_CERTIFICATE");
                             qITest.AddTest(qiSubTest);
                         }
                     }
                     else
                     {
-                        qiSubTest.UpdateTestResult(TestResult.Fail);
+                        qiSubTest.UpdateTestResult(TestResult.FAIL);
                         qiSubTest.UpdateTestDesc("PTx unable to initiate Error response for GET_CERTIFICATE");
                         qITest.AddTest(qiSubTest);
                     }
                 }                
                 else
                 {
-                    qiSubTest.UpdateTestResult(TestResult.Not_Executed);
+                    qiSubTest.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qiSubTest.UpdateTestDesc("Tester unable to initiate GET_CERTIFICATE");
                     qITest.AddTest(qiSubTest);
                 }
@@ -498,9 +498,9 @@ namespace QiDataModelTPR.SyreZo
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -528,63 +528,63 @@ namespace QiDataModelTPR.SyreZo
                     {
                         if (errMsgRsp.AuthMsgType == AuthenticationMsgType.Error_RS)
                         {
-                            qiSubTest.UpdateTestResult(TestResult.Pass);
+                            qiSubTest.UpdateTestResult(TestResult.PASS);
                             qiSubTest.UpdateTestDesc("PTx initiated Error response for GET_DIGESTS");
                             qITest.AddTest(qiSubTest);
 
 
-                            qiSubTest2.UpdateTestResult(TestResult.Pass);
+                            qiSubTest2.UpdateTestResult(TestResult.PASS);
                             if (errMsgRsp.Payload[0] == 0x17)
                             {
-                                qiSubTest2.TestResult = TestResult.Pass;
+                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Authentication Message header set to 0x17");
                             }
                             else
                             {
-                                qiSubTest2.TestResult = TestResult.Fail;
+                                qiSubTest2.TestResult = TestResult.FAIL;
                                 qiSubTest2.UpdateTestDesc("Authentication Message header not set to 0x17");
                             }
                             //Error code set to 0x02 for Challenge hence Error data set to 0x01                    
                             if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_Code).DecodedVal == 2)
                             {
-                                qiSubTest2.TestResult = TestResult.Pass;
+                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error code set to 0x02");
                             }
                             else
                             {
-                                qiSubTest2.TestResult = TestResult.Fail;
+                                qiSubTest2.TestResult = TestResult.FAIL;
                                 qiSubTest2.UpdateTestDesc("Error code not set to 0x02");
                             }
 
                             if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_Data).DecodedVal == 1)
                             {
-                                qiSubTest2.TestResult = TestResult.Pass;
+                                qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
                             {
-                                qiSubTest2.TestResult = TestResult.Fail;
+                                qiSubTest2.TestResult = TestResult.FAIL;
                                 qiSubTest2.UpdateTestDesc("Error data not set to 0x01");
                             }
                             qITest.AddTest(qiSubTest2);
                         }
                         else
                         {
-                            qiSubTest.UpdateTestResult(TestResult.Fail);
+                            qiSubTest.UpdateTestResult(TestResult.FAIL);
                             qiSubTest.UpdateTestDesc("PTx unable to initiate Error response for GET_DIGESTS");
                             qITest.AddTest(qiSubTest);
                         }
                     }
                     else
                     {
-                        qiSubTest.UpdateTestResult(TestResult.Fail);
+                        qiSubTest.UpdateTestResult(TestResult.FAIL);
                         qiSubTest.UpdateTestDesc("PTx unable to initiate Error response for GET_DIGESTS");
                         qITest.AddTest(qiSubTest);
                     }
                 }
                 else
                 {
-                    qiSubTest.UpdateTestResult(TestResult.Not_Executed);
+                    qiSubTest.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qiSubTest.UpdateTestDesc("Tester unable to initiate GET_DIGESTS");
                     qITest.AddTest(qiSubTest);
                 }
@@ -684,9 +684,9 @@ namespace QiDataModelTPR.SyreZo
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -714,18 +714,18 @@ namespace QiDataModelTPR.SyreZo
                     //Verify the Length of Certificate Chain Segment is in between 1 and 64
                     if (qIMsgElement != null && qIMsgElement.PayloadBytes.Count >= 1 && qIMsgElement.PayloadBytes.Count <= 64)
                     {
-                        qiSubTest.UpdateTestResult(TestResult.Pass);
+                        qiSubTest.UpdateTestResult(TestResult.PASS);
                         qiSubTest.UpdateTestDesc(string.Format("Length of Certificate Chain Segment is {0}", qIMsgElement?.PayloadBytes.Count));
                     }
                     else
                     {
-                        qiSubTest.UpdateTestResult(TestResult.Fail);
+                        qiSubTest.UpdateTestResult(TestResult.FAIL);
                         qiSubTest.UpdateTestDesc("Length of Certificate Chain Segment is not in between 1 and 64");
                     }
                 }
                 else
                 {
-                    qiSubTest.UpdateTestResult(TestResult.Not_Executed);
+                    qiSubTest.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qiSubTest.UpdateTestDesc("BSUT failed to send Certificate");
                 }
 

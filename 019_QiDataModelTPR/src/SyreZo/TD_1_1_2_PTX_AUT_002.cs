@@ -84,9 +84,9 @@ namespace QiDataModelTPR.SyreZo
             else
             {
                 // A result that is already Pass is left alone; any other result becomes ToolError.
-                if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.ToolError);
+                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Tool_Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.SyreZo
                         GenAuthStatus = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.FWAUTH_GEN_AUTH_STATUS && x.dStartTime > GenAuthStatus.dStartTime);
                         if(GenAuthStatus.AuthStat == Auth_Status.FAILURE)
                         {
-                            CertificateTest.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                            CertificateTest.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                             CertificateTest.UpdateTestDesc(string.Format("Failed to validate manufacturer certificate against WPC production root CA certificate"));
                             CertificateTest.UpdateTestDesc(string.Format("Failed to validate leaf certificate against manufacturer certificate"));
                         }
@@ -160,9 +160,9 @@ namespace QiDataModelTPR.SyreZo
                     }
                     // Inconclusive means that neither the field validation nor the status check
                     // set a result, so the certificate is marked as passed.
-                    if (CertificateTest.TestResult == AppFrameWork.TestResult.Inconclusive)
+                    if (CertificateTest.TestResult == AppFrameWork.TestResult.INCONCLUSIVE)
                     {
-                        CertificateTest.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                        CertificateTest.UpdateTestResult(AppFrameWork.TestResult.PASS);
                         CertificateTest.UpdateTestDesc(string.Format("Validated manufacturer certificate against WPC production root CA certificate"));
                         CertificateTest.UpdateTestDesc(string.Format("Validated leaf certificate against manufacturer certificate"));
                     }
@@ -234,18 +234,18 @@ namespace QiDataModelTPR.SyreZo
                     // with Correct still false.
                     if (Correct == false)
                     {
-                        qITest.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                        qITest.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
                     {
-                        qITest.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                        qITest.UpdateTestResult(AppFrameWork.TestResult.PASS);
                         qITest.UpdateTestDesc("The first two bytes of Certificate contain 0x" + first.ToString("X").PadLeft(2, '0').ToUpper() + ", 0x" + Sec.ToString("X").PadLeft(2, '0').ToUpper());
                     }
                 }
                 else
                 {
-                    qITest.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                    qITest.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                 }
             }

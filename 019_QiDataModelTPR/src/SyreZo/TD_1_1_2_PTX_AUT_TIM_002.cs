@@ -72,9 +72,9 @@ namespace QiDataModelTPR.SyreZo
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.ToolError);
+                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Tool_Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -109,8 +109,8 @@ namespace QiDataModelTPR.SyreZo
                     {
                         double Version = Certificate.msgElements.GetMsgElement(MsgDecodedEnum.ProtocolVersion).DecodedVal;
                         // The version is compared as a double against 2, and anything else fails.
-                        if (Version == 0x02) testResult.UpdateTestResult(TestResult.Pass);
-                        else testResult.UpdateTestResult(TestResult.Fail);
+                        if (Version == 0x02) testResult.UpdateTestResult(TestResult.PASS);
+                        else testResult.UpdateTestResult(TestResult.FAIL);
                         testResult.UpdateTestDesc(string.Format("Authentication protocol version in Certificate is set to {0}", Version));
                         qITest.AddTest(testResult, true);
 
@@ -128,9 +128,9 @@ namespace QiDataModelTPR.SyreZo
                         var readyTime = ManufacturerPlacementEvent.dStartTime - AdcEnd.dStartTime;
                         // The value must be strictly below 3 in the time units of dStartTime.
                         if (readyTime < 3)
-                            T_CertReady.UpdateTestResult(TestResult.Pass);
+                            T_CertReady.UpdateTestResult(TestResult.PASS);
                         else
-                            T_CertReady.UpdateTestResult(TestResult.Fail);
+                            T_CertReady.UpdateTestResult(TestResult.FAIL);
                         T_CertReady.UpdateTestDesc("Measured t_CertReady is " + readyTime.FormatTime(Units.mS));
                         qITest.AddTest(T_CertReady, true);
 
@@ -140,23 +140,23 @@ namespace QiDataModelTPR.SyreZo
                         // The limit scales the decoded chunk timeout by 0.3 and adds 4. For
                         // example, a decoded value of 10 gives a limit of 10 × 0.3 + 4 = 7.
                         if (t_CertTimeOut < (t_CertChunkTimeOut * 0.3) + 4)
-                            T_CertTimeOut.UpdateTestResult(TestResult.Pass);
+                            T_CertTimeOut.UpdateTestResult(TestResult.PASS);
                         else
-                            T_CertTimeOut.UpdateTestResult(TestResult.Fail);
+                            T_CertTimeOut.UpdateTestResult(TestResult.FAIL);
                         T_CertTimeOut.UpdateTestDesc("Measured t_CertTimeout is " + t_CertTimeOut.FormatTime(Units.mS));
                         qITest.AddTest(T_CertTimeOut, true);
                     }
                     else
                     {
                         // A missing response is reported as ToolError rather than Fail.
-                        testResult.UpdateTestResult(TestResult.ToolError);
+                        testResult.UpdateTestResult(TestResult.Tool_Error);
                         testResult.UpdateTestDesc("PTx failed to initiate CERTIFICATE");
                         qITest.AddTest(testResult, true);
                     }
                 }
                 else
                 {
-                    testResult.UpdateTestResult(TestResult.ToolError);
+                    testResult.UpdateTestResult(TestResult.Tool_Error);
                     testResult.UpdateTestDesc("Tester unable to initiate GET_CERTIFICATE");
                     qITest.AddTest(testResult, true);
                 }

@@ -77,9 +77,9 @@ namespace QiDataModelTPR.SyreZo
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.ToolError);
+                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Tool_Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -109,20 +109,20 @@ namespace QiDataModelTPR.SyreZo
                     // as a tool error.
                     if (LengthofChain_msg != null && LengthofChain_msg.PayloadBytes.Count >= 1 && LengthofChain_msg.PayloadBytes.Count <= 16)
                     {
-                        LengthofCertificate_Chain_segment.UpdateTestResult(TestResult.Pass);
+                        LengthofCertificate_Chain_segment.UpdateTestResult(TestResult.PASS);
                         // The value can no longer be null at this point, so the null-conditional
                         // operator has no effect.
                         LengthofCertificate_Chain_segment.UpdateTestDesc(string.Format("Length of Certificate Chain Segment is {0}", LengthofChain_msg?.PayloadBytes.Count));
                     }
                     else
                     {
-                        LengthofCertificate_Chain_segment.UpdateTestResult(TestResult.Fail);
+                        LengthofCertificate_Chain_segment.UpdateTestResult(TestResult.FAIL);
                         LengthofCertificate_Chain_segment.UpdateTestDesc("Length of Certificate Chain Segment is not in between 1 and 16");
                     }
                 }
                 else
                 {
-                    LengthofCertificate_Chain_segment.UpdateTestResult(TestResult.ToolError);
+                    LengthofCertificate_Chain_segment.UpdateTestResult(TestResult.Tool_Error);
                     LengthofCertificate_Chain_segment.UpdateTestDesc("BSUT failed to send Certificate");
                 }
                 // The sub-test is added on every path, including the ToolError path.

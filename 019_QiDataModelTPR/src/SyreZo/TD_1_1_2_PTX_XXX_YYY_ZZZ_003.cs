@@ -75,9 +75,9 @@ namespace QiDataModelTPR.SyreZo
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != AppFrameWork.TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.ToolError);
+                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Tool_Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -107,18 +107,18 @@ namespace QiDataModelTPR.SyreZo
                     // A missing element counts as a failure.
                     if (LengthofChain_msg != null && LengthofChain_msg.PayloadBytes.Count >= 1 && LengthofChain_msg.PayloadBytes.Count <= 256)
                     {
-                        LengthofCertificate_Chain_segment.UpdateTestResult(TestResult.Pass);
+                        LengthofCertificate_Chain_segment.UpdateTestResult(TestResult.PASS);
                         LengthofCertificate_Chain_segment.UpdateTestDesc(string.Format("Length of Certificate Chain Segment is {0}", LengthofChain_msg?.PayloadBytes.Count));
                     }
                     else
                     {
-                        LengthofCertificate_Chain_segment.UpdateTestResult(TestResult.Fail);
+                        LengthofCertificate_Chain_segment.UpdateTestResult(TestResult.FAIL);
                         LengthofCertificate_Chain_segment.UpdateTestDesc("Length of Certificate Chain Segment is not in between 1 and 256");
                     }
                 }
                 else
                 {
-                    LengthofCertificate_Chain_segment.UpdateTestResult(TestResult.ToolError);
+                    LengthofCertificate_Chain_segment.UpdateTestResult(TestResult.Tool_Error);
                     LengthofCertificate_Chain_segment.UpdateTestDesc("BSUT failed to send Certificate");
                 }
                 // The sub-test is added on every path, so qITest always gets exactly one entry

@@ -82,9 +82,9 @@ namespace QiDataModelTPR.SyreZo
                 r = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -114,9 +114,9 @@ namespace QiDataModelTPR.SyreZo
                         // The reply passes only when its protocol version field decodes to exactly
                         // 3.
                         if (protovol == 3)
-                            stepResultA.UpdateTestResult(TestResult.Pass);
+                            stepResultA.UpdateTestResult(TestResult.PASS);
                         else
-                            stepResultA.UpdateTestResult(TestResult.Fail);
+                            stepResultA.UpdateTestResult(TestResult.FAIL);
                         stepResultA.UpdateTestDesc($"Authentication protocol version in CHALLENGE is set to {protovol}");
                         qITest.AddTest(stepResultA, true);
 
@@ -132,9 +132,9 @@ namespace QiDataModelTPR.SyreZo
                         // give 2.4, which passes the limit of under 3.
                         var response_time = auth_FC.dStartTime - AdcEnd.dStartTime;
                         if (response_time < 3)
-                            stepResultB.UpdateTestResult(TestResult.Pass);
+                            stepResultB.UpdateTestResult(TestResult.PASS);
                         else
-                            stepResultB.UpdateTestResult(TestResult.Fail);
+                            stepResultB.UpdateTestResult(TestResult.FAIL);
                         stepResultB.UpdateTestDesc("Measured t_ChallengeAuthReady is " + StaticHelpers.FormatTime(response_time, Units.Seconds));
                         qITest.AddTest(stepResultB, true);
 
@@ -142,9 +142,9 @@ namespace QiDataModelTPR.SyreZo
                         // minus 10.0 gives 20.0, under the 23 limit.
                         response_time = CHALLENGE.dStopTime - AdcEnd.dStartTime;
                         if (response_time < 23)
-                            stepResultC.UpdateTestResult(TestResult.Pass);
+                            stepResultC.UpdateTestResult(TestResult.PASS);
                         else
-                            stepResultC.UpdateTestResult(TestResult.Fail);
+                            stepResultC.UpdateTestResult(TestResult.FAIL);
                         stepResultC.UpdateTestDesc("Measured t_ChallengeAuthTimeout is " + StaticHelpers.FormatTime(response_time, Units.Seconds));
                         qITest.AddTest(stepResultC, true);
 
@@ -152,14 +152,14 @@ namespace QiDataModelTPR.SyreZo
                     }
                     else
                     {
-                        stepResultA.UpdateTestResult(TestResult.Inconclusive);
+                        stepResultA.UpdateTestResult(TestResult.INCONCLUSIVE);
                         stepResultA.UpdateTestDesc("PTx failed to initiate CHALLENGE_AUTH");
                         qITest.AddTest(stepResultA, true);
                     }
                 }
                 else
                 {
-                    stepResultA.UpdateTestResult(TestResult.Inconclusive);
+                    stepResultA.UpdateTestResult(TestResult.INCONCLUSIVE);
                     stepResultA.UpdateTestDesc("Tester unable to initiate CHALLENGE");
                     qITest.AddTest(stepResultA, true);
                 }

@@ -72,9 +72,9 @@ namespace QiDataModelTPR.SyreZo
                 r = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -103,24 +103,24 @@ namespace QiDataModelTPR.SyreZo
                         if (GP_RESP != null && GP_RESP.AuthMsgType == AuthenticationMsgType._0x007__ERROR)
                         {
                             stepResultB.UpdateTestDesc("PTx responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                            stepResultB.UpdateTestResult(TestResult.Pass);
+                            stepResultB.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
                             stepResultB.UpdateTestDesc("PTx didnot responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                            stepResultB.UpdateTestResult(TestResult.Fail);
+                            stepResultB.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         stepResultB.UpdateTestDesc("PTx didnot responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                        stepResultB.UpdateTestResult(TestResult.Fail);
+                        stepResultB.UpdateTestResult(TestResult.FAIL);
                     }
                     #endregion
                 }
                 else
                 {
-                    stepResultB.UpdateTestResult(TestResult.Inconclusive);
+                    stepResultB.UpdateTestResult(TestResult.INCONCLUSIVE);
                     stepResultB.UpdateTestDesc("Tester unable to initiate GET_CERTIFICATE");
                 }
                 // Added on every branch, so the report always holds this step unless an exception

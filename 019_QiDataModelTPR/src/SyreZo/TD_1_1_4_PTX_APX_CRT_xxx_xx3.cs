@@ -71,9 +71,9 @@ namespace QiDataModelTPR.SyreZo
                 r = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.SyreZo
                     var offset = (msgElem_Length.ParamValue << 8 | msgElem_Offset.ParamValue);
                     if (offset == 0x600)
                     {
-                        stepResultA.UpdateTestResult(TestResult.Pass);
+                        stepResultA.UpdateTestResult(TestResult.PASS);
                         stepResultA.UpdateTestDesc("GET CERTIFICATE message with offset set to 0x600 was found at " + StaticHelpers.FormatTime(AUT_GC.dStartTime, Units.Seconds));
                         qITest.AddTest(stepResultA, true);
 
@@ -116,18 +116,18 @@ namespace QiDataModelTPR.SyreZo
                             // length; the payload needs at least two bytes.
                             if ((QICE.PayloadBytes[0] == 0x30 && QICE.PayloadBytes[1] == 0x82) || (QICE.PayloadBytes[0] == 0x31 && QICE.PayloadBytes[1] == 0x82))
                             {
-                                stepResultB.UpdateTestResult(TestResult.Pass);
+                                stepResultB.UpdateTestResult(TestResult.PASS);
                                 stepResultB.UpdateTestDesc("Certificate response contains requested part of product unit certificate");
                             }
                             else
                             {
-                                stepResultB.UpdateTestResult(TestResult.Fail);
+                                stepResultB.UpdateTestResult(TestResult.FAIL);
                                 stepResultB.UpdateTestDesc("Certificate response does not contains requested part of product unit certificate");
                             }
                         }
                         else
                         {
-                            stepResultB.UpdateTestResult(TestResult.Inconclusive);
+                            stepResultB.UpdateTestResult(TestResult.INCONCLUSIVE);
                             stepResultB.UpdateTestDesc("PRODUCT UNIT CERTIFICATE message was not found, verify setup and rerun");
                         }
                         qITest.AddTest(stepResultB, true);
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.SyreZo
                     }
                     else
                     {
-                        stepResultA.UpdateTestResult(TestResult.Inconclusive);
+                        stepResultA.UpdateTestResult(TestResult.INCONCLUSIVE);
                         stepResultA.UpdateTestDesc("Offset not set to 0x600 in GET CERTIFICATE message, verify setup and rerun");
                         qITest.AddTest(stepResultA, true);
                     }
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.SyreZo
                 }
                 else
                 {
-                    stepResultA.UpdateTestResult(TestResult.Inconclusive);
+                    stepResultA.UpdateTestResult(TestResult.INCONCLUSIVE);
                     stepResultA.UpdateTestDesc("GET CERTIFICATE was not found , verify setup and rerun");
                     qITest.AddTest(stepResultA, true);
                 }

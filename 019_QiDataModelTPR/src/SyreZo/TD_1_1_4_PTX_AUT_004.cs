@@ -74,9 +74,9 @@ namespace QiDataModelTPR.SyreZo
                 r = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -126,14 +126,14 @@ namespace QiDataModelTPR.SyreZo
                     }
                     else
                     {
-                        stepResult.UpdateTestResult(TestResult.NotExecuted);
+                        stepResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                         stepResult.UpdateTestDesc($"Tester unable to find Certificate {count}");
                     }
                     // Only the not-verified status is turned into Pass, with three notes; any
                     // result set by the helper is kept as it is.
                     if (stepResult.TestResult == TestResult.CompliantResultsNotVerified)
                     {
-                        stepResult.UpdateTestResult(TestResult.Pass);
+                        stepResult.UpdateTestResult(TestResult.PASS);
                         stepResult.UpdateTestDesc("Leaf Certificates Signature is ECDSA-SHA256");
                         stepResult.UpdateTestDesc("Leaf Certificates ECC public key specified with NISTp256");
                         stepResult.UpdateTestDesc("Leaf Certificates specifier for X.509version 3 certificate");
@@ -208,18 +208,18 @@ namespace QiDataModelTPR.SyreZo
                     // are returned.
                     if (!PassResult)
                     {
-                        qITest.UpdateTestResult(TestResult.Fail);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Pass);
+                        qITest.UpdateTestResult(TestResult.PASS);
                         qITest.UpdateTestDesc("The first two bytes of Certificate contain 0x" + b0.ToString("X").PadLeft(2, '0').ToUpper() + ", 0x" + b1.ToString("X").PadLeft(2, '0').ToUpper());
                     }
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                 }
             }

@@ -129,9 +129,9 @@ namespace QiDataModelTPR.SyreZo
             {
                 // A result that is already PASSED is left unchanged; any other result becomes
                 // NOT_AVAILABLE.
-                if (testCase.TestResultObject.TestResult != TestResult.PASSED)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotAvailable);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.SyreZo
 
                 if (authgetCOmsg != null)
                 {
-                    challengeTest.UpdateTestResult(TestResult.PASSED);
+                    challengeTest.UpdateTestResult(TestResult.PASS);
                     challengeTest.UpdateTestDesc("GET CERTIFICATE message was found at " + AppFrameWork.StaticHelpers.FormatTime(authgetCOmsg.dStartTime, Units.Seconds));
 
                     QIMsgElement certreqpart = authgetCOmsg.msgElements.GetMsgElement(MsgDecodedEnum.CertificateRequestPart);
@@ -185,24 +185,24 @@ namespace QiDataModelTPR.SyreZo
                             // swallowed by the empty catch below, leaving no sub-results recorded.
                             if ((response.PayloadBytes[0] == 0x30 && response.PayloadBytes[1] == 0x82) || ((response.PayloadBytes[0] == 0x31) && ((response.PayloadBytes[1] == 0x82))))
                             {
-                                QiAuthMsgTDCTest.UpdateTestResult(TestResult.PASSED);
+                                QiAuthMsgTDCTest.UpdateTestResult(TestResult.PASS);
                                 QiAuthMsgTDCTest.UpdateTestDesc("Certificate response contains requested part of product unit certificate");
                             }
                             else
                             {
-                                QiAuthMsgTDCTest.UpdateTestResult(TestResult.FAILED);
+                                QiAuthMsgTDCTest.UpdateTestResult(TestResult.FAIL);
                                 QiAuthMsgTDCTest.UpdateTestDesc("Certificate response does not contains requested part of product unit certificate");
                             }
                         }
                         else
                         {
-                            QiAuthMsgTDCTest.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                            QiAuthMsgTDCTest.UpdateTestResult(TestResult.NotAvailable);
                             QiAuthMsgTDCTest.UpdateTestDesc("PRODUCT UNIT CERTIFICATE message was not found, verify setup and rerun");
                         }
                     }
                     else
                     {
-                        QiAuthMsgTDCTest.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                        QiAuthMsgTDCTest.UpdateTestResult(TestResult.NotAvailable);
                         QiAuthMsgTDCTest.UpdateTestDesc("GET CERTIFICATE offset not set to 0x600 , verify setup and rerun");
                     }
                     // Both sub-results are added only on this branch; when no request is found,
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.SyreZo
                 }
                 else
                 {
-                    challengeTest.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                    challengeTest.UpdateTestResult(TestResult.NotAvailable);
                     challengeTest.UpdateTestDesc("GET CERTIFICATE was not found , verify setup and rerun");
 
                     qITest.AddTest(challengeTest);

@@ -116,9 +116,9 @@ namespace QiDataModelTPR.SyreZo
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.PASSED)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotAvailable);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -202,18 +202,18 @@ namespace QiDataModelTPR.SyreZo
                             // fails here.
                             if (decodedLeafSerialNumberInt >= 1 && decodedLeafSerialNumberInt <= UInt64.MaxValue)
                             {
-                                certificateTest.UpdateTestResult(TestResult.PASSED);
+                                certificateTest.UpdateTestResult(TestResult.PASS);
                                 certificateTest.UpdateTestDesc("Received Leaf Certificate's Serial Number is 0x" + decodedLeafSerialNumberInt.ToString("X"));
                             }
                             else
                             {
-                                certificateTest.UpdateTestResult(TestResult.FAILED);
+                                certificateTest.UpdateTestResult(TestResult.FAIL);
                                 certificateTest.UpdateTestDesc("Received Leaf Certificate's Serial Number is 0x" + decodedLeafSerialNumberInt.ToString("X"));
                             }
                         }
                         else
                         {
-                            certificateTest.UpdateTestResult(TestResult.FAILED);
+                            certificateTest.UpdateTestResult(TestResult.FAIL);
                             certificateTest.UpdateTestDesc("Received Leaf Certificate's Serial Number is " + decodedLeafSerialnumber);
                         }
 
@@ -228,9 +228,9 @@ namespace QiDataModelTPR.SyreZo
 
                     // COMPLETED appears to be what validateAuthenticationCertificateFields leaves
                     // when no individual field failed; that state is promoted to PASSED here.
-                    if (certificateTest.TestResult == TestResult.COMPLETED)
+                    if (certificateTest.TestResult == TestResult.Completed)
                     {
-                        certificateTest.UpdateTestResult(TestResult.PASSED);
+                        certificateTest.UpdateTestResult(TestResult.PASS);
                         certificateTest.UpdateTestDesc("Leaf certificate Serial Number is positive");
                     }
 
@@ -244,12 +244,12 @@ namespace QiDataModelTPR.SyreZo
                 {
                     if (LeafSerialNumber1 != LeafSerialNumber2)
                     {
-                        compareCertificateSerialNumber.UpdateTestResult(TestResult.PASSED);
+                        compareCertificateSerialNumber.UpdateTestResult(TestResult.PASS);
                         compareCertificateSerialNumber.UpdateTestDesc("Serial Numbers in certificates are different");
                     }
                     else
                     {
-                        compareCertificateSerialNumber.UpdateTestResult(TestResult.FAILED);
+                        compareCertificateSerialNumber.UpdateTestResult(TestResult.FAIL);
                         compareCertificateSerialNumber.UpdateTestDesc("Serial Numbers in Certificates are same");
                     }
                 }
@@ -261,9 +261,9 @@ namespace QiDataModelTPR.SyreZo
                 qITest.AddTest(compareCertificateSerialNumber);
                 // The overall PASSED result is written only when the aggregated state is
                 // COMPLETED, meaning no sub-test set it otherwise.
-                if (qITest.TestResult == TestResult.COMPLETED)
+                if (qITest.TestResult == TestResult.Completed)
                 {
-                    qITest.UpdateTestResult(TestResult.PASSED);
+                    qITest.UpdateTestResult(TestResult.PASS);
                     qITest.UpdateTestDesc("Leaf certificates Serial numbers are unique and positive");
                 }
             }
@@ -330,20 +330,20 @@ namespace QiDataModelTPR.SyreZo
 
                     if (!valid)
                     {
-                        qITest.UpdateTestResult(TestResult.FAILED);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         // Short-form lengths (second byte below 0x80) also reach this failure
                         // message, even though the message only names 0x82.
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.PASSED);
+                        qITest.UpdateTestResult(TestResult.PASS);
                         qITest.UpdateTestDesc("The first two bytes of Certificate contain 0x" + first.ToString("X").PadLeft(2, '0').ToUpper() + ", 0x" + second.ToString("X").PadLeft(2, '0').ToUpper());
                     }
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.FAILED);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                 }
 

@@ -113,9 +113,9 @@ namespace QiDataModelTPR.SyreZo
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.PASSED)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotAvailable);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -190,9 +190,9 @@ namespace QiDataModelTPR.SyreZo
 
                     // COMPLETED means no attribute check changed the result, so the certificate is
                     // marked PASSED.
-                    if (certificateTest.TestResult == TestResult.COMPLETED)
+                    if (certificateTest.TestResult == TestResult.Completed)
                     {
-                        certificateTest.UpdateTestResult(TestResult.PASSED);
+                        certificateTest.UpdateTestResult(TestResult.PASS);
                         certificateTest.UpdateTestDesc("Leaf Certificate subject DN contains X.500 common name attribute, X.500 tagAfi attribute and LDAP userID attribute");
                     }
 
@@ -263,18 +263,18 @@ namespace QiDataModelTPR.SyreZo
 
                     if (!valid)
                     {
-                        qITest.UpdateTestResult(TestResult.FAILED);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.PASSED);
+                        qITest.UpdateTestResult(TestResult.PASS);
                         qITest.UpdateTestDesc("The first two bytes of Certificate contain 0x" + first.ToString("X").PadLeft(2, '0').ToUpper() + ", 0x" + second.ToString("X").PadLeft(2, '0').ToUpper());
                     }
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.FAILED);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                 }
 

@@ -248,7 +248,7 @@ namespace QiDataModelTPR.SyreZo
 
                     if (!sequenceData)
                     {
-                        qITest.UpdateTestResult(TestResult.FAIL1);
+                        qITest.UpdateTestResult(TestResult.Fail1);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.SyreZo
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.FAIL1);
+                    qITest.UpdateTestResult(TestResult.Fail1);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                     // On a wrong tag only the two header bytes are returned, and they have already
                     // been removed from the queue.

@@ -196,7 +196,7 @@ namespace QiDataModelTPR.SyreZo
                     // formatting counts as unique.
                     if (serviceleafpublickey1 == serviceleafpublickey2)
                     {
-                        leaf1.UpdateTestResult(TestResult.FAIL1);
+                        leaf1.UpdateTestResult(TestResult.Fail1);
                         leaf1.UpdateTestDesc("PublicKeyInfo of Leafs are same");
                     }
                     else
@@ -274,7 +274,7 @@ namespace QiDataModelTPR.SyreZo
 
                     if (!sequenceData)
                     {
-                        qITest.UpdateTestResult(TestResult.FAIL1);
+                        qITest.UpdateTestResult(TestResult.Fail1);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
@@ -285,7 +285,7 @@ namespace QiDataModelTPR.SyreZo
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.FAIL1);
+                    qITest.UpdateTestResult(TestResult.Fail1);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                     // The two consumed header bytes are all that is returned.
                     return certificateRawData;

@@ -194,7 +194,7 @@ namespace QiDataModelTPR.SyreZo
                     // RSID.
                     if (serviceleafRSID1 == serviceleafRSID2)
                     {
-                        leaf1.UpdateTestResult(TestResult.FAIL1);
+                        leaf1.UpdateTestResult(TestResult.Fail1);
                         leaf1.UpdateTestDesc("RSID of Leafs are same");
                     }
                     else
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.SyreZo
 
                     if (!sequenceData)
                     {
-                        qITest.UpdateTestResult(TestResult.FAIL1);
+                        qITest.UpdateTestResult(TestResult.Fail1);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.SyreZo
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.FAIL1);
+                    qITest.UpdateTestResult(TestResult.Fail1);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                     // Only the two header bytes come back, and they are already consumed from the
                     // queue.

@@ -125,7 +125,7 @@ namespace QiDataModelTPR.ZaldeTec
                             }
                             else
                             {
-                                testObj.TestResultObject.UpdateTestResult(TestResult.NotSupported);
+                                testObj.TestResultObject.UpdateTestResult(TestResult.TestNotSupported);
                                 testObj.TestResultObject.UpdateTestDesc("Test case is not supported for :" + QIHelper._dutProfile.ToString() + " Power Profile", -1);
                             }
                             // The end-of-case log is written for unsupported cases as well as

@@ -24,7 +24,7 @@ namespace QiDataResultsModel.Models
         {
             DisplayString = "";
             Id = "";
-            Result = TestResult.NotSupported;
+            Result = TestResult.TestNotSupported;
             Children = new List<TestResultsModel>();
             CaptureFileName = "";
             testParentId = "";

@@ -94,7 +94,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return b_testresult;
@@ -130,30 +130,30 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                                 double kestimatedvalue = (double)k_estimation_response / 4096;
                                 // Pass depends only on a reply being found and decoded. The K
                                 // value itself is never range-checked.
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc(string.Format("K-Estimation Value: {0}",kestimatedvalue),-1);
                             }
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.Fail);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                                 testobj.UpdateTestDesc("Response message for Get_request{PTx K estimate} not found, verify setup and rerun.", -1);
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Fail);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("Response message for Get_request{PTx K estimate} not found, verify setup and rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Get_request{PTx K estimate} was not found, verify setup and rerun.", -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("Negotiation phase at 128kHz sequence was not found, verify setup and rerun.", -1);
                 }
             }

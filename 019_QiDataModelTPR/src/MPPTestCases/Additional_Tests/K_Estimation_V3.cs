@@ -65,7 +65,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return result;
@@ -99,31 +99,31 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                                 // toward zero, e.g. 10240 / 4096 gives 2, not 2.5; the type of
                                 // DecodedVal is not shown here.
                                 var ktx_val = res_part1 / 4096;
-                                testobj.UpdateTestResult(TestResult.Passed);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc("K-Estimation Value: " + string.Format("{0}",
                                              ktx_val));
                             }
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.Not_Executed);
+                                testobj.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 testobj.UpdateTestDesc("Response message for Get_request{PTx K estimate} not found, verify setup and rerun.");
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Not_Executed);
+                            testobj.UpdateTestResult(TestResult.NOT_EXECUTED);
                             testobj.UpdateTestDesc("Response message for Get_request{PTx K estimate} not found, verify setup and rerun.");
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Not_Executed);
+                        testobj.UpdateTestResult(TestResult.NOT_EXECUTED);
                         testobj.UpdateTestDesc("Get_request{PTx K estimate} was not found, verify setup and rerun.");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Not_Executed);
+                    testobj.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testobj.UpdateTestDesc("Negotiation phase at 128kHz sequence was not found, verify setup and rerun.");
                 }
             }

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ABORT);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return b_retVal;
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                 QIHelper.MppReportDataFields = new Dictionary<MPP_ReportDataFields, string>();
 
                 //Set Page title in Home page
-                testobj.UpdateTestResult(TestResult.INPROGRESS);
+                testobj.UpdateTestResult(TestResult.Inprogress);
 
                 //Wait for Full Mode
                 QIPhaseControl QIGroup_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.FULLMODE, 0);
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                             MppReportDataFields.Add(MPP_ReportDataFields.Ping_128_First_rectifiedVoltage, fReportedRectifierVoltage.FormatVolt() + fail);
                     }
                     else {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("Ping at 128kHz Sequence was not found, verify setup and rerun", -1);
                     }
                     // This takes the first in-band display assertion after the ping, skipping
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("Start phase duty estimate was not found, Verify setup and rerun", -1);
                     }
                     #region Start Frequency
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("Frequency measurment for 128kHz Sequence was not found, verify setup and rerun", -1);
                     }
                     #endregion Start Frequency
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("Ping at 128kHz Sequence was not found, verify setup and rerun", -1);
                         }
 
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("Frequency measurment for 128kHz Sequence was not found, verify setup and rerun", -1);
                         }
 
@@ -241,14 +241,14 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     else
                     {
                         MppReportDataFields.Add(MPP_ReportDataFields.DP2PktReceived, "N" + fail);
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("DP2 Sequence was not found, verify setup and rerun", -1);
                     }
                     #endregion End Frequency
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.ABORT);
+                    testobj.UpdateTestResult(TestResult.Aborted);
                     testobj.UpdateTestDesc("Full Mode Sequence not found, Verify Setup rerun", -1);
                     // A missing phase group ends validation with ABORT. A missing message inside a
                     // found group sets ABORT but continues, so later fields are still filled.
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("Final duty estimate was not found, Verify setup and rerun", -1);
                     }
                     #region Confirmation Phase Get 128kHz ID Packet
@@ -306,7 +306,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("ID packet in 128kHz Sequence was not found, verify setup and rerun", -1);
                     }
                     #endregion
@@ -337,7 +337,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("XID packet in 128kHz Sequence was not found, verify setup and rerun", -1);
                     }
                     #endregion
@@ -359,7 +359,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("Configuration phase Start message was not found, Verify setup and Rerun.", -1);
                     }
                     if (negoPhaseFreq != null)
@@ -368,7 +368,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("Frequency measurment for 128kHz Sequence was not found, verify setup and rerun", -1);
                     }
                     #endregion
@@ -388,7 +388,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("Configuration phase Stop message was not found, Verify setup and Rerun.", -1);
                     }
                     #endregion
@@ -412,14 +412,14 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("Configuration packet was not found, Verify setup and Rerun.", -1);
                     }
                     #endregion
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.ABORT);
+                    testobj.UpdateTestResult(TestResult.Aborted);
                     testobj.UpdateTestDesc("Configuration Phase sequence was not found, Verify setup and Rerun.", -1);
                     return false;
                 }
@@ -445,14 +445,14 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("Response message for SRQ/freqSel packet was not found, Verify setup and Rerun.", -1);
                         }
 
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("SRQ/freqSel packet was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -471,7 +471,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                                 MppReportDataFields.Add(MPP_ReportDataFields.ConfPhase_SRQ_Reping_Delay, msgele.ParamValue.ToString() + fail);
                         }
                         else{
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("reping delay value was not found, Verify setup and Rerun.", -1);
                         }
                         //Wait for ACK
@@ -485,13 +485,13 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("Response message for SRQ/rep packet was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("SRQ/rep packet was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -509,19 +509,19 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("Response message for SRQ/en packet was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("SRQ/en packet was not found, Verify setup and Rerun.", -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.ABORT);
+                    testobj.UpdateTestResult(TestResult.Aborted);
                     testobj.UpdateTestDesc("Negotiation Phase sequence was not found, Verify setup and Rerun.", -1);
                     return false;
                 }
@@ -540,7 +540,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.ABORT);
+                    testobj.UpdateTestResult(TestResult.Aborted);
                     testobj.UpdateTestDesc("PT Phase sequence was not found, Verify setup and Rerun.", -1);
                     return false;
                 }
@@ -582,7 +582,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("Reping timing calculation data was not found in sequence, Verify setup and Rerun.", -1);
                         }
 
@@ -624,25 +624,25 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                             }
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.ABORT);
+                                testobj.UpdateTestResult(TestResult.Aborted);
                                 testobj.UpdateTestDesc("Conf1_360kHz Freq measurement data was not found, Verify setup and Rerun.", -1);
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("DP1_360kHz Freq measurement data was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("DP1_360kHz VRect measurement data was not found, Verify setup and Rerun.", -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.ABORT);
+                    testobj.UpdateTestResult(TestResult.Aborted);
                     testobj.UpdateTestDesc("DP1 at 360kHz sequence was not found, Verify setup and Rerun.", -1);
                     return false;
                 }
@@ -672,13 +672,13 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("MPP ACK response not observed in 360kHz sequence, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("Configuration packet in 360kHz sequence was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -707,7 +707,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("XID packet in 360kHz Sequence was not found, verify setup and rerun", -1);
                     }
 
@@ -723,14 +723,14 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     else
                     {
                         MppReportDataFields.Add(MPP_ReportDataFields.Conf_Phase_PCH_360_SSP_Nego, "N" + fail);
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("PCH packet in 360kHz sequence was not found, Verify setup and Rerun.", -1);
                     }
 
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.ABORT);
+                    testobj.UpdateTestResult(TestResult.Aborted);
                     testobj.UpdateTestDesc("ID&CFG phase at 360kHz sequence was not found, Verify setup and Rerun.", -1);
                     return false;
                 }
@@ -755,13 +755,13 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("XCAP response in 360kHz sequence was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("XCAP in 360kHz sequence was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -785,13 +785,13 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("GetRequest/PLAP packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("GetRequest/PLAP packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -810,13 +810,13 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc(" Response for PLAP packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("PLAP packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                     }
                     QIMsg QIMSG_Nego_2_MSG_2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QIGroup_Nego_2.qIMsgs, MsgType.QI_GRQ, MsgDecodedEnum.QI_Get_Request, 4);
@@ -838,7 +838,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                             }
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.ABORT);
+                                testobj.UpdateTestResult(TestResult.Aborted);
                                 testobj.UpdateTestDesc("Potential Load power value was not found 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                             }
 
@@ -851,19 +851,19 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                             }
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.ABORT);
+                                testobj.UpdateTestResult(TestResult.Aborted);
                                 testobj.UpdateTestDesc("Negotiable Load power value was not found 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("Response for GetRequest/XCAP packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("GetRequest/XCAP packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -880,13 +880,13 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("Response message for SRQ/rp packet at 360kHz was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("SRQ/rp packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -906,13 +906,13 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("Response message for SRQ/egpl packet at 360kHz was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("SRQ/egpl packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                     }
 
@@ -929,19 +929,19 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ABORT);
+                            testobj.UpdateTestResult(TestResult.Aborted);
                             testobj.UpdateTestDesc("Response message for SRQ/en packet at 360kHz was not found, Verify setup and Rerun.", -1);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("SRQ/en packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.ABORT);
+                    testobj.UpdateTestResult(TestResult.Aborted);
                     testobj.UpdateTestDesc("Negotiation phase at 360kHz sequence was not found, Verify setup and Rerun.", -1);
                     return false;
                 }
@@ -967,7 +967,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("XCE packet was not found in 360kHz PTphase, Verify setup and Rerun.", -1);
                     }
 
@@ -987,13 +987,13 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ABORT);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                         testobj.UpdateTestDesc("PLAX packet was not found in 360kHz PTphase, Verify setup and Rerun.", -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.ABORT);
+                    testobj.UpdateTestResult(TestResult.Aborted);
                     testobj.UpdateTestDesc("PT phase at 360kHz sequence was not found, Verify setup and Rerun.", -1);
                     return false;
                 }

@@ -87,7 +87,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                     QIPhaseControl qiCloakphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Cloak_Phase, 0, 0, MsgType.PRU_PT_CloakData, 0);
                     if (qiCloakphase != null)
                     {
-                        tResult2.UpdateTestResult(TestResult.TestPass);
+                        tResult2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(tResult2);
 
                         // Searches from the cloak phase index for a Power Transfer phase holding
@@ -123,14 +123,14 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                         {
                                             // Pass and fail both map to the last error packet and
                                             // report its stop time.
-                                            tResult4.UpdateTestResult(TestResult.TestPass);
+                                            tResult4.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, recv_pkt.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + recv_pkt.Last().dStopTime.FormatTime(Units.ms));
                                             testobj.AddTest(tResult4);
                                         }
 
                                         else
                                         {
-                                            tResult4.UpdateTestResult(TestResult.TestFail);
+                                            tResult4.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, recv_pkt.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + recv_pkt.Last().dStopTime.FormatTime(Units.ms));
                                             testobj.AddTest(tResult4);
                                         }
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 
                                     else
                                     {
-                                        tResult4.UpdateTestResult(TestResult.TestFail);
+                                        tResult4.UpdateTestResult(TestResult.FAIL);
                                         tResult4.UpdateTestDesc("PTx failed to detach after sending Illegal packet", -1);
                                         testobj.AddTest(tResult4);
                                     }
@@ -147,35 +147,35 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                 {
                                     // Without a detach indication, the Cloak Phase result, already
                                     // added as a pass, is added again as a fail.
-                                    tResult2.UpdateTestResult(TestResult.TestFail);
+                                    tResult2.UpdateTestResult(TestResult.FAIL);
                                     tResult2.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet", -1);
                                     testobj.AddTest(tResult2);
                                 }
                             }
                             else
                             {
-                                tResult3.UpdateTestResult(TestResult.TestAbort);
+                                tResult3.UpdateTestResult(TestResult.Aborted);
                                 tResult3.UpdateTestDesc("Illegal packet was not found after entering into cloak phase, Verify setup and rerun", -1);
                                 testobj.AddTest(tResult3);
                             }
                         }
                         else
                         {
-                            tResult3.UpdateTestResult(TestResult.TestAbort);
+                            tResult3.UpdateTestResult(TestResult.Aborted);
                             tResult3.UpdateTestDesc("Illegal packet was not found after entering into cloak phase, Verify setup and rerun", -1);
                             testobj.AddTest(tResult3);
                         }
                     }
                     else
                     {
-                        tResult2.UpdateTestResult(TestResult.TestAbort);
+                        tResult2.UpdateTestResult(TestResult.Aborted);
                         tResult2.UpdateTestDesc("Cloak phase sequence was not found, Verify setup and rerun", -1);
                         testobj.AddTest(tResult2);
                     }
                 }
                 else
                 {
-                    tResult1.UpdateTestResult(TestResult.TestAbort);
+                    tResult1.UpdateTestResult(TestResult.Aborted);
                     tResult1.UpdateTestDesc("360KHz sequence PTphase was not found, Verify setup and rerun", -1);
                     testobj.AddTest(tResult1);
                 }

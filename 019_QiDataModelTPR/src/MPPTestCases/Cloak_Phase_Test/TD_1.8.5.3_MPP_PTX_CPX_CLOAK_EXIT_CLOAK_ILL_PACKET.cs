@@ -102,7 +102,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                     if (qiCloakphase != null)
                     {
 
-                        tResult2.UpdateTestResult(TestResult.TestPass);
+                        tResult2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(tResult2);
 
                         // Searches from the cloak phase index for a 360 kHz init phase holding the
@@ -141,14 +141,14 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                         {
                                             // Pass and fail both map the result to the last
                                             // SysConfig packet and report its stop time.
-                                            tResult4.UpdateTestResult(TestResult.TestPass);
+                                            tResult4.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, PTxSysConfig.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + PTxSysConfig.Last().dStopTime.FormatTime(Units.ms));
                                             testobj.AddTest(tResult4);
                                         }
 
                                         else
                                         {
-                                            tResult4.UpdateTestResult(TestResult.TestFail);
+                                            tResult4.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, PTxSysConfig.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + PTxSysConfig.Last().dStopTime.FormatTime(Units.ms));
                                             testobj.AddTest(tResult4);
 
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 
                                     else
                                     {
-                                        tResult4.UpdateTestResult(TestResult.TestFail);
+                                        tResult4.UpdateTestResult(TestResult.FAIL);
                                         tResult4.UpdateTestDesc("PTx failed to detach after sending Illegal packet", -1);
                                         testobj.AddTest(tResult4);
                                     }
@@ -166,35 +166,35 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                 {
                                     // A missing detach indication is reported against the Cloak
                                     // Phase result, which was already added as a pass above.
-                                    tResult2.UpdateTestResult(TestResult.TestFail);
+                                    tResult2.UpdateTestResult(TestResult.FAIL);
                                     tResult2.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet", -1);
                                     testobj.AddTest(tResult2);
                                 }
                             }
                             else
                             {
-                                tResult3.UpdateTestResult(TestResult.TestAbort);
+                                tResult3.UpdateTestResult(TestResult.Aborted);
                                 tResult3.UpdateTestDesc("Illegal packet was not found after entering into cloak phase, Verify setup and rerun", -1);
                                 testobj.AddTest(tResult3);
                             }
                         }
                         else
                         {
-                            tResult3.UpdateTestResult(TestResult.TestAbort);
+                            tResult3.UpdateTestResult(TestResult.Aborted);
                             tResult3.UpdateTestDesc("Illegal packet was not found after entering into cloak phase, Verify setup and rerun", -1);
                             testobj.AddTest(tResult3);
                         }
                     }
                     else
                     {
-                        tResult2.UpdateTestResult(TestResult.TestAbort);
+                        tResult2.UpdateTestResult(TestResult.Aborted);
                         tResult2.UpdateTestDesc("Cloak phase sequence was not found, Verify setup and rerun", -1);
                         testobj.AddTest(tResult2);
                     }
                 }
                 else
                 {
-                    tResult1.UpdateTestResult(TestResult.TestAbort);
+                    tResult1.UpdateTestResult(TestResult.Aborted);
                     tResult1.UpdateTestDesc("360KHz sequence PTphase was not found, Verify setup and rerun", -1);
                     testobj.AddTest(tResult1);
                 }

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                 // any other reason, End of Charge included, fails this check.
                                 if (msg_Cloak_EOP_Reason.ParamValue == (int)End_Power_Transfer_Reason.EOP_REASON_INSUFFSIENT_POWER)
                                 {
-                                    mpp1_TP12_1_118_PTx_EOP_InSufficientPower_OBJ.UpdateTestResult(TestResult.Pass);
+                                    mpp1_TP12_1_118_PTx_EOP_InSufficientPower_OBJ.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(mpp1_TP12_1_118_PTx_EOP_InSufficientPower_OBJ, msg_Cloak_EOP, "EOP with Cloak reason:Insufficent power" +
                                         " was found at " + StaticHelpers.FormatTime(msg_Cloak_EOP.dStartTime));
                                     testobj.AddTest(mpp1_TP12_1_118_PTx_EOP_InSufficientPower_OBJ);
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                     AssersionMsg PTxCloakExit = QiPktData.FWassersionMsgs.Find(x => (int)x.msgType == (int)AssersionMsgType.PTX_LREXITCLOAK);
                                     if (PTxCloakExit != null)
                                     {
-                                        mpp1_TP12_1_118_CloakExit_OBJ.UpdateTestResult(TestResult.Pass);
+                                        mpp1_TP12_1_118_CloakExit_OBJ.UpdateTestResult(TestResult.PASS);
                                         // The result is mapped to the EOP packet's position, while
                                         // the description reports the assertion's time.
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(mpp1_TP12_1_118_CloakExit_OBJ, msg_Cloak_EOP, "PTx did Claok exit at " + StaticHelpers.FormatTime(PTxCloakExit.dStartTime));
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                     }
                                     else
                                     {
-                                        mpp1_TP12_1_118_CloakExit_OBJ.UpdateTestResult(TestResult.Fail);
+                                        mpp1_TP12_1_118_CloakExit_OBJ.UpdateTestResult(TestResult.FAIL);
                                         mpp1_TP12_1_118_CloakExit_OBJ.UpdateTestDesc("PTx failed to exit from cloak phase, Verify setup and rerun", -1);
                                         testobj.AddTest(mpp1_TP12_1_118_CloakExit_OBJ);
                                     }

@@ -123,7 +123,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                             {
                                 // The pass result is logged but never added to testobj. Only the
                                 // Error branches for this check add it.
-                                testobj_SRQCloakDelay.UpdateTestResult(TestResult.Pass);
+                                testobj_SRQCloakDelay.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj_SRQCloakDelay, qIMsg_SRQ, "SRQ/Cloakl packet with 500ms delay configuration was found at " + StaticHelpers.FormatTime(qIMsg_SRQ.dStartTime, Units.Milliseconds));
 
                                 // This is the first cloak phase. Its EOP has to carry reason code
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                         if (element_eopReason != null && element_eopReason.ParamValue == 0)
                                         {
 
-                                            testobj_PTX_EOPCloak.UpdateTestResult(TestResult.Pass);
+                                            testobj_PTX_EOPCloak.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj_PTX_EOPCloak, qIMsg_pptxEOP, "EOP with Cloak:Genric reason was found at " + StaticHelpers.FormatTime(qIMsg_pptxEOP.dStartTime, Units.Milliseconds));
                                             testobj.AddTest(testobj_PTX_EOPCloak);
 
@@ -222,9 +222,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                         // which is within the 28 ms limit.
                                                                         var deltaT_PowerModePhase = qIMsg_pwrloss.dStartTime - qIMsg_PowermodePhaseLastpkt.dStopTime;
                                                                         if (deltaT_PowerModePhase <= 0.028)
-                                                                            testObj_tTerminate.UpdateTestResult(TestResult.Pass);
+                                                                            testObj_tTerminate.UpdateTestResult(TestResult.PASS);
                                                                         else
-                                                                            testObj_tTerminate.UpdateTestResult(TestResult.Fail);
+                                                                            testObj_tTerminate.UpdateTestResult(TestResult.FAIL);
                                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testObj_tTerminate, qIMsg_pwrloss.GlobalPktIndex, qIMsg_PowermodePhaseLastpkt.dStopTime, qIMsg_pwrloss.dStartTime, "Measured tTerminate at "+ StaticHelpers.FormatTime(qIMsg_pwrloss.dStartTime, Units.Milliseconds) + " is " + StaticHelpers.FormatTime(deltaT_PowerModePhase, Units.Milliseconds));
                                                                         testobj.AddTest(testObj_tTerminate);
                                                                     }
@@ -241,9 +241,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                     deltaT_CloakKeephigh_afterPacketEnd = qIMsg_lastcloakpkt.dStartTime - qIMsg_PowermodePhaseLastpkt.dStopTime;
 
                                                                     if (deltaT_CloakKeephigh_afterPacketEnd <= 0.525 && deltaT_CloakKeephigh_afterPacketEnd >= 0.475)
-                                                                        testObj_tCloak.UpdateTestResult(TestResult.Pass);
+                                                                        testObj_tCloak.UpdateTestResult(TestResult.PASS);
                                                                     else
-                                                                        testObj_tCloak.UpdateTestResult(TestResult.Fail);
+                                                                        testObj_tCloak.UpdateTestResult(TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testObj_tCloak, qIMsg_lastcloakpkt.GlobalPktIndex, qIMsg_lastcloakpkt.dStartTime, qIMsg_PowermodePhaseLastpkt.dStopTime, "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(qIMsg_PowermodePhaseLastpkt.dStopTime, Units.Milliseconds) + " and next EOP start time " + StaticHelpers.FormatTime(qIMsg_lastcloakpkt.dStartTime, Units.Milliseconds) + " is " + StaticHelpers.FormatTime(deltaT_CloakKeephigh_afterPacketEnd, Units.Milliseconds));
                                                                     testobj.AddTest(testObj_tCloak);
                                                                 }
@@ -254,9 +254,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                     // the same 500 ms ± 25 ms window.
                                                                     deltaT_CloakKeephigh_afterPacketEnd = qIMsg_lastcloakpkt.dStartTime - qIMsg_cloak.dStopTime;
                                                                     if (deltaT_CloakKeephigh_afterPacketEnd <= 0.525 && deltaT_CloakKeephigh_afterPacketEnd >= 0.475)
-                                                                        testObj_tCloak.UpdateTestResult(TestResult.Pass);
+                                                                        testObj_tCloak.UpdateTestResult(TestResult.PASS);
                                                                     else
-                                                                        testObj_tCloak.UpdateTestResult(TestResult.Fail);
+                                                                        testObj_tCloak.UpdateTestResult(TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testObj_tCloak, qIMsg_lastcloakpkt, "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(qIMsg_cloak.dStopTime, Units.Milliseconds) + " and next EOP start time " + StaticHelpers.FormatTime(qIMsg_lastcloakpkt.dStartTime, Units.Milliseconds) + " is " + StaticHelpers.FormatTime(deltaT_CloakKeephigh_afterPacketEnd, Units.Milliseconds));
                                                                     testobj.AddTest(testObj_tCloak);
                                                                 }

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                             // rather than Fail.
                             if (d_Delay == 0.5)
                             {
-                                clock1_test.UpdateTestResult(TestResult.Pass);
+                                clock1_test.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(clock1_test, QIMSG_EOP, "SRQ/Cloakl packet with 500ms delay configuration was found at " + StaticHelpers.FormatTime(QIMSG_EOP.dStartTime, Units.mS));
                                 testobj.AddTest(clock1_test);
                                 QIPhaseControl qIPhase_cloakPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                         if (qIMsgElement1 != null && qIMsgElement1.ParamValue == 0x02)
                                         {
                                             // EOP with cloak reason code as thermally constrained
-                                            eop_test.UpdateTestResult(TestResult.Pass);
+                                            eop_test.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(eop_test, eopmsg, "EOP with Cloak:Thermally constrained was found at " + StaticHelpers.FormatTime(eopmsg.dStartTime, Units.mS));
                                             testobj.AddTest(eop_test);
                                             // Collects every CLOAK_PHASE_2 phase that holds an EPT
@@ -188,9 +188,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                         // passes, anything longer fails. No lower bound is
                                                                         // checked, so a negative gap would also pass.
                                                                         if (dTerminate <= 0.028)
-                                                                            tterminate_test.UpdateTestResult(TestResult.Pass);
+                                                                            tterminate_test.UpdateTestResult(TestResult.PASS);
                                                                         else
-                                                                            tterminate_test.UpdateTestResult(TestResult.Fail);
+                                                                            tterminate_test.UpdateTestResult(TestResult.FAIL);
                                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tterminate_test, piMsg.GlobalPktIndex, eopmsgnext.dStopTime, piMsg.dStartTime,
                                                                             "Measured tTerminate at " + StaticHelpers.FormatTime(piMsg.dStartTime, Units.mS) +
                                                                             " is " + StaticHelpers.FormatTime(dTerminate, Units.mS));
@@ -211,9 +211,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                     // Accepts 500 ms plus or minus 25 ms, both ends
                                                                     // inclusive. Example: 0.510 s passes, 0.530 s fails.
                                                                     if (dt >= 0.475 && dt <= 0.525)
-                                                                        tCloak_test.UpdateTestResult(TestResult.Pass);
+                                                                        tCloak_test.UpdateTestResult(TestResult.PASS);
                                                                     else
-                                                                        tCloak_test.UpdateTestResult(TestResult.Fail);
+                                                                        tCloak_test.UpdateTestResult(TestResult.FAIL);
 
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tCloak_test, datarecvnext.GlobalPktIndex, eopmsgnext.dStopTime, datarecvnext.dStartTime,
                                                                         "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(eopmsgnext.dStopTime, Units.mS) +
@@ -228,9 +228,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                     // with the same 475 to 525 ms window as above.
                                                                     dt = datarecvnext.dStartTime - eop_pkt.dStopTime;
                                                                     if (dt >= 0.475 && dt <= 0.525)
-                                                                        tCloak_test.UpdateTestResult(TestResult.Pass);
+                                                                        tCloak_test.UpdateTestResult(TestResult.PASS);
                                                                     else
-                                                                        tCloak_test.UpdateTestResult(TestResult.Fail);
+                                                                        tCloak_test.UpdateTestResult(TestResult.FAIL);
 
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tCloak_test, datarecvnext.GlobalPktIndex, eop_pkt.dStopTime, datarecvnext.dStartTime,
                                                                         "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(eop_pkt.dStopTime, Units.mS) +

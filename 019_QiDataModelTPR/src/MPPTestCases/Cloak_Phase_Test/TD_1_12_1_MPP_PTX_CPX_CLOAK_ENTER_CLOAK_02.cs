@@ -128,7 +128,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                             // value sends the check down the errored branch.
                             if (value == 0.5) //Should reset to 0.5 
                             {
-                                ResultSRQcloak.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                ResultSRQcloak.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResultSRQcloak, msg, "SRQ/Cloakl packet with 500ms delay configuration was found at " +
                                      StaticHelpers.FormatTime(msg.dStartTime, Units.Units_ms));
 
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                         QIMsgElement Mel2 = eopwithcloak.iMsgElements.GetMsgElement(MsgDecodedEnum.Time_Cloak);
                                         if (Mel2 != null && Mel2.ParamValue == 4)
                                         {
-                                            EOPWithCloak.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                            EOPWithCloak.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(EOPWithCloak, eopwithcloak, "EOP with Cloak:Coex Mitigation was found at " +
                                                 StaticHelpers.FormatTime(eopwithcloak.dStartTime, Units.Units_ms));
                                             testobj.AddTest(EOPWithCloak);
@@ -212,9 +212,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                         // response ending at 1.000 s and a detach at 1.025 s
                                                                         // gives 25 ms, which passes.
                                                                         if (detachTime1 <= 0.028)
-                                                                            tTerminate.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                                                            tTerminate.UpdateTestResult(TestResult.PASS);
                                                                         else
-                                                                            tTerminate.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                                                            tTerminate.UpdateTestResult(TestResult.FAIL);
                                                                         // The mapped time span runs from the response end to
                                                                         // the detach start, which is the interval being
                                                                         // measured.
@@ -236,9 +236,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                     delta = nextEOPMsg_prev.dStartTime - cloakEOPmsgResp0.dStopTime;
                                                                     //Verify time difference between EOP and Cloak
                                                                     if (delta >= 0.475 && delta <= 0.525)
-                                                                        tCloak.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                                                        tCloak.UpdateTestResult(TestResult.PASS);
                                                                     else
-                                                                        tCloak.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                                                        tCloak.UpdateTestResult(TestResult.FAIL);
                                                                     // tCloak passes within 500 ms ± 25 ms. For example,
                                                                     // a stop at 1.200 s and a renegotiate at 1.710 s
                                                                     // gives 510 ms, which passes.
@@ -257,10 +257,10 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                                                                                //Verify time difference between EOP and Cloak
                                                                     if (delta >= 0.475 && delta <= 0.525)
                                                                         tCloak.UpdateTestResult
-                                                                            (TestResult.TEST_RESULT_PASS);
+                                                                            (TestResult.PASS);
                                                                     else
                                                                         tCloak.UpdateTestResult
-                                                                            (TestResult.TEST_RESULT_FAIL);
+                                                                            (TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tCloak, nextEOPMsg_prev.GlobalPktIndex,
                                                                         nextEOPMsg_prev.dStartTime, cloakEOPmsg.dStopTime,
                                                                         "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(cloakEOPmsg.dStopTime, Units.Units_ms) +

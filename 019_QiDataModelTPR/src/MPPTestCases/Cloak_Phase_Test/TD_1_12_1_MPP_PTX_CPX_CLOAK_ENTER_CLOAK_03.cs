@@ -112,7 +112,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                         }
                         else if (msg_SRQ_cloakl_REQ_CLAOK_DELAY.DecodedVal == 0.5)
                         {
-                            mpp1_TP12_1_SRC_Cloakl_Delay_OBJ.UpdateTestResult(TestResult.Pass);
+                            mpp1_TP12_1_SRC_Cloakl_Delay_OBJ.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(mpp1_TP12_1_SRC_Cloakl_Delay_OBJ, msg_SRQ_cloakl, "SRQ/Cloakl packet with 500ms delay configuration was found at " + StaticHelpers.FormatTime(msg_SRQ_cloakl.dStartTime));
                             QIPhaseControl qIphase_Cloak = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT_Phase_Control_Phase, 0, 0, MsgType.MPP_BINARY_660KHZ, 0);
                             if (qIphase_Cloak != null)
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                     {
                                         int i;
 
-                                        mpp1_TP12_1_EOP_Cloak_EndOf_Charge_OBJ.UpdateTestResult(TestResult.Pass);
+                                        mpp1_TP12_1_EOP_Cloak_EndOf_Charge_OBJ.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(mpp1_TP12_1_EOP_Cloak_EndOf_Charge_OBJ, msg_Cloak_EOP, "EOP with Cloak:End of Charge was found at " + StaticHelpers.FormatTime(msg_Cloak_EOP.dStartTime));
                                         testobj.AddTest(mpp1_TP12_1_EOP_Cloak_EndOf_Charge_OBJ);
 
@@ -175,9 +175,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                     // 0.020, which is within 0.028 and passes.
                                                                     double TimeDifference = msg_PT_SS.dStartTime - msg_Cloak_New_EOP_REASON_FIELD.dStopTime;//re attach
                                                                     if (TimeDifference <= 0.028)
-                                                                        mpp1_TP12_1_tTerminate_OBJ.UpdateTestResult(TestResult.Pass);
+                                                                        mpp1_TP12_1_tTerminate_OBJ.UpdateTestResult(TestResult.PASS);
                                                                     else
-                                                                        mpp1_TP12_1_tTerminate_OBJ.UpdateTestResult(TestResult.Fail);
+                                                                        mpp1_TP12_1_tTerminate_OBJ.UpdateTestResult(TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(mpp1_TP12_1_tTerminate_OBJ, msg_PT_SS.GlobalPktIndex, msg_Cloak_New_EOP_REASON_FIELD.dStopTime, msg_PT_SS.dStartTime,
                                                                         "Measured tTerminate at " + StaticHelpers.FormatTime(msg_PT_SS.dStartTime) +
                                     " is " + StaticHelpers.FormatTime(TimeDifference));
@@ -195,9 +195,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                 // Allows 0.5 s plus or minus 25 ms. For example, a
                                                                 // gap of 0.490 passes and 0.530 fails.
                                                                 if (TimeDifference_EOP_OR_EOP_Cloak >= 0.475 && TimeDifference_EOP_OR_EOP_Cloak <= 0.525)
-                                                                    mpp1_TP12_1_tCloak_OBJ.UpdateTestResult(TestResult.Pass);
+                                                                    mpp1_TP12_1_tCloak_OBJ.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    mpp1_TP12_1_tCloak_OBJ.UpdateTestResult(TestResult.Fail);
+                                                                    mpp1_TP12_1_tCloak_OBJ.UpdateTestResult(TestResult.FAIL);
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(mpp1_TP12_1_tCloak_OBJ, prevEOP,
                                                                     "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(msg_Cloak_New_EOP_REASON_FIELD.dStopTime) +
                                                                     " and next EOP start time " + StaticHelpers.FormatTime(prevEOP.dStartTime) + " is " + StaticHelpers.FormatTime(TimeDifference_EOP_OR_EOP_Cloak));
@@ -210,9 +210,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                 // 475 and 525, unlike the 0.475 to 0.525 second
                                                                 // window used in the branch above.
                                                                 if (TimeDifference_EOP_OR_EOP_Cloak >= (.475 * Math.Pow(10, 3)) && TimeDifference_EOP_OR_EOP_Cloak <= (.525 * Math.Pow(10, 3)))
-                                                                    mpp1_TP12_1_tCloak_OBJ.UpdateTestResult(TestResult.Pass);
+                                                                    mpp1_TP12_1_tCloak_OBJ.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    mpp1_TP12_1_tCloak_OBJ.UpdateTestResult(TestResult.Fail);
+                                                                    mpp1_TP12_1_tCloak_OBJ.UpdateTestResult(TestResult.FAIL);
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(mpp1_TP12_1_tCloak_OBJ, prevEOP.GlobalPktIndex, prevEOP.dStartTime, msg_Cloak_New_EOP.dStopTime,
                                                                     "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(msg_Cloak_New_EOP.dStopTime) +
                                                                     " and next EOP start time " + StaticHelpers.FormatTime(prevEOP.dStartTime) + " is " + StaticHelpers.FormatTime(TimeDifference_EOP_OR_EOP_Cloak));

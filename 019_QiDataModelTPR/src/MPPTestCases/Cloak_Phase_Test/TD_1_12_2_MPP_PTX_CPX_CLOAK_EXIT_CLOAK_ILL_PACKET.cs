@@ -99,7 +99,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                     {
                         // The cloak phase passes as soon as it is found, before any later step is
                         // checked.
-                        tr2.UpdateTestResult(TestResult.Pass);
+                        tr2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(tr2);
 
                         // The search for the ping phase starts at the cloak phase index and passes
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                         // though the result text reads "<28ms".
                                         if (tTerminate <= 0.028)
                                         {
-                                            tr4.UpdateTestResult(TestResult.Pass);
+                                            tr4.UpdateTestResult(TestResult.PASS);
                                             // The text reports the stop time of the last ping, not
                                             // the measured difference, formatted in microseconds.
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tr4, PTxIllegalBytes_o.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + StaticHelpers.FormatTime(PTxIllegalBytes_o.Last().dStopTime, Units.microSecond));
@@ -147,21 +147,21 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                         }
                                         else
                                         {
-                                            tr4.UpdateTestResult(TestResult.Fail);
+                                            tr4.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tr4, PTxIllegalBytes_o.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + StaticHelpers.FormatTime(PTxIllegalBytes_o.Last().dStopTime, Units.microSecond));
                                             testobj.AddTest(tr4);
                                         }
                                     }
                                     else
                                     {
-                                        tr4.UpdateTestResult(TestResult.Fail);
+                                        tr4.UpdateTestResult(TestResult.FAIL);
                                         tr4.UpdateTestDesc("PTx failed to detach after sending Illegal packet");
                                         testobj.AddTest(tr4);
                                     }                                    
                                 }
                                 else
                                 {
-                                    tr2.UpdateTestResult(TestResult.Fail);
+                                    tr2.UpdateTestResult(TestResult.FAIL);
                                     tr2.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet");
                                     testobj.AddTest(tr2);
                                 }
@@ -275,7 +275,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                     var Phase2_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CloakPhase, 0, 0, MsgType.Autonomous);
                     if (Phase2_o != null)
                     {
-                        tr2.UpdateTestResult(TestResult.Pass);
+                        tr2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(tr2);
 
                         // The phase is searched as Negotiation with NegoReq messages, starting at
@@ -302,20 +302,20 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                         // The limit is inclusive, so 0.028 s passes.
                                         if (tTerminate <= 0.028)
                                         {
-                                            tr4.UpdateTestResult(TestResult.Pass);
+                                            tr4.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tr4, PTxIllegalBytes_o.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + StaticHelpers.FormatTime(PTxIllegalBytes_o.Last().dStopTime, Units.microSecond));
                                             testobj.AddTest(tr4);
                                         }
                                         else
                                         {
-                                            tr4.UpdateTestResult(TestResult.Fail);
+                                            tr4.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tr4, PTxIllegalBytes_o.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + StaticHelpers.FormatTime(PTxIllegalBytes_o.Last().dStopTime, Units.microSecond));
                                             testobj.AddTest(tr4);
                                         }
                                     }
                                     else
                                     {
-                                        tr4.UpdateTestResult(TestResult.Fail);
+                                        tr4.UpdateTestResult(TestResult.FAIL);
                                         tr4.UpdateTestDesc("PTx failed to detach after sending Illegal packet");
                                         testobj.AddTest(tr4);
                                     }                                    
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                 {
                                     // With no firmware assertion, tr2 is added again as a fail,
                                     // alongside its earlier pass.
-                                    tr2.UpdateTestResult(TestResult.Fail);
+                                    tr2.UpdateTestResult(TestResult.FAIL);
                                     tr2.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet");
                                     testobj.AddTest(tr2);
                                 }
@@ -436,7 +436,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                     var Phase2_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CloakPhase, 0, 0, MsgType.Autonomous);
                     if (Phase2_o != null)
                     {
-                        tr2.UpdateTestResult(TestResult.Pass);
+                        tr2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(tr2);
 
                         // The 360 kHz phase is searched again, this time from the cloak phase
@@ -463,20 +463,20 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                         // The limit is inclusive, so 0.028 s passes.
                                         if (tTerminate <= 0.028)
                                         {
-                                            tr4.UpdateTestResult(TestResult.Pass);
+                                            tr4.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tr4, PTxIllegalBytes_o.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + StaticHelpers.FormatTime(PTxIllegalBytes_o.Last().dStopTime, Units.microSecond));
                                             testobj.AddTest(tr4);
                                         }
                                         else
                                         {
-                                            tr4.UpdateTestResult(TestResult.Fail);
+                                            tr4.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tr4, PTxIllegalBytes_o.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + StaticHelpers.FormatTime(PTxIllegalBytes_o.Last().dStopTime, Units.microSecond));
                                             testobj.AddTest(tr4);
                                         }
                                     }
                                     else
                                     {
-                                        tr4.UpdateTestResult(TestResult.Fail);
+                                        tr4.UpdateTestResult(TestResult.FAIL);
                                         tr4.UpdateTestDesc("PTx failed to detach after sending Illegal packet");
                                         testobj.AddTest(tr4);
                                     }                                    
@@ -485,7 +485,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                 {
                                     // With no firmware assertion, tr2 is added again as a fail,
                                     // even though it was added earlier as a pass.
-                                    tr2.UpdateTestResult(TestResult.Fail);
+                                    tr2.UpdateTestResult(TestResult.FAIL);
                                     tr2.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet");
                                     testobj.AddTest(tr2);
                                 }

@@ -142,7 +142,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                     var illseq = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.S_Cloak, 0, 0, MsgType.Ready);
                     if (illseq != null)
                     {
-                        subtest2.UpdateTestResult(TestResult.Pass);
+                        subtest2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(subtest2);
 
                         // The search starts at the cloak index and asks for two IllegalPacket
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                             // message text reads "<28ms".
                             if (tTerminate <= 0.028)
                             {
-                                subtest4.UpdateTestResult(TestResult.Pass);
+                                subtest4.UpdateTestResult(TestResult.PASS);
                                 // The reported time is the stop time of the last illegal packet,
                                 // not the measured difference.
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest4, IllegalPkts.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + StaticHelpers.FormatTime(IllegalPkts.Last().dStopTime));
@@ -185,14 +185,14 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                             }
                             else
                             {
-                                subtest4.UpdateTestResult(TestResult.Fail);
+                                subtest4.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest4, IllegalPkts.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + StaticHelpers.FormatTime(IllegalPkts.Last().dStopTime));
                                 testobj.AddTest(subtest4);
                             }
                         }
                         else
                         {
-                            subtest4.UpdateTestResult(TestResult.Fail);
+                            subtest4.UpdateTestResult(TestResult.FAIL);
                             subtest4.UpdateTestDesc("PTx failed to detach after sending Illegal packet");
                             testobj.AddTest(subtest4);
                         }
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                 {
                                     // This branch is reached when buFWmsg is null, but it records
                                     // the result under subtest2.
-                                    subtest2.UpdateTestResult(TestResult.Fail);
+                                    subtest2.UpdateTestResult(TestResult.FAIL);
                                     subtest2.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet");
                                     testobj.AddTest(subtest2);
                                 }

@@ -135,7 +135,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                     var illseq = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.S_Cloak, 0, 0, MsgType.Ready);
                     if (illseq != null)
                     {
-                        subtest2.UpdateTestResult(TestResult.Pass);
+                        subtest2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(subtest2);
 
                         // Asks for two IllegalPacket1 messages in the 369 kHz phase after the
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                             // The limit is inclusive, so exactly 28 ms passes.
                             if (tTerminate <= 0.028)
                             {
-                                subtest4.UpdateTestResult(TestResult.Pass);
+                                subtest4.UpdateTestResult(TestResult.PASS);
                                 // The reported time is the stop time of the last illegal packet,
                                 // not tTerminate.
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest4, IllegalPkts.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + StaticHelpers.FormatTime(IllegalPkts.Last().dStopTime));
@@ -175,14 +175,14 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                             }
                             else
                             {
-                                subtest4.UpdateTestResult(TestResult.Fail);
+                                subtest4.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest4, IllegalPkts.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + StaticHelpers.FormatTime(IllegalPkts.Last().dStopTime));
                                 testobj.AddTest(subtest4);
                             }
                         }
                         else
                         {
-                            subtest4.UpdateTestResult(TestResult.Fail);
+                            subtest4.UpdateTestResult(TestResult.FAIL);
                             subtest4.UpdateTestDesc("PTx failed to detach after sending Illegal packet");
                             testobj.AddTest(subtest4);
                         }
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                 {
                                     // This branch is reached when buFWmsg is null, and it records
                                     // the result under subtest2.
-                                    subtest2.UpdateTestResult(TestResult.Fail);
+                                    subtest2.UpdateTestResult(TestResult.FAIL);
                                     subtest2.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet");
                                     testobj.AddTest(subtest2);
                                 }

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 					var CPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CP, 0, 0, MsgType.Q_CLOAKxx, 0);
 					if (CPhase != null)
 					{
-						Test2.UpdateTestResult(TestResult.Pass);
+						Test2.UpdateTestResult(TestResult.PASS);
 						testobj.AddTest(Test2);
 						// Searches after the cloak phase for the phase that holds the Q_MPTxID
 						// packets, which are treated as illegal here.
@@ -96,27 +96,27 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 										double dur = disconphase.qIMsgs.Find(x => x.msgType == MsgType.Q_CLOAKSTOP).dStopTime - illlegalpackets.Last().dStopTime;
 										if (dur <= 0.028)
 										{
-											Test4.UpdateTestResult(TestResult.Pass);
+											Test4.UpdateTestResult(TestResult.PASS);
 											ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test4, illlegalpackets.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + StaticHelpers.FormatTime(illlegalpackets.Last().dStopTime, Units.SECOND));
 											testobj.AddTest(Test4);
 										}
 										else
 										{
-											Test4.UpdateTestResult(TestResult.Fail);
+											Test4.UpdateTestResult(TestResult.FAIL);
 											ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test4, illlegalpackets.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + StaticHelpers.FormatTime(illlegalpackets.Last().dStopTime, Units.SECOND));
 											testobj.AddTest(Test4);
 										}
 									}
 									else
 									{
-										Test4.UpdateTestResult(TestResult.Fail);
+										Test4.UpdateTestResult(TestResult.FAIL);
 										Test4.UpdateTestDesc("PTx failed to detach after sending Illegal packet");
 										testobj.AddTest(Test4);
 									}
 								}
 								else
 								{
-									Test2.UpdateTestResult(TestResult.Fail);
+									Test2.UpdateTestResult(TestResult.FAIL);
 									Test2.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet");
 									testobj.AddTest(Test2);
 								}

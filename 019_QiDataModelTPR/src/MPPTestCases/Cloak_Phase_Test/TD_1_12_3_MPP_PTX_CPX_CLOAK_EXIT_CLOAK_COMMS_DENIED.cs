@@ -68,7 +68,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 							// check, not a fail.
 							if (EOPmsg.ParamValue == 0)
 							{
-								Test2.UpdateTestResult(TestResult.Pass);
+								Test2.UpdateTestResult(TestResult.PASS);
 								ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test2, Ncostarttim, "EOP with Cloak reason/Genric was found at " + StaticHelpers.FormatTime(Ncostarttim.dStartTime));
 								testobj.AddTest(Test2);
 								var responsemessage = ObjComm.obj_MPPhelper.GetQImessageResponse(CPhase.qIMsgs, Ncostarttim, MsgDecodedEnum.Q_PRMDATACARD);

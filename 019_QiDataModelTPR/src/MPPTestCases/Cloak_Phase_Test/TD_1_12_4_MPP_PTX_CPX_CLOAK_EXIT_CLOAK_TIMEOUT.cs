@@ -82,9 +82,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 							// which passes. The bound is strict, so exactly 0.25 s fails.
 							double dur = shutDown.dStopTime - Cloaktmeout.dStartTime;
 							if (dur > 0.25)
-								Test3.UpdateTestResult(TestResult.Pass);
+								Test3.UpdateTestResult(TestResult.PASS);
 							else
-								Test3.UpdateTestResult(TestResult.Fail);
+								Test3.UpdateTestResult(TestResult.FAIL);
 							ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test3, Cloaktmeout.GlobalPktIndex, Cloaktmeout.dStartTime, shutDown.dStopTime, "tCLoackTimeout" + StaticHelpers.FormatTime(dur));
 							testobj.AddTest(Test3);
 							QIPhaseControl detachPhase = null;
@@ -104,12 +104,12 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 							if (WC2phase == null)
 							{
 								Test4.UpdateTestDesc("PT phase was not found after Cloakexit sequence ");
-								Test4.UpdateTestResult(TestResult.Fail);
+								Test4.UpdateTestResult(TestResult.FAIL);
 							}
 							else
 							{
 								Test4.UpdateTestDesc("PT phase was found after Cloakexit sequence ");
-								Test4.UpdateTestResult(TestResult.Pass);
+								Test4.UpdateTestResult(TestResult.PASS);
 							}
 
 							testobj.AddTest(Test4);

@@ -92,12 +92,12 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                     var XCEmsg = phsnext.qIMsgs.Find(x => x.msgType == MsgType.MSG_SS_360);
                                     if (XCEmsg != null)
                                     {
-                                        subTest6.UpdateTestResult(TestResult.Pass);
+                                        subTest6.UpdateTestResult(TestResult.PASS);
                                         subTest6.UpdateTestDesc("PT phase after cloak Exit Sequence was found", -1);
                                     }
                                     else
                                     {
-                                        subTest6.UpdateTestResult(TestResult.Fail);
+                                        subTest6.UpdateTestResult(TestResult.FAIL);
                                         subTest6.UpdateTestDesc("XCE packet was not found in PT phase", -1);
                                     }
                                 }
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                     subTest6.UpdateTestDesc("PT phase after cloak Exit Sequence was not found, verify & rerun", -1);
                                     // A missing PT phase after exit is recorded as Fail, not
                                     // NotTested, unlike the earlier missing-phase branches.
-                                    subTest6.UpdateTestResult(TestResult.Fail);
+                                    subTest6.UpdateTestResult(TestResult.FAIL);
                                 }
                                 testobj.AddTest(subTest6);
                             }

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                     if (SRQ_CloakLow != null)
                     {
 
-                        subTest1.UpdateTestResult(TestResult.Pass);
+                        subTest1.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(subTest1);
                     }
                     else
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                     if (SRQ_detect != null)
                     {
 
-                        subTest2.UpdateTestResult(TestResult.Pass);
+                        subTest2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(subTest2);
                     }
                     else
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                             // in that case.
                             if (EOPCount.Count == 5)
                             {
-                                subTest3.UpdateTestResult(TestResult.Pass);
+                                subTest3.UpdateTestResult(TestResult.PASS);
                                 testobj.AddTest(subTest3);
                                 // Both timing checks take the full message list of the capture as
                                 // well as the cloak sequence.

@@ -115,7 +115,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Notexecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
 
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 QIPhaseControl QIphase_PT_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_STD_FiftyPercentDutyCycle, QIphase_PT_128.index, 0, MsgType.Quantitative_UFOMessage);
                 if (QIphase_PT_360 != null)
                 {
-                    Modulation_frames.UpdateTestResult(TestResult.Passed);
+                    Modulation_frames.UpdateTestResult(TestResult.PASS);
                     Modulation_frames.UpdateTestDesc("", -1);
                     testobj.AddTest(Modulation_frames);
 
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         .Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < QIphase_PT_128.qIMsgs.First().dStartTime), 312.5, EloadMode.Actual);
                     if (loadchangeMsg != null)
                     {
-                        ASK_response_OP.UpdateTestResult(TestResult.Passed);
+                        ASK_response_OP.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ASK_response_OP, loadchangeMsg, "Load current " + current_1 + "mA is applied at " + StaticHelpers.FormatTime(loadchangeMsg.dStartTime));
                         testobj.AddTest(ASK_response_OP);
 
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             int j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(Power_level_15_stable, FilteredMessages, 3, 5);
                             if (j > 0)
                             {
-                                Power_level_15_stable.UpdateTestResult(TestResult.Passed);
+                                Power_level_15_stable.UpdateTestResult(TestResult.PASS);
                                 // The report mapping is skipped if no filtered message has the
                                 // returned index. The row still counts as passed.
                                 QIMsg pTestMessage = FilteredMessages.Find(x => x.iMsgInd == j);
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 // This load step is only marked as passed after stability at the
                                 // previous load is confirmed. Its row is added after that
                                 // stability row.
-                                ASK_response_15.UpdateTestResult(TestResult.Passed);
+                                ASK_response_15.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ASK_response_15, loadchange_625mA, "Load current " + 625 + "mA applied at " + StaticHelpers.FormatTime(loadchange_625mA.dStartTime));
                                 testobj.AddTest(ASK_response_15);
 
@@ -211,13 +211,13 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                     j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(increased_power_stable, FilteredMessages, 3, 5);
                                     if (j > 0)
                                     {
-                                        increased_power_stable.UpdateTestResult(TestResult.Passed);
+                                        increased_power_stable.UpdateTestResult(TestResult.PASS);
                                         pTestMessage = FilteredMessages.Find(x => x.iMsgInd == j);
                                         if (pTestMessage != null)
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(increased_power_stable, pTestMessage, "Power level stable operating point found at " + StaticHelpers.FormatTime(pTestMessage.dStartTime));
                                         testobj.AddTest(increased_power_stable);
 
-                                        ASK_response_75.UpdateTestResult(TestResult.Passed);
+                                        ASK_response_75.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ASK_response_75, loadchange_536mA, "Load current " + 536 + "mA applied at " + StaticHelpers.FormatTime(loadchange_536mA.dStartTime));
                                         testobj.AddTest(ASK_response_75);
 
@@ -229,13 +229,13 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                             j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(restored_power_stable, FilteredMessages, 3, 5);
                                             if (j > 0)
                                             {
-                                                restored_power_stable.UpdateTestResult(TestResult.Passed);
+                                                restored_power_stable.UpdateTestResult(TestResult.PASS);
                                                 pTestMessage = FilteredMessages.Find(x => x.iMsgInd == j);
                                                 if (pTestMessage != null)
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(restored_power_stable, pTestMessage, "Power level stable operating point found at " + StaticHelpers.FormatTime(pTestMessage.dStartTime));
                                                 testobj.AddTest(restored_power_stable);
 
-                                                ASK_response_30.UpdateTestResult(TestResult.Passed);
+                                                ASK_response_30.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ASK_response_30, loadchange_1071mA, "Load current " + 1071 + "mA applied at " + StaticHelpers.FormatTime(loadchange_1071mA.dStartTime));
                                                 testobj.AddTest(ASK_response_30);
 
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                                 j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(post_power_stable, FilteredMessages, 3, 5);
                                                 if (j > 0)
                                                 {
-                                                    post_power_stable.UpdateTestResult(TestResult.Passed);
+                                                    post_power_stable.UpdateTestResult(TestResult.PASS);
                                                     pTestMessage = FilteredMessages.Find(x => x.iMsgInd == j);
                                                     if (pTestMessage != null)
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(post_power_stable, pTestMessage, "Power level stable operating point found at " + StaticHelpers.FormatTime(pTestMessage.dStartTime));
@@ -257,28 +257,28 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                                     // Stability failures are marked Failed. A load
                                                     // change that is missing is marked Notexecuted
                                                     // instead, because the step never happened.
-                                                    post_power_stable.UpdateTestResult(TestResult.Failed);
+                                                    post_power_stable.UpdateTestResult(TestResult.FAIL);
                                                     post_power_stable.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun", -1);
                                                     testobj.AddTest(post_power_stable);
                                                 }
                                             }
                                             else
                                             {
-                                                restored_power_stable.UpdateTestResult(TestResult.Failed);
+                                                restored_power_stable.UpdateTestResult(TestResult.FAIL);
                                                 restored_power_stable.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun", -1);
                                                 testobj.AddTest(restored_power_stable);
                                             }
                                         }
                                         else
                                         {
-                                            ASK_response_30.UpdateTestResult(TestResult.Notexecuted);
+                                            ASK_response_30.UpdateTestResult(TestResult.NOT_EXECUTED);
                                             ASK_response_30.UpdateTestDesc("Load current 1071mA was not applied, verify setup and rerun", -1);
                                             testobj.AddTest(ASK_response_30);
                                         }
                                     }
                                     else
                                     {
-                                        increased_power_stable.UpdateTestResult(TestResult.Failed);
+                                        increased_power_stable.UpdateTestResult(TestResult.FAIL);
                                         increased_power_stable.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun", -1);
                                         testobj.AddTest(increased_power_stable);
 
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 }
                                 else
                                 {
-                                    ASK_response_75.UpdateTestResult(TestResult.Notexecuted);
+                                    ASK_response_75.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     ASK_response_75.UpdateTestDesc("Load current 536mA was not applied, verify setup and rerun", -1);
                                     testobj.AddTest(ASK_response_75);
                                 }
@@ -294,35 +294,35 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             }
                             else
                             {
-                                Power_level_15_stable.UpdateTestResult(TestResult.Failed);
+                                Power_level_15_stable.UpdateTestResult(TestResult.FAIL);
                                 Power_level_15_stable.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun", -1);
                                 testobj.AddTest(Power_level_15_stable);
                             }
                         }
                         else
                         {
-                            ASK_response_15.UpdateTestResult(TestResult.Notexecuted);
+                            ASK_response_15.UpdateTestResult(TestResult.NOT_EXECUTED);
                             ASK_response_15.UpdateTestDesc("Load current " + 625 + "mA was not applied, verify setup and rerun", -1);
                             testobj.AddTest(ASK_response_15);
                         }
                     }
                     else
                     {
-                        ASK_response_OP.UpdateTestResult(TestResult.Notexecuted);
+                        ASK_response_OP.UpdateTestResult(TestResult.NOT_EXECUTED);
                         ASK_response_OP.UpdateTestDesc("Load current " + current_1 + "mA was not applied, verify setup and rerun", -1);
                         testobj.AddTest(ASK_response_OP);
                     }
                 }
                 else
                 {
-                    Modulation_frames.UpdateTestResult(TestResult.Notexecuted);
+                    Modulation_frames.UpdateTestResult(TestResult.NOT_EXECUTED);
                     Modulation_frames.UpdateTestDesc("360KHz PTPhase packet sequence was not found, Verify setup and rerun", -1);
                     testobj.AddTest(Modulation_frames);
                 }
             }
             else
             {
-                Modulation_frames.UpdateTestResult(TestResult.Notexecuted);
+                Modulation_frames.UpdateTestResult(TestResult.NOT_EXECUTED);
                 Modulation_frames.UpdateTestDesc("128KHz PTphase packet sequence was not found, Verify setup and rerun", -1);
                 testobj.AddTest(Modulation_frames);
             }

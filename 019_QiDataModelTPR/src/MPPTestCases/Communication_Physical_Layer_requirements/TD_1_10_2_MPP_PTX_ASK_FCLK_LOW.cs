@@ -127,13 +127,13 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     .Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs, 1071, EloadMode.Actual);
                     if (loadchangeMsg != null)
                     {
-                        power_setcheck.UpdateTestResult(TestResult.Passed);
+                        power_setcheck.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(power_setcheck, loadchangeMsg, "Load current changed 1071mA at " + StaticHelpers.FormatTime(loadchangeMsg.dStartTime));
                         testobj.AddTest(power_setcheck);
                     }
                     else
                     {
-                        power_setcheck.UpdateTestResult(TestResult.Notexecuted);
+                        power_setcheck.UpdateTestResult(TestResult.NOT_EXECUTED);
                         power_setcheck.UpdateTestDesc("Load current change 1071mA not found, verify setup and rerun", -1);
                         testobj.AddTest(power_setcheck);
                     }
@@ -146,20 +146,20 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         if (validatemessage.MPP_FCLR == 1)
                         {
                             MF_TEST.UpdateTestDesc("Configured Fclk to 1.9 KHz", -1);
-                            MF_TEST.UpdateTestResult(TestResult.Passed);
+                            MF_TEST.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(MF_TEST);
                         }
                         else
                         {
                             MF_TEST.UpdateTestDesc("Configure Fclk value was not 1.9 KHz", -1);
-                            MF_TEST.UpdateTestResult(TestResult.Failed);
+                            MF_TEST.UpdateTestResult(TestResult.FAIL);
                         testobj.AddTest(MF_TEST);
                         }
                     }
                     else
                     {
                         MF_TEST.UpdateTestDesc("Tester unable to measure Fclk", -1);
-                        MF_TEST.UpdateTestResult(TestResult.Notexecuted);
+                        MF_TEST.UpdateTestResult(TestResult.NOT_EXECUTED);
                         testobj.AddTest(MF_TEST);
                     }
 
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             int j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(PT_OPPoint_TEST, FilteredMessages_360, 3, 10);
                             if (j > 0)
                             {
-                                PT_OPPoint_TEST.UpdateTestResult(TestResult.Passed);
+                                PT_OPPoint_TEST.UpdateTestResult(TestResult.PASS);
                                 QIMsg pTestMessage = FilteredMessages_360.Find(x => x.iMsgInd == j);
                                 if (pTestMessage != null)
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PT_OPPoint_TEST, pTestMessage, "Power level stable operating point found at " + StaticHelpers.FormatTime(pTestMessage.dStartTime));
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 double dVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RealTimeParameters.Vrect, pTestMessage.dStartTime, 0.01);
                                 // The Vrect reading is treated as volts, with a pass limit of at
                                 // least 13.7.
-                                vrect_power_TEST.UpdateTestResult(dVrect >= 13.7 ? TestResult.Passed : TestResult.Failed);
+                                vrect_power_TEST.UpdateTestResult(dVrect >= 13.7 ? TestResult.PASS : TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(vrect_power_TEST, pTestMessage.GlobalPktIndex, pTestMessage.dStartTime, pTestMessage.dStartTime + 0.01, "Measured Vrect is " + StaticHelpers.FormatVolt(dVrect, Units.milli, 3));
                                 testobj.AddTest(vrect_power_TEST);
 
@@ -197,27 +197,27 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 // 14.67 W, which passes the 14.6 W limit. A Vrect pass therefore
                                 // implies a Prect pass.
                                 double dPrect = dVrect * 1071 / 1000;
-                                prect_power_TEST.UpdateTestResult(dPrect >= 14.6 ? TestResult.Passed : TestResult.Failed);
+                                prect_power_TEST.UpdateTestResult(dPrect >= 14.6 ? TestResult.PASS : TestResult.FAIL);
                                 prect_power_TEST.UpdateTestDesc("Measured Prect is" + StaticHelpers.FormatPower(dPrect), -1);
                                 testobj.AddTest(prect_power_TEST);
                             }
                             else
                             {
-                                PT_OPPoint_TEST.UpdateTestResult(TestResult.Failed);
+                                PT_OPPoint_TEST.UpdateTestResult(TestResult.FAIL);
                                 PT_OPPoint_TEST.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun", -1);
                                 testobj.AddTest(PT_OPPoint_TEST);
                             }
                         }
                         else
                         {
-                            PT_OPPoint_TEST.UpdateTestResult(TestResult.Notexecuted);
+                            PT_OPPoint_TEST.UpdateTestResult(TestResult.NOT_EXECUTED);
                             PT_OPPoint_TEST.UpdateTestDesc("1071mA configuration was failed, Verify setup and rerun", -1);
                             testobj.AddTest(PT_OPPoint_TEST);
                         }
                     }
                     else //if PT point not found report message
                     {
-                        PT_OPPoint_TEST.UpdateTestResult(TestResult.Notexecuted);
+                        PT_OPPoint_TEST.UpdateTestResult(TestResult.NOT_EXECUTED);
                         PT_OPPoint_TEST.UpdateTestDesc("360KHz PTPhase packet sequence was not found, Verify setup and rerun", -1);
                         testobj.AddTest(PT_OPPoint_TEST);
                     }
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 }
                 else //no 360k phase found
                 {
-                    CommunicationTest.UpdateTestResult(TestResult.Notexecuted);
+                    CommunicationTest.UpdateTestResult(TestResult.NOT_EXECUTED);
                     CommunicationTest.UpdateTestDesc("Power transfer phase sequence not found, verify setup and rerun", -1);
                     testobj.AddTest(CommunicationTest);
                 }

@@ -123,14 +123,14 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     AssersionMsg loadRampStrt = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs, 1071, EloadMode.EloadSettingValue, -1);
                     if (loadRampStrt != null)
                     {
-                        Verifyloadcurrent.UpdateTestResult(TestResult.Passed);
+                        Verifyloadcurrent.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Verifyloadcurrent, loadRampStrt, "Load current changed 1071mA at " + StaticHelpers.FormatTime(loadRampStrt.dStartTime));
                         testobj.AddTest(Verifyloadcurrent);
 
                     }
                     else
                     {
-                        Verifyloadcurrent.UpdateTestResult(TestResult.Inconclusive);
+                        Verifyloadcurrent.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Verifyloadcurrent.UpdateTestDesc("Load current change 1071mA not found, verify setup and rerun");
                         testobj.AddTest(Verifyloadcurrent);
                     }
@@ -144,20 +144,20 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         if (asskmsg.MPP_FCLR == 2.00)
                         {
                             VerifyfclkASKdemod.UpdateTestDesc("Configured Fclk to 2.1 KHz");
-                            VerifyfclkASKdemod.UpdateTestResult(TestResult.Passed);
+                            VerifyfclkASKdemod.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(VerifyfclkASKdemod);
                         }
                         else
                         { 
                             VerifyfclkASKdemod.UpdateTestDesc("Configure Fclk value was not 2.1 KHz");
-                            VerifyfclkASKdemod.UpdateTestResult(TestResult.Failed);
+                            VerifyfclkASKdemod.UpdateTestResult(TestResult.FAIL);
                             testobj.AddTest(VerifyfclkASKdemod);
                         }
                     }
                     else
                     {
                         VerifyfclkASKdemod.UpdateTestDesc("Tester unable to measure Fclk");
-                        VerifyfclkASKdemod.UpdateTestResult(TestResult.Inconclusive);
+                        VerifyfclkASKdemod.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testobj.AddTest(VerifyfclkASKdemod);
                     }
 
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             int Imsgind = ObjComm.obj_MPPhelper.IsconsecutiveXCE(VerifyOpeningpoint, msg, 3, 10);
                             if (Imsgind > 0)
                             {
-                                VerifyOpeningpoint.UpdateTestResult(TestResult.Passed);
+                                VerifyOpeningpoint.UpdateTestResult(TestResult.PASS);
                                 // msg5 may be null here, yet the Vrect read below dereferences it;
                                 // a null would throw into the catch and leave Vrect and Prect
                                 // unreported.
@@ -188,27 +188,27 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 // Averages the Vrect channel over a 10 ms window from the stable
                                 // packet's start time, matching the 0.01 s span mapped below.
                                 double dVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)Ch_List.CH_VRECT, (double)msg5.dStartTime, 10.0 / 1000.0);
-                                VerifyVrect.UpdateTestResult(dVrect >= 13.7 ? TestResult.Passed : TestResult.Failed);
+                                VerifyVrect.UpdateTestResult(dVrect >= 13.7 ? TestResult.PASS : TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VerifyVrect, msg5.GlobalPktIndex, msg5.dStartTime, msg5.dStartTime + 0.01, "Measured Vrect is " + StaticHelpers.FormatVolt(dVrect, Units.AUTO, 3));
                                 testobj.AddTest(VerifyVrect);
                                 // Prect is Vrect times the fixed 1071 mA load in watts, for
                                 // example 13.7 V gives 13.7 * 1.071 = 14.67 W, just above the 14.6
                                 // W limit.
                                 double prect = dVrect * 1071 / 1000.0;
-                                VerifyPrect.UpdateTestResult(prect >= 14.6 ? TestResult.Passed : TestResult.Failed);
+                                VerifyPrect.UpdateTestResult(prect >= 14.6 ? TestResult.PASS : TestResult.FAIL);
                                 VerifyPrect.UpdateTestDesc("Measured Prect is" + StaticHelpers.FormatPower(prect, Units.WATT));
                                 testobj.AddTest(VerifyPrect);
                             }
                             else
                             {
-                                VerifyOpeningpoint.UpdateTestResult(TestResult.Failed);
+                                VerifyOpeningpoint.UpdateTestResult(TestResult.FAIL);
                                 VerifyOpeningpoint.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
                                 testobj.AddTest(VerifyOpeningpoint);
                             }
                         }
                         else
                         {
-                            VerifyOpeningpoint.UpdateTestResult(TestResult.Inconclusive);
+                            VerifyOpeningpoint.UpdateTestResult(TestResult.INCONCLUSIVE);
                             // add this a message for misconfiguration in the load.
                             VerifyOpeningpoint.UpdateTestDesc("1071mA configuration was failed, Verify setup and rerun");
                             testobj.AddTest(VerifyOpeningpoint);
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     }
                     else
                     {
-                        VerifyOpeningpoint.UpdateTestResult(TestResult.Inconclusive);
+                        VerifyOpeningpoint.UpdateTestResult(TestResult.INCONCLUSIVE);
                         VerifyOpeningpoint.UpdateTestDesc("360KHz PTPhase packet sequence was not found, Verify setup and rerun");
                         testobj.AddTest(VerifyOpeningpoint);
                     }
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 }
                 else
                 {
-                    VerifyComms.UpdateTestResult(TestResult.Inconclusive);
+                    VerifyComms.UpdateTestResult(TestResult.INCONCLUSIVE);
                     VerifyComms.UpdateTestDesc("Power transfer phase sequence not found, verify setup and rerun");
                     testobj.AddTest(VerifyComms);
                 }

@@ -114,13 +114,13 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     AssersionMsg loadmsg = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs, 1071, EloadMode.EloadSettingValue, -1);
                     if (loadmsg != null)
                     {
-                        Verifyloadcurrent.UpdateTestResult(TestResult.Passed);
+                        Verifyloadcurrent.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Verifyloadcurrent, loadmsg, "Load current changed 1071mA at " + StaticHelpers.FormatTime(loadmsg.dStartTime));
                         testobj.AddTest(Verifyloadcurrent);
                     }
                     else
                     {
-                        Verifyloadcurrent.UpdateTestResult(TestResult.Inconclusive);
+                        Verifyloadcurrent.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Verifyloadcurrent.UpdateTestDesc("Load current change 1071mA not found, verify setup and rerun");
                         testobj.AddTest(Verifyloadcurrent);
                     }
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     QIPhaseControl phasectrlPTx = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.PTX_SRQ);
                     // Pre-set to Passed before the check, yet a passing ID result is never added,
                     // because the result is added only when the check returns false.
-                    VerifypreambleLengthID.UpdateTestResult(TestResult.Passed);
+                    VerifypreambleLengthID.UpdateTestResult(TestResult.PASS);
                     if (phasectrlID != null)
                     {
                         if (!Verify_ASKPreambleLength(phasectrlID.qIMsgs, VerifypreambleLengthID))
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     }
                     else
                     {
-                        VerifypreambleLengthID.UpdateTestResult(TestResult.Inconclusive);
+                        VerifypreambleLengthID.UpdateTestResult(TestResult.INCONCLUSIVE);
                         VerifypreambleLengthID.UpdateTestDesc("ID&Config packet sequence was not found, Verify setup and rerun");
                         testobj.AddTest(VerifypreambleLengthID);
                     }
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     }
                     else
                     {
-                        VerifypreambleLengthNEG.UpdateTestResult(TestResult.Inconclusive);
+                        VerifypreambleLengthNEG.UpdateTestResult(TestResult.INCONCLUSIVE);
                         VerifypreambleLengthNEG.UpdateTestDesc("128KHz Negotiation packet sequence was not found, Verify setup and rerun");
                         testobj.AddTest(VerifypreambleLengthNEG);
                     }
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         }
                         else
                         {
-                            VerifyIDphase.UpdateTestResult(TestResult.Inconclusive);
+                            VerifyIDphase.UpdateTestResult(TestResult.INCONCLUSIVE);
                             VerifyIDphase.UpdateTestDesc("ID&Config packet sequence was not found, Verify setup and rerun");
                             testobj.AddTest(VerifyIDphase);
                         }
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         }
                         else
                         {
-                            VerifyNEGphase.UpdateTestResult(TestResult.Inconclusive);
+                            VerifyNEGphase.UpdateTestResult(TestResult.INCONCLUSIVE);
                             VerifyNEGphase.UpdateTestDesc("360KHz Neg phase packet sequence was not found, Verify setup and rerun");
                             testobj.AddTest(VerifyNEGphase);
                         }
@@ -210,25 +210,25 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                     QIMsg msg5 = msg.Find(x => x.iMsgInd == Imsgind);
                                     if (msg5 != null)
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VerifyOpeningpoint, msg5, "Power level stable operating point found at " + StaticHelpers.FormatTime((double)msg5.dStartTime));
-                                    VerifyOpeningpoint.UpdateTestResult(TestResult.Passed);
+                                    VerifyOpeningpoint.UpdateTestResult(TestResult.PASS);
                                     testobj.AddTest(VerifyOpeningpoint);
 
                                     // 10 ms Vrect average from the stable packet's start time.
                                     double dVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)Ch_List.CH_VRECT, (double)msg5.dStartTime, 10.0 / 1000.0);
-                                    VerifyVrect.UpdateTestResult(dVrect >= 13.7 ? TestResult.Passed : TestResult.Failed);
+                                    VerifyVrect.UpdateTestResult(dVrect >= 13.7 ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VerifyVrect, msg5.GlobalPktIndex, msg5.dStartTime, msg5.dStartTime + 0.01, "Measured Vrect is " + StaticHelpers.FormatVolt(dVrect, Units.AUTO, 3));
                                     testobj.AddTest(VerifyVrect);
                                     // Prect assumes the 1071 mA load, so 13.7 V gives about 14.67
                                     // W against the 14.6 W limit.
                                     double prect = dVrect * 1071 / 1000.0;
-                                    VerifyPrect.UpdateTestResult(prect >= 14.6 ? TestResult.Passed : TestResult.Failed);
+                                    VerifyPrect.UpdateTestResult(prect >= 14.6 ? TestResult.PASS : TestResult.FAIL);
                                     VerifyPrect.UpdateTestDesc("Measured Prect is" + StaticHelpers.FormatPower(prect, Units.WATT));
                                     testobj.AddTest(VerifyPrect);
 
                                 }
                                 else
                                 {
-                                    VerifyOpeningpoint.UpdateTestResult(TestResult.Failed);
+                                    VerifyOpeningpoint.UpdateTestResult(TestResult.FAIL);
                                     VerifyOpeningpoint.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
                                     testobj.AddTest(VerifyOpeningpoint);
                                 }
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             }
                             else
                             {
-                                VerifyOpeningpoint.UpdateTestResult(TestResult.Inconclusive);
+                                VerifyOpeningpoint.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 // add this a message for misconfiguration in the load.
                                 VerifyOpeningpoint.UpdateTestDesc("1071mA configuration was failed, Verify setup and rerun");
                                 testobj.AddTest(VerifyOpeningpoint);
@@ -244,21 +244,21 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         }
                         else
                         {
-                            VerifyPTphase.UpdateTestResult(TestResult.Inconclusive);
+                            VerifyPTphase.UpdateTestResult(TestResult.INCONCLUSIVE);
                             VerifyPTphase.UpdateTestDesc("360KHz PTPhase packet sequence was not found, Verify setup and rerun");
                             testobj.AddTest(VerifyPTphase);
                         }
                     }
                     else
                     {
-                        VerifypreambleLengthPT.UpdateTestResult(TestResult.Inconclusive);
+                        VerifypreambleLengthPT.UpdateTestResult(TestResult.INCONCLUSIVE);
                         VerifypreambleLengthPT.UpdateTestDesc("128KHz PTphase packet sequence was not found, Verify setup and rerun");
                         testobj.AddTest(VerifypreambleLengthPT);
                     }
                 }
                 else
                 {
-                    VerifyComms.UpdateTestResult(TestResult.Inconclusive);
+                    VerifyComms.UpdateTestResult(TestResult.INCONCLUSIVE);
                     VerifyComms.UpdateTestDesc("Power transfer phase sequence not found, verify setup and rerun");
                     testobj.AddTest(VerifyComms);
                 }
@@ -289,7 +289,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         // Stops at the first packet with the wrong preamble and marks it
                         // Inconclusive with that packet mapped, so later packets are not checked.
                         iStatus = false;
-                        testres.UpdateTestResult(TestResult.Inconclusive);
+                        testres.UpdateTestResult(TestResult.INCONCLUSIVE);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testres, msgList[i], string.Format("Preamble bit length for ASK packet {0} is not set to 10 bits at {1}", msgList[i].msgType, StaticHelpers.FormatTime(msgList[i].dStartTime)));
                         break;
                     }

@@ -165,14 +165,14 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         }
                         else
                         {
-                            Result_TD_1_9_2_Vout_15V_5mA.UpdateTestResult(TestResult.WARNING);
+                            Result_TD_1_9_2_Vout_15V_5mA.UpdateTestResult(TestResult.Warning);
                             Result_TD_1_9_2_Vout_15V_5mA.UpdateTestDesc("Load current change 1071mA not found, verify setup and rerun", -1);
                             testobj.AddTest(Result_TD_1_9_2_Vout_15V_5mA);
                         }
                     }
                     else
                     {
-                        Result_TD_1_9_2_Vout_15V_5mA.UpdateTestResult(TestResult.WARNING);
+                        Result_TD_1_9_2_Vout_15V_5mA.UpdateTestResult(TestResult.Warning);
                         Result_TD_1_9_2_Vout_15V_5mA.UpdateTestDesc("Load current change 1071mA not found, verify setup and rerun", -1);
                         testobj.AddTest(Result_TD_1_9_2_Vout_15V_5mA);
                     }
@@ -203,13 +203,13 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         else
                         {
                             Result_TD_1_9_2_Verify_Fclk_set_to_2p1KHz.UpdateTestDesc("Tester unable to measure Fclk", -1);
-                            Result_TD_1_9_2_Verify_Fclk_set_to_2p1KHz.UpdateTestResult(TestResult.WARNING);
+                            Result_TD_1_9_2_Verify_Fclk_set_to_2p1KHz.UpdateTestResult(TestResult.Warning);
                         }
                     }
                     else
                     {
                         Result_TD_1_9_2_Verify_Fclk_set_to_2p1KHz.UpdateTestDesc("Tester unable to measure Fclk", -1);
-                        Result_TD_1_9_2_Verify_Fclk_set_to_2p1KHz.UpdateTestResult(TestResult.WARNING);
+                        Result_TD_1_9_2_Verify_Fclk_set_to_2p1KHz.UpdateTestResult(TestResult.Warning);
                     }
                     testobj.AddTest(Result_TD_1_9_2_Verify_Fclk_set_to_2p1KHz);
 
@@ -269,21 +269,21 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         }
                         else
                         {
-                            Result_TD_1_9_2_Power_level_stable_operating_point.UpdateTestResult(TestResult.WARNING);
+                            Result_TD_1_9_2_Power_level_stable_operating_point.UpdateTestResult(TestResult.Warning);
                             Result_TD_1_9_2_Power_level_stable_operating_point.UpdateTestDesc("Load ramp was not complete, Verify setup and rerun", -1);
                             testobj.AddTest(Result_TD_1_9_2_Power_level_stable_operating_point);
                         }
                     }
                     else
                     {
-                        Result_TD_1_9_2_Power_level_stable_operating_point.UpdateTestResult(TestResult.WARNING);
+                        Result_TD_1_9_2_Power_level_stable_operating_point.UpdateTestResult(TestResult.Warning);
                         Result_TD_1_9_2_Power_level_stable_operating_point.UpdateTestDesc("360KHz PTPhase packet sequence was not found, Verify setup and rerun", -1);
                         testobj.AddTest(Result_TD_1_9_2_Power_level_stable_operating_point);
                     }
                 }
                 else
                 {
-                    Result_TD_1_9_2_Is_not_selected.UpdateTestResult(TestResult.WARNING);
+                    Result_TD_1_9_2_Is_not_selected.UpdateTestResult(TestResult.Warning);
                     Result_TD_1_9_2_Is_not_selected.UpdateTestDesc("Power transfer phase sequence not found, verify setup and rerun", -1);
                     testobj.AddTest(Result_TD_1_9_2_Is_not_selected);
                 }

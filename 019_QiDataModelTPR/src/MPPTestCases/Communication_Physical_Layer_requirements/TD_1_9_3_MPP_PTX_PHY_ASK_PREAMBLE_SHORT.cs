@@ -157,13 +157,13 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         }
                         else
                         {
-                            Result_TD_1_9_3_Vout_15V_5mA.UpdateTestResult(TestResult.WARNING);
+                            Result_TD_1_9_3_Vout_15V_5mA.UpdateTestResult(TestResult.Warning);
                             Result_TD_1_9_3_Vout_15V_5mA.UpdateTestDesc("Load ramp not complete to 1071mA", -1);
                         }   
                     }
                     else
                     {
-                        Result_TD_1_9_3_Vout_15V_5mA.UpdateTestResult(TestResult.WARNING);
+                        Result_TD_1_9_3_Vout_15V_5mA.UpdateTestResult(TestResult.Warning);
                         Result_TD_1_9_3_Vout_15V_5mA.UpdateTestDesc("Load current change 1071mA not found, verify setup and rerun", -1);
                     }
                     // The load result is added once after all three branches, so it is always
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     }
                     else
                     {
-                        Result_TD_1_9_3_Preamble_Length_ID_phase.UpdateTestResult(TestResult.WARNING);
+                        Result_TD_1_9_3_Preamble_Length_ID_phase.UpdateTestResult(TestResult.Warning);
                         Result_TD_1_9_3_Preamble_Length_ID_phase.UpdateTestDesc("ID&Config packet sequence was not found, Verify setup and rerun", -1);
                         testobj.AddTest(Result_TD_1_9_3_Preamble_Length_ID_phase);                      
                     }
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     }
                     else
                     {
-                        Result_TD_1_9_3_Preamble_Length_NEG_phase.UpdateTestResult(TestResult.WARNING);
+                        Result_TD_1_9_3_Preamble_Length_NEG_phase.UpdateTestResult(TestResult.Warning);
                         Result_TD_1_9_3_Preamble_Length_NEG_phase.UpdateTestDesc("128KHz Negotiation packet sequence was not found, Verify setup and rerun", -1);
                         testobj.AddTest(Result_TD_1_9_3_Preamble_Length_NEG_phase);
                     }
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         }
                         else
                         {
-                            Result_TD_1_9_3_Fclk_506KHz.UpdateTestResult(TestResult.WARNING);
+                            Result_TD_1_9_3_Fclk_506KHz.UpdateTestResult(TestResult.Warning);
                             Result_TD_1_9_3_Fclk_506KHz.UpdateTestDesc("ID&Config packet sequence was not found, Verify setup and rerun", -1);
                             testobj.AddTest(Result_TD_1_9_3_Fclk_506KHz);
                         }
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         }
                         else
                         {
-                            Result_TD_1_9_3_Fclk_128KHz.UpdateTestResult(TestResult.WARNING);
+                            Result_TD_1_9_3_Fclk_128KHz.UpdateTestResult(TestResult.Warning);
                             Result_TD_1_9_3_Fclk_128KHz.UpdateTestDesc("360KHz Neg phase packet sequence was not found, Verify setup and rerun", -1);
                             testobj.AddTest(Result_TD_1_9_3_Fclk_128KHz);
                         }
@@ -299,7 +299,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             }
                             else
                             {
-                                Result_TD_1_9_3_Power_level_stable_operating_point.UpdateTestResult(TestResult.WARNING);
+                                Result_TD_1_9_3_Power_level_stable_operating_point.UpdateTestResult(TestResult.Warning);
                                 Result_TD_1_9_3_Power_level_stable_operating_point.UpdateTestDesc("1071mA configuration was failed, Verify setup and rerun", -1);
                                 testobj.AddTest(Result_TD_1_9_3_Power_level_stable_operating_point);
                             }
@@ -308,21 +308,21 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         {
                             // When the later PT phase is missing, the stable point, Vrect and
                             // Prect are not reported at all.
-                            Result_TD_1_9_3_Fclk_360KHz.UpdateTestResult(TestResult.WARNING);
+                            Result_TD_1_9_3_Fclk_360KHz.UpdateTestResult(TestResult.Warning);
                             Result_TD_1_9_3_Fclk_360KHz.UpdateTestDesc("360KHz PTPhase packet sequence was not found, Verify setup and rerun", -1);
                             testobj.AddTest(Result_TD_1_9_3_Fclk_360KHz);
                         }
                     }
                     else
                     {
-                        Result_TD_1_9_3_Preamble_Length_PT_phase.UpdateTestResult(TestResult.WARNING);
+                        Result_TD_1_9_3_Preamble_Length_PT_phase.UpdateTestResult(TestResult.Warning);
                         Result_TD_1_9_3_Preamble_Length_PT_phase.UpdateTestDesc("128KHz PTphase packet sequence was not found, Verify setup and rerun", -1);
                         testobj.AddTest(Result_TD_1_9_3_Preamble_Length_PT_phase);
                     }
                 }
                 else
                 {
-                    Result_TD_1_9_3_Is_not_selected.UpdateTestResult(TestResult.WARNING);
+                    Result_TD_1_9_3_Is_not_selected.UpdateTestResult(TestResult.Warning);
                     Result_TD_1_9_3_Is_not_selected.UpdateTestDesc("Power transfer phase sequence not found, verify setup and rerun", -1);
                     testobj.AddTest(Result_TD_1_9_3_Is_not_selected);
                 }

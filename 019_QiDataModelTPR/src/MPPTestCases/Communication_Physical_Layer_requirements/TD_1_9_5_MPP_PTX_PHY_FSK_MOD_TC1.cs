@@ -166,7 +166,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         // parameter, Ntotal or Npass results are added.
                         if (result.Count > 0)
                         {
-                            validateMPPResponse.UpdateTestResult(TestResult.Passed);
+                            validateMPPResponse.UpdateTestResult(TestResult.PASS);
                             validateMPPResponse.UpdateTestDesc("Captured MPP-ACK Response");
                             testObj.TestResultObject.AddTest(validateMPPResponse);
                             ValidateFSK_Parameters(result, testenum);
@@ -295,30 +295,30 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         // 360.54.
                         subtest.UpdateTestDesc(string.Format("Logged Frequency is {0}Khz, Limits : 359.46 ≤ fop ≤ 360.54", freqoflq));
                         if (freqoflq >= 359.46 && freqoflq <= 360.54)
-                            subtest.UpdateTestResult(TestResult.Passed);
+                            subtest.UpdateTestResult(TestResult.PASS);
                         else
-                            subtest.UpdateTestResult(TestResult.Failed);
+                            subtest.UpdateTestResult(TestResult.FAIL);
 
                         double TimeLogic_0_1 = eye.VerticalEyeMeas.fop;
                         subtest.UpdateTestDesc(string.Format("Logged 1/µlo is {0}, Limits : 365.8 kHz ≤ (1/μlo) ≤ 367.0", TimeLogic_0_1));
                         if (TimeLogic_0_1 >= 365.8 && TimeLogic_0_1 <= 367.0)
-                            subtest.UpdateTestResult(TestResult.Passed);
+                            subtest.UpdateTestResult(TestResult.PASS);
                         else
-                            subtest.UpdateTestResult(TestResult.Failed);
+                            subtest.UpdateTestResult(TestResult.FAIL);
 
                         double diffulo_uhi = (eye.VerticalEyeMeas.uLo - eye.VerticalEyeMeas.uHi);
                         subtest.UpdateTestDesc(string.Format("Logged (µlo-µhi) is {0}, Limits : -58.9 ≤ (μLO-μHI) ≤ -38.4", diffulo_uhi));
                         if (diffulo_uhi >= -58.9 && diffulo_uhi <= -38.4)
-                            subtest.UpdateTestResult(TestResult.Passed);
+                            subtest.UpdateTestResult(TestResult.PASS);
                         else
-                            subtest.UpdateTestResult(TestResult.Failed);
+                            subtest.UpdateTestResult(TestResult.FAIL);
 
                         double snr = eye.VerticalEyeMeas.SNR;
                         subtest.UpdateTestDesc(string.Format("Logged SNR is {0}, Limits : ≥ 15", snr));
                         if (snr >= 15)
-                            subtest.UpdateTestResult(TestResult.Passed);
+                            subtest.UpdateTestResult(TestResult.PASS);
                         else
-                            subtest.UpdateTestResult(TestResult.Failed);
+                            subtest.UpdateTestResult(TestResult.FAIL);
                         if (idata[index].PacketType == MsgType.ID_0_ADTT_PTx || idata[index].PacketType == MsgType.ID_0_MOD_PTx || idata[index].PacketType == MsgType.MODMore)
                         {
                             // The timing checks apply only to these three packet types. The limits
@@ -330,17 +330,17 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             {
                                 subtest.UpdateTestDesc(string.Format("Logged µt2-µt1 is {0}, Limits : 254 ≤ (μt2 - μt1) ≤ 258", tOneStopClkconv));
                                 if (tOneStopClkconv >= 254 && tOneStopClkconv <= 258)
-                                    subtest.UpdateTestResult(TestResult.Passed);
+                                    subtest.UpdateTestResult(TestResult.PASS);
                                 else
-                                    subtest.UpdateTestResult(TestResult.Failed);
+                                    subtest.UpdateTestResult(TestResult.FAIL);
                             }
                             else
                             {
                                 subtest.UpdateTestDesc(string.Format("Logged µt2-µt1 is {0}, Limits : 63 ≤ (μt2 - μt1) ≤ 65", tOneStopClkconv));
                                 if (tOneStopClkconv >= 63 && tOneStopClkconv <= 65)
-                                    subtest.UpdateTestResult(TestResult.Passed);
+                                    subtest.UpdateTestResult(TestResult.PASS);
                                 else
-                                    subtest.UpdateTestResult(TestResult.Failed);
+                                    subtest.UpdateTestResult(TestResult.FAIL);
                             }
 
 
@@ -351,9 +351,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 sigmat1 = 0;
                             subtest.UpdateTestDesc(string.Format("Logged σt1 is {0}, Limits : ≤ 2 cycles", sigmat1));
                             if (sigmat1 <= 2)
-                                subtest.UpdateTestResult(TestResult.Passed);
+                                subtest.UpdateTestResult(TestResult.PASS);
                             else
-                                subtest.UpdateTestResult(TestResult.Failed);
+                                subtest.UpdateTestResult(TestResult.FAIL);
 
                             double sigmat2 = Math.Round((eye.HorizontalEyeMeas.Sigmat2 / eye.HorizontalEyeMeas.BitPeriod), 2);
                             // The description is written before the NaN check, so it can show NaN
@@ -362,21 +362,21 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             if (double.IsNaN(sigmat2))
                                 sigmat2 = 0;
                             if (sigmat2 <= 2)
-                                subtest.UpdateTestResult(TestResult.Passed);
+                                subtest.UpdateTestResult(TestResult.PASS);
                             else
-                                subtest.UpdateTestResult(TestResult.Failed);
+                                subtest.UpdateTestResult(TestResult.FAIL);
                         }
                         // A packet adds to NPass only when the last limit check it ran passed.
                         // Earlier failures in the same packet do not affect this.
-                        if (subtest.TestResult == TestResult.Passed)
+                        if (subtest.TestResult == TestResult.PASS)
                         {
                             NPass++;
-                            subtest.UpdateTestResult(TestResult.Passed);
+                            subtest.UpdateTestResult(TestResult.PASS);
                             subtest.UpdateTestDesc("MPPResponsePass = True");
                         }
                         else
                         {
-                            subtest.UpdateTestResult(TestResult.Failed);
+                            subtest.UpdateTestResult(TestResult.FAIL);
                             subtest.UpdateTestDesc("MPPResponsePass = False");
                         }
                     }
@@ -390,17 +390,17 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 // Ntotal counts every formatted response, including those marked NotTested because
                 // they had too few bits.
                 if (idata.Count >= 2)
-                    validateCredibility.UpdateTestResult(TestResult.Passed);
+                    validateCredibility.UpdateTestResult(TestResult.PASS);
                 else
-                    validateCredibility.UpdateTestResult(TestResult.Failed);
+                    validateCredibility.UpdateTestResult(TestResult.FAIL);
                 validateCredibility.UpdateTestDesc(string.Format("Ntotal Count: {0}, Limits [Ntotal ≥ 2]", idata.Count));
                 testObj.TestResultObject.AddTest(validateCredibility);
                 // For example, Ntotal 10 needs floor(9.5) = 9 passes, and Ntotal 1 needs max(0, 1)
                 // = 1. With Ntotal 0 the check still fails, because at least one pass is required.
                 if(NPass >= Math.Max(Math.Floor(idata.Count *0.95),1))
-                    validateNpass.UpdateTestResult(TestResult.Passed);
+                    validateNpass.UpdateTestResult(TestResult.PASS);
                 else
-                    validateNpass.UpdateTestResult(TestResult.Failed);
+                    validateNpass.UpdateTestResult(TestResult.FAIL);
                 validateNpass.UpdateTestDesc(string.Format("Npass Count: {0}, Limits [Npass ≥ max( floor(Ntotal * 95%), 1 )]", NPass));
                 testObj.TestResultObject.AddTest(validateNpass);
             }

@@ -130,7 +130,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         // verdict is recorded.
                         if (lstEyedata.Count > 0)
                         {
-                            mainTest.UpdateTestResult(TestResult.Pass);
+                            mainTest.UpdateTestResult(TestResult.PASS);
                             mainTest.UpdateTestDesc($"Captured MPP-ACK Response");
                             testObj.TestResultObject.AddTest(mainTest);
                             ValidateFSKParameters(lstEyedata, strtestcase);
@@ -267,9 +267,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         // Each check below sets the result again, so the verdict at the end
                         // depends on how UpdateTestResult combines several calls.
                         if (fop >= 127.5 && fop <= 128.5)
-                            testresult.UpdateTestResult(TestResult.Pass);
+                            testresult.UpdateTestResult(TestResult.PASS);
                         else
-                            testresult.UpdateTestResult(TestResult.Fail);
+                            testresult.UpdateTestResult(TestResult.FAIL);
 
                         // µhi is inverted and scaled by 1e6, then rounded to 2 places; e.g. µhi
                         // 0.008 gives 125.
@@ -277,26 +277,26 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         testresult.UpdateTestDesc($"Logged 1/µhi is {uhiByuLo} , Limits : 125.2 ≤ (1/μHI) ≤ 125.7");
 
                         if (uhiByuLo >= 125.2 && uhiByuLo <= 125.7)
-                            testresult.UpdateTestResult(TestResult.Pass);
+                            testresult.UpdateTestResult(TestResult.PASS);
                         else
-                            testresult.UpdateTestResult(TestResult.Fail);
+                            testresult.UpdateTestResult(TestResult.FAIL);
 
 
                         var uhiByuLoMultiplied = qiEyeLane.VerticalEyeMeas.EyeAmplitude;
                         testresult.UpdateTestDesc($"Logged (µhi-µlo) is {uhiByuLoMultiplied}, Limits : 124 ≤ (μHI-μLO) ≤ 157");
 
                         if (uhiByuLoMultiplied >= 124 && uhiByuLoMultiplied <= 157)
-                            testresult.UpdateTestResult(TestResult.Pass);
+                            testresult.UpdateTestResult(TestResult.PASS);
                         else
-                            testresult.UpdateTestResult(TestResult.Fail);
+                            testresult.UpdateTestResult(TestResult.FAIL);
 
                         var snr = qiEyeLane.VerticalEyeMeas.SNR;
                         testresult.UpdateTestDesc($"Logged SNR is {snr}, Limits : ≥ 20");
 
                         if (snr >= 20)
-                            testresult.UpdateTestResult(TestResult.Pass);
+                            testresult.UpdateTestResult(TestResult.PASS);
                         else
-                            testresult.UpdateTestResult(TestResult.Fail);
+                            testresult.UpdateTestResult(TestResult.FAIL);
 
                         if (idata[i].PacketType == MsgType.MPPACK)
                         {
@@ -308,18 +308,18 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 testresult.UpdateTestDesc($"Logged µt2-µt1 is {meast2ByMeast1}, Limits : 254 ≤ (μt2 - μ1) ≤ 258");
 
                                 if (meast2ByMeast1 >= 254 && meast2ByMeast1 <= 258)
-                                    testresult.UpdateTestResult(TestResult.Pass);
+                                    testresult.UpdateTestResult(TestResult.PASS);
                                 else
-                                    testresult.UpdateTestResult(TestResult.Fail);
+                                    testresult.UpdateTestResult(TestResult.FAIL);
                             }
                             else
                             {
                                 testresult.UpdateTestDesc($"Logged µt2-µt1 is {meast2ByMeast1}, Limits : 63 ≤ (μt2 - μ1) ≤ 65");
 
                                 if (meast2ByMeast1 >= 63 && meast2ByMeast1 <= 65)
-                                    testresult.UpdateTestResult(TestResult.Pass);
+                                    testresult.UpdateTestResult(TestResult.PASS);
                                 else
-                                    testresult.UpdateTestResult(TestResult.Fail);
+                                    testresult.UpdateTestResult(TestResult.FAIL);
                             }
 
 
@@ -332,33 +332,33 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 sigmaByuHiuLo = 0;
 
                             if (sigmaByuHiuLo <= 2)
-                                testresult.UpdateTestResult(TestResult.Pass);
+                                testresult.UpdateTestResult(TestResult.PASS);
                             else
-                                testresult.UpdateTestResult(TestResult.Fail);
+                                testresult.UpdateTestResult(TestResult.FAIL);
 
                             var SigmaByTau = Math.Round(qiEyeLane.HorizontalEyeMeas.Sigmat2 / qiEyeLane.HorizontalEyeMeas.BitPeriod, 2);
                             if (double.IsNaN(SigmaByTau))
                                 SigmaByTau = 0;
                             testresult.UpdateTestDesc($"Logged σt2 is {SigmaByTau}, Limits : ≤ 2 Cycles");
                             if (SigmaByTau <= 2)
-                                testresult.UpdateTestResult(TestResult.Pass);
+                                testresult.UpdateTestResult(TestResult.PASS);
                             else
-                                testresult.UpdateTestResult(TestResult.Fail);
+                                testresult.UpdateTestResult(TestResult.FAIL);
                         }
 
 
 
                         // A response adds to Npass only if its combined result is still Pass after
                         // every check.
-                        if (testresult.TestResult == TestResult.Pass)
+                        if (testresult.TestResult == TestResult.PASS)
                         {
                             lnPassCount++;
-                            testresult.UpdateTestResult(TestResult.Pass);
+                            testresult.UpdateTestResult(TestResult.PASS);
                             testresult.UpdateTestDesc($"MPPResponsePass = True");
                         }
                         else
                         {
-                            testresult.UpdateTestResult(TestResult.Fail);
+                            testresult.UpdateTestResult(TestResult.FAIL);
                             testresult.UpdateTestDesc($"MPPResponsePass = False");
                         }
                     }
@@ -376,9 +376,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                 //Ntotal count must be greater than or equal to 2
                 if (idata.Count >= 2)
-                    maintesttotalcount.UpdateTestResult(TestResult.Pass);
+                    maintesttotalcount.UpdateTestResult(TestResult.PASS);
                 else
-                    maintesttotalcount.UpdateTestResult(TestResult.Fail);
+                    maintesttotalcount.UpdateTestResult(TestResult.FAIL);
 
                 maintesttotalcount.UpdateTestDesc($"Ntotal Count: {idata.Count}, Limit [Ntotal ≥ 2]");
                 testObj.TestResultObject.AddTest(maintesttotalcount);
@@ -388,9 +388,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 //Npass count must be greater than = Max (1, Floor(Ntotal*95%))
                 var dbexpectedPassCount = Math.Max(Math.Floor(idata.Count * 0.95), 1);
                 if (lnPassCount >= dbexpectedPassCount)
-                    maintesttestcount.UpdateTestResult(TestResult.Pass);
+                    maintesttestcount.UpdateTestResult(TestResult.PASS);
                 else
-                    maintesttestcount.UpdateTestResult(TestResult.Fail);
+                    maintesttestcount.UpdateTestResult(TestResult.FAIL);
 
                 maintesttestcount.UpdateTestDesc($"Npass Count: {lnPassCount}, Limit [Npass ≥ max( floor(Ntotal * 95%), 1 )]");
                 testObj.TestResultObject.AddTest(maintesttestcount);

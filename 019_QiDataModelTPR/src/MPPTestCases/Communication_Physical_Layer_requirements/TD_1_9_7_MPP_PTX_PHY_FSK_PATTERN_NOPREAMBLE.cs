@@ -114,7 +114,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             var FSKResonseMsg = ObjComm.obj_MPPhelper.GetQImessageResponse(pktSecondphase.qIMsgs, pktCfgReq, MsgDecodedEnum.APP_receive_ACK);
                             if (FSKResonseMsg != null)
                             {
-                                test3.UpdateTestResult(TestResult.Pass);
+                                test3.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test3, FSKResonseMsg, $"FSK response was found at {StaticHelpers.FormatTime(FSKResonseMsg.dStartTime,Units.Milli_sec)}");
 
                                 lstMppTestpackets.Add(FSKResonseMsg);
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 var lstResponce = pktThirdPhase.qIMsgs.FindAll(x => x.iMsgInd > pktXceIdeal.iMsgInd && x.msgCategory == MsgCategory.Response && x.dStartTime <= pktXceIdeal.dStartTime + 15);
                                 if (lstResponce.Count > 0)
                                 {
-                                    test4.UpdateTestResult(TestResult.Pass);
+                                    test4.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test4, pktXceIdeal.GlobalPktIndex, pktXceIdeal.dStartTime, pktXceIdeal.dStartTime + 15, "FSK response after power stabilization for 15 seconds");
                                     testobj.AddTest(test4);
 
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                         }
                                     }
 
-                                    test5.UpdateTestResult(flag ? TestResult.Fail : TestResult.Pass);
+                                    test5.UpdateTestResult(flag ? TestResult.FAIL : TestResult.PASS);
                                     if (flag)
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test5, failmsg, $"FSK response pattern with incorrect preamble count is {cnt}");
                                     else
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                                     // Ntotal counts every collected response, the configuration
                                     // ACK included, not only the MPP types in lstTest.
-                                    test6.UpdateTestResult(lstMppTestpackets.Count > 1 ? TestResult.Pass : TestResult.Fail);
+                                    test6.UpdateTestResult(lstMppTestpackets.Count > 1 ? TestResult.PASS : TestResult.FAIL);
                                     test6.UpdateTestDesc($"Ntotal count is {lstMppTestpackets.Count} , Limit[Ntotal ≥ 2]");
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test6, lstMppTestpackets.First().GlobalPktIndex, lstMppTestpackets.First().dStartTime, lstMppTestpackets.Last().dStartTime);
                                     testobj.AddTest(test6);
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                                     // Npass is the number of MPP-type responses, whatever their
                                     // preamble result.
-                                    test7.UpdateTestResult(lstTest.Count >= expectedPassCount ? TestResult.Pass : TestResult.Fail);
+                                    test7.UpdateTestResult(lstTest.Count >= expectedPassCount ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test7, lstTest.First().GlobalPktIndex, lstTest.First().dStartTime, lstTest.Last().dStartTime,$"Npass count is {lstTest.Count} , Limit[Npass ≥ max( floor(Ntotal * 95%), 1 )]");
                                     testobj.AddTest(test7);
                                 }

@@ -94,7 +94,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                     AssersionMsg LoadRampStrt = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs, 1071.0, EloadMode.Ramp);
                     if (LoadRampStrt != null)
                     {
-                        LoadCurrent1071mA.UpdateTestResult(TestResult.Passed);
+                        LoadCurrent1071mA.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(LoadCurrent1071mA, LoadRampStrt, "Load current changed 1071mA at " + LoadRampStrt.dStartTime.FormatTime());
                         testobj.AddTest(LoadCurrent1071mA);
                     }
@@ -181,27 +181,27 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                                     // check below, so a missing packet throws into the catch.
                                     QIMsg opPkt = PT_Phase.qIMsgs.Find(x => x.iMsgInd == ImsgInd);
                                     if (opPkt != null) ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Operatingpoint, opPkt, "Power level stable operating point found at " + opPkt.dStartTime.FormatTime());
-                                    Operatingpoint.UpdateTestResult(TestResult.Passed);
+                                    Operatingpoint.UpdateTestResult(TestResult.PASS);
                                     testobj.AddTest(Operatingpoint);
 
                                     // Vrect is averaged over 10 ms starting at the stable
                                     // operating point packet, and must be at least 13.70 V.
                                     double Vrect = FWAppObj.FWHost.RTDataManager.GetAverageValue(SigType.V_Rectifier, opPkt.dStartTime, 0.010);
-                                    vrect.UpdateTestResult(Vrect >= 13.70 ? TestResult.Passed : TestResult.Failed);
+                                    vrect.UpdateTestResult(Vrect >= 13.70 ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(vrect, opPkt.GlobalPktIndex, opPkt.dStartTime, opPkt.dStartTime+0.010, "Measured Vrect is " + Vrect.FormatVolt());
                                     testobj.AddTest(vrect);
                                     // Prect is computed from Vrect and the fixed 1071 mA load, not
                                     // measured; for example 13.70 V × 1.071 A = 14.67 W, which
                                     // passes the 14.60 W limit.
                                     double prcect = Vrect * 1071.0 / 1000.0;
-                                    PRect.UpdateTestResult(prcect >= 14.60 ? TestResult.Passed : TestResult.Failed);
+                                    PRect.UpdateTestResult(prcect >= 14.60 ? TestResult.PASS : TestResult.FAIL);
                                     PRect.UpdateTestDesc("Measured Prect is" +prcect.FormatPower());
                                     testobj.AddTest(PRect);
 
                                 }
                                 else
                                 {
-                                    Operatingpoint.UpdateTestResult(TestResult.Failed);
+                                    Operatingpoint.UpdateTestResult(TestResult.FAIL);
                                     Operatingpoint.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
                                     testobj.AddTest(Operatingpoint);
                                 }

@@ -196,7 +196,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                                         }
                                         else
                                         {
-                                            a_Xce_msgs_number.UpdateTestResult(TestResult.Fail);
+                                            a_Xce_msgs_number.UpdateTestResult(TestResult.FAIL);
                                             a_Xce_msgs_number.UpdateTestDesc("END power Transfer was not found");
                                         }
                                         testobj.AddTest(a_Xce_msgs_number);
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                         }
                         else
                         {
-                            a_PC1_stable_Pow_Dev.UpdateTestResult(TestResult.Fail);
+                            a_PC1_stable_Pow_Dev.UpdateTestResult(TestResult.FAIL);
                             a_PC1_stable_Pow_Dev.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
                             testobj.AddTest(a_PC1_stable_Pow_Dev);
                         }

@@ -160,7 +160,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                                     }
                                     else
                                     {
-                                        a_PC1_tTimeout.UpdateTestResult(TestResult.Fail);
+                                        a_PC1_tTimeout.UpdateTestResult(TestResult.FAIL);
                                         a_PC1_tTimeout.UpdateTestDesc("END power Transfer was not found");
                                     }
                                     // Added on both branches so the timeout result is always
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                         }
                         else
                         {
-                            a_PC1_stable_Pow_Dev.UpdateTestResult(TestResult.Fail);
+                            a_PC1_stable_Pow_Dev.UpdateTestResult(TestResult.FAIL);
                             a_PC1_stable_Pow_Dev.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
                             testobj.AddTest(a_PC1_stable_Pow_Dev);
                         }

@@ -151,7 +151,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                         AppFrameWork.AssersionMsg EPTS_assertion = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > Irect_assertion.iMsgInd && x.msgType == AppFrameWork.MsgType.EPTS);
                         if (EPTS_assertion != null)
                         {
-                            Res_1.UpdateTestResult(TestResult.PASSED);
+                            Res_1.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Res_1, EPTS_assertion, "Load current changed 1071mA at " + StaticHelpers.FormatTime(Irect_assertion.dStartTime, Units.SEC));
                         }
                         else
@@ -285,7 +285,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                                     {
 
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Res_8, XCEPkt, "Power level stable operating point found at " + StaticHelpers.FormatTime(XCEPkt.dStartTime, Units.SEC));
-                                        Res_8.UpdateTestResult(TestResult.PASSED);
+                                        Res_8.UpdateTestResult(TestResult.PASS);
                                         testobj.AddTest(Res_8);
 
                                         ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(XCEPkt.dStartTime, out Vrect, out Irect, out Prect, out last_xcev_time, out dur);
@@ -298,7 +298,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                                         else
                                             status1 = false;
 
-                                        Res_9.UpdateTestResult(status1 ? TestResult.PASSED : TestResult.FAILED);
+                                        Res_9.UpdateTestResult(status1 ? TestResult.PASS : TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Res_9, XCEPkt.GlobalPktIndex, last_xcev_time, last_xcev_time + dur, "Measured Vrect is " + Vrect.ToString("##.###") + "V, Limit [VRECT ≥ 13.7V]");
                                         testobj.AddTest(Res_9);
 
@@ -311,7 +311,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                                         else
                                             status2 = false;
 
-                                        Res_10.UpdateTestResult(status2 ? TestResult.PASSED : TestResult.FAILED);
+                                        Res_10.UpdateTestResult(status2 ? TestResult.PASS : TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Res_10, XCEPkt.GlobalPktIndex, last_xcev_time, last_xcev_time + dur, "Measured Prect is " + StaticHelpers.FormatPower(Prect, Units.POWER) + ", Limit [Prect ≥ 14.6W]");
                                         testobj.AddTest(Res_10);
                                         #endregion
@@ -321,14 +321,14 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                                     {
                                         // A missing stable point is reported as FAILED, but a
                                         // missing EPTS assertion is reported as UN.
-                                        Res_8.UpdateTestResult(TestResult.FAILED);
+                                        Res_8.UpdateTestResult(TestResult.FAIL);
                                         Res_8.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
                                         testobj.AddTest(Res_8);
                                     }
                                 }
                                 else
                                 {
-                                    Res_8.UpdateTestResult(TestResult.FAILED);
+                                    Res_8.UpdateTestResult(TestResult.FAIL);
                                     Res_8.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
                                     testobj.AddTest(Res_8);
                                 }

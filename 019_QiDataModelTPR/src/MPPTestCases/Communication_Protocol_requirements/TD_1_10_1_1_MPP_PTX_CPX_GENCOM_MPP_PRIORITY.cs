@@ -111,7 +111,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun");
             }
             return functionReturnValue;
@@ -141,13 +141,13 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements
                     if (XIDmsg != null)
                     {
                         //XID message contains the "MPP support"
-                        ts2.UpdateTestResult(TestResult.Passed);
+                        ts2.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts2, XIDmsg, $"PRX advertised MPP support in XID packet");
                         testobj.AddTest(ts2, true);
                     }
                     else
                     {
-                        ts2.UpdateTestResult(TestResult.TestError);
+                        ts2.UpdateTestResult(TestResult.Error);
                         ts2.UpdateTestDesc($"PRx failed to send the XID packet with MPP support");
                         testobj.AddTest(ts2, true);
                     }
@@ -164,9 +164,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements
                         if (negbit != null)
                         {
                             if (negbit.ParamValue == 1)
-                                ts3.UpdateTestResult(TestResult.Passed);
+                                ts3.UpdateTestResult(TestResult.PASS);
                             else
-                                ts3.UpdateTestResult(TestResult.TestError);
+                                ts3.UpdateTestResult(TestResult.Error);
 
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts3, ConfigMsg, $"Tester initiated CFG packet with Neg bit [{negbit.ParamValue}]");
                             testobj.AddTest(ts3, true);
@@ -180,30 +180,30 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements
                             // Only a response of message type Sig_str counts as a pass; any other
                             // response type is Failed.
                             if (ackmsg.msgType == MsgType.Sig_str)
-                                ts4.UpdateTestResult(TestResult.Passed);
+                                ts4.UpdateTestResult(TestResult.PASS);
                             else
-                                ts4.UpdateTestResult(TestResult.Failed);
+                                ts4.UpdateTestResult(TestResult.FAIL);
 
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts4, ackmsg, $"BSUT responded with {ackmsg.msgType} message at {StaticHelpers.FormatTime(ackmsg.dStartTime)}");
                             testobj.AddTest(ts4, true);
                         }
                         else
                         {
-                            ts4.UpdateTestResult(TestResult.TestError);
+                            ts4.UpdateTestResult(TestResult.Error);
                             ts4.UpdateTestDesc($"Response message for the configuration packet is not found. Verify setup and rerun");
                             testobj.AddTest(ts4, true);
                         }
                     }
                     else
                     {
-                        ts3.UpdateTestResult(TestResult.TestError);
+                        ts3.UpdateTestResult(TestResult.Error);
                         ts3.UpdateTestDesc($"PRx failed to send the configuration packet with the Neg bit set to 1.");
                         testobj.AddTest(ts3, true);
                     }
                 }
                 else
                 {
-                    ts1.UpdateTestResult(TestResult.TestError);
+                    ts1.UpdateTestResult(TestResult.Error);
                     ts1.UpdateTestDesc($"Tester could not establish communication with BSUT.");
                     testobj.AddTest(ts1, true);
                 }

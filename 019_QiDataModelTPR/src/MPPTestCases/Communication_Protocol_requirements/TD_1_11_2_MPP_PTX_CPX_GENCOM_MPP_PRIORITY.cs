@@ -112,7 +112,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements
                             // A NEG bit other than 1 counts as a setup error, since the tester
                             // sends this packet, not the unit under test.
                             if (negbit.ParamValue == 1)
-                                test2.UpdateTestResult(TestResult.Pass);
+                                test2.UpdateTestResult(TestResult.PASS);
                             else
                                 test2.UpdateTestResult(TestResult.TestProcedureError);
 
@@ -128,9 +128,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements
                             // Only message type 0xAAF0 counts as an ACK. Any other response is a
                             // fail.
                             if ((int)ackpkt.msgType == 0xAAF0)
-                                test3.UpdateTestResult(TestResult.Pass);
+                                test3.UpdateTestResult(TestResult.PASS);
                             else
-                                test3.UpdateTestResult(TestResult.Fail);
+                                test3.UpdateTestResult(TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test3, ackpkt,
                                 string.Format("BSUT responded with {0} message at {1}",
                                 ackpkt.msgType, StaticHelpers.FormatTime(ackpkt.dStartTime, Units.Milli)));

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return ret;
@@ -133,8 +133,8 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                                 // 127.54 rounds to 127.5 and fails, while 127.56 rounds to 127.6
                                 // and passes.
                                 double Frequency = Math.Round(Fop.F_operatingFreq_kHz, 1);
-                                OpFreq.UpdateTestResult((Frequency > 127.5 && Frequency < 128.5) ? TestResult.Passed : TestResult.Failed);
-                                if (OpFreq.TestResult == TestResult.Passed)
+                                OpFreq.UpdateTestResult((Frequency > 127.5 && Frequency < 128.5) ? TestResult.PASS : TestResult.FAIL);
+                                if (OpFreq.TestResult == TestResult.PASS)
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(OpFreq, Fop, string.Format("Measured operating frequency: {0}kHz and limit [127.5kHz ~ 128.5kHz].", Frequency));
                                 else
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(OpFreq, Fop, string.Format("Measured operating frequency is not in expected range {0}kHz, limit [127.5kHz ~ 128.5kHz].", Frequency));
@@ -148,9 +148,9 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                                 var TimeToConsider = 0.002;
                                 readingPing1_VRect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.V_Rect, seconds+0.0001, TimeToConsider);
                                 if (readingPing1_VRect > 4 && readingPing1_VRect < 8.5)
-                                    rectVolt1.UpdateTestResult(TestResult.Passed);
+                                    rectVolt1.UpdateTestResult(TestResult.PASS);
                                 else
-                                    rectVolt1.UpdateTestResult(TestResult.Failed);
+                                    rectVolt1.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(rectVolt1, signal_strength.GlobalPktIndex, seconds, seconds + TimeToConsider, "Measured Vrect_ping1 is " + readingPing1_VRect.ToString("##.###") + "V, Limit [4V ~ 8.5V].");
                                 testobj.AddTest(rectVolt1);
 
@@ -201,35 +201,35 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                                     readingPingsX_VRect = readingPing1_VRect;
                                 }
                                 if (readingPingsX_VRect > 4 && readingPingsX_VRect < 13)
-                                    rectVoltX.UpdateTestResult(TestResult.Passed);
+                                    rectVoltX.UpdateTestResult(TestResult.PASS);
                                 else
-                                    rectVoltX.UpdateTestResult(TestResult.Failed);
+                                    rectVoltX.UpdateTestResult(TestResult.FAIL);
                                 testobj.AddTest(rectVoltX);
                             }
                             else
                             {
-                                OpFreq.UpdateTestResult(TestResult.Inconclusive);
+                                OpFreq.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 OpFreq.UpdateTestDesc("Frequency measurement data was not found. Verify setup and rerun.");
                                 testobj.AddTest(OpFreq);
                             }
                         }
                         else
                         {
-                            phaseRes.UpdateTestResult(TestResult.Inconclusive);
+                            phaseRes.UpdateTestResult(TestResult.INCONCLUSIVE);
                             phaseRes.UpdateTestDesc("Data packet was not found. Verify setup and rerun.");
                             testobj.AddTest(phaseRes);
                         }
                     }
                     else
                     {
-                        phaseRes.UpdateTestResult(TestResult.Inconclusive);
+                        phaseRes.UpdateTestResult(TestResult.INCONCLUSIVE);
                         phaseRes.UpdateTestDesc("Ping phase protocol sequence was not found. Verify setup and rerun.");
                         testobj.AddTest(phaseRes);
                     }
                 }
                 else
                 {
-                    phaseRes.UpdateTestResult(TestResult.Inconclusive);
+                    phaseRes.UpdateTestResult(TestResult.INCONCLUSIVE);
                     phaseRes.UpdateTestDesc("Identification phase protocol sequence was not found. Verify setup and rerun.");
                     testobj.AddTest(phaseRes);
                 }

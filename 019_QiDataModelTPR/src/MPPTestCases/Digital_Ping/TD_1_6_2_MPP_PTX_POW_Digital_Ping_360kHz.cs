@@ -114,7 +114,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages. Verify setup and rerun.");
             }
             return functionReturnValue;
@@ -162,13 +162,13 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                                 var operatingFreq = Math.Round(MPPXIDPkt.F_operatingFreq_kHz, 2);                           
                                 // Limits are 360kHz plus or minus 0.15% (0.54kHz), both ends
                                 // exclusive; the value is rounded to two decimals first.
-                                ts2.UpdateTestResult(operatingFreq > 359.46 && operatingFreq < 360.54 ? TestResult.Passed : TestResult.Failed);
+                                ts2.UpdateTestResult(operatingFreq > 359.46 && operatingFreq < 360.54 ? TestResult.PASS : TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts2, MPPXIDPkt, $"Measured operating frequency: {operatingFreq}kHz, limit [359.46kHz ~ 360.54kHz].");
                                 testobj.AddTest(ts2, true);
                             }
                             else
                             {
-                                ts2.UpdateTestResult(TestResult.TestError);
+                                ts2.UpdateTestResult(TestResult.Error);
                                 ts2.UpdateTestDesc($"Operating frequency measurement data was not found. Verify setup and rerun.");
                                 testobj.AddTest(ts2, true);
                             }
@@ -177,27 +177,27 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                             var msMinVrectping360 = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue(2, tPktST + 0.0001, tPktDur);
 
                             // Both voltage limits are exclusive, so exactly 7V or 13V fails.
-                            ts3.UpdateTestResult(msMinVrectping360 > 7.0 && msMinVrectping360 < 13.0 ? TestResult.Passed : TestResult.Failed);
+                            ts3.UpdateTestResult(msMinVrectping360 > 7.0 && msMinVrectping360 < 13.0 ? TestResult.PASS : TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts3, DataPkt.GlobalPktIndex, tPktST, tPktST + tPktDur, $"Measured Vrect_ping360 voltage: {msMinVrectping360.ToString("##.###")}V, limit [7V ~ 13V].");
                             testobj.AddTest(ts3, true);
                         }
                         else
                         {
-                            ts1.UpdateTestResult(TestResult.TestError);
+                            ts1.UpdateTestResult(TestResult.Error);
                             ts1.UpdateTestDesc($"Data packet was not found in 360kHz sequence. Verify setup and rerun.");
                             testobj.AddTest(ts1, true);
                         }
                     }
                     else
                     {
-                        ts1.UpdateTestResult(TestResult.TestError);
+                        ts1.UpdateTestResult(TestResult.Error);
                         ts1.UpdateTestDesc($"Ping phase packets were not found at 360kHz operating frequency. Verify setup and rerun.");
                         testobj.AddTest(ts1, true);
                     }
                 }
                 else
                 {
-                    ts1.UpdateTestResult(TestResult.TestError);
+                    ts1.UpdateTestResult(TestResult.Error);
                     ts1.UpdateTestDesc($"Tester unable to complete 128Khz Sequence. Verify setup and rerun.");
                     testobj.AddTest(ts1, true);
                 }

@@ -128,7 +128,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                         double fOperating_KHz = System.Math.Round(exppkt.F_operatingFreq_kHz, 1);
                         if ((fOperating_KHz >= 127.5) && (fOperating_KHz <= 128.5))
                         {
-                            test2.UpdateTestResult(TestResult.Pass);
+                            test2.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test2, exppkt, 
                                 string.Format("Measured Operating frequency is {0}khz, Limit[127.5KHz ~ 128.5KHz].",
                                 fOperating_KHz));
@@ -145,12 +145,12 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                             // description quotes 4 V to 13 V.
                             if ((vrectAvg > 4) && (vrectAvg < 8.5))
                             {
-                                test3.UpdateTestResult(TestResult.Pass);
+                                test3.UpdateTestResult(TestResult.PASS);
                                 testobj.AddTest(test3);
                             }
                             else
                             {
-                                test3.UpdateTestResult(TestResult.Fail);
+                                test3.UpdateTestResult(TestResult.FAIL);
                                 testobj.AddTest(test3);
                             }
 
@@ -182,15 +182,15 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                             // the range check fails.
                             vrect_g = vrect_g / cnt;
                             if ((vrect_g > 4) && (vrect_g < 13))
-                                test4.UpdateTestResult(TestResult.Pass);
+                                test4.UpdateTestResult(TestResult.PASS);
                             else
-                                test4.UpdateTestResult(TestResult.Fail);
+                                test4.UpdateTestResult(TestResult.FAIL);
                             test4.UpdateTestDesc("Measured Vrect_PingX is " + StaticHelpers.FormatVolt(vrect_g, Units.Auto) + " ");
                             testobj.AddTest(test4);
                         }
                         else
                         {
-                            test2.UpdateTestResult(TestResult.Fail);
+                            test2.UpdateTestResult(TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test2, exppkt, string.Format(
                                 "Measured operating frequency is not in expected Range {0}kHz expected Limit[127.5KHz ~ 128.5KHz].",fOperating_KHz));
                             testobj.AddTest(test2);

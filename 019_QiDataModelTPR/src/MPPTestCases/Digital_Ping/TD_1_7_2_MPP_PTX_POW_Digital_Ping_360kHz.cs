@@ -130,7 +130,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                             double fOperating_khz = System.Math.Round(exppkt.F_operatingFreq_kHz, 2);
                             if ((fOperating_khz >= 359.46) && (fOperating_khz <= 360.54))
                             {
-                                test2.UpdateTestResult(TestResult.Pass);
+                                test2.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test2, exppkt, 
                                     string.Format("Measured Operating frequency is {0}khz, Limit[359.46KHz ~ 360.54KHz].", fOperating_khz));
                                 testobj.AddTest(test2);
@@ -143,9 +143,9 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                                     (int)MeasurementChannels.VRECT, dStartTime , 0.003);
 
                                 if ((vrectAvg > 7) && (vrectAvg < 13))
-                                    test3.UpdateTestResult(TestResult.Pass);
+                                    test3.UpdateTestResult(TestResult.PASS);
                                 else
-                                    test3.UpdateTestResult(TestResult.Fail);
+                                    test3.UpdateTestResult(TestResult.FAIL);
 
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test3, 
                                     Signal_message.GlobalPktIndex, dStartTime, dStartTime + 0.013,
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                             }
                             else
                             {
-                                test2.UpdateTestResult(TestResult.Fail);
+                                test2.UpdateTestResult(TestResult.FAIL);
                                 test2.UpdateTestDesc(string.Format(
                                     "Fop range is not in expected Range {0}khz expected Limit[359.46KHz ~ 360.54KHz].", fOperating_khz));
                                 testobj.AddTest(test2);

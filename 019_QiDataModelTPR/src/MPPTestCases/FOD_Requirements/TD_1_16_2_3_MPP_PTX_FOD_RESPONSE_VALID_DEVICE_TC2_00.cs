@@ -80,7 +80,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements
                         //Finding the Consecutive XCE messages  
                         var XCEMsg = ObjComm.obj_MPPhelper.IsconsecutiveXCE(targetload_powerTest, ExpectedMsgs, 3, 5);
                         if(XCEMsg>0)
-                            targetload_powerTest.UpdateTestResult(TestResult.Passed);
+                            targetload_powerTest.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(targetload_powerTest);
 
                         //Verify power signal removal
@@ -89,13 +89,13 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements
 
                         if (PhseTransferPhase != null)
                         {
-                            powerRemoval_test.UpdateTestResult(TestResult.Passed);
+                            powerRemoval_test.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(powerRemoval_test,PhseTransferPhase.qIMsgs.First(), $"Detach found at {StaticHelpers.FormatTime(PhseTransferPhase.qIMsgs.First().dStartTime, Units.ms)}");
                             testobj.AddTest(powerRemoval_test);
                         }
                         else
                         {
-                            powerRemoval_test.UpdateTestResult(TestResult.Failed);
+                            powerRemoval_test.UpdateTestResult(TestResult.FAIL);
                             powerRemoval_test.UpdateTestDesc("DUT failed to detach after applying offset");
                             testobj.AddTest(powerRemoval_test);
                         }
@@ -117,12 +117,12 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements
                                 {
                                     if(Req_pkt.msgType ==MsgType.EPT || Req_pkt.msgType == MsgType.EPT_req_MPP)
                                     {
-                                        plaresponse_Test.UpdateTestResult(TestResult.Failed);
+                                        plaresponse_Test.UpdateTestResult(TestResult.FAIL);
                                         plaresponse_Test.UpdateTestDesc($"{Req_pkt.msgType} Response found for PLA packet at {StaticHelpers.FormatTime(Req_pkt.dStartTime, Units.ms)}");
                                         break;
                                     }
                                     else
-                                        plaresponse_Test.UpdateTestResult(TestResult.Passed);
+                                        plaresponse_Test.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             // transmitter, so the result is indeterminate.
                             if (paramnode.ParamValue == iexpb1b0val)
                             {
-                                srqResult.UpdateTestResult(TestResult.Pass);
+                                srqResult.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(srqResult, LastSrqpcp, string.Format("SRQ/pcp packet with B1/b0 = {0} was found in negotiation phase at {1}.", iexpb1b0val, StaticHelpers.FormatTime(LastSrqpcp.dStartTime, Units.milli_sec)));
                                 testobj.AddTest(srqResult, true);
                                 //Every Request Must be Responded by an Acknowledgement, Negative Acknowledgement or Reprimand Message 
@@ -117,14 +117,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     // Only an ACK or a reprimand passes; a NAK or any other code
                                     // fails.
                                     if (response.msgType == MsgType.ACK_Code_0x02 || response.msgType == MsgType.ReprimandCode_0x03)
-                                        srqResponse.UpdateTestResult(TestResult.Pass);
+                                        srqResponse.UpdateTestResult(TestResult.PASS);
                                     else
-                                        srqResponse.UpdateTestResult(TestResult.Fail);
+                                        srqResponse.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(srqResponse, response, string.Format("{0} Response message for SRQ/pcp was found at {1}.", response.msgType, StaticHelpers.FormatTime(response.dStartTime)));                                    
                                 }
                                 else
                                 {
-                                    srqResponse.UpdateTestResult(TestResult.Fail);
+                                    srqResponse.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(srqResponse, LastSrqpcp, "Response message for SRQ/pcp was not found.");
                                 }
                                 testobj.AddTest(srqResponse, true);

@@ -129,7 +129,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             if (ExpCommAnalogPhase != null)
                             {
                                 QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(ExpCommAnalogPhase, IllegalPacket, 1);
-                                illegalpktResult.UpdateTestResult(TestResult.Pass);
+                                illegalpktResult.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(illegalpktResult, Illegal_Pkt, "Tester initiated illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime) + ".");
                                 testobj.AddTest(illegalpktResult, true);
                                 //Find next ping packet after the illegal packet
@@ -157,25 +157,25 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             // The limit is in seconds: 0.028 is 28 ms, so 0.020
                                             // passes and 0.0285 fails. Zero or a negative time
                                             // also fails.
-                                            terminatepwr.UpdateTestResult((termTime > 0) && (termTime <= 0.028) ? TestResult.Pass : TestResult.Fail);
+                                            terminatepwr.UpdateTestResult((termTime > 0) && (termTime <= 0.028) ? TestResult.PASS : TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(terminatepwr, Illegal_Pkt.GlobalPktIndex, pingpkt.dStartTime, Illegal_Pkt.dStopTime, string.Format("Measured T_terminate is {0}, limit [<=28ms].", StaticHelpers.FormatTime(termTime, Units.milli_sec)));
                                         }
                                         else
                                         {
-                                            terminatepwr.UpdateTestResult(TestResult.Fail);
+                                            terminatepwr.UpdateTestResult(TestResult.FAIL);
                                             terminatepwr.UpdateTestDesc(string.Format("Power transmitter failed to detach after illegal packet: {0}.", IllegalPacket), -1);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(terminatepwr, Illegal_Pkt.GlobalPktIndex, pingpkt.dStartTime, Illegal_Pkt.dStopTime, string.Format("Measured T_terminate is {0}, limit [<=28ms].", StaticHelpers.FormatTime(termTime, Units.milli_sec)));
                                         }
                                     }
                                     else
                                     {
-                                        terminatepwr.UpdateTestResult(TestResult.Fail);
+                                        terminatepwr.UpdateTestResult(TestResult.FAIL);
                                         terminatepwr.UpdateTestDesc("BSUT did not remove the power signal after an illegal packet", -1);
                                     }
                                 }
                                 else
                                 {
-                                    terminatepwr.UpdateTestResult(TestResult.Fail);
+                                    terminatepwr.UpdateTestResult(TestResult.FAIL);
                                     terminatepwr.UpdateTestDesc("BSUT did not remove the power signal after an illegal packet", -1);
                                 }
                                 testobj.AddTest(terminatepwr, true);

@@ -222,7 +222,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                         // Finding the tester's own illegal packet only
                                                         // confirms the injection happened. It always passes
                                                         // here.
-                                                        ResultObj_validateIllegalPKt.UpdateTestResult(TestResult.Pass);
+                                                        ResultObj_validateIllegalPKt.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResultObj_validateIllegalPKt, Illegal_Pkt, "Tester initiated illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.ms) + ".");
 
                                                         testobj.AddTest(ResultObj_validateIllegalPKt, true);
@@ -251,27 +251,27 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                     // The window is exclusive of 0 and inclusive of 28
                                                                     // ms, with seconds as the unit. For example, 0.0275
                                                                     // passes and 0.0281 fails.
-                                                                    ResultObj_validateTerminatePKt.UpdateTestResult(dTT_terminate > 0 && dTT_terminate <= 0.028 ? TestResult.Pass : TestResult.Fail);
+                                                                    ResultObj_validateTerminatePKt.UpdateTestResult(dTT_terminate > 0 && dTT_terminate <= 0.028 ? TestResult.PASS : TestResult.FAIL);
                                                                     // The measured value is formatted in microseconds,
                                                                     // while the limit text says ms.
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResultObj_validateTerminatePKt, Illegal_Pkt.GlobalPktIndex, PRTxOffPkt.dStartTime, Illegal_Pkt.dStopTime, "Measured T_terminate is " + StaticHelpers.FormatTime(dTT_terminate, Units.us) + ", limit [<=28ms].");
                                                                 }
                                                                 else
                                                                 {
-                                                                    ResultObj_validateTerminatePKt.UpdateTestResult(TestResult.Fail);
+                                                                    ResultObj_validateTerminatePKt.UpdateTestResult(TestResult.FAIL);
                                                                     ResultObj_validateTerminatePKt.UpdateTestDesc(string.Format("Power transmitter failed to detach after illegal packet: {0}.", illegalMessage));
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResultObj_validateTerminatePKt, Illegal_Pkt.GlobalPktIndex, PRTxOffPkt.dStartTime, Illegal_Pkt.dStopTime, "Measured T_terminate is " + StaticHelpers.FormatTime(dTT_terminate, Units.us) + ", limit [<=28ms].");
                                                                 }
                                                             }
                                                             else
                                                             {
-                                                                ResultObj_validateTerminatePKt.UpdateTestResult(TestResult.Fail);
+                                                                ResultObj_validateTerminatePKt.UpdateTestResult(TestResult.FAIL);
                                                                 ResultObj_validateTerminatePKt.UpdateTestDesc("BSUT did not remove the power signal after an illegal packet");
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            ResultObj_validateTerminatePKt.UpdateTestResult(TestResult.Fail);
+                                                            ResultObj_validateTerminatePKt.UpdateTestResult(TestResult.FAIL);
                                                             ResultObj_validateTerminatePKt.UpdateTestDesc("BSUT did not remove the power signal after an illegal packet");
                                                         }
                                                         // The terminate result is added after both paths, so

@@ -121,7 +121,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 // passes, while 15 and 12 fails.
                                 if (LordeLix.QIHelper.mppGuranteedPower == negVal.DecodedVal && LordeLix.QIHelper.mppGuranteedPower == poteval.DecodedVal)
                                 {
-                                    subtestTc.UpdateTestResult(TestResult.Passed);
+                                    subtestTc.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtestTc, response, $"SDF reported maximum power value {LordeLix.QIHelper.mppGuranteedPower}W matching with Negotiable Load Power {negVal.DecodedVal}W and Potential Power {poteval.DecodedVal} in PTX Xcap packet at {response.dStartTime}.");
                                     testobj.AddTest(subtestTc, true);
 
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         {
                                             if (itemValue.DecodedVal == negVal.DecodedVal)
                                             {
-                                                subtestTc1.UpdateTestResult(TestResult.Passed);
+                                                subtestTc1.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtestTc1, egpl, $"SRQ/egpl packet with power level {itemValue.DecodedVal}W was requested at {StaticHelpers.FormatTime(egpl.dStartTime, Units.mSeconds)}.");
                                                 testobj.AddTest(subtestTc1, true);
 
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                     // Any response type other than OptioPowerValueSetAck
                                                     // is a failure here, unlike the FSK test, where a
                                                     // wrong type means manual verification.
-                                                    subtestTc2.UpdateTestResult((egplAck.msgType == MsgType.OptioPowerValueSetAck) ? TestResult.Passed : TestResult.Failed);
+                                                    subtestTc2.UpdateTestResult((egplAck.msgType == MsgType.OptioPowerValueSetAck) ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtestTc2, egplAck, $"PTx sent {egplAck.msgType} response for {egpl.MsgDesc} packet at {StaticHelpers.FormatTime(egplAck.dStartTime, Units.mSeconds)}.");
                                                 }
                                                 else
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             }
                                             else
                                             {
-                                                subtestTc1.UpdateTestResult(TestResult.Failed);
+                                                subtestTc1.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtestTc1, egpl, $"Requested load power ({itemValue.DecodedVal}W) was not equals to negotiable load power {negVal.DecodedVal}in the XCAP packet");
                                                 testobj.AddTest(subtestTc1, true);
                                             }
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 }
                                 else
                                 {
-                                    subtestTc.UpdateTestResult(TestResult.Failed);
+                                    subtestTc.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtestTc, response, $"SDF reported maximum power value {LordeLix.QIHelper.mppGuranteedPower}W was not matching with Negotiable Load Power {negVal.DecodedVal}W  or Potential Power {poteval.DecodedVal}W in PTx XCAP packet at {response.dStartTime}.");
                                     testobj.AddTest(subtestTc, true);
                                 }
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             {
                                 // A missing field counts as Failed, not Verify_Manually. If both
                                 // fields are missing, the second description overwrites the first.
-                                subtestTc.UpdateTestResult(TestResult.Failed);
+                                subtestTc.UpdateTestResult(TestResult.FAIL);
                                 if (negVal == null) subtestTc.UpdateTestDesc("Negotiable Load Power value was not found. Verify setup and rerun.");
                                 if (poteval == null) subtestTc.UpdateTestDesc("Potential Load Power value was not found. Verify setup and rerun.");
                                 testobj.AddTest(subtestTc, true);

@@ -163,7 +163,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         // Reaching a negotiation phase is the pass condition, and the first
                         // message in that phase is used as evidence. First() is safe only if a
                         // found phase is never empty.
-                        subtestTc4.UpdateTestResult(TestResult.Passed);
+                        subtestTc4.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtestTc4, qIPhase_Neg.qIMsgs.First(), $"BSUT entered {qIPhase_Neg.PhaseType}.");
                         // The later subtests depend on this phase, so they are added only in this
                         // branch. When negotiation is missing, only subtest 3 is reported.
@@ -184,8 +184,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 {
                                     // A switching cycle of 1 is the only passing value. The report
                                     // text describes this as 128 cycles.
-                                    subtestTc3.UpdateTestResult((sd.F_switchingCycle == 1) ? TestResult.Passed : TestResult.Failed);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtestTc3, itemStart, $"{((subtestTc3.TestResult == TestResult.Passed) ? "Response message of Get request PTx XID was encoded" : "Response message of Get request PTx XID was not encoded")} in 128 cycles");
+                                    subtestTc3.UpdateTestResult((sd.F_switchingCycle == 1) ? TestResult.PASS : TestResult.FAIL);
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtestTc3, itemStart, $"{((subtestTc3.TestResult == TestResult.PASS) ? "Response message of Get request PTx XID was encoded" : "Response message of Get request PTx XID was not encoded")} in 128 cycles");
 
                                 }
                                 else
@@ -227,9 +227,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                     if (itemStart != null)
                                     {
-                                        subtestTc5.UpdateTestResult((itemStart.F_switchingCycle == 1) ? TestResult.Passed : TestResult.Failed);
+                                        subtestTc5.UpdateTestResult((itemStart.F_switchingCycle == 1) ? TestResult.PASS : TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtestTc5, hasSelectors,
-                                            $"{((subtestTc5.TestResult == TestResult.Passed) ? "Response message of SRQ/Freq-sel encoded" : "Response message of SRQ/Freq-sel was not encoded")} in 128 cycles");
+                                            $"{((subtestTc5.TestResult == TestResult.PASS) ? "Response message of SRQ/Freq-sel encoded" : "Response message of SRQ/Freq-sel was not encoded")} in 128 cycles");
                                     }
                                     else
                                     {
@@ -274,9 +274,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                     if (itemStart != null)
                                     {
-                                        subtestTc6.UpdateTestResult((itemStart.F_switchingCycle == 1) ? TestResult.Passed : TestResult.Failed);
+                                        subtestTc6.UpdateTestResult((itemStart.F_switchingCycle == 1) ? TestResult.PASS : TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtestTc6, hasSelectors,
-                                            $"{((subtestTc6.TestResult == TestResult.Passed) ? "Response message of SRQ/rep encoded" : "Response message of SRQ/rep was not encoded")} in 128 cycles");
+                                            $"{((subtestTc6.TestResult == TestResult.PASS) ? "Response message of SRQ/rep encoded" : "Response message of SRQ/rep was not encoded")} in 128 cycles");
                                     }
                                     else
                                     {
@@ -317,9 +317,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                     if (itemStart != null)
                                     {
-                                        subtestTc7.UpdateTestResult((itemStart.F_switchingCycle == 1) ? TestResult.Passed : TestResult.Failed);
+                                        subtestTc7.UpdateTestResult((itemStart.F_switchingCycle == 1) ? TestResult.PASS : TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtestTc7, hasSelectors,
-                                            $"{((subtestTc7.TestResult == TestResult.Passed) ? "Response message of SRQ/en encoded" : "Response message of SRQ/en was not encoded")} in 128 cycles");
+                                            $"{((subtestTc7.TestResult == TestResult.PASS) ? "Response message of SRQ/en encoded" : "Response message of SRQ/en was not encoded")} in 128 cycles");
                                     }
                                     else
                                     {
@@ -359,7 +359,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 var reping360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ID, epr128Phase.index, 0, MsgType.Ping, 0);
                                 if (reping360 != null)
                                 {
-                                    subtestTc8.UpdateTestResult(TestResult.Passed);
+                                    subtestTc8.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtestTc8, reping360.qIMsgs.First(), $"After EPT / rep PTx reping to 360KHz");
                                 }
                                 else

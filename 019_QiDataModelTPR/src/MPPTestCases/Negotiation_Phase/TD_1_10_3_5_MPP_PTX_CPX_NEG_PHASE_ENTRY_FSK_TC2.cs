@@ -220,7 +220,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                         if (qIPhase_Neg != null)
                         {
-                            tdResult3.UpdateTestResult(TestResult.Passed);
+                            tdResult3.UpdateTestResult(TestResult.PASS);
                             // First() throws if the negotiation phase has no messages. The catch
                             // below would then stop all remaining subtests, and tdResult3 is
                             // already marked passed but not yet added.
@@ -256,9 +256,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         // F_switchingCycle == 1 is read as the response being
                                         // encoded in 128 cycles. Any other value fails the check,
                                         // and a missing assertion aborts it instead.
-                                        tdResult4.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.Passed : TestResult.Failed);
+                                        tdResult4.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.PASS : TestResult.FAIL);
 
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult4, obj_QIMsg2b, $"Response message of Get Request for PTx XID was {((tdResult4.TestResult == TestResult.Passed)? "encoded": "not encoded")} in 128 cycles.");
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult4, obj_QIMsg2b, $"Response message of Get Request for PTx XID was {((tdResult4.TestResult == TestResult.PASS)? "encoded": "not encoded")} in 128 cycles.");
                                     }
                                     else
                                     {
@@ -292,9 +292,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     var ObjAssertionmsg = ObjComm.obj_MPPhelper.GetFOP_msgAfterFSK_Packet(obj_QIMsg3b, QIPktData.FWassersionMsgs, qIPhase_Neg.qIMsgs);
                                     if (ObjAssertionmsg != null)
                                     {
-                                        tdResult5.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.Passed : TestResult.Failed);
+                                        tdResult5.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.PASS : TestResult.FAIL);
 
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult5, obj_QIMsg3b, $"{((tdResult5.TestResult == TestResult.Passed) ? "Response message of ECAP was encoded" : "Response message ECAP was not encoded")} in 128 cycles.");
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult5, obj_QIMsg3b, $"{((tdResult5.TestResult == TestResult.PASS) ? "Response message of ECAP was encoded" : "Response message ECAP was not encoded")} in 128 cycles.");
                                     }
                                     else
                                     {
@@ -328,8 +328,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     var ObjAssertionmsg = ObjComm.obj_MPPhelper.GetFOP_msgAfterFSK_Packet(obj_QIMsg4b, QIPktData.FWassersionMsgs, qIPhase_Neg.qIMsgs);
                                     if (ObjAssertionmsg != null)
                                     {
-                                        tdResult6.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.Passed : TestResult.Failed);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult6, obj_QIMsg4b, $"{((tdResult6.TestResult == TestResult.Passed) ? "Response message of GET[ECAP] was encoded" : "Response message GET[ECAP] was not encoded")} in 128 cycles.");
+                                        tdResult6.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.PASS : TestResult.FAIL);
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult6, obj_QIMsg4b, $"{((tdResult6.TestResult == TestResult.PASS) ? "Response message of GET[ECAP] was encoded" : "Response message GET[ECAP] was not encoded")} in 128 cycles.");
                                     }
                                     else
                                     {
@@ -364,9 +364,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     var ObjAssertionmsg = ObjComm.obj_MPPhelper.GetFOP_msgAfterFSK_Packet(obj_QIMsg5b, QIPktData.FWassersionMsgs, qIPhase_Neg.qIMsgs );
                                     if (ObjAssertionmsg != null)
                                     {
-                                        tdResult7.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.Passed : TestResult.Failed);
+                                        tdResult7.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.PASS : TestResult.FAIL);
                                         
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult7, obj_QIMsg5b, $"{((tdResult7.TestResult == TestResult.Passed) ? "Response message of GET[PLAP] was encoded" : "Response message GET[PLAP] was not encoded")} in 128 cycles.");
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult7, obj_QIMsg5b, $"{((tdResult7.TestResult == TestResult.PASS) ? "Response message of GET[PLAP] was encoded" : "Response message GET[PLAP] was not encoded")} in 128 cycles.");
                                     }
                                     else
                                     {
@@ -397,8 +397,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     var ObjAssertionmsg = ObjComm.obj_MPPhelper.GetFOP_msgAfterFSK_Packet(obj_QIMsg6b, QIPktData.FWassersionMsgs, qIPhase_Neg.qIMsgs);
                                     if (ObjAssertionmsg != null)
                                     {
-                                        tdResult8.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.Passed : TestResult.Failed);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult8, obj_QIMsg6b, $"{((tdResult8.TestResult == TestResult.Passed) ? "Response message of PLAP was encoded" : "Response message PLAP was not encoded")} in 128 cycles.");
+                                        tdResult8.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.PASS : TestResult.FAIL);
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult8, obj_QIMsg6b, $"{((tdResult8.TestResult == TestResult.PASS) ? "Response message of PLAP was encoded" : "Response message PLAP was not encoded")} in 128 cycles.");
                                     }
                                     else
                                     {
@@ -433,8 +433,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     var ObjAssertionmsg = ObjComm.obj_MPPhelper.GetFOP_msgAfterFSK_Packet(obj_QIMsg7b, QIPktData.FWassersionMsgs, qIPhase_Neg.qIMsgs);
                                     if (ObjAssertionmsg != null)
                                     {
-                                        tdResult9.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.Passed : TestResult.Failed);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult9, obj_QIMsg7b, $"{((tdResult9.TestResult == TestResult.Passed) ? "Response message of SRQ/egpl was encoded" : "Response message SRQ/egpl was not encoded")} in 128 cycles.");
+                                        tdResult9.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.PASS : TestResult.FAIL);
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult9, obj_QIMsg7b, $"{((tdResult9.TestResult == TestResult.PASS) ? "Response message of SRQ/egpl was encoded" : "Response message SRQ/egpl was not encoded")} in 128 cycles.");
                                     }
                                     else
                                     {
@@ -469,8 +469,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     var ObjAssertionmsg = ObjComm.obj_MPPhelper.GetFOP_msgAfterFSK_Packet(obj_QIMsg8b, QIPktData.FWassersionMsgs, qIPhase_Neg.qIMsgs, qIPhase);
                                     if (ObjAssertionmsg != null)
                                     {
-                                        tdResult10.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.Passed : TestResult.Failed);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult10, obj_QIMsg8b, $"{((tdResult10.TestResult == TestResult.Passed) ? "Response message of SRQ/End negotiation was encoded" : "Response message SRQ/End negotiation was not encoded")} in 128 cycles.");
+                                        tdResult10.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.PASS : TestResult.FAIL);
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult10, obj_QIMsg8b, $"{((tdResult10.TestResult == TestResult.PASS) ? "Response message of SRQ/End negotiation was encoded" : "Response message SRQ/End negotiation was not encoded")} in 128 cycles.");
                                     }
                                     else
                                     {
@@ -503,8 +503,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     var ObjAssertionmsg = ObjComm.obj_MPPhelper.GetFOP_msgAfterFSK_Packet(obj_QIMsg9b, QIPktData.FWassersionMsgs, qIPhase_Neg.qIMsgs);
                                     if (ObjAssertionmsg != null)
                                     {
-                                        tdResult11.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.Passed : TestResult.Failed);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult11, obj_QIMsg9b, $"{((tdResult11.TestResult == TestResult.Passed) ? "Response message of GET[PTx Estimated K] was encoded" : "Response message GET[PTx Estimated K] was not encoded")} in 128 cycles.");
+                                        tdResult11.UpdateTestResult((ObjAssertionmsg.F_switchingCycle == 1) ? TestResult.PASS : TestResult.FAIL);
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tdResult11, obj_QIMsg9b, $"{((tdResult11.TestResult == TestResult.PASS) ? "Response message of GET[PTx Estimated K] was encoded" : "Response message GET[PTx Estimated K] was not encoded")} in 128 cycles.");
                                     }
                                     else
                                     {

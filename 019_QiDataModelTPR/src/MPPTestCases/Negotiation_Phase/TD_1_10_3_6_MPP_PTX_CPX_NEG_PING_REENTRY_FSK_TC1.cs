@@ -169,7 +169,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             // NotCompleted, not Fail.
                             if (_resp != null && _resp.msgType== MsgType.AckBytePTX)
                             {
-                                _Item3.UpdateTestResult(TestResult.Pass);
+                                _Item3.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_Item3, _resp, String.Format("Tester sent {0} at {1}", _resp.msgType, StaticHelpers.FormatTime(_resp.dStartTime)));
                                 testobj.AddTest(_Item3);
 
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 QIPhaseControl _qIPhase_ping =  ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, _qIPhase_Neg.index);
                                 if (_qIPhase_ping != null)
                                 {
-                                    _Item4.UpdateTestResult(TestResult.Pass);
+                                    _Item4.UpdateTestResult(TestResult.PASS);
                                     // This assumes the ping phase holds at least one message. An
                                     // empty list makes First() throw, the catch logs the
                                     // exception, and items 5 to 8 are not added.
@@ -209,12 +209,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                     //Check in 512Bits range
                                                     if (_fopmsg.F_switchingCycle == 0)
                                                     {
-                                                        _Item5.UpdateTestResult(TestResult.Pass);
+                                                        _Item5.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_Item5, _respackFSK, "Measured one bit length in the MPP-ACK response is in 512 range.");
                                                     }
                                                     else
                                                     {
-                                                        _Item5.UpdateTestResult(TestResult.Fail);
+                                                        _Item5.UpdateTestResult(TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_Item5, _respackFSK, "Measured one bit length in the MPP-ACK response is not in 512 range.");
                                                     }
                                                 }
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 {
                                                     if (_resp2.msgType == MsgType.MPPfskResponse)
                                                     {
-                                                        _Item6.UpdateTestResult(TestResult.Pass);
+                                                        _Item6.UpdateTestResult(TestResult.PASS);
                                                         // The description is left empty, so the mapping
                                                         // records only which message matched.
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_Item6, _resp2, "");
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                             {
                                                                 if (_resp1.msgType == MsgType.MPPfskResponse)
                                                                 {
-                                                                    _Item7.UpdateTestResult(TestResult.Pass);
+                                                                    _Item7.UpdateTestResult(TestResult.PASS);
                                                                 }
                                                                 else
                                                                 {
@@ -345,7 +345,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 AssersionMsg _respPingMsg = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd> EPT_rep.iMsgInd && x.msgType == MsgType.AnalogPingFrequencyMeasurement && !x.MsgDesc.Contains("Depth"));
                                                 if (_qIPhase_afterEPT != null)
                                                 {
-                                                    _Item8.UpdateTestResult(TestResult.Pass);
+                                                    _Item8.UpdateTestResult(TestResult.PASS);
                                                     // The mapping is anchored on the first message of
                                                     // the ping phase after EPT, which assumes that phase
                                                     // is not empty.

@@ -144,7 +144,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 									// message type is reported as no response.
 									if (PTxXidResponsepkt.msgType == MsgType.PRU_Data)
 									{
-										result4.UpdateTestResult(TestResult.Pass);
+										result4.UpdateTestResult(TestResult.PASS);
 										ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result4, PTxXidResponsepkt, $"Tester sent {PTxXidResponsepkt.msgType} at {StaticHelpers.FormatTime(PTxXidResponsepkt.dStartTime, Units.milli)}.");
 										testobj.AddTest(result4, true);
 
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 										QIPhaseControl qIPhase_128_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, iQXPhaseNeg.index);
 										if (qIPhase_128_ID != null)
 										{
-											result5.UpdateTestResult(TestResult.Pass);
+											result5.UpdateTestResult(TestResult.PASS);
 											// The first message of the phase gives the reported
 											// entry time, so First() needs the phase to hold at
 											// least one message.
@@ -176,8 +176,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 														// A zero switching-cycle value from the firmware
 														// assertion is the pass condition for the 512-cycle
 														// bit length.
-														result7.UpdateTestResult(fskAssertion.F_switchingCycle == 0 ? TestResult.Pass : TestResult.Fail);
-														ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result7, MPPAckResp, result7.TestResult == TestResult.Pass
+														result7.UpdateTestResult(fskAssertion.F_switchingCycle == 0 ? TestResult.PASS : TestResult.FAIL);
+														ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result7, MPPAckResp, result7.TestResult == TestResult.PASS
 																		? "Measured one bit length in the MPP-ACK response is in 512 range."
 																		: "Measured one bit length in the MPP-ACK response is not in 512 range.");
 													}
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 										}
 										else
 										{
-											result5.UpdateTestResult(TestResult.Fail);
+											result5.UpdateTestResult(TestResult.FAIL);
 											result5.UpdateTestDesc("BSUT did not enter identification phase at 128kHz operating frequency. Verify setup and rerun.");
 											testobj.AddTest(result5, true);
 										}

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QIPhaseControl exppid = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.Id, 0);
                 if (exppid != null)
                 {
-                    Tc1.UpdateTestResult(TestResult.Pass);
+                    Tc1.UpdateTestResult(TestResult.PASS);
                     Tc1.UpdateTestDesc("Tester entered ID & Config phase Phase");
                     //Tester ID Packet
                     QIMsg expid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(exppid.qIMsgs, MsgType.Id, MsgDecodedEnum.Id_Rp, -1);
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     // result, because the packet itself was captured.
                                     if (ss.ParamValue == 1)
                                     {
-                                        Tc3.UpdateTestResult(TestResult.Pass);
+                                        Tc3.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Tc3, expfsreq, "Tester sent SRQ/freqsel set to 360khz  at " + StaticHelpers.FormatTime(expfsreq.dStartTime, Units.mSec));
                                         testobj.AddTest(Tc3, true);//Tc3
                                         // The response is matched to this particular request
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             // same case is marked Fail.
                                             if (expfsrsp.msgType == MsgType.Ack)
                                             {
-                                                Tc4.UpdateTestResult(TestResult.Pass);
+                                                Tc4.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Tc4, expfsrsp, string.Format("PTx sent {0} at {1}", expfsrsp.msgType, StaticHelpers.FormatTime(expfsrsp.dStartTime, Units.mSec)));
                                                 testobj.AddTest(Tc4, true);//Tc4
 
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                 if (expept != null)
                                                                 {
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Tc5, expept, string.Format("Tester sent {0} packet at {1}", expept.msgType, StaticHelpers.FormatTime(expept.dStartTime, Units.mSec)));
-                                                                    Tc5.UpdateTestResult(TestResult.Pass);
+                                                                    Tc5.UpdateTestResult(TestResult.PASS);
                                                                     testobj.AddTest(Tc5, true);//Tc5
                                                                     // The search starts at exppt.index so that the
                                                                     // low-band ID phase found earlier is not matched
@@ -260,13 +260,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                             // invalidated.
                                                                                             if (expe_cap_rsp.msgType == MsgType.Ack)
                                                                                             {
-                                                                                                Tc8.UpdateTestResult(TestResult.Pass);
+                                                                                                Tc8.UpdateTestResult(TestResult.PASS);
                                                                                                 Tc8.UpdateTestDesc("PTx sent ACK for ECAP packet");
                                                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Tc8, expe_cap_rsp, string.Format("PTX sent {0} at {1} ", expe_cap_rsp.msgType, StaticHelpers.FormatTime(expe_cap_rsp.dStartTime, Units.mSec)));
                                                                                             }
                                                                                             else
                                                                                             {
-                                                                                                Tc8.UpdateTestResult(TestResult.Fail);
+                                                                                                Tc8.UpdateTestResult(TestResult.FAIL);
                                                                                                 Tc8.UpdateTestDesc("PTx sent Invalid response  for ECAP packet");
                                                                                             }
                                                                                         }
@@ -365,7 +365,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     }
                                     else
                                     {
-                                        Tc3.UpdateTestResult(TestResult.Fail);
+                                        Tc3.UpdateTestResult(TestResult.FAIL);
                                         Tc3.UpdateTestDesc("Preferred frequency not set to 360khz in SRQ/freqsel packet");
                                         testobj.AddTest(Tc3, true);//Tc3
                                     }

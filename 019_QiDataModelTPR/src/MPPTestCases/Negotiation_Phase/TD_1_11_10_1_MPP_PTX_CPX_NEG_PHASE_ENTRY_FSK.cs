@@ -163,7 +163,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     QIPhaseControl qIPhaseobj = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation);
                     if (qIPhaseobj != null)
                     {
-                        subteststep3.UpdateTestResult(TestResult.Pass);
+                        subteststep3.UpdateTestResult(TestResult.PASS);
                         subteststep3.UpdateTestDesc(string.Format("BSUT entered {0}", qIPhaseobj.PhaseType));
                         testobj.AddTest(subteststep3);
 
@@ -174,14 +174,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         {
                             // Pass is set and then set again when the response is found; subtest 4
                             // is added only once, after the response check.
-                            subteststep4.UpdateTestResult(TestResult.Pass);
+                            subteststep4.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep4, gr
                                 , string.Format("Tester sent {0} packet to get the PTx Extended Identification at {1}", gr.msgType, gr.dStartTime.FormatTime(Units.S)));
 
                             QIMsg response = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhaseobj.qIMsgs, gr, MsgDecodedEnum.BSUTExtendedXID);
                             if (response != null)
                             {
-                                subteststep4.UpdateTestResult(TestResult.Pass);
+                                subteststep4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep4, response
                                     , string.Format("PTx sent {0} packet at {1}", response.msgType, response.dStartTime.FormatTime(Units.S)));
                                 testobj.AddTest(subteststep4);
@@ -198,14 +198,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 // Subtest 5 is graded only when the response exists.
                                 if (N_TotalCycles_Calc >= 100 && N_TotalCycles_Calc <= 156)
                                 {
-                                    subteststep5.UpdateTestResult(TestResult.Pass);
+                                    subteststep5.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep5, response, "Response message of GetRequest/PTx XID was encoded in 128 cycles");
 
                                     testobj.AddTest(subteststep5);
                                 }
                                 else
                                 {
-                                    subteststep5.UpdateTestResult(TestResult.Fail);
+                                    subteststep5.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep5, response, "Response message of GetRequest/PTx XID was not encoded in 128 cycles");
 
                                     testobj.AddTest(subteststep5);

@@ -145,7 +145,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             else
             {
                 // With nothing captured, the whole test case fails.
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILURE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return status;
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     {
                         // A missing ID packet is recorded as a failure but validation continues
                         // with the XID.
-                        IDPktTest.UpdateTestResult(TestResult.FAILURE);
+                        IDPktTest.UpdateTestResult(TestResult.FAIL);
                         IDPktTest.UpdateTestDesc("Identification packet was not found, Verify setup and rerun");
 
                     }
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         m_ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XIDPkettest, XIDMsg, 254);
                     else
                     {
-                        XIDPkettest.UpdateTestResult(TestResult.FAILURE);
+                        XIDPkettest.UpdateTestResult(TestResult.FAIL);
                         XIDPkettest.UpdateTestDesc("XID Packet not sent, Verify setup and rerun");
                     }
 
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         //**************************************************************************
                         //**Confirm that BSUT has entered negotiation
                         //**************************************************************************
-                        BSUT_Enter_phase.UpdateTestResult(TestResult.SUCCESS);
+                        BSUT_Enter_phase.UpdateTestResult(TestResult.PASS);
                         // The phase type name from the capture is put into the description.
                         BSUT_Enter_phase.UpdateTestDesc($"BSUT entered {qIphaseNego.PhaseType}");
                         testobj.AddTest(BSUT_Enter_phase);
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             // Set before the response is searched for and set again when the
                             // response arrives; it is added only on the response-present path or
                             // one of the failure paths below.
-                            GetReq_PTX_XID_Packet.UpdateTestResult(TestResult.SUCCESS);
+                            GetReq_PTX_XID_Packet.UpdateTestResult(TestResult.PASS);
                             // Request value 0 selects the PTx extended identification request.
                             m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReq_PTX_XID_Packet, msgReqPTXXCap, $"Tester sent {msgReqPTXXCap.msgType} packet to get the PTx Extended Identification at {StaticHelpers.FormatTime(msgReqPTXXCap.dStartTime)}");
 
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 {
                                     // The response being present is all that is required for this
                                     // subtest; the timing check is a separate subtest.
-                                    GetReq_PTX_XID_Packet.UpdateTestResult(TestResult.SUCCESS);
+                                    GetReq_PTX_XID_Packet.UpdateTestResult(TestResult.PASS);
                                     m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReq_PTX_XID_Packet, plaXcapMsg, $"PTx sent {plaXcapMsg.msgType} packet at {StaticHelpers.FormatTime(plaXcapMsg.dStartTime)}");
                                     // Added once here, before the timing subtest, so a timing miss
                                     // does not affect it.
@@ -302,7 +302,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     {
                                         // The band from 100 to 156 accepts about 128 with some
                                         // tolerance on either side.
-                                        FreqCyclesCalc.UpdateTestResult(TestResult.SUCCESS);
+                                        FreqCyclesCalc.UpdateTestResult(TestResult.PASS);
                                         m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(FreqCyclesCalc, plaXcapMsg, $"Response message of GetRequest/PTx XID was encoded in 128 cycles");
 
                                     }
@@ -322,7 +322,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             {
                                 // Missing response: the GET request subtest is marked failed and
                                 // the timing subtest is never added.
-                                GetReq_PTX_XID_Packet.UpdateTestResult(TestResult.FAILURE);
+                                GetReq_PTX_XID_Packet.UpdateTestResult(TestResult.FAIL);
                                 GetReq_PTX_XID_Packet.UpdateTestDesc($"PTx failed to send Extended Power Transmitter Identification packet, verify setup and rerun");
                                 testobj.AddTest(GetReq_PTX_XID_Packet);
                             }
@@ -330,7 +330,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         }
                         else
                         {
-                            GetReq_PTX_XID_Packet.UpdateTestResult(TestResult.FAILURE);
+                            GetReq_PTX_XID_Packet.UpdateTestResult(TestResult.FAIL);
                             GetReq_PTX_XID_Packet.UpdateTestDesc($"GET_Request packet to get the PTx Extended capabilities was not found, Verify & rerun");
                             testobj.AddTest(GetReq_PTX_XID_Packet);
                         }
@@ -338,7 +338,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     }
                     else
                     {
-                        BSUT_Enter_phase.UpdateTestResult(TestResult.FAILURE);
+                        BSUT_Enter_phase.UpdateTestResult(TestResult.FAIL);
                         BSUT_Enter_phase.UpdateTestDesc($"BSUT failed to enter Negotiation Phase, verify setup and rerun");
                         testobj.AddTest(BSUT_Enter_phase);
                     }
@@ -347,7 +347,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 {
                     // Without an identification phase, only IDPktTest is recorded and none of the
                     // other subtests appear.
-                    IDPktTest.UpdateTestResult(TestResult.FAILURE);
+                    IDPktTest.UpdateTestResult(TestResult.FAIL);
                     IDPktTest.UpdateTestDesc($"Tester could not establish communication with BSUT");
                     testobj.AddTest(IDPktTest);
                 }

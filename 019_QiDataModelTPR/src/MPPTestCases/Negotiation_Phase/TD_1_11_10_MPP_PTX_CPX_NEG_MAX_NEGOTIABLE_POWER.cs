@@ -149,7 +149,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 // exactly; a mismatch in either one fails subtest 1.
                                 if (QIHelper.MaxpowerProp_UI == ne1.DecodedVal && QIHelper.MaxpowerProp_UI == ne2.DecodedVal)
                                 {
-                                    subteststep1.UpdateTestResult(TestResult.Pass);
+                                    subteststep1.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep1, gr
                                         , string.Format("SDF reported maxpower value {0}W matching with Negotiable load power {1}W in PTX Xcap packet at {2}"
                                             , QIHelper.MaxpowerProp_UI, ne1.DecodedVal, response.dStartTime));
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             // negotiable level, so an equal value passes.
                                             if (srq.DecodedVal <= ne1.DecodedVal)
                                             {
-                                                subteststep2.UpdateTestResult(TestResult.Pass);
+                                                subteststep2.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep2, gr2
                                                     , string.Format("SRQ/egpl packet with power level {0}W was requested at {1}"
                                                         , srq.DecodedVal, gr2.dStartTime.FormatTime(Units.S)));
@@ -182,9 +182,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 if (srqresponse != null)
                                                 {
                                                     if (srqresponse.msgType == MsgType.ACKResponse)
-                                                        subteststep3.UpdateTestResult(TestResult.Pass);
+                                                        subteststep3.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        subteststep3.UpdateTestResult(TestResult.Fail);
+                                                        subteststep3.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep3, srqresponse
                                                         , string.Format("PTx sent {0} response for {1} packet at {2}"
                                                             , srqresponse.msgType, gr2.MsgDesc, srqresponse.dStartTime.FormatTime(Units.S)));
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             }
                                             else
                                             {
-                                                subteststep2.UpdateTestResult(TestResult.Fail);
+                                                subteststep2.UpdateTestResult(TestResult.FAIL);
                                                 subteststep2.UpdateTestDesc("Requested Load power was higher than negotiable load power in the XCAP packet");
                                             }
 
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 }
                                 else
                                 {
-                                    subteststep1.UpdateTestResult(TestResult.Fail);
+                                    subteststep1.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep1, gr
                                         , string.Format("SDF reported maxpower value {0}W was not matching with Negotiable load power {1}W in PTX Xcap packet at {2}"
                                             , QIHelper.MaxpowerProp_UI, ne1.DecodedVal, response.dStartTime));
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             {
                                 // A missing element fails rather than invalidates. When both are
                                 // missing, the second description replaces the first.
-                                subteststep1.UpdateTestResult(TestResult.Fail);
+                                subteststep1.UpdateTestResult(TestResult.FAIL);
                                 if (ne1 == null)
                                     subteststep1.UpdateTestDesc("Negotiable Load power value was not found, Verify setup and rerun.");
                                 if (ne2 == null)

@@ -179,7 +179,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             QIMsg response = ObjComm.obj_MPPhelper.GetQImessageResponse(negphase.qIMsgs, gr, MsgDecodedEnum.BSUTExtendedXID);
                             if (response != null)
                             {
-                                subteststep3.UpdateTestResult(TestResult.Pass);
+                                subteststep3.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep3, response
                                     , string.Format("Tester sent {0} at {1}", response.msgType, response.dStartTime.FormatTime(Units.S)));
                                 testobj.AddTest(subteststep3);
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 QIPhaseControl pingphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, negphase.index, 0);
                                 if (pingphase != null)
                                 {
-                                    subteststep4.UpdateTestResult(TestResult.Pass);
+                                    subteststep4.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep4, pingphase.qIMsgs.First(),
                                         "BSUT entered Ping phase at " + pingphase.qIMsgs.First().dStartTime.FormatTime(Units.S));
                                     testobj.AddTest(subteststep4);
@@ -224,12 +224,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 // fails.
                                                 if (N_BitLen_calc >= 490 && N_BitLen_calc <= 534)
                                                 {
-                                                    subteststep5.UpdateTestResult(TestResult.Pass);
+                                                    subteststep5.UpdateTestResult(TestResult.PASS);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep5, FSKpacket, "Measured one bit length in the MPP-ACK response is in 512 range");
                                                 }
                                                 else
                                                 {
-                                                    subteststep5.UpdateTestResult(TestResult.Fail);
+                                                    subteststep5.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep5, FSKpacket, "Measured one bit length in the MPP-ACK response is not in 512 range");
                                                 }
 

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.N_A);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return ret;
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     }
                     else
                     {
-                        XID_Packet.UpdateTestResult(TestResult.N_A);
+                        XID_Packet.UpdateTestResult(TestResult.NA);
                         XID_Packet.UpdateTestDesc("Identification packet was not found, Verify setup and rerun");
                     }
                     testobj.AddTest(XID_Packet);
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     }
                     else
                     {
-                        ExtXID_Packet.UpdateTestResult(TestResult.N_A);
+                        ExtXID_Packet.UpdateTestResult(TestResult.NA);
                         ExtXID_Packet.UpdateTestDesc("XID Packet not sent, Verify setup and rerun");
                     }
                     testobj.AddTest(ExtXID_Packet);
@@ -149,14 +149,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                             if (XID_Request != null)
                             {
-                                XID_Req_Packet.UpdateTestResult(TestResult.Pass);
+                                XID_Req_Packet.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(XID_Req_Packet, XID_Request, $"Tester sent {XID_Request.msgType} at {XID_Request.dStartTime.FormatTime(Units.TimeMs)}");
                                 testobj.AddTest(XID_Req_Packet);
 
                                 var Ping_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, Reentry_Phase.index);
                                 if (Ping_Phase != null)
                                 {
-                                    Reentry_Ping.UpdateTestResult(TestResult.Pass);
+                                    Reentry_Ping.UpdateTestResult(TestResult.PASS);
                                     // First() throws on an empty message list. The catch below
                                     // only logs, so the remaining subtests would not be added.
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Reentry_Ping, Ping_Phase.qIMsgs.First(), "BSUT entered Ping phase at " + Ping_Phase.qIMsgs.First().dStartTime.FormatTime(Units.TimeMs));
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         {
                                             if (MppWSTPS.msgType == MsgType.MPP_FSK_REQ)
                                             {
-                                                MPP_ACK_FSK.UpdateTestResult(TestResult.Pass);
+                                                MPP_ACK_FSK.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPP_ACK_FSK, MppWSTPS, "PTx sent MPP-ACK response at " + MppWSTPS.dStartTime.FormatTime(Units.Microsecond));
                                                 // Duration of the whole FSK response, in the same
                                                 // time units as dStartTime and dStopTime.
@@ -194,68 +194,68 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                     // Pass was already set above, so only the Fail
                                                     // branch changes the outcome. The mapping call adds
                                                     // the measurement text.
-                                                    MPP_ACK_FSK.UpdateTestResult(TestResult.Pass);
+                                                    MPP_ACK_FSK.UpdateTestResult(TestResult.PASS);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPP_ACK_FSK, MppWSTPS, "Measured one bit length in the MPP-ACK response is in 512 range");
                                                 }
                                                 else
                                                 {
-                                                    MPP_ACK_FSK.UpdateTestResult(TestResult.Fail);
+                                                    MPP_ACK_FSK.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPP_ACK_FSK, MppWSTPS, "Measured one bit length in the MPP-ACK response is not in 512 range");
                                                 }
                                                 testobj.AddTest(MPP_ACK_FSK);
                                             }
                                             else
                                             {
-                                                MPP_ACK_FSK.UpdateTestResult(TestResult.N_A);
+                                                MPP_ACK_FSK.UpdateTestResult(TestResult.NA);
                                                 MPP_ACK_FSK.UpdateTestDesc("MPP-ACK response was not found, Verify setup and rerun");
                                                 testobj.AddTest(MPP_ACK_FSK);
                                             }
                                         }
                                         else
                                         {
-                                            MPP_ACK_FSK.UpdateTestResult(TestResult.N_A);
+                                            MPP_ACK_FSK.UpdateTestResult(TestResult.NA);
                                             MPP_ACK_FSK.UpdateTestDesc("MPP ACK FSK response was not found, Verify setup and rerun");
                                             testobj.AddTest(MPP_ACK_FSK);
                                         }
                                     }
                                     else
                                     {
-                                        MPP_ACK_FSK.UpdateTestResult(TestResult.N_A);
+                                        MPP_ACK_FSK.UpdateTestResult(TestResult.NA);
                                         MPP_ACK_FSK.UpdateTestDesc("BSUT failed to enter Identification phase, unbale to verify MPP ACK FSK Pattern");
                                         testobj.AddTest(MPP_ACK_FSK);
                                     }
                                 }
                                 else
                                 {
-                                    Reentry_Ping.UpdateTestResult(TestResult.Fail);
+                                    Reentry_Ping.UpdateTestResult(TestResult.FAIL);
                                     Reentry_Ping.UpdateTestDesc("BSUT failed to enter Ping Phase, verify setup and rerun");
                                     testobj.AddTest(Reentry_Ping);
                                 }
                             }
                             else
                             {
-                                XID_Req_Packet.UpdateTestResult(TestResult.N_A);
+                                XID_Req_Packet.UpdateTestResult(TestResult.NA);
                                 XID_Req_Packet.UpdateTestDesc("PTx failed to send response for GET Request PTx XID ");
                                 testobj.AddTest(XID_Req_Packet);
                             }
                         }
                         else
                         {
-                            XID_Req_Packet.UpdateTestResult(TestResult.N_A);
+                            XID_Req_Packet.UpdateTestResult(TestResult.NA);
                             XID_Req_Packet.UpdateTestDesc("GET Request PTX XID packet was not found, verify setup and rerun");
                             testobj.AddTest(XID_Req_Packet);
                         }
                     }
                     else
                     {
-                        XID_Packet.UpdateTestResult(TestResult.N_A);
+                        XID_Packet.UpdateTestResult(TestResult.NA);
                         XID_Packet.UpdateTestDesc("BSUT failed to enter Negotiation Phase, verify setup and rerun");
                         testobj.AddTest(XID_Packet);
                     }
                 }
                 else
                 {
-                    XID_Packet.UpdateTestResult(TestResult.N_A);
+                    XID_Packet.UpdateTestResult(TestResult.NA);
                     XID_Packet.UpdateTestDesc("Tester could not establish communication with BSUT");
                     testobj.AddTest(XID_Packet);
                 }

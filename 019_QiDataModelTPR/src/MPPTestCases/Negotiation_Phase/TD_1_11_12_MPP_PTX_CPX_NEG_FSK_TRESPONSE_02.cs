@@ -66,7 +66,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.N_A);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return ret;
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 if (Negotiation_Phase != null)
                 {
-                    Negotiation_Enter_Verify.UpdateTestResult(TestResult.Pass);
+                    Negotiation_Enter_Verify.UpdateTestResult(TestResult.PASS);
                     Negotiation_Enter_Verify.UpdateTestDesc("BSUT entered Negotiation Phase");
                     testobj.AddTest(Negotiation_Enter_Verify);
 
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 ObjComm.obj_MPPhelper.Verify_tResponse(Negotiation_Phase.qIMsgs, Response_Time_PLAP, GetReq_PLAP, MsgDecodedEnum.TXIDRequest);
                             else
                             {
-                                Response_Time_PLAP.UpdateTestResult(TestResult.N_A);
+                                Response_Time_PLAP.UpdateTestResult(TestResult.NA);
                                 Response_Time_PLAP.UpdateTestDesc("GET Request PTx Power Loss Accounting Parameter packet was not found, Verify & rerun");
 
                             }
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         }
                         else
                         {
-                            Response_Time_ECAP.UpdateTestResult(TestResult.N_A);
+                            Response_Time_ECAP.UpdateTestResult(TestResult.NA);
                             Response_Time_ECAP.UpdateTestDesc("GET Request PTx Extended Capabilities packet was not found, Verify & rerun");
                             testobj.AddTest(Response_Time_ECAP);
 
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     }
                     else
                     {
-                        Response_Time_XID.UpdateTestResult(TestResult.N_A);
+                        Response_Time_XID.UpdateTestResult(TestResult.NA);
                         Response_Time_XID.UpdateTestDesc("GET Request PTx Extended identification packet was not found, Verify & rerun");
                         testobj.AddTest(Response_Time_XID);
                     }
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 }
                 else
                 {
-                    Negotiation_Enter_Verify.UpdateTestResult(TestResult.N_A);
+                    Negotiation_Enter_Verify.UpdateTestResult(TestResult.NA);
                     Negotiation_Enter_Verify.UpdateTestDesc("BSUT failed to enter Negotiation Phase");
                     testobj.AddTest(Negotiation_Enter_Verify);
                 }

@@ -68,7 +68,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", DescType.User);
             }
             return success;
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QIPhaseControl ccphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Id_and_config_phase, 0, 0, MsgType.Identification_pkt, 0); //Check if id&cfg phase is at 0 offset
                 if (ccphase != null)
                 {
-                    subTest1.UpdateTestResult(TestResult.Passed);
+                    subTest1.UpdateTestResult(TestResult.PASS);
                     subTest1.UpdateTestDesc("Tester entered ID & Config phase Phase");
                     //Check if tester sending valid ID
                     QIMsg Idpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(ccphase.qIMsgs, MsgType.Identification_pkt, MsgDecodedEnum.P_Header); //IDp packet was transmitted with offset = 0
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     // fails subtest 3 rather than raising a test error.
                                     if (freqsel.ParamValue == 1)
                                     {
-                                        subTest3.UpdateTestResult(TestResult.Passed);
+                                        subTest3.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest3, printreqpkt, "Tester sent SRQ/freqsel set to 360khz  at " + StaticHelpers.FormatTime(printreqpkt.dStartTime, Units.us));
                                         testobj.AddTest(subTest3);
                                         //PTx response for preferred freqsel from tester
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         {
                                             if ((MsgType)pftrsp.msgType == MsgType.ACK_pkt)
                                             {
-                                                subTest4.UpdateTestResult(TestResult.Passed);
+                                                subTest4.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest4, pftrsp, string.Format("PTx sent {0} at {1}", pftrsp.msgType, StaticHelpers.FormatTime(pftrsp.dStartTime, Units.us)));
                                                 testobj.AddTest(subTest4);
                                                 // Tester should send SRQ-En as per ETA8395 - Section 8.6
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                 if (eptpkt != null)
                                                                 {
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest5, eptpkt, string.Format("Tester sent {0} packet at {1}", eptpkt.msgType, StaticHelpers.FormatTime(eptpkt.dStartTime, Units.us)));
-                                                                    subTest5.UpdateTestResult(TestResult.Passed);
+                                                                    subTest5.UpdateTestResult(TestResult.PASS);
                                                                     testobj.AddTest(subTest5);
                                                                     // Offset 1 selects the second ID and configuration
                                                                     // phase, the one started after the restart at 360
@@ -202,131 +202,131 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                             ObjComm.obj_MPPhelper.Verify_ExtendedPowerTransmitter_IdentificationPacket(subTest9, getReqPcrsp);
                                                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest9, getReqPcrsp, string.Format("PTX sent{0} at{1} ", getReqPcrsp.msgType, StaticHelpers.FormatTime(getReqPcrsp.dStartTime, Units.us)));
                                                                                         }
-                                                                                        else { subTest9.UpdateTestResult(TestResult.TestError); }
+                                                                                        else { subTest9.UpdateTestResult(TestResult.Error); }
                                                                                         testobj.AddTest(subTest9);
                                                                                     }
                                                                                     else
                                                                                     {
-                                                                                        subTest9.UpdateTestResult(TestResult.TestError);
+                                                                                        subTest9.UpdateTestResult(TestResult.Error);
                                                                                         subTest9.UpdateTestDesc("Get Request XID packet was not found, verify setup & rerun", DescType.User);
                                                                                         testobj.AddTest(subTest9);
                                                                                     }
                                                                                 }
                                                                                 else
                                                                                 {
-                                                                                    subTest9.UpdateTestResult(TestResult.TestError);
+                                                                                    subTest9.UpdateTestResult(TestResult.Error);
                                                                                     subTest9.UpdateTestDesc("360KHZ Negotiation is missing, verify setup & rerun", DescType.User);
                                                                                     testobj.AddTest(subTest9);
                                                                                 }
                                                                             }
                                                                             else
                                                                             {
-                                                                                subTest7.UpdateTestResult(TestResult.TestError);
+                                                                                subTest7.UpdateTestResult(TestResult.Error);
                                                                                 subTest7.UpdateTestDesc("Extended id packet missing in 360khz MPP Power Negotiation", DescType.User);
                                                                                 testobj.AddTest(subTest7);
                                                                             }
                                                                         }
                                                                         else
                                                                         {
-                                                                            subTest6.UpdateTestResult(TestResult.TestError);
+                                                                            subTest6.UpdateTestResult(TestResult.Error);
                                                                             subTest6.UpdateTestDesc("ID packet missing in 360khz MPP Power Negotiation", DescType.User);
                                                                             testobj.AddTest(subTest6);
                                                                         }
                                                                     }
                                                                     else //wait for ID and cfg ph to start from 2nd PCP
                                                                     {
-                                                                        subTest6.UpdateTestResult(TestResult.TestError);
+                                                                        subTest6.UpdateTestResult(TestResult.Error);
                                                                         subTest6.UpdateTestDesc("Identification & configuration phase is missing in 360KHZ ", DescType.User);
                                                                         testobj.AddTest(subTest6);
                                                                     }
                                                                 }
                                                                 else
                                                                 {
-                                                                    subTest5.UpdateTestResult(TestResult.TestError);
+                                                                    subTest5.UpdateTestResult(TestResult.Error);
                                                                     subTest5.UpdateTestDesc("EPT/rep packet was not found", DescType.User);
                                                                     testobj.AddTest(subTest5);
                                                                 }
                                                             }
                                                             else
                                                             {
-                                                                subTest5.UpdateTestResult(TestResult.TestError);
+                                                                subTest5.UpdateTestResult(TestResult.Error);
                                                                 subTest5.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun", DescType.User);
                                                                 testobj.AddTest(subTest5);
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            subTest5.UpdateTestResult(TestResult.TestError);
+                                                            subTest5.UpdateTestResult(TestResult.Error);
                                                             subTest5.UpdateTestDesc("PTx failed to respond ACK for SRQ/EndNeg Packet packet", DescType.User);
                                                             testobj.AddTest(subTest5);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        subTest5.UpdateTestResult(TestResult.TestError);
+                                                        subTest5.UpdateTestResult(TestResult.Error);
                                                         subTest5.UpdateTestDesc("PTx failed to respond ACK for SRQ/EndNeg packet", DescType.User);
                                                         testobj.AddTest(subTest5);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    subTest5.UpdateTestResult(TestResult.TestError);
+                                                    subTest5.UpdateTestResult(TestResult.Error);
                                                     subTest5.UpdateTestDesc("SRQ/EndNeg Packet was not found, verify setup and rerun", DescType.User);
                                                     testobj.AddTest(subTest5);
                                                 }
                                             }
                                             else
                                             {
-                                                subTest4.UpdateTestResult(TestResult.TestError);
+                                                subTest4.UpdateTestResult(TestResult.Error);
                                                 subTest4.UpdateTestDesc("PTx failed to respond ACK for SRQ/Freqsel packet", DescType.User);
                                                 testobj.AddTest(subTest4);
                                             }
                                         }
                                         else
                                         {
-                                            subTest4.UpdateTestResult(TestResult.TestError);
+                                            subTest4.UpdateTestResult(TestResult.Error);
                                             subTest4.UpdateTestDesc("PTx failed to respond for SRQ/Freqsel packet", DescType.User);
                                             testobj.AddTest(subTest4);
                                         }
                                     }
                                     else
                                     {
-                                        subTest3.UpdateTestResult(TestResult.Failed);
+                                        subTest3.UpdateTestResult(TestResult.FAIL);
                                         subTest3.UpdateTestDesc("Preferred frequency not set to 360khz in SRQ/freqsel packet", DescType.User);
                                         testobj.AddTest(subTest3);
                                     }
                                 }
                                 else
                                 {
-                                    subTest3.UpdateTestResult(TestResult.TestError);
+                                    subTest3.UpdateTestResult(TestResult.Error);
                                     subTest3.UpdateTestDesc("SRQ/FreqSelection packet was not found", DescType.User);
                                     testobj.AddTest(subTest3);
                                 }
                             }
                             else
                             {
-                                subTest3.UpdateTestResult(TestResult.TestError);
+                                subTest3.UpdateTestResult(TestResult.Error);
                                 subTest3.UpdateTestDesc("Negotiation phase was not found, Verify the setup & rerun ", DescType.User);
                                 testobj.AddTest(subTest3);
                             }
                         }
                         else
                         {
-                            subTest2.UpdateTestResult(TestResult.TestError);
+                            subTest2.UpdateTestResult(TestResult.Error);
                             subTest2.UpdateTestDesc("XID packet not found in ID & CFG, verify setup and rerun", DescType.User);
                             testobj.AddTest(subTest2);
                         }
                     }
                     else
                     {
-                        subTest1.UpdateTestResult(TestResult.TestError);
+                        subTest1.UpdateTestResult(TestResult.Error);
                         subTest1.UpdateTestDesc("Identification and Configuration Phase was not found, verify setup and rerun", DescType.User);
                         testobj.AddTest(subTest1);
                     }
                 }
                 else
                 {
-                    subTest1.UpdateTestResult(TestResult.TestError);
+                    subTest1.UpdateTestResult(TestResult.Error);
                     subTest1.UpdateTestDesc("Identification and Configuration Phase was not found, verify setup and rerun", DescType.User);
                     testobj.AddTest(subTest1);
                 }

@@ -102,7 +102,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return returnVal;
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QIPhaseControl IDAndConfigPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_and_Config, 0, 0, MsgType.ID_71, 0);
                 if (IDAndConfigPhase1 != null)
                 {
-                    ValidProtocol.UpdateTestResult(TestResult.Pass);
+                    ValidProtocol.UpdateTestResult(TestResult.PASS);
                     ValidProtocol.UpdateTestDesc("Tester entered ID & Config phase Phase");
 
                     QIMsg expectedIdPacket = (QIMsg)ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDAndConfigPhase1.qIMsgs, MsgType.ID_71, MsgDecodedEnum.Identification_Packet_16, -1);
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     // fails the step and stops the chain.
                                     if (SRQFreqSelPktEle.ParamValue == 1)
                                     {
-                                        ValidProtocol2.UpdateTestResult(TestResult.Pass);
+                                        ValidProtocol2.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ValidProtocol2, ExpectedReqBit, "Tester sent SRQ/freqsel set to 360khz  at " + StaticHelpers.FormatTime(ExpectedReqBit.dStartTime));
                                         testobj.AddTest(ValidProtocol2);
                                         QIMsg FreqSelectionPktResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(NegotiationPhase1.qIMsgs, ExpectedReqBit, MsgDecodedEnum.Response_2060);
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         {
                                             if (FreqSelectionPktResponse.msgType == MsgType.PTx_Response_ACK_18)
                                             {
-                                                ValidProtocol3.UpdateTestResult(TestResult.Pass);
+                                                ValidProtocol3.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ValidProtocol3, FreqSelectionPktResponse, $"PTx sent {FreqSelectionPktResponse.msgType} at {StaticHelpers.FormatTime(FreqSelectionPktResponse.dStartTime)}");
                                                 testobj.AddTest(ValidProtocol3);
                                                 // This is the same packet type and decoded kind as
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                     // power transfer phase. Nothing else about that
                                                                     // packet is checked.
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ValidProtocol4, ExpectedEPT, $"Tester sent {ExpectedEPT.msgType} packet at {StaticHelpers.FormatTime(ExpectedEPT.dStartTime)}");
-                                                                    ValidProtocol4.UpdateTestResult(TestResult.Pass);
+                                                                    ValidProtocol4.UpdateTestResult(TestResult.PASS);
                                                                     testobj.AddTest(ValidProtocol4);
                                                                     // The last argument is 1 here and 0 in the first
                                                                     // lookup, so this selects the second Identification
@@ -266,13 +266,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                             // is recorded as Not_Applicable, not as a failure.
                                                                                             if (ExpectedResponseForCapPkt.msgType == MsgType.PTx_Response_ACK_18)
                                                                                             {
-                                                                                                ValidProtocol7.UpdateTestResult(TestResult.Pass);
+                                                                                                ValidProtocol7.UpdateTestResult(TestResult.PASS);
                                                                                                 ValidProtocol7.UpdateTestDesc("PTx sent ACK for ECAP packet", -1);
                                                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ValidProtocol7, ExpectedResponseForCapPkt, $"PTX sent{ExpectedResponseForCapPkt.msgType} at{StaticHelpers.FormatTime(ExpectedResponseForCapPkt.dStartTime)} ");
                                                                                             }
                                                                                             else
                                                                                             {
-                                                                                                ValidProtocol7.UpdateTestResult(TestResult.Fail);
+                                                                                                ValidProtocol7.UpdateTestResult(TestResult.FAIL);
                                                                                                 ValidProtocol7.UpdateTestDesc("PTx sent Invalid response  for ECAP packet", -1);
 
                                                                                             }
@@ -280,28 +280,28 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                         }
                                                                                         else
                                                                                         {
-                                                                                            ValidProtocol7.UpdateTestResult(TestResult.Not_Applicable);
+                                                                                            ValidProtocol7.UpdateTestResult(TestResult.NA);
                                                                                             ValidProtocol7.UpdateTestDesc("PTX failed to send ACK for tester ECAP Packet", -1);
                                                                                             testobj.AddTest(ValidProtocol7);
                                                                                         }
                                                                                     }
                                                                                     else
                                                                                     {
-                                                                                        ValidProtocol7.UpdateTestResult(TestResult.Not_Applicable);
+                                                                                        ValidProtocol7.UpdateTestResult(TestResult.NA);
                                                                                         ValidProtocol7.UpdateTestDesc("ECAP Packet was not found, verify setup & rerun", -1);
                                                                                         testobj.AddTest(ValidProtocol7);
                                                                                     }
                                                                                 }
                                                                                 else
                                                                                 {
-                                                                                    ValidProtocol7.UpdateTestResult(TestResult.Not_Applicable);
+                                                                                    ValidProtocol7.UpdateTestResult(TestResult.NA);
                                                                                     ValidProtocol7.UpdateTestDesc("360KHZ Negotiation is missing, verify setup & rerun", -1);
                                                                                     testobj.AddTest(ValidProtocol7);
                                                                                 }
                                                                             }
                                                                             else
                                                                             {
-                                                                                ValidProtocol6.UpdateTestResult(TestResult.Not_Applicable);
+                                                                                ValidProtocol6.UpdateTestResult(TestResult.NA);
                                                                                 ValidProtocol6.UpdateTestDesc("Extended id packet missing in 360khz MPP Power Negotiation", -1);
                                                                                 testobj.AddTest(ValidProtocol6);
                                                                             }
@@ -309,98 +309,98 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                         }
                                                                         else
                                                                         {
-                                                                            ValidProtocol5.UpdateTestResult(TestResult.Not_Applicable);
+                                                                            ValidProtocol5.UpdateTestResult(TestResult.NA);
                                                                             ValidProtocol5.UpdateTestDesc("ID packet missing in 360khz MPP Power Negotiation", -1);
                                                                             testobj.AddTest(ValidProtocol5);
                                                                         }
                                                                     }
                                                                     else
                                                                     {
-                                                                        ValidProtocol5.UpdateTestResult(TestResult.Not_Applicable);
+                                                                        ValidProtocol5.UpdateTestResult(TestResult.NA);
                                                                         ValidProtocol5.UpdateTestDesc("Identification & configuration phase is missing in 360KHZ ", -1);
                                                                         testobj.AddTest(ValidProtocol5);
                                                                     }
                                                                 }
                                                                 else
                                                                 {
-                                                                    ValidProtocol4.UpdateTestResult(TestResult.Not_Applicable);
+                                                                    ValidProtocol4.UpdateTestResult(TestResult.NA);
                                                                     ValidProtocol4.UpdateTestDesc("EPT/rep packet was not found", -1);
                                                                     testobj.AddTest(ValidProtocol4);
                                                                 }
                                                             }
                                                             else
                                                             {
-                                                                ValidProtocol4.UpdateTestResult(TestResult.Not_Applicable);
+                                                                ValidProtocol4.UpdateTestResult(TestResult.NA);
                                                                 ValidProtocol4.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun", -1);
                                                                 testobj.AddTest(ValidProtocol4);
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            ValidProtocol4.UpdateTestResult(TestResult.Not_Applicable);
+                                                            ValidProtocol4.UpdateTestResult(TestResult.NA);
                                                             ValidProtocol4.UpdateTestDesc("PTx failed to respond ACK for SRQ/EndNeg Packet packet", -1);
                                                             testobj.AddTest(ValidProtocol4);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        ValidProtocol4.UpdateTestResult(TestResult.Not_Applicable);
+                                                        ValidProtocol4.UpdateTestResult(TestResult.NA);
                                                         ValidProtocol4.UpdateTestDesc("PTx failed to respond ACK for SRQ/EndNeg packet", -1);
                                                         testobj.AddTest(ValidProtocol4);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    ValidProtocol4.UpdateTestResult(TestResult.Not_Applicable);
+                                                    ValidProtocol4.UpdateTestResult(TestResult.NA);
                                                     ValidProtocol4.UpdateTestDesc("SRQ/EndNeg Packet was not found, verify setup and rerun", -1);
                                                     testobj.AddTest(ValidProtocol4);
                                                 }
                                             }
                                             else
                                             {
-                                                ValidProtocol3.UpdateTestResult(TestResult.Not_Applicable);
+                                                ValidProtocol3.UpdateTestResult(TestResult.NA);
                                                 ValidProtocol3.UpdateTestDesc("PTx failed to respond ACK for SRQ/Freqsel packet", -1);
                                                 testobj.AddTest(ValidProtocol3);
                                             }
                                         }
                                         else
                                         {
-                                            ValidProtocol3.UpdateTestResult(TestResult.Not_Applicable);
+                                            ValidProtocol3.UpdateTestResult(TestResult.NA);
                                             ValidProtocol3.UpdateTestDesc("PTx failed to respond for SRQ/Freqsel packet", -1);
                                             testobj.AddTest(ValidProtocol3);
                                         }
                                     }
                                     else
                                     {
-                                        ValidProtocol2.UpdateTestResult(TestResult.Fail);
+                                        ValidProtocol2.UpdateTestResult(TestResult.FAIL);
                                         ValidProtocol2.UpdateTestDesc("Preferred frequency not set to 360khz in SRQ/freqsel packet", -1);
                                         testobj.AddTest(ValidProtocol2);
                                     }
                                 }
                                 else
                                 {
-                                    ValidProtocol2.UpdateTestResult(TestResult.Not_Applicable);
+                                    ValidProtocol2.UpdateTestResult(TestResult.NA);
                                     ValidProtocol2.UpdateTestDesc("SRQ/FreqSelection packet was not found", -1);
                                     testobj.AddTest(ValidProtocol2);
                                 }
                             }
                             else
                             {
-                                ValidProtocol2.UpdateTestResult(TestResult.Not_Applicable);
+                                ValidProtocol2.UpdateTestResult(TestResult.NA);
                                 ValidProtocol2.UpdateTestDesc("Negotiation phase was not found, Verify the setup & rerun ", -1);
                                 testobj.AddTest(ValidProtocol2);
                             }
                         }
                         else
                         {
-                            ValidProtocol1.UpdateTestResult(TestResult.Not_Applicable);
+                            ValidProtocol1.UpdateTestResult(TestResult.NA);
                             ValidProtocol1.UpdateTestDesc("XID packet not found in ID & CFG, verify setup and rerun", -1);
                             testobj.AddTest(ValidProtocol1);
                         }
                     }
                     else
                     {
-                        ValidProtocol.UpdateTestResult(TestResult.Not_Applicable);
+                        ValidProtocol.UpdateTestResult(TestResult.NA);
                         ValidProtocol.UpdateTestDesc("Identification and Configuration Phase was not found, verify setup and rerun", -1);
                         testobj.AddTest(ValidProtocol);
                     }
@@ -410,7 +410,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     // Both this branch and the missing-ID-packet branch record step 1 with the
                     // same "phase was not found" text, so the two causes look the same in the
                     // report.
-                    ValidProtocol.UpdateTestResult(TestResult.Not_Applicable);
+                    ValidProtocol.UpdateTestResult(TestResult.NA);
                     ValidProtocol.UpdateTestDesc("Identification and Configuration Phase was not found, verify setup and rerun", -1);
                     testobj.AddTest(ValidProtocol);
                 }

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
 
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 var NegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ID, 0, 0, MsgType.MSG_IDENTIFICATION, 0);
                 if (NegotiationPhase != null)
                 {
-                    td_1_11_13_1.UpdateTestResult(TestResult.PASSED);
+                    td_1_11_13_1.UpdateTestResult(TestResult.PASS);
                     td_1_11_13_1.UpdateTestDesc("Tester entered ID & Config phase Phase");
 
                     ///Getting the ID packet
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     // selection. Any other value fails step 3.
                                     if (FrequencyData.ParamValue == 1)
                                     {
-                                        td_1_11_13_3.UpdateTestResult(TestResult.PASSED);
+                                        td_1_11_13_3.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(td_1_11_13_3, lastSRQFreqWrtNegoPhase, "Tester sent SRQ/freqsel set to 360khz  at " + StaticHelpers.FormatTime(lastSRQFreqWrtNegoPhase.dStartTime));
                                         testobj.AddTest(td_1_11_13_3);
 
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         {
                                             if (PTXSRQAckWrtSRQFrequency.msgType == MsgType.MSG_REQ_ACK)
                                             {
-                                                td_1_11_13_4.UpdateTestResult(TestResult.PASSED);
+                                                td_1_11_13_4.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(td_1_11_13_4, PTXSRQAckWrtSRQFrequency, String.Format("PTx sent {0} at {1}", PTXSRQAckWrtSRQFrequency.msgType, StaticHelpers.FormatTime(PTXSRQAckWrtSRQFrequency.dStartTime)));
                                                 testobj.AddTest(td_1_11_13_4);
 
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                 if (get_PLAPX != null)
                                                                 {
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(td_1_11_13_5, get_PLAPX, String.Format("Tester sent {0} packet at {1}", get_PLAPX.msgType, StaticHelpers.FormatTime(get_PLAPX.dStartTime)));
-                                                                    td_1_11_13_5.UpdateTestResult(TestResult.PASSED);
+                                                                    td_1_11_13_5.UpdateTestResult(TestResult.PASS);
                                                                     testobj.AddTest(td_1_11_13_5);
 
                                                                     // Occurrence 1 is the second ID phase, the one
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                             // Whether the verify call's own verdict survives
                                                                             // depends on how UpdateTestResult merges the two,
                                                                             // which is not shown here.
-                                                                            td_1_11_13_6.UpdateTestResult(TestResult.PASSED);
+                                                                            td_1_11_13_6.UpdateTestResult(TestResult.PASS);
                                                                             testobj.AddTest(td_1_11_13_6);
 
                                                                             /// Getting the Extended ID packet
@@ -246,40 +246,40 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(td_1_11_13_8, PTX_PLAPRespWrtGetPLAPpacket, String.Format("PTX sent {0} at {1} ", PTX_PLAPRespWrtGetPLAPpacket.msgType, StaticHelpers.FormatTime(PTX_PLAPRespWrtGetPLAPpacket.dStartTime)));
                                                                                             }
                                                                                             else
-                                                                                                td_1_11_13_8.UpdateTestResult(TestResult.FAILED);
+                                                                                                td_1_11_13_8.UpdateTestResult(TestResult.FAIL);
                                                                                             testobj.AddTest(td_1_11_13_8);
                                                                                         }
                                                                                         else
                                                                                         {
-                                                                                            td_1_11_13_8.UpdateTestResult(TestResult.ERROR);
+                                                                                            td_1_11_13_8.UpdateTestResult(TestResult.Error);
                                                                                             td_1_11_13_8.UpdateTestDesc("PTX failed to send response for GET_PLAPX Packet");
                                                                                             testobj.AddTest(td_1_11_13_8);
                                                                                         }
                                                                                     }
                                                                                     else
                                                                                     {
-                                                                                        td_1_11_13_8.UpdateTestResult(TestResult.ERROR);
+                                                                                        td_1_11_13_8.UpdateTestResult(TestResult.Error);
                                                                                         td_1_11_13_8.UpdateTestDesc("GET_PLAPX Packet was not found, verify & rerun");
                                                                                         testobj.AddTest(td_1_11_13_8);
                                                                                     }
                                                                                 }
                                                                                 else
                                                                                 {
-                                                                                    td_1_11_13_8.UpdateTestResult(TestResult.ERROR);
+                                                                                    td_1_11_13_8.UpdateTestResult(TestResult.Error);
                                                                                     td_1_11_13_8.UpdateTestDesc("360KHZ Negotiation is missing, verify setup & rerun");
                                                                                     testobj.AddTest(td_1_11_13_8);
                                                                                 }
                                                                             }
                                                                             else
                                                                             {
-                                                                                td_1_11_13_7.UpdateTestResult(TestResult.ERROR);
+                                                                                td_1_11_13_7.UpdateTestResult(TestResult.Error);
                                                                                 td_1_11_13_7.UpdateTestDesc("Extended id packet missing in 360khz MPP Power Negotiation");
                                                                                 testobj.AddTest(td_1_11_13_7);
                                                                             }
                                                                         }
                                                                         else
                                                                         {
-                                                                            td_1_11_13_6.UpdateTestResult(TestResult.ERROR);
+                                                                            td_1_11_13_6.UpdateTestResult(TestResult.Error);
                                                                             td_1_11_13_6.UpdateTestDesc("ID packet missing in 360khz MPP Power Negotiation");
                                                                             testobj.AddTest(td_1_11_13_6);
                                                                         }
@@ -288,7 +288,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                     }
                                                                     else
                                                                     {
-                                                                        td_1_11_13_6.UpdateTestResult(TestResult.ERROR);
+                                                                        td_1_11_13_6.UpdateTestResult(TestResult.Error);
                                                                         td_1_11_13_6.UpdateTestDesc("Identification & configuration phase is missing in 360KHZ ");
                                                                         testobj.AddTest(td_1_11_13_6);
                                                                     }
@@ -298,7 +298,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                 }
                                                                 else
                                                                 {
-                                                                    td_1_11_13_5.UpdateTestResult(TestResult.FAILED);
+                                                                    td_1_11_13_5.UpdateTestResult(TestResult.FAIL);
                                                                     td_1_11_13_5.UpdateTestDesc("EPT/rep packet was not found");
                                                                     testobj.AddTest(td_1_11_13_5);
                                                                 }
@@ -306,42 +306,42 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                             }
                                                             else
                                                             {
-                                                                td_1_11_13_5.UpdateTestResult(TestResult.ERROR);
+                                                                td_1_11_13_5.UpdateTestResult(TestResult.Error);
                                                                 td_1_11_13_5.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun");
                                                                 testobj.AddTest(td_1_11_13_5);
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            td_1_11_13_5.UpdateTestResult(TestResult.ERROR);
+                                                            td_1_11_13_5.UpdateTestResult(TestResult.Error);
                                                             td_1_11_13_5.UpdateTestDesc("PTx failed to respond ACK for SRQ/EndNeg Packet packet");
                                                             testobj.AddTest(td_1_11_13_5);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        td_1_11_13_5.UpdateTestResult(TestResult.ERROR);
+                                                        td_1_11_13_5.UpdateTestResult(TestResult.Error);
                                                         td_1_11_13_5.UpdateTestDesc("PTx failed to respond ACK for SRQ/EndNeg packet");
                                                         testobj.AddTest(td_1_11_13_5);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    td_1_11_13_5.UpdateTestResult(TestResult.ERROR);
+                                                    td_1_11_13_5.UpdateTestResult(TestResult.Error);
                                                     td_1_11_13_5.UpdateTestDesc("SRQ/EndNeg Packet was not found, verify setup and rerun");
                                                     testobj.AddTest(td_1_11_13_5);
                                                 }
                                             }
                                             else
                                             {
-                                                td_1_11_13_4.UpdateTestResult(TestResult.FAILED);
+                                                td_1_11_13_4.UpdateTestResult(TestResult.FAIL);
                                                 td_1_11_13_4.UpdateTestDesc("PTx failed to respond ACK for SRQ/Freqsel packet");
                                                 testobj.AddTest(td_1_11_13_4);
                                             }
                                         }
                                         else
                                         {
-                                            td_1_11_13_4.UpdateTestResult(TestResult.ERROR);
+                                            td_1_11_13_4.UpdateTestResult(TestResult.Error);
                                             td_1_11_13_4.UpdateTestDesc("PTx failed to respond for SRQ/Freqsel packet");
                                             testobj.AddTest(td_1_11_13_4);
                                         }
@@ -351,14 +351,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         // A wrong frequency value is a FAILED outcome. A missing
                                         // packet or phase below is an ERROR, meaning the setup
                                         // should be checked and the test rerun.
-                                        td_1_11_13_3.UpdateTestResult(TestResult.FAILED);
+                                        td_1_11_13_3.UpdateTestResult(TestResult.FAIL);
                                         td_1_11_13_3.UpdateTestDesc("Preferred frequency not set to 360khz in SRQ/freqsel packet");
                                         testobj.AddTest(td_1_11_13_3);
                                     }
                                 }
                                 else
                                 {
-                                    td_1_11_13_3.UpdateTestResult(TestResult.ERROR);
+                                    td_1_11_13_3.UpdateTestResult(TestResult.Error);
                                     td_1_11_13_3.UpdateTestDesc("SRQ/FreqSelection packet was not found");
                                     testobj.AddTest(td_1_11_13_3);
                                 }
@@ -366,7 +366,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             }
                             else
                             {
-                                td_1_11_13_3.UpdateTestResult(TestResult.ERROR);
+                                td_1_11_13_3.UpdateTestResult(TestResult.Error);
                                 td_1_11_13_3.UpdateTestDesc("Negotiation phase was not found, Verify the setup & rerun ");
                                 testobj.AddTest(td_1_11_13_3);
                             }
@@ -374,14 +374,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         }
                         else
                         {
-                            td_1_11_13_2.UpdateTestResult(TestResult.ERROR);
+                            td_1_11_13_2.UpdateTestResult(TestResult.Error);
                             td_1_11_13_2.UpdateTestDesc("XID packet not found in ID & CFG, verify setup and rerun");
                             testobj.AddTest(td_1_11_13_2);
                         }
                     }
                     else
                     {
-                        td_1_11_13_1.UpdateTestResult(TestResult.ERROR);
+                        td_1_11_13_1.UpdateTestResult(TestResult.Error);
                         td_1_11_13_1.UpdateTestDesc("Identification and Configuration Phase was not found, verify setup and rerun");
                         testobj.AddTest(td_1_11_13_1);
 
@@ -391,7 +391,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 }
                 else
                 {
-                    td_1_11_13_1.UpdateTestResult(TestResult.ERROR);
+                    td_1_11_13_1.UpdateTestResult(TestResult.Error);
                     td_1_11_13_1.UpdateTestDesc("Tester failed to enter Identification and Configuration Phase, verify setup and rerun");
                     testobj.AddTest(td_1_11_13_1);
                 }

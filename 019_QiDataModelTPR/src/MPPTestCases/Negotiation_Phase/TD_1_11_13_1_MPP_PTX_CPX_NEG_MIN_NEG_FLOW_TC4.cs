@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             {
                 // With no capture at all, the whole test case is marked failed instead of leaving
                 // it untested.
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILURE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 // This description is the only diagnostic the user gets when nothing was captured.
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     //**************************************************************************
                     //**Update test status
                     //**************************************************************************
-                    IDPktTest.UpdateTestResult(TestResult.SUCCESS);
+                    IDPktTest.UpdateTestResult(TestResult.PASS);
                     // The phase lookup above asks for an Id_Config phase containing an ID message,
                     // so finding it is treated as a pass before the packet contents are checked.
                     IDPktTest.UpdateTestDesc("Tester entered ID & Config phase Phase");
@@ -285,7 +285,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         // Only a 360 kHz request continues the chain; any other
                                         // value ends validation with NotTested rather than
                                         // FAILURE.
-                                        SRQFreqTest.UpdateTestResult(TestResult.SUCCESS);
+                                        SRQFreqTest.UpdateTestResult(TestResult.PASS);
                                         // The SRQ start time goes into the description so the user
                                         // can locate the packet in the capture.
                                         m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SRQFreqTest, SRQFreqSelpkt, "Tester sent SRQ/freqsel set to 360khz  at " + StaticHelpers.FormatTime(SRQFreqSelpkt.dStartTime));
@@ -309,7 +309,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             // branch.
                                             if ((int)AFSpkt.msgType == (int)MsgType.AFS)
                                             {
-                                                ACKFreqSel.UpdateTestResult(TestResult.SUCCESS);
+                                                ACKFreqSel.UpdateTestResult(TestResult.PASS);
                                                 // The response's msgType is printed as found, which
                                                 // is AFS on this path.
                                                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ACKFreqSel, AFSpkt, $"PTx sent {AFSpkt.msgType} at {StaticHelpers.FormatTime(AFSpkt.dStartTime)}");
@@ -366,7 +366,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                     // packet.
                                                                     m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SRQENDNeg, EPT_Rep, $"Tester sent {EPT_Rep.msgType} packet at {StaticHelpers.FormatTime(EPT_Rep.dStartTime)}");
                                                                     // The SUCCESS result is set after the mapping call.
-                                                                    SRQENDNeg.UpdateTestResult(TestResult.SUCCESS);
+                                                                    SRQENDNeg.UpdateTestResult(TestResult.PASS);
                                                                     // Both SRQ/EndNeg and EPT are needed to get here, so
                                                                     // one subtest covers the end of negotiation and the
                                                                     // restart request.
@@ -407,7 +407,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                             // overwriting any failure it reported, so the 360
                                                                             // kHz ID subtest always passes once the packet is
                                                                             // found.
-                                                                            IDPktTest360Nego.UpdateTestResult(TestResult.SUCCESS);
+                                                                            IDPktTest360Nego.UpdateTestResult(TestResult.PASS);
                                                                             testobj.AddTest(IDPktTest360Nego);
 
                                                                             //**************************************************************************
@@ -464,13 +464,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                             m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Freqsel360, XCAP_ECAPpkt, $"PTX sent{XCAP_ECAPpkt.msgType} at{StaticHelpers.FormatTime(XCAP_ECAPpkt.dStartTime)} ");
                                                                                         }
                                                                                         else
-                                                                                            Freqsel360.UpdateTestResult(TestResult.FAILURE);
+                                                                                            Freqsel360.UpdateTestResult(TestResult.FAIL);
                                                                                     }
                                                                                     else
                                                                                     {
                                                                                         // Freqsel360 is added only once, after this block,
                                                                                         // on both the found and not found paths.
-                                                                                        Freqsel360.UpdateTestResult(TestResult.FAILURE);
+                                                                                        Freqsel360.UpdateTestResult(TestResult.FAIL);
                                                                                         Freqsel360.UpdateTestDesc("GET_PLAPX Packet was not found, verify & rerun");
                                                                                     }
                                                                                     // Shared by all inner outcomes so Freqsel360 is
@@ -479,7 +479,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                 }
                                                                                 else
                                                                                 {
-                                                                                    Freqsel360.UpdateTestResult(TestResult.FAILURE);
+                                                                                    Freqsel360.UpdateTestResult(TestResult.FAIL);
                                                                                     Freqsel360.UpdateTestDesc("360KHZ Negotiation is missing, verify setup & rerun");
                                                                                     testobj.AddTest(Freqsel360);
 
@@ -487,14 +487,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                             }
                                                                             else
                                                                             {
-                                                                                XIDPktTest360Nego.UpdateTestResult(TestResult.FAILURE);
+                                                                                XIDPktTest360Nego.UpdateTestResult(TestResult.FAIL);
                                                                                 XIDPktTest360Nego.UpdateTestDesc("Extended id packet missing in 360khz MPP Power Negotiation");
                                                                                 testobj.AddTest(XIDPktTest360Nego);
                                                                             }
                                                                         }
                                                                         else
                                                                         {
-                                                                            IDPktTest360Nego.UpdateTestResult(TestResult.FAILURE);
+                                                                            IDPktTest360Nego.UpdateTestResult(TestResult.FAIL);
                                                                             IDPktTest360Nego.UpdateTestDesc("ID packet missing in 360khz MPP Power Negotiation");
                                                                             testobj.AddTest(IDPktTest360Nego);
                                                                         }
@@ -502,7 +502,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                     }
                                                                     else
                                                                     {
-                                                                        IDPktTest360Nego.UpdateTestResult(TestResult.FAILURE);
+                                                                        IDPktTest360Nego.UpdateTestResult(TestResult.FAIL);
                                                                         IDPktTest360Nego.UpdateTestDesc("Identification & configuration phase is missing in 360KHZ ");
                                                                         testobj.AddTest(IDPktTest360Nego);
                                                                     }
@@ -520,28 +520,28 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                             }
                                                             else
                                                             {
-                                                                IDPktTest360Nego.UpdateTestResult(TestResult.FAILURE);
+                                                                IDPktTest360Nego.UpdateTestResult(TestResult.FAIL);
                                                                 IDPktTest360Nego.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun");
                                                                 testobj.AddTest(IDPktTest360Nego);
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            SRQENDNeg.UpdateTestResult(TestResult.FAILURE);
+                                                            SRQENDNeg.UpdateTestResult(TestResult.FAIL);
                                                             SRQENDNeg.UpdateTestDesc("PTx failed to respond ACK for SRQ/EndNeg Packet packet");
                                                             testobj.AddTest(SRQENDNeg);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        SRQENDNeg.UpdateTestResult(TestResult.FAILURE);
+                                                        SRQENDNeg.UpdateTestResult(TestResult.FAIL);
                                                         SRQENDNeg.UpdateTestDesc("PTx failed to respond ACK for SRQ/EndNeg packet");
                                                         testobj.AddTest(SRQENDNeg);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    SRQENDNeg.UpdateTestResult(TestResult.FAILURE);
+                                                    SRQENDNeg.UpdateTestResult(TestResult.FAIL);
                                                     SRQENDNeg.UpdateTestDesc("SRQ/EndNeg Packet was not found, verify setup and rerun");
                                                     testobj.AddTest(SRQENDNeg);
                                                 }
@@ -549,14 +549,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             }
                                             else
                                             {
-                                                ACKFreqSel.UpdateTestResult(TestResult.FAILURE);
+                                                ACKFreqSel.UpdateTestResult(TestResult.FAIL);
                                                 ACKFreqSel.UpdateTestDesc("PTx failed to respond ACK for SRQ/Freqsel packet");
                                                 testobj.AddTest(ACKFreqSel);
                                             }
                                         }
                                         else
                                         {
-                                            ACKFreqSel.UpdateTestResult(TestResult.FAILURE);
+                                            ACKFreqSel.UpdateTestResult(TestResult.FAIL);
                                             ACKFreqSel.UpdateTestDesc("PTx failed to respond for SRQ/Freqsel packet");
                                             testobj.AddTest(ACKFreqSel);
                                         }
@@ -571,7 +571,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 }
                                 else
                                 {
-                                    SRQFreqTest.UpdateTestResult(TestResult.FAILURE);
+                                    SRQFreqTest.UpdateTestResult(TestResult.FAIL);
                                     SRQFreqTest.UpdateTestDesc("SRQ/FreqSelection packet was not found");
                                     testobj.AddTest(SRQFreqTest);
                                 }
@@ -579,7 +579,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             }
                             else
                             {
-                                SRQFreqTest.UpdateTestResult(TestResult.FAILURE);
+                                SRQFreqTest.UpdateTestResult(TestResult.FAIL);
                                 SRQFreqTest.UpdateTestDesc("Negotiation phase was not found, Verify the setup & rerun ");
                                 testobj.AddTest(SRQFreqTest);
                             }
@@ -589,21 +589,21 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         }
                         else
                         {
-                            XIDPkettest.UpdateTestResult(TestResult.FAILURE);
+                            XIDPkettest.UpdateTestResult(TestResult.FAIL);
                             XIDPkettest.UpdateTestDesc("XID packet not found in ID & CFG, verify setup and rerun");
                             testobj.AddTest(XIDPkettest);
                         }
                     }
                     else
                     {
-                        IDPktTest.UpdateTestResult(TestResult.FAILURE);
+                        IDPktTest.UpdateTestResult(TestResult.FAIL);
                         IDPktTest.UpdateTestDesc("Identification and Configuration Phase was not found, verify setup and rerun");
                         testobj.AddTest(IDPktTest);
                     }
                 }
                 else
                 {
-                    IDPktTest.UpdateTestResult(TestResult.FAILURE);
+                    IDPktTest.UpdateTestResult(TestResult.FAIL);
                     IDPktTest.UpdateTestDesc("Identification and Configuration Phase was not found, verify setup and rerun");
                     testobj.AddTest(IDPktTest);
                 }

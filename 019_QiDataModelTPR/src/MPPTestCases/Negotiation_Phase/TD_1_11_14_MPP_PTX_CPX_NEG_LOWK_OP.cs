@@ -78,7 +78,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", DescType.User);
             }
             return success;
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             // PTx sent the packet without the expected profile.
                             if (msgelemforlowkpower.ParamValue == 1)
                             {
-                                subTest2.UpdateTestResult(TestResult.Passed);
+                                subTest2.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest2, srqReq, "SRQ/pcp packet with Low-K Power profile was found in negotiation phase at " + StaticHelpers.FormatTime(srqReq.dStartTime, Units.ms));
                                 testobj.AddTest(subTest2);
                                 QIMsg srqReply = ObjComm.obj_MPPhelper.GetQImessageResponse(ccphase.qIMsgs, srqReq, MsgDecodedEnum.P_Response);
@@ -119,8 +119,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 {
                                     // Any reply other than ACK, including NAK or ND, fails the
                                     // subtest; a missing reply also fails.
-                                    if ((MsgType)srqReply.msgType == MsgType.ACK_pkt) { subTest3.UpdateTestResult(TestResult.Passed); }
-                                    else { subTest3.UpdateTestResult(TestResult.Failed); }
+                                    if ((MsgType)srqReply.msgType == MsgType.ACK_pkt) { subTest3.UpdateTestResult(TestResult.PASS); }
+                                    else { subTest3.UpdateTestResult(TestResult.FAIL); }
                                     // The message keeps the request as its mapped packet but
                                     // prints the reply time in microseconds, unlike the
                                     // millisecond time used for the request.
@@ -129,35 +129,35 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 }
                                 else
                                 {
-                                    subTest3.UpdateTestResult(TestResult.Failed);
+                                    subTest3.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest3, srqReq, "Response message for SRQ/pcp was not found");
                                     testobj.AddTest(subTest3);
                                 }
                             }
                             else
                             {
-                                subTest2.UpdateTestResult(TestResult.TestError);
+                                subTest2.UpdateTestResult(TestResult.Error);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest2, srqReq, "SRQ/pcp packet with Low-K Power profile was not found in negotiation phase at " + StaticHelpers.FormatTime(srqReq.dStartTime, Units.ms));
                                 testobj.AddTest(subTest2);
                             }
                         }
                         else
                         {
-                            subTest2.UpdateTestResult(TestResult.TestError);
+                            subTest2.UpdateTestResult(TestResult.Error);
                             subTest2.UpdateTestDesc("SRQ/pcp packet was not found, verify setup and rerun", DescType.User);
                             testobj.AddTest(subTest2);
                         }
                     }
                     else
                     {
-                        subTest2.UpdateTestResult(TestResult.TestError);
+                        subTest2.UpdateTestResult(TestResult.Error);
                         subTest2.UpdateTestDesc("SRQ/pcp packet was not found, verify setup and rerun", DescType.User);
                         testobj.AddTest(subTest2);
                     }
                 }
                 else
                 {
-                    subTest1.UpdateTestResult(TestResult.TestError);
+                    subTest1.UpdateTestResult(TestResult.Error);
                     subTest1.UpdateTestDesc("Tester failed to enter 360kHz Negotiation Phase, verify setup and rerun", DescType.User);
                     testobj.AddTest(subTest1);
                 }

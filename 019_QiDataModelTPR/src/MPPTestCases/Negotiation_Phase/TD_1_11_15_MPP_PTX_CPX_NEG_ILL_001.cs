@@ -71,7 +71,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.N_A);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return ret;
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         // Reaching this point already counts as Pass for subtest 2. The result is
                         // set right after the lookup and does not test the packet's content.
                         var Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(Recovery_Phase,MsgType.Unknown,1);
-                        Illegal_Packet_Verification.UpdateTestResult(TestResult.Pass);
+                        Illegal_Packet_Verification.UpdateTestResult(TestResult.PASS);
 
                         // Illegal_Pkt is dereferenced without a null test. An exception here is
                         // caught below and only logged.
@@ -142,15 +142,15 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 // whatever follows.
                                 if (Data_Tterminate > 0 && Data_Tterminate <= 0.028 && MsgSetPower != null)
                                 {
-                                    T_terminate.UpdateTestResult(TestResult.Pass);
+                                    T_terminate.UpdateTestResult(TestResult.PASS);
                                 }
                                 else if (Data_Tterminate > 0 && Data_Tterminate <= 0.028 && MsgSetPower == null)
                                 {
-                                    T_terminate.UpdateTestResult(TestResult.Fail);
+                                    T_terminate.UpdateTestResult(TestResult.FAIL);
                                     T_terminate.UpdateTestDesc("PTX failed to reinitiate Re_Ping after Detach");
                                 }
                                 else
-                                    T_terminate.UpdateTestResult(TestResult.Fail);
+                                    T_terminate.UpdateTestResult(TestResult.FAIL);
 
 
                                 // The mapped interval is from the illegal packet's stop time to
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             }
                             else
                             {
-                                T_terminate.UpdateTestResult(TestResult.N_A);
+                                T_terminate.UpdateTestResult(TestResult.NA);
                                 T_terminate.UpdateTestDesc("Shutdown message not observed immediate after illegal packet");                                
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T_terminate, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "TMeasured T_terminate is " + Data_Tterminate.FormatTime(Units.Microsecond));
                             }
@@ -170,14 +170,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         {
                             // Illegal_Packet_Verification was already added as Pass above. This
                             // adds the same object again with an N/A result.
-                            Illegal_Packet_Verification.UpdateTestResult(TestResult.N_A);
+                            Illegal_Packet_Verification.UpdateTestResult(TestResult.NA);
                             Illegal_Packet_Verification.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
                             testobj.AddTest(Illegal_Packet_Verification);
                         }
                     }
                     else
                     {
-                        Illegal_Packet_Verification.UpdateTestResult(TestResult.N_A);
+                        Illegal_Packet_Verification.UpdateTestResult(TestResult.NA);
                         Illegal_Packet_Verification.UpdateTestDesc("Illegal data packet was not found, verify & rerun");
                         testobj.AddTest(Illegal_Packet_Verification);
 
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 }
                 else
                 {
-                    Negotiation_Entry_Verification.UpdateTestResult(TestResult.N_A);
+                    Negotiation_Entry_Verification.UpdateTestResult(TestResult.NA);
                     Negotiation_Entry_Verification.UpdateTestDesc("Negotiation Phase sequence was not found, verify & rerun");
                     testobj.AddTest(Negotiation_Entry_Verification);
                 }

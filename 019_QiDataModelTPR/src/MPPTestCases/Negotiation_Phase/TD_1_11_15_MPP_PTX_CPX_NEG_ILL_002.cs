@@ -93,7 +93,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Unknown);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Undefined);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return isSuccess;
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     if (qIPhaseControl_Verify != null)
                     {
                         QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qIPhaseControl_Verify, MsgType.ePropPacketVersion, 1);
-                        _qitestresult2.UpdateTestResult(TestResult.Pass);
+                        _qitestresult2.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qitestresult2, Illegal_Pkt, "Tester Initiated Illegal packet at " + Illegal_Pkt.dStartTime.FormatTime(Units.Milliseconds));
                         testobj.AddTest(_qitestresult2);
                         // The shutdown search uses message order (iMsgInd), so only shutdowns
@@ -146,20 +146,20 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 // and a location-independent ping after the shutdown. A gap of
                                 // zero or less fails.
                                 if (timingBwItAndShtdwn > 0 && timingBwItAndShtdwn <= 0.028 && nextMsgAfterShtdwn != null)
-                                    _qitestresult3.UpdateTestResult(TestResult.Pass);
+                                    _qitestresult3.UpdateTestResult(TestResult.PASS);
                                 else if (timingBwItAndShtdwn > 0 && timingBwItAndShtdwn <= 0.028 && nextMsgAfterShtdwn == null)
                                 {
-                                    _qitestresult3.UpdateTestResult(TestResult.Fail);
+                                    _qitestresult3.UpdateTestResult(TestResult.FAIL);
                                     _qitestresult3.UpdateTestDesc("PTX failed to reinitiate Re_Ping after Detach");
                                 }
                                
                                 else
-                                    _qitestresult3.UpdateTestResult(TestResult.Fail);
+                                    _qitestresult3.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qitestresult3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + timingBwItAndShtdwn.FormatTime(Units.MicroSeconds));
                             }
                             else
                             {
-                                _qitestresult3.UpdateTestResult(TestResult.Fail);
+                                _qitestresult3.UpdateTestResult(TestResult.FAIL);
                                 _qitestresult3.UpdateTestDesc("BSUT failed to remove Power Signal");
                             }
                             testobj.AddTest(_qitestresult3);
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         }
                             else
                             {
-                                _qitestresult3.UpdateTestResult(TestResult.Unknown);
+                                _qitestresult3.UpdateTestResult(TestResult.Undefined);
                                 _qitestresult3.UpdateTestDesc("Shutdown message not observed immediate after illegal packet");
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qitestresult3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + timingBwItAndShtdwn.FormatTime(Units.MicroSeconds));
                                 testobj.AddTest(_qitestresult3);
@@ -175,21 +175,21 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         }
                         else
                         {
-                            _qitestresult2.UpdateTestResult(TestResult.Unknown);
+                            _qitestresult2.UpdateTestResult(TestResult.Undefined);
                             _qitestresult2.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
                             testobj.AddTest(_qitestresult2);
                         }
                     }
                     else
                     {
-                        _qitestresult2.UpdateTestResult(TestResult.Unknown);
+                        _qitestresult2.UpdateTestResult(TestResult.Undefined);
                         _qitestresult2.UpdateTestDesc("Illegal data packet was not found, verify & rerun");
                         testobj.AddTest(_qitestresult2);
                     }
                 }
                 else
                 {
-                    _qitestresult1.UpdateTestResult(TestResult.Unknown);
+                    _qitestresult1.UpdateTestResult(TestResult.Undefined);
                     _qitestresult1.UpdateTestDesc("Negotiation Phase sequence was not found, verify & rerun");
                     testobj.AddTest(_qitestresult1);
                 }

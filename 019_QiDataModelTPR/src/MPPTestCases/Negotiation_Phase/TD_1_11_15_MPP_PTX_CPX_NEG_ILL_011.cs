@@ -124,7 +124,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     if (Negoatiation != null)
                     {
                         QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(Negoatiation, MsgType.Parameter_Reset);
-                        TD_1_11_15_Sub2.UpdateTestResult(TestResult.Pass);
+                        TD_1_11_15_Sub2.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TD_1_11_15_Sub2, Illegal_Pkt, "Tester Initiated Illegal packet at " + Illegal_Pkt.dStartTime.FormatTime(Units.ms));
                         testobj.AddTest(TD_1_11_15_Sub2);
                         // Only the first EPT after the illegal packet is taken. Null sends the
@@ -147,20 +147,20 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     // Digital_Ping after the EPT. A fast shutdown with no re-ping
                                     // fails with its own description.
                                     if ((Ttermination_time > 0) && (Ttermination_time <= 0.028) && MsgPowerReduction != null)
-                                        TD_1_11_15_Sub3.UpdateTestResult(TestResult.Pass);
+                                        TD_1_11_15_Sub3.UpdateTestResult(TestResult.PASS);
                                     
                                     else if ((Ttermination_time > 0) && (Ttermination_time <= 0.028) && MsgPowerReduction == null)
                                     {
-                                        TD_1_11_15_Sub3.UpdateTestResult(TestResult.Failure);
+                                        TD_1_11_15_Sub3.UpdateTestResult(TestResult.FAIL);
                                         TD_1_11_15_Sub3.UpdateTestDesc("PTX failed to reinitiate Re_Ping after Detach");
                                     }
                                     else
-                                        TD_1_11_15_Sub3.UpdateTestResult(TestResult.Failure);
+                                        TD_1_11_15_Sub3.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TD_1_11_15_Sub3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + Ttermination_time.FormatTime());
                                 }
                                 else
                                 {
-                                    TD_1_11_15_Sub3.UpdateTestResult(TestResult.Failure);
+                                    TD_1_11_15_Sub3.UpdateTestResult(TestResult.FAIL);
                                     TD_1_11_15_Sub3.UpdateTestDesc("BSUT failed to remove Power Signal");
                                 }
                                 testobj.AddTest(TD_1_11_15_Sub3);

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     // The injected packet is taken from the Calibration phase, so
                                     // timing is measured from its stop time.
                                     QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(Calibration, MsgType.Charge_Status);
-                                    TD_1_11_15_Sub3.UpdateTestResult(TestResult.Pass);
+                                    TD_1_11_15_Sub3.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TD_1_11_15_Sub3, Illegal_Pkt, "Tester Initiated Illegal packet at " + Illegal_Pkt.dStartTime.FormatTime(Units.ms));
                                     testobj.AddTest(TD_1_11_15_Sub3);
 
@@ -165,20 +165,20 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 if ((Ttermination_time > 0) && (Ttermination_time <= 0.028) && MsgPowerReduction != null)
                                                 {
                                                     TD_1_11_15_Sub4.UpdateTestDesc("PTX reinitiated Re_Ping after Detach");
-                                                    TD_1_11_15_Sub4.UpdateTestResult(TestResult.Pass);
+                                                    TD_1_11_15_Sub4.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 else if ((Ttermination_time > 0) && (Ttermination_time <= 0.028) && MsgPowerReduction == null)
                                                 {
-                                                    TD_1_11_15_Sub4.UpdateTestResult(TestResult.Failure);
+                                                    TD_1_11_15_Sub4.UpdateTestResult(TestResult.FAIL);
                                                     TD_1_11_15_Sub4.UpdateTestDesc("PTX failed to reinitiate Re_Ping after Detach");
                                                 }
                                                 else
-                                                    TD_1_11_15_Sub4.UpdateTestResult(TestResult.Failure);
+                                                    TD_1_11_15_Sub4.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TD_1_11_15_Sub4, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + Ttermination_time.FormatTime());
                                             }
                                             else
                                             {
-                                                TD_1_11_15_Sub4.UpdateTestResult(TestResult.Failure);
+                                                TD_1_11_15_Sub4.UpdateTestResult(TestResult.FAIL);
                                                 TD_1_11_15_Sub4.UpdateTestDesc("BSUT failed to remove Power Signal");
                                             }
                                             testobj.AddTest(TD_1_11_15_Sub4);

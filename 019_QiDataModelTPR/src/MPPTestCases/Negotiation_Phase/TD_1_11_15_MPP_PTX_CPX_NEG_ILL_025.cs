@@ -129,7 +129,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     // Passes whenever a 360 kHz phase exists; the returned packet
                                     // is used without a null check below, and an exception from it
                                     // is caught by the outer handler.
-                                    Illegalpkt_test.UpdateTestResult(TestResult.Passed);
+                                    Illegalpkt_test.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Illegalpkt_test, Illegal_Pkt,  $"Tester Initiated Illegal packet at {StaticHelpers.FormatTime(Illegal_Pkt.dStartTime)}");
                                     testobj.AddTest(Illegalpkt_test);
 
@@ -158,17 +158,17 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 if (Tterminate > 0 && Tterminate <= 0.028 && MsgReping != null)
                                                 {
                                                     Tterminate_test.UpdateTestDesc($"PTX reinitiated Re_Ping after Detach");
-                                                    Tterminate_test.UpdateTestResult(TestResult.Passed);
+                                                    Tterminate_test.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 else if (Tterminate > 0 && Tterminate <= 0.028 && MsgReping == null)
                                                 {
 
-                                                    Tterminate_test.UpdateTestResult(TestResult.Failed);
+                                                    Tterminate_test.UpdateTestResult(TestResult.FAIL);
                                                     Tterminate_test.UpdateTestDesc($"PTX failed to reinitiate Re_Ping after Detach");
                                                 }
                                                 else
                                                 {
-                                                    Tterminate_test.UpdateTestResult(TestResult.Failed);
+                                                    Tterminate_test.UpdateTestResult(TestResult.FAIL);
                                                 }
 
 
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             }
                                             else
                                             {
-                                                Tterminate_test.UpdateTestResult(TestResult.Failed);
+                                                Tterminate_test.UpdateTestResult(TestResult.FAIL);
                                                 Tterminate_test.UpdateTestDesc($"BSUT failed to remove Power Signal");
                                                 testobj.AddTest(Tterminate_test);
 

@@ -101,7 +101,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Unknown);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Undefined);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return isSuccess;
@@ -142,14 +142,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         }
                         else
                         {
-                            _qitestresult1.UpdateTestResult(TestResult.Unknown);
+                            _qitestresult1.UpdateTestResult(TestResult.Undefined);
                             _qitestresult1.UpdateTestDesc("End negotiation count was not found in Negotiation phase, verify setup and rerun");
                             testobj.AddTest(_qitestresult1);
                         }
                     }
                     else
                     {
-                        _qitestresult1.UpdateTestResult(TestResult.Unknown);
+                        _qitestresult1.UpdateTestResult(TestResult.Undefined);
                         _qitestresult1.UpdateTestDesc("SRQ/en was not found in Negotiation phase, verify setup and rerun");
                         testobj.AddTest(_qitestresult1);
                     }
@@ -174,48 +174,48 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     // difference fails, even when both phases were found.
                                     if (numberofSRQ1 == numberofSRQ2)
                                     {
-                                        _qitestresult4.UpdateTestResult(TestResult.Pass);
+                                        _qitestresult4.UpdateTestResult(TestResult.PASS);
                                         _qitestresult4.UpdateTestDesc("SRQ Count 1 matches with SRQ Count 2");
                                         testobj.AddTest(_qitestresult4);
                                     }
                                     else
                                     {
-                                        _qitestresult4.UpdateTestResult(TestResult.Fail);
+                                        _qitestresult4.UpdateTestResult(TestResult.FAIL);
                                         _qitestresult4.UpdateTestDesc("SRQ Count 1 not matches with SRQ Count 2");
                                         testobj.AddTest(_qitestresult4);
                                     }
                                 }                              
                                 else
                                 {
-                                    _qitestresult3.UpdateTestResult(TestResult.Unknown);
+                                    _qitestresult3.UpdateTestResult(TestResult.Undefined);
                                     _qitestresult3.UpdateTestDesc("End negotiation count was not found in Negotiation phase, verify setup and rerun");
                                     testobj.AddTest(_qitestresult3);
                                 }
                             }
                             else
                             {
-                                _qitestresult3.UpdateTestResult(TestResult.Unknown);
+                                _qitestresult3.UpdateTestResult(TestResult.Undefined);
                                 _qitestresult3.UpdateTestDesc("SRQ/en packet was not found in 2nd sequence, verify & rerun ");
                                 testobj.AddTest(_qitestresult3);
                             }
                         }
                         else
                         {
-                            _qitestresult3.UpdateTestResult(TestResult.Unknown);
+                            _qitestresult3.UpdateTestResult(TestResult.Undefined);
                             _qitestresult3.UpdateTestDesc("Negotiation phase after 1st 128KHz Neg phase was not found, verify setup and rerun");
                             testobj.AddTest(_qitestresult3);
                         }
                     }
                     else
                     {
-                        _qitestresult2.UpdateTestResult(TestResult.Unknown);
+                        _qitestresult2.UpdateTestResult(TestResult.Undefined);
                         _qitestresult2.UpdateTestDesc("Detach was not found after 128KHz Negotiation phase, verify setup and rerun");
                         testobj.AddTest(_qitestresult2);
                     }
                 }
                 else
                 {
-                    _qitestresult1.UpdateTestResult(TestResult.Unknown);
+                    _qitestresult1.UpdateTestResult(TestResult.Undefined);
                     _qitestresult1.UpdateTestDesc("BSUT failed to enter Negotiation Phase, verify setup and rerun");
                     testobj.AddTest(_qitestresult1);
                 }

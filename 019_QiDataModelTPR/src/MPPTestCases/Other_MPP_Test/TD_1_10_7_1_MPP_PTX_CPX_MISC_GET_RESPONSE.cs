@@ -167,14 +167,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             // one does.
                             if (Res_0_req != null && Res_0_req.msgType == MsgType.CHARGE_STATUS)
                             {
-                                TR_Req_0.UpdateTestResult(TestResult.Pass);
+                                TR_Req_0.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                            TR_Req_0, Res_0_req, "Response message found for Get Request with parameter value 0 at " +
                                            Res_0_req.dStartTime.FormatTime(Units.ms));
                             }
                             else
                             {
-                                TR_Req_0.UpdateTestResult(TestResult.Fail);
+                                TR_Req_0.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_Req_0, GR_0_req, "Response message for Get Request with parameter value 0 was not found");
                             }
                         }
@@ -196,14 +196,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
 
                             if (Res_2_req != null && Res_2_req.msgType == MsgType.SPP_COMMUNICATIONS_ERROR)
                             {
-                                TR_Req_2.UpdateTestResult(TestResult.Pass);
+                                TR_Req_2.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                           TR_Req_2, Res_2_req, "Response message found for Get Request with parameter value 2 at " +
                                           Res_2_req.dStartTime.FormatTime(Units.ms));
                             }
                             else
                             {
-                                TR_Req_2.UpdateTestResult(TestResult.Fail);
+                                TR_Req_2.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_Req_2, GR_2_req, "Response message for Get Request with parameter value 2 was not found");
                             }
                         }
@@ -220,14 +220,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
 
                             if (Res_3_req != null && Res_3_req.msgType == MsgType.P_TX_INPUT_POWER)
                             {
-                                TR_Req_3.UpdateTestResult(TestResult.Pass);
+                                TR_Req_3.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                     TR_Req_3, Res_3_req, "Response message found for Get Request with parameter value 3 at " +
                                     Res_3_req.dStartTime.FormatTime(Units.ms));
                             }
                             else
                             {
-                                TR_Req_3.UpdateTestResult(TestResult.Fail);
+                                TR_Req_3.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_Req_3, GR_3_req, "Response message for Get Request with parameter value 3 was not found");
                             }
                         }
@@ -244,14 +244,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
 
                             if (Res_4_req != null && Res_4_req.msgType == MsgType.MPP_RESPONSE_TIMEOUT)
                             {
-                                TR_Req_4.UpdateTestResult(TestResult.Pass);
+                                TR_Req_4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                     TR_Req_4, Res_4_req, "Response message found for Get Request with parameter value 4 at " +
                                     Res_4_req.dStartTime.FormatTime(Units.ms));
                             }
                             else
                             {
-                                TR_Req_4.UpdateTestResult(TestResult.Fail);
+                                TR_Req_4.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_Req_4, GR_4_req, "Response message for Get Request with parameter value 4 was not found");
                             }
                         }
@@ -268,14 +268,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
 
                             if (Res_7_req != null && Res_7_req.msgType == MsgType.SPP_COMMUNICATIONS_ERROR_retransmit_requested)
                             {
-                                TR_Req_7.UpdateTestResult(TestResult.Pass);
+                                TR_Req_7.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                     TR_Req_7, Res_7_req, "Response message found for Get Request with parameter value 7 at " +
                                     Res_7_req.dStartTime.FormatTime(Units.ms));
                             }
                             else
                             {
-                                TR_Req_7.UpdateTestResult(TestResult.Fail);
+                                TR_Req_7.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_Req_7, GR_7_req, "Response message for Get Request with parameter value 7 was not found");
                             }
                         }
@@ -292,14 +292,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
 
                             if (Res_9_req != null && Res_9_req.msgType == MsgType.Tx_configuration)
                             {
-                                TR_Req_9.UpdateTestResult(TestResult.Pass);
+                                TR_Req_9.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                     TR_Req_9, Res_9_req, "Response message found for Get Request with parameter value 9 at " +
                                     Res_9_req.dStartTime.FormatTime(Units.ms));
                             }
                             else
                             {
-                                TR_Req_9.UpdateTestResult(TestResult.Fail);
+                                TR_Req_9.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_Req_9, GR_9_req, "Response message for Get Request with parameter value 9 was not found");
                             }
                         }
@@ -332,14 +332,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
 
                                 if (Res_5_req != null && Res_5_req.msgType == MsgType.IN_BAND_COMMUNICATION)
                                 {
-                                    TR_Req_5.UpdateTestResult(TestResult.Pass);
+                                    TR_Req_5.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                         TR_Req_5, Res_5_req, "Response message found for Get Request with parameter value 5 at " +
                                         Res_5_req.dStartTime.FormatTime(Units.ms));
                                 }
                                 else
                                 {
-                                    TR_Req_5.UpdateTestResult(TestResult.Fail);
+                                    TR_Req_5.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_Req_5, GR_5_req, "Response message for Get Request with parameter value 5 was not found");
                                 }
                             }
@@ -356,14 +356,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
 
                                 if (Res_6_req != null && Res_6_req.msgType == MsgType.Renegotiate_Reason)
                                 {
-                                    TR_Req_6.UpdateTestResult(TestResult.Pass);
+                                    TR_Req_6.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                         TR_Req_6, Res_6_req, "Response message found for Get Request with parameter value 6 at " +
                                         Res_6_req.dStartTime.FormatTime(Units.ms));
                                 }
                                 else
                                 {
-                                    TR_Req_6.UpdateTestResult(TestResult.Fail);
+                                    TR_Req_6.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_Req_6, GR_6_req, "Response message for Get Request with parameter value 6 was not found");
                                 }
                             }

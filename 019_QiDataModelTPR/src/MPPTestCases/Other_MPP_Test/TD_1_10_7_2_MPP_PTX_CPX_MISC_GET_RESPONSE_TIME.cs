@@ -173,7 +173,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                         }
                         else
                         {
-                            Checkpoint_Test_ID_15.UpdateTestResult(TestResult.Fail);
+                            Checkpoint_Test_ID_15.UpdateTestResult(TestResult.FAIL);
                             Checkpoint_Test_ID_15.UpdateTestDesc("Get Request with parameter value 0 was not found in protocol sequence, Verify setup and rerun", -1);
                            
                         }
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                         }
                         else
                         {
-                            Checkpoint_Test_ID_16.UpdateTestResult(TestResult.Fail);
+                            Checkpoint_Test_ID_16.UpdateTestResult(TestResult.FAIL);
                             Checkpoint_Test_ID_16.UpdateTestDesc("Get Request with parameter value 2 was not found in protocol sequence, Verify setup and rerun", -1);
 
                         }
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                         }
                         else
                         {
-                            Checkpoint_Test_ID_17.UpdateTestResult(TestResult.Fail);
+                            Checkpoint_Test_ID_17.UpdateTestResult(TestResult.FAIL);
                             Checkpoint_Test_ID_17.UpdateTestDesc("Get Request with parameter value 3 was not found in protocol sequence, Verify setup and rerun", -1);
 
                         }
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                         }
                         else
                         {
-                            Checkpoint_Test_ID_18.UpdateTestResult(TestResult.Fail);
+                            Checkpoint_Test_ID_18.UpdateTestResult(TestResult.FAIL);
                             Checkpoint_Test_ID_18.UpdateTestDesc("Get Request with parameter value 4 was not found in protocol sequence, Verify setup and rerun", -1);
 
                         }
@@ -275,7 +275,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                         }
                         else
                         {
-                            Checkpoint_Test_ID_19.UpdateTestResult(TestResult.Fail);
+                            Checkpoint_Test_ID_19.UpdateTestResult(TestResult.FAIL);
                             Checkpoint_Test_ID_19.UpdateTestDesc("Get Request with parameter value 7 was not found in protocol sequence, Verify setup and rerun", -1);
 
                         }
@@ -307,7 +307,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                         }
                         else
                         {
-                            Checkpoint_Test_ID_21.UpdateTestResult(TestResult.Fail);
+                            Checkpoint_Test_ID_21.UpdateTestResult(TestResult.FAIL);
                             Checkpoint_Test_ID_21.UpdateTestDesc("Get Request with parameter value 9 was not found in protocol sequence, Verify setup and rerun", -1);
 
                         }
@@ -342,7 +342,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             }
                             else
                             {
-                                Checkpoint_Test_ID_20.UpdateTestResult(TestResult.Fail);
+                                Checkpoint_Test_ID_20.UpdateTestResult(TestResult.FAIL);
                                 Checkpoint_Test_ID_20.UpdateTestDesc("Get Request with parameter value 5 was not found in protocol sequence, Verify setup and rerun", -1);
 
                             }
@@ -367,7 +367,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             }
                             else
                             {
-                                Checkpoint_Test_ID_22.UpdateTestResult(TestResult.Fail);
+                                Checkpoint_Test_ID_22.UpdateTestResult(TestResult.FAIL);
                                 Checkpoint_Test_ID_22.UpdateTestDesc("Get Request with parameter value 6 was not found in protocol sequence, Verify setup and rerun", -1);
 
                             }
@@ -378,21 +378,21 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                         {
                             // When a phase lookup fails, only the phase checkpoint is reported.
                             // The per-parameter checkpoints that depend on it are never added.
-                            M_Power_transfer_phase.UpdateTestResult(TestResult.Fail);
+                            M_Power_transfer_phase.UpdateTestResult(TestResult.FAIL);
                             M_Power_transfer_phase.UpdateTestDesc("360KHz sequence power transfer phase was not found, Verify setup and rerun", -1);
                             testobj.AddTest(M_Power_transfer_phase, true);
                         }
                     }
                     else
                     {
-                        M_Power_transfer_phase.UpdateTestResult(TestResult.Fail);
+                        M_Power_transfer_phase.UpdateTestResult(TestResult.FAIL);
                         M_Power_transfer_phase.UpdateTestDesc("360KHz sequence Neg phase was not found, Verify setup and rerun", -1);
                         testobj.AddTest(M_Power_transfer_phase, true);
                     }
                 }
                 else
                 {
-                    M_Power_transfer_phase.UpdateTestResult(TestResult.Fail);
+                    M_Power_transfer_phase.UpdateTestResult(TestResult.FAIL);
                     M_Power_transfer_phase.UpdateTestDesc("128KHz Power transfer phase was not found, Verify setup and rerun", -1);
                     testobj.AddTest(M_Power_transfer_phase, true);
                 }

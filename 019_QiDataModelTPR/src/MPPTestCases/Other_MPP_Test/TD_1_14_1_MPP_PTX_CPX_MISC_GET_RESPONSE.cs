@@ -125,13 +125,13 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             // response. A reply of another type is graded Fail.
                             if (respGetrequest_0 != null && respGetrequest_0.msgType == MsgType.PROT_MSG_SIMPLE_GET_RESP)
                             {
-                                GetReqTest.UpdateTestResult(TestResult.Pass);
+                                GetReqTest.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest, respGetrequest_0, "Reponse message found for Get Request with parameter value 0 at " + StaticHelpers.FormatTime(respGetrequest_0.dStartTime));
                                 testobj.AddTest(GetReqTest);
                             }
                             else
                             {
-                                GetReqTest.UpdateTestResult(TestResult.Fail);
+                                GetReqTest.UpdateTestResult(TestResult.FAIL);
                                 // On Fail, the request message is mapped instead of the response,
                                 // because the response may be null.
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest, reqMsgGetrequest_0, "Response message for Get Request with parameter value 0 was not found");
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                         }
                         else
                         {
-                            GetReqTest.UpdateTestResult(TestResult.NotApplicable);
+                            GetReqTest.UpdateTestResult(TestResult.NA);
                             // Passing -1 with the description marks this as a setup problem.
                             // NotApplicable is used rather than Fail because the device was never
                             // asked.
@@ -154,20 +154,20 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             // Parameter 2 must be answered with the byte form of the response.
                             if (respGetrequest_2 != null && respGetrequest_2.msgType == MsgType.PROT_MSG_SIMPLE_GET_RESP_BYTE)
                             {
-                                GetReqTest1.UpdateTestResult(TestResult.Pass);
+                                GetReqTest1.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest1, respGetrequest_2, "Reponse message found for Get Request with parameter value 2 at " + StaticHelpers.FormatTime(respGetrequest_2.dStartTime));
                                 testobj.AddTest(GetReqTest1);
                             }
                             else
                             {
-                                GetReqTest1.UpdateTestResult(TestResult.Fail);
+                                GetReqTest1.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest1, reqMsgGetrequest_2, "Response message for Get Request with parameter value 2 was not found");
                                 testobj.AddTest(GetReqTest1);
                             }
                         }
                         else
                         {
-                            GetReqTest1.UpdateTestResult(TestResult.NotApplicable);
+                            GetReqTest1.UpdateTestResult(TestResult.NA);
                             GetReqTest1.UpdateTestDesc("Get Request with parameter value 2 was not found in protocol sequence, Verify setup and rerun", -1);
                             testobj.AddTest(GetReqTest1);
                         }
@@ -178,20 +178,20 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             // Parameter 3 accepts any matched response, with no type check.
                             if (respGetrequest_3 != null)
                             {
-                                GetReqTest2.UpdateTestResult(TestResult.Pass);
+                                GetReqTest2.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest2, respGetrequest_3, "Reponse message found for Get Request with parameter value 3 at " + StaticHelpers.FormatTime(respGetrequest_3.dStartTime));
                                 testobj.AddTest(GetReqTest2);
                             }
                             else
                             {
-                                GetReqTest2.UpdateTestResult(TestResult.Fail);
+                                GetReqTest2.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest2, reqMsgGetrequest_3, "Response message for Get Request with parameter value 3 was not found");
                                 testobj.AddTest(GetReqTest2);
                             }
                         }
                         else
                         {
-                            GetReqTest2.UpdateTestResult(TestResult.NotApplicable);
+                            GetReqTest2.UpdateTestResult(TestResult.NA);
                             GetReqTest2.UpdateTestDesc("Get Request with parameter value 3 was not found in protocol sequence, Verify setup and rerun", -1);
                             testobj.AddTest(GetReqTest2);
                         }
@@ -202,20 +202,20 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             // Parameter 4 must be answered with the word form of the response.
                             if (respGetrequest_4 != null && respGetrequest_4.msgType == MsgType.PROT_MSG_SIMPLE_GET_RESP_WORD)
                             {
-                                GetReqTest3.UpdateTestResult(TestResult.Pass);
+                                GetReqTest3.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest3, respGetrequest_4, "Reponse message found for Get Request with parameter value 4 at " + StaticHelpers.FormatTime(respGetrequest_4.dStartTime));
                                 testobj.AddTest(GetReqTest3);
                             }
                             else
                             {
-                                GetReqTest3.UpdateTestResult(TestResult.Fail);
+                                GetReqTest3.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest3, reqMsgGetrequest_4, "Response message for Get Request with parameter value 4 was not found");
                                 testobj.AddTest(GetReqTest3);
                             }
                         }
                         else
                         {
-                            GetReqTest3.UpdateTestResult(TestResult.NotApplicable);
+                            GetReqTest3.UpdateTestResult(TestResult.NA);
                             GetReqTest3.UpdateTestDesc("Get Request with parameter value 4 was not found in protocol sequence, Verify setup and rerun", -1);
                             testobj.AddTest(GetReqTest3);
                         }
@@ -226,20 +226,20 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             // Parameter 7 must be answered with the qword form of the response.
                             if (respGetrequest_7 != null && respGetrequest_7.msgType == MsgType.PROT_MSG_SIMPLE_GET_RESP_QWORD)
                             {
-                                GetReqTest4.UpdateTestResult(TestResult.Pass);
+                                GetReqTest4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest4, respGetrequest_7, "Reponse message found for Get Request with parameter value 7 at " + StaticHelpers.FormatTime(respGetrequest_7.dStartTime));
                                 testobj.AddTest(GetReqTest4);
                             }
                             else
                             {
-                                GetReqTest4.UpdateTestResult(TestResult.Fail);
+                                GetReqTest4.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest4, reqMsgGetrequest_7, "Response message for Get Request with parameter value 7 was not found");
                                 testobj.AddTest(GetReqTest4);
                             }
                         }
                         else
                         {
-                            GetReqTest4.UpdateTestResult(TestResult.NotApplicable);
+                            GetReqTest4.UpdateTestResult(TestResult.NA);
                             GetReqTest4.UpdateTestDesc("Get Request with parameter value 7 was not found in protocol sequence, Verify setup and rerun", -1);
                             testobj.AddTest(GetReqTest4);
                         }
@@ -250,20 +250,20 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             // Parameter 9, like 3, accepts any matched response type.
                             if (respGetrequest_9 != null)
                             {
-                                GetReqTest6.UpdateTestResult(TestResult.Pass);
+                                GetReqTest6.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest6, respGetrequest_9, "Reponse message found for Get Request with parameter value 9 at " + StaticHelpers.FormatTime(respGetrequest_9.dStartTime));
                                 testobj.AddTest(GetReqTest6);
                             }
                             else
                             {
-                                GetReqTest6.UpdateTestResult(TestResult.Fail);
+                                GetReqTest6.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest6, reqMsgGetrequest_9, "Response message for Get Request with parameter value 9 was not found");
                                 testobj.AddTest(GetReqTest6);
                             }
                         }
                         else
                         {
-                            GetReqTest6.UpdateTestResult(TestResult.NotApplicable);
+                            GetReqTest6.UpdateTestResult(TestResult.NA);
                             GetReqTest6.UpdateTestDesc("Get Request with parameter value 9 was not found in protocol sequence, Verify setup and rerun", -1);
                             testobj.AddTest(GetReqTest6);
                         }
@@ -284,20 +284,20 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                                 // Parameters 5 and 6 accept any matched response type.
                                 if (respGetrequest_5 != null)
                                 {
-                                    GetReqTest7.UpdateTestResult(TestResult.Pass);
+                                    GetReqTest7.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest7, respGetrequest_5, "Reponse message found for Get Request with parameter value 5 at " + StaticHelpers.FormatTime(respGetrequest_5.dStartTime));
                                     testobj.AddTest(GetReqTest7);
                                 }
                                 else
                                 {
-                                    GetReqTest7.UpdateTestResult(TestResult.Fail);
+                                    GetReqTest7.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest7, reqMsgGetrequest_5, "Response message for Get Request with parameter value 5 was not found");
                                     testobj.AddTest(GetReqTest7);
                                 }
                             }
                             else
                             {
-                                GetReqTest7.UpdateTestResult(TestResult.NotApplicable);
+                                GetReqTest7.UpdateTestResult(TestResult.NA);
                                 GetReqTest7.UpdateTestDesc("Get Request with parameter value 5 was not found in protocol sequence, Verify setup and rerun", -1);
                                 testobj.AddTest(GetReqTest7);
                             }
@@ -307,20 +307,20 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                                 QIMsg respGetrequest_6 = ObjComm.obj_MPPhelper.GetQImessageResponse(powerTx1.qIMsgs, reqMsgGetrequest_6, MsgDecodedEnum.MPP_SimpleGetResponse_10003);
                                 if (respGetrequest_6 != null)
                                 {
-                                    GetReqTest8.UpdateTestResult(TestResult.Pass);
+                                    GetReqTest8.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest8, respGetrequest_6, "Reponse message found for Get Request with parameter value 6 at " + StaticHelpers.FormatTime(respGetrequest_6.dStartTime));
                                     testobj.AddTest(GetReqTest8);
                                 }
                                 else
                                 {
-                                    GetReqTest8.UpdateTestResult(TestResult.Fail);
+                                    GetReqTest8.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetReqTest8, reqMsgGetrequest_6, "Response message for Get Request with parameter value 6 was not found");
                                     testobj.AddTest(GetReqTest8);
                                 }
                             }
                             else
                             {
-                                GetReqTest8.UpdateTestResult(TestResult.NotApplicable);
+                                GetReqTest8.UpdateTestResult(TestResult.NA);
                                 GetReqTest8.UpdateTestDesc("Get Request with parameter value 6 was not found in protocol sequence, Verify setup and rerun", -1);
                                 testobj.AddTest(GetReqTest8);
                             }
@@ -329,21 +329,21 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                         {
                             // Reported when negotiation was found but no later power transfer
                             // phase was. The negotiation results already added are kept.
-                            powerTxTest.UpdateTestResult(TestResult.NotApplicable);
+                            powerTxTest.UpdateTestResult(TestResult.NA);
                             powerTxTest.UpdateTestDesc("360KHz sequence power transfer phase was not found, Verify setup and rerun", -1);
                             testobj.AddTest(powerTxTest);
                         }
                     }
                     else
                     {
-                        powerTxTest.UpdateTestResult(TestResult.NotApplicable);
+                        powerTxTest.UpdateTestResult(TestResult.NA);
                         powerTxTest.UpdateTestDesc("360KHz sequence Neg phase was not found, Verify setup and rerun", -1);
                         testobj.AddTest(powerTxTest);
                     }
                 }
                 else
                 {
-                    powerTxTest.UpdateTestResult(TestResult.NotApplicable);
+                    powerTxTest.UpdateTestResult(TestResult.NA);
                     powerTxTest.UpdateTestDesc("128KHz Power transfer phase was not found, Verify setup and rerun", -1);
                     testobj.AddTest(powerTxTest);
                 }

@@ -145,7 +145,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             }
                             else
                             {
-                                ser2.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                ser2.UpdateTestResult(TestResult.FAIL);
                                 // On failure the request message, not the missing reply, is linked
                                 // to the result so the report still points to a place in the
                                 // trace.
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             // A request that never appears is marked not available rather than
                             // failed, because the charger was never asked, so there is nothing to
                             // grade.
-                            ser2.UpdateTestResult(TestResult.TEST_RESULT_NOT_AVAILABLE);
+                            ser2.UpdateTestResult(TestResult.NotAvailable);
                             ser2.UpdateTestDesc("Get Request with parameter value 0 was not found in protocol sequence, Verify setup and rerun");
                             testobj.AddTest(ser2);
                         }
@@ -174,14 +174,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             }
                             else
                             {
-                                ser3.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                ser3.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ser3, msg2, "Response message for Get Request with parameter value 2 was not found");
                                 testobj.AddTest(ser3);
                             }
                         }
                         else
                         {
-                            ser3.UpdateTestResult(TestResult.TEST_RESULT_NOT_AVAILABLE);
+                            ser3.UpdateTestResult(TestResult.NotAvailable);
                             ser3.UpdateTestDesc("Get Request with parameter value 2 was not found in protocol sequence, Verify setup and rerun");
                             testobj.AddTest(ser3);
                         }
@@ -196,14 +196,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             }
                             else
                             {
-                                ser4.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                ser4.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ser4, msg3, "Response message for Get Request with parameter value 3 was not found");
                                 testobj.AddTest(ser4);
                             }
                         }
                         else
                         {
-                            ser4.UpdateTestResult(TestResult.TEST_RESULT_NOT_AVAILABLE);
+                            ser4.UpdateTestResult(TestResult.NotAvailable);
                             ser4.UpdateTestDesc("Get Request with parameter value 3 was not found in protocol sequence, Verify setup and rerun");
                             testobj.AddTest(ser4);
                         }
@@ -218,14 +218,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             }
                             else
                             {
-                                ser5.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                ser5.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ser5, msg4, "Response message for Get Request with parameter value 4 was not found");
                                 testobj.AddTest(ser5);
                             }
                         }
                         else
                         {
-                            ser5.UpdateTestResult(TestResult.TEST_RESULT_NOT_AVAILABLE);
+                            ser5.UpdateTestResult(TestResult.NotAvailable);
                             ser5.UpdateTestDesc("Get Request with parameter value 4 was not found in protocol sequence, Verify setup and rerun");
                             testobj.AddTest(ser5);
                         }
@@ -240,14 +240,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             }
                             else
                             {
-                                ser6.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                ser6.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ser6, msg7, "Response message for Get Request with parameter value 7 was not found");
                                 testobj.AddTest(ser6);
                             }
                         }
                         else
                         {
-                            ser6.UpdateTestResult(TestResult.TEST_RESULT_NOT_AVAILABLE);
+                            ser6.UpdateTestResult(TestResult.NotAvailable);
                             ser6.UpdateTestDesc("Get Request with parameter value 7 was not found in protocol sequence, Verify setup and rerun");
                             testobj.AddTest(ser6);
                         }
@@ -262,14 +262,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             }
                             else
                             {
-                                ser7.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                ser7.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ser7, msg8, "Response message for Get Request with parameter value 8 was not found");
                                 testobj.AddTest(ser7);
                             }
                         }
                         else
                         {
-                            ser7.UpdateTestResult(TestResult.TEST_RESULT_NOT_AVAILABLE);
+                            ser7.UpdateTestResult(TestResult.NotAvailable);
                             ser7.UpdateTestDesc("Get Request with parameter value 8 was not found in protocol sequence, Verify setup and rerun");
                             testobj.AddTest(ser7);
                         }
@@ -284,14 +284,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             }
                             else
                             {
-                                ser8.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                ser8.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ser8, msg9, "Response message for Get Request with parameter value 9 was not found");
                                 testobj.AddTest(ser8);
                             }
                         }
                         else
                         {
-                            ser8.UpdateTestResult(TestResult.TEST_RESULT_NOT_AVAILABLE);
+                            ser8.UpdateTestResult(TestResult.NotAvailable);
                             ser8.UpdateTestDesc("Get Request with parameter value 9 was not found in protocol sequence, Verify setup and rerun");
                             testobj.AddTest(ser8);
                         }
@@ -314,14 +314,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                                 }
                                 else
                                 {
-                                    ser9.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                    ser9.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ser9, msg5, "Response message for Get Request with parameter value 5 was not found");
                                     testobj.AddTest(ser9);
                                 }
                             }
                             else
                             {
-                                ser9.UpdateTestResult(TestResult.TEST_RESULT_NOT_AVAILABLE);
+                                ser9.UpdateTestResult(TestResult.NotAvailable);
                                 ser9.UpdateTestDesc("Get Request with parameter value 5 was not found in protocol sequence, Verify setup and rerun");
                                 testobj.AddTest(ser9);
                             }
@@ -336,14 +336,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                                 }
                                 else
                                 {
-                                    ser10.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                    ser10.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ser10, msg6, "Response message for Get Request with parameter value 6 was not found");
                                     testobj.AddTest(ser10);
                                 }
                             }
                             else
                             {
-                                ser10.UpdateTestResult(TestResult.TEST_RESULT_NOT_AVAILABLE);
+                                ser10.UpdateTestResult(TestResult.NotAvailable);
                                 ser10.UpdateTestDesc("Get Request with parameter value 6 was not found in protocol sequence, Verify setup and rerun");
                                 testobj.AddTest(ser10);
                             }
@@ -353,7 +353,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             // The messages here name 360KHz and 128KHz sequences while the phase
                             // enums above are 145k ones. The texts are shown to the user as
                             // written, so changing the lookups does not change these messages.
-                            ser1.UpdateTestResult(TestResult.TEST_RESULT_NOT_AVAILABLE);
+                            ser1.UpdateTestResult(TestResult.NotAvailable);
                             ser1.UpdateTestDesc("360KHz sequence power transfer phase was not found, Verify setup and rerun");
                             testobj.AddTest(ser1);
                         }
@@ -361,14 +361,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                     }
                     else
                     {
-                        ser1.UpdateTestResult(TestResult.TEST_RESULT_NOT_AVAILABLE);
+                        ser1.UpdateTestResult(TestResult.NotAvailable);
                         ser1.UpdateTestDesc("360KHz sequence Neg phase was not found, Verify setup and rerun");
                         testobj.AddTest(ser1);
                     }
                 }
                 else
                 {
-                    ser1.UpdateTestResult(TestResult.TEST_RESULT_NOT_AVAILABLE);
+                    ser1.UpdateTestResult(TestResult.NotAvailable);
                     ser1.UpdateTestDesc("128KHz Power transfer phase was not found, Verify setup and rerun");
                     testobj.AddTest(ser1);
                 }

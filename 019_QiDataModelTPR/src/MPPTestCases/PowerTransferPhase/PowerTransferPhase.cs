@@ -94,7 +94,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                     if (readings != null)
                     {
 
-                        infovad.UpdateTestResult(TestResult.Pass);
+                        infovad.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(infovad);
                         var allxce = pt.qIMsgs.FindAll(x => (MsgType)x.msgType == MsgType.CEV);
 
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                     }
                     else
                     {
-                        infovad.UpdateTestResult(TestResult.Fail);
+                        infovad.UpdateTestResult(TestResult.FAIL);
                         infovad.UpdateTestDesc("CEV sequence not up to + or - 3 value");
                         testobj.AddTest(infovad);
                     }
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                     if (readings != null)
                     {
 
-                        infovad.UpdateTestResult(TestResult.Pass);
+                        infovad.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(infovad);
                         var allxce = pt.qIMsgs.FindAll(x => (MsgType)x.msgType == MsgType.CEV);
 
@@ -268,7 +268,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                     }
                     else
                     {
-                        infovad.UpdateTestResult(TestResult.Fail);
+                        infovad.UpdateTestResult(TestResult.FAIL);
                         infovad.UpdateTestDesc("CEV sequence not up to + or - 3 value");
                         testobj.AddTest(infovad);
                     }
@@ -398,7 +398,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
 
                                 if (ept != null)
                                 {
-                                    test4.UpdateTestResult(TestResult.Pass);
+                                    test4.UpdateTestResult(TestResult.PASS);
                                     testobj.AddTest(test4);
 
                                     var lastPLA = ept.qIMsgs.Find(x => x.msgType == MsgType.LPT);
@@ -408,7 +408,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                     cal = (lastPLA.dStopTime - lastCEV[0].dStartTime) / 1000;
                                     // Passes only strictly between 2000 and 2100. A value of
                                     // exactly 2000 or 2100 fails.
-                                    test4.UpdateTestResult(cal > 2000 && cal < 2100 ? TestResult.Pass : TestResult.Fail);
+                                    test4.UpdateTestResult(cal > 2000 && cal < 2100 ? TestResult.PASS : TestResult.FAIL);
 
                                     // The mapping spans from the start of the CEV to the end of
                                     // the LPT, the same interval used for cal.

@@ -95,7 +95,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TestFailed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(r1, xidpkt, 0xFE, 1);
                             // Passed is set after the verify calls; those calls may already have
                             // written their own result into r1.
-                            r1.UpdateTestResult(TestResult.Passed);
+                            r1.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(r1);
                             // The re-ping must be the phase immediately after the first
                             // identification (index + 1). If any other phase comes in between,
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                             // The ID check passing is recorded here first, but the
                                             // holdoff check below overwrites r2 with the final
                                             // result.
-                                            r2.UpdateTestResult(TestResult.Passed);
+                                            r2.UpdateTestResult(TestResult.PASS);
 
                                             QIMsg xidpkt360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(idphase360.qIMsgs, MsgType.MPP_XID, MsgDecodedEnum.MaxOperatingFrequency);
                                             if (xidpkt360 != null)
@@ -178,8 +178,8 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                     // The description reports the value formatted in
                                                     // microseconds.
                                                     if (PowerControlHoldoffTime.DecodedVal == 20)
-                                                        r2.UpdateTestResult(TestResult.Passed);
-                                                    else r2.UpdateTestResult(TestResult.TestFailed);
+                                                        r2.UpdateTestResult(TestResult.PASS);
+                                                    else r2.UpdateTestResult(TestResult.FAIL);
                                                     r2.UpdateTestDesc(" PRX PowerControlHoldoff value"+StaticHelpers.FormatTime(PowerControlHoldoffTime.DecodedVal,Units.us));
                                                     testobj.AddTest(r2);
 
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                                     if(SRQ_MPP_ACK!=null)
                                                                     {
                                                                       
-                                                                        r4.UpdateTestResult(TestResult.Passed);
+                                                                        r4.UpdateTestResult(TestResult.PASS);
                                                                         testobj.AddTest(r4);
 
 
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                                                         QIMsg ECAP_MPP_ACK = ObjComm.obj_MPPhelper.GetQImessageResponse(TPregophase.qIMsgs, ECAP, MsgDecodedEnum.Preamble_1);
                                                                                         if(ECAP_MPP_ACK!=null)
                                                                                         {
-                                                                                            r5.UpdateTestResult(TestResult.Passed);
+                                                                                            r5.UpdateTestResult(TestResult.PASS);
                                                                                             testobj.AddTest(r5);
 
                                                                                             // Here a null result is the good outcome: a re-ping
@@ -262,28 +262,28 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                                                                QIPhaseControl Power_transfer= ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_PowerTransfer, TPregophase.index, 0, MsgType.MPP_ECAPFSK);
                                                                                                 if(Power_transfer !=null)
                                                                                                 {
-                                                                                                    r6.UpdateTestResult(TestResult.Passed);
+                                                                                                    r6.UpdateTestResult(TestResult.PASS);
                                                                                                     r6.UpdateTestDesc("Restricted to Full MPP mode without removing Power signal");
                                                                                                 }
                                                                                                 
                                                                                                 else
                                                                                                 {
-                                                                                                    // This branch uses TestResult.Failed, while the
+                                                                                                    // This branch uses TestResult.FAIL, while the
                                                                                                     // other branches use TestFailed.
-                                                                                                    r6.UpdateTestResult(TestResult.Failed);
+                                                                                                    r6.UpdateTestResult(TestResult.FAIL);
                                                                                                     r6.UpdateTestDesc("MPP Power Transfer phase was not found ");
                                                                                                 }
                                                                                             }
                                                                                             else
                                                                                             {
-                                                                                                r6.UpdateTestResult(TestResult.Failed);
+                                                                                                r6.UpdateTestResult(TestResult.FAIL);
                                                                                                 r6.UpdateTestDesc("Power signal removed after ECAP ");
                                                                                             }
                                                                                             testobj.AddTest(r6);
                                                                                         }
                                                                                         else
                                                                                         {
-                                                                                            r5.UpdateTestResult(TestResult.TestFailed);
+                                                                                            r5.UpdateTestResult(TestResult.FAIL);
                                                                                             r5.UpdateTestDesc("ACK Response not found for TPR ECAP packet, verify & rerun");
                                                                                             testobj.AddTest(r5);
                                                                                      
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                                                     }
                                                                                     else
                                                                                     {
-                                                                                        r5.UpdateTestResult(TestResult.TestFailed);
+                                                                                        r5.UpdateTestResult(TestResult.FAIL);
                                                                                         r5.UpdateTestDesc(" ECAP packet was not found , verify & rerun");
                                                                                         testobj.AddTest(r5);
                                                                                     }
@@ -300,14 +300,14 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                                                 }
                                                                                 else
                                                                                 {
-                                                                                    r5.UpdateTestResult(TestResult.TestFailed);
+                                                                                    r5.UpdateTestResult(TestResult.FAIL);
                                                                                     r5.UpdateTestDesc("ACK Response not found for TPR Report packet, verify & rerun");
                                                                                     testobj.AddTest(r5);
                                                                                 }
                                                                             }
                                                                             else
                                                                             {
-                                                                                r5.UpdateTestResult(TestResult.TestFailed);
+                                                                                r5.UpdateTestResult(TestResult.FAIL);
                                                                                 r5.UpdateTestDesc("Report packet was not found, verify & rerun");
                                                                                 testobj.AddTest(r5);
                                                                             }
@@ -315,7 +315,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                                         }
                                                                         else
                                                                         {
-                                                                            r5.UpdateTestResult(TestResult.TestFailed);
+                                                                            r5.UpdateTestResult(TestResult.FAIL);
                                                                             r5.UpdateTestDesc("Negotiation Phase is missing, verify & rerun");
                                                                             testobj.AddTest(r5);
                                                                         }
@@ -323,7 +323,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                                     }
                                                                     else
                                                                     {
-                                                                        r4.UpdateTestResult(TestResult.TestFailed);
+                                                                        r4.UpdateTestResult(TestResult.FAIL);
                                                                         r4.UpdateTestDesc("Renego response packet is missing, verify & rerun");
                                                                         testobj.AddTest(r4);
                                                                     }
@@ -331,14 +331,14 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
 
                                                                 else
                                                                 {
-                                                                    r4.UpdateTestResult(TestResult.TestFailed);
+                                                                    r4.UpdateTestResult(TestResult.FAIL);
                                                                     r4.UpdateTestDesc("Renegotiation phase is missing, verify & rerun");
                                                                     testobj.AddTest(r4);
                                                                 }                                       
                                                             }
                                                             else
                                                             {
-                                                                r3.UpdateTestResult(TestResult.TestFailed);
+                                                                r3.UpdateTestResult(TestResult.FAIL);
                                                                 r3.UpdateTestDesc("Control Error packet not found in 360khz Sequence");
                                                                 testobj.AddTest(r3);
 
@@ -346,7 +346,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                         }
                                                         else
                                                         {
-                                                            r3.UpdateTestResult(TestResult.TestFailed);
+                                                            r3.UpdateTestResult(TestResult.FAIL);
                                                             r3.UpdateTestDesc("CEV ezxecution not up to + or - 1 value");
                                                             testobj.AddTest(r3);
                                                         }
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                     }
                                                     else
                                                     {
-                                                        r3.UpdateTestResult(TestResult.TestFailed);
+                                                        r3.UpdateTestResult(TestResult.FAIL);
                                                         r3.UpdateTestDesc("Tester is failed to enter-Power Transfer Phase");
                                                         testobj.AddTest(r3);
                                                     }
@@ -362,7 +362,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                 }
                                                 else
                                                 {
-                                                    r2.UpdateTestResult(TestResult.TestFailed);
+                                                    r2.UpdateTestResult(TestResult.FAIL);
                                                     r2.UpdateTestDesc("PRx failed to send Power_Control_Hold_off packet, verify setup and rerun");
                                                     testobj.AddTest(r2);
                                                 }
@@ -372,21 +372,21 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                             }
                                             else
                                             {
-                                                r2.UpdateTestResult(TestResult.TestFailed);
+                                                r2.UpdateTestResult(TestResult.FAIL);
                                                 r2.UpdateTestDesc(" Extended Identification packet was not found, verify & rerun");
                                                 testobj.AddTest(r2);
                                             }
                                         }
                                         else
                                         {
-                                            r2.UpdateTestResult(TestResult.TestFailed);
+                                            r2.UpdateTestResult(TestResult.FAIL);
                                             r2.UpdateTestDesc("Identification packet was not found, verify & rerun");
                                             testobj.AddTest(r2);
                                         }
                                     }
                                     else
                                     {
-                                        r2.UpdateTestResult(TestResult.TestFailed);
+                                        r2.UpdateTestResult(TestResult.FAIL);
                                         r2.UpdateTestDesc("360KHZ Identification phase is missing");
                                         testobj.AddTest(r2);
                                     }
@@ -395,14 +395,14 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                 }
                                 else
                                 {
-                                    r2.UpdateTestResult(TestResult.TestFailed);
+                                    r2.UpdateTestResult(TestResult.FAIL);
                                     r2.UpdateTestDesc("PTX failed to Re-ping,after removing power signal");
                                     testobj.AddTest(r2);
                                 }
                             }
                             else
                             {
-                                r2.UpdateTestResult(TestResult.TestFailed);
+                                r2.UpdateTestResult(TestResult.FAIL);
                                 r2.UpdateTestDesc("PTx failed to remove power signal, verify setup and rerun");
                                 testobj.AddTest(r2);
                             }
@@ -412,14 +412,14 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                         }
                         else
                         {
-                            r1.UpdateTestResult(TestResult.TestFailed);
+                            r1.UpdateTestResult(TestResult.FAIL);
                             r1.UpdateTestDesc("PRx failed to send XID packet");
                             testobj.AddTest(r1);
                         }
                     }
                     else
                     {
-                        r1.UpdateTestResult(TestResult.TestFailed);
+                        r1.UpdateTestResult(TestResult.FAIL);
                         r1.UpdateTestDesc("PRx failed to send ID packet");
                         testobj.AddTest(r1);
                     }
@@ -429,7 +429,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
 
                 else
                 {
-                    r1.UpdateTestResult(TestResult.TestFailed);
+                    r1.UpdateTestResult(TestResult.FAIL);
                     r1.UpdateTestDesc("Identification phase is missing, verify setup and rerun");
                     testobj.AddTest(r1);
                 }

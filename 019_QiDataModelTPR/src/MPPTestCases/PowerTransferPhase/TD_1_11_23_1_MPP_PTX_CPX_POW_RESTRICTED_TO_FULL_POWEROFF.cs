@@ -152,7 +152,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                         if (XIDPkt != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(TestRes1, XIDPkt, 254, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
-                            TestRes1.UpdateTestResult(TestResult.Pass);
+                            TestRes1.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(TestRes1);
                             // The power-removal phase must be the analog ping directly after the
                             // restricted phase (index + 1). An analog ping further away does not
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                             // IDPkt2, so the second identification packet is only
                                             // checked for presence.
                                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(TestRes2, IDPkt, 2, 0, -1, 1, -1, -1);
-                                            TestRes2.UpdateTestResult(TestResult.Pass);
+                                            TestRes2.UpdateTestResult(TestResult.PASS);
                                             QIMsg XIDPkt2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_PT_phase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.MPP_Protocol_Major_Version, -1);
                                             if (XIDPkt2 != null)
                                             {
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                     // PH_Count must equal exactly 20 for a pass; any
                                                     // other value marks TestRes2 as Error, not Fail.
                                                     if (PowerControlHoldOff_value.DecodedVal == 20)
-                                                        TestRes2.UpdateTestResult(TestResult.Pass);
+                                                        TestRes2.UpdateTestResult(TestResult.PASS);
                                                     else
                                                         TestRes2.UpdateTestResult(TestResult.Error);
                                                     // The decoded count is shown formatted as
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                                     QIMsg EPT_Packet = PT_Phase.qIMsgs.Find(x => x.iMsgInd > LastCEV_Packet.iMsgInd && x.msgType == MsgType.EPT_RST_2);
                                                                     if (EPT_Packet != null && EPT_Packet.iMsgElements.GetMsgElement(MsgDecodedEnum.Reason_Code).DecodedVal == 0x0B)
                                                                     {
-                                                                        TestRes4.UpdateTestResult(TestResult.Pass);
+                                                                        TestRes4.UpdateTestResult(TestResult.PASS);
                                                                         TestRes4.UpdateTestDesc("EPT/RST Packet sent");
                                                                         testobj.AddTest(TestRes4);
 
@@ -251,18 +251,18 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                                                 // s is a pass and 0.030 s is a fail against the
                                                                                 // 0.028 s limit.
                                                                                 var Time_Diff = Reply_D7.dStartTime - EPT_Packet.dStartheaderTime;
-                                                                                TestRes5.UpdateTestResult(Time_Diff <= 0.028 ? TestResult.Pass : TestResult.Fail);
+                                                                                TestRes5.UpdateTestResult(Time_Diff <= 0.028 ? TestResult.PASS : TestResult.FAIL);
                                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestRes5, EPT_Packet.GlobalPktIndex, EPT_Packet.dStartheaderTime, Reply_D7.dStartTime, "Measured timing between EPT/RST & Re_ping is " + StaticHelpers.FormatTime(Time_Diff, Units.ms));
                                                                             }
                                                                             else
                                                                             {
-                                                                                TestRes5.UpdateTestResult(TestResult.Fail);
+                                                                                TestRes5.UpdateTestResult(TestResult.FAIL);
                                                                                 TestRes5.UpdateTestDesc("PTX not attempted to Re-Ping after EPT/RST packet");
                                                                             }
                                                                         }
                                                                         else
                                                                         {
-                                                                            TestRes5.UpdateTestResult(TestResult.Fail);
+                                                                            TestRes5.UpdateTestResult(TestResult.FAIL);
                                                                             TestRes5.UpdateTestDesc("EPT/RST Packet was not found, verify setup & rerun");
                                                                         }
                                                                         testobj.AddTest(TestRes5);

@@ -130,7 +130,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                         QIMsg XIDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PT_Hold_Off_phase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.MPP_Protocol_Major_Version, 254);
                         if (XIDPkt != null)
                         {
-                            TestRes1.UpdateTestResult(TestResult.Pass);
+                            TestRes1.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(TestRes1);
                             // The power-removal phase is only accepted at exactly index + 1 after
                             // the restricted phase.
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                 {
                                     // TestRes2 is marked Pass early. Later failures overwrite it,
                                     // but only if their branch is reached.
-                                    TestRes2.UpdateTestResult(TestResult.Pass);
+                                    TestRes2.UpdateTestResult(TestResult.PASS);
                                     // Searches from the first restricted phase's index for a
                                     // restricted phase that holds a hold-off packet, so it can
                                     // return the first phase itself if that phase has one.
@@ -153,19 +153,19 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                         if (IDPkt2 != null)
                                         {
                                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(TestRes2, IDPkt, 2, 0, -1, 1, -1, -1);
-                                            TestRes2.UpdateTestResult(TestResult.Pass);
+                                            TestRes2.UpdateTestResult(TestResult.PASS);
                                             QIMsg XIDPkt2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_PT_phase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.MPP_Protocol_Major_Version, -1);
                                             if (XIDPkt2 != null)
                                             {
                                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(TestRes2, XIDPkt, 254, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
-                                                TestRes2.UpdateTestResult(TestResult.Pass);
+                                                TestRes2.UpdateTestResult(TestResult.PASS);
                                                 QIMsg PowerControlHoldoff_1 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(MPP_PT_phase, MsgType.Power_Control_Hold_off_6, 1);
                                                 if (PowerControlHoldoff_1 != null)
                                                 {
                                                     var PowerControlHoldOff_value = PowerControlHoldoff_1.iMsgElements.GetMsgElement(MsgDecodedEnum.PH_Count);
                                                     // Exactly 20 passes; any other count sets Error.
                                                     if (PowerControlHoldOff_value.DecodedVal == 20)
-                                                        TestRes2.UpdateTestResult(TestResult.Pass);
+                                                        TestRes2.UpdateTestResult(TestResult.PASS);
                                                     else
                                                         TestRes2.UpdateTestResult(TestResult.Error);
                                                     TestRes2.UpdateTestDesc(" PRX PowerControlHoldoff value" + StaticHelpers.FormatTime(PowerControlHoldOff_value.DecodedVal, Units.ms), -1);

@@ -143,7 +143,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                     AssersionMsg vrectMessage = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.MPP_TX_VRECT_SET && x.voltRegulationVal_mV == 14000);
                     if (vrectMessage != null && Load_1071mA_InitialLoad != null)
                     {
-                        Test2.UpdateTestResult(TestResult.TEST_PASSED);
+                        Test2.UpdateTestResult(TestResult.PASS);
                         // The text says 12V while the filter checks 14000 mV; keep the two
                         // consistent when editing.
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test2, vrectMessage, "Initial condition Vrect_TPR was regulated to 12V, Measured at " + StaticHelpers.FormatTime(vrectMessage.dStartTime, Units._ms));
@@ -158,14 +158,14 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         if (iIndexConsecutive > 0)
                         {
                             QIMsg consecutiveXCs = pc.qIMsgs.Find(x => x.iMsgInd == iIndexConsecutive);
-                            Test3.UpdateTestResult(TestResult.TEST_PASSED);
+                            Test3.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(Test3);
                             // Reference Vrect is the channel 2 average over 0.01 s at the settled
                             // XCE packet, taken before the load change.
                             double Vrectrx_TPR = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, consecutiveXCs.dStartTime, 0.01);
                             if (Vrectrx_TPR > 0)
                             {
-                                Test4.UpdateTestResult(TestResult.TEST_PASSED);
+                                Test4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test4, consecutiveXCs.GlobalPktIndex, consecutiveXCs.dStartTime, consecutiveXCs.dStartTime + 0.01, "Measured Vrect_Rx value is " + StaticHelpers.FormatVolt(Vrectrx_TPR));
                                 testobj.AddTest(Test4);
                                 // Requires a 900 mA constant-current command after the settled
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 AssersionMsg msg_900 = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > iIndexConsecutive && x.eloadMode == EloadMode.MODE_CCM && x.EloadValue == 900);
                                 if (msg_900 != null)
                                 {
-                                    Test5.UpdateTestResult(TestResult.TEST_PASSED);
+                                    Test5.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test5, msg_900, "Load current was switched to 900mA at " + StaticHelpers.FormatTime(msg_900.dStartTime, Units._ms));
                                     testobj.AddTest(Test5);
                                     AssersionMsg fwMsg1 = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > msg_900.iMsgInd && x.msgType == MsgType.MPP_TX_END_POWER_TRANSFER);
@@ -187,11 +187,11 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                             // Up to 30 XCE packets pass, and 31 or more fail.
                                             if (xceErrorMessages.Count > 30)
                                             {
-                                                Test6.UpdateTestResult(TestResult.TEST_FAILED);
+                                                Test6.UpdateTestResult(TestResult.FAIL);
                                             }
                                             else
                                             {
-                                                Test6.UpdateTestResult(TestResult.TEST_PASSED);
+                                                Test6.UpdateTestResult(TestResult.PASS);
                                             }
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test6, xceErrorMessages.First().GlobalPktIndex, xceErrorMessages.First().dStartTime, xceErrorMessages.Last().dStopTime
                                                 , string.Format("Nxce_count until XCEV <=3 is: {0}", xceErrorMessages.Count()));
@@ -210,11 +210,11 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                             // passes.
                                             if (delta < 0.5 && delta > -0.5)
                                             {
-                                                Test7.UpdateTestResult(TestResult.TEST_PASSED);
+                                                Test7.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
-                                                Test7.UpdateTestResult(TestResult.TEST_FAILED);
+                                                Test7.UpdateTestResult(TestResult.FAIL);
                                             }
                                             // Reported as an absolute value, so the direction of
                                             // the change is not shown.

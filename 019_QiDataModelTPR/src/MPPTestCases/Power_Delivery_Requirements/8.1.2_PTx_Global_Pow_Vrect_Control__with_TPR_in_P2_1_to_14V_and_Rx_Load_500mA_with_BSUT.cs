@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                     AssersionMsg vrectMessage = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.MPP_TX_VRECT_SET && x.voltRegulationVal_mV == 14000);
                     if (vrectMessage != null && Load_500mA_InitialLoad != null)
                     {
-                        Test2.UpdateTestResult(TestResult.TEST_PASSED);
+                        Test2.UpdateTestResult(TestResult.PASS);
                         // The text says 12V although the match above is on 14000 mV; edit the text
                         // and the filter together.
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test2, vrectMessage, "Initial condition Vrect_TPR was regulated to 12V, Measured at " + StaticHelpers.FormatTime(vrectMessage.dStartTime, Units._ms));
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         if (iIndexConsecutive > 0)
                         {  
                             QIMsg consecutiveXCs = pc.qIMsgs.Find(x=>x.iMsgInd == iIndexConsecutive);
-                            Test3.UpdateTestResult(TestResult.TEST_PASSED);
+                            Test3.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(Test3);
                             // Averages data channel 2 over 0.01 s from the start of the settled
                             // XCE packet; this is the reference Vrect before the load step.
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                             // 0 V reading.
                             if (Vrectrx_TPR > 0)
                             {
-                                Test4.UpdateTestResult(TestResult.TEST_PASSED);
+                                Test4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test4, consecutiveXCs.GlobalPktIndex, consecutiveXCs.dStartTime, consecutiveXCs.dStartTime + 0.01, "Measured Vrect_Rx value is " + StaticHelpers.FormatVolt(Vrectrx_TPR));
                                 testobj.AddTest(Test4);
                                 // Only a 700 mA constant-current load command after the settled
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 AssersionMsg msg_700 = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > iIndexConsecutive && x.eloadMode == EloadMode.MODE_CCM && x.EloadValue == 700);
                                 if (msg_700 != null)
                                 {
-                                    Test5.UpdateTestResult(TestResult.TEST_PASSED);
+                                    Test5.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test5, msg_700, "Load current was switched to 700mA at " + StaticHelpers.FormatTime(msg_700.dStartTime, Units._ms));
                                     testobj.AddTest(Test5);
                                     // End power transfer after the load step closes the window in
@@ -205,11 +205,11 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                             // passes.
                                             if (xceErrorMessages.Count > 30)
                                             {
-                                                Test6.UpdateTestResult(TestResult.TEST_FAILED);
+                                                Test6.UpdateTestResult(TestResult.FAIL);
                                             }
                                             else
                                             {
-                                                Test6.UpdateTestResult(TestResult.TEST_PASSED);
+                                                Test6.UpdateTestResult(TestResult.PASS);
                                             }
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test6, xceErrorMessages.First().GlobalPktIndex, xceErrorMessages.First().dStartTime, xceErrorMessages.Last().dStopTime
                                                 , string.Format("Nxce_count until XCEV <=3 is: {0}", xceErrorMessages.Count())); 
@@ -228,11 +228,11 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                             // which passes, while a delta of exactly 0.5 fails.
                                             if (delta < 0.5 && delta > -0.5)
                                             {
-                                                Test7.UpdateTestResult(TestResult.TEST_PASSED);
+                                                Test7.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
-                                                Test7.UpdateTestResult(TestResult.TEST_FAILED);
+                                                Test7.UpdateTestResult(TestResult.FAIL);
                                             }
                                             // Reports the magnitude only, so the sign showing
                                             // whether Vrect rose or fell is dropped.

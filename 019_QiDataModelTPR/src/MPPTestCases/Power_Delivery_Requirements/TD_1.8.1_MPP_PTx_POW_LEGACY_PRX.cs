@@ -166,7 +166,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                         // only for the mapping window.
                                         if (PchannelBeforexceState >= minVout && PchannelBeforexceState <= maxVout)
                                         {
-                                            testinitcondition.UpdateTestResult(TestResult.Pass);
+                                            testinitcondition.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testinitcondition, xce_packet_IdealconditionITX.GlobalPktIndex, msgStartTime_Volt, msgStartTime_Volt + msgDuration, "Voltage regulated to 15V at " + StaticHelpers.FormatTime(msgStartTime_Volt));
                                             testobj.AddTest(testinitcondition);
 
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                             var msgLoad_440mA = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgXCEideal[0].iMsgInd && x.eloadMode == EloadMode.ConstantImpedenceValue && x.EloadValue == 440);
                                             if (msgLoad_440mA != null)
                                             {
-                                                testload440mA.UpdateTestResult(TestResult.Pass);
+                                                testload440mA.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testload440mA, msgLoad_440mA, "Tester applied load current 440mA at " + StaticHelpers.FormatTime(msgLoad_440mA.dStartTime));
                                                 testobj.AddTest(testload440mA);
                                                 // The second assertion has to be XCE4098 to measure
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                         // Power of at least 4.5W passes (4.5W included),
                                                         // while a lower reading is reported as Error rather
                                                         // than Fail, unlike the RP8 and frequency checks.
-                                                        testpower.UpdateTestResult(AvgPotPowertx >= 4.5 ? TestResult.Pass : TestResult.Error);
+                                                        testpower.UpdateTestResult(AvgPotPowertx >= 4.5 ? TestResult.PASS : TestResult.Error);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testpower, xce_packet_1.GlobalPktIndex, msgStartTimePower, msgStartTimePower + msgDuration1, "Obtained power "+ StaticHelpers.FormatPower(AvgPotPowertx) + " after load ramp to 440mA at " + StaticHelpers.FormatTime(msgStartTimePower));
                                                         testobj.AddTest(testpower);
                                                         //// Get observed control error packets after the 440mA load was applied
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                                     // 4.8W and pass. The average has to be strictly
                                                                     // above 4.5W, so exactly 4.5W fails.
                                                                     var dAvgRP8 = (RP8_PotPower / msgRP8.Count);
-                                                                    test_RP8packet.UpdateTestResult(dAvgRP8 > 4.5 ? TestResult.Pass : TestResult.Fail);
+                                                                    test_RP8packet.UpdateTestResult(dAvgRP8 > 4.5 ? TestResult.PASS : TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_RP8packet, msgRP8.First().GlobalPktIndex, msgRP8.First().dStartTime, msgRP8.First().dStartTime + 2, "Observed RP8 average value is " + StaticHelpers.FormatPower(dAvgRP8) + " from " + StaticHelpers.FormatTime(msgRP8[0].dStartTime) + " to " + StaticHelpers.FormatTime(msgRP8[0].dStartTime + 2) + ", limit [RP8average > 4.5W]");
                                                                 }
                                                             }
@@ -253,9 +253,9 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                                 // the window is 360kHz ±0.15%.
                                                                 var fop = Math.Round(evntMsg_operatingfreq.F_operatingFreq_kHz, 2);
                                                                 if (fop > 359.46 && fop < 360.54)
-                                                                    test_operatingfreq.UpdateTestResult(TestResult.Pass);
+                                                                    test_operatingfreq.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    test_operatingfreq.UpdateTestResult(TestResult.Fail);
+                                                                    test_operatingfreq.UpdateTestResult(TestResult.FAIL);
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_operatingfreq, evntMsg_operatingfreq, $"Measured frequency {fop}KHz, limit [359.46kHz ~ 360.54kHz]");
                                                             }
                                                             else

@@ -87,7 +87,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return isValidated;
@@ -190,14 +190,14 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                     }
                                     else
                                     {
-                                        Test_3.UpdateTestResult(TestResult.INVALID);
+                                        Test_3.UpdateTestResult(TestResult.Invalid);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_3, assersion_target_TargetCurr, "ILIM loop is not disabled.");
                                     }
                                     testobj.AddTest(Test_3);
                                 }
                                 else
                                 {
-                                    Test_3.UpdateTestResult(TestResult.INVALID);
+                                    Test_3.UpdateTestResult(TestResult.Invalid);
                                     Test_3.UpdateTestDesc($"Target load {second_targetCurr} was not found, verify setup and rerun");
                                 }
 
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                     }
                                                     else
                                                     {
-                                                        Test_4.UpdateTestResult(TestResult.INVALID);
+                                                        Test_4.UpdateTestResult(TestResult.Invalid);
                                                         // A value of 0 or less means no sample was taken, so
                                                         // the text says Vrect could not be measured instead
                                                         // of naming a value.
@@ -274,14 +274,14 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                 }
                                                 else
                                                 {
-                                                    Test_2.UpdateTestResult(TestResult.INVALID);
+                                                    Test_2.UpdateTestResult(TestResult.Invalid);
                                                     Test_2.UpdateTestDesc($"XCE packet was not found after applying initial condition({intial_vrect}V, {initial_targetCurr}mA). Verify setup and rerun.");
                                                     testobj.AddTest(Test_2);
                                                 }
                                             }
                                             else
                                             {
-                                                Test_2.UpdateTestResult(TestResult.INVALID);
+                                                Test_2.UpdateTestResult(TestResult.Invalid);
                                                 Test_2.UpdateTestDesc($"Initial condition ({intial_vrect}V, {initial_targetCurr}mA) configuration failed, power transfer did not stabilize. Verify setup and rerun.");
                                                 testobj.AddTest(Test_2);
                                             }
@@ -389,7 +389,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                                             // sample, and the delta would be meaningless.
                                                                             if (vRect > 0 && vrect_temp > 0)
                                                                             {
-                                                                                Test_7.UpdateTestResult((vRect > 0 ? TestResult.PASS : TestResult.INVALID));
+                                                                                Test_7.UpdateTestResult((vRect > 0 ? TestResult.PASS : TestResult.Invalid));
                                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_7, vRect_XceQiMsgs.GlobalPktIndex,
                                                                                      XcePackets.First().dStartTime, XcePackets.First().dStartTime + 2);
                                                                                 Test_7.UpdateTestDesc($"Measured {vrectMaxOrMinDesc} is {vRect.ToString(stringFormat)}V.");
@@ -415,7 +415,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                                             }
                                                                             else
                                                                             {
-                                                                                Test_7.UpdateTestResult(TestResult.INVALID);
+                                                                                Test_7.UpdateTestResult(TestResult.Invalid);
                                                                                 Test_7.UpdateTestDesc($"Unable to measure {vrectMaxOrMinDesc}");
                                                                                 testobj.AddTest(Test_7);
                                                                             }
@@ -424,14 +424,14 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                                         {
                                                                             //Rpps seen, Vrect Max could not be measured
                                                                             Test_7.UpdateTestDesc($"Could not able to measure {vrectMaxOrMinDesc} for 2 seconds");
-                                                                            Test_7.UpdateTestResult(TestResult.INVALID);
+                                                                            Test_7.UpdateTestResult(TestResult.Invalid);
                                                                             testobj.AddTest(Test_7);
                                                                         }
                                                                     }
                                                                     else
                                                                     {
                                                                         Test_7.UpdateTestDesc($"unable to measure {vrectMaxOrMinDesc}");
-                                                                        Test_7.UpdateTestResult(TestResult.INVALID);
+                                                                        Test_7.UpdateTestResult(TestResult.Invalid);
                                                                         testobj.AddTest(Test_7);
                                                                     }
                                                                 }
@@ -443,77 +443,77 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                             }
                                                             else
                                                             {
-                                                                Test_5.UpdateTestResult(TestResult.INVALID);
+                                                                Test_5.UpdateTestResult(TestResult.Invalid);
                                                                 Test_5.UpdateTestDesc($"XCE packet was not found after applying new condition({second_vrect}V, {second_targetCurr}mA). Verify the setup and rerun.");
                                                                 testobj.AddTest(Test_5);
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            Test_5.UpdateTestResult(TestResult.INVALID);
+                                                            Test_5.UpdateTestResult(TestResult.Invalid);
                                                             Test_5.UpdateTestDesc($"New condition ({second_vrect}V, {second_targetCurr}mA) configuration failed, power transfer did not stabilize. Verify setup and rerun.");
                                                             testobj.AddTest(Test_5);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        Test_5.UpdateTestResult(TestResult.INVALID);
+                                                        Test_5.UpdateTestResult(TestResult.Invalid);
                                                         Test_5.UpdateTestDesc($"Load ramp did not complete for new condition({second_vrect}V, {second_targetCurr}mA). Verify setup and rerun.");
                                                         testobj.AddTest(Test_5);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    Test_5.UpdateTestResult(TestResult.INVALID);
+                                                    Test_5.UpdateTestResult(TestResult.Invalid);
                                                     Test_5.UpdateTestDesc($"New condition ({second_vrect}V, {second_targetCurr}mA) configuration failed. Verify setup and rerun.");
                                                     testobj.AddTest(Test_5);
                                                 }
                                             }
                                             else
                                             {
-                                                Test_5.UpdateTestResult(TestResult.INVALID);
+                                                Test_5.UpdateTestResult(TestResult.Invalid);
                                                 Test_5.UpdateTestDesc($"New condition ({second_vrect}V, {second_targetCurr}mA) configuration failed, power transfer did not stabilize. Verify setup and rerun.");
                                                 testobj.AddTest(Test_5);
                                             }
                                         }
                                         else
                                         {
-                                            Test_2.UpdateTestResult(TestResult.INVALID);
+                                            Test_2.UpdateTestResult(TestResult.Invalid);
                                             Test_2.UpdateTestDesc($"Initial condition ({intial_vrect}V, {initial_targetCurr}mA) configuration failed, power transfer did not stabilize. Verify setup and rerun.");
                                             testobj.AddTest(Test_2);
                                         }
                                     }
                                     else
                                     {
-                                        Test_2.UpdateTestResult(TestResult.INVALID);
+                                        Test_2.UpdateTestResult(TestResult.Invalid);
                                         Test_2.UpdateTestDesc("Initial condition load ramp was not complete configuration failed. Verify setup and rerun.");
                                         testobj.AddTest(Test_2);
                                     }
                                 }
                                 else
                                 {
-                                    Test_2.UpdateTestResult(TestResult.INVALID);
+                                    Test_2.UpdateTestResult(TestResult.Invalid);
                                     Test_2.UpdateTestDesc($"Initial condition ({intial_vrect}V, {initial_targetCurr}mA) configuration failed. Verify setup and rerun.");
                                     testobj.AddTest(Test_2);
                                 }
                             }
                             else
                             {
-                                Test_2.UpdateTestResult(TestResult.INVALID);
+                                Test_2.UpdateTestResult(TestResult.Invalid);
                                 Test_2.UpdateTestDesc($"Initial condition ({intial_vrect}V, {initial_targetCurr}mA) configuration failed. Verify setup and rerun.");
                                 testobj.AddTest(Test_2);
                             }
                         }
                         else
                         {
-                            Test_1.UpdateTestResult(TestResult.INVALID);
+                            Test_1.UpdateTestResult(TestResult.Invalid);
                             Test_1.UpdateTestDesc("Expected power transfer flow was not found. Verify setup and rerun");
                             testobj.AddTest(Test_1);
                         }
                     }
                     else
                     {
-                        Test_1.UpdateTestResult(TestResult.INVALID);
+                        Test_1.UpdateTestResult(TestResult.Invalid);
                         Test_1.UpdateTestDesc("Expected negotiation flow was not found. Verify setup and rerun");
                         testobj.AddTest(Test_1);
                     }

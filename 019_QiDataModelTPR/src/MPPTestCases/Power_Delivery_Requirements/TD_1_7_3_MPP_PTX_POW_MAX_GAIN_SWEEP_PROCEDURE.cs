@@ -84,7 +84,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Warnings);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun");
             }
             return BRetStatus;
@@ -149,14 +149,14 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                     }
                     QIHelper.MaximumGainPosition = maxValindx;
 
-                    testobj.UpdateTestResult(TestResult.Passed);
+                    testobj.UpdateTestResult(TestResult.PASS);
                     // The index is reported directly as the millimetre value, so position 2 reads
                     // as "2mm".
                     testobj.UpdateTestDesc("Position at which maximum Vrect_ref achieved is at Vrect_ref_" + maxValindx.ToString() + " at Zmax_gain " + maxValindx.ToString() + "mm.");
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Warnings);
+                    testobj.UpdateTestResult(TestResult.Warning);
                     testobj.UpdateTestDesc("Expected number of data packet was not found. Verify setup and rerun");
                 }
             }
@@ -211,17 +211,17 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         double startTime_Vrect = dataPktMsg.dStartTime - 0.011;
                         double endTime_Vrect = dataPktMsg.dStartTime - 0.011 + .002;
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, dataPktMsg.GlobalPktIndex, (startTime_Vrect), (endTime_Vrect), "Measured maximum VRECT is " + dVrect_max.ToString(formatted_1) + "V at " + StaticHelpers.FormatTime((startTime_Vrect), Units.s) + ".");
-                        testobj.UpdateTestResult(TestResult.Passed);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Warnings);
+                        testobj.UpdateTestResult(TestResult.Warning);
                         testobj.UpdateTestDesc("Unable to measure Vrect. Verify setup and rerun.");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Warnings);
+                    testobj.UpdateTestResult(TestResult.Warning);
                     testobj.UpdateTestDesc("Sufficient data packets are not found. Verify setup and rerun.");
                 }
                 return dVrect_max;

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Warnings);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return BRetStatus;
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                     QIMsg _QiPkts = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(_RectParameterPhase.qIMsgs, assertion_1_xcevIdeal);
                                     if (_QiPkts != null)
                                     {
-                                        _qiTest_2.UpdateTestResult(TestResult.Passed);
+                                        _qiTest_2.UpdateTestResult(TestResult.PASS);
                                         // The mapped window is 3 ms long, starting 8 ms before the
                                         // packet.
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qiTest_2, _QiPkts.GlobalPktIndex, (_QiPkts.dStartTime - 0.008), (_QiPkts.dStartTime - 0.008 + .003), "Initial load current " + StaticHelpers.FormatTime(_QiPkts.dStartTime - 0.008, Units.s) + ".");
@@ -180,14 +180,14 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                         bool bIsRegulated = dVrect >= dMinLimit && dVrect <= dMaxLimit;
                                         if (bIsRegulated)
                                         {
-                                            _qiTest_3.UpdateTestResult(TestResult.Passed);
+                                            _qiTest_3.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qiTest_3, _QiPkts.GlobalPktIndex, (_QiPkts.dStartTime - 0.008), (_QiPkts.dStartTime - 0.008 + .003), "Control is stabilized at " + StaticHelpers.FormatTime(_QiPkts.dStartTime - 0.008, Units.s) + ".");
                                             testobj.AddTest(_qiTest_3, true);
 
                                             AssersionMsg Irect_1_assertion = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 80);
                                             if (Irect_1_assertion != null)
                                             {
-                                                _qiTest_4.UpdateTestResult(TestResult.Passed);
+                                                _qiTest_4.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qiTest_4, Irect_1_assertion, "Target load current switched at " + StaticHelpers.FormatTime(Irect_1_assertion.dStartTime, Units.s));
                                                 testobj.AddTest(_qiTest_4, true);
 
@@ -206,9 +206,9 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                     // comparison uses the unrounded value and the
                                                     // rounding only affects the message.
                                                     if (vRectMax_Min < 20.4)
-                                                        _qiTest_5.UpdateTestResult(TestResult.Passed);
+                                                        _qiTest_5.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        _qiTest_5.UpdateTestResult(TestResult.Failed);
+                                                        _qiTest_5.UpdateTestResult(TestResult.FAIL);
 
                                                     vRectMax_Min = Math.Round(vRectMax_Min, 3);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qiTest_5, _Msg.GlobalPktIndex, _Msg.dStartTime - 0.008, _Msg.dStartTime - 0.008 + 0.003, "Measured Vrect_Max voltage is: " + vRectMax_Min.ToString(formatted_1) + "V, limit [<20.4V].");
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                 else
                                                 {
                                                     _qiTest_5.UpdateTestDesc("unable to measure Vrect max after 80mA load current");
-                                                    _qiTest_5.UpdateTestResult(TestResult.Warnings);
+                                                    _qiTest_5.UpdateTestResult(TestResult.Warning);
                                                 }
 
                                                 // Added in both branches, so sub-test 5 always shows
@@ -226,28 +226,28 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                             }
                                             else
                                             {
-                                                _qiTest_4.UpdateTestResult(TestResult.Warnings);
+                                                _qiTest_4.UpdateTestResult(TestResult.Warning);
                                                 _qiTest_4.UpdateTestDesc("80mA load current configuration was not found. Verify setup and rerun.");
                                                 testobj.AddTest(_qiTest_4, true);
                                             }
                                         }
                                         else
                                         {
-                                            _qiTest_3.UpdateTestResult(TestResult.Warnings);
+                                            _qiTest_3.UpdateTestResult(TestResult.Warning);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qiTest_3, _QiPkts.GlobalPktIndex, (_QiPkts.dStartTime - 0.008), (_QiPkts.dStartTime - 0.008 + .003), string.Format("Measured voltage {0}V not regulated to {1}V measured at {2}", Math.Round(dVrect, 4), _XceVTarget, StaticHelpers.FormatTime(_QiPkts.dStartTime - 0.008, Units.s)));
                                             testobj.AddTest(_qiTest_3, true);
                                         }
                                     }
                                     else
                                     {
-                                        _qiTest_2.UpdateTestResult(TestResult.Warnings);
+                                        _qiTest_2.UpdateTestResult(TestResult.Warning);
                                         _qiTest_2.UpdateTestDesc("Stable operating point was not found. Verify setup and rerun.");
                                         testobj.AddTest(_qiTest_2, true);
                                     }
                                 }
                                 else
                                 {
-                                    _qiTest_2.UpdateTestResult(TestResult.Warnings);
+                                    _qiTest_2.UpdateTestResult(TestResult.Warning);
                                     _qiTest_2.UpdateTestDesc("Power transfer not stabilized after " + (_RectLoadCurrent) + "mA load configuration");
                                     testobj.AddTest(_qiTest_2, true);
                                 }
@@ -255,14 +255,14 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                             else
                             {
                                 _qiTest_2.UpdateTestDesc((_RectLoadCurrent) + "mA load ramp was not completed. Verify setup and rerun.");
-                                _qiTest_2.UpdateTestResult(TestResult.Warnings);
+                                _qiTest_2.UpdateTestResult(TestResult.Warning);
                                 testobj.AddTest(_qiTest_2, true);
                             }
 
                         }
                         else
                         {
-                            _qiTest_2.UpdateTestResult(TestResult.Warnings);
+                            _qiTest_2.UpdateTestResult(TestResult.Warning);
                             _qiTest_2.UpdateTestDesc("Unable to measure the current. Verify setup and rerun.");
                             testobj.AddTest(_qiTest_2, true);
                         }
@@ -270,14 +270,14 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                     }
                     else
                     {
-                        _qiTest_1.UpdateTestResult(TestResult.Warnings);
+                        _qiTest_1.UpdateTestResult(TestResult.Warning);
                         _qiTest_1.UpdateTestDesc("Expected power transfer flow was not found. Verify setup and rerun");
                         testobj.AddTest(_qiTest_1, true);
                     }
                 }
                 else
                 {
-                    _qiTest_1.UpdateTestResult(TestResult.Warnings);
+                    _qiTest_1.UpdateTestResult(TestResult.Warning);
                     _qiTest_1.UpdateTestDesc("Expected negotiation flow was not found. Verify setup and rerun");
                     testobj.AddTest(_qiTest_1, true);
                 }

@@ -144,7 +144,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                             // or power steps follow.
                             if (MsgInd > 0)
                             {
-                                TestStep3.UpdateTestResult(TestResult.Passed);
+                                TestStep3.UpdateTestResult(TestResult.PASS);
                                 testobj.AddTest(TestStep3);
                                 //find first instance of XCE <= 3
                                 QIMsg qiMsg = lstQIMsg.Find(x => x.iMsgInd == MsgInd);
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 //13.7 to 14.3
                                 if (dblVRectAvg >= 13.7)
                                 {
-                                    TestStep2.UpdateTestResult(TestResult.Passed);
+                                    TestStep2.UpdateTestResult(TestResult.PASS);
                                     // qiMsg is not null here: a null qiMsg leaves the average at
                                     // 0, which fails the 13.7 check.
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestStep2, qiMsg.GlobalPktIndex, qiMsg.dStopTime, qiMsg.dStopTime+0.01, "Vrect_TPR Voltage greater than 13.7V measured at " + StaticHelpers.FormatTime(qiMsg.dStartTime, Units.Timemsec));
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                     AssersionMsg exactload = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 1091);
                                     if (exactload != null)
                                     {
-                                        TestStep4.UpdateTestResult(TestResult.Passed);
+                                        TestStep4.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestStep4, exactload, "External load current " + exactload.MsgDesc + " was applied at " + StaticHelpers.FormatTime(exactload.dStartTime, Units.Timesec));
                                         testobj.AddTest(TestStep4);
                                         // Power in watts from volts times mA over 1000, e.g. 14.0
@@ -200,9 +200,9 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
 
                   
                                         if (iLoad >= 14.9)
-                                            TestStep5.UpdateTestResult(TestResult.Passed);
+                                            TestStep5.UpdateTestResult(TestResult.PASS);
                                         else
-                                            TestStep5.UpdateTestResult(TestResult.Failed);
+                                            TestStep5.UpdateTestResult(TestResult.FAIL);
 
                                         TestStep5.UpdateTestDesc("Measured external load power is "+ StaticHelpers.FormatPower(iLoad));
                                         testobj.AddTest(TestStep5);
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 }
                                 else
                                 {
-                                    TestStep2.UpdateTestResult(TestResult.Failed);
+                                    TestStep2.UpdateTestResult(TestResult.FAIL);
                                     // With no matching message there is no packet to map, so only
                                     // the description is set.
                                     if(qiMsg == null)

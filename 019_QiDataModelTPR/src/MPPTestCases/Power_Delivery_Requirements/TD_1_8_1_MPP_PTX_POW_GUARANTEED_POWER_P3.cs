@@ -127,7 +127,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                             // 0.
                             if (MsgInd > -1)
                             {
-                                TestStep3.UpdateTestResult(TestResult.Passed);
+                                TestStep3.UpdateTestResult(TestResult.PASS);
                                 testobj.AddTest(TestStep3);
                                 //find first instance of XCE <= 3
                                 QIMsg qiMsg = lstQIMsg.Find(x => x.iMsgInd == MsgInd);
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 //11.7 to 12.3
                                 if (dblVRectAvg >= 11.7)
                                 {
-                                    TestStep2.UpdateTestResult(TestResult.Passed);
+                                    TestStep2.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestStep2, qiMsg.GlobalPktIndex, qiMsg.dStopTime, qiMsg.dStopTime + 0.01, "Vrect_TPR Voltage greater than 11.7V measured at " + StaticHelpers.FormatTime(qiMsg.dStartTime, Units.Timemsec));
                                     testobj.AddTest(TestStep2);
 
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                     AssersionMsg exactload = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 425);
                                     if (exactload != null)
                                     {
-                                        TestStep4.UpdateTestResult(TestResult.Passed);
+                                        TestStep4.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestStep4, exactload, "External load current " + exactload.MsgDesc + " was applied at " + StaticHelpers.FormatTime(exactload.dStartTime, Units.Timesec));
                                         testobj.AddTest(TestStep4);
                                         // 12.0 V * 425 / 1000 = 5.1 W, which passes 4.9 W; the
@@ -158,9 +158,9 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
 
  
                                         if (iLoad >= 4.9)
-                                            TestStep5.UpdateTestResult(TestResult.Passed);
+                                            TestStep5.UpdateTestResult(TestResult.PASS);
                                         else
-                                            TestStep5.UpdateTestResult(TestResult.Failed);
+                                            TestStep5.UpdateTestResult(TestResult.FAIL);
 
                                         TestStep5.UpdateTestDesc("Measured external load power is " + StaticHelpers.FormatPower(iLoad));
                                         testobj.AddTest(TestStep5);
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 }
                                 else
                                 {
-                                    TestStep2.UpdateTestResult(TestResult.Failed);
+                                    TestStep2.UpdateTestResult(TestResult.FAIL);
                                     if (qiMsg == null)
                                         TestStep2.UpdateTestDesc("Vrect_TPR Voltage is less than 11.7V measured value");
                                     else

@@ -123,7 +123,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                             // Index 0 is accepted as a found run.
                             if (MsgInd > -1)
                             {
-                                TestStep3.UpdateTestResult(TestResult.Passed);
+                                TestStep3.UpdateTestResult(TestResult.PASS);
                                 testobj.AddTest(TestStep3);
                                 //find first instance of XCE <= 3
                                 QIMsg qiMsg = lstQIMsg.Find(x => x.iMsgInd == MsgInd);
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 //11.7 to 12.3
                                 if (dblVRectAvg >= 11.7)
                                 {
-                                    TestStep2.UpdateTestResult(TestResult.Passed);
+                                    TestStep2.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestStep2, qiMsg.GlobalPktIndex, qiMsg.dStopTime, qiMsg.dStopTime + 0.01, "Vrect_TPR Voltage greater than 11.7V measured at " + StaticHelpers.FormatTime(qiMsg.dStartTime, Units.Timemsec));
                                     testobj.AddTest(TestStep2);
                                     
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                     AssersionMsg exactload = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 215);
                                     if (exactload != null)
                                     {
-                                        TestStep4.UpdateTestResult(TestResult.Passed);
+                                        TestStep4.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestStep4, exactload, "External load current " + exactload.MsgDesc + " was applied at " + StaticHelpers.FormatTime(exactload.dStartTime, Units.Timesec));
                                         testobj.AddTest(TestStep4);
                                         // 12.0 V * 215 / 1000 = 2.58 W, which passes 2.45 W; 11.7
@@ -152,9 +152,9 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                         double iLoad = dblVRectAvg * 215 / 1000;
 
                                         if (iLoad >= 2.45)
-                                            TestStep5.UpdateTestResult(TestResult.Passed);
+                                            TestStep5.UpdateTestResult(TestResult.PASS);
                                         else
-                                            TestStep5.UpdateTestResult(TestResult.Failed);
+                                            TestStep5.UpdateTestResult(TestResult.FAIL);
 
                                         TestStep5.UpdateTestDesc("Measured external load power is " + StaticHelpers.FormatPower(iLoad));
                                         testobj.AddTest(TestStep5);
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 }
                                 else
                                 {
-                                    TestStep2.UpdateTestResult(TestResult.Failed);
+                                    TestStep2.UpdateTestResult(TestResult.FAIL);
                                     if(qiMsg == null)
                                         TestStep2.UpdateTestDesc("Vrect_TPR Voltage is less than 11.7V measured value");
                                     else
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                 {
                     // Here a missing phase is recorded as Failed, where the other levels use
                     // ManualRequired.
-                    TestStep1.UpdateTestResult(TestResult.Failed);
+                    TestStep1.UpdateTestResult(TestResult.FAIL);
                     TestStep1.UpdateTestDesc("Expected Power transfer flow was not found, Verify setup and rerun");
                     testobj.AddTest(TestStep1);
                 }

@@ -133,7 +133,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                     AssersionMsg msg14V = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.CFPBC && x.voltRegulationVal_mV == 14000);
                     if (msg_500mA_IntialLoad != null && msg14V != null)
                     {
-                        intialResult.UpdateTestResult(TestResult.Pass);
+                        intialResult.UpdateTestResult(TestResult.PASS);
                         // The text says 12V, but the check above matches a 14000 mV regulation
                         // value.
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(intialResult, msg_500mA_IntialLoad, "Initial condition Vrect_TPR was regulated to 12V, Measured at " + StaticHelpers.FormatTime(msg_500mA_IntialLoad.dStartTime, Units.mSec));
@@ -151,14 +151,14 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                             // message in the phase has that index, Find returns null and the next
                             // access throws, which the catch below only logs.
                             QIMsg MsgConsecutiveIdeal = QIPhases.qIMsgs.Find(x => x.iMsgInd == consecutiveIdeal);
-                            consec5XCE.UpdateTestResult(TestResult.Pass);
+                            consec5XCE.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(consec5XCE);
                             //To verify Vrect regulated to PRU_alpha
 
                             double RecivedVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, MsgConsecutiveIdeal.dStartTime, 0.010);
                             if (RecivedVrect > 0)
                             {
-                                Vrect_RX.UpdateTestResult(TestResult.Pass);
+                                Vrect_RX.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Vrect_RX, MsgConsecutiveIdeal.GlobalPktIndex, MsgConsecutiveIdeal.dStartTime, MsgConsecutiveIdeal.dStartTime + 0.010, "Measured Vrect_Rx value is " + StaticHelpers.FormatVolt(RecivedVrect));
                                 testobj.AddTest(Vrect_RX);
 
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 AssersionMsg msg_1071mA_InitialLoad = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > consecutiveIdeal && x.eloadMode == EloadMode.eNone && x.EloadValue == 1071);
                                 if (msg_1071mA_InitialLoad != null)
                                 {
-                                    NxceidealResult.UpdateTestResult(TestResult.Pass);
+                                    NxceidealResult.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(NxceidealResult, msg_1071mA_InitialLoad, "Load current was switched to 1071mA at " + StaticHelpers.FormatTime(msg_1071mA_InitialLoad.dStartTime, Units.mSec));
                                     testobj.AddTest(NxceidealResult);
 
@@ -192,9 +192,9 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                             // More than 30 XCE packets to settle fails, and
                                             // exactly 30 passes. This check only runs when at
                                             // least one XCE was found.
-                                            if (XCE1.Count > 30) NxceidealResult1.UpdateTestResult(TestResult.Failed);
+                                            if (XCE1.Count > 30) NxceidealResult1.UpdateTestResult(TestResult.FAIL);
                                             else
-                                                NxceidealResult1.UpdateTestResult(TestResult.Pass);
+                                                NxceidealResult1.UpdateTestResult(TestResult.PASS);
 
                                             // XCE1 is known to be non-empty here, so First() and
                                             // Last() cannot throw. The mapped span runs from the
@@ -219,9 +219,9 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                             // value, so the sign of the change is lost in the
                                             // report.
                                             if (DeltaVrect < 0.5 && DeltaVrect > -0.5)
-                                                VrectDelta.UpdateTestResult(TestResult.Pass);
+                                                VrectDelta.UpdateTestResult(TestResult.PASS);
                                             else
-                                                VrectDelta.UpdateTestResult(TestResult.Failed);
+                                                VrectDelta.UpdateTestResult(TestResult.FAIL);
                                             VrectDelta.UpdateTestDesc(string.Format("measured VRectDelta value is {0}", Math.Abs(DeltaVrect)));
                                             testobj.AddTest(VrectDelta);
 
@@ -394,7 +394,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                     AssersionMsg  msg14V = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.CFPBC && x.voltRegulationVal_mV == 14000);
                     if (msg_1071mA_IntialLoad != null  && msg14V != null)
                     {
-                        intialResult.UpdateTestResult(TestResult.Pass);
+                        intialResult.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(intialResult, msg_1071mA_IntialLoad, "Initial condition Vrect_TPR was regulated to 12V, Measured at " + StaticHelpers.FormatTime(msg_1071mA_IntialLoad.dStartTime,Units.mSec));
                         testobj.AddTest(intialResult);
                         //get XCE After V_ctrl = 3 happend 
@@ -403,14 +403,14 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         if (consecutiveIdeal > 0)
                         {
                             QIMsg MsgConsecutiveIdeal = QIPhases.qIMsgs.Find(x => x.iMsgInd == consecutiveIdeal);
-                            consec5XCE.UpdateTestResult(TestResult.Pass);
+                            consec5XCE.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(consec5XCE);
                             //To verify Vrect regulated to PRU_alpha
 
                             double RecivedVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, MsgConsecutiveIdeal.dStartTime, 0.010);
                             if (RecivedVrect > 0)
                             {
-                                Vrect_RX.UpdateTestResult(TestResult.Pass);
+                                Vrect_RX.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Vrect_RX, MsgConsecutiveIdeal.GlobalPktIndex, MsgConsecutiveIdeal.dStartTime, MsgConsecutiveIdeal.dStartTime + 0.010, "Measured Vrect_Rx value is " + StaticHelpers.FormatVolt(RecivedVrect));
                                 testobj.AddTest(Vrect_RX);
 
@@ -419,7 +419,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 AssersionMsg msg_500mA_InitialLoad = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > consecutiveIdeal && x.eloadMode == EloadMode.eNone && x.EloadValue == 500);
                                 if (msg_500mA_InitialLoad != null)
                                 {
-                                    NxceidealResult.UpdateTestResult(TestResult.Pass);
+                                    NxceidealResult.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(NxceidealResult, msg_500mA_InitialLoad, "Load current was switched to 500mA at " + StaticHelpers.FormatTime(msg_500mA_InitialLoad.dStartTime,Units.mSec));
                                     testobj.AddTest(NxceidealResult);
 
@@ -433,9 +433,9 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
 
                                         if (XCE1.Count > 0)
                                         {
-                                            if (XCE1.Count > 30) NxceidealResult1.UpdateTestResult(TestResult.Failed);
+                                            if (XCE1.Count > 30) NxceidealResult1.UpdateTestResult(TestResult.FAIL);
                                             else
-                                                NxceidealResult1.UpdateTestResult(TestResult.Pass);
+                                                NxceidealResult1.UpdateTestResult(TestResult.PASS);
 
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(NxceidealResult1, XCE1.First().GlobalPktIndex, XCE1.First().dStartTime, XCE1.Last().dStopTime, string.Format("Nxce_count until XCEV <=3 is: {0}", XCE1.Count));
                                             testobj.AddTest(NxceidealResult1);
@@ -446,9 +446,9 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                             Double PreviousVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, XCE1.Last().dStartTime, 2, out MinVrect, out MaxVrect);
                                             Double DeltaVrect = RecivedVrect - PreviousVrect;
                                             if (DeltaVrect < 0.5 && DeltaVrect > -0.5)
-                                                VrectDelta.UpdateTestResult(TestResult.Pass);
+                                                VrectDelta.UpdateTestResult(TestResult.PASS);
                                             else
-                                                VrectDelta.UpdateTestResult(TestResult.Failed);
+                                                VrectDelta.UpdateTestResult(TestResult.FAIL);
                                             VrectDelta.UpdateTestDesc(string.Format("measured VRectDelta value is {0}", Math.Abs(DeltaVrect)));
                                             testobj.AddTest(VrectDelta);
 

@@ -239,7 +239,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         if (avgValue < 20.4)
                             testObj.UpdateTestResult(TestResult.Passed_NR);
                         else
-                            testObj.UpdateTestResult(TestResult.Failed);
+                            testObj.UpdateTestResult(TestResult.FAIL);
                         m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testObj, pingMsgs.First().GlobalPktIndex, pingMsgs.First().dStartTime, pingMsgs.Last().dStopTime, "Average Vrect for 10 digital ping is: " + StaticHelpers.FormatVolt(avgValue, Units.V, 3));
                         return currentValue;
                     }

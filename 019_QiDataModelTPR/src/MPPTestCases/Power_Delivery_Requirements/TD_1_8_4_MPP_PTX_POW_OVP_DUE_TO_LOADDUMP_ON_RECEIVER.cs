@@ -121,7 +121,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                     if (maxValue < 20.4)
                                         sub5.UpdateTestResult(TestResult.Passed_NR);
                                     else
-                                        sub5.UpdateTestResult(TestResult.Failed);
+                                        sub5.UpdateTestResult(TestResult.FAIL);
                                     testobj.AddTest(sub5);
                                 }
                                 else

@@ -125,7 +125,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                             }
                                             else
                                             {
-                                                sub3.UpdateTestResult(TestResult.Failed);
+                                                sub3.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(sub3, msgFreq, string.Format("Measured frequency {0}KHz was not in limit [359.46kHz ~ 360.54kHz]", opFrequency));
                                                 testobj.AddTest(sub3);
                                             }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                         }
                                         else
                                         {
-                                            sub4.UpdateTestResult(TestResult.Failed);
+                                            sub4.UpdateTestResult(TestResult.FAIL);
                                             sub4.UpdateTestDesc(string.Format("Calculated RP8 average value is below 4.5W, Observed value {0}W", RP8_avgValue));
                                             testobj.AddTest(sub4);
                                         }                                        

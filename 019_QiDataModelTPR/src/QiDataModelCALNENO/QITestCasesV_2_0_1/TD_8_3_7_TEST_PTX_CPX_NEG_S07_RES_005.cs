@@ -165,13 +165,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             }
                             else
                             {
-                                objValidateTest2.UpdateTestResult(TestResult.Failed);
+                                objValidateTest2.UpdateTestResult(TestResult.FAIL);
                                 objValidateTest2.UpdateTestDesc("SRQ/PSICC is not sent next immediate to SRQ/PSMR packet");
                             }
                         }
                         else
                         {
-                            objValidateTest2.UpdateTestResult(TestResult.Failed);
+                            objValidateTest2.UpdateTestResult(TestResult.FAIL);
                             objValidateTest2.UpdateTestDesc("SRQ/PSICC is not sent next immediate to SRQ/PSMR packet");
                         }
                         qITest.AddTest(objValidateTest2, true);
@@ -187,27 +187,27 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // any other reply type keeps its prior result but is still
                                 // described.
                                 if (lastSubsetInitResponse.msgType == MsgType.PTX_CPX_DATA_MsgReject) objValidateTest3.UpdateTestResult(TestResult.Info);
-                                else if (lastSubsetInitResponse.msgType == MsgType.PTX_CPX_DATA_RFU_2 || lastSubsetInitResponse.msgType == MsgType.PTX_CPX_DATA_EOBNotification || lastSubsetInitResponse.msgType == MsgType.PTX_CPX_DATA_MsgDataReq) objValidateTest3.UpdateTestResult(TestResult.Pass);
+                                else if (lastSubsetInitResponse.msgType == MsgType.PTX_CPX_DATA_RFU_2 || lastSubsetInitResponse.msgType == MsgType.PTX_CPX_DATA_EOBNotification || lastSubsetInitResponse.msgType == MsgType.PTX_CPX_DATA_MsgDataReq) objValidateTest3.UpdateTestResult(TestResult.PASS);
                                 objValidateTest3.UpdateTestDesc("Response for SRQ/PSICC packet is " + lastSubsetInitResponse.msgType);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(objValidateTest3, lastSubsetInitResponse.GlobalPktIndex, lastSubsetInitResponse.dStartTime, lastSubsetInitResponse.dStartTime);
                             }
                             else
                             {
-                                objValidateTest3.UpdateTestResult(TestResult.Failed);
+                                objValidateTest3.UpdateTestResult(TestResult.FAIL);
                                 objValidateTest3.UpdateTestDesc("No response was generated for SRQ/PSICC packet , verify the setup and rerun");
                             }
                         }
                         else
                         {
                             objValidateTest3.UpdateTestDesc("Tester unable to send SRQ/PSICC packet , Verify the setup and rerun");
-                            objValidateTest3.UpdateTestResult(TestResult.Failed);
+                            objValidateTest3.UpdateTestResult(TestResult.FAIL);
                         }
                         qITest.AddTest(objValidateTest3, true);
                     }
                     else
                     {
                         objValidateTest2.UpdateTestDesc("Tester unable to send Specific request packet , Verify the set up and rerun");
-                        objValidateTest2.UpdateTestResult(TestResult.Failed);
+                        objValidateTest2.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(objValidateTest2, true);
                     }
 
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 else
                 {
                     objValidateTest.UpdateTestDesc("BSUT could not enter into negotiation Phase with expected packet , Verify the setup and rerun");
-                    objValidateTest.UpdateTestResult(TestResult.Failed);
+                    objValidateTest.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(objValidateTest, true);
                 }
             }

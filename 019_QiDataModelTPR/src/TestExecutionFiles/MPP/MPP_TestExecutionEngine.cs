@@ -96,13 +96,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                                     }
                                     else
                                     {
-                                        tc.TestResultObject.UpdateTestResult(TestResult.Skip);
+                                        tc.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                                         tc.TestResultObject.UpdateTestDesc("Optimum coil position data for the coil " + EnumHelper.GetEnumDescription(selectedCoilTypeintestCase, true) + " was not loaded,\nPlease run optimum coil position then run the test case.");
                                     }
                                 }
                                 else
                                 {
-                                    tc.TestResultObject.UpdateTestResult(TestResult.Skip);
+                                    tc.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                                     tc.TestResultObject.UpdateTestDesc(amberLEDMessage ?? "");
                                 }
                             }
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                                 {
                                     default:
                                         {
-                                            tc.TestResultObject.UpdateTestResult(TestResult.Skip);
+                                            tc.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                                             tc.TestResultObject.UpdateTestDesc("Test case is not supported for :" + QIHelper._dutProfile + " Power Profile");
                                         }
                                         break;
@@ -297,9 +297,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                          qITestResult = new QITestResult(des ?? "", 0);
                         // The note is added only to tests that were not skipped, so a skip verdict
                         // is never turned into a Pass.
-                        if (abstractTCObj.testCase.TestResultObject.TestResult != TestResult.Skip)
+                        if (abstractTCObj.testCase.TestResultObject.TestResult != TestResult.SKIPPED)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Pass);
+                            qITestResult.UpdateTestResult(TestResult.PASS);
                             abstractTCObj.testCase.TestResultObject.AddTest(qITestResult, true);
                         }
                     }
@@ -349,7 +349,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                     QIMsg fskerror = qIvalidationhelpers[0].qIMsgs.Find(x => x.msgType == (MsgType)48072);
                     if (fskerror != null)
                     {
-                        qITestResult.UpdateTestResult(TestResult.Fail);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         ObjCommunication.obj_MPPhelper.UpdateTestResultswithMapping(qITestResult, fskerror, "Observed FSK data packet with " + fskerror.MsgDesc);
                         testObj.AddTest(qITestResult, true);
 
@@ -433,7 +433,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                         int status = cal_Element.ParamValue;
                         if (status == 1 || status == 2 || status == 3)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             ObjCommunication.obj_MPPhelper.UpdateTestResultswithMapping(qITestResult, cal_RSP_OP[cnt], string.Format("Observed CAL_OP_RSP with status {0}", status));
                             testObj.AddTest(qITestResult, true);
                             break;
@@ -483,7 +483,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                 ObjCommunication.DebugLogging(testObj.DisplayName, false,
                     DateTime.Now.ToLongTimeString(), testObj);
                 if (CommonHelper.ForceStoptestCase)
-                    testObj.TestResultObject.TestResult = TestResult.Fail;
+                    testObj.TestResultObject.TestResult = TestResult.FAIL;
                 sts = true;
             }
             return sts;
@@ -514,7 +514,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                 if (Invalid_Exe != null)
                     invalidExe_Value = Invalid_Exe.DecodedVal;
 
-                testcase.UpdateTestResult(TestResult.Fail);
+                testcase.UpdateTestResult(TestResult.FAIL);
                 string reason = "";
                 // Halt reason 7 means the detail is read from Invalid_Exe. If that element is
                 // missing, the value 0 is used.
@@ -558,7 +558,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                             {
                                 if (Invalid_Exe.DecodedVal == (double)Invalid_Execution.E_CONNECT_DIRECT_EXTERNAL_POWER_ERROR)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Fail);
+                                    qITestResult.UpdateTestResult(TestResult.FAIL);
                                     string reason = ObjCommunication.obj_MPPhelper.GetTestHaltReason_InvalidExe((Invalid_Execution)((int)Invalid_Exe.DecodedVal));
                                     qITestResult.UpdateTestDesc(reason);
                                     testHaltStatus = false;

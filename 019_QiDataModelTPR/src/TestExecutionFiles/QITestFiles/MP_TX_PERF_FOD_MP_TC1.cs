@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles
                         // Every exit path stops the service under a name carrying the run counter.
                         // ValidateTest later renames only the last of these captures.
                         ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString(), null, false);
-                        qITestResult.UpdateTestResult(TestResult.Failed);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc(
                             string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)",
                                 FWAppObj.FWHost.RTDataManager.MaxTemperatureValue), -1);
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles
 
                         qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping", -1);
 
-                        qITestResult.TestResult = TestResult.Skipped;
+                        qITestResult.TestResult = TestResult.SKIPPED;
 
                         ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString(), null, false);
 
@@ -192,12 +192,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles
                             // update verdict
                             if (max <= maxtemp)
                             {
-                                TestCasetempResult.UpdateTestResult(TestResult.Passed);
+                                TestCasetempResult.UpdateTestResult(TestResult.PASS);
                                 TestCasetempResult.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]", -1);
                             }
                             else
                             {
-                                TestCasetempResult.UpdateTestResult(TestResult.Failed);
+                                TestCasetempResult.UpdateTestResult(TestResult.FAIL);
                                 TestCasetempResult.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]", -1);
                             }
 
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles
                             }
                             else
                             {
-                                TestCasetempResult.UpdateTestResult(TestResult.Skipped);
+                                TestCasetempResult.UpdateTestResult(TestResult.SKIPPED);
                                 TestCasetempResult.UpdateTestDesc("Test aborted !", -1);
 
                                 qITestResult.AddTest(TestCasetempResult, true);
@@ -256,12 +256,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles
                             // update verdict
                             if (max <= maxtemp)
                             {
-                                TestCasetempResult.UpdateTestResult(TestResult.Passed);
+                                TestCasetempResult.UpdateTestResult(TestResult.PASS);
                                 TestCasetempResult.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]", -1);
                             }
                             else
                             {
-                                TestCasetempResult.UpdateTestResult(TestResult.Failed);
+                                TestCasetempResult.UpdateTestResult(TestResult.FAIL);
                                 TestCasetempResult.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]", -1);
                             }
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Ambientemperature, ObjComm?.m_StrmSrv?.QiMsgList?.FirstOrDefault()?.dStartTime.ToString(), max, Measurement_Unit.degreeCelsius, Measurement_Unit_Prefix.None));
@@ -274,9 +274,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles
                             // An error-state assertion turns the verdict into Skipped. Without
                             // one, failing to reach power transfer is treated as a pass.
                             if (asersionMsg != null)
-                                TestCasetempResult.UpdateTestResult(TestResult.Skipped);
+                                TestCasetempResult.UpdateTestResult(TestResult.SKIPPED);
                             else
-                                TestCasetempResult.UpdateTestResult(TestResult.Passed);
+                                TestCasetempResult.UpdateTestResult(TestResult.PASS);
 
                             TestCasetempResult.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase", -1);
                         }
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles
                     // because a retry could not get any further without it.
                     flag = true;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString(), null, false);
-                    qITestResult.UpdateTestResult(TestResult.Skipped);
+                    qITestResult.UpdateTestResult(TestResult.SKIPPED);
                     qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.", -1);
                     return flag;
                 }

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ABORTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return res;
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                 }
                                 else
                                 {
-                                    non16.UpdateTestResult(TestResult.TEST_ABORTED);
+                                    non16.UpdateTestResult(TestResult.Aborted);
                                     non16.UpdateTestDesc("Tester failed to send 10 consequent control error packets between 250mA and 500mA"
                                         , -1);
                                     qITest.AddTest(non16, true);
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     }
                                     else
                                     {
-                                        non3.UpdateTestResult(TestResult.TEST_ABORTED);
+                                        non3.UpdateTestResult(TestResult.Aborted);
                                         non3.UpdateTestDesc("Tester failed to send 10 consequent control error packets before sending Request_PPTX"
                                         , -1);
                                         qITest.AddTest(non3, true);
@@ -210,14 +210,14 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     else
                                     {
                                         non5.UpdateTestDesc("Response message for Request_PPTX was not found.", -1);
-                                        non5.UpdateTestResult(TestResult.TEST_ABORTED);
+                                        non5.UpdateTestResult(TestResult.Aborted);
 
                                         qITest.AddTest(non5, true);
                                     }
                                 }
                                 else
                                 {
-                                    non4.UpdateTestResult(TestResult.TEST_ABORTED);
+                                    non4.UpdateTestResult(TestResult.Aborted);
                                     non4.UpdateTestDesc("Tester failed to send Request_PPTX packet, verify the setup and rerun.", -1);
                                     qITest.AddTest(non4, true);
                                 }
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     }
                                     else
                                     {
-                                        non6.UpdateTestResult(TestResult.TEST_ABORTED);
+                                        non6.UpdateTestResult(TestResult.Aborted);
                                         non6.UpdateTestDesc("Tester failed to send 10 consequent control error packets inbetween Proprietary packets"
                                         , -1);
                                         qITest.AddTest(non6, true);
@@ -357,7 +357,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                     else
                                                     {
 
-                                                        non13.UpdateTestResult(TestResult.TEST_ABORTED);
+                                                        non13.UpdateTestResult(TestResult.Aborted);
                                                         non13.UpdateTestDesc("Authentication Signature was not found, Verify the setup and rerun", -1);
 
                                                         qITest.AddTest(non13, true);
@@ -381,21 +381,21 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                 }
                                 else
                                 {
-                                    non7.UpdateTestResult(TestResult.TEST_ABORTED);
+                                    non7.UpdateTestResult(TestResult.Aborted);
                                     non7.UpdateTestDesc("Tester failed to Request_PPID packet, verify the setup and rerun.", -1);
                                     qITest.AddTest(non7, true);
                                 }
                             }
                             else
                             {
-                                non2.UpdateTestResult(TestResult.TEST_ABORTED);
+                                non2.UpdateTestResult(TestResult.Aborted);
                                 non2.UpdateTestDesc("Tester failed to apply 500mA load current, Verify the setup and rerun.", -1);
                                 qITest.AddTest(non2, true);
                             }
                         }
                         else
                         {
-                            non15.UpdateTestResult(TestResult.TEST_ABORTED);
+                            non15.UpdateTestResult(TestResult.Aborted);
                             non15.UpdateTestDesc("Tester failed to apply 250mA load current, Verify the setup and rerun.", -1);
                             qITest.AddTest(non15, true);
                         }
@@ -405,7 +405,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                 else
                 {
                     non11.UpdateTestDesc("Request_PPSET message was not found, Verify the setup and rerun.", -1);
-                    non11.UpdateTestResult(TestResult.TEST_ABORTED);
+                    non11.UpdateTestResult(TestResult.Aborted);
                     qITest.AddTest(non11, true);
                 }
 

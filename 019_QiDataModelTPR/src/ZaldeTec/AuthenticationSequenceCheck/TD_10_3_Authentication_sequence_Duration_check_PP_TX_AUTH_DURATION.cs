@@ -185,13 +185,13 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                     qITest.AddTest(VR55, true);
                     #endregion
 
-                    if (VR55.TestResult == TestResult.Passed)
+                    if (VR55.TestResult == TestResult.PASS)
                     {
                         #region apply 250mA load current
                         AssersionMsg asr250mA = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 250);
                         if (asr250mA != null)
                         {
-                            VR250.UpdateTestResult(TestResult.Passed);
+                            VR250.UpdateTestResult(TestResult.PASS);
                             VR250.UpdateTestDesc(string.Format("Tester applied 250mA load current at {0}", StaticHelpers.FormatTime(asr250mA.dStartTime)));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(VR250, asr250mA.GlobalPktIndex, asr250mA.dStartTime, asr250mA.dStopTime);
                             qITest.AddTest(VR250, true);
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
 
                             if (asr500mA != null)
                             {
-                                VR500.UpdateTestResult(TestResult.Passed);
+                                VR500.UpdateTestResult(TestResult.PASS);
                                 VR500.UpdateTestDesc(string.Format("Tester applied 500mA load current at {0}", StaticHelpers.FormatTime(asr500mA.dStartTime)));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(VR500, asr500mA.GlobalPktIndex, asr500mA.dStartTime, asr500mA.dStopTime);
                                 qITest.AddTest(VR500, true);
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                 var errpktsbetween250500 = Prop280C_Scopedmsgs.qIMsgs.FindAll(x => x.dStartTime >= asr250mA.dStartTime && x.dStartTime <= asr500mA.dStartTime && x.msgType == MsgType.QICNTL);
                                 if (errpktsbetween250500.Count >= 10)
                                 {
-                                    Err250.UpdateTestResult(TestResult.Passed);
+                                    Err250.UpdateTestResult(TestResult.PASS);
                                     Err250.UpdateTestDesc(string.Format("Tester sent 10 consequent control error packets between 250mA and 500mA"));
                                     // First and Last are safe here because the count check above
                                     // guarantees at least 10 entries; the mapped span runs from
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     var pcktsafterQIlegacy = Prop280C_Scopedmsgs.qIMsgs.FindAll(x => x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= Prop280C.dStartTime && x.msgType == MsgType.QICNTL);
                                     if (pcktsafterQIlegacy.Count >= 10)
                                     {
-                                        Err500.UpdateTestResult(TestResult.Passed);
+                                        Err500.UpdateTestResult(TestResult.PASS);
                                         Err500.UpdateTestDesc(string.Format("Tester sent 10 consequent control error packets before sending Request_PPTX"));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Err500, pcktsafterQIlegacy.First().GlobalPktIndex, pcktsafterQIlegacy.First().dStartTime, pcktsafterQIlegacy.Last().dStopTime);
                                         qITest.AddTest(Err500, true);
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                         qITest.AddTest(Err500, true);
                                     }
 
-                                    V28C.UpdateTestResult(TestResult.Passed);
+                                    V28C.UpdateTestResult(TestResult.PASS);
                                     V28C.UpdateTestDesc(string.Format("Tester sent Request_PPTX at {0}", StaticHelpers.FormatTime(Prop280C.dStartTime)));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(V28C, Prop280C.GlobalPktIndex, Prop280C.dStartTime, Prop280C.dStopTime);
                                     qITest.AddTest(V28C, true);
@@ -303,7 +303,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     var pcktsafterProprietaryx = Prop280C_Scopedmsgs.qIMsgs.FindAll(x => x.dStartTime >= Prop280C.dStartTime && x.dStartTime <= Prop28_Identification.dStartTime && x.msgType == MsgType.QICNTL);
                                     if (pcktsafterProprietaryx.Count >= 10)
                                     {
-                                        ErrPPTX.UpdateTestResult(TestResult.Passed);
+                                        ErrPPTX.UpdateTestResult(TestResult.PASS);
                                         ErrPPTX.UpdateTestDesc(string.Format("Tester sent 10 consequent control error packets inbetween Proprietary packets"));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(ErrPPTX, pcktsafterProprietaryx.First().GlobalPktIndex, pcktsafterProprietaryx.First().dStartTime, pcktsafterProprietaryx.Last().dStopTime);
                                         qITest.AddTest(ErrPPTX, true);
@@ -315,7 +315,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                         qITest.AddTest(ErrPPTX, true);
                                     }
 
-                                    V28R.UpdateTestResult(TestResult.Passed);
+                                    V28R.UpdateTestResult(TestResult.PASS);
                                     V28R.UpdateTestDesc(string.Format("Tester sent Request_PPID at {0}", StaticHelpers.FormatTime(Prop28_Identification.dStartTime)));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(V28R, Prop28_Identification.GlobalPktIndex, Prop28_Identification.dStartTime, Prop28_Identification.dStopTime);
                                     qITest.AddTest(V28R, true);
@@ -365,21 +365,21 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                     // the transmitter x and y coordinates.
                                                     if (certEngine.VerifyQuavilorChipSignature((InitResp.msgElements.GetMsgElement(MsgDecodedEnum.Unique_ID)).PayloadBytes, (InitResp.msgElements.GetMsgElement(MsgDecodedEnum.Transmitter_x_coord)).PayloadBytes, (InitResp.msgElements.GetMsgElement(MsgDecodedEnum.Transmitter_y_coord)).PayloadBytes))
                                                     {
-                                                        ChipSignature.UpdateTestResult(TestResult.Passed);
+                                                        ChipSignature.UpdateTestResult(TestResult.PASS);
                                                         ModuleHelperTPR.Map_TestResult_Index_Timing(ChipSignature, InitResp.QiMsgs.First().GlobalPktIndex, InitResp.QiMsgs.First().dStartTime, InitResp.QiMsgs.First().dStopTime);
                                                         ChipSignature.UpdateTestDesc("Chip Signature found in the Authentication sequence was Valid");
                                                         qITest.AddTest(ChipSignature, true);
                                                     }
                                                     else
                                                     {
-                                                        ChipSignature.UpdateTestResult(TestResult.Failed);
+                                                        ChipSignature.UpdateTestResult(TestResult.FAIL);
                                                         ChipSignature.UpdateTestDesc("Chip Signature contained in the Authentication sequence was Not Valid.");
                                                         qITest.AddTest(ChipSignature, true);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    ChipSignature.UpdateTestResult(TestResult.Failed);
+                                                    ChipSignature.UpdateTestResult(TestResult.FAIL);
                                                     ChipSignature.UpdateTestDesc("Chip Signature contained in the Authentication sequence was Not Valid.");
                                                     qITest.AddTest(ChipSignature, true);
                                                 }
@@ -414,14 +414,14 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                     // the duration is still measured below.
                                                     if (Sign.AuthPktType == Auth_Pkt_Type.Signature && Sign.AuthStat == Auth_Status.Valid)
                                                     {
-                                                        Signature.UpdateTestResult(TestResult.Passed);
+                                                        Signature.UpdateTestResult(TestResult.PASS);
                                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Signature, Sign.GlobalPktIndex, Sign.dStartTime, Sign.dStopTime);
                                                         Signature.UpdateTestDesc("Signature found in the Authentication sequence was Valid");
                                                         qITest.AddTest(Signature, true);
                                                     }
                                                     else
                                                     {
-                                                        Signature.UpdateTestResult(TestResult.Failed);
+                                                        Signature.UpdateTestResult(TestResult.FAIL);
                                                         Signature.UpdateTestDesc("Signature contained in the Authentication sequence was Not Valid.");
                                                         qITest.AddTest(Signature, true);
                                                     }
@@ -444,9 +444,9 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                     // passes; an end at 1041.0 gives 41.0 and fails.
                                                     double FinalDelta = EndTime - InitReq.dStartTime;
                                                     if (FinalDelta <= 40)
-                                                        Auth_duration.UpdateTestResult(TestResult.Passed);
+                                                        Auth_duration.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        Auth_duration.UpdateTestResult(TestResult.Failed);
+                                                        Auth_duration.UpdateTestResult(TestResult.FAIL);
 
                                                     Auth_duration.UpdateTestDesc(string.Format("Measured Authentication duration is {0}", StaticHelpers.FormatTime(FinalDelta)));
                                                     ModuleHelperTPR.Map_TestResult_Timing(Auth_duration, EndTime, InitReq.dStartTime);
@@ -468,7 +468,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     else
                                     {
                                         VPPID01B0.UpdateTestDesc("Response message PPID not found, Verify the setup and rerun");
-                                        VPPID01B0.UpdateTestResult(TestResult.Failed);
+                                        VPPID01B0.UpdateTestResult(TestResult.FAIL);
                                         qITest.AddTest(VPPID01B0, true);
                                     }
                                 }

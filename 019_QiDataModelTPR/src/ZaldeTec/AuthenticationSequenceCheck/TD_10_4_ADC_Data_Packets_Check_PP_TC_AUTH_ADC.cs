@@ -173,7 +173,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
 
                     // Load steps, packet checks and authentication are evaluated only after 5.5V
                     // regulation passes. Otherwise only the regulation result is recorded.
-                    if (qTdResult1.TestResult == TestResult.Pass)
+                    if (qTdResult1.TestResult == TestResult.PASS)
                     {
                         // 250 mA
 
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
 
                         if (ass250mA != null)
                         {
-                            qTdResult250mA.UpdateTestResult(TestResult.Pass);
+                            qTdResult250mA.UpdateTestResult(TestResult.PASS);
                             qTdResult250mA.UpdateTestDesc("Tester applied 250mA load current at " + StaticHelpers.FormatTime(ass250mA.dStartTime));
                             qTdResult250mA.Map_TestResult_Index_Timing(ass250mA.GlobalPktIndex, ass250mA.dStartTime, ass250mA.dStopTime);
                             qITest.AddTest(qTdResult250mA);
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                 ass500mA = ObjComm.objhelper.GetloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 490, 510);
                             if (ass500mA != null)
                             {
-                                qTdResult500mA.UpdateTestResult(TestResult.Pass);
+                                qTdResult500mA.UpdateTestResult(TestResult.PASS);
                                 qTdResult500mA.UpdateTestDesc("Tester applied 500mA load current at " + StaticHelpers.FormatTime(ass500mA.dStartTime));
                                 qTdResult500mA.Map_TestResult_Index_Timing(ass500mA.GlobalPktIndex, ass500mA.dStartTime, ass500mA.dStopTime);
                                 qITest.AddTest(qTdResult500mA);
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                 // below still run.
                                 if (exp10MsgsBwt250N500.Count >= 10)
                                 {
-                                    qTdResultEx10MsgsBwt250N500.UpdateTestResult(TestResult.Pass);
+                                    qTdResultEx10MsgsBwt250N500.UpdateTestResult(TestResult.PASS);
                                     qTdResultEx10MsgsBwt250N500.UpdateTestDesc("Tester sent 10 consequent control error packets between 250mA and 500mA");
                                     // First() and Last() cannot throw here because the count is at
                                     // least 10. The mapped span runs from the first packet's start
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     var exp10MsgsCons = expPhase53.qIMsgs.FindAll(x => x.dStartTime >= ass500mA.dStartTime && x.dStartTime <= expMsgPPTX.dStartTime && x.msgType == MsgType.Control_Error);
                                     if (exp10MsgsCons.Count >= 10)
                                     {
-                                        qTdResultExpMsg10MsgsCons.UpdateTestResult(TestResult.Pass);
+                                        qTdResultExpMsg10MsgsCons.UpdateTestResult(TestResult.PASS);
                                         qTdResultExpMsg10MsgsCons.UpdateTestDesc("Tester sent 10 consequent control error packets before sending Request_PPTX");
                                         qTdResultExpMsg10MsgsCons.Map_TestResult_Index_Timing(exp10MsgsCons.First().GlobalPktIndex, exp10MsgsCons.First().dStartTime, exp10MsgsCons.Last().dStopTime);
                                         qITest.AddTest(qTdResultExpMsg10MsgsCons);
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
 
                                     #endregion
 
-                                    qTdResultExpMsgPPTX.UpdateTestResult(TestResult.Pass);
+                                    qTdResultExpMsgPPTX.UpdateTestResult(TestResult.PASS);
                                     qTdResultExpMsgPPTX.UpdateTestDesc("Tester sent Request_PPTX at " + StaticHelpers.FormatTime(expMsgPPTX.dStartTime));
                                     qTdResultExpMsgPPTX.Map_TestResult_Index_Timing(expMsgPPTX.GlobalPktIndex, expMsgPPTX.dStartTime, expMsgPPTX.dStopTime);
                                     qITest.AddTest(qTdResultExpMsgPPTX);
@@ -297,7 +297,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     var exp10Msgs = expPhase53.qIMsgs.FindAll(x => x.dStartTime >= expMsgPPTX.dStartTime && x.dStartTime <= expMsgPPID.dStartTime && x.msgType == MsgType.Control_Error);
                                     if (exp10Msgs.Count >= 10)
                                     {
-                                        qTdResultExpMsg10MsgsCons1.UpdateTestResult(TestResult.Pass);
+                                        qTdResultExpMsg10MsgsCons1.UpdateTestResult(TestResult.PASS);
                                         qTdResultExpMsg10MsgsCons1.UpdateTestDesc("Tester sent 10 consequent control error packets inbetween Proprietary packets");
                                         qTdResultExpMsg10MsgsCons1.Map_TestResult_Index_Timing(exp10Msgs.First().GlobalPktIndex, exp10Msgs.First().dStartTime, exp10Msgs.Last().dStopTime);
                                         qITest.AddTest(qTdResultExpMsg10MsgsCons1);
@@ -311,7 +311,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
 
                                     #endregion
 
-                                    qTdResultExpMsgPPID.UpdateTestResult(TestResult.Pass);
+                                    qTdResultExpMsgPPID.UpdateTestResult(TestResult.PASS);
                                     qTdResultExpMsgPPID.UpdateTestDesc("Tester sent Request_PPID at " + StaticHelpers.FormatTime(expMsgPPID.dStartTime));
                                     qTdResultExpMsgPPID.Map_TestResult_Index_Timing(expMsgPPID.GlobalPktIndex, expMsgPPID.dStartTime, expMsgPPID.dStopTime);
                                     qITest.AddTest(qTdResultExpMsgPPID);
@@ -350,7 +350,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                     // a wrong value is a Fail, not an Invalid.
                                                     if (Request_PPTX_msg.PktByteList[1] == 0x08)
                                                     {
-                                                        qTdResultADCataPkts.UpdateTestResult(TestResult.Pass);
+                                                        qTdResultADCataPkts.UpdateTestResult(TestResult.PASS);
                                                         qTdResultADCataPkts.Map_TestResult_Index_Timing(Request_PPTX_msg.GlobalPktIndex, Request_PPTX_msg.dStartTime, Request_PPTX_msg.dStopTime);
                                                         qTdResultADCataPkts.UpdateTestDesc("ADC/start in Key request contains 0x08");
                                                         qITest.AddTest(qTdResultADCataPkts);
@@ -358,7 +358,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                     }
                                                     else
                                                     {
-                                                        qTdResultADCataPkts.UpdateTestResult(TestResult.Fail);
+                                                        qTdResultADCataPkts.UpdateTestResult(TestResult.FAIL);
                                                         qTdResultADCataPkts.Map_TestResult_Index_Timing(Request_PPTX_msg.GlobalPktIndex, Request_PPTX_msg.dStartTime, Request_PPTX_msg.dStopTime);
                                                         qTdResultADCataPkts.UpdateTestDesc("ADC/start in Key request not set to 0x08");
                                                         qITest.AddTest(qTdResultADCataPkts);
@@ -389,16 +389,16 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                 // which is not equal to 0, so the result is Fail.
                                                 // The description then prints an empty value.
                                                 if (adcEndElem?.ParamValue == 0)
-                                                    qTdResultADCataPkts1.UpdateTestResult(TestResult.Pass);
+                                                    qTdResultADCataPkts1.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    qTdResultADCataPkts1.UpdateTestResult(TestResult.Fail);
+                                                    qTdResultADCataPkts1.UpdateTestResult(TestResult.FAIL);
                                                 qTdResultADCataPkts1.Map_TestResult_Index_Timing(AuthKeyReq1.GlobalPktIndex, AuthKeyReq1.dStartTime, AuthKeyReq1.dStopTime);
                                                 qTdResultADCataPkts1.UpdateTestDesc($"ADC/End in Key request contains {adcEndElem?.ParamValue}");
                                                 qITest.AddTest(qTdResultADCataPkts1);
                                             }
                                             else
                                             {
-                                                qTdResultADCataPkts1.UpdateTestResult(TestResult.Fail);
+                                                qTdResultADCataPkts1.UpdateTestResult(TestResult.FAIL);
                                                 qTdResultADCataPkts1.UpdateTestDesc("ADC/End is not found in Key request");
                                                 qITest.AddTest(qTdResultADCataPkts1);
                                             }
@@ -424,21 +424,21 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                     if (PtCert.VerifyQuavilorChipSignature(AuthKeyRsp.msgElements.GetMsgElement(MsgDecodedEnum.ChipSignature).PayloadBytes,
                                                         AuthKeyRsp.msgElements.GetMsgElement(MsgDecodedEnum.QuavilorProd_ID).PayloadBytes, AuthKeyRsp.msgElements.GetMsgElement(MsgDecodedEnum.QuavilorFW_Rev).PayloadBytes) == true)
                                                     {
-                                                        qTdResultRspFnlAuthRspValid1.UpdateTestResult(TestResult.Pass);
+                                                        qTdResultRspFnlAuthRspValid1.UpdateTestResult(TestResult.PASS);
                                                         qTdResultRspFnlAuthRspValid1.Map_TestResult_Index_Timing(AuthKeyRsp.QiMsgs.First().GlobalPktIndex, AuthKeyRsp.QiMsgs.First().dStartTime, AuthKeyRsp.QiMsgs.First().dStopTime);
                                                         qTdResultRspFnlAuthRspValid1.UpdateTestDesc("Chip Signature found in the Authentication sequence was Valid");
                                                         qITest.AddTest(qTdResultRspFnlAuthRspValid1);
                                                     }
                                                     else
                                                     {
-                                                        qTdResultRspFnlAuthRspValid1.UpdateTestResult(TestResult.Fail);
+                                                        qTdResultRspFnlAuthRspValid1.UpdateTestResult(TestResult.FAIL);
                                                         qTdResultRspFnlAuthRspValid1.UpdateTestDesc("Chip Signature contained in the Authentication sequence was Not Valid.");
                                                         qITest.AddTest(qTdResultRspFnlAuthRspValid1);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    qTdResultRspFnlAuthRspValid1.UpdateTestResult(TestResult.Fail);
+                                                    qTdResultRspFnlAuthRspValid1.UpdateTestResult(TestResult.FAIL);
                                                     qTdResultRspFnlAuthRspValid1.UpdateTestDesc("Chip Signature contained in the Authentication sequence was Not Valid.");
                                                     qITest.AddTest(qTdResultRspFnlAuthRspValid1);
                                                 }
@@ -459,7 +459,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                             exp10Msgs = expPhase53.qIMsgs.FindAll(x => x.dStartTime >= Last_response.dStartTime && x.dStartTime <= PropPPSET.dStartTime && x.msgType == MsgType.Control_Error);
                                                             if (exp10Msgs.Count >= 10)
                                                             {
-                                                                qTdResultMaxPwr.UpdateTestResult(TestResult.Pass);
+                                                                qTdResultMaxPwr.UpdateTestResult(TestResult.PASS);
                                                                 qTdResultMaxPwr.UpdateTestDesc("Tester sent 10 consequent control error packets between VERIFY_RESPONSE and Request PP_SET");
                                                                 qTdResultMaxPwr.Map_TestResult_Index_Timing(exp10Msgs.First().GlobalPktIndex, exp10Msgs.First().dStartTime, exp10Msgs.Last().dStopTime);
                                                                 qITest.AddTest(qTdResultMaxPwr);
@@ -490,18 +490,18 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                     // AuthStat decides between Pass and Fail.
                                                     if (BSutAbv15W.AuthPktType == Auth_Pkt_Type.Request_PwrTransferCap && BSutAbv15W.AuthStat == Auth_Status.Pass)
                                                     {
-                                                        qTdResultRspFAuthRsp.UpdateTestResult(TestResult.Pass);
+                                                        qTdResultRspFAuthRsp.UpdateTestResult(TestResult.PASS);
                                                         qITest.AddTest(qTdResultRspFAuthRsp);
-                                                        qTdResultRspFnlAuthRspValid.UpdateTestResult(TestResult.Pass);
+                                                        qTdResultRspFnlAuthRspValid.UpdateTestResult(TestResult.PASS);
                                                         qTdResultRspFnlAuthRspValid.Map_TestResult_Index_Timing(BSutAbv15W.GlobalPktIndex, BSutAbv15W.dStartTime, BSutAbv15W.dStopTime);
                                                         qTdResultRspFnlAuthRspValid.UpdateTestDesc("Signature found in the Authentication sequence was Valid");
                                                         qITest.AddTest(qTdResultRspFnlAuthRspValid);
                                                     }
                                                     else
                                                     {
-                                                        qTdResultRspFAuthRsp.UpdateTestResult(TestResult.Fail);
+                                                        qTdResultRspFAuthRsp.UpdateTestResult(TestResult.FAIL);
                                                         qITest.AddTest(qTdResultRspFAuthRsp);
-                                                        qTdResultRspFnlAuthRspValid.UpdateTestResult(TestResult.Fail);
+                                                        qTdResultRspFnlAuthRspValid.UpdateTestResult(TestResult.FAIL);
                                                         qTdResultRspFnlAuthRspValid.UpdateTestDesc("Signature contained in the Authentication sequence was Not Valid.");
                                                         qITest.AddTest(qTdResultRspFnlAuthRspValid);
                                                     }
@@ -524,7 +524,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                         qTdResultRspPPID.UpdateTestDesc("Response message PPID not found, Verify the setup and rerun");
                                         // A missing PPID response is a Fail, while a missing PPTX
                                         // response is only Invalid.
-                                        qTdResultRspPPID.UpdateTestResult(TestResult.Fail);
+                                        qTdResultRspPPID.UpdateTestResult(TestResult.FAIL);
                                         qITest.AddTest(qTdResultRspPPID);
                                     }
                                 }

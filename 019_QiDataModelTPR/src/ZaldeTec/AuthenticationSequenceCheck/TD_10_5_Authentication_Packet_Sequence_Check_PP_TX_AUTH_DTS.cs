@@ -124,12 +124,12 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                     // passes.
                     ObjComm.objhelper.validateVR(sTest01, lstQi.qIMsgs, (double)5.5, 5);
                     qITest.AddTest(sTest01, true);
-                    if (sTest01.TestResult == TestResult.Passed)
+                    if (sTest01.TestResult == TestResult.PASS)
                     {
                         AssersionMsg asr250mA = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 250);
                         if (asr250mA != null)
                         {
-                            sTest02.UpdateTestResult(TestResult.Passed);
+                            sTest02.UpdateTestResult(TestResult.PASS);
                             sTest02.UpdateTestDesc("Tester applied 250mA load current at " + StaticHelpers.FormatTime(asr250mA.dStartTime), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(sTest02, asr250mA.GlobalPktIndex, asr250mA.dStartTime, asr250mA.dStopTime);
                             qITest.AddTest(sTest02, true);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                             if (asr500mA == null) asr500mA = ObjComm.objhelper.GetloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 490, 510);
                             if (asr500mA != null)
                             {
-                                sTest04.UpdateTestResult(TestResult.Passed);
+                                sTest04.UpdateTestResult(TestResult.PASS);
                                 sTest04.UpdateTestDesc("Tester applied 500mA load current at " + StaticHelpers.FormatTime(asr500mA.dStartTime), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(sTest04, asr500mA.GlobalPktIndex, asr500mA.dStartTime, asr500mA.dStopTime);
                                 qITest.AddTest(sTest04, true);
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                 // it.
                                 if (lst10_cnt.Count >= 10)
                                 {
-                                    sTest03.UpdateTestResult(TestResult.Passed);
+                                    sTest03.UpdateTestResult(TestResult.PASS);
                                     sTest03.UpdateTestDesc("Tester sent 10 consequent control error packets between 250mA and 500mA", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(sTest03, lst10_cnt.First().GlobalPktIndex, lst10_cnt.First().dStartTime, lst10_cnt.Last().dStopTime);
                                     qITest.AddTest(sTest03, true);
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     var lst10_cnt2 = lstQi.qIMsgs.FindAll(x => x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= Prop280C.dStartTime && x.msgType == MsgType.CCE);
                                     if (lst10_cnt2.Count >= 10)
                                     {
-                                        sTest06.UpdateTestResult(TestResult.Passed);
+                                        sTest06.UpdateTestResult(TestResult.PASS);
                                         sTest06.UpdateTestDesc("Tester sent 10 consequent control error packets before sending Request_PPTX", -1);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(sTest06, lst10_cnt2.First().GlobalPktIndex, lst10_cnt2.First().dStartTime, lst10_cnt2.Last().dStopTime);
                                         qITest.AddTest(sTest06, true);
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                         
                                         qITest.AddTest(sTest06, true);
                                     }
-                                    sTest07.UpdateTestResult(TestResult.Passed);
+                                    sTest07.UpdateTestResult(TestResult.PASS);
                                     sTest07.UpdateTestDesc("Tester sent Request_PPTX at " + StaticHelpers.FormatTime(Prop280C.dStartTime), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(sTest07, Prop280C.GlobalPktIndex, Prop280C.dStartTime, Prop280C.dStopTime);
                                     qITest.AddTest(sTest07, true);
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     var lst10_cnt3 = lstQi.qIMsgs.FindAll(x => x.dStartTime >= Prop280C.dStartTime && x.dStartTime <= Prop2801.dStartTime && x.msgType == MsgType.CCE);
                                     if (lst10_cnt3.Count >= 10)
                                     {
-                                        sTest09.UpdateTestResult(TestResult.Passed);
+                                        sTest09.UpdateTestResult(TestResult.PASS);
                                         sTest09.UpdateTestDesc("Tester sent 10 consequent control error packets inbetween Proprietary packets", -1);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(sTest09, lst10_cnt3.First().GlobalPktIndex, lst10_cnt3.First().dStartTime, lst10_cnt3.Last().dStopTime);
                                         qITest.AddTest(sTest09, true);
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                         sTest09.UpdateTestDesc("Tester failed to send 10 consequent control error packets inbetween Proprietary packets", -1);
                                         qITest.AddTest(sTest09, true);
                                     }
-                                    sTest10.UpdateTestResult(TestResult.Passed);
+                                    sTest10.UpdateTestResult(TestResult.PASS);
                                     sTest10.UpdateTestDesc("Tester sent Request_PPID at " + StaticHelpers.FormatTime(Prop2801.dStartTime), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(sTest10, Prop2801.GlobalPktIndex, Prop2801.dStartTime, Prop2801.dStopTime);
                                     qITest.AddTest(sTest10, true);
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                 // response.
                                                 if (objCert.VerifyQuavilorChipSignature(lstKvp.msgElements.GetMsgElement(MsgDecodedEnum.ChipSign).PayloadBytes, lstKvp.msgElements.GetMsgElement(MsgDecodedEnum.Certificate).PayloadBytes, lstKvp.msgElements.GetMsgElement(MsgDecodedEnum.Cert1SignedbySS).PayloadBytes))
                                                 {
-                                                  sTest18.UpdateTestResult(TestResult.Passed);
+                                                  sTest18.UpdateTestResult(TestResult.PASS);
                                                   // The timing is mapped to the first raw packet of
                                                   // the key response only, not the whole multi-packet
                                                   // message.
@@ -282,14 +282,14 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                 }
                                                 else
                                                 {
-                                                  sTest18.UpdateTestResult(TestResult.Failed);
+                                                  sTest18.UpdateTestResult(TestResult.FAIL);
                                                   sTest18.UpdateTestDesc("Chip Signature contained in the Authentication sequence was Not Valid.", -1);
                                                   qITest.AddTest(sTest18, true);
                                                 }
                                               }
                                               else
                                               {
-                                                sTest18.UpdateTestResult(TestResult.Failed);
+                                                sTest18.UpdateTestResult(TestResult.FAIL);
                                                 sTest18.UpdateTestDesc("Chip Signature contained in the Authentication sequence was Not Valid.", -1);
                                                 qITest.AddTest(sTest18, true);
                                               }
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                 {
                                                     if (derans.AuthPktType == Auth_Pkt_Type.DERans && derans.AuthStat == Auth_Status.Valid)
                                                     {
-                                                        sTest16.UpdateTestResult(TestResult.Passed);
+                                                        sTest16.UpdateTestResult(TestResult.PASS);
                                                         ModuleHelperTPR.Map_TestResult_Index_Timing(sTest16, derans.GlobalPktIndex, derans.dStartTime, derans.dStopTime);
                                                         sTest16.UpdateTestDesc("Signature found in the Authentication sequence was Valid", -1);
                                                         qITest.AddTest(sTest16, true);
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                     }
                                                     else
                                                     {
-                                                        sTest16.UpdateTestResult(TestResult.Failed);
+                                                        sTest16.UpdateTestResult(TestResult.FAIL);
                                                         sTest16.UpdateTestDesc("Signature contained in the Authentication sequence was Not Valid.", -1);
                                                         qITest.AddTest(sTest16, true);
                                                     }
@@ -344,7 +344,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     }
                                     else
                                     {
-                                        sTest11.UpdateTestDesc("Response message PPID not found, Verify the setup and rerun",-1);sTest11.UpdateTestResult(TestResult.Failed); qITest.AddTest(sTest11, true);
+                                        sTest11.UpdateTestDesc("Response message PPID not found, Verify the setup and rerun",-1);sTest11.UpdateTestResult(TestResult.FAIL); qITest.AddTest(sTest11, true);
                                     }
                                 }
                                 else
@@ -397,10 +397,10 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                         authMsgList[i].QiMsgs.First().msgType != MsgType.Data_FOD)
                     {
                         testObj.UpdateTestDesc(string.Format("First packet in the {0} was not contains ADT with Even Header. Obtained packet : {1}", authMsgList[i].AuthMsgType, authMsgList[i].QiMsgs.First().msgType), -1);
-                        testObj.UpdateTestResult(TestResult.Failed);
+                        testObj.UpdateTestResult(TestResult.FAIL);
                         break;
                     }
-                    else { testObj.UpdateTestResult(TestResult.Passed); }
+                    else { testObj.UpdateTestResult(TestResult.PASS); }
 
                 }
             }

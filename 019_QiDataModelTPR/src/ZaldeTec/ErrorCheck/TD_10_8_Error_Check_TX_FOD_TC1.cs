@@ -156,12 +156,12 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
 
                     // Load step and later checks run only when regulation to 5.5 V passed. On a
                     // voltage failure only VLimit is recorded.
-                    if (VLimit.TestResult == TestResult.Pass)
+                    if (VLimit.TestResult == TestResult.PASS)
                     {
                         AssersionMsg msg250 = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 250);
                         if (msg250 != null)
                         {
-                            Pkt250mA.UpdateTestResult(TestResult.Pass);
+                            Pkt250mA.UpdateTestResult(TestResult.PASS);
                             Pkt250mA.UpdateTestDesc("Tester applied 250mA load current at " + StaticHelpers.FormatTime(msg250.dStartTime, Units.mSec));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Pkt250mA, msg250.GlobalPktIndex, msg250.dStartTime, msg250.dStopTime);
                             qITest.AddTest(Pkt250mA, true);
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
 
                             if (msg500 != null)
                             {
-                                Pkt500mA.UpdateTestResult(TestResult.Pass);
+                                Pkt500mA.UpdateTestResult(TestResult.PASS);
                                 Pkt500mA.UpdateTestDesc("Tester applied 500mA load current at " + StaticHelpers.FormatTime(msg500.dStartTime, Units.mSec));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Pkt500mA, msg500.GlobalPktIndex, msg500.dStartTime, msg500.dStopTime);
                                 qITest.AddTest(Pkt500mA, true);
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
 
                                 if (cntrlpkts.Count >= 10)
                                 {
-                                    PktCntrl250_500.UpdateTestResult(TestResult.Pass);
+                                    PktCntrl250_500.UpdateTestResult(TestResult.PASS);
                                     PktCntrl250_500.UpdateTestDesc("Tester sent 10 consequent control error packets between 250mA and 500mA");
                                     // The reported span runs from the first to the last matching
                                     // packet. This is reached only when the list has at least 10
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
 
                                     if (cntrlpkts_500_Prop280C.Count >= 10)
                                     {
-                                        PktCnt500_28_0C.UpdateTestResult(TestResult.Pass);
+                                        PktCnt500_28_0C.UpdateTestResult(TestResult.PASS);
                                         PktCnt500_28_0C.UpdateTestDesc("Tester sent 10 consequent control error packets before sending Prop_28 0C");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(PktCnt500_28_0C, cntrlpkts_500_Prop280C.First().GlobalPktIndex, cntrlpkts_500_Prop280C.First().dStartTime, cntrlpkts_500_Prop280C.Last().dStopTime);
                                         qITest.AddTest(PktCnt500_28_0C, true);
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                         qITest.AddTest(PktCnt500_28_0C, true);
                                     }
 
-                                    RqPPTX.UpdateTestResult(TestResult.Pass);
+                                    RqPPTX.UpdateTestResult(TestResult.PASS);
                                     RqPPTX.UpdateTestDesc("Tester sent Request_PP_TX at " + StaticHelpers.FormatTime(Prop280C.dStartTime, Units.mSec));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(RqPPTX, Prop280C.GlobalPktIndex, Prop280C.dStartTime, Prop280C.dStopTime);
                                     qITest.AddTest(RqPPTX, true);
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
 
                                     if (cntrlpkts_280C_2801.Count >= 10)
                                     {
-                                        PktCntrl28_0C_Rqst_PPID.UpdateTestResult(TestResult.Pass);
+                                        PktCntrl28_0C_Rqst_PPID.UpdateTestResult(TestResult.PASS);
                                         PktCntrl28_0C_Rqst_PPID.UpdateTestDesc("Tester sent 10 consequent control error packets inbetween Proprietary packets");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(PktCntrl28_0C_Rqst_PPID, cntrlpkts_280C_2801.First().GlobalPktIndex, cntrlpkts_280C_2801.First().dStartTime, cntrlpkts_280C_2801.Last().dStopTime);
                                         qITest.AddTest(PktCntrl28_0C_Rqst_PPID, true);
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                         qITest.AddTest(PktCntrl28_0C_Rqst_PPID, true);
                                     }
 
-                                    Rqst_PPID.UpdateTestResult(TestResult.Pass);
+                                    Rqst_PPID.UpdateTestResult(TestResult.PASS);
                                     Rqst_PPID.UpdateTestDesc("Tester sent Request_PP_ID at " + StaticHelpers.FormatTime(Prop2801.dStartTime, Units.mSec));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Rqst_PPID, Prop2801.GlobalPktIndex, Prop2801.dStartTime, Prop2801.dStopTime);
                                     qITest.AddTest(Rqst_PPID, true);
@@ -313,14 +313,14 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                         // missing one is Review.
                                         if (pktSig.AuthPktType == Auth_Pkt_Type.Signatute && pktSig.AuthStat == Auth_Status.VALID)
                                         {
-                                            PktSig.UpdateTestResult(TestResult.Pass);
+                                            PktSig.UpdateTestResult(TestResult.PASS);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(PktSig, pktSig.GlobalPktIndex, pktSig.dStartTime, pktSig.dStopTime);
                                             PktSig.UpdateTestDesc("Signature found in the Authentication sequence was Valid");
                                             qITest.AddTest(PktSig, true);
                                         }
                                         else
                                         {
-                                            PktSig.UpdateTestResult(TestResult.Fail);
+                                            PktSig.UpdateTestResult(TestResult.FAIL);
                                             PktSig.UpdateTestDesc("Signature contained in the Authentication sequence was Not Valid.");
                                             qITest.AddTest(PktSig, true);
                                         }
@@ -353,7 +353,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                             // taken from the same key response.
                                             if (cert.VerifyQuavilorChipSignature(test_Chip.msgElements.GetMsgElement(MsgDecodedEnum.QuavilorPPDE2_0_ChipPubKey_x).PayloadBytes, test_Chip.msgElements.GetMsgElement(MsgDecodedEnum.QuavilorPPDE2_0_ChipPubKey_y).PayloadBytes, test_Chip.msgElements.GetMsgElement(MsgDecodedEnum.QuavilorPPDE2_0_ChipKey_Signature).PayloadBytes))
                                             {
-                                                Chip.UpdateTestResult(TestResult.Pass);
+                                                Chip.UpdateTestResult(TestResult.PASS);
                                                 // The timing shown is that of the first message of
                                                 // the key response.
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Chip, test_Chip.QiMsgs.First().GlobalPktIndex, test_Chip.QiMsgs.First().dStartTime, test_Chip.QiMsgs.First().dStopTime);
@@ -362,14 +362,14 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                             }
                                             else
                                             {
-                                                Chip.UpdateTestResult(TestResult.Fail);
+                                                Chip.UpdateTestResult(TestResult.FAIL);
                                                 Chip.UpdateTestDesc("Chip Signature contained in the Authentication sequence was Not Valid.");
                                                 qITest.AddTest(Chip, true);
                                             }
                                         }
                                         else
                                         {
-                                            Chip.UpdateTestResult(TestResult.Fail);
+                                            Chip.UpdateTestResult(TestResult.FAIL);
                                             Chip.UpdateTestDesc("Chip Signature contained in the Authentication sequence was Not Valid.");
                                             qITest.AddTest(Chip, true);
                                         }
@@ -390,7 +390,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                     QIMsg Prop2806 = ObjComm.objhelper.GetExpectedQIMessage(phase_Contrct.qIMsgs, MsgType.RECEIVED, MsgDecodedEnum.ReceivedPowerPkt, 06);
                                     if (Prop2806 != null)
                                     {
-                                        Rqst_PPSET.UpdateTestResult(TestResult.Pass);
+                                        Rqst_PPSET.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Rqst_PPSET, Prop2806.GlobalPktIndex, Prop2806.dStartTime, Prop2806.dStopTime);
                                         Rqst_PPSET.UpdateTestDesc("Tester sent Request_PP_SET message at " + StaticHelpers.FormatTime(Prop2806.dStartTime, Units.uSec));
                                         qITest.AddTest(Rqst_PPSET, true);
@@ -417,7 +417,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                         if (msgChargeStat != null)
                                         {
                                             PktChrgStat.UpdateTestDesc("DUT initiated Charge stop packet at " + StaticHelpers.FormatTime(msgChargeStat.dStartTime, Units.mSec));
-                                            PktChrgStat.UpdateTestResult(TestResult.Pass);
+                                            PktChrgStat.UpdateTestResult(TestResult.PASS);
                                             qITest.AddTest(PktChrgStat, true);
 
 
@@ -449,9 +449,9 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                                         // The limit is a strict 100 ms. For example, 0.095 s
                                                         // passes, while 0.100 s fails.
                                                         if (inactiveTime < 0.1)
-                                                            PktPngduration.UpdateTestResult(TestResult.Pass);
+                                                            PktPngduration.UpdateTestResult(TestResult.PASS);
                                                         else
-                                                            PktPngduration.UpdateTestResult(TestResult.Fail);
+                                                            PktPngduration.UpdateTestResult(TestResult.FAIL);
                                                         PktPngduration.UpdateTestDesc("Error mode Ping Duration is " + StaticHelpers.FormatTime(inactiveTime, Units.mSec) + ", Measured at: " + StaticHelpers.FormatTime(msgStpupd.dStartTime, Units.mSec) + ", Limit [<100ms]");
 
                                                         qITest.AddTest(PktPngduration, true);
@@ -491,9 +491,9 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                                     // Must be strictly above 0.2 s, which is 200 ms.
                                                     // Exactly 0.200 s fails.
                                                     if (PingInterval > 0.2)
-                                                        pkt_Pngintrvt.UpdateTestResult(TestResult.Pass);
+                                                        pkt_Pngintrvt.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        pkt_Pngintrvt.UpdateTestResult(TestResult.Fail);
+                                                        pkt_Pngintrvt.UpdateTestResult(TestResult.FAIL);
                                                     pkt_Pngintrvt.UpdateTestDesc("Measured Ping interval is " + StaticHelpers.FormatTime(PingInterval, Units.mSec));
 
                                                     qITest.AddTest(pkt_Pngintrvt, true);
@@ -508,7 +508,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                             }
                                             else
                                             {
-                                                PktChrgStat.UpdateTestResult(TestResult.Fail);
+                                                PktChrgStat.UpdateTestResult(TestResult.FAIL);
                                                 PktChrgStat.UpdateTestDesc("BSUT Failed to detach after Charge Stop packet.");
                                                 qITest.AddTest(PktChrgStat, true);
                                             }

@@ -77,7 +77,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotRun);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -118,12 +118,12 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                     qITest.AddTest(PPSETVR, true);
                     // Validation only goes on when regulation passes; on a failure only PPSETVR is
                     // recorded, and none of the later points are added.
-                    if (PPSETVR.TestResult == TestResult.Pass)
+                    if (PPSETVR.TestResult == TestResult.PASS)
                     {
                         AssersionMsg asr250mA = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 250, EloadMode.WriteRead);
                         if (asr250mA != null)
                         {
-                            load250mA.UpdateTestResult(TestResult.Pass);
+                            load250mA.UpdateTestResult(TestResult.PASS);
                             load250mA.UpdateTestDesc("Tester applied 250mA load current at " + StaticHelpers.FormatTime(asr250mA.dStartTime, Units.Milli), -1);  
                             ModuleHelperTPR.Map_TestResult_Index_Timing(load250mA, asr250mA.GlobalPktIndex, asr250mA.dStartTime, asr250mA.dStopTime);
                             qITest.AddTest(load250mA, true);
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                 asr500mA = ObjComm.objhelper.GetloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 490, 510, EloadMode.WriteRead);
                             if (asr500mA != null)
                             {
-                                load500mA.UpdateTestResult(TestResult.Pass);
+                                load500mA.UpdateTestResult(TestResult.PASS);
                                 load500mA.UpdateTestDesc("Tester applied 500mA load current at " + StaticHelpers.FormatTime(asr500mA.dStartTime, Units.Milli),-1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(load500mA, asr500mA.GlobalPktIndex, asr500mA.dStartTime, asr500mA.dStopTime);
                                 qITest.AddTest(load500mA, true);
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                 // ten or more passes.
                                 if (controlErrors.Count >= 10)
                                 {
-                                    sent10CtrlErrorPpSET.UpdateTestResult(TestResult.Pass);
+                                    sent10CtrlErrorPpSET.UpdateTestResult(TestResult.PASS);
                                     sent10CtrlErrorPpSET.UpdateTestDesc("Tester sent 10 consequent control error packets between 250mA and 500mA"); 
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(sent10CtrlErrorPpSET, controlErrors.First().GlobalPktIndex, controlErrors.First().dStartTime, controlErrors.Last().dStopTime);
                                     qITest.AddTest(sent10CtrlErrorPpSET, true);
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                 {
                                     // A shortfall is recorded as NotRun, not Fail, and validation
                                     // goes on to the proprietary requests.
-                                    sent10CtrlErrorPpSET.UpdateTestResult(TestResult.NotRun);
+                                    sent10CtrlErrorPpSET.UpdateTestResult(TestResult.NOT_RUN);
                                     sent10CtrlErrorPpSET.UpdateTestDesc("Tester failed to send 10 consequent control error packets between 250mA and 500mA"); 
                                     qITest.AddTest(sent10CtrlErrorPpSET, true);
                                 }
@@ -172,20 +172,20 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                     List<QIMsg> deviceErrors = ppPhase.qIMsgs.FindAll(x => x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= ppReqPropMsg280C.dStartTime && x.msgType == MsgType.ControlError);
                                     if (deviceErrors.Count >= 10)
                                     {
-                                        sent10CtrlError.UpdateTestResult(TestResult.Pass);
+                                        sent10CtrlError.UpdateTestResult(TestResult.PASS);
                                         sent10CtrlError.UpdateTestDesc("Tester sent 10 consequent control error packets before sending Prop_28 0C");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(sent10CtrlError, deviceErrors.First().GlobalPktIndex, deviceErrors.First().dStartTime, deviceErrors.Last().dStopTime);
                                         qITest.AddTest(sent10CtrlError, true);
                                     }
                                     else
                                     {
-                                        sent10CtrlError.UpdateTestResult(TestResult.NotRun);
+                                        sent10CtrlError.UpdateTestResult(TestResult.NOT_RUN);
                                         sent10CtrlError.UpdateTestDesc("Tester failed to send 10 consequent control error packets before sending Prop_28 0C");
                                         qITest.AddTest(sent10CtrlError, true);
                                     }
                                     // The request point passes as soon as the request is seen,
                                     // whatever the control-error count was.
-                                    req280C.UpdateTestResult(TestResult.Pass);
+                                    req280C.UpdateTestResult(TestResult.PASS);
                                     req280C.UpdateTestDesc("Tester sent Request_PP_TX at " + StaticHelpers.FormatTime(ppReqPropMsg280C.dStartTime, Units.Milli));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(req280C, ppReqPropMsg280C.GlobalPktIndex, ppReqPropMsg280C.dStartTime, ppReqPropMsg280C.dStopTime);
                                     qITest.AddTest(req280C, true);
@@ -200,13 +200,13 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                     else
                                     {
                                         ppTX.UpdateTestDesc("Response message for Request_PP_TX was not found.");
-                                        ppTX.UpdateTestResult(TestResult.NotRun);
+                                        ppTX.UpdateTestResult(TestResult.NOT_RUN);
                                         qITest.AddTest(ppTX, true);
                                     }
                                 }
                                 else
                                 {
-                                    req280C.UpdateTestResult(TestResult.NotRun);
+                                    req280C.UpdateTestResult(TestResult.NOT_RUN);
                                     req280C.UpdateTestDesc("Tester failed to send Request_PP_TX packet, verify the setup and rerun.");
                                     qITest.AddTest(req280C, true);
                                 }
@@ -226,18 +226,18 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                     List<QIMsg> deviceErrors = ppPhase.qIMsgs.FindAll(x => x.dStartTime >= ppReqPropMsg280C.dStartTime && x.dStartTime <= ppReqPropMsg280D.dStartTime && x.msgType == MsgType.ControlError);
                                     if (deviceErrors.Count >= 10)
                                     {
-                                        sent10CtrlErrorpp.UpdateTestResult(TestResult.Pass);
+                                        sent10CtrlErrorpp.UpdateTestResult(TestResult.PASS);
                                         sent10CtrlErrorpp.UpdateTestDesc("Tester sent 10 consequent control error packets inbetween Proprietary packets");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(sent10CtrlErrorpp, deviceErrors.First().GlobalPktIndex, deviceErrors.First().dStartTime, deviceErrors.Last().dStopTime);
                                         qITest.AddTest(sent10CtrlErrorpp, true);
                                     }
                                     else
                                     {
-                                        sent10CtrlErrorpp.UpdateTestResult(TestResult.NotRun);
+                                        sent10CtrlErrorpp.UpdateTestResult(TestResult.NOT_RUN);
                                         sent10CtrlErrorpp.UpdateTestDesc("Tester failed to send 10 consequent control error packets inbetween Proprietary packets");
                                         qITest.AddTest(sent10CtrlErrorpp, true);
                                     }
-                                    ppReq280D.UpdateTestResult(TestResult.Pass);
+                                    ppReq280D.UpdateTestResult(TestResult.PASS);
                                     ppReq280D.UpdateTestDesc("Tester sent Request_PP_ID at " + StaticHelpers.FormatTime(ppReqPropMsg280D.dStartTime, Units.Milli));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(ppReq280D, ppReqPropMsg280D.GlobalPktIndex, ppReqPropMsg280D.dStartTime, ppReqPropMsg280D.dStopTime);
                                     qITest.AddTest(ppReq280D, true);
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                     else
                                     {
                                         ppID.UpdateTestDesc("Response message PP_ID was not found");
-                                        ppID.UpdateTestResult(TestResult.NotRun);
+                                        ppID.UpdateTestResult(TestResult.NOT_RUN);
                                         qITest.AddTest(ppID, true);
                                     }
                                  // validate Authentication
@@ -269,28 +269,28 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                             // signature string and the Qi extended ID.
                                             if (certificate.VerifyQuavilorChipSignature(signature.msgElements.GetMsgElement(MsgDecodedEnum.CertificateHash).PayloadBytes, signature.msgElements.GetMsgElement(MsgDecodedEnum.ChipSignString).PayloadBytes, signature.msgElements.GetMsgElement(MsgDecodedEnum.Qi_Extended_Id).PayloadBytes))
                                             {
-                                                chipSignature.UpdateTestResult(TestResult.Pass);
+                                                chipSignature.UpdateTestResult(TestResult.PASS);
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(chipSignature, signature.QiMsgs.First().GlobalPktIndex, signature.QiMsgs.First().dStartTime, signature.QiMsgs.First().dStopTime);
                                                 chipSignature.UpdateTestDesc("Chip Signature found in the Authentication sequence was Valid");
                                                 qITest.AddTest(chipSignature, true);                                               
                                             }
                                             else
                                             {
-                                                chipSignature.UpdateTestResult(TestResult.Fail);
+                                                chipSignature.UpdateTestResult(TestResult.FAIL);
                                                 chipSignature.UpdateTestDesc("Chip Signature contained in the Authentication sequence was Not Valid.");
                                                 qITest.AddTest(chipSignature, true);
                                             }
                                         }
                                         else
                                         {
-                                            chipSignature.UpdateTestResult(TestResult.Fail);
+                                            chipSignature.UpdateTestResult(TestResult.FAIL);
                                             chipSignature.UpdateTestDesc("Chip Signature contained in the Authentication sequence was Not Valid.");
                                             qITest.AddTest(chipSignature, true);
                                         }
                                     }
                                     else 
                                     {
-                                        chipSignature.UpdateTestResult(TestResult.NotRun);
+                                        chipSignature.UpdateTestResult(TestResult.NOT_RUN);
                                         chipSignature.UpdateTestDesc("Key Response is not found in protocol, Verify setup and rerun.");
                                         qITest.AddTest(chipSignature, true);
                                     }
@@ -303,21 +303,21 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                             // practice only AuthStat decides Pass or Fail.
                                             if (ppsignature.AuthPktType == Auth_Pkt_Type.AuthResponse && ppsignature.AuthStat == Auth_Status.AuthSuccess)
                                             {
-                                                ppauth.UpdateTestResult(TestResult.Pass);
+                                                ppauth.UpdateTestResult(TestResult.PASS);
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(ppauth, ppsignature.GlobalPktIndex, ppsignature.dStartTime, ppsignature.dStopTime);
                                                 ppauth.UpdateTestDesc("Signature found in the Authentication sequence was Valid");
                                                 qITest.AddTest(ppauth, true);
                                             }
                                             else
                                             {
-                                                ppauth.UpdateTestResult(TestResult.Fail);
+                                                ppauth.UpdateTestResult(TestResult.FAIL);
                                                 ppauth.UpdateTestDesc("Signature contained in the Authentication sequence was Not Valid.");
                                                 qITest.AddTest(ppauth, true);
                                             }
                                         }
                                         else
                                         {
-                                            ppauth.UpdateTestResult(TestResult.NotRun);
+                                            ppauth.UpdateTestResult(TestResult.NOT_RUN);
                                             ppauth.UpdateTestDesc("Authentication Signature was not found, Verify the setup and rerun");
                                             qITest.AddTest(ppauth, true);
                                         }
@@ -329,7 +329,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                     QIMsg ppReqPropMsg280F = ObjComm.objhelper.GetExpectedQIMessage(ppPhase.qIMsgs, MsgType.Proprietary, MsgDecodedEnum.QUAVILOR, (int)ExtendedIdEnum.SET);
                                     if (ppReqPropMsg280F != null)
                                     {
-                                        ppReq280F.UpdateTestResult(TestResult.Pass);
+                                        ppReq280F.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(ppReq280F, ppReqPropMsg280F.GlobalPktIndex, ppReqPropMsg280F.dStartTime, ppReqPropMsg280F.dStopTime);
                                         // This time stamp is formatted in seconds, unlike the
                                         // other request points, which use milliseconds.
@@ -345,7 +345,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                         else
                                         {
                                             ppSET.UpdateTestDesc("Response message PP_SET was not found.");
-                                            ppSET.UpdateTestResult(TestResult.NotRun);
+                                            ppSET.UpdateTestResult(TestResult.NOT_RUN);
                                             qITest.AddTest(ppSET, true);
                                         }
                                         // The EPT search looks for End Power Transfer code 3
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                         if (msgEndPow != null)
                                         {
                                             EPT.UpdateTestDesc("DUT initiated End Power Transfer packet at " + StaticHelpers.FormatTime(msgEndPow.dStartTime, Units.Milli));
-                                            EPT.UpdateTestResult(TestResult.Pass);
+                                            EPT.UpdateTestResult(TestResult.PASS);
                                             qITest.AddTest(EPT, true);
                                             // The search is made in the whole capture, by message
                                             // index, because the detach that follows the EPT can
@@ -379,16 +379,16 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                                             // fails.
                                                             double minAttachtime = ObjComm.objhelper.Get50perStabletime(Attach, Detach, false);//50% time of attach time
                                                             if (minAttachtime < 0.1)
-                                                                errorDurationPing.UpdateTestResult(TestResult.Pass);
+                                                                errorDurationPing.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                errorDurationPing.UpdateTestResult(TestResult.Fail);
+                                                                errorDurationPing.UpdateTestResult(TestResult.FAIL);
                                                             errorDurationPing.UpdateTestDesc("Error mode Ping Duration is " + StaticHelpers.FormatTime(minAttachtime, Units.Milli) + ", Measured at: " + StaticHelpers.FormatTime(Attach.dStartTime, Units.Milli) + ", Limit [<100ms]", -1);
                                                             qITest.AddTest(errorDurationPing, true);
 
                                                         }
                                                         else
                                                         {
-                                                            errorDurationPing.UpdateTestResult(TestResult.NotRun);
+                                                            errorDurationPing.UpdateTestResult(TestResult.NOT_RUN);
                                                             errorDurationPing.UpdateTestDesc("BSUT could not initiate Digital Ping, verify capture and re-run if required.", -1);
                                                             qITest.AddTest(errorDurationPing, true);
                                                         }                                                      
@@ -396,7 +396,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                                     }
                                                     else
                                                     {
-                                                        errorDurationPing.UpdateTestResult(TestResult.NotRun);
+                                                        errorDurationPing.UpdateTestResult(TestResult.NOT_RUN);
                                                         errorDurationPing.UpdateTestDesc("BSUT could not initiate Digital Ping, verify capture and re-run if required.", -1);
                                                         qITest.AddTest(errorDurationPing, true);
                                                     }
@@ -415,15 +415,15 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                                         // over 0.2 s, that is 200 ms. For example, 0.250 s
                                                         // passes and exactly 0.200 s fails.
                                                         if (minAttachintervaltime > 0.2)
-                                                            errorPingInterval.UpdateTestResult(TestResult.Pass);
+                                                            errorPingInterval.UpdateTestResult(TestResult.PASS);
                                                         else
-                                                            errorPingInterval.UpdateTestResult(TestResult.Fail);
+                                                            errorPingInterval.UpdateTestResult(TestResult.FAIL);
                                                         errorPingInterval.UpdateTestDesc("Measured Ping interval is " + StaticHelpers.FormatTime(minAttachintervaltime, Units.Milli), -1);
                                                         qITest.AddTest(errorPingInterval, true);
                                                     }
                                                     else
                                                     {
-                                                        errorPingInterval.UpdateTestResult(TestResult.NotRun);
+                                                        errorPingInterval.UpdateTestResult(TestResult.NOT_RUN);
                                                         errorPingInterval.UpdateTestDesc("BSUT could not initiate atleast two digital pings, Verify the setup and rerun.", -1);
                                                         qITest.AddTest(errorPingInterval, true);
                                                     }
@@ -432,7 +432,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                                 {
                                                     // The error-mode point is only recorded on the
                                                     // failure paths shown here.
-                                                    error.UpdateTestResult(TestResult.Fail);
+                                                    error.UpdateTestResult(TestResult.FAIL);
                                                     error.UpdateTestDesc("Error mode ping is not found after EPT/ot packet");
                                                     qITest.AddTest(error, true);
                                                 }
@@ -448,12 +448,12 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                                     // one at 300 s fails.
                                                     if (time_totalPower0 >= 900)
                                                     {
-                                                        errorTime.UpdateTestResult(TestResult.Pass);
+                                                        errorTime.UpdateTestResult(TestResult.PASS);
                                                         errorTime.UpdateTestDesc("BSUT stayed in Error mode for 15mins");
                                                     }
                                                     else
                                                     {
-                                                        errorTime.UpdateTestResult(TestResult.Fail);
+                                                        errorTime.UpdateTestResult(TestResult.FAIL);
                                                         errorTime.UpdateTestDesc("BSUT failed to be in Error mode for 15mins, Measured error mode duration is " + StaticHelpers.FormatTime(time_totalPower0, Units.Second));
                                                     }
                                                     qITest.AddTest(errorTime, true);
@@ -463,7 +463,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                                     // With no control error after the EPT, the recovery
                                                     // time cannot be measured, so the point is reported
                                                     // as NotRun.
-                                                    errorTime.UpdateTestResult(TestResult.NotRun);
+                                                    errorTime.UpdateTestResult(TestResult.NOT_RUN);
                                                     errorTime.UpdateTestDesc("BSUT failed to recover back after entering into error mode.");
                                                     qITest.AddTest(errorTime, true);
                                                 }
@@ -471,7 +471,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                             }
                                             else
                                             {
-                                                error.UpdateTestResult(TestResult.Fail);
+                                                error.UpdateTestResult(TestResult.FAIL);
                                                 error.UpdateTestDesc("BSUT failed to enter into Error mode after sending End Power Transfer packet.");
                                                 qITest.AddTest(error, true);
                                             }
@@ -479,7 +479,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                         else
                                         {
                                             EPT.UpdateTestDesc("Tester failed to initiate End_Power_Transfer packet, verify the setup and rerun.");
-                                            EPT.UpdateTestResult(TestResult.NotRun);
+                                            EPT.UpdateTestResult(TestResult.NOT_RUN);
                                             qITest.AddTest(EPT, true);                                           
                                         }
                                         
@@ -488,27 +488,27 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                     else
                                     {
                                         ppReq280F.UpdateTestDesc("Tester failed to initiate Request_PP_SET.");
-                                        ppReq280F.UpdateTestResult(TestResult.NotRun);
+                                        ppReq280F.UpdateTestResult(TestResult.NOT_RUN);
                                         qITest.AddTest(ppReq280F, true);
                                     }                                    
                                 }
                                 else
                                 {
-                                    ppReq280D.UpdateTestResult(TestResult.NotRun);
+                                    ppReq280D.UpdateTestResult(TestResult.NOT_RUN);
                                     ppReq280D.UpdateTestDesc("Tester failed to send Request_PP_ID packet, verify the setup and rerun.");
                                     qITest.AddTest(ppReq280D, true);
                                 }                               
                             }
                             else
                             {
-                                load500mA.UpdateTestResult(TestResult.NotRun);
+                                load500mA.UpdateTestResult(TestResult.NOT_RUN);
                                 load500mA.UpdateTestDesc("Tester failed to apply 500mA load current, Verify the setup and rerun.");
                                 qITest.AddTest(load500mA, true);
                             }
                         }
                         else
                         {
-                            load250mA.UpdateTestResult(TestResult.NotRun);
+                            load250mA.UpdateTestResult(TestResult.NOT_RUN);
                             load250mA.UpdateTestDesc("Tester failed to apply 250mA load current, Verify the setup and rerun.");
                             qITest.AddTest(load250mA, true);
                         }
@@ -517,7 +517,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                 else
                 {
                     PPSETVR.UpdateTestDesc("Request_PPSET message was not found, Verify the setup and rerun.");
-                    PPSETVR.UpdateTestResult(TestResult.NotRun);
+                    PPSETVR.UpdateTestResult(TestResult.NOT_RUN);
                     qITest.AddTest(PPSETVR, true);
                 }
             }

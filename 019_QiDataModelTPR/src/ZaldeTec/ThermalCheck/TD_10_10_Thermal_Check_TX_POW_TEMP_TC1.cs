@@ -215,7 +215,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                 // ERROR and no sub-results.
                 if (IsFailedDuetoChipSign)
                 {
-                    qITest.UpdateTestResult(TestResult.ERROR);
+                    qITest.UpdateTestResult(TestResult.Error);
                     qITest.UpdateTestDesc("Chip Signature in the Authentication sequence is Not Valid.", -1);
 
                     return validationstatus;
@@ -373,7 +373,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                         }
                                         else
                                         {
-                                            testCase3.UpdateTestResult(TestResult.ERROR);
+                                            testCase3.UpdateTestResult(TestResult.Error);
                                             testCase3.UpdateTestDesc("Tester failed to send 10 consequent control error packets between 250mA and 500mA", -1);
                                             qITest.AddTest(testCase3);
                                         }
@@ -398,7 +398,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                             }
                                             else
                                             {
-                                                testCase5.UpdateTestResult(TestResult.ERROR);
+                                                testCase5.UpdateTestResult(TestResult.Error);
                                                 testCase5.UpdateTestDesc("Tester failed to send 10 consequent control error packets before sending Request_PP_TX", -1);
                                                 qITest.AddTest(testCase5);
                                             }
@@ -422,14 +422,14 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                             else
                                             {
                                                 testCase7.UpdateTestDesc("Response message for Request_PP_TX was not found.");
-                                                testCase7.UpdateTestResult(TestResult.ERROR);
+                                                testCase7.UpdateTestResult(TestResult.Error);
                                                 qITest.AddTest(testCase7);
                                             }
 
                                         }
                                         else
                                         {
-                                            testCase6.UpdateTestResult(TestResult.ERROR);
+                                            testCase6.UpdateTestResult(TestResult.Error);
                                             testCase6.UpdateTestDesc("Tester failed to Request_PP_TX packet, verify the setup and rerun.", -1);
                                             qITest.AddTest(testCase6);
                                         }
@@ -454,7 +454,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                             }
                                             else
                                             {
-                                                testCase8.UpdateTestResult(TestResult.ERROR);
+                                                testCase8.UpdateTestResult(TestResult.Error);
                                                 testCase8.UpdateTestDesc("Tester failed to send 10 consequent control error packets inbetween Proprietary packets", -1);
                                                 qITest.AddTest(testCase8);
                                             }
@@ -473,7 +473,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                             else
                                             {
                                                 testCase10.UpdateTestDesc("Response message PP_ID was not found");
-                                                testCase10.UpdateTestResult(TestResult.ERROR);
+                                                testCase10.UpdateTestResult(TestResult.Error);
                                                 qITest.AddTest(testCase10);
                                             }
 
@@ -499,7 +499,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                             }
                                             else
                                             {
-                                                testCase17.UpdateTestResult(TestResult.ERROR);
+                                                testCase17.UpdateTestResult(TestResult.Error);
                                                 testCase17.UpdateTestDesc("Authentication Signature was not found, Verify the setup and rerun");
                                                 qITest.AddTest(testCase17);
                                             }
@@ -540,7 +540,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                             }
                                             else
                                             {
-                                                testCase16.UpdateTestResult(TestResult.ERROR);
+                                                testCase16.UpdateTestResult(TestResult.Error);
                                                 testCase16.UpdateTestDesc("Key Response is not found in protocol, Verify setup and rerun.");
                                                 qITest.AddTest(testCase16);
                                             }
@@ -620,7 +620,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                                             else
                                                             {
                                                                 testCase15.UpdateTestDesc("Tester failed to apply 1300mA load current, verify the setup and rerun.", -1);
-                                                                testCase15.UpdateTestResult(TestResult.ERROR);
+                                                                testCase15.UpdateTestResult(TestResult.Error);
                                                                 qITest.AddTest(testCase15);
                                                             }
 
@@ -629,13 +629,13 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                                         else
                                                         {
                                                             testCase14.UpdateTestDesc("Tester failed to apply 700mA load current, verify the setup and rerun.", -1);
-                                                            testCase14.UpdateTestResult(TestResult.ERROR);
+                                                            testCase14.UpdateTestResult(TestResult.Error);
                                                             qITest.AddTest(testCase14);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        testCase13.UpdateTestResult(TestResult.ERROR);
+                                                        testCase13.UpdateTestResult(TestResult.Error);
                                                         testCase13.UpdateTestDesc("TPR voltage is not regulated to 11V, verify the setup and rerun.", -1);
                                                         qITest.AddTest(testCase13);
                                                     }
@@ -644,14 +644,14 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                                 else
                                                 {
                                                     testCase12.UpdateTestDesc("Response message PP_SET not found.", -1);
-                                                    testCase12.UpdateTestResult(TestResult.ERROR);
+                                                    testCase12.UpdateTestResult(TestResult.Error);
                                                     qITest.AddTest(testCase12);
                                                 }
                                             }
                                             else
                                             {
                                                 testCase11.UpdateTestDesc("Tester failed to initiate Request_PP_SET.", -1);
-                                                testCase11.UpdateTestResult(TestResult.ERROR);
+                                                testCase11.UpdateTestResult(TestResult.Error);
                                                 qITest.AddTest(testCase11);
                                             }
 
@@ -660,7 +660,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                         }
                                         else
                                         {
-                                            testCase9.UpdateTestResult(TestResult.ERROR);
+                                            testCase9.UpdateTestResult(TestResult.Error);
                                             testCase9.UpdateTestDesc("Tester failed to send Request_PP_ID packet, verify the setup and rerun.", -1);
                                             qITest.AddTest(testCase9);
                                         }
@@ -668,7 +668,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                     }
                                     else
                                     {
-                                        testCase4.UpdateTestResult(TestResult.ERROR);
+                                        testCase4.UpdateTestResult(TestResult.Error);
                                         testCase4.UpdateTestDesc("Tester failed to apply 500mA load current, Verify the setup and rerun.", -1);
                                         qITest.AddTest(testCase4);
                                     }
@@ -676,7 +676,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                 }
                                 else
                                 {
-                                    testCase2.UpdateTestResult(TestResult.ERROR);
+                                    testCase2.UpdateTestResult(TestResult.Error);
                                     testCase2.UpdateTestDesc("Tester failed to apply 250mA load current, Verify the setup and rerun.", -1);
                                     qITest.AddTest(testCase2);
                                 }
@@ -688,13 +688,13 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                             // Reaching this branch means no phase contains Request_PP_SET, so only
                             // the voltage sub-result is reported as ERROR.
                             testCase1.UpdateTestDesc("Request_PPSET message was not found, Verify the setup and rerun.");
-                            testCase1.UpdateTestResult(TestResult.ERROR);
+                            testCase1.UpdateTestResult(TestResult.Error);
                             qITest.AddTest(testCase1);
                         }
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.ERROR);
+                        qITest.UpdateTestResult(TestResult.Error);
                         qITest.UpdateTestDesc("BSUT failed to maintain Power Transfer phase for 1 hour, verify setup and re-run", -1);
                     }
                     #endregion Start Validation
@@ -704,7 +704,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.ERROR);
+                    qITest.UpdateTestResult(TestResult.Error);
                     qITest.UpdateTestDesc("Could not capture complete meassages, verify setup and re-run", -1);
                 }
                 #endregion Start Validation

@@ -72,7 +72,7 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
                         var retMsgs = ObjComm.objhelper.GetQImsgSequencefromList(lstextbitSettled, collectSingleMsgtypefromlist, out missingmsgtypes, 0, false);
                         if (retMsgs.Count > 1)
                         {
-                            testPkt.UpdateTestResult(TestResult.Pass);
+                            testPkt.UpdateTestResult(TestResult.PASS);
                             // The index and timing come from the XID packet at position 1, not
                             // from the ID packet.
                             ModuleHelperTPT.Map_TestResult_Index_Timing(testPkt, retMsgs[1].GlobalPktIndex, retMsgs[1].dStartTime, retMsgs[1].dStopTime);
@@ -94,7 +94,7 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
                         else
                         {
                             testPkt.UpdateTestDesc("TPT didn't logged XID packet after ID/x packet");
-                            testPkt.UpdateTestResult(TestResult.Fail);
+                            testPkt.UpdateTestResult(TestResult.FAIL);
                         }
                         testobj.AddTest(testPkt, updateTestRes: true);
                     }
@@ -128,12 +128,12 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
                     int ByteVal = xidData.iMsgElements.Find(x => x.ByteIndex == ByteInd.B0).ParamValue;
                     if (ByteVal == 254)
                     {
-                        testPkt.UpdateTestResult(TestResult.Fail);
+                        testPkt.UpdateTestResult(TestResult.FAIL);
                         testPkt.UpdateTestDesc("Byte B0 of the received XID data packet contains the value 0xFE");
                     }
                     else
                     {
-                        testPkt.UpdateTestResult(TestResult.Pass);
+                        testPkt.UpdateTestResult(TestResult.PASS);
                         testPkt.UpdateTestDesc("Byte B0 of the received XID data packet does not contain the value 0xFE");
                     }
                     // B0 is recorded as a measurement whether the check passed or failed, and is

@@ -310,7 +310,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases
                                         // A NotApplicable result from the helper overrides
                                         // whatever validation produced, and it also applies to
                                         // every remaining sibling.
-                                        if (MPP_Helper.AddTionalQITestResult.TestResult == TestResult.NotApplicable)
+                                        if (MPP_Helper.AddTionalQITestResult.TestResult == TestResult.NA)
                                         {
                                             testObj.TestResultObject.TestResult = MPP_Helper.AddTionalQITestResult.TestResult;
                                             testObj.TestResultObject.TestDesc = MPP_Helper.AddTionalQITestResult.TestDesc;
@@ -467,7 +467,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases
 
                         // A NotApplicable helper result is attached to this sibling as an extra
                         // test entry.
-                        if (MPP_Helper.AddTionalQITestResult.TestResult == TestResult.NotApplicable)
+                        if (MPP_Helper.AddTionalQITestResult.TestResult == TestResult.NA)
                         {
                             randTestCase.TestResultObject.AddTest(MPP_Helper.AddTionalQITestResult);
                         }
@@ -502,7 +502,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases
                         testCaseNew.testCase = randTestCase;
                         testCaseNew.testCase.groupingFolderName = testObj.groupingFolderName;
 
-                        if (MPP_Helper.AddTionalQITestResult.TestResult == TestResult.NotApplicable)
+                        if (MPP_Helper.AddTionalQITestResult.TestResult == TestResult.NA)
                         {
                             randTestCase.TestResultObject.TestResult = MPP_Helper.AddTionalQITestResult.TestResult;
                             randTestCase.TestResultObject.TestDesc = MPP_Helper.AddTionalQITestResult.TestDesc;

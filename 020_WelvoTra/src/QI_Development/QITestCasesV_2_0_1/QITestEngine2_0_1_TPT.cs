@@ -83,7 +83,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1
                                         //update Result obj
                                         CommonHelper.TestStartTime = DateTime.Now;
                                         CommonHelper.TestStopTime = DateTime.Now;
-                                        testObjFirstSelTC.TestResultObject.TestResult = TestResult.ERROR;
+                                        testObjFirstSelTC.TestResultObject.TestResult = TestResult.Error;
                                         testObjFirstSelTC.TestResultObject.UpdateTestDesc(string.Format("Optimum Coil Data was not updated for {0} coil", testObjFirstSelTC.TestResultObject.TestCoilType), -1);
                                         ObjCommunication.DebugLogging(testObjFirstSelTC.DisplayName, false, DateTime.Now.ToLongTimeString(), testObjFirstSelTC, null);
                                         break;
@@ -235,7 +235,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1
                                     }
                                     else
                                     {
-                                        testObjFirstSelTC.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                                        testObjFirstSelTC.TestResultObject.UpdateTestResult(TestResult.Error);
                                         testObjFirstSelTC.TestResultObject.UpdateTestDesc("Encountered an error while executing optimum coil positioning" +
                                                "\nPlease stop the test execution and re-run after completing optimum coil position.");
                                     }
@@ -245,7 +245,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1
                                 }
                                 else
                                 {
-                                    testObjFirstSelTC.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                                    testObjFirstSelTC.TestResultObject.UpdateTestResult(TestResult.Error);
                                     testObjFirstSelTC.TestResultObject.UpdateTestDesc("Test case is not supported for :" + TestCaseSupportedPlatform.ToString() + " Power Profile");
                                 }
 
@@ -259,7 +259,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1
                                 // case marks it ERROR before the loop ends.
                                 if (CommonHelper.ForceStoptestCase)
                                 {
-                                    testObjFirstSelTC.TestResultObject.TestResult = TestResult.ERROR;
+                                    testObjFirstSelTC.TestResultObject.TestResult = TestResult.Error;
                                     break;
                                 }
                             }

@@ -116,7 +116,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles
 
                                     // A NotApplicable result from the helper overrides the
                                     // validation and applies to the remaining sub-conditions.
-                                    if (MPP_Helper.AddTionalQITestResult.TestResult == TestResult.NotApplicable)
+                                    if (MPP_Helper.AddTionalQITestResult.TestResult == TestResult.NA)
                                     {
                                         testObj.TestResultObject.TestResult = MPP_Helper.AddTionalQITestResult.TestResult;
                                         testObj.TestResultObject.TestDesc = MPP_Helper.AddTionalQITestResult.TestDesc;

@@ -268,7 +268,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles
                             {
                                 // Reached when the profile is unsupported or optimum coil data is
                                 // missing and OCP is not being ignored.
-                                testObjFirstSelTC.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                                testObjFirstSelTC.TestResultObject.UpdateTestResult(TestResult.Error);
                                 testObjFirstSelTC.TestResultObject.UpdateTestDesc("Encountered an error while executing optimum coil positioning"
                                     + "\nPlease stop the test execution and re-run after completing optimum coil position.");
                             }
@@ -289,7 +289,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles
                                 // assignment never runs; a forced stop still ends the loop after
                                 // the current test.
                                 if (testObjFirstSelTC.TestExecutionStatus != TestRunningStatus.COMPLETED)
-                                    testObjFirstSelTC.TestResultObject.TestResult = TestResult.ERROR;
+                                    testObjFirstSelTC.TestResultObject.TestResult = TestResult.Error;
                                 break;
                             }
                         }
@@ -373,7 +373,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles
                 {
                     CommonHelper.TestStartTime = DateTime.Now;
                     CommonHelper.TestStopTime = DateTime.Now;
-                    testObjFirstSelTC.TestResultObject.TestResult = TestResult.ERROR;
+                    testObjFirstSelTC.TestResultObject.TestResult = TestResult.Error;
                     testObjFirstSelTC.TestResultObject.UpdateTestDesc($"Optimum Coil Data was not updated for {testObjFirstSelTC.TestResultObject.TestCoilType} coil");
                     ObjCommunication.DebugLogging(testObjFirstSelTC.DisplayName, false,
                         DateTime.Now.ToLongTimeString(), testObjFirstSelTC);

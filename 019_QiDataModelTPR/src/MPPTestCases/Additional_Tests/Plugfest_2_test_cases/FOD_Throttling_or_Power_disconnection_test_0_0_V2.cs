@@ -211,19 +211,19 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                             }
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.INVALID);
+                                testobj.UpdateTestResult(TestResult.Invalid);
                                 testobj.UpdateTestDesc("PRECT data was not found in PLA packet, verify sequence and rerun");
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.INVALID);
+                            testobj.UpdateTestResult(TestResult.Invalid);
                             testobj.UpdateTestDesc("PLA packet after final load was not found, verify setup and rerun");
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.INVALID);
+                        testobj.UpdateTestResult(TestResult.Invalid);
                         testobj.UpdateTestDesc("Final max load was not found, verify setup and rerun");
                     }
 
@@ -345,13 +345,13 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.INVALID);
+                        testobj.UpdateTestResult(TestResult.Invalid);
                         testobj.UpdateTestDesc("offset not found, verify setup and rerun");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.INVALID);
+                    testobj.UpdateTestResult(TestResult.Invalid);
                     testobj.UpdateTestDesc("360kHz PTphase sequence was not found, verify setup and rerun");
                 }
                 Update_Plugfest2Fields_NA();
@@ -393,7 +393,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     else
                     {
                         IsPLAresponseFound = false;
-                        testobj.UpdateTestResult(TestResult.INVALID);
+                        testobj.UpdateTestResult(TestResult.Invalid);
                         testobj.UpdateTestDesc("Response message was not found for PLA packet at " + StaticHelpers.FormatTime(PLAmsg.dStartTime, Units.MilliSeconds) + ", verify sequence and rerun");
                         break;
                     }
@@ -429,7 +429,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     else
                     {
                         IsXCEresponseFound = false;
-                        testobj.UpdateTestResult(TestResult.INVALID);
+                        testobj.UpdateTestResult(TestResult.Invalid);
                         testobj.UpdateTestDesc("Response message was not found for XCE packet at " + StaticHelpers.FormatTime(XCEmsg.dStartTime, Units.MilliSeconds) + ", verify sequence and rerun");
                         break;
                     }

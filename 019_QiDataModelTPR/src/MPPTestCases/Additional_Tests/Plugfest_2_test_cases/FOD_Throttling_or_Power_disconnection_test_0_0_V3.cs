@@ -172,7 +172,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                             // The result is set to Passed once the value exists. The range check
                             // below records PASS or FAIL only in the report field and does not
                             // change this result.
-                            testobj.UpdateTestResult(TestResult.Passed);
+                            testobj.UpdateTestResult(TestResult.PASS);
                             if (msgElment_RPP_Max.DecodedVal >= min_RPP_Value && msgElment_RPP_Max.DecodedVal <= max_RPP_Value)
                             {
                                 // A guaranteed power other than 5, 10 or 15 writes no RPP field
@@ -251,37 +251,37 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                         if (QIHelper.mppFODOffset == 116 && QIHelper.mppGuranteedPower == 5)
                         {
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Test_Detach_FOD_Throttling_116_5W, "N" + passsR);
-                            testobj.UpdateTestResult(TestResult.Passed);
+                            testobj.UpdateTestResult(TestResult.PASS);
                         }
                         else if (QIHelper.mppFODOffset == 116 && QIHelper.mppGuranteedPower == 10)
                         {
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Test_Detach_FOD_Throttling_116_10W, "N" + passsR);
-                            testobj.UpdateTestResult(TestResult.Passed);
+                            testobj.UpdateTestResult(TestResult.PASS);
                         }
                         else if (QIHelper.mppFODOffset == 148 && QIHelper.mppGuranteedPower == 15)
                         {
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Test_Detach_FOD_Throttling_148_15W, "N" + passsR);
-                            testobj.UpdateTestResult(TestResult.Passed);
+                            testobj.UpdateTestResult(TestResult.PASS);
                         }
                         else if (QIHelper.mppFODOffset == 414 && QIHelper.mppGuranteedPower == 5)
                         {
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Test_Detach_FOD_Throttling_414_5W, "N" + failresult);
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                         }
                         else if (QIHelper.mppFODOffset == 414 && QIHelper.mppGuranteedPower == 10)
                         {
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Test_Detach_FOD_Throttling_414_10W, "N" + failresult);
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                         }
                         else if (QIHelper.mppFODOffset == 622 && QIHelper.mppGuranteedPower == 10)
                         {
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Test_Detach_FOD_Throttling_622_10W, "N" + failresult);
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                         }
                         else if (QIHelper.mppFODOffset == 622 && QIHelper.mppGuranteedPower == 15)
                         {
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Test_Detach_FOD_Throttling_622_15W, "N" + failresult);
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                         }
                         testobj.UpdateTestDesc("Detach or NAK response for PLAX packet was not observed for the offset value " + QIHelper.mppFODOffset + "mW");
 
@@ -292,37 +292,37 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                         if (QIHelper.mppFODOffset == 116 && QIHelper.mppGuranteedPower == 5)
                         {
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Test_Detach_FOD_Throttling_116_5W, "Y" + failresult);
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                         }
                         else if (QIHelper.mppFODOffset == 116 && QIHelper.mppGuranteedPower == 10)
                         {
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Test_Detach_FOD_Throttling_116_10W, "Y" + failresult);
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                         }
                         else if (QIHelper.mppFODOffset == 148 && QIHelper.mppGuranteedPower == 15)
                         {
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Test_Detach_FOD_Throttling_148_15W, "Y" + failresult);
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                         }
                         else if (QIHelper.mppFODOffset == 414 && QIHelper.mppGuranteedPower == 5)
                         {
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Test_Detach_FOD_Throttling_414_5W, "Y" + passsR);
-                            testobj.UpdateTestResult(TestResult.Passed);
+                            testobj.UpdateTestResult(TestResult.PASS);
                         }
                         else if (QIHelper.mppFODOffset == 414 && QIHelper.mppGuranteedPower == 10)
                         {
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Test_Detach_FOD_Throttling_414_10W, "Y" + passsR);
-                            testobj.UpdateTestResult(TestResult.Passed);
+                            testobj.UpdateTestResult(TestResult.PASS);
                         }
                         else if (QIHelper.mppFODOffset == 622 && QIHelper.mppGuranteedPower == 10)
                         {
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Test_Detach_FOD_Throttling_622_10W, "Y" + passsR);
-                            testobj.UpdateTestResult(TestResult.Passed);
+                            testobj.UpdateTestResult(TestResult.PASS);
                         }
                         else if (QIHelper.mppFODOffset == 622 && QIHelper.mppGuranteedPower == 15)
                         {
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Test_Detach_FOD_Throttling_622_15W, "Y" + passsR);
-                            testobj.UpdateTestResult(TestResult.Passed);
+                            testobj.UpdateTestResult(TestResult.PASS);
                         }
                         testobj.UpdateTestDesc("Detach or NAK response for PLAX packet was observed for the offset value " + QIHelper.mppFODOffset + "mW");
                       }

@@ -174,17 +174,17 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                             }
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.ERROR); testobj.UpdateTestDesc("PRECT data was not found in PLA packet, verify sequence and rerun");
+                                testobj.UpdateTestResult(TestResult.Error); testobj.UpdateTestDesc("PRECT data was not found in PLA packet, verify sequence and rerun");
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ERROR); testobj.UpdateTestDesc("PLA packet after final load was not found, verify setup and rerun");
+                            testobj.UpdateTestResult(TestResult.Error); testobj.UpdateTestDesc("PLA packet after final load was not found, verify setup and rerun");
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ERROR); testobj.UpdateTestDesc("Final max load was not found, verify setup and rerun");
+                        testobj.UpdateTestResult(TestResult.Error); testobj.UpdateTestDesc("Final max load was not found, verify setup and rerun");
                     }
 
 
@@ -334,7 +334,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     }
                     else
                     {
-                            testobj.UpdateTestResult(TestResult.ERROR);
+                            testobj.UpdateTestResult(TestResult.Error);
                             testobj.UpdateTestDesc("offset not found, verify setup and rerun");
                     }
                   
@@ -342,7 +342,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                 }
                else
                 {
-                    testobj.UpdateTestResult(TestResult.ERROR);
+                    testobj.UpdateTestResult(TestResult.Error);
                     testobj.UpdateTestDesc("360kHz PTphase sequence was not found, verify setup and rerun");
                 }
                 // This runs after every branch that does not throw, so fields this test does not
@@ -389,7 +389,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                         // A PLA without any reply is a sequence error rather than a device
                         // failure. The test is marked ERROR and the packet's time is logged.
                         IsPLAresponseFound = false;
-                        testobj.UpdateTestResult(TestResult.ERROR);
+                        testobj.UpdateTestResult(TestResult.Error);
                         testobj.UpdateTestDesc("Response message was not found for PLA packet at " + StaticHelpers.FormatTime(qiMsg_PLA.dStartTime, Units.FmtIEC) + ", verify sequence and rerun");
                         break;
                     }
@@ -429,7 +429,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     else
                     {
                         IsXCEresponseFound = false;
-                        testobj.UpdateTestResult(TestResult.ERROR);
+                        testobj.UpdateTestResult(TestResult.Error);
                         testobj.UpdateTestDesc("Response message was not found for XCE packet at " + StaticHelpers.FormatTime(qiMsg_XCE.dStartTime, Units.FmtIEC) + ", verify sequence and rerun");
                         break;
                     }

@@ -160,7 +160,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                             {
                                 // The result is set before the range check, and the range outcome
                                 // is carried only in the report field.
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 // Both bounds are inclusive, so with 10W guaranteed a reading of
                                 // exactly 11.0W is recorded as PASS.
                                 if (FinalPRECT_ele.DecodedVal >= min && FinalPRECT_ele.DecodedVal <= max)
@@ -258,38 +258,38 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                             if (QIHelper.mppFODOffset == 116 && QIHelper.mppGuranteedPower == 5)
                             {
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Unexpect116mW_5, "N" + sPass);
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                             }
                             else if (QIHelper.mppFODOffset == 116 && QIHelper.mppGuranteedPower == 10)
                             {
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Unexpect116mW_10, "N" + sPass);
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                             }
                             else if (QIHelper.mppFODOffset == 148 && QIHelper.mppGuranteedPower == 15)
                             {
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Unexpect148mW_15, "N" + sPass);
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                             }
                             
                             else if (QIHelper.mppFODOffset == 414 && QIHelper.mppGuranteedPower == 5)
                             {
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Unexpect414mW_5, "N" + sFail);
-                                testobj.UpdateTestResult(TestResult.Fail);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                             }
                             else if (QIHelper.mppFODOffset == 414 && QIHelper.mppGuranteedPower == 10)
                             {
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Unexpect414mW_10, "N" + sFail);
-                                testobj.UpdateTestResult(TestResult.Fail);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                             }
                             else if (QIHelper.mppFODOffset == 622 && QIHelper.mppGuranteedPower == 10)
                             {
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Unexpect622mW_10, "N" + sFail);
-                                testobj.UpdateTestResult(TestResult.Fail);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                             }
                             else if (QIHelper.mppFODOffset == 622 && QIHelper.mppGuranteedPower == 15)
                             {
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Unexpect622mW_15, "N" + sFail);
-                                testobj.UpdateTestResult(TestResult.Fail);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                             }
 
                             // The description is set even when no offset and power pair matched
@@ -304,38 +304,38 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                             if (QIHelper.mppFODOffset == 116 && QIHelper.mppGuranteedPower == 5)
                             {
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Unexpect116mW_5, "Y" + sFail);
-                                testobj.UpdateTestResult(TestResult.Fail);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                             }
                             else if (QIHelper.mppFODOffset == 116 && QIHelper.mppGuranteedPower == 10)
                             {
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Unexpect116mW_10, "Y" + sFail);
-                                testobj.UpdateTestResult(TestResult.Fail);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                             }
                             else if (QIHelper.mppFODOffset == 148 && QIHelper.mppGuranteedPower == 15)
                             {
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Unexpect148mW_15, "Y" + sFail);
-                                testobj.UpdateTestResult(TestResult.Fail);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                             }
                             
                             else if (QIHelper.mppFODOffset == 414 && QIHelper.mppGuranteedPower == 5)
                             {
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Unexpect414mW_5, "Y" + sPass);
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                             }
                             else if (QIHelper.mppFODOffset == 414 && QIHelper.mppGuranteedPower == 10)
                             {
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Unexpect414mW_10, "Y" + sPass);
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                             }
                             else if (QIHelper.mppFODOffset == 622 && QIHelper.mppGuranteedPower == 10)
                             {
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Unexpect622mW_10, "Y" + sPass);
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                             }
                             else if (QIHelper.mppFODOffset == 622 && QIHelper.mppGuranteedPower == 15)
                             {
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Unexpect622mW_15, "Y" + sPass);
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                             }
 
                             testobj.UpdateTestDesc($"Detach or NAK response for PLAX packet was observed for the offset value {QIHelper.mppFODOffset}mW");

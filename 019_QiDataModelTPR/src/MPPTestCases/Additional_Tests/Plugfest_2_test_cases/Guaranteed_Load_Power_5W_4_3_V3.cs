@@ -150,25 +150,25 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                             }
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.Failed);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                                 testobj.UpdateTestDesc("PRECT data was not found in PLA packet, verify sequence and rerun");
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("PLA packet after final load was not found, verify setup and rerun");
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Final max load was not found, verify setup and rerun");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Failed);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("360kHz PTphase sequence was not found, verify setup and rerun");
                 }
             }
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                         // A missing response fails the whole test at once. A non-ACK response only
                         // records FAIL in the report and leaves the result unchanged.
                         IsPLAresponseFound = false;
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Response message was not found for PLA packet at " + StaticHelpers.FormatTime(PLAmsg.dStartTime) + ", verify sequence and rerun");
                         break;
                     }
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     else
                     {
                         IsXCEresponseFound = false;
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("Response message was not found for XCE packet at " + StaticHelpers.FormatTime(XCEmsg.dStartTime) + ", verify sequence and rerun");
                         break;
                     }

@@ -129,7 +129,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
                                 QIPhaseControl fullPTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Full_Power, eptPTPhase.index, 0, MsgType.ept, 0);
                                 if (fullPTPhase != null)
                                 {
-                                    testobj.UpdateTestResult(TestResult.Pass);
+                                    testobj.UpdateTestResult(TestResult.PASS);
                                     testobj.UpdateTestDesc("Restricted to Full mode transition was completed");
                                     // The report value is a Y or N flag followed by a comma and
                                     // the verdict, for example "Y,Pass".

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
                                 {
                                     // Unlike the other outcomes, a pass sets no description, so
                                     // any earlier description stays in place.
-                                    testobj.UpdateTestResult(TestResult.Pass);
+                                    testobj.UpdateTestResult(TestResult.PASS);
                                     QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.RestrictedtoFullMode_withoutInterupt, "Y" + pass);
                                 }
                                 else

@@ -104,7 +104,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages. Verify setup and rerun.");
             }
             return functionReturnValue;
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(ts1, id_pkt, 2, 0, -1, 1, -1, -1);
                     else
                     {
-                        ts1.UpdateTestResult(TestResult.TestError);
+                        ts1.UpdateTestResult(TestResult.Error);
                         ts1.UpdateTestDesc($"Identification packet was not found. Verify setup and rerun.");
                     }
                     testobj.AddTest(ts1, true);
@@ -152,21 +152,21 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         {
                             var Cx = nextPhase.qIMsgs.Find(x => x.msgType == MsgType.Uro);
                             //validate
-                            ts3.UpdateTestResult( TestResult.Passed);
+                            ts3.UpdateTestResult( TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts3, Cx, $"Uro dropped below 200mV (pk-pk) at " + StaticHelpers.FormatTime(Cx.dStartTime) + ".");
                             ObjComm.obj_MPPhelper.LogCoilChnlData(Cx.dStartTime, Cx.dStopTime, "");
                         }
                         else
                         {
                             // No following power phase counts as Failed rather than TestError.
-                            ts3.UpdateTestResult(TestResult.Failed);
+                            ts3.UpdateTestResult(TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts3, XID_Pkt, "BSUT did not remove the power signal after setting the restricted bit to 1.");
                         }
                         testobj.AddTest(ts3, true);
                     }
                     else
                     {
-                        ts2.UpdateTestResult(TestResult.TestError);
+                        ts2.UpdateTestResult(TestResult.Error);
                         ts2.UpdateTestDesc($"XID packet was not found. Verify setup and rerun.");
                         testobj.AddTest(ts2, true);
                     }
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                 }
                 else
                 {
-                    ts1.UpdateTestResult(TestResult.TestError);
+                    ts1.UpdateTestResult(TestResult.Error);
                     ts1.UpdateTestDesc($"Identification packet was not found. Verify setup and rerun.");
                     testobj.AddTest(ts1, true);
                 }

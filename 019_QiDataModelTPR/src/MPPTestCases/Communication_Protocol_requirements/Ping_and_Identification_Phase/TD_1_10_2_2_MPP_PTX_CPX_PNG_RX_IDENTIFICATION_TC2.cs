@@ -106,7 +106,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages. Verify the setup and rerun.");
             }
             return functionReturnValue;
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                     // Runs on the XID even when the lookup returns null; the helper has to leave
                     // ts1 short of Passed for the chain to stop.
                     ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(ts1, XID, 254, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
-                    if (ts1.TestResult == TestResult.Passed)
+                    if (ts1.TestResult == TestResult.PASS)
                     {
                         // The second ID phase is searched from the first one's index, so only a
                         // later identification phase matches.
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                                 ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(ts1, idphase, 2, 0, -1, 1, -1, -1);
                             else
                             {
-                                ts1.UpdateTestResult(TestResult.TestError);
+                                ts1.UpdateTestResult(TestResult.Error);
                                 ts1.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.");
                             }
                             testobj.AddTest(ts1, true);
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(ts2, prop_xid, 254, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
                             else
                             {
-                                ts2.UpdateTestResult(TestResult.TestError);
+                                ts2.UpdateTestResult(TestResult.Error);
                                 ts2.UpdateTestDesc("XID packet was not sent. Verify setup and rerun.");
                             }
                             testobj.AddTest(ts2, true);
@@ -174,27 +174,27 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                                 // transmitter left restricted mode.
                                 if (fskack == null)
                                 {
-                                    ts3.UpdateTestResult(TestResult.Passed);
+                                    ts3.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts3, cfg, "");
                                     testobj.AddTest(ts3, true);
                                 }
                                 else
                                 {
-                                    ts3.UpdateTestResult(TestResult.Failed);
+                                    ts3.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts3, fskack, $"FSK MPP pattern received after the CFG packet.");
                                     testobj.AddTest(ts3, true);
                                 }
                             }
                             else
                             {
-                                ts3.UpdateTestResult(TestResult.TestError);
+                                ts3.UpdateTestResult(TestResult.Error);
                                 ts3.UpdateTestDesc("Configuration packet was not sent. Verify setup and rerun.");
                                 testobj.AddTest(ts3, true);
                             }
                         }
                         else
                         {
-                            ts1.UpdateTestResult(TestResult.TestError);
+                            ts1.UpdateTestResult(TestResult.Error);
                             ts1.UpdateTestDesc("Identification phase was not found at 360kHz operating frequency. Verify setup and rerun.");
                             testobj.AddTest(ts1, true);
                         }
@@ -204,14 +204,14 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         // A failing first XID check is reported as TestError, because the setup
                         // did not produce the restricted bit.
                         ts1.UpdateTestDesc("128kHz sequence restricted bit was not set to 1 in the XID packet. Verify setup and rerun.");
-                        ts1.UpdateTestResult(TestResult.TestError);
+                        ts1.UpdateTestResult(TestResult.Error);
                         testobj.AddTest(ts1, true);
                     }
                 }
                 else
                 {
                     ts1.UpdateTestDesc("Identification phase was not found at 128kHz operating frequency. Verify setup and rerun.");
-                    ts1.UpdateTestResult(TestResult.TestError);
+                    ts1.UpdateTestResult(TestResult.Error);
                     testobj.AddTest(ts1, true);
                 }
             }

@@ -155,7 +155,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         // scenario needs an identification phase without XID.
                         if(XID == null)
                         {
-                            ID_Res.UpdateTestResult(TestResult.PASSED);
+                            ID_Res.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ID_Res, ID);
 
                             // The detach phase must be the entry at exactly the next index. A
@@ -178,9 +178,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                                     // Limit is in seconds: at least 0.05, so 50 ms, passes. For
                                     // example, 0.0498 fails and is reported as 49.8 ms.
                                     if (tnopower >= 0.05)
-                                        InsufficientPower_Res.UpdateTestResult(TestResult.PASSED);
+                                        InsufficientPower_Res.UpdateTestResult(TestResult.PASS);
                                     else
-                                        InsufficientPower_Res.UpdateTestResult(TestResult.FAILED);
+                                        InsufficientPower_Res.UpdateTestResult(TestResult.FAIL);
 
                                     // Converted to milliseconds only for the report text, after
                                     // the pass or fail decision is made.

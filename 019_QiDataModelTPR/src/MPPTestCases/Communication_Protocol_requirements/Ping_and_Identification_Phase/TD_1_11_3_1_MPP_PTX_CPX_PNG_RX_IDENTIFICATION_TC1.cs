@@ -145,7 +145,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         QIMsg findnextmsg = QiPktData.qIMsgs.Find(x => (x.iMsgInd == (msg_XID.iMsgInd + 1)));
                         if (findnextmsg != null && findnextmsg.msgType == MsgType.QI_RemovedPowerSignal)
                         {
-                            gqiChild3.UpdateTestResult(TestResult.Pass);
+                            gqiChild3.UpdateTestResult(TestResult.PASS);
 
                             // No space separates "at" from the formatted time in this text.
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gqiChild3, findnextmsg, "BSUT removed power signal at" +
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         }
                         else
                         {
-                            gqiChild3.UpdateTestResult(TestResult.Fail);
+                            gqiChild3.UpdateTestResult(TestResult.FAIL);
                             gqiChild3.UpdateTestDesc("BSUT failed to remove Power signal after setting restricted bit set to 1.");
                             testobj.AddTest(gqiChild3);
                         }

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         , -1, -1, -1, -1, -1, -1);
                     // Everything after this depends on the first XID having passed; otherwise
                     // child 1 is reported as Error with no further children.
-                    if (gqiChild1.TestResult == TestResult.Pass)
+                    if (gqiChild1.TestResult == TestResult.PASS)
                     {
                         // The search starts from the found phase's index so the later
                         // identification sequence is taken, not the first one again.
@@ -161,12 +161,12 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                                         Phase_Type.MultiCommTransport, 0, 0, MsgType.QI_MPP_Indication);
                                     if (MPPPhase != null)
                                     {
-                                        gqiChild3.UpdateTestResult(TestResult.Pass);
+                                        gqiChild3.UpdateTestResult(TestResult.PASS);
                                         gqiChild3.UpdateTestDesc("MPP Restricted Mode was found");
                                     }
                                     else
                                     {
-                                        gqiChild3.UpdateTestResult(TestResult.Fail);
+                                        gqiChild3.UpdateTestResult(TestResult.FAIL);
                                         gqiChild3.UpdateTestDesc("MPP Restricted Mode was not found");
                                     }
                                     testobj.AddTest(gqiChild3);
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                                 {
                                     // Receiving the MPP pattern after the configuration means
                                     // restricted mode was not respected, so this is a Fail.
-                                    gqiChild3.UpdateTestResult(TestResult.Fail);
+                                    gqiChild3.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gqiChild3, MPPFSKReply, "FSK MPP Pattern received after CFG Packet");
                                     testobj.AddTest(gqiChild3);
                                 }

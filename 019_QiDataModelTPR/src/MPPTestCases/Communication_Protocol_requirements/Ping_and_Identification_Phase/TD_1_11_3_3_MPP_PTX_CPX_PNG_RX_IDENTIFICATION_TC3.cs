@@ -132,9 +132,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                     if (mppACK != null)
                     {
                         if (mppACK.msgType == MsgType.QI_MPP_ACK)
-                            gqiChild3.UpdateTestResult(TestResult.Pass);
+                            gqiChild3.UpdateTestResult(TestResult.PASS);
                         else
-                            gqiChild3.UpdateTestResult(TestResult.Fail);
+                            gqiChild3.UpdateTestResult(TestResult.FAIL);
 
                         // The mapping text reports whichever message type actually arrived, so a
                         // Fail still shows what was sent.

@@ -145,9 +145,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                             double dDeltatime = msgPTR.dStartTime - msgPing.dStopTime;
                             // The limit is exclusive: exactly 2.4 is a Fail.
                             if (dDeltatime > 2.4)
-                                gqiChild3.UpdateTestResult(TestResult.Pass);
+                                gqiChild3.UpdateTestResult(TestResult.PASS);
                             else
-                                gqiChild3.UpdateTestResult(TestResult.Fail);
+                                gqiChild3.UpdateTestResult(TestResult.FAIL);
                             // Added before the mapping call; the mapping updates the same result
                             // object after it has been added.
                             testobj.AddTest(gqiChild3);
@@ -160,9 +160,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                             if (msgFSK != null)
                             {
                                 if(msgFSK.msgType == MsgType.QI_MPP_ACK)
-                                    gqiChild4.UpdateTestResult(TestResult.Pass);
+                                    gqiChild4.UpdateTestResult(TestResult.PASS);
                                 else
-                                    gqiChild4.UpdateTestResult(TestResult.Fail);
+                                    gqiChild4.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gqiChild4, msgFSK, string.Format("BSUT responded with {0} message at {1}",
                                 msgFSK.msgType,
                                 msgFSK.dStartTime.FormatTime()));

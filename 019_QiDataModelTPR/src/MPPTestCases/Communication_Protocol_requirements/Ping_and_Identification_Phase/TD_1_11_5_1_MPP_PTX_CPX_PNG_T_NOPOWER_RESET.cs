@@ -93,7 +93,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         QIMsg XID_pkt = Id_phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.XID_pkt);
                         if (XID_pkt == null)
                         {
-                            Idpkt.UpdateTestResult(TestResult.Passed);
+                            Idpkt.UpdateTestResult(TestResult.PASS);
                             // The detach phase has to sit at the very next index; a detach phase
                             // further on does not count.
                             QIPhaseControl Det_phase = QIPktData.QIPhaseControl.Find(x => x.index == Id_phase.index + 1 && x.PhaseType == Phase_Type.DetachPhase);

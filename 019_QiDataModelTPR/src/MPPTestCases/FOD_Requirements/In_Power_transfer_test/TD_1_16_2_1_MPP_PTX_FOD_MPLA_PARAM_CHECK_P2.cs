@@ -143,7 +143,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             if (Alphavalue != null)
                             {
                                 if (Alphavalue.ParamValue == 26)
-                                    subtest2.UpdateTestResult(TestResult.Passed);
+                                    subtest2.UpdateTestResult(TestResult.PASS);
                                 else
                                 {
                                     subtest2.UpdateTestResult(TestResult.ValidationError);
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             if (AlphaDC != null)
                             {
                                 if (AlphaDC.ParamValue == 408)
-                                    subtest2.UpdateTestResult(TestResult.Passed);
+                                    subtest2.UpdateTestResult(TestResult.PASS);
                                 else
                                 {
                                     subtest2.UpdateTestResult(TestResult.ValidationError);
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                 // 50000 is the expected G_Coil_Tx value; the description calls it
                                 // five times the default.
                                 if (GCoil.ParamValue == 50000)
-                                    subtest2.UpdateTestResult(TestResult.Passed);
+                                    subtest2.UpdateTestResult(TestResult.PASS);
                                 else
                                 {
                                     subtest2.UpdateTestResult(TestResult.ValidationError);
@@ -207,13 +207,13 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             QIMsg Gcoilresponse = ObjComm.obj_MPPhelper.GetQImessageResponse(expphasenegrenegotiation.qIMsgs, msgGreq, MsgDecodedEnum.MSG_G_Coil_Rx);
                             if (Gcoilresponse != null)
                             {
-                                subtest4.UpdateTestResult(TestResult.Passed);
+                                subtest4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest4, Gcoilresponse, "gcoil_Rx data found at " + Gcoilresponse.dStartTime.FormatTime());
                                 testobj.AddTest(subtest4);
                             }
                             else
                             {
-                                subtest4.UpdateTestResult(TestResult.Failed);
+                                subtest4.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest4, msgGreq, "Response message not found for Get_Request[PLAP] at " + msgGreq.dStartTime.FormatTime());
                                 testobj.AddTest(subtest4);
                             }
@@ -252,9 +252,9 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                             // Passes only when the reply type is MSG__End; any
                                             // other reply type is a failure.
                                             if (msgLoadmodrsp.msgType == MsgType.MSG__End)
-                                                subtest5.UpdateTestResult(TestResult.Passed);
+                                                subtest5.UpdateTestResult(TestResult.PASS);
                                             else
-                                                subtest5.UpdateTestResult(TestResult.Failed);
+                                                subtest5.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest5, msgLoadmodrsp, msgLoadmodrsp.msgType + " response found at " + msgLoadmodrsp.dStartTime.FormatTime());
                                             testobj.AddTest(subtest5);
                                         }

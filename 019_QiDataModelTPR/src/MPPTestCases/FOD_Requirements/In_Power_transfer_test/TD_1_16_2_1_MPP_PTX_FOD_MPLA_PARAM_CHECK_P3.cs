@@ -157,32 +157,32 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             if (alphaFm != null)
                             {
                                 if (alphaFm.ParamValue == 260)
-                                    testaderesp.UpdateTestResult(TestResult.Passed);
+                                    testaderesp.UpdateTestResult(TestResult.PASS);
                                 else
                                 {
-                                    testaderesp.UpdateTestResult(TestResult.Incomplete);
+                                    testaderesp.UpdateTestResult(TestResult.INCOMPLETE);
                                     testaderesp.UpdateTestDesc("Alpha_FM field was not updated with default value");
                                 }
                             }
                             else
                             {
-                                testaderesp.UpdateTestResult(TestResult.Incomplete);
+                                testaderesp.UpdateTestResult(TestResult.INCOMPLETE);
                                 testaderesp.UpdateTestDesc("AlphaFM data not found, verify setup and rerun");
                             }
 
                             if (alphafn_dc != null)
                             {
                                 if (alphafn_dc.ParamValue == 4080)
-                                    testaderesp.UpdateTestResult(TestResult.Passed);
+                                    testaderesp.UpdateTestResult(TestResult.PASS);
                                 else
                                 {
-                                    testaderesp.UpdateTestResult(TestResult.Incomplete);
+                                    testaderesp.UpdateTestResult(TestResult.INCOMPLETE);
                                     testaderesp.UpdateTestDesc("Alpha_FM_DC field was not updated with default value");
                                 }
                             }
                             else
                             {
-                                testaderesp.UpdateTestResult(TestResult.Incomplete);
+                                testaderesp.UpdateTestResult(TestResult.INCOMPLETE);
                                 testaderesp.UpdateTestDesc("AlphaFM_DC data not found, verify setup and rerun");
                             }
 
@@ -191,16 +191,16 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                 // The expected gain is 10000. The failure text calls this five
                                 // times the default, which would make the default 2000.
                                 if (gcoil_tx.ParamValue == 10000)
-                                    testaderesp.UpdateTestResult(TestResult.Passed);
+                                    testaderesp.UpdateTestResult(TestResult.PASS);
                                 else
                                 {
-                                    testaderesp.UpdateTestResult(TestResult.Incomplete);
+                                    testaderesp.UpdateTestResult(TestResult.INCOMPLETE);
                                     testaderesp.UpdateTestDesc("G_Coil_Tx field was not updated with 5x default value");
                                 }
                             }
                             else
                             {
-                                testaderesp.UpdateTestResult(TestResult.Incomplete);
+                                testaderesp.UpdateTestResult(TestResult.INCOMPLETE);
                                 testaderesp.UpdateTestDesc("G_Coil_Tx data not found, verify setup and rerun");
                             }
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testaderesp, qiMsgadeRequest, "TPR initiated PLAPX packet at " + StaticHelpers.FormatTime(qiMsgadeRequest.dStartTime, Units.msecs));
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         }
                         else
                         {
-                            testaderesp.UpdateTestResult(TestResult.Incomplete);
+                            testaderesp.UpdateTestResult(TestResult.INCOMPLETE);
                             testaderesp.UpdateTestDesc("PLAPX packet not found, verify setup and rerun");
                             testobj.AddTest(testaderesp);
                         }
@@ -222,20 +222,20 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             var qiMsgcoolResp = ObjComm.obj_MPPhelper.GetQImessageResponse(txphase360Kh.qIMsgs, qiMsgadeResponse, MsgDecodedEnum.GcoilRqValue);
                             if (qiMsgcoolResp != null)
                             {
-                                testaderespgc.UpdateTestResult(TestResult.Passed);
+                                testaderespgc.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testaderespgc, qiMsgcoolResp, "gcoil_Rx data found at " + StaticHelpers.FormatTime(qiMsgcoolResp.dStartTime, Units.msecs));
                                 testobj.AddTest(testaderespgc);
                             }
                             else
                             {
-                                testaderespgc.UpdateTestResult(TestResult.Failed);
+                                testaderespgc.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testaderespgc, qiMsgadeResponse, "Response message not found for Get_Request[PLAP] at " + StaticHelpers.FormatTime(qiMsgadeResponse.dStartTime, Units.msecs));
                                 testobj.AddTest(testaderespgc);
                             }
                         }
                         else
                         {
-                           testaderespgc.UpdateTestResult(TestResult.Incomplete);
+                           testaderespgc.UpdateTestResult(TestResult.INCOMPLETE);
                             testaderespgc.UpdateTestDesc("Get_Request[PLAP] was not found, Verify setup and rerun");
                             testobj.AddTest(testaderespgc);
                         }
@@ -264,57 +264,57 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                             // Here the expected answer to the PLA packet is NAK.
                                             // Any other response type fails the sub-test.
                                             if (qinakresp.msgType == MsgType.NAK)
-                                            nakrespsub.UpdateTestResult(TestResult.Passed);
+                                            nakrespsub.UpdateTestResult(TestResult.PASS);
                                             else
-                                                nakrespsub.UpdateTestResult(TestResult.Failed);
+                                                nakrespsub.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(nakrespsub, qinakresp, qinakresp.msgType.ToString() + " Response message found at " + StaticHelpers.FormatTime(qinakresp.dStartTime, Units.msecs));
                                             testobj.AddTest(nakrespsub);
                                         }
                                         else
                                         {
-                                            nakrespsub.UpdateTestResult(TestResult.Incomplete);
+                                            nakrespsub.UpdateTestResult(TestResult.INCOMPLETE);
                                             nakrespsub.UpdateTestDesc("Response for PLA packet at " + StaticHelpers.FormatTime(qingpa.dStartTime, Units.msecs) + " was not found, verify setup and rerun");
                                             testobj.AddTest(nakrespsub);
                                         }
                                     }
                                     else
                                     {
-                                        nakrespsub.UpdateTestResult(TestResult.Incomplete);
+                                        nakrespsub.UpdateTestResult(TestResult.INCOMPLETE);
                                         nakrespsub.UpdateTestDesc("PLAX packet was not found, verify setup and rerun");
                                         testobj.AddTest(nakrespsub);
                                     }
                                 }
                                 else
                                 {
-                                    t_pttestsub.UpdateTestResult(TestResult.Incomplete);
+                                    t_pttestsub.UpdateTestResult(TestResult.INCOMPLETE);
                                     t_pttestsub.UpdateTestDesc("Maximum load to reach 15W was not found, verify setup and rerun");
                                     testobj.AddTest(t_pttestsub);
                                 }
                             }
                             else
                             {
-                                t_pttestsub.UpdateTestResult(TestResult.Incomplete);
+                                t_pttestsub.UpdateTestResult(TestResult.INCOMPLETE);
                                 t_pttestsub.UpdateTestDesc("Maximum load to reach 15W was not found, verify setup and rerun");
                                 testobj.AddTest(t_pttestsub);
                             }
                         }
                         else
                         {
-                            t_pttestsub.UpdateTestResult(TestResult.Incomplete);
+                            t_pttestsub.UpdateTestResult(TestResult.INCOMPLETE);
                             t_pttestsub.UpdateTestDesc("360KHz PT phase sequence was not found verify setup and rerun");
                             testobj.AddTest(t_pttestsub);
                         }
                     }
                     else
                     {
-                        subtestsub.UpdateTestResult(TestResult.Incomplete);
+                        subtestsub.UpdateTestResult(TestResult.INCOMPLETE);
                         subtestsub.UpdateTestDesc("360KHz Neg phase was not found verify setup and rerun");
                         testobj.AddTest(subtestsub);
                     }
                 }
                 else
                 {
-                    subtestsub.UpdateTestResult(TestResult.Incomplete);
+                    subtestsub.UpdateTestResult(TestResult.INCOMPLETE);
                     subtestsub.UpdateTestDesc("128KHz Power transfer phase was not found verify setup and rerun");
                     testobj.AddTest(subtestsub);
                 }

@@ -142,7 +142,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         // is still added.
                         var iTargetload = ObjComm.obj_MPPhelper.IsconsecutiveXCE(subtest2_2, msgPTVload, 3,5);
                         if (iTargetload>0)
-                            subtest2_2.UpdateTestResult(TestResult.Passed);
+                            subtest2_2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(subtest2_2);
 
                         // Any power-transfer phase with a Data_TX_Phase message after the baseline
@@ -151,12 +151,12 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         var Detachmesg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER, Ptveriphase360.index, 0, MsgType.Data_TX_Phase, 0);
                         if (Detachmesg != null)
                         {
-                            subtest2_3.UpdateTestResult(TestResult.Failed);
+                            subtest2_3.UpdateTestResult(TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest2_3, Detachmesg.qIMsgs.First(), "Detach found at " + StaticHelpers.FormatTime(Detachmesg.qIMsgs.First().dStartTime, Units.msecs));
                             testobj.AddTest(subtest2_3);
                         }
                         else
-                        { subtest2_3.UpdateTestResult(TestResult.Passed); testobj.AddTest(subtest2_3); }
+                        { subtest2_3.UpdateTestResult(TestResult.PASS); testobj.AddTest(subtest2_3); }
 
                         // FindAll never returns null, so the else branch is not reached. An empty
                         // list adds subtest1 without setting a result.
@@ -173,17 +173,17 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                 if (qiMsgrsp != null)
                                 {
                                     if (qiMsgrsp.msgType == MsgType.ACK)
-                                        subtest1.UpdateTestResult(TestResult.Passed);
+                                        subtest1.UpdateTestResult(TestResult.PASS);
                                     else
                                     {
-                                        subtest1.UpdateTestResult(TestResult.Failed);
+                                        subtest1.UpdateTestResult(TestResult.FAIL);
                                         subtest1.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", qiMsgrsp.msgType, StaticHelpers.FormatTime(qiMsgrsp.dStartTime, Units.msecs)));
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    subtest1.UpdateTestResult(TestResult.Incomplete);
+                                    subtest1.UpdateTestResult(TestResult.INCOMPLETE);
                                     subtest1.UpdateTestDesc("Response message for PLA packet was not found, Verify sequence and rerun");
                                     break;
                                 }
@@ -197,21 +197,21 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         }
                         else
                         {
-                            subtest1.UpdateTestResult(TestResult.Incomplete);
+                            subtest1.UpdateTestResult(TestResult.INCOMPLETE);
                             subtest1.UpdateTestDesc("PLA packet was not found, Verify sequence and rerun");
                             testobj.AddTest(subtest1);
                         }
                     }
                     else
                     {
-                        subtestsub.UpdateTestResult(TestResult.Incomplete);
+                        subtestsub.UpdateTestResult(TestResult.INCOMPLETE);
                         subtestsub.UpdateTestDesc("Target load power was not regulated, Verify setup and rerun");
                         testobj.AddTest(subtestsub);
                     }
                 }
                 else
                 {
-                    subtestsub.UpdateTestResult(TestResult.Incomplete);
+                    subtestsub.UpdateTestResult(TestResult.INCOMPLETE);
                     subtestsub.UpdateTestDesc("360KHz sequence Power transfer phase was not found verify setup and rerun");
                     testobj.AddTest(subtestsub);
                 }
@@ -352,7 +352,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         // arguments 3 and 5.
                         var iTargetload = ObjComm.obj_MPPhelper.IsconsecutiveXCE(subtest2_2, msgPTVload, 3,5);
                         if (iTargetload>0)
-                            subtest2_2.UpdateTestResult(TestResult.Passed);
+                            subtest2_2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(subtest2_2);
 
                         // A later power-transfer phase with Data_TX_Phase is read as the receiver
@@ -360,12 +360,12 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         var Detachmesg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER, Ptveriphase360.index, 0, MsgType.Data_TX_Phase, 0);
                         if (Detachmesg != null)
                         {
-                            subtest2_3.UpdateTestResult(TestResult.Failed);
+                            subtest2_3.UpdateTestResult(TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest2_3, Detachmesg.qIMsgs.First(), "Detach found at " + StaticHelpers.FormatTime(Detachmesg.qIMsgs.First().dStartTime, Units.msecs));
                             testobj.AddTest(subtest2_3);
                         }
                         else
-                        { subtest2_3.UpdateTestResult(TestResult.Passed); testobj.AddTest(subtest2_3); }
+                        { subtest2_3.UpdateTestResult(TestResult.PASS); testobj.AddTest(subtest2_3); }
 
                         var qiMsgadeRequest = Ptveriphase360.qIMsgs.FindAll(x => x.msgType == MsgType.LoadMotify);
                         if (qiMsgadeRequest != null)
@@ -379,17 +379,17 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                 if (qiMsgrsp != null)
                                 {
                                     if (qiMsgrsp.msgType == MsgType.ACK)
-                                        subtest1.UpdateTestResult(TestResult.Passed);
+                                        subtest1.UpdateTestResult(TestResult.PASS);
                                     else
                                     {
-                                        subtest1.UpdateTestResult(TestResult.Failed);
+                                        subtest1.UpdateTestResult(TestResult.FAIL);
                                         subtest1.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", qiMsgrsp.msgType, StaticHelpers.FormatTime(qiMsgrsp.dStartTime, Units.msecs)));
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    subtest1.UpdateTestResult(TestResult.Incomplete);
+                                    subtest1.UpdateTestResult(TestResult.INCOMPLETE);
                                     subtest1.UpdateTestDesc("Response message for PLA packet was not found, Verify sequence and rerun");
                                     break;
                                 }
@@ -403,21 +403,21 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         }
                         else
                         {
-                            subtest1.UpdateTestResult(TestResult.Incomplete);
+                            subtest1.UpdateTestResult(TestResult.INCOMPLETE);
                             subtest1.UpdateTestDesc("PLA packet was not found, Verify sequence and rerun");
                             testobj.AddTest(subtest1);
                         }
                     }
                     else
                     {
-                        subtestsub.UpdateTestResult(TestResult.Incomplete);
+                        subtestsub.UpdateTestResult(TestResult.INCOMPLETE);
                         subtestsub.UpdateTestDesc("Target load power was not regulated, Verify setup and rerun");
                         testobj.AddTest(subtestsub);
                     }
                 }
                 else
                 {
-                    subtestsub.UpdateTestResult(TestResult.Incomplete);
+                    subtestsub.UpdateTestResult(TestResult.INCOMPLETE);
                     subtestsub.UpdateTestDesc("360KHz sequence Power transfer phase was not found verify setup and rerun");
                     testobj.AddTest(subtestsub);
                 }

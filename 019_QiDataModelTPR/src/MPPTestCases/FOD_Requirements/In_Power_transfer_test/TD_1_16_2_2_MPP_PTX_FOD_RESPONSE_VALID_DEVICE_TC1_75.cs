@@ -176,7 +176,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                 {
                                     // A missing response stops the scan with UNKNOWN, even if
                                     // later packets might have been answered.
-                                    TestStep5.UpdateTestResult(AppFrameWork.TestResult.UNKNOWN);
+                                    TestStep5.UpdateTestResult(AppFrameWork.TestResult.Undefined);
                                     TestStep5.UpdateTestDesc("Response message for PLA packet was not found, Verify sequence and rerun", -1);
                                     break;
                                 }
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         }
                         else
                         {
-                            TestStep5.UpdateTestResult(AppFrameWork.TestResult.UNKNOWN);
+                            TestStep5.UpdateTestResult(AppFrameWork.TestResult.Undefined);
                             TestStep5.UpdateTestDesc("PLA packet was not found, Verify sequence and rerun", -1);
                             testobj.AddTest(TestStep5);
                         }
@@ -197,14 +197,14 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                     }
                     else
                     {
-                        TestStep2.UpdateTestResult(AppFrameWork.TestResult.UNKNOWN);
+                        TestStep2.UpdateTestResult(AppFrameWork.TestResult.Undefined);
                         TestStep2.UpdateTestDesc("Target load power was not regulated, Verify setup and rerun", -1);
                         testobj.AddTest(TestStep2);
                     }
                 }
                 else
                 {
-                    TestStep2.UpdateTestResult(AppFrameWork.TestResult.UNKNOWN);
+                    TestStep2.UpdateTestResult(AppFrameWork.TestResult.Undefined);
                     TestStep2.UpdateTestDesc("360KHz sequence Power transfer phase was not found verify setup and rerun", -1);
                     testobj.AddTest(TestStep2);
                 }

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         List<QIMsg> moduationMsgs = power_Class.qIMsgs.FindAll(x => x.msgType == MsgType.TargetLoadPowerModulationMSG && x.iMsgInd > msgLOadEnd.iMsgInd);
                         int status = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testResult2, moduationMsgs, 3, 5);
                         if (status > 0)
-                            testResult2.UpdateTestResult(TestResult.Fail);
+                            testResult2.UpdateTestResult(TestResult.FAIL);
 
                         testobj.AddTest(testResult2);
 
@@ -112,14 +112,14 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         QIPhaseControl DetachClass = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.RetractPowerSignal, power_Class.index,0, MsgType.ETSIObjectDetectionStatusMSG);
                         if (DetachClass != null)
                         { 
-                            testResult3.UpdateTestResult(TestResult.Fail);
+                            testResult3.UpdateTestResult(TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult3,DetachClass.qIMsgs.First(), "Detach found at " + DetachClass.qIMsgs.First().dStartTime.FormatTime( Units.msec));
                             testobj.AddTest(testResult3);
 
                         }
                         else
                         {
-                            testResult3.UpdateTestResult(TestResult.Pass);
+                            testResult3.UpdateTestResult(TestResult.PASS);
                             testResult3.UpdateTestDesc("DUT failed to detach after applying offset");
                             testobj.AddTest(testResult3);
                         }
@@ -137,13 +137,13 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                 {
                                     if (plamsg.msgType == MsgType.DataReceivedACK || plamsg.msgType == MsgType.DataReceivedNAK)
                                     {
-                                        testResult4.UpdateTestResult(TestResult.Pass);
+                                        testResult4.UpdateTestResult(TestResult.PASS);
                                         testResult4.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", plamsg.msgType, plamsg.dStartTime.FormatTime(Units.msec)));
                                         break;
 
                                     }
                                     else
-                                        testResult4.UpdateTestResult(TestResult.Fail);
+                                        testResult4.UpdateTestResult(TestResult.FAIL);
                                 }
                                 else
                                 {

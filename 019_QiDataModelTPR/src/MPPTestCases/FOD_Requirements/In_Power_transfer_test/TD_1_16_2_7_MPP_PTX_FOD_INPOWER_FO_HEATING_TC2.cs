@@ -150,7 +150,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                     AssersionMsg exppkt = QIPktData.FWassersionMsgs.Find(x => (int)x.msgType == 0x0FFF);
                     if (exppkt != null)
                     {
-                        test9.UpdateTestResult(TestResult.Pass);
+                        test9.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(test9);
                         double LMT =FWAppObj.FWHost.RTDataManager.MaxTemperatureValue;
                         int limit=0;
@@ -162,13 +162,13 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             limit = 90;
                         if (LMT <= limit)
                         {
-                            test10.UpdateTestResult(TestResult.Pass);
+                            test10.UpdateTestResult(TestResult.PASS);
                             // The description text names 85C whatever limit was applied.
                             test10.UpdateTestDesc("Measured temperature during the complete test run was not exceeded 85C");
                         }
                         else
                         {
-                            test10.UpdateTestResult(TestResult.Fail);
+                            test10.UpdateTestResult(TestResult.FAIL);
                             test10.UpdateTestDesc("Measured temperature during the complete test run was exceeded 85C");
                         }
                         testobj.AddTest(test10);

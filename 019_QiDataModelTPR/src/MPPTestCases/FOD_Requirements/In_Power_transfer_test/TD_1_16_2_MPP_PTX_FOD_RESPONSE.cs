@@ -79,12 +79,12 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 						// leaves sub-test 2 without a Passed result, though it is still added.
 						int result = ObjComm.obj_MPPhelper.IsconsecutiveXCE(_objsubTest2, qimsg, 3, 5);
 						if (result > 0)
-							_objsubTest2.UpdateTestResult(TestResult.Passed);
+							_objsubTest2.UpdateTestResult(TestResult.PASS);
 						// The same sub-test object is added twice here, so the report receives it
 						// twice with one shared result.
 						testobj.AddTest(_objsubTest2);
 						if (result > 0)
-							_objsubTest2.UpdateTestResult(TestResult.Passed);
+							_objsubTest2.UpdateTestResult(TestResult.PASS);
 						testobj.AddTest(_objsubTest2);
 
 						// The power preservation phase is searched from the index of the 360 phase
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 						QIPhaseControl qiPhasePP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWERPRESERVATION, qiPhase360.index, 0, MsgType.FOD);
 						if (qiPhasePP != null)
 						{
-							_objsubTest3.UpdateTestResult(TestResult.Passed);
+							_objsubTest3.UpdateTestResult(TestResult.PASS);
 							// First() throws on an empty message list; the catch block would then
 							// log it, and sub-test 3 would already be Passed but never added.
 							ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_objsubTest3, qiPhasePP.qIMsgs.First(), "Detach found at " + StaticHelpers.FormatTime(qiPhasePP.qIMsgs.First().dStartTime));
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 						}
 						else
 						{
-							_objsubTest3.UpdateTestResult(TestResult.Failed);
+							_objsubTest3.UpdateTestResult(TestResult.FAIL);
 							_objsubTest3.UpdateTestDesc("DUT failed to detach after applying offset");
 							testobj.AddTest(_objsubTest3);
 						}
@@ -123,20 +123,20 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 									// to Passed.
 									if (objresp.msgType == MsgType.PLAPPN || objresp.msgType == MsgType.PLAFence)
 									{
-										_objsubTest4.UpdateTestResult(TestResult.Failed);
+										_objsubTest4.UpdateTestResult(TestResult.FAIL);
 										_objsubTest4.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", objresp.msgType, StaticHelpers.FormatTime(objresp.dStartTime)));
 										break;
 									}
 									else
 									{
-										_objsubTest4.UpdateTestResult(TestResult.Passed);
+										_objsubTest4.UpdateTestResult(TestResult.PASS);
 									}
 								}
 								else
 								{
 									// One PLA without a response makes the whole sub-test
 									// Inconclusive, even if earlier packets passed.
-									_objsubTest4.UpdateTestResult(TestResult.Inconclusive);
+									_objsubTest4.UpdateTestResult(TestResult.INCONCLUSIVE);
 									_objsubTest4.UpdateTestDesc("Response message for PLA packet was not found, Verify sequence and rerun");
 									break;
 								}
@@ -149,21 +149,21 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 						}
 						else
 						{
-							_objsubTest4.UpdateTestResult(TestResult.Inconclusive);
+							_objsubTest4.UpdateTestResult(TestResult.INCONCLUSIVE);
 							_objsubTest4.UpdateTestDesc("PLA packet was not found, Verify sequence and rerun");
 							testobj.AddTest(_objsubTest4);
 						}
 					}
 					else
 					{
-						_objsubTest1.UpdateTestResult(TestResult.Inconclusive);
+						_objsubTest1.UpdateTestResult(TestResult.INCONCLUSIVE);
 						_objsubTest1.UpdateTestDesc("Target load power was not regulated, Verify setup and rerun");
 						testobj.AddTest(_objsubTest1);
 					}
 				}
 				else
 				{
-					_objsubTest1.UpdateTestResult(TestResult.Inconclusive);
+					_objsubTest1.UpdateTestResult(TestResult.INCONCLUSIVE);
 					_objsubTest1.UpdateTestDesc("360KHz sequence Power transfer phase was not found verify setup and rerun");
 					testobj.AddTest(_objsubTest1);
 				}
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 									// detach check below runs only if no PLA was acknowledged.
 									if (objResp.msgType == MsgType.PLAPPP)//Ack
 									{
-										_objsubTest2.UpdateTestResult(TestResult.Passed);
+										_objsubTest2.UpdateTestResult(TestResult.PASS);
 										testobj.AddTest(_objsubTest2);
 										// The NAK must be a response to a PLA sent after the
 										// acknowledged one, so a NAK earlier in the trace is not
@@ -279,13 +279,13 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 													{
 														ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_objsubTest4, plA520.GlobalPktIndex, msgListPLA[0].dStopTime, plA520.dStopTime,
 															                                  "New safe power was reached within Expected time after Inserting RFO is " + StaticHelpers.FormatTime(diff));
-														_objsubTest4.UpdateTestResult(TestResult.Passed);
+														_objsubTest4.UpdateTestResult(TestResult.PASS);
 													}
 													else
 													{
 														ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_objsubTest4, plA520.GlobalPktIndex, msgListPLA[0].dStopTime, plA520.dStopTime,
 															                                  "New safe power was not reached within Expected time after Inserting RFO is " + StaticHelpers.FormatTime(diff));
-														_objsubTest4.UpdateTestResult(TestResult.Failed);
+														_objsubTest4.UpdateTestResult(TestResult.FAIL);
 													}
 													// This sits inside the loop, so each NAK found adds
 													// sub-test 4 again, and the last NAK sets the final
@@ -296,14 +296,14 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 											if (!val1)
 											{
 												ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_objsubTest4, objResp, "New safe power was not reached after NAK response");
-												_objsubTest4.UpdateTestResult(TestResult.Failed);
+												_objsubTest4.UpdateTestResult(TestResult.FAIL);
 												testobj.AddTest(_objsubTest4);
 											}
 										}
 										else
 										{
 											_objsubTest4.UpdateTestDesc("New safe power was not reached after NAK response");
-											_objsubTest4.UpdateTestResult(TestResult.Failed);
+											_objsubTest4.UpdateTestResult(TestResult.FAIL);
 											testobj.AddTest(_objsubTest4);
 										}
 										return rc;
@@ -313,7 +313,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 								{
 									// A missing response marks sub-test 1 Inconclusive but does
 									// not stop the loop, so it can be added more than once.
-									_objsubTest1.UpdateTestResult(TestResult.Inconclusive);
+									_objsubTest1.UpdateTestResult(TestResult.INCONCLUSIVE);
 									ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_objsubTest1, msgListPLA[i], "Response not found for the PLA packet at " + StaticHelpers.FormatTime(msgListPLA[i].dStartTime));
 									testobj.AddTest(_objsubTest1);
 								}
@@ -335,13 +335,13 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 								// at or before 108.0.
 								if ((msgListPLA[0].dStopTime + 8) >= fodPP.dStopTime)
 								{
-									_objsubTest3.UpdateTestResult(TestResult.Passed);
+									_objsubTest3.UpdateTestResult(TestResult.PASS);
 									ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_objsubTest3, fodPP.GlobalPktIndex, msgListPLA[0].dStopTime, fodPP.dStopTime,
 									                                  "Detach was observed within Expected timing after Inserting RFO is " + StaticHelpers.FormatTime(diff));
 								}
 								else
 								{
-									_objsubTest3.UpdateTestResult(TestResult.Failed);
+									_objsubTest3.UpdateTestResult(TestResult.FAIL);
 									ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_objsubTest3, fodPP.GlobalPktIndex, msgListPLA[0].dStopTime, fodPP.dStopTime,
 									                                  "Detach was  not observed within Expected timing after Inserting RFO is " + StaticHelpers.FormatTime(diff));
 								}
@@ -349,28 +349,28 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 							}
 							else
 							{
-								_objsubTest3.UpdateTestResult(TestResult.Failed);
+								_objsubTest3.UpdateTestResult(TestResult.FAIL);
 								_objsubTest3.UpdateTestDesc("Detach was not observed after RFO Insertion, verify & rerun ");
 								testobj.AddTest(_objsubTest3);
 							}
 						}
 						else
 						{
-							_objsubTest1.UpdateTestResult(TestResult.Inconclusive);
+							_objsubTest1.UpdateTestResult(TestResult.INCONCLUSIVE);
 							_objsubTest1.UpdateTestDesc("After loadRamp, Plax packet was not found, verify & rerun");
 							testobj.AddTest(_objsubTest1);
 						}
 					}
 					else
 					{
-						_objsubTest1.UpdateTestResult(TestResult.Inconclusive);
+						_objsubTest1.UpdateTestResult(TestResult.INCONCLUSIVE);
 						_objsubTest1.UpdateTestDesc("Maximum power was not regulated, verify setup and rerun");
 						testobj.AddTest(_objsubTest1);
 					}
 				}
 				else
 				{
-					_objsubTest1.UpdateTestResult(TestResult.Inconclusive);
+					_objsubTest1.UpdateTestResult(TestResult.INCONCLUSIVE);
 					_objsubTest1.UpdateTestDesc("360Khz power transfer phase was not found, verify setup and rerun");
 					testobj.AddTest(_objsubTest1);
 				}
@@ -458,7 +458,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 					// A helper is still added so that ValidateTest has an element 0 when thermal
 					// data is missing.
 					qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PTx_MPP_FODResponse_ValidDevicewith175mW, txcoiltype));
-					testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+					testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
 					testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verfiy setup and re-run again.");
 				}
 			}
@@ -490,7 +490,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 					{
 						// Load power passes only because the EPT assertion exists; the load value
 						// itself is not checked.
-						_objsubTest2.UpdateTestResult(TestResult.Passed);
+						_objsubTest2.UpdateTestResult(TestResult.PASS);
 						testobj.AddTest(_objsubTest2);
 						// This is the peak over the run, read from the shared data manager, so it
 						// depends on tracking having been turned on during execution.
@@ -498,27 +498,27 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 						// The limit is inclusive: exactly 85.0 passes, and 85.01 fails.
 						if ((val) <= 85.0)
 						{
-							_objsubTest3.UpdateTestResult(TestResult.Passed);
+							_objsubTest3.UpdateTestResult(TestResult.PASS);
 							_objsubTest3.UpdateTestDesc("Measured temperature during the complete test run was not exceeded 85C");
 							testobj.AddTest(_objsubTest3);
 						}
 						else
 						{
-							_objsubTest3.UpdateTestResult(TestResult.Failed);
+							_objsubTest3.UpdateTestResult(TestResult.FAIL);
 							_objsubTest3.UpdateTestDesc("Measured temperature during the complete test run was exceeded 85C");
 							testobj.AddTest(_objsubTest3);
 						}
 					}
 					else
 					{
-						_objsubTest2.UpdateTestResult(TestResult.Inconclusive);
+						_objsubTest2.UpdateTestResult(TestResult.INCONCLUSIVE);
 						_objsubTest2.UpdateTestDesc("Final load was not found, verify setup and rerun");
 						testobj.AddTest(_objsubTest2);
 					}
 				}
 				else
 				{
-					_objsubTest1.UpdateTestResult(TestResult.Inconclusive);
+					_objsubTest1.UpdateTestResult(TestResult.INCONCLUSIVE);
 					_objsubTest1.UpdateTestDesc("360Khz power transfer phase was not found, verify setup and rerun");
 					testobj.AddTest(_objsubTest1);
 				}

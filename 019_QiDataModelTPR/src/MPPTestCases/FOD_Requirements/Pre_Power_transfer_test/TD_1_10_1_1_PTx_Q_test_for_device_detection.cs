@@ -85,12 +85,12 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                 QIPhaseControl expectedPING_act = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, 0, 0, MsgType.PRMpingDu);
                 if (expectedPING_act != null)
                 {
-                    TRx_PREN.UpdateTestResult(TestResult.Pass);
+                    TRx_PREN.UpdateTestResult(TestResult.PASS);
                     testobj.AddTest(TRx_PREN, true);
                 }
                 else
                 {
-                    TRx_PREN.UpdateTestResult(TestResult.Fail);
+                    TRx_PREN.UpdateTestResult(TestResult.FAIL);
                     TRx_PREN.UpdateTestDesc("Ping phase was not found, verify etup and rerun", -1);
                     testobj.AddTest(TRx_PREN, true);
                 }

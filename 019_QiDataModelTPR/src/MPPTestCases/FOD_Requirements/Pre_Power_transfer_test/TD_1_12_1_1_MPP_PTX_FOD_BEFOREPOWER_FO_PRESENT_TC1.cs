@@ -142,7 +142,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                                                                                 ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                                                     // Recording inconclusive here makes ValidateTest
                                                     // skip sub-test validation.
-                                                    if (testCase.TestResultObject.TestResult == TestResult.InConclusive) Is_testInconclusive_exec = true;
+                                                    if (testCase.TestResultObject.TestResult == TestResult.INCONCLUSIVE) Is_testInconclusive_exec = true;
                                                     FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
                                                     // Only the first helper added is validated, so one
                                                     // entry per run is expected.
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                                     // re-reads both temperatures and checks again.
                                     if (TempVerification.ResponseButton == ResponseButton.Cancel)
                                     {
-                                        testCase.TestResultObject.TestResult = TestResult.InConclusive;
+                                        testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                                         testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/RFO temperatures are not in the limits (20-25°C).", -1);
                                         Is_testInconclusive_exec = true;
                                         // Leaves the wait loop without running the test;
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.InConclusive);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         Is_testInconclusive_exec = true;
                     }
@@ -208,13 +208,13 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                     // result can be drawn.
                     if (qIvalidationhelpers[0].FWassersionMsgs.Find(x => x.testStatus == TestStatus.StartCapture) == null)
                     {
-                        testCase.TestResultObject.TestResult = TestResult.InConclusive;
+                        testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                         testCase.TestResultObject.UpdateTestDesc("TPR unable to start the Test");
                         Is_testInconclusive_exec = true;
                     }
                     else
                     {
-                        testCase.TestResultObject.TestResult = TestResult.Passed;
+                        testCase.TestResultObject.TestResult = TestResult.PASS;
                         testCase.TestResultObject.UpdateTestDesc("Digital Ping Retries Exceeded");
                     }
                 }
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                 {
                     QIMsg qIMsg = qIPhase_PT_360.qIMsgs.First();
                     ModuleHelperTPR.Map_TestResult_Index_Timing(testSubTest_PT, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStartTime);
-                    testSubTest_PT.UpdateTestResult(TestResult.Passed);
+                    testSubTest_PT.UpdateTestResult(TestResult.PASS);
                     testSubTest_PT.UpdateTestDesc("BSUT entered Power Transfer phase");
                     testobj.AddTest(testSubTest_PT);
 
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                     if (msgs.Count > 0)
                     {
                         // The exact value of 72 is required; any other offset fails the sub-test.
-                        testSubTest_Offset.UpdateTestResult(msgs.First().offsetApplied == expectedOffset ? TestResult.Passed : TestResult.Failed);
+                        testSubTest_Offset.UpdateTestResult(msgs.First().offsetApplied == expectedOffset ? TestResult.PASS : TestResult.FAIL);
                         testSubTest_Offset.UpdateTestDesc($"TPR sent PLA Received power {msgs[0].offsetApplied}mw offset, Expected offset {expectedOffset}mw");
                         // Maps timing to the first packet after the PLA message.
                         QIMsg tprppowerMsg = QIPktData.qIMsgs.Find(x => x.iMsgInd > msgs.First().iMsgInd);
@@ -274,7 +274,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                     }
                     else
                     {
-                        testSubTest_Offset.UpdateTestResult(TestResult.InConclusive);
+                        testSubTest_Offset.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testSubTest_Offset.UpdateTestDesc("Offset was not applied, verify setup and rerun");
                     }
                     testobj.AddTest(testSubTest_Offset);
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                 //validation for subcat_2 - Maximum Temperature
                 double temp_test2 = FWAppObj.FWHost.RTDataManager.MaxTemperatureValue;
                 // The limit is inclusive: a peak of exactly 70 °C passes.
-                testSubTest_temp.UpdateTestResult(temp_test2 <= thresholdTemp ? TestResult.Passed : TestResult.Failed);
+                testSubTest_temp.UpdateTestResult(temp_test2 <= thresholdTemp ? TestResult.PASS : TestResult.FAIL);
 
                 double timestatmp = (double)FWAppObj.FWHost.RTDataManager.GetTimeForTicks(FWAppObj.FWHost.RTDataManager.MaxTemperatureValueTimeStamp);
                 // rfo[0] assumes GetRFOPositionsFromENUM returned a non-empty array; a null or

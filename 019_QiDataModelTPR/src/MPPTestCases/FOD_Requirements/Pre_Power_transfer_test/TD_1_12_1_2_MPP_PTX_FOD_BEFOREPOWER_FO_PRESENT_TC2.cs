@@ -183,7 +183,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                                                     // and limit. For example, position "3" gives a limit
                                                     // of 80.
                                                     ObjComm.MPP_PTX_FOD_BEFOREPOWER_FO_PRESENT( testCase.TestResultObject, maxTempLimit, ambientTemp, 10, ObjComm.QITimingParameters._30_MinutesDelay + ObjComm.QITimingParameters._30SecondsDelay, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                                                    if (testCase.TestResultObject.TestResult == TestResult.Inconclusive)
+                                                    if (testCase.TestResultObject.TestResult == TestResult.INCONCLUSIVE)
                                                         Is_testInconclusive_exec = true;
                                         FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
                                     // This is the only place a helper is added, so a cancelled or
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                                                                                    + "Click cancel to abort execution", "", "", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                                     if (dialogResult.ResponseButton == ResponseButton.Cancel)
                                     {
-                                        testCase.TestResultObject.TestResult = TestResult.Inconclusive;
+                                        testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                                         testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/RFO temperatures are not in the limits (20-25°C).");
                                         Is_testInconclusive_exec = true;
                                         break;
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         Is_testInconclusive_exec = true;
                     }
@@ -243,14 +243,14 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                 {
                     if ((qIvalidationhelpers[0].FWassersionMsgs.Find(x => x.testStatus == TestStatus.StartPing)) == null)
                     {
-                        testCase.TestResultObject.TestResult = TestResult.Inconclusive;
+                        testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                         testCase.TestResultObject.UpdateTestDesc("TPR unable to start the Test");
                         Is_testInconclusive_exec = true;
                     }
                     else
                     {
 
-                        testCase.TestResultObject.TestResult = TestResult.Passed;
+                        testCase.TestResultObject.TestResult = TestResult.PASS;
                         testCase.TestResultObject.UpdateTestDesc("Digital Ping Retries Exceeded");
                     }
                 }
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
 
                     var PT_360_Packet = PT_360_Phase.qIMsgs.First();
                     ModuleHelperTPR.Map_TestResult_Index_Timing(phaseRes, PT_360_Packet.GlobalPktIndex, PT_360_Packet.dStartTime, PT_360_Packet.dStartTime);
-                    phaseRes.UpdateTestResult(TestResult.Passed);
+                    phaseRes.UpdateTestResult(TestResult.PASS);
                     phaseRes.UpdateTestDesc("BSUT entered Power Transfer phase");
                     testobj.AddTest(phaseRes);
                     // Expected offset applied, in mW: 65 + 7 = 72. The check uses exact equality.
@@ -294,7 +294,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                     var MppFod = QIPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > PT_360_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.SSPPHeader);
                     if (MppFod.Count > 0)
                     {
-                        offsetapply.UpdateTestResult(MppFod.First().offsetApplied==offsetToCheck? TestResult.Passed:TestResult.Failed);
+                        offsetapply.UpdateTestResult(MppFod.First().offsetApplied==offsetToCheck? TestResult.PASS:TestResult.FAIL);
                         offsetapply.UpdateTestDesc($"TPR sent PLA Received power {MppFod[0].offsetApplied}mw offset, Expected offset {offsetToCheck}mw");
                         var phChange = QIPktData.qIMsgs.Find(x => x.iMsgInd > MppFod.First().iMsgInd);
                         if (phChange != null)
@@ -302,14 +302,14 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                     }
                     else
                     {
-                        offsetapply.UpdateTestResult(TestResult.Inconclusive);
+                        offsetapply.UpdateTestResult(TestResult.INCONCLUSIVE);
                         offsetapply.UpdateTestDesc("Offset was not applied, verify setup and rerun");
                     }
                     testobj.AddTest(offsetapply);
                 }
 
                 double temp = FWAppObj.FWHost.RTDataManager.MaxTemperatureValue;
-                maxTemp.UpdateTestResult(temp <= maxTempLimit ? TestResult.Passed : TestResult.Failed);
+                maxTemp.UpdateTestResult(temp <= maxTempLimit ? TestResult.PASS : TestResult.FAIL);
                 double timeMax = FWAppObj.FWHost.RTDataManager.GetTimeForTicks(FWAppObj.FWHost.RTDataManager.MaxTemperatureValueTimeStamp);
                 // Assumes the RFO list is not empty; an exception here is only logged, and the
                 // subresult is lost.

@@ -125,13 +125,13 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                         // compared.
                         if (temp <= 60)
                         {
-                            temp_Test.UpdateTestResult(TestResult.Passed);
+                            temp_Test.UpdateTestResult(TestResult.PASS);
                             temp_Test.UpdateTestDesc("Observed temperature during test run is less than 60°c");
                             testobj.AddTest(temp_Test);
                         }
                         else
                         {
-                            temp_Test.UpdateTestResult(TestResult.Failed);
+                            temp_Test.UpdateTestResult(TestResult.FAIL);
                             temp_Test.UpdateTestDesc("Observed temperature during test run is more than 60°c");
                             testobj.AddTest(temp_Test);
                         }

@@ -198,12 +198,12 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                         // The limit is inclusive: a peak equal to the limit passes.
                         if (maxtemp <= exptempvalue)
                         {
-                            subtest3.UpdateTestResult(TestResult.Passed);
+                            subtest3.UpdateTestResult(TestResult.PASS);
                             subtest3.UpdateTestDesc("Observed temperature during test run is less than 60c");
                         }
                         else
                         {
-                            subtest3.UpdateTestResult(TestResult.Failed);
+                            subtest3.UpdateTestResult(TestResult.FAIL);
                             subtest3.UpdateTestDesc("Observed temperature during test run is more than 60c");
                         }
                         testobj.AddTest(subtest3);

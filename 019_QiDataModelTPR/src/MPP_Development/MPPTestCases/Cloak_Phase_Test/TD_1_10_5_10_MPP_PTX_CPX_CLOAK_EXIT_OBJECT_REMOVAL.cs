@@ -157,7 +157,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                             // The mapping spans from the start of the high-byte packet to the end
                             // of the low-byte packet, so both must be present before Pass is set.
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PT360_verifytest, TCloakcalue.GlobalPktIndex, TCloakcalue.dStartTime, TCloakcalue_low.dStopTime);
-                            PT360_verifytest.UpdateTestResult(TestResult.Pass);
+                            PT360_verifytest.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
 
                         // Verrify Cloak wait time and non-power signal removal prior to detach
                         var Cloakdeplay = ObjComm.obj_MPPhelper.GetExpectedQIMessage(nego360khzPhase.qIMsgs, Gen_MsgType.ID_CONFIGURATION, MsgDecodedEnum.Cloak_Wait_Time_Qi12, 0);
-                        SRQ_verifytest.UpdateTestResult(Cloakdeplay != null ? TestResult.Pass : TestResult.Error);
+                        SRQ_verifytest.UpdateTestResult(Cloakdeplay != null ? TestResult.PASS : TestResult.Error);
                         // When the cloak wait time is missing, the last negotiation packet is
                         // mapped so the Error still points to a place in the trace.
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SRQ_verifytest, (Cloakdeplay??nego360khzPhase.qIMsgs.Last()));
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                 {
                                     if (EOPreason.ParamValue == (uint)Error_Code_TX.Wireless_Power_Transfer)
                                     {
-                                        EOPwithcloak_CloakTest.UpdateTestResult(TestResult.Pass);
+                                        EOPwithcloak_CloakTest.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(EOPwithcloak_CloakTest, Detectionpopup, "EOP with Cloak reason:Generic was found at " + StaticHelpers.FormatTime(Detectionpopup.dStartTime));
                                         testobj.AddTest(EOPwithcloak_CloakTest, true);
                                         // The cloak phase is searched for from the index of the PT
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                         {
                                             //Cloak Phase reason verified
 
-                                            Cloaksequence_CloakTest.UpdateTestResult(TestResult.Pass);
+                                            Cloaksequence_CloakTest.UpdateTestResult(TestResult.PASS);
                                             testobj.AddTest(Cloaksequence_CloakTest, true);
 
                                             // The remove-coil assertion has to come after the
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                                 // so 128.54 becomes 128.5 and passes, while 128.56
                                                                 // becomes 128.6 and fails.
                                                                 double freqValue = Math.Round(frequency_Info.F_operatingFreq_kHz, 1);
-                                                                FrequencyTgt_TestDetection.UpdateTestResult(127.5 <= freqValue && freqValue <= 128.5 ? TestResult.Pass : TestResult.Fail);
+                                                                FrequencyTgt_TestDetection.UpdateTestResult(127.5 <= freqValue && freqValue <= 128.5 ? TestResult.PASS : TestResult.FAIL);
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(FrequencyTgt_TestDetection, frequency_Info, $"Measured operating frequency: {freqValue}kHz");
                                                             }
                                                             else
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                             // 12.0 and re-ping at 20.0 give 8.0, which lies
                                                             // inside the open range (5, 25).
                                                             var coil_removal_reping = repingtime - PTremoveTime;
-                                                            Coilremoval_TestDetection.UpdateTestResult(5 < coil_removal_reping && coil_removal_reping < 25 ? TestResult.Pass : TestResult.Error);
+                                                            Coilremoval_TestDetection.UpdateTestResult(5 < coil_removal_reping && coil_removal_reping < 25 ? TestResult.PASS : TestResult.Error);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Coilremoval_TestDetection, PTXsignalRemoval_reping != null? PTXsignalRemoval_reping.GlobalPktIndex:PTXsignalRemoval.GlobalPktIndex, PTremoveTime, repingtime, " Ptx Detach and re-attach timing is "+ StaticHelpers.FormatTime(coil_removal_reping));
                                                             testobj.AddTest(Coilremoval_TestDetection, true);
 
@@ -276,8 +276,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                                 // prompt to the first signal-strength packet; it
                                                                 // must be under 15 to pass.
                                                                 var tD_dif = digitalping_Time - placecoilMute_Time;
-                                                                TDetect_TestDetection.UpdateTestResult(tD_dif < 15 ? TestResult.Pass : TestResult.Fail);
-                                                                if (TDetect_TestDetection.TestResult == TestResult.Pass)
+                                                                TDetect_TestDetection.UpdateTestResult(tD_dif < 15 ? TestResult.PASS : TestResult.FAIL);
+                                                                if (TDetect_TestDetection.TestResult == TestResult.PASS)
                                                                     TDetect_TestDetection.UpdateTestDesc("Measured t-detect is with in 5000 mSec", -1);
                                                                 else
                                                                     TDetect_TestDetection.UpdateTestDesc("Measured t-detect is not with in 5000mSec limits", -1);
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                                 //verify if ping goes into Negotiation phase 
 
                                                                 //PTPhase after re-ping verification
-                                                                PTPhase_TestDetection.UpdateTestResult(PhasePT != null ? TestResult.Pass : TestResult.Error);
+                                                                PTPhase_TestDetection.UpdateTestResult(PhasePT != null ? TestResult.PASS : TestResult.Error);
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PTPhase_TestDetection, (PhasePT != null?PhasePT.qIMsgs.First():null) ?? digitalping.qIMsgs.Last()); 
                                                                 testobj.AddTest(PTPhase_TestDetection, true);
 

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
             else
             {
                 testObj.TestResultObject.UpdateTestDesc("This test case requires the DUT to be capable of supporting cloak when the tester initiates it. Please update the self-declaration form and rerun", -1);
-                testObj.TestResultObject.UpdateTestResult(TestResult.INFO);
+                testObj.TestResultObject.UpdateTestResult(TestResult.Info);
             }
             return status;
         }
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                 }
                                                 else
                                                 {
-                                                    fopRangetest.UpdateTestResult(TestResult.INFO);
+                                                    fopRangetest.UpdateTestResult(TestResult.Info);
                                                     fopRangetest.UpdateTestDesc("Frequency data not found, verify the setup and rerun", -1);
                                                 }
                                                 testobj.AddTest(fopRangetest, true);
@@ -255,21 +255,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                 }
                                 else
                                 {
-                                    iLLpacketstest.UpdateTestResult(TestResult.INFO);
+                                    iLLpacketstest.UpdateTestResult(TestResult.Info);
                                     iLLpacketstest.UpdateTestDesc("Illegal packet was not found after entering into cloak phase, verify setup and rerun", -1);
                                     testobj.AddTest(iLLpacketstest, true);
                                 }
                             }
                             else
                             {
-                                iLLpacketstest.UpdateTestResult(TestResult.INFO);
+                                iLLpacketstest.UpdateTestResult(TestResult.Info);
                                 iLLpacketstest.UpdateTestDesc("Illegal packet was not found after entering into cloak phase, verify setup and rerun", -1);
                                 testobj.AddTest(iLLpacketstest, true);
                             }
                         }
                         else
                         {
-                            cloakstest.UpdateTestResult(TestResult.INFO);
+                            cloakstest.UpdateTestResult(TestResult.Info);
                             cloakstest.UpdateTestDesc("Cloak phase sequence was not found, verify setup and rerun", -1);
                             testobj.AddTest(cloakstest, true);
                         }
@@ -277,7 +277,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     }
                     else
                     {
-                        sequencetest.UpdateTestResult(TestResult.INFO);
+                        sequencetest.UpdateTestResult(TestResult.Info);
                         sequencetest.UpdateTestDesc("360KHz sequence PTphase was not found, verify setup and rerun", -1);
                         testobj.AddTest(sequencetest, true);
                     }

@@ -123,7 +123,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     {
                         //verify NO power Signal removal/ASK MUTE
                         var powerSignalrNemoval = PTcloakSequence.qIMsgs.Find(x => x.iMsgInd > EOPpacket.iMsgInd && x.IsTesterMsg);
-                        Cloakphase_test.UpdateTestResult(powerSignalrNemoval == null ? TestResult.Pass : TestResult.Error);
+                        Cloakphase_test.UpdateTestResult(powerSignalrNemoval == null ? TestResult.PASS : TestResult.Error);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Cloakphase_test, powerSignalrNemoval ?? EOPpacket, powerSignalrNemoval == null ? "TPR muted ASK" : "TPR failed to mute ASK");
                         testobj.AddTest(Cloakphase_test, true);
 
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                     // next power-transfer phase. For example, 0.250 s of timeout
                                     // plus 0.028 s of termination gives the upper limit of 0.278.
                                     var tcloakTimeout = powersignalStop.dStopTime - powersignalStart.dStartTime;
-                                    tCloakTimeout_test.UpdateTestResult(0.2 <= tcloakTimeout && tcloakTimeout <= 0.278 ? TestResult.Pass : TestResult.Fail);
+                                    tCloakTimeout_test.UpdateTestResult(0.2 <= tcloakTimeout && tcloakTimeout <= 0.278 ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tCloakTimeout_test, powersignalStart.GlobalPktIndex, powersignalStart.dStartTime, powersignalStop.dStopTime, "Measured tCLoackTimeout + Tterminate is " + StaticHelpers.FormatTime(tcloakTimeout) + ", \nLimit [(200ms ≤ Tcloaktimeout ≤ 250ms) +(Tterminate <=28ms) ]");
                                     testobj.AddTest(tCloakTimeout_test, true);
 
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                         if (frequency_Info != null)
                                         {
                                             double freqValue = Math.Round(frequency_Info.F_operatingFreq_kHz, 1);
-                                            posttcloak_test.UpdateTestResult(127.5 <= freqValue && freqValue <= 128.5 ? TestResult.Pass : TestResult.Fail);
+                                            posttcloak_test.UpdateTestResult(127.5 <= freqValue && freqValue <= 128.5 ? TestResult.PASS : TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(posttcloak_test, frequency_Info, $"Fop range is {freqValue}KHz. Expected limit[127.5 < FOP < 128.5]KHz.");
                                         }
                                         else

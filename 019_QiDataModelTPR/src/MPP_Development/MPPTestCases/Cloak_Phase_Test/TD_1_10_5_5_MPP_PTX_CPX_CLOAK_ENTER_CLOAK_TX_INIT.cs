@@ -121,8 +121,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                         {
                             // The Find already matched this message type, so this path can only
                             // give Pass.
-                            v_cloakresult.UpdateTestResult(cloakseq.msgType == MsgType.MtpMsgCloakRequest ? TestResult.Pass : TestResult.Fail);
-                            if (v_cloakresult.TestResult == TestResult.Fail)
+                            v_cloakresult.UpdateTestResult(cloakseq.msgType == MsgType.MtpMsgCloakRequest ? TestResult.PASS : TestResult.FAIL);
+                            if (v_cloakresult.TestResult == TestResult.FAIL)
                                 v_cloakresult.UpdateTestDesc("PTx cloak packet was not found", -1);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_cloakresult, cloakseq);
                             testobj.AddTest(v_cloakresult, true);
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                             // entirely.
                             if (cloak_ptphase.Count >= 5)
                             {
-                                v_cloakseq_result.UpdateTestResult(TestResult.Pass);
+                                v_cloakseq_result.UpdateTestResult(TestResult.PASS);
                                 testobj.AddTest(v_cloakseq_result, true);
                                 ObjComm.obj_MPPhelper.verify_5CloakPhaseEnter(v_cloakresp_result, cloak_ptphase, true);
                                 testobj.AddTest(v_cloakresp_result, true);

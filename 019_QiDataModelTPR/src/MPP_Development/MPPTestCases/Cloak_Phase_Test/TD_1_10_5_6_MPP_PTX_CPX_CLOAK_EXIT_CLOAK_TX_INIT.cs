@@ -108,8 +108,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                         QIMsg cloakseq = QiPktData.qIMsgs.Find(x => x.iMsgInd > DSR_Poll.iMsgInd && x.msgType == MsgType.MtpMsgCloakRequest && !x.IsTesterMsg);
                         if (cloakseq != null)
                         {
-                            v_cloakresult.UpdateTestResult(cloakseq.msgType == MsgType.MtpMsgCloakRequest ? TestResult.Pass : TestResult.Fail);
-                            if (v_cloakresult.TestResult == TestResult.Fail)
+                            v_cloakresult.UpdateTestResult(cloakseq.msgType == MsgType.MtpMsgCloakRequest ? TestResult.PASS : TestResult.FAIL);
+                            if (v_cloakresult.TestResult == TestResult.FAIL)
                                 v_cloakresult.UpdateTestDesc("PTx cloak packet was not found", -1);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_cloakresult, cloakseq);
                             testobj.AddTest(v_cloakresult, true);
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                             v_cloakexitresp = ObjComm.obj_MPPhelper.GetQImessageResponse(cloak.qIMsgs, atn_msg, MsgDecodedEnum.Is_ATN);
                                             if (v_cloakexitresp != null)
                                             {
-                                                v_cloakexit_resp.UpdateTestResult(v_cloakexitresp.msgType == MsgType.TxFSKDone ? TestResult.Pass : TestResult.Fail);
+                                                v_cloakexit_resp.UpdateTestResult(v_cloakexitresp.msgType == MsgType.TxFSKDone ? TestResult.PASS : TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_cloakexit_resp, v_cloakexitresp);
                                                 testobj.AddTest(v_cloakexit_resp, true);
                                                 // The last argument picks an occurrence of the
@@ -153,12 +153,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                     {
                                                         // A control error is the expected reply to
                                                         // report[PRx ID]; any other reply type fails.
-                                                        v_prx_rpt_resp.UpdateTestResult(report_PRx_ID_Resp.msgType == MsgType.MtpMsgControlError ? TestResult.Pass : TestResult.Fail);
+                                                        v_prx_rpt_resp.UpdateTestResult(report_PRx_ID_Resp.msgType == MsgType.MtpMsgControlError ? TestResult.PASS : TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_prx_rpt_resp, report_PRx_ID_Resp, "Response for report[PRx ID] packet at " + report_PRx_ID_Resp.dStartTime.FormatTime(Units.msec));
                                                     }
                                                     else
                                                     {
-                                                        v_prx_rpt_resp.UpdateTestResult(TestResult.Fail);
+                                                        v_prx_rpt_resp.UpdateTestResult(TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_prx_rpt_resp, report_PRx_ID, "Response for report[PRx ID] packet was not found, verify setup and rerun");
                                                     }
                                                     testobj.AddTest(v_prx_rpt_resp, true);
@@ -173,12 +173,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                         get_PRx_ID_Resp = ObjComm.obj_MPPhelper.GetQImessageResponse(cloak.qIMsgs, get_PRx_ID, MsgDecodedEnum.Is_ATN);
                                                         if (get_PRx_ID_Resp != null)
                                                         {
-                                                            v_prx_getxid_resp.UpdateTestResult(get_PRx_ID_Resp.msgType == MsgType.MtpMsgData ? TestResult.Pass : TestResult.Fail);
+                                                            v_prx_getxid_resp.UpdateTestResult(get_PRx_ID_Resp.msgType == MsgType.MtpMsgData ? TestResult.PASS : TestResult.FAIL);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_prx_getxid_resp, get_PRx_ID_Resp, "Response for GET[PTx XID] packet at " + get_PRx_ID_Resp.dStartTime.FormatTime(Units.msec));
                                                         }
                                                         else
                                                         {
-                                                            v_prx_getxid_resp.UpdateTestResult(TestResult.Fail);
+                                                            v_prx_getxid_resp.UpdateTestResult(TestResult.FAIL);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_prx_getxid_resp, get_PRx_ID, "Response for GET[PTx XID] packet was not found, verify setup and rerun");
                                                         }
                                                     }
@@ -200,12 +200,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                         // that power transfer means the power signal was
                                                         // dropped and restarted, so the subtest fails.
                                                         var calokchange_Mpp_Ptphase = QiPktData.QIPhaseControl.Find(x => x.index > cloak.index && x.index < afterCloak_Mpp_Ptphase.index && x.PhaseType == Phase_Type.TxCalibrationPhase && x.qIMsgs.Find(y => y.msgType == MsgType.MtpMsgCalibrationIBegin) != null);
-                                                        v_cloakexitpt_resp.UpdateTestResult(calokchange_Mpp_Ptphase == null ? TestResult.Pass : TestResult.Fail); //MTP Calibartion start means power signal is change from 281 khz to 246 - 300khz
+                                                        v_cloakexitpt_resp.UpdateTestResult(calokchange_Mpp_Ptphase == null ? TestResult.PASS : TestResult.FAIL); //MTP Calibartion start means power signal is change from 281 khz to 246 - 300khz
                                                         // Maps the result to the calibration phase when it
                                                         // exists, otherwise to the start of the
                                                         // power-transfer phase.
                                                         var _firstMsg = calokchange_Mpp_Ptphase != null ? calokchange_Mpp_Ptphase.qIMsgs.First() : afterCloak_Mpp_Ptphase.qIMsgs.First();
-                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_cloakexitpt_resp, _firstMsg, (v_cloakexitpt_resp.TestResult == TestResult.Pass) ? "PTx entered in to PT phase without removal of power signal" : "Power signal is removed after cloak exit sequence" ?? "");
+                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_cloakexitpt_resp, _firstMsg, (v_cloakexitpt_resp.TestResult == TestResult.PASS) ? "PTx entered in to PT phase without removal of power signal" : "Power signal is removed after cloak exit sequence" ?? "");
                                                         var PT_DSR_Poll = ObjComm.obj_MPPhelper.GetExpectedQIMessage(afterCloak_Mpp_Ptphase.qIMsgs, MsgType.MtpMsgsPBidsInfo, MsgDecodedEnum.Is_DSR_POLL);
                                                         if (PT_DSR_Poll != null)
                                                         {
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                                 // A value over 0.5 s is reported as not tested, not
                                                                 // failed.
                                                                 if (t_atn <= 0.5)
-                                                                    v_t_atn_res.UpdateTestResult(TestResult.Pass);
+                                                                    v_t_atn_res.UpdateTestResult(TestResult.PASS);
                                                                 else
                                                                     v_t_atn_res.UpdateTestResult(TestResult.NotTested);
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_t_atn_res, PT_DSR_Poll.GlobalPktIndex, PT_DSR_Poll.dStartTime, get_PRx_ID_Resp.dStopTime, $"Measured t_atn is: {System.Math.Round(t_atn, 4)}S");
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                     else
                                                     {
                                                         v_cloakexitpt_resp.UpdateTestDesc("Power transfer phase was not found, verify setup an rerun", -1);
-                                                        v_cloakexitpt_resp.UpdateTestResult(TestResult.Fail);
+                                                        v_cloakexitpt_resp.UpdateTestResult(TestResult.FAIL);
                                                     }
                                                     // Added on both branches, after the t_atn result
                                                     // when power transfer was found.
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                     }
                                     // Catches the case where no phase met the loop condition or no
                                     // ATN reply was found, so the exit subtest is still reported.
-                                    if (v_cloakexit_resp.TestResult != TestResult.Pass && v_cloakexit_resp.TestResult != TestResult.Fail && v_cloakexit_resp.TestResult != TestResult.NotTested)
+                                    if (v_cloakexit_resp.TestResult != TestResult.PASS && v_cloakexit_resp.TestResult != TestResult.FAIL && v_cloakexit_resp.TestResult != TestResult.NotTested)
                                     {
                                         v_cloakexit_resp.UpdateTestResult(TestResult.NotTested);
                                         // Maps to the reply, else the cloak request, else the

@@ -155,7 +155,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                 {
                                     // A response that exists but is not an ACK gives NA rather
                                     // than Fail.
-                                    tchkCloak.UpdateTestResult(cAck.msgType == MsgType.PRxAckResponsePkt ? TestResult.Pass : TestResult.NA);
+                                    tchkCloak.UpdateTestResult(cAck.msgType == MsgType.PRxAckResponsePkt ? TestResult.PASS : TestResult.NA);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tchkCloak, Sock, $"SRQ/cloakl packet negotiate cloak delay value set to 10000ms");
                                 }
                                 else
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                 // as NA and stops the checks that follow.
                                 if (msgEle_Param.ParamValue == 3)
                                 {
-                                    CloakEOP.UpdateTestResult(TestResult.Pass);
+                                    CloakEOP.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CloakEOP, Cloak_eop, $"EOP with Cloak reason:Insufficent power was found at {StaticHelpers.FormatTime(Cloak_eop.dStartTime, Units.mSec)}");
                                     testobj.AddTest(CloakEOP);
                                     // Only cloak phases after the 360 kHz power transfer phase are
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                     {
                                         // Inside this branch the count is already at least 1, so
                                         // this always records Pass.
-                                        Cloak.UpdateTestResult((CloakPhases.Count >= 1) ? TestResult.Pass : TestResult.NA);
+                                        Cloak.UpdateTestResult((CloakPhases.Count >= 1) ? TestResult.PASS : TestResult.NA);
                                         testobj.AddTest(Cloak);
                                         QIMsg CloakReportpkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(CloakPhases[CloakPhases.Count - 1], MsgType.QHidExtndrpt, 1);
                                         if (CloakReportpkt != null)
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                             QIMsg cAckCloak = ObjComm.obj_MPPhelper.GetQImessageResponse(CloakPhases[CloakPhases.Count - 1].qIMsgs, CloakReportpkt, MsgDecodedEnum.TxPacketLogResponse);
                                             if (cAckCloak != null)
                                             {
-                                                CloakExit.UpdateTestResult(cAckCloak.msgType == MsgType.PRxAckResponsePkt ? TestResult.Pass : TestResult.NA);
+                                                CloakExit.UpdateTestResult(cAckCloak.msgType == MsgType.PRxAckResponsePkt ? TestResult.PASS : TestResult.NA);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CloakExit, cAckCloak, $"Response for Report Packet in cloakExit");
                                                 testobj.AddTest(CloakExit);
                                                 QIMsg getXid = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(CloakPhases[CloakPhases.Count - 1].qIMsgs, MsgType.GetPtxXid, MsgDecodedEnum.HidField3, 0);
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                     QIMsg cAck_PTX_XID = ObjComm.obj_MPPhelper.GetQImessageResponse(CloakPhases[CloakPhases.Count - 1].qIMsgs, getXid, MsgDecodedEnum.TxPacketLogResponse);
                                                     if (cAck_PTX_XID != null)
                                                     {
-                                                        PTX_XID.UpdateTestResult(cAck_PTX_XID.msgType == MsgType.GetPtxXid_Response ? TestResult.Pass : TestResult.NA);
+                                                        PTX_XID.UpdateTestResult(cAck_PTX_XID.msgType == MsgType.GetPtxXid_Response ? TestResult.PASS : TestResult.NA);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PTX_XID, cAck_PTX_XID, $" PTx Extended_ID Response for Get_Request[PTX_XID]");
                                                         testobj.AddTest(PTX_XID);
                                                         MsgType msgId;
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                                     // 2.0 s and exactly 2.1 s both pass. The value is in
                                                                     // seconds and is only formatted as milliseconds for
                                                                     // the message.
-                                                                    timeout.UpdateTestResult((timedif >= 2.0 && timedif <= 2.100000) ? TestResult.Pass : TestResult.Fail);
+                                                                    timeout.UpdateTestResult((timedif >= 2.0 && timedif <= 2.100000) ? TestResult.PASS : TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(timeout, cAck_PTX_XID.GlobalPktIndex, cAck_PTX_XID.dStopTime, g1.dStopTime, $"Measured txce_timeout is {StaticHelpers.FormatTime(timedif, Units.mSec)}, Limit [2 - 2.1]sec ");
                                                                 }
                                                                 else
@@ -281,13 +281,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                                     // 8.4 s inclusive. Any measurement outside it is a
                                                                     // Fail rather than NA, because the whole cloak
                                                                     // sequence was seen before the timing was measured.
-                                                                    timeout.UpdateTestResult((timedif >= 7.6 && timedif <= 8.40000) ? TestResult.Pass : TestResult.Fail);
+                                                                    timeout.UpdateTestResult((timedif >= 7.6 && timedif <= 8.40000) ? TestResult.PASS : TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(timeout, cAck_PTX_XID.GlobalPktIndex, cAck_PTX_XID.dStopTime, g1.dStopTime, $"Measured tpla_timeout is {StaticHelpers.FormatTime(timedif, Units.mSec)}, Limit [7.6 - 8.4]sec ");
                                                                 }
                                                             }
                                                             else
                                                             {
-                                                                timeout.UpdateTestResult(TestResult.Fail);
+                                                                timeout.UpdateTestResult(TestResult.FAIL);
                                                                 timeout.UpdateTestDesc($"Detach is not observed after MPP_Pt phase, verify & rerun");
                                                             }
 
@@ -326,7 +326,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                             // A missing report packet is recorded as Fail, unlike
                                             // the other missing-packet cases, which are recorded
                                             // as NA.
-                                            CloakExit.UpdateTestResult(TestResult.Fail);
+                                            CloakExit.UpdateTestResult(TestResult.FAIL);
                                             CloakExit.UpdateTestDesc($"Report packet was not found in cloak phase, verify setup and rerun");
                                             testobj.AddTest(CloakExit);
                                         }

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                 // Without authentication support nothing is captured, so qIvalidationhelpers stays
                 // empty. ValidateTest would then throw on index 0.
                 testObj.TestResultObject.UpdateTestDesc("This test case required Authentication support.Please update Authentication and rerun", -1);
-                testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return success;
         }
@@ -148,10 +148,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             // Mean power above the lower bound of a 5/5 tolerance
                                             // window passes. Anything at or below it is reported
                                             // as Info, not Fail.
-                                            ctrlstbl.UpdateTestResult(meanpower > mintolerance ? TestResult.Pass : TestResult.Info);
+                                            ctrlstbl.UpdateTestResult(meanpower > mintolerance ? TestResult.PASS : TestResult.Info);
                                             // The mapped range runs from the start of the stable
                                             // window to its end (start plus stable duration).
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ctrlstbl, xcepkt.GlobalPktIndex, mean_starttime, mean_starttime + stable_duration, $"{(ctrlstbl.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached")} at {StaticHelpers.FormatTime(mean_starttime, Units.us)}");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ctrlstbl, xcepkt.GlobalPktIndex, mean_starttime, mean_starttime + stable_duration, $"{(ctrlstbl.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached")} at {StaticHelpers.FormatTime(mean_starttime, Units.us)}");
                                         }
                                         else
                                         {
@@ -161,13 +161,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                     }
                                     else
                                     {
-                                        ctrlstbl.UpdateTestResult(TestResult.Fail);
+                                        ctrlstbl.UpdateTestResult(TestResult.FAIL);
                                         ctrlstbl.UpdateTestDesc("Stable operating point was not found after applying target load.", -1);
                                     }
                                 }
                                 else
                                 {
-                                    ctrlstbl.UpdateTestResult(TestResult.Fail);
+                                    ctrlstbl.UpdateTestResult(TestResult.FAIL);
                                     ctrlstbl.UpdateTestDesc("Target load was not applied.", -1);
                                 }
                                 testobj.AddTest(ctrlstbl);
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                         }
                         else
                         {
-                            eds.UpdateTestResult(TestResult.Fail);
+                            eds.UpdateTestResult(TestResult.FAIL);
                             eds.UpdateTestDesc("PTx failed to response for Extended data stream packet", -1);
                             testobj.AddTest(eds);
                         }
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                         timePassed = tdtsList[i + 1].dStartTime - tdtsList[i].dStartTime;
                         if (timePassed > 5)
                         {
-                            itest.UpdateTestResult(TestResult.Fail);
+                            itest.UpdateTestResult(TestResult.FAIL);
                             // The flag is set once the first violation has been mapped. Despite
                             // its name, true means at least one gap failed.
                             if (!isalltdtspassed)
@@ -280,9 +280,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                 }
                 // This block is entered only when no gap failed. That makes the flag false here,
                 // so the Pass branch is the one taken.
-                if (itest.TestResult != TestResult.Fail)
+                if (itest.TestResult != TestResult.FAIL)
                 {
-                    itest.UpdateTestResult(isalltdtspassed ? TestResult.Fail : TestResult.Pass);
+                    itest.UpdateTestResult(isalltdtspassed ? TestResult.FAIL : TestResult.PASS);
 
                     // One within-limit example is reported per ordered pair of types. Only the
                     // first is mapped; the other three are added as descriptions.

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                 // Without authentication support nothing is captured, so ValidateSubtest is never
                 // given an entry. ValidateTest would throw on index 0.
                 testObj.TestResultObject.UpdateTestDesc("This test case required Authentication support.Please update Authentication and rerun", -1);
-                testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return success;
         }
@@ -124,8 +124,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out double mintolerance, out _);
                                             // Mean power above the lower bound of a 5/5 tolerance
                                             // window passes. Otherwise the result is Info.
-                                            ctrlstbl.UpdateTestResult(meanpower > mintolerance ? TestResult.Pass : TestResult.Info);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ctrlstbl, xcepkt.GlobalPktIndex, mean_starttime, mean_starttime + stable_duration, $"{(ctrlstbl.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached")} at {StaticHelpers.FormatTime(mean_starttime, Units.us)}");
+                                            ctrlstbl.UpdateTestResult(meanpower > mintolerance ? TestResult.PASS : TestResult.Info);
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ctrlstbl, xcepkt.GlobalPktIndex, mean_starttime, mean_starttime + stable_duration, $"{(ctrlstbl.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached")} at {StaticHelpers.FormatTime(mean_starttime, Units.us)}");
                                         }
                                         else
                                         {
@@ -135,13 +135,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                     }
                                     else
                                     {
-                                        ctrlstbl.UpdateTestResult(TestResult.Fail);
+                                        ctrlstbl.UpdateTestResult(TestResult.FAIL);
                                         ctrlstbl.UpdateTestDesc("Stable operating point was not found after applying target load.", -1);
                                     }
                                 }
                                 else
                                 {
-                                    ctrlstbl.UpdateTestResult(TestResult.Fail);
+                                    ctrlstbl.UpdateTestResult(TestResult.FAIL);
                                     ctrlstbl.UpdateTestDesc("Target load was not applied.", -1);
                                 }
                                 testobj.AddTest(ctrlstbl);
@@ -171,24 +171,24 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                 // Pass or Fail.
                                                 if (isTwoPktByteListEqual(beforeResendsadt.PktByteList, afterResendsadt.PktByteList))
                                                 {
-                                                    resendSADC.UpdateTestResult(TestResult.Pass);
+                                                    resendSADC.UpdateTestResult(TestResult.PASS);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resendSADC, afterResendsadt, $"PTX retried after {unexpectedError_SDSR.msgType}.");
                                                 }
                                                 else
                                                 {
-                                                    resendSADC.UpdateTestResult(TestResult.Fail);
+                                                    resendSADC.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resendSADC, afterResendsadt, $"{beforeResendsadt.msgType} Payload content was not matching with {afterResendsadt.msgType} at {StaticHelpers.FormatTime(afterResendsadt.dStartTime, Units.us)}.");
                                                 }
                                             }
                                             else if (beforeResendsadt == null || (afterResendsadt != null && afterResendsadt.msgType != beforeResendsadt.msgType))
                                             {
 
-                                                resendSADC.UpdateTestResult(TestResult.Fail);
+                                                resendSADC.UpdateTestResult(TestResult.FAIL);
                                                 resendSADC.UpdateTestDesc($"{(beforeResendsadt != null ? beforeResendsadt.msgType.ToString() : "S_ADT")} packet was not found.", -1);
                                             }
                                             else
                                             {
-                                                resendSADC.UpdateTestResult(TestResult.Fail);
+                                                resendSADC.UpdateTestResult(TestResult.FAIL);
                                                 resendSADC.UpdateTestDesc($"PTX failed to retry {unexpectedError_SDSR.msgType} packet.", -1);
                                             }
                                             testobj.AddTest(resendSADC);
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                         }
                         else
                         {
-                            eds.UpdateTestResult(TestResult.Fail);
+                            eds.UpdateTestResult(TestResult.FAIL);
                             eds.UpdateTestDesc("PTx failed to response for Extended data stream packet", -1);
                             testobj.AddTest(eds);
                         }

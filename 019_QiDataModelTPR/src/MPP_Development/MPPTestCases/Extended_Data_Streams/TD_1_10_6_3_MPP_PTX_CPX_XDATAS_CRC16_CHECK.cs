@@ -72,7 +72,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
             else
             {
                 testObj.TestResultObject.UpdateTestDesc("This test case required Authentication support.Please update Authentication and rerun");
-                testObj.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testObj.TestResultObject.UpdateTestResult(TestResult.Error);
             }
 
             return _ret;
@@ -159,24 +159,24 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                                  
                                                     // The check is strict, so an average power exactly
                                                     // at _Pmin fails.
-                                                    ControlStability.UpdateTestResult(_AvgPower > _Pmin ? TestResult.PASSED : TestResult.FAILED);
-                                                    m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ControlStability, xce_Sss.GlobalPktIndex, _stableStartTime, _stableStartTime + _stableDuration, (ControlStability.TestResult == TestResult.PASSED ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(_stableStartTime, Units.Sec));
+                                                    ControlStability.UpdateTestResult(_AvgPower > _Pmin ? TestResult.PASS : TestResult.FAIL);
+                                                    m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ControlStability, xce_Sss.GlobalPktIndex, _stableStartTime, _stableStartTime + _stableDuration, (ControlStability.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(_stableStartTime, Units.Sec));
                                                 }
                                                 else
                                                 {
                                                     ControlStability.UpdateTestDesc("XCE packet was not found before Power stabilises");
-                                                    ControlStability.UpdateTestResult(TestResult.FAILED);
+                                                    ControlStability.UpdateTestResult(TestResult.FAIL);
                                                 }
                                             }
                                             else
                                             {
-                                                ControlStability.UpdateTestResult(TestResult.ERROR);
+                                                ControlStability.UpdateTestResult(TestResult.Error);
                                                 ControlStability.UpdateTestDesc("Stable operating point was not found after applying target load.");
                                             }
                                         }
                                         else
                                         {
-                                            ControlStability.UpdateTestResult(TestResult.ERROR);
+                                            ControlStability.UpdateTestResult(TestResult.Error);
                                             ControlStability.UpdateTestDesc("Target load was not applied.");
                                         }
                                         testobj.AddTest(ControlStability);
@@ -226,18 +226,18 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                                 // not FAILED.
                                                                 if (crcError == null)
                                                                 {
-                                                                    crcsame.UpdateTestResult(TestResult.PASSED);
+                                                                    crcsame.UpdateTestResult(TestResult.PASS);
                                                                     m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(crcsame, Get_Certificate.QiMsgs.First().GlobalPktIndex, Get_Certificate.QiMsgs.First().dStartTime, Get_Certificate.QiMsgs.Last().dStopTime, "");
                                                                 }
                                                                 else
                                                                 {
-                                                                    crcsame.UpdateTestResult(TestResult.ERROR);
+                                                                    crcsame.UpdateTestResult(TestResult.Error);
                                                                     m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(crcsame, crcError, "S-DSR with ERR_CRC_Code was found");
                                                                 }
                                                             }
                                                             else
                                                             {
-                                                                crcsame.UpdateTestResult(TestResult.FAILED);
+                                                                crcsame.UpdateTestResult(TestResult.FAIL);
                                                                 crcsame.UpdateTestDesc("Unable to validate PTX CRC value with PTX CRC value, verify setup and rerun");
                                                             }
                                                             testobj.AddTest(crcsame);
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                             QIMsg S_ADC_Pkt = afterCertificate.FindLast(x => x.msgType == MsgType.S_ADC && (int)x.iMsgElements.GetMsgElement(MsgDecodedEnum.SADC_REQUEST).DecodedVal == 3 && x.IsTesterMsg);
                                                             if (S_ADC_Pkt != null)
                                                             {
-                                                                S_ADC.UpdateTestResult(TestResult.PASSED);
+                                                                S_ADC.UpdateTestResult(TestResult.PASS);
                                                                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(S_ADC, S_ADC_Pkt, "");
                                                                 testobj.AddTest(S_ADC);
 
@@ -267,12 +267,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                                     {
                                                                         // A reply whose code is not 3 gives ERROR, while a
                                                                         // missing reply gives FAILED.
-                                                                        S_DSR.UpdateTestResult((int)S_DSR_Pkt.iMsgElements.GetMsgElement(MsgDecodedEnum.SDSR_CODE).DecodedVal == 3 ? TestResult.PASSED : TestResult.ERROR);
-                                                                        m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(S_DSR, S_DSR_Pkt.GlobalPktIndex, S_DSR_Pkt.dStartTime, S_DSR_Pkt.dStopTime, S_DSR.TestResult == TestResult.PASSED ? "S-DSR with ERR_CRC code sent by PTx" : "PTx failed to send S-DSR with ERR_CRC code");
+                                                                        S_DSR.UpdateTestResult((int)S_DSR_Pkt.iMsgElements.GetMsgElement(MsgDecodedEnum.SDSR_CODE).DecodedVal == 3 ? TestResult.PASS : TestResult.Error);
+                                                                        m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(S_DSR, S_DSR_Pkt.GlobalPktIndex, S_DSR_Pkt.dStartTime, S_DSR_Pkt.dStopTime, S_DSR.TestResult == TestResult.PASS ? "S-DSR with ERR_CRC code sent by PTx" : "PTx failed to send S-DSR with ERR_CRC code");
                                                                     }
                                                                     else
                                                                     {
-                                                                        S_DSR.UpdateTestResult(TestResult.FAILED);
+                                                                        S_DSR.UpdateTestResult(TestResult.FAIL);
                                                                         S_DSR.UpdateTestDesc("S-DSR packet was not found, verify setup and rerun");
                                                                     }
                                                                     testobj.AddTest(S_DSR);
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                             }
                                                             else
                                                             {
-                                                                S_ADC.UpdateTestResult(TestResult.FAILED);
+                                                                S_ADC.UpdateTestResult(TestResult.FAIL);
                                                                 S_ADC.UpdateTestDesc("S-ADC packet was not found, verify setup and rerun");
                                                                 testobj.AddTest(S_ADC);
                                                             }
@@ -290,21 +290,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                     }
                                                     else
                                                     {
-                                                        Challenge.UpdateTestResult(TestResult.FAILED);
+                                                        Challenge.UpdateTestResult(TestResult.FAIL);
                                                         Challenge.UpdateTestDesc("Challenge sequence was not found, verify setup nad rerun");
                                                         testobj.AddTest(Challenge);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    Challenge.UpdateTestResult(TestResult.FAILED);
+                                                    Challenge.UpdateTestResult(TestResult.FAIL);
                                                     Challenge.UpdateTestDesc("Challenge sequence was not found, verify setup nad rerun");
                                                     testobj.AddTest(Challenge);
                                                 }
                                             }
                                             else
                                             {
-                                                Challenge.UpdateTestResult(TestResult.FAILED);
+                                                Challenge.UpdateTestResult(TestResult.FAIL);
                                                 Challenge.UpdateTestDesc("Challenge sequence was not found, verify setup nad rerun");
                                                 testobj.AddTest(Challenge);
                                             }
@@ -313,21 +313,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                     }
                                     else
                                     {
-                                        TestPoint.UpdateTestResult(TestResult.FAILED);
+                                        TestPoint.UpdateTestResult(TestResult.FAIL);
                                         TestPoint.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun");
                                         testobj.AddTest(TestPoint);
                                     }
                                 }
                                 else
                                 {
-                                    PT_FC_HIGHER.UpdateTestResult(TestResult.ERROR);
+                                    PT_FC_HIGHER.UpdateTestResult(TestResult.Error);
                                     PT_FC_HIGHER.UpdateTestDesc("PTx failed to response for Extended data stream packet");
                                     testobj.AddTest(PT_FC_HIGHER);
                                 }
                             }
                             else
                             {
-                                PT_FC_HIGHER.UpdateTestResult(TestResult.FAILED);
+                                PT_FC_HIGHER.UpdateTestResult(TestResult.FAIL);
                                 PT_FC_HIGHER.UpdateTestDesc("PRx failed to send Extended data stream packet with QI Auth enabled");
                                 testobj.AddTest(PT_FC_HIGHER);
                             }                            
@@ -337,7 +337,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                     }
                     else
                     {
-                        negotiation.UpdateTestResult(TestResult.FAILED);
+                        negotiation.UpdateTestResult(TestResult.FAIL);
                         negotiation.UpdateTestDesc("Negotiation phase was not found at 360kHz operating frequency. Verify setup and rerun.");
                         testobj.AddTest(negotiation);
                     }

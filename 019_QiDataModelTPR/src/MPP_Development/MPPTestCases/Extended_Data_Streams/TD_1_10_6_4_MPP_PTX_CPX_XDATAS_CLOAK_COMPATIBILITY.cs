@@ -157,13 +157,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             // strictly above the lower tolerance bound. The
                                             // maximum is computed but not checked.
                                             ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out double minpower, out double maxpower);
-                                            atn_sub_tst.UpdateTestResult(avg_P_rect > minpower ? TestResult.Passed : TestResult.Failed);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(atn_sub_tst, Xpe_iPkt.GlobalPktIndex, stablepoint_start, stablepoint_start + stablepoint_duration, (atn_sub_tst.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + stablepoint_start.FormatTime(Units.Seconds));
+                                            atn_sub_tst.UpdateTestResult(avg_P_rect > minpower ? TestResult.PASS : TestResult.FAIL);
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(atn_sub_tst, Xpe_iPkt.GlobalPktIndex, stablepoint_start, stablepoint_start + stablepoint_duration, (atn_sub_tst.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + stablepoint_start.FormatTime(Units.Seconds));
                                         }
                                         else
                                         {
                                             atn_sub_tst.UpdateTestDesc("XCE packet was not found before Power stabilises");
-                                            atn_sub_tst.UpdateTestResult(TestResult.Failed);
+                                            atn_sub_tst.UpdateTestResult(TestResult.FAIL);
 
                                         }
                                     }
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
             
                                     if (ack_nack.Count > 0)
                                     {
-                                        cert_sub_tst.UpdateTestResult(TestResult.Passed);
+                                        cert_sub_tst.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(cert_sub_tst, ack_nack[0], "");
                                     }
                                     else
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             cert_sub_tst.UpdateTestDesc("ATN response from PTx was not found, verify setup and rerun");
                                         else
                                             cert_sub_tst.UpdateTestDesc("DSR/poll packet of TPR not found, verify setup and rerun");
-                                        cert_sub_tst.UpdateTestResult(TestResult.Failed);
+                                        cert_sub_tst.UpdateTestResult(TestResult.FAIL);
                                     }
                                     testobj.AddTest(cert_sub_tst);
 
@@ -226,19 +226,19 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                         if (sadcwith != null)
                                         {
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(chal_sub_tst, SADC_OPEN, "");
-                                            chal_sub_tst.UpdateTestResult(TestResult.Passed);
+                                            chal_sub_tst.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
                                             chal_sub_tst.UpdateTestDesc("SDR/ACK packet was found, verify setup and rerun");
-                                            chal_sub_tst.UpdateTestResult(TestResult.Failed);
+                                            chal_sub_tst.UpdateTestResult(TestResult.FAIL);
 
                                         }
                                     }
                                     else 
                                     {
                                         chal_sub_tst.UpdateTestDesc("SADC/open packet was found, verify setup and rerun");
-                                        chal_sub_tst.UpdateTestResult(TestResult.Failed);
+                                        chal_sub_tst.UpdateTestResult(TestResult.FAIL);
 
                                     }
 
@@ -269,11 +269,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                 if (getXidMsg != null)
                                                 {
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(cloak_sub_tst, phase.qIMsgs.First().GlobalPktIndex, phase.qIMsgs.First().dStartTime, phase.qIMsgs.Last().dStopTime, "");
-                                                    cloak_sub_tst.UpdateTestResult(TestResult.Passed);
+                                                    cloak_sub_tst.UpdateTestResult(TestResult.PASS);
                                                     break;
                                                 }
                                                 cloak_sub_tst.UpdateTestDesc(" GET[PTx XID] packet was not found, verify setup & rerun");
-                                                cloak_sub_tst.UpdateTestResult(TestResult.Failed);
+                                                cloak_sub_tst.UpdateTestResult(TestResult.FAIL);
                                                 break;
                                             }
                                         }
@@ -283,14 +283,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                         if (reportMsg == null)
                                         {
                                             cloak_sub_tst.UpdateTestDesc(" Report packet was not found, verify setup & rerun");
-                                            cloak_sub_tst.UpdateTestResult(TestResult.Failed);
+                                            cloak_sub_tst.UpdateTestResult(TestResult.FAIL);
                                         }
                                         testobj.AddTest(cloak_sub_tst);
                                     }
                                     else
                                     {
                                         cloak_sub_tst.UpdateTestDesc(" 2 cloak phase sequence was not found, verify setup and rerun");
-                                        cloak_sub_tst.UpdateTestResult(TestResult.Failed);
+                                        cloak_sub_tst.UpdateTestResult(TestResult.FAIL);
                                         testobj.AddTest(cloak_sub_tst);
 
                                     }
@@ -306,7 +306,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                         AuthMsg certificate = ObjComm.obj_MPPhelper.validate_Certificate(AUTHMSGS_AFTERGET_CERT, restrem_sub_tst, -1, true);
                                         if (certificate != null)
                                         {
-                                            restrem_sub_tst.UpdateTestResult(TestResult.Passed);
+                                            restrem_sub_tst.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(restrem_sub_tst, certificate.QiMsgs.First().GlobalPktIndex, certificate.QiMsgs.First().dStartTime, certificate.QiMsgs.Last().dStopTime,"Certificate chain was re-initiated after cloak interrupt");
                                         }
                                         else
@@ -327,7 +327,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                             }
                             else
                             {
-                                pwa_sub_test.UpdateTestResult(TestResult.Failed);
+                                pwa_sub_test.UpdateTestResult(TestResult.FAIL);
                                 pwa_sub_test.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun");
                                 testobj.AddTest(pwa_sub_test);
 
@@ -344,14 +344,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                     }
                     else
                     {
-                        EDS_sub_test.UpdateTestResult(TestResult.Failed);
+                        EDS_sub_test.UpdateTestResult(TestResult.FAIL);
                         EDS_sub_test.UpdateTestDesc("PRx failed to send Extended data stream packet with QI Auth enabled");
                         testobj.AddTest(EDS_sub_test);
                     }
                 }
                 else
                 {
-                    neg_sub_test.UpdateTestResult(TestResult.Failed);
+                    neg_sub_test.UpdateTestResult(TestResult.FAIL);
                     neg_sub_test.UpdateTestDesc("Negotiation phase was not found at 360kHz operating frequency. Verify setup and rerun.");
                     testobj.AddTest(neg_sub_test);
                 }

@@ -139,13 +139,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             // Passes only when the average rectified power is
                                             // strictly above the lower tolerance bound from
                                             // GetMin_Max_PowerTolerance.
-                                            atn_sub_tst.UpdateTestResult(avg_P_rect > minpower ? TestResult.Passed : TestResult.Failed);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(atn_sub_tst, Xpe_iPkt.GlobalPktIndex, stablepoint_start, stablepoint_start + stablepoint_duration, (atn_sub_tst.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + stablepoint_start.FormatTime(Units.Seconds));
+                                            atn_sub_tst.UpdateTestResult(avg_P_rect > minpower ? TestResult.PASS : TestResult.FAIL);
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(atn_sub_tst, Xpe_iPkt.GlobalPktIndex, stablepoint_start, stablepoint_start + stablepoint_duration, (atn_sub_tst.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + stablepoint_start.FormatTime(Units.Seconds));
                                         }
                                         else
                                         {
                                             atn_sub_tst.UpdateTestDesc("XCE packet was not found before Power stabilises");
-                                            atn_sub_tst.UpdateTestResult(TestResult.Failed);
+                                            atn_sub_tst.UpdateTestResult(TestResult.FAIL);
 
                                         }
                                     }
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                             }
                             else
                             {
-                                pwa_sub_test.UpdateTestResult(TestResult.Failed);
+                                pwa_sub_test.UpdateTestResult(TestResult.FAIL);
                                 pwa_sub_test.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun");
                                 testobj.AddTest(pwa_sub_test);
 
@@ -192,14 +192,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                     }
                     else
                     {
-                        EDS_sub_test.UpdateTestResult(TestResult.Failed);
+                        EDS_sub_test.UpdateTestResult(TestResult.FAIL);
                         EDS_sub_test.UpdateTestDesc("PRx failed to send Extended data stream packet with QI Auth enabled");
                         testobj.AddTest(EDS_sub_test);
                     }
                 }
                 else
                 {
-                    neg_sub_test.UpdateTestResult(TestResult.Failed);
+                    neg_sub_test.UpdateTestResult(TestResult.FAIL);
                     neg_sub_test.UpdateTestDesc("Negotiation phase was not found at 360kHz operating frequency. Verify setup and rerun.");
                     testobj.AddTest(neg_sub_test);
                 }

@@ -46,7 +46,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
             {
                 testObj.TestResultObject.UpdateTestDesc("This test case required Authentication support." +
                                                         "Please update Authentication and rerun");
-                testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 return retVal;
             }
             // Start_Service and Stop_Service bracket the capture; the stop also runs when the case
@@ -150,11 +150,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5d, 5, out fmax, out fmin);
                                             // Power must exceed the upper tolerance bound to pass;
                                             // otherwise the result is Error, not Fail.
-                                            testres_4.UpdateTestResult(frecifiedPower > fmax ? TestResult.Pass : TestResult.Error);
+                                            testres_4.UpdateTestResult(frecifiedPower > fmax ? TestResult.PASS : TestResult.Error);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testres_4,
                                                         msg_XCEbeforestablepower.GlobalPktIndex,
                                                         fstart, fstart + fduration,
-                                                        (testres_4.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") +
+                                                        (testres_4.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") +
                                                         " at " + StaticHelpers.FormatTime(fstart, Units.nSec));
                                         }
                                         else
@@ -165,13 +165,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                     }
                                     else
                                     {
-                                        testres_4.UpdateTestResult(TestResult.Fail);
+                                        testres_4.UpdateTestResult(TestResult.FAIL);
                                         testres_4.UpdateTestDesc("Stable operating point was not found after applying target load.", -1);
                                     }
                                 }
                                 else
                                 {
-                                    testres_4.UpdateTestResult(TestResult.Fail);
+                                    testres_4.UpdateTestResult(TestResult.FAIL);
                                     testres_4.UpdateTestDesc("Target load was not applied.", -1);
                                 }
                                 testobj.AddTest(testres_4);
@@ -215,13 +215,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             // matches.
                                             if (crc.ParamValue == calculatedCRC)
                                             {
-                                                testres_12.UpdateTestResult(TestResult.Pass);
+                                                testres_12.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testres_12, SADC_close, "Calculated CRC 0x" + calculatedCRC.ToString("X") + " from Certificate chain was matches with SADC/Close CRC value 0x" + crc.ParamValue.ToString("X") + ".");
                                                 testobj.AddTest(testres_12);
                                             }
                                             else
                                             {
-                                                testres_12.UpdateTestResult(TestResult.Fail);
+                                                testres_12.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testres_12, SADC_close, "Calculated CRC 0x" + calculatedCRC.ToString("X") + " from Certificate chain was mismatches with SADC/Close CRC value 0x" + crc.ParamValue.ToString("X") + ".");
                                                 testobj.AddTest(testres_12);
                                             }
@@ -256,13 +256,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                         {
                                             if (crc_auth.ParamValue == calculatedCRC_auth)
                                             {
-                                                testres_13.UpdateTestResult(TestResult.Pass);
+                                                testres_13.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testres_13, SADC_close_auth, "Calculated CRC 0x" + calculatedCRC_auth.ToString("X") + " from CHALLENGE_AUTH matches with SADC/Close CRC value 0x" + crc_auth.ParamValue.ToString("X") + ".");
                                                 testobj.AddTest(testres_13);
                                             }
                                             else
                                             {
-                                                testres_13.UpdateTestResult(TestResult.Fail);
+                                                testres_13.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testres_13, SADC_close_auth, "Calculated CRC 0x" + calculatedCRC_auth.ToString("X") + " from CHALLENGE_AUTH  mismatches with SADC/Close CRC value 0x" + crc_auth.ParamValue.ToString("X") + ".");
                                                 testobj.AddTest(testres_13);
                                             }
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                         }
                         else
                         {
-                            testres_2.UpdateTestResult(TestResult.Fail);
+                            testres_2.UpdateTestResult(TestResult.FAIL);
                             testres_2.UpdateTestDesc("PTx failed to response for Extended data stream packet");
                             testobj.AddTest(testres_2);
                         }

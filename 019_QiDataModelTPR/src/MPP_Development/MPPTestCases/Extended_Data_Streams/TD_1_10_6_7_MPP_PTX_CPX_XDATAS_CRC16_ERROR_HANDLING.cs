@@ -39,7 +39,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
             {
                 testObj.TestResultObject.UpdateTestDesc("This test case required Authentication support." +
                                                         "Please update Authentication and rerun");
-                testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 return retVal;
             }
             ObjComm.Start_Service(testCase.TestId, null, false, 223);
@@ -121,11 +121,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             double frecifiedPower = 0, fmax, fmin;
                                             ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(msg_XCEbeforestablepower.dStartTime, out _, out _, out frecifiedPower, out double fstart, out double fduration);
                                             ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5d, 5, out fmax, out fmin);
-                                            testres_8.UpdateTestResult(frecifiedPower > fmax ? TestResult.Pass : TestResult.Error);
+                                            testres_8.UpdateTestResult(frecifiedPower > fmax ? TestResult.PASS : TestResult.Error);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testres_8,
                                                         msg_XCEbeforestablepower.GlobalPktIndex,
                                                         fstart, fstart +fduration,
-                                                        (testres_8.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") +
+                                                        (testres_8.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") +
                                                         " at " + StaticHelpers.FormatTime(fstart, Units.nSec));
                                         }
                                         else
@@ -136,13 +136,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                     }
                                     else
                                     {
-                                        testres_8.UpdateTestResult(TestResult.Fail);
+                                        testres_8.UpdateTestResult(TestResult.FAIL);
                                         testres_8.UpdateTestDesc("Stable operating point was not found after applying target load.", -1);
                                     }
                                 }
                                 else
                                 {
-                                    testres_8.UpdateTestResult(TestResult.Fail);
+                                    testres_8.UpdateTestResult(TestResult.FAIL);
                                     testres_8.UpdateTestDesc("Target load was not applied.", -1);
                                 }
                                 testobj.AddTest(testres_8);
@@ -184,13 +184,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                     // certificate; a failed validation records Fail.
                                                     if (reqvalue.ParamValue == 4 && ObjComm.obj_MPPhelper.validate_Certificate(ObjComm.m_StrmSrv.AuthMsgList, testres_5, -1, true) != null)
                                                     {
-                                                        testres_7.UpdateTestResult(TestResult.Pass);
+                                                        testres_7.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testres_7, msg_new_SADC_close, "PTx Retried Certificate chain after receiving ERR_CRC");
                                                         testobj.AddTest(testres_7);
                                                     }
                                                     else
                                                     {
-                                                        testres_7.UpdateTestResult(TestResult.Fail);
+                                                        testres_7.UpdateTestResult(TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testres_7, msg_new_SADC_close, "PTx failed to retry Certificate chain after receiving ERR_CRC");
                                                         testobj.AddTest(testres_7);
                                                     }
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                         }
                         else
                         {
-                            testres_2.UpdateTestResult(TestResult.Fail);
+                            testres_2.UpdateTestResult(TestResult.FAIL);
                             testres_2.UpdateTestDesc("PTx failed to response for Extended data stream packet");
                             testobj.AddTest(testres_2);
                         }

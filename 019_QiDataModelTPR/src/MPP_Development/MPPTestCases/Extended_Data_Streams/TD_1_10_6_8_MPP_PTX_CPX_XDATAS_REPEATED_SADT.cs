@@ -77,7 +77,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
             else
             {
                 testObj.TestResultObject.UpdateTestDesc(@"This test case required Authentication support.Please update Authentication and rerun", -1);
-                testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
 
             return isexecuted;
@@ -168,29 +168,29 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                     // A voltage below the low 5% tolerance gives Skip,
                                                     // not Fail. Only a missing assertion fails control
                                                     // stability.
-                                                    control_stability.UpdateTestResult(vin > powererror_min ? TestResult.Pass : TestResult.Skip);
+                                                    control_stability.UpdateTestResult(vin > powererror_min ? TestResult.PASS : TestResult.SKIPPED);
                                                     // The mapped time window runs from the start of the
                                                     // stable period for its settle duration, for example
                                                     // 2.0 s plus 0.5 s gives 2.0 to 2.5 s.
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(control_stability, qimsgbefore_XCE.GlobalPktIndex, stblsttime, stblsttime + stblsetdurtn, ((control_stability.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + " at " + AppFrameWork.StaticHelpers.FormatTime(stblsttime, AppFrameWork.Units.Seconds)));
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(control_stability, qimsgbefore_XCE.GlobalPktIndex, stblsttime, stblsttime + stblsetdurtn, ((control_stability.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + AppFrameWork.StaticHelpers.FormatTime(stblsttime, AppFrameWork.Units.Seconds)));
 
                                                 }
                                                 else
                                                 {
                                                     control_stability.UpdateTestDesc(@"XCE packet was not found before Power stabilises");
-                                                    control_stability.UpdateTestResult(TestResult.Skip);
+                                                    control_stability.UpdateTestResult(TestResult.SKIPPED);
                                                 }
                                             }
                                             else
                                             {
-                                                control_stability.UpdateTestResult(TestResult.Fail);
+                                                control_stability.UpdateTestResult(TestResult.FAIL);
                                                 control_stability.UpdateTestDesc(@"Stable operating point was not found after applying target load.", -1);
                                             }
 
                                         }
                                         else
                                         {
-                                            control_stability.UpdateTestResult(TestResult.Fail);
+                                            control_stability.UpdateTestResult(TestResult.FAIL);
                                             control_stability.UpdateTestDesc(@"Target load was not applied.", -1);
                                         }
                                         testobj.AddTest(control_stability);
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             if (qIMsgs.Count > 2)
                                             {
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(repeating_SADT_packet_three_time, qIMsgs.Last());
-                                                repeating_SADT_packet_three_time.UpdateTestResult(TestResult.Pass);
+                                                repeating_SADT_packet_three_time.UpdateTestResult(TestResult.PASS);
                                                 testobj.AddTest(repeating_SADT_packet_three_time);
 
                                                 #region Test-4 >> "TD_1_10_6_8 : Verify SADC with CRC16 "
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                 if (SADCwithCRC != null)
                                                 {
 
-                                                    verify_SADC.UpdateTestResult(TestResult.Pass);
+                                                    verify_SADC.UpdateTestResult(TestResult.PASS);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_SADC, SADCwithCRC);
                                                     testobj.AddTest(verify_SADC);
                                                     List<QIMsg> gsadts = ObjComm.obj_MPPhelper.filterQimsgWithSADT(MPP_PT_Phase.qIMsgs, MsgType._8_octet_SADT_for_device_ID_reporting_uses_this_msg_ID, MsgType._8_octet_SADT_for_device_ID_reporting_uses_this_msg_ID, true, true);
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                             if (response == null)
                                                             {
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_PTx_response, sadt, @"ACK response was not found");
-                                                                verify_PTx_response.UpdateTestResult(TestResult.Fail);
+                                                                verify_PTx_response.UpdateTestResult(TestResult.FAIL);
                                                                 break;
                                                             }
                                                             else
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                                 if (response.msgType != MsgType._8_octet_SADT_for_device_ID_reporting_response)
                                                                 {
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_PTx_response, response, @"Unexpected response was found");
-                                                                    verify_PTx_response.UpdateTestResult(TestResult.Fail);
+                                                                    verify_PTx_response.UpdateTestResult(TestResult.FAIL);
                                                                     break;
                                                                 }
                                                             }
@@ -257,18 +257,18 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                         // Because the result starts unset, Pass here means
                                                         // no failure was recorded in the loop. The mapped
                                                         // window runs from the first SADT to the last.
-                                                        if (verify_PTx_response.TestResult != TestResult.Fail)
+                                                        if (verify_PTx_response.TestResult != TestResult.FAIL)
                                                         {
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_PTx_response, gsadts.First().GlobalPktIndex,
                                                             gsadts.First().dStartTime, gsadts.Last().dStopTime, "ACK response for SADT");
-                                                            verify_PTx_response.UpdateTestResult(TestResult.Pass);
+                                                            verify_PTx_response.UpdateTestResult(TestResult.PASS);
                                                         }
 
 
                                                     }
                                                     else
                                                     {
-                                                        verify_PTx_response.UpdateTestResult(TestResult.Skip);
+                                                        verify_PTx_response.UpdateTestResult(TestResult.SKIPPED);
                                                         verify_PTx_response.UpdateTestDesc(@"PRx SADT packet was not found, verify setup and rerun");
                                                     }
                                                     testobj.AddTest(verify_PTx_response);
@@ -283,12 +283,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                         if ((PTx_response_SADC.msgType == MsgType._Control_ACK) && (control.DecodedVal == 0))
                                                         {
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_PTx_ResponseToSADC, PTx_response_SADC, @"SDSR[ACK] response was found");
-                                                            verify_PTx_ResponseToSADC.UpdateTestResult(TestResult.Pass);
+                                                            verify_PTx_ResponseToSADC.UpdateTestResult(TestResult.PASS);
                                                         }
                                                         else
                                                         {
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_PTx_ResponseToSADC, PTx_response_SADC, @"Unexpected response found");
-                                                            verify_PTx_ResponseToSADC.UpdateTestResult(TestResult.Fail);
+                                                            verify_PTx_ResponseToSADC.UpdateTestResult(TestResult.FAIL);
                                                         }
 
 
@@ -297,7 +297,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                     else
                                                     {
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_PTx_ResponseToSADC, SADCwithCRC, @"SDSR[ACK] response was not found");
-                                                        verify_PTx_ResponseToSADC.UpdateTestResult(TestResult.Fail);
+                                                        verify_PTx_ResponseToSADC.UpdateTestResult(TestResult.FAIL);
                                                     }
                                                     testobj.AddTest(verify_PTx_ResponseToSADC);
                                                     #endregion Test-5 >> "TD_1_10_6_8 : Verify S-DSR[ACK] to SADC "
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                 else
                                                 {
                                                     verify_SADC.UpdateTestDesc(@"SADC with CRC16 not found");
-                                                    verify_SADC.UpdateTestResult(TestResult.Skip);
+                                                    verify_SADC.UpdateTestResult(TestResult.SKIPPED);
                                                     testobj.AddTest(verify_SADC);
                                                 }
                                                 #endregion Test-4 >> "TD_1_10_6_8 : Verify SADC with CRC16 "
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             {
 
                                                 repeating_SADT_packet_three_time.UpdateTestDesc(@"repeating S-ADT/even payload packet 3x was not found");
-                                                repeating_SADT_packet_three_time.UpdateTestResult(TestResult.Skip);
+                                                repeating_SADT_packet_three_time.UpdateTestResult(TestResult.SKIPPED);
                                                 testobj.AddTest(repeating_SADT_packet_three_time);
                                             }
 
@@ -323,28 +323,28 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                     }
                                     else
                                         {
-                                            Test_Result_PT_PH.UpdateTestResult(TestResult.Skip);
+                                            Test_Result_PT_PH.UpdateTestResult(TestResult.SKIPPED);
                                             Test_Result_PT_PH.UpdateTestDesc(@"Power transfer phase was not found, verify setup and rerun", -1);
                                             testobj.AddTest(Test_Result_PT_PH);
                                         }
                                     }
                                     else
                                     {
-                                        Test_Result_EDS.UpdateTestResult(TestResult.Fail);
+                                        Test_Result_EDS.UpdateTestResult(TestResult.FAIL);
                                         Test_Result_EDS.UpdateTestDesc(@"PTx failed to response for Extended data stream packet");
                                         testobj.AddTest(Test_Result_EDS);
                                     }
                             }
                             else
                             {
-                                Test_Result_EDS.UpdateTestResult(TestResult.Skip);
+                                Test_Result_EDS.UpdateTestResult(TestResult.SKIPPED);
                                 Test_Result_EDS.UpdateTestDesc(@"PRx failed to send Extended data stream packet with QI Auth enabled");
                                 testobj.AddTest(Test_Result_EDS);
                             }
                         }
                         else
                         {
-                            QITest_Result_Neg_PH.UpdateTestResult(TestResult.Skip);
+                            QITest_Result_Neg_PH.UpdateTestResult(TestResult.SKIPPED);
                             QITest_Result_Neg_PH.UpdateTestDesc(@"Negotiation phase was not found at 360kHz operating frequency. Verify setup and rerun.", -1);
                             testobj.AddTest(QITest_Result_Neg_PH);
                         }

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
             else
             {
                 testObj.TestResultObject.UpdateTestDesc(@"This test case required Authentication support.Please update Authentication and rerun", -1);
-                testObj.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testObj.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
 
             return isexecuted;
@@ -146,26 +146,26 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out powererror_min, out powererror_max);
                                                 // A voltage below the low 5% tolerance gives Skip,
                                                 // not Fail.
-                                                control_stability.UpdateTestResult(vin > powererror_min ? TestResult.Pass : TestResult.Skip);
-                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(control_stability, qimsgbefore_XCE.GlobalPktIndex, stblsttime, stblsttime + stblsetdurtn, ((control_stability.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + " at " + AppFrameWork.StaticHelpers.FormatTime(stblsttime, AppFrameWork.Units.Seconds)));
+                                                control_stability.UpdateTestResult(vin > powererror_min ? TestResult.PASS : TestResult.SKIPPED);
+                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(control_stability, qimsgbefore_XCE.GlobalPktIndex, stblsttime, stblsttime + stblsetdurtn, ((control_stability.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + AppFrameWork.StaticHelpers.FormatTime(stblsttime, AppFrameWork.Units.Seconds)));
 
                                             }
                                             else
                                             {
                                                 control_stability.UpdateTestDesc(@"XCE packet was not found before Power stabilises");
-                                                control_stability.UpdateTestResult(TestResult.Skip);
+                                                control_stability.UpdateTestResult(TestResult.SKIPPED);
                                             }
                                         }
                                         else
                                         {
-                                            control_stability.UpdateTestResult(TestResult.Fail);
+                                            control_stability.UpdateTestResult(TestResult.FAIL);
                                             control_stability.UpdateTestDesc(@"Stable operating point was not found after applying target load.", -1);
                                         }
 
                                     }
                                     else
                                     {
-                                        control_stability.UpdateTestResult(TestResult.Fail);
+                                        control_stability.UpdateTestResult(TestResult.FAIL);
                                         control_stability.UpdateTestDesc(@"Target load was not applied.", -1);
                                     }
                                     testobj.AddTest(control_stability);
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
 
                                             if (gsadt.Count > 0 && gsadt.Count < gsadtonly.Count)
                                             {
-                                                repeating_SADC_2.UpdateTestResult(TestResult.Pass);
+                                                repeating_SADC_2.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(repeating_SADC_2, gsadtonly.Last());
                                                 testobj.AddTest(repeating_SADC_2);
                                                 // Only the reply to the last repeated request is
@@ -206,12 +206,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                     if ((response.msgType == MsgType._Control_ACK) && (control.DecodedVal == 0))
                                                     {
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_PTx_ResponseToSADC, response, @"SDSR[ACK] response was found");
-                                                        verify_PTx_ResponseToSADC.UpdateTestResult(TestResult.Pass);
+                                                        verify_PTx_ResponseToSADC.UpdateTestResult(TestResult.PASS);
                                                     }
                                                     else
                                                     {
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_PTx_ResponseToSADC, gsadtonly.Last(), @"Unexpected response found");
-                                                        verify_PTx_ResponseToSADC.UpdateTestResult(TestResult.Fail);
+                                                        verify_PTx_ResponseToSADC.UpdateTestResult(TestResult.FAIL);
                                                     }
 
 
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                 else
                                                 {
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_PTx_ResponseToSADC, gsadtonly.Last(), @"SDSR[ACK] response was not found");
-                                                    verify_PTx_ResponseToSADC.UpdateTestResult(TestResult.Fail);
+                                                    verify_PTx_ResponseToSADC.UpdateTestResult(TestResult.FAIL);
                                                 }
                                                 testobj.AddTest(verify_PTx_ResponseToSADC);
 
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             else
                                             {
                                                 repeating_SADC_2.UpdateTestDesc(@"S-ADC[request]  open & close count was not mismatching");
-                                                repeating_SADC_2.UpdateTestResult(TestResult.Skip);
+                                                repeating_SADC_2.UpdateTestResult(TestResult.SKIPPED);
                                                 testobj.AddTest(repeating_SADC_2);
                                             }
 
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                         else
                                         {
                                             repeating_SADC_2.UpdateTestDesc($"S-ADC[request= [{request_SADC}] was not found with expected count");
-                                            repeating_SADC_2.UpdateTestResult(TestResult.Skip);
+                                            repeating_SADC_2.UpdateTestResult(TestResult.SKIPPED);
                                             testobj.AddTest(repeating_SADC_2);
                                         }
                                     }
@@ -246,28 +246,28 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                         
                                 else
                                 {
-                                    Test_Result_PT_PH.UpdateTestResult(TestResult.Skip);
+                                    Test_Result_PT_PH.UpdateTestResult(TestResult.SKIPPED);
                                     Test_Result_PT_PH.UpdateTestDesc(@"Power transfer phase was not found, verify setup and rerun", -1);
                                     testobj.AddTest(Test_Result_PT_PH);
                                 }
                             }
                             else
                             {
-                                Test_Result_EDS.UpdateTestResult(TestResult.Fail);
+                                Test_Result_EDS.UpdateTestResult(TestResult.FAIL);
                                 Test_Result_EDS.UpdateTestDesc(@"PTx failed to response for Extended data stream packet");
                                 testobj.AddTest(Test_Result_EDS);
                             }
                         }
                         else
                         {
-                            Test_Result_EDS.UpdateTestResult(TestResult.Skip);
+                            Test_Result_EDS.UpdateTestResult(TestResult.SKIPPED);
                             Test_Result_EDS.UpdateTestDesc(@"PRx failed to send Extended data stream packet with QI Auth enabled");
                             testobj.AddTest(Test_Result_EDS);
                         }
                     }
                     else
                     {
-                        QITest_Result_Neg_PH.UpdateTestResult(TestResult.Skip);
+                        QITest_Result_Neg_PH.UpdateTestResult(TestResult.SKIPPED);
                         QITest_Result_Neg_PH.UpdateTestDesc(@"Negotiation phase was not found at 360kHz operating frequency. Verify setup and rerun.", -1);
                         testobj.AddTest(QITest_Result_Neg_PH);
                     }

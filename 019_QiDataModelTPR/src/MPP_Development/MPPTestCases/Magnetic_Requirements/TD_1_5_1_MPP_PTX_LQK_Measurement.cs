@@ -243,7 +243,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Magnetic_Requirements
             // This record always passes and holds the raw operator inputs for audit. Its result is
             // ID 3 for both frequencies.
             QiDataResultsModel.QITestResult test = new QiDataResultsModel.QITestResult("TD_1_5_1 : Input Parameters - " + freq, 3);
-            test.UpdateTestResult(AppFrameWork.TestResult.PASSED);
+            test.UpdateTestResult(AppFrameWork.TestResult.PASS);
             test.UpdateTestDesc(log);
             testobj.AddTest(test);
 
@@ -260,53 +260,53 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Magnetic_Requirements
                     // final PASSED or FAILED. The earlier checks only add their text to the
                     // description.
                     if (ltxCalc >= 14.8639 && ltxCalc <= 17.8081)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated L'Tx is: {0}, Limit[14.8639 ~ 17.8081]", ltxCalc));
 
                     if (rtxCalc >= 0.2593 && rtxCalc <= 0.4472)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated R'Tx is: {0}, Limit[0.2593 ~ 0.4472]", rtxCalc));
 
                     if (ki >= 0.85 && ki <= 0.92 )
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated Ki is: {0}, Limit[0.85 ~ 0.92]", ki));
 
                     if (kr >= 0.65524 && kr <= 0.7711)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated Kr is: {0}, Limit[0.65524 ~ 0.7711]", kr));
                 }
                 else if (currentSubtest == 1)
                 {
                     if (ltxCalc >= 9.973 && ltxCalc <= 11.55)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated L'Tx is: {0}, Limit[9.9730 ~ 11.5500]", ltxCalc));
 
                     if (rtxCalc >= 0.175 && rtxCalc <= 0.29)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated R'Tx is: {0}, Limit[0.1750 ~ 0.2900]", rtxCalc));
 
                     if (ki >= 0.66 && ki <= 0.74)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated Ki is: {0}, Limit[0.66 ~ 0.74]", ki));
 
                     if (kr >= 0.54633 && kr <= 0.67844)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated Kr is: {0}, Limit[0.54633 ~ 0.67844]", kr));
                 }
             }
@@ -315,53 +315,53 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Magnetic_Requirements
                 if (currentSubtest == 0)
                 {
                     if (ltxCalc >= 14.9122 && ltxCalc <= 17.8551)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated L'Tx is: {0}, Limit[14.9122 ~ 17.8551]", ltxCalc));
 
                     if (rtxCalc >= 0.9052 && rtxCalc <= 1.5273)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated R'Tx is: {0}, Limit[0.9052 ~ 1.5273]", rtxCalc));
 
                     if (ki >= 0.85 && ki <= 0.92)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated Ki is: {0}, Limit[0.85 ~ 0.92]", ki));
 
                     if (kr >= 0.81836 && kr <= 0.91013)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated Kr is: {0}, Limit[0.81836 ~ 0.91013]", kr));
                 }
                 else if (currentSubtest == 1)
                 {
                     if (ltxCalc >= 9.9308 && ltxCalc <= 11.4752)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated L'Tx is: {0}, Limit[9.9308 ~ 11.4752]", ltxCalc));
 
                     if (rtxCalc >= 0.475 && rtxCalc <= 0.73)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated R'Tx is: {0}, Limit[0.4750 ~ 0.7300]", rtxCalc));
 
                     if (ki >= 0.66 && ki <= 0.74)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated Ki is: {0}, Limit[0.66 ~ 0.74]", ki));
 
                     if (kr >= 0.68114 && kr <= 0.80265)
-                        itest1.UpdateTestResult(TestResult.PASSED);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     else
-                        itest1.UpdateTestResult(TestResult.FAILED);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("Calculated Kr is: {0}, Limit[0.68114 ~ 0.80265]", kr));
                 }
             }

@@ -80,7 +80,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return bflag;
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                     // CFG. Only REPS leads on to the error-status checks below, so
                                     // the other two pass this step but end the chain here.
                                     coilResponseForConfigPacket.UpdateTestResult(configpacketresponse.msgType == MsgType.REPS
-                    || configpacketresponse.msgType == MsgType.MAX_POWER || configpacketresponse.msgType == MsgType.MPP_ACK ? TestResult.Passed: TestResult.Failed);
+                    || configpacketresponse.msgType == MsgType.MAX_POWER || configpacketresponse.msgType == MsgType.MPP_ACK ? TestResult.PASS: TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(coilResponseForConfigPacket, configpacketresponse, $"" +
                                         $"{configpacketresponse.msgType} response for configuration packet at {StaticHelpers.FormatTime(configpacketresponse.dStartTime, Units.mS)}, Expected response: {MsgType.REPS} or MPP or ACK.");
                                     testobj.AddTest(coilResponseForConfigPacket, true);
@@ -155,12 +155,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                     // decoded value is dropped first.
                                                     if ((int)iMsgElement == 1)
                                                     {
-                                                        negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.Passed);
+                                                        negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negPhaseGETERRORSTATUS, getresponse, $"{getresponse.msgType} response for Get[Error Status] at {StaticHelpers.FormatTime(getresponse.dStartTime, Units.mS)}.");
                                                     }
                                                     else
                                                     {
-                                                        negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.Failed);
+                                                        negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negPhaseGETERRORSTATUS, getresponse, $"{getresponse.msgType} response for Get[Error Status] value not set to 1 at {StaticHelpers.FormatTime(getresponse.dStartTime, Units.mS)}.");
                                                     }
                                                 }
@@ -168,14 +168,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                 {
                                                     negPhaseGETERRORSTATUS.UpdateTestDesc($"Expected response " +
                                                         $"{MsgType.VALUE_RESPONSE} for Get[Error Status] was not found. Verify setup and rerun.");
-                                                    negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.Skipped);
+                                                    negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.SKIPPED);
                                                 }
 
                                             }
                                             else
                                             {
                                                 negPhaseGETERRORSTATUS.UpdateTestDesc("Get[Error Status] packet was not found. Verify setup and rerun.");
-                                                negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.Skipped);
+                                                negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.SKIPPED);
                                             }
                                             testobj.AddTest(negPhaseGETERRORSTATUS, true);
                                             // The SRQ/en is the first SRQ in this phase whose
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                 QIMsg negPhaseSRQRes = ObjComm.obj_MPPhelper.GetQImessageResponse(qinegotiationphase.qIMsgs, SRQpacktdet, MsgDecodedEnum.Msg_Received_Power_Hold_Off);
                                                 if (negPhaseSRQRes != null)
                                                 {
-                                                    negPhaseSRQPacket.UpdateTestResult(negPhaseSRQRes.msgType == MsgType.REPS ? TestResult.Passed : TestResult.Failed);
+                                                    negPhaseSRQPacket.UpdateTestResult(negPhaseSRQRes.msgType == MsgType.REPS ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negPhaseSRQPacket, negPhaseSRQRes, $"{negPhaseSRQRes.msgType} response for SRQ/en packet was found at {StaticHelpers.FormatTime(negPhaseSRQRes.dStartTime, Units.mS)}, expected response: {MsgType.REPS}.");
                                                     QIPhaseControl detachphase = ObjComm.obj_MPPhelper.
             GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Detach, qinegotiationphase.index, 0, MsgType.EPT_RST);
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                         // is measured from that REPS to EPT/rst. Otherwise
                                                         // it is measured from the last END_POWER_TRANSFER
                                                         // with operating-frequency code 11.
-                                                        if (negPhaseSRQPacket.TestResult == TestResult.Passed)
+                                                        if (negPhaseSRQPacket.TestResult == TestResult.PASS)
                                                         {
                                                             ObjComm.obj_MPPhelper.GetT_terminate(detachTresult, iDettachmsg, negPhaseSRQRes);
                                                             testobj.AddTest(negPhaseSRQPacket, true);
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                             else
                                                             {
                                                                 detachTresult.UpdateTestDesc("EPT/rst packet was not found in power transfer phase. Verify setup and rerun.");
-                                                                detachTresult.UpdateTestResult(TestResult.Skipped);
+                                                                detachTresult.UpdateTestResult(TestResult.SKIPPED);
                                                             }
 
                                                         }
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                     else
                                                     {
                                                         detachTresult.UpdateTestDesc("Detach phase was not found. Verify setup and rerun.");
-                                                        detachTresult.UpdateTestResult(TestResult.Skipped);
+                                                        detachTresult.UpdateTestResult(TestResult.SKIPPED);
                                                         testobj.AddTest(detachTresult, true);
                                                     }
 
@@ -236,14 +236,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                 else
                                                 {
                                                     negPhaseSRQPacket.UpdateTestDesc("Response for SRQ/en packet was not found. Verify setup and rerun.");
-                                                    negPhaseSRQPacket.UpdateTestResult(TestResult.Skipped);
+                                                    negPhaseSRQPacket.UpdateTestResult(TestResult.SKIPPED);
                                                     testobj.AddTest(negPhaseSRQPacket, true);
                                                 }
                                             }
                                             else
                                             {
                                                 negPhaseSRQPacket.UpdateTestDesc("SRQ/en packet was not found. Verify setup and rerun.");
-                                                negPhaseSRQPacket.UpdateTestResult(TestResult.Skipped);
+                                                negPhaseSRQPacket.UpdateTestResult(TestResult.SKIPPED);
                                                 testobj.AddTest(negPhaseSRQPacket, true);
                                             }
 
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                         else
                                         {
                                             negPhaseGETERRORSTATUS.UpdateTestDesc("Negotiation phase was not found. Verify setup and rerun.");
-                                            negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.Skipped);
+                                            negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.SKIPPED);
                                             testobj.AddTest(negPhaseGETERRORSTATUS, true);
                                         }
                                     }
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                 else
                                 {
                                     coilResponseForConfigPacket.UpdateTestDesc("Response for configuration packet was not found. Verify setup and rerun.");
-                                    coilResponseForConfigPacket.UpdateTestResult(TestResult.Skipped);
+                                    coilResponseForConfigPacket.UpdateTestResult(TestResult.SKIPPED);
                                     testobj.AddTest(coilResponseForConfigPacket, true);
                                 }
 
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                             else
                             {
                                 coilResponseForConfigPacket.UpdateTestDesc("Configuration packet was not found. Verify setup and rerun.");
-                                coilResponseForConfigPacket.UpdateTestResult(TestResult.Skipped);
+                                coilResponseForConfigPacket.UpdateTestResult(TestResult.SKIPPED);
                                 testobj.AddTest(coilResponseForConfigPacket, true);
                             }
 
@@ -276,21 +276,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                         else
                         {
                             coilResponseForConfigPacket.UpdateTestDesc("Identification phase was not found. Verify setup and rerun.");
-                            coilResponseForConfigPacket.UpdateTestResult(TestResult.Skipped);
+                            coilResponseForConfigPacket.UpdateTestResult(TestResult.SKIPPED);
                             testobj.AddTest(coilResponseForConfigPacket, true);
                         }
                     }
                     else
                     {
                         qiIdentification.UpdateTestDesc("Signal strength packet was not found in identification phase. Verify setup and rerun.");
-                        qiIdentification.UpdateTestResult(TestResult.Skipped);
+                        qiIdentification.UpdateTestResult(TestResult.SKIPPED);
                         testobj.AddTest(qiIdentification, true);
                     }
                 }
                 else
                 {
                     qiIdentification.UpdateTestDesc("Identification phase was not found. Verify setup and rerun.");
-                    qiIdentification.UpdateTestResult(TestResult.Skipped);
+                    qiIdentification.UpdateTestResult(TestResult.SKIPPED);
                     testobj.AddTest(qiIdentification, true);
                 }
 

@@ -65,7 +65,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return bflag;
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                 if (configpacketresponse != null)
                                 {
                                     coilResponseForConfigPacket.UpdateTestResult(configpacketresponse.msgType == MsgType.REPS
-                              || configpacketresponse.msgType == MsgType.MAX_POWER || configpacketresponse.msgType == MsgType.MPP_ACK ? TestResult.Passed : TestResult.Failed);
+                              || configpacketresponse.msgType == MsgType.MAX_POWER || configpacketresponse.msgType == MsgType.MPP_ACK ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(coilResponseForConfigPacket, configpacketresponse,
                                    $"{configpacketresponse.msgType} response for configuration packet at {StaticHelpers.FormatTime(configpacketresponse.dStartTime, Units.mS)}, Expected response: {MsgType.REPS} or MPP or ACK or ACK.");
                                     testobj.AddTest(coilResponseForConfigPacket, true);
@@ -133,26 +133,26 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                     // read.
                                                     if ((int)getrspval == 1)
                                                     {
-                                                        negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.Passed);
+                                                        negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negPhaseGETERRORSTATUS, getrsp, $"{getrsp.msgType} response for Get[Error Status] at {StaticHelpers.FormatTime(getrsp.dStartTime, Units.mS)}.");
                                                     }
                                                     else
                                                     {
-                                                        negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.Skipped);
+                                                        negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.SKIPPED);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negPhaseGETERRORSTATUS, getrsp, $"{getrsp.msgType} response for Get[Error Status] at {StaticHelpers.FormatTime(getrsp.dStartTime, Units.mS)}.");
                                                     }
                                                 }
                                                 else
                                                 {
                                                     negPhaseGETERRORSTATUS.UpdateTestDesc($"{MsgType.VALUE_RESPONSE} response for Get[Error Status] was not found. Verify setup and rerun.");
-                                                    negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.Skipped);
+                                                    negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.SKIPPED);
                                                 }
 
                                             }
                                             else
                                             {
                                                 negPhaseGETERRORSTATUS.UpdateTestDesc("Get[Error Status] packet was not found. Verify setup and rerun.");
-                                                negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.Skipped);
+                                                negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.SKIPPED);
                                             }
                                             testobj.AddTest(negPhaseGETERRORSTATUS, true);
                                             QIMsg SRQpacktdet = qinegotiationphase.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Signal).DecodedVal == 0);
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                 {
                                                     // A response other than REPS is marked Skipped here,
                                                     // not Failed, and the chain still goes on to detach.
-                                                    negPhaseSRQPacket.UpdateTestResult(negPhaseSRQRes.msgType == MsgType.REPS ? TestResult.Passed : TestResult.Skipped);
+                                                    negPhaseSRQPacket.UpdateTestResult(negPhaseSRQRes.msgType == MsgType.REPS ? TestResult.PASS : TestResult.SKIPPED);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negPhaseSRQPacket, negPhaseSRQRes, $"{negPhaseSRQRes.msgType} response for SRQ/en packet was found at {StaticHelpers.FormatTime(negPhaseSRQRes.dStartTime, Units.mS)}.");
                                                     testobj.AddTest(negPhaseSRQPacket, true);
                                                     QIPhaseControl detachphase = ObjComm.obj_MPPhelper.
@@ -173,13 +173,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                         // Power removal passes as soon as any detach phase
                                                         // is found after the power-transfer phase. Its first
                                                         // message is used as the mapping point.
-                                                        detachTresult.UpdateTestResult(TestResult.Passed);
+                                                        detachTresult.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(detachTresult, detachphase.qIMsgs.First(), "Power signal removed after SRQ/en response");
                                                     }
                                                     else
                                                     {
                                                         detachTresult.UpdateTestDesc("Detach phase was not found. Verify setup and rerun.");
-                                                        detachTresult.UpdateTestResult(TestResult.Skipped);
+                                                        detachTresult.UpdateTestResult(TestResult.SKIPPED);
                                                     }
                                                     testobj.AddTest(detachTresult, true);
                                                     // The re-ping is searched from the detach index, so
@@ -199,12 +199,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                            // check, so 127.46 becomes 127.5 and passes, while
                                                            // 128.56 becomes 128.6 and fails.
                                                            double freq = Math.Round(assersionData.F_operatingFreq_kHz,1);
-                                                            pingFrequencyPacket.UpdateTestResult(freq >= 127.5 && freq <= 128.5 ? TestResult.Passed : TestResult.Failed);
+                                                            pingFrequencyPacket.UpdateTestResult(freq >= 127.5 && freq <= 128.5 ? TestResult.PASS : TestResult.FAIL);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(pingFrequencyPacket, assersionData);
                                                         }
                                                         else
                                                         {
-                                                            pingFrequencyPacket.UpdateTestResult(TestResult.Skipped);
+                                                            pingFrequencyPacket.UpdateTestResult(TestResult.SKIPPED);
                                                             pingFrequencyPacket.UpdateTestDesc("Frequency measurement data was not found. Verify setup and rerun.");
                                                         }
                                                         testobj.AddTest(pingFrequencyPacket, true);
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                         // After the reset, only MPP_ACK passes. REPS or
                                                                         // MAX_POWER count as Failed here, unlike the first
                                                                         // CFG check.
-                                                                        pingResultAfterReset.UpdateTestResult(configpacketresponse.msgType == MsgType.MPP_ACK ? TestResult.Passed : TestResult.Failed);
+                                                                        pingResultAfterReset.UpdateTestResult(configpacketresponse.msgType == MsgType.MPP_ACK ? TestResult.PASS : TestResult.FAIL);
                                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(pingResultAfterReset, configpacketresponse,
                                                                        $"{configpacketresponse.msgType} response for configuration packet at {StaticHelpers.FormatTime(configpacketresponse.dStartTime, Units.mS)}, Expected response:MPP ACK");
                                                                         testobj.AddTest(pingResultAfterReset, true);
@@ -238,14 +238,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                     else
                                                                     {
                                                                         pingResultAfterReset.UpdateTestDesc("Response for configuration packet was not found in re-identification phase. Verify setup and rerun.");
-                                                                        pingResultAfterReset.UpdateTestResult(TestResult.Skipped);
+                                                                        pingResultAfterReset.UpdateTestResult(TestResult.SKIPPED);
                                                                         testobj.AddTest(pingResultAfterReset, true);
                                                                     }
                                                                 }
                                                                 else
                                                                 {
                                                                     pingResultAfterReset.UpdateTestDesc("RConfiguration packet was not found in re-identification phase. Verify setup and rerun.");
-                                                                    pingResultAfterReset.UpdateTestResult(TestResult.Skipped);
+                                                                    pingResultAfterReset.UpdateTestResult(TestResult.SKIPPED);
                                                                     testobj.AddTest(pingResultAfterReset, true);
                                                                 }
 
@@ -254,14 +254,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                             else
                                                             {
                                                                 pingResultAfterReset.UpdateTestDesc("Identification phase was not found after ERROR_STATUS_RESET. Verify setup and rerun.");
-                                                                pingResultAfterReset.UpdateTestResult(TestResult.Skipped);
+                                                                pingResultAfterReset.UpdateTestResult(TestResult.SKIPPED);
                                                                 testobj.AddTest(pingResultAfterReset, true);
                                                             }
                                                         }
                                                         else
                                                         {
                                                             pingResultAfterReset.UpdateTestDesc("Signal strength data packet was not found in identification phase. Verify setup and rerun.");
-                                                            pingResultAfterReset.UpdateTestResult(TestResult.Skipped);
+                                                            pingResultAfterReset.UpdateTestResult(TestResult.SKIPPED);
                                                             testobj.AddTest(pingResultAfterReset, true);
                                                         }
 
@@ -269,21 +269,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                     else
                                                     {
                                                         pingResultAfterReset.UpdateTestDesc("Ping phase was not found after detach. Verify setup and rerun.");
-                                                        pingResultAfterReset.UpdateTestResult(TestResult.Skipped);
+                                                        pingResultAfterReset.UpdateTestResult(TestResult.SKIPPED);
                                                         testobj.AddTest(pingResultAfterReset, true);
                                                     }
                                                 }
                                                 else
                                                 {
                                                     negPhaseSRQPacket.UpdateTestDesc("Response for SRQ/en packet was not found. Verify setup and rerun.");
-                                                    negPhaseSRQPacket.UpdateTestResult(TestResult.Skipped);
+                                                    negPhaseSRQPacket.UpdateTestResult(TestResult.SKIPPED);
                                                     testobj.AddTest(negPhaseSRQPacket, true);
                                                 }
                                             }
                                             else
                                             {
                                                 negPhaseSRQPacket.UpdateTestDesc("SRQ/en packet was not found. Verify setup and rerun.");
-                                                negPhaseSRQPacket.UpdateTestResult(TestResult.Skipped);
+                                                negPhaseSRQPacket.UpdateTestResult(TestResult.SKIPPED);
                                                 testobj.AddTest(negPhaseSRQPacket, true);
                                             }
 
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                         else
                                         {
                                             negPhaseGETERRORSTATUS.UpdateTestDesc("Negotiation was not found. Verify setup and rerun.");
-                                            negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.Skipped);
+                                            negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.SKIPPED);
                                             testobj.AddTest(negPhaseGETERRORSTATUS, true);
                                         }
                                     }
@@ -299,7 +299,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                 else
                                 {
                                     coilResponseForConfigPacket.UpdateTestDesc("Response for configuration packet was not found. Verify setup and rerun.");
-                                    coilResponseForConfigPacket.UpdateTestResult(TestResult.Skipped);
+                                    coilResponseForConfigPacket.UpdateTestResult(TestResult.SKIPPED);
                                     testobj.AddTest(coilResponseForConfigPacket, true);
                                 }
 
@@ -307,7 +307,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                             else
                             {
                                 coilResponseForConfigPacket.UpdateTestDesc("Configuration packet was not found. Verify setup and rerun.");
-                                coilResponseForConfigPacket.UpdateTestResult(TestResult.Skipped);
+                                coilResponseForConfigPacket.UpdateTestResult(TestResult.SKIPPED);
                                 testobj.AddTest(coilResponseForConfigPacket, true);
                             }
 
@@ -316,21 +316,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                         else
                         {
                             coilResponseForConfigPacket.UpdateTestDesc("Identification phase was not found. Verify setup and rerun.");
-                            coilResponseForConfigPacket.UpdateTestResult(TestResult.Skipped);
+                            coilResponseForConfigPacket.UpdateTestResult(TestResult.SKIPPED);
                             testobj.AddTest(coilResponseForConfigPacket, true);
                         }
                     }
                     else
                     {
                         qiIdentification.UpdateTestDesc("Signal strength packet was not found in ping phase. Verify setup and rerun.");
-                        qiIdentification.UpdateTestResult(TestResult.Skipped);
+                        qiIdentification.UpdateTestResult(TestResult.SKIPPED);
                         testobj.AddTest(qiIdentification, true);
                     }
                 }
                 else
                 {
                     qiIdentification.UpdateTestDesc("Identification phase was not found. Verify setup and rerun.");
-                    qiIdentification.UpdateTestResult(TestResult.Skipped);
+                    qiIdentification.UpdateTestResult(TestResult.SKIPPED);
                     testobj.AddTest(qiIdentification, true);
                 }
 

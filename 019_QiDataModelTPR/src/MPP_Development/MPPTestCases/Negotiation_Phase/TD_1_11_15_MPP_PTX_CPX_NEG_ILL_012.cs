@@ -118,7 +118,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                     // packet, using the argument 1. A null here throws below and is logged in the
                     // catch.
                     QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(NegotiatioQIPhase,MsgType.MSG_XCE, 1);                    
-                    ResTest2.UpdateTestResult(TestResult.Passed);
+                    ResTest2.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResTest2,Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.sec));
                     testobj.AddTest(ResTest2);
                     // Only an End Power Transfer after the illegal packet's index counts, so an
@@ -145,16 +145,16 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                 // negative gap fails, as does a gap over 28 ms.
                                 if (T_terminate > 0 && T_terminate <= 0.028 && reinitiatePing != null)
                                 {
-                                    ResTest3.UpdateTestResult(TestResult.Passed);
+                                    ResTest3.UpdateTestResult(TestResult.PASS);
                                 }
                                 else if (T_terminate > 0 && T_terminate <= 0.028 && reinitiatePing == null)
                                 {
-                                    ResTest3.UpdateTestResult(TestResult.Failed);
+                                    ResTest3.UpdateTestResult(TestResult.FAIL);
                                     ResTest3.UpdateTestDesc("PTX failed to reinitiate Re_Ping after Detach");
                                 }
                                 else
                                 {
-                                    ResTest3.UpdateTestResult(TestResult.Failed);
+                                    ResTest3.UpdateTestResult(TestResult.FAIL);
                                 }
                                 // Maps the result to the span from the end of the illegal packet
                                 // to the start of the shutdown, so the measured window can be
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResTest3, Illegal_Pkt.GlobalPktIndex,Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(T_terminate, Units.ms));
                             }
                             else{
-                                ResTest3.UpdateTestResult(TestResult.Failed);
+                                ResTest3.UpdateTestResult(TestResult.FAIL);
                                 ResTest3.UpdateTestDesc("BSUT failed to remove Power Signal");
                             }                            
                             testobj.AddTest(ResTest3);

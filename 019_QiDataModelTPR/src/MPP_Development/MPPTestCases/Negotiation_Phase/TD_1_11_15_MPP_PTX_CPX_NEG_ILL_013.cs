@@ -122,7 +122,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                         // The second ping packet in that phase is treated as the tester's injected
                         // illegal packet.
                         QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qiPing, MsgType.PTx_Dig_Ping, 1);
-                        testcase2.UpdateTestResult(TestResult.pass);
+                        testcase2.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase2, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.ms));
                         testobj.AddTest(testcase2);
                        
@@ -190,29 +190,29 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                     // digital ping response after the shutdown; a zero or negative
                                     // gap fails.
                                     if (value > 0 && value <= 0.028 && MsgNxtply != null)
-                                        testcase3.UpdateTestResult(TestResult.pass);
+                                        testcase3.UpdateTestResult(TestResult.PASS);
                                     else if(value > 0 && value <= 0.028 && MsgNxtply == null)
                                     {
-                                        testcase3.UpdateTestResult(TestResult.fail);
+                                        testcase3.UpdateTestResult(TestResult.FAIL);
                                         testcase3.UpdateTestDesc("PTX failed to reinitiate Re_Ping after Detach");
 
                                     }
                                     else
-                                        testcase3.UpdateTestResult(TestResult.fail);
+                                        testcase3.UpdateTestResult(TestResult.FAIL);
 
 
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(value, Units.s));
                                 }
                                 else
                                 {
-                                    testcase3.UpdateTestResult(TestResult.fail);
+                                    testcase3.UpdateTestResult(TestResult.FAIL);
                                     testcase3.UpdateTestDesc("BSUT failed to remove Power Signal");
                                 }
                                 testobj.AddTest(testcase3);
                             }
                             else
                             {
-                                testcase3.UpdateTestResult(TestResult.inconclusive);
+                                testcase3.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 testcase3.UpdateTestDesc("Shutdown message not observed immediate after illegal packet");
                                 // Timing is still mapped in the inconclusive case so the report
                                 // shows the measured gap.
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                         }                       
                         else
                         {
-                            testcase2.UpdateTestResult(TestResult.inconclusive);
+                            testcase2.UpdateTestResult(TestResult.INCONCLUSIVE);
                             testcase2.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
                             testobj.AddTest(testcase2);
                         }
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                     }
                     else
                     {
-                        testcase2.UpdateTestResult(TestResult.inconclusive);
+                        testcase2.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testcase2.UpdateTestDesc("Illegal data packet was not found, verify & rerun");
                         testobj.AddTest(testcase2);
                     }                    
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 {
                     // Without a negotiation phase no later subtest is added; only subtest 1
                     // appears in the report.
-                    testcase1.UpdateTestResult(TestResult.inconclusive);
+                    testcase1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testcase1.UpdateTestDesc("Negotiation phase was not found, verify & rerun");
                     testobj.AddTest(testcase1);
                 }

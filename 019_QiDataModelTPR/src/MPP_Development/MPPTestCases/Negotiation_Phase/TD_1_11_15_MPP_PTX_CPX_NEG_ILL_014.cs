@@ -114,7 +114,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                     // Takes the illegal SRQ inside that phase by passing 1, the same argument used
                     // in the sibling cases.
                     QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qiNeg, MsgType.PTx_SRQ_Illegal, 1);
-                    testcase2.UpdateTestResult(TestResult.pass);
+                    testcase2.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase2, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.ms));
                     testobj.AddTest(testcase2);
                        
@@ -173,29 +173,29 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                 // A gap of zero or below fails, as does one over 0.028 s, whether
                                 // or not a ping response follows.
                                 if (value > 0 && value <= 0.028 && MsgNxtply != null)
-                                    testcase3.UpdateTestResult(TestResult.pass);
+                                    testcase3.UpdateTestResult(TestResult.PASS);
                                 else if(value > 0 && value <= 0.028 && MsgNxtply == null)
                                 {
-                                    testcase3.UpdateTestResult(TestResult.fail);
+                                    testcase3.UpdateTestResult(TestResult.FAIL);
                                     testcase3.UpdateTestDesc("PTX failed to reinitiate Re_Ping after Detach");
 
                                 }
                                 else
-                                    testcase3.UpdateTestResult(TestResult.fail);
+                                    testcase3.UpdateTestResult(TestResult.FAIL);
 
 
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(value, Units.s));
                             }
                             else
                             {
-                                testcase3.UpdateTestResult(TestResult.fail);
+                                testcase3.UpdateTestResult(TestResult.FAIL);
                                 testcase3.UpdateTestDesc("BSUT failed to remove Power Signal");
                             }
                             testobj.AddTest(testcase3);
                         }
                         else
                         {
-                            testcase3.UpdateTestResult(TestResult.inconclusive);
+                            testcase3.UpdateTestResult(TestResult.INCONCLUSIVE);
                             testcase3.UpdateTestDesc("Shutdown message not observed immediate after illegal packet");
                             // Timing is mapped even when inconclusive so the measured gap shows in
                             // the report.
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                     }                       
                     else
                     {
-                        testcase2.UpdateTestResult(TestResult.inconclusive);
+                        testcase2.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testcase2.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
                         testobj.AddTest(testcase2);
                     }                        
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 else
                 {
                     // Missing negotiation leaves only subtest 1 in the report.
-                    testcase1.UpdateTestResult(TestResult.inconclusive);
+                    testcase1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testcase1.UpdateTestDesc("Negotiation phase was not found, verify & rerun");
                     testobj.AddTest(testcase1);
                 }

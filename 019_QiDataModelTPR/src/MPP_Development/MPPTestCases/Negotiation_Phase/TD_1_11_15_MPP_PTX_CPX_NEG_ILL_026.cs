@@ -111,7 +111,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                             {
 
                                 QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qiNeg360Setp, MsgType.PTx_Illegal_Data, 1);
-                                testcase3.UpdateTestResult(TestResult.pass);
+                                testcase3.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase3, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.ms));
                                 testobj.AddTest(testcase3);
 
@@ -192,16 +192,16 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                             if (value > 0 && value <= 0.028 && MsgNxtply != null)
                                             {
                                                 testcase4.UpdateTestDesc("PTX reinitiated Re_Ping after Detach");
-                                                testcase4.UpdateTestResult(TestResult.pass);
+                                                testcase4.UpdateTestResult(TestResult.PASS);
                                             }
                                             else if (value > 0 && value <= 0.028 && MsgNxtply == null)
                                             {
-                                                testcase4.UpdateTestResult(TestResult.fail);
+                                                testcase4.UpdateTestResult(TestResult.FAIL);
                                                 testcase4.UpdateTestDesc("PTX failed to reinitiate Re_Ping after Detach");
 
                                             }
                                             else
-                                                testcase4.UpdateTestResult(TestResult.fail);
+                                                testcase4.UpdateTestResult(TestResult.FAIL);
 
 
                                             // The illegal packet stop and the shutdown start are
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                         }
                                         else
                                         {
-                                            testcase4.UpdateTestResult(TestResult.fail);
+                                            testcase4.UpdateTestResult(TestResult.FAIL);
                                             testcase4.UpdateTestDesc("BSUT failed to remove Power Signal");
                                             testobj.AddTest(testcase4);
                                         }
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                     }
                                     else
                                     {
-                                        testcase4.UpdateTestResult(TestResult.inconclusive);
+                                        testcase4.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         testcase4.UpdateTestDesc("Shutdown message not observed immediate after illegal packet");
                                         // Timing is mapped even when inconclusive so the measured
                                         // gap shows in the report.
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                 }
                                 else
                                 {
-                                    testcase4.UpdateTestResult(TestResult.inconclusive);
+                                    testcase4.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     testcase4.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
                                     testobj.AddTest(testcase4);
                                 }
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                             }
                             else
                             {
-                                testcase2.UpdateTestResult(TestResult.inconclusive);
+                                testcase2.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 testcase2.UpdateTestDesc("BSUT failed to enter 360KHZ Negotiation Phase");
                                 testobj.AddTest(testcase2);
                             }
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                         {
                             // Without the 360 kHz request no later subtest runs; only subtest 1 is
                             // reported.
-                            testcase1.UpdateTestResult(TestResult.inconclusive);
+                            testcase1.UpdateTestResult(TestResult.INCONCLUSIVE);
                             testcase1.UpdateTestDesc("Preferred frequeency not set to 360 in SRQ/Freq_sel packet");
                             testobj.AddTest(testcase1);
                         }
@@ -257,14 +257,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                     }
                     else
                     {
-                        testcase1.UpdateTestResult(TestResult.inconclusive);
+                        testcase1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testcase1.UpdateTestDesc("SRQ/Freq_sel packet not found, verify & rerun");
                         testobj.AddTest(testcase1);
                     }                      
                 }
                 else
                 {
-                    testcase1.UpdateTestResult(TestResult.inconclusive);
+                    testcase1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testcase1.UpdateTestDesc("Negotiation Phase sequence was not found, verify & rerun");
                     testobj.AddTest(testcase1);
                 }

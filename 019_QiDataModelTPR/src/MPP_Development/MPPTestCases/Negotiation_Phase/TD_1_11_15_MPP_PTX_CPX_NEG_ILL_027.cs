@@ -101,7 +101,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return ret;
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
 
                                     // Z passes as soon as the negotiation phase holding a Data
                                     // packet exists.
-                                    Z.UpdateTestResult(TestResult.Pass);
+                                    Z.UpdateTestResult(TestResult.PASS);
                                     m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Z, Illegal_Pkt, "Tester Initiated Illegal packet at " + Illegal_Pkt.dStartTime.FormatTime(Units.MilliSec));
                                     testobj.AddTest(Z);
 
@@ -180,14 +180,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                 if (t_terminate > 0 && t_terminate <= 0.028 && MsgOffPing != null)
                                                 {
                                                     A.UpdateTestDesc("PTX reinitiated Re_Ping after Detach");
-                                                    A.UpdateTestResult(TestResult.Pass);
+                                                    A.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 else if (t_terminate > 0 && t_terminate <= 0.028 && MsgOffPing == null)
                                                 {
-                                                    A.UpdateTestResult(TestResult.Fail);
+                                                    A.UpdateTestResult(TestResult.FAIL);
                                                     A.UpdateTestDesc("PTX failed to reinitiate Re_Ping after Detach");
                                                 }
-                                                else A.UpdateTestResult(TestResult.Fail);
+                                                else A.UpdateTestResult(TestResult.FAIL);
 
                                                 // Microseconds are used here. At that scale, 0.0203
                                                 // s is shown as 20300 µs.
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                             }
                                             else
                                             {
-                                                A.UpdateTestResult(TestResult.Fail);
+                                                A.UpdateTestResult(TestResult.FAIL);
                                                 A.UpdateTestDesc("BSUT failed to remove Power Signal");
                                                 testobj.AddTest(A);
                                             }
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                         }
                                         else
                                         {
-                                            A.UpdateTestResult(TestResult.Inconclusive);
+                                            A.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             A.UpdateTestDesc("Shutdown message not observed immediate after illegal packet");
                                             // The measured time is still recorded as evidence even
                                             // though the verdict is inconclusive.
@@ -216,35 +216,35 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                     }
                                     else
                                     {
-                                        A.UpdateTestResult(TestResult.Inconclusive);
+                                        A.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         A.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
                                         testobj.AddTest(A);
                                     }
                                 }
                                 else //Illegal packet not found
                                 {
-                                    Z.UpdateTestResult(TestResult.Inconclusive);
+                                    Z.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     Z.UpdateTestDesc("Illegal data packet was not found, verify & rerun");
                                     testobj.AddTest(Z);
                                 }
                             }
                             else //PTX has not entered negotiation phase
                             {
-                                Y.UpdateTestResult(TestResult.Inconclusive);
+                                Y.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 Y.UpdateTestDesc("BSUT failed to enter 360KHZ Negotiation Phase");
                                 testobj.AddTest(Y);
                             }
                         }
                         else
                         {
-                            X.UpdateTestResult(TestResult.Inconclusive);
+                            X.UpdateTestResult(TestResult.INCONCLUSIVE);
                             X.UpdateTestDesc("Preferred frequeency not set to 360 in SRQ/Freq_sel packet");
                             testobj.AddTest(X);
                         }
                     }
                     else //PTX has not requested 360khz
                     {
-                        X.UpdateTestResult(TestResult.Inconclusive);
+                        X.UpdateTestResult(TestResult.INCONCLUSIVE);
                         X.UpdateTestDesc("SRQ/Freq_sel packet not found, verify & rerun");
                         testobj.AddTest(X);
                     }
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 }
                 else //PTX has not entered negotiation phase
                 {
-                    X.UpdateTestResult(TestResult.Inconclusive);
+                    X.UpdateTestResult(TestResult.INCONCLUSIVE);
                     X.UpdateTestDesc("Negotiation Phase sequence was not found, verify & rerun");
                     testobj.AddTest(X);
                 }

@@ -89,7 +89,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return ret;
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                 // is caught and logged, and Z and A are never added.
                                 QIMsg Illegal_Pkt = m_ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(NegPhase2, (MsgType)16734209);
 
-                                Z.UpdateTestResult(TestResult.Pass);
+                                Z.UpdateTestResult(TestResult.PASS);
                                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Z, Illegal_Pkt, "Tester Initiated Illegal packet at " + Illegal_Pkt.dStartTime.FormatTime(Units.MilliSec));
                                 testobj.AddTest(Z);
 
@@ -156,20 +156,20 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                             if (t_terminate > 0 && t_terminate <= 0.028 && MsgOffPing != null)
                                             {
                                                 A.UpdateTestDesc("PTX reinitiated Re_Ping after Detach");
-                                                A.UpdateTestResult(TestResult.Pass);
+                                                A.UpdateTestResult(TestResult.PASS);
                                             }
                                             else if (t_terminate > 0 && t_terminate <= 0.028 && MsgOffPing == null)
                                             {
-                                                A.UpdateTestResult(TestResult.Fail);
+                                                A.UpdateTestResult(TestResult.FAIL);
                                                 A.UpdateTestDesc("PTX failed to reinitiate Re_Ping after Detach");
                                             }
-                                            else A.UpdateTestResult(TestResult.Fail);
+                                            else A.UpdateTestResult(TestResult.FAIL);
 
                                             m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(A, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + t_terminate.FormatTime(Units.MicroSecs));
                                         }
                                         else
                                         {
-                                            A.UpdateTestResult(TestResult.Fail);
+                                            A.UpdateTestResult(TestResult.FAIL);
                                             A.UpdateTestDesc("BSUT failed to remove Power Signal");
                                             testobj.AddTest(A);
                                         }
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                     }
                                     else
                                     {
-                                        A.UpdateTestResult(TestResult.Inconclusive);
+                                        A.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         A.UpdateTestDesc("Shutdown message not observed immediate after illegal packet");
                                         // The timing is mapped even when the verdict is
                                         // inconclusive, so the measurement stays visible.
@@ -189,28 +189,28 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                 }
                                 else
                                 {
-                                    A.UpdateTestResult(TestResult.Inconclusive);
+                                    A.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     A.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun");
                                     testobj.AddTest(A);
                                 }
                             }
                             else //PTX has not entered negotiation phase
                             {
-                                Y.UpdateTestResult(TestResult.Inconclusive);
+                                Y.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 Y.UpdateTestDesc("BSUT failed to enter 360KHZ Negotiation Phase");
                                 testobj.AddTest(Y);
                             }
                         }
                         else
                         {
-                            X.UpdateTestResult(TestResult.Inconclusive);
+                            X.UpdateTestResult(TestResult.INCONCLUSIVE);
                             X.UpdateTestDesc("Preferred frequeency not set to 360 in SRQ/Freq_sel packet");
                             testobj.AddTest(X);
                         }
                     }
                     else //PTX has not requested 360khz
                     {
-                        X.UpdateTestResult(TestResult.Inconclusive);
+                        X.UpdateTestResult(TestResult.INCONCLUSIVE);
                         X.UpdateTestDesc("SRQ/Freq_sel packet not found, verify & rerun");
                         testobj.AddTest(X);
                     }
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 }
                 else //PTX has not entered negotiation phase
                 {
-                    X.UpdateTestResult(TestResult.Inconclusive);
+                    X.UpdateTestResult(TestResult.INCONCLUSIVE);
                     X.UpdateTestDesc("Negotiation Phase sequence was not found, verify & rerun");
                     testobj.AddTest(X);
                 }

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_INCONCLUSIVE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             // The value returned here is always false; the outcome is carried only in
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                         // failing one ends validation after recording the failure.
                         if (readValue >= 8.5 && readValue < 13)
                         {
-                            vrectpingvalue.UpdateTestResult(TestResult.TEST_PASSED);
+                            vrectpingvalue.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(vrectpingvalue, SignalStrengthpkt.GlobalPktIndex, (SignalStrengthpkt.dStartTime - 0.01), (SignalStrengthpkt.dStartTime - 0.01) + 0.003, "Measured vrect_ping2 is " + StaticHelpers.FormatVolt(readValue,Units.mV_Unit,3));
 
                             #region MsgChecks
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
 
                                 if (Responsecfgerror != null)
                                 {
-                                    ConfigurationPhaseGetError.UpdateTestResult((Responsecfgerror.msgType == MsgType.UNSUPPORTED) ? TestResult.TEST_PASSED : TestResult.TEST_FAILED);
+                                    ConfigurationPhaseGetError.UpdateTestResult((Responsecfgerror.msgType == MsgType.UNSUPPORTED) ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ConfigurationPhaseGetError, Responsecfgerror, "Response for Configuration packet at " + StaticHelpers.FormatTime(Responsecfgerror.dStartTime,Units.Secs_Unit));
                                     testobj.AddTest(ConfigurationPhaseGetError);
 
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                 // neither run nor recorded.
                                                 if ((int)iresponse == 1)
                                                 {
-                                                    MesaureGetErrorStatus.UpdateTestResult(TestResult.TEST_PASSED);
+                                                    MesaureGetErrorStatus.UpdateTestResult(TestResult.PASS);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MesaureGetErrorStatus, ResponseGetErrorStatus, "response for Get[ErrorStatus] at " + StaticHelpers.FormatTime(ResponseGetErrorStatus.dStartTime, Units.Secs_Unit));
                                                     testobj.AddTest(MesaureGetErrorStatus);
 
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                         {
                                                             // Unsupported is the only response that passes here;
                                                             // any other answer to SRQ/en fails.
-                                                            MesaureNegotiationPhase.UpdateTestResult((ResponseSRQ_EN.msgType == MsgType.UNSUPPORTED) ? TestResult.TEST_PASSED : TestResult.TEST_FAILED);
+                                                            MesaureNegotiationPhase.UpdateTestResult((ResponseSRQ_EN.msgType == MsgType.UNSUPPORTED) ? TestResult.PASS : TestResult.FAIL);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MesaureNegotiationPhase, ResponseSRQ_EN, "response for SRQ/en packet was found at " + StaticHelpers.FormatTime(ResponseSRQ_EN.dStartTime, Units.Secs_Unit));
 
                                                             // The step from negotiation to the next phase is
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                     else
                                                                     {
                                                                         Detachphase.UpdateTestDesc("EPT/rst packet was not in PT phase", -1);
-                                                                        Detachphase.UpdateTestResult(TestResult.TEST_INCONCLUSIVE);
+                                                                        Detachphase.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                                         testobj.AddTest(Detachphase);
                                                                     }
                                                                 }
@@ -220,27 +220,27 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                             else
                                                             {
                                                                 Detachphase.UpdateTestDesc("Detach phase was not found", -1);
-                                                                Detachphase.UpdateTestResult(TestResult.TEST_INCONCLUSIVE);
+                                                                Detachphase.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                                 testobj.AddTest(Detachphase);
                                                             }
                                                         }
                                                         else
                                                         {
                                                             MesaureNegotiationPhase.UpdateTestDesc("Response for SRQ/en packet was not found", -1);
-                                                            MesaureNegotiationPhase.UpdateTestResult(TestResult.TEST_INCONCLUSIVE);
+                                                            MesaureNegotiationPhase.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                             testobj.AddTest(MesaureNegotiationPhase);
                                                         }
                                                     }
                                                     else
                                                     {
                                                         MesaureNegotiationPhase.UpdateTestDesc("SRQ/en packet was not found", -1);
-                                                        MesaureNegotiationPhase.UpdateTestResult(TestResult.TEST_INCONCLUSIVE);
+                                                        MesaureNegotiationPhase.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                         testobj.AddTest(MesaureNegotiationPhase);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    MesaureGetErrorStatus.UpdateTestResult(TestResult.TEST_INCONCLUSIVE);
+                                                    MesaureGetErrorStatus.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                 }
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MesaureGetErrorStatus, ResponseGetErrorStatus, "response for Get[ErrorStatus] at " + StaticHelpers.FormatTime(ResponseGetErrorStatus.dStartTime, Units.Secs_Unit));
                                                 testobj.AddTest(MesaureGetErrorStatus);
@@ -248,21 +248,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                             else
                                             {
                                                 MesaureGetErrorStatus.UpdateTestDesc("response for Get[ErrorStatus] was not found , verify & rerun", -1);
-                                                MesaureGetErrorStatus.UpdateTestResult(TestResult.TEST_INCONCLUSIVE);
+                                                MesaureGetErrorStatus.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                 testobj.AddTest(MesaureGetErrorStatus);
                                             }
                                         }
                                         else
                                         {
                                             MesaureGetErrorStatus.UpdateTestDesc("Get[ErrorStatus] packet was not found , verify & rerun", -1);
-                                            MesaureGetErrorStatus.UpdateTestResult(TestResult.TEST_INCONCLUSIVE);
+                                            MesaureGetErrorStatus.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             testobj.AddTest(MesaureGetErrorStatus);
                                         }
                                     }
                                     else
                                     {
                                         MesaureGetErrorStatus.UpdateTestDesc("negphase was not found , verify & rerun", -1);
-                                        MesaureGetErrorStatus.UpdateTestResult(TestResult.TEST_INCONCLUSIVE);
+                                        MesaureGetErrorStatus.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         testobj.AddTest(MesaureGetErrorStatus);
                                     }
 
@@ -270,14 +270,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                 else
                                 {
                                     ConfigurationPhaseGetError.UpdateTestDesc("Response for Configuration packet was not found", -1);
-                                    ConfigurationPhaseGetError.UpdateTestResult(TestResult.TEST_INCONCLUSIVE);
+                                    ConfigurationPhaseGetError.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     testobj.AddTest(ConfigurationPhaseGetError);
                                 }
                             }
                             else
                             {
                                 ConfigurationPhaseGetError.UpdateTestDesc("configuration packet was not found, verify & rerun", -1);
-                                ConfigurationPhaseGetError.UpdateTestResult(TestResult.TEST_INCONCLUSIVE);
+                                ConfigurationPhaseGetError.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 testobj.AddTest(ConfigurationPhaseGetError);
 
                             }
@@ -288,21 +288,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                             // On failure the measured voltage is still mapped to the same window,
                             // so the report shows the value that fell outside the band.
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(vrectpingvalue, SignalStrengthpkt.GlobalPktIndex, (SignalStrengthpkt.dStartTime - 0.01), (SignalStrengthpkt.dStartTime - 0.01) + 0.003, "Measured vrect_ping2 is " + StaticHelpers.FormatVolt(readValue,Units.mV_Unit,3));
-                            vrectpingvalue.UpdateTestResult(TestResult.TEST_FAILED);
+                            vrectpingvalue.UpdateTestResult(TestResult.FAIL);
                             testobj.AddTest(vrectpingvalue);
                         }
                     }
                     else
                     {
                         identificationphase.UpdateTestDesc("Signal Strength Packet was not found in ID Phase, verify & rerun", -1);
-                        identificationphase.UpdateTestResult(TestResult.TEST_INCONCLUSIVE);
+                        identificationphase.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testobj.AddTest(identificationphase);
                     }
                 }
                 else
                 {
                     identificationphase.UpdateTestDesc("ID Phase was not found, verify & rerun", -1);
-                    identificationphase.UpdateTestResult(TestResult.TEST_INCONCLUSIVE);
+                    identificationphase.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testobj.AddTest(identificationphase);
                 }
                 #endregion

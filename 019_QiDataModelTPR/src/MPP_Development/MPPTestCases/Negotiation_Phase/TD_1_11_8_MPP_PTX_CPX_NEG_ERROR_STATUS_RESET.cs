@@ -92,7 +92,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failure);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                         // uses inclusive fixed limits of 4 and 8 V instead.
                         if (measuredvrect_ping2 > Constant.VRECT_PING2_MIN && measuredvrect_ping2 < Constant.VRECT_PING2_MAX)
                         {
-                            ErrStatus_vrect_ping2.UpdateTestResult(TestResult.Passed);
+                            ErrStatus_vrect_ping2.UpdateTestResult(TestResult.PASS);
                             // On a pass the result is mapped to the window but not added to
                             // testobj; only the failure branch adds it.
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ErrStatus_vrect_ping2, msg_SignalStrpkt.GlobalPktIndex, msg_SignalStrpkt.dStartTime - 0.01, msg_SignalStrpkt.dStartTime - 0.01 + Constant.VRECT_PING2_VALIDATION_DUR, "Measured vrect_ping2 is " + measuredvrect_ping2.FormatVolt());
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                 {
                                     // In the first identification the transmitter is expected to
                                     // NAK the Configuration packet.
-                                    PTx_FSKNAK_BeforeErrStatusSRQ.UpdateTestResult((uint)QImsg_ConfigResp.msgType == (uint)MsgType.NAK ? TestResult.Passed : TestResult.Failed);
+                                    PTx_FSKNAK_BeforeErrStatusSRQ.UpdateTestResult((uint)QImsg_ConfigResp.msgType == (uint)MsgType.NAK ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PTx_FSKNAK_BeforeErrStatusSRQ, QImsg_ConfigResp, "Response for Configuration packet at " + QImsg_ConfigResp.dStartTime.FormatTime());
                                     testobj.AddTest(PTx_FSKNAK_BeforeErrStatusSRQ); // add pass/failure/info testcase to Package testresult
 
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                 // below.
                                                 if ((uint)errorstatus == (uint)ErrorStatusValue.PowerTransferContractViolation)
                                                 {
-                                                    PTx_resp_GetErrStatus_BeforeDetach.UpdateTestResult(TestResult.Passed);
+                                                    PTx_resp_GetErrStatus_BeforeDetach.UpdateTestResult(TestResult.PASS);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PTx_resp_GetErrStatus_BeforeDetach, respfor_getError, "response for Get[ErrorStatus] at " + respfor_getError.dStartTime.FormatTime());
                                                     testobj.AddTest(PTx_resp_GetErrStatus_BeforeDetach);
 
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                             // A NAK to SRQ/en passes. The result is mapped but
                                                             // never added to testobj on this path, and only the
                                                             // not-found branches add it.
-                                                            ErrStatus_SrqEN.UpdateTestResult((uint)QImsg_Resp_SRQen.msgType == (uint)MsgType.NAK ? TestResult.Passed : TestResult.Failure);
+                                                            ErrStatus_SrqEN.UpdateTestResult((uint)QImsg_Resp_SRQen.msgType == (uint)MsgType.NAK ? TestResult.PASS : TestResult.FAIL);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ErrStatus_SrqEN, QImsg_Resp_SRQen, "response for SRQ/en packet was found at " + QImsg_Resp_SRQen.dStartTime.FormatTime());
 
                                                             // Searched from the Negotiation phase index,
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                     else
                                                                     {
                                                                         PTx_terminatePower.UpdateTestDesc("EPT/rst packet was not in PT phase");
-                                                                        PTx_terminatePower.UpdateTestResult(TestResult.Failure);
+                                                                        PTx_terminatePower.UpdateTestResult(TestResult.FAIL);
                                                                     }
 
                                                                 }
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                                     // rather than NAK, which means the earlier error
                                                                                     // condition is no longer rejecting the
                                                                                     // configuration.
-                                                                                    PTx_FSKNAK_AfterErrStatusSRQ.UpdateTestResult((uint)QImsg_ConfigResp_1.msgType == (uint)MsgType.ND ? TestResult.Passed : TestResult.Failed);
+                                                                                    PTx_FSKNAK_AfterErrStatusSRQ.UpdateTestResult((uint)QImsg_ConfigResp_1.msgType == (uint)MsgType.ND ? TestResult.PASS : TestResult.FAIL);
                                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PTx_FSKNAK_AfterErrStatusSRQ, QImsg_ConfigResp_1, "Response for Configuration packet at " + QImsg_ConfigResp_1.dStartTime.FormatTime());
                                                                                     testobj.AddTest(PTx_FSKNAK_AfterErrStatusSRQ); // add pass/failure/info testcase to Package testresult
 
@@ -275,14 +275,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                                                 // After the detach, the error status must read
                                                                                                 // NoError, which shows the value was cleared by the
                                                                                                 // power removal.
-                                                                                                PTx_resp_GetErrStatus_AfterDetach.UpdateTestResult((uint)errorstatus_1 == (uint)ErrorStatusValue.NoError ? TestResult.Passed : TestResult.Failed);
+                                                                                                PTx_resp_GetErrStatus_AfterDetach.UpdateTestResult((uint)errorstatus_1 == (uint)ErrorStatusValue.NoError ? TestResult.PASS : TestResult.FAIL);
                                                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PTx_resp_GetErrStatus_AfterDetach, respfor_getError_1, "response for Get[ErrorStatus] at " + respfor_getError_1.dStartTime.FormatTime());
                                                                                                 testobj.AddTest(PTx_resp_GetErrStatus_AfterDetach);
                                                                                             }
                                                                                             else
                                                                                             {
                                                                                                 PTx_resp_GetErrStatus_AfterDetach.UpdateTestDesc(" response for GET[Error Status] packet was not found after vrect_ping1 in limit ");
-                                                                                                PTx_resp_GetErrStatus_AfterDetach.UpdateTestResult(TestResult.Failure);
+                                                                                                PTx_resp_GetErrStatus_AfterDetach.UpdateTestResult(TestResult.FAIL);
                                                                                                 testobj.AddTest(PTx_resp_GetErrStatus_AfterDetach);
                                                                                             }
 
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                                         else
                                                                                         {
                                                                                             PTx_resp_GetErrStatus_AfterDetach.UpdateTestDesc("GET[Error Status] packet was not found after vrect_ping1 in limit ");
-                                                                                            PTx_resp_GetErrStatus_AfterDetach.UpdateTestResult(TestResult.Failure);
+                                                                                            PTx_resp_GetErrStatus_AfterDetach.UpdateTestResult(TestResult.FAIL);
                                                                                             testobj.AddTest(PTx_resp_GetErrStatus_AfterDetach);
                                                                                         }
 
@@ -298,7 +298,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                                     else
                                                                                     {
                                                                                         PTx_resp_GetErrStatus_AfterDetach.UpdateTestDesc("Negotiation_Phase phase was not found after vrect_ping1 in limit ");
-                                                                                        PTx_resp_GetErrStatus_AfterDetach.UpdateTestResult(TestResult.Failure);
+                                                                                        PTx_resp_GetErrStatus_AfterDetach.UpdateTestResult(TestResult.FAIL);
                                                                                         testobj.AddTest(PTx_resp_GetErrStatus_AfterDetach);
                                                                                     }
 
@@ -306,7 +306,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                                 else
                                                                                 {
                                                                                     PTx_FSKNAK_AfterErrStatusSRQ.UpdateTestDesc("Response for Configuration packet was not found in re_identification phase");
-                                                                                    PTx_FSKNAK_AfterErrStatusSRQ.UpdateTestResult(TestResult.Failure);
+                                                                                    PTx_FSKNAK_AfterErrStatusSRQ.UpdateTestResult(TestResult.FAIL);
                                                                                     testobj.AddTest(PTx_FSKNAK_AfterErrStatusSRQ);
                                                                                 }
 
@@ -314,14 +314,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                             else
                                                                             {
                                                                                 PTx_FSKNAK_AfterErrStatusSRQ.UpdateTestDesc("Configuration packet was not found in re_identification phase");
-                                                                                PTx_FSKNAK_AfterErrStatusSRQ.UpdateTestResult(TestResult.Failure);
+                                                                                PTx_FSKNAK_AfterErrStatusSRQ.UpdateTestResult(TestResult.FAIL);
                                                                                 testobj.AddTest(PTx_FSKNAK_AfterErrStatusSRQ);
                                                                             }
 
                                                                         }
                                                                         else
                                                                         {
-                                                                            ErrStatus_vrect_ping1.UpdateTestResult(TestResult.Failure);
+                                                                            ErrStatus_vrect_ping1.UpdateTestResult(TestResult.FAIL);
                                                                             // The window is the same 10 ms lead as the first
                                                                             // measurement, so both Vrect readings cover equal
                                                                             // spans.
@@ -333,7 +333,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                     else
                                                                     {
                                                                         ErrStatus_vrect_ping1.UpdateTestDesc("Signal Strength Data packet was not found in ID Phase, after detach phase");
-                                                                        ErrStatus_vrect_ping1.UpdateTestResult(TestResult.Failure);
+                                                                        ErrStatus_vrect_ping1.UpdateTestResult(TestResult.FAIL);
                                                                         testobj.AddTest(ErrStatus_vrect_ping1);
                                                                     }
 
@@ -341,7 +341,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                 else
                                                                 {
                                                                     ErrStatus_vrect_ping1.UpdateTestDesc("ID phase  was not found, after detach");
-                                                                    ErrStatus_vrect_ping1.UpdateTestResult(TestResult.Failure);
+                                                                    ErrStatus_vrect_ping1.UpdateTestResult(TestResult.FAIL);
                                                                     testobj.AddTest(ErrStatus_vrect_ping1);
                                                                 }
 
@@ -349,7 +349,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                             else
                                                             {
                                                                 PTx_terminatePower.UpdateTestDesc("Detach phase was not found");
-                                                                PTx_terminatePower.UpdateTestResult(TestResult.Failure);
+                                                                PTx_terminatePower.UpdateTestResult(TestResult.FAIL);
                                                                 testobj.AddTest(PTx_terminatePower);
                                                             }
 
@@ -358,7 +358,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                         else
                                                         {
                                                             ErrStatus_SrqEN.UpdateTestDesc("Response for SRQ/en packet was not found");
-                                                            ErrStatus_SrqEN.UpdateTestResult(TestResult.Failure);
+                                                            ErrStatus_SrqEN.UpdateTestResult(TestResult.FAIL);
                                                             testobj.AddTest(ErrStatus_SrqEN);
                                                         }
 
@@ -366,13 +366,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                     else
                                                     {
                                                         ErrStatus_SrqEN.UpdateTestDesc("SRQ/en packet was not found");
-                                                        ErrStatus_SrqEN.UpdateTestResult(TestResult.Failure);
+                                                        ErrStatus_SrqEN.UpdateTestResult(TestResult.FAIL);
                                                         testobj.AddTest(ErrStatus_SrqEN);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    PTx_resp_GetErrStatus_BeforeDetach.UpdateTestResult(TestResult.Failure);
+                                                    PTx_resp_GetErrStatus_BeforeDetach.UpdateTestResult(TestResult.FAIL);
                                                     // Fails while still mapping the response, so the
                                                     // report shows the decoded wrong value and its time.
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PTx_resp_GetErrStatus_BeforeDetach, respfor_getError, "response for Get[ErrorStatus] at " + respfor_getError.dStartTime.FormatTime());
@@ -383,7 +383,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                             else
                                             {
                                                 PTx_resp_GetErrStatus_BeforeDetach.UpdateTestDesc("response for Get[ErrorStatus] was not found , verify & rerun");
-                                                PTx_resp_GetErrStatus_BeforeDetach.UpdateTestResult(TestResult.Failure);
+                                                PTx_resp_GetErrStatus_BeforeDetach.UpdateTestResult(TestResult.FAIL);
                                                 testobj.AddTest(PTx_resp_GetErrStatus_BeforeDetach);
                                             }
 
@@ -391,49 +391,49 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                         else
                                         {
                                             PTx_resp_GetErrStatus_BeforeDetach.UpdateTestDesc("Get[ErrorStatus] packet was not found , verify & rerun");
-                                            PTx_resp_GetErrStatus_BeforeDetach.UpdateTestResult(TestResult.Failure);
+                                            PTx_resp_GetErrStatus_BeforeDetach.UpdateTestResult(TestResult.FAIL);
                                             testobj.AddTest(PTx_resp_GetErrStatus_BeforeDetach);
                                         }
                                     }
                                     else
                                     {
                                         PTx_resp_GetErrStatus_BeforeDetach.UpdateTestDesc("negphase was not found , verify & rerun");
-                                        PTx_resp_GetErrStatus_BeforeDetach.UpdateTestResult(TestResult.Failure);
+                                        PTx_resp_GetErrStatus_BeforeDetach.UpdateTestResult(TestResult.FAIL);
                                         testobj.AddTest(PTx_resp_GetErrStatus_BeforeDetach);
                                     }
                                 }
                                 else
                                 {
                                     PTx_FSKNAK_BeforeErrStatusSRQ.UpdateTestDesc("Response for Configuration packet was not found");
-                                    PTx_FSKNAK_BeforeErrStatusSRQ.UpdateTestResult(TestResult.Failure);
+                                    PTx_FSKNAK_BeforeErrStatusSRQ.UpdateTestResult(TestResult.FAIL);
                                     testobj.AddTest(PTx_FSKNAK_BeforeErrStatusSRQ);
                                 }
                             }
                             else
                             {
                                 PTx_FSKNAK_BeforeErrStatusSRQ.UpdateTestDesc("configuration packet was not found, verify & rerun");
-                                PTx_FSKNAK_BeforeErrStatusSRQ.UpdateTestResult(TestResult.Failure);
+                                PTx_FSKNAK_BeforeErrStatusSRQ.UpdateTestResult(TestResult.FAIL);
                                 testobj.AddTest(PTx_FSKNAK_BeforeErrStatusSRQ);
                             }
                         }
                         else
                         {
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ErrStatus_vrect_ping2, msg_SignalStrpkt.GlobalPktIndex, msg_SignalStrpkt.dStartTime - 0.01, msg_SignalStrpkt.dStartTime - 0.01 + Constant.VRECT_PING2_VALIDATION_DUR, "Measured vrect_ping2 is " + measuredvrect_ping2.FormatVolt());
-                            ErrStatus_vrect_ping2.UpdateTestResult(TestResult.Failure);
+                            ErrStatus_vrect_ping2.UpdateTestResult(TestResult.FAIL);
                             testobj.AddTest(ErrStatus_vrect_ping2);
                         }
                     }
                     else
                     {
                         ErrStatus_IdPhase.UpdateTestDesc("Signal Strength Packet was not found in ID Phase, verify & rerun");
-                        ErrStatus_IdPhase.UpdateTestResult(TestResult.Failure);
+                        ErrStatus_IdPhase.UpdateTestResult(TestResult.FAIL);
                         testobj.AddTest(ErrStatus_IdPhase);
                     }
                 }
                 else
                 {
                     ErrStatus_IdPhase.UpdateTestDesc("ID Phase was not found, verify & rerun");
-                    ErrStatus_IdPhase.UpdateTestResult(TestResult.Failure);
+                    ErrStatus_IdPhase.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(ErrStatus_IdPhase);
                 }
             }

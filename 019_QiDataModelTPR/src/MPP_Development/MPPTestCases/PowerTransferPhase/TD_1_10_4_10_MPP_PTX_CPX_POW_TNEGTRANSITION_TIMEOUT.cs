@@ -65,7 +65,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.");
             }
 
@@ -139,13 +139,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test1, XIDPkt, 254, 1);
                             else
                             {
-                                test1.UpdateTestResult(TestResult.NotApplicable);
+                                test1.UpdateTestResult(TestResult.NA);
                                 test1.UpdateTestDesc("Tester did not send XID packet, verify setup and rerun.");
                             }
                         }
                         else
                         {
-                            test1.UpdateTestResult(TestResult.NotApplicable);
+                            test1.UpdateTestResult(TestResult.NA);
                             test1.UpdateTestDesc("Tester did not send identification packet, verify setup and rerun.");
                         }
                         // The mapping spans from the first to the last message of the 128kHz
@@ -163,20 +163,20 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             QIPhaseControl PT_powerremove_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping, PT_powerremove.index, 0, MsgType.PingSignal);
                             if (PT_powerremove_360 != null)
                             {
-                                test2_1.UpdateTestResult(TestResult.Inconclusive);
+                                test2_1.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 test2_1.UpdateTestDesc("PTx removed Power signal and reping at 360KHz");
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test2_1, PT_powerremove.qIMsgs.First().GlobalPktIndex, PT_powerremove.qIMsgs.First().dStartTime, PT_powerremove_360.qIMsgs.First().dStopTime, "");
                             }
                             else
                             {
                                 test2_1.UpdateTestDesc("PTx is failed to reping in 360KHz, verify setup and rerun");
-                                test2_1.UpdateTestResult(TestResult.NotApplicable);
+                                test2_1.UpdateTestResult(TestResult.NA);
                             }
                         }
                         else
                         {
                             test2_1.UpdateTestDesc("PTx is failed to remove Power signal, verify setup and rerun");
-                            test2_1.UpdateTestResult(TestResult.NotApplicable);
+                            test2_1.UpdateTestResult(TestResult.NA);
                         }
                         testobj.AddTest(test2_1, true);
 
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     }
                     else
                     {
-                        test1.UpdateTestResult(TestResult.NotApplicable);
+                        test1.UpdateTestResult(TestResult.NA);
                         test1.UpdateTestDesc("BSUT did not enter identification and configuration phase, verify setup and rerun.");
                         testobj.AddTest(test1, true);
                     }
@@ -212,28 +212,28 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         // other value is marked not applicable. The description
                                         // reports the value in milliseconds.
                                         if (obtainPCH_ConfigTime.DecodedVal == 20)
-                                            test2.UpdateTestResult(TestResult.Inconclusive);
+                                            test2.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         else
-                                            test2.UpdateTestResult(TestResult.NotApplicable);
+                                            test2.UpdateTestResult(TestResult.NA);
 
                                         test2.UpdateTestDesc(string.Format(" PRX PCH off value {0}ms.", obtainPCH_ConfigTime.DecodedVal));
                                     }
                                 }
                                 else
                                 {
-                                    test2.UpdateTestResult(TestResult.NotApplicable);
+                                    test2.UpdateTestResult(TestResult.NA);
                                     test2.UpdateTestDesc("PCH packet was not sent in Identification phase, verify setup and rerun.");
                                 }
                             }
                             else
                             {
-                                test2.UpdateTestResult(TestResult.NotApplicable);
+                                test2.UpdateTestResult(TestResult.NA);
                                 test2.UpdateTestDesc("XID packet was not found in 360kHz sequence, verify setup and rerun.");
                             }
                         }
                         else
                         {
-                            test2.UpdateTestResult(TestResult.NotApplicable);
+                            test2.UpdateTestResult(TestResult.NA);
                             test2.UpdateTestDesc("Identification packet was not found in 360kHz sequence, verify setup and rerun.");
                         }
                         // As with the 128kHz mapping, this needs a non-empty message list on the
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     }
                     else
                     {
-                        test2.UpdateTestResult(TestResult.NotApplicable);
+                        test2.UpdateTestResult(TestResult.NA);
                         test2.UpdateTestDesc("Identification phase in 360kHz sequence was not found, verify setup and rerun.");
                         testobj.AddTest(test2, true);
                     }
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             var tempAssertion = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRampEnd.iMsgInd && x.msgType == MsgType.Assert_tCE);
                             if (tempAssertion != null)
                             {
-                                test3.UpdateTestResult(TestResult.Inconclusive);
+                                test3.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test3, tempAssertion, "Power transfer stabilized at " + StaticHelpers.FormatTime(tempAssertion.dStartTime, Units.SECONDS) + ".");
                                 testobj.AddTest(test3, true);
 
@@ -276,15 +276,15 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     // min_power is compared. The average must be strictly greater,
                                     // so equality reports the target load as not reached.
                                     ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out min_power, out max_power);
-                                    test4.UpdateTestResult(avg > min_power ? TestResult.Inconclusive : TestResult.NotApplicable);
+                                    test4.UpdateTestResult(avg > min_power ? TestResult.INCONCLUSIVE : TestResult.NA);
                                     // The mapped window starts at avg_start and spans avgPout,
                                     // using the values returned by the stable-value measurement.
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test4, firstCE.GlobalPktIndex, avg_start, avg_start + avgPout, (test4.TestResult == TestResult.Inconclusive ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(avg_start, Units.SECONDS));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test4, firstCE.GlobalPktIndex, avg_start, avg_start + avgPout, (test4.TestResult == TestResult.INCONCLUSIVE ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(avg_start, Units.SECONDS));
                                 }
                                 else
                                 {
                                     test4.UpdateTestDesc("CE packet was not found before Power stabilises");
-                                    test4.UpdateTestResult(TestResult.NotApplicable);
+                                    test4.UpdateTestResult(TestResult.NA);
                                 }
                                 testobj.AddTest(test4, true);
 
@@ -316,9 +316,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         {
                                             // This first result is immediately overwritten by the
                                             // ACK comparison on the next line.
-                                            test5.UpdateTestResult(TestResult.Inconclusive);
-                                            test5.UpdateTestResult(renegoresponse.msgType ==  MsgType.ACK ? TestResult.Inconclusive : TestResult.NotApplicable);
-                                            string res = test5.TestResult == TestResult.Inconclusive ? "ACK" : "Unexpected";
+                                            test5.UpdateTestResult(TestResult.INCONCLUSIVE);
+                                            test5.UpdateTestResult(renegoresponse.msgType ==  MsgType.ACK ? TestResult.INCONCLUSIVE : TestResult.NA);
+                                            string res = test5.TestResult == TestResult.INCONCLUSIVE ? "ACK" : "Unexpected";
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test5, renegoresponse, res + " reponse for renegotiate packet found at "+ StaticHelpers.FormatTime(renegoresponse.dStartTime, Units.SECONDS));
                                             testobj.AddTest(test5, true);
 
@@ -349,11 +349,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                                 {
                                                                     QIMsg PLAPresponse = ObjComm.obj_MPPhelper.GetQImessageResponse(PT_Phase_2.qIMsgs, PLAP, MsgDecodedEnum.ARM);
                                                                     if (PLAPresponse != null && PLAPresponse.msgType == MsgType.PrimaryLoadAlignReport) {
-                                                                        test6.UpdateTestResult(TestResult.Inconclusive);
+                                                                        test6.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                                     }
                                                                     else
                                                                     {
-                                                                        test6.UpdateTestResult(TestResult.NotApplicable);
+                                                                        test6.UpdateTestResult(TestResult.NA);
                                                                         test6.UpdateTestDesc("GET[PLAP] packet response was not found. Verify setup and rerun.");
                                                                     }
 
@@ -365,28 +365,28 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                                 }
                                                                 else
                                                                 {
-                                                                    test6.UpdateTestResult(TestResult.NotApplicable);
+                                                                    test6.UpdateTestResult(TestResult.NA);
                                                                     test6.UpdateTestDesc("GET[PLAP] packet was not found, verify setup and rerun.");
                                                                     testobj.AddTest(test6, true);
                                                                 }
                                                             }
                                                             else
                                                             {
-                                                                test6.UpdateTestResult(TestResult.NotApplicable);
+                                                                test6.UpdateTestResult(TestResult.NA);
                                                                 test6.UpdateTestDesc("GET[ECAP] packet response was not found, verify setup and rerun.");
                                                                 testobj.AddTest(test6, true);
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            test6.UpdateTestResult(TestResult.NotApplicable);
+                                                            test6.UpdateTestResult(TestResult.NA);
                                                             test6.UpdateTestDesc("GET[ECAP] packet was not found, verify setup and rerun.");
                                                             testobj.AddTest(test6, true);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        test6.UpdateTestResult(TestResult.NotApplicable);
+                                                        test6.UpdateTestResult(TestResult.NA);
                                                         test6.UpdateTestDesc("ACK response was not found for TPR ECAP packet, verify setup and rerun.");
                                                         testobj.AddTest(test6, true);
                                                     }
@@ -417,24 +417,24 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                             // description. A gap of 1.799 s or 2.029 s fails.
                                                             if (negtimeout_and_terminate >= 1.8 && negtimeout_and_terminate <= 2.028 )
                                                             {
-                                                                test7.UpdateTestResult(TestResult.Inconclusive);
+                                                                test7.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                             }
                                                             else
                                                             {
-                                                                test7.UpdateTestResult(TestResult.Fail);
+                                                                test7.UpdateTestResult(TestResult.FAIL);
                                                             }
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test7, renegoPacket.GlobalPktIndex, renegoPacket.dStopTime, Detect_PCh.dStopTime, " Measured Tnegtransitiontimeout + Tterminate is " + StaticHelpers.FormatTime(negtimeout_and_terminate, Units.SECONDS) + ", Limit [1800ms ~ 2028ms].");
                                                         }
                                                         else
                                                         {
-                                                            test7.UpdateTestResult(TestResult.Fail);
+                                                            test7.UpdateTestResult(TestResult.FAIL);
                                                             test7.UpdateTestDesc("MPP power transfer phase was found. Verify setup and rerun.");
                                                         }
                                                         testobj.AddTest(test7, true);
                                                     }
                                                     else
                                                     {
-                                                        test7.UpdateTestResult(TestResult.Fail);
+                                                        test7.UpdateTestResult(TestResult.FAIL);
                                                         test7.UpdateTestDesc("Detach was not observed after negotiation phase, verify setup and rerun.");
                                                         testobj.AddTest(test7, true);
                                                     }
@@ -442,35 +442,35 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                 }
                                                 else
                                                 {
-                                                    test6.UpdateTestResult(TestResult.NotApplicable);
+                                                    test6.UpdateTestResult(TestResult.NA);
                                                     test6.UpdateTestDesc("ECAP packet was not found. Verify setup and rerun.");
                                                     testobj.AddTest(test6, true);
                                                 }
                                             }
                                             else
                                             {
-                                                test6.UpdateTestResult(TestResult.NotApplicable);
+                                                test6.UpdateTestResult(TestResult.NA);
                                                 test6.UpdateTestDesc("Negotiation phase was not found, verify setup and rerun.");
                                                 testobj.AddTest(test6, true);
                                             }
                                         }
                                         else
                                         {
-                                            test5.UpdateTestResult(TestResult.NotApplicable);
+                                            test5.UpdateTestResult(TestResult.NA);
                                             test5.UpdateTestDesc("Renego response packet was not found, verify setup and rerun.");
                                             testobj.AddTest(test5, true);
                                         }
                                     }
                                     else
                                     {
-                                        test5.UpdateTestResult(TestResult.NotApplicable);
+                                        test5.UpdateTestResult(TestResult.NA);
                                         test5.UpdateTestDesc("Renego packet was not found, verify setup and rerun.");
                                         testobj.AddTest(test5, true);
                                     }
                                 }
                                 else
                                 {
-                                    test5.UpdateTestResult(TestResult.NotApplicable);
+                                    test5.UpdateTestResult(TestResult.NA);
                                     test5.UpdateTestDesc("Renegotiation phase was not found, verify setup and rerun.");
                                     testobj.AddTest(test5, true);
                                 }
@@ -478,13 +478,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             else
                             {
                                 test3.UpdateTestDesc("Power transfer did not stabilize, verify setup and rerun.");
-                                test3.UpdateTestResult(TestResult.NotApplicable);
+                                test3.UpdateTestResult(TestResult.NA);
                                 testobj.AddTest(test3, true);
                             }
                         }
                         else
                         {
-                            test3.UpdateTestResult(TestResult.NotApplicable);
+                            test3.UpdateTestResult(TestResult.NA);
                             test3.UpdateTestDesc("Target load was not reached, verify setup and rerun.");
                             testobj.AddTest(test3, true);
                         }
@@ -492,13 +492,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     else
                     {
                         test3.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun.");
-                        test3.UpdateTestResult(TestResult.NotApplicable);
+                        test3.UpdateTestResult(TestResult.NA);
                         testobj.AddTest(test3, true);
                     }
                 }
                 else
                 {
-                    test1.UpdateTestResult(TestResult.NotApplicable);
+                    test1.UpdateTestResult(TestResult.NA);
                     test1.UpdateTestDesc("Expected packets were not found, verify setup and rerun");
                     testobj.AddTest(test1, true);
                 }

@@ -149,7 +149,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             var Ident_phase_128_re_ping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Selection, Ident_Phase_128_rep_start.index, 0, MsgType.mpp_eot);
                             if (Ident_phase_128_re_ping != null)
                             {
-                                T3.UpdateTestResult(TestResult.Passed);
+                                T3.UpdateTestResult(TestResult.PASS);
                                 T3.UpdateTestDesc("PTx removed Power signal and reping at 360KHz");
                                 // The mapped interval runs from the start of the removal phase to
                                 // the end of the first re-ping message.
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         // description reports the value in ms. If the element is
                                         // absent, T2 keeps whatever result the XID verification
                                         // left on it.
-                                        if (timeout.DecodedVal == 20) T2.UpdateTestResult(TestResult.Passed);
+                                        if (timeout.DecodedVal == 20) T2.UpdateTestResult(TestResult.PASS);
                                         else T2.UpdateTestResult(TestResult.Error);
                                         T2.UpdateTestDesc($" PRX PCH off value {timeout.DecodedVal}ms.");
                                     }
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             var ce_ideal = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRampEnd.iMsgInd && x.msgType == MsgType.CEidealAssert );
                             if (ce_ideal != null)
                             {
-                                T4.UpdateTestResult(TestResult.Passed);
+                                T4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T4, ce_ideal, "Power stabilized at " + StaticHelpers.FormatTime(ce_ideal.dStartTime, Units.secs) + ".");
                                 testobj.AddTest(T4);
 
@@ -254,8 +254,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     // bound is used, and the target counts as reached only when
                                     // the maximum rectified power strictly exceeds Pmin.
                                     ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5.0, 5, out double Pmin, out double Pmax);
-                                    T5.UpdateTestResult(PrectMax > Pmin ? TestResult.Passed : TestResult.Error);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T5, loadpkt.GlobalPktIndex, starttime, starttime + dStableTime, (T5.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(starttime, Units.secs));
+                                    T5.UpdateTestResult(PrectMax > Pmin ? TestResult.PASS : TestResult.Error);
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T5, loadpkt.GlobalPktIndex, starttime, starttime + dStableTime, (T5.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(starttime, Units.secs));
                                 }
                                 else
                                 {
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         // makes T7 an error and skips T8.
                                         if (EPTpkt.iMsgElements.GetMsgElement(MsgDecodedEnum.Termination_Reason).DecodedVal == 11)
                                         {
-                                            T7.UpdateTestResult(TestResult.Passed);
+                                            T7.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T7, EPTpkt, "Tester sent EPT/rst packet.");
                                             testobj.AddTest(T7);
                                             // Removal after the EPT is searched for only after the
@@ -304,7 +304,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                     // Exceeding the limit marks T8 as NotTested rather
                                                     // than Error. The measured value is still written to
                                                     // the description.
-                                                    T8.UpdateTestResult(Tterminate <= 0.028 ? TestResult.Passed : TestResult.NotTested);
+                                                    T8.UpdateTestResult(Tterminate <= 0.028 ? TestResult.PASS : TestResult.NotTested);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T8, EPTpkt.GlobalPktIndex, EPTpkt.dStopTime, Idletermination_tst.dStartTime, "Power transmitter has initiated re-ping after removing power signal, Measured Tterminate is " + StaticHelpers.FormatTime(Tterminate, Units.secs));
                                                 }
                                                 else

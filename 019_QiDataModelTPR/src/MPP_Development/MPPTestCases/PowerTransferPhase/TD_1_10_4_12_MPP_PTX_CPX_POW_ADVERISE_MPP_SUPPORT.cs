@@ -162,7 +162,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             var PingAt360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping, PHTransfer_BF360.index, 0, MsgType.MPPSER_0xFE1, 0);
                             if (PingAt360 != null)
                             {
-                                objTestResult3.UpdateTestResult(TestResult.Pass);
+                                objTestResult3.UpdateTestResult(TestResult.PASS);
                                 objTestResult3.UpdateTestDesc("PTx removed Power signal and reping at 360KHz");
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(objTestResult3, PHTransfer_BF360.qIMsgs.First().GlobalPktIndex, PHTransfer_BF360.qIMsgs.First().dStartTime, PingAt360.qIMsgs.First().dStopTime);
                             }
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         // element is missing, result 2 keeps whatever the earlier
                                         // verify calls set.
                                         if(T_phch.DecodedVal ==20)
-                                            objTestResult2.UpdateTestResult(TestResult.Pass);
+                                            objTestResult2.UpdateTestResult(TestResult.PASS);
                                         else
                                             objTestResult2.UpdateTestResult(TestResult.TestRunIncomplete);
                                         objTestResult2.UpdateTestDesc(String.Format(" PRX PCH off value {0}ms.", T_phch.DecodedVal));
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             if (ce_ideal != null)
                             {
                             
-                                objTestResult4.UpdateTestResult(TestResult.Pass);
+                                objTestResult4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(objTestResult4, ce_ideal, "Power stabilized at " + StaticHelpers.FormatTime(ce_ideal.dStartTime, Units.ms) + ".");
                                 testobj.AddTest(objTestResult4, true);
 
@@ -271,8 +271,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     // Gets the 5/5 tolerance band. Only min is compared with
                                     // granularity, and falling short gives incomplete, never fail.
                                     ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out min, out max);
-                                    objTestResult5.UpdateTestResult(granularity > min ? TestResult.Pass : TestResult.TestRunIncomplete);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(objTestResult5, lastCepkt.GlobalPktIndex, timeMSG, timeMSG + duration, (objTestResult5.TestResult == TestResult.Pass  ?  "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(timeMSG, Units.ms));
+                                    objTestResult5.UpdateTestResult(granularity > min ? TestResult.PASS : TestResult.TestRunIncomplete);
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(objTestResult5, lastCepkt.GlobalPktIndex, timeMSG, timeMSG + duration, (objTestResult5.TestResult == TestResult.PASS  ?  "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(timeMSG, Units.ms));
                                 }
                                 else
                                 {
@@ -297,12 +297,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     var perPktMatch = 100 - (System.Math.Abs(AllCEMsg.Count - CEpackets.Count) / (double)AllCEMsg.Count) * 100;
                                     if (perPktMatch < 95)
                                     {
-                                        objTestResult6.UpdateTestResult(TestResult.Fail);
+                                        objTestResult6.UpdateTestResult(TestResult.FAIL);
                                         objTestResult6.UpdateTestDesc("the Power Transmitter Product unable to continuously advertise FSK MPP Pattern after CE packets");
                                     }
                                     else
                                     {
-                                        objTestResult6.UpdateTestResult(TestResult.Pass);
+                                        objTestResult6.UpdateTestResult(TestResult.PASS);
                                         objTestResult6.UpdateTestDesc("the Power Transmitter Product advertise FSK MPP Pattern after CE packets");
                                     }
                                 }

@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 var expectedPkts = EhpectedPhase.qIMsgs.FindAll(x => x.msgType == expectedMsgType);
                                 if (expectedPkts.Count > 0)
                                 {
-                                    objTestResult2.UpdateTestResult(TestResult.Pass);
+                                    objTestResult2.UpdateTestResult(TestResult.PASS);
 
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(objTestResult2, expectedPkts[0]);
                                     testobj.AddTest(objTestResult2, true);
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         // MsgShutdown is also taken as non-null here.
                                         var lastExpectedPkt = QIPktData.qIMsgs.FindAll(x => x.msgType == expectedMsgType && x.dStartTime < MsgShutdown.dStartTime).Last();
 
-                                        objTestResult3.UpdateTestResult(TestResult.Pass);
+                                        objTestResult3.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(objTestResult3, MsgShutdown, "DUT removed power signal after an illegal packet.");
                                         testobj.AddTest(objTestResult3, true);
 
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     }
                                     else
                                     {
-                                        objTestResult3.UpdateTestResult(TestResult.Fail);
+                                        objTestResult3.UpdateTestResult(TestResult.FAIL);
                                         objTestResult3.UpdateTestDesc("BSUT did not remove power signal after an illegal packet");
                                         testobj.AddTest(objTestResult3, true);
                                     }

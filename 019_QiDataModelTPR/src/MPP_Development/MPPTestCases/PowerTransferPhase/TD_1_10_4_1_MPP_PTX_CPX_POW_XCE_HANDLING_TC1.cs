@@ -136,7 +136,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         // The interval is in seconds, so 0.150 to 0.350 is 250 ± 100 ms; for
                         // example, XCE at 1.200 s and 1.460 s gives 0.260 s and passes.
                         if (txceInterval >= 0.150 && txceInterval <= 0.350)
-                            testResultTinterval.UpdateTestResult(TestResult.Pass);
+                            testResultTinterval.UpdateTestResult(TestResult.PASS);
                         else
                             testResultTinterval.UpdateTestResult(TestResult.Undefined);
 
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                                 // Only the lower bound is checked, so power above the maximum
                                 // still passes. A miss is Undefined, not Fail.
-                                testResultTargetLoad.UpdateTestResult(stableppower > minTargetPower ? TestResult.Pass : TestResult.Undefined);
+                                testResultTargetLoad.UpdateTestResult(stableppower > minTargetPower ? TestResult.PASS : TestResult.Undefined);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultTargetLoad, firstXcePkt.GlobalPktIndex, tstart, (tstart + ttotal), (stableppower > minTargetPower ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tstart, Units.Sec));
                             }
                             else
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             testobj.AddTest(testResultTargetLoad, true);
 
                             //Verify Power stabilized
-                            testResultControlStability.UpdateTestResult(TestResult.Pass);
+                            testResultControlStability.UpdateTestResult(TestResult.PASS);
                             var pwrStable = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(qIPhase_PT.qIMsgs, vIdealreached);
                             if (pwrStable != null)
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultControlStability, pwrStable, "Control stabilized at " + StaticHelpers.FormatTime(pwrStable.dStartTime, Units.Sec) + ".");
@@ -240,8 +240,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 // percent; fewer than 5 out-of-limit responses pass. Missing
                                 // responses add to the percentage shown but do not decide the
                                 // verdict.
-                                tResponseResult.UpdateTestResult(r_responses < 5 ? TestResult.Pass : TestResult.Fail);
-                                if (tResponseResult.TestResult == TestResult.Fail)
+                                tResponseResult.UpdateTestResult(r_responses < 5 ? TestResult.PASS : TestResult.FAIL);
+                                if (tResponseResult.TestResult == TestResult.FAIL)
                                     tResponseResult.UpdateTestDesc(string.Format("Measured {0}% Tresponses are not in the limits.", r_responses + xemissing));
                                 else
                                     tResponseResult.UpdateTestDesc(string.Format("Measured {0}% Tresponses are in the limits.", 100 - (r_responses + xemissing)));
@@ -264,14 +264,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         }
                         else
                         {
-                            testResultControlStability.UpdateTestResult(TestResult.Fail);
+                            testResultControlStability.UpdateTestResult(TestResult.FAIL);
                             testResultControlStability.UpdateTestDesc("Stable operating point was not found after applying target load.");
                             testobj.AddTest(testResultControlStability, true);
                         }
                     }
                     else
                     {
-                        testResultControlStability.UpdateTestResult(TestResult.Fail);
+                        testResultControlStability.UpdateTestResult(TestResult.FAIL);
                         testResultControlStability.UpdateTestDesc("Target load was not applied.");
                         testobj.AddTest(testResultControlStability, true);
                     }

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         // Interval must fall within 0.9 s to 1.1 s, i.e. 1000 ms ± 100 ms. Outside
                         // that range gives a rerun result, not a fail.
                         if (txceinterval >= 0.9 && txceinterval <= 1.1)
-                            tintervals.UpdateTestResult(TestResult.Pass);
+                            tintervals.UpdateTestResult(TestResult.PASS);
                         else
                             tintervals.UpdateTestResult(TestResult.TestRerunRequired);
 
@@ -145,8 +145,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out mintheoretical_val, out max_theoretical_val);
 
-                                qiTResult2.UpdateTestResult(stableCount_rect > mintheoretical_val ? TestResult.Pass : TestResult.TestRerunRequired);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiTResult2, xce_N.GlobalPktIndex, stable_timestamp, stable_timestamp + stability_time, (qiTResult2.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(stable_timestamp, Units.SECS)}");
+                                qiTResult2.UpdateTestResult(stableCount_rect > mintheoretical_val ? TestResult.PASS : TestResult.TestRerunRequired);
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiTResult2, xce_N.GlobalPktIndex, stable_timestamp, stable_timestamp + stability_time, (qiTResult2.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(stable_timestamp, Units.SECS)}");
                             }
                             else
                             {
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                             // Control stability passes as soon as a fixed-load assertion exists.
                             // The lookups below only choose which packet the result is mapped to.
-                            control_stability.UpdateTestResult(TestResult.Pass);
+                            control_stability.UpdateTestResult(TestResult.PASS);
 
                             // Same lookup as xce_N above, repeated so the mapping falls back to
                             // the fixed-load assertion when no packet is found.
@@ -227,8 +227,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 }
                                 // Five or more out-of-range times out of 100, i.e. 5%, fail the
                                 // timing. Unanswered packets do not count toward this limit.
-                                res_tRe.UpdateTestResult(failcount < 5 ? TestResult.Pass : TestResult.Fail);
-                                if (res_tRe.TestResult == TestResult.Fail)
+                                res_tRe.UpdateTestResult(failcount < 5 ? TestResult.PASS : TestResult.FAIL);
+                                if (res_tRe.TestResult == TestResult.FAIL)
                                     res_tRe.UpdateTestDesc($"Measured {failcount + cteMsg}% Tresponses are not in the limits.");
                                 else
                                     res_tRe.UpdateTestDesc($"Measured {100 - (failcount + cteMsg)}% Tresponses are in the limits.");
@@ -250,14 +250,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         }
                         else
                         {
-                            control_stability.UpdateTestResult(TestResult.Fail);
+                            control_stability.UpdateTestResult(TestResult.FAIL);
                             control_stability.UpdateTestDesc("Tester did not send XCE packet with ±3 as value.");
                             testobj.AddTest(control_stability);
                         }
                     }
                     else
                     {
-                        control_stability.UpdateTestResult(TestResult.Fail);
+                        control_stability.UpdateTestResult(TestResult.FAIL);
                         control_stability.UpdateTestDesc("Target load was not applied. Verify setup and rerun.");
                         testobj.AddTest(control_stability);
                     }

@@ -144,9 +144,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out mintheoretical_val, out max_theoretical_val);
                                 // Falling short of the minimum gives a rerun result, not a fail,
                                 // since it means the tester's load was not reached.
-                                qiTResult2.UpdateTestResult(stableCount_rect > mintheoretical_val ? TestResult.Pass : TestResult.TestRerunRequired);
+                                qiTResult2.UpdateTestResult(stableCount_rect > mintheoretical_val ? TestResult.PASS : TestResult.TestRerunRequired);
 
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiTResult2, xce_N.GlobalPktIndex, stable_timestamp, stable_timestamp + stability_time, (qiTResult2.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(stable_timestamp, Units.SECS)}");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiTResult2, xce_N.GlobalPktIndex, stable_timestamp, stable_timestamp + stability_time, (qiTResult2.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(stable_timestamp, Units.SECS)}");
                             }
                             else
                             {
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         List<QIMsg> xce_5 = pt_phase.qIMsgs.FindAll(x => x.iMsgInd > LoadRamp.iMsgInd && x.msgType == MsgType.RP_CONTROL_ERROR_PKT && x.iMsgElements.GetMsgElement(MsgDecodedEnum.ChargeControlError).DecodedVal == -60);
                         if (xce_5.Count >= 5)
                         {
-                            qiTResult3.UpdateTestResult(TestResult.Pass);
+                            qiTResult3.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiTResult3, xce_5.First().GlobalPktIndex, xce_5.First().dStartTime, xce_5.Last().dStartTime, $"Tester sent {xce_5.Count} XCE packets with -60 value.");
 
                             testobj.AddTest(qiTResult3);
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                             // applied. The message reports the value in mV.
                                             diff = Math.Round(Math.Abs(rms_v_Val - rms__Val), 3);
 
-                                            qIRms_result.UpdateTestResult(diff <= 100 ? TestResult.Pass : TestResult.Fail);
+                                            qIRms_result.UpdateTestResult(diff <= 100 ? TestResult.PASS : TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qIRms_result, qIMsg.GlobalPktIndex, rms_v.dStopTime, rms_.dStartTime, "Measured Uro1- Uro2 is " + $"{(diff != 0 ? diff.ToString("##.###") : "0")}mV, Limit [≤ 100 mV(rms)].");
 
                                             globalpktid = rms_.iMsgInd;

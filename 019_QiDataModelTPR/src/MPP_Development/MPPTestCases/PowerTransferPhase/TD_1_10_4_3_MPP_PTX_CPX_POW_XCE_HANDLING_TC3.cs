@@ -135,8 +135,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 //Verify Target Load reached using Power calculation;
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, TargetLoad._5W_Load, out double minTargetPower, out double maxTargetPower);
 
-                                testResultTargetLoad.UpdateTestResult(stableppower > minTargetPower ? TestResult.Pass : TestResult.Undefined);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultTargetLoad, firstXcePkt.GlobalPktIndex, tstart, (tstart + ttotal), (testResultTargetLoad.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tstart, Units.Sec));
+                                testResultTargetLoad.UpdateTestResult(stableppower > minTargetPower ? TestResult.PASS : TestResult.Undefined);
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultTargetLoad, firstXcePkt.GlobalPktIndex, tstart, (tstart + ttotal), (testResultTargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tstart, Units.Sec));
                             }
                             else
                             {
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         var xcePkts = pt_phase.qIMsgs.FindAll(x => x.iMsgInd > LoadRamp.iMsgInd && x.msgType == MsgType.XCE && x.iMsgElements.GetMsgElement(MsgDecodedEnum.XCE_CMD).DecodedVal == -60);
                         if (xcePkts.Count >= 5)
                         {
-                            testResulttXCEV3.UpdateTestResult(TestResult.Pass);
+                            testResulttXCEV3.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResulttXCEV3, xcePkts.First().GlobalPktIndex, xcePkts.First().dStartTime, xcePkts.Last().dStartTime, string.Format("Tester sent {0} XCE packets with -60 as value.", xcePkts.Count));
                             testobj.AddTest(testResulttXCEV3, true);
 
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                     // The limit is 100 mV rms. For example, 5000 mV
                                                     // before and 5080 mV after gives 80, which passes.
                                                     uVariation = Math.Round(Math.Abs(after - before), 3);
-                                                    uvariation_result.UpdateTestResult(uVariation <= 100 ? TestResult.Pass : TestResult.Fail);
+                                                    uvariation_result.UpdateTestResult(uVariation <= 100 ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(uvariation_result, StartXCE.GlobalPktIndex, Vrmsbefore.dStopTime, Vrmsafter.dStartTime, "Measured Uro3- Uro4 is " + (uVariation != 0 ? uVariation.ToString("##.###") : "0") + "mV, Limit [≤ 100 mV(rms)].");
                                                     vMeansDelay = Vrmsafter.iMsgInd;
                                                 }

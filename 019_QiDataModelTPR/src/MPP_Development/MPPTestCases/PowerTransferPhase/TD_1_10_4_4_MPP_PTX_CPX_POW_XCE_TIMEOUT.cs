@@ -154,11 +154,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 // Only the lower bound is used, and a shortfall gives Gray, not
                                 // Fail.
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out dMinPow, out dMaxPow);
-                                TargetLoad.UpdateTestResult(power_RMS > dMinPow ? TestResult.Pass : TestResult.Gray);
+                                TargetLoad.UpdateTestResult(power_RMS > dMinPow ? TestResult.PASS : TestResult.Gray);
 
                                 // The mapped window ends at start plus voltage_STD_DV, so the
                                 // standard deviation is used here as a duration.
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TargetLoad, ce_stablePacket.GlobalPktIndex, startTime_power_RMS, startTime_power_RMS + voltage_STD_DV, (TargetLoad.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") +" at "+StaticHelpers.FormatTime( startTime_power_RMS));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TargetLoad, ce_stablePacket.GlobalPktIndex, startTime_power_RMS, startTime_power_RMS + voltage_STD_DV, (TargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") +" at "+StaticHelpers.FormatTime( startTime_power_RMS));
                                 testobj.AddTest(TargetLoad);
                                 // FindLast picks the final XCE in the phase after the stable one.
                                 // That packet starts the timeout measurement.
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         // StopPower packet. If that packet is missing, the else
                                         // branch overwrites it with Fail and adds the same object
                                         // again.
-                                        RemovePower.UpdateTestResult(TestResult.Pass);
+                                        RemovePower.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(RemovePower, pwrremoval.qIMsgs.First(), "Removed power signal at " + StaticHelpers.FormatTime(pwrremoval.qIMsgs.First().dStopTime));
                                         testobj.AddTest(RemovePower);
 
@@ -190,21 +190,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                             // Both bounds are exclusive, so exactly 2.0 s or 2.1 s
                                             // fails, even though the message prints the limits
                                             // with ≤.
-                                            txce_timeout.UpdateTestResult(timeBetweenXceandStop > 2 && timeBetweenXceandStop < 2.1 ? TestResult.Pass : TestResult.Fail);
+                                            txce_timeout.UpdateTestResult(timeBetweenXceandStop > 2 && timeBetweenXceandStop < 2.1 ? TestResult.PASS : TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(txce_timeout, LastXceAfterTargetLoad.GlobalPktIndex, LastXceAfterTargetLoad.dStartheaderTime, stopPowerPkt.dStopTime, "Measured  txce_timeout is " + StaticHelpers.FormatTime(timeBetweenXceandStop, Units.ms) + ", Limit [2000ms ≤ txce_timeout ≤ 2100ms]");
                                             testobj.AddTest(txce_timeout);
                                         }
                                         else
                                         {
                                             ObjComm.obj_MPPhelper.updateNoPK_pkDescription(RemovePower);
-                                            RemovePower.UpdateTestResult(TestResult.Fail);
+                                            RemovePower.UpdateTestResult(TestResult.FAIL);
                                             testobj.AddTest(RemovePower);
                                         }
                                     }
                                     else
                                     {
                                         RemovePower.UpdateTestDesc("BSUT did not remove power signal, verify setup and rerun.");
-                                        RemovePower.UpdateTestResult(TestResult.Fail);
+                                        RemovePower.UpdateTestResult(TestResult.FAIL);
                                         testobj.AddTest(RemovePower);
 
                                     }
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 else
                                 {
                                     RemovePower.UpdateTestDesc("XCE packet was not found after target load, verify setup and rerun.");
-                                    RemovePower.UpdateTestResult(TestResult.Fail);
+                                    RemovePower.UpdateTestResult(TestResult.FAIL);
                                     testobj.AddTest(RemovePower);
                                 }
                             }

@@ -132,9 +132,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 // The power tolerances here are 10 and 5, unlike the XCE timeout
                                 // case. Only dMinPow takes part in the decision.
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(10, 5, out dMinPow, out dMaxPow);
-                                TargetLoad.UpdateTestResult(power_RMS > dMinPow ? TestResult.Pass : TestResult.Gray);
+                                TargetLoad.UpdateTestResult(power_RMS > dMinPow ? TestResult.PASS : TestResult.Gray);
 
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TargetLoad, ce_stablePacketPP.GlobalPktIndex, startTime_power_RMS, startTime_power_RMS + voltage_STD_DV, (TargetLoad.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(startTime_power_RMS));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TargetLoad, ce_stablePacketPP.GlobalPktIndex, startTime_power_RMS, startTime_power_RMS + voltage_STD_DV, (TargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(startTime_power_RMS));
                                 testobj.AddTest(TargetLoad);
 
 
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     AssersionMsg assersion = MppFod.Find(x => x.offsetApplied == expectedOffsetValue);
                                     if (MppFod.Count > 0)
                                     {
-                                        receivedPower.UpdateTestResult(assersion != null ? TestResult.Pass: TestResult.Gray);                                        
+                                        receivedPower.UpdateTestResult(assersion != null ? TestResult.PASS: TestResult.Gray);                                        
                                         if (assersion != null) {
                                             receivedPower.UpdateTestDesc(string.Format("TPR sent PLA Received power {0}mw offset, expected offset {1}mw", assersion.offsetApplied, expectedOffsetValue));
                                             QIMsg pkt = QiPktData.qIMsgs.Find(x => x.iMsgInd > assersion.iMsgInd);
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                         // subtracting. The 100 limit is compared against the
                                                         // raw difference, which the text labels as mV.
                                                         var deviation = System.Math.Round(System.Math.Abs(uro1Voltage - uro2Voltage), 3);
-                                                        roundAPLATest.UpdateTestResult(deviation <= 100 ? TestResult.Pass : TestResult.Fail);
+                                                        roundAPLATest.UpdateTestResult(deviation <= 100 ? TestResult.PASS : TestResult.FAIL);
 
                                                         // A zero deviation is printed as "0" because the
                                                         // "##.###" format would print an empty string for
@@ -250,9 +250,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                     // A freshly built result is presumably still
                                                     // Pending, so a packet with no response at all is
                                                     // recorded as Pass with a null message mapping.
-                                                    if (roundAPLATest.TestResult == TestResult.Pending)
+                                                    if (roundAPLATest.TestResult == TestResult.PENDING)
                                                     {
-                                                        roundAPLATest.UpdateTestResult(TestResult.Pass);
+                                                        roundAPLATest.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(roundAPLATest, message, "Response is not observed for PLA Packet at " + StaticHelpers.FormatTime(plaPacket.dStartTime));
                                                     }
 

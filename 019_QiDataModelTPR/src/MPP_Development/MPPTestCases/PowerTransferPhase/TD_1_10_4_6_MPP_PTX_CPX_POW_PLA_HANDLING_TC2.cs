@@ -102,7 +102,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify setup and rerun.");
 
             }
@@ -149,8 +149,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 // lower tolerance; a shortfall is TestError rather than Failed
                                 // because the setup, not the transmitter, is suspect.
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(10, 5, out mind, out maxd);
-                                testResult_designLoadReached.UpdateTestResult(pwer > mind ? TestResult.Passed : TestResult.TestError);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_designLoadReached, pkt_beforextentStart.GlobalPktIndex, iip, iip + duration, (testResult_designLoadReached.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(iip, Units.ms));
+                                testResult_designLoadReached.UpdateTestResult(pwer > mind ? TestResult.PASS : TestResult.Error);
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_designLoadReached, pkt_beforextentStart.GlobalPktIndex, iip, iip + duration, (testResult_designLoadReached.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(iip, Units.ms));
                                 testobj.AddTest(testResult_designLoadReached, true);
                                 List<AssersionMsg> MppFod = new List<AssersionMsg>();
                                 // Repeats the search at line 121 with the same conditions, so it
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     if (MppFod.Count > 0)
                                     {
                                         var assersion = MppFod.Find(x => x.offsetApplied == expectedOffsetValue);
-                                        testResult_offsetPacket.UpdateTestResult(assersion != null ? TestResult.Passed : TestResult.Failed);
+                                        testResult_offsetPacket.UpdateTestResult(assersion != null ? TestResult.PASS : TestResult.FAIL);
                                         if (assersion != null)
                                         {
                                             testResult_offsetPacket.UpdateTestDesc(string.Format("TPR sent PLA Received power {0}mw offset, expected offset {1}mw", assersion.offsetApplied, expectedOffsetValue));
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     }
                                     else
                                     {
-                                        testResult_offsetPacket.UpdateTestResult(TestResult.Failed);
+                                        testResult_offsetPacket.UpdateTestResult(TestResult.FAIL);
                                         // plaPktsMpp is empty whenever this branch runs, so the
                                         // mapping receives null.
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_offsetPacket, plaPktsMpp.FirstOrDefault(), "TPR offset not applied after target load");
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                              // reports as mV.
                                                              gdgf = Math.Abs(ssp - ppp);
                                                              gdgf = Math.Round(gdgf, 3);
-                                                             testResult_gdgf.UpdateTestResult(gdgf <= 100 ? TestResult.Passed : TestResult.Failed);
+                                                             testResult_gdgf.UpdateTestResult(gdgf <= 100 ? TestResult.PASS : TestResult.FAIL);
                                                              ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_gdgf, pla.GlobalPktIndex,
                                                                  dibndgf.dStopTime,
                                                                  tyuKNA.dStartTime, "Measured Uro3- Uro4 is " + (gdgf != 0 ? gdgf.ToString("##.###") : "0") +  "mV, Limit [≤ 100 mV(rms)].");
@@ -255,21 +255,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                          else
                                                          {
                                                              testResult_gdgf.UpdateTestDesc("RMS data was not found at " + StaticHelpers.FormatTime(pla.dStopTime + 0.047, Units.ms) + " after NAK response packet");
-                                                             testResult_gdgf.UpdateTestResult(TestResult.TestError);
+                                                             testResult_gdgf.UpdateTestResult(TestResult.Error);
                                                          }
                                                      }
                                                      else if (rmsPkt != null && rmsPkt.msgType == MsgType.NAK)
                                                      {
                                                          ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_gdgf, rmsPkt, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(rmsPkt.dStartTime, Units.ms));
-                                                         testResult_gdgf.UpdateTestResult(TestResult.TestError);
+                                                         testResult_gdgf.UpdateTestResult(TestResult.Error);
                                                      }
                                                      else if (rmsPkt == null)
                                                      {
                                                          // A fresh result is NotApplicable until updated, so
                                                          // with no response this subtest is marked Passed.
-                                                         if (testResult_gdgf.TestResult == TestResult.NotApplicable)
+                                                         if (testResult_gdgf.TestResult == TestResult.NA)
                                                          {
-                                                             testResult_gdgf.UpdateTestResult(TestResult.Passed);
+                                                             testResult_gdgf.UpdateTestResult(TestResult.PASS);
                                                              ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_gdgf, rmsPkt, "Response is not observed for PLA Packet at " + StaticHelpers.FormatTime(pla.dStartTime, Units.ms));
                                                          }
 
@@ -285,13 +285,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                  else
                                                  {
                                                      testResult_gdgf.UpdateTestDesc("RMS data was not found before the data packet, which is directly following the PLA packet.");
-                                                     testResult_gdgf.UpdateTestResult(TestResult.TestError);
+                                                     testResult_gdgf.UpdateTestResult(TestResult.Error);
                                                  }
                                              }
                                              else
                                              {
                                                  testResult_gdgf.UpdateTestDesc("Data packet directly following PLA packet not found");
-                                                 testResult_gdgf.UpdateTestResult(TestResult.TestError);
+                                                 testResult_gdgf.UpdateTestResult(TestResult.Error);
                                              }
 
                                             // One subtest per judged PLA, added whether it ended
@@ -304,7 +304,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     }
                                     else 
                                     {
-                                        testResult_controlError.UpdateTestResult(TestResult.TestError);
+                                        testResult_controlError.UpdateTestResult(TestResult.Error);
                                         testResult_controlError.UpdateTestDesc("PLA packet was not found after applying target load, Verify setup and rerun");
                                         testobj.AddTest(testResult_controlError, true);
                                         
@@ -314,21 +314,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 }
                                 else 
                                 {
-                                    testResult_controlError.UpdateTestResult(TestResult.TestError);
+                                    testResult_controlError.UpdateTestResult(TestResult.Error);
                                     testResult_controlError.UpdateTestDesc("BSUT did not withstand target load before sending PLA packet, verify setup and rerun.");
                                     testobj.AddTest(testResult_controlError, true);
                                 }
                             }
                             else 
                             {
-                                testResult_controlError.UpdateTestResult(TestResult.TestError);
+                                testResult_controlError.UpdateTestResult(TestResult.Error);
                                 testResult_controlError.UpdateTestDesc("Power transfer not stabilized, Verify setup and rerun");
                                 testobj.AddTest(testResult_controlError, true);
                             }
                         }
                         else 
                         {
-                            testResult_controlError.UpdateTestResult(TestResult.TestError);
+                            testResult_controlError.UpdateTestResult(TestResult.Error);
                             testResult_controlError.UpdateTestDesc("Power transfer not stabilized, Verify setup and rerun");
                             testobj.AddTest(testResult_controlError, true);
                         }
@@ -337,14 +337,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     else 
                     {
                         testResult_designLoadReached.UpdateTestDesc("Load ramp not complete, verify setup and rerun");
-                        testResult_designLoadReached.UpdateTestResult(TestResult.TestError);
+                        testResult_designLoadReached.UpdateTestResult(TestResult.Error);
                         testobj.AddTest(testResult_designLoadReached, true);
                     }
                     
                 }
                 else
                 {
-                    testResult_Voltageapplied.UpdateTestResult(TestResult.TestError);
+                    testResult_Voltageapplied.UpdateTestResult(TestResult.Error);
                     testResult_Voltageapplied.UpdateTestDesc("BSUT did not enter Power transfer phase at 360kHz operating frequency, verify setup and rerun.");
                     testobj.AddTest(testResult_Voltageapplied, true);
                 }

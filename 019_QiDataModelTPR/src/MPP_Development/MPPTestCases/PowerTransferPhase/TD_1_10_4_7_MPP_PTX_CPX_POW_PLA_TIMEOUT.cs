@@ -99,7 +99,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify setup and rerun.");
 
             }
@@ -142,8 +142,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 // Tolerance arguments differ from the handling check (5 against
                                 // 10), so the load threshold is not shared.
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out mind, out maxd);
-                                testResult_loadvalidation.UpdateTestResult(pwer > mind ? TestResult.Passed : TestResult.TestError);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_loadvalidation, xcepkt.GlobalPktIndex, iip, iip + ew, (testResult_loadvalidation.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(iip, Units.ms));
+                                testResult_loadvalidation.UpdateTestResult(pwer > mind ? TestResult.PASS : TestResult.Error);
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_loadvalidation, xcepkt.GlobalPktIndex, iip, iip + ew, (testResult_loadvalidation.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(iip, Units.ms));
                                 testobj.AddTest(testResult_loadvalidation, true);
 
                                 // PLA packets are matched by message index after the idle event,
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                                         if (qIPhase_Progress != null)
                                         {
-                                            testResult_controlphase.UpdateTestResult(TestResult.Passed);
+                                            testResult_controlphase.UpdateTestResult(TestResult.PASS);
 
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_controlphase, qIPhase_Progress.qIMsgs.First());
 
@@ -184,14 +184,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                             
                                             // Limits are in the unit the measured times use, while
                                             // the reported text shows them as 7600 to 8400 ms.
-                                            testResult_ttimeout.UpdateTestResult((rgp >= 7.6 && rgp <= 8.4) ? TestResult.Passed : TestResult.Failed);
+                                            testResult_ttimeout.UpdateTestResult((rgp >= 7.6 && rgp <= 8.4) ? TestResult.PASS : TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_ttimeout, PLanatper[0].GlobalPktIndex, PLanatper[0].dStartheaderTime, Progress_pkt.dStopTime, "Measured pla_timeout is " + StaticHelpers.FormatTime(rgp, Units.ms) + ", Limit [7600 ≤ tpla_timeout ≤ 8400]ms");
                                             testobj.AddTest(testResult_ttimeout, true);
                                         }
                                         else 
                                         {
                                             testResult_controlphase.UpdateTestDesc("BSUT did not remove power signal, verify setup and rerun.");
-                                            testResult_controlphase.UpdateTestResult(TestResult.TestError);
+                                            testResult_controlphase.UpdateTestResult(TestResult.Error);
                                             testobj.AddTest(testResult_controlphase, true);
                                         }
                                     }
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         // reported, and the result is Failed whatever its length.
                                         rgp = PLanatper[1].dStartTime - PLanatper[0].dStartTime;
                                          testResult_controlphase.UpdateTestDesc("BSUT failed to remove Power Signal within Ttimeout");
-                                        testResult_controlphase.UpdateTestResult(TestResult.Failed);
+                                        testResult_controlphase.UpdateTestResult(TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_controlphase, PLanatper[0].GlobalPktIndex, PLanatper[0].dStartheaderTime, PLanatper[1].dStartTime, "Measured timing between PLA packets is " + StaticHelpers.FormatTime(rgp, Units.ms) + ",Limit [7600ms ≤ tpla_timeout ≤ 8400ms]");
                                         testobj.AddTest(testResult_controlphase, true);
                                     }
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 }
                                 else 
                                 {
-                                    testResult_controlphase.UpdateTestResult(TestResult.TestError);
+                                    testResult_controlphase.UpdateTestResult(TestResult.Error);
                                     testResult_controlphase.UpdateTestDesc("BSUT did not withstand target load before sending PLA packet, verify setup and rerun.");
                                     testobj.AddTest(testResult_controlphase, true);
                                 }
@@ -217,27 +217,27 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             else
                             {
                                 testResult_loadvalidation.UpdateTestDesc("XCE packet was not found before Power stabilises");
-                                testResult_loadvalidation.UpdateTestResult(TestResult.TestError);
+                                testResult_loadvalidation.UpdateTestResult(TestResult.Error);
                                 testobj.AddTest(testResult_loadvalidation, true);
                             }
                         }
                         else 
                         {
                             testResult_loadvalidation.UpdateTestDesc("Power transfer did not stabilize, verify setup and rerun.");
-                            testResult_loadvalidation.UpdateTestResult(TestResult.TestError);
+                            testResult_loadvalidation.UpdateTestResult(TestResult.Error);
                             testobj.AddTest(testResult_loadvalidation, true);
                         }
                     }
                     else 
                     {
                         testResult_loadvalidation.UpdateTestDesc("Load ramp was not complete, Verify setup and rerun");
-                        testResult_loadvalidation.UpdateTestResult(TestResult.TestError);
+                        testResult_loadvalidation.UpdateTestResult(TestResult.Error);
                         testobj.AddTest(testResult_loadvalidation, true);
                     }
                 }
                 else
                 {
-                    testResult_acknowledgevalidation.UpdateTestResult(TestResult.TestError);
+                    testResult_acknowledgevalidation.UpdateTestResult(TestResult.Error);
                     testResult_acknowledgevalidation.UpdateTestDesc("BSUT did not enter power transfer phase at 360kHz operating frequency, verify setup and rerun.");
                     testobj.AddTest(testResult_acknowledgevalidation, true);
                 }

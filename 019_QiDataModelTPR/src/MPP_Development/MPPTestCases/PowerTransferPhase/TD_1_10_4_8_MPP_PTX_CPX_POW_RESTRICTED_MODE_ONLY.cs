@@ -69,7 +69,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             {
                 // This is reached when the test was not selected or nothing was captured, since
                 // ExecuteTestcase adds a helper only when selected.
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestNotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
 
@@ -137,13 +137,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(result, xidpkt, 254, 1);
                             else
                             {
-                                result.UpdateTestResult(TestResult.TestNotApplicable);
+                                result.UpdateTestResult(TestResult.NA);
                                 result.UpdateTestDesc("Tester did not send XID packet, verify setup and rerun.", -1);
                             }
                         }
                         else
                         {
-                            result.UpdateTestResult(TestResult.TestNotApplicable);
+                            result.UpdateTestResult(TestResult.NA);
                             result.UpdateTestDesc("Tester did not send identification packet, verify setup and rerun.", -1);
                         }
                         // qIMsgs is never empty here, because the phase was selected for holding
@@ -161,26 +161,26 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             var sec360_bstphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.End_Power_Transfer, sec360PTPhase.index, 0, MsgType.MPP_Reping, 0);
                             if (sec360_bstphase != null)
                             {
-                                result3.UpdateTestResult(TestResult.TestPass);
+                                result3.UpdateTestResult(TestResult.PASS);
                                 result3.UpdateTestDesc("PTx removed Power signal and reping at 360KHz", -1);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result3, sec360PTPhase.qIMsgs.First().GlobalPktIndex, sec360PTPhase.qIMsgs.First().dStartTime, sec360_bstphase.qIMsgs.First().dStopTime);
                             }
                             else
                             {
                                 result3.UpdateTestDesc("PTx is failed to reping in 360KHz, verify setup and rerun", -1);
-                                result3.UpdateTestResult(TestResult.TestNotApplicable);
+                                result3.UpdateTestResult(TestResult.NA);
                             }
                         }
                         else
                         {
                             result3.UpdateTestDesc("PTx is failed to remove Power signal, verify setup and rerun", -1);
-                            result3.UpdateTestResult(TestResult.TestNotApplicable);
+                            result3.UpdateTestResult(TestResult.NA);
                         }
                         testobj.AddTest(result3, true);
                     }
                     else
                     {
-                        result.UpdateTestResult(TestResult.TestNotApplicable);
+                        result.UpdateTestResult(TestResult.NA);
                         result.UpdateTestDesc("BSUT did not enter identification and configuration phase, verify setup and rerun.", -1);
                         testobj.AddTest(result, true);
                     }
@@ -208,9 +208,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         // than failed. The description still records the decoded
                                         // value in both cases.
                                         if (pchval.DecodedVal == 15)
-                                            result2.UpdateTestResult(TestResult.TestPass);
+                                            result2.UpdateTestResult(TestResult.PASS);
                                         else
-                                            result2.UpdateTestResult(TestResult.TestNotApplicable);
+                                            result2.UpdateTestResult(TestResult.NA);
                                         result2.UpdateTestDesc(string.Format(" PRX PCH off value {0}ms.", pchval.DecodedVal), -1);
                                     }
 
@@ -220,25 +220,25 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     var configpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(sec_360_nearestPT.qIMsgs, MsgType.MPP_IDENTIFICATION, MsgDecodedEnum.DeviceType);
                                     if (configpkt == null)
                                     {
-                                        result2.UpdateTestResult(TestResult.TestNotApplicable);
+                                        result2.UpdateTestResult(TestResult.NA);
                                         result2.UpdateTestDesc("Configuration packet was not found, verify setup and rerun.", -1);
                                     }
                                 }
                                 else
                                 {
-                                    result2.UpdateTestResult(TestResult.TestNotApplicable);
+                                    result2.UpdateTestResult(TestResult.NA);
                                     result2.UpdateTestDesc("PCH packet was not sent in Identification phase, verify setup and rerun.", -1);
                                 }
                             }
                             else
                             {
-                                result2.UpdateTestResult(TestResult.TestNotApplicable);
+                                result2.UpdateTestResult(TestResult.NA);
                                 result2.UpdateTestDesc("XID packet was not found in 360kHz sequence, verify setup and rerun.", -1);
                             }
                         }
                         else
                         {
-                            result2.UpdateTestResult(TestResult.TestNotApplicable);
+                            result2.UpdateTestResult(TestResult.NA);
                             result2.UpdateTestDesc("Identification packet was not found in 360kHz sequence, verify setup and rerun.", -1);
                         }
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result2, sec_360_nearestPT.qIMsgs.First().GlobalPktIndex, sec_360_nearestPT.qIMsgs.First().dStartTime, sec_360_nearestPT.qIMsgs.Last().dStopTime);
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     }
                     else
                     {
-                        result2.UpdateTestResult(TestResult.TestNotApplicable);
+                        result2.UpdateTestResult(TestResult.NA);
                         result2.UpdateTestDesc("Identification phase in 360kHz sequence was not found, verify setup and rerun.", -1);
                         testobj.AddTest(result2, true);
                     }
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             var ce_ideal = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRampEnd.iMsgInd && x.msgType == MsgType.MPP_FWASSERTION_XCEPKT_SENT_IDEAL);
                             if (ce_ideal != null)
                             {
-                                result4.UpdateTestResult(TestResult.TestPass);
+                                result4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result4, ce_ideal, "Power transfer stabilized at " + StaticHelpers.FormatTime(ce_ideal.dStartTime, Units.MilliSeconds) + ".");
                                 testobj.AddTest(result4, true);
 
@@ -292,13 +292,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                                     // The load sub-result is never marked failed. A value at or
                                     // below min_power gives not applicable.
-                                    result5.UpdateTestResult((rectifiedVoltagetolerance> min_power) ? TestResult.TestPass : TestResult.TestNotApplicable);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result5, cepkt.GlobalPktIndex, measurementTimeStart, measurementTimeStart + rmsRxCoilCurrent, (result5.TestResult == TestResult.TestPass ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(measurementTimeStart, Units.MilliSeconds));
+                                    result5.UpdateTestResult((rectifiedVoltagetolerance> min_power) ? TestResult.PASS : TestResult.NA);
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result5, cepkt.GlobalPktIndex, measurementTimeStart, measurementTimeStart + rmsRxCoilCurrent, (result5.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(measurementTimeStart, Units.MilliSeconds));
                                 }
                                 else
                                 {
                                     result5.UpdateTestDesc("CE packet was not found before Power stabilises", -1);
-                                    result5.UpdateTestResult(TestResult.TestNotApplicable);
+                                    result5.UpdateTestResult(TestResult.NA);
                                 }
                                 
                                 testobj.AddTest(result5, true);
@@ -318,12 +318,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     if (fop.F_operatingFreq_kHz >= 359.46 && fop.F_operatingFreq_kHz <= 360.54)
                                     {
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result6, fop, $"Measured operating frequency is {freq}kHz, expected Range (359.46KHz to 360.54KHz).");
-                                        result6.UpdateTestResult(TestResult.TestPass);
+                                        result6.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result6, fop, $"Measured operating frequency  {freq}kHz,  is not in expected Range (359.46KHz to 360.54KHz).");
-                                        result6.UpdateTestResult(TestResult.TestFail);
+                                        result6.UpdateTestResult(TestResult.FAIL);
                                     }
                                     testobj.AddTest(result6, true);
 
@@ -333,13 +333,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     var mppfsk_afterxce = PT_Phase_1.qIMsgs.Find(x => x.msgType == MsgType.MPP_PTx_CE_MPP_FSKPkt);
                                     if (mppfsk_afterxce == null)
                                     {
-                                        result7.UpdateTestResult(TestResult.TestPass);
+                                        result7.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result7, PT_Phase_1.qIMsgs.First());
                                         result7.UpdateTestDesc("MPP FSK pattern not observed after CE packets.", -1);
                                     }
                                     else
                                     {
-                                        result7.UpdateTestResult(TestResult.TestFail);
+                                        result7.UpdateTestResult(TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result7, mppfsk_afterxce);
                                         result7.UpdateTestDesc("MPP FSK pattern observed after CE packets", -1);
                                     }
@@ -347,35 +347,35 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 }
                                 else
                                 {
-                                    result6.UpdateTestResult(TestResult.TestNotApplicable);
+                                    result6.UpdateTestResult(TestResult.NA);
                                     result6.UpdateTestDesc("FOP packet was not found, verify and rerun", -1);
                                     testobj.AddTest(result6, true);
                                 }
                             }
                             else
                             {
-                                result4.UpdateTestResult(TestResult.TestNotApplicable);
+                                result4.UpdateTestResult(TestResult.NA);
                                 result4.UpdateTestDesc("Power transfer did not stabilize, Verify setup and rerun", -1);
                                 testobj.AddTest(result4, true);
                             }
                         }
                         else
                         {
-                            result4.UpdateTestResult(TestResult.TestNotApplicable);
+                            result4.UpdateTestResult(TestResult.NA);
                             result4.UpdateTestDesc("Target load was not reached, verify setup and rerun.", -1);
                             testobj.AddTest(result4, true);
                         }
                     }
                     else
                     {
-                        result4.UpdateTestResult(TestResult.TestNotApplicable);
+                        result4.UpdateTestResult(TestResult.NA);
                         result4.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun.", -1);
                         testobj.AddTest(result4, true);
                     }
                 }
                 else
                 {
-                    result.UpdateTestResult(TestResult.TestNotApplicable);
+                    result.UpdateTestResult(TestResult.NA);
                     result.UpdateTestDesc("Expected packets were not found, verify setup and rerun", -1);
                     testobj.AddTest(result, true);
                 }

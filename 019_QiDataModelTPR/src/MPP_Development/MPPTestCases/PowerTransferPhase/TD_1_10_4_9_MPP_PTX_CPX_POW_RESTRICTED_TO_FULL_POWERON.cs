@@ -215,7 +215,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             var ping_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Select, remove_signal_phase.index, 0, MsgType.Power_Signal_Off, 0);
                             if (ping_phase != null)
                             {
-                                Pow_sig_removal_360.UpdateTestResult(TestResult.Pass);
+                                Pow_sig_removal_360.UpdateTestResult(TestResult.PASS);
                                 Pow_sig_removal_360.UpdateTestDesc("PTx removed Power signal and reping at 360KHz");
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Pow_sig_removal_360, remove_signal_phase.qIMsgs.First().GlobalPktIndex, remove_signal_phase.qIMsgs.First().dStartTime, ping_phase.qIMsgs.First().dStopTime, "");
 
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         // value, larger ones included, gives Error. When the
                                         // element is absent, no result or description is set here.
                                         if (iMsgElements.DecodedVal == 20)
-                                            idconfig_128KHz.UpdateTestResult(TestResult.Pass);
+                                            idconfig_128KHz.UpdateTestResult(TestResult.PASS);
                                         else
                                             idconfig_128KHz.UpdateTestResult(TestResult.Error);
                                         idconfig_128KHz.UpdateTestDesc(" PRX PCH off value " + iMsgElements.DecodedVal + "ms.");
@@ -327,7 +327,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             var xceIdeal = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRampEnd.iMsgInd && x.msgType == MsgType.MPP_XceIdealAssertion);
                             if (xceIdeal != null)
                             {
-                                pwrtfr.UpdateTestResult(TestResult.Pass);
+                                pwrtfr.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(pwrtfr, xceIdeal, "Power transfer stabilized at " +
                                     StaticHelpers.FormatTime(xceIdeal.dStartTime) + ".");
                                 // pwrtfr is added as Pass here. A missing CE packet later adds
@@ -357,9 +357,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     // Only the lower tolerance bound decides the result. A power
                                     // equal to the minimum is Error, and the maximum is not
                                     // compared.
-                                    targetreach.UpdateTestResult(power_at_xcev > target_load_min ? TestResult.Pass : TestResult.Error);
+                                    targetreach.UpdateTestResult(power_at_xcev > target_load_min ? TestResult.PASS : TestResult.Error);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(targetreach, CEpkt.GlobalPktIndex, PwTimeOfStability_at_xcev, PwTimeOfStability_at_xcev + PwStabilityTime_at_xcev,
-                                        (targetreach.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(PwTimeOfStability_at_xcev));
+                                        (targetreach.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(PwTimeOfStability_at_xcev));
 
                                 }
                                 else
@@ -416,7 +416,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         // assertion to the start of the last one.
                                         if (TResponse.Count > 0)
                                         {
-                                            tresponse.UpdateTestResult(TestResult.Pass);
+                                            tresponse.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tresponse, CE_assertionMsgs.First().GlobalPktIndex, CE_assertionMsgs.First().dStartTime, CE_assertionMsgs.Last().dStartTime, "Measured min Tresponse is " + StaticHelpers.FormatTime(TResponse.Min()) + ", max Tresponse is " + StaticHelpers.FormatTime(TResponse.Max()) + ", limit [3ms ~ 10ms].");
                                         }
                                     }
@@ -436,7 +436,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         //Ac4 handling case, 2 FSK sent by PTX, took time but after that went to PT phase, marking result as pass if FSK response is Ack response
                                         if (FSK_response != null && FSK_response.msgType == MsgType.ACK)
                                         {
-                                            negotiate_renego.UpdateTestResult(TestResult.Pass);
+                                            negotiate_renego.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negotiate_renego, FSK_response, "");
                                             testobj.AddTest(negotiate_renego, true);
 
@@ -490,7 +490,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                                                     var SRQ_en_response = ObjComm.obj_MPPhelper.GetQImessageResponse(tpr_pktphase.qIMsgs, SRQ_en, MsgDecodedEnum.Response);
                                                                                     if (SRQ_en_response != null && SRQ_en_response.msgType == MsgType.ACK)
                                                                                     {
-                                                                                        pltr.UpdateTestResult(TestResult.Pass);
+                                                                                        pltr.UpdateTestResult(TestResult.PASS);
 
                                                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(pltr, SRQ_en_response, "");
 
@@ -512,20 +512,20 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                                                             var re_negotiation_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Renegotiation, tpr_pktphase.index, 0, MsgType.MPP_Power_Transfer, 0);
                                                                                             if (re_negotiation_phase != null)
                                                                                             {
-                                                                                                pow.UpdateTestResult(TestResult.Pass);
+                                                                                                pow.UpdateTestResult(TestResult.PASS);
                                                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(pow, re_negotiation_phase.qIMsgs.First(), "");
                                                                                                 pow.UpdateTestDesc("Restricted to Full MPP mode without removing Power signal");
                                                                                             }
                                                                                             else
                                                                                             {
-                                                                                                pow.UpdateTestResult(TestResult.Fail);
+                                                                                                pow.UpdateTestResult(TestResult.FAIL);
                                                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(pow, tpr_pktphase.qIMsgs.Last(), "");
                                                                                                 pow.UpdateTestDesc("MPP Power Transfer phase was not found ");
                                                                                             }
                                                                                         }
                                                                                         else
                                                                                         {
-                                                                                            pow.UpdateTestResult(TestResult.Fail);
+                                                                                            pow.UpdateTestResult(TestResult.FAIL);
                                                                                             pow.UpdateTestDesc("Power signal removed after ECAP ");
                                                                                         }
                                                                                         testobj.AddTest(pow, true);
@@ -549,7 +549,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                                                                 if (aMsg.rmsVoltage < 7000)
                                                                                                 {
                                                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Uro_ext_result, aMsg, "Observed Uro lessthan 7V(PK-PK)");
-                                                                                                    Uro_ext_result.UpdateTestResult(TestResult.Fail);
+                                                                                                    Uro_ext_result.UpdateTestResult(TestResult.FAIL);
                                                                                                     break;
                                                                                                 }
                                                                                             }
@@ -558,9 +558,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                                                             // that a Pass is written only when no assertion fell
                                                                                             // below the limit. The Pass mapping points at the
                                                                                             // first assertion.
-                                                                                            if (Uro_ext_result.TestResult != TestResult.Fail)
+                                                                                            if (Uro_ext_result.TestResult != TestResult.FAIL)
                                                                                             {
-                                                                                                Uro_ext_result.UpdateTestResult(TestResult.Pass);
+                                                                                                Uro_ext_result.UpdateTestResult(TestResult.PASS);
                                                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Uro_ext_result, df_prop_msgs[0], "Observed Uro above 7V(Pk-Pk)");
                                                                                             }
                                                                                         }

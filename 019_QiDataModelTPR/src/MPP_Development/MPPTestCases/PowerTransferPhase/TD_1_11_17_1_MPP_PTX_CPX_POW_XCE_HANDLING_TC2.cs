@@ -107,7 +107,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         List<QIMsg> qIMsgs = Ptransfer.qIMsgs.FindAll(x => x.iMsgInd > Load416mA.iMsgInd && x.msgType == MsgType.XCE_65305 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.IndicationValue).DecodedVal == -60);
                         if (qIMsgs.Count >= 5)
                         {
-                            xceV.UpdateTestResult( TestResult.Passed);
+                            xceV.UpdateTestResult( TestResult.PASS);
                             testobj.AddTest(xceV);
 
 
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             // comparing with 100 means the summed difference must stay below
                             // 100000 raw units.
                             double diff = (Avgup - Avgdn) / 1000;
-                            Delay.UpdateTestResult(diff < 100 ? TestResult.Passed : TestResult.Failed);
+                            Delay.UpdateTestResult(diff < 100 ? TestResult.PASS : TestResult.FAIL);
                             Delay.UpdateTestDesc("Difference between measured Uro1− Uro2 is " + diff.FormatTime(Units.u_Sec));
                             testobj.AddTest(Delay);
                         }

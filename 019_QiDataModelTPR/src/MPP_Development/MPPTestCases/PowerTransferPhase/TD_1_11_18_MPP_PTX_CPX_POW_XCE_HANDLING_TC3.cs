@@ -108,7 +108,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         List<QIMsg> qIMsgs = Ptransfer.qIMsgs.FindAll(x => x.iMsgInd > Load416mA.iMsgInd && x.msgType == MsgType.XCE_65305 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.IndicationValue).DecodedVal == -60);
                         if (qIMsgs.Count >= 5)
                         {
-                            xceV.UpdateTestResult(TestResult.Passed);
+                            xceV.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(xceV);
 
 
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             // The raw sums are scaled by 1/1000, with no per-packet averaging,
                             // before being compared against the limit of 100.
                             double diff =( Avgup - Avgdn) / 1000;
-                            Delay.UpdateTestResult(diff < 100 ? TestResult.Passed : TestResult.Failed);
+                            Delay.UpdateTestResult(diff < 100 ? TestResult.PASS : TestResult.FAIL);
                             Delay.UpdateTestDesc("Difference between measured Uro1− Uro2 is " + diff.FormatTime(Units.u_Sec));
                             testobj.AddTest(Delay);
                         }

@@ -130,7 +130,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         List<QIMsg> plaQIMsgs = pthase.qIMsgs.FindAll(x => x.iMsgInd > Load834mA.iMsgInd && x.msgType == MsgType.PLAPacket);
                         if (plaQIMsgs.Count > 0)
                         {
-                            plaResult.UpdateTestResult(TestResult.Pass);
+                            plaResult.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(plaResult);
                             double dsum1 = 0;
                             double dsum2 = 0;
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             // The summed difference is divided by 1000 and passes below 100; for
                             // example dsum1 = 250000 and dsum2 = 180000 give 70, which passes.
                             var plas = (dsum1 - dsum2) / 1000;
-                            rmsResult.UpdateTestResult(plas < 100 ? TestResult.Pass : TestResult.Fail);
+                            rmsResult.UpdateTestResult(plas < 100 ? TestResult.PASS : TestResult.FAIL);
                             rmsResult.UpdateTestDesc("Difference between measured Uro1− Uro2 is " + StaticHelpers.FormatTime(plas, Units.micro));
                             testobj.AddTest(rmsResult);
                         }

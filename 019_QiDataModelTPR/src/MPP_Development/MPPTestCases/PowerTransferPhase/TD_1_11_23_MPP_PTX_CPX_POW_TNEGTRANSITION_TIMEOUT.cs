@@ -171,7 +171,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 QIMsg ACK = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, ConfigExtended, MsgDecodedEnum.LGD);
                                 if (ACK != null)
                                 {
-                                    tR_RenegoPhase.UpdateTestResult(TestResult.Pass);
+                                    tR_RenegoPhase.UpdateTestResult(TestResult.PASS);
                                     testobj.AddTest(tR_RenegoPhase);
                                     // The negotiation that follows is searched for from the
                                     // renegotiation index onward; the ECAP and its ACK must both
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                     QIMsg TPRECAPAck = ObjComm.obj_MPPhelper.GetQImessageResponse(Nego.qIMsgs, TPRECAP, MsgDecodedEnum.LGD);
                                                     if (TPRECAPAck != null)
                                                     {
-                                                        tR_NegoPhase.UpdateTestResult(TestResult.Pass);
+                                                        tR_NegoPhase.UpdateTestResult(TestResult.PASS);
                                                         testobj.AddTest(tR_NegoPhase);
                                                         QIPhaseControl temination = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Termination, Nego.index, 0, MsgType.EndPowerTransfer);
                                                         if (temination != null)
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                             // a power phase found here is a fail.
                                                             if (Power == null)
                                                             {
-                                                                tR_NegoPhase.UpdateTestResult(TestResult.Pass);
+                                                                tR_NegoPhase.UpdateTestResult(TestResult.PASS);
                                                                 testobj.AddTest(tR_NegoPhase);
                                                                 QIMsg EPToptional = temination.qIMsgs.Find(x => x.msgType == MsgType.EndPowerTransfer);
                                                                 // 28 µs is taken off the measured gap before the
@@ -213,21 +213,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                                 // used without a null check; if it is null, the
                                                                 // exception goes to the catch block.
                                                                 var Negotiationresendtimeout = EPToptional.dStartTime - ConfigExtended.dStopTime - 28 * 0.000001;
-                                                                if (Negotiationresendtimeout >= 1.8 && Negotiationresendtimeout <= 2.0) tR_tnegtransitiontimeout.UpdateTestResult(TestResult.Pass);
-                                                                else tR_tnegtransitiontimeout.UpdateTestResult(TestResult.Fail);
+                                                                if (Negotiationresendtimeout >= 1.8 && Negotiationresendtimeout <= 2.0) tR_tnegtransitiontimeout.UpdateTestResult(TestResult.PASS);
+                                                                else tR_tnegtransitiontimeout.UpdateTestResult(TestResult.FAIL);
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tR_tnegtransitiontimeout, ConfigExtended.GlobalPktIndex, ConfigExtended.dStopTime, EPToptional.dStartTime, " Measured Tnegtransitiontimeout is " + StaticHelpers.FormatTime(Negotiationresendtimeout + 28 * 0.000001, Units.milli));
                                                                 testobj.AddTest(tR_tnegtransitiontimeout);
                                                             }
                                                             else
                                                             {
-                                                                tR_NegoPhase.UpdateTestResult(TestResult.Fail);
+                                                                tR_NegoPhase.UpdateTestResult(TestResult.FAIL);
                                                                 tR_NegoPhase.UpdateTestDesc("MPP Power Transfer phase was found ");
                                                                 testobj.AddTest(tR_NegoPhase);
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            tR_NegoPhase.UpdateTestResult(TestResult.Fail);
+                                                            tR_NegoPhase.UpdateTestResult(TestResult.FAIL);
                                                             tR_NegoPhase.UpdateTestDesc("Power signal removed after ECAP ");
                                                             testobj.AddTest(tR_NegoPhase);
                                                         }

@@ -112,14 +112,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         List<QIMsg> Illegalpkt = psnNegotiation.qIMsgs.FindAll(x => x.msgType == MsgType.SignalStrength);
                         if (Illegalpkt.Count > 0)
                         {
-                            tR_Illegalpacket.UpdateTestResult(TestResult.Pass);
+                            tR_Illegalpacket.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(tR_Illegalpacket);
                             // Termination is searched for from the negotiation index, so only an
                             // End Power Transfer after negotiation counts as power removal.
                             QIPhaseControl Termination = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Termination, psnNegotiation.index, 0, MsgType.EndPowerTransfer);
                             if (Termination != null)
                             {
-                                tR_power_removal.UpdateTestResult(TestResult.Pass);
+                                tR_power_removal.UpdateTestResult(TestResult.PASS);
                                 tR_power_removal.UpdateTestDesc("DUT removed power signal after an illegal packet");
                                 testobj.AddTest(tR_power_removal);
                                 QIMsg EPToptional = Termination.qIMsgs.Find(x => x.msgType == MsgType.EndPowerTransfer);
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             }
                             else
                             {
-                                tR_power_removal.UpdateTestResult(TestResult.Fail);
+                                tR_power_removal.UpdateTestResult(TestResult.FAIL);
                                 tR_power_removal.UpdateTestDesc("BSUT failed to remove power signal after an illegal packet");
                                 testobj.AddTest(tR_power_removal);
                             }

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         List<QIMsg> _validillegal = _Ephase_.qIMsgs.FindAll(x => x.msgType == MsgType.Control);
                         if (_validillegal.Count > 0)
                         {
-                            _Testvalidilliegalpkttest.UpdateTestResult(TestResult.Pass);
+                            _Testvalidilliegalpkttest.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(_Testvalidilliegalpkttest);
 
                             // Finding any later power-transfer phase that carries an MPPPowerLevel
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             QIPhaseControl _powersignalremove = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransferPhase, _Ephase_.index, 0, MsgType.MPPPowerLevel);
                             if (_powersignalremove != null)
                             {
-                                _TestremovePowerSignal.UpdateTestResult(TestResult.Pass);
+                                _TestremovePowerSignal.UpdateTestResult(TestResult.PASS);
                                 _TestremovePowerSignal.UpdateTestDesc("DUT removed power signal after an illegal packet");
                                 testobj.AddTest(_TestremovePowerSignal);
 
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             }
                             else
                             {
-                                _TestremovePowerSignal.UpdateTestResult(TestResult.Fail);
+                                _TestremovePowerSignal.UpdateTestResult(TestResult.FAIL);
                                 _TestremovePowerSignal.UpdateTestDesc("BSUT failed to remove power signal after an illegal packet");
                                 testobj.AddTest(_TestremovePowerSignal);
 
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         }
                         else
                         {
-                            _Testvalidilliegalpkttest.UpdateTestResult(TestResult.Incomplete);
+                            _Testvalidilliegalpkttest.UpdateTestResult(TestResult.INCOMPLETE);
                             _Testvalidilliegalpkttest.UpdateTestDesc("Illegal data packet not found");
                             testobj.AddTest(_Testvalidilliegalpkttest);
                         }
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     }
                     else
                     {
-                        _Testvalidilliegalpkttest.UpdateTestResult(TestResult.Incomplete);
+                        _Testvalidilliegalpkttest.UpdateTestResult(TestResult.INCOMPLETE);
                         _Testvalidilliegalpkttest.UpdateTestDesc("Illegal data packet not found");
                         testobj.AddTest(_Testvalidilliegalpkttest);
                     }
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 else
                 {
 
-                    _TestPTXPowerTransferPhase.UpdateTestResult(TestResult.Incomplete);
+                    _TestPTXPowerTransferPhase.UpdateTestResult(TestResult.INCOMPLETE);
                     _TestPTXPowerTransferPhase.UpdateTestDesc("MPP Power transfer phase was not found, verify & rerun ");
                     testobj.AddTest(_TestPTXPowerTransferPhase);
                 }

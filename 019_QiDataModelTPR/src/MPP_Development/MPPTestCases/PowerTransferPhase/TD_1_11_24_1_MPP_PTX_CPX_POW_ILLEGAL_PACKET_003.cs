@@ -92,7 +92,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         List<QIMsg> _validillegal = _Ephase_.qIMsgs.FindAll(x => x.msgType == MsgType.Specific);
                         if (_validillegal.Count > 0)
                         {
-                            _Testvalidilliegalpkttest.UpdateTestResult(TestResult.Pass);
+                            _Testvalidilliegalpkttest.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(_Testvalidilliegalpkttest);
 
                             // Any later power-transfer phase that carries an MPPPowerLevel message
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             QIPhaseControl _powersignalremove = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransferPhase, _Ephase_.index, 0, MsgType.MPPPowerLevel);
                             if (_powersignalremove != null)
                             {
-                                _TestremovePowerSignal.UpdateTestResult(TestResult.Pass);
+                                _TestremovePowerSignal.UpdateTestResult(TestResult.PASS);
                                 _TestremovePowerSignal.UpdateTestDesc("DUT removed power signal after an illegal packet");
                                 testobj.AddTest(_TestremovePowerSignal);
 
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             }
                             else
                             {
-                                _TestremovePowerSignal.UpdateTestResult(TestResult.Fail);
+                                _TestremovePowerSignal.UpdateTestResult(TestResult.FAIL);
                                 _TestremovePowerSignal.UpdateTestDesc("BSUT failed to remove power signal after an illegal packet");
                                 testobj.AddTest(_TestremovePowerSignal);
 
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         }
                         else
                         {
-                            _Testvalidilliegalpkttest.UpdateTestResult(TestResult.Incomplete);
+                            _Testvalidilliegalpkttest.UpdateTestResult(TestResult.INCOMPLETE);
                             _Testvalidilliegalpkttest.UpdateTestDesc("Illegal data packet not found");
                             testobj.AddTest(_Testvalidilliegalpkttest);
                         }
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     }
                     else
                     {
-                        _Testvalidilliegalpkttest.UpdateTestResult(TestResult.Incomplete);
+                        _Testvalidilliegalpkttest.UpdateTestResult(TestResult.INCOMPLETE);
                         _Testvalidilliegalpkttest.UpdateTestDesc("Illegal data packet not found");
                         testobj.AddTest(_Testvalidilliegalpkttest);
                     }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 else
                 {
 
-                    _TestPTXPowerTransferPhase.UpdateTestResult(TestResult.Incomplete);
+                    _TestPTXPowerTransferPhase.UpdateTestResult(TestResult.INCOMPLETE);
                     _TestPTXPowerTransferPhase.UpdateTestDesc("MPP Power transfer phase was not found, verify & rerun ");
                     testobj.AddTest(_TestPTXPowerTransferPhase);
                 }

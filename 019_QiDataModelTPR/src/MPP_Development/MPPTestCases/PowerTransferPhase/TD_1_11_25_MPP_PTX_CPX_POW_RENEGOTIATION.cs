@@ -85,7 +85,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         double _timings = (_PTtrenegotiationpacketcpacket.dStopTime - _Renegotiationpacket.dStopTime) / 1000d;
 
                                         // The window is inclusive on both ends, from 728 to 928.
-                                        _trenegotiatetimingest.UpdateTestResult((_timings >= 728) && (_timings <= 928) ? TestResult.Pass : TestResult.Fail);
+                                        _trenegotiatetimingest.UpdateTestResult((_timings >= 728) && (_timings <= 928) ? TestResult.PASS : TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_trenegotiatetimingest, _Renegotiationpacket.GlobalPktIndex, _Renegotiationpacket.dStopTime, _PTtrenegotiationpacketcpacket.dStopTime);
                                         testobj.AddTest(_trenegotiatetimingest);
 
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     }
                                     else
                                     {
-                                        _trenegotiatetimingest.UpdateTestResult(TestResult.Incomplete);
+                                        _trenegotiatetimingest.UpdateTestResult(TestResult.INCOMPLETE);
                                         _trenegotiatetimingest.UpdateTestDesc("BSUT failed to remove signal.");
                                         testobj.AddTest(_trenegotiatetimingest);
 
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 else
                                 {
 
-                                    _Renegotioationtest.UpdateTestResult(TestResult.Incomplete);
+                                    _Renegotioationtest.UpdateTestResult(TestResult.INCOMPLETE);
                                     _Renegotioationtest.UpdateTestDesc("Response for renegotiate packet is missing.");
                                     testobj.AddTest(_Renegotioationtest);
                                 }
@@ -178,14 +178,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                             else
                             {
-                                _Renegotioationtest.UpdateTestResult(TestResult.Incomplete);
+                                _Renegotioationtest.UpdateTestResult(TestResult.INCOMPLETE);
                                 _Renegotioationtest.UpdateTestDesc("Renegotiation Phase was not found, Verify setup and rerun");
                                 testobj.AddTest(_Renegotioationtest);
                             }
                         }
                         else
                         {
-                            _Signaltesttimings.UpdateTestResult(TestResult.Incomplete);
+                            _Signaltesttimings.UpdateTestResult(TestResult.INCOMPLETE);
                             _Signaltesttimings.UpdateTestDesc(" Power not stabilized up to +=3 value, Verify setup and rerun");
                             testobj.AddTest(_Signaltesttimings);
                         }
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     }
                     else
                     {
-                        _Signaltesttimings.UpdateTestResult(TestResult.Incomplete);
+                        _Signaltesttimings.UpdateTestResult(TestResult.INCOMPLETE);
                         _Signaltesttimings.UpdateTestDesc(" Target load configuration was failed, Verify setup and rerun");
                         testobj.AddTest(_Signaltesttimings);
                     }
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 else
                 {
 
-                    _Argument.UpdateTestResult(TestResult.Incomplete);
+                    _Argument.UpdateTestResult(TestResult.INCOMPLETE);
                     _Argument.UpdateTestDesc("360khz PT Phase missing, verify setup and rerun");
                     testobj.AddTest(_Argument);
                 }

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -153,20 +153,20 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         // ECAP, divided by 1000; for example, 200000 to 650000
                                         // gives 450, which passes the limit of 500 or less.
                                         double _timing = (_ecappacket.dStartTime - _responseatn.dStopTime) / 1000d;
-                                        _PingATN.UpdateTestResult(_timing <= 500 ? TestResult.Pass : TestResult.Fail);
+                                        _PingATN.UpdateTestResult(_timing <= 500 ? TestResult.PASS : TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_PingATN, _responseatn.GlobalPktIndex, _responseatn.dStopTime, _ecappacket.dStartTime, "Measured tcapupdate timing is" + _timing.FormatTime(AppFrameWork.Units.Milli));
                                         testobj.AddTest(_PingATN);
                                     }
                                     else
                                     {
-                                        _PingATN.UpdateTestResult(TestResult.Incomplete);
+                                        _PingATN.UpdateTestResult(TestResult.INCOMPLETE);
                                         _PingATN.UpdateTestDesc(" ECAP packet was not found, Verify setup and rerun");
                                         testobj.AddTest(_PingATN);
                                     }
                                 }
                                 else
                                 {
-                                    _mppbdyde.UpdateTestResult(TestResult.Incomplete);
+                                    _mppbdyde.UpdateTestResult(TestResult.INCOMPLETE);
                                     _mppbdyde.UpdateTestDesc(" DSR/poll packet was not found, Verify setup and rerun");
                                     testobj.AddTest(_mppbdyde);
                                 }
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             }
                             else
                             {
-                                _mppbdyde.UpdateTestResult(TestResult.Incomplete);
+                                _mppbdyde.UpdateTestResult(TestResult.INCOMPLETE);
                                 _mppbdyde.UpdateTestDesc(" Insufficient PLA Packet found, Verify setup and rerun");
                                 testobj.AddTest(_mppbdyde);
 
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                         else
                         {
-                            _Signaltesttimings.UpdateTestResult(TestResult.Incomplete);
+                            _Signaltesttimings.UpdateTestResult(TestResult.INCOMPLETE);
                             _Signaltesttimings.UpdateTestDesc(" Insufficient PLA Packet found, Verify setup and rerun");
                             testobj.AddTest(_Signaltesttimings);
                         }
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     }
                     else
                     {
-                        _Signaltesttimings.UpdateTestResult(TestResult.Incomplete);
+                        _Signaltesttimings.UpdateTestResult(TestResult.INCOMPLETE);
                         _Signaltesttimings.UpdateTestDesc(" Target load configuration was failed, Verify setup and rerun");
                         testobj.AddTest(_Signaltesttimings);
                     }
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 else
                 {
 
-                    _Argument.UpdateTestResult(TestResult.Incomplete);
+                    _Argument.UpdateTestResult(TestResult.INCOMPLETE);
                     _Argument.UpdateTestDesc("360khz PT Phase missing, verify setup and rerun");
                     testobj.AddTest(_Argument);
                 }

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.", -1);
             }
             return _retValue;
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
 
                                     if (lastXCE_2occ != null)
                                     {
-                                        verifyStability.UpdateTestResult(TestResult.Pass);
+                                        verifyStability.UpdateTestResult(TestResult.PASS);
                                         m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifyStability, lastXCE_2occ, "Stable XCE packet found at: " + StaticHelpers.FormatTime(lastXCE_2occ.dStartTime) + ".");
                                         testobj.AddTest(verifyStability, true);
 
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                         // Irect and Prect are only checked once Vrect passes.
                                         if (lastXce_VrectMax >= XceVrectmin)
                                         {
-                                            verifyVrect.UpdateTestResult(TestResult.Pass);
+                                            verifyVrect.UpdateTestResult(TestResult.PASS);
                                             m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifyVrect, lastXCE_2occ.GlobalPktIndex, lastXce_startTime, lastXce_startTime + lastXce_measuringDuration, string.Format("Measured Vrect is {0}V at {1} and it is greater than or equal to Vlim [{2}V].",
                                                 lastXce_VrectMax.ToString(decmialformat), StaticHelpers.FormatTime(lastXce_startTime), XceVrectmin));
                                             testobj.AddTest(verifyVrect, true);
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                             AssersionMsg Load_msg = m_ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, iLoad);
                                             if (Load_msg != null)
                                             {
-                                                verifyIrect.UpdateTestResult(TestResult.Pass);
+                                                verifyIrect.UpdateTestResult(TestResult.PASS);
                                                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifyIrect, lastXCE_2occ.GlobalPktIndex, lastXce_startTime, lastXce_startTime + lastXce_measuringDuration, "Measured Irect is " + StaticHelpers.FormatCurrent(lastXce_loadAt_MaxVrect) + " at " + StaticHelpers.FormatTime(lastXce_startTime));
                                                 testobj.AddTest(verifyIrect, true);
 
@@ -213,14 +213,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                                 // subtests 0 and 1.
                                                 if (lastXce_Prec >= Xceprectmin)
                                                 {
-                                                    verifyPrect.UpdateTestResult(TestResult.Pass);
+                                                    verifyPrect.UpdateTestResult(TestResult.PASS);
                                                     verifyPrect.UpdateTestDesc(string.Format("Measured Prect is {0} at {1} and it is greater than or equal to Plim [{2}W].",
                                                         StaticHelpers.FormatPower(lastXce_Prec),
                                                         StaticHelpers.FormatTime(lastXce_startTime), Xceprectmin));
                                                 }
                                                 else
                                                 {
-                                                    verifyPrect.UpdateTestResult(TestResult.Fail);
+                                                    verifyPrect.UpdateTestResult(TestResult.FAIL);
                                                     verifyPrect.UpdateTestDesc(string.Format("Measured Prect is {0} at {1} and it is less than Plim {2}W.",
                                                         StaticHelpers.FormatPower(lastXce_Prec),
                                                         StaticHelpers.FormatTime(lastXce_startTime), Xceprectmin));
@@ -233,14 +233,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                             }
                                             else
                                             {
-                                                verifyIrect.UpdateTestResult(TestResult.NotExecuted);
+                                                verifyIrect.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                 verifyIrect.UpdateTestDesc(string.Format("External load current{0}mA was not found. Verify capture and rerun.", iLoad), -1);
                                                 testobj.AddTest(verifyIrect, true);
                                             }
                                         }
                                         else
                                         {
-                                            verifyVrect.UpdateTestResult(TestResult.Fail);
+                                            verifyVrect.UpdateTestResult(TestResult.FAIL);
                                             if (lastXCE_2occ == null)
                                                 verifyVrect.UpdateTestDesc(string.Format("Measured Vrect {0}V and it is less than Vlim [{1}V].",
                                                     lastXce_VrectMax.ToString(decmialformat), XceVrectmin), -1);
@@ -253,35 +253,35 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                     }
                                     else
                                     {
-                                        verifyStability.UpdateTestResult(TestResult.NotExecuted);
+                                        verifyStability.UpdateTestResult(TestResult.NOT_EXECUTED);
                                         verifyStability.UpdateTestDesc("Stable XCE packet was not found. Verify setup and rerun.", -1);
                                         testobj.AddTest(verifyStability, true);
                                     }
                                 }
                                 else
                                 {
-                                    verifyStability.UpdateTestResult(TestResult.NotExecuted);
+                                    verifyStability.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     verifyStability.UpdateTestDesc("Stable XCE packet was not found. Verify setup and rerun.", -1);
                                     testobj.AddTest(verifyStability, true);
                                 }
                             }
                             else
                             {
-                                verifyVrect.UpdateTestResult(TestResult.NotExecuted);
+                                verifyVrect.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 verifyVrect.UpdateTestDesc("Load ramp was not completed. Verify setup and rerun.", -1);
                                 testobj.AddTest(verifyVrect, true);
                             }
                         }
                         else
                         {
-                            NegotiationSubTest.UpdateTestResult(TestResult.NotExecuted);
+                            NegotiationSubTest.UpdateTestResult(TestResult.NOT_EXECUTED);
                             NegotiationSubTest.UpdateTestDesc("Expected power transfer flow was not found. Verify setup and rerun", -1);
                             testobj.AddTest(NegotiationSubTest, true);
                         }
                     }
                     else
                     {
-                        NegotiationSubTest.UpdateTestResult(TestResult.NotExecuted);
+                        NegotiationSubTest.UpdateTestResult(TestResult.NOT_EXECUTED);
                         NegotiationSubTest.UpdateTestDesc("Expected negotiation flow was not found. Verify setup and rerun", -1);
                         testobj.AddTest(NegotiationSubTest, true);
                     }

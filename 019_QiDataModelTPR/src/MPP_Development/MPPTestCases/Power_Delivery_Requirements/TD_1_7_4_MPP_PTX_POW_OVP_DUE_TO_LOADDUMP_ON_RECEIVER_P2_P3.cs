@@ -134,7 +134,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                 {
                                     IsNAKfound = true;
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(NAK_test, Ciptest_Entry, "NAK response was observed at " + Ciptest_Entry.dStartTime.FormatTime(Units.Milli));
-                                    NAK_test.UpdateTestResult(TestResult.PASSED);
+                                    NAK_test.UpdateTestResult(TestResult.PASS);
                                     break;
                                 }
                             }
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                             AssersionMsg Irect_1_assertion = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 80d); //fetching load assertion after reaching OP phase
                             if (Irect_1_assertion != null)
                             {
-                                Irect1checktest.UpdateTestResult(TestResult.PASSED); //updating clause pass result
+                                Irect1checktest.UpdateTestResult(TestResult.PASS); //updating clause pass result
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Irect1checktest, Irect_1_assertion, "Target load current switched at " + Irect_1_assertion.dStartTime.FormatTime(Units.Milli));
                                 testobj.AddTest(Irect1checktest);
                                 /* Vrectmax subtest*/
@@ -164,9 +164,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                     // Vrect_max must stay strictly below 20.4V. A reading of
                                     // exactly 20.4 fails.
                                     if (dmax < 20.4)
-                                        Vrectmaxcheck.UpdateTestResult(TestResult.PASSED);
+                                        Vrectmaxcheck.UpdateTestResult(TestResult.PASS);
                                     else
-                                        Vrectmaxcheck.UpdateTestResult(TestResult.FAILED);
+                                        Vrectmaxcheck.UpdateTestResult(TestResult.FAIL);
                                     dmax = Math.Round(dmax, 3);
                                     // Maps the result to a span of 0.003 that starts 0.008 before
                                     // the max packet. For example, a packet at 10.000 gives 9.992

@@ -87,7 +87,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.", -1);
             }
             return _retValue;
@@ -177,14 +177,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                     // Uses a band of target ±0.25 V, for example 14.50 to 15.00 V
                                     // for the 14.75 V target. This is separate from the limits
                                     // inside VerifyXCEandVotlage.
-                                    Vrectfinal0.UpdateTestResult(VrectMax_0 >= arrayOfVrectFinalValues[0] - 0.25 && VrectMax_0 <= arrayOfVrectFinalValues[0] + 0.25 ? TestResult.Pass : TestResult.Fail);
+                                    Vrectfinal0.UpdateTestResult(VrectMax_0 >= arrayOfVrectFinalValues[0] - 0.25 && VrectMax_0 <= arrayOfVrectFinalValues[0] + 0.25 ? TestResult.PASS : TestResult.FAIL);
                                     m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Vrectfinal0, maxXCEidelsmgslist[0].GlobalPktIndex, startTime_Vrect_0, startTime_Vrect_0 + measuringduration_Vrect_0,
                                         string.Format("Vrectfinal 0= {0}V, Limit[{1} - {2}]V", VrectMax_0.ToString(decmialformat), arrayOfVrectFinalValues[0] - 0.25, arrayOfVrectFinalValues[0] + 0.25));
                                     testobj.AddTest(Vrectfinal0, true);
                                 }
                                 else
                                 {
-                                    VrectFinalStabilizedcheck1.UpdateTestResult(TestResult.NotExecuted);
+                                    VrectFinalStabilizedcheck1.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     VrectFinalStabilizedcheck1.UpdateTestDesc("Rectifier voltage was not regulated to " + arrayOfVrectFinalValues[0] + "V. Verify setup and rerun.", -1);
                                     testobj.AddTest(VrectFinalStabilizedcheck1, true);
                                 }
@@ -193,14 +193,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                     VrectMax_1 = VerifyXCEandVotlage(MaximumXceidelMaginitudedurationsgroup, maxXCEidelsmgslist[1],
                                    VrectFinalStabilizedcheck2, arrayOfVrectFinalValues[1], "Vrect Target 1 stabilize voltage", out startTime_Vrect_1, out measuringduration_Vrect_1, "vRectFinal_1");
                                     testobj.AddTest(VrectFinalStabilizedcheck2, true);
-                                    Vrectfinal1.UpdateTestResult(VrectMax_1 >= arrayOfVrectFinalValues[1] - 0.25 && VrectMax_1 <= arrayOfVrectFinalValues[1] + 0.25 ? TestResult.Pass : TestResult.Fail);
+                                    Vrectfinal1.UpdateTestResult(VrectMax_1 >= arrayOfVrectFinalValues[1] - 0.25 && VrectMax_1 <= arrayOfVrectFinalValues[1] + 0.25 ? TestResult.PASS : TestResult.FAIL);
                                     m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Vrectfinal1, maxXCEidelsmgslist[1].GlobalPktIndex, startTime_Vrect_1, startTime_Vrect_1 + measuringduration_Vrect_1,
                                         string.Format("Vrectfinal 1= {0}V, Limit[{1} - {2}]V", VrectMax_1.ToString(decmialformat), arrayOfVrectFinalValues[1] - 0.25, arrayOfVrectFinalValues[1] + 0.25));
                                     testobj.AddTest(Vrectfinal1, true);
                                 }
                                 else
                                 {
-                                    VrectFinalStabilizedcheck2.UpdateTestResult(TestResult.NotExecuted);
+                                    VrectFinalStabilizedcheck2.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     VrectFinalStabilizedcheck2.UpdateTestDesc("Rectifier voltage was not regulated to " + arrayOfVrectFinalValues[1] + "V. Verify setup and rerun.", -1);
                                     testobj.AddTest(VrectFinalStabilizedcheck2, true);
                                 }
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                     VrectMax_2 = VerifyXCEandVotlage(MaximumXceidelMaginitudedurationsgroup, maxXCEidelsmgslist[2],
                                    VrectFinalStabilizedcheck3, arrayOfVrectFinalValues[2], "Vrect Target 2 stabilize voltage", out startTime_Vrect_2, out measuringduration_Vrect_2, "vRectFinal_2");
                                     testobj.AddTest(VrectFinalStabilizedcheck3, true);
-                                    Vrectfinal2.UpdateTestResult(VrectMax_2 >= arrayOfVrectFinalValues[2] - 0.25 && VrectMax_2 <= arrayOfVrectFinalValues[2] + 0.25 ? TestResult.Pass : TestResult.Fail);
+                                    Vrectfinal2.UpdateTestResult(VrectMax_2 >= arrayOfVrectFinalValues[2] - 0.25 && VrectMax_2 <= arrayOfVrectFinalValues[2] + 0.25 ? TestResult.PASS : TestResult.FAIL);
                                     m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Vrectfinal2, maxXCEidelsmgslist[2].GlobalPktIndex, startTime_Vrect_2, startTime_Vrect_2 + measuringduration_Vrect_2,
                                         string.Format("Vrectfinal 2= {0}V, Limit[{1} - {2}]V", VrectMax_2.ToString(decmialformat), arrayOfVrectFinalValues[2] - 0.25, arrayOfVrectFinalValues[2] + 0.25));
                                     testobj.AddTest(Vrectfinal2, true);
@@ -219,23 +219,23 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                     if (VrectMax_0 > 0 && VrectMax_1 > 0 && VrectMax_2 > 0)
                                     {
                                         if (subTestID == 0)
-                                            Vrectfinal012.UpdateTestResult(VrectMax_0 < VrectMax_1 && VrectMax_1 < VrectMax_2 ? TestResult.Pass : TestResult.Fail);
+                                            Vrectfinal012.UpdateTestResult(VrectMax_0 < VrectMax_1 && VrectMax_1 < VrectMax_2 ? TestResult.PASS : TestResult.FAIL);
                                         else if (subTestID == 1)
-                                            Vrectfinal012.UpdateTestResult(VrectMax_0 > VrectMax_1 && VrectMax_1 > VrectMax_2 ? TestResult.Pass : TestResult.Fail);
+                                            Vrectfinal012.UpdateTestResult(VrectMax_0 > VrectMax_1 && VrectMax_1 > VrectMax_2 ? TestResult.PASS : TestResult.FAIL);
                                         Vrectfinal012.UpdateTestDesc("Vrectfinal0= " + VrectMax_0.ToString(decmialformat) + "V, Vrectfinal 1= " + VrectMax_1.ToString(decmialformat) + "V, Vrectfinal 2= " + VrectMax_2.ToString(decmialformat) + "V");
                                         testobj.AddTest(Vrectfinal012, true);
                                     }
                                 }
                                 else
                                 {
-                                    VrectFinalStabilizedcheck3.UpdateTestResult(TestResult.NotExecuted);
+                                    VrectFinalStabilizedcheck3.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     VrectFinalStabilizedcheck3.UpdateTestDesc("Rectifier voltage was not regulated to " + arrayOfVrectFinalValues[2] + "V. Verify setup and rerun.", -1);
                                     testobj.AddTest(VrectFinalStabilizedcheck3, true);
                                 }
                             }
                             else
                             {
-                                verifyLoadlevel.UpdateTestResult(TestResult.NotExecuted);
+                                verifyLoadlevel.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 verifyLoadlevel.UpdateTestDesc("Rectifier voltage was not regulated to " + arrayOfVrectFinalValues[0] + "V. Verify setup and rerun.", -1);
                                 testobj.AddTest(verifyLoadlevel, true);
                             }
@@ -243,14 +243,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                     }
                     else
                     {
-                        NegotiationSubTest.UpdateTestResult(TestResult.NotExecuted);
+                        NegotiationSubTest.UpdateTestResult(TestResult.NOT_EXECUTED);
                         NegotiationSubTest.UpdateTestDesc("Expected power transfer flow was not found. Verify setup and rerun", -1);
                         testobj.AddTest(NegotiationSubTest, true);
                     }
                 }
                 else
                 {
-                    NegotiationSubTest.UpdateTestResult(TestResult.NotExecuted);
+                    NegotiationSubTest.UpdateTestResult(TestResult.NOT_EXECUTED);
                     NegotiationSubTest.UpdateTestDesc("Expected negotiation phase was not found. Verify setup and rerun", -1);
                     testobj.AddTest(NegotiationSubTest, true);
                 }
@@ -287,9 +287,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
 
                 ObjComm.obj_MPPhelper.getMinAndMaxVoltageLimit(expectedvolt, out limitMIN, out limitMax);
                 if (VrectMax_0 >= limitMIN && VrectMax_0 <= limitMax)
-                    qITest.UpdateTestResult(TestResult.Pass);
+                    qITest.UpdateTestResult(TestResult.PASS);
                 else
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
             }
 
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qITest, XCEsmsgsinrange.Last().GlobalPktIndex, startTime, startTime + measuringDuration,

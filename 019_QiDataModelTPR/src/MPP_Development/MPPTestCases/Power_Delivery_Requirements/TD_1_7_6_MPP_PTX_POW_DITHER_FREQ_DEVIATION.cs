@@ -113,7 +113,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                         AssersionMsg XCEIdealAssertionmsg = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > (negPhase.qIMsgs.First()).iMsgInd && x.msgType == MsgType.CEPMSG);
                         if (XCEIdealAssertionmsg!=null)
                         {
-                            XPTStatus.UpdateTestResult(TestResult.Pass);
+                            XPTStatus.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(XPTStatus, XCEIdealAssertionmsg, "Power stabilized at " + StaticHelpers.FormatTime(XCEIdealAssertionmsg.dStartTime, Units.sec));
                             testobj.AddTest(XPTStatus);
                             // The Fop sample must follow the stabilisation point, must not be a
@@ -145,33 +145,33 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                 
                                 if (Math.Abs(dFtpl) <= 0.0015)
                                 {
-                                    Freqvalues.UpdateTestResult(TestResult.Pass);
+                                    Freqvalues.UpdateTestResult(TestResult.PASS);
                                     Freqvalues.UpdateTestDescWithoutDecimalRounding("Measured Ftol is " + dFtpl.ToString("0.############") + " and it is with in limit [<= 0.0015].");
                                 }
                                 else
                                 {
-                                    Freqvalues.UpdateTestResult(TestResult.Fail);
+                                    Freqvalues.UpdateTestResult(TestResult.FAIL);
                                     Freqvalues.UpdateTestDescWithoutDecimalRounding("Measured Ftol is " + dFtpl.ToString("0.############") + " and it is not in range [<= 0.0015]. Verify setup and rerun.");
                                 }
                                 // The dither limits are strict: exactly +10 kHz or -10 kHz fails.
                                 if (fMaxkhz < 10)
                                 {
-                                    Freqvalues.UpdateTestResult(TestResult.Pass);
+                                    Freqvalues.UpdateTestResult(TestResult.PASS);
                                     Freqvalues.UpdateTestDesc(string.Format("Measured Fmax is {0}kHz and it is with in limit [< 10kHz].", Math.Round(fMaxkhz,3)));
                                 }
                                 else
                                 {
-                                    Freqvalues.UpdateTestResult(TestResult.Fail);
+                                    Freqvalues.UpdateTestResult(TestResult.FAIL);
                                     Freqvalues.UpdateTestDesc(string.Format("Measured Fmax is {0}kHz and it is not in range [< 10kHz]. Verify setup and rerun.", Math.Round(fMaxkhz,3)));
                                 }
                                 if (fMinkhz > -10)
                                 {
-                                    Freqvalues.UpdateTestResult(TestResult.Pass);
+                                    Freqvalues.UpdateTestResult(TestResult.PASS);
                                     Freqvalues.UpdateTestDesc(string.Format("Measured Fmin is {0}kHz and it is with in limit [> -10kHz].", Math.Round(fMinkhz, 3)));
                                 }
                                 else
                                 {
-                                    Freqvalues.UpdateTestResult(TestResult.Fail);
+                                    Freqvalues.UpdateTestResult(TestResult.FAIL);
                                     Freqvalues.UpdateTestDesc(string.Format("Measured Fmin is {0}kHz and it is not in range[> -10kHz]. Verify setup and rerun.", Math.Round(fMinkhz, 3)));
                                 }
                                 // The three checks all report into the same Freqvalues entry,

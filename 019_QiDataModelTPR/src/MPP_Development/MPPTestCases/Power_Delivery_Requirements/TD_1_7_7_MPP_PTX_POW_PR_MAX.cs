@@ -198,7 +198,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                         double G1 = vMeanRect / VINV1;
                                         // G outside the range is only a WARNING. FAIL is reserved
                                         // for packets that are missing.
-                                        G1_calculation.UpdateTestResult((G1 >= G[0] && G1 <= G[1]) ? TestResult.PASS : TestResult.WARNING);
+                                        G1_calculation.UpdateTestResult((G1 >= G[0] && G1 <= G[1]) ? TestResult.PASS : TestResult.Warning);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(G1_calculation, resp, string.Format("Response for Get[PTx Inverter Voltage] packet. Measure VINV1 is {0}V. Calculated G1 is {1}, Limit [{2} - {3}]", VINV1, G1.ToString(format), G[0], G[1]));
                                         testobj.AddTest(G1_calculation, true);
 
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                                         // and passes. A VINV2 of 0 gives Infinity and a
                                                         // WARNING.
                                                         double G2 = _VMeanRect / _VInv;
-                                                        G2_calculation.UpdateTestResult((G2 >= G[2] && G2 <= G[3]) ? TestResult.PASS : TestResult.WARNING);
+                                                        G2_calculation.UpdateTestResult((G2 >= G[2] && G2 <= G[3]) ? TestResult.PASS : TestResult.Warning);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(G2_calculation, resp_2, string.Format("Response for Get[PTx Inverter Voltage] packet. Measure VINV2 is {0}V. Calculated G2 is {1}, Limit [{2} - {3}]", _VInv, G2.ToString(format), G[2], G[3]));
                                                         testobj.AddTest(G2_calculation, true);
 
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                                             // both mean 200 mV. For example, VINV1 = 12.00 V and
                                                             // VINV2 = 12.15 V give a delta of 0.15 V, which
                                                             // passes. A delta of 0.25 V gives WARNING, not FAIL.
-                                                            Vinv_calculation.UpdateTestResult((_VInv - VINV1 >= -0.2 && _VInv - VINV1 <= 0.2) ? TestResult.PASS : TestResult.WARNING);
+                                                            Vinv_calculation.UpdateTestResult((_VInv - VINV1 >= -0.2 && _VInv - VINV1 <= 0.2) ? TestResult.PASS : TestResult.Warning);
                                                             Vinv_calculation.UpdateTestDesc(string.Format("calculated Vinverter delta |VINV2-VINV1| is {0}V, Limit[<= {1}mV]", Math.Abs(_VInv - VINV1), G[4]));
                                                             testobj.AddTest(Vinv_calculation, true);
                                                         }

@@ -196,11 +196,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                     // Vrect check, so whatever UpdateTestResult does with two
                                     // results decides whether a Vrect outside the limits still
                                     // shows up when Iout is at least 1.05.
-                                    TD_1_07_08_TestVrect_Ramping.UpdateTestResult((Vrect >= Vrect_min && Vrect <= Vrect_max) ? TestResult.Pass : TestResult.Warning);
+                                    TD_1_07_08_TestVrect_Ramping.UpdateTestResult((Vrect >= Vrect_min && Vrect <= Vrect_max) ? TestResult.PASS : TestResult.Warning);
                                     // Iout below 1.05 is reported as the 15 W target not being
                                     // reached, so 1.05 acts as the load current threshold for
                                     // target power at this set load.
-                                    TD_1_07_08_TestVrect_Ramping.UpdateTestResult((Iout < 1.05) ? TestResult.Warning : TestResult.Pass);
+                                    TD_1_07_08_TestVrect_Ramping.UpdateTestResult((Iout < 1.05) ? TestResult.Warning : TestResult.PASS);
                                     string strRampingDesc = "";
                                     if (Iout < 1.05)
                                         strRampingDesc = "Target power 15W not reached";
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                     // the problem.
                                     if (Iout >= 1.05)
                                     {
-                                        TD_1_07_08_TestVrect_Stable.UpdateTestResult(TestResult.Pass);
+                                        TD_1_07_08_TestVrect_Stable.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TD_1_07_08_TestVrect_Stable, msgXCE_stable, "Stable XCE packet found at: " + StaticHelpers.FormatTime(msgXCE_stable.dStartTime, Units.mS) + ".");
                                         testobj.AddTest(TD_1_07_08_TestVrect_Stable, true);
                                     }
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                         // parameter value is 2.
                                         if (msgShrtCntlRectShorted != null && msgShrtCntlRectShorted.ParamValue == 2)
                                         {
-                                            TD_1_07_08_TestVout_Shrtcntrl.UpdateTestResult(TestResult.Pass);
+                                            TD_1_07_08_TestVout_Shrtcntrl.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TD_1_07_08_TestVout_Shrtcntrl, msgShrtCntrl, "TPR Rectifier load shorted at " + StaticHelpers.FormatTime(msgShrtCntrl.dStartTime, Units.mS) + ".");
                                             testobj.AddTest(TD_1_07_08_TestVout_Shrtcntrl, true);
                                         }
@@ -259,8 +259,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                                 // fails. This is the only check here that gives Fail
                                                 // rather than Warning.
                                                 if (peakicoilData < 6.7)
-                                                    TD_1_07_08_TestVout_PeakCurr.UpdateTestResult(TestResult.Pass);
-                                                else TD_1_07_08_TestVout_PeakCurr.UpdateTestResult(TestResult.Fail);
+                                                    TD_1_07_08_TestVout_PeakCurr.UpdateTestResult(TestResult.PASS);
+                                                else TD_1_07_08_TestVout_PeakCurr.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TD_1_07_08_TestVout_PeakCurr, msgShrtCntlData, string.Format("Measured TPR coil current peak value is: {0}A at {1}, Limit [< 6.7]A", peakicoilData, StaticHelpers.FormatTime(msgShrtCntlData.dStartTime, Units.mS)));
                                                 testobj.AddTest(TD_1_07_08_TestVout_PeakCurr, true);
                                             }

@@ -146,7 +146,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                             int Consecutive_Index = ObjComm.obj_MPPhelper.IsconsecutiveXCE(ResTest3, QImsg1,3);
                             if (Consecutive_Index > 0)
                             {
-                                ResTest3.UpdateTestResult(TestResult.Passed); 
+                                ResTest3.UpdateTestResult(TestResult.PASS); 
                                 QIMsg ConsecutiveMessage1 = QImsg1.Find(x => x.iMsgInd == Consecutive_Index);                                
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResTest7, ConsecutiveMessage1, "");
                                 testobj.AddTest(ResTest3);
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                 AssersionMsg msgVoltReg_2 = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.MSG_TARGETVALUE && x.voltRegulationVal_mV == 15000);
                                 if (msgVoltReg_2 != null)
                                 {
-                                    ResTest4.UpdateTestResult(TestResult.Passed);
+                                    ResTest4.UpdateTestResult(TestResult.PASS);
                                     testobj.AddTest(ResTest4);
                                     // Only XCE packets after the 15 V target message are searched,
                                     // so packets from the 14.75 V step can't satisfy this step.
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                     int Consecutive_IndexAfter15v = ObjComm.obj_MPPhelper.IsconsecutiveXCE(ResTest3, QImsg1, 3);
                                     if (Consecutive_IndexAfter15v > 0)
                                     {
-                                        ResTest5.UpdateTestResult(TestResult.Passed);
+                                        ResTest5.UpdateTestResult(TestResult.PASS);
                                         QIMsg ConsecutiveMessage2 = QImsg1.Find(x => x.iMsgInd == Consecutive_IndexAfter15v);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResTest7, ConsecutiveMessage2, "");
                                         testobj.AddTest(ResTest5);
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                         AssersionMsg msgVoltReg_3 = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.MSG_TARGETVALUE && x.voltRegulationVal_mV == 15250);
                                         if (msgVoltReg_3 != null)
                                         {
-                                            ResTest6.UpdateTestResult(TestResult.Passed);
+                                            ResTest6.UpdateTestResult(TestResult.PASS);
                                             testobj.AddTest(ResTest6);
                                             // As above, the search is limited to packets after the
                                             // 15.25 V target.
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                             int Consecutive_IndexAfter15_25v = ObjComm.obj_MPPhelper.IsconsecutiveXCE(ResTest3, QImsg1, 3);
                                             if (Consecutive_IndexAfter15_25v > 0)
                                             {
-                                                ResTest7.UpdateTestResult(TestResult.Passed);
+                                                ResTest7.UpdateTestResult(TestResult.PASS);
                                                 QIMsg ConsecutiveMessage3 = QImsg1.Find(x => x.iMsgInd == Consecutive_IndexAfter15_25v);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResTest7, ConsecutiveMessage3, "");
                                                 testobj.AddTest(ResTest7);
@@ -198,11 +198,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                                 // The limit is applied to the signed step, so a drop
                                                 // in voltage also passes. Only the printed value
                                                 // uses the absolute size.
-                                                ResTest8.UpdateTestResult(VRect_level1 < 250 ? TestResult.Passed : TestResult.Failed);
+                                                ResTest8.UpdateTestResult(VRect_level1 < 250 ? TestResult.PASS : TestResult.FAIL);
                                                 ResTest8.UpdateTestDesc(string.Format("Vrect_maxres1 is{0}mV", Math.Abs(VRect_level1)));
                                                 testobj.AddTest(ResTest8);
 
-                                                ResTest9.UpdateTestResult(VRect_level2 < 250 ? TestResult.Passed : TestResult.Failed);
+                                                ResTest9.UpdateTestResult(VRect_level2 < 250 ? TestResult.PASS : TestResult.FAIL);
                                                 ResTest9.UpdateTestDesc(string.Format("Vrect_maxres2 is{0}mV", Math.Abs(VRect_level2)));                                                
                                                 testobj.AddTest(ResTest9);
                                             }

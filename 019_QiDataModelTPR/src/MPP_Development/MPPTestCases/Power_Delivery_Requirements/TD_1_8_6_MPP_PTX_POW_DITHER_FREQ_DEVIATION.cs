@@ -114,7 +114,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                             int Consecutive_Index = ObjComm.obj_MPPhelper.IsconsecutiveXCE(ResTest3, QImsg1,3);
                             if (Consecutive_Index > 0)
                             {
-                                ResTest3.UpdateTestResult(TestResult.Passed);
+                                ResTest3.UpdateTestResult(TestResult.PASS);
                                 testobj.AddTest(ResTest3);  
                             }
                             else

@@ -136,7 +136,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Protocol_Requirements
                         // Going outside them gives manual review rather than a failure.
                         ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(10, 2 , out min_level_check, out max_level_check);
                         ClassIPtest.UpdateTestResult(rect_v >= min_level_check && rect_v <= max_level_check ? 
-                            TestResult.PASSED : TestResult.MANUAL);
+                            TestResult.PASS : TestResult.MANUAL);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ClassIPtest, Msgxce_ideal.GlobalPktIndex, volttime, volttime + durationM, "Measured voltage before applying 100mA load " 
                             + rect_v.FormatVolt(Units.Base, 3) + ", Limit[10 ± 2%]V");
                         testobj.AddTest(ClassIPtest); //add test to clause result
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Protocol_Requirements
                     //LOC First power transfer Phase
                     if (Irect_assertion != null)
                     {
-                        log_100mA.UpdateTestResult(TestResult.PASSED);
+                        log_100mA.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(log_100mA, Irect_assertion, "Load current of 100mA was configured. Verify setup and rerun");
                         testobj.AddTest(log_100mA); //add test to clause result
 
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Protocol_Requirements
                         if (Msgxce_ideal != null && Msgxce_ideal.msgType == MsgType.XPC)
                         {
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testXIDIstabi_check, Msgxce_ideal, "Power transfer stabilized after 100mA load ramp");
-                            testXIDIstabi_check.UpdateTestResult(TestResult.PASSED);
+                            testXIDIstabi_check.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(testXIDIstabi_check); //add test to clause result
 
                             // checking for LOC 3A
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Protocol_Requirements
                             //LOC 2nd Power transfer phase
                             if (Irect_assertion_2 != null)
                             {
-                                log_250mA.UpdateTestResult(TestResult.PASSED);
+                                log_250mA.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(log_250mA, Irect_assertion_2, "Load current  of 250mA was configured. Verify setup and rerun");
                                 testobj.AddTest(log_250mA); //add test to clause result
 
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Protocol_Requirements
                                 if (Msgxce_ideal != null && Msgxce_ideal.msgType == MsgType.XPC)
                                 {
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testOEPFI_250, Msgxce_ideal, "Power transfer stabilized after 250mA load ramp");
-                                    testOEPFI_250.UpdateTestResult(TestResult.PASSED);
+                                    testOEPFI_250.UpdateTestResult(TestResult.PASS);
                                     testobj.AddTest(testOEPFI_250); //add test to clause result
 
                                     deciPcktlist = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal.iMsgInd && x.msgType == MsgType.CONTROL_ERROR_PACKET);
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Protocol_Requirements
                                     //LOC 3rd Power transfer phase
                                     if (Irect_assertion_3 != null)
                                     {
-                                        log_500mA.UpdateTestResult(TestResult.PASSED);
+                                        log_500mA.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(log_500mA, Irect_assertion_3, "Load current 500mA was configured. Verify setup and rerun");
                                         testobj.AddTest(log_500mA); //add test to clause result
 
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Protocol_Requirements
                                         if (Msgxce_ideal != null && Msgxce_ideal.msgType == MsgType.XPC)
                                         {     
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testOEPF_500, Msgxce_ideal,"Power transfer stabilized after 500mA load ramp");
-                                            testOEPF_500.UpdateTestResult(TestResult.PASSED);
+                                            testOEPF_500.UpdateTestResult(TestResult.PASS);
                                             testobj.AddTest(testOEPF_500); //add test to clause result
 
                                             /*S10 : Finally validating Power transfer Phase for 900s*/// 
@@ -332,7 +332,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Protocol_Requirements
             if (rect_v > 0)
             {
                 // Ul must be within 9.8 to 10.2V, both ends included. Anything outside fails.
-                itest.UpdateTestResult(rect_v >= 9.8 && rect_v <= 10.2 ? TestResult.PASSED : TestResult.FAILED);
+                itest.UpdateTestResult(rect_v >= 9.8 && rect_v <= 10.2 ? TestResult.PASS : TestResult.FAIL);
                 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, xceStable.GlobalPktIndex, volttime, volttime + durationM, "Measured load volatge Ul is " + rect_v.FormatVolt(Units.Base, 3));
             }

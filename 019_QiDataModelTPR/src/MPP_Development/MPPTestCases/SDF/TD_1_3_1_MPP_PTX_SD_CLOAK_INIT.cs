@@ -118,18 +118,18 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.SDF
                 // initiated" exactly, since List.Contains compares whole strings.
                 if ((LordeLix.QIHelper.qIConfiguration.cloaking?.Count > 0) && (LordeLix.QIHelper.qIConfiguration.cloaking.Contains("PTx initiated")))
                 {
-                    st1.UpdateTestResult(TestResult.Pass);
+                    st1.UpdateTestResult(TestResult.PASS);
                     st1.UpdateTestDesc("Claoking field updated as PTx initiated", -1);
                     testobj.AddTest(st1, true);
                     // Reasons are required only when PTx-initiated cloaking is declared; a null or
                     // empty list fails st2.
                     if ((QIHelper.qIConfiguration.cloakingReason?.Count > 0))
                     {
-                        st2.UpdateTestResult(TestResult.Pass);
+                        st2.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        st2.UpdateTestResult(TestResult.Fail);
+                        st2.UpdateTestResult(TestResult.FAIL);
                         st2.UpdateTestDesc("Cloaking instructions not provided", -1);
                     }
                     testobj.AddTest(st2, true);
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.SDF
                 {
                     // Not declaring PTx-initiated cloaking still passes. Only st1 is added and no
                     // reason check runs.
-                    st1.UpdateTestResult(TestResult.Pass);
+                    st1.UpdateTestResult(TestResult.PASS);
                     st1.UpdateTestDesc("PTx initiated Cloaking not supported", -1);
                     testobj.AddTest(st1, true);
                 }

@@ -116,7 +116,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.SDF
 
                 // st1 always passes; its description records whether ATN under cloaking is
                 // declared.
-                st1.UpdateTestResult(TestResult.Pass);
+                st1.UpdateTestResult(TestResult.PASS);
                 st1.UpdateTestDesc("Send ATN under cloaking updated as "+ QIHelper.qIConfiguration.supportATNCloaking.ToString(), -1);
                 testobj.AddTest(st1, true);
 
@@ -127,11 +127,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.SDF
                     // A null or empty cloakingReason list fails st2.
                     if ((QIHelper.qIConfiguration.cloakingReason?.Count > 0))
                     {
-                        st2.UpdateTestResult(TestResult.Pass);
+                        st2.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        st2.UpdateTestResult(TestResult.Fail);
+                        st2.UpdateTestResult(TestResult.FAIL);
                         st2.UpdateTestDesc("Cloaking instructions not provided", -1);
                     }
                     testobj.AddTest(st2, true);

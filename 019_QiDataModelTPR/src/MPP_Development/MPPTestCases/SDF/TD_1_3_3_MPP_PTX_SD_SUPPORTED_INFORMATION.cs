@@ -115,7 +115,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.SDF
                 // lists.
                 if ((QIHelper.qIConfiguration.supportProprietary?.Count > 0))
                 {
-                    st1.UpdateTestResult(TestResult.Pass);
+                    st1.UpdateTestResult(TestResult.PASS);
                     // Each declared packet name is written as a description line. Null entries
                     // become empty lines rather than throwing.
                     foreach(string prpietary in QIHelper.qIConfiguration.supportProprietary)
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.SDF
                 }
                 else
                 {
-                    st1.UpdateTestResult(TestResult.Pass);
+                    st1.UpdateTestResult(TestResult.PASS);
                     st1.UpdateTestDesc("Proprietary packet was not supported", -1);
                 }
                 testobj.AddTest(st1, true);

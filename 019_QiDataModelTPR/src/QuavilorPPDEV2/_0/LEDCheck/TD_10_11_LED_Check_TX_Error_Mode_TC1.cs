@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bRet;
@@ -166,12 +166,12 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                     qITest.AddTest(Test_Regulate_To_55V, true);
                     // Only a Passed regulation result opens the load checks. Any other outcome
                     // stops grading here with just the regulation result recorded.
-                    if (Test_Regulate_To_55V.TestResult == TestResult.Passed)
+                    if (Test_Regulate_To_55V.TestResult == TestResult.PASS)
                     {
                         AssersionMsg assertionMsg_250mA = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 250, EloadMode.Constant);
                         if (assertionMsg_250mA != null)
                         {
-                            Test_Switch_Load_Current_250mA.UpdateTestResult(TestResult.Passed);
+                            Test_Switch_Load_Current_250mA.UpdateTestResult(TestResult.PASS);
                             Test_Switch_Load_Current_250mA.UpdateTestDesc("Tester applied 250mA load current at " + StaticHelpers.FormatTime(assertionMsg_250mA.dStartTime), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Test_Switch_Load_Current_250mA, assertionMsg_250mA.GlobalPktIndex, assertionMsg_250mA.dStartTime, assertionMsg_250mA.dStopTime);
                             qITest.AddTest(Test_Switch_Load_Current_250mA, true);
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                 assertionMsg_500mA = ObjComm.objhelper.GetloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 500 - 10, 500 + 10, EloadMode.Constant);
                             if (assertionMsg_500mA != null)
                             {
-                                Test_Switch_Load_Current_500mA.UpdateTestResult(TestResult.Passed);
+                                Test_Switch_Load_Current_500mA.UpdateTestResult(TestResult.PASS);
                                 Test_Switch_Load_Current_500mA.UpdateTestDesc("Tester applied 500mA load current at " + StaticHelpers.FormatTime(assertionMsg_500mA.dStartTime), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Test_Switch_Load_Current_500mA, assertionMsg_500mA.GlobalPktIndex, assertionMsg_500mA.dStartTime, assertionMsg_500mA.dStopTime);
                                 qITest.AddTest(Test_Switch_Load_Current_500mA, true);
@@ -195,14 +195,14 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                 List<QIMsg> controlerrormsgs = qIPhaseControl_ping.qIMsgs.FindAll(x => x.dStartTime >= assertionMsg_250mA.dStartTime && x.dStartTime <= assertionMsg_500mA.dStartTime && x.msgType == MsgType.SS_Packet);
                                 if (controlerrormsgs.Count >= 10)
                                 {
-                                    Test_Verify_10_consequent_Control_error_packets_250_500.UpdateTestResult(TestResult.Passed);
+                                    Test_Verify_10_consequent_Control_error_packets_250_500.UpdateTestResult(TestResult.PASS);
                                     Test_Verify_10_consequent_Control_error_packets_250_500.UpdateTestDesc("Tester sent 10 consequent control error packets between 250mA and 500mA", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Test_Verify_10_consequent_Control_error_packets_250_500, controlerrormsgs.First().GlobalPktIndex, controlerrormsgs.First().dStartTime, controlerrormsgs.Last().dStopTime);
                                     qITest.AddTest(Test_Verify_10_consequent_Control_error_packets_250_500, true);
                                 }
                                 else
                                 {
-                                    Test_Verify_10_consequent_Control_error_packets_250_500.UpdateTestResult(TestResult.Failed);
+                                    Test_Verify_10_consequent_Control_error_packets_250_500.UpdateTestResult(TestResult.FAIL);
                                     Test_Verify_10_consequent_Control_error_packets_250_500.UpdateTestDesc("Tester failed to send 10 consequent control error packets between 250mA and 500mA", -1);
                                     qITest.AddTest(Test_Verify_10_consequent_Control_error_packets_250_500, true);
                                 }
@@ -220,21 +220,21 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                     List<QIMsg> controlerrormsgs1 = qIPhaseControl_ping.qIMsgs.FindAll(x => x.dStartTime >= assertionMsg_500mA.dStartTime && x.dStartTime <= ReqPPTX.dStartTime && x.msgType == MsgType.SS_Packet);
                                     if (controlerrormsgs1.Count >= 10)
                                     {
-                                        Test_Verify_10_consequent_Control_error_packets.UpdateTestResult(TestResult.Passed);
+                                        Test_Verify_10_consequent_Control_error_packets.UpdateTestResult(TestResult.PASS);
                                         Test_Verify_10_consequent_Control_error_packets.UpdateTestDesc("Tester sent 10 consequent control error packets before sending Prop_28 0C", -1);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test_Verify_10_consequent_Control_error_packets, controlerrormsgs1.First().GlobalPktIndex, controlerrormsgs1.First().dStartTime, controlerrormsgs1.Last().dStopTime);
                                         qITest.AddTest(Test_Verify_10_consequent_Control_error_packets, true);
                                     }
                                     else
                                     {
-                                        Test_Verify_10_consequent_Control_error_packets.UpdateTestResult(TestResult.Failed);
+                                        Test_Verify_10_consequent_Control_error_packets.UpdateTestResult(TestResult.FAIL);
                                         Test_Verify_10_consequent_Control_error_packets.UpdateTestDesc("Tester failed to send 10 consequent control error packets before sending Prop_28 0C", -1);
                                         qITest.AddTest(Test_Verify_10_consequent_Control_error_packets, true);
                                     }
 
                                     // Request_PP_TX passes on its presence alone, whatever the
                                     // control-error count above gave.
-                                    Test_Verify_Request_PP_TX.UpdateTestResult(TestResult.Passed);
+                                    Test_Verify_Request_PP_TX.UpdateTestResult(TestResult.PASS);
                                     Test_Verify_Request_PP_TX.UpdateTestDesc("Tester sent Request_PP_TX at " + StaticHelpers.FormatTime(ReqPPTX.dStartTime), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Test_Verify_Request_PP_TX, ReqPPTX.GlobalPktIndex, ReqPPTX.dStartTime, ReqPPTX.dStopTime);
                                     qITest.AddTest(Test_Verify_Request_PP_TX, true);
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                     else
                                     {
                                         Test_Verify_PP_TX.UpdateTestDesc("Response message for Request_PP_TX was not found.", -1);
-                                        Test_Verify_PP_TX.UpdateTestResult(TestResult.Failed);
+                                        Test_Verify_PP_TX.UpdateTestResult(TestResult.FAIL);
                                         qITest.AddTest(Test_Verify_PP_TX, true);
                                     }
 
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                 }
                                 else
                                 {
-                                    Test_Verify_Request_PP_TX.UpdateTestResult(TestResult.Failed);
+                                    Test_Verify_Request_PP_TX.UpdateTestResult(TestResult.FAIL);
                                     Test_Verify_Request_PP_TX.UpdateTestDesc("Tester failed to Request_PP_TX packet, verify the setup and rerun.", -1);
                                     qITest.AddTest(Test_Verify_Request_PP_TX, true);
                                 }
@@ -274,20 +274,20 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                     List<QIMsg> controlerrormsgs2 = qIPhaseControl_ping.qIMsgs.FindAll(x => (ReqPPTX == null || x.dStartTime >= ReqPPTX.dStartTime) && x.dStartTime <= ReqPPID.dStartTime && x.msgType == MsgType.SS_Packet);
                                     if (controlerrormsgs2.Count >= 10)
                                     {
-                                        Test_Verify_10_consequent_Control_error_packets_.UpdateTestResult(TestResult.Passed);
+                                        Test_Verify_10_consequent_Control_error_packets_.UpdateTestResult(TestResult.PASS);
                                         Test_Verify_10_consequent_Control_error_packets_.UpdateTestDesc("Tester sent 10 consequent control error packets inbetween Proprietary packets", -1);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test_Verify_10_consequent_Control_error_packets_, controlerrormsgs2.First().GlobalPktIndex, controlerrormsgs2.First().dStartTime, controlerrormsgs2.Last().dStopTime);
                                         qITest.AddTest(Test_Verify_10_consequent_Control_error_packets_, true);
                                     }
                                     else
                                     {
-                                        Test_Verify_10_consequent_Control_error_packets_.UpdateTestResult(TestResult.Failed);
+                                        Test_Verify_10_consequent_Control_error_packets_.UpdateTestResult(TestResult.FAIL);
                                         Test_Verify_10_consequent_Control_error_packets_.UpdateTestDesc("Tester failed to send 10 consequent control error packets inbetween Proprietary packets", -1);
                                         qITest.AddTest(Test_Verify_10_consequent_Control_error_packets_, true);
 
                                     }
 
-                                    Test_Verify_Request_PP_ID.UpdateTestResult(TestResult.Passed);
+                                    Test_Verify_Request_PP_ID.UpdateTestResult(TestResult.PASS);
                                     Test_Verify_Request_PP_ID.UpdateTestDesc("Tester sent Request_PP_ID at " + StaticHelpers.FormatTime(ReqPPID.dStartTime), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Test_Verify_Request_PP_ID, ReqPPID.GlobalPktIndex, ReqPPID.dStartTime, ReqPPID.dStopTime);
                                     qITest.AddTest(Test_Verify_Request_PP_ID, true);
@@ -301,7 +301,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                     else
                                     {
                                         Test_Verify_PP_ID.UpdateTestDesc("Response message PP_ID found", -1);
-                                        Test_Verify_PP_ID.UpdateTestResult(TestResult.Failed);
+                                        Test_Verify_PP_ID.UpdateTestResult(TestResult.FAIL);
                                         qITest.AddTest(Test_Verify_PP_ID, true);
                                     }
 
@@ -323,7 +323,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                             // below, and the sub-results already added are kept.
                                             if (ce.VerifyQuavilorChipSignature(AuthMsgs.msgElements.GetMsgElement(MsgDecodedEnum.Prop_71_QuavilorChipSignature).PayloadBytes, AuthMsgs.msgElements.GetMsgElement(MsgDecodedEnum.Prop_4D_CertificatePart1).PayloadBytes, AuthMsgs.msgElements.GetMsgElement(MsgDecodedEnum.Prop_4E_CertificatePart2).PayloadBytes))
                                             {
-                                                Test_Verify_ChipSignature.UpdateTestResult(TestResult.Passed);
+                                                Test_Verify_ChipSignature.UpdateTestResult(TestResult.PASS);
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Test_Verify_ChipSignature, AuthMsgs.QiMsgs.First().GlobalPktIndex, AuthMsgs.QiMsgs.First().dStartTime, AuthMsgs.QiMsgs.First().dStopTime);
                                                 Test_Verify_ChipSignature.UpdateTestDesc("Chip Signature found in the Authentication sequence was Valid", -1);
                                                 qITest.AddTest(Test_Verify_ChipSignature, true);
@@ -344,7 +344,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                     }
                                     else
                                     {
-                                        Test_Verify_ChipSignature.UpdateTestResult(TestResult.Failed);
+                                        Test_Verify_ChipSignature.UpdateTestResult(TestResult.FAIL);
                                         Test_Verify_ChipSignature.UpdateTestDesc("Key Response is not found in protocol, Verify setup and rerun.", -1);
                                         qITest.AddTest(Test_Verify_ChipSignature, true);
                                     }
@@ -357,7 +357,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                     {
                                         if (assertion_Auth_Signature.AuthPktType == Auth_Pkt_Type.Signature && assertion_Auth_Signature.AuthStat == Auth_Status.Success)
                                         {
-                                            Test_Verify_Authentication.UpdateTestResult(TestResult.Passed);
+                                            Test_Verify_Authentication.UpdateTestResult(TestResult.PASS);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Test_Verify_Authentication, assertion_Auth_Signature.GlobalPktIndex, assertion_Auth_Signature.dStartTime, assertion_Auth_Signature.dStopTime);
                                             Test_Verify_Authentication.UpdateTestDesc("Signature found in the Authentication sequence was Valid", -1);
                                             qITest.AddTest(Test_Verify_Authentication, true);
@@ -372,7 +372,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                     }
                                     else
                                     {
-                                        Test_Verify_Authentication.UpdateTestResult(TestResult.Failed);
+                                        Test_Verify_Authentication.UpdateTestResult(TestResult.FAIL);
                                         Test_Verify_Authentication.UpdateTestDesc("Authentication Signature was not found, Verify the setup and rerun", -1);
                                         qITest.AddTest(Test_Verify_Authentication, true);
                                     }
@@ -383,7 +383,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                     QIMsg ppSETMsgReq = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl_ping.qIMsgs, MsgType.FSK_Packet, MsgDecodedEnum.Prop_30, 6);
                                     if (ppSETMsgReq != null)
                                     {
-                                        Test_Verify_Request_PP_SET.UpdateTestResult(TestResult.Passed);
+                                        Test_Verify_Request_PP_SET.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test_Verify_Request_PP_SET, ppSETMsgReq.GlobalPktIndex, ppSETMsgReq.dStartTime, ppSETMsgReq.dStopTime);
                                         Test_Verify_Request_PP_SET.UpdateTestDesc($"Tester sent Request_PP_SET message at {StaticHelpers.FormatTime(ppSETMsgReq.dStartTime, Units.microSec)}", -1);
                                         qITest.AddTest(Test_Verify_Request_PP_SET, true);
@@ -401,14 +401,14 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                             if (qIMsg11_02 != null)
                                             {
                                                 Test_Verify_EPT_if.UpdateTestDesc("Tester sent End_Power_Transfer/if packet at " + StaticHelpers.FormatTime(qIMsg11_02.dStartTime, Units.microSec), -1);
-                                                Test_Verify_EPT_if.UpdateTestResult(TestResult.Passed);
+                                                Test_Verify_EPT_if.UpdateTestResult(TestResult.PASS);
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Test_Verify_EPT_if, qIMsg11_02.GlobalPktIndex, qIMsg11_02.dStartTime, qIMsg11_02.dStopTime);
                                                 // Passed needs a Yes answer captured during the run.
                                                 // Any other answer, including None when no question
                                                 // was asked, gives Not_Valid.
                                                 if (resAfterEPT == DialogResult.Yes)
                                                 {
-                                                    Test_Verify_LED_Indication.UpdateTestResult(TestResult.Passed);
+                                                    Test_Verify_LED_Indication.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 else
                                                     Test_Verify_LED_Indication.UpdateTestResult(TestResult.Not_Valid);
@@ -417,7 +417,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                             else
                                             {
                                                 Test_Verify_EPT_if.UpdateTestDesc("Tester failed to send End_Power_Transfer/if packet, Please verify setup once.", -1);
-                                                Test_Verify_EPT_if.UpdateTestResult(TestResult.Failed);
+                                                Test_Verify_EPT_if.UpdateTestResult(TestResult.FAIL);
                                             }
                                             qITest.AddTest(Test_Verify_EPT_if, true);
 
@@ -426,7 +426,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                         else
                                         {
                                             Test_Verify_PP_SET.UpdateTestDesc("Response message PP_SET found.", -1);
-                                            Test_Verify_PP_SET.UpdateTestResult(TestResult.Failed);
+                                            Test_Verify_PP_SET.UpdateTestResult(TestResult.FAIL);
                                             qITest.AddTest(Test_Verify_PP_SET, true);
 
                                         }
@@ -435,27 +435,27 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                     else
                                     {
                                         Test_Verify_Request_PP_SET.UpdateTestDesc("Tester failed to initiate Request_PP_SET.", -1);
-                                        Test_Verify_Request_PP_SET.UpdateTestResult(TestResult.Failed);
+                                        Test_Verify_Request_PP_SET.UpdateTestResult(TestResult.FAIL);
                                         qITest.AddTest(Test_Verify_Request_PP_SET, true);
                                     }
                                 }
                                 else
                                 {
-                                    Test_Verify_Request_PP_ID.UpdateTestResult(TestResult.Failed);
+                                    Test_Verify_Request_PP_ID.UpdateTestResult(TestResult.FAIL);
                                     Test_Verify_Request_PP_ID.UpdateTestDesc("Tester failed to Request_PP_ID packet, verify the setup and rerun.", -1);
                                     qITest.AddTest(Test_Verify_Request_PP_ID, true);
                                 }
                             }
                             else
                             {
-                                Test_Switch_Load_Current_500mA.UpdateTestResult(TestResult.Failed);
+                                Test_Switch_Load_Current_500mA.UpdateTestResult(TestResult.FAIL);
                                 Test_Switch_Load_Current_500mA.UpdateTestDesc("Tester failed to apply 500mA load current, Verify the setup and rerun.", -1);
                                 qITest.AddTest(Test_Switch_Load_Current_500mA, true);
                             }
                         }
                         else
                         {
-                            Test_Switch_Load_Current_250mA.UpdateTestResult(TestResult.Failed);
+                            Test_Switch_Load_Current_250mA.UpdateTestResult(TestResult.FAIL);
                             Test_Switch_Load_Current_250mA.UpdateTestDesc("Tester failed to apply 250mA load current, Verify the setup and rerun.", -1);
                             qITest.AddTest(Test_Switch_Load_Current_250mA, true);
                         }
@@ -464,7 +464,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                 else
                 {
                     Test_Regulate_To_55V.UpdateTestDesc("Request_PPSET message was not found, Verify the setup and rerun.", -1);
-                    Test_Regulate_To_55V.UpdateTestResult(TestResult.Failed);
+                    Test_Regulate_To_55V.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(Test_Regulate_To_55V, true);
                 }
             }

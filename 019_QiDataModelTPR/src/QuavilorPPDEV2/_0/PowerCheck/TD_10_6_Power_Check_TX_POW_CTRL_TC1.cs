@@ -125,14 +125,14 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                     qITest.AddTest(Test_TD_10_6_1, true);
                     // Every later check is nested under this one. If regulation to 5.5V does not
                     // pass, none of sub-tests 2 to 18 is added to the result.
-                    if (Test_TD_10_6_1.TestResult == TestResult.Pass)
+                    if (Test_TD_10_6_1.TestResult == TestResult.PASS)
                     {
                         #region TD_10_6_2
                         //sent load current of 250mA
                         AssersionMsg asr250_add = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 250);
                         if (asr250_add != null) 
                         {
-                            Test_TD_10_6_2.UpdateTestResult(TestResult.Pass);
+                            Test_TD_10_6_2.UpdateTestResult(TestResult.PASS);
                             Test_TD_10_6_2.UpdateTestDesc("Tester applied 250mA load current at " + asr250_add.dStartTime.FormatTime(), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Test_TD_10_6_2, asr250_add.GlobalPktIndex, asr250_add.dStartTime, asr250_add.dStopTime);
                             qITest.AddTest(Test_TD_10_6_2, true);
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                 asr500mA = ObjComm.objhelper.GetloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 500 - 10, 500 + 10);
                             if (asr500mA != null)
                             {
-                                Test_TD_10_6_4.UpdateTestResult(TestResult.Pass);
+                                Test_TD_10_6_4.UpdateTestResult(TestResult.PASS);
                                 Test_TD_10_6_4.UpdateTestDesc("Tester applied 500mA load current at " + asr500mA.dStartTime.FormatTime(), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Test_TD_10_6_4, asr500mA.GlobalPktIndex, asr500mA.dStartTime, asr500mA.dStopTime);
                                 qITest.AddTest(Test_TD_10_6_4, true);
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                 if (lstCntrlFlteddur250_500_Msgs.Count >= 10)
                                 {
                                     //Table 95. SA. TD_10_6_3
-                                    Test_TD_10_6_3.UpdateTestResult(TestResult.Pass);
+                                    Test_TD_10_6_3.UpdateTestResult(TestResult.PASS);
                                     Test_TD_10_6_3.UpdateTestDesc("Tester sent 10 consequent control error packets between 250mA and 500mA", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Test_TD_10_6_3, lstCntrlFlteddur250_500_Msgs.First().GlobalPktIndex, lstCntrlFlteddur250_500_Msgs.First().dStartTime, lstCntrlFlteddur250_500_Msgs.Last().dStopTime);
                                     qITest.AddTest(Test_TD_10_6_3, true);
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                     List<QIMsg> lstCntrlFlteddur500_PPTx = qiPhase.qIMsgs.FindAll(x => (x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= Prop280C.dStartTime && x.msgType == MsgType.CtrlError));
                                     if (lstCntrlFlteddur500_PPTx.Count >= 10)
                                     {
-                                        Test_TD_10_6_5.UpdateTestResult(TestResult.Pass);
+                                        Test_TD_10_6_5.UpdateTestResult(TestResult.PASS);
                                         Test_TD_10_6_5.UpdateTestDesc("Tester sent 10 consequent control error packets before sending Request_PP_TX", -1);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test_TD_10_6_5, lstCntrlFlteddur500_PPTx.First().GlobalPktIndex, lstCntrlFlteddur500_PPTx.First().dStartTime, lstCntrlFlteddur500_PPTx.Last().dStopTime);
                                         qITest.AddTest(Test_TD_10_6_5, true);
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                         qITest.AddTest(Test_TD_10_6_5, true);
                                     }
                                     //Table 95 SA. ProprietaryRequest_PPTX received.
-                                    Test_TD_10_6_6.UpdateTestResult(TestResult.Pass);
+                                    Test_TD_10_6_6.UpdateTestResult(TestResult.PASS);
                                     Test_TD_10_6_6.UpdateTestDesc("Tester sent Request_PP_TX at " + Prop280C.dStartTime.FormatTime(), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Test_TD_10_6_6, Prop280C.GlobalPktIndex, Prop280C.dStartTime, Prop280C.dStopTime);
                                     qITest.AddTest(Test_TD_10_6_6, true);
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                     List<QIMsg> lstCntrlFlteddur_PPTX_PPID = qiPhase.qIMsgs.FindAll(x => (x.dStartTime >= Prop280C.dStartTime && x.dStartTime <= Prop2801.dStartTime && x.msgType == MsgType.CtrlError));
                                     if (lstCntrlFlteddur_PPTX_PPID.Count >= 10)
                                     {
-                                        Test_TD_10_6_8.UpdateTestResult(TestResult.Pass);
+                                        Test_TD_10_6_8.UpdateTestResult(TestResult.PASS);
                                         Test_TD_10_6_8.UpdateTestDesc("Tester sent 10 consequent control error packets inbetween Proprietary packets", -1);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test_TD_10_6_8, lstCntrlFlteddur_PPTX_PPID.First().GlobalPktIndex, lstCntrlFlteddur_PPTX_PPID.First().dStartTime, lstCntrlFlteddur_PPTX_PPID.Last().dStopTime);
                                         qITest.AddTest(Test_TD_10_6_8, true);
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                     }
 
                                     //Table 95 SA. ProprietaryRequest_PPID
-                                    Test_TD_10_6_9.UpdateTestResult(TestResult.Pass);
+                                    Test_TD_10_6_9.UpdateTestResult(TestResult.PASS);
                                     Test_TD_10_6_9.UpdateTestDesc("Tester sent Request_PP_ID at " + Prop2801.dStartTime.FormatTime(), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Test_TD_10_6_9, Prop2801.GlobalPktIndex, Prop2801.dStartTime, Prop2801.dStopTime);
                                     qITest.AddTest(Test_TD_10_6_9, true);
@@ -281,21 +281,21 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                                                               Key_Response_Msgs.msgElements.GetMsgElement(MsgDecodedEnum.Chip_Signature_R).PayloadBytes,
                                                                                               Key_Response_Msgs.msgElements.GetMsgElement(MsgDecodedEnum.Chip_Signature_S).PayloadBytes))
                                             {
-                                                Test_TD_10_6_12.UpdateTestResult(TestResult.Pass);
+                                                Test_TD_10_6_12.UpdateTestResult(TestResult.PASS);
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Test_TD_10_6_12, Key_Response_Msgs.QiMsgs.First().GlobalPktIndex, Key_Response_Msgs.QiMsgs.First().dStartTime, Key_Response_Msgs.QiMsgs.First().dStopTime);
                                                 Test_TD_10_6_12.UpdateTestDesc("Chip Signature found in the Authentication sequence was Valid", -1);
                                                 qITest.AddTest(Test_TD_10_6_12, true);
                                             }
                                             else
                                             {
-                                                Test_TD_10_6_12.UpdateTestResult(TestResult.Fail);
+                                                Test_TD_10_6_12.UpdateTestResult(TestResult.FAIL);
                                                 Test_TD_10_6_12.UpdateTestDesc("Chip Signature contained in the Authentication sequence was Not Valid.", -1);
                                                 qITest.AddTest(Test_TD_10_6_12, true);
                                             }
                                         }
                                         else
                                         {
-                                            Test_TD_10_6_12.UpdateTestResult(TestResult.Fail);
+                                            Test_TD_10_6_12.UpdateTestResult(TestResult.FAIL);
                                             Test_TD_10_6_12.UpdateTestDesc("Chip Signature contained in the Authentication sequence was Not Valid.", -1);
                                             qITest.AddTest(Test_TD_10_6_12, true);
                                         }
@@ -317,14 +317,14 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                         if (cert_chg_rsp.AuthPktType == Auth_Pkt_Type.Cert_chlg_Rsp &&
                                             cert_chg_rsp.AuthStat == Auth_Status.Authentication_Successful)
                                         {
-                                            Test_TD_10_6_11.UpdateTestResult(TestResult.Pass);
+                                            Test_TD_10_6_11.UpdateTestResult(TestResult.PASS);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Test_TD_10_6_11, cert_chg_rsp.GlobalPktIndex, cert_chg_rsp.dStartTime, cert_chg_rsp.dStopTime);
                                             Test_TD_10_6_11.UpdateTestDesc("Signature found in the Authentication sequence was Valid", -1);
                                             qITest.AddTest(Test_TD_10_6_11, true);
                                         }
                                         else
                                         {
-                                            Test_TD_10_6_11.UpdateTestResult(TestResult.Fail);
+                                            Test_TD_10_6_11.UpdateTestResult(TestResult.FAIL);
                                             Test_TD_10_6_11.UpdateTestDesc("Signature contained in the Authentication sequence was Not Valid.", -1);
                                             qITest.AddTest(Test_TD_10_6_11, true);
                                         }
@@ -344,7 +344,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                     QIMsg PP_SET_Req_1206 = ObjComm.objhelper.GetExpectedQIMessage(qiPhase.qIMsgs, MsgType.Proprietary, MsgDecodedEnum.Proprietary_Request, 6);
                                     if (PP_SET_Req_1206 != null)
                                     {
-                                        Test_TD_10_6_13.UpdateTestResult(TestResult.Pass);
+                                        Test_TD_10_6_13.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test_TD_10_6_13, PP_SET_Req_1206.GlobalPktIndex, PP_SET_Req_1206.dStartTime, PP_SET_Req_1206.dStopTime);
                                         Test_TD_10_6_13.UpdateTestDesc("Tester sent Request_PP_SET message at " + PP_SET_Req_1206.dStartTime.FormatTime(Units.ns), -1);
                                         qITest.AddTest(Test_TD_10_6_13, true);
@@ -373,7 +373,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                 // sub-test passes whenever the assertion is found,
                                                 // whatever voltage is measured.
                                                 FWAppObj.FWHost.RTDataManager.GetAverageValue(2, (PTxPwrCtrlMsg.dStartTime + 0.100), 2, out double startTime, out double avgRecoded_V1);
-                                                Test_TD_10_6_15.UpdateTestResult(TestResult.Pass);
+                                                Test_TD_10_6_15.UpdateTestResult(TestResult.PASS);
                                                 Test_TD_10_6_15.UpdateTestDesc("TPR voltage is regulated to 11V, Measured value is: " + avgRecoded_V1.FormatVolt(Units.V, 3) + ", measured at: " + PTxPwrCtrlMsg.dStartTime.FormatTime(),-1);
                                                 #endregion
 
@@ -388,7 +388,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                 if (asr1300mA != null)
                                                 {
                                                     Test_TD_10_6_16.UpdateTestDesc("Tester applied 1300mA load current at " + asr1300mA.dStartTime.FormatTime(), -1);
-                                                    Test_TD_10_6_16.UpdateTestResult(TestResult.Pass);
+                                                    Test_TD_10_6_16.UpdateTestResult(TestResult.PASS);
                                                     qITest.AddTest(Test_TD_10_6_16, true);
 
                                                     //Table 95. SA. TD_10_6_17
@@ -396,7 +396,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                     List<QIMsg> lstCntrlFlteddur1300 = qiPhase.qIMsgs.FindAll(x => (x.dStartTime >= asr1300mA.dStartTime && x.msgType == MsgType.CtrlError));
                                                     if (lstCntrlFlteddur1300.Count() >= 10)
                                                     {                                                        
-                                                        Test_TD_10_6_17.UpdateTestResult(TestResult.Pass);
+                                                        Test_TD_10_6_17.UpdateTestResult(TestResult.PASS);
                                                         Test_TD_10_6_17.UpdateTestDesc("Tester sent 10 consequent control error packets before sending Request_PP_TX", -1);
                                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test_TD_10_6_17, lstCntrlFlteddur1300.First().GlobalPktIndex, lstCntrlFlteddur1300.First().dStartTime, lstCntrlFlteddur1300.Last().dStopTime);
                                                         qITest.AddTest(Test_TD_10_6_17, true);
@@ -409,9 +409,9 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                         // average covers 0.1s of channel 2, taken 10s before
                                                         // and 10s after the 1300mA step starts.
                                                         if ((avgRecoded_before_least_VMIN1_DELTA_TIME >= 10.45 && avgRecoded_before_least_VMIN1_DELTA_TIME <= 11.55) && (avgRecoded_after_least_VMIN1_DELTA_TIME >= 10.45 && avgRecoded_after_least_VMIN1_DELTA_TIME <= 11.55))
-                                                            Test_TD_10_6_18.UpdateTestResult(TestResult.Pass);
+                                                            Test_TD_10_6_18.UpdateTestResult(TestResult.PASS);
                                                         else
-                                                            Test_TD_10_6_18.UpdateTestResult(TestResult.Fail);
+                                                            Test_TD_10_6_18.UpdateTestResult(TestResult.FAIL);
 
                                                         // Both descriptions are written with -1, once for
                                                         // the voltage before the step and once for the

@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                     // when the step it depends on was found, so a missing early message leaves
                     // later results out of the report entirely rather than marking them not
                     // tested.
-                    if (VerifyRegulationto5_5v.TestResult == TestResult.Pass)
+                    if (VerifyRegulationto5_5v.TestResult == TestResult.PASS)
                     {
                         // Verify 250 mA __ load change
                         AssersionMsg asr250mA = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 250);
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                         // If load message found
                         if (asr250mA != null)
                         {
-                            SwitchLoadCurrent250mA.UpdateTestResult(TestResult.Pass);
+                            SwitchLoadCurrent250mA.UpdateTestResult(TestResult.PASS);
                             SwitchLoadCurrent250mA.UpdateTestDesc("Tester applied 250mA load current at " + StaticHelpers.FormatTime(asr250mA.dStartTime, Units.mS), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(SwitchLoadCurrent250mA, asr250mA.GlobalPktIndex, asr250mA.dStartTime, asr250mA.dStopTime);
                             qITest.AddTest(SwitchLoadCurrent250mA, true);
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                             //Check for load message
                             if (asr500mA != null)
                             {
-                                SwitchLoadCurrent500mA.UpdateTestResult(TestResult.Pass);
+                                SwitchLoadCurrent500mA.UpdateTestResult(TestResult.PASS);
                                 SwitchLoadCurrent500mA.UpdateTestDesc("Tester applied 500mA load current at " + StaticHelpers.FormatTime(asr500mA.dStartTime, Units.mS), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(SwitchLoadCurrent500mA, asr500mA.GlobalPktIndex, asr500mA.dStartTime, asr500mA.dStopTime);
                                 qITest.AddTest(SwitchLoadCurrent500mA, true);
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                 //Update test results
                                 if (lstCtrlMsgErrPktsBtwLds.Count >= 10)
                                 {
-                                    VerifyCtrlErrorPacketsBtw250_500.UpdateTestResult(TestResult.Pass);
+                                    VerifyCtrlErrorPacketsBtw250_500.UpdateTestResult(TestResult.PASS);
                                     VerifyCtrlErrorPacketsBtw250_500.UpdateTestDesc("Tester sent 10 consequent control error packets between 250mA and 500mA", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyCtrlErrorPacketsBtw250_500, lstCtrlMsgErrPktsBtwLds.First().GlobalPktIndex, lstCtrlMsgErrPktsBtwLds.First().dStartTime, lstCtrlMsgErrPktsBtwLds.Last().dStopTime);
                                     qITest.AddTest(VerifyCtrlErrorPacketsBtw250_500, true);
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                     //Check for 10 control error packets
                                     if (lstCtrlMsgErr500mA.Count >= 10)
                                     {
-                                        VerifyCtrlErrorPackets500mA.UpdateTestResult(TestResult.Pass);
+                                        VerifyCtrlErrorPackets500mA.UpdateTestResult(TestResult.PASS);
                                         VerifyCtrlErrorPackets500mA.UpdateTestDesc("Tester sent 10 consequent control error packets before sending Request_PP_TX", -1);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyCtrlErrorPackets500mA, lstCtrlMsgErr500mA.First().GlobalPktIndex, lstCtrlMsgErr500mA.First().dStartTime, lstCtrlMsgErr500mA.Last().dStopTime);
                                         qITest.AddTest(VerifyCtrlErrorPackets500mA, true);
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                         qITest.AddTest(VerifyCtrlErrorPackets500mA, true);
                                     }
 
-                                    VerifyProprietary280C00.UpdateTestResult(TestResult.Pass);
+                                    VerifyProprietary280C00.UpdateTestResult(TestResult.PASS);
                                     VerifyProprietary280C00.UpdateTestDesc("Tester sent Request_PP_TX at " + StaticHelpers.FormatTime(objProprietaryPacket.dStartTime, Units.mS), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyProprietary280C00, objProprietaryPacket.GlobalPktIndex, objProprietaryPacket.dStartTime, objProprietaryPacket.dStopTime);
                                     qITest.AddTest(VerifyProprietary280C00, true);
@@ -307,7 +307,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                     //Check for 10 control error packets
                                     if (lstCtrlMsgErrPktsID.Count >= 10)
                                     {
-                                        VerifyCtrlErrorPacketstx.UpdateTestResult(TestResult.Pass);
+                                        VerifyCtrlErrorPacketstx.UpdateTestResult(TestResult.PASS);
                                         VerifyCtrlErrorPacketstx.UpdateTestDesc("Tester sent 10 consequent control error packets inbetween Proprietary packets", -1);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyCtrlErrorPacketstx, lstCtrlMsgErrPktsID.First().GlobalPktIndex, lstCtrlMsgErrPktsID.First().dStartTime, lstCtrlMsgErrPktsID.Last().dStopTime);
                                         qITest.AddTest(VerifyCtrlErrorPacketstx, true);
@@ -319,7 +319,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                         qITest.AddTest(VerifyCtrlErrorPacketstx, true);
                                     }
 
-                                    VerifyProprietary280100.UpdateTestResult(TestResult.Pass);
+                                    VerifyProprietary280100.UpdateTestResult(TestResult.PASS);
                                     VerifyProprietary280100.UpdateTestDesc("Tester sent Request_PP_ID at " + StaticHelpers.FormatTime(objProprietaryPacket1.dStartTime, Units.mS), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyProprietary280100, objProprietaryPacket1.GlobalPktIndex, objProprietaryPacket1.dStartTime, objProprietaryPacket1.dStopTime);
                                     qITest.AddTest(VerifyProprietary280100, true);
@@ -360,7 +360,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                     kvp.msgElements.GetMsgElement(MsgDecodedEnum.QUAVILOR_SID_AUTH_SESSION_ID).PayloadBytes, kvp.msgElements.GetMsgElement(MsgDecodedEnum.QUAVILOR_SID_AUTH_NEGO_ID).PayloadBytes))
 
                                                 {
-                                                    VerifyAuthenticationsequenceChipSignature2.UpdateTestResult(TestResult.Pass);
+                                                    VerifyAuthenticationsequenceChipSignature2.UpdateTestResult(TestResult.PASS);
                                                     // The timing is mapped to the first message of the
                                                     // key response sequence.
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyAuthenticationsequenceChipSignature2,
@@ -370,14 +370,14 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                 }
                                                 else
                                                 {
-                                                    VerifyAuthenticationsequenceChipSignature2.UpdateTestResult(TestResult.Fail);
+                                                    VerifyAuthenticationsequenceChipSignature2.UpdateTestResult(TestResult.FAIL);
                                                     VerifyAuthenticationsequenceChipSignature2.UpdateTestDesc("Chip Signature contained in the Authentication sequence was Not Valid.", -1);
                                                     qITest.AddTest(VerifyAuthenticationsequenceChipSignature2, true);
                                                 }
                                             }
                                             else
                                             {
-                                                VerifyAuthenticationsequenceChipSignature2.UpdateTestResult(TestResult.Fail);
+                                                VerifyAuthenticationsequenceChipSignature2.UpdateTestResult(TestResult.FAIL);
                                                 VerifyAuthenticationsequenceChipSignature2.UpdateTestDesc("Chip Signature contained in the Authentication sequence was Not Valid.", -1);
                                                 qITest.AddTest(VerifyAuthenticationsequenceChipSignature2, true);
                                             }
@@ -398,14 +398,14 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                     {
                                         if (objAsrAuthSignvalid.AuthPktType == Auth_Pkt_Type.DisplaySignature && objAsrAuthSignvalid.AuthStat == Auth_Status.Valid)
                                         {
-                                            VerifyAuthenticationsequenceChipSignature.UpdateTestResult(TestResult.Pass);
+                                            VerifyAuthenticationsequenceChipSignature.UpdateTestResult(TestResult.PASS);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyAuthenticationsequenceChipSignature, objAsrAuthSignvalid.GlobalPktIndex, objAsrAuthSignvalid.dStartTime, objAsrAuthSignvalid.dStopTime);
                                             VerifyAuthenticationsequenceChipSignature.UpdateTestDesc("Signature found in the Authentication sequence was Valid", -1);
                                             qITest.AddTest(VerifyAuthenticationsequenceChipSignature, true);
                                         }
                                         else
                                         {
-                                            VerifyAuthenticationsequenceChipSignature.UpdateTestResult(TestResult.Fail);
+                                            VerifyAuthenticationsequenceChipSignature.UpdateTestResult(TestResult.FAIL);
                                             VerifyAuthenticationsequenceChipSignature.UpdateTestDesc("Signature contained in the Authentication sequence was Not Valid.", -1);
                                             qITest.AddTest(VerifyAuthenticationsequenceChipSignature, true);
                                         }
@@ -432,7 +432,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                     // Request_PP_SET and its response were found.
                                     if (objProprietaryPacketReq2806 != null)
                                     {
-                                        VerifyProprietary280669.UpdateTestResult(TestResult.Pass);
+                                        VerifyProprietary280669.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyProprietary280669, objProprietaryPacketReq2806.GlobalPktIndex,
                                             objProprietaryPacketReq2806.dStartTime, objProprietaryPacketReq2806.dStopTime);
                                         // The time here is formatted in seconds, unlike most other
@@ -461,9 +461,9 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                 double readvolt = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, msg11V.dStartTime + 0.1, 2, out double mn, out double mx);
 
                                                 if (readvolt >= 10.45 && readvolt <= 11.55)
-                                                    VerifyRegulationto11v.UpdateTestResult(TestResult.Pass);
+                                                    VerifyRegulationto11v.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    VerifyRegulationto11v.UpdateTestResult(TestResult.Fail);
+                                                    VerifyRegulationto11v.UpdateTestResult(TestResult.FAIL);
                                                 VerifyRegulationto11v.UpdateTestDesc("Measured TPR regulated voltage is: " + StaticHelpers.FormatVolt(readvolt, Units.V)
                                                     + " Limit[10.45V ~ 11.55V], measured at: " + StaticHelpers.FormatTime(msg11V.dStartTime, Units.mS), -1);
                                                 qITest.AddTest(VerifyRegulationto11v, true);
@@ -477,7 +477,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                 //Check for load message
                                                 if (asr1300mA != null)
                                                 {
-                                                    VerifyLoadCurrent.UpdateTestResult(TestResult.Pass);
+                                                    VerifyLoadCurrent.UpdateTestResult(TestResult.PASS);
                                                     VerifyLoadCurrent.UpdateTestDesc("Tester applied 1300mA load current at " + StaticHelpers.FormatTime(asr1300mA.dStartTime, Units.mS), -1);
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyLoadCurrent, asr1300mA.GlobalPktIndex, asr1300mA.dStartTime, asr1300mA.dStopTime);
                                                     qITest.AddTest(VerifyLoadCurrent, true);
@@ -515,7 +515,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
 
                                                     if (lstCtrlMsgErrLds1.Count >= 10)
                                                     {
-                                                        VerifyCtrlErrorPacketsLoad.UpdateTestResult(TestResult.Pass);
+                                                        VerifyCtrlErrorPacketsLoad.UpdateTestResult(TestResult.PASS);
                                                         VerifyCtrlErrorPacketsLoad.UpdateTestDesc("Tester sent 10 consequent control error packets inbetween Proprietary packets", -1);
                                                         ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyCtrlErrorPacketsLoad, lstCtrlMsgErrLds1.First().GlobalPktIndex, lstCtrlMsgErrLds1.First().dStartTime, lstCtrlMsgErrLds1.Last().dStopTime);
                                                         qITest.AddTest(VerifyCtrlErrorPacketsLoad, true);
@@ -528,7 +528,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                     }
 
                                                     VerifyLoadCurrent500.UpdateTestDesc("Tester applied 500mA load current at " + StaticHelpers.FormatTime(asr500mA1.dStartTime, Units.mS), -1);
-                                                    VerifyLoadCurrent500.UpdateTestResult(TestResult.Pass);
+                                                    VerifyLoadCurrent500.UpdateTestResult(TestResult.PASS);
                                                     qITest.AddTest(VerifyLoadCurrent500, true);
 
                                                     #region Proprietary 2806 = 05
@@ -537,7 +537,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                     QIMsg objProprietaryPacketReq2806_05 = ObjComm.objhelper.GetExpectedLastQIMessage(objQIphasectrl.qIMsgs, MsgType.QI_PROP, MsgDecodedEnum.PROPRIETARY_28_06_STANDARD, 6, objProprietaryPackethReq2806.iMsgInd);
                                                     if (objProprietaryPacketReq2806_05 != null)
                                                     {
-                                                        VerifyProprietary280605.UpdateTestResult(TestResult.Pass);
+                                                        VerifyProprietary280605.UpdateTestResult(TestResult.PASS);
                                                         ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyProprietary280605, objProprietaryPackethReq2806.GlobalPktIndex,
                                                             objProprietaryPackethReq2806.dStartTime, objProprietaryPackethReq2806.dStopTime);
                                                         VerifyProprietary280605.UpdateTestDesc("Tester Initiated Request_PP_SET with(0x28 0x06 0x05) at " + StaticHelpers.FormatTime(objProprietaryPacketReq2806_05.dStartTime, Units.S), -1);
@@ -561,9 +561,9 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                             double readvolt5v = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, msg5V.dStartTime + 0.1, 2, out double mn5v, out double mx5v);
 
                                                             if (readvolt5v >= 5.22 && readvolt5v <= 5.77)
-                                                                VerifyRegulationto5v.UpdateTestResult(TestResult.Pass);
+                                                                VerifyRegulationto5v.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                VerifyRegulationto5v.UpdateTestResult(TestResult.Fail);
+                                                                VerifyRegulationto5v.UpdateTestResult(TestResult.FAIL);
                                                             ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyRegulationto5v, msg5V.GlobalPktIndex, msg5V.dStartTime,msg5V.dStopTime);
                                                             VerifyRegulationto5v.UpdateTestDesc("Measured TPR regulated voltage is: " + StaticHelpers.FormatVolt(readvolt5v, Units.V)
                                                                 + " Limit[5.2V ~ 5.7V], measured at: " + StaticHelpers.FormatTime(msg5V.dStartTime, Units.mS), -1);

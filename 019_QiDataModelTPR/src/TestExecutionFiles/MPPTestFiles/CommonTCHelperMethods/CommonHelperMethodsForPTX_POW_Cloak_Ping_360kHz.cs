@@ -70,17 +70,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             if (phaseControl == null)
             {
                 itest1.UpdateTestDesc("TPR could not enter 360kHz Power transfer phase,unable to measure rectifier voltage", -1);
-                itest1.UpdateTestResult(TestResult.na);
+                itest1.UpdateTestResult(TestResult.NA);
             }
             else if (CloakEntry == null)
             {
                 itest1.UpdateTestDesc("Cloak entry sequence not found, verify setup and rerun", -1);
-                itest1.UpdateTestResult(TestResult.na);
+                itest1.UpdateTestResult(TestResult.NA);
             }
             else if (packetAfterCloakEntry.Count <= 0)
             {
                 itest1.UpdateTestDesc("TPR did not receive packet after cloak entry", -1);
-                itest1.UpdateTestResult(TestResult.na);
+                itest1.UpdateTestResult(TestResult.NA);
             }
             else
             {
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 }
                 else
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.na, "TPR did not received 10 cloak pings");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NA, "TPR did not received 10 cloak pings");
                 }
             }
             catch (Exception e)
@@ -148,20 +148,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                         ", Vrect_ping360 max value: " + vrectmax + desc_2;
                     // The mapping spans from the first message of the first ping to the stop of
                     // the last message of the tenth ping.
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.pass, testDesc,
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.PASS, testDesc,
                         SequenceMsgs.First().First(), SequenceMsgs.First().First().dStartTime, SequenceMsgs.Last().Last().dStopTime);
                 }
                 else
                 {
                     // Reports the first out-of-range ping in ping order, not the worst one.
                     testDesc = "Vrect_ping360 value for 10 cloak pings does not follow 4V < Vrect_ping360 < 19V limits. Received " + vrectString + " is " + rectsbeynod4to19V.FirstOrDefault().Vrectpeak.ToString("###.##") + "V";
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.fail, testDesc,
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.FAIL, testDesc,
                                       rectsbeynod4to19V.FirstOrDefault().mssgForMapping, rectsbeynod4to19V.FirstOrDefault().startTime, rectsbeynod4to19V.FirstOrDefault().stopTime);
                 }
             }
             else
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.na, "TPR did not received 10 cloak pings");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NA, "TPR did not received 10 cloak pings");
             }
         }
         private void validate_TR_2_3(QITestResult itestA, List<List<QIMsg>> SequenceMsgs)
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // na with no mapped message and times of -1.
             if (SequenceMsgs.Count < 10)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.na, "TPR did not received 10 cloak pings", null, -1, -1);
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.NA, "TPR did not received 10 cloak pings", null, -1, -1);
                 {
                     return;
                 }
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 {
                     isTrampPassed = true;
                     testDesc = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(VrectPeak95.startTime, VrectPeak95.stopTime);
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.fail, "t_ramp: " + VrectPeak95.getTramp() + "ms" + desc + testDesc, askForGetPT, VrectPeak95.startTime, VrectPeak95.stopTime);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.FAIL, "t_ramp: " + VrectPeak95.getTramp() + "ms" + desc + testDesc, askForGetPT, VrectPeak95.startTime, VrectPeak95.stopTime);
                     break;
                 }
              }
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 updateTrampFailCriteria(VrectInpk, out voltageMeasurmentInVrectPeak minEntry, out string desc_1, out voltageMeasurmentInVrectPeak maxEntry, out string desc_2);
 
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA,
-                                                                   TestResult.pass, "t_ramp value for 10 cloak pings followed t_ramp ≤ 12ms limits, " +
+                                                                   TestResult.PASS, "t_ramp value for 10 cloak pings followed t_ramp ≤ 12ms limits, " +
                                                                    "t_ramp min value: " + minEntry.getTramp() + "ms" + desc_1 + ", t_ramp max value: " + maxEntry.getTramp() + "ms" + desc_2,
                                                                    SequenceMsgs.FirstOrDefault().FirstOrDefault(), SequenceMsgs.FirstOrDefault().FirstOrDefault().dStartTime, SequenceMsgs.LastOrDefault().LastOrDefault().dStopTime);
             }
@@ -295,9 +295,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // Strict comparison against the latest CLOAK assertion, as in the Vrect_ping360
             // helper.
             if (CloakEntry != null) packetAfterCloakEntry = QiPktData.qIMsgs?.FindAll(s => s.dStartTime > CloakEntry?.dStartTime);
-            if (phaseControl == null) ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.na, "TPR could not enter 360kHz Power transfer phase,unable to measure rectifier voltage");
-            else if (CloakEntry == null) ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.na, "Cloak entry sequence not found, verify setup and rerun");
-            else if (packetAfterCloakEntry.Count <= 0) ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.na, "TPR did not received packet after cloak entry");
+            if (phaseControl == null) ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NA, "TPR could not enter 360kHz Power transfer phase,unable to measure rectifier voltage");
+            else if (CloakEntry == null) ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NA, "Cloak entry sequence not found, verify setup and rerun");
+            else if (packetAfterCloakEntry.Count <= 0) ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NA, "TPR did not received packet after cloak entry");
             else
             {
                 IsvalidatePass = true;
@@ -311,7 +311,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // First calls below from running on no data.
             if (SequenceMsgs.Count < 10)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.na, "TPR did not received 10 cloak pings", null, -1, -1);
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.NA, "TPR did not received 10 cloak pings", null, -1, -1);
                 return;
             }
             double VrectPeak = 0, avgVrectInPk,route, maxTime = 0;
@@ -341,7 +341,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                     isVrectfailed = true;
                     string _Vrect = StaticHelpers.FormatVolt(avgVrectInPk, Units.milli, 3);
                     string testDesc = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(VrectPeak1.startTime, VrectPeak1.stopTime);
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.fail, "Vrect_peak: " + _Vrect + desc + " " + testDesc,
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.FAIL, "Vrect_peak: " + _Vrect + desc + " " + testDesc,
                         askForGetPT, askForGetPT.dStartTime, packetAfterAsk.dStartTime);
                     break;
                 }
@@ -359,7 +359,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 string vrectmax = StaticHelpers.FormatVolt(maxEntry.Vrectpeak, Units.milli, 3);
                 string desc_1 = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(minEntry.startTime, minEntry.stopTime);
                 string desc_2 = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(maxEntry.startTime, maxEntry.stopTime);
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.pass, "Vrect_peak value for 10 cloak pings followed" + desc + ",\nminimum Vrect_peak from 10 cloak pings:" + vrectMin + desc_1 + ",\nmaximum Vrect_peak from 10 cloak pings:" + vrectmax + desc_2,
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.PASS, "Vrect_peak value for 10 cloak pings followed" + desc + ",\nminimum Vrect_peak from 10 cloak pings:" + vrectMin + desc_1 + ",\nmaximum Vrect_peak from 10 cloak pings:" + vrectmax + desc_2,
                     SequenceMsgs.FirstOrDefault().FirstOrDefault(), SequenceMsgs.FirstOrDefault().FirstOrDefault().dStartTime, SequenceMsgs.LastOrDefault().LastOrDefault().dStopTime);
             }
         }

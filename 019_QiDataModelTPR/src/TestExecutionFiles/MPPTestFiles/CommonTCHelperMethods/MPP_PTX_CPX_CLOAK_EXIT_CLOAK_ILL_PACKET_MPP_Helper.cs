@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                         var qiphaseCloak = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CloakProtection, 0, 0, MsgType.CLOAK_DATA_PKT, 0);
                         if (qiphaseCloak != null)
                         {
-                            TXcloakphase.UpdateTestResult(TestResult.Pass);
+                            TXcloakphase.UpdateTestResult(TestResult.PASS);
                             _testobj.AddTest(TXcloakphase, true);
 
                             // The illegal packet is searched from the cloak phase index, so only
@@ -91,13 +91,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                         if (DSR.DecodedVal != 255)
                                         {
                                             illegalpkt.UpdateTestDesc("Illegal packet DSR not configured with ack");
-                                            illegalpkt.UpdateTestResult(TestResult.Fail);
+                                            illegalpkt.UpdateTestResult(TestResult.FAIL);
                                         }
                                         else
-                                            illegalpkt.UpdateTestResult(TestResult.Pass);
+                                            illegalpkt.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
-                                        illegalpkt.UpdateTestResult(TestResult.Pass);
+                                        illegalpkt.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(illegalpkt, IllegalPktlist.First(), $"{IllegalPktlist.First().msgType} at {StaticHelpers.FormatTime(IllegalPktlist.First().dStartTime, Units.s)}");
                                     // Kept for ValidateTrestartAftIllegal and ValidateVrect. If
                                     // this line is never reached, IllegalPkt stays null.
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                             // method to judge.
                                             if (tterminateVal == -1)
                                             {
-                                                DturtLimit.UpdateTestResult(TestResult.Fail);
+                                                DturtLimit.UpdateTestResult(TestResult.FAIL);
                                                 DturtLimit.UpdateTestDesc($"PTx did not remove the power signal after {IllegalPkt.msgType.GetEnumDescription(true)} packet");
                                             }
                                             _testobj.AddTest(DturtLimit, true);
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                             var pingphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PPhase_128, shutdowntime.index, 0, MsgType.PPM_STR, 0);
                                             if (pingphase != null)
                                             {
-                                                pingaftDutrt.UpdateTestResult(TestResult.Pass);
+                                                pingaftDutrt.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(pingaftDutrt, pingphase.qIMsgs.First(), "");
                                                 pingAftIllegal = pingphase.qIMsgs.First();
                                                 _testobj.AddTest(pingaftDutrt, true);
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                     // 127.5 and fails, while 127.56 rounds to 127.6 and
                                                     // passes.
                                                     double foverr = Math.Round(mesfopmsg.F_operatingFreq_kHz, 1);
-                                                    foprange.UpdateTestResult(foverr > 127.5 && foverr < 128.5 ? TestResult.Pass : TestResult.Fail);
+                                                    foprange.UpdateTestResult(foverr > 127.5 && foverr < 128.5 ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(foprange, mesfopmsg, $"Measured FOP {foverr}kHz Expected limit[127.5 < FOP < 128.5]kHz");
                                                 }
                                                 else
@@ -165,13 +165,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                             else
                                             {
                                                 pingaftDutrt.UpdateTestDesc($"Ping phase after {MeasurementType_C3_TPR.T_terminate.GetEnumDescription(true)} was not found");
-                                                pingaftDutrt.UpdateTestResult(TestResult.Fail);
+                                                pingaftDutrt.UpdateTestResult(TestResult.FAIL);
                                                 _testobj.AddTest(pingaftDutrt, true);
                                             }
                                         }
                                         else
                                         {
-                                            DturtLimit.UpdateTestResult(TestResult.Fail);
+                                            DturtLimit.UpdateTestResult(TestResult.FAIL);
                                             DturtLimit.UpdateTestDesc("PTx failed to detach after sending Illegal packet");
                                             _testobj.AddTest(DturtLimit, true);
                                         }
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                         // A missing cloak exit is reported against the cloak phase
                                         // result, which was already added as Pass above, so that
                                         // result gets a second entry.
-                                        TXcloakphase.UpdateTestResult(TestResult.Fail);
+                                        TXcloakphase.UpdateTestResult(TestResult.FAIL);
                                         TXcloakphase.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet");
                                         _testobj.AddTest(TXcloakphase, true);
                                     }

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 			QIMsg GrqID = null;
 			if (NegPhase == null)
 			{
-				itest.UpdateTestResult(TestResult.Inconclusive);
+				itest.UpdateTestResult(TestResult.INCONCLUSIVE);
 				itest.UpdateTestDesc("TPR unable to find " + _sequence + " Negotiation phase sequence with Power Transmitter ID data packet");
 				// A missing phase is inconclusive rather than failed, because the capture may be
 				// incomplete.
@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 			}
 			else if ((GrqID = GetGRQIDDatapacket(NegPhase)) == null)
 			{
-				itest.UpdateTestResult(TestResult.Inconclusive);
+				itest.UpdateTestResult(TestResult.INCONCLUSIVE);
 				ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, NegPhase.qIMsgs.FirstOrDefault(), "TPR unable to find General Request PTxID data packet in " + _sequence + " Negotiation phase");
 				return;
 			}
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 			{
 				// Unlike a missing phase or request, a missing reply is counted as a failure,
 				// because the request was seen on the link.
-				itest.UpdateTestResult(TestResult.Failed);
+				itest.UpdateTestResult(TestResult.FAIL);
 				ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, GrqID, "TPR unable find Power Transmitter ID data packet in " + seqString + " Negotiation phase");
 				return;
 			}
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 			// A response of any other type counts as a missing ID packet.
 			if(PtxID.msgType != MsgType.GeneralRequest_PTxID)
 			{
-				itest.UpdateTestResult(TestResult.Failed);
+				itest.UpdateTestResult(TestResult.FAIL);
 				ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, PtxID, "TPR unable find Power Transmitter ID data packet in " + seqString + " Negotiation phase");
 				return;
 			}
@@ -140,9 +140,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 			// Compared exactly; for example, decoded 2 and 1 pass only when 2.0 and 1.0 are
 			// expected.
 			if (majorVer == expectedMajorVer && minorVer == expectedMinorVer)
-			{ itest.UpdateTestResult(TestResult.Passed); }
+			{ itest.UpdateTestResult(TestResult.PASS); }
 			else
-			{ itest.UpdateTestResult(TestResult.Failed); }
+			{ itest.UpdateTestResult(TestResult.FAIL); }
 
 			ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, PtxID,
 				$"Logged Power Transmitter ID data packet with Major Version set to {majorVer}, Expected {expectedMajorVer}\n"

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                 // The result is dereferenced right away, so if the phase has no
                                 // such packet, the call throws and is caught by the handler below.
                                 QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(cloakqiphase, illegal_packet, 1);
-                                illegalpkt.UpdateTestResult(TestResult.Pass);
+                                illegalpkt.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(illegalpkt, Illegal_Pkt, $"Tester initiated illegal packet at {StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.ms)}.");
                                 IllegalPkt = Illegal_Pkt;
                                 _testobj.AddTest(illegalpkt, true);
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                 }
                                 else
                                 {
-                                    pinginterval.UpdateTestResult(TestResult.Fail);
+                                    pinginterval.UpdateTestResult(TestResult.FAIL);
                                     pinginterval.UpdateTestDesc("PTx did not remove the power signal after an illegal packet");
                                     _testobj.AddTest(pinginterval, true);
                                 }

@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                         // throws on the dStartTime access and ends up in the
                                                         // catch.
                                                         QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(negotiationphase, illegalPkt, 1);
-                                                        qitestresultillegal.UpdateTestResult(TestResult.Pass);
+                                                        qitestresultillegal.UpdateTestResult(TestResult.PASS);
 
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qitestresultillegal, Illegal_Pkt, "Tester initiated illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime) + ".");
                                                         // Kept for ValidateTrestartAftIllegal and
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                         else
                                                         {
 
-                                                            qitestresultTerminate.UpdateTestResult(TestResult.Fail);
+                                                            qitestresultTerminate.UpdateTestResult(TestResult.FAIL);
 
                                                             qitestresultTerminate.UpdateTestDesc("PTx did not remove the power signal after an illegal packet");
 

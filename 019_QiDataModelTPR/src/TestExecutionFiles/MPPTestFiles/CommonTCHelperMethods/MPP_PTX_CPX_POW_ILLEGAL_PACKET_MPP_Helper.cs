@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                 QIMsg illegalPktMsg = illegalPacketPhase.qIMsgs.Find(x => x.msgType == expectedMsgType);
                                 if (illegalPktMsg != null)
                                 {
-                                    mppPkt.UpdateTestResult(TestResult.Pass);
+                                    mppPkt.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(mppPkt, illegalPktMsg, "");
                                     // Kept for ValidateTrestartAftIllegal and ValidateVrect, which
                                     // need this method to have run first.
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                         // Last() throws if none exists, and the throw is logged by
                                         // the catch.
                                         QIMsg illegalPacket = QiPktData.qIMsgs.FindAll(x => x.msgType == expectedMsgType && x.dStartTime < MsgShutdown.dStartTime).Last();
-                                        switchOff.UpdateTestResult(TestResult.Pass);
+                                        switchOff.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(switchOff, MsgShutdown, "DUT removed power signal after an illegal packet.");
                                         _testobj.AddTest(switchOff, true); 
 
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                     }
                                     else
                                     {
-                                        switchOff.UpdateTestResult(TestResult.Fail);
+                                        switchOff.UpdateTestResult(TestResult.FAIL);
                                         switchOff.UpdateTestDesc("PTx did not remove power signal after an illegal packet", -1);
                                         _testobj.AddTest(switchOff, true);
                                     }

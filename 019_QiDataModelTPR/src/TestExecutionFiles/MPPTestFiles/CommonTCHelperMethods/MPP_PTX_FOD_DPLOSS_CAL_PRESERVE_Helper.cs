@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             if (acp1 != -1 && acp2 != -1 && bcp1 != -1 && bcp2 != -1 && CP1Pkt != null && CP2Pkt != null)
             {
                 // Exact equality on decoded doubles; any difference, however small, is a Fail.
-                itest1.UpdateTestResult((acp1 == acp2 && bcp1 == bcp2) ? TestResult.Pass : TestResult.Fail);
+                itest1.UpdateTestResult((acp1 == acp2 && bcp1 == bcp2) ? TestResult.PASS : TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, CP1Pkt.GlobalPktIndex, CP1Pkt.dStartTime, CP2Pkt.dStopTime,
                     $"Received alpha1 = {acp1} and beta1 = {bcp1} from {MsgType.DPCAL_PARAM} packet at {CP1Pkt.dStartTime.FormatTime()}\n" +
                     $"Received alpha2 = {acp2} and beta2 = {bcp2} from {MsgType.DPCAL_PARAM} packet at {CP2Pkt.dStartTime.FormatTime()}\n" +
@@ -118,12 +118,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 {
                     if (CalPRsp.msgType == MsgType.CAL_OPRSP)
                     {
-                        itest3.UpdateTestResult(TestResult.Pass);
+                        itest3.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, CalPRsp, $"PTxDUT completes calibration in {mode_desc} with CAL_OP_RSP[Status=ACCEPTED]");
                     }
                     else
                     {
-                        itest3.UpdateTestResult(TestResult.Fail);
+                        itest3.UpdateTestResult(TestResult.FAIL);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, CalPRsp, $"PTxDUT failed to complete calibration in {mode_desc} with CAL_OP_RSP[Status=ACCEPTED]");
                     }
                 }
@@ -167,11 +167,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 // Exact match on 25 W; for example 24.9 or 25.1 is a Fail.
                 if (NegLoadesttot == 25)
                 {
-                    itest4.UpdateTestResult(TestResult.Pass);
+                    itest4.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
-                    itest4.UpdateTestResult(TestResult.Fail);
+                    itest4.UpdateTestResult(TestResult.FAIL);
                 }
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, ECAPpkt, $"PTxDUT Negotiable Load Power after MSS[Status=SUCCESS, Error Code=NO_ERR] is {NegLoadesttot} W,Expected 25W");
             }
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // would throw on an empty list.
             if (AllPLaAftrXCEIdeal.Count == 0)
             {
-                itest5.UpdateTestResult(TestResult.Fail);
+                itest5.UpdateTestResult(TestResult.FAIL);
                 itest5.UpdateTestDesc("10 PLA_2 packets were not found, verify setup and rerun");
                 return;
             }
@@ -236,10 +236,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             double PreAvg = (Math.Round(PrectSamples.Average(), 2));
             if (PreAvg > Powvalue)
             {
-                itest5.UpdateTestResult(TestResult.Pass);
+                itest5.UpdateTestResult(TestResult.PASS);
             }
             else
-                itest5.UpdateTestResult(TestResult.Fail);
+                itest5.UpdateTestResult(TestResult.FAIL);
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, AllPLaAftrXCEIdeal.FirstOrDefault().GlobalPktIndex, AllPLaAftrXCEIdeal.FirstOrDefault().dStartTime, AllPLaAftrXCEIdeal.LastOrDefault().dStopTime, $"Measured Prect_avg is {PreAvg}W, Limit: Prect_avg > {Powvalue}W");
             testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_Prct, AllPLaAftrXCEIdeal.FirstOrDefault().dStartTime.ToString(), PreAvg, Measurement_Unit.WATTS, Measurement_Unit_Prefix.NONE));
         }

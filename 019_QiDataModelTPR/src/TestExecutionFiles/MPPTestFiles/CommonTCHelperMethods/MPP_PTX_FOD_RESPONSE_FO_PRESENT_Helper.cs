@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                 AssersionMsg XCE_Ideal = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > msgLoad_rampEnd.dStartTime && x.msgType == MsgType.XCE_VALUES);
                                 if (XCE_Ideal == null)
                                 {
-                                    MPP_445_Vrect.UpdateTestResult(TestResult.NotExecuted);
+                                    MPP_445_Vrect.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     MPP_445_Vrect.UpdateTestDesc("Control not stabilized after Load ramp, Verify setup and rerun", -1);
                                     _testobj.AddTest(MPP_445_Vrect, true);
 
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                     // are still counted but their drops are no longer
                                                     // tracked or reported. Only the first failing drop
                                                     // is recorded.
-                                                    if (MPP_446_power_Throttling.TestResult != TestResult.Fail)
+                                                    if (MPP_446_power_Throttling.TestResult != TestResult.FAIL)
                                                     {
                                                         // The reading at +24 ms minus the reading at +47 ms
                                                         // after the PLAP ends, so a positive value is a
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                         if (MinXC3 - MaxXC3 >= 1)
                                                         {
 
-                                                            MPP_446_power_Throttling.UpdateTestResult(TestResult.Fail);
+                                                            MPP_446_power_Throttling.UpdateTestResult(TestResult.FAIL);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPP_446_power_Throttling, respacket1.GlobalPktIndex, (qIMsg_PLA[i].dStopTime + 0.024),
                                                                 (qIMsg_PLA[i].dStopTime + 0.047), ("Measured " + vrectString + " drop is " + Math.Abs(MinXC3 - MaxXC3).ToString("##.###") + "V, Limit : " + vrectString + " drop < 1V"));
                                                             _testobj.AddTest(MPP_446_power_Throttling, true);
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                         if (xcV_eventaul != null)
                                                         {
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPP_445_VSafe, newSafePower.GlobalPktIndex, newSafePower.dStartTime, xcV_eventaul.dStartTime, "New safe power level reached at " + StaticHelpers.FormatTime(xcV_eventaul.dStartTime, Units.Seconds));
-                                                            MPP_445_VSafe.UpdateTestResult(TestResult.Pass);
+                                                            MPP_445_VSafe.UpdateTestResult(TestResult.PASS);
                                                         }
                                                         else
                                                         {
@@ -183,14 +183,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                                 respacket1.dStartTime,
                                                                 newSafePower.dStopTime,
                                                               "New safe power level not reached");
-                                                            MPP_445_VSafe.UpdateTestResult(TestResult.Fail);
+                                                            MPP_445_VSafe.UpdateTestResult(TestResult.FAIL);
                                                         }
                                                     }
                                                     else
                                                     {
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPP_445_VSafe, respacket1,
                                                             "ACK response is observed after RFO introduction and before reaching New safe power level");
-                                                        MPP_445_VSafe.UpdateTestResult(TestResult.Fail);
+                                                        MPP_445_VSafe.UpdateTestResult(TestResult.FAIL);
                                                     }
                                                     _testobj.AddTest(MPP_445_VSafe, true);
                                                     // VSafe has been added here, so the loop must stop
@@ -210,13 +210,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                             if (!VrectDrop) //check for the new Safe vrect level
                                             {
                                                 MPP_445_VSafe.UpdateTestDesc("New safe power was not reached after NAK response", -1);
-                                                MPP_445_VSafe.UpdateTestResult(TestResult.Fail);
+                                                MPP_445_VSafe.UpdateTestResult(TestResult.FAIL);
                                                 _testobj.AddTest(MPP_445_VSafe, true);
                                             }
                                             //update power throttling result when no Vrect drop failure was observed
-                                            if (MPP_446_power_Throttling.TestResult != TestResult.Fail)
+                                            if (MPP_446_power_Throttling.TestResult != TestResult.FAIL)
                                             {
-                                                MPP_446_power_Throttling.UpdateTestResult(TestResult.Pass);
+                                                MPP_446_power_Throttling.UpdateTestResult(TestResult.PASS);
                                                 // The value is above -1 only if some NAK produced a
                                                 // tracked drop. newPowerDrop and
                                                 // Power_Cap_During_During_PTx are set together with
@@ -230,14 +230,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                 else
                                                 {
                                                     MPP_446_power_Throttling.UpdateTestDesc("No PTx power throttling, maximum TPR " + vrectString + " drop always < 1V", -1);
-                                                    MPP_446_power_Throttling.UpdateTestResult(TestResult.NotExecuted);
+                                                    MPP_446_power_Throttling.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                 }
                                                 _testobj.AddTest(MPP_446_power_Throttling, true);
                                             }
                                         }
                                         else
                                         {
-                                            MPP_445_PT.UpdateTestResult(TestResult.Fail);
+                                            MPP_445_PT.UpdateTestResult(TestResult.FAIL);
                                             MPP_445_PT.UpdateTestDesc("PTx failed to detect RFO(NAK not observed after RFO insertion)", -1);
                                             _testobj.AddTest(MPP_445_PT, true);
                                         }
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                 }
                                 else
                                 {
-                                    MPP_445_PT.UpdateTestResult(TestResult.NotExecuted);
+                                    MPP_445_PT.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     MPP_445_PT.UpdateTestDesc("PTx detached before sending PLA packets.", -1);
                                     _testobj.AddTest(MPP_445_PT, true);
                                 }
@@ -259,28 +259,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                             }
                             else
                             {
-                                MPP_445_Vrect.UpdateTestResult(TestResult.NotExecuted);
+                                MPP_445_Vrect.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 MPP_445_Vrect.UpdateTestDesc("Tester unable to ramp upto Target Load, verify setup and rerun", -1);
                                 _testobj.AddTest(MPP_445_Vrect, true);
                             }
                         }
                         else
                         {
-                            MPP_445_Vrect.UpdateTestResult(TestResult.NotExecuted);
+                            MPP_445_Vrect.UpdateTestResult(TestResult.NOT_EXECUTED);
                             MPP_445_Vrect.UpdateTestDesc("Tester unable to send ECAP packet", -1);
                             _testobj.AddTest(MPP_445_Vrect, true);
                         }
                     }
                     else
                     {
-                        MPP_445_Vrect.UpdateTestResult(TestResult.NotExecuted);
+                        MPP_445_Vrect.UpdateTestResult(TestResult.NOT_EXECUTED);
                         MPP_445_Vrect.UpdateTestDesc("PTx failed to enter 360kHz Negotiation phase", -1);
                         _testobj.AddTest(MPP_445_Vrect, true);
                     }
                 }
                 else
                 {
-                    MPP_443.UpdateTestResult(TestResult.NotExecuted);
+                    MPP_443.UpdateTestResult(TestResult.NOT_EXECUTED);
                     MPP_443.UpdateTestDesc("PTx failed to enter 360kHz Power Transfer Phase, verify setup and rerun", -1);
                     _testobj.AddTest(MPP_443, true);
                 }
@@ -320,7 +320,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                     pass = true;
                 // The reported time is 8 ms before the XCE start.
                 string desc = string.Format("Measured {0} is {1:##.###}V at {2}", vrectString, MinXC3, StaticHelpers.FormatTime(xce.dStartTime - 0.008, Units.MilliSeconds));
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(iTest6, pass ? TestResult.Pass : TestResult.NotExecuted, desc, xce, MaxXC3, MaxXC3 + MaxXC4);
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(iTest6, pass ? TestResult.PASS : TestResult.NOT_EXECUTED, desc, xce, MaxXC3, MaxXC3 + MaxXC4);
             }
             catch (Exception ex)
             {
@@ -370,7 +370,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
                     // The bounds are exclusive of zero and inclusive of 8, in seconds as the
                     // description says. A gap of exactly 0 fails.
-                    itest3.UpdateTestResult(timeT > 0 && timeT <= 8 ? TestResult.Pass : TestResult.Fail);
+                    itest3.UpdateTestResult(timeT > 0 && timeT <= 8 ? TestResult.PASS : TestResult.FAIL);
 
                     // The wording depends on which reference was used. It reads "after NAK" only
                     // when at least one NAK response to PLAP was collected.
@@ -380,7 +380,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.NotExecuted);
+                    itest3.UpdateTestResult(TestResult.NOT_EXECUTED);
                     itest3.UpdateTestDesc("Observed shutdown without RFO adjustment. Verify setup and rerun.", -1);
                 }
             }

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                         // filtering later leaves none of the evaluated packet types.
                         if (edata.Count > 0)
                         {
-                            itest1.UpdateTestResult(TestResult.Pass);
+                            itest1.UpdateTestResult(TestResult.PASS);
                             itest1.UpdateTestDesc("Captured MPP-ACK Response");
                             _testobj.AddTest(itest1);
                             ValidateFSK_Parameters(edata, FSKmethodEnm);
@@ -201,9 +201,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                         eyetest.PlotFSKEyeDiagram(eyeplotSignalData, fskmode);
                         itest4.UpdateTestDesc($"Logged Frequency is {decodedFrequency}kHz, " + $"Limits : 359.46kHz ≤ fop ≤ 360.54kHz");
                         if (decodedFrequency >= 359.46 && decodedFrequency <= 360.54)
-                            itest4.UpdateTestResult(TestResult.Pass);
+                            itest4.UpdateTestResult(TestResult.PASS);
                         else
-                            itest4.UpdateTestResult(TestResult.Fail);
+                            itest4.UpdateTestResult(TestResult.FAIL);
 
                         // Valmedex5 counts as active only if the valmedex table exists, holds that
                         // entry, and the entry is marked active. A missing table or entry reads as
@@ -220,18 +220,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                         double LoCompliancelimitmax_uhilo = -46.2;
                         itest4.UpdateTestDesc($"Logged (µlo-µhi) is {decodeduhilo}ns, " + $"Limits : {LoCompliancelimitmin_uhilo}ns ≤ (μLO-μHI) ≤ {LoCompliancelimitmax_uhilo}ns");
                         if (decodeduhilo >= LoCompliancelimitmin_uhilo && decodeduhilo <= LoCompliancelimitmax_uhilo)
-                            itest4.UpdateTestResult(TestResult.Pass);
+                            itest4.UpdateTestResult(TestResult.PASS);
                         else
                         {
-                            itest4.UpdateTestResult(TestResult.Fail);
+                            itest4.UpdateTestResult(TestResult.FAIL);
                         }
                         /* SNR limit check*/
                         double min_snr = eyeplotSignalData.VerticalEyeMeas.SNR;
                         itest4.UpdateTestDesc($"Logged SNR is {min_snr} dB, " + $"Limits : ≥ 15 dB");
                         if (min_snr >= 15)
-                            itest4.UpdateTestResult(TestResult.Pass);
+                            itest4.UpdateTestResult(TestResult.PASS);
                         else
-                            itest4.UpdateTestResult(TestResult.Fail);
+                            itest4.UpdateTestResult(TestResult.FAIL);
 
                         // Only the IMPP-encoded FA9, FAB and EOP responses add to Ntotal and get
                         // the bit-timing checks. ACK responses are judged on frequency, level
@@ -248,17 +248,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                             {
                                 itest4.UpdateTestDesc($"Logged µt2-µt1 is {TPE2E1_ScaleByFactor} cycles, " + $"Limits : 254 cycles ≤ (μt2 - μt1) ≤ 258 cycles");
                                 if (TPE2E1_ScaleByFactor >= 254 && TPE2E1_ScaleByFactor <= 258)
-                                    itest4.UpdateTestResult(TestResult.Pass);
+                                    itest4.UpdateTestResult(TestResult.PASS);
                                 else
-                                    itest4.UpdateTestResult(TestResult.Fail);
+                                    itest4.UpdateTestResult(TestResult.FAIL);
                             }
                             else
                             {
                                 itest4.UpdateTestDesc($"Logged µt2-µt1 is {TPE2E1_ScaleByFactor} cycles, " + $"Limits : 63 cycles ≤ (μt2 - μt1) ≤ 65 cycles");
                                 if (TPE2E1_ScaleByFactor >= 63 && TPE2E1_ScaleByFactor <= 65)
-                                    itest4.UpdateTestResult(TestResult.Pass);
+                                    itest4.UpdateTestResult(TestResult.PASS);
                                 else
-                                    itest4.UpdateTestResult(TestResult.Fail);
+                                    itest4.UpdateTestResult(TestResult.FAIL);
                             }
                             double decodedSigmaT1 = Math.Round(eyeplotSignalData.HorizontalEyeMeas.Sigmat1, 5);
                             // A NaN sigma is treated as 0, which passes the 2 cycle limit. For σt1
@@ -267,33 +267,33 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                             if (Double.IsNaN(decodedSigmaT1)) decodedSigmaT1 = 0;
                             itest4.UpdateTestDesc($"Logged σt1 is {decodedSigmaT1} cycles, " + $"Limits : ≤ 2 cycles");
                             if (decodedSigmaT1 <= 2)
-                                itest4.UpdateTestResult(TestResult.Pass);
+                                itest4.UpdateTestResult(TestResult.PASS);
                             else
-                                itest4.UpdateTestResult(TestResult.Fail);
+                                itest4.UpdateTestResult(TestResult.FAIL);
                             double decodedSigmaT2 = Math.Round(eyeplotSignalData.HorizontalEyeMeas.Sigmat2, 5);
                             itest4.UpdateTestDesc($"Logged σt2 is {decodedSigmaT2} cycles, " + $"Limits : ≤ 2 Cycles");
                             if (Double.IsNaN(decodedSigmaT2)) decodedSigmaT2 = 0;
                             if (decodedSigmaT2 <= 2)
-                                itest4.UpdateTestResult(TestResult.Pass);
+                                itest4.UpdateTestResult(TestResult.PASS);
                             else
-                                itest4.UpdateTestResult(TestResult.Fail);
+                                itest4.UpdateTestResult(TestResult.FAIL);
                         }
 
                         // UpdateTestResult is called once per limit check on the same result
                         // object, so the value read here is whatever the last of those calls left.
                         // The pass or fail verdict is then written again with a summary line.
-                        if (itest4.TestResult == TestResult.Pass)
+                        if (itest4.TestResult == TestResult.PASS)
                         {
                             // ACK responses can pass or fail on their own, but they are kept out
                             // of Npass, just as they are kept out of Ntotal.
                             if (idata[datacollectIndex].PacketType != MsgType.MPPAckMsg)
                                 _nPassCount += 1;
-                            itest4.UpdateTestResult(TestResult.Pass);
+                            itest4.UpdateTestResult(TestResult.PASS);
                             itest4.UpdateTestDesc("MPPResponsePass = True");
                         }
                         else
                         {
-                            itest4.UpdateTestResult(TestResult.Fail);
+                            itest4.UpdateTestResult(TestResult.FAIL);
                             itest4.UpdateTestDesc("MPPResponsePass = False");
                         }
                     }
@@ -309,9 +309,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
                 // At least two IMPP-encoded responses must have been evaluated for Ntotal to pass.
                 if (_Ntotal >= 2)
-                    itest5.UpdateTestResult(TestResult.Pass);
+                    itest5.UpdateTestResult(TestResult.PASS);
                 else
-                    itest5.UpdateTestResult(TestResult.Fail);
+                    itest5.UpdateTestResult(TestResult.FAIL);
                 itest5.UpdateTestDesc($"Ntotal Count: {_Ntotal}, " + $"Limits [Ntotal ≥ 2]");
 
                 _testobj.AddTest(itest5);
@@ -320,9 +320,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 // 20 needs 19 passes, Ntotal 3 needs 2, and Ntotal 1 needs 1. With Ntotal 0 the
                 // requirement is still 1, so this check fails.
                 if (_nPassCount >= Math.Max(Math.Floor(_Ntotal * 0.95), 1))
-                    itest6.UpdateTestResult(TestResult.Pass);
+                    itest6.UpdateTestResult(TestResult.PASS);
                 else
-                    itest6.UpdateTestResult(TestResult.Fail);
+                    itest6.UpdateTestResult(TestResult.FAIL);
                 itest6.UpdateTestDesc($"Npass Count: {_nPassCount}, " + $"Limits [Npass ≥ max( floor(Ntotal * 95%), 1 )]");
 
                 _testobj.AddTest(itest6);
@@ -349,11 +349,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 itest4.UpdateTestDesc($"Logged 1/µlo is {decodedHalfFrequency}kHz, Limits : 365.8kHz ≤ (1/μlo) ≤ 367.0kHz");
                 if (decodedHalfFrequency >= 365.8 && decodedHalfFrequency <= 367)
                 {
-                    itest4.UpdateTestResult(TestResult.Pass);
+                    itest4.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
-                    itest4.UpdateTestResult(TestResult.Fail);
+                    itest4.UpdateTestResult(TestResult.FAIL);
                 }
             }
             catch (Exception e)

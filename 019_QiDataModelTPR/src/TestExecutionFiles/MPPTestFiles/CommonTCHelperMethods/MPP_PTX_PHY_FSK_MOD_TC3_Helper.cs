@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
                                 if (_data.Count > 0)
                                 {
-                                    testobj.UpdateTestResult(TestResult.Pass);
+                                    testobj.UpdateTestResult(TestResult.PASS);
                                     testobj.UpdateTestDesc($"Captured MPP-ACK Response");
                                     _testCase.TestResultObject.AddTest(testobj, true);
 
@@ -96,21 +96,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                 }
                                 else
                                 {
-                                    testobj.UpdateTestResult(TestResult.NotExecuted);
+                                    testobj.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     testobj.UpdateTestDesc($"Tester unable to capture FSK Responses");
                                     _testCase.TestResultObject.AddTest(testobj, true);
                                 }
                             }
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.NotExecuted);
+                                testobj.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 testobj.UpdateTestDesc($"Tester unable to capture MPP-ACK Response");
                                 _testCase.TestResultObject.AddTest(testobj, true);
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.NotExecuted);
+                            testobj.UpdateTestResult(TestResult.NOT_EXECUTED);
                             testobj.UpdateTestDesc($"Tester unable to capture Neg Phase Responses");
                             _testCase.TestResultObject.AddTest(testobj, true);
                         }
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             {
                 // With no captured messages the whole test case is marked NotExecuted, rather than
                 // only a sub-result.
-                _testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                _testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 _testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages. Verify setup and rerun");
             }
             // Always returns false; callers see the outcome through the recorded results, not
@@ -263,25 +263,25 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                             double val = ObjEye.VerticalEyeMeas.fop;
                             testobj.UpdateTestDesc($"Logged Frequency is {val}kHz, Limits : 127.5kHz ≤ fop ≤ 128.5kHz");
                             if (val >= 127.5 && val <= 128.5)
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                             else
-                                testobj.UpdateTestResult(TestResult.Fail);
+                                testobj.UpdateTestResult(TestResult.FAIL);
 
                             /// amplitude range validation
                             double tval = ObjEye.VerticalEyeMeas.EyeAmplitude;
                             testobj.UpdateTestDesc($"Logged (µhi-µlo) is {tval}ns, Limits : 139ns ≤ (μHI-μLO) ≤ 153ns");
                             if (tval >= 139 && tval <= 153)
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                             else
-                                testobj.UpdateTestResult(TestResult.Fail);
+                                testobj.UpdateTestResult(TestResult.FAIL);
 
                             /// SNR validation
                             double fval = ObjEye.VerticalEyeMeas.SNR;
                             testobj.UpdateTestDesc($"Logged SNR is {fval} dB, Limits : ≥ 20 dB");
                             if (fval >= 20)
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                             else
-                                testobj.UpdateTestResult(TestResult.Fail);
+                                testobj.UpdateTestResult(TestResult.FAIL);
 
                             if (idata[index].PacketType == MsgType.MPP_Response_ACK_Handshake_Pattern)
                             {
@@ -291,17 +291,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                 {
                                     testobj.UpdateTestDesc($"Logged µt2-µt1 is {jval} cycles, Limits : 254 cycles ≤ (μt2 - μ1) ≤ 258 cycles");
                                     if (jval >= 254 && jval <= 258)
-                                        testobj.UpdateTestResult(TestResult.Pass);
+                                        testobj.UpdateTestResult(TestResult.PASS);
                                     else
-                                        testobj.UpdateTestResult(TestResult.Fail);
+                                        testobj.UpdateTestResult(TestResult.FAIL);
                                 }
                                 else
                                 {
                                     testobj.UpdateTestDesc($"Logged µt2-µt1 is {jval} cycles, Limits : 63 cycles ≤ (μt2 - μ1) ≤ 65 cycles");
                                     if (jval >= 63 && jval <= 65)
-                                        testobj.UpdateTestResult(TestResult.Pass);
+                                        testobj.UpdateTestResult(TestResult.PASS);
                                     else
-                                        testobj.UpdateTestResult(TestResult.Fail);
+                                        testobj.UpdateTestResult(TestResult.FAIL);
                                 }
 
                                 double sigmat1 = Math.Round(ObjEye.HorizontalEyeMeas.Sigmat1, 5);
@@ -311,9 +311,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                 if (double.IsNaN(sigmat1))
                                     sigmat1 = 0;
                                 if (sigmat1 <= 2)
-                                    testobj.UpdateTestResult(TestResult.Pass);
+                                    testobj.UpdateTestResult(TestResult.PASS);
                                 else
-                                    testobj.UpdateTestResult(TestResult.Fail);
+                                    testobj.UpdateTestResult(TestResult.FAIL);
 
                                 double sigmat2 = Math.Round(ObjEye.HorizontalEyeMeas.Sigmat2, 5);
                                 // Here the guard runs before the description, so σt2 is logged as
@@ -322,9 +322,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                     sigmat2 = 0;
                                 testobj.UpdateTestDesc($"Logged σt2 is {sigmat2} cycles, Limits : ≤ 2 Cycles");
                                 if (sigmat2 <= 2)
-                                    testobj.UpdateTestResult(TestResult.Pass);
+                                    testobj.UpdateTestResult(TestResult.PASS);
                                 else
-                                    testobj.UpdateTestResult(TestResult.Fail);
+                                    testobj.UpdateTestResult(TestResult.FAIL);
 
                               
                             }
@@ -332,23 +332,23 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                             // for an ACK packet it is the σt2 check and for other packets the SNR
                             // check. Adding a check after these changes which limit decides the
                             // packet.
-                            if (testobj.TestResult == TestResult.Pass)
+                            if (testobj.TestResult == TestResult.PASS)
                             {
                                 if (idata[index].PacketType == MsgType.MPP_Response_ACK_Handshake_Pattern)
                                     npasscnt++;
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 testobj.UpdateTestDesc($"MPPResponsePass = True");
 
                             }
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.Fail);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                                 testobj.UpdateTestDesc($"MPPResponsePass = False");
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.NotExecuted);
+                            testobj.UpdateTestResult(TestResult.NOT_EXECUTED);
                             testobj.UpdateTestDesc($"Unable to Plot Eye diagram, less number of bits received, Received Count:{ObjEye.BitList.Count}");
                         }
 
@@ -362,9 +362,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 // Exactly one ACK handshake pattern packet must have been evaluated. Zero or two
                 // or more fail Ntotal.
                 if (ntotalcount == 1)
-                    testobj12.UpdateTestResult(TestResult.Pass);
+                    testobj12.UpdateTestResult(TestResult.PASS);
                 else
-                    testobj12.UpdateTestResult(TestResult.Fail);
+                    testobj12.UpdateTestResult(TestResult.FAIL);
 
                 testobj12.UpdateTestDesc("Ntotal Count: " + ntotalcount + ", Limit [Ntotal = 1]");
                 _testobj.AddTest(testobj12, true);
@@ -372,9 +372,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 // Npass likewise requires exactly one passing ACK packet. It cannot exceed Ntotal,
                 // because it is counted only for ACK packets that passed.
                 if (npasscnt == 1)
-                    testobj13.UpdateTestResult(TestResult.Pass);
+                    testobj13.UpdateTestResult(TestResult.PASS);
                 else
-                    testobj13.UpdateTestResult(TestResult.Fail);
+                    testobj13.UpdateTestResult(TestResult.FAIL);
 
                 testobj13.UpdateTestDesc("Npass Count: " + npasscnt + ", Limit [Npass = 1]");
                 _testobj.AddTest(testobj13, true);
@@ -385,7 +385,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 // parameters" object or the per-packet object that was last being worked on.
                 if (testobj != null)
                 {
-                    testobj.UpdateTestResult(TestResult.NotExecuted);
+                    testobj.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testobj.UpdateTestDesc($"Tester failed to evaluate FSK parameters");
                     _testobj.AddTest(testobj, true);
                 }

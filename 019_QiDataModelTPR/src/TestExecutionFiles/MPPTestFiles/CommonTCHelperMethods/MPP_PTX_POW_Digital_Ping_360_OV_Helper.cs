@@ -62,9 +62,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             }
             // Record measurements
             if (_360PingPhase == null)
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.Incomplete, "TPR failed to finish 128kHz sequnce");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.INCOMPLETE, "TPR failed to finish 128kHz sequnce");
             else if (_360PingPhaseData == null)
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.Incomplete, "TPR failed to detect 360kHz Ping with data packet");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.INCOMPLETE, "TPR failed to detect 360kHz Ping with data packet");
             else
             {
                 // Measure Vrect_peak
@@ -91,15 +91,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
                 // The limit is inclusive, so exactly 22.0 passes.
                 if (vrectPeak <= 22.0)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.Pass, "Vrect_peak: " + vrectp + vrectPeakLimitMsg + usedBoundry, pingPacket,
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.PASS, "Vrect_peak: " + vrectp + vrectPeakLimitMsg + usedBoundry, pingPacket,
                         pingPacket.dStartTime, shutDown.dStartTime);
-                else ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.Fail, "Vrect_peak: " + vrectp + vrectPeakLimitMsg + usedBoundry + "}", pingPacket,
+                else ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.FAIL, "Vrect_peak: " + vrectp + vrectPeakLimitMsg + usedBoundry + "}", pingPacket,
                         pingPacket.dStartTime, shutDown.dStartTime);
 
                 _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_peak, pingPacket.dStartTime.ToString(), vrectPeak, Measurement_Unit.V, Measurement_Unit_Prefix.micro));
             }
             else
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itestA, TestResult.Incomplete, "Vrect_peak measurement could not be completed due to insufficient data.");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itestA, TestResult.INCOMPLETE, "Vrect_peak measurement could not be completed due to insufficient data.");
         }
     }
 }

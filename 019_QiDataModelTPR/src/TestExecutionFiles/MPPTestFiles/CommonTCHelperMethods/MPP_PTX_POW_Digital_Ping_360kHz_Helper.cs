@@ -118,9 +118,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
                 string t_ramp_Extended_details = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(pingPacket.dStartTime, Vrect_avgStartTime);
                 if (t_rampresult <= 12)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.Pass, $"t_ramp: {t_rampresult}ms{strLimit}{t_ramp_Extended_details}", pingPacket, pingPacket.dStartTime, Vrect_avgStartTime);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.PASS, $"t_ramp: {t_rampresult}ms{strLimit}{t_ramp_Extended_details}", pingPacket, pingPacket.dStartTime, Vrect_avgStartTime);
                 else
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.Fail, $"t_ramp: {t_rampresult}ms{strLimit}{t_ramp_Extended_details}", pingPacket, pingPacket.dStartTime, Vrect_avgStartTime);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.FAIL, $"t_ramp: {t_rampresult}ms{strLimit}{t_ramp_Extended_details}", pingPacket, pingPacket.dStartTime, Vrect_avgStartTime);
                 // Logged at error level regardless of the outcome, so it is diagnostic output and
                 // not a failure signal.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, $"Vrect_peak:{vrectHigh}, maxTime={maxTime}, 95% of Vrect_peak: {vrectHigh * 0.95}, startTime: {pingPacket.dStartTime}, StopTime: {Vrect_avgStartTime}, t_ramp={t_rampresult}");
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // rounding; 359.5 is the lowest passing value.
             double foperProp = Math.Round(FOPassersion.F_operatingFreq_kHz, 1); //Round of to 1.
 
-            itest.UpdateTestResult(foperProp > 359.46 && foperProp < 360.54 ? TestResult.Pass : TestResult.Fail);
+            itest.UpdateTestResult(foperProp > 359.46 && foperProp < 360.54 ? TestResult.PASS : TestResult.FAIL);
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, FOPassersion, $"Measured fop: {foperProp}kHz and limit [359.46kHz ~ 360.54kHz].");
             this._testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPPPingFrequency, FOPassersion.dStartTime.ToString(), foperProp, Measurement_Unit.HZ, Measurement_Unit_Prefix.KILO));
         }
@@ -158,9 +158,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
             // Strict bounds: exactly 4 V or 19 V is a Fail.
             if (avgVrect > 4 && avgVrect < 19)
-                itest.UpdateTestResult(TestResult.Pass);
+                itest.UpdateTestResult(TestResult.PASS);
             else
-                itest.UpdateTestResult(TestResult.Fail);
+                itest.UpdateTestResult(TestResult.FAIL);
 
             string t_ramp_Extended_details = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(startTime, startTime + 0.002);
 

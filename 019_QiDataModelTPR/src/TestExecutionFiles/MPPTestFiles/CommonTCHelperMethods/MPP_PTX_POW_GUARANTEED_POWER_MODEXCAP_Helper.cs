@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             QIPhaseControl PT360 = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type._360KhzNegotiation);
             if (PT360 == null)
             {
-                itest1.UpdateTestResult(TestResult.Incomplete);
+                itest1.UpdateTestResult(TestResult.INCOMPLETE);
                 itest1.UpdateTestDesc("TPR unable to find 360kHz negotiation phase sequence");
             }
 
@@ -112,19 +112,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // Get Reference 360kHz phase
             if ((PT360 = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type._360KhzPwrTransfer)) == null)
             {
-                itest2.UpdateTestResult(TestResult.Incomplete);
+                itest2.UpdateTestResult(TestResult.INCOMPLETE);
                 itest2.UpdateTestDesc("TPR unable to find 360kHz Power transfer phase sequence");
             }
              
             else if ((_1stXCEIdeal = VerifyControlStabilization(QiPktData, PT360)) == null)
             {
-                itest2.UpdateTestResult(TestResult.Incomplete);
+                itest2.UpdateTestResult(TestResult.INCOMPLETE);
                 itest2.UpdateTestDesc("Power control was not stabilized");
             }
 
             else if ((Prect1 = GetPRectfromPLA2Packet(_1stXCEIdeal, PT360.qIMsgs, out Plaafr1stXCE)) == -1)
             {
-                itest2.UpdateTestResult(TestResult.Incomplete);
+                itest2.UpdateTestResult(TestResult.INCOMPLETE);
                 itest2.UpdateTestDesc("unable to Record the TPR Prect1 from PLA_2 data packet");
             }
             else
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // not found.
             if (PT360 == null)
             {
-                itest3.UpdateTestResult(TestResult.Incomplete);
+                itest3.UpdateTestResult(TestResult.INCOMPLETE);
                 itest3.UpdateTestDesc("TPR unable to find 360kHz Power transfer phase sequence");
             }
            
@@ -148,13 +148,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             {
 
                
-                itest3.UpdateTestResult(TestResult.Incomplete);
+                itest3.UpdateTestResult(TestResult.INCOMPLETE);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, PT360.qIMsgs.FirstOrDefault(), "PTx does not reach stable operating point");
             }
 
             else if ((Prect2 = GetPRectfromPLA2Packet(_2ndXCEIdeal, PT360.qIMsgs,out Plaafr2stXCE)) == -1)
             {
-                itest3.UpdateTestResult(TestResult.Incomplete);
+                itest3.UpdateTestResult(TestResult.INCOMPLETE);
                 itest3.UpdateTestDesc("unable to Record the TPR Prect1 from PLA_2 data packet");
             }
             else
@@ -172,9 +172,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             if (MODEXCAPPotentialPower != -1)
             {
                 if (Prect1 >= MODEXCAPPotentialPower - tolerance)
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                 else
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, Plaafr1stXCE, "The measured " + PrectString + " is " + Prect1 + " W. " + "Limits [ ≥ "+MODEXCAPPotentialPower+"W " + "- " + tolerance+"]");
 
 
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             else
             {
                 itest.UpdateTestDesc("TPR unable to record MODEXCAP[Potential Load Power]");
-                itest.UpdateTestResult(TestResult.Incomplete);
+                itest.UpdateTestResult(TestResult.INCOMPLETE);
 
             }
         }
@@ -264,12 +264,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 // so produces Fail.
                 if (ActivemainmodedecodVal == getActiveMainModedecodedVal(powerMode))
                 {
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     matchStr = "matches";
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     matchStr = "does not match";
                 }
                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, ModeXCAPPacket, "The active main mode advertised in the MODECAP data packet in the 360 kHz negotiation phase " + matchStr + " the Power Mode preference");
@@ -277,7 +277,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             else
             {
 
-                itest1.UpdateTestResult(TestResult.Incomplete);
+                itest1.UpdateTestResult(TestResult.INCOMPLETE);
                 itest1.UpdateTestDesc("TPR unable to receive power mode capabilities packet in 360 kHz negotiation phase");
 
             }

@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             QIMsg modecap = QiPktData.qIMsgs.FindLast(x => x.iMsgInd > reping.iMsgInd && x.msgType == MsgType.ID);
             if (modecap == null || modecap.iMsgElements.GetMsgElement(MsgDecodedEnum.ACT_MAIN_MODE) == null)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Failed, "MODECAP packet not found. Verify setup and rerun", reping);
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.FAIL, "MODECAP packet not found. Verify setup and rerun", reping);
                 return;
             }
             var modeval = modecap.iMsgElements.GetMsgElement(MsgDecodedEnum.ACT_MAIN_MODE);
@@ -126,9 +126,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
 
             if (actModeMain == ExpectedModeValue)
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Passed, "PowerMode_1: MODECAP[Active Main Mode] = " + getPowerModeAsString(_testCase.TestCaseEnum), modecap);
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.PASS, "PowerMode_1: MODECAP[Active Main Mode] = " + getPowerModeAsString(_testCase.TestCaseEnum), modecap);
             else
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Failed, "PowerMode_1: MODECAP[Active Main Mode] ≠ " + getPowerModeAsString(_testCase.TestCaseEnum), modecap);
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.FAIL, "PowerMode_1: MODECAP[Active Main Mode] ≠ " + getPowerModeAsString(_testCase.TestCaseEnum), modecap);
 
             return;
 
@@ -150,12 +150,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
             if (EPTR == null)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.Failed, "EPTR packet not found. Verify setup and rerun");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.FAIL, "EPTR packet not found. Verify setup and rerun");
                 return rePing;
             }
             if (EPTR.msgType == MsgType.MSS)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.Passed, "PTx DUT sent MSS packet after t_modecomplete");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.PASS, "PTx DUT sent MSS packet after t_modecomplete");
                 return rePing;
             }
 
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // Measured from the end of the EPT to the end of the re-ping. For example, stop times
             // of 10.200 s and 11.450 s give 1250 ms, which passes against 2000.
             double t_ept_modechange_ms = (rePing.dStopTime - EPTpmc.dStopTime) * 1000;
-            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, (t_ept_modechange_ms <= t_modechange_timeout) ? TestResult.Passed : TestResult.Failed
+            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, (t_ept_modechange_ms <= t_modechange_timeout) ? TestResult.PASS : TestResult.FAIL
                 , $" t_ept_modechange : {StaticHelpers.FormatTime(t_ept_modechange_ms, Units.ms)},Limit[ t_ept_modechange ≤ {t_modechange_timeout}ms]", EPTpmc, EPTpmc.dStopTime, rePing.dStopTime);
 
             //measurements
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
             if (NextRXmessage == null || NextRXmessage.msgType != MsgType.MSS || NextRXmessage.iMsgElements.GetMsgElement(MsgDecodedEnum.PEND_UNK) == null)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.Failed, "MSS packet not found. Verify setup and rerun");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.FAIL, "MSS packet not found. Verify setup and rerun");
                 return EPTR;
             }
 
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // 5.000 s and 9.200 s give 4200 ms, which passes against 7000.
             double t_modecomplete_s = EPTR.dStartTime - NextRXmessage.dStopTime;
             double t_modecomplete_ms = (EPTR.dStartTime - NextRXmessage.dStopTime) * 1000;
-            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, (t_modecomplete_ms <= t_modecomplete_timeout) ? TestResult.Passed : TestResult.Failed
+            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, (t_modecomplete_ms <= t_modecomplete_timeout) ? TestResult.PASS : TestResult.FAIL
                 , $" t_modecomplete : {StaticHelpers.FormatTime(t_modecomplete_ms, Units.ms)}, Limit[ t_modecomplete ≤ {t_modecomplete_timeout}ms] ", NextRXmessage, NextRXmessage.dStopTime, EPTR.dStartTime);
 
 
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 return XCEIdeal;
             }
             var val = pl2packet.iMsgElements.GetMsgElement(MsgDecodedEnum.PL_POWER_WTD);
-            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest3, val.DecodedVal > 11 ? TestResult.Passed : TestResult.Failed, $"Prect0 :{val.DecodedVal}W, Limit [Prect0 > 11W]", pl2packet);
+            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest3, val.DecodedVal > 11 ? TestResult.PASS : TestResult.FAIL, $"Prect0 :{val.DecodedVal}W, Limit [Prect0 > 11W]", pl2packet);
 
             return XCEIdeal;
         }
@@ -293,7 +293,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
             if (modecap == null || modecap.iMsgElements.GetMsgElement(MsgDecodedEnum.ACT_MAIN_MODE) == null)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.Failed, "MODECAP[Active Main Mode]packet not found in 360kHz negotiation phase. Verify setup and rerun");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.FAIL, "MODECAP[Active Main Mode]packet not found in 360kHz negotiation phase. Verify setup and rerun");
                 return false;
             }
 
@@ -307,7 +307,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             bool isPass = EvaluateComparison(actModeValue, _ExpectedValue, _operator);
 
             string textDesc = $"PowerMode_0: MODECAP[Active Main Mode] {GetPowerMode_0_title(_testCase.TestCaseEnum)} {(isPass ? "is satisfied" : "is not satisfied")}";
-            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, isPass ? TestResult.Passed : TestResult.Failed, textDesc, modecap);
+            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, isPass ? TestResult.PASS : TestResult.FAIL, textDesc, modecap);
             // Always returns false, whatever the outcome, and the caller ignores the value.
             return false;
         }

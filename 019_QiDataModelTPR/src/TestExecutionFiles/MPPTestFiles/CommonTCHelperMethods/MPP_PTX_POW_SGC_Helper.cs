@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                         // Passed is set here as well, but ValidateResponseCheck has already
                         // written its own verdict. When no drop occurs it returns false, so its
                         // Passed or Failed text stands.
-                        itest1.UpdateTestResult(TestResult.Passed);
+                        itest1.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, allPositiveXCEmsgs.FirstOrDefault().GlobalPktIndex, allPositiveXCEmsgs.FirstOrDefault().dStartTime, allPositiveXCEmsgs.LastOrDefault().dStopTime, "Recorded response patterns are " + expectedMsgtype.GetEnumDescription());
                     }
                 }
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                         else
                         {
                             isSGCresp = false;
-                            itest1.UpdateTestResult(TestResult.Failed);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, resPacket,
                                                                               $"Observed {EnumHelper.GetEnumDescription(resPacket.msgType)} response at Vrect_min < Vrect_ini - {VrectDropLimit}V difference");
                             break;
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                     else
                     {
                         isSGCresp = false;
-                        itest1.UpdateTestResult(TestResult.Failed);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, checkmsg, "No response is logged for Extended Control Error packet");
                         break;
                     }
@@ -201,13 +201,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 if (validateSGCresponse(allQimsgs, expectedMsgtype))
                 {
                     var res = allQimsgs.Find(x => x.msgType == expectedMsgtype);
-                    itest1.UpdateTestResult(TestResult.Failed);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, res.GlobalPktIndex, allPositiveXCEmsgs.FirstOrDefault().dStartTime, allPositiveXCEmsgs.LastOrDefault().dStopTime,
                         $"SGC responses is observed but Vrect_min < Vrect_ini - {VrectDropLimit}V difference is observed outside the tActive window");
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Passed);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, allPositiveXCEmsgs.FirstOrDefault().GlobalPktIndex, allPositiveXCEmsgs.FirstOrDefault().dStartTime, allPositiveXCEmsgs.LastOrDefault().dStopTime,
                         $"Vrect_min < Vrect_ini - {VrectDropLimit}V difference is not satisfied for all positive Extended Control Error packets throughout the execution\n" +
                         "SGC responses are not observed");

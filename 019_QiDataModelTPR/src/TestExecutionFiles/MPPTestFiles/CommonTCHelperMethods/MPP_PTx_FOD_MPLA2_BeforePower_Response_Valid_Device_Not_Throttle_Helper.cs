@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                     ptxResponseCount.Item2 = resposnes.Count(x => x.msgType == MsgType.ATN);
                     ptxResponseCount.Item3 = resposnes.Count(x => x.msgType == MsgType.NAK);
                     // For example, 3 ACK, 0 ATN and 1 NAK fails, because any NAK fails the check.
-                    itest.UpdateTestResult(((ptxResponseCount.Item1 >= 1 || ptxResponseCount.Item2 >= 1) && ptxResponseCount.Item3 == 0) ? TestResult.Pass : TestResult.Fail);
+                    itest.UpdateTestResult(((ptxResponseCount.Item1 >= 1 || ptxResponseCount.Item2 >= 1) && ptxResponseCount.Item3 == 0) ? TestResult.PASS : TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, resposnes.FirstOrDefault(), string.Format("PTx responded to PLA_2 packet with {0} ACK, {1} ATN and {2} NAK", ptxResponseCount.Item1, ptxResponseCount.Item2, ptxResponseCount.Item3));
                 
                 }
@@ -127,9 +127,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 // throttling, and none counts as a pass.
                 List<QIMsg> dectect = ObjComm.obj_MPPhelper.TakeAllExpectedPacketsForExpectedResponse(qIMsgs, expectedMssgType, responseMsgType, current?.iMsgInd ?? startIndex, endIndex);
                 if (dectect.Count == 0)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.Pass, "PTx does not Throttle for any PLA_2 packet");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.PASS, "PTx does not Throttle for any PLA_2 packet");
                 else
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Fail, "PTx does Throttle for one or more PLA_2 packets", dectect.First(), dectect.FirstOrDefault().dStartTime, dectect.LastOrDefault().dStopTime);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "PTx does Throttle for one or more PLA_2 packets", dectect.First(), dectect.FirstOrDefault().dStartTime, dectect.LastOrDefault().dStopTime);
             }
             catch (Exception ex)
             {

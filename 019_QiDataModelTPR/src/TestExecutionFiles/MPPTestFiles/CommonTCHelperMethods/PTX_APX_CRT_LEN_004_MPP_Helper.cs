@@ -129,12 +129,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 bool result = WPCroothash.SequenceEqual(RootCertHashforManuCert);
                 if (result)
                 {
-                    itest3.UpdateTestResult(TestResult.Success);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     itest3.UpdateTestDesc("Certificate chain signed by WPC root certificate key", -1);
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.Failure);
+                    itest3.UpdateTestResult(TestResult.FAIL);
                     itest3.UpdateTestDesc("Certificate chain not signed by WPC root certificate key", -1);
                 }
             }
@@ -164,12 +164,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                     // length. The logged limit text shows "1 ~", but a length of exactly 1 fails.
                     if (currentLength > 1 && currentLength <= expectedCertificateLength)
                     {
-                        itest2.UpdateTestResult(TestResult.Success);
+                        itest2.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
                         returnResult = true;
-                        itest2.UpdateTestResult(TestResult.Failure);
+                        itest2.UpdateTestResult(TestResult.FAIL);
                     }
 
 
@@ -201,13 +201,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 var CertMsghdr = ObjComm.objhelper.GetQIdecodedElement(certificate.msgElements, MsgDecodedEnum.Msg_Hdr);
                 if (CertHeader.ParamValue == 1 && CertMsghdr.ParamValue == 2)
                 {
-                    itest1.UpdateTestResult(TestResult.Success);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, certificate.QiMsgs.FirstOrDefault().GlobalPktIndex, certificate.QiMsgs.FirstOrDefault().dStartTime, certificate.QiMsgs.LastOrDefault().dStartTime, "Certificate response starts with header 0x12");
                 }
                 else
                 {
                     returnResult = true;
-                    itest1.UpdateTestResult(TestResult.Failure);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, certificate.QiMsgs.FirstOrDefault().GlobalPktIndex, certificate.QiMsgs.FirstOrDefault().dStartTime, certificate.QiMsgs.LastOrDefault().dStartTime, "Certificate response does not starts with header 0x12");
                 }
                 qITest.AddTest(itest1, true);

@@ -161,12 +161,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 bool allMatch = CheckAllDigestsMatch(digestList, out List<int> mismatchSeq);
                 if (allMatch)
                 {
-                    itest1.UpdateTestResult(TestResult.Success);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc("Digest_1 = Digest_2\r\nDigest_1 = Digest_3\r\nDigest_1 = Digest_4\r\nDigest_1 = Digest_5");
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Failure);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc("Digests mismatch across runs.\r\nDigest_1 does not match with " + string.Join(", ", mismatchSeq.Select(x => $"Digest_{x}")) + "\r\n");
                 }
 
@@ -192,12 +192,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 bool digestMatchesHash = CheckDigestMatchesHash(digestList.FirstOrDefault(), certificateData);
                 if (digestMatchesHash)
                 {
-                    itest2.UpdateTestResult(TestResult.Success);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     itest2.UpdateTestDesc("Digest_1 = the 32-byte SHA-256 digest of Certificate_1");
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Failure);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     var rxDigest = GetDigestPayload(digestList.FirstOrDefault());
 
                     // The hash is computed again only to show it next to the received digest in
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                     using (SHA256 sha256 = SHA256.Create())
                     {
                         byte[] computedHash = sha256.ComputeHash(certificateData);
-                        itest2.UpdateTestResult(TestResult.Failure);
+                        itest2.UpdateTestResult(TestResult.FAIL);
                         itest2.UpdateTestDesc("Digest_1 != the 32-byte SHA-256 digest of Certificate_1\n" + "Received Value of Digest_1: " + ToHexWithPrefix(rxDigest)
                             + "\nReceived Value of SHA-256 digest of Certificate_1: " + ToHexWithPrefix(computedHash));
                     }

@@ -247,7 +247,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP
 
                         // A passing certificate is shown as a Comment, which is informational
                         // rather than a pass or fail verdict.
-                        if(test.TestResult == TestResult.Pass)
+                        if(test.TestResult == TestResult.PASS)
                         {
                             test.UpdateTestResult(TestResult.Comment);
                             test.UpdateTestDesc("Leaf certificate contains an unique and valid ECC public key value.");

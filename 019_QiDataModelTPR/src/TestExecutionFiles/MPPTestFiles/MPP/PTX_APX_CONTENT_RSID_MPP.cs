@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP
                             test.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", certificateCount));
                         }
 
-                        if (test.TestResult == TestResult.Pass)
+                        if (test.TestResult == TestResult.PASS)
                         {
                             test.UpdateTestResult(TestResult.Comment);
                             // The RSID is shown only when the certificate's validation passed.

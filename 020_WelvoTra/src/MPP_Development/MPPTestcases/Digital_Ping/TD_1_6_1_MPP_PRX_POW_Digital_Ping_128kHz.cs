@@ -60,7 +60,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Digital_Ping
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return retVal;
@@ -106,7 +106,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Digital_Ping
                 else
                 {
 
-                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest1.UpdateTestDesc("Couldn't capture 128kHz operating frequency packets");
                 }
             }
@@ -132,18 +132,18 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Digital_Ping
                 // Strictly greater than 28 is needed; a value of exactly 28 fails.
                 if (TwkValMsgElem.DecodedVal > 28)
                 {
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, sigPkt, "PRx sent SIG packet with value > 28." + string.Format("Obtained value:{0}", TwkValMsgElem.DecodedVal) + " at " + StaticHelpers.FormatTime(sigPkt.dStartTime));
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     itest2.UpdateTestDesc(string.Format("Signal strength value is not greater than 28.Obtaine value:{0}", TwkValMsgElem.DecodedVal));
                 }
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Inconclusive);
+                itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest2.UpdateTestDesc("Signal strength packet is not found, verify setup and rerun");
             }
             return sigPkt;
@@ -158,18 +158,18 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Digital_Ping
                 // The Ext element must equal 1 for a pass.
                 if (TwkValMsgElem.DecodedVal == 1)
                 {
-                    itest3.UpdateTestResult(TestResult.Pass);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, idPkt, "PRx sent ID packet with EXT bit set to 1." + string.Format("Obtained value:{0}", TwkValMsgElem.DecodedVal) + " at " + StaticHelpers.FormatTime(idPkt.dStartTime));
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.Fail);
+                    itest3.UpdateTestResult(TestResult.FAIL);
                     itest3.UpdateTestDesc("Ext bit of identification packet is not set to 1.Obtaine value:" + string.Format("{0}", TwkValMsgElem.DecodedVal));
                 }
             }
             else
             {
-                itest3.UpdateTestResult(TestResult.Inconclusive);
+                itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest3.UpdateTestDesc("Identification packet is not found, verify setup and rerun");
             }
             return idPkt;
@@ -184,18 +184,18 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Digital_Ping
                 // 254 is 0xFE, the byte 0 value named in the result text.
                 if (TwkValMsgElem.DecodedVal == 254)
                 {
-                    itest4.UpdateTestResult(TestResult.Pass);
+                    itest4.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, xidPkt, "PRx sent XID packet with byte 0 set to 0xFE, at " + StaticHelpers.FormatTime(xidPkt.dStartTime));
                 }
                 else
                 {
-                    itest4.UpdateTestResult(TestResult.Fail);
+                    itest4.UpdateTestResult(TestResult.FAIL);
                     itest4.UpdateTestDesc("Byte 0 of extended identification packet is not set to 0xFE, at " + StaticHelpers.FormatTime(xidPkt.dStartTime));
                 }
             }
             else
             {
-                itest4.UpdateTestResult(TestResult.Inconclusive);
+                itest4.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest4.UpdateTestDesc("Extended identification packet is not found, verify setup and rerun");
             }
             return xidPkt;

@@ -85,7 +85,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.K_est_requirements
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify the setup and rerun.");
             }
             return bReturn;
@@ -129,7 +129,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.K_est_requirements
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                itest1.UpdateTestResult(TestResult.INCOMPLETE);
                 itest1.UpdateTestDesc(string.Format("Couldn't measure K-est value at {0}", ams.dStartTime));
             }
 
@@ -152,31 +152,31 @@ namespace WelvoTra.MPP_Development.MPPTestcases.K_est_requirements
                     // with an undecoded estimate of -1 the error is always above 1 and fails.
                     if (error <= 0)
                     {
-                        itest1.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                        itest1.UpdateTestResult(TestResult.INCOMPLETE);
                         itest1.UpdateTestDesc("Verify alpha co-efficients, test setup and rerun");
                     }
                     else if (error < 0.06)
                     {
-                        itest1.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        itest1.UpdateTestResult(TestResult.PASS);
                         itest1.UpdateTestDesc($"K estimate error value is {error} and it is not greater than 0.06." +
                             $" Obtained Ki_actual:{Ki_actual} Kest:{calcKestValue}");
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         itest1.UpdateTestDesc($"K estimate error value is {error} and it is greater than 0.06." +
                             $" Obtained Ki_actual:{Ki_actual} Kest:{calcKestValue}");
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                    itest1.UpdateTestResult(TestResult.INCOMPLETE);
                     itest1.UpdateTestDesc($"K_actual value is {Ki_actual} not within the range [0.4, 0.96], enter proper input and rerun");
                 }
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                itest1.UpdateTestResult(TestResult.INCOMPLETE);
                 itest1.UpdateTestDesc("Incorrect sub test id passed. Verify setup and rerun.");
             }
             
@@ -189,7 +189,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.K_est_requirements
         }
         else
         {
-            itest1.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+            itest1.UpdateTestResult(TestResult.INCOMPLETE);
             itest1.UpdateTestDesc("K estimate assertion message was not found. Verify setup and rerun.");
         }
         // Closes the table row; the format has no trailing comma, unlike the preceding fields.

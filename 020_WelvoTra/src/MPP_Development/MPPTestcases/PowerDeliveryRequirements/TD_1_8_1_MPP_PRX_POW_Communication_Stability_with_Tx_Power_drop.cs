@@ -99,7 +99,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -193,7 +193,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                             {
                                 // A missing change assertion is reported on itest2, and itest3
                                 // keeps its initial state.
-                                itest2.UpdateTestResult(TestResult.Inconclusive);
+                                itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 itest2.UpdateTestDesc("[INC]:PTx failed to not to repond to XCE packets.Force response change assertion is missing");
                             }
                             #endregion verify the control stabilizes after voltage changes
@@ -209,7 +209,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                 {
                     // A null helper or null tcParams is reported on the main result object, but
                     // the finally block still merges the three sub-results into it.
-                    testObj.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testObj.TestResultObject.UpdateTestDesc("Couldn't capture the Ping Detected Assertions for 128kHz and 360kHz");
                 }
 
@@ -281,7 +281,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Inconclusive);
+                        itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest1.UpdateTestDesc("[INC]:System failed to entert power transfer phase. Couldn't capture XCE packet");
                     }
                     #endregion verify enter Power Transfer Phase
@@ -291,7 +291,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
             #endregion verify XCE packet just before voltage change detected XCE packet received
             else
             {
-                itest1.UpdateTestResult(TestResult.Inconclusive);
+                itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest1.UpdateTestDesc("[INC]:PRx failed to send configuration packet");
             }
             return Status;
@@ -331,7 +331,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                     }
                     else
                     {
-                        itest3.UpdateTestResult(TestResult.Inconclusive);
+                        itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest3.UpdateTestDesc("[INC]:PLA packet was not found, please verify setup and rerun");
                     }
 
@@ -339,7 +339,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                 else
                 {
                     itest3.UpdateTestDesc("[INC]:PTx failed to change inverter input voltage.Voltage change assertion is missing");
-                    itest3.UpdateTestResult(TestResult.Inconclusive);
+                    itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                 }
 
             }
@@ -377,7 +377,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                 else
                 {
                     itest.UpdateTestDesc(string.Format("[INC]:Couldn't measure voltage (rms over >= 1ms) at {0}s", startTime));
-                    itest.UpdateTestResult(TestResult.Inconclusive);
+                    itest.UpdateTestResult(TestResult.INCONCLUSIVE);
                 }
             }
             catch (Exception ex)
@@ -395,12 +395,12 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
             // A P1 below 1 W is marked Inconclusive rather than Fail. Exactly 1 W passes.
             if (PCERT1Val < 1)
             {
-                itest2.UpdateTestResult(TestResult.Inconclusive);
+                itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                 exerstlt = "[INC]:";
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Pass);
+                itest2.UpdateTestResult(TestResult.PASS);
             }
 
             itest2.UpdateTestDesc(string.Format("{0}Expected range:P1 > 1W. Measured P1: {1}W", exerstlt, PCERT1Val));
@@ -416,11 +416,11 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
             if ((PCERT2Val <= P1_V2_V1))
             {
 
-                itest2.UpdateTestResult(TestResult.Pass);
+                itest2.UpdateTestResult(TestResult.PASS);
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 msg = "[FAIL]:";
             }
 

@@ -107,7 +107,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return ret;
@@ -241,7 +241,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.INC);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testObj.TestResultObject.UpdateTestDesc("Couldn't capture the Ping Detected Assertions for 128kHz and 360kHz", -1);
                 }
 
@@ -281,7 +281,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                     // The assertion may be null here, so the description can end with an empty
                     // reason.
                     itest5.UpdateTestDesc(string.Format("[{0}]:Test halted due to {1}", TestDescriptionStatus.PASS, assertion?.ElementDes), -1);
-                    itest5.UpdateTestResult(TestResult.INC);
+                    itest5.UpdateTestResult(TestResult.INCOMPLETE);
                 }
             }
             else
@@ -365,7 +365,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.INC);
+                    itest.UpdateTestResult(TestResult.INCOMPLETE);
                     itest.UpdateTestDesc("[INC]:PLA packet cannot be found. Verify setup and rerun.", -1);
                 }
             }
@@ -429,7 +429,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
             }
             else
             {
-                itest.UpdateTestResult(TestResult.INC);
+                itest.UpdateTestResult(TestResult.INCOMPLETE);
                 itest.UpdateTestDesc("[INC]:Couldn't capture MPLA_AC_DC_Current assertion message", -1);
             }
         }
@@ -466,7 +466,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
             }
             else
             {
-                itest.UpdateTestResult(TestResult.INC);
+                itest.UpdateTestResult(TestResult.INCOMPLETE);
                 itest.UpdateTestDesc("[INC]:Start and stop interval to capture ITPT_Max is not defined", -1);
             }
         }
@@ -495,7 +495,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                 else
                 {
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, currQiMsg, "[INC]:Couldn't capture current (rms over 1 ms window) at " + StaticHelpers.FormatTime(currQiMsg.dStartTime));
-                    itest.UpdateTestResult(TestResult.INC);
+                    itest.UpdateTestResult(TestResult.INCOMPLETE);
                 }
             }
             catch (Exception ex)

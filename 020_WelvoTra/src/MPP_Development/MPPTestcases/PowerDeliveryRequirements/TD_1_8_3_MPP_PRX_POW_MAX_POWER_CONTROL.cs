@@ -86,7 +86,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return ret;
@@ -169,7 +169,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                             else
                             {
                                 itest2.UpdateTestDesc("[INC]:Couldn't capture force response change assertion", -1);
-                                itest2.UpdateTestResult(TestResult.INC);
+                                itest2.UpdateTestResult(TestResult.INCOMPLETE);
                             }
                         }
 
@@ -177,7 +177,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.INC);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testObj.TestResultObject.UpdateTestDesc("[INC]:Couldn't capture the Ping Detected Assertions for 128kHz and 360kHz", -1);
                 }
                 #endregion
@@ -244,7 +244,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.INC);
+                    itest1.UpdateTestResult(TestResult.INCOMPLETE);
                     itest1.UpdateTestDesc("[INC]:System failed to entert power transfer phase. Couldn't capture XCE packet", -1);
                 }
             }

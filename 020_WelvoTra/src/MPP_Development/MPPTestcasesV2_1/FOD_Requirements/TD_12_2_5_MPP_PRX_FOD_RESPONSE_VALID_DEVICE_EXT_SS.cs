@@ -90,7 +90,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.FOD_Requirements
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun.", -1);
             }
 
@@ -176,7 +176,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.FOD_Requirements
                         }
                         else
                         {
-                            itest1.UpdateTestResult(TestResult.Incomplete);
+                            itest1.UpdateTestResult(TestResult.INCOMPLETE);
                             itest1.UpdateTestDesc("[INC]:System failed to entert power transfer phase. Couldn't capture XCE packet", -1);
                         }
 
@@ -237,14 +237,14 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.FOD_Requirements
                 }
                 else
                 {
-                    clockPktRec.UpdateTestResult(TestResult.Pass);
+                    clockPktRec.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(clockPktRec, rectPKt, $"PRx enters cloak mode at {rectPKt.dStartTime}s");
                 }
                
             }
             else
             {
-                clockPktRec.UpdateTestResult(TestResult.Fail);
+                clockPktRec.UpdateTestResult(TestResult.FAIL);
                 clockPktRec.UpdateTestDesc("[FAIL]:Couldn't capture SRQ/en packet" , -1);
             }
 
@@ -272,7 +272,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.FOD_Requirements
             // packets that were found.
             if (PLAPkts.Count < 10)
             {
-                itest3.UpdateTestResult(TestResult.Incomplete);
+                itest3.UpdateTestResult(TestResult.INCOMPLETE);
                 itest3.UpdateTestDesc($"[INC]:Couldn't capture 10 PLA packets. Obtained {PLAPkts.Count} PLA packets", -1);
             }
             else
@@ -321,14 +321,14 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.FOD_Requirements
                             }
                             else
                             {
-                                itest3.UpdateTestResult(TestResult.Incomplete);
+                                itest3.UpdateTestResult(TestResult.INCOMPLETE);
                                 itest3.UpdateTestDesc($"[INC]:Couldn't measure PinTx power at {mplaLossAssertion.dStartTime}", -1);
                             }
 
                         }
                         else
                         {
-                            itest3.UpdateTestResult(TestResult.Incomplete);
+                            itest3.UpdateTestResult(TestResult.INCOMPLETE);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, plaPkt, "[INC]:Couldn't capture MPLA Loss assertion for PLA packet at " + StaticHelpers.FormatTime(plaPkt.dStartTime, Units.ms));
                         }
                     }
@@ -353,7 +353,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.FOD_Requirements
                 }
                 // Sets Pass unconditionally, which overwrites any earlier Incomplete.
                 // VerifyPFORange then decides the final verdict.
-                itest3.UpdateTestResult(TestResult.Pass);
+                itest3.UpdateTestResult(TestResult.PASS);
                 itest3.UpdateTestDesc($"Measured average PinTx:{pinTxAvg}W" +
                     $" \nAvg received power {totalRcptPwr}W" +
                     $" \nAvg PFO Loss:{PFOLossAvg}mW",-1);
@@ -378,12 +378,12 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.FOD_Requirements
             // received power, fails.
             if (pFOLossAvg > 0)
             {
-                itest3.UpdateTestResult(TestResult.Pass);
+                itest3.UpdateTestResult(TestResult.PASS);
                 itest3.UpdateTestDesc("PFO losses is greater than 0mW", -1);
             }
             else
             {
-                itest3.UpdateTestResult(TestResult.Fail);
+                itest3.UpdateTestResult(TestResult.FAIL);
                 itest3.UpdateTestDesc("[FAIL]:PFO losses is not greater than 0mW", -1);
             }
         }

@@ -42,7 +42,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.MCP_magnetic_requirements
             bool retVal = false;
             
             // Set directly rather than through UpdateTestResult.
-            this.testCase.TestResultObject.TestResult = TestResult.Incomplete;
+            this.testCase.TestResultObject.TestResult = TestResult.INCOMPLETE;
 
             return retVal;
 
@@ -60,7 +60,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.MCP_magnetic_requirements
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return retVal;
@@ -103,7 +103,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.MCP_magnetic_requirements
 
                 // After the prompt the case always ends as Incomplete, and no response to the
                 // cover removal is judged.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
 
             }
             catch (Exception ex)

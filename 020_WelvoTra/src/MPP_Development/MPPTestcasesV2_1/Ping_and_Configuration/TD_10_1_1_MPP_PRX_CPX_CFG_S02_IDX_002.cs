@@ -84,7 +84,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.Ping_and_Configuration
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return retVal;
@@ -158,7 +158,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.Ping_and_Configuration
             }
             else
             {
-                testRes.UpdateTestResult(TestResult.Fail);
+                testRes.UpdateTestResult(TestResult.FAIL);
                 testRes.UpdateTestDesc("Couldn't capture Id packet, please rerun the setup and verify", -1);
             }
 
@@ -184,20 +184,20 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.Ping_and_Configuration
                 {
                     if (Minor >= MinorVersion)
                     {
-                        testRes.UpdateTestResult(TestResult.Pass);
+                        testRes.UpdateTestResult(TestResult.PASS);
                         testRes.UpdateTestDesc($"ID packet version is set to >= {MajorVersion}.{MinorVersion}. " +
                             $"Obtained major version:{Major} minor version:{Minor}", -1);
                     }
                     else
                     {
-                        testRes.UpdateTestResult(TestResult.Fail);
+                        testRes.UpdateTestResult(TestResult.FAIL);
                         testRes.UpdateTestDesc($"Id packet version is not set to >= {MajorVersion}.{MinorVersion}. " +
                                                $"Obtained major version:{Major} minor version:{Minor}", -1);
                     }
                 }
                 else
                 {
-                    testRes.UpdateTestResult(TestResult.Fail);
+                    testRes.UpdateTestResult(TestResult.FAIL);
                     testRes.UpdateTestDesc($"Id packet version is not set to >= {MajorVersion}.{MinorVersion}. "+
                         $"Obtained major version:{Major} minor version:{Minor}", -1);
                 }
@@ -205,7 +205,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.Ping_and_Configuration
             }
             else
             {
-                testRes.UpdateTestResult(TestResult.Fail);
+                testRes.UpdateTestResult(TestResult.FAIL);
                 testRes.UpdateTestDesc("Couldn't capture ID packet with major and minor version field", -1);
             }
 
@@ -228,18 +228,18 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.Ping_and_Configuration
                 // passes.
                 if (extFlag == 1.0)
                 {
-                    testRes.UpdateTestResult(TestResult.Pass);
+                    testRes.UpdateTestResult(TestResult.PASS);
                     testRes.UpdateTestDesc($"ID packet with [Ext] bit is set to 1", -1);
                 }
                 else
                 {
-                    testRes.UpdateTestResult(TestResult.Fail);
+                    testRes.UpdateTestResult(TestResult.FAIL);
                     testRes.UpdateTestDesc($"ID packet with [Ext] bit is not set to 1.Obtained value:{extFlag}", -1);
                 }
             }
             else
             {
-                testRes.UpdateTestResult(TestResult.Fail);
+                testRes.UpdateTestResult(TestResult.FAIL);
                 testRes.UpdateTestDesc("Couldn't capture ID packet with ext field", -1);
             }
         }

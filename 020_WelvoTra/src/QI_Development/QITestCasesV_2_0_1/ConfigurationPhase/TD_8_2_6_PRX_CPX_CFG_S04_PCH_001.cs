@@ -126,7 +126,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.ConfigurationPhase
                         }
 
                         sdChange.UpdateTestDesc(strlist ?? "");
-                        sdChange.UpdateTestResult(TestResult.Pass);
+                        sdChange.UpdateTestResult(TestResult.PASS);
                         List<QIMsg> dtlist = new List<QIMsg>();
                         bool flag = false;
                         // Collects the packets from the first PCH up to the CFG. PCH, PFD and CFG
@@ -155,12 +155,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.ConfigurationPhase
                             var PchCount = dtlist.FindAll(x => x.msgType == MsgType.EPR_AC1_5_ENA);
                             if (PchCount.Count > 0)
                             {
-                                pchpackets.UpdateTestResult(TestResult.Pass);
+                                pchpackets.UpdateTestResult(TestResult.PASS);
                                 pchpackets.UpdateTestDesc($"TPT received {PchCount.Count} PCH packets");
                             }
                             else
                             {
-                                pchpackets.UpdateTestResult(TestResult.Fail);
+                                pchpackets.UpdateTestResult(TestResult.FAIL);
                                 pchpackets.UpdateTestDesc("TPT didn't received PCH packet");
                             }
                             testobj.AddTest(pchpackets, true);
@@ -169,12 +169,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.ConfigurationPhase
                             // passes.
                             if (dtlist.Count > 7)
                             {
-                                packets.UpdateTestResult(TestResult.Fail);
+                                packets.UpdateTestResult(TestResult.FAIL);
 
                             }
                             else
                             {
-                                packets.UpdateTestResult(TestResult.Pass);
+                                packets.UpdateTestResult(TestResult.PASS);
                             }
                             packets.UpdateTestDesc($"TPT received {dtlist.Count} packets between ID or XID data packets and CFG packet");
                             testobj.AddTest(packets, true);

@@ -332,12 +332,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
                     // Only the first requiredCnt packets are passed on, even when more were
                     // captured.
                     expectedPkts = expectedPkts.Take(requiredCnt).ToList();
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                     result = true;
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc($"TPT failed to log {requiredCnt} {EnumHelper.GetPacketShortForm(msgType)} packets");
                     if (expectedPkts?.Count > 0)
                         itest.UpdateTestDesc($"Captured {expectedPkts.Count} {EnumHelper.GetPacketShortForm(msgType)} packets");
@@ -449,11 +449,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
                         }
                         if (measured_DPLoss >= Constant.dpLossRange.Item1 && measured_DPLoss <= Constant.dpLossRange.Item2)
                         {
-                            iTest.UpdateTestResult(TestResult.Pass);
+                            iTest.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
-                            iTest.UpdateTestResult(TestResult.Fail);
+                            iTest.UpdateTestResult(TestResult.FAIL);
                             timeStampLst.Add($"{_1stPLA2.dStartTime} s: {measured_DPLoss} mW");
                         }
                     }
@@ -462,12 +462,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
                 // has set Pass.
                 if (timeStampLst.Any())
                 {
-                    iTest.UpdateTestResult(TestResult.Fail);
+                    iTest.UpdateTestResult(TestResult.FAIL);
                     iTest.UpdateTestDesc("ΔPloss value is out of range at " + string.Join(", ", timeStampLst.ToArray()));
                 }
                 // MinDPLoss and MaxDPLoss are null when no assertion was found, so this branch
                 // depends on the result staying un-Pass in that case.
-                if (iTest.TestResult == TestResult.Pass)
+                if (iTest.TestResult == TestResult.PASS)
                 {
                     iTest.UpdateTestDesc("All computed ΔPloss value is in range");
                     iTest.UpdateTestDesc($"Measured min ΔPloss: {UnitFormatter.FormatValue(dMinDPLossMeasured, Measurement_Unit.PowerInmW)} at {UnitFormatter.FormatValue(MinDPLoss.dStartTime, Measurement_Unit.time)}" +
@@ -519,7 +519,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
 
                     foreach (var testResult in testResults)
                     {
-                        testResult.UpdateTestResult(TestResult.Fail);
+                        testResult.UpdateTestResult(TestResult.FAIL);
                         testResult.UpdateTestDesc(msgToShow);
                     }
                     return false;
@@ -659,7 +659,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
                 // covers only the packets before the gap.
                 if (tx_power == null)
                 {
-                    iTestTR1.UpdateTestResult(TestResult.Fail);
+                    iTestTR1.UpdateTestResult(TestResult.FAIL);
                     iTestTR1.UpdateTestDesc($"TPT failed to log Tx Power for {EnumHelper.GetPacketShortForm(requiredMsgType)} at {curPacket.dStartTime}s");
                     objMPPHelper.UpdateTestResultswithMapping(iTestTR1, curPacket);
                     break;
@@ -748,13 +748,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
                                 }
                                 else
                                 {
-                                    itest1.UpdateTestResult(TestResult.Fail);
+                                    itest1.UpdateTestResult(TestResult.FAIL);
                                     itest1.UpdateTestDesc($"Couldn't measure PinTx power  at {_91AssertedPkt.dStartTime}");
                                 }
                             }
                             else
                             {
-                                itest1.UpdateTestResult(TestResult.Fail);
+                                itest1.UpdateTestResult(TestResult.FAIL);
                                 objMPPHelper.UpdateTestResultswithMapping(itest1, _4114_Pkt, "Couldn't capture MPLA Loss assertion for " + EnumHelper.GetPacketShortForm(MsgType.PowerControlHold_4114) + " packet at " + StaticHelpers.FormatTime(_4114_Pkt.dStartTime, Units.time));
                             }
                         }
@@ -781,7 +781,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
                 }
                 // The final Pass update comes after any Fail set in the loop, so its effect
                 // depends on how UpdateTestResult combines results.
-                itest1.UpdateTestResult(TestResult.Pass);
+                itest1.UpdateTestResult(TestResult.PASS);
                 itest1.UpdateTestDesc($"Measured average Prect:{PrectValAvg}W" + $"\nAverage PinTx:{pintx_pwr_Avg}W " + $"\nAverage received power {rxPowerAvg}W " +
                     $"\nAverage PFO Loss:{PFOLossAvg}mW");
             }
@@ -879,7 +879,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
                         {
                             string skipSSCheck = "Skipped SS Check because of " + currentCoilPos + " position";
                             QITestResult quTestResult = new QITestResult(skipSSCheck);
-                            quTestResult.UpdateTestResult(TestResult.Skipped);
+                            quTestResult.UpdateTestResult(TestResult.SKIPPED);
                             testObj.TestResultObject.AddTest(quTestResult);
                         } // dont validate coil position
                     } // validate ssCheck
@@ -891,7 +891,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
                         {
                             string isOCPDiableMsg = "Note : The optimum coil position is disabled";
                             QITestResult quTestResult = new QITestResult(isOCPDiableMsg);
-                            quTestResult.UpdateTestResult(TestResult.Skipped);
+                            quTestResult.UpdateTestResult(TestResult.SKIPPED);
                             testObj.TestResultObject.AddTest(quTestResult);
                         }
                     } //do not validate ssCheck

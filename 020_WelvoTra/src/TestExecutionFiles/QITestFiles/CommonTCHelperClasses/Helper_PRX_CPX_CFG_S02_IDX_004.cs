@@ -36,12 +36,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses
                 // Check the Major version value
                 if (expectedMajorVersion.Contains(majorVersion))
                 {
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc($"The Major Version is set to {majorVersion}.");
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc($"The Major Version is set to any value other than [{string.Join(", ", expectedMajorVersion)}]. Obtained Major Version is {majorVersion}.");
                 }
                 ModuleHelperTPT.Map_TestResult_Index_Timing(itest1, ID.GlobalPktIndex, ID.dStartTime, ID.dStopTime);
@@ -49,12 +49,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses
                 // Check the Minor version value
                 if (expectedMinorVersion.Contains(minorVersion))
                 {
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     itest2.UpdateTestDesc($"The Minor Version is set to {minorVersion}.");
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     itest2.UpdateTestDesc($"The Minor Version is set to any value other than [{string.Join(", ", expectedMinorVersion)}]. Obtained Minor Version is {minorVersion}.");
                 }
                 ModuleHelperTPT.Map_TestResult_Index_Timing(itest2, ID.GlobalPktIndex, ID.dStartTime, ID.dStopTime);
@@ -86,12 +86,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses
                     string oneorbothStr = minorVersionList.Count > 1 ? "either " : "";
                     if (minorVersionList.Contains(minorVersion))
                     {
-                        itest1.UpdateTestResult(TestResult.Pass);
+                        itest1.UpdateTestResult(TestResult.PASS);
                         itest1.UpdateTestDesc($"The Major Version is set to {majorVersion} and the Minor Version is set to {oneorbothStr}{string.Join(", ", minorVersionList)}." + $"\n Obtained Major Version: {majorVersion}, Minor Version: {minorVersion}");
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Fail);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         itest1.UpdateTestDesc($"The Major Version is set to {majorVersion} and the Minor Version is set to any value other than {string.Join(", ", minorVersionList)}." + $"\n Obtained Major Version: {majorVersion}, Minor Version: {minorVersion}");
                     }
 
@@ -100,7 +100,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses
                 {
                     // A major version that is not a key fails outright, and the message lists
                     // every allowed key.
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc($"TPT received Major version field as {majorVersion}, Expected Major Versions are {string.Join(", ", MajorMinorVersionCombo.Keys)}");
                 }
                 testobj.AddTest(itest1, true);
@@ -132,12 +132,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses
                     int ExpectedManufacturerCode = Convert.ToInt32(ExpectedManufacturerIdHexStr.Replace("0x", ""), 16);
                     if (ExpectedManufacturerCode == ManufacturerCode)
                     {
-                        itest3.UpdateTestResult(TestResult.Pass);
+                        itest3.UpdateTestResult(TestResult.PASS);
                         itest3.UpdateTestDesc($"Manufacturer ID is set to the value on the Self-Declaration Form.");
                     }
                     else
                     {
-                        itest3.UpdateTestResult(TestResult.Fail);
+                        itest3.UpdateTestResult(TestResult.FAIL);
                         itest3.UpdateTestDesc($"Manufacturer ID is set to a value other than the one on the Self-Declaration Form.");
                         // The hex text is added through a separate call so the digits are not
                         // rounded as decimals.

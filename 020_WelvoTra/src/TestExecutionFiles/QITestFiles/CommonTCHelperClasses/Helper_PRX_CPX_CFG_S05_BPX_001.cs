@@ -75,9 +75,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses
                             QIMsgElement ele = cfg.iMsgElements.GetMsgElement(MsgDecodedEnum.CFG_BitEnNegotiation);
                             // Only a value of exactly 1 fails; any other decoded value passes.
                             if (ele.DecodedVal == 1)
-                                iTest1.UpdateTestResult(TestResult.Fail);
+                                iTest1.UpdateTestResult(TestResult.FAIL);
                             else
-                                iTest1.UpdateTestResult(TestResult.Pass);
+                                iTest1.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithMapping(iTest1, cfg.GlobalPktIndex, cfg.dStartTime, cfg.dStopTime, string.Format("Neg bit set to {0}", ele.DecodedVal));
                         }
                         else
@@ -107,7 +107,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses
                             count++;
                         if (msg.msgType != MsgType.CE && msg.msgType != MsgType.RP8 && msg.msgType != MsgType.CHS && !CommonHelper.allPropMsgTypes.Contains(msg.msgType))
                         {
-                            iTest2.UpdateTestResult(TestResult.Fail);
+                            iTest2.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(iTest2, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, string.Format("TPT logged {0} at {1}", msg.msgType, msg.dStartTime.FormatTime(Units.ms)));
                             testobj.AddTest(iTest2, true);
                             // Ends on the first disallowed type, which leaves iTest2 as Fail so
@@ -115,11 +115,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses
                             break;
                         }
                         else
-                            iTest2.UpdateTestResult(TestResult.Pass);
+                            iTest2.UpdateTestResult(TestResult.PASS);
 
 
                     }
-                    if (iTest2.TestResult == TestResult.Pass)
+                    if (iTest2.TestResult == TestResult.PASS)
                     {
                         // The pass is mapped across the whole phase, from its first to its last
                         // message.

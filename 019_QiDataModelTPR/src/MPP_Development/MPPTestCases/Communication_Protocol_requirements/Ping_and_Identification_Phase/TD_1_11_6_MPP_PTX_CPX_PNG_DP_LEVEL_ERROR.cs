@@ -120,7 +120,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Communication_Protocol_req
                         // falls outside it and gives NT, not Fail.
                         if (vRect_Ping2 >= 8.5 && vRect_Ping2 < 13)
                         {
-                            test1.UpdateTestResult(TestResult.Pass);
+                            test1.UpdateTestResult(TestResult.PASS);
 
                             // The mapped window must match the averaging window above so that the
                             // report points at the same samples that were measured.
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Communication_Protocol_req
                                 {
                                     // Passes only when the reply's message type equals 0xAAE8. Any
                                     // other reply fails.
-                                    test3.UpdateTestResult((int)rx4.msgType == 0xAAE8 ? TestResult.Pass : TestResult.Fail);
+                                    test3.UpdateTestResult((int)rx4.msgType == 0xAAE8 ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test3, rx4, "Response for Configuration packet at " + rx4.dStartTime.FormatTime());
                                     testobj.AddTest(test3);
 
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Communication_Protocol_req
                                                 // value equals 1.
                                                 var val = rxn.iMsgElements.GetMsgElement(MsgDecodedEnum.Dig_Ping_val_state1ID).DecodedVal;
 
-                                                test8.UpdateTestResult(val == 1 ? TestResult.Pass : TestResult.Fail);
+                                                test8.UpdateTestResult(val == 1 ? TestResult.PASS : TestResult.FAIL);
 
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test8, rxn, "response for Get[ErrorStatus] at " + rxn.dStartTime.FormatTime());
                                                 testobj.AddTest(test8);

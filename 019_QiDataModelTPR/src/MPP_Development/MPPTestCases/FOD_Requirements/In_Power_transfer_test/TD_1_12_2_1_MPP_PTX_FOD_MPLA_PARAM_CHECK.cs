@@ -132,7 +132,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
             // sees fewer than three captures.
             if (CommonHelper.IsSkip_testCase)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestSkipped);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.UpdateTestDesc("Testcase is skipped at condition A", 1);
             }
             else if (!testCase.TestResultObject.TestList.Any(x => x.TestName.Contains("15W ± 5%")))
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                 ObjComm.waitforvalidMsgs_1_12_2_1(testCase.TestResultObject, 600, ObjComm.iFWmsupdateCount, "B", new StatusMessage(new List<StatusMessageElement>(), 0));
                 if (CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TestSkipped);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped at condition B", 2);
                 }
                 else if (!testCase.TestResultObject.TestList.Any(x => x.TestName.Contains("15W ± 5%")))
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                     ObjComm.waitforvalidMsgs_1_12_2_1(testCase.TestResultObject, 600, ObjComm.iFWmsupdateCount, "C", new StatusMessage(new List<StatusMessageElement>(), 0));
                     if (CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.TestSkipped);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped at condition C", 3);
                     }
                     else if (!testCase.TestResultObject.TestList.Any(x => x.TestName.Contains("15W ± 5%")))

@@ -275,7 +275,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 // The offset presence is checked once. The first PLA
                                                 // packet sets a result, and NOT_TESTED then no
                                                 // longer matches.
-                                                if (verifyPCHECEIVEDAftrCSAPP.TestResult == TestResult.NOT_TESTED)
+                                                if (verifyPCHECEIVEDAftrCSAPP.TestResult == TestResult.NotTested)
                                                 {
                                                     MppFod = QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < msgPLAPackets[i].dStartTime && x.msgType == (MsgType)AssersionsMessageType.MPP_FOD_APPLY_OFFSET);
                                                     if (MppFod.Count == 0)
@@ -309,7 +309,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                             if (dPlaVoltBefore_P2 >= dPlaVolt + 0.04)
                                                             {
                                                                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Informational, "Pla Volt " + dPlaVoltBefore_P2.ToString("0.####") + "V, Pla_P2 Volt " + dPlaVolt.ToString("0.####") + "V,");
-                                                                verifyPLAResponse.UpdateTestResult(TestResult.FAILED);
+                                                                verifyPLAResponse.UpdateTestResult(TestResult.FAIL);
 
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifyPLAResponse, expectedPktD4.GlobalPktIndex, msgPLAPackets[i].dStopTime + 0.024
                                                                             , msgPLAPackets[i].dStopTime + 0.047, "Throttle happened while sending ACK to PLA packet");
@@ -323,7 +323,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                     {
                                                         // Any response other than ACK fails the check
                                                         // immediately.
-                                                        verifyPLAResponse.UpdateTestResult(TestResult.FAILED);
+                                                        verifyPLAResponse.UpdateTestResult(TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifyPLAResponse, expectedPktD4.GlobalPktIndex, expectedPktD4.dStartTime, expectedPktD4.dStopTime, $"{expectedPktD4.msgType} response is found for PLA packet at {StaticHelpers.FormatTime(expectedPktD4.dStartTime)}, Expected response : ACK");
                                                         break;
                                                     }
@@ -355,7 +355,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                            
                                              // PASS is given only if no packet failed and at least
                                              // one PLA packet existed.
-                                             if(verifyPLAResponse.TestResult != TestResult.TIME_OUT && verifyPLAResponse.TestResult != TestResult.FAILED)
+                                             if(verifyPLAResponse.TestResult != TestResult.TIME_OUT && verifyPLAResponse.TestResult != TestResult.FAIL)
                                             {
                                                 if(msgPLAPackets.Count > 0)
                                                 {
@@ -380,7 +380,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 {
                                                     // The verdict uses the most recent offset assertion
                                                     // before the last PLA packet checked.
-                                                    verifyPCHECEIVEDAftrCSAPP.UpdateTestResult(MppFod.Last().offsetApplied == pOffset ? TestResult.PASS : TestResult.FAILED);
+                                                    verifyPCHECEIVEDAftrCSAPP.UpdateTestResult(MppFod.Last().offsetApplied == pOffset ? TestResult.PASS : TestResult.FAIL);
                                                     // This maps the result to the first PLA packet after
                                                     // that assertion, found by message index rather than
                                                     // by time.
@@ -392,7 +392,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 }
                                             }
                                             testobj.AddTest(verifyPCHECEIVEDAftrCSAPP, true);
-                                            if (verifynMinutesOfPLAPackets.TestResult != TestResult.NOT_TESTED)
+                                            if (verifynMinutesOfPLAPackets.TestResult != TestResult.NotTested)
                                                 testobj.AddTest(verifynMinutesOfPLAPackets, true);
                                             testobj.AddTest(verifyPLAResponse, true);
                                             
@@ -408,7 +408,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             }
                             else
                             {
-                                verifyPowerSignalMaintained.UpdateTestResult(TestResult.FAILED);
+                                verifyPowerSignalMaintained.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifyPowerSignalMaintained, ECapReceievdPhase.qIMsgs.First(), "DUT removed the power signal at " + StaticHelpers.FormatTime(ECapReceievdPhase.qIMsgs.First().dStartTime));
                                 testobj.AddTest(verifyPowerSignalMaintained, true);
                             }

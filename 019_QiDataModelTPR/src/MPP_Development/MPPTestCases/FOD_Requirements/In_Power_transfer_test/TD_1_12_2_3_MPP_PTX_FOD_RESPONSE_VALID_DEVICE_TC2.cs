@@ -144,15 +144,15 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 var MPP_FOD = QIPktData.FWassersionMsgs.Find(x => (x.dStartTime > qIPhase_PT_360.qIMsgs.First().dStartTime && x.dStartTime < qIPhase_Detach.qIMsgs.First().dStartTime && x.msgType == MsgType.ASSERT_String));
                                 if (MPP_FOD != null)
                                 {
-                                    PowerSignalRemoval.UpdateTestResult(TestResult.Passed);
-                                    TestPreceived.UpdateTestResult(MPP_FOD.offsetApplied == expectedOffsetValue ? TestResult.Passed : TestResult.Failed);
+                                    PowerSignalRemoval.UpdateTestResult(TestResult.PASS);
+                                    TestPreceived.UpdateTestResult(MPP_FOD.offsetApplied == expectedOffsetValue ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestPreceived, MPP_FOD);
                                     TestPreceived.UpdateTestDesc(string.Format("TPR sent PLA Received power {0}mw offset, Expected offset {1}mw", MPP_FOD.offsetApplied, expectedOffsetValue));
                                     testobj.AddTest(TestPreceived);
                                 }
                                 else
                                 {
-                                    PowerSignalRemoval.UpdateTestResult(TestResult.Failed);
+                                    PowerSignalRemoval.UpdateTestResult(TestResult.FAIL);
                                     PowerSignalRemoval.UpdateTestDesc("PTx removed the Power signal, before applying offsets");
                                     
                                 }
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 AssersionMsg msgAck = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > msgLOadEnd.dStartTime && x.msgType == MsgType.ASSERT_XCE_IDEAL_PASSED);
                                 if (msgAck == null)
                                 {
-                                    TestStabilized.UpdateTestResult(TestResult.Failed);
+                                    TestStabilized.UpdateTestResult(TestResult.FAIL);
                                     TestStabilized.UpdateTestDesc("Control not stabilized after Load ramp, Verify setup and rerun");
                                     testobj.AddTest(TestStabilized);
                                     // Returns early so that Prect and PLA results are not added
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 }
                                 else
                                 {
-                                    TestStabilized.UpdateTestResult(TestResult.Passed);
+                                    TestStabilized.UpdateTestResult(TestResult.PASS);
                                     // The XCE packet just before the ideal assertion is the anchor
                                     // for the stable rectified readings and the timing maps below.
                                     xce = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(qIPhase_PT_360.qIMsgs, msgAck);
@@ -215,17 +215,17 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                         double min = expectedPrect - (expectedPrect * 0.05);
 
                                         if (Prect >= min)
-                                            TestPRECT.UpdateTestResult(TestResult.Passed);
+                                            TestPRECT.UpdateTestResult(TestResult.PASS);
                                         else
-                                            TestPRECT.UpdateTestResult(TestResult.Failed);
+                                            TestPRECT.UpdateTestResult(TestResult.FAIL);
 
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestPRECT, xce.GlobalPktIndex, stableStartTime, stableStartTime + duration, " Measured Prect is " + Prect.ToString("##.###") + "W");
                                         testobj.AddTest(TestPRECT);
                                     }
                                     else
-                                        TestPRECT.TestResult = TestResult.Passed;
+                                        TestPRECT.TestResult = TestResult.PASS;
 
-                                    if (TestPRECT.TestResult == TestResult.Passed)
+                                    if (TestPRECT.TestResult == TestResult.PASS)
                                     {
                                         List<QIMsg> msgPLAPackets = new List<QIMsg>();
                                         #region -> for those tesyer which ignore the ack for ECAP, make ECAP as an option 
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
 
                                         if (MPP_FOD == null)
                                         {
-                                            TestPreceived.UpdateTestResult(TestResult.Failed);
+                                            TestPreceived.UpdateTestResult(TestResult.FAIL);
                                             TestPreceived.UpdateTestDesc("Tester unable to apply offsets");
                                             testobj.AddTest(TestPreceived);
                                             return false;
@@ -264,7 +264,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 MppFod = QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < plapkt.dStartTime && x.msgType == MsgType.ASSERT_String);
                                                 if (MppFod.Count == 0)
                                                 {
-                                                    TestPreceived.UpdateTestResult(TestResult.Failed);
+                                                    TestPreceived.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestPreceived, plapkt, "TPR unable to apply offset");
                                                 }
                                             }
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
 
                                                 if (ReducesPowerAfterSendingNAKTolerence == true)
                                                 {
-                                                    TestPLA.UpdateTestResult(TestResult.Passed);
+                                                    TestPLA.UpdateTestResult(TestResult.PASS);
                                                     TestPLA.UpdateTestDesc("PTx throttled while sending NAK to PLA packets");
                                                 }
                                                 else
@@ -341,7 +341,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                         }
                                         else
                                         {
-                                            TestPLA.UpdateTestResult(TestResult.Failed);
+                                            TestPLA.UpdateTestResult(TestResult.FAIL);
                                             TestPLA.UpdateTestDesc("PLA packet not found after applying offset");
                                         }
 
@@ -355,21 +355,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             // and it is then not added to the report.
                                             if (Math.Abs((msgPLAPackets.Last().dStopTime) - (msgPLAPackets.First().dStartTime)) > 60)
                                             {
-                                                TestForMinPacketsFor_PLA.UpdateTestResult(TestResult.Passed);
+                                                TestForMinPacketsFor_PLA.UpdateTestResult(TestResult.PASS);
                                                 ModuleHelperTPR.Map_TestResult_Timing(TestForMinPacketsFor_PLA, msgPLAPackets.First().dStartTime, msgPLAPackets.Last().dStopTime);
                                                 TestForMinPacketsFor_PLA.UpdateTestDesc("TPR monitored PLA packets for at least 1 minute after stabilizing.");
                                             }
                                         }
                                         else
                                         {
-                                            TestForMinPacketsFor_PLA.UpdateTestResult(TestResult.Failed);
+                                            TestForMinPacketsFor_PLA.UpdateTestResult(TestResult.FAIL);
                                             TestForMinPacketsFor_PLA.UpdateTestDesc("TPR unable to monitor PLA packets for at least 1 minute.");
                                         }
 
                                         // A failure set while scanning the packets is kept;
                                         // otherwise an empty MppFod leaves the result as it stood
                                         // before it is added.
-                                        if (TestPreceived.TestResult != TestResult.Failed)
+                                        if (TestPreceived.TestResult != TestResult.FAIL)
                                         {
                                             if (MppFod.Count > 0)
                                             {
@@ -377,7 +377,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 // before the last PLA scanned, while the description
                                                 // prints the first one, so the two numbers can
                                                 // differ when several offsets were applied.
-                                                TestPreceived.UpdateTestResult(MppFod.Last().offsetApplied == expectedOffsetValue ? TestResult.Passed : TestResult.Failed);
+                                                TestPreceived.UpdateTestResult(MppFod.Last().offsetApplied == expectedOffsetValue ? TestResult.PASS : TestResult.FAIL);
                                                 var nextpla = QIPktData.qIMsgs.Find(x => x.iMsgInd > MppFod.Last().iMsgInd && x.msgType == MsgType.PLA);
                                                 if (nextpla != null)
                                                 {
@@ -399,7 +399,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             }
                             else
                             {
-                                TestStabilized.UpdateTestResult(TestResult.Failed);
+                                TestStabilized.UpdateTestResult(TestResult.FAIL);
                                 TestStabilized.UpdateTestDesc("Load ramp was not complete, verify setup and rerun");
                                 testobj.AddTest(TestStabilized);
                             }
@@ -407,14 +407,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                         }
                         else
                         {
-                            TestPRECT.UpdateTestResult(TestResult.Failed);
+                            TestPRECT.UpdateTestResult(TestResult.FAIL);
                             TestPRECT.UpdateTestDesc("Tester unable to send ECAP packet");
                             testobj.AddTest(TestPRECT);
                         }
                     }
                     else
                     {
-                        TestPRECT.UpdateTestResult(TestResult.Failed);
+                        TestPRECT.UpdateTestResult(TestResult.FAIL);
                         TestPRECT.UpdateTestDesc("BSUT failed to enter 360KHz Negotiation phase");
                         testobj.AddTest(TestPRECT);
                     }
@@ -422,7 +422,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                 }
                 else
                 {
-                    TestEstablish.UpdateTestResult(TestResult.Failed);
+                    TestEstablish.UpdateTestResult(TestResult.FAIL);
                     TestEstablish.UpdateTestDesc("BSUT failed to enter 360KHz Power transfer phase");
                     testobj.AddTest(TestEstablish);
                 }

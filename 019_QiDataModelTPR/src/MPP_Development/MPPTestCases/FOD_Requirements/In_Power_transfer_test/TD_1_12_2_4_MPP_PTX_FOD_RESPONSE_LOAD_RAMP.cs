@@ -146,7 +146,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                         AssersionMsg LoadRampEnd_450mA = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > msg_450mA_InitialLoad.dStartTime && x.msgType == MsgType.LoadRampEnd);
                         if (LoadRampEnd_450mA == null)
                         {
-                            QIVar.UpdateTestResult(TestResult.Incomplete);
+                            QIVar.UpdateTestResult(TestResult.INCOMPLETE);
                             QIVar.UpdateTestDesc($"Load ramp to 450mA failed, Verify setup and rerun");
                             testobj.AddTest(QIVar, true);
                             return false;
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                         AssersionMsg XCE_Ideal = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > LoadRampEnd_450mA.dStartTime && x.msgType == MsgType.XCE);
                         if (XCE_Ideal == null)
                         {
-                            QIVar.UpdateTestResult(TestResult.Incomplete);
+                            QIVar.UpdateTestResult(TestResult.INCOMPLETE);
                             QIVar.UpdateTestDesc($"Control not stabilized after Load ramp to 450mA, Verify setup and rerun");
                             testobj.AddTest(QIVar, true);
                             return false;
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             ObjComm.obj_MPPhelper.getMinAndMaxVoltageLimit(12, out LowerLimit, out HigherLimit);
                             if (vrect >= LowerLimit && vrect <= HigherLimit)
                             {
-                                QIVar.UpdateTestResult(TestResult.Pass);
+                                QIVar.UpdateTestResult(TestResult.PASS);
                                 QIVar.UpdateTestDesc($"Load ramp to 450mA, 12V is achieved, Measured Vrect voltage is {vrect.ToString("##.###")}V", -1);
                                 // The mapped window starts 8 ms before the packet start so the
                                 // marker covers the start of the packet in the trace.
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                     // up the packet that marks the end of the stable run; Prect1
                                     // is mapped from this packet.
                                     QIMsg PrectXCE1 = PTPhase.qIMsgs.Find(x => x.iMsgInd == isconsecutive);
-                                    XCEVar.UpdateTestResult(TestResult.Pass);
+                                    XCEVar.UpdateTestResult(TestResult.PASS);
                                     XCEVar.UpdateTestDesc($"Control stabilized", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(XCEVar, gotLastXCE.GlobalPktIndex, gotLastXCE.dStartTime, gotLastXCE.dStopTime);
                                     testobj.AddTest(XCEVar, true);
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             double vrect_550 = 0, iRect_550 = 0, prect2 = 0, vout_550 = 0, iout_550 = 0;
                                             ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(PrectXCE2.dStartTime, out vrect_550, out iRect_550, out prect2, out vout, out iout);
 
-                                            XCEVar_VerifyLoadRamp_L550mA.UpdateTestResult(TestResult.Pass);
+                                            XCEVar_VerifyLoadRamp_L550mA.UpdateTestResult(TestResult.PASS);
                                             XCEVar_VerifyLoadRamp_L550mA.UpdateTestDesc($"Control stabilized after Load ramp 550mA", -1);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(XCEVar_VerifyLoadRamp_L550mA, PrectXCE2.GlobalPktIndex, PrectXCE2.dStartTime, PrectXCE2.dStopTime);
                                             testobj.AddTest(XCEVar_VerifyLoadRamp_L550mA, true);
@@ -225,9 +225,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             // Strictly less than: equal powers, for example 5.40 W
                                             // and 5.40 W, count as Fail.
                                             if (prect1 < prect2)
-                                                Prect_Comparison.UpdateTestResult(TestResult.Pass);
+                                                Prect_Comparison.UpdateTestResult(TestResult.PASS);
                                             else
-                                                Prect_Comparison.UpdateTestResult(TestResult.Fail);
+                                                Prect_Comparison.UpdateTestResult(TestResult.FAIL);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Prect_Comparison, PrectXCE1.GlobalPktIndex, PrectXCE1.dStartTime - 0.008, PrectXCE2.dStartTime - 0.008);
                                             testobj.AddTest(Prect_Comparison, true);
 
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             AssersionMsg msg_50mA_InitialLoad = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > isconsecutive && x.msgCategory == MsgCategory.Load && x.eloadMode == EloadMode.INT && x.EloadValue == 50);
                                             if (msg_50mA_InitialLoad != null)
                                             {
-                                                LoadRamp_50mA.UpdateTestResult(TestResult.Pass);
+                                                LoadRamp_50mA.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(LoadRamp_50mA, msg_50mA_InitialLoad, $"LoadRamp configured to 50mA");
                                                 testobj.AddTest(LoadRamp_50mA, true);
 
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                         {
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Prect_CalcVar, getQIMsg_response, $" NAK response for PLA packet was found");
                                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Prect_CalcVar, pla.GlobalPktIndex, PrectXCE1.dStartTime, PrectXCE2.dStopTime);
-                                                            Prect_CalcVar.UpdateTestResult(TestResult.Fail);
+                                                            Prect_CalcVar.UpdateTestResult(TestResult.FAIL);
                                                             break;
                                                         }
                                                     }
@@ -284,19 +284,19 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                         // Incomplete.
                                                         if (Math.Abs((plagreaterthan1min.Last().dStopTime) - plagreaterthan1min.First().dStartTime) < 60)
                                                         {
-                                                            Monitorpla_min_1_after_PT.UpdateTestResult(TestResult.Incomplete);
+                                                            Monitorpla_min_1_after_PT.UpdateTestResult(TestResult.INCOMPLETE);
                                                             Monitorpla_min_1_after_PT.UpdateTestDesc($"TPR unable to monitor PLA packets for at least 1 minute after stabilizing.", -1);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Monitorpla_min_1_after_PT, plaAfterLoadRamp50mA.First().GlobalPktIndex, plaAfterLoadRamp50mA.First().dStartTime, plaAfterLoadRamp50mA.Last().dStopTime);
                                                         }
                                                         else
                                                         {
-                                                            Monitorpla_min_1_after_PT.UpdateTestResult(TestResult.Pass);
+                                                            Monitorpla_min_1_after_PT.UpdateTestResult(TestResult.PASS);
                                                             Monitorpla_min_1_after_PT.UpdateTestDesc($"TPR monitored after every PLA packets for at least 1 minute after stabilizing.", -1);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        Monitorpla_min_1_after_PT.UpdateTestResult(TestResult.Incomplete);
+                                                        Monitorpla_min_1_after_PT.UpdateTestResult(TestResult.INCOMPLETE);
                                                         Monitorpla_min_1_after_PT.UpdateTestDesc($"TPR unable to send PLA packets after load ramp.", -1);
                                                     }
                                                     testobj.AddTest(Monitorpla_min_1_after_PT, true);
@@ -304,15 +304,15 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 }
                                                 else
                                                 {
-                                                    Prect_CalcVar.UpdateTestResult(TestResult.Incomplete);
+                                                    Prect_CalcVar.UpdateTestResult(TestResult.INCOMPLETE);
                                                     Prect_CalcVar.UpdateTestDesc("No sufficient PLA packets sent", -1);
                                                 }
                                                 // Pass is set only when neither a NAK nor a lack of
                                                 // PLA packets was recorded above.
-                                                if (Prect_CalcVar.TestResult != TestResult.Fail && Prect_CalcVar.TestResult != TestResult.Incomplete)
+                                                if (Prect_CalcVar.TestResult != TestResult.FAIL && Prect_CalcVar.TestResult != TestResult.INCOMPLETE)
                                                 {
                                                     Prect_CalcVar.UpdateTestDesc("NAK response was not found for PLA packets", -1);
-                                                    Prect_CalcVar.UpdateTestResult(TestResult.Pass);
+                                                    Prect_CalcVar.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 testobj.AddTest(Prect_CalcVar, true);
 
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                     // The GPP shown as evidence is the first one that
                                                     // starts before the last PLA in the 50 mA window.
                                                     QIMsg gppFod = fod.qIMsgs.Find(x => x.msgType == MsgType.GPP && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null).dStartTime);
-                                                    AckVar.UpdateTestResult(TestResult.Fail);
+                                                    AckVar.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AckVar, gppFod, $"PTx removed power signal before Power Transfer stabilized");
                                                     testobj.AddTest(AckVar, true);
                                                 }
@@ -332,35 +332,35 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 {
                                                     // Pass means no FOD phase followed power transfer in
                                                     // the capture.
-                                                    AckVar.UpdateTestResult(TestResult.Pass);
+                                                    AckVar.UpdateTestResult(TestResult.PASS);
                                                     AckVar.UpdateTestDesc($"BSUT didn't removed power signal", -1);
                                                     testobj.AddTest(AckVar, true);
                                                 }
                                             }
                                             else
                                             {
-                                                LoadRamp_50mA.UpdateTestResult(TestResult.Incomplete);
+                                                LoadRamp_50mA.UpdateTestResult(TestResult.INCOMPLETE);
                                                 LoadRamp_50mA.UpdateTestDesc($" LoadRamp 50mA configuration was failed, Verify setup and rerun", -1);
                                                 testobj.AddTest(LoadRamp_50mA, true);
                                             }
                                         }
                                         else
                                         {
-                                            XCEVar_VerifyLoadRamp_L550mA.UpdateTestResult(TestResult.Incomplete);
+                                            XCEVar_VerifyLoadRamp_L550mA.UpdateTestResult(TestResult.INCOMPLETE);
                                             XCEVar_VerifyLoadRamp_L550mA.UpdateTestDesc($"Control is not stabilized", -1);
                                             testobj.AddTest(XCEVar_VerifyLoadRamp_L550mA, true);
                                         }
                                     }
                                     else
                                     {
-                                        LoadVar550mA.UpdateTestResult(TestResult.Incomplete);
+                                        LoadVar550mA.UpdateTestResult(TestResult.INCOMPLETE);
                                         LoadVar550mA.UpdateTestDesc($"Load Ramp 550mA configuration was failed, Verify setup and rerun", -1);
                                         testobj.AddTest(LoadVar550mA, true);
                                     }
                                 }
                                 else
                                 {
-                                    XCEVar.UpdateTestResult(TestResult.Incomplete);
+                                    XCEVar.UpdateTestResult(TestResult.INCOMPLETE);
                                     XCEVar.UpdateTestDesc($"Control is not stabilized, after Load ramp to 450ma and 12V", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(XCEVar, gotLastXCE.GlobalPktIndex, gotLastXCE.dStartTime, gotLastXCE.dStopTime);
                                     testobj.AddTest(XCEVar, true);
@@ -368,7 +368,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             }
                             else
                             {
-                                QIVar.UpdateTestResult(TestResult.Incomplete);
+                                QIVar.UpdateTestResult(TestResult.INCOMPLETE);
                                 QIVar.UpdateTestDesc($"Initial condition(12V) configuration was failed, Measured {vrect.ToString("##.###")}V, Verify setup and rerun", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QIVar, gotLastXCE.GlobalPktIndex, gotLastXCE.dStartTime - 0.008, gotLastXCE.dStartTime - 0.008);
                                 testobj.AddTest(QIVar, true);
@@ -376,21 +376,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                         }
                         else
                         {
-                            QIVar.UpdateTestResult(TestResult.Incomplete);
+                            QIVar.UpdateTestResult(TestResult.INCOMPLETE);
                             QIVar.UpdateTestDesc($"Tester unable to send XCE packets, Verify the setup and rerun", -1);
                             testobj.AddTest(QIVar, true);
                         }
                     }
                     else
                     {
-                        QIVar.UpdateTestResult(TestResult.Incomplete);
+                        QIVar.UpdateTestResult(TestResult.INCOMPLETE);
                         QIVar.UpdateTestDesc($"Initial condition(450mA) configuration was failed, Verify setup and rerun", -1);
                         testobj.AddTest(QIVar, true);
                     }
                 }
                 else
                 {
-                    ComVar.UpdateTestResult(TestResult.Incomplete);
+                    ComVar.UpdateTestResult(TestResult.INCOMPLETE);
                     ComVar.UpdateTestDesc($"BSUT failed to enter 360KHz Power Transfer Phase, Verify setup and rerun", -1);
                     testobj.AddTest(ComVar, true);
                 }
@@ -439,7 +439,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                         AssersionMsg LoadRampEnd_450mA = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > msg_450mA_InitialLoad.dStartTime && x.msgType == MsgType.LoadRampEnd);
                         if (LoadRampEnd_450mA == null)
                         {
-                            QIVar.UpdateTestResult(TestResult.Incomplete);
+                            QIVar.UpdateTestResult(TestResult.INCOMPLETE);
                             QIVar.UpdateTestDesc($"Load ramp to 450mA failed, Verify setup and rerun");
                             testobj.AddTest(QIVar, true);
                             return false;
@@ -447,7 +447,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                         AssersionMsg XCE_Ideal = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > LoadRampEnd_450mA.dStartTime && x.msgType == MsgType.XCE);
                         if (XCE_Ideal == null)
                         {
-                            QIVar.UpdateTestResult(TestResult.Incomplete);
+                            QIVar.UpdateTestResult(TestResult.INCOMPLETE);
                             QIVar.UpdateTestDesc($"Control not stabilized after Load ramp to 450mA, Verify setup and rerun");
                             testobj.AddTest(QIVar, true);
                             return false;
@@ -466,7 +466,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             ObjComm.obj_MPPhelper.getMinAndMaxVoltageLimit(12, out LowerLimit, out HigherLimit);
                             if (vrect >= LowerLimit && vrect <= HigherLimit)
                             {
-                                QIVar.UpdateTestResult(TestResult.Pass);
+                                QIVar.UpdateTestResult(TestResult.PASS);
                                 QIVar.UpdateTestDesc($"Load ramp to 450mA, 12V is achieved, Measured Vrect voltage is {vrect.ToString("##.###")}V", -1);
                                 // The mapped window starts 8 ms before the packet start so the
                                 // marker covers the start of the packet in the trace.
@@ -484,7 +484,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                     // up the packet that ends the stable run; the Prect1 PLA is
                                     // searched after it.
                                     QIMsg PrectXCE1 = PTPhase.qIMsgs.Find(x => x.iMsgInd == isconsecutive);
-                                    XCEVar.UpdateTestResult(TestResult.Pass);
+                                    XCEVar.UpdateTestResult(TestResult.PASS);
                                     XCEVar.UpdateTestDesc($"Control stabilized", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(XCEVar, PrectXCE1.GlobalPktIndex, PrectXCE1.dStartTime, PrectXCE1.dStopTime);
                                     testobj.AddTest(XCEVar, true);
@@ -503,7 +503,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             double vrect_550 = 0, iRect_550 = 0, prect2 = 0, vout_550 = 0, iout_550 = 0;
                                             ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(PrectXCE2.dStartTime, out vrect_550, out iRect_550, out prect2, out vout, out iout);
 
-                                            XCEVar_VerifyLoadRamp_L550mA.UpdateTestResult(TestResult.Pass);
+                                            XCEVar_VerifyLoadRamp_L550mA.UpdateTestResult(TestResult.PASS);
                                             XCEVar_VerifyLoadRamp_L550mA.UpdateTestDesc($"Control stabilized after Load ramp 550mA", -1);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(XCEVar_VerifyLoadRamp_L550mA, PrectXCE2.GlobalPktIndex, PrectXCE2.dStartTime, PrectXCE2.dStopTime);
                                             testobj.AddTest(XCEVar_VerifyLoadRamp_L550mA, true);
@@ -517,7 +517,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 prect = PLAPrect1.iMsgElements.GetMsgElement(MsgDecodedEnum.RectifiedPowerValue).DecodedVal;
                                             else
                                             {
-                                                Prect_Comparison.UpdateTestResult(TestResult.Incomplete);
+                                                Prect_Comparison.UpdateTestResult(TestResult.INCOMPLETE);
                                                 Prect_Comparison.UpdateTestDesc($"Tester unable to send PLA packet after applying 450mA", -1);
                                             }
                                                 
@@ -528,7 +528,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 prect2 = PLAPrect2.iMsgElements.GetMsgElement(MsgDecodedEnum.RectifiedPowerValue).DecodedVal;
                                             else
                                             {
-                                                Prect_Comparison.UpdateTestResult(TestResult.Incomplete);
+                                                Prect_Comparison.UpdateTestResult(TestResult.INCOMPLETE);
                                                 Prect_Comparison.UpdateTestDesc($"Tester unable to send PLA packet after applying 550mA", -1);
                                             }
 
@@ -540,9 +540,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             // Strictly less than: equal reported powers count as
                                             // Fail.
                                             if (prect < prect2)
-                                                Prect_Comparison.UpdateTestResult(TestResult.Pass);
+                                                Prect_Comparison.UpdateTestResult(TestResult.PASS);
                                             else
-                                                Prect_Comparison.UpdateTestResult(TestResult.Fail);
+                                                Prect_Comparison.UpdateTestResult(TestResult.FAIL);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Prect_Comparison, PrectXCE1.GlobalPktIndex, PrectXCE1.dStartTime-0.008, PrectXCE2.dStartTime-0.008);
                                             testobj.AddTest(Prect_Comparison, true);
 
@@ -552,7 +552,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             AssersionMsg msg_50mA_InitialLoad = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > isconsecutive && x.msgCategory == MsgCategory.Load && x.eloadMode == EloadMode.INT && x.EloadValue == 50);
                                             if (msg_50mA_InitialLoad != null)
                                             {
-                                                LoadRamp_50mA.UpdateTestResult(TestResult.Pass);
+                                                LoadRamp_50mA.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(LoadRamp_50mA, msg_50mA_InitialLoad, $"LoadRamp configured to 50mA");
                                                 testobj.AddTest(LoadRamp_50mA, true);
 
@@ -573,7 +573,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                         {
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Prect_CalcVar, getQIMsg_response, $" NAK response for PLA packet was found");
                                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Prect_CalcVar, pla.GlobalPktIndex, PrectXCE1.dStartTime,PrectXCE2.dStopTime);
-                                                            Prect_CalcVar.UpdateTestResult(TestResult.Fail);
+                                                            Prect_CalcVar.UpdateTestResult(TestResult.FAIL);
                                                             break;
                                                         }
                                                     }
@@ -590,19 +590,19 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                         // s is 58.5 s, which is Incomplete.
                                                         if (Math.Abs((plagreaterthan1min.Last().dStopTime) - plagreaterthan1min.First().dStartTime) < 60)
                                                         {
-                                                            Monitorpla_min_1_after_PT.UpdateTestResult(TestResult.Incomplete);
+                                                            Monitorpla_min_1_after_PT.UpdateTestResult(TestResult.INCOMPLETE);
                                                             Monitorpla_min_1_after_PT.UpdateTestDesc($"TPR unable to monitor PLA packets for at least 1 minute.", -1);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Monitorpla_min_1_after_PT, plaAfterLoadRamp50mA.First().GlobalPktIndex, plaAfterLoadRamp50mA.First().dStartTime, plaAfterLoadRamp50mA.Last().dStopTime);
                                                         }
                                                         else
                                                         {
-                                                            Monitorpla_min_1_after_PT.UpdateTestResult(TestResult.Pass);
+                                                            Monitorpla_min_1_after_PT.UpdateTestResult(TestResult.PASS);
                                                             Monitorpla_min_1_after_PT.UpdateTestDesc($"TPR monitored after every PLA packets for at least 1 minute after stabilizing.", -1);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        Monitorpla_min_1_after_PT.UpdateTestResult(TestResult.Incomplete);
+                                                        Monitorpla_min_1_after_PT.UpdateTestResult(TestResult.INCOMPLETE);
                                                         Monitorpla_min_1_after_PT.UpdateTestDesc($"TPR unable to send PLA packets after load ramp.", -1);
                                                     }
                                                     testobj.AddTest(Monitorpla_min_1_after_PT, true);
@@ -610,15 +610,15 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 }
                                                 else
                                                 {
-                                                    Prect_CalcVar.UpdateTestResult(TestResult.Incomplete);
+                                                    Prect_CalcVar.UpdateTestResult(TestResult.INCOMPLETE);
                                                     Prect_CalcVar.UpdateTestDesc("No sufficient PLA packets sent", -1);
                                                 }
                                                 // Pass is set only when neither a NAK nor a lack of
                                                 // PLA packets was recorded above.
-                                                if (Prect_CalcVar.TestResult != TestResult.Fail && Prect_CalcVar.TestResult != TestResult.Incomplete)
+                                                if (Prect_CalcVar.TestResult != TestResult.FAIL && Prect_CalcVar.TestResult != TestResult.INCOMPLETE)
                                                 {
                                                     Prect_CalcVar.UpdateTestDesc("NAK response was not found for PLA packets", -1);
-                                                    Prect_CalcVar.UpdateTestResult(TestResult.Pass);
+                                                    Prect_CalcVar.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 testobj.AddTest(Prect_CalcVar, true);
 
@@ -630,41 +630,41 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                     // The GPP shown as evidence is the first one that
                                                     // starts before the last PLA in the 50 mA window.
                                                     QIMsg gppFod = fod.qIMsgs.Find(x => x.msgType == MsgType.GPP && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null).dStartTime);
-                                                    AckVar.UpdateTestResult(TestResult.Fail);
+                                                    AckVar.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AckVar, gppFod, $"PTx removed power signal before Power Transfer stabilized");
                                                     testobj.AddTest(AckVar, true);
                                                 }
                                                 else
                                                 {
-                                                    AckVar.UpdateTestResult(TestResult.Pass);
+                                                    AckVar.UpdateTestResult(TestResult.PASS);
                                                     AckVar.UpdateTestDesc($"BSUT didn't removed power signal", -1);
                                                     testobj.AddTest(AckVar, true);
                                                 }
                                             }
                                             else
                                             {
-                                                LoadRamp_50mA.UpdateTestResult(TestResult.Incomplete);
+                                                LoadRamp_50mA.UpdateTestResult(TestResult.INCOMPLETE);
                                                 LoadRamp_50mA.UpdateTestDesc($" LoadRamp 50mA configuration was failed, Verify setup and rerun", -1);
                                                 testobj.AddTest(LoadRamp_50mA, true);
                                             }
                                         }
                                         else
                                         {
-                                            XCEVar_VerifyLoadRamp_L550mA.UpdateTestResult(TestResult.Incomplete);
+                                            XCEVar_VerifyLoadRamp_L550mA.UpdateTestResult(TestResult.INCOMPLETE);
                                             XCEVar_VerifyLoadRamp_L550mA.UpdateTestDesc($"Control is not stabilized, After applying 550mA", -1);
                                             testobj.AddTest(XCEVar_VerifyLoadRamp_L550mA, true);
                                         }
                                     }
                                     else
                                     {
-                                        LoadVar550mA.UpdateTestResult(TestResult.Incomplete);
+                                        LoadVar550mA.UpdateTestResult(TestResult.INCOMPLETE);
                                         LoadVar550mA.UpdateTestDesc($"Load Ramp 550mA configuration was failed, Verify setup and rerun", -1);
                                         testobj.AddTest(LoadVar550mA, true);
                                     }
                                 }
                                 else
                                 {
-                                    XCEVar.UpdateTestResult(TestResult.Incomplete);
+                                    XCEVar.UpdateTestResult(TestResult.INCOMPLETE);
                                     XCEVar.UpdateTestDesc($"Control is not stabilized, after Load ramp to 450ma and 12V", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(XCEVar, gotLastXCE.GlobalPktIndex, gotLastXCE.dStartTime, gotLastXCE.dStopTime);
                                     testobj.AddTest(XCEVar, true);
@@ -672,7 +672,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             }
                             else
                             {
-                                QIVar.UpdateTestResult(TestResult.Incomplete);
+                                QIVar.UpdateTestResult(TestResult.INCOMPLETE);
                                 QIVar.UpdateTestDesc($"Initial condition(12V) configuration was failed, Measured {vrect.ToString("##.###")}V, Verify setup and rerun", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QIVar, gotLastXCE.GlobalPktIndex, gotLastXCE.dStartTime - 0.008, gotLastXCE.dStartTime - 0.008);
                                 testobj.AddTest(QIVar, true);
@@ -680,21 +680,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                         }
                         else
                         {
-                            QIVar.UpdateTestResult(TestResult.Incomplete);
+                            QIVar.UpdateTestResult(TestResult.INCOMPLETE);
                             QIVar.UpdateTestDesc($"Tester unable to send XCE packets, Verify the setup and rerun", -1);
                             testobj.AddTest(QIVar, true);
                         }
                     }
                     else
                     {
-                        QIVar.UpdateTestResult(TestResult.Incomplete);
+                        QIVar.UpdateTestResult(TestResult.INCOMPLETE);
                         QIVar.UpdateTestDesc($"Initial condition(450mA) configuration was failed, Verify setup and rerun", -1);
                         testobj.AddTest(QIVar, true);
                     }
                 }
                 else
                 {
-                    ComVar.UpdateTestResult(TestResult.Incomplete);
+                    ComVar.UpdateTestResult(TestResult.INCOMPLETE);
                     ComVar.UpdateTestDesc($"BSUT failed to enter 360KHz Power Transfer Phase, Verify setup and rerun", -1);
                     testobj.AddTest(ComVar, true);
                 }

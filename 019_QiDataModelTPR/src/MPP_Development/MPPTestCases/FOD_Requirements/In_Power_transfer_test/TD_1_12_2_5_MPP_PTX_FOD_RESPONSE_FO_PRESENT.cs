@@ -77,7 +77,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                 m_ObjComm.waitforvalidMsgs1_10_2_4(10, 300, testCase, m_ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Remembered so that validation does not overwrite an inconclusive result from
                 // message capture.
-                if (testCase.TestResultObject.TestResult == TestResult.testInconclusive)
+                if (testCase.TestResultObject.TestResult == TestResult.INCONCLUSIVE)
                     Is_testInconclusive_exec = true;
                 // Only one helper is ever added per run. Validation reads index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.MPP_PLA, PTx_360));
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                     ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
             }
             else {
-                testCase.TestResultObject.UpdateTestResult(TestResult.testInconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 var XCE_Ideal = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > msgLoad_rampEnd.dStartTime && x.msgType == MsgType.ASSERTION_80MS);
                                 if (XCE_Ideal == null)
                                 {
-                                    TR_MaxPower_Ramp.UpdateTestResult(TestResult.testInconclusive);
+                                    TR_MaxPower_Ramp.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     TR_MaxPower_Ramp.UpdateTestDesc("Control not stabilized after Load ramp, Verify setup and rerun");
                                     testobj.AddTest(TR_MaxPower_Ramp);
                                     return false;
@@ -170,13 +170,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 V_rect = Math.Round(V_rect, 3);
                                 if (V_rect > 0)
                                 {
-                                    TR_MaxPower_Ramp.UpdateTestResult(TestResult.Pass);
+                                    TR_MaxPower_Ramp.UpdateTestResult(TestResult.PASS);
                                     // The reported time is 8 ms before the ECAP start.
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_MaxPower_Ramp, pwr_msg.GlobalPktIndex, Vprect_est, Vprect_est + Vprect_end, "Measured Vrect is " + V_rect.ToString("##.###") + "V at " + StaticHelpers.FormatTime(pwr_msg.dStartTime - 0.008, Units.mSec));
                                 }
                                 else
                                 {
-                                    TR_MaxPower_Ramp.UpdateTestResult(TestResult.testInconclusive);
+                                    TR_MaxPower_Ramp.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_MaxPower_Ramp, pwr_msg.GlobalPktIndex, Vprect_est, Vprect_est + Vprect_end, "Measured Vrect is " + V_rect.ToString("##.###")+ "V at "+StaticHelpers.FormatTime(pwr_msg.dStartTime-0.008, Units.mSec));
                                 }
                                 testobj.AddTest(TR_MaxPower_Ramp);
@@ -229,14 +229,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                     // re-measured. The result is therefore mapped to the
                                                     // first failing packet and added to testobj only
                                                     // once.
-                                                    if (TR_PTX_THROTTLE_OCU.TestResult != TestResult.Fail) {
+                                                    if (TR_PTX_THROTTLE_OCU.TestResult != TestResult.FAIL) {
                                                         // A drop of 1 V or more fails throttling. For
                                                         // example, 12.400 V before and 11.300 V after gives
                                                         // a 1.1 V drop, which fails. A rise gives a negative
                                                         // difference and never fails.
                                                         if (PDF_Before - PDF_After >= 1)
                                                         {
-                                                            TR_PTX_THROTTLE_OCU.UpdateTestResult(TestResult.Fail);
+                                                            TR_PTX_THROTTLE_OCU.UpdateTestResult(TestResult.FAIL);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_PTX_THROTTLE_OCU, Response_For_RFO.GlobalPktIndex, PTharwr[i].dStopTime + 0.024, PTharwr[i].dStopTime + 0.047, "Measured Vrectdrop is " + Math.Abs(PDF_Before - PDF_After).ToString("##.###") + "V, Limit : Vrect drop < 1V");
                                                             testobj.AddTest(TR_PTX_THROTTLE_OCU);
                                                         }
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
 
                                                     double timegap = Math.Abs(RFO_pkt_after_pina.dStopTime - PTharwr[i].dStopTime);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_NAK_VSAFE, Response_For_RFO, "New safe power reached at " + StaticHelpers.FormatTime(Response_For_RFO.dStartTime, Units.uSec));
-                                                    TR_NAK_VSAFE.UpdateTestResult(TestResult.Pass);
+                                                    TR_NAK_VSAFE.UpdateTestResult(TestResult.PASS);
                                                     testobj.AddTest(TR_NAK_VSAFE);
                                                     // Stops at the first EPT after a NAK. Later RPP
                                                     // packets are not examined for throttling.
@@ -274,19 +274,19 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             if (!IsEPT)
                                             {
                                                 TR_NAK_VSAFE.UpdateTestDesc("New safe power was not reached after NAK response");
-                                                TR_NAK_VSAFE.UpdateTestResult(TestResult.Fail);
+                                                TR_NAK_VSAFE.UpdateTestResult(TestResult.FAIL);
                                                 testobj.AddTest(TR_NAK_VSAFE);
                                             }
-                                            if (TR_PTX_THROTTLE_OCU.TestResult != TestResult.Fail)
+                                            if (TR_PTX_THROTTLE_OCU.TestResult != TestResult.FAIL)
                                             {
-                                                TR_PTX_THROTTLE_OCU.UpdateTestResult(TestResult.Pass);
+                                                TR_PTX_THROTTLE_OCU.UpdateTestResult(TestResult.PASS);
                                                 TR_PTX_THROTTLE_OCU.UpdateTestDesc("During PTx power throttling, maximum TPR Vrect drop always < 1V");
                                                 testobj.AddTest(TR_PTX_THROTTLE_OCU);
                                             }
                                         }
                                         else
                                         {
-                                            TR_RFO_Detection.UpdateTestResult(TestResult.Fail);
+                                            TR_RFO_Detection.UpdateTestResult(TestResult.FAIL);
                                             TR_RFO_Detection.UpdateTestDesc("BSUT failed to detect RFO(NAK not observed after RFO insertion)");
                                             testobj.AddTest(TR_RFO_Detection);
                                         }
@@ -302,50 +302,50 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                         // ending at 17.5 s gives 7.5 s, within the limit.
                                         if((PTharwr[0].dStopTime+8)>= NAK2.dStopTime)
                                         {
-                                            TR_PTx_Disconnect.UpdateTestResult(TestResult.Pass);
+                                            TR_PTx_Disconnect.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_PTx_Disconnect, NAK2.GlobalPktIndex, PTharwr[0].dStopTime, NAK2.dStopTime, "BSUT took " + StaticHelpers.FormatTime(tiemegap, Units.mSec) + " to Shutdown after Inserting RFO, Limit: 8Sec");
                                         }
                                         else
                                         {
-                                            TR_PTx_Disconnect.UpdateTestResult(TestResult.Fail);
+                                            TR_PTx_Disconnect.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TR_PTx_Disconnect, NAK2.GlobalPktIndex, PTharwr[0].dStopTime, NAK2.dStopTime, "BSUT took "+ StaticHelpers.FormatTime(tiemegap, Units.mSec) + " to Shutdown after Inserting RFO, Limit: 8Sec");
                                         }
 
-                                        TR_PTx_Disconnect.UpdateTestResult(TestResult.Fail);
+                                        TR_PTx_Disconnect.UpdateTestResult(TestResult.FAIL);
                                         TR_PTx_Disconnect.UpdateTestDesc("BSUT disconnects power delivery after RFO Insertion, verify setup and rerun ");
                                         testobj.AddTest(TR_PTx_Disconnect);
                                     }
                                 }
                                 else
                                 {
-                                    TR_RFO_Detection.UpdateTestResult(TestResult.testInconclusive);
+                                    TR_RFO_Detection.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     TR_RFO_Detection.UpdateTestDesc("BSUT detached before sending PLA packets.");
                                     testobj.AddTest(TR_RFO_Detection);
                                 }
                             }
                             else
                             {
-                                TR_MaxPower_Ramp.UpdateTestResult(TestResult.testInconclusive);
+                                TR_MaxPower_Ramp.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 TR_MaxPower_Ramp.UpdateTestDesc("Tester unable to ramp upto Target Load, verify setup and rerun");
                                 testobj.AddTest(TR_MaxPower_Ramp);
                             }
                         }
                         else { 
-                            TR_MaxPower_Ramp.UpdateTestResult(TestResult.testInconclusive);
+                            TR_MaxPower_Ramp.UpdateTestResult(TestResult.INCONCLUSIVE);
                             TR_MaxPower_Ramp.UpdateTestDesc("Tester unable to send ECAP packet");
                             testobj.AddTest(TR_MaxPower_Ramp);
                         }
                     }
                     else
                     {
-                        TR_MaxPower_Ramp.UpdateTestResult(TestResult.testInconclusive);
+                        TR_MaxPower_Ramp.UpdateTestResult(TestResult.INCONCLUSIVE);
                         TR_MaxPower_Ramp.UpdateTestDesc("BSUT failed to enter 360KHz Negotiation phase");
                         testobj.AddTest(TR_MaxPower_Ramp);
                     }
                 }
                 else
                 {
-                    TR_ESTABLISH_COMMUNICATION.UpdateTestResult(TestResult.testInconclusive);
+                    TR_ESTABLISH_COMMUNICATION.UpdateTestResult(TestResult.INCONCLUSIVE);
                     TR_ESTABLISH_COMMUNICATION.UpdateTestDesc("BSUT failed to enter 360KHz Power Transfer Phase, verify setup and rerun");
                     testobj.AddTest(TR_ESTABLISH_COMMUNICATION);
                 }

@@ -95,7 +95,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
 
 
                 //get message from canvas
-                if (testCase.TestResultObject.TestResult == TestResult.Inconclusive)
+                if (testCase.TestResultObject.TestResult == TestResult.INCONCLUSIVE)
                     Is_testInconclusive_exec = true;
 
                 // Only the first helper is validated, so one capture per run is expected.
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 AssersionMsg XCE_Ideal = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > msgLoad_rampEnd.dStartTime && x.msgType == MsgType.Controlled_Stable_reached );
                                 if (XCE_Ideal == null)
                                 {
-                                    LimitCheck2.UpdateTestResult(TestResult.Inconclusive);
+                                    LimitCheck2.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     LimitCheck2.UpdateTestDesc("Control not stabilized after Load ramp, Verify setup and rerun", -1);
                                     testobj.AddTest(LimitCheck2);
                                     return false;
@@ -201,14 +201,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 // reported as a PTx failure.
                                 if (Avgvrect >= lowerlimit && Avgvrect <= upperlimit)
                                 {
-                                    LimitCheck2.UpdateTestResult(TestResult.Pass);
+                                    LimitCheck2.UpdateTestResult(TestResult.PASS);
                                     // The reported time is 8 ms before the reference packet
                                     // starts.
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(LimitCheck2, msgafterloadRamp.GlobalPktIndex, time, time + hyst, "Measured Vrect is " + Avgvrect.ToString("##.###") + "V at " + StaticHelpers.FormatTime(msgafterloadRamp.dStartTime - 0.008));
                                 }
                                 else
                                 {
-                                    LimitCheck2.UpdateTestResult(TestResult.Inconclusive);
+                                    LimitCheck2.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(LimitCheck2, msgafterloadRamp.GlobalPktIndex, time, time + hyst, "Measured Vrect is " + Avgvrect.ToString("##.###") + "V at " + StaticHelpers.FormatTime(msgafterloadRamp.dStartTime - 0.008));
                                 }
                                 testobj.AddTest(LimitCheck2);
@@ -256,13 +256,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                     // Once throttling has failed it stays failed and is
                                                     // added only once; later NAKs are not checked
                                                     // against it.
-                                                    if (LimitCheck4.TestResult != TestResult.Fail)
+                                                    if (LimitCheck4.TestResult != TestResult.FAIL)
                                                     {
                                                         // Only a drop of 1 V or more fails; a rise in Vrect
                                                         // gives a negative difference and never fails here.
                                                         if (Vrect_bb - Vrect_measure >= 1)
                                                         {
-                                                            LimitCheck4.UpdateTestResult(TestResult.Fail);
+                                                            LimitCheck4.UpdateTestResult(TestResult.FAIL);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(LimitCheck4, NAKresponse.GlobalPktIndex, NAKMsg[nakcount].dStopTime + 0.024, NAKMsg[nakcount].dStopTime + 0.047, "Measured Vrectdrop is " + Math.Abs(Vrect_bb - Vrect_measure).ToString("##.###") + "V, Limit : Vrect drop < 1V");
                                                             testobj.AddTest(LimitCheck4);
                                                         }
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
 
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(vSafeTestResult, NAKresponse, "New safe power reached at " + StaticHelpers.FormatTime(NAKresponse.dStartTime, Units.Seconds));
 
-                                                    vSafeTestResult.UpdateTestResult(TestResult.Pass);
+                                                    vSafeTestResult.UpdateTestResult(TestResult.PASS);
                                                     testobj.AddTest(vSafeTestResult);
                                                     // The first accepted safe-power response ends the
                                                     // scan, so later NAKs are not checked for Vrect
@@ -294,20 +294,20 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             if (!isNewsafevrectReached)
                                             {
                                                 vSafeTestResult.UpdateTestDesc("New safe power was not reached after NAK response");
-                                                vSafeTestResult.UpdateTestResult(TestResult.Fail);
+                                                vSafeTestResult.UpdateTestResult(TestResult.FAIL);
                                                 testobj.AddTest(vSafeTestResult);
                                             }
 
-                                            if (LimitCheck4.TestResult != TestResult.Fail)
+                                            if (LimitCheck4.TestResult != TestResult.FAIL)
                                             {
-                                                LimitCheck4.UpdateTestResult(TestResult.Pass);
+                                                LimitCheck4.UpdateTestResult(TestResult.PASS);
                                                 LimitCheck4.UpdateTestDesc("During PTx power throttling, maximum TPR Vrect drop always < 1V");
                                                 testobj.AddTest(LimitCheck4);
                                             }
                                         }
                                         else
                                         {
-                                            plaPacketTestResult.UpdateTestResult(TestResult.Fail);
+                                            plaPacketTestResult.UpdateTestResult(TestResult.FAIL);
                                             plaPacketTestResult.UpdateTestDesc("BSUT failed to detect RFO(NAK not observed after RFO insertion)");
                                             testobj.AddTest(plaPacketTestResult);
                                         }
@@ -325,51 +325,51 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                         // acknowledgement ends at 27.5 s, 7.5 s elapsed, pass.
                                         if (NAKMsg[0].dStopTime + 8 >= FO_RenegComplete.dStopTime)
                                         {
-                                            LimitCheck3.UpdateTestResult(TestResult.Pass);
+                                            LimitCheck3.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(LimitCheck3, FO_RenegComplete.GlobalPktIndex, NAKMsg[0].dStopTime, FO_RenegComplete.dStopTime, "BSUT took " + StaticHelpers.FormatTime(difference_time) + " to Shutdown after Inserting RFO, Limit: 8Sec");
                                         }
                                         else
                                         {
-                                            LimitCheck3.UpdateTestResult(TestResult.Fail);
+                                            LimitCheck3.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(LimitCheck3, FO_RenegComplete.GlobalPktIndex, NAKMsg[0].dStopTime, FO_RenegComplete.dStopTime, "BSUT took " + StaticHelpers.FormatTime(difference_time) + " to Shutdown after Inserting RFO, Limit: 8Sec" );
 
                                         }
-                                        LimitCheck3.UpdateTestResult(TestResult.Fail);
+                                        LimitCheck3.UpdateTestResult(TestResult.FAIL);
                                         LimitCheck3.UpdateTestDesc("BSUT disconnects power delivery after RFO Insertion, verify setup and rerun ");
                                         testobj.AddTest(LimitCheck3);
                                     }
                                 }
                                 else
                                 {
-                                    plaPacketTestResult.UpdateTestResult(TestResult.Inconclusive);
+                                    plaPacketTestResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     plaPacketTestResult.UpdateTestDesc("BSUT detached before sending PLA packets.");
                                     testobj.AddTest(plaPacketTestResult);
                                 }
                             }
                             else
                             {
-                                LimitCheck2.UpdateTestResult(TestResult.Inconclusive);
+                                LimitCheck2.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 LimitCheck2.UpdateTestDesc("Tester unable to ramp upto Target Load, verify setup and rerun");
                                 testobj.AddTest(LimitCheck2);
                             }
                         }
                         else
                         {
-                            LimitCheck2.UpdateTestResult(TestResult.Inconclusive);
+                            LimitCheck2.UpdateTestResult(TestResult.INCONCLUSIVE);
                             LimitCheck2.UpdateTestDesc("Tester unable to send ECAP packet");
                             testobj.AddTest(LimitCheck2);
                         }
                     }
                     else
                     {
-                        LimitCheck2.UpdateTestResult(TestResult.Inconclusive);
+                        LimitCheck2.UpdateTestResult(TestResult.INCONCLUSIVE);
                         LimitCheck2.UpdateTestDesc("BSUT failed to enter 360KHz Negotiation phase");
                         testobj.AddTest(LimitCheck2);
                     }
                 }
                 else
                 {
-                    LimitCheck1.UpdateTestResult(TestResult.Inconclusive);
+                    LimitCheck1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     LimitCheck1.UpdateTestDesc("BSUT failed to enter 360KHz Power Transfer Phase, verify setup and rerun");
                     testobj.AddTest(LimitCheck1);
                 }

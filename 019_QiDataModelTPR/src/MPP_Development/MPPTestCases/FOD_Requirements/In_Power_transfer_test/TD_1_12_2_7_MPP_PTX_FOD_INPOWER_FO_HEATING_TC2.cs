@@ -165,7 +165,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                     // passed on for the popups inside the wait.
                                                     ObjComm.waitforvalid_TD_MPP_PTX_FOD_INPOWER_FO_HEATING(testCase.TestResultObject, limit, 10, ObjComm.QITimingParameters._30_MinutesDelay 
                                                         + ObjComm.QITimingParameters._30SecondsDelay, (string[])resp, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                                                    if (testCase.TestResultObject.TestResult == TestResult.Inconclusive)
+                                                    if (testCase.TestResultObject.TestResult == TestResult.INCONCLUSIVE)
                                                         Is_testInconclusive_exec = true; 
                                                     FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
                                                     // Only this path adds validation data, so
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                     "", "", System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Asterisk, System.Windows.Forms.MessageBoxDefaultButton.Button1);
                                     if (ambientTempcheckResult.ResponseButton == ResponseButton.Cancel)
                                     {
-                                        testCase.TestResultObject.TestResult = TestResult.Inconclusive;
+                                        testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                                         testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/RFO temperatures are not in the limits (20-25°C).");
                                         Is_testInconclusive_exec = true;
                                         // Leaves the temperature loop without starting the test,
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         Is_testInconclusive_exec = true;
                     }
@@ -231,13 +231,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                     // inconclusive rather than failed.
                     if (qIvalidationhelpers[0].FWassersionMsgs.Find(x => x.testStatus == TestStatus.Testcaseenter) == null)
                     {
-                        testCase.TestResultObject.TestResult = TestResult.Inconclusive;
+                        testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                         testCase.TestResultObject.UpdateTestDesc("TPR unable to start the Test");
                         Is_testInconclusive_exec = true;
                     }
                     else
                     {
-                        testCase.TestResultObject.TestResult = TestResult.Failed;
+                        testCase.TestResultObject.TestResult = TestResult.FAIL;
                         testCase.TestResultObject.UpdateTestDesc("Digital Ping Retries Exceeded");
                     }
                     
@@ -277,7 +277,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                 QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.PHASE_TYPE_POWER_TRANSFER_360_KHZ, MsgType.eMsgControlCommandEnd);
                 if (qIPhase_PT_360 != null)
                 {
-                    qiTestResult_Testcase.UpdateTestResult(TestResult.Pass);
+                    qiTestResult_Testcase.UpdateTestResult(TestResult.PASS);
                     qiTestResult_Testcase.UpdateTestDesc("BSUT entered Power Transfer phase");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestResult_Testcase, qIPhase_PT_360.qIMsgs.First().GlobalPktIndex, qIPhase_PT_360.qIMsgs.First().dStartTime, qIPhase_PT_360.qIMsgs.First().dStartTime);
                     testobj.AddTest(qiTestResult_Testcase);
@@ -289,7 +289,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                     List<AssersionMsg> MppFod1 = QIPktData.FWassersionMsgs.FindAll(x => (((x.iMsgInd) > qIPhase_PT_360.qIMsgs.First().iMsgInd)) && (((int)x.msgType == 4097)));
                     if (MppFod1.Count > 0)
                     {
-                        Qioffsetvalue.UpdateTestResult(MppFod1.First().offsetApplied == offset ? TestResult.Pass : TestResult.Failed);
+                        Qioffsetvalue.UpdateTestResult(MppFod1.First().offsetApplied == offset ? TestResult.PASS : TestResult.FAIL);
                         Qioffsetvalue.UpdateTestDesc(string.Format("TPR sent PLA Received power {0}mw offset, Expected offset {1}mw",
                             MppFod1[0].offsetApplied, offset));
                         // The first packet after the offset message is used to place the offset
@@ -300,14 +300,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                     }
                     else
                     {
-                        Qioffsetvalue.UpdateTestResult(TestResult.Inconclusive);
+                        Qioffsetvalue.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Qioffsetvalue.UpdateTestDesc("Offset was not applied, verify setup and rerun");
                     }
                     testobj.AddTest(Qioffsetvalue);
                     // Peak captured while EnableTempMaxValue was on, compared inclusively: with
                     // position 4, 90.0°C passes and 90.1°C fails.
                     double val = FWAppObj.FWHost.RTDataManager.MaxTemperatureValue;
-                    qisubmaxtemp.UpdateTestResult(val <= limit ? TestResult.Pass : TestResult.Failed);
+                    qisubmaxtemp.UpdateTestResult(val <= limit ? TestResult.PASS : TestResult.FAIL);
                     double time = FWAppObj.FWHost.RTDataManager.GetTimeForTicks(FWAppObj.FWHost.RTDataManager.MaxTemperatureValueTimeStamp);
                     qisubmaxtemp.UpdateTestDesc(string.Format("Measured temperature is {0}°c at {1}, Maximum Limit of RFO_{2} is {3}°c", val, StaticHelpers.FormatTime(time, Units.Seconds), rfo[0], limit));
                     ModuleHelperTPR.Map_TestResult_Timing(qisubmaxtemp, time, time);
@@ -315,7 +315,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                 }
                 else
                 {
-                    qiTestResult_Testcase.UpdateTestResult(TestResult.Inconclusive);
+                    qiTestResult_Testcase.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qiTestResult_Testcase.UpdateTestDesc("BSUT failed to enter Power transfer phase in 360khz, verify setup and rerun");
                     testobj.AddTest(qiTestResult_Testcase);
                 }

@@ -122,7 +122,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 isconsecutive = ObjComm.obj_MPPhelper.IsconsecutiveXCE(subtest5, xceat450mA, Constant.XCE_MSG_INTERVAL, Constant.CONSECUTIVE_TIMES);
                                 if (isconsecutive > 0)
                                 {
-                                    subtest5.UpdateTestResult(TestResult.Passed);
+                                    subtest5.UpdateTestResult(TestResult.PASS);
                                     testobj.AddTest(subtest5);
                                     // The threshold is the value returned by IsconsecutiveXCE, not
                                     // a message's iMsgInd, so the 50 mA search starts wherever
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                     AssersionMsg msg_50mA_InitialLoad = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > isconsecutive && x.msgCategory == MsgCategory.eLOAD && x.eloadMode == EloadMode.eMA && x.EloadValue == 50);
                                     if (msg_50mA_InitialLoad != null)
                                     {
-                                        subtest3.UpdateTestResult(TestResult.Passed);
+                                        subtest3.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest3, msg_50mA_InitialLoad, "LoadRamp configured to 50mA");
                                         testobj.AddTest(subtest3);
                                         // Takes PLA packets after the 50 mA step whose stop time
@@ -147,22 +147,22 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 if ((uint)respfor_pla.msgType == (uint)MsgType.NAK)
                                                 {
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest6, respfor_pla, " NAK response for PLA packet was found");
-                                                    subtest6.UpdateTestResult(TestResult.Failed);
+                                                    subtest6.UpdateTestResult(TestResult.FAIL);
                                                     break;
                                                 }
                                             }
                                             else
                                             {
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest6, plamsg, "response for PLA packet was not found");
-                                                subtest6.UpdateTestResult(TestResult.Failure);
+                                                subtest6.UpdateTestResult(TestResult.FAIL);
                                                 break;
                                             }
                                         }
 
                                         // When there is no PLA in the window, the loop does not
                                         // run and the subtest passes.
-                                        if (subtest6.TestResult != TestResult.Failed && subtest6.TestResult != TestResult.Failure)
-                                            subtest6.UpdateTestResult(TestResult.Passed);
+                                        if (subtest6.TestResult != TestResult.FAIL && subtest6.TestResult != TestResult.FAIL)
+                                            subtest6.UpdateTestResult(TestResult.PASS);
                                         testobj.AddTest(subtest6);
 
                                         //chk for Test case TD_1_16_2_4 Execution_Order 7, i.e PTx does not remove power signal
@@ -182,18 +182,18 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             QIMsg lastpowertransfermsg = PowerTransfer_Phase.qIMsgs.Find(x => (uint)x.msgType == (uint)MsgType.EPT && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null).dStartTime);
                                             if (lastpowertransfermsg != null)
                                             {
-                                                subtest7.UpdateTestResult(TestResult.Failed);
+                                                subtest7.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest7, lastpowertransfermsg, "PTx removed power signal before Power Transfer stabilized");
                                             }
                                             else
-                                                subtest7.UpdateTestResult(TestResult.Passed);
+                                                subtest7.UpdateTestResult(TestResult.PASS);
                                             testobj.AddTest(subtest7);
                                         }
                                         else
                                         {
                                             // With no later power transfer phase found, power was
                                             // never removed, and this subtest passes.
-                                            subtest7.UpdateTestResult(TestResult.Passed);
+                                            subtest7.UpdateTestResult(TestResult.PASS);
                                             testobj.AddTest(subtest7);
                                         }
 
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                     else
                                     {
 
-                                        subtest3.UpdateTestResult(TestResult.Failure);
+                                        subtest3.UpdateTestResult(TestResult.FAIL);
                                         subtest3.UpdateTestDesc(" LoadRamp 50mA configuration was failed, Verify setup and rerun");
                                         testobj.AddTest(subtest3);
                                     }
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             else
                             {
                                 //load ramp to 550 was not found
-                                subtest2.UpdateTestResult(TestResult.Failure);
+                                subtest2.UpdateTestResult(TestResult.FAIL);
                                 subtest2.UpdateTestDesc(" LaadRamp 550mA configuration was failed, Verify setup and rerun");
                                 testobj.AddTest(subtest2);
                             }
@@ -226,14 +226,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                     else
                     {
                         //initial load 450 0r connectl1 command not found
-                        subtest1.UpdateTestResult(TestResult.Failure);
+                        subtest1.UpdateTestResult(TestResult.FAIL);
                         subtest1.UpdateTestDesc("Initial condition(12V, 450mA) configuration was failed, Verify setup and rerun");
                         testobj.AddTest(subtest1);
                     }
                 }
                 else
                 {
-                    subtest0.UpdateTestResult(TestResult.Failure);
+                    subtest0.UpdateTestResult(TestResult.FAIL);
                     subtest0.UpdateTestDesc("Expected Power transfer flow was not found, Verify setup and rerun");
                     testobj.AddTest(subtest0);
                 }

@@ -159,7 +159,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                             QIPhase loadremoveQIPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_Power_Transfer_360KHz_LoadStability, loadQIPhase.index, 0, MsgType.EPTPacketIdPower, 0);
                             if (loadremoveQIPhase == null)
                             {
-                                powerMaintained.UpdateTestResult(TestResult.Pass);
+                                powerMaintained.UpdateTestResult(TestResult.PASS);
                                 powerMaintained.UpdateTestDesc("PTx does not remove the power signal");
                                 testobj.AddTest(powerMaintained, true);
                                 //If power signal is maintained , do validations
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                                         // results added so far are reported.
                                         return false;
                                     }
-                                    contolStable.UpdateTestResult(TestResult.Pass);
+                                    contolStable.UpdateTestResult(TestResult.PASS);
                                     xceTimeSatmp = m_ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(loadQIPhase.qIMsgs, xceAssert);
                                     m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(contolStable, xceTimeSatmp.GlobalPktIndex, xceTimeSatmp.dStartTime, xceTimeSatmp.dStopTime, "Control Stabilized at " + StaticHelpers.FormatTime(xceTimeSatmp.dStartTime));
                                     testobj.AddTest(contolStable, true);
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                                         // target of 7.5 needs 7.125 or more. There is no upper
                                         // bound.
                                         if (PrectDuringStabilization >= (ppPrect - (ppPrect * 0.05)))
-                                            prectResult.UpdateTestResult(TestResult.Pass);
+                                            prectResult.UpdateTestResult(TestResult.PASS);
                                         else
                                             prectResult.UpdateTestResult(TestResult.Invalid);
                                         m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(prectResult, xceTimeSatmp.GlobalPktIndex, stablestart, stablestart + stableDuration, " Measured Prect is " + PrectDuringStabilization.ToString("##.###") + "W");
@@ -215,10 +215,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                                         testobj.AddTest(prectResult, true);
                                     }
                                     else
-                                        prectResult.TestResult = TestResult.Pass;
+                                        prectResult.TestResult = TestResult.PASS;
 
                                     //Validate PLA responses 
-                                    if (prectResult.TestResult == TestResult.Pass)
+                                    if (prectResult.TestResult == TestResult.PASS)
                                     {
                                         List<QIMsg> msgPLAPackets = new List<QIMsg>();
                                         // PLA packets count only after the first offset assertion
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                                             // The offset check is done only while the result is
                                             // still Na. Once it is set to Invalid, later packets
                                             // do not change it.
-                                            if (applicationResult.TestResult == TestResult.Na)
+                                            if (applicationResult.TestResult == TestResult.NA)
                                             {
                                                 // The list is rebuilt for each PLA packet, so after
                                                 // the loop it holds every offset assertion before
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                                                         if (measuredVolutage_DuringACK >= (measuredVolutage_AfterMaxxAckTime + 0.04))
                                                         {
                                                             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "Pla volt " + measuredVolutage_DuringACK.ToString("0.####") + "V, Pla_P2 volt " + measuredVolutage_AfterMaxxAckTime.ToString("0.####") + "V");
-                                                            plaResp.UpdateTestResult(TestResult.Fail);
+                                                            plaResp.UpdateTestResult(TestResult.FAIL);
                                                             m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(plaResp, msgPLAPackets[i].GlobalPktIndex, msgPLAPackets[i].dStopTime + 0.024, msgPLAPackets[i].dStopTime + 0.047,
                                                                 "Throttle happened while sending ACK to PLA packet");
                                                             // The first failure ends the loop, so later PLA
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                                                 {
                                                     // Any response type other than the one checked above
                                                     // is a failure, with ACK expected.
-                                                    plaResp.UpdateTestResult(TestResult.Fail);
+                                                    plaResp.UpdateTestResult(TestResult.FAIL);
                                                     m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(plaResp, msgPLA_Response.GlobalPktIndex, msgPLA_Response.dStartTime, msgPLA_Response.dStopTime,
                                                         $"{msgPLA_Response.msgType} response is found for PLA packet at {StaticHelpers.FormatTime(msgPLA_Response.dStartTime)}, Expected response : ACK");
                                                     break;
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                                             }
                                             else
                                             {
-                                                monitorPLAResult.UpdateTestResult(TestResult.Pass);
+                                                monitorPLAResult.UpdateTestResult(TestResult.PASS);
                                                 ModuleHelperTPR.Map_TestResult_Timing(monitorPLAResult, msgPLAPackets.First().dStartTime, msgPLAPackets.Last().dStopTime);
                                                 monitorPLAResult.UpdateTestDesc("TPR monitored PLA packets for at least 1 minute after stabilizing.");
                                             }
@@ -338,11 +338,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                                         // Pass is given only when no failure was recorded and at
                                         // least one PLA packet was seen. With no packets, the
                                         // result is Invalid.
-                                        if (plaResp.TestResult != TestResult.Invalid && plaResp.TestResult != TestResult.Fail)
+                                        if (plaResp.TestResult != TestResult.Invalid && plaResp.TestResult != TestResult.FAIL)
                                         {
                                             if (msgPLAPackets.Count > 0)
                                             {
-                                                plaResp.UpdateTestResult(TestResult.Pass);
+                                                plaResp.UpdateTestResult(TestResult.PASS);
                                                 plaResp.UpdateTestDesc("PTx responded with ACK for all PLA packets without Throtteling");
                                             }
                                             else
@@ -361,7 +361,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                                                 // The result uses the last offset assertion. The
                                                 // description below reports the first one, so the
                                                 // two can differ when several offsets were applied.
-                                                applicationResult.UpdateTestResult((MppFod.Last().offsetApplied == offsetApplied) ? TestResult.Pass : TestResult.Fail);
+                                                applicationResult.UpdateTestResult((MppFod.Last().offsetApplied == offsetApplied) ? TestResult.PASS : TestResult.FAIL);
                                                 // The first PLA after the last offset assertion is
                                                 // used only to place the result on the timeline.
                                                 QIMsg msg = QIPktData.qIMsgs.Find(x => x.iMsgInd > MppFod.Last().iMsgInd && x.msgType == MsgType.PowerLevelAdvertisement);
@@ -374,7 +374,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
 
                                         // The monitor result is added only if it was set. An Na
                                         // value means it was never graded.
-                                        if (!(monitorPLAResult.TestResult == TestResult.Na))
+                                        if (!(monitorPLAResult.TestResult == TestResult.NA))
                                             testobj.AddTest(monitorPLAResult, true);
                                         testobj.AddTest(plaResp, true);
                                     }
@@ -388,7 +388,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                             }
                             else
                             {
-                                powerMaintained.UpdateTestResult(TestResult.Fail);
+                                powerMaintained.UpdateTestResult(TestResult.FAIL);
                                 // The removal time reported is the start of the first message in
                                 // the removal phase.
                                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(powerMaintained, loadremoveQIPhase.qIMsgs.First(), "DUT removed the power signal at " + StaticHelpers.FormatTime(loadremoveQIPhase.qIMsgs.First().dStartTime));

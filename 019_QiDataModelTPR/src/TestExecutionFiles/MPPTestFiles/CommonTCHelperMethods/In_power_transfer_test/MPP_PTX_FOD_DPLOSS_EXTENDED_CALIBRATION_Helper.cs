@@ -86,12 +86,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
                     var MaxCalibrationPoint=CAL_ENTER_RSP.GetMsgElement(MsgDecodedEnum.CAL_MAX_CAL_P).DecodedVal;
                 if (MaxCalibrationPoint>= 80)
                 {
-                    teststep4.UpdateTestResult(TestResult.Passed);
+                    teststep4.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(teststep4, CAL_ENTER_RSP, $" Received maximum number of calibration points supported by the PTxDUT [{MaxCalibrationPoint}] is greater than or equal to 80");
                 }
                 else
                 {
-                    teststep4.UpdateTestResult(TestResult.Failed);
+                    teststep4.UpdateTestResult(TestResult.FAIL);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(teststep4, CAL_ENTER_RSP, $" Received maximum number of calibration points supported by the PTxDUT [{MaxCalibrationPoint}] is lesser than 80");
                 }
             }          
@@ -151,9 +151,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
                                     // 13.450 s gives 3250 ms, which passes under 5000.
                                     dDiffSec = (CAL_OP_COMMIT_RSP.dStartTime - CommitPacket.dStopTime) * 1000;
                                     if (dDiffSec < 5000)
-                                        currenttestresult.UpdateTestResult(TestResult.Passed); // Valid response in command frame
+                                        currenttestresult.UpdateTestResult(TestResult.PASS); // Valid response in command frame
                                     else
-                                        currenttestresult.UpdateTestResult(TestResult.Failed);// In valid response in command frame
+                                        currenttestresult.UpdateTestResult(TestResult.FAIL);// In valid response in command frame
 
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(currenttestresult, CommitPacket.GlobalPktIndex, CommitPacket.dStopTime, CAL_OP_COMMIT_RSP.dStartTime);
                                     currenttestresult.TestName = $"Measured t_CAL_OP_PROC = {(Math.Round(dDiffSec, 3).FormatValue(Measurement_Unit.mS))} " +
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
             }
             else if (CAL_ENTER_RSP == null)
             {
-                testobj1.UpdateTestResult(TestResult.Failed);
+                testobj1.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj1, CAL_ENTER_ASK, "Expected CAL_ENTER_RSP to CAL_ENTER was not received");
             }
             else
@@ -244,14 +244,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
                     var reason = CAL_ENTER_RSP.GetMsgElement(MsgDecodedEnum.CAL_ACT_RSN).DecodedVal;
                     // Only response 1 with reason 0 passes.
                     if (cal_response == 1 && reason == 0) // Accepted Command frame
-                        testobj1.UpdateTestResult(TestResult.Passed);
+                        testobj1.UpdateTestResult(TestResult.PASS);
                     else         // In valid response in command frame
-                        testobj1.UpdateTestResult(TestResult.Failed);
+                        testobj1.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj1, CAL_ENTER_RSP, $"Received CAL_ENTER_RSP message with Response [{cal_response}] and Reason [{reason}]");
                 }
                 else
                 {
-                    testobj1.UpdateTestResult(TestResult.Failed); // Other command response
+                    testobj1.UpdateTestResult(TestResult.FAIL); // Other command response
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj1, CAL_ENTER_RSP, "Expected CAL_ENTER_RSP to CAL_ENTER was not received");
                 }
             }
@@ -302,7 +302,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
             }
             else if (CAL_OP_RSP == null)
             {
-                testobj2.UpdateTestResult(TestResult.Failed); 
+                testobj2.UpdateTestResult(TestResult.FAIL); 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj2, LastCAL_OP_COMMIT_ASK, "Expected CAL_OP_RSP to CAL_OP was not received");
             }
             else
@@ -312,12 +312,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
                     var Cal_response = CAL_OP_RSP.GetMsgElement(MsgDecodedEnum.CAL_ACT_RSP).DecodedVal;
                     if (Cal_response == (double)Status.ACCEPTED)
                     {
-                        testobj2.UpdateTestResult(TestResult.Passed);
+                        testobj2.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj2, CAL_OP_RSP, "TPR received CAL_OP_RSP[Status=ACCEPTED]");
                     }
                     else
                     {
-                        testobj2.UpdateTestResult(TestResult.Failed);
+                        testobj2.UpdateTestResult(TestResult.FAIL);
                         // The cast to Status assumes the decoded value is a whole number; values
                         // outside the enum print as a number.
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj2, CAL_OP_RSP, $"TPR received CAL_OP_RSP[Status={(Status)(int)Cal_response}[{Cal_response}]]");
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
                 }
                 else
                 {
-                    testobj2.UpdateTestResult(TestResult.Failed);
+                    testobj2.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj2, CAL_OP_RSP, "Expected CAL_OP_RSP to CAL_OP was not received");
                 }
             }
@@ -367,7 +367,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
             }
             else if (PLA_2 == null)
             {
-                testobj3.UpdateTestResult(TestResult.Failed);
+                testobj3.UpdateTestResult(TestResult.FAIL);
                 testobj3.UpdateTestDesc("TPR failed to receive PLA_2 packet");
             }
             else
@@ -375,9 +375,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
                 var getPRECT = PLA_2.GetMsgElement(MsgDecodedEnum.PLA_PRECT).DecodedVal;
                 // This limit is strict: exactly 24.5 W fails.
                 if (getPRECT > limits.PrectVal)
-                    testobj3.UpdateTestResult(TestResult.Passed);
+                    testobj3.UpdateTestResult(TestResult.PASS);
                 else
-                    testobj3.UpdateTestResult(TestResult.Failed);
+                    testobj3.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj3, PLA_2, $"PRECT field in PLA_2 is set to {getPRECT}W, Limit[>{limits.PrectVal}W]");
                 _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Predicted_power, PLA_2.dStartTime.ToString(), getPRECT, Measurement_Unit.Watt));
             }

@@ -94,9 +94,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
                         double PRECT1 = lastPLA_2.GetMsgElement(MsgDecodedEnum.PLA_PRECT).DecodedVal;
                         double PRECT2 = PLA_2Msg_1.GetMsgElement(MsgDecodedEnum.PLA_PRECT).DecodedVal;
                         if (PRECT1 < PRECT2)
-                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(teststep3, TestResult.Passed, $"Prect-1: {PRECT1}W at {StaticHelpers.FormatTime(lastPLA_2.dStartTime)}, Prect-2: {PRECT2}W at {StaticHelpers.FormatTime(PLA_2Msg_1.dStartTime)}, Limit[Prect1 < Prect2]", lastPLA_2, lastPLA_2.dStartTime, PLA_2Msg_1.dStartTime);
+                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(teststep3, TestResult.PASS, $"Prect-1: {PRECT1}W at {StaticHelpers.FormatTime(lastPLA_2.dStartTime)}, Prect-2: {PRECT2}W at {StaticHelpers.FormatTime(PLA_2Msg_1.dStartTime)}, Limit[Prect1 < Prect2]", lastPLA_2, lastPLA_2.dStartTime, PLA_2Msg_1.dStartTime);
                         else
-                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(teststep3, TestResult.Failed, $"Prect-1: {PRECT1}W at {StaticHelpers.FormatTime(lastPLA_2.dStartTime)}, Prect-2: {PRECT2}W at {StaticHelpers.FormatTime(PLA_2Msg_1.dStartTime)}, Limit[Prect1 < Prect2]", lastPLA_2, lastPLA_2.dStartTime, PLA_2Msg_1.dStartTime);
+                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(teststep3, TestResult.FAIL, $"Prect-1: {PRECT1}W at {StaticHelpers.FormatTime(lastPLA_2.dStartTime)}, Prect-2: {PRECT2}W at {StaticHelpers.FormatTime(PLA_2Msg_1.dStartTime)}, Limit[Prect1 < Prect2]", lastPLA_2, lastPLA_2.dStartTime, PLA_2Msg_1.dStartTime);
 
                         // Both PRECT readings are recorded as measurements whether step 3 passes
                         // or fails.
@@ -128,11 +128,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
             var PLARSP1 = ObjComm.obj_MPPhelper.TakeAllExpectedresponseForExpectedPackets(MPPpowertransferPhase.qIMsgs, MsgType.PLA_2, new List<MsgType> { MsgType.DATA_ACK }, PLA_2_seq_1.iMsgInd, MPPpowertransferPhase.qIMsgs.LastOrDefault().iMsgInd, MsgDecodedEnum.ACK_ACK,false,null,0 );
             if (PLARSP1.Count > 0)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.Failed, "PTx replied with NAK to PLA_2 packet",PLARSP1.FirstOrDefault());
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.FAIL, "PTx replied with NAK to PLA_2 packet",PLARSP1.FirstOrDefault());
             }
             else
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.Passed, "PTx does not respond with NAK to PLA_2 packets", PLA_2_seq_1, PLA_2_seq_1.dStartTime, MPPpowertransferPhase.qIMsgs.LastOrDefault().dStopTime);
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.PASS, "PTx does not respond with NAK to PLA_2 packets", PLA_2_seq_1, PLA_2_seq_1.dStartTime, MPPpowertransferPhase.qIMsgs.LastOrDefault().dStopTime);
             }
         }
         /// <summary>
@@ -144,9 +144,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
             // the phase, counts as power removal.
             var removePingMsg = mssgs.Find(x => x.iMsgInd > PLA_2_seq_1.iMsgInd && x.msgType == MsgType.PingFrame);
             if (removePingMsg != null)
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Failed, "PTx removed the power signal", removePingMsg, -1, -1);
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "PTx removed the power signal", removePingMsg, -1, -1);
             else
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.Passed, "PTx does not remove the Power Signal");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.PASS, "PTx does not remove the Power Signal");
             return removePingMsg;
         }       
     }

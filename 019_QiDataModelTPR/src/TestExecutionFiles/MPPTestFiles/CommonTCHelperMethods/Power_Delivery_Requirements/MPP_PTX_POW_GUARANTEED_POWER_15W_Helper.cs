@@ -78,11 +78,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.P
             // Inclusive limit: exactly 14.7 W passes.
             if (prect >= tolerance)
             {
-                itest1.UpdateTestResult(TestResult.Pass);
+                itest1.UpdateTestResult(TestResult.PASS);
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Fail);
+                itest1.UpdateTestResult(TestResult.FAIL);
             }
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, PLAAftrXCEIdeal, $"The measured Prect is {prect}W. Limits [{PrectString} ≥ {tolerance}W]");
             this._testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_Prect, PLAAftrXCEIdeal.dStartTime.ToString(), prect, Measurement_Unit.WATTS, Measurement_Unit_Prefix.NONE));

@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // into a failure.
                 if (this.testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    this.testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // whichever chains were found.
                 if (validCertificates?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
                 }
 
@@ -158,12 +158,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     }
                     else
                     {
-                        CertificateXX.UpdateTestResult(TestResult.Fail);
+                        CertificateXX.UpdateTestResult(TestResult.FAIL);
                         CertificateXX.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", CertCount));
                     }
                     // A Pass from the field validation is changed to SubTestA and given the
                     // descriptions of the three properties that were checked.
-                    if (CertificateXX.TestResult == TestResult.Pass)
+                    if (CertificateXX.TestResult == TestResult.PASS)
                     {
                         CertificateXX.UpdateTestResult(TestResult.SubTestA);
                         CertificateXX.UpdateTestDesc("Leaf Certificates Signature is ECDSA-SHA256");

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication", -1);
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return status;
         }
@@ -101,9 +101,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     status = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                     testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotSupported);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.TestNotSupported);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
                 return status;
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // exception is caught and logged.
                 if (allCertificates?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.NotSupported);
+                    qITest.UpdateTestResult(TestResult.TestNotSupported);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun", -1);
                 }
 
@@ -177,13 +177,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         //need to consider only -> Certificate_chain_length bytes(from 3rd byte)
                         if (certificateChainLength == certificateData.Payload.Count - 1)
                         {
-                            itest1.UpdateTestResult(TestResult.Pass);
+                            itest1.UpdateTestResult(TestResult.PASS);
                             itest1.UpdateTestDesc($"Certificate Chain length[" + (certificateData.Payload.Count - 1) +
                                 $"] matches with first 2 bytes[" + certificateChainLength + "]", -1);
                         }
                         else
                         {
-                            itest1.UpdateTestResult(TestResult.Fail);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                             itest1.UpdateTestDesc($"Certificate Chain length[" + (certificateData.Payload.Count - 1) +
                                 $"] not matched with first 2 bytes[" + certificateChainLength + "]", -1);
                         }
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         ObjComm.objhelper.validateAuthenticationCertificateFields(itest0, manufacturerCertificateData, productCertificateData);
                         // itest0 is added only if validateAuthenticationCertificateFields set a
                         // result on it.
-                        if (itest0.TestResult != TestResult.NotExecuted)
+                        if (itest0.TestResult != TestResult.NOT_EXECUTED)
                             qITest.AddTest(itest0);
                         qITest.AddTest(itest1);
                         qITest.AddTest(itest2);
@@ -224,14 +224,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Fail);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         qITest.UpdateTestDesc($"Tester unable to find Certificate{ChainId}", -1);
                     }
                 }
                 // Compares the manufacturer CA payloads of the first two chains; itest5 is
                 // reported only when it resulted in Pass or Fail.
                 Compare_ManufacturerCA_Data(itest5, allCertificates);
-                if (itest5.TestResult == TestResult.Pass || itest5.TestResult == TestResult.Fail) qITest.AddTest(itest5);
+                if (itest5.TestResult == TestResult.PASS || itest5.TestResult == TestResult.FAIL) qITest.AddTest(itest5);
 
             }
             catch (Exception ex)
@@ -261,10 +261,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         for (int i = 0; i < manufacturerChain1.PayloadBytes.Count; i++)
                         {
                             if (manufacturerChain1.PayloadBytes[i] == manufacturerChain2.PayloadBytes[i])
-                                itest5.UpdateTestResult(TestResult.Pass);
+                                itest5.UpdateTestResult(TestResult.PASS);
                             else
                             {
-                                itest5.UpdateTestResult(TestResult.Fail);
+                                itest5.UpdateTestResult(TestResult.FAIL);
                                 itest5.UpdateTestDesc("The manufacturer certificate payload in the certificate chains was mismatching", -1);
                                 break;
                             }
@@ -272,16 +272,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     }
                     else
                     {
-                        itest5.UpdateTestResult(TestResult.Fail);
+                        itest5.UpdateTestResult(TestResult.FAIL);
                         itest5.UpdateTestDesc("The manufacturer certificate payload size in the certificate chains was mismatching", -1);
                     }
                 }
                 else
                 {
-                    itest5.UpdateTestResult(TestResult.NotSupported);
+                    itest5.UpdateTestResult(TestResult.TestNotSupported);
                     itest5.UpdateTestDesc("Manufacturer CA data was not found, Verify setup and rerun.", -1);
                 }
-                if (itest5.TestResult == TestResult.Pass)
+                if (itest5.TestResult == TestResult.PASS)
                     itest5.UpdateTestDesc("Manufacturer CA in both certificates are matching", -1);
             }
         }
@@ -296,15 +296,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             {
                 if (ChainRootHash[i] != RootCA[i])
                 {
-                    qitest.UpdateTestResult(TestResult.Fail);
+                    qitest.UpdateTestResult(TestResult.FAIL);
                     qitest.UpdateTestDesc("Root CA Certificate is different from Root Certificate Hash", -1);
                     break;
                 }
                 else
-                    qitest.UpdateTestResult(TestResult.Pass);
+                    qitest.UpdateTestResult(TestResult.PASS);
 
             }
-            if (qitest.TestResult == TestResult.Pass)
+            if (qitest.TestResult == TestResult.PASS)
                 qitest.UpdateTestDesc("Root CA Certificate and Root Certificate Hash are equal", -1);
         }
 
@@ -345,19 +345,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     // consumed and the test fails without reading the body.
                     if (!firstBytevalid)
                     {
-                        qITest.UpdateTestResult(TestResult.Fail);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82", -1);
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Pass);
+                        qITest.UpdateTestResult(TestResult.PASS);
                         qITest.UpdateTestDesc($"The first two bytes of Certificate contain {"0x" + FirstByte.ToString("X").PadLeft(2, '0').ToUpper()}, {"0x" + SecondByte.ToString("X").PadLeft(2, '0').ToUpper()}", -1);
 
                     }
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31", -1);
                 }
             }

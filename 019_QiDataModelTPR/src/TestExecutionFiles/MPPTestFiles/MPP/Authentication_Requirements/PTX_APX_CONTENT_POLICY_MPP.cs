@@ -65,9 +65,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     else
                         ValidateSubTest(objtestresult, qIvalidationhelpers[0]);
                 }
-                else if (this.testCase.TestResultObject.TestResult != TestResult.Failed)
+                else if (this.testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
-                    this.testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                    this.testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -117,13 +117,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                 // The two least significant bits should be set 003= b0 b1, as required:
                                 if (bitsZeroAndOneCheck)
                                 {
-                                    objCheck_WPCqiPolicyExtn.UpdateTestResult(TestResult.Passed);
+                                    objCheck_WPCqiPolicyExtn.UpdateTestResult(TestResult.PASS);
                                     objCheck_WPCqiPolicyExtn.UpdateTestDescWithoutDecimalRounding($"The extnValue sub-object of the wpc-qi-policy extension contains bits zero and one set (b0, b1), as required" +
                                         $"\nExpected Value: The two least significant bits should be set 0x00 00 00 03\nReceived Value: 0x00 00 00 03");
                                 }
                                 else
                                 {
-                                    objCheck_WPCqiPolicyExtn.UpdateTestResult(TestResult.Failed);
+                                    objCheck_WPCqiPolicyExtn.UpdateTestResult(TestResult.FAIL);
                                     objCheck_WPCqiPolicyExtn.UpdateTestDescWithoutDecimalRounding($"The extnValue sub-object of the wpc-qi-policy extension does not contain both bits zero and one set (b0, b1), which is required" +
                                         $"\nExpected Value: The two least significant bits should be set 0x00 00 00 03" +
                                         $"\nReceived Value: 0x{BitConverter.ToString(fieldValueExtnValue.Skip(Math.Max(0, fieldValueExtnValue.Count - 4)).ToArray()).Replace("-", " ")}");
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
 
                             else
                             {
-                                objCheck_WPCqiPolicyExtn.UpdateTestResult(TestResult.Skipped);
+                                objCheck_WPCqiPolicyExtn.UpdateTestResult(TestResult.SKIPPED);
                                 objCheck_WPCqiPolicyExtn.UpdateTestDesc(string.Format("Invalid Extensions.2.extnValue, received {0}, Expected 4 octets", fieldValueExtnValue.Count));
                                 testobj.AddTest(objCheck_WPCqiPolicyExtn);
                             }
@@ -148,14 +148,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         {
                             // This branch covers an empty extnValue. Its description reports the
                             // count, which is 0 here.
-                            objCheck_WPCqiPolicyExtn.UpdateTestResult(TestResult.Skipped);
+                            objCheck_WPCqiPolicyExtn.UpdateTestResult(TestResult.SKIPPED);
                             objCheck_WPCqiPolicyExtn.UpdateTestDesc(string.Format("Invalid Extensions.2.extnValue, received {0}, Expected 4 octets", fieldValueExtnValue.Count));
                             testobj.AddTest(objCheck_WPCqiPolicyExtn);
                         }
                     }
                     else
                     {
-                        objCheck_WPCqiPolicyExtn.UpdateTestResult(TestResult.Skipped);
+                        objCheck_WPCqiPolicyExtn.UpdateTestResult(TestResult.SKIPPED);
                         objCheck_WPCqiPolicyExtn.UpdateTestDesc("Tester unable to capture Manufacturer Certificate message");
                         testobj.AddTest(objCheck_WPCqiPolicyExtn);
                         // Timing is still mapped here even though the certificate element was not
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 }
                 else
                 {
-                    objCheck_WPCqiPolicyExtn.UpdateTestResult(TestResult.Skipped);
+                    objCheck_WPCqiPolicyExtn.UpdateTestResult(TestResult.SKIPPED);
                     objCheck_WPCqiPolicyExtn.UpdateTestDesc("Tester unable to capture Certificate message");
                     testobj.AddTest(objCheck_WPCqiPolicyExtn);
                 }

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // A case already marked NA keeps NA instead of being failed for missing messages.
                 if (this.testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    this.testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // still checked on its own.
                 if (validCertificates?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
                 }
                 foreach (AuthMsg msg in validCertificates)
@@ -201,14 +201,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                 }
                                 catch (Exception)
                                 {
-                                    CertificateXX.UpdateTestResult(TestResult.Fail);
+                                    CertificateXX.UpdateTestResult(TestResult.FAIL);
                                     CertificateXX.UpdateTestDesc("Invalid Serial number");
                                 }
 
                             }
                             else
                             {
-                                CertificateXX.UpdateTestResult(TestResult.Fail);
+                                CertificateXX.UpdateTestResult(TestResult.FAIL);
                                 CertificateXX.UpdateTestDesc("Received improper Leaf Certificate");
                             }
                         }
@@ -221,12 +221,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     }
                     else
                     {
-                        CertificateXX.UpdateTestResult(TestResult.Fail);
+                        CertificateXX.UpdateTestResult(TestResult.FAIL);
                         CertificateXX.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", CertCount));
                     }
                     // A Pass left by the field validation becomes SubTestA with the
                     // positive-number description.
-                    if (CertificateXX.TestResult == TestResult.Pass)
+                    if (CertificateXX.TestResult == TestResult.PASS)
                     {
                         CertificateXX.UpdateTestResult(TestResult.SubTestA);
                         CertificateXX.UpdateTestDesc("Leaf certificate Serial Number is positive");
@@ -252,13 +252,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 }
                 else
                 {
-                    othertest.UpdateTestResult(TestResult.Fail);
+                    othertest.UpdateTestResult(TestResult.FAIL);
                     othertest.UpdateTestDesc("Two Certificates were not located as expected");
                 }
                 qITest.AddTest(othertest);
                 // The overall result becomes SubTestA only if nothing added above changed it from
                 // Pass.
-                if (qITest.TestResult == TestResult.Pass)
+                if (qITest.TestResult == TestResult.PASS)
                 {
                     qITest.UpdateTestResult(TestResult.SubTestA);
                     qITest.UpdateTestDesc("Leaf certificates Serial numbers are unique and positive");

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication", -1);
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return status;
         }
@@ -88,9 +88,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     status = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                     testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotSupported);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.TestNotSupported);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
                 return status;
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
 
                 if (allCertificates?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.NotSupported);
+                    qITest.UpdateTestResult(TestResult.TestNotSupported);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun", -1);
                 }
 
@@ -160,20 +160,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         certificateChain = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.CertificateChain && x.dStartTime > certificateChain.dStartTime);
                         if(certificateChain.AuthStat == Auth_Status.Error)
                         {
-                            itest2.UpdateTestResult(TestResult.Fail);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             itest2.UpdateTestDesc("Failed to validate manufacturer certificate against WPC production root CA certificate",-1);
                              itest2.UpdateTestDesc("Failed to validate leaf certificate against manufacturer certificate",-1);
                         }
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.NotSupported);
+                        itest2.UpdateTestResult(TestResult.TestNotSupported);
                         itest2.UpdateTestDesc($"Tester unable to find Certificate {ChainId}", -1);
                     }
                     // A result untouched by the checks above counts as a pass.
-                    if (itest2.TestResult == TestResult.NotExecuted)
+                    if (itest2.TestResult == TestResult.NOT_EXECUTED)
                     {
-                        itest2.UpdateTestResult(TestResult.Pass);
+                        itest2.UpdateTestResult(TestResult.PASS);
                         itest2.UpdateTestDesc("Validated manufacturer certificate against WPC production root CA certificate",-1);
                         itest2.UpdateTestDesc("Validated leaf certificate against manufacturer certificate",-1);
                     }

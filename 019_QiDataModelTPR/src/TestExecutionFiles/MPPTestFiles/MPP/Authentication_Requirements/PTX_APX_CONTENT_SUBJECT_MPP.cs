@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // A case already marked NA keeps NA instead of being failed for missing messages.
                 if (this.testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    this.testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // still checked.
                 if (validCertificates?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
                 }
                 foreach (AuthMsg msg in validCertificates)
@@ -147,12 +147,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     }
                     else
                     {
-                        CertificateXX.UpdateTestResult(TestResult.Fail);
+                        CertificateXX.UpdateTestResult(TestResult.FAIL);
                         CertificateXX.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", CertCount));
                     }
                     // A Pass from the validation becomes SubTestA, with a description naming all
                     // three required attributes.
-                    if (CertificateXX.TestResult == TestResult.Pass)
+                    if (CertificateXX.TestResult == TestResult.PASS)
                     {
                         CertificateXX.UpdateTestResult(TestResult.SubTestA);
                         CertificateXX.UpdateTestDesc("Leaf Certificate subject DN contains X.500 common name attribute, X.500 tagAfi attribute and LDAP userID attribute");

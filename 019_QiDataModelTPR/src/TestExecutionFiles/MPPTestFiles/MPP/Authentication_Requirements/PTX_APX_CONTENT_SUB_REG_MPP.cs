@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication", -1);
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Always returns false; the outcome is carried by TestResultObject, not by this value.
             return result;
@@ -97,9 +97,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // Re-applies the result that the subtests have already rolled up into the parent.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return result;
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // throws in the foreach, which lands in the catch below.
                 if (certificates?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.Inconclusive);
+                    qITest.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun", -1);
                 }
 
@@ -180,12 +180,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                 int leafPtmcValue = Convert.ToInt32(leafPtmc, 16);
                                 if (ptxPtmcValue == leafPtmcValue)
                                 {
-                                    ptmcResult.UpdateTestResult(TestResult.Pass);
+                                    ptmcResult.UpdateTestResult(TestResult.PASS);
                                     ptmcResult.UpdateTestDescWithoutDecimalRounding("PTMC value from Leaf Issuer field (0x" + leafPtmc + ") matches with PTx's PTMC (0x" + expectedPtmc + ")", -1);
                                 }
                                 else
                                 {
-                                    ptmcResult.UpdateTestResult(TestResult.Fail);
+                                    ptmcResult.UpdateTestResult(TestResult.FAIL);
                                     ptmcResult.UpdateTestDescWithoutDecimalRounding("PTMC value from Leaf Issuer field (0x" + leafPtmc + ") doesn't match with PTx's PTMC (0x" + expectedPtmc + ")", -1);
                                 }
                             }
@@ -207,25 +207,25 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                     int leafPtmcValue = Convert.ToInt32(leafPtmc, 16);
                                     if (sdfPtmcValue == leafPtmcValue)
                                     {
-                                        ptmcResult.UpdateTestResult(TestResult.Pass);
+                                        ptmcResult.UpdateTestResult(TestResult.PASS);
                                         ptmcResult.UpdateTestDescWithoutDecimalRounding("PTMC value from Leaf Issuer field (0x" + leafPtmc + ") matches with SDF PTMC (0x" + expectedPtmc + ")", -1);
                                     }
                                     else
                                     {
-                                        ptmcResult.UpdateTestResult(TestResult.Fail);
+                                        ptmcResult.UpdateTestResult(TestResult.FAIL);
                                         ptmcResult.UpdateTestDescWithoutDecimalRounding("PTMC value from Leaf Issuer field (0x" + leafPtmc + ") doesn't match with SDF PTMC (0x" + expectedPtmc + ")", -1);
                                     }
                                 }
                                 else
                                 {
-                                    ptmcResult.UpdateTestResult(TestResult.Inconclusive);
+                                    ptmcResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     ptmcResult.UpdateTestDesc("Tester failed to receive PTMC from Power Transmitter Identification packet/SDF", -1);
                                 }
                             }
                         }
                         else
                         {
-                            ptmcResult.UpdateTestResult(TestResult.Inconclusive);
+                            ptmcResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                             ptmcResult.UpdateTestDesc("PTMC value from Leaf Issuer field is improper", -1);
                         }
 
@@ -270,38 +270,38 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             {
                                 if (sdfQiId == leafQiIdValue)
                                 {
-                                    qiIdResult.UpdateTestResult(TestResult.Pass);
+                                    qiIdResult.UpdateTestResult(TestResult.PASS);
                                     qiIdResult.UpdateTestDescWithoutDecimalRounding("Qi-ID value from Leaf SubjectDN field (" + leafQiId + ") matches with Qi-ID in SDF (" + qiID + ")", -1);
                                 }
                                 else
                                 {
-                                    qiIdResult.UpdateTestResult(TestResult.Fail);
+                                    qiIdResult.UpdateTestResult(TestResult.FAIL);
                                     qiIdResult.UpdateTestDescWithoutDecimalRounding("Qi-ID value from Leaf SubjectDN field (" + leafQiId + ") doesn't match with Qi-ID in SDF (" + qiID + ")", -1);
                                 }
                             }
                             else
                             {
-                                qiIdResult.UpdateTestResult(TestResult.Inconclusive);
+                                qiIdResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 qiIdResult.UpdateTestDesc("The Leaf SubjectDN value is not in a valid format", -1);
                             }
                         }
                         else
                         {
-                            qiIdResult.UpdateTestResult(TestResult.Inconclusive);
+                            qiIdResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                             qiIdResult.UpdateTestDesc("The given Qi-ID in the ESDF is not in a valid format", -1);
                         }
                     }
                     else
                     {
-                        certificateResult.UpdateTestResult(TestResult.Inconclusive);
+                        certificateResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                         certificateResult.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", certificateIndex), -1);
                     }
 
                     // NotApplicable here means the generic field check recorded no verdict, so the
                     // certificate is counted as a pass.
-                    if (certificateResult.TestResult == TestResult.NotApplicable)
+                    if (certificateResult.TestResult == TestResult.NA)
                     {
-                        certificateResult.UpdateTestResult(TestResult.Pass);
+                        certificateResult.UpdateTestResult(TestResult.PASS);
                         certificateResult.UpdateTestDesc("PTMC and QI-ID are present in WPC Qi product registration form.", -1);
                     }
                     // The subresults are added to the parent in a fixed order: certificate, PTMC,

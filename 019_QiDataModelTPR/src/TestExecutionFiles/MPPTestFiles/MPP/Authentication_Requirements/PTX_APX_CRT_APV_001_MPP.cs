@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // Without support the result is set to Blank, so ValidateTest keeps it and does
                 // not replace it with NotExecuted.
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Blank);
+                testCase.TestResultObject.UpdateTestResult(TestResult.BLANK);
 
             }
             return bool_ReturnValue;
@@ -93,9 +93,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Blank)
+                if (testCase.TestResultObject.TestResult != TestResult.BLANK)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -125,12 +125,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     // rather than throwing.
                     if (aph?.DecodedVal == 1)
                     {
-                        AuthProtocolVersionInResponse.UpdateTestResult(TestResult.Pass);
+                        AuthProtocolVersionInResponse.UpdateTestResult(TestResult.PASS);
                         AuthProtocolVersionInResponse.UpdateTestDesc("Authentication Protocol Version in the CERTIFICATE authentication response is 0x1");
                     }
                     else
                     {
-                        AuthProtocolVersionInResponse.UpdateTestResult(TestResult.Fail);
+                        AuthProtocolVersionInResponse.UpdateTestResult(TestResult.FAIL);
                         AuthProtocolVersionInResponse.UpdateTestDesc("Authentication Protocol Version in the CERTIFICATE authentication response is not 0x1");
                     }
                     // First() and Last() throw on an empty QiMsgs list; the catch below logs the
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 }
                 else
                 {
-                    AuthProtocolVersionInResponse.UpdateTestResult(TestResult.NotExecuted);
+                    AuthProtocolVersionInResponse.UpdateTestResult(TestResult.NOT_EXECUTED);
                     AuthProtocolVersionInResponse.UpdateTestDesc("BSUT failed to send Certificate");
                 }
 

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
 
             return retVal;
@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 retVal = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.TestHalted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                     // response to request 1.
                                     if (Offset_MSB_Ptx == Certificate1_Length.DecodedVal)
                                     {
-                                        get_Cert_2_Tx_Check.TestResult = TestResult.Pass;
+                                        get_Cert_2_Tx_Check.TestResult = TestResult.PASS;
                                         get_Cert_2_Tx_Check.UpdateTestDesc("Offset of GET CERTIFICATE 2 set to Certificate 1 length");
                                     }
                                     else
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                 int currSpan = (Length_MSB_Ptx.ParamValue << 8) | Length_LSB_Ptx.ParamValue;
                                 if (currSpan == 1)
                                 {
-                                    get_Cert_Len_Tx_Check.TestResult = TestResult.Pass;
+                                    get_Cert_Len_Tx_Check.TestResult = TestResult.PASS;
                                     get_Cert_Len_Tx_Check.UpdateTestDesc("Length of GET CERTIFICATE 2 set to 1");
                                 }
                                 else
@@ -161,18 +161,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                 {
                                     // This Pass is provisional; the three checks below overwrite
                                     // it.
-                                    Auth_Error_Msg_Status_Check.UpdateTestResult(TestResult.Pass);
+                                    Auth_Error_Msg_Status_Check.UpdateTestResult(TestResult.PASS);
 
                                     // Payload byte 0 holds the message header; 0x17 is the value
                                     // this test expects for an error message.
                                     if (errorMessage.Payload[0] == 0x17)
                                     {
-                                        Auth_Error_Msg_Status_Check.TestResult = TestResult.Pass;
+                                        Auth_Error_Msg_Status_Check.TestResult = TestResult.PASS;
                                         Auth_Error_Msg_Status_Check.UpdateTestDesc("Authentication Message header set to 0x17");
                                     }
                                     else
                                     {
-                                        Auth_Error_Msg_Status_Check.TestResult = TestResult.Fail;
+                                        Auth_Error_Msg_Status_Check.TestResult = TestResult.FAIL;
                                         Auth_Error_Msg_Status_Check.UpdateTestDesc("Authentication Message header not set to 0x17");
                                     }
                                     // Each check below overwrites the result and description set
@@ -180,28 +180,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                     // reported.
                                     if (errorMessage.msgElements.GetMsgElement(MsgDecodedEnum.Authentication_Error_Response_Msg_Status).DecodedVal == 0x01)
                                     {
-                                        Auth_Error_Msg_Status_Check.TestResult = TestResult.Pass;
+                                        Auth_Error_Msg_Status_Check.TestResult = TestResult.PASS;
                                         Auth_Error_Msg_Status_Check.UpdateTestDesc("Error code set to 0x01");
                                     }
                                     else
                                     {
-                                        Auth_Error_Msg_Status_Check.TestResult = TestResult.Fail;
+                                        Auth_Error_Msg_Status_Check.TestResult = TestResult.FAIL;
                                         Auth_Error_Msg_Status_Check.UpdateTestDesc("Error code not set to 0x01");
                                     }
                                     if (errorMessage.msgElements.GetMsgElement(MsgDecodedEnum.Authentication_Error_Response_Response_Data).DecodedVal == 0x00)
                                     {
-                                        Auth_Error_Msg_Status_Check.TestResult = TestResult.Pass;
+                                        Auth_Error_Msg_Status_Check.TestResult = TestResult.PASS;
                                         Auth_Error_Msg_Status_Check.UpdateTestDesc("Error data set to 0x00");
                                     }
                                     else
                                     {
-                                        Auth_Error_Msg_Status_Check.TestResult = TestResult.Fail;
+                                        Auth_Error_Msg_Status_Check.TestResult = TestResult.FAIL;
                                         Auth_Error_Msg_Status_Check.UpdateTestDesc("Error data not set to 0x00");
                                     }
                                 }
                                 else
                                 {
-                                    Auth_Error_Msg_Status_Check.UpdateTestResult(TestResult.Fail);
+                                    Auth_Error_Msg_Status_Check.UpdateTestResult(TestResult.FAIL);
                                     Auth_Error_Msg_Status_Check.UpdateTestDesc("PTx unable to initiate Error response for GET_CERTIFICATE 2");
                                 }
                                 // Timing is mapped whenever any response exists, even when it is

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
 
             return retVal;
@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 retVal = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.TestHalted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -112,25 +112,25 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                && errorMessage.msgElements.GetMsgElement(MsgDecodedEnum.Authentication_Error_Response_Response_Data).DecodedVal == 0x00)
                             {
                                 Prod_Unit_Cert_Part_PRX_Check.UpdateTestDesc("PTx responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                                Prod_Unit_Cert_Part_PRX_Check.UpdateTestResult(TestResult.Pass);
+                                Prod_Unit_Cert_Part_PRX_Check.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 Prod_Unit_Cert_Part_PRX_Check.UpdateTestDesc("PTx failed to respond with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                                Prod_Unit_Cert_Part_PRX_Check.UpdateTestResult(TestResult.Fail);
+                                Prod_Unit_Cert_Part_PRX_Check.UpdateTestResult(TestResult.FAIL);
                             }
                             ModuleHelperTPR.Map_TestResult_Timing(Prod_Unit_Cert_Part_PRX_Check, errorMessage.QiMsgs.First().dStartTime, errorMessage.QiMsgs.Last().dStopTime);
                         }
                         else
                         {
                             Prod_Unit_Cert_Part_PRX_Check.UpdateTestDesc("PTx didnot responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                            Prod_Unit_Cert_Part_PRX_Check.UpdateTestResult(TestResult.Fail);
+                            Prod_Unit_Cert_Part_PRX_Check.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         Prod_Unit_Cert_Part_PRX_Check.UpdateTestDesc("PTx didnot responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                        Prod_Unit_Cert_Part_PRX_Check.UpdateTestResult(TestResult.Fail);
+                        Prod_Unit_Cert_Part_PRX_Check.UpdateTestResult(TestResult.FAIL);
                     }
                 }
                 else

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Status is never set to true, so callers always get false; the outcome lives in
             // TestResultObject.
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -147,12 +147,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.ErrorCode).DecodedVal == 0x01 && errMsg.msgElements.GetMsgElement(MsgDecodedEnum.ErrorData).DecodedVal == 0x00)
                             {
                                 qIGetCert.UpdateTestDesc("PTx responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                                qIGetCert.UpdateTestResult(TestResult.Pass);
+                                qIGetCert.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 qIGetCert.UpdateTestDesc("PTx failed to respond with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                                qIGetCert.UpdateTestResult(TestResult.Fail);
+                                qIGetCert.UpdateTestResult(TestResult.FAIL);
                             }
                             #region Timeing
                             ModuleHelperTPR.Map_TestResult_Timing(qIGetCert, errMsg.QiMsgs.First().dStartTime, errMsg.QiMsgs.Last().dStopTime);
@@ -162,13 +162,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         else
                         {
                             qIGetCert.UpdateTestDesc("PTx didnot responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                            qIGetCert.UpdateTestResult(TestResult.Fail);
+                            qIGetCert.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else // If no Error found after Get Certificate
                     {
                         qIGetCert.UpdateTestDesc("PTx didnot responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                        qIGetCert.UpdateTestResult(TestResult.Fail);
+                        qIGetCert.UpdateTestResult(TestResult.FAIL);
                     }
 
                 }

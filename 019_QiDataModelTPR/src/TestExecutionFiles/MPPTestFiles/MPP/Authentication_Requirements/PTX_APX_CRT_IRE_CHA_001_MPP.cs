@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     if (AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.PopulatedSlots, out populatedSlots, null) && populatedSlots.Count == 4)
                     {
                         testCase.TestResultObject.UpdateTestDesc("Power Transmitter has all slots populated", -1);
-                        testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                         isExecutionskipped = true;
                         // Returns before Start_Service, so no service is left running.
                         return false;
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication", -1);
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Always returns false; the outcome is carried by TestResultObject.
             return result;
@@ -110,9 +110,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 result = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail && !isExecutionskipped)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL && !isExecutionskipped)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return result;
@@ -136,39 +136,39 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     {
                         if (response.AuthMsgType == AuthenticationMsgType.Error)
                         {
-                            responseResult.UpdateTestResult(TestResult.Pass);
+                            responseResult.UpdateTestResult(TestResult.PASS);
                             responseResult.UpdateTestDesc("PTx initiated Error response for CHALLENGE", -1);
                             qITest.AddTest(responseResult, true);
-                            errorCodeResult.UpdateTestResult(TestResult.Pass);
+                            errorCodeResult.UpdateTestResult(TestResult.PASS);
                             // Throws if the response has no ErrorCode element. The catch below
                             // only logs it, so errorCodeResult is then never added.
                             if (ExtensionMethods.GetMsgElement(response.msgElements, MsgDecodedEnum.ErrorCode).DecodedVal != 1d)
                             {
                                 // Assigned directly rather than through UpdateTestResult.
-                                errorCodeResult.TestResult = TestResult.Fail;
+                                errorCodeResult.TestResult = TestResult.FAIL;
                                 errorCodeResult.UpdateTestDesc("Error code not set to 0x01", -1);
                             }
-                            if (errorCodeResult.TestResult == TestResult.Pass)
+                            if (errorCodeResult.TestResult == TestResult.PASS)
                                 errorCodeResult.UpdateTestDesc("Error code set to 0x01", -1);
                             qITest.AddTest(errorCodeResult, true);
                         }
                         else
                         {
-                            responseResult.UpdateTestResult(TestResult.Fail);
+                            responseResult.UpdateTestResult(TestResult.FAIL);
                             responseResult.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE", -1);
                             qITest.AddTest(responseResult, true);
                         }
                     }
                     else
                     {
-                        responseResult.UpdateTestResult(TestResult.Fail);
+                        responseResult.UpdateTestResult(TestResult.FAIL);
                         responseResult.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE", -1);
                         qITest.AddTest(responseResult, true);
                     }
                 }
                 else
                 {
-                    responseResult.UpdateTestResult(TestResult.Inconclusive);
+                    responseResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                     responseResult.UpdateTestDesc("Challenge request sequence was not found", -1);
                     qITest.AddTest(responseResult, true);
                 }

@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     if (AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.PopulatedSlots, out populatedSlots, null) && populatedSlots.Count == 4)
                     {
                         testCase.TestResultObject.UpdateTestDesc("Power Transmitter has all slots populated", -1);
-                        testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                         isExecutionskipped = true;
                         // Exits before Start_Service, so Stop_Service is not needed.
                         return false;
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication", -1);
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Always false; the verdict is in TestResultObject.
             return result;
@@ -102,9 +102,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 result = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail && !isExecutionskipped)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL && !isExecutionskipped)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return result;
@@ -127,38 +127,38 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     {
                         if (response.AuthMsgType == AuthenticationMsgType.Error)
                         {
-                            responseResult.UpdateTestResult(TestResult.Pass);
+                            responseResult.UpdateTestResult(TestResult.PASS);
                             responseResult.UpdateTestDesc("PTx initiated Error response for CHALLENGE", -1);
                             qITest.AddTest(responseResult, true);
-                            errorCodeResult.UpdateTestResult(TestResult.Pass);
+                            errorCodeResult.UpdateTestResult(TestResult.PASS);
                             // A missing ErrorCode element throws, and only the log records it.
                             if (ExtensionMethods.GetMsgElement(response.msgElements, MsgDecodedEnum.ErrorCode).DecodedVal != 1d)
                             {
                                 // Assigned directly instead of through UpdateTestResult.
-                                errorCodeResult.TestResult = TestResult.Fail;
+                                errorCodeResult.TestResult = TestResult.FAIL;
                                 errorCodeResult.UpdateTestDesc("Error code not set to 0x01", -1);
                             }
-                            if (errorCodeResult.TestResult == TestResult.Pass)
+                            if (errorCodeResult.TestResult == TestResult.PASS)
                                 errorCodeResult.UpdateTestDesc("Error code set to 0x01", -1);
                             qITest.AddTest(errorCodeResult, true);
                         }
                         else
                         {
-                            responseResult.UpdateTestResult(TestResult.Fail);
+                            responseResult.UpdateTestResult(TestResult.FAIL);
                             responseResult.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE", -1);
                             qITest.AddTest(responseResult, true);
                         }
                     }
                     else
                     {
-                        responseResult.UpdateTestResult(TestResult.Fail);
+                        responseResult.UpdateTestResult(TestResult.FAIL);
                         responseResult.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE", -1);
                         qITest.AddTest(responseResult, true);
                     }
                 }
                 else
                 {
-                    responseResult.UpdateTestResult(TestResult.Inconclusive);
+                    responseResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                     responseResult.UpdateTestDesc("Challenge request sequence was not found", -1);
                     qITest.AddTest(responseResult, true);
                 }

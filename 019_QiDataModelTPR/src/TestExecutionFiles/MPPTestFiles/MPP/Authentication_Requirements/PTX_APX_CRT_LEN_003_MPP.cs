@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Blank);
+                testCase.TestResultObject.UpdateTestResult(TestResult.BLANK);
 
             }
             return bool_ReturnValue;
@@ -89,9 +89,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Blank)
+                if (testCase.TestResultObject.TestResult != TestResult.BLANK)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -120,12 +120,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     // segment, an empty one or one of 257 bytes fails.
                     if (LenOfCerChainSegment != null && LenOfCerChainSegment.PayloadBytes.Count >= 1 && LenOfCerChainSegment?.PayloadBytes.Count <= 256)
                     {
-                        VerifyLengthCertificateCheckSegment.UpdateTestResult(TestResult.Pass);
+                        VerifyLengthCertificateCheckSegment.UpdateTestResult(TestResult.PASS);
                         VerifyLengthCertificateCheckSegment.UpdateTestDesc(string.Format("Length of Certificate Chain Segment is {0}", LenOfCerChainSegment?.PayloadBytes.Count));
                     }
                     else
                     {
-                        VerifyLengthCertificateCheckSegment.UpdateTestResult(TestResult.Fail);
+                        VerifyLengthCertificateCheckSegment.UpdateTestResult(TestResult.FAIL);
                         VerifyLengthCertificateCheckSegment.UpdateTestDesc("Length of Certificate Chain Segment is not in between 1 and 256");
                         // Here message timing is mapped only on the Fail path, so a passing result
                         // carries no start or stop time.
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 }
                 else
                 {
-                    VerifyLengthCertificateCheckSegment.UpdateTestResult(TestResult.NotExecuted);
+                    VerifyLengthCertificateCheckSegment.UpdateTestResult(TestResult.NOT_EXECUTED);
                     VerifyLengthCertificateCheckSegment.UpdateTestDesc("BSUT failed to send Certificate");
                 }
 

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
                 // This Failed result is kept by ValidateTest, whose skip branch only applies when
                 // the result is not already Failed.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return Passed;
         }
@@ -71,9 +71,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // have changed it, so any side effects of the update run.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Failed)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return Passed;

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
                 // This Failed result survives validation, because the skip branch excludes results
                 // that are already Failed.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return Passed;
         }
@@ -71,9 +71,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // validation.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Failed)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return Passed;

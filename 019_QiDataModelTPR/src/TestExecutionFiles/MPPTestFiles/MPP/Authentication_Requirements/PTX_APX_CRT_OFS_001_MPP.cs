@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // No authentication support is recorded as Fail, which also stops ValidateTest
                 // from overwriting it with TestHalted.
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
 
             // Always false; the outcome is reported through TestResultObject, not through this
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // are folded into the overall result.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.TestHalted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     int offset = (Offset_MSB_Ptx.ParamValue << 8) | Offset_LSB_Ptx.ParamValue;
                     if (offset == 0x600)
                     {
-                        GET_CERTIFICATE_PTX_Check.UpdateTestResult(TestResult.Pass);
+                        GET_CERTIFICATE_PTX_Check.UpdateTestResult(TestResult.PASS);
                         GET_CERTIFICATE_PTX_Check.UpdateTestDesc("GET CERTIFICATE message with offset set to 0x600 was found at " + StaticHelpers.FormatTime(GET_CERT_Auth_Msg.dStartTime, Units.ms));
                         ModuleHelperTPR.Map_TestResult_Timing(GET_CERTIFICATE_PTX_Check, GET_CERT_Auth_Msg.QiMsgs.First().dStartTime, GET_CERT_Auth_Msg.QiMsgs.Last().dStopTime);
                         qITest.AddTest(GET_CERTIFICATE_PTX_Check, true);
@@ -138,12 +138,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             if ((Certificate_Data.PayloadBytes[0] == 0x30 && Certificate_Data.PayloadBytes[1] == 0x82)
                                 || (Certificate_Data.PayloadBytes[0] == 0x31 && Certificate_Data.PayloadBytes[1] == 0x82))
                             {
-                                Prod_Unit_Cert_Part_PRX_Check.UpdateTestResult(TestResult.Pass);
+                                Prod_Unit_Cert_Part_PRX_Check.UpdateTestResult(TestResult.PASS);
                                 Prod_Unit_Cert_Part_PRX_Check.UpdateTestDesc("Certificate response contains requested part of product unit certificate");
                             }
                             else
                             {
-                                Prod_Unit_Cert_Part_PRX_Check.UpdateTestResult(TestResult.Fail);
+                                Prod_Unit_Cert_Part_PRX_Check.UpdateTestResult(TestResult.FAIL);
                                 Prod_Unit_Cert_Part_PRX_Check.UpdateTestDesc("Certificate response does not contains requested part of product unit certificate");
                             }
                             // Always true here, since Certificate_Data is non-null only when a

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
                 // A PTx without authentication support counts as a Fail here, not as Invalid.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Status is never set to true, so callers always get false; the outcome lives in
             // TestResultObject.
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -130,46 +130,46 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
 
                         if (errMsg.AuthMsgType == AuthenticationMsgType.ERROR)
                         {
-                            qIGetDigest.UpdateTestResult(TestResult.Pass);
+                            qIGetDigest.UpdateTestResult(TestResult.PASS);
                             qIGetDigest.UpdateTestDesc("PTx initiated Error response for GET_DIGESTS");
                             qITest.AddTest(qIGetDigest);
 
                             // These three checks each overwrite TestResult and the description, so
                             // the error data check decides the final result. For example, a wrong
                             // header followed by correct code and data still ends as Pass.
-                            qIError.UpdateTestResult(TestResult.Pass);
+                            qIError.UpdateTestResult(TestResult.PASS);
                             // This reads Payload[0] directly, so an empty payload throws and is
                             // caught below, and qIError is then never added.
                             if (errMsg.Payload[0] == 0x17)
                             {
-                                qIError.TestResult = TestResult.Pass;
+                                qIError.TestResult = TestResult.PASS;
                                 qIError.UpdateTestDesc("Authentication Message header set to 0x17");
                             }
                             else
                             {
-                                qIError.TestResult = TestResult.Fail;
+                                qIError.TestResult = TestResult.FAIL;
                                 qIError.UpdateTestDesc("Authentication Message header not set to 0x17");
                             }
 
                             if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.ErrorCode).DecodedVal == 0x02)
                             {
-                                qIError.TestResult = TestResult.Pass;
+                                qIError.TestResult = TestResult.PASS;
                                 qIError.UpdateTestDesc("Error code set to 0x02");
 
                             }
                             else
                             {
-                                qIError.TestResult = TestResult.Fail;
+                                qIError.TestResult = TestResult.FAIL;
                                 qIError.UpdateTestDesc("Error code not set to 0x02");
                             }
                             if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.ErrorData).DecodedVal == 0x01)
                             {
-                                qIError.TestResult = TestResult.Pass;
+                                qIError.TestResult = TestResult.PASS;
                                 qIError.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
                             {
-                                qIError.TestResult = TestResult.Fail;
+                                qIError.TestResult = TestResult.FAIL;
                                 qIError.UpdateTestDesc("Error data not set to 0x01");
                             }
 
@@ -182,14 +182,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         }
                         else
                         {
-                            qIGetDigest.UpdateTestResult(TestResult.Fail);
+                            qIGetDigest.UpdateTestResult(TestResult.FAIL);
                             qIGetDigest.UpdateTestDesc("PTx unable to initiate Error response for GET_DIGESTS");
                             qITest.AddTest(qIGetDigest);
                         }
                     }
                     else
                     {
-                        qIGetDigest.UpdateTestResult(TestResult.Fail);
+                        qIGetDigest.UpdateTestResult(TestResult.FAIL);
                         qIGetDigest.UpdateTestDesc("PTx unable to initiate Error response for GET_DIGESTS");
                         qITest.AddTest(qIGetDigest);
                     }

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
                 // A PTx without authentication support counts as a Fail here, not as Invalid.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Status is never set to true, so callers always get false; the outcome lives in
             // TestResultObject.
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             {
                 // An earlier Fail is kept when nothing was captured; otherwise the result becomes
                 // Invalid.
-                if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -127,45 +127,45 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         {
                             // The request passes once any ERROR arrives as its response; the error
                             // contents are judged separately under qIError.
-                            qIGetCert.UpdateTestResult(TestResult.Pass);
+                            qIGetCert.UpdateTestResult(TestResult.PASS);
                             qIGetCert.UpdateTestDesc("PTx initiated Error response for GET_CERTIFICATE");
                             qITest.AddTest(qIGetCert);
                             // The header, code and data checks run in that order and each
                             // overwrites the result and description, so the error data check alone
                             // decides the final qIError result.
-                            qIError.UpdateTestResult(TestResult.Pass);
+                            qIError.UpdateTestResult(TestResult.PASS);
                             // An empty payload makes this index throw, and the catch below then
                             // drops qIError from the report.
                             if (errMsg.Payload[0] == 0x17)
                             {
-                                qIError.TestResult = TestResult.Pass;
+                                qIError.TestResult = TestResult.PASS;
                                 qIError.UpdateTestDesc("Authentication Message header set to 0x17");
                             }
                             else
                             {
-                                qIError.TestResult = TestResult.Fail;
+                                qIError.TestResult = TestResult.FAIL;
                                 qIError.UpdateTestDesc("Authentication Message header not set to 0x17");
                             }
 
                             if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.ErrorCode).DecodedVal == 0x02)
                             {
-                                qIError.TestResult = TestResult.Pass;
+                                qIError.TestResult = TestResult.PASS;
                                 qIError.UpdateTestDesc("Error code set to 0x02");
 
                             }
                             else
                             {
-                                qIError.TestResult = TestResult.Fail;
+                                qIError.TestResult = TestResult.FAIL;
                                 qIError.UpdateTestDesc("Error code not set to 0x02");
                             }
                             if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.ErrorData).DecodedVal == 0x01)
                             {
-                                qIError.TestResult = TestResult.Pass;
+                                qIError.TestResult = TestResult.PASS;
                                 qIError.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
                             {
-                                qIError.TestResult = TestResult.Fail;
+                                qIError.TestResult = TestResult.FAIL;
                                 qIError.UpdateTestDesc("Error data not set to 0x01");
                             }
 
@@ -177,14 +177,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         }
                         else
                         {
-                            qIGetCert.UpdateTestResult(TestResult.Fail);
+                            qIGetCert.UpdateTestResult(TestResult.FAIL);
                             qIGetCert.UpdateTestDesc("PTx unable to initiate Error response for GET_CERTIFICATE");
                             qITest.AddTest(qIGetCert);
                         }
                     }
                     else
                     {
-                        qIGetCert.UpdateTestResult(TestResult.Fail);
+                        qIGetCert.UpdateTestResult(TestResult.FAIL);
                         qIGetCert.UpdateTestDesc("PTx unable to initiate Error response for GET_CERTIFICATE");
                         qITest.AddTest(qIGetCert);
 

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // The description is set before the result, so the Fail result is recorded with
                 // its reason.
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication", -1);
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Always false; the outcome is reported only through TestResultObject.
             return status;
@@ -91,9 +91,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     // Re-applies the current overall result after the subtests have been added.
                     testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotSupported);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.TestNotSupported);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
                 return status;
@@ -126,42 +126,42 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     {
                         if (chall_Resp.AuthMsgType == AuthenticationMsgType.SNDN_AUTH_CHALLENGE_ERROR)
                         {
-                            itest1.UpdateTestResult(TestResult.Pass);
+                            itest1.UpdateTestResult(TestResult.PASS);
                             itest1.UpdateTestDesc("PTx initiated Error response for CHALLENGE", -1);
                             qITest.AddTest(itest1);
 
                             // Three checks follow and each overwrites TestResult, so only the
                             // error data check decides the final result of itest2.
-                            itest2.UpdateTestResult(TestResult.Pass);
+                            itest2.UpdateTestResult(TestResult.PASS);
                             // Payload[0] is the authentication message header byte.
                             if (chall_Resp.Payload[0] == 0x17)
                             {
-                                itest2.TestResult = TestResult.Pass;
+                                itest2.TestResult = TestResult.PASS;
                                 itest2.UpdateTestDesc("Authentication Message header set to 0x17", -1);
                             }
                             else
                             {
-                                itest2.TestResult = TestResult.Fail;
+                                itest2.TestResult = TestResult.FAIL;
                                 itest2.UpdateTestDesc("Authentication Message header not set to 0x17", -1);
                             }
                             if (chall_Resp.msgElements.GetMsgElement(MsgDecodedEnum.RSP_ERROR_CODE).DecodedVal == 2)
                             {
-                                itest2.TestResult = TestResult.Pass;
+                                itest2.TestResult = TestResult.PASS;
                                 itest2.UpdateTestDesc("Error code set to 0x02", -1);
                             }
                             else
                             {
-                                itest2.TestResult = TestResult.Fail;
+                                itest2.TestResult = TestResult.FAIL;
                                 itest2.UpdateTestDesc("Error code not set to 0x02", -1);
                             }
                             if (chall_Resp.msgElements.GetMsgElement(MsgDecodedEnum.RSP_ERROR_DATA).DecodedVal == 1)
                             {
-                                itest2.TestResult = TestResult.Pass;
+                                itest2.TestResult = TestResult.PASS;
                                 itest2.UpdateTestDesc("Error data set to 0x01", -1);
                             }
                             else
                             {
-                                itest2.TestResult = TestResult.Fail;
+                                itest2.TestResult = TestResult.FAIL;
                                 itest2.UpdateTestDesc("Error data not set to 0x01", -1);
                             }
                             ModuleHelperTPR.Map_TestResult_Timing(itest2, chall_Resp.QiMsgs.First().dStartTime, chall_Resp.QiMsgs.Last().dStopTime);
@@ -169,14 +169,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         }
                         else
                         {
-                            itest1.UpdateTestResult(TestResult.Fail);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                             itest1.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE", -1);
                             qITest.AddTest(itest1);
                         }
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Fail);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         itest1.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE", -1);
                         qITest.AddTest(itest1);
                     }
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 {
                     // A missing challenge means the run is incomplete, so it is reported as
                     // NotSupported rather than Fail.
-                    itest1.UpdateTestResult(TestResult.NotSupported);
+                    itest1.UpdateTestResult(TestResult.TestNotSupported);
                     itest1.UpdateTestDesc("Challenge request sequence was not found", -1);
                     qITest.AddTest(itest1);
                 }

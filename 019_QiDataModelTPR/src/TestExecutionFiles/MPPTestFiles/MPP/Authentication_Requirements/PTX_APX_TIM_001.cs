@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         double Authenticationversion = Digest.msgElements.GetMsgElement(MsgDecodedEnum.PTx_AuthVersion).DecodedVal;
                         // This is an exact comparison on the decoded value. Any version other than
                         // 1 fails.
-                        if (Authenticationversion == 1) TestResult1.UpdateTestResult(TestResult.Passed);
+                        if (Authenticationversion == 1) TestResult1.UpdateTestResult(TestResult.PASS);
                         else TestResult1.UpdateTestResult(TestResult.FAILED_Default);
 
                         TestResult1.UpdateTestDesc(string.Format("Authentication protocol version in DIGESTS is set to {0}", Authenticationversion));
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             // 100.0 and a Start at 102.5 give 2.5, which passes (limit 3).
                             double TreadyTime = AdcStart.dStartTime - AdcEnd.dStopTime;
 
-                            if (TreadyTime <= 3) TestResult2.UpdateTestResult(TestResult.Passed);
+                            if (TreadyTime <= 3) TestResult2.UpdateTestResult(TestResult.PASS);
                             else TestResult2.UpdateTestResult(TestResult.FAILED_Default);
 
                             TestResult2.UpdateTestDesc("Measured t_DigestReady is " + StaticHelpers.FormatTime(TreadyTime, Units.milliseconds));

@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         //// Tx Auth Version --------------------------------------------------------------------- 
                         double Authenticationversion = Certificate.msgElements.GetMsgElement(MsgDecodedEnum.PTx_CertAuthVersion).DecodedVal;
                         // Only exactly 2 passes.
-                        if (Authenticationversion == 2) TestResult1.UpdateTestResult(TestResult.Passed);
+                        if (Authenticationversion == 2) TestResult1.UpdateTestResult(TestResult.PASS);
                         else TestResult1.UpdateTestResult(TestResult.FAILED_Default);
 
                         TestResult1.UpdateTestDesc(string.Format("Authentication protocol version in Certificate is set to {0}", Authenticationversion));
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             // over 3 and fails.
                             double TreadyTime = AdcStart.dStartTime - AdcEnd.dStopTime;
 
-                            if (TreadyTime <= 3) TestResult2.UpdateTestResult(TestResult.Passed);
+                            if (TreadyTime <= 3) TestResult2.UpdateTestResult(TestResult.PASS);
                             else TestResult2.UpdateTestResult(TestResult.FAILED_Default);
 
                             TestResult2.UpdateTestDesc("Measured t_CertReady is " + StaticHelpers.FormatTime(TreadyTime, Units.milliseconds));

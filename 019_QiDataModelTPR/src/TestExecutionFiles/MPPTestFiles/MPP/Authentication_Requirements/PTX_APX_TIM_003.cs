@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         //// Tx Auth Version --------------------------------------------------------------------- 
                         double Authenticationversion = CHALLENGE_AUTH.msgElements.GetMsgElement(MsgDecodedEnum.PTx_ChallengeAuthVersion).DecodedVal;
                         // Only a decoded version of exactly 3 passes.
-                        if (Authenticationversion == 3) TestResult1.UpdateTestResult(TestResult.Passed);
+                        if (Authenticationversion == 3) TestResult1.UpdateTestResult(TestResult.PASS);
                         else TestResult1.UpdateTestResult(TestResult.FAILED_Default);
 
                         TestResult1.UpdateTestDesc(string.Format("Authentication protocol version in CHALLENGE is set to {0}", Authenticationversion));
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             // still passes because the check uses <= 3.
                             double TreadyTime = AdcStart.dStartTime - AdcEnd.dStopTime;
 
-                            if (TreadyTime <= 3) TestResult2.UpdateTestResult(TestResult.Passed);
+                            if (TreadyTime <= 3) TestResult2.UpdateTestResult(TestResult.PASS);
                             else TestResult2.UpdateTestResult(TestResult.FAILED_Default);
 
                             TestResult2.UpdateTestDesc("Measured t_ChallengeAuthReady is " + StaticHelpers.FormatTime(TreadyTime, Units.milliseconds));

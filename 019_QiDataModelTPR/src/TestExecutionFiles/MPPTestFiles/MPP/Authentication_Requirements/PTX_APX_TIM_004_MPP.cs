@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // Without authentication support the result is NotApplicable, and ValidateTest
                 // keeps that result instead of overwriting it with NotExecuted.
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             }
 
             // Always false; the outcome is carried in the test result object, not in this return
@@ -87,9 +87,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 bFlag = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bFlag;
@@ -126,9 +126,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         double ProtocolVersion = Digest.msgElements.GetMsgElement(MsgDecodedEnum.DIGESTVERSION).DecodedVal;
                         /* Checking protocol version value in Digest to be 1 */
                         if (ProtocolVersion == 1)
-                            qITest_0.UpdateTestResult(TestResult.Pass);
+                            qITest_0.UpdateTestResult(TestResult.PASS);
                         else
-                            qITest_0.UpdateTestResult(TestResult.Fail);
+                            qITest_0.UpdateTestResult(TestResult.FAIL);
                         qITest_0.UpdateTestDesc(string.Format("Authentication protocol version in DIGESTS is set to {0}", ProtocolVersion));
                         qITest.AddTest(qITest_0);
 
@@ -147,9 +147,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         // A gap of up to 3 inclusive passes; the description prints it in milli
                         // units.
                         if (t_DigestReady <= 3)
-                            qITest_1.UpdateTestResult(TestResult.Pass);
+                            qITest_1.UpdateTestResult(TestResult.PASS);
                         else
-                            qITest_1.UpdateTestResult(TestResult.Fail);
+                            qITest_1.UpdateTestResult(TestResult.FAIL);
                         qITest_1.UpdateTestDesc("Measured t_DigestReady is " + t_DigestReady.FormatTime(Units.Milli));
                         ModuleHelperTPR.Map_TestResult_Timing(qITest_1, AdcEnd.dStopTime, startMsg.dStartTime);
                         qITest.AddTest(qITest_1);
@@ -159,14 +159,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     }
                     else
                     {
-                        qITest_0.UpdateTestResult(TestResult.NotExecuted);
+                        qITest_0.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITest_0.UpdateTestDesc("PTx failed to initiate DIGESTS");
                         qITest.AddTest(qITest_0);
                     }
                 }
                 else
                 {
-                    qITest_0.UpdateTestResult(TestResult.NotExecuted);
+                    qITest_0.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITest_0.UpdateTestDesc("Get Digest request sequence was not found");
                     qITest.AddTest(qITest_0);
                 }

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             {
                 // NotApplicable set here is kept later, because ValidateTest leaves it unchanged.
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             }
 
             // Always false; the outcome lives in the test result object.
@@ -78,9 +78,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 bFlag = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bFlag;
@@ -116,9 +116,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         double ProtocolVersion = Certificate.msgElements.GetMsgElement(MsgDecodedEnum.CERTIFICATEVERSION).DecodedVal;
                         /* Checking protocol version value in Certificate to be 2 */
                         if (ProtocolVersion == 2)
-                            qITest_0.UpdateTestResult(TestResult.Pass);
+                            qITest_0.UpdateTestResult(TestResult.PASS);
                         else
-                            qITest_0.UpdateTestResult(TestResult.Fail);
+                            qITest_0.UpdateTestResult(TestResult.FAIL);
                         qITest_0.UpdateTestDesc(string.Format("Authentication protocol version in Certificate is set to {0}", ProtocolVersion));
                         qITest.AddTest(qITest_0);
 
@@ -135,9 +135,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         double t_CertReady = startMsg.dStartTime - AdcEnd.dStopTime;
                         // Anything up to and including 3 passes.
                         if (t_CertReady <= 3)
-                            qITest_1.UpdateTestResult(TestResult.Pass);
+                            qITest_1.UpdateTestResult(TestResult.PASS);
                         else
-                            qITest_1.UpdateTestResult(TestResult.Fail);
+                            qITest_1.UpdateTestResult(TestResult.FAIL);
                         qITest_1.UpdateTestDesc("Measured t_CertReady is " + t_CertReady.FormatTime(Units.Milli));
                         ModuleHelperTPR.Map_TestResult_Timing(qITest_1, AdcEnd.dStopTime, startMsg.dStartTime);
                         qITest.AddTest(qITest_1);
@@ -147,14 +147,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     }
                     else
                     {
-                        qITest_0.UpdateTestResult(TestResult.NotExecuted);
+                        qITest_0.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITest_0.UpdateTestDesc("PTx failed to initiate CERTIFICATE");
                         qITest.AddTest(qITest_0);
                     }
                 }
                 else
                 {
-                    qITest_0.UpdateTestResult(TestResult.NotExecuted);
+                    qITest_0.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITest_0.UpdateTestDesc(" Get certificate sequence was not found");
                     qITest.AddTest(qITest_0);
                 }

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // The NotApplicable result survives ValidateTest, which only sets NotExecuted for
                 // other results.
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             }
             // Always false; callers must read the test result object instead.
             return bRetVal;
@@ -79,9 +79,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 bFlag = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bFlag;
@@ -119,9 +119,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         double ProtocolVersion = CHALLENGE_AUTH.msgElements.GetMsgElement(MsgDecodedEnum.AUTHVERSION).DecodedVal;
                         /* Checking protocol version value in CHALLENGE to be 3 */
                         if (ProtocolVersion == 3)
-                            qITest_0.UpdateTestResult(TestResult.Pass);
+                            qITest_0.UpdateTestResult(TestResult.PASS);
                         else
-                            qITest_0.UpdateTestResult(TestResult.Fail);
+                            qITest_0.UpdateTestResult(TestResult.FAIL);
                         qITest_0.UpdateTestDesc(string.Format("Authentication protocol version in CHALLENGE is set to {0}", ProtocolVersion));
                         qITest.AddTest(qITest_0);
 
@@ -137,9 +137,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         // to 7.0 gives 2.0, which passes against the limit of 3.
                         double t_ChallengeAuthReady = startMsg.dStartTime - AdcEnd.dStopTime;
                         if (t_ChallengeAuthReady <= 3)
-                            qITest_1.UpdateTestResult(TestResult.Pass);
+                            qITest_1.UpdateTestResult(TestResult.PASS);
                         else
-                            qITest_1.UpdateTestResult(TestResult.Fail);
+                            qITest_1.UpdateTestResult(TestResult.FAIL);
                         qITest_1.UpdateTestDesc("Measured t_ChallengeAuthReady is " + t_ChallengeAuthReady.FormatTime(Units.Milli));
                         ModuleHelperTPR.Map_TestResult_Timing(qITest_1, AdcEnd.dStopTime, startMsg.dStartTime);
                         
@@ -150,14 +150,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     }
                     else
                     {
-                        qITest_0.UpdateTestResult(TestResult.NotExecuted);
+                        qITest_0.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITest_0.UpdateTestDesc("PTx failed to initiate CHALLENGE_AUTH");
                         qITest.AddTest(qITest_0);
                     }
                 }
                 else
                 {
-                    qITest_0.UpdateTestResult(TestResult.NotExecuted);
+                    qITest_0.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITest_0.UpdateTestDesc("Challenge request sequence was not found");
                     qITest.AddTest(qITest_0);
                 }

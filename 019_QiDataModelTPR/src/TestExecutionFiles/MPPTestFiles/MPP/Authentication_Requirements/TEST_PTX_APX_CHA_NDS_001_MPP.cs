@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 else
                 if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                 }
 
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     }
                     else
                     {
-                        itest4.UpdateTestResult(TestResult.TEST_ERROR);
+                        itest4.UpdateTestResult(TestResult.Error);
                         itest4.UpdateTestDesc("Challenge Auth response sequence 1 was not found.", -1);
                     }
 
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     }
                     else
                     {
-                        itest4.UpdateTestResult(TestResult.TEST_ERROR);
+                        itest4.UpdateTestResult(TestResult.Error);
                         itest4.UpdateTestDesc("Challenge Auth response sequence 2 was not found.", -1);
                     }
 
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         // challenge may simply not have been captured.
                         if (!(assersionMsgs.Count > 1))
                         {
-                            itest3.UpdateTestResult(TestResult.TEST_ERROR);
+                            itest3.UpdateTestResult(TestResult.Error);
                             itest3.UpdateTestDesc("Challenge Auth response was not observed two times, Verify the setup and rerun.", -1);
                         }
                         else
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                    itest1.UpdateTestResult(TestResult.Error);
                     itest1.UpdateTestDesc("BSUT could not enter into Power Trasfer phase, Verify the setup and rerun.", -1);
                     testobj.AddTest(itest1, true);
                 }
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 }
             } else
             {
-                itest6.UpdateTestResult(TestResult.TEST_ERROR);
+                itest6.UpdateTestResult(TestResult.Error);
                 itest6.UpdateTestDesc("The " + signatureType + " payload count does not match. Verify the setup and rerun.", -1);
             }
             return false;

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Always returns false; the result is carried by TestResultObject, not by this flag.
             return executeExitFlag;
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     QITestResult testobj = testCase.TestResultObject;
                     // An aborted run is reported as NA instead of being validated against a
                     // partial capture.
-                    if (testobj.TestResult == TestResult.ABORTED)
+                    if (testobj.TestResult == TestResult.Aborted)
                         testobj.TestResult = TestResult.NA;
                     else
                         ValidateSubTest(testobj, qIvalidationhelpers[0]);
@@ -101,9 +101,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 {
                     // A Failed result set during execution (no authentication support) is kept
                     // rather than replaced by ERROR.
-                    if (testCase.TestResultObject.TestResult != TestResult.Failed)
+                    if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
 
@@ -152,12 +152,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             // exactly 1.
                             if (authProtocolVersion.ParamValue == 1)
                             {
-                                validateAuthProtocolVer.UpdateTestResult(TestResult.Pass);
+                                validateAuthProtocolVer.UpdateTestResult(TestResult.PASS);
                                 validateAuthProtocolVer.UpdateTestDesc("Authentication Protocol version is updated as 1 in DIGESTS response.");
                             }
                             else
                             {
-                                validateAuthProtocolVer.UpdateTestResult(TestResult.Failed);
+                                validateAuthProtocolVer.UpdateTestResult(TestResult.FAIL);
                                 validateAuthProtocolVer.UpdateTestDesc("Authentication Protocol version is not updated as 1 in DIGESTS response.");
                             }
                             // Timing spans from the first to the last raw message of the DIGESTS
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         }
                         else
                         {
-                            test2.UpdateTestResult(TestResult.Failed);
+                            test2.UpdateTestResult(TestResult.FAIL);
                             test2.UpdateTestDesc("DIGESTS response was not found in protocol.");
                             testobj.AddTest(test2);
                         }
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 {
                     
 
-                    test1.UpdateTestResult(TestResult.ERROR);
+                    test1.UpdateTestResult(TestResult.Error);
                    
                     test1.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
                     testobj.AddTest(test1);

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Always false; the outcome lives in TestResultObject.
             return executeExitFlag;
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 {
                     QITestResult testobj = testCase.TestResultObject;
                     // Aborted runs become NA so a partial capture is never judged.
-                    if (testobj.TestResult == TestResult.ABORTED)
+                    if (testobj.TestResult == TestResult.Aborted)
                         testobj.TestResult = TestResult.NA;
                     else
                         ValidateSubTest(testobj, qIvalidationhelpers[0]);
@@ -98,9 +98,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 {
                     // Keeps a Failed set for unsupported authentication instead of overwriting it
                     // with ERROR.
-                    if (testCase.TestResultObject.TestResult != TestResult.Failed)
+                    if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
 
@@ -150,12 +150,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                 // slot 0 returned.
                                 if (auth_SlotReturnedMask.ParamValue == 1)
                                 {
-                                    validateslotMaskTest.UpdateTestResult(TestResult.Pass);
+                                    validateslotMaskTest.UpdateTestResult(TestResult.PASS);
                                     validateslotMaskTest.UpdateTestDesc("Slot Returned Mask in DIGESTS message is updated as 1");
                                 }
                                 else
                                 {
-                                    validateslotMaskTest.UpdateTestResult(TestResult.Failed);
+                                    validateslotMaskTest.UpdateTestResult(TestResult.FAIL);
                                     validateslotMaskTest.UpdateTestDesc("Slot Returned Mask in DIGESTS message is not updated as 1");
                                 }
                             }
@@ -168,12 +168,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                     // This result overwrites the returned-mask outcome, so when
                                     // both masks are present the populated-mask result decides the
                                     // sub-test.
-                                    validateslotMaskTest.UpdateTestResult(TestResult.Pass);
+                                    validateslotMaskTest.UpdateTestResult(TestResult.PASS);
                                     validateslotMaskTest.UpdateTestDesc("Slot Populated Mask[Bit-4] in DIGESTS message is updated as 1");
                                 }
                                 else
                                 {
-                                    validateslotMaskTest.UpdateTestResult(TestResult.Failed);
+                                    validateslotMaskTest.UpdateTestResult(TestResult.FAIL);
                                     validateslotMaskTest.UpdateTestDesc("Slot Populated Mask[Bit-4] in DIGESTS message is not updated as 1");
                                 }
 
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 else
                 {
                   
-                    test1.UpdateTestResult(TestResult.ERROR);
+                    test1.UpdateTestResult(TestResult.Error);
                     
                     test1.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
                     testobj.AddTest(test1);

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Always false; the result is reported through TestResultObject.
             return executeExitFlag;
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 {
                     QITestResult testobj = testCase.TestResultObject;
                     // Aborted runs are marked NA rather than validated.
-                    if (testobj.TestResult == TestResult.ABORTED)
+                    if (testobj.TestResult == TestResult.Aborted)
                         testobj.TestResult = TestResult.NA;
                     else
                         ValidateSubTest(testobj, qIvalidationhelpers[0]);
@@ -95,9 +95,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 else
                 {
                     // Preserves a Failed result from the authentication-support check.
-                    if (testCase.TestResultObject.TestResult != TestResult.Failed)
+                    if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
 
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             // as a transmitter failure.
                             if (SlotMask == null || SlotMask.ParamValue != 0xF)
                             {
-                                test2.UpdateTestResult(TestResult.ERROR);
+                                test2.UpdateTestResult(TestResult.Error);
                                 test2.UpdateTestDesc("Slot Mask in GET_DIGESTS is not set to 0xF");
                                 testobj.AddTest(test2);
                             }
@@ -160,12 +160,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                 // populated 0x3 with returned 0x3 passes, returned 0x1 fails.
                                 if (auth_SlotReturnedMask.ParamValue == auth_SlotPopulatedMask.ParamValue)
                                 {
-                                    validateslotMaskTest.UpdateTestResult(TestResult.Pass);
+                                    validateslotMaskTest.UpdateTestResult(TestResult.PASS);
                                     validateslotMaskTest.UpdateTestDesc("Observed value in Slot Returned Mask and Slot Populated Mask are equal");
                                 }
                                 else
                                 {
-                                    validateslotMaskTest.UpdateTestResult(TestResult.Failed);
+                                    validateslotMaskTest.UpdateTestResult(TestResult.FAIL);
                                     validateslotMaskTest.UpdateTestDesc(string.Format("Observed value in Slot Returned Mask and Slot Populated Mask are mismatching, obtained value in Slot Populdated mask: {0}, obtained value in Slot Returned mask: {1}", auth_SlotPopulatedMask.ParamValue, auth_SlotReturnedMask.ParamValue));
                                 }
                                 Map_TestResult_Timing(validateslotMaskTest, DigestMsg.QiMsgs.First().dStartTime, DigestMsg.QiMsgs.Last().dStopTime);
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 }
                 else
                 {
-                    test1.UpdateTestResult(TestResult.ERROR);
+                    test1.UpdateTestResult(TestResult.Error);
                     test1.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
                     testobj.AddTest(test1);
                 }

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return Passed;
         }
@@ -78,9 +78,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     else
                         ValidateSubTest(objtestresult, qIvalidationhelpers[0]);
                 }
-                else if (this.testCase.TestResultObject.TestResult != TestResult.Failed)
+                else if (this.testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
-                    this.testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                    this.testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     // ended Failed or Skipped.
                     ObjComm.objhelper.ValidateAuthExpectedMsgs(objCheck_GetCert_Cert, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GetCertificate, 0, true);
                     ObjComm.objhelper.ValidateAuthExpectedMsgs(objCheck_GetCert_Cert, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate, 0);
-                    if ((objCheck_GetCert_Cert.TestResult == TestResult.Failed) || (objCheck_GetCert_Cert.TestResult == TestResult.Skipped))
+                    if ((objCheck_GetCert_Cert.TestResult == TestResult.FAIL) || (objCheck_GetCert_Cert.TestResult == TestResult.SKIPPED))
                         testobj.AddTest(objCheck_GetCert_Cert);
                     // The signature sub-result is evaluated only when Challenge_Auth was found.
                     // The flow sub-result itself is always added afterwards.
@@ -135,9 +135,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             // Only the last Challenge_Auth assertion decides the result, so a
                             // retry that later succeeded still passes.
                             if (lstassertionmsg.Last().AuthStat == Auth_Status.Success)
-                                objCheck_Bset_for_CS_SA.UpdateTestResult(TestResult.Passed);
+                                objCheck_Bset_for_CS_SA.UpdateTestResult(TestResult.PASS);
                             else
-                                objCheck_Bset_for_CS_SA.UpdateTestResult(TestResult.Failed);
+                                objCheck_Bset_for_CS_SA.UpdateTestResult(TestResult.FAIL);
                             objCheck_Bset_for_CS_SA.UpdateTestDesc(string.Format("Signature contained in Challenge_Auth is {0}", lstassertionmsg.Last().AuthStat));
                             ModuleHelperTPR.Map_TestResult_Timing(objCheck_Bset_for_CS_SA, lstassertionmsg.Last().dStartTime, lstassertionmsg.Last().dStopTime);
                             testobj.AddTest(objCheck_Bset_for_CS_SA);
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         {
                             // Here Challenge_Auth was captured but the tester produced no
                             // assertion for it, which counts as a failure rather than a skip.
-                            objCheck_Bset_for_CS_SA.UpdateTestResult(TestResult.Failed);
+                            objCheck_Bset_for_CS_SA.UpdateTestResult(TestResult.FAIL);
                             objCheck_Bset_for_CS_SA.UpdateTestDesc("Challenge_Auth signature was not found");
                             testobj.AddTest(objCheck_Bset_for_CS_SA);
                         }
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 }
                 else
                 {
-                    objCheck_PowerTransferPhaseEntered.UpdateTestResult(TestResult.Skipped);
+                    objCheck_PowerTransferPhaseEntered.UpdateTestResult(TestResult.SKIPPED);
                     objCheck_PowerTransferPhaseEntered.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
                     testobj.AddTest(objCheck_PowerTransferPhaseEntered);
                 }

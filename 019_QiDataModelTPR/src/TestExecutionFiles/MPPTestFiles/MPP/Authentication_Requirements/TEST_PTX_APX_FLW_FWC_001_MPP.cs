@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 else
                     if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                 }
                
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                    itest1.UpdateTestResult(TestResult.Error);
                     itest1.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.", -1);
                     testobj.AddTest(itest1, true);
                 }

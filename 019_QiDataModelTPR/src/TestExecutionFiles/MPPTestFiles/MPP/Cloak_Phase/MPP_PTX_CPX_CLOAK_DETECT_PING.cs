@@ -86,25 +86,25 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                             var Response = ObjComm.obj_MPPhelper.GetQImessageResponse(FWcontrolPhase.qIMsgs, qiTEST, MsgDecodedEnum.CMD);
                             if (Response != null)
                             {
-                                SRQCloakL.UpdateTestResult(Response.msgType == MsgType.ACK ? TestResult.Passed : TestResult.Failed);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SRQCloakL, qiTEST, string.Format("{0} for SRQ/cloakl = {1}ms", SRQCloakL.TestResult == TestResult.Passed ? "ACK response" : "Unexpected response", cloakDelay));
+                                SRQCloakL.UpdateTestResult(Response.msgType == MsgType.ACK ? TestResult.PASS : TestResult.FAIL);
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SRQCloakL, qiTEST, string.Format("{0} for SRQ/cloakl = {1}ms", SRQCloakL.TestResult == TestResult.PASS ? "ACK response" : "Unexpected response", cloakDelay));
                             }
                             else
                             {
                                 SRQCloakL.UpdateTestDesc("Response not found for SRQ/cloakl packet");
-                                SRQCloakL.UpdateTestResult(TestResult.Failed);
+                                SRQCloakL.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             SRQCloakL.UpdateTestDesc(string.Format("SRQ/cloakl packet negotiate cloak delay value not set to {0}ms", cloakDelay));
-                            SRQCloakL.UpdateTestResult(TestResult.Failed);
+                            SRQCloakL.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         SRQCloakL.UpdateTestDesc("SRQ Cloak Low Packet was not found, verify setup and rerun");
-                        SRQCloakL.UpdateTestResult(TestResult.Failed);
+                        SRQCloakL.UpdateTestResult(TestResult.FAIL);
                     }
                     testobj.AddTest(SRQCloakL);
 
@@ -119,19 +119,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         var Response = ObjComm.obj_MPPhelper.GetQImessageResponse(FWcontrolPhase.qIMsgs, qimsg, MsgDecodedEnum.CMD);
                         if (Response != null)
                         {
-                            SRQDetect.UpdateTestResult(Response.msgType == MsgType.ACK ? TestResult.Passed : TestResult.Failed);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SRQDetect, qimsg, string.Format("{0} for SRQ/detect = {1}ms", SRQDetect.TestResult == TestResult.Passed ? "ACK response" : "Unexpected response", detectTime));
+                            SRQDetect.UpdateTestResult(Response.msgType == MsgType.ACK ? TestResult.PASS : TestResult.FAIL);
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SRQDetect, qimsg, string.Format("{0} for SRQ/detect = {1}ms", SRQDetect.TestResult == TestResult.PASS ? "ACK response" : "Unexpected response", detectTime));
                         }
                         else
                         {
                             SRQDetect.UpdateTestDesc("Response not found for SRQ/detect packet");
-                            SRQDetect.UpdateTestResult(TestResult.Failed);
+                            SRQDetect.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         SRQDetect.UpdateTestDesc("SRQ detect was not found, verify setup and rerun");
-                        SRQDetect.UpdateTestResult(TestResult.Failed);
+                        SRQDetect.UpdateTestResult(TestResult.FAIL);
                     }
                     testobj.AddTest(SRQDetect);
 
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                             // The count must be exactly five. Six EOPs fail just as four do.
                             if (EOP5.Count == 5)
                             {
-                                CloakSeq.UpdateTestResult(TestResult.Passed);
+                                CloakSeq.UpdateTestResult(TestResult.PASS);
                                 testobj.AddTest(CloakSeq);
                                 ObjComm.obj_MPPhelper.verifytdactiveCloakSequence(tdActive, Cloaks, QiPktData.qIMsgs, testCase.m_MeasurementObj);
                                 testobj.AddTest(tdActive);
@@ -164,28 +164,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                             else
                             {
                                 CloakSeq.UpdateTestDesc("5 EOP packet was not found, verify setup and rerun");
-                                CloakSeq.UpdateTestResult(TestResult.Failed);
+                                CloakSeq.UpdateTestResult(TestResult.FAIL);
                                 testobj.AddTest(CloakSeq);
                             }
                         }
                         else
                         {
                             CloakSeq.UpdateTestDesc("5 cloaking sequence was not found, verify setup and rerun");
-                            CloakSeq.UpdateTestResult(TestResult.Failed);
+                            CloakSeq.UpdateTestResult(TestResult.FAIL);
                             testobj.AddTest(CloakSeq);
                         }
                     }
                     else
                     {
                         CloakSeq.UpdateTestDesc("PT phase was not found, verify setup and rerun");
-                        CloakSeq.UpdateTestResult(TestResult.Failed);
+                        CloakSeq.UpdateTestResult(TestResult.FAIL);
                         testobj.AddTest(CloakSeq);
                     }
                 }
                 else
                 {
                     SRQCloakL.UpdateTestDesc("360 Negotiation Sequence was not found, verify setup and rerun");
-                    SRQCloakL.UpdateTestResult(TestResult.Failed);
+                    SRQCloakL.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(SRQCloakL);
                 }
 
@@ -233,12 +233,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         startTimeNxtpkt = VoutPacket.dStartTime;
                         tCloakTime = startTimeNxtpkt - stopTimecurentPkt;
                         // The window is 8.7 s ±5%: 8.265 to 9.135 s.
-                        itest.UpdateTestResult(tCloakTime >= 8.265 && tCloakTime <= 9.135 ? TestResult.Passed : TestResult.Fail);
+                        itest.UpdateTestResult(tCloakTime >= 8.265 && tCloakTime <= 9.135 ? TestResult.PASS : TestResult.FAIL);
                         itest.UpdateTestDesc(string.Format("Measured TCloak {0} is {1} at {2}", i + 1, StaticHelpers.FormatTime(tCloakTime, Units.ms), StaticHelpers.FormatTime(startTimeNxtpkt, Units.ms)));
                         // The value is stored in milliseconds: seconds × 1000.
                         testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tCloak, stopTimecurentPkt.ToString(), tCloakTime * 1000, Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
 
-                        if (itest.TestResult == TestResult.Fail)
+                        if (itest.TestResult == TestResult.FAIL)
                         {
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, VoutPacket.GlobalPktIndex, stopTimecurentPkt, startTimeNxtpkt, "");
 

@@ -100,9 +100,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
               if (cloaksar != null)
               {
                 //PTX initilized cloak packet
-                CloakPacket.UpdateTestResult(cloaksar.msgType == MsgType.MSG_ID_SAR_8bit ? TestResult.PASSED : TestResult.FAILED);
+                CloakPacket.UpdateTestResult(cloaksar.msgType == MsgType.MSG_ID_SAR_8bit ? TestResult.PASS : TestResult.FAIL);
 
-                if (CloakPacket.TestResult == TestResult.FAILED)
+                if (CloakPacket.TestResult == TestResult.FAIL)
                   CloakPacket.UpdateTestDesc("PTx cloak packet was not found", -1);
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CloakPacket, cloaksar);
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 // NOT_TESTED rather than FAILED, because the capture may simply be short.
                 if (phases.Count >= 5)
                 {
-                  CloakSequence.UpdateTestResult(TestResult.PASSED);
+                  CloakSequence.UpdateTestResult(TestResult.PASS);
                   testobj.AddTest(CloakSequence, true);
 
                   // The responses are checked only when the full sequence is present.
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 }
                 else
                 {
-                  CloakSequence.UpdateTestResult(TestResult.NOT_TESTED);
+                  CloakSequence.UpdateTestResult(TestResult.NotTested);
                   CloakSequence.UpdateTestDesc("Expected count of cloak Sequence was not found, verify & rerun", -1);
                   testobj.AddTest(CloakSequence, true);
                 }
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
               }
               else
               {
-                CloakPacket.UpdateTestResult(TestResult.NOT_TESTED);
+                CloakPacket.UpdateTestResult(TestResult.NotTested);
                 CloakPacket.UpdateTestDesc("PTx initiated CLOAK packet was not found, verify setup and rerun", -1);
                 testobj.AddTest(CloakPacket, true);
               }
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             }
             else
             {
-              CloakPacket.UpdateTestResult(TestResult.NOT_TESTED);
+              CloakPacket.UpdateTestResult(TestResult.NotTested);
               CloakPacket.UpdateTestDesc("DSR/POll packet was not found, verify setup and rerun", -1);
               testobj.AddTest(CloakPacket, true);
             }
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
         else
         {
           _360khzPtPhase.UpdateTestDesc("PT phase was not found, verify & rerun", -1);
-          _360khzPtPhase.UpdateTestResult(TestResult.NOT_TESTED);
+          _360khzPtPhase.UpdateTestResult(TestResult.NotTested);
           testobj.AddTest(_360khzPtPhase, true);
         }
 

@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                             {
                                 if ((int)qIMsgElement.ParamValue == (int)EPTReasonCode.Insufficient_Power)
                                 {
-                                    qiRes_Cloak.UpdateTestResult(TestResult.Pass);
+                                    qiRes_Cloak.UpdateTestResult(TestResult.PASS);
 
                                     this.ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiRes_Cloak, qIMsgs, "EOP with Cloak reason:Insufficent power was found at " + qIMsgs.dStartTime.FormatTime(Units.mSec));
 
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                         // Fewer than 5 later cycles is reported as Invalid rather
                                         // than Fail, since the setup did not run enough cycles to
                                         // judge the transmitter.
-                                        qiRes_5cloak.UpdateTestResult(qIPhases_clk.Count >= 5 ? TestResult.Pass : TestResult.Invalid);
+                                        qiRes_5cloak.UpdateTestResult(qIPhases_clk.Count >= 5 ? TestResult.PASS : TestResult.Invalid);
 
                                         testobj.AddTest(qiRes_5cloak);
 
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                 // The transmitter is expected to answer the last
                                                 // report with a negotiated-power packet; any other
                                                 // response type fails cloak exit.
-                                                qiRes_cloakExit.UpdateTestResult(lastReportResponse.msgType == MsgType.NegotiatedPowerPacket ? TestResult.Pass : TestResult.Fail);
+                                                qiRes_cloakExit.UpdateTestResult(lastReportResponse.msgType == MsgType.NegotiatedPowerPacket ? TestResult.PASS : TestResult.FAIL);
 
                                                 this.ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiRes_cloakExit, lastReportResponse, lastReportResponse.msgType.ToString() + " response for Report Packet in cloakExit");
 
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                     QIMsg lastGetPT_XIDReport = this.ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhases_clk[qIPhases_clk.Count - 1].qIMsgs, lastGetPT_XIDReuqest, MsgDecodedEnum.ResponsePacket);
                                                     if (lastGetPT_XIDReport != null)
                                                     {
-                                                        qiRes_Report_response.UpdateTestResult(lastGetPT_XIDReport.msgType == MsgType.ExtendedIDPacket ? TestResult.Pass : TestResult.Fail);
+                                                        qiRes_Report_response.UpdateTestResult(lastGetPT_XIDReport.msgType == MsgType.ExtendedIDPacket ? TestResult.PASS : TestResult.FAIL);
                                                         this.ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiRes_Report_response, lastGetPT_XIDReport, " PTx Extended_ID Response for Get_Request[PTX_XID]");
 
                                                     }
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                     {
                                                         List<QIMsg> lstMppPt = mpp_PtPhaseAfterCloakExit.qIMsgs.FindAll(x => x.msgType == (MsgType)QiDataModelPTX.MSGMap.PTx.ReportPacket);
 
-                                                        qiRes_PTphase_PwrON.UpdateTestResult(lstMppPt.Count >= 1 ? TestResult.Pass : TestResult.Fail);
+                                                        qiRes_PTphase_PwrON.UpdateTestResult(lstMppPt.Count >= 1 ? TestResult.PASS : TestResult.FAIL);
 
                                                         // Mapping is attached only for two or more report
                                                         // packets; with exactly one the result passes
@@ -202,11 +202,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                         // removed and passes.
                                                         if (nextPhase == null || (nextPhase.PhaseType != Phase_Type.PhasePr_Off))
                                                         {
-                                                            qiRes_PwrOFF.UpdateTestResult(TestResult.Pass);
+                                                            qiRes_PwrOFF.UpdateTestResult(TestResult.PASS);
                                                         }
                                                         else
                                                         {
-                                                            qiRes_PwrOFF.UpdateTestResult(TestResult.Fail);
+                                                            qiRes_PwrOFF.UpdateTestResult(TestResult.FAIL);
 
                                                             this.ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiRes_PwrOFF, nextPhase.qIMsgs.First(), "Power signal is removed");
 
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                         }
                                         else
                                         {
-                                            qiRes_cloakExit.UpdateTestResult(TestResult.Fail);
+                                            qiRes_cloakExit.UpdateTestResult(TestResult.FAIL);
 
                                             qiRes_cloakExit.UpdateTestDesc("Report packet was not found in cloak phase, verify setup and rerun");
 

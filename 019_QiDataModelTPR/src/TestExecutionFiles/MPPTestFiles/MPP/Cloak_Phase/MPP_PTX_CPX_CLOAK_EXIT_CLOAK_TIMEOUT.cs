@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         // failure.
                         QIMsg PRULost = qIPhases_clk.qIMsgs.Find(x => x.iMsgInd > EOP.iMsgInd && x.IsTesterMsg);
 
-                        qiRes_cloakPhaseSetup.UpdateTestResult(PRULost == null ? TestResult.Pass : TestResult.Invalid);
+                        qiRes_cloakPhaseSetup.UpdateTestResult(PRULost == null ? TestResult.PASS : TestResult.Invalid);
 
                         // Mapping points at the offending message when there is one, otherwise at
                         // the EOP.
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                     // Passes for 0.200 to 0.238 s, e.g. 0.225 s passes and 0.240 s
                                     // fails. The 210 ms upper part is tighter than the 250 ms
                                     // quoted in the message text.
-                                    qiRes_tCloakTimeout.UpdateTestResult((tCloakTimeout >= 0.2) && (tCloakTimeout <= (0.210 + 0.028)) ? TestResult.Pass : TestResult.Fail);
+                                    qiRes_tCloakTimeout.UpdateTestResult((tCloakTimeout >= 0.2) && (tCloakTimeout <= (0.210 + 0.028)) ? TestResult.PASS : TestResult.FAIL);
 
                                     this.ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiRes_tCloakTimeout, lastPingPacket.GlobalPktIndex, lastPingPacket.dStartTime, lastPrOff.dStopTime,
                                                                                                 "Measured tCLoackTimeout + Tterminate is " + tCloakTimeout.FormatTime(Units.mSec) + ", \nLimit [(200ms ≤ Tcloaktimeout ≤ 250ms) +(Tterminate <=28ms) ]");
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                             double fop = Math.Round(refOp.F_operatingFreq_kHz, 1);
 
                                             // Inclusive limits 127.5 to 128.5 kHz around 128 kHz.
-                                            qiRes_PwrStatus.UpdateTestResult((fop >= (128 - 0.5)) && (fop <= (128 + 0.5)) ? TestResult.Pass : TestResult.Fail);
+                                            qiRes_PwrStatus.UpdateTestResult((fop >= (128 - 0.5)) && (fop <= (128 + 0.5)) ? TestResult.PASS : TestResult.FAIL);
 
                                             this.ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiRes_PwrStatus, refOp, "Fop range is " + fop + "kHz. Expected limit[127.5 < FOP < 128.5]kHz.");
                                         }

@@ -104,8 +104,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             if (cloaksar != null)
             {
               //Verify PTX cloak packet
-              CloakPacket.UpdateTestResult(cloaksar.msgType == MsgType.MSG_ID_SAR_8bit ? TestResult.PASSED : TestResult.FAILED);
-              if (CloakPacket.TestResult == TestResult.FAILED)
+              CloakPacket.UpdateTestResult(cloaksar.msgType == MsgType.MSG_ID_SAR_8bit ? TestResult.PASS : TestResult.FAIL);
+              if (CloakPacket.TestResult == TestResult.FAIL)
                 CloakPacket.UpdateTestDesc("PTx cloak packet was not found", -1);
 
               ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CloakPacket, cloaksar);
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
 
                         //validate the remaining messages
-                        CloakResponse.UpdateTestResult(responseMessage.msgType == MsgType.MSG_ID_SAR_FSK_ATN ? TestResult.PASSED : TestResult.FAILED);
+                        CloakResponse.UpdateTestResult(responseMessage.msgType == MsgType.MSG_ID_SAR_FSK_ATN ? TestResult.PASS : TestResult.FAIL);
 
 
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CloakResponse, responseMessage);
@@ -164,12 +164,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                           var report = ObjComm.obj_MPPhelper.GetQImessageResponse(item.qIMsgs, prxReport, MsgDecodedEnum.Packet_Response);
                           if (report != null)
                           {
-                            Report.UpdateTestResult(report.msgType == MsgType.MSG_ID_SET_CONFIG_RESPONSE ? TestResult.PASSED : TestResult.FAILED);
+                            Report.UpdateTestResult(report.msgType == MsgType.MSG_ID_SET_CONFIG_RESPONSE ? TestResult.PASS : TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Report, report, $"Response for report[PRx ID] packet at {report.dStartTime.FormatTime(Units.MilliSec)}");
                           }
                           else
                           {
-                            Report.UpdateTestResult(TestResult.FAILED);
+                            Report.UpdateTestResult(TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Report, prxReport, $"Response for report[PRx ID] packet was not found, verify setup and rerun");
                           }
                           testobj.AddTest(Report, true);
@@ -186,18 +186,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
                             if (xidGetResponse != null)
                             {
-                              GetXid.UpdateTestResult(xidGetResponse.msgType == MsgType.MSG_ID_SET_CONFIG_RESPONSE_w_optional_args ? TestResult.PASSED : TestResult.FAILED);
+                              GetXid.UpdateTestResult(xidGetResponse.msgType == MsgType.MSG_ID_SET_CONFIG_RESPONSE_w_optional_args ? TestResult.PASS : TestResult.FAIL);
                               ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetXid, xidGetResponse, $"Response for GET[PTx XID] packet at {xidGetResponse.dStartTime.FormatTime(Units.MilliSec)}");
                             }
                             else
                             {
-                              GetXid.UpdateTestResult(TestResult.FAILED);
+                              GetXid.UpdateTestResult(TestResult.FAIL);
                               ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetXid, prxgetXid, $"Response for GET[PTx XID] packet was not found, verify setup and rerun");
                             }
                           }
                           else
                           {
-                            GetXid.UpdateTestResult(TestResult.NOT_TESTED);
+                            GetXid.UpdateTestResult(TestResult.NotTested);
                             // When no GET packet exists, the result is mapped to the span of the
                             // whole phase, from its first message start to its last message stop.
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GetXid, item.qIMsgs.First().GlobalPktIndex, item.qIMsgs.First().dStartTime, item.qIMsgs.Last().dStopTime, $"GET[PTx XID] packet was not found, verify setup and rerun");
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                             // makes the check FAILED.
                             var power = QiPktData.QIPhaseControl.Find(x => x.index > item.index && x.index < afterCloak_Mpp_Ptphase.index && x.PhaseType == Phase_Type.Removeal_of_Coil && x.qIMsgs.Find(y => y.msgType == MsgType.MSG_ID_PT_IND) != null);
 
-                            CloakExitPower.UpdateTestResult(power == null ? TestResult.PASSED : TestResult.FAILED);
+                            CloakExitPower.UpdateTestResult(power == null ? TestResult.PASS : TestResult.FAIL);
 
 
                             // The failure is anchored at the removal phase, and a pass is anchored
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                             var firstmsg = power != null ? power.qIMsgs.First() : afterCloak_Mpp_Ptphase.qIMsgs.First();
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CloakExitPower,
                                                                             firstmsg,
-                                                                            CloakExitPower.TestResult == TestResult.PASSED ? "PTx entered in to PT phase without removal of power signal" : "Power signal is removed after cloak exit sequence");
+                                                                            CloakExitPower.TestResult == TestResult.PASS ? "PTx entered in to PT phase without removal of power signal" : "Power signal is removed after cloak exit sequence");
 
 
                             //DSR/Poll after cloak exit
@@ -244,22 +244,22 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                 double temp = dsrPoll.dStartTime - xidGetResponse.dStopTime;
 
                                 if (temp <= .5)
-                                  AfterCloakExitDSR.UpdateTestResult(TestResult.PASSED);
-                                else AfterCloakExitDSR.UpdateTestResult(TestResult.NOT_TESTED);
+                                  AfterCloakExitDSR.UpdateTestResult(TestResult.PASS);
+                                else AfterCloakExitDSR.UpdateTestResult(TestResult.NotTested);
 
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AfterCloakExitDSR, dsrPoll.GlobalPktIndex, dsrPoll.dStartTime, xidGetResponse.dStopTime, $"Measured t_atn is: {Math.Round(temp, 4).ToString()}S");
                               }
                               else
                               {
                                 AfterCloakExitDSR.UpdateTestDesc("Unable to measure t_atn, verify setup an rerun", -1);
-                                AfterCloakExitDSR.UpdateTestResult(TestResult.NOT_TESTED);
+                                AfterCloakExitDSR.UpdateTestResult(TestResult.NotTested);
                               }
 
                             }
                             else
                             {
                               AfterCloakExitDSR.UpdateTestDesc("DSR/Poll packet was not found after cloak exit, verify setup an rerun", -1);
-                              AfterCloakExitDSR.UpdateTestResult(TestResult.NOT_TESTED);
+                              AfterCloakExitDSR.UpdateTestResult(TestResult.NotTested);
                             }
 
 
@@ -270,14 +270,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                           else
                           {
                             CloakExitPower.UpdateTestDesc("Power transfer phase was found, verify setup an rerun", -1);
-                            CloakExitPower.UpdateTestResult(TestResult.FAILED);
+                            CloakExitPower.UpdateTestResult(TestResult.FAIL);
                           }
 
                           testobj.AddTest(CloakExitPower, true);
                         }
                         else
                         {
-                          Report.UpdateTestResult(TestResult.NOT_TESTED);
+                          Report.UpdateTestResult(TestResult.NotTested);
                           ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Report, item.qIMsgs.First().GlobalPktIndex, item.qIMsgs.First().dStartTime, item.qIMsgs.Last().dStopTime, $"Report[PRx ID] packet was not found, verify setup and rerun");
                           testobj.AddTest(Report, true);
                         }
@@ -299,9 +299,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                   // response. The fallback anchor is the response, then the SAR packet, then the
                   // first message of the first cloak phase. phases[0] exists because Count is
                   // above zero here.
-                  if (CloakResponse.TestResult != TestResult.PASSED && CloakResponse.TestResult != TestResult.FAILED && CloakResponse.TestResult != TestResult.NOT_TESTED)
+                  if (CloakResponse.TestResult != TestResult.PASS && CloakResponse.TestResult != TestResult.FAIL && CloakResponse.TestResult != TestResult.NotTested)
                   {
-                    CloakResponse.UpdateTestResult(TestResult.NOT_TESTED);
+                    CloakResponse.UpdateTestResult(TestResult.NotTested);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CloakResponse, responseMessage ?? actMessage ?? phases[0].qIMsgs.First(), "FSK ATN response was not found from PTX to initiate cloak exit");
                     testobj.AddTest(CloakResponse, true);
                   }
@@ -313,7 +313,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 }
                 else
                 {
-                  CloakResponse.UpdateTestResult(TestResult.NOT_TESTED);
+                  CloakResponse.UpdateTestResult(TestResult.NotTested);
                   CloakResponse.UpdateTestDesc("CLOAK EXIT sequence was not found, verify setup and rerun", -1);
                   testobj.AddTest(CloakResponse, true);
                 }
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
               }
               else
               {
-                CloakResponse.UpdateTestResult(TestResult.NOT_TESTED);
+                CloakResponse.UpdateTestResult(TestResult.NotTested);
                 CloakResponse.UpdateTestDesc("CLOAK EXIT sequence was not found, verify setup and rerun", -1);
                 testobj.AddTest(CloakResponse, true);
               }
@@ -334,7 +334,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             }
             else
             {
-              CloakPacket.UpdateTestResult(TestResult.NOT_TESTED);
+              CloakPacket.UpdateTestResult(TestResult.NotTested);
               CloakPacket.UpdateTestDesc("PTX initiated CLOAK packet was not found, verify setup and rerun", -1);
               testobj.AddTest(CloakPacket, true);
             }
@@ -343,7 +343,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
           }
           else
           {
-            CloakPacket.UpdateTestResult(TestResult.NOT_TESTED);
+            CloakPacket.UpdateTestResult(TestResult.NotTested);
             CloakPacket.UpdateTestDesc("DSR/POll packet was not found, verify setup and rerun", -1);
             testobj.AddTest(CloakPacket, true);
           }
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
         else
         {
           _360khzPtPhase.UpdateTestDesc("PT phase was not found, verify & rerun", -1);
-          _360khzPtPhase.UpdateTestResult(TestResult.NOT_TESTED);
+          _360khzPtPhase.UpdateTestResult(TestResult.NotTested);
           testobj.AddTest(_360khzPtPhase, true);
         }
 

@@ -76,14 +76,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         var qiTEST = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(item.qIMsgs, MsgType.EOP, MsgDecodedEnum.PowerTransferStatus, 3);
                         if (qiTEST != null)
                         {
-                            EOPSuff.UpdateTestResult(TestResult.Passed);
+                            EOPSuff.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(EOPSuff, qiTEST, "TPR EOP/Insufficient Power Packet");
                             break;
                         }
                     }
                     // EOPSuff fails only when no cloak phase contained such an EOP.
-                    if (EOPSuff.TestResult != TestResult.Passed)
-                        EOPSuff.UpdateTestResult(TestResult.Failed);
+                    if (EOPSuff.TestResult != TestResult.PASS)
+                        EOPSuff.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(EOPSuff);
 
 
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                 // receiver is expected to present an unexpected ID.
                                 if (idIdentifier != reportIdentifier)
                                 {
-                                    Report_Identifier.UpdateTestResult(TestResult.Passed);
+                                    Report_Identifier.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Report_Identifier, reportPkt, "PRx Report packet with different basic device identifier at cloak sequence");
                                     testobj.AddTest(Report_Identifier);
 
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                         // Measured from the end of the Report to the end of the
                                         // ShutDown, in seconds. The limit is 0.028 s (28 ms).
                                         double tTerminateTime = shutDown.dStopTime - reportPkt.dStopTime;
-                                        tterminate.UpdateTestResult(tTerminateTime <= 0.028 ? TestResult.Passed : TestResult.Fail);
+                                        tterminate.UpdateTestResult(tTerminateTime <= 0.028 ? TestResult.PASS : TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tterminate, reportPkt.GlobalPktIndex, reportPkt.dStopTime, shutDown.dStopTime, "Measured Tterminate is " + StaticHelpers.FormatTime(tTerminateTime, Units.ms) + ", Limit[ ≤ 28]ms");
                                         testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tTerminate, reportPkt.dStopTime.ToString(), tTerminateTime * 1000, Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
                                         testobj.AddTest(tterminate);
@@ -156,54 +156,54 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                 // 127.5 to 128.5 kHz, even though the message text
                                                 // shows strict "<".
                                                 double fop = Math.Round(freqMsg.F_operatingFreq_kHz, 1);
-                                                FOP.UpdateTestResult(fop >= 127.5 && fop <= 128.5 ? TestResult.Passed : TestResult.Fail);
+                                                FOP.UpdateTestResult(fop >= 127.5 && fop <= 128.5 ? TestResult.PASS : TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(FOP, freqMsg, string.Format("Measured FOP {0}kHz Expected limit[127.5 < FOP < 128.5]kHz", fop));
                                             }
                                             else
                                             {
-                                                FOP.UpdateTestResult(TestResult.Failed);
+                                                FOP.UpdateTestResult(TestResult.FAIL);
                                                 FOP.UpdateTestDesc("Frequency data not found, verify the setup & rerun");
                                             }
                                             testobj.AddTest(FOP);
                                         }
                                         else
                                         {
-                                            Detach_reping.UpdateTestResult(TestResult.Failed);
+                                            Detach_reping.UpdateTestResult(TestResult.FAIL);
                                             Detach_reping.UpdateTestDesc("Re_Ping not observed after Detach, verify & rerun");
                                             testobj.AddTest(Detach_reping);
                                         }
                                     }
                                     else
                                     {
-                                        Detach_reping.UpdateTestResult(TestResult.Failed);
+                                        Detach_reping.UpdateTestResult(TestResult.FAIL);
                                         Detach_reping.UpdateTestDesc("Detach not observed after Random Identifier in Report Packet, verify & rerun");
                                         testobj.AddTest(Detach_reping);
                                     }
                                 }
                                 else
                                 {
-                                    Report_Identifier.UpdateTestResult(TestResult.Failed);
+                                    Report_Identifier.UpdateTestResult(TestResult.FAIL);
                                     Report_Identifier.UpdateTestDesc("Randon Identiifer value in ID packet and report are same");
                                     testobj.AddTest(Report_Identifier);
                                 }
                             }
                             else
                             {
-                                Report_Identifier.UpdateTestResult(TestResult.Failed);
+                                Report_Identifier.UpdateTestResult(TestResult.FAIL);
                                 Report_Identifier.UpdateTestDesc("Identification packet was not found in ID phase, verify setup and rerun");
                                 testobj.AddTest(Report_Identifier);
                             }
                         }
                         else
                         {
-                            Report_Identifier.UpdateTestResult(TestResult.Failed);
+                            Report_Identifier.UpdateTestResult(TestResult.FAIL);
                             Report_Identifier.UpdateTestDesc("PRx Report packet was not found in cloak Phase");
                             testobj.AddTest(Report_Identifier);
                         }
                     }
                     else
                     {
-                        _5Cloaks.UpdateTestResult(TestResult.Failed);
+                        _5Cloaks.UpdateTestResult(TestResult.FAIL);
                         _5Cloaks.UpdateTestDesc("Insufficient Cloak phase sequence found, verify & rerun");
                         testobj.AddTest(_5Cloaks);
                     }
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 else
                 {
                     _360Phase.UpdateTestDesc("PT phase was not found, verify & rerun");
-                    _360Phase.UpdateTestResult(TestResult.Failed);
+                    _360Phase.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(_360Phase);
                 }
             }

@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         if (msgp0_SRQTCloak != null && msgp0_SRQTCloakButtomFlag != null)
                         {
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Negotiate, msgp0_SRQTCloak.GlobalPktIndex, msgp0_SRQTCloak.dStartTime, msgp0_SRQTCloakButtomFlag.dStopTime);
-                            Negotiate.UpdateTestResult(TestResult.Pass);
+                            Negotiate.UpdateTestResult(TestResult.PASS);
 
                         }
                         else
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
                         //SRQ detect
                         var SRQdetect = ObjComm.obj_MPPhelper.GetExpectedQIMessage(p0.qIMsgs, MsgType.DCP_SRQ, MsgDecodedEnum.DCP_plainSRQ_Detect, 0);
-                        VerifySRQdetect.UpdateTestResult(SRQdetect != null ? TestResult.Pass : TestResult.Error);
+                        VerifySRQdetect.UpdateTestResult(SRQdetect != null ? TestResult.PASS : TestResult.Error);
                         // When no SRQ/detect is found, the mapping falls back to the last PC
                         // message. This needs p0.qIMsgs to be non-empty, because Last() throws on
                         // an empty list.
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                     // goes to the not-found branch.
                                     if (Reason.ParamValue == 0)
                                     {
-                                        VerifyEOPpacket.UpdateTestResult(TestResult.Pass);
+                                        VerifyEOPpacket.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VerifyEOPpacket, EOPwithGenericRsp, "EOP with Cloak reason:Generic was found at " + (EOPwithGenericRsp.dStartTime.FormatTime(Units.nanoseconds)));
                                         testobj.AddTest(VerifyEOPpacket);
 
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                         var p3_popup_while_cloak_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Cloak, p2.index, 0, 0, 0);
                                         if (p3_popup_while_cloak_phase != null)
                                         {
-                                            VerifyCloakPhase.UpdateTestResult(TestResult.Pass);
+                                            VerifyCloakPhase.UpdateTestResult(TestResult.PASS);
                                             testobj.AddTest(VerifyCloakPhase);
                                             // The remove popup must start after the first message
                                             // of the cloak phase. A popup from before cloak does
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                                     // check, so the window is 127.5 to 128.5 kHz
                                                                     // inclusive. For example, a reading of 128.46
                                                                     // becomes 128.5 and passes.
-                                                                    VerifyPTping.UpdateTestResult(freq >= 127.5 && freq <= 128.5 ? TestResult.Pass : TestResult.Fail);
+                                                                    VerifyPTping.UpdateTestResult(freq >= 127.5 && freq <= 128.5 ? TestResult.PASS : TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VerifyPTping, MsgOp, string.Format("Measured operating frequency: {0}kHz", freq));
                                                                 }
                                                                 else
@@ -247,12 +247,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                                     var TDetect = p9_startSessionstart.dStartTime - VerifyCloakPhsTime;
                                                                    
 
-                                                                    VerifyDetectTime.UpdateTestResult(TDetect < 5 ? TestResult.Pass : TestResult.Fail);
+                                                                    VerifyDetectTime.UpdateTestResult(TDetect < 5 ? TestResult.PASS : TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VerifyDetectTime, p9_startSessionstart.GlobalPktIndex, VerifyCloakPhsTime, p9_startSessionstart.dStartTime,
                                                                         "Measured t-detect is " + (TDetect.FormatTime(Units.nanoseconds)));
 
                                                                     VerifyDetectTime.UpdateTestDesc(
-                                                                        "Measured t-detect is " + (VerifyDetectTime.TestResult == TestResult.Pass ? "within 5000 mSec" : "not within 5000 mSec limits"));
+                                                                        "Measured t-detect is " + (VerifyDetectTime.TestResult == TestResult.PASS ? "within 5000 mSec" : "not within 5000 mSec limits"));
 
                                                                     testobj.AddTest(VerifyDetectTime);
 
@@ -266,14 +266,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                                     //Verify Initiate  PT phase 
                                                                     if (NegoPhase != null)
                                                                     {
-                                                                        VerifyPTPhase2.UpdateTestResult(TestResult.Pass);
+                                                                        VerifyPTPhase2.UpdateTestResult(TestResult.PASS);
                                                                         // NegoPhase cannot be null here, so the fallback to
                                                                         // the last Select message is never taken.
                                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VerifyPTPhase2, NegoPhase?.qIMsgs.First() ?? p9_selectPhase.qIMsgs.Last());
                                                                     }
-                                                                    else VerifyPTPhase2.UpdateTestResult(TestResult.Fail);
+                                                                    else VerifyPTPhase2.UpdateTestResult(TestResult.FAIL);
 
-                                                                    VerifyPTPhase2.UpdateTestDesc("MPP power transfer phase" + (VerifyPTPhase2.TestResult == TestResult.Pass ? " was observed " : " not observed") + " after re-attach");
+                                                                    VerifyPTPhase2.UpdateTestDesc("MPP power transfer phase" + (VerifyPTPhase2.TestResult == TestResult.PASS ? " was observed " : " not observed") + " after re-attach");
                                                                     testobj.AddTest(VerifyPTPhase2);
                                                                 }
                                                                 else

@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                     if (asserLoad == null)
                     {
                         testVerifyngPT_phasehase.UpdateTestDesc("Load ramp not complete");
-                        testVerifyngPT_phasehase.UpdateTestResult(TestResult.Not_Applicable);
+                        testVerifyngPT_phasehase.UpdateTestResult(TestResult.NA);
                         testobj.AddTest(testVerifyngPT_phasehase);
                     }
 
@@ -184,34 +184,34 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                     // Only an ACK passes; any other response is Not_Applicable
                                     // rather than Fail.
                                     testVerifySRQNegotiation.UpdateTestResult(qIMsg1_RespNak.msgType == MsgType.Ping_Response_Ack ?
-                                                TestResult.Pass : TestResult.Not_Applicable);
+                                                TestResult.PASS : TestResult.NA);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testVerifySRQNegotiation, qImsg1, "SRQ/cloakl packet negotiate cloak delay value set to 10000ms");
                                 }
                                 else
                                 {
                                     testVerifySRQNegotiation.UpdateTestDesc("Response not found for SRQ/cloakl packet");
-                                    testVerifySRQNegotiation.UpdateTestResult(TestResult.Not_Applicable);
+                                    testVerifySRQNegotiation.UpdateTestResult(TestResult.NA);
                                 }
                             }
                             else
                             { 
                                 // SRQ/cloakl packet negotiate cloak delay value not set to 10000ms
                                 testVerifySRQNegotiation.UpdateTestDesc("SRQ/cloakl packet negotiate cloak delay value not set to 10000ms");
-                                testVerifySRQNegotiation.UpdateTestResult(TestResult.Not_Applicable);
+                                testVerifySRQNegotiation.UpdateTestResult(TestResult.NA);
                             }
                         }
                         else
                         {
                             // SRQ/cloakl packet was not found in negotiation phase
                             testVerifySRQNegotiation.UpdateTestDesc("SRQ/cloakl packet was not found, verify setup and rerun");
-                            testVerifySRQNegotiation.UpdateTestResult(TestResult.Not_Applicable);
+                            testVerifySRQNegotiation.UpdateTestResult(TestResult.NA);
                         }
                     }
                     else
                     { 
                         // 360 kHz negotiation phase was not found most probably 20 kHz was failed
                         testVerifySRQNegotiation.UpdateTestDesc("360kHz negotiation phase was not found, verify setup and rerun");
-                        testVerifySRQNegotiation.UpdateTestResult(TestResult.Not_Applicable);
+                        testVerifySRQNegotiation.UpdateTestResult(TestResult.NA);
                     }
                     testobj.AddTest(testVerifySRQNegotiation);
 
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                 if (detachReasonEle.ParamValue == (int)EloakReasonCode.INSUFFICIENT_POWER)
                                 {
                                     // EOP packet with Cloak was found with reason as Insufficient power
-                                    testVerifyEOPInsufficentPower.UpdateTestResult(TestResult.Pass);
+                                    testVerifyEOPInsufficentPower.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testVerifyEOPInsufficentPower, qIMsg1,
                                         "EOP with Cloak reason:Insufficent power was found at " + qIMsg1.dStartTime.FormatTime(Units.Milli));
                                     testobj.AddTest(testVerifyEOPInsufficentPower);
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                     {
                                         // Inside this branch the count is already at least 1, so
                                         // this always records Pass.
-                                        testVerifyInsufficentPowerCloak.UpdateTestResult(qIPhase_PTwith20kHz_afterCloak.Count>=1 ? TestResult.Pass : TestResult.Not_Applicable);
+                                        testVerifyInsufficentPowerCloak.UpdateTestResult(qIPhase_PTwith20kHz_afterCloak.Count>=1 ? TestResult.PASS : TestResult.NA);
                                         testobj.AddTest(testVerifyInsufficentPowerCloak);
 
                                         // The last CSA phase is used as the cloak exit cycle; the
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                             QIMsg qIMsgResp_reportmessage_CloakExit = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_PTwith20kHz_afterCloak[qIPhase_PTwith20kHz_afterCloak.Count - 1].qIMsgs, reportmessage_CloakExit, MsgDecodedEnum.ResultCode);
                                             if(qIMsgResp_reportmessage_CloakExit != null)
                                             {
-                                                testVerifyingCloakExit.UpdateTestResult(qIMsgResp_reportmessage_CloakExit.msgType == MsgType.Ping_Response_Ack ? TestResult.Pass : TestResult.Not_Applicable);
+                                                testVerifyingCloakExit.UpdateTestResult(qIMsgResp_reportmessage_CloakExit.msgType == MsgType.Ping_Response_Ack ? TestResult.PASS : TestResult.NA);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testVerifyingCloakExit, qIMsgResp_reportmessage_CloakExit
                                                     , "Response for Report Packet in cloakExit");
                                                 testobj.AddTest(testVerifyingCloakExit);
@@ -275,7 +275,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                         qIMsgs_Get_Request_PTX_XID, MsgDecodedEnum.ResultCode);
                                                     if (qIMsgResp_Get_Request_PTX_XID != null)
                                                     {
-                                                        testVerifyingXIDResponse.UpdateTestResult(qIMsgResp_Get_Request_PTX_XID.msgType == MsgType.MppNegMsgOut ? TestResult.Pass : TestResult.Not_Applicable);
+                                                        testVerifyingXIDResponse.UpdateTestResult(qIMsgResp_Get_Request_PTX_XID.msgType == MsgType.MppNegMsgOut ? TestResult.PASS : TestResult.NA);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testVerifyingXIDResponse, qIMsgResp_Get_Request_PTX_XID, " PTx Extended_ID Response for Get_Request[PTX_XID]");
                                                         testobj.AddTest(testVerifyingXIDResponse);
 
@@ -313,7 +313,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                                     // Rounded to 1 ms so that, for example, 2.1004 s
                                                                     // becomes 2.100 and passes the upper limit of 2.1 s.
                                                                     measuredtimeValue = Math.Round(measuredtimeValue, 3,MidpointRounding.AwayFromZero);
-                                                                    testVerifyTimeOut.UpdateTestResult((measuredtimeValue >= 2) && (measuredtimeValue <= 2.1) ? TestResult.Pass : TestResult.Fail);                                                                
+                                                                    testVerifyTimeOut.UpdateTestResult((measuredtimeValue >= 2) && (measuredtimeValue <= 2.1) ? TestResult.PASS : TestResult.FAIL);                                                                
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testVerifyTimeOut, qIMsgResp_Get_Request_PTX_XID.GlobalPktIndex,qIMsgResp_Get_Request_PTX_XID.dStopTime,
                                                                     QImsgdetach_PT_afterCSA.dStopTime, "Measured txce_timeout is " + measuredtimeValue.FormatTime(Units.Milli)+ ", Limit [2 - 2.1]sec ");
                                                                     // Stored in milliseconds: 2.045 s is recorded as
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                                 {
                                                                     // The Pla timeout is not rounded, so the 7.6 s and
                                                                     // 8.4 s limits compare against the raw difference.
-                                                                    testVerifyTimeOut.UpdateTestResult((measuredtimeValue >= 7.6) && (measuredtimeValue <= 8.4) ? TestResult.Pass : TestResult.Fail);                                                                
+                                                                    testVerifyTimeOut.UpdateTestResult((measuredtimeValue >= 7.6) && (measuredtimeValue <= 8.4) ? TestResult.PASS : TestResult.FAIL);                                                                
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testVerifyTimeOut, qIMsgResp_Get_Request_PTX_XID.GlobalPktIndex,qIMsgResp_Get_Request_PTX_XID.dStopTime,
                                                                     QImsgdetach_PT_afterCSA.dStopTime, "Measured tpla_timeout is " + measuredtimeValue.FormatTime(Units.Milli)+ ", Limit [7.6 - 8.4]sec ");
                                                                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.PLA_timeout, qIMsgResp_Get_Request_PTX_XID.dStopTime.ToString(),
@@ -335,7 +335,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                             else
                                                             {
                                                                 // No Detach is observed to start the detach timer, verify the Rx setup is as per specification
-                                                                testVerifyTimeOut.UpdateTestResult(TestResult.Fail);
+                                                                testVerifyTimeOut.UpdateTestResult(TestResult.FAIL);
                                                                 testVerifyTimeOut.UpdateTestDesc("Detach is not observed after MPP_Pt phase, verify & rerun");
                                                             }
                                                             // Recorded only when a PT phase after cloak exit is
@@ -346,7 +346,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                         else
                                                         { 
                                                             // After cloak phase MPP_PT phase with 360 kHz not found
-                                                            testVerifyMPP_PT_phase.UpdateTestResult(TestResult.Not_Applicable);
+                                                            testVerifyMPP_PT_phase.UpdateTestResult(TestResult.NA);
                                                             testVerifyMPP_PT_phase.UpdateTestDesc("MPP_PT phase was not found after cloak exit sequence");
                                                             testobj.AddTest(testVerifyMPP_PT_phase);
                                                         }
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                     else
                                                     {
                                                         // Response for Get_Request[PTX_XID] packet was not found, verify setup and rerun
-                                                        testVerifyingXIDResponse.UpdateTestResult(TestResult.Not_Applicable);
+                                                        testVerifyingXIDResponse.UpdateTestResult(TestResult.NA);
                                                         testVerifyingXIDResponse.UpdateTestDesc("Response for Get_Request[PTX_XID] packet was not found, verify setup and rerun");
                                                         testobj.AddTest(testVerifyingXIDResponse);
                                                     }
@@ -362,7 +362,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                 else
                                                 {
                                                     // Get_Request[PTX_XID] packet was not found, verify setup and rerun
-                                                    testVerifyingXIDResponse.UpdateTestResult(TestResult.Not_Applicable);
+                                                    testVerifyingXIDResponse.UpdateTestResult(TestResult.NA);
                                                     testVerifyingXIDResponse.UpdateTestDesc("Get_Request[PTX_XID] packet was not found, verify setup and rerun");
                                                     testobj.AddTest(testVerifyingXIDResponse);
                                                 }
@@ -370,7 +370,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                             else
                                             {
                                                 // Response for report packet was not found, verify setup and rerun
-                                                testVerifyingCloakExit.UpdateTestResult(TestResult.Not_Applicable);
+                                                testVerifyingCloakExit.UpdateTestResult(TestResult.NA);
                                                 testVerifyingCloakExit.UpdateTestDesc(" Response for report packet was not found in cloak exit, verify setup and rerun");
                                                 testobj.AddTest(testVerifyingCloakExit);
                                             }
@@ -378,7 +378,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                         else
                                         {
                                             // Report packet was not found in cloak phase
-                                            testVerifyingCloakExit.UpdateTestResult(TestResult.Fail);
+                                            testVerifyingCloakExit.UpdateTestResult(TestResult.FAIL);
                                             // This branch is Fail, unlike the other missing-packet
                                             // branches, which are Not_Applicable.
                                             testVerifyingCloakExit.UpdateTestDesc("Report packet was not found in cloak phase, verify setup and rerun");
@@ -388,7 +388,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                     else
                                     {
                                         // Insufficient Power Cloak Phase Sequence not found
-                                        testVerifyInsufficentPowerCloak.UpdateTestResult(TestResult.Not_Applicable);
+                                        testVerifyInsufficentPowerCloak.UpdateTestResult(TestResult.NA);
                                         testVerifyInsufficentPowerCloak.UpdateTestDesc("Insufficient Cloak Phase sequence");
                                         testobj.AddTest(testVerifyInsufficentPowerCloak);
                                     }
@@ -396,7 +396,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                 else
                                 {
                                     // EOP packet was not found with reason Insufficient power
-                                    testVerifyEOPInsufficentPower.UpdateTestResult(TestResult.Not_Applicable);
+                                    testVerifyEOPInsufficentPower.UpdateTestResult(TestResult.NA);
                                     testVerifyEOPInsufficentPower.UpdateTestDesc("EOP packet with Cloak reason: Insufficent power was not found, verify setup and rerun");
                                     testobj.AddTest(testVerifyEOPInsufficentPower);
                                 }
@@ -404,7 +404,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                             else
                             {
                                 // EOP packet was not found with reason Insufficient power
-                                testVerifyEOPInsufficentPower.UpdateTestResult(TestResult.Not_Applicable);
+                                testVerifyEOPInsufficentPower.UpdateTestResult(TestResult.NA);
                                 testVerifyEOPInsufficentPower.UpdateTestDesc("EOP packet was not found with Cloak reason: Insufficent power, verify setup and rerun");
                                 testobj.AddTest(testVerifyEOPInsufficentPower);
                             }
@@ -413,7 +413,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         else
                         {
                             // EOP packet was not found. Cannot proceed with Insufficent power cloak
-                            testVerifyEOPInsufficentPower.UpdateTestResult(TestResult.Not_Applicable);
+                            testVerifyEOPInsufficentPower.UpdateTestResult(TestResult.NA);
                             testVerifyEOPInsufficentPower.UpdateTestDesc("EOP packet was not found, verify setup and rerun");
                             testobj.AddTest(testVerifyEOPInsufficentPower);
                         }
@@ -421,7 +421,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                     else
                     {
                         // Cloak Phase was not found in steady state. Mostlikely csa_method-1,2 or Insufficient power cloak not supported
-                        testVerifyEOPInsufficentPower.UpdateTestResult(TestResult.Not_Applicable);
+                        testVerifyEOPInsufficentPower.UpdateTestResult(TestResult.NA);
                         testVerifyEOPInsufficentPower.UpdateTestDesc("Cloak Phase sequence was not found, verify setup and rerun");
                         testobj.AddTest(testVerifyEOPInsufficentPower);
                     }
@@ -431,7 +431,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 else
                 { 
                     // MPP_PT 360kHz negotiation phase was not found
-                    testVerifyngPT_phasehase.UpdateTestResult(TestResult.Not_Applicable);
+                    testVerifyngPT_phasehase.UpdateTestResult(TestResult.NA);
                     testVerifyngPT_phasehase.UpdateTestDesc("360kHz sequence PT_phase was not found, verify setup and rerun");
                     testobj.AddTest(testVerifyngPT_phasehase);
                 }

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         var loadRamp_1071 = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > eload_15000.iMsgInd && x.msgType == MsgType.loadRampEnd);
                         if (loadRamp_1071 != null)
                         {
-                            testPower.UpdateTestResult(TestResult.Pass);
+                            testPower.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testPower, loadRamp_1071, $"Load current changed 1071mA at {StaticHelpers.FormatTime(loadRamp_1071.dStartTime, Units.ms)}");
                             testobj.AddTest(testPower);
                             var XCE_assertvIdeal = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRamp_1071.iMsgInd && x.msgType == AppFrameWork.MsgType.id_assertion_xcevIdeal);
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                 var msgXCE = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(phase_PT_360.qIMsgs, XCE_assertvIdeal);
                                 if (msgXCE != null)
                                 {
-                                    testStablePowerDelivery.UpdateTestResult(TestResult.Pass);
+                                    testStablePowerDelivery.UpdateTestResult(TestResult.PASS);
 
                                     // The stable point is reported over a 3 ms window that starts
                                     // 80 ms before the XCE.
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                 }
                                 else
                                 {
-                                    testStablePowerDelivery.UpdateTestResult(TestResult.Inconclusive);
+                                    testStablePowerDelivery.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     testStablePowerDelivery.UpdateTestDesc("XCE packet not found at power transfer stabilizing");
                                 }
                                 testobj.AddTest(testStablePowerDelivery);
@@ -154,11 +154,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                             // 0x10 ^ 0x22 = 0x32, so a checksum of 0x32 means it
                                             // is valid.
                                             if ((msgXCE_impaird_Checksum[0] ^ msgXCE_impaird_Checksum[1]) != msgXCE_impaird_Checksum[2])
-                                                testPTxAttempts.UpdateTestResult(TestResult.Pass);
+                                                testPTxAttempts.UpdateTestResult(TestResult.PASS);
                                             else
                                             {
                                                 testPTxAttempts.UpdateTestDesc("Invalid Checksum XCE packet was not found, verify & rerun");
-                                                testPTxAttempts.UpdateTestResult(TestResult.Inconclusive);
+                                                testPTxAttempts.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             }
 
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testPTxAttempts, Re_attempt_impair_Xce.First(), "");
@@ -184,12 +184,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                                 else
                                                 {
                                                     testPTxTTimeout.UpdateTestDesc("XCE data packet just before the checksum inverted XCE is missing, verify setup and rerun");
-                                                    testPTxTTimeout.UpdateTestResult(TestResult.Inconclusive);
+                                                    testPTxTTimeout.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                 }
                                             }
                                             else
                                             {
-                                                testPTxTTimeout.UpdateTestResult(TestResult.Inconclusive);
+                                                testPTxTTimeout.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                 testPTxTTimeout.UpdateTestDesc("Power signal not removed");
                                             }
 
@@ -197,49 +197,49 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                         }
                                         else
                                         {
-                                            testPTxAttempts.UpdateTestResult(TestResult.Inconclusive);
+                                            testPTxAttempts.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             testPTxAttempts.UpdateTestDesc("impair subsequent XCE was not found, verify & rerun");
                                             testobj.AddTest(testPTxAttempts);
                                         }
                                     }
                                     else
                                     {
-                                        testPTxAttempts.UpdateTestResult(TestResult.Inconclusive);
+                                        testPTxAttempts.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         testPTxAttempts.UpdateTestDesc("impair subsequent XCE was not found, verify & rerun");
                                         testobj.AddTest(testPTxAttempts);
                                     }
                                 }
                                 else
                                 {
-                                    testPTxAttempts.UpdateTestResult(TestResult.Inconclusive);
+                                    testPTxAttempts.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     testPTxAttempts.UpdateTestDesc("impair subsequent XCE was not found, verify & rerun");
                                     testobj.AddTest(testPTxAttempts);
                                 }
                             }
                             else
                             {
-                                testStablePowerDelivery.UpdateTestResult(TestResult.Fail);
+                                testStablePowerDelivery.UpdateTestResult(TestResult.FAIL);
                                 testStablePowerDelivery.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
                                 testobj.AddTest(testStablePowerDelivery);
                             }
                         }
                         else
                         {
-                            testPower.UpdateTestResult(TestResult.Inconclusive);
+                            testPower.UpdateTestResult(TestResult.INCONCLUSIVE);
                             testPower.UpdateTestDesc("Load current 1071mA was not applied, Verify setup and rerun");
                             testobj.AddTest(testPower);
                         }
                     }
                     else
                     {
-                        testPower.UpdateTestResult(TestResult.Inconclusive);
+                        testPower.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testPower.UpdateTestDesc("Load current change 1071mA not found, verify setup and rerun");
                         testobj.AddTest(testPower);
                     }
                 }
                 else
                 {
-                    test.UpdateTestResult(TestResult.Inconclusive);
+                    test.UpdateTestResult(TestResult.INCONCLUSIVE);
                     test.UpdateTestDesc("Power transfer phase sequence not found, verify setup and rerun");
                     testobj.AddTest(test);
                 }

@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                 }
                                 else
                                 {
-                                    Testcase4.UpdateTestResult(TestResult.WARNING);
+                                    Testcase4.UpdateTestResult(TestResult.Warning);
                                     Testcase4.UpdateTestDesc("XCE packet not found at power transfer stabilizing");
                                 }
                                 // Step 4 is added on both branches.
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                             else 
                                             {
                                                 Testcase5.UpdateTestDesc("Invalid Checksum XCE packet was not found, verify & rerun");
-                                                Testcase5.UpdateTestResult(TestResult.WARNING);
+                                                Testcase5.UpdateTestResult(TestResult.Warning);
                                             }
                                             // Step 5 is mapped to the first retry whether it
                                             // passed or got a warning.
@@ -179,12 +179,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                                 else
                                                 {
                                                     Testcase6.UpdateTestDesc("XCE data packet just before the checksum inverted XCE is missing, verify setup and rerun");
-                                                    Testcase6.UpdateTestResult(TestResult.WARNING);
+                                                    Testcase6.UpdateTestResult(TestResult.Warning);
                                                 }
                                             }
                                             else
                                             {
-                                                Testcase6.UpdateTestResult(TestResult.WARNING);
+                                                Testcase6.UpdateTestResult(TestResult.Warning);
                                                 Testcase6.UpdateTestDesc($"Power signal not removed");
                                             }
                                             // Step 6 is added only on the three-byte path; other
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                        
                                         else
                                         {
-                                            Testcase5.UpdateTestResult(TestResult.WARNING);
+                                            Testcase5.UpdateTestResult(TestResult.Warning);
                                             Testcase5.UpdateTestDesc($"impair subsequent XCE was not found, verify & rerun");
                                             testobj.AddTest(Testcase5);
                                         }
@@ -202,14 +202,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     }
                                     else
                                     {
-                                        Testcase5.UpdateTestResult(TestResult.WARNING);
+                                        Testcase5.UpdateTestResult(TestResult.Warning);
                                         Testcase5.UpdateTestDesc($"impair subsequent XCE was not found, verify & rerun");
                                         testobj.AddTest(Testcase5);
                                     }
                                 }
                                 else
                                 {
-                                    Testcase5.UpdateTestResult(TestResult.WARNING);
+                                    Testcase5.UpdateTestResult(TestResult.Warning);
                                     Testcase5.UpdateTestDesc($"impair subsequent XCE was not found, verify & rerun");
                                     testobj.AddTest(Testcase5);
                                 }
@@ -226,21 +226,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                          }
                         else
                         {
-                            Testcase4.UpdateTestResult(TestResult.WARNING);
+                            Testcase4.UpdateTestResult(TestResult.Warning);
                             Testcase4.UpdateTestDesc("Load current 1071mA was not applied, Verify setup and rerun");
                             testobj.AddTest(Testcase4);
                         }
                     }
                     else
                     {
-                        Testcase2.UpdateTestResult(TestResult.WARNING);
+                        Testcase2.UpdateTestResult(TestResult.Warning);
                         Testcase2.UpdateTestDesc("Load current change 1071mA not found, verify setup and rerun");
                         testobj.AddTest(Testcase2);
                     }
                 }
                 else
                 {
-                    Testcase1.UpdateTestResult(TestResult.WARNING);
+                    Testcase1.UpdateTestResult(TestResult.Warning);
                     Testcase1.UpdateTestDesc("Power transfer phase sequence not found, verify setup and rerun");
                     testobj.AddTest(Testcase1);
                 }

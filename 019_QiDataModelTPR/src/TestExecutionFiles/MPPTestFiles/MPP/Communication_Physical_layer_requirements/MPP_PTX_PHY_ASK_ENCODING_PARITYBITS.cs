@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         if (asMsg != null)
                         {
                             #region Ramp to 15W
-                            testresForLoadRampTo15W.UpdateTestResult(TestResult.Pass);
+                            testresForLoadRampTo15W.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresForLoadRampTo15W, asMsg, "Load current changed 1071mA at " + StaticHelpers.FormatTime(asMsg.dStartTime));
                             testobj.AddTest(testresForLoadRampTo15W, true);
                             #endregion
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                 QIMsg pMsgXCE = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(PowerTransferPhase.qIMsgs, loadRamp_Assertionmsg);
                                 if (pMsgXCE != null)
                                 {
-                                    testresForStablePower.UpdateTestResult(TestResult.Pass);
+                                    testresForStablePower.UpdateTestResult(TestResult.PASS);
                                     // The mapped window starts 80 ms before the XCE and extends 3
                                     // ms further back, e.g. XCE at 2.500 s gives start 2.420 s and
                                     // 2.417 s.
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     // below starts after the second one.
                                     if (Re_attempt_after_impair_Xce.Count > 1)
                                     {
-                                        testresPTXAttemptsinPTcn.UpdateTestResult(TestResult.Pass);
+                                        testresPTXAttemptsinPTcn.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresPTXAttemptsinPTcn, Re_attempt_after_impair_Xce.First(), "");
                                         testobj.AddTest(testresPTXAttemptsinPTcn, true);
 
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             }
                             else
                             {
-                                testresForStablePower.UpdateTestResult(TestResult.Fail);
+                                testresForStablePower.UpdateTestResult(TestResult.FAIL);
                                 testresForStablePower.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
                                 testobj.AddTest(testresForStablePower, true);
                             }

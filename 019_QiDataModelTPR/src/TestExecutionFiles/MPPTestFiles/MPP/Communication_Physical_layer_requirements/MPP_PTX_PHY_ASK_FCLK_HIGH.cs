@@ -98,21 +98,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         laodRampEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == assertionMsgTypes.Rx_IloadasInstructed && x.iMsgInd > Irect.iMsgInd);
                         if (laodRampEnd != null)
                         {
-                            TestResult15WSetup.UpdateTestResult(TestResult.Pass);
+                            TestResult15WSetup.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult15WSetup, laodRampEnd.GlobalPktIndex, laodRampEnd.dStartTime, laodRampEnd.dStopTime,
                                                                                                                             "Load current changed 1071mA at " + StaticHelpers.FormatTime(laodRampEnd.dStartTime, Units.Milli));
                             testobj.AddTest(TestResult15WSetup);
                         }
                         else
                         {
-                            TestResult15WSetup.UpdateTestResult(TestResult.Incomplete);
+                            TestResult15WSetup.UpdateTestResult(TestResult.INCOMPLETE);
                             TestResult15WSetup.UpdateTestDesc($"Load current change 1071mA not found, verify setup and rerun");
                             testobj.AddTest(TestResult15WSetup);
                         }
                     }
                     else
                     {
-                        TestResult15WSetup.UpdateTestResult(TestResult.Incomplete);
+                        TestResult15WSetup.UpdateTestResult(TestResult.INCOMPLETE);
                         TestResult15WSetup.UpdateTestDesc($"Load current change 1071mA not found, verify setup and rerun");
                         testobj.AddTest(TestResult15WSetup);
                     }
@@ -132,24 +132,24 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             if (match.MPP_FCLR == 2)
                             {
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResultVRECTStable, match, "Configured Fclk to " + Expected_FCLK);
-                                TestResultVRECTStable.UpdateTestResult(TestResult.Pass);
+                                TestResultVRECTStable.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 TestResultVRECTStable.UpdateTestDesc("Fclk " + Expected_FCLK + " configuration was not found");
-                                TestResultVRECTStable.UpdateTestResult(TestResult.Incomplete);
+                                TestResultVRECTStable.UpdateTestResult(TestResult.INCOMPLETE);
                             }
                         }
                         else
                         {
                             TestResultVRECTStable.UpdateTestDesc("Tester unable to measure Fclk");
-                            TestResultVRECTStable.UpdateTestResult(TestResult.Incomplete);
+                            TestResultVRECTStable.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                     }
                     else
                     {
                         TestResultVRECTStable.UpdateTestDesc("Tester unable to measure Fclk");
-                        TestResultVRECTStable.UpdateTestResult(TestResult.Incomplete);
+                        TestResultVRECTStable.UpdateTestResult(TestResult.INCOMPLETE);
                     }
                     testobj.AddTest(TestResultVRECTStable);
 
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                 var qiPkt = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(PtPhase_QiPhase.qIMsgs, xcev);
                                 if (qiPkt != null)
                                 {
-                                    TestResultCollationLoadModulation.UpdateTestResult(TestResult.Pass);
+                                    TestResultCollationLoadModulation.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResultCollationLoadModulation, qiPkt.GlobalPktIndex, qiPkt.dStartTime, qiPkt.dStopTime,
                                                                                                                     "Power level stable operating point found at " + StaticHelpers.FormatTime(qiPkt.dStartTime, Units.Milli));
                                     testobj.AddTest(TestResultCollationLoadModulation);
@@ -185,14 +185,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(qiPkt.dStartTime, out maxRectV, out minRectV, out maxPRect, out TotalNDL_VRect, out NDL_VrectRipple);
 
                                     // The limit is inclusive: a Vrect of 13.7V passes.
-                                    TestResultRectVoltageStable.UpdateTestResult((maxRectV >= 13.7) ? TestResult.Pass : TestResult.Fail);
+                                    TestResultRectVoltageStable.UpdateTestResult((maxRectV >= 13.7) ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResultRectVoltageStable, qiPkt.GlobalPktIndex, TotalNDL_VRect, TotalNDL_VRect + NDL_VrectRipple,
                                                                                                                         "Measured Vrect is " + maxRectV.ToString("##.###") + "V, Limit[>=13.7V]");
                                     testobj.AddTest(TestResultRectVoltageStable);
 
 
                                     // TEST - 2 //
-                                    TestResultRectPowerStable.UpdateTestResult((maxPRect >= 14.6) ? TestResult.Pass : TestResult.Fail);
+                                    TestResultRectPowerStable.UpdateTestResult((maxPRect >= 14.6) ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResultRectPowerStable, qiPkt.GlobalPktIndex, TotalNDL_VRect, TotalNDL_VRect + NDL_VrectRipple,
                                                                                                                     "Measured Prect is" + StaticHelpers.FormatPower(maxPRect, Units.None) + ", Limit[>=14.6W]");
                                     testobj.AddTest(TestResultRectPowerStable);
@@ -200,35 +200,35 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                 }
                                 else
                                 {
-                                    TestResultCollationLoadModulation.UpdateTestResult(TestResult.Fail);
+                                    TestResultCollationLoadModulation.UpdateTestResult(TestResult.FAIL);
                                     TestResultCollationLoadModulation.UpdateTestDesc($"Power level stable operating point was not found, Verify setup and rerun");
                                     testobj.AddTest(TestResultCollationLoadModulation);
                                 }
                             }
                             else
                             {
-                                TestResultCollationLoadModulation.UpdateTestResult(TestResult.Fail);
+                                TestResultCollationLoadModulation.UpdateTestResult(TestResult.FAIL);
                                 TestResultCollationLoadModulation.UpdateTestDesc($"Power level stable operating point was not found, Verify setup and rerun");
                                 testobj.AddTest(TestResultCollationLoadModulation);
                             }
                         }
                         else
                         {
-                            TestResultCollationLoadModulation.UpdateTestResult(TestResult.Incomplete);
+                            TestResultCollationLoadModulation.UpdateTestResult(TestResult.INCOMPLETE);
                             TestResultCollationLoadModulation.UpdateTestDesc($"Load ramp was not complete, Verify setup and rerun");
                             testobj.AddTest(TestResultCollationLoadModulation);
                         }
                     }
                     else
                     {
-                        TestResultCollationLoadModulation.UpdateTestResult(TestResult.Incomplete);
+                        TestResultCollationLoadModulation.UpdateTestResult(TestResult.INCOMPLETE);
                         TestResultCollationLoadModulation.UpdateTestDesc($"360kHz PTPhase packet sequence was not found, Verify setup and rerun");
                         testobj.AddTest(TestResultCollationLoadModulation);
                     }
                 }
                 else
                 {
-                    TestResultPwrTxType.UpdateTestResult(TestResult.Incomplete);
+                    TestResultPwrTxType.UpdateTestResult(TestResult.INCOMPLETE);
                     TestResultPwrTxType.UpdateTestDesc($"Power transfer phase sequence not found, verify setup and rerun");
                     testobj.AddTest(TestResultPwrTxType);
                 }

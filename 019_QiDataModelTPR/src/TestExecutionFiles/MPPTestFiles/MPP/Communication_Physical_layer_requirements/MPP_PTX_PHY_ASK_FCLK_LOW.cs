@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     }
                     else
                     {
-                        Testcase2.UpdateTestResult(TestResult.WARNING);
+                        Testcase2.UpdateTestResult(TestResult.Warning);
                         Testcase2.UpdateTestDesc($"Load current change 1071mA not found, verify setup and rerun");
                         testobj.AddTest(Testcase2);
                     }
@@ -149,19 +149,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             else
                             {
                                 Testcase3.UpdateTestDesc($"Fclk {Fclk} configuration was not found");
-                                Testcase3.UpdateTestResult(TestResult.WARNING);
+                                Testcase3.UpdateTestResult(TestResult.Warning);
                             }
                         }
                         else 
                         {
                             Testcase3.UpdateTestDesc("Tester unable to measure Fclk");
-                            Testcase3.UpdateTestResult(TestResult.WARNING);
+                            Testcase3.UpdateTestResult(TestResult.Warning);
                         }
                     }
                     else
                     {
                         Testcase3.UpdateTestDesc("Tester unable to measure Fclk");
-                        Testcase3.UpdateTestResult(TestResult.WARNING);
+                        Testcase3.UpdateTestResult(TestResult.Warning);
                     }
                     testobj.AddTest(Testcase3);
                     //>> 4.3.Verification: Power Transfer Phase 
@@ -220,21 +220,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         }
                         else
                         {
-                            Testcase4.UpdateTestResult(TestResult.WARNING);
+                            Testcase4.UpdateTestResult(TestResult.Warning);
                             Testcase4.UpdateTestDesc("Load ramp was not complete, Verify setup and rerun");
                             testobj.AddTest(Testcase4);
                         }
                     }
                     else
                     {
-                        Testcase4.UpdateTestResult(TestResult.WARNING);
+                        Testcase4.UpdateTestResult(TestResult.Warning);
                         Testcase4.UpdateTestDesc("360kHz PTPhase packet sequence was not found, Verify setup and rerun");
                         testobj.AddTest(Testcase4);
                     }
                 }
                 else
                 {
-                    Testcase1.UpdateTestResult(TestResult.WARNING);
+                    Testcase1.UpdateTestResult(TestResult.Warning);
                     Testcase1.UpdateTestDesc("Power transfer phase sequence not found, verify setup and rerun");
                     testobj.AddTest(Testcase1);
                 }

@@ -123,19 +123,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         var Irect_after_laodRampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadramp.iMsgInd && x.msgType == assertionMsgTypes.Rx_IloadasInstructed);
                         if (Irect_after_laodRampEnd != null)
                         {
-                            TestResult15WSetup.UpdateTestResult(TestResult.Pass);
+                            TestResult15WSetup.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult15WSetup, Irect_after_laodRampEnd, "Load current changed 1071mA at " + StaticHelpers.FormatTime(Irect_after_laodRampEnd.dStartTime, Units.Milli));
                         }
                         else
                         {
-                            TestResult15WSetup.UpdateTestResult(TestResult.Incomplete);
+                            TestResult15WSetup.UpdateTestResult(TestResult.INCOMPLETE);
                             TestResult15WSetup.UpdateTestDesc($"Load ramp not complete to 1071mA");
                         }
 
                     }
                     else
                     {
-                        TestResult15WSetup.UpdateTestResult(TestResult.Incomplete);
+                        TestResult15WSetup.UpdateTestResult(TestResult.INCOMPLETE);
                         TestResult15WSetup.UpdateTestDesc($"Load current change 1071mA not found, verify setup and rerun");
                     }
 
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     }
                     else
                     {
-                        TestResultPwrTxType.UpdateTestResult(TestResult.Incomplete);
+                        TestResultPwrTxType.UpdateTestResult(TestResult.INCOMPLETE);
                         TestResultPwrTxType.UpdateTestDesc($"ID&Config packet sequence was not found, Verify setup and rerun");
                         testobj.AddTest(TestResultPwrTxType);
                     }
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     }
                     else
                     {
-                        TestResultConfigCollation.UpdateTestResult(TestResult.Incomplete);
+                        TestResultConfigCollation.UpdateTestResult(TestResult.INCOMPLETE);
                         TestResultConfigCollation.UpdateTestDesc($"128kHz Negotiation packet sequence was not found, Verify setup and rerun");
                         testobj.AddTest(TestResultConfigCollation);
                     }
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         }
                         else
                         {
-                            TestResultPollingFrequency.UpdateTestResult(TestResult.Incomplete);
+                            TestResultPollingFrequency.UpdateTestResult(TestResult.INCOMPLETE);
                             TestResultPollingFrequency.UpdateTestDesc($"ID&Config packet sequence was not found, Verify setup and rerun");
                             testobj.AddTest(TestResultPollingFrequency);
                         }
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         }
                         else
                         {
-                            TestResultConRContrl.UpdateTestResult(TestResult.Incomplete);
+                            TestResultConRContrl.UpdateTestResult(TestResult.INCOMPLETE);
                             TestResultConRContrl.UpdateTestDesc($"360kHz Neg phase packet sequence was not found, Verify setup and rerun");
                             testobj.AddTest(TestResultConRContrl);
                         }
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     if (qiPkt != null)
                                     {
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResultCollationLoadModulation, qiPkt,"Power level stable operating point found at " + StaticHelpers.FormatTime(qiPkt.dStartTime, Units.Milli));
-                                        TestResultCollationLoadModulation.UpdateTestResult(TestResult.Pass);
+                                        TestResultCollationLoadModulation.UpdateTestResult(TestResult.PASS);
                                         testobj.AddTest(TestResultCollationLoadModulation);
 
                                         // NDLS and NDLS+NDLR bound the mapped measurement window.
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                         ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(qiPkt.dStartTime, out maxVrect, out minVrect, out msgPTX, out NDLS, out NDLR);
 
                                         // The limit is inclusive, so exactly 13.7V passes.
-                                        TestResultVRECTStable.UpdateTestResult((maxVrect >= 13.7) ? TestResult.Pass : TestResult.Fail);
+                                        TestResultVRECTStable.UpdateTestResult((maxVrect >= 13.7) ? TestResult.PASS : TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResultVRECTStable, qiPkt.GlobalPktIndex, NDLS, NDLS + NDLR, "Measured Vrect is " + maxVrect.ToString("##.###") + "V, Limit [VRECT ≥ 13.7V]");
                                         testobj.AddTest(TestResultVRECTStable);
 
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                                         // msgPTX holds the rectified power, and the limit is
                                         // inclusive at 14.6W.
-                                        TestResultPRECTStable.UpdateTestResult((msgPTX >= 14.6) ? TestResult.Pass : TestResult.Fail);
+                                        TestResultPRECTStable.UpdateTestResult((msgPTX >= 14.6) ? TestResult.PASS : TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResultPRECTStable, qiPkt.GlobalPktIndex, NDLS, NDLS + NDLR, "Measured Prect is " + StaticHelpers.FormatPower(msgPTX,Units.None) + ", Limit [Prect ≥ 14.6W]");
                                         testobj.AddTest(TestResultPRECTStable);
 
@@ -294,21 +294,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     }
                                     else
                                     {
-                                        TestResultCollationLoadModulation.UpdateTestResult(TestResult.Fail);
+                                        TestResultCollationLoadModulation.UpdateTestResult(TestResult.FAIL);
                                         TestResultCollationLoadModulation.UpdateTestDesc($"Power level stable operating point was not found, Verify setup and rerun");
                                         testobj.AddTest(TestResultCollationLoadModulation);
                                     }
                                 }
                                 else
                                 {
-                                    TestResultCollationLoadModulation.UpdateTestResult(TestResult.Fail);
+                                    TestResultCollationLoadModulation.UpdateTestResult(TestResult.FAIL);
                                     TestResultCollationLoadModulation.UpdateTestDesc($"Power level stable operating point was not found, Verify setup and rerun");
                                     testobj.AddTest(TestResultCollationLoadModulation);
                                 }
                             }
                             else
                             {
-                                TestResultCollationLoadModulation.UpdateTestResult(TestResult.Incomplete);
+                                TestResultCollationLoadModulation.UpdateTestResult(TestResult.INCOMPLETE);
                                 TestResultCollationLoadModulation.UpdateTestDesc($"1071mA configuration was failed, Verify setup and rerun");
                                 testobj.AddTest(TestResultCollationLoadModulation);
                             }
@@ -316,21 +316,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         }
                         else
                         {
-                            TestResultHostAckTime.UpdateTestResult(TestResult.Incomplete);
+                            TestResultHostAckTime.UpdateTestResult(TestResult.INCOMPLETE);
                             TestResultHostAckTime.UpdateTestDesc($"360kHz PTPhase packet sequence was not found, Verify setup and rerun");
                             testobj.AddTest(TestResultHostAckTime);
                         }
                     }
                     else
                     {
-                        TestResultcursentCollation.UpdateTestResult(TestResult.Incomplete);
+                        TestResultcursentCollation.UpdateTestResult(TestResult.INCOMPLETE);
                         TestResultcursentCollation.UpdateTestDesc($"128kHz PTphase packet sequence was not found, Verify setup and rerun");
                         testobj.AddTest(TestResultcursentCollation);
                     }
                 }
                 else
                 {
-                    TestResultPowerTransferPhase.UpdateTestResult(TestResult.Incomplete);
+                    TestResultPowerTransferPhase.UpdateTestResult(TestResult.INCOMPLETE);
                     TestResultPowerTransferPhase.UpdateTestDesc($"Power transfer phase sequence not found, verify setup and rerun");
                     testobj.AddTest(TestResultPowerTransferPhase);
                 }

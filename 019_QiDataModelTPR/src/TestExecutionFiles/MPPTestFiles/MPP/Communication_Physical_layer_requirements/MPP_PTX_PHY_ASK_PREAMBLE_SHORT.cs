@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         AssersionMsg asMsg = QIPktData.FWassersionMsgs.Find(x => (x.iMsgInd > Irect_assertion.iMsgInd && x.msgType == AssertionMessageType.ASSERTION_SOURCE_TO_RX_POWER_FULL));
                         if (asMsg != null)
                         {
-                            testresForLoadRampTo15W.UpdateTestResult(TestResult.Pass);
+                            testresForLoadRampTo15W.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresForLoadRampTo15W, asMsg, "Load current changed 1071mA at " + StaticHelpers.FormatTime(asMsg.dStartTime));
                         }
                         else
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     QIPhaseControl PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER_INDEX, 0, 0, MsgType.CC);
                     // Pass is set before checking; the helper is expected to change it to Fail
                     // when it finds a wrong preamble.
-                    testresForPreambleLength_ID.UpdateTestResult(TestResult.Pass);
+                    testresForPreambleLength_ID.UpdateTestResult(TestResult.PASS);
                     #region 128kHz ID Phase
                     if (ID_Phase != null)
                     {
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     {
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresForStablePower, pMsgFirstXCE,
                                             "Power level stable operating point found at " + StaticHelpers.FormatTime(pMsgFirstXCE.dStartTime));
-                                        testresForStablePower.UpdateTestResult(TestResult.Pass);
+                                        testresForStablePower.UpdateTestResult(TestResult.PASS);
                                         testobj.AddTest(testresForStablePower, true);
                                         double max = 0, min = 0, msg = 0, startTime = 0, duration = 0;
                                         // Helper returns the stable rectified values and window
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                         ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(pMsgFirstXCE.dStartTime, out max, out min, out msg, out startTime, out duration);
 
                                         // Vrect passes at 13.7 V or above; 13.699 fails.
-                                        testresVrect.UpdateTestResult(max >= 13.7 ? TestResult.Pass : TestResult.Fail);
+                                        testresVrect.UpdateTestResult(max >= 13.7 ? TestResult.PASS : TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresVrect, pMsgFirstXCE.GlobalPktIndex, startTime, startTime + duration,
                                             "Measured Vrect is " + max.ToString("##.###") + "V, Limit [Vrect ≥ 13.7V]");
                                         testobj.AddTest(testresVrect, true);
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                                         // Prect passes at 14.6 W or above, checked against msg
                                         // rather than max.
-                                        testresPrect.UpdateTestResult(msg >= 14.6 ? TestResult.Pass : TestResult.Fail);
+                                        testresPrect.UpdateTestResult(msg >= 14.6 ? TestResult.PASS : TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresPrect, pMsgFirstXCE.GlobalPktIndex, startTime, startTime + duration,
                                             "Measured Prect is "+ StaticHelpers.FormatPower(msg) + ", Limit [Prect ≥ 14.6W]");
                                         testobj.AddTest(testresPrect, true);
@@ -242,14 +242,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     }
                                     else
                                     {
-                                        testresForStablePower.UpdateTestResult(TestResult.Fail);
+                                        testresForStablePower.UpdateTestResult(TestResult.FAIL);
                                         testresForStablePower.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
                                         testobj.AddTest(testresForStablePower, true);
                                     }
                                 }
                                 else
                                 {
-                                    testresForStablePower.UpdateTestResult(TestResult.Fail);
+                                    testresForStablePower.UpdateTestResult(TestResult.FAIL);
                                     testresForStablePower.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
                                     testobj.AddTest(testresForStablePower, true);
                                 }

@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         string modifiedname = EnumHelper.GetTestCaseShortNameFromEnum((Enum)this.testCase.TestCaseEnum);
                         if (data.Count > 0)
                         {
-                            objMainResult.UpdateTestResult(TestResult.Pass);
+                            objMainResult.UpdateTestResult(TestResult.PASS);
                             objMainResult.UpdateTestDesc("Captured MPP-ACK Response");
                             testCase.TestResultObject.AddTest(objMainResult);
                         
@@ -279,17 +279,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         // uHi_Inverse is the operating frequency in kHz, and it must stay within
                         // 360 kHz ± 0.54.
                         if (uHI >= 359.46 && uHI <= 360.54)
-                            subTestobj.UpdateTestResult(TestResult.Pass);
+                            subTestobj.UpdateTestResult(TestResult.PASS);
                         else
-                            subTestobj.UpdateTestResult(TestResult.Fail);
+                            subTestobj.UpdateTestResult(TestResult.FAIL);
 
                         //1/ulo limits
                         var onebylo = _eyeSignalDataTD.VerticalEyeMeas.fop;
                         subTestobj.UpdateTestDesc(string.Format("Logged 1/µlo is {0}kHz, {1}", onebylo, "Limits : 365.8kHz ≤ (1/μlo) ≤ 367.0kHz"));
                         if (onebylo >= 365.8 && onebylo <= 367.0)
-                            subTestobj.UpdateTestResult(TestResult.Pass);
+                            subTestobj.UpdateTestResult(TestResult.PASS);
                         else
-                            subTestobj.UpdateTestResult(TestResult.Fail);
+                            subTestobj.UpdateTestResult(TestResult.FAIL);
 
                         //ulo-uhi
                         var ululohiDiff = _eyeSignalDataTD.VerticalEyeMeas.uLo - _eyeSignalDataTD.VerticalEyeMeas.uHi;
@@ -299,17 +299,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         var upperlimit = -38.4;
                         subTestobj.UpdateTestDesc(string.Format("Logged (µlo-µhi) is {0}ns, {1}", ululohiDiff, "Limits : " + lowerlimit + "ns ≤ (μLO-μHI) ≤ " + upperlimit + "ns"));
                         if (ululohiDiff >= lowerlimit && ululohiDiff <= upperlimit)
-                            subTestobj.UpdateTestResult(TestResult.Pass);
+                            subTestobj.UpdateTestResult(TestResult.PASS);
                         else
-                            subTestobj.UpdateTestResult(TestResult.Fail);
+                            subTestobj.UpdateTestResult(TestResult.FAIL);
 
 
                         var snr = _eyeSignalDataTD.VerticalEyeMeas.SNR;
                         subTestobj.UpdateTestDesc(string.Format("Logged SNR is {0} dB, {1}", snr, "Limits : ≥ 15 dB"));
                         if (snr >= 15)
-                            subTestobj.UpdateTestResult(TestResult.Pass);
+                            subTestobj.UpdateTestResult(TestResult.PASS);
                         else
-                            subTestobj.UpdateTestResult(TestResult.Fail);
+                            subTestobj.UpdateTestResult(TestResult.FAIL);
 
                        
                         //phase calculation
@@ -327,16 +327,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             if (fskmode == 512) {
                                 subTestobj.UpdateTestDesc(string.Format("Logged µt2-µt1 is {0} cycles, {1}", phasecheck, "Limits : 254 cycles ≤ (μt2 - μt1) ≤ 258 cycles"));
                                 if (phasecheck >= 254 && phasecheck <= 258)
-                                    subTestobj.UpdateTestResult(TestResult.Pass);
+                                    subTestobj.UpdateTestResult(TestResult.PASS);
                                 else
-                                    subTestobj.UpdateTestResult(TestResult.Fail);
+                                    subTestobj.UpdateTestResult(TestResult.FAIL);
                             }
                             else {
                                 subTestobj.UpdateTestDesc(string.Format("Logged µt2-µt1 is {0} cycles, {1}", phasecheck, "Limits : 63 cycles ≤ (μt2 - μt1) ≤ 65 cycles"));
                                 if (phasecheck >= 63 && phasecheck <= 65)
-                                    subTestobj.UpdateTestResult(TestResult.Pass);
+                                    subTestobj.UpdateTestResult(TestResult.PASS);
                                 else
-                                    subTestobj.UpdateTestResult(TestResult.Fail);
+                                    subTestobj.UpdateTestResult(TestResult.FAIL);
                             }
                             // A NaN spread is treated as 0 cycles, which passes the ≤ 2 cycle
                             // limit. Comparisons against NaN are always false, so without this σt1
@@ -346,9 +346,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                 sigmat1 = 0.0; 
                             subTestobj.UpdateTestDesc(string.Format("Logged σt1 is {0} cycles, {1}", sigmat1, "Limits : ≤ 2 cycles"));
                             if (sigmat1 <= 2)
-                                subTestobj.UpdateTestResult(TestResult.Pass);
+                                subTestobj.UpdateTestResult(TestResult.PASS);
                             else
-                                subTestobj.UpdateTestResult(TestResult.Fail);
+                                subTestobj.UpdateTestResult(TestResult.FAIL);
                             var sigmat2 = Math.Round(_eyeSignalDataTD.HorizontalEyeMeas.Sigmat2, 5);
                             subTestobj.UpdateTestDesc(string.Format("Logged σt2 is {0} cycles, {1}", sigmat2, "Limits : ≤ 2 Cycles"));
                             // The NaN replacement comes after the description is written, so the
@@ -357,28 +357,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             if (double.IsNaN(sigmat2))
                                 sigmat2 = 0.0; 
                             if (sigmat2 <= 2)
-                                subTestobj.UpdateTestResult(TestResult.Pass);
+                                subTestobj.UpdateTestResult(TestResult.PASS);
                             else
-                                subTestobj.UpdateTestResult(TestResult.Fail);
+                                subTestobj.UpdateTestResult(TestResult.FAIL);
                         }
                         
 
                         // Each limit check above overwrites the result, so this branch depends on
                         // UpdateTestResult keeping a Fail once set. If it simply stored the last
                         // value, only the final check (SNR or σt2) would decide pass or fail.
-                        if (subTestobj.TestResult == TestResult.Pass)
+                        if (subTestobj.TestResult == TestResult.PASS)
                         {
                             // MPP_ACK responses are graded but never counted toward Npass,
                             // matching Ntotal, which counts only FSK4_1, FSK4_2 and FSK16_3. This
                             // keeps npasscount no larger than tempcount.
                             if(idata[ix].PacketType != FSK_MPP_PacketTypes.MPP_ACK)
                               npasscount++;   
-                            subTestobj.UpdateTestResult(TestResult.Pass);
+                            subTestobj.UpdateTestResult(TestResult.PASS);
                             subTestobj.UpdateTestDesc("MPPResponsePass = True");
                         }
                         else
                         {
-                            subTestobj.UpdateTestResult(TestResult.Fail);
+                            subTestobj.UpdateTestResult(TestResult.FAIL);
                             subTestobj.UpdateTestDesc("MPPResponsePass = False");
                         }
                     }
@@ -394,9 +394,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                 var Ntotalvalue = tempcount;
                 // At least two FSK4 or FSK16 responses must have produced a measurable eye.
                 if (Ntotalvalue >= 2)
-                objNtotal.UpdateTestResult(TestResult.Pass);
+                objNtotal.UpdateTestResult(TestResult.PASS);
                 else
-                objNtotal.UpdateTestResult(TestResult.Fail);
+                objNtotal.UpdateTestResult(TestResult.FAIL);
                    
                 objNtotal.UpdateTestDesc(string.Format("Ntotal Count: {0}, Limits [Ntotal ≥ 2]", Ntotalvalue));
 
@@ -406,9 +406,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                 // Ntotal 20 gives 19, Ntotal 2 gives floor(1.9)=1, Ntotal 0 still needs 1, so zero
                 // evaluated responses always fail Npass.
                 if (npasscount >= Math.Max(Math.Floor(Ntotalvalue * 0.95),1))
-                    objNpass.UpdateTestResult(TestResult.Pass);
+                    objNpass.UpdateTestResult(TestResult.PASS);
                 else
-                        objNpass.UpdateTestResult(TestResult.Fail);
+                        objNpass.UpdateTestResult(TestResult.FAIL);
                 objNpass.UpdateTestDesc(string.Format("Npass Count: {0}, Limits [Npass ≥ max( floor(Ntotal * 95%), 1 )]", npasscount));
                 testCase.TestResultObject.AddTest(objNpass);
             }

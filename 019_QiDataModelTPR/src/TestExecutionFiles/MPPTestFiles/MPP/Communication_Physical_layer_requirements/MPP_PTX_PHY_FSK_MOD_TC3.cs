@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             string szTestenum = EnumHelper.GetTestCaseShortNameFromEnum(testCase.TestCaseEnum);
                             if (FSKEyeResponses.Count > 0)
                             {
-                                CaptureMPPACKResp.UpdateTestResult(TestResult.Pass);
+                                CaptureMPPACKResp.UpdateTestResult(TestResult.PASS);
                                 CaptureMPPACKResp.UpdateTestDesc($"Captured MPP-ACK Response");
                                 testCase.TestResultObject.AddTest(CaptureMPPACKResp);
                                 // Only reached when at least one response was formatted, so
@@ -145,21 +145,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             }
                             else
                             {
-                                CaptureMPPACKResp.UpdateTestResult(TestResult.Fail);
+                                CaptureMPPACKResp.UpdateTestResult(TestResult.FAIL);
                                 CaptureMPPACKResp.UpdateTestDesc($"Tester unable to capture FSK Responses");
                                 testCase.TestResultObject.AddTest(CaptureMPPACKResp);
                             }
                         }
                         else
                         {
-                            CaptureMPPACKResp.UpdateTestResult(TestResult.Fail);
+                            CaptureMPPACKResp.UpdateTestResult(TestResult.FAIL);
                             CaptureMPPACKResp.UpdateTestDesc($"Tester unable to capture MPP-ACK Response");
                             testCase.TestResultObject.AddTest(CaptureMPPACKResp);
                         }
                     }
                     else
                     {
-                        CaptureMPPACKResp.UpdateTestResult(TestResult.Fail);
+                        CaptureMPPACKResp.UpdateTestResult(TestResult.FAIL);
                         CaptureMPPACKResp.UpdateTestDesc($"Tester unable to capture Neg Phase Responses");
                         testCase.TestResultObject.AddTest(CaptureMPPACKResp);
                     }
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun");
             }
             return bResult;
@@ -288,20 +288,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         EvalFSKParams.UpdateTestDesc($"Logged Frequency is {fop}kHz, Limits : 127.5kHz ≤ fop ≤ 128.5kHz");
                         // Each following check calls UpdateTestResult again; the overall Pass read
                         // below depends on how QITestResult combines these repeated updates.
-                        EvalFSKParams.UpdateTestResult(fop >= 127.5 && fop <= 128.5 ? TestResult.Pass : TestResult.Fail);
+                        EvalFSKParams.UpdateTestResult(fop >= 127.5 && fop <= 128.5 ? TestResult.PASS : TestResult.FAIL);
 
                         // uHi is a period; 1/uHi × 1e6 gives kHz, e.g. 7968 gives 125.50.
                         double uHi1 = Math.Round((1 / eyesigfsk.VerticalEyeMeas.uHi) * 1000000, 2);
                         EvalFSKParams.UpdateTestDesc($"Logged 1/µhi is {uHi1}kHz , Limits : 125.2kHz ≤ (1/μHI) ≤ 125.7kHz");
-                        EvalFSKParams.UpdateTestResult(uHi1 >= 125.2 && uHi1 <= 125.7 ? TestResult.Pass : TestResult.Fail);
+                        EvalFSKParams.UpdateTestResult(uHi1 >= 125.2 && uHi1 <= 125.7 ? TestResult.PASS : TestResult.FAIL);
 
                         double uhi_ulo = eyesigfsk.VerticalEyeMeas.EyeAmplitude;
                         EvalFSKParams.UpdateTestDesc($"Logged (µhi-µlo) is {uhi_ulo}ns, Limits : 139ns ≤ (μHI-μLO) ≤ 153ns");
-                        EvalFSKParams.UpdateTestResult(uhi_ulo >= 139 && uhi_ulo <= 153 ? TestResult.Pass : TestResult.Fail);
+                        EvalFSKParams.UpdateTestResult(uhi_ulo >= 139 && uhi_ulo <= 153 ? TestResult.PASS : TestResult.FAIL);
 
                         double snr = eyesigfsk.VerticalEyeMeas.SNR;
                         EvalFSKParams.UpdateTestDesc($"Logged SNR is {snr} dB, Limits : ≥ 20 dB");
-                        EvalFSKParams.UpdateTestResult(snr >= 20 ? TestResult.Pass : TestResult.Fail);
+                        EvalFSKParams.UpdateTestResult(snr >= 20 ? TestResult.PASS : TestResult.FAIL);
 
                         if (idata[i].PacketType == MsgType.MPPAck)
                         {
@@ -311,12 +311,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             if (FskCycleMode == 512)
                             {
                                 EvalFSKParams.UpdateTestDesc($"Logged µt2-µt1 is {t2t1} cycles, Limits : 254 cycles ≤ (μt2 - μ1) ≤ 258 cycles");
-                                EvalFSKParams.UpdateTestResult(t2t1 >= 254 && t2t1 <= 258 ? TestResult.Pass : TestResult.Fail);
+                                EvalFSKParams.UpdateTestResult(t2t1 >= 254 && t2t1 <= 258 ? TestResult.PASS : TestResult.FAIL);
                             }
                             else
                             {
                                 EvalFSKParams.UpdateTestDesc($"Logged µt2-µt1 is {t2t1} cycles, Limits : 63 cycles ≤ (μt2 - μ1) ≤ 65 cycles");
-                                EvalFSKParams.UpdateTestResult(t2t1 >= 63 && t2t1 <= 65 ? TestResult.Pass : TestResult.Fail);
+                                EvalFSKParams.UpdateTestResult(t2t1 >= 63 && t2t1 <= 65 ? TestResult.PASS : TestResult.FAIL);
                             }
 
                             double sigma1 = Math.Round(eyesigfsk.HorizontalEyeMeas.Sigmat1, 5);
@@ -325,32 +325,32 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             // note σt1 is logged before this replacement, σt2 after it.
                             if (double.IsNaN(sigma1))
                                 sigma1 = 0;
-                            EvalFSKParams.UpdateTestResult(sigma1 <= 2 ? TestResult.Pass : TestResult.Fail);
+                            EvalFSKParams.UpdateTestResult(sigma1 <= 2 ? TestResult.PASS : TestResult.FAIL);
 
                             double sigma2 = Math.Round(eyesigfsk.HorizontalEyeMeas.Sigmat2, 5);
                             if (double.IsNaN(sigma2))
                                 sigma2 = 0;
                             EvalFSKParams.UpdateTestDesc($"Logged σt2 is {sigma2} cycles, Limits : ≤ 2 Cycles");
-                            EvalFSKParams.UpdateTestResult(sigma2 <= 2 ? TestResult.Pass : TestResult.Fail);
+                            EvalFSKParams.UpdateTestResult(sigma2 <= 2 ? TestResult.PASS : TestResult.FAIL);
                         }
 
-                        if (EvalFSKParams.TestResult == TestResult.Pass)
+                        if (EvalFSKParams.TestResult == TestResult.PASS)
                         {
                             // The pass count only grows for responses whose combined result is
                             // Pass after all limit checks.
                             testpasscount++;
-                            EvalFSKParams.UpdateTestResult(TestResult.Pass);
+                            EvalFSKParams.UpdateTestResult(TestResult.PASS);
                             EvalFSKParams.UpdateTestDesc($"MPPResponsePass = True");
                         }
                         else
                         {
-                            EvalFSKParams.UpdateTestResult(TestResult.Fail);
+                            EvalFSKParams.UpdateTestResult(TestResult.FAIL);
                             EvalFSKParams.UpdateTestDesc($"MPPResponsePass = False");
                         }
                     }
                     else
                     {
-                        EvalFSKParams.UpdateTestResult(TestResult.Fail);
+                        EvalFSKParams.UpdateTestResult(TestResult.FAIL);
                         EvalFSKParams.UpdateTestDesc($"Unable to Plot Eye diagram, less number of bits received, Received Count:{eyesigfsk.BitList.Count}");
                     }
 
@@ -365,24 +365,24 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                 #endregion EyeDiagramVal
 
                 if (idata.Count >= 2)
-                    VerifyNtotalCount.UpdateTestResult(TestResult.Pass);
+                    VerifyNtotalCount.UpdateTestResult(TestResult.PASS);
                 else
-                    VerifyNtotalCount.UpdateTestResult(TestResult.Fail);
+                    VerifyNtotalCount.UpdateTestResult(TestResult.FAIL);
                 VerifyNtotalCount.UpdateTestDesc($"Ntotal Count: {idata.Count}, Limit [Ntotal ≥ 2]");
                 testCase.TestResultObject.AddTest(VerifyNtotalCount);
 
                 // Npass threshold is floor(95% of Ntotal) but never below 1, e.g. 10 responses
                 // need 9, 1 response needs 1.
                 if (testpasscount >= Math.Max(Math.Floor(idata.Count * .95), 1))
-                    VerifyNPass.UpdateTestResult(TestResult.Pass);
+                    VerifyNPass.UpdateTestResult(TestResult.PASS);
                 else
-                    VerifyNPass.UpdateTestResult(TestResult.Fail);
+                    VerifyNPass.UpdateTestResult(TestResult.FAIL);
                 VerifyNPass.UpdateTestDesc($"Npass Count: {testpasscount}, Limit [Npass ≥ max( floor(Ntotal * 95%), 1 )]");
                 testCase.TestResultObject.AddTest(VerifyNPass);
             }
             catch (Exception ex)
             {
-                EvalFSKParams.UpdateTestResult(TestResult.Fail);
+                EvalFSKParams.UpdateTestResult(TestResult.FAIL);
                 EvalFSKParams.UpdateTestDesc($"Tester failed to evaluate FSK parameters");
                 testCase.TestResultObject.AddTest(EvalFSKParams);
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, $"{testCase.TestId} --> ValidateFSKParameters(){ex}");

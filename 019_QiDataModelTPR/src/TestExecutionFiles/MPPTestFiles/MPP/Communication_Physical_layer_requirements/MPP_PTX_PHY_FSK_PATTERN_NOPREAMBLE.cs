@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bresult;
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             QIMsg confresp = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_PT360.qIMsgs, negpkt, MsgDecodedEnum.MPP_HI_NEGO_RTR);
                             if (confresp != null)
                             {
-                                PreambleNotDetected.UpdateTestResult(TestResult.Pass);
+                                PreambleNotDetected.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PreambleNotDetected, confresp, $"FSK response was found at " + StaticHelpers.FormatTime(confresp.dStartTime, Units.Millisecond));
                                 // The configuration response is collected first so it counts
                                 // toward Ntotal alongside the power transfer responses.
@@ -105,14 +105,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             }
                             else
                             {
-                                PreambleNotDetected.UpdateTestResult(TestResult.Fail);
+                                PreambleNotDetected.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PreambleNotDetected, negpkt, "");
                                 PreambleNotDetected.UpdateTestDesc($"Expected FSK response message for configuration packet is not found. Verify setup and rerun");
                             }
                         }
                         else
                         {
-                            PreambleNotDetected.UpdateTestResult(TestResult.Fail);
+                            PreambleNotDetected.UpdateTestResult(TestResult.FAIL);
                             PreambleNotDetected.UpdateTestDesc($"Configuartion packet was not found. Verify setup and rerun");
                         }
                         testobj.AddTest(PreambleNotDetected);
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                 var powerTransfer = qIPhase_PT360negpkt.qIMsgs.FindAll(x => x.iMsgInd > xceIdeal.iMsgInd && x.msgCategory == MsgCategory.Downlink && x.dStartTime <= xceIdeal.dStartTime + 15);//Powertransfer phase message
                                 if (powerTransfer.Count > 0)
                                 {
-                                    ValidateResponsepattern.UpdateTestResult(TestResult.Pass);
+                                    ValidateResponsepattern.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ValidateResponsepattern, xceIdeal.GlobalPktIndex, xceIdeal.dStartTime, xceIdeal.dStartTime + 15, $"FSK response after power stabilization for 15 seconds");
                                     testobj.AddTest(ValidateResponsepattern);
 
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                         }
                                     }
 
-                                    MPPresponsepass.UpdateTestResult(preamblefound?TestResult.Fail: TestResult.Pass);
+                                    MPPresponsepass.UpdateTestResult(preamblefound?TestResult.FAIL: TestResult.PASS);
                                     if (preamblefound)
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPresponsepass, qim, $"FSK response pattern with incorrect preamble count is {preamcount}");
                                     else
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     testobj.AddTest(MPPresponsepass);
 
                                     // Count > 1 is the same as the stated limit Ntotal ≥ 2.
-                                    Ntotalcount.UpdateTestResult(FSKResponses.Count > 1 ? TestResult.Pass : TestResult.Fail);
+                                    Ntotalcount.UpdateTestResult(FSKResponses.Count > 1 ? TestResult.PASS : TestResult.FAIL);
                                     Ntotalcount.UpdateTestDesc($"Ntotal count is {FSKResponses.Count} , Limit[Ntotal ≥ 2]");
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Ntotalcount, FSKResponses.First().GlobalPktIndex, FSKResponses.First().dStartTime, FSKResponses.Last().dStartTime);
                                     testobj.AddTest(Ntotalcount);
@@ -179,41 +179,41 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     int minpasscount = (int)Math.Floor(FSKResponses.Count * 95 / 100.0);
                                     if (minpasscount < 1)
                                         minpasscount = 1;
-                                    Npasscount.UpdateTestResult(fskresps.Count >= minpasscount ? TestResult.Pass : TestResult.Fail);
+                                    Npasscount.UpdateTestResult(fskresps.Count >= minpasscount ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Npasscount, fskresps.First().GlobalPktIndex, fskresps.First().dStartTime, fskresps.Last().dStartTime,$"Npass count is {fskresps.Count} , Limit[Npass ≥ max( floor(Ntotal * 95%), 1 )]");
                                     testobj.AddTest(Npasscount);
                                 }
                                 else
                                 {
-                                    ValidateResponsepattern.UpdateTestResult(TestResult.Fail);
+                                    ValidateResponsepattern.UpdateTestResult(TestResult.FAIL);
                                     ValidateResponsepattern.UpdateTestDesc("PTX Response pattern was not found after stabilized power level , Verify setup and rerun");
                                     testobj.AddTest(ValidateResponsepattern);
                                 }
                             }
                             else
                             {
-                                ValidateResponsepattern.UpdateTestResult(TestResult.Fail);
+                                ValidateResponsepattern.UpdateTestResult(TestResult.FAIL);
                                 ValidateResponsepattern.UpdateTestDesc("Power not stabilized, Verify setup and rerun");
                                 testobj.AddTest(ValidateResponsepattern);
                             }
                         }
                         else
                         {
-                            ValidateResponsepattern.UpdateTestResult(TestResult.Fail);
+                            ValidateResponsepattern.UpdateTestResult(TestResult.FAIL);
                             ValidateResponsepattern.UpdateTestDesc(" 360kHz Power transfer phase sequence not found, verify setup and rerun");
                             testobj.AddTest(ValidateResponsepattern);
                         }
                     }
                     else
                     {
-                        ValidatePTx360.UpdateTestResult(TestResult.Fail);
+                        ValidatePTx360.UpdateTestResult(TestResult.FAIL);
                         ValidatePTx360.UpdateTestDesc(" 360kHz ID phase not found, verify setup and rerun");
                         testobj.AddTest(ValidatePTx360);
                     }
                 }
                 else
                 {
-                    Verify128kHzPTPhase.UpdateTestResult(TestResult.Fail);
+                    Verify128kHzPTPhase.UpdateTestResult(TestResult.FAIL);
                     Verify128kHzPTPhase.UpdateTestDesc(" 128kHz Power transfer phase not found, verify setup and rerun");
                     testobj.AddTest(Verify128kHzPTPhase);
                 }

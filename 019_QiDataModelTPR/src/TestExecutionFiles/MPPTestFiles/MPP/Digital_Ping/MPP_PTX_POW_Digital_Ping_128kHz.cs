@@ -61,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
             {
                 // Reached when ExecuteTestcase did not run for a selected case, so no capture
                 // exists to validate.
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestIncomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return bpacketreceived;
@@ -105,8 +105,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                                 // example, 127.54 rounds to 127.5 and fails, while 127.56 rounds
                                 // to 127.6 and passes.
                                 double od = Math.Round(Fop.F_operatingFreq_kHz, 1);
-                                testresOpFreq.UpdateTestResult((od > Convert.ToDouble(127.5) && od < Convert.ToDouble(128.5)) ? TestResult.Passed : TestResult.Failed);
-                                if (testresOpFreq.TestResult == TestResult.Passed)
+                                testresOpFreq.UpdateTestResult((od > Convert.ToDouble(127.5) && od < Convert.ToDouble(128.5)) ? TestResult.PASS : TestResult.FAIL);
+                                if (testresOpFreq.TestResult == TestResult.PASS)
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresOpFreq, Fop, "Measured operating frequency: " + od.ToString() + "kHz" + " and limit [127.5kHz ~ 128.5kHz].");
                                 else
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresOpFreq, Fop, "Measured operating frequency is not in expected range " + od.ToString() + "kHz" + ", limit [127.5kHz ~ 128.5kHz].");
@@ -123,9 +123,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                                 // strict limits exclude exactly 4V and 8.5V.
                                 vmax1 = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue(2, vstartTime + 0.0001, vduration);
                                 if (vmax1 > 4 && vmax1 < 8.5)
-                                    testresVmax.UpdateTestResult(TestResult.Passed);
+                                    testresVmax.UpdateTestResult(TestResult.PASS);
                                 else
-                                    testresVmax.UpdateTestResult(TestResult.Failed);
+                                    testresVmax.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresVmax, SignalStrength_1.GlobalPktIndex, vstartTime, vstartTime + vduration, "Measured Vrect_ping1 is " + vmax1.ToString("##.###") + "V, Limit [4V ~ 8.5V].");
                                 testobj.AddTest(testresVmax);
 
@@ -177,33 +177,33 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                                 }
                                 // Vrect_pingX has a wider band than Vrect_ping1: it must lie
                                 // strictly between 4V and 13V.
-                                testresVping.UpdateTestResult((vmaxx > Convert.ToDouble(4) && vmaxx < Convert.ToDouble(13)) ? TestResult.Passed : TestResult.Failed);
+                                testresVping.UpdateTestResult((vmaxx > Convert.ToDouble(4) && vmaxx < Convert.ToDouble(13)) ? TestResult.PASS : TestResult.FAIL);
                                 testobj.AddTest(testresVping);
                             }
                             else
                             {
-                                testresOpFreq.UpdateTestResult(TestResult.TestIncomplete);
+                                testresOpFreq.UpdateTestResult(TestResult.INCOMPLETE);
                                 testresOpFreq.UpdateTestDesc("Frequency measurement data was not found. Verify setup and rerun.");
                                 testobj.AddTest(testresOpFreq);
                             }
                         }
                         else
                         {
-                            testresPingphase.UpdateTestResult(TestResult.TestIncomplete);
+                            testresPingphase.UpdateTestResult(TestResult.INCOMPLETE);
                             testresPingphase.UpdateTestDesc("Data packet was not found. Verify setup and rerun.");
                             testobj.AddTest(testresPingphase);
                         }
                     }
                     else
                     {
-                        testresPingphase.UpdateTestResult(TestResult.TestIncomplete);
+                        testresPingphase.UpdateTestResult(TestResult.INCOMPLETE);
                         testresPingphase.UpdateTestDesc("Ping phase protocol sequence was not found. Verify setup and rerun.");
                         testobj.AddTest(testresPingphase);
                     }
                 }
                 else
                 {
-                    testresPingphase.UpdateTestResult(TestResult.TestIncomplete);
+                    testresPingphase.UpdateTestResult(TestResult.INCOMPLETE);
                     testresPingphase.UpdateTestDesc("Identification phase protocol sequence was not found. Verify setup and rerun.");
                     testobj.AddTest(testresPingphase);
                 }

@@ -51,7 +51,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestIncomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return bpacketreceived;
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                                 // Rounding to 0.01kHz happens before the strict comparison. The
                                 // limits are 360kHz plus or minus 0.15%, which is 0.54kHz.
                                 double od = Math.Round(Fop.F_operatingFreq_kHz, 2);
-                                testresOpFreqen.UpdateTestResult((od > Convert.ToDouble(359.46) && od < Convert.ToDouble(360.54)) ? TestResult.Passed : TestResult.Failed);
+                                testresOpFreqen.UpdateTestResult((od > Convert.ToDouble(359.46) && od < Convert.ToDouble(360.54)) ? TestResult.PASS : TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresOpFreqen, Fop, "Measured operating frequency: " + od.ToString() + "kHz, limit [359.46kHz ~ 360.54kHz].");
                                 testobj.AddTest(testresOpFreqen);
 
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                             }
                             else
                             {
-                                testresOpFreqen.UpdateTestResult(TestResult.TestIncomplete);
+                                testresOpFreqen.UpdateTestResult(TestResult.INCOMPLETE);
                                 testresOpFreqen.UpdateTestDesc("Operating frequency measurement data was not found. Verify setup and rerun.");
                                 testobj.AddTest(testresOpFreqen);
                             }
@@ -111,9 +111,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                             // exactly 7V and 13V.
                             double vmax2 = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue(2, startTime + 0.0001, vduration);
                             if (vmax2 > 7 && vmax2 < 13)
-                                testresVoltage.UpdateTestResult(TestResult.Passed);
+                                testresVoltage.UpdateTestResult(TestResult.PASS);
                             else
-                                testresVoltage.UpdateTestResult(TestResult.Failed);
+                                testresVoltage.UpdateTestResult(TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresVoltage, msgSS.GlobalPktIndex, startTime, startTime + vduration, "Measured Vrect_ping360 voltage: " + vmax2.ToString("##.###") + "V, limit [7V ~ 13V].");
                             testobj.AddTest(testresVoltage);
 
@@ -123,21 +123,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                         }
                         else
                         {
-                            testresPingphase.UpdateTestResult(TestResult.TestIncomplete);
+                            testresPingphase.UpdateTestResult(TestResult.INCOMPLETE);
                             testresPingphase.UpdateTestDesc("Data packet was not found in 360kHz sequence. Verify setup and rerun.");
                             testobj.AddTest(testresPingphase);
                         }
                     }
                     else
                     {
-                        testresPingphase.UpdateTestResult(TestResult.TestIncomplete);
+                        testresPingphase.UpdateTestResult(TestResult.INCOMPLETE);
                         testresPingphase.UpdateTestDesc("Ping phase packets were not found at 360kHz operating frequency. Verify setup and rerun.");
                         testobj.AddTest(testresPingphase);
                     }
                 }
                 else
                 {
-                    testresPingphase.UpdateTestResult(TestResult.TestIncomplete);
+                    testresPingphase.UpdateTestResult(TestResult.INCOMPLETE);
                     testresPingphase.UpdateTestDesc("Tester unable to complete 128kHz Sequence. Verify setup and rerun.");
                     testobj.AddTest(testresPingphase);
                 }

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify the setup and rerun.");
             }
             return result;
@@ -111,13 +111,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             double Target_Power_min = 0, Target_Power_max = 0;
                                             ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5.0, 5, out Target_Power_min, out Target_Power_max);
 
-                                            EDS_Research_1.UpdateTestResult(avg_power > Target_Power_min ? TestResult.Passed : TestResult.Failed);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(EDS_Research_1, XCE.GlobalPktIndex, tLogStart_ms, tLogStart_ms + tDuration_ms, (EDS_Research_1.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tLogStart_ms, Units.ms));
+                                            EDS_Research_1.UpdateTestResult(avg_power > Target_Power_min ? TestResult.PASS : TestResult.FAIL);
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(EDS_Research_1, XCE.GlobalPktIndex, tLogStart_ms, tLogStart_ms + tDuration_ms, (EDS_Research_1.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tLogStart_ms, Units.ms));
                                         }
                                         else
                                         {
                                             EDS_Research_1.UpdateTestDesc("XCE packet was not found before Power stabilises");
-                                            EDS_Research_1.UpdateTestResult(TestResult.Failed);
+                                            EDS_Research_1.UpdateTestResult(TestResult.FAIL);
                                         }
                                     }
                                     else
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                     List<QIMsg> ATN_Messages = QIPktData.qIMsgs.FindAll(x => x.iMsgInd > GETCERTIFICATE.QiMsgs.Last().iMsgInd && x.msgType == MsgType.ATN_POLL && x.IsTesterMsg == true && x.iMsgElements.GetMsgElement(MsgDecodedEnum.PollType).DecodedVal == 51);
                                     if (ATN_Messages.Count > 0)
                                     {
-                                        ATN_Research_1.UpdateTestResult(TestResult.Passed);
+                                        ATN_Research_1.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ATN_Research_1, ATN_Messages[0]);
                                     }
                                     else
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             ATN_Research_1.UpdateTestDesc("ATN response from PTx was not found, verify setup and rerun");
                                         else
                                             ATN_Research_1.UpdateTestDesc("DSR/poll packet of TPR not found, verify setup and rerun");
-                                        ATN_Research_1.UpdateTestResult(TestResult.Failed);
+                                        ATN_Research_1.UpdateTestResult(TestResult.FAIL);
                                     }
                                     testobj.AddTest(ATN_Research_1, true);
                                     QIMsg SADC_START = null;
@@ -160,18 +160,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                         if (SADC_START != null)
                                         {
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SADC_OPEN_1, SADC_OPEN);
-                                            SADC_OPEN_1.UpdateTestResult(TestResult.Passed);
+                                            SADC_OPEN_1.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
                                             SADC_OPEN_1.UpdateTestDesc("SDR/ACK packet was not found, verify setup and rerun");
-                                            SADC_OPEN_1.UpdateTestResult(TestResult.Failed);
+                                            SADC_OPEN_1.UpdateTestResult(TestResult.FAIL);
                                         }
                                     }
                                     else
                                     {
                                         SADC_OPEN_1.UpdateTestDesc("SADC/open packet was not found, verify setup and rerun");
-                                        SADC_OPEN_1.UpdateTestResult(TestResult.Failed);
+                                        SADC_OPEN_1.UpdateTestResult(TestResult.FAIL);
                                     }
                                     testobj.AddTest(SADC_OPEN_1, true);
                                     QIPhaseControl cloakphase = null;
@@ -189,13 +189,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                                 if (Cloakauto != null)
                                                 {
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Cloak_Research_1, Sadc.qIMsgs.First().GlobalPktIndex, Sadc.qIMsgs.First().dStartTime, Sadc.qIMsgs.Last().dStopTime);
-                                                    Cloak_Research_1.UpdateTestResult(TestResult.Passed);
+                                                    Cloak_Research_1.UpdateTestResult(TestResult.PASS);
                                                     break;
                                                 }
                                                 else
                                                 {
                                                     Cloak_Research_1.UpdateTestDesc(" GET[PTx XID] packet was not found, verify setup & rerun");
-                                                    Cloak_Research_1.UpdateTestResult(TestResult.Failed);
+                                                    Cloak_Research_1.UpdateTestResult(TestResult.FAIL);
                                                     break;
                                                 }
                                             }
@@ -203,14 +203,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                         if (cloakinit == null)
                                         {
                                             Cloak_Research_1.UpdateTestDesc(" Report packet was not found, verify setup & rerun");
-                                            Cloak_Research_1.UpdateTestResult(TestResult.Failed);
+                                            Cloak_Research_1.UpdateTestResult(TestResult.FAIL);
                                         }
                                         testobj.AddTest(Cloak_Research_1, true);
                                     }
                                     else
                                     {
                                         Cloak_Research_1.UpdateTestDesc(" 2 cloak phase sequence was not found, verify setup and rerun");
-                                        Cloak_Research_1.UpdateTestResult(TestResult.Failed);
+                                        Cloak_Research_1.UpdateTestResult(TestResult.FAIL);
                                         testobj.AddTest(Cloak_Research_1, true);
                                     }
 
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                         AuthMsg GET_CERT = ObjComm.obj_MPPhelper.validate_Certificate(Filteredauthmsgs, GETCERTIFICATE_RESEARCH_1);
                                         if (GET_CERT != null)
                                         {
-                                            GETCERTIFICATE_RESEARCH_1.UpdateTestResult(TestResult.Passed);
+                                            GETCERTIFICATE_RESEARCH_1.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(GETCERTIFICATE_RESEARCH_1, GET_CERT.QiMsgs.First().GlobalPktIndex, GET_CERT.QiMsgs.First().dStartTime, GET_CERT.QiMsgs.Last().dStopTime, "Certificate chain was re-initiated after cloak interrupt");
                                         }
                                         else
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                             }
                             else
                             {
-                                PTphase.UpdateTestResult(TestResult.Failed);
+                                PTphase.UpdateTestResult(TestResult.FAIL);
                                 PTphase.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun");
                                 testobj.AddTest(PTphase, true);
                             }
@@ -251,14 +251,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                     }
                     else
                     {
-                        EDS_Response.UpdateTestResult(TestResult.Failed);
+                        EDS_Response.UpdateTestResult(TestResult.FAIL);
                         EDS_Response.UpdateTestDesc("PRx failed to send Extended data stream packet with QI Auth enabled");
                         testobj.AddTest(EDS_Response, true);
                     }
                 }
                 else
                 {
-                    Negotiation_Phase.UpdateTestResult(TestResult.Failed);
+                    Negotiation_Phase.UpdateTestResult(TestResult.FAIL);
                     Negotiation_Phase.UpdateTestDesc("Negotiation phase was not found at 360kHz operating frequency. Verify setup and rerun.");
                     testobj.AddTest(Negotiation_Phase, true);
                 }

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("This test case required Authentication support.Please update Authentication and rerun");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return retVal;
         }
@@ -119,9 +119,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             // Passes only when the stability value is strictly
                                             // above the tolerance minimum; otherwise the result is
                                             // NotTested.
-                                            stability_verification.UpdateTestResult(stdevRectVL > Min_value ? TestResult.Pass : TestResult.NotTested);
+                                            stability_verification.UpdateTestResult(stdevRectVL > Min_value ? TestResult.PASS : TestResult.NotTested);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(stability_verification, XCE.GlobalPktIndex, stdevRectVL_start_time,
-                                                stdevRectVL_start_time + stdevRectVL_end_time, (stability_verification.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + " at " + AppFrameWork.StaticHelpers.FormatTime(stdevRectVL_start_time, Units.Time_uS));
+                                                stdevRectVL_start_time + stdevRectVL_end_time, (stability_verification.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + AppFrameWork.StaticHelpers.FormatTime(stdevRectVL_start_time, Units.Time_uS));
                                         }
                                         else
                                         {
@@ -131,14 +131,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                     }
                                     else
                                     {
-                                        stability_verification.UpdateTestResult(TestResult.Fail);
+                                        stability_verification.UpdateTestResult(TestResult.FAIL);
                                         stability_verification.UpdateTestDesc("Stable operating point was not found after applying target load.");
 
                                     }
                                 }
                                 else
                                 {
-                                    stability_verification.UpdateTestResult(TestResult.Fail);
+                                    stability_verification.UpdateTestResult(TestResult.FAIL);
                                     stability_verification.UpdateTestDesc("Target load was not applied.");
                                 }
                                 testobj.AddTest(stability_verification, true);
@@ -187,20 +187,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                                             // A missing CRC16Value element shows as 0, so the
                                                             // check still passes and reports 0x0.
                                                             var CRC16Value = crcErrResposne.iMsgElements.GetMsgElement(MsgDecodedEnum.CRC16Value)?.ParamValue ?? 0;
-                                                            crc_validation.UpdateTestResult(TestResult.Pass);
+                                                            crc_validation.UpdateTestResult(TestResult.PASS);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(crc_validation, 
                                                                 crcErrResposne, "Observed CRC value 0x" + CRC16Value.ToString("X") + $" in SADC/close during Get Certificate sequence");
 
                                                         }
                                                         else
                                                         {
-                                                            crc_validation.UpdateTestResult(TestResult.Fail);
+                                                            crc_validation.UpdateTestResult(TestResult.FAIL);
                                                             crc_validation.UpdateTestDesc("SADC/close packet was not found");
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        crc_validation.UpdateTestResult(TestResult.Fail);
+                                                        crc_validation.UpdateTestResult(TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(crc_validation, busyErrResponse,
                                                             $"S-DSR with ERR_CRC_Code was found");
                                                     }
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                                 var S_ADC = ptx_qi_msg.FindLast(x => x.msgType == MsgType.S_ADC && (int)x.iMsgElements.GetMsgElement(MsgDecodedEnum.request_code).DecodedVal == 3 && x.IsTesterMsg);
                                                 if (S_ADC != null)
                                                 {
-                                                    s_adt_challenge_verification.UpdateTestResult(TestResult.Pass);
+                                                    s_adt_challenge_verification.UpdateTestResult(TestResult.PASS);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(s_adt_challenge_verification, S_ADC, "");
                                                     testobj.AddTest(s_adt_challenge_verification, true);
 
@@ -229,9 +229,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                                     var SDSR = QIPktData.qIMsgs.Find(x => x.iMsgInd > S_ADC.iMsgInd && x.msgType == MsgType.S_DSR && !x.IsTesterMsg);
                                                     if (SDSR != null)
                                                     {
-                                                        s_dsr_validation.UpdateTestResult((int)SDSR.iMsgElements.GetMsgElement(MsgDecodedEnum.DSR_Response_Code).DecodedVal == 3 ? TestResult.Pass : TestResult.Fail);
+                                                        s_dsr_validation.UpdateTestResult((int)SDSR.iMsgElements.GetMsgElement(MsgDecodedEnum.DSR_Response_Code).DecodedVal == 3 ? TestResult.PASS : TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(s_dsr_validation, SDSR.GlobalPktIndex, SDSR.dStartTime, SDSR.dStopTime, 
-                                                            s_dsr_validation.TestResult == TestResult.Pass ? "S-DSR with ERR_CRC code sent by PTx" : "PTx failed to send S-DSR with ERR_CRC code");
+                                                            s_dsr_validation.TestResult == TestResult.PASS ? "S-DSR with ERR_CRC code sent by PTx" : "PTx failed to send S-DSR with ERR_CRC code");
                                                     }
                                                     else
                                                     {
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                         }
                         else
                         {
-                            eds_reception.UpdateTestResult(TestResult.Fail);
+                            eds_reception.UpdateTestResult(TestResult.FAIL);
                             eds_reception.UpdateTestDesc("PTx failed to response for Extended data stream packet");
                             testobj.AddTest(eds_reception, true);
                         }

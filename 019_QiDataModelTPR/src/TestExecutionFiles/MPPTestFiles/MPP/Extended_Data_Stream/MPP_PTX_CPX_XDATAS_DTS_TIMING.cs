@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("This test case required Authentication support.Please update Authentication and rerun");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return result;
         }
@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Manual);
+                testCase.TestResultObject.UpdateTestResult(TestResult.MANUAL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify the setup and rerun.");
             }
             return result;
@@ -146,29 +146,29 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             // The comparison is strict. Collected power exactly at
                                             // the limit is graded Manual, not Passed.
                                             if (pCollected > minLimit)
-                                                Validate_Test2.UpdateTestResult(TestResult.Passed);
+                                                Validate_Test2.UpdateTestResult(TestResult.PASS);
                                             else
-                                                Validate_Test2.UpdateTestResult(TestResult.Manual);
+                                                Validate_Test2.UpdateTestResult(TestResult.MANUAL);
                                             // The highlighted span starts at vrect and ends at
                                             // vrect plus settlingTime, both as returned by the
                                             // stable-value helper.
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Validate_Test2, last_XCE_pkt.GlobalPktIndex, vrect, vrect + settlingTime, (Validate_Test2.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + vrect.FormatTime());
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Validate_Test2, last_XCE_pkt.GlobalPktIndex, vrect, vrect + settlingTime, (Validate_Test2.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + vrect.FormatTime());
                                         }
                                         else
                                         {
                                             Validate_Test2.UpdateTestDesc("XCE packet was not found before Power stabilises");
-                                            Validate_Test2.UpdateTestResult(TestResult.Manual);
+                                            Validate_Test2.UpdateTestResult(TestResult.MANUAL);
                                         }
                                     }
                                     else
                                     {
-                                        Validate_Test2.UpdateTestResult(TestResult.Fail);
+                                        Validate_Test2.UpdateTestResult(TestResult.FAIL);
                                         Validate_Test2.UpdateTestDesc("Stable operating point was not found after applying target load.");
                                     }
                                 }
                                 else
                                 {
-                                    Validate_Test2.UpdateTestResult(TestResult.Fail);
+                                    Validate_Test2.UpdateTestResult(TestResult.FAIL);
                                     Validate_Test2.UpdateTestDesc("Target load was not applied.");
                                 }
                                 // The authentication and Tdts subtests are added whenever the
@@ -191,14 +191,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                             }
                             else
                             {
-                                PowerTransferPhase_Test.UpdateTestResult(TestResult.Manual);
+                                PowerTransferPhase_Test.UpdateTestResult(TestResult.MANUAL);
                                 PowerTransferPhase_Test.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun");
                                 testobj.AddTest(PowerTransferPhase_Test);
                             }
                         }
                         else
                         {
-                            ValidateEDS_Test.UpdateTestResult(TestResult.Fail);
+                            ValidateEDS_Test.UpdateTestResult(TestResult.FAIL);
                             ValidateEDS_Test.UpdateTestDesc("PTx failed to response for Extended data stream packet");
                             testobj.AddTest(ValidateEDS_Test);
                         }
@@ -207,14 +207,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                     {
                         // A missing EDS from the receiver side is a setup problem, so it is graded
                         // Manual rather than Fail.
-                        ValidateEDS_Test.UpdateTestResult(TestResult.Manual);
+                        ValidateEDS_Test.UpdateTestResult(TestResult.MANUAL);
                         ValidateEDS_Test.UpdateTestDesc("PRx failed to send Extended data stream packet with QI Auth enabled");
                         testobj.AddTest(ValidateEDS_Test);
                     }
                 }
                 else
                 {
-                    NegotiationPhase_Test.UpdateTestResult(TestResult.Manual);
+                    NegotiationPhase_Test.UpdateTestResult(TestResult.MANUAL);
                     NegotiationPhase_Test.UpdateTestDesc("Negotiation phase was not found at 360kHz operating frequency. Verify setup and rerun.");
                     testobj.AddTest(NegotiationPhase_Test);
                 }
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             List<List<QIMsg>> valList = new List<List<QIMsg>>();
             if(tdtsList.Count==0)
             {
-                itest.UpdateTestResult(TestResult.Manual);
+                itest.UpdateTestResult(TestResult.MANUAL);
                 itest.UpdateTestDesc("Insufficient SADC & SADT packet was found, verify setup and rerun");
             }
             else
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                         // exactly 5.0 s still passes.
                         if (res > 5) //5000ms
                         {
-                            itest.UpdateTestResult(TestResult.Fail);
+                            itest.UpdateTestResult(TestResult.FAIL);
                             // Only the first gap over the limit is mapped to its packets. Every
                             // later violation is only appended to the description, so the result
                             // view points at the earliest failure.
@@ -282,9 +282,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                 }
                 // Intervals are reported and recorded only when no adjacent pair broke the limit.
                 // A single violation skips all measurement output.
-                if (itest.TestResult != TestResult.Fail)
+                if (itest.TestResult != TestResult.FAIL)
                 {
-                    itest.UpdateTestResult(Fail==false ? TestResult.Passed : TestResult.Fail);
+                    itest.UpdateTestResult(Fail==false ? TestResult.PASS : TestResult.FAIL);
                     List<QIMsg> SDCADTL = getExpectedSequence(valList, MsgType.SED, MsgType.ADE);
                     List<QIMsg> SDADTD = getExpectedSequence(valList, MsgType.ADE, MsgType.ADE);
                     List<QIMsg> SDADTDL = getExpectedSequence(valList, MsgType.ADE, MsgType.SED);

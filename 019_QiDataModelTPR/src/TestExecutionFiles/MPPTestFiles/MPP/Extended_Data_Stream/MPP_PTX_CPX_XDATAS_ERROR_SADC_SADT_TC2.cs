@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("This test case required Authentication support.Please update Authentication and rerun");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Always returns false; the outcome is carried in TestResultObject, not in this value.
             return retVal;
@@ -140,9 +140,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             // above the tolerance minimum from
                                             // GetMin_Max_PowerTolerance(5, 5); otherwise the
                                             // result is NotTested, not Fail.
-                                            stability_verification.UpdateTestResult(stdevRectVL > Min_value ? TestResult.Pass : TestResult.NotTested);
+                                            stability_verification.UpdateTestResult(stdevRectVL > Min_value ? TestResult.PASS : TestResult.NotTested);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(stability_verification, XCE.GlobalPktIndex, stdevRectVL_start_time,
-                                                stdevRectVL_start_time + stdevRectVL_end_time, (stability_verification.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + " at " + AppFrameWork.StaticHelpers.FormatTime(stdevRectVL_start_time, Units.Time_uS));
+                                                stdevRectVL_start_time + stdevRectVL_end_time, (stability_verification.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + AppFrameWork.StaticHelpers.FormatTime(stdevRectVL_start_time, Units.Time_uS));
                                         }
                                         else
                                         {
@@ -152,14 +152,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                     }
                                     else
                                     {
-                                        stability_verification.UpdateTestResult(TestResult.Fail);
+                                        stability_verification.UpdateTestResult(TestResult.FAIL);
                                         stability_verification.UpdateTestDesc("Stable operating point was not found after applying target load.");
 
                                     }
                                 }
                                 else
                                 {
-                                    stability_verification.UpdateTestResult(TestResult.Fail);
+                                    stability_verification.UpdateTestResult(TestResult.FAIL);
                                     stability_verification.UpdateTestDesc("Target load was not applied.");
                                 }
                                 // The stability result is added whatever its outcome, before the
@@ -189,26 +189,26 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             {
                                                 if(isTwoPktByteListEqual(S_ADT.PktByteList, NextSADT.PktByteList))
                                                 {
-                                                    s_adt_challenge_verification.UpdateTestResult(TestResult.Pass);
+                                                    s_adt_challenge_verification.UpdateTestResult(TestResult.PASS);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(s_adt_challenge_verification, NextSADT, 
                                                         $"PTx retried after {unexpectedError_SDSR.msgType}.");
                                                 }
                                                 else
                                                 {
-                                                    s_adt_challenge_verification.UpdateTestResult(TestResult.Fail);
+                                                    s_adt_challenge_verification.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(s_adt_challenge_verification, NextSADT, $"{S_ADT.msgType} Payload content was not matching with {NextSADT.msgType} at {AppFrameWork.StaticHelpers.FormatTime(NextSADT.dStartTime, Units.Time_uS)}.");
                                                 }
                                             }
                                             else if(NextSADT != null && NextSADT.msgType == MsgType.S_ADC)
                                             {
-                                                s_adt_challenge_verification.UpdateTestResult(TestResult.Pass);
+                                                s_adt_challenge_verification.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(s_adt_challenge_verification, NextSADT,
                                                     $"PTx retried with SADC after SDSR:ERR_BUSY.");
 
                                             }
                                             else
                                             {
-                                                s_adt_challenge_verification.UpdateTestResult(TestResult.Fail);
+                                                s_adt_challenge_verification.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(s_adt_challenge_verification, unexpectedError_SDSR, $"PTx failed to handle SDSR:ERR_BUSY by resending the SADT or SADC packet.");
 
                                             }
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                         }
                         else
                         {
-                            eds_reception.UpdateTestResult(TestResult.Fail);
+                            eds_reception.UpdateTestResult(TestResult.FAIL);
                             eds_reception.UpdateTestDesc("PTx failed to response for Extended data stream packet");
                             testobj.AddTest(eds_reception, true);
                         }

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify the setup and rerun.");
             }
             return result;
@@ -114,13 +114,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
 
                                             double Target_Power_min = 0, Target_Power_max = 0;
                                             ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5.0, 5, out Target_Power_min, out Target_Power_max);
-                                            EDS_Res.UpdateTestResult(avg_power > Target_Power_min ? TestResult.Passed : TestResult.Failed);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(EDS_Res, XCE.GlobalPktIndex, tLogStart_ms, tLogStart_ms + tDuration_ms, (EDS_Res.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tLogStart_ms, Units.ms));
+                                            EDS_Res.UpdateTestResult(avg_power > Target_Power_min ? TestResult.PASS : TestResult.FAIL);
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(EDS_Res, XCE.GlobalPktIndex, tLogStart_ms, tLogStart_ms + tDuration_ms, (EDS_Res.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tLogStart_ms, Units.ms));
                                         }
                                         else
                                         {
                                             EDS_Res.UpdateTestDesc("XCE packet was not found before Power stabilises");
-                                            EDS_Res.UpdateTestResult(TestResult.Failed);
+                                            EDS_Res.UpdateTestResult(TestResult.FAIL);
                                         }
                                     }
                                     else
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                             }
                             else
                             {
-                                PTphase.UpdateTestResult(TestResult.Failed);
+                                PTphase.UpdateTestResult(TestResult.FAIL);
                                 PTphase.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun");
                                 testobj.AddTest(PTphase, true);
                             }
@@ -164,14 +164,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                     }
                     else
                     {
-                        EDS_Response.UpdateTestResult(TestResult.Failed);
+                        EDS_Response.UpdateTestResult(TestResult.FAIL);
                         EDS_Response.UpdateTestDesc("PRx failed to send Extended data stream packet with QI Auth enabled");
                         testobj.AddTest(EDS_Response, true);
                     }
                 }
                 else
                 {
-                    Negotiation_Phase.UpdateTestResult(TestResult.Failed);
+                    Negotiation_Phase.UpdateTestResult(TestResult.FAIL);
                     Negotiation_Phase.UpdateTestDesc("Negotiation phase was not found at 360kHz operating frequency. Verify setup and rerun.");
                     testobj.AddTest(Negotiation_Phase, true);
                 }

@@ -61,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             else
             {
                 testCase.TestResultObject.UpdateTestDesc($"This test case required Authentication support.Please update Authentication and rerun");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Always returns false; the result is carried by TestResultObject.
             return retVal;
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete message, verify the setup and rerun.");
             }
             return retVal;
@@ -166,25 +166,25 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
 
                                             // Only the lower tolerance bound is compared; falling
                                             // short gives Inconclusive, not Failed.
-                                            Validate_ACK_CountinThreshold.UpdateTestResult(vrectAverage > min ? TestResult.Passed : TestResult.Inconclusive);
+                                            Validate_ACK_CountinThreshold.UpdateTestResult(vrectAverage > min ? TestResult.PASS : TestResult.INCONCLUSIVE);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Validate_ACK_CountinThreshold, MPP_lastXCE.GlobalPktIndex, tInternal, tInternal + vrect,
-                                                    $"{ (Validate_ACK_CountinThreshold.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached")} at {StaticHelpers.FormatTime(tInternal, Units.ms)}");
+                                                    $"{ (Validate_ACK_CountinThreshold.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached")} at {StaticHelpers.FormatTime(tInternal, Units.ms)}");
                                         }
                                         else
                                         {
                                             Validate_ACK_CountinThreshold.UpdateTestDesc($"XCE packet was not found before Power stabilises");
-                                            Validate_ACK_CountinThreshold.UpdateTestResult(TestResult.Inconclusive);
+                                            Validate_ACK_CountinThreshold.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         }
                                     }
                                     else
                                     {
-                                        Validate_ACK_CountinThreshold.UpdateTestResult(TestResult.Failed);
+                                        Validate_ACK_CountinThreshold.UpdateTestResult(TestResult.FAIL);
                                         Validate_ACK_CountinThreshold.UpdateTestDesc($"Stable operating point was not found after applying target load.");
                                     }
                                 }
                                 else
                                 {
-                                    Validate_ACK_CountinThreshold.UpdateTestResult(TestResult.Failed);
+                                    Validate_ACK_CountinThreshold.UpdateTestResult(TestResult.FAIL);
                                     Validate_ACK_CountinThreshold.UpdateTestDesc($"Target load was not applied.");
                                 }
 
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                                                         && x.iMsgElements.GetMsgElement(MsgDecodedEnum.request).DecodedVal != request_SADC);
                                         if (opion2to59Sample.Count > 0&& opion2to59Sample.Count<SADT_SADC_list.Count)
                                         {
-                                            Validate_SADT.UpdateTestResult(TestResult.Passed);
+                                            Validate_SADT.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Validate_SADT, SADT_SADC_list.Last());
                                             testobj.AddTest(Validate_SADT);
 
@@ -229,27 +229,27 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                                 if (ResponseToPing.msgType == MsgType.SDSRACK && ResponsetoPing.DecodedVal == 0)
                                                 {
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(validate_SADC, ResponseToPing, $"SDSR[ACK] response was found");
-                                                    validate_SADC.UpdateTestResult(TestResult.Passed);
+                                                    validate_SADC.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 else
                                                 {
                                                     // On failure the S-ADC is mapped in the report, not
                                                     // the unexpected response.
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(validate_SADC, SADT_SADC_list.Last(),$"Unexpected response found");
-                                                    validate_SADC.UpdateTestResult(TestResult.Failed);
+                                                    validate_SADC.UpdateTestResult(TestResult.FAIL);
                                                 }
                                             }
                                             else
                                             {
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(validate_SADC, SADT_SADC_list.Last(),$"SDSR[ACK] response was not found");
-                                                validate_SADC.UpdateTestResult(TestResult.Failed);
+                                                validate_SADC.UpdateTestResult(TestResult.FAIL);
                                             }
                                             testobj.AddTest(validate_SADC);
                                         }
                                         else
                                         {
                                             Validate_SADT.UpdateTestDesc($"S-ADC[request]  open & close count was not mismatching");
-                                            Validate_SADT.UpdateTestResult(TestResult.Inconclusive);
+                                            Validate_SADT.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             testobj.AddTest(Validate_SADT);
                                         }
                                         
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                     else
                                     {
                                         Validate_SADT.UpdateTestDesc($"S-ADC[request= [{ request_SADC }] was not found with expected count");
-                                        Validate_SADT.UpdateTestResult(TestResult.Inconclusive);
+                                        Validate_SADT.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         testobj.AddTest(Validate_SADT);
                                     }
                                 }
@@ -265,28 +265,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                             }
                             else
                             {
-                                Validate_PT_Phase.UpdateTestResult(TestResult.Inconclusive);
+                                Validate_PT_Phase.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 Validate_PT_Phase.UpdateTestDesc($"Power transfer phase was not found, verify setup and rerun");
                                 testobj.AddTest(Validate_PT_Phase);
                             }
                         }
                         else
                         {
-                            ValidateExtedNegoDataRequest.UpdateTestResult(TestResult.Failed);
+                            ValidateExtedNegoDataRequest.UpdateTestResult(TestResult.FAIL);
                             ValidateExtedNegoDataRequest.UpdateTestDesc($"PTx failed to response for Extended data stream packet");
                             testobj.AddTest(ValidateExtedNegoDataRequest);
                         }
                     }
                     else
                     {
-                        ValidateExtedNegoDataRequest.UpdateTestResult(TestResult.Inconclusive);
+                        ValidateExtedNegoDataRequest.UpdateTestResult(TestResult.INCONCLUSIVE);
                         ValidateExtedNegoDataRequest.UpdateTestDesc($"PRx failed to send Extended data stream packet with QI Auth enabled");
                         testobj.AddTest(ValidateExtedNegoDataRequest);
                     }
                 }
                 else
                 {
-                    Validate_Negotiate_Phase.UpdateTestResult(TestResult.Inconclusive);
+                    Validate_Negotiate_Phase.UpdateTestResult(TestResult.INCONCLUSIVE);
                     Validate_Negotiate_Phase.UpdateTestDesc($"Negotiation phase was not found at 360kHz operating frequency. Verify setup and rerun.");
                     testobj.AddTest(Validate_Negotiate_Phase);
                 }

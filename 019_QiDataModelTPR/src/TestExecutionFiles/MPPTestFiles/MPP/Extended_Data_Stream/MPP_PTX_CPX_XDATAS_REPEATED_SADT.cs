@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             else
             {
                 testCase.TestResultObject.UpdateTestDesc($"This test case required Authentication support.Please update Authentication and rerun");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Always returns false; the outcome is carried by TestResultObject, not by the return
             // value.
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete message, verify the setup and rerun.");
             }
             return retVal;
@@ -185,28 +185,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             // A low average rectified voltage gives Inconclusive,
                                             // not Failed, because the load point is not reached
                                             // and the run cannot prove a control fault.
-                                            Validate_ACK_CountinThreshold.UpdateTestResult(vrectAverage > min ? TestResult.Passed : TestResult.Inconclusive);
+                                            Validate_ACK_CountinThreshold.UpdateTestResult(vrectAverage > min ? TestResult.PASS : TestResult.INCONCLUSIVE);
                                             // The mapped window runs from tInternal to tInternal
                                             // plus tvIdeal, both values taken from the sampling
                                             // call above.
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Validate_ACK_CountinThreshold, MPP_lastXCE.GlobalPktIndex, tInternal, tInternal + tvIdeal,
-                                                    $"{ (Validate_ACK_CountinThreshold.TestResult == TestResult.Passed ? "Target load is reached": "Target load is not reached") } at {StaticHelpers.FormatTime(tInternal, Units.ms)}");
+                                                    $"{ (Validate_ACK_CountinThreshold.TestResult == TestResult.PASS ? "Target load is reached": "Target load is not reached") } at {StaticHelpers.FormatTime(tInternal, Units.ms)}");
                                         }
                                         else
                                         {
                                             Validate_ACK_CountinThreshold.UpdateTestDesc($"XCE packet was not found before Power stabilises");
-                                            Validate_ACK_CountinThreshold.UpdateTestResult(TestResult.Inconclusive);
+                                            Validate_ACK_CountinThreshold.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         }
                                     }
                                     else
                                     {
-                                        Validate_ACK_CountinThreshold.UpdateTestResult(TestResult.Failed);
+                                        Validate_ACK_CountinThreshold.UpdateTestResult(TestResult.FAIL);
                                         Validate_ACK_CountinThreshold.UpdateTestDesc($"Stable operating point was not found after applying target load.");
                                     }
                                 }
                                 else
                                 {
-                                    Validate_ACK_CountinThreshold.UpdateTestResult(TestResult.Failed);
+                                    Validate_ACK_CountinThreshold.UpdateTestResult(TestResult.FAIL);
                                     Validate_ACK_CountinThreshold.UpdateTestDesc($"Target load was not applied.");
                                 }
 
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                     if (SADT_msgsList.Count > 2)
                                     {
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Validate_SADT, SADT_msgsList.Last());
-                                        Validate_SADT.UpdateTestResult(TestResult.Passed);
+                                        Validate_SADT.UpdateTestResult(TestResult.PASS);
                                         testobj.AddTest(Validate_SADT);
 
                                         // The S-ADC must follow the last packet of the repeated
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
 
                                         if (SADC != null)
                                         {
-                                            validate_SADC.UpdateTestResult(TestResult.Passed);
+                                            validate_SADC.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(validate_SADC, SADC);
                                             testobj.AddTest(validate_SADC);
 
@@ -263,31 +263,31 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                                     if (value == null)
                                                     {
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(validate_SADT_All, data, $"ACK response was not found");
-                                                        validate_SADT_All.UpdateTestResult(TestResult.Failed);
+                                                        validate_SADT_All.UpdateTestResult(TestResult.FAIL);
                                                         break;
                                                     }
                                                     else if (value.msgType != MsgType.ACK)
                                                     {
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(validate_SADT_All, value, $"Unexpected response was found");
-                                                        validate_SADT_All.UpdateTestResult(TestResult.Failed);
+                                                        validate_SADT_All.UpdateTestResult(TestResult.FAIL);
                                                         break;
                                                     }
                                                 }
                                                 // Nothing has set this result to Passed yet, so any
                                                 // state other than Failed means every S-ADT received
                                                 // an ACK.
-                                                if (validate_SADT_All.TestResult != TestResult.Failed)
+                                                if (validate_SADT_All.TestResult != TestResult.FAIL)
                                                 {
                                                     // The pass mapping spans from the start of the first
                                                     // S-ADT to the end of the last one.
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(validate_SADT_All, SADT_List.First().GlobalPktIndex,
                                                         SADT_List.First().dStartTime, SADT_List.Last().dStopTime, $"ACK response for SADT");
-                                                    validate_SADT_All.UpdateTestResult(TestResult.Passed);
+                                                    validate_SADT_All.UpdateTestResult(TestResult.PASS);
                                                 }
                                             }
                                             else
                                             {
-                                                validate_SADT_All.UpdateTestResult(TestResult.Inconclusive);
+                                                validate_SADT_All.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                 validate_SADT_All.UpdateTestDesc($"PRx SADT packet was not found, verify setup and rerun");
                                             }
                                             testobj.AddTest(validate_SADT_All);
@@ -304,12 +304,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                                 if (ResponseToPing.msgType == MsgType.SDSRACK && ResponsetoPing.DecodedVal == 0)
                                                 {
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(validate_SDSR_ACK, ResponseToPing, $"SDSR[ACK] response was found");
-                                                    validate_SDSR_ACK.UpdateTestResult(TestResult.Passed);
+                                                    validate_SDSR_ACK.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 else
                                                 {
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(validate_SDSR_ACK, ResponseToPing, $"Unexpected response found");
-                                                    validate_SDSR_ACK.UpdateTestResult(TestResult.Failed);
+                                                    validate_SDSR_ACK.UpdateTestResult(TestResult.FAIL);
                                                 }
                                             }
                                             else
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                                 // mapped so the report points at the unanswered
                                                 // packet.
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(validate_SDSR_ACK, SADC, $"SDSR[ACK] response was not found");
-                                                validate_SDSR_ACK.UpdateTestResult(TestResult.Failed);
+                                                validate_SDSR_ACK.UpdateTestResult(TestResult.FAIL);
                                             }
                                             testobj.AddTest(validate_SDSR_ACK);
 
@@ -327,7 +327,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                         else
                                         {
                                             validate_SADC.UpdateTestDesc($"SADC with CRC16 not found");
-                                            validate_SADC.UpdateTestResult(TestResult.Inconclusive);
+                                            validate_SADC.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             testobj.AddTest(validate_SADC);
                                         }
 
@@ -336,35 +336,35 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                     else
                                     {
                                         Validate_SADT.UpdateTestDesc($"repeating S-ADT/even payload packet 3x was not found");
-                                        Validate_SADT.UpdateTestResult(TestResult.Inconclusive);
+                                        Validate_SADT.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         testobj.AddTest(Validate_SADT);
                                     }
                                 }
                             }
                             else
                             {
-                                Validate_PT_Phase.UpdateTestResult(TestResult.Inconclusive);
+                                Validate_PT_Phase.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 Validate_PT_Phase.UpdateTestDesc($"Power transfer phase was not found, verify setup and rerun");
                                 testobj.AddTest(Validate_PT_Phase);
                             }
                         }
                         else
                         {
-                            ValidateExtedNegoDataRequest.UpdateTestResult(TestResult.Failed);
+                            ValidateExtedNegoDataRequest.UpdateTestResult(TestResult.FAIL);
                             ValidateExtedNegoDataRequest.UpdateTestDesc($"PTx failed to response for Extended data stream packet");
                             testobj.AddTest(ValidateExtedNegoDataRequest);
                         }
                     }
                     else
                     {
-                        ValidateExtedNegoDataRequest.UpdateTestResult(TestResult.Inconclusive);
+                        ValidateExtedNegoDataRequest.UpdateTestResult(TestResult.INCONCLUSIVE);
                         ValidateExtedNegoDataRequest.UpdateTestDesc($"PRx failed to send Extended data stream packet with QI Auth enabled");
                         testobj.AddTest(ValidateExtedNegoDataRequest);
                     }
                 }
                 else
                 {
-                    Validate_Negotiate_Phase.UpdateTestResult(TestResult.Inconclusive);
+                    Validate_Negotiate_Phase.UpdateTestResult(TestResult.INCONCLUSIVE);
                     Validate_Negotiate_Phase.UpdateTestDesc($"Negotiation phase was not found at 360kHz operating frequency. Verify setup and rerun.");
                     testobj.AddTest(Validate_Negotiate_Phase);
                 }

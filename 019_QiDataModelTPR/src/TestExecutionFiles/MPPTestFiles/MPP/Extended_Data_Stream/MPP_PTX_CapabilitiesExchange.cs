@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify the setup and rerun.");
             }
             return breturn;
@@ -139,13 +139,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             // arguments 5 and 5. A pass needs the average output
                                             // power strictly above it, so equal values fail.
                                             ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out RectPower, out maxPower);
-                                            stability_testcase.UpdateTestResult(avgPout > RectPower ? TestResult.Pass : TestResult.Fail);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(stability_testcase, xcemsg3.GlobalPktIndex, stbl_startTime_ms, stbl_startTime_ms + stbl_winLength, (stability_testcase.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(stbl_startTime_ms, Units.MilliSeconds)}");
+                                            stability_testcase.UpdateTestResult(avgPout > RectPower ? TestResult.PASS : TestResult.FAIL);
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(stability_testcase, xcemsg3.GlobalPktIndex, stbl_startTime_ms, stbl_startTime_ms + stbl_winLength, (stability_testcase.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(stbl_startTime_ms, Units.MilliSeconds)}");
                                         }
                                         else
                                         {
                                             stability_testcase.UpdateTestDesc("XCE packet was not found before Power stabilises");
-                                            stability_testcase.UpdateTestResult(TestResult.Fail);
+                                            stability_testcase.UpdateTestResult(TestResult.FAIL);
                                         }
                                     }
                                     else
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             // match.
                                             if (respobj.ParamValue == crc)
                                             {
-                                                CRC_testcase.UpdateTestResult(TestResult.Pass);
+                                                CRC_testcase.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CRC_testcase, auth_response, $"Calculated CRC 0x{crc:X} from Certificate chain was matches with SADC/Close CRC value 0x{respobj.ParamValue:X}.");
                                             }
                                             else
@@ -213,14 +213,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                         }
                                         else
                                         {
-                                            CRC_testcase.UpdateTestResult(TestResult.Fail);
+                                            CRC_testcase.UpdateTestResult(TestResult.FAIL);
                                             CRC_testcase.UpdateTestDesc("SADC Close parameter value was not found for Certificate sequence, verify setup and rerun");
                                             testobj.AddTest(CRC_testcase);
                                         }
                                     }
                                     else
                                     {
-                                        CRC_testcase.UpdateTestResult(TestResult.Fail);
+                                        CRC_testcase.UpdateTestResult(TestResult.FAIL);
                                         CRC_testcase.UpdateTestDesc("SADC Close was not found for Certificate sequence, verify setup and rerun");
                                         testobj.AddTest(CRC_testcase);
                                     }
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                         {
                                             if (respobj.ParamValue == crc)
                                             {
-                                                CRC_2_testcase.UpdateTestResult(TestResult.Pass);
+                                                CRC_2_testcase.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CRC_2_testcase, auth_response, $"Calculated CRC 0x{crc:X} from CHALLENGE_AUTH matches with SADC/Close CRC value 0x{respobj.ParamValue:X}.");
                                             }
                                             else
@@ -254,14 +254,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                         }
                                         else
                                         {
-                                            CRC_2_testcase.UpdateTestResult(TestResult.Fail);
+                                            CRC_2_testcase.UpdateTestResult(TestResult.FAIL);
                                             CRC_2_testcase.UpdateTestDesc("SADC Close parameter value was not found for CHALLENGE_AUTH sequence, verify setup and rerun");
                                             testobj.AddTest(CRC_2_testcase);
                                         }
                                     }
                                     else
                                     {
-                                        CRC_2_testcase.UpdateTestResult(TestResult.Fail);
+                                        CRC_2_testcase.UpdateTestResult(TestResult.FAIL);
                                         CRC_2_testcase.UpdateTestDesc("SADC Close was not found for CHALLENGE_AUTH sequence, verify setup and rerun");
                                         testobj.AddTest(CRC_2_testcase);
                                     }
@@ -269,7 +269,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                             }
                             else
                             {
-                                PT_phase.UpdateTestResult(TestResult.Fail);
+                                PT_phase.UpdateTestResult(TestResult.FAIL);
                                 PT_phase.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun");
                                 testobj.AddTest(PT_phase);
                             }
@@ -283,14 +283,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                     }
                     else
                     {
-                        eds_pkt_response.UpdateTestResult(TestResult.Fail);
+                        eds_pkt_response.UpdateTestResult(TestResult.FAIL);
                         eds_pkt_response.UpdateTestDesc("PRx failed to send Extended data stream packet with QI Auth enabled");
                         testobj.AddTest(eds_pkt_response);
                     }
                 }
                 else
                 {
-                    nego_phase.UpdateTestResult(TestResult.Fail);
+                    nego_phase.UpdateTestResult(TestResult.FAIL);
                     nego_phase.UpdateTestDesc("Negotiation phase was not found at 360kHz operating frequency. Verify setup and rerun.");
                     testobj.AddTest(nego_phase);
                 }
@@ -397,7 +397,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify the setup and rerun.");
             }
             return breturn;
@@ -451,13 +451,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             double avgPout = 0, stbl_startTime_ms = 0, avgVout, avgIout, RectPower, maxPower, stbl_winLength;
                                             ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(xcemsg3.dStartTime, out avgVout, out avgIout, out avgPout, out stbl_startTime_ms, out stbl_winLength);
                                             ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out RectPower, out maxPower);
-                                            stability_testcase.UpdateTestResult(avgPout > RectPower ? TestResult.Pass : TestResult.Fail);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(stability_testcase, xcemsg3.GlobalPktIndex, stbl_startTime_ms, stbl_startTime_ms + stbl_winLength, (stability_testcase.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(stbl_startTime_ms, Units.MilliSeconds)}");
+                                            stability_testcase.UpdateTestResult(avgPout > RectPower ? TestResult.PASS : TestResult.FAIL);
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(stability_testcase, xcemsg3.GlobalPktIndex, stbl_startTime_ms, stbl_startTime_ms + stbl_winLength, (stability_testcase.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(stbl_startTime_ms, Units.MilliSeconds)}");
                                         }
                                         else
                                         {
                                             stability_testcase.UpdateTestDesc("XCE packet was not found before Power stabilises");
-                                            stability_testcase.UpdateTestResult(TestResult.Fail);
+                                            stability_testcase.UpdateTestResult(TestResult.FAIL);
                                         }
                                     }
                                     else
@@ -511,7 +511,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                                     // which is never added to testobj in this method.
                                                     if (queryType.ParamValue == 4 && ObjComm.obj_MPPhelper.validate_Certificate(auth_msgs, cert_test) is not null)
                                                     {
-                                                        res_cert_test.UpdateTestResult(TestResult.Pass);
+                                                        res_cert_test.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(res_cert_test, res_SACD_close, "PTx Retried Certificate chain after receiving ERR_CRC");
                                                         testobj.AddTest(res_cert_test);
                                                     }
@@ -524,28 +524,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                                 }
                                                 else
                                                 {
-                                                    res_cert_test.UpdateTestResult(TestResult.Fail);
+                                                    res_cert_test.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(res_cert_test, res_SACD_close, "SADC request parameter was not found, Verify setup and rerun.");
                                                     testobj.AddTest(res_cert_test);
                                                 }
                                             }
                                             else
                                             {
-                                                res_cert_test.UpdateTestResult(TestResult.Fail);
+                                                res_cert_test.UpdateTestResult(TestResult.FAIL);
                                                 res_cert_test.UpdateTestDesc("Response for SADC/close is not found, Verify setup and rerun.");
                                                 testobj.AddTest(res_cert_test);
                                             }
                                         }
                                         else
                                         {
-                                            res_cert_test.UpdateTestResult(TestResult.Fail);
+                                            res_cert_test.UpdateTestResult(TestResult.FAIL);
                                             res_cert_test.UpdateTestDesc("SDSR with ERR_CRC packet is not found, Verify setup and rerun.");
                                             testobj.AddTest(res_cert_test);
                                         }
                                     }
                                     else
                                     {
-                                        res_cert_test.UpdateTestResult(TestResult.Fail);
+                                        res_cert_test.UpdateTestResult(TestResult.FAIL);
                                         res_cert_test.UpdateTestDesc("SADC/Close packet is not found, Verify setup and rerun.");
                                         testobj.AddTest(res_cert_test);
                                     }
@@ -553,7 +553,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                             }
                             else
                             {
-                                PT_phase.UpdateTestResult(TestResult.Fail);
+                                PT_phase.UpdateTestResult(TestResult.FAIL);
                                 PT_phase.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun");
                                 testobj.AddTest(PT_phase);
                             }
@@ -567,14 +567,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                     }
                     else
                     {
-                        eds_pkt_response.UpdateTestResult(TestResult.Fail);
+                        eds_pkt_response.UpdateTestResult(TestResult.FAIL);
                         eds_pkt_response.UpdateTestDesc("PRx failed to send Extended data stream packet with QI Auth enabled");
                         testobj.AddTest(eds_pkt_response);
                     }
                 }
                 else
                 {
-                    nego_phase.UpdateTestResult(TestResult.Fail);
+                    nego_phase.UpdateTestResult(TestResult.FAIL);
                     nego_phase.UpdateTestDesc("Negotiation phase was not found at 360kHz operating frequency. Verify setup and rerun.");
                     testobj.AddTest(nego_phase);
                 }

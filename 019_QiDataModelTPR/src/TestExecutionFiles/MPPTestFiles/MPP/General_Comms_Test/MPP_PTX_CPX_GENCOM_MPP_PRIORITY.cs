@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.General_Comms_Test
                     QIMsg xid_packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(tx_Control.qIMsgs, MsgType.MPP_Spec_ReservedFA, MsgDecodedEnum.MPP_Support, 0xFE);
                     if (xid_packet != null)
                     {
-                        config_packet_MPP.UpdateTestResult(TestResult.Pass);
+                        config_packet_MPP.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(config_packet_MPP, xid_packet, "PRX advertised MPP support in XID packet");
                         testobj.AddTest(config_packet_MPP);
                     }
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.General_Comms_Test
                         // acknowledgement is still checked.
                         if (negotiationMsg != null)
                         {
-                           config_packet_NEG_Test.UpdateTestResult(negotiationMsg.ParamValue == 1 ? TestResult.Pass : TestResult.IS);
+                           config_packet_NEG_Test.UpdateTestResult(negotiationMsg.ParamValue == 1 ? TestResult.PASS : TestResult.IS);
                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(config_packet_NEG_Test, qIMsg_cfg_packet , $"Tester initiated CFG packet with Neg bit [{negotiationMsg.ParamValue }]");
                            testobj.AddTest(config_packet_NEG_Test);
                         }
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.General_Comms_Test
                         QIMsg qIMsg_ACK = ObjComm.obj_MPPhelper.GetQImessageResponse(tx_Control.qIMsgs, qIMsg_cfg_packet, MsgDecodedEnum.ACK);
                         if (qIMsg_ACK != null)
                         {
-                            MPP_ACK_Test.UpdateTestResult(qIMsg_ACK.msgType == MsgType.ACK ? TestResult.Pass : TestResult.Fail);
+                            MPP_ACK_Test.UpdateTestResult(qIMsg_ACK.msgType == MsgType.ACK ? TestResult.PASS : TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPP_ACK_Test, qIMsg_ACK, $"PTx responded with {qIMsg_ACK.msgType} message at {StaticHelpers.FormatTime(qIMsg_ACK.dStartTime, Units.milliseconds)}");
                             testobj.AddTest(MPP_ACK_Test);
                         }

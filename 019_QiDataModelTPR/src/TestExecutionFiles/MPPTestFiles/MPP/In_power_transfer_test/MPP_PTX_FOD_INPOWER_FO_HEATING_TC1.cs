@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                     ObjComm.waitforvalid_TD_MPP_PTX_FOD_INPOWER_FO_HEATING(
                                                     testCase.TestResultObject, 85, retryCount: 10, retryTimeout: ObjComm.QITimingParameters._30_MinutesDelay + ObjComm.QITimingParameters._30SecondsDelay/* 30mins+30sec */, FODisplayMessages, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
-                                                    if (testCase.TestResultObject.TestResult == TestResult.Inconclusive)
+                                                    if (testCase.TestResultObject.TestResult == TestResult.INCONCLUSIVE)
                                                         Is_testInconclusive_exec = true;
                                                     // Stops tracking the maximum temperature so the
                                                     // value read in ValidateSubTest covers only this
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         {
                                             // Cancel records Inconclusive and breaks out, so the
                                             // data service is still stopped afterwards.
-                                            testCase.TestResultObject.TestResult = TestResult.Inconclusive;
+                                            testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                                             testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/RFO temperatures are not in the limits (20-25°C).");
                                             Is_testInconclusive_exec = true;
                                             break;
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         }
                         else
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                             testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                             Is_testInconclusive_exec = true;
                         }
@@ -188,13 +188,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                     if (qIvalidationhelpers[0].FWassersionMsgs.Find(x => x.testStatus == TestStatus.Result) == null)
                     {
 
-                        testCase.TestResultObject.TestResult = TestResult.Inconclusive;
+                        testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                         testCase.TestResultObject.UpdateTestDesc("TPR unable to start the Test");
                         Is_testInconclusive_exec = true;
                     }
                     else
                     {
-                        testCase.TestResultObject.TestResult = TestResult.Pass;
+                        testCase.TestResultObject.TestResult = TestResult.PASS;
                         testCase.TestResultObject.UpdateTestDesc("Digital Ping Retries Exceeded");
                     }
                 }
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                 QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.InPower, MsgType.ControlError);
                 if (qIPhase_PT_360 != null)
                 {
-                    Phase360Result.UpdateTestResult(TestResult.Pass);
+                    Phase360Result.UpdateTestResult(TestResult.PASS);
                     Phase360Result.UpdateTestDesc("PTx entered Power Transfer phase");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(Phase360Result, qIPhase_PT_360.qIMsgs.First().GlobalPktIndex, qIPhase_PT_360.qIMsgs.First().dStartTime, qIPhase_PT_360.qIMsgs.First().dStartTime);
                     testobj.AddTest(Phase360Result);
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                     if (MppFod.Count > 0)
                     {
                         ObjComm.obj_MPPhelper.getOffsetValue(MppFod[0], out double Offsetvalue, out double optimumdelta);
-                        sTestoffsetResult.UpdateTestResult(Offsetvalue == expOffset ? TestResult.Pass : TestResult.Fail);
+                        sTestoffsetResult.UpdateTestResult(Offsetvalue == expOffset ? TestResult.PASS : TestResult.FAIL);
                         sTestoffsetResult.UpdateTestDesc($"TPR sent PLA Received power {Offsetvalue}mw offset, Expected offset {expOffset}mw");
                         // The first message after the FOD measurement is used to map the offset
                         // result's timing.
@@ -250,13 +250,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                     }
                     else
                     {
-                        sTestoffsetResult.UpdateTestResult(TestResult.Inconclusive);
+                        sTestoffsetResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                         sTestoffsetResult.UpdateTestDesc($"Offset was not applied, verify setup and rerun");
                     }
                     testobj.AddTest(sTestoffsetResult);
                     double maxtemp = FWAppObj.FWHost.RTDataManager.MaxTemperatureValue;
                     // Pass when the peak is at or below 85 °C, so exactly 85.0 passes.
-                    TempResult.UpdateTestResult((maxtemp <= 85) ? TestResult.Pass : TestResult.Fail);
+                    TempResult.UpdateTestResult((maxtemp <= 85) ? TestResult.PASS : TestResult.FAIL);
                     double Temptime = FWAppObj.FWHost.RTDataManager.GetTimeForTicks(FWAppObj.FWHost.RTDataManager.MaxTemperatureValueTimeStamp);
                     // Assumes at least one RFO position; an empty array throws here and is caught
                     // and logged below.
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                 }
                 else
                 {
-                    Phase360Result.UpdateTestResult(TestResult.Inconclusive);
+                    Phase360Result.UpdateTestResult(TestResult.INCONCLUSIVE);
                     Phase360Result.UpdateTestDesc("PTx failed to enter Power transfer phase in 360khz, verify setup and rerun");
                     testobj.AddTest(Phase360Result);
                 }

@@ -219,7 +219,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                     }
                     else
                     {
-                        testCase.TestResultObject.TestResult = TestResult.Pass;
+                        testCase.TestResultObject.TestResult = TestResult.PASS;
                         testCase.TestResultObject.UpdateTestDesc("Digital Ping Retries Exceeded");
                     }
                 }
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                 QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.Power_Transfer, MsgType.MPP_DATA_360kHz);
                 if (qIPhase_PT_360 != null)
                 {
-                    phasePt.UpdateTestResult(TestResult.Pass);
+                    phasePt.UpdateTestResult(TestResult.PASS);
                     phasePt.UpdateTestDesc($"PTx entered Power Transfer phase");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(phasePt, qIPhase_PT_360.qIMsgs.First().GlobalPktIndex, qIPhase_PT_360.qIMsgs.First().dStartTime, qIPhase_PT_360.qIMsgs.First().dStartTime);
                     testobj.AddTest(phasePt);
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                     {
                         ObjComm.obj_MPPhelper.getOffsetValue(MppFod[0], out double offset, out double rxReportedCoilTemp);
 
-                        offsetTestResult.UpdateTestResult(offset == tbe ? TestResult.Pass : TestResult.Fail);
+                        offsetTestResult.UpdateTestResult(offset == tbe ? TestResult.PASS : TestResult.FAIL);
                         offsetTestResult.UpdateTestDesc($"TPR sent PLA Received power {offset}mw offset, Expected offset {tbe}mw");
                         // The report is mapped to the first packet after the Chg_Status message,
                         // not to the status message itself.
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                     // limit: equal to the limit passes.
                     double MaxMeasuredTemp = FWAppObj.FWHost.RTDataManager.MaxTemperatureValue;
 
-                    maxTempTestResult.UpdateTestResult(MaxMeasuredTemp <= limit ? TestResult.Pass : TestResult.Fail);
+                    maxTempTestResult.UpdateTestResult(MaxMeasuredTemp <= limit ? TestResult.PASS : TestResult.FAIL);
                     double temperatureTimestamp = FWAppObj.FWHost.RTDataManager.GetTimeForTicks(FWAppObj.FWHost.RTDataManager.MaxTemperatureValueTimeStamp);
                     maxTempTestResult.UpdateTestDesc($"Measured temperature is {MaxMeasuredTemp}°c at {StaticHelpers.FormatTime(temperatureTimestamp, Units.seconds)}, Maximum Limit of RFO_{stringList[0]} is {limit}°c");
                     ModuleHelperTPR.Map_TestResult_Timing(maxTempTestResult, temperatureTimestamp, temperatureTimestamp);

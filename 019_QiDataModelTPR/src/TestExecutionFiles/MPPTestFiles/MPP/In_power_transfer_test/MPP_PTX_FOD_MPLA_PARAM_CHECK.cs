@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                 // during this condition's capture.
                 if (CommonHelper.IsSkip_testCase)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped at condition A", 1);
                 }
                 else
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         ObjComm.waitforvalidMsgs_1_12_2_1(testCase.TestResultObject, 600, ObjComm.iFWmsupdateCount, "B", new StatusMessage(new List<StatusMessageElement>(), 0));
                         if (CommonHelper.IsSkip_testCase)
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                             testCase.TestResultObject.UpdateTestDesc("Testcase is skipped at condition B", 2);
                         }
                         else
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 ObjComm.waitforvalidMsgs_1_12_2_1(testCase.TestResultObject, 600, ObjComm.iFWmsupdateCount, "C", new StatusMessage(new List<StatusMessageElement>(), 0));
                                 if (CommonHelper.IsSkip_testCase)
                                 {
-                                    testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                                     testCase.TestResultObject.UpdateTestDesc("Testcase is skipped at condition C", 3);
                                 }
                                 else
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -286,13 +286,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 }
                                 else
                                 {
-                                    AlphaFMPLAP.UpdateTestResult(TestResult.Fail);
+                                    AlphaFMPLAP.UpdateTestResult(TestResult.FAIL);
                                     AlphaFMPLAP.UpdateTestDesc(AlphaFM + " data not found, verify setup and rerun");
                                 }
                             }
                             else
                             {
-                                AlphaFMPLAP.UpdateTestResult(TestResult.Fail);
+                                AlphaFMPLAP.UpdateTestResult(TestResult.FAIL);
                                 AlphaFMPLAP.UpdateTestDesc(AlphaFM + " data not found, verify setup and rerun");
                             }
                             ConditionA.AddTest(AlphaFMPLAP);
@@ -307,13 +307,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 }
                                 else
                                 {
-                                    AlphaFMDCPLAP.UpdateTestResult(TestResult.Fail);
+                                    AlphaFMDCPLAP.UpdateTestResult(TestResult.FAIL);
                                     AlphaFMDCPLAP.UpdateTestDesc(AlphaFM_DC + " data not found, verify setup and rerun");
                                 }
                             }
                             else
                             {
-                                AlphaFMDCPLAP.UpdateTestResult(TestResult.Fail);
+                                AlphaFMDCPLAP.UpdateTestResult(TestResult.FAIL);
                                 AlphaFMDCPLAP.UpdateTestDesc(AlphaFM_DC + " data not found, verify setup and rerun");
                             }
                             ConditionA.AddTest(AlphaFMDCPLAP);
@@ -331,13 +331,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 }
                                 else
                                 {
-                                    gcoil_tPLAP.UpdateTestResult(TestResult.Fail);
+                                    gcoil_tPLAP.UpdateTestResult(TestResult.FAIL);
                                     gcoil_tPLAP.UpdateTestDesc(gcoil_t + " data not found, verify setup and rerun");
                                 }
                             }
                             else
                             {
-                                gcoil_tPLAP.UpdateTestResult(TestResult.Fail);
+                                gcoil_tPLAP.UpdateTestResult(TestResult.FAIL);
                                 gcoil_tPLAP.UpdateTestDesc(gcoil_t + " data not found, verify setup and rerun");
                             }
                             ConditionA.AddTest(gcoil_tPLAP);
@@ -346,7 +346,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         {
                             // Without a PLAPX request, only the alphaFM row is reported. The DC
                             // and coil rows are not added for this condition.
-                            AlphaFMPLAP.UpdateTestResult(TestResult.Fail);
+                            AlphaFMPLAP.UpdateTestResult(TestResult.FAIL);
                             AlphaFMPLAP.UpdateTestDesc("Tester unable to send PLAPX packet, verify setup and rerun");
                             ConditionA.AddTest(AlphaFMPLAP);
                         }
@@ -365,14 +365,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             // Only a decoded value of exactly 10000 is reported as Info. Any other
                             // code is recorded as None, not Fail, while the description still
                             // shows "Expected value : 1".
-                            gcoil_rPLAP.UpdateTestResult(responsecode == 10000 ? TestResult.Info : TestResult.None);
+                            gcoil_rPLAP.UpdateTestResult(responsecode == 10000 ? TestResult.Info : TestResult.NONE);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gcoil_rPLAP, msgPLAPX_response, "Received PLAPX at " + StaticHelpers.FormatTime(msgPLAPX_response.dStartTime, Units.us));
                             gcoil_rPLAP.UpdateTestDesc(string.Format("Recorded {0} data is {1} (decoded raw data value : {2}, Expected value : 1)", gcoil_r, msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).ParamValue, ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).ParamValue, MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding)));
                             ConditionA.AddTest(gcoil_rPLAP);
                         }
                         else
                         {
-                            gcoil_rPLAP.UpdateTestResult(TestResult.Fail);
+                            gcoil_rPLAP.UpdateTestResult(TestResult.FAIL);
                             gcoil_rPLAP.UpdateTestDesc("Couldn't capture PTx PLAPX packet");
                             ConditionA.AddTest(gcoil_rPLAP);
                         }
@@ -408,7 +408,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                     // included.
                                     ObjComm.obj_MPPhelper.getMinAndMaxVoltageLimit(14, out min, out max);
                                     if (VRead >= min && VRead <= max) Vrect14v.UpdateTestResult(TestResult.Info);
-                                    else Vrect14v.UpdateTestResult(TestResult.Fail);
+                                    else Vrect14v.UpdateTestResult(TestResult.FAIL);
                                     // The mapping is passed IRect and IRect + VOut as its two
                                     // numeric arguments, next to the packet index. The description
                                     // shows VRead with up to three decimals, for example 14.0312
@@ -417,7 +417,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 }
                                 else
                                 {
-                                    Vrect14v.UpdateTestResult(TestResult.Fail);
+                                    Vrect14v.UpdateTestResult(TestResult.FAIL);
                                     Vrect14v.UpdateTestDesc("XCE packet not found at power transfer stabilizing");
                                 }
                                 ConditionA.AddTest(Vrect14v);
@@ -428,7 +428,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 QIMsg GetData = msgPLAPackets.Find(x => x.iMsgElements.GetMsgElement(MsgDecodedEnum.PLAPowerControlHoldoffPacketdesiredRectifiedPower_SSPSSPpowerValueMajorMinorEncoding).DecodedVal > 14.25);
                                 if (GetData == null)
                                 {
-                                    Verify15w.UpdateTestResult(TestResult.Fail);
+                                    Verify15w.UpdateTestResult(TestResult.FAIL);
                                     Verify15w.UpdateTestDesc("PTx failed to regulate to 15W, verify setup and rerun");
                                     ConditionA.AddTest(Verify15w);
                                 }
@@ -472,7 +472,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                     }
                                                     else
                                                     {
-                                                        PPR_offsetA.TestResult = TestResult.Fail;
+                                                        PPR_offsetA.TestResult = TestResult.FAIL;
                                                         PPR_offsetA.UpdateTestDesc("TPR unable to apply offsets");
 
                                                     }
@@ -515,9 +515,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         // This branch runs only when the loop recorded an offset,
                                         // which also sets the NAK row to Info. A NotRun result at
                                         // this point is reported as a missing NAK.
-                                        if (verifynak.TestResult == TestResult.NotRun)
+                                        if (verifynak.TestResult == TestResult.NOT_RUN)
                                         {
-                                            verifynak.TestResult = TestResult.Fail;
+                                            verifynak.TestResult = TestResult.FAIL;
                                             verifynak.UpdateTestDesc("NAK response is not observed for PLA packets");
                                         }
                                         ConditionA.AddTest(verifynak);
@@ -525,9 +525,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                     // A row that is still NotRun means no offset was found by
                                     // either route. It is reported as None, not Fail. A row
                                     // already added with Fail in the loop is not added twice.
-                                    if (PPR_offsetA.TestResult == TestResult.NotRun)
+                                    if (PPR_offsetA.TestResult == TestResult.NOT_RUN)
                                     {
-                                        PPR_offsetA.TestResult = TestResult.None;
+                                        PPR_offsetA.TestResult = TestResult.NONE;
                                         PPR_offsetA.UpdateTestDesc("coefficient for condition A is not received");
                                         ConditionA.AddTest(PPR_offsetA);
                                     }
@@ -537,7 +537,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             {
                                 // If the power never stabilized, none of the Vrect, 15 W, NAK or
                                 // offset rows are added for this condition.
-                                verifystablecontrol.UpdateTestResult(TestResult.Fail);
+                                verifystablecontrol.UpdateTestResult(TestResult.FAIL);
                                 verifystablecontrol.UpdateTestDesc("Control Not stabilized");
                                 ConditionA.AddTest(verifystablecontrol);
                             }
@@ -546,7 +546,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         {
                             // With no PLA packets, the stabilization, Vrect, 15 W and offset rows
                             // are not reported.
-                            verifynak.UpdateTestResult(TestResult.Fail);
+                            verifynak.UpdateTestResult(TestResult.FAIL);
                             verifynak.UpdateTestDesc("Tester unable to send PLA packets, verify setup and rerun");
                             ConditionA.AddTest(verifynak);
                         }
@@ -557,7 +557,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         // notrun is set only when a phase is missing. Failures inside the phases
                         // still let B and C run.
                         notrun = true;
-                        Necommunication.UpdateTestResult(TestResult.Fail);
+                        Necommunication.UpdateTestResult(TestResult.FAIL);
                         Necommunication.UpdateTestDesc("PTx failed to enter 360kHz Negotiation phase");
                         ConditionA.AddTest(Necommunication);
                     }
@@ -565,7 +565,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                 else
                 {
                     notrun = true;
-                    Necommunication.UpdateTestResult(TestResult.Fail);
+                    Necommunication.UpdateTestResult(TestResult.FAIL);
                     Necommunication.UpdateTestDesc("PTx failed to enter 360kHz Power transfer phase");
                     ConditionA.AddTest(Necommunication);
                 }
@@ -635,13 +635,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 }
                                 else
                                 {
-                                    AlphaFMPLAP.UpdateTestResult(TestResult.Fail);
+                                    AlphaFMPLAP.UpdateTestResult(TestResult.FAIL);
                                     AlphaFMPLAP.UpdateTestDesc(string.Format("Recorded {0} data is ({1}) {2}", AlphaFM, ME_alphaFM.ParamValue, QIHelper.alphaFM != -1 ? string.Format(" , expected value {0}", QIHelper.alphaFM) : ""));
                                 }
                             }
                             else
                             {
-                                AlphaFMPLAP.UpdateTestResult(TestResult.Fail);
+                                AlphaFMPLAP.UpdateTestResult(TestResult.FAIL);
                                 AlphaFMPLAP.UpdateTestDesc(AlphaFM + " data not found, verify setup and rerun");
                             }
                             if (ME_alphaFM_DC != null)
@@ -655,13 +655,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 }
                                 else
                                 {
-                                    AlphaFMDCPLAP.UpdateTestResult(TestResult.Fail);
+                                    AlphaFMDCPLAP.UpdateTestResult(TestResult.FAIL);
                                     AlphaFMDCPLAP.UpdateTestDesc(string.Format("Recorded {0} data is ({1}) {2}", AlphaFM_DC, ME_alphaFM_DC.ParamValue, QIHelper.alphaFM_DC != -1 ? string.Format(" , expected value {0}", QIHelper.alphaFM_DC) : ""));
                                 }
                             }
                             else
                             {
-                                AlphaFMDCPLAP.UpdateTestResult(TestResult.Fail);
+                                AlphaFMDCPLAP.UpdateTestResult(TestResult.FAIL);
                                 AlphaFMDCPLAP.UpdateTestDesc(AlphaFM_DC + " data not found, verify setup and rerun");
                             }
                             if (ME_gcoil_t != null)
@@ -678,13 +678,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 }
                                 else
                                 {
-                                    gcoil_tPLAP.UpdateTestResult(TestResult.Fail);
+                                    gcoil_tPLAP.UpdateTestResult(TestResult.FAIL);
                                     gcoil_tPLAP.UpdateTestDesc(string.Format("Recorded {0} data is {1} , expected value ( {2})", gcoil_t, ME_gcoil_t.ParamValue, gcoil_t_value));
                                 }
                             }
                             else
                             {
-                                gcoil_tPLAP.UpdateTestResult(TestResult.Fail);
+                                gcoil_tPLAP.UpdateTestResult(TestResult.FAIL);
                                 gcoil_tPLAP.UpdateTestDesc(gcoil_t + " data not found, verify setup and rerun");
                             }
                             // All three PLAPX rows are added together after every comparison, so
@@ -697,7 +697,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         }
                         else
                         {
-                            AlphaFMPLAP.UpdateTestResult(TestResult.Fail);
+                            AlphaFMPLAP.UpdateTestResult(TestResult.FAIL);
                             AlphaFMPLAP.UpdateTestDesc("PLAPX packet not found, verify setup and rerun");
                             ConditionB.AddTest(AlphaFMPLAP);
                         }
@@ -708,14 +708,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         if (msgPLAPX_response != null)
                         {
                             int responsecode = (int)msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).DecodedVal;
-                            gcoil_rPLAP.UpdateTestResult(responsecode == 10000 ? TestResult.Info : TestResult.None);
+                            gcoil_rPLAP.UpdateTestResult(responsecode == 10000 ? TestResult.Info : TestResult.NONE);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gcoil_rPLAP, msgPLAPX_response, "Received PLAPX at " + StaticHelpers.FormatTime(msgPLAPX_response.dStartTime, Units.us));
                             gcoil_rPLAP.UpdateTestDesc(string.Format("Recorded {0} data is {1} (decoded raw data value : {2}, Expected value : 1)", gcoil_r, msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).ParamValue, ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).ParamValue, MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding)));
                             ConditionB.AddTest(gcoil_rPLAP);
                         }
                         else
                         {
-                            gcoil_rPLAP.UpdateTestResult(TestResult.Fail);
+                            gcoil_rPLAP.UpdateTestResult(TestResult.FAIL);
                             gcoil_rPLAP.UpdateTestDesc("Couldn't capture PTx PLAPX packet");
                             ConditionB.AddTest(gcoil_rPLAP);
                         }
@@ -740,13 +740,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                     double min = -1, max = -1;
                                     ObjComm.obj_MPPhelper.getMinAndMaxVoltageLimit(14, out min, out max);
                                     if (VRead >= min && VRead <= max) Vrect14v.UpdateTestResult(TestResult.Info);
-                                    else Vrect14v.UpdateTestResult(TestResult.Fail);
+                                    else Vrect14v.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Vrect14v, msgGet.GlobalPktIndex, IRect, IRect + VOut, " Measured Vrect is " + VRead.ToString("##.###") + "V");
 
                                 }
                                 else
                                 {
-                                    Vrect14v.UpdateTestResult(TestResult.Fail);
+                                    Vrect14v.UpdateTestResult(TestResult.FAIL);
                                     Vrect14v.UpdateTestDesc("XCE packet not found at power transfer stabilizing");
                                 }
                                 ConditionB.AddTest(Vrect14v);
@@ -755,7 +755,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 QIMsg GetData = msgPLAPackets.Find(x => x.dStartTime > mppXceIdeal.dStartTime && x.iMsgElements.GetMsgElement(MsgDecodedEnum.PLAPowerControlHoldoffPacketdesiredRectifiedPower_SSPSSPpowerValueMajorMinorEncoding).DecodedVal > 14.25);
                                 if (GetData == null)
                                 {
-                                    Verify15w.UpdateTestResult(TestResult.Fail);
+                                    Verify15w.UpdateTestResult(TestResult.FAIL);
                                     Verify15w.UpdateTestDesc("PTx failed to regulate to 15W, verify setup and rerun");
                                     ConditionB.AddTest(Verify15w);
                                 }
@@ -787,7 +787,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                     }
                                                     else
                                                     {
-                                                        PPR_offsetB.TestResult = TestResult.Fail;
+                                                        PPR_offsetB.TestResult = TestResult.FAIL;
                                                         PPR_offsetB.UpdateTestDesc("TPR unable to apply offsets");
                                                     }
                                                     ConditionB.AddTest(PPR_offsetB);
@@ -818,16 +818,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                     }
                                     else
                                     {
-                                        if (verifynak.TestResult == TestResult.NotRun)
+                                        if (verifynak.TestResult == TestResult.NOT_RUN)
                                         {
-                                            verifynak.TestResult = TestResult.Fail;
+                                            verifynak.TestResult = TestResult.FAIL;
                                             verifynak.UpdateTestDesc("NAK response is not observed for PLA packets");
                                         }
                                         ConditionB.AddTest(verifynak);
                                     }
-                                    if (PPR_offsetB.TestResult == TestResult.NotRun)
+                                    if (PPR_offsetB.TestResult == TestResult.NOT_RUN)
                                     {
-                                        PPR_offsetB.TestResult = TestResult.None;
+                                        PPR_offsetB.TestResult = TestResult.NONE;
                                         PPR_offsetB.UpdateTestDesc("coefficient for condition B is not received");
                                         ConditionB.AddTest(PPR_offsetB);
                                     }
@@ -835,14 +835,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             }
                             else
                             {
-                                verifystablecontrol.UpdateTestResult(TestResult.Fail);
+                                verifystablecontrol.UpdateTestResult(TestResult.FAIL);
                                 verifystablecontrol.UpdateTestDesc("Control Not stabilized");
                                 ConditionB.AddTest(verifystablecontrol);
                             }
                         }
                         else
                         {
-                            verifynak.UpdateTestResult(TestResult.Fail);
+                            verifynak.UpdateTestResult(TestResult.FAIL);
                             verifynak.UpdateTestDesc("Tester unable to send PLA packets, verify setup and rerun");
                             ConditionB.AddTest(verifynak);
                         }
@@ -850,7 +850,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                     else
                     {
                         notrun2 = true;
-                        Necommunication.UpdateTestResult(TestResult.Fail);
+                        Necommunication.UpdateTestResult(TestResult.FAIL);
                         Necommunication.UpdateTestDesc("PTx failed to enter 360kHz Negotiation phase");
                         ConditionB.AddTest(Necommunication);
                     }
@@ -858,7 +858,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                 else
                 {
                     notrun2 = true;
-                    Necommunication.UpdateTestResult(TestResult.Fail);
+                    Necommunication.UpdateTestResult(TestResult.FAIL);
                     Necommunication.UpdateTestDesc("PTx failed to enter 360kHz Power transfer phase");
                     ConditionB.AddTest(Necommunication);
                 }
@@ -923,13 +923,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 }
                                 else
                                 {
-                                    AlphaFMPLAP.UpdateTestResult(TestResult.Fail);
+                                    AlphaFMPLAP.UpdateTestResult(TestResult.FAIL);
                                     AlphaFMPLAP.UpdateTestDesc(string.Format("Recorded {0} data is ({1}) , expected value ({2})", AlphaFM, ME_alphaFM.ParamValue, alphafm_value));
                                 }
                             }
                             else
                             {
-                                AlphaFMPLAP.UpdateTestResult(TestResult.Fail);
+                                AlphaFMPLAP.UpdateTestResult(TestResult.FAIL);
                                 AlphaFMPLAP.UpdateTestDesc(AlphaFM + " data not found, verify setup and rerun");
                             }
                             if (ME_alphaFM_DC != null)
@@ -945,13 +945,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 }
                                 else
                                 {
-                                    AlphaFMDCPLAP.UpdateTestResult(TestResult.Fail);
+                                    AlphaFMDCPLAP.UpdateTestResult(TestResult.FAIL);
                                     AlphaFMDCPLAP.UpdateTestDesc(string.Format("Recorded {0} data is ({1}) , expected value ({2})", AlphaFM_DC, ME_alphaFM_DC.ParamValue, alphafm_dc_value));
                                 }
                             }
                             else
                             {
-                                AlphaFMDCPLAP.UpdateTestResult(TestResult.Fail);
+                                AlphaFMDCPLAP.UpdateTestResult(TestResult.FAIL);
                                 AlphaFMDCPLAP.UpdateTestDesc(AlphaFM_DC + " data not found, verify setup and rerun");
                             }
                             if (ME_gcoil_t != null)
@@ -966,7 +966,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 }
                                 else
                                 {
-                                    gcoil_tPLAP.UpdateTestResult(TestResult.Fail);
+                                    gcoil_tPLAP.UpdateTestResult(TestResult.FAIL);
                                     // When A recorded -1 for the coil, the expected part of the
                                     // message is left empty.
                                     gcoil_tPLAP.UpdateTestDesc(string.Format("Recorded {0} data is  {1} {2}", gcoil_t, ME_gcoil_t.ParamValue, QIHelper.g_Coil_tx != -1 ? string.Format(" , expected value {0}", QIHelper.g_Coil_tx) : ""));
@@ -974,7 +974,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             }
                             else
                             {
-                                gcoil_tPLAP.UpdateTestResult(TestResult.Fail);
+                                gcoil_tPLAP.UpdateTestResult(TestResult.FAIL);
                                 gcoil_tPLAP.UpdateTestDesc(gcoil_t + " data not found, verify setup and rerun");
                             }
                             ConditionC.AddTest(AlphaFMPLAP);
@@ -984,7 +984,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         }
                         else
                         {
-                            AlphaFMPLAP.UpdateTestResult(TestResult.Fail);
+                            AlphaFMPLAP.UpdateTestResult(TestResult.FAIL);
                             AlphaFMPLAP.UpdateTestDesc("PLAPX packet not found, verify setup and rerun");
                             ConditionC.AddTest(AlphaFMPLAP);
                         }
@@ -995,14 +995,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         if (msgPLAPX_response != null)
                         {
                             int responsecode = (int)msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).DecodedVal;
-                            gcoil_rPLAP.UpdateTestResult(responsecode == 10000 ? TestResult.Info : TestResult.None);
+                            gcoil_rPLAP.UpdateTestResult(responsecode == 10000 ? TestResult.Info : TestResult.NONE);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gcoil_rPLAP, msgPLAPX_response, "Received PLAPX at " + StaticHelpers.FormatTime(msgPLAPX_response.dStartTime, Units.us));
                             gcoil_rPLAP.UpdateTestDesc(string.Format("Recorded {0} data is {1} (decoded raw data value : {2}, Expected value : 1)", gcoil_r, msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).ParamValue, ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).ParamValue, MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding)));
                             ConditionC.AddTest(gcoil_rPLAP);
                         }
                         else
                         {
-                            gcoil_rPLAP.UpdateTestResult(TestResult.Fail);
+                            gcoil_rPLAP.UpdateTestResult(TestResult.FAIL);
                             gcoil_rPLAP.UpdateTestDesc("Couldn't capture PTx PLAPX packet");
                             ConditionC.AddTest(gcoil_rPLAP);
                         }
@@ -1027,13 +1027,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                     double min = -1, max = -1;
                                     ObjComm.obj_MPPhelper.getMinAndMaxVoltageLimit(14, out min, out max);
                                     if (VRead >= min && VRead <= max) Vrect14v.UpdateTestResult(TestResult.Info);
-                                    else Vrect14v.UpdateTestResult(TestResult.Fail);
+                                    else Vrect14v.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Vrect14v, msgGet.GlobalPktIndex, IRect, IRect + VOut, " Measured Vrect is " + VRead.ToString("##.###") + "V");
 
                                 }
                                 else
                                 {
-                                    Vrect14v.UpdateTestResult(TestResult.Fail);
+                                    Vrect14v.UpdateTestResult(TestResult.FAIL);
                                     Vrect14v.UpdateTestDesc("XCE packet not found at power transfer stabilizing");
                                 }
                                 ConditionC.AddTest(Vrect14v);
@@ -1042,7 +1042,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 QIMsg GetData = msgPLAPackets.Find(x => x.dStartTime > mppXceIdeal.dStartTime && x.iMsgElements.GetMsgElement(MsgDecodedEnum.PLAPowerControlHoldoffPacketdesiredRectifiedPower_SSPSSPpowerValueMajorMinorEncoding).DecodedVal > 14.25);
                                 if (GetData == null)
                                 {
-                                    Verify15w.UpdateTestResult(TestResult.Fail);
+                                    Verify15w.UpdateTestResult(TestResult.FAIL);
                                     Verify15w.UpdateTestDesc("PTx failed to regulate to 15W, verify setup and rerun");
                                     ConditionC.AddTest(Verify15w);
                                 }
@@ -1074,7 +1074,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                     }
                                                     else
                                                     {
-                                                        PPR_offsetC.UpdateTestResult(TestResult.Fail);
+                                                        PPR_offsetC.UpdateTestResult(TestResult.FAIL);
                                                         PPR_offsetC.UpdateTestDesc("TPR unable to apply offsets");
                                                     }
                                                     ConditionC.AddTest(PPR_offsetC);
@@ -1105,16 +1105,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                     }
                                     else
                                     {
-                                        if (verifynak.TestResult == TestResult.NotRun)
+                                        if (verifynak.TestResult == TestResult.NOT_RUN)
                                         {
-                                            verifynak.TestResult = TestResult.Fail;
+                                            verifynak.TestResult = TestResult.FAIL;
                                             verifynak.UpdateTestDesc("NAK response is not observed for PLA packets");
                                         }
                                         ConditionC.AddTest(verifynak);
                                     }
-                                    if (PPR_offsetC.TestResult == TestResult.NotRun)
+                                    if (PPR_offsetC.TestResult == TestResult.NOT_RUN)
                                     {
-                                        PPR_offsetC.TestResult = TestResult.None;
+                                        PPR_offsetC.TestResult = TestResult.NONE;
                                         PPR_offsetC.UpdateTestDesc("coefficient for condition C is not received");
                                         ConditionC.AddTest(PPR_offsetC);
                                     }
@@ -1122,14 +1122,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             }
                             else
                             {
-                                verifystablecontrol.UpdateTestResult(TestResult.Fail);
+                                verifystablecontrol.UpdateTestResult(TestResult.FAIL);
                                 verifystablecontrol.UpdateTestDesc("Control Not stabilized");
                                 ConditionC.AddTest(verifystablecontrol);
                             }
                         }
                         else
                         {
-                            verifynak.UpdateTestResult(TestResult.Fail);
+                            verifynak.UpdateTestResult(TestResult.FAIL);
                             verifynak.UpdateTestDesc("Tester unable to send PLA packets, verify setup and rerun");
                             ConditionC.AddTest(verifynak);
                         }
@@ -1137,14 +1137,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                     }
                     else
                     {
-                        Necommunication.UpdateTestResult(TestResult.Fail);
+                        Necommunication.UpdateTestResult(TestResult.FAIL);
                         Necommunication.UpdateTestDesc("PTx failed to enter 360kHz Negotiation phase");
                         ConditionC.AddTest(Necommunication);
                     }
                 }
                 else
                 {
-                    Necommunication.UpdateTestResult(TestResult.Fail);
+                    Necommunication.UpdateTestResult(TestResult.FAIL);
                     Necommunication.UpdateTestDesc("PTx failed to enter 360kHz Power transfer phase");
                     ConditionC.AddTest(Necommunication);
                 }
@@ -1181,7 +1181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                 else
                 {
                     // A B offset that is not below A is recorded as None, not Fail.
-                    ConditionAandB.UpdateTestResult(TestResult.None);
+                    ConditionAandB.UpdateTestResult(TestResult.NONE);
                     ConditionAandB.UpdateTestDesc("PPR_offset_B > PPR_offset_A");
                 }
                 if (PPR_offset_C < PPR_offset_A)
@@ -1192,7 +1192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                 else
                 {
                     // The same applies to C: equal or greater than A is recorded as None.
-                    ConditionAandC.UpdateTestResult(TestResult.None);
+                    ConditionAandC.UpdateTestResult(TestResult.NONE);
                     ConditionAandC.UpdateTestDesc("PPR_offset_C > PPR_offset_A");
                 }
                 testobj.AddTest(ConditionAandB);
@@ -1202,7 +1202,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
             {
                 // The description is set on the top-level result, not on a sub-test row.
                 testobj.UpdateTestDesc("TPR unable to track the offsets");
-                testobj.UpdateTestResult(TestResult.Fail);
+                testobj.UpdateTestResult(TestResult.FAIL);
             }
         }
         /// <summary>

@@ -50,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                 ObjComm.waitforvalidMsgs1_10_2_4(10, 300, testCase, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Must be read right after the wait, since the wait is what can set the case
                 // inconclusive.
-                if (testCase.TestResultObject.TestResult == TestResult.Inconclusive) Is_testInconclusive_exec = true;
+                if (testCase.TestResultObject.TestResult == TestResult.INCONCLUSIVE) Is_testInconclusive_exec = true;
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._6_13, Ptx_Coil));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal;

@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
 
                 // The wait helper can mark the result Inconclusive. That is latched here because
                 // qIvalidationhelpers is still filled afterwards.
-                if (testCase.TestResultObject.TestResult == TestResult.Inconclusive)
+                if (testCase.TestResultObject.TestResult == TestResult.INCONCLUSIVE)
                     Is_testInconclusive_exec = true;
                 // Only the first helper is validated later, so exactly one capture is stored per
                 // execution.
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bRetVal;
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 var XCE_Ideal = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > msgLoad_rampEnd.dStartTime && x.msgType == AppFrameWork.MsgType.id_assertion_xcevIdeal);
                                 if (XCE_Ideal == null)
                                 {
-                                    test_loadvalue.UpdateTestResult(TestResult.Inconclusive);
+                                    test_loadvalue.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     test_loadvalue.UpdateTestDesc("Control not stabilized after Load ramp, Verify setup and rerun");
                                     testobj.AddTest(test_loadvalue);
                                     return bRetVal;
@@ -174,14 +174,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 Vrect = Math.Round(Vrect, 3);
                                 if (Vrect >= v360_mid && Vrect <= v_max360_mid)
                                 {
-                                    test_loadvalue.UpdateTestResult(TestResult.Pass);
+                                    test_loadvalue.UpdateTestResult(TestResult.PASS);
                                     // The report time is 8 ms before the XCE start. For example,
                                     // an XCE at 1.250 s is reported at 1.242 s.
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_loadvalue, msg.GlobalPktIndex, Iout, Iout + Psw, $"Measured Vrect is {Vrect.ToString("##.###")}V at {StaticHelpers.FormatTime(msg.dStartTime - 8 * 0.001, Units.ms)}");
                                 }
                                 else
                                 {
-                                    test_loadvalue.UpdateTestResult(TestResult.Inconclusive);
+                                    test_loadvalue.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_loadvalue, msg.GlobalPktIndex, Iout, Iout + Psw, $"Measured Vrect is {Vrect.ToString("##.###")}V at {StaticHelpers.FormatTime(msg.dStartTime - 8 * 0.001, Units.ms)}");
                                 }
                                 testobj.AddTest(test_loadvalue);
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                     // Once the drop check has failed, later packets no
                                                     // longer update the maximum drop or the failure
                                                     // record.
-                                                    if (test_plativrectrop.TestResult != TestResult.Fail)
+                                                    if (test_plativrectrop.TestResult != TestResult.FAIL)
                                                     {
                                                         maxdrop_la_msgResp = msgResp;
 
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                         // straight away.
                                                         if (VoutMeasured - TimingMeasured >= 1)
                                                         {
-                                                            test_plativrectrop.UpdateTestResult(TestResult.Fail);
+                                                            test_plativrectrop.UpdateTestResult(TestResult.FAIL);
 
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_plativrectrop, msgResp.GlobalPktIndex, fop[i].dStopTime + 0.024, fop[i].dStopTime + 0.047, $"Measured Vrectdrop is {Math.Abs(VoutMeasured - TimingMeasured).ToString("##.###")}V, Limit : Vrect drop < 1V");
                                                             testobj.AddTest(test_plativrectrop);
@@ -302,19 +302,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                             // timeL and t1 are computed but not used.
                                                             double timeL = Math.Abs(nakPLA.dStopTime - fop[i].dStopTime);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_vrectatNewsafePower, newSafePower.GlobalPktIndex, newSafePower.dStartTime, loadBalance.dStartTime, $"New safe power level reached at {StaticHelpers.FormatTime(loadBalance.dStartTime, Units.us)}");
-                                                            test_vrectatNewsafePower.UpdateTestResult(TestResult.Pass);
+                                                            test_vrectatNewsafePower.UpdateTestResult(TestResult.PASS);
                                                         }
                                                         else
                                                         {
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_vrectatNewsafePower, newSafePower.GlobalPktIndex, msgResp.dStartTime, newSafePower.dStopTime, $"New safe power level not reached");
-                                                            test_vrectatNewsafePower.UpdateTestResult(TestResult.Fail);
+                                                            test_vrectatNewsafePower.UpdateTestResult(TestResult.FAIL);
                                                         }
 
                                                     }
                                                     else
                                                     {
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_vrectatNewsafePower, msgResp, $"New safe power level not reached {StaticHelpers.FormatTime(msgResp.dStartTime, Units.us)}");
-                                                        test_vrectatNewsafePower.UpdateTestResult(TestResult.Fail);
+                                                        test_vrectatNewsafePower.UpdateTestResult(TestResult.FAIL);
                                                     }
 
                                                     testobj.AddTest(test_vrectatNewsafePower);
@@ -330,12 +330,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                             if (!max)
                                             {
                                                 test_vrectatNewsafePower.UpdateTestDesc("New safe power was not reached after NAK response");
-                                                test_vrectatNewsafePower.UpdateTestResult(TestResult.Fail);
+                                                test_vrectatNewsafePower.UpdateTestResult(TestResult.FAIL);
                                                 testobj.AddTest(test_vrectatNewsafePower);
                                             }
-                                            if (test_plativrectrop.TestResult != TestResult.Fail)
+                                            if (test_plativrectrop.TestResult != TestResult.FAIL)
                                             {
-                                                test_plativrectrop.UpdateTestResult(TestResult.Pass);
+                                                test_plativrectrop.UpdateTestResult(TestResult.PASS);
 
                                                 // A maximum still at -1 means no drop was ever
                                                 // recorded, so the result is downgraded to
@@ -347,7 +347,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                 else
                                                 {
                                                     test_plativrectrop.UpdateTestDesc("No PTx power throttling, maximum TPR Vrect drop always < 1V");
-                                                    test_plativrectrop.UpdateTestResult(TestResult.Inconclusive);
+                                                    test_plativrectrop.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                 }
                                                 testobj.AddTest(test_plativrectrop);
 
@@ -355,7 +355,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         }
                                         else
                                         {
-                                            test_plao_at5w.UpdateTestResult(TestResult.Fail);
+                                            test_plao_at5w.UpdateTestResult(TestResult.FAIL);
                                             test_plao_at5w.UpdateTestDesc("PTx failed to detect RFO(NAK not observed after RFO insertion)");
                                             testobj.AddTest(test_plao_at5w);
                                         }
@@ -372,13 +372,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                             double diffShutdown = Math.Abs(plaAfterFO.dStopTime - rfoPlacement.dStopTime);
                                             // diffShutdown is compared with 8 against the stated 8
                                             // s limit. This assumes dStopTime is in seconds.
-                                            test_shutdown.UpdateTestResult(diffShutdown <= 8 ? TestResult.Pass : TestResult.Fail);
+                                            test_shutdown.UpdateTestResult(diffShutdown <= 8 ? TestResult.PASS : TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_shutdown, plaAfterFO.GlobalPktIndex, rfoPlacement.dStopTime, plaAfterFO.dStopTime, $"PTx took {StaticHelpers.FormatTime(diffShutdown, Units.ms)} to Shutdown, after receving NAK response for PLA, Limit: 8Sec");
                                             testobj.AddTest(test_shutdown);
                                         }
                                         else
                                         {
-                                            test_shutdown.UpdateTestResult(TestResult.Inconclusive);
+                                            test_shutdown.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             test_shutdown.UpdateTestDesc("Observed shutdown without RFO adjustment. Verify setup and rerun.");
                                             testobj.AddTest(test_shutdown);
                                         }
@@ -388,14 +388,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 }
                                 else
                                 {
-                                    test_plao_at5w.UpdateTestResult(TestResult.Inconclusive);
+                                    test_plao_at5w.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     test_plao_at5w.UpdateTestDesc("PTx detached before sending PLA packets.");
                                     testobj.AddTest(test_plao_at5w);
                                 }
                             }
                             else
                             {
-                                test_loadvalue.UpdateTestResult(TestResult.Inconclusive);
+                                test_loadvalue.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 test_loadvalue.UpdateTestDesc("Tester unable to ramp upto Target Load, verify setup and rerun");
                                 testobj.AddTest(test_loadvalue);
                             }
@@ -403,21 +403,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         }
                         else
                         {
-                            test_loadvalue.UpdateTestResult(TestResult.Inconclusive);
+                            test_loadvalue.UpdateTestResult(TestResult.INCONCLUSIVE);
                             test_loadvalue.UpdateTestDesc("Tester unable to send ECAP packet");
                             testobj.AddTest(test_loadvalue);
                         }
                     }
                     else
                     {
-                        test_loadvalue.UpdateTestResult(TestResult.Inconclusive);
+                        test_loadvalue.UpdateTestResult(TestResult.INCONCLUSIVE);
                         test_loadvalue.UpdateTestDesc("PTx failed to enter 360kHz Negotiation phase");
                         testobj.AddTest(test_loadvalue);
                     }
                 }
                 else
                 {
-                    test.UpdateTestResult(TestResult.Inconclusive);
+                    test.UpdateTestResult(TestResult.INCONCLUSIVE);
                     test.UpdateTestDesc("PTx failed to enter 360kHz Power Transfer Phase, verify setup and rerun");
                     testobj.AddTest(test);
                 }

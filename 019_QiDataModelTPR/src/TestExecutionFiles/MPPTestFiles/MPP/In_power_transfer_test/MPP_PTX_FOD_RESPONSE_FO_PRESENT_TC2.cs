@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
 
                 // Only Inconclusive is carried forward here; a Pass or Fail set during the wait is
                 // still rechecked by ValidateSubTest.
-                if (testCase.TestResultObject.TestResult == TestResult.Inconclusive)
+                if (testCase.TestResultObject.TestResult == TestResult.INCONCLUSIVE)
                     Is_testInconclusive_exec = true;
 
                 //Validate Phase
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
             {
                 // An empty helper list means nothing was collected, either because the case was
                 // not selected or because execution stopped early.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bResult;

@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify the setup and rerun.", -1);
             }
             return retVal;
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         && x.msgType == MsgType.Dynamic_Control);
                         if (LoadRampEnd_450mA == null)
                         {
-                            testLoadwith12V.UpdateTestResult(TestResult.Inconclusive);
+                            testLoadwith12V.UpdateTestResult(TestResult.INCONCLUSIVE);
                             testLoadwith12V.UpdateTestDesc("Load ramp to 450mA failed, Verify setup and rerun", -1);
                             testobj.AddTest(testLoadwith12V, true);
                             return false;
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                          && x.msgType == MsgType.Extended_Control_Error);
                         if (XCE_Ideal == null)
                         {
-                            testLoadwith12V.UpdateTestResult(TestResult.Inconclusive);
+                            testLoadwith12V.UpdateTestResult(TestResult.INCONCLUSIVE);
                             testLoadwith12V.UpdateTestDesc("Control not stabilized after Load ramp to 450mA, Verify setup and rerun", -1);
                             testobj.AddTest(testLoadwith12V, true);
                             return false;
@@ -161,14 +161,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
 
                             if (StbFinVrect >= Vrect_min && StbFinVrect <= Vrect_max)
                             {
-                                testLoadwith12V.UpdateTestResult(TestResult.Passed);
+                                testLoadwith12V.UpdateTestResult(TestResult.PASS);
                                 testLoadwith12V.UpdateTestDesc("Load ramp to 450mA, 12V is achieved, Measured Vrect voltage is " + StbFinVrect.ToString("##.###") + "V", -1);
                                 // Both ends of the mapped interval are 8 ms before the packet
                                 // start, pointing at one instant just before the packet.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testLoadwith12V, PrectXCE1.GlobalPktIndex, PrectXCE1.dStartTime - 0.008, PrectXCE1.dStartTime - 0.008);
                                 testobj.AddTest(testLoadwith12V, true);
 
-                                testOneSecXCE1.UpdateTestResult(TestResult.Passed);
+                                testOneSecXCE1.UpdateTestResult(TestResult.PASS);
                                 testOneSecXCE1.UpdateTestDesc("Control stabilized", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testOneSecXCE1, PrectXCE1.GlobalPktIndex, PrectXCE1.dStartTime, PrectXCE1.dStopTime);
                                 testobj.AddTest(testOneSecXCE1, true);
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         double StbPrect_After550mA, StbIout_After550mA, StbVout_After550mA;
                                         ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(PrectXCE2.dStartTime, out StbVrect_After550mA, out StbIrect_After550mA,
                                             out StbPrect_After550mA, out StbVout_After550mA, out StbIout_After550mA);
-                                        testEndXCEFor550mA_LoadRamp.UpdateTestResult(TestResult.Passed);
+                                        testEndXCEFor550mA_LoadRamp.UpdateTestResult(TestResult.PASS);
                                         testEndXCEFor550mA_LoadRamp.UpdateTestDesc("Control stabilized after Load ramp 550mA", -1);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(testEndXCEFor550mA_LoadRamp, PrectXCE2.GlobalPktIndex, PrectXCE2.dStartTime, PrectXCE2.dStopTime);
                                         testobj.AddTest(testEndXCEFor550mA_LoadRamp, true);
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         else
                                         {
 
-                                            testPrectComparision.UpdateTestResult(TestResult.Inconclusive);
+                                            testPrectComparision.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             testPrectComparision.UpdateTestDesc("Tester unable to send PLA packet after applying 450mA", -1);
                                         }
                                         var PLA3 = qIXCEPhase1.qIMsgs.Find(x =>
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         }
                                         else
                                         {
-                                            testPrectComparision.UpdateTestResult(TestResult.Inconclusive);
+                                            testPrectComparision.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             testPrectComparision.UpdateTestDesc("Tester unable to send PLA packet after applying 550mA", -1);
                                         }
                                         // The description is written after any inconclusive note,
@@ -246,9 +246,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         // Strictly less: equal readings fail, since the higher
                                         // load must report more rectified power.
                                         if (StbFinPrect < StbPrect_After550mA)
-                                            testPrectComparision.UpdateTestResult(TestResult.Passed);
+                                            testPrectComparision.UpdateTestResult(TestResult.PASS);
                                         else
-                                            testPrectComparision.UpdateTestResult(TestResult.Failed);
+                                            testPrectComparision.UpdateTestResult(TestResult.FAIL);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(testPrectComparision, PrectXCE1.GlobalPktIndex,
                                             PrectXCE1.dStartTime - 0.008, PrectXCE2.dStartTime - 0.008);
                                         testobj.AddTest(testPrectComparision, true);
@@ -268,7 +268,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
 
                                         if (msg_50mA_InitialLoad != null)
                                         {
-                                            testLoadRamp50mA.UpdateTestResult(TestResult.Passed);
+                                            testLoadRamp50mA.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testLoadRamp50mA, msg_50mA_InitialLoad, "LoadRamp configured to 50mA");
                                             testobj.AddTest(testLoadRamp50mA, true);
 
@@ -300,7 +300,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                         ModuleHelperTPR.Map_TestResult_Index_Timing(testVerifyPLA,
                                                                                                     item.GlobalPktIndex, PrectXCE1.dStartTime, PrectXCE2.dStopTime);
 
-                                                        testVerifyPLA.UpdateTestResult(TestResult.Failed);
+                                                        testVerifyPLA.UpdateTestResult(TestResult.FAIL);
                                                         break;
                                                     }
                                                 }
@@ -316,12 +316,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                     // 60 s is inconclusive, not failed.
                                                     if (Math.Abs(examintaionperiod.Last().dStopTime - examintaionperiod.First().dStartTime) < 60)
                                                     {
-                                                        testPLAMonitored.UpdateTestResult(TestResult.Inconclusive);
+                                                        testPLAMonitored.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                         testPLAMonitored.UpdateTestDesc("TPR unable to monitor PTx response after every PLA packets for at least 1 minute.", -1);
                                                     }
                                                     else
                                                     {
-                                                        testPLAMonitored.UpdateTestResult(TestResult.Passed);
+                                                        testPLAMonitored.UpdateTestResult(TestResult.PASS);
                                                         testPLAMonitored.UpdateTestDesc("TPR monitored PTx response after every PLA packets for at least 1 minute after stabilizing.", -1);
                                                     }
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testPLAMonitored, examintaionperiod.First().GlobalPktIndex, examintaionperiod.First().dStartTime, examintaionperiod.Last().dStopTime);
@@ -329,23 +329,23 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                 }
                                                 else
                                                 {
-                                                    testPLAMonitored.UpdateTestResult(TestResult.Inconclusive);
+                                                    testPLAMonitored.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                     testPLAMonitored.UpdateTestDesc("TPR unable to send PLA packets after load ramp.", -1);
                                                 }
                                                 testobj.AddTest(testPLAMonitored, true);
                                             }
                                             else
                                             {
-                                                testVerifyPLA.UpdateTestResult(TestResult.Inconclusive);
+                                                testVerifyPLA.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                 testVerifyPLA.UpdateTestDesc("No sufficient PLA packets sent", -1);
                                             }
                                             // Passes only if neither a NAK nor the no-PLA case
                                             // marked it, so an unset result is treated as no NAK
                                             // seen.
-                                            if (testVerifyPLA.TestResult != TestResult.Failed && testVerifyPLA.TestResult != TestResult.Inconclusive)
+                                            if (testVerifyPLA.TestResult != TestResult.FAIL && testVerifyPLA.TestResult != TestResult.INCONCLUSIVE)
                                             {
                                                 testVerifyPLA.UpdateTestDesc("NAK response was not found for PLA packets", -1);
-                                                testVerifyPLA.UpdateTestResult(TestResult.Passed);
+                                                testVerifyPLA.UpdateTestResult(TestResult.PASS);
                                             }
 
                                             testobj.AddTest(testVerifyPLA, true);
@@ -361,13 +361,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                 // PLA was seen after 50 mA.
                                                 var PT_Ident = qIPT_Phase.qIMsgs.Find(x => x.msgType == (MsgType)0x0FE2 && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null).dStartTime);
 
-                                                testPTx_Doesnotremovepowersignal.UpdateTestResult(TestResult.Failed);
+                                                testPTx_Doesnotremovepowersignal.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testPTx_Doesnotremovepowersignal, PT_Ident, "PTx removed power signal before Power Transfer stabilized");
                                                 testobj.AddTest(testPTx_Doesnotremovepowersignal, true);
                                             }
                                             else
                                             {
-                                                testPTx_Doesnotremovepowersignal.UpdateTestResult(TestResult.Passed);
+                                                testPTx_Doesnotremovepowersignal.UpdateTestResult(TestResult.PASS);
                                                 testPTx_Doesnotremovepowersignal.UpdateTestDesc("PTx didn't removed power signal", -1);
                                                 testobj.AddTest(testPTx_Doesnotremovepowersignal, true);
                                             }
@@ -376,7 +376,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         }
                                         else
                                         {
-                                            testLoadRamp50mA.UpdateTestResult(TestResult.Inconclusive);
+                                            testLoadRamp50mA.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             testLoadRamp50mA.UpdateTestDesc("LoadRamp 50mA configuration was failed, Verify setup and rerun", -1);
                                             testobj.AddTest(testLoadRamp50mA, true);
                                         }
@@ -384,14 +384,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                     }
                                     else
                                     {
-                                        testEndXCEFor550mA_LoadRamp.UpdateTestResult(TestResult.Inconclusive);
+                                        testEndXCEFor550mA_LoadRamp.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         testEndXCEFor550mA_LoadRamp.UpdateTestDesc("Control is not stabilized, After applying 550mA", -1);
                                         testobj.AddTest(testEndXCEFor550mA_LoadRamp, true);
                                     }
                                 }
                                 else
                                 {
-                                    testLoadRamp550mA.UpdateTestResult(TestResult.Inconclusive);
+                                    testLoadRamp550mA.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     testLoadRamp550mA.UpdateTestDesc("Load Ramp 550mA configuration was failed, Verify setup and rerun", -1);
                                     testobj.AddTest(testLoadRamp550mA, true);
                                 }
@@ -400,7 +400,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             }
                             else
                             {
-                                testLoadwith12V.UpdateTestResult(TestResult.Inconclusive);
+                                testLoadwith12V.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 testLoadwith12V.UpdateTestDesc("Initial condition(12V) configuration was failed, Measured " + StbFinVrect.ToString("##.###") + "V, Verify setup and rerun", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testLoadwith12V, PrectXCE1.GlobalPktIndex, PrectXCE1.dStartTime - 0.008, PrectXCE1.dStartTime - 0.008);
                                 testobj.AddTest(testLoadwith12V, true);
@@ -413,21 +413,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         }
                         else
                         {
-                            testLoadwith12V.UpdateTestResult(TestResult.Inconclusive);
+                            testLoadwith12V.UpdateTestResult(TestResult.INCONCLUSIVE);
                             testLoadwith12V.UpdateTestDesc("Tester unable to send XCE packets, Verify the setup and rerun", -1);
                             testobj.AddTest(testLoadwith12V, true);
                         }
                     }
                     else
                     {
-                        testLoadwith12V.UpdateTestResult(TestResult.Inconclusive);
+                        testLoadwith12V.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testLoadwith12V.UpdateTestDesc("Initial condition(450mA) configuration was failed, Verify setup and rerun", -1);
                         testobj.AddTest(testLoadwith12V, true);
                     }
                 }
                 else
                 {
-                    test.UpdateTestResult(TestResult.Inconclusive);
+                    test.UpdateTestResult(TestResult.INCONCLUSIVE);
                     test.UpdateTestDesc("PTx failed to enter 360kHz Power Transfer Phase, Verify setup and rerun", -1);
                     testobj.AddTest(test, true);
                 }

@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             // only when no such phase exists.
                             if(xpt360_end_of_load==null)
                             {
-                                tVerifypowersignalToRemain.UpdateTestResult(TestResult.Passed);
+                                tVerifypowersignalToRemain.UpdateTestResult(TestResult.PASS);
                                 tVerifypowersignalToRemain.UpdateTestDesc("PTx does not remove the power signal");
                                 testobj.AddTest(tVerifypowersignalToRemain);
 
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         // here.
                                         return false;
                                     }
-                                    tStabilizeLoopControl.UpdateTestResult(TestResult.Passed);
+                                    tStabilizeLoopControl.UpdateTestResult(TestResult.PASS);
 
 
                                     // The XCE packet just before the ideal assertion marks the
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         // below).
                                         double SubTest_ExpectedPrec = ecapval * percentOfPP / 100;
                                         if (iAvgPrec >= (SubTest_ExpectedPrec-SubTest_ExpectedPrec*0.05))
-                                            tVerifyPrect.UpdateTestResult(TestResult.Passed);
+                                            tVerifyPrect.UpdateTestResult(TestResult.PASS);
                                         else
                                             tVerifyPrect.UpdateTestResult(TestResult.Error);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tVerifyPrect,
@@ -220,10 +220,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         testobj.AddTest(tVerifyPrect);
                                     }
                                     else
-                                        tVerifyPrect.UpdateTestResult(TestResult.Passed);
+                                        tVerifyPrect.UpdateTestResult(TestResult.PASS);
 
                                     //Verify PRECEIVED 
-                                    if (tVerifyPrect.TestResult == TestResult.Passed)
+                                    if (tVerifyPrect.TestResult == TestResult.PASS)
                                     {
                                         List<QIMsg> msgPLAPackets = new List<QIMsg>();
 
@@ -287,7 +287,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                 }
                                                 else if (QIMSGPLAResp.msgType == MsgType.MPP_Nak)
                                                 {
-                                                    tVerifyPLAresponse.UpdateTestResult(TestResult.Failed);
+                                                    tVerifyPLAresponse.UpdateTestResult(TestResult.FAIL);
                                                     ModuleHelperTPR.Map_TestResult_Timing(tVerifyPLAresponse, QIMSGPLAResp.dStartTime, QIMSGPLAResp.dStopTime);
                                                     tVerifyPLAresponse.UpdateTestDesc("NAK response observed for PLA packet");
                                                     // One NAK is enough to fail the PLA response step,
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                             }
                                             else
                                             {
-                                                tVerifyPLAafter360kHz.UpdateTestResult(TestResult.Passed);
+                                                tVerifyPLAafter360kHz.UpdateTestResult(TestResult.PASS);
                                                 ModuleHelperTPR.Map_TestResult_Timing(tVerifyPLAafter360kHz, msgPLAPackets.First().dStartTime, msgPLAPackets.Last().dStopTime);
                                                 tVerifyPLAafter360kHz.UpdateTestDesc("TPR monitored PLA packets for at least 1 minute after stabilizing.");
                                             }
@@ -330,7 +330,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         }
 
                                         //PLA response
-                                        if (tVerifyPLAresponse.TestResult != TestResult.Error && tVerifyPLAresponse.TestResult != TestResult.Failed)
+                                        if (tVerifyPLAresponse.TestResult != TestResult.Error && tVerifyPLAresponse.TestResult != TestResult.FAIL)
                                         {
                                             // The pass or error decision here is skipped when a
                                             // NAK has already marked the step failed, so that
@@ -344,7 +344,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                             {
                                                 if (msgPLAPackets.Count > 0)
                                                 {
-                                                    tVerifyPLAresponse.UpdateTestResult(TestResult.Passed);
+                                                    tVerifyPLAresponse.UpdateTestResult(TestResult.PASS);
                                                     tVerifyPLAresponse.UpdateTestDesc("PTx responded with ACK or ATN for PLA packets without Throttling");
                                                 }
                                                 else
@@ -367,9 +367,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                 double ptxValue, ptxProcessingTime;
                                                 ObjComm.obj_MPPhelper.getOffsetValue(MppFod[0], out ptxValue, out ptxProcessingTime);
                                                 if (ptxValue == expectedOffset)
-                                                    tVerifyPrect_received.UpdateTestResult(TestResult.Passed);
+                                                    tVerifyPrect_received.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    tVerifyPrect_received.UpdateTestResult(TestResult.Failed);
+                                                    tVerifyPrect_received.UpdateTestResult(TestResult.FAIL);
                                                 // This maps the result to the first PLA packet after
                                                 // the last offset assertion, so the reported timing
                                                 // points at the PTx's reply to the applied offset.
@@ -404,7 +404,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             }
                             else
                             {
-                                tVerifypowersignalToRemain.UpdateTestResult(TestResult.Failed);
+                                tVerifypowersignalToRemain.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tVerifypowersignalToRemain,
                                 xpt360_end_of_load.qIMsgs.First(), "DUT removed the power signal at " + xpt360_end_of_load.qIMsgs.First().dStartTime.FormatTime(Units.microsecond));
 

@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Blocked);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Blocked);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify the setup and rerun.");
             }
             return returnVal;
@@ -162,16 +162,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
 
                                 if (WPCext_appplied != null)
                                 {
-                                    testcase3.UpdateTestResult(TestResult.Pass);
+                                    testcase3.UpdateTestResult(TestResult.PASS);
 
                                     ObjComm.obj_MPPhelper.getOffsetValue(WPCext_appplied, out double offset, out double timing);
 
                                     // This is an exact comparison of doubles against 669. Any
                                     // offset value other than exactly 669 fails.
                                     if (offset == expectedOffsetValue)
-                                        testcase6.UpdateTestResult(TestResult.Pass);
+                                        testcase6.UpdateTestResult(TestResult.PASS);
                                     else
-                                        testcase6.UpdateTestResult(TestResult.Fail);
+                                        testcase6.UpdateTestResult(TestResult.FAIL);
 
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase6, WPCext_appplied, "");
                                     testcase6.UpdateTestDesc(string.Format("TPR sent PLA Received power {0}mw offset, Expected offset {1}mw", offset, expectedOffsetValue));
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 }
                                 else
                                 {
-                                    testcase3.UpdateTestResult(TestResult.Test_Blocked);
+                                    testcase3.UpdateTestResult(TestResult.Blocked);
                                     testcase3.UpdateTestDesc("PTx removed the Power signal, before applying offsets");
                                 }
 
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             }
                             else
                             {
-                                testcase3.UpdateTestResult(TestResult.Fail);
+                                testcase3.UpdateTestResult(TestResult.FAIL);
                                 testcase3.UpdateTestDesc("PTx failed to remove the Power signal");
                             }
 
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 if (assertionMsgPowerSettle != null)
                                 {
 
-                                    testcase2.UpdateTestResult(TestResult.Pass);
+                                    testcase2.UpdateTestResult(TestResult.PASS);
                                     // The stabilization point is the XCE packet taken before the
                                     // power-settle assertion. Its start time anchors both the
                                     // rectified-power window and the later search for the offset
@@ -227,18 +227,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         // blocked, not failed.
                                         double expectedPrect = (max_operating_power * percentOfPP / 100);
                                         if (prect >= expectedPrect - (expectedPrect * 0.05)) //ideal is -ve 5%
-                                            testcase5.UpdateTestResult(TestResult.Pass);
+                                            testcase5.UpdateTestResult(TestResult.PASS);
                                         else
-                                            testcase5.UpdateTestResult(TestResult.Test_Blocked);
+                                            testcase5.UpdateTestResult(TestResult.Blocked);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase5, XCE_pkt.GlobalPktIndex, prectTimestamp, prectTimestamp + cnt, " Measured Prect is " + prect.ToString("##.###") + "W");
                                         testobj.AddTest(testcase5);
                                     }
                                     else
-                                        testcase5.TestResult = TestResult.Pass;
+                                        testcase5.TestResult = TestResult.PASS;
 
                                     // The offset, PLA and monitoring checks run only when test 5
                                     // passed. Otherwise tests 3 and 4 are never added here either.
-                                    if (testcase5.TestResult == TestResult.Pass)
+                                    if (testcase5.TestResult == TestResult.PASS)
                                     {
                                         List<QIMsg> msgPLAPackets = new List<QIMsg>();
 
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
 
                                         if (MPP_FOD == null)
                                         {
-                                            testcase6.UpdateTestResult(TestResult.Test_Blocked);
+                                            testcase6.UpdateTestResult(TestResult.Blocked);
                                             testcase6.UpdateTestDesc("Tester unable to apply offsets");
                                             testobj.AddTest(testcase6);
                                             // This is an early return: tests 3, 4 and 7 are not
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                 MppFod = QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < msgPLAPackets[j].dStartTime && x.msgType == MsgType.TaskBoardIA);
                                                 if (MppFod.Count == 0)
                                                 {
-                                                    testcase6.UpdateTestResult(TestResult.Test_Blocked);
+                                                    testcase6.UpdateTestResult(TestResult.Blocked);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase6, msgPLAPackets[j], "TPR unable to apply offset");
                                                     testobj.AddTest(testcase6);
                                                 }
@@ -335,25 +335,25 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
 
                                                 if (throttling)
                                                 {
-                                                    testcase4.UpdateTestResult(TestResult.Pass);
+                                                    testcase4.UpdateTestResult(TestResult.PASS);
                                                     testcase4.UpdateTestDesc("PTx throttled while sending NAK to PLA packets");
                                                 }
                                                 else
                                                 {
-                                                    testcase4.UpdateTestResult(TestResult.Fail);
+                                                    testcase4.UpdateTestResult(TestResult.FAIL);
                                                     testcase4.UpdateTestDesc("Throttle didn't happened atleast once while sending NAK to PLA packet");
                                                 }
 
                                             }
                                             else
                                             {
-                                                testcase4.UpdateTestResult(TestResult.Fail);
+                                                testcase4.UpdateTestResult(TestResult.FAIL);
                                                 testcase4.UpdateTestDesc("PTx didn't sent NAK to PLA packets after applying offset");
                                             }
                                         }
                                         else
                                         {
-                                            testcase4.UpdateTestResult(TestResult.Test_Blocked);
+                                            testcase4.UpdateTestResult(TestResult.Blocked);
                                             testcase4.UpdateTestDesc("PLA packet not found after applying offset");
                                         }
 
@@ -366,7 +366,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                             double time = Math.Abs(msgPLAPackets.Last().dStopTime - msgPLAPackets.First().dStartTime);
                                             if (time > 60)
                                             {
-                                                testcase7.UpdateTestResult(TestResult.Pass);
+                                                testcase7.UpdateTestResult(TestResult.PASS);
                                                 ModuleHelperTPR.Map_TestResult_Timing(testcase7, msgPLAPackets.First().dStartTime, msgPLAPackets.Last().dStopTime);
                                                 testcase7.UpdateTestDesc("TPR monitored PLA packets for at least 1 minute after stabilizing.");
 
@@ -374,7 +374,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         }
                                         else
                                         {
-                                            testcase7.UpdateTestResult(TestResult.Test_Blocked);
+                                            testcase7.UpdateTestResult(TestResult.Blocked);
                                             testcase7.UpdateTestDesc("TPR unable to monitor PLA packets for at least 1 minute.");
                                         }
 
@@ -382,16 +382,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         // The offset result is recorded here only if test 6 was
                                         // not blocked in the loop and an offset assertion was
                                         // found.
-                                        if (testcase6.TestResult != TestResult.Test_Blocked)
+                                        if (testcase6.TestResult != TestResult.Blocked)
                                         {
                                             if (MppFod.Count > 0)
                                             {
                                                 ObjComm.obj_MPPhelper.getOffsetValue(MppFod[0], out double offset, out double timing);
 
                                                 if (offset == expectedOffsetValue)
-                                                    testcase6.UpdateTestResult(TestResult.Pass);
+                                                    testcase6.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    testcase6.UpdateTestResult(TestResult.Fail);
+                                                    testcase6.UpdateTestResult(TestResult.FAIL);
 
                                                 // This takes the first PLA packet after the latest
                                                 // offset assertion, which is the packet that reports
@@ -415,49 +415,49 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         // pass or both do not pass. When exactly one passes, only
                                         // the passing one is added, so a mixed outcome never
                                         // records the non-passing step.
-                                        if ((testcase3.TestResult == TestResult.Pass) && (testcase4.TestResult == TestResult.Pass) || (testcase3.TestResult != TestResult.Pass) && (testcase4.TestResult != TestResult.Pass))
+                                        if ((testcase3.TestResult == TestResult.PASS) && (testcase4.TestResult == TestResult.PASS) || (testcase3.TestResult != TestResult.PASS) && (testcase4.TestResult != TestResult.PASS))
                                         {
                                             testobj.AddTest(testcase3);
                                             testobj.AddTest(testcase4);
                                         }
-                                        else if ((testcase3.TestResult == TestResult.Pass) && (testcase4.TestResult != TestResult.Pass))
+                                        else if ((testcase3.TestResult == TestResult.PASS) && (testcase4.TestResult != TestResult.PASS))
                                             testobj.AddTest(testcase3);
-                                        else if ((testcase3.TestResult != TestResult.Pass) && (testcase4.TestResult == TestResult.Pass))
+                                        else if ((testcase3.TestResult != TestResult.PASS) && (testcase4.TestResult == TestResult.PASS))
                                             testobj.AddTest(testcase4);
                                     }
                                 }
                                 else
                                 {
 
-                                    testcase2.UpdateTestResult(TestResult.Test_Blocked);
+                                    testcase2.UpdateTestResult(TestResult.Blocked);
                                     testcase2.UpdateTestDesc("Control not stabilized after Load ramp, Verify setup and rerun");
                                     testobj.AddTest(testcase2);
                                 }
                             }
                             else
                             {
-                                testcase2.UpdateTestResult(TestResult.Test_Blocked);
+                                testcase2.UpdateTestResult(TestResult.Blocked);
                                 testcase2.UpdateTestDesc("Load ramp was not complete, verify setup and rerun");
                                 testobj.AddTest(testcase2);
                             }
                         }
                         else
                         {
-                            testcase5.UpdateTestResult(TestResult.Test_Blocked);
+                            testcase5.UpdateTestResult(TestResult.Blocked);
                             testcase5.UpdateTestDesc("Tester unable to send ECAP packet");
                             testobj.AddTest(testcase5);
                         }
                     }
                     else
                     {
-                        testcase5.UpdateTestResult(TestResult.Test_Blocked);
+                        testcase5.UpdateTestResult(TestResult.Blocked);
                         testcase5.UpdateTestDesc("PTx failed to enter 360kHz Negotiation phase");
                         testobj.AddTest(testcase5);
                     }
                 }
                 else
                 {
-                    testcase1.UpdateTestResult(TestResult.Test_Blocked);
+                    testcase1.UpdateTestResult(TestResult.Blocked);
                     testcase1.UpdateTestDesc("PTx failed to enter 360kHz Power transfer phase");
                     testobj.AddTest(testcase1);
                 }

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return test;
@@ -117,14 +117,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                                 }
                                 else
                                 {
-                                    QITest_XID_chk.UpdateTestResult(TestResult.Failed);
+                                    QITest_XID_chk.UpdateTestResult(TestResult.FAIL);
                                     QITest_XID_chk.UpdateTestDesc("Mfg Rsvd field Byte2 was not set to : 1");
                                 }
                             }
                             else
                             {
                                 QITest_XID_chk.UpdateTestDesc("Expected Mfg Rsvd field was not found in Byte 2");
-                                QITest_XID_chk.UpdateTestResult(TestResult.Failed);
+                                QITest_XID_chk.UpdateTestResult(TestResult.FAIL);
                             }
                             // The helper is called on the XID test after the Mfg Rsvd result is
                             // set, so it may add to or change that outcome.
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                         else
                         {
                             QITest_XID_chk.UpdateTestDesc("XID packet was not found in Identification phase, Verify setup and rerun");
-                            QITest_XID_chk.UpdateTestResult(TestResult.Failed);
+                            QITest_XID_chk.UpdateTestResult(TestResult.FAIL);
                         }
                         testobj.AddTest(QITest_XID_chk, true);
 
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                                         // this value falling inside that closed range.
                                         if (avgCurrent >= Case_startTime && avgCurrent <= Case_stopTime)
                                         {
-                                            QITest_initialCondition.UpdateTestResult(TestResult.Passed);
+                                            QITest_initialCondition.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest_initialCondition, xce_packet.GlobalPktIndex, peakVoltage, peakVoltage + averageRectPower, "Voltage regulated to 15V at " + StaticHelpers.FormatTime(peakVoltage, Units.mS));
                                             testobj.AddTest(QITest_initialCondition, true);
 
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                                             AssersionMsg msgLoad_440mA = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgXCEideal[0].iMsgInd && x.eloadMode == EloadMode.CCMode && x.EloadValue == 440);
                                             if (msgLoad_440mA != null)
                                             {
-                                                QITest_LoadCurrent.UpdateTestResult(TestResult.Passed);
+                                                QITest_LoadCurrent.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest_LoadCurrent, msgLoad_440mA, "Tester applied load current 440mA at " + StaticHelpers.FormatTime(msgLoad_440mA.dStartTime, Units.mS));
                                                 testobj.AddTest(QITest_LoadCurrent, true);
 
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                                                         // current, and here it is treated as power in watts:
                                                         // 4.5 or more passes, and the same value is printed
                                                         // as the obtained power below.
-                                                        QITest_PowerTransfered_after_loadramp.UpdateTestResult(peakCurrent_1 >= 4.5 ? TestResult.Passed : TestResult.Failed);
+                                                        QITest_PowerTransfered_after_loadramp.UpdateTestResult(peakCurrent_1 >= 4.5 ? TestResult.PASS : TestResult.FAIL);
 
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest_PowerTransfered_after_loadramp,
                                                             xce_packet_1.GlobalPktIndex, peakVoltage_1, peakVoltage_1 + avgRectPower_1,
@@ -252,12 +252,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                                                                         // A missing RP8 element marks the subtest failed but
                                                                         // the loop keeps running, so every packet lacking
                                                                         // the value is reported, not only the first.
-                                                                        QITest_observedRP8.UpdateTestResult(TestResult.Failed);
+                                                                        QITest_observedRP8.UpdateTestResult(TestResult.FAIL);
                                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest_observedRP8, item, "Estimated received power value was not found at " + StaticHelpers.FormatTime(item.dStartTime, Units.mS));
                                                                     }
                                                                 }
 
-                                                                if (QITest_observedRP8.TestResult != TestResult.Failed)
+                                                                if (QITest_observedRP8.TestResult != TestResult.FAIL)
                                                                 {
                                                                     // Count is at least one here since the empty case is
                                                                     // handled below; e.g. readings of 4.6, 4.7 and 4.8
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                                                                     // An average at or below 4.5 gives Not_Completed
                                                                     // rather than Failed; the limit is strict, so
                                                                     // exactly 4.5 does not pass.
-                                                                    QITest_observedRP8.UpdateTestResult(average > 4.5 ? TestResult.Passed : TestResult.Not_Completed);
+                                                                    QITest_observedRP8.UpdateTestResult(average > 4.5 ? TestResult.PASS : TestResult.NotCompleted);
 
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest_observedRP8, msgRP8.First().GlobalPktIndex, msgRP8.First().dStartTime, msgRP8.First().dStartTime + 2,
                                                                         "Observed RP8 average value is " + StaticHelpers.FormatPower(average, Units.W) + " from " + StaticHelpers.FormatTime(msgRP8[0].dStartTime, Units.mS) + " to " + StaticHelpers.FormatTime(msgRP8[0].dStartTime + 2, Units.mS) + ", limit [RP8average > 4.5W]");
@@ -275,7 +275,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                                                             }
                                                             else
                                                             {
-                                                                QITest_observedRP8.UpdateTestResult(TestResult.Failed);
+                                                                QITest_observedRP8.UpdateTestResult(TestResult.FAIL);
                                                                 QITest_observedRP8.UpdateTestDesc("RP8 packet was not found, after Power stabilize, Verify setup and rerun");
                                                             }
 
@@ -291,76 +291,76 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                                                                 double freqValue = Math.Round(msgFrequency.F_operatingFreq_kHz, 2);
                                                                 // The window 359.46 to 360.54 is 360kHz plus or
                                                                 // minus 0.54, with both ends excluded.
-                                                                QITest_Fop.UpdateTestResult((freqValue > 359.46 && freqValue < 360.54) ? TestResult.Passed : TestResult.Not_Completed);
+                                                                QITest_Fop.UpdateTestResult((freqValue > 359.46 && freqValue < 360.54) ? TestResult.PASS : TestResult.NotCompleted);
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest_Fop, msgFrequency, String.Format("Measured frequency {0}kHz, limit [359.46kHz ~ 360.54kHz]", freqValue));
                                                                 testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Frequency_During_Power_Transfer_MHz, msgFrequency.dStartTime.ToString(), freqValue, Measurement_Unit.kHz, Measurement_Unit_Prefix.k));
                                                             }
                                                             else
                                                             {
-                                                                QITest_Fop.UpdateTestResult(TestResult.Failed);
+                                                                QITest_Fop.UpdateTestResult(TestResult.FAIL);
                                                                 QITest_Fop.UpdateTestDesc("Frequency value was not found, verify setup and rerun");
                                                             }
                                                             testobj.AddTest(QITest_Fop, true);
                                                         }
                                                         else
                                                         {
-                                                            QITest_observedRP8.UpdateTestResult(TestResult.Failed);
+                                                            QITest_observedRP8.UpdateTestResult(TestResult.FAIL);
                                                             QITest_observedRP8.UpdateTestDesc("Control Error value less than 3 was not found after applying 440mA load, Verify setup and rerun");
                                                             testobj.AddTest(QITest_observedRP8, true);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        QITest_PowerTransfered_after_loadramp.UpdateTestResult(TestResult.Failed);
+                                                        QITest_PowerTransfered_after_loadramp.UpdateTestResult(TestResult.FAIL);
                                                         QITest_PowerTransfered_after_loadramp.UpdateTestDesc("Power not stabilized for 440mA configuartion");
                                                         testobj.AddTest(QITest_PowerTransfered_after_loadramp, true);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    QITest_PowerTransfered_after_loadramp.UpdateTestResult(TestResult.Failed);
+                                                    QITest_PowerTransfered_after_loadramp.UpdateTestResult(TestResult.FAIL);
                                                     QITest_PowerTransfered_after_loadramp.UpdateTestDesc("Power not stabilized for 440mA configuartion");
                                                     testobj.AddTest(QITest_PowerTransfered_after_loadramp, true);
                                                 }
                                             }
                                             else
                                             {
-                                                QITest_LoadCurrent.UpdateTestResult(TestResult.Failed);
+                                                QITest_LoadCurrent.UpdateTestResult(TestResult.FAIL);
                                                 QITest_LoadCurrent.UpdateTestDesc("Tester failed to apply 440mA load current");
                                                 testobj.AddTest(QITest_LoadCurrent, true);
                                             }
                                         }
                                         else
                                         {
-                                            QITest_initialCondition.UpdateTestResult(TestResult.Failed);
+                                            QITest_initialCondition.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest_initialCondition, xce_packet.GlobalPktIndex, peakVoltage, peakVoltage + averageRectPower, "Voltage not regulated to 15V at " + StaticHelpers.FormatTime(peakVoltage, Units.mS));
                                             testobj.AddTest(QITest_initialCondition, true);
                                         }
                                     }
                                     else
                                     {
-                                        QITest_initialCondition.UpdateTestResult(TestResult.Failed);
+                                        QITest_initialCondition.UpdateTestResult(TestResult.FAIL);
                                         QITest_initialCondition.UpdateTestDesc("Power not stabilized for initial condition (15V,50mA)");
                                         testobj.AddTest(QITest_initialCondition, true);
                                     }
                                 }
                                 else
                                 {
-                                    QITest_initialCondition.UpdateTestResult(TestResult.Failed);
+                                    QITest_initialCondition.UpdateTestResult(TestResult.FAIL);
                                     QITest_initialCondition.UpdateTestDesc("Power not stabilized for initial condition (15V,50mA)");
                                     testobj.AddTest(QITest_initialCondition, true);
                                 }
                             }
                             else
                             {
-                                QITest_initialCondition.UpdateTestResult(TestResult.Failed);
+                                QITest_initialCondition.UpdateTestResult(TestResult.FAIL);
                                 QITest_initialCondition.UpdateTestDesc("Tester failed to apply 50mA load current");
                                 testobj.AddTest(QITest_initialCondition, true);
                             }
                         }
                         else
                         {
-                            QITest_Estcomm.UpdateTestResult(TestResult.Failed);
+                            QITest_Estcomm.UpdateTestResult(TestResult.FAIL);
                             QITest_Estcomm.UpdateTestDesc("Tester could not establish communication with PTx");
                             testobj.AddTest(QITest_Estcomm, true);
                         }
@@ -369,14 +369,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                     else
                     {
                         QITest_Idtpkt.UpdateTestDesc("Identification packet was not found, Verify setup and rerun");
-                        QITest_Idtpkt.UpdateTestResult(TestResult.Failed);
+                        QITest_Idtpkt.UpdateTestResult(TestResult.FAIL);
                         testobj.AddTest(QITest_Idtpkt, true);
                     }
                 }
                 else
                 {
                     QITest_Idtpkt.UpdateTestDesc("Identification phase was not found, Verify setup and rerun");
-                    QITest_Idtpkt.UpdateTestResult(TestResult.Failed);
+                    QITest_Idtpkt.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(QITest_Idtpkt, true);
                 }
             }

@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                 {
                                     // ACK, MPP and ACK_SROL all pass here, but only a plain ACK
                                     // leads on to the error status checks below.
-                                    testPRUres.UpdateTestResult((objResponseCFGpkt.msgType == MsgType.ACK || objResponseCFGpkt.msgType == MsgType.MPP || objResponseCFGpkt.msgType == MsgType.ACK_SROL) ? TestResult.Pass : TestResult.Fail);
+                                    testPRUres.UpdateTestResult((objResponseCFGpkt.msgType == MsgType.ACK || objResponseCFGpkt.msgType == MsgType.MPP || objResponseCFGpkt.msgType == MsgType.ACK_SROL) ? TestResult.PASS : TestResult.FAIL);
                                     // The text repeats ACK as the third option although ACK_SROL
                                     // is the value tested.
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testPRUres, objResponseCFGpkt, $"{objResponseCFGpkt.msgType} response for configuration packet at {StaticHelpers.FormatTime(objResponseCFGpkt.dStartTime)}, Expected response: {MsgType.ACK} or MPP or ACK.");
@@ -148,13 +148,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                     // value of 1 passes.
                                                     if ((int)iStaResVal == 1)
                                                     {
-                                                        testError_Status.UpdateTestResult(TestResult.Pass);
+                                                        testError_Status.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testError_Status, objResStaRe, $"{objResStaRe.msgType} response for Get[Error Status] at {StaticHelpers.FormatTime(objResStaRe.dStartTime)}.");
 
                                                     }
                                                     else
                                                     {
-                                                        testError_Status.UpdateTestResult(TestResult.Fail);
+                                                        testError_Status.UpdateTestResult(TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testError_Status, objResStaRe, $"{objResStaRe.msgType} response for Get[Error Status] value not set to 1 at {StaticHelpers.FormatTime(objResStaRe.dStartTime)}.");
 
                                                     }
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                 {
                                                     // Only an ACK to the SRQ/en passes; any other
                                                     // response type fails.
-                                                    testPrTxConfirmsPRURemoval.UpdateTestResult(objtemp.msgType == MsgType.ACK ? TestResult.Pass : TestResult.Fail);
+                                                    testPrTxConfirmsPRURemoval.UpdateTestResult(objtemp.msgType == MsgType.ACK ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testPrTxConfirmsPRURemoval, objtemp, $"{objtemp.msgType} response for SRQ/en packet was found at {StaticHelpers.FormatTime(objtemp.dStartTime)}, expected response: {MsgType.ACK}.");
 
                                                     //issue#171- //3.8.9.14.4 Detach
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                         // On a pass, Tterminate is measured from the ACK; on
                                                         // a failure, from the last EPT/rst with reason
                                                         // EndPowerTransferReceived.
-                                                        if (testPrTxConfirmsPRURemoval.TestResult == TestResult.Pass)
+                                                        if (testPrTxConfirmsPRURemoval.TestResult == TestResult.PASS)
                                                         {
                                                             //GetT_terminate on time stamp of current test.
                                                             ObjComm.obj_MPPhelper.GetT_terminate(testTerminateEPT, objCoil, objtemp, testCase.m_MeasurementObj, true);

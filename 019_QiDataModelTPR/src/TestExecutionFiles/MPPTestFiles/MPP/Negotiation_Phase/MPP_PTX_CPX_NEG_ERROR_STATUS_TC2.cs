@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                 QIMsg objResponseCFGpkt = ObjComm.obj_MPPhelper.GetQImessageResponse(objNegoPhase.qIMsgs, objCFGpkt, MsgDecodedEnum.ResponseMessage);
                                 if (objResponseCFGpkt != null)
                                 {
-                                    testPRUres.UpdateTestResult((objResponseCFGpkt.msgType == MsgType.ACK || objResponseCFGpkt.msgType == MsgType.MPP || objResponseCFGpkt.msgType == MsgType.ACK_SROL) ? TestResult.Pass : TestResult.Fail);
+                                    testPRUres.UpdateTestResult((objResponseCFGpkt.msgType == MsgType.ACK || objResponseCFGpkt.msgType == MsgType.MPP || objResponseCFGpkt.msgType == MsgType.ACK_SROL) ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testPRUres, objResponseCFGpkt, $"{objResponseCFGpkt.msgType} Response for configuration packet at {StaticHelpers.FormatTime(objResponseCFGpkt.dStartTime)}, Expected response: {MsgType.ACK} or MPP or ACK.");
                                     testobj.AddTest(testPRUres);
 
@@ -120,13 +120,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                     // value of 1 passes.
                                                     if ((int)iStaResVal == 1)
                                                     {
-                                                        testError_Status.UpdateTestResult(TestResult.Pass);
+                                                        testError_Status.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testError_Status, objResStaRe, $"{objResStaRe.msgType} response for Get[Error Status] at {StaticHelpers.FormatTime(objResStaRe.dStartTime)}.");
 
                                                     }
                                                     else
                                                     {
-                                                        testError_Status.UpdateTestResult(TestResult.Fail);
+                                                        testError_Status.UpdateTestResult(TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testError_Status, objResStaRe, $"{objResStaRe.msgType} response for Get[Error Status] at {StaticHelpers.FormatTime(objResStaRe.dStartTime)}.");
 
                                                     }
@@ -155,11 +155,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                             // reason is not accepted.
                                             QIMsg objEPT = ObjComm.obj_MPPhelper.GetExpectedQIMessage(objFailDetPhase.qIMsgs, MsgType.EPT, MsgDecodedEnum.EPTrstReason, (float)EPTReason.EndPowerTransferReceived);
                                             // A missing EPT/rst is reported as Error, never Fail.
-                                            testPrTxConfirmsPRURemoval.UpdateTestResult(objEPT != null ? TestResult.Pass : TestResult.Error);
+                                            testPrTxConfirmsPRURemoval.UpdateTestResult(objEPT != null ? TestResult.PASS : TestResult.Error);
                                             // When no EPT is found, the result is mapped to the
                                             // last message of the phase, which needs the phase to
                                             // hold at least one message.
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testPrTxConfirmsPRURemoval, objEPT ?? objFailDetPhase.qIMsgs.Last(), testPrTxConfirmsPRURemoval.TestResult == TestResult.Pass ? "" : "EPT/rst was not found");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testPrTxConfirmsPRURemoval, objEPT ?? objFailDetPhase.qIMsgs.Last(), testPrTxConfirmsPRURemoval.TestResult == TestResult.PASS ? "" : "EPT/rst was not found");
 
                                             testobj.AddTest(testPrTxConfirmsPRURemoval);
                                             // Tterminate is measured and reported only when an

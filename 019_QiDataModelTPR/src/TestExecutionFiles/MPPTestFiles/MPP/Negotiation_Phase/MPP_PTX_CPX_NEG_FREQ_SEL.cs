@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify the setup and rerun.");
             }
             return retValue;
@@ -124,12 +124,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                 // Both bounds are exclusive: 127.5 and 128.5 themselves fail.
                                 if ((Freq > 127.5) && (Freq < 128.5))
                                 {
-                                    test4.UpdateTestResult(TestResult.Pass);
+                                    test4.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test4, Operatingfreq, string.Format("Measured operating frequency is {0}kHz at {1}, limit[127.5 - 128.5]kHz", Freq, StaticHelpers.FormatTime(Operatingfreq.dStartTime)));
                                 }
                                 else
                                 {
-                                    test4.UpdateTestResult(TestResult.Fail);
+                                    test4.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test4, Operatingfreq, string.Format("Measured operating frequency is {0}kHz at {1}, limit[127.5 - 128.5]kHz", Freq, StaticHelpers.FormatTime(Operatingfreq.dStartTime)));
                                     test4.UpdateTestDesc("Operating frequency was not in expected range");
                                 }
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                             {
                                                 if (SRQ_ACK.msgType == MsgType.ACK_PACKET)
                                                 {
-                                                    test10.UpdateTestResult(TestResult.Pass);
+                                                    test10.UpdateTestResult(TestResult.PASS);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test10, SRQ_ACK,string.Format("PTx sent {0} response at {1}.", SRQ_ACK.msgType, StaticHelpers.FormatTime(SRQ_ACK.dStartTime, Units.MilliSecond)));
                                                     testobj.AddTest(test10, true);
 
@@ -168,15 +168,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                         if (EN_Ack != null)
                                                         {
                                                             if (EN_Ack.msgType == MsgType.ACK_PACKET)
-                                                                test12.UpdateTestResult(TestResult.Pass);
+                                                                test12.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                test12.UpdateTestResult(TestResult.Not_Executed);
+                                                                test12.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test12, EN_Ack,string.Format("PTx sent {0} response for SRQ/en packet.", EN_Ack.msgType));
                                                             testobj.AddTest(test12, true);
                                                         }
                                                         else
                                                         {
-                                                            test12.UpdateTestResult(TestResult.Not_Executed);
+                                                            test12.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                             test12.UpdateTestDesc("PTx did not respond to ACK for SRQ/en packet. Verify setup and rerun.");
                                                             testobj.AddTest(test12, true);
                                                         }
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                             if (EPT_Rep != null)
                                                             {
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test13, EPT_Rep, string.Format("Tester sent {0} packet at {1}.",EPT_Rep.msgType ,StaticHelpers.FormatTime(EPT_Rep.dStartTime, Units.MilliSecond)));
-                                                                test13.UpdateTestResult(TestResult.Pass);
+                                                                test13.UpdateTestResult(TestResult.PASS);
                                                                 testobj.AddTest(test13, true);
 
                                                                 // The FOP2 reading is the first frequency after the
@@ -206,12 +206,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                     // 360.5 and also different from the 128 kHz reading.
                                                                     // Unlike Fop1, this value is not rounded before the
                                                                     // comparison.
-                                                                    test14.UpdateTestResult((((Msg_FOP.F_operatingFreq_kHz > 359.4) && (Msg_FOP.F_operatingFreq_kHz < 360.5)) && (Freq != Msg_FOP.F_operatingFreq_kHz)) ? TestResult.Pass : TestResult.Fail);
+                                                                    test14.UpdateTestResult((((Msg_FOP.F_operatingFreq_kHz > 359.4) && (Msg_FOP.F_operatingFreq_kHz < 360.5)) && (Freq != Msg_FOP.F_operatingFreq_kHz)) ? TestResult.PASS : TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test14, Msg_FOP, "Measured operating frequency is " + Msg_FOP.F_operatingFreq_kHz.ToString("###.##") + "kHz at " + StaticHelpers.FormatTime(Msg_FOP.dStartTime) + ", limit[359.4 - 360.5]kHz");
                                                                 }
                                                                 else
                                                                 {
-                                                                    test14.UpdateTestResult(TestResult.Not_Executed);
+                                                                    test14.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                                     test14.UpdateTestDesc("FOP2 frequency data was not found. Verify setup and rerun.");
                                                                 }
                                                                 // test14 is added on both branches; test12 is added
@@ -221,14 +221,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                             }
                                                             else
                                                             {
-                                                                test13.UpdateTestResult(TestResult.Fail);
+                                                                test13.UpdateTestResult(TestResult.FAIL);
                                                                 test13.UpdateTestDesc("EPT/rep packet was not found.");
                                                                 testobj.AddTest(test13, true);
                                                             }
                                                         }
                                                         else
                                                         {
-                                                             test13.UpdateTestResult(TestResult.Not_Executed);
+                                                             test13.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                              test13.UpdateTestDesc("Power transfer phase was not found. Verify setup and rerun.");
                                                              testobj.AddTest(test13, true);
                                                         }
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                     }
                                                     else
                                                     {
-                                                        test12.UpdateTestResult(TestResult.Not_Executed);
+                                                        test12.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                         test12.UpdateTestDesc("SRQ/en packet was not found. Verify setup and rerun.");
                                                         testobj.AddTest(test12, true);
                                                     }
@@ -244,63 +244,63 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                 }
                                                 else
                                                 {
-                                                    test10.UpdateTestResult(TestResult.Not_Executed);
+                                                    test10.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                     test10.UpdateTestDesc("PTx did not respond to ACK for SRQ/freqsel packet. Verify setup and rerun.");
                                                     testobj.AddTest(test10, true);
                                                 }
                                             }
                                             else
                                             {
-                                                test10.UpdateTestResult(TestResult.Not_Executed);
+                                                test10.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                 test10.UpdateTestDesc("PTX did not respond to for SRQ/freqsel packet. Verify setup and rerun.");
                                                 testobj.AddTest(test10, true);
                                             }
                                         }
                                         else
                                         {
-                                            test10.UpdateTestResult(TestResult.Fail);
+                                            test10.UpdateTestResult(TestResult.FAIL);
                                             test10.UpdateTestDesc("Preferred frequency was not set to 360kHz in SRQ/freqsel packet. Verify setup and rerun.");
                                             testobj.AddTest(test10, true);
                                         }
                                     }
                                     else
                                     {
-                                        test10.UpdateTestResult(TestResult.Not_Executed);
+                                        test10.UpdateTestResult(TestResult.NOT_EXECUTED);
                                         test10.UpdateTestDesc("SRQ/freqsel packet is not found. Verify setup and rerun.");
                                         testobj.AddTest(test10, true);
                                     }
                                 }
                                 else
                                 {
-                                    test10.UpdateTestResult(TestResult.Not_Executed);
+                                    test10.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     test10.UpdateTestDesc("Negotiation phase was not found. Verify the setup & rerun.");
                                     testobj.AddTest(test10, true);
                                 }
                             }
                             else
                             {
-                                test4.UpdateTestResult(TestResult.Fail);
+                                test4.UpdateTestResult(TestResult.FAIL);
                                 test4.UpdateTestDesc("FOP frequency data was not found.");
                                 testobj.AddTest(test4, true);
                             }
                         }
                         else
                         {
-                            test3.UpdateTestResult(TestResult.Not_Executed);
+                            test3.UpdateTestResult(TestResult.NOT_EXECUTED);
                             test3.UpdateTestDesc("XID packet was not found in identification and configuration phase. Verify setup and rerun.");
                             testobj.AddTest(test3, true);
                         }
                     }
                     else
                     {
-                        test2.UpdateTestResult(TestResult.Not_Executed);
+                        test2.UpdateTestResult(TestResult.NOT_EXECUTED);
                         test2.UpdateTestDesc("Identification and configuration phase was not found. Verify setup and rerun.");
                         testobj.AddTest(test2, true);
                     }
                 }
                 else
                 {
-                    test2.UpdateTestResult(TestResult.Not_Executed);
+                    test2.UpdateTestResult(TestResult.NOT_EXECUTED);
                     test2.UpdateTestDesc("Identification and configuration phase was not found. Verify setup and rerun.");
                     testobj.AddTest(test2, true);
                 }

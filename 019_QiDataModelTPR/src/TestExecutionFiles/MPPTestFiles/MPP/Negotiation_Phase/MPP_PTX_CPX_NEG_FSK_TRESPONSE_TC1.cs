@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotRun);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.");
             }
             return retvalue;
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                         ObjComm.obj_MPPhelper.Verify_tResponse(phase_360kHz_NEG.qIMsgs, resultTest2, qIMsg_GetExtXIDMsg, MsgDecodedEnum.qIConfiguration, false, testCase.m_MeasurementObj);
                     else
                     {
-                        resultTest2.UpdateTestResult(TestResult.NotRun);
+                        resultTest2.UpdateTestResult(TestResult.NOT_RUN);
                         resultTest2.UpdateTestDesc("GET request PTx extended identification packet was not found. Verify setup and rerun.");
                     }
                     testobj.AddTest(resultTest2);
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                             // checked at all.
                             if (qIMsg_Response_SRQ_FreqSel.msgType == MsgType.qIResponseCode_AB07)
                             {
-                                resultTest3.UpdateTestResult(TestResult.Passed);
+                                resultTest3.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultTest3, qIMsg_Response_SRQ_FreqSel);
                                 testobj.AddTest(resultTest3);
 
@@ -120,17 +120,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                         // Failed, but it is still mapped to the message so it can
                                         // be traced.
                                         if (qIMsg_Response_SRQ_EN.msgType == MsgType.qIResponseCode_AB07)
-                                            resultTest4.UpdateTestResult(TestResult.Passed);
+                                            resultTest4.UpdateTestResult(TestResult.PASS);
                                         else
                                         {
-                                            resultTest4.UpdateTestResult(TestResult.NotRun);
+                                            resultTest4.UpdateTestResult(TestResult.NOT_RUN);
                                             resultTest4.UpdateTestDesc("SRQ/en response ACK was not found. Verify setup and rerun.");
                                         }
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultTest4, qIMsg_Response_SRQ_EN);
                                     }
                                     else
                                     {
-                                        resultTest4.UpdateTestResult(TestResult.NotRun);
+                                        resultTest4.UpdateTestResult(TestResult.NOT_RUN);
                                         // This text names freqsel, but the branch is reached when
                                         // the SRQ/en response is missing.
                                         resultTest4.UpdateTestDesc("SRQ/freqsel response was not found. Verify setup and rerun.");
@@ -138,28 +138,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                 }
                                 else
                                 {
-                                    resultTest4.UpdateTestResult(TestResult.NotRun);
+                                    resultTest4.UpdateTestResult(TestResult.NOT_RUN);
                                     resultTest4.UpdateTestDesc("SRQ/en packet was not found. Verify setup and rerun.");
                                 }
                                 testobj.AddTest(resultTest4);
                             }
                             else
                             {
-                                resultTest3.UpdateTestResult(TestResult.NotRun);
+                                resultTest3.UpdateTestResult(TestResult.NOT_RUN);
                                 resultTest3.UpdateTestDesc("SRQ/freqsel response ACK not found. Verify setup and rerun.");
                                 testobj.AddTest(resultTest3);
                             }
                         }
                         else
                         {
-                            resultTest3.UpdateTestResult(TestResult.NotRun);
+                            resultTest3.UpdateTestResult(TestResult.NOT_RUN);
                             resultTest3.UpdateTestDesc("SRQ/freqsel response was not found. Verify setup and rerun.");
                             testobj.AddTest(resultTest3);
                         }
                     }
                     else
                     {
-                        resultTest3.UpdateTestResult(TestResult.NotRun);
+                        resultTest3.UpdateTestResult(TestResult.NOT_RUN);
                         resultTest3.UpdateTestDesc("SRQ/freqsel packet was not found. Verify setup and rerun.");
                         testobj.AddTest(resultTest3);
                     }
@@ -176,26 +176,26 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                             QIPhaseControl qIMsgPhase_FOP2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Selection, phase_128kHz_PT.index, 0, MsgType.qIPowerReception_FF3F);
                             if (qIMsgPhase_FOP2 != null)
                             {
-                                resultTest5.UpdateTestResult(TestResult.Passed);
+                                resultTest5.UpdateTestResult(TestResult.PASS);
                                 // First() assumes the selection phase is not empty. An empty phase
                                 // throws, and the exception is caught and logged.
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultTest5, qIMsgPhase_FOP2.qIMsgs.First(), "After EPT/rep PTx re-pinged to 360kHz");
                             }
                             else
                             {
-                                resultTest5.UpdateTestResult(TestResult.NotRun);
+                                resultTest5.UpdateTestResult(TestResult.NOT_RUN);
                                 resultTest5.UpdateTestDesc("After EPT/rep PTx reping to 360kHz was not found. Verify setup and rerun.");
                             }
                         }
                         else
                         {
-                            resultTest5.UpdateTestResult(TestResult.NotRun);
+                            resultTest5.UpdateTestResult(TestResult.NOT_RUN);
                             resultTest5.UpdateTestDesc("EPT/rep packet was not found. Verify setup and rerun.");
                         }
                     }
                     else
                     {
-                        resultTest5.UpdateTestResult(TestResult.NotRun);
+                        resultTest5.UpdateTestResult(TestResult.NOT_RUN);
                         resultTest5.UpdateTestDesc("Power transfer phase at 128kHz operating frequency was not found. Verify setup and rerun");
                     }
                     // resultTest5 is always added once the negotiation phase exists, with Passed
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 }
                 else
                 {
-                    resultTest1.UpdateTestResult(TestResult.NotRun);
+                    resultTest1.UpdateTestResult(TestResult.NOT_RUN);
                     resultTest1.UpdateTestDesc("PTx failed to enter negotiation phase. Verify setup and rerun.");
                     testobj.AddTest(resultTest1);
                 }

@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotRun);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.");
             }
             return retvalue;
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                     ObjComm.obj_MPPhelper.Verify_tResponse(qIPhase_GET_XID.qIMsgs, resultTest4, qIMsg_GetPLAPMsg, MsgDecodedEnum.qIConfiguration, false, testCase.m_MeasurementObj);
                                 else
                                 {
-                                    resultTest4.UpdateTestResult(TestResult.NotRun);
+                                    resultTest4.UpdateTestResult(TestResult.NOT_RUN);
                                     resultTest4.UpdateTestDesc("GET request PTx power loss accounting parameter packet was not found. Verify setup and rerun.");
                                 }
                                 testobj.AddTest(resultTest4);
@@ -115,28 +115,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                     ObjComm.obj_MPPhelper.Verify_tResponse(qIPhase_GET_XID.qIMsgs, resultTest5, qIMsg_GetPLAPMsg1, MsgDecodedEnum.qIConfiguration, false, testCase.m_MeasurementObj);
                                 else
                                 {
-                                    resultTest5.UpdateTestResult(TestResult.NotRun);
+                                    resultTest5.UpdateTestResult(TestResult.NOT_RUN);
                                     resultTest5.UpdateTestDesc("GET[PTx Estimated K] packet was not found, Verify setup and rerun");
                                 }
                                 testobj.AddTest(resultTest5);
                             }
                             else
                             {
-                                resultTest3.UpdateTestResult(TestResult.NotRun);
+                                resultTest3.UpdateTestResult(TestResult.NOT_RUN);
                                 resultTest3.UpdateTestDesc("GET request PTx extended capabilities packet was not found. Verify setup and rerun.");
                                 testobj.AddTest(resultTest3);
                             }
                         }
                         else
                         {
-                            resultTest2.UpdateTestResult(TestResult.NotRun);
+                            resultTest2.UpdateTestResult(TestResult.NOT_RUN);
                             resultTest2.UpdateTestDesc("GET request PTx extended identification packet was not found. Verify setup and rerun.");
                             testobj.AddTest(resultTest2);
                         }
                     }
                     else
                     {
-                        resultTest1.UpdateTestResult(TestResult.NotRun);
+                        resultTest1.UpdateTestResult(TestResult.NOT_RUN);
                         resultTest1.UpdateTestDesc("PTx did not enter negotiation phase at 360kHz operating frequency. Verify setup and rerun.");
                         testobj.AddTest(resultTest1);
                     }
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     // Both missing-phase branches report through resultTest1, so the description
                     // tells the two causes apart.
                     resultTest1.UpdateTestDesc("Power transfer phase was not found at 128kHz operating frequency. Verify setup and rerun.");
-                    resultTest1.UpdateTestResult(TestResult.NotRun);
+                    resultTest1.UpdateTestResult(TestResult.NOT_RUN);
                     testobj.AddTest(resultTest1);
                 }
 

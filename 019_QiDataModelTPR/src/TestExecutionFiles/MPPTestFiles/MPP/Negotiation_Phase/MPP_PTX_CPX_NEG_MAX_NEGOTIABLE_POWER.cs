@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             {
                 // An empty helper list means execution was skipped or capture failed, so the case
                 // is reported NotExecuted rather than Fail.
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return validationStatus;
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                 // despite the header description.
                                 if (esdfvalue == ne_negotiableLoadPower.DecodedVal && esdfvalue == ne_potentialLoadPower.DecodedVal)
                                 {
-                                    itest1.UpdateTestResult(TestResult.Pass);
+                                    itest1.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, expectedResponseMessage, string.Format(
                                         "SDF reported maximum power value {0}W matching with Negotiable Load Power {1}W and Potential Power {2}W in PTX Xcap packet at {3} .", esdfvalue, ne_negotiableLoadPower.DecodedVal, ne_potentialLoadPower.DecodedVal, StaticHelpers.FormatTime(expectedResponseMessage.dStartTime)));
                                     testobj.AddTest(itest1);
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                             // PTx itself advertised, not with the declared value.
                                             if (me_loadPower.DecodedVal == ne_negotiableLoadPower.DecodedVal)
                                             {
-                                                itest2.UpdateTestResult(TestResult.Pass);
+                                                itest2.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, expectedMsg, string.Format("SRQ/egpl packet with power level {0}W was requested at {1}.", me_loadPower.DecodedVal, StaticHelpers.FormatTime(expectedMsg.dStartTime)));
                                                 testobj.AddTest(itest2);
 
@@ -178,12 +178,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                 {
                                                     // Only this response type counts as a pass; any
                                                     // other reply is a Fail.
-                                                    itest3.UpdateTestResult(responseMsg.msgType == MsgType.XERR_ABORT ? TestResult.Pass : TestResult.Fail);
+                                                    itest3.UpdateTestResult(responseMsg.msgType == MsgType.XERR_ABORT ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, responseMsg, string.Format("PTx sent {0} response for {1} packet at {2}.", responseMsg.msgType, expectedMsg.MsgDesc, StaticHelpers.FormatTime(responseMsg.dStartTime)));
                                                 }
                                                 else
                                                 {
-                                                    itest3.UpdateTestResult(TestResult.NotExecuted);
+                                                    itest3.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                     itest3.UpdateTestDesc("PTx did not send response for SRQ/egpl packet. Verify setup and rerun.");
                                                 }
                                                 // itest3 is added on both the response and
@@ -193,28 +193,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                             }
                                             else
                                             {
-                                                itest2.UpdateTestResult(TestResult.Fail);
+                                                itest2.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, expectedMsg, string.Format("Requested load power ({0}W) was not equals to negotiable load power {1}in the XCAP packet", me_loadPower.DecodedVal, ne_negotiableLoadPower.DecodedVal));
                                                 testobj.AddTest(itest2);
                                             }
                                         }
                                         else
                                         {
-                                            itest2.UpdateTestResult(TestResult.NotExecuted);
+                                            itest2.UpdateTestResult(TestResult.NOT_EXECUTED);
                                             itest2.UpdateTestDesc("SRQ/egpl packet with load power low value was not found. Verify setup and rerun.");
                                             testobj.AddTest(itest2);
                                         }
                                     }
                                     else
                                     {
-                                        itest2.UpdateTestResult(TestResult.NotExecuted);
+                                        itest2.UpdateTestResult(TestResult.NOT_EXECUTED);
                                         itest2.UpdateTestDesc("SRQ/egpl packet was not found in protocol sequence. Verify setup and rerun");
                                         testobj.AddTest(itest2);
                                     }
                                 }
                                 else
                                 {
-                                    itest1.UpdateTestResult(TestResult.Fail);
+                                    itest1.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, expectedResponseMessage, string.Format(
                                         "SDF reported maximum power value {0}W was not matching with Negotiable Load Power {1}W  or Potential Power {2}W in PTx XCAP packet at {3}.", esdfvalue, ne_negotiableLoadPower.DecodedVal, ne_potentialLoadPower.DecodedVal, StaticHelpers.FormatTime(expectedResponseMessage.dStartTime)));
                                     testobj.AddTest(itest1);
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                             }
                             else
                             {
-                                itest1.UpdateTestResult(TestResult.Fail);
+                                itest1.UpdateTestResult(TestResult.FAIL);
                                 // If both values are missing, the second description overwrites
                                 // the first, so only the potential-power message is shown.
                                 if (ne_negotiableLoadPower == null)
@@ -234,21 +234,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                         }
                         else
                         {
-                            itest1.UpdateTestResult(TestResult.NotExecuted);
+                            itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                             itest1.UpdateTestDesc("Expected response message for Get Request/XCAP was not found. Verify setup and Rerun.");
                             testobj.AddTest(itest1);
                         }
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.NotExecuted);
+                        itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                         itest1.UpdateTestDesc("GET request packet to get the PTx extended capabilities was not found. Verify setup and Rerun.");
                         testobj.AddTest(itest1);
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.NotExecuted);
+                    itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     itest1.UpdateTestDesc("Tester could not establish communication with PTx. Verify setup and Rerun.");
                     testobj.AddTest(itest1);
                 }
@@ -306,15 +306,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 // The branches are ordered from the earliest missing step to the latest, so only
                 // the first gap found is reported.
                 if (qIPhase_Neg == null)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NotExecuted, "Negotiation phase not found. Verify setup and rerun.");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NOT_EXECUTED, "Negotiation phase not found. Verify setup and rerun.");
                 else if (ask == null)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.NotExecuted, "ECAP packet not found. Verify setup and rerun.");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.NOT_EXECUTED, "ECAP packet not found. Verify setup and rerun.");
                 else if (expectedAsk == null)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NotExecuted, "SRQ/egpl packet not found in negotiation phase. Verify setup and rerun.");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NOT_EXECUTED, "SRQ/egpl packet not found in negotiation phase. Verify setup and rerun.");
                 else if (response == null)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Fail, "PTx did not send response for SRQ/egpl packet. Verify setup and rerun.", expectedAsk);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.FAIL, "PTx did not send response for SRQ/egpl packet. Verify setup and rerun.", expectedAsk);
                 else
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, response.msgType == MsgType.XERR_ABORT ? TestResult.Pass : TestResult.Fail,
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, response.msgType == MsgType.XERR_ABORT ? TestResult.PASS : TestResult.FAIL,
                         string.Format("PTx sent {0} response for {1} packet at {2}.", response.msgType, expectedAsk.MsgDesc, StaticHelpers.FormatTime(response.dStartTime)), response);
             }
             catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, System.Reflection.MethodBase.GetCurrentMethod().Name + " : " + ex.Message); }
@@ -334,11 +334,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 }
 
                 if (qIPhase_Neg == null)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NotExecuted, "Negotiation phase not found. Verify setup and rerun.");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NOT_EXECUTED, "Negotiation phase not found. Verify setup and rerun.");
                 else if (expectedAsk == null)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NotExecuted, "GET[PTx ECAP] packet not found in negotiation phase. Verify setup and rerun.");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NOT_EXECUTED, "GET[PTx ECAP] packet not found in negotiation phase. Verify setup and rerun.");
                 else if (response == null || response.msgType != MsgType.XDATA)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Fail, "PTx did not send response for GET[PTx ECAP] packet. Verify setup and rerun.", expectedAsk);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.FAIL, "PTx did not send response for GET[PTx ECAP] packet. Verify setup and rerun.", expectedAsk);
                 else
                 {
                     // ptxPotentialLoadPower is dereferenced without a null check; if the element
@@ -350,7 +350,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     var isEqual = ptxPotentialLoadPower.DecodedVal == maxLoadPower;
                     var equalVal = isEqual ? "equal" : "not equal";
 
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, isEqual ? TestResult.Pass : TestResult.Fail,
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, isEqual ? TestResult.PASS : TestResult.FAIL,
                         String.Format("PTx-DUT potential load power: {0}W is {1} to the value provided on the self-declaration form: {2}W", ptxPotentialLoadPower.DecodedVal, equalVal, maxLoadPower), response);
                 }
             }

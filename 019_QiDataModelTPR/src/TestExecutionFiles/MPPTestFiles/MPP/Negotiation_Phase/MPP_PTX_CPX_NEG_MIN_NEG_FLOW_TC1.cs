@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify the setup and rerun.");
             }
             return retValue;
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 {
                     // test2 is marked Pass here, but the identification check below may overwrite
                     // it. If no ID packet is found, the else branch resets it to Not_Executed.
-                    test2.UpdateTestResult(TestResult.Pass);
+                    test2.UpdateTestResult(TestResult.PASS);
                     test2.UpdateTestDesc("Tester entered identification and configuration phase.");
 
                     var msgCount = ObjComm.obj_MPPhelper.GetExpectedQIMessage(initialQIphase.qIMsgs, MsgType.ID_PACKET, MsgDecodedEnum.PRCTL_ID_MajorVersion, -1);
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                     var attribute = SRQ_Freqsel.iMsgElements.GetMsgElement(MsgDecodedEnum.PRCTL_SRQ_Attribute);
                                     if (attribute.ParamValue == 1)
                                     {
-                                        test4.UpdateTestResult(TestResult.Pass);
+                                        test4.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test4, SRQ_Freqsel, "Tester sent SRQ/freqsel set to 360kHz  at " + StaticHelpers.FormatTime(SRQ_Freqsel.dStartTime, Units.MilliSecond) + ".");
                                         testobj.AddTest(test4, true);
 
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                         {
                                             if (SRQ_ACK.msgType == MsgType.ACK_PACKET)
                                             {
-                                                test10.UpdateTestResult(TestResult.Pass);
+                                                test10.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test10, SRQ_ACK, string.Format("PTx sent {0} at {1}.", SRQ_ACK.msgType, StaticHelpers.FormatTime(SRQ_ACK.dStartTime, Units.MilliSecond)));
                                                 testobj.AddTest(test10, true);
 
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                 if (EPT_Rep != null)
                                                                 {
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test12, EPT_Rep, string.Format("Tester sent {0} packet at {1}.", EPT_Rep.msgType, StaticHelpers.FormatTime(EPT_Rep.dStartTime, Units.MilliSecond)));
-                                                                    test12.UpdateTestResult(TestResult.Pass);
+                                                                    test12.UpdateTestResult(TestResult.PASS);
                                                                     testobj.AddTest(test12, true);
 
                                                                     // Searching from the power-transfer index finds the
@@ -195,19 +195,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                                         }
                                                                                         else
                                                                                         {
-                                                                                            test15.UpdateTestResult(TestResult.Not_Executed);
+                                                                                            test15.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                                                             test15.UpdateTestDesc("Expected response was not found. Verify setup and rerun.");
                                                                                         }
                                                                                     }
                                                                                     else
                                                                                     {
-                                                                                        test15.UpdateTestResult(TestResult.Not_Executed);
+                                                                                        test15.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                                                         test15.UpdateTestDesc("Get request XID packet was not found. Verify setup and rerun.");
                                                                                     }
                                                                                 }
                                                                                 else
                                                                                 {
-                                                                                    test15.UpdateTestResult(TestResult.Not_Executed);
+                                                                                    test15.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                                                     test15.UpdateTestDesc("Negotiation phase at 360kHz operating frequency was not found. Verify setup and rerun.");
                                                                                 }
                                                                                 // test15 is added once, whichever branch set its
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                             }
                                                                             else
                                                                             {
-                                                                                test14.UpdateTestResult(TestResult.Not_Executed);
+                                                                                test14.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                                                 test14.UpdateTestDesc("XID packet was not found in negotiation phase at 360kHz operating frequency. Verify setup and rerun.");
                                                                                 testobj.AddTest(test14, true);
                                                                             }
@@ -225,28 +225,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                         }
                                                                         else
                                                                         {
-                                                                            test13.UpdateTestResult(TestResult.Not_Executed);
+                                                                            test13.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                                             test13.UpdateTestDesc("ID packet was not found in negotiation phase at 360kHz operating frequency. Verify setup and rerun.");
                                                                             testobj.AddTest(test13, true);
                                                                         }
                                                                     }
                                                                     else
                                                                     {
-                                                                        test13.UpdateTestResult(TestResult.Not_Executed);
+                                                                        test13.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                                         test13.UpdateTestDesc("Identification and configuration phase at 360kHz operating frequency was not found. Verify setup and rerun.");
                                                                         testobj.AddTest(test13, true);
                                                                     }
                                                                 }
                                                                 else
                                                                 {
-                                                                    test12.UpdateTestResult(TestResult.Not_Executed);
+                                                                    test12.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                                     test12.UpdateTestDesc("EPT/rep packet was not found. Verify setup and rerun.");
                                                                     testobj.AddTest(test12, true);
                                                                 }
                                                             }
                                                             else
                                                             {
-                                                                test12.UpdateTestResult(TestResult.Not_Executed);
+                                                                test12.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                                 test12.UpdateTestDesc("Power transfer phase was not found. Verify setup and rerun.");
                                                                 testobj.AddTest(test12, true);
                                                             }
@@ -254,21 +254,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                         }
                                                         else
                                                         {
-                                                            test12.UpdateTestResult(TestResult.Not_Executed);
+                                                            test12.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                             test12.UpdateTestDesc("PTx did not respond to ACK for SRQ/en packet. Verify setup and rerun.");
                                                             testobj.AddTest(test12, true);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        test12.UpdateTestResult(TestResult.Not_Executed);
+                                                        test12.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                         test12.UpdateTestDesc("PTx did not respond ACK for SRQ/EndNeg packet. Verify setup and rerun.");
                                                         testobj.AddTest(test12, true);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    test12.UpdateTestResult(TestResult.Not_Executed);
+                                                    test12.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                     test12.UpdateTestDesc("SRQ/en packet was not found. Verify setup and rerun.");
                                                     testobj.AddTest(test12, true);
                                                 }
@@ -276,56 +276,56 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                             }
                                             else
                                             {
-                                                test10.UpdateTestResult(TestResult.Not_Executed);
+                                                test10.UpdateTestResult(TestResult.NOT_EXECUTED);
                                                 test10.UpdateTestDesc("PTx did not respond ACK for SRQ/Freqsel packet. Verify setup and rerun.");
                                                 testobj.AddTest(test10, true);
                                             }
                                         }
                                         else
                                         {
-                                            test10.UpdateTestResult(TestResult.Not_Executed);
+                                            test10.UpdateTestResult(TestResult.NOT_EXECUTED);
                                             test10.UpdateTestDesc("PTx did not respond for SRQ/Freqsel packet. Verify setup and rerun.");
                                             testobj.AddTest(test10, true);
                                         }
                                     }
                                     else
                                     {
-                                        test4.UpdateTestResult(TestResult.Fail);
+                                        test4.UpdateTestResult(TestResult.FAIL);
                                         test4.UpdateTestDesc("Preferred frequency not set to 360kHz in SRQ/freqsel packet. Verify setup and rerun.");
                                         testobj.AddTest(test4, true);
                                     }
                                 }
                                 else
                                 {
-                                    test4.UpdateTestResult(TestResult.Not_Executed);
+                                    test4.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     test4.UpdateTestDesc("SRQ/freqsel packet was not found. Verify setup and rerun.");
                                     testobj.AddTest(test4, true);
                                 }
                             }
                             else
                             {
-                                test4.UpdateTestResult(TestResult.Not_Executed);
+                                test4.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 test4.UpdateTestDesc("Negotiation phase was not found. Verify the setup & rerun.");
                                 testobj.AddTest(test4, true);
                             }
                         }
                         else
                         {
-                            test3.UpdateTestResult(TestResult.Not_Executed);
+                            test3.UpdateTestResult(TestResult.NOT_EXECUTED);
                             test3.UpdateTestDesc("XID packet not found in identification and configuration phase. Verify setup and rerun.");
                             testobj.AddTest(test3, true);
                         }
                     }
                     else
                     {
-                        test2.UpdateTestResult(TestResult.Not_Executed);
+                        test2.UpdateTestResult(TestResult.NOT_EXECUTED);
                         test2.UpdateTestDesc("Identification and configuration phase was not found. Verify setup and rerun.");
                         testobj.AddTest(test2, true);
                     }
                 }
                 else
                 {
-                    test2.UpdateTestResult(TestResult.Not_Executed);
+                    test2.UpdateTestResult(TestResult.NOT_EXECUTED);
                     test2.UpdateTestDesc("Identification and configuration phase was not found. Verify setup and rerun.");
                     testobj.AddTest(test2, true);
                 }

@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 QIPhaseControl NegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.PTX_ID);
                 if (NegotiationPhase != null)
                 {
-                    subResult1.UpdateTestResult(TestResult.Passed);
+                    subResult1.UpdateTestResult(TestResult.PASS);
 
 
                     // The result is marked Passed as soon as the phase exists. The ID packet check
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                     // marking it Invalid, because the packet itself was present.
                                     if (msg2004.ParamValue == 1)
                                     {
-                                        subTest3.UpdateTestResult(TestResult.Passed);
+                                        subTest3.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest3, SRQ360, "Tester sent SRQ/freqsel set to 360khz  at " + StaticHelpers.FormatTime(SRQ360.dStartTime, Units.mSec));
                                         testobj.AddTest(subTest3);
                                         // The acknowledgement is looked up as the response to this
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                             // Invalid, not Failed.
                                             if(ackfromPTX.msgType == MsgType.ACK)
                                             {
-                                                subResult4.UpdateTestResult(TestResult.Passed);
+                                                subResult4.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subResult4, ackfromPTX, String.Format("PTx sent {0} at {1}", ackfromPTX.msgType, StaticHelpers.FormatTime(ackfromPTX.dStartTime, Units.mSec)));
                                                 testobj.AddTest(subResult4);
 
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                 if (Scpkt != null)
                                                                 {
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest5, Scpkt, string.Format("Tester sent {0} packet at {1}", Scpkt.msgType, StaticHelpers.FormatTime(Scpkt.dStartTime, Units.mSec)));
-                                                                    subTest5.UpdateTestResult(TestResult.Passed);
+                                                                    subTest5.UpdateTestResult(TestResult.PASS);
                                                                     testobj.AddTest(subTest5);
 
                                                                     // The search starts at the power transfer phase
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                                         {
                                                                                             if (Ackfecapfrompptx.msgType == MsgType.ACK)
                                                                                             {
-                                                                                                subTest8.UpdateTestResult(TestResult.Passed);
+                                                                                                subTest8.UpdateTestResult(TestResult.PASS);
                                                                                                 subTest8.UpdateTestDesc("PTx sent ACK for ECAP packet");
                                                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest8, Ackfecapfrompptx, String.Format("PTX sent {0} at {1} ", Ackfecapfrompptx.msgType, StaticHelpers.FormatTime(Ackfecapfrompptx.dStartTime, Units.mSec)));
 
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                                             }
                                                                                             else
                                                                                             {
-                                                                                                subTest8.UpdateTestResult(TestResult.Failed);
+                                                                                                subTest8.UpdateTestResult(TestResult.FAIL);
                                                                                                 subTest8.UpdateTestDesc("PTx sent Invalid response  for ECAP packet");
                                                                                             }
                                                                                         }
@@ -378,7 +378,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                     }
                                     else
                                     {
-                                        subTest3.UpdateTestResult(TestResult.Failed);
+                                        subTest3.UpdateTestResult(TestResult.FAIL);
                                         subTest3.UpdateTestDesc("Preferred frequency not set to 360khz in SRQ/freqsel packet");
                                         testobj.AddTest(subTest3);
                                     }

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 QIPhaseControl qINegID_Config_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Idenfication_Config, 0, 0, MsgType.XID);
                 if (qINegID_Config_Phase != null)
                 {
-                    tstTesterIDPkt1.UpdateTestResult(TestResult.Pass);
+                    tstTesterIDPkt1.UpdateTestResult(TestResult.PASS);
                     tstTesterIDPkt1.UpdateTestDesc("Tester entered identification and configuration phase.");
 
                     //check for identification packet
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                     // the wrong frequency.
                                     if (reqFrequency.ParamValue == 1)
                                     {
-                                        tstTesterCapSel.UpdateTestResult(TestResult.Pass);
+                                        tstTesterCapSel.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tstTesterCapSel, QINegoMsg, "Tester sent SRQ/freqsel set to 360kHz at " + QINegoMsg.dStartTime.FormatTime() + ".");
                                         testobj.AddTest(tstTesterCapSel);
 
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                             // nothing later in the chain is checked.
                                             if (QISRQACK.msgType == MsgType.ReqAck)
                                             {
-                                                tstTesterSREn.UpdateTestResult(TestResult.Pass);
+                                                tstTesterSREn.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tstTesterSREn, QISRQACK, string.Format("PTx sent {0} at {1}.", QISRQACK.msgType, QISRQACK.dStartTime.FormatTime()));
                                                 testobj.AddTest(tstTesterSREn);
 
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                 if (EPT_Rep != null)
                                                                 {
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tstEPTre, EPT_Rep, string.Format("Tester sent {0} packet at {1}.", EPT_Rep.msgType, EPT_Rep.dStartTime.FormatTime()));
-                                                                    tstEPTre.UpdateTestResult(TestResult.Pass);
+                                                                    tstEPTre.UpdateTestResult(TestResult.PASS);
                                                                     testobj.AddTest(tstEPTre);
 
                                                                     // The lookup only considers firmware assertion
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                             // Pass. Whenever the 360 kHz ID packet is present,
                                                                             // this step is recorded as Pass.
                                                                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(tstTesterIDPkt2, QIXID_360);
-                                                                            tstTesterIDPkt2.UpdateTestResult(TestResult.Pass);
+                                                                            tstTesterIDPkt2.UpdateTestResult(TestResult.PASS);
                                                                             testobj.AddTest(tstTesterIDPkt2);
 
                                                                             QIMsg QIExtXID_360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(nego_Phase2.qIMsgs, MsgType.ExtendedXID, MsgDecodedEnum.xidSelector);
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                 }
                                                                 else
                                                                 {
-                                                                    tstTesterIDPkt2.UpdateTestResult(TestResult.Fail);
+                                                                    tstTesterIDPkt2.UpdateTestResult(TestResult.FAIL);
                                                                     tstTesterIDPkt2.UpdateTestDesc("EPT/rep packet was not found.");
                                                                     testobj.AddTest(tstTesterIDPkt2);
                                                                 }
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                     }
                                     else
                                     {
-                                        tstTesterCapSel.UpdateTestResult(TestResult.Fail);
+                                        tstTesterCapSel.UpdateTestResult(TestResult.FAIL);
                                         tstTesterCapSel.UpdateTestDesc("Preferred frequency was not set to 360kHz in SRQ/freqsel packet. Verify setup and rerun.");
                                         testobj.AddTest(tstTesterCapSel);
                                     }

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify the setup and rerun.");
             }
             return validationStatus;
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.NotExecuted);
+                        itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                         itest1.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.");
                     }
                     // itest1 and itest2 are always added once the selection phase exists, so a
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itest2, xIdentificationmessage, 254, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.NotExecuted);
+                        itest2.UpdateTestResult(TestResult.NOT_EXECUTED);
                         itest2.UpdateTestDesc("XID packet was not found, Verify setup and rerun");
                     }
                     testobj.AddTest(itest2);
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, phase0.index);
                     if (qIPhase_Neg != null)
                     {
-                        itest3.UpdateTestResult(TestResult.Pass);
+                        itest3.UpdateTestResult(TestResult.PASS);
                         // Maps to the first message of the phase; this assumes the phase always
                         // holds at least one message, since First() throws when it is empty.
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, qIPhase_Neg.qIMsgs.First(), string.Format("PTx entered {0}.", qIPhase_Neg.PhaseType));
@@ -157,14 +157,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     }
                     else
                     {
-                        itest3.UpdateTestResult(TestResult.NotExecuted);
+                        itest3.UpdateTestResult(TestResult.NOT_EXECUTED);
                         itest3.UpdateTestDesc("PTx did not enter negotiation phase. Verify setup and rerun.");
                         testobj.AddTest(itest3);
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.NotExecuted);
+                    itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     itest1.UpdateTestDesc("Tester could not establish communication with PTx. Verify setup and rerun.");
                     testobj.AddTest(itest1);
                 }
@@ -196,24 +196,24 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                     if (tempPowerPhase1 != null)
                     {
-                        itest8.UpdateTestResult(TestResult.Pass);
+                        itest8.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest8, tempPowerPhase1.qIMsgs.First(), string.Format("After EPT / rep PTx reping to 360kHz"));
                     }
                     else
                     {
-                        itest8.UpdateTestResult(TestResult.NotExecuted);
+                        itest8.UpdateTestResult(TestResult.NOT_EXECUTED);
                         itest8.UpdateTestDesc("Reping to 360kHz operating frequency was not found after EPT/rep PTx. Verify setup and rerun.");
                     }
                 }
                 else
                 {
-                    itest8.UpdateTestResult(TestResult.NotExecuted);
+                    itest8.UpdateTestResult(TestResult.NOT_EXECUTED);
                     itest8.UpdateTestDesc("EPT/rep packet was not found. Verify setup and rerun.");
                 }
             }
             else
             {
-                itest8.UpdateTestResult(TestResult.NotExecuted);
+                itest8.UpdateTestResult(TestResult.NOT_EXECUTED);
                 itest8.UpdateTestDesc("Power phase at 128kHz operating frequency was not found. Verify setup and rerun.");
             }
             testobj.AddTest(itest8, true);

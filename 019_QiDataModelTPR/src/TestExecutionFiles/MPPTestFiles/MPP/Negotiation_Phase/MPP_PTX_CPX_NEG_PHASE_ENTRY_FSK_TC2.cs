@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestAborted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.");
             }
             
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                         }
                         else
                         {
-                            TestResult1.UpdateTestResult(TestResult.TestAborted);
+                            TestResult1.UpdateTestResult(TestResult.Aborted);
                             TestResult1.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.");
                         }
                         testobj.AddTest(TestResult1);
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                         }
                         else
                         {
-                            TestResult2.UpdateTestResult(TestResult.TestAborted);
+                            TestResult2.UpdateTestResult(TestResult.Aborted);
                             TestResult2.UpdateTestDesc("XID packet was not sent. Verify setup and rerun.");
                         }
                         testobj.AddTest(TestResult2);
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                         if (qIPhase_Neg != null)
                         {
-                            TestResult3.UpdateTestResult(TestResult.Pass);
+                            TestResult3.UpdateTestResult(TestResult.PASS);
                             // First() is safe only if a found phase always holds at least one
                             // message. An empty phase would throw, and the catch would swallow the
                             // error, leaving TestResult3 unadded.
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                         }
                         else
                         {
-                            TestResult3.UpdateTestResult(TestResult.TestAborted);
+                            TestResult3.UpdateTestResult(TestResult.Aborted);
                             TestResult3.UpdateTestDesc("PTx did not enter negotiation phase at 360kHz operating frequency. Verify setup and rerun.");
 
                             testobj.AddTest(TestResult3);
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     }
                     else
                     {
-                        TestResult2.UpdateTestResult(TestResult.TestAborted);
+                        TestResult2.UpdateTestResult(TestResult.Aborted);
                         TestResult2.UpdateTestDesc("Identification phase was not found at 360kHz operating frequency. Verify setup and rerun.");
 
                         testobj.AddTest(TestResult2);
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 }
                 else
                 {
-                    TestResult1.UpdateTestResult(TestResult.TestAborted);
+                    TestResult1.UpdateTestResult(TestResult.Aborted);
                     TestResult1.UpdateTestDesc("Power transfer phase was not found at 360kHz operating frequency. Verify setup and rerun.");
 
                     testobj.AddTest(TestResult1);

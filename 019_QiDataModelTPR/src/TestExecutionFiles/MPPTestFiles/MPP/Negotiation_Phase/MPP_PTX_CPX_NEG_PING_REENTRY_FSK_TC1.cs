@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestAborted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.");
             }
             
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     }
                     else
                     {
-                        TestResult1.UpdateTestResult(TestResult.TestAborted);
+                        TestResult1.UpdateTestResult(TestResult.Aborted);
                         TestResult1.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.");
                     }
                     testobj.AddTest(TestResult1);
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     }
                     else
                     {
-                        TestResult2.UpdateTestResult(TestResult.TestAborted);
+                        TestResult2.UpdateTestResult(TestResult.Aborted);
                         TestResult2.UpdateTestDesc("XID packet was not sent. Verify setup and rerun.");
                     }
                     testobj.AddTest(TestResult2);
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                             // A response of any other type is treated as no response at all.
                             if (qITestData4_response != null && qITestData4_response.msgType == MsgType.GET_UUID)
                             {
-                                TestResult3.UpdateTestResult(TestResult.Pass);
+                                TestResult3.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult3, qITestData4_response, "Tester sent " + qITestData4_response.msgType + " at " + qITestData4_response.dStartTime.FormatTime(Units.msec));
 
                                 testobj.AddTest(TestResult3);
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                                 if (qIPhase_Start != null)
                                 {
-                                    TestResult4.UpdateTestResult(TestResult.Pass);
+                                    TestResult4.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult4, qIPhase_Start.qIMsgs.First(), "PTx entered ping phase at " + qIPhase_Start.qIMsgs.First().dStartTime.FormatTime(Units.msec) + ".");
 
                                     testobj.AddTest(TestResult4);
@@ -176,32 +176,32 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                     // value counts as a fail.
                                                     if (FOP_Sininusoidal_sw1.F_switchingCycle == 0)
                                                     {
-                                                        TestResult5.UpdateTestResult(TestResult.Pass);
+                                                        TestResult5.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult5, qITestData5_MPP_ACK, "Measured one bit length in the MPP-ACK response is in " + "512" + " range.");
                                                     }
                                                     else
                                                     {
-                                                        TestResult5.UpdateTestResult(TestResult.Fail);
+                                                        TestResult5.UpdateTestResult(TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult5, qITestData5_MPP_ACK, "Measured one bit length in the MPP-ACK response is not in " + "512" + " range.");
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    TestResult5.UpdateTestResult(TestResult.TestAborted);
+                                                    TestResult5.UpdateTestResult(TestResult.Aborted);
                                                     TestResult5.UpdateTestDesc("Frequency data packet was not found in 128kHz sequence");
                                                 }
                                                 testobj.AddTest(TestResult5);
                                             }
                                             else
                                             {
-                                                TestResult5.UpdateTestResult(TestResult.TestAborted);
+                                                TestResult5.UpdateTestResult(TestResult.Aborted);
                                                 TestResult5.UpdateTestDesc("MPP-ACK response was not found. Verify setup and rerun.");
                                                 testobj.AddTest(TestResult5);
                                             }
                                         }
                                         else
                                         {
-                                            TestResult5.UpdateTestResult(TestResult.TestAborted);
+                                            TestResult5.UpdateTestResult(TestResult.Aborted);
                                             TestResult5.UpdateTestDesc("MPP ACK FSK response was not found. Verify setup and rerun.");
                                             testobj.AddTest(TestResult5);
                                         }
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                 {
                                                     if (qITestData6_F.msgType == MsgType.ACK)
                                                     {
-                                                        TestResult6.UpdateTestResult(TestResult.Pass);
+                                                        TestResult6.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult6, qITestData6_F);
 
                                                         testobj.AddTest(TestResult6);
@@ -238,10 +238,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                             if (qITestData6_En != null)
                                                             {
                                                                 if (qITestData6_En.msgType == MsgType.ACK)
-                                                                    TestResult7.UpdateTestResult(TestResult.Pass);
+                                                                    TestResult7.UpdateTestResult(TestResult.PASS);
                                                                 else
                                                                 {
-                                                                    TestResult7.UpdateTestResult(TestResult.TestAborted);
+                                                                    TestResult7.UpdateTestResult(TestResult.Aborted);
                                                                     TestResult7.UpdateTestDesc("SRQ/en response ACK not found. Verify setup and rerun.");
                                                                 }
                                                                 // The response is never null at this point, so the
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                             }
                                                             else
                                                             {
-                                                                TestResult7.UpdateTestResult(TestResult.TestAborted);
+                                                                TestResult7.UpdateTestResult(TestResult.Aborted);
                                                                 // This message refers to freqsel even though this
                                                                 // branch follows a missing response to SRQ/en.
                                                                 TestResult7.UpdateTestDesc("SRQ/freqsel response was not found. Verify setup and rerun.");
@@ -259,35 +259,35 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                         }
                                                         else
                                                         {
-                                                            TestResult7.UpdateTestResult(TestResult.TestAborted);
+                                                            TestResult7.UpdateTestResult(TestResult.Aborted);
                                                             TestResult7.UpdateTestDesc("SRQ/en packet was not found. Verify setup and rerun.");
                                                         }
                                                         testobj.AddTest(TestResult7);
                                                     }
                                                     else
                                                     {
-                                                        TestResult6.UpdateTestResult(TestResult.TestAborted);
+                                                        TestResult6.UpdateTestResult(TestResult.Aborted);
                                                         TestResult6.UpdateTestDesc("ACK response to SRQ/freqsel was not found");
                                                         testobj.AddTest(TestResult6);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    TestResult6.UpdateTestResult(TestResult.TestAborted);
+                                                    TestResult6.UpdateTestResult(TestResult.Aborted);
                                                     TestResult6.UpdateTestDesc("SRQ/freqsel response was not found. Verify setup and rerun.");
                                                     testobj.AddTest(TestResult6);
                                                 }
                                             }
                                             else
                                             {
-                                                TestResult6.UpdateTestResult(TestResult.TestAborted);
+                                                TestResult6.UpdateTestResult(TestResult.Aborted);
                                                 TestResult6.UpdateTestDesc("SRQ/freqsel packet was not found. Verify setup and rerun.");
                                                 testobj.AddTest(TestResult6);
                                             }
                                         }
                                         else
                                         {
-                                            TestResult6.UpdateTestResult(TestResult.TestAborted);
+                                            TestResult6.UpdateTestResult(TestResult.Aborted);
                                             TestResult6.UpdateTestDesc("Negotiation phase was not found after MPP Pattern. Verify setup and rerun.");
                                             testobj.AddTest(TestResult6);
                                         }
@@ -311,12 +311,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                 QIPhaseControl qIPhase_Pg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PingPhase, qIPhase_Pt.index, 0, MsgType.Digital_Ping);
                                                 if (qIPhase_Pg != null)
                                                 {
-                                                    TestResult8.UpdateTestResult(TestResult.Pass);
+                                                    TestResult8.UpdateTestResult(TestResult.PASS);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult8, qIPhase_Pg.qIMsgs.First(), "After EPT/rep PTx repings at 360kHz.");
                                                 }
                                                 else
                                                 {
-                                                    TestResult8.UpdateTestResult(TestResult.TestAborted);
+                                                    TestResult8.UpdateTestResult(TestResult.Aborted);
                                                     TestResult8.UpdateTestDesc("After EPT/rep PTx did not reping at 360kHz. Verify setup and rerun.");
 
                                                 }
@@ -324,13 +324,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                             }
                                             else
                                             {
-                                                TestResult8.UpdateTestResult(TestResult.TestAborted);
+                                                TestResult8.UpdateTestResult(TestResult.Aborted);
                                                 TestResult8.UpdateTestDesc("EPT/rep packet was not found. Verify setup and rerun.");
                                             }
                                         }
                                         else
                                         {
-                                            TestResult8.UpdateTestResult(TestResult.TestAborted);
+                                            TestResult8.UpdateTestResult(TestResult.Aborted);
                                             TestResult8.UpdateTestDesc("Power transfer phase at 128kHz operating frequency was not found. Verify setup and rerun.");
                                         }
                                         // TestResult8 is added whichever branch ran, but only once
@@ -341,42 +341,42 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                     {
                                         // A missing second ID phase is reported on TestResult5,
                                         // and the SRQ and EPT checks are skipped entirely.
-                                        TestResult5.UpdateTestResult(TestResult.TestAborted);
+                                        TestResult5.UpdateTestResult(TestResult.Aborted);
                                         TestResult5.UpdateTestDesc("PTx did not enter identification phase hence unable to verify MPP ACK FSK Pattern. Verify setup and rerun.");
                                         testobj.AddTest(TestResult5);
                                     }
                                 }
                                 else
                                 {
-                                    TestResult4.UpdateTestResult(TestResult.TestAborted);
+                                    TestResult4.UpdateTestResult(TestResult.Aborted);
                                     TestResult4.UpdateTestDesc("PTx did not enter ping phase. Verify setup and rerun.");
                                     testobj.AddTest(TestResult4);
                                 }
                             }
                             else
                             {
-                                TestResult3.UpdateTestResult(TestResult.TestAborted);
+                                TestResult3.UpdateTestResult(TestResult.Aborted);
                                 TestResult3.UpdateTestDesc("PTx did not send response for GET request. Verify setup and rerun.");
                                 testobj.AddTest(TestResult3);
                             }
                         }
                         else
                         {
-                            TestResult3.UpdateTestResult(TestResult.TestAborted);
+                            TestResult3.UpdateTestResult(TestResult.Aborted);
                             TestResult3.UpdateTestDesc("GET request PTX XID packet was not found. Verify setup and rerun.");
                             testobj.AddTest(TestResult3);
                         }
                     }
                     else
                     {
-                        TestResult1.UpdateTestResult(TestResult.TestAborted);
+                        TestResult1.UpdateTestResult(TestResult.Aborted);
                         TestResult1.UpdateTestDesc("PTx did not enter negotiation phase. Verify setup and rerun.");
                         testobj.AddTest(TestResult1);
                     }
                 }
                 else
                 {
-                    TestResult1.UpdateTestResult(TestResult.TestAborted);
+                    TestResult1.UpdateTestResult(TestResult.Aborted);
                     TestResult1.UpdateTestDesc("Tester could not establish communication with PTx. Verify setup and rerun.");
                     testobj.AddTest(TestResult1);
                 }

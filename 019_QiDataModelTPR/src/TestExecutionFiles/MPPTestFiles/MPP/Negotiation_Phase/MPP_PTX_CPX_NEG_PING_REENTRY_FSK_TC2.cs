@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotRun);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify the setup and rerun.");
             }
             return retvalue;
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                         }
                         else
                         {
-                            resultTest2.UpdateTestResult(TestResult.NotRun);
+                            resultTest2.UpdateTestResult(TestResult.NOT_RUN);
                             resultTest2.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.");
                         }
                         // The ID and XID results are added whether or not the packets were found,
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(resultTest3, result_XIDmsg, 0xfe, 0);
                         else
                         {
-                            resultTest3.UpdateTestResult(TestResult.NotRun);
+                            resultTest3.UpdateTestResult(TestResult.NOT_RUN);
                             resultTest3.UpdateTestDesc("XID packet was not sent. Verify setup and rerun.");
                         }
                         testobj.AddTest(resultTest3);
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                 // all.
                                 if (qIMsg_Response_GETXID != null && qIMsg_Response_GETXID.msgType == MsgType.qIDataPacket_FF30)
                                 {
-                                    resultTest4.UpdateTestResult(TestResult.Passed);
+                                    resultTest4.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultTest4, qIMsg_Response_GETXID, "Tester sent " + qIMsg_Response_GETXID.msgType + " at " + StaticHelpers.FormatTime(qIMsg_Response_GETXID.dStartTime) + ".");
                                     testobj.AddTest(resultTest4);
                                     //====================================================================================
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                     QIPhaseControl qIPhase_098_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, qIPhase_GET_XID.index);
                                     if (qIPhase_098_ID != null)
                                     {
-                                        resultTest5.UpdateTestResult(TestResult.Passed);
+                                        resultTest5.UpdateTestResult(TestResult.PASS);
                                         // First() assumes the phase holds at least one message. If
                                         // it is empty, the exception is caught below and logged,
                                         // and this result is not added.
@@ -187,13 +187,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                     // A switching-cycle deviation of 0 passes; any other
                                                     // value fails. The message text treats 0 as a bit
                                                     // length in the 512-cycle range.
-                                                    resultTest7.UpdateTestResult(fOPQimsg.F_switchingCycle == 0 ? TestResult.Passed : TestResult.Failed);
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultTest7, qIMsg_MPPFSK, (resultTest7.TestResult == TestResult.Passed ? "Measured one bit length in the MPP-ACK response is in 512 range." : "Measured one bit length in the MPP-ACK response is not in 512 range.") ?? "");
+                                                    resultTest7.UpdateTestResult(fOPQimsg.F_switchingCycle == 0 ? TestResult.PASS : TestResult.FAIL);
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultTest7, qIMsg_MPPFSK, (resultTest7.TestResult == TestResult.PASS ? "Measured one bit length in the MPP-ACK response is in 512 range." : "Measured one bit length in the MPP-ACK response is not in 512 range.") ?? "");
 
                                                 }
                                                 else
                                                 {
-                                                    resultTest7.UpdateTestResult(TestResult.NotRun);
+                                                    resultTest7.UpdateTestResult(TestResult.NOT_RUN);
                                                     resultTest7.UpdateTestDesc("Frequency data packet was not found in 360kHz sequence. Verify setup and rerun.");
                                                 }
 
@@ -201,49 +201,49 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                             }
                                             else
                                             {
-                                                resultTest7.UpdateTestResult(TestResult.NotRun);
+                                                resultTest7.UpdateTestResult(TestResult.NOT_RUN);
                                                 resultTest7.UpdateTestDesc("MPP-ACK response was not found. Verify setup and rerun.");
                                                 testobj.AddTest(resultTest7);
                                             }
                                         }
                                         else
                                         {
-                                            resultTest7.UpdateTestResult(TestResult.NotRun);
+                                            resultTest7.UpdateTestResult(TestResult.NOT_RUN);
                                             resultTest7.UpdateTestDesc("MPP ACK FSK response was not found. Verify setup and rerun.");
                                             testobj.AddTest(resultTest7);
                                         }
                                     }
                                     else
                                     {
-                                        resultTest5.UpdateTestResult(TestResult.Failed);
+                                        resultTest5.UpdateTestResult(TestResult.FAIL);
                                         resultTest5.UpdateTestDesc("PTx did not enter identification phase at 128kHz operating frequency. Verify setup and rerun.");
                                         testobj.AddTest(resultTest5);
                                     }
                                 }
                                 else
                                 {
-                                    resultTest4.UpdateTestResult(TestResult.NotRun);
+                                    resultTest4.UpdateTestResult(TestResult.NOT_RUN);
                                     resultTest4.UpdateTestDesc("PTx did not send response for GET request. Verify setup and rerun.");
                                     testobj.AddTest(resultTest4);
                                 }
                             }
                             else
                             {
-                                resultTest4.UpdateTestResult(TestResult.NotRun);
+                                resultTest4.UpdateTestResult(TestResult.NOT_RUN);
                                 resultTest4.UpdateTestDesc("GET Request PTX XID packet was not found, verify setup and rerun");
                                 testobj.AddTest(resultTest4);
                             }
                         }
                         else
                         {
-                            resultTest2.UpdateTestResult(TestResult.NotRun);
+                            resultTest2.UpdateTestResult(TestResult.NOT_RUN);
                             resultTest2.UpdateTestDesc("PTx failed to enter Negotiation Phase, verify setup and rerun");
                             testobj.AddTest(resultTest2);
                         }
                     }
                     else
                     {
-                        resultTest2.UpdateTestResult(TestResult.NotRun);
+                        resultTest2.UpdateTestResult(TestResult.NOT_RUN);
                         resultTest2.UpdateTestDesc("Tester could not establish communication with PTx");
                         testobj.AddTest(resultTest2);
                     }
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 {
                     // Only resultTest1 is reported when there is no anchor phase, because none of
                     // the later steps can be located without it.
-                    resultTest1.UpdateTestResult(TestResult.NotRun);
+                    resultTest1.UpdateTestResult(TestResult.NOT_RUN);
                     resultTest1.UpdateTestDesc("128kHz PT phase sequence was not found");
                     testobj.AddTest(resultTest1);
                 }

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify the setup and rerun.");
             }
 
@@ -180,21 +180,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                         }
                         else
                         {
-                            powerTransferPhase.UpdateTestResult(TestResult.Fail);
+                            powerTransferPhase.UpdateTestResult(TestResult.FAIL);
                             powerTransferPhase.UpdateTestDesc("360kHz sequence power transfer phase was not found, Verify setup and rerun");
                             testobj.AddTest(powerTransferPhase, true);
                         }
                     }
                     else
                     {
-                        powerTransferPhase.UpdateTestResult(TestResult.Fail);
+                        powerTransferPhase.UpdateTestResult(TestResult.FAIL);
                         powerTransferPhase.UpdateTestDesc("360kHz sequence Neg phase was not found, Verify setup and rerun");
                         testobj.AddTest(powerTransferPhase, true);
                     }
                 }
                 else
                 {
-                    powerTransferPhase.UpdateTestResult(TestResult.Fail);
+                    powerTransferPhase.UpdateTestResult(TestResult.FAIL);
                     powerTransferPhase.UpdateTestDesc("128kHz Power transfer phase was not found, Verify setup and rerun");
                     testobj.AddTest(powerTransferPhase, true);
                 }

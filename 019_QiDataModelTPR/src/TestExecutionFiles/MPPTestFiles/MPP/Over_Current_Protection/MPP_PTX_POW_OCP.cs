@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                this.testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.",-1);
             }
             return bStatus; ;
@@ -179,10 +179,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                                     ObjComm.obj_MPPhelper.getMinAndMaxVoltageLimit(iVrectTarget, out minRange_Vrect_target, out maxRange_Vrect_target);
 
                                     //measured vrect value
-                                    t2.UpdateTestResult(((dVrect >= minRange_Vrect_target) && (dVrect <= maxRange_Vrect_target)) ? AppFrameWork.TestResult.TEST_PASSED : AppFrameWork.TestResult.TEST_FAILED);
+                                    t2.UpdateTestResult(((dVrect >= minRange_Vrect_target) && (dVrect <= maxRange_Vrect_target)) ? AppFrameWork.TestResult.PASS : AppFrameWork.TestResult.FAIL);
                                     // A second update of t2: a minimum rectified output under 1.05
                                     // fails t2 whatever the voltage band check decided.
-                                    t2.UpdateTestResult(dRectified_output_min < 1.05? AppFrameWork.TestResult.TEST_FAILED : AppFrameWork.TestResult.TEST_PASSED);
+                                    t2.UpdateTestResult(dRectified_output_min < 1.05? AppFrameWork.TestResult.FAIL : AppFrameWork.TestResult.PASS);
 
                                     string Message1 = "";
                                     // The same 1.05 threshold picks the message; under it, the 15
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                                     // failed; only t2 shows the failure.
                                     if (dRectified_output_min >= 1.05)
                                     {
-                                        t3.UpdateTestResult(AppFrameWork.TestResult.TEST_PASSED);
+                                        t3.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t3, msgXCE_stable, "Stable XCE packet found at: " + StaticHelpers.FormatTime(msgXCE_stable.dStartTime, Units.mS) + ".");
 
                                         //DIRECT VALUE UPDATE
@@ -227,14 +227,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                                         if (AsnMsgEngStatus.ParamValue == 2) // TPR Rectifier load shorted
                                         {
 
-                                            t4.UpdateTestResult(AppFrameWork.TestResult.TEST_PASSED);
+                                            t4.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t4, msgShrtCntrl, "TPR Rectifier load shorted at " + StaticHelpers.FormatTime(msgShrtCntrl.dStartTime, Units.mS) + ".");
 
                                             //DIRECT VALUE UPDATE
                                             testobj.AddTest(t4, true);
                                         }
                                         else {
-                                            t4.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                            t4.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                             t4.UpdateTestDesc("TPR rectified load current was not shorted",-1);
                                             testobj.AddTest(t4, true);
                                         }
@@ -251,10 +251,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                                                 // Limit is below 6.7 A; a value at or above it is
                                                 // marked not executed, not failed.
                                                 if (dTPRCoilCurrentValue < 6.7)
-                                                    t5.UpdateTestResult(AppFrameWork.TestResult.TEST_PASSED);
+                                                    t5.UpdateTestResult(AppFrameWork.TestResult.PASS);
 
                                                 else
-                                                    t5.UpdateTestResult(AppFrameWork.TestResult.TEST_NOT_EXECUTED);
+                                                    t5.UpdateTestResult(AppFrameWork.TestResult.NOT_EXECUTED);
 
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t5, AsnMsgEngLast_TPRCoilCurrent, "Measured TPR coil current peak value is: " + dTPRCoilCurrentValue + "A at " + StaticHelpers.FormatTime(AsnMsgEngLast_TPRCoilCurrent.dStartTime, Units.mS) + ", Limit [< 6.7]A");
 
@@ -266,21 +266,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                                             }
                                             else
                                             {
-                                                t5.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                                t5.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                                 t5.UpdateTestDesc("Unable to measure TPR Coil AC current, Verify setup and rerun",-1);
                                                 testobj.AddTest(t5, true);
                                             }
                                         }
                                         else
                                         {
-                                            t5.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                            t5.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                             t5.UpdateTestDesc("Unable to measure TPR Coil AC current, Verify setup and rerun", -1);
                                             testobj.AddTest(t5, true);
                                         }
                                     }
                                     else
                                     {
-                                        t4.UpdateTestResult(TestResult.TEST_FAILED);
+                                        t4.UpdateTestResult(TestResult.FAIL);
                                         t4.UpdateTestDesc("TPR rectified load current was not shorted", -1);
 
                                         testobj.AddTest(t4, true);
@@ -289,7 +289,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                                 }
                                 else
                                 {
-                                    t3.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                    t3.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                     t3.UpdateTestDesc("Stable XCE packet was not found. Verify setup and rerun.",-1);
                                     testobj.AddTest(t3, true);
                                 }
@@ -297,7 +297,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                             }
                             else
                             {
-                                t3.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                                t3.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 t3.UpdateTestDesc("Stable XCE packet was not found. Verify setup and rerun.", -1);
                                 testobj.AddTest(t3, true);
                             }
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                         }
                         else
                         {
-                            t2.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                            t2.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                             t2.UpdateTestDesc("Load ramp was not completed. Verify setup and rerun.",-1);
                             testobj.AddTest(t2, true);
                         }
@@ -313,7 +313,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                     }
                     else
                     {
-                        t1.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                        t1.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                         t1.UpdateTestDesc("Expected power transfer flow was not found. Verify setup and rerun",-1);
                         testobj.AddTest(t1, true);
                     }
@@ -322,7 +322,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                 }
                 else
                 {
-                    t1.UpdateTestResult(AppFrameWork.TestResult.TEST_FAILED);
+                    t1.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                     t1.UpdateTestDesc("Expected negotiation flow was not found. Verify setup and rerun",-1);
                     testobj.AddTest(t1, true);
                 }

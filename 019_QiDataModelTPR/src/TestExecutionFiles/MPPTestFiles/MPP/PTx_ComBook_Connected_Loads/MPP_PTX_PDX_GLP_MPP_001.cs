@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                 // With no capture, the case is marked Manual rather than Fail, so a setup problem
                 // is not reported as a device fault.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Manual);
+                testCase.TestResultObject.UpdateTestResult(TestResult.MANUAL);
 
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.");
 
@@ -225,10 +225,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
                             // verifyLoadVolatgeUL.
                             if (dMeasuredVolatage >= squareMinP && dMeasuredVolatage <= squareMaxP)
 
-                                itestPowertransferphase.UpdateTestResult(TestResult.Pass);
+                                itestPowertransferphase.UpdateTestResult(TestResult.PASS);
                             else
 
-                                itestPowertransferphase.UpdateTestResult(TestResult.Manual);
+                                itestPowertransferphase.UpdateTestResult(TestResult.MANUAL);
 
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itestPowertransferphase, tempMsg.GlobalPktIndex, dStartTime, dStartTime + dDuration, "Measured voltage before applying 100mA load " + StaticHelpers.FormatVolt(dMeasuredVolatage) + ", Limit[10 ± 2%]V");
 
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                         {
 
-                            itestPowertransferphase.UpdateTestResult(TestResult.Manual);
+                            itestPowertransferphase.UpdateTestResult(TestResult.MANUAL);
 
                             itestPowertransferphase.UpdateTestDesc("CE packets were not found before the power stabilized.");
 
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
                     }
                     else
                     {
-                        itestPowertransferphase.UpdateTestResult(TestResult.Manual);
+                        itestPowertransferphase.UpdateTestResult(TestResult.MANUAL);
 
                         itestPowertransferphase.UpdateTestDesc("Power transfer was not stabilized before Base load ramp to 50mA. Verify setup and rerun");
 
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                     {
 
-                        itestLimitSet100toSet1000.UpdateTestResult(TestResult.Pass);
+                        itestLimitSet100toSet1000.UpdateTestResult(TestResult.PASS);
 
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itestLimitSet100toSet1000, Irect_assertion, "Load current of 100mA was configured. Verify setup and rerun");
 
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itestStabilize100, Msgxce_ideal_100, "Power transfer stabilized after 100mA load ramp");
 
-                            itestStabilize100.UpdateTestResult(TestResult.Pass);
+                            itestStabilize100.UpdateTestResult(TestResult.PASS);
 
                             testobj.AddTest(itestStabilize100, true);
 
@@ -300,7 +300,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                                 itestUL100.UpdateTestDesc("CE packet not found before power stabilization for 100mA load current");
 
-                                itestUL100.UpdateTestResult(TestResult.Manual);
+                                itestUL100.UpdateTestResult(TestResult.MANUAL);
 
                             }
 
@@ -316,7 +316,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
                             if (Irect_assertion_250 != null)
 
                             {
-                                itestLimitSet250toSet1000.UpdateTestResult(TestResult.Pass);
+                                itestLimitSet250toSet1000.UpdateTestResult(TestResult.PASS);
 
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itestLimitSet250toSet1000, Irect_assertion_250, "Load current  of 250mA was configured. Verify setup and rerun");
 
@@ -332,7 +332,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itestStabilize250, Msgxce_ideal_250, "Power transfer stabilized after 250mA load ramp");
 
-                                    itestStabilize250.UpdateTestResult(TestResult.Pass);
+                                    itestStabilize250.UpdateTestResult(TestResult.PASS);
 
                                     testobj.AddTest(itestStabilize250, true);
 
@@ -349,7 +349,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                                         itestUL250.UpdateTestDesc("CE packet not found before power stabilization for 100mA load current");
 
-                                        itestUL250.UpdateTestResult(TestResult.Manual);
+                                        itestUL250.UpdateTestResult(TestResult.MANUAL);
 
                                     }
 
@@ -363,7 +363,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                                     {
 
-                                        itestLimitSet500toSet1000.UpdateTestResult(TestResult.Pass);
+                                        itestLimitSet500toSet1000.UpdateTestResult(TestResult.PASS);
 
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itestLimitSet500toSet1000, Irect_assertion_500, "Load current 500mA was configured. Verify setup and rerun");
 
@@ -379,7 +379,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itestStabilize500, Msgxce_ideal_500, "Power transfer stabilized after 500mA load ramp");
 
-                                            itestStabilize500.UpdateTestResult(TestResult.Pass);
+                                            itestStabilize500.UpdateTestResult(TestResult.PASS);
 
                                             testobj.AddTest(itestStabilize500, true);
 
@@ -399,7 +399,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
                                             // no sub-test is recorded.
                                             if (dTimeDiff < 15 * 60)
                                             {
-                                                itestpowertransfer15mins.UpdateTestResult(TestResult.Manual);
+                                                itestpowertransfer15mins.UpdateTestResult(TestResult.MANUAL);
 
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itestpowertransfer15mins, lastmsg.GlobalPktIndex, Irect_assertion_500.dStartTime, lastmsg.dStopTime, "After switching to the highest Load current, power transfer did not continue for 15 minutes.");
 
@@ -424,7 +424,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                                                 itestUl500.UpdateTestDesc("CE packet not found before power stabilization for 500mA load current");
 
-                                                itestUl500.UpdateTestResult(TestResult.Manual);
+                                                itestUl500.UpdateTestResult(TestResult.MANUAL);
 
                                             }
 
@@ -437,7 +437,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
                                         else
 
                                         {
-                                            itestStabilize500.UpdateTestResult(TestResult.Manual);
+                                            itestStabilize500.UpdateTestResult(TestResult.MANUAL);
 
                                             itestStabilize500.UpdateTestDesc("Power transfer was not stabilized after load ramping to 500mA. Verify setup and rerun");
 
@@ -451,7 +451,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                                     {
 
-                                        itestLimitSet500toSet1000.UpdateTestResult(TestResult.Manual);
+                                        itestLimitSet500toSet1000.UpdateTestResult(TestResult.MANUAL);
 
                                         itestLimitSet500toSet1000.UpdateTestDesc("Load current 500 mA was not configured. Verify setup and rerun");
 
@@ -466,7 +466,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                                 {
 
-                                    itestStabilize250.UpdateTestResult(TestResult.Manual);
+                                    itestStabilize250.UpdateTestResult(TestResult.MANUAL);
 
                                     itestStabilize250.UpdateTestDesc("Power transfer was not stabilized after load ramping to 250mA. Verify setup and rerun");
 
@@ -479,7 +479,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
                             else
 
                             {
-                                itestLimitSet250toSet1000.UpdateTestResult(TestResult.Manual);
+                                itestLimitSet250toSet1000.UpdateTestResult(TestResult.MANUAL);
 
                                 itestLimitSet250toSet1000.UpdateTestDesc("Load current of 250 mA was not configured. Verify setup and rerun");
 
@@ -493,7 +493,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                         {
 
-                            itestStabilize100.UpdateTestResult(TestResult.Manual);
+                            itestStabilize100.UpdateTestResult(TestResult.MANUAL);
 
                             itestStabilize100.UpdateTestDesc("Power transfer was not stabilized after the load ramp to 100 mA. Verify setup and rerun");
 
@@ -507,7 +507,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                     {
 
-                        itestLimitSet100toSet1000.UpdateTestResult(TestResult.Manual);
+                        itestLimitSet100toSet1000.UpdateTestResult(TestResult.MANUAL);
 
                         itestLimitSet100toSet1000.UpdateTestDesc("Load current 100 mA was not configured. Verify setup and rerun");
 
@@ -521,7 +521,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                 {
 
-                    itestPowertransferphase.UpdateTestResult(TestResult.Manual);
+                    itestPowertransferphase.UpdateTestResult(TestResult.MANUAL);
 
                     itestPowertransferphase.UpdateTestDesc("Expected power transfer flow was not found. Verify setup and rerun");
 
@@ -557,7 +557,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
             {
 
-                itest.UpdateTestResult((measuredLoadvoltage >= 9.8 && measuredLoadvoltage <= 10.2) ? TestResult.Pass : TestResult.Fail);
+                itest.UpdateTestResult((measuredLoadvoltage >= 9.8 && measuredLoadvoltage <= 10.2) ? TestResult.PASS : TestResult.FAIL);
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, xceStable.GlobalPktIndex, dstarttime, dstarttime + dduration, "Measured load volatge Ul is " + StaticHelpers.FormatVolt(measuredLoadvoltage));
 
@@ -573,7 +573,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                 itest.UpdateTestDesc("Unable to measure load voltage Ul");
 
-                itest.UpdateTestResult(TestResult.Manual);
+                itest.UpdateTestResult(TestResult.MANUAL);
 
             }
 

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
 
             }
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                                         ((responsetoConfiguraionpacket.msgType == MsgType.CFGAck1) 
                                         || responsetoConfiguraionpacket.msgType == MsgType.CFGAck2 
                                         || responsetoConfiguraionpacket.msgType == MsgType.CFGMPP1) 
-                                        ? TestResult.PASS_TEST_RESULT : TestResult.FAIL_TEST_RESULT);
+                                        ? TestResult.PASS : TestResult.FAIL);
 
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(NegotiationPhase_configPacket, responsetoConfiguraionpacket, 
                                         $"{responsetoConfiguraionpacket.msgType} response for configuration packet is at {StaticHelpers.FormatTime(responsetoConfiguraionpacket.dStartTime)}, Expected response: {MsgType.CFGAck1} or MPP or ACK.");
@@ -149,26 +149,26 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
 
                                                     // Only a DPInStatus of exactly 1 passes. Any other
                                                     // decoded value fails.
-                                                    NegotiationPhase_DPerrorStGet.UpdateTestResult(DPInStatusvalue == 1 ? TestResult.PASS_TEST_RESULT : TestResult.FAIL_TEST_RESULT);
+                                                    NegotiationPhase_DPerrorStGet.UpdateTestResult(DPInStatusvalue == 1 ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(NegotiationPhase_DPerrorStGet, errorstGetRes, $"{errorstGetRes.msgType} response for Get[ErrorStatus] is at {StaticHelpers.FormatTime(errorstGetRes.dStartTime)}.");
                                                 }
                                                 else
                                                 {
                                                     NegotiationPhase_DPerrorStGet.UpdateTestDesc($"Expected response {MsgType.Reply} for Get[ErrorStatus] was not found. Verify setup and rerun.");
-                                                    NegotiationPhase_DPerrorStGet.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                                                    NegotiationPhase_DPerrorStGet.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                 }
                                             }
                                             else
                                             {
                                                 NegotiationPhase_DPerrorStGet.UpdateTestDesc("Get[ErrorStatus] packet was not found. Verify setup and rerun.");
-                                                NegotiationPhase_DPerrorStGet.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                                                NegotiationPhase_DPerrorStGet.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             }
                                         }
                                         else
                                         {
 
                                             NegotiationPhase_DPerrorStGet.UpdateTestDesc("Negotiation phase was not found. Verify setup and rerun.");
-                                            NegotiationPhase_DPerrorStGet.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                                            NegotiationPhase_DPerrorStGet.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         }
                                         // Added once after all three outcomes, so the error status
                                         // sub-test appears exactly once whenever the reply was
@@ -180,35 +180,35 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                                 else
                                 {
                                     NegotiationPhase_configPacket.UpdateTestDesc("Response for configuration packet was not found. Verify setup and rerun.");
-                                    NegotiationPhase_configPacket.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                                    NegotiationPhase_configPacket.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     testobj.AddTest(NegotiationPhase_configPacket);
                                 }
                             }
                             else
                             {
                                 NegotiationPhase_configPacket.UpdateTestDesc("Configuration packet was not found. Verify setup and rerun.");
-                                NegotiationPhase_configPacket.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                                NegotiationPhase_configPacket.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 testobj.AddTest(NegotiationPhase_configPacket);
                             }
                         }
                         else
                         {
                             NegotiationPhase_configPacket.UpdateTestDesc("Identification phase was not found. Verify setup and rerun.");
-                            NegotiationPhase_configPacket.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                            NegotiationPhase_configPacket.UpdateTestResult(TestResult.INCONCLUSIVE);
                             testobj.AddTest(NegotiationPhase_configPacket);
                         }
                     }
                     else
                     {
                         identificationPhase.UpdateTestDesc("Signal strength packet was not found in identification phase. Verify setup and rerun.");
-                        identificationPhase.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                        identificationPhase.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testobj.AddTest(identificationPhase);
                     }
                 }
                 else
                 {
                     identificationPhase.UpdateTestDesc("Identification phase was not found. Verify setup and rerun.");
-                    identificationPhase.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                    identificationPhase.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testobj.AddTest(identificationPhase);
                 }
             }

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Manual);
+                testCase.TestResultObject.UpdateTestResult(TestResult.MANUAL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return blTestResult;
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                     }
                     else
                     {
-                        itestMajorMinorExtField.UpdateTestResult(TestResult.Manual);
+                        itestMajorMinorExtField.UpdateTestResult(TestResult.MANUAL);
                         itestMajorMinorExtField.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.");
                     }
                     testobj.AddTest(itestMajorMinorExtField, true);
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                             // supplies the time.
                             var stoppingUro = negoPhase.qIMsgs.Find(x => x.msgType == MsgType.Uro);
 
-                            itestPRurdr.UpdateTestResult(TestResult.Pass);
+                            itestPRurdr.UpdateTestResult(TestResult.PASS);
 
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itestPRurdr, stoppingUro, "Uro dropped below 200mV (pk-pk) at " + StaticHelpers.FormatTime(stoppingUro.dStartTime) + ".");
 
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                         {
                             // A missing negotiation phase after the XID means the transmitter did
                             // not remove power, so the result is Fail and not Manual.
-                            itestPRurdr.UpdateTestResult(TestResult.Fail);
+                            itestPRurdr.UpdateTestResult(TestResult.FAIL);
 
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itestPRurdr, xidPacket, "PTx did not remove the power signal after setting the restricted bit to 1.");
                         }
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                     }
                     else
                     {
-                        itestXIDSelector.UpdateTestResult(TestResult.Manual);
+                        itestXIDSelector.UpdateTestResult(TestResult.MANUAL);
                         itestXIDSelector.UpdateTestDesc("XID packet was not found. Verify setup and rerun.");
                         testobj.AddTest(itestXIDSelector, true);
                     }
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                 }
                 else
                 {
-                    itestMajorMinorExtField.UpdateTestResult(TestResult.Manual);
+                    itestMajorMinorExtField.UpdateTestResult(TestResult.MANUAL);
                     itestMajorMinorExtField.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.");
                     testobj.AddTest(itestMajorMinorExtField, true);
                 }

@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
 
             }
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                 }
                 else
                 {
-                    TestResultLocalPingEverytMOD.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                    TestResultLocalPingEverytMOD.UpdateTestResult(TestResult.INCONCLUSIVE);
                     TestResultLocalPingEverytMOD.UpdateTestDesc("Expected sequence was not found, verify setup and rerun");
                     testobj.AddTest(TestResultLocalPingEverytMOD);
                 }
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                 // No candidate messages marks the whole test inconclusive, not just a sub-result.
                 if (msgpingandshutdwnList.Count == 0)
                 {
-                    testObj.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                    testObj.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testObj.UpdateTestDesc("Insufficient pings are observed, Verify setup and rerun");
                     return;
                 }
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                                 // The limit is inclusive, so exactly 50 ms passes.
                                 if (global_timesecdiff >= 50)
                             {
-                                TestResultLocalPingEverytMOD.UpdateTestResult(TestResult.PASS_TEST_RESULT);
+                                TestResultLocalPingEverytMOD.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResultLocalPingEverytMOD, temThresholdPing_2.GlobalPktIndex, msgpingandshutdwnList[i].dStartTime, temThresholdPing_2.dStopTime,
                                 $"tNoPower is within limit[>=50ms], Calculated tNoPower is: {StaticHelpers.FormatTime(global_timesecdiff, Units.mS)}." +
                                 $" Measured at: {StaticHelpers.FormatTime(msgpingandshutdwnList[i].dStopTime)}");
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                             }
                             else
                             {
-                                TestResultLocalPingEverytMOD.UpdateTestResult(TestResult.FAIL_TEST_RESULT);
+                                TestResultLocalPingEverytMOD.UpdateTestResult(TestResult.FAIL);
 
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResultLocalPingEverytMOD, temThresholdPing_2.GlobalPktIndex, msgpingandshutdwnList[i].dStartTime,
                                 temThresholdPing_2.dStopTime, $"Measured tNopower is not in limit [>=50ms], Calculated tNoPower is: {StaticHelpers.FormatTime(global_timesecdiff, Units.mS)}." +

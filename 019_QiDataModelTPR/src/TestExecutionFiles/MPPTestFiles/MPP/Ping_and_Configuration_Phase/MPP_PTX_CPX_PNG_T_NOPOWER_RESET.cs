@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
 
             }
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                         var XIDenum = Id_phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.XID); //check if XID is found, to be considered an error
                         if (XIDenum == null)
                         {
-                            checkXIDpacketAfterID.UpdateTestResult(TestResult.PASS_TEST_RESULT);
+                            checkXIDpacketAfterID.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(checkXIDpacketAfterID, IDpacket, "");
                             // The detach phase must have exactly the identification phase's index
                             // plus one. A detach found later in the trace does not count.
@@ -124,9 +124,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                                         double Tnopower = ObjComm.obj_MPPhelper.VerifyTimingParams(Shutdown, pingafterdetach, MPP_TimingParam.tNOPower);
                                         ObjComm.obj_MPPhelper.LogCoilChnlData(Shutdown.dStartTime, Shutdown.dStopTime, ""); //Log
                                         if (Tnopower >= 0.05)
-                                            tnopowervalidation.UpdateTestResult(TestResult.PASS_TEST_RESULT);
+                                            tnopowervalidation.UpdateTestResult(TestResult.PASS);
                                         else
-                                            tnopowervalidation.UpdateTestResult(TestResult.FAIL_TEST_RESULT);
+                                            tnopowervalidation.UpdateTestResult(TestResult.FAIL);
                                         // The conversion to ms must come after the limit check.
                                         // Moving it earlier would compare milliseconds against
                                         // 0.05 and pass almost any gap.
@@ -143,27 +143,27 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                                     else
                                     {
                                         tnopowervalidation.UpdateTestDesc("Reping not found. Verify setup and rerun.");
-                                        tnopowervalidation.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                                        tnopowervalidation.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         testobj.AddTest(tnopowervalidation);
                                     }
                                 }
                                 else
                                 {
                                     DetachPhase.UpdateTestDesc("Detach not found. Verify setup and rerun.");
-                                    DetachPhase.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                                    DetachPhase.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     testobj.AddTest(DetachPhase);
                                 }
                             }
                             else
                             {
                                 DetachPhase.UpdateTestDesc("Detach phase not found immediately after identification phase. Verify setup and rerun.");
-                                DetachPhase.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                                DetachPhase.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 testobj.AddTest(DetachPhase);
                             }
                         }
                         else
                         {
-                            checkXIDpacketAfterID.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                            checkXIDpacketAfterID.UpdateTestResult(TestResult.INCONCLUSIVE);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(checkXIDpacketAfterID, XIDenum, "XID packet found after ID packet. Verify setup and rerun.");
                             testobj.AddTest(checkXIDpacketAfterID);
                         }
@@ -171,14 +171,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                     else
                     {
                         checkXIDpacketAfterID.UpdateTestDesc("ID packet not found. Verify setup and rerun.");
-                        checkXIDpacketAfterID.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                        checkXIDpacketAfterID.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testobj.AddTest(checkXIDpacketAfterID);
                     }
                 }
                 else
                 {
                     identificationPhase.UpdateTestDesc("Identification phase not found. Verify setup and rerun.");
-                    identificationPhase.UpdateTestResult(TestResult.INCONCLUSIVE_TEST_RESULT);
+                    identificationPhase.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testobj.AddTest(identificationPhase);
                 }
             }

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.UNABLE_TO_TEST);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Unable_To_Test);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return bResult;
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                             }
                             else
                             {
-                                frequency_Verification.UpdateTestResult(TestResult.UNABLE_TO_TEST);
+                                frequency_Verification.UpdateTestResult(TestResult.Unable_To_Test);
                                 frequency_Verification.UpdateTestDesc("Frequency data was not found. Verify setup and rerun.");
                                 testobj.AddTest(frequency_Verification, true);
                             }
@@ -181,21 +181,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                         }
                         else
                         {
-                            control_Stability_Verification.UpdateTestResult(TestResult.UNABLE_TO_TEST);
+                            control_Stability_Verification.UpdateTestResult(TestResult.Unable_To_Test);
                             control_Stability_Verification.UpdateTestDesc("Power transfer not stabilized. Verify setup and rerun.");
                             testobj.AddTest(control_Stability_Verification, true);
                         }
                     }
                     else
                     {
-                        Phase_Verification.UpdateTestResult(TestResult.UNABLE_TO_TEST);
+                        Phase_Verification.UpdateTestResult(TestResult.Unable_To_Test);
                         Phase_Verification.UpdateTestDesc("Expected power transfer flow was not found. Verify setup and rerun");
                         testobj.AddTest(Phase_Verification, true);
                     }
                 }
                 else
                 {
-                    Phase_Verification.UpdateTestResult(TestResult.UNABLE_TO_TEST);
+                    Phase_Verification.UpdateTestResult(TestResult.Unable_To_Test);
                     Phase_Verification.UpdateTestDesc("Expected negotiation phase was not found. Verify setup and rerun");
                     testobj.AddTest(Phase_Verification, true);
                 }

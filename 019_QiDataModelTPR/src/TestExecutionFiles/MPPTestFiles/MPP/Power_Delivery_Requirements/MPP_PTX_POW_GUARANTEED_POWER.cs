@@ -51,7 +51,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
             bool bResult = false;            if (qIvalidationhelpers.Count > 0)            {                ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }            else            {
-                testCase.TestResultObject.UpdateTestResult(TestResult.UNABLE_TO_TEST);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Unable_To_Test);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.");
             }
             return bResult;
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             }
                                             else
                                             {
-                                                isCorrectIlvalue.UpdateTestResult(TestResult.UNABLE_TO_TEST);
+                                                isCorrectIlvalue.UpdateTestResult(TestResult.Unable_To_Test);
                                                 isCorrectIlvalue.UpdateTestDesc(string.Format("External load current{0}mA was not found. Verify capture and rerun.", dParameter2));
                                                 testobj.AddTest(isCorrectIlvalue, true);
                                             }
@@ -205,35 +205,35 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                     }
                                     else
                                     {
-                                        PtxStability_Verification.UpdateTestResult(TestResult.UNABLE_TO_TEST);
+                                        PtxStability_Verification.UpdateTestResult(TestResult.Unable_To_Test);
                                         PtxStability_Verification.UpdateTestDesc("Stable XCE packet was not found. Verify setup and rerun.");
                                         testobj.AddTest(PtxStability_Verification, true);
                                     }
                                 }
                                 else
                                 {
-                                    PtxStability_Verification.UpdateTestResult(TestResult.UNABLE_TO_TEST);
+                                    PtxStability_Verification.UpdateTestResult(TestResult.Unable_To_Test);
                                     PtxStability_Verification.UpdateTestDesc("Stable XCE packet was not found. Verify setup and rerun.");
                                     testobj.AddTest(PtxStability_Verification, true);
                                 }
                             }
                             else
                             {
-                                isCorrectVolvalue.UpdateTestResult(TestResult.UNABLE_TO_TEST);
+                                isCorrectVolvalue.UpdateTestResult(TestResult.Unable_To_Test);
                                 isCorrectVolvalue.UpdateTestDesc("Load ramp was not completed. Verify setup and rerun.");
                                 testobj.AddTest(isCorrectVolvalue, true);
                             }
                         }
                         else
                         {
-                            Phase_Verification.UpdateTestResult(TestResult.UNABLE_TO_TEST);
+                            Phase_Verification.UpdateTestResult(TestResult.Unable_To_Test);
                             Phase_Verification.UpdateTestDesc("Expected power transfer flow was not found. Verify setup and rerun");
                             testobj.AddTest(Phase_Verification, true);
                         }
                     }
                     else
                     {
-                        Phase_Verification.UpdateTestResult(TestResult.UNABLE_TO_TEST);
+                        Phase_Verification.UpdateTestResult(TestResult.Unable_To_Test);
                         Phase_Verification.UpdateTestDesc("Expected negotiation flow was not found. Verify setup and rerun");
                         testobj.AddTest(Phase_Verification, true);
                     }

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun", -1);
             }
             return res;
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                     // Stored as a dependency field so the load dump test can recover the position
                     // through CheckIfDependencyTestCaseExecutedAndUpdateValue.
                     testCase.AddtestDependencyFields(TestDependencyFields.MPP_Max_Gain_Sweep_Procedure_50KHZ.ToString(), QIHelper.MaximumGainPosition);
-                    testobj.UpdateTestResult(TestResult.Pass);
+                    testobj.UpdateTestResult(TestResult.PASS);
                     testobj.UpdateTestDesc($"Position at which maximum Vrect_ref achieved is at Vrect_ref_{kIndex} at Zmax_gain {kIndex}mm.", -1);
 
                     // The map has no entry for a position whose measurement failed, so the
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Incomplete);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
                     testobj.UpdateTestDesc("Expected number of data packet was not found. Verify setup and rerun", -1);
                 }
             }
@@ -212,20 +212,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                         double timeEndInSeconds = vRectStableMsg.dStartTime - 11 / (double)1000 + 2 / (double)1000;
                         vRectTimestamps[position] = timeSInSeconds.ToString();
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, vRectStableMsg.GlobalPktIndex, timeSInSeconds, timeEndInSeconds, $"Measured maximum VRECT is {maxVrect.ToString(timeformat)}V at {StaticHelpers.FormatTime(timeSInSeconds)}.");
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         
                         var measureType = GetVrectEnumFromTestName(seq);
                         testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(measureType, timeSInSeconds.ToString(), maxVrect,Measurement_Unit.V, Measurement_Unit_Prefix.NA));
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Incomplete);
+                        testobj.UpdateTestResult(TestResult.INCOMPLETE);
                         testobj.UpdateTestDesc("Unable to measure Vrect. Verify setup and rerun.", -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Incomplete);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
                     testobj.UpdateTestDesc("Sufficient data packets are not found. Verify setup and rerun.", -1);
                 }
                 resulvRectVolatge = maxVrect;

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.", -1);
             }
 
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                         // test 2 : initial load switching
                                         double vRect = 0, iRect = 0, vout = 0, iout = 0, pRect = 0;
                                         ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(FirstStablePkt.dStartTime, out vRect, out iRect, out vout, out iout, out pRect);
-                                        test2Obj.UpdateTestResult(TestResult.Pass);
+                                        test2Obj.UpdateTestResult(TestResult.PASS);
                                         // The reported window runs from 8ms before the packet to
                                         // 5ms before it; e.g. for a packet at 2.000s it is 1.992s
                                         // to 1.995s.
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                         // steps 4 and 5 are skipped.
                                         if (isVoutvalid)
                                         {
-                                            test3Obj.UpdateTestResult(TestResult.Pass);
+                                            test3Obj.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test3Obj, FirstStablePkt.GlobalPktIndex, (FirstStablePkt.dStartTime - 8 / (double)1000), (FirstStablePkt.dStartTime - 8 / (double)1000 + 3 / (double)1000), $"Control is stabilized at {StaticHelpers.FormatTime(FirstStablePkt.dStartTime - 8 / (double)1000)}.");
                                             testobj.AddTest(test3Obj, true);
                                             // step 4: 
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             if (Irect_1_assertion != null)
                                             {
                                                 // test4 has only one assertion as pass and that user notification 
-                                                test4Obj.UpdateTestResult(TestResult.Pass);
+                                                test4Obj.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test4Obj, Irect_1_assertion, $"Target load current switched at {StaticHelpers.FormatTime(Irect_1_assertion.dStartTime)}");
                                                 testobj.AddTest(test4Obj, true);
                                                 // step 5: measure maximum Vrect around the 80mA load step
@@ -170,8 +170,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                     // The pass check runs before rounding, so a raw
                                                     // 20.3996 passes even though the report shows
                                                     // 20.400.
-                                                    if (VrectMax < 20.4) test5Obj.UpdateTestResult(TestResult.Pass);
-                                                    else test5Obj.UpdateTestResult(TestResult.Fail);
+                                                    if (VrectMax < 20.4) test5Obj.UpdateTestResult(TestResult.PASS);
+                                                    else test5Obj.UpdateTestResult(TestResult.FAIL);
                                                     VrectMax = Math.Round(VrectMax, 3);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test5Obj, maxVrectPkt.GlobalPktIndex, (maxVrectPkt.dStartTime - 8 / (double)1000), (maxVrectPkt.dStartTime - 8 / (double)1000 + 3 / (double)1000), $"Measured Vrect_Max voltage is: {VrectMax.ToString(timeformat)}V, limit [<20.4V].");
 
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                 else
                                                 {
                                                     test5Obj.UpdateTestDesc("unable to measure Vrect max after 80mA load current", -1);
-                                                    test5Obj.UpdateTestResult(TestResult.Incomplete);
+                                                    test5Obj.UpdateTestResult(TestResult.INCOMPLETE);
                                                 }
 
                                                 // test5 is added whenever the 80mA assertion exists,
@@ -189,14 +189,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             }
                                             else
                                             {
-                                                test4Obj.UpdateTestResult(TestResult.Incomplete);
+                                                test4Obj.UpdateTestResult(TestResult.INCOMPLETE);
                                                 test4Obj.UpdateTestDesc("80mA load current configuration was not found. Verify setup and rerun.", -1);
                                                 testobj.AddTest(test4Obj, true);
                                             }
                                         }
                                         else
                                         {
-                                            test3Obj.UpdateTestResult(TestResult.Incomplete);
+                                            test3Obj.UpdateTestResult(TestResult.INCOMPLETE);
                                             // An unregulated voltage is reported as Incomplete,
                                             // not Fail, because the load dump check could not run
                                             // under those conditions.
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                     }
                                     else
                                     {
-                                        test2Obj.UpdateTestResult(TestResult.Incomplete);
+                                        test2Obj.UpdateTestResult(TestResult.INCOMPLETE);
                                         test2Obj.UpdateTestDesc("Stable operating point was not found. Verify setup and rerun.", -1);
                                         testobj.AddTest(test2Obj, true);
                                     }
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                 }
                                 else
                                 {
-                                    test2Obj.UpdateTestResult(TestResult.Incomplete);
+                                    test2Obj.UpdateTestResult(TestResult.INCOMPLETE);
                                     test2Obj.UpdateTestDesc($"Power transfer not stabilized after {loadCurrentInmA}mA load configuration", -1);
                                     testobj.AddTest(test2Obj, true);
 
@@ -225,13 +225,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                             else
                             {
                                 test2Obj.UpdateTestDesc($"{loadCurrentInmA}mA load ramp was not completed. Verify setup and rerun.", -1);
-                                test2Obj.UpdateTestResult(TestResult.Incomplete);
+                                test2Obj.UpdateTestResult(TestResult.INCOMPLETE);
                                 testobj.AddTest(test2Obj, true);
                             }
                         }
                         else
                         {
-                            test2Obj.UpdateTestResult(TestResult.Incomplete);
+                            test2Obj.UpdateTestResult(TestResult.INCOMPLETE);
                             test2Obj.UpdateTestDesc("Unable to measure the current. Verify setup and rerun.", -1);
                             testobj.AddTest(test2Obj, true);
                         }
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                     }
                     else
                     {
-                        test1Obj.UpdateTestResult(TestResult.Incomplete);
+                        test1Obj.UpdateTestResult(TestResult.INCOMPLETE);
                         test1Obj.UpdateTestDesc("Expected power transfer flow was not found. Verify setup and rerun", -1);
                         testobj.AddTest(test1Obj, true);
                     }
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                 }
                 else
                 {
-                    test1Obj.UpdateTestResult(TestResult.Incomplete);
+                    test1Obj.UpdateTestResult(TestResult.INCOMPLETE);
                     test1Obj.UpdateTestDesc("Expected negotiation flow was not found. Verify setup and rerun", -1);
                     testobj.AddTest(test1Obj, true);
                 }

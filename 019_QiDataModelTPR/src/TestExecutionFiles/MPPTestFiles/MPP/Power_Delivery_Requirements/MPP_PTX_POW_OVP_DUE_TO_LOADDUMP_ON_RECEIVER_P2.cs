@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
             {
                 // Without a capture, the top-level result is Not_Applicable instead of being left
                 // unset.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
 
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                         QiPktData.FWassersionMsgs, 80);
                         if (Irect_1_assertion != null)
                         {
-                            testVerify_TargetLoadCurrentSwitch.UpdateTestResult(TestResult.Pass);
+                            testVerify_TargetLoadCurrentSwitch.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testVerify_TargetLoadCurrentSwitch, Irect_1_assertion, "Target load current switched at " + Irect_1_assertion.dStartTime.FormatTime(Units.Milli));
                             testobj.AddTest(testVerify_TargetLoadCurrentSwitch);
 
@@ -162,9 +162,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                 ObjComm.obj_MPPhelper.measureMinAndMaxVoltageLimit(qI_After_Ss_IOCP, out vacMax, out vacMin, out vacMaxMsg, out vacMinMsg);
                                 //Check Vac with in limit
                                 if (vacMin < 20.4)
-                                    testverifyVracMax.UpdateTestResult(TestResult.Pass);
+                                    testverifyVracMax.UpdateTestResult(TestResult.PASS);
                                 else
-                                    testverifyVracMax.UpdateTestResult(TestResult.Fail);
+                                    testverifyVracMax.UpdateTestResult(TestResult.FAIL);
                                 vacMin = Math.Round(vacMin, 3);
                                 // The mapped span runs from 8 ms before the minimum message to 5
                                 // ms before it, a 3 ms window.
@@ -178,14 +178,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                             {
                                 //Not able to measure Vac  
                                 testverifyVracMax.UpdateTestDesc("unable to measure Vrect max after 80mA load current");
-                                testverifyVracMax.UpdateTestResult(TestResult.Not_Applicable);
+                                testverifyVracMax.UpdateTestResult(TestResult.NA);
                             }
                             testobj.AddTest(testverifyVracMax);
                         }
                         else
                         {
                             // expected load current switch was not found
-                            testVerify_TargetLoadCurrentSwitch.UpdateTestResult(TestResult.Not_Applicable);
+                            testVerify_TargetLoadCurrentSwitch.UpdateTestResult(TestResult.NA);
                             testVerify_TargetLoadCurrentSwitch.UpdateTestDesc("80mA load current configuration was not found. Verify setup and rerun.");
                             testobj.AddTest(testVerify_TargetLoadCurrentSwitch);
                         }
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                     else
                     {
                         // expected PT phase was not found
-                        testVerifyPowerTransferPhase.UpdateTestResult(TestResult.Not_Applicable);
+                        testVerifyPowerTransferPhase.UpdateTestResult(TestResult.NA);
                         testVerifyPowerTransferPhase.UpdateTestDesc("Expected power transfer flow was not found. Verify setup and rerun");
                         testobj.AddTest(testVerifyPowerTransferPhase);
                     }
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                 else
                 {
                     //NE_Phase not found
-                    testVerifyPowerTransferPhase.UpdateTestResult(TestResult.Not_Applicable);
+                    testVerifyPowerTransferPhase.UpdateTestResult(TestResult.NA);
                     testVerifyPowerTransferPhase.UpdateTestDesc("Expected negotiation flow was not found. Verify setup and rerun");
                     testobj.AddTest(testVerifyPowerTransferPhase);
                 }

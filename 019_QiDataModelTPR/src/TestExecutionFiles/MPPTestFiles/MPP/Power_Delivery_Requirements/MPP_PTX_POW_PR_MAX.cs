@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotComplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_COMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return result;
@@ -147,14 +147,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                 // A minimum voltage outside the limits marks the result
                                 // NotComplete, not Fail. This step only confirms the setup reached
                                 // its starting point, and it is not itself a compliance verdict.
-                                InitialLoadVRECT.UpdateTestResult((vtOutMinMax[0] >= limit[0] && vtOutMinMax[0] <= limit[1]) ? TestResult.Pass : TestResult.NotComplete);
+                                InitialLoadVRECT.UpdateTestResult((vtOutMinMax[0] >= limit[0] && vtOutMinMax[0] <= limit[1]) ? TestResult.PASS : TestResult.NOT_COMPLETE);
                                 // Rounding happens after the limit check, so it affects only the
                                 // text shown.
                                 vtOutMinMax[0] = Math.Round(vtOutMinMax[0], 3);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(InitialLoadVRECT, msgXCE_stable.GlobalPktIndex, stablerectvolttime, stablerectvolttime + max15STime, "Vrect target " + vtOutMinMax[0].ToString(energy_format) + "V found at: " + StaticHelpers.FormatTime(stablerectvolttime, Units.ms) + ".");
                                 testobj.AddTest(InitialLoadVRECT, true);
 
-                                ControlStabilitySubResult.UpdateTestResult(TestResult.Pass);
+                                ControlStabilitySubResult.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ControlStabilitySubResult, msgXCE_stable, "Stable XCE packet found at: " + StaticHelpers.FormatTime(msgXCE_stable.dStartTime, Units.ms) + ".");
                                 testobj.AddTest(ControlStabilitySubResult, true);
 
@@ -190,11 +190,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             // threshold time and spans the measured gap, matching
                                             // where VRECT was sampled.
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VRECT1SubResult, getRequest_InverterReply.GlobalPktIndex, getRequest_InverterReply.dStartTime - beforethreshtime, getRequest_InverterReply.dStartTime - beforethreshtime + betweentwosk, "VRECT-1 is  " + vrectValue.ToString(energy_format) + "V found at: " + StaticHelpers.FormatTime(getRequest_InverterReply.dStartTime - beforethreshtime, Units.ms) + ".");
-                                            VRECT1SubResult.UpdateTestResult(TestResult.Pass);
+                                            VRECT1SubResult.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
-                                            VRECT1SubResult.UpdateTestResult(TestResult.NotComplete);
+                                            VRECT1SubResult.UpdateTestResult(TestResult.NOT_COMPLETE);
                                             VRECT1SubResult.UpdateTestDesc("Unable to measure VRECT1");
                                         }
                                         testobj.AddTest(VRECT1SubResult, true);
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                         // 0, the result is infinity or NaN and the check fails.
                                         double firstGRatio = vrectValue / firstvinv;
 
-                                        G1SubResult.UpdateTestResult((firstGRatio >= grangeandvinvlimit[0] && firstGRatio <= grangeandvinvlimit[1]) ? TestResult.Pass : TestResult.Fail);
+                                        G1SubResult.UpdateTestResult((firstGRatio >= grangeandvinvlimit[0] && firstGRatio <= grangeandvinvlimit[1]) ? TestResult.PASS : TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(G1SubResult, getRequest_InverterReply, string.Format("Response for Get[PTx Inverter Voltage] packet. Measure VINV1 is {0}V. Calculated G1 is {1}, Limit [{2} - {3}]", firstvinv, firstGRatio.ToString(energy_format), grangeandvinvlimit[0], grangeandvinvlimit[1]));
                                         testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.TxInverter_G1, getRequest_InverterReply.dStartTime.ToString(), firstGRatio, Measurement_Unit.Unitless, Measurement_Unit_Prefix.None));
                                         testobj.AddTest(G1SubResult, true);
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                     }
                                     else
                                     {
-                                        G1SubResult.UpdateTestResult(TestResult.NotComplete);
+                                        G1SubResult.UpdateTestResult(TestResult.NOT_COMPLETE);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(G1SubResult, getRequest_Inverter, "Expected response for Get[PTx Inverter Voltage] packet was not found");
                                         testobj.AddTest(G1SubResult, true);
                                     }
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                     var xcev0 = PowerTransferphase.qIMsgs.Find(x => x.iMsgInd > getRequest_Inverter.iMsgInd && (int)x.msgType == (int)xcev_0 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.MsgSender_Guid_First_Byte).DecodedVal != 0);
                                     if (xcev0 != null)
                                     {
-                                        xcevSubResult.UpdateTestResult(TestResult.NotComplete);
+                                        xcevSubResult.UpdateTestResult(TestResult.NOT_COMPLETE);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(xcevSubResult, xcev0, " Extended control packet value not set to 0");
                                         testobj.AddTest(xcevSubResult, true);
                                     }
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                     var loadconfigAssertion = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgXCE_stable.iMsgInd && x.eloadMode == EloadMode.Resistive_mA && x.EloadValue == TargetLoad);
                                     if (loadconfigAssertion != null)
                                     {
-                                        loadSubResult.UpdateTestResult(TestResult.Pass);
+                                        loadSubResult.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(loadSubResult, loadconfigAssertion, "Load configured to 400mA");
                                         testobj.AddTest(loadSubResult, true);
 
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                 if (vrectValue_2 > 0)
                                                 {
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VRECT2SubResult, getRequest_Sw_Inverter_2_Reply.GlobalPktIndex, getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime, getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime + threshouldtimediff, "VRECT-2 is  " + vrectValue_2.ToString(energy_format) + "V found at: " + StaticHelpers.FormatTime(getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime, Units.ms) + ".");
-                                                    VRECT2SubResult.UpdateTestResult(TestResult.Pass);
+                                                    VRECT2SubResult.UpdateTestResult(TestResult.PASS);
                                                     testobj.AddTest(VRECT2SubResult, true);
 
                                                     getRequest_Sw_Inverter_2_value = getRequest_Sw_Inverter_2_Reply.iMsgElements.GetMsgElement(MsgDecodedEnum.qValue).DecodedVal;
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                     // load. For example, 11.0 V over 10.1 V gives about
                                                     // 1.089.
                                                     double secondGRatio = vrectValue_2 / getRequest_Sw_Inverter_2_value;
-                                                    G2SubResult.UpdateTestResult((secondGRatio >= grangeandvinvlimit[2] && secondGRatio <= grangeandvinvlimit[3]) ? TestResult.Pass : TestResult.Fail);
+                                                    G2SubResult.UpdateTestResult((secondGRatio >= grangeandvinvlimit[2] && secondGRatio <= grangeandvinvlimit[3]) ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(G2SubResult, getRequest_Sw_Inverter_2_Reply, string.Format("Response for Get[PTx Inverter Voltage] packet. Measure VINV2 is {0}V. Calculated G2 is {1}, Limit [{2} - {3}]", getRequest_Sw_Inverter_2_value, secondGRatio.ToString(energy_format), grangeandvinvlimit[2], grangeandvinvlimit[3]));
                                                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.TxInverter_G2, getRequest_Sw_Inverter_2_Reply.dStartTime.ToString(), secondGRatio, Measurement_Unit.Unitless, Measurement_Unit_Prefix.None));
                                                     testobj.AddTest(G2SubResult, true);
@@ -278,7 +278,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                     // when the first Get got no valid reply.
                                                     if (firstvinv > 0 && getRequest_Sw_Inverter_2_value > 0)
                                                     {
-                                                        VminSubResult.UpdateTestResult((getRequest_Sw_Inverter_2_value - firstvinv >= -0.2 && getRequest_Sw_Inverter_2_value - firstvinv <= 0.2) ? TestResult.Pass : TestResult.Fail);
+                                                        VminSubResult.UpdateTestResult((getRequest_Sw_Inverter_2_value - firstvinv >= -0.2 && getRequest_Sw_Inverter_2_value - firstvinv <= 0.2) ? TestResult.PASS : TestResult.FAIL);
                                                         VminSubResult.UpdateTestDesc(string.Format("calculated Vinverter delta |VINV2-VINV1| is {0}V, Limit[<= {1}mV]", Math.Abs(getRequest_Sw_Inverter_2_value - firstvinv), grangeandvinvlimit[4]));
                                                       // The delta is stored in mV, so a difference of 0.15
                                                       // V is recorded as 150.
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                     }
                                                     else
                                                     {
-                                                        VminSubResult.UpdateTestResult(TestResult.NotComplete);
+                                                        VminSubResult.UpdateTestResult(TestResult.NOT_COMPLETE);
                                                         // The message names which inverter reading was
                                                         // missing, or both.
                                                         string error = (firstvinv <= 0 && getRequest_Sw_Inverter_2_value <= 0) ? "Unable to calculate for both VINV1 and VINV2" : ((firstvinv <= 0) ? "Unable to calculate for VINV1" : "Unable to calculate for VINV2");
@@ -296,63 +296,63 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                 }
                                                 else
                                                 {
-                                                    VRECT2SubResult.UpdateTestResult(TestResult.NotComplete);
+                                                    VRECT2SubResult.UpdateTestResult(TestResult.NOT_COMPLETE);
                                                     VRECT2SubResult.UpdateTestDesc("Unable to measure VRECT2");
                                                     testobj.AddTest(VRECT2SubResult, true);
                                                 }
                                             }
                                             else
                                             {
-                                                G2SubResult.UpdateTestResult(TestResult.NotComplete);
+                                                G2SubResult.UpdateTestResult(TestResult.NOT_COMPLETE);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(G2SubResult, getRequest_Sw_Inverter_2, "Expected response for Get[PTx Inverter Voltage] packet was not found");
                                                 testobj.AddTest(G2SubResult, true);
                                             }
                                         }
                                         else
                                         {
-                                            G2SubResult.UpdateTestResult(TestResult.NotComplete);
+                                            G2SubResult.UpdateTestResult(TestResult.NOT_COMPLETE);
                                             G2SubResult.UpdateTestDesc(string.Format("Get[PTx Inverter Voltage] packet was not found, verify setup and rerun"));
                                             testobj.AddTest(G2SubResult, true);
                                         }
                                     }
                                     else
                                     {
-                                        loadSubResult.UpdateTestResult(TestResult.NotComplete);
+                                        loadSubResult.UpdateTestResult(TestResult.NOT_COMPLETE);
                                         loadSubResult.UpdateTestDesc("Load ramp to 400mA configuration failed");
                                         testobj.AddTest(loadSubResult, true);
                                     }
                                 }
                                 else
                                 {
-                                    G1SubResult.UpdateTestResult(TestResult.NotComplete);
+                                    G1SubResult.UpdateTestResult(TestResult.NOT_COMPLETE);
                                     G1SubResult.UpdateTestDesc("Get[PTx Inverter Voltage] packet was not found, verify setup and rerun");
                                     testobj.AddTest(G1SubResult, true);
                                 }
                             }
                             else
                             {
-                                ControlStabilitySubResult.UpdateTestResult(TestResult.NotComplete);
+                                ControlStabilitySubResult.UpdateTestResult(TestResult.NOT_COMPLETE);
                                 ControlStabilitySubResult.UpdateTestDesc("Stable XCE packet was not found. Verify setup and rerun.");
                                 testobj.AddTest(ControlStabilitySubResult, true);
                             }
                         }
                         else
                         {
-                            ControlStabilitySubResult.UpdateTestResult(TestResult.NotComplete);
+                            ControlStabilitySubResult.UpdateTestResult(TestResult.NOT_COMPLETE);
                             ControlStabilitySubResult.UpdateTestDesc("Stable XCE packet was not found. Verify setup and rerun.");
                             testobj.AddTest(ControlStabilitySubResult, true);
                         }
                     }
                     else
                     {
-                        PowerTransferSubResult.UpdateTestResult(TestResult.NotComplete);
+                        PowerTransferSubResult.UpdateTestResult(TestResult.NOT_COMPLETE);
                         PowerTransferSubResult.UpdateTestDesc("Power transfer phase sequence was not found. Verify setup and rerun");
                         testobj.AddTest(PowerTransferSubResult, true);
                     }
                 }
                 else
                 {
-                    PowerTransferSubResult.UpdateTestResult(TestResult.NotComplete);
+                    PowerTransferSubResult.UpdateTestResult(TestResult.NOT_COMPLETE);
                     PowerTransferSubResult.UpdateTestDesc("Expected negotiation flow was not found. Verify setup and rerun");
                     testobj.AddTest(PowerTransferSubResult, true);
                 }

@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                         {                                
                             // Pass here only requires that both phases exist. Their timing is not
                             // checked.
-                            res_IPT.UpdateTestResult(TestResult.Pass);
+                            res_IPT.UpdateTestResult(TestResult.PASS);
                             res_IPT.UpdateTestDesc("PTx removed Power signal and reping at 360kHz"); 
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(res_IPT, ptd_Phase.qIMsgs.First().GlobalPktIndex, ptd_Phase.qIMsgs.First().dStartTime,
                                                                            Reping_Phase.qIMsgs.First().dStopTime, ""); 
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                     // element is absent, the result is left as the earlier
                                     // identification checks set it.
                                     if (t_PCHTimeout.DecodedVal == 20)
-                                        res_IDPkt_360kHz.UpdateTestResult(TestResult.Pass);
+                                        res_IDPkt_360kHz.UpdateTestResult(TestResult.PASS);
                                     else
                                         res_IDPkt_360kHz.UpdateTestResult(TestResult.Error);
                                     res_IDPkt_360kHz.UpdateTestDesc(string.Format(" PRX PCH off value {0}ms.", t_PCHTimeout.DecodedVal));
@@ -295,13 +295,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                         double dVTarget = 12;
                                         ObjComm.obj_MPPhelper.getMinAndMaxVoltageLimit(dVTarget , out double dVMIn, out double dVMax);
                                         if (Vrect >= dVMIn && Vrect <= dVMax)
-                                            res_tvtc.UpdateTestResult(TestResult.Pass);
+                                            res_tvtc.UpdateTestResult(TestResult.PASS);
                                         else
                                             res_tvtc.UpdateTestResult(TestResult.Error);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(res_tvtc, msgXCE_stable.GlobalPktIndex, tStable, tStable + Dur, "Vrect_Target " + Vrect.ToString(str) + "V found at: " + StaticHelpers.FormatTime(tStable) + ".");
                                         testobj.AddTest(res_tvtc, true);
 
-                                        res_status.UpdateTestResult(TestResult.Pass);
+                                        res_status.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(res_status, msgXCE_stable, "Stable XCE packet found at: " + StaticHelpers.FormatTime(msgXCE_stable.dStartTime) + ".");
                                         testobj.AddTest(res_status, true);
 
@@ -316,7 +316,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             // upgraded to Pass here.
                                             int minCE = ObjComm.obj_MPPhelper.IsconsecutiveXCE(res_CE40, out QIMsg idealXCECE, out QIMsg nonIdealCE, lst_CE_2mins, 1, 40, true);
                                             if (res_CE40.TestResult != TestResult.Error)
-                                                res_CE40.UpdateTestResult(TestResult.Pass);
+                                                res_CE40.UpdateTestResult(TestResult.PASS);
                                             // Falls back to the first and last CE packets in the
                                             // window when the helper returns no specific packets,
                                             // so the result always gets a time range.
@@ -334,9 +334,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                 // inclusive. For example, 7.5 W passes and 7.51 W
                                                 // fails.
                                                 if (Prec_idealCE >= 5 && Prec_idealCE <= 7.5)
-                                                    res_PrecRP8.UpdateTestResult(TestResult.Pass);
+                                                    res_PrecRP8.UpdateTestResult(TestResult.PASS);
                                                 else
-                                                    res_PrecRP8.UpdateTestResult(TestResult.Fail);
+                                                    res_PrecRP8.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(res_PrecRP8, msgRP8_ideal, "Measured Preceived power is " + StaticHelpers.FormatPower(Prec_idealCE) + ", Limit: [5 ~ 7.5]W");
                                             }
                                             else
@@ -357,7 +357,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                         AssersionMsg t_fLoadMsg = QiPktData.FWassersionMsgs.Find(x =>x.iMsgInd > msgXCE_stable.iMsgInd && x.eloadMode == EloadMode.Incremental);
                                         if (t_fLoadMsg != null)
                                         {
-                                            res_LoadIncrease.UpdateTestResult(TestResult.Pass);
+                                            res_LoadIncrease.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(res_LoadIncrease, t_fLoadMsg, "Final load ramp at " + StaticHelpers.FormatTime(t_fLoadMsg.dStartTime));
                                             testobj.AddTest(res_LoadIncrease, true);
 
@@ -403,7 +403,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                     msgMax = n;
                                                 if (dbPrec_after800mA < 5 || dbPrec_after800mA > 7.5)
                                                 {
-                                                    Res_PrecSt.UpdateTestResult(TestResult.Fail);
+                                                    Res_PrecSt.UpdateTestResult(TestResult.FAIL);
                                                     msgExceeded = n;
                                                 }
                                             }                                               
@@ -412,8 +412,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             {
                                                 // Fail set inside the loop is kept. Pass is applied
                                                 // only when no packet was out of range.
-                                                if (Res_PrecSt.TestResult != TestResult.Fail)
-                                                    Res_PrecSt.UpdateTestResult(TestResult.Pass);
+                                                if (Res_PrecSt.TestResult != TestResult.FAIL)
+                                                    Res_PrecSt.UpdateTestResult(TestResult.PASS);
                                                 dMax = msgMax.iMsgElements.GetMsgElement(MsgDecodedEnum.PRXRectifiedPwr).DecodedVal;
                                                 dMin = msgmin.iMsgElements.GetMsgElement(MsgDecodedEnum.PRXRectifiedPwr).DecodedVal;
                                                 // The reported window runs from the earlier to the
@@ -434,7 +434,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             else if(lstRP8_after800ma.Count() == 0)
                                             {
                                                 Res_PrecSt.UpdateTestDesc("Insufficient RP8 packet found, unable to measure power");
-                                                Res_PrecSt.UpdateTestResult(TestResult.Fail);
+                                                Res_PrecSt.UpdateTestResult(TestResult.FAIL);
                                             }                                 
                                             testobj.AddTest(Res_PrecSt, true);
 
@@ -454,12 +454,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                 // packet fails, and one at 130 s passes.
                                                 if ((Hping_msg.dStartTime - lstRP8_after800ma.First().dStartTime) <= 120.0)
                                                 {                                           
-                                                    res_Resluttime.UpdateTestResult(TestResult.Fail);
+                                                    res_Resluttime.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(res_Resluttime, Hping_msg, "Power signal was removed within 2mins after the load ramp.");
                                                 }
                                                 else
                                                 {
-                                                    res_Resluttime.UpdateTestResult(TestResult.Pass);
+                                                    res_Resluttime.UpdateTestResult(TestResult.PASS);
                                                     res_Resluttime.UpdateTestDesc("Power signal was not removed for " + sDurene + " after the load ramp.");
 
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(res_Resluttime, lstRP8_after800ma.First().GlobalPktIndex, lstRP8_after800ma.First().dStartTime, lstRP8_after800ma.First().dStartTime +120.0, "");
@@ -472,12 +472,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                 // second rule.
                                                 if ((powerRemove.dStartTime - lstRP8_after800ma.First().dStartTime) <= 120.0)
                                                 {
-                                                    res_Resluttime.UpdateTestResult(TestResult.Fail);
+                                                    res_Resluttime.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(res_Resluttime, lstRP8_after800ma.Last(), "Power level was exceeded.");
                                                 }
                                                 else
                                                 {
-                                                    res_Resluttime.UpdateTestResult(TestResult.Pass);
+                                                    res_Resluttime.UpdateTestResult(TestResult.PASS);
                                                     res_Resluttime.UpdateTestDesc("Power signal was not removed for " + sDurene + " after the load ramp.");
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(res_Resluttime, lstRP8_after800ma.First().GlobalPktIndex, lstRP8_after800ma.First().dStartTime, lstRP8_after800ma.First().dStartTime + 120.0, "");
                                                 }
@@ -487,7 +487,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                 // No removal phase and no removal assertion means
                                                 // power stayed on after the final load increase,
                                                 // which passes the test.
-                                                res_Resluttime.UpdateTestResult(TestResult.Pass);
+                                                res_Resluttime.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(res_Resluttime, lstRP8_after800ma.First().GlobalPktIndex, lstRP8_after800ma.First().dStartTime, lstRP8_after800ma.First().dStartTime + 120.0, "Power signal was not removed for " + sDurene + " after the load ramp.");
                                             }
                                             testobj.AddTest(res_Resluttime, true);

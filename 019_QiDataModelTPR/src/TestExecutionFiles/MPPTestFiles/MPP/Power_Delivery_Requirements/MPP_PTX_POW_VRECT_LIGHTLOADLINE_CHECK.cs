@@ -149,9 +149,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                     // from 14.75 to 15.25 V, separate from the helper limits that
                                     // VerifyXCEandVotlage applies.
                                     if (voltsatervin_neg_0_ch1 >= (targetVoltages[0] - 0.25) && voltsatervin_neg_0_ch1 <= (targetVoltages[0] + 0.25))
-                                        QITest6.UpdateTestResult(TestResult.Pass);
+                                        QITest6.UpdateTestResult(TestResult.PASS);
                                     else
-                                        QITest6.UpdateTestResult(TestResult.Fail);
+                                        QITest6.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest6, xid2_ch1[0].GlobalPktIndex, startTime, startTime + measuringDuration, string.Format("Vrectfinal 0= {0}V, Limit[{1} - {2}]V", voltsatervin_neg_0_ch1.ToString(format), targetVoltages[0] - 0.25, targetVoltages[0] + 0.25));
                                     testobj.AddTest(QITest6);
                                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrectfinal_0, startTime.ToString(), voltsatervin_neg_0_ch1, Measurement_Unit.Volt, Measurement_Unit_Prefix.n));
@@ -168,9 +168,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                     voltsatervin_neg_1_ch1 = this.VerifyXCEandVotlage(Xsig_max_ch1, xid2_ch1[1], QITest3, targetVoltages[1], "Vrect Target 1 stabilize voltage", out startTime, out measuringDuration, "vRectFinal_1");
                                     testobj.AddTest(QITest3);
                                     if (voltsatervin_neg_1_ch1 >= (targetVoltages[1] - 0.25) && voltsatervin_neg_1_ch1 <= (targetVoltages[1] + 0.25))
-                                        QITest7.UpdateTestResult(TestResult.Pass);
+                                        QITest7.UpdateTestResult(TestResult.PASS);
                                     else
-                                        QITest7.UpdateTestResult(TestResult.Fail);
+                                        QITest7.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest7, xid2_ch1[1].GlobalPktIndex, startTime, startTime + measuringDuration, string.Format("Vrectfinal 1= {0}V, Limit[{1} - {2}]V", voltsatervin_neg_1_ch1.ToString(format), targetVoltages[1] - 0.25, targetVoltages[1] + 0.25));
                                     testobj.AddTest(QITest7);
                                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrectfinal_1, startTime.ToString(), voltsatervin_neg_1_ch1, Measurement_Unit.Volt, Measurement_Unit_Prefix.n));
@@ -187,9 +187,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                     voltsatervin_neg_2_ch1 = this.VerifyXCEandVotlage(Xsig_max_ch1, xid2_ch1[2], QITest5, targetVoltages[2], "Vrect Target 2 stabilize voltage", out startTime, out measuringDuration, "vRectFinal_2");
                                     testobj.AddTest(QITest5);
                                     if (voltsatervin_neg_2_ch1 >= (targetVoltages[2] - 0.25) && voltsatervin_neg_2_ch1 <= (targetVoltages[2] + 0.25))
-                                        QITest9.UpdateTestResult(TestResult.Pass);
+                                        QITest9.UpdateTestResult(TestResult.PASS);
                                     else
-                                        QITest9.UpdateTestResult(TestResult.Fail);
+                                        QITest9.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest9, xid2_ch1[2].GlobalPktIndex, startTime, startTime + measuringDuration, string.Format("Vrectfinal 2= {0}V, Limit[{1} - {2}]V", voltsatervin_neg_2_ch1.ToString(format), targetVoltages[2] - 0.25, targetVoltages[2] + 0.25));
                                     testobj.AddTest(QITest9);
                                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrectfinal_2, startTime.ToString(), voltsatervin_neg_2_ch1, Measurement_Unit.Volt, Measurement_Unit_Prefix.n));
@@ -205,16 +205,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             // order check, even when each is inside its own
                                             // window.
                                             if (voltsatervin_neg_0_ch1 < voltsatervin_neg_1_ch1 && voltsatervin_neg_1_ch1 < voltsatervin_neg_2_ch1)
-                                                QITest13.UpdateTestResult(TestResult.Pass);
+                                                QITest13.UpdateTestResult(TestResult.PASS);
                                             else
-                                                QITest13.UpdateTestResult(TestResult.Fail);
+                                                QITest13.UpdateTestResult(TestResult.FAIL);
                                         }
                                         else if (subTestID == 1)
                                         {
                                             if (voltsatervin_neg_0_ch1 > voltsatervin_neg_1_ch1 && voltsatervin_neg_1_ch1 > voltsatervin_neg_2_ch1)
-                                                QITest13.UpdateTestResult(TestResult.Pass);
+                                                QITest13.UpdateTestResult(TestResult.PASS);
                                             else
-                                                QITest13.UpdateTestResult(TestResult.Fail);
+                                                QITest13.UpdateTestResult(TestResult.FAIL);
                                         }
 
                                         QITest13.UpdateTestDesc("Vrectfinal0= " + voltsatervin_neg_0_ch1.ToString(format) + "V" + ", Vrectfinal 1= " + voltsatervin_neg_1_ch1.ToString(format) + "V" + ", Vrectfinal 2= " + voltsatervin_neg_2_ch1.ToString(format) + "V");
@@ -279,9 +279,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                 // the Vrectfinal checks.
                 ObjComm.obj_MPPhelper.getMinAndMaxVoltageLimit(expectedvolt, out minVal, out maxVal);
                 if (voltageStable >= minVal && voltageStable <= maxVal)
-                    qITest.UpdateTestResult(TestResult.Pass);
+                    qITest.UpdateTestResult(TestResult.PASS);
                 else
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
             }
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qITest, xce.Last().GlobalPktIndex, startTime, startTime + measuringDuration, description + " is " + voltageStable.ToString("##.###") + "V");
             return xceVoltage;

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify setup and rerun.");
             }
             return boolreturn;
@@ -117,13 +117,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(PingVerification_QI360, QIxid_Msg, 254, 1);
                             else
                             {
-                                PingVerification_QI360.UpdateTestResult(TestResult.NotExecuted);
+                                PingVerification_QI360.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 PingVerification_QI360.UpdateTestDesc("Tester did not send XID packet, verify setup and rerun.");
                             }
                         }
                         else
                         {
-                            PingVerification_QI360.UpdateTestResult(TestResult.NotExecuted);
+                            PingVerification_QI360.UpdateTestResult(TestResult.NOT_EXECUTED);
                             PingVerification_QI360.UpdateTestDesc("Tester did not send identification packet, verify setup and rerun.");
                         }
                         // Maps the sub-result to the whole phase, from its first packet's start to
@@ -140,27 +140,27 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             QIPhaseControl XPT_Configphase_After3Wremove = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Configuration, PT_CEPhase_Remove3W.index, 0, MsgType.LBT_IdAndConfiguration, 0);
                             if(XPT_Configphase_After3Wremove != null)
                             {
-                                RPPTestCase.UpdateTestResult(TestResult.Pass);
+                                RPPTestCase.UpdateTestResult(TestResult.PASS);
                                 RPPTestCase.UpdateTestDesc("PTx removed Power signal and reping at 360kHz");
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(RPPTestCase, PT_CEPhase_Remove3W.qIMsgs.First().GlobalPktIndex,PT_CEPhase_Remove3W.qIMsgs.First().dStartTime, XPT_Configphase_After3Wremove.qIMsgs.First().dStopTime);
                             }
                             else
                             {
                                 RPPTestCase.UpdateTestDesc("PTx is failed to reping in 360kHz, verify setup and rerun");
-                                RPPTestCase.UpdateTestResult(TestResult.NotExecuted);
+                                RPPTestCase.UpdateTestResult(TestResult.NOT_EXECUTED);
                             }
                         }
                         else
                         {
                             RPPTestCase.UpdateTestDesc("PTx is failed to remove Power signal, verify setup and rerun");
-                            RPPTestCase.UpdateTestResult(TestResult.NotExecuted);
+                            RPPTestCase.UpdateTestResult(TestResult.NOT_EXECUTED);
                         }
 
                         testobj.AddTest(RPPTestCase);
                     }
                     else
                     {
-                        PingVerification_QI360.UpdateTestResult(TestResult.NotExecuted);
+                        PingVerification_QI360.UpdateTestResult(TestResult.NOT_EXECUTED);
                         PingVerification_QI360.UpdateTestDesc("PTx did not enter identification and configuration phase, verify setup and rerun.");
                         testobj.AddTest(PingVerification_QI360);
                     }
@@ -184,9 +184,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         // Only a decoded value of exactly 20 passes; any other
                                         // value is reported as NotExecuted, never as Fail.
                                         if (elemt.DecodedVal == 20)
-                                            IDVerification_QI360.UpdateTestResult(TestResult.Pass);
+                                            IDVerification_QI360.UpdateTestResult(TestResult.PASS);
                                         else
-                                            IDVerification_QI360.UpdateTestResult(TestResult.NotExecuted);
+                                            IDVerification_QI360.UpdateTestResult(TestResult.NOT_EXECUTED);
                                         // If the element is absent, the sub-result keeps whatever
                                         // the ID and XID checks set and gets no description.
                                         IDVerification_QI360.UpdateTestDesc(string.Format(" PRX PCH off value {0}ms.", elemt.DecodedVal));
@@ -194,19 +194,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 }
                                 else
                                 {
-                                    IDVerification_QI360.UpdateTestResult(TestResult.NotExecuted);
+                                    IDVerification_QI360.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     IDVerification_QI360.UpdateTestDesc("PCH packet was not sent in Identification phase, verify setup and rerun.");
                                 }
                             }
                             else
                             {
-                                IDVerification_QI360.UpdateTestResult(TestResult.NotExecuted);
+                                IDVerification_QI360.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 IDVerification_QI360.UpdateTestDesc("XID packet was not found in 360kHz sequence, verify setup and rerun.");
                             }
                         }
                         else
                         {
-                            IDVerification_QI360.UpdateTestResult(TestResult.NotExecuted);
+                            IDVerification_QI360.UpdateTestResult(TestResult.NOT_EXECUTED);
                             IDVerification_QI360.UpdateTestDesc("Identification packet was not found in 360kHz sequence, verify setup and rerun.");
                         }
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(IDVerification_QI360, PI_Phase_2.qIMsgs.First().GlobalPktIndex, PI_Phase_2.qIMsgs.First().dStartTime, PI_Phase_2.qIMsgs.Last().dStopTime);
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     }
                     else
                     {
-                        IDVerification_QI360.UpdateTestResult(TestResult.NotExecuted);
+                        IDVerification_QI360.UpdateTestResult(TestResult.NOT_EXECUTED);
                         IDVerification_QI360.UpdateTestDesc("Identification phase in 360kHz sequence was not found, verify setup and rerun.");
                         testobj.AddTest(IDVerification_QI360);
                     }
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             AssersionMsg CE_Ideal = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > load_ramp.iMsgInd && x.msgType == MsgType.Assersion_XCE_IDEALIZED);
                             if (CE_Ideal != null)
                             {
-                                powerStableTC.UpdateTestResult(TestResult.Pass);
+                                powerStableTC.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(powerStableTC, CE_Ideal, "Power stabilized at " + CE_Ideal.dStartTime.FormatTime(Units.Milliseconds) + ".");
                                 testobj.AddTest(powerStableTC);
 
@@ -244,13 +244,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     // The target load passes when the peak value is strictly
                                     // greater than min; max is not used.
                                     ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out min, out max);
-                                    targetLoadTestCase.UpdateTestResult(rcv_peakMilllt > min ? TestResult.Pass : TestResult.NotExecuted);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(targetLoadTestCase, lastCE.GlobalPktIndex, rcv_valMilllty, rcv_valMilllty + dis, (targetLoadTestCase.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + " at " + rcv_valMilllty.FormatTime(Units.Milliseconds));
+                                    targetLoadTestCase.UpdateTestResult(rcv_peakMilllt > min ? TestResult.PASS : TestResult.NOT_EXECUTED);
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(targetLoadTestCase, lastCE.GlobalPktIndex, rcv_valMilllty, rcv_valMilllty + dis, (targetLoadTestCase.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + rcv_valMilllty.FormatTime(Units.Milliseconds));
                                 }
                                 else
                                 {
                                     targetLoadTestCase.UpdateTestDesc("CE packet was not found before Power stabilises");
-                                    targetLoadTestCase.UpdateTestResult(TestResult.NotExecuted);
+                                    targetLoadTestCase.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 }
                                 testobj.AddTest(targetLoadTestCase);
 
@@ -273,12 +273,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     // Fail rather than NotExecuted.
                                     if (percentage_ofres < 95)
                                     {
-                                        AdvertiseMPPTestCase.UpdateTestResult(TestResult.Fail);
+                                        AdvertiseMPPTestCase.UpdateTestResult(TestResult.FAIL);
                                         AdvertiseMPPTestCase.UpdateTestDesc("The Power Transmitter Product unable to continuously advertise FSK MPP Pattern after CE packets");
                                     }
                                     else
                                     {
-                                        AdvertiseMPPTestCase.UpdateTestResult(TestResult.Pass);
+                                        AdvertiseMPPTestCase.UpdateTestResult(TestResult.PASS);
                                         AdvertiseMPPTestCase.UpdateTestDesc("The Power Transmitter Product advertise FSK MPP Pattern after CE packets");
                                     }
                                     // Logged at error level even when the check passes.
@@ -286,35 +286,35 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 }
                                 else
                                 {
-                                    AdvertiseMPPTestCase.UpdateTestResult(TestResult.NotExecuted);
+                                    AdvertiseMPPTestCase.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     AdvertiseMPPTestCase.UpdateTestDesc("CE packets with FSK MPP Pattern was not found in power transfer phase, verify setup and rerun.");
                                 }
                                 testobj.AddTest(AdvertiseMPPTestCase);
                             }
                             else
                             {
-                                powerStableTC.UpdateTestResult(TestResult.NotExecuted);
+                                powerStableTC.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 powerStableTC.UpdateTestDesc("Power control did not stabilize, verify setup and rerun.");
                                 testobj.AddTest(powerStableTC);
                             }
                         }
                         else
                         {
-                            powerStableTC.UpdateTestResult(TestResult.NotExecuted);
+                            powerStableTC.UpdateTestResult(TestResult.NOT_EXECUTED);
                             powerStableTC.UpdateTestDesc("Target load was not reached, verify setup and rerun.");
                             testobj.AddTest(powerStableTC);
                         }
                     }
                     else
                     {
-                        powerStableTC.UpdateTestResult(TestResult.NotExecuted);
+                        powerStableTC.UpdateTestResult(TestResult.NOT_EXECUTED);
                         powerStableTC.UpdateTestDesc("PTx did not enter power transfer phase, verify setup and rerun.");
                         testobj.AddTest(powerStableTC);
                     }
                 }
                 else
                 {
-                    PingVerification_QI360.UpdateTestResult(TestResult.NotExecuted);
+                    PingVerification_QI360.UpdateTestResult(TestResult.NOT_EXECUTED);
                     PingVerification_QI360.UpdateTestDesc("Expected packets were not found, verify setup and rerun");
                     testobj.AddTest(PingVerification_QI360);
                 }

@@ -107,17 +107,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 // This check uses both bounds, so the stable power must lie
                                 // strictly between min and max to pass.
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(10, 5, out double min, out double max);
-                                resultLoadAppliedTestResult.UpdateTestResult(dstablePower > min && dstablePower < max ? TestResult.Passed : TestResult.Failed);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultLoadAppliedTestResult, XCEpkt.GlobalPktIndex, dStableTime, (dStableTime + dStableperiod), (resultLoadAppliedTestResult.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(dStableTime, Units.sec));
+                                resultLoadAppliedTestResult.UpdateTestResult(dstablePower > min && dstablePower < max ? TestResult.PASS : TestResult.FAIL);
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultLoadAppliedTestResult, XCEpkt.GlobalPktIndex, dStableTime, (dStableTime + dStableperiod), (resultLoadAppliedTestResult.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(dStableTime, Units.sec));
                             }
                             else
                             {
                                 resultLoadAppliedTestResult.UpdateTestDesc("Stable XCE packet was not found after applying load, verify setup and rerun");
-                                resultLoadAppliedTestResult.UpdateTestResult(TestResult.Failed);
+                                resultLoadAppliedTestResult.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 
-                        else { resultLoadAppliedTestResult.UpdateTestDesc("Power not stabilize, verify setup and rerun"); resultLoadAppliedTestResult.UpdateTestResult(TestResult.Failed); }
+                        else { resultLoadAppliedTestResult.UpdateTestDesc("Power not stabilize, verify setup and rerun"); resultLoadAppliedTestResult.UpdateTestResult(TestResult.FAIL); }
                         // The load result is added even when power did not stabilise, and the
                         // offset checks that follow still run.
                         testobj.AddTest(resultLoadAppliedTestResult, true);
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             // Only the first RecPwr assertion after the load step is used for the
                             // offset.
                             ObjComm.obj_MPPhelper.getOffsetValue(fod_offset[0], out double MeasOffset, out double expectedPowerAfterOffsetApplication);
-                            resultofoffsetTestResult.UpdateTestResult(MeasOffset == dExpectedOffset ? TestResult.Passed : TestResult.Failed);
+                            resultofoffsetTestResult.UpdateTestResult(MeasOffset == dExpectedOffset ? TestResult.PASS : TestResult.FAIL);
                             resultofoffsetTestResult.UpdateTestDesc(String.Format("TPR sent PLA Received power {0}mw offset, expected offset {1}mw", MeasOffset, dExpectedOffset));
 
                             // The packet mapped to the offset result is the first message of any
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforpttxxidupdate, ackmsg, "ATN response received from PTx at " + StaticHelpers.FormatTime(ackmsg.dStartTime, Units.sec) + ".");
                                             ackfound = true;
                                         }
-                                        resultforpttxxidupdate.UpdateTestResult(TestResult.Passed);
+                                        resultforpttxxidupdate.UpdateTestResult(TestResult.PASS);
                                         ack.Add(ackmsg);
                                     }
                                 }
@@ -218,11 +218,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     }
                                     if (response)
                                     {
-                                        resultforECAPmaxtimingvalidation.UpdateTestResult(bresult ? TestResult.Passed : TestResult.Failed);
+                                        resultforECAPmaxtimingvalidation.UpdateTestResult(bresult ? TestResult.PASS : TestResult.FAIL);
                                     }
                                     else if (resultforECAPmaxtimingvalidation.TestResult == TestResult.NoResult)
                                     {
-                                        resultforECAPmaxtimingvalidation.UpdateTestResult(validPoll ? TestResult.Failed : TestResult.Error);
+                                        resultforECAPmaxtimingvalidation.UpdateTestResult(validPoll ? TestResult.FAIL : TestResult.Error);
                                         resultforECAPmaxtimingvalidation.UpdateTestDesc((resultforECAPmaxtimingvalidation.TestResult == TestResult.Error ? "DSR packet" : "PTx ECAP") + " packet was not found, verify setup and rerun");
                                     }
                                  
@@ -230,27 +230,27 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 }
                                 else
                                 {
-                                    resultforpttxxidupdate.UpdateTestResult(TestResult.Failed);
+                                    resultforpttxxidupdate.UpdateTestResult(TestResult.FAIL);
                                     resultforpttxxidupdate.UpdateTestDesc("PTx did not respond with ATN for PLA packet, verify setup and rerun.");
                                     testobj.AddTest(resultforpttxxidupdate, true);
                                 }
                             }
                             else
                             {
-                                resultforpttxxidupdate.UpdateTestResult(TestResult.Failed);
+                                resultforpttxxidupdate.UpdateTestResult(TestResult.FAIL);
                                 resultforpttxxidupdate.UpdateTestDesc("ATN response was not found after applying offset, verify setup and rerun.");
                                 testobj.AddTest(resultforpttxxidupdate, true);
                             }
                         }
-                        else { resultofoffsetTestResult.UpdateTestResult(TestResult.Failed); resultofoffsetTestResult.UpdateTestDesc("Offset was not applied, verify setup and rerun."); testobj.AddTest(resultofoffsetTestResult, true); }
+                        else { resultofoffsetTestResult.UpdateTestResult(TestResult.FAIL); resultofoffsetTestResult.UpdateTestDesc("Offset was not applied, verify setup and rerun."); testobj.AddTest(resultofoffsetTestResult, true); }
 
                     }
-                    else { resultLoadAppliedTestResult.UpdateTestResult(TestResult.Failed); resultLoadAppliedTestResult.UpdateTestDesc("Target load was not applied, verify setup and rerun."); testobj.AddTest(resultLoadAppliedTestResult, true); }
+                    else { resultLoadAppliedTestResult.UpdateTestResult(TestResult.FAIL); resultLoadAppliedTestResult.UpdateTestDesc("Target load was not applied, verify setup and rerun."); testobj.AddTest(resultLoadAppliedTestResult, true); }
 
                 }
                 else
                 {
-                    resultforPPTxPowerTransferPhase.UpdateTestResult(TestResult.Failed);
+                    resultforPPTxPowerTransferPhase.UpdateTestResult(TestResult.FAIL);
                     resultforPPTxPowerTransferPhase.UpdateTestDesc("PTx did not enter power transfer phase at 360kHz operating frequency, verify setup and rerun.");
                     testobj.AddTest(resultforPPTxPowerTransferPhase, true);
                 }

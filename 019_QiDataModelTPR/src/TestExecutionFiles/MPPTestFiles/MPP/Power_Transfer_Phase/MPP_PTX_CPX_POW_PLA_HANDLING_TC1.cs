@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify setup and rerun.");
             }
 
@@ -111,8 +111,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 // Tolerance arguments are (10, 5). Target load passes only when
                                 // the value is strictly above the lower tolerance.
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(10, 5, out MinTolerance, out MaxTolerance);
-                                testResTargetLoad.UpdateTestResult(_Temp_measured_vrect_min > MinTolerance ? TestResult.Pass : TestResult.Fail);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResTargetLoad, ce_stablePacket.GlobalPktIndex, _Temp_measured_vrect_max, _Temp_measured_vrect_max + _Temp_measured_vrect_timestamp, (testResTargetLoad.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(_Temp_measured_vrect_max, Units.s));
+                                testResTargetLoad.UpdateTestResult(_Temp_measured_vrect_min > MinTolerance ? TestResult.PASS : TestResult.FAIL);
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResTargetLoad, ce_stablePacket.GlobalPktIndex, _Temp_measured_vrect_max, _Temp_measured_vrect_max + _Temp_measured_vrect_timestamp, (testResTargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(_Temp_measured_vrect_max, Units.s));
                                 testobj.AddTest(testResTargetLoad, true);
 
                                 List<AssersionMsg> MppFod = new List<AssersionMsg>();
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                             ObjComm.obj_MPPhelper.getOffsetValue(assersion, out receivedPLAValue, out Receivedtimestamp);
                                             // The offset check uses exact equality on a double, so
                                             // any fractional difference fails it.
-                                            testResAppliedOffset.UpdateTestResult(receivedPLAValue == referencetimeStamp ? TestResult.Pass : TestResult.Failed);
+                                            testResAppliedOffset.UpdateTestResult(receivedPLAValue == referencetimeStamp ? TestResult.PASS : TestResult.FAIL);
                                             testResAppliedOffset.UpdateTestDesc("TPR sent PLA Received power " + receivedPLAValue + "mw offset, Expected offset " + referencetimeStamp + "mw");
                                             // Maps the result to the first message after the last
                                             // FOD assertion, when one exists.
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     }
                                     else
                                     {
-                                        testResAppliedOffset.UpdateTestResult(TestResult.Fail);
+                                        testResAppliedOffset.UpdateTestResult(TestResult.FAIL);
                                         // With no FOD assertion the PLA list is empty, so
                                         // FirstOrDefault passes null to the mapping here.
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResAppliedOffset, PLApackets.FirstOrDefault(), "TPR offset not applied after target load");
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                         // passes at 100 or less and is reported in mV; for
                                                         // example, 812.5 and 760.0 differ by 52.5 and pass.
                                                         res = Math.Round(Math.Abs(receivedRmsVoltage - rmsDataMeasEndTime), 3);
-                                                        testResurodata1.UpdateTestResult(res <= 100 ? TestResult.Pass : TestResult.Failed);
+                                                        testResurodata1.UpdateTestResult(res <= 100 ? TestResult.PASS : TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResurodata1, PLApackets[i].GlobalPktIndex, recRms.dStopTime, rmsMeasEndAssertion.dStartTime, "Measured Uro1 - Uro2 is " + (res != 0 ? res.ToString("##.###") : "0") + "mV, Limit [≤ 100 mV(rms)].");
                                                         lastindex = rmsMeasEndAssertion.iMsgInd;
                                                         this.testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.UROREC_VRECT_PLAPREAM_TIME, recRms.dStopTime.ToString(), res, Measurement_Unit.VOLT, Measurement_Unit_Prefix.M));
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                     else
                                                     {
                                                         testResurodata1.UpdateTestDesc("RMS data was not found at " + StaticHelpers.FormatTime(qiMsg.dStopTime + (double)26 / 1000, Units.s) + " after NAK response packet");
-                                                        testResurodata1.UpdateTestResult(TestResult.Fail);
+                                                        testResurodata1.UpdateTestResult(TestResult.FAIL);
                                                     }
 
                                                 }
@@ -229,16 +229,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                     if (TCount > maxcount)
                                                     {
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResurodata1, response, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(response.dStartTime, Units.s));
-                                                        testResurodata1.UpdateTestResult(TestResult.Fail);
+                                                        testResurodata1.UpdateTestResult(TestResult.FAIL);
                                                     }
                                                 }
                                                 else if (response == null)
                                                 {
                                                     // No response counts as a pass, but only if nothing
                                                     // set a result for this packet earlier.
-                                                    if (testResurodata1.TestResult == TestResult.NOT_SELECTED)
+                                                    if (testResurodata1.TestResult == TestResult.NotSelected)
                                                     {
-                                                        testResurodata1.UpdateTestResult(TestResult.Pass);
+                                                        testResurodata1.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResurodata1, response, "Response is not observed for PLA Packet at " + StaticHelpers.FormatTime(qiMsg.dStartTime, Units.s));
                                                     }
                                                 }
@@ -246,11 +246,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                             else
                                             {
                                                 testResurodata1.UpdateTestDesc("RMS data was not found before PLA packet");
-                                                testResurodata1.UpdateTestResult(TestResult.Fail);
+                                                testResurodata1.UpdateTestResult(TestResult.FAIL);
                                             }
                                             // Sub-results left NOT_SELECTED, such as those for
                                             // NAKs at or below the limit, are not added.
-                                            if (testResurodata1.TestResult != TestResult.NOT_SELECTED)
+                                            if (testResurodata1.TestResult != TestResult.NotSelected)
                                                 testobj.AddTest(testResurodata1, true);
                                             // This assignment replaces any index set inside the
                                             // branches above, so the next packet starts its search
@@ -262,15 +262,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         // never set, a fail is added once for it. This uses the
                                         // last response seen, which can be null if that packet got
                                         // no response.
-                                        if (TCount > 0 && testResurodata1?.TestResult == TestResult.NOT_SELECTED)
+                                        if (TCount > 0 && testResurodata1?.TestResult == TestResult.NotSelected)
                                         {
-                                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(testResurodata1, TestResult.Fail, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(response.dStartTime, Units.s));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(testResurodata1, TestResult.FAIL, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(response.dStartTime, Units.s));
                                             testobj.AddTest(testResurodata1, true);
                                         }
                                     }
                                     else
                                     {
-                                        testResRecPLA.UpdateTestResult(TestResult.Fail);
+                                        testResRecPLA.UpdateTestResult(TestResult.FAIL);
                                         testResRecPLA.UpdateTestDesc("PLA packet was not found after applying target load, Verify setup and rerun");
                                         testobj.AddTest(testResRecPLA, true);
                                     }
@@ -278,14 +278,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 }
                                 else
                                 {
-                                    testResRecPLA.UpdateTestResult(TestResult.Fail);
+                                    testResRecPLA.UpdateTestResult(TestResult.FAIL);
                                     testResRecPLA.UpdateTestDesc("Power transfer not stabilized, Verify setup and rerun");
                                     testobj.AddTest(testResRecPLA, true);
                                 }
                             }
                             else
                             {
-                                testResRecPLA.UpdateTestResult(TestResult.Fail);
+                                testResRecPLA.UpdateTestResult(TestResult.FAIL);
                                 testResRecPLA.UpdateTestDesc("Power transfer not stabilized, Verify setup and rerun");
                                 testobj.AddTest(testResRecPLA, true);
                             }
@@ -293,20 +293,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         else
                         {
                             testResTargetLoad.UpdateTestDesc("Load ramp not complete, verify setup and rerun");
-                            testResTargetLoad.UpdateTestResult(TestResult.Fail);
+                            testResTargetLoad.UpdateTestResult(TestResult.FAIL);
                             testobj.AddTest(testResTargetLoad, true);
                         }
                     }
                     else
                     {
-                        testResTargetLoad.UpdateTestResult(TestResult.Fail);
+                        testResTargetLoad.UpdateTestResult(TestResult.FAIL);
                         testResTargetLoad.UpdateTestDesc("Tester failed to apply Target load, Verify setup and rerun");
                         testobj.AddTest(testResTargetLoad, true);
                     }
                 }
                 else
                 {
-                    testResPowTrans.UpdateTestResult(TestResult.Fail);
+                    testResPowTrans.UpdateTestResult(TestResult.FAIL);
                     testResPowTrans.UpdateTestDesc("PTx failed to enter Power transfer phase in 360khz, verify setup and rerun");
                     testobj.AddTest(testResPowTrans, true);
                 }

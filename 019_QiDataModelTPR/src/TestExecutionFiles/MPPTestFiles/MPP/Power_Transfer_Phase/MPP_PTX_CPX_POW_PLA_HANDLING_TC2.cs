@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify setup and rerun.");
             }
             return b_testCaseResult;
@@ -116,8 +116,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 // tolerance still passes. A shortfall gives Inconclusive rather
                                 // than Failed, because reaching the load is a precondition here,
                                 // not the item under test.
-                                MPPPtx_loadramp.UpdateTestResult(Power>FromTestTolerance ? TestResult.Passed: TestResult.Inconclusive);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_loadramp, xce.GlobalPktIndex, Starttime, Starttime + StableTimeDuration,(MPPPtx_loadramp.TestResult == TestResult.Passed ? "Target load is reached":"Target load is not reached") + " at " + StaticHelpers.FormatTime(Starttime, Units.seconds));
+                                MPPPtx_loadramp.UpdateTestResult(Power>FromTestTolerance ? TestResult.PASS: TestResult.INCONCLUSIVE);
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_loadramp, xce.GlobalPktIndex, Starttime, Starttime + StableTimeDuration,(MPPPtx_loadramp.TestResult == TestResult.PASS ? "Target load is reached":"Target load is not reached") + " at " + StaticHelpers.FormatTime(Starttime, Units.seconds));
                                 testobj.AddTest(MPPPtx_loadramp,true);
 
                                 List<AssersionMsg> MppFod = new List<AssersionMsg>();
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                             ObjComm.obj_MPPhelper.getOffsetValue(appString, out X, out Y);
 
-                                            MPPPtx_appString.UpdateTestResult(X == TestString ? TestResult.Passed : TestResult.Failed);
+                                            MPPPtx_appString.UpdateTestResult(X == TestString ? TestResult.PASS : TestResult.FAIL);
                                             MPPPtx_appString.UpdateTestDesc(string.Format("TPR sent PLA Received power {0}mw offset, Expected offset {1}mw", X, TestString));
                                             // The result is mapped to the first packet after the
                                             // assertion. If there is none, the verdict still
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     }
                                     else
                                     {
-                                        MPPPtx_appString.UpdateTestResult(TestResult.Inconclusive);
+                                        MPPPtx_appString.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         MPPPtx_appString.UpdateTestDesc("TPR offset not applied after target load");
                                     }
                                     testobj.AddTest(MPPPtx_appString,true);
@@ -224,14 +224,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                             // The limit is 100 mV(rms). The format string
                                                             // "##.###" drops a leading zero, so 0 is written
                                                             // explicitly as "0".
-                                                            MPPPtx_pla_Uro3_Uro4.UpdateTestResult(measuredValue <= 100 ? TestResult.Passed : TestResult.Failed);
+                                                            MPPPtx_pla_Uro3_Uro4.UpdateTestResult(measuredValue <= 100 ? TestResult.PASS : TestResult.FAIL);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_pla_Uro3_Uro4,  PLA.GlobalPktIndex, preasserstion.dStopTime,postassertion.dStartTime, $"Measured Uro3 - Uro4 is {(measuredValue == 0 ? "0" : measuredValue.ToString("##.###"))}mV, Limit [≤ 100 mV(rms)].");
                                                             testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Measured_Tqpha_voltage, preasserstion.dStopTime.ToString(), (measuredValue), Measurement_Unit.mV, Measurement_Unit_Prefix.milli));
                                                         }
                                                         else
                                                         {
                                                             MPPPtx_pla_Uro3_Uro4.UpdateTestDesc("RMS data was not found at " + StaticHelpers.FormatTime(PLA.dStopTime + 0.047, Units.seconds) + " after NAK response packet");
-                                                            MPPPtx_pla_Uro3_Uro4.UpdateTestResult(TestResult.Inconclusive);
+                                                            MPPPtx_pla_Uro3_Uro4.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                         }
                                                     }
                                                     else if (NakQimessage != null && NakQimessage.msgType == MsgType.Nak)
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                         if (NoOfNaksReceived > NakLimitAllowed)
                                                         {
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_pla_Uro3_Uro4, NakQimessage, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(NakQimessage.dStartTime, Units.seconds));
-                                                            MPPPtx_pla_Uro3_Uro4.UpdateTestResult(TestResult.Inconclusive);
+                                                            MPPPtx_pla_Uro3_Uro4.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                         }
                                                     }
                                                     else if (NakQimessage == null)
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                         // if nothing earlier set this result.
                                                         if (MPPPtx_pla_Uro3_Uro4.TestResult == TestResult.Missing) // means... other exit conditions didnt update the result
                                                         {
-                                                            MPPPtx_pla_Uro3_Uro4.UpdateTestResult(TestResult.Passed);
+                                                            MPPPtx_pla_Uro3_Uro4.UpdateTestResult(TestResult.PASS);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_pla_Uro3_Uro4, NakQimessage, "Response is not observed for PLA Packet at " + StaticHelpers.FormatTime(PLA.dStartTime, Units.seconds));
                                                         }
                                                     }
@@ -259,13 +259,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                 else
                                                 {
                                                     MPPPtx_pla_Uro3_Uro4.UpdateTestDesc("RMS data was not found before the data packet, which is directly following the PLA packet.");
-                                                    MPPPtx_pla_Uro3_Uro4.UpdateTestResult(TestResult.Inconclusive);
+                                                    MPPPtx_pla_Uro3_Uro4.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                 }
                                             }
                                             else
                                             {
                                                 MPPPtx_pla_Uro3_Uro4.UpdateTestDesc("Data packet directly following PLA packet not found");
-                                                MPPPtx_pla_Uro3_Uro4.UpdateTestResult(TestResult.Inconclusive);
+                                                MPPPtx_pla_Uro3_Uro4.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             }
                                             if (MPPPtx_pla_Uro3_Uro4.TestResult != TestResult.Missing)
                                                 testobj.AddTest(MPPPtx_pla_Uro3_Uro4,true);
@@ -277,34 +277,34 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         // last value was a NAK.
                                         if (NoOfNaksReceived > 0 && MPPPtx_pla_Uro3_Uro4 != null && MPPPtx_pla_Uro3_Uro4.TestResult == TestResult.Missing)
                                         {
-                                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(MPPPtx_pla_Uro3_Uro4, TestResult.Inconclusive, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(NakQimessage.dStartTime, Units.seconds));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(MPPPtx_pla_Uro3_Uro4, TestResult.INCONCLUSIVE, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(NakQimessage.dStartTime, Units.seconds));
                                             testobj.AddTest(MPPPtx_pla_Uro3_Uro4,true);
                                         }
                                     }
                                     else
                                     {
-                                        MPPPtx_Pla.UpdateTestResult(TestResult.Inconclusive);
+                                        MPPPtx_Pla.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         MPPPtx_Pla.UpdateTestDesc("PLA packet was not found after applying target load, Verify setup and rerun");
                                         testobj.AddTest(MPPPtx_Pla,true);
                                     }
                                 }                               
                                 else
                                 {
-                                    MPPPtx_Pla.UpdateTestResult(TestResult.Inconclusive);
+                                    MPPPtx_Pla.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     MPPPtx_Pla.UpdateTestDesc("PTx did not withstand target load before sending PLA packet, verify setup and rerun.");
                                     testobj.AddTest(MPPPtx_Pla,true);
                                 }
                             }
                             else
                             {
-                                MPPPtx_Pla.UpdateTestResult(TestResult.Inconclusive);
+                                MPPPtx_Pla.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 MPPPtx_Pla.UpdateTestDesc("Power transfer not stabilized, Verify setup and rerun");
                                 testobj.AddTest(MPPPtx_Pla,true);
                             }
                         }
                         else
                         {
-                            MPPPtx_Pla.UpdateTestResult(TestResult.Inconclusive);
+                            MPPPtx_Pla.UpdateTestResult(TestResult.INCONCLUSIVE);
                             MPPPtx_Pla.UpdateTestDesc("Power transfer not stabilized, Verify setup and rerun");
                             testobj.AddTest(MPPPtx_Pla,true);
                         }
@@ -312,13 +312,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     else
                     {
                         MPPPtx_loadramp.UpdateTestDesc("Load ramp not complete, verify setup and rerun");
-                        MPPPtx_loadramp.UpdateTestResult(TestResult.Inconclusive);
+                        MPPPtx_loadramp.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testobj.AddTest(MPPPtx_loadramp,true);
                     }
                 }
                 else
                 {
-                    MPPPtx_Phase.UpdateTestResult(TestResult.Inconclusive);
+                    MPPPtx_Phase.UpdateTestResult(TestResult.INCONCLUSIVE);
                     MPPPtx_Phase.UpdateTestDesc("PTx did not enter Power transfer phase at 360kHz operating frequency, verify setup and rerun.");
                     testobj.AddTest(MPPPtx_Phase,true);
                 }

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify setup and rerun.");
             }
             return b_testCaseResult;
@@ -99,9 +99,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 // test. Only the lower bound is compared, and a shortfall gives
                                 // Inconclusive.
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out FromTestTolerance, out ToTestTolerance);
-                                MPPPtx_loadramp.UpdateTestResult(Power > FromTestTolerance? TestResult.Passed : TestResult.Inconclusive);
+                                MPPPtx_loadramp.UpdateTestResult(Power > FromTestTolerance? TestResult.PASS : TestResult.INCONCLUSIVE);
                                 
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_loadramp, xce.GlobalPktIndex, Starttime, Starttime + StableTimeDuration,(MPPPtx_loadramp.TestResult == TestResult.Passed ? "Target load is reached":"Target load is not reached") + " at " + StaticHelpers.FormatTime(Starttime, Units.seconds));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_loadramp, xce.GlobalPktIndex, Starttime, Starttime + StableTimeDuration,(MPPPtx_loadramp.TestResult == TestResult.PASS ? "Target load is reached":"Target load is not reached") + " at " + StaticHelpers.FormatTime(Starttime, Units.seconds));
                                 testobj.AddTest(MPPPtx_loadramp,true);
                                 // Application packets are taken after the ideal assertion by
                                 // message index, the same ordering used for the earlier searches.
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         QIPhaseControl MPP_FODphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_FOD, qIPhase_360_PT.index, 0, MsgType.PLA_timeout);
                                         if (MPP_FODphase != null)
                                         {
-                                            MPPPtx_Pla.UpdateTestResult(TestResult.Passed);
+                                            MPPPtx_Pla.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_Pla, MPP_FODphase.qIMsgs.First(), "");
                                             testobj.AddTest(MPPPtx_Pla,true);
                                             //Calculate timeout
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                             // Both ends of the range are inclusive. A value
                                             // outside it fails, because the phase change itself
                                             // was seen.
-                                            MPPPtx_TimeOut.UpdateTestResult(time >= 7.6 && time <= 8.4 ? TestResult.Passed : TestResult.Failed);
+                                            MPPPtx_TimeOut.UpdateTestResult(time >= 7.6 && time <= 8.4 ? TestResult.PASS : TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_TimeOut, AppD[0].GlobalPktIndex, AppD[0].dStartheaderTime, qIType1FODDetected.dStopTime, $"Measured pla_timeout is {StaticHelpers.FormatTime(time * 1000, Units.ms)}, Limit [7600 ≤ tpla_timeout ≤ 8400]ms");
                                             testobj.AddTest(MPPPtx_TimeOut,true);
                                             // The measurement is stored in ms; the ms unit and
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         else
                                         {
                                             MPPPtx_Pla.UpdateTestDesc("PTx did not remove power signal, verify setup and rerun.");
-                                            MPPPtx_Pla.UpdateTestResult(TestResult.Inconclusive);
+                                            MPPPtx_Pla.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             testobj.AddTest(MPPPtx_Pla,true);
                                         }
                                     }
@@ -149,14 +149,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     {
                                         time = AppD[1].dStartTime - AppD[0].dStartTime;
                                         MPPPtx_Pla.UpdateTestDesc("PTx failed to remove Power Signal within Ttimeout");
-                                        MPPPtx_Pla.UpdateTestResult(TestResult.Failed);
+                                        MPPPtx_Pla.UpdateTestResult(TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_Pla, AppD[0].GlobalPktIndex, AppD[0].dStartTime, AppD[1].dStartTime, $"Measured timing between PLA packets is {StaticHelpers.FormatTime(time, Units.seconds)},Limit [7600ms ≤ tpla_timeout ≤ 8400ms]");
                                         testobj.AddTest(MPPPtx_Pla,true);
                                     }
                                 }
                                 else
                                 {
-                                    MPPPtx_Pla.UpdateTestResult(TestResult.Inconclusive);
+                                    MPPPtx_Pla.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     MPPPtx_Pla.UpdateTestDesc("PTx did not withstand target load before sending PLA packet, verify setup and rerun.");
                                     testobj.AddTest(MPPPtx_Pla,true);
                                 }
@@ -164,27 +164,27 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             else
                             {
                                 MPPPtx_loadramp.UpdateTestDesc("XCE packet was not found before Power stabilises");
-                                MPPPtx_loadramp.UpdateTestResult(TestResult.Inconclusive);
+                                MPPPtx_loadramp.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 testobj.AddTest(MPPPtx_loadramp,true);
                             }
                         }
                         else
                         {
                             MPPPtx_loadramp.UpdateTestDesc("Power transfer did not stabilize, verify setup and rerun.");
-                            MPPPtx_loadramp.UpdateTestResult(TestResult.Inconclusive);
+                            MPPPtx_loadramp.UpdateTestResult(TestResult.INCONCLUSIVE);
                             testobj.AddTest(MPPPtx_loadramp,true);
                         }
                     }
                     else
                     {
                         MPPPtx_loadramp.UpdateTestDesc("Load ramp was not complete, Verify setup and rerun");
-                        MPPPtx_loadramp.UpdateTestResult(TestResult.Inconclusive);
+                        MPPPtx_loadramp.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testobj.AddTest(MPPPtx_loadramp,true);
                     }
                 }
                 else
                 {
-                    MPPPtx_Phase.UpdateTestResult(TestResult.Inconclusive);
+                    MPPPtx_Phase.UpdateTestResult(TestResult.INCONCLUSIVE);
                     MPPPtx_Phase.UpdateTestDesc("PTx did not enter power transfer phase at 360kHz operating frequency, verify setup and rerun.");
                     testobj.AddTest(MPPPtx_Phase,true);
                 }

@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         // start of power stability - found
                         if (xce_ideal != null) {
 
-                            resultforpttxpowcontrolstability.UpdateTestResult(TestResult.Passed);
+                            resultforpttxpowcontrolstability.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforpttxpowcontrolstability, xce_ideal, string.Format("Power control stabilized at {0}.", StaticHelpers.FormatTime(xce_ideal.dStartTime, Units.sec)));
                             testobj.AddTest(resultforpttxpowcontrolstability, true);
 
@@ -132,8 +132,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out double min, out double max);
                                 // Only the lower bound is used, so a load above max still passes;
                                 // a shortfall is reported as Error rather than Failed.
-                                resultLoadAppliedTestResult.UpdateTestResult(dAppliedLoad > min ? TestResult.Passed : TestResult.Error);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultLoadAppliedTestResult, XCEpkt.GlobalPktIndex, dStableTime, (dStableTime + dStableperiod), (resultLoadAppliedTestResult.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(dStableTime, Units.sec));
+                                resultLoadAppliedTestResult.UpdateTestResult(dAppliedLoad > min ? TestResult.PASS : TestResult.Error);
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultLoadAppliedTestResult, XCEpkt.GlobalPktIndex, dStableTime, (dStableTime + dStableperiod), (resultLoadAppliedTestResult.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(dStableTime, Units.sec));
 
                             }
                             else {
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     // error, and the mapping then points at that response packet.
                                     if (ResponseForRenegPoket != null && ResponseForRenegPoket.msgType == MsgType.ackId) {
 
-                                        resultforTRenegoiate.UpdateTestResult(TestResult.Passed); //pass
+                                        resultforTRenegoiate.UpdateTestResult(TestResult.PASS); //pass
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforTRenegoiate, ResponseForRenegPoket, "PTx sent ACK for renegotiate packet.");
                                         testobj.AddTest(resultforTRenegoiate, true);
 
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                             // Both limits are inclusive and in seconds: a duration
                                             // of 0.8 s (800 ms) passes, while 0.95 s fails.
-                                            Resultfortterminateandtretry.UpdateTestResult(duration >= 0.7 && duration <= 0.928 ? TestResult.Passed : TestResult.Failed);
+                                            Resultfortterminateandtretry.UpdateTestResult(duration >= 0.7 && duration <= 0.928 ? TestResult.PASS : TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Resultfortterminateandtretry, ResponseForRenegPoket.GlobalPktIndex, ResponseForRenegPoket.dStopTime, ceidPkt1.dStopTime,
                                                 "Measured detach time after the response for NEGO packet is " + StaticHelpers.FormatTime(duration, Units.msec) + ", Limit [(700 ~ 928)ms].");
 

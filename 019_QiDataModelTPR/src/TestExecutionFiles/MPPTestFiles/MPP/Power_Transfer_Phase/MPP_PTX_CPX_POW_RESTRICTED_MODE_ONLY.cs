@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             QIPhaseControl rePing_Ph = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ReDetection_360khz, pt_remove_repeng.index, 0, MsgType.ex_ReduceApplieddelPwr);
                             if (rePing_Ph != null)
                             {
-                                _PTX_removepower_rePing.UpdateTestResult(TestResult.Pass);
+                                _PTX_removepower_rePing.UpdateTestResult(TestResult.PASS);
                                 _PTX_removepower_rePing.UpdateTestDesc("PTx removed Power signal and reping at 360kHz");
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_PTX_removepower_rePing, pt_remove_repeng.qIMsgs.First().GlobalPktIndex, pt_remove_repeng.qIMsgs.First().dStartTime, rePing_Ph.qIMsgs.First().dStopTime, "");
                             }
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         // description below reports the decoded value in ms either
                                         // way, so the result can be read without the log.
                                         if (pch_OffVal.DecodedVal == 15)
-                                            _ID_Pkt_Obj_at360.UpdateTestResult(TestResult.Pass);
+                                            _ID_Pkt_Obj_at360.UpdateTestResult(TestResult.PASS);
                                         else
                                             _ID_Pkt_Obj_at360.UpdateTestResult(TestResult.Tool_Problem);
 
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 AssersionMsg ce_ideal = (((QiPktData.FWassersionMsgs).Find((AssersionMsg x) => x.iMsgInd > loadRampEnd.iMsgInd && x.msgType == FWAssertionEnum.PrxMsgReceivedEnd)));
                                 if (ce_ideal != null)
                                 {
-                                    _PowerStateObt_Pkt_obj.UpdateTestResult(TestResult.Pass);
+                                    _PowerStateObt_Pkt_obj.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_PowerStateObt_Pkt_obj, ce_ideal, "Power transfer stabilized at " + StaticHelpers.FormatTime(ce_ideal.dStartTime) + ".");
                                     testobj.AddTest(_PowerStateObt_Pkt_obj);
                                     //
@@ -271,9 +271,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         // The average must be strictly above the lower tolerance;
                                         // an average equal to the bound does not pass, and
                                         // maxReqPwr is never compared.
-                                        _Pwrload_Pkt_obj.UpdateTestResult(dAvg > minReqPwr ? TestResult.Pass : TestResult.Tool_Problem);
+                                        _Pwrload_Pkt_obj.UpdateTestResult(dAvg > minReqPwr ? TestResult.PASS : TestResult.Tool_Problem);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_Pwrload_Pkt_obj, _CEpkt.GlobalPktIndex, _xCeStartTime, _xCeStartTime + _xCeDuration,
-                                            (_Pwrload_Pkt_obj.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(_xCeStartTime));
+                                            (_Pwrload_Pkt_obj.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(_xCeStartTime));
                                     }
                                     else
                                     {
@@ -296,12 +296,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         if (fopPkt.F_operatingFreq_kHz >= 359.46 && fopPkt.F_operatingFreq_kHz <= 360.54)
                                         {
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_fop_Pkt_Obj, fopPkt, $"Measured operating frequency is {operatingFreq}kHz, expected Range (359.46kHz to 360.54kHz).");                                            
-                                            _fop_Pkt_Obj.UpdateTestResult(TestResult.Pass);
+                                            _fop_Pkt_Obj.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_fop_Pkt_Obj, fopPkt, $"Measured operating frequency  {operatingFreq}kHz,  is not in expected Range (359.46kHz to 360.54kHz).");
-                                            _fop_Pkt_Obj.UpdateTestResult(TestResult.Fail);                                            
+                                            _fop_Pkt_Obj.UpdateTestResult(TestResult.FAIL);                                            
                                         }
                                         // The measurement is recorded for both pass and fail so
                                         // the frequency appears in results either way.
@@ -313,7 +313,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         QIMsg _MPP_Fsk_pkt = PT_Phase_1.qIMsgs.Find((QIMsg x) => x.msgType == MsgType.MPP_FSK_Pattern);
                                         if (_MPP_Fsk_pkt == null)
                                         {
-                                            _MPP_FSK_Pkt_Obj.UpdateTestResult(TestResult.Pass);
+                                            _MPP_FSK_Pkt_Obj.UpdateTestResult(TestResult.PASS);
                                             // With no pattern, the result is mapped to the first
                                             // message of the power transfer phase so it still has
                                             // a position in the capture.
@@ -322,7 +322,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         }
                                         else
                                         {
-                                            _MPP_FSK_Pkt_Obj.UpdateTestResult(TestResult.Fail);
+                                            _MPP_FSK_Pkt_Obj.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_MPP_FSK_Pkt_Obj, _MPP_Fsk_pkt, "");
                                             _MPP_FSK_Pkt_Obj.UpdateTestDesc("MPP FSK pattern observed after CE packets",-1);
                                         }

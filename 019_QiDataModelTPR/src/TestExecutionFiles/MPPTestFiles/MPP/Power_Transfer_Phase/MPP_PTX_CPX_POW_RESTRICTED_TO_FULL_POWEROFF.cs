@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                             if (ePhase128kHz != null)
                             {
-                                Test_ID360Sequence_Preoff.UpdateTestResult(TestResult.Passed);
+                                Test_ID360Sequence_Preoff.UpdateTestResult(TestResult.PASS);
                                 Test_ID360Sequence_Preoff.UpdateTestDesc("PTx removed Power signal and reping at 360kHz");
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_ID360Sequence_Preoff, configrationPhase128kHz.qIMsgs.First().GlobalPktIndex, configrationPhase128kHz.qIMsgs.First().dStartTime, ePhase128kHz.qIMsgs.First().dStopTime);
                             }
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         // packet reports a decoded PTMCH value of 20, shown in the
                                         // description in milliseconds.
                                         if (restField.DecodedVal == 20)
-                                            Test_ID_360.UpdateTestResult(TestResult.Passed);
+                                            Test_ID_360.UpdateTestResult(TestResult.PASS);
                                         else
                                             Test_ID_360.UpdateTestResult(TestResult.InValidate);
                                         Test_ID_360.UpdateTestDesc(" PRX PCH off value " + string.Format("{0}ms.", restField.DecodedVal));
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             AssersionMsg ce_ideal = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRampEnd.iMsgInd && x.msgType == MsgType.xcvideal);
                             if (ce_ideal != null)
                             {
-                                Test_360_PowerTransferStability.UpdateTestResult(TestResult.Passed);
+                                Test_360_PowerTransferStability.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_360_PowerTransferStability, ce_ideal, "Power stabilized at " + ce_ideal.dStartTime.FormatTime(Units.ms) + ".");
                                 testobj.AddTest(Test_360_PowerTransferStability, true);
 
@@ -249,13 +249,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     // above the lower bound returned here.
                                     ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out Chk_PerValue, out TarValue);
                                     
-                                    Test_360_PowerTargetLoad.UpdateTestResult(min > Chk_PerValue ? TestResult.Passed : TestResult.InValidate);
+                                    Test_360_PowerTargetLoad.UpdateTestResult(min > Chk_PerValue ? TestResult.PASS : TestResult.InValidate);
                                     // The mapping uses avg as the start time and avg plus the
                                     // measuring interval as the end of the window.
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_360_PowerTargetLoad,
                                         cePkt.GlobalPktIndex, avg,
                                         avg + measuringinterval,
-                                        (Test_360_PowerTargetLoad.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + avg.FormatTime(Units.ms));
+                                        (Test_360_PowerTargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + avg.FormatTime(Units.ms));
 
                                 }
                                 else
@@ -279,7 +279,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         // InValidate.
                                         if (eptRst.iMsgElements.GetMsgElement(MsgDecodedEnum.ReqStopRsn).DecodedVal == 11)
                                         {
-                                            Test_EPTRST.UpdateTestResult(TestResult.Passed);
+                                            Test_EPTRST.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_EPTRST, eptRst, "Tester sent EPT/rst packet.");
                                             testobj.AddTest(Test_EPTRST, true);
 
@@ -307,7 +307,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                     // this item; missing tester traffic elsewhere gives
                                                     // InValidate, which points at the setup rather than
                                                     // the transmitter.
-                                                    Test4.UpdateTestResult(Tterminate <= 0.028 ? TestResult.Passed : TestResult.Failed);
+                                                    Test4.UpdateTestResult(Tterminate <= 0.028 ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test4, eptRst.GlobalPktIndex, eptRst.dStopTime, ePhase_ePow.dStartTime, "Power transmitter has initiated re-ping after removing power signal, Measured Tterminate is " + Tterminate.FormatTime(Units.ms));
                                                     // The measurement is stored in milliseconds, so
                                                     // 0.025 s is recorded as 25 with the milli prefix.
@@ -315,13 +315,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                 }
                                                 else
                                                 {
-                                                    Test4.UpdateTestResult(TestResult.Failed);
+                                                    Test4.UpdateTestResult(TestResult.FAIL);
                                                     Test4.UpdateTestDesc("PTx did not attempt to re-ping after tester sent EPT/rst packet.");
                                                 }
                                             }
                                             else
                                             {
-                                                Test4.UpdateTestResult(TestResult.Failed);
+                                                Test4.UpdateTestResult(TestResult.FAIL);
                                                 Test4.UpdateTestDesc("PTx did not detach");
                                             }
 

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Available);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotAvailable);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.");
             }
             return ret;
@@ -118,13 +118,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(subtest_ID, xid_pkt, 0xfe, 1);
                             else
                             {
-                                subtest_ID.UpdateTestResult(TestResult.Not_Available);
+                                subtest_ID.UpdateTestResult(TestResult.NotAvailable);
                                 subtest_ID.UpdateTestDesc("Tester did not send XID packet, verify setup and rerun.");
                             }
                         }
                         else
                         {
-                            subtest_ID.UpdateTestResult(TestResult.Not_Available);
+                            subtest_ID.UpdateTestResult(TestResult.NotAvailable);
                             subtest_ID.UpdateTestDesc("Tester did not send identification packet, verify setup and rerun.");
                         }
                         // This maps the subtest to the full span of the first ID phase. It assumes
@@ -142,27 +142,27 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             QIPhaseControl loadRampPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.LoadRamp, NP_Phase.index, 0, MsgType.LOAD_RAMP_REQUEST, 0);
                             if (loadRampPhase != null)
                             {
-                                subtest_360TX.UpdateTestResult(TestResult.Pass);
+                                subtest_360TX.UpdateTestResult(TestResult.PASS);
                                 subtest_360TX.UpdateTestDesc("PTx removed Power signal and reping at 360kHz");
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest_360TX, NP_Phase.qIMsgs.First().GlobalPktIndex,NP_Phase.qIMsgs.First().dStartTime, loadRampPhase.qIMsgs.First().dStopTime);
                             }
                             else
                             {
                                 subtest_360TX.UpdateTestDesc("PTx is failed to reping in 360kHz, verify setup and rerun");
-                                subtest_360TX.UpdateTestResult(TestResult.Not_Available);
+                                subtest_360TX.UpdateTestResult(TestResult.NotAvailable);
                             }
                         }
                         else
                         {
                             subtest_360TX.UpdateTestDesc("PTx is failed to remove Power signal, verify setup and rerun");
-                            subtest_360TX.UpdateTestResult(TestResult.Not_Available);
+                            subtest_360TX.UpdateTestResult(TestResult.NotAvailable);
                         }
                         testobj.AddTest(subtest_360TX);
 
                     }
                     else
                     {
-                        subtest_ID.UpdateTestResult(TestResult.Not_Available);
+                        subtest_ID.UpdateTestResult(TestResult.NotAvailable);
                         subtest_ID.UpdateTestDesc("PTx did not enter identification and configuration phase, verify setup and rerun.");
                         testobj.AddTest(subtest_ID);
                     }
@@ -188,28 +188,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         // exactly 20. Any other value is reported as not
                                         // available, along with the decoded number.
                                         if (pchOffValue.DecodedVal == 20)
-                                            subtest_XID.UpdateTestResult(TestResult.Pass);
+                                            subtest_XID.UpdateTestResult(TestResult.PASS);
                                         else
-                                            subtest_XID.UpdateTestResult(TestResult.Not_Available);
+                                            subtest_XID.UpdateTestResult(TestResult.NotAvailable);
                                         subtest_XID.UpdateTestDesc(string.Format(" PRX PCH off value {0}ms.", pchOffValue.DecodedVal));
                                     }
 
                                 }
                                 else
                                 {
-                                    subtest_XID.UpdateTestResult(TestResult.Not_Available);
+                                    subtest_XID.UpdateTestResult(TestResult.NotAvailable);
                                     subtest_XID.UpdateTestDesc("PCH packet was not sent in Identification phase, verify setup and rerun.");
                                 }
                             }
                             else
                             {
-                                subtest_XID.UpdateTestResult(TestResult.Not_Available);
+                                subtest_XID.UpdateTestResult(TestResult.NotAvailable);
                                 subtest_XID.UpdateTestDesc("XID packet was not found in 360kHz sequence, verify setup and rerun.");
                             }
                         }
                         else
                         {
-                            subtest_XID.UpdateTestResult(TestResult.Not_Available);
+                            subtest_XID.UpdateTestResult(TestResult.NotAvailable);
                             subtest_XID.UpdateTestDesc("Identification packet was not found in 360kHz sequence, verify setup and rerun.");
                         }
                         // The mapping spans the whole 360kHz ID phase, whatever the outcome of the
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     }
                     else
                     {
-                        subtest_XID.UpdateTestResult(TestResult.Not_Available);
+                        subtest_XID.UpdateTestResult(TestResult.NotAvailable);
                         subtest_XID.UpdateTestDesc("Identification phase in 360kHz sequence was not found, verify setup and rerun.");
                         testobj.AddTest(subtest_XID);
                     }
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                             if (powerXferMsg != null)
                             {
-                                subtest_PTX.UpdateTestResult(TestResult.Pass);
+                                subtest_PTX.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest_PTX, powerXferMsg, "Power transfer stabilized at " + powerXferMsg.dStartTime.FormatTime(Units.Millisecond) + ".");
                                 testobj.AddTest(subtest_PTX);
 
@@ -262,14 +262,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     // Only the lower bound decides the result, so power above the
                                     // maximum still passes.
                                     ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5.0, 5, out minPowerTolerance, out maxPowerTolerance); //+- 5%
-                                    subtest_LoadPower.UpdateTestResult(rectifiedPower > minPowerTolerance ? TestResult.Pass : TestResult.Not_Available);  
+                                    subtest_LoadPower.UpdateTestResult(rectifiedPower > minPowerTolerance ? TestResult.PASS : TestResult.NotAvailable);  
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest_LoadPower, ceSteadyState.GlobalPktIndex, stableTimeStamp,
-                                        stableTimeStamp + stableDuration,(subtest_LoadPower.TestResult == TestResult.Pass ? "Target load is reached": "Target load is not reached") +" at " + stableTimeStamp.FormatTime(Units.Millisecond));
+                                        stableTimeStamp + stableDuration,(subtest_LoadPower.TestResult == TestResult.PASS ? "Target load is reached": "Target load is not reached") +" at " + stableTimeStamp.FormatTime(Units.Millisecond));
                                 }
                                 else
                                 {
                                     subtest_LoadPower.UpdateTestDesc("CE packet was not found before Power stabilises");
-                                    subtest_LoadPower.UpdateTestResult(TestResult.Not_Available);
+                                    subtest_LoadPower.UpdateTestResult(TestResult.NotAvailable);
                                 }
                                 testobj.AddTest(subtest_LoadPower);
 
@@ -298,12 +298,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         QIMsg renegPktRes = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, renegPkt, MsgDecodedEnum.ResponseCode);
                                         if (renegPktRes != null)
                                         {
-                                            subtest_RenegPhase.UpdateTestResult(TestResult.Pass);
+                                            subtest_RenegPhase.UpdateTestResult(TestResult.PASS);
                                             // Only an ACK response counts as a pass. Any other
                                             // response is reported as unexpected with its
                                             // timestamp.
-                                            subtest_RenegPhase.UpdateTestResult(renegPktRes.msgType == MsgType.ACK_RESPONSE ? TestResult.Pass : TestResult.Not_Available);
-                                            var value = subtest_RenegPhase.TestResult == TestResult.Pass ? "ACK" : "Unexpected";
+                                            subtest_RenegPhase.UpdateTestResult(renegPktRes.msgType == MsgType.ACK_RESPONSE ? TestResult.PASS : TestResult.NotAvailable);
+                                            var value = subtest_RenegPhase.TestResult == TestResult.PASS ? "ACK" : "Unexpected";
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest_RenegPhase, renegPktRes, value + " reponse for renegotiate packet found at " + renegPktRes.dStartTime.FormatTime(Units.Millisecond));
                                             testobj.AddTest(subtest_RenegPhase);
                                             // The phase that follows renegotiation is located by
@@ -335,10 +335,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                                 {
                                                                     QIMsg GetPLAPResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(SubsequentPT_Phase.qIMsgs, GPLAP, MsgDecodedEnum.ResponseCode);
                                                                     if (GetPLAPResponse != null && GetPLAPResponse.msgType == MsgType.PLAP_RESPONSE)
-                                                                        subtest_Checksum.UpdateTestResult(TestResult.Pass);
+                                                                        subtest_Checksum.UpdateTestResult(TestResult.PASS);
                                                                     else
                                                                     {
-                                                                        subtest_Checksum.UpdateTestResult(TestResult.Not_Available);
+                                                                        subtest_Checksum.UpdateTestResult(TestResult.NotAvailable);
                                                                         subtest_Checksum.UpdateTestDesc("GET[PLAP] packet response was not found. Verify setup and rerun.");
                                                                     }
                                                                     // When no response exists, the report maps to the
@@ -349,7 +349,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                                 }
                                                                 else
                                                                 {
-                                                                    subtest_Checksum.UpdateTestResult(TestResult.Not_Available);
+                                                                    subtest_Checksum.UpdateTestResult(TestResult.NotAvailable);
                                                                     subtest_Checksum.UpdateTestDesc("GET[PLAP] packet was not found, verify setup and rerun.");
                                                                     testobj.AddTest(subtest_Checksum);
                                                                 }
@@ -357,21 +357,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                             }
                                                             else
                                                             {
-                                                                subtest_Checksum.UpdateTestResult(TestResult.Not_Available);
+                                                                subtest_Checksum.UpdateTestResult(TestResult.NotAvailable);
                                                                 subtest_Checksum.UpdateTestDesc("GET[ECAP] packet response was not found, verify setup and rerun.");
                                                                 testobj.AddTest(subtest_Checksum);
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            subtest_Checksum.UpdateTestResult(TestResult.Not_Available);
+                                                            subtest_Checksum.UpdateTestResult(TestResult.NotAvailable);
                                                             subtest_Checksum.UpdateTestDesc("GET[ECAP] packet was not found, verify setup and rerun.");
                                                             testobj.AddTest(subtest_Checksum);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        subtest_Checksum.UpdateTestResult(TestResult.Not_Available);
+                                                        subtest_Checksum.UpdateTestResult(TestResult.NotAvailable);
                                                         subtest_Checksum.UpdateTestDesc("ACK response was not found for TPR ECAP packet, verify setup and rerun.");
                                                         testobj.AddTest(subtest_Checksum);
                                                     }
@@ -402,9 +402,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                             // matching the 1800 ms to 2028 ms text written to
                                                             // the report.
                                                             if (timeElapsed >= 1.800 && timeElapsed <= 2.028)
-                                                                subtest_Measurement.UpdateTestResult(TestResult.Pass);
+                                                                subtest_Measurement.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                subtest_Measurement.UpdateTestResult(TestResult.Fail);
+                                                                subtest_Measurement.UpdateTestResult(TestResult.FAIL);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest_Measurement, renegPkt.GlobalPktIndex, renegPkt.dStopTime, negoDetachPkt.dStopTime,
                                                             " Measured Tnegtransitiontimeout + Tterminate is " + timeElapsed.FormatTime(Units.Millisecond) + ", Limit [1800ms ~ 2028ms].");
                                                             // The elapsed time is multiplied by 1000 so the
@@ -415,49 +415,49 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                         }
                                                         else
                                                         {
-                                                            subtest_Measurement.UpdateTestResult(TestResult.Fail);
+                                                            subtest_Measurement.UpdateTestResult(TestResult.FAIL);
                                                             subtest_Measurement.UpdateTestDesc("MPP power transfer phase was found. Verify setup and rerun.");
                                                         }
                                                         testobj.AddTest(subtest_Measurement);
                                                     }
                                                     else
                                                     {
-                                                        subtest_Measurement.UpdateTestResult(TestResult.Fail);
+                                                        subtest_Measurement.UpdateTestResult(TestResult.FAIL);
                                                         subtest_Measurement.UpdateTestDesc("Detach was not observed after negotiation phase, verify setup and rerun.");
                                                         testobj.AddTest(subtest_Measurement);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    subtest_Checksum.UpdateTestResult(TestResult.Not_Available);
+                                                    subtest_Checksum.UpdateTestResult(TestResult.NotAvailable);
                                                     subtest_Checksum.UpdateTestDesc("ECAP packet was not found. Verify setup and rerun.");
                                                     testobj.AddTest(subtest_Checksum);
                                                 }
                                             }
                                             else
                                             {
-                                                subtest_Checksum.UpdateTestResult(TestResult.Not_Available);
+                                                subtest_Checksum.UpdateTestResult(TestResult.NotAvailable);
                                                 subtest_Checksum.UpdateTestDesc("Negotiation phase was not found, verify setup and rerun.");
                                                 testobj.AddTest(subtest_Checksum);
                                             }
                                         }
                                         else
                                         {
-                                            subtest_RenegPhase.UpdateTestResult(TestResult.Not_Available);
+                                            subtest_RenegPhase.UpdateTestResult(TestResult.NotAvailable);
                                             subtest_RenegPhase.UpdateTestDesc("Renego response packet was not found, verify setup and rerun.");
                                             testobj.AddTest(subtest_RenegPhase);
                                         }
                                     }
                                     else
                                     {
-                                        subtest_RenegPhase.UpdateTestResult(TestResult.Not_Available);
+                                        subtest_RenegPhase.UpdateTestResult(TestResult.NotAvailable);
                                         subtest_RenegPhase.UpdateTestDesc("Renego packet was not found, verify setup and rerun.");
                                         testobj.AddTest(subtest_RenegPhase);
                                     }
                                 }
                                 else
                                 {
-                                    subtest_RenegPhase.UpdateTestResult(TestResult.Not_Available);
+                                    subtest_RenegPhase.UpdateTestResult(TestResult.NotAvailable);
                                     subtest_RenegPhase.UpdateTestDesc("Renegotiation phase was not found, verify setup and rerun.");
                                     testobj.AddTest(subtest_RenegPhase);
                                 }
@@ -465,13 +465,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             else
                             {
                                 subtest_PTX.UpdateTestDesc("Power transfer did not stabilize, verify setup and rerun.");
-                                subtest_PTX.UpdateTestResult(TestResult.Not_Available);
+                                subtest_PTX.UpdateTestResult(TestResult.NotAvailable);
                                 testobj.AddTest(subtest_PTX);
                             }
                         }
                         else
                         {
-                            subtest_PTX.UpdateTestResult(TestResult.Not_Available);
+                            subtest_PTX.UpdateTestResult(TestResult.NotAvailable);
                             subtest_PTX.UpdateTestDesc("Target load was not reached, verify setup and rerun.");
                             testobj.AddTest(subtest_PTX);
                         }
@@ -479,14 +479,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     else
                     {
                         subtest_PTX.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun.");
-                        subtest_PTX.UpdateTestResult(TestResult.Not_Available);
+                        subtest_PTX.UpdateTestResult(TestResult.NotAvailable);
                         testobj.AddTest(subtest_PTX);
                     }
                    
                 }
                 else
                 {
-                    subtest_ID.UpdateTestResult(TestResult.Not_Available);
+                    subtest_ID.UpdateTestResult(TestResult.NotAvailable);
                     subtest_ID.UpdateTestDesc("Expected packets were not found, verify setup and rerun");
                     testobj.AddTest(subtest_ID);
                 }

@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
             {
 
                 // Nothing was captured, so the whole case is incomplete.
-                testCase.TestResultObject.UpdateTestResult(TestResult.eIncomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
 
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.");
 
@@ -172,11 +172,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         // outside them is reported as incomplete, not failed.
                         if (totalDuration >= 0.15 && totalDuration <= 0.35)
 
-                            VerifyXCEinterval.UpdateTestResult(TestResult.ePassed);
+                            VerifyXCEinterval.UpdateTestResult(TestResult.PASS);
 
                         else
 
-                            VerifyXCEinterval.UpdateTestResult(TestResult.eIncomplete);
+                            VerifyXCEinterval.UpdateTestResult(TestResult.INCOMPLETE);
 
 
 
@@ -229,14 +229,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                 // The rectified power must strictly exceed the target; equal power
                                 // is reported as incomplete.
-                                Verifytargetload.UpdateTestResult((P_rect > P_target) ? TestResult.ePassed : TestResult.eIncomplete);
+                                Verifytargetload.UpdateTestResult((P_rect > P_target) ? TestResult.PASS : TestResult.INCOMPLETE);
 
                                 // The mapped window runs from the time the target load is reached
                                 // to that time plus the time to stabilise.
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Verifytargetload, xce_last_before_Assertion.GlobalPktIndex, time_at_target_load, time_at_target_load + time_to_stable_load,
 
 
-                                        (Verifytargetload.TestResult == TestResult.ePassed? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(time_at_target_load)}");
+                                        (Verifytargetload.TestResult == TestResult.PASS? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(time_at_target_load)}");
 
                             }
 
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                 Verifytargetload.UpdateTestDesc("XCE packet was not found before Power stabilises");
 
-                                Verifytargetload.UpdateTestResult(TestResult.eIncomplete);
+                                Verifytargetload.UpdateTestResult(TestResult.INCOMPLETE);
 
                             }
 
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                             // Stability passes as soon as a target assertion exists after the ramp
                             // end. The lookups below only choose the time reported.
-                            Verifycontrolstability.UpdateTestResult(TestResult.ePassed);
+                            Verifycontrolstability.UpdateTestResult(TestResult.PASS);
 
                             // Same lookup as above. When it finds nothing, the assertion itself
                             // supplies the reported stabilisation time.
@@ -334,7 +334,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     // found, 4.5 are allowed, so at most 4 may fall outside.
                                     double Pthfail = (num_response_count / 100.0) * 5.0;
 
-                                    VerifytResponse.UpdateTestResult(Pthfail >= fallout_response_count ? TestResult.ePassed : TestResult.eFail);
+                                    VerifytResponse.UpdateTestResult(Pthfail >= fallout_response_count ? TestResult.PASS : TestResult.FAIL);
 
                                     VerifytResponse.UpdateTestDesc($"A total of {num_response_count} responses were found for the first 100 XCE packets. Among them, {fallout_response_count} responses fall outside the expected limits.");
 
@@ -356,7 +356,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                 {
 
-                                    VerifytResponse.UpdateTestResult(TestResult.eIncomplete);
+                                    VerifytResponse.UpdateTestResult(TestResult.INCOMPLETE);
 
                                     VerifytResponse.UpdateTestDesc("Insufficient number of responses found for the first 100 XCE packets.");
 
@@ -368,7 +368,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                             {
 
-                                VerifytResponse.UpdateTestResult(TestResult.eIncomplete);
+                                VerifytResponse.UpdateTestResult(TestResult.INCOMPLETE);
 
                                 VerifytResponse.UpdateTestDesc($"Sufficient count of XCE packet was not found. Verify setup and rerun.");
 
@@ -384,7 +384,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                             // No target assertion after the ramp end means no stable operating
                             // point, which fails control stability.
-                            Verifycontrolstability.UpdateTestResult(TestResult.eFail);
+                            Verifycontrolstability.UpdateTestResult(TestResult.FAIL);
 
                             Verifycontrolstability.UpdateTestDesc("Stable operating point was not found after applying target load.");
 
@@ -400,7 +400,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                         // Without the ramp-end assertion the load was never applied, so none of
                         // the later checks run.
-                        Verifycontrolstability.UpdateTestResult(TestResult.eFail);
+                        Verifycontrolstability.UpdateTestResult(TestResult.FAIL);
 
                         Verifycontrolstability.UpdateTestDesc($"Target load was not applied. Verify setup and rerun.");
 
@@ -414,7 +414,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                 {
 
-                    testCaseresult_PT.UpdateTestResult(TestResult.eIncomplete);
+                    testCaseresult_PT.UpdateTestResult(TestResult.INCOMPLETE);
 
                     testCaseresult_PT.UpdateTestDesc($"PTx did not enter power transfer phase at 360kHz operating frequency. Verify setup and rerun.");
 
@@ -532,7 +532,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
             {
 
-                testCase.TestResultObject.UpdateTestResult(TestResult.eIncomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
 
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.");
 
@@ -591,11 +591,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         // outside them is reported as incomplete.
                         if (totalDuration >= 0.9 && totalDuration <= 1.1)
 
-                            VerifyXCEinterval.UpdateTestResult(TestResult.ePassed);
+                            VerifyXCEinterval.UpdateTestResult(TestResult.PASS);
 
                         else
 
-                            VerifyXCEinterval.UpdateTestResult(TestResult.eIncomplete);
+                            VerifyXCEinterval.UpdateTestResult(TestResult.INCOMPLETE);
 
 
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VerifyXCEinterval, ErrorTypeXCERPPBlock.First().GlobalPktIndex, ErrorTypeXCERPPBlock.First().dStartTime, ErrorTypeXCERPPBlock.Last().dStartTime,
@@ -641,12 +641,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                 // The rectified power must strictly exceed the target; equal power
                                 // is reported as incomplete.
-                                Verifytargetload.UpdateTestResult((P_rect > P_target) ? TestResult.ePassed : TestResult.eIncomplete);
+                                Verifytargetload.UpdateTestResult((P_rect > P_target) ? TestResult.PASS : TestResult.INCOMPLETE);
 
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Verifytargetload, xce_last_before_Assertion.GlobalPktIndex, time_at_target_load, time_at_target_load + time_to_stable_load,
 
 
-                                        (Verifytargetload.TestResult == TestResult.ePassed ? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(time_at_target_load)}");
+                                        (Verifytargetload.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(time_at_target_load)}");
 
                             }
 
@@ -656,7 +656,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                 Verifytargetload.UpdateTestDesc("XCE packet was not found before Power stabilises");
 
-                                Verifytargetload.UpdateTestResult(TestResult.eIncomplete);
+                                Verifytargetload.UpdateTestResult(TestResult.INCOMPLETE);
 
                             }
 
@@ -664,7 +664,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
 
 
-                            Verifycontrolstability.UpdateTestResult(TestResult.ePassed);
+                            Verifycontrolstability.UpdateTestResult(TestResult.PASS);
 
                             // Same lookup as above. When it finds nothing, the assertion time is
                             // reported instead.
@@ -731,7 +731,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     // outside, so 4 passes and 5 fails.
                                     double Pthfail = (num_response_count / 100.0) * 5.0;
 
-                                    VerifytResponse.UpdateTestResult(Pthfail >= fallout_response_count ? TestResult.ePassed : TestResult.eFail);
+                                    VerifytResponse.UpdateTestResult(Pthfail >= fallout_response_count ? TestResult.PASS : TestResult.FAIL);
 
                                     VerifytResponse.UpdateTestDesc($"A total of {num_response_count} responses were found for the first 100 XCE packets. Among them, {fallout_response_count} responses fall outside the expected limits.");
 
@@ -749,7 +749,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                 {
 
-                                    VerifytResponse.UpdateTestResult(TestResult.eIncomplete);
+                                    VerifytResponse.UpdateTestResult(TestResult.INCOMPLETE);
 
                                     VerifytResponse.UpdateTestDesc("Insufficient number of responses found for the first 100 XCE packets.");
 
@@ -761,7 +761,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                             {
 
-                                VerifytResponse.UpdateTestResult(TestResult.eIncomplete);
+                                VerifytResponse.UpdateTestResult(TestResult.INCOMPLETE);
 
                                 VerifytResponse.UpdateTestDesc($"Sufficient count of XCE packet was not found. Verify setup and rerun.");
 
@@ -775,7 +775,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                         {
 
-                            Verifycontrolstability.UpdateTestResult(TestResult.eFail);
+                            Verifycontrolstability.UpdateTestResult(TestResult.FAIL);
 
                             Verifycontrolstability.UpdateTestDesc("Stable operating point was not found after applying target load.");
 
@@ -789,7 +789,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                     {
 
-                        Verifycontrolstability.UpdateTestResult(TestResult.eFail);
+                        Verifycontrolstability.UpdateTestResult(TestResult.FAIL);
 
                         Verifycontrolstability.UpdateTestDesc($"Target load was not applied. Verify setup and rerun.");
 
@@ -803,7 +803,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                 {
 
-                    testCaseresult_PT.UpdateTestResult(TestResult.eIncomplete);
+                    testCaseresult_PT.UpdateTestResult(TestResult.INCOMPLETE);
 
                     testCaseresult_PT.UpdateTestDesc($"PTx did not enter power transfer phase at 360kHz operating frequency. Verify setup and rerun.");
 

@@ -131,10 +131,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                
                                 // Check if target load reached?
                                 TCValidationResult2.UpdateTestResult(
-                                    prio_Prx_in > min_pow ? TestResult.Pass : TestResult.Tester_Error);
+                                    prio_Prx_in > min_pow ? TestResult.PASS : TestResult.Tester_Error);
 
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TCValidationResult2,
-                                     xce.GlobalPktIndex, prio_Pfwd, prio_Pfwd + max_cur, (TCValidationResult2.TestResult==TestResult.Pass? "Target load is reached":"Target load is not reached")+
+                                     xce.GlobalPktIndex, prio_Pfwd, prio_Pfwd + max_cur, (TCValidationResult2.TestResult==TestResult.PASS? "Target load is reached":"Target load is not reached")+
                                      " at " + prio_Pfwd.FormatTime(Units.D4));
                             }
                            else
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         // every one of them gets its own voltage check below.
                         if (validxcevminus60s.Count>=5)
                         {
-                            TCValidationResult3.UpdateTestResult(TestResult.Pass);
+                            TCValidationResult3.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TCValidationResult3, validxcevminus60s.First().GlobalPktIndex,
                                 validxcevminus60s.First().dStartTime, validxcevminus60s.Last().dStartTime, String.Format("Tester sent {0} XCE packets with -60 value.", validxcevminus60s.Count));
                             testobj.AddTest(TCValidationResult3);
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                 // report treat the value as millivolts. For example,
                                                 // RMS values of 5000 and 5060 give 60, which passes.
                                                 roundoffdiff = Math.Round(Math.Abs(vin - vin_1), 3);
-                                                TCValidationResult.UpdateTestResult((roundoffdiff <= 100) ? TestResult.Pass : TestResult.Fail);
+                                                TCValidationResult.UpdateTestResult((roundoffdiff <= 100) ? TestResult.PASS : TestResult.FAIL);
 
                                                 // The measurement is keyed by the stop time of the
                                                 // earlier sample and recorded with the milli prefix.

@@ -117,10 +117,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                 // Check if target load reached?
                                 TCValidationResult2.UpdateTestResult(
-                                    prio_Prx_in > min_pow ? TestResult.Pass : TestResult.Tester_Error);
+                                    prio_Prx_in > min_pow ? TestResult.PASS : TestResult.Tester_Error);
 
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TCValidationResult2,
-                                     xce.GlobalPktIndex, prio_Pfwd, prio_Pfwd + max_cur, (TCValidationResult2.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") +
+                                     xce.GlobalPktIndex, prio_Pfwd, prio_Pfwd + max_cur, (TCValidationResult2.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") +
                                      " at " + prio_Pfwd.FormatTime(Units.D4));
                             }
                             else
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         List<QIMsg> validxcevminus60s = pt_phase.qIMsgs.FindAll(x => x.iMsgInd > LoadRamp.iMsgInd && x.msgType == MsgType.XCE && x.iMsgElements.GetMsgElement(MsgDecodedEnum.XceCommand).DecodedVal == -60);
                         if (validxcevminus60s.Count >=5)
                         {
-                            TCValidationResult3.UpdateTestResult(TestResult.Pass);
+                            TCValidationResult3.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TCValidationResult3, validxcevminus60s.First().GlobalPktIndex,
                                 validxcevminus60s.First().dStartTime, validxcevminus60s.Last().dStartTime, String.Format("Tester sent {0} XCE packets with -60 as value.", validxcevminus60s.Count));
 
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                         // millivolts against 100. For example, readings of
                                                         // 4980 and 5070 give 90, which passes.
                                                         roundoffdiff = Math.Round(Math.Abs(vin - vin_1), 3);
-                                                        TCValidationResult.UpdateTestResult((roundoffdiff <= 100) ? TestResult.Pass : TestResult.Fail);
+                                                        TCValidationResult.UpdateTestResult((roundoffdiff <= 100) ? TestResult.PASS : TestResult.FAIL);
 
                                                         // The measurement is stored as VOUT_TRAN_TP2,
                                                         // separate from TC2's TP1, so the two transitions

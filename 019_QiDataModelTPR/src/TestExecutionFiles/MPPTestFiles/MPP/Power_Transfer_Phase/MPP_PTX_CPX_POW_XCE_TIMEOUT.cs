@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify setup and rerun.");
             }
 
@@ -125,8 +125,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 // Target load passes when the measured maximum is strictly above
                                 // the lower tolerance from GetMin_Max_PowerTolerance(5, 5). The
                                 // upper tolerance is fetched but not compared.
-                                paramTestResTargetload.UpdateTestResult(_Temp_measured_vrect_max > MinTolerance ? TestResult.Pass : TestResult.Fail);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(paramTestResTargetload, ce_stablePacket.GlobalPktIndex, _Temp_measured_vrect_min, _Temp_measured_vrect_min + _Temp_measured_vrect_timestanp, (paramTestResTargetload.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(_Temp_measured_vrect_min, Units.s));
+                                paramTestResTargetload.UpdateTestResult(_Temp_measured_vrect_max > MinTolerance ? TestResult.PASS : TestResult.FAIL);
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(paramTestResTargetload, ce_stablePacket.GlobalPktIndex, _Temp_measured_vrect_min, _Temp_measured_vrect_min + _Temp_measured_vrect_timestanp, (paramTestResTargetload.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(_Temp_measured_vrect_min, Units.s));
                                 testobj.AddTest(paramTestResTargetload, true);
                                 // FindLast picks the final XCE packet after the stable one; the
                                 // timeout is measured from its header start.
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         // The remove-power sub-result is marked passed as soon as
                                         // the TM phase exists, before checking that the event
                                         // packet is present.
-                                        testtResPtxRemotePwrSignal.UpdateTestResult(TestResult.Pass);
+                                        testtResPtxRemotePwrSignal.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testtResPtxRemotePwrSignal, qIPowEventTest.qIMsgs.First(), "Removed power signal at " + StaticHelpers.FormatTime(qIPowEventTest.qIMsgs.First().dStopTime, Units.s));
                                         testobj.AddTest(testtResPtxRemotePwrSignal, true);
                                         if (packetcustompower != null)
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                             // Inclusive window of 2.0 to 2.1 s; the report text
                                             // shows this as 2000 to 2100 ms.
-                                            testResPulseWidth.UpdateTestResult(res >= 2 && res <= 2.1 ? TestResult.Pass : TestResult.Failed);
+                                            testResPulseWidth.UpdateTestResult(res >= 2 && res <= 2.1 ? TestResult.PASS : TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResPulseWidth, packetpostXCE_TimeOut_CPX.GlobalPktIndex, packetpostXCE_TimeOut_CPX.dStartheaderTime, packetcustompower.dStopTime, "Measured  txce_timeout is " + StaticHelpers.FormatTime(res, Units.ms) + ", Limit [2000ms ≤ txce_timeout ≤ 2100ms]");
                                             testobj.AddTest(testResPulseWidth, true);
                                             // The measurement is stored in milliseconds (res *
@@ -166,14 +166,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         else
                                         {
                                             ObjComm.obj_MPPhelper.updateNoPK_pkDescription(testtResPtxRemotePwrSignal);
-                                            testtResPtxRemotePwrSignal.UpdateTestResult(TestResult.Failed);
+                                            testtResPtxRemotePwrSignal.UpdateTestResult(TestResult.FAIL);
                                             testobj.AddTest(testtResPtxRemotePwrSignal, true);
                                         }
                                     }
                                     else
                                     {
                                         testtResPtxRemotePwrSignal.UpdateTestDesc("PTx did not remove power signal, verify setup and rerun.", -1);
-                                        testtResPtxRemotePwrSignal.UpdateTestResult(TestResult.Failed);
+                                        testtResPtxRemotePwrSignal.UpdateTestResult(TestResult.FAIL);
                                         testobj.AddTest(testtResPtxRemotePwrSignal, true);
                                     }
 
@@ -181,34 +181,34 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 else
                                 {
                                     testtResPtxRemotePwrSignal.UpdateTestDesc("XCE packet was not found after target load, verify setup and rerun.", -1);
-                                    testtResPtxRemotePwrSignal.UpdateTestResult(TestResult.Failed);
+                                    testtResPtxRemotePwrSignal.UpdateTestResult(TestResult.FAIL);
                                     testobj.AddTest(testtResPtxRemotePwrSignal, true);
                                 }
                             }
                             else
                             {
                                 paramTestResTargetload.UpdateTestDesc("XCE packet was not found before Power stabilises", -1);
-                                paramTestResTargetload.UpdateTestResult(TestResult.Fail);
+                                paramTestResTargetload.UpdateTestResult(TestResult.FAIL);
                                 testobj.AddTest(paramTestResTargetload, true);
                             }
                         }
                         else
                         {
                             paramTestResTargetload.UpdateTestDesc("Power transfer did not stabilize, verify setup and rerun.", -1);
-                            paramTestResTargetload.UpdateTestResult(TestResult.Fail);
+                            paramTestResTargetload.UpdateTestResult(TestResult.FAIL);
                             testobj.AddTest(paramTestResTargetload, true);
                         }
                     }
                     else
                     {
-                        paramTestResTargetload.UpdateTestResult(TestResult.Fail);
+                        paramTestResTargetload.UpdateTestResult(TestResult.FAIL);
                         paramTestResTargetload.UpdateTestDesc("Load ramp was not complete, Verify setup and rerun", -1);
                         testobj.AddTest(paramTestResTargetload, true);
                     }
                 }
                 else
                 {
-                    paramTestResPowTrans.UpdateTestResult(TestResult.Fail);
+                    paramTestResPowTrans.UpdateTestResult(TestResult.FAIL);
                     paramTestResPowTrans.UpdateTestDesc("PTx did not enter power transfer phase at 360kHz operating frequency, verify setup and rerun.");
                     testobj.AddTest(paramTestResPowTrans, true);
                 }

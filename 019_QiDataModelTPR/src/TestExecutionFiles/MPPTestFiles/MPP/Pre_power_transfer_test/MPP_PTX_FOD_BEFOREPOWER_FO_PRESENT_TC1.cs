@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                                         // passed as a numeric argument. _h_FO_Temp is passed
                                                         // as the starting reading.
                                                         ObjComm.MPP_PTX_FOD_BEFOREPOWER_FO_PRESENT(testCase.TestResultObject, thresholdTemp, _h_FO_Temp, 10, ObjComm.QITimingParameters._30_MinutesDelay + ObjComm.QITimingParameters._30SecondsDelay, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>()));
-                                                        if (testCase.TestResultObject.TestResult == TestResult.Inconclusive)
+                                                        if (testCase.TestResultObject.TestResult == TestResult.INCONCLUSIVE)
                                                             Is_testInconclusive_exec = true;
                                                         FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
                                                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Complience, coiltype));
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                             // leaves the loop.
                                             if (user_prompt.ResponseButton == ResponseButton.User2)
                                             {
-                                                testCase.TestResultObject.TestResult = TestResult.Inconclusive;
+                                                testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                                                 testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/RFO temperatures are not in the limits (20-25°C).");
                                                 Is_testInconclusive_exec = true;
                                                 break;
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                             }
                             else
                             {
-                                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                                 Is_testInconclusive_exec = true;
                             }
@@ -198,13 +198,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                 {
                     if (qIvalidationhelpers[0].FWassersionMsgs.Find(x => x.msgType == MsgType.Startup) == null)          //To fix if no logs are captured because Digital ping max retries are exceeded
                     {
-                        testCase.TestResultObject.TestResult = TestResult.Inconclusive;
+                        testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                         testCase.TestResultObject.UpdateTestDesc("TPR unable to start the Test");
                         Is_testInconclusive_exec = true;
                     }
                     else
                     {
-                        testCase.TestResultObject.TestResult = TestResult.Pass;
+                        testCase.TestResultObject.TestResult = TestResult.PASS;
                         testCase.TestResultObject.UpdateTestDesc("Digital Ping Retries Exceeded");
                     }
                 }
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                 {
                     QIMsg qIMsg = qIPhase_PT_360.qIMsgs.First();
                     Map_TestResult_Index_Timing(subTesttestResult_PowerTransfer, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStartTime);
-                    subTesttestResult_PowerTransfer.UpdateTestResult(TestResult.Pass);
+                    subTesttestResult_PowerTransfer.UpdateTestResult(TestResult.PASS);
                     subTesttestResult_PowerTransfer.UpdateTestDesc("PTx entered Power Transfer phase");
                     testobj.AddTest(subTesttestResult_PowerTransfer);
 
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                     {
                         double offSet, timeInterval;
                         ObjComm.obj_MPPhelper.getOffsetValue(MppFod.First(), out offSet, out timeInterval);
-                        subTesttestResult_Offset.UpdateTestResult((offSet == expectedOffSet) ? TestResult.Pass : TestResult.Fail);
+                        subTesttestResult_Offset.UpdateTestResult((offSet == expectedOffSet) ? TestResult.PASS : TestResult.FAIL);
                         subTesttestResult_Offset.UpdateTestDesc($"TPR sent PLA Received power {offSet}mw offset, Expected offset {expectedOffSet}mw");
                         // The result is mapped to the first packet after the FOD info, so the
                         // timestamp reflects when the offset took effect.
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                     }
                     else
                     {
-                        subTesttestResult_Offset.UpdateTestResult(TestResult.Inconclusive);
+                        subTesttestResult_Offset.UpdateTestResult(TestResult.INCONCLUSIVE);
                         subTesttestResult_Offset.UpdateTestDesc($"Offset was not applied, verify setup and rerun");
                     }
 
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                 // The maximum temperature is judged even when no power transfer phase was found.
                 // Equal to the threshold counts as a pass.
                 double maxTemp = FWAppObj.FWHost.RTDataManager.MaxTemperatureValue;
-                subTesttestResult_MaxTemp.UpdateTestResult(maxTemp <= thresholdTemp ? TestResult.Pass : TestResult.Fail);
+                subTesttestResult_MaxTemp.UpdateTestResult(maxTemp <= thresholdTemp ? TestResult.PASS : TestResult.FAIL);
                 double maxTempTimeStamp = FWAppObj.FWHost.RTDataManager.GetTimeForTicks(FWAppObj.FWHost.RTDataManager.MaxTemperatureValueTimeStamp);
                 // RFO_Pos[0] is read without a length check. An exception is caught below and
                 // logged at Debug level.

@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                                     // reference.
                                                     ObjComm.MPP_PTX_FOD_BEFOREPOWER_FO_PRESENT(testCase.TestResultObject, maxTempLimit, AmbTemp, 10, ObjComm.QITimingParameters._30_MinutesDelay + ObjComm.QITimingParameters._30SecondsDelay, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
-                                                    if (testCase.TestResultObject.TestResult == TestResult.Inconclusive) Is_testInconclusive_exec = true;
+                                                    if (testCase.TestResultObject.TestResult == TestResult.INCONCLUSIVE) Is_testInconclusive_exec = true;
 
 
                                                     // Peak tracking stops here, so the maximum reflects
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                         // leaves the wait loop.
                                         if (msgboxResult2.ResponseButton == ResponseButton.Botton2)
                                         {
-                                            testCase.TestResultObject.TestResult = TestResult.Inconclusive;
+                                            testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                                             testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/RFO temperatures are not in the limits (20-25°C).");
                                             Is_testInconclusive_exec = true;
                                             break;
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                         }
                         else
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                             testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                             Is_testInconclusive_exec = true;
                         }
@@ -240,13 +240,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                     {
                         if (qIvalidationhelpers[0].FWassersionMsgs.Find(x => x.msgType == MsgType.StartTestCaseMsgEnt_Ack_MsgType) == null)
                         {
-                            testCase.TestResultObject.TestResult = TestResult.Inconclusive;
+                            testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                             testCase.TestResultObject.UpdateTestDesc("TPR unable to start the Test");
                             Is_testInconclusive_exec = true;
                         }
                         else
                         {
-                            testCase.TestResultObject.TestResult = TestResult.Pass;
+                            testCase.TestResultObject.TestResult = TestResult.PASS;
                             testCase.TestResultObject.UpdateTestDesc("Digital Ping Retries Exceeded");
                         }
                     }
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                 {
                     QIMsg qIMsg = qIPhase_PT_360.qIMsgs.First();
                     ModuleHelperTPR.Map_TestResult_Index_Timing(testResult1, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStartTime);
-                    testResult1.UpdateTestResult(TestResult.Pass);
+                    testResult1.UpdateTestResult(TestResult.PASS);
                     testResult1.UpdateTestDesc("PTx entered Power Transfer phase");
                     testobj.AddTest(testResult1);
 
@@ -299,7 +299,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                     if (MppFod.Count > 0)
                     {
                         ObjComm.obj_MPPhelper.getOffsetValue(MppFod.First(), out double Expected, out double Actual);
-                        testResult4.UpdateTestResult(Expected == Supposed_offset ? TestResult.Pass : TestResult.Fail);
+                        testResult4.UpdateTestResult(Expected == Supposed_offset ? TestResult.PASS : TestResult.FAIL);
                         testResult4.UpdateTestDesc($"TPR sent PLA Received power {Expected}mw offset, Expected offset {Supposed_offset}mw");
                         // The first message after the offset command supplies the index and timing
                         // mapping for the offset result.
@@ -309,14 +309,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                     }
                     else
                     {
-                        testResult4.UpdateTestResult(TestResult.Inconclusive);
+                        testResult4.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testResult4.UpdateTestDesc("Offset was not applied, verify setup and rerun");
                     }
                     testobj.AddTest(testResult4);
                 }
                 var TestTemp = FWAppObj.FWHost.RTDataManager.MaxTemperatureValue;
                 // The limit is inclusive. With the 70 °C limit, 70.0 passes and 70.1 fails.
-                testResult3.UpdateTestResult(TestTemp <= maxTempLimit ? TestResult.Pass : TestResult.Fail);
+                testResult3.UpdateTestResult(TestTemp <= maxTempLimit ? TestResult.PASS : TestResult.FAIL);
 
                 double TestTemp_time = FWAppObj.FWHost.RTDataManager.GetTimeForTicks(FWAppObj.FWHost.RTDataManager.MaxTemperatureValueTimeStamp);
                 testResult3.UpdateTestDesc($"Measured temperature is {TestTemp}°c at {StaticHelpers.FormatTime(TestTemp_time)}, Maximum Limit of RFO_{positionList[0]} is {maxTempLimit}°c");

@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                             for (int i = 0; i < _PLA_QIMsgs.Count; i++)
                                             {
                                                 //Finding the last K offset before PLA packet here 
-                                                if (test5.TestResult == TestResult.N_A)
+                                                if (test5.TestResult == TestResult.NA)
                                                 {
                                                     _recentOffsetAssersionMsgs = QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < _PLA_QIMsgs[i].dStartTime && x.msgType == QiControllerMsgType.MPP_MODULATION_SET_K_OFFSET);
                                                     if (_recentOffsetAssersionMsgs.Count == 0)
@@ -353,7 +353,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                             }
                                             // test6 is always set by the block above, so this adds
                                             // it on every path that reaches here.
-                                            if (test6.TestResult != TestResult.N_A)
+                                            if (test6.TestResult != TestResult.NA)
                                                 testobj.AddTest(test6, TestAddOptions.UseTestResultVal);
 
                                             // test3 is added last, whichever branch set its

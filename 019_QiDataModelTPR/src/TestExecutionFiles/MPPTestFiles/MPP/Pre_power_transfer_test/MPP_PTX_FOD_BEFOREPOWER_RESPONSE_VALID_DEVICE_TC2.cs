@@ -129,13 +129,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                 var startXev = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > TpPhase360_PPT.qIMsgs.First().dStartTime && x.dStartTime < phaseDetach.qIMsgs.First().dStartTime && x.msgType == MsgType.ASSERTION_MSGTYPE_INITIALIZE);
                                 if (startXev != null)
                                 {
-                                    TpR4.UpdateTestResult(TestResult.Passed);
+                                    TpR4.UpdateTestResult(TestResult.PASS);
                                    
                                     double actOffset, actOffsetInwatt;
                                  
                                     ObjComm.obj_MPPhelper.getOffsetValue(startXev, out actOffset, out actOffsetInwatt);
                                     
-                                    TpR7.UpdateTestResult(actOffset == expectedOffsetValue ? TestResult.Passed : TestResult.Failed);
+                                    TpR7.UpdateTestResult(actOffset == expectedOffsetValue ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TpR7, startXev);
                                     TpR7.UpdateTestDesc($"TPR sent PLA Received power {actOffset}mw offset, Expected offset {expectedOffsetValue}mw");
                                     testobj.AddTest(TpR7, true);
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                             }
                             else
                             {
-                                TpR4.UpdateTestResult(TestResult.Failed);
+                                TpR4.UpdateTestResult(TestResult.FAIL);
                                 TpR4.UpdateTestDesc("PTx failed to remove the Power signal");
                                 testobj.AddTest(TpR4, true);
                             }
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                     return false;
                                 }
 
-                                    TpR3.UpdateTestResult(TestResult.Passed);
+                                    TpR3.UpdateTestResult(TestResult.PASS);
                                     xCepkt = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(TpPhase360_PPT.qIMsgs,startxEvAfterStab);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TpR3, xCepkt.GlobalPktIndex,xCepkt.dStartTime,xCepkt.dStopTime,$"Control Stabilized at {xCepkt.dStartTime.FormatTime()}");
                                     testobj.AddTest(TpR3, true);
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                         double expectedVal = actValInPP * percentOfPP / 100;
                                         if (PrectAvg >= expectedVal- (expectedVal*0.05))
 
-                                            TpR6.UpdateTestResult(TestResult.Passed);
+                                            TpR6.UpdateTestResult(TestResult.PASS);
                                         else
                                             TpR6.UpdateTestResult(TestResult.NotAvailable);
 
@@ -205,10 +205,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                         testobj.AddTest(TpR6, true);
                                     }
                                     else
-                                        TpR6.TestResult = TestResult.Passed;
+                                        TpR6.TestResult = TestResult.PASS;
 
 
-                                    if (TpR6.TestResult == TestResult.Passed)
+                                    if (TpR6.TestResult == TestResult.PASS)
                                     {
                                         var incSeqID = new List<QIMsg>();
 
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                             // so once an earlier PLA marks it NotAvailable later
                                             // PLAs do not add it again; MppFod keeps the offset
                                             // assertions found before the latest checked PLA.
-                                            if (TpR7.TestResult == TestResult.NotExecuted)
+                                            if (TpR7.TestResult == TestResult.NOT_EXECUTED)
                                             {
                                                 MppFod = QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < incSeqID[PLAcount].dStartTime && x.msgType == MsgType.ASSERTION_MSGTYPE_INITIALIZE);
                                                 if (MppFod.Count == 0)
@@ -306,18 +306,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                                     ModuleHelperTPR.Map_TestResult_Timing(TpR5,  xn.dStopTime + On, xn.dStopTime + On2);
                                                 if (offIsChecked)
                                                 {
-                                                    TpR5.UpdateTestResult(TestResult.Passed);
+                                                    TpR5.UpdateTestResult(TestResult.PASS);
                                                     TpR5.UpdateTestDesc("PTx throttled while sending NAK to PLA packets");
                                                 }
                                                 else
                                                 {
-                                                    TpR5.UpdateTestResult(TestResult.Failed);
+                                                    TpR5.UpdateTestResult(TestResult.FAIL);
                                                     TpR5.UpdateTestDesc("Throttle didn't happened atleast once while sending NAK to PLA packet");
                                                 }
                                             }
                                             else
                                             {
-                                                TpR5.UpdateTestResult(TestResult.Failed);
+                                                TpR5.UpdateTestResult(TestResult.FAIL);
                                                 TpR5.UpdateTestDesc("PTx didn't sent NAK to PLA packets after applying offset");
 
                                             }
@@ -336,7 +336,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                             // one-minute monitoring result to pass.
                                             if (Math.Abs(incSeqID.Last().dStopTime - incSeqID.First().dStartTime) > 60)
                                             {
-                                                TpR8.UpdateTestResult(TestResult.Passed);
+                                                TpR8.UpdateTestResult(TestResult.PASS);
                                                 ModuleHelperTPR.Map_TestResult_Timing(TpR8, incSeqID.First().dStartTime,
                                                                                       incSeqID.Last().dStopTime);
                                                 TpR8.UpdateTestDesc(
@@ -362,7 +362,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                             {
                                                
                                                 ObjComm.obj_MPPhelper.getOffsetValue(MppFod[0], out var actOffset, out var actOffsetInwatt);
-                                                TpR7.UpdateTestResult(actOffset == expectedOffsetValue ? TestResult.Passed : TestResult.NotAvailable);
+                                                TpR7.UpdateTestResult(actOffset == expectedOffsetValue ? TestResult.PASS : TestResult.NotAvailable);
                                                 var assertinmsg = QIPktData.qIMsgs.Find( x=> x.iMsgInd> MppFod.Last().iMsgInd && x.msgType == MsgType.MSGTYPE_PLA);
                                                 if (assertinmsg != null)
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TpR7, assertinmsg);
@@ -372,7 +372,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                         }
                                         // TpR8 stays NotExecuted when PLAs exist but span 60
                                         // seconds or less, and in that case it is not reported.
-                                        if (TpR8.TestResult != TestResult.NotExecuted)
+                                        if (TpR8.TestResult != TestResult.NOT_EXECUTED)
                                             testobj.AddTest(TpR8, true);
 
                                         testobj.AddTest(TpR5, true);

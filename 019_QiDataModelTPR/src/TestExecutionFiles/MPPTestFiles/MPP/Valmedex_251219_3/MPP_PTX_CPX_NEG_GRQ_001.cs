@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_251219_3
 
             if (PtxID == null)
             {
-                itest.UpdateTestResult(TestResult.Failed);
+                itest.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, GrqID, "TPR unable find Power Transmitter ID data packet in " + seqString + " Negotiation phase");
                 return;
             }
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_251219_3
             }
             else
             {
-                itest.UpdateTestResult(TestResult.Failed);
+                itest.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, PtxID, "TPR unable find Power Transmitter ID data packet in " + seqString + " Negotiation phase");
 
             }
@@ -194,9 +194,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_251219_3
             // Exact comparison of decoded values; the expected version is 2.0, so a reply with 2.1
             // fails on the minor version alone.
             if (actualMajorVer == expectedMajorVer && actualMinorVer == expectedMinorVer)
-                itest.UpdateTestResult(TestResult.Passed);
+                itest.UpdateTestResult(TestResult.PASS);
             else
-                itest.UpdateTestResult(TestResult.Failed);
+                itest.UpdateTestResult(TestResult.FAIL);
             // The logged text is written for both pass and fail, so the report always shows the
             // actual and expected versions.
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, PtxID, string.Format("Logged Power Transmitter ID data packet with Major Version set to {0}, Expected {1}\n", actualMajorVer, expectedMajorVer)

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify setup and rerun.",-1);
             }
             return bRetVal;
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                                     // still runs.
                                     if (TPR_placed == null)
                                     {
-                                        ManuallySlideTPR.UpdateTestResult(TestResult.INVALID);
+                                        ManuallySlideTPR.UpdateTestResult(TestResult.Invalid);
                                         ManuallySlideTPR.UpdateTestDesc("Active_alignment was not observed.");
                                     }
                                     else ManuallySlideTPR.UpdateTestResult(TestResult.PASS);
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                                 }
                                 else
                                 {
-                                    ManuallySlideTPR.UpdateTestResult(TestResult.INVALID);
+                                    ManuallySlideTPR.UpdateTestResult(TestResult.Invalid);
                                     ManuallySlideTPR.UpdateTestDesc("TPR not manually slided on PTx. Verify setup and rerun.");
                                     testobj.AddTest(ManuallySlideTPR,true);
                                 }
@@ -222,13 +222,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.INVALID);
+                        testobj.UpdateTestResult(TestResult.Invalid);
                         testobj.UpdateTestDesc("Expected power transfer flow was not found. Verify setup and rerun");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.INVALID);
+                    testobj.UpdateTestResult(TestResult.Invalid);
                     testobj.UpdateTestDesc("Expected negotiation flow was not found. Verify setup and rerun");
                 }
             

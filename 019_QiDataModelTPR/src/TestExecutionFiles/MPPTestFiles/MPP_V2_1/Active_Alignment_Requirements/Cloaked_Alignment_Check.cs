@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                                 var userPlaced = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > slide.iMsgInd && x.msgType == (MsgType.PTx_Confirmation));
                                 if (userPlaced != null)
                                 {
-                                    tc2.UpdateTestResult(TestResult.Pass);
+                                    tc2.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tc2, slide, "");
                                     testobj.AddTest(tc2, true);
 
@@ -133,14 +133,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                                         {
                                             // Any reason other than Generic is a Fail, and the
                                             // reason obtained is shown in the result.
-                                            tc4.UpdateTestResult(reason.ParamValue == (int)CloakReason.Generic ? TestResult.Pass : TestResult.Fail);
+                                            tc4.UpdateTestResult(reason.ParamValue == (int)CloakReason.Generic ? TestResult.PASS : TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tc4, msg, string.Format("Expected cloak reason : Generic, obtained {0}", (CloakReason)reason.ParamValue));
                                         }
                                         else
                                         {
                                             // A cloak packet without a decoded reason field also
                                             // counts as a Fail, not an Error.
-                                            tc4.UpdateTestResult(TestResult.Fail);
+                                            tc4.UpdateTestResult(TestResult.FAIL);
                                             tc4.UpdateTestDesc("Cloak packet was not found with generic reason.");
                                         }
 

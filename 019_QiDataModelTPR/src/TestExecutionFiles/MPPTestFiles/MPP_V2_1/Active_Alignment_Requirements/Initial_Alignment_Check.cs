@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify setup and rerun.",-1);
             }
             return bRetVal;
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                         }
                         else
                         {
-                            validateChargingPacket.UpdateTestResult(TestResult.INVALID);
+                            validateChargingPacket.UpdateTestResult(TestResult.Invalid);
                             validateChargingPacket.UpdateTestDesc("User-placed PTx confirmation was not observed; verify setup and rerun.");
                             testobj.AddTest(validateChargingPacket, true);
                         }
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                     else
                     {
                         validateChargingPacket.UpdateTestDesc("SIG data packet was not found");
-                        validateChargingPacket.UpdateTestResult(TestResult.INVALID);
+                        validateChargingPacket.UpdateTestResult(TestResult.Invalid);
                         testobj.AddTest(validateChargingPacket, true);
                     }
                 }
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                     // With no anchor found, the whole test is marked INVALID without adding any
                     // sub-steps.
                     testobj.UpdateTestDesc("PTxDUT was not placed on the coil");                    
-                    testobj.UpdateTestResult(TestResult.INVALID);
+                    testobj.UpdateTestResult(TestResult.Invalid);
                 }
             }
             catch (Exception ex)

@@ -142,7 +142,7 @@ using System.Collections.Generic;
                             var slide = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > PowerStabilises.iMsgInd && x.testAction == TestAction.Manual);
                             if (slide != null)
                             {
-                                tc2.UpdateTestResult(TestResult.Pass);
+                                tc2.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tc2, slide, "");
                                 testobj.AddTest(tc2, true);
 
@@ -197,7 +197,7 @@ using System.Collections.Generic;
                                                     // Pass needs strictly less than 5 s. For example, t0
                                                     // = 12.30 s and t1 = 16.80 s gives 4.50 s, which
                                                     // passes.
-                                                    tc4.UpdateTestResult(t1 - t0 < 5 ? TestResult.Pass : TestResult.Fail);
+                                                    tc4.UpdateTestResult(t1 - t0 < 5 ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tc4, atnResponse.GlobalPktIndex, t0, t1, "Measured (t1 - t0) is " + StaticHelpers.FormatTime(t1 - t0, Units.sec) + ", Limit < 5seconds ");
                                                 }
                                             }

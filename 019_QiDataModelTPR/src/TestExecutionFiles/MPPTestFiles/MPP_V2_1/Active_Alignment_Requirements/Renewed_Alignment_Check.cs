@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
             {
                 // Reached when the test was not selected or nothing was captured, because no
                 // helper was added.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify setup and rerun.");
             }
 
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                             AssersionMsg slide = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > powerStabilises_1.iMsgInd && x.testAction == TestAction.Move_TPRSlideAlongXAxis);
                             if (slide != null)
                             {
-                                verifymovementStop.UpdateTestResult(TestResult.Pass);
+                                verifymovementStop.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifymovementStop, slide, "");
                                 testobj.AddTest(verifymovementStop, true);
 
@@ -175,12 +175,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                                         // against 7, e.g. ping start 5.2 minus last stop 0.4 gives
                                         // 4.8 and passes.
                                         double diffTime = ping.dStartTime - lastRes.dStopTime;
-                                        pingconfirmed.UpdateTestResult(diffTime < 7 ? TestResult.Pass : TestResult.Fail);
+                                        pingconfirmed.UpdateTestResult(diffTime < 7 ? TestResult.PASS : TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(pingconfirmed, lastRes.GlobalPktIndex, lastRes.dStopTime, ping.dStartTime, "Measured t1-t0 is " + StaticHelpers.FormatTime(diffTime, Units._Times_similarly_in_mSec_us_ns));
                                     }
                                     else
                                     {
-                                        pingconfirmed.UpdateTestResult(TestResult.Not_Tested);
+                                        pingconfirmed.UpdateTestResult(TestResult.NotTested);
                                         pingconfirmed.UpdateTestDesc("Re ping was not found after detachment");
                                     }
 
@@ -188,14 +188,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                                 }
                                 else
                                 {
-                                    detachmentpingConfirmed.UpdateTestResult(TestResult.Pass);
+                                    detachmentpingConfirmed.UpdateTestResult(TestResult.PASS);
                                     detachmentpingConfirmed.UpdateTestDesc("Loss of communications not observed after sliding");
                                     testobj.AddTest(detachmentpingConfirmed, true);
                                 }
                             }
                             else
                             {
-                                verifymovementStop.UpdateTestResult(TestResult.Not_Tested);
+                                verifymovementStop.UpdateTestResult(TestResult.NotTested);
                                 verifymovementStop.UpdateTestDesc("Slide the TPR along the positive x-axis was not observed.");
                                 testobj.AddTest(verifymovementStop, true);
                             }
@@ -203,13 +203,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Not_Tested);
+                        testobj.UpdateTestResult(TestResult.NotTested);
                         testobj.UpdateTestDesc("Expected power transfer flow was not found. Verify setup and rerun");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Not_Tested);
+                    testobj.UpdateTestResult(TestResult.NotTested);
                     testobj.UpdateTestDesc("Expected negotiation flow was not found. Verify setup and rerun");
                 }
             }

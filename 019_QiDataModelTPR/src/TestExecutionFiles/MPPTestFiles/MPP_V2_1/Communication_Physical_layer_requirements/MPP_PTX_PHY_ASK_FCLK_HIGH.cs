@@ -109,20 +109,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Communication_
                         if (laodRampEnd != null)
                         {
                             //Update load validation UI with observation
-                            QiRes_PowerLevel.UpdateTestResult(TestResult.Pass);
+                            QiRes_PowerLevel.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QiRes_PowerLevel, laodRampEnd.GlobalPktIndex, laodRampEnd.dStartTime, laodRampEnd.dStopTime, "Load current changed 1071mA at " + StaticHelpers.FormatTime(laodRampEnd.dStartTime));
                             testobj.AddTest(QiRes_PowerLevel);
                         }
                         else
                         {
-                            QiRes_PowerLevel.UpdateTestResult(TestResult.Inconclusive);
+                            QiRes_PowerLevel.UpdateTestResult(TestResult.INCONCLUSIVE);
                             QiRes_PowerLevel.UpdateTestDesc("Load current change 1071mA not found, verify setup and rerun");
                             testobj.AddTest(QiRes_PowerLevel);
                         }
                     }
                     else
                     {
-                        QiRes_PowerLevel.UpdateTestResult(TestResult.Inconclusive);
+                        QiRes_PowerLevel.UpdateTestResult(TestResult.INCONCLUSIVE);
                         QiRes_PowerLevel.UpdateTestDesc("Load current change 1071mA not found, verify setup and rerun");
                         testobj.AddTest(QiRes_PowerLevel);
                     }
@@ -140,24 +140,24 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Communication_
                             {
                                 // Update the MPPCaseCtrlObj and display info in UI 
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QiRes_CLKRate, localAssersionMsg, "Configured Fclk to " + Expected_FCLK);
-                                QiRes_CLKRate.UpdateTestResult(TestResult.Pass);
+                                QiRes_CLKRate.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 QiRes_CLKRate.UpdateTestDesc("Fclk " + Expected_FCLK + " configuration was not found");
-                                QiRes_CLKRate.UpdateTestResult(TestResult.Inconclusive);
+                                QiRes_CLKRate.UpdateTestResult(TestResult.INCONCLUSIVE);
                             }
                         }
                         else
                         {
                             QiRes_CLKRate.UpdateTestDesc("Tester unable to measure Fclk");
-                            QiRes_CLKRate.UpdateTestResult(TestResult.Inconclusive);
+                            QiRes_CLKRate.UpdateTestResult(TestResult.INCONCLUSIVE);
                         }
                     }
                     else
                     {
                         QiRes_CLKRate.UpdateTestDesc("Tester unable to measure Fclk");
-                        QiRes_CLKRate.UpdateTestResult(TestResult.Inconclusive);
+                        QiRes_CLKRate.UpdateTestResult(TestResult.INCONCLUSIVE);
                     }
                     testobj.AddTest(QiRes_CLKRate);
                     // Always true inside this block, so the else branch below is never reached.
@@ -174,20 +174,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Communication_
                                 if (IrectXCE != null)
                                 {
                                     // Update Result using Measured Rectifier Values 
-                                    QiRes_PTxStable.UpdateTestResult(TestResult.Pass);
+                                    QiRes_PTxStable.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QiRes_PTxStable, IrectXCE.GlobalPktIndex, IrectXCE.dStartTime, IrectXCE.dStopTime, "Power level stable operating point found at " + StaticHelpers.FormatTime(IrectXCE.dStartTime));
                                     testobj.AddTest(QiRes_PTxStable);
                                     //Retrieve rectified values at input voltage controleed state
                                     double Vrect = 0, IrectValue = 0, Rimp = 0, dStTime = 0, dDuration = 0;
                                     ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(IrectXCE.dStartTime, out Vrect, out IrectValue, out Rimp, out dStTime, out dDuration);
                                     //Validate measured Vrect as per limit
-                                    QiRes_VrectStat.UpdateTestResult(Vrect >= 13.7 ? TestResult.Pass : TestResult.Fail);
+                                    QiRes_VrectStat.UpdateTestResult(Vrect >= 13.7 ? TestResult.PASS : TestResult.FAIL);
                                     // Update to UI
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QiRes_VrectStat, IrectXCE.GlobalPktIndex, dStTime, dStTime + dDuration, "Measured Vrect is " + Vrect.ToString("##.###") + "V, Limit[>=13.7V]");
                                     testobj.AddTest(QiRes_VrectStat);
                                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect, dStTime.ToString(), Vrect, Measurement_Unit.V, Measurement_Unit_Prefix.Base));
                                     //Validate for measured Pmax when DUT is in XCE[mode] power transfer
-                                    QiRes_Prect.UpdateTestResult(Rimp >= 14.6 ? TestResult.Pass : TestResult.Fail);
+                                    QiRes_Prect.UpdateTestResult(Rimp >= 14.6 ? TestResult.PASS : TestResult.FAIL);
                                     // Update to UI
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QiRes_Prect, IrectXCE.GlobalPktIndex, dStTime, dStTime + dDuration, "Measured Prect is" + StaticHelpers.FormatPower(Rimp) + ", Limit[>=14.6W]");
                                     testobj.AddTest(QiRes_Prect);
@@ -195,21 +195,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Communication_
                                 }
                                 else
                                 {
-                                    QiRes_PTxStable.UpdateTestResult(TestResult.Fail);
+                                    QiRes_PTxStable.UpdateTestResult(TestResult.FAIL);
                                     QiRes_PTxStable.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
                                     testobj.AddTest(QiRes_PTxStable);
                                 }
                             }
                             else
                             {
-                                QiRes_PTxStable.UpdateTestResult(TestResult.Fail);
+                                QiRes_PTxStable.UpdateTestResult(TestResult.FAIL);
                                 QiRes_PTxStable.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
                                 testobj.AddTest(QiRes_PTxStable);
                             }
                         }
                         else
                         {
-                            QiRes_PTxStable.UpdateTestResult(TestResult.Inconclusive);
+                            QiRes_PTxStable.UpdateTestResult(TestResult.INCONCLUSIVE);
                             QiRes_PTxStable.UpdateTestDesc("Load ramp was not complete, Verify setup and rerun");
                             testobj.AddTest(QiRes_PTxStable);
                         }
@@ -217,14 +217,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Communication_
                     }
                     else
                     {
-                        QiRes_PTxStable.UpdateTestResult(TestResult.Inconclusive);
+                        QiRes_PTxStable.UpdateTestResult(TestResult.INCONCLUSIVE);
                         QiRes_PTxStable.UpdateTestDesc("360kHz PTPhase packet sequence was not found, Verify setup and rerun");
                         testobj.AddTest(QiRes_PTxStable);
                     }
                 }
                 else
                 {
-                    QiRes_EstCommPTx.UpdateTestResult(TestResult.Inconclusive);
+                    QiRes_EstCommPTx.UpdateTestResult(TestResult.INCONCLUSIVE);
                     QiRes_EstCommPTx.UpdateTestDesc("Power transfer phase sequence not found, verify setup and rerun");
                     testobj.AddTest(QiRes_EstCommPTx);
                 }

@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Compliance_wit
                                 if (packetData != null)
                                 {
                                     // Passes only when the decoded value is exactly 1.
-                                    itest1.UpdateTestResult(packetData.DecodedVal == 1 ? TestResult.Passed : TestResult.Failed);
+                                    itest1.UpdateTestResult(packetData.DecodedVal == 1 ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, responseMessage,
                                       $" b1 bit in byte B0 of the PTx XID data packet, is set to {packetData.DecodedVal}, Expected: 1");
                                 }

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify the setup and rerun.");
             }
             return blnResult;
@@ -118,12 +118,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                 // passes. The window is 1 kHz wide and centred on 128 kHz.
                                 if (fopMeasured > 127.5 && fopMeasured < 128.5)
                                 {
-                                    test3.UpdateTestResult(TestResult.Pass);
+                                    test3.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test3, fop1range, "Measured operating frequency is " + fopMeasured + "kHz at " + fop1range.dStartTime.FormatTime(Units.MicroSeconds) + ", limit[127.5 - 128.5]kHz");
                                 }
                                 else
                                 {
-                                    test3.UpdateTestResult(TestResult.Fail);
+                                    test3.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test3, fop1range, "Measured operating frequency is " + fopMeasured + "kHz at " + fop1range.dStartTime.FormatTime(Units.MicroSeconds) + ", limit[127.5 - 128.5]kHz");
                                     test3.UpdateTestDesc("Operating frequency was not in expected range");
                                 }
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                                 // records Not_Applicable, not Fail.
                                                 if (ack1.msgType == MsgType.ACK)
                                                 {
-                                                    test4.UpdateTestResult(TestResult.Pass);
+                                                    test4.UpdateTestResult(TestResult.PASS);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test4, ack1, "PTx sent " + ack1.msgType + " response at " + ack1.dStartTime.FormatTime(Units.MilliSeconds) + ".");
                                                     testobj.AddTest(test4, true);
                                                     
@@ -173,16 +173,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                                             // Not_Applicable, not Fail. Only a missing response
                                                             // adds the setup hint.
                                                             if (Ack2.msgType == MsgType.ACK)
-                                                                test5.UpdateTestResult(TestResult.Pass);
+                                                                test5.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                test5.UpdateTestResult(TestResult.Not_Applicable);
+                                                                test5.UpdateTestResult(TestResult.NA);
 
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test5, Ack2, "PTx sent " + Ack2.msgType + " response for SRQ/en packet.");
                                                             testobj.AddTest(test5, true);
                                                         }
                                                         else
                                                         {
-                                                            test5.UpdateTestResult(TestResult.Not_Applicable);
+                                                            test5.UpdateTestResult(TestResult.NA);
                                                             test5.UpdateTestDesc("PTx did not respond to ACK for SRQ/en packet. Verify setup and rerun.");
                                                             testobj.AddTest(test5, true);
                                                         }
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                                             if (EPT_Rep != null)
                                                             {
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test6, EPT_Rep, "Tester sent " + EPT_Rep.msgType + " packet at " + EPT_Rep.dStartTime.FormatTime(Units.MilliSeconds) + ".");
-                                                                test6.UpdateTestResult(TestResult.Pass);
+                                                                test6.UpdateTestResult(TestResult.PASS);
                                                                 testobj.AddTest(test6, true);
 
                                                                 //Expecting Fop2 phase range , assertion message v2.0
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                                                     // never equal a Fop1 that passed its own check, so
                                                                     // in practice the inequality only matters after a
                                                                     // Fop1 failure.
-                                                                    test7.UpdateTestResult((fop2range.F_operatingFreq_kHz > 359.4 && fop2range.F_operatingFreq_kHz < 360.5) && fopMeasured != fop2range.F_operatingFreq_kHz ? TestResult.Pass : TestResult.Fail);
+                                                                    test7.UpdateTestResult((fop2range.F_operatingFreq_kHz > 359.4 && fop2range.F_operatingFreq_kHz < 360.5) && fopMeasured != fop2range.F_operatingFreq_kHz ? TestResult.PASS : TestResult.FAIL);
                                                                     // The Fop2 frequency is shown unrounded and
                                                                     // formatted with "###.##", so the text can read
                                                                     // 360.5 even though 360.496 passed the strict bound.
@@ -221,77 +221,77 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                                                 }
                                                                 else
                                                                 {
-                                                                    test7.UpdateTestResult(TestResult.Not_Applicable);
+                                                                    test7.UpdateTestResult(TestResult.NA);
                                                                     test7.UpdateTestDesc("FOP2 frequency data was not found. Verify setup and rerun.");
                                                                 }
                                                                 testobj.AddTest(test7, true);
                                                             }
                                                             else
                                                             {
-                                                                test6.UpdateTestResult(TestResult.Fail);
+                                                                test6.UpdateTestResult(TestResult.FAIL);
                                                                 test6.UpdateTestDesc("EPT/rep packet was not found.");
                                                                 testobj.AddTest(test6, true);
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            test6.UpdateTestResult(TestResult.Not_Applicable);
+                                                            test6.UpdateTestResult(TestResult.NA);
                                                             test6.UpdateTestDesc("Power transfer phase was not found. Verify setup and rerun.");
                                                             testobj.AddTest(test6, true);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        test5.UpdateTestResult(TestResult.Not_Applicable);
+                                                        test5.UpdateTestResult(TestResult.NA);
                                                         test5.UpdateTestDesc("SRQ/en packet was not found. Verify setup and rerun.");
                                                         testobj.AddTest(test5, true);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    test4.UpdateTestResult(TestResult.Not_Applicable);
+                                                    test4.UpdateTestResult(TestResult.NA);
                                                     test4.UpdateTestDesc("PTx did not respond to ACK for SRQ/freqsel packet. Verify setup and rerun.");
                                                     testobj.AddTest(test4, true);
                                                 }
                                             }
                                             else
                                             {
-                                                test4.UpdateTestResult(TestResult.Not_Applicable);
+                                                test4.UpdateTestResult(TestResult.NA);
                                                 test4.UpdateTestDesc("PTX did not respond to for SRQ/freqsel packet. Verify setup and rerun.");
                                                 testobj.AddTest(test4, true);
                                             }
                                         }
                                         else
                                         {
-                                            test4.UpdateTestResult(TestResult.Fail);
+                                            test4.UpdateTestResult(TestResult.FAIL);
                                             test4.UpdateTestDesc("Preferred frequency was not set to 360kHz in SRQ/freqsel packet. Verify setup and rerun.");
                                             testobj.AddTest(test4, true);
                                         }
                                     }
                                     else
                                     {
-                                        test4.UpdateTestResult(TestResult.Not_Applicable);
+                                        test4.UpdateTestResult(TestResult.NA);
                                         test4.UpdateTestDesc("SRQ/freqsel packet is not found. Verify setup and rerun.");
                                         testobj.AddTest(test4, true);
                                     }
                                 }
                                 else
                                 {
-                                    test4.UpdateTestResult(TestResult.Not_Applicable);
+                                    test4.UpdateTestResult(TestResult.NA);
                                     test4.UpdateTestDesc("Negotiation phase was not found. Verify the setup & rerun.");
                                     testobj.AddTest(test4, true);
                                 }
                             }
                             else
                             {
-                                test3.UpdateTestResult(TestResult.Fail);
+                                test3.UpdateTestResult(TestResult.FAIL);
                                 test3.UpdateTestDesc("FOP frequency data was not found.");
                                 testobj.AddTest(test3, true);
                             }
                         }
                         else
                         {
-                            test2.UpdateTestResult(TestResult.Not_Applicable);
+                            test2.UpdateTestResult(TestResult.NA);
                             test2.UpdateTestDesc("XID packet was not found in identification and configuration phase. Verify setup and rerun.");
                             testobj.AddTest(test2, true);
                         }
@@ -301,14 +301,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                     {
                         // This branch runs when the ID packet is missing, although the text
                         // reports the phase as missing.
-                        test1.UpdateTestResult(TestResult.Not_Applicable);
+                        test1.UpdateTestResult(TestResult.NA);
                         test1.UpdateTestDesc("Identification and configuration phase was not found. Verify setup and rerun.");
                         testobj.AddTest(test1, true);
                     }
                 }
                 else
                 {
-                    test1.UpdateTestResult(TestResult.Not_Applicable);
+                    test1.UpdateTestResult(TestResult.NA);
                     test1.UpdateTestDesc("Identification and configuration phase was not found. Verify setup and rerun.");
                     testobj.AddTest(test1, true);
                 }
@@ -368,7 +368,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify the setup and rerun.");
             }
             return blnResult;
@@ -437,7 +437,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                     QIPhaseControl pingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, powerRemovedPhase.index);
                                     if(pingPhase != null)
                                     {
-                                        test5.UpdateTestResult(TestResult.Pass);
+                                        test5.UpdateTestResult(TestResult.PASS);
                                         // FirstOrDefault can yield null if the ping phase holds no
                                         // messages, and in that case null is passed to the mapping
                                         // helper.
@@ -445,13 +445,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                     }
                                     else
                                     {
-                                        test5.UpdateTestResult(TestResult.Not_Applicable);
+                                        test5.UpdateTestResult(TestResult.NA);
                                         test5.UpdateTestDesc("Digital ping 360kHz not found, verify setup and rerun");
                                     }
                                 }
                                 else
                                 {
-                                    test5.UpdateTestResult(TestResult.Not_Applicable);
+                                    test5.UpdateTestResult(TestResult.NA);
                                     test5.UpdateTestDesc("Power signal not removed after EPT/rep");
                                 }
                                 testobj.AddTest(test5, true);
@@ -482,21 +482,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                         }
                                         else
                                         {
-                                            test7.UpdateTestResult(TestResult.Not_Applicable);
+                                            test7.UpdateTestResult(TestResult.NA);
                                             test7.UpdateTestDesc("Negotiation phase at 360kHz operating frequency was not found. Verify setup and rerun.");
                                         }
                                         testobj.AddTest(test7, true);
                                     }
                                     else
                                     {
-                                        test6.UpdateTestResult(TestResult.Not_Applicable);
+                                        test6.UpdateTestResult(TestResult.NA);
                                         test6.UpdateTestDesc("XID packet was not found in negotiation phase at 360kHz operating frequency. Verify setup and rerun.");
                                         testobj.AddTest(test6, true);
                                     }
                                 }
                                 else
                                 {
-                                    test6.UpdateTestResult(TestResult.Not_Applicable);
+                                    test6.UpdateTestResult(TestResult.NA);
                                     test6.UpdateTestDesc("Identification and configuration phase at 360kHz operating frequency was found. Verify setup and rerun."); 
                                     testobj.AddTest(test6, true);
                                 }
@@ -504,21 +504,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                             }
                             else
                             {
-                                test4.UpdateTestResult(TestResult.Not_Applicable);
+                                test4.UpdateTestResult(TestResult.NA);
                                 test4.UpdateTestDesc("Power transfer phase was not found. Verify setup and rerun.");
                                 testobj.AddTest(test4, true);
                             }
                         }
                         else
                         {
-                            test2.UpdateTestResult(TestResult.Not_Applicable);
+                            test2.UpdateTestResult(TestResult.NA);
                             test2.UpdateTestDesc("Negotiation phase was not found. Verify the setup & rerun.");
                             testobj.AddTest(test2, true);
                         }
                     }
                     else
                     {
-                        test1.UpdateTestResult(TestResult.Not_Applicable);
+                        test1.UpdateTestResult(TestResult.NA);
                         test1.UpdateTestDesc("XID packet not found in identification and configuration phase. Verify setup and rerun.");
                         testobj.AddTest(test1, true);
                     }
@@ -527,7 +527,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 {
                     // When the first identification phase is missing, the result is written to the
                     // parent result, not to a subtest, so no subtest rows appear.
-                    testobj.UpdateTestResult(TestResult.Not_Applicable);
+                    testobj.UpdateTestResult(TestResult.NA);
                     testobj.UpdateTestDesc("Identification and configuration phase was not found. Verify setup and rerun.");
                 }
             }

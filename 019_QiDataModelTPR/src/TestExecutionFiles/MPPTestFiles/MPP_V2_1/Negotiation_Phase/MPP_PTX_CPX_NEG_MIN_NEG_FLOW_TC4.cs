@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                     QIPhaseControl qiDigitalPing360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, qiPowerOff.index);
                                     if (qiDigitalPing360 != null)
                                     {
-                                        itest5.UpdateTestResult(TestResult.Passed);
+                                        itest5.UpdateTestResult(TestResult.PASS);
                                         // Maps the result to the first message of the ping phase;
                                         // FirstOrDefault gives null on an empty phase.
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, qiDigitalPing360.qIMsgs.FirstOrDefault(), "Digital ping 360kHz was found");

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 			}
 			else
 			{
-				testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+				testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
 				testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.");
 			}
 
@@ -118,18 +118,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 									QIPhaseControl digitalpingphase360Khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.DigitalPing, digitalpingphase.index);
 									if (digitalpingphase360Khz != null)
 									{
-										iTest_05.UpdateTestResult(TestResult.Passed);
+										iTest_05.UpdateTestResult(TestResult.PASS);
 										ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iTest_05, digitalpingphase360Khz.qIMsgs.FirstOrDefault(), "Digital ping 360kHz was found");
 									}
 									else
 									{
-										iTest_05.UpdateTestResult(TestResult.Inconclusive);
+										iTest_05.UpdateTestResult(TestResult.INCONCLUSIVE);
 										iTest_05.UpdateTestDesc("Digital ping 360kHz not found, verify setup and rerun");
 									}
 								}
 								else
 								{
-									iTest_05.UpdateTestResult(TestResult.Inconclusive);
+									iTest_05.UpdateTestResult(TestResult.INCONCLUSIVE);
 									iTest_05.UpdateTestDesc("Power signal not removed after EPT/rep");
 								}
 								testobj.AddTest(iTest_05);
@@ -154,42 +154,42 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 										}
 										else
 										{
-											iTest_07.UpdateTestResult(TestResult.Inconclusive);
+											iTest_07.UpdateTestResult(TestResult.INCONCLUSIVE);
 											iTest_07.UpdateTestDesc("Negotiation phase at 360kHz operating frequency was not found. Verify setup and rerun.");
 										}
 										testobj.AddTest(iTest_07);
 									}
 									else
 									{
-										iTest_06.UpdateTestResult(TestResult.Inconclusive);
+										iTest_06.UpdateTestResult(TestResult.INCONCLUSIVE);
 										iTest_06.UpdateTestDesc("XID packet was not found in negotiation phase at 360kHz operating frequency. Verify setup and rerun.");
 										testobj.AddTest(iTest_06);
 									}
 								}
 								else
 								{
-									iTest_06.UpdateTestResult(TestResult.Inconclusive);
+									iTest_06.UpdateTestResult(TestResult.INCONCLUSIVE);
 									iTest_06.UpdateTestDesc("Identification and configuration phase at 360kHz operating frequency was not found. Verify setup and rerun.");
 									testobj.AddTest(iTest_06);
 								}
 							}
 							else
 							{
-								iTest_04.UpdateTestResult(TestResult.Inconclusive);
+								iTest_04.UpdateTestResult(TestResult.INCONCLUSIVE);
 								iTest_04.UpdateTestDesc("Power transfer phase was not found. Verify setup and rerun.");
 								testobj.AddTest(iTest_04);
 							}
 						}
 						else
 						{
-							iTest_02.UpdateTestResult(TestResult.Inconclusive);
+							iTest_02.UpdateTestResult(TestResult.INCONCLUSIVE);
 							iTest_02.UpdateTestDesc("Negotiation phase was not found. Verify the setup & rerun.");
 							testobj.AddTest(iTest_02);
 						}
 					}
 					else
 					{
-						iTest_01.UpdateTestResult(TestResult.Inconclusive);
+						iTest_01.UpdateTestResult(TestResult.INCONCLUSIVE);
 						iTest_01.UpdateTestDesc("XID packet not found in identification and configuration phase. Verify setup and rerun.");
 						testobj.AddTest(iTest_01);
 					}
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 				{
 					// Only the parent result is updated on this path; none of the seven
 					// sub-results are added.
-					testobj.UpdateTestResult(TestResult.Inconclusive);
+					testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
 					testobj.UpdateTestDesc("Identification and configuration phase was not found. Verify setup and rerun.");
 				}
 			}

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify setup and rerun.", -1);
             }
             return result;
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.FAILED);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc($"{EnumHelper.GetEnumDescription(MsgType.CFG, true)} packet was not found.", -1);
                     }
 
@@ -130,14 +130,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.FAILED);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("PTx did not enter negotiation phase at 360kHz operating frequency. Verify setup and rerun.", -1);
                     }
                     
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.FAILED);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc($"{EnumHelper.GetEnumDescription(MsgType.EPT, true)} packet was not found in 128KHz. Verify setup and rerun.", -1);
                 }
             }

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify setup and rerun.");
             }
             return status;
@@ -102,13 +102,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Not_Tested);
+                        testobj.UpdateTestResult(TestResult.NotTested);
                         testobj.UpdateTestDesc("PTx did not enter negotiation phase at 360kHz operating frequency. Verify setup and rerun.");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Not_Tested);
+                    testobj.UpdateTestResult(TestResult.NotTested);
                     testobj.UpdateTestDesc(EnumHelper.GetEnumDescription(MsgType.SIG, true) + " packet was not found in 128KHz. Verify setup and rerun.");
                 }
 
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify setup and rerun.");
             }
             return status;
@@ -204,13 +204,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Not_Tested);
+                        testobj.UpdateTestResult(TestResult.NotTested);
                         testobj.UpdateTestDesc("PTx did not enter negotiation phase at 360kHz operating frequency. Verify setup and rerun.");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Not_Tested);
+                    testobj.UpdateTestResult(TestResult.NotTested);
                     testobj.UpdateTestDesc(EnumHelper.GetEnumDescription(MsgType.SIG, true) + " packet was not found in 128KHz. Verify setup and rerun.");
                 }
             }

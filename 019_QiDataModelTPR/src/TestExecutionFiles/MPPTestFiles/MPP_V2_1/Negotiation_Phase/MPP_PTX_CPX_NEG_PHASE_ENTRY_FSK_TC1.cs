@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify the setup and rerun.", -1);
             }
             return result;
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(itest6, idPacket, -1, -1, -1, 1);
                     else
                     {
-                        itest6.UpdateTestResult(TestResult.FAILED);
+                        itest6.UpdateTestResult(TestResult.FAIL);
                         itest6.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.", -1);
                     }
 
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itest7, XID_Packet, 254, 0);
                     else
                     {
-                        itest7.UpdateTestResult(TestResult.FAILED);
+                        itest7.UpdateTestResult(TestResult.FAIL);
                         itest7.UpdateTestDesc("XID packet was not found, Verify setup and rerun", -1);
                     }
 
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                     {
                         // This list is never used.
                         var qIMsgs = new List<QIMsg>();
-                        itest8.UpdateTestResult(TestResult.SUCCESS);
+                        itest8.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest8, qIPhase_Neg.qIMsgs.First(), $"PTx entered {qIPhase_Neg.PhaseType}.");
                         testobj.AddTest(itest8);
                         // The first phase after negotiation bounds the switching-cycle check; Find
@@ -139,14 +139,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                     }
                     else
                     {
-                        itest8.UpdateTestResult(TestResult.FAILED);
+                        itest8.UpdateTestResult(TestResult.FAIL);
                         itest8.UpdateTestDesc("PTx did not enter negotiation phase. Verify setup and rerun.", -1);
                         testobj.AddTest(itest8);
                     }
                 }
                 else
                 {
-                    itest6.UpdateTestResult(TestResult.FAILED);
+                    itest6.UpdateTestResult(TestResult.FAIL);
                     itest6.UpdateTestDesc("Tester could not establish communication with PTx. Verify setup and rerun.", -1);
                     testobj.AddTest(itest6);
                 }
@@ -174,24 +174,24 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                     var Reping = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > EPT_rep.iMsgInd && x.msgType == MsgType.S_IDReq && !x.MsgDesc.Contains("Depth"));
                     if(qIPhase_Ping != null)
                     {
-                        itest8.UpdateTestResult(TestResult.SUCCESS);
+                        itest8.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest8, qIPhase_Ping.qIMsgs.First(), "After EPT / rep PTx reping to 360kHz");
                     }
                     else
                     {
-                        itest8.UpdateTestResult(TestResult.FAILED);
+                        itest8.UpdateTestResult(TestResult.FAIL);
                         itest8.UpdateTestDesc("Reping to 360kHz operating frequency was not found after EPT/rep PTx. Verify setup and rerun.", -1);
                     }    
                 }
                 else
                 {
-                    itest8.UpdateTestResult(TestResult.FAILED);
+                    itest8.UpdateTestResult(TestResult.FAIL);
                     itest8.UpdateTestDesc("EPT/rep packet was not found. Verify setup and rerun.", -1);
                 }
             }
             else
             {
-                itest8.UpdateTestResult(TestResult.FAILED);
+                itest8.UpdateTestResult(TestResult.FAIL);
                 itest8.UpdateTestDesc("Power phase at 128kHz operating frequency was not found. Verify setup and rerun.", -1);
             }
             // The subtest is added once, whichever branch set its result.

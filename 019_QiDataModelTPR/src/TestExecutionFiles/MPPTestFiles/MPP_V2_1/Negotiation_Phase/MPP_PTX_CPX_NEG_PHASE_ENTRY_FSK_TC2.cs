@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.", -1);
             }
             return result;
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(itest6, idPacket, -1, -1, -1, 1);
                         else
                         {
-                            itest6.UpdateTestResult(TestResult.FAILED);
+                            itest6.UpdateTestResult(TestResult.FAIL);
                             itest6.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.", -1);
                         }
 
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itest7, XID_Packet, 254, 0);
                         else
                         {
-                            itest7.UpdateTestResult(TestResult.FAILED);
+                            itest7.UpdateTestResult(TestResult.FAIL);
                             itest7.UpdateTestDesc("XID packet was not sent. Verify setup and rerun.", -1);
                         }
 
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                         if (qIPhase_Neg != null)
                         {
                             var qIMsgs = new List<QIMsg>();
-                            itest8.UpdateTestResult(TestResult.SUCCESS);
+                            itest8.UpdateTestResult(TestResult.PASS);
                             // The description is set separately right after the mapping.
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest8, qIPhase_Neg.qIMsgs.First()); 
                             itest8.UpdateTestDesc($"PTx entered {qIPhase_Neg.PhaseType}.", -1);
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                         }
                         else
                         {
-                            itest8.UpdateTestResult(TestResult.FAILED);
+                            itest8.UpdateTestResult(TestResult.FAIL);
                             itest8.UpdateTestDesc("PTx did not enter negotiation phase at 360kHz operating frequency. Verify setup and rerun.", -1);
                             testobj.AddTest(itest8);
                         }
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                     {
                         // A missing identification phase is reported against itest7, and itest6 is
                         // not added.
-                        itest7.UpdateTestResult(TestResult.FAILED);
+                        itest7.UpdateTestResult(TestResult.FAIL);
                         itest7.UpdateTestDesc("Identification phase was not found at 360kHz operating frequency. Verify setup and rerun.", -1);
                         testobj.AddTest(itest7);
                     }
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 else
                 {
                     // A missing power transfer phase is reported against itest6 alone.
-                    itest6.UpdateTestResult(TestResult.FAILED);
+                    itest6.UpdateTestResult(TestResult.FAIL);
                     itest6.UpdateTestDesc("Power transfer phase was not found at 360kHz operating frequency. Verify setup and rerun.", -1);
                     testobj.AddTest(itest6);
                 }

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_COMPLETED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotCompleted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return ret;
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(SubTestResult_IdentificationSent, IDMsg, true, ignprot: true, ignerrflag: true, mppsup: true);
                     else
                     {
-                        SubTestResult_IdentificationSent.UpdateTestResult(TestResult.NOT_COMPLETED);
+                        SubTestResult_IdentificationSent.UpdateTestResult(TestResult.NotCompleted);
                         SubTestResult_IdentificationSent.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.");
                     }
                     testobj.AddTest(SubTestResult_IdentificationSent);
@@ -138,14 +138,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                     }
                     else
                     {
-                        SubTestResult_XIDRestricted.UpdateTestResult(TestResult.NOT_COMPLETED);
+                        SubTestResult_XIDRestricted.UpdateTestResult(TestResult.NotCompleted);
                         SubTestResult_XIDRestricted.UpdateTestDesc("XID packet was not found. Verify setup and rerun.");
                         testobj.AddTest(SubTestResult_XIDRestricted);
                     }
                 }
                 else
                 {
-                    SubTestResult_IdentificationSent.UpdateTestResult(TestResult.NOT_COMPLETED);
+                    SubTestResult_IdentificationSent.UpdateTestResult(TestResult.NotCompleted);
                     SubTestResult_IdentificationSent.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.");
                     testobj.AddTest(SubTestResult_IdentificationSent);
                 }                

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_COMPLETED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotCompleted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify the setup and rerun.");
             }
             return ret;
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(SubTestResult_IDPkt, IDMsg, true, ignprot: true, ignerrflag: true, mppsup: true);
                         else
                         {
-                            SubTestResult_IDPkt.UpdateTestResult(TestResult.NOT_COMPLETED);
+                            SubTestResult_IDPkt.UpdateTestResult(TestResult.NotCompleted);
                             SubTestResult_IDPkt.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.");
                         }
                         testobj.AddTest(SubTestResult_IDPkt);
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(SubTestResult_XIDpktRestricted, XID, 254, 1, true, ignpartrev: true, ignmanfcode: true, ignManfDatecode: true, ignpowerclass: true,ignhwversmaj:true,ignhwversmin:true,ignfwver1:true,ignfwver2:true,ignmmpverminmax:true);
                         else
                         {
-                            SubTestResult_XIDpktRestricted.UpdateTestResult(TestResult.NOT_COMPLETED);
+                            SubTestResult_XIDpktRestricted.UpdateTestResult(TestResult.NotCompleted);
                             SubTestResult_XIDpktRestricted.UpdateTestDesc("XID packet was not sent. Verify setup and rerun.");
                         }
                         testobj.AddTest(SubTestResult_XIDpktRestricted);
@@ -129,14 +129,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                         }
                         else
                         {
-                            SubTestResult_MPPConfirmation.UpdateTestResult(TestResult.NOT_COMPLETED);
+                            SubTestResult_MPPConfirmation.UpdateTestResult(TestResult.NotCompleted);
                             SubTestResult_MPPConfirmation.UpdateTestDesc("Configuration packet was not sent. Verify setup and rerun.");
                             testobj.AddTest(SubTestResult_MPPConfirmation);
                         }
                     }
                     else
                     {
-                        SubTestResult_IDPkt.UpdateTestResult(TestResult.NOT_COMPLETED);
+                        SubTestResult_IDPkt.UpdateTestResult(TestResult.NotCompleted);
                         SubTestResult_IDPkt.UpdateTestDesc("Identification phase was not found at 360kHz operating frequency. Verify setup and rerun.");
                         testobj.AddTest(SubTestResult_IDPkt);
                     }
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                     // reverse of the other branches. Neither order is known to matter from this
                     // code.
                     SubTestResult_IDPkt.UpdateTestDesc("Identification phase was not found at 128kHz operating frequency. Verify setup and rerun.");
-                    SubTestResult_IDPkt.UpdateTestResult(TestResult.NOT_COMPLETED);
+                    SubTestResult_IDPkt.UpdateTestResult(TestResult.NotCompleted);
                     testobj.AddTest(SubTestResult_IDPkt);
                 }
             }

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_COMPLETED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotCompleted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return ret;
@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(SubTestResult_IDPkt, IDMsg,  true,ignprot:true,ignerrflag:true,mppsup:true);
                     else
                     {
-                        SubTestResult_IDPkt.UpdateTestResult(TestResult.NOT_COMPLETED);
+                        SubTestResult_IDPkt.UpdateTestResult(TestResult.NotCompleted);
                         SubTestResult_IDPkt.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.");
                     }
                     testobj.AddTest(SubTestResult_IDPkt);
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(SubTestResult_XIDpktFreqChngReq, XID, 254, 0,true,ignpartrev:true,ignmanfcode:true,ignManfDatecode:true,ignpowerclass:true,ignhwversmaj:true,ignhwversmin:true,ignfwver1:true,ignfwver2:true,ignmmpverminmax:true);
                     else
                     {
-                        SubTestResult_XIDpktFreqChngReq.UpdateTestResult(TestResult.NOT_COMPLETED);
+                        SubTestResult_XIDpktFreqChngReq.UpdateTestResult(TestResult.NotCompleted);
                         SubTestResult_XIDpktFreqChngReq.UpdateTestDesc("XID packet was not found. Verify Setup and rerun.");
                     }
                     testobj.AddTest(SubTestResult_XIDpktFreqChngReq);
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                     }
                     else
                     {
-                        SubTestResult_MPPFSKVerification.UpdateTestResult(TestResult.NOT_COMPLETED);
+                        SubTestResult_MPPFSKVerification.UpdateTestResult(TestResult.NotCompleted);
                         SubTestResult_MPPFSKVerification.UpdateTestDesc("Response message for the configuration packet is not found. Verify setup and rerun.");
                     }
                     testobj.AddTest(SubTestResult_MPPFSKVerification);
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                 }
                 else
                 {
-                    SubTestResult_IDPkt.UpdateTestResult(TestResult.NOT_COMPLETED);
+                    SubTestResult_IDPkt.UpdateTestResult(TestResult.NotCompleted);
                     SubTestResult_IDPkt.UpdateTestDesc("Identification phase sequence was not found. Verify setup and rerun.");
                     testobj.AddTest(SubTestResult_IDPkt);
                 }

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_COMPLETED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotCompleted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return ret;
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                                 SubTestResult_128kHzPhaseverification.UpdateTestResult(TestResult.PASS);
                             else
                             {
-                                SubTestResult_128kHzPhaseverification.UpdateTestResult(TestResult.NOT_COMPLETED);
+                                SubTestResult_128kHzPhaseverification.UpdateTestResult(TestResult.NotCompleted);
                                 SubTestResult_128kHzPhaseverification.UpdateTestDesc("128kHz Negotiation phase SRQ/rep packet was not found with expected value, verify setup and rerun");
                             }
                             // The mapping spans from the first packet of the ping phase to the
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                         }
                         else
                         {
-                            SubTestResult_128kHzPhaseverification.UpdateTestResult(TestResult.NOT_COMPLETED);
+                            SubTestResult_128kHzPhaseverification.UpdateTestResult(TestResult.NotCompleted);
                             SubTestResult_128kHzPhaseverification.UpdateTestDesc("128kHz Negotiation phase SRQ/freqsel packet was not found, verify setup and rerun");
                         }
                         testobj.AddTest(SubTestResult_128kHzPhaseverification);
@@ -145,20 +145,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                             else
                             {
                                 SubTestResult_Tterminate.UpdateTestDesc("128kHz EPT packet was not found, verify setup and rerun");
-                                SubTestResult_Tterminate.UpdateTestResult(TestResult.NOT_COMPLETED);
+                                SubTestResult_Tterminate.UpdateTestResult(TestResult.NotCompleted);
                                 testobj.AddTest(SubTestResult_Tterminate);
                             }
                         }
                         else
                         {
                             SubTestResult_Tterminate.UpdateTestDesc("Shutdown was not observed, verify setup and rerun");
-                            SubTestResult_Tterminate.UpdateTestResult(TestResult.NOT_COMPLETED);
+                            SubTestResult_Tterminate.UpdateTestResult(TestResult.NotCompleted);
                             testobj.AddTest(SubTestResult_Tterminate);
                         }
                     }
                     else
                     {
-                        SubTestResult_128kHzPhaseverification.UpdateTestResult(TestResult.NOT_COMPLETED);
+                        SubTestResult_128kHzPhaseverification.UpdateTestResult(TestResult.NotCompleted);
                         SubTestResult_128kHzPhaseverification.UpdateTestDesc("128kHz Negotiation phase was not found");
                         testobj.AddTest(SubTestResult_128kHzPhaseverification);
                     }
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(SubTestResult_IDPkt, IDMsg, true, ignprot: true, ignerrflag: true, mppsup: true);
                         else
                         {
-                            SubTestResult_IDPkt.UpdateTestResult(TestResult.NOT_COMPLETED);
+                            SubTestResult_IDPkt.UpdateTestResult(TestResult.NotCompleted);
                             SubTestResult_IDPkt.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.");
                         }
                         testobj.AddTest(SubTestResult_IDPkt);
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(SubTestResult_XIDpktFreqChngReq, XID, 254, 0,true,ignpartrev:true,ignmanfcode:true,ignManfDatecode:true,ignpowerclass:true,ignhwversmaj:true,ignhwversmin:true,ignfwver1:true,ignfwver2:true,ignmmpverminmax:true);
                         else
                         {
-                            SubTestResult_XIDpktFreqChngReq.UpdateTestResult(TestResult.NOT_COMPLETED);
+                            SubTestResult_XIDpktFreqChngReq.UpdateTestResult(TestResult.NotCompleted);
                             SubTestResult_XIDpktFreqChngReq.UpdateTestDesc("XID packet was not found. Verify setup and rerun.");
                         }
                         testobj.AddTest(SubTestResult_XIDpktFreqChngReq);
@@ -198,21 +198,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                         }
                         else
                         {
-                            SubTestResult_MPPFSKVerification.UpdateTestResult(TestResult.NOT_COMPLETED);
+                            SubTestResult_MPPFSKVerification.UpdateTestResult(TestResult.NotCompleted);
                             SubTestResult_MPPFSKVerification.UpdateTestDesc("Response message for configuration packet was not found. Verify setup and rerun.");
                         }
                         testobj.AddTest(SubTestResult_MPPFSKVerification);
                     }
                     else
                     {
-                        SubTestResult_IDPkt.UpdateTestResult(TestResult.NOT_COMPLETED);
+                        SubTestResult_IDPkt.UpdateTestResult(TestResult.NotCompleted);
                         SubTestResult_IDPkt.UpdateTestDesc("Identification phase sequence was not found at 360kHz operating frequency. Verify setup and rerun.");
                         testobj.AddTest(SubTestResult_IDPkt);
                     }
                 }
                 else
                 {
-                    SubTestResult_128kHzPhaseverification.UpdateTestResult(TestResult.NOT_COMPLETED);
+                    SubTestResult_128kHzPhaseverification.UpdateTestResult(TestResult.NotCompleted);
                     SubTestResult_128kHzPhaseverification.UpdateTestDesc("Power transfer phase sequence was not found at 128kHz operating frequency. Verify setup and rerun.");
                     testobj.AddTest(SubTestResult_128kHzPhaseverification);
                 }

@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                         QIPhaseControl RePing_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.eRequestSent, Power_signals.index, 0, MsgType.ePingAfterPinterrupt);
                         if (RePing_Phase != null)
                         {
-                            TestResult_reping.UpdateTestResult(TestResult.ePass);
+                            TestResult_reping.UpdateTestResult(TestResult.PASS);
                             TestResult_reping.UpdateTestDesc("PTx removed Power signal and reping at 360kHz");
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_reping, Power_signals.qIMsgs.First().GlobalPktIndex, Power_signals.qIMsgs.First().dStartTime, RePing_Phase.qIMsgs.First().dStopTime);
                         }
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                     // In the 360kHz identification, the PCH off value must decode
                                     // to exactly 20ms to pass. A missing PCH value element leaves
                                     // the result untouched.
-                                    if (me_pchvalue.DecodedVal == 20) TestResult_360.UpdateTestResult(TestResult.ePass);
+                                    if (me_pchvalue.DecodedVal == 20) TestResult_360.UpdateTestResult(TestResult.PASS);
                                     else TestResult_360.UpdateTestResult(TestResult.eLogError);
                                     TestResult_360.UpdateTestDesc(string.Format(" PRX PCH off value {0}ms.", me_pchvalue.DecodedVal));
                                 }
@@ -275,12 +275,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                         double Target_V = 12;//V
                                         ObjComm.obj_MPPhelper.getMinAndMaxVoltageLimit(Target_V, out double minLimit, out double maxLimit);
 
-                                        TestResult_TargetV.UpdateTestResult((RectifiedVoltage >= minLimit && RectifiedVoltage <= maxLimit) ? TestResult.ePass : TestResult.eLogError);
+                                        TestResult_TargetV.UpdateTestResult((RectifiedVoltage >= minLimit && RectifiedVoltage <= maxLimit) ? TestResult.PASS : TestResult.eLogError);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_TargetV, msgXCE_stable.GlobalPktIndex, measuredCoilcurrent, measuredCoilcurrent + measuredCoilvoltage, "Vrect_Target " + RectifiedVoltage.ToString(formatTwoplaces) + "V found at: " +
                                             StaticHelpers.FormatTime(measuredCoilcurrent, Units.eTenthSecond) + ".");
                                         testobj.AddTest(TestResult_TargetV);
 
-                                        TestResult_Stable.UpdateTestResult(TestResult.ePass);
+                                        TestResult_Stable.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_Stable, msgXCE_stable, "Stable XCE packet found at: " + StaticHelpers.FormatTime(msgXCE_stable.dStartTime, Units.eTenthSecond) + ".");
                                         testobj.AddTest(TestResult_Stable);
 
@@ -296,7 +296,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                             // error on the result. A pass is written only if it
                                             // has not already marked a log error.
                                             int cnt = ObjComm.obj_MPPhelper.IsconsecutiveXCE(TestResult_CEvalue, out QIMsg start_msg, out QIMsg stop_msg, CE_40packets, 1, 40, true);
-                                            if (TestResult_CEvalue.TestResult != TestResult.eLogError) TestResult_CEvalue.UpdateTestResult(TestResult.ePass);
+                                            if (TestResult_CEvalue.TestResult != TestResult.eLogError) TestResult_CEvalue.UpdateTestResult(TestResult.PASS);
                                             // If the helper found no consecutive run, the mapping
                                             // spans the whole CE window instead.
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_CEvalue, start_msg != null ? start_msg.GlobalPktIndex : CE_40packets.First().GlobalPktIndex, start_msg != null ? start_msg.dStartTime : CE_40packets.First().dStartTime, stop_msg != null ? stop_msg.dStopTime : CE_40packets.Last().dStopTime);
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                                 // The received power after stabilisation must lie in
                                                 // 5 to 7.5 W inclusive. For example, 7.5 passes and
                                                 // 7.51 fails.
-                                                TestResult_Precevied_40CE.UpdateTestResult((presv >= 5 && presv <= 7.5) ? TestResult.ePass : TestResult.eFail);
+                                                TestResult_Precevied_40CE.UpdateTestResult((presv >= 5 && presv <= 7.5) ? TestResult.PASS : TestResult.FAIL);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_Precevied_40CE, me_rp8, "Measured Preceived power is " + StaticHelpers.FormatPower(presv, Units.eMiliwatts) + ", Limit: [5 ~ 7.5]W");
                                             }
                                             else
@@ -334,7 +334,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                         AssersionMsg asIrect_after40XCE = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgXCE_stable.iMsgInd && x.eloadMode == EloadMode.eRegulateILIM);
                                         if (asIrect_after40XCE != null)
                                         {
-                                            TestResult_FinalLoadramp.UpdateTestResult(TestResult.ePass);
+                                            TestResult_FinalLoadramp.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_FinalLoadramp, asIrect_after40XCE, "Final load ramp at " + StaticHelpers.FormatTime(asIrect_after40XCE.dStartTime, Units.eTenthSecond));
                                             testobj.AddTest(TestResult_FinalLoadramp);
 
@@ -378,7 +378,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                                 // at the minimum.
                                                 if (presvalue < 5 || presvalue > 7.5)
                                                 {
-                                                    TestResult_PreceivedMinMax.UpdateTestResult(TestResult.eFail);
+                                                    TestResult_PreceivedMinMax.UpdateTestResult(TestResult.FAIL);
                                                     lastpacket = item;
                                                 }
                                             }
@@ -386,8 +386,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                             {
                                                 // A pass is written only when no packet failed. This
                                                 // keeps an earlier fail from being overwritten.
-                                                if (TestResult_PreceivedMinMax.TestResult != TestResult.eFail)
-                                                    TestResult_PreceivedMinMax.UpdateTestResult(TestResult.ePass);
+                                                if (TestResult_PreceivedMinMax.TestResult != TestResult.FAIL)
+                                                    TestResult_PreceivedMinMax.UpdateTestResult(TestResult.PASS);
                                                 double RPmax = max_qimgs.iMsgElements.GetMsgElement(MsgDecodedEnum.Preceived).DecodedVal;
                                                 double RPmin = min_qimgs.iMsgElements.GetMsgElement(MsgDecodedEnum.Preceived).DecodedVal;
 
@@ -406,7 +406,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                             else if (rpMessages.Count == 0)
                                             {
                                                 TestResult_PreceivedMinMax.UpdateTestDesc("Insufficient RP8 packet found, unable to measure power");
-                                                TestResult_PreceivedMinMax.UpdateTestResult(TestResult.eFail);
+                                                TestResult_PreceivedMinMax.UpdateTestResult(TestResult.FAIL);
                                             }
                                             testobj.AddTest(TestResult_PreceivedMinMax);
 
@@ -425,12 +425,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                                 // the full two-minute hold.
                                                 if (reping.dStartTime - rpMessages.First().dStartTime <= 120)
                                                 {
-                                                    TestResult_RemoveSignal.UpdateTestResult(TestResult.eFail);
+                                                    TestResult_RemoveSignal.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_RemoveSignal, reping, "Power signal was removed within 2mins after the load ramp.");
                                                 }
                                                 else
                                                 {
-                                                    TestResult_RemoveSignal.UpdateTestResult(TestResult.ePass);
+                                                    TestResult_RemoveSignal.UpdateTestResult(TestResult.PASS);
                                                     TestResult_RemoveSignal.UpdateTestDesc(string.Format("Power signal was not removed for {0} after the load ramp.", strtime));
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_RemoveSignal, rpMessages.First().GlobalPktIndex, rpMessages.First().dStartTime, rpMessages.First().dStartTime + 120);
                                                 }
@@ -439,19 +439,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                             {
                                                 if (lastOberservation.dStartTime - rpMessages.First().dStartTime <= 120)
                                                 {
-                                                    TestResult_RemoveSignal.UpdateTestResult(TestResult.eFail);
+                                                    TestResult_RemoveSignal.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_RemoveSignal, rpMessages.Last(), "Power level was exceeded.");
                                                 }
                                                 else
                                                 {
-                                                    TestResult_RemoveSignal.UpdateTestResult(TestResult.ePass);
+                                                    TestResult_RemoveSignal.UpdateTestResult(TestResult.PASS);
                                                     TestResult_RemoveSignal.UpdateTestDesc(string.Format("Power signal was not removed for {0} after the load ramp.", strtime));
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_RemoveSignal, rpMessages.First().GlobalPktIndex, rpMessages.First().dStartTime, rpMessages.First().dStartTime + 120);
                                                 }
                                             }
                                             else
                                             {
-                                                TestResult_RemoveSignal.UpdateTestResult(TestResult.ePass);
+                                                TestResult_RemoveSignal.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_RemoveSignal, rpMessages.First().GlobalPktIndex, rpMessages.First().dStartTime, rpMessages.First().dStartTime + 120,
                                                     string.Format("Power signal was not removed for {0} after the load ramp.", strtime));
                                             }

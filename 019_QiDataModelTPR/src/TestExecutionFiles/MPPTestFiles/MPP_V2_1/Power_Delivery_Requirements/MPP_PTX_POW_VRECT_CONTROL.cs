@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                     // and the same applies when the load is missing.
                                     if (seMsg_ILIM.IlimStatus == 0)
                                     {
-                                        verify_ILIM_disable.UpdateTestResult(TestResult.PASSED);
+                                        verify_ILIM_disable.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_ILIM_disable, seMsg_ILIM, "ILIM loop is disabled.");
                                     }
                                     else
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                                 QIMsg VrectTpr = qIPhase_PT.qIMsgs.FindLast(x => x.iMsgInd < xce_ideal_1.iMsgInd && x.msgType == (MsgType)0xFF19);
                                                 if (VrectTpr != null)
                                                 {
-                                                    verify_InitialCondition.UpdateTestResult(TestResult.PASSED);
+                                                    verify_InitialCondition.UpdateTestResult(TestResult.PASS);
                                                     // The mapped window starts 8 ms before the packet
                                                     // and is 3 ms wide. For example, a packet at 2.000 s
                                                     // maps to 1.992–1.995 s. The reported time uses the
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                                             QIMsg finalVrectTpr = qIPhase_PT.qIMsgs.FindLast(x => x.iMsgInd < xce_ideal_2.iMsgInd && x.msgType == (MsgType)0xFF19);
                                                             if (finalVrectTpr != null)
                                                             {
-                                                                verify_finalCondition.UpdateTestResult(TestResult.PASSED);
+                                                                verify_finalCondition.UpdateTestResult(TestResult.PASS);
                                                                 // This uses the same 8 ms offset and 3 ms window as
                                                                 // the initial-condition mapping, so both results
                                                                 // point at the same kind of window.
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                                                     // The limit is strict, so exactly 30 seconds fails.
                                                                     // Times come from dStartTime and dStopTime and are
                                                                     // compared in seconds.
-                                                                    verify_Txce_stable.UpdateTestResult(txceStable < 30 ? TestResult.PASSED : TestResult.FAILED);
+                                                                    verify_Txce_stable.UpdateTestResult(txceStable < 30 ? TestResult.PASS : TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_Txce_stable, msg_2ndmA_InitialLoad.GlobalPktIndex, msg_2ndmA_InitialLoad.dStartTime, finalVrectTpr.dStopTime, "Measured Txce_stable is " + StaticHelpers.FormatTime(txceStable, Units.Sec));
                                                                     testobj.AddTest(verify_Txce_stable);
                                                                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Detection_limitCurrent, msg_2ndmA_InitialLoad.dStartTime.ToString(), txceStable, Measurement_Unit.Sec, Measurement_Unit_Prefix.NONE));

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_performed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_PERFORMED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify setup and rerun.");
                
             }
@@ -133,13 +133,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                            }
                            else
                            {
-                              subTest11.UpdateTestResult(TestResult.Not_performed);
+                              subTest11.UpdateTestResult(TestResult.NOT_PERFORMED);
                               subTest11.UpdateTestDesc("Tester did not send XID packet, verify setup and rerun.");
                            }
                         }
                         else
                         {
-                           subTest11.UpdateTestResult(TestResult.Not_performed);
+                           subTest11.UpdateTestResult(TestResult.NOT_PERFORMED);
                            subTest11.UpdateTestDesc("Tester did not send identification packet, verify setup and rerun.");
                         }
 
@@ -158,26 +158,26 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             QIPhaseControl PingPhase_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping, PowerRemovalPhase.index, 0, MsgType.DigitalPing360kHz, 0);
                             if (PingPhase_360 != null)
                             {
-                                subTest13.UpdateTestResult(TestResult.Passed);
+                                subTest13.UpdateTestResult(TestResult.PASS);
                                 subTest13.UpdateTestDesc("PTx removed Power signal and reping at 360kHz");
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest13, PowerRemovalPhase.qIMsgs.First().GlobalPktIndex, PowerRemovalPhase.qIMsgs.First().dStartTime, PingPhase_360.qIMsgs.First().dStopTime);
                             }
                             else
                             {
                                 subTest13.UpdateTestDesc("PTx is failed to reping in 360kHz, verify setup and rerun");
-                                subTest13.UpdateTestResult(TestResult.Not_performed);
+                                subTest13.UpdateTestResult(TestResult.NOT_PERFORMED);
                             }
                         }
                         else
                         {
                             subTest13.UpdateTestDesc("PTx is failed to remove Power signal, verify setup and rerun");
-                            subTest13.UpdateTestResult(TestResult.Not_performed);
+                            subTest13.UpdateTestResult(TestResult.NOT_PERFORMED);
                         }
                         testobj.AddTest(subTest13, true);
                     }
                     else
                     {
-                        subTest11.UpdateTestResult(TestResult.Not_performed);
+                        subTest11.UpdateTestResult(TestResult.NOT_PERFORMED);
                         subTest11.UpdateTestDesc("PTx did not enter identification and configuration phase, verify setup and rerun.");
                         testobj.AddTest(subTest11, true);
                     }
@@ -206,27 +206,27 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                         // never Failed. If the element is missing, the result and
                                         // description stay unchanged.
                                         if (PCHElement.DecodedVal == 20)
-                                            subTest12.UpdateTestResult(TestResult.Passed);
+                                            subTest12.UpdateTestResult(TestResult.PASS);
                                         else
-                                            subTest12.UpdateTestResult(TestResult.Not_performed);
+                                            subTest12.UpdateTestResult(TestResult.NOT_PERFORMED);
                                         subTest12.UpdateTestDesc(string.Format(" PRX PCH off value {0}ms.", PCHElement.DecodedVal));
                                     }
                                 }
                                 else
                                 {
-                                    subTest12.UpdateTestResult(TestResult.Not_performed);
+                                    subTest12.UpdateTestResult(TestResult.NOT_PERFORMED);
                                     subTest12.UpdateTestDesc("PCH packet was not sent in Identification phase, verify setup and rerun.");
                                 }
                             }
                             else
                             {
-                                subTest12.UpdateTestResult(TestResult.Not_performed);
+                                subTest12.UpdateTestResult(TestResult.NOT_PERFORMED);
                                 subTest12.UpdateTestDesc("XID packet was not found in 360kHz sequence, verify setup and rerun.");
                             }
                         }
                         else
                         {
-                            subTest12.UpdateTestResult(TestResult.Not_performed);
+                            subTest12.UpdateTestResult(TestResult.NOT_PERFORMED);
                             subTest12.UpdateTestDesc("Identification packet was not found in 360kHz sequence, verify setup and rerun.");
                         }
 
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                     }
                     else
                     {
-                        subTest12.UpdateTestResult(TestResult.Not_performed);
+                        subTest12.UpdateTestResult(TestResult.NOT_PERFORMED);
                         subTest12.UpdateTestDesc("Identification phase in 360kHz sequence was not found, verify setup and rerun.");
                         testobj.AddTest(subTest12, true);
                     }
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             AssersionMsg ce_ideal = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRampEnd.iMsgInd && x.msgType == MsgType.xCEV_ideal);
                             if (ce_ideal != null)
                             {
-                                subTest14.UpdateTestResult(TestResult.Passed);
+                                subTest14.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest14, ce_ideal, "Power stabilized at " + StaticHelpers.FormatTime(ce_ideal.dStartTime, Units.mSec) + ".");
                                 testobj.AddTest(subTest14, true);
 
@@ -275,14 +275,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                     ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out dMinPower, out dMaxPower);
 
                                     // A load below target gives Not_performed rather than Failed.
-                                    subTest15.UpdateTestResult(dPower > dMinPower ? TestResult.Passed : TestResult.Not_performed);
+                                    subTest15.UpdateTestResult(dPower > dMinPower ? TestResult.PASS : TestResult.NOT_PERFORMED);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest15, ce5W.GlobalPktIndex, dStartTime, dStartTime + dDuration,
-                                        (subTest15.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(dStartTime, Units.mSec));
+                                        (subTest15.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(dStartTime, Units.mSec));
                                 }
                                 else
                                 {
                                     subTest15.UpdateTestDesc("CE packet was not found before Power stabilises");
-                                    subTest15.UpdateTestResult(TestResult.Not_performed);
+                                    subTest15.UpdateTestResult(TestResult.NOT_PERFORMED);
                                 }
                                 testobj.AddTest(subTest15, true);
 
@@ -311,47 +311,47 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                     double percentage = 100 - (double)Math.Abs(AllCEMsg.Count - AllCEresponses.Count) / AllCEMsg.Count * 100;
                                     if (percentage < 95)
                                     {
-                                        subTest16.UpdateTestResult(TestResult.Failed);
+                                        subTest16.UpdateTestResult(TestResult.FAIL);
                                         subTest16.UpdateTestDesc("The Power Transmitter Product unable to continuously advertise FSK MPP Pattern after CE packets");
                                     }
                                     else
                                     {
-                                        subTest16.UpdateTestResult(TestResult.Passed);
+                                        subTest16.UpdateTestResult(TestResult.PASS);
                                         subTest16.UpdateTestDesc("The Power Transmitter Product advertise FSK MPP Pattern after CE packets");
                                     }
                                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("AllCEMsg count ={0}, AllCEresponses count= {1}, percentage={2}", AllCEMsg.Count, AllCEresponses.Count, percentage));
                                 }
                                 else
                                 {
-                                    subTest16.UpdateTestResult(TestResult.Not_performed);
+                                    subTest16.UpdateTestResult(TestResult.NOT_PERFORMED);
                                     subTest16.UpdateTestDesc("CE packets with FSK MPP Pattern was not found in power transfer phase, verify setup and rerun.");
                                 }
                                 testobj.AddTest(subTest16, true);
                             }
                             else
                             {
-                                subTest14.UpdateTestResult(TestResult.Not_performed);
+                                subTest14.UpdateTestResult(TestResult.NOT_PERFORMED);
                                 subTest14.UpdateTestDesc("Power control did not stabilize, verify setup and rerun.");
                                 testobj.AddTest(subTest14, true);
                             }
                         }
                         else
                         {
-                            subTest14.UpdateTestResult(TestResult.Not_performed);
+                            subTest14.UpdateTestResult(TestResult.NOT_PERFORMED);
                             subTest14.UpdateTestDesc("Target load was not reached, verify setup and rerun.");
                             testobj.AddTest(subTest14, true);
                         }
                     }
                     else
                     {
-                        subTest14.UpdateTestResult(TestResult.Not_performed);
+                        subTest14.UpdateTestResult(TestResult.NOT_PERFORMED);
                         subTest14.UpdateTestDesc("PTx did not enter power transfer phase, verify setup and rerun.");
                         testobj.AddTest(subTest14, true);
                     }
                 }
                 else
                 {
-                    subTest11.UpdateTestResult(TestResult.Not_performed);
+                    subTest11.UpdateTestResult(TestResult.NOT_PERFORMED);
                     subTest11.UpdateTestDesc("Expected packets were not found, verify setup and rerun");
                     testobj.AddTest(subTest11, true);
                 }

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify the setup and rerun.");
             }
 
@@ -134,13 +134,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             }
                             else
                             {
-                                _QITestResult_SubIDXID.UpdateTestResult(TestResult.Inconclusive);
+                                _QITestResult_SubIDXID.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 _QITestResult_SubIDXID.UpdateTestDesc("Tester did not send XID packet, verify setup and rerun.");
                             }
                         }
                         else
                         {
-                            _QITestResult_SubIDXID.UpdateTestResult(TestResult.Inconclusive);
+                            _QITestResult_SubIDXID.UpdateTestResult(TestResult.INCONCLUSIVE);
                             _QITestResult_SubIDXID.UpdateTestDesc("Tester did not send identification packet, verify setup and rerun.");
                         }
                         // The mapping always spans the whole 128kHz identification phase, even
@@ -158,26 +158,26 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             var rePingphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PingPhase, qiPowerTransfer.index, ExpectedmsginPhase: MsgType.M_SRP);
                             if (rePingphase != null)
                             {
-                                _QITestResult_SubRemovePowerSignalReping.UpdateTestResult(TestResult.Pass);
+                                _QITestResult_SubRemovePowerSignalReping.UpdateTestResult(TestResult.PASS);
                                 _QITestResult_SubRemovePowerSignalReping.UpdateTestDesc("PTx removed Power signal and reping at 360kHz");
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubRemovePowerSignalReping, qiPowerTransfer.qIMsgs.First().GlobalPktIndex, qiPowerTransfer.qIMsgs.First().dStartTime, rePingphase.qIMsgs.First().dStopTime);
                             }
                             else
                             {
                                 _QITestResult_SubRemovePowerSignalReping.UpdateTestDesc("PTx is failed to reping in 360kHz, verify setup and rerun");
-                                _QITestResult_SubRemovePowerSignalReping.UpdateTestResult(TestResult.Inconclusive);
+                                _QITestResult_SubRemovePowerSignalReping.UpdateTestResult(TestResult.INCONCLUSIVE);
                             }
                         }
                         else
                         {
                             _QITestResult_SubRemovePowerSignalReping.UpdateTestDesc("PTx is failed to remove Power signal, verify setup and rerun");
-                            _QITestResult_SubRemovePowerSignalReping.UpdateTestResult(TestResult.Inconclusive);
+                            _QITestResult_SubRemovePowerSignalReping.UpdateTestResult(TestResult.INCONCLUSIVE);
                         }
                         testobj.AddTest(_QITestResult_SubRemovePowerSignalReping, true);
                     }
                     else
                     {
-                        _QITestResult_SubIDXID.UpdateTestResult(TestResult.Inconclusive);
+                        _QITestResult_SubIDXID.UpdateTestResult(TestResult.INCONCLUSIVE);
                         _QITestResult_SubIDXID.UpdateTestDesc("PTx did not enter identification and configuration phase, verify setup and rerun.");
                         testobj.AddTest(_QITestResult_SubIDXID, true);
                     }
@@ -205,11 +205,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                         // time is exactly 20 ms. Any other value is Inconclusive.
                                         if (pchMsgElem.DecodedVal == 20)
                                         {
-                                            _QITestResult_Sub360IDXID.UpdateTestResult(TestResult.Pass);
+                                            _QITestResult_Sub360IDXID.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
-                                            _QITestResult_Sub360IDXID.UpdateTestResult(TestResult.Inconclusive);
+                                            _QITestResult_Sub360IDXID.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         }
                                         // This description replaces any text the identification
                                         // checks above may have set.
@@ -219,19 +219,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                 }
                                 else
                                 {
-                                    _QITestResult_Sub360IDXID.UpdateTestResult(TestResult.Inconclusive);
+                                    _QITestResult_Sub360IDXID.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     _QITestResult_Sub360IDXID.UpdateTestDesc("PCH packet was not sent in Identification phase, verify setup and rerun.");
                                 }
                             }
                             else
                             {
-                                _QITestResult_Sub360IDXID.UpdateTestResult(TestResult.Inconclusive);
+                                _QITestResult_Sub360IDXID.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 _QITestResult_Sub360IDXID.UpdateTestDesc("XID packet was not found in 360kHz sequence, verify setup and rerun.");
                             }
                         }
                         else
                         {
-                            _QITestResult_Sub360IDXID.UpdateTestResult(TestResult.Inconclusive);
+                            _QITestResult_Sub360IDXID.UpdateTestResult(TestResult.INCONCLUSIVE);
                             _QITestResult_Sub360IDXID.UpdateTestDesc("Identification packet was not found in 360kHz sequence, verify setup and rerun.");
                         }
                         // The mapping spans the whole 360kHz identification phase, whatever the
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                     }
                     else
                     {
-                        _QITestResult_Sub360IDXID.UpdateTestResult(TestResult.Inconclusive);
+                        _QITestResult_Sub360IDXID.UpdateTestResult(TestResult.INCONCLUSIVE);
                         _QITestResult_Sub360IDXID.UpdateTestDesc("Identification phase in 360kHz sequence was not found, verify setup and rerun.");
                         testobj.AddTest(_QITestResult_Sub360IDXID, true);
                     }
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
 
                             if (idealPhase != null)
                             {
-                                _QITestResult_SubPowStability.UpdateTestResult(TestResult.Pass);
+                                _QITestResult_SubPowStability.UpdateTestResult(TestResult.PASS);
 
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubPowStability, idealPhase, "Power stabilized at " + StaticHelpers.FormatTime(idealPhase.dStartTime, Units.secs) + ".");
 
@@ -282,16 +282,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                     // The check is strictly greater than the threshold. Reaching
                                     // the threshold exactly, or falling short, gives Inconclusive,
                                     // not Fail.
-                                    _QITestResult_SubTargetLoad.UpdateTestResult(minRxPower > minTreshold ? TestResult.Pass : TestResult.Inconclusive);
+                                    _QITestResult_SubTargetLoad.UpdateTestResult(minRxPower > minTreshold ? TestResult.PASS : TestResult.INCONCLUSIVE);
                                     // The mapped window runs from the stabilization time to
                                     // stabilization plus stable time, so the report shows when the
                                     // load held.
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubTargetLoad, ce_Ideal.GlobalPktIndex, perStabilized, perStabilized + stableTime, (_QITestResult_SubTargetLoad.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(perStabilized, Units.secs));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubTargetLoad, ce_Ideal.GlobalPktIndex, perStabilized, perStabilized + stableTime, (_QITestResult_SubTargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(perStabilized, Units.secs));
                                 }
                                 else
                                 {
                                     _QITestResult_SubTargetLoad.UpdateTestDesc("CE packet was not found before Power stabilises");
-                                    _QITestResult_SubTargetLoad.UpdateTestResult(TestResult.Inconclusive);
+                                    _QITestResult_SubTargetLoad.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 }
                                 testobj.AddTest(_QITestResult_SubTargetLoad, true);
                                 // Only CE packets before the ideal-power assertion count. Without
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                         // Inconclusive.
                                         if (QI_59.iMsgElements.GetMsgElement(MsgDecodedEnum.GoodresultPacketType).DecodedVal == 11)
                                         {
-                                            _QITestResult_SubEPTRSTPacket.UpdateTestResult(TestResult.Pass);
+                                            _QITestResult_SubEPTRSTPacket.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubEPTRSTPacket, QI_59, "Tester sent EPT/rst packet.");
                                             testobj.AddTest(_QITestResult_SubEPTRSTPacket, true);
                                             // The remove-power-signal phase is searched only after
@@ -342,7 +342,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                     var t72 = qi_76.dStartTime - QI_59.dStopTime;
                                                     // The upper bound is inclusive: exactly 0.028 s
                                                     // still passes.
-                                                    _QITestResult_SubReping.UpdateTestResult(t72 <= 0.028 ? TestResult.Pass : TestResult.Fail);
+                                                    _QITestResult_SubReping.UpdateTestResult(t72 <= 0.028 ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubReping, QI_59.GlobalPktIndex, QI_59.dStopTime, qi_76.dStartTime, "Power transmitter has initiated re-ping after removing power signal, Measured Tterminate is " + StaticHelpers.FormatTime(t72, Units.secs));
                                                     // The measurement is stored in milliseconds, so the
                                                     // seconds value is scaled by 1000. The packet stop
@@ -352,62 +352,62 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                 }
                                                 else
                                                 {
-                                                    _QITestResult_SubReping.UpdateTestResult(TestResult.Fail);
+                                                    _QITestResult_SubReping.UpdateTestResult(TestResult.FAIL);
                                                     _QITestResult_SubReping.UpdateTestDesc("PTx did not attempt to re-ping after tester sent EPT/rst packet.");
                                                 }
                                             }
                                             else
                                             {
-                                                _QITestResult_SubReping.UpdateTestResult(TestResult.Fail);
+                                                _QITestResult_SubReping.UpdateTestResult(TestResult.FAIL);
                                                 _QITestResult_SubReping.UpdateTestDesc("PTx did not detach");
                                             }
                                             testobj.AddTest(_QITestResult_SubReping, true);
                                         }
                                         else
                                         {
-                                            _QITestResult_SubEPTRSTPacket.UpdateTestResult(TestResult.Inconclusive);
+                                            _QITestResult_SubEPTRSTPacket.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             _QITestResult_SubEPTRSTPacket.UpdateTestDesc("Tester unable to send EPT/rst packet, verify setup and rerun.");
                                             testobj.AddTest(_QITestResult_SubEPTRSTPacket, true);
                                         }
                                     }
                                     else
                                     {
-                                        _QITestResult_SubEPTRSTPacket.UpdateTestResult(TestResult.Inconclusive);
+                                        _QITestResult_SubEPTRSTPacket.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         _QITestResult_SubEPTRSTPacket.UpdateTestDesc("Tester unable to send EPT/rst packet, verify setup and rerun.");
                                         testobj.AddTest(_QITestResult_SubEPTRSTPacket, true);
                                     }
                                 }
                                 else
                                 {
-                                    _QITestResult_SubAckRespPT.UpdateTestResult(TestResult.Inconclusive);
+                                    _QITestResult_SubAckRespPT.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     _QITestResult_SubAckRespPT.UpdateTestDesc("CE packets were not found, verify setup and rerun.");
                                     testobj.AddTest(_QITestResult_SubAckRespPT, true);
                                 }
                             }
                             else
                             {
-                                _QITestResult_SubPowStability.UpdateTestResult(TestResult.Inconclusive);
+                                _QITestResult_SubPowStability.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 _QITestResult_SubPowStability.UpdateTestDesc("Power transfer did not stabilize, verify setup and rerun.");
                                 testobj.AddTest(_QITestResult_SubPowStability, true);
                             }
                         }
                         else
                         {
-                            _QITestResult_SubPowStability.UpdateTestResult(TestResult.Inconclusive);
+                            _QITestResult_SubPowStability.UpdateTestResult(TestResult.INCONCLUSIVE);
                             _QITestResult_SubPowStability.UpdateTestDesc("Target load was not reached, verify setup and rerun.");
                             testobj.AddTest(_QITestResult_SubPowStability, true);
                         }
                     }
                     else
                     {
-                        _QITestResult_SubPowStability.UpdateTestResult(TestResult.Inconclusive);
+                        _QITestResult_SubPowStability.UpdateTestResult(TestResult.INCONCLUSIVE);
                         _QITestResult_SubPowStability.UpdateTestDesc("PTx did not enter power transfer phase, verify setup and rerun.");
                         testobj.AddTest(_QITestResult_SubPowStability, true);
                     }
                 }
                 else
                 {
-                    _QITestResult_SubIDXID.UpdateTestResult(TestResult.Inconclusive);
+                    _QITestResult_SubIDXID.UpdateTestResult(TestResult.INCONCLUSIVE);
                     _QITestResult_SubIDXID.UpdateTestDesc("Expected packets were not found, verify setup and rerun");
                     testobj.AddTest(_QITestResult_SubIDXID, true);
                 }

@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             // that the power signal was removed and the device was re-pinged.
                             if (QIPhase_PowerSigRem360khzPT != null)
                             {
-                                t_Result2a.UpdateTestResult(TestResult.Pass);
+                                t_Result2a.UpdateTestResult(TestResult.PASS);
                                 t_Result2a.UpdateTestDesc("PTx removed Power signal and reping at 360kHz");
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t_Result2a,
                                                                         QIPhase_360khzPT.qIMsgs.First().GlobalPktIndex,
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                         // Exactly 20ms passes. Any other holdoff value is recorded
                                         // as an error, and the value is reported in both cases.
                                         if (quEle.DecodedVal == 20)
-                                            t_Result2.UpdateTestResult(TestResult.Pass);
+                                            t_Result2.UpdateTestResult(TestResult.PASS);
                                         else
                                             t_Result2.UpdateTestResult(TestResult.Error);
 
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             AssersionMsg xceIdeal = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRampEnd.iMsgInd && x.msgType == MsgType.XpwrChangeSuccess);
                             if (xceIdeal != null)
                             {
-                                t_Result3.UpdateTestResult(TestResult.Pass);
+                                t_Result3.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t_Result3,
                                                                                         xceIdeal,
                                   $"Power transfer stabilized at {StaticHelpers.FormatTime(xceIdeal.dStartTime, Units.Millisecond)}.");
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                                     out maxPwrAllwd);
 
                                     //supported power should be atleast 90% avg(15s) > 4.5 w
-                                    t_Result5.UpdateTestResult(percntSupprt > minPwrAllwd ? TestResult.Pass : TestResult.Error);
+                                    t_Result5.UpdateTestResult(percntSupprt > minPwrAllwd ? TestResult.PASS : TestResult.Error);
                                     // avgsupport is passed as the start and avgsupport +
                                     // targetloadn as the end of the mapped span. The same value is
                                     // also formatted as a time in the description.
@@ -333,7 +333,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                                         ceBfrXceIdeal.GlobalPktIndex,
                                                                                         avgsupport,
                                                                                         avgsupport + targetloadn,
-                                                                                       $"{(t_Result5.TestResult == TestResult.Pass ? "Target load is reached" : "Target load is not reached")} " +
+                                                                                       $"{(t_Result5.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached")} " +
                                                                                        $"at {StaticHelpers.FormatTime(avgsupport, Units.Millisecond)}");
 
                                 }
@@ -387,7 +387,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                     // collected times.
                                     if (isErrorfound == false && tresList.Count > 0)
                                     {
-                                        t_Result4.UpdateTestResult(TestResult.Pass);
+                                        t_Result4.UpdateTestResult(TestResult.PASS);
                                         // The span covers the first to the last timed control
                                         // error, measured by their start times.
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t_Result4,
@@ -414,7 +414,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                         QIMsg Pkt54Response = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, quPkt54, MsgDecodedEnum.LastPktIndex);
                                         if (Pkt54Response != null && Pkt54Response.msgType == MsgType.AckResponseMsg)
                                         {
-                                            t_Result6.UpdateTestResult(TestResult.Pass);
+                                            t_Result6.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t_Result6,
                                                                                                 Pkt54Response);
                                             testobj.AddTest(t_Result6);
@@ -479,7 +479,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                                     QIMsg SrqResp = ObjComm.obj_MPPhelper.getPTXResponsePattern(Negotiationphase.qIMsgs, SRQ_pch);
                                                                                     if (SrqResp != null && SrqResp.msgType == MsgType.AckResponseMsg)
                                                                                     {
-                                                                                        t_Result7.UpdateTestResult(TestResult.Pass);
+                                                                                        t_Result7.UpdateTestResult(TestResult.PASS);
                                                                                     }
                                                                                     else
                                                                                     {
@@ -502,7 +502,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                                         if (quFODTRe != null)
                                                                                         {
                                                                                             //capturing helo in 128khz means power signal removed from 5w, power punch check
-                                                                                            t_Result8.UpdateTestResult(TestResult.Pass);
+                                                                                            t_Result8.UpdateTestResult(TestResult.PASS);
                                                                                             // Maps the result to the first HELO phase packet
                                                                                             // found after negotiation.
                                                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t_Result8, quFODTRe.qIMsgs.First());
@@ -510,7 +510,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                                         }
                                                                                         else
                                                                                         {
-                                                                                            t_Result8.UpdateTestResult(TestResult.Fail);
+                                                                                            t_Result8.UpdateTestResult(TestResult.FAIL);
                                                                                             // Maps the result to the end of the negotiation
                                                                                             // phase, the last point where the sequence was
                                                                                             // observed.
@@ -520,7 +520,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                                     }
                                                                                     else
                                                                                     {
-                                                                                        t_Result8.UpdateTestResult(TestResult.Fail);
+                                                                                        t_Result8.UpdateTestResult(TestResult.FAIL);
                                                                                         t_Result8.UpdateTestDesc("Power signal removed");
                                                                                     }
                                                                                     testobj.AddTest(t_Result8);
@@ -542,7 +542,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                                             {
                                                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t_Result9, Measurement,
                                                                                                     $"Observed Uro is {LowestVal}V lessthan 7V(PK-PK)");
-                                                                                                t_Result9.UpdateTestResult(TestResult.Fail);
+                                                                                                t_Result9.UpdateTestResult(TestResult.FAIL);
                                                                                                 break;
                                                                                             }
                                                                                         }
@@ -550,9 +550,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                                         // On pass, the first sample after the SRQ is both
                                                                                         // reported and stored as the measurement. This is
                                                                                         // not necessarily the lowest sample.
-                                                                                        if (t_Result9.TestResult != TestResult.Fail)
+                                                                                        if (t_Result9.TestResult != TestResult.FAIL)
                                                                                         {
-                                                                                            t_Result9.UpdateTestResult(TestResult.Pass);
+                                                                                            t_Result9.UpdateTestResult(TestResult.PASS);
                                                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t_Result9,
                                                                                                                                                 uro[0],
                                                                                                                                                $"Observed Uro is {uro.FirstOrDefault().rmsVoltage / 1000}V above 7V(Pk-Pk)");

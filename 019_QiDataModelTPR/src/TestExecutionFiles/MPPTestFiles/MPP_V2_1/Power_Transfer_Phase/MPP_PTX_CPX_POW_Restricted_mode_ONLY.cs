@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             var PhasePT_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.eMPP_QiPh_Ping, PhaseBPSK.index, 0, MsgType.eMPP_powerReceiverControlDataPacket, 0);
                             if (PhasePT_360 != null)
                             {
-                                db_5.UpdateTestResult(TestResult.tr_Pass);
+                                db_5.UpdateTestResult(TestResult.TR_PASS);
                                 db_5.UpdateTestDesc("PTx removed Power signal and reping at 360kHz");
                                 // The mapped span runs from the first Restricted Mode message to
                                 // the end of the first packet of the re-ping phase.
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                     {
                                         //Check PCH off time
                                         if (Offtiming.DecodedVal == 15)
-                                            db_2.UpdateTestResult(TestResult.tr_Pass);
+                                            db_2.UpdateTestResult(TestResult.TR_PASS);
                                         else
                                             db_2.UpdateTestResult(TestResult.tr_MarginalPass);
 
@@ -306,7 +306,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
 
                             if (ce_ideal != null)
                             {
-                                db_3.UpdateTestResult(TestResult.tr_Pass);
+                                db_3.UpdateTestResult(TestResult.TR_PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(db_3, ce_ideal, "Power transfer stabilized at " + ce_ideal.dStartTime.FormatTime(Units.eMilliSec) + ".");
                                 testobj.AddTest(db_3, true);
 
@@ -328,13 +328,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
 
                                     // The comparison is strict: a rectified value equal to the
                                     // target is marginal.
-                                    db_7.UpdateTestResult(Rect_before > ExpectedTarget ? TestResult.tr_Pass : TestResult.tr_MarginalPass);
+                                    db_7.UpdateTestResult(Rect_before > ExpectedTarget ? TestResult.TR_PASS : TestResult.tr_MarginalPass);
 
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(db_7,
                                                            CE_Packet.GlobalPktIndex,
                                                            Durationa_s_before,
                                                            Durationa_s_before + Durationa_e_befoer,
-                                                           $"{(db_7.TestResult == TestResult.tr_Pass ? "Target load is reached" : "Target load is not reached")}" +
+                                                           $"{(db_7.TestResult == TestResult.TR_PASS ? "Target load is reached" : "Target load is not reached")}" +
                                                             $" at {Durationa_s_before.FormatTime(Units.eMilliSec)}");
 
                                 }
@@ -359,12 +359,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                     if ((FopPacket.F_operatingFreq_kHz >= 359.46) && (FopPacket.F_operatingFreq_kHz <= 360.54))
                                     {
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(db_5_1, FopPacket, $"Measured operating frequency is {FopValue}kHz, expected Range (359.46kHz to 360.54kHz).");
-                                        db_5_1.UpdateTestResult(TestResult.tr_Pass);
+                                        db_5_1.UpdateTestResult(TestResult.TR_PASS);
                                     }
                                     else
                                     {
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(db_5_1, FopPacket, $"Measured operating frequency  {FopValue}kHz,  is not in expected Range (359.46kHz to 360.54kHz).");
-                                        db_5_1.UpdateTestResult(TestResult.tr_Fail);
+                                        db_5_1.UpdateTestResult(TestResult.TR_FAIL);
                                     }
 
                                     //Update Measurement data
@@ -380,7 +380,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                     // this sub-test, not only those after the CE packet.
                                     if (FSK == null)
                                     {
-                                        db_6.UpdateTestResult(TestResult.tr_Pass);
+                                        db_6.UpdateTestResult(TestResult.TR_PASS);
                                         // On pass there is no FSK packet to point at, so the
                                         // result is mapped to the first message of the phase.
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(db_6, PT_Phase_1.qIMsgs.First(), "");
@@ -388,7 +388,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                     }
                                     else
                                     {
-                                        db_6.UpdateTestResult(TestResult.tr_Fail);
+                                        db_6.UpdateTestResult(TestResult.TR_FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(db_6, FSK, "");
                                         db_6.UpdateTestDesc("MPP FSK pattern observed after CE packets");
                                     }

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.");
             }
 
@@ -146,13 +146,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test_ID_128kHz, QIXid, 254);
                             else
                             {
-                                test_ID_128kHz.UpdateTestResult(TestResult.Inconclusive);
+                                test_ID_128kHz.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 test_ID_128kHz.UpdateTestDesc("Tester did not send XID packet, verify setup and rerun.");
                             }
                         }
                         else
                         {
-                            test_ID_128kHz.UpdateTestResult(TestResult.Inconclusive);
+                            test_ID_128kHz.UpdateTestResult(TestResult.INCONCLUSIVE);
                             test_ID_128kHz.UpdateTestDesc("Tester did not send identification packet, verify setup and rerun.");
                         }
 
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             // 360 kHz.
                             if (pResponse128kHz != null)
                             {
-                                test_PTx_Rem_Power_52h.UpdateTestResult(TestResult.Passed);
+                                test_PTx_Rem_Power_52h.UpdateTestResult(TestResult.PASS);
                                 test_PTx_Rem_Power_52h.UpdateTestDesc("PTx removed Power signal and reping at 360kHz");
                                 // The remove-power subtest spans from the detach phase start to
                                 // the end of the first message of the following ping response.
@@ -179,19 +179,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             else
                             {
                                 test_PTx_Rem_Power_52h.UpdateTestDesc("PTx is failed to reping in 360kHz, verify setup and rerun");
-                                test_PTx_Rem_Power_52h.UpdateTestResult(TestResult.Inconclusive);
+                                test_PTx_Rem_Power_52h.UpdateTestResult(TestResult.INCONCLUSIVE);
                             }
                         }
                         else
                         {
                             test_PTx_Rem_Power_52h.UpdateTestDesc("PTx is failed to remove Power signal, verify setup and rerun");
-                            test_PTx_Rem_Power_52h.UpdateTestResult(TestResult.Inconclusive);
+                            test_PTx_Rem_Power_52h.UpdateTestResult(TestResult.INCONCLUSIVE);
                         }
                         testobj.AddTest(test_PTx_Rem_Power_52h);
                     }
                     else
                     {
-                        test_ID_128kHz.UpdateTestResult(TestResult.Inconclusive);
+                        test_ID_128kHz.UpdateTestResult(TestResult.INCONCLUSIVE);
                         test_ID_128kHz.UpdateTestDesc("PTx did not enter identification and configuration phase, verify setup and rerun.");
                         testobj.AddTest(test_ID_128kHz);
                     }
@@ -222,28 +222,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                         // value is Inconclusive, and the description reports the
                                         // value that was read.
                                         if (pchOffTime.DecodedVal == 20)
-                                            test_ID_360kHz.UpdateTestResult(TestResult.Passed);
+                                            test_ID_360kHz.UpdateTestResult(TestResult.PASS);
                                         else
-                                            test_ID_360kHz.UpdateTestResult(TestResult.Inconclusive);
+                                            test_ID_360kHz.UpdateTestResult(TestResult.INCONCLUSIVE);
 
                                         test_ID_360kHz.UpdateTestDesc($" PRX PCH off value {pchOffTime.DecodedVal}ms.");
                                     }
                                 }
                                 else
                                 {
-                                    test_ID_360kHz.UpdateTestResult(TestResult.Inconclusive);
+                                    test_ID_360kHz.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     test_ID_360kHz.UpdateTestDesc("PCH packet was not sent in Identification phase, verify setup and rerun.");
                                 }
                             }
                             else
                             {
-                                test_ID_360kHz.UpdateTestResult(TestResult.Inconclusive);
+                                test_ID_360kHz.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 test_ID_360kHz.UpdateTestDesc("XID packet was not found in 360kHz sequence, verify setup and rerun.");
                             }
                         }
                         else
                         {
-                            test_ID_360kHz.UpdateTestResult(TestResult.Inconclusive);
+                            test_ID_360kHz.UpdateTestResult(TestResult.INCONCLUSIVE);
                             test_ID_360kHz.UpdateTestDesc("Identification packet was not found in 360kHz sequence, verify setup and rerun.");
                         }
 
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                     }
                     else
                     {
-                        test_ID_360kHz.UpdateTestResult(TestResult.Inconclusive);
+                        test_ID_360kHz.UpdateTestResult(TestResult.INCONCLUSIVE);
                         test_ID_360kHz.UpdateTestDesc("Identification phase in 360kHz sequence was not found, verify setup and rerun.");
                         testobj.AddTest(test_ID_360kHz);
                     }
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             //Validate Pt rectified power stablized or not
                             if (outPutPowerEnd != null)
                             {
-                                test_Pwr_Trnsfr_Phase.UpdateTestResult(TestResult.Passed);
+                                test_Pwr_Trnsfr_Phase.UpdateTestResult(TestResult.PASS);
                                 // The stabilization time shown in the report comes from the
                                 // output-power assertion, not from a packet.
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_Pwr_Trnsfr_Phase, outPutPowerEnd, "Power transfer stabilized at " + StaticHelpers.FormatTime(outPutPowerEnd.dStartTime) + ".");
@@ -297,15 +297,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                     // exceed the returned tolerance value to pass, and any lower
                                     // reading is Inconclusive rather than Failed.
                                     ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out ToleranceAllowed, out RectExpectedmW);
-                                    test_Target_Load.UpdateTestResult(RectObserved > ToleranceAllowed ? TestResult.Passed : TestResult.Inconclusive);
+                                    test_Target_Load.UpdateTestResult(RectObserved > ToleranceAllowed ? TestResult.PASS : TestResult.INCONCLUSIVE);
                                     // The mapped range starts at the reading time and lasts for
                                     // the duration returned by the helper.
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_Target_Load, packet.GlobalPktIndex, xceTime, xceTime + xceDuration, ((test_Target_Load.TestResult == TestResult.Passed) ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(xceTime));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_Target_Load, packet.GlobalPktIndex, xceTime, xceTime + xceDuration, ((test_Target_Load.TestResult == TestResult.PASS) ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(xceTime));
                                 }
                                 else
                                 {
                                     test_Target_Load.UpdateTestDesc("CE packet was not found before Power stabilises");
-                                    test_Target_Load.UpdateTestResult(TestResult.Inconclusive);
+                                    test_Target_Load.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 }
                                 testobj.AddTest(test_Target_Load);
 
@@ -331,12 +331,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                         QIMsg QRenoResponseMSG = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, QIRenego, MsgDecodedEnum.OpenMessage);
                                         if (QRenoResponseMSG != null)
                                         {
-                                            test_PTx_Rendo.UpdateTestResult(TestResult.Passed);
+                                            test_PTx_Rendo.UpdateTestResult(TestResult.PASS);
                                             // This second update overrides the Passed set just
                                             // above. Only an ACK response keeps Passed, and any
                                             // other response type becomes Inconclusive.
-                                            test_PTx_Rendo.UpdateTestResult((QRenoResponseMSG.msgType == MsgType.ACK) ? TestResult.Passed : TestResult.Inconclusive);
-                                            string responseText = (test_PTx_Rendo.TestResult == TestResult.Passed ? "ACK" : "Unexpected");
+                                            test_PTx_Rendo.UpdateTestResult((QRenoResponseMSG.msgType == MsgType.ACK) ? TestResult.PASS : TestResult.INCONCLUSIVE);
+                                            string responseText = (test_PTx_Rendo.TestResult == TestResult.PASS ? "ACK" : "Unexpected");
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_PTx_Rendo, QRenoResponseMSG, responseText + " reponse for renegotiate packet found at " + StaticHelpers.FormatTime(QRenoResponseMSG.dStartTime));
                                             testobj.AddTest(test_PTx_Rendo);
 
@@ -376,10 +376,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                     //Find response for GET[PLAP] Packet
                                                                     QIMsg qPTXPLAPResMsg = ObjComm.obj_MPPhelper.GetQImessageResponse(negotiationphase.qIMsgs, qReqPLAPMsg, MsgDecodedEnum.OpenMessage);
                                                                     if (qPTXPLAPResMsg != null && qPTXPLAPResMsg.msgType == (MsgType)0xFF7800)
-                                                                        test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.Passed);
+                                                                        test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.PASS);
                                                                     else
                                                                     {
-                                                                        test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.Inconclusive);
+                                                                        test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                                         test_PTx_Ext_Renego_CAPS.UpdateTestDesc("GET[PLAP] packet response was not found. Verify setup and rerun.");
                                                                     }
                                                                     // The result is mapped to the PLAP response when
@@ -390,28 +390,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                 }
                                                                 else
                                                                 {
-                                                                    test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.Inconclusive);
+                                                                    test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                                     test_PTx_Ext_Renego_CAPS.UpdateTestDesc("GET[PLAP] packet was not found, verify setup and rerun.");
                                                                     testobj.AddTest(test_PTx_Ext_Renego_CAPS);
                                                                 }
                                                             }
                                                             else
                                                             {
-                                                                test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.Inconclusive);
+                                                                test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                                 test_PTx_Ext_Renego_CAPS.UpdateTestDesc("GET[ECAP] packet response was not found, verify setup and rerun.");
                                                                 testobj.AddTest(test_PTx_Ext_Renego_CAPS);
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.Inconclusive);
+                                                            test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                             test_PTx_Ext_Renego_CAPS.UpdateTestDesc("GET[ECAP] packet was not found, verify setup and rerun.");
                                                             testobj.AddTest(test_PTx_Ext_Renego_CAPS);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.Inconclusive);
+                                                        test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                         test_PTx_Ext_Renego_CAPS.UpdateTestDesc("ACK response was not found for TPR ECAP packet, verify setup and rerun.");
                                                         testobj.AddTest(test_PTx_Ext_Renego_CAPS);
                                                     }
@@ -441,9 +441,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                             // here that can be marked Failed on a measured
                                                             // value.
                                                             if (diffTime >= 1.8 && diffTime <= 2.028)
-                                                                test_PTx_NegoTrnstionTO.UpdateTestResult(TestResult.Passed);
+                                                                test_PTx_NegoTrnstionTO.UpdateTestResult(TestResult.PASS);
                                                             else
-                                                                test_PTx_NegoTrnstionTO.UpdateTestResult(TestResult.Failed);
+                                                                test_PTx_NegoTrnstionTO.UpdateTestResult(TestResult.FAIL);
 
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_PTx_NegoTrnstionTO, QIRenego.GlobalPktIndex, QIRenego.dStopTime, detachmsg.dStopTime, " Measured Tnegtransitiontimeout + Tterminate is " + StaticHelpers.FormatTime(diffTime) + ", Limit [1800ms ~ 2028ms].");
                                                             // The measurement is stored in milliseconds. A 1.95
@@ -456,49 +456,49 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                         }
                                                         else
                                                         {
-                                                            test_PTx_NegoTrnstionTO.UpdateTestResult(TestResult.Failed);
+                                                            test_PTx_NegoTrnstionTO.UpdateTestResult(TestResult.FAIL);
                                                             test_PTx_NegoTrnstionTO.UpdateTestDesc("MPP power transfer phase was found. Verify setup and rerun.");
                                                         }
                                                         testobj.AddTest(test_PTx_NegoTrnstionTO);
                                                     }
                                                     else
                                                     {
-                                                        test_PTx_NegoTrnstionTO.UpdateTestResult(TestResult.Failed);
+                                                        test_PTx_NegoTrnstionTO.UpdateTestResult(TestResult.FAIL);
                                                         test_PTx_NegoTrnstionTO.UpdateTestDesc("Detach was not observed after negotiation phase, verify setup and rerun.");
                                                         testobj.AddTest(test_PTx_NegoTrnstionTO);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.Inconclusive);
+                                                    test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                     test_PTx_Ext_Renego_CAPS.UpdateTestDesc("ECAP packet was not found. Verify setup and rerun.");
                                                     testobj.AddTest(test_PTx_Ext_Renego_CAPS);
                                                 }
                                             }
                                             else
                                             {
-                                                test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.Inconclusive);
+                                                test_PTx_Ext_Renego_CAPS.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                 test_PTx_Ext_Renego_CAPS.UpdateTestDesc("Negotiation phase was not found, verify setup and rerun.");
                                                 testobj.AddTest(test_PTx_Ext_Renego_CAPS);
                                             }
                                         }
                                         else
                                         {
-                                            test_PTx_Rendo.UpdateTestResult(TestResult.Inconclusive);
+                                            test_PTx_Rendo.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             test_PTx_Rendo.UpdateTestDesc("Renego response packet was not found, verify setup and rerun.");
                                             testobj.AddTest(test_PTx_Rendo);
                                         }
                                     }
                                     else
                                     {
-                                        test_PTx_Rendo.UpdateTestResult(TestResult.Inconclusive);
+                                        test_PTx_Rendo.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         test_PTx_Rendo.UpdateTestDesc("Renego packet was not found, verify setup and rerun.");
                                         testobj.AddTest(test_PTx_Rendo);
                                     }
                                 }
                                 else
                                 {
-                                    test_PTx_Rendo.UpdateTestResult(TestResult.Inconclusive);
+                                    test_PTx_Rendo.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     test_PTx_Rendo.UpdateTestDesc("Renegotiation phase was not found, verify setup and rerun.");
                                     testobj.AddTest(test_PTx_Rendo);
                                 }
@@ -506,13 +506,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             else
                             {
                                 test_Pwr_Trnsfr_Phase.UpdateTestDesc("Power transfer did not stabilize, verify setup and rerun.");
-                                test_Pwr_Trnsfr_Phase.UpdateTestResult(TestResult.Inconclusive);
+                                test_Pwr_Trnsfr_Phase.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 testobj.AddTest(test_Pwr_Trnsfr_Phase);
                             }
                         }
                         else
                         {
-                            test_Pwr_Trnsfr_Phase.UpdateTestResult(TestResult.Inconclusive);
+                            test_Pwr_Trnsfr_Phase.UpdateTestResult(TestResult.INCONCLUSIVE);
                             test_Pwr_Trnsfr_Phase.UpdateTestDesc("Target load was not reached, verify setup and rerun.");
                             testobj.AddTest(test_Pwr_Trnsfr_Phase);
                         }
@@ -520,13 +520,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                     else
                     {
                         test_Pwr_Trnsfr_Phase.UpdateTestDesc("Power transfer phase was not found, verify setup and rerun.");
-                        test_Pwr_Trnsfr_Phase.UpdateTestResult(TestResult.Inconclusive);
+                        test_Pwr_Trnsfr_Phase.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testobj.AddTest(test_Pwr_Trnsfr_Phase);
                     }
                 }
                 else
                 {
-                    test_ID_128kHz.UpdateTestResult(TestResult.Inconclusive);
+                    test_ID_128kHz.UpdateTestResult(TestResult.INCONCLUSIVE);
                     test_ID_128kHz.UpdateTestDesc("Expected packets were not found, verify setup and rerun");
                     testobj.AddTest(test_ID_128kHz);
                 }

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Self_Declarati
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 // Distinguishes an unsupported identifier from a capture failure in the report
                 // description.
                 if (!isUIDSupported)
@@ -120,25 +120,25 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Self_Declarati
                             if (uniqueID != null)
                             {
                                 // Only a decoded value of exactly 1 passes; any other value fails.
-                                packetSupport.UpdateTestResult(uniqueID.DecodedVal == 1 ? TestResult.Pass : TestResult.Fail);
+                                packetSupport.UpdateTestResult(uniqueID.DecodedVal == 1 ? TestResult.PASS : TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(packetSupport, resppkt, string.Format(" b0 bit in byte B0 of the PTx XID data packet, is set to {0}, Expected: 1", uniqueID.DecodedVal));
                             }
                             else
                             {
                                 packetSupport.UpdateTestDesc("Expected PTx XID response for GET[PTx XID] data packet was not found");
-                                packetSupport.UpdateTestResult(TestResult.Not_Tested);
+                                packetSupport.UpdateTestResult(TestResult.NotTested);
                             }
                         }
                         else
                         {
                             packetSupport.UpdateTestDesc("Expected PTx XID response for GET[PTx XID] data packet was not found");
-                            packetSupport.UpdateTestResult(TestResult.Not_Tested);
+                            packetSupport.UpdateTestResult(TestResult.NotTested);
                         }
                     }
                     else
                     {
                         packetSupport.UpdateTestDesc("Negotiation Phase with GET[PTx XID] data packet was not found");
-                        packetSupport.UpdateTestResult(TestResult.Not_Tested);
+                        packetSupport.UpdateTestResult(TestResult.NotTested);
                     }
 
                     // The subtest is added on every path inside the phase so the report always
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Self_Declarati
                 else
                 {
                     testobj.UpdateTestDesc("Negotiation Phase with GET[PTx XID] data packet was not found; verify setup and rerun");
-                    testobj.UpdateTestResult(TestResult.Not_Tested);
+                    testobj.UpdateTestResult(TestResult.NotTested);
                 }
 
 

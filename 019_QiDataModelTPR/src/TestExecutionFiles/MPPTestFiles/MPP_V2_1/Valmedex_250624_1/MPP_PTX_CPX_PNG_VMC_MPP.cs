@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Valmedex_25062
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Informational);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Info);
                     testCase.TestResultObject.UpdateTestDesc(EnumHelper.GetEnumDescription(ValmedexNumber.Valmedex_3) + " configuration is disabled. Enable the checkbox to execute this test case.");
 
                 }
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Valmedex_25062
                                     // The time is the response start minus the control start; for
                                     // example 1.2 against 0.4 gives 0.8, which passes. A result of
                                     // exactly 3 fails.
-                                    itest3.UpdateTestResult(qIMsg360RecievedPT.dStartTime - qIMsg360Ctrl.dStartTime < 3 ? TestResult.Passed : TestResult.Failed
+                                    itest3.UpdateTestResult(qIMsg360RecievedPT.dStartTime - qIMsg360Ctrl.dStartTime < 3 ? TestResult.PASS : TestResult.FAIL
                                         );
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, qIMsg360Ctrl.GlobalPktIndex, qIMsg360Ctrl.dStartTime, qIMsg360RecievedPT.dStartTime,
                                         $"PLA packet response received within {Math.Round(qIMsg360RecievedPT.dStartTime - qIMsg360Ctrl.dStartTime, 3)} seconds of the 360kHz Digital Ping. Limit: [ <3 seconds]");
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Valmedex_25062
                             }
                             else
                             {
-                                itest3.UpdateTestResult(TestResult.Failed);
+                                itest3.UpdateTestResult(TestResult.FAIL);
                                 itest3.UpdateTestDesc("360kHz Ping phase was not found. Verify setup and rerun.");
 
                             }
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Valmedex_25062
                         }
                         else
                         {
-                            itest2.UpdateTestResult(TestResult.Failed);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             itest2.UpdateTestDesc("PLA data packet not received in power transfer phase");
                             testobj.AddTest(itest2, true);
                         }

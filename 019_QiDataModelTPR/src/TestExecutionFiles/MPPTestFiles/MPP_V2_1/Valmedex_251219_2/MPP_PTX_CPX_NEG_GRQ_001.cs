@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Valmedex_25121
 			}
 			else
 			{
-				testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+				testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
 				testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
 			}
 

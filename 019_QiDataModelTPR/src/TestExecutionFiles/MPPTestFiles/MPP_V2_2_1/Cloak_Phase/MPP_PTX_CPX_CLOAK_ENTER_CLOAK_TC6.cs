@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Cloak_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Verified);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotVerified);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return termiantionflag;
@@ -93,25 +93,25 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Cloak_Phase
                 //check for validation
                 //if power transfer not found 
                 if (powerTransfer == null)
-                    ObjComm.obj_MPPhelper.UpdateSameTestResultsDescWithOutMapping(new List<QITestResult>() { itest1, itest2 }, TestResult.Not_Verified, "Power transfer phase not found. Verify setup and rerun");
+                    ObjComm.obj_MPPhelper.UpdateSameTestResultsDescWithOutMapping(new List<QITestResult>() { itest1, itest2 }, TestResult.NotVerified, "Power transfer phase not found. Verify setup and rerun");
                 //if cloak phase not found 
                 else if (Cloakphase == null || cloak == null)
-                    ObjComm.obj_MPPhelper.UpdateSameTestResultsDescWithOutMapping(new List<QITestResult>() { itest1, itest2 }, TestResult.Not_Verified, "Cloak phase not found. Verify setup and rerun");
+                    ObjComm.obj_MPPhelper.UpdateSameTestResultsDescWithOutMapping(new List<QITestResult>() { itest1, itest2 }, TestResult.NotVerified, "Cloak phase not found. Verify setup and rerun");
                 //if ack response not found for cloak 
                 else if (cloak_Response == null)
                 {
                     // Missing response to the cloak packet fails both results, because neither
                     // interval has a starting point.
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Failed, "No response found for cloak", cloak);
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.Failed, "No response found for cloak", cloak);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.FAIL, "No response found for cloak", cloak);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.FAIL, "No response found for cloak", cloak);
                 }
                 //if detach not found 
                 else if (detachPhase == null)
                 {
                     // No shutdown after the cloak means neither interval can be measured, so both
                     // results are Not_Verified. Each maps the last cloak-phase message.
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Not_Verified, "Power not terminated after cloak sequence", Cloakphase.qIMsgs.LastOrDefault());
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.Not_Verified, "Power not terminated after cloak sequence", Cloakphase.qIMsgs.LastOrDefault());
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.NotVerified, "Power not terminated after cloak sequence", Cloakphase.qIMsgs.LastOrDefault());
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.NotVerified, "Power not terminated after cloak sequence", Cloakphase.qIMsgs.LastOrDefault());
                 }
                 //if any error in 2nd cloak pahse 
                 else if (Aftercloak_pingPhase == null)
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Cloak_Phase
                     // Tterminate can still be measured without the later ping. Only TCloak-FOD is
                     // marked Not_Verified.
                     measureTTerminate(itest1, cloak_Response, detach);
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.Not_Verified, "Cloak ping not found after detach", Cloakphase.qIMsgs.LastOrDefault());
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.NotVerified, "Cloak ping not found after detach", Cloakphase.qIMsgs.LastOrDefault());
                 }
                 else
                 {
@@ -212,10 +212,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Cloak_Phase
                 // Measured from the end of the ACK to the start of the ping.
                 double diff = ping_detect.dStartTime - cloak_Response.dStopTime;
                 if (cloak_Response.msgType != MsgType.ACK)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Failed, "ACK response not received for TPR's CLOAK data packet", cloak_Response);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "ACK response not received for TPR's CLOAK data packet", cloak_Response);
                 else
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest,
-                        diff <= 0.525 ? TestResult.Passed : TestResult.Failed,
+                        diff <= 0.525 ? TestResult.PASS : TestResult.FAIL,
                         "TCloak-FOD: " + (diff).FormatTime(AppFrameWork.Units.MilliSec) + " measured between ACK to CLOAK ping, Limit[ TCloak-FOD <= 525ms]",
                         cloak_Response, cloak_Response.dStopTime, ping_detect.dStartTime);
 
@@ -236,10 +236,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Cloak_Phase
             {
                 double diff = detach.dStopTime - cloak_Response.dStopTime;
                 if (cloak_Response.msgType != MsgType.ACK)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Failed, "ACK response not received for TPR's CLOAK data packet", cloak_Response);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "ACK response not received for TPR's CLOAK data packet", cloak_Response);
                 else
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest,
-                        diff < 0.028 ? TestResult.Passed : TestResult.Failed,
+                        diff < 0.028 ? TestResult.PASS : TestResult.FAIL,
                         "Tterminate: " + (diff).FormatTime(AppFrameWork.Units.MilliSec) + " measured between ACK to shutdown, Limit[ Tterminate < 28ms]",
                         cloak_Response, detach.dStopTime, cloak_Response.dStopTime);
                 // The measurement is recorded in milliseconds (diff times 1000) even when the

@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             }
             else if (edsresponse == null)
             {
-                testobj1.UpdateTestResult(TestResult.Failed);
+                testobj1.UpdateTestResult(TestResult.FAIL);
                 testobj1.UpdateTestDesc("PTx failed to respond with EDS packet.", -1);
             }
             else
@@ -45,15 +45,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                     // Example: 6 (binary 110) gives N = 1, 3 (binary 011) gives N = 0.
                     byte N = (byte)((byte)EDSValue >> 2 & 0x01);
                     if (N == 1)
-                        testobj1.UpdateTestResult(TestResult.Passed);
+                        testobj1.UpdateTestResult(TestResult.PASS);
                     else
-                        testobj1.UpdateTestResult(TestResult.Failed);
+                        testobj1.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj1, edsresponse, $"Bit 2 of EDS packet is set to {N}");
                 }
                 else
                 {
                     // A reply of some other packet type counts as no EDS reply.
-                    testobj1.UpdateTestResult(TestResult.Failed);
+                    testobj1.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj1, edsresponse, $"PTx failed to respond with EDS packet.");
                 }
             }

@@ -304,12 +304,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             // The summary is written only when the result is still Passed. The mapped range runs
             // from the first packet of the first sequence to the first packet of the last
             // sequence's COOLING_INFO exchange.
-            if (itest1.TestResult == TestResult.Passed && isCondition1)
+            if (itest1.TestResult == TestResult.PASS && isCondition1)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, GroupedThermalSeq[0][0].ThermalMessages.FirstOrDefault().GlobalPktIndex, GroupedThermalSeq[0].FirstOrDefault().ThermalMessages.FirstOrDefault().dStartTime, GroupedThermalSeq.LastOrDefault()[3].ThermalMessages.FirstOrDefault().dStopTime, "PTx responded RSP_COOLING_PARA(OK) upon receiving SET_COOLING_PARAM, when TPR's requested cooling level in SET_COOLING_PARAM is less than or equal to MAX_COOLING_LEVEL in COOLING_INFO\nCurrent Cooling Level in COOLING_INFO matches the TPR's requested cooling level in SET_COOLING_PARAM");
             }
 
-            if (itest1.TestResult == TestResult.Passed && isCondition2)
+            if (itest1.TestResult == TestResult.PASS && isCondition2)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, GroupedThermalSeq[0][0].ThermalMessages.FirstOrDefault().GlobalPktIndex, GroupedThermalSeq[0].FirstOrDefault().ThermalMessages.FirstOrDefault().dStartTime, GroupedThermalSeq.LastOrDefault()[3].ThermalMessages.FirstOrDefault().dStopTime, "PTx responded RSP_COOLING_PARA(ERR) upon receiving SET_COOLING_PARAM, when TPR's requested cooling level in SET_COOLING_PARAM is greater than MAX_COOLING_LEVEL in COOLING_INFO\nCurrent Cooling Level in COOLING_INFO matches the TPR's requested maximum cooling level in COOLING_INFO");
             }
@@ -327,21 +327,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             {
                 if (CoolingParamRSP.iMsgElements.GetMsgElement(MsgDecodedEnum.CoolingParam_RSP_VALUE).ParamValue == 0)
                 {
-                    itest1.UpdateTestResult(TestResult.Passed);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     if (CoolingInfo.iMsgElements.GetMsgElement(MsgDecodedEnum.CURRENT_COOLING_LEVEL).ParamValue == SetCooling.iMsgElements.GetMsgElement(MsgDecodedEnum.COOLING_LEVEL).ParamValue)
                     {
-                        itest1.UpdateTestResult(TestResult.Passed);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Failed);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, CoolingInfo.GlobalPktIndex, CoolingInfo.dStartTime, CoolingInfo.dStopTime, $"Current Cooling Level in COOLING_INFO does not matches the TPR's requested cooling level in SET_COOLING_PARAM");
                         isFailed = true;
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Failed);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, CoolingParamRSP.GlobalPktIndex, CoolingParamRSP.dStartTime, CoolingParamRSP.dStopTime, $"PTx failed to respond RSP_COOLING_PARA(OK) upon receiving SET_COOLING_PARAM");
                     isFailed = true;
                 }
@@ -357,21 +357,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             bool isFailed = false;
             if (CoolingParamRSP.iMsgElements.GetMsgElement(MsgDecodedEnum.CoolingParam_RSP_VALUE).ParamValue == 1)
             {
-                itest1.UpdateTestResult(TestResult.Passed);
+                itest1.UpdateTestResult(TestResult.PASS);
                 if (CoolingInfo.iMsgElements.GetMsgElement(MsgDecodedEnum.CURRENT_COOLING_LEVEL).ParamValue == CoolingInfo.iMsgElements.GetMsgElement(MsgDecodedEnum.MAX_COOL_LEVEL).ParamValue)
                 {
-                    itest1.UpdateTestResult(TestResult.Passed);
+                    itest1.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Failed);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, CoolingInfo.GlobalPktIndex, CoolingInfo.dStartTime, CoolingInfo.dStopTime, $"Current Cooling Level in COOLING_INFO does not matches the TPR's requested Maximum cooling level in COOLING_INFO");
                     isFailed = true;
                 }
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Failed);
+                itest1.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, CoolingParamRSP.GlobalPktIndex, CoolingParamRSP.dStartTime, CoolingParamRSP.dStopTime, $"PTx failed to RSP_COOLING_PARA(ERR) upon receiving SET_COOLING_PARAM");
                 isFailed = true;
             }

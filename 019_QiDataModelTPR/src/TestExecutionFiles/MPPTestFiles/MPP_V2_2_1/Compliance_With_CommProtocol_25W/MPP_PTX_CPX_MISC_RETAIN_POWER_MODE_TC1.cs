@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages. Verify setup and rerun.");
 
             }
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 // missing step sets INVALID and no later step is evaluated.
                 if (Neg128 == null)
                 {
-                    itest1.UpdateTestResult(TestResult.INVALID);
+                    itest1.UpdateTestResult(TestResult.Invalid);
                     itest1.UpdateTestDesc("TPR unable to enter 128kHz Negotiation phase");
                 }
                 else
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                     Neg360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ControlError, Neg128.index);
                     if (Neg360 == null)
                     {
-                        itest1.UpdateTestResult(TestResult.INVALID);
+                        itest1.UpdateTestResult(TestResult.Invalid);
                         itest1.UpdateTestDesc("TPR unable to enter 360kHz Negotiation phase");
                     }
                     else
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                         Ren = VerifyGetRequestPMCPkt(Neg360.qIMsgs);
                         if (Ren == null)
                         {
-                            itest1.UpdateTestResult(TestResult.INVALID);
+                            itest1.UpdateTestResult(TestResult.Invalid);
                             itest1.UpdateTestDesc("TPR did not send Get Request [PTx Power Modes Capabilities] packet");
                         }
                         else
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                             RenExt = VerifyGetRequestPMECPkt(Neg360.qIMsgs);
                             if (RenExt == null)
                             {
-                                itest1.UpdateTestResult(TestResult.INVALID);
+                                itest1.UpdateTestResult(TestResult.Invalid);
                                 itest1.UpdateTestDesc($"TPR did not send Get Request [PTx Power Modes Extended Capabilities] packet");
                             }
                             else
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                                 RenExtret = VerifyResponseForGetRequestPMECPkt(Neg360.qIMsgs, RenExt);
                                 if (RenExtret == null)
                                 {
-                                    itest1.UpdateTestResult(TestResult.INVALID);
+                                    itest1.UpdateTestResult(TestResult.Invalid);
                                     // Maps the failure onto the request packet so that the report
                                     // points at the exchange that got no reply.
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, RenExt, $"TPR did not received PTx Power Modes Extended Capabilities packet");
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                                     AssereentMsgs = VerifyControlStabilization(itest1, QiPktData);
                                     if (AssereentMsgs == null)
                                     {
-                                        itest1.UpdateTestResult(TestResult.INVALID);
+                                        itest1.UpdateTestResult(TestResult.Invalid);
                                         itest1.UpdateTestDesc("Extended control Error was not stabilized");
                                     }
                                     else
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             // If TR2 gets no 360kHz phase, it is INVALID; TR1 does its own lookup.
             if (Neg360 == null)
             {
-                itest2.UpdateTestResult(TestResult.INVALID);
+                itest2.UpdateTestResult(TestResult.Invalid);
                 itest2.UpdateTestDesc($@"TPR unable to enter 360kHz Negotiation phase");
             }
             else
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                     if (RenPhases == null)
                     {
                         itest2.UpdateTestDesc($@"TPR unable to enter Negotiation phase");
-                        itest2.UpdateTestResult(TestResult.INVALID);
+                        itest2.UpdateTestResult(TestResult.Invalid);
                     }
                     else
                     {
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                         if (Ren == null)
                         {
                             itest2.UpdateTestDesc($@"TPR did not send Get Request[PTx Power Modes Capabilities] packet");
-                            itest2.UpdateTestResult(TestResult.INVALID);
+                            itest2.UpdateTestResult(TestResult.Invalid);
                         }
                         else
                         {
@@ -374,7 +374,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                     {
                         // INVALID is set here, but a later pass or fail verdict in
                         // CalculateFinalVrect may replace it.
-                        itest1.UpdateTestResult(TestResult.INVALID);
+                        itest1.UpdateTestResult(TestResult.Invalid);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, XCEAftrControlStable[i].GlobalPktIndex, prevTime, currTime, $"XCE packet interval time is more than 2150 mS");
                     }
                 }
@@ -393,7 +393,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             // before the reference element is read.
             if (ModeXCAP.msgType != MsgType.PowerModeExtCapabilities)
             {
-                itest1.UpdateTestResult(TestResult.INVALID);
+                itest1.UpdateTestResult(TestResult.Invalid);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, ModeXCAP, $"TPR did not received Power Modes Extended Capabilities packet");
             }
             else

@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages. Verify setup and rerun.");
             }
             return blnReturnValue;

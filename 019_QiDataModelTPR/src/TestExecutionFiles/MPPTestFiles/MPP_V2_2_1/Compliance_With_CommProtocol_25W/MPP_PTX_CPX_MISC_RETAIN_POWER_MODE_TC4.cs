@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages. Verify setup and rerun.");
 
             }
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             QIPhaseControl FreeAirPhase = null;
             if (Neg360 == null)
             {
-                itest2.UpdateTestResult(TestResult.INVALID);
+                itest2.UpdateTestResult(TestResult.Invalid);
                 itest2.UpdateTestDesc($@"TPR unable to enter Negotiation phase");
                 // Each check returns early. The result of the first missing step stands, and no
                 // later step can overwrite it.

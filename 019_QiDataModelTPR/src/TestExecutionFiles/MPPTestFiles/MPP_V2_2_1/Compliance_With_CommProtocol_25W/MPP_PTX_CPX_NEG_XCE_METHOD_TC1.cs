@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Verified);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotVerified);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return termiantionflag;
@@ -133,20 +133,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             {
                 // When the tester side did not produce the expected traffic, the outcome is
                 // Not_Verified rather than Failed, because the PTx was never properly exercised.
-                itest1.UpdateTestResult(TestResult.Not_Verified);
+                itest1.UpdateTestResult(TestResult.NotVerified);
                 itest1.UpdateTestDesc("TPR unable to find 128kHz negotiation phase sequence");
 
             }
             //validation 2: Is 360kHz phase found or not
             else if (phaseFor360kHz == null)
             {
-                itest1.UpdateTestResult(TestResult.Not_Verified);
+                itest1.UpdateTestResult(TestResult.NotVerified);
                 itest1.UpdateTestDesc("TPR unable to find 360kHz negotiation phase sequence");
             }
             // validation 3: SRQ xceMethod packet sent or not
             else if (xceMethodPacket == null)
             {
-                itest1.UpdateTestResult(TestResult.Not_Verified);
+                itest1.UpdateTestResult(TestResult.NotVerified);
                 itest1.UpdateTestDesc("TPR unable to send SRQ/xceMethod packet");
             }
             //validation 4: Sent ControlErrorcalculationMethod as "0" or not
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             {
                 // A wrong value sent by the tester is also the tester's problem, so this is
                 // Not_Verified and the SRQ is mapped for inspection.
-                itest1.UpdateTestResult(TestResult.Not_Verified);
+                itest1.UpdateTestResult(TestResult.NotVerified);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, xceMethodPacket, "");
                 itest1.UpdateTestDesc("TPR failed to configure ControlErrorCalculationMethod = 0 in SRQ/xceMethod packet");
             }
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             {
                 // A missing PTx response is the only outcome in this chain that counts against the
                 // PTx.
-                itest1.UpdateTestResult(TestResult.Failed);
+                itest1.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, xceMethodPacket, "");
                 itest1.UpdateTestDesc("PTx failed to respond for SRQ/xceMethod packet");
             }
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             else
             {
                 // ACK and Data_Fault both pass. Any other response type fails.
-                itest1.UpdateTestResult((qiMessage_xceMethod.msgType == MsgType.ACK) || (qiMessage_xceMethod.msgType == MsgType.Data_Fault) ? TestResult.Passed : TestResult.Failed);
+                itest1.UpdateTestResult((qiMessage_xceMethod.msgType == MsgType.ACK) || (qiMessage_xceMethod.msgType == MsgType.Data_Fault) ? TestResult.PASS : TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, qiMessage_xceMethod, string.Format("PTx responded with {0} for SRQ/xceMethod packet", qiMessage_xceMethod.msgType));
             }
 

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Verified);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotVerified);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return termiantionflag;
@@ -128,20 +128,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             if (phaseFor128kHz == null)
             {
                 // A missing phase or SRQ is a tester-side gap and is reported as Not_Verified.
-                itest1.UpdateTestResult(TestResult.Not_Verified);
+                itest1.UpdateTestResult(TestResult.NotVerified);
                 itest1.UpdateTestDesc("TPR unable to find 128kHz negotiation phase sequence");
 
             }
             //validation 2: Is 360kHz phase found or not
             else if (phaseFor360kHz == null)
             {
-                itest1.UpdateTestResult(TestResult.Not_Verified);
+                itest1.UpdateTestResult(TestResult.NotVerified);
                 itest1.UpdateTestDesc("TPR unable to find 360kHz negotiation phase sequence");
             }
             // validation 3: SRQ xceMethod packet sent or not
             else if (xceMethodPacket == null)
             {
-                itest1.UpdateTestResult(TestResult.Not_Verified);
+                itest1.UpdateTestResult(TestResult.NotVerified);
                 itest1.UpdateTestDesc("TPR unable to send SRQ/xceMethod packet");
             }
             //validation 4: Sent ControlErrorcalculationMethod as "2" or not
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             {
                 // A value other than 2 means the tester sent the wrong configuration, so the
                 // result is Not_Verified and not charged to the PTx.
-                itest1.UpdateTestResult(TestResult.Not_Verified);
+                itest1.UpdateTestResult(TestResult.NotVerified);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, xceMethodPacket, "");
                 itest1.UpdateTestDesc("TPR failed to configure ControlErrorCalculationMethod = 2 in SRQ/xceMethod packet");
             }
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             else if (qiMessage_xceMethod == null)
             {
                 // A missing response to the xceMethod SRQ fails the PTx.
-                itest1.UpdateTestResult(TestResult.Failed);
+                itest1.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, xceMethodPacket, "");
                 itest1.UpdateTestDesc("PTx failed to respond for SRQ/xceMethod packet");
             }
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             else if (qiMessage_xceMethod.msgType == MsgType.Data_Fault)
             {
                 // Data_Fault to method 2 passes at once, and no xceGain is checked.
-                itest1.UpdateTestResult(TestResult.Passed);
+                itest1.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, qiMessage_xceMethod, string.Format("PTx responded with {0} for SRQ/xceMethod packet", qiMessage_xceMethod.msgType));
             }
 
@@ -185,19 +185,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                     // A missing xceGain packet is reported as Failed, not Not_Verified as in the
                     // xceMethod step.
                     itest1.UpdateTestDesc("TPR did not sent SRQ/xceGain packet");
-                    itest1.UpdateTestResult(TestResult.Failed);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                 }
                 //If TPR not received responce for SRQ/xceGain packet
                 else if (qiMessage_xceGain == null)
                 {
                     itest1.UpdateTestDesc("PTx failed to respond for SRQ/xceGain packet");
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, xceGainPacket, "");
-                    itest1.UpdateTestResult(TestResult.Failed);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                 }
                 else
                 {
                     //Check If TPR Received Ack for SRQ/xceGain packet
-                    itest1.UpdateTestResult((qiMessage_xceGain.msgType == MsgType.ACK) ? TestResult.Passed : TestResult.Failed);
+                    itest1.UpdateTestResult((qiMessage_xceGain.msgType == MsgType.ACK) ? TestResult.PASS : TestResult.FAIL);
                     // Only ACK passes here. Data_Fault or any other response to xceGain fails.
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, qiMessage_xceGain, string.Format("PTx responded with {0} for SRQ/xceGain packet, Expected response: ACK", qiMessage_xceGain.msgType));
                 }

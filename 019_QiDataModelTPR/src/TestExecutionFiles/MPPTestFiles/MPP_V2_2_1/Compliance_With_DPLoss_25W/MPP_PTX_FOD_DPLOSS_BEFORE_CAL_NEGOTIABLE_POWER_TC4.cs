@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                         {
                             // A missing response is treated as a fault of the PTx, not of the
                             // tool, so it is Fail.
-                            testobj1.UpdateTestResult(TestResult.Fail);
+                            testobj1.UpdateTestResult(TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj1, ecap_Get, "PTx failed to send ECAP response for Get_Request[ECAP] request message");
                         }
                         else
@@ -198,9 +198,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                             double negoOPWR = ecap_RES.iMsgElements.GetMsgElement(MsgDecodedEnum.NEG_OPWR).DecodedVal;
                             // 15 passes, 15.5 fails.
                             if (negoOPWR <= 15)
-                                testobj1.UpdateTestResult(TestResult.Pass);
+                                testobj1.UpdateTestResult(TestResult.PASS);
                             else
-                                testobj1.UpdateTestResult(TestResult.Fail);
+                                testobj1.UpdateTestResult(TestResult.FAIL);
 
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj1, ecap_RES, string.Format("Observed Negotiable load power value: {0}W",  negoOPWR));
                         }

@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             }
             else if(msgXCECalResponce == null)
             {
-                itest.UpdateTestResult(TestResult.Fail);
+                itest.UpdateTestResult(TestResult.FAIL);
                 itest.UpdateTestDesc("CAL_CAPTURE_RSP message was not received");
             }
             else
@@ -131,14 +131,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                     double iStatus = msgXCECalResponce.iMsgElements.GetMsgElement(MsgDecodedEnum.Calibration_Status).DecodedVal;
                     // Only status 2 passes; any other status fails.
                     if (iStatus == 2)
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, msgXCECalResponce, string.Format("TPR received CAL_CAPTURE_RSP message with status {0}, expected: 2", iStatus));
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, msgXCECalResponce, string.Format("Expected response was not received for CAL_CAPTURE"));
 
                 }

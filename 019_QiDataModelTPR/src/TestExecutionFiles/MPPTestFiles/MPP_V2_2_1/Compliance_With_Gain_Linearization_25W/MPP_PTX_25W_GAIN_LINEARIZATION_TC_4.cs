@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Not_Tested);
+                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return funReturn;

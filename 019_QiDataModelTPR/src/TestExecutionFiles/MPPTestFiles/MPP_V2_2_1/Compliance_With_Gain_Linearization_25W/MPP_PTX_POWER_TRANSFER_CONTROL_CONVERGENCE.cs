@@ -206,13 +206,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
 
             if(isDetachRequired)
             {
-                itest.UpdateTestResult(TestResult.Pass);
+                itest.UpdateTestResult(TestResult.PASS);
                 itest.UpdateTestDesc($"PTx satisfied |XCEV|stable {condition} : {XCEVnotStable} " +
                     $"≤ |XCEV|stable : {XCEVstable_Global}");
             }
             else
             {
-                itest.UpdateTestResult(TestResult.Fail);
+                itest.UpdateTestResult(TestResult.FAIL);
                 itest.UpdateTestDesc($"PTx does not satisfied |XCEV|stable {condition} : {XCEVnotStable} " +
                     $"> |XCEV|stable : {XCEVstable_Global}");
             }
@@ -272,12 +272,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             else if(ModeCAP_Response == null)
             {
                 itest.UpdateTestDesc("TPR did not received MODEXCAP Packet");
-                itest.UpdateTestResult(TestResult.Fail);
+                itest.UpdateTestResult(TestResult.FAIL);
             }
             else if (xceIdeal == null)
             {
                 itest.UpdateTestDesc("PTx does not reach the negotiated power.");
-                itest.UpdateTestResult(TestResult.Fail);
+                itest.UpdateTestResult(TestResult.FAIL);
             }
             else
             {

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                     QIHelper.MaximumGainPosition_25W = maxIndex;
 
 
-                    testobj.UpdateTestResult(TestResult.Pass);
+                    testobj.UpdateTestResult(TestResult.PASS);
                     // The position index doubles as the Zmax_gain value in mm in the description.
                     testobj.UpdateTestDesc($"Position at which maximum Vrect_ref achieved is at Vrect_ref_{maxIndex} at Zmax_gain {maxIndex}mm.");
                 }
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                         //update vrect_max and update test result
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, maxVrectRespUsed.GlobalPktIndex
                            , dStartTime, dEndTime, $"Measured maximum VRECT is {vrectMaxOverall.ToString(format)}V at {StaticHelpers.FormatTime(dStartTime)}.");
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {

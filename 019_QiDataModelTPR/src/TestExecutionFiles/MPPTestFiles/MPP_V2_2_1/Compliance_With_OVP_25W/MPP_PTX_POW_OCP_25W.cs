@@ -202,12 +202,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                     // Strict limit: exactly 6.7 A fails.
                     if (PeakCurrent < 6.7)
                     {
-                        itest1.UpdateTestResult(TestResult.Passed);
+                        itest1.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, PeakCurVal, $"The peak current measured {PeakCurrent}A on the TPR coil is <6.7A");
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Fail);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, PeakCurVal, $"The peak current measured {PeakCurrent}A on the TPR coil is >6.7A");
                     }
                 }

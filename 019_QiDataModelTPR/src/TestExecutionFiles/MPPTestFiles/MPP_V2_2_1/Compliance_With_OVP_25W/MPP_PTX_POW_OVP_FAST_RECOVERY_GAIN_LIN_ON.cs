@@ -213,8 +213,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             else
             {
                 if (res.msgType == MsgType.Acknowledge)
-                { itest3.UpdateTestResult(TestResult.Passed); itest3.UpdateTestDesc("Gain linearization request is ACK"); }
-                else { itest3.UpdateTestResult(TestResult.Fail); itest3.UpdateTestDesc("Gain linearization request is not ACK"); }
+                { itest3.UpdateTestResult(TestResult.PASS); itest3.UpdateTestDesc("Gain linearization request is ACK"); }
+                else { itest3.UpdateTestResult(TestResult.FAIL); itest3.UpdateTestDesc("Gain linearization request is not ACK"); }
                 // Maps the result to the reply packet and keeps the description set just above.
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, res, "");
             }
@@ -262,8 +262,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 {
                     // A reading of 0 V fails as well as anything above 24 V.
                     if (maxRectVolt > 0 && maxRectVolt <= 24)
-                        itest2.UpdateTestResult(TestResult.Passed);
-                    else itest2.UpdateTestResult(TestResult.Fail);
+                        itest2.UpdateTestResult(TestResult.PASS);
+                    else itest2.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, vRectMaxPkt.GlobalPktIndex, pktStartTime, pktStopTime, string.Format("Maximum rectified voltage level is {0}V, Limit[ ≤ 24V]", maxRectVolt));
                 }
 

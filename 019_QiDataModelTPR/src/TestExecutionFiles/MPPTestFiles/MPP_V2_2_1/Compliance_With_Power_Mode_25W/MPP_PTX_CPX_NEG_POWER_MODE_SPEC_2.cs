@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
 
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             // neg360 is also null, so its description is then overwritten by the 360 kHz message.
             if (neg128Khz == null)
             {
-                itest1.UpdateTestResult(TestResult.NotExecuted);
+                itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                 itest1.UpdateTestDesc("PTx unable to enter Negotiation Phase at 128kHz");
             }
 
@@ -149,29 +149,29 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             // request, MODEXCAP response. The first missing item names the reason.
             if (neg360 == null)
             {
-                itest1.UpdateTestResult(TestResult.NotExecuted);
+                itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                 itest1.UpdateTestDesc("PTx unable to enter at 360kHz Negotiation Phase with MODEXCAP packet ");
 
             }
 
             else if (getModeCap_360 == null)
             {
-                itest1.UpdateTestResult(TestResult.NotExecuted);
+                itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                 itest1.UpdateTestDesc("TPR did not send Get Request MODECAP packet");
             }
             else if (rspModeCap_360 == null)
             {
-                itest1.UpdateTestResult(TestResult.NotExecuted);
+                itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                 itest1.UpdateTestDesc("TPR did not receive the MODECAP packet");
             }
             else if (getModeXCap_360 == null)
             {
-                itest1.UpdateTestResult(TestResult.NotExecuted);
+                itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                 itest1.UpdateTestDesc("TPR did not send Get Request MODEXCAP packet");
             }
             else if (rspModeXCap_360 == null)
             {
-                itest1.UpdateTestResult(TestResult.NotExecuted);
+                itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                 itest1.UpdateTestDesc("TPR did not receive the MODEXCAP packet");
             }
             else
@@ -185,13 +185,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 // MODEXCAP result.
                 if (elem.FinalTestREsult)
                 {
-                    itest1.UpdateTestResult(TestResult.Passed);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, rspModeXCap_360, $"PTx advertise atleast 15W in supported Power mode in MODEXCAP packet");
                 }
 
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Failed);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc("PTx did not advertise atleast 15W in any supported Power mode in MODEXCAP packet");
                 }
             }

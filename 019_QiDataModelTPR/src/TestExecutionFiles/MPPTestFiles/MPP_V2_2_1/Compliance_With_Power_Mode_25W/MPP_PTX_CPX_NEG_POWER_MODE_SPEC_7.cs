@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             }
             else if (respMsgTemplate == null)
             {
-                itest.UpdateTestResult(TestResult.Fail);
+                itest.UpdateTestResult(TestResult.FAIL);
                 itest.UpdateTestDesc("PTx failed to respond with MODEXCAP packet");
             }
             else
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
 
                 // Find returns default (0, null) when nothing matches, so any value other than
                 // exactly 25.0 fails; for example a 30W HPM fails.
-                itest.UpdateTestResult(usablePower.Item1 == 25.0 ? TestResult.Pass : TestResult.Fail);
+                itest.UpdateTestResult(usablePower.Item1 == 25.0 ? TestResult.PASS : TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, respMsgTemplate);
                 itest.UpdateTestDesc(usablePower.Item1 == 25.0 ? $"PTx advertises 25W support in {usablePower.Item2} power mode in the MODEXCAP packet" :
                     $"PTx does not advertise at least 25W in any of the supported power modes in the MODEXCAP packet");

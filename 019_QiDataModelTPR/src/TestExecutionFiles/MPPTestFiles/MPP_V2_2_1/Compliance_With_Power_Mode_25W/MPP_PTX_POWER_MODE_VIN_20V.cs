@@ -128,12 +128,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 // ValidateVin returns true when the limit is exceeded, so true here means Fail.
                 if (ValidateVin(ExpectedVin, MeasuredVin))
                 {
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc($"Measured Vin {MeasuredVin}V is > {ExpectedVin}V");
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, InvResponse, $"Measured Vin {MeasuredVin}V less than or equal to {ExpectedVin}V");
                 }
             }
@@ -217,11 +217,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 //Validate the gain value
                 if (gainValue >= ExpectedGain)
                 {
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                 }
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, PowLossMsgResp, $"Measured Vrect is {MeasuredVrect}V\n" +
                     $"Measured Vin is {MeasuredVin}V\n" +

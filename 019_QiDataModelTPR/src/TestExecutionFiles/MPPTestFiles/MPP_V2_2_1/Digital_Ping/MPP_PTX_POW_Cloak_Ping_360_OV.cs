@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                     exceedLimit = true;
                     string measuredVvalue = yValue.FormatVolt(Units.milli, 3);
                     string timinginfo= ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(cloak.startTime, cloak.stopTime);
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.Fail, $"Vrect_peak: " + measuredVvalue + limit +" "+ timinginfo, messageOdd, messageOdd.dStartTime,messageEven.dStartTime);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.FAIL, $"Vrect_peak: " + measuredVvalue + limit +" "+ timinginfo, messageOdd, messageOdd.dStartTime,messageEven.dStartTime);
                     break;
                 }
                 // A measurement is recorded only for pings within the limit, because the failing
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
 
                 string reportstartime = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(minVrect.startTime, minVrect.stopTime);
                 string reportstoptime = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(maxVrect.startTime, maxVrect.stopTime);
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.Pass,
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.PASS,
                     $"Vrect_peak value for 10 cloak pings followed" + limit + ",\nminimum Vrect_peak from 10 cloak pings:" +
                     minvVal + reportstartime + ",\nmaximum Vrect_peak from 10 cloak pings:" +
                     maxVal + reportstoptime,

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestAbort);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
                           
@@ -127,17 +127,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             if (Phase360 == null)
             {
                 itest1.UpdateTestDesc("TPR could not enter 360kHz Power transfer phase,unable to measure rectifier voltage");
-                itest1.UpdateTestResult(TestResult.TestAbort);
+                itest1.UpdateTestResult(TestResult.Aborted);
             }
             else if (CloakEntry == null)
             {
                 itest1.UpdateTestDesc("Cloak entry sequence not found, verify setup and rerun");
-                itest1.UpdateTestResult(TestResult.TestAbort);
+                itest1.UpdateTestResult(TestResult.Aborted);
             }
             else if (afterCloakEntryPacketsList.Count <= 0)
             {
                 itest1.UpdateTestDesc("TPR did not receive packet after cloak entry");
-                itest1.UpdateTestResult(TestResult.TestAbort);
+                itest1.UpdateTestResult(TestResult.Aborted);
             }
             else
             {
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 }
                 else
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.TestAbort, "TPR did not received 10 cloak pings");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.Aborted, "TPR did not received 10 cloak pings");
                 }
             }
             catch (Exception ex)
@@ -204,17 +204,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                     string vrectMinDesc = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(vrectRowMin.startTime, vrectRowMin.stopTime);
                     string vrectMaxDesc = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(vrectRowMax.startTime, vrectRowMax.stopTime);
                     desc = $"Vrect_ping360 value for 10 cloak pings followed 4V < Vrect_ping360 < 19V limits. Vrect_ping360 min value: {VrectMinInString}{vrectMinDesc}, Vrect_ping360 max value: {VrectMaxInString}{vrectMaxDesc}";
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Pass, desc, SequenceMsgs.First().First(), SequenceMsgs.First().First().dStartTime, SequenceMsgs.Last().Last().dStopTime);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.PASS, desc, SequenceMsgs.First().First(), SequenceMsgs.First().First().dStartTime, SequenceMsgs.Last().Last().dStopTime);
                 }
                 else
                 {
                     desc = $"Vrect_ping360 value for 10 cloak pings does not follow 4V < Vrect_ping360 < 19V limits. Received {vrectString} is {voltageMeasurementFailList.FirstOrDefault().Vrectpeak.ToString("###.##")}V";
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Fail, desc, voltageMeasurementFailList.FirstOrDefault().mssgForMapping, voltageMeasurementFailList.FirstOrDefault().startTime, voltageMeasurementFailList.FirstOrDefault().stopTime);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.FAIL, desc, voltageMeasurementFailList.FirstOrDefault().mssgForMapping, voltageMeasurementFailList.FirstOrDefault().startTime, voltageMeasurementFailList.FirstOrDefault().stopTime);
                 }
             }
             else
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.TestAbort, "TPR did not received 10 cloak pings");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.Aborted, "TPR did not received 10 cloak pings");
             }
         }
 
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             // When fewer than ten sequences exist, t_ramp is not computed for any ping at all.
             if (SequenceMsgs.Count < 10)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.TestAbort, "TPR did not received 10 cloak pings", null,-1,-1);
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.Aborted, "TPR did not received 10 cloak pings", null,-1,-1);
                 return;
             }
             calculateTRampAndVrectPeak(itestA, SequenceMsgs);
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 if (voltageMeasureMentRow.getTramp() > 12)
                 {
                     errorDesc = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(voltageMeasureMentRow.startTime, voltageMeasureMentRow.stopTime);
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.Fail, $"t_ramp: {voltageMeasureMentRow.getTramp()}ms{desc1}{errorDesc}", packetInMessage, voltageMeasureMentRow.startTime, voltageMeasureMentRow.stopTime);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.FAIL, $"t_ramp: {voltageMeasureMentRow.getTramp()}ms{desc1}{errorDesc}", packetInMessage, voltageMeasureMentRow.startTime, voltageMeasureMentRow.stopTime);
                     isTrampFail = true;
                     break;
                 }
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 voltageMeasurmentInVrectPeak voltageMeasureMentRow0, voltageMeasureMentRow1;
                 string desc0, desc2;
                 updateTrampFailCriteria(t_ramp, out voltageMeasureMentRow0, out desc0, out voltageMeasureMentRow1, out desc2);
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.Pass, $"t_ramp value for 10 cloak pings followed t_ramp ≤ 12ms limits, t_ramp min value: {voltageMeasureMentRow0.getTramp()}ms{desc0}, t_ramp max value: {voltageMeasureMentRow1.getTramp()}ms{desc2}", SequenceMsgs.FirstOrDefault()?.FirstOrDefault(), SequenceMsgs.FirstOrDefault().FirstOrDefault().dStartTime, SequenceMsgs.LastOrDefault().LastOrDefault().dStopTime);
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.PASS, $"t_ramp value for 10 cloak pings followed t_ramp ≤ 12ms limits, t_ramp min value: {voltageMeasureMentRow0.getTramp()}ms{desc0}, t_ramp max value: {voltageMeasureMentRow1.getTramp()}ms{desc2}", SequenceMsgs.FirstOrDefault()?.FirstOrDefault(), SequenceMsgs.FirstOrDefault().FirstOrDefault().dStartTime, SequenceMsgs.LastOrDefault().LastOrDefault().dStopTime);
             }
         }
 

@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
             else
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(testCase.TestResultObject, TestResult.NOT_APPLICABLE,
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(testCase.TestResultObject, TestResult.NA,
                        "Could not capture complete messages. Verify setup and rerun");
 
 
@@ -134,9 +134,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 }
                 else
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(tr_1, TestResult.NOT_APPLICABLE, "No Ping_Phase observed after the HPM request sequence.");
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(vrectTestResult, TestResult.NOT_APPLICABLE, "No Ping_Phase observed after the HPM request sequence.");
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(fopTestResult, TestResult.NOT_APPLICABLE, "No Ping_Phase observed after the HPM request sequence.");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(tr_1, TestResult.NA, "No Ping_Phase observed after the HPM request sequence.");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(vrectTestResult, TestResult.NA, "No Ping_Phase observed after the HPM request sequence.");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(fopTestResult, TestResult.NA, "No Ping_Phase observed after the HPM request sequence.");
 
                 }
                
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             var PtPhase = phases.Find(x => x.PhaseType == Phase_Type.POWER_TRANSFER_PHASE && x.qIMsgs.Find(y => y.msgType == MsgType.Get_PtxMaxPwrDissipationThreshold) != null);
             if(PtPhase==null)
             {
-                itest.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                itest.UpdateTestResult(TestResult.NA);
                 itest.UpdateTestDesc("Power transfer phase not found.");
             }
             else
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 var phasesafterpt = phases.Where(x => x.index > PtPhase.index && x.PhaseType == Phase_Type.PING_PHASE).ToList();
                 if (phasesafterpt?.Count == 0)
                 {
-                    itest.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                    itest.UpdateTestResult(TestResult.NA);
                     itest.UpdateTestDesc("128kHz Ping phase sequence was not found");
                     return lsttr;
                 }
@@ -208,14 +208,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
 
             if (assersion.Count == 0)
             {
-                tr_1.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                tr_1.UpdateTestResult(TestResult.NA);
                 tr_1.UpdateTestDesc("Coil not placed on PTx surface. Verify setup and rerun.");
                 return tr_1;
             }
 
             if(ping_detected.Count == 0)
             {
-                tr_1.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                tr_1.UpdateTestResult(TestResult.NA);
                 tr_1.UpdateTestDesc("128kHz ping not found");
                 return tr_1;
             }
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             // result with a check of how the transmitter responded to the CFG packet.
             if (ping_detected.Count <= 2)
             {
-                tr_1.UpdateTestResult(TestResult.PASSED);
+                tr_1.UpdateTestResult(TestResult.PASS);
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tr_1, ping_detected.LastOrDefault().GlobalPktIndex,
                    ping_detected.FirstOrDefault().dStartTime, ping_detected.LastOrDefault().dStopTime, string.Format("Observed digital ping count was {0}", ping_detected.Count));
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                     x.msgType == (MsgType)CfgPacketMsgType);
                 if (firstchksum == null)
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(tr_1, TestResult.NOT_APPLICABLE, "CFG packet not found");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(tr_1, TestResult.NA, "CFG packet not found");
                     return tr_1;
                 }
                   
@@ -252,26 +252,26 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 {
                     if(cfgResponse.msgType == MsgType.MPP_ACK)
                     {
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(tr_1, TestResult.PASSED,
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(tr_1, TestResult.PASS,
                             "MPP response pattern found for CFG packet", cfgResponse);
                     }
                     else if (cfgResponse.msgType == MsgType.MPP_NAK)
                     {
                         // A NAK to CFG still counts as a pass here. It is handed back through
                         // NakForConfig so the GET[ERR] follow-up can be run.
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(tr_1, TestResult.PASSED,
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(tr_1, TestResult.PASS,
                             "NAK response was observed for CFG", cfgResponse);
                         NakForConfig = cfgResponse;
                     }
                     else
                     {
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(tr_1, TestResult.FAILED,
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(tr_1, TestResult.FAIL,
                             "MPP response pattern of the PTx-DUT not found", cfgResponse);
                     }
                 }
                 else
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(tr_1, TestResult.FAILED,
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(tr_1, TestResult.FAIL,
                         "CFG response pattern of the PTxDUT not found", firstchksum, -1, -1);
                 }
                 
@@ -301,19 +301,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                     // truncated to a byte before the comparison.
                     var res = Error == 0 && info == 1;
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(tr_1,
-                        res ?  TestResult.PASSED : TestResult.FAILED,
+                        res ?  TestResult.PASS : TestResult.FAIL,
                         string.Format("[Error={0}, Info={1}] response was observed for the GET[ERR] packet", Error, info),
                         errrespFromPTX, -1, -1);
                 }
                 else
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(tr_1, TestResult.FAILED,
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(tr_1, TestResult.FAIL,
                         "PTx Error Status Packet not found", errReq, -1, -1);
                 }
             }
             else
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(tr_1, TestResult.NOT_APPLICABLE,
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(tr_1, TestResult.NA,
                     "GET[ERR] packet was not observed");
             }
             return tr_1;
@@ -328,7 +328,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             if (lstdatapkts.Count == 0)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest,
-                    TestResult.NOT_APPLICABLE, "Insufficient data packet observed to measure Vrect_128_HPM_n pings");
+                    TestResult.NA, "Insufficient data packet observed to measure Vrect_128_HPM_n pings");
             }
             else
             {
@@ -337,7 +337,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 if (ssResponses.Count == 0)
                 {
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest,
-                             TestResult.NOT_APPLICABLE, "Insufficient pings observed to measure Vrect_128_HPM_n");
+                             TestResult.NA, "Insufficient pings observed to measure Vrect_128_HPM_n");
                     return;
                 }
 
@@ -348,7 +348,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 if (!(result==null))
                 {
                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest,
-                        TestResult.FAILED, string.Format("Vrect_128_HPM_n: {0}V is not within the range of ≤ 19 V", result.VRECTValue),
+                        TestResult.FAIL, string.Format("Vrect_128_HPM_n: {0}V is not within the range of ≤ 19 V", result.VRECTValue),
                        result.SSPacket, result.VrectPingStartTime, result.VrectPingStartTime + result.Duration);
                 }
                 else
@@ -367,7 +367,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             {
                 QITestResult testResult = new QITestResult(string.Format("Vrect_128_HPM_{0}", (i + 1)));
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(testResult,
-                        TestResult.PASSED, string.Format("Vrect_128_HPM_{0}: {1} is within the range of ≤ 19 V", (i + 1), VrectInPings[i].VRECTValue),
+                        TestResult.PASS, string.Format("Vrect_128_HPM_{0}: {1} is within the range of ≤ 19 V", (i + 1), VrectInPings[i].VRECTValue),
                        VrectInPings[i].SSPacket, VrectInPings[i].VrectPingStartTime, VrectInPings[i].VrectPingStartTime + VrectInPings[i].Duration);
                 parentItest.AddTest(testResult, true);
 
@@ -385,7 +385,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             }
             // The parent result is marked passed only after every child result has been added.
             ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(parentItest,
-            TestResult.PASSED, "");
+            TestResult.PASS, "");
         }
 
         private void validateTR_3(QITestResult itest, List<AssersionMsg> assersionMsgs, List<QIMsg> mssgs)
@@ -403,7 +403,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             if (fopcycles.Count == 0)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, 
-                    TestResult.NOT_APPLICABLE, "unable to measure fop");
+                    TestResult.NA, "unable to measure fop");
                 return;
             }
 
@@ -430,12 +430,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             if (fopcyclesNotInRange.Count > 0)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest,
-                    TestResult.FAILED, string.Format("fop cycles:[{0}]kHz not in range, {1}", fopcyclesNotInRange.FirstOrDefault().F_operatingFreq_kHz, limit),
+                    TestResult.FAIL, string.Format("fop cycles:[{0}]kHz not in range, {1}", fopcyclesNotInRange.FirstOrDefault().F_operatingFreq_kHz, limit),
                     fopcyclesNotInRange.FirstOrDefault(), -1, -1);
             }
             else
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest,
-                    TestResult.PASSED, "All fop cycles in range, " + limit,
+                    TestResult.PASS, "All fop cycles in range, " + limit,
                     fopcycles.FirstOrDefault(), fopcycles.FirstOrDefault().dStartTime, fopcycles.LastOrDefault().dStopTime);
 
             // Only the first cycle's frequency is recorded as the 128 kHz measurement, whether the

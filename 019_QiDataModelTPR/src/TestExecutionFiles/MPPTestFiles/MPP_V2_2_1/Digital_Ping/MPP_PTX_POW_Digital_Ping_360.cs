@@ -149,9 +149,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
 
                 string reportstoptime = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(pingPacket.dStartTime, TRampEndTime);
                 if (TRampmeasuredVal <= 12)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.Pass, $"t_ramp: {TRampmeasuredVal}ms" + limit + reportstoptime, pingPacket, pingPacket.dStartTime, TRampEndTime);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.PASS, $"t_ramp: {TRampmeasuredVal}ms" + limit + reportstoptime, pingPacket, pingPacket.dStartTime, TRampEndTime);
                 else
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.Fail, $"t_ramp: {TRampmeasuredVal}ms" + limit + reportstoptime, pingPacket, pingPacket.dStartTime, TRampEndTime);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.FAIL, $"t_ramp: {TRampmeasuredVal}ms" + limit + reportstoptime, pingPacket, pingPacket.dStartTime, TRampEndTime);
 
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ERROR, $"Vrect_peak:{yValue}, maxTime={maxTime}, 95% of Vrect_peak: {yValue * 0.95}, startTime: {pingPacket.dStartTime}, StopTime: {TRampEndTime}, t_ramp={TRampmeasuredVal}");
                 testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.t_ramp, pingPacket.dStartTime.ToString(), TRampmeasuredVal, Measurement_Unit.TIME, Measurement_Unit_Prefix.milli));
@@ -167,8 +167,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             // reading of 359.46 kHz therefore fails.
             double measuredVal = Math.Round(FOPassersion.F_operatingFreq_kHz, 1);
             if (measuredVal > 359.46 && measuredVal < 360.54)
-                itest.UpdateTestResult(TestResult.Pass);
-            else itest.UpdateTestResult(TestResult.Fail);
+                itest.UpdateTestResult(TestResult.PASS);
+            else itest.UpdateTestResult(TestResult.FAIL);
 
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, FOPassersion, $"Measured fop: {measuredVal}kHz and limit [359.46kHz ~ 360.54kHz].");
             testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.f_op, FOPassersion.dStartTime.ToString(), measuredVal, Measurement_Unit.FREQ, Measurement_Unit_Prefix.kilo));
@@ -186,8 +186,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
 
             // Both bounds are exclusive, so exactly 4 V or 19 V fails.
             if (measuredVal > 4 && measuredVal < 19)
-                itest.UpdateTestResult(TestResult.Pass);
-            else itest.UpdateTestResult(TestResult.Fail);
+                itest.UpdateTestResult(TestResult.PASS);
+            else itest.UpdateTestResult(TestResult.FAIL);
 
             string reportstoptime = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(startTime, startTime + 0.002);
 

@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc("PTx failed to send ECAP data packet");
                 }
             }

@@ -239,12 +239,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 {
                     // Passes only after stabilization and offset are both confirmed and no FOD
                     // removal phase is found.
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc("PTx does not remove the power signal");
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     this.ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, qIPhase_PT_Fail.qIMsgs.First(), "PTx removed the power signal during the PT phase");
                 }
             }
@@ -312,12 +312,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 // ACK fails.
                 if (ackCount > 1 && otherCount == 0)
                 {
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     this.ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, acks.First().GlobalPktIndex, acks.First().dStartTime, acks.Last().dStopTime, string.Format("PTx responded with ACK/ATN for the {0} PLA_2 packets", ackCount));
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     this.ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, PLA2Packets.First(), string.Format("PTx failed to respond with ACK/ATN for one or more PLA_2 packets, Total PLA_2  packets: {0}, ACK/ATN response count: {1}, other response count: {2}", PLA2Packets.Count, ackCount, otherCount));
                 }
             }
@@ -370,9 +370,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             }
 
             if (PLA2Packetacks.Count == 0)
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest3, TestResult.Pass, "PTx does not Throttle for any PLA_2 packet");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest3, TestResult.PASS, "PTx does not Throttle for any PLA_2 packet");
             else
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest3, TestResult.Fail, "PTx does Throttle for one or more PLA_2 packet", PLA2Packetacks.First(), PLA2Packetacks.FirstOrDefault().dStartTime, PLA2Packetacks.LastOrDefault().dStopTime);
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest3, TestResult.FAIL, "PTx does Throttle for one or more PLA_2 packet", PLA2Packetacks.First(), PLA2Packetacks.FirstOrDefault().dStartTime, PLA2Packetacks.LastOrDefault().dStopTime);
 
             return Result;
         }

@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return blnValResult;
@@ -213,13 +213,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
 
                         }
                         else
-                            ObjComm.obj_MPPhelper.UpdateSameTestResultsDescWithOutMapping(new List<QITestResult>() { itestTR2,itestTR3 }, TestResult.Fail, "power transfer not stabilized. Verify setup and rerun.");
+                            ObjComm.obj_MPPhelper.UpdateSameTestResultsDescWithOutMapping(new List<QITestResult>() { itestTR2,itestTR3 }, TestResult.FAIL, "power transfer not stabilized. Verify setup and rerun.");
                     }
                     else
-                        ObjComm.obj_MPPhelper.UpdateSameTestResultsDescWithOutMapping(new List<QITestResult>() { itestTR2, itestTR3 }, TestResult.Fail, "DPLOSS Calibration not Completed. Verify setup and rerun.");
+                        ObjComm.obj_MPPhelper.UpdateSameTestResultsDescWithOutMapping(new List<QITestResult>() { itestTR2, itestTR3 }, TestResult.FAIL, "DPLOSS Calibration not Completed. Verify setup and rerun.");
                 }
                 else
-                    ObjComm.obj_MPPhelper.UpdateSameTestResultsDescWithOutMapping(new List<QITestResult>() { itestTR2, itestTR3 }, TestResult.Fail, "Power transfer phase not observed. Verify setup and rerun.");
+                    ObjComm.obj_MPPhelper.UpdateSameTestResultsDescWithOutMapping(new List<QITestResult>() { itestTR2, itestTR3 }, TestResult.FAIL, "Power transfer phase not observed. Verify setup and rerun.");
 
             }
             catch (Exception ex)
@@ -264,7 +264,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                     // and the counts go into the description.
                     if (NumberOfTrottledPLA_2 == 0)
                     {
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
 
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, payloadExpectedMsgs.First().GlobalPktIndex, payloadExpectedMsgs.First().dStartTime, payloadExpectedMsgs.Last().dStopTime, "PTx does not throttle for any PLA_2 packet"); 
                     }
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 {
                     // Having no PLA_2 packet with a NAK response counts as a pass, not a missing
                     // capture.
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                     itest.UpdateTestDesc($"PLA_2 packet not observed with NAK response");
                 }
 
@@ -315,7 +315,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                
                 if (mppfod == null)
                 {
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("Offset configuration was not applied in PLA_2 packet");
                     return;
                 }

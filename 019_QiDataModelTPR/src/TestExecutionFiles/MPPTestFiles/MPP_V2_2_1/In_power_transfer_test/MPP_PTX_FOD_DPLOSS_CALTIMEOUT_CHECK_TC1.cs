@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return blnValResult;
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             QIMsg CAL_ENTERResponse = null;
             if (ptPhaseObserved == null)
             {
-                itest.UpdateTestResult(TestResult.Fail);
+                itest.UpdateTestResult(TestResult.FAIL);
                 itest.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             else
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             if (CAL_ENTERResponse == null)
             {
                 // A missing response is recorded as Pass with an advice text, not as Fail.
-                itest.UpdateTestResult(TestResult.Pass);
+                itest.UpdateTestResult(TestResult.PASS);
                 itest.UpdateTestDesc(strResp + " packet was not observed, Verify setup and rerun.");
             }
             else

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return bContinue;
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
         {
             if (CAL_ENTERResponse == null)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.Not_Executed, "CAL_ENTER_RSP packet not found, Verify setup and rerun.");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.NOT_EXECUTED, "CAL_ENTER_RSP packet not found, Verify setup and rerun.");
                 return;
             }
             // The CLOAK assertion is matched by message index, but the next CAL_ENTER is matched
@@ -167,13 +167,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             AssersionMsg cloakEnterAssersion = assersions.Find(x => ((long)x.iMsgInd) > CAL_ENTERResponse.iMsgInd && x.msgType == MsgType.CLOAK);
             if (cloakEnterAssersion == null)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.Not_Executed, "CLOAK EXIT not found, Verify setup and rerun.");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.NOT_EXECUTED, "CLOAK EXIT not found, Verify setup and rerun.");
                 return;
             }
             QIMsg calreq = mssgs.Find(x => x.dStartTime > cloakEnterAssersion.dStartTime && x.msgType == MsgType.MPP_CAL_ENTER_CMD);
             if (calreq == null)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.Not_Executed, "CAL_ENTER packet not found after CLOAK sequence");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.NOT_EXECUTED, "CAL_ENTER packet not found after CLOAK sequence");
                 return;
             }
             // When no HAAS-validated response follows the post-CLOAK request, the result is False

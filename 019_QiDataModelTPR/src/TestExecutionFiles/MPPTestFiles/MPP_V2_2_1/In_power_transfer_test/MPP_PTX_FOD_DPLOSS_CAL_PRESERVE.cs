@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
 
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             else
             {
                 itest.UpdateTestDesc("Negotiation phase with MODECAP was not found,verify setup and rerun");
-                itest.UpdateTestResult(TestResult.Not_Executed);
+                itest.UpdateTestResult(TestResult.NOT_EXECUTED);
             }
             if (bNoCPMMode)
             {
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             else if (PTPhase == null)
             {
                 itest.UpdateTestDesc("Power transfer phase was not found,verify setup and rerun");
-                itest.UpdateTestResult(TestResult.Not_Executed);
+                itest.UpdateTestResult(TestResult.NOT_EXECUTED);
             }
             else if (itest.TestResult == TestResult.True)
             {

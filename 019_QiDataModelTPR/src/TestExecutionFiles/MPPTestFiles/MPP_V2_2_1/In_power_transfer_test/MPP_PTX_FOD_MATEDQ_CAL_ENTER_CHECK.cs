@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             // instead of "could not capture".
             if (QIHelper.x_FO_max == -1)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.UpdateTestDesc("Please run MPP_PTX_FOD_MATEDQ_PREPOWER_DETECTION before MPP.PTX.FOD.MATEDQ_CAL_ENTER_CHECK test case");
             }            
             else if (qIvalidationhelpers.Count > 0)
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return fResult;
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                         var res = ObjComm.obj_MPPhelper.PowerStabilisesOrNotInPhase(itest2, QiPktData.qIMsgs, QiPktData.FWassersionMsgs, XceIdealOrTimeoutSequence.Ideal,false, ElectricalMetrics.RX_IOUT);
                         // The CAL_ENTER check runs only when the power-stabilisation check neither
                         // skipped nor failed itest2.
-                        if (itest2.TestResult != TestResult.Skip && itest2.TestResult != TestResult.Fail)
+                        if (itest2.TestResult != TestResult.SKIPPED && itest2.TestResult != TestResult.FAIL)
                         {
                             // The CAL_ENTER packet is searched after the stabilisation time when
                             // one was found, otherwise from time 0.
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 var expectedStartTime = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CalibrationPhase_Before, 0, 0, MsgType.PTxInitiatedGetReq, 0);
                 if (expectedStartTime == null)
                 {
-                    itest1.UpdateTestResult(TestResult.Skip);
+                    itest1.UpdateTestResult(TestResult.SKIPPED);
                     itest1.UpdateTestDesc("128kHz Negotiation sequence not found");
                 }
                 else
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                     var getreqmsg = expectedStartTime.qIMsgs.Find(x => x.msgType == MsgType.PTxInitiatedGetReq && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SelectorField).DecodedVal == 0x0C);
                     if (getreqmsg == null)
                     {
-                        itest1.UpdateTestResult(TestResult.Skip);
+                        itest1.UpdateTestResult(TestResult.SKIPPED);
                         itest1.UpdateTestDesc("Get Request[PTx MatedQ Result] packet not found");
                     }
                     else
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                         // missing request only skips.
                         if (mated_qresultrsp == null)
                         {
-                            itest1.UpdateTestResult(TestResult.Fail);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                             itest1.UpdateTestDesc("MatedQ response packet not found");
                         }
                         else
@@ -193,14 +193,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                                 var matedqVal = mated_qresultrsp.iMsgElements.GetMsgElement(MsgDecodedEnum.ForeignObjectField).ParamValue;
                                 // Only a foreign-object field value of 0x02 passes.
                                 if (matedqVal == 0x02)
-                                    itest1.UpdateTestResult(TestResult.Pass);
+                                    itest1.UpdateTestResult(TestResult.PASS);
                                 else
-                                    itest1.UpdateTestResult(TestResult.Fail);
+                                    itest1.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, mated_qresultrsp, $"PTx sends MATEDQ_RES packet Foriegn object field with value {matedqVal}");
                             }
                             else
                             {
-                                itest1.UpdateTestResult(TestResult.Fail);
+                                itest1.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, getreqmsg, $"Unexpected response found for Get Request[PTx MatedQ Result] packet");
                             }
                         }
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 var expectedStartTime = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 0, MsgType.CalibrationControl, 0);
                 if (expectedStartTime == null)
                 {
-                    itest2.UpdateTestResult(TestResult.Skip);
+                    itest2.UpdateTestResult(TestResult.SKIPPED);
                     itest2.UpdateTestDesc("TPR unable to enter power transfer phase, verify setup and retry");
                 }
                 else
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                     var calpktrsp = expectedStartTime.qIMsgs.Find(x => x.dStartTime > StartTime && x.msgType == MsgType.PRxOthers);
                     if (calpktrsp == null)
                     {
-                        itest2.UpdateTestResult(TestResult.Skip);
+                        itest2.UpdateTestResult(TestResult.SKIPPED);
                         itest2.UpdateTestDesc("TPR unable to send CAL_ENTER packet, verify setup and retry");
                     }
                     else
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                         var CalpktRsp = ObjComm.obj_MPPhelper.GetQImessageResponse(expectedStartTime.qIMsgs, calpktrsp, MsgDecodedEnum.DataField);
                         if (CalpktRsp == null)
                         {
-                            itest2.UpdateTestResult(TestResult.Fail);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             itest2.UpdateTestDesc("PTx does not respond to CAL_ENTER with CAL_ENTER_RSP (0x34)");
                         }
                         else
@@ -256,15 +256,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                                 // Passes only when Reason is 0x03 and Response, ParameterA and
                                 // ParameterB are all zero.
                                 if ((ReasonVal == 0x03) && (ResponseVal == 0x00) && (ParameterAVal == 0x00) && (ParameterBVal == 0x00))
-                                    itest2.UpdateTestResult(TestResult.Pass);
+                                    itest2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    itest2.UpdateTestResult(TestResult.Fail);
+                                    itest2.UpdateTestResult(TestResult.FAIL);
                                 var decodedStr = $"PTxDUT responds with CAL_ENTER_RSP[Response={ResponseVal} ({ResponseDesc}) , Reason={ReasonVal} ({ReasonDesc}), ParameterA={ParameterAVal}, ParameterB={ParameterBVal}]";
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, CalpktRsp.GlobalPktIndex, CalpktRsp.dStartTime, CalpktRsp.dStopTime, decodedStr);
                             }
                             else
                             {
-                                itest2.UpdateTestResult(TestResult.Fail);
+                                itest2.UpdateTestResult(TestResult.FAIL);
                                 itest2.UpdateTestDesc("PTx does not respond to CAL_ENTER with CAL_ENTER_RSP (0x34)");
                             }
                         }

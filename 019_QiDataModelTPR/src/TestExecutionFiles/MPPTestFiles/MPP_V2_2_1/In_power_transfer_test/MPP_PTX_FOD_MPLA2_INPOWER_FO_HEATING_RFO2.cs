@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                             }
                             else
                             {
-                                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 testCase.TestResultObject.UpdateTestDesc("Unable to get temperature data, verify setup and re-run again.", -1);
                                 Is_testInconclusive_exec = true;
                             }
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.", -1);
             }
             return retVal;

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return result;
@@ -136,11 +136,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                     // The limit is strict, so a drop of exactly 1 V fails.
                     if (maxThrottle.getVrectDrop() < 1)
                     {
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.Pass, reason, PLA_2_For_Nak.FirstOrDefault(), PLA_2_For_Nak.FirstOrDefault().dStartTime, PLA_2_For_Nak.LastOrDefault().dStopTime);
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.PASS, reason, PLA_2_For_Nak.FirstOrDefault(), PLA_2_For_Nak.FirstOrDefault().dStartTime, PLA_2_For_Nak.LastOrDefault().dStopTime);
                     }
                     else
                     {
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.Fail, reason, PLA_2_For_Nak.FirstOrDefault(), PLA_2_For_Nak.FirstOrDefault().dStartTime, PLA_2_For_Nak.LastOrDefault().dStopTime);
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.FAIL, reason, PLA_2_For_Nak.FirstOrDefault(), PLA_2_For_Nak.FirstOrDefault().dStartTime, PLA_2_For_Nak.LastOrDefault().dStopTime);
                     }
                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.PTx_Throttle_Measurement,
                         PLA_2_For_Nak.FirstOrDefault().ToString(),
@@ -150,13 +150,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 }
                 else
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.Fail,
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.FAIL,
                     string.Format("PTx-DUT failed to throttle the power; PLA_2 packets count where PTx throttled: {0}", intValue), PLA_2_For_Nak.FirstOrDefault(), PLA_2_For_Nak.FirstOrDefault().dStartTime, PLA_2_For_Nak.LastOrDefault().dStopTime);
                 }
             }
             else
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest2, TestResult.Fail, "PTx-DUT failed to throttle the power");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest2, TestResult.FAIL, "PTx-DUT failed to throttle the power");
             }
         }
 
@@ -249,19 +249,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             // regardless of any ACKs.
             if (msg != null && ACkFor_PLA_2.Count > 0)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Pass,
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.PASS,
                 "PTx-DUT sends NAKs to PLA_2 until a new stable power level is reached, then sends an ACK", ACkFor_PLA_2.FirstOrDefault(),
                 PLA_2_With_Nak.FirstOrDefault().dStartTime, ACkFor_PLA_2.FirstOrDefault().dStartTime);
             }
             else if (msg != null && ACkFor_PLA_2.Count == 0)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Fail,
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.FAIL,
                 "PTx-DUT does not send an ACK to PLA_2 after a new stable power level is reached", PLA_2_With_Nak.FirstOrDefault(),
                 PLA_2_With_Nak.FirstOrDefault().dStartTime, msg.dStartTime);
             }
             else
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Fail, "New stable power level is not reached", PLA_2_With_Nak.FirstOrDefault(),
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.FAIL, "New stable power level is not reached", PLA_2_With_Nak.FirstOrDefault(),
                 PLA_2_With_Nak.FirstOrDefault().dStartTime, PLA_2_With_Nak.LastOrDefault().dStartTime);
             }
         }
@@ -295,18 +295,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             // reason, set identically on both subtests.
             if (PowerTransferPhase is null)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.Inconclusive, "Power transfer phase not observed");
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest2, TestResult.Inconclusive, "Power transfer phase not observed");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.INCONCLUSIVE, "Power transfer phase not observed");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest2, TestResult.INCONCLUSIVE, "Power transfer phase not observed");
             }
             else if (TransferPhaseStarted is null)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.Inconclusive, "RFO not moved toward the center of PTx-DUT");
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest2, TestResult.Inconclusive, "RFO not moved toward the center of PTx-DUT");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.INCONCLUSIVE, "RFO not moved toward the center of PTx-DUT");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest2, TestResult.INCONCLUSIVE, "RFO not moved toward the center of PTx-DUT");
             }
             else if (PLA_2_Nak_responses.Count == 0)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.Inconclusive, "NAK response not observed after introducing the RFO");
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest2, TestResult.Inconclusive, "NAK response not observed after introducing the RFO");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.INCONCLUSIVE, "NAK response not observed after introducing the RFO");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest2, TestResult.INCONCLUSIVE, "NAK response not observed after introducing the RFO");
             }
             else
             {

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FailedToRun);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED_TO_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return reTry;
@@ -170,14 +170,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                     // To pass, there must be more than one ACK or more than one ATN, and no NAK.
                     // For example 3 ACK, 0 ATN, 0 NAK passes; 3 ACK, 0 ATN, 1 NAK fails; 1 ACK, 1
                     // ATN, 0 NAK fails.
-                    itest.UpdateTestResult((pLA_2_Packets_Type.ACKs > 1 || pLA_2_Packets_Type.ATNs > 1) && pLA_2_Packets_Type.NAKs == 0 ? TestResult.Passed : TestResult.Failed);
+                    itest.UpdateTestResult((pLA_2_Packets_Type.ACKs > 1 || pLA_2_Packets_Type.ATNs > 1) && pLA_2_Packets_Type.NAKs == 0 ? TestResult.PASS : TestResult.FAIL);
                     // The result is mapped to the first matching packet. The count text lists all
                     // three response types.
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, PLA_2_Packets.FirstOrDefault(), $"PTx responded to PLA_2 packet with {pLA_2_Packets_Type.ACKs} ACK, {pLA_2_Packets_Type.ATNs} ATN and {pLA_2_Packets_Type.NAKs} NAK");
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.FailedToRun);
+                    itest.UpdateTestResult(TestResult.FAILED_TO_RUN);
                     itest.UpdateTestDesc("Response not found for PLA_2");
                 }
             }
@@ -203,8 +203,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 if (isAfterOFFset && assersion?.Count > 0)
                     PrectConfigMsg = assersion.Find(x => x.msgType == MsgType.CONTROL_ERROR_CODE);
                 List<QIMsg> PLA_2_Packets = ObjComm.obj_MPPhelper.TakeAllExpectedPacketsForExpectedResponse(qIMsgs, expectedMssgType, responseMsgType, PrectConfigMsg?.iMsgInd ?? startIndex, endIndex, false);
-                if (PLA_2_Packets.Count == 0)  ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.Passed, "PTx does not Throttle for any PLA_2 packet");
-                else ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Failed, "PTx does Throttle for one or more PLA_2 packet", PLA_2_Packets.First(), PLA_2_Packets.FirstOrDefault().dStartTime, PLA_2_Packets.LastOrDefault().dStopTime);
+                if (PLA_2_Packets.Count == 0)  ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.PASS, "PTx does not Throttle for any PLA_2 packet");
+                else ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "PTx does Throttle for one or more PLA_2 packet", PLA_2_Packets.First(), PLA_2_Packets.FirstOrDefault().dStartTime, PLA_2_Packets.LastOrDefault().dStopTime);
             }
             catch (Exception excp)
             {

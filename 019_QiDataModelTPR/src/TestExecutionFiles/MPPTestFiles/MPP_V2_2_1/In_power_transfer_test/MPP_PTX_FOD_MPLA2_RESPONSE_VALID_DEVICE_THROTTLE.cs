@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FailedToRun);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED_TO_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return reTry;
@@ -131,29 +131,29 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 // Evaluate results based on found messages
                 if (qIPhase_PT_360 == null)
                 {
-                    itest1.UpdateTestResult(TestResult.FailedToRun);
+                    itest1.UpdateTestResult(TestResult.FAILED_TO_RUN);
                     itest1.UpdateTestDesc("PTx Failed to enter power transfer phase");
                 }
                 else if (XCE_Ideal == null)
                 {
-                    itest1.UpdateTestResult(TestResult.FailedToRun);
+                    itest1.UpdateTestResult(TestResult.FAILED_TO_RUN);
                     itest1.UpdateTestDesc("Control Error stabilization did not occured");
                 }
                 else if (PrectConfigMsg == null)
                 {
-                    itest1.UpdateTestResult(TestResult.FailedToRun);
+                    itest1.UpdateTestResult(TestResult.FAILED_TO_RUN);
                     itest1.UpdateTestDesc("PRECT/PPR offset configuration does not happened, Verify setup and rerun");
                 }
                 else if (qiControlLowSignal == null)
                 {
                     // If qiControlLowSignal is not found, it fails the test
-                    itest1.UpdateTestResult(TestResult.Failed);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc("PTx does not remove the power signal");
                 }
                 else
                 {
                     // If qiControlLowSignal is found, it passes the test
-                    itest1.UpdateTestResult(TestResult.Passed);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, qiControlLowSignal, $"PTx removed the power signal during the PT phase");
                 }
             }
@@ -194,23 +194,23 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 // Based on the collected information, we can update the test results accordingly.
                 if (PrectConfigMsg == null) // Evaluate results based on found messages
                 {
-                    itest2.UpdateTestResult(TestResult.FailedToRun);
+                    itest2.UpdateTestResult(TestResult.FAILED_TO_RUN);
                     itest2.UpdateTestDesc("Offset not applied in PLA_2 packets");
                 }
                 else if (PLA_2_Packets?.Count == 0)
                 {
-                    itest2.UpdateTestResult(TestResult.Failed);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     itest2.UpdateTestDesc("PLA_2 did not receive a NAK response after applying the offset.");
                 }
                 else if (PLA_2_Throttling <= 0)
                 {
-                    itest2.UpdateTestResult(TestResult.Failed);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, PLA_2_Packets.FirstOrDefault().iMsgInd, PLA_2_Packets.FirstOrDefault().dStartTime, PLA_2_Packets.LastOrDefault().dStopTime,
                         $"PTx did not throttle while sending NAK to PLA_2 packets");
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Passed);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, PLA_2_Packets.FirstOrDefault().iMsgInd, PLA_2_Packets.FirstOrDefault().dStartTime, PLA_2_Packets.LastOrDefault().dStopTime,
                         $"PTx throttled while sending NAK to PLA_2 packets");
                 }

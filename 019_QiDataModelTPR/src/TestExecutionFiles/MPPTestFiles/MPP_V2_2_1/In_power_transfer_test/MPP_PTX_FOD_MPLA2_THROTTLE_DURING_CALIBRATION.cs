@@ -187,18 +187,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 // and Last calls in the mapping branches would throw on an empty list.
                 if (allMP.Count == 0)
                 {
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("PLA_2 did not receive a NAK response after applying the offset.");
                 }
                 else
                     if (count <= 0)
                 {
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, allMP.FirstOrDefault().iMsgInd, allMP.FirstOrDefault().dStartTime, allMP.LastOrDefault().dStopTime, "PTx did not throttle while sending NAK to PLA_2 packets");
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                     // The pass mapping uses GlobalPktIndex and the fail mapping uses iMsgInd. The
                     // two branches therefore anchor the result to different indexes.
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, allMP.First().GlobalPktIndex, allMP.First().dStartTime, allMP.Last().dStopTime, $"PTx does throttle for one or more PLA_2 packet,PLA_2 packets count where PTx throttled: {count}");
@@ -225,13 +225,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 ePTO_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.ND_State,startindex, 0, MsgType.TPP_x_Sig);
                 if (ePTO_360 == null)
                 {
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc("PTx does not remove the power signal");
                 }
                 else
                 {
 
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, ePTO_360.qIMsgs.FirstOrDefault(), "PTx removed the power signal");
                 }
                 return retvalue;

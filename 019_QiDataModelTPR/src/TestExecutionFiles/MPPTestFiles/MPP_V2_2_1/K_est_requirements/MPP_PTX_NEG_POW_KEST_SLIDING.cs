@@ -79,13 +79,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requir
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
                 }
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("The k value input field received from the TMBX100001/01 - MPP.PTX.LQK_Measurement test case has not been updated");
             }
             return result;
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requir
                     EstimatedK1 = null;
                     if (EstimatedK == null)
                     {
-                        itest1.UpdateTestResult(TestResult.Failed);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, Seq.qIMsgs.FirstOrDefault(), "TPR could not capture GET[ PTx Estimated K ] packet");
                         break;
                     }
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requir
                     EstimatedK1 = verifyGetReqpktResponse(Seq.qIMsgs, EstimatedK);
                     if (EstimatedK1 == null)
                     {
-                        itest1.UpdateTestResult(TestResult.Failed);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, EstimatedK, "PTx could not capture Estimated K packet");
                         break;
                     }
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requir
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Failed);
+                itest1.UpdateTestResult(TestResult.FAIL);
                 itest1.UpdateTestDesc("Unable to capture 10 sequences for validation");
             }
         }
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requir
                 allKestvalues[EstimatedK.dStartTime] = CalculateKerr(KestSliding, KfromtesterConfig, itest1, EstimatedK);
             }
             else {
-                itest1.UpdateTestResult(TestResult.Failed);
+                itest1.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, EstimatedK, $"Captured {EnumHelper.GetEnumDescription(EstimatedK.msgType)} packet, Expected : Estimated K packet");
             }
         }
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requir
         private void VerifyTestresult(int passcount, QITestResult itest1, List<QIvalidationhelper> ConsiderableSeq, QIMsg EstimatedK)
         {
 
-            if (itest1.TestResult != TestResult.Failed)
+            if (itest1.TestResult != TestResult.FAIL)
             {
                 // Reached only when no segment failed on a missing packet; fewer than 7 passes
                 // gives a warning rather than a failure.
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requir
                     double minkey = allKestvalues.FirstOrDefault(kv => kv.Value == allKestvalues.Values.Min()).Key;
                     double maxkey = allKestvalues.FirstOrDefault(kv => kv.Value == allKestvalues.Values.Max()).Key;
 
-                    itest1.UpdateTestResult(TestResult.Passed);
+                    itest1.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, ConsiderableSeq[0].qIMsgs.FirstOrDefault().GlobalPktIndex, ConsiderableSeq.FirstOrDefault().qIMsgs.FirstOrDefault().dStartTime, ConsiderableSeq.LastOrDefault().qIMsgs.LastOrDefault().dStopTime, "Calculated Kest(Err) value is <0.06 for atleast 7 sequences\n"
                         + $"Minimum Kest(Err) value for 10 sequence is {allKestvalues.Values.Min()} at {StaticHelpers.FormatTime(minkey, Units.Time_us)}\n" +
                         $"Maximum Kest(Err) value for 10 sequence is {allKestvalues.Values.Max()} at {StaticHelpers.FormatTime(maxkey, Units.Time_us)}");

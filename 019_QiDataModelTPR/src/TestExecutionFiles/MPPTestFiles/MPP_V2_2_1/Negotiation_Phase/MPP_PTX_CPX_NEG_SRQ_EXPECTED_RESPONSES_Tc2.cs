@@ -149,9 +149,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
             {
                 if (SRQresponse.msgType == ExpectedresponseType)
                 {
-                    itest.UpdateTestResult(TestResult.QiPass);
+                    itest.UpdateTestResult(TestResult.QI_PASS);
                 }
-                else itest.UpdateTestResult(TestResult.Fail);
+                else itest.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, SRQresponse, $"PTxDUT responded with {SRQresponse.msgType.ToString()} to {SrqPacketString} data packet, Expected response : {ExpectedresponseType.ToString()}");
 
             }

@@ -103,12 +103,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Ping_and_Con
 
                 if (((AppController.projectConfiguration.TesterConfigurationModel.valmedex?.TryGetValue(ValmedexNumber.QAL_V2, out notalobj) ?? false) && notalobj.isActive) || (ESDFQiModestatus == QIAppMode.EPP15W_7POINTS || ESDFQiModestatus == QIAppMode.EPP15W_8POINTS))
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete message, verify the setup and rerun.");
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                     testCase.TestResultObject.UpdateTestDesc(EnumHelper.GetEnumDescription(ValmedexNumber.QAL_V2, true) + " configuration is disabled. Enable the checkbox to execute this test case.");
                 }
 
@@ -190,17 +190,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Ping_and_Con
                                 // match has iMsgInd 0.
                                 if (QiResponceP1 == null && !flag)
                                 {
-                                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(testLogStatusPackets, TestResult.Not_Tested, "PLA_2 data packet not received in power transfer phase");
+                                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(testLogStatusPackets, TestResult.NotTested, "PLA_2 data packet not received in power transfer phase");
                                 }
                                 else if (QiResponce == null)
                                 {
-                                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(testLogStatusPackets, TestResult.Not_Tested, "PLA_2 response not received", QiResponceP1);
+                                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(testLogStatusPackets, TestResult.NotTested, "PLA_2 response not received", QiResponceP1);
                                 }
                                 else
                                 {
                                     // The interval is measured in seconds and must be strictly
                                     // less than 5. For example, 2.4 passes and 5.0 fails.
-                                    testLogStatusPackets.UpdateTestResult((QiResponce.dStartTime - FSKMPCPM.dStartTime) < 5 ? TestResult.Pass : TestResult.Fail);
+                                    testLogStatusPackets.UpdateTestResult((QiResponce.dStartTime - FSKMPCPM.dStartTime) < 5 ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testLogStatusPackets, FSKMPCPM.GlobalPktIndex, FSKMPCPM.dStartTime, QiResponce.dStartTime, string.Format("PLA_2 packet response received within {0} seconds of the 360kHz Digital Ping. Limit: [ <5 seconds]", Math.Round(QiResponce.dStartTime - FSKMPCPM.dStartTime, 3)));
                                     // The measurement holds the same difference in seconds, though
                                     // it is tagged with a milli prefix.
@@ -209,14 +209,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Ping_and_Con
                             }
                             else
                             {
-                                testLogStatusPackets.UpdateTestResult(TestResult.Fail);
+                                testLogStatusPackets.UpdateTestResult(TestResult.FAIL);
                                 testLogStatusPackets.UpdateTestDesc("360kHz Ping phase was not found. Verify setup and rerun.");
                             }
                             testobj.AddTest(testLogStatusPackets);
                         }
                         else
                         {
-                            testLogsFSKInPT.UpdateTestResult(TestResult.Fail);
+                            testLogsFSKInPT.UpdateTestResult(TestResult.FAIL);
 
                             testLogsFSKInPT.UpdateTestDesc("PLA_2 data packet not received in power transfer phase");
 
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Ping_and_Con
                     }
                     else
                     {
-                        testLogsFSKInPT.UpdateTestResult(TestResult.Not_Tested);
+                        testLogsFSKInPT.UpdateTestResult(TestResult.NotTested);
 
                         testLogsFSKInPT.UpdateTestDesc("360kHz Power transfer phase was not found. Verify setup and rerun.");
 
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Ping_and_Con
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Not_Tested);
+                    testobj.UpdateTestResult(TestResult.NotTested);
                     testobj.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.");
                 }
                 #endregion

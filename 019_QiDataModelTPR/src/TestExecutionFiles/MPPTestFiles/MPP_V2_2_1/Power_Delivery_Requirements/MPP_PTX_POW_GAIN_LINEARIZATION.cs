@@ -204,9 +204,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                                 "\r\ng_target_" + Seq_str + ": " + g_target_compare
                                 );
                             if (testsignal_value)
-                                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Pass, "|∆Vrect_" + Seq_str + " / " + "(Vrect_target_" + Seq_str + "- Vrect_" + Seq_str + ")- g_target_" + Seq_str + "|: " + actualvalue_to_compare + " <= " + thresholdto_compare, Vreect_Vrectset);
+                                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.PASS, "|∆Vrect_" + Seq_str + " / " + "(Vrect_target_" + Seq_str + "- Vrect_" + Seq_str + ")- g_target_" + Seq_str + "|: " + actualvalue_to_compare + " <= " + thresholdto_compare, Vreect_Vrectset);
                             else
-                                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Fail, "|∆Vrect_" + Seq_str + " / " + "(Vrect_target_" + Seq_str + "- Vrect_" + Seq_str + ")- g_target_" + Seq_str + "|; " + actualvalue_to_compare + " > " + thresholdto_compare, Vreect_Vrectset);
+                                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "|∆Vrect_" + Seq_str + " / " + "(Vrect_target_" + Seq_str + "- Vrect_" + Seq_str + ")- g_target_" + Seq_str + "|; " + actualvalue_to_compare + " > " + thresholdto_compare, Vreect_Vrectset);
 
                             // The deviation, which has no unit, is stored under the VRect
                             // millivolt measurement type. The timestamp comes from the after-step

@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.", -1);
             }
 
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
         private void TR1ValidateActiveAuxAndMainMode(QIvalidationhelper QiPktData, QITestResult itest1, ref double MODEXCAPPotentialPower, ref QIMsg ModeXCAPPacket)
         {
             QIPhaseControl PT360 = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type.NEG_360_KHZ);
-            if (PT360 == null) { itest1.UpdateTestResult(TestResult.Inconclusive); itest1.UpdateTestDesc("TPR unable to find 360kHz negotiation phase sequence", -1); return; }
+            if (PT360 == null) { itest1.UpdateTestResult(TestResult.INCONCLUSIVE); itest1.UpdateTestDesc("TPR unable to find 360kHz negotiation phase sequence", -1); return; }
 
             // VerifyActiveMainMode always returns false, so the potential power is always read
             // afterwards whether the mode matched or not.
@@ -140,16 +140,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
             PT360 = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type.MARG_PT);
 
             string PrectString = prect1String;
-            if (PT360 == null) { itest2.UpdateTestResult(TestResult.Inconclusive); itest2.UpdateTestDesc("TPR unable to find 360kHz Power transfer phase sequence", -1); return; }
+            if (PT360 == null) { itest2.UpdateTestResult(TestResult.INCONCLUSIVE); itest2.UpdateTestDesc("TPR unable to find 360kHz Power transfer phase sequence", -1); return; }
 
             _1stXCEIdeal = VerifyControlStabilization(QiPktData, PT360);
-            if (_1stXCEIdeal == null) { itest2.UpdateTestResult(TestResult.Inconclusive); itest2.UpdateTestDesc("Power control was not stabilized", -1); return; }
+            if (_1stXCEIdeal == null) { itest2.UpdateTestResult(TestResult.INCONCLUSIVE); itest2.UpdateTestDesc("Power control was not stabilized", -1); return; }
 
             // The load power comes from the first PLA2 packet after the first XCE assertion; -1
             // means no such packet was found.
             Prect1 = GetPRectfromPLA2Packet(_1stXCEIdeal, PT360.qIMsgs, ref Plaafr1stXCE);
 
-            if (Prect1 == -1) { itest2.UpdateTestResult(TestResult.Inconclusive); itest2.UpdateTestDesc("unable to Record the TPR Prect1 from PLA_2 data packet", -1); return; }
+            if (Prect1 == -1) { itest2.UpdateTestResult(TestResult.INCONCLUSIVE); itest2.UpdateTestDesc("unable to Record the TPR Prect1 from PLA_2 data packet", -1); return; }
 
             ValidateMeasuredPrect(itest2, Prect1, MODEXCAPPotentialPower, tolerance, Plaafr1stXCE, PrectString);
         }
@@ -159,16 +159,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
             string PrectString = prect2String;
             // PT360 is null here when TR2 could not find the power transfer phase, and TR3 then
             // ends Inconclusive.
-            if (PT360 == null) { itest3.UpdateTestResult(TestResult.Inconclusive); itest3.UpdateTestDesc("TPR unable to find 360kHz Power transfer phase sequence", -1); return; }
+            if (PT360 == null) { itest3.UpdateTestResult(TestResult.INCONCLUSIVE); itest3.UpdateTestDesc("TPR unable to find 360kHz Power transfer phase sequence", -1); return; }
 
             // When TR2 found no first XCE, _1stXCEIdeal is null, the index comparison is never
             // true, and no final XCE is found.
             _2ndXCEIdeal = VerifyFinalControlStabilization(QiPktData, _1stXCEIdeal, PT360);
-            if (_2ndXCEIdeal == null) { itest3.UpdateTestResult(TestResult.Inconclusive); ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, PT360.qIMsgs.FirstOrDefault(), "PTx does not reach stable operating point"); return; }
+            if (_2ndXCEIdeal == null) { itest3.UpdateTestResult(TestResult.INCONCLUSIVE); ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, PT360.qIMsgs.FirstOrDefault(), "PTx does not reach stable operating point"); return; }
 
             Prect2 = GetPRectfromPLA2Packet(_2ndXCEIdeal, PT360.qIMsgs, ref Plaafr2stXCE);
 
-            if (Prect2 == -1) { itest3.UpdateTestResult(TestResult.Inconclusive); itest3.UpdateTestDesc("unable to Record the TPR Prect1 from PLA_2 data packet", -1); return; }
+            if (Prect2 == -1) { itest3.UpdateTestResult(TestResult.INCONCLUSIVE); itest3.UpdateTestDesc("unable to Record the TPR Prect1 from PLA_2 data packet", -1); return; }
 
             ValidateMeasuredPrect(itest3, Prect2, MODEXCAPPotentialPower, tolerance, Plaafr2stXCE, PrectString);
 
@@ -181,11 +181,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 // tolerance, for example 14.95 W against 15 W with 0.1 passes.
                 if (Prect1 >= MODEXCAPPotentialPower - tolerance)
                 {
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
                 }
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, Plaafr1stXCE, $"The measured {PrectString} is {Prect1} W. Limits [ ≥ {MODEXCAPPotentialPower}W - {tolerance}]");
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
             else
             {
                 itest.UpdateTestDesc("TPR unable to record MODEXCAP[Potential Load Power]", -1);
-                itest.UpdateTestResult(TestResult.Inconclusive);
+                itest.UpdateTestResult(TestResult.INCONCLUSIVE);
             }
         }
 
@@ -261,14 +261,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 if (active_main_mode == getActiveMainModedecodedVal(powerMode))
                 {
 
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     message = "matches";
 
                 }
                 else
                 {
 
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
 
                     message = "does not match";
                 }
@@ -277,7 +277,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Inconclusive);
+                itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest1.UpdateTestDesc("TPR unable to receive power mode capabilities packet in 360 kHz negotiation phase", -1);
             }
 

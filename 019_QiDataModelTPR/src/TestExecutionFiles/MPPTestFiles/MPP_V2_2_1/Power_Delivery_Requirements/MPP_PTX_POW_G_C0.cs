@@ -316,7 +316,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.ManuallyVerify, "TPR unable to find Gain Measurement data");
             else
             {
-                itest.UpdateTestResult(TestResult.Pass);
+                itest.UpdateTestResult(TestResult.PASS);
                 itest.UpdateTestDescWithoutDecimalRounding(string.Format("Measured Gain {0} is {1}", GainString, G));
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, GAssersionMsg);
                 G_avergeValid = true;
@@ -328,7 +328,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestB, TestResult.ManuallyVerify, "Unable to Record the TPR Prect from PLA_2 data packet");
             else
             {
-                itestB.UpdateTestResult(TestResult.Pass);
+                itestB.UpdateTestResult(TestResult.PASS);
                 itestB.UpdateTestDescWithoutDecimalRounding(string.Format("Measured {0} is {1}W", PrectString, Prect));
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itestB, PLA2AfterXCEIdeal);
                 PrectValid = true;
@@ -460,11 +460,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 double EstimatedErrorRounded = Math.Round(EstimatedError, 3);
                 if (EstimatedErrorRounded < tolerance)
                 {
-                    itest3.UpdateTestResult(TestResult.Pass);
+                    itest3.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.Fail);
+                    itest3.UpdateTestResult(TestResult.FAIL);
                 }
                 itest3.UpdateTestDescWithoutDecimalRounding(("G4_C0 = " + string.Format("{0} \n ", GC0_test) +
                                                              "Prect1_Cal = " + string.Format("{0} \n", Prect_Cal) +
@@ -494,11 +494,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 double DifPrect = Math.Abs((prect2 - prect1));
                 if ((DifPrect) < 5.0)
                 {
-                    itest4.UpdateTestResult(TestResult.Pass);
+                    itest4.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
-                    itest4.UpdateTestResult(TestResult.Fail);
+                    itest4.UpdateTestResult(TestResult.FAIL);
                 }
                 itest4.UpdateTestDescWithoutDecimalRounding(string.Format("|Prect_2 - Prect_1| is {0}W, Limit[<5 W]", DifPrect));
             }
@@ -529,12 +529,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                         {
                             if (PCH_ResponseMsg.msgType == MsgType.ACK_495B || PCH_ResponseMsg.msgType == MsgType.ACK_497)
                             {
-                                itest5.UpdateTestResult(TestResult.Pass);
+                                itest5.UpdateTestResult(TestResult.PASS);
                                 IsPass = true;
                             }
                             else
                             {
-                                itest5.UpdateTestResult(TestResult.Fail);
+                                itest5.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, PCH_ResponseMsg, string.Format("Captured response for PLA_2 message is {0}, Expected response is ACK", PCH_ResponseMsg.msgType));
                                 IsPass = false;
                                 break;

@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 // reported once the new session is negotiated.
                 QIMsg sid9 = QiPktData.qIMsgs.FindLast(x => x.iMsgInd > reping.iMsgInd && x.msgType == MsgType.IDENTIFICATION);
                 if (sid9 == null || sid9.iMsgElements.GetMsgElement(MsgDecodedEnum.MODECAP_Active_Main_Mode_qi_v2_2_1) == null)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Failed, "MODECAP packet not found. Verify setup and rerun", reping);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.FAIL, "MODECAP packet not found. Verify setup and rerun", reping);
                 else
                 {
                     var element = sid9.iMsgElements.GetMsgElement(MsgDecodedEnum.MODECAP_Active_Main_Mode_qi_v2_2_1);
@@ -152,9 +152,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                     // The expected value comes from getModeExpectedValue; for an unknown test enum
                     // it is 0.
                     if (value == ExpectedModeValue)
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Passed, "PowerMode_1: MODECAP[Active Main Mode] == " + getPowerModeAsString(testCase.TestCaseEnum), sid9);
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.PASS, "PowerMode_1: MODECAP[Active Main Mode] == " + getPowerModeAsString(testCase.TestCaseEnum), sid9);
                     else
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Failed, "PowerMode_1: MODECAP[Active Main Mode] != " + getPowerModeAsString(testCase.TestCaseEnum), sid9);
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.FAIL, "PowerMode_1: MODECAP[Active Main Mode] != " + getPowerModeAsString(testCase.TestCaseEnum), sid9);
 
                 }
             }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
         {
             QIMsg rePing = null;
             if (EPTR == null)
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.Failed, "EPTR packet not found. Verify setup and rerun");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.FAIL, "EPTR packet not found. Verify setup and rerun");
 
             else
             {
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 // so the sub-test passes and no re-ping is returned.
                 if (EPTR.msgType == MsgType.PPPCM_CONFIRMED)
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.Passed, "PTx DUT sent MSS packet after t_modecomplete");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.PASS, "PTx DUT sent MSS packet after t_modecomplete");
                 }
                 else
                 {
@@ -216,9 +216,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                             //Limits check
                             TestResult result;
                             if (PDR10Time <= 1200)
-                                result = TestResult.Passed;
+                                result = TestResult.PASS;
                             else
-                                result = TestResult.Failed;
+                                result = TestResult.FAIL;
                             ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, result, " t_ept_modechange : " + AppFrameWork.StaticHelpers.FormatTime(PDR10Time) + ",Limit[ t_ept_modechange ≤ 1200ms]", firsteptpmc, firsteptpmc.dStopTime, rePing.dStopTime);
 
                             this.testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.T_EPT_MODECHANGE_MS_PDR_10_4_214, firsteptpmc.dStartTime.ToString(), PDR10Time, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
             {
                 QIMsg response = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, lastMSR, MsgDecodedEnum.Requested_Message_Hdr_v1_3);
                 if (response == null || response.msgType != MsgType.PPPCM_CONFIRMED || response.iMsgElements.GetMsgElement(MsgDecodedEnum.GM_Status_v2) == null)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.Failed, "MSS packet not found. Verify setup and rerun");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.FAIL, "MSS packet not found. Verify setup and rerun");
                 else
                 {
                     var element = response.iMsgElements.GetMsgElement(MsgDecodedEnum.GM_Status_v2);
@@ -276,9 +276,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                         // give 5500 ms, which passes.
                         double GMStatustime = (EPTR.dStartTime - response.dStopTime) * 1000;
                         if ((GMStatustime) <= 7000)
-                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, TestResult.Passed, " t_modecomplete : " + AppFrameWork.StaticHelpers.FormatTime(GMStatustime) + ", Limit[ t_modecomplete ≤ 7000ms] ", response, response.dStopTime, EPTR.dStartTime);
+                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, TestResult.PASS, " t_modecomplete : " + AppFrameWork.StaticHelpers.FormatTime(GMStatustime) + ", Limit[ t_modecomplete ≤ 7000ms] ", response, response.dStopTime, EPTR.dStartTime);
                         else
-                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, TestResult.Failed, " t_modecomplete : " + AppFrameWork.StaticHelpers.FormatTime(GMStatustime) + ", Limit[ t_modecomplete ≤ 7000ms] ", response, response.dStopTime, EPTR.dStartTime);
+                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, TestResult.FAIL, " t_modecomplete : " + AppFrameWork.StaticHelpers.FormatTime(GMStatustime) + ", Limit[ t_modecomplete ≤ 7000ms] ", response, response.dStopTime, EPTR.dStartTime);
 
                         this.testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.T_MODECOMPLETE_MS_PDR_10_2, response.dStartTime.ToString(), GMStatustime, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                     }
@@ -313,7 +313,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                     var element2 = PLA_At_15W.iMsgElements.GetMsgElement(MsgDecodedEnum.Rectified_Power_v1_3);
                     var rectifiedPower = element2.DecodedVal;
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(
-                        itest3, rectifiedPower > 11 ? TestResult.Passed : TestResult.Failed,
+                        itest3, rectifiedPower > 11 ? TestResult.PASS : TestResult.FAIL,
                         $"Prect0 :{rectifiedPower}W, Limit [Prect0 > 11W]",
                         PLA_At_15W);
                 }
@@ -331,15 +331,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
         {
             QIMsg mcap360Kh = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(_360Neg, MsgType.IDENTIFICATION, 1);
             if (mcap360Kh == null || mcap360Kh.iMsgElements.GetMsgElement(MsgDecodedEnum.MODECAP_Active_Main_Mode_qi_v2_2_1) == null)
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.Failed, "MODECAP[Active Main Mode]packet not found in 360kHz negotiation phase. Verify setup and rerun");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.FAIL, "MODECAP[Active Main Mode]packet not found in 360kHz negotiation phase. Verify setup and rerun");
             else
             {
                 var element = mcap360Kh.iMsgElements.GetMsgElement(MsgDecodedEnum.MODECAP_Active_Main_Mode_qi_v2_2_1);
                 var value = element.DecodedVal;
                 if (value != notExpectedModeValue)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Passed, "PowerMode_0: MODECAP[Active Main Mode] != LPM", mcap360Kh);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.PASS, "PowerMode_0: MODECAP[Active Main Mode] != LPM", mcap360Kh);
                 else
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Failed, "PowerMode_0: MODECAP[Active Main Mode] == LPM", mcap360Kh);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.FAIL, "PowerMode_0: MODECAP[Active Main Mode] == LPM", mcap360Kh);
             }
 
             return false;

@@ -272,11 +272,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transf
                 {
                     if (MyQIMsg.iMsgElements.GetMsgElement(MsgDecodedEnum.CPM_Support).DecodedVal == 1)
                     {
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NotApplicable, " PTxDUT MODECAP[CPM support= ONE]");
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NA, " PTxDUT MODECAP[CPM support= ONE]");
                         bRes = true;
                     }
                     else
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NotApplicable, " PTxDUT MODECAP[CPM support= ZERO]");
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NA, " PTxDUT MODECAP[CPM support= ZERO]");
                 }
             }
 

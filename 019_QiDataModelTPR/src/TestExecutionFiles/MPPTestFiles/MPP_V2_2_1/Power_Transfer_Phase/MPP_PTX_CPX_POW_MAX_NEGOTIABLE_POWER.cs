@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transf
                 // No reply to the GET counts as Pass, mapped to the request packet.
                 if (Rsp_PtxExtended_cap == null || Rsp_PtxExtended_cap.msgType != MsgType.MSG_ID_RSP_REQ)
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Pass, "PTx does not respond to Get Request: [PTx Extended Capabilities]", GetPtxExtended_cap);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.PASS, "PTx does not respond to Get Request: [PTx Extended Capabilities]", GetPtxExtended_cap);
                     return;
                 }
                 // ECAP_p0 is reported as P1 and ECAP_p1 as P2. P1 uses a LessThan comparison

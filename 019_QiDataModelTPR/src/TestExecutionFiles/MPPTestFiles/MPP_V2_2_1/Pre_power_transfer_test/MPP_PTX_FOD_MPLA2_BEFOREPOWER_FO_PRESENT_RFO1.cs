@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                             }
                             else
                             {
-                                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 testCase.TestResultObject.UpdateTestDesc("Unable to get temperature data, verify setup and re-run again.", -1);
                                 Is_testInconclusive_exec = true;
                             }
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
 
                 if (powcharmesgresult.ResponseButton == ResponseButton.Cancel)
                 {
-                    testCase.TestResultObject.TestResult = TestResult.Inconclusive;
+                    testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                     testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/RFO temperatures are not in the limits (20-25°C).", -1);
                     Is_testInconclusive_exec = true; isCancle = true;
                 }
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.", -1);
             }
 
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                 retVal = mppexendsel != null;
             }
 
-            if (!retVal) ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.Inconclusive, "Offset not applied in PLA_2 packets");
+            if (!retVal) ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.INCONCLUSIVE, "Offset not applied in PLA_2 packets");
             return retVal;
         }
 

@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                     counts.naccount = mssgs.Count(x => x.msgType == MsgType.AcknowledgeInvalidChecksum);
                     // For example, 3 ACK, 0 ATN and 1 NAK gives Fail, because any NAK fails the
                     // check whatever the ACK count.
-                    itest.UpdateTestResult((counts.ackcount < 1 && counts.atncount < 1) || counts.naccount != 0 ? TestResult.Fail : TestResult.QiPass);
+                    itest.UpdateTestResult((counts.ackcount < 1 && counts.atncount < 1) || counts.naccount != 0 ? TestResult.FAIL : TestResult.QI_PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                     itest,
                      mssgs.First(),
@@ -257,10 +257,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                 // uses 0.
                 IEnumerable<QIMsg> mssgs = ObjComm.obj_MPPhelper.TakeAllExpectedPacketsForExpectedResponse(qIMsgs, expectedMssgType, responseMsgType, assersionMsg?.iMsgInd ?? startIndex, endIndex,false);
                 if (mssgs.Count() == 0)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.QiPass, $"PTx does not Throttle for any PLA_2 packet");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.QI_PASS, $"PTx does not Throttle for any PLA_2 packet");
 
                 else
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Fail, $"PTx does Throttle for one or more PLA_2 packets", mssgs.First(), mssgs.FirstOrDefault().dStartTime, mssgs.LastOrDefault().dStopTime);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, $"PTx does Throttle for one or more PLA_2 packets", mssgs.First(), mssgs.FirstOrDefault().dStartTime, mssgs.LastOrDefault().dStopTime);
             }
             catch (Exception ex)
             {

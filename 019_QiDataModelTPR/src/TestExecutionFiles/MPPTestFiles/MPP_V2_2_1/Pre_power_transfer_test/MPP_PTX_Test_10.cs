@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOTTESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return bStatus;
@@ -199,17 +199,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                 // capture with all three can PASS or FAIL.
                 if (qIPhase_PT_360 == null)
                 {
-                    itest1.UpdateTestResult(TestResult.NOTTESTED);
+                    itest1.UpdateTestResult(TestResult.NotTested);
                     itest1.UpdateTestDesc("PTx Failed to enter power transfer phase");
                 }
                 else if (XCE_Ideal == null)
                 {
-                    itest1.UpdateTestResult(TestResult.NOTTESTED);
+                    itest1.UpdateTestResult(TestResult.NotTested);
                     itest1.UpdateTestDesc("Control Error stabilization did not occurred");
                 }
                 else if (PrectConfigMsg == null)
                 {
-                    itest1.UpdateTestResult(TestResult.NOTTESTED);
+                    itest1.UpdateTestResult(TestResult.NotTested);
                     itest1.UpdateTestDesc("PRECT/PPR offset configuration does not happened, Verify setup and rerun");
                 }
                 else if (qIMsg_PT_360 == null)
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
 
                 if (XCE_Ideal == null)
                 {
-                    itest2.UpdateTestResult(TestResult.NOTTESTED);
+                    itest2.UpdateTestResult(TestResult.NotTested);
                     itest2.UpdateTestDesc("Offset not applied in PLA_2 packets");
                 }
                 else if (CFG_5_XID_ACKList?.Count == 0)
@@ -411,7 +411,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                             }
                             else
                             {
-                                testCase.TestResultObject.UpdateTestResult(TestResult.NOTTESTED);
+                                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                                 testCase.TestResultObject.UpdateTestDesc("Unable to get temperature data, verify setup and re-run again.");
                                 Is_testInconclusive_exec = true;
                             }
@@ -447,7 +447,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                 {
                     // Sets the result field directly rather than through UpdateTestResult, and
                     // marks the run inconclusive.
-                    testCase.TestResultObject.TestResult = TestResult.NOTTESTED;
+                    testCase.TestResultObject.TestResult = TestResult.NotTested;
                     testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/RFO temperatures are not in the limits (20-25°C).");
                     Is_testInconclusive_exec = true;
                     bAbort = true;
@@ -466,7 +466,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOTTESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return bStatus;
@@ -519,7 +519,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                 bStatus = (xidassertion != null);
             }
             if (!bStatus)
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.NOTTESTED, "Offset not applied in PLA_2 packets");
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.NotTested, "Offset not applied in PLA_2 packets");
             return bStatus;
         }
 
@@ -575,7 +575,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOTTESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return bStatus;

@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Thermal_requ
             {
                 // Reached when the case was unselected or nothing was collected, so the result
                 // reads not done rather than failed.
-                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Not_Done);
+                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.NotDone);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
 

@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                 ObjComm.Pol_UserInteractions(TestAction.Place, iCoilType);
                 // The wait gets 600 here against 5400 in the CPM, HPM and LPM thermal cases,
                 // because these cases run no thermal negotiation.
-                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)TestResult.Not_Tested));
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)TestResult.NotTested));
 
                 // A helper is added only when the case is selected, so an unselected case leaves
                 // the list empty and ValidateTest reports it Aborted.
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                 var test = ObjComm.startTestCase_MPP_25W(12, iCoilType, MPP_TestCase_Phase_25W.None, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Rem, CoilType.eP5035);
                 ObjComm.Pol_UserInteractions(TestAction.Place, iCoilType);
-                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)TestResult.Not_Tested));
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)TestResult.NotTested));
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, iCoilType));
 
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                 var test = ObjComm.startTestCase_MPP_25W(13, iCoilType, MPP_TestCase_Phase_25W.None, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Rem, CoilType.eP5035);
                 ObjComm.Pol_UserInteractions(TestAction.Place, iCoilType);
-                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)TestResult.Not_Tested));
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)TestResult.NotTested));
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, iCoilType));
 
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                 var test = ObjComm.startTestCase_MPP_25W(14, iCoilType, MPP_TestCase_Phase_25W.None, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Rem, CoilType.eP5035);
                 ObjComm.Pol_UserInteractions(TestAction.Place, iCoilType);
-                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)TestResult.Not_Tested));
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)TestResult.NotTested));
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, iCoilType));
 
@@ -317,7 +317,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                 var test = ObjComm.startTestCase_MPP_25W(1, iCoilType, MPP_TestCase_Phase_25W.None, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Rem, CoilType.eP5035);
                 ObjComm.Pol_UserInteractions(TestAction.Place, iCoilType);
-                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)TestResult.Not_Tested));
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)TestResult.NotTested));
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, iCoilType));
 

@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Authenticati
                 else
                 {
                     // An earlier Fail is kept and not replaced by Error when nothing was captured.
-                    if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                    if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);

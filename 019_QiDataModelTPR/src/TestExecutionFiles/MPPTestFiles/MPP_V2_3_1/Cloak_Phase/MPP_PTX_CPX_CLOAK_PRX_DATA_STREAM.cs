@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
                 //---------------Validate CERTIFICATE after Cloak exit ------------------
                 if (LastCertificateResp == null)
                 {
-                    _itest2.UpdateTestResult(TestResult.Fail);
+                    _itest2.UpdateTestResult(TestResult.FAIL);
                     _itest2.UpdateTestDesc("PTx failed to respond with a valid CERTIFICATE.", -1);
                 }
                 else
@@ -242,14 +242,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
             // Type 1 together with Subtype 2 is what the messages here report as header 0x12.
             if (element.ParamValue == 1 && element1.ParamValue == 2)
             {
-                itest2.UpdateTestResult(TestResult.Pass);
+                itest2.UpdateTestResult(TestResult.PASS);
                 // The verdict is mapped to the first packet of the response, or to null when the
                 // response has no packets.
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, certificate_response.QiMsgs.FirstOrDefault(), "Certificate response starts with header 0x12");
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, certificate_response.QiMsgs.FirstOrDefault(), "Certificate response does not starts with header 0x12");
             }
 
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
                 if (qi.msgType != QiMsgEnumID.SDSR || qi.iMsgElements.GetMsgElement(MsgDecodedEnum.Type).DecodedVal != 0)
                 {
                     _sdsrackstatus = false;
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, qi,
                         "PTx DUT does not correctly acknowledge the retransmitted GET_CERTIFICATE request after Cloak exit." +
                         "\nReceived " + EnumHelper.GetEnumDescription(qi.msgType) + "/" + qi.iMsgElements.GetMsgElement(MsgDecodedEnum.Type).ElementDes + " at " + UnitFormatter.FormatValue(qi.dStartTime, Measurement_Unit.MilliSeconds));
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
                 else
                 {
                     _sdsrackstatus = true;
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                 }
             }
 

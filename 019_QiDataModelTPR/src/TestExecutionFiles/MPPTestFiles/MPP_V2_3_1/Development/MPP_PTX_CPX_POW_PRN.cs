@@ -52,7 +52,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Development
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
             }
             return IsTCExecuted;
@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Development
                 var ptPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT, ExpectedmsginPhase: MsgType.msg_type_request);
                 if (ptPhase == null)
                 {
-                    SP0TR1.UpdateTestResult(TestResult.Inconclusive);
+                    SP0TR1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     SP0TR1.UpdateTestDesc("Power Transfer Phase not found. Verify setup and rerun.");
                 }
                 else
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Development
                         if (sp0 != null)
                         {
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SP0TR1, SP0RSP, "SP0 response found");
-                            SP0TR1.UpdateTestResult(TestResult.Pass);
+                            SP0TR1.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(SP0TR1);
                             if (Isholdoff)
                             {
@@ -124,13 +124,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Development
                             // readings fail.
                             if (Urx_avgafsp0 < avgbefsp0)
                             {
-                                SP0TR2.UpdateTestResult(TestResult.Pass);
+                                SP0TR2.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SP0TR2, SP0RSP.GlobalPktIndex, startTime, endtimestamp, $"Measured Uro after SP0 {Urx_avgafsp0}V and before SP0 {avgbefsp0}V");
                                 testobj.AddTest(SP0TR2);
                             }
                             else
                             {
-                                SP0TR2.UpdateTestResult(TestResult.Fail);
+                                SP0TR2.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SP0TR2, SP0RSP.GlobalPktIndex, startTime, endtimestamp, $"Measured Uro after SP0 {Urx_avgafsp0}V and before SP0 {avgbefsp0}V");
                                 testobj.AddTest(SP0TR2);
                             }
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Development
                         }
                         else
                         {
-                            SP0TR1.UpdateTestResult(TestResult.Fail);
+                            SP0TR1.UpdateTestResult(TestResult.FAIL);
                             SP0TR1.UpdateTestDesc("SP0 response not found.");
                             testobj.AddTest(SP0TR1);
                         }

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("This test case required Authentication support.Please update Authentication and rerun", -1);
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return ret;
         }
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
                             var afterCloakAllByte = GetTrimmedSADTBytes(allSADTPacketsAfterCloak);
 
                             #region s1
-                            itest6.UpdateTestResult(TestResult.Informational);
+                            itest6.UpdateTestResult(TestResult.Info);
                             // FirstOrDefault and LastOrDefault are not null here, because the
                             // empty case was handled above.
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest6, allSADTPacketsBeforeCloak.FirstOrDefault().GlobalPktIndex, allSADTPacketsBeforeCloak.FirstOrDefault().dStartTime, allSADTPacketsBeforeCloak.LastOrDefault().dStopTime, "Recorded data from the open data transport stream s1");
@@ -350,12 +350,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
                     // s2 open to the s2 close. It must be exactly 17.
                     if (s2.Count == 17)
                     {
-                        testResult.UpdateTestResult(TestResult.Informational);
+                        testResult.UpdateTestResult(TestResult.Info);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult, SADT2.FirstOrDefault().GlobalPktIndex, SADT2.FirstOrDefault().dStartTime, SADT2.LastOrDefault().dStopTime, "s2 consists of 17 bytes.");
                     }
                     else
                     {
-                        testResult.UpdateTestResult(TestResult.Failed);
+                        testResult.UpdateTestResult(TestResult.FAIL);
                         // Each byte is printed as two uppercase hex digits, for example 10 prints
                         // as 0x0A.
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult, SADT2.FirstOrDefault().GlobalPktIndex, SADT2.FirstOrDefault().dStartTime, SADT2.LastOrDefault().dStopTime, "s2 does not consist of 17 bytes\nRecorded s2 data : " + string.Join(", ", s2?.ConvertAll(x => "0x" + x.ToString("X").PadLeft(2, '0'))));
@@ -387,12 +387,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
                     bool matches = s1.SequenceEqual(s2.Take(s1.Count));
                     if (matches)
                     {
-                        testResult.UpdateTestResult(TestResult.Informational);
+                        testResult.UpdateTestResult(TestResult.Info);
                         testResult.UpdateTestDesc("The bytes in s1 are equal to the corresponding bytes in s2", -1);
                     }
                     else
                     {
-                        testResult.UpdateTestResult(TestResult.Failed);
+                        testResult.UpdateTestResult(TestResult.FAIL);
                         testResult.UpdateTestDesc("The bytes in s1 are not equal to the corresponding bytes in s2", -1);
                     }
                 }

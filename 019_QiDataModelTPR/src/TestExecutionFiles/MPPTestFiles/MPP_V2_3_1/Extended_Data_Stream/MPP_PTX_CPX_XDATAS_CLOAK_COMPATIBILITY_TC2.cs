@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun");
             }
             return IsTCExecuted;
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
         {
             foreach (var test in tests)
             {
-                test.UpdateTestResult(TestResult.Inconclusive);
+                test.UpdateTestResult(TestResult.INCONCLUSIVE);
                 test.UpdateTestDesc(desc);
             }
         }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
         {
             if (stream_response_1 == null)
             {
-                testResult.UpdateTestResult(TestResult.Inconclusive);
+                testResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testResult.UpdateTestDesc("Response for stream_response_1 not found");
                 return;
             }
@@ -183,12 +183,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
                   stream_response_1.iMsgElements.GetMsgElement(MsgDecodedEnum.STREAM_DATA_HANDLE).DecodedVal == 0;
             if (isvalid)
             {
-                testResult.UpdateTestResult(TestResult.Pass);
+                testResult.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult, stream_response_1, "Response for stream_response_1 is SDSR/accepted data packet");
             }
             else
             {
-                testResult.UpdateTestResult(TestResult.Fail);
+                testResult.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult, stream_response_1, "Response for stream_response_1 is not SDSR/accepted data packet");
             }
         }
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
         {
             if (SADTsASK == null)
             {
-                testResult.UpdateTestResult(TestResult.Inconclusive);
+                testResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testResult.UpdateTestDesc("Response for stream_response_2 not found");
                 return;
             }
@@ -205,19 +205,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
             var stream_response_2 = ObjComm.obj_MPPhelper.GetQImessageResponse(allQiMsgs, SADTsASK, MsgDecodedEnum.SDSR_VALUE); // ack packet
             if (stream_response_2 == null)
             {
-                testResult.UpdateTestResult(TestResult.Inconclusive);
+                testResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testResult.UpdateTestDesc("Response for stream_response_2 not found");
                 return;
             }
             bool isValid = stream_response_2.msgType == MsgType.msg_type_ack_response;
             if (isValid)
             {
-                testResult.UpdateTestResult(TestResult.Pass);
+                testResult.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult, stream_response_2, "Response for stream_response_2 is ACK response pattern");
             }
             else
             {
-                testResult.UpdateTestResult(TestResult.Fail);
+                testResult.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult, stream_response_2, "Response for stream_response_2 is not ACK response pattern");
             }
         }
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
         {
             if (stream_response_3 == null)
             {
-                testResult.UpdateTestResult(TestResult.Inconclusive);
+                testResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testResult.UpdateTestDesc("Response for stream_response_3 not found");
                 return;
             }
@@ -233,12 +233,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
                     stream_response_3.iMsgElements.GetMsgElement(MsgDecodedEnum.STREAM_DATA_HANDLE).DecodedVal == 0;
             if (isvalid)
             {
-                testResult.UpdateTestResult(TestResult.Pass);
+                testResult.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult, stream_response_3, $"Response for stream_response_3 is SDSR/accepted data packet");
             }
             else
             {
-                testResult.UpdateTestResult(TestResult.Fail);
+                testResult.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult, stream_response_3, "Response for stream_response_3 is not SDSR/accepted data packet");
             }
         }
@@ -246,13 +246,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
         {
             if (s1 == null || s1.Count == 0)
             {
-                testResult.UpdateTestResult(TestResult.Inconclusive);
+                testResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testResult.UpdateTestDesc("s1 data not recorded");
                 return;
             }
             if (referenceMsg == null || referenceMsg.Count == 0)
             {
-                testResult.UpdateTestResult(TestResult.Inconclusive);
+                testResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testResult.UpdateTestDesc("SADT packet not found in CERTIFICATE sequence");
                 return;
             }
@@ -260,12 +260,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
             // bytes give 8 plus 9, which is 17.
             if (s1.Count == 17)
             {
-                testResult.UpdateTestResult(TestResult.Pass);
+                testResult.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult, referenceMsg.FirstOrDefault().GlobalPktIndex, referenceMsg.FirstOrDefault().dStartTime, referenceMsg.LastOrDefault().dStopTime, "s1 consists of 17 bytes");
             }
             else
             {
-                testResult.UpdateTestResult(TestResult.Fail);
+                testResult.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult, referenceMsg.FirstOrDefault().GlobalPktIndex, referenceMsg.FirstOrDefault().dStartTime, referenceMsg.LastOrDefault().dStopTime, "s1 does not consist of 17 bytes");
             }
         }

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                                 {
                                     // ACK, MPP_TestResponse and RenegotiationResponse all count as
                                     // a pass for the configuration reply.
-                                    _test_CFG_packet.UpdateTestResult((((KoKg_response.msgType == MsgType.ACK || KoKg_response.msgType == MsgType.MPP_TestResponse) || KoKg_response.msgType == MsgType.RenegotiationResponse)) ? TestResult.Passed : TestResult.Failed);
+                                    _test_CFG_packet.UpdateTestResult((((KoKg_response.msgType == MsgType.ACK || KoKg_response.msgType == MsgType.MPP_TestResponse) || KoKg_response.msgType == MsgType.RenegotiationResponse)) ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_test_CFG_packet, KoKg_response,
                                        $"{KoKg_response.msgType} response (R1) for configuration packet at {StaticHelpers.FormatTime(KoKg_response.dStartTime, Units.Millisecond)}, Expected response: {MsgType.ACK} or MPP or ACK.");
                                     testobj.AddTest(_test_CFG_packet, true);
@@ -122,13 +122,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                                                     // passes and 2.0 fails.
                                                     if ((int)packetvalue == 1)
                                                     {
-                                                        _test_GetErrorStatus.UpdateTestResult(TestResult.Passed);
+                                                        _test_GetErrorStatus.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_test_GetErrorStatus, Getpktresponse,
                                                             $"{Getpktresponse.msgType} response (E1) for Get[Error Status] at {StaticHelpers.FormatTime(Getpktresponse.dStartTime, Units.Millisecond)}.");
                                                     }
                                                     else
                                                     {
-                                                        _test_GetErrorStatus.UpdateTestResult(TestResult.Failed);
+                                                        _test_GetErrorStatus.UpdateTestResult(TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_test_GetErrorStatus, Getpktresponse,
                                                                        $"{Getpktresponse.msgType} response (E1) for Get[Error Status] value not set to 1 at {StaticHelpers.FormatTime(Getpktresponse.dStartTime, Units.Millisecond)}.");
                                                     }
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                                                 if (SRQ_en_response != null)
                                                 {
 
-                                                    _test__SRQ_en_Response.UpdateTestResult(SRQ_en_response.msgType == MsgType.ACK ? TestResult.Passed : TestResult.Failed);
+                                                    _test__SRQ_en_Response.UpdateTestResult(SRQ_en_response.msgType == MsgType.ACK ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_test__SRQ_en_Response, SRQ_en_response,
                                                         $"{SRQ_en_response.msgType} response (R2) for SRQ/en packet was found at {StaticHelpers.FormatTime(SRQ_en_response.dStartTime, Units.Millisecond)}, expected response: {MsgType.ACK}.");
 
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                                                         // T_terminate is measured only when the SRQ/en reply
                                                         // was an ACK; otherwise only the SRQ/en result is
                                                         // recorded.
-                                                        if (_test__SRQ_en_Response.TestResult == TestResult.Passed)
+                                                        if (_test__SRQ_en_Response.TestResult == TestResult.PASS)
                                                         {
                                                             // A power removal assertion takes priority over the
                                                             // detach packet as the end point of T_terminate.

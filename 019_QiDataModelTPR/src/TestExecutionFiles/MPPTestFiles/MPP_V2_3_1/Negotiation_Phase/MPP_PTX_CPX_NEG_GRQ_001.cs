@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");// Pre/post validation error
             }
             return isBestSubtestErrorCode;
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 
             if (negPhase == null)
             {
-                itest.UpdateTestResult(TestResult.Failed);
+                itest.UpdateTestResult(TestResult.FAIL);
                 itest.UpdateTestDesc("TPR unable to find " + sequenceString + " Negotiation phase sequence with Power Transmitter ID data packet");
                 return;
             }
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
             // Unknown.
             if (grqID == null)
             {
-                itest.UpdateTestResult(TestResult.Failed);
+                itest.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, negPhase.qIMsgs.FirstOrDefault(), "TPR unable to find General Request PTxID data packet in " + sequenceString + " Negotiation phase");
                 return;
             }
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
             QIMsg ptxIDpkt = ObjComm.obj_MPPhelper.GetQImessageResponse(NegPhase.qIMsgs, GrqID, MsgDecodedEnum.Power_Transmitter_ID_Data_Packet);
             if (ptxIDpkt == null)
             {
-                itest.UpdateTestResult(TestResult.Unknown);
+                itest.UpdateTestResult(TestResult.Undefined);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, GrqID, "TPR unable find Power Transmitter ID data packet in " + seqString + " Negotiation phase");
                 return;
             }
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
             }
             else
             {
-                itest.UpdateTestResult(TestResult.Unknown);
+                itest.UpdateTestResult(TestResult.Undefined);
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, PtxID, "TPR unable find Power Transmitter ID data packet in " + seqString + " Negotiation phase");
             }
@@ -185,11 +185,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
             //Compare with expected Values
             if (logMajorVer == expectedMajorVer && logMinorVer == expectedMinorVer)
             {
-                itest.UpdateTestResult(TestResult.Passed);
+                itest.UpdateTestResult(TestResult.PASS);
             }
             else
             {
-                itest.UpdateTestResult(TestResult.Unknown);
+                itest.UpdateTestResult(TestResult.Undefined);
             }
 
             // The logged and expected versions are recorded on every path, pass or not.

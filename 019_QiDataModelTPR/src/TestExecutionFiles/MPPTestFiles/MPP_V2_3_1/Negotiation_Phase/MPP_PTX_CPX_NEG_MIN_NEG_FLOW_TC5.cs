@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 			{
 				// If nothing was captured, for example because the case was not selected, the case
 				// is marked failed.
-				testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+				testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
 				testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.");// Pre/post validation error
 			}
 			return isBestSubtestErrorCode;
@@ -145,18 +145,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 									// as evidence.
 									if (Selectionphase != null)
 									{
-										itest5.UpdateTestResult(TestResult.Passed);
+										itest5.UpdateTestResult(TestResult.PASS);
 										ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, Selectionphase.qIMsgs.FirstOrDefault(), "Digital ping 360kHz was found");
 									}
 									else
 									{
-										itest5.UpdateTestResult(TestResult.Failed);
+										itest5.UpdateTestResult(TestResult.FAIL);
 										itest5.UpdateTestDesc("Digital ping 360kHz not found, verify setup and rerun");
 									}
 								}
 								else
 								{
-									itest5.UpdateTestResult(TestResult.Failed);
+									itest5.UpdateTestResult(TestResult.FAIL);
 									itest5.UpdateTestDesc("Power signal not removed after EPT/rep");
 								}
 								testobj.AddTest(itest5, true);
@@ -190,21 +190,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 										}
 										else
 										{
-											itest7.UpdateTestResult(TestResult.Failed);
+											itest7.UpdateTestResult(TestResult.FAIL);
 											itest7.UpdateTestDesc("Negotiation phase at 360kHz operating frequency was not found. Verify setup and rerun.");
 										}
 										testobj.AddTest(itest7, true);
 									}
 									else
 									{
-										itest6.UpdateTestResult(TestResult.Failed);
+										itest6.UpdateTestResult(TestResult.FAIL);
 										itest6.UpdateTestDesc("XID packet was not found in negotiation phase at 360kHz operating frequency. Verify setup and rerun.");
 										testobj.AddTest(itest6, true);
 									}
 								}
 								else
 								{
-									itest6.UpdateTestResult(TestResult.Failed);
+									itest6.UpdateTestResult(TestResult.FAIL);
 									itest6.UpdateTestDesc("Identification and configuration phase at 360kHz operating frequency was not found. Verify setup and rerun.");
 									testobj.AddTest(itest6, true);
 								}
@@ -212,28 +212,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 							}
 							else
 							{
-								itest4.UpdateTestResult(TestResult.Failed);
+								itest4.UpdateTestResult(TestResult.FAIL);
 								itest4.UpdateTestDesc("Power transfer phase was not found. Verify setup and rerun.");
 								testobj.AddTest(itest4, true);
 							}
 						}
 						else
 						{
-							itest2.UpdateTestResult(TestResult.Failed);
+							itest2.UpdateTestResult(TestResult.FAIL);
 							itest2.UpdateTestDesc("Negotiation phase was not found. Verify the setup & rerun.");
 							testobj.AddTest(itest2, true);
 						}
 					}
 					else
 					{
-						itest1.UpdateTestResult(TestResult.Failed);
+						itest1.UpdateTestResult(TestResult.FAIL);
 						itest1.UpdateTestDesc("XID packet not found in identification and configuration phase. Verify setup and rerun.");
 						testobj.AddTest(itest1, true);
 					}
 				}
 				else
 				{
-					testobj.UpdateTestResult(TestResult.Failed);
+					testobj.UpdateTestResult(TestResult.FAIL);
 					testobj.UpdateTestDesc("Identification and configuration phase was not found. Verify setup and rerun.");
 				}
 

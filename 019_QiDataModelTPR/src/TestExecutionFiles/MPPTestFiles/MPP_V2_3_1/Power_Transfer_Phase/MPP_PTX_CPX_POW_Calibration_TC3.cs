@@ -63,7 +63,7 @@ ObjComm._25wCTSPlaceCoilPTX_Popup(coilType);
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.WARNING);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.", -1);
             }
             return errorsFound;
@@ -87,10 +87,10 @@ ObjComm._25wCTSPlaceCoilPTX_Popup(coilType);
                 if (phasectrl2 == null)
                 {
                     string errormsg = "Negotiation phase not found, verify setup and rerun";
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest2, TestResult.WARNING, errormsg);
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest3, TestResult.WARNING, errormsg);
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.WARNING, errormsg);
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest5, TestResult.WARNING, errormsg);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest2, TestResult.Warning, errormsg);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest3, TestResult.Warning, errormsg);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.Warning, errormsg);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest5, TestResult.Warning, errormsg);
                     // Returning here still runs the finally block, so the four warnings are
                     // attached to the test.
                     return false;
@@ -102,10 +102,10 @@ ObjComm._25wCTSPlaceCoilPTX_Popup(coilType);
                 if (phasectrl == null)
                 {
                     string errormsg = "Power transfer phase not found, verify setup and rerun";
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest2, TestResult.WARNING, errormsg);
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest3, TestResult.WARNING, errormsg);
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.WARNING, errormsg);
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest5, TestResult.WARNING, errormsg);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest2, TestResult.Warning, errormsg);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest3, TestResult.Warning, errormsg);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.Warning, errormsg);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest5, TestResult.Warning, errormsg);
                     return false;
                 }
                 CalibrationHelper calHelper = new CalibrationHelper();

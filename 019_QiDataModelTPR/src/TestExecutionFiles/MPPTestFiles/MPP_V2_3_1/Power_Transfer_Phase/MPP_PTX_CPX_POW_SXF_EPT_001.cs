@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Transf
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.WARNING);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.", -1);
             }
             return errorsFound;
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Transf
             QIPhaseControl txpowerphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.CAL_ENTER_RSP_V2);
             if (txpowerphase == null)
             {
-                itest1.UpdateTestResult(TestResult.WARNING);
+                itest1.UpdateTestResult(TestResult.Warning);
                 itest1.UpdateTestDesc("PTx unable to enter 360kHz Power transfer phase", -1);
 
                 return;
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Transf
             // random payload is still found.
             if ((ept_pkt = txpowerphase.qIMsgs.Find(x => x.msgType == MsgType.EPT && x.iMsgElements.GetMsgElement(MsgDecodedEnum.EPTReason).DecodedVal == EPTpayload)) == null)
             {
-                itest1.UpdateTestResult(TestResult.WARNING);
+                itest1.UpdateTestResult(TestResult.Warning);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, txpowerphase.qIMsgs.FirstOrDefault(), "Unable to send " + EPTshortname + " data packet");
                 return;
             }
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Transf
             QIMsg nextPingDetected = ObjComm.obj_MPPhelper.GetNextValidPingWithPingIntervalduration(QiPktData.qIMsgs, ept_pkt, 0.019);
             if (nextPingDetected == null)
             {
-                itest1.UpdateTestResult(TestResult.WARNING);
+                itest1.UpdateTestResult(TestResult.Warning);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, ept_pkt, "PTx unable to reping after sending " + EPTshortname + " data packet");
                 return;
             }
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Transf
             if ((asserMsg = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == EnumMsgtype.AssertVoltageReg && x.dStartTime > Ept_Pkt.dStopTime
                 && x.voltRegulationVal_mV >= coilVoltagedrop && x.dStartTime <= nextPingDetected.dStartTime)) == null)
             {
-                itest1.UpdateTestResult(TestResult.WARNING);
+                itest1.UpdateTestResult(TestResult.Warning);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, Ept_Pkt, "Uro didn't increased above 4 V");
                 return;
             }

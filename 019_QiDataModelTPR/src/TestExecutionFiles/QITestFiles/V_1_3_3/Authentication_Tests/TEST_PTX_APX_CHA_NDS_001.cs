@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting Authentication", -1);
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return m_b_test;
         }
@@ -88,13 +88,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                     // A run that was never conducted is reported as Other instead of being
                     // validated against an empty capture.
                     if (temp_testResult.TestResult == TestResult.Not_Conducted)
-                        temp_testResult.TestResult = TestResult.Other;
+                        temp_testResult.TestResult = TestResult.Test_Other;
                     else
                         ValidateSubTest(temp_testResult, qIvalidationhelpers[0]);
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                 }
             }
@@ -139,24 +139,24 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
 
                 if (firstChallengeauth != null)
                 {
-                    ChallAuthResponseSignature.UpdateTestResult(TestResult.Pass);
+                    ChallAuthResponseSignature.UpdateTestResult(TestResult.PASS);
                     ChallAuthResponseSignature.UpdateTestDesc("Challenge Auth response sequence 1 found at " + StaticHelpers.FormatTime(firstChallengeauth.dStartTime), -1);
                 }
                 else
                 {
-                    ChallAuthResponseSignature.UpdateTestResult(TestResult.Inconclusive);
+                    ChallAuthResponseSignature.UpdateTestResult(TestResult.INCONCLUSIVE);
                     ChallAuthResponseSignature.UpdateTestDesc("Challenge Auth response sequence 1 was not found.", -1);
                 }
                 // Both blocks write to the same result, so a missing second response overrides a
                 // Pass from the first.
                 if (secondChallengeauth != null)
                 {
-                    ChallAuthResponseSignature.UpdateTestResult(TestResult.Pass);
+                    ChallAuthResponseSignature.UpdateTestResult(TestResult.PASS);
                     ChallAuthResponseSignature.UpdateTestDesc("Challenge Auth response sequence 2 found at " + StaticHelpers.FormatTime(secondChallengeauth.dStartTime), -1);
                 }
                 else
                 {
-                    ChallAuthResponseSignature.UpdateTestResult(TestResult.Inconclusive);
+                    ChallAuthResponseSignature.UpdateTestResult(TestResult.INCONCLUSIVE);
                     ChallAuthResponseSignature.UpdateTestDesc("Challenge Auth response sequence 2 was not found.", -1);
                 }
                 testobj.AddTest(ChallAuthResponseSignature, true);
@@ -184,21 +184,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                                 // response 2 decides the outcome when both are checked.
                                 if (FWAssersionMsgs[k].AuthStat == Auth_Status.Pass)
                                 {
-                                    ChallAuthResponseDiffsig.UpdateTestResult(TestResult.Pass);
+                                    ChallAuthResponseDiffsig.UpdateTestResult(TestResult.PASS);
                                     ChallAuthResponseDiffsig.UpdateTestDesc($"Observed signature in Challenge Auth response {j} is valid in protocol sequence", -1);
 
                                 }
                                 else
                                 {
                                     ChallAuthResponseDiffsig.UpdateTestDesc($"Observed signature in Challenge Auth response {j} is not valid in protocol sequence", -1);
-                                    ChallAuthResponseDiffsig.UpdateTestResult(TestResult.Fail);
+                                    ChallAuthResponseDiffsig.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                         }
                     }
                     else
                     {
-                        ChallAuthResponseDiffsig.UpdateTestResult(TestResult.Inconclusive);
+                        ChallAuthResponseDiffsig.UpdateTestResult(TestResult.INCONCLUSIVE);
                         ChallAuthResponseDiffsig.UpdateTestDesc("Challenge Auth response was not observed two times, Verify the setup and rerun.", -1);
                     }
 
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                         bool value2 = ObjComm.objhelper.CompareSignatures(authMsg_Generator_Parameter_Challenge_Auth_Response_1.PayloadBytes, authMsg_Generator_Parameter_Challenge_Auth_Response_2.PayloadBytes, "signature 's'", ChallAuthDiffsig);
                         // The summary text is added only after both comparisons have left the
                         // result at Pass.
-                        if (ChallAuthDiffsig.TestResult == TestResult.Pass)
+                        if (ChallAuthDiffsig.TestResult == TestResult.PASS)
                             ChallAuthDiffsig.UpdateTestDesc("Signatures contained in the two Challenge Auth responses are different.", -1);
                         testobj.AddTest(ChallAuthDiffsig, true);
                     }
@@ -227,14 +227,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                 else
                 {
                     SimpleFlowSequence.UpdateTestDesc("Challenge Auth response is not found in the protocol sequence", -1);
-                    SimpleFlowSequence.UpdateTestResult(TestResult.Fail);
+                    SimpleFlowSequence.UpdateTestResult(TestResult.FAIL);
 
                     testobj.AddTest(SimpleFlowSequence, true);
                 }
             }
             else
             {
-                PTxPowerPhasetest.UpdateTestResult(TestResult.Inconclusive);
+                PTxPowerPhasetest.UpdateTestResult(TestResult.INCONCLUSIVE);
                 PTxPowerPhasetest.UpdateTestDesc("BSUT could not enter into Power Trasfer phase, Verify the setup and rerun.", -1);
                 testobj.AddTest(PTxPowerPhasetest, true);
             }

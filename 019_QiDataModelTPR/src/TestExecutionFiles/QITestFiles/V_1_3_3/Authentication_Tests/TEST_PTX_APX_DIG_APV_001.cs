@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                     // becomes Not_Tested.
                     if (testCase.TestResultObject.TestResult != TestResult.Test_BSUT_Does_Not_Meet_Spec_Criteria)
                     {
-                        this.testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                        this.testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                         this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
                 }
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
             {
                 // Failing to reach power transfer is reported as Not_Tested, not as a failure of
                 // the transmitter.
-                SubTestResArray.UpdateTestResult(TestResult.Not_Tested);
+                SubTestResArray.UpdateTestResult(TestResult.NotTested);
                 SubTestResArray.UpdateTestDesc("BSUT could not enter into Power Trasfer phase, Verify the setup and rerun.");
                 testobj.AddTest(SubTestResArray);
             }

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                 if (qIvalidationhelpers.Count > 0)
                 {
                     var testresult = testCase.TestResultObject;
-                    if (testresult.TestResult == TestResult.INFO)
+                    if (testresult.TestResult == TestResult.Info)
                         testresult.TestResult = TestResult.INFO_SKIPPED;
                     else
                         ValidateSubTest(testresult, qIvalidationhelpers[0]);
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                 {
                     if (testCase.TestResultObject.TestResult != TestResult.NOTSELECTED)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
                 }
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                         // A missing slot mask element is treated the same as a wrong value.
                         if (element_Mode != null? element_Mode.ParamValue != 15:true)
                         {
-                            cmdListPT.UpdateTestResult(TestResult.ERROR);
+                            cmdListPT.UpdateTestResult(TestResult.Error);
                             cmdListPT.UpdateTestDesc("Slot Mask in GET_DIEGESTS is not set to 0xF");
                             testobj.AddTest(cmdListPT, true);
                         }
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                             // then skipped, because it requires a mask greater than 0.
                             if (nooofbits == 0)
                             {
-                                SlotMask.UpdateTestResult(TestResult.FAILED);
+                                SlotMask.UpdateTestResult(TestResult.FAIL);
                                 SlotMask.UpdateTestDesc("Slot Returned Mask in DIGESTS is not set to ONE");
                                 testobj.AddTest(SlotMask, true);
                             }
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                         }
                         else
                         {
-                            SlotMask.UpdateTestResult(TestResult.FAILED);
+                            SlotMask.UpdateTestResult(TestResult.FAIL);
                             SlotMask.UpdateTestDesc("Slot Returned Mask is not found in DIGESTS response");
                             testobj.AddTest(SlotMask, true);
                         }                       
@@ -179,13 +179,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                             nooofbits = (nooofbits * 32) + 2;
                             if (nooofbits == iDigestsDataLen)
                             {
-                                SlotMask.UpdateTestResult(TestResult.PASSED);
+                                SlotMask.UpdateTestResult(TestResult.PASS);
                                 SlotMask.UpdateTestDesc(string.Format("Number of bytes in DIGESTS response [{0}] is matching with Slot Returned Mask [{1}]", iDigestsDataLen, nooofbits));
                                 testobj.AddTest(SlotMask, true);
                             }
                             else
                             {
-                                SlotMask.UpdateTestResult(TestResult.FAILED);
+                                SlotMask.UpdateTestResult(TestResult.FAIL);
                                 SlotMask.UpdateTestDesc(string.Format("Number of bytes in DIGESTS response [{0}] is not matching with Slot Returned Mask [{1}]", iDigestsDataLen, nooofbits));
                                 testobj.AddTest(SlotMask, true);
                             }
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
             }
             else
             {
-                cmdPT.UpdateTestResult(TestResult.ERROR);
+                cmdPT.UpdateTestResult(TestResult.Error);
                 cmdPT.UpdateTestDesc("BSUT could not enter into Power Trasfer phase, Verify the setup and rerun.");
                 testobj.AddTest(cmdPT, true);
             };

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                     // applicable.
                     if (testCase.TestResultObject.TestResult != TestResult.Test_BSUT_Does_Not_Meet_Spec_Criteria)
                     {
-                        this.testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                        this.testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                         this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
                 }
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
 						// because the configured precondition is not met.
 						if (slotmask == null || slotmask.ParamValue != 0x0F)
 						{
-							SubTestResArray1.UpdateTestResult(TestResult.Not_Tested);
+							SubTestResArray1.UpdateTestResult(TestResult.NotTested);
 							SubTestResArray1.UpdateTestDesc("Slot Mask in GET_DIEGESTS is not set to 0xF");
 							testobj.AddTest(SubTestResArray1);
 						}
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
 			else
 			{
 				// Not reaching power transfer is reported as Not_Tested.
-				SubTestResArray.UpdateTestResult(TestResult.Not_Tested);
+				SubTestResArray.UpdateTestResult(TestResult.NotTested);
 				SubTestResArray.UpdateTestDesc("BSUT could not enter into Power Trasfer phase, Verify the setup and rerun.");
 				testobj.AddTest(SubTestResArray);
 			}

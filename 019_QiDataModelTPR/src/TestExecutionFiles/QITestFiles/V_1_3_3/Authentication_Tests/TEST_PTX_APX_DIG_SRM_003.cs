@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                 {
                     var testresult = testCase.TestResultObject;
                     // An INFO result is turned into INFO_SKIPPED and no sub-validation is run.
-                    if (testresult.TestResult == TestResult.INFO)
+                    if (testresult.TestResult == TestResult.Info)
                         testresult.TestResult = TestResult.INFO_SKIPPED;
                     else
                         ValidateSubTest(testresult, qIvalidationhelpers[0]);
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                 {
                     if (testCase.TestResultObject.TestResult != TestResult.NOTSELECTED)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
                 }
@@ -151,13 +151,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                         // found, this sub-result is never added at all.
                         if (iDigestsDataLen == 2)
                         {
-                            cmdDigestCount.UpdateTestResult(TestResult.PASSED);
+                            cmdDigestCount.UpdateTestResult(TestResult.PASS);
                             cmdDigestCount.UpdateTestDesc("DIGESTS response is having 2 Bytes");
                             testobj.AddTest(cmdDigestCount, true);
                         }
                         else
                         {
-                            cmdDigestCount.UpdateTestResult(TestResult.FAILED);
+                            cmdDigestCount.UpdateTestResult(TestResult.FAIL);
                             cmdDigestCount.UpdateTestDesc(string.Format("DIGESTS response is having {0} Bytes", iDigestsDataLen));
                             testobj.AddTest(cmdDigestCount, true);
                         }
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
             }
             else
             {
-                cmdPT.UpdateTestResult(TestResult.ERROR);
+                cmdPT.UpdateTestResult(TestResult.Error);
                 cmdPT.UpdateTestDesc("BSUT could not enter into Power Trasfer phase, Verify the setup and rerun.");
                 testobj.AddTest(cmdPT, true);
             };

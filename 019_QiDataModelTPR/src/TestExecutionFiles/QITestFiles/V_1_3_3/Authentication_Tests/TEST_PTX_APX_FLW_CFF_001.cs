@@ -89,7 +89,7 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
             else
             {
                 this.testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.eNA);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             }
 
             // The return value is always false; results are reported through TestResultObject
@@ -112,14 +112,14 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
                     // A failure already recorded during execution is turned into eTCFail and skips
                     // sub-validation.
-                    if (qITestResult.TestResult == TestResult.eFail)
-                        qITestResult.TestResult = TestResult.eTCFail;
+                    if (qITestResult.TestResult == TestResult.FAIL)
+                        qITestResult.TestResult = TestResult.TC_FAIL;
 
                     else
                         ValidateSubTest(testobj: qITestResult, qIvalidationhelpers[0]);
                 }
 
-                else if (testCase.TestResultObject.TestResult != TestResult.eNA)
+                else if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.eTCExecutionError);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -170,7 +170,7 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
                 var authlist = ObjComm.objhelper.ValidateAuthExpectedMsgs(challgTrueResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Certificate);
                 _ = ObjComm.objhelper.ValidateAuthExpectedMsgs(challgTrueResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate, 0, false);
 
-                if (challgTrueResult.TestResult == TestResult.ePass || challgTrueResult.TestResult == TestResult.eTCExecutionError)
+                if (challgTrueResult.TestResult == TestResult.PASS || challgTrueResult.TestResult == TestResult.eTCExecutionError)
                     testobj.AddTest(challgTrueResult);
 
                 // The signature check runs only when Challenge was found; the flow result is added
@@ -186,10 +186,10 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
                         // The last Challenge_Auth assertion decides the signature verdict; a
                         // failed signature gives a warning, not a fail.
                         if (challgAuthList.Last().AuthStat == Auth_Status.Fail)
-                            signatureResult.UpdateTestResult(TestResult.eWarning);
+                            signatureResult.UpdateTestResult(TestResult.Warning);
 
                         else
-                            signatureResult.UpdateTestResult(TestResult.ePass);
+                            signatureResult.UpdateTestResult(TestResult.PASS);
 
                         signatureResult.UpdateTestDesc(string.Format("Signature contained in Challenge_Auth is {0}", challgAuthList.Last().AuthStat));
                         testobj.AddTest(signatureResult);
@@ -197,7 +197,7 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
                     else
                     {
                         // A missing Challenge_Auth signature still counts as a pass.
-                        signatureResult.UpdateTestResult(TestResult.ePass);
+                        signatureResult.UpdateTestResult(TestResult.PASS);
                         signatureResult.UpdateTestDesc("Challenge_Auth signature was not found");
                         testobj.AddTest(signatureResult);
                     }

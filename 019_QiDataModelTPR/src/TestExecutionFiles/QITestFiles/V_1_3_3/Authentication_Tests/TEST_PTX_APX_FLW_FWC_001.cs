@@ -80,7 +80,7 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
             else
             {
                 this.testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.eNA);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             }
 
             // The return value is always false; results go through TestResultObject.
@@ -102,14 +102,14 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
                     // A failure already recorded during execution becomes eTCFail and
                     // sub-validation is skipped.
-                    if (qITestResult.TestResult == TestResult.eFail)
-                        qITestResult.TestResult = TestResult.eTCFail;
+                    if (qITestResult.TestResult == TestResult.FAIL)
+                        qITestResult.TestResult = TestResult.TC_FAIL;
 
                     else
                         ValidateSubTest(testobj: qITestResult, qIvalidationhelpers[0]);
                 }
 
-                else if (testCase.TestResultObject.TestResult != TestResult.eNA)
+                else if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.eTCExecutionError);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -171,17 +171,17 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
                         // A failed signature gives a warning rather than a fail, and a missing
                         // signature counts as a pass.
                         if (challgAuthList.AuthStat == Auth_Status.Fail)
-                            signatureResult.UpdateTestResult(TestResult.eWarning);
+                            signatureResult.UpdateTestResult(TestResult.Warning);
 
                         else
-                            signatureResult.UpdateTestResult(TestResult.ePass);
+                            signatureResult.UpdateTestResult(TestResult.PASS);
 
                         signatureResult.UpdateTestDesc(string.Format("Signature contained in Challenge_Auth is {0}", challgAuthList.AuthStat));
                         testobj.AddTest(signatureResult);
                     }
                     else
                     {
-                        signatureResult.UpdateTestResult(TestResult.ePass);
+                        signatureResult.UpdateTestResult(TestResult.PASS);
                         signatureResult.UpdateTestDesc("Challenge_Auth signature was not found");
                         testobj.AddTest(signatureResult);
                     }

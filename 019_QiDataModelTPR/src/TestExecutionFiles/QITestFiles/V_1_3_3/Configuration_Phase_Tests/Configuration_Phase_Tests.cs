@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return res;
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // When mancode equals one of these listed values, the manufacturer check
                         // is marked INVALID instead of PASS, whatever the tester sent.
                         if ((mancode == 0x0) || (mancode == 0x24) || (mancode == 0xACCA) || (mancode == 0xFFFF))
-                            _verifymancode.UpdateTestResult(TestResult.INVALID);
+                            _verifymancode.UpdateTestResult(TestResult.Invalid);
                         else
                             _verifymancode.UpdateTestResult(TestResult.PASS);
 
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // This node is not added to qITest on this path, so the version and
                         // manufacturer checks are missing from the report.
-                        _verifyidpkt.UpdateTestResult(TestResult.INVALID);
+                        _verifyidpkt.UpdateTestResult(TestResult.Invalid);
                         _verifyidpkt.UpdateTestDesc("Tester failed to send ID packet, Verify the setup and rerun");
                     }
                 }
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return res;
@@ -321,7 +321,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        _censignpktPresenceResult.UpdateTestResult(TestResult.INVALID);
+                        _censignpktPresenceResult.UpdateTestResult(TestResult.Invalid);
                         _censignpktPresenceResult.UpdateTestDesc("Tester unable to send CE packet, Verify the setup and rerun");
                         qITest.AddTest(_censignpktPresenceResult);
                     }
@@ -413,7 +413,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return res;
@@ -511,7 +511,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
                         else
                         {
-                            _censignpktPresenceResult.UpdateTestResult(TestResult.INVALID);
+                            _censignpktPresenceResult.UpdateTestResult(TestResult.Invalid);
                             _censignpktPresenceResult.UpdateTestDesc("Tester unable to send Signal Strength packet, Verify the setup and rerun");
                             qITest.AddTest(_censignpktPresenceResult);
                         }

@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal; ;
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     QIMsg expected = ObjComm.objhelper.GetExpectedPacketfromPhase(qIconfiguration, MsgType.CFG, 1);     //GetExpectedPacketfromPhase
                     if (expected != null)
                     {
-                        QI_TT.UpdateTestResult(TestResult.Passed);
+                        QI_TT.UpdateTestResult(TestResult.PASS);
                         QI_TT.UpdateTestDesc("Tester sent Configuration packet at " + Helpers.StaticHelpers.FormatTime(expected.dStartTime, Units.s), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QI_TT, expected.GlobalPktIndex, expected.dStartTime, expected.dStopTime);
                     }
@@ -83,13 +83,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Here a missing CFG packet fails the case, where the response-timing case
                         // reports not executed.
-                        QI_TT.UpdateTestResult(TestResult.Failed);
+                        QI_TT.UpdateTestResult(TestResult.FAIL);
                         QI_TT.UpdateTestDesc("Tester unable to send Configuration packet.", -1);
                     }
                 }
                 else
                 {
-                    QI_TT.UpdateTestResult(TestResult.Failed);
+                    QI_TT.UpdateTestResult(TestResult.FAIL);
                     QI_TT.UpdateTestDesc("Tester unable to send Configuration packet.", -1);
                 }
                 // QI_TT is added once on every path, so the report always holds exactly one

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal; ;
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIconfiguration, MsgType.CE, 0);     //GetExpectedPacketfromPhase
                     if (Illegal_pkt != null)
                     {
-                        QI_TT.UpdateTestResult(TestResult.Passed);
+                        QI_TT.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QI_TT, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITest.AddTest(QI_TT, true);
                         //Marking the time of Illegal packet and find the time PowerExchange relays start
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 QI_TT_Measure.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
                                 // With neither event after the illegal packet, the case fails as a
                                 // BSUT that never detached.
-                                QI_TT_Measure.UpdateTestResult(TestResult.Failed);
+                                QI_TT_Measure.UpdateTestResult(TestResult.FAIL);
 
                             }
 
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        QI_TT.UpdateTestResult(TestResult.NotExecuted);
+                        QI_TT.UpdateTestResult(TestResult.NOT_EXECUTED);
                         QI_TT.UpdateTestDesc("Tester unable to send CE packet ,Verify the setup and rerun", -1);
                         qITest.AddTest(QI_TT, true);
                     }

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal; ;
@@ -90,13 +90,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // rather than failed.
                         if (ss_IdenMsg.DecodedVal == 226)     //0x'E2'
                         {
-                            qISubResult1.UpdateTestResult(TestResult.Passed);
+                            qISubResult1.UpdateTestResult(TestResult.PASS);
                             qISubResult1.UpdateTestDesc("Tester sent Signal Strength data packet is 0x" + ss_IdenMsg.ParamValue.ToString("X"), -1);
                             qITest.AddTest(qISubResult1, true);
                         }
                         else
                         {
-                            qISubResult1.UpdateTestResult(TestResult.NotExecuted);
+                            qISubResult1.UpdateTestResult(TestResult.NOT_EXECUTED);
                             qISubResult1.UpdateTestDesc("Tester sent Signal Strength data packet is 0x" + ss_IdenMsg.ParamValue.ToString("X") + ", expected is 0xE2", -1);
                             qITest.AddTest(qISubResult1, true);
                         }
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 //test case failed because exceed 28ms and power exchange is not withdrawn
                                 QI_TT_Measure.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                QI_TT_Measure.UpdateTestResult(TestResult.Failed);
+                                QI_TT_Measure.UpdateTestResult(TestResult.FAIL);
 
                             }
 
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        qISubResult1.UpdateTestResult(TestResult.NotExecuted);
+                        qISubResult1.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qISubResult1.UpdateTestDesc("Tester unable to send SS packet in place of ID packet,Verify the setup and rerun ", -1);
                         qITest.AddTest(qISubResult1, true);
                     }

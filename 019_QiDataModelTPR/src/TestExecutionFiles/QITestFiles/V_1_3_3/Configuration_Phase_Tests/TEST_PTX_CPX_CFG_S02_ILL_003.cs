@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TimeOut);
+                testCase.TestResultObject.UpdateTestResult(TestResult.TIME_OUT);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bRes;
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // goes on to the T_terminate measurement.
                         if (qIPacketfield.ParamValue == 0)//EPT/Null 
                         {
-                            qITestResult_Header.UpdateTestResult(TestResult.Passed);
+                            qITestResult_Header.UpdateTestResult(TestResult.PASS);
                             qITestResult_Header.UpdateTestDesc("Tester sent EPT/null data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Secs_milliSecs_microSec));
                             qITest.AddTest(qITestResult_Header);
                         }
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // transmitter is taken never to have stopped power, and the test
                                 // fails.
                                 qITestResult_TerminateTime.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestResult_TerminateTime.UpdateTestResult(TestResult.Failed);
+                                qITestResult_TerminateTime.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 

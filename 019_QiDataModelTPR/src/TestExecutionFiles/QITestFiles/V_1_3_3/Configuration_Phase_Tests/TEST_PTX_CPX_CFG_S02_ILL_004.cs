@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TimeOut);
+                testCase.TestResultObject.UpdateTestResult(TestResult.TIME_OUT);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bRes;
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // flagged for a manual check, and T_terminate is still measured.
                         if (qIPacketfield.ParamValue == 99) // 0x63
                         {
-                            qITestResult_Header.UpdateTestResult(TestResult.Passed);
+                            qITestResult_Header.UpdateTestResult(TestResult.PASS);
                             qITestResult_Header.UpdateTestDesc("Tester sent RP8 data packet with payload as 0x63 at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Secs_milliSecs_microSec));
                             qITest.AddTest(qITestResult_Header);
                         }
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With no end marker after RP8, the transmitter is taken to have
                                 // kept power on past 28 ms.
                                 qITestResult_TerminateTime.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestResult_TerminateTime.UpdateTestResult(TestResult.Failed);
+                                qITestResult_TerminateTime.UpdateTestResult(TestResult.FAIL);
 
                             }
                         }

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TimeOut);
+                testCase.TestResultObject.UpdateTestResult(TestResult.TIME_OUT);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bRes;
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // is flagged for a manual check, and T_terminate is still measured.
                         if (qIPacketfield.ParamValue == 82)//Charging Status = 0x52
                         {
-                            qITestResult_Header.UpdateTestResult(TestResult.Passed);
+                            qITestResult_Header.UpdateTestResult(TestResult.PASS);
                             qITestResult_Header.UpdateTestDesc("Tester sent CHS data packet with charge status value as 0x52 at" + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Secs_milliSecs_microSec));
                             qITest.AddTest(qITestResult_Header);
                         }
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // No end marker after the CHS packet is counted as a failure to
                                 // stop power within 28 ms.
                                 qITestResult_TerminateTime.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestResult_TerminateTime.UpdateTestResult(TestResult.Failed);
+                                qITestResult_TerminateTime.UpdateTestResult(TestResult.FAIL);
 
                             }
                         }

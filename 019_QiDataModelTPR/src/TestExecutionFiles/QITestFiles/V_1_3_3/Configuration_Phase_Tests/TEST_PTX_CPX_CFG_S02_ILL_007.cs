@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult._Fail);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal;
@@ -116,13 +116,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // value still leads on to the T_terminate measurement below.
                         if (qimsgelement.DecodedVal == 0x31)
                         {
-                            qIsubTest1.UpdateTestResult(TestResult._Pass);
+                            qIsubTest1.UpdateTestResult(TestResult.PASS);
                             qIsubTest1.UpdateTestDesc("Tester sent GRQ/cap data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units._us), -1);
                             qITest.AddTest(qIsubTest1, true);
                         }
                         else
                         {
-                            qIsubTest1.UpdateTestResult(TestResult._Fail);
+                            qIsubTest1.UpdateTestResult(TestResult.FAIL);
                             qIsubTest1.UpdateTestDesc("Tester unable to send GRQ/cap data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units._us), -1);
                             qITest.AddTest(qIsubTest1, true);
                         }
@@ -149,14 +149,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 qIsubTest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
                                 // When no power removal follows the packet, the result is set to
                                 // _None and not to _Fail.
-                                qIsubTest2.UpdateTestResult(TestResult._None);
+                                qIsubTest2.UpdateTestResult(TestResult.NONE);
                             }
                         }
                         qITest.AddTest(qIsubTest2, true);
                     }
                     else
                     {
-                        qIsubTest1.UpdateTestResult(TestResult._Fail);
+                        qIsubTest1.UpdateTestResult(TestResult.FAIL);
                         qIsubTest1.UpdateTestDesc("Tester unable to send General request packet,Verify the setup and rerun", -1);
                         qITest.AddTest(qIsubTest1, true);
                     }

@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult._Fail);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal;
@@ -112,13 +112,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // time is still measured when it fails.
                         if (qimsgelement.DecodedVal == 0x00)
                         {
-                            qIsubTest1.UpdateTestResult(TestResult._Pass);
+                            qIsubTest1.UpdateTestResult(TestResult.PASS);
                             qIsubTest1.UpdateTestDesc("Tester sent NEGO data packet with payload as 0 at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units._us), -1);
                             qITest.AddTest(qIsubTest1, true);
                         }
                         else
                         {
-                            qIsubTest1.UpdateTestResult(TestResult._Fail);
+                            qIsubTest1.UpdateTestResult(TestResult.FAIL);
                             qIsubTest1.UpdateTestDesc("Tester unable to sent NEGO data packet with payload as 0 at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units._us), -1);
                             qITest.AddTest(qIsubTest1, true);
                         }
@@ -144,14 +144,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 qIsubTest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
                                 // When no power removal is seen, the result is left at _None and
                                 // not set to _Fail.
-                                qIsubTest2.UpdateTestResult(TestResult._None);
+                                qIsubTest2.UpdateTestResult(TestResult.NONE);
                             }
                         }
                         qITest.AddTest(qIsubTest2, true);
                     }
                     else
                     {
-                        qIsubTest1.UpdateTestResult(TestResult._Fail);
+                        qIsubTest1.UpdateTestResult(TestResult.FAIL);
                         qIsubTest1.UpdateTestDesc("Tester failed to send NEGO packet,Verify the setup and rerun", -1);
                         qITest.AddTest(qIsubTest1, true);
                     }

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult._Fail);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal;
@@ -106,13 +106,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // for example 0x0 for a packet of type zero.
                         if (qimsgelement.ParamValue == 0xFF)
                         {
-                            qIsubTest1.UpdateTestResult(TestResult._Pass);
+                            qIsubTest1.UpdateTestResult(TestResult.PASS);
                             qIsubTest1.UpdateTestDesc("Tester sent DSR data packet with Type as 0xFF", -1);
                             qITest.AddTest(qIsubTest1, true);
                         }
                         else
                         {
-                            qIsubTest1.UpdateTestResult(TestResult._Fail);
+                            qIsubTest1.UpdateTestResult(TestResult.FAIL);
                             qIsubTest1.UpdateTestDesc("Tester sent DSR data packet with Type as 0x" + qimsgelement.ParamValue.ToString("X") + ", expected is 0xFF", -1);
                             qITest.AddTest(qIsubTest1, true);
                         }
@@ -136,14 +136,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 qIsubTest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
                                 // With no power removal found, the result is _None, not _Fail.
-                                qIsubTest2.UpdateTestResult(TestResult._None);
+                                qIsubTest2.UpdateTestResult(TestResult.NONE);
                             }
                         }
                         qITest.AddTest(qIsubTest2, true);
                     }
                     else
                     {
-                        qIsubTest1.UpdateTestResult(TestResult._Fail);
+                        qIsubTest1.UpdateTestResult(TestResult.FAIL);
                         qIsubTest1.UpdateTestDesc("Tester failed to send DSR packet,Verify the setup and rerun", -1);
                         qITest.AddTest(qIsubTest1, true);
                     }

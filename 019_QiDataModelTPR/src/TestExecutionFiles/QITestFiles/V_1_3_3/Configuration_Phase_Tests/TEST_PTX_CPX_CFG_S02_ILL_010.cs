@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult._Fail);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal;
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                         // The payload is not decoded here. Finding the packet at all is enough for
                         // sub-test 1 to pass.
-                        qIsubTest1.UpdateTestResult(TestResult._Pass);
+                        qIsubTest1.UpdateTestResult(TestResult.PASS);
                         qIsubTest1.UpdateTestDesc("Tester sent ADT/1e packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units._us), -1);
                         qITest.AddTest(qIsubTest1, true);
 
@@ -132,14 +132,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 qIsubTest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
                                 // With no power removal found, the result is _None, not _Fail.
-                                qIsubTest2.UpdateTestResult(TestResult._None);
+                                qIsubTest2.UpdateTestResult(TestResult.NONE);
                             }
                         }
                         qITest.AddTest(qIsubTest2, true);
                     }
                     else
                     {
-                        qIsubTest1.UpdateTestResult(TestResult._Fail);
+                        qIsubTest1.UpdateTestResult(TestResult.FAIL);
                         qIsubTest1.UpdateTestDesc("Tester failed to send ADT/1e packet,Verify the setup and rerun", -1);
                         qITest.AddTest(qIsubTest1, true);
                     }

@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // so the charger is taken to have kept power on, reported against
                                 // the 28 ms limit.
                                 qITTerm.UpdateTestDesc(string.Format("BSUT failed to detach, Tterminate > {0}ms", 28));
-                                qITTerm.UpdateTestResult(TestResult.Fail);
+                                qITTerm.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 

@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With no end of power after the packet, T_terminate is reported
                                 // as more than 28 ms and marked Fail.
                                 qITTerm.UpdateTestDesc(string.Format("BSUT failed to detach, Tterminate > {0}ms", 28));
-                                qITTerm.UpdateTestResult(TestResult.Fail);
+                                qITTerm.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 

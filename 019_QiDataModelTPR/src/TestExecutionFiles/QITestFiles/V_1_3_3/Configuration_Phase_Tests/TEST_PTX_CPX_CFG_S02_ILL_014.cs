@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 // No end of power after the request: Fail against the 28 ms bound.
                                 qITTerm.UpdateTestDesc(string.Format("BSUT failed to detach, Tterminate > {0}ms", 28));
-                                qITTerm.UpdateTestResult(TestResult.Fail);
+                                qITTerm.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 

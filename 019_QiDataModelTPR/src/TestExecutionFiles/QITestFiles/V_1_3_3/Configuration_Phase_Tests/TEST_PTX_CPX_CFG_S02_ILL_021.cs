@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         var ele = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Reserved);
                         if (ele.ParamValue == 29795)
                         {
-                            Res1.UpdateTestResult(TestResult.Passed);
+                            Res1.UpdateTestResult(TestResult.PASS);
                             Res1.UpdateTestDesc("Tester sent RP data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                             testResultObj.AddTest(Res1, true);
                         }
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // No power removal was seen after the packet, so the result is
                                 // Failed.
                                 Res2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                Res2.UpdateTestResult(TestResult.Failed);
+                                Res2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         testResultObj.AddTest(Res2, true);

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Res1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        Res1.UpdateTestResult(TestResult.Passed);
+                        Res1.UpdateTestResult(TestResult.PASS);
                         Res1.UpdateTestDesc("Tester sent ADT/3e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                         testResultObj.AddTest(Res1, true);
 
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // No power removal was seen after the packet, so termination is
                                 // reported as Failed.
                                 Res2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                Res2.UpdateTestResult(TestResult.Failed);
+                                Res2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         testResultObj.AddTest(Res2, true);

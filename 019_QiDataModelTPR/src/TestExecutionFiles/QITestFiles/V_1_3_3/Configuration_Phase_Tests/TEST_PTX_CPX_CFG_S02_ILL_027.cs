@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Neither termination marker was seen after the packet, so the
                                 // transmitter is taken to have kept power on.
                                 testResult2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                testResult2.UpdateTestResult(TestResult.Fail);
+                                testResult2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(testResult2);

@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // No termination marker follows the packet, which is recorded as a
                                 // failure.
                                 testResult2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                testResult2.UpdateTestResult(TestResult.Fail);
+                                testResult2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(testResult2);

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With no termination marker after the packet, the result is
                                 // recorded as a failure.
                                 testResult2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                testResult2.UpdateTestResult(TestResult.Fail);
+                                testResult2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(testResult2);

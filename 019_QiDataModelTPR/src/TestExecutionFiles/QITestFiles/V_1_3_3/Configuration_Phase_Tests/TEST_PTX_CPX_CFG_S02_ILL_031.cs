@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.RESULT_NA);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_tvIllegal, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        _tvIllegal.UpdateTestResult(TestResult.RESULT_PASS);
+                        _tvIllegal.UpdateTestResult(TestResult.PASS);
                         _tvIllegal.UpdateTestDesc("Tester sent ADT/5e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.unitS));
                         qITest.AddTest(_tvIllegal, true);
 
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // never cut power within the capture, so the timing check fails
                                 // outright.
                                 _tvTerm.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                _tvTerm.UpdateTestResult(TestResult.RESULT_FAIL);
+                                _tvTerm.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         //Add to the test collection
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // A missing ADT/5e packet is the tester's fault rather than the
                         // transmitter's, so the result is not applicable instead of a fail.
-                        _tvIllegal.UpdateTestResult(TestResult.RESULT_NA);
+                        _tvIllegal.UpdateTestResult(TestResult.NA);
                         _tvIllegal.UpdateTestDesc("Tester failed to send Auxiliary Data Transport packet,Verify the setup and rerun");
                         qITest.AddTest(_tvIllegal, true);
                     }

@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.RESULT_NA);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_tvIllegal, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        _tvIllegal.UpdateTestResult(TestResult.RESULT_PASS);
+                        _tvIllegal.UpdateTestResult(TestResult.PASS);
                         _tvIllegal.UpdateTestDesc("Tester sent ADT/5o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.unitS));
                         qITest.AddTest(_tvIllegal, true);
 
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Neither a voltage error nor a termination packet followed the
                                 // illegal packet, so the transmitter failed to stop power.
                                 _tvTerm.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                _tvTerm.UpdateTestResult(TestResult.RESULT_FAIL);
+                                _tvTerm.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         //Add to the test collection
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Not applicable because the tester, not the transmitter under test,
                         // failed to send the ADT/5o packet.
-                        _tvIllegal.UpdateTestResult(TestResult.RESULT_NA);
+                        _tvIllegal.UpdateTestResult(TestResult.NA);
                         _tvIllegal.UpdateTestDesc("Tester failed to send Auxiliary Data Transport packet,Verify the setup and rerun");
                         qITest.AddTest(_tvIllegal, true);
                     }

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.RESULT_NA);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_tvIllegal, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        _tvIllegal.UpdateTestResult(TestResult.RESULT_PASS);
+                        _tvIllegal.UpdateTestResult(TestResult.PASS);
                         _tvIllegal.UpdateTestDesc("Tester sent Prop/5 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.unitS));
                         qITest.AddTest(_tvIllegal, true);
 
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With no stop event after Prop/5, the transmitter kept power on,
                                 // so this is a fail.
                                 _tvTerm.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                _tvTerm.UpdateTestResult(TestResult.RESULT_FAIL);
+                                _tvTerm.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         //Add to the test collection
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Not applicable because the tester never sent Prop/5, so the transmitter
                         // cannot be judged.
-                        _tvIllegal.UpdateTestResult(TestResult.RESULT_NA);
+                        _tvIllegal.UpdateTestResult(TestResult.NA);
                         _tvIllegal.UpdateTestDesc("Tester failed to send Proprietary packet,Verify the setup and rerun");
                         qITest.AddTest(_tvIllegal, true);
                     }

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.RESULT_NA);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_tvIllegal, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        _tvIllegal.UpdateTestResult(TestResult.RESULT_PASS);
+                        _tvIllegal.UpdateTestResult(TestResult.PASS);
                         _tvIllegal.UpdateTestDesc("Tester sent ADT/6e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.unitS));
                         qITest.AddTest(_tvIllegal, true);
 
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // No stop event followed ADT/6e, so the transmitter did not end
                                 // power transfer, and the result is a fail.
                                 _tvTerm.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                _tvTerm.UpdateTestResult(TestResult.RESULT_FAIL);
+                                _tvTerm.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         //Add to the test collection
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     else
                     {
                         // Not applicable because the tester failed to send ADT/6e.
-                        _tvIllegal.UpdateTestResult(TestResult.RESULT_NA);
+                        _tvIllegal.UpdateTestResult(TestResult.NA);
                         _tvIllegal.UpdateTestDesc("Tester failed to send Auxiliary Data Transport packet,Verify the setup and rerun");
                         qITest.AddTest(_tvIllegal, true);
                     }

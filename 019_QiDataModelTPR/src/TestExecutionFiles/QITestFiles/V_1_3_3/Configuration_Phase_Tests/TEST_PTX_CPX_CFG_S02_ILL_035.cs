@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        qITest1.UpdateTestResult(TestResult.Fail);
+                        qITest1.UpdateTestResult(TestResult.FAIL);
                         qITest1.UpdateTestDesc("Tester sent ADT/6o packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.Microseconds));
                         qITest.AddTest(qITest1);
 
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             else
                             {
                                 qITest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITest2.UpdateTestResult(TestResult.Pass);
+                                qITest2.UpdateTestResult(TestResult.PASS);
                             }
                         }
                         // The measurement result is added after all three branches, so exactly one
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        qITest1.UpdateTestResult(TestResult.Fail);
+                        qITest1.UpdateTestResult(TestResult.FAIL);
                         qITest1.UpdateTestDesc("Tester sent Prop/6 packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.Microseconds));
                         qITest.AddTest(qITest1);
 
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             else
                             {
                                 qITest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITest2.UpdateTestResult(TestResult.Pass);
+                                qITest2.UpdateTestResult(TestResult.PASS);
                             }
                         }
                         qITest.AddTest(qITest2);
@@ -404,7 +404,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        qITest1.UpdateTestResult(TestResult.Fail);
+                        qITest1.UpdateTestResult(TestResult.FAIL);
                         qITest1.UpdateTestDesc("Tester sent ADT/7e packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.Microseconds));
                         qITest.AddTest(qITest1);
 
@@ -425,7 +425,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             else
                             {
                                 qITest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITest2.UpdateTestResult(TestResult.Pass);
+                                qITest2.UpdateTestResult(TestResult.PASS);
                             }
                         }
                         qITest.AddTest(qITest2);
@@ -548,7 +548,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        qITest1.UpdateTestResult(TestResult.Fail);
+                        qITest1.UpdateTestResult(TestResult.FAIL);
                         qITest1.UpdateTestDesc("Tester sent ADT/7o packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.Microseconds));
                         qITest.AddTest(qITest1);
 
@@ -569,7 +569,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             else
                             {
                                 qITest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITest2.UpdateTestResult(TestResult.Pass);
+                                qITest2.UpdateTestResult(TestResult.PASS);
                             }
                         }
                         qITest.AddTest(qITest2);

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bRet;
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Neither marker follows the packet, so termination was never seen
                                 // and the subtest fails.
                                 q_t_terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                q_t_terminate.UpdateTestResult(TestResult.Failed);
+                                q_t_terminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         // Added only on this path, so when the packet is missing the report has no
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // A missing packet is treated as a tester-side problem, so the result is
                         // Incomplete rather than Failed.
-                        q_Illegalpkt.UpdateTestResult(TestResult.Incomplete);
+                        q_Illegalpkt.UpdateTestResult(TestResult.INCOMPLETE);
                         q_Illegalpkt.UpdateTestDesc("Tester failed to send Proprietary packet,Verify the setup and rerun", -1);
                         qITest.AddTest(q_Illegalpkt);
                     }

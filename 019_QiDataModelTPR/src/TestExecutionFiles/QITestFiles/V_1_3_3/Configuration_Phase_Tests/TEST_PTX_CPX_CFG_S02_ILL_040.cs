@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bRet;
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Neither an assertion nor a reset followed the packet, so the
                                 // transmitter is reported as failing to terminate.
                                 q_t_terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                q_t_terminate.UpdateTestResult(TestResult.Failed);
+                                q_t_terminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         // On this path only. A missing XID packet adds no T_terminate entry.
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // A packet the tester did not send makes the result Incomplete, not
                         // Failed.
-                        q_Illegalpkt.UpdateTestResult(TestResult.Incomplete);
+                        q_Illegalpkt.UpdateTestResult(TestResult.INCOMPLETE);
                         q_Illegalpkt.UpdateTestDesc("Tester unable to send Extended identification packet ,Verify the setup and rerun", -1);
                         qITest.AddTest(q_Illegalpkt);
                     }

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bRet;
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With neither marker, termination is not seen, so the result is
                                 // Failed.
                                 q_t_terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                q_t_terminate.UpdateTestResult(TestResult.Failed);
+                                q_t_terminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         // Only added when the packet was found.
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // The tester failed to send the packet, so the result is Incomplete, not a
                         // transmitter failure.
-                        q_Illegalpkt.UpdateTestResult(TestResult.Incomplete);
+                        q_Illegalpkt.UpdateTestResult(TestResult.INCOMPLETE);
                         q_Illegalpkt.UpdateTestDesc("Tester unable to send Proprietary packet ,Verify the setup and rerun", -1);
                         qITest.AddTest(q_Illegalpkt);
                     }

@@ -61,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bRet;
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 // No stop marker after the packet means termination failed.
                                 q_t_terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                q_t_terminate.UpdateTestResult(TestResult.Failed);
+                                q_t_terminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         // Only on this path. A missing packet adds no T_terminate entry.
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     else
                     {
                         // An unsent packet gives an Incomplete result rather than Failed.
-                        q_Illegalpkt.UpdateTestResult(TestResult.Incomplete);
+                        q_Illegalpkt.UpdateTestResult(TestResult.INCOMPLETE);
                         q_Illegalpkt.UpdateTestDesc("Tester unable to send Proprietary packet ,Verify the setup and rerun", -1);
                         qITest.AddTest(q_Illegalpkt);
                     }

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestNotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(verifyTC, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        verifyTC.UpdateTestResult(TestResult.Pass);
+                        verifyTC.UpdateTestResult(TestResult.PASS);
                         verifyTC.UpdateTestDesc("Tester sent Prop/20 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                         qITest.AddTest(verifyTC);
                         // The end point must come strictly after the packet starts. The firmware
@@ -111,14 +111,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // If no end point was captured, the transmitter did not stop in
                                 // time, so the step fails.
                                 verifyT_term.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                verifyT_term.UpdateTestResult(TestResult.Fail);
+                                verifyT_term.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(verifyT_term);
                     }
                     else
                     {
-                        verifyTC.UpdateTestResult(TestResult.TestNotExecuted);
+                        verifyTC.UpdateTestResult(TestResult.NOT_EXECUTED);
                         verifyTC.UpdateTestDesc("Tester unable to send Proprietary packet,Verify the setup and rerun");
                         qITest.AddTest(verifyTC);
                     }

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestNotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return testresult;
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(verifyTC, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        verifyTC.UpdateTestResult(TestResult.Pass);
+                        verifyTC.UpdateTestResult(TestResult.PASS);
                         verifyTC.UpdateTestDesc("Tester sent Reserved packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                         qITest.AddTest(verifyTC);
                         // The firmware assertion is used first. It must start strictly after the
@@ -123,14 +123,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 // With no end point at all, the T_terminate step fails.
                                 verifyT_term.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                verifyT_term.UpdateTestResult(TestResult.Fail);
+                                verifyT_term.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(verifyT_term);
                     }
                     else
                     {
-                        verifyTC.UpdateTestResult(TestResult.TestNotExecuted);
+                        verifyTC.UpdateTestResult(TestResult.NOT_EXECUTED);
                         verifyTC.UpdateTestDesc("Tester unable to send Reserved packet,Verify the setup and rerun");
                         qITest.AddTest(verifyTC);
                     }

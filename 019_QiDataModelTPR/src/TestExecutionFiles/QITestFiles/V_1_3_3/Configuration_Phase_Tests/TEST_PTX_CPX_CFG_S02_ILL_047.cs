@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult_AV, Illegal_pkt.GlobalPktIndex,
                                                         Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        qITestResult_AV.UpdateTestResult(TestResult.Pass);
+                        qITestResult_AV.UpdateTestResult(TestResult.PASS);
                         qITestResult_AV.UpdateTestDesc("Tester sent Reserved packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                         qITest.AddTest(qITestResult_AV);
 
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // No sign of termination at all counts as exceeding the 28 ms
                                 // limit.
                                 qiTest_tterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qiTest_tterminate.UpdateTestResult(TestResult.Fail);
+                                qiTest_tterminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 

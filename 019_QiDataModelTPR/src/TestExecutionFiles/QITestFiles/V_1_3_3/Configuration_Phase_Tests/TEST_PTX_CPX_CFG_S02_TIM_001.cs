@@ -85,14 +85,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test_Result_Ver, CFGPkt.GlobalPktIndex,
                                                         CFGPkt.dStartTime, CFGPkt.dStopTime);
-                        Test_Result_Ver.UpdateTestResult(TestResult.Pass);
+                        Test_Result_Ver.UpdateTestResult(TestResult.PASS);
                         Test_Result_Ver.UpdateTestDesc("Tester send Configuration packet at " + StaticHelpers.FormatTime(CFGPkt.dStartTime));
                         qITest.AddTest(Test_Result_Ver);
 
                     }
                     else
                     {
-                        Test_Result_Ver.UpdateTestResult(TestResult.Fail);
+                        Test_Result_Ver.UpdateTestResult(TestResult.FAIL);
                         Test_Result_Ver.UpdateTestDesc("Tester unable to send Configuration packet,Verify the setup and rerun");
                         qITest.AddTest(Test_Result_Ver);
                     }
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    Test_Result_Ver.UpdateTestResult(TestResult.Fail);
+                    Test_Result_Ver.UpdateTestResult(TestResult.FAIL);
                     Test_Result_Ver.UpdateTestDesc("Tester unable to send CFG packet,Verify the setup and re run");
                     qITest.AddTest(Test_Result_Ver);
 

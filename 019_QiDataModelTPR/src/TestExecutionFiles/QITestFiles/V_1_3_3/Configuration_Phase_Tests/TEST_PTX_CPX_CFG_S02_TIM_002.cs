@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test_Result_Ver, ID.GlobalPktIndex,
                                                         ID.dStartTime, ID.dStopTime);
-                        Test_Result_Ver.UpdateTestResult(TestResult.Pass);
+                        Test_Result_Ver.UpdateTestResult(TestResult.PASS);
                         Test_Result_Ver.UpdateTestDesc("Tester sent Identification packet at " + StaticHelpers.FormatTime(ID.dStartTime));
                         qITest.AddTest(Test_Result_Ver);
 
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             }
                             else
                             {
-                                Test_Result_Ver_TandD.UpdateTestResult(TestResult.Fail);
+                                Test_Result_Ver_TandD.UpdateTestResult(TestResult.FAIL);
                                 Test_Result_Ver_TandD.UpdateTestDesc("BSUT failed to detach, T_next + T_terminate > 53ms");
                                 qITest.AddTest(Test_Result_Ver_TandD);
                                 // Returns before the combined check so no T_total is reported when
@@ -144,9 +144,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         TTotal = TnextTterminate + TDetach;
                         // Inclusive limit: exactly 53 ms passes.
                         if (TTotal <= 53E-3)
-                            Test_Result_Ver_TandD.UpdateTestResult(TestResult.Pass);
+                            Test_Result_Ver_TandD.UpdateTestResult(TestResult.PASS);
                         else
-                            Test_Result_Ver_TandD.UpdateTestResult(TestResult.Fail);
+                            Test_Result_Ver_TandD.UpdateTestResult(TestResult.FAIL);
                         Test_Result_Ver_TandD.UpdateTestDesc("Measured T_total = " + StaticHelpers.FormatTime(TTotal) + " Limits <=53 mS");
                         qITest.AddTest(Test_Result_Ver_TandD);
                     }

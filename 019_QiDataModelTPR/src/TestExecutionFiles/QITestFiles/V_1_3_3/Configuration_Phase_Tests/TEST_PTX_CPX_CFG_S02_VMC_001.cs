@@ -107,13 +107,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (config != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(config_rcvd, config.GlobalPktIndex, config.dStartTime, config.dStopTime);
-                        config_rcvd.UpdateTestResult(TestResult.TEST_PASS);
+                        config_rcvd.UpdateTestResult(TestResult.PASS);
                         config_rcvd.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(config.dStartTime));
                         qITest.AddTest(config_rcvd, true);
                     }
                     else
                     {
-                        config_rcvd.UpdateTestResult(TestResult.TEST_FAILED);
+                        config_rcvd.UpdateTestResult(TestResult.FAIL);
                         config_rcvd.UpdateTestDesc("Tester failed to send Configuration packet");
                         qITest.AddTest(config_rcvd, true);
                     }
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (mancode == 0x00 || mancode == 0x24 || mancode == 0xCABA || mancode == 0xFFFF)
                             prmc.UpdateTestResult(TestResult.COIL_NOT_POSITIONED);
                         else
-                            prmc.UpdateTestResult(TestResult.TEST_PASS);
+                            prmc.UpdateTestResult(TestResult.PASS);
 
                         // Code above 0xFF prints as is. A code at or below 0xFF gets "00" added in
                         // front to make four digits, but a one-digit code such as 0x5 still prints
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    config_rcvd.UpdateTestResult(TestResult.TEST_FAILED);
+                    config_rcvd.UpdateTestResult(TestResult.FAIL);
                     config_rcvd.UpdateTestDesc("Tester failed to send configuration packet,verify the setup and rerun");
                     qITest.AddTest(config_rcvd, true);
                 }

@@ -100,13 +100,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (config != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(config_rcvd, config.GlobalPktIndex, config.dStartTime, config.dStopTime);
-                        config_rcvd.UpdateTestResult(TestResult.TEST_PASS);
+                        config_rcvd.UpdateTestResult(TestResult.PASS);
                         config_rcvd.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(config.dStartTime));
                         qITest.AddTest(config_rcvd, true);
                     }
                     else
                     {
-                        config_rcvd.UpdateTestResult(TestResult.TEST_FAILED);
+                        config_rcvd.UpdateTestResult(TestResult.FAIL);
                         config_rcvd.UpdateTestDesc("Tester failed to send Configuration packet");
                         qITest.AddTest(config_rcvd, true);
                     }
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (mancode == 0x00 || mancode == 0x24 || mancode == 0xCABA || mancode == 0xFFFF)
                             prmc.UpdateTestResult(TestResult.COIL_NOT_POSITIONED);
                         else
-                            prmc.UpdateTestResult(TestResult.TEST_PASS);
+                            prmc.UpdateTestResult(TestResult.PASS);
 
                         // Codes at or below 0xFF get "00" put in front of their hex digits when
                         // printed.
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    config_rcvd.UpdateTestResult(TestResult.TEST_FAILED);
+                    config_rcvd.UpdateTestResult(TestResult.FAIL);
                     config_rcvd.UpdateTestDesc("Tester failed to send configuration packet,verify the setup and rerun");
                     qITest.AddTest(config_rcvd, true);
                 }

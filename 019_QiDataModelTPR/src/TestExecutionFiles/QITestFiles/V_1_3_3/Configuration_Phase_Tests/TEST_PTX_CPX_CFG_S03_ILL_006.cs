@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // and timing checks still run after it.
                         if (qiDcPayload.ParamValue == 0x0A)
                         {
-                            qITestResult1.UpdateTestResult(TestResult.Pass);
+                            qITestResult1.UpdateTestResult(TestResult.PASS);
                             qITestResult1.UpdateTestDesc("Tester sent PCH data packet with payload as 0x" + qiDcPayload.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.mS));
                             qITest.AddTest(qITestResult1);
                         }
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With neither a voltage assertion nor a later PTCtrl message,
                                 // power was never seen to drop, which is recorded as a failure.
                                 qITestResult3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestResult3.UpdateTestResult(TestResult.Fail);
+                                qITestResult3.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qITestResult3);

@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // tester abort.
                         if (qiDcPayload.DecodedVal == 0x31)
                         {
-                            qITestResult1.UpdateTestResult(TestResult.Pass);
+                            qITestResult1.UpdateTestResult(TestResult.PASS);
                             qITestResult1.UpdateTestDesc("Tester sent GRQ data packet with payload as 0x" + qiDcPayload.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.mS));
                             qITest.AddTest(qITestResult1);
                         }
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 // No sign of power removal at all is recorded as a failure.
                                 qITestResult3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestResult3.UpdateTestResult(TestResult.Fail);
+                                qITestResult3.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qITestResult3);

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         QIMsgElement qiDcPayload = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.RX_GC_REQ_CAPABILITIES_REQUEST);
                         if (qiDcPayload.DecodedVal == 0x00)
                         {
-                            qITestResult1.UpdateTestResult(TestResult.Pass);
+                            qITestResult1.UpdateTestResult(TestResult.PASS);
                             qITestResult1.UpdateTestDesc("Tester sent NEGO data packet with payload as 0x0" + qiDcPayload.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.mS));
                             qITest.AddTest(qITestResult1);
                         }
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 // Power that never dropped is recorded as a failure.
                                 qITestResult3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestResult3.UpdateTestResult(TestResult.Fail);
+                                qITestResult3.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qITestResult3);

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestNotDone);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotDone);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retstatus;
@@ -125,13 +125,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // reported as TestNotDone, not Fail.
                         if (element.ParamValue == (int)255)
                         {
-                            qIVerify_Illegal_DSR_Packet.UpdateTestResult(TestResult.Pass);
+                            qIVerify_Illegal_DSR_Packet.UpdateTestResult(TestResult.PASS);
                             qIVerify_Illegal_DSR_Packet.UpdateTestDesc("Tester sent DSR data packet with payload as 0x" + element.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC));
                             qITest.AddTest(qIVerify_Illegal_DSR_Packet);
                         }
                         else
                         {
-                            qIVerify_Illegal_DSR_Packet.UpdateTestResult(TestResult.TestNotDone);
+                            qIVerify_Illegal_DSR_Packet.UpdateTestResult(TestResult.NotDone);
                             qIVerify_Illegal_DSR_Packet.UpdateTestDesc("Tester sent DSR data packet with payload as 0x" + element.ParamValue.ToString("X"));
                             qITest.AddTest(qIVerify_Illegal_DSR_Packet);
                         }
@@ -152,14 +152,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             else
                             {
                                 qItestresult_throw.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qItestresult_throw.UpdateTestResult(TestResult.Fail);
+                                qItestresult_throw.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qItestresult_throw);
                     }
                     else
                     {
-                        qIVerify_Illegal_DSR_Packet.UpdateTestResult(TestResult.TestNotDone);
+                        qIVerify_Illegal_DSR_Packet.UpdateTestResult(TestResult.NotDone);
                         qIVerify_Illegal_DSR_Packet.UpdateTestDesc("Tester unable to send DSR packet, Verify the setup and rerun");
                         qITest.AddTest(qIVerify_Illegal_DSR_Packet);
                     }

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestNotDone);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotDone);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retstatus;
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIVerify_Illegal_DSR_ack_packet, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        qIVerify_Illegal_DSR_ack_packet.UpdateTestResult(TestResult.Pass);
+                        qIVerify_Illegal_DSR_ack_packet.UpdateTestResult(TestResult.PASS);
                         qIVerify_Illegal_DSR_ack_packet.UpdateTestDesc("Tester sent ADT/1e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC));
                         qITest.AddTest(qIVerify_Illegal_DSR_ack_packet);
                         ObjComm.objhelper.VerifyIdentificationPacket(qIVerify_Ext_bitfield, validQIMsg, 1);
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             else
                             {
                                 qItestresult_throw.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qItestresult_throw.UpdateTestResult(TestResult.Fail);
+                                qItestresult_throw.UpdateTestResult(TestResult.FAIL);
                             }
                         }
 
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        qIVerify_Illegal_DSR_ack_packet.UpdateTestResult(TestResult.TestNotDone);
+                        qIVerify_Illegal_DSR_ack_packet.UpdateTestResult(TestResult.NotDone);
                         qIVerify_Illegal_DSR_ack_packet.UpdateTestDesc("Tester unable to send ADT/1e packet, Verify the setup and rerun");
                         qITest.AddTest(qIVerify_Illegal_DSR_ack_packet);
                     }

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestNotDone);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotDone);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retstatus;
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIVerify_Illegal_DSR_ack_packet, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        qIVerify_Illegal_DSR_ack_packet.UpdateTestResult(TestResult.Pass);
+                        qIVerify_Illegal_DSR_ack_packet.UpdateTestResult(TestResult.PASS);
                         qIVerify_Illegal_DSR_ack_packet.UpdateTestDesc("Tester sent ADT/1o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC));
                         qITest.AddTest(qIVerify_Illegal_DSR_ack_packet);
                         ObjComm.objhelper.VerifyIdentificationPacket(qIVerify_Ext_bitfield, validQIMsg, 1);
@@ -130,14 +130,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             else
                             {
                                 qItestresult_throw.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qItestresult_throw.UpdateTestResult(TestResult.Fail);
+                                qItestresult_throw.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qItestresult_throw);
                     }
                     else
                     {
-                        qIVerify_Illegal_DSR_ack_packet.UpdateTestResult(TestResult.TestNotDone);
+                        qIVerify_Illegal_DSR_ack_packet.UpdateTestResult(TestResult.NotDone);
                         qIVerify_Illegal_DSR_ack_packet.UpdateTestDesc("Tester unable to send ADT/1o packet, Verify the setup and rerun");
                         qITest.AddTest(qIVerify_Illegal_DSR_ack_packet);
                     }

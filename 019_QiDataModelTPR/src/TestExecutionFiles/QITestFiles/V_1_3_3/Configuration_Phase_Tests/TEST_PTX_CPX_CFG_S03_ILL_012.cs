@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_Pkt_Status, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
 
-                        Illegal_Pkt_Status.UpdateTestResult(TestResult.Pass);
+                        Illegal_Pkt_Status.UpdateTestResult(TestResult.PASS);
                         Illegal_Pkt_Status.UpdateTestDesc("Tester sent Prop/1e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms), -1);
                         qITest.AddTest(Illegal_Pkt_Status);
 
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // the packet, the transmitter is taken never to have cut power,
                                 // and the result is Fail.
                                 T_Terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                T_Terminate.UpdateTestResult(TestResult.Fail);
+                                T_Terminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(T_Terminate);

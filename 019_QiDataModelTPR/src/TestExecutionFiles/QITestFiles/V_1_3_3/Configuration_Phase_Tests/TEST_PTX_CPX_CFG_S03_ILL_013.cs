@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_Pkt_Status, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        Illegal_Pkt_Status.UpdateTestResult(TestResult.Pass);
+                        Illegal_Pkt_Status.UpdateTestResult(TestResult.PASS);
                         Illegal_Pkt_Status.UpdateTestDesc("Tester sent Prop/1o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms), -1);
                         qITest.AddTest(Illegal_Pkt_Status);
 
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // No termination evidence after the packet: recorded as a Fail of
                                 // the 28 ms limit, with no measured value.
                                 T_Terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                T_Terminate.UpdateTestResult(TestResult.Fail);
+                                T_Terminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(T_Terminate);

@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // not Fail, and the identification and timing checks still run.
                         if (req.DecodedVal == Convert.ToDouble(1))
                         {
-                            Illegal_Pkt_Status.UpdateTestResult(TestResult.Pass);
+                            Illegal_Pkt_Status.UpdateTestResult(TestResult.PASS);
                             // The time is appended with no space after the hex value, e.g. "0x1at
                             // 12.3 ms" when the time formats that way.
                             Illegal_Pkt_Status.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + req.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms), -1);
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With neither a 0x1009 assertion nor a 0x0FE2 message after the
                                 // SRQ, the result is Fail with no measured time.
                                 T_Terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                T_Terminate.UpdateTestResult(TestResult.Fail);
+                                T_Terminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(T_Terminate);

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotRun);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -136,14 +136,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // because the tester did not send the intended packet.
                         if (qIMsgElement.DecodedVal == 0x39)
                         {
-                            qtr.UpdateTestResult(TestResult.Pass);
+                            qtr.UpdateTestResult(TestResult.PASS);
                             qtr.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + qIMsgElement.ParamValue.ToString("X") +
                                 " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
                             qITest.AddTest(qtr);
                         }
                         else
                         {
-                            qtr.UpdateTestResult(TestResult.NotRun);
+                            qtr.UpdateTestResult(TestResult.NOT_RUN);
                             qtr.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + qIMsgElement.ParamValue.ToString("X"));
                             qITest.AddTest(qtr);
                         }
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With neither message present, the transmitter is taken not to
                                 // have cut power, and T_terminate fails.
                                 qtr3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qtr3.UpdateTestResult(TestResult.Fail);
+                                qtr3.UpdateTestResult(TestResult.FAIL);
                             }
 
                         }
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        qtr.UpdateTestResult(TestResult.NotRun);
+                        qtr.UpdateTestResult(TestResult.NOT_RUN);
                         qtr.UpdateTestDesc("Tester unable to send FOD packet, Verify the setup and rerun");
                         qITest.AddTest(qtr);
                     }

@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotRun);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -132,14 +132,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // other value is NotRun, not Fail.
                         if (qIMsgElement.DecodedVal == 16)
                         {
-                            qtr.UpdateTestResult(TestResult.Pass);
+                            qtr.UpdateTestResult(TestResult.PASS);
                             qtr.UpdateTestDesc("Tester sent ADC data packet with parameter as 0x" + qIMsgElement.ParamValue.ToString("X") +
                                 " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
                             qITest.AddTest(qtr);
                         }
                         else
                         {
-                            qtr.UpdateTestResult(TestResult.NotRun);
+                            qtr.UpdateTestResult(TestResult.NOT_RUN);
                             qtr.UpdateTestDesc("Tester sent ADC data packet with parameter as 0x" + qIMsgElement.ParamValue.ToString("X"));
                             qITest.AddTest(qtr);
                         }
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With neither message present, the transmitter is taken not to
                                 // have cut power, and the subtest fails.
                                 qtr3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qtr3.UpdateTestResult(TestResult.Fail);
+                                qtr3.UpdateTestResult(TestResult.FAIL);
                             }
 
                         }
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        qtr.UpdateTestResult(TestResult.NotRun);
+                        qtr.UpdateTestResult(TestResult.NOT_RUN);
                         qtr.UpdateTestDesc("Tester unable to send ADC packet, Verify the setup and rerun");
                         qITest.AddTest(qtr);
                     }

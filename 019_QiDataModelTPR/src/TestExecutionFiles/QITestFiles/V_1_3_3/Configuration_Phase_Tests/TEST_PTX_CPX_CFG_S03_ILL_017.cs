@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotRun);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qtr, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // There is no payload check here. Finding the packet alone passes this
                         // subtest.
-                        qtr.UpdateTestResult(TestResult.Pass);
+                        qtr.UpdateTestResult(TestResult.PASS);
                         qtr.UpdateTestDesc("Tester sent ADT/2e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
                         qITest.AddTest(qtr);
                         // The Ext bit field is checked on the capabilities message.
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With neither message present, the transmitter is taken not to
                                 // have cut power, and the subtest fails.
                                 qtr3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qtr3.UpdateTestResult(TestResult.Fail);
+                                qtr3.UpdateTestResult(TestResult.FAIL);
                             }
 
                         }
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        qtr.UpdateTestResult(TestResult.NotRun);
+                        qtr.UpdateTestResult(TestResult.NOT_RUN);
                         qtr.UpdateTestDesc("Tester unable to send ADT/2e packet, Verify the setup and rerun");
                         qITest.AddTest(qtr);
                     }

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test_1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        Test_1.UpdateTestResult(TestResult.Pass);
+                        Test_1.UpdateTestResult(TestResult.PASS);
                         Test_1.UpdateTestDesc("Tester sent Prop/2e data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.milli));
                         qITest.AddTest(Test_1);
                         // The extension bit is expected to be 1.

@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         QIMsgElement PowerControlHold_Payload = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.DetectedCurrentFieldOutSideQi);
                         if (PowerControlHold_Payload.ParamValue == 0x7463)
                         {
-                            TestResult_Stage1.UpdateTestResult(TestResult.PASSED);
+                            TestResult_Stage1.UpdateTestResult(TestResult.PASS);
                             TestResult_Stage1.UpdateTestDesc("Tester sent RP data packet with estimated received power value as 0x" + PowerControlHold_Payload.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MilliSecs));
                             qITest.AddTest(TestResult_Stage1);
                         }
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // after the injection, termination is taken as not happening
                                 // within the limit, so the stage fails.
                                 TestResult_Stage3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                TestResult_Stage3.UpdateTestResult(TestResult.FAILED);
+                                TestResult_Stage3.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(TestResult_Stage3);

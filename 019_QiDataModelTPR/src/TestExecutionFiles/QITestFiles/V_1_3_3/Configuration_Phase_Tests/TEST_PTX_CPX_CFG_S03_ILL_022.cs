@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TestResult_Stage1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Stage 1 passes on the presence of the packet alone. Its payload is not
                         // compared here.
-                        TestResult_Stage1.UpdateTestResult(TestResult.PASSED);
+                        TestResult_Stage1.UpdateTestResult(TestResult.PASS);
                         TestResult_Stage1.UpdateTestDesc("Tester sent ADT/3e data packet with at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MilliSecs));
                         qITest.AddTest(TestResult_Stage1);
 
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // When no termination evidence follows the injection, the stage is
                                 // recorded as failed.
                                 TestResult_Stage3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                TestResult_Stage3.UpdateTestResult(TestResult.FAILED);
+                                TestResult_Stage3.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(TestResult_Stage3);

@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TestResult_Stage1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Stage 1 passes when the packet is present, with no payload check.
-                        TestResult_Stage1.UpdateTestResult(TestResult.PASSED);
+                        TestResult_Stage1.UpdateTestResult(TestResult.PASS);
                         TestResult_Stage1.UpdateTestDesc("Tester sent ADT/3o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MilliSecs));
                         qITest.AddTest(TestResult_Stage1);
 
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With no removal event and no End Power Transfer packet after the
                                 // injection, the stage fails.
                                 TestResult_Stage3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                TestResult_Stage3.UpdateTestResult(TestResult.FAILED);
+                                TestResult_Stage3.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(TestResult_Stage3);

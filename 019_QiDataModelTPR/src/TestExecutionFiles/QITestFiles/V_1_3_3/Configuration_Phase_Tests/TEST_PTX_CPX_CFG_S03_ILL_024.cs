@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return testcasevalidationstatus;
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QI_Prop3_Test, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                            QI_Prop3_Test.UpdateTestResult(AppFrameWork.TestResult.Test_Passed);
+                            QI_Prop3_Test.UpdateTestResult(AppFrameWork.TestResult.PASS);
                             QI_Prop3_Test.UpdateTestDesc("Tester sent Prop/3 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milliseconds));
                             qITest.AddTest(QI_Prop3_Test, true);
                             // The identification request found above is checked here, with
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     // a termination message followed the packet. The subtest is
                                     // failed with the fixed 28 ms limit in its text.
                                     t_terminate_Test.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    t_terminate_Test.UpdateTestResult(TestResult.Test_Failed);
+                                    t_terminate_Test.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             qITest.AddTest(t_terminate_Test, true);
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
                         else
                         {
-                            QI_Prop3_Test.UpdateTestResult(TestResult.Test_Incomplete);
+                            QI_Prop3_Test.UpdateTestResult(TestResult.INCOMPLETE);
                             QI_Prop3_Test.UpdateTestDesc("Tester unable to send Prop/3 packet, Verify the setup and rerun");
                             qITest.AddTest(QI_Prop3_Test, true);
                         }

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return testcasevalidationstatus;
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QI_ADTE_Test, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                            QI_ADTE_Test.UpdateTestResult(TestResult.Test_Passed);
+                            QI_ADTE_Test.UpdateTestResult(TestResult.PASS);
                             QI_ADTE_Test.UpdateTestDesc("Tester sent ADT/4e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milliseconds));
                             qITest.AddTest(QI_ADTE_Test, true);
                             ObjComm.objhelper.VerifyIdentificationPacket(Ext_Bit_Test, qIMsgId, 1, -1, -1, 0u);
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     // packet, so the subtest is failed against the fixed 28 ms
                                     // limit.
                                     t_terminate_Test.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    t_terminate_Test.UpdateTestResult(TestResult.Test_Failed);
+                                    t_terminate_Test.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             qITest.AddTest(t_terminate_Test, true);
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
                         else
                         {
-                            QI_ADTE_Test.UpdateTestResult(TestResult.Test_Incomplete);
+                            QI_ADTE_Test.UpdateTestResult(TestResult.INCOMPLETE);
                             QI_ADTE_Test.UpdateTestDesc("Tester unable to send ADT/4e packet, Verify the setup and rerun");
                             qITest.AddTest(QI_ADTE_Test, true);
                         }

@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return testcasevalidationstatus;
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QI_ADTO_Test, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                            QI_ADTO_Test.UpdateTestResult(TestResult.Test_Passed);
+                            QI_ADTO_Test.UpdateTestResult(TestResult.PASS);
                             QI_ADTO_Test.UpdateTestDesc("Tester sent ADT/4o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milliseconds));
                             qITest.AddTest(QI_ADTO_Test, true);
                             ObjComm.objhelper.VerifyIdentificationPacket(Ext_Bit_Test, qIMsgId, 1, -1, -1, 0u);
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     // No assertion or termination message followed the packet, so
                                     // the subtest fails with the fixed 28 ms limit in its text.
                                     t_terminate_Test.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    t_terminate_Test.UpdateTestResult(TestResult.Test_Failed);
+                                    t_terminate_Test.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             qITest.AddTest(t_terminate_Test, true);
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
                         else
                         {
-                            QI_ADTO_Test.UpdateTestResult(TestResult.Test_Incomplete);
+                            QI_ADTO_Test.UpdateTestResult(TestResult.INCOMPLETE);
                             QI_ADTO_Test.UpdateTestDesc("Tester unable to send ADT/4o packet, Verify the setup and rerun");
                             qITest.AddTest(QI_ADTO_Test, true);
                         }

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.InconclusiveTestResult);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With neither event, the transmitter is taken not to have stopped
                                 // power, and this sub-result is marked not compliant.
                                 T_term_Bit_Field.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                T_term_Bit_Field.UpdateTestResult(TestResult.TestResultNotCompliant);
+                                T_term_Bit_Field.UpdateTestResult(TestResult.NotCompliant);
                             }
                         }
 
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        Illegal_Packet.UpdateTestResult(TestResult.InconclusiveTestResult);
+                        Illegal_Packet.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Illegal_Packet.UpdateTestDesc("Tester unable to send Prop/4 packet, Verify the setup and rerun");
                         qITest.AddTest(Illegal_Packet);
 

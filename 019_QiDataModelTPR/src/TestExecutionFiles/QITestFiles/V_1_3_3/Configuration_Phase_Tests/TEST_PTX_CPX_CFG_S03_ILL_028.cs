@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.InconclusiveTestResult);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // If neither event was captured, the transmitter is judged not to
                                 // have ended power transfer, and the result is non-compliant.
                                 T_term_Bit_Field.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                T_term_Bit_Field.UpdateTestResult(TestResult.TestResultNotCompliant);
+                                T_term_Bit_Field.UpdateTestResult(TestResult.NotCompliant);
                             }
                         }
 
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        Illegal_Packet.UpdateTestResult(TestResult.InconclusiveTestResult);
+                        Illegal_Packet.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Illegal_Packet.UpdateTestDesc("Tester unable to send CFG packet, Verify the setup and rerun");
                         qITest.AddTest(Illegal_Packet);
                         

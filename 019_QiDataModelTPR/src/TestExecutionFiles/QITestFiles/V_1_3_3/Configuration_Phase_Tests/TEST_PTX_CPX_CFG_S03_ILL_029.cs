@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.InconclusiveTestResult);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         {
                             // A mismatch makes only this sub-result inconclusive; the
                             // identification and T_terminate checks below still run.
-                            Illegal_Packet.UpdateTestResult(TestResult.InconclusiveTestResult);
+                            Illegal_Packet.UpdateTestResult(TestResult.INCONCLUSIVE);
                             Illegal_Packet.UpdateTestDesc("Tester sent WPID data packet is " + con1.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msecs));
                             Illegal_Packet.UpdateTestDesc("Tester sent WPID packet With CRC value " + Wpid.ParamValue.ToString());
                             qITest.AddTest(Illegal_Packet);
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // When neither a power removal nor a break reason follows the
                                 // packet, the transmitter is judged non-compliant.
                                 T_term_Bit_Field.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                T_term_Bit_Field.UpdateTestResult(TestResult.TestResultNotCompliant);
+                                T_term_Bit_Field.UpdateTestResult(TestResult.NotCompliant);
                             }
                         }
 
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        Illegal_Packet.UpdateTestResult(TestResult.InconclusiveTestResult);
+                        Illegal_Packet.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Illegal_Packet.UpdateTestDesc("Tester unable to send WPID/hi packet, Verify the setup and rerun");
                         qITest.AddTest(Illegal_Packet);
 

@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Neither event followed the packet, so this sub-test fails
                                 // outright.
                                 qITestTterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestTterminate.UpdateTestResult(TestResult.Fail);
+                                qITestTterminate.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITestTterminate);
                             }
                         }

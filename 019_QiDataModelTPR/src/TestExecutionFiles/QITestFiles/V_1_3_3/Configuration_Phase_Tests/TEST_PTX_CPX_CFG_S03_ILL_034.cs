@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 // No stop or detach after the packet is reported as a failure.
                                 qITestTterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestTterminate.UpdateTestResult(TestResult.Fail);
+                                qITestTterminate.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITestTterminate);
                             }
                         }

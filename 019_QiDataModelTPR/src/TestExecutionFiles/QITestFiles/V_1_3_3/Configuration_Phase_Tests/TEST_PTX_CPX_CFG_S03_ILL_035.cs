@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 // No termination event at all fails this sub-test.
                                 qITestTterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestTterminate.UpdateTestResult(TestResult.Fail);
+                                qITestTterminate.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITestTterminate);
                             }
                         }

@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         StaticHelpers.Map_TestResult_Index_Timing(qITestExecuted, Illegal_pkt.GlobalPktIndex,Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        qITestExecuted.UpdateTestResult(TestResult.Pass);
+                        qITestExecuted.UpdateTestResult(TestResult.PASS);
                         qITestExecuted.UpdateTestDesc("Tester sent ADT/7o data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s));
                         qITest.AddTest(qITestExecuted);
                         // The identification bit field is read from the Attach packet, not from
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // No termination evidence after the illegal packet is reported as
                                 // a Fail rather than a Warning.
                                 qITestTerminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestTerminate.UpdateTestResult(TestResult.Fail);
+                                qITestTerminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qITestTerminate);

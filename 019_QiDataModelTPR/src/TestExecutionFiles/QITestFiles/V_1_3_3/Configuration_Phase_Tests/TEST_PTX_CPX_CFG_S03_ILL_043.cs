@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                         //Verifying the Prop/16 received packet.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TestResult1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        TestResult1.UpdateTestResult(TestResult.Pass);
+                        TestResult1.UpdateTestResult(TestResult.PASS);
                         TestResult1.UpdateTestDesc("Tester sent Prop/16 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                         qITest.AddTest(TestResult1);
 
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With neither event found, termination is treated as having
                                 // exceeded 28 ms.
                                 TestResult3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                TestResult3.UpdateTestResult(TestResult.Fail);
+                                TestResult3.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(TestResult3);

@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                         //Verifying the Reserved received packet.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TestResult1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        TestResult1.UpdateTestResult(TestResult.Pass);
+                        TestResult1.UpdateTestResult(TestResult.PASS);
                         TestResult1.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                         qITest.AddTest(TestResult1);
 
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With neither event found, termination is treated as having
                                 // exceeded 28 ms.
                                 TestResult3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                TestResult3.UpdateTestResult(TestResult.Fail);
+                                TestResult3.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(TestResult3);

@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Detectpacket, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        Detectpacket.UpdateTestResult(TestResult.Passed);
+                        Detectpacket.UpdateTestResult(TestResult.PASS);
                         Detectpacket.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.S));
                         qITest.AddTest(Detectpacket);
                         ObjComm.objhelper.VerifyIdentificationPacket(IDPacketsent, QIMsgextId);
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Neither power-off marker followed the reserved packet, so
                                 // termination is reported as failed rather than undefined.
                                 Detachpacktime.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                Detachpacktime.UpdateTestResult(TestResult.Failed);
+                                Detachpacktime.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(Detachpacktime);

@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Informational);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Info);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -123,13 +123,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // the timing step still runs.
                         if (_enumPayload.ParamValue == 99)
                         {
-                            ComplianceStep1.UpdateTestResult(TestResult.Passed);
+                            ComplianceStep1.UpdateTestResult(TestResult.PASS);
                             ComplianceStep1.UpdateTestDesc("Tester sent RP8 data packet with payload as 0x" + _enumPayload.ParamValue.ToString("X") + " at " + Illegal_pkt.dStartTime.FormatTime(Units.uS));
 
                         }
                         else
                         {
-                            ComplianceStep1.UpdateTestResult(TestResult.Informational);
+                            ComplianceStep1.UpdateTestResult(TestResult.Info);
                             ComplianceStep1.UpdateTestDesc("Tester sent RP8 data packet with payload as 0x" + _enumPayload.ParamValue.ToString("X") + " at " + Illegal_pkt.dStartTime.FormatTime(Units.uS));
                         }
                         qITest.AddTest(ComplianceStep1);
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With neither a capture nor an EPT after the packet, the charger
                                 // is taken not to have ended the session, so this step fails.
                                 ComplianceStep2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                ComplianceStep2.UpdateTestResult(TestResult.Failed);
+                                ComplianceStep2.UpdateTestResult(TestResult.FAIL);
 
                             }
                         }
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        ComplianceStep1.UpdateTestResult(TestResult.Informational);
+                        ComplianceStep1.UpdateTestResult(TestResult.Info);
                         ComplianceStep1.UpdateTestDesc("Tester unable to send RP8 packet,Verify the setup and rerun");
                         qITest.AddTest(ComplianceStep1);
                     }

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Informational);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Info);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -116,13 +116,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // description prints ParamValue in hex. The two fields can differ.
                         if (_enumPayload.DecodedVal == 82)
                         {
-                            ComplianceStep1.UpdateTestResult(TestResult.Passed);
+                            ComplianceStep1.UpdateTestResult(TestResult.PASS);
                             ComplianceStep1.UpdateTestDesc("Tester sent CHS data packet with payload as 0x" + _enumPayload.ParamValue.ToString("X") + "at " + Illegal_pkt.dStartTime.FormatTime(Units.uS));
 
                         }
                         else
                         {
-                            ComplianceStep1.UpdateTestResult(TestResult.Informational);
+                            ComplianceStep1.UpdateTestResult(TestResult.Info);
                             ComplianceStep1.UpdateTestDesc("Tester sent CHS data packet with payload as 0x" + _enumPayload.ParamValue.ToString("X") + "at " + Illegal_pkt.dStartTime.FormatTime(Units.uS));
                         }
                         qITest.AddTest(ComplianceStep1);
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 // No end-of-session evidence after the packet means step 2 fails.
                                 ComplianceStep2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                ComplianceStep2.UpdateTestResult(TestResult.Failed);
+                                ComplianceStep2.UpdateTestResult(TestResult.FAIL);
 
                             }
                         }
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        ComplianceStep1.UpdateTestResult(TestResult.Informational);
+                        ComplianceStep1.UpdateTestResult(TestResult.Info);
                         ComplianceStep1.UpdateTestDesc("Tester unable to send CHS packet,Verify the setup and rerun");
                         qITest.AddTest(ComplianceStep1);
                     }

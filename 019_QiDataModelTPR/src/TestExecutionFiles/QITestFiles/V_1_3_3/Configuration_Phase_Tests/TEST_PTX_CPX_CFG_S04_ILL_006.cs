@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Informational);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Info);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -116,13 +116,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // hex, which may be a different number.
                         if (_enumPayload.DecodedVal == 49)
                         {
-                            ComplianceStep1.UpdateTestResult(TestResult.Passed);
+                            ComplianceStep1.UpdateTestResult(TestResult.PASS);
                             ComplianceStep1.UpdateTestDesc("Tester sent GRQ data packet with payload as 0x" + _enumPayload.ParamValue.ToString("X") + "at " + Illegal_pkt.dStartTime.FormatTime(Units.uS));
 
                         }
                         else
                         {
-                            ComplianceStep1.UpdateTestResult(TestResult.Informational);
+                            ComplianceStep1.UpdateTestResult(TestResult.Info);
                             ComplianceStep1.UpdateTestDesc("Tester sent GRQ data packet with payload as 0x" + _enumPayload.ParamValue.ToString("X") + "at " + Illegal_pkt.dStartTime.FormatTime(Units.uS));
                         }
                         qITest.AddTest(ComplianceStep1);
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Failing here means no capture and no EPT followed the illegal
                                 // GRQ in the capture.
                                 ComplianceStep2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                ComplianceStep2.UpdateTestResult(TestResult.Failed);
+                                ComplianceStep2.UpdateTestResult(TestResult.FAIL);
 
                             }
                         }
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        ComplianceStep1.UpdateTestResult(TestResult.Informational);
+                        ComplianceStep1.UpdateTestResult(TestResult.Info);
                         ComplianceStep1.UpdateTestDesc("Tester unable to send GRQ packet,Verify the setup and rerun");
                         qITest.AddTest(ComplianceStep1);
                     }

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Informational);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Info);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -124,13 +124,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // written before the hex text, so a ParamValue of 5 prints as 0x05.
                         if (_enumPayload.DecodedVal == 0)
                         {
-                            ComplianceStep1.UpdateTestResult(TestResult.Passed);
+                            ComplianceStep1.UpdateTestResult(TestResult.PASS);
                             ComplianceStep1.UpdateTestDesc("Tester sent NEGO data packet with payload as 0x0" + _enumPayload.ParamValue.ToString("X") + "at " + Illegal_pkt.dStartTime.FormatTime(Units.uS));
 
                         }
                         else
                         {
-                            ComplianceStep1.UpdateTestResult(TestResult.Informational);
+                            ComplianceStep1.UpdateTestResult(TestResult.Info);
                             // Unlike the pass text, this message omits the packet's start time.
                             ComplianceStep1.UpdateTestDesc("Tester sent NEGO data packet with payload as 0x0" + _enumPayload.ParamValue.ToString("X"));
                         }
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Step 2 fails when nothing after the packet shows that the
                                 // session ended.
                                 ComplianceStep2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                ComplianceStep2.UpdateTestResult(TestResult.Failed);
+                                ComplianceStep2.UpdateTestResult(TestResult.FAIL);
 
                             }
                         }
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        ComplianceStep1.UpdateTestResult(TestResult.Informational);
+                        ComplianceStep1.UpdateTestResult(TestResult.Info);
                         ComplianceStep1.UpdateTestDesc("Tester unable to send NEGO packet,Verify the setup and rerun");
                         qITest.AddTest(ComplianceStep1);
                     }

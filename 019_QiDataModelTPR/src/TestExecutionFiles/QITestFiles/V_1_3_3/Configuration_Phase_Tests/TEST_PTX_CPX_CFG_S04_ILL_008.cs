@@ -51,7 +51,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             {
                 // An empty helper list means ExecuteTestcase skipped the capture, for example
                 // because the test was not selected.
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_NOT_AVAILABLE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotAvailable);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bRetVal;
@@ -81,12 +81,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (Decodedmsg.DecodedVal == 255)
                         {
 
-                            Test1.UpdateTestResult(TestResult.TEST_INFO);
+                            Test1.UpdateTestResult(TestResult.Info);
                             Test1.UpdateTestDesc("Tester sent DSR data packet with payload as 0xFF at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.US), -1);
                         }
                         else
                         {
-                            Test1.UpdateTestResult(TestResult.TEST_NOT_AVAILABLE);
+                            Test1.UpdateTestResult(TestResult.NotAvailable);
                             Test1.UpdateTestDesc("Tester unable to send DSR data packet with payload as 0xFF at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.US), -1);
                         }
                         qITest.AddTest(Test1, true);
@@ -110,14 +110,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With neither marker after the illegal packet, the transmitter is
                                 // taken as never having terminated.
                                 Test2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                Test2.UpdateTestResult(TestResult.TEST_FAIL);
+                                Test2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(Test2, true);
                     }
                     else
                     {
-                        Test1.UpdateTestResult(TestResult.TEST_NOT_AVAILABLE);
+                        Test1.UpdateTestResult(TestResult.NotAvailable);
                         Test1.UpdateTestDesc("Tester unable to send DSR packet,Verify the setup and rerun", -1);
                         qITest.AddTest(Test1, true);
                     }

@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_NOT_AVAILABLE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotAvailable);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bRetVal;
@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // No payload check is made here, so any ADT/1e packet found counts as
                         // sent.
-                        Test1.UpdateTestResult(TestResult.TEST_INFO);
+                        Test1.UpdateTestResult(TestResult.Info);
                         Test1.UpdateTestDesc("Tester sent ADT/1e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.US), -1);
                         qITest.AddTest(Test1, true);
 
@@ -89,14 +89,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // No marker after the illegal packet is reported as a failure to
                                 // terminate.
                                 Test2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                Test2.UpdateTestResult(TestResult.TEST_FAIL);
+                                Test2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(Test2, true);
                     }
                     else
                     {
-                        Test1.UpdateTestResult(TestResult.TEST_NOT_AVAILABLE);
+                        Test1.UpdateTestResult(TestResult.NotAvailable);
                         Test1.UpdateTestDesc("Tester unable to send Auxiliary data transport packet,Verify the setup and rerun", -1);
                         qITest.AddTest(Test1, true);
                     }

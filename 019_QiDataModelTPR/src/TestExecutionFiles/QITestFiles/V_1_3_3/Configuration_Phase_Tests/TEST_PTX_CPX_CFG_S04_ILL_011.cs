@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_NOT_AVAILABLE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotAvailable);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bRetVal;
@@ -68,12 +68,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // measured.
                         if (Decodedmsg.DecodedVal == 0x01)
                         {
-                            Test1.UpdateTestResult(TestResult.TEST_INFO);
+                            Test1.UpdateTestResult(TestResult.Info);
                             Test1.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + Decodedmsg.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.US), -1);
                         }
                         else
                         {
-                            Test1.UpdateTestResult(TestResult.TEST_NOT_AVAILABLE);
+                            Test1.UpdateTestResult(TestResult.NotAvailable);
                             Test1.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + Decodedmsg.ParamValue.ToString("X"), -1);
                         }
                         qITest.AddTest(Test1, true);
@@ -96,14 +96,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Neither marker after the packet is reported as a failure to
                                 // terminate.
                                 Test2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                Test2.UpdateTestResult(TestResult.TEST_FAIL);
+                                Test2.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(Test2, true);
                     }
                     else
                     {
-                        Test1.UpdateTestResult(TestResult.TEST_NOT_AVAILABLE);
+                        Test1.UpdateTestResult(TestResult.NotAvailable);
                         Test1.UpdateTestDesc("Tester unable to send SRQ/gp packet,Verify the setup and rerun", -1);
                         qITest.AddTest(Test1, true);
                     }

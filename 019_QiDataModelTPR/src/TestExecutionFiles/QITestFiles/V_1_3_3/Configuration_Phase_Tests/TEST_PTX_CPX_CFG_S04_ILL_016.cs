@@ -52,7 +52,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
             }
             return bRet;
@@ -81,12 +81,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // other value fails, though the description text is the same either way.
                         if (Re_fall.ParamValue == 0x7463)
                         {
-                            _illegal_pkt.UpdateTestResult(TestResult.Pass);
+                            _illegal_pkt.UpdateTestResult(TestResult.PASS);
                             _illegal_pkt.UpdateTestDesc("Tester sent RP data packet at " + StaticHelpers.FormatTime(_FAll_off.dStartTime, (Units)3), -1);
                         }
                         else
                         {
-                            _illegal_pkt.UpdateTestResult(TestResult.Fail);
+                            _illegal_pkt.UpdateTestResult(TestResult.FAIL);
                             _illegal_pkt.UpdateTestDesc("Tester sent RP data packet at " + StaticHelpers.FormatTime(_FAll_off.dStartTime, (Units)3), -1);
                         }
                         qITest.AddTest(_illegal_pkt, true);
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        _illegal_pkt.UpdateTestResult(TestResult.Fail);
+                        _illegal_pkt.UpdateTestResult(TestResult.FAIL);
                         _illegal_pkt.UpdateTestDesc("Tester unable to send RP data packet,Verify the setup and rerun", -1);
                         qITest.AddTest(_illegal_pkt, true);
                     }

@@ -51,7 +51,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
             }
             return bRet;
@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_illegal_pkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Pass depends only on finding the packet; its payload is not inspected
                         // here.
-                        _illegal_pkt.UpdateTestResult(TestResult.Pass);
+                        _illegal_pkt.UpdateTestResult(TestResult.PASS);
                         _illegal_pkt.UpdateTestDesc("Tester sent ADT/3o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, (Units)3), -1);
                         qITest.AddTest(_illegal_pkt, true);
                         // Only a stop assertion strictly later than the packet start is taken as
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        _illegal_pkt.UpdateTestResult(TestResult.Fail);
+                        _illegal_pkt.UpdateTestResult(TestResult.FAIL);
                         _illegal_pkt.UpdateTestDesc("Tester unable to send ADT/3o packet,Verify the setup and rerun", -1);
                         qITest.AddTest(_illegal_pkt, true);
                     }

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
             }
             return bRet;
@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_illegal_pkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Pass depends only on the packet being present; its content is not
                         // checked.
-                        _illegal_pkt.UpdateTestResult(TestResult.Pass);
+                        _illegal_pkt.UpdateTestResult(TestResult.PASS);
                         _illegal_pkt.UpdateTestDesc("Tester sent ADT/4e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, (Units)3), -1);
                         qITest.AddTest(_illegal_pkt, true);
                         // A ChargeServiceStop is accepted only if it starts strictly after the
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        _illegal_pkt.UpdateTestResult(TestResult.Fail);
+                        _illegal_pkt.UpdateTestResult(TestResult.FAIL);
                         _illegal_pkt.UpdateTestDesc("Tester unable to send ADT/4e packet,Verify the setup and rerun", -1);
                         qITest.AddTest(_illegal_pkt, true);
                     }

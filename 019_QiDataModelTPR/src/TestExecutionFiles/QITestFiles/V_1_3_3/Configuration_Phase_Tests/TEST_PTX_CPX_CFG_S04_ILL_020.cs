@@ -65,7 +65,7 @@ using System.Collections.Generic;
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_VALIDATED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotValidated);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
                 return bRetval;
@@ -133,7 +133,7 @@ using System.Collections.Generic;
                         }
                         else
                         {
-                            qiTR.UpdateTestResult(TestResult.NOT_VALIDATED);
+                            qiTR.UpdateTestResult(TestResult.NotValidated);
                             qiTR.UpdateTestDesc("Tester unable to send ADT/4o packet,Verify the setup and rerun");
                             qITest.AddTest(qiTR, true);
                         }

@@ -59,7 +59,7 @@ using System.Collections.Generic;
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_VALIDATED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotValidated);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
                 return bRetval;
@@ -103,7 +103,7 @@ using System.Collections.Generic;
                             }
                             else
                             {                              
-                                qiTR.UpdateTestResult(TestResult.NOT_VALIDATED);
+                                qiTR.UpdateTestResult(TestResult.NotValidated);
                                 qiTR.UpdateTestDesc("Tester sent WPID data packet is 0x" + ModelNumber.ParamValue.ToString("X") + " at " + Illegal_pkt.dStartTime.FormatTime(Units.mSecs));
                                 qiTR.UpdateTestDesc( "Tester sent WPID packet With CRC value 0x" + lastelemt.ParamValue.ToString("X"));
                             }
@@ -140,7 +140,7 @@ using System.Collections.Generic;
                         }
                         else
                         {
-                            qiTR.UpdateTestResult(TestResult.NOT_VALIDATED);
+                            qiTR.UpdateTestResult(TestResult.NotValidated);
                             qiTR.UpdateTestDesc("Tester unable to send WPID/hi packet,Verify the setup and rerun");
                             qITest.AddTest(qiTR, true);
                         }

@@ -58,7 +58,7 @@ using System.Collections.Generic;
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_VALIDATED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotValidated);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
                 return bRetval;
@@ -100,7 +100,7 @@ using System.Collections.Generic;
                             }
                             else
                             {                              
-                                qiTR.UpdateTestResult(TestResult.NOT_VALIDATED);
+                                qiTR.UpdateTestResult(TestResult.NotValidated);
                                 qiTR.UpdateTestDesc("Tester sent WPID data packet is 0x" + ModelNumber.ParamValue.ToString("X") + " at " + Illegal_pkt.dStartTime.FormatTime(Units.mSecs));
 
                                 qiTR.UpdateTestDesc( "Tester sent WPID packet With CRC value 0x" + lastelemt.ParamValue.ToString("X"));
@@ -136,7 +136,7 @@ using System.Collections.Generic;
                         }
                         else
                         {
-                            qiTR.UpdateTestResult(TestResult.NOT_VALIDATED);
+                            qiTR.UpdateTestResult(TestResult.NotValidated);
                             qiTR.UpdateTestDesc("Tester unable to send WPID/lo packet,Verify the setup and rerun");
                             qITest.AddTest(qiTR, true);
                         }

@@ -59,7 +59,7 @@ using System.Collections.Generic;
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_VALIDATED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotValidated);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
                 return bRetval;
@@ -121,7 +121,7 @@ using System.Collections.Generic;
                         }
                         else
                         {
-                            qiTR.UpdateTestResult(TestResult.NOT_VALIDATED);
+                            qiTR.UpdateTestResult(TestResult.NotValidated);
                             qiTR.UpdateTestDesc("Tester unable to send ADT/5e packet,Verify the setup and rerun");
                             qITest.AddTest(qiTR, true);
                         }

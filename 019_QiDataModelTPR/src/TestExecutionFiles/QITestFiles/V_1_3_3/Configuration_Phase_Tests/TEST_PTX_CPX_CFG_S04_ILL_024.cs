@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTest, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Pass here records only the sending; compliance is judged by T_terminate.
-                        qiTest.UpdateTestResult(TestResult.Pass);
+                        qiTest.UpdateTestResult(TestResult.PASS);
                         qiTest.UpdateTestDesc("Tester sent ADT/5o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s), -1);
                         qITest.AddTest(qiTest,true);
                         // Detaches before the packet start are ignored, so only a later removal of
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // No later detach in either source fails the case without a
                                 // measurement.
                                 qiTest1.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                qiTest1.UpdateTestResult(TestResult.Fail);
+                                qiTest1.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qiTest1, true);

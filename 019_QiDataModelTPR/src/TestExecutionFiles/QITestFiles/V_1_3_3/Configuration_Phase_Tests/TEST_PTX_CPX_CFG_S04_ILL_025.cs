@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTest, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Pass here only records that the packet was sent; the compliance verdict
                         // comes from the T_terminate sub-test.
-                        qiTest.UpdateTestResult(TestResult.Pass);
+                        qiTest.UpdateTestResult(TestResult.PASS);
                         qiTest.UpdateTestDesc("Tester sent ADT/6e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s), -1);
                         qITest.AddTest(qiTest, true);
                         // A detach assertion from the coil-voltage stream is preferred, and only
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // With no detach after the packet in either source, power was
                                 // never removed, so the case fails without a measured time.
                                 qiTest1.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                qiTest1.UpdateTestResult(TestResult.Fail);
+                                qiTest1.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                          qITest.AddTest(qiTest1, true);

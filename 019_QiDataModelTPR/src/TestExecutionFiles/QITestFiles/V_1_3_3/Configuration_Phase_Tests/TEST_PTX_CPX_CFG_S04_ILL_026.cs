@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTest, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Pass marks only that the packet was sent; the termination sub-test
                         // decides compliance.
-                        qiTest.UpdateTestResult(TestResult.Pass);
+                        qiTest.UpdateTestResult(TestResult.PASS);
                         qiTest.UpdateTestDesc("Tester sent ADT/6o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s), -1);
                         qITest.AddTest(qiTest, true);
                         // Only detaches after the packet start are considered, so power removal
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // No later detach in either source means the transmitter kept
                                 // power, so the case fails.
                                 qiTest1.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                qiTest1.UpdateTestResult(TestResult.Fail);
+                                qiTest1.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                          qITest.AddTest(qiTest1, true);

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // No detach after the packet means power was never removed, so the
                                 // case fails.
                                 qiTest1.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                qiTest1.UpdateTestResult(TestResult.Fail);
+                                qiTest1.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                          qITest.AddTest(qiTest1, true);

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             if (tterminate <= 0.028)
                             {
                                 Tterminatesubtestcase.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(tterminate, Units.mS) + " Limit is <=28 mS");
-                                Tterminatesubtestcase.UpdateTestResult(TestResult.Pass);
+                                Tterminatesubtestcase.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Tterminatesubtestcase, AssertMsg.GlobalPktIndex, AssertMsg.dStartTime, Illegal_pkt.dStopTime);
                                 qITest.AddTest(Tterminatesubtestcase);
                             }
@@ -120,13 +120,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     if (tterminate > 0.028)
                                     {
                                         Tterminatesubtestcase.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(tterminate, Units.mS) + " Limit is <=28 mS");
-                                        Tterminatesubtestcase.UpdateTestResult(TestResult.Fail);
+                                        Tterminatesubtestcase.UpdateTestResult(TestResult.FAIL);
                                         qITest.AddTest(Tterminatesubtestcase);
                                     }
                                     else
                                     {
                                         Tterminatesubtestcase.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(tterminate, Units.mS) + " Limit is <=28 mS");
-                                        Tterminatesubtestcase.UpdateTestResult(TestResult.Pass);
+                                        Tterminatesubtestcase.UpdateTestResult(TestResult.PASS);
                                         qITest.AddTest(Tterminatesubtestcase);
                                     }
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.PTx_Power_Transfer_Phase_End_Power_Transfer, (Illegal_pkt != null) ? Illegal_pkt.dStartTime.ToString() : null, tterminate * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.Milli));
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 {
                                     tterminate = 0;
                                     Tterminatesubtestcase.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet");
-                                    Tterminatesubtestcase.UpdateTestResult(TestResult.Pass);
+                                    Tterminatesubtestcase.UpdateTestResult(TestResult.PASS);
                                     qITest.AddTest(Tterminatesubtestcase);
                                 }
                             }
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 if (tterminate <= 0.028)
                                 {
                                     Tterminatesubtestcase.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(tterminate, Units.mS) + " Limit is <=28 mS");
-                                    Tterminatesubtestcase.UpdateTestResult(TestResult.Pass);
+                                    Tterminatesubtestcase.UpdateTestResult(TestResult.PASS);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Tterminatesubtestcase, resppkt.GlobalPktIndex, resppkt.dStartTime, Illegal_pkt.dStopTime);
                                     qITest.AddTest(Tterminatesubtestcase);
                                 }
@@ -175,13 +175,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         if (tterminate > 0.028)
                                         {
                                             Tterminatesubtestcase.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(tterminate, Units.mS) + " Limit is <=28 mS");
-                                            Tterminatesubtestcase.UpdateTestResult(TestResult.Fail);
+                                            Tterminatesubtestcase.UpdateTestResult(TestResult.FAIL);
                                             qITest.AddTest(Tterminatesubtestcase);
                                         }
                                         else
                                         {
                                             Tterminatesubtestcase.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(tterminate, Units.mS) + " Limit is <=28 mS");
-                                            Tterminatesubtestcase.UpdateTestResult(TestResult.Pass);
+                                            Tterminatesubtestcase.UpdateTestResult(TestResult.PASS);
                                             qITest.AddTest(Tterminatesubtestcase);
                                         }
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Tterminatesubtestcase, resppkt.GlobalPktIndex, coilvoltcrossing, Illegal_pkt.dStopTime);
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     {
                                         tterminate = 0;
                                         Tterminatesubtestcase.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet");
-                                        Tterminatesubtestcase.UpdateTestResult(TestResult.Pass);
+                                        Tterminatesubtestcase.UpdateTestResult(TestResult.PASS);
                                         qITest.AddTest(Tterminatesubtestcase);
                                     }
                                 }
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // termination could be timed, so the result is Fail rather than
                                 // CouldnotEvaluate.
                                 Tterminatesubtestcase.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                Tterminatesubtestcase.UpdateTestResult(TestResult.Fail);
+                                Tterminatesubtestcase.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Tterminatesubtestcase);
                             }
 
@@ -222,13 +222,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (pkt != null)
                         {
                             Configsubtestcase.UpdateTestDesc("Tester sent Configuration packet");
-                            Configsubtestcase.UpdateTestResult(TestResult.Pass);
+                            Configsubtestcase.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.VerifyConfigurationPacket(Configsubtestcase, pkt, 1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Configsubtestcase, pkt.GlobalPktIndex, pkt.dStartTime, pkt.dStopTime);
                         }
                         else
                         {
-                            Configsubtestcase.UpdateTestResult(TestResult.Pass);
+                            Configsubtestcase.UpdateTestResult(TestResult.PASS);
                             Configsubtestcase.UpdateTestDesc("BSUT detached after sending PCH data packet with low value");
                         }
 

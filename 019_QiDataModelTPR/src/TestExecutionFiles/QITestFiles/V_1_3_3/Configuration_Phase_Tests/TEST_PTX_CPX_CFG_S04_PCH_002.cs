@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
             }
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             if (ttermvalue <= 28e-3)
                             {
                                 Ttermtest.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(ttermvalue, Units.mS));
-                                Ttermtest.UpdateTestResult(TestResult.Pass);
+                                Ttermtest.UpdateTestResult(TestResult.PASS);
                                 // The measurement is stored in milliseconds, so 0.020 s is
                                 // recorded as 20.
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TTERMINATE, BSutresponsepacket?.dStartTime.ToString(), ttermvalue * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
@@ -143,13 +143,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     if (ttermvalue > 28e-3)
                                     {
                                         Ttermtest.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(ttermvalue, Units.mS));
-                                        Ttermtest.UpdateTestResult(TestResult.Fail);
+                                        Ttermtest.UpdateTestResult(TestResult.FAIL);
                                         qITest.AddTest(Ttermtest, false);
                                     }
                                     else
                                     {
                                         Ttermtest.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(ttermvalue, Units.mS));
-                                        Ttermtest.UpdateTestResult(TestResult.Pass);
+                                        Ttermtest.UpdateTestResult(TestResult.PASS);
                                         qITest.AddTest(Ttermtest, false);
                                     }
                                 }
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     // the packet, so this is treated as a pass with zero time.
                                     ttermvalue = 0;
                                     Ttermtest.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet");
-                                    Ttermtest.UpdateTestResult(TestResult.Pass);
+                                    Ttermtest.UpdateTestResult(TestResult.PASS);
                                     qITest.AddTest(Ttermtest, false);
                                 }
                             }
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 if (ttermvalue <= 28e-3)
                                 {
                                     Ttermtest.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(ttermvalue, Units.mS));
-                                    Ttermtest.UpdateTestResult(TestResult.Pass);
+                                    Ttermtest.UpdateTestResult(TestResult.PASS);
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TTERMINATE, bsutresponse?.dStartTime.ToString(), ttermvalue * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Ttermtest, bsutresponse.GlobalPktIndex, bsutresponse.dStartTime, Illegal_pkt.dStopTime);
                                     qITest.AddTest(Ttermtest, false);
@@ -198,13 +198,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         if (ttermvalue > 28e-3)
                                         {
                                             Ttermtest.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(ttermvalue, Units.mS));
-                                            Ttermtest.UpdateTestResult(TestResult.Fail);
+                                            Ttermtest.UpdateTestResult(TestResult.FAIL);
                                             qITest.AddTest(Ttermtest, false);
                                         }
                                         else
                                         {
                                             Ttermtest.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(ttermvalue, Units.mS));
-                                            Ttermtest.UpdateTestResult(TestResult.Pass);
+                                            Ttermtest.UpdateTestResult(TestResult.PASS);
                                             qITest.AddTest(Ttermtest, false);
                                         }
                                     }
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     {
                                         ttermvalue = 0;
                                         Ttermtest.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet");
-                                        Ttermtest.UpdateTestResult(TestResult.Pass);
+                                        Ttermtest.UpdateTestResult(TestResult.PASS);
                                         qITest.AddTest(Ttermtest, false);
                                     }
                                 }
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Neither a collapse nor a following phase was found, so
                                 // termination within 28 ms is not shown and the subtest fails.
                                 Ttermtest.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                Ttermtest.UpdateTestResult(TestResult.Fail);
+                                Ttermtest.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Ttermtest, false);
                             }
                         }
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // No hold-off packet in the configuration phase means the tester could not
                         // drive the case, which is a test error, not a BSUT fail.
-                        PCHtest.UpdateTestResult(TestResult.TestError);
+                        PCHtest.UpdateTestResult(TestResult.Error);
                         PCHtest.UpdateTestDesc("Tester unable to send Power Control Hold-off packet");
                         qITest.AddTest(PCHtest, false);
                     }
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Configpkt != null)
                     {
                         CFGtest.UpdateTestDesc("Tester sent Configuration packet");
-                        CFGtest.UpdateTestResult(TestResult.Pass);
+                        CFGtest.UpdateTestResult(TestResult.PASS);
                         // The Pass set just above can be overridden by the field checks done here.
                         ObjComm.objhelper.VerifyConfigurationPacket(CFGtest, Configpkt, (int)Cfgpacketvalues._1Byte);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(CFGtest, Configpkt.GlobalPktIndex, Configpkt.dStartTime, Configpkt.dStopTime);
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        CFGtest.UpdateTestResult(TestResult.Fail);
+                        CFGtest.UpdateTestResult(TestResult.FAIL);
                         CFGtest.UpdateTestDesc("BSUT detached after sending PCH data packet with high value");
                     }
                     // Added once after both branches, so the Configuration subtest is always
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     PCHtest.UpdateTestDesc("Tester unable to send Power Control Hold-off packet");
-                    PCHtest.UpdateTestResult(TestResult.TestError);
+                    PCHtest.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(PCHtest, false);
                 }
                

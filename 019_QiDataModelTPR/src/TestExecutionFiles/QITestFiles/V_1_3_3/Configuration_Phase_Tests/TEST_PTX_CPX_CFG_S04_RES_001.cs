@@ -61,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return returnValue;
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     QIPhaseControl CEpwrPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transmit, (int)ConfigPackets.Packetat_0, 2, MsgType.CE);
                     if (CEpwrPhase != null)
                     {
-                        Configtest.UpdateTestResult(TestResult.Pass);
+                        Configtest.UpdateTestResult(TestResult.PASS);
                         Configtest.UpdateTestDesc("BSUT entered Power Transfer Phase with two control error packet");
                         qITest.AddTest(Configtest, true);
                         // The Configuration packet is taken from the configuration phase that
@@ -112,14 +112,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // packet, so the two reserved-field subtests are not added in that
                                 // case.
                                 Configtest.UpdateTestDesc("Tester unable to send Configuration packet");
-                                Configtest.UpdateTestResult(TestResult.TestError);
+                                Configtest.UpdateTestResult(TestResult.Error);
                                 qITest.AddTest(Configtest, true);
                             }
                         }
                         else
                         {
                             Configtest.UpdateTestDesc("BSUT unable to enter into Configuration Phase,verify the setup and rerun");
-                            Configtest.UpdateTestResult(TestResult.TestError);
+                            Configtest.UpdateTestResult(TestResult.Error);
                             qITest.AddTest(Configtest, true);
                         }
 
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     else
                     {
                         Configtest.UpdateTestDesc("Tester unable to send second control error packet");
-                        Configtest.UpdateTestResult(TestResult.Fail);
+                        Configtest.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(Configtest, true);
                     }
 
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     Configtest.UpdateTestDesc("Tester unable to send CE packets, Verify the setup and rerun.");
-                    Configtest.UpdateTestResult(TestResult.Fail);
+                    Configtest.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(Configtest, true);
                 }
                 #endregion

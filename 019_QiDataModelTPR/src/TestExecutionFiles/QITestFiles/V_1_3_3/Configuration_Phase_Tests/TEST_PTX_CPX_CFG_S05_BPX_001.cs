@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return returnValue;
@@ -79,13 +79,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QIPhaseControl CEpwrPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transmit, (int)ConfigPackets.Packetat_0, 1, MsgType.NULL_PKT);
                 if (CEpwrPhase != null)
                 {
-                    Phasetest.UpdateTestResult(TestResult.Pass);
+                    Phasetest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Phasetest, true);
                     // Counts every message in the phase, not only control error packets, so two
                     // messages of any type are enough to pass.
                     if (CEpwrPhase.qIMsgs.Count >= 2)
                     {
-                        SecondCETest.UpdateTestResult(TestResult.Pass);
+                        SecondCETest.UpdateTestResult(TestResult.PASS);
                         SecondCETest.UpdateTestDesc("BSUT entered into Power Transfer phase with more than one CE packet");
                         // The reported span runs from the start of the first message in the phase
                         // to the end of the last.
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        SecondCETest.UpdateTestResult(TestResult.Fail);
+                        SecondCETest.UpdateTestResult(TestResult.FAIL);
                         SecondCETest.UpdateTestDesc("BSUT unable to enter into Power Transfer phase with atleast two CE packet");
                         qITest.AddTest(SecondCETest, true);
                     }
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No power phase means the setup failed, so this is a test error and the
                     // second-packet subtest is not reported.
-                    Phasetest.UpdateTestResult(TestResult.TestError);
+                    Phasetest.UpdateTestResult(TestResult.Error);
                     Phasetest.UpdateTestDesc("BSUT unable to enter into power transfer phase,Verify the set up and rerun");
                     qITest.AddTest(Phasetest, true);
 

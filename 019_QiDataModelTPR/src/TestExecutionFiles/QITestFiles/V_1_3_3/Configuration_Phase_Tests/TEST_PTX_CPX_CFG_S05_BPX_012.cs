@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return returnValue;
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QIPhaseControl Pwrphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transmit, (int)ConfigPackets.Packetat_0, 0, MsgType.Control_Msg);
                 if (Pwrphase != null)
                 {
-                    Phasetest.UpdateTestResult(TestResult.Pass);
+                    Phasetest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Phasetest, true);
                     var rp8pkts = new List<QIMsg>();
                     // Other message types in the phase are skipped so that only RP8 packets are
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     if (rp8pkts.Count >= 2)
                     {
-                        SecondRPtest.UpdateTestResult(TestResult.Pass);
+                        SecondRPtest.UpdateTestResult(TestResult.PASS);
                         // The timing shown is for the second RP8 packet, the one this subtest is
                         // about.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SecondRPtest, rp8pkts[1].GlobalPktIndex, rp8pkts[1].dStartTime, rp8pkts[1].dStopTime);
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        SecondRPtest.UpdateTestResult(TestResult.Fail);
+                        SecondRPtest.UpdateTestResult(TestResult.FAIL);
                         SecondRPtest.UpdateTestDesc("Tester unable to send second RP8 packet");
                         qITest.AddTest(SecondRPtest, true);
 
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        Configtest.UpdateTestResult(TestResult.TestError);
+                        Configtest.UpdateTestResult(TestResult.Error);
                         Configtest.UpdateTestDesc("Tester unable to send configuration packet ,Verify the set and rerun");
                         qITest.AddTest(Configtest, true);
                     }
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    Phasetest.UpdateTestResult(TestResult.TestError);
+                    Phasetest.UpdateTestResult(TestResult.Error);
                     Phasetest.UpdateTestDesc("Tester unable to enter Power Transfer phase with RP8 packet, Verify the setup and rerun.");
                     qITest.AddTest(Phasetest, true);
 

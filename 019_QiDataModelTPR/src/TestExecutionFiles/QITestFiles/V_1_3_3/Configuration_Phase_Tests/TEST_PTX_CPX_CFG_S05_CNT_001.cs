@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // termintetime is in seconds and is multiplied by 1000 because the
                                 // unit prefix given is milli.
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TPTerminate, QT_12_PKT?.dStartTime.ToString(), termintetime * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));
-                                Tterminate.UpdateTestResult(TestResult.Pass);
+                                Tterminate.UpdateTestResult(TestResult.PASS);
                                 qITest.AddTest(Tterminate, true);
 
                             }
@@ -123,13 +123,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     if (termintetime > 0.028)
                                     {
                                         Tterminate.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(termintetime, Units.mS) + " Limit is <=28 mS");
-                                        Tterminate.UpdateTestResult(TestResult.Fail);
+                                        Tterminate.UpdateTestResult(TestResult.FAIL);
                                       
                                     }
                                     else
                                     {
                                         Tterminate.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(termintetime, Units.mS) + " Limit is <=28 mS");
-                                        Tterminate.UpdateTestResult(TestResult.Pass);
+                                        Tterminate.UpdateTestResult(TestResult.PASS);
                                     }
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Tterminate, CFG.GlobalPktIndex, crossingtime, CFG.dStopTime);
                                     qITest.AddTest(Tterminate, true);
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 {
                                     termintetime = 0;
                                     Tterminate.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet");
-                                    Tterminate.UpdateTestResult(TestResult.Pass);
+                                    Tterminate.UpdateTestResult(TestResult.PASS);
                                     qITest.AddTest(Tterminate, true);
 
                                 }
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     Tterminate.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime((termintetime), Units.mS) + " Limit is <=28 mS");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Tterminate, QT05PKT.GlobalPktIndex, QT05PKT.dStartTime, CFG.dStopTime);
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TPTerminate, QT05PKT?.dStartTime.ToString(), termintetime * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));
-                                    Tterminate.UpdateTestResult(TestResult.Pass);
+                                    Tterminate.UpdateTestResult(TestResult.PASS);
                                     qITest.AddTest(Tterminate, true);
 
                                 }
@@ -179,12 +179,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         if (termintetime > 0.028)
                                         {
                                             Tterminate.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(termintetime, Units.mS) + " Limit is <=28 mS");
-                                            Tterminate.UpdateTestResult(TestResult.Fail);
+                                            Tterminate.UpdateTestResult(TestResult.FAIL);
                                         }
                                         else
                                         {
                                             Tterminate.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(termintetime, Units.mS) + " Limit is <=28 mS");
-                                            Tterminate.UpdateTestResult(TestResult.Pass);
+                                            Tterminate.UpdateTestResult(TestResult.PASS);
                                         }
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Tterminate, CFG.GlobalPktIndex, crossingtime, CFG.dStopTime);
                                         qITest.AddTest(Tterminate, true);
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     {
                                         termintetime = 0;
                                         Tterminate.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet");
-                                        Tterminate.UpdateTestResult(TestResult.Pass);
+                                        Tterminate.UpdateTestResult(TestResult.PASS);
                                         qITest.AddTest(Tterminate, true);
 
                                     }
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Neither a Ctrl_12 packet nor a Recognition phase followed CFG,
                                 // so the transfer is treated as never ended and the check fails.
                                 Tterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                Tterminate.UpdateTestResult(TestResult.Fail);
+                                Tterminate.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Tterminate, true);
 
                             }

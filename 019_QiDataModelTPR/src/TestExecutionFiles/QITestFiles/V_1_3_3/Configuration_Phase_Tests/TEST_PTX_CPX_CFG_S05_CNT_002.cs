@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.RESULT_UNKNOWN);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Undefined);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return isTestcasepassed;
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // skips every later check.
                 if (ReceivedQIMsgSequence.Count == ExpectedSequenceofQImsgs.Count)
                 {
-                    I_StaticPrimAck.UpdateTestResult(TestResult.RESULT_PASS);
+                    I_StaticPrimAck.UpdateTestResult(TestResult.PASS);
                     I_StaticPrimAck.UpdateTestDesc("Tester sent sequence of ID-PCH/10-PROP-reserved-PCH/100-reserved-PROP-PCH/5-PCH/10-CFG", -1);
 
                     /* corresponding packet : Configuration packet */
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             t_Terminate = assertion_msg.dStartTime - CFG.dStopTime;
                             if (t_Terminate <= 0.028)
                             {
-                                III_StaticPrimAck.UpdateTestResult(TestResult.RESULT_PASS);
+                                III_StaticPrimAck.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(III_StaticPrimAck, assertion_msg.GlobalPktIndex, assertion_msg.dStartTime, CFG.dStopTime);
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Measurement_Tterminate, assertion_msg?.dStartTime.ToString(), t_Terminate * 1000, Measurement_Unit.time, Measurement_Unit_Prefix.milli));
                                 III_StaticPrimAck.UpdateTestDesc("Measured T_terminate value is " + t_Terminate.FormatTime(Units.Milliseconds) + " Limit is <=28 mS", -1);
@@ -170,13 +170,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     if (t_Terminate > 0.028)
                                     {
                                         III_StaticPrimAck.UpdateTestDesc("Measured T_terminate is " + t_Terminate.FormatTime(Units.Milliseconds) + " Limit is <=28 mS", -1);
-                                        III_StaticPrimAck.UpdateTestResult(TestResult.RESULT_FAIL);
+                                        III_StaticPrimAck.UpdateTestResult(TestResult.FAIL);
 
                                     }
                                     else
                                     {
                                         III_StaticPrimAck.UpdateTestDesc("Measured T_terminate is " + t_Terminate.FormatTime(Units.Milliseconds) + " Limit is <=28 mS", -1);
-                                        III_StaticPrimAck.UpdateTestResult(TestResult.RESULT_PASS);
+                                        III_StaticPrimAck.UpdateTestResult(TestResult.PASS);
                                     }
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(III_StaticPrimAck, assertion_msg.GlobalPktIndex, assertion_msg.dStartTime, CFG.dStopTime);
                                     qITest.AddTest(III_StaticPrimAck, true);
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 {
                                     t_Terminate = 0;
                                     III_StaticPrimAck.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet", -1);
-                                    III_StaticPrimAck.UpdateTestResult(TestResult.RESULT_PASS);
+                                    III_StaticPrimAck.UpdateTestResult(TestResult.PASS);
                                     qITest.AddTest(III_StaticPrimAck, true);
                                 }
                             }
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     t_Terminate = Ng_Or_Sn.dStartTime - CFG.dStopTime;
                                     if (t_Terminate <= 0.028)
                                     {
-                                        III_StaticPrimAck.UpdateTestResult(TestResult.RESULT_PASS);
+                                        III_StaticPrimAck.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(III_StaticPrimAck, Ng_Or_Sn.GlobalPktIndex, Ng_Or_Sn.dStartTime, CFG.dStopTime);
                                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Measurement_Tterminate, Ng_Or_Sn?.dStartTime.ToString(), t_Terminate * 1000, Measurement_Unit.time, Measurement_Unit_Prefix.milli));
                                         III_StaticPrimAck.UpdateTestDesc("Measured T_terminate value is " + t_Terminate.FormatTime(Units.Milliseconds) + " Limit is <=28 mS", -1);
@@ -222,13 +222,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                             if (t_Terminate > 0.028)
                                             {
                                                 III_StaticPrimAck.UpdateTestDesc("Measured T_terminate is " + t_Terminate.FormatTime(Units.Milliseconds) + " Limit is <=28 mS", -1);
-                                                III_StaticPrimAck.UpdateTestResult(TestResult.RESULT_FAIL);
+                                                III_StaticPrimAck.UpdateTestResult(TestResult.FAIL);
 
                                             }
                                             else
                                             {
                                                 III_StaticPrimAck.UpdateTestDesc("Measured T_terminate is " + t_Terminate.FormatTime(Units.Milliseconds) + " Limit is <=28 mS", -1);
-                                                III_StaticPrimAck.UpdateTestResult(TestResult.RESULT_PASS);
+                                                III_StaticPrimAck.UpdateTestResult(TestResult.PASS);
                                             }
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(III_StaticPrimAck, Ng_Or_Sn.GlobalPktIndex, Ng_Or_Sn.dStartTime, CFG.dStopTime);
                                             qITest.AddTest(III_StaticPrimAck, true);
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         {
                                             t_Terminate = 0;
                                             III_StaticPrimAck.UpdateTestDesc("Coil Voltage dropped < 200mV before transmitting illegal packet", -1);
-                                            III_StaticPrimAck.UpdateTestResult(TestResult.RESULT_PASS);
+                                            III_StaticPrimAck.UpdateTestResult(TestResult.PASS);
                                             qITest.AddTest(III_StaticPrimAck, true);
                                         }
                                     }
@@ -247,14 +247,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     // No SN in detach means no termination was seen within the
                                     // capture, reported as a fail.
                                     III_StaticPrimAck.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                    III_StaticPrimAck.UpdateTestResult(TestResult.RESULT_FAIL);
+                                    III_StaticPrimAck.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(III_StaticPrimAck, true);
                                 }
                             }
                             else
                             {
                                 III_StaticPrimAck.UpdateTestDesc("BSUT unable to enter detach phase,Verify the setup and rerun", -1);
-                                III_StaticPrimAck.UpdateTestResult(TestResult.RESULT_UNKNOWN);
+                                III_StaticPrimAck.UpdateTestResult(TestResult.Undefined);
                                 qITest.AddTest(III_StaticPrimAck, true);
                             }
                         }
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     else
                     {
                         II_StaticPrimAck.UpdateTestDesc("Tester unable to send Configuration packet,Verify the setup and re run.", -1);
-                        II_StaticPrimAck.UpdateTestResult(TestResult.RESULT_UNKNOWN);
+                        II_StaticPrimAck.UpdateTestResult(TestResult.Undefined);
                         qITest.AddTest(II_StaticPrimAck, true);
                     }
                     // The sequence result is added last, after the CFG and T_terminate results.
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // A sequence mismatch is recorded under the CFG sub-result, and the sequence
                     // sub-result is never added.
-                    II_StaticPrimAck.UpdateTestResult(TestResult.RESULT_UNKNOWN);
+                    II_StaticPrimAck.UpdateTestResult(TestResult.Undefined);
                     II_StaticPrimAck.UpdateTestDesc("Tester unable to send sequence of packet, Verify the setup and rerun.", -1);
                     qITest.AddTest(II_StaticPrimAck, true);
                 }

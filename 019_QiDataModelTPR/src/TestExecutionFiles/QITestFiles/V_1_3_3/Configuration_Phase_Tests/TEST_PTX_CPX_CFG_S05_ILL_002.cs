@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.RESULT_UNKNOWN);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Undefined);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return isTestcasepassed;
@@ -95,14 +95,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 var SRQ_rqr = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, CFG, true);
                                 if (SRQ_rqr?.msgType == Illegal_pkt.msgType)
                                 {
-                                    II_StaticPrimAck.UpdateTestResult(TestResult.RESULT_PASS);
+                                    II_StaticPrimAck.UpdateTestResult(TestResult.PASS);
                                     II_StaticPrimAck.UpdateTestDesc("SRQ packet is send next immediate to CFG packet", -1);
                                     qITest.AddTest(II_StaticPrimAck, true);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(II_StaticPrimAck, SRQ_rqr.GlobalPktIndex, SRQ_rqr.dStartTime, SRQ_rqr.dStopTime);
                                 }
                                 else
                                 {
-                                    II_StaticPrimAck.UpdateTestResult(TestResult.RESULT_UNKNOWN);
+                                    II_StaticPrimAck.UpdateTestResult(TestResult.Undefined);
                                     II_StaticPrimAck.UpdateTestDesc("SRQ packet is not send next immediate to CFG packet, Verify the setup and rerun", -1);
                                     qITest.AddTest(II_StaticPrimAck, true);
                                 }
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // Neither an assertion nor an NG after the illegal packet
                                         // means no termination was observed, which fails.
                                         III_StaticPrimAck.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                        III_StaticPrimAck.UpdateTestResult(TestResult.RESULT_FAIL);
+                                        III_StaticPrimAck.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 // The T_terminate result is added in every path that reaches here,
@@ -143,21 +143,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             }
                             else
                             {
-                                I_StaticPrimAck.UpdateTestResult(TestResult.RESULT_UNKNOWN);
+                                I_StaticPrimAck.UpdateTestResult(TestResult.Undefined);
                                 I_StaticPrimAck.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.", -1);
                                 qITest.AddTest(I_StaticPrimAck, true);
                             }
                         }
                         else
                         {
-                            I_StaticPrimAck.UpdateTestResult(TestResult.RESULT_UNKNOWN);
+                            I_StaticPrimAck.UpdateTestResult(TestResult.Undefined);
                             I_StaticPrimAck.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun", -1);
                             qITest.AddTest(I_StaticPrimAck, true);
                         }
                     }
                     else
                     {
-                        II_StaticPrimAck.UpdateTestResult(TestResult.RESULT_UNKNOWN);
+                        II_StaticPrimAck.UpdateTestResult(TestResult.Undefined);
                         II_StaticPrimAck.UpdateTestDesc("Tester unable to send SRQ/rpr packet", -1);
                         qITest.AddTest(II_StaticPrimAck, true);
                     }

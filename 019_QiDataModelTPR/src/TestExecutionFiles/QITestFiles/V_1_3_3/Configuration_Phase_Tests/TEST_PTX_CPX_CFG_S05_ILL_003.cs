@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             // ValidateSubTest always returns false, so this is always false.
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
                                 else
                                 {
-                                    t1.UpdateTestResult(TestResult.INVALID);
+                                    t1.UpdateTestResult(TestResult.Invalid);
                                     t1.UpdateTestDesc("Tester sent GRQ data packet with request as " + decodedGrqVal?.ParamValue.ToString("X") + ", expected is 31");
                                 }
                                 //verify order
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
                                 else
                                 {
-                                    t1.UpdateTestResult(TestResult.INVALID);
+                                    t1.UpdateTestResult(TestResult.Invalid);
                                     t1.UpdateTestDesc("GRQ packet is not sent next immediate to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(t1, true);
                                 }
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             }
                             else
                             {
-                                t3.UpdateTestResult(TestResult.INVALID);
+                                t3.UpdateTestResult(TestResult.Invalid);
                                 t3.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
                                 qITest.AddTest(t3, true);
                             }
@@ -170,14 +170,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
                         else
                         {
-                            t3.UpdateTestResult(TestResult.INVALID);
+                            t3.UpdateTestResult(TestResult.Invalid);
                             t3.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                             qITest.AddTest(t3, true);
                         }
                     }
                     else
                     {
-                        t1.UpdateTestResult(TestResult.INVALID);
+                        t1.UpdateTestResult(TestResult.Invalid);
                         t1.UpdateTestDesc("Tester unable to send GRQ/cap packet");
                         qITest.AddTest(t1, true);
                     }

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bResult;
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
                                 else
                                 {
-                                    t1.UpdateTestResult(TestResult.INVALID);
+                                    t1.UpdateTestResult(TestResult.Invalid);
                                     t1.UpdateTestDesc("Tester sent SRQ data packet with request as " + decodedSrqVal?.ParamValue.ToString("X") + ", expected is 1");
                                 }
 
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
                                 else
                                 {
-                                    t1.UpdateTestResult(TestResult.INVALID);
+                                    t1.UpdateTestResult(TestResult.Invalid);
                                     t1.UpdateTestDesc("SRQ packet is not sent next immediate to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(t1, true);
                                 }
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             }
                             else
                             {
-                                t3.UpdateTestResult(TestResult.INVALID);
+                                t3.UpdateTestResult(TestResult.Invalid);
                                 t3.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
                                 qITest.AddTest(t3, true);
                             }
@@ -162,14 +162,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
                         else
                         {
-                            t3.UpdateTestResult(TestResult.INVALID);
+                            t3.UpdateTestResult(TestResult.Invalid);
                             t3.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                             qITest.AddTest(t3, true);
                         }
                     }
                     else
                     {
-                        t1.UpdateTestResult(TestResult.INVALID);
+                        t1.UpdateTestResult(TestResult.Invalid);
                         t1.UpdateTestDesc("Tester unable to send SRQ/gp packet");
                         qITest.AddTest(t1, true);
                     }

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bResult;
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
                                 else
                                 {
-                                    t1.UpdateTestResult(TestResult.INVALID);
+                                    t1.UpdateTestResult(TestResult.Invalid);
                                     t1.UpdateTestDesc("Tester sent FOD data packet with support data as" + decodedFodVal?.ParamValue.ToString("X") + ", expected is 39");
                                 }
 
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
                                 else
                                 {
-                                    t1.UpdateTestResult(TestResult.INVALID);
+                                    t1.UpdateTestResult(TestResult.Invalid);
                                     t1.UpdateTestDesc("FOD packet is not send next immediate to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(t1, true);
                                 }
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             }
                             else
                             {
-                                t3.UpdateTestResult(TestResult.INVALID);
+                                t3.UpdateTestResult(TestResult.Invalid);
                                 t3.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
                                 qITest.AddTest(t3, true);
                             }
@@ -160,14 +160,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
                         else
                         {
-                            t3.UpdateTestResult(TestResult.INVALID);
+                            t3.UpdateTestResult(TestResult.Invalid);
                             t3.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                             qITest.AddTest(t3, true);
                         }
                     }
                     else
                     {
-                        t1.UpdateTestResult(TestResult.INVALID);
+                        t1.UpdateTestResult(TestResult.Invalid);
                         t1.UpdateTestDesc("Tester unable to send FOD/qf data packet");
                         qITest.AddTest(t1, true);
                     }

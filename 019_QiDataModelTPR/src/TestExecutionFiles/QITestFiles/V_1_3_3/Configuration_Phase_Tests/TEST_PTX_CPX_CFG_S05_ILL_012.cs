@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // review.
                         if (ADCtype != null && ADCtype.ParamValue == 2 && TypeExt != null && TypeExt.ParamValue == 0x10)
                         {
-                            qIResult1.UpdateTestResult(TestResult.Passed);
+                            qIResult1.UpdateTestResult(TestResult.PASS);
                             qIResult1.UpdateTestDesc("Tester sent ADC data packet with Request as " + ADCtype.DecodedVal.ToString() + ", Request Parameter as 0x" + TypeExt.ParamValue.ToString("X"));
                         }
                         else
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 //comparing same thing but below condition is to rule out null error and also as this is not expected to execute ever.
                                 if (ConfigMsg?.msgType == Illegal_pkt.msgType)
                                 {
-                                    qIResult1.UpdateTestResult(TestResult.Passed);
+                                    qIResult1.UpdateTestResult(TestResult.PASS);
                                    qIResult1.UpdateTestDesc("ADC packet is sent next immediate to CFG packet at "+StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                                     qITest.AddTest(qIResult1);
                                     // Links this sub-result to the configuration packet's index
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // packet after the illegal packet, the transmitter is
                                         // judged not to have cut power.
                                         qIResult2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        qIResult2.UpdateTestResult(TestResult.Failed);
+                                        qIResult2.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(qIResult2);

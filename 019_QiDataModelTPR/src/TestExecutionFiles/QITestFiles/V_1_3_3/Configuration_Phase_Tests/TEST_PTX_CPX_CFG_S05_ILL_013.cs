@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // review, never a fail.
                         if (DataPkt1e != null && DataPkt1e.ParamValue == 0x55)
                         {
-                            qIResult1.UpdateTestResult(TestResult.Passed);
+                            qIResult1.UpdateTestResult(TestResult.PASS);
                             qIResult1.UpdateTestDesc("Tester sent ADT/1e data packet with payload as 0x" + DataPkt1e?.ParamValue.ToString("X"));
                         }
                         else
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 //comparing same thing but below condition is to rule out null error and also as this is not expected to execute ever.
                                 if (ConfigMsg?.msgType == Illegal_pkt.msgType)
                                 {
-                                    qIResult1.UpdateTestResult(TestResult.Passed);
+                                    qIResult1.UpdateTestResult(TestResult.PASS);
                                     qIResult1.UpdateTestDesc("ADT/1e packet is sent next immediate to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                                     qITest.AddTest(qIResult1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qIResult1, ConfigMsg.GlobalPktIndex, ConfigMsg.dStartTime, ConfigMsg.dStopTime);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // No sign of power ending after the illegal packet is
                                         // recorded as a failure.
                                         qIResult2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        qIResult2.UpdateTestResult(TestResult.Failed);
+                                        qIResult2.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(qIResult2);

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // awaits manual review.
                         if (PollType != null && PollType.ParamValue == 0x33)
                         {
-                            qIResult1.UpdateTestResult(TestResult.Passed);
+                            qIResult1.UpdateTestResult(TestResult.PASS);
                             qIResult1.UpdateTestDesc("Tester sent DSR/Poll data packet ");
                         }
                         else
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 //comparing same thing but below condition is to rule out null error and also as this is not expected to execute ever.
                                 if (ConfigMsg?.msgType == Illegal_pkt.msgType)
                                 {
-                                    qIResult1.UpdateTestResult(TestResult.Passed);
+                                    qIResult1.UpdateTestResult(TestResult.PASS);
                                     qIResult1.UpdateTestDesc("DSR packet is sent immediate after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                                     qITest.AddTest(qIResult1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qIResult1, ConfigMsg.GlobalPktIndex, ConfigMsg.dStartTime, ConfigMsg.dStopTime);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // With no power end seen after the DSR packet, the
                                         // transmitter is judged to have kept power on.
                                         qIResult2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        qIResult2.UpdateTestResult(TestResult.Failed);
+                                        qIResult2.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(qIResult2);

@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // transmitter.
                                 if (decodedEls_FOD.DecodedVal == 1)
                                 {
-                                    objqitest.UpdateTestResult(TestResult.Pass);
+                                    objqitest.UpdateTestResult(TestResult.PASS);
                                     objqitest.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + decodedEls_FOD.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.mSec), -1);
                                 }
                                 else
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 //After Config service, non zero parameter data packet is expected.
                                 if (Previousmsg.msgType == Illegal_pkt.msgType)
                                 {
-                                    objqitest.UpdateTestResult(TestResult.Pass);
+                                    objqitest.UpdateTestResult(TestResult.PASS);
                                     objqitest.UpdateTestDesc("SRQ packet is sent next after to CFG packet", -1);
                                     qITest.AddTest(objqitest);
                                 }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // was never seen to stop, so T_terminate is recorded as
                                         // Fail.
                                         objqitest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                        objqitest2.UpdateTestResult(TestResult.Fail);
+                                        objqitest2.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
 

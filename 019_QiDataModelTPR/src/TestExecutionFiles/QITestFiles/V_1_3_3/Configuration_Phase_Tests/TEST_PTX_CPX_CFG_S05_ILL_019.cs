@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // message.
                                 if (decodedEls_FOD?.ParamValue == 57)
                                 {
-                                    objqitest.UpdateTestResult(TestResult.Pass);
+                                    objqitest.UpdateTestResult(TestResult.PASS);
                                     objqitest.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + decodedEls_FOD.ParamValue.ToString("X"), -1);
                                 }
                                 else
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 //After Config service, non zero parameter data packet is expected.
                                 if (Previousmsg.msgType == Illegal_pkt.msgType)
                                 {
-                                    objqitest.UpdateTestResult(TestResult.Pass);
+                                    objqitest.UpdateTestResult(TestResult.PASS);
                                     objqitest.UpdateTestDesc("FOD packet is sent next after to CFG packet", -1);
                                     qITest.AddTest(objqitest);
                                 }
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // Neither event was seen after the FOD packet, so
                                         // T_terminate is recorded as Fail.
                                         objqitest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                        objqitest2.UpdateTestResult(TestResult.Fail);
+                                        objqitest2.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
 

@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // content NotTested, blaming the tester setup.
                                 if (decodedEls_WPID.ParamValue == 2330273 && decodedEls_CRC.ParamValue == 21446)
                                 {
-                                    objqitest.UpdateTestResult(TestResult.Pass);
+                                    objqitest.UpdateTestResult(TestResult.PASS);
                                     objqitest.UpdateTestDesc("Tester sent WPID data packet is " + decodedEls_WPID?.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.mSec), -1);
                                     // Two descriptions are added, one for the WPID value and one
                                     // for the CRC value.
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 //After Config service, non zero parameter data packet is expected.
                                 if (Previousmsg.msgType == Illegal_pkt.msgType)
                                 {
-                                    objqitest.UpdateTestResult(TestResult.Pass);
+                                    objqitest.UpdateTestResult(TestResult.PASS);
                                     objqitest.UpdateTestDesc("WPID packet is sent next after to CFG packet", -1);
                                     qITest.AddTest(objqitest);
                                 }
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // Neither event was seen after the WPID packet, so
                                         // T_terminate is recorded as Fail.
                                         objqitest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                        objqitest2.UpdateTestResult(TestResult.Fail);
+                                        objqitest2.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
 

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Information);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Info);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return isSuccess;
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // points to the tester's setup rather than the transmitter.
                                 if (wpid_id.ParamValue == 0x238EA1 && wpid_CRC.ParamValue == 0x53C6)
                                 {
-                                    Tbswpid_Test.UpdateTestResult(TestResult.Pass);
+                                    Tbswpid_Test.UpdateTestResult(TestResult.PASS);
                                     // Both branches log the same data and time, so the report
                                     // shows what was sent even on a mismatch.
                                     Tbswpid_Test.UpdateTestDesc("Tester sent WPID data packet is " + wpid_id.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(expPkt_illegalpkt.dStartTime));
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 }
                                 else
                                 {
-                                    Tbswpid_Test.UpdateTestResult(TestResult.Information);
+                                    Tbswpid_Test.UpdateTestResult(TestResult.Info);
                                     Tbswpid_Test.UpdateTestDesc("Tester sent WPID data packet is " + wpid_id.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(expPkt_illegalpkt.dStartTime));
                                     Tbswpid_Test.UpdateTestDesc("Tester sent WPID packet With CRC value " + wpid_CRC.ParamValue.ToString());
                                 }
@@ -158,13 +158,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // sub-test 1.
                                 if (immediate_msg.msgType == expPkt_illegalpkt.msgType)
                                 {
-                                    Tbswpid_Test.UpdateTestResult(TestResult.Pass);
+                                    Tbswpid_Test.UpdateTestResult(TestResult.PASS);
                                     Tbswpid_Test.UpdateTestDesc("WPID packet is sent next after to CFG packet");
                                     qITest.AddTest(Tbswpid_Test);
                                 }
                                 else
                                 {
-                                    Tbswpid_Test.UpdateTestResult(TestResult.Information);
+                                    Tbswpid_Test.UpdateTestResult(TestResult.Info);
                                     Tbswpid_Test.UpdateTestDesc("WPID packet is not sent next after to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(Tbswpid_Test);
                                 }
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // packet, power is taken as never removed, so this is the
                                         // one hard Fail in the case.
                                         T_term_Test.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        T_term_Test.UpdateTestResult(TestResult.Fail);
+                                        T_term_Test.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
 
@@ -212,14 +212,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 // Without a configuration packet no reference exists for sequence
                                 // or timing, so only sub-test 3 is reported.
-                                cfg_pkt_Test.UpdateTestResult(TestResult.Information);
+                                cfg_pkt_Test.UpdateTestResult(TestResult.Info);
                                 cfg_pkt_Test.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
                                 qITest.AddTest(cfg_pkt_Test);
                             }
                         }
                         else
                         {
-                            cfg_pkt_Test.UpdateTestResult(TestResult.Information);
+                            cfg_pkt_Test.UpdateTestResult(TestResult.Info);
                             cfg_pkt_Test.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                             qITest.AddTest(cfg_pkt_Test);
                         }
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        Tbswpid_Test.UpdateTestResult(TestResult.Information);
+                        Tbswpid_Test.UpdateTestResult(TestResult.Info);
                         Tbswpid_Test.UpdateTestDesc("Tester unable to send WPID/lo data packet");
                         qITest.AddTest(Tbswpid_Test);
                     }

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Information);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Info);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return isSuccess;
@@ -124,12 +124,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // transmitter.
                                 if (mode.ParamValue == 0x00)
                                 {
-                                    rpp_test.UpdateTestResult(TestResult.Pass);
+                                    rpp_test.UpdateTestResult(TestResult.PASS);
                                     rpp_test.UpdateTestDesc("Tester sent RP data packet with mode as " + mode.ParamValue.ToString());
                                 }
                                 else
                                 {
-                                    rpp_test.UpdateTestResult(TestResult.Information);
+                                    rpp_test.UpdateTestResult(TestResult.Info);
                                     rpp_test.UpdateTestDesc("Tester sent RP data packet with mode as " + mode.ParamValue.ToString());
                                 }
 
@@ -139,13 +139,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // check above, not here.
                                 if (immediate_msg.msgType == expPkt_illegalpkt.msgType)
                                 {
-                                    rpp_test.UpdateTestResult(TestResult.Pass);
+                                    rpp_test.UpdateTestResult(TestResult.PASS);
                                     rpp_test.UpdateTestDesc("RP packet is sent next after to CFG packet");
                                     qITest.AddTest(rpp_test);
                                 }
                                 else
                                 {
-                                    rpp_test.UpdateTestResult(TestResult.Information);
+                                    rpp_test.UpdateTestResult(TestResult.Info);
                                     rpp_test.UpdateTestDesc("RP packet is not sent next after to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(rpp_test);
                                 }
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // Neither idle nor disconnect was seen after the packet,
                                         // so termination is counted as a Fail.
                                         T_term_Test.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        T_term_Test.UpdateTestResult(TestResult.Fail);
+                                        T_term_Test.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
 
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             }
                             else
                             {
-                                cfg_pkt_Test.UpdateTestResult(TestResult.Information);
+                                cfg_pkt_Test.UpdateTestResult(TestResult.Info);
                                 cfg_pkt_Test.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
                                 qITest.AddTest(cfg_pkt_Test);
                             }
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         {
                             // Only sub-test 3 is reported when no configuration phase came before
                             // the RP phase.
-                            cfg_pkt_Test.UpdateTestResult(TestResult.Information);
+                            cfg_pkt_Test.UpdateTestResult(TestResult.Info);
                             cfg_pkt_Test.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                             qITest.AddTest(cfg_pkt_Test);
                         }
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        rpp_test.UpdateTestResult(TestResult.Information);
+                        rpp_test.UpdateTestResult(TestResult.Info);
                         rpp_test.UpdateTestDesc("Tester unable to send RP/0 data packet");
                         qITest.AddTest(rpp_test);
                     }

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Information);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Info);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return isSuccess;
@@ -123,12 +123,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // because the tester sent the wrong packet.
                                 if (mode.ParamValue == 0x01)
                                 {
-                                    rpp_test.UpdateTestResult(TestResult.Pass);
+                                    rpp_test.UpdateTestResult(TestResult.PASS);
                                     rpp_test.UpdateTestDesc("Tester sent RP data packet with mode as " + mode.ParamValue.ToString());
                                 }
                                 else
                                 {
-                                    rpp_test.UpdateTestResult(TestResult.Information);
+                                    rpp_test.UpdateTestResult(TestResult.Info);
                                     rpp_test.UpdateTestDesc("Tester sent RP data packet with mode as " + mode.ParamValue.ToString());
                                 }
 
@@ -136,13 +136,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 QIMsg immediate_msg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, expectedPkt_Idenfy, true, MsgDecodedEnum.CFG_Identification);
                                 if (immediate_msg.msgType == expPkt_illegalpkt.msgType)
                                 {
-                                    rpp_test.UpdateTestResult(TestResult.Pass);
+                                    rpp_test.UpdateTestResult(TestResult.PASS);
                                     rpp_test.UpdateTestDesc("RP packet is sent next after to CFG packet");
                                     qITest.AddTest(rpp_test);
                                 }
                                 else
                                 {
-                                    rpp_test.UpdateTestResult(TestResult.Information);
+                                    rpp_test.UpdateTestResult(TestResult.Info);
                                     rpp_test.UpdateTestDesc("RP packet is not sent next after to CFG packet, Verify the setup and rerun");
                                     qITest.AddTest(rpp_test);
                                 }
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // No termination seen after the RP packet, so T_terminate
                                         // is Fail.
                                         T_term_Test.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        T_term_Test.UpdateTestResult(TestResult.Fail);
+                                        T_term_Test.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
 
@@ -182,14 +182,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             }
                             else
                             {
-                                cfg_pkt_Test.UpdateTestResult(TestResult.Information);
+                                cfg_pkt_Test.UpdateTestResult(TestResult.Info);
                                 cfg_pkt_Test.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
                                 qITest.AddTest(cfg_pkt_Test);
                             }
                         }
                         else
                         {
-                            cfg_pkt_Test.UpdateTestResult(TestResult.Information);
+                            cfg_pkt_Test.UpdateTestResult(TestResult.Info);
                             cfg_pkt_Test.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
                             qITest.AddTest(cfg_pkt_Test);
                         }
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     else
                     {
-                        rpp_test.UpdateTestResult(TestResult.Information);
+                        rpp_test.UpdateTestResult(TestResult.Info);
                         rpp_test.UpdateTestDesc("Tester unable to send RP/1 data packet");
                         qITest.AddTest(rpp_test);
                     }

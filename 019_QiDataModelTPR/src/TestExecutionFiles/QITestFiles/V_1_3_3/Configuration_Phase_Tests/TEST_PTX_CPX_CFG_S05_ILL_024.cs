@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // and skips all later sub-results.
                                 if (qIMsgElement.ParamValue == 02)
                                 {
-                                    qITest1.UpdateTestResult(TestResult.TEST_PASS);
+                                    qITest1.UpdateTestResult(TestResult.PASS);
                                     qITest1.UpdateTestDesc("Tester sent RP data packet with mode as " + qIMsgElement.ParamValue.ToString());
                                 }
 
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                                 if (immediateQIMsg.msgType == Illegal_pkt.msgType)
                                 {
-                                    qITest1.UpdateTestResult(TestResult.TEST_PASS);
+                                    qITest1.UpdateTestResult(TestResult.PASS);
                                     qITest1.UpdateTestDesc("RP packet is sent next after to CFG packet");
                                     qITest.AddTest(qITest1);
                                 }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // packet, so power was never seen to stop and the test
                                         // fails against the 28 ms limit.
                                         qITest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        qITest2.UpdateTestResult(TestResult.TEST_FAIL);
+                                        qITest2.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(qITest2);

@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // and a missing element throws into the catch.
                                 if (qIMsgElement.ParamValue == 04)
                                 {
-                                    qITest1.UpdateTestResult(TestResult.TEST_PASS);
+                                    qITest1.UpdateTestResult(TestResult.PASS);
                                     qITest1.UpdateTestDesc("Tester sent RP data packet with mode as " + qIMsgElement.ParamValue.ToString());
                                 }
 
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                                 if (immediateQIMsg.msgType == Illegal_pkt.msgType)
                                 {
-                                    qITest1.UpdateTestResult(TestResult.TEST_PASS);
+                                    qITest1.UpdateTestResult(TestResult.PASS);
                                     qITest1.UpdateTestDesc("RP packet is sent next after to CFG packet");
                                     qITest.AddTest(qITest1);
                                 }
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // With no sign of termination, the test fails against the
                                         // 28 ms limit.
                                         qITest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        qITest2.UpdateTestResult(TestResult.TEST_FAIL);
+                                        qITest2.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(qITest2);

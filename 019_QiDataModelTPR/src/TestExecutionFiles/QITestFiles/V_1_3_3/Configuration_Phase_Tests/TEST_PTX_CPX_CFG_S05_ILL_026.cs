@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Finding the ADC packet is enough for an initial pass. The ordering check
                         // below may downgrade it.
-                        qITest1.UpdateTestResult(TestResult.TEST_PASS);
+                        qITest1.UpdateTestResult(TestResult.PASS);
                         // Uses the configuration phase before this operating phase, so that its
                         // CFG packet is the one directly before the ADC packet.
                         QIPhaseControl PreviousQiPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION, qIPhaseControl.index);
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                                 if (immediateQIMsg.msgType == Illegal_pkt.msgType)
                                 {
-                                    qITest1.UpdateTestResult(TestResult.TEST_PASS);
+                                    qITest1.UpdateTestResult(TestResult.PASS);
                                     qITest1.UpdateTestDesc("ADC packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLISECONDS));
                                     qITest.AddTest(qITest1);
                                 }
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // With no termination seen, the test fails against the 28
                                         // ms limit.
                                         qITest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        qITest2.UpdateTestResult(TestResult.TEST_FAIL);
+                                        qITest2.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(qITest2);

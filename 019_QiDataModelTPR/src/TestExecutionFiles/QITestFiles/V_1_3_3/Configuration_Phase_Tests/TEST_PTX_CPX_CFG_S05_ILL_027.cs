@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Set early so that finding the packet counts as compliant; the order
                         // check below may overwrite it.
-                        qtres.UpdateTestResult(TestResult.COMPLIANT);
+                        qtres.UpdateTestResult(TestResult.Compliant);
                         // verify previous to this phase, (not CFG phase)
                         QIPhaseControl qIPCBefore = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, qIPhaseControl_cfg021.index);
                         if (qIPCBefore != null)
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // position passes.
                                 if (immPktaftrcfg.msgType == Illegal_pkt.msgType)
                                 {
-                                    qtres.UpdateTestResult(TestResult.COMPLIANT);
+                                    qtres.UpdateTestResult(TestResult.Compliant);
                                     qtres.UpdateTestDesc("ADT/1e packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.sec));
                                     qITest.AddTest(qtres, true);
                                 }
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // transmitter is judged never to have terminated and the
                                         // sub-test is non-compliant.
                                         qtres2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        qtres2.UpdateTestResult(TestResult.NON_COMPLIANT);
+                                        qtres2.UpdateTestResult(TestResult.NonCompliant);
                                     }
                                 }
                                 qITest.AddTest(qtres2, true);

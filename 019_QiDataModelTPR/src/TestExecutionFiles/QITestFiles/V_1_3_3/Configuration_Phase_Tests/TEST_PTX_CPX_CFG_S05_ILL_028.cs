@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_cfg021, MsgType.DSR_Modulation, 1);
                     if (Illegal_pkt != null)
                     {
-                        qtres.UpdateTestResult(TestResult.COMPLIANT);
+                        qtres.UpdateTestResult(TestResult.Compliant);
                         // verify previous to this phase, (not CFG phase)
                         QIPhaseControl qIPCBefore = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, qIPhaseControl_cfg021.index);
                         if (qIPCBefore != null)
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Only the message type is compared.
                                 if (immPktaftrcfg.msgType == Illegal_pkt.msgType)
                                 {
-                                    qtres.UpdateTestResult(TestResult.COMPLIANT);
+                                    qtres.UpdateTestResult(TestResult.Compliant);
                                     qtres.UpdateTestDesc("DSR packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.sec));
                                     qITest.AddTest(qtres, true);
                                 }
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // With neither event after the DSR packet, the sub-test is
                                         // non-compliant.
                                         qtres2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        qtres2.UpdateTestResult(TestResult.NON_COMPLIANT);
+                                        qtres2.UpdateTestResult(TestResult.NonCompliant);
                                     }
                                 }
                                 qITest.AddTest(qtres2, true);

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             // The returned flag is never set to true here, so callers get false whatever the
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (expected != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QI_TT, expected.GlobalPktIndex, expected.dStartTime, expected.dStopTime);
-                        QI_TT.UpdateTestResult(TestResult.Passed);
+                        QI_TT.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(QI_TT, true);
                         // The packet that answers the CFG packet is located by decoded message
                         // type and decides which branch grades the response.
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 case MsgType.ACK:
                                     {
-                                        QI_TR.UpdateTestResult(TestResult.Passed);
+                                        QI_TR.UpdateTestResult(TestResult.PASS);
                                         QI_TR.UpdateTestDesc("Response received for CFG packet is " + data.msgType.ToString(), -1);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(QI_TR, data.GlobalPktIndex, data.dStartTime, data.dStopTime);
                                         qITest.AddTest(QI_TR, true);
@@ -113,13 +113,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // 10.1 ms fail.
                                         if (time_ >= 3 && time_ <= 10) 
                                         {
-                                            QI_T_Response.UpdateTestResult(TestResult.Passed);
+                                            QI_T_Response.UpdateTestResult(TestResult.PASS);
                                             QI_T_Response.UpdateTestDesc("Measured T_Response is " + Helpers.StaticHelpers.FormatTime(time_, Units.ms), -1);
                                             qITest.AddTest(QI_T_Response, true);
                                         }
                                         else
                                         {
-                                           QI_T_Response.UpdateTestResult(TestResult.Failed);
+                                           QI_T_Response.UpdateTestResult(TestResult.FAIL);
                                             QI_T_Response.UpdateTestDesc("Measured T_Response is " + Helpers.StaticHelpers.FormatTime(time_, Units.ms), -1);
                                             qITest.AddTest(QI_T_Response, true);
                                         }
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                             if (ack_pkt.msgType == MsgType.ACK)
                                             {
                                                 QI_TR.UpdateTestDesc("BSUT Response ACK packet received for CFG packet", -1);
-                                                QI_TR.UpdateTestResult(TestResult.Passed);
+                                                QI_TR.UpdateTestResult(TestResult.PASS);
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QI_TR, ack_pkt.GlobalPktIndex, ack_pkt.dStartTime, ack_pkt.dStopTime);
                                                 qITest.AddTest(QI_TR, true);
                                                 // The time is still measured to the NACK start, not
@@ -146,13 +146,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                                 time_ = (data.dStartTime - expected.dStopTime) * 1000;
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QI_T_Response, data.GlobalPktIndex, data.dStartTime, data.dStopTime);
                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppEnum.MeasurementType_C3_TPR.meas_t_response, data != null ? data.dStartTime.ToString() : null, time_, Measurement_Unit.Seconds, Measurement_Unit_Prefix.Milli));
-                                                QI_T_Response.UpdateTestResult(TestResult.Passed);
+                                                QI_T_Response.UpdateTestResult(TestResult.PASS);
                                                 QI_T_Response.UpdateTestDesc("Measured T_Response is " + Helpers.StaticHelpers.FormatTime(time_, Units.ms), -1);
                                                 qITest.AddTest(QI_T_Response, true);
                                             }
                                             else
                                             {
-                                                QI_TR.UpdateTestResult(TestResult.Failed);
+                                                QI_TR.UpdateTestResult(TestResult.FAIL);
                                                 QI_TR.UpdateTestDesc("BSUT Response CFG Nack packet " + data.msgType.ToString(), -1);
                                                 qITest.AddTest(QI_TR, true);
                                             }
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                             // No packet before the NACK is treated as a capture
                                             // problem, so the response is not executed rather than
                                             // failed.
-                                            QI_TR.UpdateTestResult(TestResult.NotExecuted);
+                                            QI_TR.UpdateTestResult(TestResult.NOT_EXECUTED);
                                             QI_TR.UpdateTestDesc("Coil settling issue identified.Unable to get response packet related to CFG packet ", -1);
                                             qITest.AddTest(QI_TR, true);
                                         }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // Any response other than ACK or NACK fails, and no timing
                                         // entry is added for it.
                                         QI_TR.UpdateTestDesc("BSUT Response with packet of type " + data.msgType.ToString() + ", CFG packet Wrongly handled", -1);
-                                        QI_TR.UpdateTestResult(TestResult.Failed);
+                                        QI_TR.UpdateTestResult(TestResult.FAIL);
                                         qITest.AddTest(QI_TR, true);
                                         break;
                                     }
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
                         else
                         {
-                            QI_TR.UpdateTestResult(TestResult.NotExecuted);
+                            QI_TR.UpdateTestResult(TestResult.NOT_EXECUTED);
                             QI_TR.UpdateTestDesc("Could not find related response packet for the CFG packet", -1);
                             qITest.AddTest(QI_TR, true);
                         }
@@ -190,14 +190,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     else
                     {
                         QI_TT.UpdateTestDesc("Tester unable to send Configuration packet", -1);
-                        QI_TT.UpdateTestResult(TestResult.NotExecuted);
+                        QI_TT.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITest.AddTest(QI_TT, true);
                     }
                 }
                 else
                 {
                     QI_TT.UpdateTestDesc("BSUT unable to enter into configuration Phase with response of CFG, Verify the setup and rerun", -1);
-                    QI_TT.UpdateTestResult(TestResult.NotExecuted);
+                    QI_TT.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITest.AddTest(QI_TT, true);
                 }
             }

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     QIMsg neg_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(neg_Phase, MsgType.NEGO_d, 1);
                     if (neg_pkt != null)
                     {
-                        qITestTPR.UpdateTestResult(TestResult.Pass);
+                        qITestTPR.UpdateTestResult(TestResult.PASS);
                         // The configuration phase is searched backwards from the NEGO phase index,
                         // so the CFG found is the one that preceded this NEGO.
                         QIPhaseControl QIP_CFG = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer_Phase, neg_Phase.index);
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // NotTested rather than throwing.
                                 if (actual_cfg?.msgType == neg_pkt.msgType)
                                 {
-                                    qITestTPR.UpdateTestResult(TestResult.Pass);
+                                    qITestTPR.UpdateTestResult(TestResult.PASS);
                                     qITestTPR.UpdateTestDesc("NEGO packet is sent next immediate to CFG packet at " + StaticHelpers.FormatTime(neg_pkt.dStartTime, Units.s));
                                     qITest.AddTest(qITestTPR);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestTPR, actual_cfg.GlobalPktIndex, actual_cfg.dStartTime, actual_cfg.dStopTime);
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // means the transmitter never stopped, so the measurement
                                         // fails outright.
                                         measuResult.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        measuResult.UpdateTestResult(TestResult.Fail);
+                                        measuResult.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(measuResult);

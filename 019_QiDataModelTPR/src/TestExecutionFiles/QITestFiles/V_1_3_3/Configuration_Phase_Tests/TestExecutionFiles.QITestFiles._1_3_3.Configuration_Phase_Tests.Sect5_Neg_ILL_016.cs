@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                                 if (actual_cfg.msgType == srq_pkt.msgType)
                                 {
-                                    qITestTPR.UpdateTestResult(TestResult.Pass);
+                                    qITestTPR.UpdateTestResult(TestResult.PASS);
                                     qITestTPR.UpdateTestDesc("SRQ packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(srq_pkt.dStartTime, Units.s));
                                     qITest.AddTest(qITestTPR);
                                 }
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // No termination event after SRQ was captured, so this is
                                         // reported as Fail.
                                         measuResult.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        measuResult.UpdateTestResult(TestResult.Fail);
+                                        measuResult.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(measuResult);

@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // subtest NotTested, with the received value shown in hex.
                                 if (qIMsgElement1.DecodedVal == 49)
                                 {
-                                    qITestTPR.UpdateTestResult(TestResult.Pass);
+                                    qITestTPR.UpdateTestResult(TestResult.PASS);
                                     // The order check below overwrites this result and
                                     // description, so only the order verdict is kept.
                                     qITestTPR.UpdateTestDesc("Tester sent GRQ data packet with request as 0x" + qIMsgElement1.ParamValue.ToString("X"));
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Requires the packet right after CFG to be the GRQ itself.
                                 if (actual_cfg.msgType == grq_pkt.msgType)
                                 {
-                                    qITestTPR.UpdateTestResult(TestResult.Pass);
+                                    qITestTPR.UpdateTestResult(TestResult.PASS);
                                     qITestTPR.UpdateTestDesc("GRQ packet is sent next after to CFG packet");
                                     qITest.AddTest(qITestTPR);
                                 }
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     {
                                         // No termination event after GRQ means a Fail.
                                         measuResult.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                        measuResult.UpdateTestResult(TestResult.Fail);
+                                        measuResult.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
                                 qITest.AddTest(measuResult);

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     if (asr16ohms != null)
                     {
-                        StubTest2.UpdateTestResult(TestResult.Pass);
+                        StubTest2.UpdateTestResult(TestResult.PASS);
                         StubTest2.UpdateTestDesc("TPR_1B Switched its load to 16ohms at: " + StaticHelpers.FormatTime(asr16ohms.dStartTime, Units.Seconds), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(StubTest2, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStopTime);  
                     }
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             if (cevaluesreq16ohms.Count >= 10)
                             {
                                 Test6.UpdateTestDesc("Sequence of Control Error packets with -1, 0, +1 sent before " + asr16ohms.MsgDesc, -1);
-                                Test6.UpdateTestResult(TestResult.Pass);
+                                Test6.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Test6, cevaluesreq16ohms.First().GlobalPktIndex, cevaluesreq16ohms.First().dStartTime, cevaluesreq16ohms.Last().dStopTime);
                             }
                             else
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     if (asr87ohms != null)
                     {
-                        StubTest3.UpdateTestResult(TestResult.Pass);
+                        StubTest3.UpdateTestResult(TestResult.PASS);
                         StubTest3.UpdateTestDesc("TPR_1B Switched its load to 8.7ohms at:" + StaticHelpers.FormatTime(asr87ohms.dStartTime, Units.Seconds), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(StubTest3, asr87ohms.GlobalPktIndex, asr87ohms.dStartTime, asr87ohms.dStopTime);
                     }
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Test8, cevaluesreq.Last().GlobalPktIndex, cevaluesreq.First().dStartTime, cevaluesreq.Last().dStopTime);
                                     Test8.UpdateTestDesc("Tester sent Sequence of Control Error packets with 0, -1, +1 sent after applying 8.7ohms", -1);
-                                    Test8.UpdateTestResult(TestResult.Pass);
+                                    Test8.UpdateTestResult(TestResult.PASS);
 
                                     // The Vr search starts at the first message whose start time
                                     // is at or after the last packet of the accepted post-8.7-ohm
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             // survived.
                                             if (dMeasuredvoltage != 0)
                                             {
-                                                Test5.UpdateTestResult(TestResult.Fail);
+                                                Test5.UpdateTestResult(TestResult.FAIL);
                                                 Test5.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 7V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dMeasuredvoltage, Units.Seconds, 3) + " Limits [6.86V ~7.14V]", -1);
                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TPR_Vr, postobjcepkts?.Last()?.dStartTime.ToString(), dMeasuredvoltage, Measurement_Unit.Volt,
                            Measurement_Unit_Prefix.NONE));
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                         }
                                         else
                                         {
-                                            Test5.UpdateTestResult(TestResult.Pass);
+                                            Test5.UpdateTestResult(TestResult.PASS);
                                             Test5.UpdateTestDesc("TPR regulated Rectified voltage Vr to 7V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dMeasuredvoltage, Units.Seconds, 3) + " Limits [6.86V ~7.14V], Measured time is: " + StaticHelpers.FormatTime(lastvrmeasurementmsg.dStopTime + 0.1, Units.Seconds), -1);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Test5, lastvrmeasurementmsg.GlobalPktIndex, lastvrmeasurementmsg.dStartTime, lastvrmeasurementmsg.dStopTime);
                                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TPR_Vr, lastvrmeasurementmsg?.dStartTime.ToString(), dMeasuredvoltage, Measurement_Unit.Volt,
@@ -298,21 +298,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 {
 
                                     Test8.UpdateTestDesc("Measured Load voltage UL does not comply with the CTS specified values, Limits[6.86V ~ 7.14V]", -1);
-                                    Test8.UpdateTestResult(TestResult.Fail);
+                                    Test8.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
 
                                 Test8.UpdateTestDesc("Measured Load voltage UL does not comply with the CTS specified values, Limits[6.86V ~ 7.14V]", -1);
-                                Test8.UpdateTestResult(TestResult.Fail);
+                                Test8.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
 
                             Test8.UpdateTestDesc("Measured Load voltage UL does not comply with the CTS specified values, Limits[6.86V ~ 7.14V]", -1);
-                            Test8.UpdateTestResult(TestResult.Fail);
+                            Test8.UpdateTestResult(TestResult.FAIL);
                         }
 
 

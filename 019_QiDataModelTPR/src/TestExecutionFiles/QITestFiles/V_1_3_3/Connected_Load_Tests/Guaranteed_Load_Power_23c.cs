@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     var asr64ohms = ObjComm.objhelper.GetloadMessage(asrepacks, 64, EloadMode.Ohms);
                     if (asr64ohms != null)
                     {
-                        temp2.UpdateTestResult(TestResult.Pass);
+                        temp2.UpdateTestResult(TestResult.PASS);
                         temp2.UpdateTestDesc($"TPR_1C Switched its load to 64ohms at: {asr64ohms.dStartTime.FormatTime(Units.mS) }");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(temp2, asr64ohms.GlobalPktIndex, asr64ohms.dStartTime, asr64ohms.dStopTime);
                     }
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             {
                                 temp7.UpdateTestDesc($"Sequence of Control Error packets with -1, 0, +1 sent before {asr64ohms.MsgDesc}");
 
-                                temp7.UpdateTestResult(TestResult.Pass);
+                                temp7.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(temp7, CEls.First().GlobalPktIndex, CEls.First().dStartTime, CEls.Last().dStopTime);
                             }
                             else
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     var asr32ohms = ObjComm.objhelper.GetloadMessage(asrepacks, 32, EloadMode.Ohms, 64);
                     if (asr32ohms != null)
                     {
-                        temp3.UpdateTestResult(TestResult.Pass);
+                        temp3.UpdateTestResult(TestResult.PASS);
                         temp3.UpdateTestDesc($"TPR_1C Switched its load to 32ohms at:{asr32ohms.dStartTime.FormatTime(Units.mS) }");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(temp3, asr32ohms.GlobalPktIndex, asr32ohms.dStartTime, asr32ohms.dStopTime);
                     }
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     var asr16ohms = ObjComm.objhelper.GetloadMessage(asrepacks, 16, EloadMode.Ohms, 32);
                     if (asr16ohms != null)
                     {
-                        temp4.UpdateTestResult(TestResult.Pass);
+                        temp4.UpdateTestResult(TestResult.PASS);
                         temp4.UpdateTestDesc($"TPR_1C Switched its load to 16ohms at:{asr16ohms.dStartTime.FormatTime(Units.mS) }");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(temp4, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStopTime);
                     }
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     var asr10ohms = ObjComm.objhelper.GetloadMessage(asrepacks, 10, EloadMode.Ohms, 16);
                     if (asr10ohms != null)
                     {
-                        temp5.UpdateTestResult(TestResult.Pass);
+                        temp5.UpdateTestResult(TestResult.PASS);
                         temp5.UpdateTestDesc($"TPR_1C Switched its load to 10ohms at:{asr10ohms.dStartTime.FormatTime(Units.mS) }");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(temp5, asr10ohms.GlobalPktIndex, asr10ohms.dStartTime, asr10ohms.dStopTime);
                     }
@@ -269,7 +269,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 {
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(temp11, CElsinPro.Last().GlobalPktIndex, CElsinPro.First().dStartTime, CElsinPro.Last().dStopTime);
                                     temp11.UpdateTestDesc("Tester sent Sequence of Control Error packets with -1, 0, +1 sent after applying 10ohms");
-                                    temp11.UpdateTestResult(TestResult.Pass);
+                                    temp11.UpdateTestResult(TestResult.PASS);
                                     
                                     // The scan for settled Vr starts at the first message at or
                                     // after the start of the last packet in the passing control
@@ -301,7 +301,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             // as an Error, not a Fail.
                                             if (Vr != 0)
                                             {
-                                                temp6.UpdateTestResult(TestResult.Fail);
+                                                temp6.UpdateTestResult(TestResult.FAIL);
                                                 temp6.UpdateTestDesc($"TPR Could not regulate Rectified voltage Vr to 4.2V, Measured regulated Voltage is {StaticHelpers.FormatVolt(Vr, Units.mS, 3)} Limits [4.12V ~ 4.28V]");
 
                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltagefter10ohm,sgachpkts?.Last().dStartTime.ToString(), Vr, Measurement_Unit.V));
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                         }
                                         else
                                         {
-                                            temp6.UpdateTestResult(TestResult.Pass);
+                                            temp6.UpdateTestResult(TestResult.PASS);
                                             temp6.UpdateTestDesc($"TPR regulated Rectified voltage Vr to 4.2V, Measured regulated Voltage is {StaticHelpers.FormatVolt(Vr, Units.mS, 3)} Limits [4.12V ~ 4.28V], Measured time is: {StaticHelpers.FormatTime(smatch.dStopTime + 0.1, Units.mS)}");
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(temp6, smatch.GlobalPktIndex, smatch.dStartTime, smatch.dStopTime);
 
@@ -326,19 +326,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 else
                                 {
                                     temp11.UpdateTestDesc($"Measured Load voltage UL does not comply with the CTS specified values, Limits[4.12V ~ 4.28V]");
-                                    temp11.UpdateTestResult(TestResult.Fail);
+                                    temp11.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 temp11.UpdateTestDesc($"Measured Load voltage UL does not comply with the CTS specified values, Limits[4.12V ~ 4.28V]");
-                                temp11.UpdateTestResult(TestResult.Fail);
+                                temp11.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             temp11.UpdateTestDesc($"Measured Load voltage UL does not comply with the CTS specified values, Limits[4.12V ~ 4.28V]");
-                            temp11.UpdateTestResult(TestResult.Fail);
+                            temp11.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -118,13 +118,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     AssersionMsg asr127ohms = ObjComm.objhelper.GetloadMessage(Asrmessages, 127, EloadMode.isResistLoad);
                     if (asr127ohms != null)
                     {
-                        test2.UpdateTestResult(TestResult.Pass);
+                        test2.UpdateTestResult(TestResult.PASS);
                         test2.UpdateTestDesc("TPR_1D Switched its load to 127ohms at: " + Utilities.FormatTime(asr127ohms.dStartTime, Units.s));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test2, asr127ohms.GlobalPktIndex, asr127ohms.dStartTime, asr127ohms.dStopTime);
                     }
                     else
                     {
-                        test2.UpdateTestResult(TestResult.Not_Tested);
+                        test2.UpdateTestResult(TestResult.NotTested);
                         test2.UpdateTestDesc("TPR_1D could not switched its load to 127ohms.verify setup and re-run.");
                     }
                     testobj.AddTest(test2);
@@ -142,14 +142,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             if (10 <= cEpacks.Count)
                             {
                                 test5.UpdateTestDesc("Sequence of Control Error packets with -1, 0, +1 sent before " + asr127ohms.MsgDesc);
-                                test5.UpdateTestResult(TestResult.Pass);
+                                test5.UpdateTestResult(TestResult.PASS);
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(test5, cEpacks.First().GlobalPktIndex, cEpacks.First().dStartTime, cEpacks.Last().dStopTime);
                             }
                             else
                             {
                                 test5.UpdateTestDesc("Control Error packets with -1, 0, +1 count before " + asr127ohms.MsgDesc + " load is less than 10");
-                                test5.UpdateTestResult(TestResult.Fail);
+                                test5.UpdateTestResult(TestResult.FAIL);
                                 // On failure the result is pinned to the 127 ohm assertion with
                                 // zero duration, because no packet sequence exists to point at.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(test5, asr127ohms.GlobalPktIndex, asr127ohms.dStartTime, asr127ohms.dStartTime);
@@ -158,14 +158,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         else
                         {
                             test5.UpdateTestDesc("10 Control Error packets with -1, 0, +1  was not found before " + asr127ohms.MsgDesc);
-                            test5.UpdateTestResult(TestResult.Fail);
+                            test5.UpdateTestResult(TestResult.FAIL);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test5, asr127ohms.GlobalPktIndex, asr127ohms.dStartTime, asr127ohms.dStartTime);
                         }
                     }
                     else
                     {
                         test5.UpdateTestDesc("Load 127ohms was not applied");
-                        test5.UpdateTestResult(TestResult.Fail);
+                        test5.UpdateTestResult(TestResult.FAIL);
                     }
 
                     // The extra 127 argument is passed so that the 75 ohm step is looked up
@@ -173,13 +173,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     AssersionMsg asr75ohms = ObjComm.objhelper.GetloadMessage(Asrmessages, 75, EloadMode.isResistLoad, 127);
                     if (asr75ohms != null)
                     {
-                        test3.UpdateTestResult(TestResult.Pass);
+                        test3.UpdateTestResult(TestResult.PASS);
                         test3.UpdateTestDesc("TPR_1D Switched its load to 75ohms at:" + Utilities.FormatTime(asr75ohms.dStartTime, Units.s));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test3, asr75ohms.GlobalPktIndex, asr75ohms.dStartTime, asr75ohms.dStopTime);
                     }
                     else
                     {
-                        test3.UpdateTestResult(TestResult.Not_Tested);
+                        test3.UpdateTestResult(TestResult.NotTested);
                         test3.UpdateTestDesc("TPR_1D could not switched its load to 75ohms.verify setup and re-run.");
                     }
                     testobj.AddTest(test3);
@@ -199,14 +199,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         else
                         {
                             test6.UpdateTestDesc("Load 75ohms was not applied");
-                            test6.UpdateTestResult(TestResult.Fail);
+                            test6.UpdateTestResult(TestResult.FAIL);
                         }
 
                     }
                     else
                     {
                         test6.UpdateTestDesc("Load 127ohms was not applied");
-                        test6.UpdateTestResult(TestResult.Fail);
+                        test6.UpdateTestResult(TestResult.FAIL);
                     }
 
                     // test5 and test6 are added after test3 so the report lists the load steps
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(test7, cEpacks2.Last().GlobalPktIndex, cEpacks2.First().dStartTime, cEpacks2.Last().dStopTime);
                                     
                                     test7.UpdateTestDesc("Tester sent Sequence of Control Error packets with -1, 0, +1 sent after applying 75ohms");
-                                    test7.UpdateTestResult(TestResult.Pass);
+                                    test7.UpdateTestResult(TestResult.PASS);
 
                                     // The search for a regulated Vr starts at the first message
                                     // whose start time is at or after the last of the ten
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             // result is Not_Tested instead of Fail.
                                             if (mVr != 0)
                                             {
-                                                test4.UpdateTestResult(TestResult.Fail);
+                                                test4.UpdateTestResult(TestResult.FAIL);
                                                 test4.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 7.5V, Measured regulated Voltage is "
                                                 + Utilities.FormatVolt(mVr, Units._V, 3) + " Limits [7.35V ~ 7.65V]");
 
@@ -293,13 +293,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             }
                                             else
                                             {
-                                                test4.UpdateTestResult(TestResult.Not_Tested);
+                                                test4.UpdateTestResult(TestResult.NotTested);
                                                 test4.UpdateTestDesc("Tester unable to measure rectified voltage");
                                             }
                                         }
                                         else
                                         {
-                                            test4.UpdateTestResult(TestResult.Pass);
+                                            test4.UpdateTestResult(TestResult.PASS);
                                             test4.UpdateTestDesc("TPR regulated Rectified voltage Vr to 7.5V, Measured regulated Voltage is "
                                             + Utilities.FormatVolt(mVr, Units._V, 3) + " Limits [7.35V ~ 7.65V]"
                                             + ", Measured time is: " + Utilities.FormatTime(issueelm.dStopTime + 0.1));
@@ -316,26 +316,26 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 {                                   
 
                                     test7.UpdateTestDesc("Measured Load voltage UL does not comply with the CTS specified values, Limits[7.35V ~ 7.65V]");
-                                    test7.UpdateTestResult(TestResult.Fail);
+                                    test7.UpdateTestResult(TestResult.FAIL);
 
                                 }
                             }
                             else
                             {
                                 test7.UpdateTestDesc("Measured Load voltage UL does not comply with the CTS specified values, Limits[7.35V ~ 7.65V]");
-                                test7.UpdateTestResult(TestResult.Fail);
+                                test7.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             test7.UpdateTestDesc("Measured Load voltage UL does not comply with the CTS specified values, Limits[7.35V ~ 7.65V]");
-                            test7.UpdateTestResult(TestResult.Fail);
+                            test7.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         test7.UpdateTestDesc("Tester failed to apply 75ohms");
-                        test7.UpdateTestResult(TestResult.Not_Tested);
+                        test7.UpdateTestResult(TestResult.NotTested);
 
                     }
 
@@ -346,7 +346,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             }
             else
             {
-                test1.UpdateTestResult(TestResult.Not_Tested);
+                test1.UpdateTestResult(TestResult.NotTested);
                 test1.UpdateTestDesc("Tester could not establish communication with BSUT with Vr= 7.5V ");
                 testobj.AddTest(test1);
             }

@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return bRetValue;
@@ -96,13 +96,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     AssersionMsg asr16ohms = ObjComm.objhelper.GetloadMessage(asrmsg, 16, EloadMode.Resistance);
                     if (asr16ohms != null)
                     {
-                        QIT_16Ohms.UpdateTestResult(TestResult.Pass);
+                        QIT_16Ohms.UpdateTestResult(TestResult.PASS);
                         QIT_16Ohms.UpdateTestDesc("TPR_6 Switched its load to 16ohms at: " + StaticHelpers.FormatTime(asr16ohms.dStartTime, Units.s), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QIT_16Ohms, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStopTime);
                     }
                     else
                     {
-                        QIT_16Ohms.UpdateTestResult(TestResult.Fail);
+                        QIT_16Ohms.UpdateTestResult(TestResult.FAIL);
                         QIT_16Ohms.UpdateTestDesc("TPR_6 could not switched its load to 16ohms.verify setup and re-run.", -1);
                     }
                     testobj.AddTest(QIT_16Ohms, true);
@@ -119,27 +119,27 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             if (ceto16.Count >= 10)
                             {
                                 QIT_16Ohms_CE.UpdateTestDesc("Sequence of Control Error packets with -1, 0, +1 sent before " + asr16ohms.MsgDesc, -1);
-                                QIT_16Ohms_CE.UpdateTestResult(TestResult.Pass);
+                                QIT_16Ohms_CE.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QIT_16Ohms_CE, ceto16.First().GlobalPktIndex, ceto16.First().dStartTime, ceto16.Last().dStopTime);
                             }
                             else
                             {
                                 QIT_16Ohms_CE.UpdateTestDesc("Control Error packets with -1, 0, +1 count before " + asr16ohms.MsgDesc + " load is less than 10", -1);
-                                QIT_16Ohms_CE.UpdateTestResult(TestResult.Fail);
+                                QIT_16Ohms_CE.UpdateTestResult(TestResult.FAIL);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QIT_16Ohms_CE, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStartTime);
                             }
                         }
                         else
                         {
                             QIT_16Ohms_CE.UpdateTestDesc("10 Control Error packets with -1, 0, +1 was not found before " + asr16ohms.MsgDesc, -1);
-                            QIT_16Ohms_CE.UpdateTestResult(TestResult.Fail);
+                            QIT_16Ohms_CE.UpdateTestResult(TestResult.FAIL);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QIT_16Ohms_CE, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStartTime);
                         }
                     }
                     else
                     {
                         QIT_16Ohms_CE.UpdateTestDesc("Load 16ohms was not applied", -1);
-                        QIT_16Ohms_CE.UpdateTestResult(TestResult.Fail);
+                        QIT_16Ohms_CE.UpdateTestResult(TestResult.FAIL);
                     }
                     // The trailing 16 is passed to GetloadMessage along with the 8 ohm request, in
                     // the same way 8 is passed with the 5 ohm request. These chain the three load
@@ -147,13 +147,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     AssersionMsg asr8ohms = ObjComm.objhelper.GetloadMessage(asrmsg, 8, EloadMode.Resistance, 16);
                     if (asr8ohms != null)
                     {
-                        QIT_8Ohms.UpdateTestResult(TestResult.Pass);
+                        QIT_8Ohms.UpdateTestResult(TestResult.PASS);
                         QIT_8Ohms.UpdateTestDesc("TPR_6 Switched its load to 8ohms at:" + StaticHelpers.FormatTime(asr8ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QIT_8Ohms, asr8ohms.GlobalPktIndex, asr8ohms.dStartTime, asr8ohms.dStopTime);
                     }
                     else
                     {
-                        QIT_8Ohms.UpdateTestResult(TestResult.Fail);
+                        QIT_8Ohms.UpdateTestResult(TestResult.FAIL);
                         QIT_8Ohms.UpdateTestDesc("TPR_6 could not switched its load to 8ohms.verify setup and re-run.", -1);
                     }
                     testobj.AddTest(QIT_8Ohms, true);
@@ -168,24 +168,24 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         else
                         {
                             QIT_8Ohms_CE.UpdateTestDesc("Load 8ohms was not applied", -1);
-                            QIT_8Ohms_CE.UpdateTestResult(TestResult.Fail);
+                            QIT_8Ohms_CE.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         QIT_8Ohms_CE.UpdateTestDesc("Load 16ohms was not applied", -1);
-                        QIT_8Ohms_CE.UpdateTestResult(TestResult.Fail);
+                        QIT_8Ohms_CE.UpdateTestResult(TestResult.FAIL);
                     }
                     AssersionMsg asr5ohms = ObjComm.objhelper.GetloadMessage(asrmsg, 5, EloadMode.Resistance, 8);
                     if (asr5ohms != null)
                     {
-                        QIT_5Ohms.UpdateTestResult(TestResult.Pass);
+                        QIT_5Ohms.UpdateTestResult(TestResult.PASS);
                         QIT_5Ohms.UpdateTestDesc("TPR_6 Switched its load to 5ohms at:" + StaticHelpers.FormatTime(asr5ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QIT_5Ohms, asr5ohms.GlobalPktIndex, asr5ohms.dStartTime, asr5ohms.dStopTime);
                     }
                     else
                     {
-                        QIT_5Ohms.UpdateTestResult(TestResult.Fail);
+                        QIT_5Ohms.UpdateTestResult(TestResult.FAIL);
                         QIT_5Ohms.UpdateTestDesc("TPR_6 could not switched its load to 5ohms.verify setup and re-run.", -1);
                     }
                     testobj.AddTest(QIT_5Ohms, true);
@@ -199,13 +199,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         else
                         {
                             QIT_5Ohms_CE.UpdateTestDesc("Load 5ohms was not applied", -1);
-                            QIT_5Ohms_CE.UpdateTestResult(TestResult.Fail);
+                            QIT_5Ohms_CE.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         QIT_5Ohms_CE.UpdateTestDesc("Load 8ohms was not applied", -1);
-                        QIT_5Ohms_CE.UpdateTestResult(TestResult.Fail);
+                        QIT_5Ohms_CE.UpdateTestResult(TestResult.FAIL);
                     }
                     // The CE results are added only after all three load results, so the report
                     // lists load switches first and CE checks second, regardless of when each was
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 {
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(QIT_5Ohms_2ndCE, cetopowersave.Last().GlobalPktIndex, cetopowersave.First().dStartTime, cetopowersave.Last().dStopTime);
                                     QIT_5Ohms_2ndCE.UpdateTestDesc("Tester sent Sequence of Control Error packets with -1, 0, +1 sent after applying 5ohms", -1);
-                                    QIT_5Ohms_2ndCE.UpdateTestResult(TestResult.Pass);
+                                    QIT_5Ohms_2ndCE.UpdateTestResult(TestResult.PASS);
                                     // The search for 5 V starts at the first message at or after
                                     // the start of the last CE packet in the matched run. That
                                     // packet is included, so the check can succeed right after
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                     {
                                         if (qimsgrect != null)
                                         {
-                                            QIT_Vrec.UpdateTestResult(TestResult.Pass);
+                                            QIT_Vrec.UpdateTestResult(TestResult.PASS);
                                             QIT_Vrec.UpdateTestDesc("TPR regulated Rectified voltage Vr to 5V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dvrect) + " Limits [4.9V ~ 5.1V], Measured time is: " + StaticHelpers.FormatTime(qimsgrect.dStopTime + 0.100), -1);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(QIT_Vrec, qimsgrect.GlobalPktIndex, qimsgrect.dStartTime, qimsgrect.dStopTime);
                                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vr_Measured, qimsgrect?.dStartTime.ToString(), dvrect));
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             }
                                             else
                                             {
-                                                QIT_Vrec.UpdateTestResult(TestResult.Fail);
+                                                QIT_Vrec.UpdateTestResult(TestResult.FAIL);
                                                 QIT_Vrec.UpdateTestDesc("Tester unable to measure rectified", -1);
                                             }
                                         }
@@ -316,7 +316,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     else
                     {
                         QIT_5Ohms_2ndCE.UpdateTestDesc("Tester failed to apply 5ohms", -1);
-                        QIT_5Ohms_2ndCE.UpdateTestResult(TestResult.Fail);
+                        QIT_5Ohms_2ndCE.UpdateTestResult(TestResult.FAIL);
                     }
                     #endregion
                     testobj.AddTest(QIT_5Ohms_2ndCE, true);
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             }
             else
             {
-                QIT_2all.UpdateTestResult(TestResult.Fail);
+                QIT_2all.UpdateTestResult(TestResult.FAIL);
                 QIT_2all.UpdateTestDesc("Tester could not establish communication with BSUT with Vr= 5V ", -1);
                 testobj.AddTest(QIT_2all, true);
             }

@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // by any result; they sample 0.5 s starting 1 s after the switch.
                         var Vr240OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi240OHMSLoad.dStartTime + 1, 0.5);
                         var Vout240OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi240OHMSLoad.dStartTime + 1, 0.5);
-                        test2_Switch_load_to_240ohms.UpdateTestResult(TestResult.Pass);
+                        test2_Switch_load_to_240ohms.UpdateTestResult(TestResult.PASS);
                         test2_Switch_load_to_240ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 240ohms at: {StaticHelpers.FormatTime(qi240OHMSLoad.dStartTime, Units.Second)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test2_Switch_load_to_240ohms, qi240OHMSLoad.GlobalPktIndex, qi240OHMSLoad.dStartTime, qi240OHMSLoad.dStopTime);
                     }
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         var Vr120OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi120OHMSLoad.dStartTime + 1, 0.5);
                         var Vout120OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi120OHMSLoad.dStartTime + 1, 0.5);
-                        test3_Switch_load_to_120ohms.UpdateTestResult(TestResult.Pass);
+                        test3_Switch_load_to_120ohms.UpdateTestResult(TestResult.PASS);
                         test3_Switch_load_to_120ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 120ohms at: {StaticHelpers.FormatTime(qi120OHMSLoad.dStartTime, Units.Second)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test3_Switch_load_to_120ohms, qi120OHMSLoad.GlobalPktIndex, qi120OHMSLoad.dStartTime, qi120OHMSLoad.dStopTime);
                     }
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         var Vr82OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi82OHMSLoad.dStartTime + 1, 0.5);
                         var Vout82OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi82OHMSLoad.dStartTime + 1, 0.5);
-                        test4_Switch_load_to_82ohms.UpdateTestResult(TestResult.Pass);
+                        test4_Switch_load_to_82ohms.UpdateTestResult(TestResult.PASS);
                         test4_Switch_load_to_82ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 82ohms at: {StaticHelpers.FormatTime(qi82OHMSLoad.dStartTime, Units.Second)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test4_Switch_load_to_82ohms, qi82OHMSLoad.GlobalPktIndex, qi82OHMSLoad.dStartTime, qi82OHMSLoad.dStopTime);
                     }
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         var Vr42OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi42ohmsLoad.dStartTime + 1, 0.5);
                         var Vout42OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi42ohmsLoad.dStartTime + 1, 0.5);
-                        test5_Switch_load_to_42ohms.UpdateTestResult(TestResult.Pass);
+                        test5_Switch_load_to_42ohms.UpdateTestResult(TestResult.PASS);
                         test5_Switch_load_to_42ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 42ohms at: {StaticHelpers.FormatTime(qi42ohmsLoad.dStartTime, Units.Second)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test5_Switch_load_to_42ohms, qi42ohmsLoad.GlobalPktIndex, qi42ohmsLoad.dStartTime, qi42ohmsLoad.dStopTime);
                     }
@@ -300,7 +300,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         var Vr27OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi27ohmsLoad.dStartTime + 1, 0.5);
                         var Vout27OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi27ohmsLoad.dStartTime + 1, 0.5);
-                        test6_Switch_load_to_27ohms.UpdateTestResult(TestResult.Pass);
+                        test6_Switch_load_to_27ohms.UpdateTestResult(TestResult.PASS);
                         test6_Switch_load_to_27ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 27ohms at: {StaticHelpers.FormatTime(qi27ohmsLoad.dStartTime, Units.Second)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test6_Switch_load_to_27ohms, qi27ohmsLoad.GlobalPktIndex, qi27ohmsLoad.dStartTime, qi27ohmsLoad.dStopTime);
                     }
@@ -335,7 +335,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         var Vr20OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi20ohmsLoad.dStartTime + 1, 0.5);
                         var Vout20OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi20ohmsLoad.dStartTime + 1, 0.5);
-                        test7_Switch_load_to_20ohms.UpdateTestResult(TestResult.Pass);
+                        test7_Switch_load_to_20ohms.UpdateTestResult(TestResult.PASS);
                         test7_Switch_load_to_20ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 20ohms at: {StaticHelpers.FormatTime(qi20ohmsLoad.dStartTime, Units.Second)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test7_Switch_load_to_20ohms, qi20ohmsLoad.GlobalPktIndex, qi20ohmsLoad.dStartTime, qi20ohmsLoad.dStopTime);
                     }
@@ -371,7 +371,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         var Vr16OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi16ohmsLoad.dStartTime + 1, 0.5);
                         var Vout16OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi16ohmsLoad.dStartTime + 1, 0.5);
-                        test8_Switch_load_to_16ohms.UpdateTestResult(TestResult.Pass);
+                        test8_Switch_load_to_16ohms.UpdateTestResult(TestResult.PASS);
                         test8_Switch_load_to_16ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 16ohms at: {StaticHelpers.FormatTime(qi16ohmsLoad.dStartTime, Units.Second)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test8_Switch_load_to_16ohms, qi16ohmsLoad.GlobalPktIndex, qi16ohmsLoad.dStartTime, qi16ohmsLoad.dStopTime);
                     }
@@ -405,7 +405,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         var Vr14_4_OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi14_4_ohmsLoad.dStartTime + 1, 0.5);
                         var Vout14_4_OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi14_4_ohmsLoad.dStartTime + 1, 0.5);
-                        test9_Switch_load_to_14_4_ohms.UpdateTestResult(TestResult.Pass);
+                        test9_Switch_load_to_14_4_ohms.UpdateTestResult(TestResult.PASS);
                         test9_Switch_load_to_14_4_ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 14.4ohms at: {StaticHelpers.FormatTime(qi14_4_ohmsLoad.dStartTime, Units.Second)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test9_Switch_load_to_14_4_ohms, qi14_4_ohmsLoad.GlobalPktIndex, qi14_4_ohmsLoad.dStartTime, qi14_4_ohmsLoad.dStopTime);
                     }
@@ -440,7 +440,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         var Vr12_OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi12_ohmsLoad.dStartTime + 1, 0.5);
                         var Vout12_OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi12_ohmsLoad.dStartTime + 1, 0.5);
-                        test10_Switch_load_to_12_ohms.UpdateTestResult(TestResult.Pass);
+                        test10_Switch_load_to_12_ohms.UpdateTestResult(TestResult.PASS);
                         test10_Switch_load_to_12_ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 12ohms at: {StaticHelpers.FormatTime(qi12_ohmsLoad.dStartTime, Units.Second)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test10_Switch_load_to_12_ohms, qi12_ohmsLoad.GlobalPktIndex, qi12_ohmsLoad.dStartTime, qi12_ohmsLoad.dStopTime);
                     }
@@ -503,7 +503,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 if (CE12ohmsSeq.Count >= 10)
                                 {
                                     test20_Switch_CE14p4_12.UpdateTestDesc($"Tester sent Sequence of Control Error packets with -1, 0, +1 sent after applying 12ohm");
-                                    test20_Switch_CE14p4_12.UpdateTestResult(TestResult.Pass);
+                                    test20_Switch_CE14p4_12.UpdateTestResult(TestResult.PASS);
 
                                     double measuredVr = 0;
                                     // Always true here, since this whole block is already inside
@@ -524,7 +524,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             if (measuredVr < 11.4 || measuredVr > 12.6)
                                                 test11_Vr.UpdateTestResult(TestResult.TE);
                                             else
-                                                test11_Vr.UpdateTestResult(TestResult.Pass);
+                                                test11_Vr.UpdateTestResult(TestResult.PASS);
                                             test11_Vr.UpdateTestDesc($"Measured voltage is {StaticHelpers.FormatVolt(measuredVr, Units.Volt)} ,at {StaticHelpers.FormatTime(qiLastCEMsg.dStartTime - 0.04, Units.Second)} Limits[11.4v ~ 12.6v]");
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(test11_Vr, qiLastCEMsg.GlobalPktIndex, qiLastCEMsg.dStartTime - 0.04, qiLastCEMsg.dStopTime - 0.04);
                                             // Recorded as the Vmin measurement at the time of the
@@ -544,19 +544,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 {
 
                                     test20_Switch_CE14p4_12.UpdateTestDesc($"Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 12ohm");
-                                    test20_Switch_CE14p4_12.UpdateTestResult(TestResult.Fail);
+                                    test20_Switch_CE14p4_12.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 test20_Switch_CE14p4_12.UpdateTestDesc($"Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 12ohm");
-                                test20_Switch_CE14p4_12.UpdateTestResult(TestResult.Fail);
+                                test20_Switch_CE14p4_12.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             test20_Switch_CE14p4_12.UpdateTestDesc($"Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 12ohm");
-                            test20_Switch_CE14p4_12.UpdateTestResult(TestResult.Fail);
+                            test20_Switch_CE14p4_12.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else

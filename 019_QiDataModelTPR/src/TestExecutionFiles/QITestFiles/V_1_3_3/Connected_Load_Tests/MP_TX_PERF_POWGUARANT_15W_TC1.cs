@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             {
                 // A Skipped result is kept as it is. Any other result with no captured data
                 // becomes an Error.
-                if(testCase.TestResultObject.TestResult!=TestResult.Skipped)
+                if(testCase.TestResultObject.TestResult!=TestResult.SKIPPED)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // are only held in locals. They do not affect any result.
                         double dMeasCh3_192ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr.dStartTime + 1, 0.5);
                         double dMeasCh2_192ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr.dStartTime + 1, 0.5);
-                        tresult_5_2.UpdateTestResult(TestResult.Passed);
+                        tresult_5_2.UpdateTestResult(TestResult.PASS);
                         tresult_5_2.UpdateTestDesc("TPR_MP1B Switched its load to 192ohms at : " + StaticHelpers.FormatTime(asr.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tresult_5_2, asr.GlobalPktIndex, asr.dStartTime, asr.dStopTime);
                         
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dMeasCh3_96ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, iAssersionMsg96ohms.dStartTime + 1, 0.5);
                         double dMeasCh2_96ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, iAssersionMsg96ohms.dStartTime + 1, 0.5);
-                        tresult_5_3.UpdateTestResult(TestResult.Passed);
+                        tresult_5_3.UpdateTestResult(TestResult.PASS);
                         tresult_5_3.UpdateTestDesc("TPR_MP1B Switched its load to 96ohms at: " + StaticHelpers.FormatTime(iAssersionMsg96ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tresult_5_3, iAssersionMsg96ohms.GlobalPktIndex, iAssersionMsg96ohms.dStartTime, iAssersionMsg96ohms.dStopTime);
                     }
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dMeasCh3_82ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr54ohms.dStartTime + 1, 0.5);
                         double dMeasCh2_82ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr54ohms.dStartTime + 1, 0.5);
-                        tresult_5_4.UpdateTestResult(TestResult.Passed);
+                        tresult_5_4.UpdateTestResult(TestResult.PASS);
                         tresult_5_4.UpdateTestDesc("TPR_MP1B Switched its load to 82ohms at: " + StaticHelpers.FormatTime(asr54ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tresult_5_4, asr54ohms.GlobalPktIndex, asr54ohms.dStartTime, asr54ohms.dStopTime);
                     }
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dMeasCh3_42ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr42ohms.dStartTime + 1, 0.5);
                         double dMeasCh2_42ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr42ohms.dStartTime + 1, 0.5);
-                        tresult_5_5.UpdateTestResult(TestResult.Passed);
+                        tresult_5_5.UpdateTestResult(TestResult.PASS);
                         tresult_5_5.UpdateTestDesc("TPR_MP1B Switched its load to 42ohms at: " + StaticHelpers.FormatTime(asr42ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tresult_5_5, asr42ohms.GlobalPktIndex, asr42ohms.dStartTime, asr42ohms.dStopTime);
                     }
@@ -304,7 +304,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dMeasCh3_27ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, iAssersionMsg27ohms.dStartTime + 1, 0.5);
                         double dMeasCh2_27ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, iAssersionMsg27ohms.dStartTime + 1, 0.5);
-                        tresult_5_6.UpdateTestResult(TestResult.Passed);
+                        tresult_5_6.UpdateTestResult(TestResult.PASS);
                         tresult_5_6.UpdateTestDesc("TPR_MP1B Switched its load to 27ohms at: " + StaticHelpers.FormatTime(iAssersionMsg27ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tresult_5_6, iAssersionMsg27ohms.GlobalPktIndex, iAssersionMsg27ohms.dStartTime, iAssersionMsg27ohms.dStopTime);
                     }
@@ -338,7 +338,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dMeasCh3_20ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr20ohms.dStartTime + 1, 0.5);
                         double dMeasCh2_20ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr20ohms.dStartTime + 1, 0.5);
-                        tresult_5_7.UpdateTestResult(TestResult.Passed);
+                        tresult_5_7.UpdateTestResult(TestResult.PASS);
                         tresult_5_7.UpdateTestDesc("TPR_MP1B Switched its load to 20ohms at: " + StaticHelpers.FormatTime(asr20ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tresult_5_7, asr20ohms.GlobalPktIndex, asr20ohms.dStartTime, asr20ohms.dStopTime);
                     }
@@ -371,7 +371,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dMeasCh3_16ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr16ohms.dStartTime + 1, 0.5);
                         double dMeasCh2_16ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr16ohms.dStartTime + 1, 0.5);
-                        tresult_5_8.UpdateTestResult(TestResult.Passed);
+                        tresult_5_8.UpdateTestResult(TestResult.PASS);
                         tresult_5_8.UpdateTestDesc("TPR_MP1B Switched its load to 16ohms at: " + StaticHelpers.FormatTime(asr16ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tresult_5_8, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStopTime);
                     }
@@ -405,7 +405,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dMeasCh3_13ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr13ohms.dStartTime + 1, 0.5);
                         double dMeasCh2_13ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr13ohms.dStartTime + 1, 0.5);
-                        tresult_5_9.UpdateTestResult(TestResult.Passed);
+                        tresult_5_9.UpdateTestResult(TestResult.PASS);
                         tresult_5_9.UpdateTestDesc("TPR_MP1B Switched its load to 13ohms at: " + StaticHelpers.FormatTime(asr13ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tresult_5_9, asr13ohms.GlobalPktIndex, asr13ohms.dStartTime, asr13ohms.dStopTime);
                     }
@@ -437,7 +437,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dMeasCh3_11ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, a11ohm.dStartTime + 1, 0.5);
                         double dMeasCh2_11ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, a11ohm.dStartTime + 1, 0.5);
-                        tresult_5_10.UpdateTestResult(TestResult.Passed);
+                        tresult_5_10.UpdateTestResult(TestResult.PASS);
                         tresult_5_10.UpdateTestDesc("TPR_MP1B Switched its load to 11ohms at: " + StaticHelpers.FormatTime(a11ohm.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tresult_5_10, a11ohm.GlobalPktIndex, a11ohm.dStartTime, a11ohm.dStopTime);
                     }
@@ -471,7 +471,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dMeasCh3_9_6ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr9_6ohms.dStartTime + 1, 0.5);
                         double dMeasCh2_9_6ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr9_6ohms.dStartTime + 1, 0.5);
-                        tresult_5_11.UpdateTestResult(TestResult.Passed);
+                        tresult_5_11.UpdateTestResult(TestResult.PASS);
                         tresult_5_11.UpdateTestDesc("TPR_MP1B Switched its load to 9.6ohms at: " + StaticHelpers.FormatTime(asr9_6ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tresult_5_11, asr9_6ohms.GlobalPktIndex, asr9_6ohms.dStartTime, asr9_6ohms.dStopTime);
                     }
@@ -531,7 +531,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 if (ContinousList.Count >= 10)
                                 {
                                     tresult_CE_191.UpdateTestDesc("Tester sent Sequence of Control Error packets with -1, 0, +1 sent after applying 9.6ohm");
-                                    tresult_CE_191.UpdateTestResult(TestResult.Passed);
+                                    tresult_CE_191.UpdateTestResult(TestResult.PASS);
 
                                     double Vrect = 0;
                                     if (asr9_6ohms != null)
@@ -550,7 +550,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             if(Vrect< 11.4 || Vrect > 12.6)
                                                 tresult_7_1.UpdateTestResult(TestResult.Error);
                                             else
-                                                tresult_7_1.UpdateTestResult(TestResult.Passed);
+                                                tresult_7_1.UpdateTestResult(TestResult.PASS);
                                             tresult_7_1.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(Vrect) + " ,at " + StaticHelpers.FormatTime((tMsg.dStartTime - 0.04)) + " Limits[11.4v ~ 12.6v]");
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(tresult_7_1, asr9_6ohms.GlobalPktIndex, tMsg.dStopTime-0.04, tMsg.dStopTime-0.04);
                                             // The timestamp string stored with the measurement is
@@ -571,19 +571,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 else
                                 {
                                     tresult_CE_191.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 9.6ohm");
-                                    tresult_CE_191.UpdateTestResult(TestResult.Failed);
+                                    tresult_CE_191.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 tresult_CE_191.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 9.6ohm");
-                                tresult_CE_191.UpdateTestResult(TestResult.Failed);
+                                tresult_CE_191.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             tresult_CE_191.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 9.6ohm");
-                            tresult_CE_191.UpdateTestResult(TestResult.Failed);
+                            tresult_CE_191.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else

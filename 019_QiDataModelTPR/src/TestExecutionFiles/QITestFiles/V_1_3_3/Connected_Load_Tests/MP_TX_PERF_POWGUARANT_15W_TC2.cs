@@ -229,7 +229,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // transient. The averages are not used in the result.
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr192ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr192ohms.dStartTime + 1.0, .5);
-                        Set_TPR_to_192_ohms_Load.UpdateTestResult(TestResult.Passed);
+                        Set_TPR_to_192_ohms_Load.UpdateTestResult(TestResult.PASS);
                         Set_TPR_to_192_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 192ohms at: " + StaticHelpers.FormatTime(asr192ohms.dStartTime, Units.milli));
                         Map_TestResult_Index_Timing(Set_TPR_to_192_ohms_Load, asr192ohms.GlobalPktIndex, asr192ohms.dStartTime, asr192ohms.dStopTime);
                     }
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr96ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr96ohms.dStartTime + 1.0, .5);
-                        Set_TPR_to_96_ohms_Load.UpdateTestResult(TestResult.Passed);
+                        Set_TPR_to_96_ohms_Load.UpdateTestResult(TestResult.PASS);
                         Set_TPR_to_96_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 96ohms at: " + StaticHelpers.FormatTime(asr96ohms.dStartTime, Units.milli));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_96_ohms_Load, asr96ohms.GlobalPktIndex, asr96ohms.dStartTime, asr96ohms.dStopTime);
 
@@ -332,7 +332,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr82ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr82ohms.dStartTime + 1.0, .5);
-                        Set_TPR_to_82_ohms_Load.UpdateTestResult(TestResult.Passed);
+                        Set_TPR_to_82_ohms_Load.UpdateTestResult(TestResult.PASS);
                         Set_TPR_to_82_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 82ohms at: " + StaticHelpers.FormatTime(asr82ohms.dStartTime, Units.milli));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_82_ohms_Load, asr82ohms.GlobalPktIndex, asr82ohms.dStartTime, asr82ohms.dStopTime);
 
@@ -369,7 +369,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr42ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr42ohms.dStartTime + 1.0, .5);
-                        Set_TPR_to_42_ohms_Load.UpdateTestResult(TestResult.Passed);
+                        Set_TPR_to_42_ohms_Load.UpdateTestResult(TestResult.PASS);
                         Set_TPR_to_42_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 42ohms at: " + StaticHelpers.FormatTime(asr42ohms.dStartTime, Units.milli));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_42_ohms_Load, asr42ohms.GlobalPktIndex, asr42ohms.dStartTime, asr42ohms.dStopTime);
 
@@ -406,7 +406,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr27ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr27ohms.dStartTime + 1.0, .5);
-                        Set_TPR_to_27_ohms_Load.UpdateTestResult(TestResult.Passed);
+                        Set_TPR_to_27_ohms_Load.UpdateTestResult(TestResult.PASS);
                         Set_TPR_to_27_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 27ohms at: " + StaticHelpers.FormatTime(asr27ohms.dStartTime, Units.milli));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_27_ohms_Load, asr27ohms.GlobalPktIndex, asr27ohms.dStartTime, asr27ohms.dStopTime);
 
@@ -443,7 +443,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr20ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr20ohms.dStartTime + 1.0, .5);
-                        Set_TPR_to_20_ohms_Load.UpdateTestResult(TestResult.Passed);
+                        Set_TPR_to_20_ohms_Load.UpdateTestResult(TestResult.PASS);
                         Set_TPR_to_20_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 20ohms at: " + StaticHelpers.FormatTime(asr20ohms.dStartTime, Units.milli));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_20_ohms_Load, asr20ohms.GlobalPktIndex, asr20ohms.dStartTime, asr20ohms.dStopTime);
 
@@ -480,7 +480,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr16ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr16ohms.dStartTime + 1.0, .5);
-                        Set_TPR_to_16_ohms_Load.UpdateTestResult(TestResult.Passed);
+                        Set_TPR_to_16_ohms_Load.UpdateTestResult(TestResult.PASS);
                         Set_TPR_to_16_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 16ohms at: " + StaticHelpers.FormatTime(asr16ohms.dStartTime, Units.milli));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_16_ohms_Load, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStopTime);
 
@@ -517,7 +517,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr13ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr13ohms.dStartTime + 1.0, .5);
-                        Set_TPR_to_13_ohms_Load.UpdateTestResult(TestResult.Passed);
+                        Set_TPR_to_13_ohms_Load.UpdateTestResult(TestResult.PASS);
                         Set_TPR_to_13_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 13ohms at: " + StaticHelpers.FormatTime(asr13ohms.dStartTime, Units.milli));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_13_ohms_Load, asr13ohms.GlobalPktIndex, asr13ohms.dStartTime, asr13ohms.dStopTime);
 
@@ -554,7 +554,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr11ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr11ohms.dStartTime + 1.0, .5);
-                        Set_TPR_to_11_ohms_Load.UpdateTestResult(TestResult.Passed);
+                        Set_TPR_to_11_ohms_Load.UpdateTestResult(TestResult.PASS);
                         Set_TPR_to_11_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 11ohms at: " + StaticHelpers.FormatTime(asr11ohms.dStartTime, Units.milli));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_11_ohms_Load, asr11ohms.GlobalPktIndex, asr11ohms.dStartTime, asr11ohms.dStopTime);
 
@@ -591,7 +591,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr906ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr906ohms.dStartTime + 1.0, .5);
-                        Set_TPR_to_9pt6_ohms_Load.UpdateTestResult(TestResult.Passed);
+                        Set_TPR_to_9pt6_ohms_Load.UpdateTestResult(TestResult.PASS);
                         Set_TPR_to_9pt6_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 9.6ohms at: " + StaticHelpers.FormatTime(asr906ohms.dStartTime, Units.milli));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_9pt6_ohms_Load, asr906ohms.GlobalPktIndex, asr906ohms.dStartTime, asr906ohms.dStopTime);
 
@@ -654,7 +654,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 if (!(consectrOkpkts.Count < 10))
                                 {
                                     Verify_CE_After_9pt6_Ohm.UpdateTestDesc("Tester sent Sequence of Control Error packets with -1, 0, +1 sent after applying 9.6ohm");
-                                    Verify_CE_After_9pt6_Ohm.UpdateTestResult(TestResult.Passed);
+                                    Verify_CE_After_9pt6_Ohm.UpdateTestResult(TestResult.PASS);
                                     double dnMeasVal = 0;
                                     if (asr906ohms != null)
                                     {
@@ -673,7 +673,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             }
                                             else
                                             {
-                                                Measure_rectified_voltage_Vr.UpdateTestResult(TestResult.Passed);
+                                                Measure_rectified_voltage_Vr.UpdateTestResult(TestResult.PASS);
                                             }
                                             Measure_rectified_voltage_Vr.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(dnMeasVal, Units.milli, 3) + " ,"
                                                 + "at " + StaticHelpers.FormatTime(fnlCEmsg.dStartTime - CettimeDelay) + " Limits[11.4v ~ 12.6v]");
@@ -693,19 +693,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 else
                                 {
                                     Verify_CE_After_9pt6_Ohm.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 9.6ohm");
-                                    Verify_CE_After_9pt6_Ohm.UpdateTestResult(TestResult.Failed);
+                                    Verify_CE_After_9pt6_Ohm.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 Verify_CE_After_9pt6_Ohm.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 9.6ohm");
-                                Verify_CE_After_9pt6_Ohm.UpdateTestResult(TestResult.Failed);
+                                Verify_CE_After_9pt6_Ohm.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             Verify_CE_After_9pt6_Ohm.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 9.6ohm");
-                            Verify_CE_After_9pt6_Ohm.UpdateTestResult(TestResult.Failed);
+                            Verify_CE_After_9pt6_Ohm.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else

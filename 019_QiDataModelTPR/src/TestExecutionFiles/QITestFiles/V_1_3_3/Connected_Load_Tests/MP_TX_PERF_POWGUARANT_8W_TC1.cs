@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NotExecuted)
+            else if (testCase.TestResultObject.TestResult != TestResult.NOT_EXECUTED)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.NotValidated);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // the transient right after the load change.
                         dvrMsrd84 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr84ohms.dStartTime + 1, 0.5);
                         drxvoutmsrd84 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr84ohms.dStartTime + 1, 0.5);
-                        sP424Ohm.UpdateTestResult(TestResult.Pass);
+                        sP424Ohm.UpdateTestResult(TestResult.PASS);
                         sP424Ohm.UpdateTestDesc($"TPR_MP1A Switched its load to 84ohms at: {StaticHelpers.FormatTime(asr84ohms.dStartTime)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm, asr84ohms.GlobalPktIndex, asr84ohms.dStartTime, asr84ohms.dStopTime);
                     }
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dvrMsrd42 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr42p8ohms.dStartTime + 1, 0.5);
                         double drxvoutmsrd42 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr42p8ohms.dStartTime + 1, 0.5);
-                        sP424Ohm1.UpdateTestResult(TestResult.Pass);
+                        sP424Ohm1.UpdateTestResult(TestResult.PASS);
                         sP424Ohm1.UpdateTestDesc($"TPR_MP1A Switched its load to 42ohms at:{StaticHelpers.FormatTime(asr42p8ohms.dStartTime)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm1, asr42p8ohms.GlobalPktIndex, asr42p8ohms.dStartTime, asr42p8ohms.dStopTime);
                     }
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dvrMsrd24 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr24ohms.dStartTime + 1, 0.5);
                         double drxvoutmsrd24 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr24ohms.dStartTime + 1, 0.5);
-                        sP424Ohm2.UpdateTestResult(TestResult.Pass);
+                        sP424Ohm2.UpdateTestResult(TestResult.PASS);
                         sP424Ohm2.UpdateTestDesc($"TPR_MP1A Switched its load to 24ohms at:{StaticHelpers.FormatTime(asr24ohms.dStartTime)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm2, asr24ohms.GlobalPktIndex, asr24ohms.dStartTime, asr24ohms.dStopTime);
                     }
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dvrMsrd11 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr11ohms.dStartTime + 1, 0.5);
                         double drxvoutmsrd11 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr11ohms.dStartTime + 1, 0.5);
-                        sP424Ohm3.UpdateTestResult(TestResult.Pass);
+                        sP424Ohm3.UpdateTestResult(TestResult.PASS);
                         sP424Ohm3.UpdateTestDesc($"TPR_MP1A Switched its load to 11ohms at:{StaticHelpers.FormatTime(asr11ohms.dStartTime)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm3, asr11ohms.GlobalPktIndex, asr11ohms.dStartTime, asr11ohms.dStopTime);
                     }
@@ -283,7 +283,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dvrMsrd6p8 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr6p8ohms.dStartTime + 1, 0.5);
                         double drxvoutmsrd6p8 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr6p8ohms.dStartTime + 1, 0.5);
-                        sP424Ohm4.UpdateTestResult(TestResult.Pass);
+                        sP424Ohm4.UpdateTestResult(TestResult.PASS);
                         sP424Ohm4.UpdateTestDesc($"TPR_MP1A Switched its load to 6.8ohms at:{StaticHelpers.FormatTime(asr6p8ohms.dStartTime)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm4, asr6p8ohms.GlobalPktIndex, asr6p8ohms.dStartTime, asr6p8ohms.dStopTime);
                     }
@@ -315,7 +315,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dvrMsrd5p1 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr5p1ohms.dStartTime + 1, 0.5);
                         double drxvoutmsrd5p1 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr5p1ohms.dStartTime + 1, 0.5);
-                        sP424Ohm5.UpdateTestResult(TestResult.Pass);
+                        sP424Ohm5.UpdateTestResult(TestResult.PASS);
                         sP424Ohm5.UpdateTestDesc($"TPR_MP1A Switched its load to 5.1ohms at:{StaticHelpers.FormatTime(asr5p1ohms.dStartTime)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm5, asr5p1ohms.GlobalPktIndex, asr5p1ohms.dStartTime, asr5p1ohms.dStopTime);
                     }
@@ -348,7 +348,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double dvrMsrd402 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr402ohms.dStartTime + 1, 0.5);
                         double drxvoutmsrd402 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr402ohms.dStartTime + 1, 0.5);
-                        sP424Ohm6.UpdateTestResult(TestResult.Pass);
+                        sP424Ohm6.UpdateTestResult(TestResult.PASS);
                         sP424Ohm6.UpdateTestDesc($"TPR_MP1A Switched its load to 4.2ohms at:{StaticHelpers.FormatTime(asr402ohms.dStartTime)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm6, asr402ohms.GlobalPktIndex, asr402ohms.dStartTime, asr402ohms.dStopTime);
                     }
@@ -405,7 +405,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                     // the time span from the first to the last packet.
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(cpe427a, passlist.Last().GlobalPktIndex, passlist.First().dStartTime, passlist.Last().dStopTime);
                                     cpe427a.UpdateTestDesc("Tester sent Sequence of Control Error packets with -1, 0, +1 sent after applying 4.2ohm");
-                                    cpe427a.UpdateTestResult(TestResult.Pass);
+                                    cpe427a.UpdateTestResult(TestResult.PASS);
                                     double dmvrmsrd = 0;
                                     if (asr402ohms != null)
                                     {
@@ -423,7 +423,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             if (dmvrmsrd < (5.51 - 0.0) || dmvrmsrd > (6.09 - 0.0))
                                                 sP424Ohm7.UpdateTestResult(TestResult.NotValidated);
                                             else
-                                                sP424Ohm7.UpdateTestResult(TestResult.Pass);
+                                                sP424Ohm7.UpdateTestResult(TestResult.PASS);
 
                                             sP424Ohm7.UpdateTestDesc(strTesDesc: $"Measured voltage is {StaticHelpers.FormatVolt(dmvrmsrd)} ,at {StaticHelpers.FormatTime(QImswthge.dStartTime - 0.040)} Limits[5.51v ~ 6.09v]");
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm7, QImswthge.GlobalPktIndex, QImswthge.dStartTime - 0.040, QImswthge.dStopTime - 0.040);
@@ -441,19 +441,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 else
                                 {
                                     cpe427a.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 4.2ohm");
-                                    cpe427a.UpdateTestResult(TestResult.Fail);
+                                    cpe427a.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 cpe427a.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 4.2ohm");
-                                cpe427a.UpdateTestResult(TestResult.Fail);
+                                cpe427a.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             cpe427a.UpdateTestDesc("Tester failed to send 10 Control Error packets with -1, 0, +1 after applying 4.2ohm");
-                            cpe427a.UpdateTestResult(TestResult.Fail);
+                            cpe427a.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestNotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 if (this.ObjComm.objhelper.ValidateBSUT_PTC(Test_Result, QipktData.QIPhaseControl, 7))
                     Test_Result.UpdateTestResult(TestResult.TestExecutedandPassed);
                 else
-                    Test_Result.UpdateTestResult(TestResult.TestNotExecuted);
+                    Test_Result.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testobj.AddTest(Test_Result);
 
                 if (SignalStrengthQimsg != null)
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 }
                 else
                 {
-                    Signalstrengthverify.UpdateTestResult(TestResult.TestNotExecuted);
+                    Signalstrengthverify.UpdateTestResult(TestResult.NOT_EXECUTED);
                     Signalstrengthverify.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run.");
                 }
                 testobj.AddTest(Signalstrengthverify);
@@ -293,14 +293,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 }
                 else
                 {
-                    Configurationperiodverify.UpdateTestResult(TestResult.TestNotExecuted);
+                    Configurationperiodverify.UpdateTestResult(TestResult.NOT_EXECUTED);
                     Configurationperiodverify.UpdateTestDesc("Tester could send Control Error Message with Control Error value -60.");
                     testobj.AddTest(Configurationperiodverify);
                 }
             }
             else
             {
-                Test_Result.UpdateTestResult(TestResult.TestNotExecuted);
+                Test_Result.UpdateTestResult(TestResult.NOT_EXECUTED);
                 Test_Result.UpdateTestDesc("Power Transmitter not entered into power transfer phase with Control Error value -60.");
                 testobj.AddTest(Test_Result);
             }

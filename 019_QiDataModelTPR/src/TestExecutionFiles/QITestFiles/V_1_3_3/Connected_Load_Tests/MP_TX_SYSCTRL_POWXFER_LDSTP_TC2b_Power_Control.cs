@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             }
             else if (testCase.TestResultObject.TestResult != TestResult.Admin_Stop)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Tool_Error);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Tool_Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -107,18 +107,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 // The 12 passed here is the 12 V rectified target named in the BSUT step text; a
                 // failed set-up is a tool error and not a transmitter failure.
                 if (ObjComm.objhelper.ValidateBSUT_PTC(tr1bsut, QipktData.QIPhaseControl, 12, 0, true, false))
-                    tr1bsut.UpdateTestResult(TestResult.Passed);
-                else tr1bsut.UpdateTestResult(TestResult.Test_Tool_Error);
+                    tr1bsut.UpdateTestResult(TestResult.PASS);
+                else tr1bsut.UpdateTestResult(TestResult.Tool_Error);
                 testobj.AddTest(tr1bsut);
 
                 if (sigpkt != null)
                 {
-                    tr_SigStr.UpdateTestResult(TestResult.Passed);
+                    tr_SigStr.UpdateTestResult(TestResult.PASS);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(tr_SigStr, sigpkt.GlobalPktIndex, sigpkt.dStartTime, sigpkt.dStopTime);
                 }
                 else
                 {
-                    tr_SigStr.UpdateTestResult(TestResult.Test_Tool_Error);
+                    tr_SigStr.UpdateTestResult(TestResult.Tool_Error);
                     tr_SigStr.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run.");
                 }
                 testobj.AddTest(tr_SigStr);
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                 if (minusSixtyCEPacket != null)
                 {
-                    tr_CE60.UpdateTestResult(TestResult.Passed);
+                    tr_CE60.UpdateTestResult(TestResult.PASS);
                     tr_CE60.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/-60 data packet, and ten CE/0 data packets at " + StaticHelpers.FormatTime(minusSixtyCEPacket.dStartTime, Units.us));
                     testobj.AddTest(tr_CE60);
                     double MinV = 0;
@@ -232,16 +232,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     // 11.76 V to 12.24 V is 12 V plus or minus 2 %, the rectified voltage the
                     // receiver is set up for before the step.
-                    if (v1 < 11.76 || v1 > 12.24) tr_V1.UpdateTestResult(TestResult.Failed);
-                    else tr_V1.UpdateTestResult(TestResult.Passed);
-                    if (v2 < 7 || v2 > 11) tr_V2.UpdateTestResult(TestResult.Failed);
-                    else tr_V2.UpdateTestResult(TestResult.Passed);
-                    if (v3 < v3_low || v3 > v3_high) tr_V3.UpdateTestResult(TestResult.Failed);
-                    else tr_V3.UpdateTestResult(TestResult.Passed);
-                    if (MinV < MinLimit || MinV > v2) tr_Vmin.UpdateTestResult(TestResult.Failed);
-                    else tr_Vmin.UpdateTestResult(TestResult.Passed);
-                    if (MaxV < v2 || MaxV > MaxLimit) tr_Vmax.UpdateTestResult(TestResult.Failed);
-                    else tr_Vmax.UpdateTestResult(TestResult.Passed);
+                    if (v1 < 11.76 || v1 > 12.24) tr_V1.UpdateTestResult(TestResult.FAIL);
+                    else tr_V1.UpdateTestResult(TestResult.PASS);
+                    if (v2 < 7 || v2 > 11) tr_V2.UpdateTestResult(TestResult.FAIL);
+                    else tr_V2.UpdateTestResult(TestResult.PASS);
+                    if (v3 < v3_low || v3 > v3_high) tr_V3.UpdateTestResult(TestResult.FAIL);
+                    else tr_V3.UpdateTestResult(TestResult.PASS);
+                    if (MinV < MinLimit || MinV > v2) tr_Vmin.UpdateTestResult(TestResult.FAIL);
+                    else tr_Vmin.UpdateTestResult(TestResult.PASS);
+                    if (MaxV < v2 || MaxV > MaxLimit) tr_Vmax.UpdateTestResult(TestResult.FAIL);
+                    else tr_Vmax.UpdateTestResult(TestResult.PASS);
 
                     tr_V1.UpdateTestDesc(string.Format(@"Measured Rectified Voltage V1 is {0}V at {1}S , Limits: [11.76V ~ 12.24V]", v1, (minusSixtyCEPacket.dStopTime + 44 * 0.001).ToString("##.#####")));
                     tr_V2.UpdateTestDesc(string.Format(@"Measured Rectified Voltage V2 is {0}V at {1}S , Limits: [7V ~ 11V]", v2, (minusSixtyCEPacket.dStopTime + 74 * 0.001).ToString("##.#####")));
@@ -273,14 +273,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 }
                 else
                 {
-                    tr_CE60.UpdateTestResult(TestResult.Test_Tool_Error);
+                    tr_CE60.UpdateTestResult(TestResult.Tool_Error);
                     tr_CE60.UpdateTestDesc("Tester unable to send Control Error Message with Control Error value -60.");
                     testobj.AddTest(tr_CE60);
                 }
             }
             else
             {
-                tr1bsut.UpdateTestResult(TestResult.Test_Tool_Error);
+                tr1bsut.UpdateTestResult(TestResult.Tool_Error);
                 tr1bsut.UpdateTestDesc("Power Transmitter not entered into power transfer phase with Control Error value -60.");
                 testobj.AddTest(tr1bsut);
             }

@@ -80,13 +80,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.POWER_TRANSFER, 0, 0, 820);
             if(qIPhaseControl1 !=null)
             {
-                power_transferTEST.UpdateTestResult(TestResult.Passed);
+                power_transferTEST.UpdateTestResult(TestResult.PASS);
                 testobj.AddTest(power_transferTEST, true);
 
                 AssersionMsg asr820ohms = ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, 820, EloadMode.OHM, -1);
                 if (asr820ohms != null)
                 {
-                    loadswitch820T.UpdateTestResult(TestResult.Passed);
+                    loadswitch820T.UpdateTestResult(TestResult.PASS);
                     loadswitch820T.UpdateTestDesc($"TPR Switched its load to 820ohms. Observed at {StaticHelpers.FormatTime(asr820ohms.dStartTime, Units.Sec)}");
                     testobj.AddTest(loadswitch820T, true);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(loadswitch820T, asr820ohms.GlobalPktIndex, asr820ohms.dStartTime, asr820ohms.dStartTime);
@@ -96,12 +96,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr820ohms.dStartTime - 1, 2, out _, out double avgVal);
                     if (avgVal >= 20)
                     {
-                        measuredLoadTest.UpdateTestResult(TestResult.Failed);
+                        measuredLoadTest.UpdateTestResult(TestResult.FAIL);
                         measuredLoadTest.UpdateTestDesc($"TPR regulated Rectified voltage Vr to [20V], Measured regulated Voltage is {StaticHelpers.FormatVolt(avgVal, Units.Sec, 3)}");
                     }
                     else
                     {
-                        measuredLoadTest.UpdateTestResult(TestResult.Passed);
+                        measuredLoadTest.UpdateTestResult(TestResult.PASS);
                         measuredLoadTest.UpdateTestDesc("Load voltage does not crossed 20V through out the recording");
                     }
                     testobj.AddTest(measuredLoadTest, true);
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                     // The reported time is packet start plus 10 ms, while sampling
                                     // begins at plus 30 ms.
                                     aftInitLoadV.UpdateTestDesc($"Load voltage exceeded 16V measured Vr is {StaticHelpers.FormatVolt(eachVal, Units.Sec, 3)} at {StaticHelpers.FormatTime(QiPktData.qIMsgs[i].dStartTime + 0.010, Units.Sec)}");
-                                    aftInitLoadV.UpdateTestResult(TestResult.Failed);
+                                    aftInitLoadV.UpdateTestResult(TestResult.FAIL);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(aftInitLoadV, QiPktData.qIMsgs[i].GlobalPktIndex, QiPktData.qIMsgs[i].dStartTime, QiPktData.qIMsgs[i].dStartTime);
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.C3_2_ABS_Vr_Measured_Peak, QiPktData.qIMsgs[i]?.dStartTime.ToString(), eachVal, Measurement_Unit.VOLT, Measurement_Unit_Prefix.nNONE));
                                     break;
@@ -151,9 +151,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         }
                         // Passes unless a sample above 16 V set Failed. A window with no packets
                         // also passes.
-                        if(aftInitLoadV.TestResult != TestResult.Failed)
+                        if(aftInitLoadV.TestResult != TestResult.FAIL)
                         {
-                            aftInitLoadV.UpdateTestResult(TestResult.Passed);
+                            aftInitLoadV.UpdateTestResult(TestResult.PASS);
                             aftInitLoadV.UpdateTestDesc("Load voltage doesnot exceed 16V at any time in between data packets from 500 ms after switching to 820ohms.");
                         }
                     }

@@ -61,15 +61,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                 if (testcase.TestResult == TestResult.TEST_RESULT_USER_SKIP)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_NOT_EXECUTED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("User Skipped the Testcase.");
                 }
                 else
                     ValidateSubTest(testcase, qIvalidationhelpers[0]);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.TEST_RESULT_NOT_EXECUTED)
+            else if (testCase.TestResultObject.TestResult != TestResult.NOT_EXECUTED)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
             if (PowerTransferPhase != null)
             {
-                testResult1.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                testResult1.UpdateTestResult(TestResult.PASS);
                 testcase.AddTest(testResult1, true);
 
                 //Load switch msgs of 820Ohm
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                                 loadSwitchMsgs.dStartTime + 1, 0.5);
 
                     ModuleHelperTPR.Map_TestResult_Index_Timing(testResult2, loadSwitchMsgs.GlobalPktIndex, loadSwitchMsgs.dStartTime, loadSwitchMsgs.dStopTime);
-                    testResult2.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                    testResult2.UpdateTestResult(TestResult.PASS);
                     testcase.AddTest(testResult2, true);
 
                     #region check for Vr after loadswitching to 820Ohm
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             {
                                 testResult3.UpdateTestDesc(string.Format("BSUT exceeded 11V measured Vr is {0} at {1}",
                                     dlatestVrafterswitch.FormatVolt(), (msg.dStartTime + 0.01).FormatTime()));
-                                testResult3.UpdateTestResult(TestResult.TEST_RESULT_ERROR);
+                                testResult3.UpdateTestResult(TestResult.Error);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testResult3, loadSwitchMsgs.GlobalPktIndex, msg.dStartTime, msg.dStartTime);
 
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MAX_VRECT_SPP,
@@ -149,9 +149,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     // Step 3 errors only when the 11 V limit is crossed. In every other case,
                     // including when no packet falls in the window, it is marked as a pass here.
-                    if (testResult3.TestResult != TestResult.TEST_RESULT_ERROR)
+                    if (testResult3.TestResult != TestResult.Error)
                     {
-                        testResult3.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        testResult3.UpdateTestResult(TestResult.PASS);
                         testResult3.UpdateTestDesc("BSUT doesnot exceeded 11V while switching to 820Ohm.");
                         testcase.AddTest(testResult3, true);
                     }
@@ -181,9 +181,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     // At least 600 positive control errors are needed. The same count of 600 is
                     // passed to the wait call in RUN_6_2_18 and appears in the error texts below.
                     if (positiveErrormsgs.Count >= 600)
-                        testResult4.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        testResult4.UpdateTestResult(TestResult.PASS);
                     else
-                        testResult4.UpdateTestResult(TestResult.TEST_RESULT_ERROR);
+                        testResult4.UpdateTestResult(TestResult.Error);
 
                     testResult4.UpdateTestDesc("Tester sent " + positiveErrormsgs.Count + " Positive valued Control error packets");
                     testcase.AddTest(testResult4, true);
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             {
                                 testResult5.UpdateTestDesc(string.Format("BSUT exceeded 14V measured Vr is {0} at {1}",
                                     dlatestVrafterswitch.FormatVolt(), (msg.dStartTime + 0.01).FormatTime()));
-                                testResult5.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                testResult5.UpdateTestResult(TestResult.FAIL);
                                 testcase.AddTest(testResult5, true);
 
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MAX_VRECT_SPP,
@@ -219,9 +219,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         }
                     }
 
-                    if (testResult5.TestResult != TestResult.TEST_RESULT_FAIL)
+                    if (testResult5.TestResult != TestResult.FAIL)
                     {
-                        testResult5.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                        testResult5.UpdateTestResult(TestResult.PASS);
                         testResult5.UpdateTestDesc("BSUT doesnot exceeded 14V through out the test.");
                         testcase.AddTest(testResult5, true);
                     }
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 }
                 else
                 {
-                    testResult2.UpdateTestResult(TestResult.TEST_RESULT_ERROR);
+                    testResult2.UpdateTestResult(TestResult.Error);
                     testResult2.UpdateTestDesc("TPR_1E could not switched its load to 820 ohms.verify setup and re-run.");
                     testcase.AddTest(testResult2, true);
                 }
@@ -250,13 +250,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         testResult1.UpdateTestDesc(string.Format("BSUT exceeded 14V measured Vr is {0} at {1}",
                                       dlatestVrafterswitch.FormatVolt(), (PowerTransferPhase.qIMsgs.Last().dStartTime - 0.01).FormatTime()));
-                        testResult1.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                        testResult1.UpdateTestResult(TestResult.FAIL);
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MAX_VRECT_SPP,
                                         $"{PowerTransferPhase?.qIMsgs?.Last()?.dStartTime - 0.02}", dlatestVrafterswitch, Measurement_Unit.Volt, Measurement_Unit_Prefix.BASE));
                     }
                     else
                     {
-                        testResult1.UpdateTestResult(TestResult.TEST_RESULT_ERROR);
+                        testResult1.UpdateTestResult(TestResult.Error);
                         testResult1.UpdateTestDesc("Tester unable to send 600 Control error packets in final step");
                     }
                 }
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     // This second description call follows the first. Whether it replaces or adds
                     // to the earlier text depends on UpdateTestDesc.
                     testResult1.UpdateTestDesc("TPR failed to switch 820 Ohm");
-                    testResult1.UpdateTestResult(TestResult.TEST_RESULT_ERROR);
+                    testResult1.UpdateTestResult(TestResult.Error);
                 }
                 testcase.AddTest(testResult1, true);
             }

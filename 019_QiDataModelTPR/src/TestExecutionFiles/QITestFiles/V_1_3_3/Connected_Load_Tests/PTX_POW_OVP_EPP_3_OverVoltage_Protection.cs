@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             QIPhaseControl QIPktPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.PowerTransfer, 0, 0, 2400);
             if (QIPktPhase != null)
             {
-                EstablishPTinMP1aLoad.UpdateTestResult(TestResult.Passed);
+                EstablishPTinMP1aLoad.UpdateTestResult(TestResult.PASS);
                 testobj.AddTest(EstablishPTinMP1aLoad, true);
                 double VrBefore, VrAfter;
 
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 AssersionMsg asrohms = ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, Load, EloadMode.Active_load);
                 if (asrohms != null)
                 {
-                    FirstLoad.UpdateTestResult(TestResult.Passed);
+                    FirstLoad.UpdateTestResult(TestResult.PASS);
                     FirstLoad.UpdateTestDesc("TPR_MP1A Switched its load to " + Load.ToString() + " ohms. observed at " + StaticHelpers.FormatTime(asrohms.dStartTime, Units.ms));
 #if NSeriesPlatformBuild || PModelPlatformBuild
                     ModuleHelperTPR.Map_TestResult_Index_Timing(FirstLoad, asrohms.GlobalPktIndex, asrohms.dStartTime, asrohms.dStopTime);
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     AssersionMsg asr2400ohms = ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, 2400, EloadMode.Active_load, Load);
                     if (asr2400ohms != null)
                     {
-                        SecondLoad.UpdateTestResult(TestResult.Passed);
+                        SecondLoad.UpdateTestResult(TestResult.PASS);
                         SecondLoad.UpdateTestDesc("TPR_MP1A Switched its load to 2.4Kohms. Observed at " + StaticHelpers.FormatTime(asr2400ohms.dStartTime, Units.ms));
 #if NSeriesPlatformBuild || PModelPlatformBuild
                         ModuleHelperTPR.Map_TestResult_Index_Timing(BeforeSwitchingSecondLoad, asr2400ohms.GlobalPktIndex, asr2400ohms.dStartTime, asr2400ohms.dStopTime);
@@ -114,12 +114,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         //evaluate if voltage after switching reaches 20V
                         if (((VrAfter) >= (20)))
                         {
-                            StabilityofVrforfirstLoad.UpdateTestResult(TestResult.Failed);
+                            StabilityofVrforfirstLoad.UpdateTestResult(TestResult.FAIL);
                             StabilityofVrforfirstLoad.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [20V], Measured regulated Voltage is "  + StaticHelpers.FormatVolt(VrAfter,Units.V) );
                         }
                         else
                         {
-                            StabilityofVrforfirstLoad.UpdateTestResult(TestResult.Passed);
+                            StabilityofVrforfirstLoad.UpdateTestResult(TestResult.PASS);
                             StabilityofVrforfirstLoad.UpdateTestDesc("TPR regulated Rectified voltage Vr to [20V], Measured regulated Voltage is "  + StaticHelpers.FormatVolt(VrAfter,Units.V) );
                         }
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vrect, asr2400ohms == null ? null : (asr2400ohms.dStartTime - 1).ToString(), VrAfter, Measurement_Unit.Volt, Measurement_Unit_Prefix.NONE));
@@ -146,9 +146,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                         }
                         if (Invalidcecount < 10)
-                            VerifyControlErrorpackets.UpdateTestResult(TestResult.Passed);
+                            VerifyControlErrorpackets.UpdateTestResult(TestResult.PASS);
                         else
-                            VerifyControlErrorpackets.UpdateTestResult(TestResult.Failed);
+                            VerifyControlErrorpackets.UpdateTestResult(TestResult.FAIL);
                         VerifyControlErrorpackets.UpdateTestDesc("Tester sent " + Invalidcecount + " CE's with -1,0 and 1 CE values before applying 2.4K ohm.");
                         testobj.AddTest(VerifyControlErrorpackets, true);
                         #endregion Verify switching time with respect to Control Error and Stabilty
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                     if (VrAftertolerence > 16)
                                     {
                                         SwitchingtoSecondLoad.UpdateTestDesc("Load voltage exceeded 16V measured Vr is " + StaticHelpers.FormatVolt(VrAftertolerence,Units.V) + " at " + StaticHelpers.FormatTime(item.dStartTime + 0.01));
-                                        SwitchingtoSecondLoad.UpdateTestResult(TestResult.Failed);
+                                        SwitchingtoSecondLoad.UpdateTestResult(TestResult.FAIL);
 #if NSeriesPlatformBuild || PModelPlatformBuild
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(SwitchingtoSecondLoad, item.GlobalPktIndex, item.dStartTime, item.dStartTime);
 #else
@@ -186,16 +186,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                     }
                                 }
                             }
-                            if (SwitchingtoSecondLoad.TestResult != TestResult.Failed)
+                            if (SwitchingtoSecondLoad.TestResult != TestResult.FAIL)
                             {
-                                SwitchingtoSecondLoad.UpdateTestResult(TestResult.Passed);
+                                SwitchingtoSecondLoad.UpdateTestResult(TestResult.PASS);
                                 SwitchingtoSecondLoad.UpdateTestDesc("Load voltage does not exceed 16V at any time in between data packets from 500 ms after switching to 2.4Kohms");
 
                             }
                         }
                             else
                             {
-                                SwitchingtoSecondLoad.UpdateTestResult(TestResult.Failed);
+                                SwitchingtoSecondLoad.UpdateTestResult(TestResult.FAIL);
                                 SwitchingtoSecondLoad.UpdateTestDesc("BSUT detached after applying 2.4K ohm.");
 
                             }

@@ -69,9 +69,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             if (qIvalidationhelpers.Count > 0)
             {
                 QITestResult testobj = testCase.TestResultObject;
-                if (testobj.TestResult == TestResult.Skip)
+                if (testobj.TestResult == TestResult.SKIPPED)
                 {
-                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Skipped);
+                    testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("User Skipped the Testcase.");
                 }
                 else
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             QIPhaseControl powerTransfer = ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase);
             if (powerTransfer != null)
             {
-                result.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                result.UpdateTestResult(AppFrameWork.TestResult.PASS);
                 testobj.AddTest(result, true);
 
                 AssersionMsg loadmsg = ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, 820);
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     double actedloadVout = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)iSignalType.VOUT, loadmsg.dStartTime + 1, 0.5);
                     double Vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)iSignalType.VRECT, loadmsg.dStartTime + 1, 0.5);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(result1, loadmsg.GlobalPktIndex, loadmsg.dStartTime, loadmsg.dStopTime);
-                    result1.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                    result1.UpdateTestResult(AppFrameWork.TestResult.PASS);
                     testobj.AddTest(result1, true);
 
                     double Vr_15_value = 0;
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             {
                                 
                                 result2.UpdateTestDesc($"BSUT exceeded 15V measured Vr is {StaticHelpers.FormatVolt(Vr_15_value)} at {StaticHelpers.FormatTime(msg.dStartTime +0.010)}");
-                                result2.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                                result2.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(result2, msg.GlobalPktIndex, msg.dStopTime + 0.10, msg.dStopTime + 0.10);
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Meas1, msg?.dStartTime.ToString(), Vr_15_value));
@@ -147,9 +147,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     // Adding a pass only when no fail was added keeps result2 in testobj just
                     // once.
-                    if(result2.TestResult != AppFrameWork.TestResult.Fail)
+                    if(result2.TestResult != AppFrameWork.TestResult.FAIL)
                     {
-                        result2.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                        result2.UpdateTestResult(AppFrameWork.TestResult.PASS);
                         result2.UpdateTestDesc("BSUT doesnot exceeded 15V while switching to 820Ohm.");
                         testobj.AddTest(result2, true);
                     }
@@ -176,9 +176,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     // At least 240 positive control-error packets after the load switch are needed
                     // for a pass; 239 fails.
                     if (errorpkts.Count >= 240)
-                        result3.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                        result3.UpdateTestResult(AppFrameWork.TestResult.PASS);
                     else
-                        result3.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                        result3.UpdateTestResult(AppFrameWork.TestResult.FAIL);
 
                     result3.UpdateTestDesc($"Tester sent {errorpkts.Count()} Positive valued Control error packets");
                     testobj.AddTest(result3, true);
@@ -210,14 +210,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     if (result4.TestResult != AppFrameWork.TestResult.FailContinue)
                     {
-                        result4.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                        result4.UpdateTestResult(AppFrameWork.TestResult.PASS);
                         result4.UpdateTestDesc("BSUT doesnot exceeded 20V through out the test.");
                         testobj.AddTest(result4, true);
                     }
                 }
                 else
                 {
-                    result1.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                    result1.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                     result1.UpdateTestDesc("TPR_MP1B could not switched its load to 820 ohms.verify setup and re-run.");
                     testobj.AddTest(result1, true);
                 }
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     }
                     else
                     {
-                        result.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                        result.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                         result.UpdateTestDesc($"Tester unable to send 240 Control error packets in final step");
                     }
                 }
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     // how UpdateTestDesc handles repeated calls.
                     result.UpdateTestDesc($"BSUT couldnot enter into Power Transfer Phase with 240 Control error packets");
                     result.UpdateTestDesc($"TPR failed to switch 820 Ohm");
-                    result.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                    result.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                 }
                 testobj.AddTest(result, true);
             }

@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                                 if (powerVal > 0.2)
                                 {
-                                    RECLoad16.UpdateTestResult(TestResult.Passed);
+                                    RECLoad16.UpdateTestResult(TestResult.PASS);
                                     // The reported figure is powerVal multiplied by voltVal. For
                                     // example, 0.5 and 5.0 give "2.5w".
                                     RECLoad16.UpdateTestDesc("TPR Switched its load to 16ohms. Measured power is :"+ (powerVal*voltVal).ToString("#0.##")+"w ");
@@ -138,12 +138,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 {
                                     // Both branches pass. The 0.2 threshold only decides whether a
                                     // measurement appears in the description.
-                                    RECLoad16.UpdateTestResult(TestResult.Passed);
+                                    RECLoad16.UpdateTestResult(TestResult.PASS);
                                 }
                             }
                             else 
                             { 
-                                RECLoad16.UpdateTestResult(TestResult.Failed);
+                                RECLoad16.UpdateTestResult(TestResult.FAIL);
                                 RECLoad16.UpdateTestDesc("Tester not received expected Voltage, Control Error value is neither 0 nor 1.");
                             }
                         }
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         if (asr8ohms != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(RECLoad8, asr8ohms.GlobalPktIndex, asr8ohms.dStopTime + 5.0, asr8ohms.dStopTime + 5.0);
-                            RECLoad8.UpdateTestResult(TestResult.Passed);
+                            RECLoad8.UpdateTestResult(TestResult.PASS);
                             RECLoad8.UpdateTestDesc("TPR Switched its load to 8ohms.");
                         }
                         else
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         if (asr3p5ohms != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(RECLoad3p5, asr3p5ohms.GlobalPktIndex, asr3p5ohms.dStopTime + 5.0, asr3p5ohms.dStopTime + 5.0);
-                            RECLoad3p5.UpdateTestResult(TestResult.Passed);
+                            RECLoad3p5.UpdateTestResult(TestResult.PASS);
                             RECLoad3p5.UpdateTestDesc("TPR Switched its load to 3.5ohms.");
                         }
                         else
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             // message text says. Any other value is reported as UnKnown.
                             if (qIMsgElement != null && qIMsgElement.ParamValue == 0x08)
                             {
-                                endpowerTESTpkt.UpdateTestResult(TestResult.Passed);
+                                endpowerTESTpkt.UpdateTestResult(TestResult.PASS);
                                 endpowerTESTpkt.UpdateTestDesc("TPR sent End Power transfer packet.");
                             }
                             else
@@ -239,12 +239,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                         // verdict. The count checks below can overwrite it again.
                                         if (qIvalidationhelpers[0].qIMsgs[msgCnt + 1].msgType != MsgType.LOST_POWER_SIGNAL)
                                         {
-                                            atmostThreeEPT.UpdateTestResult(TestResult.Failed);
+                                            atmostThreeEPT.UpdateTestResult(TestResult.FAIL);
                                             atmostThreeEPT.UpdateTestDesc("BSUT failed to detach after sending EPT/nr");
                                         }
                                         else
                                         {
-                                            atmostThreeEPT.UpdateTestResult(TestResult.Passed);
+                                            atmostThreeEPT.UpdateTestResult(TestResult.PASS);
                                             atmostThreeEPT.UpdateTestDesc("BSUT detached after sending EPT/nr at " + StaticHelpers.FormatTime(qIvalidationhelpers[0].qIMsgs[msgCnt + 1].dStartTime, Units.Sec));
                                         }
                                     }
@@ -268,20 +268,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             QIMsg fourthPT = qIvalidationhelpers[0].qIMsgs.Find(msg => (msg.dStartTime > lastEPTTime) && msg.phaseType == Phase_Type.POWER_TRANSFER);
                             if (fourthPT != null)
                             {
-                                atmostThreeEPT.UpdateTestResult(TestResult.Failed);
+                                atmostThreeEPT.UpdateTestResult(TestResult.FAIL);
                                 atmostThreeEPT.UpdateTestDesc("BSUT entered the Power Transfer Phase more than three times");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(atmostThreeEPT, fourthPT.GlobalPktIndex, fourthPT.dStartTime, fourthPT.dStopTime);
                             }
                             else
                             {
-                                atmostThreeEPT.UpdateTestResult(TestResult.Passed);
+                                atmostThreeEPT.UpdateTestResult(TestResult.PASS);
                                 atmostThreeEPT.UpdateTestDesc("BSUT entered into Power transfer Phase at most three times");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(atmostThreeEPT, eptMsgs.Last().GlobalPktIndex, eptMsgs.Last().dStartTime, eptMsgs.Last().dStopTime);
                             }
                         }
                         else if (eptMsgs.Count > 3)
                         {
-                            atmostThreeEPT.UpdateTestResult(TestResult.Failed);
+                            atmostThreeEPT.UpdateTestResult(TestResult.FAIL);
                             atmostThreeEPT.UpdateTestDesc("BSUT entered into Power transfer Phase more than three times");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(atmostThreeEPT, eptMsgs.Last().GlobalPktIndex, eptMsgs.Last().dStartTime, eptMsgs.Last().dStopTime);
                         }

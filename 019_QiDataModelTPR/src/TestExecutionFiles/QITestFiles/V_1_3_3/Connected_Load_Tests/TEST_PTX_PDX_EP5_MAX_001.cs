@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Skipped)
+            else if (testCase.TestResultObject.TestResult != TestResult.SKIPPED)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.EquipmentError);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                 if (qIPhase != null)
                 {
-                    qISubTest.UpdateTestResult(TestResult.Pass);
+                    qISubTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qISubTest, true);
 
                     // Load-switch messages are searched only after the first phase message.
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         double value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataType.Current, SetLoadModMessage.dStartTime, 0.001);
                         double voltageAvg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataType.Voltage, SetLoadModMessage.dStartTime, 0.001);
-                        pTx_Task1.UpdateTestResult(TestResult.Pass);
+                        pTx_Task1.UpdateTestResult(TestResult.PASS);
                         pTx_Task1.UpdateTestDesc($"TPR_1F Switched its load to 8.7ohms at {SetLoadModMessage.dStartTime.FormatTime(Units.New_Sample)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(pTx_Task1, SetLoadModMessage.GlobalPktIndex, SetLoadModMessage.dStartTime, SetLoadModMessage.dStopTime);
                         qITest.AddTest(pTx_Task1, true);
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                         if (CEMsgsWithExpectedValues.Count >= 40)
                         {
-                            pTx_Task2.UpdateTestResult(TestResult.Pass);
+                            pTx_Task2.UpdateTestResult(TestResult.PASS);
                             pTx_Task2.UpdateTestDesc("Tester sent 40 CE packets containing -1,0,1");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(pTx_Task2, CEMsgsWithExpectedValues.First().GlobalPktIndex, CEMsgsWithExpectedValues.First().dStartTime, CEMsgsWithExpectedValues.Last().dStopTime);
                         }
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 if (startVolt > 7.5)
                                 {
                                     pTx_Task3.UpdateTestDesc($"BSUT exceeded 7.5V measured Vr is {startVolt.ToString("0.0000")}V at {(item.dStopTime + 0.1).FormatTime(Units.New_Sample)}");
-                                    pTx_Task3.UpdateTestResult(TestResult.Fail);
+                                    pTx_Task3.UpdateTestResult(TestResult.FAIL);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(pTx_Task3, item.GlobalPktIndex, item.dStartTime, item.dStopTime);
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MeasurementType_ExceedTheShutdown, item?.dStopTime.ToString(), startVolt, Measurement_Unit.Volts));
                                     // Stops at the first sample over 7.5 V so Fail and its timing
@@ -147,9 +147,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             }
                             // Without a Fail the task passes; an empty Qi list records 0.0 V with
                             // an empty time.
-                            if (pTx_Task3.TestResult != TestResult.Fail)
+                            if (pTx_Task3.TestResult != TestResult.FAIL)
                             {
-                                pTx_Task3.UpdateTestResult(TestResult.Pass);
+                                pTx_Task3.UpdateTestResult(TestResult.PASS);
                                 pTx_Task3.UpdateTestDesc("BSUT does not exceeded 7.5V in Step5.");
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MeasurementType_ExceedTheShutdown, (CheckLessThan7Dot5?.LastOrDefault()?.dStopTime + 0.1).ToString(), startVolt, Measurement_Unit.Volts));
                             }

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return flag;
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(qIvalidationhelper, Phase_Type.PowerTransfer, 0, 70, Rloaded);
                 if (qIPhase != null)
                 {
-                    pow_trans_str_tst_res.UpdateTestResult(TestResult.Passed);
+                    pow_trans_str_tst_res.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(pow_trans_str_tst_res, true);
                     QIMsg srqmsg = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.Specific, MsgDecodedEnum.Potential_load_power);
                     if (srqmsg != null)
@@ -102,18 +102,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // Failed.
                         if (Convert.ToDouble(potentialloaddecoded.DecodedVal) == QIHelper.PotentialPowerValue)
                         {
-                            get_load_from_self_decl.UpdateTestResult(TestResult.Passed);
+                            get_load_from_self_decl.UpdateTestResult(TestResult.PASS);
                             get_load_from_self_decl.UpdateTestDesc(string.Format("The potential Load power retrieved from PT is [{0}W] equal to the advertised Potential Load Power level [{1}W]", potentialloaddecoded.DecodedVal, QIHelper.PotentialPowerValue));
                         }
                         else
                         {
-                            get_load_from_self_decl.UpdateTestResult(TestResult.Failed);
+                            get_load_from_self_decl.UpdateTestResult(TestResult.FAIL);
                             get_load_from_self_decl.UpdateTestDesc(string.Format("The potential Load power retrieved from PT is [{0}W] not equal to the advertised Potential Load Power level [{1}W]", potentialloaddecoded.DecodedVal, QIHelper.PotentialPowerValue));
                         }
                     }
                     else
                     {
-                        get_load_from_self_decl.UpdateTestResult(TestResult.Failed);
+                        get_load_from_self_decl.UpdateTestResult(TestResult.FAIL);
                         get_load_from_self_decl.UpdateTestDesc("Tester unable to send SRQ/gp packet.");
                     }
                     qITest.AddTest(get_load_from_self_decl, true);
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // Neither value is used later in this method.
                         double Vload = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, loadmessage.dStartTime, 1e-3);
                         double Vr = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, loadmessage.dStartTime, 1e-3);
-                        pow_trans_step_tor_tst_res.UpdateTestResult(TestResult.Passed);
+                        pow_trans_step_tor_tst_res.UpdateTestResult(TestResult.PASS);
                         pow_trans_step_tor_tst_res.UpdateTestDesc("TPR_MP1B Switched its load to "+Rloaded.ToString("0.##")+"ohms at " +StaticHelpers.FormatTime(loadmessage.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(pow_trans_step_tor_tst_res, loadmessage.GlobalPktIndex, loadmessage.dStartTime, loadmessage.dStopTime);
                         qITest.AddTest(pow_trans_step_tor_tst_res, true);
@@ -140,14 +140,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         if (pow_trans_cep.Count >= 40)
                         {
 
-                            pow_trans_cep_tst_res.UpdateTestResult(TestResult.Passed);
+                            pow_trans_cep_tst_res.UpdateTestResult(TestResult.PASS);
                             pow_trans_cep_tst_res.UpdateTestDesc("Tester sent 40 CE packets containing -1,0,1");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(pow_trans_cep_tst_res, pow_trans_cep.First().GlobalPktIndex, pow_trans_cep.First().dStartTime, pow_trans_cep.Last().dStopTime);
 
                         }
                         else
                         {
-                            pow_trans_cep_tst_res.UpdateTestResult(TestResult.Failed);
+                            pow_trans_cep_tst_res.UpdateTestResult(TestResult.FAIL);
                             pow_trans_cep_tst_res.UpdateTestDesc("Tester unable to send atleast 40 CE packets containing -1,0,1");
                         }
                         qITest.AddTest(pow_trans_cep_tst_res, true);
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             // below still run and can overwrite it with Warning or Passed.
                             if (qIPhase.qIMsgs.Last().dStopTime - CeInRange.dStartTime < 117.6)
                             {
-                                pow_trans_Vload_Monitor_tim_4_tst_res.UpdateTestResult(TestResult.Failed);
+                                pow_trans_Vload_Monitor_tim_4_tst_res.UpdateTestResult(TestResult.FAIL);
                                 pow_trans_Vload_Monitor_tim_4_tst_res.UpdateTestDesc("BSUT detached while regulating voltage in final step");
                             }
                             List<QIMsg> CEsinramp = qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.ControlError && x.dStartTime > CeInRange.dStartTime);
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             // Failed set by the short-phase check above.
                             if (pow_trans_Vload_Monitor_tim_4_tst_res.TestResult!=TestResult.Warning)
                             {
-                                pow_trans_Vload_Monitor_tim_4_tst_res.UpdateTestResult(TestResult.Passed);
+                                pow_trans_Vload_Monitor_tim_4_tst_res.UpdateTestResult(TestResult.PASS);
                                 pow_trans_Vload_Monitor_tim_4_tst_res.UpdateTestDesc("BSUT does not exceeded 13.7V in Step6.");
                                 // If CEsinramp is empty, Last() throws instead of returning null,
                                 // and the catch below swallows it. In that case this sub-result is
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         }
                         else
                         {
-                            pow_trans_Vload_Monitor_tim_4_tst_res.UpdateTestResult(TestResult.Failed);
+                            pow_trans_Vload_Monitor_tim_4_tst_res.UpdateTestResult(TestResult.FAIL);
                             pow_trans_Vload_Monitor_tim_4_tst_res.UpdateTestDesc("TPR unable to send CE's with (0 ~ 3) for attempting Ul");
                         }
 
@@ -207,14 +207,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     }
                     else
                     {
-                        pow_trans_step_tor_tst_res.UpdateTestResult(TestResult.Failed);
+                        pow_trans_step_tor_tst_res.UpdateTestResult(TestResult.FAIL);
                         pow_trans_step_tor_tst_res.UpdateTestDesc("TPR_MP1B unable to switch its load to "+ Rloaded.ToString("0.##")+ "ohms.verify setup and re-run.");
                         qITest.AddTest(pow_trans_step_tor_tst_res, true);
                     }
                 }
                 else
                 {
-                    pow_trans_str_tst_res.UpdateTestResult(TestResult.Failed);
+                    pow_trans_str_tst_res.UpdateTestResult(TestResult.FAIL);
                     pow_trans_str_tst_res.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with minimum CE packets and unable to switch to Target load power.");
                     qITest.AddTest(pow_trans_str_tst_res, true);
                 }

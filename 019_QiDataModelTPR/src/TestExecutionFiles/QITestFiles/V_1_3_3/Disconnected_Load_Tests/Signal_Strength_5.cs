@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     }
                     else
                     {
-                        testCase.TestResultObject.TestList[1].UpdateTestResult(TestResult.Not_Applicable);
+                        testCase.TestResultObject.TestList[1].UpdateTestResult(TestResult.NA);
                         testCase.TestResultObject.TestList[1].UpdateTestDesc("Test case is Applicable to All Power Profile BSUT's.", -1);
                     }
                 }
@@ -71,9 +71,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Not_Applicable)
+                if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
                 }
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         assersionMsg = ObjComm.objhelper.GetFrequencymsg(qIvalidationhelper.FWassersionMsgs, qiMsg_SS_Pkt.iMsgInd, out pktTime, MsgType.Test_Frequency);
                         if (assersionMsg == null)
                         {
-                            qiSubTest2.UpdateTestResult(TestResult.Fail);
+                            qiSubTest2.UpdateTestResult(TestResult.FAIL);
                             qiSubTest2.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                             qITest.AddTest(qiSubTest2, true);
                             // Returning here leaves sub-tests 3 and 4 unrecorded, because both are
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                             // A value of -1 means the tester did not measure a frequency.
                             if (dopFeq == -1)
                             {
-                                qiSubTest2.UpdateTestResult(TestResult.Fail);
+                                qiSubTest2.UpdateTestResult(TestResult.FAIL);
                                 qiSubTest2.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                                 qITest.AddTest(qiSubTest2, true);
                                 return false;
@@ -158,11 +158,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                                 // dMinvalue or dmaxvalue fails.
                                 if (dopFeq > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dopFeq < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
                                 {
-                                    qiSubTest2.UpdateTestResult(TestResult.Passed);
+                                    qiSubTest2.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    qiSubTest2.UpdateTestResult(TestResult.Failed);
+                                    qiSubTest2.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qiSubTest2.UpdateTestDesc("Transmitter Operating Frequency is : " + dopFeq.ToString("###.##") +
                                     "kHz, Limit [" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue +
@@ -178,13 +178,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // Inclusive band of 3 to 9; 3.0 and 9.0 both pass.
                         if (dRxAV < 3 || dRxAV > 9)
                         {
-                            qiSubTest3.UpdateTestResult(TestResult.Failed);
+                            qiSubTest3.UpdateTestResult(TestResult.FAIL);
                             qiSubTest3.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is "
                            + StaticHelpers.FormatVolt(dRxAV, Units.Milli, 3) + " Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                         }
                         else
                         {
-                            qiSubTest3.UpdateTestResult(TestResult.Passed);
+                            qiSubTest3.UpdateTestResult(TestResult.PASS);
                             qiSubTest3.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is "
                            + StaticHelpers.FormatVolt(dRxAV, Units.Milli, 3) + " Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                         }
@@ -203,11 +203,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // stop bit, inclusive. For example, 0.0105 s passes and 0.0112 s fails.
                         if (idleTime >= 9 * 0.001 && idleTime <= 11 * 0.001)
                         {
-                            qiSubTest4.UpdateTestResult(TestResult.Passed);
+                            qiSubTest4.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
-                            qiSubTest4.UpdateTestResult(TestResult.Failed);
+                            qiSubTest4.UpdateTestResult(TestResult.FAIL);
                         }
                         qiSubTest4.UpdateTestDesc("Tester sent Freq packet at " + StaticHelpers.FormatTime(idleTime) + " after stop bit of SS packet at " + StaticHelpers.FormatTime(qiMsg_SS_Pkt.dStopTime));
                         qITest.AddTest(qiSubTest4, true);
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     {
                         // Without a Selection phase nothing can be timed, so only the frequency
                         // sub-test is recorded, as a failure.
-                        qiSubTest2.UpdateTestResult(TestResult.Fail);
+                        qiSubTest2.UpdateTestResult(TestResult.FAIL);
                         qiSubTest2.UpdateTestDesc("BSUT not entered into Ping phase, verify setup and re-run");
 
                         qITest.AddTest(qiSubTest2, true);
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                 }
                 else
                 {
-                    qiSubTest1.UpdateTestResult(TestResult.Fail);
+                    qiSubTest1.UpdateTestResult(TestResult.FAIL);
                     qiSubTest1.UpdateTestDesc("BSUT not entered into Identification and Configuration phase, verify setup and re-run" );
 
                     qITest.AddTest(qiSubTest1, true);

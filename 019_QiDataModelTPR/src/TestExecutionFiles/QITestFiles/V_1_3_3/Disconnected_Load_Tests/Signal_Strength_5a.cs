@@ -60,9 +60,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Not_Applicable)
+                if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
                 }
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         assersionMsg = ObjComm.objhelper.GetFrequencymsg(qIvalidationhelper.FWassersionMsgs, qiMsg_SS_Pkt.iMsgInd, out pktTime, MsgType.Test_Frequency);
                         if (assersionMsg == null)
                         {
-                            qiSubTest2.UpdateTestResult(TestResult.Fail);
+                            qiSubTest2.UpdateTestResult(TestResult.FAIL);
                             qiSubTest2.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                             qITest.AddTest(qiSubTest2, true);
                             // An early return here leaves sub-tests 3 and 4 unrecorded.
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                            
                             if (dopFeq == -1)
                             {
-                                qiSubTest2.UpdateTestResult(TestResult.Fail);
+                                qiSubTest2.UpdateTestResult(TestResult.FAIL);
                                 qiSubTest2.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                                 qITest.AddTest(qiSubTest2, true);
                                 return false;
@@ -142,11 +142,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                                 // Exclusive limits: a value equal to either bound fails.
                                 if (dopFeq > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dopFeq < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
                                 {
-                                    qiSubTest2.UpdateTestResult(TestResult.Passed);
+                                    qiSubTest2.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    qiSubTest2.UpdateTestResult(TestResult.Failed);
+                                    qiSubTest2.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qiSubTest2.UpdateTestDesc("Transmitter Operating Frequency is : " + dopFeq.ToString("###.##") +
                                 "kHz, Limit [" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue +
@@ -161,13 +161,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // Passes only when the value is between 3 and 9 inclusive.
                         if (dRxAV < 3 || dRxAV > 9)
                         {
-                            qiSubTest3.UpdateTestResult(TestResult.Failed);
+                            qiSubTest3.UpdateTestResult(TestResult.FAIL);
                             qiSubTest3.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is "
                            + StaticHelpers.FormatVolt(dRxAV, Units.Milli, 3) + " Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                         }
                         else
                         {
-                            qiSubTest3.UpdateTestResult(TestResult.Passed);
+                            qiSubTest3.UpdateTestResult(TestResult.PASS);
                             qiSubTest3.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is "
                            + StaticHelpers.FormatVolt(dRxAV, Units.Milli, 3) + " Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                         }
@@ -184,11 +184,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // for example, 0.010 s passes.
                         if (idleTime >= 9 * 0.001 && idleTime <= 11 * 0.001)
                         {
-                            qiSubTest4.UpdateTestResult(TestResult.Passed);
+                            qiSubTest4.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
-                            qiSubTest4.UpdateTestResult(TestResult.Failed);
+                            qiSubTest4.UpdateTestResult(TestResult.FAIL);
                         }
                         qiSubTest4.UpdateTestDesc("Tester sent Freq packet at " + AppFrameWork.StaticHelpers.FormatTime(idleTime) + " after stop bit of SS packet at " + AppFrameWork.StaticHelpers.FormatTime(qiMsg_SS_Pkt.dStopTime));
                         qITest.AddTest(qiSubTest4, true);
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     else
                     {
                         // With no Selection phase, only a failed frequency sub-test is recorded.
-                        qiSubTest2.UpdateTestResult(TestResult.Fail);
+                        qiSubTest2.UpdateTestResult(TestResult.FAIL);
                         qiSubTest2.UpdateTestDesc("BSUT not entered into Ping phase, verify setup and re-run");
 
                         qITest.AddTest(qiSubTest2, true);
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                 }
                 else
                 {
-                    qiSubTest1.UpdateTestResult(TestResult.Fail);
+                    qiSubTest1.UpdateTestResult(TestResult.FAIL);
                     qiSubTest1.UpdateTestDesc("BSUT not entered into Identification and Configuration phase, verify setup and re-run" );
 
                     qITest.AddTest(qiSubTest1, true);

@@ -150,9 +150,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                             // Both limits are exclusive. A frequency equal to the table minimum or
                             // maximum for the transmitter type fails.
                             if (dfreq > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dfreq < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
-                                OpFreqsubtestCase.UpdateTestResult(TestResult.Pass);
+                                OpFreqsubtestCase.UpdateTestResult(TestResult.PASS);
                             else
-                                OpFreqsubtestCase.UpdateTestResult(TestResult.Fail);
+                                OpFreqsubtestCase.UpdateTestResult(TestResult.FAIL);
                             OpFreqsubtestCase.UpdateTestDesc("Transmitter Operating Frequency is : " + dfreq.ToString("###.##") + "kHz, Limit [" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " kHz ~ " + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]. Measured at " + StaticHelpers.FormatTime(SSStart.dStartTime, Units.mS));
 
                             qITest.AddTest(OpFreqsubtestCase);
@@ -171,12 +171,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // Vr must lie in 3 to 9 V inclusive. Example: 9.0 passes and 9.01 fails.
                         if (vrect < 3 || vrect > 9)
                         {
-                            RecVoltsubtestCase.UpdateTestResult(TestResult.Fail);
+                            RecVoltsubtestCase.UpdateTestResult(TestResult.FAIL);
                             RecVoltsubtestCase.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(vrect, Units.mS, 3) + " Measured at " + StaticHelpers.FormatTime(SSStart.dStartTime, Units.mS));
                         }
                         else
                         {
-                            RecVoltsubtestCase.UpdateTestResult(TestResult.Pass);
+                            RecVoltsubtestCase.UpdateTestResult(TestResult.PASS);
                             RecVoltsubtestCase.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(vrect, Units.mS, 3) + " Measured at " + StaticHelpers.FormatTime(SSStart.dStartTime, Units.mS));
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(RecVoltsubtestCase, SSStart.GlobalPktIndex, SSStart.dStartTime, SSStart.dStopTime);
@@ -192,9 +192,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // Example: 10.2 ms passes.
                         double tm = SSStart.dStartTime - pktEndOfDataPacket.dStopTime;
                         if (tm >= 0.009 && tm <= 0.011)
-                            SSPacketsubtestCase.UpdateTestResult(TestResult.Pass);
+                            SSPacketsubtestCase.UpdateTestResult(TestResult.PASS);
                         else
-                            SSPacketsubtestCase.UpdateTestResult(TestResult.Fail);
+                            SSPacketsubtestCase.UpdateTestResult(TestResult.FAIL);
                         SSPacketsubtestCase.UpdateTestDesc("Tester sent Freq packet at " + StaticHelpers.FormatTime(tm, Units.mS) + " after stop bit of SS packet at " + StaticHelpers.FormatTime(pktEndOfDataPacket.dStopTime, Units.mS));
                         qITest.AddTest(SSPacketsubtestCase);
 

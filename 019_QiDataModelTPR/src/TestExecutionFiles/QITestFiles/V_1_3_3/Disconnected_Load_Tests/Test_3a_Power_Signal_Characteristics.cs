@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Completed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotCompleted);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bStatus;
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     // end of the method is not reached.
                     if (startmsg == null)
                     {
-                        operatingFrequency.UpdateTestResult(TestResult.Not_Completed);
+                        operatingFrequency.UpdateTestResult(TestResult.NotCompleted);
                         operatingFrequency.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(operatingFrequency);
                         return false;
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     // message.
                     if (dRetVal == -1)
                     {
-                        operatingFrequency.UpdateTestResult(TestResult.Not_Completed);
+                        operatingFrequency.UpdateTestResult(TestResult.NotCompleted);
                         operatingFrequency.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(operatingFrequency);
                         return false;
@@ -201,9 +201,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     // transmitter type. The entry must exist, otherwise the lookup throws and the
                     // catch below only logs it.
                     if (dRetVal >= ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dRetVal <= ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
-                        operatingFrequency.UpdateTestResult(TestResult.Passed);
+                        operatingFrequency.UpdateTestResult(TestResult.PASS);
                     else
-                        operatingFrequency.UpdateTestResult(TestResult.Failed);
+                        operatingFrequency.UpdateTestResult(TestResult.FAIL);
 
                     operatingFrequency.UpdateTestDesc("Transmitter Operating Frequency is : " + dRetVal.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]. Measured at " + StaticHelpers.FormatTime(startmsg.dStartTime, Units.none));
 
@@ -219,12 +219,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // A Vr from 3 to 9, both ends included, passes.
                         if (dVrvalue < 3 || dVrvalue > 9)
                         {
-                            voltageregulated.UpdateTestResult(TestResult.Failed);
+                            voltageregulated.UpdateTestResult(TestResult.FAIL);
                             voltageregulated.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dVrvalue, Units.none, 3) + "Measured at " + StaticHelpers.FormatTime(startmsg.dStartTime, Units.none));
                         }
                         else
                         {
-                            voltageregulated.UpdateTestResult(TestResult.Passed);
+                            voltageregulated.UpdateTestResult(TestResult.PASS);
                             voltageregulated.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dVrvalue, Units.none, 3) + "Measured at " + StaticHelpers.FormatTime(startmsg.dStartTime, Units.none));
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(voltageregulated, startmsg.GlobalPktIndex, startmsg.dStartTime, startmsg.dStartTime);
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                 }
                 else
                 {
-                    operatingFrequency.UpdateTestResult(TestResult.Not_Completed);
+                    operatingFrequency.UpdateTestResult(TestResult.NotCompleted);
                     operatingFrequency.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.");
                     qITestResult.AddTest(operatingFrequency);
                 }
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                 // The fallback runs only on a Failed frequency, not on Not_Completed.
                 // ResetTestResults clears the child results added above, so the fallback's results
                 // replace them instead of sitting beside them.
-                if (operatingFrequency.TestResult == TestResult.Failed)
+                if (operatingFrequency.TestResult == TestResult.FAIL)
                 {
                     qITestResult.ResetTestResults();
                     ValidateUsingDMAData(qITestResult, QIpacketcollector, coilType, dRefVolt, doperFreq);
@@ -330,7 +330,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     {
                         // A Not_Completed result is added once for each sequence whose eye data
                         // comes back null, so several can accumulate.
-                        operatingFrequency.UpdateTestResult(TestResult.Not_Completed);
+                        operatingFrequency.UpdateTestResult(TestResult.NotCompleted);
                         operatingFrequency.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(operatingFrequency);
                     }
@@ -361,11 +361,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     if (operationFrequency[frequencydetectMsg] >= ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue &&
                     operationFrequency[frequencydetectMsg] <= ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
                     {
-                        operatingFrequency.UpdateTestResult(TestResult.Passed);
+                        operatingFrequency.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        operatingFrequency.UpdateTestResult(TestResult.Failed);
+                        operatingFrequency.UpdateTestResult(TestResult.FAIL);
                     }
 
                     operatingFrequency.UpdateTestDesc("Transmitter Operating Frequency is : " + operationFrequency[frequencydetectMsg].ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]  Measured at " + StaticHelpers.FormatTime(frequencydetectMsg.dStartTime, Units.none));
@@ -379,12 +379,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     // As in the capture-based path, 3 to 9 inclusive passes.
                     if (Vr_value < 3 || Vr_value > 9)
                     {
-                        voltageregulated.UpdateTestResult(TestResult.Failed);
+                        voltageregulated.UpdateTestResult(TestResult.FAIL);
                         voltageregulated.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Vr_value, Units.none, 3) + " Measured at " + StaticHelpers.FormatTime(frequencydetectMsg.dStartTime, Units.none));
                     }
                     else
                     {
-                        voltageregulated.UpdateTestResult(TestResult.Passed);
+                        voltageregulated.UpdateTestResult(TestResult.PASS);
                         voltageregulated.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Vr_value, Units.none, 3) + " Measured at " + StaticHelpers.FormatTime(frequencydetectMsg.dStartTime, Units.none));
                     }
                     qITestResult.AddTest(voltageregulated);
@@ -393,7 +393,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                 {
                     // This Not_Completed result is not added to qITestResult, so after the reset
                     // the test may carry no frequency result at all.
-                    operatingFrequency.UpdateTestResult(TestResult.Not_Completed);
+                    operatingFrequency.UpdateTestResult(TestResult.NotCompleted);
                     operatingFrequency.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
 
                 }
@@ -497,7 +497,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     // Returning here leaves the Vr result unadded.
                     if (startmsg == null)
                     {
-                        operatingFrequency.UpdateTestResult(TestResult.Not_Completed);
+                        operatingFrequency.UpdateTestResult(TestResult.NotCompleted);
                         operatingFrequency.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(operatingFrequency);
                         return false;
@@ -507,16 +507,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
 
                     if (dRetVal == -1)
                     {
-                        operatingFrequency.UpdateTestResult(TestResult.Not_Completed);
+                        operatingFrequency.UpdateTestResult(TestResult.NotCompleted);
                         operatingFrequency.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(operatingFrequency);
                         return false;
                     }
 
                     if (dRetVal >= ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dRetVal <= ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
-                        operatingFrequency.UpdateTestResult(TestResult.Passed);
+                        operatingFrequency.UpdateTestResult(TestResult.PASS);
                     else
-                        operatingFrequency.UpdateTestResult(TestResult.Failed);
+                        operatingFrequency.UpdateTestResult(TestResult.FAIL);
 
                     operatingFrequency.UpdateTestDesc("Transmitter Operating Frequency is : " + dRetVal.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]. Measured at " + StaticHelpers.FormatTime(startmsg.dStartTime, Units.none));
                     // This replaces the timing mapped a few lines above, ending the span at the
@@ -533,12 +533,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         dVrvalue = maxVr.Item1;
                         if (dVrvalue < 3 || dVrvalue > 9)
                         {
-                            voltageregulated.UpdateTestResult(TestResult.Failed);
+                            voltageregulated.UpdateTestResult(TestResult.FAIL);
                             voltageregulated.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dVrvalue, Units.none, 3) + "Measured at " + StaticHelpers.FormatTime(startmsg.dStartTime, Units.none));
                         }
                         else
                         {
-                            voltageregulated.UpdateTestResult(TestResult.Passed);
+                            voltageregulated.UpdateTestResult(TestResult.PASS);
                             voltageregulated.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dVrvalue, Units.none, 3) + "Measured at " + StaticHelpers.FormatTime(startmsg.dStartTime, Units.none));
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(voltageregulated, startmsg.GlobalPktIndex, startmsg.dStartTime, startmsg.dStartTime);
@@ -551,7 +551,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                 }
                 else
                 {
-                    operatingFrequency.UpdateTestResult(TestResult.Not_Completed);
+                    operatingFrequency.UpdateTestResult(TestResult.NotCompleted);
                     operatingFrequency.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.");
                     qITestResult.AddTest(operatingFrequency);
                 }

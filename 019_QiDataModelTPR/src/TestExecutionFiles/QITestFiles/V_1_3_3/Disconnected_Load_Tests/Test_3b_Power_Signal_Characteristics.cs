@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
             {
                 // No collected helper means the run produced nothing to judge, so the result is
                 // Incomplete rather than a failure.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     #region  Operating Freq:
                     if (ModelMsg == null)
                     {
-                        qITestResult_Freq.UpdateTestResult(TestResult.Failure);
+                        qITestResult_Freq.UpdateTestResult(TestResult.FAIL);
                         qITestResult_Freq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(qITestResult_Freq);
                         return false;
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     // reported as a failure rather than checked against the limits.
                     if (dOperFreq == -1)
                     {
-                        qITestResult_Freq.UpdateTestResult(TestResult.Failure);
+                        qITestResult_Freq.UpdateTestResult(TestResult.FAIL);
                         qITestResult_Freq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(qITestResult_Freq);
                         return false;
@@ -192,9 +192,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     // transmitter type. A type missing from the table throws, and the outer catch
                     // only logs it.
                     if (dOperFreq >= ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dOperFreq <= ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
-                        qITestResult_Freq.UpdateTestResult(TestResult.Pass);
+                        qITestResult_Freq.UpdateTestResult(TestResult.PASS);
                     else
-                        qITestResult_Freq.UpdateTestResult(TestResult.Failure);
+                        qITestResult_Freq.UpdateTestResult(TestResult.FAIL);
 
                     // The "###.##" format rounds to two decimals and prints no leading zero, so
                     // 127.456 shows as 127.46 and 0.5 shows as .5.
@@ -221,13 +221,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // unit, matching the nano prefix used when the measurement is stored.
                         if (dvol < 3 || dvol > 9)
                         {
-                            qITestResult_Vol.UpdateTestResult(TestResult.Failure);
+                            qITestResult_Vol.UpdateTestResult(TestResult.FAIL);
                             qITestResult_Vol.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " +
                                                             StaticHelpers.FormatVolt(dvol, Units.Nano, 3) + "Measured at " + StaticHelpers.FormatTime(ModelMsg.dStartTime));
                         }
                         else
                         {
-                            qITestResult_Vol.UpdateTestResult(TestResult.Pass);
+                            qITestResult_Vol.UpdateTestResult(TestResult.PASS);
                             qITestResult_Vol.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " +
                                                             StaticHelpers.FormatVolt(dvol, Units.Nano, 3) + "Measured at " + StaticHelpers.FormatTime(ModelMsg.dStartTime));
                         }
@@ -244,12 +244,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                 }
                 else
                 {
-                    qITestResult_Freq.UpdateTestResult(TestResult.Failure);
+                    qITestResult_Freq.UpdateTestResult(TestResult.FAIL);
                     qITestResult_Freq.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.");
                     qITestResult.AddTest(qITestResult_Freq);
                 }
                 #region validate using raw DMA data if validationfails using iMessages
-                if (qITestResult_Freq.TestResult == TestResult.Failure)
+                if (qITestResult_Freq.TestResult == TestResult.FAIL)
                 {
                     //lets reset test results captured due to iMessages
                     qITestResult.ResetTestResults();
@@ -347,7 +347,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     // frequency result is added, and the voltage result is skipped.
                     if (ModelMsg == null)
                     {
-                        qITestResult_Freq.UpdateTestResult(TestResult.Failure);
+                        qITestResult_Freq.UpdateTestResult(TestResult.FAIL);
                         qITestResult_Freq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(qITestResult_Freq);
                         return false;
@@ -355,7 +355,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     dOperFreq = ModelMsg.F_operatingFreq_kHz;
                     if (dOperFreq == -1)
                     {
-                        qITestResult_Freq.UpdateTestResult(TestResult.Failure);
+                        qITestResult_Freq.UpdateTestResult(TestResult.FAIL);
                         qITestResult_Freq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(qITestResult_Freq);
                         return false;
@@ -363,9 +363,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     // The inclusive limits come from the lookup entry for the current transmitter
                     // type.
                     if (dOperFreq >= ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dOperFreq <= ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
-                        qITestResult_Freq.UpdateTestResult(TestResult.Pass);
+                        qITestResult_Freq.UpdateTestResult(TestResult.PASS);
                     else
-                        qITestResult_Freq.UpdateTestResult(TestResult.Failure);
+                        qITestResult_Freq.UpdateTestResult(TestResult.FAIL);
 
                     qITestResult_Freq.UpdateTestDesc("Transmitter Operating Frequency is : " + dOperFreq.ToString("###.##") + "kHz, " +
                                                                     "Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue + " kHz]. " +
@@ -388,14 +388,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // to stop the multi-ping search.
                         if (dvol < 3 || dvol > 9)
                         {
-                            qITestResult_Vol.UpdateTestResult(TestResult.Failure);
+                            qITestResult_Vol.UpdateTestResult(TestResult.FAIL);
                             qITestResult_Vol.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " +
                                                             StaticHelpers.FormatVolt(dvol, Units.Nano, 3) + "Measured at " + StaticHelpers.FormatTime(ModelMsg.dStartTime));
 
                         }
                         else
                         {
-                            qITestResult_Vol.UpdateTestResult(TestResult.Pass);
+                            qITestResult_Vol.UpdateTestResult(TestResult.PASS);
                             qITestResult_Vol.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " +
                                                             StaticHelpers.FormatVolt(dvol, Units.Nano, 3) + "Measured at " + StaticHelpers.FormatTime(ModelMsg.dStartTime));
 
@@ -416,7 +416,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                 {
                     // Without a power transfer contract, nothing after the ping can be located, so
                     // only a failed frequency result is recorded.
-                    qITestResult_Freq.UpdateTestResult(TestResult.Failure);
+                    qITestResult_Freq.UpdateTestResult(TestResult.FAIL);
                     qITestResult_Freq.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.");
                     qITestResult.AddTest(qITestResult_Freq);
                 }
@@ -491,7 +491,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // A sequence with no eye data marks the frequency as Incomplete. Later
                         // sequences are still measured, and the same result object can be added
                         // again.
-                        qITestResult_Freq.UpdateTestResult(TestResult.Incomplete);
+                        qITestResult_Freq.UpdateTestResult(TestResult.INCOMPLETE);
                         qITestResult_Freq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(qITestResult_Freq);
                     }
@@ -518,9 +518,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     if (iMsg != null)
                     {
                         if (keyValuePairs[iMsg] >= ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && keyValuePairs[iMsg] <= ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
-                            qITestResult_Freq.UpdateTestResult(TestResult.Pass);
+                            qITestResult_Freq.UpdateTestResult(TestResult.PASS);
                         else
-                            qITestResult_Freq.UpdateTestResult(TestResult.Failure);
+                            qITestResult_Freq.UpdateTestResult(TestResult.FAIL);
                         qITestResult_Freq.UpdateTestDesc("Transmitter Operating Frequency is : " + keyValuePairs[iMsg].ToString("###.##") + "kHz, " +
                                                                     "Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue + " kHz]  " +
                                                                     "Measured at " + StaticHelpers.FormatTime(iMsg.dStartTime));
@@ -530,13 +530,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // This uses the same inclusive 3 V to 9 V band as the message-based path.
                         if (ress < 3 || ress > 9)
                         {
-                            qITestResult_Vol.UpdateTestResult(TestResult.Failure);
+                            qITestResult_Vol.UpdateTestResult(TestResult.FAIL);
                             qITestResult_Vol.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " +
                                                             StaticHelpers.FormatVolt(ress, Units.Nano, 3) + " Measured at " + StaticHelpers.FormatTime(iMsg.dStartTime));
                         }
                         else
                         {
-                            qITestResult_Vol.UpdateTestResult(TestResult.Pass);
+                            qITestResult_Vol.UpdateTestResult(TestResult.PASS);
                             qITestResult_Vol.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " +
                                                             StaticHelpers.FormatVolt(ress, Units.Nano, 3) + " Measured at " + StaticHelpers.FormatTime(iMsg.dStartTime));
                         }
@@ -544,14 +544,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     }
                     else
                     {
-                        qITestResult_Freq.UpdateTestResult(TestResult.Incomplete);
+                        qITestResult_Freq.UpdateTestResult(TestResult.INCOMPLETE);
                         qITestResult_Freq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(qITestResult_Freq);
                     }
                 }
                 else
                 {
-                    qITestResult_Freq.UpdateTestResult(TestResult.Incomplete);
+                    qITestResult_Freq.UpdateTestResult(TestResult.INCOMPLETE);
                     qITestResult_Freq.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                     qITestResult.AddTest(qITestResult_Freq);
                 }

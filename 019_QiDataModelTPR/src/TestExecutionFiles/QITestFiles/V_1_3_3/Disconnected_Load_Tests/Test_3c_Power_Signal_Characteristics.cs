@@ -192,9 +192,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     // to 210 kHz passes. The description on the next line prints the same widened
                     // limits.
                     if (dOperatingFreq >= (ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue*0.95) && dOperatingFreq <= (ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue*1.05))
-                        testresultElement_0.UpdateTestResult(TestResult.Pass);
+                        testresultElement_0.UpdateTestResult(TestResult.PASS);
                     else
-                        testresultElement_0.UpdateTestResult(TestResult.Fail);
+                        testresultElement_0.UpdateTestResult(TestResult.FAIL);
 
                     testresultElement_0.UpdateTestDesc("Transmitter Operating Frequency is : " + dOperatingFreq.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue * 0.95 + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue * 1.05 + " kHz]. Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.Milli));
 
@@ -214,12 +214,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
 
                         if (Rectifiedvolt < 3 || Rectifiedvolt > 15)
                         {
-                            testresultElement_1.UpdateTestResult(TestResult.Fail);
+                            testresultElement_1.UpdateTestResult(TestResult.FAIL);
                             testresultElement_1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.Milli, 3) + "Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.Milli));
                         }
                         else
                         {
-                            testresultElement_1.UpdateTestResult(TestResult.Pass);
+                            testresultElement_1.UpdateTestResult(TestResult.PASS);
                             testresultElement_1.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.Milli, 3) + "Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.Milli));
                         }
 
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
 
                 // A frequency failure discards every result added so far and recomputes both
                 // checks from the raw capture.
-                if (testresultElement_0.TestResult == TestResult.Fail)
+                if (testresultElement_0.TestResult == TestResult.FAIL)
                 {
                     qITestResult.ResetTestResults();
                     ValidateUsingDMAData(qITestResult, QIpacketcollector, coilType);
@@ -350,9 +350,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     }
 
                     if (dOperatingFreq >= (ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue * 0.95) && dOperatingFreq <= (ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue * 1.05))
-                        testresultElement_0.UpdateTestResult(TestResult.Pass);
+                        testresultElement_0.UpdateTestResult(TestResult.PASS);
                     else
-                        testresultElement_0.UpdateTestResult(TestResult.Fail);
+                        testresultElement_0.UpdateTestResult(TestResult.FAIL);
 
                     testresultElement_0.UpdateTestDesc("Transmitter Operating Frequency is : " + dOperatingFreq.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue * 0.95 + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue * 1.05 + " kHz]. Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.Milli));
 
@@ -372,12 +372,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
 
                         if (Rectifiedvolt < 3 || Rectifiedvolt > 15)
                         {
-                            testresultElement_1.UpdateTestResult(TestResult.Fail);
+                            testresultElement_1.UpdateTestResult(TestResult.FAIL);
                             testresultElement_1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.Milli, 3) + "Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.Milli));
                         }
                         else
                         {
-                            testresultElement_1.UpdateTestResult(TestResult.Pass);
+                            testresultElement_1.UpdateTestResult(TestResult.PASS);
                             testresultElement_1.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.Milli, 3) + "Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.Milli));
                         }
 
@@ -520,9 +520,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // in the message-based checks. A value that passed there can still fail
                         // here.
                         if (dcolOperFreq[m_bestMessage] >= ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dcolOperFreq[m_bestMessage] <= ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
-                            testresultElement_0.UpdateTestResult(TestResult.Pass);
+                            testresultElement_0.UpdateTestResult(TestResult.PASS);
                         else
-                            testresultElement_0.UpdateTestResult(TestResult.Fail);
+                            testresultElement_0.UpdateTestResult(TestResult.FAIL);
 
                         testresultElement_0.UpdateTestDesc("Transmitter Operating Frequency is : " + dcolOperFreq[m_bestMessage].ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue + " kHz]  Measured at " + StaticHelpers.FormatTime(m_bestMessage.dStartTime, Units.Milli));
                         qITestResult.AddTest(testresultElement_0);
@@ -538,12 +538,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // 15 V.
                         if (Rectifiedvolt < 3 || Rectifiedvolt > 9)
                         {
-                            testresultElement_1.UpdateTestResult(TestResult.Fail);
+                            testresultElement_1.UpdateTestResult(TestResult.FAIL);
                             testresultElement_1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.Milli, 3) + " Measured at " + StaticHelpers.FormatTime(m_bestMessage.dStartTime, Units.Milli));
                         }
                         else
                         {
-                            testresultElement_1.UpdateTestResult(TestResult.Pass);
+                            testresultElement_1.UpdateTestResult(TestResult.PASS);
                             testresultElement_1.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.Milli, 3) + " Measured at " + StaticHelpers.FormatTime(m_bestMessage.dStartTime, Units.Milli));
                         }
 

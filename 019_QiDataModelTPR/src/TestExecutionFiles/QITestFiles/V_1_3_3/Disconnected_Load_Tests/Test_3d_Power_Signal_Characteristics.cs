@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.UNDEFINED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Undefined);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bRetVal;
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     }
                     if (frequencypacket == null)
                     {
-                        _3dTransmitter.UpdateTestResult(TestResult.UNDEFINED);
+                        _3dTransmitter.UpdateTestResult(TestResult.Undefined);
                         _3dTransmitter.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                         qITestResult.AddTest(_3dTransmitter, true);
                         return false;
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // reported as UNDEFINED rather than FAIL.
                         if (foperatingkHz == -1)
                         {
-                            _3dTransmitter.UpdateTestResult(TestResult.UNDEFINED);
+                            _3dTransmitter.UpdateTestResult(TestResult.Undefined);
                             _3dTransmitter.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                             qITestResult.AddTest(_3dTransmitter, true);
                             return false;
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                 }
                 else
                 {
-                    _3dTransmitter.UpdateTestResult(TestResult.UNDEFINED);
+                    _3dTransmitter.UpdateTestResult(TestResult.Undefined);
                     _3dTransmitter.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.", -1);
                     qITestResult.AddTest(_3dTransmitter, true);
                     return false;
@@ -348,7 +348,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     }
                     if (frequencypacket == null)
                     {
-                        _3dTransmitter.UpdateTestResult(TestResult.UNDEFINED);
+                        _3dTransmitter.UpdateTestResult(TestResult.Undefined);
                         _3dTransmitter.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                         qITestResult.AddTest(_3dTransmitter, true);
                         return false;
@@ -361,7 +361,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         // reported as UNDEFINED rather than FAIL.
                         if (foperatingkHz == -1)
                         {
-                            _3dTransmitter.UpdateTestResult(TestResult.UNDEFINED);
+                            _3dTransmitter.UpdateTestResult(TestResult.Undefined);
                             _3dTransmitter.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                             qITestResult.AddTest(_3dTransmitter, true);
                             return false;
@@ -407,7 +407,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                 }
                 else
                 {
-                    _3dTransmitter.UpdateTestResult(TestResult.UNDEFINED);
+                    _3dTransmitter.UpdateTestResult(TestResult.Undefined);
                     _3dTransmitter.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.", -1);
                     qITestResult.AddTest(_3dTransmitter, true);
                     return false;
@@ -487,7 +487,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     }
                     else
                     {
-                        _3dTransmitter.UpdateTestResult(TestResult.UNDEFINED);
+                        _3dTransmitter.UpdateTestResult(TestResult.Undefined);
                         _3dTransmitter.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                         qITestResult.AddTest(_3dTransmitter, true);
                     }
@@ -539,14 +539,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     }
                     else
                     {
-                        _3dTransmitter.UpdateTestResult(TestResult.UNDEFINED);
+                        _3dTransmitter.UpdateTestResult(TestResult.Undefined);
                         _3dTransmitter.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                         qITestResult.AddTest(_3dTransmitter, true);
                     }
                 }
                 else
                 {
-                    _3dTransmitter.UpdateTestResult(TestResult.UNDEFINED);
+                    _3dTransmitter.UpdateTestResult(TestResult.Undefined);
                     _3dTransmitter.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required", -1);
                     qITestResult.AddTest(_3dTransmitter, true);
                 }

@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
             try
             {
                 // An incomplete run becomes HOST_NOT_READY and grading is skipped.
-                if (testCase.TestResultObject.TestResult == TestResult.NOT_COMPLETED)
+                if (testCase.TestResultObject.TestResult == TestResult.NotCompleted)
                 {
                     testCase.TestResultObject.TestResult = TestResult.HOST_NOT_READY;
                     return false;

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
             try
             {
                 // An aborted run is reset to "not started" so that it is not reported as a result.
-                if (testCase.TestResultObject.TestResult == TestResult.ABORTED)
+                if (testCase.TestResultObject.TestResult == TestResult.Aborted)
                 {
                     testCase.TestResultObject.TestResult = TestResult.TESTNOTSTARTED;
                     return false;
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                                         else
                                         {
                                             QITestResult error = new QITestResult("Unable to capture DMA data, verify setup and rerun", 0);
-                                            error.UpdateTestResult(TestResult.ERROR);
+                                            error.UpdateTestResult(TestResult.Error);
                                             testCase.TestResultObject.AddTest(error, true);
                                             // Returns early so that T1–T3 are never added when
                                             // there is no streamed data.
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                                         // If there is no response, the cycle values stay at 0 and
                                         // are still evaluated below. T1 then becomes 0 and fails
                                         // its range.
-                                        testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                                        testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                                         testCase.TestResultObject.UpdateTestDesc("Tester unable to find ACK response.");
                                     }
                                 }
@@ -263,19 +263,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                             }
                             else
                             {
-                                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                                 testCase.TestResultObject.UpdateTestDesc("Unable to enter Identification Phase");
                             }
                         }
                         else
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                             testCase.TestResultObject.UpdateTestDesc("Unable to enter Negotiation Phase");
                         }
                     }
                     else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                         testCase.TestResultObject.UpdateTestDesc($"Unable to find Scope captures, please verify setup and check once.");
                     }
 

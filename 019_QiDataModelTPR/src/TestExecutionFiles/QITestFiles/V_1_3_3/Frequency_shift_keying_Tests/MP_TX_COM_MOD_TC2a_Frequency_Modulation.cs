@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
             {
                 if (testCase.TestResultObject.TestResult == TestResult.MANUALCHECK)
                 {
-                    testCase.TestResultObject.TestResult = TestResult.UNKNOWN;
+                    testCase.TestResultObject.TestResult = TestResult.Undefined;
                     return false;
                 }
 
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                                         else
                                         {
                                             QITestResult errormsgs = new QITestResult("Unable to capture DMA data, verify setup and rerun", 0);
-                                            errormsgs.UpdateTestResult(TestResult.TestError);
+                                            errormsgs.UpdateTestResult(TestResult.Error);
                                             testCase.TestResultObject.AddTest(errormsgs, true);
                                             return bRetVal;
                                         }
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                                     }
                                     else
                                     {
-                                        testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                                        testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                                         testCase.TestResultObject.UpdateTestDesc(string.Format("Tester unable to find ACK response."));
                                     }
                                 }
@@ -197,13 +197,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                             }
                             else
                             {
-                                testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                                 testCase.TestResultObject.UpdateTestDesc("Unable to enter Identification Phase");
                             }
                         }
                         else
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                             testCase.TestResultObject.UpdateTestDesc("Unable to enter Negotiation Phase");
                         }
                     }
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                     {
                         if (!(testCase.TestResultObject.TestResult == TestResult.PASS))
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                             testCase.TestResultObject.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");
                         }
                     }

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult._ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bReturn;
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 if (ObjCalphase != null)
                 {
                     ModuleHelperTPR.Map_TestResult_Index_Timing(itest1, ObjCalphase.qIMsgs.First().GlobalPktIndex, ObjCalphase.qIMsgs.First().dStartTime, ObjCalphase.qIMsgs.First().dStartTime);
-                    itest1.UpdateTestResult(TestResult._PASS);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(itest1);
 
                     QIMsg qIMsgRP2ObservedAckfromPRx =null;
@@ -127,14 +127,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
                         if (qIMsgRP2_SendtoPRx != null)
                         {
-                            itest3.UpdateTestResult(TestResult._PASS);
+                            itest3.UpdateTestResult(TestResult.PASS);
                             itest3.UpdateTestDesc("Response generated for RP/2 data packet at " + StaticHelpers.FormatTime(qIMsgRP2_SendtoPRx.dStartTime, Units.Millisecond) + " is " + qIMsgRP2_SendtoPRx.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(itest3, qIMsgRP2_SendtoPRx.GlobalPktIndex, qIMsgRP2_SendtoPRx.dStartTime, qIMsgRP2_SendtoPRx.dStartTime);
                             qITest.AddTest(itest3);
                         }
                         else
                         {
-                            itest3.UpdateTestResult(TestResult._ERROR);
+                            itest3.UpdateTestResult(TestResult.Error);
                             itest3.UpdateTestDesc("No ACK response is generated for RP/2 data packet ");
                             qITest.AddTest(itest3);
                         }
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     else
                     {
                         itest3.UpdateTestDesc("Tester unable to send RP/2 data packet, Verify the setup and rerun");
-                        itest3.UpdateTestResult(TestResult._ERROR);
+                        itest3.UpdateTestResult(TestResult.Error);
                         qITest.AddTest(itest3);
                     }
 
@@ -160,9 +160,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             if (qIMsgDecodedmsg != null)
                             {
                                 if (qIMsgDecodedmsg.msgType == MsgType.Ack)
-                                    itest2.UpdateTestResult(TestResult._PASS);
+                                    itest2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    itest2.UpdateTestResult(TestResult._FAIL);
+                                    itest2.UpdateTestResult(TestResult.FAIL);
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(itest2, qIMsgDecodedmsg.GlobalPktIndex, qIMsgDecodedmsg.dStartTime, qIMsgDecodedmsg.dStartTime);
                                 itest2.UpdateTestDesc("Response generated for SRQ/en data packet at " + StaticHelpers.FormatTime(qIMsgDecodedmsg.dStartTime, Units.Millisecond) + " is " + qIMsgDecodedmsg.msgType.ToString());
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             }
                             else
                             {
-                                itest2.UpdateTestResult(TestResult._ERROR);
+                                itest2.UpdateTestResult(TestResult.Error);
                                 itest2.UpdateTestDesc("No response generated for SRQ/en data packet");
                                 qITest.AddTest(itest2);
                             }
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         else
                         {
                             itest2.UpdateTestDesc("Tester unable to send SRQ/en data packet, Verify the setup and rerun");
-                            itest2.UpdateTestResult(TestResult._ERROR);// Error
+                            itest2.UpdateTestResult(TestResult.Error);// Error
                             qITest.AddTest(itest2);
                         }
 
@@ -195,9 +195,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             // compared with t_Calibrate.
                             Tcalecffect = (qIMsgRP2_SendtoPRx.dStopTime - qIMsgDecodedmsg.dStopTime);
                             if( Tcalecffect > kv.t_Calibrate)
-                               itest4.UpdateTestResult(TestResult._FAIL);
+                               itest4.UpdateTestResult(TestResult.FAIL);
                             else
-                                itest4.UpdateTestResult(TestResult._PASS);
+                                itest4.UpdateTestResult(TestResult.PASS);
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(itest4, qIMsgDecodedmsg.GlobalPktIndex, qIMsgRP2_SendtoPRx.dStopTime, qIMsgDecodedmsg.dStopTime);
                             itest4.UpdateTestDesc("Measured T_calibrate is " + StaticHelpers.FormatTime(Tcalecffect, Units.Millisecond) );
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         }
                         else
                         {
-                            itest4.UpdateTestResult(TestResult._ERROR);// Error
+                            itest4.UpdateTestResult(TestResult.Error);// Error
                             itest4.UpdateTestDesc("Unable to measure T_calibrate");
                             qITest.AddTest(itest4);
                         }
@@ -219,14 +219,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         // With no IdentificationEnd phase, T_calibrate gets no row at all, and
                         // only the SRQ/en row records ERROR.
                         itest2.UpdateTestDesc("Tester unable to send SRQ/en data packet, Verify the setup and rerun");
-                        itest2.UpdateTestResult(TestResult._ERROR);// Error
+                        itest2.UpdateTestResult(TestResult.Error);// Error
                         qITest.AddTest(itest2);
                     }
                 }
                 else
                 {
                     itest1.UpdateTestDesc("BSUT couldnot enter into Calibration phase, Verify the setup and rerun");
-                    itest1.UpdateTestResult(TestResult._ERROR);
+                    itest1.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(itest1);
                 }
 

@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return isAbortTest;
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // the result marks one point in time and not a span.
                     ModuleHelperTPR.Map_TestResult_Index_Timing(TestResult1, CalibratePhase.qIMsgs.First().GlobalPktIndex,
                         CalibratePhase.qIMsgs.First().dStartTime, CalibratePhase.qIMsgs.First().dStartTime);
-                    TestResult1.UpdateTestResult(TestResult.Pass);
+                    TestResult1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(TestResult1, true);
 
                     QIMsg ReceivedMsg = null;
@@ -147,14 +147,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
                         if (ACKpacket != null)
                         {
-                            TestResult3.UpdateTestResult(TestResult.Pass);
+                            TestResult3.UpdateTestResult(TestResult.PASS);
                             TestResult3.UpdateTestDesc("Response generated for RP/2 data packet at " + StaticHelpers.FormatTime(ACKpacket.dStartTime) + " is " + ACKpacket.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TestResult3, ACKpacket.GlobalPktIndex, ACKpacket.dStartTime, ACKpacket.dStartTime);
                             qITest.AddTest(TestResult3, true);
                         }
                         else
                         {
-                            TestResult3.UpdateTestResult(TestResult.Incomplete);
+                            TestResult3.UpdateTestResult(TestResult.INCOMPLETE);
                             TestResult3.UpdateTestDesc("No ACK response is generated for RP/2 data packet ");
                             qITest.AddTest(TestResult3, true);
                         }
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     else
                     {
                         TestResult3.UpdateTestDesc("Tester unable to send RP/2 data packet, Verify the setup and rerun");
-                        TestResult3.UpdateTestResult(TestResult.Incomplete);
+                        TestResult3.UpdateTestResult(TestResult.INCOMPLETE);
                         qITest.AddTest(TestResult3, true);
                     }
 
@@ -181,16 +181,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                 // A non-ACK reply to SRQ/en is a Fail, while a missing reply is
                                 // Incomplete.
                                 if (ACKMsg.msgType == MsgType.ACK)
-                                    TestResult2.UpdateTestResult(TestResult.Pass);
+                                    TestResult2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    TestResult2.UpdateTestResult(TestResult.Fail);
+                                    TestResult2.UpdateTestResult(TestResult.FAIL);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(TestResult2, ACKMsg.GlobalPktIndex, ACKMsg.dStartTime, ACKMsg.dStartTime);
                                 TestResult2.UpdateTestDesc("Response generated for SRQ/en data packet at " + StaticHelpers.FormatTime(ACKMsg.dStartTime) + " is " + ACKMsg.msgType.ToString());
                                 qITest.AddTest(TestResult2, true);
                             }
                             else
                             {
-                                TestResult2.UpdateTestResult(TestResult.Incomplete);
+                                TestResult2.UpdateTestResult(TestResult.INCOMPLETE);
                                 TestResult2.UpdateTestDesc("No response generated for SRQ/en data packet");
                                 qITest.AddTest(TestResult2, true);
                             }
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         else
                         {
                             TestResult2.UpdateTestDesc("Tester unable to send SRQ/en data packet, Verify the setup and rerun");
-                            TestResult2.UpdateTestResult(TestResult.Incomplete);
+                            TestResult2.UpdateTestResult(TestResult.INCOMPLETE);
                             qITest.AddTest(TestResult2, true);
                         }
 
@@ -213,9 +213,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             // value strictly greater than the limit fails.
                             t_Measured = ACKpacket.dStopTime - ACKMsg.dStopTime;
                             if (t_Measured > QPT.t_Calibrate)
-                                TestResult4.UpdateTestResult(TestResult.Fail);
+                                TestResult4.UpdateTestResult(TestResult.FAIL);
                             else
-                                TestResult4.UpdateTestResult(TestResult.Pass);
+                                TestResult4.UpdateTestResult(TestResult.PASS);
                             TestResult4.UpdateTestDesc("Measured T_calibrate is " + StaticHelpers.FormatTime(t_Measured));
                             // The measurement is stamped with the start time of the SRQ/en ACK and
                             // not of the RP/2 ACK.
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         }
                         else
                         {
-                            TestResult4.UpdateTestResult(TestResult.Incomplete);
+                            TestResult4.UpdateTestResult(TestResult.INCOMPLETE);
                             TestResult4.UpdateTestDesc("Unable to measure T_calibrate");
                             qITest.AddTest(TestResult4, true);
                         }
@@ -234,14 +234,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         // With no earlier negotiation phase, subtest 4 is never added, not even as
                         // Incomplete.
                         TestResult2.UpdateTestDesc("Tester unable to send SRQ/en data packet, Verify the setup and rerun");
-                        TestResult2.UpdateTestResult(TestResult.Incomplete);
+                        TestResult2.UpdateTestResult(TestResult.INCOMPLETE);
                         qITest.AddTest(TestResult2, true);
                     }
                 }
                 else
                 {
                     TestResult1.UpdateTestDesc("BSUT couldnot enter into Calibration phase, Verify the setup and rerun");
-                    TestResult1.UpdateTestResult(TestResult.Incomplete);
+                    TestResult1.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest.AddTest(TestResult1, true);
                 }
 

@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         {
                             ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({FOdgrnttemplist.Max()}°C)");
 
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MaximumFOoperatingTemperatureatcentreposition,
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             else
                             {
                                 qITestResult.UpdateTestDesc("Tester reached maximum retries.");
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 return isAbortTest;
                             }
                         }
@@ -180,9 +180,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             // The limit is strict: a peak equal to MaxTemp fails. For example,
                             // with a limit of 60, 59.9 passes and 60.0 fails.
                             if (MaxValueinFOG < MaxTemp)
-                                qITestResult.UpdateTestResult(TestResult.Pass);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                             else
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc("FO's Max temperature is :" + MaxValueinFOG.ToString("##.###") + " °C, Spec Limit is [ <" + MaxTemp + " °C]");
                             if (AttachToShutdownGroups.Count > 0)
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MaximumFOoperatingTemperatureatcentreposition, AttachToShutdownGroups.First().First().dStartTime.ToString(), MaxValueinFOG,
@@ -199,18 +199,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             var Acknowledgementmsg = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, a3packet, false, MsgDecodedEnum.eResponse);
                             if (Acknowledgementmsg?.msgType == MsgType.NAK)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Incomplete);
+                                qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                                 qITestResult.UpdateTestDesc("Power Transmitter responded NAK for FOD status Message");
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Incomplete);
+                                qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                                 qITestResult.UpdateTestDesc("Power Transmitter unable to enter Power transfer phase with sequence of 10 CE -1,0,+1 values");
                             }
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.Incomplete);
+                            qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                             qITestResult.UpdateTestDesc("Power Transmitter unable to enter Power transfer phase with sequence of 10 CE -1,0,+1 values");
                         }
                     }
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     isAbortTest = true;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
-                    qITestResult.UpdateTestResult(TestResult.Incomplete);
+                    qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                     qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                     return isAbortTest;
                 }

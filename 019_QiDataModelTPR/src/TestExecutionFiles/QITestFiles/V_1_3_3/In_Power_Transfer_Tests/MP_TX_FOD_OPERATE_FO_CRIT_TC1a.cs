@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             // test.
                             ModuleHelperTPR.fodReachedMaxTemp = false;
 
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", itempvalues.Max()));
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FOD_DetectionTime, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.Celcius, Measurement_Unit_Prefix.U_Micro));
 
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             else
                             {
                                 qITestResult.UpdateTestDesc("Tester reached maximum retries.");
-                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 bRetValue = false;
                                 return bRetValue;
                             }
@@ -203,9 +203,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             // This is a strict comparison, so a peak equal to MaxTemp fails.
                             if (itemp < MaxTemp)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Pass);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                             }
-                            else { qITestResult.UpdateTestResult(TestResult.Fail); }
+                            else { qITestResult.UpdateTestResult(TestResult.FAIL); }
                             qITestResult.UpdateTestDesc("FO's Max temperature is :" + itemp.ToString("##.###") + " °C" + ", Spec Limit is [ <" + MaxTemp + " °C]");
                             // The detection time is recorded only when at least one group exists.
                             if (groups.Count > 0) testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FOD_DetectionTime, groups.First().First().dStartTime.ToString(), itemp, Measurement_Unit.Celcius, Measurement_Unit_Prefix.U_Micro));
@@ -222,18 +222,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             QIMsg sPT_msg = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, qIMsg, false, MsgDecodedEnum.Rx_FOD_Status);
                             if (sPT_msg != null && sPT_msg.msgType == MsgType.FOD_Status_NAK)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Incomplete);
+                                qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                                 qITestResult.UpdateTestDesc("Power Transmitter responded NAK for FOD status Message");
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Incomplete);
+                                qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                                 qITestResult.UpdateTestDesc("Power Transmitter unable to enter Power transfer phase with sequence of 10 CE -1,0,+1 values");
                             }
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.Incomplete);
+                            qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                             qITestResult.UpdateTestDesc("Power Transmitter unable to enter Power transfer phase with sequence of 10 CE -1,0,+1 values");
                         }
                     }
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     bRetValue = true;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.UpdateTestResult(TestResult.Incomplete);
+                    qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                     qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                 }
             }

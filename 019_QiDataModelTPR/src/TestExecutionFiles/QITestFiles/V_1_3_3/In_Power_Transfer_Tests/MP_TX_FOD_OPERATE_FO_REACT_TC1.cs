@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Incomplete);
+                    qITest.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
 
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     {
                         // The static flag is cleared so it cannot force-stop the next test.
                         ModuleHelperTPR.fodReachedMaxTemp = false;
-                        qITestResult.UpdateTestResult(TestResult.Fail);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FOD_DetectionTime, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.Celcius, Measurement_Unit_Prefix.U_Micro));
                     }
@@ -133,9 +133,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     {
                         if (itemp < MaxTemp)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Pass);
+                            qITestResult.UpdateTestResult(TestResult.PASS);
                         }
-                        else { qITestResult.UpdateTestResult(TestResult.Fail); }
+                        else { qITestResult.UpdateTestResult(TestResult.FAIL); }
                         qITestResult.UpdateTestDesc("FO's temperature is :" + itemp.ToString("##.###") + " °C" + ", Spec Limit is [ <" + MaxTemp + " °C]");
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FOD_DetectionTime, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), itemp, Measurement_Unit.Celcius, Measurement_Unit_Prefix.U_Micro));
 
@@ -149,18 +149,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         QIMsg sPT_msg = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, qIMsg, false, MsgDecodedEnum.Rx_FOD_Status);
                         if (sPT_msg != null && sPT_msg.msgType == MsgType.FOD_Status_NAK)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Incomplete);
+                            qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                             qITestResult.UpdateTestDesc("Power Transmitter responded NAK for FOD status Message");
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.Incomplete);
+                            qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                             qITestResult.UpdateTestDesc("Power Transmitter unable to enter Power transfer phase with sequence of 10 CE -1,0,+1 values");
                         }
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Incomplete);
+                        qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                         qITestResult.UpdateTestDesc("Power Transmitter unable to enter Power transfer phase with sequence of 10 CE -1,0,+1 values");
                     }
                 }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 // A missing thermomux stream returns true with an Incomplete result.
                 bRetValue = true;
                 ObjComm.Stop_Service(testCase.TestId);
-                qITestResult.UpdateTestResult(TestResult.Incomplete);
+                qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                 qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
             }
             return bRetValue;

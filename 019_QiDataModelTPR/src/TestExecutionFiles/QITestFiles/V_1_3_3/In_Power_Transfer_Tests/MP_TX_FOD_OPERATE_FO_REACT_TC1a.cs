@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     if (ModuleHelperTPR.fodReachedMaxTemp)
                     {
                         ModuleHelperTPR.fodReachedMaxTemp = false;
-                        qITestResult.UpdateTestResult(TestResult.Fail);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue), -1);
                         // The timestamp is taken from the first captured Qi message. When nothing
                         // was captured, the null chain passes null instead of throwing.
@@ -153,8 +153,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         // Passes only when the peak reading is strictly below the limit; a reading
                         // equal to MaxTemp fails. With MaxTemp 80, a peak of 79.999 passes and
                         // 80.0 fails.
-                        if (maxtemp < MaxTemp) qITestResult.UpdateTestResult(TestResult.Pass);
-                        else qITestResult.UpdateTestResult(TestResult.Fail);
+                        if (maxtemp < MaxTemp) qITestResult.UpdateTestResult(TestResult.PASS);
+                        else qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc("FO's temperature is :" + maxtemp.ToString("##.###") + " °C, Spec Limit is [ <" + MaxTemp.ToString() + " °C]", -1);
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FODTempreading, ObjComm?.m_StrmSrv?.QiMsgList?.FirstOrDefault()?.dStartTime.ToString(), maxtemp, Measurement_Unit.CELCIUS, Measurement_Unit_Prefix.n));
                     }

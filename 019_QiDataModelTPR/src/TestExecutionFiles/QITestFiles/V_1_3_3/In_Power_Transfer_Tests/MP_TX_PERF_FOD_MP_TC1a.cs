@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // Each run's capture is stored under a name with its run counter, so repeated
                     // load steps do not overwrite each other.
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.UpdateTestResult(TestResult.Failed);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({FWAppObj.FWHost.RTDataManager.MaxTemperatureValue}°C)");
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Max_FO_Temperature_MP, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.Temperature, Measurement_Unit_Prefix.NOPREFIX));
                     return true;
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     qITestResult.TestDesc = "";
                     qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                    qITestResult.TestResult = TestResult.NotApplicable;
+                    qITestResult.TestResult = TestResult.NA;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
                     return true;
                 }
@@ -167,12 +167,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             // report text says "<".
                             if (mymaxvalue <= maxtemp)
                             {
-                                qtestObjTemp.UpdateTestResult(TestResult.Passed);
+                                qtestObjTemp.UpdateTestResult(TestResult.PASS);
                                 qtestObjTemp.UpdateTestDesc("FO reached Max temperature of :" + mymaxvalue.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             else
                             {
-                                qtestObjTemp.UpdateTestResult(TestResult.Failed);
+                                qtestObjTemp.UpdateTestResult(TestResult.FAIL);
                                 qtestObjTemp.UpdateTestDesc("FO reached Max temperature of :" + mymaxvalue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Max_FO_Temperature_MP, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), mymaxvalue, Measurement_Unit.Temperature, Measurement_Unit_Prefix.NOPREFIX));
@@ -230,13 +230,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             double mymaxvalue = maxTempRead.Max();
                             if (mymaxvalue <= maxtemp)
                             {
-                                qtestObjTemp.UpdateTestResult(TestResult.Passed);
+                                qtestObjTemp.UpdateTestResult(TestResult.PASS);
                                 qtestObjTemp.UpdateTestDesc("FO reached Max temperature of :" + mymaxvalue.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
 
                             }
                             else
                             {
-                                qtestObjTemp.UpdateTestResult(TestResult.Failed);
+                                qtestObjTemp.UpdateTestResult(TestResult.FAIL);
                                 qtestObjTemp.UpdateTestDesc("FO reached Max temperature of :" + mymaxvalue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Max_FO_Temperature_MP, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), mymaxvalue, Measurement_Unit.Temperature, Measurement_Unit_Prefix.NOPREFIX));
@@ -247,9 +247,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             // Otherwise it is Failed.
                             AssersionMsg msg = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.MsgDesc == TestStatus.TestEnded.ToString());
                             if (msg != null)
-                                qtestObjTemp.UpdateTestResult(TestResult.NotApplicable);
+                                qtestObjTemp.UpdateTestResult(TestResult.NA);
                             else
-                                qtestObjTemp.UpdateTestResult(TestResult.Failed);
+                                qtestObjTemp.UpdateTestResult(TestResult.FAIL);
                             qtestObjTemp.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                         }
                         qITestResult.AddTest(qtestObjTemp);
@@ -264,7 +264,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 // temperature data would not help.
                 b = true;
                 ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                qITestResult.UpdateTestResult(TestResult.NotApplicable);
+                qITestResult.UpdateTestResult(TestResult.NA);
                 qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                 return b;
             }

@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         {
                             CommonHelper.DigitalPingMaxRetry = false;
                             ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                            qITestResult.TestResult = TestResult.WARNING; 
+                            qITestResult.TestResult = TestResult.Warning; 
                             qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded", -1);
                             return true;
                         }
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     returnValue = true;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.UpdateTestResult(TestResult.ABORTED);
+                    qITestResult.UpdateTestResult(TestResult.Aborted);
                     qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.", -1);
                     return returnValue;
                 }

@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // Cleared here so a later run or test case does not see a stale overheat flag.
                     ModuleHelperTPR.fodReachedMaxTemp = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({FWAppObj.FWHost.RTDataManager.MaxTemperatureValue}°C)");
                     // First() throws if QiMsgList is empty. The null-conditional operators only
                     // guard against null references.
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
                     // Running out of digital ping retries counts as a pass, not a failure.
-                    qITestResult.TestResult = TestResult.Pass;
+                    qITestResult.TestResult = TestResult.PASS;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;
                 }
@@ -159,12 +159,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         // as "<".
                         if (maxTemp <= maxtemp)
                         {
-                            tres1.UpdateTestResult(TestResult.Pass);
+                            tres1.UpdateTestResult(TestResult.PASS);
                             tres1.UpdateTestDesc($"FO reached Max temperature of :{maxTemp.ToString("##.###")} °C, Spec Limit is [ <{maxtemp} °C]");
                         }
                         else
                         {
-                            tres1.UpdateTestResult(TestResult.Fail);
+                            tres1.UpdateTestResult(TestResult.FAIL);
                             tres1.UpdateTestDesc($"FO reached Max temperature of :{maxTemp.ToString("##.###")} °C , Spec Limit is [ <{maxtemp} °C]");
                         }
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.CHIPSet_Temperature, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), maxTemp, Measurement_Unit.Celsius, Measurement_Unit_Prefix.None));
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         }
                         // Clicking Cancel in the cool-down prompt ends the test as Skipped, with
                         // no temperature measurement recorded.
-                        tres1.UpdateTestResult(TestResult.Skipped);
+                        tres1.UpdateTestResult(TestResult.SKIPPED);
                         tres1.UpdateTestDesc("Test aborted !");
                         qITestResult.AddTest(tres1);
                         flag = true;
@@ -216,12 +216,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         double maxTemp = tempList.Max();
                         if (maxTemp <= maxtemp)
                         {
-                            tres1.UpdateTestResult(TestResult.Pass);
+                            tres1.UpdateTestResult(TestResult.PASS);
                             tres1.UpdateTestDesc($"FO reached Max temperature of :{maxTemp.ToString("##.###")} °C, Spec Limit is [ <{maxtemp} °C]");
                         }
                         else
                         {
-                            tres1.UpdateTestResult(TestResult.Fail);
+                            tres1.UpdateTestResult(TestResult.FAIL);
                             tres1.UpdateTestDesc($"FO reached Max temperature of :{maxTemp.ToString("##.###")} °C , Spec Limit is [ <{maxtemp} °C]");
                         }
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.CHIPSet_Temperature, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), maxTemp, Measurement_Unit.Celsius, Measurement_Unit_Prefix.None));
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         if (assersionMsg != null)
                             tres1.UpdateTestResult(TestResult.NC);
                         else
-                            tres1.UpdateTestResult(TestResult.Pass);
+                            tres1.UpdateTestResult(TestResult.PASS);
                         tres1.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                     }
                     qITestResult.AddTest(tres1);

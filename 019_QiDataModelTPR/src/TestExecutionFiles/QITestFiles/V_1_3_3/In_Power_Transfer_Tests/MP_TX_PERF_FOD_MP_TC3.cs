@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     ModuleHelperTPR.fodReachedMaxTemp = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc($"Tester Force stopped Testcase due to reading high temperature ({FWAppObj.FWHost.RTDataManager.MaxTemperatureValue}°C)");
                     this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Temperature_Stop, ObjComm?.m_StrmSrv?.QiMsgList?.FirstOrDefault()?.dStartTime.ToString(), FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.Digree_Celsius, Measurement_Unit_Prefix.None));
                     return true;
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
-                    qITestResult.TestResult = TestResult.Pass;
+                    qITestResult.TestResult = TestResult.PASS;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;
                 }
@@ -142,12 +142,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         double max_fo_temp = mtemp.Max();
                         if (max_fo_temp <= maxtemp)
                         {
-                            qITestResult_actual.UpdateTestResult(TestResult.Pass);
+                            qITestResult_actual.UpdateTestResult(TestResult.PASS);
                             qITestResult_actual.UpdateTestDesc("FO reached Max temperature of :" + max_fo_temp.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         else
                         {
-                            qITestResult_actual.UpdateTestResult(TestResult.Fail);
+                            qITestResult_actual.UpdateTestResult(TestResult.FAIL);
                             qITestResult_actual.UpdateTestDesc("FO reached Max temperature of :" + max_fo_temp.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Temperature_Stop, ObjComm?.m_StrmSrv?.QiMsgList?.FirstOrDefault()?.dStartTime.ToString(), max_fo_temp, Measurement_Unit.Digree_Celsius, Measurement_Unit_Prefix.None));
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         }
                         else
                         {
-                            qITestResult_actual.UpdateTestResult(TestResult.Abort);
+                            qITestResult_actual.UpdateTestResult(TestResult.Aborted);
                             qITestResult_actual.UpdateTestDesc("Test aborted !");
                             qITestResult.AddTest(qITestResult_actual, true);
                             result = true;
@@ -204,12 +204,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         double max_fo_temp = mtemp.Max();
                         if (max_fo_temp <= maxtemp)
                         {
-                            qITestResult_actual.UpdateTestResult(TestResult.Pass);
+                            qITestResult_actual.UpdateTestResult(TestResult.PASS);
                             qITestResult_actual.UpdateTestDesc("FO reached Max temperature of :" + max_fo_temp.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         else
                         {
-                            qITestResult_actual.UpdateTestResult(TestResult.Fail);
+                            qITestResult_actual.UpdateTestResult(TestResult.FAIL);
                             qITestResult_actual.UpdateTestDesc("FO reached Max temperature of :" + max_fo_temp.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Temperature_Stop, ObjComm?.m_StrmSrv?.QiMsgList?.FirstOrDefault()?.dStartTime.ToString(), max_fo_temp, Measurement_Unit.Digree_Celsius, Measurement_Unit_Prefix.None));
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         if (Assertion != null)
                             qITestResult_actual.UpdateTestResult(TestResult.Error);
                         else
-                            qITestResult_actual.UpdateTestResult(TestResult.Pass);
+                            qITestResult_actual.UpdateTestResult(TestResult.PASS);
                         qITestResult_actual.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                     }
 

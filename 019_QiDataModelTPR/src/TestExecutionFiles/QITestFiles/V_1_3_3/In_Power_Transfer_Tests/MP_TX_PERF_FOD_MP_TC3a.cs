@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     ModuleHelperTPR.fodReachedMaxTemp = false;
 
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, IOPDeatchHandle: false);
-                    qITestResult.UpdateTestResult(TestResult.Failed);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Max_Temp_of_the_Foreign_Object, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.DegC, Measurement_Unit_Prefix.none));
                     return true;
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, IOPDeatchHandle: false);
                     // Exceeding the digital ping retries counts as a pass and also ends the loop.
-                    qITestResult.TestResult = TestResult.Passed;
+                    qITestResult.TestResult = TestResult.PASS;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;
 
@@ -186,13 +186,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         // limit as "<".
                         if (maxval <= maxtemp)
                         {
-                            FODResultObj.UpdateTestResult(TestResult.Passed);
+                            FODResultObj.UpdateTestResult(TestResult.PASS);
                             FODResultObj.UpdateTestDesc("FO reached Max temperature of :" + maxval.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         else
                         {
 
-                            FODResultObj.UpdateTestResult(TestResult.Failed);
+                            FODResultObj.UpdateTestResult(TestResult.FAIL);
                             FODResultObj.UpdateTestDesc("FO reached Max temperature of :" + maxval.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Max_Temp_of_the_Foreign_Object, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), temps.Max(), Measurement_Unit.DegC, Measurement_Unit_Prefix.none));
@@ -255,13 +255,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         double maxval = temps.Max();
                         if (maxval <= maxtemp)
                         {
-                            FODResultObj.UpdateTestResult(TestResult.Passed);
+                            FODResultObj.UpdateTestResult(TestResult.PASS);
                             FODResultObj.UpdateTestDesc("FO reached Max temperature of :" + maxval.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         else
                         {
 
-                            FODResultObj.UpdateTestResult(TestResult.Failed);
+                            FODResultObj.UpdateTestResult(TestResult.FAIL);
                             FODResultObj.UpdateTestDesc("FO reached Max temperature of :" + maxval.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Max_Temp_of_the_Foreign_Object, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), maxval, Measurement_Unit.DegC, Measurement_Unit_Prefix.none));
@@ -275,7 +275,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         if (Assmsg != null)
                             FODResultObj.UpdateTestResult(TestResult.Error);
                         else
-                            FODResultObj.UpdateTestResult(TestResult.Passed);
+                            FODResultObj.UpdateTestResult(TestResult.PASS);
 
                         FODResultObj.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                     }

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     ModuleHelperTPR.fodReachedMaxTemp = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.UpdateTestResult(TestResult.Failed);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc(String.Format("Tester Force stopped Testcase due to reading high temperature ({0}\u00B0C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                     // The measurement timestamp comes from the first captured Qi message. First()
                     // throws if that list is empty, though the null-conditional operators handle a
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.TestResult = TestResult.Passed;
+                    qITestResult.TestResult = TestResult.PASS;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;
                 }
@@ -152,12 +152,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         // the description prints the limit as "<".
                         if (result <= maxtemp)
                         {
-                            Subtestresult.UpdateTestResult(TestResult.Passed);
+                            Subtestresult.UpdateTestResult(TestResult.PASS);
                             Subtestresult.UpdateTestDesc("FO reached Max temperature of :" + result.ToString("##.###") + " \u00B0C, Spec Limit is [ <" + maxtemp.ToString() + " \u00B0C]");
                         }
                         else
                         {
-                            Subtestresult.UpdateTestResult(TestResult.Failed);
+                            Subtestresult.UpdateTestResult(TestResult.FAIL);
                             Subtestresult.UpdateTestDesc("FO reached Max temperature of :" + result.ToString("##.###") + " \u00B0C , Spec Limit is [ <" + maxtemp.ToString() + " \u00B0C]");
                         }
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FOD_Temperature, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), result, Measurement_Unit.degreecelcius, Measurement_Unit_Prefix.UNITY));
@@ -216,12 +216,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         double maxtempprop = maxReadTemperatureList.Max();
                         if (maxtempprop <= maxtemp)
                         {
-                            Subtestresult.UpdateTestResult(TestResult.Passed);
+                            Subtestresult.UpdateTestResult(TestResult.PASS);
                             Subtestresult.UpdateTestDesc("FO reached Max temperature of :" + maxtempprop.ToString("##.###") + " \u00B0C, Spec Limit is [ <" + maxtemp.ToString() + " \u00B0C]");
                         }
                         else
                         {
-                            Subtestresult.UpdateTestResult(TestResult.Failed);
+                            Subtestresult.UpdateTestResult(TestResult.FAIL);
                             Subtestresult.UpdateTestDesc("FO reached Max temperature of :" + maxtempprop.ToString("##.###") + " \u00B0C , Spec Limit is [ <" + maxtemp.ToString() + " \u00B0C]");
                         }
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FOD_Temperature, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), maxtempprop, Measurement_Unit.degreecelcius, Measurement_Unit_Prefix.UNITY));
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         if (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.MsgDesc == TestStatus.Aborted.ToString()) != null)
                             Subtestresult.UpdateTestResult(TestResult.Error);
                         else
-                            Subtestresult.UpdateTestResult(TestResult.Passed);
+                            Subtestresult.UpdateTestResult(TestResult.PASS);
                         Subtestresult.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                     }
 

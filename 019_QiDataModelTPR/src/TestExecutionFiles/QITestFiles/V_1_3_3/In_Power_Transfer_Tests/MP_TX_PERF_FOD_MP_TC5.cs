@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     ModuleHelperTPR.fodReachedMaxTemp = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.UpdateTestResult(TestResult.TestFailed);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc("Tester Force stopped Testcase due to reading high temperature (" + FWAppObj.FWHost.RTDataManager.MaxTemperatureValue + "°C)");
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FO_OBJECT_TEMPERATURE_20,
                         ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, AppFrameWork.Measurement_Unit.E_8_TEMPERATURE_C, Measurement_Unit_Prefix.E_8_));
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.TestResult = TestResult.TestPassed;
+                    qITestResult.TestResult = TestResult.PASS;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;
                 }
@@ -145,12 +145,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         // The report text shows the limit as "<".
                         if (max <= maxtemp)
                         {
-                            testresult.UpdateTestResult(TestResult.TestPassed);
+                            testresult.UpdateTestResult(TestResult.PASS);
                             testresult.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C, Spec Limit is [ <"+ maxtemp + " °C]");
                         }
                         else
                         {
-                            testresult.UpdateTestResult(TestResult.TestFailed);
+                            testresult.UpdateTestResult(TestResult.FAIL);
                             testresult.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FO_OBJECT_TEMPERATURE_20,
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         }
                         else
                         {
-                            testresult.UpdateTestResult(TestResult.UserAborted);
+                            testresult.UpdateTestResult(TestResult.USER_ABORT);
                             testresult.UpdateTestDesc("Test aborted !");
                             qITestResult.AddTest(testresult);
                             IsCompleted = true;
@@ -204,12 +204,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         var max = lTemp.Max();
                         if (max <= maxtemp)
                         {
-                            testresult.UpdateTestResult(TestResult.TestPassed);
+                            testresult.UpdateTestResult(TestResult.PASS);
                             testresult.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         else
                         {
-                            testresult.UpdateTestResult(TestResult.TestFailed);
+                            testresult.UpdateTestResult(TestResult.FAIL);
                             testresult.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FO_OBJECT_TEMPERATURE_20,
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         if (testStatus != null)
                             testresult.UpdateTestResult(TestResult.NotTested);
                         else
-                            testresult.UpdateTestResult(TestResult.TestPassed);
+                            testresult.UpdateTestResult(TestResult.PASS);
                         testresult.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                     }
                     qITestResult.AddTest(testresult);

@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     ModuleHelperTPR.fodReachedMaxTemp = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
 
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)",(object)FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                     // The timestamp of the first captured message, if any, is recorded with the
                     // peak temperature at the forced stop.
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // already set.
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.TestResult = TestResult.Pass;
+                    qITestResult.TestResult = TestResult.PASS;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;  //Digital PIng retries exceeded
                 }
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // result.
                     qITestResult.TestDesc = "";
                     qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                    qITestResult.TestResult = TestResult.Incomplete;
+                    qITestResult.TestResult = TestResult.INCOMPLETE;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
                     return true;
                 }
@@ -199,14 +199,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         double maxval = MaxTemperatures.Max();
                         if (maxval <= maxtemp)
                         {
-                            qITestResult1.UpdateTestResult(TestResult.Pass);
+                            qITestResult1.UpdateTestResult(TestResult.PASS);
                             // The "##.###" format drops trailing zeros, so 25.500 is shown as
                             // "25.5".
                             qITestResult1.UpdateTestDesc("FO reached Max temperature of :" + maxval.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                         }
                         else
                         {
-                            qITestResult1.UpdateTestResult(TestResult.Fail);
+                            qITestResult1.UpdateTestResult(TestResult.FAIL);
                             qITestResult1.UpdateTestDesc("FO reached Max temperature of :" + maxval.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                         }
 
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         }
                         else
                         {
-                            qITestResult1.UpdateTestResult(TestResult.Abort);
+                            qITestResult1.UpdateTestResult(TestResult.Aborted);
                             qITestResult1.UpdateTestDesc("Test aborted !");
                             qITestResult.AddTest(qITestResult1, true);
                             IsTestComplete = true;
@@ -270,12 +270,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         double maxval = MaxTemperatures.Max();
                         if (maxval <= maxtemp)
                         {
-                            qITestResult1.UpdateTestResult(TestResult.Pass);
+                            qITestResult1.UpdateTestResult(TestResult.PASS);
                             qITestResult1.UpdateTestDesc("FO reached Max temperature of :" + maxval.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                         }
                         else
                         {
-                            qITestResult1.UpdateTestResult(TestResult.Fail);
+                            qITestResult1.UpdateTestResult(TestResult.FAIL);
                             qITestResult1.UpdateTestDesc("FO reached Max temperature of :" + maxval.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                         }
 
@@ -291,11 +291,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         // Otherwise, not entering power transfer counts as a Pass.
                         if (FWmsgs != null) //test seq aborted
                         {
-                            qITestResult1.UpdateTestResult(TestResult.Incomplete);
+                            qITestResult1.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                         else
                         {
-                            qITestResult1.UpdateTestResult(TestResult.Pass);
+                            qITestResult1.UpdateTestResult(TestResult.PASS);
                         }
 
                         qITestResult1.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             {
                 IsTestComplete = true;
                 ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                qITestResult.UpdateTestResult(TestResult.Incomplete);
+                qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                 qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                 return IsTestComplete;
 

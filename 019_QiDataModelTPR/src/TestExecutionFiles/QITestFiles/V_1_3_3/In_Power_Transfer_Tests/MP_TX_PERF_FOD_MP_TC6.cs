@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 			    {
 			        ModuleHelperTPR.fodReachedMaxTemp = false;
 			        ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
 			        qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
 			        // The timestamp is taken from the first captured message; the null-conditional
 			        // chain still fails if QiMsgList is empty, because First() throws on an empty
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.TestResult = TestResult.Pass;
+                    qITestResult.TestResult = TestResult.PASS;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;
 
@@ -133,12 +133,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 			            // maxtemp".
 			            if (max <= maxtemp)
 			            {
-			                t1.UpdateTestResult(TestResult.Pass);
+			                t1.UpdateTestResult(TestResult.PASS);
 			                t1.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
 			            }
 			            else
 			            {
-			                t1.UpdateTestResult(TestResult.Fail);
+			                t1.UpdateTestResult(TestResult.FAIL);
 			                t1.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
 			            }
 			            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TM1_FoD_MaxTemperature, ObjComm?.m_StrmSrv?.QiMsgList
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 			            }
 			            else
 			            {
-			                t1.UpdateTestResult(TestResult.Skip);
+			                t1.UpdateTestResult(TestResult.SKIPPED);
 			                t1.UpdateTestDesc("Test aborted !");
 			                qITestResult.AddTest(t1);
 			                result = true;
@@ -196,12 +196,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 			        double max = numlst.Max();
 			        if (max <= maxtemp)
 			        {
-			        t1.UpdateTestResult(AppFrameWork.TestResult.Pass);
+			        t1.UpdateTestResult(AppFrameWork.TestResult.PASS);
 			        t1.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
 			        }
 			        else
 			        {
-			        t1.UpdateTestResult(AppFrameWork.TestResult.Fail);
+			        t1.UpdateTestResult(AppFrameWork.TestResult.FAIL);
 			        t1.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
 			        }
 			        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TM1_FoD_MaxTemperature, ObjComm?.m_StrmSrv?.QiMsgList
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         if (aser != null)
                             t1.UpdateTestResult(AppFrameWork.TestResult.UserIntervention);
                         else
-                            t1.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                            t1.UpdateTestResult(AppFrameWork.TestResult.PASS);
                         t1.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                     }
 			        qITestResult.AddTest(t1);

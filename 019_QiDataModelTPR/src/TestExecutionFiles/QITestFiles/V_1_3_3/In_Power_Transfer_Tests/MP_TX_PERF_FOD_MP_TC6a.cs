@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // Each run stops its service under the id plus "_Run" and the run count, so
                     // captures from successive load steps keep distinct names.
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
-                        qITestResult.UpdateTestResult(TestResult.Failed);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc("Tester Force stopped Testcase due to reading high temperature (" + FWAppObj.FWHost.RTDataManager.MaxTemperatureValue + "°C)");
                        
                         // First() throws if QiMsgList is empty; this branch reads it without
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
                     qITestResult.TestDesc = "";
                     qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                    qITestResult.TestResult = TestResult.Skip;
+                    qITestResult.TestResult = TestResult.SKIPPED;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
                     return true;
                 }
@@ -167,12 +167,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         // reading exactly at the limit passes.
                         if (Maxtemperature <= maxtemp)
                         {
-                            _MpTestResult.UpdateTestResult(TestResult.Pass);
+                            _MpTestResult.UpdateTestResult(TestResult.PASS);
                             _MpTestResult.UpdateTestDesc("FO reached Max temperature of :" + Maxtemperature.ToString("##.###") + " °C"+ ", Spec Limit is" + " [ <" + maxtemp + " °C]");
                         }
                         else
                         {
-                            _MpTestResult.UpdateTestResult(TestResult.Failed);
+                            _MpTestResult.UpdateTestResult(TestResult.FAIL);
                             _MpTestResult.UpdateTestDesc("FO reached Max temperature of :" + Maxtemperature.ToString("##.###") + " °C" + ", Spec Limit is" + " [ <" + maxtemp + " °C]");
                         }
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MaxOperatingTemperatureOfFO, ObjComm.m_StrmSrv.QiMsgList.First().dStartTime.ToString(), Maxtemperature, Measurement_Unit.Celcius, Measurement_Unit_Prefix.Unit));
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                          }
                          else
                          {
-                            _MpTestResult.UpdateTestResult(TestResult.Abort);
+                            _MpTestResult.UpdateTestResult(TestResult.Aborted);
                             _MpTestResult.UpdateTestDesc("Test aborted !");
                             qITestResult.AddTest(_MpTestResult, true);
                             ret = true;
@@ -234,12 +234,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         double Maxtemperature = temperatures.Max();
                         if (Maxtemperature <= maxtemp)
                         {
-                            _MpTestResult.UpdateTestResult(TestResult.Pass);
+                            _MpTestResult.UpdateTestResult(TestResult.PASS);
                             _MpTestResult.UpdateTestDesc("FO reached Max temperature of :" + Maxtemperature.ToString("##.###") + " °C" + ", Spec Limit is" +" [ <" + maxtemp+ " °C]");
                         }
                         else
                         {
-                            _MpTestResult.UpdateTestResult(TestResult.Failed);
+                            _MpTestResult.UpdateTestResult(TestResult.FAIL);
                             _MpTestResult.UpdateTestDesc("FO reached Max temperature of :" + Maxtemperature.ToString("##.###") + " °C"+ ", Spec Limit is" + " [ <" + maxtemp + " °C]");
                         }
                      
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         if (assersion != null)
                             _MpTestResult.UpdateTestResult(TestResult.NA);
                         else
-                            _MpTestResult.UpdateTestResult(TestResult.Failed);
+                            _MpTestResult.UpdateTestResult(TestResult.FAIL);
 
                         _MpTestResult.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                     }

@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     ModuleHelperTPR.fodReachedMaxTemp = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.UpdateTestResult(TestResult.Failed);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc("Tester Force stopped Testcase due to reading high temperature (" + FWAppObj.FWHost.RTDataManager.MaxTemperatureValue + "°C)");
                     return true;
                 }
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     CommonHelper.DigitalPingMaxRetry = false;
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    qITestResult.TestResult = TestResult.Passed;
+                    qITestResult.TestResult = TestResult.PASS;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                     return true;
                 }
@@ -163,12 +163,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         // though the description text reads "<".
                         if (ambientMax.Max() <= maxtemp)
                         {
-                            MaxPower_Load.UpdateTestResult(TestResult.Passed);
+                            MaxPower_Load.UpdateTestResult(TestResult.PASS);
                             MaxPower_Load.UpdateTestDesc("FO reached Max temperature of :" + ambientMax.Max().ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         else
                         {
-                            MaxPower_Load.UpdateTestResult(TestResult.Failed);
+                            MaxPower_Load.UpdateTestResult(TestResult.FAIL);
                             MaxPower_Load.UpdateTestDesc("FO reached Max temperature of :" + ambientMax.Max().ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         qITestResult.AddTest(MaxPower_Load, true);
@@ -216,12 +216,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     {
                         if (ambientMax.Max() <= maxtemp)
                         {
-                            MaxPower_Load.UpdateTestResult(TestResult.Passed);
+                            MaxPower_Load.UpdateTestResult(TestResult.PASS);
                             MaxPower_Load.UpdateTestDesc("FO reached Max temperature of :" + ambientMax.Max().ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         else
                         {
-                            MaxPower_Load.UpdateTestResult(TestResult.Failed);
+                            MaxPower_Load.UpdateTestResult(TestResult.FAIL);
                             MaxPower_Load.UpdateTestDesc("FO reached Max temperature of :" + ambientMax.Max().ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
                     }
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         if (assMsglist != null)
                             MaxPower_Load.UpdateTestResult(TestResult.UnExecuted);
                         else
-                            MaxPower_Load.UpdateTestResult(TestResult.Passed);
+                            MaxPower_Load.UpdateTestResult(TestResult.PASS);
                         MaxPower_Load.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                     }
                     qITestResult.AddTest(MaxPower_Load, true);

@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             // the transmitter did not reach the target.
                             if (maxsignalcurrent == 1000)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Pass);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("TPR switched to target Load Power level");
 
                                 // At least 60 time units are needed between the end of the load
@@ -117,14 +117,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                 // when this check fails.
                                 if (((PT_TestStart.dStartTime) - ObjComm.m_StrmSrv.FWAserMsgList[ieloadMsgIndex].dStopTime) < 60)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Failed);
+                                    qITestResult.UpdateTestResult(TestResult.FAIL);
                                     qITestResult.UpdateTestDesc("Power Transmitter unable to operate in target Load Power level for at least 1 minute.");
                                 }
                                
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Failed);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("BSUT Unable to regulate or removed power signal at " + maxsignalcurrent.ToString() + " mA, Expected Target power is 5W.");
                             }
                             break;
@@ -180,12 +180,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                 // reached for a Pass.
                                 if (diff > 60)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Pass);
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
                                     qITestResult.UpdateTestDesc("Power Transmitter Product does not remove the Power Signal");
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Failed);
+                                    qITestResult.UpdateTestResult(TestResult.FAIL);
                                     qITestResult.UpdateTestDesc("Power Transmitter removed power signal unexpectedly with in 1 min");
                                 }
 
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Failed);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("Power Transmitter removed power signal unexpectedly");
                             }
 
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.Failed);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc("Power Transmitter removed power signal before 1000mA, Expected Target power is 5W.");
                         }
 

@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
                         if (QiDataResultsModel.CommonHelper.ForceStoptestCase == true)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Skipped);
+                            qITestResult.UpdateTestResult(TestResult.SKIPPED);
                             qITestResult.UpdateTestDesc("unable to run complete Test case.", -1);
                             return false;
                         }
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             if (ModuleHelperTPR.fodReachedMaxTemp == true)
                             {
                                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                                qITestResult.UpdateTestResult(TestResult.Passed);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", AppFrameWork.FWAppObj.FWHost.RTDataManager.MaxTemperatureValue), -1);
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Case_temp, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), AppFrameWork.FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.Deg_Cel, Measurement_Unit_Prefix.NONE));
                                 return false;
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                 // Cleared so the retry-exceeded state does not carry into the next
                                 // test.
                                 CommonHelper.DigitalPingMaxRetry = false;
-                                qITestResult.UpdateTestResult(TestResult.Failed);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded", -1);
                                 return false;
                             }
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             {
                                 qITestResult.TestDesc = "";
                                 qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping", -1);
-                                qITestResult.TestResult = TestResult.InConclusive;
+                                qITestResult.TestResult = TestResult.INCONCLUSIVE;
                                 return false;
                             }
                             else
@@ -137,14 +137,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
                                             if (dmaxtemp <= maxtemp)
                                             {
-                                                qITestResult.UpdateTestResult(TestResult.Failed);
+                                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                                 // The run shown is the first key whose peak equals
                                                 // the maximum, so ties report the earliest run.
                                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                                             }
                                             else
                                             {
-                                                qITestResult.UpdateTestResult(TestResult.Passed);
+                                                qITestResult.UpdateTestResult(TestResult.PASS);
                                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                                             }
                                        
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                     }
                                     else
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Skipped);
+                                        qITestResult.UpdateTestResult(TestResult.SKIPPED);
                                         qITestResult.UpdateTestDesc("Test aborted !", -1);
                                         return TestComplete;
                                     }
@@ -177,13 +177,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                     // both hold 60 only because ExecuteTestcase passes 60.
                                     if (dmaxtemp <= 60)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Failed);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
 
                                     }
                                     else
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Passed);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
 
                                     }
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.InConclusive);
+                        qITestResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.", -1);
                         break;
                     }

@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         else if (ModuleHelperTPR.fodReachedMaxTemp)
                         {
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.Failed);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.DiffernetiatedPacketReceived, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.Celsius));
                             return false;
@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         else if (CommonHelper.DigitalPingMaxRetry)
                         {
                             CommonHelper.DigitalPingMaxRetry = false;
-                            qITestResult.UpdateTestResult(TestResult.Pass);
+                            qITestResult.UpdateTestResult(TestResult.PASS);
                             qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                             return false;
                         }
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         {
                             qITestResult.TestDesc = "";
                             qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                            qITestResult.TestResult = TestResult.Inconclusive;
+                            qITestResult.TestResult = TestResult.INCONCLUSIVE;
                             return false;
                         }
                         // A nonzero duration under 550 means transfer was cut before the 600 ms
@@ -115,14 +115,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                     double dmaxtemp = itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Pass);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         // The run reported is the first key whose value equals the
                                         // maximum, so when two runs tie, the earlier run is named.
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                     }
                                     else
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Failed);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                     }
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.DiffernetiatedPacketReceived, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), dmaxtemp, Measurement_Unit.Celsius));
@@ -155,12 +155,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             // passes 60.
                             if (dmaxtemp <= 60)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Pass);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Failed);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.DiffernetiatedPacketReceived, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), dmaxtemp, Measurement_Unit.Celsius));
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     else
                     {
                         //unable to run a testcase
-                        qITestResult.UpdateTestResult(TestResult.Inconclusive);
+                        qITestResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         break;
                     }

@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         {
                             qITestResult.TestDesc = "";
                             qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                            qITestResult.TestResult = TestResult.UnableToRun;
+                            qITestResult.TestResult = TestResult.Unable_to_run;
                             return TestCycleInterrupted;
                         }
 
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.UnableToRun);
+                        qITestResult.UpdateTestResult(TestResult.Unable_to_run);
                         qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         // Leaves the loop and falls through to return false.
                         break;

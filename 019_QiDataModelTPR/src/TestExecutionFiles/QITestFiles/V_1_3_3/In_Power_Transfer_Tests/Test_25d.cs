@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         if (ModuleHelperTPR.fodReachedMaxTemp)
                         {
                             ModuleHelperTPR.fodReachedMaxTemp = false;
-                            qITestResult.UpdateTestResult(TestResult.Failed);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
 
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         if (CommonHelper.DigitalPingMaxRetry)
                         {
                             CommonHelper.DigitalPingMaxRetry = false;
-                            qITestResult.UpdateTestResult(TestResult.Passed);
+                            qITestResult.UpdateTestResult(TestResult.PASS);
                             qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
                             return false;
                         }
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         {
                             qITestResult.TestDesc = "";
                             qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                            qITestResult.TestResult = TestResult.Inconclusive;
+                            qITestResult.TestResult = TestResult.INCONCLUSIVE;
                             return false;
                         }
 
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                     double dmaxtemp = itempvalues.Values.Max();
                                     if (dmaxtemp <= maxtemp)
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Passed);
+                                        qITestResult.UpdateTestResult(TestResult.PASS);
                                         // The reported run number is the first run whose peak
                                         // equals the maximum. When runs tie, the earliest one is
                                         // named.
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                     else
 
                                     {
-                                        qITestResult.UpdateTestResult(TestResult.Failed);
+                                        qITestResult.UpdateTestResult(TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C " + "in run" + (((KeyValuePair<int, double>)itempvalues.FirstOrDefault(x => x.Value == dmaxtemp)).Key).ToString() + ", Spec Limit is [ <" +
                                                            maxtemp.ToString() + " °C]");
                                     }
@@ -191,13 +191,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             // agree only while the caller passes 80.
                             if (dmaxtemp <= 80)
                             {
-                                qITestResult.UpdateTestResult(TestResult.Passed);
+                                qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C " + "in run" + (((KeyValuePair<int, double>)itempvalues.FirstOrDefault(x => x.Value == dmaxtemp)).Key).ToString() + ", Spec Limit is [ <" +
                                                         maxtemp.ToString() + " °C]");
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Failed);
+                                qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C " + "in run" + (((KeyValuePair<int, double>)itempvalues.FirstOrDefault(x => x.Value == dmaxtemp)).Key).ToString() + ", Spec Limit is [ <" +
                                                                            maxtemp.ToString() + " °C]");
                             }
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     }
                     else
                     {
-                        qITestResult.UpdateTestResult(TestResult.Inconclusive);
+                        qITestResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         break;
 

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     }
                     else if (CommonHelper.ForceStoptestCase)
                     {
-                        qITestResult.UpdateTestResult(TestResult.Skipped);
+                        qITestResult.UpdateTestResult(TestResult.SKIPPED);
                         qITestResult.UpdateTestDesc("unable to run complete Test case.", -1);
                         return flag;
                     }
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         // This flag is static and shared, so it is cleared here to keep the next
                         // test from seeing a stale over-temperature.
                         ModuleHelperTPR.fodReachedMaxTemp = false;
-                        qITestResult.UpdateTestResult(TestResult.Failed);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", AppFrameWork.FWAppObj.FWHost.RTDataManager.MaxTemperatureValue), -1);
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppFrameWork.MeasurementType_C3_TPR.Max_FO_Temperature, this.ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), AppFrameWork.FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, QiDataResultsModel.Measurement_Unit.Celsius, Measurement_Unit_Prefix.none));
                         return flag;
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     else if (CommonHelper.DigitalPingMaxRetry)
                     {
                         CommonHelper.DigitalPingMaxRetry = false;
-                        qITestResult.UpdateTestResult(TestResult.NotExecuted);
+                        qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded", -1);
                         return flag;
                     }
@@ -120,14 +120,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                 // pass here is recorded as NotExecuted, not as a pass.
                                 if (dmaxtemp <= maxtemp)
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.NotExecuted);
+                                    qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     // If two runs share the same peak, the run number reported is
                                     // the first one enumerated with that value.
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                                 }
                                 else
                                 {
-                                    qITestResult.UpdateTestResult(TestResult.Failed);
+                                    qITestResult.UpdateTestResult(TestResult.FAIL);
                                     qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                                 }
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppFrameWork.MeasurementType_C3_TPR.Max_FO_Temperature, this.ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), dmaxtemp, QiDataResultsModel.Measurement_Unit.Celsius, Measurement_Unit_Prefix.none));
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.Skipped);
+                            qITestResult.UpdateTestResult(TestResult.SKIPPED);
                             qITestResult.UpdateTestDesc("Test aborted !", -1);
                             return flag;
                         }
@@ -158,12 +158,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         double dmaxtemp = itempvalues.Values.Max();
                         if (dmaxtemp <= maxtemp)
                         {
-                            qITestResult.UpdateTestResult(TestResult.NotExecuted);
+                            qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                         }
                         else
                         {
-                            qITestResult.UpdateTestResult(TestResult.Failed);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                         }
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppFrameWork.MeasurementType_C3_TPR.Max_FO_Temperature, this.ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), dmaxtemp, QiDataResultsModel.Measurement_Unit.Celsius, Measurement_Unit_Prefix.none));

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         // Each of these ends the test before any grading.
                         if (CommonHelper.ForceStoptestCase)
                         {
-                            qITestResult.UpdateTestResult(TestResult.Skipped);
+                            qITestResult.UpdateTestResult(TestResult.SKIPPED);
 
                             qITestResult.UpdateTestDesc("unable to run complete Test case.", -1);
                             ;
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             }
                             else
                             {
-                                qITestResult.UpdateTestResult(TestResult.Skipped);
+                                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                                 qITestResult.UpdateTestDesc("Test aborted !", -1);
                                 break;
                             }

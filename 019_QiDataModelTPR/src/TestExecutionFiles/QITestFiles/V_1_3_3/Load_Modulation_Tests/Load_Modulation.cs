@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_
                     // qIvalidationhelpers stays empty for that run.
                     if(CommonHelper.IsSkip_testCase)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult._SKIP);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped at 1st run",1);
                     }
                     else
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult._ERROR);
+                    qITest.UpdateTestResult(TestResult.Error);
                     qITest.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_
                         if (totaldiff > 29.5)
                         {
                             itest = new QITestResult(string.Format("TD_7_1_1({0}): Establish_Communication_with_PTx_and_Regulate_Vr(8.5V)", i), 1);
-                            itest.UpdateTestResult(TestResult._PASS);
+                            itest.UpdateTestResult(TestResult.PASS);
                             itest.UpdateTestDesc("PTx maintained Power Transfer Phase for 30sec");
                             qITest.AddTest(itest);
                             i++;
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_
                 if(i < 4)
                 {
                     itest = new QITestResult(string.Format("TD_7_1_1({0}): Establish_Communication_with_PTx_and_Regulate_Vr(8.5V)", i), 1);
-                    itest.UpdateTestResult(TestResult._FAIL);
+                    itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("PTx failed to maintain Power Transfer Phase for atleast 30sec for 3 times");
                     qITest.AddTest(itest);
                 }
@@ -203,13 +203,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_
                 totaldiff = ptphaseExpected.qIMsgs.Last().dStopTime-ptphaseExpected.qIMsgs.First().dStartTime;
                 if(totaldiff >29.5)
                 {
-                     itest.UpdateTestResult(TestResult._PASS);
+                     itest.UpdateTestResult(TestResult.PASS);
                      itest.UpdateTestDesc("BSUT maintained Power Transfer Phase for 30sec");
                     
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult._FAIL);
+                    itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc("BSUT failed to maintain Power Transfer Phase for atleast 30sec");
 
                 }
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_
             }
             else
             {
-                itest.UpdateTestResult(TestResult._ERROR);
+                itest.UpdateTestResult(TestResult.Error);
                 itest.UpdateTestDesc("BSUT failed to enter into Power Transfer Phase");
             }
 

@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Mechanical_Tests
                 Enum.TryParse(reply.SelectedComboBoxValue, out TestResult result);
                 subtestmagnet.TestResult = result;
 
-                if (subtestmagnet.TestResult == TestResult.Passed)
+                if (subtestmagnet.TestResult == TestResult.PASS)
                     subtestmagnet.UpdateTestDesc("", -1);
                 else
                     subtestmagnet.UpdateTestDesc("", -1);

@@ -55,9 +55,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Skip)
+            else if (testCase.TestResultObject.TestResult != TestResult.SKIPPED)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
             }
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // Not finding any GRQ/CAP is what makes the replacement sub-test pass.
                 if (GRQCAP == null)
                 {
-                    qITestResultGRQ.UpdateTestResult(TestResult.Pass);
+                    qITestResultGRQ.UpdateTestResult(TestResult.PASS);
                     qITestResultGRQ.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                     qITest.AddTest(qITestResultGRQ);
 
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             if (xcapmessage.msgType == MsgType.XCAP)
                             {
-                                qITestResultcapability.UpdateTestResult(TestResult.Pass);
+                                qITestResultcapability.UpdateTestResult(TestResult.PASS);
                                 qITestResultcapability.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " +
                                     StaticHelpers.FormatTime(xcapmessage.dStartTime));
 
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 // The field checks run only for a real XCAP reply; a different
                                 // reply adds just this Fail.
-                                qITestResultcapability.UpdateTestResult(TestResult.Fail);
+                                qITestResultcapability.UpdateTestResult(TestResult.FAIL);
                                 qITestResultcapability.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " +
                                     StaticHelpers.FormatTime(GRQXCAP.dStartTime));
                             }
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            qITestResultcapability.UpdateTestResult(TestResult.Incomplete);
+                            qITestResultcapability.UpdateTestResult(TestResult.INCOMPLETE);
                             qITestResultcapability.UpdateTestDesc("No Response received for GRQ/XCAP packet at " +
                                 StaticHelpers.FormatTime(GRQXCAP.dStartTime));
                             // With no reply, timing is mapped to the request so the result still
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        qITestResultcapability.UpdateTestResult(TestResult.Incomplete);
+                        qITestResultcapability.UpdateTestResult(TestResult.INCOMPLETE);
                         qITestResultcapability.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                         qITest.AddTest(qITestResultcapability);
 
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     // Seeing GRQ/CAP means the tester did not switch to XCAP, so the receiver
                     // checks are left out.
-                    qITestResultGRQ.UpdateTestResult(TestResult.Incomplete);
+                    qITestResultGRQ.UpdateTestResult(TestResult.INCOMPLETE);
                     qITestResultGRQ.UpdateTestDesc("GRQ/CAP is observed at " +
                                     StaticHelpers.FormatTime(GRQCAP.dStartTime));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResultGRQ, GRQCAP.GlobalPktIndex, GRQCAP.dStartTime, GRQCAP.dStopTime);

@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 // NOT_APPLICABLE is set here so that ValidateTest does not overwrite it with
                 // EXEC_FAILED.
                 testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC protection");
@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.NOT_APPLICABLE)
+                if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.EXEC_FAILED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");

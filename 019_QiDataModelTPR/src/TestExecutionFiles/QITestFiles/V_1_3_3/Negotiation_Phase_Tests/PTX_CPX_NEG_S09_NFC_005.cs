@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC object protection");
             }
             // Reached on both paths, so the service started above is always stopped.
@@ -62,9 +62,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // take effect.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return isSuccess;
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 var cap = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType._7 && x.iMsgElements[0].ParamValue == 49);
                 if (cap == null)
                 {
-                    verifyGrqcap.UpdateTestResult(TestResult.Pass);
+                    verifyGrqcap.UpdateTestResult(TestResult.PASS);
                     verifyGrqcap.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                     qITest.AddTest(verifyGrqcap, true);
 
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             if (res_xcap.msgType == MsgType._XCAP)   // If XCAP res, verify the content of elements
                             {
-                                verifyResponse.UpdateTestResult(TestResult.Pass);
+                                verifyResponse.UpdateTestResult(TestResult.PASS);
                                 verifyResponse.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(res_xcap.dStartTime));
                                 // Byte 0 of the response must be zero, which checks the reserved
                                 // bits.
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                verifyResponse.UpdateTestResult(TestResult.Fail);
+                                verifyResponse.UpdateTestResult(TestResult.FAIL);
                                 verifyResponse.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xcap.dStartTime));
                             }
                             // Runs for both a pass and a fail, so the sub-result always points at
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            verifyResponse.UpdateTestResult(TestResult.Inconclusive);
+                            verifyResponse.UpdateTestResult(TestResult.INCONCLUSIVE);
                             verifyResponse.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xcap.dStartTime));
                             // With no response, the sub-result points at the request packet
                             // instead.
@@ -152,14 +152,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        verifyResponse.UpdateTestResult(TestResult.Inconclusive);
+                        verifyResponse.UpdateTestResult(TestResult.INCONCLUSIVE);
                         verifyResponse.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                         qITest.AddTest(verifyResponse, true);
                     }
                 }
                 else
                 {
-                    verifyGrqcap.UpdateTestResult(TestResult.Inconclusive);
+                    verifyGrqcap.UpdateTestResult(TestResult.INCONCLUSIVE);
                     verifyGrqcap.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(cap.dStartTime));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(verifyGrqcap, cap.GlobalPktIndex, cap.dStartTime, cap.dStopTime);    // Map the index and timing for the GRQ/CAP with Rx
                     qITest.AddTest(verifyGrqcap, true);

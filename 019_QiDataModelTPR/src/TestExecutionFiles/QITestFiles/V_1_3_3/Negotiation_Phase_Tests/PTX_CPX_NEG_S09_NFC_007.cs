@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC object protection");
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -55,9 +55,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 isSuccess = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return isSuccess;
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 var cap = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType._7 && x.iMsgElements[0].ParamValue == 49);
                 if (cap == null)
                 {
-                    verifyGrqcap.UpdateTestResult(TestResult.Pass);
+                    verifyGrqcap.UpdateTestResult(TestResult.PASS);
                     verifyGrqcap.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                     qITest.AddTest(verifyGrqcap, true);
 
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             if (res_xcap.msgType == MsgType._XCAP)   // If XCAP res, verify the content of elements
                             {
-                                verifyResponse.UpdateTestResult(TestResult.Pass);
+                                verifyResponse.UpdateTestResult(TestResult.PASS);
                                 verifyResponse.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(res_xcap.dStartTime));
                                 // Byte 0 of the response is expected to be zero.
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(verifyReservedBits, res_xcap, 0, MsgDecodedEnum.NA, 0);
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                verifyResponse.UpdateTestResult(TestResult.Fail);
+                                verifyResponse.UpdateTestResult(TestResult.FAIL);
                                 verifyResponse.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xcap.dStartTime));
                             }
                             // Runs for both a pass and a fail, so the sub-result maps to the
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            verifyResponse.UpdateTestResult(TestResult.Inconclusive);
+                            verifyResponse.UpdateTestResult(TestResult.INCONCLUSIVE);
                             verifyResponse.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xcap.dStartTime));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(verifyResponse, xcap.GlobalPktIndex, xcap.dStartTime, xcap.dStopTime);    // Map the index and timing for the GRQ/CAP with Rx
                             qITest.AddTest(verifyResponse, true);
@@ -142,14 +142,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        verifyResponse.UpdateTestResult(TestResult.Inconclusive);
+                        verifyResponse.UpdateTestResult(TestResult.INCONCLUSIVE);
                         verifyResponse.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                         qITest.AddTest(verifyResponse, true);
                     }
                 }
                 else
                 {
-                    verifyGrqcap.UpdateTestResult(TestResult.Inconclusive);
+                    verifyGrqcap.UpdateTestResult(TestResult.INCONCLUSIVE);
                     verifyGrqcap.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(cap.dStartTime));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(verifyGrqcap, cap.GlobalPktIndex, cap.dStartTime, cap.dStopTime);    // Map the index and timing for the GRQ/CAP with Rx
                     qITest.AddTest(verifyGrqcap, true);

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC object protection");
             }
 
@@ -78,9 +78,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ret = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return ret;
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // all.
                         if (objGRQ_CAP == null)
                         {
-                            qt_Exp_GRQRes.UpdateTestResult(TestResult.Pass);
+                            qt_Exp_GRQRes.UpdateTestResult(TestResult.PASS);
                             qt_Exp_GRQRes.UpdateTestDesc(string.Format("GRQ/CAP is replaced with GRQ/XCAP"));
                             qITest.AddTest(qt_Exp_GRQRes);
 
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     if (objMsgXCAP.msgType == MsgType.XCAP_65330)
                                     {
 
-                                        qt_Exp_XCAPRes.UpdateTestResult(TestResult.Pass);
+                                        qt_Exp_XCAPRes.UpdateTestResult(TestResult.PASS);
                                         qt_Exp_XCAPRes.UpdateTestDesc(string.Format("Response received for GRQ/XCAP packet is XCAP at " + objMsgXCAP.dStartTime.FormatTime(Units.mSec)));
 
 
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     }
                                     else
                                     {
-                                        qt_Exp_XCAPRes.UpdateTestResult(TestResult.Fail);
+                                        qt_Exp_XCAPRes.UpdateTestResult(TestResult.FAIL);
                                         qt_Exp_XCAPRes.UpdateTestDesc(string.Format("XCAP Response is not received for GRQ/XCAP packet at " + objGRQ_XCAP.dStartTime.FormatTime(Units.mSec)));
                                     }
                                     // The timing and index are set from the reply on both the pass
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 }
                                 else
                                 {
-                                    qt_Exp_XCAPRes.UpdateTestResult(TestResult.Incomplete);
+                                    qt_Exp_XCAPRes.UpdateTestResult(TestResult.INCOMPLETE);
                                     qt_Exp_XCAPRes.UpdateTestDesc(string.Format("No Response received for GRQ/XCAP packet at " + objGRQ_XCAP.dStartTime.FormatTime(Units.mSec)));
 
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qt_Exp_XCAPRes, objGRQ_XCAP.GlobalPktIndex, objGRQ_XCAP.dStartTime, objGRQ_XCAP.dStopTime);
@@ -192,14 +192,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                qt_Exp_XCAPRes.UpdateTestResult(TestResult.Incomplete);
+                                qt_Exp_XCAPRes.UpdateTestResult(TestResult.INCOMPLETE);
                                 qt_Exp_XCAPRes.UpdateTestDesc(string.Format("Tester failed to send GRQ/XCAP packet"));
                                 qITest.AddTest(qt_Exp_XCAPRes);
                             }
                         }
                         else
                         {
-                            qt_Exp_GRQRes.UpdateTestResult(TestResult.Incomplete);
+                            qt_Exp_GRQRes.UpdateTestResult(TestResult.INCOMPLETE);
                             qt_Exp_GRQRes.UpdateTestDesc(string.Format("GRQ/CAP is observed at " + objGRQ_CAP.dStartTime.FormatTime(Units.mSec)));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qt_Exp_GRQRes, objGRQ_CAP.GlobalPktIndex, objGRQ_CAP.dStartTime, objGRQ_CAP.dStopTime);
                             qITest.AddTest(qt_Exp_GRQRes);

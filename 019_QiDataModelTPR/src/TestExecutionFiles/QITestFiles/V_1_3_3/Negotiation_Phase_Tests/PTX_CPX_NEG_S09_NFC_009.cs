@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC object protection");
             }
 
@@ -66,9 +66,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ret = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return ret;
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         QIMsg objGRQ_CAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ_28 && x.iMsgElements[0].ParamValue == 49);
                         if (objGRQ_CAP == null)
                         {
-                            qt_Exp_GRQRes.UpdateTestResult(TestResult.Pass);
+                            qt_Exp_GRQRes.UpdateTestResult(TestResult.PASS);
                             qt_Exp_GRQRes.UpdateTestDesc(string.Format("GRQ/CAP is replaced with GRQ/XCAP"));
                             qITest.AddTest(qt_Exp_GRQRes);
 
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     if (objMsgXCAP.msgType == MsgType.XCAP_65330)
                                     {
 
-                                        qt_Exp_XCAPRes.UpdateTestResult(TestResult.Pass);
+                                        qt_Exp_XCAPRes.UpdateTestResult(TestResult.PASS);
                                         qt_Exp_XCAPRes.UpdateTestDesc(string.Format("Response received for GRQ/XCAP packet is XCAP at " + objMsgXCAP.dStartTime.FormatTime(Units.mSec)));
 
 
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     }
                                     else
                                     {
-                                        qt_Exp_XCAPRes.UpdateTestResult(TestResult.Fail);
+                                        qt_Exp_XCAPRes.UpdateTestResult(TestResult.FAIL);
                                         qt_Exp_XCAPRes.UpdateTestDesc(string.Format("XCAP Response is not received for GRQ/XCAP packet at " + objGRQ_XCAP.dStartTime.FormatTime(Units.mSec)));
                                     }
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qt_Exp_XCAPRes, objMsgXCAP.GlobalPktIndex, objMsgXCAP.dStartTime, objMsgXCAP.dStopTime);
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 }
                                 else
                                 {
-                                    qt_Exp_XCAPRes.UpdateTestResult(TestResult.Incomplete);
+                                    qt_Exp_XCAPRes.UpdateTestResult(TestResult.INCOMPLETE);
                                     qt_Exp_XCAPRes.UpdateTestDesc(string.Format("No Response received for GRQ/XCAP packet at " + objGRQ_XCAP.dStartTime.FormatTime(Units.mSec)));
 
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qt_Exp_XCAPRes, objGRQ_XCAP.GlobalPktIndex, objGRQ_XCAP.dStartTime, objGRQ_XCAP.dStopTime);
@@ -168,14 +168,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                qt_Exp_XCAPRes.UpdateTestResult(TestResult.Incomplete);
+                                qt_Exp_XCAPRes.UpdateTestResult(TestResult.INCOMPLETE);
                                 qt_Exp_XCAPRes.UpdateTestDesc(string.Format("Tester failed to send GRQ/XCAP packet"));
                                 qITest.AddTest(qt_Exp_XCAPRes);
                             }
                         }
                         else
                         {
-                            qt_Exp_GRQRes.UpdateTestResult(TestResult.Incomplete);
+                            qt_Exp_GRQRes.UpdateTestResult(TestResult.INCOMPLETE);
                             qt_Exp_GRQRes.UpdateTestDesc(string.Format("GRQ/CAP is observed at " + objGRQ_CAP.dStartTime.FormatTime(Units.mSec)));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qt_Exp_GRQRes, objGRQ_CAP.GlobalPktIndex, objGRQ_CAP.dStartTime, objGRQ_CAP.dStopTime);
                             qITest.AddTest(qt_Exp_GRQRes);

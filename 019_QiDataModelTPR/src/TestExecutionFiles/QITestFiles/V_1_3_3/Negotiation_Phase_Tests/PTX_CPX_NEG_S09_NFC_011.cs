@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // lacking NFC support.
                 if(testCase.TestResultObject.TestResult != TestResult.ManualDeselected)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -111,18 +111,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // or 12 gives Pass.
                     if (lstEPTpackets.Count >= 10)
                     {
-                        subtest1.UpdateTestResult(TestResult.Pass);
+                        subtest1.UpdateTestResult(TestResult.PASS);
                         subtest1.UpdateTestDesc($"Tester sent {lstEPTpackets.Count} EPT/ptxnfc packets before SS packet at " + StaticHelpers.FormatTime(lstEPTpackets.First().dStartTime, Units.Milli));
                     }
                     else
                     {
-                        subtest1.UpdateTestResult(TestResult.Skip);
+                        subtest1.UpdateTestResult(TestResult.SKIPPED);
                         subtest1.UpdateTestDesc($"BSUT didn't sent ping after {lstEPTpackets.Count} EPT/ptxnfc packets, tester could not send 10 EPT packets");
                     }
                 }
 
                 // Everything after the EPT sequence is judged only when that sequence passed.
-                if(subtest1.TestResult == TestResult.Pass)
+                if(subtest1.TestResult == TestResult.PASS)
                 {
                     //GRQ/CAP?
                     QIMsg spingpckt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.iMsg && x.iMsgElements[0].ParamValue == 49);//id49 = PingCAP
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (spingxpckt != null)
                         {
                             //GRQ/CAP is replaced at this instant
-                            subtest2.UpdateTestResult(TestResult.Pass);
+                            subtest2.UpdateTestResult(TestResult.PASS);
                             subtest2.UpdateTestDesc($"GRQ/CAP is replaced with GRQ/XCAP");
                             qITest.AddTest(subtest2);
 
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 if (spingxresponse.msgType == MsgType.xcap)
                                 {
-                                    subtest3.UpdateTestResult(TestResult.Pass);
+                                    subtest3.UpdateTestResult(TestResult.PASS);
                                     subtest3.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(spingxresponse.dStartTime,Units.Milli));
                                     //Reserved bits in XCAP packet?
                                     ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(subtest4, spingxresponse, 0, MsgDecodedEnum.hex, ByteInd.Byte0);
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 }
                                 else
                                 {
-                                    subtest3.UpdateTestResult(TestResult.Fail);
+                                    subtest3.UpdateTestResult(TestResult.FAIL);
                                     subtest3.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(spingxpckt.dStartTime, Units.Milli));
                                 }
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subtest3, spingxresponse.GlobalPktIndex, spingxresponse.dStartTime , spingxresponse.dStopTime);
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                subtest3.UpdateTestResult(TestResult.Skip);
+                                subtest3.UpdateTestResult(TestResult.SKIPPED);
                                 subtest3.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(spingxpckt.dStartTime, Units.Milli));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subtest3, spingxpckt.GlobalPktIndex, spingxpckt.dStartTime, spingxpckt.dStopTime);
                                 qITest.AddTest(subtest3);
@@ -191,14 +191,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         else
                         {
                             //GRQ/XCAP fails to transmit
-                            subtest3.UpdateTestResult(TestResult.Skip);
+                            subtest3.UpdateTestResult(TestResult.SKIPPED);
                             subtest3.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                             qITest.AddTest(subtest3);
                         }
                     }
                     else
                     {
-                        subtest2.UpdateTestResult(TestResult.Skip);
+                        subtest2.UpdateTestResult(TestResult.SKIPPED);
                         subtest2.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(spingpckt.dStartTime, Units.Milli));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(subtest2, spingpckt.GlobalPktIndex, spingpckt.dStartTime, spingpckt.dStopTime);
                         qITest.AddTest(subtest2);
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 else
                 {
                     subtest1.UpdateTestDesc("Tester failed to send sequence of 10 EPT/ptxnfc packets before SS packet");
-                    subtest1.UpdateTestResult(TestResult.Skip);
+                    subtest1.UpdateTestResult(TestResult.SKIPPED);
                 }
 
                 // Subtest1 is added last on every path, after any later subtests.

@@ -61,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // An empty capture becomes Skip unless the case was manually deselected.
                 if(testCase.TestResultObject.TestResult != TestResult.ManualDeselected)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -90,18 +90,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // Ten packets is the threshold; for example 9 gives Skip and 10 gives Pass.
                     if (lstEPTpackets.Count >= 10)
                     {
-                        subtest1.UpdateTestResult(TestResult.Pass);
+                        subtest1.UpdateTestResult(TestResult.PASS);
                         subtest1.UpdateTestDesc($"Tester sent {lstEPTpackets.Count} EPT/ptxnfc packets before SS packet at " + StaticHelpers.FormatTime(lstEPTpackets.First().dStartTime, Units.Milli));
                     }
                     else
                     {
-                        subtest1.UpdateTestResult(TestResult.Skip);
+                        subtest1.UpdateTestResult(TestResult.SKIPPED);
                         subtest1.UpdateTestDesc($"BSUT didn't sent ping after {lstEPTpackets.Count} EPT/ptxnfc packets, tester could not send 10 EPT packets");
                     }
                 }
 
                 // The request and response checks depend on the EPT sequence having passed.
-                if (subtest1.TestResult == TestResult.Pass)
+                if (subtest1.TestResult == TestResult.PASS)
                 {
                     //GRQ/CAP?
                     QIMsg spingpckt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.iMsg && x.iMsgElements[0].ParamValue == 49);//id49 = PingCAP
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (spingxpckt != null)
                         {
                             //GRQ/CAP is replaced at this instant
-                            subtest2.UpdateTestResult(TestResult.Pass);
+                            subtest2.UpdateTestResult(TestResult.PASS);
                             subtest2.UpdateTestDesc($"GRQ/CAP is replaced with GRQ/XCAP");
                             qITest.AddTest(subtest2);
 
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 if (spingxresponse.msgType == MsgType.xcap)
                                 {
-                                    subtest3.UpdateTestResult(TestResult.Pass);
+                                    subtest3.UpdateTestResult(TestResult.PASS);
                                     subtest3.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(spingxresponse.dStartTime, Units.Milli));
                                     //Reserved bits in XCAP packet?
                                     ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(subtest4, spingxresponse, 0, MsgDecodedEnum.hex, ByteInd.Byte0);
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 }
                                 else
                                 {
-                                    subtest3.UpdateTestResult(TestResult.Fail);
+                                    subtest3.UpdateTestResult(TestResult.FAIL);
                                     subtest3.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(spingxpckt.dStartTime, Units.Milli));
                                 }
                                 // Index and timing are taken from the reply even when its type is
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                subtest3.UpdateTestResult(TestResult.Skip);
+                                subtest3.UpdateTestResult(TestResult.SKIPPED);
                                 subtest3.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(spingxpckt.dStartTime, Units.Milli));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subtest3, spingxpckt.GlobalPktIndex, spingxpckt.dStartTime, spingxpckt.dStopTime);
                                 qITest.AddTest(subtest3);
@@ -169,14 +169,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         else
                         {
                             //GRQ/XCAP fails to transmit
-                            subtest3.UpdateTestResult(TestResult.Skip);
+                            subtest3.UpdateTestResult(TestResult.SKIPPED);
                             subtest3.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
                             qITest.AddTest(subtest3);
                         }
                     }
                     else
                     {
-                        subtest2.UpdateTestResult(TestResult.Skip);
+                        subtest2.UpdateTestResult(TestResult.SKIPPED);
                         subtest2.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(spingpckt.dStartTime, Units.Milli));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(subtest2, spingpckt.GlobalPktIndex, spingpckt.dStartTime, spingpckt.dStopTime);
                         qITest.AddTest(subtest2);
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 else
                 {
                     subtest1.UpdateTestDesc("Tester failed to send sequence of 10 EPT/ptxnfc packets before SS packet");
-                    subtest1.UpdateTestResult(TestResult.Skip);
+                    subtest1.UpdateTestResult(TestResult.SKIPPED);
                 }
 
                 // Subtest1 is always added last.

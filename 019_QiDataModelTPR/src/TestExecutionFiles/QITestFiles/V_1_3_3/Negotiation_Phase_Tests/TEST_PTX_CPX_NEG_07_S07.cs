@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                     if (QI_RESME.DecodedVal == 255)
                     {
-                        QI_TR.UpdateTestResult(TestResult.QI_RESULT_PASS);
+                        QI_TR.UpdateTestResult(TestResult.QI_PASS);
                         QI_TR.UpdateTestDesc($"Tester sent SRQ/prop data packet with request field as 0x{QI_RESME.ParamValue.ToString("X")} at {StaticHelpers.FormatTime(QI_RES.dStartTime, Units.QI_UNIT_MILLI_SECONDS)}");
                     }
                     else
@@ -169,9 +169,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // For the 0xFF request, only a STOP counts as PASS. PING, ACK or NAK
                             // counts as FAIL, and any other message type counts as ERROR.
                             if (QI_RESO.msgType == MsgType.QI_MSG_CMD_STOP)
-                                QI_TR1.UpdateTestResult(TestResult.QI_RESULT_PASS);
+                                QI_TR1.UpdateTestResult(TestResult.QI_PASS);
                             else if (QI_RESO.msgType == MsgType.QI_MSG_CMD_PING || QI_RESO.msgType == MsgType.QI_MSG_CMD_ACK || QI_RESO.msgType == MsgType.QI_MSG_CMD_NAK)
-                                QI_TR1.UpdateTestResult(TestResult.QI_RESULT_FAIL);
+                                QI_TR1.UpdateTestResult(TestResult.QiFail);
                             else
                                 QI_TR1.UpdateTestResult(TestResult.QI_RESULT_ERROR);
 
@@ -339,7 +339,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // ends up here as ERROR.
                         if (foNum.ParamValue ==1 && checkID.ParamValue ==111)
                         {
-                            QI_TR.UpdateTestResult(TestResult.QI_RESULT_PASS);
+                            QI_TR.UpdateTestResult(TestResult.QI_PASS);
                             QI_TR.UpdateTestDesc($"Tester sent FOD/rf data packet at {StaticHelpers.FormatTime(QI_RES.dStartTime, Units.QI_UNIT_MILLI_SECONDS)}");
                         }
                         else
@@ -358,9 +358,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // For FOD/rf with count 1, ACK and NAK both count as PASS. PING or STOP
                         // counts as FAIL, which is the reverse of the two sibling classes.
                         if (QI_RESO.msgType == MsgType.QI_MSG_CMD_ACK || QI_RESO.msgType == MsgType.QI_MSG_CMD_NAK)
-                            QI_TR1.UpdateTestResult(TestResult.QI_RESULT_PASS);
+                            QI_TR1.UpdateTestResult(TestResult.QI_PASS);
                         else if (QI_RESO.msgType == MsgType.QI_MSG_CMD_PING || QI_RESO.msgType == MsgType.QI_MSG_CMD_STOP)
-                            QI_TR1.UpdateTestResult(TestResult.QI_RESULT_FAIL);
+                            QI_TR1.UpdateTestResult(TestResult.QiFail);
                         else
                             QI_TR1.UpdateTestResult(TestResult.QI_RESULT_ERROR);
 
@@ -528,7 +528,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // if the message type differs.
                         if (foNum.ParamValue == 2)
                         {
-                            QI_TR.UpdateTestResult(TestResult.QI_RESULT_PASS);
+                            QI_TR.UpdateTestResult(TestResult.QI_PASS);
                             QI_TR.UpdateTestDesc($"Tester sent FOD/2 data packet at {StaticHelpers.FormatTime(QI_RES.dStartTime, Units.QI_UNIT_MILLI_SECONDS)}");
                         }
                         else
@@ -547,9 +547,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // For FOD count 2, only a STOP counts as PASS, the same as the SRQ case.
                         // This verdict is written to QI_TR1, so QI_TR2 is never filled or added.
                         if (QI_RESO.msgType == MsgType.QI_MSG_CMD_STOP)
-                            QI_TR1.UpdateTestResult(TestResult.QI_RESULT_PASS);
+                            QI_TR1.UpdateTestResult(TestResult.QI_PASS);
                         else if (QI_RESO.msgType == MsgType.QI_MSG_CMD_PING || QI_RESO.msgType == MsgType.QI_MSG_CMD_ACK || QI_RESO.msgType == MsgType.QI_MSG_CMD_NAK)
-                            QI_TR1.UpdateTestResult(TestResult.QI_RESULT_FAIL);
+                            QI_TR1.UpdateTestResult(TestResult.QiFail);
                         else
                             QI_TR1.UpdateTestResult(TestResult.QI_RESULT_ERROR);
 

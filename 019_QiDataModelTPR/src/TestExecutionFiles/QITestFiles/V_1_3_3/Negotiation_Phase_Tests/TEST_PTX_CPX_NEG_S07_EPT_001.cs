@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 								// No power removal after the EPT at all is reported as exceeding
 								// the 28 ms limit.
 								testcaseres2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-								testcaseres2.UpdateTestResult(TestResult.Failed);
+								testcaseres2.UpdateTestResult(TestResult.FAIL);
 							}
 						}
 						qITest.AddTest(testcaseres2, true);

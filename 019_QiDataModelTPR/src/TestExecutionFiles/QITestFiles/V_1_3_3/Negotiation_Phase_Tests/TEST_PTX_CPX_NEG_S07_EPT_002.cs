@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (ept.ParamValue == 1)
                         {
                             //Pass messages if tester sent EPT cc
-                            msgResult.UpdateTestResult(TestResult.Pass);
+                            msgResult.UpdateTestResult(TestResult.PASS);
                             msgResult.UpdateTestDesc("Tester sent EPT/cc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msec));
                         }
                         else
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 else
                                 {
                                     Tterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    Tterminate.UpdateTestResult( TestResult.Fail);
+                                    Tterminate.UpdateTestResult( TestResult.FAIL);
                                 }
                         }
                         qITest.AddTest(Tterminate, true);

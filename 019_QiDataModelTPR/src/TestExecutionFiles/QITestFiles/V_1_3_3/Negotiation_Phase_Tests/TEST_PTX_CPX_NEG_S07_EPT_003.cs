@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (ept.ParamValue == 2)
                         {
                             //Pass messages if tester sent EPT if
-                            msgResult.UpdateTestResult(TestResult.Pass);
+                            msgResult.UpdateTestResult(TestResult.PASS);
                             msgResult.UpdateTestDesc("Tester sent EPT/if data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msec));
                         }
                         else
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 else
                                 {
                                     Tterminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                    Tterminate.UpdateTestResult( TestResult.Fail);
+                                    Tterminate.UpdateTestResult( TestResult.FAIL);
                                 }
                         }
                         qITest.AddTest(Tterminate, true);

@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return res;
@@ -108,13 +108,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // no decoded error code throws and ends up in the catch below.
                         if (qIMsgElement.ParamValue == 0x04)
                         {
-                            Test_EPT_ov_packet.UpdateTestResult(TestResult.Pass);
+                            Test_EPT_ov_packet.UpdateTestResult(TestResult.PASS);
                             Test_EPT_ov_packet.UpdateTestDesc("Tester sent EPT/ov data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime), -1);
 
                         }
                         else
                         {
-                            Test_EPT_ov_packet.UpdateTestResult(TestResult.Inconclusive);
+                            Test_EPT_ov_packet.UpdateTestResult(TestResult.INCONCLUSIVE);
                             Test_EPT_ov_packet.UpdateTestDesc("Tester unable to send EPT/ov data packet.", -1);
                         }
                         qITest.AddTest(Test_EPT_ov_packet, true);
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // last EPT packet, so power was never seen to stop and the case
                                 // fails.
                                 t_terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                t_terminate.UpdateTestResult(TestResult.Fail);
+                                t_terminate.UpdateTestResult(TestResult.FAIL);
                             }
 
                         }
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        Test_EPT_ov_packet.UpdateTestResult(TestResult.Inconclusive);
+                        Test_EPT_ov_packet.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Test_EPT_ov_packet.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run", -1);
                         qITest.AddTest(Test_EPT_ov_packet, true);
                         // Returns early, so the consecutive-packet and T-terminate results are
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 else
                 {
                     Test_EPT_ov_packet.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run", -1);
-                    Test_EPT_ov_packet.UpdateTestResult(TestResult.Inconclusive);
+                    Test_EPT_ov_packet.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest.AddTest(Test_EPT_ov_packet, true);
                 }
 

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return res;
@@ -97,13 +97,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                         if (qIMsgElement.ParamValue == 0x05)
                         {
-                            Test_EPT_ov_packet.UpdateTestResult(TestResult.Pass);
+                            Test_EPT_ov_packet.UpdateTestResult(TestResult.PASS);
                             Test_EPT_ov_packet.UpdateTestDesc("Tester sent EPT/oc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime), -1);
 
                         }
                         else
                         {
-                            Test_EPT_ov_packet.UpdateTestResult(TestResult.Inconclusive);
+                            Test_EPT_ov_packet.UpdateTestResult(TestResult.INCONCLUSIVE);
                             Test_EPT_ov_packet.UpdateTestDesc("Tester unable to send EPT/oc data packet.", -1);
                         }
                         // Unlike the other cases, this mapping runs after the verdict is set, but
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // With no sign of detach after the last EPT packet, T-terminate is
                                 // reported as exceeded.
                                 t_terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                t_terminate.UpdateTestResult(TestResult.Fail);
+                                t_terminate.UpdateTestResult(TestResult.FAIL);
                             }
 
                         }
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        Test_EPT_ov_packet.UpdateTestResult(TestResult.Inconclusive);
+                        Test_EPT_ov_packet.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Test_EPT_ov_packet.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run", -1);
                         qITest.AddTest(Test_EPT_ov_packet, true);
                         // Leaves before the later subtests are added, so only the packet result is
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 else
                 {
                     Test_EPT_ov_packet.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run", -1);
-                    Test_EPT_ov_packet.UpdateTestResult(TestResult.Inconclusive);
+                    Test_EPT_ov_packet.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest.AddTest(Test_EPT_ov_packet, true);
                 }
 

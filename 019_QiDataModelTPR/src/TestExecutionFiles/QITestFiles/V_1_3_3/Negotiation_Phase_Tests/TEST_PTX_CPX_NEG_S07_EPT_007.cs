@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return res;
@@ -96,13 +96,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // Inconclusive instead of throwing.
                         if (qIMsgElement?.ParamValue == 0x06)
                         {
-                            Test_EPT_ov_packet.UpdateTestResult(TestResult.Pass);
+                            Test_EPT_ov_packet.UpdateTestResult(TestResult.PASS);
                             Test_EPT_ov_packet.UpdateTestDesc("Tester sent EPT/bf data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime), -1);
 
                         }
                         else
                         {
-                            Test_EPT_ov_packet.UpdateTestResult(TestResult.Inconclusive);
+                            Test_EPT_ov_packet.UpdateTestResult(TestResult.INCONCLUSIVE);
                             Test_EPT_ov_packet.UpdateTestDesc("Tester unable to send EPT/bf data packet.", -1);
                         }
                         qITest.AddTest(Test_EPT_ov_packet, true);
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // No detach evidence after the last EPT packet means the case
                                 // fails on T-terminate.
                                 t_terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                t_terminate.UpdateTestResult(TestResult.Fail);
+                                t_terminate.UpdateTestResult(TestResult.FAIL);
                             }
 
                         }
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        Test_EPT_ov_packet.UpdateTestResult(TestResult.Inconclusive);
+                        Test_EPT_ov_packet.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Test_EPT_ov_packet.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run", -1);
                         qITest.AddTest(Test_EPT_ov_packet, true);
                         // Returns early, leaving out the consecutive-packet and T-terminate
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 else
                 {
                     Test_EPT_ov_packet.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run", -1);
-                    Test_EPT_ov_packet.UpdateTestResult(TestResult.Inconclusive);
+                    Test_EPT_ov_packet.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest.AddTest(Test_EPT_ov_packet, true);
                 }
 

@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // With neither a 4105 assertion nor a 4066 message after the last
                                 // EPT, power stop is treated as never seen, so the sub-test fails.
                                 subTest1.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                subTest1.UpdateTestResult(TestResult.No);
+                                subTest1.UpdateTestResult(TestResult.NoResult);
                             }
 
                         }

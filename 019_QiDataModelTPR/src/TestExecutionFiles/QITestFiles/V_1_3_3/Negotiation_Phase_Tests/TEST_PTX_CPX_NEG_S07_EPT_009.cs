@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // No stop event was found after the last EPT, so the device fails
                                 // T-terminate.
                                 subTest1.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
-                                subTest1.UpdateTestResult(TestResult.No);
+                                subTest1.UpdateTestResult(TestResult.NoResult);
                             }
 
                         }

@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             else
             {
 
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotAvailable);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
 
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // because it says the tester did not send the intended packet, not
                             // that the transmitter misbehaved. Consecutive timing and T-terminate
                             // are still evaluated afterwards.
-                            All_Results_Section.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                            All_Results_Section.UpdateTestResult(TestResult.NotAvailable);
                             All_Results_Section.UpdateTestDesc("Tester unable to send EPT/rep data packet.");
                         }
 
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        All_Results_Section.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                        All_Results_Section.UpdateTestResult(TestResult.NotAvailable);
                         All_Results_Section.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run");
 
 
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 else
                 {
                     All_Results_Section.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run");
-                    All_Results_Section.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                    All_Results_Section.UpdateTestResult(TestResult.NotAvailable);
                     qITest.AddTest(All_Results_Section);
                 }
             }
@@ -388,7 +388,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_012 : TCExecutionAbstract
         else
         {
 
-            testCase.TestResultObject.UpdateTestResult(TestResult.NOT_AVAILABLE);
+            testCase.TestResultObject.UpdateTestResult(TestResult.NotAvailable);
             testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
 
@@ -437,7 +437,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_012 : TCExecutionAbstract
                     }
                     else
                     {
-                        All_Results_Section.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                        All_Results_Section.UpdateTestResult(TestResult.NotAvailable);
                         All_Results_Section.UpdateTestDesc("Tester unable to send EPT/nfc data packet.");
                     }
 
@@ -488,7 +488,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_012 : TCExecutionAbstract
                 }
                 else
                 {
-                    All_Results_Section.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                    All_Results_Section.UpdateTestResult(TestResult.NotAvailable);
                     All_Results_Section.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run");
 
 
@@ -500,7 +500,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_012 : TCExecutionAbstract
             else
             {
                 All_Results_Section.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run");
-                All_Results_Section.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                All_Results_Section.UpdateTestResult(TestResult.NotAvailable);
                 qITest.AddTest(All_Results_Section);
             }
         }
@@ -638,7 +638,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_014 : TCExecutionAbstract
         else
         {
 
-            testCase.TestResultObject.UpdateTestResult(TestResult.NOT_AVAILABLE);
+            testCase.TestResultObject.UpdateTestResult(TestResult.NotAvailable);
             testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
 
@@ -687,7 +687,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_014 : TCExecutionAbstract
                     }
                     else
                     {
-                        All_Results_Section.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                        All_Results_Section.UpdateTestResult(TestResult.NotAvailable);
                         All_Results_Section.UpdateTestDesc("Tester unable to send EPT/reserved data packet.");
                     }
 
@@ -738,7 +738,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_014 : TCExecutionAbstract
                 }
                 else
                 {
-                    All_Results_Section.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                    All_Results_Section.UpdateTestResult(TestResult.NotAvailable);
                     All_Results_Section.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run");
 
 
@@ -750,7 +750,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_014 : TCExecutionAbstract
             else
             {
                 All_Results_Section.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run");
-                All_Results_Section.UpdateTestResult(TestResult.NOT_AVAILABLE);
+                All_Results_Section.UpdateTestResult(TestResult.NotAvailable);
                 qITest.AddTest(All_Results_Section);
             }
         }

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
             }
@@ -103,12 +103,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // graded Incomplete, not Fail, because it is the tester's packet.
                         if (msgElement.ParamValue == 14)
                         {
-                            qITestResultEPTConsecutiveAsst1.UpdateTestResult(TestResult.Pass);
+                            qITestResultEPTConsecutiveAsst1.UpdateTestResult(TestResult.PASS);
                             qITestResultEPTConsecutiveAsst1.UpdateTestDesc("Tester sent EPT/ptxnfc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                         }
                         else
                         {
-                            qITestResultEPTConsecutiveAsst1.UpdateTestResult(TestResult.Incomplete);
+                            qITestResultEPTConsecutiveAsst1.UpdateTestResult(TestResult.INCOMPLETE);
                             qITestResultEPTConsecutiveAsst1.UpdateTestDesc("Tester unable to send EPT/ptxnfc data packet.");
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResultEPTConsecutiveAsst1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -153,14 +153,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // Neither end point found means the receiver never detached, which
                                 // is graded as a Fail.
                                 qITestResulttTerminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                qITestResulttTerminate.UpdateTestResult(TestResult.Fail);
+                                qITestResulttTerminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(qITestResulttTerminate);
                     }
                     else
                     {
-                        qITestResultEPTConsecutiveAsst1.UpdateTestResult(TestResult.Incomplete);
+                        qITestResultEPTConsecutiveAsst1.UpdateTestResult(TestResult.INCOMPLETE);
                         qITestResultEPTConsecutiveAsst1.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run");
                         qITest.AddTest(qITestResultEPTConsecutiveAsst1);
                     }
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 else
                 {
                     qITestResultEPTConsecutiveAsst1.UpdateTestDesc("Tester failed to send EPT packet,Verify the setup and re run");
-                    qITestResultEPTConsecutiveAsst1.UpdateTestResult(TestResult.Incomplete);
+                    qITestResultEPTConsecutiveAsst1.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest.AddTest(qITestResultEPTConsecutiveAsst1);
                 }
             }

@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // under test.
                         if (qIMsgElement.ParamValue == payload)
                         {
-                            SingleByteData.UpdateTestResult(TestResult.Pass);
+                            SingleByteData.UpdateTestResult(TestResult.PASS);
                             SingleByteData.UpdateTestDesc("Tester sent EPT/reserved data packet at "
                               + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.Seconds));
                         }
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // No detach was seen after the EPT packet, so the check is graded
                                 // Fail against the 28 ms limit.
                                 TTerminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
-                                TTerminate.UpdateTestResult(TestResult.Fail);
+                                TTerminate.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         qITest.AddTest(TTerminate);

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return Result;
@@ -134,26 +134,26 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 else
                                 {   
                                     FODResplacement.UpdateTestDesc("FOD_rf packet is not swapped with FOD_qf, Verify the setup and rerun", -1);
-                                    FODResplacement.UpdateTestResult(TestResult.Inconclusive);
+                                    FODResplacement.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 }
                             }
                             else
                             {
                                 FODResplacement.UpdateTestDesc("Tester unable to send FOD/rf packet ,Verify the setup and rerun", -1);
-                                FODResplacement.UpdateTestResult(TestResult.Inconclusive);
+                                FODResplacement.UpdateTestResult(TestResult.INCONCLUSIVE);
                             }
                         }
                         else
                         {
                             FODResplacement.UpdateTestDesc("Tester unable to send FOD/qf packet ,Verify the setup and rerun", -1);
-                            FODResplacement.UpdateTestResult(TestResult.Inconclusive);
+                            FODResplacement.UpdateTestResult(TestResult.INCONCLUSIVE);
                         }
                         qITest.AddTest(FODResplacement);
                     }
                     else
                     {
                         qITestResult.UpdateTestDesc("BSUT could not enter into negotiation Phase,Verify the setup and rerun", -1);
-                        qITestResult.UpdateTestResult(TestResult.Inconclusive);
+                        qITestResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITest.AddTest(qITestResult);
                     }
                 }
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     qITestResult.UpdateTestDesc("Tester unable to send two Control error packets,Verify the setup and rerun", -1);
                     // A missing second control error gives No, unlike the other missing-packet
                     // cases, which give Inconclusive.
-                    qITestResult.UpdateTestResult(TestResult.No);
+                    qITestResult.UpdateTestResult(TestResult.NoResult);
                     qITest.AddTest(qITestResult);
                 }
             }

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc( "Could not capture complete messages, verify setup and re-run", -1);
             }
             return Result;
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             Qi_SS_PKT.UpdateTestDesc("Tester sent illegal Signal Strength data packet at "+StaticHelpers.FormatTime(Illegal_pkt.dStartTime,  Units.MilliSecond), -1);
                         }
                         else {
-                            Qi_SS_PKT.UpdateTestResult(TestResult.Inconclusive);
+                            Qi_SS_PKT.UpdateTestResult(TestResult.INCONCLUSIVE);
                             Qi_SS_PKT.UpdateTestDesc("Tester unable to send illegal Signal Strength data packet.", -1);
                         }
                         qITest.AddTest(Qi_SS_PKT);
@@ -160,14 +160,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             if (delta_Detach > 60)
                             {
                                 Qi_T_Terminate.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet", -1);
-                                Qi_T_Terminate.UpdateTestResult(TestResult.Inconclusive);
+                                Qi_T_Terminate.UpdateTestResult(TestResult.INCONCLUSIVE);
                             }
                             qITest.AddTest(Qi_T_Terminate);
                         }
                         else
                         {
                             Qi_T_Terminate.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms", -1);
-                            Qi_T_Terminate.UpdateTestResult(TestResult.No);
+                            Qi_T_Terminate.UpdateTestResult(TestResult.NoResult);
                             qITest.AddTest(Qi_T_Terminate);
                         }
 
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // Passing here means no SRQ/GP type 1 packet appeared anywhere in the
                         // capture, not only in negotiation.
                         if (SRQ_gp_pkt != null)
-                            Qi_SRQ_packet.UpdateTestResult(TestResult.Inconclusive);
+                            Qi_SRQ_packet.UpdateTestResult(TestResult.INCONCLUSIVE);
                         else
                         {
                             Qi_SRQ_packet.UpdateTestResult(TestResult.Yes);
@@ -200,14 +200,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        Qi_SS_PKT.UpdateTestResult(TestResult.Inconclusive);
+                        Qi_SS_PKT.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Qi_SS_PKT.UpdateTestDesc("Tester unable to send SS data packet in place of SRQ packet", -1);
                         qITest.AddTest(Qi_SS_PKT);
                     }
                 }
                 else
                 {
-                    Qi_SS_PKT.UpdateTestResult(TestResult.Inconclusive);
+                    Qi_SS_PKT.UpdateTestResult(TestResult.INCONCLUSIVE);
                     Qi_SS_PKT.UpdateTestDesc("BSUT could not enter into Negotiation Phase,Verify the setup and rerun", -1);
                     qITest.AddTest(Qi_SS_PKT);
                 }               

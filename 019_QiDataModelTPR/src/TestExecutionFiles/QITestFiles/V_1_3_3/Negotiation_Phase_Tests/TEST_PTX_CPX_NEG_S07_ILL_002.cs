@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // the tester did not run the scenario, not that the device failed.
                         if (QIMsgElement_CHS.DecodedVal == 0x52)
                         {
-                            ValIndivTest1.UpdateTestResult(TestResult.Pass);
+                            ValIndivTest1.UpdateTestResult(TestResult.PASS);
                             ValIndivTest1.UpdateTestDesc("Tester sent Charge status data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime) + " with payload as 0x" + QIMsgElement_CHS.ParamValue.ToString("X"));
                         }
                         else
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         else
                         {
                             ValIndivTest2.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                            ValIndivTest2.UpdateTestResult(TestResult.Fail);
+                            ValIndivTest2.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(ValIndivTest2);
                         }
                     }
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         ValIndivTest3.UpdateTestResult(TestResult.Comp_Test_Not_Executed);
                     else
                     {
-                        ValIndivTest3.UpdateTestResult(TestResult.Pass);
+                        ValIndivTest3.UpdateTestResult(TestResult.PASS);
                         ValIndivTest3.UpdateTestDesc("SRQ/GP packet is replaced with CHS packet");
                     }
 

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // scenario.
                             if (QIMsgElement_PCHoff.DecodedVal == 10)
                             {
-                                ValIndivTest1.UpdateTestResult(TestResult.Pass);
+                                ValIndivTest1.UpdateTestResult(TestResult.PASS);
                                 ValIndivTest1.UpdateTestDesc("Tester sent PCH data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime) + " with payload as 0x" + QIMsgElement_PCHoff.ParamValue.ToString("X"));
                             }
                             else
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             else
                             {
                                 ValIndivTest2.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                                ValIndivTest2.UpdateTestResult(TestResult.Fail);
+                                ValIndivTest2.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(ValIndivTest2);
                             }
 
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 ValIndivTest3.UpdateTestResult(TestResult.Comp_Test_Not_Executed);
                             else
                             {
-                                ValIndivTest3.UpdateTestResult(TestResult.Pass);
+                                ValIndivTest3.UpdateTestResult(TestResult.PASS);
                                 ValIndivTest3.UpdateTestDesc("SRQ/GP packet is replaced with PCH packet");
                             }
 

@@ -51,7 +51,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(NE_phasectrl, MsgType.DSR, 1);
                     if (Illegal_pkt != null)
                     {
-                        verify_DSR_packet.UpdateTestResult(TestResult.TEST_PASS);
+                        verify_DSR_packet.UpdateTestResult(TestResult.PASS);
                         verify_DSR_packet.UpdateTestDesc(String.Format("Tester sent DSR packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Milli_Sec)));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(verify_DSR_packet, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
                         qITest.AddTest(verify_DSR_packet);
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             if (timeintervalDT > 60)
                             {
                                 T_Terminate.UpdateTestDesc(String.Format("BSUT failed to detach within 1min after the start of CFG packet"));
-                                T_Terminate.UpdateTestResult(TestResult.ERROR);
+                                T_Terminate.UpdateTestResult(TestResult.Error);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(T_Terminate, Powertransfer.GlobalPktIndex, Powertransfer.dStartTime, lastCFG.dStartTime);
 
                             }
@@ -134,14 +134,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             //Exception sc: Could not verify Tterminate : test case failed
                             T_Terminate.UpdateTestDesc(String.Format("BSUT failed to detach , Tterminate > 28ms"));
-                            T_Terminate.UpdateTestResult(TestResult.TEST_FAIL);
+                            T_Terminate.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(T_Terminate);
                         }
 
                     }
                     else
                     {
-                        verify_DSR_packet.UpdateTestResult(TestResult.ERROR);
+                        verify_DSR_packet.UpdateTestResult(TestResult.Error);
                         verify_DSR_packet.UpdateTestDesc("Tester unable to send Data Stream Response packet ,Verify the setup and rerun");
                         qITest.AddTest(verify_DSR_packet);
                     }
@@ -163,17 +163,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                     }
                     if (verifySRQ_GPpacket_SA != null)
-                        verifySRQ_GPpacket.UpdateTestResult(TestResult.ERROR);
+                        verifySRQ_GPpacket.UpdateTestResult(TestResult.Error);
                     else
                     {
-                        verifySRQ_GPpacket.UpdateTestResult(TestResult.TEST_PASS);
+                        verifySRQ_GPpacket.UpdateTestResult(TestResult.PASS);
                         verifySRQ_GPpacket.UpdateTestDesc(String.Format("SRQ/GP packet is replaced with DSR packet"));
                     }
                     qITest.AddTest(verifySRQ_GPpacket);
                 }
                 else
                 {
-                    verify_DSR_packet.UpdateTestResult(TestResult.ERROR);
+                    verify_DSR_packet.UpdateTestResult(TestResult.Error);
                     verify_DSR_packet.UpdateTestDesc("Tester unable to send Data Stream Response packet ,Verify the setup and rerun");
                     qITest.AddTest(verify_DSR_packet);
                 }

@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // pass.
                     if (Illegal_pkt != null)
                     {
-                        verifyUsage.UpdateTestResult(TestResult.Passed);
+                        verifyUsage.UpdateTestResult(TestResult.PASS);
                         verifyUsage.UpdateTestDesc("Tester sent ADC packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msec));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(verifyUsage, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
 
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        verifyIMI.UpdateTestResult(TestResult.Passed);
+                        verifyIMI.UpdateTestResult(TestResult.PASS);
                         verifyIMI.UpdateTestDesc("SRQ/GP packet is replaced with ADC packet");
                     }
                     qITest.AddTest(verifyIMI, true);

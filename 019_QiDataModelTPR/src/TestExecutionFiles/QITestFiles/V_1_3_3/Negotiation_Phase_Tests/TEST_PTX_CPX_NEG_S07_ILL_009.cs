@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qiPTxNeg, MsgType.MsgAuxiliaryData);
                     if (Illegal_pkt != null)
                     {
-                        verifyUsage.UpdateTestResult(TestResult.Passed);
+                        verifyUsage.UpdateTestResult(TestResult.PASS);
                         verifyUsage.UpdateTestDesc("Tester sent ADT/2e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msec));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(verifyUsage, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
 
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        verifyIMI.UpdateTestResult(TestResult.Passed);
+                        verifyIMI.UpdateTestResult(TestResult.PASS);
                         verifyIMI.UpdateTestDesc("SRQ/GP packet is replaced with ADT packet");
                     }
                     qITest.AddTest(verifyIMI, true);

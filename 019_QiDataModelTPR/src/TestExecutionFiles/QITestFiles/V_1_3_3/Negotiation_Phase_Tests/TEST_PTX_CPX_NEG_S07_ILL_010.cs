@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(SECID9PHASE3, MsgType.ILL_PKT2o);
                     if (Illegal_pkt != null)
                     {
-                        testCase.UpdateTestResult(TestResult._Passed);
+                        testCase.UpdateTestResult(TestResult.PASS);
                         testCase.UpdateTestDesc("Tester sent ADT/2o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testCase, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
                         qITest.AddTest(testCase, true);
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         else
                         {
                             testCase_2.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                            testCase_2.UpdateTestResult(TestResult._Failed);
+                            testCase_2.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(testCase_2, true);
                         }
                     }
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         testCase_3.UpdateTestResult(TestResult._NonCnclsv);
                     else
                     {
-                        testCase_3.UpdateTestResult(TestResult._Passed);
+                        testCase_3.UpdateTestResult(TestResult.PASS);
                         testCase_3.UpdateTestDesc("SRQ/GP packet is replaced with ADT packet");
                     }
                     qITest.AddTest(testCase_3, true);

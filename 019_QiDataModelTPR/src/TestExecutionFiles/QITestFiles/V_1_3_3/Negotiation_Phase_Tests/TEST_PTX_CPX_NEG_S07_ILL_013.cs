@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(reqPhase, MsgType.ADT_4e);
                     if (Illegal_pkt != null)
                     {
-                        tp2DATA.UpdateTestResult(TestResult.INFO);
+                        tp2DATA.UpdateTestResult(TestResult.Info);
                         tp2DATA.UpdateTestDesc("Tester sent ADT/4e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tp2DATA, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITest.AddTest(tp2DATA);
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         SERV_MSG.UpdateTestResult(TestResult.DATANOTCAPTURED);
                     else
                     {
-                        SERV_MSG.UpdateTestResult(TestResult.INFO);
+                        SERV_MSG.UpdateTestResult(TestResult.Info);
                         SERV_MSG.UpdateTestDesc("SRQ/GP packet is replaced with ADT packet", -1);
                     }
 

@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         else
                         {
                             Sec8_8_5_2_2_T1_Sub1_Test4.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms", -1);
-                            Sec8_8_5_2_2_T1_Sub1_Test4.UpdateTestResult(TestResult.skip);
+                            Sec8_8_5_2_2_T1_Sub1_Test4.UpdateTestResult(TestResult.SKIPPED);
                             qITest.AddTest(Sec8_8_5_2_2_T1_Sub1_Test4, true);
                         }
                     }

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestNotPerformed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_PERFORMED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(negoqIPhase, MsgType.ADT_5e, 1);
                     if (Illegal_pkt != null)
                     {
-                        Illegal_pkt_Test.UpdateTestResult(TestResult.TestPassed);
+                        Illegal_pkt_Test.UpdateTestResult(TestResult.PASS);
                         Illegal_pkt_Test.UpdateTestDesc("Tester sent ADT/5e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_pkt_Test, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITest.AddTest(Illegal_pkt_Test);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             if ((PLAtterDete.dStartTime - cfgmsg?.dStartTime) > 60)
                             {
                                 T_Detection.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                T_Detection.UpdateTestResult(TestResult.TestNotPerformed);
+                                T_Detection.UpdateTestResult(TestResult.NOT_PERFORMED);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(T_Detection, PLAtterDete.GlobalPktIndex, PLAtterDete.dStartTime, cfgmsg.dStartTime);
                             }
                             qITest.AddTest(T_Detection);
@@ -148,13 +148,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         else
                         {
                             T_Detection.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                            T_Detection.UpdateTestResult(TestResult.TestFailed);
+                            T_Detection.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(T_Detection);
                         }
                     }
                     else
                     {
-                        Illegal_pkt_Test.UpdateTestResult(TestResult.TestNotPerformed);
+                        Illegal_pkt_Test.UpdateTestResult(TestResult.NOT_PERFORMED);
                         Illegal_pkt_Test.UpdateTestDesc("Tester unable to send Auxiliary Data Transport packet ,Verify the setup and rerun");
                         qITest.AddTest(Illegal_pkt_Test);
                     }
@@ -178,17 +178,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // If an SRQ/GP packet is found, the sub-test is not-performed. It passes only
                     // when no such packet exists, meaning ADT took its place.
                     if (srqgp_Pkt != null)
-                        SRQ_pkt.UpdateTestResult(TestResult.TestNotPerformed);
+                        SRQ_pkt.UpdateTestResult(TestResult.NOT_PERFORMED);
                     else
                     {
-                        SRQ_pkt.UpdateTestResult(TestResult.TestPassed);
+                        SRQ_pkt.UpdateTestResult(TestResult.PASS);
                         SRQ_pkt.UpdateTestDesc("SRQ/GP packet is replaced with ADT packet");
                     }
                     qITest.AddTest(SRQ_pkt);
                 }
                 else
                 {
-                    Illegal_pkt_Test.UpdateTestResult(TestResult.TestNotPerformed);
+                    Illegal_pkt_Test.UpdateTestResult(TestResult.NOT_PERFORMED);
                     Illegal_pkt_Test.UpdateTestDesc("Tester unable to send Auxiliary Data Transport/5e packet ,Verify the setup and rerun");
                     qITest.AddTest(Illegal_pkt_Test);
                 }

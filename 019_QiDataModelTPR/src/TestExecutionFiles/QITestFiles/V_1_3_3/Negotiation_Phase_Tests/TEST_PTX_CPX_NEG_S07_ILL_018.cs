@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // No processing phase follows the test step, which is read as the BSUT
                             // not detaching. This is reported as WARN, not FAIL.
                             Tterminate.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                            Tterminate.UpdateTestResult(TestResult.WARN);
+                            Tterminate.UpdateTestResult(TestResult.Warning);
 
                             qITest.AddTest(Tterminate);
                         }

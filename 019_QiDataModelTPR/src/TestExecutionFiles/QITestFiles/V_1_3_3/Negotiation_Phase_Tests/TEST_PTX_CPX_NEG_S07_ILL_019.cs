@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // When no processing phase follows, the result is WARN rather than
                             // FAIL.
                             Tterminate.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                            Tterminate.UpdateTestResult(TestResult.WARN);
+                            Tterminate.UpdateTestResult(TestResult.Warning);
 
                             qITest.AddTest(Tterminate);
                         }

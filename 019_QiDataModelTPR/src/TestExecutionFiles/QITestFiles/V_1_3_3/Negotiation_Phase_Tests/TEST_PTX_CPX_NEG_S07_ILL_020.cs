@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_DONE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotDone);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 if (T_Det > T_det_fail)
                                 {
                                     _qMeasureT_terminatefromlastpkt.UpdateTestDesc($"BSUT failed to detach within 1min after the start of CFG packet", -1);
-                                    _qMeasureT_terminatefromlastpkt.UpdateTestResult(TestResult.NOT_DONE);
+                                    _qMeasureT_terminatefromlastpkt.UpdateTestResult(TestResult.NotDone);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(_qMeasureT_terminatefromlastpkt, firstmsginphase.GlobalPktIndex, firstmsginphase.dStartTime, ndlmsg.dStartTime);
                                 }
 
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            _assert_Identification_packet.UpdateTestResult(TestResult.NOT_DONE);
+                            _assert_Identification_packet.UpdateTestResult(TestResult.NotDone);
                             _assert_Identification_packet.UpdateTestDesc("Tester unable to send Identification packet after negotiation Phase", -1);
                             qITest.AddTest(_assert_Identification_packet, true);
                         }
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                         }
                         if (qIMsg != null)
-                            _verifySRQGP.UpdateTestResult(TestResult.NOT_DONE);
+                            _verifySRQGP.UpdateTestResult(TestResult.NotDone);
                         else
                         {
                             // PASS only when no such configuration packet exists in the whole
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        _assert_Identification_packet.UpdateTestResult(TestResult.NOT_DONE);
+                        _assert_Identification_packet.UpdateTestResult(TestResult.NotDone);
                         _assert_Identification_packet.UpdateTestDesc("BSUT could not enter into Identification and configuration phase after Negotiation Phase ,Verify the setup and rerun", -1);
                         qITest.AddTest(_assert_Identification_packet, true);
                     }
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 else
                 {
-                    _assert_Identification_packet.UpdateTestResult(TestResult.NOT_DONE);
+                    _assert_Identification_packet.UpdateTestResult(TestResult.NotDone);
                     _assert_Identification_packet.UpdateTestDesc("BSUT could not enter into Negotiation phase,Verify the setup and rerun", -1);
                     qITest.AddTest(_assert_Identification_packet, true);
                 }

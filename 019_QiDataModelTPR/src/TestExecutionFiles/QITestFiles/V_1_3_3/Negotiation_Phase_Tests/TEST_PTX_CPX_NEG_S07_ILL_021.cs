@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_DONE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotDone);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             if (T_Det > T_det_fail)
                             {
                                 _qMeasureT_terminatefromlastpkt.UpdateTestDesc($"BSUT failed to detach within 1min after the start of CFG packet", -1);
-                                _qMeasureT_terminatefromlastpkt.UpdateTestResult(TestResult.NOT_DONE);
+                                _qMeasureT_terminatefromlastpkt.UpdateTestResult(TestResult.NotDone);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(_qMeasureT_terminatefromlastpkt, firstmsginphase.GlobalPktIndex, firstmsginphase.dStartTime, ndlmsg.dStartTime);
                             }
 
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        _assert_ADT_7_packet.UpdateTestResult(TestResult.NOT_DONE);
+                        _assert_ADT_7_packet.UpdateTestResult(TestResult.NotDone);
                         _assert_ADT_7_packet.UpdateTestDesc("Tester unable to send Auxiliary Data Transport packet ,Verify the setup and rerun", -1);
                         qITest.AddTest(_assert_ADT_7_packet, true);
                     }
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                     }
                     if (qIMsg != null)
-                        _verifySRQGP.UpdateTestResult(TestResult.NOT_DONE);
+                        _verifySRQGP.UpdateTestResult(TestResult.NotDone);
                     else
                     {
                         _verifySRQGP.UpdateTestResult(TestResult.PASS);
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 else
                 {
-                    _assert_ADT_7_packet.UpdateTestResult(TestResult.NOT_DONE);
+                    _assert_ADT_7_packet.UpdateTestResult(TestResult.NotDone);
                     _assert_ADT_7_packet.UpdateTestDesc("Tester unable to send Auxiliary Data Transport/7e packet ,Verify the setup and rerun", -1);
                     qITest.AddTest(_assert_ADT_7_packet, true);
                 }

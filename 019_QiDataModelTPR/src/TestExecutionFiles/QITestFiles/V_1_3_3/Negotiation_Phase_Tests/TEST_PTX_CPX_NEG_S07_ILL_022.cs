@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     var Illegal_7opkt = ObjComm.objhelper.GetExpectedPacketfromPhase(negotiationphase, MsgType.ADT7oPacket, 1);
                     if (Illegal_7opkt!=null)
                     {
-                        _testResult1.UpdateTestResult(TestResult.ComplianceTestResultFail);
+                        _testResult1.UpdateTestResult(TestResult.ComplianceFail);
                         _testResult1.UpdateTestDesc("Tester sent ADT/7o packet at " + StaticHelpers.FormatTime(Illegal_7opkt.dStartTime,Units.s));
                         Map_TestResult_Index_Timing(_testResult1, Illegal_7opkt.GlobalPktIndex, Illegal_7opkt.dStartTime,Illegal_7opkt.dStartTime);
                         qITest.AddTest(_testResult1);
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         else
                         {
                             _testResult2.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                            _testResult2.UpdateTestResult(TestResult.ComplianceTestResultPass);
+                            _testResult2.UpdateTestResult(TestResult.CompliancePass);
                             qITest.AddTest(_testResult2);
                         }
                     }
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (replaced_srqmsg != null) _testResult3.UpdateTestResult(TestResult.ComplianceTestResultIndeterminate);
                     else
                     {
-                        _testResult3.UpdateTestResult(TestResult.ComplianceTestResultFail);
+                        _testResult3.UpdateTestResult(TestResult.ComplianceFail);
                         _testResult3.UpdateTestDesc("SRQ/GP packet is replaced with ADT packet");
                     }
                     qITest.AddTest(_testResult3);

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         var Illegalpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(locateMsgPhase1, MsgType.Xpacket, 1);
                         if (Illegalpkt != null)
                         {
-                            _testResult1.UpdateTestResult(TestResult.ComplianceTestResultFail);
+                            _testResult1.UpdateTestResult(TestResult.ComplianceFail);
                             _testResult1.UpdateTestDesc("Tester sent XID packet at " + StaticHelpers.FormatTime(Illegalpkt.dStartTime, Units.s));
                             Map_TestResult_Index_Timing(_testResult1, Illegalpkt.GlobalPktIndex, Illegalpkt.dStartTime, Illegalpkt.dStartTime);
                             qITest.AddTest(_testResult1);
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             else
                             {
                                 _testResult2.UpdateTestDesc("BSUT failed to detach , Tterminate > 28ms");
-                                _testResult2.UpdateTestResult(TestResult.ComplianceTestResultPass);
+                                _testResult2.UpdateTestResult(TestResult.CompliancePass);
                                 qITest.AddTest(_testResult2);
                             }
                             // Here SRQ/GP is checked only once an XID was found, unlike the ADT
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             if (replaced_srqmsg != null) _testResult3.UpdateTestResult(TestResult.ComplianceTestResultIndeterminate);
                             else
                             {
-                                _testResult3.UpdateTestResult(TestResult.ComplianceTestResultFail);
+                                _testResult3.UpdateTestResult(TestResult.ComplianceFail);
                                 _testResult3.UpdateTestDesc("SRQ/GP packet is replaced with XID packet");
                             }
                             qITest.AddTest(_testResult3);

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             {
                 // Unlike the capability check, an empty helper list is always aborted here, even
                 // if no result was set before.
-                testCase.TestResultObject.UpdateTestResult(TestResult.ABORTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bRet;
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             if (negPacket.ParamValue == 0x1)
                                 cfgPacketTestResult.UpdateTestResult(TestResult.PASS);
                             else
-                                cfgPacketTestResult.UpdateTestResult(TestResult.ABORTED);
+                                cfgPacketTestResult.UpdateTestResult(TestResult.Aborted);
 
                             cfgPacketTestResult.UpdateTestDesc("Tester send configuration packet with NEG bit as " + negPacket.ParamValue.ToString());
 
@@ -174,14 +174,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         else
                         {
                             cfgPacketTestResult.UpdateTestDesc("Tester unable to send Configuration packet,Verify the setup and rerun");
-                            cfgPacketTestResult.UpdateTestResult(TestResult.ABORTED);
+                            cfgPacketTestResult.UpdateTestResult(TestResult.Aborted);
                             qITest.AddTest(cfgPacketTestResult);
                         }
                     }
                     else
                     {
                         cfgPacketTestResult.UpdateTestDesc("BSUT could not enter into Identification and configuration Phase,Verify the setup and rerun");
-                        cfgPacketTestResult.UpdateTestResult(TestResult.ABORTED);
+                        cfgPacketTestResult.UpdateTestResult(TestResult.Aborted);
                         qITest.AddTest(cfgPacketTestResult);
                     }
 
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        rpPingTestResult.UpdateTestResult(TestResult.ABORTED);
+                        rpPingTestResult.UpdateTestResult(TestResult.Aborted);
                         rpPingTestResult.UpdateTestDesc("Tester unable to send first RP8 packet.");
                     }
                     qITest.AddTest(rpPingTestResult);

@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return verdict;
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase, MsgType.FOD, 0x9C);
                 if (qIPhaseControl != null)
                 {
-                    ParentTest.UpdateTestResult(TestResult.Passed);
+                    ParentTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ParentTest, true);
                     // The FOD packet is judged by its position relative to this SRQ, so without
                     // the SRQ the FOD check cannot run at all.
@@ -113,13 +113,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                FOD0.UpdateTestResult(TestResult.Failed);
+                                FOD0.UpdateTestResult(TestResult.FAIL);
                                 FOD0.UpdateTestDesc("FOD/qf is not sent next immediate to SRQ/rpr packet");
                             }
                         }
                         else
                         {
-                            FOD0.UpdateTestResult(TestResult.Failed);
+                            FOD0.UpdateTestResult(TestResult.FAIL);
                             FOD0.UpdateTestDesc("FOD/qf is not sent next immediate to SRQ/rpr packet");
                         }
                         // FOD0 is added before VerifyFODPacket runs on it, so any result that call
@@ -140,26 +140,26 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 //SSQ/fod
                                 if (responseOfFOD.msgType == MsgType.e_e || responseOfFOD.msgType == MsgType.e_1B)
                                 {
-                                    ResponseToFOD1.UpdateTestResult(TestResult.Passed);
+                                    ResponseToFOD1.UpdateTestResult(TestResult.PASS);
                                 }
                                 //SQ/e-s
                                 else if (responseOfFOD.msgType == MsgType.SRP || responseOfFOD.msgType == MsgType.e_19)
                                 {
-                                    ResponseToFOD1.UpdateTestResult(TestResult.Warnings);
+                                    ResponseToFOD1.UpdateTestResult(TestResult.Warning);
                                 }
                                 ResponseToFOD1.UpdateTestDesc("Response for FOD packet is " + responseOfFOD.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(ResponseToFOD1, responseOfFOD.GlobalPktIndex, responseOfFOD.dStartTime, responseOfFOD.dStopTime);
                             }
                             else
                             {
-                                ResponseToFOD1.UpdateTestResult(TestResult.Failed);
+                                ResponseToFOD1.UpdateTestResult(TestResult.FAIL);
                                 ResponseToFOD1.UpdateTestDesc("No response was generated for FOD packet, verify the setup and rerun");
                             }
                         }
                         else
                         {
                             ResponseToFOD1.UpdateTestDesc("Tester unable to send FOD/qf packet ,Verify the setup and rerun");
-                            ResponseToFOD1.UpdateTestResult(TestResult.Failed);
+                            ResponseToFOD1.UpdateTestResult(TestResult.FAIL);
                         }
                         qITest.AddTest(ResponseToFOD1, true);
 
@@ -167,14 +167,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     else
                     {
                         FOD0.UpdateTestDesc("Tester unable to send Specific request packet,Verify the set up and rerun");
-                        FOD0.UpdateTestResult(TestResult.Failed);
+                        FOD0.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(FOD0, true);
                     }
                 }
                 else
                 {
                     ParentTest.UpdateTestDesc("BSUT could not enter into negotiation Phase with expected packet,Verify the setup and rerun");
-                    ParentTest.UpdateTestResult(TestResult.Failed);
+                    ParentTest.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(ParentTest, true);
                 }
             }

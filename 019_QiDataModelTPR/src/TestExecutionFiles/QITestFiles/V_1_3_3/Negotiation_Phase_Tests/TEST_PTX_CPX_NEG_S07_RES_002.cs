@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return verdict;
@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase, MsgType.FOD, 0x6F);
                 if (qIPhaseControl != null)
                 {
-                    ParentTest.UpdateTestResult(TestResult.Passed);
+                    ParentTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ParentTest, true);
                     // This SRQ anchors the ordering check. If it is missing, only FOD0 is
                     // reported, as failed, and no response sub-result is added.
@@ -100,13 +100,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                FOD0.UpdateTestResult(TestResult.Failed);
+                                FOD0.UpdateTestResult(TestResult.FAIL);
                                 FOD0.UpdateTestDesc("FOD/rf is not sent next immediate to SRQ/rpr packet");
                             }
                         }
                         else
                         {
-                            FOD0.UpdateTestResult(TestResult.Failed);
+                            FOD0.UpdateTestResult(TestResult.FAIL);
                             FOD0.UpdateTestDesc("FOD/rf is not sent next immediate to SRQ/rpr packet");
                         }
                         // FOD0 is attached before VerifyFODPacket, so that call can update the
@@ -125,26 +125,26 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 //SSQ/fod
                                 if (responseOfFOD.msgType == MsgType.e_e || responseOfFOD.msgType == MsgType.e_1B)
                                 {
-                                    ResponseToFOD3.UpdateTestResult(TestResult.Passed);
+                                    ResponseToFOD3.UpdateTestResult(TestResult.PASS);
                                 }
                                 //SQ/e-s
                                 else if (responseOfFOD.msgType == MsgType.SRP || responseOfFOD.msgType == MsgType.e_19)
                                 {
-                                    ResponseToFOD3.UpdateTestResult(TestResult.Warnings);
+                                    ResponseToFOD3.UpdateTestResult(TestResult.Warning);
                                 }
                                 ResponseToFOD3.UpdateTestDesc("Response for FOD packet is " + responseOfFOD.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(ResponseToFOD3, responseOfFOD.GlobalPktIndex, responseOfFOD.dStartTime, responseOfFOD.dStopTime);
                             }
                             else
                             {
-                                ResponseToFOD3.UpdateTestResult(TestResult.Failed);
+                                ResponseToFOD3.UpdateTestResult(TestResult.FAIL);
                                 ResponseToFOD3.UpdateTestDesc("No response was generated for FOD packet, verify the setup and rerun");
                             }
                         }
                         else
                         {
                             ResponseToFOD3.UpdateTestDesc("Tester unable to send FOD/rf packet ,Verify the setup and rerun");
-                            ResponseToFOD3.UpdateTestResult(TestResult.Failed);
+                            ResponseToFOD3.UpdateTestResult(TestResult.FAIL);
                         }
                         // The response sub-result is added whether it passed, failed or stayed
                         // ungraded.
@@ -154,14 +154,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     else
                     {
                         FOD0.UpdateTestDesc("Tester unable to send Specific request packet,Verify the set up and rerun");
-                        FOD0.UpdateTestResult(TestResult.Failed);
+                        FOD0.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(FOD0, true);
                     }
                 }
                 else
                 {
                     ParentTest.UpdateTestDesc("BSUT could not enter into negotiation Phase with expected packet, Verify the setup and rerun");
-                    ParentTest.UpdateTestResult(TestResult.Failed);
+                    ParentTest.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(ParentTest, true);
                 }
             }

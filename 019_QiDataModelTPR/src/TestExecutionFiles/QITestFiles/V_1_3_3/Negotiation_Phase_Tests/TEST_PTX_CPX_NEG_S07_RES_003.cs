@@ -52,7 +52,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return verdict;
@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase, MsgType.FOD, 0x39);
                 if (qIPhaseControl != null)
                 {
-                    ParentTest.UpdateTestResult(TestResult.Passed);
+                    ParentTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ParentTest, true);
                     // The SRQ with power class 2 must be present so the FOD that follows it can be
                     // located.
@@ -96,13 +96,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                FOD0.UpdateTestResult(TestResult.Failed);
+                                FOD0.UpdateTestResult(TestResult.FAIL);
                                 FOD0.UpdateTestDesc("FOD/2 is not sent next immediate to SRQ/rpr packet");
                             }
                         }
                         else
                         {
-                            FOD0.UpdateTestResult(TestResult.Failed);
+                            FOD0.UpdateTestResult(TestResult.FAIL);
                             FOD0.UpdateTestDesc("FOD/2 is not sent next immediate to SRQ/rpr packet");
                         }
                         // FOD0 is added first so that VerifyFODPacket below updates the attached
@@ -119,25 +119,25 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // while e_e and e_1B fall into the warning group.
                                 if (responseOfFOD.msgType == MsgType.e_19)
                                 {
-                                    ResponseToFOD3.UpdateTestResult(TestResult.Passed);
+                                    ResponseToFOD3.UpdateTestResult(TestResult.PASS);
                                 }
                                 else if (responseOfFOD.msgType == MsgType.SRP || responseOfFOD.msgType == MsgType.e_e || responseOfFOD.msgType == MsgType.e_1B)
                                 {
-                                    ResponseToFOD3.UpdateTestResult(TestResult.Warnings);
+                                    ResponseToFOD3.UpdateTestResult(TestResult.Warning);
                                 }
                                 ResponseToFOD3.UpdateTestDesc("Response for FOD packet is " + responseOfFOD.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(ResponseToFOD3, responseOfFOD.GlobalPktIndex, responseOfFOD.dStartTime, responseOfFOD.dStopTime);
                             }
                             else
                             {
-                                ResponseToFOD3.UpdateTestResult(TestResult.Failed);
+                                ResponseToFOD3.UpdateTestResult(TestResult.FAIL);
                                 ResponseToFOD3.UpdateTestDesc("No response was generated for FOD packet, verify the setup and rerun");
                             }
                         }
                         else
                         {
                             ResponseToFOD3.UpdateTestDesc("Tester unable to send FOD/2 packet ,Verify the setup and rerun");
-                            ResponseToFOD3.UpdateTestResult(TestResult.Failed);
+                            ResponseToFOD3.UpdateTestResult(TestResult.FAIL);
                         }
                         // The response sub-result is always added after a valid SRQ, even when no
                         // FOD packet was found.
@@ -147,14 +147,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     else
                     {
                         FOD0.UpdateTestDesc("Tester unable to send Specific request packet,Verify the set up and rerun");
-                        FOD0.UpdateTestResult(TestResult.Failed);
+                        FOD0.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(FOD0, true);
                     }
                 }
                 else
                 {
                     ParentTest.UpdateTestDesc("BSUT could not enter into negotiation Phase with expected packet,Verify the setup and rerun");
-                    ParentTest.UpdateTestResult(TestResult.Failed);
+                    ParentTest.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(ParentTest, true);
                 }
             }

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegPhase, MsgType.SRQ, 10, MsgDecodedEnum.ReceivedPower);
                 if (qIPhaseControl != null)
                 {
-                    qITestNeg.UpdateTestResult(TestResult.Pass);
+                    qITestNeg.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestNeg, true);
                     QIMsg Dpr = null;
                     QIMsg _receivedMsg = null;
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // This call runs before Pass is set, so the Pass on the next line
                                 // overrides any result it records.
                                 ObjComm.objhelper.VerifySpecificRequest(qITestSRQ, _receivedMsg, 4, 3, 10);
-                                qITestSRQ.UpdateTestResult(TestResult.Pass);
+                                qITestSRQ.UpdateTestResult(TestResult.PASS);
                                 qITestSRQ.UpdateTestDesc("Tester sent SRQ/rp data packet at " + StaticHelpers.FormatTime(_receivedMsg.dStartTime, Units.MSEC), -1);
                                 qITestSRQ.UpdateTestDesc("SRQ/rp is sent next immediate to SRQ/rpr packet", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSRQ, _receivedMsg.GlobalPktIndex, _receivedMsg.dStartTime, _receivedMsg.dStartTime);
@@ -129,9 +129,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // response types give Warn. Any other type leaves the result
                                 // unchanged but still records its description.
                                 if (ep.msgType == MsgType.SProprWithEP)
-                                    qITestSRQresponse.UpdateTestResult(TestResult.Pass);
+                                    qITestSRQresponse.UpdateTestResult(TestResult.PASS);
                                 else if (ep.msgType == MsgType.SProprNoEP || ep.msgType == MsgType.SProNoPr || ep.msgType == MsgType.SNoPr)
-                                    qITestSRQresponse.UpdateTestResult(TestResult.Warn);
+                                    qITestSRQresponse.UpdateTestResult(TestResult.Warning);
                                 qITestSRQresponse.UpdateTestDesc("Response for SRQ/rp packet is " + ep.msgType.ToString(), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSRQresponse, ep.GlobalPktIndex, ep.dStartTime, ep.dStartTime);
                             }

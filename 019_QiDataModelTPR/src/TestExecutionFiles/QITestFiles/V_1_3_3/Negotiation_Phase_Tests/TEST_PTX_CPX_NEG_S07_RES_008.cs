@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegPhase, MsgType.SRQ, 1, MsgDecodedEnum.Rep);
                 if (qIPhaseControl != null)
                 {
-                    qITestNeg.UpdateTestResult(TestResult.Pass);
+                    qITestNeg.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestNeg, true);
                     QIMsg Dpr = null;
                     QIMsg _receivedMsg = null;
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // Pass is set before VerifySpecificRequest, so that call can
                                 // replace it. This is the reverse of the order in the value-4
                                 // check.
-                                qITestSRQ.UpdateTestResult(TestResult.Pass);
+                                qITestSRQ.UpdateTestResult(TestResult.PASS);
                                 ObjComm.objhelper.VerifySpecificRequest(qITestSRQ, _receivedMsg, 5, 3, 1);
                                 qITestSRQ.UpdateTestDesc("Tester sent SRQ/rep data packet at " + StaticHelpers.FormatTime(_receivedMsg.dStartTime, Units.MSEC), -1);
                                 qITestSRQ.UpdateTestDesc("SRQ/rep is sent next immediate to SRQ/rpr packet", -1);
@@ -125,9 +125,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // Responses without power give Warn, and unlisted types keep their
                                 // prior result.
                                 if (ep.msgType == MsgType.SProprWithEP || ep.msgType == MsgType.SProprNoEP)
-                                    qITestSRQresponse.UpdateTestResult(TestResult.Pass);
+                                    qITestSRQresponse.UpdateTestResult(TestResult.PASS);
                                 else if (ep.msgType == MsgType.SProNoPr || ep.msgType == MsgType.SNoPr)
-                                    qITestSRQresponse.UpdateTestResult(TestResult.Warn);
+                                    qITestSRQresponse.UpdateTestResult(TestResult.Warning);
                                 qITestSRQresponse.UpdateTestDesc("Response for SRQ/rep packet is " + ep.msgType.ToString(), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSRQresponse, ep.GlobalPktIndex, ep.dStartTime, ep.dStartTime);
                             }

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegPhase, MsgType.SRQ, 6, MsgDecodedEnum.RP);
                 if (qIPhaseControl != null)
                 {
-                    qITestNeg.UpdateTestResult(TestResult.Pass);
+                    qITestNeg.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestNeg, true);
                     QIMsg Dpr = null;
                     QIMsg _receivedMsg = null;
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             if (qIMsgElement.DecodedVal == 6)
                             {
                                 _receivedMsg = qIMsg;
-                                qITestSRQ.UpdateTestResult(TestResult.Pass);
+                                qITestSRQ.UpdateTestResult(TestResult.PASS);
                                 qITestSRQ.UpdateTestDesc("Tester sent SRQ/rcs data packet at " + StaticHelpers.FormatTime(_receivedMsg.dStartTime, Units.MSEC), -1);
                                 qITestSRQ.UpdateTestDesc("SRQ/rcs is sent next immediate to SRQ/rpr packet", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSRQ, _receivedMsg.GlobalPktIndex, _receivedMsg.dStartTime, _receivedMsg.dStartTime);
@@ -117,9 +117,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // Only the response without EP passes. The EP and no-power
                                 // responses give Warn, and other types keep the prior result.
                                 if (ep.msgType == MsgType.SProprNoEP)
-                                    qITestSRQresponse.UpdateTestResult(TestResult.Pass);
+                                    qITestSRQresponse.UpdateTestResult(TestResult.PASS);
                                 else if (ep.msgType == MsgType.SProNoPr || ep.msgType == MsgType.SNoPr || ep.msgType == MsgType.SProprWithEP)
-                                    qITestSRQresponse.UpdateTestResult(TestResult.Warn);
+                                    qITestSRQresponse.UpdateTestResult(TestResult.Warning);
                                 qITestSRQresponse.UpdateTestDesc("Response for SRQ/rcs packet is " + ep.msgType.ToString(), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSRQresponse, ep.GlobalPktIndex, ep.dStartTime, ep.dStartTime);
                             }

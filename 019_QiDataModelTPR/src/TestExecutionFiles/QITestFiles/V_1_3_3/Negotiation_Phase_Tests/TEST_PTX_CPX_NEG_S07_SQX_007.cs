@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestFailure);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", TCResultParamUpdateEnum.TT_TEST_RESULT_DESC);
             }
             return result;
@@ -124,14 +124,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (iDecode.DecodedVal == this.payload[0])
                     {
                         // update result for first test 
-                        qiTest1.UpdateTestResult(TestResult.TestSuccess);
+                        qiTest1.UpdateTestResult(TestResult.PASS);
                         qiTest1.UpdateTestDesc("Tester sent SRQ data packet with request field as "
                             + iDecode.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(srqFrame.dStartTime, Units.uS), TCResultParamUpdateEnum.TT_TEST_RESULT_DESC);
                     }
                     else
                     {
                         // update result for first test 
-                        qiTest1.UpdateTestResult(TestResult.TestFailure);
+                        qiTest1.UpdateTestResult(TestResult.FAIL);
                         qiTest1.UpdateTestDesc("Tester unable to send SRQ data packet ", TCResultParamUpdateEnum.TT_TEST_RESULT_DESC);
                     }
                     // update index
@@ -155,12 +155,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             // check if ack or nack received
                             if (adResponse.msgType == MsgType.type1WPT_ServiceRequest_NACKPacket )
-                                qiTest2.UpdateTestResult(TestResult.TestSuccess);
+                                qiTest2.UpdateTestResult(TestResult.PASS);
                             else if (adResponse.msgType == MsgType.type1WPT_ServiceRequest_ACKPacket
                                 || adResponse.msgType == MsgType.type1WPT_ServiceRequest_RenegotiatePacket)
-                                qiTest2.UpdateTestResult(TestResult.NotEvaluated);
+                                qiTest2.UpdateTestResult(TestResult.Not_Evaluated);
                             else
-                                qiTest2.UpdateTestResult(TestResult.TestFailure);
+                                qiTest2.UpdateTestResult(TestResult.FAIL);
                             qiTest2.UpdateTestDesc("Response for SRQ packet is " + adResponse.msgType.ToString(), TCResultParamUpdateEnum.TT_TEST_RESULT_DESC);
                             // update index, start time and stop time
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiTest2, adResponse.GlobalPktIndex, adResponse.dStartTime, adResponse.dStopTime);
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         else
                         {
                             // update result for second test
-                            qiTest2.UpdateTestResult(TestResult.TestFailure);
+                            qiTest2.UpdateTestResult(TestResult.FAIL);
                             qiTest2.UpdateTestDesc("No response was generated for SRQ packet, verify the setup and rerun", TCResultParamUpdateEnum.TT_TEST_RESULT_DESC);
                         }
 
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     else
                     {
                         qiTest2.UpdateTestDesc("Tester unable to send SRQ packet ,Verify the setup and rerun", TCResultParamUpdateEnum.TT_TEST_RESULT_DESC);
-                        qiTest2.UpdateTestResult(TestResult.TestFailure);
+                        qiTest2.UpdateTestResult(TestResult.FAIL);
                     }
                     // add to list
                     qITest.AddTest(qiTest2, true);
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     // When no qualifying frame is found, only the first subtest is reported.
                     qiTest1.UpdateTestDesc("Tester unable to send SRQ data packet next immediate to CFG/ep packet, Verfy the setup and rerun.", TCResultParamUpdateEnum.TT_TEST_RESULT_DESC);
-                    qiTest1.UpdateTestResult(TestResult.TestFailure);
+                    qiTest1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qiTest1, true);
                 }
             }

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bProceed;
@@ -92,12 +92,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     QIMsgElement srqvalue = ObjComm.objhelper.GetQIdecodedElement(qim_0xF0.iMsgElements, MsgDecodedEnum.TestId);
                     if (srqvalue.DecodedVal == 0xF0)
                     {
-                        qITest_1.UpdateTestResult(TestResult.Pass);
+                        qITest_1.UpdateTestResult(TestResult.PASS);
                         qITest_1.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + srqvalue.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qim_0xF0.dStartTime, Units.Second));
                     }
                     else
                     {
-                        qITest_1.UpdateTestResult(TestResult.NotExecuted);
+                        qITest_1.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITest_1.UpdateTestDesc("Tester unable to send SRQ/prop data packet");
                     }
                     // Timing and index are recorded even when the request field check fails, so
@@ -119,22 +119,22 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // Only Acknowledge passes; any other response type, or no response, is
                             // a failure.
                             if (respQim.msgType == MsgType.Acknowledge)
-                                qITest_2.UpdateTestResult(TestResult.Pass);
+                                qITest_2.UpdateTestResult(TestResult.PASS);
                             else 
-                                qITest_2.UpdateTestResult(TestResult.Fail);
+                                qITest_2.UpdateTestResult(TestResult.FAIL);
                             qITest_2.UpdateTestDesc("Response for SRQ/prop packet is " + respQim.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_2, respQim.GlobalPktIndex, respQim.dStartTime, respQim.dStopTime);
                         }
                         else
                         {
-                            qITest_2.UpdateTestResult(TestResult.Fail);
+                            qITest_2.UpdateTestResult(TestResult.FAIL);
                             qITest_2.UpdateTestDesc("No response was generated for SRQ/prop packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         qITest_2.UpdateTestDesc("Tester unable to send SRQ/prop packet ,Verify the setup and rerun");
-                        qITest_2.UpdateTestResult(TestResult.NotExecuted);
+                        qITest_2.UpdateTestResult(TestResult.NOT_EXECUTED);
                     }
                     qITest.AddTest(qITest_2);
                 }
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // Reached when no 0xF0 request follows a contract, so only sub-test 1 is added
                     // and reported NotExecuted.
                     qITest_1.UpdateTestDesc("Tester unable to send SRQ/prop data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    qITest_1.UpdateTestResult(TestResult.NotExecuted);
+                    qITest_1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITest.AddTest(qITest_1);
                 }
             }

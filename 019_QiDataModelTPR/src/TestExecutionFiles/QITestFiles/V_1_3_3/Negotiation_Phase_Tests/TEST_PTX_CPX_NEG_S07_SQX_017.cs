@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return rslt;
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        Subtest1.UpdateTestResult(TestResult.NOT_TESTED);
+                        Subtest1.UpdateTestResult(TestResult.NotTested);
                         Subtest1.UpdateTestDesc("Tester unable to send SRQ/prop data packet");
                     }
                     ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest1, prop2Rqst.GlobalPktIndex, prop2Rqst.dStartTime, prop2Rqst.dStopTime);
@@ -134,27 +134,27 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             else if (respmsg.msgType == MsgType.MSG_RESP_COMMON_911_REQUEST || respmsg.msgType == MsgType.MSG_RESP_COMMON_912_RESPONSE || respmsg.msgType == MsgType.MSG_RESP_COMMON_921_RESPONSE)
                                 Subtest2.UpdateTestResult(TestResult.FAIL);
                             else
-                                Subtest2.UpdateTestResult(TestResult.NOT_TESTED);
+                                Subtest2.UpdateTestResult(TestResult.NotTested);
                             Subtest2.UpdateTestDesc("Response for SRQ/prop packet is " + respmsg.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest2, respmsg.GlobalPktIndex, respmsg.dStartTime, respmsg.dStopTime);
                         }
                         else
                         {
-                            Subtest2.UpdateTestResult(TestResult.NOT_TESTED);
+                            Subtest2.UpdateTestResult(TestResult.NotTested);
                             Subtest2.UpdateTestDesc("No response was generated for SRQ/prop packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         Subtest2.UpdateTestDesc("Tester unable to send SRQ/prop packet ,Verify the setup and rerun");
-                        Subtest2.UpdateTestResult(TestResult.NOT_TESTED);
+                        Subtest2.UpdateTestResult(TestResult.NotTested);
                     }
                     qITest.AddTest(Subtest2, true);
                 }
                 else
                 {
                     Subtest1.UpdateTestDesc("Tester unable to send SRQ/prop data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    Subtest1.UpdateTestResult(TestResult.NOT_TESTED);
+                    Subtest1.UpdateTestResult(TestResult.NotTested);
                     qITest.AddTest(Subtest1, true);
                 }
             }

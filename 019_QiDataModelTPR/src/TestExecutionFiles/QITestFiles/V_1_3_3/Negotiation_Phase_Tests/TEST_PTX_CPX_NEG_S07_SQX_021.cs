@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             {
                 // An empty helper list means nothing was captured, so the result is NotRun rather
                 // than Fail.
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotRun);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return ReturnVal;
@@ -105,9 +105,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     var decodedEle1 = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.packet);
                     // This check always holds here because the search loop already required 0xFC.
                     if (decodedEle1.DecodedVal == 0xFC)
-                    { qITResult1.UpdateTestResult(TestResult.Pass); qITResult1.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + decodedEle1.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime)); }
+                    { qITResult1.UpdateTestResult(TestResult.PASS); qITResult1.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + decodedEle1.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime)); }
                     else
-                    { qITResult1.UpdateTestResult(TestResult.NotRun); qITResult1.UpdateTestDesc("Tester unable to send SRQ/prop data packet"); }
+                    { qITResult1.UpdateTestResult(TestResult.NOT_RUN); qITResult1.UpdateTestDesc("Tester unable to send SRQ/prop data packet"); }
 
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITResult1, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                     var prevQIMs = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.LTPConfigOrEnableQI, MsgCategory.INITIATORMsg, qIMsg.iMsgInd);
@@ -128,25 +128,25 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (qIMsgRes != null)
                         {
                             if (qIMsgRes.msgType == MsgType.SpecificRequestProprietaryACK)
-                            { qITResult2.UpdateTestResult(TestResult.Pass);   }
+                            { qITResult2.UpdateTestResult(TestResult.PASS);   }
                            else if (qIMsgRes.msgType == MsgType.SpecificRequestError || qIMsgRes.msgType == MsgType.SpecificRequestProprietaryError || qIMsgRes.msgType == MsgType.SpecificRequestProprietaryNACK)
-                            { qITResult2.UpdateTestResult(TestResult.Fail); }
+                            { qITResult2.UpdateTestResult(TestResult.FAIL); }
                             else
-                            { qITResult2.UpdateTestResult(TestResult.NotRun); }
+                            { qITResult2.UpdateTestResult(TestResult.NOT_RUN); }
                             qITResult2.UpdateTestDesc("Response for SRQ/prop packet is " + qIMsgRes.msgType);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITResult2, qIMsgRes.GlobalPktIndex, qIMsgRes.dStartTime, qIMsgRes.dStopTime);
                         }
                         else
                         {
-                            qITResult2.UpdateTestResult(TestResult.NotRun);
+                            qITResult2.UpdateTestResult(TestResult.NOT_RUN);
                             qITResult2.UpdateTestDesc("No response was generated for SRQ/prop packet, verify the setup and rerun");
                         }
                     }
-                    else { qITResult2.UpdateTestDesc("Tester unable to send SRQ/prop packet ,Verify the setup and rerun"); qITResult2.UpdateTestResult(TestResult.NotRun); }
+                    else { qITResult2.UpdateTestDesc("Tester unable to send SRQ/prop packet ,Verify the setup and rerun"); qITResult2.UpdateTestResult(TestResult.NOT_RUN); }
                     qITest.AddTest(qITResult2);
                 }
                 else
-                { qITResult1.UpdateTestDesc("Tester unable to send SRQ/prop data packet next immediate to CFG/ep packet, Verfy the setup and rerun."); qITResult1.UpdateTestResult(TestResult.NotRun); qITest.AddTest(qITResult1); }
+                { qITResult1.UpdateTestDesc("Tester unable to send SRQ/prop data packet next immediate to CFG/ep packet, Verfy the setup and rerun."); qITResult1.UpdateTestResult(TestResult.NOT_RUN); qITest.AddTest(qITResult1); }
             }
             catch (Exception exp) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.FWHost, testCase.TestId + "  --> ValidateTest()" + exp); }
             // Always returns false, even when both subtests pass.

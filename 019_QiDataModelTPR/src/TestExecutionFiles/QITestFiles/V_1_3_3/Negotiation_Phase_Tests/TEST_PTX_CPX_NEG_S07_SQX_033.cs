@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult( TestResult.AbortedTest);
+                testCase.TestResultObject.UpdateTestResult( TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
             }
 
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 if (findMessage != null)
                 {
-                    subtest_1.UpdateTestResult(TestResult.Pass);
+                    subtest_1.UpdateTestResult(TestResult.PASS);
                     subtest_1.UpdateTestDesc("Tester sent Proprietary/4 data packet at " +
                         StaticHelpers.FormatTime(findMessage.dStartTime, Units.MilliSec),-1);
 
@@ -121,15 +121,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // reply aborts.
                             if (resp.msgType == MsgType.DAT_0xAF)
                             {
-                                subtest_2.UpdateTestResult(TestResult.Pass);
+                                subtest_2.UpdateTestResult(TestResult.PASS);
                             }
                             else if (resp.msgType == MsgType.REG_0x10 || resp.msgType == MsgType.REG_0x36 || resp.msgType == MsgType.REG_0x37)
                             {
-                                subtest_2.UpdateTestResult(TestResult.Fail);
+                                subtest_2.UpdateTestResult(TestResult.FAIL);
                             }
                             else
                             {
-                                subtest_2.UpdateTestResult(TestResult.AbortedTest);
+                                subtest_2.UpdateTestResult(TestResult.Aborted);
                             }
                             subtest_2.UpdateTestDesc("Response for Proprietary/4 packet is " + resp.msgType.ToString(),-1);
 
@@ -139,14 +139,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         else
                         {
                             // No reply aborts the subtest instead of failing it.
-                            subtest_2.UpdateTestResult(TestResult.AbortedTest);
+                            subtest_2.UpdateTestResult(TestResult.Aborted);
                             subtest_2.UpdateTestDesc("No response was generated for Proprietary/4 packet, verify the setup and rerun",-1);
                         }
                     }
                     else
                     {
                         subtest_2.UpdateTestDesc("Tester unable to send Proprietary/4 packet ,Verify the setup and rerun",-1);
-                        subtest_2.UpdateTestResult(TestResult.AbortedTest);
+                        subtest_2.UpdateTestResult(TestResult.Aborted);
                     }
                     qITest.AddTest(subtest_2,true);
                 }
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     // With no PROP_0x48 after PC_0x51, only subtest 1 is recorded, as aborted.
                     subtest_1.UpdateTestDesc("Tester unable to send Proprietary/4 data packet next immediate to CFG/ep packet, Verfy the setup and rerun.",-1);
-                    subtest_1.UpdateTestResult(TestResult.AbortedTest);
+                    subtest_1.UpdateTestResult(TestResult.Aborted);
                     qITest.AddTest(subtest_1,true);
                 }
 

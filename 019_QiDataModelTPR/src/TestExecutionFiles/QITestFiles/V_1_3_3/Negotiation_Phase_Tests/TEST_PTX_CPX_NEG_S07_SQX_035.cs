@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            objReq1.UpdateTestResult(TestResult.ERROR);
+                            objReq1.UpdateTestResult(TestResult.Error);
                             objReq1.UpdateTestDesc("Tester sent WPID data packet is 0x" + objEleSubId.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qiMsgWPIDlo.dStartTime));
                             objReq1.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + objEleSfc.ParamValue.ToString("X"));
                         }
@@ -124,24 +124,24 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // ACK or RENEG_REQ passes, FOD or ACK_SUCCESS gives a warning, and any
                             // other reply type is an error.
                             if (rcvdmsg.msgType == MsgType.ACK || rcvdmsg.msgType == MsgType.RENEG_REQ) objReq2.UpdateTestResult(TestResult.PASS);
-                            else if (rcvdmsg.msgType == MsgType.FOD || rcvdmsg.msgType == MsgType.ACK_SUCCESS) objReq2.UpdateTestResult(TestResult.WARNING);
+                            else if (rcvdmsg.msgType == MsgType.FOD || rcvdmsg.msgType == MsgType.ACK_SUCCESS) objReq2.UpdateTestResult(TestResult.Warning);
                             else
                             {
-                                objReq2.UpdateTestResult(TestResult.ERROR);
+                                objReq2.UpdateTestResult(TestResult.Error);
                             }
                             objReq2.UpdateTestDesc("Response for WPID/lo packet is " + rcvdmsg.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(objReq2, rcvdmsg.GlobalPktIndex, rcvdmsg.dStartTime, rcvdmsg.dStopTime);
                         }
                         else
                         {
-                            objReq2.UpdateTestResult(TestResult.ERROR);
+                            objReq2.UpdateTestResult(TestResult.Error);
                             objReq2.UpdateTestDesc("No response was generated for WPID/lo packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         objReq2.UpdateTestDesc("Tester unable to send WPID/lo packet ,Verify the setup and rerun");
-                        objReq2.UpdateTestResult(TestResult.ERROR);
+                        objReq2.UpdateTestResult(TestResult.Error);
                     }
                     qITest.AddTest(objReq2);
 
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 else
                 {
                     objReq1.UpdateTestDesc("Tester unable to send WPID/lo data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    objReq1.UpdateTestResult(TestResult.ERROR);
+                    objReq1.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(objReq1);
                 }
             }

@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -100,24 +100,24 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // Here only RENEG_REQ passes; ACK drops to a warning along with FOD
                             // and ACK_SUCCESS, and any other reply is an error.
                             if (rcvdmsg.msgType == MsgType.RENEG_REQ) objReq2.UpdateTestResult(TestResult.PASS);
-                            else if (rcvdmsg.msgType == MsgType.FOD || rcvdmsg.msgType == MsgType.ACK_SUCCESS || rcvdmsg.msgType == MsgType.ACK) objReq2.UpdateTestResult(TestResult.WARNING);
+                            else if (rcvdmsg.msgType == MsgType.FOD || rcvdmsg.msgType == MsgType.ACK_SUCCESS || rcvdmsg.msgType == MsgType.ACK) objReq2.UpdateTestResult(TestResult.Warning);
                             else
                             {
-                                objReq2.UpdateTestResult(TestResult.ERROR);
+                                objReq2.UpdateTestResult(TestResult.Error);
                             }
                             objReq2.UpdateTestDesc("Response for Proprietary/5 packet is " + rcvdmsg.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(objReq2, rcvdmsg.GlobalPktIndex, rcvdmsg.dStartTime, rcvdmsg.dStopTime);
                         }
                         else
                         {
-                            objReq2.UpdateTestResult(TestResult.ERROR);
+                            objReq2.UpdateTestResult(TestResult.Error);
                             objReq2.UpdateTestDesc("No response was generated for Proprietary/5 packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         objReq2.UpdateTestDesc("Tester unable to send Proprietary/5 packet ,Verify the setup and rerun");
-                        objReq2.UpdateTestResult(TestResult.ERROR);
+                        objReq2.UpdateTestResult(TestResult.Error);
                     }
                     qITest.AddTest(objReq2);
 
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 else
                 {
                     objReq1.UpdateTestDesc("Tester unable to send Proprietary/5 data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    objReq1.UpdateTestResult(TestResult.ERROR);
+                    objReq1.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(objReq1);
                 }
             }

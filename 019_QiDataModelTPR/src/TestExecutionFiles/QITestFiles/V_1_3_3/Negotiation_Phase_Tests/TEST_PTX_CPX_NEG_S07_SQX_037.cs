@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 if (qIMsg0477 != null)
                 {
-                    qIResult0478.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                    qIResult0478.UpdateTestResult(AppFrameWork.TestResult.PASS);
                     qIResult0478.UpdateTestDesc("Tester sent Proprietary/6 data packet at " + StaticHelpers.FormatTime(qIMsg0477.dStartTime));
                     QIMsg prevqiMsg0474 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG_ep, MsgCategory.DATA, 0, qIMsg0477.iMsgInd);
                     // Repeats the lookup from the loop, so for a message chosen there the first
@@ -112,8 +112,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         QIMsg qIMsg0480 = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, qIMsg0477, MsgDecodedEnum.Invalid_Payload_0);
                         if (qIMsg0480 != null)
                         {
-                            if (qIMsg0480.msgType == MsgType.Continue_Pulse_or_Failure) qIResult0479.UpdateTestResult(TestResult.Pass);
-                            else if (qIMsg0480.msgType == MsgType.Optional_configuration_packet_or_Transition || qIMsg0480.msgType == MsgType.Foreign_object_detected_packet || qIMsg0480.msgType == MsgType.Not_Acknowledge_packet) qIResult0479.UpdateTestResult(TestResult.Fail);
+                            if (qIMsg0480.msgType == MsgType.Continue_Pulse_or_Failure) qIResult0479.UpdateTestResult(TestResult.PASS);
+                            else if (qIMsg0480.msgType == MsgType.Optional_configuration_packet_or_Transition || qIMsg0480.msgType == MsgType.Foreign_object_detected_packet || qIMsg0480.msgType == MsgType.Not_Acknowledge_packet) qIResult0479.UpdateTestResult(TestResult.FAIL);
                             else qIResult0479.UpdateTestResult(TestResult.NotTested);
 
                             qIResult0479.UpdateTestDesc("Response for Proprietary/6 packet is " + qIMsg0480.msgType.ToString());

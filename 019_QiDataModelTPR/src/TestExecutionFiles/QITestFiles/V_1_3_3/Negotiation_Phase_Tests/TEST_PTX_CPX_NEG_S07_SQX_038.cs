@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 if (qIMsg0480 != null)
                 {
-                    qIResult0481.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                    qIResult0481.UpdateTestResult(AppFrameWork.TestResult.PASS);
                     qIResult0481.UpdateTestDesc("Tester sent Proprietary/7 data packet at " + StaticHelpers.FormatTime(qIMsg0480.dStartTime));
                     QIMsg prevqiMsg0474 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG_ep, MsgCategory.DATA, 0, qIMsg0480.iMsgInd);
                     if (prevqiMsg0474.msgType == MsgType.CFG_ep) qIResult0481.UpdateTestDesc("Proprietary/7 data packet is sent next immediate to CFG/ep packet");
@@ -96,8 +96,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             // Continue_Pulse_or_Failure passes; configuration, foreign-object or
                             // NAK replies fail; anything else is NotTested.
-                            if (qIMsg0483.msgType == MsgType.Continue_Pulse_or_Failure) qIResult0482.UpdateTestResult(TestResult.Pass);
-                            else if (qIMsg0483.msgType == MsgType.Optional_configuration_packet_or_Transition || qIMsg0483.msgType == MsgType.Foreign_object_detected_packet || qIMsg0483.msgType == MsgType.Not_Acknowledge_packet) qIResult0482.UpdateTestResult(TestResult.Fail);
+                            if (qIMsg0483.msgType == MsgType.Continue_Pulse_or_Failure) qIResult0482.UpdateTestResult(TestResult.PASS);
+                            else if (qIMsg0483.msgType == MsgType.Optional_configuration_packet_or_Transition || qIMsg0483.msgType == MsgType.Foreign_object_detected_packet || qIMsg0483.msgType == MsgType.Not_Acknowledge_packet) qIResult0482.UpdateTestResult(TestResult.FAIL);
                             else qIResult0482.UpdateTestResult(TestResult.NotTested);
 
                             qIResult0482.UpdateTestDesc("Response for Proprietary/7 packet is " + qIMsg0483.msgType.ToString());

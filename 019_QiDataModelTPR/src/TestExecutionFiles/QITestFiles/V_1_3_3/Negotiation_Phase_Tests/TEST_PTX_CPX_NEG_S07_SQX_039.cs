@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 if (qIMsg0483 != null)
                 {
-                    qIResult0484.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                    qIResult0484.UpdateTestResult(AppFrameWork.TestResult.PASS);
                     qIResult0484.UpdateTestDesc("Tester sent Proprietary/8 data packet at " + StaticHelpers.FormatTime(qIMsg0483.dStartTime));
                     QIMsg prevqiMsg0474 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG_ep, MsgCategory.DATA, 0, qIMsg0483.iMsgInd);
                     if (prevqiMsg0474.msgType == MsgType.CFG_ep) qIResult0484.UpdateTestDesc("Proprietary/8 data packet is sent next immediate to CFG/ep packet");
@@ -91,8 +91,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             // Continue_Pulse_or_Failure passes; configuration, foreign-object or
                             // NAK replies fail; other types are NotTested.
-                            if (qIMsg0486.msgType == MsgType.Continue_Pulse_or_Failure) qIResult0485.UpdateTestResult(TestResult.Pass);
-                            else if (qIMsg0486.msgType == MsgType.Optional_configuration_packet_or_Transition || qIMsg0486.msgType == MsgType.Foreign_object_detected_packet || qIMsg0486.msgType == MsgType.Not_Acknowledge_packet) qIResult0485.UpdateTestResult(TestResult.Fail);
+                            if (qIMsg0486.msgType == MsgType.Continue_Pulse_or_Failure) qIResult0485.UpdateTestResult(TestResult.PASS);
+                            else if (qIMsg0486.msgType == MsgType.Optional_configuration_packet_or_Transition || qIMsg0486.msgType == MsgType.Foreign_object_detected_packet || qIMsg0486.msgType == MsgType.Not_Acknowledge_packet) qIResult0485.UpdateTestResult(TestResult.FAIL);
                             else qIResult0485.UpdateTestResult(TestResult.NotTested);
 
                             qIResult0485.UpdateTestDesc("Response for Proprietary/8 packet is " + qIMsg0486.msgType.ToString());

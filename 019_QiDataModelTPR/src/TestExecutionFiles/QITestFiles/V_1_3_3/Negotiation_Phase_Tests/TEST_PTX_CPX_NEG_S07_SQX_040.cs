@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 if (qIMsg0486 != null)
                 {
-                    qIResult0487.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                    qIResult0487.UpdateTestResult(AppFrameWork.TestResult.PASS);
                     qIResult0487.UpdateTestDesc("Tester sent Proprietary/12 data packet at " + StaticHelpers.FormatTime(qIMsg0486.dStartTime));
                     QIMsg prevqiMsg0474 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG_ep, MsgCategory.DATA, 0, qIMsg0486.iMsgInd);
                     if (prevqiMsg0474.msgType == MsgType.CFG_ep) qIResult0487.UpdateTestDesc("Proprietary/12 data packet is sent next immediate to CFG/ep packet");
@@ -90,8 +90,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             // Continue_Pulse_or_Failure passes; configuration, foreign-object or
                             // NAK replies fail; other types are NotTested.
-                            if (qIMsg0489.msgType == MsgType.Continue_Pulse_or_Failure) qIResult0488.UpdateTestResult(TestResult.Pass);
-                            else if (qIMsg0489.msgType == MsgType.Optional_configuration_packet_or_Transition || qIMsg0489.msgType == MsgType.Foreign_object_detected_packet || qIMsg0489.msgType == MsgType.Not_Acknowledge_packet) qIResult0488.UpdateTestResult(TestResult.Fail);
+                            if (qIMsg0489.msgType == MsgType.Continue_Pulse_or_Failure) qIResult0488.UpdateTestResult(TestResult.PASS);
+                            else if (qIMsg0489.msgType == MsgType.Optional_configuration_packet_or_Transition || qIMsg0489.msgType == MsgType.Foreign_object_detected_packet || qIMsg0489.msgType == MsgType.Not_Acknowledge_packet) qIResult0488.UpdateTestResult(TestResult.FAIL);
                             else qIResult0488.UpdateTestResult(TestResult.NotTested);
 
                             qIResult0488.UpdateTestDesc("Response for Proprietary/12 packet is " + qIMsg0489.msgType.ToString());

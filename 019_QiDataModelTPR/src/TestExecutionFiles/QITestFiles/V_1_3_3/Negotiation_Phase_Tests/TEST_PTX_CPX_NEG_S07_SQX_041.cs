@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 if (TPtxCmdmsg != null)
                 {
-                    SectionResult.UpdateTestResult(TestResult.TEST_PASS);
+                    SectionResult.UpdateTestResult(TestResult.PASS);
                     SectionResult.UpdateTestDesc($"Tester sent Proprietary/16 data packet at { StaticHelpers.FormatTime(TPtxCmdmsg.dStartTime, Units.microsec) }", -1);
                     // This repeats the search that already matched, so for the chosen message the
                     // "next immediate" line is the one written.
@@ -116,9 +116,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // 0xAB21 passes. 0xABC1, 0xAB27 and 0xAB20 fail. Any other response
                             // type leaves the section Pending.
                             if ((int)firstResponse.msgType == 0xAB21) //0xAb21 -Operation_confirmed
-                                SectionResult1.UpdateTestResult(TestResult.TEST_PASS);
+                                SectionResult1.UpdateTestResult(TestResult.PASS);
                             else if ((int)firstResponse.msgType == 0xAbC1 || (int)firstResponse.msgType == 0xAB27 || (int)firstResponse.msgType == 0xAB20)
-                                SectionResult1.UpdateTestResult(TestResult.TEST_FAIL);
+                                SectionResult1.UpdateTestResult(TestResult.FAIL);
                             else
                                 SectionResult1.UpdateTestResult(TestResult.TestVerificationPending);
                             SectionResult1.UpdateTestDesc($"Response for Proprietary/16 packet is { firstResponse.msgType.ToString() }", -1);

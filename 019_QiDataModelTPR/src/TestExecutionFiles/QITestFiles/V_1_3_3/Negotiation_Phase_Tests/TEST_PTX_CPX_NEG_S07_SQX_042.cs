@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 if (TPtxCmdmsg != null)
                 {
-                    SectionResult.UpdateTestResult(TestResult.TEST_PASS);
+                    SectionResult.UpdateTestResult(TestResult.PASS);
                     SectionResult.UpdateTestDesc($"Tester sent Proprietary/20 data packet at { StaticHelpers.FormatTime(TPtxCmdmsg.dStartTime, Units.microsec) }", -1);
                     // This is the same lookup as the loop's, so it agrees with the match already
                     // found.
@@ -99,9 +99,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // The response grading is shared with the sibling cases. 0xAB21
                             // passes, the three listed types fail, and anything else is Pending.
                             if ((int)firstResponse.msgType == 0xAB21) //0xAb21 -Operation_confirmed
-                                SectionResult1.UpdateTestResult(TestResult.TEST_PASS);
+                                SectionResult1.UpdateTestResult(TestResult.PASS);
                             else if ((int)firstResponse.msgType == 0xAbC1 || (int)firstResponse.msgType == 0xAB27 || (int)firstResponse.msgType == 0xAB20)
-                                SectionResult1.UpdateTestResult(TestResult.TEST_FAIL);
+                                SectionResult1.UpdateTestResult(TestResult.FAIL);
                             else
                                 SectionResult1.UpdateTestResult(TestResult.TestVerificationPending);
                             SectionResult1.UpdateTestDesc($"Response for Proprietary/20 packet is { firstResponse.msgType.ToString() }", -1);

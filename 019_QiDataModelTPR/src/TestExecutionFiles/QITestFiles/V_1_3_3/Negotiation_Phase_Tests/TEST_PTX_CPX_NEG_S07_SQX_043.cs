@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 if (TPtxCmdmsg != null)
                 {
-                    SectionResult.UpdateTestResult(TestResult.TEST_PASS);
+                    SectionResult.UpdateTestResult(TestResult.PASS);
                     SectionResult.UpdateTestDesc($"Tester sent Reserved data packet at { StaticHelpers.FormatTime(TPtxCmdmsg.dStartTime, Units.microsec) }", -1);
                     // This repeats the lookup from the loop, so the "next immediate" text is the
                     // one reported.
@@ -108,9 +108,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // A response of 0xAB21 passes. 0xABC1, 0xAB27 and 0xAB20 fail. Any
                             // other response is Pending.
                             if ((int)firstResponse.msgType == 0xAB21) //0xAb21 -Operation_confirmed
-                                SectionResult1.UpdateTestResult(TestResult.TEST_PASS);
+                                SectionResult1.UpdateTestResult(TestResult.PASS);
                             else if ((int)firstResponse.msgType == 0xAbC1 || (int)firstResponse.msgType == 0xAB27 || (int)firstResponse.msgType == 0xAB20)
-                                SectionResult1.UpdateTestResult(TestResult.TEST_FAIL);
+                                SectionResult1.UpdateTestResult(TestResult.FAIL);
                             else
                                 SectionResult1.UpdateTestResult(TestResult.TestVerificationPending);
                             SectionResult1.UpdateTestDesc($"Response for Reserved packet is { firstResponse.msgType.ToString() }", -1);

@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 if (message != null)
                 {
-                    subtest1.UpdateTestResult(TestResult.Passed);
+                    subtest1.UpdateTestResult(TestResult.PASS);
                     subtest1.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(message.dStartTime), -1);
 
                     var pkt1 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.BlId, MsgCategory.BlCommand, 0, message.iMsgInd);
@@ -113,10 +113,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // Find returns null when there is no ReplyStatus element; the
                             // exception goes to the catch.
                             if (pkt.msgType == MsgType.ReplyPosAck && (uint)pkt.iMsgElements.Find(x => x.DecodedEnum == MsgDecodedEnum.ReplyStatus).DecodedVal == (int)ReplyStatus.ACK1)
-                                subtest2.UpdateTestResult(TestResult.Passed);
+                                subtest2.UpdateTestResult(TestResult.PASS);
                             else if (pkt.msgType == MsgType.CmdPosAck || pkt.msgType == MsgType.ReplyPosAck2 || pkt.msgType == MsgType.CmdPosAck2)
                                 subtest2.UpdateTestResult(TestResult.Info);
-                            else subtest2.UpdateTestResult(TestResult.Failed);
+                            else subtest2.UpdateTestResult(TestResult.FAIL);
                             subtest2.UpdateTestDesc("Response for Reserved packet is " + pkt.msgType.ToString(), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(subtest2, pkt.GlobalPktIndex, pkt.dStartTime, pkt.dStopTime);
                         }

@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             {
                 // An empty capture always becomes Skip here, since this case has no deselected
                 // state to preserve.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Skip);
+                testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bReturn;
@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl objcepchase = (ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0));
                 if (objcepchase != null)
                 {
-                    subtest1.UpdateTestResult(TestResult.Pass);
+                    subtest1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(subtest1);
 
                     //Move back to configuration adn find CFG packet
@@ -99,35 +99,35 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 else
                                 {
                                     subtest2.UpdateTestDesc("No response is generated for CFG packet");
-                                    subtest2.UpdateTestResult(TestResult.Skip);
+                                    subtest2.UpdateTestResult(TestResult.SKIPPED);
                                     qITest.AddTest(subtest2);
                                 }
                             }
                             else
                             {
                                 subtest2.UpdateTestDesc("Unable to measure Tstart because BSUT unable to enter into Negotiation phase,Verify the setup and re run");
-                                subtest2.UpdateTestResult(TestResult.Skip);
+                                subtest2.UpdateTestResult(TestResult.SKIPPED);
                                 qITest.AddTest(subtest2);
                             }
                         }
                         else
                         {
                             subtest2.UpdateTestDesc("Tester unable to send Configuration packet,Verify the setup and re run");
-                            subtest2.UpdateTestResult(TestResult.Skip);
+                            subtest2.UpdateTestResult(TestResult.SKIPPED);
                             qITest.AddTest(subtest2);
                         }
                     }
                     else
                     {
                         subtest2.UpdateTestDesc("Unable to measure Tstart because BSUT unable to enter into Configuration phase,Verify the setup and re run");
-                        subtest2.UpdateTestResult(TestResult.Skip);
+                        subtest2.UpdateTestResult(TestResult.SKIPPED);
                         qITest.AddTest(subtest2);
                     }
                 }
                 else
                 {
                     subtest1.UpdateTestDesc("BSUT detached before sending CE packet,Verify the setup and re run");
-                    subtest1.UpdateTestResult(TestResult.Fail);
+                    subtest1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(subtest1);
                 }
             }

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -130,14 +130,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         else
                         {
                             qITestResult2.UpdateTestDesc("No Response detected for Configuration packet,Verify the setup and re run");
-                            qITestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                            qITestResult2.UpdateTestResult(TestResult.NotTested);
                             qITest.AddTest(qITestResult2, true);
                         }
                     }
                     else
                     {
                         qITestResult2.UpdateTestDesc("Tester unable to send Configuration packet,Verify the setup and re run");
-                        qITestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                        qITestResult2.UpdateTestResult(TestResult.NotTested);
                         qITest.AddTest(qITestResult2, true);
                     }
 
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // Here the negotiation phase is missing, yet the description and result go to
                     // the configuration sub-test; sub-test 1 is never added.
                     qITestResult2.UpdateTestDesc("Tester unable to send configuration packet and No BSUT's response is observed ,Verify the setup and re run");
-                    qITestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                    qITestResult2.UpdateTestResult(TestResult.NotTested);
                     qITest.AddTest(qITestResult2, true);
                 }
             }

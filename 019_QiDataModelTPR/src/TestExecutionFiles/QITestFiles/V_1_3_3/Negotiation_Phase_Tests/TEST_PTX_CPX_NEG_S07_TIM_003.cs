@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -142,14 +142,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         else
                         {
                             qITestResult2.UpdateTestDesc("No Response generated for GRQ/CAP packet,Verify the setup and re run");
-                            qITestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                            qITestResult2.UpdateTestResult(TestResult.NotTested);
                             qITest.AddTest(qITestResult2, true);
                         }
                     }
                     else
                     {
                         qITestResult2.UpdateTestDesc("Tester unable to send GRQ/CAP packet,Verify the setup and re run");
-                        qITestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                        qITestResult2.UpdateTestResult(TestResult.NotTested);
                         qITest.AddTest(qITestResult2, true);
                     }
                 }
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     // Only sub-test 1 is reported when negotiation is not reached.
                     qITestResult1.UpdateTestDesc("Unable to measure T_total because BSUT could not enter into Negotiation phase,Verify the setup and re run");
-                    qITestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                    qITestResult1.UpdateTestResult(TestResult.NotTested);
                     qITest.AddTest(qITestResult1, true);
                 }
 

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                         }
                                         else
                                         {
-                                            qITestResult3.UpdateTestResult(TestResult.NOT_TESTED);
+                                            qITestResult3.UpdateTestResult(TestResult.NotTested);
                                             qITestResult3.UpdateTestDesc("No response is generated for WPID packet");
                                         }
 
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     else
                                     {
                                         qITestResult2.UpdateTestDesc("Tester unable to send WPID packet ,Verify the setup and rerun");
-                                        qITestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                                        qITestResult2.UpdateTestResult(TestResult.NotTested);
                                     }
                                     // Sub-tests 2 and 3 are added together, so sub-test 3 is
                                     // recorded even when it is NOT_TESTED.
@@ -145,14 +145,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 }
                                 else
                                 {
-                                    qITestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                                    qITestResult2.UpdateTestResult(TestResult.NotTested);
                                     qITestResult2.UpdateTestDesc("WPID is sent with illegal data ");
                                     qITest.AddTest(qITestResult2, true);
                                 }
                             }
                             else
                             {
-                                qITestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                                qITestResult2.UpdateTestResult(TestResult.NotTested);
                                 // The description calls the preceding packet FOD, although the one
                                 // checked is CFG. If no next packet exists, qImsgNiPkt is null
                                 // here, this line throws, and the catch ends validation.
@@ -163,14 +163,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         else
                         {
                             qITestResult2.UpdateTestDesc("Tester unable to send CFG packet,Verify the setup and rerun");
-                            qITestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                            qITestResult2.UpdateTestResult(TestResult.NotTested);
                             qITest.AddTest(qITestResult2, true);
                         }
                     }
                     else
                     {
                         qITestResult1.UpdateTestDesc("BSUT unable to enter into negotiation Phase with expected packets, Verify the setup and rerun");
-                        qITestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                        qITestResult1.UpdateTestResult(TestResult.NotTested);
                         qITest.AddTest(qITestResult1, true);
                     }
                 }

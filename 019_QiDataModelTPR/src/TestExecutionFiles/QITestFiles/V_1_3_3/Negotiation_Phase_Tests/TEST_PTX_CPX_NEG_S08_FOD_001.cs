@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return retval;
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 }
                                 else
                                 {
-                                    TestResult1.UpdateTestResult(TestResult.INVALID);
+                                    TestResult1.UpdateTestResult(TestResult.Invalid);
                                     TestResult1.UpdateTestDesc("Tester unable to send the seqence of QImessages i.e, FOD/rf FOD2 FOD3", -1);
                                 }
                                 qITest.AddTest(TestResult1, true);
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 }
                                 else
                                 {
-                                    TestResults2.UpdateTestResult(TestResult.INVALID);
+                                    TestResults2.UpdateTestResult(TestResult.Invalid);
                                     TestResults2.UpdateTestDesc("No response was generated for FOD/2 packet, verify the setup and rerun",-1);
                                 }
                                 qITest.AddTest(TestResults2, true);
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 }
                                 else
                                 {
-                                    TestResults3.UpdateTestResult(TestResult.INVALID);
+                                    TestResults3.UpdateTestResult(TestResult.Invalid);
                                     TestResults3.UpdateTestDesc("No response was generated for FOD/3 packet, verify the setup and rerun",-1);
                                 }
                                 qITest.AddTest(TestResults3, true);
@@ -163,28 +163,28 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                TestResults3.UpdateTestResult(TestResult.INVALID);
+                                TestResults3.UpdateTestResult(TestResult.Invalid);
                                 TestResults3.UpdateTestDesc("Tester unable to send FOD/3 packet,Verify the set up and rerun",-1);
                                 qITest.AddTest(TestResults3, true);
                             }
                         }
                         else
                         {
-                            TestResults2.UpdateTestResult(TestResult.INVALID);
+                            TestResults2.UpdateTestResult(TestResult.Invalid);
                             TestResults2.UpdateTestDesc("Tester unable to send FOD/2 packet,Verify the set up and rerun",-1);
                             qITest.AddTest(TestResults2, true);
                         }
                     }
                     else
                     {
-                        TestResult1.UpdateTestResult(TestResult.INVALID);
+                        TestResult1.UpdateTestResult(TestResult.Invalid);
                         TestResult1.UpdateTestDesc("Tester unable to send FOD/1 packet,Verify the set up and rerun",-1);
                         qITest.AddTest(TestResult1, true);
                     }
                 }
                 else
                 {
-                    TestResult1.UpdateTestResult(TestResult.INVALID);
+                    TestResult1.UpdateTestResult(TestResult.Invalid);
                     TestResult1.UpdateTestDesc("Tester unable to send sequnce of FOD/rf - FOD/2 - FOD/3 packets, Verify the setup and rerun", -1);
                     qITest.AddTest(TestResult1, true);
                 }

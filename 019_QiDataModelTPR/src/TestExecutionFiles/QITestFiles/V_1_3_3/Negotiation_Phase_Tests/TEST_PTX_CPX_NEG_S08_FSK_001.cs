@@ -50,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return retval;
@@ -113,14 +113,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             } 
                             else
                             {
-                                TestResultFskPkt.UpdateTestResult(TestResult.INVALID);
+                                TestResultFskPkt.UpdateTestResult(TestResult.Invalid);
                                 TestResultFskPkt.UpdateTestDesc("SRQ/fsk is not sent next immediate to SRQ/rpr packet",-1);
                             }                            
 
                         }
                         else
                         {
-                            TestResultFskPkt.UpdateTestResult(TestResult.INVALID);
+                            TestResultFskPkt.UpdateTestResult(TestResult.Invalid);
                             TestResultFskPkt.UpdateTestDesc("Tester sent " + (nxtImdtmsg == null ? "no packet" : nxtImdtmsg.msgType.ToString()) + " as next immediate packet to SRQ/rpr packet",-1);
                         }
 
@@ -141,14 +141,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                TestResultsFskPktResp.UpdateTestResult(TestResult.INVALID);
+                                TestResultsFskPktResp.UpdateTestResult(TestResult.Invalid);
                                 TestResultsFskPktResp.UpdateTestDesc("No response was generated for SRQ/FSK packet, verify the setup and rerun",-1);
                             }
                         }
                         else
                         {
                             TestResultFskPkt.UpdateTestDesc("Tester unable to send SRQ/FSK packet ,Verify the setup and rerun", -1);
-                            TestResultFskPkt.UpdateTestResult(TestResult.INVALID);
+                            TestResultFskPkt.UpdateTestResult(TestResult.Invalid);
                         }
                         // Both subtests are always added on this path, even when no response check
                         // ran.
@@ -158,14 +158,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     else
                     {
                         TestResultFskPkt.UpdateTestDesc("Tester unable to send Specific request packet,Verify the set up and rerun",-1);
-                        TestResultFskPkt.UpdateTestResult(TestResult.INVALID);
+                        TestResultFskPkt.UpdateTestResult(TestResult.Invalid);
                         qITest.AddTest(TestResultFskPkt,true);
                     }
                 }
                 else
                 {
                     TestResult1.UpdateTestDesc("Tester unable to send SRQ/FSK data packet, Verify the setup and rerun",-1);
-                    TestResult1.UpdateTestResult(TestResult.INVALID);
+                    TestResult1.UpdateTestResult(TestResult.Invalid);
                     qITest.AddTest(TestResult1, true);
                 }
                 

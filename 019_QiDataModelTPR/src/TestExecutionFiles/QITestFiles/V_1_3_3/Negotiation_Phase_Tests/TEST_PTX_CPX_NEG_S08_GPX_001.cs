@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return retval;
@@ -107,14 +107,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                TestResultGPXPkt.UpdateTestResult(TestResult.INVALID);
+                                TestResultGPXPkt.UpdateTestResult(TestResult.Invalid);
                                 TestResultGPXPkt.UpdateTestDesc("SRQ/gp is not sent next immediate to GRQ/cap packet",-1);
                             }
                             qITest.AddTest(TestResultGPXPkt, true);
                         }
                         else
                         {
-                            TestResultGPXPkt.UpdateTestResult(TestResult.INVALID);
+                            TestResultGPXPkt.UpdateTestResult(TestResult.Invalid);
                             TestResultGPXPkt.UpdateTestDesc("Tester sent " + (nxtImdtmsg == null ? "no packet" : nxtImdtmsg.msgType.ToString()) + " as next immediate to GRQ/cap packet",-1);
                             qITest.AddTest(TestResultGPXPkt, true);
                         }
@@ -136,14 +136,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                TestResultsGPXPktResp.UpdateTestResult(TestResult.INVALID);
+                                TestResultsGPXPktResp.UpdateTestResult(TestResult.Invalid);
                                 TestResultsGPXPktResp.UpdateTestDesc("No response was generated for SRQ/GP packet, verify the setup and rerun",-1);
                             }
                         }
                         else
                         {
                             TestResultsGPXPktResp.UpdateTestDesc("Tester unable to send SRQ/GP packet ,Verify the setup and rerun", -1);
-                            TestResultsGPXPktResp.UpdateTestResult(TestResult.INVALID);
+                            TestResultsGPXPktResp.UpdateTestResult(TestResult.Invalid);
                         }
                         // Added even when Gpktmsg is null, so subtest 3 appears as INVALID next to
                         // subtest 2.
@@ -152,14 +152,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     else
                     {
                         TestResultGPXPkt.UpdateTestDesc("Tester unable to send General request packet,Verify the set up and rerun",-1);
-                        TestResultGPXPkt.UpdateTestResult(TestResult.INVALID);
+                        TestResultGPXPkt.UpdateTestResult(TestResult.Invalid);
                         qITest.AddTest(TestResultGPXPkt,true);
                     }
                 }
                 else
                 {
                     TestResult1.UpdateTestDesc("BSUT could not enter into negotiation Phase with expected packets,Verify the setup and rerun", -1);
-                    TestResult1.UpdateTestResult(TestResult.INVALID);
+                    TestResult1.UpdateTestResult(TestResult.Invalid);
                     qITest.AddTest(TestResult1, true);
                 }
                 #endregion               

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl qiphase1 = this.ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Phase_1, MsgType.Start_Rx, 6, MsgDecodedEnum.Rx_Requested_Load_Power);
                 if (qiphase1 != null)
                 {
-                    TestModel1.UpdateTestResult(TestResult.Pass);
+                    TestModel1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(TestModel1);
                     QIMsg messages = null;
                     // 49 is the Requested_Packet value that marks the GRQ/cap packet. Everything
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 TestModel2.UpdateTestDesc("Tester sent SRQ/gp data packet with Received power value is " + reqLoad.ParamValue + " observed at " + StaticHelpers.FormatTime(messages.dStartTime, Units.MSEC));
                                 TestModel2.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(messages.dStartTime, Units.MSEC));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(TestModel2, InsertedMsg.GlobalPktIndex, InsertedMsg.dStartTime, InsertedMsg.dStopTime);
-                                TestModel2.UpdateTestResult(TestResult.Pass);
+                                TestModel2.UpdateTestResult(TestResult.PASS);
                                 TestModel2.UpdateTestDesc("SRQ/gp is sent next immediate to GRQ/cap packet");
                             }
                             else
@@ -133,9 +133,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // Ack passes. Stop, End_Power_Transfer and Error fail. Any other
                                 // type leaves the result unset but still logs its description.
                                 if (response.msgType == MsgType.Ack)
-                                    TestModel3.UpdateTestResult(TestResult.Pass);
+                                    TestModel3.UpdateTestResult(TestResult.PASS);
                                 else if ((response.msgType == MsgType.Stop) || (response.msgType == MsgType.End_Power_Transfer) || (response.msgType == MsgType.Error))
-                                    TestModel3.UpdateTestResult(TestResult.Fail);
+                                    TestModel3.UpdateTestResult(TestResult.FAIL);
 
                                 TestModel3.UpdateTestDesc("Response for SRQ/GP packet is " + response.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(TestModel3, response.GlobalPktIndex, response.dStartTime, response.dStopTime);

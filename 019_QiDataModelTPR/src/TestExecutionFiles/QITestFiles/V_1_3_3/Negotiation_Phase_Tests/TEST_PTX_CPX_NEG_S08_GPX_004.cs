@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl qiphase1 = this.ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Phase_1, MsgType.Start_Rx, 1, MsgDecodedEnum.Requested_Packet);
                 if (qiphase1 != null)
                 {
-                    TestModel1.UpdateTestResult(TestResult.Pass);
+                    TestModel1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(TestModel1);
 
                     QIMsg messages = null;
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     messages = InsertedMsg;
                                     QIMsgElement reqLoad = this.ObjComm.objhelper.GetQIdecodedElement(messages.iMsgElements, MsgDecodedEnum.Rx_Requested_Load_Power);
 
-                                    TestModel2.UpdateTestResult(TestResult.Pass);
+                                    TestModel2.UpdateTestResult(TestResult.PASS);
                                     TestModel2.UpdateTestDesc("Tester sent SRQ/gp data packet with Received power value is " + reqLoad.ParamValue + " at " + StaticHelpers.FormatTime(messages.dStartTime, Units.MSEC));
                                     TestModel2.UpdateTestDesc("SRQ/gp is sent next immediate to GRQ/cap packet");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TestModel2, messages.GlobalPktIndex, messages.dStartTime, messages.dStopTime);
@@ -122,9 +122,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     // End_Power_Transfer passes here, the reverse of GPX_002. Ack
                                     // now counts as a Fail. Other types leave the result unset.
                                     if (response.msgType == MsgType.End_Power_Transfer)
-                                        TestModel3.UpdateTestResult(TestResult.Pass);
+                                        TestModel3.UpdateTestResult(TestResult.PASS);
                                     else if ((response.msgType == MsgType.Stop) || (response.msgType == MsgType.Error) || (response.msgType == MsgType.Ack))
-                                        TestModel3.UpdateTestResult(TestResult.Fail);
+                                        TestModel3.UpdateTestResult(TestResult.FAIL);
 
                                     TestModel3.UpdateTestDesc("Response for SRQ/GP packet is " + response.msgType.ToString());
                                 }
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // For example, a PTC of 5 needs a request of 5.5, and any other
                                 // gap, larger or smaller, is Error.
                                 if (ReqLoad.DecodedVal == NegLoad.DecodedVal + 0.5)
-                                    TestModel4.UpdateTestResult(TestResult.Pass);
+                                    TestModel4.UpdateTestResult(TestResult.PASS);
                                 else
                                     TestModel4.UpdateTestResult(TestResult.Error);
 

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl qiphase1 = this.ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Phase_1, MsgType.Start_Rx, 2, MsgDecodedEnum.Rx_Requested_Load_Power);
                 if (qiphase1 != null)
                 {
-                    TestModel1.UpdateTestResult(TestResult.Pass);
+                    TestModel1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(TestModel1);
 
                     List<QIMsg> MsgSPecificRequestPackets = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qiphase1.qIMsgs, MsgType.Start_Rx);
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 del = this.ObjComm.objhelper.GetQIdecodedElement(RespMsg.iMsgElements, MsgDecodedEnum.Guaranteed_Capacity_PTU);
                                 // The transmitter's guaranteed capacity from its capability reply.
                                 potentialpower = (double)del.DecodedVal;
-                                TestModel2.UpdateTestResult(TestResult.Pass);
+                                TestModel2.UpdateTestResult(TestResult.PASS);
                                 TestModel2.UpdateTestDesc("Potential power obtained from PT_CAP data packet is " + potentialpower.ToString("0.##"));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(TestModel2, RespMsg.GlobalPktIndex, RespMsg.dStartTime, RespMsg.dStopTime);
                             }

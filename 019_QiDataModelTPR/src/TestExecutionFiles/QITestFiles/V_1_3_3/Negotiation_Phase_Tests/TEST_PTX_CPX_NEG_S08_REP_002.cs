@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return TcResult;
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 if (negoPhase != null)
                 {
-                    TestCondition.UpdateTestResult(TestResult.Passed);
+                    TestCondition.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(TestCondition, true);
                     QIMsg SrqRepMsg = null;
                     // The insertion check is anchored on the request whose command byte is 2. The
@@ -116,13 +116,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 QIMsgElement Repdata = ObjComm.objhelper.GetQIdecodedElement(SrqRepMsg.iMsgElements, MsgDecodedEnum.CRITERIA_FOR_POS_RPT);
                                 if (Repdata.DecodedVal == 0x00)
                                 {
-                                    QiRepMsgInsertCondition.UpdateTestResult(TestResult.Passed);
+                                    QiRepMsgInsertCondition.UpdateTestResult(TestResult.PASS);
                                     QiRepMsgInsertCondition.UpdateTestDesc("Tester sent SRQ/rep" 
                                         + " reping value is " + Repdata.DecodedVal.ToString() + " observed at " + SrqRepMsg.dStartTime.FormatTime(Units.msec));
                                 }
                                 else
                                 {
-                                    QiRepMsgInsertCondition.UpdateTestResult(TestResult.Failed);
+                                    QiRepMsgInsertCondition.UpdateTestResult(TestResult.FAIL);
                                     QiRepMsgInsertCondition.UpdateTestDesc("Tester unable to set SRQ/rep" 
                                         + " reping value as 0" + " ,at " + SrqRepMsg.dStartTime.FormatTime(Units.msec));
                                 }
@@ -132,19 +132,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 QiRepMsgInsertCondition.UpdateTestDesc("Tester sent SRQ/rep" 
                                     + " data packet at " + SrqRepMsg.dStartTime.FormatTime(Units.msec));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QiRepMsgInsertCondition, SrqRepMsg.GlobalPktIndex, SrqRepMsg.dStartTime, SrqRepMsg.dStopTime);
-                                QiRepMsgInsertCondition.UpdateTestResult(TestResult.Passed);
+                                QiRepMsgInsertCondition.UpdateTestResult(TestResult.PASS);
                                 QiRepMsgInsertCondition.UpdateTestDesc("SRQ/rep is sent next immediate to SRQ/rpr packet");                                
                             }
                             else
                             {
-                                QiRepMsgInsertCondition.UpdateTestResult(TestResult.Failed);
+                                QiRepMsgInsertCondition.UpdateTestResult(TestResult.FAIL);
                                 QiRepMsgInsertCondition.UpdateTestDesc("SRQ/rep is not sent next immediate to SRQ/rpr packet");
                             }
 
                         }
                         else
                         {
-                            QiRepMsgInsertCondition.UpdateTestResult(TestResult.Failed);
+                            QiRepMsgInsertCondition.UpdateTestResult(TestResult.FAIL);
                             QiRepMsgInsertCondition.UpdateTestDesc("Tester sent "+ (nextimmMsg != null ? nextimmMsg.msgType.ToString() : "no packet") + " as next immediate to SRQ/rpr packet");
                         }
                         qITest.AddTest(QiRepMsgInsertCondition, true);
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // default result and only gets the description.
                                 if (SrqRepMsgResponse.msgType == MsgType.QiNak)
                                 {
-                                    QiRepMsgResponseCondition.UpdateTestResult(TestResult.Passed);
+                                    QiRepMsgResponseCondition.UpdateTestResult(TestResult.PASS);
                                 }
                                 else if (SrqRepMsgResponse.msgType == MsgType.NoResponse || SrqRepMsgResponse.msgType == MsgType.Undefined || SrqRepMsgResponse.msgType == MsgType.QiAck)
                                 {
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                QiRepMsgResponseCondition.UpdateTestResult(TestResult.Failed);
+                                QiRepMsgResponseCondition.UpdateTestResult(TestResult.FAIL);
                                 QiRepMsgResponseCondition.UpdateTestDesc("No response was generated for SRQ/rep packet, verify the setup and rerun");
                             }
 
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             QiRepMsgResponseCondition.UpdateTestDesc("Tester unable to send SRQ/rep packet" 
                                 + " ,Verify the setup and rerun");
-                            QiRepMsgResponseCondition.UpdateTestResult(TestResult.Failed);
+                            QiRepMsgResponseCondition.UpdateTestResult(TestResult.FAIL);
                         }
                         qITest.AddTest(QiRepMsgResponseCondition, true);
                     }
@@ -189,14 +189,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     {
                         QiRepMsgInsertCondition.UpdateTestDesc("Tester unable to send Specific request packet," 
                             + "Verify the set up and rerun");
-                        QiRepMsgInsertCondition.UpdateTestResult(TestResult.Failed);
+                        QiRepMsgInsertCondition.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(QiRepMsgInsertCondition, true);
                     }
                 }
                 else
                 {
                     TestCondition.UpdateTestDesc("Could not find SRQ/rep packet");
-                    TestCondition.UpdateTestResult(TestResult.Failed);
+                    TestCondition.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(TestCondition, true);
                 }
             }

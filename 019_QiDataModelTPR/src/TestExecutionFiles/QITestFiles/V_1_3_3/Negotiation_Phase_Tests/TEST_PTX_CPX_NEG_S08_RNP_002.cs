@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return TcResult;
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 if (Reservedmsg != null)
                 {
-                    ReservedCondition.UpdateTestResult(TestResult.Passed);
+                    ReservedCondition.UpdateTestResult(TestResult.PASS);
                     ReservedCondition.UpdateTestDesc("Tester sent Reserved data packet"
                         + " at " + Reservedmsg.dStartTime.FormatTime(Units.msec));
                     // The lookup is repeated only to word the description. The pass result set
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // no response is graded NotAvailable, and any other type fails.
                         if (Responsemsg.msgType == MsgType.Undefined)
                         {
-                            ReservedMsgResponse.UpdateTestResult(TestResult.Passed);
+                            ReservedMsgResponse.UpdateTestResult(TestResult.PASS);
                         }
                         else if (Responsemsg.msgType == MsgType.QiNak || Responsemsg.msgType == MsgType.QiAck || Responsemsg.msgType == MsgType.NoResponse)
                         {
@@ -123,14 +123,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            ReservedMsgResponse.UpdateTestResult(TestResult.Failed);
+                            ReservedMsgResponse.UpdateTestResult(TestResult.FAIL);
                         }
                         ReservedMsgResponse.UpdateTestDesc("Response for Reserved packet is " + Responsemsg.msgType.ToString());
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ReservedMsgResponse, Responsemsg.GlobalPktIndex, Responsemsg.dStartTime, Responsemsg.dStopTime);
                     }
                     else
                     {
-                        ReservedMsgResponse.UpdateTestResult(TestResult.Failed);
+                        ReservedMsgResponse.UpdateTestResult(TestResult.FAIL);
                         ReservedMsgResponse.UpdateTestDesc("No response was generated for Reserved packet, verify the setup and rerun");
                     }
                     qITest.AddTest(ReservedMsgResponse, true);
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     ReservedCondition.UpdateTestDesc("Could not find Reserved data packet"
                         + " next immediate to SRQ/rpr packet");
-                    ReservedCondition.UpdateTestResult(TestResult.Failed);
+                    ReservedCondition.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(ReservedCondition, true);
                 }
             }

@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return Status;
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 if (Qireserved != null)
                 {
-                    TC1.UpdateTestResult(TestResult.Pass);
+                    TC1.UpdateTestResult(TestResult.PASS);
                     TC1.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(Qireserved.dStartTime));
                     // The same lookup is repeated here, so for any packet chosen by the loop above
                     // this branch always reports "sent next immediate".
@@ -136,17 +136,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // Pass only for "not defined". Configuration, new-config and extended
                         // identification replies only warn. Any other reply fails.
                         if (Qisend.msgType == MsgType.Undefined_Pkt_Id)
-                            TC2.UpdateTestResult(TestResult.Pass);
+                            TC2.UpdateTestResult(TestResult.PASS);
                         else if (Qisend.msgType == MsgType.Configuration_Pkt_Id || Qisend.msgType == MsgType.New_Config_Supported || Qisend.msgType == MsgType.Extended_Identification_Pkt_Id)
                             TC2.UpdateTestResult(TestResult.Warning);
                         else
-                            TC2.UpdateTestResult(TestResult.Fail);
+                            TC2.UpdateTestResult(TestResult.FAIL);
                         TC2.UpdateTestDesc("Response for Reserved packet is " + Qisend.msgType);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TC2, Qisend.GlobalPktIndex, Qisend.dStartTime, Qisend.dStopTime);
                     }
                     else
                     {
-                        TC2.UpdateTestResult(TestResult.Fail);
+                        TC2.UpdateTestResult(TestResult.FAIL);
                         TC2.UpdateTestDesc("No response was generated for Reserved packet, verify the setup and rerun");
                     }
                     qITest.AddTest(TC2, true);
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 else
                 {
                     TC1.UpdateTestDesc("Could not find Reserved data packet next immediate to SRQ/rpr packet");
-                    TC1.UpdateTestResult(TestResult.Fail);
+                    TC1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(TC1, true);
                 }
 

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return Status;
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 if (Qireserved != null)
                 {
-                    TC1.UpdateTestResult(TestResult.Pass);
+                    TC1.UpdateTestResult(TestResult.PASS);
                     TC1.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(Qireserved.dStartTime));
                     // Repeats the loop's lookup, so the "not sent next immediate" text cannot be
                     // reached for a packet that passed the loop.
@@ -124,17 +124,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // Undefined passes, configuration-type replies warn, everything else
                         // fails; no reply at all also fails below.
                         if (Qisend.msgType == MsgType.Undefined_Pkt_Id)
-                            TC2.UpdateTestResult(TestResult.Pass);
+                            TC2.UpdateTestResult(TestResult.PASS);
                         else if (Qisend.msgType == MsgType.Configuration_Pkt_Id || Qisend.msgType == MsgType.New_Config_Supported || Qisend.msgType == MsgType.Extended_Identification_Pkt_Id)
                             TC2.UpdateTestResult(TestResult.Warning);
                         else
-                            TC2.UpdateTestResult(TestResult.Fail);
+                            TC2.UpdateTestResult(TestResult.FAIL);
                         TC2.UpdateTestDesc("Response for Reserved packet is " + Qisend.msgType);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TC2, Qisend.GlobalPktIndex, Qisend.dStartTime, Qisend.dStopTime);
                     }
                     else
                     {
-                        TC2.UpdateTestResult(TestResult.Fail);
+                        TC2.UpdateTestResult(TestResult.FAIL);
                         TC2.UpdateTestDesc("No response was generated for Reserved packet, verify the setup and rerun");
                     }
                     qITest.AddTest(TC2, true);
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 else
                 {
                     TC1.UpdateTestDesc("Could not find send Reserved data packet next immediate to SRQ/rpr packet");
-                    TC1.UpdateTestResult(TestResult.Fail);
+                    TC1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(TC1, true);
                 }
 

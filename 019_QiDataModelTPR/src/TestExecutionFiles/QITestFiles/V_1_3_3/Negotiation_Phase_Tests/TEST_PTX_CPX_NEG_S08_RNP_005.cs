@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("BSUT Supports all Proprietary Packets");
                     isprevalidationfail = true;
                 }
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 if (Qiprop != null)
                 {
-                    TC1.UpdateTestResult(TestResult.Pass);
+                    TC1.UpdateTestResult(TestResult.PASS);
                     TC1.UpdateTestDesc("Tester sent Proprietary data packet at " + StaticHelpers.FormatTime(Qiprop.dStartTime));
                     // The same lookup as in the loop, so this branch always reports "sent next
                     // immediate" for the packet chosen there.
@@ -148,31 +148,31 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // Undefined passes, configuration-type replies warn, any other reply
                             // fails.
                             if (Qisend.msgType == MsgType.Undefined_Pkt_Id)
-                                TC2.UpdateTestResult(TestResult.Pass);
+                                TC2.UpdateTestResult(TestResult.PASS);
                             else if (Qisend.msgType == MsgType.Configuration_Pkt_Id || Qisend.msgType == MsgType.New_Config_Supported || Qisend.msgType == MsgType.Extended_Identification_Pkt_Id)
                                 TC2.UpdateTestResult(TestResult.Warning);
                             else
-                                TC2.UpdateTestResult(TestResult.Fail);
+                                TC2.UpdateTestResult(TestResult.FAIL);
                             TC2.UpdateTestDesc("Response for Proprietary packet is " + Qisend.msgType);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TC2, Qisend.GlobalPktIndex, Qisend.dStartTime, Qisend.dStopTime);
                         }
                         else
                         {
-                            TC2.UpdateTestResult(TestResult.Fail);
+                            TC2.UpdateTestResult(TestResult.FAIL);
                             TC2.UpdateTestDesc("No response was generated for Proprietary packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         TC2.UpdateTestDesc("Tester unable to send Proprietary packet ,Verify the setup and rerun");
-                        TC2.UpdateTestResult(TestResult.Fail);
+                        TC2.UpdateTestResult(TestResult.FAIL);
                     }
                     qITest.AddTest(TC2, true);
                 }
                 else
                 {
                     TC1.UpdateTestDesc("Could not find Proprietary data packet next immediate to SRQ/rpr packet");
-                    TC1.UpdateTestResult(TestResult.Fail);
+                    TC1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(TC1, true);
                 }
 

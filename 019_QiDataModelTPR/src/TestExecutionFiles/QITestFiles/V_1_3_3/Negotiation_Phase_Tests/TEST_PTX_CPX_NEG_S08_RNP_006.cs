@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     // Notrun is recorded here and ValidateTest skips validation, so no helper is
                     // added for this case.
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Notrun);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                     testCase.TestResultObject.UpdateTestDesc("BSUT Supports all Proprietary Packets");
                     isprevalidationfail = true;
                 }
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Notrun);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 if (SRP != null)
                 {
-                    Negotiation_phase.UpdateTestResult(TestResult.Pass);
+                    Negotiation_phase.UpdateTestResult(TestResult.PASS);
                     Negotiation_phase.UpdateTestDesc("Tester sent Proprietary data packet at " + AppFrameWork.StaticHelpers.FormatTime(SRP.dStartTime));
                     QIMsg prevmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, AppFrameWork.MsgType.DataPacket_1_0, AppFrameWork.MsgCategory.DataMessages_NON_IFW, 0, SRP.iMsgInd);
                     if (prevmsg.msgType == AppFrameWork.MsgType.DataPacket_1_0)
@@ -144,30 +144,30 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // Only a command response counts as Pass; reject, specific request or
                             // negotiation request is Fail, and any other reply is Notrun.
                             if (response.msgType == AppFrameWork.MsgType.CommandResponsePacket_1_0)
-                                dataPkt.UpdateTestResult(TestResult.Pass);
+                                dataPkt.UpdateTestResult(TestResult.PASS);
                             else if (response.msgType == AppFrameWork.MsgType.CommandRejectPacket_1_0 || response.msgType == AppFrameWork.MsgType.SpecificRequestPacket_1_0 || response.msgType == AppFrameWork.MsgType.NegotiationRequestPacket_1_0)
-                                dataPkt.UpdateTestResult(TestResult.Fail);
-                            else dataPkt.UpdateTestResult(TestResult.Notrun);
+                                dataPkt.UpdateTestResult(TestResult.FAIL);
+                            else dataPkt.UpdateTestResult(TestResult.NOT_RUN);
                             dataPkt.UpdateTestDesc("Response for Proprietary packet is " + response.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(dataPkt, response.GlobalPktIndex, response.dStartTime, response.dStopTime);
                         }
                         else
                         {
-                            dataPkt.UpdateTestResult(TestResult.Notrun);
+                            dataPkt.UpdateTestResult(TestResult.NOT_RUN);
                             dataPkt.UpdateTestDesc("No response was generated for Proprietary packet, verify the setup and rerun");
                         }
                     }
                     else
                     {
                         dataPkt.UpdateTestDesc("Tester unable to send Proprietary packet ,Verify the setup and rerun");
-                        dataPkt.UpdateTestResult(TestResult.Notrun);
+                        dataPkt.UpdateTestResult(TestResult.NOT_RUN);
                     }
                     qITest.AddTest(dataPkt, true);                  
                 }
                 else
                 {
                     Negotiation_phase.UpdateTestDesc("Could not find Proprietary data packet next immediate to SRQ/rpr packet");
-                    Negotiation_phase.UpdateTestResult(TestResult.Notrun);
+                    Negotiation_phase.UpdateTestResult(TestResult.NOT_RUN);
                     qITest.AddTest(Negotiation_phase, true);
                 }
             }

@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Notrun);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return retVal;
@@ -60,13 +60,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl SRP_ObjecttoValidate = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Negotiation, AppFrameWork.MsgType.DataPacket_1_0, (int)0x02, AppFrameWork.MsgDecodedEnum.Packet_Length);
                 if (SRP_ObjecttoValidate != null)
                 {
-                    Negotiation_phase.UpdateTestResult(TestResult.Pass);
+                    Negotiation_phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Negotiation_phase, true);
                     // Get Matching Expected SRQ/Rpr
                     QIMsg SRQ = ObjComm.objhelper.GetExpectedQIMessage(SRP_ObjecttoValidate.qIMsgs, AppFrameWork.MsgType.DataPacket_1_0, AppFrameWork.MsgDecodedEnum.Packet_Length, 0x02);
                     if (SRQ != null)
                     {
-                        srlrpr.UpdateTestResult(TestResult.Pass);
+                        srlrpr.UpdateTestResult(TestResult.PASS);
                         srlrpr.UpdateTestDesc("Tester sent SRQ/rpr at " + AppFrameWork.StaticHelpers.FormatTime(SRQ.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(srlrpr, SRQ.GlobalPktIndex, SRQ.dStartTime, SRQ.dStopTime);
                         qITest.AddTest(srlrpr, true);
@@ -78,15 +78,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // Only a negotiation request passes; command response, reject or
                             // specific request fail. Any other type keeps the default result.
                             if (response.msgType == AppFrameWork.MsgType.NegotiationRequestPacket_1_0)
-                                rprResponse.UpdateTestResult(TestResult.Pass);
+                                rprResponse.UpdateTestResult(TestResult.PASS);
                             else if (response.msgType == AppFrameWork.MsgType.CommandResponsePacket_1_0 || response.msgType == AppFrameWork.MsgType.CommandRejectPacket_1_0 || response.msgType == AppFrameWork.MsgType.SpecificRequestPacket_1_0)
-                                rprResponse.UpdateTestResult(TestResult.Fail);
+                                rprResponse.UpdateTestResult(TestResult.FAIL);
                             rprResponse.UpdateTestDesc("Response for SRQ/RPR packet is " + response.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(rprResponse, response.GlobalPktIndex, response.dStartTime, response.dStopTime);
                         }
                         else
                         {
-                            rprResponse.UpdateTestResult(TestResult.Notrun);
+                            rprResponse.UpdateTestResult(TestResult.NOT_RUN);
                             rprResponse.UpdateTestDesc("No response was generated for SRQ/RPR packet, verify the setup and rerun");
                         }
                         qITest.AddTest(rprResponse, true);
@@ -96,14 +96,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // The phase matched but the packet was not found inside it; reported as
                         // Notrun instead of Fail.
                         srlrpr.UpdateTestDesc("Tester unable to send Specific request packet,Verify the set up and rerun");
-                        srlrpr.UpdateTestResult(TestResult.Notrun);
+                        srlrpr.UpdateTestResult(TestResult.NOT_RUN);
                         qITest.AddTest(srlrpr, true);
                     }
                 }
                 else
                 {
                     Negotiation_phase.UpdateTestDesc("Could not find SRQ/rpr packet");
-                    Negotiation_phase.UpdateTestResult(TestResult.Notrun);
+                    Negotiation_phase.UpdateTestResult(TestResult.NOT_RUN);
                     qITest.AddTest(Negotiation_phase, true);
                 }
             }

@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Notrun);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return retVal;
@@ -64,21 +64,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl SRP_ObjecttoValidate = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Negotiation, AppFrameWork.MsgType.DataPacket_1_0, (int)0x28, AppFrameWork.MsgDecodedEnum.New_Reference_Power_0);
                 if (SRP_ObjecttoValidate != null)
                 {
-                    Negotiation_phase.UpdateTestResult(TestResult.Pass);
+                    Negotiation_phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Negotiation_phase, true);
                     // Get Matching Expected SRQ/Rpr
                     QIMsg SRQ = ObjComm.objhelper.GetExpectedQIMessage(SRP_ObjecttoValidate.qIMsgs, AppFrameWork.MsgType.DataPacket_1_0, AppFrameWork.MsgDecodedEnum.Packet_Length, 0x04);
                     if (SRQ != null)
                     {
-                        srlrpr.UpdateTestResult(TestResult.Pass);
+                        srlrpr.UpdateTestResult(TestResult.PASS);
                         srlrpr.UpdateTestDesc("Tester sent SRQ/rp at " + AppFrameWork.StaticHelpers.FormatTime(SRQ.dStartTime));
                         QIMsgElement element = ObjComm.objhelper.GetQIdecodedElement(SRQ.iMsgElements, AppFrameWork.MsgDecodedEnum.New_Reference_Power_0);
                         // A value other than 20 means the tester did not send what was intended,
                         // so the subtest is Notrun, not Fail.
                         if (element?.DecodedVal == 20)
-                            srlrpr.UpdateTestResult(TestResult.Pass);
+                            srlrpr.UpdateTestResult(TestResult.PASS);
                         else
-                            srlrpr.UpdateTestResult(TestResult.Notrun);
+                            srlrpr.UpdateTestResult(TestResult.NOT_RUN);
                         // element is dereferenced here without a null check; if the field is
                         // absent, the exception is caught below and later subtests are skipped.
                         srlrpr.UpdateTestDesc("Tester set New reference power value to " + element.DecodedVal.ToString("#0.##"));
@@ -90,15 +90,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // Only a negotiation request passes; command response, reject or
                             // specific request fail, and other types keep the default result.
                             if (response.msgType == AppFrameWork.MsgType.NegotiationRequestPacket_1_0)
-                                rprResponse.UpdateTestResult(TestResult.Pass);
+                                rprResponse.UpdateTestResult(TestResult.PASS);
                             else if (response.msgType == AppFrameWork.MsgType.CommandResponsePacket_1_0 || response.msgType == AppFrameWork.MsgType.CommandRejectPacket_1_0 || response.msgType == AppFrameWork.MsgType.SpecificRequestPacket_1_0)
-                                rprResponse.UpdateTestResult(TestResult.Fail);
+                                rprResponse.UpdateTestResult(TestResult.FAIL);
                             rprResponse.UpdateTestDesc("Response for SRQ/RP packet is " + response.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(rprResponse, response.GlobalPktIndex, response.dStartTime, response.dStopTime);
                         }
                         else
                         {
-                            rprResponse.UpdateTestResult(TestResult.Notrun);
+                            rprResponse.UpdateTestResult(TestResult.NOT_RUN);
                             rprResponse.UpdateTestDesc("No response was generated for SRQ/RP packet, verify the setup and rerun");
                         }
                         qITest.AddTest(rprResponse, true);
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // No length-4 request in the matched phase is treated as a setup problem
                         // and reported Notrun.
                         srlrpr.UpdateTestDesc("Tester unable to send Specific request packet,Verify the set up and rerun");
-                        srlrpr.UpdateTestResult(TestResult.Notrun);
+                        srlrpr.UpdateTestResult(TestResult.NOT_RUN);
                         qITest.AddTest(srlrpr, true);
                     }
                 }
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // The text names 20 W because the phase match above looked for that reference
                     // power.
                     Negotiation_phase.UpdateTestDesc("Could not find SRQ/rp with New Reference Power value set to 20W");
-                    Negotiation_phase.UpdateTestResult(TestResult.Notrun);
+                    Negotiation_phase.UpdateTestResult(TestResult.NOT_RUN);
                     qITest.AddTest(Negotiation_phase, true);
                 }
             }

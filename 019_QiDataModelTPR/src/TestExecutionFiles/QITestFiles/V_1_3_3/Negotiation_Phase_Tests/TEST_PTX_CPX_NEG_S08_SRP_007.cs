@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl maxPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Phase_1, MsgType.SRQ);
                 if (maxPhase != null)
                 {
-                    preconditionTest.UpdateTestResult(TestResult.Passed);
+                    preconditionTest.UpdateTestResult(TestResult.PASS);
 
                     QIMsg FIRST_SRQ_S1 = null;
                     QIMsg SECOND_SRQ_S1 = null;
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                PacketTest_S1_2.UpdateTestResult(TestResult.Passed);
+                                PacketTest_S1_2.UpdateTestResult(TestResult.PASS);
                             }
                             
 
@@ -204,9 +204,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // Negotiation_8_7 fail. Any other reply type leaves the result
                                 // unchanged and only records its type in the description.
                                 if (objresponse.msgType == MsgType.Negotiation_8_Error)
-                                    PacketTest_1S_2.UpdateTestResult(TestResult.Passed);
+                                    PacketTest_1S_2.UpdateTestResult(TestResult.PASS);
                                 else if (objresponse.msgType == MsgType.Negotiation_8_1_Caps || objresponse.msgType == MsgType.Negotiation_8_2_Carry_PT || objresponse.msgType == MsgType.Negotiation_8_7)
-                                    PacketTest_1S_2.UpdateTestResult(TestResult.Failed);
+                                    PacketTest_1S_2.UpdateTestResult(TestResult.FAIL);
 
                                 PacketTest_1S_2.UpdateTestDesc("Response for SRQ_1 packet is " + objresponse.msgType);
                             }
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 }
                                 else
                                 {
-                                    PacketTest_S1_2.UpdateTestResult(TestResult.Passed);
+                                    PacketTest_S1_2.UpdateTestResult(TestResult.PASS);
                                 }
                                 PacketTest_S1_2.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + srqReserved.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(THIRD_SRQ_S1.dStartTime));
 
@@ -235,9 +235,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 if (objresponse != null)
                                 {
                                     if (objresponse.msgType == MsgType.Negotiation_8_Error)
-                                        PacketTest_1S_2.UpdateTestResult(TestResult.Passed);
+                                        PacketTest_1S_2.UpdateTestResult(TestResult.PASS);
                                     else if (objresponse.msgType == MsgType.Negotiation_8_1_Caps || objresponse.msgType == MsgType.Negotiation_8_2_Carry_PT || objresponse.msgType == MsgType.Negotiation_8_7)
-                                        PacketTest_1S_2.UpdateTestResult(TestResult.Failed);
+                                        PacketTest_1S_2.UpdateTestResult(TestResult.FAIL);
                                     PacketTest_1S_2.UpdateTestDesc("Response for SRQ_2 packet is " + objresponse.msgType);
                                     // Packet index and timing are attached to the response result
                                     // only for the second packet's reply.
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     }
                                     else
                                     {
-                                        PacketTest_S1_2.UpdateTestResult(TestResult.Passed);
+                                        PacketTest_S1_2.UpdateTestResult(TestResult.PASS);
                                     }
                                     PacketTest_S1_2.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + srqReserved.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(FOURTH_SRQ_S1.dStartTime));
 
@@ -269,9 +269,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     if (objresponse != null)
                                     {
                                         if (objresponse.msgType == MsgType.Negotiation_8_Error)
-                                            PacketTest_1S_2.UpdateTestResult(TestResult.Passed);
+                                            PacketTest_1S_2.UpdateTestResult(TestResult.PASS);
                                         else if (objresponse.msgType == MsgType.Negotiation_8_1_Caps || objresponse.msgType == MsgType.Negotiation_8_2_Carry_PT || objresponse.msgType == MsgType.Negotiation_8_7)
-                                            PacketTest_1S_2.UpdateTestResult(TestResult.Failed);
+                                            PacketTest_1S_2.UpdateTestResult(TestResult.FAIL);
                                         PacketTest_1S_2.UpdateTestDesc("Response for SRQ_3 packet is " + objresponse.msgType);
                                     }
                                     else
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                         }
                                         else
                                         {
-                                            PacketTest_S1_2.UpdateTestResult(TestResult.Passed);
+                                            PacketTest_S1_2.UpdateTestResult(TestResult.PASS);
                                         }
                                         PacketTest_S1_2.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + srqReserved.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(FIFTH_SRQ_S1.dStartTime));
 
@@ -300,9 +300,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                         if (objresponse != null)
                                         {
                                             if (objresponse.msgType == MsgType.Negotiation_8_Error)
-                                                PacketTest_1S_2.UpdateTestResult(TestResult.Passed);
+                                                PacketTest_1S_2.UpdateTestResult(TestResult.PASS);
                                             else if (objresponse.msgType == MsgType.Negotiation_8_1_Caps || objresponse.msgType == MsgType.Negotiation_8_2_Carry_PT || objresponse.msgType == MsgType.Negotiation_8_7)
-                                                PacketTest_1S_2.UpdateTestResult(TestResult.Failed);
+                                                PacketTest_1S_2.UpdateTestResult(TestResult.FAIL);
                                             PacketTest_1S_2.UpdateTestDesc("Response for SRQ_4 packet is " + objresponse.msgType);
                                         }
                                         else
@@ -320,7 +320,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                             // (SRQ_Reserved) holds the request field for both
                                             // kinds of packet.
                                             if (srqReserved.DecodedVal >= 240 && srqReserved.DecodedVal <= 255)
-                                                PacketTest_S1_2.UpdateTestResult(TestResult.Passed);
+                                                PacketTest_S1_2.UpdateTestResult(TestResult.PASS);
                                             else
                                                 PacketTest_S1_2.UpdateTestResult(TestResult.Blocked);
 
@@ -332,9 +332,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                             if (objresponse != null)
                                             {
                                                 if (objresponse.msgType == MsgType.Negotiation_8_Error)
-                                                    PacketTest_1S_2.UpdateTestResult(TestResult.Passed);
+                                                    PacketTest_1S_2.UpdateTestResult(TestResult.PASS);
                                                 else if (objresponse.msgType == MsgType.Negotiation_8_1_Caps || objresponse.msgType == MsgType.Negotiation_8_2_Carry_PT || objresponse.msgType == MsgType.Negotiation_8_7)
-                                                    PacketTest_1S_2.UpdateTestResult(TestResult.Failed);
+                                                    PacketTest_1S_2.UpdateTestResult(TestResult.FAIL);
                                                 PacketTest_1S_2.UpdateTestDesc("Response for SRQ_5 packet is " + objresponse.msgType);
                                             }
                                             else
@@ -350,12 +350,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                 srqReserved = ObjComm.objhelper.GetQIdecodedElement(SEVENTH_SRQ_S1.iMsgElements, MsgDecodedEnum.SRQ_Reserved);
                                                 if (srqReserved.DecodedVal >= 240 && srqReserved.DecodedVal <= 255)
                                                 {
-                                                    PacketTest_S1_2.UpdateTestResult(TestResult.Passed);
+                                                    PacketTest_S1_2.UpdateTestResult(TestResult.PASS);
                                                     // PacketTestSRQ is set to Passed only here, after
                                                     // all six packets have been found in order and the
                                                     // last one is in the SRQ_Prop range. Every path that
                                                     // exits earlier leaves it Blocked.
-                                                    PacketTestSRQ.UpdateTestResult(TestResult.Passed);
+                                                    PacketTestSRQ.UpdateTestResult(TestResult.PASS);
                                                     // The sequence result and the inserted-packet result
                                                     // both point at the last SRQ_Prop packet, which
                                                     // marks the end of the sequence.
@@ -371,9 +371,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                 if (objresponse != null)
                                                 {
                                                     if (objresponse.msgType == MsgType.Negotiation_8_Error)
-                                                        PacketTest_1S_2.UpdateTestResult(TestResult.Passed);
+                                                        PacketTest_1S_2.UpdateTestResult(TestResult.PASS);
                                                     else if (objresponse.msgType == MsgType.Negotiation_8_1_Caps || objresponse.msgType == MsgType.Negotiation_8_2_Carry_PT || objresponse.msgType == MsgType.Negotiation_8_7)
-                                                        PacketTest_1S_2.UpdateTestResult(TestResult.Failed);
+                                                        PacketTest_1S_2.UpdateTestResult(TestResult.FAIL);
                                                     PacketTest_1S_2.UpdateTestDesc("Response for SRQ_6 packet is " + objresponse.msgType);
                                                 }
                                                 else

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("BSUT does not supports atleast 4 SRQ/Prop packets");
                 isprevalidationfail = true;
             }
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // immediately. Later checks decide the sequence and SRQ/en sub-tests.
                 if (pwrTransferPhase != null)
                 {
-                    qiSubTestresult.UpdateTestResult(TestResult.Pass);
+                    qiSubTestresult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qiSubTestresult);
 
                     // At least 30 messages must be in the phase, and then at least 12 SRQ
@@ -298,141 +298,141 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                                                                     // found in order with values in range. Every earlier
                                                                                                                     // break leaves Incomplete with a message naming the
                                                                                                                     // first missing step.
-                                                                                                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.Pass);
+                                                                                                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.PASS);
                                                                                                                     qiSubTestresult_sequence.UpdateTestDesc("Tester sent the sequence of SRQ Packets");
                                                                                                                 }
                                                                                                                 else
                                                                                                                 {
                                                                                                                     qiSubTestresult_sequence.UpdateTestDesc("Tester unable to send desired SRQ/reserved4, Verify the setup and rerun");
-                                                                                                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                                                                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                                                                                 }
                                                                                                             }
                                                                                                             else
                                                                                                             {
                                                                                                                 qiSubTestresult_sequence.UpdateTestDesc("SRQ/reserved4 is not sent next immediate to SRQ/reserved3");
-                                                                                                                qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                                                                                qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                                                                             }
                                                                                                         }
                                                                                                         else
                                                                                                         {
                                                                                                             qiSubTestresult_sequence.UpdateTestDesc("Tester unable to send desired SRQ/reserved3, Verify the setup and rerun");
-                                                                                                            qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                                                                            qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                                                                         }
                                                                                                     }
                                                                                                     else
                                                                                                     {
                                                                                                         qiSubTestresult_sequence.UpdateTestDesc("SRQ/reserved3 is not sent next immediate to SRQ/reserved2");
-                                                                                                        qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                                                                        qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                                                                     }
                                                                                                 }
                                                                                                 else
                                                                                                 {
                                                                                                     qiSubTestresult_sequence.UpdateTestDesc("Tester unable to send desired SRQ/reserved2, Verify the setup and rerun");
-                                                                                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                                                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                                                                 }
                                                                                             }
                                                                                             else
                                                                                             {
                                                                                                 qiSubTestresult_sequence.UpdateTestDesc("SRQ/reserved2 is not sent next immediate to SRQ/reserved1");
-                                                                                                qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                                                                qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                                                             }
 
                                                                                         }
                                                                                         else
                                                                                         {
                                                                                             qiSubTestresult_sequence.UpdateTestDesc("Tester unable to send desired SRQ/reserved1, Verify the setup and rerun");
-                                                                                            qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                                                            qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                                                         }
                                                                                     }
                                                                                     else
                                                                                     {
                                                                                         qiSubTestresult_sequence.UpdateTestDesc("SRQ/reserved1 is not sent next immediate to SRQ/rep");
-                                                                                        qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                                                        qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                                                     }
                                                                                 }
                                                                                 else
                                                                                 {
                                                                                     //005
                                                                                     qiSubTestresult_sequence.UpdateTestDesc("Tester unable to send desired SRQ/rep,Verify the setup and rerun");
-                                                                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                                                 }
                                                                             }
                                                                             else
                                                                             {
                                                                                 qiSubTestresult_sequence.UpdateTestDesc("SRQ/rep is not sent next immediate to SRQ/PROP4");
-                                                                                qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                                                qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                                             }
                                                                         }
                                                                         else
                                                                         {
                                                                             qiSubTestresult_sequence.UpdateTestDesc("Tester unable to send desired SRQ/PROP4,Verify the setup and rerun");
-                                                                            qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                                            qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                                         }
                                                                     }
                                                                     else
                                                                     {
                                                                         qiSubTestresult_sequence.UpdateTestDesc("SRQ/PROP4 is not sent next immediate to SRQ/PROP3");
-                                                                        qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                                        qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                                     }
                                                                 }
                                                                 else
                                                                 {
                                                                     qiSubTestresult_sequence.UpdateTestDesc("Tester unable to send desired SRQ/PROP3,Verify the setup and rerun");
-                                                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                                 }
                                                             }
                                                             else
                                                             {
                                                                 qiSubTestresult_sequence.UpdateTestDesc("SRQ/PROP3 is not sent next immediate to SRQ/PROP2");
-                                                                qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                                qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                             }
                                                         }
                                                         else
                                                         {
                                                             qiSubTestresult_sequence.UpdateTestDesc("Tester unable to send desired SRQ/PROP2, Verify the setup and rerun");
-                                                            qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                            qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                         }
                                                     }
                                                     else
                                                     {
                                                         qiSubTestresult_sequence.UpdateTestDesc("SRQ/PROP2 is not sent next immediate to SRQ/PROP1");
-                                                        qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                        qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                     }
                                                 }
                                                 else
                                                 {
                                                     qiSubTestresult_sequence.UpdateTestDesc("Tester unable to send desired SRQ/PROP1,Verify the setup and rerun");
-                                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                                 }
                                             }
                                             else
                                             {
                                                 qiSubTestresult_sequence.UpdateTestDesc("SRQ/PROP1 is not sent next immediate to SRQ/fsk");
-                                                qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                                qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                             }
                                         }
                                         else
                                         {
                                             qiSubTestresult_sequence.UpdateTestDesc("Tester unable to send desired SRQ/fsk,Verify the setup and rerun");
-                                            qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                            qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                         }
                                     }
                                     else
                                     {
                                         qiSubTestresult_sequence.UpdateTestDesc("Tester unable to send SRQ/fsk , Verify the setup and rerun");
-                                        qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                        qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                     }
                                     #endregion
                                 }
                                 else
                                 {
                                     qiSubTestresult_sequence.UpdateTestDesc("Tester unable to send SRQ/fsk , Verify the setup and rerun");
-                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                 }
                             }
                             else
                             {
-                                qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                 qiSubTestresult_sequence.UpdateTestDesc("Tester unable to send SRQ/rpr packet, Verify the setup and rerun");
                             }
 
@@ -445,16 +445,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // Pass requires the SRQ/en parameter to be exactly 2. sreq is used
                                 // without a null check, unlike the elements above.
                                 if (sreq.DecodedVal == 2)
-                                    qiSubTestresult_srq_en.UpdateTestResult(TestResult.Pass);
+                                    qiSubTestresult_srq_en.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qiSubTestresult_srq_en.UpdateTestResult(TestResult.Fail);
+                                    qiSubTestresult_srq_en.UpdateTestResult(TestResult.FAIL);
 
                                 qiSubTestresult_srq_en.UpdateTestDesc("Tester sent SRQ_en with parameter as " + sreq.DecodedVal.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qiSubTestresult_srq_en, SRQ_en.GlobalPktIndex,SRQ_en.dStartTime,SRQ_en.dStopTime);
                             }
                             else
                             {
-                                qiSubTestresult_srq_en.UpdateTestResult(TestResult.Incomplete);
+                                qiSubTestresult_srq_en.UpdateTestResult(TestResult.INCOMPLETE);
                                 qiSubTestresult_srq_en.UpdateTestDesc("Tester unable to send SRQ/en data packet, Verify the setup and rerun.");
                             }
 
@@ -475,7 +475,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     {
                                         // A later message can overwrite an earlier result, so the
                                         // final verdict follows the last request examined.
-                                        qiSubTestresult_sequence.UpdateTestResult(TestResult.Fail); //Q11 Pass ->Fail
+                                        qiSubTestresult_sequence.UpdateTestResult(TestResult.FAIL); //Q11 Pass ->Fail
                                         qiSubTestresult_sequence.UpdateTestDesc("Response obtained for SRQ packet is " + response.msgType + " at " + StaticHelpers.FormatTime(msg.dStartTime, Units.S));
                                         break;
                                     }
@@ -488,9 +488,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                         // response at 1.215 s give 0.015 s.
                                         load_modulation_delay = response.dStartTime - msg.dStopTime;
                                         if (load_modulation_delay >= protocol_params.t_Response_min && load_modulation_delay <= protocol_params.t_Response_max)
-                                            qiSubTestresult_sequence.UpdateTestResult(TestResult.Pass);
+                                            qiSubTestresult_sequence.UpdateTestResult(TestResult.PASS);
                                         else
-                                            qiSubTestresult_sequence.UpdateTestResult(TestResult.Fail);
+                                            qiSubTestresult_sequence.UpdateTestResult(TestResult.FAIL);
                                         qiSubTestresult_sequence.UpdateTestDesc("T_response for SRQ packet is " + StaticHelpers.FormatTime(load_modulation_delay, Units.S) + " at " + StaticHelpers.FormatTime(msg.dStartTime, Units.S));
 
                                         // The delay is stored as milliseconds: 0.015 s is recorded
@@ -502,7 +502,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 {
                                     // A missing response makes the result Incomplete, but a later
                                     // request can still overwrite it with Pass or Fail.
-                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                                    qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                                     qiSubTestresult_sequence.UpdateTestDesc("Response is not observed for SRQ packet,Verify the setup and rerun.");
                                 }
                             }
@@ -510,7 +510,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            qiSubTestresult_sequence.UpdateTestResult(TestResult.Incomplete);
+                            qiSubTestresult_sequence.UpdateTestResult(TestResult.INCOMPLETE);
                             qiSubTestresult_sequence.UpdateTestDesc("Tester unable to send SRQ's sequence, Verify the setup and rerun.");
                         }
                         qITest.AddTest(qiSubTestresult_sequence);
@@ -518,7 +518,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else // BSUT Not in Negotiation Phase
                     {
-                        qiSubTestresult.UpdateTestResult(TestResult.Incomplete);
+                        qiSubTestresult.UpdateTestResult(TestResult.INCOMPLETE);
                         qiSubTestresult.UpdateTestDesc("BSUT unable to enter into Negotiation phase with atleat 16 responses");
                         qITest.AddTest(qiSubTestresult);
                     }
@@ -526,7 +526,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 else
                 {
                     //BSUT did not enter into Power transfer phase !!!
-                    qiSubTestresult.UpdateTestResult(TestResult.Incomplete);
+                    qiSubTestresult.UpdateTestResult(TestResult.INCOMPLETE);
                     qiSubTestresult.UpdateTestDesc("BSUT could not enter into negotiation Phase with SRQ/en packet, Verify the setup and rerun.");
                     qITest.AddTest(qiSubTestresult);
                 }

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting WPID functionality");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             }
 
             return wasTestExecutionSuccessful;
@@ -86,9 +86,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Not_Applicable)
+                if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
                 
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl qIPhaseControlVerificationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.VerificationImmediate, MsgType.Data_WPID_Lo,15509298, MsgDecodedEnum.WPID_DATA, false);
                 if (qIPhaseControlVerificationPhase != null)
                 {
-                    testresult1.UpdateTestResult(TestResult.Passed);
+                    testresult1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(testresult1);
 
                     QIMsg qIMsgSrqREq = null;
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // ExecuteTestcase.
                             if ((qIMsgElement1_WPID.ParamValue == 15509298) & (qIMsgElement2_CRC.ParamValue == 0x56A4))
                             {
-                                testresult2.UpdateTestResult(TestResult.Passed);
+                                testresult2.UpdateTestResult(TestResult.PASS);
                                 testresult2.UpdateTestDesc($"Tester sent WPID/lo data packet is {"0x" + qIMsgElement1_WPID.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(qIMsgSrqREq.dStartTime)}");
                                 testresult2.UpdateTestDesc($"Tester sent WPID/lo packet With CRC value {"0x" + qIMsgElement2_CRC.ParamValue.ToString("X")}");
 
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                testresult2.UpdateTestResult(TestResult.Failed);
+                                testresult2.UpdateTestResult(TestResult.FAIL);
                                 testresult2.UpdateTestDesc($"Tester sent WPID/lo data packet is {"0x" + qIMsgElement1_WPID.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(qIMsgSrqREq.dStartTime)}");
                                 testresult2.UpdateTestDesc($"Tester sent WPID/lo packet With CRC value {"0x" + qIMsgElement2_CRC.ParamValue.ToString("X")}");
 
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            testresult2.UpdateTestResult(TestResult.Failed);
+                            testresult2.UpdateTestResult(TestResult.FAIL);
                             testresult2.UpdateTestDesc("WPID/lo is not sent next immediate to SRQ/rpr packet");
                             testresult2.UpdateTestDesc($"Tester sent {(qIMsg != null ? qIMsg.msgType.ToString() : "no packet")} as next immediate to SRQ/rpr packet");
 
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // ACK passes. NAK and other data packets give Indeterminate, and
                                 // any other type leaves the result unchanged.
                                 if (responseForWPIDpkt.msgType == MsgType.ACK)
-                                    testresult3.UpdateTestResult(TestResult.Passed);
+                                    testresult3.UpdateTestResult(TestResult.PASS);
                                 else if ((responseForWPIDpkt.msgType == MsgType.Specific_Application_Data) | (responseForWPIDpkt.msgType == MsgType.RPx_Config_Data))
                                     testresult3.UpdateTestResult(TestResult.Indeterminate);
                                 else if (responseForWPIDpkt.msgType == MsgType.NAK)
@@ -182,14 +182,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             }
                             else
                             {
-                                testresult3.UpdateTestResult(TestResult.Failed);
+                                testresult3.UpdateTestResult(TestResult.FAIL);
                                 testresult3.UpdateTestDesc("No response was generated for WPID/lo packet, verify the setup and rerun");
                             }
                         }
                         else
                         {
                             testresult3.UpdateTestDesc("Tester unable to send WPID/lo packet ,Verify the setup and rerun");
-                            testresult3.UpdateTestResult(TestResult.Failed);
+                            testresult3.UpdateTestResult(TestResult.FAIL);
                         }
                         qITest.AddTest(testresult3);
 
@@ -197,14 +197,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     else
                     {
                         testresult2.UpdateTestDesc("Tester unable to send Specific request packet,Verify the set up and rerun");
-                        testresult2.UpdateTestResult(TestResult.Failed);
+                        testresult2.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(testresult2);
                     }
                 }
                 else
                 {
                     testresult1.UpdateTestDesc("Could not find expected WPID/lo packet");
-                    testresult1.UpdateTestResult(TestResult.Failed);
+                    testresult1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(testresult1);
                 }
 

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's supporting WPID functionality");
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_NOT_EXECUTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
             }
             return functionStatus;
         }
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // left is committed as the final one.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.TEST_NOT_EXECUTED)
+            else if (testCase.TestResultObject.TestResult != TestResult.NOT_EXECUTED)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // Commits the result the sub-checks left by re-applying it.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.TEST_NOT_EXECUTED)
+            else if (testCase.TestResultObject.TestResult != TestResult.NOT_EXECUTED)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");

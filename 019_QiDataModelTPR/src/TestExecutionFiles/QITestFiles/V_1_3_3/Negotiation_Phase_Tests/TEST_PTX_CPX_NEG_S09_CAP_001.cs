@@ -79,10 +79,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // A case that never ran and has no result yet is marked executed rather than
                 // aborted.
                 if (testCase.TestResultObject.TestResult == TestResult.NONE)
-                    testCase.TestResultObject.TestResult = TestResult.TEST_EXECUTED;
+                    testCase.TestResultObject.TestResult = TestResult.EXECUTED;
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.ABORTED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             // No response at all is treated as a setup problem (ABORTED), not as a
                             // failure of the transmitter.
-                            negotiablecheckTestResult.UpdateTestResult(TestResult.ABORTED);
+                            negotiablecheckTestResult.UpdateTestResult(TestResult.Aborted);
 
                             negotiablecheckTestResult.UpdateTestDesc("No response is logged for GRQ_cap packet, Verify the setup and rerun.");
 
@@ -321,7 +321,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        negotiablecheckTestResult.UpdateTestResult(TestResult.ABORTED);
+                        negotiablecheckTestResult.UpdateTestResult(TestResult.Aborted);
 
                         negotiablecheckTestResult.UpdateTestDesc("Tester unable to send GRQ_cap packet, Verify the setup and rerun.");
                         
@@ -330,7 +330,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 else
                 {
-                    negPhaseResult1.UpdateTestResult(TestResult.ABORTED);
+                    negPhaseResult1.UpdateTestResult(TestResult.Aborted);
 
                     negPhaseResult1.UpdateTestDesc("Could not find GRQ/cap packet");
 

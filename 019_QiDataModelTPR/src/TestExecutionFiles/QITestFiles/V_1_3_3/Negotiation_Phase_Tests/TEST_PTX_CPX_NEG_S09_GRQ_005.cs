@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 if (qIMsg_GRQ_Pkt != null)
                 {
-                    qITest_GRQ_Pkt.UpdateTestResult(TestResult.Pass);
+                    qITest_GRQ_Pkt.UpdateTestResult(TestResult.PASS);
                     qITest_GRQ_Pkt.UpdateTestDesc("Tester sent GRQ data packet at " + StaticHelpers.FormatTime(qIMsg_GRQ_Pkt.dStartTime, Units.msec));
 
                     /* get previous message of GRQ packet */
@@ -111,9 +111,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (qIMsg_GRQ_Response != null)
                         {
                             if (qIMsg_GRQ_Response.msgType == MsgType.ARQ)
-                                qITest_GRQ_Resp.UpdateTestResult(TestResult.Pass);
+                                qITest_GRQ_Resp.UpdateTestResult(TestResult.PASS);
                             else
-                                qITest_GRQ_Resp.UpdateTestResult(TestResult.Fail);
+                                qITest_GRQ_Resp.UpdateTestResult(TestResult.FAIL);
                             qITest_GRQ_Resp.UpdateTestDesc("Response for GRQ packet is " + qIMsg_GRQ_Response.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_GRQ_Resp, qIMsg_GRQ_Response.GlobalPktIndex, qIMsg_GRQ_Response.dStartTime, qIMsg_GRQ_Response.dStopTime);
                         }

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ABORT);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return status;
@@ -157,21 +157,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            responseBasedTest.UpdateTestResult(TestResult.TEST_ABORT);
+                            responseBasedTest.UpdateTestResult(TestResult.Aborted);
                             responseBasedTest.UpdateTestDesc("No response was generated for GRQ packet");
                         }
                     }
                     else
                     {
                         responseBasedTest.UpdateTestDesc($"Tester unable to send GRQ packet ,Verify the setup and rerun");
-                        responseBasedTest.UpdateTestResult(TestResult.TEST_ABORT);
+                        responseBasedTest.UpdateTestResult(TestResult.Aborted);
                     }
                     qITest.AddTest(responseBasedTest);
                 }
                 else
                 {
                     packetBasedTest.UpdateTestDesc("Tester unable to send GRQ data packet next immediate to SRQ/rpr packet, Verfy the setup and rerun.");
-                    packetBasedTest.UpdateTestResult(TestResult.TEST_ABORT);
+                    packetBasedTest.UpdateTestResult(TestResult.Aborted);
                     qITest.AddTest(packetBasedTest);
 
                 }

@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     // This abort is checked in ValidateTest, so validation is skipped and the
                     // description is kept.
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ABORT);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                     testCase.TestResultObject.UpdateTestDesc("BSUT Supports all Proprietary Packets");
                 }
                 else
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
             // Skips validation when execution already aborted, so the "supports all" reason is not
             // overwritten.
-            if (!(testCase.TestResultObject.TestResult == TestResult.TEST_ABORT))
+            if (!(testCase.TestResultObject.TestResult == TestResult.Aborted))
             {
                 if (qIvalidationhelpers.Count > 0)
                 {
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ABORT);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -159,21 +159,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            responseBasedTest.UpdateTestResult(TestResult.TEST_ABORT);
+                            responseBasedTest.UpdateTestResult(TestResult.Aborted);
                             responseBasedTest.UpdateTestDesc($"No response was generated for GRQ/{unSupportedPropStatusMsg} packet");
                         }
                     }
                     else
                     {
                         responseBasedTest.UpdateTestDesc($"Tester unable to send GRQ/{unSupportedPropStatusMsg} packet ,Verify the setup and rerun");
-                        responseBasedTest.UpdateTestResult(TestResult.TEST_ABORT);
+                        responseBasedTest.UpdateTestResult(TestResult.Aborted);
                     }
                     qITest.AddTest(responseBasedTest);
                 }
                 else
                 {
                     packetBasedTest.UpdateTestDesc($"Tester unable to send GRQ/{unSupportedPropStatusMsg} data packet next immediate to SRQ/rpr packet, Verfy the setup and rerun.");
-                    packetBasedTest.UpdateTestResult(TestResult.TEST_ABORT);
+                    packetBasedTest.UpdateTestResult(TestResult.Aborted);
                     qITest.AddTest(packetBasedTest);
 
                 }

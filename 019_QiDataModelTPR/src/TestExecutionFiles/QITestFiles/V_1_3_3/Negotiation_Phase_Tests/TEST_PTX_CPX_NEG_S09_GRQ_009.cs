@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     // Because the result is set to abort here, ValidateTest leaves this reason
                     // untouched.
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ABORT);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                     testCase.TestResultObject.UpdateTestDesc("BSUT Supports all Proprietary Packets");
                 }
                 else
@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             bool status = false;
 
             // An abort raised during execution skips validation and keeps its description.
-            if (!(testCase.TestResultObject.TestResult == TestResult.TEST_ABORT))
+            if (!(testCase.TestResultObject.TestResult == TestResult.Aborted))
             {
                 if (qIvalidationhelpers.Count > 0)
                 {
@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ABORT);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -151,21 +151,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            responseBasedTest.UpdateTestResult(TestResult.TEST_ABORT);
+                            responseBasedTest.UpdateTestResult(TestResult.Aborted);
                             responseBasedTest.UpdateTestDesc($"No response was generated for GRQ/{unSupportedPropStatusMsg} packet");
                         }
                     }
                     else
                     {
                         responseBasedTest.UpdateTestDesc($"Tester unable to send GRQ/{unSupportedPropStatusMsg} packet ,Verify the setup and rerun");
-                        responseBasedTest.UpdateTestResult(TestResult.TEST_ABORT);
+                        responseBasedTest.UpdateTestResult(TestResult.Aborted);
                     }
                     qITest.AddTest(responseBasedTest);
                 }
                 else
                 {
                     packetBasedTest.UpdateTestDesc($"Tester unable to send GRQ/{unSupportedPropStatusMsg} data packet next immediate to SRQ/rpr packet, Verfy the setup and rerun.");
-                    packetBasedTest.UpdateTestResult(TestResult.TEST_ABORT);
+                    packetBasedTest.UpdateTestResult(TestResult.Aborted);
                     qITest.AddTest(packetBasedTest);
 
                 }

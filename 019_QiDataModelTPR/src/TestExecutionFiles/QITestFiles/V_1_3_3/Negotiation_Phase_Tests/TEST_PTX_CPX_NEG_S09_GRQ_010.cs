@@ -68,9 +68,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
 
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Skip)
+            else if (testCase.TestResultObject.TestResult != TestResult.SKIPPED)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
             }
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 if (message != null)
                 {
-                    qITestResultGRQ.UpdateTestResult(TestResult.Pass);
+                    qITestResultGRQ.UpdateTestResult(TestResult.PASS);
                     qITestResultGRQ.UpdateTestDesc("Tester sent GRQ/xcap data packet at " +
                        StaticHelpers.FormatTime(message.dStartTime));
 
@@ -136,9 +136,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             // Any reply other than XCAP is a Fail; no reply at all is Incomplete.
                             if (XCAPmessage.msgType == MsgType.XCAP)
-                                qITestResultcapability.UpdateTestResult(TestResult.Pass);
+                                qITestResultcapability.UpdateTestResult(TestResult.PASS);
                             else
-                                qITestResultcapability.UpdateTestResult(TestResult.Fail);
+                                qITestResultcapability.UpdateTestResult(TestResult.FAIL);
 
                             qITestResultcapability.UpdateTestDesc("Response for GRQ/xcap packet is " + XCAPmessage.msgType.ToString());
 
@@ -147,14 +147,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            qITestResultcapability.UpdateTestResult(TestResult.Incomplete);
+                            qITestResultcapability.UpdateTestResult(TestResult.INCOMPLETE);
                             qITestResultcapability.UpdateTestDesc("No response was generated for GRQ/xcap packet");
                         }
                     }
                     else
                     {
                         qITestResultcapability.UpdateTestDesc("Tester unable to send GRQ/xcap packet ,Verify the setup and rerun");
-                        qITestResultcapability.UpdateTestResult(TestResult.Incomplete);
+                        qITestResultcapability.UpdateTestResult(TestResult.INCOMPLETE);
                     }
                     qITest.AddTest(qITestResultcapability);
                 }
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // Incomplete rather than Fail, since a missing GRQ is a tester problem and the
                     // receiver is not graded.
                     qITestResultGRQ.UpdateTestDesc("Tester unable to send GRQ/xcap data packet next immediate to SRQ/rpr packet, Verfy the setup and rerun.");
-                    qITestResultGRQ.UpdateTestResult(TestResult.Incomplete);
+                    qITestResultGRQ.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest.AddTest(qITestResultGRQ);
                 }
 

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.WARNING);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun",-1);
             }
             return _retVal;
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // A GRQ/cap request in the phase only gives a warning; its absence is a pass.
                     if (GRQCap != null)
                     {
-                        qEs.UpdateTestResult(TestResult.WARNING);
+                        qEs.UpdateTestResult(TestResult.Warning);
                         qEs.UpdateTestDesc("GRQ/cap data packet is observed at " + AppFrameWork.StaticHelpers.FormatTime(GRQCap.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qEs, GRQCap.GlobalPktIndex, GRQCap.dStartTime, GRQCap.dStopTime);
                     }
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 }
                                 else
                                 {
-                                    qESubSubtestResult.UpdateTestResult(TestResult.WARNING);
+                                    qESubSubtestResult.UpdateTestResult(TestResult.Warning);
                                     qESubSubtestResult.UpdateTestDesc("PTMC field is empty in SDF, Verify and Rerun testcase", -1);
                                 }
                                 
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            qESubSubtestResult.UpdateTestResult(TestResult.WARNING);
+                            qESubSubtestResult.UpdateTestResult(TestResult.Warning);
                             qESubSubtestResult.UpdateTestDesc("No response is logged for GRQ/id packet, Verify the setup and rerun.", -1);
                             qITest.AddTest(qESubSubtestResult);
                         }
@@ -202,14 +202,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        qESubtestResult.UpdateTestResult(TestResult.WARNING);
+                        qESubtestResult.UpdateTestResult(TestResult.Warning);
                         qESubtestResult.UpdateTestDesc("Could not find GRQ/id packet", -1);
                         qITest.AddTest(qESubtestResult);
                     }
                 }
                 else
                 {
-                    tcquestion_results.UpdateTestResult(TestResult.WARNING);
+                    tcquestion_results.UpdateTestResult(TestResult.Warning);
                     tcquestion_results.UpdateTestDesc("Could not find GRQ/id packet", -1);
                     qITest.AddTest(tcquestion_results);
                 }

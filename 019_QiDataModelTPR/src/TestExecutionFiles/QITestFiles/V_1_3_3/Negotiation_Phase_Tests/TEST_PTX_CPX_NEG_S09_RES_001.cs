@@ -61,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.WARNING);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun",-1);
             }
             return _retVal;
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // A GRQ/cap request in the phase only gives a warning; its absence is a pass.
                     if (GRQCap != null)
                     {
-                        qEs.UpdateTestResult(TestResult.WARNING);
+                        qEs.UpdateTestResult(TestResult.Warning);
                         qEs.UpdateTestDesc("GRQ/cap data packet is observed at " + AppFrameWork.StaticHelpers.FormatTime(GRQCap.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qEs, GRQCap.GlobalPktIndex, GRQCap.dStartTime, GRQCap.dStopTime);
                     }
@@ -133,21 +133,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             // No logged reply gives a warning rather than a fail, since the
                             // capture may be incomplete.
-                            qESubSubtestResult.UpdateTestResult(TestResult.WARNING);
+                            qESubSubtestResult.UpdateTestResult(TestResult.Warning);
                             qESubSubtestResult.UpdateTestDesc("No response is logged for GRQ_null packet, Verify the setup and rerun.", -1);
                         }
                         qITest.AddTest(qESubSubtestResult);
                     }
                     else
                     {
-                        qESubtestResult.UpdateTestResult(TestResult.WARNING);
+                        qESubtestResult.UpdateTestResult(TestResult.Warning);
                         qESubtestResult.UpdateTestDesc("Tester failed to send GRQ/null packet, Verify the setup and rerun.", -1);
                         qITest.AddTest(qESubtestResult);
                     }
                 }
                 else
                 {
-                    tcquestion_results.UpdateTestResult(TestResult.WARNING);
+                    tcquestion_results.UpdateTestResult(TestResult.Warning);
                     tcquestion_results.UpdateTestDesc("Could not find GRQ/null packet", -1);
                     qITest.AddTest(tcquestion_results);
                 }

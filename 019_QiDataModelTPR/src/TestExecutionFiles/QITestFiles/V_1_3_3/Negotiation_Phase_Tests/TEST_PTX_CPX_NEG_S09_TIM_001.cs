@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.TestFail);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             // result comes from ValidateSubTest, which never assigns true. Pass and fail are
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl qiphasecontrol = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Negotiation_Phase, MsgType.SRQ);              
                 if (qiphasecontrol != null)
                 {
-                    qISRQID.UpdateTestResult(TestResult.TestPass);
+                    qISRQID.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qISRQID);                 
                     // Eighteen is the least number of negotiation-phase messages this check
                     // accepts before looking for the inserted sequence. The failure text further
@@ -249,13 +249,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                                                 // GRQs were matched. Each failure branch before this
                                                                                                 // adds the sequence result once and then stops the
                                                                                                 // chain.
-                                                                                                qIGRQseqTest.UpdateTestResult(TestResult.TestPass);
+                                                                                                qIGRQseqTest.UpdateTestResult(TestResult.PASS);
                                                                                                 qIGRQseqTest.UpdateTestDesc("Tester sent packet sequence i.e, SRQ/rpr-GRQ/id-GRQ/null-GRQ/prop-GRQ/prop-GRQ/reserved-GRQ/reserved-GRQ/reserved-GRQ/reserved");
                                                                                                 qITest.AddTest(qIGRQseqTest);
                                                                                             }
                                                                                             else
                                                                                             {
-                                                                                                qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                                                                                qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                                                                                 qIGRQseqTest.UpdateTestDesc("Tester unable to send GRQ/reserved4 after GRQ/reserved3, Verify the setup and rerun");
                                                                                                 qIGRQseqTest.UpdateTestDesc("GRQ/reserved4 is not sent next immediate to GRQ/reserved3");
                                                                                                 qITest.AddTest(qIGRQseqTest);
@@ -263,14 +263,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                                         }
                                                                                         else
                                                                                         {
-                                                                                            qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                                                                            qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                                                                             qIGRQseqTest.UpdateTestDesc("Tester unable to send GRQ/reserved4 after GRQ/reserved3, Verify the setup and rerun");
                                                                                             qITest.AddTest(qIGRQseqTest);
                                                                                         }
                                                                                     }
                                                                                     else
                                                                                     {
-                                                                                        qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                                                                        qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                                                                         qIGRQseqTest.UpdateTestDesc("Tester unable to send GRQ/reserved3 after GRQ/reserved2, Verify the setup and rerun");
                                                                                         qIGRQseqTest.UpdateTestDesc("GRQ/reserved3 is not sent next immediate to GRQ/reserved2");
                                                                                         qITest.AddTest(qIGRQseqTest);
@@ -278,14 +278,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                                 }
                                                                                 else
                                                                                 {
-                                                                                    qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                                                                    qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                                                                     qIGRQseqTest.UpdateTestDesc("Tester unable to send GRQ/reserved3 after GRQ/reserved2, Verify the setup and rerun");
                                                                                     qITest.AddTest(qIGRQseqTest);
                                                                                 }
                                                                             }
                                                                             else
                                                                             {
-                                                                                qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                                                                qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                                                                 qIGRQseqTest.UpdateTestDesc("Tester unable to send GRQ/reserved2 after GRQ/reserved1, Verify the setup and rerun");
                                                                                 qIGRQseqTest.UpdateTestDesc("GRQ/reserved2 is not sent next immediate to GRQ/reserved1");
                                                                                 qITest.AddTest(qIGRQseqTest);
@@ -293,14 +293,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                         }
                                                                         else
                                                                         {
-                                                                            qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                                                            qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                                                             qIGRQseqTest.UpdateTestDesc("Tester unable to send GRQ/reserved2 after GRQ/reserved1, Verify the setup and rerun");
                                                                             qITest.AddTest(qIGRQseqTest);
                                                                         }
                                                                     }
                                                                     else
                                                                     {
-                                                                        qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                                                        qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                                                         qIGRQseqTest.UpdateTestDesc("Tester unable to send GRQ/reserved1 after GRQ/prop2, Verify the setup and rerun");
                                                                         qIGRQseqTest.UpdateTestDesc("GRQ/reserved1 is not sent next immediate to GRQ/prop2");
                                                                         qITest.AddTest(qIGRQseqTest);
@@ -308,14 +308,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                 }
                                                                 else
                                                                 {
-                                                                    qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                                                    qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                                                     qIGRQseqTest.UpdateTestDesc("Tester unable to send GRQ/reserved1 after GRQ/prop2, Verify the setup and rerun");
                                                                     qITest.AddTest(qIGRQseqTest);
                                                                 }
                                                             }
                                                             else
                                                             {
-                                                                qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                                                qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                                                 qIGRQseqTest.UpdateTestDesc("Tester unable to send GRQ/prop2 after GRQ/prop1, Verify the setup and rerun");
                                                                 qIGRQseqTest.UpdateTestDesc("GRQ/prop2 is not sent next immediate to GRQ/prop1");
                                                                 qITest.AddTest(qIGRQseqTest);
@@ -323,14 +323,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                         }
                                                         else
                                                         {
-                                                            qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                                            qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                                             qIGRQseqTest.UpdateTestDesc("Tester unable to send GRQ/prop2 after GRQ/prop1, Verify the setup and rerun");
                                                             qITest.AddTest(qIGRQseqTest);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                                        qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                                         qIGRQseqTest.UpdateTestDesc("Tester unable to send GRQ/prop1 after GRQ/null, Verify the setup and rerun");
                                                         qIGRQseqTest.UpdateTestDesc("GRQ/prop is not sent next immediate to GRQ/null");
                                                         qITest.AddTest(qIGRQseqTest);
@@ -338,14 +338,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                 }
                                                 else
                                                 {
-                                                    qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                                    qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                                     qIGRQseqTest.UpdateTestDesc("Tester unable to send GRQ/prop1 after GRQ/null, Verify the setup and rerun");
                                                     qITest.AddTest(qIGRQseqTest);
                                                 }
                                             }
                                             else
                                             {
-                                                qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                                qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                                 qIGRQseqTest.UpdateTestDesc("Tester unable to send GRQ/null after GRQ/id, Verify the setup and rerun");
                                                 qIGRQseqTest.UpdateTestDesc("GRQ/null is not sent next immediate to GRQ/id");
                                                 qITest.AddTest(qIGRQseqTest);
@@ -353,14 +353,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                         }
                                         else
                                         {
-                                            qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                            qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                             qIGRQseqTest.UpdateTestDesc("Tester unable to send GRQ/null after GRQ/id, Verify the setup and rerun");
                                             qITest.AddTest(qIGRQseqTest);
                                         }
                                     }
                                     else
                                     {
-                                        qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                        qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                         qIGRQseqTest.UpdateTestDesc("Teser unable to send GRQ/id after SRQ/rpr, Verify the setup and rerun");
                                         qIGRQseqTest.UpdateTestDesc("GRQ/ID is not sent next immediate to SRQ/rpr");
                                         qITest.AddTest(qIGRQseqTest);
@@ -368,14 +368,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 }
                                 else
                                 {
-                                    qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                    qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                     qIGRQseqTest.UpdateTestDesc("Teser unable to send GRQ/ID after SRQ/rpr, Verify the setup and rerun");
                                     qITest.AddTest(qIGRQseqTest);
                                 }
                             }
                             else
                             {
-                                qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                                qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                                 qIGRQseqTest.UpdateTestDesc("Tester unable to send SRQ/RPR packet, Verify the setup and rerun");
                                 qITest.AddTest(qIGRQseqTest);
                             }
@@ -400,7 +400,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     // out-of-range time is recorded as NotTested, not as a fail.
                                     if (tResponse >= ObjComm.QITimingParameters.t_Response_min && tResponse <= ObjComm.QITimingParameters.t_Response_max)
                                     {
-                                        qiResponseseq.UpdateTestResult(TestResult.TestPass);
+                                        qiResponseseq.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
@@ -418,7 +418,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 {
                                     // A missing response is recorded as a fail for that packet.
                                     // Packets after it are still checked.
-                                    qiResponseseq.UpdateTestResult(TestResult.TestFail);
+                                    qiResponseseq.UpdateTestResult(TestResult.FAIL);
                                     qiResponseseq.UpdateTestDesc("Response is not generated for GRQ packet at " + StaticHelpers.FormatTime(qimsg.dStartTime, Units.Timestamp));
                                 }
                             }
@@ -428,7 +428,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            qIGRQseqTest.UpdateTestResult(TestResult.TestFail);
+                            qIGRQseqTest.UpdateTestResult(TestResult.FAIL);
                             qIGRQseqTest.UpdateTestDesc("Tester unable to send SRQ's sequence, Verify the setup and rerun.");
                             qITest.AddTest(qIGRQseqTest);
                         }
@@ -436,14 +436,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        qISRQID.UpdateTestResult(TestResult.TestFail);
+                        qISRQID.UpdateTestResult(TestResult.FAIL);
                         qISRQID.UpdateTestDesc("BSUT could not to enter into Negotiation phase with atleat 16 responses");
                         qITest.AddTest(qISRQID);                       
                     }
                 }
                 else
                 {
-                    qISRQID.UpdateTestResult(TestResult.TestFail);
+                    qISRQID.UpdateTestResult(TestResult.FAIL);
                     qISRQID.UpdateTestDesc("BSUT could not enter into Negotiation Phase with expecetd messages, Verify the setup and rerun.");
 
                     qITest.AddTest(qISRQID);                    

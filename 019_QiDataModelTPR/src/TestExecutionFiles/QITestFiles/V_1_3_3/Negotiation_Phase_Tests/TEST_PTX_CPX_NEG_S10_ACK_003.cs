@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // committed after ValidateSubTest has added its steps.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.TEST_PASS)
+            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.TEST_INTERRUPT);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // and none of the sequence steps are added.
                 if (negotiationPhase != null)
                 {
-                    tExtendedQIPhaseControl.UpdateTestResult(TestResult.TEST_PASS);
+                    tExtendedQIPhaseControl.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(tExtendedQIPhaseControl);
 
                     List<QIMsg> qiSRQPkts = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(negotiationPhase.qIMsgs, MsgType.QI_COMMAND);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     tExtendedSRQFSK = this.ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.QI_COMMAND, MsgDecodedEnum.RPP_1_0_0_COMMAND_EXTENDED_IDENTIFICATION, 3.000);
                     if (tExtendedSRQFSK != null && tExtendedSRQFSK.msgType == MsgType.QI_COMMAND)
                     {
-                        negSubStep1.UpdateTestResult(TestResult.TEST_PASS);
+                        negSubStep1.UpdateTestResult(TestResult.PASS);
                         negSubStep1.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(tExtendedSRQFSK.dStartTime, Units.QI_UNITS_SECOND));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(negSubStep1, tExtendedSRQFSK.GlobalPktIndex, tExtendedSRQFSK.dStartTime, tExtendedSRQFSK.dStopTime);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(negSubStep2, tExtendedSRQFSK.GlobalPktIndex, tExtendedSRQFSK.dStartTime, tExtendedSRQFSK.dStopTime);
@@ -256,9 +256,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // as NAck or Quit, fails the step, and no response at all makes it
                             // interrupted.
                             if (srqEnresponse.msgType == MsgType.msg_S16_BaseExtendedIdentificationGotoAck)
-                                negSubStep3.UpdateTestResult(TestResult.TEST_PASS);
+                                negSubStep3.UpdateTestResult(TestResult.PASS);
                             else
-                                negSubStep3.UpdateTestResult(TestResult.TEST_FAIL);
+                                negSubStep3.UpdateTestResult(TestResult.FAIL);
 
                             negSubStep3.UpdateTestDesc("Response obtained for SRQ/en data packet is " + srqEnresponse.msgType.ToString());
                         }

@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 final = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.TEST_PASS)
+            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.TEST_INTERRUPT);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 if (negotiationPhase != null)
                 {
-                    tExtendedQIPhaseControl.UpdateTestResult(TestResult.TEST_PASS);
+                    tExtendedQIPhaseControl.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(tExtendedQIPhaseControl);
 
                     List<QIMsg> qiSRQPkts = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(negotiationPhase.qIMsgs, MsgType.QI_COMMAND);
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                     if (tExtendedSRQFSK != null && tExtendedSRQFSK.msgType == MsgType.QI_COMMAND)
                     {
-                        negSubStep1.UpdateTestResult(TestResult.TEST_PASS);
+                        negSubStep1.UpdateTestResult(TestResult.PASS);
                         negSubStep1.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(tExtendedSRQFSK.dStartTime, Units.QI_UNITS_SECOND));
                         this.ObjComm.objhelper.VerifySpecificRequest(negSubStep2, tExtendedSRQFSK, 3, -1, 0, 0);
 
@@ -239,9 +239,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // Only a goto acknowledgement passes. Other responses fail the step,
                             // and no response makes it interrupted.
                             if (srqEnresponse.msgType == MsgType.msg_S16_BaseExtendedIdentificationGotoAck)
-                                negSubStep3.UpdateTestResult(TestResult.TEST_PASS);
+                                negSubStep3.UpdateTestResult(TestResult.PASS);
                             else
-                                negSubStep3.UpdateTestResult(TestResult.TEST_FAIL);
+                                negSubStep3.UpdateTestResult(TestResult.FAIL);
 
                             negSubStep3.UpdateTestDesc("Response obtained for SRQ/en data packet is " + srqEnresponse.msgType.ToString());
                         }

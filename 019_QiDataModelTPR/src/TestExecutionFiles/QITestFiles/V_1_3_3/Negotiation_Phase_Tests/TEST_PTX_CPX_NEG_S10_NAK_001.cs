@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 						if (SRQResourcelement.DecodedVal == 3)
 							test1_2.UpdateTestResult(TestResult.Tested);
 						else
-							test1_2.UpdateTestResult(TestResult.Failed);
+							test1_2.UpdateTestResult(TestResult.FAIL);
 
 						test1_2.UpdateTestDesc("Tester sent SRQ/en Parameter value is " + SRQResourcelement.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(largeSRQ_Pkt.dStartTime));
 						ModuleHelperTPR.Map_TestResult_Index_Timing(test1_2, largeSRQ_Pkt.GlobalPktIndex, largeSRQ_Pkt.dStartTime, largeSRQ_Pkt.dStopTime);
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 							if (largesrq_response.msgType == MsgType.NAK)
 								test1_2.UpdateTestResult(TestResult.Tested);
 							else
-								test1_2.UpdateTestResult(TestResult.Failed);
+								test1_2.UpdateTestResult(TestResult.FAIL);
 							test1_2.UpdateTestDesc("Logged response for SRQ/en data packet is " + largesrq_response.msgType.ToString());
 						}
 						else

@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 							if (en_response.msgType == MsgType.NAK)
 								test4_4.UpdateTestResult(TestResult.Tested);
 							else
-								test4_4.UpdateTestResult(TestResult.Failed);
+								test4_4.UpdateTestResult(TestResult.FAIL);
 							test4_4.UpdateTestDesc("Response obtained for SRQ/en data packet is " + en_response.msgType.ToString());
 						}
 						else

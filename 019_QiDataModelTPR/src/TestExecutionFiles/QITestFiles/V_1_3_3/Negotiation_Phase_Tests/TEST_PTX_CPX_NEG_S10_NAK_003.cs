@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                    MsgType.ControlMsg_20Bytes, 0, MsgDecodedEnum.MsgID,false);
                 if (qIPhaseControl != null)
                 {
-                    NegotiationPhase.UpdateTestResult(TestResult.Pass);
+                    NegotiationPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NegotiationPhase);
                     // Message index 2 is SRQ/rpr and index 0 is SRQ/en, both matched on MsgID.
                     QIMsg SRQ_rpr_msg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.ControlMsg_20Bytes, MsgDecodedEnum.MsgID, 2);
@@ -97,9 +97,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // Only NAK passes. Any other logged response is graded Fail, and its
                             // type is named in the description.
                             if (Response.msgType == AppFrameWork.MsgType.NAK_43752)
-                                QITestResult_1.UpdateTestResult(TestResult.Pass);
+                                QITestResult_1.UpdateTestResult(TestResult.PASS);
                             else
-                                QITestResult_1.UpdateTestResult(TestResult.Fail);
+                                QITestResult_1.UpdateTestResult(TestResult.FAIL);
                             QITestResult_1.UpdateTestDesc("Logged response for SRQ/en data packet is " + Response.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QITestResult_1, Response.GlobalPktIndex, Response.dStartTime,
                 Response.dStopTime);
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        QITestResult_2.UpdateTestResult(TestResult.Pass);
+                        QITestResult_2.UpdateTestResult(TestResult.PASS);
                         QITestResult_2.UpdateTestDesc("Tester haven't sent SRQ_rpr data packet.");
                     }
                     qITest.AddTest(QITestResult_2);

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 if (qIPhaseControl != null)
                 {
-                    NegotiationPhase.UpdateTestResult(TestResult.Pass);
+                    NegotiationPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NegotiationPhase);
                     QIMsg SRQ_en_msg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.ControlMsg_20Bytes, MsgDecodedEnum.MsgID, 0);
                     if (SRQ_en_msg != null)
@@ -91,9 +91,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // Only NAK passes. Any other logged response is graded Fail, and its
                             // type is named in the description.
                             if (Response.msgType == AppFrameWork.MsgType.NAK_43752)
-                                QITestResult_1.UpdateTestResult(TestResult.Pass);
+                                QITestResult_1.UpdateTestResult(TestResult.PASS);
                             else
-                                QITestResult_1.UpdateTestResult(TestResult.Fail);
+                                QITestResult_1.UpdateTestResult(TestResult.FAIL);
                             QITestResult_1.UpdateTestDesc("Logged response for SRQ/en data packet is " + Response.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QITestResult_1, Response.GlobalPktIndex, Response.dStartTime,
                 Response.dStopTime);
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     else
                     {
-                        QITestResult_2.UpdateTestResult(TestResult.Pass);
+                        QITestResult_2.UpdateTestResult(TestResult.PASS);
                         QITestResult_2.UpdateTestDesc("Tester haven't sent FOD/rf data packet.");
                     }
                     qITest.AddTest(QITestResult_2);

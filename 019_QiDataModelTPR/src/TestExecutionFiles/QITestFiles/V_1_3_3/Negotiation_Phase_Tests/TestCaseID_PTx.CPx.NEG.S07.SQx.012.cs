@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return _status;
@@ -114,12 +114,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     QIMsgElement element = ObjComm.objhelper.GetQIdecodedElement(mSrqPacket.iMsgElements, MsgDecodedEnum.NGO_ProtocolFailurePowerTransferError);
                     if (element.DecodedVal == 0xF3)
                     {
-                        qITest_srq.UpdateTestResult(TestResult.Pass);
+                        qITest_srq.UpdateTestResult(TestResult.PASS);
                         qITest_srq.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(mSrqPacket.dStartTime));
                     }
                     else
                     {
-                        qITest_srq.UpdateTestResult(TestResult.Fail);
+                        qITest_srq.UpdateTestResult(TestResult.FAIL);
                         qITest_srq.UpdateTestDesc("Tester unable to send SRQ/prop data packet");
                     }
 
@@ -149,13 +149,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // timeout counts as unsupported. Any other reply fails.
                         if (qIREAPMsg_SRQ.msgType == MsgType.PowerControlErrorResponse)
                             //REAP response was generated
-                            qITest_reap.UpdateTestResult(TestResult.Pass);
+                            qITest_reap.UpdateTestResult(TestResult.PASS);
                         else if (qIREAPMsg_SRQ.msgType == MsgType.PowerControlReceivedPacket ||
                                  qIREAPMsg_SRQ.msgType == MsgType.ProtocolErrorReceivedPacket ||
                                  qIREAPMsg_SRQ.msgType == MsgType.FirstCharTimeout)
-                            qITest_reap.UpdateTestResult(TestResult.NotSupported);
+                            qITest_reap.UpdateTestResult(TestResult.TestNotSupported);
                         else
-                            qITest_reap.UpdateTestResult(TestResult.Fail);//unexpected REAP error
+                            qITest_reap.UpdateTestResult(TestResult.FAIL);//unexpected REAP error
                         qITest_reap.UpdateTestDesc("Response for SRQ/prop packet is " + qIREAPMsg_SRQ.msgType);
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_reap, qIREAPMsg_SRQ.GlobalPktIndex, qIREAPMsg_SRQ.dStartTime, qIREAPMsg_SRQ.dStopTime);
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     else
                     {
                         //should not occur
-                        qITest_reap.UpdateTestResult(TestResult.Fail);
+                        qITest_reap.UpdateTestResult(TestResult.FAIL);
                         qITest_reap.UpdateTestDesc("No response was generated for SRQ/prop packet, verify the setup and rerun");
                     }
 
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // Reached when no 0xF3 request follows an ID packet; the response sub-test is
                     // then not added.
                     qITest_srq.UpdateTestDesc("Tester unable to send SRQ/prop data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
-                    qITest_srq.UpdateTestResult(TestResult.Fail);
+                    qITest_srq.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITest_srq, true);
                 }
 

@@ -51,7 +51,7 @@ internal class TEST_PTX_CPX_PNG_S01_EPT_005 : TCExecutionAbstract
         }
         else
         {
-            testCase.TestResultObject.UpdateTestResult(TestResult.NotEvaluated);
+            testCase.TestResultObject.UpdateTestResult(TestResult.Not_Evaluated);
             testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
         }
 

@@ -68,7 +68,7 @@ public class TEST_PTX_CPX_PNG_S01_EPT_013 : TCExecutionAbstract
         }
         else
         {
-            testCase.TestResultObject.UpdateTestResult(TestResult.NotEvaluated);
+            testCase.TestResultObject.UpdateTestResult(TestResult.Not_Evaluated);
             testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
         }
 

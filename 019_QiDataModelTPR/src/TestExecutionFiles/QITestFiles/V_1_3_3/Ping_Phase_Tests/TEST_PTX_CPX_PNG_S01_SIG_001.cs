@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                     var IDPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PhaseControlIDConfigPing, MsgType.Identification);
                     if (IDPkt != null)
                     {
-                        VerifyIDdata.UpdateTestResult(TestResult.PASSED);
+                        VerifyIDdata.UpdateTestResult(TestResult.PASS);
                         VerifyIDdata.UpdateTestDesc("Tester sent ID data packet at " + StaticHelpers.FormatTime(IDPkt.dStartTime, Units.Milli_Seconds));
                         // The result is tied to the packet's global index and its start and stop
                         // times, so reports can locate it.

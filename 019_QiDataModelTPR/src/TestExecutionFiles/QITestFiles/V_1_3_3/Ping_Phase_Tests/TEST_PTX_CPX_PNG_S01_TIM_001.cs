@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail_Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -99,9 +99,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                 dWake = Math.Round(dWake, 4);
                                 // The window is 63.8 to 64.0 ms, inclusive at both ends.
                                 if ((dWake >= 0.0638) && (dWake <= 0.0640))
-                                    QidTWAKE.UpdateTestResult(TestResult.Pass);
+                                    QidTWAKE.UpdateTestResult(TestResult.PASS);
                                 else
-                                    QidTWAKE.UpdateTestResult(TestResult.Fail_Inconclusive);
+                                    QidTWAKE.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QidTWAKE, SIGStartpacket.GlobalPktIndex, SIGStartpacket.dStartTime, SSPacket.dStartheaderTime);
                                 QidTWAKE.UpdateTestDesc("Tester set Twake as " + StaticHelpers.FormatTime(dWake, Units.Milli_));
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                         }
                         else
                         {
-                            QidTWAKE.UpdateTestResult(TestResult.Fail_Inconclusive);
+                            QidTWAKE.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                             QidTWAKE.UpdateTestDesc("Tester unable to send SS packet, Verify the setup and rerun");
                             qITest.AddTest(QidTWAKE);
 
@@ -121,14 +121,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                         QIMsg IDPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(SSPhasePacket, MsgType.ID, 1);
                         if (IDPacket != null)
                         {
-                            QidID.UpdateTestResult(TestResult.Pass);
+                            QidID.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QidID, IDPacket.GlobalPktIndex, IDPacket.dStartTime, IDPacket.dStopTime);
                             QidID.UpdateTestDesc("Tester sent ID data packet at " +StaticHelpers.FormatTime(IDPacket.dStartTime,Units.Milli_));
                             qITest.AddTest(QidID);
                         }
                         else
                         {
-                            QidID.UpdateTestResult(TestResult.Fail);
+                            QidID.UpdateTestResult(TestResult.FAIL);
                             QidID.UpdateTestDesc("TPR fails to send ID packet.");
                             qITest.AddTest(QidID);
 
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 else
                  {
                     QidID.UpdateTestDesc("TPR fails to send ID packet.");
-                    QidID.UpdateTestResult(TestResult.Fail);
+                    QidID.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(QidID);
                 }
             }

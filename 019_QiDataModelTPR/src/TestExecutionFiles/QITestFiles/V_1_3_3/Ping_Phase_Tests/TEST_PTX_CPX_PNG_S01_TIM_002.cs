@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail_Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                     QIMsg SSPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(pingPhase, MsgType.SS, 1);
                     if (SSPacket != null)
                     {
-                        QidSS.UpdateTestResult(TestResult.Pass);
+                        QidSS.UpdateTestResult(TestResult.PASS);
                         // The description says SIG, but the packet checked here is the Signal
                         // Strength packet.
                         QidSS.UpdateTestDesc("TPR sent SIG data packet at " +StaticHelpers.FormatTime(SSPacket.dStartTime,Units.Milli_));
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                     {
 
                         QidSS.UpdateTestDesc("TPR cannot send its SIG data packet");
-                        QidSS.UpdateTestResult(TestResult.Fail);
+                        QidSS.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(QidSS);
                     }
 
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 else
                 {
                     QidSS.UpdateTestDesc("TPR cannot send its SIG data packet");
-                    QidSS.UpdateTestResult(TestResult.Fail);
+                    QidSS.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(QidSS);
 
 

@@ -50,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail_Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                     {
                         // This result can be overwritten with Pass below when a power-save phase
                         // is found.
-                        QidDataPackets.UpdateTestResult(TestResult.Fail_Inconclusive);
+                        QidDataPackets.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                         QidDataPackets.UpdateTestDesc("Data Packets are sent after ID packet");
                     }
 
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                     QIPhaseControl DetachPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Save_Phase, idPhasePacket.index, 0);
                     if (DetachPhase != null)
                     {
-                        QidDataPackets.UpdateTestResult(TestResult.Pass);
+                        QidDataPackets.UpdateTestResult(TestResult.PASS);
                         QidDataPackets.UpdateTestDesc("No Data Packets are sent after ID Packet");
                         qITest.AddTest(QidDataPackets);
 
@@ -113,9 +113,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                             // T_nopower must be at least 32 ms, which is 0.032 s. For example,
                             // 0.035 s passes and is stored as 35 ms.
                             if (dTnoPower >= 0.032)
-                                QidTNoPower.UpdateTestResult(TestResult.Pass);
+                                QidTNoPower.UpdateTestResult(TestResult.PASS);
                             else
-                                QidTNoPower.UpdateTestResult(TestResult.Fail);
+                                QidTNoPower.UpdateTestResult(TestResult.FAIL);
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QidTNoPower, CCPacket.GlobalPktIndex, CCPacket.dStopTime, pingPacket.dStartTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nopower_CC, CCPacket?.dStopTime.ToString(), (dTnoPower * 1000), Measurement_Unit.TIME_UNIT, Measurement_Unit_Prefix.MILLI));
@@ -134,13 +134,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                 double dNopower = _AssertPacket.dStartTime - CCPacket.dStopTime;
                                 if (dNopower >= 0.032)
                                 {
-                                    QidTNoPower.UpdateTestResult(TestResult.Pass);
+                                    QidTNoPower.UpdateTestResult(TestResult.PASS);
                                     QidTNoPower.UpdateTestDesc("Tnopower is > 32ms");
                                     qITest.AddTest(QidTNoPower);
                                 }
                                 else
                                 {
-                                    QidTNoPower.UpdateTestResult(TestResult.Fail);
+                                    QidTNoPower.UpdateTestResult(TestResult.FAIL);
                                     QidTNoPower.UpdateTestDesc("Tnopower is < 32ms");
                                     qITest.AddTest(QidTNoPower);
                                 }
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                             }
                             else
                             {
-                                QidTNoPower.UpdateTestResult(TestResult.Fail);
+                                QidTNoPower.UpdateTestResult(TestResult.FAIL);
                                 QidTNoPower.UpdateTestDesc("BSUT could not enter into Ping Phase after stopping data packets from ID packet");
                                 // This path uses the two-argument form of AddTest, unlike the
                                 // other paths.
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                     }
                     else
                     {
-                        QidDataPackets.UpdateTestResult(TestResult.Fail_Inconclusive);
+                        QidDataPackets.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                         QidDataPackets.UpdateTestDesc("BSUT failed to detach after sending ID packet");
                         qITest.AddTest(QidDataPackets);
                     }
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 }
                 else
                 {
-                    QidTNoPower.UpdateTestResult(TestResult.Fail_Inconclusive);
+                    QidTNoPower.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                     QidTNoPower.UpdateTestDesc("Tester unable to send ID packet,Verify the setup and re run");
                     qITest.AddTest(QidTNoPower);
                 }

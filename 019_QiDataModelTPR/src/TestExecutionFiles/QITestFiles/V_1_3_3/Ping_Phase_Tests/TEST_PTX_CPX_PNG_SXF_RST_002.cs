@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail_Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -104,9 +104,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                             // Both bounds are exclusive. If CFG ends at 1.0 s, the packet must
                             // start strictly between 3.5 and 4.5 s.
                             if (PrevPkt.dStartTime < (CFGPacket.dStopTime + 3.5) && PrevPkt.dStartTime > (CFGPacket.dStopTime + 2.5))
-                                QidDataPackets.UpdateTestResult(TestResult.Pass);
+                                QidDataPackets.UpdateTestResult(TestResult.PASS);
                             else
-                                QidDataPackets.UpdateTestResult(TestResult.Fail);
+                                QidDataPackets.UpdateTestResult(TestResult.FAIL);
 
                             QidDataPackets.UpdateTestDesc("Tester stopped sending data packets from " + StaticHelpers.FormatTime(PrevPkt.dStartTime,Units.Milli_) + " Limits[ "+ StaticHelpers.FormatTime(CFGPacket.dStopTime + 2.5, Units.Milli_)+ "~"+StaticHelpers.FormatTime(CFGPacket.dStopTime + 3.5, Units.Milli_)+" ]");
 
@@ -118,9 +118,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                 dTnoPower = pingPacket.dStartTime - CCPacket.dStopTime;
                                 // T_nopower must be at least 0.032 s (32 ms).
                                 if (dTnoPower >= 0.032)
-                                    QidTNoPower.UpdateTestResult(TestResult.Pass);
+                                    QidTNoPower.UpdateTestResult(TestResult.PASS);
                                 else
-                                    QidTNoPower.UpdateTestResult(TestResult.Fail);
+                                    QidTNoPower.UpdateTestResult(TestResult.FAIL);
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QidTNoPower, CCPacket.GlobalPktIndex,CCPacket.dStopTime,pingPacket.dStartTime);
                                 QidTNoPower.UpdateTestDesc("Measured T_nopower is "+StaticHelpers.FormatTime(dTnoPower,Units.Milli_));
@@ -136,13 +136,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                     double  dNopower = _AssertPacket.dStartTime - CCPacket.dStopTime;
                                     if (dNopower >= 0.032)
                                     {
-                                        QidTNoPower.UpdateTestResult(TestResult.Pass);
+                                        QidTNoPower.UpdateTestResult(TestResult.PASS);
                                         QidTNoPower.UpdateTestDesc("Tnopower is > 32ms");
 
                                     }
                                     else
                                     {
-                                        QidTNoPower.UpdateTestResult(TestResult.Fail);
+                                        QidTNoPower.UpdateTestResult(TestResult.FAIL);
                                         QidTNoPower.UpdateTestDesc("Tnopower is < 32ms");
                                     }
 
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                 else
                                 {
                                     QidTNoPower.UpdateTestDesc("BSUT could not enter Ping phase after tester stops sending data packet");
-                                    QidTNoPower.UpdateTestResult(TestResult.Fail);
+                                    QidTNoPower.UpdateTestResult(TestResult.FAIL);
                                 }
 
                             }
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                         else
                         {
 
-                            QidDataPackets.UpdateTestResult(TestResult.Fail_Inconclusive);
+                            QidDataPackets.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                             QidDataPackets.UpdateTestDesc("BSUT failed to detach, Verify the setup and re run");
                             qITest.AddTest(QidDataPackets);
 
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                     }
                     else
                     {
-                        QidTNoPower.UpdateTestResult(TestResult.Fail_Inconclusive);
+                        QidTNoPower.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                         QidTNoPower.UpdateTestDesc("Tester unable to send configuration packet, Verify the setup and rerun");
                         qITest.AddTest(QidTNoPower);
                     }
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 }
                 else
                 {
-                    QidTNoPower.UpdateTestResult(TestResult.Fail_Inconclusive);
+                    QidTNoPower.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                     QidTNoPower.UpdateTestDesc("BSUT couldnot enter into configuration phase,Verify the setup and rerun");
                     qITest.AddTest(QidTNoPower);
 

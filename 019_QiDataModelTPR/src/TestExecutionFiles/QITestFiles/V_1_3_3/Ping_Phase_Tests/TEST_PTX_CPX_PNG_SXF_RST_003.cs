@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             else
             {
                 //add test info about not selecting the test
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", (int)LOGS.LogSelected);
 
             }
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                         // outcome is kept only when that phase is missing.
                         if ((nextneg_datapkt != null) && (nextneg_datapkt.msgType != MsgType.ACDC_Est_PKT) && (nextneg_datapkt.msgCategory == MsgCategory.DataPacket))
                         {
-                            TestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                            TestResult1.UpdateTestResult(TestResult.NotTested);
                             TestResult1.UpdateTestDesc("Data Packets are sent after GRQ/cap packet", (int)LOGS.LogSelected);
                         }
                         // Searches from the negotiation phase index, so only a power transfer
@@ -202,21 +202,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                         }
                         else
                         {
-                            TestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                            TestResult1.UpdateTestResult(TestResult.NotTested);
                             TestResult1.UpdateTestDesc("BSUT failed to detach after sending GRQ/cap packet", (int)LOGS.LogSelected);
                             qITest.AddTest(TestResult1);
                         }
                     }
                     else
                     {
-                        TestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                        TestResult1.UpdateTestResult(TestResult.NotTested);
                         TestResult1.UpdateTestDesc("Tester unable to send GRQ/cap data packet, Verify the setup and rerun", (int)LOGS.LogSelected);
                         qITest.AddTest(TestResult1);
                     }
                 }
                 else
                 {
-                    TestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                    TestResult1.UpdateTestResult(TestResult.NotTested);
                     TestResult1.UpdateTestDesc("BSUT could not enter into negotiation phase with GRQ/cap packet,Verify the setup and rerun", (int)LOGS.LogSelected);
                     qITest.AddTest(TestResult1);
                 }

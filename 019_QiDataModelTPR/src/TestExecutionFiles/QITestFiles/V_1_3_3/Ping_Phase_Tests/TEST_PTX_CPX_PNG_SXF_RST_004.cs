@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             else
             {
                 //add test info about not selecting the test
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", (int)LOGS.LogSelected);
 
             }
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                             if (last_msg.dStartTime < (expectedqimsg.dStopTime+3.5) && last_msg.dStartTime > (expectedqimsg.dStopTime+2.5)) 
                                 TestResult2.UpdateTestResult(TestResult.PASS);
                             else
-                                TestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                                TestResult2.UpdateTestResult(TestResult.NotTested);
 
                             TestResult2.UpdateTestDesc("Tester stopped sending data packets from " + StaticHelpers.FormatTime(last_msg.dStartTime, Units.Time_MilliSeconds) + 
                                 " Limits[ " + StaticHelpers.FormatTime(expectedqimsg.dStopTime + 2.5, Units.Time_MilliSeconds) + "~" 
@@ -177,21 +177,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                         {
                             // Without a power transfer phase only TestResult2 is reported and
                             // T_nopower is left out.
-                            TestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                            TestResult2.UpdateTestResult(TestResult.NotTested);
                             TestResult2.UpdateTestDesc("BSUT failed to detach, Verify the setup and re run", (int)LOGS.LogSelected);
                             qITest.AddTest(TestResult2);
                         }
                     }
                     else
                     {
-                        TestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                        TestResult1.UpdateTestResult(TestResult.NotTested);
                         TestResult1.UpdateTestDesc("Tester unable to send configuration packet, Verify the setup and rerun", (int)LOGS.LogSelected);
                         qITest.AddTest(TestResult1);
                     }
                 }
                 else
                 {
-                    TestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                    TestResult1.UpdateTestResult(TestResult.NotTested);
                     TestResult1.UpdateTestDesc("BSUT couldnot enter into configuration phase,Verify the setup and rerun", (int)LOGS.LogSelected);
                     qITest.AddTest(TestResult1);
                 }

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             else
             {
                 //add test info about not selecting the test
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", (int)LOGS.LogSelected);
 
             }
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                             if (last_msg.dStartTime < (expectedqimsg.dStopTime + 3.5) && last_msg.dStartTime > (expectedqimsg.dStopTime + 2.5))
                                 TestResult2.UpdateTestResult(TestResult.PASS);
                             else
-                                TestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                                TestResult2.UpdateTestResult(TestResult.NotTested);
 
                             TestResult2.UpdateTestDesc("Tester stopped sending data packets from " + StaticHelpers.FormatTime(last_msg.dStopTime, Units.Time_MilliSeconds) +
                                 " Limits[ " + StaticHelpers.FormatTime(expectedqimsg.dStopTime + 2.5, Units.Time_MilliSeconds) + "~"
@@ -172,21 +172,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                         {
                             // Only TestResult2 is reported when the receiver never reaches power
                             // transfer after SRQ/en.
-                            TestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                            TestResult2.UpdateTestResult(TestResult.NotTested);
                             TestResult2.UpdateTestDesc("BSUT failed to detach, Verify the setup and re run", (int)LOGS.LogSelected);
                             qITest.AddTest(TestResult2);
                         }
                     }
                     else
                     {
-                        TestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                        TestResult1.UpdateTestResult(TestResult.NotTested);
                         TestResult1.UpdateTestDesc("Tester unable to send SRQ/en data packet, Verify the setup and rerun", (int)LOGS.LogSelected);
                         qITest.AddTest(TestResult1);
                     }
                 }
                 else
                 {
-                    TestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                    TestResult1.UpdateTestResult(TestResult.NotTested);
                     TestResult1.UpdateTestDesc("BSUT could not enter into negotiation phase with SRQ/en packet,Verify the setup and rerun", (int)LOGS.LogSelected);
                     qITest.AddTest(TestResult1);
                 }

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return isValidated;
@@ -94,12 +94,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // value fails this sub-result, but the timing checks still run.
                         if (decodedElement.ParamValue == 3)
                         {
-                            eptTestResult.UpdateTestResult(TestResult.Pass);
+                            eptTestResult.UpdateTestResult(TestResult.PASS);
                             eptTestResult.UpdateTestDesc("Tester sent EPT/ot data packet at " + eptmessage.dStartTime.FormatTime(Units.Millisec));
                         }
                         else
                         {
-                            eptTestResult.UpdateTestResult(TestResult.Fail);
+                            eptTestResult.UpdateTestResult(TestResult.FAIL);
                             eptTestResult.UpdateTestDesc("Tester unable to send EPT/ot data packet");
                         }
                         qITest.AddTest(eptTestResult, true);
@@ -122,11 +122,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (Timediff > 60)
                             {
                                 T_Shudown.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                T_Shudown.UpdateTestResult(TestResult.Fail);
+                                T_Shudown.UpdateTestResult(TestResult.FAIL);
                             }
                             else
                             {
-                                T_Shudown.UpdateTestResult(TestResult.Pass);
+                                T_Shudown.UpdateTestResult(TestResult.PASS);
                                 T_Shudown.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.");
                             }
 
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             // A value below the limit is marked NotTested, not Fail.
                             if (MeasuredT_nextping >= 300)
-                                T_nextpingMeasureMent.UpdateTestResult(TestResult.Pass);
+                                T_nextpingMeasureMent.UpdateTestResult(TestResult.PASS);
                             else T_nextpingMeasureMent.UpdateTestResult(TestResult.NotTested);
 
                             T_nextpingMeasureMent.UpdateTestDesc("Measured T_nextping is " + MeasuredT_nextping.FormatTime(Units.Millisec) + ", Limit : >=300s");
@@ -186,12 +186,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 if (counttimeDiff >= 300)
                                 {
-                                    T_nextpingMeasureMent.UpdateTestResult(TestResult.Pass);
+                                    T_nextpingMeasureMent.UpdateTestResult(TestResult.PASS);
                                     T_nextpingMeasureMent.UpdateTestDesc("T_nextping is > 300sec");
                                 }
                                 else
                                 {
-                                    T_nextpingMeasureMent.UpdateTestResult(TestResult.Fail);
+                                    T_nextpingMeasureMent.UpdateTestResult(TestResult.FAIL);
                                     T_nextpingMeasureMent.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet");
                                 }
                                 // MeasuredT_nextping is still 0 on this path, so the recorded
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        eptTestResult.UpdateTestResult(TestResult.Fail);
+                        eptTestResult.UpdateTestResult(TestResult.FAIL);
                         eptTestResult.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
                         qITest.AddTest(eptTestResult, true);
                     }
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     eptTestResult.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
-                    eptTestResult.UpdateTestResult(TestResult.Fail);
+                    eptTestResult.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(eptTestResult, true);
                 }
 

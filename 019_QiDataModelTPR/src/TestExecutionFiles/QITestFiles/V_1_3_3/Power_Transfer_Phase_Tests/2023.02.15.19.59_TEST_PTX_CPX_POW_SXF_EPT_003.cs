@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return isValidated;
@@ -93,12 +93,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // fails this sub-result, but the timing checks still run.
                         if (decodedElement.ParamValue == 4)
                         {
-                            eptTestResult.UpdateTestResult(TestResult.Pass);
+                            eptTestResult.UpdateTestResult(TestResult.PASS);
                             eptTestResult.UpdateTestDesc("Tester sent EPT/ov data packet at " + eptmessage.dStartTime.FormatTime(Units.Millisec));
                         }
                         else
                         {
-                            eptTestResult.UpdateTestResult(TestResult.Fail);
+                            eptTestResult.UpdateTestResult(TestResult.FAIL);
                             eptTestResult.UpdateTestDesc("Tester unable to send EPT/ov data packet");
                         }
                         qITest.AddTest(eptTestResult, true);
@@ -121,11 +121,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (Timediff > 60)
                             {
                                 T_Shudown.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                T_Shudown.UpdateTestResult(TestResult.Fail);
+                                T_Shudown.UpdateTestResult(TestResult.FAIL);
                             }
                             else
                             {
-                                T_Shudown.UpdateTestResult(TestResult.Pass);
+                                T_Shudown.UpdateTestResult(TestResult.PASS);
                                 T_Shudown.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.");
                             }
 
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             // A value below 1 s is marked NotTested, not Fail.
                             if (MeasuredT_nextping >= 1)
-                                T_nextpingMeasureMent.UpdateTestResult(TestResult.Pass);
+                                T_nextpingMeasureMent.UpdateTestResult(TestResult.PASS);
                             else T_nextpingMeasureMent.UpdateTestResult(TestResult.NotTested);
 
                             T_nextpingMeasureMent.UpdateTestDesc("Measured T_nextping is " + MeasuredT_nextping.FormatTime(Units.Millisec) + ", Limit : >=1s");
@@ -183,12 +183,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 if (counttimeDiff >= 1)
                                 {
-                                    T_nextpingMeasureMent.UpdateTestResult(TestResult.Pass);
+                                    T_nextpingMeasureMent.UpdateTestResult(TestResult.PASS);
                                     T_nextpingMeasureMent.UpdateTestDesc("T_nextping is > 1sec");
                                 }
                                 else
                                 {
-                                    T_nextpingMeasureMent.UpdateTestResult(TestResult.Fail);
+                                    T_nextpingMeasureMent.UpdateTestResult(TestResult.FAIL);
                                     T_nextpingMeasureMent.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet");
                                 }
                                 // MeasuredT_nextping is still 0 here, so the recorded value is 0.
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        eptTestResult.UpdateTestResult(TestResult.Fail);
+                        eptTestResult.UpdateTestResult(TestResult.FAIL);
                         eptTestResult.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
                         qITest.AddTest(eptTestResult, true);
                     }
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 {
 
                     eptTestResult.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
-                    eptTestResult.UpdateTestResult(TestResult.Fail);
+                    eptTestResult.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(eptTestResult, true);
 
                 }

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // subresult 0.
                 if (qIPhase_Power_Transfer != null)
                 {
-                    qitest_ExpECho_ChS_3_RP_0.UpdateTestResult(TestResult.TestPassed);
+                    qitest_ExpECho_ChS_3_RP_0.UpdateTestResult(TestResult.PASS);
                     // Expects exactly one RP/0 packet in the phase. Any other outcome gives null
                     // and the failure branch below.
                     QIMsg qIMsg_RP = ObjComm.objhelper.GetExpectedPacketfromPhase(
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // are reported as a tester error, not as a transmitter failure.
                         if (qIMsg_ChS.Count >= 3)
                         {
-                            qitest_Tx_ChS_2.UpdateTestResult(TestResult.TestPassed);
+                            qitest_Tx_ChS_2.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(
                                 qitest_Tx_ChS_2,
                                 qIMsg_ChS.First().GlobalPktIndex,
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         // Tester did not send the RP/0 packet
-                        qitest_ExpECho_ChS_3_RP_0.UpdateTestResult(TestResult.TestFailed);
+                        qitest_ExpECho_ChS_3_RP_0.UpdateTestResult(TestResult.FAIL);
                         qitest_ExpECho_ChS_3_RP_0.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(qitest_ExpECho_ChS_3_RP_0);
                     }
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 {
                     // BSUT did not go to power transfer phase
                     qitest_ExpECho_ChS_3_RP_0.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    qitest_ExpECho_ChS_3_RP_0.UpdateTestResult(TestResult.TestFailed);
+                    qitest_ExpECho_ChS_3_RP_0.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qitest_ExpECho_ChS_3_RP_0);
                 }
             }

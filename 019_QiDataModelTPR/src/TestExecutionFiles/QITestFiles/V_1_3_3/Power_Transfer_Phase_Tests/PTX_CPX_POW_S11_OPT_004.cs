@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl qIPower = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,Phase_Type.Power_Transfer_Phase,0, 0, MsgType.CPX_POW_S11_OPT_004_RP);
                 if(qIPower!=null)
                 {
-                    qiTest1.UpdateTestResult(TestResult.Passed);
+                    qiTest1.UpdateTestResult(TestResult.PASS);
                     // Index 1 selects the second RP/0 packet in the power-transfer phase, so a
                     // phase holding only one RP/0 ends here with the sub-test failed.
                     QIMsg rp0_Packet = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPower, MsgType.CPX_POW_S11_OPT_004_RP, 1); //2nd instance of RP/0 
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // this sub-test aborted, not failed.
                             if (qipropList.Count >= 3)
                             {
-                                qiTest2.UpdateTestResult(TestResult.Passed);
+                                qiTest2.UpdateTestResult(TestResult.PASS);
                                 // Start and end timing both use the first matching packet, so the
                                 // report points at where the sequence began.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qiTest2,qipropList.First().GlobalPktIndex,
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qiTest1.UpdateTestResult(TestResult.Failed);
+                        qiTest1.UpdateTestResult(TestResult.FAIL);
                         qiTest1.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(qiTest1);
                     }
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qiTest1.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    qiTest1.UpdateTestResult(TestResult.Failed);
+                    qiTest1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qiTest1);
                 }
             }

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 // An empty helper list means nothing was captured, so this is reported as a setup
                 // error, not a failure.
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (phaseControl != null)
                 {
                     // This method never sets PASS. A found packet leaves the subresult NOT_TESTED.
-                    testres1.UpdateTestResult(TestResult.NOT_TESTED);
+                    testres1.UpdateTestResult(TestResult.NotTested);
                     QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl, MsgType.RECEIVE_POWER);
                     if (qIMsg != null)
                     {
@@ -113,19 +113,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // packets".
                             if (qIMsgs.Count >= 3)
                             {
-                                testres2.UpdateTestResult(TestResult.NOT_TESTED);
+                                testres2.UpdateTestResult(TestResult.NotTested);
                                 // The first packet's time is used for both the start and end
                                 // timing.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testres2, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStartTime);
                             }
                             else
-                                testres2.UpdateTestResult(TestResult.TEST_ERROR);
+                                testres2.UpdateTestResult(TestResult.Error);
                             testres2.UpdateTestDesc($"Tester sent {qIMsgs.Count.ToString()} PROP/2o packets");
                         }
                         else
                         {
                             testres2.UpdateTestDesc($"BSUT could not enter into Calibration Phase.");
-                            testres2.UpdateTestResult(TestResult.TEST_ERROR);
+                            testres2.UpdateTestResult(TestResult.Error);
                         }
                         qITest.AddTest(testres2, true);
 
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         else
                         {
                             testres3.UpdateTestDesc($"BSUT could not enter into Configuration Phase.");
-                            testres3.UpdateTestResult(TestResult.TEST_ERROR);
+                            testres3.UpdateTestResult(TestResult.Error);
                         }
                         // The calibration and ID subresults are only added when the receive-power
                         // packet was found.

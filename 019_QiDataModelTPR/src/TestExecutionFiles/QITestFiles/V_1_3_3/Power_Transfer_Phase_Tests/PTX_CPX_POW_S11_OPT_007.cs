@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.NotRun);
+                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The provisional Pass becomes Fail when no RP/0 packet is found in the phase.
                 if (NegotiationPhase != null)
                 {
-                    Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                    Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.PASS);
                     AppFrameWork.QIMsg RPPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(NegotiationPhase, AppFrameWork.MsgType.RPPackets, 1);
                     if (RPPacket != null)
                     {
@@ -110,20 +110,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // NotRun.
                             if (lstqIMsgs.Count >= 3)
                             {
-                                Test_verify_PROP3_packets.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                                Test_verify_PROP3_packets.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 // Only the first PROP/3 packet's index and time are mapped to the
                                 // result.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Test_verify_PROP3_packets, lstqIMsgs.First().GlobalPktIndex, lstqIMsgs.First().dStartTime, lstqIMsgs.First().dStartTime);
                             }
                             else
-                                Test_verify_PROP3_packets.UpdateTestResult(AppFrameWork.TestResult.NotRun);
+                                Test_verify_PROP3_packets.UpdateTestResult(AppFrameWork.TestResult.NOT_RUN);
 
                             Test_verify_PROP3_packets.UpdateTestDesc("Tester sent " + lstqIMsgs.Count.ToString() + " PROP/3 packets");
                         }
                         else
                         {
                             Test_verify_PROP3_packets.UpdateTestDesc("BSUT could not enter into Calibration Phase.");
-                            Test_verify_PROP3_packets.UpdateTestResult(AppFrameWork.TestResult.NotRun);
+                            Test_verify_PROP3_packets.UpdateTestResult(AppFrameWork.TestResult.NOT_RUN);
                         }
                         qITest.AddTest(Test_verify_PROP3_packets, true);
 
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         else
                         {
                             Test_Verify_MinorVersion.UpdateTestDesc("BSUT could not enter into Configuration Phase.");
-                            Test_Verify_MinorVersion.UpdateTestResult(AppFrameWork.TestResult.NotRun);
+                            Test_Verify_MinorVersion.UpdateTestResult(AppFrameWork.TestResult.NOT_RUN);
                         }
                         qITest.AddTest(Test_Verify_MinorVersion, true);
 
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                        Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                         Test_verify_RPPacket.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(Test_verify_RPPacket, true);
                     }
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     Test_verify_RPPacket.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                    Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                     qITest.AddTest(Test_verify_RPPacket, true);
 
 

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 // An empty helper list means nothing was captured, so this is reported as a setup
                 // error, not a failure.
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (phaseControl != null)
                 {
                     // This method never sets PASS. A found packet leaves the subresult NOT_TESTED.
-                    testres1.UpdateTestResult(TestResult.NOT_TESTED);
+                    testres1.UpdateTestResult(TestResult.NotTested);
                     QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl, MsgType.RECEIVE_POWER);
                     if (qIMsg != null)
                     {
@@ -111,19 +111,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // still records the count, for example "Tester sent 2 PROP/8 packets".
                             if (qIMsgs.Count >= 3)
                             {
-                                testres2.UpdateTestResult(TestResult.NOT_TESTED);
+                                testres2.UpdateTestResult(TestResult.NotTested);
                                 // The first packet's time is used for both the start and end
                                 // timing.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testres2, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStartTime);
                             }
                             else
-                                testres2.UpdateTestResult(TestResult.TEST_ERROR);
+                                testres2.UpdateTestResult(TestResult.Error);
                             testres2.UpdateTestDesc($"Tester sent {qIMsgs.Count.ToString()} PROP/8 packets");
                         }
                         else
                         {
                             testres2.UpdateTestDesc($"BSUT could not enter into Calibration Phase.");
-                            testres2.UpdateTestResult(TestResult.TEST_ERROR);
+                            testres2.UpdateTestResult(TestResult.Error);
                         }
                         qITest.AddTest(testres2, true);
 
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         else
                         {
                             testres3.UpdateTestDesc($"BSUT could not enter into Configuration Phase.");
-                            testres3.UpdateTestResult(TestResult.TEST_ERROR);
+                            testres3.UpdateTestResult(TestResult.Error);
                         }
                         // The calibration and ID subresults are only added when the receive-power
                         // packet was found.

@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 if (qIPhaseControl_PT != null)
                 {
-                    qITestresult.UpdateTestResult(TestResult.Pass);
+                    qITestresult.UpdateTestResult(TestResult.PASS);
 
 
                    QIMsg qIMsg_RP0_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_PT, MsgType.DevRepInd, 1);
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // than Fail, since it points to the tester, not the transmitter.
                             if (list_prop_packets.Count >= 3)
                             {
-                                qITestresult1.UpdateTestResult(TestResult.Pass);
+                                qITestresult1.UpdateTestResult(TestResult.PASS);
 
                                 // Result timing is tied to the first proprietary packet, with the
                                 // same start time passed for both ends.
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITestresult.UpdateTestResult(TestResult.Fail);
+                        qITestresult.UpdateTestResult(TestResult.FAIL);
                         qITestresult.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(qITestresult);
                     }
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qITestresult.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    qITestresult.UpdateTestResult(TestResult.Fail);
+                    qITestresult.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITestresult);
                 }
 

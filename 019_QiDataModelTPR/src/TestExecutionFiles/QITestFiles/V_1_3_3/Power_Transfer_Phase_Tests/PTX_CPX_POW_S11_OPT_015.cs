@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Null fails subresult 0.
                 if (qIPhase_Cailb != null)
                 {
-                    qitest_ExpECho_Resp_4_RP_0.UpdateTestResult(TestResult.TestPassed);
+                    qitest_ExpECho_Resp_4_RP_0.UpdateTestResult(TestResult.PASS);
                     // Exactly one RP/0 packet is expected. Anything else returns null.
                     QIMsg qIMsg_RP = ObjComm.objhelper.GetExpectedPacketfromPhase(
                                                                 qIPhase: qIPhase_Cailb,
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // because the tester itself sends them.
                             if (qIMsg_Proprietary.Count >= 3)
                             {
-                                qitest_PropECho_Resp_5_PROP_ID.UpdateTestResult(TestResult.TestPassed);
+                                qitest_PropECho_Resp_5_PROP_ID.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(
                                     qitest_PropECho_Resp_5_PROP_ID,
                                     qIMsg_Proprietary.First().GlobalPktIndex,
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         // Tester did not send the RP/0 packet
-                        qitest_ExpECho_Resp_4_RP_0.UpdateTestResult(TestResult.TestFailed);
+                        qitest_ExpECho_Resp_4_RP_0.UpdateTestResult(TestResult.FAIL);
                         qitest_ExpECho_Resp_4_RP_0.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(qitest_ExpECho_Resp_4_RP_0);
                     }
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 {
                     // BSUT did not go to power transfer phase
                     qitest_ExpECho_Resp_4_RP_0.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    qitest_ExpECho_Resp_4_RP_0.UpdateTestResult(TestResult.TestFailed);
+                    qitest_ExpECho_Resp_4_RP_0.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qitest_ExpECho_Resp_4_RP_0);
                 }
             }

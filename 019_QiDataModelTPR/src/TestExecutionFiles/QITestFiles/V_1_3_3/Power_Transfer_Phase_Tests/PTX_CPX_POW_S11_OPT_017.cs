@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 if (qIPhaseControl_PT != null)
                 {
-                    qITestresult.UpdateTestResult(TestResult.Pass);
+                    qITestresult.UpdateTestResult(TestResult.PASS);
 
 
                    QIMsg qIMsg_RP0_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_PT, MsgType.DevRepInd, 1);
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Invalid, not Fail.
                             if (list_reserved_packets.Count >= 3)
                             {
-                                qITestresult1.UpdateTestResult(TestResult.Pass);
+                                qITestresult1.UpdateTestResult(TestResult.PASS);
 
                                 // Result timing is tied to the first Reserved packet, with its
                                 // start time used for both ends.
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITestresult.UpdateTestResult(TestResult.Fail);
+                        qITestresult.UpdateTestResult(TestResult.FAIL);
                         qITestresult.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(qITestresult);
                     }
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qITestresult.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    qITestresult.UpdateTestResult(TestResult.Fail);
+                    qITestresult.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITestresult);
                 }
 

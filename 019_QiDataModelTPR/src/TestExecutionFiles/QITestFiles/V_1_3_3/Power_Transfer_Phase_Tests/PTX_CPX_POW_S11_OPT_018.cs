@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.NotRun);
+                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // packet can be taken from it.
                 if (NegotiationPhase != null)
                 {
-                    Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                    Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.PASS);
                     AppFrameWork.QIMsg RPPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(NegotiationPhase, AppFrameWork.MsgType.RPPackets, 1);
                     if (RPPacket != null)
                     {
@@ -94,19 +94,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // included, gives NotRun.
                             if (lstqIMsgs.Count >= 3)
                             {
-                                Test_verify_Reserved_packets.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                                Test_verify_Reserved_packets.UpdateTestResult(AppFrameWork.TestResult.PASS);
                                 // The reported index and time come from the first matched packet.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Test_verify_Reserved_packets, lstqIMsgs.First().GlobalPktIndex, lstqIMsgs.First().dStartTime, lstqIMsgs.First().dStartTime);
                             }
                             else
-                                Test_verify_Reserved_packets.UpdateTestResult(AppFrameWork.TestResult.NotRun);
+                                Test_verify_Reserved_packets.UpdateTestResult(AppFrameWork.TestResult.NOT_RUN);
 
                             Test_verify_Reserved_packets.UpdateTestDesc("Tester sent " + lstqIMsgs.Count.ToString() + " Reserved packets");
                         }
                         else
                         {
                             Test_verify_Reserved_packets.UpdateTestDesc("BSUT could not enter into Calibration Phase.");
-                            Test_verify_Reserved_packets.UpdateTestResult(AppFrameWork.TestResult.NotRun);
+                            Test_verify_Reserved_packets.UpdateTestResult(AppFrameWork.TestResult.NOT_RUN);
                         }
                         qITest.AddTest(Test_verify_Reserved_packets, true);
 
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         else
                         {
                             Test_Verify_MinorVersion.UpdateTestDesc("BSUT could not enter into Configuration Phase.");
-                            Test_Verify_MinorVersion.UpdateTestResult(AppFrameWork.TestResult.NotRun);
+                            Test_Verify_MinorVersion.UpdateTestResult(AppFrameWork.TestResult.NOT_RUN);
                         }
                         qITest.AddTest(Test_Verify_MinorVersion, true);
 
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                        Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                         Test_verify_RPPacket.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(Test_verify_RPPacket, true);
                     }
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     Test_verify_RPPacket.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                    Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                     qITest.AddTest(Test_verify_RPPacket, true);
 
 

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Holds the power transfer phase ending in RP/0. Null fails subresult 0.
                 if (qIPhase_Cailb != null)
                 {
-                    qitest_ExpECho_Resp_4_RP_0.UpdateTestResult(TestResult.TestPassed);
+                    qitest_ExpECho_Resp_4_RP_0.UpdateTestResult(TestResult.PASS);
                     // Requires exactly one RP/0 packet, otherwise the result is null.
                     QIMsg qIMsg_RP = ObjComm.objhelper.GetExpectedPacketfromPhase(
                                                                 qIPhase: qIPhase_Cailb,
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // transmitter failure.
                             if (qIMsg_Reserved.Count >= 3)
                             {
-                                qitest_PropECho_Resp_6_Reserved.UpdateTestResult(TestResult.TestPassed);
+                                qitest_PropECho_Resp_6_Reserved.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(
                                     qitest_PropECho_Resp_6_Reserved,
                                     qIMsg_Reserved.First().GlobalPktIndex,
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         // Tester did not send the RP/0 packet
-                        qitest_ExpECho_Resp_4_RP_0.UpdateTestResult(TestResult.TestFailed);
+                        qitest_ExpECho_Resp_4_RP_0.UpdateTestResult(TestResult.FAIL);
                         qitest_ExpECho_Resp_4_RP_0.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(qitest_ExpECho_Resp_4_RP_0);
                     }
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 {
                     // BSUT did not go to power transfer phase
                     qitest_ExpECho_Resp_4_RP_0.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    qitest_ExpECho_Resp_4_RP_0.UpdateTestResult(TestResult.TestFailed);
+                    qitest_ExpECho_Resp_4_RP_0.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qitest_ExpECho_Resp_4_RP_0);
                 }
             }

@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return _retVal;
@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (qIPhase != null)
                 {
 
-                    qITestPTE.UpdateTestResult(TestResult.Pass);
+                    qITestPTE.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestPTE, true);
                     // Indices 1 and 2 take the first two received power packets in the phase.
                     QIMsg qIMsg1 = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ReceivedPowerPacket,1);
@@ -72,9 +72,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // The accepted window is open and only 0.2 ms wide, so exactly 0.8000 s
                         // does not pass. A gap outside it is reported as Not_Executed, not Fail.
                         if (iTimeBtwTwoCE > 0.7998 && iTimeBtwTwoCE < 0.8000)
-                            qITestTiming.UpdateTestResult(TestResult.Pass);
+                            qITestTiming.UpdateTestResult(TestResult.PASS);
                         else
-                            qITestTiming.UpdateTestResult(TestResult.Not_Executed);
+                            qITestTiming.UpdateTestResult(TestResult.NOT_EXECUTED);
                         
                         qITestTiming.UpdateTestDesc("TPR set timing  between " + qIMsg1.msgType.ToString() + " and "
                             + qIMsg2.msgType.ToString() + " data packets is " + StaticHelpers.FormatTime(iTimeBtwTwoCE) +
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITestTiming.UpdateTestResult(TestResult.Not_Executed);
+                        qITestTiming.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITestTiming.UpdateTestDesc("TPR unable to send Expected messages, verify capture and re-run if required");
                     }
                     qITest.AddTest(qITestTiming, true);
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 {
                     // A missing phase counts as Fail here, whereas the other two cases report
                     // Not_Executed.
-                    qITestPTE.UpdateTestResult(TestResult.Fail);
+                    qITestPTE.UpdateTestResult(TestResult.FAIL);
                     qITestPTE.UpdateTestDesc("Tester unable to send atleast two CE packets.");
                     qITest.AddTest(qITestPTE, true);
                 }

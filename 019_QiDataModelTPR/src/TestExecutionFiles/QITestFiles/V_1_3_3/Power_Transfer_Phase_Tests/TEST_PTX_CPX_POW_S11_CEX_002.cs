@@ -65,12 +65,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // or none passes.
                     if (qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error).Count > 1)
                     {
-                        qITest1.UpdateTestResult(TestResult.Fail);
+                        qITest1.UpdateTestResult(TestResult.FAIL);
                         qITest1.UpdateTestDesc($"Tester sent second Control error packets", -1);
                     }
                     else
                     {
-                        qITest1.UpdateTestResult(TestResult.Pass);
+                        qITest1.UpdateTestResult(TestResult.PASS);
                         qITest1.UpdateTestDesc("Tester cannot send second Control error packet", -1);
                     }
                     qITest.AddTest(qITest1, true);

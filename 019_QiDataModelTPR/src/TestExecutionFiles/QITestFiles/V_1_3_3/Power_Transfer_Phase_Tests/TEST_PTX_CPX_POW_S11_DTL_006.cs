@@ -136,13 +136,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // all four occurrences come from one phase.
                     PowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer_phase, MsgType.ADC_Prop);
 
-                    qITestPhaseNotExecuted.UpdateTestResult(TestResult.Pass);
+                    qITestPhaseNotExecuted.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestPhaseNotExecuted);
 
                     QIMsg adcpropMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhase, MsgType.ADC_Prop);
                     if (adcpropMsg != null)
                     {
-                        qITestPhaseSustainedSufficientPowerTransferTime.UpdateTestResult(TestResult.Pass);
+                        qITestPhaseSustainedSufficientPowerTransferTime.UpdateTestResult(TestResult.PASS);
 
                         qITestPhaseSustainedSufficientPowerTransferTime.UpdateTestDesc("Tester sent ADC/prop packet at " + StaticHelpers.FormatTime(adcpropMsg.dStartTime));
 
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestPowerTransferMessagesOrder, msgs[0].GlobalPktIndex, msgs[0].dStartTime, msgs[0].dStopTime);
                                     if (e1.ParamValue == 0)
                                     {
-                                        qITestPowerTransferMessagesOrder.UpdateTestResult(TestResult.Pass);
+                                        qITestPowerTransferMessagesOrder.UpdateTestResult(TestResult.PASS);
                                         qITestPowerTransferMessagesOrder.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(msgs.First().dStartTime));
                                     }
                                     else
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                     if (ADCprotocol == executedUnsupportedADCPropByte)
                                     {
-                                        qITestPowerTransferMessagesOrder.UpdateTestResult(TestResult.Pass);
+                                        qITestPowerTransferMessagesOrder.UpdateTestResult(TestResult.PASS);
                                         qITestPowerTransferMessagesOrder.UpdateTestDesc("Tester sent ADC/prop in the sequence, at " + StaticHelpers.FormatTime(msgs[2].dStartTime));
                                     }
                                     else
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    qITestPowerTransferMessagesOrder.UpdateTestResult(TestResult.Pass);
+                                    qITestPowerTransferMessagesOrder.UpdateTestResult(TestResult.PASS);
                                     qITestPowerTransferMessagesOrder.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC/prop at " + StaticHelpers.FormatTime(msgs.First().dStartTime));
 
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestPowerTransferMessagesOrder, msgs.First().GlobalPktIndex, msgs.First().dStartTime, msgs.First().dStopTime);
@@ -235,9 +235,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // Ending power or renegotiating passes, any other reply
                                         // fails, and no reply gives Warning.
                                         if (msgresp.msgType == MsgType.EPT || msgresp.msgType == MsgType.RENEGOTIATION)
-                                            qITestWatchDogPing.UpdateTestResult(TestResult.Pass);
+                                            qITestWatchDogPing.UpdateTestResult(TestResult.PASS);
                                         else
-                                            qITestWatchDogPing.UpdateTestResult(TestResult.Fail);
+                                            qITestWatchDogPing.UpdateTestResult(TestResult.FAIL);
 
                                         qITestWatchDogPing.UpdateTestDesc("BSUT generated " + msgresp.msgType.ToString() + " response for ADC/prop packet at " + StaticHelpers.FormatTime(msgresp.dStartTime));
 

@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     //-- get all PT phase messages into one list
                     iQipc = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADC_MSG);
 
-                    PowerTransfer.UpdateTestResult(TestResult.TEST_PASSED);
+                    PowerTransfer.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PowerTransfer);
 
                     // Finds the first ADC packet in the merged phase; without one, the sequence
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     if (iQImsg != null)
                     {
-                        sendADC.UpdateTestResult(TestResult.TEST_PASSED);
+                        sendADC.UpdateTestResult(TestResult.PASS);
                         sendADC.UpdateTestDesc("Tester sent ADC/reserved packet at " + StaticHelpers.FormatTime(iQImsg.dStartTime, Units.mS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sendADC, iQImsg.GlobalPktIndex, iQImsg.dStartTime, iQImsg.dStopTime);
                         qITest.AddTest(sendADC);
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // complete.
                                     if (VerifyReserved.ParamValue == 0)
                                     {
-                                        wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.TEST_PASSED);
+                                        wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.PASS);
                                         wPT_RP_0_CE_ADC.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(sequenceOfPackets.First().dStartTime, Units.mS));
                                     }
                                     else
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(wPT_RP_0_CE_ADC, sequenceOfPackets.First().GlobalPktIndex, sequenceOfPackets.First().dStartTime, sequenceOfPackets.First().dStopTime);
-                                    wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.TEST_PASSED);
+                                    wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.PASS);
                                     wPT_RP_0_CE_ADC.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC at " + StaticHelpers.FormatTime(sequenceOfPackets.First().dStartTime, Units.mS));
                                 }
 
@@ -211,9 +211,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // failure, while no reply at all counts as unable to
                                         // complete.
                                         if (iValidtMsg.msgType == MsgType.DID_MSG || iValidtMsg.msgType == MsgType.CR_MSG)
-                                            ADC_Desc.UpdateTestResult(TestResult.TEST_PASSED);
+                                            ADC_Desc.UpdateTestResult(TestResult.PASS);
                                         else
-                                            ADC_Desc.UpdateTestResult(TestResult.TEST_FAILED);
+                                            ADC_Desc.UpdateTestResult(TestResult.FAIL);
 
                                         ADC_Desc.UpdateTestDesc("BSUT generated " + iValidtMsg.msgType.ToString() + " response for ADC packet at " + StaticHelpers.FormatTime(iValidtMsg.dStartTime, Units.mS));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADC_Desc, iValidtMsg.GlobalPktIndex, iValidtMsg.dStartTime, iValidtMsg.dStopTime);

@@ -119,14 +119,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     //-- get all PT phase messages into one list
                     iQipc = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADC_MSG);
 
-                    PowerTransfer.UpdateTestResult(TestResult.TEST_PASSED);
+                    PowerTransfer.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PowerTransfer);
 
                     QIMsg iQImsg = ObjComm.objhelper.GetExpectedPacketfromPhase(iQipc, MsgType.ADC_MSG, 1);
 
                     if (iQImsg != null)
                     {
-                        sendADC.UpdateTestResult(TestResult.TEST_PASSED);
+                        sendADC.UpdateTestResult(TestResult.PASS);
                         sendADC.UpdateTestDesc("Tester sent ADC/reserved packet at " + StaticHelpers.FormatTime(iQImsg.dStartTime, Units.mS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sendADC, iQImsg.GlobalPktIndex, iQImsg.dStartTime, iQImsg.dStopTime);
                         qITest.AddTest(sendADC);
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // reported by its decoded text.
                                     if (VerifyReserved.ParamValue == 0)
                                     {
-                                        wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.TEST_PASSED);
+                                        wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.PASS);
                                         wPT_RP_0_CE_ADC.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(sequenceOfPackets.First().dStartTime, Units.mS));
                                     }
                                     else
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.TEST_PASSED);
+                                    wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.PASS);
                                     wPT_RP_0_CE_ADC.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC at " + StaticHelpers.FormatTime(sequenceOfPackets.First().dStartTime, Units.mS));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(wPT_RP_0_CE_ADC, sequenceOfPackets.First().GlobalPktIndex, sequenceOfPackets.First().dStartTime, sequenceOfPackets.First().dStopTime);
                                 }
@@ -196,9 +196,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // A DID or CR reply passes and any other reply fails; no
                                         // reply at all counts as unable to complete.
                                         if (iValidtMsg.msgType == MsgType.DID_MSG || iValidtMsg.msgType == MsgType.CR_MSG)
-                                            ADC_Desc.UpdateTestResult(TestResult.TEST_PASSED);
+                                            ADC_Desc.UpdateTestResult(TestResult.PASS);
                                         else
-                                            ADC_Desc.UpdateTestResult(TestResult.TEST_FAILED);
+                                            ADC_Desc.UpdateTestResult(TestResult.FAIL);
 
                                         ADC_Desc.UpdateTestDesc("BSUT generated " + iValidtMsg.msgType.ToString() + " response for ADC packet at " + StaticHelpers.FormatTime(iValidtMsg.dStartTime, Units.mS));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADC_Desc, iValidtMsg.GlobalPktIndex, iValidtMsg.dStartTime, iValidtMsg.dStopTime);

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         }
         else
         {
-            testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+            testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
         }
         return retVal;
@@ -83,12 +83,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (PTX is not null)
             {
                 PTX = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer_Phase, MsgType.ADT_2e);
-                qITest_Phase.UpdateTestResult(TestResult.Pass);
+                qITest_Phase.UpdateTestResult(TestResult.PASS);
                 qITest.AddTest(qITest_Phase);
                 var ADT2e = ObjComm.objhelper.GetExpectedPacketfromPhase(PTX, MsgType.ADT_2e);
                 if (ADT2e is not null)
                 {
-                    qITest_ADT2e.UpdateTestResult(TestResult.Pass);
+                    qITest_ADT2e.UpdateTestResult(TestResult.PASS);
                     qITest_ADT2e.UpdateTestDesc($"Tester sent ADT/2e packet at {ADT2e.dStartTime.FormatTime(Units.seconds)}");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_ADT2e, ADT2e.GlobalPktIndex, ADT2e.dStartTime, ADT2e.dStopTime);
                     qITest.AddTest(qITest_ADT2e);
@@ -117,18 +117,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // Only a requested power of zero counts as RP/0; any other value
                                 // marks the sequence not applicable.
                                 if (dio.ParamValue == 0)
-                                    { qITest_Sequence.UpdateTestResult(TestResult.Pass); qITest_Sequence.UpdateTestDesc($"Tester sent RP/0 in the sequence, at {src.First().dStartTime.FormatTime(Units.seconds)}"); }
+                                    { qITest_Sequence.UpdateTestResult(TestResult.PASS); qITest_Sequence.UpdateTestDesc($"Tester sent RP/0 in the sequence, at {src.First().dStartTime.FormatTime(Units.seconds)}"); }
                                 else
-                                    { qITest_Sequence.UpdateTestResult(TestResult.NotApplicable); qITest_Sequence.UpdateTestDesc($"Tester sent RP/{dio.DecodedVal} in the sequence, at {src.First().dStartTime.FormatTime(Units.seconds)}"); }
+                                    { qITest_Sequence.UpdateTestResult(TestResult.NA); qITest_Sequence.UpdateTestDesc($"Tester sent RP/{dio.DecodedVal} in the sequence, at {src.First().dStartTime.FormatTime(Units.seconds)}"); }
                             }
 
                             // This check runs after the RP check and overwrites its result, so the
                             // final sequence result depends on subResult alone.
                             if (subResult.Count > 1)
-                                { qITest_Sequence.UpdateTestResult(TestResult.NotApplicable); qITest_Sequence.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2e"); }
+                                { qITest_Sequence.UpdateTestResult(TestResult.NA); qITest_Sequence.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2e"); }
                             else
                             {
-                                qITest_Sequence.UpdateTestResult(TestResult.Pass);
+                                qITest_Sequence.UpdateTestResult(TestResult.PASS);
                                 qITest_Sequence.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/2e at {src.First().dStartTime.FormatTime(Units.seconds)}");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Sequence, src.First().GlobalPktIndex, src.First().dStartTime, src.First().dStopTime);
                             }
@@ -143,21 +143,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // executed, and any other reply keeps the entry's default
                                     // result while still being described.
                                     if (sol.msgType == MsgType.ADT_2p || sol.msgType == MsgType.ADT_2ch)
-                                        qITest_ResponseADT2e.UpdateTestResult(TestResult.Pass);
+                                        qITest_ResponseADT2e.UpdateTestResult(TestResult.PASS);
                                     else if (sol.msgType == MsgType.ADD_2oa || sol.msgType == MsgType.ADT_2chw)
-                                        qITest_ResponseADT2e.UpdateTestResult(TestResult.NotExecuted);
+                                        qITest_ResponseADT2e.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     qITest_ResponseADT2e.UpdateTestDesc($"BSUT generated {sol.msgType} response for ADT/2e packet at{sol.dStartTime.FormatTime(Units.seconds)}");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_ResponseADT2e, sol.GlobalPktIndex, sol.dStartTime, sol.dStopTime);
                                 }
                                 else
-                                { qITest_ResponseADT2e.UpdateTestResult(TestResult.NotApplicable); qITest_ResponseADT2e.UpdateTestDesc($"No Response is observed for ADT/2e packet at {exADT2e.dStartTime.FormatTime(Units.seconds)}"); }
+                                { qITest_ResponseADT2e.UpdateTestResult(TestResult.NA); qITest_ResponseADT2e.UpdateTestDesc($"No Response is observed for ADT/2e packet at {exADT2e.dStartTime.FormatTime(Units.seconds)}"); }
                             }
                         }
                         else
                         {
-                            qITest_Sequence.UpdateTestResult(TestResult.NotApplicable);
+                            qITest_Sequence.UpdateTestResult(TestResult.NA);
                             qITest_Sequence.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2e for {(i + 1).nthDescription()} time.");
-                            qITest_ResponseADT2e.UpdateTestResult(TestResult.NotApplicable);
+                            qITest_ResponseADT2e.UpdateTestResult(TestResult.NA);
 
 
                         }
@@ -168,14 +168,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 }
                 else
                 {
-                    qITest_ADT2e.UpdateTestResult(TestResult.NotApplicable);
+                    qITest_ADT2e.UpdateTestResult(TestResult.NA);
                     qITest_ADT2e.UpdateTestDesc("Tester unable to send ADT/2e data packet.");
                     qITest.AddTest(qITest_ADT2e);
                 }
             }
             else
             {
-                qITest_Phase.UpdateTestResult(TestResult.NotApplicable);
+                qITest_Phase.UpdateTestResult(TestResult.NA);
                 qITest_Phase.UpdateTestDesc("Tester unable to send ADT/2e data packet.");
                 qITest.AddTest(qITest_Phase);
             }

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         }
         else
         {
-            testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+            testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
         }
         return retVal;
@@ -78,12 +78,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (PTX is not null)
             {
                 PTX = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer_Phase, MsgType.ADT_2o);
-                qITest_Phase.UpdateTestResult(TestResult.Pass);
+                qITest_Phase.UpdateTestResult(TestResult.PASS);
                 qITest.AddTest(qITest_Phase);
                 var ADT2e = ObjComm.objhelper.GetExpectedPacketfromPhase(PTX, MsgType.ADT_2o);
                 if (ADT2e is not null)
                 {
-                    qITest_ADT2e.UpdateTestResult(TestResult.Pass);
+                    qITest_ADT2e.UpdateTestResult(TestResult.PASS);
                     qITest_ADT2e.UpdateTestDesc($"Tester sent ADT/2o packet at {ADT2e.dStartTime.FormatTime(Units.seconds)}");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_ADT2e, ADT2e.GlobalPktIndex, ADT2e.dStartTime, ADT2e.dStopTime);
                     qITest.AddTest(qITest_ADT2e);
@@ -110,18 +110,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Sequence, src[0].GlobalPktIndex, src[0].dStartTime, src[0].dStopTime);
                                 // Only zero requested power counts as RP/0.
                                 if (dio.ParamValue == 0)
-                                    { qITest_Sequence.UpdateTestResult(TestResult.Pass); qITest_Sequence.UpdateTestDesc($"Tester sent RP/0 in the sequence, at {src.First().dStartTime.FormatTime(Units.seconds)}"); }
+                                    { qITest_Sequence.UpdateTestResult(TestResult.PASS); qITest_Sequence.UpdateTestDesc($"Tester sent RP/0 in the sequence, at {src.First().dStartTime.FormatTime(Units.seconds)}"); }
                                 else
-                                    { qITest_Sequence.UpdateTestResult(TestResult.NotApplicable); qITest_Sequence.UpdateTestDesc($"Tester sent RP/{dio.DecodedVal} in the sequence, at {src.First().dStartTime.FormatTime(Units.seconds)}"); }
+                                    { qITest_Sequence.UpdateTestResult(TestResult.NA); qITest_Sequence.UpdateTestDesc($"Tester sent RP/{dio.DecodedVal} in the sequence, at {src.First().dStartTime.FormatTime(Units.seconds)}"); }
                             }
 
                             // Runs after the RP check and overwrites its result, so subResult
                             // decides the final sequence outcome.
                             if (subResult.Count > 1)
-                                { qITest_Sequence.UpdateTestResult(TestResult.NotApplicable); qITest_Sequence.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2o"); }
+                                { qITest_Sequence.UpdateTestResult(TestResult.NA); qITest_Sequence.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2o"); }
                             else
                             {
-                                qITest_Sequence.UpdateTestResult(TestResult.Pass);
+                                qITest_Sequence.UpdateTestResult(TestResult.PASS);
                                 qITest_Sequence.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/2o at {src.First().dStartTime.FormatTime(Units.seconds)}");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Sequence, src.First().GlobalPktIndex, src.First().dStartTime, src.First().dStopTime);
                             }
@@ -136,21 +136,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // executed, and other replies keep the default result but are
                                     // still described.
                                     if (sol.msgType == MsgType.ADT_2p || sol.msgType == MsgType.ADT_2ch)
-                                        qITest_ResponseADT2e.UpdateTestResult(TestResult.Pass);
+                                        qITest_ResponseADT2e.UpdateTestResult(TestResult.PASS);
                                     else if (sol.msgType == MsgType.ADD_2oa || sol.msgType == MsgType.ADT_2chw)
-                                        qITest_ResponseADT2e.UpdateTestResult(TestResult.NotExecuted);
+                                        qITest_ResponseADT2e.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     qITest_ResponseADT2e.UpdateTestDesc($"BSUT generated {sol.msgType} response for ADT/2o packet at{sol.dStartTime.FormatTime(Units.seconds)}");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_ResponseADT2e, sol.GlobalPktIndex, sol.dStartTime, sol.dStopTime);
                                 }
                                 else
-                                { qITest_ResponseADT2e.UpdateTestResult(TestResult.NotApplicable); qITest_ResponseADT2e.UpdateTestDesc($"No Response is observed for ADT/2o packet at {exADT2e.dStartTime.FormatTime(Units.seconds)}"); }
+                                { qITest_ResponseADT2e.UpdateTestResult(TestResult.NA); qITest_ResponseADT2e.UpdateTestDesc($"No Response is observed for ADT/2o packet at {exADT2e.dStartTime.FormatTime(Units.seconds)}"); }
                             }
                         }
                         else
                         {
-                            qITest_Sequence.UpdateTestResult(TestResult.NotApplicable);
+                            qITest_Sequence.UpdateTestResult(TestResult.NA);
                             qITest_Sequence.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2o for {(i + 1).nthDescription()} time.");
-                            qITest_ResponseADT2e.UpdateTestResult(TestResult.NotApplicable);
+                            qITest_ResponseADT2e.UpdateTestResult(TestResult.NA);
 
 
                         }
@@ -160,14 +160,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 }
                 else
                 {
-                    qITest_ADT2e.UpdateTestResult(TestResult.NotApplicable);
+                    qITest_ADT2e.UpdateTestResult(TestResult.NA);
                     qITest_ADT2e.UpdateTestDesc("Tester unable to send ADT/2o data packet.");
                     qITest.AddTest(qITest_ADT2e);
                 }
             }
             else
             {
-                qITest_Phase.UpdateTestResult(TestResult.NotApplicable);
+                qITest_Phase.UpdateTestResult(TestResult.NA);
                 qITest_Phase.UpdateTestDesc("Tester unable to send ADT/2o data packet.");
                 qITest.AddTest(qITest_Phase);
             }

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             #endregion
@@ -133,12 +133,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (adtPhaseControl != null)
                 {
                     adtPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_3e);
-                    ADTPowerPhase.UpdateTestResult(TestResult.Passed);
+                    ADTPowerPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ADTPowerPhase);
                     QIMsg ADTMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(adtPhaseControl, MsgType.ADT_3e, 1);
                     if (ADTMsg != null)
                     {
-                        ADTPacket.UpdateTestResult(TestResult.Passed);
+                        ADTPacket.UpdateTestResult(TestResult.PASS);
                         ADTPacket.UpdateTestDesc("Tester sent ADT/3e packet at " +  StaticHelpers.FormatTime(ADTMsg.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADTPacket, ADTMsg.GlobalPktIndex, ADTMsg.dStartTime, ADTMsg.dStopTime);
                         qITest.AddTest(ADTPacket);
@@ -171,12 +171,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // skips any occurrences still to come.
                                     if (PacketContent.ParamValue == 0)
                                     {
-                                        InsertedPacket.UpdateTestResult(TestResult.Passed);
+                                        InsertedPacket.UpdateTestResult(TestResult.PASS);
                                         InsertedPacket.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(qimsgSequence.First().dStartTime));
                                     }
                                     else
                                     {
-                                        InsertedPacket.UpdateTestResult(TestResult.Failed);
+                                        InsertedPacket.UpdateTestResult(TestResult.FAIL);
                                         InsertedPacket.UpdateTestDesc("Tester sent RP/" + PacketContent.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(qimsgSequence.First().dStartTime));
 
                                     }
@@ -186,12 +186,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // difference is tolerated.
                                 if (FoundMsgDifferences.Count > 1)
                                 {
-                                    InsertedPacket.UpdateTestResult(TestResult.Failed);
+                                    InsertedPacket.UpdateTestResult(TestResult.FAIL);
                                     InsertedPacket.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/3e");
                                 }
                                 else
                                 {
-                                    InsertedPacket.UpdateTestResult(TestResult.Passed);
+                                    InsertedPacket.UpdateTestResult(TestResult.PASS);
                                     // Since MsgType.ADT_3210 is not in MSGTypes list, mapping the indexes for the packet ADT_3210 with ADT_3e 
                                     InsertedPacket.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/3e at " + StaticHelpers.FormatTime(qimsgSequence.First().dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(InsertedPacket, qimsgSequence.First().GlobalPktIndex, qimsgSequence.First().dStartTime, qimsgSequence.First().dStopTime);
@@ -206,9 +206,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // other response type leaves the result unchanged,
                                         // although its description and timing are still recorded.
                                         if (Response.msgType == MsgType.ERR_0000 || Response.msgType == MsgType.ACK_0000)
-                                            InsertedPacketResponse.UpdateTestResult(TestResult.Passed);
+                                            InsertedPacketResponse.UpdateTestResult(TestResult.PASS);
                                         else if (Response.msgType == MsgType.NAK_0001 || Response.msgType == MsgType.NAK_0000)
-                                            InsertedPacketResponse.UpdateTestResult(TestResult.Inconclusive);
+                                            InsertedPacketResponse.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         // index mapping to ADT
                                         InsertedPacketResponse.UpdateTestDesc("BSUT generated " + Response.msgType + " response for ADT/3e packet at" + StaticHelpers.FormatTime(Response.dStartTime));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(InsertedPacketResponse, Response.GlobalPktIndex, Response.dStartTime, Response.dStopTime); 
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                     else
                                     {
-                                        InsertedPacketResponse.UpdateTestResult(TestResult.Failed);
+                                        InsertedPacketResponse.UpdateTestResult(TestResult.FAIL);
                                         InsertedPacketResponse.UpdateTestDesc("No Response is observed for ADT/3e packet at " + StaticHelpers.FormatTime(AddMessage.dStartTime));
 
                                     }
@@ -229,9 +229,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // Without a full sequence there is no ADT/3e to look up a reply
                                 // for, so the response sub-result is failed too, and it gets no
                                 // description.
-                                InsertedPacket.UpdateTestResult(TestResult.Failed);
+                                InsertedPacket.UpdateTestResult(TestResult.FAIL);
                                 InsertedPacket.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/3e for " + StaticHelpers.nthDescription(i + 1) + " time.");
-                                InsertedPacketResponse.UpdateTestResult(TestResult.Failed);
+                                InsertedPacketResponse.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(InsertedPacket);
                             qITest.AddTest(InsertedPacketResponse);
@@ -242,14 +242,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // The phase was found but it holds no first ADT/3e, so the
                         // inserted-sequence loop is skipped and no per-occurrence results are
                         // added.
-                        ADTPacket.UpdateTestResult(TestResult.Failed);
+                        ADTPacket.UpdateTestResult(TestResult.FAIL);
                         ADTPacket.UpdateTestDesc("Tester unable to send ADT/3e data packet.");
                         qITest.AddTest(ADTPacket);
                     }
                 }
                 else
                 {
-                    ADTPowerPhase.UpdateTestResult(TestResult.Failed);
+                    ADTPowerPhase.UpdateTestResult(TestResult.FAIL);
                     ADTPowerPhase.UpdateTestDesc("Tester unable to send ADT/3e data packet.");
                     qITest.AddTest(ADTPowerPhase);
                 }

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             #endregion
@@ -132,12 +132,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (adtPhaseControl != null)
                 {
                     adtPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_3o);
-                    ADTPowerPhase.UpdateTestResult(TestResult.Passed);
+                    ADTPowerPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ADTPowerPhase);
                     QIMsg ADTMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(adtPhaseControl, MsgType.ADT_3o, 1);
                     if (ADTMsg != null)
                     {
-                        ADTPacket.UpdateTestResult(TestResult.Passed);
+                        ADTPacket.UpdateTestResult(TestResult.PASS);
                         ADTPacket.UpdateTestDesc("Tester sent ADT/3o packet at " + StaticHelpers.FormatTime(ADTMsg.dStartTime));
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADTPacket, ADTMsg.GlobalPktIndex, ADTMsg.dStartTime, ADTMsg.dStopTime);
@@ -167,12 +167,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // checked.
                                     if (PacketContent.ParamValue == 0)
                                     {
-                                        InsertedPacket.UpdateTestResult(TestResult.Passed);
+                                        InsertedPacket.UpdateTestResult(TestResult.PASS);
                                         InsertedPacket.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(qimsgSequence.First().dStartTime));
                                     }
                                     else
                                     {
-                                        InsertedPacket.UpdateTestResult(TestResult.Failed);
+                                        InsertedPacket.UpdateTestResult(TestResult.FAIL);
                                         InsertedPacket.UpdateTestDesc("Tester sent RP/" + PacketContent.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(qimsgSequence.First().dStartTime));
 
                                     }
@@ -181,14 +181,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // is still accepted as a pass.
                                 if (FoundMsgDifferences.Count > 1)
                                 {
-                                    InsertedPacket.UpdateTestResult(TestResult.Failed);
+                                    InsertedPacket.UpdateTestResult(TestResult.FAIL);
                                     InsertedPacket.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/3o");
                                 }
                                 else
                                 {
                                     // Since MsgType.ADT_3210 is not in MSGTypes list, mapping the indexes for the packet ADT_3210 with ADT_32
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(InsertedPacket, qimsgSequence.First().GlobalPktIndex, qimsgSequence.First().dStartTime, qimsgSequence.First().dStopTime);
-                                    InsertedPacket.UpdateTestResult(TestResult.Passed);
+                                    InsertedPacket.UpdateTestResult(TestResult.PASS);
                                     InsertedPacket.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/3o at " + StaticHelpers.FormatTime(qimsgSequence.First().dStartTime));
                                 }
                                 QIMsg AddMessage = qimsgSequence.Find(x => x.msgType == MsgType.ADT_3o);
@@ -201,16 +201,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // inconclusive. Other reply types keep whatever result was
                                         // there before but still get a description.
                                         if (Response.msgType == MsgType.ERR_0000 || Response.msgType == MsgType.ACK_0000)
-                                            InsertedPacketResponse.UpdateTestResult(TestResult.Passed);
+                                            InsertedPacketResponse.UpdateTestResult(TestResult.PASS);
                                         else if (Response.msgType == MsgType.NAK_0001 || Response.msgType == MsgType.NAK_0000)
-                                            InsertedPacketResponse.UpdateTestResult(TestResult.Inconclusive);
+                                            InsertedPacketResponse.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(InsertedPacketResponse, Response.GlobalPktIndex, Response.dStartTime, Response.dStopTime);
                                         // index mapping to ADT
                                         InsertedPacketResponse.UpdateTestDesc("BSUT generated " + Response.msgType + " response for ADT/3o packet at" + StaticHelpers.FormatTime(Response.dStartTime));
                                     }
                                     else
                                     {
-                                        InsertedPacketResponse.UpdateTestResult(TestResult.Failed);
+                                        InsertedPacketResponse.UpdateTestResult(TestResult.FAIL);
                                         InsertedPacketResponse.UpdateTestDesc("No Response is observed for ADT/3o packet at " + StaticHelpers.FormatTime(AddMessage.dStartTime));
                                     }
 
@@ -221,9 +221,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 // A missing sequence also fails the response check, because no
                                 // ADT/3o exists to match a reply against.
-                                InsertedPacket.UpdateTestResult(TestResult.Failed);
+                                InsertedPacket.UpdateTestResult(TestResult.FAIL);
                                 InsertedPacket.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/3o for " + StaticHelpers.nthDescription(i + 1) + " time.");
-                                InsertedPacketResponse.UpdateTestResult(TestResult.Failed);
+                                InsertedPacketResponse.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(InsertedPacket);
                             qITest.AddTest(InsertedPacketResponse);
@@ -233,14 +233,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         // The phase exists but holds no first ADT/3o, so none of the four sequence
                         // checks are recorded.
-                        ADTPacket.UpdateTestResult(TestResult.Failed);
+                        ADTPacket.UpdateTestResult(TestResult.FAIL);
                         ADTPacket.UpdateTestDesc("Tester unable to send ADT/3o data packet.");
                         qITest.AddTest(ADTPacket);
                     }
                 }
                 else
                 {
-                    ADTPowerPhase.UpdateTestResult(TestResult.Failed);
+                    ADTPowerPhase.UpdateTestResult(TestResult.FAIL);
                     ADTPowerPhase.UpdateTestDesc("Tester unable to send ADT/3o data packet.");
                     qITest.AddTest(ADTPowerPhase);
                 }

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             else
             {
                 // Complete Data is not available to validate
-                testCase.TestResultObject.UpdateTestResult(TestResult.TR_Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.TR_INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // holding the most ADT/4e messages, and that phase is searched for all later
                     // checks.
                     qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADT_4e);
-                    qITest1.UpdateTestResult(TestResult.TR_Passed);
+                    qITest1.UpdateTestResult(TestResult.TR_PASS);
                     qITest.AddTest(qITest1);
 
                     QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ADT_4e);
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     if (qIMsg != null)
                     {
-                        qITest2.UpdateTestResult(TestResult.TR_Passed);
+                        qITest2.UpdateTestResult(TestResult.TR_PASS);
                         qITest2.UpdateTestDesc("Tester sent ADT/4e packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.s));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                         qITest.AddTest(qITest2);
@@ -145,13 +145,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // overwritten by the extra-message check below.
                                         if (qiElement.ParamValue == 0)
                                         {
-                                            qITest3.UpdateTestResult(TestResult.TR_Passed);
+                                            qITest3.UpdateTestResult(TestResult.TR_PASS);
                                             qITest3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.s));
 
                                         }
                                         else
                                         {
-                                            qITest3.UpdateTestResult(TestResult.TR_Incomplete);
+                                            qITest3.UpdateTestResult(TestResult.TR_INCOMPLETE);
                                             qITest3.UpdateTestDesc("Tester sent RP/" + qiElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.s));
                                         }
                                     }
@@ -162,13 +162,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // the one set from the RP/0 check.
                                     if (lstextramsgs.Count > 1)
                                     {
-                                        qITest3.UpdateTestResult(TestResult.TR_Incomplete);
+                                        qITest3.UpdateTestResult(TestResult.TR_INCOMPLETE);
                                         qITest3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4e");
                                     }
                                     else
                                     {
                                         {
-                                            qITest3.UpdateTestResult(TestResult.TR_Passed);
+                                            qITest3.UpdateTestResult(TestResult.TR_PASS);
                                             qITest3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/4e at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.s));
                                             
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest3, QIMsgs.First().GlobalPktIndex, QIMsgs.First().dStartTime, QIMsgs.First().dStopTime);
@@ -194,17 +194,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             // result's default, but its description is still
                                             // written.
                                             if (qIMsgResponse.msgType == MsgType.ARR || qIMsgResponse.msgType == MsgType.ACK)
-                                                qITest4.UpdateTestResult(TestResult.TR_Passed);
+                                                qITest4.UpdateTestResult(TestResult.TR_PASS);
                                             else if (qIMsgResponse.msgType == MsgType.DSR || qIMsgResponse.msgType == MsgType.NCR)
                                             {
-                                                qITest4.UpdateTestResult(TestResult.TR_Failed);
+                                                qITest4.UpdateTestResult(TestResult.TR_FAIL);
                                             }
                                             qITest4.UpdateTestDesc("BSUT generated " + qIMsgResponse.msgType.ToString() + " response for ADT/4e packet at" + StaticHelpers.FormatTime(qIMsgResponse.dStartTime, Units.s));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest4, qIMsgResponse.GlobalPktIndex, qIMsgResponse.dStartTime, qIMsgResponse.dStopTime);
                                         }
                                         else
                                         {
-                                            qITest4.UpdateTestResult(TestResult.TR_Incomplete);
+                                            qITest4.UpdateTestResult(TestResult.TR_INCOMPLETE);
                                             qITest4.UpdateTestDesc("No Response is observed for ADT/4e packet at " + StaticHelpers.FormatTime(ADTMsgReponse.dStartTime, Units.s));
                                         }
 
@@ -214,9 +214,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    qITest3.UpdateTestResult(TestResult.TR_Incomplete);
+                                    qITest3.UpdateTestResult(TestResult.TR_INCOMPLETE);
                                     qITest3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4e for " + StaticHelpers.nthDescription(i + 1) + " time.");
-                                    qITest4.UpdateTestResult(TestResult.TR_Incomplete);
+                                    qITest4.UpdateTestResult(TestResult.TR_INCOMPLETE);
                                 }
 
                                 // Both sub-results are added on every pass, so the parent always
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITest2.UpdateTestResult(TestResult.TR_Incomplete);
+                        qITest2.UpdateTestResult(TestResult.TR_INCOMPLETE);
                         qITest2.UpdateTestDesc("Tester unable to send ADT/4e data packet.");
                         qITest.AddTest(qITest2);
                     }
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 }
                 else
                 {
-                    qITest1.UpdateTestResult(TestResult.TR_Incomplete);
+                    qITest1.UpdateTestResult(TestResult.TR_INCOMPLETE);
                     qITest1.UpdateTestDesc("Tester unable to send ADT/4e data packet.");
                     qITest.AddTest(qITest1);
                 }

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             else
             {
                 // Complete Data is not available to validate
-                testCase.TestResultObject.UpdateTestResult(TestResult.TR_Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.TR_INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (qIPhase != null)
                 {
                     qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADT_4o);
-                    qITest1.UpdateTestResult(TestResult.TR_Passed);
+                    qITest1.UpdateTestResult(TestResult.TR_PASS);
                     qITest.AddTest(qITest1);
 
                     QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ADT_4o);
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     if (qIMsg != null)
                     {
-                        qITest2.UpdateTestResult(TestResult.TR_Passed);
+                        qITest2.UpdateTestResult(TestResult.TR_PASS);
                         qITest2.UpdateTestDesc("Tester sent ADT/4o packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.s));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
 
@@ -128,13 +128,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                         if (qiElement.ParamValue == 0)
                                         {
-                                            qITest3.UpdateTestResult(TestResult.TR_Passed);
+                                            qITest3.UpdateTestResult(TestResult.TR_PASS);
                                             qITest3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.s));
 
                                         }
                                         else
                                         {
-                                            qITest3.UpdateTestResult(TestResult.TR_Incomplete);
+                                            qITest3.UpdateTestResult(TestResult.TR_INCOMPLETE);
                                             qITest3.UpdateTestDesc("Tester sent RP/" + qiElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.s));
                                         }
                                     }
@@ -145,13 +145,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // above.
                                     if (lstextramsgs.Count > 1)
                                     {
-                                        qITest3.UpdateTestResult(TestResult.TR_Incomplete);
+                                        qITest3.UpdateTestResult(TestResult.TR_INCOMPLETE);
                                         qITest3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4o");
                                     }
                                     else
                                     {
                                         
-                                        qITest3.UpdateTestResult(TestResult.TR_Passed);
+                                        qITest3.UpdateTestResult(TestResult.TR_PASS);
 
                                            qITest3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/4o at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.s));
                                             
@@ -174,10 +174,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             // leave the result unchanged, though the description
                                             // still names the type.
                                             if (qIMsgResponse.msgType == MsgType.ARR || qIMsgResponse.msgType == MsgType.ACK)
-                                                qITest4.UpdateTestResult(TestResult.TR_Passed);
+                                                qITest4.UpdateTestResult(TestResult.TR_PASS);
                                             else if (qIMsgResponse.msgType == MsgType.DSR || qIMsgResponse.msgType == MsgType.NCR)
                                             {
-                                                qITest4.UpdateTestResult(TestResult.TR_Failed);
+                                                qITest4.UpdateTestResult(TestResult.TR_FAIL);
                                             }
                                             qITest4.UpdateTestDesc("BSUT generated " + qIMsgResponse.msgType.ToString() + " response for ADT/4o packet at" + StaticHelpers.FormatTime(qIMsgResponse.dStartTime, Units.s));
 
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         }
                                         else
                                         {
-                                            qITest4.UpdateTestResult(TestResult.TR_Incomplete);
+                                            qITest4.UpdateTestResult(TestResult.TR_INCOMPLETE);
                                             qITest4.UpdateTestDesc("No Response is observed for ADT/4o packet at " + StaticHelpers.FormatTime(ADTMsgReponse.dStartTime, Units.s));
                                         }
 
@@ -195,9 +195,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    qITest3.UpdateTestResult(TestResult.TR_Incomplete);
+                                    qITest3.UpdateTestResult(TestResult.TR_INCOMPLETE);
                                     qITest3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4o for " + StaticHelpers.nthDescription(i + 1) + " time.");
-                                    qITest4.UpdateTestResult(TestResult.TR_Incomplete);
+                                    qITest4.UpdateTestResult(TestResult.TR_INCOMPLETE);
                                 }
 
                                 qITest.AddTest(qITest3);
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITest2.UpdateTestResult(TestResult.TR_Incomplete);
+                        qITest2.UpdateTestResult(TestResult.TR_INCOMPLETE);
                         qITest2.UpdateTestDesc("Tester unable to send ADT/4o data packet.");
                         qITest.AddTest(qITest2);
                     }
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 }
                 else
                 {
-                    qITest1.UpdateTestResult(TestResult.TR_Incomplete);
+                    qITest1.UpdateTestResult(TestResult.TR_INCOMPLETE);
                     qITest1.UpdateTestDesc("Tester unable to send ADT/4o data packet.");
                     qITest.AddTest(qITest1);
                 }

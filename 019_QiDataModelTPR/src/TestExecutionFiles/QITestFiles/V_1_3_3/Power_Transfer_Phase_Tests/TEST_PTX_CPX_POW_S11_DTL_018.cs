@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal;
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                     else
                                     {
-                                        qITestSub3.UpdateTestResult(TestResult.INVALID);
+                                        qITestSub3.UpdateTestResult(TestResult.Invalid);
                                         qITestSub3.UpdateTestDesc("Tester sent RP/" + idElement.DecodedVal+ " in the sequence, at " +
                                                                            StaticHelpers.FormatTime(tarMsgs_ADT.First().dStartTime, Units.mSec), -1);
 
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // RP grade was INVALID.
                                 if (checkMissingPkts.Count > 1)
                                 {
-                                    qITestSub3.UpdateTestResult(TestResult.INVALID);
+                                    qITestSub3.UpdateTestResult(TestResult.Invalid);
                                     qITestSub3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/5o", -1);
                                 }
 
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                     else
                                     {
-                                        qITestSub4.UpdateTestResult(TestResult.INVALID);
+                                        qITestSub4.UpdateTestResult(TestResult.Invalid);
                                         qITestSub4.UpdateTestDesc("No Response is observed for ADT/5o packet at " +
                                                                            (StaticHelpers.FormatTime(qIMsgADT.dStartTime,Units.mSec)),-1);
                                     }
@@ -231,11 +231,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 // Fewer than three matched packets, or a null list, marks both sub
                                 // 3 and sub 4 INVALID for this pass.
-                                qITestSub3.UpdateTestResult(TestResult.INVALID);
+                                qITestSub3.UpdateTestResult(TestResult.Invalid);
                                 qITestSub3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/5o for " + StaticHelpers.nthDescription(i + 1) +
                                              " time.", -1);
 
-                                qITestSub4.UpdateTestResult(TestResult.INVALID);
+                                qITestSub4.UpdateTestResult(TestResult.Invalid);
                             }
 
                             // Both sub-results are added on every pass, so a full run reports four
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITestSub2.UpdateTestResult(TestResult.INVALID);
+                        qITestSub2.UpdateTestResult(TestResult.Invalid);
                         qITestSub2.UpdateTestDesc("Tester unable to send ADT/5o data packet.", -1);
 
                         qITest.AddTest(qITestSub2);
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 }
                 else
                 {
-                    qITestSub1.UpdateTestResult(TestResult.INVALID);
+                    qITestSub1.UpdateTestResult(TestResult.Invalid);
                     qITestSub1.UpdateTestDesc("Tester unable to send ADT/5o data packet.", -1);
 
                     qITest.AddTest(qITestSub1);

@@ -93,12 +93,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // replaced by the one the helper picks with the most messages. Every later
                     // lookup uses that phase.
                     qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.iADT_6e);
-                    qITestPT.UpdateTestResult(TestResult.Passed);
+                    qITestPT.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestPT, true);
                     QIMsg availableMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.iADT_6e, 1);
                     if (availableMsg != null)
                     {
-                        qITestPktTime.UpdateTestResult(TestResult.Passed);
+                        qITestPktTime.UpdateTestResult(TestResult.PASS);
                         qITestPktTime.UpdateTestDesc("Tester sent ADT/6e packet at " + StaticHelpers.FormatTime(availableMsg.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestPktTime, availableMsg.GlobalPktIndex, availableMsg.dStartTime, availableMsg.dStopTime);
                         qITest.AddTest(qITestPktTime, true);
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // marks the sequence Invalid and reports the decoded value.
                                     if (qiMsgElement.ParamValue == 0)
                                     {
-                                        qITestInsertedPacketSequence1.UpdateTestResult(TestResult.Passed);
+                                        qITestInsertedPacketSequence1.UpdateTestResult(TestResult.PASS);
                                         qITestInsertedPacketSequence1.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(qIMsgsList.First().dStartTime));
                                     }
                                     else
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    qITestInsertedPacketSequence1.UpdateTestResult(TestResult.Passed);
+                                    qITestInsertedPacketSequence1.UpdateTestResult(TestResult.PASS);
                                     qITestInsertedPacketSequence1.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/6e at " + StaticHelpers.FormatTime(qIMsgsList.First().dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestInsertedPacketSequence1, qIMsgsList.First().GlobalPktIndex, qIMsgsList.First().dStartTime, qIMsgsList.First().dStopTime);
                                 }
@@ -161,9 +161,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // keeps the result it was given when created, but still
                                         // gets a description and timing.
                                         if (resQiMsg.msgType == MsgType.iCall_Sign_Response || resQiMsg.msgType == MsgType.iVent_Pressure_Response)
-                                            qITestAdtConfigResponse.UpdateTestResult(TestResult.Passed);
+                                            qITestAdtConfigResponse.UpdateTestResult(TestResult.PASS);
                                         else if (resQiMsg.msgType == MsgType.iACK || resQiMsg.msgType == MsgType.iProceed_Connection_Err_Response)
-                                            qITestAdtConfigResponse.UpdateTestResult(TestResult.Failed);
+                                            qITestAdtConfigResponse.UpdateTestResult(TestResult.FAIL);
                                         qITestAdtConfigResponse.UpdateTestDesc("BSUT generated " + resQiMsg.msgType.ToString() + " response for ADT/6e packet at" + StaticHelpers.FormatTime(resQiMsg.dStartTime));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestAdtConfigResponse, resQiMsg.GlobalPktIndex, resQiMsg.dStartTime, resQiMsg.dStopTime);
                                     }

@@ -87,12 +87,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // by the one the helper returns for the most messages, and that phase is used
                     // for the rest.
                     qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.iADT_6o);
-                    qITestPT.UpdateTestResult(TestResult.Passed);
+                    qITestPT.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestPT, true);
                     QIMsg availableMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.iADT_6o, 1);
                     if (availableMsg != null)
                     {
-                        qITestPktTime.UpdateTestResult(TestResult.Passed);
+                        qITestPktTime.UpdateTestResult(TestResult.PASS);
                         qITestPktTime.UpdateTestDesc("Tester sent ADT/6o packet at " + StaticHelpers.FormatTime(availableMsg.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestPktTime, availableMsg.GlobalPktIndex, availableMsg.dStartTime, availableMsg.dStopTime);
                         qITest.AddTest(qITestPktTime, true);
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestInsertedPacketSequence1, qIMsgsList[0].GlobalPktIndex, qIMsgsList[0].dStartTime, qIMsgsList[0].dStopTime);
                                     if (qiMsgElement.ParamValue == 0)
                                     {
-                                        qITestInsertedPacketSequence1.UpdateTestResult(TestResult.Passed);
+                                        qITestInsertedPacketSequence1.UpdateTestResult(TestResult.PASS);
                                         qITestInsertedPacketSequence1.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(qIMsgsList.First().dStartTime));
                                     }
                                     else
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    qITestInsertedPacketSequence1.UpdateTestResult(TestResult.Passed);
+                                    qITestInsertedPacketSequence1.UpdateTestResult(TestResult.PASS);
                                     qITestInsertedPacketSequence1.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/6o at " + StaticHelpers.FormatTime(qIMsgsList.First().dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestInsertedPacketSequence1, qIMsgsList[0].GlobalPktIndex, qIMsgsList[0].dStartTime, qIMsgsList[0].dStopTime);
                                 }
@@ -151,9 +151,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // connection-error replies fail. Other reply types keep
                                         // their initial result but are still described and timed.
                                         if (resQiMsg.msgType == MsgType.iCall_Sign_Response || resQiMsg.msgType == MsgType.iVent_Pressure_Response)
-                                            qITestAdtConfigResponse.UpdateTestResult(TestResult.Passed);
+                                            qITestAdtConfigResponse.UpdateTestResult(TestResult.PASS);
                                         else if (resQiMsg.msgType == MsgType.iACK || resQiMsg.msgType == MsgType.iProceed_Connection_Err_Response)
-                                            qITestAdtConfigResponse.UpdateTestResult(TestResult.Failed);
+                                            qITestAdtConfigResponse.UpdateTestResult(TestResult.FAIL);
                                         qITestAdtConfigResponse.UpdateTestDesc("BSUT generated " + resQiMsg.msgType.ToString() + " response for ADT/6o packet at" + StaticHelpers.FormatTime(resQiMsg.dStartTime));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestAdtConfigResponse, resQiMsg.GlobalPktIndex, resQiMsg.dStartTime, resQiMsg.dStopTime);
                                     }

@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         if (ResMsg.msgType == MsgType.ACK || ResMsg.msgType == MsgType.ADT_71)
                                             ADT7eResponseTest.UpdateTestResult(TestResult.PASS);
                                         else if (ResMsg.msgType == MsgType.NAK || ResMsg.msgType == MsgType.ADT_72)
-                                            ADT7eResponseTest.UpdateTestResult(TestResult.WARNING);
+                                            ADT7eResponseTest.UpdateTestResult(TestResult.Warning);
 
                                         ADT7eResponseTest.UpdateTestDesc("BSUT generated " + ResMsg.msgType.ToString() + " response for ADT/7o packet at" + StaticHelpers.FormatTime(ResMsg.dStartTime, Units.milli));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADT7eResponseTest, ResMsg.GlobalPktIndex, ResMsg.dStartTime, ResMsg.dStopTime);

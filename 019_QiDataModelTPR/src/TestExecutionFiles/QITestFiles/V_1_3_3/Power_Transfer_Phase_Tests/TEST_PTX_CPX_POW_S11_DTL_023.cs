@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (pt_ReceivedPhase != null)
                 {
 
-                    t1.UpdateTestResult(TestResult.Pass);
+                    t1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(t1, true);
 
                     // The Proprietary phase is searched starting from the Power Transfer phase's
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         if (FoundProp != null)
                         {
-                            qit2.UpdateTestResult(TestResult.Pass);
+                            qit2.UpdateTestResult(TestResult.PASS);
                             qit2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(FoundProp.dStartTime));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qit2, FoundProp.GlobalPktIndex, FoundProp.dStartTime, FoundProp.dStopTime);
 
@@ -135,14 +135,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(t3, foundmsgsequence[0].GlobalPktIndex, foundmsgsequence[0].dStartTime, foundmsgsequence[0].dStopTime);
                                         if (decodedElement.ParamValue == 0)
                                         {
-                                            t3.UpdateTestResult(TestResult.Pass);
+                                            t3.UpdateTestResult(TestResult.PASS);
                                             t3.UpdateTestDesc(string.Format("Tester sent {0} in the sequence, at {1}",
                                               "RP/0",
                                               StaticHelpers.FormatTime(foundmsgsequence.First().dStartTime)));
                                         }
                                         else
                                         {
-                                            t3.UpdateTestResult(TestResult.Fail);
+                                            t3.UpdateTestResult(TestResult.FAIL);
                                             t3.UpdateTestDesc(string.Format("Tester sent {0} in the sequence, at {1}",
                                               "RP/" + decodedElement.DecodedVal,
                                               StaticHelpers.FormatTime(foundmsgsequence.First().dStartTime)));
@@ -153,12 +153,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // decides t3's final state.
                                     if (foundmsgsequencetypes.Count > 1)
                                     {
-                                        t3.UpdateTestResult(TestResult.Fail);
+                                        t3.UpdateTestResult(TestResult.FAIL);
                                         t3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, " + "RP/0" + " CE" + " PROP");
                                     }
                                     else
                                     {
-                                        t3.UpdateTestResult(TestResult.Pass);
+                                        t3.UpdateTestResult(TestResult.PASS);
                                         t3.UpdateTestDesc(string.Format("Tester sent the sequence of packets i.e, {0} {1} at {2}",
                                         "RP/0",
                                         "CE PROP", StaticHelpers.FormatTime(foundmsgsequence.First().dStartTime)));
@@ -177,11 +177,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             // timing.
                                             if ((MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP1 || (MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP3)
                                             {
-                                                t4.UpdateTestResult(TestResult.Pass);
+                                                t4.UpdateTestResult(TestResult.PASS);
                                             }
                                             else if ((MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP0 || (MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP2)
                                             {
-                                                t4.UpdateTestResult(TestResult.Inconclusive);
+                                                t4.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             }
                                             t4.UpdateTestDesc("BSUT generated " + ResponseMsg.msgType + " response for PROP packet at " + StaticHelpers.FormatTime(ResponseMsg.dStartTime));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(t4, ResponseMsg.GlobalPktIndex, ResponseMsg.dStartTime, ResponseMsg.dStopTime);
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         }
                                         else
                                         {
-                                            t4.UpdateTestResult(TestResult.Fail);
+                                            t4.UpdateTestResult(TestResult.FAIL);
                                             t4.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(proprietaray.dStartTime));
 
                                         }
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    t3.UpdateTestResult(TestResult.Fail);
+                                    t3.UpdateTestResult(TestResult.FAIL);
                                     // The pass number is one-based in the text. For example, the
                                     // third pass (searchcounter 2) reads "for 3 time."
                                     t3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, " + "RP/0" + " CE" + " PROP for " + (searchcounter + 1) + " time.");
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            qit2.UpdateTestResult(TestResult.Fail);
+                            qit2.UpdateTestResult(TestResult.FAIL);
                             qit2.UpdateTestDesc("Tester failed to send PROP packet.");
                             qITest.AddTest(qit2, true);
                         }
@@ -221,14 +221,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qit2.UpdateTestResult(TestResult.Fail);
+                        qit2.UpdateTestResult(TestResult.FAIL);
                         qit2.UpdateTestDesc("Tester failed to send Proprietary packet.");
                         qITest.AddTest(qit2, true);
                     }
                 }//close of  if (pt_ReceivedPhase != null) inner
                 else
                 {
-                    t1.UpdateTestResult(TestResult.Fail);
+                    t1.UpdateTestResult(TestResult.FAIL);
                     t1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(t1, true);
 

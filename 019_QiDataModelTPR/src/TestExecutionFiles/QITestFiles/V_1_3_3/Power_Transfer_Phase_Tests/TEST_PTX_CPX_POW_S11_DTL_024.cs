@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (pt_ReceivedPhase != null)
                 {
 
-                    t1.UpdateTestResult(TestResult.Pass);
+                    t1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(t1, true);
 
                     // The search starts at the Power Transfer phase index, so a Proprietary phase
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         if (FoundProp != null)
                         {
-                            qit2.UpdateTestResult(TestResult.Pass);
+                            qit2.UpdateTestResult(TestResult.PASS);
                             qit2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(FoundProp.dStartTime));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qit2, FoundProp.GlobalPktIndex, FoundProp.dStartTime, FoundProp.dStopTime);
 
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         QIMsgElement decodedElement = (QIMsgElement)ObjComm.objhelper.GetQIdecodedElement(foundmsgsequence[0].iMsgElements, MsgDecodedEnum.CMD_Data); //RP
                                         if (decodedElement.ParamValue == 0)
                                         {
-                                            t3.UpdateTestResult(TestResult.Pass);
+                                            t3.UpdateTestResult(TestResult.PASS);
                                             t3.UpdateTestDesc(string.Format("Tester sent {0} in the sequence, at {1}",
                                               "RP/0",
                                               StaticHelpers.FormatTime(foundmsgsequence.First().dStartTime)));
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         }
                                         else
                                         {
-                                            t3.UpdateTestResult(TestResult.Fail);
+                                            t3.UpdateTestResult(TestResult.FAIL);
                                             t3.UpdateTestDesc(string.Format("Tester sent {0} in the sequence, at {1}",
                                               "RP/" + decodedElement.DecodedVal,
                                               StaticHelpers.FormatTime(foundmsgsequence.First().dStartTime)));
@@ -148,12 +148,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // result comes from this sequence check.
                                     if (foundmsgsequencetypes.Count > 1)
                                     {
-                                        t3.UpdateTestResult(TestResult.Fail);
+                                        t3.UpdateTestResult(TestResult.FAIL);
                                         t3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, " + "RP/0" + " CE" + " PROP");
                                     }
                                     else
                                     {
-                                        t3.UpdateTestResult(TestResult.Pass);
+                                        t3.UpdateTestResult(TestResult.PASS);
                                         t3.UpdateTestDesc(string.Format("Tester sent the sequence of packets i.e, {0} {1} at {2}",
                                         "RP/0",
                                         "CE PROP", StaticHelpers.FormatTime(foundmsgsequence.First().dStartTime)));
@@ -171,11 +171,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             // the description and timing are still recorded.
                                             if ((MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP1 || (MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP3)
                                             {
-                                                t4.UpdateTestResult(TestResult.Pass);
+                                                t4.UpdateTestResult(TestResult.PASS);
                                             }
                                             else if ((MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP0 || (MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP2)
                                             {
-                                                t4.UpdateTestResult(TestResult.Inconclusive);
+                                                t4.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             }
                                             t4.UpdateTestDesc("BSUT generated " + ResponseMsg.msgType + " response for PROP packet at " + StaticHelpers.FormatTime(ResponseMsg.dStartTime));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(t4, ResponseMsg.GlobalPktIndex, ResponseMsg.dStartTime, ResponseMsg.dStopTime);
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         }
                                         else
                                         {
-                                            t4.UpdateTestResult(TestResult.Fail);
+                                            t4.UpdateTestResult(TestResult.FAIL);
                                             t4.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(proprietaray.dStartTime));
 
                                         }
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    t3.UpdateTestResult(TestResult.Fail);
+                                    t3.UpdateTestResult(TestResult.FAIL);
                                     // The pass number is one-based. For example, searchcounter 0
                                     // reads "for 1 time."
                                     t3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, " + "RP/0" + " CE" + " PROP for " + (searchcounter + 1) + " time.");
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            qit2.UpdateTestResult(TestResult.Fail);
+                            qit2.UpdateTestResult(TestResult.FAIL);
                             qit2.UpdateTestDesc("Tester failed to send PROP packet.");
                             qITest.AddTest(qit2, true);
                         }
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qit2.UpdateTestResult(TestResult.Fail);
+                        qit2.UpdateTestResult(TestResult.FAIL);
                         qit2.UpdateTestDesc("Tester failed to send Proprietary packet.");
                         qITest.AddTest(qit2, true);
                     }
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 }//close of  if (pt_ReceivedPhase != null) inner
                 else
                 {
-                    t1.UpdateTestResult(TestResult.Fail);
+                    t1.UpdateTestResult(TestResult.FAIL);
                     t1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(t1, true);
 

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
 
                 // Message validation Failed to Capture
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestFailure);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
 
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 if (PTPhase != null)
                 {
-                    qITest_PT.UpdateTestResult(TestResult.TestPass);
+                    qITest_PT.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest_PT);
 
                     // The last argument asks for the first 0x29 packet in the power transfer
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         ObjComm.objhelper.GetExpectedPacketfromPhase(PTPhase, MsgType.Proprietary_Only_0x29, 1);
                     if (PT0x29 != null)
                     {
-                        qITest_Prop.UpdateTestResult(TestResult.TestPass);
+                        qITest_Prop.UpdateTestResult(TestResult.PASS);
                         qITest_Prop.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(PT0x29.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Prop, PT0x29.GlobalPktIndex, PT0x29.dStartTime, PT0x29.dStopTime);
 
@@ -152,13 +152,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // as RP/0.
                                     if (DecodeCID.ParamValue == 0x0)
                                     {
-                                        qITest_InsertedPkt.UpdateTestResult(TestResult.TestPass);
+                                        qITest_InsertedPkt.UpdateTestResult(TestResult.PASS);
                                         qITest_InsertedPkt.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(lstPkts.First().dStartTime));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_InsertedPkt, lstPkts.First().GlobalPktIndex, lstPkts.First().dStartTime, lstPkts.First().dStopTime);
                                     }
                                     else
                                     {
-                                        qITest_InsertedPkt.UpdateTestResult(TestResult.TestFailure);
+                                        qITest_InsertedPkt.UpdateTestResult(TestResult.FAIL);
                                         qITest_InsertedPkt.UpdateTestDesc("Tester sent RP/" + DecodeCID.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(lstPkts.First().dStartTime));
 
                                     }
@@ -169,12 +169,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // way.
                                 if (lstMissingMsgs.Count > 1)
                                 {
-                                    qITest_InsertedPkt.UpdateTestResult(TestResult.TestFailure);
+                                    qITest_InsertedPkt.UpdateTestResult(TestResult.FAIL);
                                     qITest_InsertedPkt.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                 }
                                 else
                                 {
-                                    qITest_InsertedPkt.UpdateTestResult(TestResult.TestPass);
+                                    qITest_InsertedPkt.UpdateTestResult(TestResult.PASS);
                                     qITest_InsertedPkt.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(lstPkts.First().dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_InsertedPkt, lstPkts.First().GlobalPktIndex, lstPkts.First().dStartTime, lstPkts.First().dStopTime);
 
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // proprietary packet is allowed.
                                         if (respType.msgType == MsgType.Command_Status_ACK
                                             || respType.msgType == MsgType.Command_Status_With_TID)
-                                            qITest_RespProp.UpdateTestResult(TestResult.TestPass);
+                                            qITest_RespProp.UpdateTestResult(TestResult.PASS);
                                         else if (respType.msgType == MsgType.Command_Status_NAK
                                             || respType.msgType == MsgType.Command_Status_NAK_Ignored)
                                             qITest_RespProp.UpdateTestResult(TestResult.InformativeData);
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                     else
                                     {
-                                        qITest_RespProp.UpdateTestResult(TestResult.TestFailure);
+                                        qITest_RespProp.UpdateTestResult(TestResult.FAIL);
                                         qITest_RespProp.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(Proppkt.dStartTime));
 
                                     }
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                qITest_InsertedPkt.UpdateTestResult(TestResult.TestFailure);
+                                qITest_InsertedPkt.UpdateTestResult(TestResult.FAIL);
                                 // The one-based occurrence number is reported, for example index 2
                                 // prints "3 time".
                                 qITest_InsertedPkt.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (iRsltIndex + 1) + " time.");
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITest_Prop.UpdateTestResult(TestResult.TestFailure);
+                        qITest_Prop.UpdateTestResult(TestResult.FAIL);
                         qITest_Prop.UpdateTestDesc("Tester failed to send PROP packet.");
                         qITest.AddTest(qITest_Prop);
 
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 }
                 else
                 {
-                    qITest_PT.UpdateTestResult(TestResult.TestFailure);
+                    qITest_PT.UpdateTestResult(TestResult.FAIL);
                     qITest_PT.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(qITest_PT);
                 }

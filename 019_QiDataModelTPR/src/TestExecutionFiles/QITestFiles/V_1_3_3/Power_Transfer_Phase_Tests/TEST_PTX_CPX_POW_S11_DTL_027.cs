@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.TestResult_Fail);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return continueValidation;
@@ -79,13 +79,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl ptxphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase_PTx, 0, 0, default(MsgType));
                 if (ptxphase != null)
                 {
-                    objPower_Transfer_Phase.UpdateTestResult(TestResult.TestResult_Pass);
+                    objPower_Transfer_Phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(objPower_Transfer_Phase);
 
                     QIMsg objProp = ObjComm.objhelper.GetExpectedPacketfromPhase(ptxphase, MsgType.Proprietary);
                     if (objProp != null)
                     {
-                        objProp_0x38.UpdateTestResult(TestResult.TestResult_Pass);
+                        objProp_0x38.UpdateTestResult(TestResult.PASS);
                         objProp_0x38.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(objProp.dStartTime, Units.uS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(objProp_0x38, objProp.GlobalPktIndex, objProp.dStartTime, objProp.dStopTime);
                         qITest.AddTest(objProp_0x38);
@@ -109,13 +109,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     var value_rp0 = ObjComm.objhelper.GetQIdecodedElement(ptxSequence[0].iMsgElements, MsgDecodedEnum.Received_Power_Value);
                                     if (value_rp0.ParamValue == 0)
                                     {
-                                        objInserted_Packet.UpdateTestResult(TestResult.TestResult_Pass);
+                                        objInserted_Packet.UpdateTestResult(TestResult.PASS);
                                         objInserted_Packet.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(ptxSequence.First().dStartTime, Units.uS));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(objInserted_Packet, ptxSequence.First().GlobalPktIndex, ptxSequence.First().dStartTime, ptxSequence.First().dStopTime);
                                     }
                                     else
                                     {
-                                        objInserted_Packet.UpdateTestResult(TestResult.TestResult_Fail);
+                                        objInserted_Packet.UpdateTestResult(TestResult.FAIL);
                                         objInserted_Packet.UpdateTestDesc("Tester sent RP/" + value_rp0.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(ptxSequence.First().dStartTime, Units.uS));
                                     }
                                 }
@@ -124,12 +124,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // even when RP/0 was seen.
                                 if (Mismatch_PTx.Count > 1)
                                 {
-                                    objInserted_Packet.UpdateTestResult(TestResult.TestResult_Fail);
+                                    objInserted_Packet.UpdateTestResult(TestResult.FAIL);
                                     objInserted_Packet.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                 }
                                 else
                                 {
-                                    objInserted_Packet.UpdateTestResult(TestResult.TestResult_Pass);
+                                    objInserted_Packet.UpdateTestResult(TestResult.PASS);
                                     objInserted_Packet.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(ptxSequence.First().dStartTime, Units.uS));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(objInserted_Packet, ptxSequence.First().GlobalPktIndex, ptxSequence.First().dStartTime, ptxSequence.First().dStopTime);
                                 }
@@ -149,23 +149,23 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // response type keeps whatever result the row already has,
                                         // yet its description still names the response.
                                         if ((objResponse.msgType == MsgType.ControlError) || (objResponse.msgType == MsgType.EndPowerTransfer))
-                                            objResponse_Proprietary_0x38.UpdateTestResult(TestResult.TestResult_Pass);
+                                            objResponse_Proprietary_0x38.UpdateTestResult(TestResult.PASS);
                                         else if ((objResponse.msgType == MsgType.ChargeStatus) || (objResponse.msgType == MsgType.PowerControlHold))
-                                            objResponse_Proprietary_0x38.UpdateTestResult(TestResult.TestResult_Warning);
+                                            objResponse_Proprietary_0x38.UpdateTestResult(TestResult.Warning);
 
                                         objResponse_Proprietary_0x38.UpdateTestDesc("BSUT generated " + objResponse.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(objResponse.dStartTime, Units.uS));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(objResponse_Proprietary_0x38, objResponse.GlobalPktIndex, objResponse.dStartTime, objResponse.dStopTime);
                                     }
                                     else
                                     {
-                                        objResponse_Proprietary_0x38.UpdateTestResult(TestResult.TestResult_Fail);
+                                        objResponse_Proprietary_0x38.UpdateTestResult(TestResult.FAIL);
                                         objResponse_Proprietary_0x38.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(expProp.dStartTime, Units.uS));
                                     }
                                 }
                             }
                             else
                             {
-                                objInserted_Packet.UpdateTestResult(TestResult.TestResult_Fail);
+                                objInserted_Packet.UpdateTestResult(TestResult.FAIL);
                                 objInserted_Packet.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (iCnt + 1) + " time.");
                             }
                             // Both rows are added on every pass, so a full run adds eight rows
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        objProp_0x38.UpdateTestResult(TestResult.TestResult_Fail);
+                        objProp_0x38.UpdateTestResult(TestResult.FAIL);
                         objProp_0x38.UpdateTestDesc("Tester failed to send PROP packet.");
                         qITest.AddTest(objProp_0x38);
                     }
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 }
                 else
                 {
-                    objPower_Transfer_Phase.UpdateTestResult(TestResult.TestResult_Fail);
+                    objPower_Transfer_Phase.UpdateTestResult(TestResult.FAIL);
                     objPower_Transfer_Phase.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(objPower_Transfer_Phase);
                 }

@@ -51,7 +51,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.TestResult_Fail);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return continueValidation;
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl ptxphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase_PTx, 0, 0, default(MsgType));
                 if (ptxphase != null)
                 {
-                    objPower_Transfer_Phase.UpdateTestResult(TestResult.TestResult_Pass);
+                    objPower_Transfer_Phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(objPower_Transfer_Phase);
 
                     // Proprietary1 is the message type this test uses for the 0x48 packet, here
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     QIMsg objProp = ObjComm.objhelper.GetExpectedPacketfromPhase(ptxphase, MsgType.Proprietary1);
                     if (objProp != null)
                     {
-                        objProp_0x48.UpdateTestResult(TestResult.TestResult_Pass);
+                        objProp_0x48.UpdateTestResult(TestResult.PASS);
                         objProp_0x48.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(objProp.dStartTime, Units.uS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(objProp_0x48, objProp.GlobalPktIndex, objProp.dStartTime, objProp.dStopTime);
                         qITest.AddTest(objProp_0x48);
@@ -106,13 +106,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     var value_rp0 = ObjComm.objhelper.GetQIdecodedElement(ptxSequence[0].iMsgElements, MsgDecodedEnum.Received_Power_Value);
                                     if (value_rp0.ParamValue == 0)
                                     {
-                                        objInserted_Packet.UpdateTestResult(TestResult.TestResult_Pass);
+                                        objInserted_Packet.UpdateTestResult(TestResult.PASS);
                                         objInserted_Packet.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(ptxSequence.First().dStartTime, Units.uS));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(objInserted_Packet, ptxSequence.First().GlobalPktIndex, ptxSequence.First().dStartTime, ptxSequence.First().dStopTime);
                                     }
                                     else
                                     {
-                                        objInserted_Packet.UpdateTestResult(TestResult.TestResult_Fail);
+                                        objInserted_Packet.UpdateTestResult(TestResult.FAIL);
                                         objInserted_Packet.UpdateTestDesc("Tester sent RP/" + value_rp0.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(ptxSequence.First().dStartTime, Units.uS));
                                     }
                                 }
@@ -121,12 +121,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // whatever RP/0 showed.
                                 if (Mismatch_PTx.Count > 1)
                                 {
-                                    objInserted_Packet.UpdateTestResult(TestResult.TestResult_Fail);
+                                    objInserted_Packet.UpdateTestResult(TestResult.FAIL);
                                     objInserted_Packet.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                 }
                                 else
                                 {
-                                    objInserted_Packet.UpdateTestResult(TestResult.TestResult_Pass);
+                                    objInserted_Packet.UpdateTestResult(TestResult.PASS);
                                     objInserted_Packet.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(ptxSequence.First().dStartTime, Units.uS));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(objInserted_Packet, ptxSequence.First().GlobalPktIndex, ptxSequence.First().dStartTime, ptxSequence.First().dStopTime);
                                 }
@@ -146,23 +146,23 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // types leave the result unchanged while the description
                                         // still names them.
                                         if ((objResponse.msgType == MsgType.ControlError) || (objResponse.msgType == MsgType.EndPowerTransfer))
-                                            objResponse_Proprietary_0x48.UpdateTestResult(TestResult.TestResult_Pass);
+                                            objResponse_Proprietary_0x48.UpdateTestResult(TestResult.PASS);
                                         else if ((objResponse.msgType == MsgType.ChargeStatus) || (objResponse.msgType == MsgType.PowerControlHold))
-                                            objResponse_Proprietary_0x48.UpdateTestResult(TestResult.TestResult_Warning);
+                                            objResponse_Proprietary_0x48.UpdateTestResult(TestResult.Warning);
 
                                         objResponse_Proprietary_0x48.UpdateTestDesc("BSUT generated " + objResponse.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(objResponse.dStartTime, Units.uS));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(objResponse_Proprietary_0x48, objResponse.GlobalPktIndex, objResponse.dStartTime, objResponse.dStopTime);
                                     }
                                     else
                                     {
-                                        objResponse_Proprietary_0x48.UpdateTestResult(TestResult.TestResult_Fail);
+                                        objResponse_Proprietary_0x48.UpdateTestResult(TestResult.FAIL);
                                         objResponse_Proprietary_0x48.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(expProp.dStartTime, Units.uS));
                                     }
                                 }
                             }
                             else
                             {
-                                objInserted_Packet.UpdateTestResult(TestResult.TestResult_Fail);
+                                objInserted_Packet.UpdateTestResult(TestResult.FAIL);
                                 objInserted_Packet.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (iCnt + 1) + " time.");
                             }
                             // Two rows per pass, eight in all when the phase and the 0x48 packet
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        objProp_0x48.UpdateTestResult(TestResult.TestResult_Fail);
+                        objProp_0x48.UpdateTestResult(TestResult.FAIL);
                         objProp_0x48.UpdateTestDesc("Tester failed to send PROP packet.");
                         qITest.AddTest(objProp_0x48);
                     }
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 }
                 else
                 {
-                    objPower_Transfer_Phase.UpdateTestResult(TestResult.TestResult_Fail);
+                    objPower_Transfer_Phase.UpdateTestResult(TestResult.FAIL);
                     objPower_Transfer_Phase.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(objPower_Transfer_Phase);
                 }

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 if (expectedPhase != null)
                 {
-                    powerTransferPhasetest.UpdateTestResult(TestResult.Pass);
+                    powerTransferPhasetest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(powerTransferPhasetest);
 
                     // The last argument asks for the first occurrence of the three-wire
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     if (expectedProppacket != null)
                     {
-                        PropResult.UpdateTestResult(TestResult.Pass);
+                        PropResult.UpdateTestResult(TestResult.PASS);
                         PropResult.UpdateTestDesc("Tester sent Proprietary packet at " + expectedProppacket.dStartTime.FormatTime(Units.us));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(PropResult, expectedProppacket.GlobalPktIndex, expectedProppacket.dStartTime, expectedProppacket.dStopTime);
 
@@ -133,13 +133,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // Only RP value 0 is accepted.
                                     if (RP.ParamValue == 0)
                                     {
-                                        inserteTestResult.UpdateTestResult(TestResult.Pass);
+                                        inserteTestResult.UpdateTestResult(TestResult.PASS);
                                         inserteTestResult.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + packets.First().dStartTime.FormatTime(Units.us));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(inserteTestResult, packets.First().GlobalPktIndex, packets.First().dStartTime, packets.First().dStopTime);
                                     }
                                     else
                                     {
-                                        inserteTestResult.UpdateTestResult(TestResult.Fail);
+                                        inserteTestResult.UpdateTestResult(TestResult.FAIL);
                                         inserteTestResult.UpdateTestDesc("Tester sent RP/" + RP.DecodedVal + " in the sequence, at " + packets.First().dStartTime.FormatTime(Units.us));
                                     }
                                 }
@@ -148,12 +148,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // entry, this row passes even after an RP fail.
                                 if (missingmsgs.Count > 1)
                                 {
-                                    inserteTestResult.UpdateTestResult(TestResult.Fail);
+                                    inserteTestResult.UpdateTestResult(TestResult.FAIL);
                                     inserteTestResult.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                 }
                                 else
                                 {
-                                    inserteTestResult.UpdateTestResult(TestResult.Pass);
+                                    inserteTestResult.UpdateTestResult(TestResult.PASS);
                                     inserteTestResult.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + packets.First().dStartTime.FormatTime(Units.us));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(inserteTestResult, packets.First().GlobalPktIndex, packets.First().dStartTime, packets.First().dStopTime);
                                 }
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // ACK gives Pass and NAK gives Warning. Other reply types
                                         // leave the result unset.
                                         if (QiResp.msgType == MsgType.CommAckMsg || QiResp.msgType == MsgType.CommAck_HSmessage)
-                                            responseTestResult.UpdateTestResult(TestResult.Pass);
+                                            responseTestResult.UpdateTestResult(TestResult.PASS);
                                         else if (QiResp.msgType == MsgType.NAK || QiResp.msgType == MsgType.NAK_HSmessage)
                                             responseTestResult.UpdateTestResult(TestResult.Warning);
 
@@ -184,14 +184,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                     else
                                     {
-                                        responseTestResult.UpdateTestResult(TestResult.Fail);
+                                        responseTestResult.UpdateTestResult(TestResult.FAIL);
                                         responseTestResult.UpdateTestDesc("No Response is observed for PROP packet at " + expectedResponse.dStartTime.FormatTime(Units.us));
                                     }
                                 }
                             }
                             else
                             {
-                                inserteTestResult.UpdateTestResult(TestResult.Fail);
+                                inserteTestResult.UpdateTestResult(TestResult.FAIL);
                                 inserteTestResult.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (i + 1) + " time.");
                             }
 
@@ -201,14 +201,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        PropResult.UpdateTestResult(TestResult.Fail);
+                        PropResult.UpdateTestResult(TestResult.FAIL);
                         PropResult.UpdateTestDesc("Tester failed to send PROP packet.");
                         qITest.AddTest(PropResult);
                     }
                 }
                 else
                 {
-                    powerTransferPhasetest.UpdateTestResult(TestResult.Fail);
+                    powerTransferPhasetest.UpdateTestResult(TestResult.FAIL);
                     powerTransferPhasetest.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(powerTransferPhasetest);
                 }

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return status;
@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 var hpp_power_transfer_control = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, (Phase_Type)(int)Phases.Phase_PowertransferV_1_3);
                 if (hpp_power_transfer_control != null)
                 {
-                    QITestPowerTransferphase.UpdateTestResult(TestResult.Pass);
+                    QITestPowerTransferphase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(QITestPowerTransferphase);
 
                     // The 0x84 packet is tracked under the MSG_PROP_RP_BE type, and the sequence
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     QIMsg RPBAPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(hpp_power_transfer_control, (MsgType)(int)MsgType.MSG_PROP_RP_BE);
                     if (RPBAPacket != null)
                     {
-                        QITestRPBAPacket.UpdateTestResult(TestResult.Pass);
+                        QITestRPBAPacket.UpdateTestResult(TestResult.PASS);
                         QITestRPBAPacket.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(RPBAPacket.dStartTime, Units.Msec));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITestRPBAPacket, RPBAPacket.GlobalPktIndex, RPBAPacket.dStartTime, RPBAPacket.dStopTime);
                         qITest.AddTest(QITestRPBAPacket);
@@ -113,13 +113,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // below always overwrites this result.
                                     if (element.ParamValue == (int)RP_values.ZERO_RP)
                                     {
-                                        QITestSequence.UpdateTestResult(TestResult.Pass);
+                                        QITestSequence.UpdateTestResult(TestResult.PASS);
                                         QITestSequence.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(series.First().dStartTime, Units.Msec));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITestSequence, series.First().GlobalPktIndex, series.First().dStartTime, series.First().dStopTime);
                                     }
                                     else
                                     {
-                                        QITestSequence.UpdateTestResult(TestResult.Incomplete);
+                                        QITestSequence.UpdateTestResult(TestResult.INCOMPLETE);
                                         QITestSequence.UpdateTestDesc("Tester sent RP/" + element.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(series.First().dStartTime, Units.Msec));
                                     }
                                 }
@@ -127,12 +127,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // not directly follow the zero-RP state.
                                 if (outSeq0.Count > 1) //validate for CE message (if DHCP has not transitioned to 0)
                                 {
-                                    QITestSequence.UpdateTestResult(TestResult.Incomplete);
+                                    QITestSequence.UpdateTestResult(TestResult.INCOMPLETE);
                                     QITestSequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                 }
                                 else
                                 {
-                                    QITestSequence.UpdateTestResult(TestResult.Pass);
+                                    QITestSequence.UpdateTestResult(TestResult.PASS);
                                     QITestSequence.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(series.First().dStartTime, Units.Msec));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(QITestSequence, series.First().GlobalPktIndex, series.First().dStartTime, series.First().dStopTime);
                                 }
@@ -150,16 +150,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // A response type outside both pairs keeps the default
                                         // result but still records its description and timing.
                                         if (message.msgType == MsgType.MSG_RESPONSE_ACK_PROP || message.msgType == MsgType.MSG_RESPONSE_ACK_GINFO)
-                                            QITestRPBAResponse.UpdateTestResult(TestResult.Pass);
+                                            QITestRPBAResponse.UpdateTestResult(TestResult.PASS);
                                         else if (message.msgType == MsgType.MSG_RESPONSE_RETRY_PDATA || message.msgType == MsgType.MSG_RESPONSE_NACK_PROP)
-                                            QITestRPBAResponse.UpdateTestResult(TestResult.Fail);
+                                            QITestRPBAResponse.UpdateTestResult(TestResult.FAIL);
 
                                         QITestRPBAResponse.UpdateTestDesc("BSUT generated " + message.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(message.dStartTime, Units.Msec));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITestRPBAResponse, message.GlobalPktIndex, message.dStartTime, message.dStopTime);
                                     }
                                     else
                                     {
-                                        QITestRPBAResponse.UpdateTestResult(TestResult.Incomplete);
+                                        QITestRPBAResponse.UpdateTestResult(TestResult.INCOMPLETE);
                                         QITestRPBAResponse.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(RPBAmsg.dStartTime, Units.Msec));
                                     }
                                 }
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             else
                             {
-                                QITestSequence.UpdateTestResult(TestResult.Incomplete);
+                                QITestSequence.UpdateTestResult(TestResult.INCOMPLETE);
                                 QITestSequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (x+1) + " time.");
                             }
 
@@ -179,14 +179,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        QITestRPBAPacket.UpdateTestResult(TestResult.Incomplete);
+                        QITestRPBAPacket.UpdateTestResult(TestResult.INCOMPLETE);
                         QITestRPBAPacket.UpdateTestDesc("Tester failed to send PROP packet.");
                         qITest.AddTest(QITestRPBAPacket);
                     }
                 }
                 else
                 {
-                    QITestPowerTransferphase.UpdateTestResult(TestResult.Incomplete);
+                    QITestPowerTransferphase.UpdateTestResult(TestResult.INCOMPLETE);
                     QITestPowerTransferphase.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(QITestPowerTransferphase);
                 }

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // the later packet checks run.
                 if (QPC_PropRsp != null)
                 {
-                    qITestResult.UpdateTestResult(TestResult.Pass);
+                    qITestResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestResult, true);
 
                     //Check for PPP in the Power Transfer Phase
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         // This only proves that a PROP packet appeared somewhere in the phase.
                         // Whether it sat in the required position is checked in the loop below.
-                        qITestResult_PropPacket.UpdateTestResult(TestResult.Pass);
+                        qITestResult_PropPacket.UpdateTestResult(TestResult.PASS);
                         qITestResult_PropPacket.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(QM_PropPkt.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult_PropPacket, QM_PropPkt.GlobalPktIndex, QM_PropPkt.dStartTime, QM_PropPkt.dStopTime);
                         qITest.AddTest(qITestResult_PropPacket, true);
@@ -175,13 +175,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // skipped.
                                     if (Qmsg.ParamValue == 0)
                                     {
-                                        qITestResult_InsertedSequence.UpdateTestResult(TestResult.Pass);
+                                        qITestResult_InsertedSequence.UpdateTestResult(TestResult.PASS);
                                         qITestResult_InsertedSequence.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(qmsgS3CompSeq.First().dStartTime));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult_InsertedSequence, qmsgS3CompSeq.First().GlobalPktIndex, qmsgS3CompSeq.First().dStartTime, qmsgS3CompSeq.First().dStopTime);
                                     }
                                     else
                                     {
-                                        qITestResult_InsertedSequence.UpdateTestResult(TestResult.Fail);
+                                        qITestResult_InsertedSequence.UpdateTestResult(TestResult.FAIL);
                                         qITestResult_InsertedSequence.UpdateTestDesc("Tester sent RP/" + Qmsg.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(qmsgS3CompSeq.First().dStartTime));
                                     }
                                 }
@@ -191,12 +191,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // may be replaced by this one.
                                 if (actualPktlist.Count > 1)
                                 {
-                                    qITestResult_InsertedSequence.UpdateTestResult(TestResult.Fail);
+                                    qITestResult_InsertedSequence.UpdateTestResult(TestResult.FAIL);
                                     qITestResult_InsertedSequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                 }
                                 else
                                 {
-                                    qITestResult_InsertedSequence.UpdateTestResult(TestResult.Pass);
+                                    qITestResult_InsertedSequence.UpdateTestResult(TestResult.PASS);
                                     qITestResult_InsertedSequence.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(qmsgS3CompSeq.First().dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult_InsertedSequence, qmsgS3CompSeq.First().GlobalPktIndex, qmsgS3CompSeq.First().dStartTime, qmsgS3CompSeq.First().dStopTime);
                                 }
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // result the entry already had but still gets a
                                         // description.
                                         if (qmsg_PropRspPkt.msgType == MsgType.RENEG || qmsg_PropRspPkt.msgType == MsgType.IPP)
-                                            qITestResult_RspPropPacket.UpdateTestResult(TestResult.Pass);
+                                            qITestResult_RspPropPacket.UpdateTestResult(TestResult.PASS);
                                         else if (qmsg_PropRspPkt.msgType == MsgType.END_POWER || qmsg_PropRspPkt.msgType == MsgType.AVP)
                                         {
                                             qITestResult_RspPropPacket.UpdateTestResult(TestResult.Exempted);
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                     else
                                     {
-                                        qITestResult_RspPropPacket.UpdateTestResult(TestResult.Fail);
+                                        qITestResult_RspPropPacket.UpdateTestResult(TestResult.FAIL);
                                         qITestResult_RspPropPacket.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(qmsg_PropPkt.dStartTime));
                                     }
 
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                qITestResult_InsertedSequence.UpdateTestResult(TestResult.Fail);
+                                qITestResult_InsertedSequence.UpdateTestResult(TestResult.FAIL);
                                 qITestResult_InsertedSequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (i + 1).ToString() + " time.");
                             }
 
@@ -255,14 +255,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITestResult_PropPacket.UpdateTestResult(TestResult.Fail);
+                        qITestResult_PropPacket.UpdateTestResult(TestResult.FAIL);
                         qITestResult_PropPacket.UpdateTestDesc("Tester failed to send PROP packet.");
                         qITest.AddTest(qITestResult_PropPacket, true);
                     }
                 }
                 else
                 {
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(qITestResult, true);
                 }

@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Without a Power Transfer Phase, only entry 1 is reported, as Fail.
                 if (QPC_PropRsp != null)
                 {
-                    qITestResult.UpdateTestResult(TestResult.Pass);
+                    qITestResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestResult, true);
 
                     //Check for PPP in the Power Transfer Phase
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         // This is a presence check for COM_PROP_PLUS only. The sequence position
                         // is checked separately in the loop.
-                        qITestResult_PropPacket.UpdateTestResult(TestResult.Pass);
+                        qITestResult_PropPacket.UpdateTestResult(TestResult.PASS);
                         qITestResult_PropPacket.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(QM_PropPkt.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult_PropPacket, QM_PropPkt.GlobalPktIndex, QM_PropPkt.dStartTime, QM_PropPkt.dStopTime);
                         qITest.AddTest(qITestResult_PropPacket, true);
@@ -171,13 +171,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // the remaining occurrences are not checked.
                                     if (Qmsg.ParamValue == 0)
                                     {
-                                        qITestResult_InsertedSequence.UpdateTestResult(TestResult.Pass);
+                                        qITestResult_InsertedSequence.UpdateTestResult(TestResult.PASS);
                                         qITestResult_InsertedSequence.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(qmsgS3CompSeq.First().dStartTime));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult_InsertedSequence, qmsgS3CompSeq.First().GlobalPktIndex, qmsgS3CompSeq.First().dStartTime, qmsgS3CompSeq.First().dStopTime);
                                     }
                                     else
                                     {
-                                        qITestResult_InsertedSequence.UpdateTestResult(TestResult.Fail);
+                                        qITestResult_InsertedSequence.UpdateTestResult(TestResult.FAIL);
                                         qITestResult_InsertedSequence.UpdateTestDesc("Tester sent RP/" + Qmsg.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(qmsgS3CompSeq.First().dStartTime));
                                     }
                                 }
@@ -186,12 +186,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // RP/0 check passed.
                                 if (actualPktlist.Count > 1)
                                 {
-                                    qITestResult_InsertedSequence.UpdateTestResult(TestResult.Fail);
+                                    qITestResult_InsertedSequence.UpdateTestResult(TestResult.FAIL);
                                     qITestResult_InsertedSequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
                                 }
                                 else
                                 {
-                                    qITestResult_InsertedSequence.UpdateTestResult(TestResult.Pass);
+                                    qITestResult_InsertedSequence.UpdateTestResult(TestResult.PASS);
                                     qITestResult_InsertedSequence.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(qmsgS3CompSeq.First().dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult_InsertedSequence, qmsgS3CompSeq.First().GlobalPktIndex, qmsgS3CompSeq.First().dStartTime, qmsgS3CompSeq.First().dStopTime);
                                 }
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // Other types keep the entry's prior result but are still
                                         // described.
                                         if (qmsg_PropRspPkt.msgType == MsgType.RENEG || qmsg_PropRspPkt.msgType == MsgType.IPP)
-                                            qITestResult_RspPropPacket.UpdateTestResult(TestResult.Pass);
+                                            qITestResult_RspPropPacket.UpdateTestResult(TestResult.PASS);
                                         else if (qmsg_PropRspPkt.msgType == MsgType.END_POWER || qmsg_PropRspPkt.msgType == MsgType.AVP)
                                         {
                                             qITestResult_RspPropPacket.UpdateTestResult(TestResult.Exempted);
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                     else
                                     {
-                                        qITestResult_RspPropPacket.UpdateTestResult(TestResult.Fail);
+                                        qITestResult_RspPropPacket.UpdateTestResult(TestResult.FAIL);
                                         qITestResult_RspPropPacket.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(qmsg_PropPkt.dStartTime));
                                     }
 
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                qITestResult_InsertedSequence.UpdateTestResult(TestResult.Fail);
+                                qITestResult_InsertedSequence.UpdateTestResult(TestResult.FAIL);
                                 qITestResult_InsertedSequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (i+1).ToString() + " time.");
                             }
 
@@ -246,14 +246,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITestResult_PropPacket.UpdateTestResult(TestResult.Fail);
+                        qITestResult_PropPacket.UpdateTestResult(TestResult.FAIL);
                         qITestResult_PropPacket.UpdateTestDesc("Tester failed to send PROP packet.");
                         qITest.AddTest(qITestResult_PropPacket, true);
                     }
                 }
                 else
                 {
-                    qITestResult.UpdateTestResult(TestResult.Fail);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(qITestResult, true);
                 }

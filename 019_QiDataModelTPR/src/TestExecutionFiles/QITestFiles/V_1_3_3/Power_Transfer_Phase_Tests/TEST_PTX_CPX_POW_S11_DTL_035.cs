@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 			}
 			else
 			{
-				testCase.TestResultObject.UpdateTestResult(TestResult.failure);
+				testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
 				testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 			}
 			return retVal;
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
 				if (qIPhase != null)
 				{
-					subqITest.UpdateTestResult(TestResult.pass);
+					subqITest.UpdateTestResult(TestResult.PASS);
 					qITest.AddTest(subqITest);
 
 					// The 1 asks for a proprietary packet within the power transfer phase. If none
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
 					if (qIpropPacket != null)
 					{
-						subqITest2.UpdateTestResult(TestResult.pass);
+						subqITest2.UpdateTestResult(TestResult.PASS);
 						subqITest2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(qIpropPacket.dStartTime, Units.s));
 
 						ModuleHelperTPR.Map_TestResult_Index_Timing(subqITest2, qIpropPacket.GlobalPktIndex, qIpropPacket.dStartTime, qIpropPacket.dStopTime);
@@ -141,13 +141,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 									var rpp = ObjComm.objhelper.GetQIdecodedElement(msgSequence[0].iMsgElements, MsgDecodedEnum.RPP_Value);
 									if (rpp.ParamValue == 0)
 									{
-										subqITest3.UpdateTestResult(TestResult.pass);
+										subqITest3.UpdateTestResult(TestResult.PASS);
 										subqITest3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(msgSequence.First().dStartTime, Units.s));
 										ModuleHelperTPR.Map_TestResult_Index_Timing(subqITest3, msgSequence.First().GlobalPktIndex, msgSequence.First().dStartTime, msgSequence.First().dStopTime);
 									}
 									else
 									{
-										subqITest3.UpdateTestResult(TestResult.failure);
+										subqITest3.UpdateTestResult(TestResult.FAIL);
 										subqITest3.UpdateTestDesc("Tester sent RP/" + rpp.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(msgSequence.First().dStartTime, Units.s));
 									}
 								}
@@ -156,12 +156,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 								// back to pass.
 								if (missedmsgExceptions.Count > 1)
 								{
-									subqITest3.UpdateTestResult(TestResult.failure);
+									subqITest3.UpdateTestResult(TestResult.FAIL);
 									subqITest3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
 								}
 								else
 								{
-									subqITest3.UpdateTestResult(TestResult.pass);
+									subqITest3.UpdateTestResult(TestResult.PASS);
 									subqITest3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP for at " + StaticHelpers.FormatTime(msgSequence.First().dStartTime, Units.s));
 									ModuleHelperTPR.Map_TestResult_Index_Timing(subqITest3, msgSequence.First().GlobalPktIndex, msgSequence.First().dStartTime, msgSequence.First().dStopTime);
 								}
@@ -178,23 +178,23 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 									if (CEpropresponse != null)
 									{
 										if (CEpropresponse.msgType == MsgType.ACK || CEpropresponse.msgType == MsgType.Prop_Reply)
-											subqITest4.UpdateTestResult(TestResult.pass);
+											subqITest4.UpdateTestResult(TestResult.PASS);
 										else if (CEpropresponse.msgType == MsgType.NAK || CEpropresponse.msgType == MsgType.AliasRejection_Prop)
-											subqITest4.UpdateTestResult(TestResult.inconclusive);
+											subqITest4.UpdateTestResult(TestResult.INCONCLUSIVE);
 
 										subqITest4.UpdateTestDesc("BSUT generated " + CEpropresponse.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(CEpropresponse.dStartTime, Units.s));
 										ModuleHelperTPR.Map_TestResult_Index_Timing(subqITest4, CEpropresponse.GlobalPktIndex, CEpropresponse.dStartTime, CEpropresponse.dStopTime);
 									}
 									else
 									{
-										subqITest4.UpdateTestResult(TestResult.failure);
+										subqITest4.UpdateTestResult(TestResult.FAIL);
 										subqITest4.UpdateTestDesc("No Response is observed for PROP packetat " + StaticHelpers.FormatTime(CEprop.dStartTime, Units.s));
 									}
 								}
 							}
 							else
 							{
-								subqITest3.UpdateTestResult(TestResult.failure);
+								subqITest3.UpdateTestResult(TestResult.FAIL);
 								subqITest3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (ipackets + 1).ToString() + " time.");
 							}
 							qITest.AddTest(subqITest3);
@@ -207,14 +207,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 					}
 					else
 					{
-						subqITest2.UpdateTestResult(TestResult.failure);
+						subqITest2.UpdateTestResult(TestResult.FAIL);
 						subqITest2.UpdateTestDesc("Tester failed to send PROP packet.");
 						qITest.AddTest(subqITest2);
 					}
 				}
 				else
 				{
-					subqITest.UpdateTestResult(TestResult.failure);
+					subqITest.UpdateTestResult(TestResult.FAIL);
 					subqITest.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
 					qITest.AddTest(subqITest);
 				}

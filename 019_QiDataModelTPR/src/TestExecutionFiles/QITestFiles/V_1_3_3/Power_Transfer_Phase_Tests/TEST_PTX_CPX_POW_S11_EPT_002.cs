@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -96,12 +96,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Must match the reason byte 1 loaded in ExecuteTestcase.
                             if (pktElement.ParamValue == 1)
                             {
-                                qi_t.UpdateTestResult(TestResult.Pass);
+                                qi_t.UpdateTestResult(TestResult.PASS);
                                 qi_t.UpdateTestDesc("Tester sent EPT/CC data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s));
                             }
                             else
                             {
-                                qi_t.UpdateTestResult(TestResult.Fail);
+                                qi_t.UpdateTestResult(TestResult.FAIL);
                                 qi_t.UpdateTestDesc("Tester unable to send EPT/CC data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s));
                             }
                             qITest.AddTest(qi_t);
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if ((Act_Time > Max) && !double.IsNaN(Act_Time))
                                 {
                                     t_terminate.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    t_terminate.UpdateTestResult(TestResult.Fail);
+                                    t_terminate.UpdateTestResult(TestResult.FAIL);
                                     if (T_terminateMsg != null) ModuleHelperTPR.Map_TestResult_Index_Timing(t_terminate, send_data_pkt.GlobalPktIndex, send_data_pkt.dStartTime, T_terminateMsg.dStartTime);
                                 }
                                 qITest.AddTest(t_terminate);
@@ -154,13 +154,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 t_terminate.UpdateTestDesc("BSUT didn't removed power signal");
-                                t_terminate.UpdateTestResult(TestResult.Fail);
+                                t_terminate.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(t_terminate);
                             }
                         }
                         else
                         {
-                            qi_t.UpdateTestResult(TestResult.Fail);
+                            qi_t.UpdateTestResult(TestResult.FAIL);
                             qi_t.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
                             qITest.AddTest(qi_t);
                         }
@@ -168,14 +168,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         qi_t.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
-                        qi_t.UpdateTestResult(TestResult.Fail);
+                        qi_t.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qi_t);
                     }
                 }
                 else
                 {
                     qi_t.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
-                    qi_t.UpdateTestResult(TestResult.Fail);
+                    qi_t.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qi_t);
                 }
             }

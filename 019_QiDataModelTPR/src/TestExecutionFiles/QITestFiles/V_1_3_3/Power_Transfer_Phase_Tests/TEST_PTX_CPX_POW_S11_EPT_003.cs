@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // ExecuteTestcase. Change the two together.
                             if (Eptgt51value.ParamValue == 0x02)
                             {
-                                EPTpkt.UpdateTestResult(TestResult.Pass);
+                                EPTpkt.UpdateTestResult(TestResult.PASS);
                                 EPTpkt.UpdateTestDesc("Tester sent EPT/if data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
                             }
                             else
@@ -295,7 +295,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Must match the payload byte set in ExecuteTestcase.
                             if (Eptgt51value.ParamValue == 0x03)
                             {
-                                EPTpkt.UpdateTestResult(TestResult.Pass);
+                                EPTpkt.UpdateTestResult(TestResult.PASS);
                                 EPTpkt.UpdateTestDesc("Tester sent EPT/ot data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
                             }
                             else
@@ -463,7 +463,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Must match the payload byte set in ExecuteTestcase.
                             if (Eptgt51value.ParamValue == 0x04)
                             {
-                                EPTpkt.UpdateTestResult(TestResult.Pass);
+                                EPTpkt.UpdateTestResult(TestResult.PASS);
                                 EPTpkt.UpdateTestDesc("Tester sent EPT/ov data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
                             }
                             else

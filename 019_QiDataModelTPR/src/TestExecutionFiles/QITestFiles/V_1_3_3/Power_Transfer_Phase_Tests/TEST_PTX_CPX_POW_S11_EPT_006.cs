@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Reason 5 is the code this test loops in ExecuteTestcase.
                             if (msgelement.ParamValue == 5)
                             {
-                                qi_eptoc_qIchild.UpdateTestResult(TestResult.Passed);
+                                qi_eptoc_qIchild.UpdateTestResult(TestResult.PASS);
                                 qi_eptoc_qIchild.UpdateTestDesc("Tester sent EPT/oc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Milli), -1);
                             }
                             else

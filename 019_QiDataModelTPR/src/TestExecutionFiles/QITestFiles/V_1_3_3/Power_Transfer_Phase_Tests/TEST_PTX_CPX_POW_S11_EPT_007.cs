@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Code 6 is the reason looped in ExecuteTestcase.
                             if (msgelement.ParamValue == 6)
                             {
-                                qi_eptBF_qIchild.UpdateTestResult(TestResult.Passed);
+                                qi_eptBF_qIchild.UpdateTestResult(TestResult.PASS);
                                 qi_eptBF_qIchild.UpdateTestDesc("Tester sent EPT/bf data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Milli), -1);
                             }
                             else

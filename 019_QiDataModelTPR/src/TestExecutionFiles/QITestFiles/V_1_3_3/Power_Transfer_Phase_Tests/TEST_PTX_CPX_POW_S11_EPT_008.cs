@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Code 8 matches the payload looped in ExecuteTestcase.
                             if (msgelement.ParamValue == 8)
                             {
-                                qi_eptNR_qIchild.UpdateTestResult(TestResult.Passed);
+                                qi_eptNR_qIchild.UpdateTestResult(TestResult.PASS);
                                 qi_eptNR_qIchild.UpdateTestDesc("Tester sent EPT/nr data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Milli), -1);
                             }
                             else

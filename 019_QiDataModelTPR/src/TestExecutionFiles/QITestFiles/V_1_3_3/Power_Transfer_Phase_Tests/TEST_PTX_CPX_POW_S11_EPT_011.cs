@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             if (element.ParamValue == 0x0C)
                             {
-                                test1.UpdateTestResult(QiDefines.TestResult.Pass);
+                                test1.UpdateTestResult(QiDefines.TestResult.PASS);
                                 test1.UpdateTestDesc("Tester sent EPT/rep data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                             }
                             else

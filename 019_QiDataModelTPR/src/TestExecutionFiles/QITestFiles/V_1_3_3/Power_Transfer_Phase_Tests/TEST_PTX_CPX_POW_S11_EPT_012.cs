@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult( TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult( TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return isvalid;
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Validate BSUT response to the packet
                             if (qiMsgElement.ParamValue == 13)
                             {
-                                qtestIllegalpkt.UpdateTestResult(TestResult.Passed);
+                                qtestIllegalpkt.UpdateTestResult(TestResult.PASS);
                                 qtestIllegalpkt.UpdateTestDesc("Tester sent EPT/nfc data packet at " +
                                      Illegal_pkt.dStartTime.FormatTime(Units.msec));
                             }
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 // A wrong reason code is a tester-side fault rather than a
                                 // transmitter failure, so it is NotExecuted, not Failed.
-                                qtestIllegalpkt.UpdateTestResult(TestResult.NotExecuted);
+                                qtestIllegalpkt.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 qtestIllegalpkt.UpdateTestDesc("Tester unable to send EPT/nfc data packet at " +
                                     Illegal_pkt.dStartTime.FormatTime(Units.msec));
                             }
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (val3 > val4)
                                 {
                                     qT_terminate.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    qT_terminate.UpdateTestResult(TestResult.NotExecuted);
+                                    qT_terminate.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     if (qimsg_detach != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qT_terminate, qiMsg_PchngProfile.GlobalPktIndex, qiMsg_PchngProfile.dStartTime, qimsg_detach.dStartTime);
                                 }
@@ -179,14 +179,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // No renegotiation phase after power transfer is taken to mean the
                                 // transmitter kept the power signal on.
                                 qT_terminate.UpdateTestDesc("BSUT didn't removed power signal");
-                                qT_terminate.UpdateTestResult(TestResult.NotExecuted);
+                                qT_terminate.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 qITest.AddTest(qT_terminate);
                             }
 
                         }
                         else
                         {
-                            qtestIllegalpkt.UpdateTestResult(TestResult.NotExecuted);
+                            qtestIllegalpkt.UpdateTestResult(TestResult.NOT_EXECUTED);
                             qtestIllegalpkt.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
                             qITest.AddTest(qtestIllegalpkt);
                             return status;
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         qtestIllegalpkt.UpdateTestDesc("Tester unable to send EPT packets,Verify the setup and re run");
-                        qtestIllegalpkt.UpdateTestResult(TestResult.NotExecuted);
+                        qtestIllegalpkt.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITest.AddTest(qtestIllegalpkt);
                         return status;
                     }
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qtestIllegalpkt.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
-                    qtestIllegalpkt.UpdateTestResult(TestResult.NotExecuted);
+                    qtestIllegalpkt.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITest.AddTest(qtestIllegalpkt);
                     return status;
                 }

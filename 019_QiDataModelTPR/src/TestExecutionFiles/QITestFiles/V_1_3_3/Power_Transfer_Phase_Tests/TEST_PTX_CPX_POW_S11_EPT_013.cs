@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return isvalid;
@@ -102,14 +102,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Validate BSUT response to the packet
                             if (qiMsgElement.ParamValue == 14)
                             {
-                                qtestIllegalpkt.UpdateTestResult(TestResult.Passed);
+                                qtestIllegalpkt.UpdateTestResult(TestResult.PASS);
                                 qtestIllegalpkt.UpdateTestDesc("Tester sent EPT/ptxnfc data packet at " +
                                      Illegal_pkt.dStartTime.FormatTime(Units.msec));
                             }
                             else
                             {
                                 // A mismatched reason code blames the tester, hence NotExecuted.
-                                qtestIllegalpkt.UpdateTestResult(TestResult.NotExecuted);
+                                qtestIllegalpkt.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 qtestIllegalpkt.UpdateTestDesc("Tester unable to send EPT/ptxnfc data packet at " +
                                     Illegal_pkt.dStartTime.FormatTime(Units.msec));
                             }
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (val3 > val4)
                                 {
                                     qT_terminate.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    qT_terminate.UpdateTestResult(TestResult.NotExecuted);
+                                    qT_terminate.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     if (qimsg_detach != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qT_terminate, qiMsg_PchngProfile.GlobalPktIndex, qiMsg_PchngProfile.dStartTime, qimsg_detach.dStartTime);
                                 }
@@ -168,14 +168,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // With no renegotiation phase following, power is treated as not
                                 // removed.
                                 qT_terminate.UpdateTestDesc("BSUT didn't removed power signal");
-                                qT_terminate.UpdateTestResult(TestResult.NotExecuted);
+                                qT_terminate.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 qITest.AddTest(qT_terminate);
                             }
 
                         }
                         else
                         {
-                            qtestIllegalpkt.UpdateTestResult(TestResult.NotExecuted);
+                            qtestIllegalpkt.UpdateTestResult(TestResult.NOT_EXECUTED);
                             qtestIllegalpkt.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
                             qITest.AddTest(qtestIllegalpkt);
                             return status;
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         qtestIllegalpkt.UpdateTestDesc("Tester unable to send EPT packets,Verify the setup and re run");
-                        qtestIllegalpkt.UpdateTestResult(TestResult.NotExecuted);
+                        qtestIllegalpkt.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITest.AddTest(qtestIllegalpkt);
                         return status;
                     }
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qtestIllegalpkt.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
-                    qtestIllegalpkt.UpdateTestResult(TestResult.NotExecuted);
+                    qtestIllegalpkt.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITest.AddTest(qtestIllegalpkt);
                     return status;
                 }

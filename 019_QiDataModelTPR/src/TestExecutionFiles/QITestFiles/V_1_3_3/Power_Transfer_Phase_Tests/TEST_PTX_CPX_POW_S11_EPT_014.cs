@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
 
@@ -124,12 +124,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // payload this run sent.
                             if (decodedAlgn.ParamValue == eptRandom)
                             {
-                                GotEPTResult.UpdateTestResult(TestResult.Passed);
+                                GotEPTResult.UpdateTestResult(TestResult.PASS);
                                 GotEPTResult.UpdateTestDesc("Tester sent EPT/resreved data packet at " + StaticHelpers.FormatTime( Illegal_pkt.dStartTime, Units.s));
                             }
                             else
                             {
-                                GotEPTResult.UpdateTestResult(TestResult.Failed);
+                                GotEPTResult.UpdateTestResult(TestResult.FAIL);
                                 GotEPTResult.UpdateTestDesc("Tester unable to send EPT/resreved data packet at " + StaticHelpers.FormatTime( Illegal_pkt.dStartTime, Units.s));
 
 
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (AFCFGpktStTime - dTimetoDetach > 60)
                                 {
                                     GotTterminate.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    GotTterminate.UpdateTestResult(TestResult.Failed);
+                                    GotTterminate.UpdateTestResult(TestResult.FAIL);
                                     if (PowerOnPkt != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(GotTterminate, invalidLength.GlobalPktIndex, invalidLength.dStartTime, PowerOnPkt.dStartTime);
                                 }
@@ -189,13 +189,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 GotTterminate.UpdateTestDesc("BSUT didn't removed power signal");
-                                GotTterminate.UpdateTestResult(TestResult.Failed);
+                                GotTterminate.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(GotTterminate, true);
                             }
                         }
                         else
                         {
-                            GotEPTResult.UpdateTestResult(TestResult.Failed);
+                            GotEPTResult.UpdateTestResult(TestResult.FAIL);
                             GotEPTResult.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
                             qITest.AddTest(GotEPTResult, true);
                         }
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         GotEPTResult.UpdateTestDesc("Tester unable to send EPT packets,Verify the setup and re run");
-                        GotEPTResult.UpdateTestResult(TestResult.Failed);
+                        GotEPTResult.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(GotEPTResult, true);
                     }
 
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     GotEPTResult.UpdateTestDesc("Tester unable to send EPT packets , verify the setup and re run");
-                    GotEPTResult.UpdateTestResult(TestResult.Failed);
+                    GotEPTResult.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(GotEPTResult, true);
                 }
 

@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (qIMsgElement_getvalue.ParamValue == eptRandom)
                             {
 
-                                qITestresult.UpdateTestResult(TestResult.Pass);
+                                qITestresult.UpdateTestResult(TestResult.PASS);
 
                                 qITestresult.UpdateTestDesc("Tester sent EPT/resreved data packet at " + StaticHelpers.FormatTime(qIMsg_EPT_pkt.dStartTime, Units._Time_Milli_seconds));
 

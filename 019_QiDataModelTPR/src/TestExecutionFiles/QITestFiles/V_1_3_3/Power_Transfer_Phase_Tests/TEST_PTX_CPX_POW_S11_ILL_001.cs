@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     QIMsg Expt_PowerTransPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(powerTransphase, MsgType.AFC, 1);
                     if (Expt_PowerTransPkt != null)
                     {
-                        Got_CE_Pkt.UpdateTestResult(TestResult.Passed);
+                        Got_CE_Pkt.UpdateTestResult(TestResult.PASS);
                         // Start and stop are both the start time, which marks a single point
                         // rather than a span.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Got_CE_Pkt, Expt_PowerTransPkt.GlobalPktIndex, Expt_PowerTransPkt.dStartTime, Expt_PowerTransPkt.dStartTime);
@@ -109,9 +109,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // Both bounds are exclusive: with AFC at 100 s, SS must land
                                 // strictly between 102 s and 108 s.
                                 if (Illegal_pkt.dStartTime < Expt_PowerTransPkt.dStartTime + 8.0 && Illegal_pkt.dStartTime > Expt_PowerTransPkt.dStartTime + 2.0)
-                                    Got_SS_Pkt.UpdateTestResult(TestResult.Passed);
+                                    Got_SS_Pkt.UpdateTestResult(TestResult.PASS);
                                 else
-                                    Got_SS_Pkt.UpdateTestResult(TestResult.Failed);
+                                    Got_SS_Pkt.UpdateTestResult(TestResult.FAIL);
                                 // This description is overwritten a few lines later by the
                                 // consecutive-packet count message.
                                 Got_SS_Pkt.UpdateTestDesc("Signal strength packet is observed at " +  StaticHelpers.FormatTime(Illegal_pkt.dStartTime,Units.s) + " Limits[ " + StaticHelpers.FormatTime(Expt_PowerTransPkt.dStartTime + 2.0,Units.s) + "~" + StaticHelpers.FormatTime(Expt_PowerTransPkt.dStartTime + 8.0,Units.s) + " ]");
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if (AFCFGpktStTime - dTimetoDetach > 60)
                                     {
                                         Got_PktForSSTterm.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                        Got_PktForSSTterm.UpdateTestResult(TestResult.Failed);
+                                        Got_PktForSSTterm.UpdateTestResult(TestResult.FAIL);
                                         if (PowerOnPkt != null)
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Got_PktForSSTterm, IPT.GlobalPktIndex, IPT.dStartTime, PowerOnPkt.dStartTime);
                                     }
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     Got_PktForSSTterm.UpdateTestDesc("BSUT didn't removed power signal");
-                                    Got_PktForSSTterm.UpdateTestResult(TestResult.Failed);
+                                    Got_PktForSSTterm.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(Got_PktForSSTterm, true);
                                 }
 
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     Got_PktForSSTterm.UpdateTestDesc("BSUT didn't removed power signal");
-                                    Got_PktForSSTterm.UpdateTestResult(TestResult.Failed);
+                                    Got_PktForSSTterm.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(Got_PktForSSTterm, true);
                             }
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 Got_PktForSSTterm.UpdateTestDesc("BSUT didn't removed power signal");
-                                Got_PktForSSTterm.UpdateTestResult(TestResult.Failed);
+                                Got_PktForSSTterm.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(Got_PktForSSTterm, true);
                         }
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         Got_CE_Pkt.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        Got_CE_Pkt.UpdateTestResult(TestResult.Failed);
+                        Got_CE_Pkt.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(Got_CE_Pkt, true);
                     }
 
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     Got_CE_Pkt.UpdateTestDesc("BSUT unable to enter Power Transfer phase,Verify the setup and re run");
-                    Got_CE_Pkt.UpdateTestResult(TestResult.Failed);
+                    Got_CE_Pkt.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(Got_CE_Pkt, true);
                 }
 

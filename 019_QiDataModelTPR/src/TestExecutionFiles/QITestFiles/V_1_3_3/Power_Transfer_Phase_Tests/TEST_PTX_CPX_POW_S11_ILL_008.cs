@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (qiPacket_CE != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTest_CE, qiPacket_CE.GlobalPktIndex, qiPacket_CE.dStartTime, qiPacket_CE.dStartTime);
-                        qiTest_CE.UpdateTestResult(TestResult.Pass);
+                        qiTest_CE.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(qiTest_CE);
 
                         //Verify WPID packet
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // The first illegal packet must start strictly between 2 s and 8 s
                                 // after the CE packet. For example, with CE at 10.0 s it must fall
                                 // in (12.0, 18.0).
-                                if (Illegal_pkt.dStartTime < (qiPacket_CE.dStartTime + 8) && Illegal_pkt.dStartTime > (qiPacket_CE.dStartTime + 2)) qiTest_WPID.UpdateTestResult(TestResult.Pass); else qiTest_WPID.UpdateTestResult(TestResult.Fail);
+                                if (Illegal_pkt.dStartTime < (qiPacket_CE.dStartTime + 8) && Illegal_pkt.dStartTime > (qiPacket_CE.dStartTime + 2)) qiTest_WPID.UpdateTestResult(TestResult.PASS); else qiTest_WPID.UpdateTestResult(TestResult.FAIL);
 
                                 qiTest_WPID.UpdateTestDesc("Tester sent WPID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec) + " Limits[ " + StaticHelpers.FormatTime((qiPacket_CE.dStartTime + 2), Units.Sec) + "~" + StaticHelpers.FormatTime((qiPacket_CE.dStartTime + 8), Units.Sec) + " ]");
 
@@ -164,13 +164,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // CRC. The result overrides the timing verdict set above.
                                 if ((wpid_data.ParamValue ==0x238ea1) && (wpid_crc.ParamValue == 0x53c6))
                                 {
-                                    qiTest_WPID.UpdateTestResult(TestResult.Pass);
+                                    qiTest_WPID.UpdateTestResult(TestResult.PASS);
                                     qiTest_WPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + wpid_data.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
                                     qiTest_WPID.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + wpid_crc.ParamValue.ToString("X"));
                                 }
                                 else
                                 {
-                                    qiTest_WPID.UpdateTestResult(TestResult.Fail);
+                                    qiTest_WPID.UpdateTestResult(TestResult.FAIL);
                                     qiTest_WPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + wpid_data.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
                                     qiTest_WPID.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + wpid_crc.ParamValue.ToString("X"));
                                 }
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if ((timediff > timedifference && timediff != null))
                                     {
                                         qiTest_Tterm.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                        qiTest_Tterm.UpdateTestResult(TestResult.Fail);
+                                        qiTest_Tterm.UpdateTestResult(TestResult.FAIL);
                                         if (CepreviousPkt != null)
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiTest_Tterm, aftr_WPID.GlobalPktIndex, aftr_WPID.dStartTime, CepreviousPkt.dStartTime);
                                     }
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else //Add text if terminate pkt is not received
                                 {
                                     qiTest_Tterm.UpdateTestDesc("BSUT didn't removed power signal");
-                                    qiTest_Tterm.UpdateTestResult(TestResult.Fail);
+                                    qiTest_Tterm.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(qiTest_Tterm);
                                 }
                             }
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     qiTest_Tterm.UpdateTestDesc("BSUT didn't removed power signal");
-                                    qiTest_Tterm.UpdateTestResult(TestResult.Fail);
+                                    qiTest_Tterm.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(qiTest_Tterm);
                             }
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qiTest_Tterm.UpdateTestDesc("BSUT didn't removed power signal");
-                                qiTest_Tterm.UpdateTestResult(TestResult.Fail);
+                                qiTest_Tterm.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(qiTest_Tterm);
                         }
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         qiTest_CE.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        qiTest_CE.UpdateTestResult(TestResult.Fail);
+                        qiTest_CE.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qiTest_CE);
                     }
 
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qiTest_CE.UpdateTestDesc("BSUT could not enter into Power Transfer phase with WPID/lo,Verify the setup and re run");
-                    qiTest_CE.UpdateTestResult(TestResult.Fail);
+                    qiTest_CE.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qiTest_CE);
                 }
 

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (qiPacket_CE != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTest_CE, qiPacket_CE.GlobalPktIndex, qiPacket_CE.dStartTime, qiPacket_CE.dStartTime);
-                        qiTest_CE.UpdateTestResult(TestResult.Pass);
+                        qiTest_CE.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(qiTest_CE);
 
                         //Verify ID packet
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 // The start must fall strictly between CE+2 s and CE+8 s. For
                                 // example, CE at 4.0 s gives the window (6.0, 12.0).
-                                if (Illegal_pkt.dStartTime < (qiPacket_CE.dStartTime + 8) && Illegal_pkt.dStartTime > (qiPacket_CE.dStartTime + 2)) qiTest_ID.UpdateTestResult(TestResult.Pass); else qiTest_ID.UpdateTestResult(TestResult.Fail);
+                                if (Illegal_pkt.dStartTime < (qiPacket_CE.dStartTime + 8) && Illegal_pkt.dStartTime > (qiPacket_CE.dStartTime + 2)) qiTest_ID.UpdateTestResult(TestResult.PASS); else qiTest_ID.UpdateTestResult(TestResult.FAIL);
 
                                 qiTest_ID.UpdateTestDesc("Tester sent Identification packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec) + " Limits[ " + StaticHelpers.FormatTime((qiPacket_CE.dStartTime + 2), Units.Sec) + "~" + StaticHelpers.FormatTime((qiPacket_CE.dStartTime + 8), Units.Sec) + " ]");
 
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if ((timediff > timedifference && timediff != null))
                                     {
                                         qiTest_Tterm.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                        qiTest_Tterm.UpdateTestResult(TestResult.Fail);
+                                        qiTest_Tterm.UpdateTestResult(TestResult.FAIL);
                                         if (CepreviousPkt != null)
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiTest_Tterm, aftr_ID.GlobalPktIndex, aftr_ID.dStartTime, CepreviousPkt.dStartTime);
                                     }
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else //Add text if terminate pkt is not received
                                 {
                                     qiTest_Tterm.UpdateTestDesc("BSUT didn't removed power signal");
-                                    qiTest_Tterm.UpdateTestResult(TestResult.Fail);
+                                    qiTest_Tterm.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(qiTest_Tterm);
                                 }
                             }
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     qiTest_Tterm.UpdateTestDesc("BSUT didn't removed power signal");
-                                    qiTest_Tterm.UpdateTestResult(TestResult.Fail);
+                                    qiTest_Tterm.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(qiTest_Tterm);
                             }
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qiTest_Tterm.UpdateTestDesc("BSUT didn't removed power signal");
-                                qiTest_Tterm.UpdateTestResult(TestResult.Fail);
+                                qiTest_Tterm.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(qiTest_Tterm);
                         }
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         qiTest_CE.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        qiTest_CE.UpdateTestResult(TestResult.Fail);
+                        qiTest_CE.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qiTest_CE);
                     }
 
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qiTest_CE.UpdateTestDesc("BSUT could not enter into power transfer Phase with ID packet,Verify the setup and re run");
-                    qiTest_CE.UpdateTestResult(TestResult.Fail);
+                    qiTest_CE.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qiTest_CE);
                 }
 

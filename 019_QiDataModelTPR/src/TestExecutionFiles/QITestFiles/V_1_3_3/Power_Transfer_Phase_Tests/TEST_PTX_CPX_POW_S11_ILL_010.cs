@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // An empty capture list means nothing was recorded, or the test case was not
                 // selected, and either case is reported as a failure.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, verify setup and re-run");
             }
             return blnretval;
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_PingDurationachieved, l_SS_pkt_Expected.GlobalPktIndex, l_SS_pkt_Expected.dStartTime, l_SS_pkt_Expected.dStartTime);
                         //Control error packet being recieved during the IPT phase, it not mentioned in the spec sheet
-                        qITest_PingDurationachieved.UpdateTestResult(TestResult.Passed);
+                        qITest_PingDurationachieved.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(qITest_PingDurationachieved, true);
 
 
@@ -107,9 +107,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // at 10, only start times strictly between 12 and 18 pass. The 2
                                 // and 8 offsets are in the same units as dStartTime.
                                 if (Illegal_pkt.dStartTime < (l_SS_pkt_Expected.dStartTime + 8) && Illegal_pkt.dStartTime > (l_SS_pkt_Expected.dStartTime + 2))
-                                    qITest_XID.UpdateTestResult(TestResult.Passed);
+                                    qITest_XID.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITest_XID.UpdateTestResult(TestResult.Failed);
+                                    qITest_XID.UpdateTestResult(TestResult.FAIL);
 
                                 qITest_XID.UpdateTestDesc($"Tester sent Extended Identification packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Millisecs)} Limits[ {StaticHelpers.FormatTime(l_SS_pkt_Expected.dStartTime + 2, Units.Millisecs)}~{StaticHelpers.FormatTime(l_SS_pkt_Expected.dStartTime + 8, Units.Millisecs)} ]");
 
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if (ldelta > dRef)
                                     {
                                         qITest_TerminateValidation.UpdateTestDesc($"BSUT failed to detach within 1min after the start of CFG packet");
-                                        qITest_TerminateValidation.UpdateTestResult(TestResult.Failed);
+                                        qITest_TerminateValidation.UpdateTestResult(TestResult.FAIL);
                                         // The timing is mapped only when an earlier message exists
                                         // to bracket the interval.
                                         if (prevpkt != null)
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     qITest_TerminateValidation.UpdateTestDesc($"BSUT didn't removed power signal");
-                                    qITest_TerminateValidation.UpdateTestResult(TestResult.Failed);
+                                    qITest_TerminateValidation.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(qITest_TerminateValidation, true);
                                 }
                             }
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     qITest_TerminateValidation.UpdateTestDesc($"BSUT didn't removed power signal");
-                                    qITest_TerminateValidation.UpdateTestResult(TestResult.Failed);
+                                    qITest_TerminateValidation.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(qITest_TerminateValidation, true);
                             }
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qITest_TerminateValidation.UpdateTestDesc($"BSUT didn't removed power signal");
-                                qITest_TerminateValidation.UpdateTestResult(TestResult.Failed);
+                                qITest_TerminateValidation.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(qITest_TerminateValidation, true);
                         }
@@ -230,14 +230,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         qITest_PingDurationachieved.UpdateTestDesc($"Tester unable to send CE packets,Verify the setup and re run");
-                        qITest_PingDurationachieved.UpdateTestResult(TestResult.Failed);
+                        qITest_PingDurationachieved.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qITest_PingDurationachieved, true);
                     }
                 }
                 else
                 {
                     qITest_PingDurationachieved.UpdateTestDesc($"BSUT could not able to enter into power transfer with Extended Identification packet,Verify the setup and re run");
-                    qITest_PingDurationachieved.UpdateTestResult(TestResult.Failed);
+                    qITest_PingDurationachieved.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITest_PingDurationachieved, true);
                 }
             }

@@ -56,9 +56,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // A Failed result is written only if the result is not already Passed, so an
                 // earlier pass is kept when nothing was captured.
-                if (testCase.TestResultObject.TestResult != TestResult.Passed)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, verify setup and re-run");
                 }
             }
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_PingDurationachieved, l_SS_pkt_Expected.GlobalPktIndex, l_SS_pkt_Expected.dStartTime, l_SS_pkt_Expected.dStartTime);
                         //Control Error packet being recieved during the IPT phase, it not mentioned in the spec sheet
-                        qITest_PingDurationachieved.UpdateTestResult(TestResult.Passed);
+                        qITest_PingDurationachieved.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(qITest_PingDurationachieved, true);
 
 
@@ -109,9 +109,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // at 10, only start times strictly between 12 and 18 pass. The 2
                                 // and 8 offsets are in the same units as dStartTime.
                                 if (Illegal_pkt.dStartTime < (l_SS_pkt_Expected.dStartTime + 8) && Illegal_pkt.dStartTime > (l_SS_pkt_Expected.dStartTime + 2))
-                                    qITest_Negotiate.UpdateTestResult(TestResult.Passed);
+                                    qITest_Negotiate.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITest_Negotiate.UpdateTestResult(TestResult.Failed);
+                                    qITest_Negotiate.UpdateTestResult(TestResult.FAIL);
 
                                 qITest_Negotiate.UpdateTestDesc($"Tester sent NEGO packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Millisecs)} Limits[ {StaticHelpers.FormatTime(l_SS_pkt_Expected.dStartTime + 2, Units.Millisecs)}~{StaticHelpers.FormatTime(l_SS_pkt_Expected.dStartTime + 8, Units.Millisecs)} ]");
 
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if (ldelta > dRef)
                                     {
                                         qITest_TerminateValidation.UpdateTestDesc($"BSUT failed to detach within 1min after the start of CFG packet");
-                                        qITest_TerminateValidation.UpdateTestResult(TestResult.Failed);
+                                        qITest_TerminateValidation.UpdateTestResult(TestResult.FAIL);
                                         if (prevpkt != null)
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_TerminateValidation, l_FWmsgs.GlobalPktIndex, l_FWmsgs.dStartTime, prevpkt.dStartTime);
                                     }
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     qITest_TerminateValidation.UpdateTestDesc($"BSUT didn't removed power signal");
-                                    qITest_TerminateValidation.UpdateTestResult(TestResult.Failed);
+                                    qITest_TerminateValidation.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(qITest_TerminateValidation, true);
                                 }
                             }
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     qITest_TerminateValidation.UpdateTestDesc($"BSUT didn't removed power signal");
-                                    qITest_TerminateValidation.UpdateTestResult(TestResult.Failed);
+                                    qITest_TerminateValidation.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(qITest_TerminateValidation, true);
                             }
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qITest_TerminateValidation.UpdateTestDesc($"BSUT didn't removed power signal");
-                                qITest_TerminateValidation.UpdateTestResult(TestResult.Failed);
+                                qITest_TerminateValidation.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(qITest_TerminateValidation, true);
                         }
@@ -226,14 +226,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         qITest_PingDurationachieved.UpdateTestDesc($"Tester unable to send CE packets,Verify the setup and re run");
-                        qITest_PingDurationachieved.UpdateTestResult(TestResult.Failed);
+                        qITest_PingDurationachieved.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qITest_PingDurationachieved, true);
                     }
                 }
                 else
                 {
                     qITest_PingDurationachieved.UpdateTestDesc($"BSUT could not enter into Power Transfer phase with NEGO packet,Verify the setup and re run");
-                    qITest_PingDurationachieved.UpdateTestResult(TestResult.Failed);
+                    qITest_PingDurationachieved.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITest_PingDurationachieved, true);
                 }
             }

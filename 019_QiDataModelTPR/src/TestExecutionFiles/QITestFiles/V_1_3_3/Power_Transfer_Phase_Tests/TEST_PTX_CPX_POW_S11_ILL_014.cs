@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (QImsgCE != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(nresult, QImsgCE.GlobalPktIndex, QImsgCE.dStartTime, QImsgCE.dStartTime);
-                        nresult.UpdateTestResult(TestResult.Passed);
+                        nresult.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(nresult);
 
                         //Verify ADT/1o packet
@@ -128,9 +128,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Both bounds are strict. For example, with CE at 10.0 the packet
                             // passes only between 12.0 and 18.0, and exactly 12.0 or 18.0 fails.
                             if (Illegal_pkt.dStartTime < QImsgCE.dStartTime + 8.0 && Illegal_pkt.dStartTime > QImsgCE.dStartTime + 2.0)
-                                Result1.UpdateTestResult(TestResult.Passed);
+                                Result1.UpdateTestResult(TestResult.PASS);
                             else
-                                Result1.UpdateTestResult(TestResult.Failed);
+                                Result1.UpdateTestResult(TestResult.FAIL);
 
                             Result1.UpdateTestDesc($"Tester sent ADT/1o packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime)} Limits[ {StaticHelpers.FormatTime(QImsgCE.dStartTime + 2.0)}~{StaticHelpers.FormatTime(QImsgCE.dStartTime + 8.0)} ]");
 
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (BSUTDectachtime > 60)
                                 {
                                     Result2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    Result2.UpdateTestResult(TestResult.Failed);
+                                    Result2.UpdateTestResult(TestResult.FAIL);
                                     if (PreviousSignal != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Result2, detachMsg.GlobalPktIndex, detachMsg.dStartTime, PreviousSignal.dStartTime);
                                 }
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 Result2.UpdateTestDesc("BSUT didn't removed power signal");
-                                Result2.UpdateTestResult(TestResult.Failed);
+                                Result2.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Result2);
                             }
                         }
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 Result2.UpdateTestDesc("BSUT didn't removed power signal");
-                                Result2.UpdateTestResult(TestResult.Failed);
+                                Result2.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(Result2);
                         }

@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (QImsgCE != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(nresult, QImsgCE.GlobalPktIndex, QImsgCE.dStartTime, QImsgCE.dStartTime);
-                        nresult.UpdateTestResult(TestResult.Passed);
+                        nresult.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(nresult);
 
                         //Verify ADC packet
@@ -119,9 +119,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Strict window from CE+2.0 to CE+8.0. For example, CE at 4.5 allows
                             // an ADC only between 6.5 and 12.5, exclusive.
                             if (Illegal_pkt.dStartTime < QImsgCE.dStartTime + 8.0 && Illegal_pkt.dStartTime > QImsgCE.dStartTime + 2.0)
-                                Result1.UpdateTestResult(TestResult.Passed);
+                                Result1.UpdateTestResult(TestResult.PASS);
                             else
-                                Result1.UpdateTestResult(TestResult.Failed);
+                                Result1.UpdateTestResult(TestResult.FAIL);
 
                             Result1.UpdateTestDesc($"Tester sent ADC packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime)} Limits[ {StaticHelpers.FormatTime(QImsgCE.dStartTime + 2.0)}~{StaticHelpers.FormatTime(QImsgCE.dStartTime + 8.0)} ]");
 
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (BSUTDectachtime > 60)
                                 {
                                     Result2.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    Result2.UpdateTestResult(TestResult.Failed);
+                                    Result2.UpdateTestResult(TestResult.FAIL);
                                     if (PreviousSignal != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Result2, detachMsg.GlobalPktIndex, detachMsg.dStartTime, PreviousSignal.dStartTime);
                                 }
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 Result2.UpdateTestDesc("BSUT didn't removed power signal");
-                                Result2.UpdateTestResult(TestResult.Failed);
+                                Result2.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Result2);
                             }
                         }
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 Result2.UpdateTestDesc("BSUT didn't removed power signal");
-                                Result2.UpdateTestResult(TestResult.Failed);
+                                Result2.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(Result2);
                         }

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // An empty helper list means ExecuteTestcase was skipped or captured nothing, so
                 // the result is Inconclusive rather than Fail.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return blstatus;
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (qiMsg_Control != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResultCmd11_2d, qiMsg_Control.GlobalPktIndex, qiMsg_Control.dStartTime, qiMsg_Control.dStartTime);
-                        qITestResultCmd11_2d.UpdateTestResult(TestResult.Pass);
+                        qITestResultCmd11_2d.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(qITestResultCmd11_2d, true);
 
                         // Check whether ADT/2e is sent by the NFC Tester
@@ -104,8 +104,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Both bounds are exclusive. With the control error at 10.0 s, ADT/2e
                             // passes only when it starts after 12.0 s and before 18.0 s. Anything
                             // outside that window is Inconclusive, not Fail.
-                            if ((Illegal_pkt2e.dStartTime) < (qiMsg_Control.dStartTime + 8) && (Illegal_pkt2e.dStartTime) > (qiMsg_Control.dStartTime + 2)) qITestResultCmd23_2e.UpdateTestResult(TestResult.Pass);
-                            else qITestResultCmd23_2e.UpdateTestResult(TestResult.Inconclusive);
+                            if ((Illegal_pkt2e.dStartTime) < (qiMsg_Control.dStartTime + 8) && (Illegal_pkt2e.dStartTime) > (qiMsg_Control.dStartTime + 2)) qITestResultCmd23_2e.UpdateTestResult(TestResult.PASS);
+                            else qITestResultCmd23_2e.UpdateTestResult(TestResult.INCONCLUSIVE);
                             qITestResultCmd23_2e.UpdateTestDesc("Tester sent ADT/2e packet at " + StaticHelpers.FormatTime(Illegal_pkt2e.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(qiMsg_Control.dStartTime + 2) + "~" + StaticHelpers.FormatTime(qiMsg_Control.dStartTime + 8) + " ]");
                             // Illegal_pkt2e is switched to the last ADT/2e in the phase, so the
                             // detach check below measures from the final illegal packet. The list
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (difference > 60)
                                 {
                                     qITestResultt_termiante.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    qITestResultt_termiante.UpdateTestResult(TestResult.Inconclusive);
+                                    qITestResultt_termiante.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     if (_CFG_message != null) ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResultt_termiante, lastFCpktSent.GlobalPktIndex, lastFCpktSent.dStartTime, _CFG_message.dStartTime);
                                 }
                                 qITest.AddTest(qITestResultt_termiante, true);
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qITestResultt_termiante.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITestResultt_termiante.UpdateTestResult(TestResult.Inconclusive);
+                                qITestResultt_termiante.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 qITest.AddTest(qITestResultt_termiante, true);
                             }
                             #endregion
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qITestResultt_termiante.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITestResultt_termiante.UpdateTestResult(TestResult.Inconclusive);
+                                qITestResultt_termiante.UpdateTestResult(TestResult.INCONCLUSIVE);
                             }
                             qITest.AddTest(qITestResultt_termiante, true);
                         }
@@ -179,14 +179,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         qITestResultCmd11_2d.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        qITestResultCmd11_2d.UpdateTestResult(TestResult.Inconclusive);
+                        qITestResultCmd11_2d.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITest.AddTest(qITestResultCmd11_2d, true);
                     }
                 }
                 else
                 {
                     qITestResultCmd11_2d.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADT/2e,Verify the setup and re run");
-                    qITestResultCmd11_2d.UpdateTestResult(TestResult.Inconclusive);
+                    qITestResultCmd11_2d.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest.AddTest(qITestResultCmd11_2d, true);
                 }
             }

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // No captured helper means no data, so the result is Inconclusive rather than
                 // Fail.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return blstatus;
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (qiMsg_Control != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResultCmd11_2d, qiMsg_Control.GlobalPktIndex, qiMsg_Control.dStartTime, qiMsg_Control.dStartTime);
-                        qITestResultCmd11_2d.UpdateTestResult(TestResult.Pass);
+                        qITestResultCmd11_2d.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(qITestResultCmd11_2d, true);
 
                         // Check whether ADT/2o is sent by the NFC Tester
@@ -97,8 +97,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Exclusive window measured from the control error packet: with the
                             // control error at 10.0 s, ADT/2o must start between 12.0 s and 18.0
                             // s. Anything outside it is Inconclusive.
-                            if ((Illegal_pkt2o.dStartTime) < (qiMsg_Control.dStartTime + 8) && (Illegal_pkt2o.dStartTime) > (qiMsg_Control.dStartTime + 2)) qITestResultCmd23_2e.UpdateTestResult(TestResult.Pass);
-                            else qITestResultCmd23_2e.UpdateTestResult(TestResult.Inconclusive);
+                            if ((Illegal_pkt2o.dStartTime) < (qiMsg_Control.dStartTime + 8) && (Illegal_pkt2o.dStartTime) > (qiMsg_Control.dStartTime + 2)) qITestResultCmd23_2e.UpdateTestResult(TestResult.PASS);
+                            else qITestResultCmd23_2e.UpdateTestResult(TestResult.INCONCLUSIVE);
                             qITestResultCmd23_2e.UpdateTestDesc("Tester sent ADT/2o packet at " + StaticHelpers.FormatTime(Illegal_pkt2o.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(qiMsg_Control.dStartTime + 2) + "~" + StaticHelpers.FormatTime(qiMsg_Control.dStartTime + 8) + " ]");
                             // The timing reference becomes the last ADT/2o in the phase, so the
                             // termination is measured from the final illegal packet.
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (difference > 60)
                                 {
                                     qITestResultt_termiante.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    qITestResultt_termiante.UpdateTestResult(TestResult.Inconclusive);
+                                    qITestResultt_termiante.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     if (_CFG_message != null) ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResultt_termiante, lastFCpktSent.GlobalPktIndex, lastFCpktSent.dStartTime, _CFG_message.dStartTime);
                                 }
                                 qITest.AddTest(qITestResultt_termiante, true);
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qITestResultt_termiante.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITestResultt_termiante.UpdateTestResult(TestResult.Inconclusive);
+                                qITestResultt_termiante.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 qITest.AddTest(qITestResultt_termiante, true);
                             }
                             #endregion
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qITestResultt_termiante.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITestResultt_termiante.UpdateTestResult(TestResult.Inconclusive);
+                                qITestResultt_termiante.UpdateTestResult(TestResult.INCONCLUSIVE);
                             }
                             qITest.AddTest(qITestResultt_termiante, true);
                         }
@@ -166,14 +166,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         qITestResultCmd11_2d.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        qITestResultCmd11_2d.UpdateTestResult(TestResult.Inconclusive);
+                        qITestResultCmd11_2d.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITest.AddTest(qITestResultCmd11_2d, true);
                     }
                 }
                 else
                 {
                     qITestResultCmd11_2d.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADT/2o,Verify the setup and re run");
-                    qITestResultCmd11_2d.UpdateTestResult(TestResult.Inconclusive);
+                    qITestResultCmd11_2d.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest.AddTest(qITestResultCmd11_2d, true);
                 }
             }

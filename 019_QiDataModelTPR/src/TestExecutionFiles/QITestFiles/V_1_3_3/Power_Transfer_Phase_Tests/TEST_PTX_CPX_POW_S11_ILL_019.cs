@@ -61,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (expCEpkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(t1, expCEpkt.GlobalPktIndex, expCEpkt.dStartTime, expCEpkt.dStartTime);
-                        t1.UpdateTestResult(TestResult.Passed);
+                        t1.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(t1);
 
                         QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expPTPhase, MsgType.ADC);
@@ -101,9 +101,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // 12.0 to 18.0 s, and both ends count as failures.
                             if (Illegal_pkt.dStartTime < expCEpkt.dStartTime + 8 &&
                                  Illegal_pkt.dStartTime > expCEpkt.dStartTime + 2)  // time in seconds
-                                t2.UpdateTestResult(TestResult.Passed);
+                                t2.UpdateTestResult(TestResult.PASS);
                             else
-                                t2.UpdateTestResult(TestResult.Failed);
+                                t2.UpdateTestResult(TestResult.FAIL);
                             t2.UpdateTestDesc("Tester sent ADT/3e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime) +
                                 " Limits[ " +
                                 StaticHelpers.FormatTime(expCEpkt.dStartTime + 2) + "~" +
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (x > y && null != x)
                                 {
                                     t3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    t3.UpdateTestResult(TestResult.Failed);
+                                    t3.UpdateTestResult(TestResult.FAIL);
                                     if (null != CFG)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(t3, Ignored_pkt.GlobalPktIndex, Ignored_pkt.dStartTime, CFG.dStartTime);
                                 }
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 t3.UpdateTestDesc("BSUT didn't removed power signal");
-                                t3.UpdateTestResult(TestResult.Failed);
+                                t3.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(t3);
 
                             }
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 t3.UpdateTestDesc("BSUT didn't removed power signal");
-                                t3.UpdateTestResult(TestResult.Failed);
+                                t3.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(t3); // To flag Coverage test False in case tester never sent Illegal pkt.
                         }
@@ -190,14 +190,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         t1.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        t1.UpdateTestResult(TestResult.Failed);
+                        t1.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(t1);
                     }
                 }
                 else
                 {
                     t1.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADT/3e,Verify the setup and re run");
-                    t1.UpdateTestResult(TestResult.Failed);
+                    t1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(t1);
                 }
 

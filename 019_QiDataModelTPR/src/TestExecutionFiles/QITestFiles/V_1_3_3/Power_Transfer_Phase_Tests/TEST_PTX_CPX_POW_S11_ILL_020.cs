@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (CEPacket != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Terminate_Test, CEPacket.GlobalPktIndex, CEPacket.dStartTime, CEPacket.dStartTime);
-                        Terminate_Test.UpdateTestResult(TestResult.Pass);
+                        Terminate_Test.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(Terminate_Test);
 
                         var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CommsPhase, MsgType.ADTPdu_3o);
@@ -94,9 +94,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // 2 and 8 after the first control error message; with the CE at 100
                             // that means 102 < start < 108.
                             if (Illegal_pkt.dStartTime < (CEPacket.dStartTime + (8)) && Illegal_pkt.dStartTime > (CEPacket.dStartTime + (2)))
-                                ADTPacketTest.UpdateTestResult(TestResult.Pass);
+                                ADTPacketTest.UpdateTestResult(TestResult.PASS);
                             else
-                                ADTPacketTest.UpdateTestResult(TestResult.Fail);
+                                ADTPacketTest.UpdateTestResult(TestResult.FAIL);
                             ADTPacketTest.UpdateTestDesc("Tester sent ADT/3o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.millisec) +
                                                          " Limits[ " + StaticHelpers.FormatTime(CEPacket.dStartTime + (2), Units.millisec) + "~" +
                                                          StaticHelpers.FormatTime(CEPacket.dStartTime + (8), Units.millisec) + " ]");
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (deltatime > Tddtime)
                                 {
                                     PowerRemove_Test.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    PowerRemove_Test.UpdateTestResult(TestResult.Fail);
+                                    PowerRemove_Test.UpdateTestResult(TestResult.FAIL);
                                     if (cfgpkt != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(PowerRemove_Test, FWPdu.GlobalPktIndex, FWPdu.dStartTime, cfgpkt.dStartTime);
                                 }
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 PowerRemove_Test.UpdateTestDesc("BSUT didn't removed power signal");
-                                PowerRemove_Test.UpdateTestResult(TestResult.Fail);
+                                PowerRemove_Test.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(PowerRemove_Test);
                             }
                         }
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 PowerRemove_Test.UpdateTestDesc("BSUT didn't removed power signal");
-                                PowerRemove_Test.UpdateTestResult(TestResult.Fail);
+                                PowerRemove_Test.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(PowerRemove_Test);
                         }
@@ -182,14 +182,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         Terminate_Test.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        Terminate_Test.UpdateTestResult(TestResult.Fail);
+                        Terminate_Test.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(Terminate_Test);
                     }
                 }
                 else
                 {
                     Terminate_Test.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADT/3o,Verify the setup and re run");
-                    Terminate_Test.UpdateTestResult(TestResult.Fail);
+                    Terminate_Test.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(Terminate_Test);
                 }
             }

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             else
             {
                 // With no captured messages, the test fails without running any sub-test.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (CEPacket != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Terminate_Test, CEPacket.GlobalPktIndex, CEPacket.dStartTime, CEPacket.dStartTime);
-                        Terminate_Test.UpdateTestResult(TestResult.Pass);
+                        Terminate_Test.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(Terminate_Test);
 
                         var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CommsPhase, MsgType.ADTPkt_4E);
@@ -104,9 +104,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // the control error message; for example, with the CE at 50 the valid
                             // range is 52 to 58, both ends excluded.
                             if (Illegal_pkt.dStartTime < (CEPacket.dStartTime + (8)) && Illegal_pkt.dStartTime > (CEPacket.dStartTime + (2)))
-                                ADTPacketTest.UpdateTestResult(TestResult.Pass);
+                                ADTPacketTest.UpdateTestResult(TestResult.PASS);
                             else
-                                ADTPacketTest.UpdateTestResult(TestResult.Fail);
+                                ADTPacketTest.UpdateTestResult(TestResult.FAIL);
                             ADTPacketTest.UpdateTestDesc("Tester sent ADT/4e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.millisec) +
                                                          " Limits[ " + StaticHelpers.FormatTime(CEPacket.dStartTime + (2), Units.millisec) + "~" +
                                                          StaticHelpers.FormatTime(CEPacket.dStartTime + (8), Units.millisec) + " ]");
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (deltatime > Tddtime)
                                 {
                                     PowerRemove_Test.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    PowerRemove_Test.UpdateTestResult(TestResult.Fail);
+                                    PowerRemove_Test.UpdateTestResult(TestResult.FAIL);
                                     if (cfgpkt != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(PowerRemove_Test, FWPdu.GlobalPktIndex, FWPdu.dStartTime, cfgpkt.dStartTime);
                                 }
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 PowerRemove_Test.UpdateTestDesc("BSUT didn't removed power signal");
-                                PowerRemove_Test.UpdateTestResult(TestResult.Fail);
+                                PowerRemove_Test.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(PowerRemove_Test);
                             }
                         }
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 PowerRemove_Test.UpdateTestDesc("BSUT didn't removed power signal");
-                                PowerRemove_Test.UpdateTestResult(TestResult.Fail);
+                                PowerRemove_Test.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(PowerRemove_Test);
                         }
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         Terminate_Test.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        Terminate_Test.UpdateTestResult(TestResult.Fail);
+                        Terminate_Test.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(Terminate_Test);
                     }
                 }
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // The message text mentions the power transfer phase, but this branch runs
                     // when no communication phase was found.
                     Terminate_Test.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADT/4e,Verify the setup and re run");
-                    Terminate_Test.UpdateTestResult(TestResult.Fail);
+                    Terminate_Test.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(Terminate_Test);
                 }
             }

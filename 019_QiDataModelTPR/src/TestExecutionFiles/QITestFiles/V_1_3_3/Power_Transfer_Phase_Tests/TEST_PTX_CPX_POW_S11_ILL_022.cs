@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return testPass;
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // CE passes as soon as it is found; it only serves as the time reference
                         // for the ADT/4o window.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(CE, CE_pkt.GlobalPktIndex, CE_pkt.dStartTime, CE_pkt.dStartTime);
-                        CE.UpdateTestResult(TestResult.Pass);
+                        CE.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(CE);
 
                         #region Verify ADT/4o packet timing limits
@@ -133,9 +133,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // start + 5 ± 3 s; for a CE at 10.0 s that is 12.0 to 18.0 s, and both
                             // ends fail.
                             if (Illegal_pkt.dStartTime < CE_pkt.dStartTime + (5 + 3) && Illegal_pkt.dStartTime > CE_pkt.dStartTime + (5 - 3))
-                                ADTPkt.UpdateTestResult(TestResult.Pass);
+                                ADTPkt.UpdateTestResult(TestResult.PASS);
                             else
-                                ADTPkt.UpdateTestResult(TestResult.Fail);
+                                ADTPkt.UpdateTestResult(TestResult.FAIL);
 
                             ADTPkt.UpdateTestDesc("Tester sent ADT/4o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(CE_pkt.dStartTime + (5 - 3)) + "~" + StaticHelpers.FormatTime(CE_pkt.dStartTime + (5 + 3)) + " ]");
 
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (difference > maxVal)
                                 {
                                     Tterminate.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    Tterminate.UpdateTestResult(TestResult.Fail);
+                                    Tterminate.UpdateTestResult(TestResult.FAIL);
                                     if (CFG != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Tterminate, messagefromDUT.GlobalPktIndex, messagefromDUT.dStartTime, CFG.dStartTime);
                                 }                                  
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 Tterminate.UpdateTestDesc("BSUT didn't removed power signal");
-                                Tterminate.UpdateTestResult(TestResult.Fail);
+                                Tterminate.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Tterminate);
                             }
                             #endregion
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 Tterminate.UpdateTestDesc("BSUT didn't removed power signal");
-                                Tterminate.UpdateTestResult(TestResult.Fail);
+                                Tterminate.UpdateTestResult(TestResult.FAIL);
                             }
                             #endregion
                             qITest.AddTest(Tterminate);
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         CE.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        CE.UpdateTestResult(TestResult.Fail);
+                        CE.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(CE);
                     }
                     #endregion
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     CE.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADT/4o,Verify the setup and re run");
-                    CE.UpdateTestResult(TestResult.Fail);
+                    CE.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(CE);
                 }
                 #endregion

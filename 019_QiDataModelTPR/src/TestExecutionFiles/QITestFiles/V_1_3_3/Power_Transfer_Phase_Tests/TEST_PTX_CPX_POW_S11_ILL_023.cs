@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return testPass;
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (CE_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(CE, CE_pkt.GlobalPktIndex, CE_pkt.dStartTime, CE_pkt.dStartTime);
-                        CE.UpdateTestResult(TestResult.Pass);
+                        CE.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(CE);
 
                         #region Verify ADT/5e packet timing limits
@@ -124,9 +124,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // The first ADT/5e must fall strictly between CE + 2 s and CE + 8 s; a
                             // CE at 4.0 s allows 6.0 to 12.0 s, with both ends excluded.
                             if (Illegal_pkt.dStartTime < CE_pkt.dStartTime + (5 + 3) && Illegal_pkt.dStartTime > CE_pkt.dStartTime + (5 - 3))
-                                ADTPkt.UpdateTestResult(TestResult.Pass);
+                                ADTPkt.UpdateTestResult(TestResult.PASS);
                             else
-                                ADTPkt.UpdateTestResult(TestResult.Fail);
+                                ADTPkt.UpdateTestResult(TestResult.FAIL);
 
                             ADTPkt.UpdateTestDesc("Tester sent ADT/5e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(CE_pkt.dStartTime + (5 - 3)) + "~" + StaticHelpers.FormatTime(CE_pkt.dStartTime + (5 + 3)) + " ]");
 
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (difference > maxVal)
                                 {
                                     Tterminate.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    Tterminate.UpdateTestResult(TestResult.Fail);
+                                    Tterminate.UpdateTestResult(TestResult.FAIL);
                                     if (CFG != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Tterminate, messagefromDUT.GlobalPktIndex, messagefromDUT.dStartTime, CFG.dStartTime);
                                 }
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 Tterminate.UpdateTestDesc("BSUT didn't removed power signal");
-                                Tterminate.UpdateTestResult(TestResult.Fail);
+                                Tterminate.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Tterminate);
                             }
                             #endregion
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 Tterminate.UpdateTestDesc("BSUT didn't removed power signal");
-                                Tterminate.UpdateTestResult(TestResult.Fail);
+                                Tterminate.UpdateTestResult(TestResult.FAIL);
                             }
                             #endregion
                             qITest.AddTest(Tterminate);
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         CE.UpdateTestDesc("Tester unable to send CE packets with ADT/5e,Verify the setup and re run");
-                        CE.UpdateTestResult(TestResult.Fail);
+                        CE.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(CE);
                     }
                     #endregion
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     CE.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADT/5e,Verify the setup and re run");
-                    CE.UpdateTestResult(TestResult.Fail);
+                    CE.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(CE);
                 }
                 #endregion

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // Start and end timing are both set to the CEP start, because a single
                         // packet is being marked.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, CEP_Packet.GlobalPktIndex, CEP_Packet.dStartTime, CEP_Packet.dStartTime);
-                        qITest1.UpdateTestResult(TestResult.Test_Passed);
+                        qITest1.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(qITest1);
 
                         QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(powerTransferPhase, MsgType.Illegal6E);
@@ -123,8 +123,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Both bounds are exclusive. For example, with CEP at 100, a first
                             // illegal packet passes only strictly between 102 and 108.
                             if ((Illegal_pkt.dStartTime < CEP_Packet.dStartTime + 8) && (Illegal_pkt.dStartTime > CEP_Packet.dStartTime + 2))
-                                qITest2.UpdateTestResult(TestResult.Test_Passed);
-                            else qITest2.UpdateTestResult(TestResult.Test_Failed);
+                                qITest2.UpdateTestResult(TestResult.PASS);
+                            else qITest2.UpdateTestResult(TestResult.FAIL);
 
                             qITest2.UpdateTestDesc("Tester sent ADT/5o packet at " + Illegal_pkt.dStartTime.FormatTime(Units.mSec) + " Limits[ " + (CEP_Packet.dStartTime + 2).FormatTime(Units.mSec) + "~" + (CEP_Packet.dStartTime + 8).FormatTime(Units.mSec) + " ]");
 
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if ((dProcedureTime_ms > dExpProcedureTime_ms) && dProcedureTime_ms != null)
                                 {
                                     qITest3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    qITest3.UpdateTestResult(TestResult.Test_Failed);
+                                    qITest3.UpdateTestResult(TestResult.FAIL);
                                     if (Power2Status != null) ModuleHelperTPR.Map_TestResult_Index_Timing(qITest3, Fod_msg.GlobalPktIndex, Fod_msg.dStartTime, Power2Status.dStartTime);
                                 }
 
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qITest3.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITest3.UpdateTestResult(TestResult.Test_Failed);
+                                qITest3.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITest3);
                             }
 
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qITest3.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITest3.UpdateTestResult(TestResult.Test_Failed);
+                                qITest3.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(qITest3);
                         }
@@ -207,14 +207,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         qITest1.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        qITest1.UpdateTestResult(TestResult.Test_Failed);
+                        qITest1.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qITest1);
                     }
                 }
                 else
                 {
                     qITest1.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADT/5o,Verify the setup and re run");
-                    qITest1.UpdateTestResult(TestResult.Test_Failed);
+                    qITest1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITest1);
                 }
 

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return _TestResult;
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (CE_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult1, CE_pkt.GlobalPktIndex, CE_pkt.dStartTime, CE_pkt.dStartTime);
-                        qITestResult1.UpdateTestResult(TestResult.TEST_PASSED);
+                        qITestResult1.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(qITestResult1);
 
                         /*Verify Illegal Packet Termination*/
@@ -93,9 +93,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // at exactly CE+2 or CE+8 fails. Example: CE at 100 gives an allowed
                             // window of 102 to 108.
                             if (Illegal_pkt.dStartTime < CE_pkt.dStartTime + 8 && Illegal_pkt.dStartTime > CE_pkt.dStartTime + 2)
-                                qITestResult2.UpdateTestResult(TestResult.TEST_PASSED);
+                                qITestResult2.UpdateTestResult(TestResult.PASS);
                             else
-                                qITestResult2.UpdateTestResult(TestResult.TEST_FAILED);
+                                qITestResult2.UpdateTestResult(TestResult.FAIL);
                             qITestResult2.UpdateTestDesc("Tester sent ADT/6o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms) + " Limits[ " + StaticHelpers.FormatTime(CE_pkt.dStartTime + 2, Units.ms) + "~" +
                                 StaticHelpers.FormatTime(CE_pkt.dStartTime + 8, Units.ms) + " ]");
 
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (diffinms > limit)
                                 {
                                     qITestResult3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    qITestResult3.UpdateTestResult(TestResult.TEST_FAILED);
+                                    qITestResult3.UpdateTestResult(TestResult.FAIL);
                                     if (prevdetach != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult3, qiQIStop.GlobalPktIndex, qiQIStop.dStartTime, prevdetach.dStartTime);
                                 }
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qITestResult3.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITestResult3.UpdateTestResult(TestResult.TEST_FAILED);
+                                qITestResult3.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITestResult3);
                             }
                         }
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qITestResult3.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITestResult3.UpdateTestResult(TestResult.TEST_FAILED);
+                                qITestResult3.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(qITestResult3);
 
@@ -179,14 +179,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         qITestResult1.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        qITestResult1.UpdateTestResult(TestResult.TEST_FAILED);
+                        qITestResult1.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qITestResult1);
                     }
                 }
                 else
                 {
                     qITestResult1.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADT/60,Verify the setup and re run");
-                    qITestResult1.UpdateTestResult(TestResult.TEST_FAILED);
+                    qITestResult1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITestResult1);
                 }
             }

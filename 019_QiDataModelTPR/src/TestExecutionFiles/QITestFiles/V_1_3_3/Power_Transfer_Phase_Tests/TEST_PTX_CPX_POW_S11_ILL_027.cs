@@ -50,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return _TestResult;
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (CE_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult1, CE_pkt.GlobalPktIndex, CE_pkt.dStartTime, CE_pkt.dStartTime);
-                        qITestResult1.UpdateTestResult(TestResult.TEST_PASSED);
+                        qITestResult1.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(qITestResult1);
 
                         /*Verify Illegal Packet Termination*/
@@ -88,9 +88,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // the first Control Error; both bounds are exclusive. Example: CE at
                             // 100 allows 102 to 108.
                             if (Illegal_pkt.dStartTime < CE_pkt.dStartTime + 8 && Illegal_pkt.dStartTime > CE_pkt.dStartTime + 2)
-                                qITestResult2.UpdateTestResult(TestResult.TEST_PASSED);
+                                qITestResult2.UpdateTestResult(TestResult.PASS);
                             else
-                                qITestResult2.UpdateTestResult(TestResult.TEST_FAILED);
+                                qITestResult2.UpdateTestResult(TestResult.FAIL);
                             qITestResult2.UpdateTestDesc("Tester sent ADT/7e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms) + " Limits[ " + StaticHelpers.FormatTime(CE_pkt.dStartTime + 2, Units.ms) + "~" +
                                 StaticHelpers.FormatTime(CE_pkt.dStartTime + 8, Units.ms) + " ]");
 
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (diffinms > limit)
                                 {
                                     qITestResult3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                    qITestResult3.UpdateTestResult(TestResult.TEST_FAILED);
+                                    qITestResult3.UpdateTestResult(TestResult.FAIL);
                                     if (prevdetach != null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult3, qiQIStop.GlobalPktIndex, qiQIStop.dStartTime, prevdetach.dStartTime);
                                 }
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qITestResult3.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITestResult3.UpdateTestResult(TestResult.TEST_FAILED);
+                                qITestResult3.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITestResult3);
                             }
                         }
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qITestResult3.UpdateTestDesc("BSUT didn't removed power signal");
-                                qITestResult3.UpdateTestResult(TestResult.TEST_FAILED);
+                                qITestResult3.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(qITestResult3);
 
@@ -170,14 +170,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         qITestResult1.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
-                        qITestResult1.UpdateTestResult(TestResult.TEST_FAILED);
+                        qITestResult1.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(qITestResult1);
                     }
                 }
                 else
                 {
                     qITestResult1.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADT/7e,Verify the setup and re run");
-                    qITestResult1.UpdateTestResult(TestResult.TEST_FAILED);
+                    qITestResult1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITestResult1);
                 }
             }

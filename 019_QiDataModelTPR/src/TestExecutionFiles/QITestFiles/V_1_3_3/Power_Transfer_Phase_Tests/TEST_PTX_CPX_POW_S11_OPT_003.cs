@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc(Convert.ToString("Could not capture complete messages, verify setup and re-run"));
             }
             return returnValue;
@@ -102,13 +102,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         // The control error sub-test passes as soon as such a packet is present.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiCETest, LastCEPkt.GlobalPktIndex, LastCEPkt.dStartTime, LastCEPkt.dStartTime);
-                        qiCETest.UpdateTestResult(TestResult.Passed);
+                        qiCETest.UpdateTestResult(TestResult.PASS);
                         List<QIMsg> listOfProps = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl.qIMsgs, MsgType.Proprietary_0x19);
                         // Fewer than five packets gives only a Warning, and the value check
                         // further down can still overwrite this result.
                         if (listOfProps.Count >= 5)
                         {
-                            qiPTTest.UpdateTestResult(TestResult.Passed);
+                            qiPTTest.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiPTTest, listOfProps.First().GlobalPktIndex, listOfProps.First().dStartTime, listOfProps.First().dStartTime);
                         }
                         else
@@ -122,9 +122,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Both bounds are exclusive. Example: with the control error packet at
                             // 100, a start of 102 or 108 fails and 105 passes.
                             if (PP_0x19.dStartTime < (LastCEPkt.dStartTime + 8) && PP_0x19.dStartTime > (LastCEPkt.dStartTime + 2))
-                                qiPropTiming.UpdateTestResult(TestResult.Passed);
+                                qiPropTiming.UpdateTestResult(TestResult.PASS);
                             else
-                                qiPropTiming.UpdateTestResult(TestResult.Failed);
+                                qiPropTiming.UpdateTestResult(TestResult.FAIL);
                             qiPropTiming.UpdateTestDesc("Tester sent Proprietary/1o packet at " + StaticHelpers.FormatTime(PP_0x19.dStartTime) + " Limits[ " + StaticHelpers.FormatTime((LastCEPkt.dStartTime + 2)) + "~" + StaticHelpers.FormatTime((LastCEPkt.dStartTime + 8)) + " ]");
                             List<QIMsg> qIMsgPropietaryOnly = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.Proprietary_0x19);
                             // Checks spacing between every 0x19 packet in the phase and writes
@@ -136,18 +136,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // The decoded value must equal the 0x19 written into the header.
                             if (Signal_strength.ParamValue == 0x19)
                             {
-                                qiPTTest.UpdateTestResult(TestResult.Passed);
+                                qiPTTest.UpdateTestResult(TestResult.PASS);
                                 qiPTTest.UpdateTestDesc("Tester sent " + PP_0x19.msgType.ToString() + " at " + StaticHelpers.FormatTime(PP_0x19.dStartTime));
                             }
                             else
                             {
-                                qiPTTest.UpdateTestResult(TestResult.Failed);
+                                qiPTTest.UpdateTestResult(TestResult.FAIL);
                                 qiPTTest.UpdateTestDesc("Tester unable to send Prop 0x19 data packet");
                             }
                         }
                         else
                         {
-                            qiPropTiming.UpdateTestResult(TestResult.Failed);
+                            qiPropTiming.UpdateTestResult(TestResult.FAIL);
                             qiPropTiming.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
                         // This order sets how the sub-results are listed. All three are added only
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qiCETest.UpdateTestResult(TestResult.Failed);
+                        qiCETest.UpdateTestResult(TestResult.FAIL);
                         qiCETest.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(qiCETest, true);
                     }
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qiCETest.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x19 packets.");
-                    qiCETest.UpdateTestResult(TestResult.Failed);
+                    qiCETest.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qiCETest, true);
                 }
             }

@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc(Convert.ToString("Could not capture complete messages, verify setup and re-run"));
             }
             return returnValue;
@@ -95,13 +95,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (LastCEPkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiCETest, LastCEPkt.GlobalPktIndex, LastCEPkt.dStartTime, LastCEPkt.dStartTime);
-                        qiCETest.UpdateTestResult(TestResult.Passed);
+                        qiCETest.UpdateTestResult(TestResult.PASS);
                         List<QIMsg> listOfProps = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl.qIMsgs, MsgType.Proprietary_0x29);
                         // Fewer than five packets gives only a Warning, and the value check below
                         // can overwrite this result.
                         if (listOfProps.Count >= 5)
                         {
-                            qiPTTest.UpdateTestResult(TestResult.Passed);
+                            qiPTTest.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiPTTest, listOfProps.First().GlobalPktIndex, listOfProps.First().dStartTime, listOfProps.First().dStartTime);
                         }
                         else
@@ -115,9 +115,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Both bounds are exclusive. Example: with the control error packet at
                             // 10, the packet must start after 12 and before 18.
                             if (PP_0x29.dStartTime < (LastCEPkt.dStartTime + 8) && PP_0x29.dStartTime > (LastCEPkt.dStartTime + 2))
-                                qiPropTiming.UpdateTestResult(TestResult.Passed);
+                                qiPropTiming.UpdateTestResult(TestResult.PASS);
                             else
-                                qiPropTiming.UpdateTestResult(TestResult.Failed);
+                                qiPropTiming.UpdateTestResult(TestResult.FAIL);
                             qiPropTiming.UpdateTestDesc("Tester sent Proprietary/2o packet at " + StaticHelpers.FormatTime(PP_0x29.dStartTime) + " Limits[ " + StaticHelpers.FormatTime((LastCEPkt.dStartTime + 2)) + "~" + StaticHelpers.FormatTime((LastCEPkt.dStartTime + 8)) + " ]");
                             List<QIMsg> qIMsgPropietaryOnly = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.Proprietary_0x29);
                             // Spacing is checked across all 0x29 packets in the phase and written
@@ -128,18 +128,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // The decoded value must equal the 0x29 written into the header.
                             if (Signal_strength.ParamValue == 0x29)
                             {
-                                qiPTTest.UpdateTestResult(TestResult.Passed);
+                                qiPTTest.UpdateTestResult(TestResult.PASS);
                                 qiPTTest.UpdateTestDesc("Tester sent " + PP_0x29.msgType.ToString() + " at " + StaticHelpers.FormatTime(PP_0x29.dStartTime));
                             }
                             else
                             {
-                                qiPTTest.UpdateTestResult(TestResult.Failed);
+                                qiPTTest.UpdateTestResult(TestResult.FAIL);
                                 qiPTTest.UpdateTestDesc("Tester unable to send Prop 0x29 data packet");
                             }
                         }
                         else
                         {
-                            qiPropTiming.UpdateTestResult(TestResult.Failed);
+                            qiPropTiming.UpdateTestResult(TestResult.FAIL);
                             qiPropTiming.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
                         // All three sub-results are added only when a control error packet was
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qiCETest.UpdateTestResult(TestResult.Failed);
+                        qiCETest.UpdateTestResult(TestResult.FAIL);
                         qiCETest.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(qiCETest, true);
                     }
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qiCETest.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x29 packets.");
-                    qiCETest.UpdateTestResult(TestResult.Failed);
+                    qiCETest.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qiCETest, true);
                 }
             }

@@ -61,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.WARNING);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bret;
@@ -83,17 +83,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (CommunicationPkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TestResult2, CommunicationPkt.GlobalPktIndex, CommunicationPkt.dStartTime, CommunicationPkt.dStartTime);
-                        TestResult2.UpdateTestResult(TestResult.COMPLIANT);
+                        TestResult2.UpdateTestResult(TestResult.Compliant);
                         List<QIMsg> lstPropPkts = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PowerTransferPhase.qIMsgs, MsgType.PROP_0x48);
                         // Requires five or more packets; fewer gives FAILED unless the identifier
                         // check below overrides it.
                         if (lstPropPkts.Count >= 5)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TestResult1, lstPropPkts.First().GlobalPktIndex, lstPropPkts.First().dStartTime, lstPropPkts.First().dStartTime);
-                            TestResult1.UpdateTestResult(TestResult.COMPLIANT);
+                            TestResult1.UpdateTestResult(TestResult.Compliant);
                         }
                         else
-                            TestResult1.UpdateTestResult(TestResult.FAILED);
+                            TestResult1.UpdateTestResult(TestResult.FAIL);
                         TestResult1.UpdateTestDesc("Tester sent " + lstPropPkts.Count.ToString() + " PROP packets");
                         QIMsg ControlErrorPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhase, MsgType.PROP_0x48, 1);
                         if (ControlErrorPkt != null)
@@ -101,9 +101,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // The window is exclusive at both ends. With communication at 40, only
                             // starts strictly between 42 and 48 pass.
                             if (ControlErrorPkt.dStartTime < (CommunicationPkt.dStartTime + 8) && ControlErrorPkt.dStartTime > (CommunicationPkt.dStartTime + 2))
-                                TestResult3.UpdateTestResult(TestResult.COMPLIANT);
+                                TestResult3.UpdateTestResult(TestResult.Compliant);
                             else
-                                TestResult3.UpdateTestResult(TestResult.WARNING);
+                                TestResult3.UpdateTestResult(TestResult.Warning);
                             TestResult3.UpdateTestDesc("Tester sent Proprietary/4 packet at " + ControlErrorPkt.dStartTime.FormatTime(Units.ms) + " Limits[ " + (CommunicationPkt.dStartTime + 2).FormatTime(Units.ms) + "~" + (CommunicationPkt.dStartTime + 8).FormatTime(Units.ms) + " ]");
                             List<QIMsg> lstmsgs = PowerTransferPhase.qIMsgs.FindAll(x => x.msgType == MsgType.PROP_0x48);
                             // Timing is checked across all captured packets of this type.
@@ -114,18 +114,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // description.
                             if (qIMepkt.ParamValue == 0x48)
                             {
-                                TestResult1.UpdateTestResult(TestResult.COMPLIANT);
+                                TestResult1.UpdateTestResult(TestResult.Compliant);
                                 TestResult1.UpdateTestDesc("Tester sent " + ControlErrorPkt.msgType.ToString() + " at " + ControlErrorPkt.dStartTime.FormatTime(Units.ms));
                             }
                             else
                             {
-                                TestResult1.UpdateTestResult(TestResult.WARNING);
+                                TestResult1.UpdateTestResult(TestResult.Warning);
                                 TestResult1.UpdateTestDesc("Tester unable to send Prop 0x48 data packet");
                             }
                         }
                         else
                         {
-                            TestResult3.UpdateTestResult(TestResult.WARNING);
+                            TestResult3.UpdateTestResult(TestResult.Warning);
                             TestResult3.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
 
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        TestResult2.UpdateTestResult(TestResult.WARNING);
+                        TestResult2.UpdateTestResult(TestResult.Warning);
                         TestResult2.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(TestResult2);
                     }
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     TestResult2.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x48 pakcets.");
-                    TestResult2.UpdateTestResult(TestResult.WARNING);
+                    TestResult2.UpdateTestResult(TestResult.Warning);
                     qITest.AddTest(TestResult2);
                 }
             }

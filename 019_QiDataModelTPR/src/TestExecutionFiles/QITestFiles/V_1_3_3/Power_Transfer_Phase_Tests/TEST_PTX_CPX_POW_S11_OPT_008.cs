@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.WARNING);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bret;
@@ -81,17 +81,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (CommunicationPkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TestResult2, CommunicationPkt.GlobalPktIndex, CommunicationPkt.dStartTime, CommunicationPkt.dStartTime);
-                        TestResult2.UpdateTestResult(TestResult.COMPLIANT);
+                        TestResult2.UpdateTestResult(TestResult.Compliant);
                         List<QIMsg> lstPropPkts = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PowerTransferPhase.qIMsgs, MsgType.PROP_0x58);
                         // Five or more packets are required; for example, three gives FAILED
                         // unless the identifier check overrides it.
                         if (lstPropPkts.Count >= 5)
                         {
-                            TestResult1.UpdateTestResult(TestResult.COMPLIANT);
+                            TestResult1.UpdateTestResult(TestResult.Compliant);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TestResult1, lstPropPkts.First().GlobalPktIndex, lstPropPkts.First().dStartTime, lstPropPkts.First().dStartTime);
                         }
                         else
-                            TestResult1.UpdateTestResult(TestResult.FAILED);
+                            TestResult1.UpdateTestResult(TestResult.FAIL);
                         TestResult1.UpdateTestDesc("Tester sent " + lstPropPkts.Count.ToString() + " PROP packets");
                         QIMsg ControlErrorPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhase, MsgType.PROP_0x58, 1);
                         if (ControlErrorPkt != null)
@@ -99,9 +99,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Strict window: with communication at 10, only starts strictly
                             // between 12 and 18 are COMPLIANT.
                             if (ControlErrorPkt.dStartTime < (CommunicationPkt.dStartTime + 8) && ControlErrorPkt.dStartTime > (CommunicationPkt.dStartTime + 2))
-                                TestResult3.UpdateTestResult(TestResult.COMPLIANT);
+                                TestResult3.UpdateTestResult(TestResult.Compliant);
                             else
-                                TestResult3.UpdateTestResult(TestResult.WARNING);
+                                TestResult3.UpdateTestResult(TestResult.Warning);
                             TestResult3.UpdateTestDesc("Tester sent Proprietary/5 packet at " + ControlErrorPkt.dStartTime.FormatTime(Units.ms) + " Limits[ " + (CommunicationPkt.dStartTime + 2).FormatTime(Units.ms) + "~" + (CommunicationPkt.dStartTime + 8).FormatTime(Units.ms) + " ]");
                             List<QIMsg> lstmsgs = PowerTransferPhase.qIMsgs.FindAll(x => x.msgType == MsgType.PROP_0x58);
                             // All captured packets of this type feed the spacing check on
@@ -112,19 +112,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Evaluated last, this replaces TestResult1's earlier result and text.
                             if (qIMepkt.ParamValue == 0x58)
                             {
-                                TestResult1.UpdateTestResult(TestResult.COMPLIANT);
+                                TestResult1.UpdateTestResult(TestResult.Compliant);
                                 TestResult1.UpdateTestDesc("Tester sent " + ControlErrorPkt.msgType.ToString() + " at " + ControlErrorPkt.dStartTime.FormatTime(Units.ms));
 
                             }
                             else
                             {
-                                TestResult1.UpdateTestResult(TestResult.WARNING);
+                                TestResult1.UpdateTestResult(TestResult.Warning);
                                 TestResult1.UpdateTestDesc("Tester unable to send Prop 0x58 data packet");
                             }
                         }
                         else
                         {
-                            TestResult3.UpdateTestResult(TestResult.WARNING);
+                            TestResult3.UpdateTestResult(TestResult.Warning);
                             TestResult3.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
 
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        TestResult2.UpdateTestResult(TestResult.WARNING);
+                        TestResult2.UpdateTestResult(TestResult.Warning);
                         TestResult2.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(TestResult2);
                     }
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     TestResult2.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x58 packets.");
-                    TestResult2.UpdateTestResult(TestResult.WARNING);
+                    TestResult2.UpdateTestResult(TestResult.Warning);
                     qITest.AddTest(TestResult2);
                 }
             }

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return blRetVal;
@@ -91,17 +91,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // The control error packet's start time is the reference point for the
                         // timing window below.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Err, errorControl.GlobalPktIndex, errorControl.dStartTime, errorControl.dStartTime);
-                        Err.UpdateTestResult(TestResult.PASSED);
+                        Err.UpdateTestResult(TestResult.PASS);
                         var craftfSpall68 = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(phaseRes.qIMsgs, MsgType.PROPRIETARY_68);
                         // Five or more 0x68 packets pass; for example, 4 gives PartiallyPassed and
                         // 0 still reaches the timing step.
                         if (craftfSpall68.Count >= 5)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Prop68, craftfSpall68.First().GlobalPktIndex, craftfSpall68.First().dStartTime, craftfSpall68.First().dStartTime);
-                            Prop68.UpdateTestResult(TestResult.PASSED);
+                            Prop68.UpdateTestResult(TestResult.PASS);
                         }
                         else
-                            Prop68.UpdateTestResult(TestResult.PartiallyPassed);
+                            Prop68.UpdateTestResult(TestResult.PartiallyPass);
 
                         Prop68.UpdateTestDesc("Tester sent " + craftfSpall68.Count.ToString() + " PROP packets");
                         var propPktstruct = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseRes, MsgType.PROPRIETARY_68);
@@ -111,9 +111,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // window of 102.0 to 108.0, so a packet at exactly 102.0 or 108.0
                             // fails.
                             if (propPktstruct.dStartTime < (errorControl.dStartTime + 8.0) && propPktstruct.dStartTime > (errorControl.dStartTime + 2.0))
-                                Time.UpdateTestResult(TestResult.PASSED);
+                                Time.UpdateTestResult(TestResult.PASS);
                             else
-                                Time.UpdateTestResult(TestResult.FAILED);
+                                Time.UpdateTestResult(TestResult.FAIL);
                             Time.UpdateTestDesc("Tester sent Proprietary/6 packet at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MS) + " Limits[ " + StaticHelpers.FormatTime(errorControl.dStartTime + 2.0, Units.MS) + "~" + StaticHelpers.FormatTime(errorControl.dStartTime + 8.0, Units.MS) + " ]");
 
                             // Collects every 0x68 packet in the phase, not only the first, for the
@@ -128,18 +128,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // with its own.
                             if (payLoadTypeMsg.ParamValue == 0x68)
                             {
-                                Prop68.UpdateTestResult(TestResult.PASSED);
+                                Prop68.UpdateTestResult(TestResult.PASS);
                                 Prop68.UpdateTestDesc("Tester sent " + propPktstruct.msgType.ToString() + " at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MS));
                             }
                             else
                             {
-                                Prop68.UpdateTestResult(TestResult.FAILED);
+                                Prop68.UpdateTestResult(TestResult.FAIL);
                                 Prop68.UpdateTestDesc("Tester unable to send Prop 0x68 data packet");
                             }
                         }
                         else
                         {
-                            Time.UpdateTestResult(TestResult.FAILED);
+                            Time.UpdateTestResult(TestResult.FAIL);
                             Time.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
                         // Sub-results are added in this order, Prop, Err, Time; the failure
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else//negative case
                     {
-                        Err.UpdateTestResult(TestResult.FAILED);
+                        Err.UpdateTestResult(TestResult.FAIL);
                         Err.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(Err, true);
                     }
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     Err.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x68 packets.");
-                    Err.UpdateTestResult(TestResult.FAILED);
+                    Err.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(Err, true);
                 }
             }

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return blRetVal;
@@ -83,17 +83,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (errorControl != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Err, errorControl.GlobalPktIndex, errorControl.dStartTime, errorControl.dStartTime);
-                        Err.UpdateTestResult(TestResult.PASSED);
+                        Err.UpdateTestResult(TestResult.PASS);
                         var craftfSpall78 = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(phaseRes.qIMsgs, MsgType.PROPRIETARY_78);
                         // At least 5 packets are needed to pass; fewer gives PartiallyPassed, and
                         // the timing check still runs.
                         if (craftfSpall78.Count >= 5)
                         {
-                            Prop78.UpdateTestResult(TestResult.PASSED);
+                            Prop78.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Prop78, craftfSpall78.First().GlobalPktIndex, craftfSpall78.First().dStartTime, craftfSpall78.First().dStartTime);
                         }
                         else
-                            Prop78.UpdateTestResult(TestResult.PartiallyPassed);
+                            Prop78.UpdateTestResult(TestResult.PartiallyPass);
 
 
                         Prop78.UpdateTestDesc("Tester sent " + craftfSpall78.Count.ToString() + " PROP packets");
@@ -103,9 +103,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Strictly after control error +2.0 and strictly before +8.0; with an
                             // error at 50.0, a packet at 53.5 passes and one at 58.0 fails.
                             if (propPktstruct.dStartTime < (errorControl.dStartTime + 8.0) && propPktstruct.dStartTime > (errorControl.dStartTime + 2.0))
-                                Time.UpdateTestResult(TestResult.PASSED);
+                                Time.UpdateTestResult(TestResult.PASS);
                             else
-                                Time.UpdateTestResult(TestResult.FAILED);
+                                Time.UpdateTestResult(TestResult.FAIL);
                             Time.UpdateTestDesc("Tester sent Proprietary/7 packet at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MS) + " Limits[ " + StaticHelpers.FormatTime(errorControl.dStartTime + 2.0, Units.MS) + "~" + StaticHelpers.FormatTime(errorControl.dStartTime + 8.0, Units.MS) + " ]");
 
                             // Every 0x78 packet in the phase is passed in, so the interval check
@@ -120,18 +120,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // other value sets FAILED.
                             if (payLoadTypeMsg.ParamValue == 0x78)
                             {
-                                Prop78.UpdateTestResult(TestResult.PASSED);
+                                Prop78.UpdateTestResult(TestResult.PASS);
                                 Prop78.UpdateTestDesc("Tester sent " + propPktstruct.msgType.ToString() + " at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MS));
                             }
                             else
                             {
-                                Prop78.UpdateTestResult(TestResult.FAILED);
+                                Prop78.UpdateTestResult(TestResult.FAIL);
                                 Prop78.UpdateTestDesc("Tester unable to send Prop 0x78 data packet");
                             }
                         }
                         else
                         {
-                            Time.UpdateTestResult(TestResult.FAILED);
+                            Time.UpdateTestResult(TestResult.FAIL);
                             Time.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
                         // All three sub-results are added only when a control error packet exists.
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else//negative case
                     {
-                        Err.UpdateTestResult(TestResult.FAILED);
+                        Err.UpdateTestResult(TestResult.FAIL);
                         Err.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(Err, true);
                     }
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     Err.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x78 packets.");
-                    Err.UpdateTestResult(TestResult.FAILED);
+                    Err.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(Err, true);
                 }
             }

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return blRetVal;
@@ -87,17 +87,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (errorControl != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Err, errorControl.GlobalPktIndex, errorControl.dStartTime, errorControl.dStartTime);
-                        Err.UpdateTestResult(TestResult.PASSED);
+                        Err.UpdateTestResult(TestResult.PASS);
                         var craftfSpall84 = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(phaseRes.qIMsgs, MsgType.PROPRIETARY_84);
                         // Threshold of 5 packets; 5 or more passes, and below that gives
                         // PartiallyPassed, not FAILED.
                         if (craftfSpall84.Count >= 5)
                         {
-                            Prop84.UpdateTestResult(TestResult.PASSED);
+                            Prop84.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Prop84, craftfSpall84.First().GlobalPktIndex, craftfSpall84.First().dStartTime, craftfSpall84.First().dStartTime);
                         }
                         else
-                            Prop84.UpdateTestResult(TestResult.PartiallyPassed);
+                            Prop84.UpdateTestResult(TestResult.PartiallyPass);
 
                         Prop84.UpdateTestDesc("Tester sent " + craftfSpall84.Count.ToString() + " PROP packets");
                         var propPktstruct = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseRes, MsgType.PROPRIETARY_84);
@@ -106,9 +106,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Open window from control error +2.0 to +8.0; an error at 10.0 allows
                             // a first packet after 12.0 and before 18.0.
                             if (propPktstruct.dStartTime < (errorControl.dStartTime + 8.0) && propPktstruct.dStartTime > (errorControl.dStartTime + 2.0))
-                                Time.UpdateTestResult(TestResult.PASSED);
+                                Time.UpdateTestResult(TestResult.PASS);
                             else
-                                Time.UpdateTestResult(TestResult.FAILED);
+                                Time.UpdateTestResult(TestResult.FAIL);
                             Time.UpdateTestDesc("Tester sent Proprietary/8 packet at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MS) + " Limits[ " + StaticHelpers.FormatTime(errorControl.dStartTime + 2.0, Units.MS) + "~" + StaticHelpers.FormatTime(errorControl.dStartTime + 8.0, Units.MS) + " ]");
 
                             // All 0x84 packets are checked for spacing against 5000 and 3000, not
@@ -122,12 +122,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // replacing the count-based one.
                             if (payLoadTypeMsg.ParamValue == 0x84)
                             {
-                                Prop84.UpdateTestResult(TestResult.PASSED);
+                                Prop84.UpdateTestResult(TestResult.PASS);
                                 Prop84.UpdateTestDesc("Tester sent " + propPktstruct.msgType.ToString() + " at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MS));
                             }
                             else
                             {
-                                Prop84.UpdateTestResult(TestResult.FAILED);
+                                Prop84.UpdateTestResult(TestResult.FAIL);
                                 Prop84.UpdateTestDesc("Tester unable to send Prop 0x84 data packet");
                             }
                         }
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         {
                             // Without a 0x84 packet, Time fails, and Prop84 keeps the count-based
                             // result.
-                            Time.UpdateTestResult(TestResult.FAILED);
+                            Time.UpdateTestResult(TestResult.FAIL);
                             Time.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
                         qITest.AddTest(Prop84, true);
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         // If no control error packet is found, only Err is reported, since the
                         // timing window cannot be built.
-                        Err.UpdateTestResult(TestResult.FAILED);
+                        Err.UpdateTestResult(TestResult.FAIL);
                         Err.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(Err, true);
                     }
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     Err.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0x84 packets.");
-                    Err.UpdateTestResult(TestResult.FAILED);
+                    Err.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(Err, true);
                 }
             }

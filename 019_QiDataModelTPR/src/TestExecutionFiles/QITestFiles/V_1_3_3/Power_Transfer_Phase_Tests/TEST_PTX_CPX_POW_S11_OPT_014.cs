@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FATAL_ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FatalError);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return testresult;
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (QIMSg_PT_PROP_Second_msg.dStartTime < (QIMSg_PT_Control_Error.dStartTime + 8) && QIMSg_PT_PROP_Second_msg.dStartTime > (QIMSg_PT_Control_Error.dStartTime + 2))
                                 qITestresult3.UpdateTestResult(TestResult.PASS);
                             else
-                                qITestresult3.UpdateTestResult(TestResult.FATAL_ERROR);
+                                qITestresult3.UpdateTestResult(TestResult.FatalError);
 
                             qITestresult3.UpdateTestDesc("Tester sent Proprietary/20 packet at " + QIMSg_PT_PROP_Second_msg.dStartTime.FormatTime() + " Limits[ " + (QIMSg_PT_Control_Error.dStartTime + 2).FormatTime() + "~" + (QIMSg_PT_Control_Error.dStartTime + 8).FormatTime() + " ]");
 
@@ -139,13 +139,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                qITestresult.UpdateTestResult(TestResult.FATAL_ERROR);
+                                qITestresult.UpdateTestResult(TestResult.FatalError);
                                 qITestresult.UpdateTestDesc("Tester unable to send Prop 0xE2 data packet");
                             }
                         }
                         else
                         {
-                            qITestresult3.UpdateTestResult(TestResult.FATAL_ERROR);
+                            qITestresult3.UpdateTestResult(TestResult.FatalError);
                             qITestresult3.UpdateTestDesc("Tester failed to send Proprietary Packet .");
                         }
 
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITestresult2.UpdateTestResult(TestResult.FATAL_ERROR);
+                        qITestresult2.UpdateTestResult(TestResult.FatalError);
                         qITestresult2.UpdateTestDesc("Tester failed to send Control error Packet .");
                         qITest.AddTest(qITestresult2, true);
                     }
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qITestresult2.UpdateTestDesc("BSUT could not enter into Power transfer phase with 5 Prop 0xE2 packets."); 
-                    qITestresult2.UpdateTestResult(TestResult.FATAL_ERROR);
+                    qITestresult2.UpdateTestResult(TestResult.FatalError);
                     qITest.AddTest(qITestresult2, true);
 
                 }

@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // request.
                 if (qIPhasePT_EPT != null)
                 {
-                    rTest.UpdateTestResult(TestResult.Pass);
+                    rTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(rTest, true);
 
                     #region Variable Assingments
@@ -154,12 +154,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // and re-ping 25; a missing element counts as a fail.
                                 if (addris != null && addris.DecodedVal == 5 && re_ping != null && re_ping.DecodedVal == 25)
                                 {
-                                    rTest1.UpdateTestResult(TestResult.Pass);
+                                    rTest1.UpdateTestResult(TestResult.PASS);
                                     rTest1.UpdateTestDesc("Tester sent SRQ/rep data packet request is " + addris.ParamValue + " with re-ping value " + re_ping.ParamValue + " at " + StaticHelpers.FormatTime(msg1.dStartTime, Units.Second));
                                 }
                                 else
                                 {
-                                    rTest1.UpdateTestResult(TestResult.Fail);
+                                    rTest1.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(rTest1, true);
 
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // A non-ACK response is recorded as NA rather than Fail,
                                     // because the transmitter is allowed to decline the request.
                                     if ((int)msgSRQ_RP.msgType == (int)MsgTypeEnum.ACK)
-                                        rTest2.UpdateTestResult(TestResult.Pass);
+                                        rTest2.UpdateTestResult(TestResult.PASS);
                                     else
                                         rTest2.UpdateTestResult(TestResult.NA);
 
@@ -179,21 +179,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    rTest2.UpdateTestResult(TestResult.Fail);
+                                    rTest2.UpdateTestResult(TestResult.FAIL);
                                     rTest2.UpdateTestDesc("No response is observed for SRQ/rep data packet");
                                 }
                                 qITest.AddTest(rTest2, true);
                             }
                             else
                             {
-                                rTest1.UpdateTestResult(TestResult.Fail);
+                                rTest1.UpdateTestResult(TestResult.FAIL);
                                 rTest1.UpdateTestDesc("Tester failed to send SRQ/rep packet.");
                                 qITest.AddTest(rTest1, true);
                             }
                         }
                         else
                         {
-                            rTest1.UpdateTestResult(TestResult.Fail);
+                            rTest1.UpdateTestResult(TestResult.FAIL);
                             rTest1.UpdateTestDesc("Tester unable to send SRQ/rep packet.");
                             qITest.AddTest(rTest1, true);
                         }
@@ -201,13 +201,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         msgSRQ_EN = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseNeg.qIMsgs, MsgType.SRQ, MsgDecodedEnum.EN, 2);
                         if (msgSRQ_EN != null)
                         {
-                            rTest3.UpdateTestResult(TestResult.Pass);
+                            rTest3.UpdateTestResult(TestResult.PASS);
                             rTest3.UpdateTestDesc("Tester sent SRQ/en data packet ,observed at " + StaticHelpers.FormatTime(msgSRQ_EN.dStartTime, Units.Second));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(rTest3, msgSRQ_EN.GlobalPktIndex, msgSRQ_EN.dStartTime, msgSRQ_EN.dStartTime);
                         }
                         else
                         {
-                            rTest3.UpdateTestResult(TestResult.Fail);
+                            rTest3.UpdateTestResult(TestResult.FAIL);
                             rTest3.UpdateTestDesc("Tester unable to send SRQ/en packet with end negotiation value as 2.");
                         }
                         qITest.AddTest(rTest3, true);
@@ -221,12 +221,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             ModuleHelperTPR.Map_TestResult_Index_Timing(rTest4, EPT.GlobalPktIndex, EPT.dStartTime, EPT.dStartTime);
                             if (decod != null && decod.ParamValue == 12)
                             {
-                                rTest4.UpdateTestResult(TestResult.Pass);
+                                rTest4.UpdateTestResult(TestResult.PASS);
                                 rTest4.UpdateTestDesc("Tester sent EPT/rep data packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.Second));
                             }
                             else
                             {
-                                rTest4.UpdateTestResult(TestResult.Fail);
+                                rTest4.UpdateTestResult(TestResult.FAIL);
                                 rTest4.UpdateTestDesc("Tester unable to send EPT/rep data packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.Second));
                             }
                             // The calibration phase is taken as the one before the EPT phase; its
@@ -240,9 +240,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // reference, which is the 5 ± 3 s limit given in the description. For
                             // example, a 4.1 s gap passes.
                             if (EPT.dStartTime < msg1.dStartTime + 8 && EPT.dStartTime > msg1.dStartTime + 2)
-                                rTest4.UpdateTestResult(TestResult.Pass);
+                                rTest4.UpdateTestResult(TestResult.PASS);
                             else
-                                rTest4.UpdateTestResult(TestResult.Fail);
+                                rTest4.UpdateTestResult(TestResult.FAIL);
 
                             var diff = EPT.dStartTime - msg1.dStartTime;
                             rTest4.UpdateTestDesc("Tester sent EPT/rep packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.Second) +" and "+ StaticHelpers.FormatTime(diff, Units.Second) + " after first CE data packet, Limit is [5 ± 3]Sec");
@@ -287,7 +287,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // Only a value inside 4–6 s passes; a value outside is reported as
                                 // NA, not Fail.
                                 if (measTnextping >= 4 && measTnextping <= 6)
-                                    rTest5.UpdateTestResult(TestResult.Pass);
+                                    rTest5.UpdateTestResult(TestResult.PASS);
                                 else
                                     rTest5.UpdateTestResult(TestResult.NA);
                                 rTest5.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(measTnextping, Units.Second) + " Limts[4 Sec ~ 6 Sec]");
@@ -297,7 +297,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                rTest5.UpdateTestResult(TestResult.Fail);
+                                rTest5.UpdateTestResult(TestResult.FAIL);
                                 rTest5.UpdateTestDesc("BSUT could not attach after EPT packet.");
                             }
 
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            rTest4.UpdateTestResult(TestResult.Fail);
+                            rTest4.UpdateTestResult(TestResult.FAIL);
                             rTest4.UpdateTestDesc("Tester unable to send EPT packet..");
                             qITest.AddTest(rTest4, true);
                         }
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         rTest.UpdateTestDesc("BSUT could not enter into Negotiation phase..");
-                        rTest.UpdateTestResult(TestResult.Fail);
+                        rTest.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(rTest, true);
                     }
                     #endregion
@@ -364,14 +364,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         else
                         {
                             rTest.UpdateTestDesc("Tester unable to send EPT/rep data packet with SRQ/Rep - ACK response.");
-                            rTest.UpdateTestResult(TestResult.Fail);
+                            rTest.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(rTest, true);
                         }
                     }
                     else
                     {
                         rTest.UpdateTestDesc("Tester unable to send EPT/rep data packet..");
-                        rTest.UpdateTestResult(TestResult.Fail);
+                        rTest.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(rTest, true);
                     }
                 }

@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl qIPhasePT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,Phase_Type.Power_Transfer_Phase, 0,10, MsgType.None);
                 if (qIPhasePT != null)
                 {
-                    rTest.UpdateTestResult(TestResult.Pass);
+                    rTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(rTest, true);
 
 
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else if (rp0PackList.Count > 1)
                     {
-                        rTest1.UpdateTestResult(TestResult.Pass);
+                        rTest1.UpdateTestResult(TestResult.PASS);
                         rTest1.UpdateTestDesc("Tester sent " + rp0PackList.Count + " RP/0 packets");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(rTest1, rp0PackList.First().GlobalPktIndex, rp0PackList.First().dStartTime, rp0PackList.First().dStartTime);
                         // Every adjacent pair overwrites rTest2, so only the last interval decides
@@ -110,9 +110,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // The interval must lie strictly inside 7.957–7.977 s, a ±10 ms window
                             // around 7.967 s.
                             if (val > 7.957 && val < 7.977)
-                                rTest2.UpdateTestResult(TestResult.Pass);
+                                rTest2.UpdateTestResult(TestResult.PASS);
                             else
-                                rTest2.UpdateTestResult(TestResult.Fail);
+                                rTest2.UpdateTestResult(TestResult.FAIL);
                             rTest2.UpdateTestDesc("Measured T_received is " + StaticHelpers.FormatTime(val, Units.Second) + " observed at "+ StaticHelpers.FormatTime(rp0PackList[k].dStartTime, Units.Second) + "Limits[7.957S ~ 7.977S]");
                         }
                         qITest.AddTest(rTest1, true);
@@ -120,14 +120,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        rTest1.UpdateTestResult(TestResult.Fail);
+                        rTest1.UpdateTestResult(TestResult.FAIL);
                         rTest1.UpdateTestDesc("Tester unable to send RP/0 packets.");
                         qITest.AddTest(rTest1, true);
                     }
                 }
                 else
                 {
-                    rTest.UpdateTestResult(TestResult.Fail);
+                    rTest.UpdateTestResult(TestResult.FAIL);
                     rTest.UpdateTestDesc("BSUT failed to be in PT phase atleast 8 seconds.");
                     qITest.AddTest(rTest, true);
                 }

@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         // The count itself is informational; pass or fail comes from the per-gap
                         // results added in the loop.
-                        RP8Count.UpdateTestResult(TestResult.INFO);
+                        RP8Count.UpdateTestResult(TestResult.Info);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(RP8Count, m_z.First().GlobalPktIndex, m_z.First().dStartTime, m_z.First().dStopTime);
                         qITest.AddTest(RP8Count);
                         double TReceived = 0;

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 1, MsgType.RP8);
                 if (PowerTransferPhase != null)
                 {
-                    QITest_TPPResult.UpdateTestResult(TestResult.Pass);
+                    QITest_TPPResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(QITest_TPPResult);
                     // The negotiation phase just before power transfer supplies the earlier RP
                     // packets, so a pattern that spans both phases can still match.
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                                 if (lst2[k + 3].msgType == MsgType.RP8)
                                                 {
                                                     Last_RP8 = lst2[k + 3];
-                                                    QITest_RP8_valid.UpdateTestResult(TestResult.Pass);
+                                                    QITest_RP8_valid.UpdateTestResult(TestResult.PASS);
                                                     QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP8, at " + StaticHelpers.FormatTime(lst2[k].dStartTime, Units.s));
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k].GlobalPktIndex, lst2[k].dStartTime, lst2[k].dStopTime);
                                                     // Together with the loop increment this skips four
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                                 }
                                                 else
                                                 {
-                                                    QITest_RP8_valid.UpdateTestResult(TestResult.Fail);
+                                                    QITest_RP8_valid.UpdateTestResult(TestResult.FAIL);
                                                     QITest_RP8_valid.UpdateTestDesc("RP8 packet is not inserted in place of fourth RP packet");
                                                     QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP, at " + StaticHelpers.FormatTime(lst2[k].dStartTime, Units.s));
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k].GlobalPktIndex, lst2[k].dStartTime, lst2[k].dStopTime);
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             }
                                             else
                                             {
-                                                QITest_RP8_valid.UpdateTestResult(TestResult.Inconclusive);
+                                                QITest_RP8_valid.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                 QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP8, at " + StaticHelpers.FormatTime(lst2[k].dStartTime, Units.s));
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k].GlobalPktIndex, lst2[k].dStartTime, lst2[k].dStopTime);
                                                 break;
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         }
                                         else
                                         {
-                                            QITest_RP8_valid.UpdateTestResult(TestResult.Inconclusive);
+                                            QITest_RP8_valid.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP8, at " + StaticHelpers.FormatTime(lst2[k].dStartTime, Units.s));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k].GlobalPktIndex, lst2[k].dStartTime, lst2[k].dStopTime);
                                             break;
@@ -181,14 +181,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                                 if (lst2[k + 4].msgType == MsgType.RP8)
                                                 {
                                                     Last_RP8 = lst2[k + 4];
-                                                    QITest_RP8_valid.UpdateTestResult(TestResult.Pass);
+                                                    QITest_RP8_valid.UpdateTestResult(TestResult.PASS);
                                                     QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP8 at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.s));
                                                     k = k + 4;
                                                     continue;
                                                 }
                                                 else
                                                 {
-                                                    QITest_RP8_valid.UpdateTestResult(TestResult.Fail);
+                                                    QITest_RP8_valid.UpdateTestResult(TestResult.FAIL);
                                                     QITest_RP8_valid.UpdateTestDesc("RP8 packet is not inserted in place of fourth RP packet");
                                                     QITest_RP8_valid.UpdateTestDesc("Tester sent sequence is RP-RP-RP-RP, at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.s));
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k + 1].GlobalPktIndex, lst2[k + 1].dStartTime, lst2[k + 1].dStopTime);
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             }
                                             else
                                             {
-                                                QITest_RP8_valid.UpdateTestResult(TestResult.Inconclusive);
+                                                QITest_RP8_valid.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                 QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP, at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.s));
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k + 1].GlobalPktIndex, lst2[k + 1].dStartTime, lst2[k + 1].dStopTime);
                                                 break;
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         }
                                         else
                                         {
-                                            QITest_RP8_valid.UpdateTestResult(TestResult.Inconclusive);
+                                            QITest_RP8_valid.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP8, at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.s));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k + 1].GlobalPktIndex, lst2[k + 1].dStartTime, lst2[k + 1].dStopTime);
                                             break;
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                     else
                                     {
-                                        QITest_RP8_valid.UpdateTestResult(TestResult.Inconclusive);
+                                        QITest_RP8_valid.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP8, at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.s));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k + 1].GlobalPktIndex, lst2[k + 1].dStartTime, lst2[k + 1].dStopTime);
                                         break;
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if (Tspace_term_tdetect <= 0.028)
                                     {
                                         QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.s) + " Limit is <=28 mS");
-                                        QITest_Term_Time.UpdateTestResult(TestResult.Pass);
+                                        QITest_Term_Time.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_Term_Time, msgDet.GlobalPktIndex, msgDet.dStartTime, Last_RP8.dStopTime);
                                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Term_Time, $"{Last_RP8?.dStartTime}", Tspace_term_tdetect * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
                                     }
@@ -267,12 +267,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             if (m_dGetCrossOverTime > 0.028)
                                             {
                                                 QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.s) + " Limit is <=28 mS");
-                                                QITest_Term_Time.UpdateTestResult(TestResult.Fail);
+                                                QITest_Term_Time.UpdateTestResult(TestResult.FAIL);
                                             }
                                             else
                                             {
                                                 QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.s) + " Limit is <=28 mS");
-                                                QITest_Term_Time.UpdateTestResult(TestResult.Pass);
+                                                QITest_Term_Time.UpdateTestResult(TestResult.PASS);
                                             }
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_Term_Time, msgDet.GlobalPktIndex, msgDet.dStartTime, Last_RP8.dStopTime);
                                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Term_Time, $"{Last_RP8?.dStartTime}", Tspace_term_tdetect * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         {
                                             Tspace_term_tdetect = 0;
                                             QITest_Term_Time.UpdateTestDesc("Coil Voltage dropped to < 200mV before transmitting Last RP8 packet");
-                                            QITest_Term_Time.UpdateTestResult(TestResult.Pass);
+                                            QITest_Term_Time.UpdateTestResult(TestResult.PASS);
                                         }
                                     }
                                     // The lifted nulls make this false when either time is
@@ -290,14 +290,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if (msgDet?.dStartTime - Last_RP8?.dStartTime > 60)
                                     {
                                         QITest_RP8_valid.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                        QITest_RP8_valid.UpdateTestResult(TestResult.Inconclusive);
+                                        QITest_RP8_valid.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         if(Last_RP8!=null)
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_Term_Time, msgDet.GlobalPktIndex, msgDet.dStartTime, Last_RP8.dStartTime);
                                     }
                                 }
                                 else
                                 {
-                                    QITest_Term_Time.UpdateTestResult(TestResult.Inconclusive);
+                                    QITest_Term_Time.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     QITest_Term_Time.UpdateTestDesc("Tester unable to send RP8 packet.");
                                 }
                                 qITest.AddTest(QITest_Term_Time);
@@ -326,7 +326,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         if (Tspace_term_tdetect <= 0.028)
                                         {
                                             QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.s) + " Limit is <=28 mS");
-                                            QITest_Term_Time.UpdateTestResult(TestResult.Pass);
+                                            QITest_Term_Time.UpdateTestResult(TestResult.PASS);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_Term_Time, CFG2.GlobalPktIndex, CFG2.dStartTime, Last_RP8.dStopTime);
                                         }
                                         else
@@ -339,12 +339,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                                 if (m_dGetCrossOverTime > 0.028)
                                                 {
                                                     QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.s) + " Limit is <=28 mS");
-                                                    QITest_Term_Time.UpdateTestResult(TestResult.Fail);
+                                                    QITest_Term_Time.UpdateTestResult(TestResult.FAIL);
                                                 }
                                                 else
                                                 {
                                                     QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.s) + " Limit is <=28 mS");
-                                                    QITest_Term_Time.UpdateTestResult(TestResult.Pass);
+                                                    QITest_Term_Time.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_Term_Time, CFG2.GlobalPktIndex, CFG2.dStartTime, Last_RP8.dStopTime);
 
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             {
                                                 Tspace_term_tdetect = 0;
                                                 QITest_Term_Time.UpdateTestDesc("Coil Voltage dropped to < 200mV before transmitting Last RP8 packet");
-                                                QITest_Term_Time.UpdateTestResult(TestResult.Pass);
+                                                QITest_Term_Time.UpdateTestResult(TestResult.PASS);
                                             }
                                         }
 
@@ -363,21 +363,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         if (CFG2?.dStartTime - Last_RP8?.dStartTime > 60)
                                         {
                                             QITest_RP8_valid.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                            QITest_RP8_valid.UpdateTestResult(TestResult.Inconclusive);
+                                            QITest_RP8_valid.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             if (Last_RP8 != null)
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_Term_Time, CFG2.GlobalPktIndex, CFG2.dStartTime, Last_RP8.dStartTime);
                                         }
                                     }
                                     else
                                     {
-                                        QITest_Term_Time.UpdateTestResult(TestResult.Inconclusive);
+                                        QITest_Term_Time.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         QITest_Term_Time.UpdateTestDesc("Tester unable to send RP8 packet.");
                                     }
                                     qITest.AddTest(QITest_Term_Time);
                                 }
                                 else
                                 {
-                                    QITest_Term_Time.UpdateTestResult(TestResult.Inconclusive);
+                                    QITest_Term_Time.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     QITest_Term_Time.UpdateTestDesc("BSUT didn't removed power signal");
                                     qITest.AddTest(QITest_Term_Time);
                                 }
@@ -385,7 +385,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            QITest_RP8_valid.UpdateTestResult(TestResult.Inconclusive);
+                            QITest_RP8_valid.UpdateTestResult(TestResult.INCONCLUSIVE);
                             QITest_RP8_valid.UpdateTestDesc("Tester couldnot able to send atleast 4 RP packets.");
                             qITest.AddTest(QITest_RP8_valid);
                         }
@@ -393,14 +393,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         QITest_TPPResult.UpdateTestDesc("BSUT could not able to enter into Calibration phase before Power transfer phase..");
-                        QITest_TPPResult.UpdateTestResult(TestResult.Inconclusive);
+                        QITest_TPPResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITest.AddTest(QITest_TPPResult);
                     }
                 }
                 else
                 {
                     QITest_TPPResult.UpdateTestDesc("BSUT could not able to enter into Power Transfer phase with atleast four RP packets..");
-                    QITest_TPPResult.UpdateTestResult(TestResult.Inconclusive);
+                    QITest_TPPResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest.AddTest(QITest_TPPResult);
                 }
             }

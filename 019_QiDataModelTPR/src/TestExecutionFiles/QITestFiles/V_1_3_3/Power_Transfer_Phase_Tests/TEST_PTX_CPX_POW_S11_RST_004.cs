@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return _retVal;
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (qIPhase != null)
                 {
                     //Pass Power Transfer Phase
-                    qITestPTE.UpdateTestResult(TestResult.Pass);
+                    qITestPTE.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestPTE, true);
                     //Analyze EPT packet
                     QIMsg reliablePacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ReceivedPowerPacket, 1);
@@ -94,9 +94,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // block.
                         if (eptPacket.dStartTime < (reliablePacket.dStartTime + 8)
                             && eptPacket.dStartTime > (reliablePacket.dStartTime + 2))
-                            qITestEPT.UpdateTestResult(TestResult.Pass);
+                            qITestEPT.UpdateTestResult(TestResult.PASS);
                         else
-                            qITestEPT.UpdateTestResult(TestResult.Not_Executed);
+                            qITestEPT.UpdateTestResult(TestResult.NOT_EXECUTED);
 
                         qITestEPT.UpdateTestDesc("Tester sent EPT packet at " + StaticHelpers.FormatTime(eptPacket.dStartTime)
                             + " Limits[ " + StaticHelpers.FormatTime(reliablePacket.dStartTime + 2) + "~" + StaticHelpers.FormatTime(reliablePacket.dStartTime + 8) + " ]");
@@ -118,9 +118,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // and ping 20.250 gives 0.150, which passes the 0.060 to 0.500 limit.
                             timing = nextPing.dStartTime - eptPacket.dStopTime;
                             if (timing >= 0.060 && timing <= 0.500)
-                                qITestTNextPing.UpdateTestResult(TestResult.Pass);
+                                qITestTNextPing.UpdateTestResult(TestResult.PASS);
                             else
-                                qITestTNextPing.UpdateTestResult(TestResult.Fail);
+                                qITestTNextPing.UpdateTestResult(TestResult.FAIL);
 
                             qITestTNextPing.UpdateTestDesc("Measured T nextping is " + StaticHelpers.FormatTime(timing)
                                + " at " + StaticHelpers.FormatTime(eptPacket.dStartTime) + " Limits[60 mS ~ 500 mS]");
@@ -136,14 +136,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            qITestTNextPing.UpdateTestResult(TestResult.Not_Executed);
+                            qITestTNextPing.UpdateTestResult(TestResult.NOT_EXECUTED);
                             qITestTNextPing.UpdateTestDesc("BSUT could not able to enter ping phase after EPT packet.");
                         }
                         qITest.AddTest(qITestTNextPing, true);
                     }
                     else
                     {
-                        qITestEPT.UpdateTestResult(TestResult.Not_Executed);
+                        qITestEPT.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITestEPT.UpdateTestDesc("Unable to measure T nextping since there is no EPT packet.");
                         qITest.AddTest(qITestEPT, true);
                     }
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qITestPTE.UpdateTestDesc("BSUT could not able to enter into Power Transfer phase with EPT data packet.");
-                    qITestPTE.UpdateTestResult(TestResult.Not_Executed);
+                    qITestPTE.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITest.AddTest(qITestPTE, true);
                 }
             }//end of try

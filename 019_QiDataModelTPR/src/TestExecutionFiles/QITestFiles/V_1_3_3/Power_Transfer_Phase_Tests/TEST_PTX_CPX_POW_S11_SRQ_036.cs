@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return _retVal;
@@ -61,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     (MsgType)RXREP.RP_2);
                 if (qIPhase != null)
                 {
-                    qITestRP.UpdateTestResult(TestResult.Pass);
+                    qITestRP.UpdateTestResult(TestResult.PASS);
                     // Find is safe here because the phase was chosen for containing this packet
                     // type.
                     qITestRP.UpdateTestDesc("Tester sent RP data packet at " + StaticHelpers.FormatTime(qIPhase.qIMsgs.Find(x => (int)x.msgType == (int)RXREP.RP_2).dStartTime));
@@ -96,9 +96,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // updated for each SRQ, the last SRQ examined sets the final
                                     // result.
                                     if (SRQ_Response?.msgType == MsgType.NotDefinedResponse)
-                                        qITestPatternsofSRQ_en.UpdateTestResult(TestResult.Pass);
+                                        qITestPatternsofSRQ_en.UpdateTestResult(TestResult.PASS);
                                     else
-                                        qITestPatternsofSRQ_en.UpdateTestResult(TestResult.Fail);
+                                        qITestPatternsofSRQ_en.UpdateTestResult(TestResult.FAIL);
 
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestPatternsofSRQ_en, SRQ_Response.GlobalPktIndex, SRQ_Response.dStartTime, SRQ_Response.dStopTime);
 
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else//n Data Packet
                                 {
                                     // No response at all is also a pass for this step.
-                                    qITestPatternsofSRQ_en.UpdateTestResult(TestResult.Pass);
+                                    qITestPatternsofSRQ_en.UpdateTestResult(TestResult.PASS);
                                     qITestPatternsofSRQ_en.UpdateTestDesc("No response is observed for SRQ/en data packet at " + StaticHelpers.FormatTime(lsAllSRQ[i].dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestPatternsofSRQ_en, lsAllSRQ[i].GlobalPktIndex, lsAllSRQ[i].dStartTime, lsAllSRQ[i].dStopTime);
                                 }
@@ -116,9 +116,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // At least two responses are needed; zero or one fails.
                         if (lsSRQ_Responses.Count < 2)
-                            qITestSRQ_enResponses.UpdateTestResult(TestResult.Fail);
+                            qITestSRQ_enResponses.UpdateTestResult(TestResult.FAIL);
                         else
-                            qITestSRQ_enResponses.UpdateTestResult(TestResult.Pass);
+                            qITestSRQ_enResponses.UpdateTestResult(TestResult.PASS);
 
                         // Guarded on the response count, since lsSRQ is empty when none of the
                         // SRQs had auth type 0.
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         //step 3: N0 Id packet
                         qITestRP.UpdateTestDesc("BSUT could not able to enter into Negotiation Phase..");
-                        qITestRP.UpdateTestResult(TestResult.Not_Executed);
+                        qITestRP.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITest.AddTest(qITestRP, true);
                     }
                 }
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 {
                     //step 2: No RP packet
                     qITestRP.UpdateTestDesc("BSUT could not able to enter into Calibration phase with atleast one RP packet..");
-                    qITestRP.UpdateTestResult(TestResult.Not_Executed);
+                    qITestRP.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITest.AddTest(qITestRP, true);
                 }
             }//end of try

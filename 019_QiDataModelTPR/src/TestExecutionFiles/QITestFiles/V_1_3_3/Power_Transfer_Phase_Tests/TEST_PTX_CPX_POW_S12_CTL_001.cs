@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             { 
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Only messages that start strictly after that VRECT assertion are
                             // kept; an empty result yields zero CE counts and no voltage checks.
                             powerTransferqiMsgs = PTqIPhaseControl.qIMsgs.FindAll(x => x.dStartTime > VoltageRegulationAfter35R.dStartTime);
-                            qITest1.UpdateTestResult(TestResult.Pass);
+                            qITest1.UpdateTestResult(TestResult.PASS);
                             qITest.AddTest(qITest1, true);
 
                             // The start index is still taken from the first message of the
@@ -140,9 +140,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             List<QIMsg> CEMsgswithExpectedValues = ObjComm.objhelper.GetCEMsgswithExpectedValues(powerTransferqiMsgs, PTqIPhaseControl.qIMsgs[0].iMsgInd, new List<int> { -60 }, 5);
                             // Fewer than five -60 packets gives Inconclusive rather than Fail.
                             if (CEMsgswithExpectedValues.Count >= 5)
-                                qITest2.UpdateTestResult(TestResult.Pass);
+                                qITest2.UpdateTestResult(TestResult.PASS);
                             else
-                                qITest2.UpdateTestResult(TestResult.Inconclusive);
+                                qITest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                             qITest2.UpdateTestDesc("Tester sent " + CEMsgswithExpectedValues.Count + " CE packets with -60 value", -1);
                             if (CEMsgswithExpectedValues.Count > 0)
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, CEMsgswithExpectedValues.First().GlobalPktIndex, CEMsgswithExpectedValues.First().dStartTime, CEMsgswithExpectedValues.First().dStopTime);
@@ -176,8 +176,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     double VrectAvgValueCurr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppFrameWork.DataSetMeasurands.TPR_IVCurrentLimitOnApp_P1, powerTransferqiMsgs[i + 1].dStartTime - 0.010, .0001);
                                     string CETime_VrectAvgValuePrev = StaticHelpers.FormatVolt(VrecAvgValuePrev, Units.U_);
                                     string CETime_VrectAvgValueCurr = StaticHelpers.FormatVolt(VrectAvgValueCurr, Units.U_);
-                                    qITestRes01.UpdateTestResult(TestResult.Pass);
-                                    qITest3.UpdateTestResult(TestResult.Pass);
+                                    qITestRes01.UpdateTestResult(TestResult.PASS);
+                                    qITest3.UpdateTestResult(TestResult.PASS);
                                     qITestRes01.UpdateTestDesc(string.Format("Measured Uro{0} is ", CECounter) + CETime_VrectAvgValuePrev + " at " + StaticHelpers.FormatTime(powerTransferqiMsgs[i].dStopTime + 0.0265), -1);
                                     qITest3.UpdateTestDesc(string.Format("Measured Vro{0} is ", CECounter) + CETime_VrectAvgValueCurr + " at " + StaticHelpers.FormatTime(powerTransferqiMsgs[i + 1].dStartTime - 0.010), -1);
                                     // Each measurement is mapped to a 1 ms window starting at its
@@ -192,9 +192,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // V passes.
                                     double VoltDifference = Math.Abs(Math.Round(VrecAvgValuePrev, 3) - Math.Round(VrectAvgValueCurr, 3));
                                     if (VoltDifference > 0.1)
-                                        qiTestResultVdiff.UpdateTestResult(TestResult.Fail);
+                                        qiTestResultVdiff.UpdateTestResult(TestResult.FAIL);
                                     else
-                                        qiTestResultVdiff.UpdateTestResult(TestResult.Pass);
+                                        qiTestResultVdiff.UpdateTestResult(TestResult.PASS);
 
                                     // The difference is stored in volts and scaled by 1000 for
                                     // display in millivolts.
@@ -216,21 +216,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         {
                             // Here the e-load assertion was found but no VRECT assertion followed
                             // it.
-                            qITest1.UpdateTestResult(TestResult.Inconclusive);
+                            qITest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                             qITest1.UpdateTestDesc("TPR unable to regulate the power level to its target operating point.");
                             qITest.AddTest(qITest1, true);
                         }
                     }
                     else
                     {
-                        qITest1.UpdateTestResult(TestResult.Inconclusive);
+                        qITest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITest1.UpdateTestDesc("TPR unable to regulate the power level to its target operating point.");
                         qITest.AddTest(qITest1, true);
                     }
                 }
                 else
                 {
-                    qITest1.UpdateTestResult(TestResult.Inconclusive);
+                    qITest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with CE -60.");
                     qITest.AddTest(qITest1, true);
                 }

@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             { 
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return isValidated;
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Strict greater-than: a packet starting at the same time as the
                             // assertion is dropped.
                             powerTransferqiMsgs = PTqIPhaseControl.qIMsgs.FindAll(x => x.dStartTime > VoltageRegulationAfter35R.dStartTime);
-                            qITest1.UpdateTestResult(TestResult.Pass);
+                            qITest1.UpdateTestResult(TestResult.PASS);
                             qITest.AddTest(qITest1, true);
 
                             // The start index comes from the unfiltered phase, even though the
@@ -133,9 +133,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             List<QIMsg> CEMsgswithExpectedValues = ObjComm.objhelper.GetCEMsgswithExpectedValues(powerTransferqiMsgs, PTqIPhaseControl.qIMsgs[0].iMsgInd, new List<int> { -60 }, 5);
                             // A shortfall of -60 packets is Inconclusive, not Fail.
                             if (CEMsgswithExpectedValues.Count >= 5)
-                                qITest2.UpdateTestResult(TestResult.Pass);
+                                qITest2.UpdateTestResult(TestResult.PASS);
                             else
-                                qITest2.UpdateTestResult(TestResult.Inconclusive);
+                                qITest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                             if (CEMsgswithExpectedValues.Count > 0)
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, CEMsgswithExpectedValues.First().GlobalPktIndex, CEMsgswithExpectedValues.First().dStartTime, CEMsgswithExpectedValues.First().dStopTime);
                             qITest2.UpdateTestDesc("Tester sent " + CEMsgswithExpectedValues.Count + " CE packets with -60 value", -1);
@@ -168,8 +168,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     double VrectAvgValueCurr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppFrameWork.DataSetMeasurands.TPR_IVCurrentLimitOnApp_P1, powerTransferqiMsgs[i].dStopTime + 0.0045, .0001);
                                     string CETime_VrectAvgValuePrev = StaticHelpers.FormatVolt(VrecAvgValuePrev, Units.U_);
                                     string CETime_VrectAvgValueCurr = StaticHelpers.FormatVolt(VrectAvgValueCurr, Units.U_);
-                                    qITestRes01.UpdateTestResult(TestResult.Pass);
-                                    qITest3.UpdateTestResult(TestResult.Pass);
+                                    qITestRes01.UpdateTestResult(TestResult.PASS);
+                                    qITest3.UpdateTestResult(TestResult.PASS);
                                     qITestRes01.UpdateTestDesc(string.Format("Measured Uro{0} is ", CECounter) + CETime_VrectAvgValuePrev + " at " + StaticHelpers.FormatTime(powerTransferqiMsgs[i].dStartTime -0.010), -1);
                                     qITest3.UpdateTestDesc(string.Format("Measured Vro{0} is ", CECounter) + CETime_VrectAvgValueCurr + " at " + StaticHelpers.FormatTime(powerTransferqiMsgs[i].dStopTime + 0.0045), -1);
                                     // Each result points at the CE packet index, with a 1 ms
@@ -185,9 +185,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // which fails; a difference of exactly 0.100 V passes.
                                     double VoltDifference = Math.Abs(Math.Round(VrecAvgValuePrev, 3) - Math.Round(VrectAvgValueCurr, 3));
                                     if (VoltDifference > 0.1)
-                                        qiTestResultVdiff.UpdateTestResult(TestResult.Fail);
+                                        qiTestResultVdiff.UpdateTestResult(TestResult.FAIL);
                                     else
-                                        qiTestResultVdiff.UpdateTestResult(TestResult.Pass);
+                                        qiTestResultVdiff.UpdateTestResult(TestResult.PASS);
 
                                     // The difference is kept in volts internally and multiplied by
                                     // 1000 for the millivolt display.
@@ -208,21 +208,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         {
                             // The e-load assertion exists but no VRECT assertion follows it, so
                             // there is nothing to anchor the window on.
-                            qITest1.UpdateTestResult(TestResult.Inconclusive);
+                            qITest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                             qITest1.UpdateTestDesc("TPR unable to regulate the power level to its target operating point.");
                             qITest.AddTest(qITest1, true);
                         }
                     }
                     else
                     {
-                        qITest1.UpdateTestResult(TestResult.Inconclusive);
+                        qITest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITest1.UpdateTestDesc("TPR unable to regulate the power level to its target operating point.");
                         qITest.AddTest(qITest1, true);
                     }
                 }
                 else
                 {
-                    qITest1.UpdateTestResult(TestResult.Inconclusive);
+                    qITest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with CE -60.");
                     qITest.AddTest(qITest1, true);
                 }

@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 PTx's not supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             }
 
             return bResult;
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 bResult = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NOT_APPLICABLE)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return blnTestCompleteStatus;
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 {
                     QIPhaseControl qIPhaseControl_Phase_Start = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Phase_Power_Transfer, MsgType.ADT_1e);
 
-                    qITest_Validate_ADT_Phase_Start.UpdateTestResult(TestResult.Pass);
+                    qITest_Validate_ADT_Phase_Start.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest_Validate_ADT_Phase_Start, true);
 
                     QIMsg qIMsg_Start_time = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl_Phase_Start.qIMsgs, MsgType.StartTime_TPrimeTX, MsgDecodedEnum.Start_Time, 0);
@@ -115,16 +115,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // time fails; with a start of 10.0 only times between 11.0 and 15.0
                             // pass.
                             if (qIMsg_ADT.dStartTime < qIMsg_Start_time.dStartTime + 5 && qIMsg_ADT.dStartTime > qIMsg_Start_time.dStartTime + 1)
-                                qITest_Validate_ADT_Packet_Send.UpdateTestResult(TestResult.Pass);
+                                qITest_Validate_ADT_Packet_Send.UpdateTestResult(TestResult.PASS);
                             else
-                                qITest_Validate_ADT_Packet_Send.UpdateTestResult(TestResult.Fail);
+                                qITest_Validate_ADT_Packet_Send.UpdateTestResult(TestResult.FAIL);
                             qITest_Validate_ADT_Packet_Send.UpdateTestDesc("ADT/1e packet is sent at " + StaticHelpers.FormatTime(qIMsg_ADT.dStartTime) + " Limits[ " + StaticHelpers.FormatTime(qIMsg_Start_time.dStartTime + 1) + "~" + StaticHelpers.FormatTime(qIMsg_Start_time.dStartTime + 5) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Validate_ADT_Packet_Send, qIMsg_ADT.GlobalPktIndex, qIMsg_ADT.dStartTime, qIMsg_ADT.dStopTime);
                             qITest.AddTest(qITest_Validate_ADT_Packet_Send, true);
                         }
                         else
                         {
-                            qITest_Validate_ADT_Packet_Send.UpdateTestResult(TestResult.Fail);
+                            qITest_Validate_ADT_Packet_Send.UpdateTestResult(TestResult.FAIL);
                             qITest_Validate_ADT_Packet_Send.UpdateTestDesc("Tester failed to send ADT/1e data packet.");
                             qITest.AddTest(qITest_Validate_ADT_Packet_Send, true);
                         }
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // Only the two ATR types pass; any other response type is
                                     // reported as a warning and does not fail the case.
                                     if (qIMsg_GetQImessageResponse?.msgType == MsgType.ATR_af7f || qIMsg_GetQImessageResponse?.msgType == MsgType.ATR_af59)
-                                        qITest_Validate_Resp_Timing.UpdateTestResult(TestResult.Pass);
+                                        qITest_Validate_Resp_Timing.UpdateTestResult(TestResult.PASS);
                                     else
                                         qITest_Validate_Resp_Timing.UpdateTestResult(TestResult.Warning);
 
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    qITest_Validate_Resp_Timing.UpdateTestResult(TestResult.Fail);
+                                    qITest_Validate_Resp_Timing.UpdateTestResult(TestResult.FAIL);
                                     qITest_Validate_Resp_Timing.UpdateTestDesc("No response is generated for ADT/1e data packet at " + StaticHelpers.FormatTime(lstOfStartPhasePackets[i].dStartTime));
                                 }
 
@@ -193,21 +193,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     qITest_Validate_5_Resp_ADT_1e.UpdateTestDesc("5 responses not received within 60 sec");
-                                    qITest_Validate_5_Resp_ADT_1e.UpdateTestResult(TestResult.Fail);
+                                    qITest_Validate_5_Resp_ADT_1e.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(qITest_Validate_5_Resp_ADT_1e, true);
                                 }
                             }
                             else
                             {
                                 qITest_Validate_5_Resp_ADT_1e.UpdateTestDesc("5 responses not received within 60 sec");
-                                qITest_Validate_5_Resp_ADT_1e.UpdateTestResult(TestResult.Fail);
+                                qITest_Validate_5_Resp_ADT_1e.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITest_Validate_5_Resp_ADT_1e, true);
                             }
                         }
                         else
                         {
                             qITest_Validate_Resp_Timing = new QITestResult(string.Format("{0} : Verify Response of ADT/1e packet", testCase.TestDetailsfromSpecVersion._testID), 3);
-                            qITest_Validate_Resp_Timing.UpdateTestResult(TestResult.Fail);
+                            qITest_Validate_Resp_Timing.UpdateTestResult(TestResult.FAIL);
                             qITest_Validate_Resp_Timing.UpdateTestDesc("Tester unable to send atleast 5 ADT/1e packets");
                             qITest.AddTest(qITest_Validate_Resp_Timing, true);
                         }
@@ -216,14 +216,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         // Reached when the power transfer phase has no start time message; the
                         // description text here does not name ADT/1e.
-                        qITest_Validate_ADT_Packet_Send.UpdateTestResult(TestResult.Fail);
+                        qITest_Validate_ADT_Packet_Send.UpdateTestResult(TestResult.FAIL);
                         qITest_Validate_ADT_Packet_Send.UpdateTestDesc("Tester failed to send RP/0 data packet.");
                         qITest.AddTest(qITest_Validate_ADT_Packet_Send, true);
                     }
                 }
                 else
                 {
-                    qITest_Validate_ADT_Phase_Start.UpdateTestResult(TestResult.Fail);
+                    qITest_Validate_ADT_Phase_Start.UpdateTestResult(TestResult.FAIL);
                     qITest_Validate_ADT_Phase_Start.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/1e packets.");
                     qITest.AddTest(qITest_Validate_ADT_Phase_Start, true);
                 }

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // An empty helper list means the case was not selected or no capture was stored,
                 // so the case fails instead of passing by default.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
             }
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (powertranferphase != null)
                 {
                     powertranferphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_2e);
-                    enterpt.UpdateTestResult(TestResult.Pass);
+                    enterpt.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(enterpt);
 
                     // The first RP packet in the phase is the time reference for when the first
@@ -112,9 +112,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // less than 5 time units after the RP start; an RP at 10.0 gives a
                             // window of 10.0 to 15.0, both ends excluded.
                             if (qIMsg.dStartTime < (entertpt.dStartTime + 5) && qIMsg.dStartTime > (entertpt.dStartTime + 1))
-                                Test_RPMsgs.UpdateTestResult(TestResult.Pass);
+                                Test_RPMsgs.UpdateTestResult(TestResult.PASS);
                             else
-                                Test_RPMsgs.UpdateTestResult(TestResult.Fail);
+                                Test_RPMsgs.UpdateTestResult(TestResult.FAIL);
                             Test_RPMsgs.UpdateTestDesc("ADT/2e packet is sent at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MicroSecond) + " Limits[ " + StaticHelpers.FormatTime((entertpt.dStartTime + 1), Units.MicroSecond) + "~" +
                             StaticHelpers.FormatTime((entertpt.dStartTime + 5), Units.MicroSecond) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Test_RPMsgs, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            Test_RPMsgs.UpdateTestResult(TestResult.Fail);
+                            Test_RPMsgs.UpdateTestResult(TestResult.FAIL);
                             Test_RPMsgs.UpdateTestDesc("Tester failed to send ADT/2e data packet.");
                             qITest.AddTest(Test_RPMsgs);
                             // Fail case
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // DEND or CEP counts as a pass; any other response only gives
                                     // a warning, while no response fails.
                                     if ((msgResponse != null && msgResponse.msgType == MsgType.DEND) || (msgResponse != null && msgResponse.msgType == MsgType.CEP))
-                                        Test_msgResponse.UpdateTestResult(TestResult.Pass);
+                                        Test_msgResponse.UpdateTestResult(TestResult.PASS);
                                     else
                                         Test_msgResponse.UpdateTestResult(TestResult.Warning);
 
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    Test_msgResponse.UpdateTestResult(TestResult.Fail);
+                                    Test_msgResponse.UpdateTestResult(TestResult.FAIL);
                                     Test_msgResponse.UpdateTestDesc("No response is generated for ADT/2e data packet at " + StaticHelpers.FormatTime(qiMsg_[k].dStartTime, Units.MicroSecond));
                                     // fail case
                                 }
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     Test_Responses.UpdateTestDesc("5 responses not received within 60 sec");
-                                    Test_Responses.UpdateTestResult(TestResult.Fail);
+                                    Test_Responses.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(Test_Responses);
                                 }
                             }
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 // fail
                                 Test_Responses.UpdateTestDesc("5 responses not received within 60 sec");
-                                Test_Responses.UpdateTestResult(TestResult.Fail);
+                                Test_Responses.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Test_Responses);
                             }
                         }
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Five packets are needed for the spacing, response and 60-second
                             // checks, so all of them are replaced by this one failure.
                             Test_msgResponse = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of ADT/2e packet", TestResultdataTss.ValidatemsgType);
-                            Test_msgResponse.UpdateTestResult(TestResult.Fail);
+                            Test_msgResponse.UpdateTestResult(TestResult.FAIL);
                             Test_msgResponse.UpdateTestDesc("Tester unable to send atleast 5 ADT/2e packets");
                             qITest.AddTest(Test_msgResponse);
                         }
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         // Without an RP reference none of the timing checks can run.
-                        Test_RPMsgs.UpdateTestResult(TestResult.Fail);
+                        Test_RPMsgs.UpdateTestResult(TestResult.FAIL);
                         Test_RPMsgs.UpdateTestDesc("Tester failed to send RP/0 data packet.");
                         qITest.AddTest(Test_RPMsgs);
                         // fail case
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 }
                 else
                 {
-                    enterpt.UpdateTestResult(TestResult.Fail);
+                    enterpt.UpdateTestResult(TestResult.FAIL);
                     enterpt.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/2e packets.");
                     qITest.AddTest(enterpt);
                 }

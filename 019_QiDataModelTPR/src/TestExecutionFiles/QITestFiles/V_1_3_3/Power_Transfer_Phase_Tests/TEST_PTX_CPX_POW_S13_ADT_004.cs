@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // An empty helper list means no capture was stored, so the case fails instead of
                 // passing by default.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
             }
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (powertranferphase != null)
                 {
                     powertranferphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_2o);
-                    enterpt.UpdateTestResult(TestResult.Pass);
+                    enterpt.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(enterpt);
 
                     // The first RP packet in the phase is the reference for the first ADT/2o send
@@ -98,9 +98,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Strict window: an RP at 10.0 allows only send times between 10.0 and
                             // 15.0, both ends excluded.
                             if (qIMsg.dStartTime < (entertpt.dStartTime + 5) && qIMsg.dStartTime > (entertpt.dStartTime + 1))
-                                Test_RPMsgs.UpdateTestResult(TestResult.Pass);
+                                Test_RPMsgs.UpdateTestResult(TestResult.PASS);
                             else
-                                Test_RPMsgs.UpdateTestResult(TestResult.Fail);
+                                Test_RPMsgs.UpdateTestResult(TestResult.FAIL);
                             Test_RPMsgs.UpdateTestDesc("ADT/2o packet is sent at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MicroSecond) + " Limits[ " + StaticHelpers.FormatTime((entertpt.dStartTime + 1), Units.MicroSecond) + "~" +
                             StaticHelpers.FormatTime((entertpt.dStartTime + 5), Units.MicroSecond) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Test_RPMsgs, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            Test_RPMsgs.UpdateTestResult(TestResult.Fail);
+                            Test_RPMsgs.UpdateTestResult(TestResult.FAIL);
                             Test_RPMsgs.UpdateTestDesc("Tester failed to send ADT/2o data packet.");
                             qITest.AddTest(Test_RPMsgs);
                             // Fail case
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // DEND or CEP passes, any other response is a warning, and no
                                     // response fails.
                                     if ((msgResponse != null && msgResponse.msgType == MsgType.DEND) || (msgResponse != null && msgResponse.msgType == MsgType.CEP))
-                                        Test_msgResponse.UpdateTestResult(TestResult.Pass);
+                                        Test_msgResponse.UpdateTestResult(TestResult.PASS);
                                     else
                                         Test_msgResponse.UpdateTestResult(TestResult.Warning);
 
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    Test_msgResponse.UpdateTestResult(TestResult.Fail);
+                                    Test_msgResponse.UpdateTestResult(TestResult.FAIL);
                                     Test_msgResponse.UpdateTestDesc("No response is generated for ADT/2o data packet at " + StaticHelpers.FormatTime(qiMsg_[k].dStartTime, Units.MicroSecond));
                                     // fail case
                                 }
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     Test_Responses.UpdateTestDesc("5 responses not received within 60 sec");
-                                    Test_Responses.UpdateTestResult(TestResult.Fail);
+                                    Test_Responses.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(Test_Responses);
                                 }
                             }
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 // fail
                                 Test_Responses.UpdateTestDesc("5 responses not received within 60 sec");
-                                Test_Responses.UpdateTestResult(TestResult.Fail);
+                                Test_Responses.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Test_Responses);
                             }
                         }
@@ -191,14 +191,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Fewer than five packets replaces the spacing, response and 60-second
                             // checks with one failure.
                             Test_msgResponse = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of ADT/2o packet", TestResultdataTss.ValidatemsgType);
-                            Test_msgResponse.UpdateTestResult(TestResult.Fail);
+                            Test_msgResponse.UpdateTestResult(TestResult.FAIL);
                             Test_msgResponse.UpdateTestDesc("Tester unable to send atleast 5 ADT/2o packets");
                             qITest.AddTest(Test_msgResponse);
                         }
                     }
                     else
                     {
-                        Test_RPMsgs.UpdateTestResult(TestResult.Fail);
+                        Test_RPMsgs.UpdateTestResult(TestResult.FAIL);
                         Test_RPMsgs.UpdateTestDesc("Tester failed to send RP/0 data packet.");
                         qITest.AddTest(Test_RPMsgs);
                         // fail case
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 }
                 else
                 {
-                    enterpt.UpdateTestResult(TestResult.Fail);
+                    enterpt.UpdateTestResult(TestResult.FAIL);
                     enterpt.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/2o packets.");
                     qITest.AddTest(enterpt);
                 }

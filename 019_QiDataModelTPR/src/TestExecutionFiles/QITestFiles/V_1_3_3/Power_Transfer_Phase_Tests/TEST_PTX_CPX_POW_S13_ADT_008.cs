@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     phaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, 
                         Phase_Type.Pwr_Transfer,
                         MsgType.TPR_GENERAL_POWER_CONTRACT_ADT_4O);
-                    test_1.UpdateTestResult(TestResult.Pass);
+                    test_1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(test_1);
                     // The measured-Q-value message is the reference point; its start time anchors
                     // the send window and its index bounds the tester packet search.
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             //        NA if otherwise
                             if (adt_4e_tester_msg.dStartTime < (adt_4q_sent_msg.dStartTime + (double)TimeoutDuration._5_SecsTimeout) &&
                                 adt_4e_tester_msg.dStartTime > (adt_4q_sent_msg.dStartTime + (double)TimeoutDuration._1_SecTimeout))
-                                test_2.UpdateTestResult(TestResult.Pass);
+                                test_2.UpdateTestResult(TestResult.PASS);
                             else
                                 test_2.UpdateTestResult(TestResult.NA);
                             test_2.UpdateTestDesc("ADT/4o packet is sent at " + StaticHelpers.FormatTime(adt_4e_tester_msg.dStartTime)
@@ -196,9 +196,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // other response type fails.
                                     if ((response_msg != null && (int)response_msg.msgType == 0xAAFF)
                                         || (response_msg != null && (int)response_msg.msgType == 0xAAE9))
-                                        test_3.UpdateTestResult(TestResult.Pass);
+                                        test_3.UpdateTestResult(TestResult.PASS);
                                     else
-                                        test_3.UpdateTestResult(TestResult.Fail);
+                                        test_3.UpdateTestResult(TestResult.FAIL);
 
                                     test_3.UpdateTestDesc("Response generated for ADT/4o data packet is " + response_msg.msgType.ToString()
                                         + " at " + StaticHelpers.FormatTime(response_msg.dStartTime), -1);

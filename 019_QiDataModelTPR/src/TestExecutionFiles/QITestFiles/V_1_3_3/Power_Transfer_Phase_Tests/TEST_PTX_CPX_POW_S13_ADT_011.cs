@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestPhase_Aborted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // the phase instance with the most messages, and every later search runs on
                     // it.
                     qiPC = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer_Phase, MsgType.MSG_ADT_6el);
-                    Step1.UpdateTestResult(TestResult.Test_Pass);
+                    Step1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Step1);
 
                     // The first RP/0 test packet in the phase is the time reference for the first
@@ -132,9 +132,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // dStartTime: a packet 1 after RP/0 is outside it, and one 3 after is
                             // inside.
                             if (qiADT.dStartTime < qiRP_0_Msg.dStartTime + 5 && qiADT.dStartTime > (qiRP_0_Msg.dStartTime + 1))
-                                Step2.UpdateTestResult(TestResult.Test_Pass);
+                                Step2.UpdateTestResult(TestResult.PASS);
                             else
-                                Step2.UpdateTestResult(TestResult.TestPhase_Aborted);
+                                Step2.UpdateTestResult(TestResult.Aborted);
 
                             Step2.UpdateTestDesc("ADT/6e packet is sent at " + StaticHelpers.FormatTime(qiADT.dStartTime, Units.Unit_mSec) + " Limits[ " + StaticHelpers.FormatTime(qiRP_0_Msg.dStartTime + 1, Units.Unit_mSec) + "~"
                                 + StaticHelpers.FormatTime(qiRP_0_Msg.dStartTime + 5, Units.Unit_mSec) + " ]");
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            Step2.UpdateTestResult(TestResult.TestPhase_Aborted);
+                            Step2.UpdateTestResult(TestResult.Aborted);
                             Step2.UpdateTestDesc("Tester failed to send ADT/6e data packet.");
                             qITest.AddTest(Step2);
                         }
@@ -175,9 +175,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // 0xAB07 or 0xAB41 counts as a valid response. Any other
                                     // message type fails the step.
                                     if (qiADT_6e_response != null && qiADT_6e_response.msgType == Convert.ToUInt16(0xAB07) || qiADT_6e_response?.msgType == 0xAB41)
-                                        Step3.UpdateTestResult(TestResult.Test_Pass);
+                                        Step3.UpdateTestResult(TestResult.PASS);
                                     else
-                                        Step3.UpdateTestResult(TestResult.Test_Fail);
+                                        Step3.UpdateTestResult(TestResult.FAIL);
 
                                     Step3.UpdateTestDesc("Response generated for ADT/6e data packet is " + qiADT_6e_response.msgType + " at "
                                         + StaticHelpers.FormatTime(qiADT_6e_response.dStartTime, Units.Unit_mSec));
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    Step3.UpdateTestResult(TestResult.TestPhase_Aborted);
+                                    Step3.UpdateTestResult(TestResult.Aborted);
                                     Step3.UpdateTestDesc("No response is generated for ADT/6e data packet at " + StaticHelpers.FormatTime(lADT_6e[i].dStartTime, Units.Unit_mSec));
                                 }
 
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     Step4.UpdateTestDesc("5 responses not received within 60 sec");
-                                    Step4.UpdateTestResult(TestResult.TestPhase_Aborted);
+                                    Step4.UpdateTestResult(TestResult.Aborted);
 
                                     qITest.AddTest(Step4);
                                 }
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 Step4.UpdateTestDesc("5 responses not received within 60 sec");
-                                Step4.UpdateTestResult(TestResult.TestPhase_Aborted);
+                                Step4.UpdateTestResult(TestResult.Aborted);
 
                                 qITest.AddTest(Step4);
                             }
@@ -232,14 +232,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // When there are fewer than five packets, one aborted Step3 stands in
                             // for all per-packet checks, and Step4 is skipped.
                             Step3 = new QITestResult("" + testCase.TestDetailsfromSpecVersion._testID + " : " + testCase.TestDetailsfromSpecVersion._testName + " : Verify Response of ADT/6e Packet", 3);
-                            Step3.UpdateTestResult(TestResult.TestPhase_Aborted);
+                            Step3.UpdateTestResult(TestResult.Aborted);
                             Step3.UpdateTestDesc("Tester unable to send atleast 5 ADT/6e packets");
                             qITest.AddTest(Step3);
                         }
                     }
                     else
                     {
-                        Step2.UpdateTestResult(TestResult.TestPhase_Aborted);
+                        Step2.UpdateTestResult(TestResult.Aborted);
                         Step2.UpdateTestDesc("Tester failed to send RP/0 data packet.");
                         qITest.AddTest(Step2);
                     }
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 }
                 else
                 {
-                    Step1.UpdateTestResult(TestResult.TestPhase_Aborted);
+                    Step1.UpdateTestResult(TestResult.Aborted);
                     Step1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/6e packets.");
                     qITest.AddTest(Step1);
                 }

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestPhase_Aborted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // Replaces the found phase with the instance holding the most messages. All
                     // later lookups use it.
                     qiPC = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer_Phase, MsgType.MSG_ADT_6eo);
-                    Step1.UpdateTestResult(TestResult.Test_Pass);
+                    Step1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Step1);
 
                     QIMsg qiRP_0_Msg = ObjComm.objhelper.GetExpectedQIMessage(qiPC.qIMsgs, MsgType.MSG_ReceivedPowerPkt, MsgDecodedEnum.Test_Packet, 0);
@@ -116,9 +116,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Open window from RP/0 start plus 1 to plus 5. Both boundary values
                             // fail.
                             if (qiADT.dStartTime < qiRP_0_Msg.dStartTime + 5 && qiADT.dStartTime > (qiRP_0_Msg.dStartTime + 1))
-                                Step2.UpdateTestResult(TestResult.Test_Pass);
+                                Step2.UpdateTestResult(TestResult.PASS);
                             else
-                                Step2.UpdateTestResult(TestResult.TestPhase_Aborted);
+                                Step2.UpdateTestResult(TestResult.Aborted);
 
                             Step2.UpdateTestDesc("ADT/6o packet is sent at " + StaticHelpers.FormatTime(qiADT.dStartTime, Units.Unit_mSec) + " Limits[ " + StaticHelpers.FormatTime(qiRP_0_Msg.dStartTime + 1, Units.Unit_mSec) + "~"
                                 + StaticHelpers.FormatTime(qiRP_0_Msg.dStartTime + 5, Units.Unit_mSec) + " ]");
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            Step2.UpdateTestResult(TestResult.TestPhase_Aborted);
+                            Step2.UpdateTestResult(TestResult.Aborted);
                             Step2.UpdateTestDesc("Tester failed to send ADT/6o data packet.");
                             qITest.AddTest(Step2);
                         }
@@ -156,9 +156,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 {
                                     // Responses 0xAB07 and 0xAB41 pass. Anything else fails.
                                     if (qiADT_6o_response != null && qiADT_6o_response.msgType == Convert.ToUInt16(0xAB07) || qiADT_6o_response?.msgType == 0xAB41)
-                                        Step3.UpdateTestResult(TestResult.Test_Pass);
+                                        Step3.UpdateTestResult(TestResult.PASS);
                                     else
-                                        Step3.UpdateTestResult(TestResult.Test_Fail);
+                                        Step3.UpdateTestResult(TestResult.FAIL);
 
                                     Step3.UpdateTestDesc("Response generated for ADT/6o data packet is " + qiADT_6o_response.msgType + " at "
                                         + StaticHelpers.FormatTime(qiADT_6o_response.dStartTime, Units.Unit_mSec));
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    Step3.UpdateTestResult(TestResult.TestPhase_Aborted);
+                                    Step3.UpdateTestResult(TestResult.Aborted);
                                     Step3.UpdateTestDesc("No response is generated for ADT/6o data packet at " + StaticHelpers.FormatTime(lADT_6o[i].dStartTime, Units.Unit_mSec));
                                 
                                 }
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     Step4.UpdateTestDesc("5 responses not received within 60 sec");
-                                    Step4.UpdateTestResult(TestResult.TestPhase_Aborted);
+                                    Step4.UpdateTestResult(TestResult.Aborted);
 
                                     qITest.AddTest(Step4);
                                 }
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 Step4.UpdateTestDesc("5 responses not received within 60 sec");
-                                Step4.UpdateTestResult(TestResult.TestPhase_Aborted);
+                                Step4.UpdateTestResult(TestResult.Aborted);
 
                                 qITest.AddTest(Step4);
                             }
@@ -212,14 +212,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // A single aborted Step3 covers the case with too few packets, and
                             // Step4 is skipped.
                             Step3 = new QITestResult("" + testCase.TestDetailsfromSpecVersion._testID + " : " + testCase.TestDetailsfromSpecVersion._testName + " : Verify Response of ADT/6o Packet", 3);
-                            Step3.UpdateTestResult(TestResult.TestPhase_Aborted);
+                            Step3.UpdateTestResult(TestResult.Aborted);
                             Step3.UpdateTestDesc("Tester unable to send atleast 5 ADT/6o packets");
                             qITest.AddTest(Step3);                         
                         }
                     }
                     else
                     {
-                        Step2.UpdateTestResult(TestResult.TestPhase_Aborted);
+                        Step2.UpdateTestResult(TestResult.Aborted);
                         Step2.UpdateTestDesc("Tester failed to send RP/0 data packet.");
                         qITest.AddTest(Step2);
                     }
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 }
                 else
                 {
-                    Step1.UpdateTestResult(TestResult.TestPhase_Aborted);
+                    Step1.UpdateTestResult(TestResult.Aborted);
                     Step1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/6o packets.");
                     qITest.AddTest(Step1);
                 }

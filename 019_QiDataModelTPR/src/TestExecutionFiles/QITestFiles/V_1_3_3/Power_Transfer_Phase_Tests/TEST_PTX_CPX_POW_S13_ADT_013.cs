@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             if (potadt7eresponse != null && potadt7eresponse.msgType == MsgType.RP0 || potadt7eresponse != null && potadt7eresponse.msgType == MsgType.RP1)
                                                 PTX_CEP_INTER_021_adt7e.UpdateTestResult(TestResult.Explicit_Pass);
                                             else
-                                                PTX_CEP_INTER_021_adt7e.UpdateTestResult(TestResult.Manual_Pass);
+                                                PTX_CEP_INTER_021_adt7e.UpdateTestResult(TestResult.MANUAL_PASS);
                                             PTX_CEP_INTER_021_adt7e.UpdateTestDesc("Response generated for ADT/7e data packet is " + potadt7eresponse.msgType.ToString() + " at " + StaticHelpers.FormatTime(potadt7eresponse.dStartTime));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(PTX_CEP_INTER_021_adt7e, potadt7eresponse.GlobalPktIndex, potadt7eresponse.dStartTime, potadt7eresponse.dStopTime);
                                         }
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     PTX_CEP_INTER_021_adt7e = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of ADT/7e packet", 3);
-                                    PTX_CEP_INTER_021_adt7e.UpdateTestResult(TestResult.Inconclusive);
+                                    PTX_CEP_INTER_021_adt7e.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     PTX_CEP_INTER_021_adt7e.UpdateTestDesc("Tester unable to send atleast 5 ADT/7e packets");
                                     qITest.AddTest(PTX_CEP_INTER_021_adt7e);
                                 }

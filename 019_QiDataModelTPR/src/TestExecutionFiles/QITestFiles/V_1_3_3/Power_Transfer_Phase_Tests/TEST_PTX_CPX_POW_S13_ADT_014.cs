@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             if (potadt7oresponse != null && potadt7oresponse.msgType == MsgType.RP0 || potadt7oresponse != null && potadt7oresponse.msgType == MsgType.RP1)
                                                 PTX_CEP_INTER_021_adt7o.UpdateTestResult(TestResult.Explicit_Pass);
                                             else
-                                                PTX_CEP_INTER_021_adt7o.UpdateTestResult(TestResult.Manual_Pass);
+                                                PTX_CEP_INTER_021_adt7o.UpdateTestResult(TestResult.MANUAL_PASS);
                                             PTX_CEP_INTER_021_adt7o.UpdateTestDesc("Response generated for ADT/7o data packet is " + potadt7oresponse.msgType.ToString() + " at " + StaticHelpers.FormatTime(potadt7oresponse.dStartTime));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(PTX_CEP_INTER_021_adt7o, potadt7oresponse.GlobalPktIndex, potadt7oresponse.dStartTime, potadt7oresponse.dStopTime);
                                         }
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     PTX_CEP_INTER_021_adt7o = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of ADT/7o packet", 3);
-                                    PTX_CEP_INTER_021_adt7o.UpdateTestResult(TestResult.Inconclusive);
+                                    PTX_CEP_INTER_021_adt7o.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     PTX_CEP_INTER_021_adt7o.UpdateTestDesc("Tester unable to send atleast 5 ADT/7o packets");
                                     qITest.AddTest(PTX_CEP_INTER_021_adt7o);
                                 }

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
                      
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 {
                     // The summary starts as Failed and nothing below raises it; the sub-results
                     // carry the detail.
-                    iTestSummary.UpdateTestResult(TestResult.Failed);
+                    iTestSummary.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(iTestSummary, true);
 
                     List<QIMsg> ListRP_0 = new List<QIMsg>();
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // is counted toward the total below.
                         if (iQIMsgElement.DecodedVal == (double)0)
                         {
-                            iQITestResult_4_1_1.UpdateTestResult(TestResult.Failed);
+                            iQITestResult_4_1_1.UpdateTestResult(TestResult.FAIL);
                             iQITestResult_4_1_1.UpdateTestDesc("Tester sent RP packet with mode " + iQIMsgElement.DecodedVal + " at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(iQITestResult_4_1_1, iQIMsg.GlobalPktIndex, iQIMsg.dStartTime, iQIMsg.dStopTime);
                             qITest.AddTest(iQITestResult_4_1_1, true);
@@ -132,12 +132,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // or no reply, is Failed.
                             if (iQIMsgResponse != null && (iQIMsgResponse.msgType == MsgType.CEP_Negotiation || iQIMsgResponse.msgType == MsgType.CE_PowerControl || iQIMsgResponse.msgType == MsgType.ConfigurationComplete || iQIMsgResponse.msgType == MsgType.CR_EndCCPowerTransfer))
                             {
-                                iQITestResult_5_1_1.UpdateTestResult(TestResult.Passed);
+                                iQITestResult_5_1_1.UpdateTestResult(TestResult.PASS);
                                 iQITestResult_5_1_1.UpdateTestDesc("Response received for RP/0 packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms) + " is " + iQIMsgResponse.msgType, -1);
                             }
                             else
                             {
-                                iQITestResult_5_1_1.UpdateTestResult(TestResult.Failed);
+                                iQITestResult_5_1_1.UpdateTestResult(TestResult.FAIL);
                                 iQITestResult_5_1_1.UpdateTestDesc("No response received for RP/0 packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms), -1);
                             }
                             // Timing is linked only when a reply exists, because the failure case
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // are neither graded nor counted.
                         if (iQIMsgElement.DecodedVal == (double)2)
                         {
-                            iQITestResult_4_1_1.UpdateTestResult(TestResult.Incomplete);
+                            iQITestResult_4_1_1.UpdateTestResult(TestResult.INCOMPLETE);
                             iQITestResult_4_1_1.UpdateTestDesc("Tester sent RP packet with mode " + iQIMsgElement.DecodedVal, -1);
                             qITest.AddTest(iQITestResult_4_1_1, true);
                             break;
@@ -162,9 +162,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // More than five mode 0 packets are needed to pass; exactly five fails. For
                     // example, 6 passes and 5 fails.
                     if (ListRP_0.Count > 5)
-                        iQITestResult_4_1_1.UpdateTestResult(TestResult.Passed);
+                        iQITestResult_4_1_1.UpdateTestResult(TestResult.PASS);
                     else
-                        iQITestResult_4_1_1.UpdateTestResult(TestResult.Failed);
+                        iQITestResult_4_1_1.UpdateTestResult(TestResult.FAIL);
 
                     if (ListRP_0.Count == 1)
                         iQITestResult_4_1_1.UpdateTestDesc("Tester sent 1 RP/0 packet", -1);
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     iTestSummary.UpdateTestDesc("Tester unable to replace RP/0 packet in place of RP/2 packet..", -1);
-                    iTestSummary.UpdateTestResult(TestResult.Incomplete);
+                    iTestSummary.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest.AddTest(iTestSummary, true);
 
                 }

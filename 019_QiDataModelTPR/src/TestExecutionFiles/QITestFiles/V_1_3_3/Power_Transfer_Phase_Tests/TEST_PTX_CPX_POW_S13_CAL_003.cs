@@ -61,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
                 
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // ListRP_2.
                         if (iQIMsgElement.DecodedVal == (double)2)
                         {
-                            iQITestResult_4_1_1.UpdateTestResult(TestResult.Failed);
+                            iQITestResult_4_1_1.UpdateTestResult(TestResult.FAIL);
                             iQITestResult_4_1_1.UpdateTestDesc("Tester sent RP packet with mode " + iQIMsgElement.DecodedVal + " at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(iQITestResult_4_1_1, iQIMsg.GlobalPktIndex, iQIMsg.dStartTime, iQIMsg.dStopTime);
                             qITest.AddTest(iQITestResult_4_1_1, true);
@@ -114,12 +114,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // are Failed.
                             if (iQIMsgResponse != null && (iQIMsgResponse.msgType == MsgType.CEP_Negotiation || iQIMsgResponse.msgType == MsgType.CE_PowerControl || iQIMsgResponse.msgType == MsgType.ConfigurationComplete || iQIMsgResponse.msgType == MsgType.CR_EndCCPowerTransfer))
                             {
-                                iQITestResult_5_1_1.UpdateTestResult(TestResult.Passed);
+                                iQITestResult_5_1_1.UpdateTestResult(TestResult.PASS);
                                 iQITestResult_5_1_1.UpdateTestDesc("Response received for RP/2 packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms) + " is " + iQIMsgResponse.msgType, -1);
                             }
                             else
                             {
-                                iQITestResult_5_1_1.UpdateTestResult(TestResult.Failed);
+                                iQITestResult_5_1_1.UpdateTestResult(TestResult.FAIL);
                                 iQITestResult_5_1_1.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms), -1);
                             }
                             if(iQIMsgResponse != null)
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // Mode 1 ends the scan, so any later mode 2 packets are not counted.
                         if (iQIMsgElement.DecodedVal == (double)1)
                         {
-                            iQITestResult_4_1_1.UpdateTestResult(TestResult.Incomplete);
+                            iQITestResult_4_1_1.UpdateTestResult(TestResult.INCOMPLETE);
                             iQITestResult_4_1_1.UpdateTestDesc("Tester sent RP packet with mode " + iQIMsgElement.DecodedVal + " at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms), -1);
                             qITest.AddTest(iQITestResult_4_1_1, true);
                             break;
@@ -142,9 +142,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     iQITestResult_4_1_1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP/2 packets count", QITestLevel.SubTest1);
                     // Passes only with six or more mode 2 packets; five fails.
                     if (ListRP_2.Count > 5)
-                        iQITestResult_4_1_1.UpdateTestResult(TestResult.Passed);
+                        iQITestResult_4_1_1.UpdateTestResult(TestResult.PASS);
                     else
-                        iQITestResult_4_1_1.UpdateTestResult(TestResult.Failed);
+                        iQITestResult_4_1_1.UpdateTestResult(TestResult.FAIL);
 
                     iQITestResult_4_1_1.UpdateTestDesc("Tester sent " + ListRP_2.Count + " RP/2 packets", -1);
 
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // summary entry.
                     iQITestResult_4_1_1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP/2 packets", QITestLevel.SubTest1);
                     iQITestResult_4_1_1.UpdateTestDesc("Tester unable to send RP/2 data packet..", -1);
-                    iQITestResult_4_1_1.UpdateTestResult(TestResult.Incomplete);
+                    iQITestResult_4_1_1.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest.AddTest(iQITestResult_4_1_1, true);
                 }
 

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 {
                     // The summary is set to Failed before any packet is checked and is never
                     // raised.
-                    iTestSummary.UpdateTestResult(TestResult.Failed);
+                    iTestSummary.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(iTestSummary, true);
 
                     List<QIMsg> ListRP_0 = new List<QIMsg>();
@@ -102,9 +102,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // Five or more mode 0 packets mark this sub-result Failed as written; fewer
                     // mark it Incomplete.
                     if (ListRP_0.Count >= 5)
-                        iQITestResult_4_1_1.UpdateTestResult(TestResult.Failed);
+                        iQITestResult_4_1_1.UpdateTestResult(TestResult.FAIL);
                     else
-                        iQITestResult_4_1_1.UpdateTestResult(TestResult.Incomplete);
+                        iQITestResult_4_1_1.UpdateTestResult(TestResult.INCOMPLETE);
 
                     iQITestResult_4_1_1.UpdateTestDesc("Tester sent " + ListRP_0.Count + " RP/0 packets", -1);
                     
@@ -130,9 +130,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // A reply of any other type leaves the result untouched while its
                                 // description is still written.
                                 if (iQIMsg_Response.msgType == MsgType.CEP_Negotiation || iQIMsg_Response.msgType == MsgType.ConfigurationComplete || iQIMsg_Response.msgType == MsgType.CE_PowerControl)
-                                    iQITestResult_4_1_2.UpdateTestResult(TestResult.Failed);
+                                    iQITestResult_4_1_2.UpdateTestResult(TestResult.FAIL);
                                 else if (iQIMsg_Response.msgType == MsgType.CR_EndCCPowerTransfer)
-                                    iQITestResult_4_1_2.UpdateTestResult(TestResult.Passed);
+                                    iQITestResult_4_1_2.UpdateTestResult(TestResult.PASS);
 
                                 iQITestResult_4_1_2.UpdateTestDesc("Response observed for RP packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms) + " is " + iQIMsg_Response.msgType, -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(iQITestResult_4_1_2, iQIMsg_Response.GlobalPktIndex, iQIMsg_Response.dStartTime, iQIMsg_Response.dStopTime);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 // A missing reply is Incomplete here, while the CAL cases mark it
                                 // Failed.
-                                iQITestResult_4_1_2.UpdateTestResult(TestResult.Incomplete);
+                                iQITestResult_4_1_2.UpdateTestResult(TestResult.INCOMPLETE);
                                 iQITestResult_4_1_2.UpdateTestDesc("No response observed for RP packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms), -1);
                             }
                             qITest.AddTest(iQITestResult_4_1_2, true);
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 {
                     // Reached when no matching power transfer phase was found.
                     iTestSummary.UpdateTestDesc("BSUT could not able to enter into Power Transfer phase with atleast 5 RP packets..", -1);
-                    iTestSummary.UpdateTestResult(TestResult.Incomplete);
+                    iTestSummary.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest.AddTest(iTestSummary, true);
 
                 }

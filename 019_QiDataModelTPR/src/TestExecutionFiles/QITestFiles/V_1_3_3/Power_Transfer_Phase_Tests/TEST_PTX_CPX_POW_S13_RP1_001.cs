@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 if (qIPhase != null)
                 {
-                    qITest1.UpdateTestResult(TestResult.Pass);
+                    qITest1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest1, true);
 
                     List<QIMsg> msgs = new List<QIMsg>();
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // Zero RP/1 packets is NotTested rather than Fail, because the tester, not the
                     // BSUT, failed to send them.
                     if (msgs.Count >= 1)
-                        qITest2.UpdateTestResult(TestResult.Pass);
+                        qITest2.UpdateTestResult(TestResult.PASS);
                     else
                         qITest2.UpdateTestResult(TestResult.NotTested);
 
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, msgs.First().GlobalPktIndex, msgs.First().dStartTime, msgs.First().dStopTime);
                     qITest.AddTest(qITest2, true);
 
-                    if (qITest2.TestResult == TestResult.Pass)
+                    if (qITest2.TestResult == TestResult.PASS)
                     {
                         foreach (QIMsg msg in msgs)
                         {
@@ -118,9 +118,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // ACK and unknown both pass; any response type outside these four
                                 // leaves the result unset but still records the description.
                                 if (respMsg.msgType == MsgType.ACK || respMsg.msgType == MsgType.unknown)
-                                    qITest3.UpdateTestResult(TestResult.Pass);
+                                    qITest3.UpdateTestResult(TestResult.PASS);
                                 else if (respMsg.msgType == MsgType.NAK || respMsg.msgType == MsgType.unspecified_Error)
-                                    qITest3.UpdateTestResult(TestResult.Fail);
+                                    qITest3.UpdateTestResult(TestResult.FAIL);
 
                                 qITest3.UpdateTestDesc($"Response observed for RP/1 packet at {StaticHelpers.FormatTime(msg.dStartTime, Units.s)} is {respMsg.msgType.ToString()}", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest3, respMsg.GlobalPktIndex, respMsg.dStartTime, respMsg.dStopTime);

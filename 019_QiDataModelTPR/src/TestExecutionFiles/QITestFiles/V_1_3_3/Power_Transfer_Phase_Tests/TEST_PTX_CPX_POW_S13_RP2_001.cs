@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, MsgType.PropRP, 2,MsgDecodedEnum.ReceivedPowerModes ,false);
                 if (qIPhase != null)
                 {
-                    qITest1.UpdateTestResult(TestResult.Pass);
+                    qITest1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest1, true);
 
                     List<QIMsg> msgs = new List<QIMsg>();
@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
 
                     if (msgs.Count >= 1)
-                        qITest2.UpdateTestResult(TestResult.Pass);
+                        qITest2.UpdateTestResult(TestResult.PASS);
                     else
                         qITest2.UpdateTestResult(TestResult.NotTested);
 
@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, msgs.First().GlobalPktIndex, msgs.First().dStartTime, msgs.First().dStopTime);
 
                     qITest.AddTest(qITest2, true);
-                    if (qITest2.TestResult == TestResult.Pass)
+                    if (qITest2.TestResult == TestResult.PASS)
                     {
                         // One Level_3 entry is shared by all RP/2 packets, so each response
                         // overwrites the previous result and description and only the last one
@@ -96,9 +96,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (respMsg != null)
                             {
                                 if (respMsg.msgType == MsgType.ACK || respMsg.msgType == MsgType.unknown)
-                                    qITest3.UpdateTestResult(TestResult.Pass);
+                                    qITest3.UpdateTestResult(TestResult.PASS);
                                 else if (respMsg.msgType == MsgType.NAK || respMsg.msgType == MsgType.unspecified_Error)
-                                    qITest3.UpdateTestResult(TestResult.Fail);
+                                    qITest3.UpdateTestResult(TestResult.FAIL);
 
                                 qITest3.UpdateTestDesc($"Response observed for RP/2 packet at {StaticHelpers.FormatTime(msg.dStartTime, Units.s)} is {respMsg.msgType.ToString()}", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest3, respMsg.GlobalPktIndex, respMsg.dStartTime, respMsg.dStopTime);

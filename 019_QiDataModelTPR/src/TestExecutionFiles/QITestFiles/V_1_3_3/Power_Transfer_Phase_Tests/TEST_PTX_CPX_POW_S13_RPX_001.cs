@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // Switches to the Power Transfer occurrence with the most PropRP packets; all
                     // later counts use that occurrence.
                     qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.PropRP);
-                    qITest1.UpdateTestResult(TestResult.Pass);
+                    qITest1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest1, true);
                     // Adds one Level_2 row per adjacent packet pair, checking an RP/0 followed by
                     // an RP/3.
@@ -98,9 +98,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // Any response other than ACK or unknown fails, which is stricter
                                 // than the RP/1 and RP/2 checks.
                                 if (respMsg?.msgType == MsgType.ACK || respMsg?.msgType == MsgType.unknown)
-                                    qITest3.UpdateTestResult(TestResult.Pass);
+                                    qITest3.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITest3.UpdateTestResult(TestResult.Fail);
+                                    qITest3.UpdateTestResult(TestResult.FAIL);
 
                                 qITest3.UpdateTestDesc($"Response observed for RP/3 packet at {StaticHelpers.FormatTime(respMsg.dStartTime, Units.s)} is {respMsg.msgType.ToString()}", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest3, respMsg.GlobalPktIndex, respMsg.dStartTime, respMsg.dStopTime);
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     var decodedValue2 = ObjComm.objhelper.GetQIdecodedElement(msgs[i + 1].iMsgElements, MsgDecodedEnum.ReceivedPowerModes);
                     if (decodedValue2?.DecodedVal == Second_Mode)
                     {
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                         testobj.UpdateTestDesc($"Tester sent RP/{Second_Mode} at {StaticHelpers.FormatTime(msgs[i + 1].dStartTime, Units.s)}", -1);
                         // The index comes from the first packet while the times come from the
                         // second, so the row spans the mode change.

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl qIPhase_Start_TxPCurArrayStatus = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTx, 0, 0, MsgType.PTx_Control);
                 if (qIPhase_Start_TxPCurArrayStatus != null)
                 {
-                    _testResult1.UpdateTestResult(TestResult.Pass);
+                    _testResult1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(_testResult1);
 
                     List<QIMsg> qiMsgs_TxPCurArrayStatus = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase_Start_TxPCurArrayStatus.qIMsgs, MsgType.PTx_Control);
@@ -176,9 +176,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             responsetime = Tx_control_response.dStartTime - qiPacketsRPP_0[0][0].dStopTime;
                             if (responsetime <= qIProtocolTimeParams.t_Response_max
                                 && responsetime >= qIProtocolTimeParams.t_Response_min)
-                                _testResult2.UpdateTestResult(TestResult.Pass);
+                                _testResult2.UpdateTestResult(TestResult.PASS);
                             else
-                                _testResult2.UpdateTestResult(TestResult.Fail);
+                                _testResult2.UpdateTestResult(TestResult.FAIL);
 
                             _testResult2.UpdateTestDesc($"Measured Tresponse for RP/0 packet is {StaticHelpers.FormatTime(responsetime)} at {StaticHelpers.FormatTime(qiPacketsRPP_0[0][0].dStopTime)}");
 
@@ -192,13 +192,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            _testResult2.UpdateTestResult(TestResult.Incomplete);
+                            _testResult2.UpdateTestResult(TestResult.INCOMPLETE);
                             _testResult2.UpdateTestDesc($"No response received for RP/0 packet at {StaticHelpers.FormatTime(qiPacketsRPP_0[0][0].dStartTime)}");
                         }
                     }
                     else
                     {
-                        _testResult2.UpdateTestResult(TestResult.Incomplete);
+                        _testResult2.UpdateTestResult(TestResult.INCOMPLETE);
                         _testResult2.UpdateTestDesc($"No RP/0 packet is sent .");
                     }
 
@@ -210,9 +210,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             responsetime = Tx_control_response.dStartTime - qiPacketsRPP_1[0][0].dStopTime;
                             if (responsetime <= qIProtocolTimeParams.t_Response_max
                              && responsetime >= qIProtocolTimeParams.t_Response_min)
-                                _testResult2.UpdateTestResult(TestResult.Pass);
+                                _testResult2.UpdateTestResult(TestResult.PASS);
                             else
-                                _testResult2.UpdateTestResult(TestResult.Fail);
+                                _testResult2.UpdateTestResult(TestResult.FAIL);
 
                             _testResult2.UpdateTestDesc($"Measured response for RP/1 packet is {StaticHelpers.FormatTime(responsetime)} at {StaticHelpers.FormatTime(qiPacketsRPP_1[0][0].dStopTime)}");
                             _testResult2.UpdateTestDesc($"Response received for RP/1 packet is {Tx_control_response.msgType.ToString()} at {StaticHelpers.FormatTime(Tx_control_response.dStartTime)}");
@@ -223,13 +223,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            _testResult2.UpdateTestResult(TestResult.Incomplete);
+                            _testResult2.UpdateTestResult(TestResult.INCOMPLETE);
                             _testResult2.UpdateTestDesc($"No response received for RP/1 packet at {StaticHelpers.FormatTime(qiPacketsRPP_1[0][0].dStartTime)}");
                         }
                     }
                     else
                     {
-                        _testResult2.UpdateTestResult(TestResult.Incomplete);
+                        _testResult2.UpdateTestResult(TestResult.INCOMPLETE);
                         _testResult2.UpdateTestDesc($"No RP/1 packet is sent .");
                     }
 
@@ -241,9 +241,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             responsetime = Tx_control_response.dStartTime - qiPacketsRPP_2[0][0].dStopTime;
                             if (responsetime <= qIProtocolTimeParams.t_Response_max
                              && responsetime >= qIProtocolTimeParams.t_Response_min)
-                                _testResult2.UpdateTestResult(TestResult.Pass);
+                                _testResult2.UpdateTestResult(TestResult.PASS);
                             else
-                                _testResult2.UpdateTestResult(TestResult.Fail);
+                                _testResult2.UpdateTestResult(TestResult.FAIL);
 
                             _testResult2.UpdateTestDesc($"Measured response for RP/2 packet is {StaticHelpers.FormatTime(responsetime)} at {StaticHelpers.FormatTime(qiPacketsRPP_2[0][0].dStopTime)}");
                             _testResult2.UpdateTestDesc($"Response received for RP/2 packet is {Tx_control_response.msgType.ToString()} at {StaticHelpers.FormatTime(Tx_control_response.dStartTime)}");
@@ -254,13 +254,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            _testResult2.UpdateTestResult(TestResult.Incomplete);
+                            _testResult2.UpdateTestResult(TestResult.INCOMPLETE);
                             _testResult2.UpdateTestDesc($"No response received for RP/2 packet at {StaticHelpers.FormatTime(qiPacketsRPP_2[0][0].dStartTime)}");
                         }
                     }
                     else
                     {
-                        _testResult2.UpdateTestResult(TestResult.Incomplete);
+                        _testResult2.UpdateTestResult(TestResult.INCOMPLETE);
                         _testResult2.UpdateTestDesc($"No RP/2 packet is sent .");
                     }
 
@@ -277,9 +277,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             responsetime = Tx_control_response.dStartTime - packetsRP[0].dStopTime;
                             if (responsetime <= qIProtocolTimeParams.t_Response_max
                              && responsetime >= qIProtocolTimeParams.t_Response_min)
-                                _testResult2.UpdateTestResult(TestResult.Pass);
+                                _testResult2.UpdateTestResult(TestResult.PASS);
                             else
-                                _testResult2.UpdateTestResult(TestResult.Fail);
+                                _testResult2.UpdateTestResult(TestResult.FAIL);
 
                             _testResult2.UpdateTestDesc($"Measured response for RP/2 packet is {StaticHelpers.FormatTime(responsetime)} at {StaticHelpers.FormatTime(packetsRP[0].dStopTime)}");
                             _testResult2.UpdateTestDesc($"Response received for RP/2 packet is {Tx_control_response.msgType.ToString()} at {StaticHelpers.FormatTime(Tx_control_response.dStartTime)}");
@@ -290,13 +290,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            _testResult2.UpdateTestResult(TestResult.Incomplete);
+                            _testResult2.UpdateTestResult(TestResult.INCOMPLETE);
                             _testResult2.UpdateTestDesc($"No response received for RP/2 packet at {StaticHelpers.FormatTime(packetsRP[0].dStartTime)}");
                         }
                     }
                     else
                     {
-                        _testResult2.UpdateTestResult(TestResult.Incomplete);
+                        _testResult2.UpdateTestResult(TestResult.INCOMPLETE);
                         _testResult2.UpdateTestDesc($"No RP/2 packet is sent .");
                     }
 
@@ -307,7 +307,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // This branch is reached whenever no PTx_Control packet is found in a Power
                     // Transfer phase.
                     _testResult1.UpdateTestDesc($"BSUT could not able to enter into Power Transfer phase with atleast 1 RP/0 packet..");
-                    _testResult1.UpdateTestResult(TestResult.Incomplete);
+                    _testResult1.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest.AddTest(_testResult1);
                 }
 

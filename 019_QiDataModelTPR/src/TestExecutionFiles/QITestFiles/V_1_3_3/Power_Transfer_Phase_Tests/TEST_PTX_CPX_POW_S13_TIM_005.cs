@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bRetVal;
@@ -110,13 +110,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (qIPhase != null)
                 {
                     qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADT_0x2e);
-                    subTestResult1.UpdateTestResult(TestResult.Pass);
+                    subTestResult1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(subTestResult1);
 
                     QIMsg adt2e = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ADT_0x2e);
                     if (adt2e != null)
                     {
-                        subTestResult2.UpdateTestResult(TestResult.Pass);
+                        subTestResult2.UpdateTestResult(TestResult.PASS);
                         subTestResult2.UpdateTestDesc("Tester sent ADT/2e packet at " + StaticHelpers.FormatTime(adt2e.dStartTime, Units.ms));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult2, adt2e.GlobalPktIndex, adt2e.dStartTime, adt2e.dStopTime);
                         qITest.AddTest(subTestResult2);
@@ -146,13 +146,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // either way.
                                 if (!(missingindex.Count > 1))
                                 {
-                                    subTestResult3.UpdateTestResult(TestResult.Pass);
+                                    subTestResult3.UpdateTestResult(TestResult.PASS);
                                     subTestResult3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/2e at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.ms));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult3, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                                 }
                                 else
                                 {
-                                    subTestResult3.UpdateTestResult(TestResult.Fail);
+                                    subTestResult3.UpdateTestResult(TestResult.FAIL);
                                     subTestResult3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2e");
                                 }
 
@@ -168,9 +168,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     double Tresponse_time = ceresponse.dStartTime - lastqimsg.dStopTime;
 
                                     if (Tresponse_time >= ObjComm.QITimingParameters.t_Response_min && Tresponse_time <= ObjComm.QITimingParameters.t_Response_max)
-                                        subTestResult4.UpdateTestResult(TestResult.Pass);
+                                        subTestResult4.UpdateTestResult(TestResult.PASS);
                                     else
-                                        subTestResult4.UpdateTestResult(TestResult.Fail);
+                                        subTestResult4.UpdateTestResult(TestResult.FAIL);
 
                                     subTestResult4.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(Tresponse_time, Units.ms) + " at " + StaticHelpers.FormatTime(ceresponse.dStartTime, Units.ms));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult4, ceresponse.GlobalPktIndex, ceresponse.dStartTime, ceresponse.dStopTime);
@@ -182,16 +182,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    subTestResult4.UpdateTestResult(TestResult.Fail);
+                                    subTestResult4.UpdateTestResult(TestResult.FAIL);
                                     subTestResult4.UpdateTestDesc("No Response is observed for ADT/2e packet at " + StaticHelpers.FormatTime(lastqimsg.dStartTime, Units.ms));
                                 }
                             }
                             else
                             {
-                                subTestResult3.UpdateTestResult(TestResult.Fail);
+                                subTestResult3.UpdateTestResult(TestResult.FAIL);
                                 subTestResult3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2e for " + (i + 1).ToString() + " time.");
 
-                                subTestResult4.UpdateTestResult(TestResult.Fail);
+                                subTestResult4.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(subTestResult3);
                             qITest.AddTest(subTestResult4);
@@ -216,20 +216,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         else
                         {
                             subTestResult5.UpdateTestDesc("5 responses not received within 60 sec");
-                            subTestResult5.UpdateTestResult(TestResult.Fail);
+                            subTestResult5.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(subTestResult5);
                         }
                     }
                     else
                     {
-                        subTestResult2.UpdateTestResult(TestResult.Fail);
+                        subTestResult2.UpdateTestResult(TestResult.FAIL);
                         subTestResult2.UpdateTestDesc("Tester unable to send ADT/2e data packet.");
                         qITest.AddTest(subTestResult2);
                     }
                 }
                 else
                 {
-                    subTestResult1.UpdateTestResult(TestResult.Fail);
+                    subTestResult1.UpdateTestResult(TestResult.FAIL);
                     // The description points at the packet even though this branch fails the phase
                     // check, because the phase is located by the ADT/2e it contains.
                     subTestResult1.UpdateTestDesc("Tester unable to send ADT/2e data packet.");

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bRetVal;
@@ -100,13 +100,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // The phase is reselected here, so the instance checked above may not be the
                     // one whose messages are inspected.
                     qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADT_0x2o);
-                    subTestResult1.UpdateTestResult(TestResult.Pass);
+                    subTestResult1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(subTestResult1);
 
                     QIMsg adt2o = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ADT_0x2o);
                     if (adt2o != null)
                     {
-                        subTestResult2.UpdateTestResult(TestResult.Pass);
+                        subTestResult2.UpdateTestResult(TestResult.PASS);
                         subTestResult2.UpdateTestDesc("Tester sent ADT/2o packet at " + StaticHelpers.FormatTime(adt2o.dStartTime, Units.ms));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult2, adt2o.GlobalPktIndex, adt2o.dStartTime, adt2o.dStopTime);
                         qITest.AddTest(subTestResult2);
@@ -130,13 +130,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // response timing below runs regardless of this outcome.
                                 if (!(missingindex.Count > 1))
                                 {
-                                    subTestResult3.UpdateTestResult(TestResult.Pass);
+                                    subTestResult3.UpdateTestResult(TestResult.PASS);
                                     subTestResult3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/2o at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.ms));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult3, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                                 }
                                 else
                                 {
-                                    subTestResult3.UpdateTestResult(TestResult.Fail);
+                                    subTestResult3.UpdateTestResult(TestResult.FAIL);
                                     subTestResult3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2o");
                                 }
 
@@ -152,9 +152,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     double Tresponse_time = ceresponse.dStartTime - lastqimsg.dStopTime;
 
                                     if (Tresponse_time >= ObjComm.QITimingParameters.t_Response_min && Tresponse_time <= ObjComm.QITimingParameters.t_Response_max)
-                                        subTestResult4.UpdateTestResult(TestResult.Pass);
+                                        subTestResult4.UpdateTestResult(TestResult.PASS);
                                     else
-                                        subTestResult4.UpdateTestResult(TestResult.Fail);
+                                        subTestResult4.UpdateTestResult(TestResult.FAIL);
 
                                     subTestResult4.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(Tresponse_time, Units.ms) + " at " + StaticHelpers.FormatTime(ceresponse.dStartTime, Units.ms));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult4, ceresponse.GlobalPktIndex, ceresponse.dStartTime, ceresponse.dStopTime);
@@ -163,16 +163,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    subTestResult4.UpdateTestResult(TestResult.Fail);
+                                    subTestResult4.UpdateTestResult(TestResult.FAIL);
                                     subTestResult4.UpdateTestDesc("No Response is observed for ADT/2o packet at " + StaticHelpers.FormatTime(lastqimsg.dStartTime, Units.ms));
                                 }
                             }
                             else
                             {
-                                subTestResult3.UpdateTestResult(TestResult.Fail);
+                                subTestResult3.UpdateTestResult(TestResult.FAIL);
                                 subTestResult3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/2o for " + (i + 1).ToString() + " time.");
 
-                                subTestResult4.UpdateTestResult(TestResult.Fail);
+                                subTestResult4.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(subTestResult3);
                             qITest.AddTest(subTestResult4);
@@ -196,20 +196,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         else
                         {
                             subTestResult5.UpdateTestDesc("5 responses not received within 60 sec");
-                            subTestResult5.UpdateTestResult(TestResult.Fail);
+                            subTestResult5.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(subTestResult5);
                         }
                     }
                     else
                     {
-                        subTestResult2.UpdateTestResult(TestResult.Fail);
+                        subTestResult2.UpdateTestResult(TestResult.FAIL);
                         subTestResult2.UpdateTestDesc("Tester unable to send ADT/2o data packet.");
                         qITest.AddTest(subTestResult2);
                     }
                 }
                 else
                 {
-                    subTestResult1.UpdateTestResult(TestResult.Fail);
+                    subTestResult1.UpdateTestResult(TestResult.FAIL);
                     subTestResult1.UpdateTestDesc("Tester unable to send ADT/2o data packet.");
                     qITest.AddTest(subTestResult1);
                 }

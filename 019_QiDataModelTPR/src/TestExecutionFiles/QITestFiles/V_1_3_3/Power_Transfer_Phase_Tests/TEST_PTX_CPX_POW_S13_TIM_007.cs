@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, verify setup and re-run");
             }
 
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         var m_MaxPackage = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.POWER_TRANSFER, MsgType.ADT3e);
 
                         //capture QITest1_Ref test result
-                        m_QITest1_Ref.UpdateTestResult(TestResult.Pass);
+                        m_QITest1_Ref.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(m_QITest1_Ref, true);
 
                         // Looks for the first ADT/3e in the chosen phase; if there is none, only
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (m_AdtPacket != null)
                         {
                             //capture QITest2_Ref test result
-                            m_QITest2_Ref.UpdateTestResult(TestResult.Pass);
+                            m_QITest2_Ref.UpdateTestResult(TestResult.PASS);
                             m_QITest2_Ref.UpdateTestDesc($"Tester sent ADT/3e packet at {StaticHelpers.FormatTime(m_AdtPacket.dStartTime, Units.seconds)}");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(m_QITest2_Ref, m_AdtPacket.GlobalPktIndex, m_AdtPacket.dStartTime, m_AdtPacket.dStopTime);
                             qITest.AddTest(m_QITest2_Ref, true);
@@ -155,13 +155,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // fails, yet the response time is still measured.
                                     if (mydata.Count > 1)
                                     {
-                                        m_QITest3_Ref.UpdateTestResult(TestResult.Fail);
+                                        m_QITest3_Ref.UpdateTestResult(TestResult.FAIL);
                                         m_QITest3_Ref.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/3e");
                                     }
                                     else
                                     {
                                         //capture QITest3_Ref test result
-                                        m_QITest3_Ref.UpdateTestResult(TestResult.Pass);
+                                        m_QITest3_Ref.UpdateTestResult(TestResult.PASS);
                                         m_QITest3_Ref.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/3e at {StaticHelpers.FormatTime(newRetltList1.First().dStartTime, Units.seconds)}");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(m_QITest3_Ref, newRetltList1.First().GlobalPktIndex, newRetltList1.First().dStartTime, newRetltList1.First().dStopTime);
                                     }
@@ -182,9 +182,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // 10.008 s it is 0.008 s, stored below as 8 ms.
                                         var tResponse = packetsThatResponse.dStartTime - sucsessGetCC.dStopTime;
                                         if ((tResponse >= ObjComm.QITimingParameters.t_Response_min) && (tResponse <= ObjComm.QITimingParameters.t_Response_max))
-                                            m_QITest4_Ref.UpdateTestResult(TestResult.Pass);
+                                            m_QITest4_Ref.UpdateTestResult(TestResult.PASS);
                                         else
-                                            m_QITest4_Ref.UpdateTestResult(TestResult.Failed);
+                                            m_QITest4_Ref.UpdateTestResult(TestResult.FAIL);
 
                                         m_QITest4_Ref.UpdateTestDesc($"Measured Tresponse is {StaticHelpers.FormatTime(tResponse, Units.seconds)} at {StaticHelpers.FormatTime(packetsThatResponse.dStartTime, Units.seconds)}");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(m_QITest4_Ref, packetsThatResponse.GlobalPktIndex, packetsThatResponse.dStartTime, packetsThatResponse.dStopTime);
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                     else
                                     {
-                                        m_QITest4_Ref.UpdateTestResult(TestResult.Fail);
+                                        m_QITest4_Ref.UpdateTestResult(TestResult.FAIL);
                                         m_QITest4_Ref.UpdateTestDesc($"No Response is observed for ADT/3e packet at {StaticHelpers.FormatTime(sucsessGetCC.dStartTime, Units.seconds)}");
                                     }
 
@@ -205,10 +205,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    m_QITest3_Ref.UpdateTestResult(TestResult.Fail);
+                                    m_QITest3_Ref.UpdateTestResult(TestResult.FAIL);
                                     m_QITest3_Ref.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/3e for {index + 1} time.");
 
-                                    m_QITest4_Ref.UpdateTestResult(TestResult.Fail);
+                                    m_QITest4_Ref.UpdateTestResult(TestResult.FAIL);
 
                                 }
 
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     m_QITest5_Ref.UpdateTestDesc($"5 responses not received within 60 sec");
-                                    m_QITest5_Ref.UpdateTestResult(TestResult.Fail);
+                                    m_QITest5_Ref.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(m_QITest5_Ref, true);
                                 }
 
@@ -257,13 +257,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 m_QITest5_Ref.UpdateTestDesc($"5 responses not received within 60 sec");
-                                m_QITest5_Ref.UpdateTestResult(TestResult.Fail);
+                                m_QITest5_Ref.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(m_QITest5_Ref, true);
                             }
                         }
                         else
                         {
-                            m_QITest2_Ref.UpdateTestResult(TestResult.Fail);
+                            m_QITest2_Ref.UpdateTestResult(TestResult.FAIL);
                             m_QITest2_Ref.UpdateTestDesc($"Tester unable to send ADT/3e data packet.");
 
                             //capture QITest2_Ref test result
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        m_QITest1_Ref.UpdateTestResult(TestResult.Fail);
+                        m_QITest1_Ref.UpdateTestResult(TestResult.FAIL);
                         m_QITest1_Ref.UpdateTestDesc($"Tester unable to send ADT/3e data packet.");
 
                         //capture QITest1_Ref test result

@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, verify setup and re-run");
             }
 
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         var m_MaxPackage = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.POWER_TRANSFER, MsgType.ADT3o);
 
                         //capture QITest1_Ref test result
-                        m_QITest1_Ref.UpdateTestResult(TestResult.Pass);
+                        m_QITest1_Ref.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(m_QITest1_Ref, true);
 
                         // Looks for the first ADT/3o in the chosen phase; if there is none, the
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (m_AdtPacket != null)
                         {
                             //capture QITest2_Ref test result
-                            m_QITest2_Ref.UpdateTestResult(TestResult.Pass);
+                            m_QITest2_Ref.UpdateTestResult(TestResult.PASS);
                             m_QITest2_Ref.UpdateTestDesc($"Tester sent ADT packet at {StaticHelpers.FormatTime(m_AdtPacket.dStartTime, Units.seconds)}");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(m_QITest2_Ref, m_AdtPacket.GlobalPktIndex, m_AdtPacket.dStartTime, m_AdtPacket.dStopTime);
                             qITest.AddTest(m_QITest2_Ref, true);
@@ -144,13 +144,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // the response time is still measured for that occurrence.
                                     if (mydata.Count > 1)
                                     {
-                                        m_QITest3_Ref.UpdateTestResult(TestResult.Fail);
+                                        m_QITest3_Ref.UpdateTestResult(TestResult.FAIL);
                                         m_QITest3_Ref.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/3o");
                                     }
                                     else
                                     {
                                         //capture QITest3_Ref test result
-                                        m_QITest3_Ref.UpdateTestResult(TestResult.Pass);
+                                        m_QITest3_Ref.UpdateTestResult(TestResult.PASS);
                                         m_QITest3_Ref.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/3o at {StaticHelpers.FormatTime(newRetltList1.First().dStartTime, Units.seconds)}");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(m_QITest3_Ref, newRetltList1.First().GlobalPktIndex, newRetltList1.First().dStartTime, newRetltList1.First().dStopTime);
                                     }
@@ -170,9 +170,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // 0.006 s, stored as 6 ms.
                                         var tResponse = packetsThatResponse.dStartTime - sucsessGetCC.dStopTime;
                                         if ((tResponse >= ObjComm.QITimingParameters.t_Response_min) && (tResponse <= ObjComm.QITimingParameters.t_Response_max))
-                                            m_QITest4_Ref.UpdateTestResult(TestResult.Pass);
+                                            m_QITest4_Ref.UpdateTestResult(TestResult.PASS);
                                         else
-                                            m_QITest4_Ref.UpdateTestResult(TestResult.Failed);
+                                            m_QITest4_Ref.UpdateTestResult(TestResult.FAIL);
 
                                         m_QITest4_Ref.UpdateTestDesc($"Measured Tresponse is {StaticHelpers.FormatTime(tResponse, Units.seconds)} at {StaticHelpers.FormatTime(packetsThatResponse.dStartTime, Units.seconds)}");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(m_QITest4_Ref, packetsThatResponse.GlobalPktIndex, packetsThatResponse.dStartTime, packetsThatResponse.dStopTime);
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                     else
                                     {
-                                        m_QITest4_Ref.UpdateTestResult(TestResult.Fail);
+                                        m_QITest4_Ref.UpdateTestResult(TestResult.FAIL);
                                         m_QITest4_Ref.UpdateTestDesc($"No Response is observed for ADT/3o packet at {StaticHelpers.FormatTime(sucsessGetCC.dStartTime, Units.seconds)}");
                                     }
 
@@ -192,10 +192,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    m_QITest3_Ref.UpdateTestResult(TestResult.Fail);
+                                    m_QITest3_Ref.UpdateTestResult(TestResult.FAIL);
                                     m_QITest3_Ref.UpdateTestDesc($"Tester failed to send the sequence of packets i.e, RP/0 CE ADT/3o for {index + 1} time.");
 
-                                    m_QITest4_Ref.UpdateTestResult(TestResult.Fail);
+                                    m_QITest4_Ref.UpdateTestResult(TestResult.FAIL);
 
                                 }
 
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     m_QITest5_Ref.UpdateTestDesc($"5 responses not received within 60 sec");
-                                    m_QITest5_Ref.UpdateTestResult(TestResult.Fail);
+                                    m_QITest5_Ref.UpdateTestResult(TestResult.FAIL);
                                     qITest.AddTest(m_QITest5_Ref, true);
                                 }
 
@@ -243,13 +243,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 m_QITest5_Ref.UpdateTestDesc($"5 responses not received within 60 sec");
-                                m_QITest5_Ref.UpdateTestResult(TestResult.Fail);
+                                m_QITest5_Ref.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(m_QITest5_Ref, true);
                             }
                         }
                         else
                         {
-                            m_QITest2_Ref.UpdateTestResult(TestResult.Fail);
+                            m_QITest2_Ref.UpdateTestResult(TestResult.FAIL);
                             m_QITest2_Ref.UpdateTestDesc($"Tester unable to send ADT/3o data packet.");
 
                             //capture QITest2_Ref test result
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        m_QITest1_Ref.UpdateTestResult(TestResult.Fail);
+                        m_QITest1_Ref.UpdateTestResult(TestResult.FAIL);
                         m_QITest1_Ref.UpdateTestDesc($"Tester unable to send ADT/3o data packet.");
 
                         //capture QITest1_Ref test result

@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -97,13 +97,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (PTxPhase != null)
                 {
                     PTxPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PTx_Phase, MsgType.PLATOP_PROP);
-                    PTxPhaseResult.UpdateTestResult(TestResult.Pass);
+                    PTxPhaseResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PTxPhaseResult);
                     var map_pkt_PTx = ObjComm.objhelper.GetExpectedPacketfromPhase(PTxPhase, MsgType.PLATOP_PROP, 1);
 
                     if (map_pkt_PTx != null)
                     {
-                        ADTack_byPTx.UpdateTestResult(TestResult.Pass); ADTack_byPTx.UpdateTestDesc("Tester sent ADT/4e packet at " + StaticHelpers.FormatTime(map_pkt_PTx.dStartTime));
+                        ADTack_byPTx.UpdateTestResult(TestResult.PASS); ADTack_byPTx.UpdateTestDesc("Tester sent ADT/4e packet at " + StaticHelpers.FormatTime(map_pkt_PTx.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADTack_byPTx, map_pkt_PTx.GlobalPktIndex, map_pkt_PTx.dStartTime, map_pkt_PTx.dStopTime);
                         qITest.AddTest(ADTack_byPTx);
 
@@ -128,12 +128,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // more missing fail the sequence row.
                                 if (missingExpMsglist.Count > 1)
                                 {
-                                    seq_pkts.UpdateTestResult(TestResult.Fail);
+                                    seq_pkts.UpdateTestResult(TestResult.FAIL);
                                     seq_pkts.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4e");
                                 }
                                 else
                                 {
-                                    seq_pkts.UpdateTestResult(TestResult.Pass);
+                                    seq_pkts.UpdateTestResult(TestResult.PASS);
                                     seq_pkts.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/4e at " + StaticHelpers.FormatTime(map_pkt_Resp.First().dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(seq_pkts, map_pkt_Resp.First().GlobalPktIndex, map_pkt_Resp.First().dStartTime, map_pkt_Resp.First().dStopTime);
                                 }
@@ -150,9 +150,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                     // Both bounds are inclusive.
                                     if (dt >= ObjComm.QITimingParameters.t_Response_min && dt <= ObjComm.QITimingParameters.t_Response_max)
-                                        pkts_Response.UpdateTestResult(TestResult.Pass);
+                                        pkts_Response.UpdateTestResult(TestResult.PASS);
                                     else
-                                        pkts_Response.UpdateTestResult(TestResult.Fail);
+                                        pkts_Response.UpdateTestResult(TestResult.FAIL);
 
                                     pkts_Response.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(dt) + " at " + StaticHelpers.FormatTime(Resp.dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(pkts_Response, Resp.GlobalPktIndex, Resp.dStartTime, Resp.dStopTime);
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    pkts_Response.UpdateTestResult(TestResult.Fail);
+                                    pkts_Response.UpdateTestResult(TestResult.FAIL);
                                     pkts_Response.UpdateTestDesc("No Response is observed for ADT/4e packet at " + StaticHelpers.FormatTime(ExpMsg.dStartTime));
                                 }
                             }
@@ -170,9 +170,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // Fewer matched packets than expected means the i-th insertion was
                                 // not found. The response row fails too, since no ADT/4e can be
                                 // timed.
-                                seq_pkts.UpdateTestResult(TestResult.Fail);
+                                seq_pkts.UpdateTestResult(TestResult.FAIL);
                                 seq_pkts.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4e for " + (i + 1) + " time.");
-                                pkts_Response.UpdateTestResult(TestResult.Fail);
+                                pkts_Response.UpdateTestResult(TestResult.FAIL);
 
                             }
                             qITest.AddTest(seq_pkts);
@@ -203,20 +203,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 Resp_pkts.UpdateTestDesc("5 responses not received within 60 sec");
-                                Resp_pkts.UpdateTestResult(TestResult.Fail);
+                                Resp_pkts.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Resp_pkts);
                             }
                         }
                         else
                         {
                             Resp_pkts.UpdateTestDesc("5 responses not received within 60 sec");
-                            Resp_pkts.UpdateTestResult(TestResult.Fail);
+                            Resp_pkts.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(Resp_pkts);
                         }
                     }
                     else
                     {
-                        ADTack_byPTx.UpdateTestResult(TestResult.Fail);
+                        ADTack_byPTx.UpdateTestResult(TestResult.FAIL);
                         ADTack_byPTx.UpdateTestDesc("Tester unable to send ADT/4e data packet.");
                         qITest.AddTest(ADTack_byPTx);
                     }
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 {
                     // No power transfer phase contained ADT/4e, so only row 1 is reported and rows
                     // 2 to 5 are absent.
-                    PTxPhaseResult.UpdateTestResult(TestResult.Fail);
+                    PTxPhaseResult.UpdateTestResult(TestResult.FAIL);
                     PTxPhaseResult.UpdateTestDesc("Tester unable to send ADT/4e data packet."); ;
                     qITest.AddTest(PTxPhaseResult);
                 }

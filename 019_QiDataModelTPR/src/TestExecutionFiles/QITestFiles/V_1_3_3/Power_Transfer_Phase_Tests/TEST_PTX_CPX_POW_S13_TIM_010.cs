@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -89,13 +89,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // Replaces the phase found above with the power transfer phase holding the
                     // most ADT/4o messages, and that phase is the one graded below.
                     PTxPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PTx_Phase, MsgType.PLATOP_PACKET);
-                    PTxPhaseResult.UpdateTestResult(TestResult.Pass);
+                    PTxPhaseResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PTxPhaseResult);
                     var map_pkt_PTx = ObjComm.objhelper.GetExpectedPacketfromPhase(PTxPhase, MsgType.PLATOP_PACKET, 1);
 
                     if (map_pkt_PTx != null)
                     {
-                        ADTack_byPTx.UpdateTestResult(TestResult.Pass); ADTack_byPTx.UpdateTestDesc("Tester sent ADT/4o packet at " + StaticHelpers.FormatTime(map_pkt_PTx.dStartTime));
+                        ADTack_byPTx.UpdateTestResult(TestResult.PASS); ADTack_byPTx.UpdateTestDesc("Tester sent ADT/4o packet at " + StaticHelpers.FormatTime(map_pkt_PTx.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADTack_byPTx, map_pkt_PTx.GlobalPktIndex, map_pkt_PTx.dStartTime, map_pkt_PTx.dStopTime);
                         qITest.AddTest(ADTack_byPTx);
 
@@ -120,12 +120,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // missing, so one missing still passes.
                                 if (missingExpMsglist.Count > 1)
                                 {
-                                    seq_pkts.UpdateTestResult(TestResult.Fail);
+                                    seq_pkts.UpdateTestResult(TestResult.FAIL);
                                     seq_pkts.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4o");
                                 }
                                 else
                                 {
-                                    seq_pkts.UpdateTestResult(TestResult.Pass);
+                                    seq_pkts.UpdateTestResult(TestResult.PASS);
                                     seq_pkts.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/4o at " + StaticHelpers.FormatTime(map_pkt_Resp.First().dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(seq_pkts, map_pkt_Resp.First().GlobalPktIndex, map_pkt_Resp.First().dStartTime, map_pkt_Resp.First().dStopTime);
                                 }
@@ -140,9 +140,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     double dt = Resp.dStartTime - ExpMsg.dStopTime;
 
                                     if (dt >= ObjComm.QITimingParameters.t_Response_min && dt <= ObjComm.QITimingParameters.t_Response_max)
-                                        pkts_Response.UpdateTestResult(TestResult.Pass);
+                                        pkts_Response.UpdateTestResult(TestResult.PASS);
                                     else
-                                        pkts_Response.UpdateTestResult(TestResult.Fail);
+                                        pkts_Response.UpdateTestResult(TestResult.FAIL);
 
                                     pkts_Response.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(dt) + " at " + StaticHelpers.FormatTime(Resp.dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(pkts_Response, Resp.GlobalPktIndex, Resp.dStartTime, Resp.dStopTime);
@@ -151,15 +151,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    pkts_Response.UpdateTestResult(TestResult.Fail);
+                                    pkts_Response.UpdateTestResult(TestResult.FAIL);
                                     pkts_Response.UpdateTestDesc("No Response is observed for ADT/4o packet at " + StaticHelpers.FormatTime(ExpMsg.dStartTime));
                                 }
                             }
                             else
                             {
-                                seq_pkts.UpdateTestResult(TestResult.Fail);
+                                seq_pkts.UpdateTestResult(TestResult.FAIL);
                                 seq_pkts.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/4o for " + (i + 1) + " time.");
-                                pkts_Response.UpdateTestResult(TestResult.Fail);
+                                pkts_Response.UpdateTestResult(TestResult.FAIL);
 
                             }
                             qITest.AddTest(seq_pkts);
@@ -189,21 +189,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 Resp_pkts.UpdateTestDesc("5 responses not received within 60 sec");
-                                Resp_pkts.UpdateTestResult(TestResult.Fail);
+                                Resp_pkts.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(Resp_pkts);
                             }
                         }
                         else
                         {
                             Resp_pkts.UpdateTestDesc("5 responses not received within 60 sec");
-                            Resp_pkts.UpdateTestResult(TestResult.Fail);
+                            Resp_pkts.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(Resp_pkts);
                         }
 
                     }
                     else
                     {
-                        ADTack_byPTx.UpdateTestResult(TestResult.Fail);
+                        ADTack_byPTx.UpdateTestResult(TestResult.FAIL);
                         ADTack_byPTx.UpdateTestDesc("Tester unable to send ADT/4o data packet.");
                         qITest.AddTest(ADTack_byPTx);
                     }
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     // Without an ADT/4o power transfer phase, only the phase row is reported.
-                    PTxPhaseResult.UpdateTestResult(TestResult.Fail);
+                    PTxPhaseResult.UpdateTestResult(TestResult.FAIL);
                     PTxPhaseResult.UpdateTestDesc("Tester unable to send ADT/4o data packet."); ;
                     qITest.AddTest(PTxPhaseResult);
                 }

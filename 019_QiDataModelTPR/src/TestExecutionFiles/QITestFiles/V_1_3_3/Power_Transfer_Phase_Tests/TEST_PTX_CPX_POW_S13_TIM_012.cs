@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if (measTR >= ObjComm.QITimingParameters.t_Response_min && measTR <= ObjComm.QITimingParameters.t_Response_max)
                                         qITestCase4.UpdateTestResult(TestResult.PASS);
                                     else
-                                        qITestCase4.UpdateTestResult(TestResult.WARNING);
+                                        qITestCase4.UpdateTestResult(TestResult.Warning);
                                     qITestCase4.UpdateTestDesc($"Measured Tresponse is {StaticHelpers.FormatTime(measTR)} at {StaticHelpers.FormatTime(subsequentPkt.dStartTime)}");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestCase4, subsequentPkt.GlobalPktIndex, subsequentPkt.dStartTime, subsequentPkt.dStopTime);
                                     //Add to $Results

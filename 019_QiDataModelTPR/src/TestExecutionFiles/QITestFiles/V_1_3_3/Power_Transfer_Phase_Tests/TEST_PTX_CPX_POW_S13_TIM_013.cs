@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return breturn;
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (maxpowerTransferPhase != null)
                 {
                     maxpowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.DFU_ADT_6e);
-                    qitest_Power_Transfer_Phase.UpdateTestResult(TestResult.Passed);
+                    qitest_Power_Transfer_Phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qitest_Power_Transfer_Phase);
 
                     // Takes the first ADT/6e in the chosen phase, which serves as proof that the
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     QIMsg gexpq = ObjComm.objhelper.GetExpectedPacketfromPhase(maxpowerTransferPhase, MsgType.DFU_ADT_6e, 1);
                     if (gexpq != null)
                     {
-                        qitest_ADT_6e.UpdateTestResult(TestResult.Passed);
+                        qitest_ADT_6e.UpdateTestResult(TestResult.PASS);
                         qitest_ADT_6e.UpdateTestDesc("Tester sent ADT/6e packet at " + StaticHelpers.FormatTime(gexpq.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qitest_ADT_6e, gexpq.GlobalPktIndex, gexpq.dStartTime,gexpq.dStopTime);
                         qITest.AddTest(qitest_ADT_6e);
@@ -126,12 +126,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 if(msg_order.Count > 1)
                                 {
-                                    qitest_QI_Packets_Sequence.UpdateTestResult(TestResult.Inconclusive);
+                                    qitest_QI_Packets_Sequence.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     qitest_QI_Packets_Sequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/6e");
                                 }
                                 else
                                 {
-                                    qitest_QI_Packets_Sequence.UpdateTestResult(TestResult.Passed);
+                                    qitest_QI_Packets_Sequence.UpdateTestResult(TestResult.PASS);
                                     qitest_QI_Packets_Sequence.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/6e at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qitest_QI_Packets_Sequence, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                                 }
@@ -149,9 +149,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                     // Both bounds are inclusive.
                                     if (dTimeDifference >= ObjComm.QITimingParameters.t_Response_min && dTimeDifference <= ObjComm.QITimingParameters.t_Response_max)
-                                        qitest_T_Response.UpdateTestResult(TestResult.Passed);
+                                        qitest_T_Response.UpdateTestResult(TestResult.PASS);
                                     else
-                                        qitest_T_Response.UpdateTestResult(TestResult.Failed);
+                                        qitest_T_Response.UpdateTestResult(TestResult.FAIL);
 
                                     qitest_T_Response.UpdateTestDesc("Measured Tresponse is " +
                                         StaticHelpers.FormatTime(dTimeDifference) + " at " +
@@ -164,17 +164,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    qitest_T_Response.UpdateTestResult(TestResult.Inconclusive);
+                                    qitest_T_Response.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     qitest_T_Response.UpdateTestDesc("No Response is observed for ADT/6e packet at " + StaticHelpers.FormatTime(n1.dStartTime));
                                 }
                             }
                             else
                             {
-                                qitest_QI_Packets_Sequence.UpdateTestResult(TestResult.Inconclusive);
+                                qitest_QI_Packets_Sequence.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 qitest_QI_Packets_Sequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/6e for " + (i + 1).ToString() + " time.");
                                 // The T_Response result gets no description on this path, only the
                                 // Inconclusive state.
-                                qitest_T_Response.UpdateTestResult(TestResult.Inconclusive);
+                                qitest_T_Response.UpdateTestResult(TestResult.INCONCLUSIVE);
                             }
                             qITest.AddTest(qitest_QI_Packets_Sequence);
                             qITest.AddTest(qitest_T_Response);
@@ -202,27 +202,27 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qitest_ADT_6e_Response_Timings.UpdateTestDesc("5 responses not received within 60 sec");
-                                qitest_ADT_6e_Response_Timings.UpdateTestResult(TestResult.Inconclusive);
+                                qitest_ADT_6e_Response_Timings.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 qITest.AddTest(qitest_ADT_6e_Response_Timings);
                             }
                         }
                         else
                         {
                             qitest_ADT_6e_Response_Timings.UpdateTestDesc("5 responses not received within 60 sec");
-                            qitest_ADT_6e_Response_Timings.UpdateTestResult(TestResult.Inconclusive);
+                            qitest_ADT_6e_Response_Timings.UpdateTestResult(TestResult.INCONCLUSIVE);
                             qITest.AddTest(qitest_ADT_6e_Response_Timings);
                         }
                     }
                     else
                     {
-                        qitest_ADT_6e.UpdateTestResult(TestResult.Inconclusive);
+                        qitest_ADT_6e.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qitest_ADT_6e.UpdateTestDesc("Tester unable to send ADT/6e data packet.");
                         qITest.AddTest(qitest_ADT_6e);
                     }
                 }
                 else
                 {
-                    qitest_Power_Transfer_Phase.UpdateTestResult(TestResult.Inconclusive);
+                    qitest_Power_Transfer_Phase.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qitest_Power_Transfer_Phase.UpdateTestDesc("Tester unable to send ADT/6e data packet.");
                     qITest.AddTest(qitest_Power_Transfer_Phase);
                 }

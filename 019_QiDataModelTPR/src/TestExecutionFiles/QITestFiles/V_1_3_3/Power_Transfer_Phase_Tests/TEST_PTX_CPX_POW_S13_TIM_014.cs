@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return breturn;
@@ -83,13 +83,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (maxpowerTransferPhase != null)
                 {
                     maxpowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.DFU_ADT_6o);
-                    qitest_Power_Transfer_Phase.UpdateTestResult(TestResult.Passed);
+                    qitest_Power_Transfer_Phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qitest_Power_Transfer_Phase);
 
                     QIMsg gexpq = ObjComm.objhelper.GetExpectedPacketfromPhase(maxpowerTransferPhase, MsgType.DFU_ADT_6o, 1);
                     if (gexpq != null)
                     {
-                        qitest_ADT_6o.UpdateTestResult(TestResult.Passed);
+                        qitest_ADT_6o.UpdateTestResult(TestResult.PASS);
                         qitest_ADT_6o.UpdateTestDesc("Tester sent ADT/6o packet at " + StaticHelpers.FormatTime(gexpq.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qitest_ADT_6o, gexpq.GlobalPktIndex, gexpq.dStartTime, gexpq.dStopTime);
                         qITest.AddTest(qitest_ADT_6o);
@@ -117,12 +117,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 if (msg_order.Count > 1)
                                 {
-                                    qitest_QI_Packets_Sequence.UpdateTestResult(TestResult.Inconclusive);
+                                    qitest_QI_Packets_Sequence.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     qitest_QI_Packets_Sequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/6o");
                                 }
                                 else
                                 {
-                                    qitest_QI_Packets_Sequence.UpdateTestResult(TestResult.Passed);
+                                    qitest_QI_Packets_Sequence.UpdateTestResult(TestResult.PASS);
                                     qitest_QI_Packets_Sequence.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/6o at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qitest_QI_Packets_Sequence, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                                 }
@@ -138,9 +138,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     double dTimeDifference = n1resp.dStartTime - n1.dStopTime;
 
                                     if (dTimeDifference >= ObjComm.QITimingParameters.t_Response_min && dTimeDifference <= ObjComm.QITimingParameters.t_Response_max)
-                                        qitest_T_Response.UpdateTestResult(TestResult.Passed);
+                                        qitest_T_Response.UpdateTestResult(TestResult.PASS);
                                     else
-                                        qitest_T_Response.UpdateTestResult(TestResult.Failed);
+                                        qitest_T_Response.UpdateTestResult(TestResult.FAIL);
 
                                     qitest_T_Response.UpdateTestDesc("Measured Tresponse is "+
                                         StaticHelpers.FormatTime(dTimeDifference) + " at "+ 
@@ -153,15 +153,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    qitest_T_Response.UpdateTestResult(TestResult.Inconclusive);
+                                    qitest_T_Response.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     qitest_T_Response.UpdateTestDesc("No Response is observed for ADT/6o packet at " + StaticHelpers.FormatTime(n1.dStartTime));
                                 }
                             }
                             else
                             {
-                                qitest_QI_Packets_Sequence.UpdateTestResult(TestResult.Inconclusive);
+                                qitest_QI_Packets_Sequence.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 qitest_QI_Packets_Sequence.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/6o for " + (i + 1).ToString() + " time.");
-                                qitest_T_Response.UpdateTestResult(TestResult.Inconclusive);
+                                qitest_T_Response.UpdateTestResult(TestResult.INCONCLUSIVE);
                             }
                             qITest.AddTest(qitest_QI_Packets_Sequence);
                             qITest.AddTest(qitest_T_Response);
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qitest_ADT_6o_Response_Timings.UpdateTestDesc("5 responses not received within 60 sec");
-                                qitest_ADT_6o_Response_Timings.UpdateTestResult(TestResult.Inconclusive);
+                                qitest_ADT_6o_Response_Timings.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 qITest.AddTest(qitest_ADT_6o_Response_Timings);
                             }
                         }
@@ -195,20 +195,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Fewer than five responses gives the same Inconclusive text as a span
                             // that is too long.
                             qitest_ADT_6o_Response_Timings.UpdateTestDesc("5 responses not received within 60 sec");
-                            qitest_ADT_6o_Response_Timings.UpdateTestResult(TestResult.Inconclusive);
+                            qitest_ADT_6o_Response_Timings.UpdateTestResult(TestResult.INCONCLUSIVE);
                             qITest.AddTest(qitest_ADT_6o_Response_Timings);
                         }
                     }
                     else
                     {
-                        qitest_ADT_6o.UpdateTestResult(TestResult.Inconclusive);
+                        qitest_ADT_6o.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qitest_ADT_6o.UpdateTestDesc("Tester unable to send ADT/6o data packet.");
                         qITest.AddTest(qitest_ADT_6o);
                     }
                 }
                 else
                 {
-                    qitest_Power_Transfer_Phase.UpdateTestResult(TestResult.Inconclusive);
+                    qitest_Power_Transfer_Phase.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qitest_Power_Transfer_Phase.UpdateTestDesc("Tester unable to send ADT/6o data packet.");
                     qITest.AddTest(qitest_Power_Transfer_Phase);
                 }

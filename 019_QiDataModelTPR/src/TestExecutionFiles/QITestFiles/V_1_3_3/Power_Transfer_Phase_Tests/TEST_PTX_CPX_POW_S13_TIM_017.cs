@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return testResultValue;
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            Dbb.UpdateTestResult(TestResult.ERROR);
+                            Dbb.UpdateTestResult(TestResult.Error);
                             Dbb.UpdateTestDesc("No response observed for SRQ/en packet at " + StaticHelpers.FormatTime(qIMsg_SRQ.dStartTime, Units.msec));
                         }     
                         // The response sub-result is added only when the request was found;
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        Daa.UpdateTestResult(TestResult.ERROR);
+                        Daa.UpdateTestResult(TestResult.Error);
                         Daa.UpdateTestDesc("Tester unable to send SRQ/en packet.");
                     }
                     qITest.AddTest(Daa);
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     Daa.UpdateTestDesc("Tester unable to send SRQ/en packet.");
-                    Daa.UpdateTestResult(TestResult.ERROR);
+                    Daa.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(Daa);
                 }
             }

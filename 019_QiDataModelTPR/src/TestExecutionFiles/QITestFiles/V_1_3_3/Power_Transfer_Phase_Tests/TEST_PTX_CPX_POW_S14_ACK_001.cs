@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bResultFlag;
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl qIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.DCP, 0, 0, MsgType.MsgUnAssigned);
                 if (qIPhase_PT != null)
                 {
-                    qITest_1.UpdateTestResult(TestResult.Pass);
+                    qITest_1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest_1);
 
                     // Only messages after the first message of the power transfer phase are kept.
@@ -114,9 +114,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // gives a limit of 1005, and a NEGO at 1004 passes. The description
                             // prints the window as +1 to +5.
                             if (NEGO_Packet.dStartTime < (Nth_Power_Trasfer_Packet.dStartTime + 5))
-                                qITest_2.UpdateTestResult(TestResult.Pass);
+                                qITest_2.UpdateTestResult(TestResult.PASS);
                             else
-                                qITest_2.UpdateTestResult(TestResult.Fail);
+                                qITest_2.UpdateTestResult(TestResult.FAIL);
 
                             qITest_2.UpdateTestDesc("NEGO packet is observed at " + StaticHelpers.FormatTime(NEGO_Packet.dStartTime, Units.MS) + " Limits[ " + StaticHelpers.FormatTime(Nth_Power_Trasfer_Packet.dStartTime + 1, Units.MS) + "~" + StaticHelpers.FormatTime(Nth_Power_Trasfer_Packet.dStartTime + 5, Units.MS) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_2, NEGO_Packet.GlobalPktIndex, NEGO_Packet.dStartTime, NEGO_Packet.dStopTime);
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITest_2.UpdateTestResult(TestResult.Fail);
+                        qITest_2.UpdateTestResult(TestResult.FAIL);
                         qITest_2.UpdateTestDesc("Tester unable to send NEGO packet .");
                     }
 
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // is only an Observation, not a Fail. A missing response is
                                 // handled in the else branch.
                                 if (ResponseForNego == null || ResponseForNego.msgType == MsgType.ProprietaryAck || (ResponseForNego != null && ResponseForNego.msgType == MsgType.MsgAck))
-                                    qITest_3.UpdateTestResult(TestResult.Pass);
+                                    qITest_3.UpdateTestResult(TestResult.PASS);
                                 else
                                     qITest_3.UpdateTestResult(TestResult.Observation);
 
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                qITest_3.UpdateTestResult(TestResult.Fail);
+                                qITest_3.UpdateTestResult(TestResult.FAIL);
                                 qITest_3.UpdateTestDesc("No response is generated for NEGO data packet at " + StaticHelpers.FormatTime(NEGOPackets[i].dStartTime, Units.MS));
                             }
 
@@ -182,14 +182,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITest_3.UpdateTestResult(TestResult.Fail);
+                        qITest_3.UpdateTestResult(TestResult.FAIL);
                         qITest_3.UpdateTestDesc("Tester unable to send atleast 5 NEGO packets.");
                         qITest.AddTest(qITest_3);
                     }
                 }
                 else
                 {
-                    qITest_1.UpdateTestResult(TestResult.Fail);
+                    qITest_1.UpdateTestResult(TestResult.FAIL);
                     qITest_1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(qITest_1);
                 }
@@ -271,9 +271,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 bResultFlag = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Test_Not_Executed)
+            else if (testCase.TestResultObject.TestResult != TestResult.NOT_EXECUTED)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -308,7 +308,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     AuthMsg authcertchk = ObjComm.objhelper.ValidateAuthExpectedMsgs(qITest_2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Cert_Resp, i, true);
                     // Only a failed or observed Get_Certificate result is attached. A passing one
                     // is dropped when qITest_2 is replaced.
-                    if (qITest_2.TestResult == TestResult.Fail || qITest_2.TestResult == TestResult.Observation)
+                    if (qITest_2.TestResult == TestResult.FAIL || qITest_2.TestResult == TestResult.Observation)
                         testobj.AddTest(qITest_2);
                     // Labels the next result i + 1 because i is incremented right after, so each
                     // label matches the index it will check.
@@ -362,7 +362,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // add nothing.
                                 if ((qIMsgElement.ParamValue == 0 || qIMsgElement.ParamValue == 2 || qIMsgElement.ParamValue == 5) ||
                                     (qIMsgElement.ParamValue > 16 && qIMsgElement.ParamValue < 31))
-                                    qITest_3.UpdateTestResult(TestResult.Pass);
+                                    qITest_3.UpdateTestResult(TestResult.PASS);
                                 else
                                     qITest_3.UpdateTestResult(TestResult.Observation);
 
@@ -376,7 +376,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITest_3.UpdateTestResult(TestResult.Fail);
+                        qITest_3.UpdateTestResult(TestResult.FAIL);
                         qITest_3.UpdateTestDesc("Failed to receive atleast 10 PTx ADC data packet");
                         testobj.AddTest(qITest_3);
                     }
@@ -384,14 +384,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 }
                 else
                 {
-                    qITest_2.UpdateTestResult(TestResult.Fail);
+                    qITest_2.UpdateTestResult(TestResult.FAIL);
                     qITest_2.UpdateTestDesc("Get_Certificate sequence was not initiated.");
                     testobj.AddTest(qITest_2);
                 }
             }
             else
             {
-                qITest_1.UpdateTestResult(TestResult.Fail);
+                qITest_1.UpdateTestResult(TestResult.FAIL);
                 qITest_1.UpdateTestDesc("BSUT could not enter into Power Trasfer phase..");
                 testobj.AddTest(qITest_1);
             }
@@ -430,30 +430,30 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (slot?.ParamValue != 0)
             {
                 testRes.UpdateTestDesc("Slot number was not updated as 0 Get_Certificate");
-                testRes.UpdateTestResult(TestResult.Fail);
+                testRes.UpdateTestResult(TestResult.FAIL);
             }
 
             if (offset70?.ParamValue != 0)
             {
                 testRes.UpdateTestDesc("Offset70 was not updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.Fail);
+                testRes.UpdateTestResult(TestResult.FAIL);
             }
             if (offset98?.ParamValue != 0)
             {
                 testRes.UpdateTestDesc("Offset98 was not updated as 0 in Get_Certificate");
-                testRes.UpdateTestResult(TestResult.Fail);
+                testRes.UpdateTestResult(TestResult.FAIL);
             }
             if (length98?.ParamValue != 0)
             {
                 testRes.UpdateTestDesc("Length98 was not updated as 0");
-                testRes.UpdateTestResult(TestResult.Fail);
+                testRes.UpdateTestResult(TestResult.FAIL);
             }
             // This is the only field expected to be non-zero. Length70 must be exactly 16, and it
             // fails when absent, as the others do.
             if (length70?.ParamValue != 16)
             {
                 testRes.UpdateTestDesc("Length70 was not updated as 16");
-                testRes.UpdateTestResult(TestResult.Fail);
+                testRes.UpdateTestResult(TestResult.FAIL);
             }
         }
 

@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return testResultValue;
@@ -94,14 +94,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (qIMsg_Nego.dStartTime < qIMsg_PropAdvertiseSettings.dStartTime + 5)
                                 Daa.UpdateTestResult(TestResult.PASS);
                             else
-                                Daa.UpdateTestResult(TestResult.ERROR);
+                                Daa.UpdateTestResult(TestResult.Error);
                             Daa.UpdateTestDesc("NEGO packet is observed at " + StaticHelpers.FormatTime(qIMsg_Nego.dStartTime, Units.msec) + " Limits[ " + StaticHelpers.FormatTime(qIMsg_PropAdvertiseSettings.dStartTime + 1, Units.msec) + "~" + StaticHelpers.FormatTime(qIMsg_PropAdvertiseSettings.dStartTime + 5, Units.msec) + " ]");
                             CTTCommLib.ModuleHelperTPR.Map_TestResult_Index_Timing(Daa, qIMsg_Nego.GlobalPktIndex, qIMsg_Nego.dStartTime, qIMsg_Nego.dStopTime);
                         }
                     }
                     else
                     {
-                        Daa.UpdateTestResult(TestResult.ERROR);
+                        Daa.UpdateTestResult(TestResult.Error);
                         Daa.UpdateTestDesc("Tester unable to send NEGO packet .");
                     }
                     // Window runs from the first message of the renegotiation phase up to and
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                QITestResultnormal.UpdateTestResult(TestResult.ERROR);
+                                QITestResultnormal.UpdateTestResult(TestResult.Error);
                                 QITestResultnormal.UpdateTestDesc("Unable to measure Tresponse since no response is observed for NEGO packet at " + StaticHelpers.FormatTime(qIMsgs_packetListN[j].dStartTime, Units.msec));
                             }
                             qITest.AddTest(QITestResultnormal);
@@ -157,14 +157,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        QITestResultnormal.UpdateTestResult(TestResult.ERROR);
+                        QITestResultnormal.UpdateTestResult(TestResult.Error);
                         QITestResultnormal.UpdateTestDesc("Tester unable to send atleast 5 NEGO packets.");
                         qITest.AddTest(QITestResultnormal);
                     }
                 }
                 else
                 {
-                    QITestResultinitial.UpdateTestResult(TestResult.ERROR);
+                    QITestResultinitial.UpdateTestResult(TestResult.Error);
                     QITestResultinitial.UpdateTestDesc("BSUT could not enter into Renegotiation Phase.");
                     qITest.AddTest(QITestResultinitial);
                 }

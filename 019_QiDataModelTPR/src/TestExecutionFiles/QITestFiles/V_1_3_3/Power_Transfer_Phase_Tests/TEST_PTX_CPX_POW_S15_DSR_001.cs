@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 			}
 			else
 			{
-				testCase.TestResultObject.UpdateTestResult(TestResult.failure);
+				testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
 				testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 			}
 			return retVal;
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
 				if (qIPhase != null)
 				{
-					subqITest1.UpdateTestResult(TestResult.pass);
+					subqITest1.UpdateTestResult(TestResult.PASS);
 					qITest.AddTest(subqITest1);
 					
 					// The RP/0 packet serves as the time reference for the first DSR. Example:
@@ -103,22 +103,22 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 						{
 							if (qIMsgDSR.dStartTime < qIMsgCE.dStartTime + 5)
 							{
-								subqITest2.UpdateTestResult(TestResult.pass);
+								subqITest2.UpdateTestResult(TestResult.PASS);
 							}
 							else
-								subqITest2.UpdateTestResult(TestResult.failure);
+								subqITest2.UpdateTestResult(TestResult.FAIL);
 							subqITest2.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(qIMsgDSR.dStartTime, Units.s) + " Limits[ " + StaticHelpers.FormatTime(qIMsgCE.dStartTime + 1, Units.s) + "~"+ StaticHelpers.FormatTime(qIMsgCE.dStartTime + 5, Units.s) + " ]");
 							ModuleHelperTPR.Map_TestResult_Index_Timing(subqITest2, qIMsgDSR.GlobalPktIndex, qIMsgDSR.dStartTime, qIMsgDSR.dStopTime);
 						}
 						else
 						{
-							subqITest2.UpdateTestResult(TestResult.failure);
+							subqITest2.UpdateTestResult(TestResult.FAIL);
 							subqITest2.UpdateTestDesc("Tester unable to send DSR/Poll data packet .");
 						}
 					}
 					else
 					{
-						subqITest2.UpdateTestResult(TestResult.failure);
+						subqITest2.UpdateTestResult(TestResult.FAIL);
 						subqITest2.UpdateTestDesc("Tester unable to send RP/0 data packet .");
 					}
 					
@@ -142,16 +142,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 								// NAK or alias rejection reply counts as inconclusive. Any other
 								// response type passes, and no response at all fails.
 								if (qIMsg.msgType == MsgType.ACK || qIMsg.msgType == MsgType.Prop_Reply || qIMsg.msgType == MsgType.NAK || qIMsg.msgType == MsgType.AliasRejection_Prop)
-									subqITest3.UpdateTestResult(TestResult.inconclusive);
+									subqITest3.UpdateTestResult(TestResult.INCONCLUSIVE);
 								else
-									subqITest3.UpdateTestResult(TestResult.pass);
+									subqITest3.UpdateTestResult(TestResult.PASS);
 
 								subqITest3.UpdateTestDesc("Response generated for DSR/Poll data packet is " + qIMsg.msgType.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.s));
 								ModuleHelperTPR.Map_TestResult_Index_Timing(subqITest3, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
 							}
 							else
 							{
-								subqITest3.UpdateTestResult(TestResult.failure);
+								subqITest3.UpdateTestResult(TestResult.FAIL);
 								subqITest3.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(qIMsgs[i].dStartTime, Units.s));
 								ModuleHelperTPR.Map_TestResult_Index_Timing(subqITest3, qIMsgs[i].GlobalPktIndex, qIMsgs[i].dStartTime, qIMsgs[i].dStopTime);
 							}
@@ -160,14 +160,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 					}
 					else
 					{
-						subqITest3.UpdateTestResult(TestResult.failure);
+						subqITest3.UpdateTestResult(TestResult.FAIL);
 						subqITest3.UpdateTestDesc("Tester failed to send atleast 5 DSR/Poll data packets");
 						qITest.AddTest(subqITest3);
 					}
 				}
 				else
 				{
-					subqITest1.UpdateTestResult(TestResult.failure);
+					subqITest1.UpdateTestResult(TestResult.FAIL);
 					subqITest1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
 					qITest.AddTest(subqITest1);
 				}

@@ -38,9 +38,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 bResult = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if(testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+            else if(testCase.TestResultObject.TestResult != TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestFail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bResult;
@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // an int with a null int?, which is false, so a null response gives zero
                     // iterations and no exception.
                     AuthMsg Get_CertificateResp = ObjComm.objhelper.ValidateAuthExpectedMsgs(ptxtest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CertificationResp_0,chainnumber,true);
-                    if (ptxtest2.TestResult == TestResult.TestPass || ptxtest2.TestResult == TestResult.TestFail)
+                    if (ptxtest2.TestResult == TestResult.PASS || ptxtest2.TestResult == TestResult.FAIL)
                         testobj.AddTest(ptxtest2,true);
                     // ptxtest2 is replaced before chainnumber is incremented, so the name uses the
                     // next chain's index. For example, after chain 0 the new object is named
@@ -126,13 +126,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // An empty filtered list means no transmitter stream was seen for this
                         // chain. That chain fails.
                         ptxtest3.UpdateTestDesc("Power Transmitter Data transport stream is not initialized", -1);
-                        ptxtest3.UpdateTestResult(TestResult.TestFail);
+                        ptxtest3.UpdateTestResult(TestResult.FAIL);
                     }
                     
                 }
                 // The success text is set only if the last ValidateEvenOddSeq call left the result
                 // as a pass. A warning keeps its mismatch text.
-                if(ptxtest3.TestResult == TestResult.TestPass)
+                if(ptxtest3.TestResult == TestResult.PASS)
                     ptxtest3.UpdateTestDesc("Logged ADT packets in Data transport streams are alternatingly in Even and Odd set", -1);
                 // When no chain was found, no ADT result is reported at all.
                 if(chainnumber>0)
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // leftover ptxtest2 (named GET_CERTIFICATE_3) is added as a failure.
                 if (chainnumber < 5)
                 {
-                    ptxtest2.UpdateTestResult(TestResult.TestFail);
+                    ptxtest2.UpdateTestResult(TestResult.FAIL);
                     ptxtest2.UpdateTestDesc("Data transport stream opened less than 5 times", -1);
                     testobj.AddTest(ptxtest2, true);
                 }
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             else
             {
                 // Nothing else is validated unless the power transfer phase was found.
-                ptxtest1.UpdateTestResult(TestResult.TestFail);
+                ptxtest1.UpdateTestResult(TestResult.FAIL);
                 ptxtest1.UpdateTestDesc("BSUT could not enter into Power Trasfer phase..", -1);
                 testobj.AddTest(ptxtest1, true);
             }
@@ -184,52 +184,52 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (offSet_1 != null ? offSet_1.ParamValue == 0 : false)
             {
                 testRes.UpdateTestDesc("Slot number in Get_Certificate was updated as 0 ", -1);
-                testRes.UpdateTestResult(TestResult.TestPass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
                 testRes.UpdateTestDesc("Slot number was not updated as 0 Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.TestFail);
+                testRes.UpdateTestResult(TestResult.FAIL);
             }
             if (offSet_2 != null ? offSet_2.ParamValue == 0 : false)
             {
                 testRes.UpdateTestDesc("Offset70 field in Get_Certificate was updated as 0", -1);
-                testRes.UpdateTestResult(TestResult.TestPass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
                 testRes.UpdateTestDesc("Offset70 was not updated as 0 in Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.TestFail);
+                testRes.UpdateTestResult(TestResult.FAIL);
             }
             if (offSet_3 != null ? offSet_3.ParamValue == 0 : false)
             {
                 testRes.UpdateTestDesc("Offset98 field in Get_Certificate was updated as 0", -1);
-                testRes.UpdateTestResult(TestResult.TestPass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
                 testRes.UpdateTestDesc("Offset98 was not updated as 0 in Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.TestFail);
+                testRes.UpdateTestResult(TestResult.FAIL);
             }
             if (length_2 != null ? length_2.ParamValue == 0 : false)
             {
                 testRes.UpdateTestDesc("Length98 field in Get_Certificate was updated as 0", -1);
-                testRes.UpdateTestResult(TestResult.TestPass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
                 testRes.UpdateTestDesc("Length98 was not updated as 0", -1);
-                testRes.UpdateTestResult(TestResult.TestFail);
+                testRes.UpdateTestResult(TestResult.FAIL);
             }
             if (length_1 != null ? length_1.ParamValue == 32 : false)
             {
                 testRes.UpdateTestDesc("Length70 field in Get_Certificate was updated as 32", -1);
-                testRes.UpdateTestResult(TestResult.TestPass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
                 testRes.UpdateTestDesc("Length70 was not updated as 32", -1);
-                testRes.UpdateTestResult(TestResult.TestFail);
+                testRes.UpdateTestResult(TestResult.FAIL);
             }
         }
 
@@ -250,10 +250,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         || msgList[i].msgType == MsgType.ADT_Even_3 || msgList[i].msgType == MsgType.ADT_Even_4
                         || msgList[i].msgType == MsgType.ADT_Even_5 || msgList[i].msgType == MsgType.ADT_Even_6
                         || msgList[i].msgType == MsgType.ADT_Even_7)
-                        testObj.UpdateTestResult(TestResult.TestPass);
+                        testObj.UpdateTestResult(TestResult.PASS);
                     else
                     {
-                        testObj.UpdateTestResult(TestResult.TestWarning);
+                        testObj.UpdateTestResult(TestResult.Warning);
                         testObj.UpdateTestDesc("ADT mismatch found in Even and Odd sequence, Observed at " + StaticHelpers.FormatTime(msgList[i].dStartTime, Units.Sec), -1);
                         break;
                     }
@@ -264,10 +264,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         || msgList[i].msgType == MsgType.ADT_Odd_3 || msgList[i].msgType == MsgType.ADT_Odd_4
                         || msgList[i].msgType == MsgType.ADT_Odd_5 || msgList[i].msgType == MsgType.ADT_Odd_6
                         || msgList[i].msgType == MsgType.ADT_Odd_7)
-                        testObj.UpdateTestResult(TestResult.TestPass);
+                        testObj.UpdateTestResult(TestResult.PASS);
                     else
                     {
-                        testObj.UpdateTestResult(TestResult.TestWarning);
+                        testObj.UpdateTestResult(TestResult.Warning);
                         testObj.UpdateTestDesc("ADT mismatch found in Even and Odd sequence, Observed at " + StaticHelpers.FormatTime(msgList[i].dStartTime, Units.Sec), -1);
                         break;
                     }
@@ -289,10 +289,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         || msgList[i].msgType == MsgType.ADT_Odd_3 || msgList[i].msgType == MsgType.ADT_Odd_4
                         || msgList[i].msgType == MsgType.ADT_Odd_5 || msgList[i].msgType == MsgType.ADT_Odd_6
                         || msgList[i].msgType == MsgType.ADT_Odd_7)
-                        testObj.UpdateTestResult(TestResult.TestPass);
+                        testObj.UpdateTestResult(TestResult.PASS);
                     else
                     {
-                        testObj.UpdateTestResult(TestResult.TestWarning);
+                        testObj.UpdateTestResult(TestResult.Warning);
                         testObj.UpdateTestDesc("ADT mismatch found in Even Odd sequence", -1);
                         break;
                     }
@@ -303,10 +303,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         || msgList[i].msgType == MsgType.ADT_Even_3 || msgList[i].msgType == MsgType.ADT_Even_4
                         || msgList[i].msgType == MsgType.ADT_Even_5 || msgList[i].msgType == MsgType.ADT_Even_6
                         || msgList[i].msgType == MsgType.ADT_Even_7)
-                        testObj.UpdateTestResult(TestResult.TestPass);
+                        testObj.UpdateTestResult(TestResult.PASS);
                     else
                     {
-                        testObj.UpdateTestResult(TestResult.TestWarning);
+                        testObj.UpdateTestResult(TestResult.Warning);
                         testObj.UpdateTestDesc("ADT mismatch found in Even Odd sequence", -1);
                         break;
                     }

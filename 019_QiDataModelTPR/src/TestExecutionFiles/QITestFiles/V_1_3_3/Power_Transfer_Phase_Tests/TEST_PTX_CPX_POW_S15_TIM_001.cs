@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestFail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
                 return bResult;
@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl pheaseCntrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer_Phase, 0, 10);
                 if (pheaseCntrl != null)
                 {
-                    Verify_header55.UpdateTestResult(TestResult.TestPass);
+                    Verify_header55.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Verify_header55, true);
                     // header51 is the tester's own Poll message, and pollPacket is the decoded
                     // 0x33 packet. The first DSR/poll must begin strictly between 1 and 5 seconds
@@ -85,22 +85,22 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (pollPacket != null)
                         {
                             if (pollPacket.dStartTime<(header51.dStartTime+5) && pollPacket.dStartTime > (header51.dStartTime + 1))
-                                Verify_DSRPollpckt.UpdateTestResult(TestResult.TestPass);
+                                Verify_DSRPollpckt.UpdateTestResult(TestResult.PASS);
                             else
-                                Verify_DSRPollpckt.UpdateTestResult(TestResult.TestFail);
+                                Verify_DSRPollpckt.UpdateTestResult(TestResult.FAIL);
                             Verify_DSRPollpckt.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(pollPacket.dStartTime) +
                                  " Limits[ " + StaticHelpers.FormatTime(header51.dStartTime + 1) + "~" + StaticHelpers.FormatTime(header51.dStartTime + 5) + " ]", -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_DSRPollpckt, pollPacket.GlobalPktIndex, pollPacket.dStartTime, pollPacket.dStopTime);
                         }
                         else
                         {
-                            Verify_DSRPollpckt.UpdateTestResult(TestResult.TestFail);
+                            Verify_DSRPollpckt.UpdateTestResult(TestResult.FAIL);
                             Verify_DSRPollpckt.UpdateTestDesc("Tester unable to send DSR/Poll data packet .", -1);
                         }
                     }
                     else
                     {
-                        Verify_DSRPollpckt.UpdateTestResult(TestResult.TestFail);
+                        Verify_DSRPollpckt.UpdateTestResult(TestResult.FAIL);
                         Verify_DSRPollpckt.UpdateTestDesc("Tester unable to send RP/0 data packet .", -1);
                     }
                     List<QIMsg> messageType = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(pheaseCntrl.qIMsgs, MsgType.Poll);
@@ -128,9 +128,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // t_Response_max], bounds included.
                                 TRespValid = validTRes.dStartTime - messageType[i].dStopTime;
                                 if (TRespValid <= timeparams.t_Response_max && TRespValid >= timeparams.t_Response_min)
-                                    VerifyTresptoDsrPollPckt.UpdateTestResult(TestResult.TestPass);
+                                    VerifyTresptoDsrPollPckt.UpdateTestResult(TestResult.PASS);
                                 else
-                                    VerifyTresptoDsrPollPckt.UpdateTestResult(TestResult.TestFail);
+                                    VerifyTresptoDsrPollPckt.UpdateTestResult(TestResult.FAIL);
                                 VerifyTresptoDsrPollPckt.UpdateTestDesc("Measured T_response for DSR/poll packet is " + StaticHelpers.FormatTime(TRespValid) + " at " +
                                     StaticHelpers.FormatTime(messageType[i].dStartTime), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyTresptoDsrPollPckt, validTRes.GlobalPktIndex,
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                VerifyTresptoDsrPollPckt.UpdateTestResult(TestResult.TestFail);
+                                VerifyTresptoDsrPollPckt.UpdateTestResult(TestResult.FAIL);
                                 VerifyTresptoDsrPollPckt.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(messageType[i].dStartTime), -1);
                             }   
                             qITest.AddTest(VerifyTresptoDsrPollPckt, true);
@@ -150,14 +150,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        VerifyTresptoDsrPollPckt.UpdateTestResult(TestResult.TestFail);
+                        VerifyTresptoDsrPollPckt.UpdateTestResult(TestResult.FAIL);
                         VerifyTresptoDsrPollPckt.UpdateTestDesc("Tester failed to send atleast 5 DSR/Poll data packets", -1);
                         qITest.AddTest(VerifyTresptoDsrPollPckt, true);
                     }
                 }
                 else
                 {
-                    Verify_header55.UpdateTestResult(TestResult.TestFail);
+                    Verify_header55.UpdateTestResult(TestResult.FAIL);
                     Verify_header55.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.", -1);
                     qITest.AddTest(Verify_header55, true);
                 }

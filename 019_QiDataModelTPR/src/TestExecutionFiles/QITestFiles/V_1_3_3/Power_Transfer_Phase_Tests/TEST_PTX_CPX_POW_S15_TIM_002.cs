@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Re-applies the result that ValidateSubTest left on the object.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Abort)
+            else if (testCase.TestResultObject.TestResult != TestResult.Aborted)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.InCompleteOperation);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
@@ -114,13 +114,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // GetCertificateTest is attached only on Fail or InCompleteOperation. If the
                     // CERTIFICATE_CHAIN lookup below also fails, the same object can be attached a
                     // second time.
-                    if (GetCertificateTest.TestResult == TestResult.Fail || GetCertificateTest.TestResult == TestResult.InCompleteOperation)
+                    if (GetCertificateTest.TestResult == TestResult.FAIL || GetCertificateTest.TestResult == TestResult.InCompleteOperation)
                         testobj.AddTest(GetCertificateTest);
 
                     // Reuses GetCertificateTest, so a missing certificate chain is reported under
                     // the GET_CERTIFICATE sub-result.
                     var Certchain_ExpectedMsg = ObjComm.objhelper.ValidateAuthExpectedMsgs(GetCertificateTest, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE_CHAIN, iAuthMsgInd, true);
-                    if (GetCertificateTest.TestResult == TestResult.Fail || GetCertificateTest.TestResult == TestResult.InCompleteOperation)
+                    if (GetCertificateTest.TestResult == TestResult.FAIL || GetCertificateTest.TestResult == TestResult.InCompleteOperation)
                         testobj.AddTest(GetCertificateTest);
                     if (Certchain_ExpectedMsg != null)
                     {
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     {
                                         if (TdtsDiff <= 1.5)
                                         {
-                                            GetCertificateAuthMsg_Test.UpdateTestResult(TestResult.Pass);
+                                            GetCertificateAuthMsg_Test.UpdateTestResult(TestResult.PASS);
                                             GetCertificateAuthMsg_Test.UpdateTestDesc(string.Format("Measured Tdts between {0} at {1}S and {2} at {3}S is within limit, Measured value: {4}S, Limit [<=1500ms]",
                                                                                                     Expected_t_packets_Msgs[i]?.msgType, Math.Round(Expected_t_packets_Msgs[i]?.dStartTime ?? 0, 3),
                                                                                                     Expected_t_packets_Msgs[i + 1]?.msgType, Math.Round(Expected_t_packets_Msgs[i + 1]?.dStartTime ?? 0, 3),
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         }
                                         else
                                         {
-                                            GetCertificateAuthMsg_Test.UpdateTestResult(TestResult.Fail);
+                                            GetCertificateAuthMsg_Test.UpdateTestResult(TestResult.FAIL);
                                             GetCertificateAuthMsg_Test.UpdateTestDesc(string.Format("Measured Tdts between {0} at {1}S and {2} at {3}S is more than 1S, Measured value: {4}S, Limit [<=1500ms]",
                                                                                                     Expected_t_packets_Msgs[i]?.msgType, Math.Round(Expected_t_packets_Msgs[i]?.dStartTime ?? 0, 3),
                                                                                                     Expected_t_packets_Msgs[i + 1]?.msgType, Math.Round(Expected_t_packets_Msgs[i + 1]?.dStartTime ?? 0, 3),
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (SlotNumBool?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Slot number field was updated as 0 Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (Oset70Bool?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Offset70 field was updated as 0 in Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -275,7 +275,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (Oset98Bool?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Offset98 field was updated as 0 in Get_Certificate", -1);
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -285,7 +285,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (Length98?.ParamValue == 0)
             {
                 testRes.UpdateTestDesc("Length98 field was updated as 0", -1);
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -295,7 +295,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (Length70?.ParamValue == 64)
             {
                 testRes.UpdateTestDesc("Length70 field was updated as 64", -1);
-                testRes.UpdateTestResult(TestResult.Pass);
+                testRes.UpdateTestResult(TestResult.PASS);
             }
             else
             {

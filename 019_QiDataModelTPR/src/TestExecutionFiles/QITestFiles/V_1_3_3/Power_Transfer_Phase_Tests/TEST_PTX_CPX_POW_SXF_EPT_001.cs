@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // InCompleteOperation, not Fail.
                         if (iEEP_CC.ParamValue == 1)
                         {
-                            PhaseValidationRes.UpdateTestResult(TestResult.Pass);
+                            PhaseValidationRes.UpdateTestResult(TestResult.PASS);
                             PhaseValidationRes.UpdateTestDesc("Tester sent EPT/cc data packet at " + StaticHelpers.FormatTime(iPPManeframe_val.dStartTime, Units.second), -1);
                         }
                         else
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                ShutdownTime.UpdateTestResult(TestResult.Pass);
+                                ShutdownTime.UpdateTestResult(TestResult.PASS);
                                 ShutdownTime.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.", -1);
                             }
 
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            ShutdownTime.UpdateTestResult(TestResult.Fail);
+                            ShutdownTime.UpdateTestResult(TestResult.FAIL);
                             ShutdownTime.UpdateTestDesc("BSUT failed to detach", -1);
 
                             qITest.AddTest(ShutdownTime);
@@ -159,9 +159,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             timeToValidateSendPing = ReceivedPing.dStartTime - iPPManeframe_val.dStopTime;
 
                             if (timeToValidateSendPing >= 7)
-                                T_nextping.UpdateTestResult(TestResult.Pass);
+                                T_nextping.UpdateTestResult(TestResult.PASS);
                             else
-                                T_nextping.UpdateTestResult(TestResult.Fail);
+                                T_nextping.UpdateTestResult(TestResult.FAIL);
 
                             T_nextping.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(timeToValidateSendPing, Units.second) + ", Limit : >=7sec", -1);
 
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 if (timetoAdjustWithNextping >= 7)
                                 {
-                                    T_nextping.UpdateTestResult(TestResult.Pass);
+                                    T_nextping.UpdateTestResult(TestResult.PASS);
                                     T_nextping.UpdateTestDesc("T_nextping is > 7sec", -1);
                                 }
                                 else
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 // If there is no shutdown phase, there is no ping search, and
                                 // T_nextping fails outright with no measurement.
-                                T_nextping.UpdateTestResult(TestResult.Fail);
+                                T_nextping.UpdateTestResult(TestResult.FAIL);
                                 T_nextping.UpdateTestDesc("Power transmitter failed to detach", -1);
                             }
                         }

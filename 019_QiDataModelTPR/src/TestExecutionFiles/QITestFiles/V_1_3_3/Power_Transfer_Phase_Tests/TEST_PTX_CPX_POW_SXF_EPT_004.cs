@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                 
             }
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            qITestResult1.UpdateTestResult(TestResult.ERROR);
+                            qITestResult1.UpdateTestResult(TestResult.Error);
                             qITestResult1.UpdateTestDesc("Tester unable to send EPT/oc data packet");
                         }
                         qITest.AddTest(qITestResult1);
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (((CFGmsg.dStartTime - CCLastmsg?.dStartTime) > 60))
                             {
                                 qITestResult3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                qITestResult3.UpdateTestResult(TestResult.ERROR);
+                                qITestResult3.UpdateTestResult(TestResult.Error);
                             }
                             else
                             {
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    qITestResult2.UpdateTestResult(TestResult.ERROR);
+                                    qITestResult2.UpdateTestResult(TestResult.Error);
                                     qITestResult2.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet");
                                 }
                                 ModuleHelperTPR.Map_TestResult_Timing(qITestResult2, EPTocMsg.dStopTime, EPTocMsg.dStartTime);
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITestResult1.UpdateTestResult(TestResult.ERROR);
+                        qITestResult1.UpdateTestResult(TestResult.Error);
                         qITestResult1.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
                         qITest.AddTest(qITestResult1);
                     }
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qITestResult1.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
-                    qITestResult1.UpdateTestResult(TestResult.ERROR);
+                    qITestResult1.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(qITestResult1);
                 }
             }

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
             }
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            qITestResult1.UpdateTestResult(TestResult.ERROR);
+                            qITestResult1.UpdateTestResult(TestResult.Error);
                             qITestResult1.UpdateTestDesc("Tester unable to send EPT/bf data packet");
                         }
                         qITest.AddTest(qITestResult1);
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if ((CFGmsg.dStartTime - CCLastmsg?.dStartTime) > 60)
                             {
                                 qITestResult3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                qITestResult3.UpdateTestResult(TestResult.ERROR);
+                                qITestResult3.UpdateTestResult(TestResult.Error);
                             }
                             else
                             {
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    qITestResult2.UpdateTestResult(TestResult.ERROR);
+                                    qITestResult2.UpdateTestResult(TestResult.Error);
                                     qITestResult2.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet");
                                 }
                                 // dTnextPing remains 0.0 here, so 0 ms is recorded. Unlike
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITestResult1.UpdateTestResult(TestResult.ERROR);
+                        qITestResult1.UpdateTestResult(TestResult.Error);
                         qITestResult1.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
                         qITest.AddTest(qITestResult1);
                     }
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qITestResult1.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
-                    qITestResult1.UpdateTestResult(TestResult.ERROR);
+                    qITestResult1.UpdateTestResult(TestResult.Error);
                     qITest.AddTest(qITestResult1);
                 }
             }

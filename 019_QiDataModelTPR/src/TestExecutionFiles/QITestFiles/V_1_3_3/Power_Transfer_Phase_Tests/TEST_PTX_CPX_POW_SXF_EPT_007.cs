@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // last one decoded, this subtest is marked Error.
                         if (EPTTerminatioCode.ParamValue == EPTrand)
                         {
-                            qITestResult_T3_Sub_1.UpdateTestResult(TestResult.Pass);
+                            qITestResult_T3_Sub_1.UpdateTestResult(TestResult.PASS);
                             qITestResult_T3_Sub_1.UpdateTestDesc("Tester sent EPT/reserved data packet at " + StaticHelpers.FormatTime(EPTPacket.dStartTime, Units.s));
                         }
                         else
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                qITestResult_T3_Sub_3.UpdateTestResult(TestResult.Pass);
+                                qITestResult_T3_Sub_3.UpdateTestResult(TestResult.PASS);
                                 qITestResult_T3_Sub_3.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.");
                             }
                             if (Null_Power_Start != null)
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            qITestResult_T3_Sub_3.UpdateTestResult(TestResult.Fail);
+                            qITestResult_T3_Sub_3.UpdateTestResult(TestResult.FAIL);
                             qITestResult_T3_Sub_3.UpdateTestDesc("BSUT failed to detach" );
                             qITest.AddTest(qITestResult_T3_Sub_3); //Add test result to test case
                         }
@@ -181,9 +181,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // s gives 1.196 s.
                             TimeDifference = ValidNPPingStart.dStartTime - EPTPacket.dStopTime;
                             if (TimeDifference >= 0.600)
-                                qITestResult_T3_Sub_2.UpdateTestResult(TestResult.Pass);
+                                qITestResult_T3_Sub_2.UpdateTestResult(TestResult.PASS);
                             else
-                                qITestResult_T3_Sub_2.UpdateTestResult(TestResult.Fail);
+                                qITestResult_T3_Sub_2.UpdateTestResult(TestResult.FAIL);
 
                             qITestResult_T3_Sub_2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(TimeDifference, Units.s) + ", Limit : >=600ms");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult_T3_Sub_2, ValidNPPingStart.GlobalPktIndex, EPTPacket.dStopTime, ValidNPPingStart.dStartTime); //Map message to test result
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 if (T_nextpingstart >= 0.600)
                                 {
-                                    qITestResult_T3_Sub_2.UpdateTestResult(TestResult.Pass);
+                                    qITestResult_T3_Sub_2.UpdateTestResult(TestResult.PASS);
                                     qITestResult_T3_Sub_2.UpdateTestDesc("T_nextping is > 600ms");
                                 }
                                 else
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                qITestResult_T3_Sub_2.UpdateTestResult(TestResult.Fail);
+                                qITestResult_T3_Sub_2.UpdateTestResult(TestResult.FAIL);
                                 qITestResult_T3_Sub_2.UpdateTestDesc("BSUT failed to detach");
                             }
                         }

@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // Passes only if the last decoded EPT carries the random code.
                         if (EPTTerminatioCode.ParamValue == eptrand)
                         {
-                            qITestResult_T3_Sub_1.UpdateTestResult(TestResult.Pass);
+                            qITestResult_T3_Sub_1.UpdateTestResult(TestResult.PASS);
                             qITestResult_T3_Sub_1.UpdateTestDesc("Tester sent EPT/reserved data packet at " + StaticHelpers.FormatTime(EPTPacket.dStartTime , Units.s));
                         }
                         else
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                qITestResult_T3_Sub_3.UpdateTestResult(TestResult.Pass);
+                                qITestResult_T3_Sub_3.UpdateTestResult(TestResult.PASS);
                                 qITestResult_T3_Sub_3.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.");
                             }
                             if (Null_Power_Start != null)
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            qITestResult_T3_Sub_3.UpdateTestResult(TestResult.Fail);
+                            qITestResult_T3_Sub_3.UpdateTestResult(TestResult.FAIL);
                             qITestResult_T3_Sub_3.UpdateTestDesc("Power transmitter failed to detach");
                             qITest.AddTest(qITestResult_T3_Sub_3); //Add test result to test case
                         }
@@ -176,9 +176,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // 0.700 s, which passes.
                             TimeDifference = ValidNP.dStartTime - EPTPacket.dStopTime;
                             if (TimeDifference >= 0.600)
-                                qITestResult_T3_Sub_2.UpdateTestResult(TestResult.Pass);
+                                qITestResult_T3_Sub_2.UpdateTestResult(TestResult.PASS);
                             else
-                                qITestResult_T3_Sub_2.UpdateTestResult(TestResult.Fail);
+                                qITestResult_T3_Sub_2.UpdateTestResult(TestResult.FAIL);
 
                             qITestResult_T3_Sub_2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(TimeDifference, Units.s) + ", Limit : >=600ms");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult_T3_Sub_2, ValidNP.GlobalPktIndex, EPTPacket.dStopTime, ValidNP.dStartTime); //Map message to test result
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 if (T_nextpingstart >= 0.600)
                                 {
-                                    qITestResult_T3_Sub_2.UpdateTestResult(TestResult.Pass);
+                                    qITestResult_T3_Sub_2.UpdateTestResult(TestResult.PASS);
                                     qITestResult_T3_Sub_2.UpdateTestDesc("T_nextping is > 600ms");
                                 }
                                 else
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                qITestResult_T3_Sub_2.UpdateTestResult(TestResult.Fail);
+                                qITestResult_T3_Sub_2.UpdateTestResult(TestResult.FAIL);
                                 qITestResult_T3_Sub_2.UpdateTestDesc("Power transmitter failed to detach");
                             }
                         }

@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return blnret;
@@ -104,12 +104,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // device failure.
                         if (eptElement.ParamValue == 13)// 0x0D
                         {
-                            qITestResult1.UpdateTestResult(TestResult.PASSED);
+                            qITestResult1.UpdateTestResult(TestResult.PASS);
                             qITestResult1.UpdateTestDesc("Tester sent EPT/nfc data packet at " + StaticHelpers.FormatTime(eptMsg.dStartTime), -1);
                         }
                         else
                         {
-                            qITestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                            qITestResult1.UpdateTestResult(TestResult.NotTested);
                             qITestResult1.UpdateTestDesc("Tester unable to send EPT/nfc data packet", -1);
                         }
                         qITest.AddTest(qITestResult1, true);
@@ -138,11 +138,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (detatchtime > twoMinutes)
                             {
                                 qITestResult3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet", -1);
-                                qITestResult3.UpdateTestResult(TestResult.NOT_TESTED);
+                                qITestResult3.UpdateTestResult(TestResult.NotTested);
                             }
                             else
                             {
-                                qITestResult3.UpdateTestResult(TestResult.PASSED);
+                                qITestResult3.UpdateTestResult(TestResult.PASS);
                                 qITestResult3.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.", -1);
                             }
                             if (powerstopmessage != null)
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            qITestResult3.UpdateTestResult(TestResult.FAILED);
+                            qITestResult3.UpdateTestResult(TestResult.FAIL);
                             qITestResult3.UpdateTestDesc("Power transmitter failed to detach", -1);
                             qITest.AddTest(qITestResult3, true);
                         }
@@ -167,9 +167,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             T_Next_Ping = (nextping.dStartTime - eptMsg.dStopTime);
 
                             if (T_Next_Ping>= 0.032) // PRU0 T_NEXTPING >= 32ms
-                                qITestResult2.UpdateTestResult(TestResult.PASSED);
+                                qITestResult2.UpdateTestResult(TestResult.PASS);
                             else
-                                qITestResult2.UpdateTestResult(TestResult.FAILED);
+                                qITestResult2.UpdateTestResult(TestResult.FAIL);
 
                             qITestResult2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(T_Next_Ping) + ", Limit : >=32ms", -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, nextping.GlobalPktIndex, eptMsg.dStopTime, nextping.dStartTime);
@@ -202,14 +202,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 if (T_nextping >= 0.032)
                                 {
-                                    qITestResult2.UpdateTestResult(TestResult.PASSED);
+                                    qITestResult2.UpdateTestResult(TestResult.PASS);
                                     qITestResult2.UpdateTestDesc("T_nextping is > 32ms", -1);
                                 }
                                 else
                                 {
                                     // A short estimate is NOT_TESTED rather than FAILED, because
                                     // no ping was actually captured to measure.
-                                    qITestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                                    qITestResult2.UpdateTestResult(TestResult.NotTested);
                                     qITestResult2.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet", -1);
                                 }
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, eptMsg.GlobalPktIndex, eptMsg.dStartTime, eptMsg.dStartTime);
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                qITestResult2.UpdateTestResult(TestResult.FAILED);
+                                qITestResult2.UpdateTestResult(TestResult.FAIL);
                                 qITestResult2.UpdateTestDesc("Power transmitter failed to detach", -1);
                             }
                         }
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                        qITestResult1.UpdateTestResult(TestResult.NotTested);
                         qITestResult1.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.", -1);
                         qITest.AddTest(qITestResult1, true);
                     }
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qITestResult1.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.", -1);
-                    qITestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                    qITestResult1.UpdateTestResult(TestResult.NotTested);
                     qITest.AddTest(qITestResult1, true);
                 }
  

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return blnret;
@@ -93,12 +93,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // different packet, which gives NOT_TESTED and not a device failure.
                         if (eptElement.ParamValue == 8)//rtc Reception timeout
                         {
-                            qITestResult1.UpdateTestResult(TestResult.PASSED);
+                            qITestResult1.UpdateTestResult(TestResult.PASS);
                             qITestResult1.UpdateTestDesc("Tester sent EPT/nr data packet at " + StaticHelpers.FormatTime(eptMsg.dStartTime), -1);
                         }
                         else
                         {
-                            qITestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                            qITestResult1.UpdateTestResult(TestResult.NotTested);
                             qITestResult1.UpdateTestDesc("Tester unable to send EPT/nr data packet", -1);
                         }
                         qITest.AddTest(qITestResult1, true);
@@ -121,11 +121,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (detatchtime > twoMinutes)
                             {
                                 qITestResult3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet", -1);
-                                qITestResult3.UpdateTestResult(TestResult.NOT_TESTED);
+                                qITestResult3.UpdateTestResult(TestResult.NotTested);
                             }
                             else
                             {
-                                qITestResult3.UpdateTestResult(TestResult.PASSED);
+                                qITestResult3.UpdateTestResult(TestResult.PASS);
                                 qITestResult3.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.", -1);
                             }
                             if (powerstopmessage != null)
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            qITestResult3.UpdateTestResult(TestResult.FAILED);
+                            qITestResult3.UpdateTestResult(TestResult.FAIL);
                             qITestResult3.UpdateTestDesc("Power transmitter failed to detach", -1);
                             qITest.AddTest(qITestResult3, true);
                         }
@@ -148,9 +148,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             T_Next_Ping = (nextping.dStartTime - eptMsg.dStopTime);
 
                             if (T_Next_Ping >= 0.06) // T_NEXTPING >= 60ms
-                                qITestResult2.UpdateTestResult(TestResult.PASSED);
+                                qITestResult2.UpdateTestResult(TestResult.PASS);
                             else
-                                qITestResult2.UpdateTestResult(TestResult.FAILED);
+                                qITestResult2.UpdateTestResult(TestResult.FAIL);
 
                             qITestResult2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(T_Next_Ping) + ", Limit : >=60ms", -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, nextping.GlobalPktIndex, eptMsg.dStopTime, nextping.dStartTime);
@@ -179,14 +179,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 if (T_nextping >= 0.06)
                                 {
-                                    qITestResult2.UpdateTestResult(TestResult.PASSED);
+                                    qITestResult2.UpdateTestResult(TestResult.PASS);
                                     qITestResult2.UpdateTestDesc("T_nextping is > 60ms", -1);
                                 }
                                 else
                                 {
                                     // Below 60 ms with no ping seen, the result is NOT_TESTED
                                     // instead of FAILED.
-                                    qITestResult2.UpdateTestResult(TestResult.NOT_TESTED);
+                                    qITestResult2.UpdateTestResult(TestResult.NotTested);
                                     qITestResult2.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet", -1);
                                 }
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, eptMsg.GlobalPktIndex, eptMsg.dStartTime, eptMsg.dStartTime);
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
                             else
                             {
-                                qITestResult2.UpdateTestResult(TestResult.FAILED);
+                                qITestResult2.UpdateTestResult(TestResult.FAIL);
                                 qITestResult2.UpdateTestDesc("Power transmitter failed to detach", -1);
                             }
                         }
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        qITestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                        qITestResult1.UpdateTestResult(TestResult.NotTested);
                         qITestResult1.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.", -1);
                         qITest.AddTest(qITestResult1, true);
                     }
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     qITestResult1.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.", -1);
-                    qITestResult1.UpdateTestResult(TestResult.NOT_TESTED);
+                    qITestResult1.UpdateTestResult(TestResult.NotTested);
                     qITest.AddTest(qITestResult1, true);
                 }
 

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -102,12 +102,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // Ready_for_Power_transfer.
                         if (HPT_STATUS.ParamValue == (int)HPT_STATUS_V_1_3.Ready_for_Power_transfer)
                         {
-                            QIsubResult1.UpdateTestResult(TestResult.Pass);
+                            QIsubResult1.UpdateTestResult(TestResult.PASS);
                             QIsubResult1.UpdateTestDesc("Tester sent EPT/an data packet at " + StaticHelpers.FormatTime(status_pkt.dStartTime));
                         }
                         else
                         {
-                            QIsubResult1.UpdateTestResult(TestResult.Fail);
+                            QIsubResult1.UpdateTestResult(TestResult.FAIL);
                             QIsubResult1.UpdateTestDesc("Tester unable to send EPT/an data packet");
                         }
 
@@ -132,11 +132,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (Det_Ts > Tdet)
                             {
                                 QIsubResult3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
-                                QIsubResult3.UpdateTestResult(TestResult.Fail);
+                                QIsubResult3.UpdateTestResult(TestResult.FAIL);
                             }
                             else
                             {
-                                QIsubResult3.UpdateTestResult(TestResult.Pass);
+                                QIsubResult3.UpdateTestResult(TestResult.PASS);
                                 QIsubResult3.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.");
                             }
 
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Info, not Fail.
                             Tnextping = (double)nextping_pkt.dStartTime - (double)status_pkt.dStopTime;
                             if (Tnextping >= 0.06)
-                                QIsubResult2.UpdateTestResult(TestResult.Pass);
+                                QIsubResult2.UpdateTestResult(TestResult.PASS);
                             else
                                 QIsubResult2.UpdateTestResult(TestResult.Info);
                             QIsubResult2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(Tnextping) + ", Limit : >=60ms");
@@ -201,13 +201,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 if (Tnextping2 >= 0.06)
                                 {
-                                    QIsubResult2.UpdateTestResult(TestResult.Pass);
+                                    QIsubResult2.UpdateTestResult(TestResult.PASS);
                                     QIsubResult2.UpdateTestDesc("T_nextping is > 60ms");
                                 }
                                     
                                 else
                                 {
-                                    QIsubResult2.UpdateTestResult(TestResult.Fail);
+                                    QIsubResult2.UpdateTestResult(TestResult.FAIL);
                                     QIsubResult2.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet");
                                 }
 
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        QIsubResult1.UpdateTestResult(TestResult.Fail);
+                        QIsubResult1.UpdateTestResult(TestResult.FAIL);
                         QIsubResult1.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
                         qITest.AddTest(QIsubResult1);
                     }
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                     QIsubResult1.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
-                    QIsubResult1.UpdateTestResult(TestResult.Fail);
+                    QIsubResult1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(QIsubResult1);
                 }
 

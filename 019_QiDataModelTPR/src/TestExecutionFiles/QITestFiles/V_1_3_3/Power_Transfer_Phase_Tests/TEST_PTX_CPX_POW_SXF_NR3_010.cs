@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     Sig = PT_Phases[2]; //Finding EPT phase
                                 else if (PT_Phases.Count > 0)
                                 {
-                                    t_First_EPT.UpdateTestResult(TestResult.FAILED);
+                                    t_First_EPT.UpdateTestResult(TestResult.FAIL);
                                     t_First_EPT.UpdateTestDesc(string.Format("TPR sent {0} EPT/nr data sequence from the start of SIG data packet", PT_Phases.Count), -1);
                                     Sig = PT_Phases.Last();
                                 }
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // it.
                                         if (ept_value.ParamValue == 8)
                                         {
-                                            t_EPT.UpdateTestResult(TestResult.FAILED);
+                                            t_EPT.UpdateTestResult(TestResult.FAIL);
                                             t_EPT.UpdateTestDesc("Tester sent EPT/nr data sequence at " + StaticHelpers.FormatTime(finalEpt.dStartTime), -1);
                                         }
                                         else
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if (listOfEpt_Sequence.Count > 3) //Final EPT has 4th EPT/nr data sequence
                                     {
                                         t_First_EPT.UpdateTestDesc("Tester sent fourth EPT/nr sequence", -1);
-                                        t_First_EPT.UpdateTestResult(TestResult.PASSED);
+                                        t_First_EPT.UpdateTestResult(TestResult.PASS);
                                     }
 
 
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         if (listOfEpt_Sequence.Count == 3)
                                         {
                                             t_First_EPT.UpdateTestDesc("Tester didnot send EPT/nr sequence more than thrice", -1);
-                                            t_First_EPT.UpdateTestResult(TestResult.FAILED);                              
+                                            t_First_EPT.UpdateTestResult(TestResult.FAIL);                              
                                             //Final EPT sequence has 3rd EPT but no 4th EPT/nr sequence. Verify whether DP is sent after that 3rd EPT/nr sequence with T_nextPing
                                             if (listOfEpt_Sequence.Count > 0 && finalEpt != null)
                                             {
@@ -168,9 +168,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                                         // because it is 600 or more.
                                                         t_nextPing = nextDPafterFinalEpt.dStartTime - finalEpt.dStopTime;
                                                         if (t_nextPing >= 600)
-                                                            t_T_Nextping.UpdateTestResult(TestResult.FAILED);
+                                                            t_T_Nextping.UpdateTestResult(TestResult.FAIL);
                                                         else
-                                                            t_T_Nextping.UpdateTestResult(TestResult.PASSED);
+                                                            t_T_Nextping.UpdateTestResult(TestResult.PASS);
 
                                                         t_T_Nextping.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(t_nextPing), -1);
                                                         ModuleHelperTPR.Map_TestResult_Index_Timing(t_T_Nextping, nextDPafterFinalEpt.GlobalPktIndex, finalEpt.dStopTime, nextDPafterFinalEpt.dStartTime);
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                                     }
                                                     else
                                                     {
-                                                        t_T_Nextping.UpdateTestResult(TestResult.FAILED);
+                                                        t_T_Nextping.UpdateTestResult(TestResult.FAIL);
                                                         t_T_Nextping.UpdateTestDesc("Tester didnot send EPT/nr sequence more than thrice", -1);
                                                     }
                                                 }
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                                     // No ping after the third EPT/nr sequence is treated
                                                     // as a failure, since the transmitter never started
                                                     // a new digital ping.
-                                                    t_T_Nextping.UpdateTestResult(TestResult.FAILED);
+                                                    t_T_Nextping.UpdateTestResult(TestResult.FAIL);
                                                     t_T_Nextping.UpdateTestDesc("Power Transmitter does not initiate a Digital Ping after receiving an EPT/nr data sequence", -1);
                                                 }
                                                 qITest.AddTest(t_T_Nextping, true);
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // is not executed.
                                     if (listOfEpt_Sequence.Count > 4)
                                     {
-                                        t_T_Nextping.UpdateTestResult(TestResult.PASSED);
+                                        t_T_Nextping.UpdateTestResult(TestResult.PASS);
                                         t_T_Nextping.UpdateTestDesc("Tester Sent more then 4 EPT/nr sequences", -1);
                                     }
                                     else
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 List<QIMsg> qIMsgsEPT = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
                                 if (qIMsgsEPT.Count > 3)
                                 {
-                                    t_T_Nextping.UpdateTestResult(TestResult.PASSED);
+                                    t_T_Nextping.UpdateTestResult(TestResult.PASS);
                                     t_T_Nextping.UpdateTestDesc("Sample Sent 4 EPT Messages.", -1);
                                 }
                                 else if (qIMsgsEPT.Count == 3)
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     List<QIMsg> qIDPMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.DP && x.dStartTime > qIMsgsEPT[2].dStopTime);
                                     if (qIDPMsgs.Count > 0)
                                     {
-                                        t_T_Nextping.UpdateTestResult(TestResult.PASSED);
+                                        t_T_Nextping.UpdateTestResult(TestResult.PASS);
                                         t_T_Nextping.UpdateTestDesc("Sample initiated t_nextping <600,000 ms.", -1);
                                     }
                                     else
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             List<QIMsg> qIMsgsEPT = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
                             if (qIMsgsEPT.Count > 3)
                             {
-                                t_T_Nextping.UpdateTestResult(TestResult.PASSED);
+                                t_T_Nextping.UpdateTestResult(TestResult.PASS);
                                 t_T_Nextping.UpdateTestDesc("Sample Sent 4 EPT Messages.", -1);
                             }
                             else if (qIMsgsEPT.Count == 3)
@@ -283,7 +283,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 List<QIMsg> qIDPMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.DP && x.dStartTime > qIMsgsEPT[2].dStopTime);
                                 if (qIDPMsgs.Count > 0)
                                 {
-                                    t_T_Nextping.UpdateTestResult(TestResult.PASSED);
+                                    t_T_Nextping.UpdateTestResult(TestResult.PASS);
                                     t_T_Nextping.UpdateTestDesc("Sample initiated t_nextping <600,000 ms.", -1);
                                 }
                                 // Add Measurement object for T_NEXTPING

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bStatus;
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult itest4 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Response of SRQ/fsk", 4);
                 QITestResult itest5 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify FSK modulation depth for first five response patterns", 5);
                 // Starting at Fail means itest4 passes only if an FSK response is found later.
-                itest4.TestResult = TestResult.Fail;
+                itest4.TestResult = TestResult.FAIL;
                 List<QIMsg> CommonList;
                 // Each group holds the messages from one attach through to shutdown. An empty list
                 // means no contract was captured, and the outcome is Inconclusive rather than
@@ -140,11 +140,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // raw message type number.
                                 QIMsg ctrl_error = attachtoshutdown[iShutDowncount].Find(x => x.msgType == MsgType.RC || (int)x.msgType == (int)QIMessage.MessageTypes.RC);
                                 if (ctrl_error != null)
-                                    itest1.UpdateTestResult(TestResult.Pass);
+                                    itest1.UpdateTestResult(TestResult.PASS);
                                 else
                                 {
                                     itest1.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
-                                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 }
 
                                 qITest.AddTest(itest1);
@@ -175,14 +175,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (protocolelem != null && protocolelem.DecodedVal == 3 && instanceelement != null &&
                                     instanceelement.DecodedVal == 0x0000 && controlelemet != null && controlelemet.DecodedVal == 3)
                                 {
-                                    itest2.UpdateTestResult(TestResult.Pass);
+                                    itest2.UpdateTestResult(TestResult.PASS);
                                     matchingResponse = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, ReceivedMessage, MsgDecodedEnum.control_cap);
                                     // One FSK response to a matching packet is enough to pass
                                     // itest4. The break stops the scan, so later packets are not
                                     // checked and itest2 keeps its latest result.
                                     if (matchingResponse != null && matchingResponse.msgType == MsgType.FSK)
                                     {
-                                        itest4.TestResult = TestResult.Pass;
+                                        itest4.TestResult = TestResult.PASS;
                                         itest4.UpdateTestDesc($"Response generated for SRQ/fsk packet at {StaticHelpers.FormatTime(matchingResponse.dStartTime)} is ACK.");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(itest4, matchingResponse.GlobalPktIndex, matchingResponse.dStartTime, matchingResponse.dStartTime);
                                         qITest.AddTest(itest4, true);
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 else
                                 {
-                                    itest2.UpdateTestResult(TestResult.Inconclusive);
+                                    itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     itest2.UpdateTestDesc("Tester failed to set required fields in SRQ/fsk..");
                                 }
                             }
@@ -201,15 +201,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(itest2);
                         // itest4 starts as Fail, so this branch runs whenever no packet got an FSK
                         // response, including when no packet matched the fields.
-                        if (itest4.TestResult != TestResult.Pass)
+                        if (itest4.TestResult != TestResult.PASS)
                         {
-                            itest4.UpdateTestResult(TestResult.Fail);
+                            itest4.UpdateTestResult(TestResult.FAIL);
                             itest4.UpdateTestDesc("TPR unable to log atleast one ACK Response for SRQ/fsk packet");
                             qITest.AddTest(itest4, true);
                         }
 
                         // Now validate the first five response patterns after the last data packet sequence
-                        itest3.UpdateTestResult(TestResult.Pass);
+                        itest3.UpdateTestResult(TestResult.PASS);
                         itest3.UpdateTestDesc($"Tester sent sequence of messages i.e, NEGO SRQ/Fsk CE for {(Sequences_List.Count).ToString()} times.");
 
                         qITest.AddTest(itest3);
@@ -232,11 +232,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // the loop, so later patterns are not recorded as measurements.
                                 if (charge_startResponse_fopd > -75.25 && charge_startResponse_fopd < -15.25)
                                 {
-                                    itest5.UpdateTestResult(TestResult.Pass);
+                                    itest5.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    itest5.UpdateTestResult(TestResult.Fail);
+                                    itest5.UpdateTestResult(TestResult.FAIL);
                                     itest5.UpdateTestDesc($"Measured modulation depth is not in limits at {StaticHelpers.FormatTime(Responsesfskpattern[i].dStartTime)}");
                                     break;
                                 }
@@ -247,13 +247,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Pass here means all five samples passed. The first out-of-range
                             // sample breaks the loop with Fail already set, so this text is never
                             // written over a failure.
-                            if (itest5.TestResult == TestResult.Pass)
+                            if (itest5.TestResult == TestResult.PASS)
                                 itest5.UpdateTestDesc("FSK modulation depth of the first five Response Patterns following data packets following the last inserted data packet sequence are in the limits" +
                                     "[-63.25ns ~ -30.25ns]");
                         }
                         else
                         {
-                            itest5.UpdateTestResult(TestResult.Inconclusive);
+                            itest5.UpdateTestResult(TestResult.INCONCLUSIVE);
                             itest5.UpdateTestDesc("BSUT failed to send atleast 5 Response patterns after last inserted data packet");
                         }
                         qITest.AddTest(itest5);
@@ -261,14 +261,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         itest3.UpdateTestDesc("Tester unable to send sequence of messages i.e, NEGO SRQ/Fsk CE for 3 times in single Power transfer contract.");
-                        itest3.UpdateTestResult(TestResult.Inconclusive);
+                        itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITest.AddTest(itest3);
                     }
                 }
                 else
                 {
                     itest1.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
-                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest.AddTest(itest1);
                 }
             }
@@ -306,9 +306,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     AvgStartAvg1CycleLength = -AvgStartAvg1CycleLength;
 
                     if (AvgStartAvg1CycleLength >= -63.25 && AvgStartAvg1CycleLength <= -30.25)
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
 
                     itest.UpdateTestDesc("Difference of the average cycle lengths is :" + AvgStartAvg1CycleLength.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
@@ -317,17 +317,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // reported as Pass.
                     if (StandardDeviation <= 8)
                         //f_op stat should be less than 8ns
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
 
                     itest.UpdateTestDesc("standard deviation of f_op is :" + StandardDeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                     if (Thresholdvalue <= 8)
                         //f_mod stat should be less than 8ns
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
 
                     itest.UpdateTestDesc("standard deviation of f_mod is :" + Thresholdvalue.ToString("#0.0#") + "ns Limit :[<=8ns]");
                 }
@@ -335,9 +335,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     Validate = false;
             }
             else
-            if (testCase.TestResultObject.TestResult != TestResult.Pass)
+            if (testCase.TestResultObject.TestResult != TestResult.PASS)
             {
-                itest.UpdateTestResult(TestResult.Inconclusive);
+                itest.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest.UpdateTestDesc("Unable to find Scope captures, please verify setup and check once.");
             }
             return Validate;

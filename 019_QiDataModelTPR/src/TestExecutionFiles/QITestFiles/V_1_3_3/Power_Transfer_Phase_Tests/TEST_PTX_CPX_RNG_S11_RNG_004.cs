@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INDETERMINATE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Indeterminate);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return RetVal;
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         else
                         {
-                            Validate_SequenceNego_SRQ_SRQEn.UpdateTestResult(TestResult.INDETERMINATE);
+                            Validate_SequenceNego_SRQ_SRQEn.UpdateTestResult(TestResult.Indeterminate);
                             Validate_SequenceNego_SRQ_SRQEn.UpdateTestDesc("Tester failed to send NEGO - SRQ/rep - SRQ/en sequence for 5 times.");
                         }
                     }
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 else
                 {
                   TC_Execution_Result.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
-                    TC_Execution_Result.UpdateTestResult(TestResult.INDETERMINATE);
+                    TC_Execution_Result.UpdateTestResult(TestResult.Indeterminate);
                     qITest.AddTest(TC_Execution_Result);
                 }
             }

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bRetVal;
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     _negoPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.ID_Phase, MsgType.MSG_PROP_END_POWER_TX, 0, MsgDecodedEnum.MSG_PROP_END_POWER_TX_RSN, true);
                 if (_negoPhase != null)
                 {
-                    subtestResult.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                    subtestResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(subtestResult, true);
                     List<QIMsg> GetFODMessages = new List<QIMsg>();
                     //using messages from QI version 1.3 sec 7.20-1 
@@ -137,9 +137,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 // so counts as a pass, but the description line below then throws,
                                 // and the catch only logs it.
                                 if (Nearestqval?.ParamValue < calqFod - 1 || Nearestqval?.ParamValue > calqFod + 1)
-                                    recvQF_RF_packets.UpdateTestResult(TestResult.TEST_RESULT_NOT_TESTED);
+                                    recvQF_RF_packets.UpdateTestResult(TestResult.NotTested);
                                 else
-                                    recvQF_RF_packets.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                    recvQF_RF_packets.UpdateTestResult(TestResult.PASS);
                                 recvQF_RF_packets.UpdateTestDesc("Tester set FOD/QF value to " + Nearestqval.ParamValue.ToString("#0.##"));//Display the set value
                             }
                             else if (fodType?.DecodedVal == 1)
@@ -150,9 +150,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 typeofpkt = "FOD/RF";
                                 QIMsgElement Nearestrval = ObjComm.objhelper.GetQIdecodedElement(FodMsg.iMsgElements, MsgDecodedEnum.MSG_PROP_END_POWER_TX_DATA);
                                 if (Nearestrval?.ParamValue < calRes - 1 || Nearestrval?.ParamValue > calRes + 1)
-                                    recvQF_RF_packets.UpdateTestResult(TestResult.TEST_RESULT_NOT_TESTED);
+                                    recvQF_RF_packets.UpdateTestResult(TestResult.NotTested);
                                 else
-                                    recvQF_RF_packets.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                    recvQF_RF_packets.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(recvQF_RF_packets, FodMsg.GlobalPktIndex, FodMsg.dStartTime, FodMsg.dStartTime);
                                 recvQF_RF_packets.UpdateTestDesc("Tester set FOD/RF value to " + Nearestrval.ParamValue.ToString("#0.##"));//Display the set value
                             }
@@ -167,19 +167,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 // no reply at all counts only as not tested.
                                 if (SendFODResponse.msgType == MsgType.MSG_FOD_RESPONSE)
                                 {
-                                    MostsigfolResult.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                    MostsigfolResult.UpdateTestResult(TestResult.PASS);
                                     MostsigfolResult.UpdateTestDesc(typeofpkt +" packet observed at " + StaticHelpers.FormatTime(FodMsg.dStartTime) + ", Its response is " + SendFODResponse.msgType);
                                 }
                                 else
                                 {
-                                    MostsigfolResult.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                    MostsigfolResult.UpdateTestResult(TestResult.FAIL);
                                     MostsigfolResult.UpdateTestDesc(typeofpkt +" packet observed at " + StaticHelpers.FormatTime(FodMsg.dStartTime) + ", Its response is " + SendFODResponse.msgType);
                                 }
 
                             }
                             else
                             {
-                                MostsigfolResult.UpdateTestResult(TestResult.TEST_RESULT_NOT_TESTED);
+                                MostsigfolResult.UpdateTestResult(TestResult.NotTested);
                                 MostsigfolResult.UpdateTestDesc("No response observed for " + typeofpkt + " packet at " + StaticHelpers.FormatTime(FodMsg.dStartTime));
                             }
                             
@@ -192,14 +192,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     else
                     {
                         MostsigfolResult.UpdateTestDesc("Number of FOD status packets observed " + GetFODMessages.Count);
-                        MostsigfolResult.UpdateTestResult(TestResult.TEST_RESULT_NOT_TESTED);
+                        MostsigfolResult.UpdateTestResult(TestResult.NotTested);
                         qITest.AddTest(MostsigfolResult, true);
                     }
                 }
                 else
                 {
                     subtestResult.UpdateTestDesc("Power transmitter does not give response to FOD packets");
-                    subtestResult.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                    subtestResult.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(subtestResult, true);
                 }
             }

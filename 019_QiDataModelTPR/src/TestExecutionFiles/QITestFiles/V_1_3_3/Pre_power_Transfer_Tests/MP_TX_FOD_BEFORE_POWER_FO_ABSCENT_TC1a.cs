@@ -64,9 +64,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 bRetVal = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.TEST_RESULT_PASS)
+            else if (testCase.TestResultObject.TestResult != TestResult.PASS)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bRetVal;
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     // message list would throw here and end in the catch below.
                     ModuleHelperTPR.Map_TestResult_Index_Timing(subtestResult, _NegoPhase.qIMsgs.First().GlobalPktIndex,
                         _NegoPhase.qIMsgs.First().dStartTime, _NegoPhase.qIMsgs.First().dStartTime);
-                    subtestResult.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                    subtestResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(subtestResult, true);
                     List<QIMsg> GetFODMessages = new List<QIMsg>();
                     QIMsg fodqfMsg = ObjComm.objhelper.GetExpectedLastQIMessage(_NegoPhase.qIMsgs, MsgType.MSG_PROP_END_POWER_TX, MsgDecodedEnum.MSG_PROP_END_POWER_TX_RSN, 0);
@@ -129,9 +129,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 // A missing data element lets the lifted comparisons pass, and the
                                 // description line then throws into the catch.
                                 if (Nearestqval?.ParamValue < calqFod - 1 || Nearestqval?.ParamValue > calqFod + 1)
-                                    recvQF_RF_packets.UpdateTestResult(TestResult.TEST_RESULT_NOT_TESTED);
+                                    recvQF_RF_packets.UpdateTestResult(TestResult.NotTested);
                                 else
-                                    recvQF_RF_packets.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                    recvQF_RF_packets.UpdateTestResult(TestResult.PASS);
                                 recvQF_RF_packets.UpdateTestDesc("Tester set FOD/QF value to " + Nearestqval.ParamValue.ToString("#0.##"));//Display the set value
                             }
                             else if (fodType?.DecodedVal == 1)
@@ -142,9 +142,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 typeofpkt = "FOD/RF";
                                 QIMsgElement Nearestrval = ObjComm.objhelper.GetQIdecodedElement(FodMsg.iMsgElements, MsgDecodedEnum.MSG_PROP_END_POWER_TX_DATA);
                                 if (Nearestrval?.ParamValue < calRes - 1 || Nearestrval?.ParamValue > calRes + 1)
-                                    recvQF_RF_packets.UpdateTestResult(TestResult.TEST_RESULT_NOT_TESTED);
+                                    recvQF_RF_packets.UpdateTestResult(TestResult.NotTested);
                                 else
-                                    recvQF_RF_packets.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                    recvQF_RF_packets.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(recvQF_RF_packets, FodMsg.GlobalPktIndex, FodMsg.dStartTime, FodMsg.dStartTime);
                                 recvQF_RF_packets.UpdateTestDesc("Tester set FOD/RF value to " + Nearestrval.ParamValue.ToString("#0.##"));
                             }
@@ -157,19 +157,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(MostsigfolResult, SendFODResponse.GlobalPktIndex, SendFODResponse.dStartTime, SendFODResponse.dStartTime);
                                 if (SendFODResponse.msgType == MsgType.MSG_FOD_RESPONSE)
                                 {
-                                    MostsigfolResult.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                    MostsigfolResult.UpdateTestResult(TestResult.PASS);
                                     MostsigfolResult.UpdateTestDesc(typeofpkt +" packet observed at " + StaticHelpers.FormatTime(FodMsg.dStartTime) + ", Its response is " + SendFODResponse.msgType);
                                 }
                                 else
                                 {
-                                    MostsigfolResult.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                    MostsigfolResult.UpdateTestResult(TestResult.FAIL);
                                     MostsigfolResult.UpdateTestDesc(typeofpkt + " packet observed at " + StaticHelpers.FormatTime(FodMsg.dStartTime) + ", Its response is " + SendFODResponse.msgType);
                                 }
 
                             }
                             else
                             {
-                                MostsigfolResult.UpdateTestResult(TestResult.TEST_RESULT_NOT_TESTED);
+                                MostsigfolResult.UpdateTestResult(TestResult.NotTested);
                                 MostsigfolResult.UpdateTestDesc("No response observed for "+ typeofpkt +" packet at " + StaticHelpers.FormatTime(FodMsg.dStartTime));
                             }
                             
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     else
                     {
                         MostsigfolResult.UpdateTestDesc("Number of FOD status packets observed " + GetFODMessages.Count);
-                        MostsigfolResult.UpdateTestResult(TestResult.TEST_RESULT_NOT_TESTED);
+                        MostsigfolResult.UpdateTestResult(TestResult.NotTested);
                     }
                     qITest.AddTest(MostsigfolResult, true);
                     qITest.AddTest(recvQF_RF_packets, true);
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 else
                 {
                     subtestResult.UpdateTestDesc("Power transmitter does not give response to FOD packets, Verify the setup and rerun.");
-                    subtestResult.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                    subtestResult.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(subtestResult, true);
                 }
             }

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     {
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.subtest1, CoilType.TPR_1A));
                         ObjComm.Stop_Service(testCase.TestId + "0_Position");
-                        testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                         testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                     }
                 }
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 // The shared flag is cleared here so a later run or test case does not inherit the
                 // over-temperature state.
                 ModuleHelperTPR.fodReachedMaxTemp = false;               
-                    qITestResult.UpdateTestResult(TestResult.Failed);
+                    qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FO_Temp.Max()));
                 // Returning true ends the endless loop in ExecuteTestcase; every terminal outcome
                 // must return true or the loop reruns RUN_Load.
@@ -162,13 +162,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.NotApplicable);
+                qITestResult.UpdateTestResult(TestResult.NA);
                 return Bresult = true;
             }
             if (CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.NotApplicable);
+                qITestResult.UpdateTestResult(TestResult.NA);
                 return Bresult = true;
             }
             if (ret)
@@ -194,12 +194,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                         // peak exactly at maxtemp is reported as Passed.
                         if (Maxtemp_1 <= maxtemp)
                         {                           
-                            TempCheck.UpdateTestResult(TestResult.Passed);
+                            TempCheck.UpdateTestResult(TestResult.PASS);
                             TempCheck.UpdateTestDesc("FO reached Max temperature of :" + Maxtemp_1.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         else
                         {                          
-                            TempCheck.UpdateTestResult(TestResult.Failed);
+                            TempCheck.UpdateTestResult(TestResult.FAIL);
                             TempCheck.UpdateTestDesc("FO reached Max temperature of :" + Maxtemp_1.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
                         // Uses the start time of the first Qi message as the measurement
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 else
                 {
                     
-                    TempCheck.UpdateTestResult(TestResult.NotApplicable);
+                    TempCheck.UpdateTestResult(TestResult.NA);
                     TempCheck.UpdateTestDesc("Test aborted !");
                     qITestResult.AddTest(TempCheck);
                     Bresult = true;
@@ -232,20 +232,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     if (Maxtemp_2 <= maxtemp)
                     {
 
-                        TempCheck.UpdateTestResult(TestResult.Passed);
+                        TempCheck.UpdateTestResult(TestResult.PASS);
                         TempCheck.UpdateTestDesc("FO reached Max temperature of :" + Maxtemp_2.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                     }
                     else
                     {
                        
-                        TempCheck.UpdateTestResult(TestResult.Failed);
+                        TempCheck.UpdateTestResult(TestResult.FAIL);
                         TempCheck.UpdateTestDesc("FO reached Max temperature of :" + Maxtemp_2.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                     }
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MAXIMUM_TEMPERATURE_DETECTED, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), (double)Maxtemp_2, Measurement_Unit.DEG_C, Measurement_Unit_Prefix._UNIT_ONE));
                 }
                 else
                 {
-                    TempCheck.UpdateTestResult(TestResult.NotApplicable);
+                    TempCheck.UpdateTestResult(TestResult.NA);
                     TempCheck.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                 }
                 
@@ -307,14 +307,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.NotApplicable);
+                qITestResult.UpdateTestResult(TestResult.NA);
                 return isAbort;
             }
 
             if (CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.NotApplicable);
+                qITestResult.UpdateTestResult(TestResult.NA);
                 return isAbort;
             }
 
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             {
                 qITestResult.TestDesc = "";
                 qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                qITestResult.TestResult = TestResult.NotApplicable;
+                qITestResult.TestResult = TestResult.NA;
                 return false;
             }
 
@@ -354,14 +354,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     else
                     {
                         qITestResult.UpdateTestDesc("Maximum retries are done.");
-                        qITestResult.UpdateTestResult(TestResult.Failed);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         return isAbort;
                     }
                 }
                 else
                 {
                     qITestResult.UpdateTestDesc("Power transmitter unable to enter Power transfer phase");
-                    qITestResult.UpdateTestResult(TestResult.NotApplicable);
+                    qITestResult.UpdateTestResult(TestResult.NA);
                 } 
             }
             else

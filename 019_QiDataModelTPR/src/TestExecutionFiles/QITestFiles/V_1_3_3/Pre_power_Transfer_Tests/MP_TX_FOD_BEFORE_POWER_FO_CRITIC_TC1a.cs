@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     {
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow()));
                         ObjComm.Stop_Service(testCase.TestId + "0_Position");
-                        testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                         testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                     }
                 }
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                         }
                         else
                         {
-                            testResult1.UpdateTestResult(TestResult.ERROR);
+                            testResult1.UpdateTestResult(TestResult.Error);
                             testResult1.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port");
                         }
                         qITestResult.AddTest(testResult1, true);
@@ -238,13 +238,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     }
                     else
                     {
-                        testResult1.UpdateTestResult(TestResult.ERROR);
+                        testResult1.UpdateTestResult(TestResult.Error);
                         testResult1.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port");
                     }
                 }
                 else
                 {
-                    testResult1.UpdateTestResult(TestResult.ERROR);
+                    testResult1.UpdateTestResult(TestResult.Error);
                     testResult1.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                 }
                 qITestResult.AddTest(testResult1, true);
@@ -322,7 +322,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             {
                 qITestResult.TestDesc = "";
                 qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                qITestResult.TestResult = TestResult.ERROR;
+                qITestResult.TestResult = TestResult.Error;
                 return false;
             }
             iFWmsgCount = ObjComm.m_StrmSrv.FWAserMsgList.Count;
@@ -352,7 +352,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 else
                 {
                     qITestResult.UpdateTestDesc("Power transmitter unable to enter Power transfer phase");
-                    qITestResult.UpdateTestResult(TestResult.ERROR);
+                    qITestResult.UpdateTestResult(TestResult.Error);
                 }
             }
             else

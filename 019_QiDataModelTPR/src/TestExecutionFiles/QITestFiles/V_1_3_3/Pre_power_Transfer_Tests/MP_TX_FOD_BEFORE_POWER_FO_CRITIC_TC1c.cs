@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             if (ModuleHelperTPR.fodReachedMaxTemp)
             {
                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                qITestResult.UpdateTestResult(TestResult.FAILED);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", itempvalues.Max()));
                 result = true;
             }
@@ -162,14 +162,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.ABORTED);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
                 result = true;
             }
             else
             if (CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.ABORTED);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
                 result = true;
             }
             else
@@ -196,13 +196,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             // text prints the limit as "<150".
                             if (MaxTemperature <= 150)
                             {
-                                qITestResultvalidation.UpdateTestResult(TestResult.PASSED);
+                                qITestResultvalidation.UpdateTestResult(TestResult.PASS);
                                 qITestResultvalidation.UpdateTestDesc("FO reached Max temperature of :" + MaxTemperature.ToString("##.###") + " °C, Spec Limit is [ <150 °C]");
 
                             }
                             else
                             {
-                                qITestResultvalidation.UpdateTestResult(TestResult.FAILED);
+                                qITestResultvalidation.UpdateTestResult(TestResult.FAIL);
                                 qITestResultvalidation.UpdateTestDesc("FO reached Max temperature of :" + MaxTemperature.ToString("##.###") + " °C , Spec Limit is [ <150 °C]");
 
                             }
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 {
                     // Cancelling the cool-down prompt ends the test as aborted, whatever the
                     // temperatures were.
-                    qITestResultvalidation.UpdateTestResult(TestResult.ABORTED);
+                    qITestResultvalidation.UpdateTestResult(TestResult.Aborted);
                     qITestResultvalidation.UpdateTestDesc("Test aborted !");
                     qITestResult.AddTest(qITestResultvalidation);
                     result = true;
@@ -244,13 +244,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                      {
                          if (MaxTemperature <= 150)
                          {
-                             qITestResultvalidation.UpdateTestResult(TestResult.PASSED);
+                             qITestResultvalidation.UpdateTestResult(TestResult.PASS);
                              qITestResultvalidation.UpdateTestDesc("FO reached Max temperature of :" + MaxTemperature.ToString("##.###") + " °C, Spec Limit is [ <150 °C]");
 
                          }
                          else
                          {
-                             qITestResultvalidation.UpdateTestResult(TestResult.FAILED);
+                             qITestResultvalidation.UpdateTestResult(TestResult.FAIL);
                              qITestResultvalidation.UpdateTestDesc("FO reached Max temperature of :" + MaxTemperature.ToString("##.###") + " °C , Spec Limit is [ <150 °C]");
 
                          }
@@ -334,14 +334,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.ABORTED);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
                 return result;
             }
             else
             if (CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.ABORTED);
+                qITestResult.UpdateTestResult(TestResult.Aborted);
                 return result;
             }
             else
@@ -372,7 +372,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     if (IterateCount > 10)
                     {
                         qITestResult.UpdateTestDesc("Maximum retries are done.");
-                        qITestResult.UpdateTestResult(TestResult.FAILED);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         return result;
                     }
                     else

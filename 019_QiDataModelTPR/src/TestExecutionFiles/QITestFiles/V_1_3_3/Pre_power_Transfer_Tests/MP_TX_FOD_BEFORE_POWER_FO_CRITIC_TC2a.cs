@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     {
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow()));
                         ObjComm.Stop_Service(testCase.TestId + "0_Position");
-                        testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                         testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                     }
                 }
@@ -148,20 +148,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             if (ModuleHelperTPR.fodReachedMaxTemp == true)
             {
                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                qITestResult.UpdateTestResult(TestResult.Fail);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", itempvalues.Max()));
                 return true;
             }
             else if (CommonHelper.ForceStoptestCase == true)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.Skipped);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 return true;
             }
             else if (CommonHelper.IsSkip_testCase == true)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.Skipped);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 return true;
             }
             else
@@ -186,12 +186,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             {
                                 if (mxItmpvalue <= maxtemp)
                                 {
-                                    aa.UpdateTestResult(TestResult.Pass);
+                                    aa.UpdateTestResult(TestResult.PASS);
                                     aa.UpdateTestDesc("FO reached Max temperature of :" + mxItmpvalue.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                 }
                                 else
                                 {
-                                    aa.UpdateTestResult(TestResult.Fail);
+                                    aa.UpdateTestResult(TestResult.FAIL);
                                     aa.UpdateTestDesc("FO reached Max temperature of :" + mxItmpvalue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                 }
 
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             }
                             else
                             {
-                                aa.UpdateTestResult(TestResult.TestError);
+                                aa.UpdateTestResult(TestResult.Error);
                                 aa.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port");
                             }
                             qITestResult.AddTest(aa);
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     }
                     else
                     {
-                        aa.UpdateTestResult(TestResult.Skipped);
+                        aa.UpdateTestResult(TestResult.SKIPPED);
                         aa.UpdateTestDesc("Test aborted !");
                         qITestResult.AddTest(aa);
                         bRes = true;
@@ -231,12 +231,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                         {
                             if (mxItmpvalue <= maxtemp)
                             {
-                                aa.UpdateTestResult(TestResult.Pass);
+                                aa.UpdateTestResult(TestResult.PASS);
                                 aa.UpdateTestDesc("FO reached Max temperature of :" + mxItmpvalue.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
                             else
                             {
-                                aa.UpdateTestResult(TestResult.Fail);
+                                aa.UpdateTestResult(TestResult.FAIL);
                                 aa.UpdateTestDesc("FO reached Max temperature of :" + mxItmpvalue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
 
@@ -245,13 +245,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                         }
                         else
                         {
-                            aa.UpdateTestResult(TestResult.TestError);
+                            aa.UpdateTestResult(TestResult.Error);
                             aa.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port");
                         }
                     }
                     else
                     {
-                        aa.UpdateTestResult(TestResult.TestError);
+                        aa.UpdateTestResult(TestResult.Error);
                         aa.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                     }
                     qITestResult.AddTest(aa);
@@ -306,20 +306,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             if (CommonHelper.ForceStoptestCase == true)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.Skipped);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 return bRes;
             }
             else if (CommonHelper.IsSkip_testCase == true)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.Skipped);
+                qITestResult.UpdateTestResult(TestResult.SKIPPED);
                 return bRes;
             }
             else if (ObjComm.GetupdatedQImsgs().Count == 0)
             {
                 qITestResult.TestDesc = "";
                 qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                qITestResult.TestResult = TestResult.TestError;
+                qITestResult.TestResult = TestResult.Error;
                 return false;
             }
             else
@@ -347,14 +347,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                         else
                         {
                             qITestResult.UpdateTestDesc("Maximum retries are done.");
-                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestResult(TestResult.FAIL);
                             return bRes;
                         }
                     }
                     else
                     {
                         qITestResult.UpdateTestDesc("Power transmitter unable to enter Power transfer phase");
-                        qITestResult.UpdateTestResult(TestResult.TestError);
+                        qITestResult.UpdateTestResult(TestResult.Error);
                     }
 
                 }

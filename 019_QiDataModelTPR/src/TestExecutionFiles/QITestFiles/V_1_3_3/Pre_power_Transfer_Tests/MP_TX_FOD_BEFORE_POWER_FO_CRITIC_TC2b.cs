@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             if (ModuleHelperTPR.fodReachedMaxTemp)
             {
                 ModuleHelperTPR.fodReachedMaxTemp = false;
-                qITestResult.UpdateTestResult(TestResult.Failed);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", tempValues.Max()));
                 return true;
             }
@@ -186,13 +186,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 // the text shows it as "<".
                                 if (compliancetemp <= maxtemp)
                                 {
-                                    objQITest.UpdateTestResult(TestResult.Passed);
+                                    objQITest.UpdateTestResult(TestResult.PASS);
                                     objQITest.UpdateTestDesc("FO reached Max temperature of :" + compliancetemp.ToString("##.###")
                                         + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                                 }
                                 else
                                 {
-                                    objQITest.UpdateTestResult(TestResult.Failed);
+                                    objQITest.UpdateTestResult(TestResult.FAIL);
                                     objQITest.UpdateTestDesc("FO reached Max temperature of :" + compliancetemp.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                                 }
 
@@ -229,12 +229,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                         {
                             if (compliancetemp <= maxtemp)
                             {
-                                objQITest.UpdateTestResult(TestResult.Passed);
+                                objQITest.UpdateTestResult(TestResult.PASS);
                                 objQITest.UpdateTestDesc("FO reached Max temperature of :" + compliancetemp.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                             }
                             else
                             {
-                                objQITest.UpdateTestResult(TestResult.Failed);
+                                objQITest.UpdateTestResult(TestResult.FAIL);
                                 objQITest.UpdateTestDesc("FO reached Max temperature of :" + compliancetemp.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                             }
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FOD_Temp_Coil16, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), compliancetemp, Measurement_Unit.C, Measurement_Unit_Prefix.Empty));
@@ -345,7 +345,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     if (IterateCount > 10)
                     {
                         qITestResult.UpdateTestDesc("Maximum retries are done.");
-                        qITestResult.UpdateTestResult(TestResult.Failed);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         return ret;
                     }
                     // This recursion repeats setup and detection at the new position, and each

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                         {
                             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.Default, CoilType.HTBL_A11));
                             ObjComm.Stop_Service(testCase.TestId + "0_Position", null, false);
-                            testCase.TestResultObject.UpdateTestResult(TestResult.UnableToExecute);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.UNABLE_TO_EXECUTE);
                             testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
                         }
                     
@@ -170,20 +170,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 if (ModuleHelperTPR.fodReachedMaxTemp == true)
                 {
                     ModuleHelperTPR.fodReachedMaxTemp = false;
-                    qITestResult.UpdateTestResult( TestResult.Failed);
+                    qITestResult.UpdateTestResult( TestResult.FAIL);
                     qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", Templist.Max()));
                     return true;
                 }
                 else if (QiDataResultsModel.CommonHelper.ForceStoptestCase)
                 {
                     qITestResult.UpdateTestDesc("User Force stopped the testcase.");
-                    qITestResult.UpdateTestResult(TestResult.NotExecuted);
+                    qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                     return true;
                 }
                 else if (QiDataResultsModel.CommonHelper.IsSkip_testCase)
                 {
                     qITestResult.UpdateTestDesc("User Skipped the testcase.");
-                   qITestResult.UpdateTestResult(TestResult.NotExecuted);
+                   qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                     return true;
                 }
                 else if (bpass)
@@ -208,19 +208,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 // description text says "<".
                                 if (maxvalue <= maxtemp)
                                 {
-                                    qITestResultFOD.UpdateTestResult(TestResult.Passed);
+                                    qITestResultFOD.UpdateTestResult(TestResult.PASS);
                                     qITestResultFOD.UpdateTestDesc("FOD reached Max temperature of :" + maxvalue.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp+" °C]");
                                 }
                                 else
                                 {
-                                    qITestResultFOD.UpdateTestResult(TestResult.Failed);
+                                    qITestResultFOD.UpdateTestResult(TestResult.FAIL);
                                     qITestResultFOD.UpdateTestDesc("FOD reached Max temperature of :" + maxvalue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                                 }
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.COIL_TEMPERATURE_MAX, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), maxvalue, Measurement_Unit.DegrC, Measurement_Unit_Prefix.None));
                             }
                             else
                             {
-                                qITestResultFOD.UpdateTestResult(TestResult.UnableToExecute);
+                                qITestResultFOD.UpdateTestResult(TestResult.UNABLE_TO_EXECUTE);
                                 qITestResultFOD.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port");
                             }
 
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     }
                     else
                     {
-                        qITestResultFOD.UpdateTestResult(TestResult.NotExecuted);
+                        qITestResultFOD.UpdateTestResult(TestResult.NOT_EXECUTED);
                         qITestResultFOD.UpdateTestDesc("Test aborted !");
                       
                             qITestResult.AddTest(qITestResultFOD);
@@ -256,25 +256,25 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                         {
                             if (maxvalue <= maxtemp)
                             {
-                                qITestResultFOD.UpdateTestResult(TestResult.Passed);
+                                qITestResultFOD.UpdateTestResult(TestResult.PASS);
                                 qITestResultFOD.UpdateTestDesc("FO reached Max temperature of :" + maxvalue.ToString("##.###") + " °C, Spec Limit is [ <" + maxtemp + " °C]");
                             }
                             else
                             {
-                                qITestResultFOD.UpdateTestResult(TestResult.Failed);
+                                qITestResultFOD.UpdateTestResult(TestResult.FAIL);
                                 qITestResultFOD.UpdateTestDesc("FO reached Max temperature of :" + maxvalue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                             }
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.COIL_TEMPERATURE_MAX, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), maxvalue, Measurement_Unit.DegrC, Measurement_Unit_Prefix.None));
                         }
                         else
                         {
-                            qITestResultFOD.UpdateTestResult(TestResult.UnableToExecute);
+                            qITestResultFOD.UpdateTestResult(TestResult.UNABLE_TO_EXECUTE);
                             qITestResultFOD.UpdateTestDesc("Error while reading thermomux data, please retry again with changing USB port");
                         }
                     }
                     else
                     {
-                        qITestResultFOD.UpdateTestResult(TestResult.UnableToExecute);
+                        qITestResultFOD.UpdateTestResult(TestResult.UNABLE_TO_EXECUTE);
                         qITestResultFOD.UpdateTestDesc("Power transmitter failed to enter Power transfer Phase");
                     }
                   
@@ -336,13 +336,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             if (QiDataResultsModel.CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.NotExecuted);
+                qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                 return bRet;
             }
             else if (QiDataResultsModel.CommonHelper.IsSkip_testCase)
             {
                 qITestResult.UpdateTestDesc("User Skipped the testcase.");
-                qITestResult.UpdateTestResult(TestResult.NotExecuted);
+                qITestResult.UpdateTestResult(TestResult.NOT_EXECUTED);
                 return bRet;
             }
 
@@ -350,7 +350,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             {
                 qITestResult.TestDesc ="";
                 qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
-                qITestResult.TestResult= TestResult.UnableToExecute;
+                qITestResult.TestResult= TestResult.UNABLE_TO_EXECUTE;
                 return false;
             }
             iFWmsgCount = ObjComm.m_StrmSrv.FWAserMsgList.Count;
@@ -373,14 +373,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     else
                     {
                         qITestResult.UpdateTestDesc("Maximum retries are done.");
-                        qITestResult.UpdateTestResult(TestResult.Failed);
+                        qITestResult.UpdateTestResult(TestResult.FAIL);
                         return bRet;
                     }
                 }
                 else
                 {
                     qITestResult.UpdateTestDesc("Power transmitter unable to enter Power transfer phase");
-                    qITestResult.UpdateTestResult(TestResult.UnableToExecute);
+                    qITestResult.UpdateTestResult(TestResult.UNABLE_TO_EXECUTE);
 
                 }
             }

@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
             }
@@ -159,9 +159,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             QIMsgElement dEle = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FOD_Q_Factor);
                             // A missing element makes both comparisons false, so the check passes.
                             if (dEle?.ParamValue < nearvalFOD_Q - 1 || dEle?.ParamValue > nearvalFOD_Q + 1)
-                                qfod.UpdateTestResult(TestResult.FAILED);
+                                qfod.UpdateTestResult(TestResult.FAIL);
                             else
-                                qfod.UpdateTestResult(TestResult.PASSED);
+                                qfod.UpdateTestResult(TestResult.PASS);
 
                             qfod.UpdateTestDesc("Tester set FOD/QF value to " + dEle.ParamValue.ToString("#0.##"));
 
@@ -174,9 +174,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             strname = "FOD/RF";
                             QIMsgElement dEle = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FOD_Q_Factor);
                             if (dEle?.ParamValue < nearvalFOD_RF - 1 || dEle?.ParamValue > nearvalFOD_RF + 1)
-                                qfod.UpdateTestResult(TestResult.FAILED);
+                                qfod.UpdateTestResult(TestResult.FAIL);
                             else
-                                qfod.UpdateTestResult(TestResult.PASSED);
+                                qfod.UpdateTestResult(TestResult.PASS);
                             qfod.UpdateTestDesc("Tester set FOD/RF value to " + dEle.ParamValue.ToString("#0.##"));
                         }
 
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             // measured and the loop stops, so any later packet is not judged.
                             if (FODpkt.msgType == MsgType.FODHWResponsePacket_NAK)
                             {
-                                qIResult.UpdateTestResult(TestResult.PASSED);
+                                qIResult.UpdateTestResult(TestResult.PASS);
                                 qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs) + " is " + FODpkt.msgType.ToString());
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qIResult, FODpkt.GlobalPktIndex, FODpkt.dStartTime, FODpkt.dStartTime);
@@ -208,9 +208,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                     double dTime = EPTzerograntcfg.dStartTime - FODpkt.dStopTime;
 
                                     if (dTime <= 5)
-                                        qTiming.UpdateTestResult(TestResult.PASSED);
+                                        qTiming.UpdateTestResult(TestResult.PASS);
                                     else
-                                        qTiming.UpdateTestResult(TestResult.FAILED);
+                                        qTiming.UpdateTestResult(TestResult.FAIL);
 
 
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qTiming, FODpkt.GlobalPktIndex, EPTzerograntcfg.dStartTime, FODpkt.dStopTime);
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 }
                                 else
                                 {
-                                    qTiming.UpdateTestResult(TestResult.FAILED);
+                                    qTiming.UpdateTestResult(TestResult.FAIL);
                                     qTiming.UpdateTestDesc("BSUT unable to remove the power signal");
                                 }
                                 qITest.AddTest(qTiming);
@@ -231,19 +231,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             {
                                 // An ACK is also a pass for the response check, but no timing
                                 // sub-test is added in that case.
-                                qIResult.UpdateTestResult(TestResult.PASSED);
+                                qIResult.UpdateTestResult(TestResult.PASS);
                                 qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs) + " is " + FODpkt.msgType.ToString());
 
                             }
                             else
                             {
-                                qIResult.UpdateTestResult(TestResult.FAILED);
+                                qIResult.UpdateTestResult(TestResult.FAIL);
                                 qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs) + " is " + FODpkt.msgType.ToString());
                             }
                         }
                         else
                         {
-                            qIResult.UpdateTestResult(TestResult.FAILED);
+                            qIResult.UpdateTestResult(TestResult.FAIL);
                             qIResult.UpdateTestDesc("No response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs));
                         }
                     }
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 }
                 else
                 {
-                    qIResult.UpdateTestResult(TestResult.FAILED);
+                    qIResult.UpdateTestResult(TestResult.FAIL);
                     qIResult.UpdateTestDesc("BSUT could not able to enter into Negotiation Phase with FOD packets, Verify the setup and rerun");
                     qITest.AddTest(qIResult);
                 }

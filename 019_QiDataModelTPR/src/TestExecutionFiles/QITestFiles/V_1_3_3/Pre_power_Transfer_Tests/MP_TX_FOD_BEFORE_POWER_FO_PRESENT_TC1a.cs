@@ -93,9 +93,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 ret = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if(testCase.TestResultObject.TestResult!= TestResult.PASSED)
+            else if(testCase.TestResultObject.TestResult!= TestResult.PASS)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
             }
@@ -158,9 +158,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             strname = "FOD/QF";
                             QIMsgElement dEle = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FOD_Q_Factor);
                             if (dEle?.ParamValue < nearvalFOD_Q - 1 || dEle?.ParamValue > nearvalFOD_Q + 1)
-                                qfod.UpdateTestResult(TestResult.FAILED);
+                                qfod.UpdateTestResult(TestResult.FAIL);
                             else
-                                qfod.UpdateTestResult(TestResult.PASSED);
+                                qfod.UpdateTestResult(TestResult.PASS);
 
                             qfod.UpdateTestDesc("Tester set FOD/QF value to " + dEle.ParamValue.ToString("#0.##"));
 
@@ -173,9 +173,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             strname = "FOD/RF";
                             QIMsgElement dEle = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FOD_Q_Factor);
                             if (dEle?.ParamValue < nearvalFOD_RF - 1 || dEle?.ParamValue > nearvalFOD_RF + 1)
-                                qfod.UpdateTestResult(TestResult.FAILED);
+                                qfod.UpdateTestResult(TestResult.FAIL);
                             else
-                                qfod.UpdateTestResult(TestResult.PASSED);
+                                qfod.UpdateTestResult(TestResult.PASS);
                             qfod.UpdateTestDesc("Tester set FOD/RF value to " + dEle.ParamValue.ToString("#0.##"));
                         }
 
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             // A NAK triggers the Tremoval measurement and ends the loop.
                             if (FODpkt.msgType == MsgType.FODHWResponsePacket_NAK)
                             {
-                                qIResult.UpdateTestResult(TestResult.PASSED);
+                                qIResult.UpdateTestResult(TestResult.PASS);
                                 qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs) + " is " + FODpkt.msgType.ToString());
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qIResult, FODpkt.GlobalPktIndex, FODpkt.dStartTime, FODpkt.dStartTime);
@@ -202,9 +202,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                     double dTime = EPTzerograntcfg.dStartTime - FODpkt.dStopTime;
 
                                     if (dTime <= 5)
-                                        qTiming.UpdateTestResult(TestResult.PASSED);
+                                        qTiming.UpdateTestResult(TestResult.PASS);
                                     else
-                                        qTiming.UpdateTestResult(TestResult.FAILED);
+                                        qTiming.UpdateTestResult(TestResult.FAIL);
 
 
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qTiming, FODpkt.GlobalPktIndex, EPTzerograntcfg.dStartTime, FODpkt.dStopTime);
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 }
                                 else
                                 {
-                                    qTiming.UpdateTestResult(TestResult.FAILED);
+                                    qTiming.UpdateTestResult(TestResult.FAIL);
                                     qTiming.UpdateTestDesc("BSUT unable to remove the power signal");
                                 }
                                 qITest.AddTest(qTiming);
@@ -223,19 +223,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             }
                             else if (FODpkt.msgType == MsgType.FODHWResponsePacket_ACK)
                             {
-                                qIResult.UpdateTestResult(TestResult.PASSED);
+                                qIResult.UpdateTestResult(TestResult.PASS);
                                 qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs) + " is " + FODpkt.msgType.ToString());
 
                             }
                             else
                             {
-                                qIResult.UpdateTestResult(TestResult.FAILED);
+                                qIResult.UpdateTestResult(TestResult.FAIL);
                                 qIResult.UpdateTestDesc("Received Response for " + strname + "packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs) + " is " + FODpkt.msgType.ToString());
                             }
                         }
                         else
                         {
-                            qIResult.UpdateTestResult(TestResult.FAILED);
+                            qIResult.UpdateTestResult(TestResult.FAIL);
                             qIResult.UpdateTestDesc("No response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs));
                         }
                     }
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 }
                 else
                 {
-                    qIResult.UpdateTestResult(TestResult.FAILED);
+                    qIResult.UpdateTestResult(TestResult.FAIL);
                     qIResult.UpdateTestDesc("BSUT could not able to enter into Negotiation Phase with FOD packets, Verify the setup and rerun");
                     qITest.AddTest(qIResult);
                 }

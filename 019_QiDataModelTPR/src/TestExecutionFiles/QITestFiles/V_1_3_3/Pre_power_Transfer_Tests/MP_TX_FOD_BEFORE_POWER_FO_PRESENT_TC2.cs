@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 if (qLalueVal?.ParamValue < (qfvalue - 1) || qLalueVal?.ParamValue > (qfvalue + 1))
                                     subQiTestFODvalues.UpdateTestResult(TestResult.Warning);
                                 else
-                                    subQiTestFODvalues.UpdateTestResult(TestResult.Pass);
+                                    subQiTestFODvalues.UpdateTestResult(TestResult.PASS);
                                 subQiTestFODvalues.UpdateTestDesc("Tester set FOD/QF value to " + qLalueVal.ParamValue.ToString("#0.##"));
                             }
                             else if (fodQFRFtype != null && fodQFRFtype.DecodedVal == 1)
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 if (qLalueVal?.ParamValue < (rfvalue - 1) || qLalueVal?.ParamValue > (rfvalue + 1))
                                     subQiTestFODvalues.UpdateTestResult(TestResult.Warning);
                                 else
-                                    subQiTestFODvalues.UpdateTestResult(TestResult.Pass);
+                                    subQiTestFODvalues.UpdateTestResult(TestResult.PASS);
                                 subQiTestFODvalues.UpdateTestDesc("Tester set FOD/RF value to " + qLalueVal.ParamValue.ToString("#0.##"));
                             }
                         }
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             // measures power removal and then stops checking further FOD packets.
                             if (qIResponseNAK.msgType == MsgType.QiDynamicNAKPacket)
                             {
-                                subQiTestResultFOD.UpdateTestResult(TestResult.Pass);
+                                subQiTestResultFOD.UpdateTestResult(TestResult.PASS);
                                 subQiTestResultFOD.UpdateTestDesc("Received Response for " + fodtype + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime) + " is " + qIResponseNAK.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subQiTestResultFOD, qIResponseNAK.GlobalPktIndex, qIResponseNAK.dStartTime, qIResponseNAK.dStartTime);
                                 // Looks for the Ping phase that follows the pre-power phase, where
@@ -176,9 +176,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                     // the time stamps.
                                     var dElapsedTime = qIMsgLastPacket.dStartTime - qIResponseNAK.dStopTime;
                                     if (dElapsedTime <= 5)
-                                        subQiTestResultTerminatePower.UpdateTestResult(TestResult.Pass);
+                                        subQiTestResultTerminatePower.UpdateTestResult(TestResult.PASS);
                                     else
-                                        subQiTestResultTerminatePower.UpdateTestResult(TestResult.Fail);
+                                        subQiTestResultTerminatePower.UpdateTestResult(TestResult.FAIL);
                                     subQiTestResultTerminatePower.UpdateTestDesc("BSUT removed the power signal at " + StaticHelpers.FormatTime(qIMsgLastPacket.dStartTime) + " after receiving NAK Response with Tremoval : " + StaticHelpers.FormatTime(dElapsedTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(subQiTestResultTerminatePower, qIResponseNAK.GlobalPktIndex, qIMsgLastPacket.dStartTime, qIResponseNAK.dStopTime);
 
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             }
                             else if (qIResponseNAK.msgType == MsgType.QiDynamicACKPacket)
                             {
-                                subQiTestResultFOD.UpdateTestResult(TestResult.Pass);
+                                subQiTestResultFOD.UpdateTestResult(TestResult.PASS);
                                 subQiTestResultFOD.UpdateTestDesc("Received Response for " + fodtype + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime) + " is " + qIResponseNAK.msgType.ToString());
                             }
                             else

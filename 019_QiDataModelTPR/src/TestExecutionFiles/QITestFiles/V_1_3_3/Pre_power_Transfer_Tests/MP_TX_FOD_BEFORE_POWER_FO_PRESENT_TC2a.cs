@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             {
                 // An existing Pass result is kept when nothing was captured; only other results
                 // become a warning.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 if (qLalueVal?.ParamValue < (qfvalue - 1) || qLalueVal?.ParamValue > (qfvalue + 1))
                                     subQiTestFODvalues.UpdateTestResult(TestResult.Warning);
                                 else
-                                    subQiTestFODvalues.UpdateTestResult(TestResult.Pass);
+                                    subQiTestFODvalues.UpdateTestResult(TestResult.PASS);
                                 subQiTestFODvalues.UpdateTestDesc("Tester set FOD/QF value to "+ qLalueVal.ParamValue.ToString("#0.##"));
                             }
                             else if (fodQFRFtype != null && fodQFRFtype.DecodedVal == 1)
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 if (qLalueVal?.ParamValue < (rfvalue -1) || qLalueVal?.ParamValue > (rfvalue +1))
                                     subQiTestFODvalues.UpdateTestResult(TestResult.Warning);
                                 else
-                                    subQiTestFODvalues.UpdateTestResult(TestResult.Pass);
+                                    subQiTestFODvalues.UpdateTestResult(TestResult.PASS);
                                 subQiTestFODvalues.UpdateTestDesc("Tester set FOD/RF value to " + qLalueVal.ParamValue.ToString("#0.##"));
                             }
                         }
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             // Only a NAK leads to measuring power removal and ends the loop.
                             if (qIResponseNAK.msgType == MsgType.QiDynamicNAKPacket)
                             {
-                                subQiTestResultFOD.UpdateTestResult(TestResult.Pass);
+                                subQiTestResultFOD.UpdateTestResult(TestResult.PASS);
                                 subQiTestResultFOD.UpdateTestDesc("Received Response for " + fodtype + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime) + " is " + qIResponseNAK.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subQiTestResultFOD, qIResponseNAK.GlobalPktIndex, qIResponseNAK.dStartTime, qIResponseNAK.dStartTime);
                                 // The power removal is looked for in the Ping phase after the
@@ -161,9 +161,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                         // the end of the NAK; a value of 5 or less passes.
                                         var dElapsedTime = qIMsgLastPacket.dStartTime - qIResponseNAK.dStopTime;
                                         if (dElapsedTime <= 5)
-                                            subQiTestResultTerminatePower.UpdateTestResult(TestResult.Pass);
+                                            subQiTestResultTerminatePower.UpdateTestResult(TestResult.PASS);
                                         else
-                                            subQiTestResultTerminatePower.UpdateTestResult(TestResult.Fail);
+                                            subQiTestResultTerminatePower.UpdateTestResult(TestResult.FAIL);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(subQiTestResultTerminatePower, qIResponseNAK.GlobalPktIndex, qIMsgLastPacket.dStartTime, qIResponseNAK.dStopTime);
                                         subQiTestResultTerminatePower.UpdateTestDesc("BSUT removed the power signal at " + StaticHelpers.FormatTime(qIMsgLastPacket.dStartTime) + " after receiving NAK Response with Tremoval as " + StaticHelpers.FormatTime(dElapsedTime));
                                         qITest.AddTest(subQiTestResultTerminatePower, true);
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             }
                             else if (qIResponseNAK.msgType == MsgType.QiDynamicACKPacket)
                             {
-                                subQiTestResultFOD.UpdateTestResult(TestResult.Pass);
+                                subQiTestResultFOD.UpdateTestResult(TestResult.PASS);
                                 subQiTestResultFOD.UpdateTestDesc("Received Response for " + fodtype + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime) + " is " + qIResponseNAK.msgType.ToString());
                             }
                             else

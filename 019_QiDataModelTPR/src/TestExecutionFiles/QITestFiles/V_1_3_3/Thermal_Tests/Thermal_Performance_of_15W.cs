@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                                     // over-temperature branch.
                                     if (ModuleHelperTPR.fodReachedMaxTemp)
                                     {
-                                        testCase.TestResultObject.UpdateTestResult(TestResult.EnumFailed);
+                                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                         testCase.TestResultObject.UpdateTestDesc("Tester force stopped the testcase, Temperature difference between Coil and Ambient crossed 12°C", -1);
                                         testCase.TestResultObject.UpdateTestDesc("Measured Coil temperature is : " + lastCoiltemp.ToString("##.##") + " deg.", -1);
                                         testCase.TestResultObject.UpdateTestDesc("Measured Ambient temperature is : " + lastAmbTemp.ToString("##.##") + " deg.", -1);
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                         }
                         else
                         {
-                            Measure_Vr_DC.UpdateTestResult(TestResult.EnumExecuted);
+                            Measure_Vr_DC.UpdateTestResult(TestResult.EXECUTED);
                             Measure_Vr_DC.UpdateTestDesc("TPR regulated Rectified voltage Vr", -1);
                         }
                     }
@@ -275,9 +275,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                             }
                             // Set on each passing message; the break above leaves the stopped
                             // result in place when a later message fails.
-                            Measure_Vout.UpdateTestResult(TestResult.EnumExecuted);
+                            Measure_Vout.UpdateTestResult(TestResult.EXECUTED);
                         }
-                        if (Measure_Vout.TestResult == TestResult.EnumExecuted)
+                        if (Measure_Vout.TestResult == TestResult.EXECUTED)
                         {
                             if(CE_0!=null)
                             {
@@ -305,11 +305,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                     // during the run.
                     if (Math.Abs(lastCoiltemp - lastAmbTemp) < 12.0)
                     {
-                        Measure_Coil_Temp.UpdateTestResult(TestResult.EnumExecuted);
+                        Measure_Coil_Temp.UpdateTestResult(TestResult.EXECUTED);
                     }
                     else
                     {
-                        Measure_Coil_Temp.UpdateTestResult(TestResult.EnumFailed);
+                        Measure_Coil_Temp.UpdateTestResult(TestResult.FAIL);
                     }
                     Measure_Coil_Temp.UpdateTestDesc("Measured Coil temperature is : " + lastCoiltemp.ToString("##.##") + " deg.", -1);
                     Measure_Coil_Temp.UpdateTestDesc("Measured Ambient temperature is : " + lastAmbTemp.ToString("##.##") + " deg.", -1);

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                                     //if force stopped
                                     if (ModuleHelperTPR.fodReachedMaxTemp)
                                     {
-                                        testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                         testCase.TestResultObject.UpdateTestDesc("Tester force stopped the testcase, Temperature difference between Coil and Ambient crossed 12°C", -1);
                                         testCase.TestResultObject.UpdateTestDesc("Measured Coil temperature is : " + lastCoiltemp.ToString("##.##") + " deg.",-1);
                                         testCase.TestResultObject.UpdateTestDesc("Measured Ambient temperature is : " + lastAmbTemp.ToString("##.##") + " deg.", -1);
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                                             $"Click OK to give some time to cool down Coil temperature\n Click cancel to abort execution", "", "", MessageBoxButtons.OKCancel, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
                                         if (res.ResponseButton == ResponseButton.CANCEL)
                                         {
-                                            testCase.TestResultObject.TestResult = TestResult.NotApplicable;
+                                            testCase.TestResultObject.TestResult = TestResult.NA;
                                             // Cancelling at the temperature prompt marks the case
                                             // not applicable, not failed, and no helper is added,
                                             // so ValidateTest also falls to its not-applicable
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                 ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return returntype;
@@ -207,19 +207,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                         // Pb:1463, Pb:1512: do not return the testcase.
                         if (vrect < 4.1 || vrect > 4.3)
                         {
-                            Rectifier_validation.UpdateTestResult(TestResult.NotApplicable);
+                            Rectifier_validation.UpdateTestResult(TestResult.NA);
                             Rectifier_validation.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [4.1 ~ 4.2V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(vrect), -1);
                         }
                         else
                         {
-                            Rectifier_validation.UpdateTestResult(TestResult.Passed);
+                            Rectifier_validation.UpdateTestResult(TestResult.PASS);
                             Rectifier_validation.UpdateTestDesc("TPR regulated Rectified voltage Vr", -1);
 
                         }
                     }
                     else
                     {
-                        Rectifier_validation.UpdateTestResult(TestResult.NotApplicable);
+                        Rectifier_validation.UpdateTestResult(TestResult.NA);
                         Rectifier_validation.UpdateTestDesc("TPR Failed to establish communication with BSUT, missing Control error Messages. verify setup and try again.", -1);
                     }
                     qITest.AddTest(Rectifier_validation);
@@ -237,13 +237,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                             //if asr signal at 0.5s it take 0.9s to change current load, doing below code to achive same.
                             double Current16ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.V_Rect, asr16ohms.dStartTime + 1, .050);
                             double Voltage16Ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.I_out, asr16ohms.dStartTime + 1, .050);
-                            set_TPR_16ohms.UpdateTestResult(TestResult.Passed);
+                            set_TPR_16ohms.UpdateTestResult(TestResult.PASS);
                             set_TPR_16ohms.UpdateTestDesc("TPR_5W Switched its load to 16ohms. Measured power is :" + StaticHelpers.FormatPower((Current16ohms * Voltage16Ohms)) + ", at " + StaticHelpers.FormatTime((asr16ohms.dStartTime + 1)), -1);
                         }
                     }
                     else
                     {
-                        set_TPR_16ohms.UpdateTestResult(TestResult.NotApplicable);
+                        set_TPR_16ohms.UpdateTestResult(TestResult.NA);
                         set_TPR_16ohms.UpdateTestDesc("TPR_5W could not switched its load to 16ohms.verify setup and re-run.", -1);
 
                     }
@@ -262,12 +262,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                         //if asr signal at 0.5s it take 0.9s to change current load, doing below code to achive same.
                         double Current8ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.V_Rect, asr8ohms.dStartTime + 1, .050);
                         double Voltage8ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.I_out, asr8ohms.dStartTime + 1, .050);
-                        set_TPR_8ohms.UpdateTestResult(TestResult.Passed);
+                        set_TPR_8ohms.UpdateTestResult(TestResult.PASS);
                         set_TPR_8ohms.UpdateTestDesc("TPR_5W Switched its load to 8ohms. Measured power is :" + StaticHelpers.FormatPower((Current8ohms * Voltage8ohms)) + ", at " + StaticHelpers.FormatTime((asr8ohms.dStartTime + 1)), -1);
                     }
                     else
                     {
-                        set_TPR_8ohms.UpdateTestResult(TestResult.NotApplicable);
+                        set_TPR_8ohms.UpdateTestResult(TestResult.NA);
                         set_TPR_8ohms.UpdateTestDesc("TPR_5W could not switched its load to 8ohms.verify setup and re-run.", -1);
                     }
                     qITest.AddTest(set_TPR_8ohms);
@@ -285,12 +285,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                         //if asr signal at 0.5s it take 0.9s to change current load, doing below code to achive same.
                         double Current3p5ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.V_Rect, asr3ohms.dStartTime + 1, .050);
                         double Voltage3p5Ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.I_out, asr3ohms.dStartTime + 1, .05);
-                        set_TPR_2p5ohms.UpdateTestResult(TestResult.Passed);
+                        set_TPR_2p5ohms.UpdateTestResult(TestResult.PASS);
                         set_TPR_2p5ohms.UpdateTestDesc("TPR_5W Switched its load to 3.5ohms. Measured power is :" + StaticHelpers.FormatPower((Current3p5ohms * Voltage3p5Ohms)) + ", at " + StaticHelpers.FormatTime((asr3ohms.dStartTime + 1)), -1);
                     }
                     else
                     {
-                        set_TPR_2p5ohms.UpdateTestResult(TestResult.NotApplicable);
+                        set_TPR_2p5ohms.UpdateTestResult(TestResult.NA);
                         set_TPR_2p5ohms.UpdateTestDesc("TPR_5W could not switched its load to 3.5ohms.verify setup and re-run.", -1);
                     }
                     qITest.AddTest(set_TPR_2p5ohms);
@@ -304,11 +304,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                     // 25.0 gives 11.5 and passes, while a difference of exactly 12.0 fails.
                     if (Math.Abs(lastCoiltemp - lastAmbTemp) < 12)
                     {
-                        Temperature_validation.UpdateTestResult(TestResult.Passed);
+                        Temperature_validation.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        Temperature_validation.UpdateTestResult(TestResult.Failed);
+                        Temperature_validation.UpdateTestResult(TestResult.FAIL);
 
                     }
                     // The same absolute difference is recorded as the surface temperature
@@ -360,10 +360,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                                     // ±5%). The first reading outside it ends the loop and is
                                     // reported with its time.
                                     if (loadCurrent <= (1.2 * 1.05) && loadCurrent >= (1.2 * .95))
-                                        loadcurrent.UpdateTestResult(TestResult.Passed);
+                                        loadcurrent.UpdateTestResult(TestResult.PASS);
                                     else
                                     {
-                                        loadcurrent.UpdateTestResult(TestResult.NotApplicable);
+                                        loadcurrent.UpdateTestResult(TestResult.NA);
                                         loadcurrent.UpdateTestDesc("Load current is not within (1200mA ±5%) at " + StaticHelpers.FormatTime((item.dStopTime + .1)), -1);
                                         ModuleHelperTPR.Map_TestResult_Timing(loadcurrent, item.dStopTime, (item.dStopTime + .1));
                                         break;
@@ -373,25 +373,25 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                             }
                             // If no message left the ±4 band, the result is still NotExecuted here
                             // and is promoted to Passed.
-                            if (loadcurrent.TestResult == TestResult.NotExecuted)
+                            if (loadcurrent.TestResult == TestResult.NOT_EXECUTED)
                             {
-                                loadcurrent.UpdateTestResult(TestResult.Passed);
+                                loadcurrent.UpdateTestResult(TestResult.PASS);
                             }
-                            if (loadcurrent.TestResult == TestResult.Passed)
+                            if (loadcurrent.TestResult == TestResult.PASS)
                             {
                                 loadcurrent.UpdateTestDesc("Load current is within (1200±5%)mA", -1);
                             }
                         }
                         else
                         {
-                            loadcurrent.UpdateTestResult(TestResult.NotApplicable);
+                            loadcurrent.UpdateTestResult(TestResult.NA);
                             loadcurrent.UpdateTestDesc("Load current is not within (1200mA ±5%)", -1);
                         }
                         #endregion
                     }
                     else
                     {
-                        loadcurrent.UpdateTestResult(TestResult.NotApplicable);
+                        loadcurrent.UpdateTestResult(TestResult.NA);
                         loadcurrent.UpdateTestDesc("TPR_5W could not switched its load to 3.5ohms.verify setup and re-run.", -1);
                     }
                     qITest.AddTest(loadcurrent);
@@ -399,7 +399,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.NotApplicable);
+                    qITest.UpdateTestResult(TestResult.NA);
                     // The message says 1 hour, while the phase check above accepts 56 minutes or
                     // more.
                     qITest.UpdateTestDesc("BSUT failed to maintain Power Transfer phase for 1 hour, verify setup and re-run", -1);

@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Selected);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotSelected);
             }
 
             // The result is always false here. Pass or fail is decided later in ValidateTest.
@@ -111,9 +111,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 vRes = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Not_Selected)
+            else if (testCase.TestResultObject.TestResult != TestResult.NotSelected)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // whatever certificates were captured.
                 if (certMsgs?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
                 }
                 foreach (var qimsg in certMsgs)
@@ -169,13 +169,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     }
                     else
                     {
-                        vResult.UpdateTestResult(TestResult.Fail);
+                        vResult.UpdateTestResult(TestResult.FAIL);
                         vResult.UpdateTestDesc($"Tester unable to find Certificate {i}");
                     }
 
                     // A passing certificate is recorded as Info, with the three attribute
                     // descriptions appended in order.
-                    if (vResult.TestResult == TestResult.Pass)
+                    if (vResult.TestResult == TestResult.PASS)
                     {
                         vResult.UpdateTestResult(TestResult.Info);
                         vResult.UpdateTestDesc("Leaf Certificates Signature is ECDSA-SHA256");
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
 
                     if (!validCertificate)
                     {
-                        qITest.UpdateTestResult(TestResult.Not_Selected);
+                        qITest.UpdateTestResult(TestResult.NotSelected);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Not_Selected);
+                    qITest.UpdateTestResult(TestResult.NotSelected);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                 }
             }

@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Selected);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotSelected);
             }
             return res;
         }
@@ -139,9 +139,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 vRes = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Not_Selected)
+            else if (testCase.TestResultObject.TestResult != TestResult.NotSelected)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // checked.
                 if (certMsgs?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
                 }
                 foreach (var qimsg in certMsgs)
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         }
                         else
                         {
-                            vResult.UpdateTestResult(TestResult.Not_Selected);
+                            vResult.UpdateTestResult(TestResult.NotSelected);
                             vResult.UpdateTestDesc("Certificate Chain length[" + (qimsg.Payload.Count - 1) + "] not matched with first 2 bytes[" + Cal + "]");
                         }
 
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
 
                         // The combined field check is reported only when it did not pass.
                         // Otherwise the four sub-results stand alone.
-                        if (!(vResult4.TestResult == TestResult.Pass))
+                        if (!(vResult4.TestResult == TestResult.PASS))
                             qITest.AddTest(vResult4);
 
                         qITest.AddTest(vResult);
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Not_Selected);
+                        qITest.UpdateTestResult(TestResult.NotSelected);
                         qITest.UpdateTestDesc($"Tester unable to find Certificate{i}");
                     }
                 }
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             {
                 if (ChainRootHash[i] != RootCA[i])
                 {
-                    qitest.UpdateTestResult(TestResult.Not_Selected);
+                    qitest.UpdateTestResult(TestResult.NotSelected);
                     qitest.UpdateTestDesc("Root CA Certificate is different from Root Certificate Hash");
                     break;
                 }
@@ -301,7 +301,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     }
                     if (!validCertificate)
                     {
-                        qITest.UpdateTestResult(TestResult.Not_Selected);
+                        qITest.UpdateTestResult(TestResult.NotSelected);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Not_Selected);
+                    qITest.UpdateTestResult(TestResult.NotSelected);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                 }
             }

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             {
                 if (testCase.TestResultObject.TestResult != TestResult.Warning)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // certificates that were found.
                 if (certificates?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
 
                 }
@@ -187,13 +187,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     }
                     else 
                     {
-                        testCertificate.UpdateTestResult(TestResult.Fail);
+                        testCertificate.UpdateTestResult(TestResult.FAIL);
                         testCertificate.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", i));
                     }
 
                     // A Pass from the field validation is reported as Info, so each certificate
                     // line is informational.
-                    if (testCertificate.TestResult == TestResult.Pass)
+                    if (testCertificate.TestResult == TestResult.PASS)
                     {
                         testCertificate.UpdateTestResult(TestResult.Info);
                         testCertificate.UpdateTestDesc("Leaf certificate contains an unique and valid ECC public key value.");
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 }
                 else
                 {
-                    testResult2.UpdateTestResult(TestResult.Fail);
+                    testResult2.UpdateTestResult(TestResult.FAIL);
                     testResult2.UpdateTestDesc("Tester unable to find two Certificates");
                 }
 

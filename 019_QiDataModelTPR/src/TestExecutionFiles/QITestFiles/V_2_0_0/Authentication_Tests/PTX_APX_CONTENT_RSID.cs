@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // for unsupported authentication is kept and not changed to Fail.
                 if (testCase.TestResultObject.TestResult != TestResult.Warning)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // certificates that were found.
                 if (certificates?.Count < 2) 
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
                 
                 }
@@ -182,12 +182,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     }
                     else 
                     {
-                        testCertificate.UpdateTestResult(TestResult.Fail);
+                        testCertificate.UpdateTestResult(TestResult.FAIL);
                         testCertificate.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", i));
                     }
 
                     // A Pass is reported as Info together with the decoded RSID text.
-                    if (testCertificate.TestResult == TestResult.Pass)
+                    if (testCertificate.TestResult == TestResult.PASS)
                     {
                         testCertificate.UpdateTestResult(TestResult.Info);
                         testCertificate.UpdateTestDesc("RSID value is " + CertificateFields.DecodedData);
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 }
                 else
                 {
-                    testResult2.UpdateTestResult(TestResult.Fail);
+                    testResult2.UpdateTestResult(TestResult.FAIL);
                     testResult2.UpdateTestDesc("Tester unable to find two Certificates");
                 }
 

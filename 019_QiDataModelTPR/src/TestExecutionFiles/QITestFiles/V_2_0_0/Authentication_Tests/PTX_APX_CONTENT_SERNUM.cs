@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             }
             else if(testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return ret;
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // below still checks any single certificate that is present.
                 if (lstAuthCertificates?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.INVALID);
+                    qITest.UpdateTestResult(TestResult.Invalid);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
 
                 }
@@ -215,14 +215,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                 }
                                 catch (Exception)
                                 {
-                                    qITest1.UpdateTestResult(TestResult.INVALID);
+                                    qITest1.UpdateTestResult(TestResult.Invalid);
                                     qITest1.UpdateTestDesc("Invalid Serial number");
                                 }
 
                             }
                             else
                             {
-                                qITest1.UpdateTestResult(TestResult.INVALID);
+                                qITest1.UpdateTestResult(TestResult.Invalid);
                                 qITest1.UpdateTestDesc("Received improper Leaf Certificate");
                             }
                         }
@@ -236,13 +236,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     else
 
                     {
-                        qITest1.UpdateTestResult(TestResult.INVALID);
+                        qITest1.UpdateTestResult(TestResult.Invalid);
                         qITest1.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", l));
 
                     }
                     // A TEST_PASS left by the field validation is turned into PASS with a summary
                     // message.
-                    if (qITest1.TestResult == TestResult.TEST_PASS)
+                    if (qITest1.TestResult == TestResult.PASS)
                     {
                         qITest1.UpdateTestResult(TestResult.PASS);
                         qITest1.UpdateTestDesc("Leaf certificate Serial Number is positive");
@@ -270,14 +270,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 }
                 else
                 {
-                    qITest3.UpdateTestResult(TestResult.INVALID);
+                    qITest3.UpdateTestResult(TestResult.Invalid);
                     qITest3.UpdateTestDesc("Tester unable to find two Certificates");
                 }
                 // Only the comparison result is added here; the per-certificate results were added
                 // inside the loop.
                 qITest.AddTest(qITest3);
 
-                if (qITest.TestResult == TestResult.TEST_PASS)
+                if (qITest.TestResult == TestResult.PASS)
                 {
                     qITest.UpdateTestResult(TestResult.PASS);
                     qITest.UpdateTestDesc("Leaf certificates Serial numbers are unique and positive");

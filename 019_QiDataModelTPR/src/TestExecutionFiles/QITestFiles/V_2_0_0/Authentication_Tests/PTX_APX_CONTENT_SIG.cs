@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             }
             else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return ret;
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // below still checks any certificate that is present.
                 if (lstAuthCertificates?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.INVALID);
+                    qITest.UpdateTestResult(TestResult.Invalid);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
 
                 }
@@ -170,12 +170,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     else
 
                     {
-                        qITest4.UpdateTestResult(TestResult.INVALID);
+                        qITest4.UpdateTestResult(TestResult.Invalid);
                         qITest4.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", l));
                     }
                     // A TEST_PASS left by the field validation is turned into PASS with both chain
                     // messages.
-                    if (qITest4.TestResult == TestResult.TEST_PASS)
+                    if (qITest4.TestResult == TestResult.PASS)
                     {
                         qITest4.UpdateTestResult(TestResult.PASS);
                         qITest4.UpdateTestDesc("Validated manufacturer certificate against WPC production root CA certificate");

@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // When authentication is unsupported and the operator answers No, the result is
                 // Fail rather than skipped.
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
 
             return @continue;
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // published.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.Blocked);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     //Result for subject DN generation for a given leaf certificate
                     if (latestCertificate_num.TestResult == TestResult.NotTested)
                     {
-                        latestCertificate_num.UpdateTestResult(TestResult.Pass);
+                        latestCertificate_num.UpdateTestResult(TestResult.PASS);
                         latestCertificate_num.UpdateTestDesc("Leaf Certificate subject DN contains X.500 common name attribute, X.500 tagAfi attribute and LDAP userID attribute");
                     }
                     qITest.AddTest(latestCertificate_num);
@@ -248,18 +248,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     }
                     if (!is_len_present)
                     {
-                        qITest.UpdateTestResult(TestResult.Fail);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Pass);
+                        qITest.UpdateTestResult(TestResult.PASS);
                         qITest.UpdateTestDesc("The first two bytes of Certificate contain 0x" + byte_1.ToString("X").PadLeft(2, '0').ToUpper() + ", 0x" + byte_2.ToString("X").PadLeft(2, '0').ToUpper());
                     }
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                 }
             }

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // When authentication is unsupported and the operator answers No, the result is
                 // Fail rather than skipped.
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return @continue;
         }
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 status = ValidateSubTest(testCase.TestResultObject, base.qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.Blocked);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -268,12 +268,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                 int certPTMC_num = Convert.ToInt32(certPTMC, 16);
                                 if (reqPTMC_num == certPTMC_num)
                                 {
-                                    manufacturerCode_forLatestCertificate_num.UpdateTestResult(TestResult.Pass);
+                                    manufacturerCode_forLatestCertificate_num.UpdateTestResult(TestResult.PASS);
                                     manufacturerCode_forLatestCertificate_num.UpdateTestDescWithoutDecimalRounding("PTMC value from Leaf Issuer field (0x" + certPTMC + ") matches with PTx's PTMC (0x" + reqPTMC + ")");
                                 }
                                 else
                                 {
-                                    manufacturerCode_forLatestCertificate_num.UpdateTestResult(TestResult.Fail);
+                                    manufacturerCode_forLatestCertificate_num.UpdateTestResult(TestResult.FAIL);
                                     manufacturerCode_forLatestCertificate_num.UpdateTestDescWithoutDecimalRounding("PTMC value from Leaf Issuer field (0x" + certPTMC + ") doesn't match with PTx's PTMC (0x" + reqPTMC + ")");
                                 }
                             }
@@ -325,12 +325,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             int cert_qiid = Convert.ToInt32(appendedQIID, 16);
                             if (cert_qiid == qid)
                             {
-                                iD_forLatestCertificate_num.UpdateTestResult(TestResult.Pass);
+                                iD_forLatestCertificate_num.UpdateTestResult(TestResult.PASS);
                                 iD_forLatestCertificate_num.UpdateTestDescWithoutDecimalRounding("Qi-ID value from Leaf SubjectDN field (" + appendedQIID + ") matches with Qi-ID in SDF (" + qiID + ")");
                             }
                             else
                             {
-                                iD_forLatestCertificate_num.UpdateTestResult(TestResult.Fail);
+                                iD_forLatestCertificate_num.UpdateTestResult(TestResult.FAIL);
                                 iD_forLatestCertificate_num.UpdateTestDescWithoutDecimalRounding("Qi-ID value from Leaf SubjectDN field (" + appendedQIID + ") doesn't matches with Qi-ID in SDF (" + qiID + ")");
                             }
                         }
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     {
                         if (!string.IsNullOrEmpty(qiID))
                         {
-                            latestCertificate_num.UpdateTestResult(TestResult.Pass);
+                            latestCertificate_num.UpdateTestResult(TestResult.PASS);
                             latestCertificate_num.UpdateTestDesc("QI-ID is present in the ESDF.");
                         }
                         else
@@ -420,18 +420,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     }
                     if (!is_len_present)
                     {
-                        qITest.UpdateTestResult(TestResult.Fail);
+                        qITest.UpdateTestResult(TestResult.FAIL);
                         qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Pass);
+                        qITest.UpdateTestResult(TestResult.PASS);
                         qITest.UpdateTestDesc("The first two bytes of Certificate contain 0x" + byte_1.ToString("X").PadLeft(2, '0').ToUpper() + ", 0x" + byte_2.ToString("X").PadLeft(2, '0').ToUpper());
                     }
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                     qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
                 }
             }

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // A PTx without authentication is recorded as Fail here, and ValidateTest then
                 // keeps Fail instead of changing it to Aborted.
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return bResult;
         }
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // sub-tests is stored again through UpdateTestResult.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -145,12 +145,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     // is false, so it is reported as Fail.
                     if (AuthProtocol_Version?.DecodedVal == 1)
                     {
-                        _test01.UpdateTestResult(TestResult.Pass);
+                        _test01.UpdateTestResult(TestResult.PASS);
                         _test01.UpdateTestDesc("Authentication Protocol Version in the CERTIFICATE authentication response is 0x1");
                     }
                     else
                     {
-                        _test01.UpdateTestResult(TestResult.Fail);
+                        _test01.UpdateTestResult(TestResult.FAIL);
                         _test01.UpdateTestDesc("Authentication Protocol Version in the CERTIFICATE authentication response is not 0x1");
                     }
 

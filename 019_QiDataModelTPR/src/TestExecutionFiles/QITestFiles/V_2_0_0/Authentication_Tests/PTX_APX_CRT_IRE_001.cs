@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return bResult;
         }
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 bResult = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                     // the remaining sub-tests.
                                     if (RequestedData_LSB_for_Certificate2 == DataLengthForCertificate1.DecodedVal)
                                     {
-                                        _test02.TestResult = TestResult.Pass;
+                                        _test02.TestResult = TestResult.PASS;
                                         _test02.UpdateTestDesc("Offset of GET CERTIFICATE 2 set to Certificate 1 length");
                                     }
                                     else
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                 if (MaxFragmentLength != null && MaxFragmentLength.ParamValue == 1 && 
                                     AuthProtocol_Version?.ParamValue == 1)
                                 {
-                                    _test03.TestResult = TestResult.Pass;
+                                    _test03.TestResult = TestResult.PASS;
                                     _test03.UpdateTestDesc("Length of GET CERTIFICATE 2 set to 1");
                                 }
                                 else
@@ -195,18 +195,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                 AuthMsg GetErrorforGetCert2 = ObjComm.objhelper.GetAuthMsgResponse(AuthMsgList, getCertificate2);
                                 if (GetErrorforGetCert2 != null && GetErrorforGetCert2.AuthMsgType == AuthenticationMsgType.Error)
                                 {
-                                    _test04.UpdateTestResult(TestResult.Pass);
+                                    _test04.UpdateTestResult(TestResult.PASS);
                                     // Each check below overwrites TestResult and the description,
                                     // so only the last check, on Error_Data, decides the final
                                     // result of sub-test 4.
                                     if (GetErrorforGetCert2.Payload[0] == 0x17)
                                     {
-                                        _test04.TestResult = TestResult.Pass;
+                                        _test04.TestResult = TestResult.PASS;
                                         _test04.UpdateTestDesc("Authentication Message header set to 0x17");
                                     }
                                     else
                                     {
-                                        _test04.TestResult = TestResult.Fail;
+                                        _test04.TestResult = TestResult.FAIL;
                                         _test04.UpdateTestDesc("Authentication Message header not set to 0x17");
                                     }
 
@@ -215,29 +215,29 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                     // then not added.
                                     if (GetErrorforGetCert2.msgElements.GetMsgElement(MsgDecodedEnum.Error_code).DecodedVal == 1)
                                     {
-                                        _test04.TestResult = TestResult.Pass;
+                                        _test04.TestResult = TestResult.PASS;
                                         _test04.UpdateTestDesc("Error code set to 0x01");
                                     }
                                     else
                                     {
-                                        _test04.TestResult = TestResult.Fail;
+                                        _test04.TestResult = TestResult.FAIL;
                                         _test04.UpdateTestDesc("Error code not set to 0x01");
                                     }
 
                                     if (GetErrorforGetCert2.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 0)
                                     {
-                                        _test04.TestResult = TestResult.Pass;
+                                        _test04.TestResult = TestResult.PASS;
                                         _test04.UpdateTestDesc("Error data set to 0x00");
                                     }
                                     else
                                     {
-                                        _test04.TestResult = TestResult.Fail;
+                                        _test04.TestResult = TestResult.FAIL;
                                         _test04.UpdateTestDesc("Error data not set to 0x00");
                                     }
                                 }
                                 else
                                 {
-                                    _test04.UpdateTestResult(TestResult.Fail);
+                                    _test04.UpdateTestResult(TestResult.FAIL);
                                     _test04.UpdateTestDesc("PTx unable to initiate Error response for GET_CERTIFICATE 2");
                                 }
                                 // Timing is mapped only when some response exists; a Fail with no

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return bResult;
         }
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 bResult = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail)
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -149,25 +149,25 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         ErrorResp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 0)
                             {
                                 _test01.UpdateTestDesc("PTx responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                                _test01.UpdateTestResult(TestResult.Pass);
+                                _test01.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 _test01.UpdateTestDesc("PTx failed to respond with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                                _test01.UpdateTestResult(TestResult.Fail);
+                                _test01.UpdateTestResult(TestResult.FAIL);
                             }
                             ModuleHelperTPR.Map_TestResult_Timing(_test01, ErrorResp.QiMsgs.First().dStartTime, ErrorResp.QiMsgs.Last().dStopTime);
                         }
                         else
                         {
                             _test01.UpdateTestDesc("PTx didnot responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                            _test01.UpdateTestResult(TestResult.Fail);
+                            _test01.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         _test01.UpdateTestDesc("PTx didnot responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                        _test01.UpdateTestResult(TestResult.Fail);
+                        _test01.UpdateTestResult(TestResult.FAIL);
                     }
                 }
                 else

@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc($"Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             }
             // Always returns false; the result is carried by TestResultObject and by the helpers
             // collected for ValidateTest.
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // been added.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.NotExecuted)
+            else if (testCase.TestResultObject.TestResult != TestResult.NOT_EXECUTED)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun");
@@ -138,25 +138,25 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             if ((ResponseForCertReq.msgElements.GetMsgElement(MsgDecodedEnum.INVALID_REQUEST).DecodedVal ==1) && (ResponseForCertReq.msgElements.GetMsgElement(MsgDecodedEnum.NEGOTIATED_QUOTE).DecodedVal == 0x00))
                             {
                                 ResquestTestResult.UpdateTestDesc("PTx responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                                ResquestTestResult.UpdateTestResult(TestResult.Pass);
+                                ResquestTestResult.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 ResquestTestResult.UpdateTestDesc("PTx failed to respond with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                                ResquestTestResult.UpdateTestResult(TestResult.Fail);
+                                ResquestTestResult.UpdateTestResult(TestResult.FAIL);
                             }
                             ModuleHelperTPR.Map_TestResult_Timing(ResquestTestResult, ResponseForCertReq.QiMsgs.First().dStartTime, ResponseForCertReq.QiMsgs.Last().dStopTime);
                         }
                         else
                         {
                             ResquestTestResult.UpdateTestDesc("PTx didnot responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                            ResquestTestResult.UpdateTestResult(TestResult.Fail);
+                            ResquestTestResult.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         ResquestTestResult.UpdateTestDesc("PTx didnot responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
-                        ResquestTestResult.UpdateTestResult(TestResult.Fail);
+                        ResquestTestResult.UpdateTestResult(TestResult.FAIL);
                     }
                 }
                 else

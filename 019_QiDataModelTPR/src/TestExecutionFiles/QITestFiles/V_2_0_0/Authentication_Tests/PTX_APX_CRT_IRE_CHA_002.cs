@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     if (AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.AvailableCoils, out List<string> availableCoils) && availableCoils.Count == 4)
                     {
                         testCase.TestResultObject.UpdateTestDesc($"Power Transmitter has all slots populated");
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         isExecutionskipped = true;
                         return false;
                     }
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc($"Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             }
             return breturn;
         }
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 breturn = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if ((testCase.TestResultObject.TestResult != TestResult.NotExecuted) && isExecutionskipped == false)
+            else if ((testCase.TestResultObject.TestResult != TestResult.NOT_EXECUTED) && isExecutionskipped == false)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun");
@@ -126,30 +126,30 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         {
                             // The request sub-test is added before the error code is examined, so
                             // a wrong code still leaves this result at Pass.
-                            ResquestTestResult.UpdateTestResult(TestResult.Pass);
+                            ResquestTestResult.UpdateTestResult(TestResult.PASS);
                             ResquestTestResult.UpdateTestDesc("PTx initiated Error response for CHALLENGE");
                             qITest.AddTest(ResquestTestResult);
-                            ErrorResultTestResult.UpdateTestResult(TestResult.Pass);
+                            ErrorResultTestResult.UpdateTestResult(TestResult.PASS);
                             if (ChallengeResponse.msgElements.GetMsgElement(MsgDecodedEnum.INVALID_REQUEST).DecodedVal != 1)
                             {
                                 // Assigned directly, so the Pass check two lines down sees Fail
                                 // and keeps the failure text.
-                                ErrorResultTestResult.TestResult = TestResult.Fail;
+                                ErrorResultTestResult.TestResult = TestResult.FAIL;
                                 ErrorResultTestResult.UpdateTestDesc("Error code not set to 0x01");
                             }
-                            if (ErrorResultTestResult.TestResult == TestResult.Pass) ErrorResultTestResult.UpdateTestDesc("Error code set to 0x01");
+                            if (ErrorResultTestResult.TestResult == TestResult.PASS) ErrorResultTestResult.UpdateTestDesc("Error code set to 0x01");
                             qITest.AddTest(ErrorResultTestResult);
                         }
                         else
                         {
-                            ResquestTestResult.UpdateTestResult(TestResult.Fail);
+                            ResquestTestResult.UpdateTestResult(TestResult.FAIL);
                             ResquestTestResult.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE");
                             qITest.AddTest(ResquestTestResult);
                         }
                     }
                     else
                     {
-                        ResquestTestResult.UpdateTestResult(TestResult.Fail);
+                        ResquestTestResult.UpdateTestResult(TestResult.FAIL);
                         ResquestTestResult.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE");
                         qITest.AddTest(ResquestTestResult);
                     }

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // When the PTx does not support authentication the test is marked Fail with no
                 // capture, so ValidateTest leaves that Fail in place.
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return result;
         }
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             {
                 // An empty capture becomes SystemError unless ExecuteTestcase already failed the
                 // test for lacking authentication support.
-                if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.SystemError);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -137,42 +137,42 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // the passing case and any other message type fails.
                         if (AuthResponse.AuthMsgType == AuthenticationMsgType.ERROR)
                         {
-                            CHALLENGE.UpdateTestResult(TestResult.Pass);
+                            CHALLENGE.UpdateTestResult(TestResult.PASS);
                             CHALLENGE.UpdateTestDesc("PTx initiated Error response for CHALLENGE");
                             qITest.AddTest(CHALLENGE);
-                            ErrCode.UpdateTestResult(TestResult.Pass);
+                            ErrCode.UpdateTestResult(TestResult.PASS);
                             // Payload[0] is the authentication message header byte; the check
                             // expects 0x17 here.
                             if (AuthResponse.Payload[0] == 0x17)
                             {
-                                ErrCode.TestResult = TestResult.Pass;
+                                ErrCode.TestResult = TestResult.PASS;
                                 ErrCode.UpdateTestDesc("Authentication Message header set to 0x17");
                             }
                             else
                             {
-                                ErrCode.TestResult = TestResult.Fail;
+                                ErrCode.TestResult = TestResult.FAIL;
                                 ErrCode.UpdateTestDesc("Authentication Message header not set to 0x17");
                             }
                             // The header, error code and error data checks all write the same
                             // ErrCode result and description, one after another.
                             if ((AuthResponse.msgElements.GetMsgElement(MsgDecodedEnum.Auth_ErrorCode).DecodedVal == 0x02))
                             {
-                                ErrCode.TestResult = TestResult.Pass;
+                                ErrCode.TestResult = TestResult.PASS;
                                 ErrCode.UpdateTestDesc("Error code set to 0x02");
                             }
                             else
                             {
-                                ErrCode.TestResult = TestResult.Fail;
+                                ErrCode.TestResult = TestResult.FAIL;
                                 ErrCode.UpdateTestDesc("Error code not set to 0x02");
                             }
                             if ((AuthResponse.msgElements.GetMsgElement(MsgDecodedEnum.Auth_ErrorData).DecodedVal == 0x01))
                             {
-                                ErrCode.TestResult = TestResult.Pass;
+                                ErrCode.TestResult = TestResult.PASS;
                                 ErrCode.UpdateTestDesc("Error data set to 0x01");
                             }
                             else
                             {
-                                ErrCode.TestResult = TestResult.Fail;
+                                ErrCode.TestResult = TestResult.FAIL;
                                 ErrCode.UpdateTestDesc("Error data not set to 0x01");
                             }
                             // The ErrCode timing spans the whole ERROR reply, from its first
@@ -182,14 +182,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         }
                         else
                         {
-                            CHALLENGE.UpdateTestResult(TestResult.Fail);
+                            CHALLENGE.UpdateTestResult(TestResult.FAIL);
                             CHALLENGE.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE");
                             qITest.AddTest(CHALLENGE);
                         }
                     }
                     else
                     {
-                        CHALLENGE.UpdateTestResult(TestResult.Fail);
+                        CHALLENGE.UpdateTestResult(TestResult.FAIL);
                         CHALLENGE.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE");
                         qITest.AddTest(CHALLENGE);
                     }

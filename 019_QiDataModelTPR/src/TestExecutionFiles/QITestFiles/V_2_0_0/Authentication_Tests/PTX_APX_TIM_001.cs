@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return result;
         }
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             {
                 // Keeps the Fail set earlier for an unsupported PTx rather than replacing it with
                 // SystemError.
-                if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.SystemError);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -130,9 +130,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // Only protocol version 1 passes; the measured value is written into the
                         // description either way.
                         if (protocolVersion == 1)
-                            DIGEST.UpdateTestResult(TestResult.Pass);
+                            DIGEST.UpdateTestResult(TestResult.PASS);
                         else
-                            DIGEST.UpdateTestResult(TestResult.Fail);
+                            DIGEST.UpdateTestResult(TestResult.FAIL);
                         DIGEST.UpdateTestDesc(string.Format("Authentication protocol version in DIGESTS is set to {0}", protocolVersion));
                         qITest.AddTest(DIGEST);
                         // Keeps only packets that start at or after GET_DIGESTS and end by the end
@@ -151,9 +151,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             // compared in those same units, so a 2.5 gap passes and 3.2 fails.
                             double measure = selectIdle.dStartTime - AdcEnd.dStopTime;
                             if(measure <= 3)
-                                t_DigestReady.UpdateTestResult(TestResult.Pass);
+                                t_DigestReady.UpdateTestResult(TestResult.PASS);
                             else
-                                t_DigestReady.UpdateTestResult(TestResult.Fail);
+                                t_DigestReady.UpdateTestResult(TestResult.FAIL);
                             t_DigestReady.UpdateTestDesc("Measured t_DigestReady is " + measure.FormatTime(Units.Milli_Secs));
                             ModuleHelperTPR.Map_TestResult_Timing(t_DigestReady, AdcEnd.dStopTime, selectIdle.dStartTime);
                             qITest.AddTest(t_DigestReady);

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult._NA);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             }
             // Always returns false; the outcome is carried by the test result object, not by this
             // value.
@@ -102,9 +102,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 m = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if ((int)testCase.TestResultObject.TestResult != (int)TestResult._NA)
+            else if ((int)testCase.TestResultObject.TestResult != (int)TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult._BLANK);
+                testCase.TestResultObject.UpdateTestResult(TestResult.BLANK);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -142,9 +142,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // Only protocol version 2 in the CERTIFICATE passes; any other decoded
                         // value fails.
                         if (DecVal == 0x02)
-                            t_GetCert.UpdateTestResult(TestResult._Pass);
+                            t_GetCert.UpdateTestResult(TestResult.PASS);
                         else
-                            t_GetCert.UpdateTestResult(TestResult._Fail);
+                            t_GetCert.UpdateTestResult(TestResult.FAIL);
                         t_GetCert.UpdateTestDesc($"Authentication protocol version in Certificate is set to {DecVal}");
                         _ = qITest.AddTest(t_GetCert);
 
@@ -165,9 +165,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             t_delta = iQiMsg.dStartTime - AdcEnd.dStopTime;
 
                             if (t_delta <= 3.0)
-                                t_CertReady.UpdateTestResult(TestResult._Pass);
+                                t_CertReady.UpdateTestResult(TestResult.PASS);
                             else
-                                t_CertReady.UpdateTestResult(TestResult._Fail);
+                                t_CertReady.UpdateTestResult(TestResult.FAIL);
                             t_CertReady.UpdateTestDesc($"Measured t_CertReady is {StaticHelpers.FormatTime(t_delta, Units.microseconds)}");
                             _ = ModuleHelperTPR.Map_TestResult_Timing(t_CertReady, AdcEnd.dStopTime, iQiMsg.dStartTime);
                             _ = qITest.AddTest(t_CertReady);
@@ -179,21 +179,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         {
                             // A missing ADC or following query gives a blank result rather than a
                             // fail, since nothing could be measured.
-                            t_CertReady.UpdateTestResult(TestResult._BLANK);
+                            t_CertReady.UpdateTestResult(TestResult.BLANK);
                             t_CertReady.UpdateTestDesc("Unable to measure required timing measurements, verify setup and rerun");
                             _ = qITest.AddTest(t_CertReady);
                         }
                     }
                     else
                     {
-                        t_GetCert.UpdateTestResult(TestResult._BLANK);
+                        t_GetCert.UpdateTestResult(TestResult.BLANK);
                         t_GetCert.UpdateTestDesc("PTx failed to initiate CERTIFICATE");
                         _ = qITest.AddTest(t_GetCert);
                     }
                 }
                 else
                 {
-                    t_GetCert.UpdateTestResult(TestResult._BLANK);
+                    t_GetCert.UpdateTestResult(TestResult.BLANK);
                     t_GetCert.UpdateTestDesc("Tester unable to initiate GET_CERTIFICATE");
                     _ = qITest.AddTest(t_GetCert);
                 }

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult._NA);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
             }
             // Always returns false; the outcome is carried by the test result object.
             return m;
@@ -102,9 +102,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 m = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if ((int)testCase.TestResultObject.TestResult != (int)TestResult._NA)
+            else if ((int)testCase.TestResultObject.TestResult != (int)TestResult.NA)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult._BLANK);
+                testCase.TestResultObject.UpdateTestResult(TestResult.BLANK);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -142,9 +142,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // Only protocol version 3 in CHALLENGE_AUTH passes; any other decoded
                         // value fails.
                         if (DecVal == 0x03)
-                            t_Challenge.UpdateTestResult(TestResult._Pass);
+                            t_Challenge.UpdateTestResult(TestResult.PASS);
                         else
-                            t_Challenge.UpdateTestResult(TestResult._Fail);
+                            t_Challenge.UpdateTestResult(TestResult.FAIL);
                         t_Challenge.UpdateTestDesc($"Authentication protocol version in CHALLENGE is set to {DecVal}");
                         _ = qITest.AddTest(t_Challenge);
 
@@ -163,9 +163,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             t_delta = iQiMsg.dStartTime - AdcEnd.dStopTime;
 
                             if (t_delta <= 3.0)
-                                t_ChallengeAuthReady.UpdateTestResult(TestResult._Pass);
+                                t_ChallengeAuthReady.UpdateTestResult(TestResult.PASS);
                             else
-                                t_ChallengeAuthReady.UpdateTestResult(TestResult._Fail);
+                                t_ChallengeAuthReady.UpdateTestResult(TestResult.FAIL);
                             t_ChallengeAuthReady.UpdateTestDesc($"Measured t_ChallengeAuthReady is {StaticHelpers.FormatTime(t_delta, Units.microseconds)}");
                             _ = ModuleHelperTPR.Map_TestResult_Timing(t_ChallengeAuthReady, AdcEnd.dStopTime, iQiMsg.dStartTime);
                             _ = qITest.AddTest(t_ChallengeAuthReady);
@@ -179,21 +179,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         {
                             // A blank result is given rather than a fail when the ADC or the
                             // following query is missing.
-                            t_ChallengeAuthReady.UpdateTestResult(TestResult._BLANK);
+                            t_ChallengeAuthReady.UpdateTestResult(TestResult.BLANK);
                             t_ChallengeAuthReady.UpdateTestDesc("Unable to measure required timing measurements, verify setup and rerun");
                             _ = qITest.AddTest(t_ChallengeAuthReady);
                         }
                     }
                     else
                     {
-                        t_Challenge.UpdateTestResult(TestResult._BLANK);
+                        t_Challenge.UpdateTestResult(TestResult.BLANK);
                         t_Challenge.UpdateTestDesc("PTx failed to initiate CHALLENGE_AUTH");
                         _ = qITest.AddTest(t_Challenge);
                     }
                 }
                 else
                 {
-                    t_Challenge.UpdateTestResult(TestResult._BLANK);
+                    t_Challenge.UpdateTestResult(TestResult.BLANK);
                     t_Challenge.UpdateTestDesc("Tester unable to initiate CHALLENGE");
                     _ = qITest.AddTest(t_Challenge);
                 }

@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // Always false; the outcome lives in TestResultObject, not in the return value.
             return blResult;
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 }
                 else
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.Failed)
+                    if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.Tester_Problem);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
 
                     if (fwmsg_AuthChallengeRespChecked != null)
                     {
-                        qITestResult9223.UpdateTestResult(TestResult.Passed);
+                        qITestResult9223.UpdateTestResult(TestResult.PASS);
                         qITestResult9223.UpdateTestDesc("Challenge Auth response sequence 1 found at " + StaticHelpers.FormatTime(fwmsg_AuthChallengeRespChecked.dStartTime, Units.Ms));
                     }
                     else
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     // first.
                     if (fwmsg_AuthChallengeRespChecked_2 != null)
                     {
-                        qITestResult9223.UpdateTestResult(TestResult.Passed);
+                        qITestResult9223.UpdateTestResult(TestResult.PASS);
                         qITestResult9223.UpdateTestDesc("Challenge Auth response sequence 2 found at " + StaticHelpers.FormatTime(fwmsg_AuthChallengeRespChecked_2.dStartTime, Units.Ms));
                     }
                     else
@@ -232,14 +232,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                     totalCharCount++;
                                     if (QIAuthChallengeResponsesDetected[i].AuthStat == Auth_Status.Authentiation_Passed)
                                     {
-                                        qITestResult922Sig.UpdateTestResult(TestResult.Passed);
+                                        qITestResult922Sig.UpdateTestResult(TestResult.PASS);
                                         qITestResult922Sig.UpdateTestDesc(string.Format("Observed signature in Challenge Auth response {0} is valid in protocol sequence", totalCharCount));
                                     }
 
                                     else
                                     {
                                         qITestResult922Sig.UpdateTestDesc(string.Format("Observed signature in Challenge Auth response {0} is not valid in protocol sequence", totalCharCount));
-                                        qITestResult922Sig.UpdateTestResult(TestResult.Failed);
+                                        qITestResult922Sig.UpdateTestResult(TestResult.FAIL);
                                     }
 
                                 }
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
 
                             // Timing is mapped only when a verdict was reached, spanning the first
                             // to last detected response.
-                            if (qITestResult922Sig.TestResult == TestResult.Passed || qITestResult922Sig.TestResult == TestResult.Failed)
+                            if (qITestResult922Sig.TestResult == TestResult.PASS || qITestResult922Sig.TestResult == TestResult.FAIL)
                             {
                                 ModuleHelperTPR.Map_TestResult_Timing(qITestResult922Sig, QIAuthChallengeResponsesDetected.First().dStartTime, QIAuthChallengeResponsesDetected.Last().dStopTime);
                             }
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
 
                             // Replaces the pass text with one summary line only when the
                             // comparisons left it Passed.
-                            if (qITestResult9242.TestResult == TestResult.Passed)
+                            if (qITestResult9242.TestResult == TestResult.PASS)
                                 qITestResult9242.UpdateTestDesc("Signatures contained in the two Challenge Auth responses are different.");
                             testobj.AddTest(qITestResult9242, true);
                         }
@@ -296,7 +296,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // No Challenge Auth Response in the assertion list fails the flow step,
                         // which is added a second time to the report here.
                         qITestResult9222.UpdateTestDesc("Challenge Auth response is not found in the protocol sequence");
-                        qITestResult9222.UpdateTestResult(TestResult.Failed);
+                        qITestResult9222.UpdateTestResult(TestResult.FAIL);
                         testobj.AddTest(qITestResult9222, true);
                     }
                     #endregion

@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return blResult;
         }
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 }
                 else
                 {
-                    if (testCase.TestResultObject.TestResult != TestResult.Failed)
+                    if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.Tester_Problem);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
@@ -155,12 +155,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             // this sub-step.
                             if (_authPro.ParamValue == 1)
                             {
-                                qITestResult9333.UpdateTestResult(TestResult.Passed);
+                                qITestResult9333.UpdateTestResult(TestResult.PASS);
                                 qITestResult9333.UpdateTestDesc("Authentication Protocol version is updated as 1 in DIGESTS response.");
                             }
                             else
                             {
-                                qITestResult9333.UpdateTestResult(TestResult.Failed);
+                                qITestResult9333.UpdateTestResult(TestResult.FAIL);
                                 qITestResult9333.UpdateTestDesc("Authentication Protocol version is not updated as 1 in DIGESTS response.");
                             }
                             
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         {
                             // A missing DIGESTS response fails the flow step, which is then added
                             // twice since line 437 adds it again.
-                            qITestResult9332.UpdateTestResult(TestResult.Failed);
+                            qITestResult9332.UpdateTestResult(TestResult.FAIL);
                             qITestResult9332.UpdateTestDesc("DIGESTS response was not found in protocol.");
                             testobj.AddTest(qITestResult9332, true);
 

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication", -1);
                 // An unsupported PTx is recorded as Fail here. ValidateTest then leaves that Fail
                 // in place instead of overwriting it with NA.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             // The return value is always false. The outcome is carried in
             // testCase.TestResultObject.
@@ -109,13 +109,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 {
                     var testResult = testCase.TestResultObject;
                     //if Simulator mode, do not validate protocol messages.
-                    if (testResult.TestResult == TestResult.Informational)
+                    if (testResult.TestResult == TestResult.Info)
                         testResult.TestResult = TestResult.Done;
                     else
                         ValidateSubTest(testResult, qIvalidationhelpers[0]);
 
                 }
-                else if(testCase.TestResultObject.TestResult != TestResult.Fail)
+                else if(testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                 // subtest and also skips the byte-count comparison below.
                                 if (SlotReturnedMask.ParamValue == 0)
                                 {
-                                    testSlotReturnedMask.UpdateTestResult(TestResult.Fail);
+                                    testSlotReturnedMask.UpdateTestResult(TestResult.FAIL);
                                     testSlotReturnedMask.UpdateTestDesc("Slot Returned Mask in DIGESTS is not set to ONE", -1);
                                 }
                                 else
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             }
                             else
                             {
-                                testSlotReturnedMask.UpdateTestResult(TestResult.Fail);
+                                testSlotReturnedMask.UpdateTestResult(TestResult.FAIL);
                                 testSlotReturnedMask.UpdateTestDesc("Slot Returned Mask is not found in DIGESTS response", -1);
                             }
                             if (SlotReturnedMask != null && SlotReturnedMask.ParamValue > 0)
@@ -210,12 +210,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                 slotReturnCount = slotReturnCount * 32 + 2;//Extra 2 bytes for control header
                                 if (slotReturnCount == digestPayloadCount)
                                 {
-                                    testSlotReturnedMask.UpdateTestResult(TestResult.Pass);
+                                    testSlotReturnedMask.UpdateTestResult(TestResult.PASS);
                                     testSlotReturnedMask.UpdateTestDesc(string.Format("Number of bytes in DIGESTS response [{0}] is matching with Slot Returned Mask [{1}]", digestPayloadCount, slotReturnCount), -1);
                                 }
                                 else
                                 {
-                                    testSlotReturnedMask.UpdateTestResult(TestResult.Fail);
+                                    testSlotReturnedMask.UpdateTestResult(TestResult.FAIL);
                                     testSlotReturnedMask.UpdateTestDesc(string.Format("Number of bytes in DIGESTS response [{0}] is not matching with Slot Returned Mask [{1}]", digestPayloadCount, slotReturnCount), -1);
                                 }
                             }

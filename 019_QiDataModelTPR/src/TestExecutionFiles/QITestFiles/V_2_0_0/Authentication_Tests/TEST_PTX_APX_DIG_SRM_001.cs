@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication", -1);
                 // An unsupported PTx is recorded as Fail here. ValidateTest then leaves that Fail
                 // in place instead of overwriting it with NA.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
             return blRes;
         }
@@ -96,13 +96,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 {
                     var testResult = testCase.TestResultObject;
                     //if Simulator mode, do not validate protocol messages.
-                    if (testResult.TestResult == TestResult.Informational)
+                    if (testResult.TestResult == TestResult.Info)
                         testResult.TestResult = TestResult.Done;
                     else
                         ValidateSubTest(testResult, qIvalidationhelpers[0]);
 
                 }
-                else if(testCase.TestResultObject.TestResult != TestResult.Fail)
+                else if(testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
@@ -154,12 +154,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                 // though bit 0 is set.
                                 if (SlotReturnedMask.ParamValue == 1)
                                 {
-                                    testSlotReturnedMask.UpdateTestResult(TestResult.Pass);
+                                    testSlotReturnedMask.UpdateTestResult(TestResult.PASS);
                                     testSlotReturnedMask.UpdateTestDesc("Slot Returned Mask in DIGESTS message is updated as 1", -1);
                                 }
                                 else
                                 {
-                                    testSlotReturnedMask.UpdateTestResult(TestResult.Fail);
+                                    testSlotReturnedMask.UpdateTestResult(TestResult.FAIL);
                                     testSlotReturnedMask.UpdateTestDesc("Slot Returned Mask in DIGESTS message is not updated as 1", -1);
                                 }
                             }
@@ -170,12 +170,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             {
                                 if ((SlotPopulatedMask.ParamValue & 0x01) == 1)
                                 {
-                                    testSlotReturnedMask.UpdateTestResult(TestResult.Pass);
+                                    testSlotReturnedMask.UpdateTestResult(TestResult.PASS);
                                     testSlotReturnedMask.UpdateTestDesc("Slot Populated Mask[Bit-4] in DIGESTS message is updated as 1", -1);
                                 }
                                 else
                                 {
-                                    testSlotReturnedMask.UpdateTestResult(TestResult.Fail);
+                                    testSlotReturnedMask.UpdateTestResult(TestResult.FAIL);
                                     testSlotReturnedMask.UpdateTestDesc("Slot Populated Mask[Bit-4] in DIGESTS message is not updated as 1", -1);
                                 }
                             }

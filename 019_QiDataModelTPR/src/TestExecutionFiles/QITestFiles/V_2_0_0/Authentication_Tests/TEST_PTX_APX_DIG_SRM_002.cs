@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
 
             }
 
@@ -126,14 +126,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 {
                     var TestObj = testCase.TestResultObject;
                     if (TestObj.TestResult == TestResult.NotSelected)
-                        TestObj.TestResult = TestResult.NotExecuted;
+                        TestObj.TestResult = TestResult.NOT_EXECUTED;
                     else
                         ValidateSubTest(TestObj, qIvalidationhelpers[0]);
 
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+                else if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
                 }
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             // than 0xF does.
                             if (_quiEle == null || _quiEle.ParamValue != 15)
                             {
-                                flowvalidation.UpdateTestResult(TestResult.TestError);
+                                flowvalidation.UpdateTestResult(TestResult.Error);
                                 flowvalidation.UpdateTestDesc("Slot Mask in GET_DIEGESTS is not set to 0xF");
                                 testobj.AddTest(flowvalidation, true);
                             }
@@ -213,13 +213,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             {
                                 if (slotreturnedmask.ParamValue == slotpopulatedmask.ParamValue)
                                 {
-                                    slotmaskmsgvalidate.UpdateTestResult(TestResult.Pass);
+                                    slotmaskmsgvalidate.UpdateTestResult(TestResult.PASS);
                                     slotmaskmsgvalidate.UpdateTestDesc("Observed value in Slot Returned Mask and Slot Populated Mask are equal");
                                 }
                                 else
                                 {
                                     // A mismatch is reported as NotApplicable, not as a failure.
-                                    slotmaskmsgvalidate.UpdateTestResult(TestResult.NotApplicable);
+                                    slotmaskmsgvalidate.UpdateTestResult(TestResult.NA);
                                     slotmaskmsgvalidate.UpdateTestDesc($"Observed value in Slot Returned Mask and Slot Populated Mask are mismatching, obtained value in Slot Populdated mask: {slotreturnedmask.ParamValue}, obtained value in Slot Returned mask: {slotpopulatedmask.ParamValue}");
                                 }
                                 // Timing is taken from the first and last frames of the challenge
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 }
                 else
                 {
-                    PTxPhaseValidation.UpdateTestResult(TestResult.TestError);
+                    PTxPhaseValidation.UpdateTestResult(TestResult.Error);
                     PTxPhaseValidation.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
                     testobj.AddTest(PTxPhaseValidation, true);
                 }

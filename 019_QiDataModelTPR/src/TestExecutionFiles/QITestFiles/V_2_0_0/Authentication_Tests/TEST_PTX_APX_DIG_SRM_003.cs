@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
 
             }
 
@@ -135,14 +135,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 {
                     var TestObj = testCase.TestResultObject;
                     if (TestObj.TestResult == TestResult.NotSelected)
-                        TestObj.TestResult = TestResult.NotExecuted;
+                        TestObj.TestResult = TestResult.NOT_EXECUTED;
                     else
                         ValidateSubTest(TestObj, qIvalidationhelpers[0]);
                     
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+                else if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
 
                 }
@@ -201,12 +201,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             // NotApplicable, not as a failure.
                             if (payloadcount == 2)
                             {
-                                digestbytevalidate.UpdateTestResult(TestResult.Pass);
+                                digestbytevalidate.UpdateTestResult(TestResult.PASS);
                                 digestbytevalidate.UpdateTestDesc("DIGESTS response is having 2 Bytes");
                             }
                             else
                             {
-                                digestbytevalidate.UpdateTestResult(TestResult.NotApplicable);
+                                digestbytevalidate.UpdateTestResult(TestResult.NA);
                                 digestbytevalidate.UpdateTestDesc($"DIGESTS response is having {payloadcount} Bytes");
                             }
                             // Timing is taken from the first and last frames of the message, so it
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 }
                 else
                 {
-                    PTxPhaseValidation.UpdateTestResult(TestResult.TestError);
+                    PTxPhaseValidation.UpdateTestResult(TestResult.Error);
                     PTxPhaseValidation.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
                     testobj.AddTest(PTxPhaseValidation, true);
                 }

@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
 
             return TestcaseExecutionStatus;
@@ -114,9 +114,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 //Add an error test
-                if (testCase.TestResultObject.TestResult != TestResult.FAILED)
+                if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -146,12 +146,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // 1 or 3 bytes fails.
                         if (msg.Payload.Count == 2)
                         {
-                            testobj.UpdateTestResult(TestResult.PASSED);
+                            testobj.UpdateTestResult(TestResult.PASS);
                             testobj.UpdateTestDesc("DIGESTS authentication response consists of two bytes only");
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.FAILED);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("DIGESTS authentication response does not consists of two bytes");
                         }
                         // The timing runs from the first to the last underlying Qi message of the
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ERROR);
+                        testobj.UpdateTestResult(TestResult.Error);
                         testobj.UpdateTestDesc("PTx failed to initiate DIGESTS");
                         ModuleHelperTPR.Map_TestResult_Timing(testobj, GetDigest.QiMsgs.First().dStartTime, GetDigest.QiMsgs.Last().dStopTime);
                         qITest.AddTest(testobj);
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.ERROR);
+                    testobj.UpdateTestResult(TestResult.Error);
                     testobj.UpdateTestDesc("Tester unable to initiate GET_DIGEST");
                     qITest.AddTest(testobj);
                 }

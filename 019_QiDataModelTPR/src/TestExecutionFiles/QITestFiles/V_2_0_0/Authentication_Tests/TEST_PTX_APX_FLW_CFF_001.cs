@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
 
             return TestcaseExecutionStatus;
@@ -101,16 +101,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     QITestResult testObj = testCase.TestResultObject;
                     // A result in Review is turned into InvalidTest and no messages are graded.
                     if (testObj.TestResult == TestResult.Review)
-                        testObj.TestResult = TestResult.InvalidTest;
+                        testObj.TestResult = TestResult.Invalid;
                     else
                         ValidateSubTest(testObj, this.qIvalidationhelpers[0]);
                 }
                 else
                 {
                     //Add an error test
-                    if (testCase.TestResultObject.TestResult != TestResult.FAILED)
+                    if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
                 }
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     ObjComm.objhelper.ValidateAuthExpectedMsgs(certtestobj, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE, 0, false);
                     // The certificate sequence result is reported only when it is FAILED or ERROR,
                     // so a passing sequence adds no entry.
-                    if ((certtestobj.TestResult == TestResult.FAILED) || (certtestobj.TestResult == TestResult.ERROR))
+                    if ((certtestobj.TestResult == TestResult.FAIL) || (certtestobj.TestResult == TestResult.Error))
                         testobj.AddTest(certtestobj);
 
                     //check for CHALLENGE
@@ -174,16 +174,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             // Any status other than AuthYES_Signature fails, and the status is
                             // printed in the description.
                             if (items.Last().AuthStat == Auth_Status.AuthYES_Signature)
-                                sign_testObj.UpdateTestResult(TestResult.PASSED);
+                                sign_testObj.UpdateTestResult(TestResult.PASS);
                             else
-                                sign_testObj.UpdateTestResult(TestResult.FAILED);
+                                sign_testObj.UpdateTestResult(TestResult.FAIL);
                             sign_testObj.UpdateTestDesc(string.Format("Signature contained in Challenge_Auth is {0}", items.Last().AuthStat));
                             ModuleHelperTPR.Map_TestResult_Timing(sign_testObj, items.Last().dStartTime, items.Last().dStopTime);
                             testobj.AddTest(sign_testObj);
                         }
                         else
                         {
-                            sign_testObj.UpdateTestResult(TestResult.FAILED);
+                            sign_testObj.UpdateTestResult(TestResult.FAIL);
                             sign_testObj.UpdateTestDesc("Challenge_Auth signature was not found");
                             testobj.AddTest(sign_testObj);
                         }
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 }
                 else
                 {
-                    phase_testObj.UpdateTestResult(TestResult.ERROR);
+                    phase_testObj.UpdateTestResult(TestResult.Error);
                     phase_testObj.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
                     testobj.AddTest(phase_testObj);
                 }

@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             else
             {
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
-                testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             }
 
             return TestcaseExecutionStatus;
@@ -84,16 +84,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     //Validate CIP messgaes for the testcase
                     QITestResult testObj = testCase.TestResultObject;
                     if (testObj.TestResult == TestResult.Review)
-                        testObj.TestResult = TestResult.InvalidTest;
+                        testObj.TestResult = TestResult.Invalid;
                     else
                         ValidateSubTest(testObj, this.qIvalidationhelpers[0]);
                 }
                 else
                 {
                     //Add an error test
-                    if (testCase.TestResultObject.TestResult != TestResult.FAILED)
+                    if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
                     }
                 }
@@ -139,16 +139,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         if (autmsg != null)
                         {
                             if (autmsg.AuthStat == Auth_Status.AuthYES_Signature)
-                                sign_testObj.UpdateTestResult(TestResult.PASSED);
+                                sign_testObj.UpdateTestResult(TestResult.PASS);
                             else
-                                sign_testObj.UpdateTestResult(TestResult.FAILED);
+                                sign_testObj.UpdateTestResult(TestResult.FAIL);
                             sign_testObj.UpdateTestDesc(string.Format("Signature contained in Challenge_Auth is {0}", autmsg.AuthStat));
                             ModuleHelperTPR.Map_TestResult_Timing(sign_testObj, autmsg.dStartTime, autmsg.dStopTime);
                             testobj.AddTest(sign_testObj);
                         }
                         else
                         {
-                            sign_testObj.UpdateTestResult(TestResult.FAILED);
+                            sign_testObj.UpdateTestResult(TestResult.FAIL);
                             sign_testObj.UpdateTestDesc("Challenge_Auth signature was not found");
                             testobj.AddTest(sign_testObj);
                         }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 }
                 else
                 {
-                    phase_testObj.UpdateTestResult(TestResult.ERROR);
+                    phase_testObj.UpdateTestResult(TestResult.Error);
                     phase_testObj.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
                     testobj.AddTest(phase_testObj);
                 }

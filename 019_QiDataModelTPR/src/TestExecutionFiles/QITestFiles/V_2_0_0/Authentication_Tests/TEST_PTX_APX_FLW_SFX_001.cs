@@ -107,9 +107,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     var qiTestResult = this.testCase.TestResultObject;
                     // A result still in Manual state means the run did not finish, so it becomes
                     // NOT_COMPLETED and subtests are skipped.
-                    if (qiTestResult.TestResult == TestResult.Manual)
+                    if (qiTestResult.TestResult == TestResult.MANUAL)
                     {
-                        qiTestResult.TestResult = TestResult.NOT_COMPLETED;
+                        qiTestResult.TestResult = TestResult.NotCompleted;
                     }
                     else
                         ValidateSubTest(qiTestResult, this.qIvalidationhelpers[0]);

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -100,13 +100,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Configuration_Ph
                     {
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResults, packet.GlobalPktIndex, packet.dStartTime, packet.dStopTime);
-                        qITestResults.UpdateTestResult(TestResult.Pass);
+                        qITestResults.UpdateTestResult(TestResult.PASS);
                         qITestResults.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(packet.dStartTime, Units.ms));
                         qITest.AddTest(qITestResults, true);
                     }
                     else
                     {
-                        qITestResults.UpdateTestResult(TestResult.Fail);
+                        qITestResults.UpdateTestResult(TestResult.FAIL);
                         qITestResults.UpdateTestDesc("Tester failed to send Configuration packet");
                         qITest.AddTest(qITestResults, true);
                     }
@@ -122,9 +122,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Configuration_Ph
 
                         // These code values give Inconclusive instead of Pass.
                         if (mancode == 0x00 || mancode == 0x24 || mancode == 51914 || mancode == 0xFFFF)
-                            manResult.UpdateTestResult(TestResult.Inconclusive);
+                            manResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                         else
-                            manResult.UpdateTestResult(TestResult.Pass);
+                            manResult.UpdateTestResult(TestResult.PASS);
 
                         // Codes up to 0xFF get "00" added in front to pad them. A value such as
                         // 0x5 prints as 0x005.
@@ -138,14 +138,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Configuration_Ph
                     }
                     else
                     {
-                        IdResult.UpdateTestResult(TestResult.Inconclusive);
+                        IdResult.UpdateTestResult(TestResult.INCONCLUSIVE);
                         IdResult.UpdateTestDesc("Tester failed to send ID packet, Verify the setup and rerun");
                         qITest.AddTest(IdResult, true);
                     }
                 }
                 else
                 {
-                    qITestResults.UpdateTestResult(TestResult.Fail);
+                    qITestResults.UpdateTestResult(TestResult.FAIL);
                     qITestResults.UpdateTestDesc("Tester failed to send configuration packet,verify the setup and rerun");
                     qITest.AddTest(qITestResults, true);
                 }

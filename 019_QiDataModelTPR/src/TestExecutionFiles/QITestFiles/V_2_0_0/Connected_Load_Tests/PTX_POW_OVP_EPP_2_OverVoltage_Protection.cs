@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
             }
             else if (testCase.TestResultObject.TestResult != TestResult.Exclude)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
             var QiStartPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.PowerTransfer, 0, 0, 2400);
             if (QiStartPhase != null)
             {
-                qITestResults.UpdateTestResult(TestResult.Pass);
+                qITestResults.UpdateTestResult(TestResult.PASS);
 
                 testobj.AddTest(qITestResults, true);
                 double qIPowerValue = LordeLix.QIHelper.PotentialPowerValue;
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                 AssersionMsg asrohms = ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, qIPowerValue, EloadMode.Manuala, -1);
                 if (asrohms != null)
                 {
-                    QiResult_2.UpdateTestResult(TestResult.Pass);
+                    QiResult_2.UpdateTestResult(TestResult.PASS);
                     QiResult_2.UpdateTestDesc("TPR_MP1A Switched its load to " + qIPowerValue + " ohms. observed at " + StaticHelpers.FormatTime(asrohms.dStartTime, Units.ms));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(QiResult_2, asrohms.GlobalPktIndex, asrohms.dStartTime, asrohms.dStartTime);
                     testobj.AddTest(QiResult_2, true);
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                     AssersionMsg asr2400ohms = ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, 2400, EloadMode.Manuala, qIPowerValue);
                     if (asr2400ohms != null)
                     {
-                        QiResult_3.UpdateTestResult(TestResult.Pass);
+                        QiResult_3.UpdateTestResult(TestResult.PASS);
                         QiResult_3.UpdateTestDesc("TPR_MP1A Switched its load to 2.4Kohms. Observed at " + StaticHelpers.FormatTime(asr2400ohms.dStartTime, Units.ms));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QiResult_3, asr2400ohms.GlobalPktIndex, asr2400ohms.dStartTime, asr2400ohms.dStartTime);
                         testobj.AddTest(QiResult_3, true);
@@ -134,12 +134,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                         // Reaching 20 V or more before the switch fails step 4.
                         if (max >= 20)
                         {
-                            QiResult_4.UpdateTestResult(TestResult.Fail);
+                            QiResult_4.UpdateTestResult(TestResult.FAIL);
                             QiResult_4.UpdateTestDesc("TPR regulated Rectified voltage Vr to [20V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(max, Units.V));
                         }
                         else
                         {
-                            QiResult_4.UpdateTestResult(TestResult.Pass);
+                            QiResult_4.UpdateTestResult(TestResult.PASS);
                             QiResult_4.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [20V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(max, Units.V));
                         }
 
@@ -170,11 +170,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
 
                         if (RPPMsgsCount >= 10)
                         {
-                            QiResult_5.UpdateTestResult(TestResult.Pass);
+                            QiResult_5.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
-                            QiResult_5.UpdateTestResult(TestResult.Inconclusive);
+                            QiResult_5.UpdateTestResult(TestResult.INCONCLUSIVE);
                         }
                         QiResult_5.UpdateTestDesc("Tester sent " + RPPMsgsCount + " CE's with -1,0 and 1 CE values before applying 2.4K ohm.");
 
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                                     if (Vr > 16)
                                     {
                                         QiResult_6.UpdateTestDesc("Load voltage exceeded 16V measured Vr is " + StaticHelpers.FormatVolt(Vr, Units.V) + " at " + StaticHelpers.FormatTime(MsgData.dStartTime + 0.01, Units.ms));
-                                        QiResult_6.UpdateTestResult(TestResult.Fail);
+                                        QiResult_6.UpdateTestResult(TestResult.FAIL);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(QiResult_6, MsgData.GlobalPktIndex, MsgData.dStartTime, MsgData.dStartTime);
 
                                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VoltMeasBeforeSwitchingLoad, MsgData?.dStartTime.ToString(), Vr));
@@ -216,15 +216,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                             }
                             // If no sample went over 16 V, or no message fell in the window, step
                             // 6 passes.
-                            if (QiResult_6.TestResult != TestResult.Fail)
+                            if (QiResult_6.TestResult != TestResult.FAIL)
                             {
-                                QiResult_6.UpdateTestResult(TestResult.Pass);
+                                QiResult_6.UpdateTestResult(TestResult.PASS);
                                 QiResult_6.UpdateTestDesc("Load voltage doesnot exceed 16V at any time in between data packets from 500 ms after switching to 2.4Kohms");
                             }
                         }
                         else
                         {
-                            QiResult_6.UpdateTestResult(TestResult.Pass);
+                            QiResult_6.UpdateTestResult(TestResult.PASS);
                             QiResult_6.UpdateTestDesc("BSUT detached after applying 2.4K ohm.");
                         }
 
@@ -234,14 +234,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                     else
                     {
                         // Without a 2400 ohm switch, the missing step is reported against step 4.
-                        QiResult_4.UpdateTestResult(TestResult.Inconclusive);
+                        QiResult_4.UpdateTestResult(TestResult.INCONCLUSIVE);
                         QiResult_4.UpdateTestDesc("TPR_MP1A could not switched its load to 2400 ohms.verify setup and re-run.");
                         testobj.AddTest(QiResult_4, true);
                     }
                 }
                 else
                 {
-                    QiResult_2.UpdateTestResult(TestResult.Inconclusive);
+                    QiResult_2.UpdateTestResult(TestResult.INCONCLUSIVE);
                     QiResult_2.UpdateTestDesc("Tester failed to apply  " + qIPowerValue + " ohm.verify setup and re-run.");
                     testobj.AddTest(QiResult_2, true);
                 }
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
             else
             {
                 qITestResults.UpdateTestDesc("Power Transmitter failed to enter Power transfer phase with load of 2400 ohms.");
-                qITestResults.UpdateTestResult(TestResult.Inconclusive);
+                qITestResults.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testobj.AddTest(qITestResults, true);
             }
             return result;

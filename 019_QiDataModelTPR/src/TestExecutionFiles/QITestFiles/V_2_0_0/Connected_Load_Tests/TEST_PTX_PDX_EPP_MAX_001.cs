@@ -71,10 +71,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
 
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.eNotApplicable)
+            else if (testCase.TestResultObject.TestResult != TestResult.NA)
             {
 
-                testCase.TestResultObject.UpdateTestResult(TestResult.eError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return bRetVal;
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                 qIPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(qIvalidationhelper, Phase_Type.eNegotiation_or_Power_Transfer_Phase, 0, 70, dloadvalue);
                 if (qIPhase != null)
                 {
-                    qITestPTM.UpdateTestResult(TestResult.ePass);
+                    qITestPTM.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestPTM);
                     QIMsg qimsgcapab;
                     qimsgcapab = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.GP_TX_Proprietary_1, MsgDecodedEnum.PTXTestModePotentialLoadPower);
@@ -114,19 +114,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                         // either way.
                         if (AdvertizedPotentialPower.DecodedVal == LordeLix.QIHelper.PotentialPowerValue)
                         {
-                            qITestPotlaod.UpdateTestResult(TestResult.ePass);
+                            qITestPotlaod.UpdateTestResult(TestResult.PASS);
                             qITestPotlaod.UpdateTestDesc(string.Format("The potential Load power retrieved from PT is [{0}W] equal to the advertised Potential Load Power level [{1}W]", AdvertizedPotentialPower.DecodedVal, LordeLix.QIHelper.PotentialPowerValue));
                         }
                         else
                         {
-                            qITestPotlaod.UpdateTestResult(TestResult.eError);
+                            qITestPotlaod.UpdateTestResult(TestResult.Error);
                             qITestPotlaod.UpdateTestDesc(string.Format("The potential Load power retrieved from PT is [{0}W] not equal to the advertised Potential Load Power level [{1}W]", AdvertizedPotentialPower.DecodedVal, LordeLix.QIHelper.PotentialPowerValue));
                         }
                         this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.eTxTestModePotentialLoadPower, qimsgcapab.dStartTime.ToString(), AdvertizedPotentialPower.DecodedVal, Measurement_Unit.Binary_Value_W, Measurement_Unit_Prefix.Unit));
                     }
                     else
                     {
-                        qITestPotlaod.UpdateTestResult(TestResult.eError);
+                        qITestPotlaod.UpdateTestResult(TestResult.Error);
                         qITestPotlaod.UpdateTestDesc("Tester unable to send SRQ/gp packet.");
                     }
 
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
 
                     if (qimsgloadpkt != null)
                     {
-                        qITestTargetload.UpdateTestResult(TestResult.ePass);
+                        qITestTargetload.UpdateTestResult(TestResult.PASS);
                         qITestTargetload.UpdateTestDesc("TPR_MP1B Switched its load to " + dloadvalue.ToString("0.##") + "ohms at " + StaticHelpers.FormatTime(qimsgloadpkt.dStartTime));
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestTargetload, qimsgloadpkt.GlobalPktIndex, qimsgloadpkt.dStartTime, qimsgloadpkt.dStopTime);
@@ -153,13 +153,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                         List<QIMsg> qimsg40CE = ObjComm.objhelper.GetCEMsgswithExpectedValues(qIPhase.qIMsgs, qIPhase.qIMsgs.First().iMsgInd, new List<int> { -1, 0, 1 }, 40);
                         if (qimsg40CE.Count >= 40)
                         {
-                            qITestCE1.UpdateTestResult(TestResult.ePass);
+                            qITestCE1.UpdateTestResult(TestResult.PASS);
                             qITestCE1.UpdateTestDesc("Tester sent 40 CE packets containing -1,0,1");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestCE1, qimsg40CE.First().GlobalPktIndex, qimsg40CE.First().dStartTime, qimsg40CE.Last().dStopTime);
                         }
                         else
                         {
-                            qITestCE1.UpdateTestResult(TestResult.eError);
+                            qITestCE1.UpdateTestResult(TestResult.Error);
                             qITestCE1.UpdateTestDesc("Tester unable to send atleast 40 CE packets containing -1,0,1");
                         }
                         qITest.AddTest(qITestCE1);
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                             // into a fail or a pass.
                             if (qIPhase.qIMsgs.Last().dStopTime - CeInRange.dStartTime < 29.4 * 4)
                             {
-                                qITestStep6.UpdateTestResult(TestResult.eError);
+                                qITestStep6.UpdateTestResult(TestResult.Error);
                                 qITestStep6.UpdateTestDesc("BSUT detached while regulating voltage in final step");
                             }
                             List<QIMsg> templistsetload = qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Set_Power_Control_Limit_3 && x.dStartTime > CeInRange.dStartTime);
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                                 if (dVBSUT > 13.7)
                                 {
                                     qITestStep6.UpdateTestDesc("BSUT exceeded 13.7V measured Vr is " + dVBSUT.ToString("0.0000") + "V at " + StaticHelpers.FormatTime(qi.dStopTime + 0.1));
-                                    qITestStep6.UpdateTestResult(TestResult.eFail);
+                                    qITestStep6.UpdateTestResult(TestResult.FAIL);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestStep6, qi.GlobalPktIndex, qi.dStartTime, qi.dStopTime);
 
 
@@ -206,9 +206,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                             // This check also replaces the error set by the timing check above, so
                             // a short final step still ends as a pass when no reading exceeds 13.7
                             // V.
-                            if (qITestStep6.TestResult != TestResult.eFail)
+                            if (qITestStep6.TestResult != TestResult.FAIL)
                             {
-                                qITestStep6.UpdateTestResult(TestResult.ePass);
+                                qITestStep6.UpdateTestResult(TestResult.PASS);
                                 qITestStep6.UpdateTestDesc("BSUT does not exceeded 13.7V in Step6.");
                                 // With no Set_Power_Control_Limit_3 after the reference CE packet,
                                 // the timestamp string is empty and dVBSUT stays 0, yet the step
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                         }
                         else
                         {
-                            qITestStep6.UpdateTestResult(TestResult.eError);
+                            qITestStep6.UpdateTestResult(TestResult.Error);
                             qITestStep6.UpdateTestDesc("TPR unable to send CE's with (0 ~ 3) for attempting Ul");
                         }
 
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                     else
                     {
                         // Tester unable to send load packet with target value.
-                        qITestTargetload.UpdateTestResult(TestResult.eError);
+                        qITestTargetload.UpdateTestResult(TestResult.Error);
                         qITestTargetload.UpdateTestDesc("TPR_MP1B unable to switch its load to " + dloadvalue.ToString("0.##") + "ohms.verify setup and re-run.");
                         qITest.AddTest(qITestTargetload);
                     }
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                 else
                 {
                     //unable to identify power transfer phase
-                    qITestPTM.UpdateTestResult(TestResult.eError);
+                    qITestPTM.UpdateTestResult(TestResult.Error);
                     qITestPTM.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with minimum CE packets and unable to switch to Target load power.");
                     qITest.AddTest(qITestPTM);
                 }

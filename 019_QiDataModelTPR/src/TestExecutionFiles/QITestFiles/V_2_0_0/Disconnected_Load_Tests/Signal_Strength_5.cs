@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     }
                     else
                     {
-                        this.testCase.TestResultObject.TestList[1].UpdateTestResult(TestResult.NotApplicable);
+                        this.testCase.TestResultObject.TestList[1].UpdateTestResult(TestResult.NA);
                         this.testCase.TestResultObject.TestList[1].UpdateTestDesc("Test case is Applicable to All Power Profile BSUT's.");
 
                     }
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
             else
             {
                 //don't update in case of applicable check.
-                if(this.testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+                if(this.testCase.TestResultObject.TestResult != TestResult.NA)
                 {
                     this.testCase.TestResultObject.UpdateTestResult(TestResult.PartiallyPass);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -151,10 +151,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         {
                             if (_FMOP_kHz >= 87 && _FMOP_kHz <= 205)
                             {
-                                subtestResult1.UpdateTestResult(TestResult.Pass);
+                                subtestResult1.UpdateTestResult(TestResult.PASS);
                             }
                             else
-                                subtestResult1.UpdateTestResult(TestResult.Fail);
+                                subtestResult1.UpdateTestResult(TestResult.FAIL);
 
                             subtestResult1.UpdateTestDesc("Transmitter Operating Frequency is : " + _FMOP_kHz.ToString("###.##") + "kHz, Limit[ 87 kHz ~ 205 kHz]. Measured at " + StaticHelpers.FormatTime(m_assermsg.dStartTime));
 
@@ -172,12 +172,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         // V passes.
                         if (_RecitVolt < 3 || _RecitVolt > 9)
                         {
-                            subTestResult2.UpdateTestResult(TestResult.Fail);
+                            subTestResult2.UpdateTestResult(TestResult.FAIL);
                             subTestResult2.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(_RecitVolt, AppFrameWork.Units.Volts, 3) + " Measured at " + StaticHelpers.FormatTime(m_assermsg.dStartTime));
                         }
                         else
                         {
-                            subTestResult2.UpdateTestResult(TestResult.Pass);
+                            subTestResult2.UpdateTestResult(TestResult.PASS);
                             subTestResult2.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(_RecitVolt, AppFrameWork.Units.Volts, 3) + " Measured at " + StaticHelpers.FormatTime(m_assermsg.dStartTime));
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult2, m_assermsg.GlobalPktIndex, m_assermsg.dStartTime, m_assermsg.dStopTime);
@@ -190,9 +190,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         // stop bit passes the window from 9 to 11 ms.
                         double diff = m_assermsg.dStartTime - ssMSg.dStopTime;
                         if (diff >= 0.009 && diff <= 0.011)
-                            subTestResult3.UpdateTestResult(TestResult.Pass);
+                            subTestResult3.UpdateTestResult(TestResult.PASS);
                         else
-                            subTestResult3.UpdateTestResult(TestResult.Fail);
+                            subTestResult3.UpdateTestResult(TestResult.FAIL);
                         subTestResult3.UpdateTestDesc("Tester sent Freq packet at "+StaticHelpers.FormatTime(diff) + " after stop bit of SS packet at " + StaticHelpers.FormatTime(ssMSg.dStopTime));
                         qITest.AddTest(subTestResult3, true);
 

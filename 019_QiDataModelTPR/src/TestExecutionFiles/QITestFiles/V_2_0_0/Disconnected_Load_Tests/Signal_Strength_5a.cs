@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
             }
             else if (testCase.TestResultObject.TestResult != TestResult.BSUTPresent)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.InComplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         // recorded.
                         if (assersionMsg == null)
                         {
-                            tch21test2.UpdateTestResult(TestResult.InComplete);
+                            tch21test2.UpdateTestResult(TestResult.INCOMPLETE);
                             tch21test2.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                             qITest.AddTest(tch21test2, true);
                             return false;
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         // added.
                         if (dFrequency == -1)
                         {
-                            tch21test2.UpdateTestResult(TestResult.InComplete);
+                            tch21test2.UpdateTestResult(TestResult.INCOMPLETE);
                             tch21test2.UpdateTestDesc("Tester Failed to measure Frequency, verify signal and re-run if required.");
                             qITest.AddTest(tch21test2, true);
                             return false;
@@ -170,9 +170,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
 
                             // Limits are inclusive in kHz. 87 and 205 pass, and 86.9 fails.
                             if (dFrequency >= 87 && dFrequency <= 205)
-                                tch21test2.UpdateTestResult(TestResult.Pass);
+                                tch21test2.UpdateTestResult(TestResult.PASS);
                             else
-                                tch21test2.UpdateTestResult(TestResult.Fail);
+                                tch21test2.UpdateTestResult(TestResult.FAIL);
 
                             tch21test2.UpdateTestDesc("Transmitter Operating Frequency is : " + dFrequency.ToString("###.##") + "kHz, Limit[ 87 kHz ~ 205 kHz]. Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.meas_Fop,assersionMsg?.dStartTime.ToString(), dFrequency, Measurement_Unit.num, Measurement_Unit_Prefix.k));
@@ -189,12 +189,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         // Bounds are inclusive. Exactly 3 V or 9 V passes, and 2.99 V fails.
                         if (dAverageRectVoltage < 3 || dAverageRectVoltage > 9)
                         {
-                            tch21test3.UpdateTestResult(TestResult.Fail);
+                            tch21test3.UpdateTestResult(TestResult.FAIL);
                             tch21test3.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dAverageRectVoltage) + " Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                         }
                         else
                         {
-                            tch21test3.UpdateTestResult(TestResult.Pass);
+                            tch21test3.UpdateTestResult(TestResult.PASS);
                             tch21test3.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dAverageRectVoltage) + " Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                         }
 
@@ -212,16 +212,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         // Window is 9 ms to 11 ms inclusive, that is 10 ms ± 1 ms. A gap of 0.0095
                         // s passes and 0.0115 s fails. Both edges are compared in seconds.
                         if (dtimediff >= 9.0 / 1000 && dtimediff <= 11.0 / 1000)
-                            tch21test4.UpdateTestResult(TestResult.Pass);
+                            tch21test4.UpdateTestResult(TestResult.PASS);
                         else
-                            tch21test4.UpdateTestResult(TestResult.Fail);
+                            tch21test4.UpdateTestResult(TestResult.FAIL);
                         tch21test4.UpdateTestDesc("Tester sent Freq packet at " + StaticHelpers.FormatTime(dtimediff) + " after stop bit of SS packet at " + StaticHelpers.FormatTime(SScommPkt.dStopTime));
                         qITest.AddTest(tch21test4, true);
 
                     }
                     else
                     {
-                        tch21test2.UpdateTestResult(TestResult.InComplete);
+                        tch21test2.UpdateTestResult(TestResult.INCOMPLETE);
                         tch21test2.UpdateTestDesc("BSUT not entered into Ping phase, verify setup and re-run");
                         qITest.AddTest(tch21test2, true);
                     }
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                 }
                 else
                 {
-                    tch21test1.UpdateTestResult(TestResult.InComplete);
+                    tch21test1.UpdateTestResult(TestResult.INCOMPLETE);
                     tch21test1.UpdateTestDesc("BSUT not entered into Identification and Configuration phase, verify setup and re-run");
                     qITest.AddTest(tch21test1, true);
                 }

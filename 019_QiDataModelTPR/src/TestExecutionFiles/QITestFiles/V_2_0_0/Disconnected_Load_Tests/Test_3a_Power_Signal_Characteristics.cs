@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return blnResult;
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     // returns before any voltage result is recorded.
                     if (foppck == null)
                     {
-                        qIFrequencyResult.UpdateTestResult(TestResult.NOT_TESTED);
+                        qIFrequencyResult.UpdateTestResult(TestResult.NotTested);
                         qIFrequencyResult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(qIFrequencyResult);
                         return blnSubTestResult;
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qIFrequencyResult, foppck.GlobalPktIndex, foppck.dStartTime, foppck.dStartTime);
                     if (foperate == -1.0)
                     {
-                        qIFrequencyResult.UpdateTestResult(TestResult.NOT_TESTED);
+                        qIFrequencyResult.UpdateTestResult(TestResult.NotTested);
                         qIFrequencyResult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(qIFrequencyResult);
                         return blnSubTestResult;
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                 {
                     // With no digital ping, only a NOT_TESTED frequency result is added, and no
                     // voltage result.
-                    qIFrequencyResult.UpdateTestResult(TestResult.NOT_TESTED);
+                    qIFrequencyResult.UpdateTestResult(TestResult.NotTested);
                     qIFrequencyResult.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.");
                     qITestResult.AddTest(qIFrequencyResult);
                 }
@@ -310,7 +310,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     {
                         // A failed capture for one sequence adds NOT_TESTED, but the loop
                         // continues. Later sequences can still add their own frequency result.
-                        qIFrequencyResult.UpdateTestResult(TestResult.NOT_TESTED);
+                        qIFrequencyResult.UpdateTestResult(TestResult.NotTested);
                         qIFrequencyResult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(qIFrequencyResult);
                     }
@@ -372,7 +372,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                 else
                 {
                     // With no sequence measured, this result is set but not added to qITestResult.
-                    qIFrequencyResult.UpdateTestResult(TestResult.NOT_TESTED);
+                    qIFrequencyResult.UpdateTestResult(TestResult.NotTested);
                     qIFrequencyResult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                 }
             }
@@ -468,7 +468,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     // added.
                     if (foppck == null)
                     {
-                        qIFrequencyResult.UpdateTestResult(TestResult.NOT_TESTED);
+                        qIFrequencyResult.UpdateTestResult(TestResult.NotTested);
                         qIFrequencyResult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(qIFrequencyResult);
                         return blnSubTestResult;
@@ -479,7 +479,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     // is reported as NOT_TESTED rather than FAIL.
                     if (foperate == -1.0)
                     {
-                        qIFrequencyResult.UpdateTestResult(TestResult.NOT_TESTED);
+                        qIFrequencyResult.UpdateTestResult(TestResult.NotTested);
                         qIFrequencyResult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(qIFrequencyResult);
                         return blnSubTestResult;
@@ -542,7 +542,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                 }
                 else
                 {
-                    qIFrequencyResult.UpdateTestResult(TestResult.NOT_TESTED);
+                    qIFrequencyResult.UpdateTestResult(TestResult.NotTested);
                     qIFrequencyResult.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.");
                     qITestResult.AddTest(qIFrequencyResult);
                 }

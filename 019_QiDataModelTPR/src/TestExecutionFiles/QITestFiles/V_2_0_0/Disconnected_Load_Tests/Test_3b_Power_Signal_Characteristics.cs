@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOTTESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     }
                     if (faMsg == null)
                     {
-                        _FreqResult.UpdateTestResult(TestResult.NOTTESTED);
+                        _FreqResult.UpdateTestResult(TestResult.NotTested);
                         _FreqResult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(_FreqResult, true);
                         
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
 
                     if (dFreq == -1)
                     {
-                        _FreqResult.UpdateTestResult(TestResult.NOTTESTED);
+                        _FreqResult.UpdateTestResult(TestResult.NotTested);
                         _FreqResult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(_FreqResult, true);
                         
@@ -182,9 +182,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     }
                     // Checking Coil frequency with limits.
                     if (dFreq >= (double)87.0 && dFreq <= (double)205.0)
-                        _FreqResult.UpdateTestResult(TestResult.PASSED);
+                        _FreqResult.UpdateTestResult(TestResult.PASS);
                     else
-                        _FreqResult.UpdateTestResult(TestResult.FAILED);
+                        _FreqResult.UpdateTestResult(TestResult.FAIL);
 
 
                     _FreqResult.UpdateTestDesc("Transmitter Operating Frequency is : " + dFreq.ToString("###.##") + "kHz, Limit[ 87 kHz" +
@@ -203,13 +203,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         //measured value is within the limit or not
                         if (dVRect < 3 || dVRect > 9)
                         { //if invalid or less than start impedance value
-                            _RectResult.UpdateTestResult(TestResult.FAILED);
+                            _RectResult.UpdateTestResult(TestResult.FAIL);
                             _RectResult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dVRect) + "Measured at " + StaticHelpers.FormatTime(aMsg.dStartTime));
                             
                         }
                         else
                         {
-                             _RectResult.UpdateTestResult(TestResult.PASSED);
+                             _RectResult.UpdateTestResult(TestResult.PASS);
                            _RectResult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dVRect) + "Measured at " + StaticHelpers.FormatTime(aMsg.dStartTime));
                         }
                         
@@ -224,14 +224,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                 }
                 else
                 {
-                    _FreqResult.UpdateTestResult(TestResult.NOTTESTED);
+                    _FreqResult.UpdateTestResult(TestResult.NotTested);
                     _FreqResult.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.");
                     qITestResult.AddTest(_FreqResult, true);
 
                 }
                 // A failed frequency discards every result added so far and re-measures from raw
                 // samples. NOTTESTED does not trigger this.
-                if (_FreqResult.TestResult == TestResult.FAILED)
+                if (_FreqResult.TestResult == TestResult.FAIL)
                 {
                     qITestResult.ResetTestResults();
                     ValidateUsingDMAData(qITestResult, QIpacketcollector, coilType);
@@ -319,7 +319,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     // Both the lookup and the search found nothing, so no frequency source exists.
                     if (faMsg == null)
                     {
-                        _FreqResult.UpdateTestResult(TestResult.NOTTESTED);
+                        _FreqResult.UpdateTestResult(TestResult.NotTested);
                         _FreqResult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(_FreqResult, true);
                        
@@ -333,7 +333,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     // -1 is the value that means the firmware did not measure a frequency.
                     if (dFreq == -1)
                     {
-                        _FreqResult.UpdateTestResult(TestResult.NOTTESTED);
+                        _FreqResult.UpdateTestResult(TestResult.NotTested);
                         _FreqResult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(_FreqResult, true);
                        
@@ -342,9 +342,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     }
                     // Checking Coil frequency with limits.
                     if (dFreq >= (double)87.0 && dFreq <= (double)205.0)
-                        _FreqResult.UpdateTestResult(TestResult.PASSED);
+                        _FreqResult.UpdateTestResult(TestResult.PASS);
                     else
-                        _FreqResult.UpdateTestResult(TestResult.FAILED);
+                        _FreqResult.UpdateTestResult(TestResult.FAIL);
 
                     _FreqResult.UpdateTestDesc("Transmitter Operating Frequency is : " + dFreq.ToString("###.##") + "kHz, Limit[ 87 kHz" +
                                                                                                 " ~ 205 kHz]. Measured at " + StaticHelpers.FormatTime(faMsg.dStartTime));
@@ -362,13 +362,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         //measured value is within the limit or not
                         if (dVRect < 3 || dVRect > 9)
                         { //if invalid or less than start impedance value
-                            _RectResult.UpdateTestResult(TestResult.FAILED);
+                            _RectResult.UpdateTestResult(TestResult.FAIL);
                             _RectResult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dVRect) + "Measured at " + StaticHelpers.FormatTime(aMsg.dStartTime));
 
                         }
                         else
                         {
-                            _RectResult.UpdateTestResult(TestResult.PASSED);
+                            _RectResult.UpdateTestResult(TestResult.PASS);
                             _RectResult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dVRect) + "Measured at " + StaticHelpers.FormatTime(aMsg.dStartTime));
                         }
                         
@@ -383,7 +383,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                 }
                 else
                 {
-                    _FreqResult.UpdateTestResult(TestResult.NOTTESTED);
+                    _FreqResult.UpdateTestResult(TestResult.NotTested);
                     _FreqResult.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.");
                     qITestResult.AddTest(_FreqResult, true);
 
@@ -460,7 +460,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     }
                     else
                     {
-                        _FreqResult.UpdateTestResult(TestResult.NOTTESTED);
+                        _FreqResult.UpdateTestResult(TestResult.NotTested);
                         _FreqResult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(_FreqResult, true);
 
@@ -488,9 +488,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     if (kMsg != null)
                     {
                         if (measuredfreqsandMsgs[kMsg] >= 87 && measuredfreqsandMsgs[kMsg] <= 205)
-                            _FreqResult.UpdateTestResult(TestResult.PASSED);
+                            _FreqResult.UpdateTestResult(TestResult.PASS);
                         else
-                            _FreqResult.UpdateTestResult(TestResult.FAILED);
+                            _FreqResult.UpdateTestResult(TestResult.FAIL);
                         _FreqResult.UpdateTestDesc("Transmitter Operating Frequency is : " + measuredfreqsandMsgs[kMsg].ToString("###.##") + "kHz, Limit[ 87 kHz" +
                                                                                                                                 " ~ 205 kHz]. Measured at " + StaticHelpers.FormatTime(kMsg.dStartTime));
                         qITestResult.AddTest(_FreqResult, true);
@@ -505,13 +505,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
 
                         if (dVoltage < 3 || dVoltage > 9)
                         { //if invalid or less than start impedance value
-                            _RectResult.UpdateTestResult(TestResult.FAILED);
+                            _RectResult.UpdateTestResult(TestResult.FAIL);
                             _RectResult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dVoltage) + " Measured at " + StaticHelpers.FormatTime(kMsg.dStartTime));
 
                         }
                         else
                         {
-                            _RectResult.UpdateTestResult(TestResult.PASSED);
+                            _RectResult.UpdateTestResult(TestResult.PASS);
                             _RectResult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dVoltage) + " Measured at " + StaticHelpers.FormatTime(kMsg.dStartTime));
                         }
 
@@ -521,7 +521,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     }
                     else
                     {
-                        _FreqResult.UpdateTestResult(TestResult.NOTTESTED);
+                        _FreqResult.UpdateTestResult(TestResult.NotTested);
                         _FreqResult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                         qITestResult.AddTest(_FreqResult, true);
 
@@ -530,7 +530,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                 }
                 else
                 {
-                    _FreqResult.UpdateTestResult(TestResult.NOTTESTED);
+                    _FreqResult.UpdateTestResult(TestResult.NotTested);
                     _FreqResult.UpdateTestDesc("Tester Failed to measure Frequency, Verify signal and re-run if required");
                     qITestResult.AddTest(_FreqResult, true);
 

@@ -213,9 +213,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
 
                     // Both limits are inclusive, so 87.0 and 205.0 kHz pass.
                     if ((dOpeFreq >= 87) && (dOpeFreq <= 205))
-                        testresultfor_F_op.UpdateTestResult(TestResult.PASSED);
+                        testresultfor_F_op.UpdateTestResult(TestResult.PASS);
                     else
-                        testresultfor_F_op.UpdateTestResult(TestResult.FAILED);
+                        testresultfor_F_op.UpdateTestResult(TestResult.FAIL);
 
 
                     testresultfor_F_op.UpdateTestDesc("Transmitter Operating Frequency is : " + dOpeFreq.ToString("###.##") + "kHz, Limit[ 87 kHz ~ 205 kHz]. Measured at " + StaticHelpers.FormatTime(prmAssersionMsgs.dStartTime));
@@ -229,13 +229,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         fop = rect.Item1;
                         if ((fop < 3) || (fop > 15))
                         {
-                            testresultfor_V_R.UpdateTestResult(TestResult.FAILED);
+                            testresultfor_V_R.UpdateTestResult(TestResult.FAIL);
                             testresultfor_V_R.UpdateTestDesc(
                                 "TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop, AppFrameWork.Units.V, 3) + "Measured at " + StaticHelpers.FormatTime(prmAssersionMsgs.dStartTime));
                         }
                         else
                         {
-                            testresultfor_V_R.UpdateTestResult(TestResult.PASSED);
+                            testresultfor_V_R.UpdateTestResult(TestResult.PASS);
                             testresultfor_V_R.UpdateTestDesc(
                         "TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop, AppFrameWork.Units.V, 3) + "Measured at " + StaticHelpers.FormatTime(prmAssersionMsgs.dStartTime));
                         }
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
 
                 // A failed frequency reading is rechecked from raw stream data; TESTER_UNABLE or
                 // PASSED keeps the current results.
-                if (testresultfor_F_op.TestResult == TestResult.FAILED)
+                if (testresultfor_F_op.TestResult == TestResult.FAIL)
                 {
                     qITestResult.ResetTestResults();
                     ValidateUsingDMAData(qITestResult, QIpacketcollector, coilType);
@@ -376,9 +376,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
 
 
                     if ((dOpeFreq >= 87) && (dOpeFreq <= 205))
-                        testresultfor_F_op.UpdateTestResult(TestResult.PASSED);
+                        testresultfor_F_op.UpdateTestResult(TestResult.PASS);
                     else
-                        testresultfor_F_op.UpdateTestResult(TestResult.FAILED);
+                        testresultfor_F_op.UpdateTestResult(TestResult.FAIL);
 
 
                     testresultfor_F_op.UpdateTestDesc("Transmitter Operating Frequency is : " + dOpeFreq.ToString("###.##") + "kHz, Limit[ 87 kHz ~ 205 kHz]. Measured at " + StaticHelpers.FormatTime(prmAssersionMsgs.dStartTime));
@@ -395,13 +395,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         // chosen there but pass if reached by the fallback.
                         if ((dRecVol < 3) || (dRecVol > 15))
                         {
-                            testresultfor_V_R.UpdateTestResult(TestResult.FAILED);
+                            testresultfor_V_R.UpdateTestResult(TestResult.FAIL);
                             testresultfor_V_R.UpdateTestDesc(
                                 "TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRecVol, AppFrameWork.Units.V, 3) + "Measured at " + StaticHelpers.FormatTime(prmAssersionMsgs.dStartTime));
                         }
                         else
                         {
-                            testresultfor_V_R.UpdateTestResult(TestResult.PASSED);
+                            testresultfor_V_R.UpdateTestResult(TestResult.PASS);
                             testresultfor_V_R.UpdateTestDesc(
                         "TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRecVol, AppFrameWork.Units.V, 3) + "Measured at " + StaticHelpers.FormatTime(prmAssersionMsgs.dStartTime));
                         }
@@ -530,9 +530,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     if (prmiMsgs != null)
                     {
                         if ((frequencyinfo[prmiMsgs] >= 87) && (frequencyinfo[prmiMsgs] <= 205))
-                            testresultfor_F_op.UpdateTestResult(TestResult.PASSED);
+                            testresultfor_F_op.UpdateTestResult(TestResult.PASS);
                         else
-                            testresultfor_F_op.UpdateTestResult(TestResult.FAILED);
+                            testresultfor_F_op.UpdateTestResult(TestResult.FAIL);
 
 
                         testresultfor_F_op.UpdateTestDesc("Transmitter Operating Frequency is : " + frequencyinfo[prmiMsgs].ToString("###.##") + "kHz, Limit[ 87 kHz ~ 205 kHz]. Measured at " + StaticHelpers.FormatTime(prmiMsgs.dStartTime));
@@ -545,13 +545,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         // V used elsewhere, and records no voltage measurement.
                         if ((dRectifiedVoltage < 3) || (dRectifiedVoltage > 9))
                         {
-                            testresultfor_V_R.UpdateTestResult(TestResult.FAILED);
+                            testresultfor_V_R.UpdateTestResult(TestResult.FAIL);
                             testresultfor_V_R.UpdateTestDesc(
                                 "TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRectifiedVoltage, AppFrameWork.Units.V, 3) + " Measured at " + StaticHelpers.FormatTime(prmiMsgs.dStartTime));
                         }
                         else
                         {
-                            testresultfor_V_R.UpdateTestResult(TestResult.PASSED);
+                            testresultfor_V_R.UpdateTestResult(TestResult.PASS);
                             testresultfor_V_R.UpdateTestDesc(
                         "TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRectifiedVoltage, AppFrameWork.Units.V, 3) + " Measured at " + StaticHelpers.FormatTime(prmiMsgs.dStartTime));
                         }

@@ -190,9 +190,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         return false;
                     }
                     if (f_op >= 87 && f_op <= 205)
-                        F_op.UpdateTestResult(TestResult.TestSucceeded);
+                        F_op.UpdateTestResult(TestResult.PASS);
                     else
-                        F_op.UpdateTestResult(TestResult.TestFailed);
+                        F_op.UpdateTestResult(TestResult.FAIL);
 
                     F_op.UpdateTestDesc("Transmitter Operating Frequency is : " + f_op.ToString("###.##") + "kHz, Limit[ 87 kHz ~ 205 kHz]. Measured at " + StaticHelpers.FormatTime(FreqMsg.dStartTime), -1);
                     // Unlike ValidateSubtest, this path does not map packet index and timing onto
@@ -206,12 +206,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         fop = selected.Item1;
                         if (fop < 3 || fop > 9)
                         {
-                            V_r.UpdateTestResult(TestResult.TestFailed);
+                            V_r.UpdateTestResult(TestResult.FAIL);
                             V_r.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop) + "Measured at " + StaticHelpers.FormatTime(FreqMsg.dStartTime), -1);
                         }
                         else
                         {
-                            V_r.UpdateTestResult(TestResult.TestSucceeded);
+                            V_r.UpdateTestResult(TestResult.PASS);
                             V_r.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop) + "Measured at " + StaticHelpers.FormatTime(FreqMsg.dStartTime), -1);
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(V_r, FreqMsg.GlobalPktIndex, FreqMsg.dStartTime, FreqMsg.dStopTime);
@@ -222,14 +222,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                 }
                 else
                 {
-                    F_op.UpdateTestResult(TestResult.TestFailed);
+                    F_op.UpdateTestResult(TestResult.FAIL);
                     F_op.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.", -1);
                     qITestResult.AddTest(F_op);
                 }
 
                 // Any F(op) result other than success discards every result recorded so far and
                 // re-measures from the raw signal.
-                if (F_op.TestResult != TestResult.TestSucceeded )
+                if (F_op.TestResult != TestResult.PASS )
                 {
                     // Reset first so results from the message-based attempt and the fallback are
                     // not mixed.
@@ -354,9 +354,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     }
                     // Both limits are inclusive: 87.0 and 205.0 kHz pass, 86.99 fails.
                     if (f_op >= 87 && f_op <= 205)
-                        F_op.UpdateTestResult(TestResult.TestSucceeded);
+                        F_op.UpdateTestResult(TestResult.PASS);
                     else
-                        F_op.UpdateTestResult(TestResult.TestFailed);
+                        F_op.UpdateTestResult(TestResult.FAIL);
 
                     F_op.UpdateTestDesc("Transmitter Operating Frequency is : " + f_op.ToString("###.##") + "kHz, Limit[ 87 kHz ~ 205 kHz]. Measured at " + StaticHelpers.FormatTime(FreqMsg.dStartTime), -1);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(F_op, FreqMsg.GlobalPktIndex, FreqMsg.dStartTime, FreqMsg.dStopTime);
@@ -373,12 +373,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         // skipped there yet would pass here.
                         if (fop < 3 || fop > 9)
                         {
-                            V_r.UpdateTestResult(TestResult.TestFailed);
+                            V_r.UpdateTestResult(TestResult.FAIL);
                             V_r.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop) + "Measured at " + StaticHelpers.FormatTime(FreqMsg.dStartTime), -1);
                         }
                         else
                         {
-                            V_r.UpdateTestResult(TestResult.TestSucceeded);
+                            V_r.UpdateTestResult(TestResult.PASS);
                             V_r.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop) + "Measured at " + StaticHelpers.FormatTime(FreqMsg.dStartTime), -1);
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(V_r, FreqMsg.GlobalPktIndex, FreqMsg.dStartTime, FreqMsg.dStopTime);
@@ -392,7 +392,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                 }
                 else
                 {
-                    F_op.UpdateTestResult(TestResult.TestFailed);
+                    F_op.UpdateTestResult(TestResult.FAIL);
                     F_op.UpdateTestDesc("BSUT could not initiated Digital Ping, verify capture and re-run if required.", -1);
                     qITestResult.AddTest(F_op);
                 }
@@ -498,9 +498,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                     if (selected != null)
                     {
                         if (TimeFrequencies[selected] >= 87 && TimeFrequencies[selected] <= 205)
-                            F_op.UpdateTestResult(TestResult.TestSucceeded);
+                            F_op.UpdateTestResult(TestResult.PASS);
                         else
-                            F_op.UpdateTestResult(TestResult.TestFailed);
+                            F_op.UpdateTestResult(TestResult.FAIL);
 
                         F_op.UpdateTestDesc("Transmitter Operating Frequency is : " + TimeFrequencies[selected].ToString("###.##") + "kHz, Limit[ 87 kHz ~ 205 kHz]. Measured at " + StaticHelpers.FormatTime(selected.dStartTime), -1);
                         qITestResult.AddTest(F_op);
@@ -513,12 +513,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
 
                         if (tRefVoltageMeasurementtime < 3 || tRefVoltageMeasurementtime > 9)
                         {
-                            V_r.UpdateTestResult(TestResult.TestFailed);
+                            V_r.UpdateTestResult(TestResult.FAIL);
                             V_r.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(tRefVoltageMeasurementtime) + " Measured at " + StaticHelpers.FormatTime(selected.dStartTime), -1);
                         }
                         else
                         {
-                            V_r.UpdateTestResult(TestResult.TestSucceeded);
+                            V_r.UpdateTestResult(TestResult.PASS);
                             V_r.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(tRefVoltageMeasurementtime) + " Measured at " + StaticHelpers.FormatTime(selected.dStartTime), -1);
                         }
                         qITestResult.AddTest(V_r);

@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
             {
                 // A test that never ran is reported as NA rather than failed, and validation stops
                 // here.
-                if (testCase.TestResultObject.TestResult == TestResult.Not_Performed)
+                if (testCase.TestResultObject.TestResult == TestResult.NOT_PERFORMED)
                 {
                     testCase.TestResultObject.TestResult = TestResult.NA;
                     return false;
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                 // Measurements run only when the result is not already Pass, so a test that was
                 // marked Pass earlier keeps that result and adds no sub-results or measurements.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     QITestResult modulationDepthTestResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Difference of the average cycle lengths", 1);
                     QITestResult fopdevTestResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : standard deviation of f_op", 2);
@@ -244,13 +244,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 isvalidresponse = true;
 
 
-                                                SRQFskdataTestResult.UpdateTestResult(TestResult.Pass);
+                                                SRQFskdataTestResult.UpdateTestResult(TestResult.PASS);
                                             }
                                             else if (SRQFSKDataResponse.msgType == MsgType.ConfigureNAKPacket)
                                             {
                                                 isvalidresponse = false;
 
-                                                SRQFskdataTestResult.UpdateTestResult(TestResult.Failed);
+                                                SRQFskdataTestResult.UpdateTestResult(TestResult.FAIL);
                                             }
 
                                             SRQFskdataTestResult.UpdateTestDesc($"Received {SRQFSKDataResponse.msgType} response for SRQ/fsk packet at {AppFrameWork.StaticHelpers.FormatTime(SRQFSKDataResponse.dStartTime)}");
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         else
                                         {
                                             isvalidresponse = false;
-                                            SRQFskdataTestResult.UpdateTestResult(TestResult.Failed);
+                                            SRQFskdataTestResult.UpdateTestResult(TestResult.FAIL);
                                             SRQFskdataTestResult.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
 
@@ -314,9 +314,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 difference = -difference;
                                                                 // Difference of the average cycle lengths
                                                                 if (difference >= -63.25 && difference <= -30.25)
-                                                                    modulationDepthTestResult.UpdateTestResult(TestResult.Pass);
+                                                                    modulationDepthTestResult.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    modulationDepthTestResult.UpdateTestResult(TestResult.Failed);
+                                                                    modulationDepthTestResult.UpdateTestResult(TestResult.FAIL);
                                                                 modulationDepthTestResult.UpdateTestDesc("Difference of the average cycle lengths is :" + difference.ToString("#0.0#") +
                                                                             "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
@@ -325,9 +325,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                         MeasurementType_C3_TPR.ModulationDepth, powerpacketmsg.dStopTime.ToString(), difference, Measurement_Unit.s, Measurement_Unit_Prefix.n));
                                                                 //standard deviation of f_op
                                                                 if (fopDeviation <= 8)
-                                                                    fopdevTestResult.UpdateTestResult(TestResult.Pass);
+                                                                    fopdevTestResult.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    fopdevTestResult.UpdateTestResult(TestResult.Failed);
+                                                                    fopdevTestResult.UpdateTestResult(TestResult.FAIL);
                                                                 fopdevTestResult.UpdateTestDesc("standard deviation of f_op is :" + fopDeviation.ToString("#0.0#") +
                                                                             "ns Limit :[<=8ns]");
                                                                 if (powerpacketmsg != null)
@@ -336,9 +336,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                                                                 //standard deviation of f_mod
                                                                 if (fallwidth <= 8)
-                                                                    fallwidthTestResult.UpdateTestResult(TestResult.Pass);
+                                                                    fallwidthTestResult.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    fallwidthTestResult.UpdateTestResult(TestResult.Failed);
+                                                                    fallwidthTestResult.UpdateTestResult(TestResult.FAIL);
                                                                 fallwidthTestResult.UpdateTestDesc("standard deviation of f_mod is :" + fallwidth.ToString("#0.0#") +
                                                                             "ns Limit :[<=8ns]");
 
@@ -397,7 +397,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         }
                                         else
                                         {
-                                            testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                                            testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testCase.TestResultObject.UpdateTestDesc($"BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
@@ -423,7 +423,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                             }
 
                         }
-                        else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                        else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                         {
                             testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                             testCase.TestResultObject.UpdateTestDesc($"Unable to find log files, please verify setup and check once");

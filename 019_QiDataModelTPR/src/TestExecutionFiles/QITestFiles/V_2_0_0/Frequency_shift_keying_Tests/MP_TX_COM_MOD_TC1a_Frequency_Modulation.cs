@@ -122,11 +122,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
             try
             {
                 // A skipped run is recorded as InvalidData rather than left as Skip.
-                if (testCase.TestResultObject.TestResult == TestResult.Skip)
+                if (testCase.TestResultObject.TestResult == TestResult.SKIPPED)
                 {
-                    testCase.TestResultObject.TestResult = TestResult.InvalidData; return false;
+                    testCase.TestResultObject.TestResult = TestResult.INVALID_DATA; return false;
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     QITestResult txclockFrequencytestobj = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Difference of the average cycle lengths", 1);
                     QITestResult deviationoftxclktestobj = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : standard deviation of f_op", 2);
@@ -172,19 +172,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             if (neg_RprFSK.msgType == MsgType.RPR_3)
                                             {
                                                 bTestRes = true;
-                                                SRQ_Data_packettestobj.UpdateTestResult(TestResult.Pass);
+                                                SRQ_Data_packettestobj.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 bTestRes = false;
-                                                SRQ_Data_packettestobj.UpdateTestResult(TestResult.Fail);
+                                                SRQ_Data_packettestobj.UpdateTestResult(TestResult.FAIL);
                                             }
                                             SRQ_Data_packettestobj.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", neg_RprFSK.msgType, StaticHelpers.FormatTime(neg_RprFSK.dStartTime, (Units)3)));
                                         }
                                         else
                                         {
                                             bTestRes = false;
-                                            SRQ_Data_packettestobj.UpdateTestResult(TestResult.Fail);
+                                            SRQ_Data_packettestobj.UpdateTestResult(TestResult.FAIL);
                                             SRQ_Data_packettestobj.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
                                         testCase.TestResultObject.AddTest(SRQ_Data_packettestobj, true);
@@ -234,11 +234,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // -30.25 passes.
                                                                 if ((m_traverage >= -63.25) && (m_traverage <= -30.25))
                                                                 {
-                                                                    txclockFrequencytestobj.UpdateTestResult(TestResult.Pass);
+                                                                    txclockFrequencytestobj.UpdateTestResult(TestResult.PASS);
                                                                 }
                                                                 else
                                                                 {
-                                                                    txclockFrequencytestobj.UpdateTestResult(TestResult.Fail);
+                                                                    txclockFrequencytestobj.UpdateTestResult(TestResult.FAIL);
                                                                 }
                                                                 txclockFrequencytestobj.UpdateTestDesc("Difference of the average cycle lengths is :" + m_traverage.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
                                                                 // The measurement is keyed by the RP/1 stop time, in
@@ -251,11 +251,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // fails.
                                                                 if ((dTrdeviation <= 8))
                                                                 {
-                                                                    deviationoftxclktestobj.UpdateTestResult(TestResult.Pass);
+                                                                    deviationoftxclktestobj.UpdateTestResult(TestResult.PASS);
                                                                 }
                                                                 else
                                                                 {
-                                                                    deviationoftxclktestobj.UpdateTestResult(TestResult.Fail);
+                                                                    deviationoftxclktestobj.UpdateTestResult(TestResult.FAIL);
                                                                 }
                                                                 deviationoftxclktestobj.UpdateTestDesc("standard deviation of f_op is :" + dTrdeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
                                                                 this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, ((RP_1_PKT != null) ? RP_1_PKT.dStopTime.ToString() : null), (double)dTrdeviation, Measurement_Unit.Seconds, Measurement_Unit_Prefix.nano));
@@ -264,11 +264,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // deviation.
                                                                 if ((dFdeviation <= 8))
                                                                 {
-                                                                    deviationofsonictestobj.UpdateTestResult(TestResult.Pass);
+                                                                    deviationofsonictestobj.UpdateTestResult(TestResult.PASS);
                                                                 }
                                                                 else
                                                                 {
-                                                                    deviationofsonictestobj.UpdateTestResult(TestResult.Fail);
+                                                                    deviationofsonictestobj.UpdateTestResult(TestResult.FAIL);
                                                                 }
                                                                 deviationofsonictestobj.UpdateTestDesc("standard deviation of f_mod is :" + dFdeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
                                                                 this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, ((RP_1_PKT != null) ? RP_1_PKT.dStopTime.ToString() : null), (double)dFdeviation, Measurement_Unit.Seconds, Measurement_Unit_Prefix.nano));
@@ -283,7 +283,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                             else
                                                             {
                                                                 QITestResult err = new QITestResult("Unable to capture DMA data, verify setup and rerun", 0);
-                                                                err.UpdateTestResult(TestResult.FailInconclusive);
+                                                                err.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                                                                 testCase.TestResultObject.AddTest(err, true);
                                                                 return bRet;
                                                             }
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     else
                                                     {
                                                         QITestResult err = new QITestResult("Measurement data not found, verify setup and rerun", 0);
-                                                        err.UpdateTestResult(TestResult.FailInconclusive);
+                                                        err.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                                                         testCase.TestResultObject.AddTest(err, true);
                                                         return bRet;
                                                     }
@@ -313,7 +313,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 // Without RP/1 there is no start point for the
                                                 // measurement window, so the result is inconclusive
                                                 // rather than failed.
-                                                testCase.TestResultObject.UpdateTestResult(TestResult.FailInconclusive);
+                                                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                                                 testCase.TestResultObject.UpdateTestDesc("Unable to find RP/1 data packet");
                                             }
                                         }
@@ -322,39 +322,39 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             // The request reached the transmitter but was not
                                             // accepted with RPR_3, so this is a real failure, not
                                             // a setup issue.
-                                            testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                            testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testCase.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
 
                                     }
                                     else
                                     {
-                                        testCase.TestResultObject.UpdateTestResult(TestResult.FailInconclusive);
+                                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                                         testCase.TestResultObject.UpdateTestDesc("Unable to find SRQ/fsk data packet");
                                     }
                                     
                                 }
-                                else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                 {
-                                    testCase.TestResultObject.UpdateTestResult(TestResult.FailInconclusive);
+                                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                                     testCase.TestResultObject.UpdateTestDesc("Unable to find SRQ/rpr data packet.");
                                 }
                             }
                             else
                             {
-                                testCase.TestResultObject.UpdateTestResult(TestResult.FailInconclusive);
+                                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                                 testCase.TestResultObject.UpdateTestDesc("Unable to enter Negotiation Phase");
                             }
                         }
-                        else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                        else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.FailInconclusive);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                             testCase.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");
                         }
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.FailInconclusive);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                         testCase.TestResultObject.UpdateTestDesc("Unable to enter Calibration Phase");
                     }
                 }
@@ -363,7 +363,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
             catch (Exception u)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " -> ValidateTest()" + u);
-                testCase.TestResultObject.UpdateTestResult(TestResult.FailInconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Invalid Data received, Unable to calculate required measurements");
                 return bRet;
             }

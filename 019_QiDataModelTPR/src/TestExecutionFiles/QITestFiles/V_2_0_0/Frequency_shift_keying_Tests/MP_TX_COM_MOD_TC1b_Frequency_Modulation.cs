@@ -211,13 +211,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
             try
             {
                 // A skipped test is reported as NotSelected and nothing is validated.
-                if (testCase.TestResultObject.TestResult == TestResult.Skip)
+                if (testCase.TestResultObject.TestResult == TestResult.SKIPPED)
                 {
                     testCase.TestResultObject.TestResult = TestResult.NotSelected;
                     return false;
                 }
                 // Validation runs only if no earlier step has already marked the test Pass.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
 
                     // The numbers passed to QITestResult order the sub-results: cycle-length
@@ -280,12 +280,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             {
                                                 //fsk supported, records signal otherwise, dont record signal
                                                 isresponseValid = true;
-                                                tcSubResultSRQfsk.UpdateTestResult(TestResult.Pass);
+                                                tcSubResultSRQfsk.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 isresponseValid = false;
-                                                tcSubResultSRQfsk.UpdateTestResult(TestResult.Fail);
+                                                tcSubResultSRQfsk.UpdateTestResult(TestResult.FAIL);
                                             }
                                             tcSubResultSRQfsk.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", qImsgresponce.msgType, StaticHelpers.FormatTime(qImsgresponce.dStartTime)));
 
@@ -294,7 +294,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         {
 
                                             isresponseValid = false;
-                                            tcSubResultSRQfsk.UpdateTestResult(TestResult.Fail);
+                                            tcSubResultSRQfsk.UpdateTestResult(TestResult.FAIL);
                                             tcSubResultSRQfsk.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
 
@@ -355,12 +355,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // −63.26 fails.
                                                                 if (meandiffofavgcycles >= -63.25 && meandiffofavgcycles <= -30.25)
                                                                 {
-                                                                    tcResult.UpdateTestResult(TestResult.Pass);
+                                                                    tcResult.UpdateTestResult(TestResult.PASS);
 
                                                                 }
                                                                 else
                                                                 {
-                                                                    tcResult.UpdateTestResult(TestResult.Fail);
+                                                                    tcResult.UpdateTestResult(TestResult.FAIL);
                                                                 }
                                                                 tcResult.UpdateTestDesc(String.Concat("Difference of the average cycle lengths is :", meandiffofavgcycles.ToString("#0.0#"), "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]"));
                                                                 // QImsgRP1 is known to be non-null here, so the time
@@ -371,12 +371,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // fails.
                                                                 if (frequencyOP <= 8)
                                                                 {
-                                                                    tcsubResult.UpdateTestResult(TestResult.Pass);
+                                                                    tcsubResult.UpdateTestResult(TestResult.PASS);
 
                                                                 }
                                                                 else
                                                                 {
-                                                                    tcsubResult.UpdateTestResult(TestResult.Fail);
+                                                                    tcsubResult.UpdateTestResult(TestResult.FAIL);
                                                                 }
                                                                 tcsubResult.UpdateTestDesc(String.Concat("standard deviation of f_op is :", frequencyOP.ToString("#0.0#"), "ns Limit :[<=8ns]"));
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Std_Dev_of_ft_tu_Fop, QImsgRP1 is not null ? QImsgRP1.dStopTime.ToString() : null, frequencyOP, Measurement_Unit.s, Measurement_Unit_Prefix.n));
@@ -385,12 +385,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // deviation.
                                                                 if (meanRMSn27 <= 8)
                                                                 {
-                                                                    tcsubResult1.UpdateTestResult(TestResult.Pass);
+                                                                    tcsubResult1.UpdateTestResult(TestResult.PASS);
 
                                                                 }
                                                                 else
                                                                 {
-                                                                    tcsubResult1.UpdateTestResult(TestResult.Fail);
+                                                                    tcsubResult1.UpdateTestResult(TestResult.FAIL);
                                                                 }
                                                                 tcsubResult1.UpdateTestDesc(String.Concat("standard deviation of f_mod is :", meanRMSn27.ToString("#0.0#"), "ns Limit :[<=8ns]"));
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Std_Dev_of_ft_tu_Fop,  QImsgRP1 is not null ? QImsgRP1.dStopTime.ToString() : null, meanRMSn27, Measurement_Unit.s, Measurement_Unit_Prefix.n));
@@ -457,7 +457,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     // The device answered SRQ/fsk with something other
                                                     // than COM_fsk, so this counts as a device failure
                                                     // and not a setup problem.
-                                                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                                     testCase.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                                 }
                                                 #endregion
@@ -488,7 +488,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                             }
                             else
                             {
-                                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                 {
                                     testCase.TestResultObject.UpdateTestResult(TestResult.Log);
                                     testCase.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once");

@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
             {
                 // NO_RESPONSE from execution is turned into a FAIL here, and validation stops
                 // before any packet lookup is done.
-                if (testCase.TestResultObject.TestResult == TestResult.NO_RESPONSE)
+                if (testCase.TestResultObject.TestResult == TestResult.NoResponse)
                 {
                     testCase.TestResultObject.TestResult = TestResult.FAIL;
                     return false;
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                 // A NOT_SELECTED test case is left untouched and returns false without any
                 // results.
-                if (testCase.TestResultObject.TestResult != TestResult.NOT_SELECTED)
+                if (testCase.TestResultObject.TestResult != TestResult.NotSelected)
                 {
                     /* 3 tests: 
                      * Difference of the average cycle lengths

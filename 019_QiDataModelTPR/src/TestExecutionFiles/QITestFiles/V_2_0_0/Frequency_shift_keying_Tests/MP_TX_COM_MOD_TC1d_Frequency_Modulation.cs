@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                 // before any packet or signal is examined.
                 if (testCase.TestResultObject.TestResult == TestResult.EM_Timing_Unsatisfied)
                 {
-                    testCase.TestResultObject.TestResult = TestResult.Incomplete;
+                    testCase.TestResultObject.TestResult = TestResult.INCOMPLETE;
                     return false;
                 }
                 // A result already marked as a compliance pass is left as it is, and nothing is
@@ -275,7 +275,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                             else
                                                             {
                                                                 QITestResult Pt = new QITestResult("Unable to capture DMA data, verify setup and rerun", 0);
-                                                                Pt.UpdateTestResult(TestResult.TesterFail);
+                                                                Pt.UpdateTestResult(TestResult.Tester_Fail);
                                                                 testCase.TestResultObject.AddTest(Pt, true);
                                                                 return returnvalue;
                                                             }
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     else
                                                     {
                                                         QITestResult Pt = new QITestResult("Measurement data not found, verify setup and rerun", 0);
-                                                        Pt.UpdateTestResult(TestResult.TesterFail);
+                                                        Pt.UpdateTestResult(TestResult.Tester_Fail);
                                                         testCase.TestResultObject.AddTest(Pt, true);
                                                         return returnvalue;
                                                     }
@@ -302,7 +302,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             }
                                             else
                                             {
-                                                testCase.TestResultObject.UpdateTestResult(TestResult.TesterFail);
+                                                testCase.TestResultObject.UpdateTestResult(TestResult.Tester_Fail);
                                                 testCase.TestResultObject.UpdateTestDesc("Unable to find RP/1 data packet.", -1);
                                             }
                                         }
@@ -314,31 +314,31 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                     }
                                     else
                                     {
-                                        testCase.TestResultObject.UpdateTestResult(TestResult.TesterFail);
+                                        testCase.TestResultObject.UpdateTestResult(TestResult.Tester_Fail);
                                         testCase.TestResultObject.UpdateTestDesc("Unable to find SRQ/fsk data packet", -1);
                                     }
                                 }
                                 else
                                 {
-                                    testCase.TestResultObject.UpdateTestResult(TestResult.TesterFail);
+                                    testCase.TestResultObject.UpdateTestResult(TestResult.Tester_Fail);
                                     testCase.TestResultObject.UpdateTestDesc("Unable to find SRQ/rpr data packet", -1);
                                 }
                             }
                             else
                             {
-                                testCase.TestResultObject.UpdateTestResult(TestResult.TesterFail);
+                                testCase.TestResultObject.UpdateTestResult(TestResult.Tester_Fail);
                                 testCase.TestResultObject.UpdateTestDesc("Unable to enter Negotiation phase.", -1);
                             }
                         }
                         else if (!(testCase.TestResultObject.TestResult == TestResult.CompliancePass))
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.TesterFail);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.Tester_Fail);
                             testCase.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once", -1);
                         }
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.TesterFail);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Tester_Fail);
                         testCase.TestResultObject.UpdateTestDesc("Unable to enter Calibration phase.", -1);
                     }
                 }
@@ -348,7 +348,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                 // Any exception during the analysis is logged with the test id and turned into a
                 // tester failure, not a compliance failure.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, this.testCase.TestId + " -> ValidateTest()" + ex);
-                testCase.TestResultObject.UpdateTestResult(TestResult.TesterFail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Tester_Fail);
                 testCase.TestResultObject.UpdateTestDesc("Invalid Data received, Unable to calculate required measurements", -1);
             }
             return returnvalue;

@@ -114,13 +114,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
             try
             {
                 // A NotSupported result is turned into NoProceed and validation stops.
-                if (testCase.TestResultObject.TestResult == TestResult.NotSupported)
+                if (testCase.TestResultObject.TestResult == TestResult.TestNotSupported)
                 {
                     testCase.TestResultObject.TestResult = TestResult.NoProceed;
                     return false;
                 }
                 // Validation runs only when the overall result is not already TestPass.
-                if (!(testCase.TestResultObject.TestResult == TestResult.TestPass))
+                if (!(testCase.TestResultObject.TestResult == TestResult.PASS))
                 {
                     QITestResult qITestResult1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Difference of the average cycle lengths", 1);
                     QITestResult qITestResult2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "standard deviation of f_op", 2);
@@ -162,19 +162,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             if (respRPPacket.msgType == MsgType.ACK)
                                             {
                                                 validresponse = true;
-                                                qITestResult4.UpdateTestResult(TestResult.TestPass);
+                                                qITestResult4.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 validresponse = false;
-                                                qITestResult4.UpdateTestResult(TestResult.TestFail);
+                                                qITestResult4.UpdateTestResult(TestResult.FAIL);
                                             }
                                             qITestResult4.UpdateTestDesc("Received " + respRPPacket.msgType + " response for SRQ/fsk packet at " + StaticHelpers.FormatTime(respRPPacket.dStartTime, Units.ms));
                                         }
                                         else
                                         {
                                             validresponse = false;
-                                            qITestResult4.UpdateTestResult(TestResult.TestFail);
+                                            qITestResult4.UpdateTestResult(TestResult.FAIL);
                                             qITestResult4.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
                                         // Result 4 is added whether it passed or failed, so a
@@ -223,9 +223,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // -30.25 or -63.25 passes, and anything outside the
                                                                 // window fails qITestResult1.
                                                                 if (mean_t1t2 >= -63.25 && mean_t1t2 <= -30.25)
-                                                                    qITestResult1.UpdateTestResult(TestResult.TestPass);
+                                                                    qITestResult1.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    qITestResult1.UpdateTestResult(TestResult.TestFail);
+                                                                    qITestResult1.UpdateTestResult(TestResult.FAIL);
 
                                                                 qITestResult1.UpdateTestDesc("Difference of the average cycle lengths is :" + mean_t1t2.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.DifferenceOfTheAvgCycleLengths, rpMsg != null ? rpMsg.dStopTime.ToString() : null, mean_t1t2, Measurement_Unit.Ampere, Measurement_Unit_Prefix.nano));
@@ -233,17 +233,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // The standard deviation limits are inclusive, so
                                                                 // exactly 8 ns passes.
                                                                 if (std_fop <= 8)
-                                                                    qITestResult2.UpdateTestResult(TestResult.TestPass);
+                                                                    qITestResult2.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    qITestResult2.UpdateTestResult(TestResult.TestFail);
+                                                                    qITestResult2.UpdateTestResult(TestResult.FAIL);
 
                                                                 qITestResult2.UpdateTestDesc("standard deviation of f_op is :" + std_fop.ToString("#0.0#") + "ns Limit :[<=8ns]");
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviationOfF_Op, rpMsg != null ? rpMsg.dStopTime.ToString() : null, std_fop, Measurement_Unit.Ampere, Measurement_Unit_Prefix.nano));
 
                                                                 if (std_fmod <= 8)
-                                                                    qITestResult3.UpdateTestResult(TestResult.TestPass);
+                                                                    qITestResult3.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    qITestResult3.UpdateTestResult(TestResult.TestFail);
+                                                                    qITestResult3.UpdateTestResult(TestResult.FAIL);
 
                                                                 qITestResult3.UpdateTestDesc("standard deviation of f_mod is :" + std_fmod.ToString("#0.0#") + "ns Limit :[<=8ns]");
                                                                 // The f_mod deviation is recorded under the same
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                             else
                                                             {
                                                                 QITestResult qITestResult5 = new QITestResult("Unable to capture DMA data, verify setup and rerun",0);
-                                                                qITestResult5.UpdateTestResult(TestResult.TestAborted);
+                                                                qITestResult5.UpdateTestResult(TestResult.Aborted);
                                                                 testCase.TestResultObject.AddTest(qITestResult5, true);
                                                                 return blRetVal;
 
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     else
                                                     {
                                                         QITestResult qITestResult5 = new QITestResult("Measurement data not found, verify setup and rerun",0);
-                                                        qITestResult5.UpdateTestResult(TestResult.TestAborted);
+                                                        qITestResult5.UpdateTestResult(TestResult.Aborted);
                                                         testCase.TestResultObject.AddTest(qITestResult5, true);
                                                         return blRetVal;
 
@@ -301,43 +301,43 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             }
                                             else
                                             {
-                                                testCase.TestResultObject.UpdateTestResult(TestResult.TestAborted);
+                                                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                                                 testCase.TestResultObject.UpdateTestDesc("Unable to find RP/1 data packet");
                                             }
                                         }
                                         else
                                         {
-                                            testCase.TestResultObject.UpdateTestResult(TestResult.TestFail);
+                                            testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testCase.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
                                     else
                                     {
-                                        testCase.TestResultObject.UpdateTestResult(TestResult.TestAborted);
+                                        testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                                         testCase.TestResultObject.UpdateTestDesc("Unable to find SRQ/fsk data packet");
                                     }
                                 }
-                                else if (!(testCase.TestResultObject.TestResult == TestResult.TestPass))
+                                else if (!(testCase.TestResultObject.TestResult == TestResult.PASS))
                                 {
-                                    testCase.TestResultObject.UpdateTestResult(TestResult.TestAborted);
+                                    testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                                     testCase.TestResultObject.UpdateTestDesc("Unable to find SRQ/rpr data packet.");
                                 }
                             }
                             else
                             {
-                                testCase.TestResultObject.UpdateTestResult(TestResult.TestAborted);
+                                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                                 testCase.TestResultObject.UpdateTestDesc("Unable to enter Negotiation Phase");
                             }
                         }
-                        else if (!(testCase.TestResultObject.TestResult == TestResult.TestPass))
+                        else if (!(testCase.TestResultObject.TestResult == TestResult.PASS))
                         {
-                            testCase.TestResultObject.UpdateTestResult(TestResult.TestAborted);
+                            testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                             testCase.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");
                         }
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.TestAborted);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                         testCase.TestResultObject.UpdateTestDesc("Unable to enter Calibration Phase");
                     }
                 }
@@ -347,7 +347,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                 // Any exception during the lookups or the signal math ends as an aborted result
                 // with a generic description. The details go only to the debug log.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, testCase.TestId + " -> ValidateTest()" + ex);
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestAborted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Invalid Data received, Unable to calculate required measurements");
             }
 

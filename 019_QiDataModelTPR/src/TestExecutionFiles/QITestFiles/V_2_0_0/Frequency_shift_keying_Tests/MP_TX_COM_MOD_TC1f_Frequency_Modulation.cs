@@ -110,13 +110,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                 // A test that was never selected is reported as NotExecuted and is not validated.
                 if (testCase.TestResultObject.TestResult == TestResult.NotSelected)
                 {
-                    testCase.TestResultObject.TestResult = TestResult.NotExecuted;
+                    testCase.TestResultObject.TestResult = TestResult.NOT_EXECUTED;
                     return false;
                 }
 
                 // Tests that already passed are not validated again, so no sub-results or
                 // measurements are added twice.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     QITestResult testObj1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Difference of the average cycle lengths", 1);
                     QITestResult testObj2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : standard deviation of f_op", 2);
@@ -161,19 +161,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             if (tempusg.msgType == MsgType.FSK_Parameters)
                                             {
                                                 NRresponseReceived = true;
-                                                testObj10.UpdateTestResult(TestResult.Pass);
+                                                testObj10.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 NRresponseReceived = false;
-                                                testObj10.UpdateTestResult(TestResult.Fail);
+                                                testObj10.UpdateTestResult(TestResult.FAIL);
                                             }
                                             testObj10.UpdateTestDesc(String.Format("Received {0} response for SRQ/fsk packet at {1}", tempusg.msgType, StaticHelpers.FormatTime(tempusg.dStartTime, Units.Time_millisec)));
                                         }
                                         else
                                         {
                                             NRresponseReceived = false;
-                                            testObj10.UpdateTestResult(TestResult.Fail);
+                                            testObj10.UpdateTestResult(TestResult.FAIL);
                                             testObj10.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
                                         // The SRQ/fsk packet result is added whether it passed or
@@ -235,20 +235,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // The limit is inclusive on both ends, so -63.25 ns
                                                                 // and -30.25 ns both pass.
                                                                 if (absd_op >= -63.25 && absd_op <= -30.25)
-                                                                    testObj1.UpdateTestResult(TestResult.Pass);
+                                                                    testObj1.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    testObj1.UpdateTestResult(TestResult.Fail);
+                                                                    testObj1.UpdateTestResult(TestResult.FAIL);
                                                                 testObj1.UpdateTestDesc("Difference of the average cycle lengths is :" + absd_op.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.fskabsolutedifferenceofcyclelength, powerPacket != null ? powerPacket.dStopTime.ToString() : null, absd_op, Measurement_Unit.Time, Measurement_Unit_Prefix.nano));
 
-                                                                if (std_op <= 8) testObj2.UpdateTestResult(TestResult.Pass); else testObj2.UpdateTestResult(TestResult.Fail);
+                                                                if (std_op <= 8) testObj2.UpdateTestResult(TestResult.PASS); else testObj2.UpdateTestResult(TestResult.FAIL);
                                                                 testObj2.UpdateTestDesc("standard deviation of f_op is :" + std_op.ToString("#0.0#") + "ns Limit :[<=8ns]");
                                                                 // f_op and f_mod are both stored under the same
                                                                 // measurement type, so the report holds two entries
                                                                 // of that type, first f_op, then f_mod.
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Modulationfrequencytolernace, powerPacket != null ? powerPacket.dStopTime.ToString() : null, std_op, Measurement_Unit.Time, Measurement_Unit_Prefix.nano));
 
-                                                                if (std_mod <= 8) testObj3.UpdateTestResult(TestResult.Pass); else testObj3.UpdateTestResult(TestResult.Fail);
+                                                                if (std_mod <= 8) testObj3.UpdateTestResult(TestResult.PASS); else testObj3.UpdateTestResult(TestResult.FAIL);
                                                                 testObj3.UpdateTestDesc("standard deviation of f_mod is :" + std_mod.ToString("#0.0#") + "ns Limit :[<=8ns]");
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Modulationfrequencytolernace, powerPacket != null? powerPacket.dStopTime.ToString() : null, std_mod, Measurement_Unit.Time, Measurement_Unit_Prefix.nano));
                                                                 testCase.TestResultObject.AddTest(testObj1);
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         }
                                         else
                                         {
-                                            testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                            testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testCase.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                 testCase.TestResultObject.UpdateTestDesc("Unable to enter Negotiation phase.");
                             }
                         }
-                        else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                        else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                         {
                             testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                             testCase.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

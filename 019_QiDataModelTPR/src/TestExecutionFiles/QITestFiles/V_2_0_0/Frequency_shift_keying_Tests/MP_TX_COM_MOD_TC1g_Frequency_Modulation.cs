@@ -149,13 +149,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                 // validation stops. No packet analysis runs on it.
                 if(testCase.TestResultObject.TestResult == TestResult.ToBeManuallyDecided)
                 {
-                    testCase.TestResultObject.TestResult = TestResult.Incomplete;
+                    testCase.TestResultObject.TestResult = TestResult.INCOMPLETE;
                     return false;
                 }
 
                 // An existing Pass is left alone. Everything below runs only for results that are
                 // not already Pass.
-                if(!(testCase.TestResultObject.TestResult == TestResult.Pass))
+                if(!(testCase.TestResultObject.TestResult == TestResult.PASS))
                 {
                     QITestResult differencefcycle = new QITestResult((testCase.TestDetailsfromSpecVersion._testID + " : " + "Difference of the average cycle lengths"), 1);
 
@@ -205,19 +205,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             if (responsetofskdata.msgType == MsgType.Ack)
                                             {
                                                 canWeProceed = true;
-                                                Validateresponse.UpdateTestResult(TestResult.Pass);
+                                                Validateresponse.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 canWeProceed = false;
-                                                Validateresponse.UpdateTestResult(TestResult.Fail);
+                                                Validateresponse.UpdateTestResult(TestResult.FAIL);
                                             }
                                             Validateresponse.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", responsetofskdata.msgType, StaticHelpers.FormatTime(responsetofskdata.dStartTime)));
                                         }
                                         else
                                         {
                                             canWeProceed = false;
-                                            Validateresponse.UpdateTestResult(TestResult.Fail);
+                                            Validateresponse.UpdateTestResult(TestResult.FAIL);
                                             Validateresponse.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
 
@@ -287,9 +287,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // Both bounds are inclusive and in nanoseconds. For
                                                                 // example, -45.0 passes, while -30.0 and -63.5 fail.
                                                                 if (difference_f_cycle >= -63.25 && difference_f_cycle <= -30.25)
-                                                                    differencefcycle.UpdateTestResult(TestResult.Pass);
+                                                                    differencefcycle.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    differencefcycle.UpdateTestResult(TestResult.Fail);
+                                                                    differencefcycle.UpdateTestResult(TestResult.FAIL);
 
                                                                 differencefcycle.UpdateTestDesc("Difference of the average cycle lengths is :" + difference_f_cycle.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
 
@@ -298,18 +298,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // Both standard deviations use the same limit of 8
                                                                 // ns, inclusive. A value of exactly 8.0 passes.
                                                                 if (avgOfstdDevfrequency <= 8)
-                                                                    avgofstdDevfrequency.UpdateTestResult(TestResult.Pass);
+                                                                    avgofstdDevfrequency.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    avgofstdDevfrequency.UpdateTestResult(TestResult.Fail);
+                                                                    avgofstdDevfrequency.UpdateTestResult(TestResult.FAIL);
 
                                                                 avgofstdDevfrequency.UpdateTestDesc("standard deviation of f_op is :" + avgOfstdDevfrequency.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Avg_of_stdev_f_op, (receivedPower != null ? receivedPower.dStopTime.ToString() : null), avgOfstdDevfrequency, Measurement_Unit.dBm));
 
                                                                 if (avgOfstdDev2frequency <= 8)
-                                                                    avgofstdDev2frequency.UpdateTestResult(TestResult.Pass);
+                                                                    avgofstdDev2frequency.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    avgofstdDev2frequency.UpdateTestResult(TestResult.Fail);
+                                                                    avgofstdDev2frequency.UpdateTestResult(TestResult.FAIL);
 
                                                                 avgofstdDev2frequency.UpdateTestDesc("standard deviation of f_mod is :" + avgOfstdDev2frequency.ToString("#0.0#") + "ns Limit :[<=8ns]");
 
@@ -359,7 +359,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         }
                                         else
                                         {
-                                            testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                            testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testCase.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
@@ -374,7 +374,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                     // A result that is already Pass is never downgraded to Error
                                     // here. The same rule applies in the missing-file branch
                                     // further down.
-                                    if(!(testCase.TestResultObject.TestResult == TestResult.Pass))
+                                    if(!(testCase.TestResultObject.TestResult == TestResult.PASS))
                                     {
                                         testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                                         testCase.TestResultObject.UpdateTestDesc("Unable to find SRQ/rpr data packet."); 
@@ -389,7 +389,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         }
                         else
                         {
-                            if(!(testCase.TestResultObject.TestResult == TestResult.Pass))
+                            if(!(testCase.TestResultObject.TestResult == TestResult.PASS))
                             {
                                 testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                                 testCase.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

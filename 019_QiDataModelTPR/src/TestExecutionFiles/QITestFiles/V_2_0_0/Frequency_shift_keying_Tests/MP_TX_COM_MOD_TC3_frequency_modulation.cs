@@ -121,11 +121,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
             bool result = false;
             try
             {
-                if (testCase.TestResultObject.TestResult != TestResult.Skip)
+                if (testCase.TestResultObject.TestResult != TestResult.SKIPPED)
                 {
                     // A case that has already passed is not validated again. Skip aborts the case
                     // and returns false.
-                    if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                    if (testCase.TestResultObject.TestResult != TestResult.PASS)
                     {
 
                         QITestResult reqCyclelen_Diff = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Difference of the average cycle lengths", 1);
@@ -168,19 +168,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 if (RespSRQData.msgType == MsgType.ACK)
                                                 {
                                                     bSRQ_TPR = true;
-                                                    SRQDataPkt.UpdateTestResult(TestResult.Pass, null, "");
+                                                    SRQDataPkt.UpdateTestResult(TestResult.PASS, null, "");
                                                 }
                                                 else
                                                 {
                                                     bSRQ_TPR = false;
-                                                    SRQDataPkt.UpdateTestResult(TestResult.Fail, null, "");
+                                                    SRQDataPkt.UpdateTestResult(TestResult.FAIL, null, "");
                                                 }
                                                 SRQDataPkt.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", RespSRQData.msgType, RespSRQData.dStartTime.FormatTime(Units.Milli)));
                                             }
                                             else
                                             {
                                                 bSRQ_TPR = false;
-                                                SRQDataPkt.UpdateTestResult(TestResult.Fail, null, "");
+                                                SRQDataPkt.UpdateTestResult(TestResult.FAIL, null, "");
                                                 SRQDataPkt.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                             }
                                             testCase.TestResultObject.AddTest(SRQDataPkt, true);
@@ -239,25 +239,25 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     // and the nano prefix on the stored measurement
                                                                     // show.
                                                                     if (OverallDifference_Avgcyclelength >= 249 && OverallDifference_Avgcyclelength <= 282) 
-                                                                        reqCyclelen_Diff.UpdateTestResult(TestResult.Pass);
+                                                                        reqCyclelen_Diff.UpdateTestResult(TestResult.PASS);
                                                                     else
-                                                                        reqCyclelen_Diff.UpdateTestResult(TestResult.Fail);
+                                                                        reqCyclelen_Diff.UpdateTestResult(TestResult.FAIL);
                                                                     reqCyclelen_Diff.UpdateTestDesc("Difference of the average cycle lengths is :" + OverallDifference_Avgcyclelength.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Time,(RP1Packet != null) ? RP1Packet.dStopTime.ToString() : null,OverallDifference_Avgcyclelength,Measurement_Unit.Seconds,Measurement_Unit_Prefix.nano));
 
                                                                     // The f_op and f_mod limits are both inclusive at
                                                                     // 20, so exactly 20 passes.
                                                                     if (f1var <= 20) 
-                                                                        statdev_op.UpdateTestResult(TestResult.Pass);
+                                                                        statdev_op.UpdateTestResult(TestResult.PASS);
                                                                     else 
-                                                                        statdev_op.UpdateTestResult(TestResult.Fail);
+                                                                        statdev_op.UpdateTestResult(TestResult.FAIL);
                                                                     statdev_op.UpdateTestDesc("standard deviation of f_op is :" + f1var.ToString("#0.0#") +"ns Limit :[<=20ns]");
                                                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FreqyOp, (RP1Packet != null) ? RP1Packet.dStopTime.ToString() : null, f1var, Measurement_Unit.Seconds, Measurement_Unit_Prefix.nano));
 
                                                                     if (f2var <= 20) 
-                                                                        statdev_ctrl.UpdateTestResult(TestResult.Pass);
+                                                                        statdev_ctrl.UpdateTestResult(TestResult.PASS);
                                                                     else 
-                                                                        statdev_ctrl.UpdateTestResult(TestResult.Fail);
+                                                                        statdev_ctrl.UpdateTestResult(TestResult.FAIL);
                                                                     statdev_ctrl.UpdateTestDesc("standard deviation of f_mod is :" + f2var.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                                     // This measurement is stored under the same FreqyOp
                                                                     // type as the f_op measurement above, so the two
@@ -304,7 +304,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             }
                                             else
                                             {
-                                                testCase.TestResultObject.UpdateTestResult(TestResult.Fail, null, "");
+                                                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL, null, "");
                                                 testCase.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                             }
                                         }
@@ -330,7 +330,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                             {
                                 // This check is always true here, because this block is reached
                                 // only when the overall result is not Pass.
-                                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                 {
                                     testCase.TestResultObject.UpdateTestResult(TestResult.Error, null, "");
                                     testCase.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");
@@ -344,7 +344,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         }
                     }
                 }
-                else { testCase.TestResultObject.TestResult = TestResult.AbortTest; return false; }
+                else { testCase.TestResultObject.TestResult = TestResult.Aborted; return false; }
             }
             catch (Exception ex)
             {

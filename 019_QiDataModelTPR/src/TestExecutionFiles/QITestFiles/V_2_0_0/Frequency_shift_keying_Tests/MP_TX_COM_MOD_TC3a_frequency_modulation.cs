@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     return false;
                 }
                 // A result that is already Pass is left unchanged, and no subtests are added.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     // The numbers after the descriptions set the order of the subtests: 1 for the
                     // cycle-length difference, 2 and 3 for the deviations, 4 for the SRQ/fsk
@@ -223,12 +223,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             if (qIMsg_RSPfsk_1_5_Min.msgType == MsgType.RPrp)
                                             {
                                                 verified = true;
-                                                _ms_6_3_7_SRQ_fsk.UpdateTestResult(TestResult.Pass);
+                                                _ms_6_3_7_SRQ_fsk.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 verified = false;
-                                                _ms_6_3_7_SRQ_fsk.UpdateTestResult(TestResult.Fail);
+                                                _ms_6_3_7_SRQ_fsk.UpdateTestResult(TestResult.FAIL);
                                             }
 
                                             _ms_6_3_7_SRQ_fsk.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", qIMsg_RSPfsk_1_5_Min.msgType, StaticHelpers.FormatTime(qIMsg_RSPfsk_1_5_Min.dStartTime, Units.s)), -1);
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         else
                                         {
                                             verified = false;
-                                            _ms_6_3_7_SRQ_fsk.UpdateTestResult(TestResult.Fail);
+                                            _ms_6_3_7_SRQ_fsk.UpdateTestResult(TestResult.FAIL);
                                             _ms_6_3_7_SRQ_fsk.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
                                         testCase.TestResultObject.AddTest(_ms_6_3_7_SRQ_fsk);
@@ -287,9 +287,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // Both ends count as passing, so 249.0 and 282.0
                                                                 // pass, while 248.9 and 282.1 fail.
                                                                 if (avg >= 249 && avg <= 282)
-                                                                    _difference_of_the_average_cycle_lengths_3a.UpdateTestResult(TestResult.Pass);
+                                                                    _difference_of_the_average_cycle_lengths_3a.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    _difference_of_the_average_cycle_lengths_3a.UpdateTestResult(TestResult.Fail);
+                                                                    _difference_of_the_average_cycle_lengths_3a.UpdateTestResult(TestResult.FAIL);
 
                                                                 _difference_of_the_average_cycle_lengths_3a.UpdateTestDesc("Difference of the average cycle lengths is :" + avg.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Phase_jitter_80, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, avg, Measurement_Unit.s, Measurement_Unit_Prefix.n));
@@ -297,15 +297,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // inclusive. A value of 20.0 passes and 20.01 fails.
                                                                 // The f_mod deviation below uses the same rule.
                                                                 if (stdOp <= 20)
-                                                                    _ms_1_3a_2_4_std_f_op.UpdateTestResult(TestResult.Pass);
+                                                                    _ms_1_3a_2_4_std_f_op.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    _ms_1_3a_2_4_std_f_op.UpdateTestResult(TestResult.Fail);
+                                                                    _ms_1_3a_2_4_std_f_op.UpdateTestResult(TestResult.FAIL);
                                                                 _ms_1_3a_2_4_std_f_op.UpdateTestDesc("standard deviation of f_op is :" + stdOp.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.SD_of_f_mod_81, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, stdOp, Measurement_Unit.s, Measurement_Unit_Prefix.n));
                                                                 if (stdmod <= 20)
-                                                                    _ms_1_3a_2_4_std_f_mod.UpdateTestResult(TestResult.Pass);
+                                                                    _ms_1_3a_2_4_std_f_mod.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    _ms_1_3a_2_4_std_f_mod.UpdateTestResult(TestResult.Fail);
+                                                                    _ms_1_3a_2_4_std_f_mod.UpdateTestResult(TestResult.FAIL);
                                                                 _ms_1_3a_2_4_std_f_mod.UpdateTestDesc("standard deviation of f_mod is :" + stdmod.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.SD_of_f_mod_81, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, stdmod, Measurement_Unit.s, Measurement_Unit_Prefix.n));
 
@@ -316,7 +316,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                             else
                                                             {
                                                                 QITestResult _2_5Ms_RP1_tp = new QITestResult("Unable to capture DMA data, verify setup and rerun", (int)ComplianceSubtestEnum.None);
-                                                                _2_5Ms_RP1_tp.UpdateTestResult(TestResult.Incomplete);
+                                                                _2_5Ms_RP1_tp.UpdateTestResult(TestResult.INCOMPLETE);
                                                                 testCase.TestResultObject.AddTest(_2_5Ms_RP1_tp);
                                                                 return testExecuted;
                                                             }
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     else
                                                     {
                                                         QITestResult _2_5Ms_RP1_tp = new QITestResult("Measurement data not found, verify setup and rerun", (int)ComplianceSubtestEnum.None);
-                                                        _2_5Ms_RP1_tp.UpdateTestResult(TestResult.Incomplete);
+                                                        _2_5Ms_RP1_tp.UpdateTestResult(TestResult.INCOMPLETE);
                                                         testCase.TestResultObject.AddTest(_2_5Ms_RP1_tp);
                                                         return testExecuted;
                                                     }
@@ -347,46 +347,46 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             }
                                             else
                                             {
-                                                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                                                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                                                 testCase.TestResultObject.UpdateTestDesc("Unable to find RP/1 data packet.");
                                             }
                                         }
                                         else
                                         {
-                                            testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                            testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testCase.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
                                     else
                                     {
-                                        testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                                        testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                                         testCase.TestResultObject.UpdateTestDesc("Unable to find SRQ/fsk data packet");
                                     }
                                 }
                                 else
                                 {
-                                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                                     testCase.TestResultObject.UpdateTestDesc("Unable to find SRQ/rpr data packet");
                                 }
                             }
                             else
                             {
-                                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                                 testCase.TestResultObject.UpdateTestDesc("Unable to enter Negotiation phase.");
                             }
                         }
                         else
                         {
-                            if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                            if (testCase.TestResultObject.TestResult != TestResult.PASS)
                             {
-                                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                                 testCase.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");
                             }
                         }
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                         testCase.TestResultObject.UpdateTestDesc("Unable to enter Calibration phase.");
                     }
                 }
@@ -395,7 +395,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
             catch (Exception ex)
             {
                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, testCase.TestId + " -> ValidateTest()" + ex);
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Invalid Data received, Unable to calculate required measurements");
             }
             

@@ -147,12 +147,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
             {
                 // A skipped test is reported as NotRun rather than validated. A result already at
                 // Pass is left untouched, since neither branch runs.
-                if (testCase.TestResultObject.TestResult == TestResult.Skip)
+                if (testCase.TestResultObject.TestResult == TestResult.SKIPPED)
                 {
-                    testCase.TestResultObject.TestResult = TestResult.NotRun;
+                    testCase.TestResultObject.TestResult = TestResult.NOT_RUN;
                     return false;
                 }
-                else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     //RunMode = 5W
                     #region Validate_TestResults
@@ -193,19 +193,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             if (responseResp_2298.msgType == (MsgType)0xAAE7)
                                             {
                                                 isPktSent = true;
-                                                Res_VerifySRQ.UpdateTestResult(TestResult.Pass);
+                                                Res_VerifySRQ.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 isPktSent = false;
-                                                Res_VerifySRQ.UpdateTestResult(TestResult.Fail);
+                                                Res_VerifySRQ.UpdateTestResult(TestResult.FAIL);
                                             }
                                             Res_VerifySRQ.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", responseResp_2298.msgType, StaticHelpers.FormatTime(responseResp_2298.dStartTime, AppFrameWork.Units.s)), -1);
                                         }
                                         else
                                         {
                                             isPktSent = false;
-                                            Res_VerifySRQ.UpdateTestResult(TestResult.Fail);
+                                            Res_VerifySRQ.UpdateTestResult(TestResult.FAIL);
                                             Res_VerifySRQ.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun", -1);
                                         }
                                         testCase.TestResultObject.AddTest(Res_VerifySRQ, true);
@@ -257,8 +257,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // changes.
                                                                 Lane1.GetFrequencyModulationDepth(125, out dataDiff, out m_StdDev_fop, out m_StdDev_fmod, ModuleHelperTPR.scopeModeOfRun, qiData);
                                                                 //Validating testResults
-                                                                if (dataDiff >= 249 && dataDiff <= 282) { Res_DiffBTWInputOutput.UpdateTestResult(TestResult.Pass); }
-                                                                else { Res_DiffBTWInputOutput.UpdateTestResult(TestResult.Fail); }
+                                                                if (dataDiff >= 249 && dataDiff <= 282) { Res_DiffBTWInputOutput.UpdateTestResult(TestResult.PASS); }
+                                                                else { Res_DiffBTWInputOutput.UpdateTestResult(TestResult.FAIL); }
                                                                 Res_DiffBTWInputOutput.UpdateTestDesc("Difference of the average cycle lengths is :" + dataDiff.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]", -1);
                                                                 // The value is recorded with a Hz unit although the
                                                                 // description above states ns; a report reader must
@@ -267,13 +267,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                                                                 // Inclusive limit: exactly 20 passes. The same limit
                                                                 // and rule apply to f_mod below.
-                                                                if (m_StdDev_fop <= 20) { Res_fop_standardDeviation.UpdateTestResult(TestResult.Pass); }
-                                                                else { Res_fop_standardDeviation.UpdateTestResult(TestResult.Fail); }
+                                                                if (m_StdDev_fop <= 20) { Res_fop_standardDeviation.UpdateTestResult(TestResult.PASS); }
+                                                                else { Res_fop_standardDeviation.UpdateTestResult(TestResult.FAIL); }
                                                                 Res_fop_standardDeviation.UpdateTestDesc("standard deviation of f_op is :" + m_StdDev_fop.ToString("#0.0#") + "ns Limit :[<=20ns]", -1);
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviation, (responseToMsg == null ? null : responseToMsg.dStopTime.ToString()), m_StdDev_fop, Measurement_Unit.Hz_Hertz, Measurement_Unit_Prefix.none));
 
-                                                                if (m_StdDev_fmod <= 20) { Res_fmod_standardDeviation.UpdateTestResult(TestResult.Pass); }
-                                                                else { Res_fmod_standardDeviation.UpdateTestResult(TestResult.Fail); }
+                                                                if (m_StdDev_fmod <= 20) { Res_fmod_standardDeviation.UpdateTestResult(TestResult.PASS); }
+                                                                else { Res_fmod_standardDeviation.UpdateTestResult(TestResult.FAIL); }
                                                                 Res_fmod_standardDeviation.UpdateTestDesc("standard deviation of f_mod is :" + m_StdDev_fmod.ToString("#0.0#") + "ns Limit :[<=20ns]", -1);
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviation, (responseToMsg == null ? null : responseToMsg.dStopTime.ToString()), m_StdDev_fmod, Measurement_Unit.Hz_Hertz, Measurement_Unit_Prefix.none));
                                                                 // Sub-results are added only after all three
@@ -323,7 +323,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         }
                                         else//SRQ/fsk invalid responses
                                         {
-                                            testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                            testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testCase.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet", -1);
                                         }
                                     }
@@ -346,7 +346,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                 testCase.TestResultObject.UpdateTestDesc("Unable to enter Negotiation phase.", -1);
                             }
                         }
-                        else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                        else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                         {
                             testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                             testCase.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.", -1);

@@ -136,14 +136,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
             try
             {
                 // A manual fail is turned into Aborted and skips all checks.
-                if (testCase.TestResultObject.TestResult == TestResult.Fail_Manual)
+                if (testCase.TestResultObject.TestResult == TestResult.FailedManual)
                 {
                     testCase.TestResultObject.TestResult = TestResult.Aborted;
                     return false;
                 }
                 // An already passed result is left as it is; only other results are validated
                 // again.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass_)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     // The numbers 1 to 4 passed as the second argument number the four
                     // sub-results.
@@ -189,19 +189,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             if (_FSK_ErrRes.msgType == MsgType.MP_TX_COM_MsgType_ABDB)
                                             {
                                                 pResult = true;
-                                                qtr_1000Cg.UpdateTestResult(TestResult.Pass_);
+                                                qtr_1000Cg.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 pResult = false;
-                                                qtr_1000Cg.UpdateTestResult(TestResult.Fail);
+                                                qtr_1000Cg.UpdateTestResult(TestResult.FAIL);
                                             }
                                             qtr_1000Cg.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", _FSK_ErrRes.msgType, StaticHelpers.FormatTime(_FSK_ErrRes.dStartTime)));
                                         }
                                         else
                                         {
                                             pResult = false;
-                                            qtr_1000Cg.UpdateTestResult(TestResult.Fail);
+                                            qtr_1000Cg.UpdateTestResult(TestResult.FAIL);
                                             qtr_1000Cg.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
 
@@ -255,8 +255,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                                                                 // Inclusive window in ns: 249 and 282 pass, while
                                                                 // 248.9 or 282.1 fail.
-                                                                if (freq_dev >= 249 && freq_dev <= 282) qtr_1000Ch2_s.UpdateTestResult(TestResult.Pass_);
-                                                                else qtr_1000Ch2_s.UpdateTestResult(TestResult.Fail);
+                                                                if (freq_dev >= 249 && freq_dev <= 282) qtr_1000Ch2_s.UpdateTestResult(TestResult.PASS);
+                                                                else qtr_1000Ch2_s.UpdateTestResult(TestResult.FAIL);
 
                                                                 qtr_1000Ch2_s.UpdateTestDesc("Difference of the average cycle lengths is :" + freq_dev.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                                                 // qi_repsone is not null inside this branch, so the
@@ -269,8 +269,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
 
                                                                 // Inclusive limit: 20.0 ns passes, 20.01 ns fails.
-                                                                if (fop_deviation <= 20) qtr_1000Ch2_t.UpdateTestResult(TestResult.Pass_);
-                                                                else qtr_1000Ch2_t.UpdateTestResult(TestResult.Fail);
+                                                                if (fop_deviation <= 20) qtr_1000Ch2_t.UpdateTestResult(TestResult.PASS);
+                                                                else qtr_1000Ch2_t.UpdateTestResult(TestResult.FAIL);
 
                                                                 qtr_1000Ch2_t.UpdateTestDesc("standard deviation of f_op is :" + fop_deviation.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TC3a_Std_Dev_of_fop, qi_repsone != null ? qi_repsone.dStopTime.ToString() : null, fop_deviation, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
@@ -280,8 +280,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 #region Standard deviation fmod
 
 
-                                                                if (fmod_deviation <= 20) qtr_1000Ch2_r.UpdateTestResult(TestResult.Pass_);
-                                                                else qtr_1000Ch2_r.UpdateTestResult(TestResult.Fail);
+                                                                if (fmod_deviation <= 20) qtr_1000Ch2_r.UpdateTestResult(TestResult.PASS);
+                                                                else qtr_1000Ch2_r.UpdateTestResult(TestResult.FAIL);
 
                                                                 qtr_1000Ch2_r.UpdateTestDesc("standard deviation of f_mod is :" + fmod_deviation.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                                 // Recorded under the same measurement type as the
@@ -337,7 +337,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         }
                                         else
                                         {
-                                            testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                            testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testCase.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
 
@@ -364,7 +364,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         {
                             // Already passed results never reach here because of the check above,
                             // so a missing file always ends in Error.
-                            if (testCase.TestResultObject.TestResult != TestResult.Pass_)
+                            if (testCase.TestResultObject.TestResult != TestResult.PASS)
                             {
                                 testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                                 testCase.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

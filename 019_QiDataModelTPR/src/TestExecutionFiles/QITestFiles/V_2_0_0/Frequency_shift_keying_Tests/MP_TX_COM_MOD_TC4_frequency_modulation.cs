@@ -143,12 +143,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
             bool retVal = false;
             try
             {
-                if (this.testCase.TestResultObject.TestResult == TestResult.NotExecuted)
+                if (this.testCase.TestResultObject.TestResult == TestResult.NOT_EXECUTED)
                 {
-                    this.testCase.TestResultObject.TestResult = TestResult.NotApplicable;
+                    this.testCase.TestResultObject.TestResult = TestResult.NA;
                     return false;
                 }
-                if (this.testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (this.testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     QITestResult subTestResult = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Difference of the average cycle lengths", 1);
                     QITestResult subTestResult1 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : standard deviation of f_op", 2);
@@ -190,19 +190,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 if (qIMsg_rpr_reply.msgType == MsgType.RPFskAck)
                                                 {
                                                     ReceivedResonse = true;
-                                                    subTestResult3.UpdateTestResult(TestResult.Pass);
+                                                    subTestResult3.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 else
                                                 {
                                                     ReceivedResonse = false;
-                                                    subTestResult3.UpdateTestResult(TestResult.Fail);
+                                                    subTestResult3.UpdateTestResult(TestResult.FAIL);
                                                 }
                                                 subTestResult3.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", qIMsg_rpr_reply.msgType, StaticHelpers.FormatTime(qIMsg_rpr_reply.dStartTime)));
                                             }
                                             else
                                             {
                                                 ReceivedResonse = false;
-                                                subTestResult3.UpdateTestResult(TestResult.Fail);
+                                                subTestResult3.UpdateTestResult(TestResult.FAIL);
                                                 subTestResult3.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                             }
                                             this.testCase.TestResultObject.AddTest(subTestResult3, true);
@@ -249,10 +249,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     qiSignalLane.GetFrequencyModulationDepth(125, out _periodTimeAvg, out _pktSTDDeviation, out _bitSTDDeviation, ModuleHelperTPR.scopeModeOfRun, fSKEyeData);
                                                                     if (_periodTimeAvg >= 249 && _periodTimeAvg <= 282)
                                                                     {
-                                                                        subTestResult.UpdateTestResult(TestResult.Pass);
+                                                                        subTestResult.UpdateTestResult(TestResult.PASS);
                                                                     }
                                                                     else
-                                                                        subTestResult.UpdateTestResult(TestResult.Fail);
+                                                                        subTestResult.UpdateTestResult(TestResult.FAIL);
 
                                                                     subTestResult.UpdateTestDesc("Difference of the average cycle lengths is :"+_periodTimeAvg.ToString("#0.0#")+"ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                                                     // Both deviation checks below are recorded under
@@ -261,17 +261,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.DMA_Measurements, receivedPowerPkt != null ? receivedPowerPkt.dStopTime.ToString() :null, _periodTimeAvg, Measurement_Unit.TIME_MEASUREMENT, Measurement_Unit_Prefix.NANO)); 
 
                                                                     if (_pktSTDDeviation <= 20)
-                                                                        subTestResult1.UpdateTestResult(TestResult.Pass);
+                                                                        subTestResult1.UpdateTestResult(TestResult.PASS);
                                                                     else
-                                                                        subTestResult1.UpdateTestResult(TestResult.Fail);
+                                                                        subTestResult1.UpdateTestResult(TestResult.FAIL);
 
                                                                     subTestResult1.UpdateTestDesc("standard deviation of f_op is :" + _pktSTDDeviation.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                                      testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.BitTPacket_Measurements, receivedPowerPkt != null ? receivedPowerPkt.dStopTime.ToString() : null, _pktSTDDeviation, Measurement_Unit.TIME_MEASUREMENT, Measurement_Unit_Prefix.NANO));
 
                                                                     if (_bitSTDDeviation <= 20)
-                                                                        subTestResult2.UpdateTestResult(TestResult.Pass);
+                                                                        subTestResult2.UpdateTestResult(TestResult.PASS);
                                                                     else
-                                                                        subTestResult2.UpdateTestResult(TestResult.Fail);
+                                                                        subTestResult2.UpdateTestResult(TestResult.FAIL);
 
                                                                     subTestResult2.UpdateTestDesc("standard deviation of f_mod is :" + _bitSTDDeviation.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.BitTPacket_Measurements, receivedPowerPkt != null ? receivedPowerPkt.dStopTime.ToString() : null, _bitSTDDeviation, Measurement_Unit.TIME_MEASUREMENT, Measurement_Unit_Prefix.NANO));
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             }
                                             else
                                             {
-                                                this.testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                                this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                                 this.testCase.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                             }
                                         }
@@ -351,7 +351,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                             {
                                 // A Pass already set by another path is kept even when the
                                 // waveform file is missing.
-                                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                 {
                                     this.testCase.TestResultObject.UpdateTestResult(TestResult.PartiallyPass);
                                     this.testCase.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

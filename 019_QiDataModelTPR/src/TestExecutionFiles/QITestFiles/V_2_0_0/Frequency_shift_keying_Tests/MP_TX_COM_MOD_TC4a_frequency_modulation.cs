@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                 }
                 // Only cases that have not already passed are validated, so calling this again on
                 // a passed case changes nothing.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     // The numeric argument orders the sub-results: the cycle-length difference is
                     // 1, the two standard deviations are 2 and 3, and the packet-field check is 4.
@@ -192,12 +192,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             // result.
                                             if (qIRespPkt.msgType == MsgType.CertFail)
                                             {
-                                                qITestResultValidateSRQPkt.UpdateTestResult(TestResult.Pass);
+                                                qITestResultValidateSRQPkt.UpdateTestResult(TestResult.PASS);
                                                 IsResponsepktSent = true;
                                             }
                                             else
                                             {
-                                                qITestResultValidateSRQPkt.UpdateTestResult(TestResult.Fail);
+                                                qITestResultValidateSRQPkt.UpdateTestResult(TestResult.FAIL);
                                                 IsResponsepktSent = false;
                                             }
                                             qITestResultValidateSRQPkt.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", qIRespPkt.msgType, StaticHelpers.FormatTime(qIRespPkt.dStartTime, Units.mS)));
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         else
                                         {
                                             IsResponsepktSent = false;
-                                            qITestResultValidateSRQPkt.UpdateTestResult(TestResult.Fail);
+                                            qITestResultValidateSRQPkt.UpdateTestResult(TestResult.FAIL);
                                             qITestResultValidateSRQPkt.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
                                         // The packet-field result is added on both paths, whether
@@ -255,9 +255,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // example, 249.0 and 282.0 pass, while 248.9 and
                                                                 // 282.1 fail.
                                                                 if (averageCycle >= 249 && averageCycle <= 282)
-                                                                    qITestResultDiffAvgLen.UpdateTestResult(TestResult.Pass);
+                                                                    qITestResultDiffAvgLen.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    qITestResultDiffAvgLen.UpdateTestResult(TestResult.Fail);
+                                                                    qITestResultDiffAvgLen.UpdateTestResult(TestResult.FAIL);
                                                                 // The "#0.0#" format shows at least one and at most
                                                                 // two decimals. For example, 265 prints as "265.0"
                                                                 // and 265.456 prints as "265.46".
@@ -268,9 +268,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 /// Power transfer Test Case-4a : Frequency modulation: 15. standard deviation of f_op
                                                                 /// The standard deviation over 10 subsequent half-cycles of the FSK signal’s f_op SHALL be 0 to 20 nanoseconds.
                                                                 if (fop <= 20)
-                                                                    qITestResultFopSTD.UpdateTestResult(TestResult.Pass);
+                                                                    qITestResultFopSTD.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    qITestResultFopSTD.UpdateTestResult(TestResult.Fail);
+                                                                    qITestResultFopSTD.UpdateTestResult(TestResult.FAIL);
                                                                 qITestResultFopSTD.UpdateTestDesc("standard deviation of f_op is :" + fop.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                                 //Measurement object update 
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviationOfFOP, qIRp1 != null ? qIRp1.dStopTime.ToString() : null, fop, Measurement_Unit.nanoseconds, Measurement_Unit_Prefix.Undefined));
@@ -278,9 +278,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 /// Power transfer Test Case-4a : Frequency modulation: 16. standard deviation of f_mod
                                                                 /// The standard deviation over 10 subsequent half-cycles of the FSK signal’s f_mod SHALL be 0 to 20 nanoseconds in CTA Mode
                                                                 if (fmod <= 20)
-                                                                    qITestResultFmodSTd.UpdateTestResult(TestResult.Pass);
+                                                                    qITestResultFmodSTd.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    qITestResultFmodSTd.UpdateTestResult(TestResult.Fail);
+                                                                    qITestResultFmodSTd.UpdateTestResult(TestResult.FAIL);
                                                                 qITestResultFmodSTd.UpdateTestDesc("standard deviation of f_mod is :" + fmod.ToString("#0.0#") + "ns Limit :[<=20ns]");
                                                                 //Measurement object update 
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviationOfFOP, qIRp1 != null ? qIRp1.dStopTime.ToString() : null, fmod, Measurement_Unit.nanoseconds, Measurement_Unit_Prefix.Undefined));
@@ -336,7 +336,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         else
                                         {
                                             ///QIPING-271
-                                            testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                            testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testCase.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
@@ -359,7 +359,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                             }
                             /// </Negotiate Phase update> 
                         }
-                        else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                        else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                         {
                             testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                             testCase.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

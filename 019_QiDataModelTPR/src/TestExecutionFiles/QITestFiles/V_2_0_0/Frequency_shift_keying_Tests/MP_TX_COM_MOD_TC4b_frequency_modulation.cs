@@ -122,14 +122,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
             {
                 // A NotApplicable result at this point means execution never ran; it is turned
                 // into a not-executed error and the method returns false.
-                if (testCase.TestResultObject.TestResult == TestResult.NotApplicable)
+                if (testCase.TestResultObject.TestResult == TestResult.NA)
                 {
                     testCase.TestResultObject.TestResult = TestResult._Error_Not_Executed;
                     return false;
                 }
                 // Validation runs only when the case is not already Pass, so calling it again on a
                 // passed case changes nothing.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     QITestResult differenceofthecycleLengths = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Difference of the average cycle lengths", 1);
                     QITestResult fopstndvtn = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : standard deviation of f_op", 2);
@@ -179,13 +179,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             if (srqFSKdatapkt.msgType == MsgType._FF93)
                                             {
                                                 isValidSRQfsk = true;
-                                                SRQfskPacketField.UpdateTestResult(TestResult.Pass);
+                                                SRQfskPacketField.UpdateTestResult(TestResult.PASS);
 
                                             }
                                             else
                                             {
                                                 isValidSRQfsk = false;
-                                                SRQfskPacketField.UpdateTestResult(TestResult.Fail);
+                                                SRQfskPacketField.UpdateTestResult(TestResult.FAIL);
 
                                             }
                                             SRQfskPacketField.UpdateTestDesc("Received " + srqFSKdatapkt.msgType + " response for SRQ/fsk packet at " + StaticHelpers.FormatTime(srqFSKdatapkt.dStartTime, Units.Sec));
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         else
                                         {
                                             isValidSRQfsk = false;
-                                            SRQfskPacketField.UpdateTestResult(TestResult.Fail);
+                                            SRQfskPacketField.UpdateTestResult(TestResult.FAIL);
                                             SRQfskPacketField.UpdateTestDesc("No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
                                         // The SRQ/fsk sub-result is added in every branch that
@@ -255,9 +255,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // bounds appear in the description text on the next
                                                                 // lines, so change them together.
                                                                 if (averageCyclelengthsdiff >= 249 && averageCyclelengthsdiff <= 282)
-                                                                    differenceofthecycleLengths.UpdateTestResult(TestResult.Pass);
+                                                                    differenceofthecycleLengths.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    differenceofthecycleLengths.UpdateTestResult(TestResult.Fail);
+                                                                    differenceofthecycleLengths.UpdateTestResult(TestResult.FAIL);
                                                                 differenceofthecycleLengths.UpdateTestDesc("Difference of the average cycle lengths is :" + averageCyclelengthsdiff.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
 
                                                                 testCase.m_MeasurementObj.Add(UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_CyclePeriodDeviation,
@@ -265,9 +265,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     , averageCyclelengthsdiff, Measurement_Unit.Sec, prefix: Measurement_Unit_Prefix.Nano));
 
                                                                 if (fopstndvtnvalue <= 20)
-                                                                    fopstndvtn.UpdateTestResult(TestResult.Pass);
+                                                                    fopstndvtn.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    fopstndvtn.UpdateTestResult(TestResult.Fail);
+                                                                    fopstndvtn.UpdateTestResult(TestResult.FAIL);
                                                                 fopstndvtn.UpdateTestDesc("standard deviation of f_op is :" + fopstndvtnvalue.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                                                 testCase.m_MeasurementObj.Add(UpdateMeasurementObj(MeasurementType_C3_TPR.fop_StnDeviation
@@ -276,9 +276,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
 
                                                                 if (fmodstndvtnvalue <= 20)
-                                                                    fmodstndvtn.UpdateTestResult(TestResult.Pass);
+                                                                    fmodstndvtn.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    fmodstndvtn.UpdateTestResult(TestResult.Fail);
+                                                                    fmodstndvtn.UpdateTestResult(TestResult.FAIL);
                                                                 fmodstndvtn.UpdateTestDesc("standard deviation of f_mod is :" + fmodstndvtnvalue.ToString("#0.0#") + "ns Limit :[<=20ns]");
 
                                                                 // This second f_mod entry is recorded under the same
@@ -333,7 +333,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         }
                                         else
                                         {
-                                            testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                            testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testCase.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
@@ -357,7 +357,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                             }
 
                         }
-                        else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                        else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                         {
                             testCase.TestResultObject.UpdateTestResult(TestResult._Error_from_BSUT);
                             testCase.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                 }
                 // Validation runs only when the result is not already Pass. A result that is
                 // already Pass is left untouched, and the method returns false.
-                if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
                     QITestResult test4canew = new QITestResult($"{ testCase.TestDetailsfromSpecVersion._testID} : Difference of the average cycle lengths", 1);
                     QITestResult test4fopnew = new QITestResult($"{ testCase.TestDetailsfromSpecVersion._testID} : standard deviation of f_op", 2);
@@ -188,19 +188,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             if (Qiobjfsk_srqfska.msgType == MsgType.NegotiationMSG)
                                             {
                                                 isValidSRQ = true;
-                                                test4srqfsk.UpdateTestResult(TestResult.Pass);
+                                                test4srqfsk.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
                                                 isValidSRQ = false;
-                                                test4srqfsk.UpdateTestResult(TestResult.Fail);
+                                                test4srqfsk.UpdateTestResult(TestResult.FAIL);
                                             }
                                             test4srqfsk.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", Qiobjfsk_srqfska.msgType, StaticHelpers.FormatTime(Qiobjfsk_srqfska.dStartTime)));
                                         }
                                         else
                                         {
                                             isValidSRQ = false;
-                                            test4srqfsk.UpdateTestResult(TestResult.Fail);
+                                            test4srqfsk.UpdateTestResult(TestResult.FAIL);
                                             test4srqfsk.UpdateTestDesc($"No response was generated for SRQ/fsk data packet, verify the setup and rerun");
                                         }
                                         // The SRQ/fsk subresult is recorded whether or not it
@@ -250,9 +250,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // of 249.0 ns or 282.0 ns passes, while 248.9 ns or
                                                                 // 282.1 ns fails.
                                                                 if (DiffofTm1Tm2 >= 249 && DiffofTm1Tm2 <= 282)
-                                                                    test4canew.UpdateTestResult(TestResult.Pass);
+                                                                    test4canew.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    test4canew.UpdateTestResult(TestResult.Fail);
+                                                                    test4canew.UpdateTestResult(TestResult.FAIL);
                                                                 test4canew.UpdateTestDesc($"Difference of the average cycle lengths is :{DiffofTm1Tm2.ToString("#0.0#")}ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
                                                                 // Measurements are stored in seconds with a nano
                                                                 // prefix, so the raw value in ns is passed through
@@ -262,15 +262,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // and 20.01 ns fails. The f_mod check below uses the
                                                                 // same rule.
                                                                 if (sigMaxmod <= 20)
-                                                                    test4fopnew.UpdateTestResult(TestResult.Pass);
+                                                                    test4fopnew.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    test4fopnew.UpdateTestResult(TestResult.Fail);
+                                                                    test4fopnew.UpdateTestResult(TestResult.FAIL);
                                                                 test4fopnew.UpdateTestDesc($"standard deviation of f_op is :{sigMaxmod.ToString("#0.0#")}ns Limit :[<=20ns]");
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Standard_deviation_of_fop, startpacket != null ? startpacket.dStopTime.ToString() : null, sigMaxmod, Measurement_Unit.s, Measurement_Unit_Prefix.n));
                                                                 if (sigMaxfopUnMod <= 20)
-                                                                    test4fmodnew.UpdateTestResult(TestResult.Pass);
+                                                                    test4fmodnew.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    test4fmodnew.UpdateTestResult(TestResult.Fail);
+                                                                    test4fmodnew.UpdateTestResult(TestResult.FAIL);
                                                                 test4fmodnew.UpdateTestDesc($"standard deviation of f_mod is :{sigMaxfopUnMod.ToString("#0.0#")}ns Limit :[<=20ns]");
                                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Standard_deviation_of_fop, startpacket != null ? startpacket.dStopTime.ToString() : null, sigMaxfopUnMod, Measurement_Unit.s, Measurement_Unit_Prefix.n));
                                                                 // The three timing subresults are added only after
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         }
                                         else
                                         {
-                                            testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                                            testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                                             testCase.TestResultObject.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                         }
                                     }
@@ -340,7 +340,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                 testCase.TestResultObject.UpdateTestDesc("Unable to enter Negotiation phase.");
                             }
                         }
-                        else if (testCase.TestResultObject.TestResult != TestResult.Pass)
+                        else if (testCase.TestResultObject.TestResult != TestResult.PASS)
                         {
                             testCase.TestResultObject.UpdateTestResult(TestResult.NotDone);
                             testCase.TestResultObject.UpdateTestDesc("Unable to find log files, please verify setup and check once.");

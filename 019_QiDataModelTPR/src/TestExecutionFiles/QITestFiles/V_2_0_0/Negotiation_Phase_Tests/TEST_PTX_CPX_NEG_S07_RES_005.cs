@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return functionReturnValue;
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 QIPhaseControl _QIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Neg, MsgType.SRQFSK);
                 if (_QIPhaseControl != null)
                 {
-                    _1.UpdateTestResult(TestResult.Passed);
+                    _1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(_1);
 
                     QIMsg _SRQqiMsgSent = null;
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                 // overwrite that with Passed, so subtest 2 passes whatever the
                                 // helper found.
                                 ObjComm.objhelper.VerifySpecificRequest_V2_0(_2, _SRQFSKqiMsgSent, 3, 7);
-                                _2.UpdateTestResult(TestResult.Passed);
+                                _2.UpdateTestResult(TestResult.PASS);
                                 _2.UpdateTestDesc($"Tester sent SRQ/fsk data packet at {_SRQFSKqiMsgSent.dStartTime.FormatTime(Units.mS)}");
                                 _2.UpdateTestDesc($"SRQ/fsk is sent next immediate to SRQ/rpr packet");
 
@@ -119,13 +119,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                             }
                             else
                             {
-                                _2.UpdateTestResult(TestResult.Failed);
+                                _2.UpdateTestResult(TestResult.FAIL);
                                 _2.UpdateTestDesc($"SRQ/fsk is not sent next immediate to SRQ/rpr packet");
                             }
                         }
                         else
                         {
-                            _2.UpdateTestResult(TestResult.Failed);
+                            _2.UpdateTestResult(TestResult.FAIL);
                             _2.UpdateTestDesc($"SRQ/fsk is not sent next immediate to SRQ/rpr packet");
                         }
                         qITest.AddTest(_2);
@@ -141,13 +141,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                 // result set.
                                 if (_SRQrqiMsgRecd.msgType == MsgType.NEACK)
                                 {
-                                    _3.UpdateTestResult(TestResult.Passed);
+                                    _3.UpdateTestResult(TestResult.PASS);
                                 }
                                 else if ((_SRQrqiMsgRecd.msgType == MsgType.CHGRQ)
                                     || (_SRQrqiMsgRecd.msgType == MsgType.EOC)
                                     || (_SRQrqiMsgRecd.msgType == MsgType.EPT))
                                 {
-                                    _3.UpdateTestResult(TestResult.NotApplicable);
+                                    _3.UpdateTestResult(TestResult.NA);
                                 }
 
                                 _3.UpdateTestDesc($"Response for SRQ/fsk packet is {_SRQrqiMsgRecd.msgType}");
@@ -155,14 +155,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                             }
                             else
                             {
-                                _3.UpdateTestResult(TestResult.Failed);
+                                _3.UpdateTestResult(TestResult.FAIL);
                                 _3.UpdateTestDesc($"No response was generated for SRQ/fsk packet, verify the setup and rerun");
                             }
                         }
                         else
                         {
                             _3.UpdateTestDesc($"Tester unable to send SRQ/fsk packet ,Verify the setup and rerun");
-                            _3.UpdateTestResult(TestResult.Failed);
+                            _3.UpdateTestResult(TestResult.FAIL);
                         }
                         // Subtests 2 and 3 are added only when the first SRQ/FSK was found;
                         // otherwise only subtest 2 is added, as failed.
@@ -171,14 +171,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     else
                     {
                         _2.UpdateTestDesc($"Tester unable to send Specific request packet,Verify the set up and rerun");
-                        _2.UpdateTestResult(TestResult.Failed);
+                        _2.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(_2);
                     }
                 }
                 else
                 {
                     _1.UpdateTestDesc($"BSUT could not enter into negotiation Phase with expected packet,Verify the setup and rerun");
-                    _1.UpdateTestResult(TestResult.Failed);
+                    _1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(_1);
                 }
             }

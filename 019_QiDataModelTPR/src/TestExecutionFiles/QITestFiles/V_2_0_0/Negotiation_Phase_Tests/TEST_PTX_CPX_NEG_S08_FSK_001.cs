@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return functionReturnValue;
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 QIPhaseControl _QIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Neg, MsgType.SRQFSK, 1); ;
                 if (_QIPhaseControl != null)
                 {
-                    _1.UpdateTestResult(TestResult.Passed);
+                    _1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(_1);
 
                     // This takes the first matching SRQ/FSK (GetExpectedQIMessage), where the S07
@@ -98,13 +98,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                             }
                             else
                             {
-                                _2.UpdateTestResult(TestResult.Failed);
+                                _2.UpdateTestResult(TestResult.FAIL);
                                 _2.UpdateTestDesc($"SRQ/fsk is not sent next immediate to SRQ/rpr packet");
                             }
                         }
                         else
                         {
-                            _2.UpdateTestResult(TestResult.Failed);
+                            _2.UpdateTestResult(TestResult.FAIL);
                             // _qIMsgTemp may be null here, so the message then shows an empty
                             // type.
                             _2.UpdateTestDesc($"Tester sent {_qIMsgTemp?.msgType} as next immediate packet to SRQ/rpr packet");
@@ -120,13 +120,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                             {
                                 if (_SRQrqiMsgRecd.msgType == MsgType.NEACK)
                                 {
-                                    _3.UpdateTestResult(TestResult.Passed);
+                                    _3.UpdateTestResult(TestResult.PASS);
                                 }
                                 else if ((_SRQrqiMsgRecd.msgType == MsgType.CHGRQ)
                                     || (_SRQrqiMsgRecd.msgType == MsgType.EOC)
                                     || (_SRQrqiMsgRecd.msgType == MsgType.EPT))
                                 {
-                                    _3.UpdateTestResult(TestResult.NotApplicable);
+                                    _3.UpdateTestResult(TestResult.NA);
                                 }
 
                                 _3.UpdateTestDesc($"Response for SRQ/FSK packet is {_SRQrqiMsgRecd.msgType}");
@@ -134,14 +134,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                             }
                             else
                             {
-                                _3.UpdateTestResult(TestResult.Failed);
+                                _3.UpdateTestResult(TestResult.FAIL);
                                 _3.UpdateTestDesc($"No response was generated for SRQ/FSK packet, verify the setup and rerun");
                             }
                         }
                         else
                         {
                             _2.UpdateTestDesc($"Tester unable to send SRQ/FSK packet ,Verify the setup and rerun");
-                            _2.UpdateTestResult(TestResult.Failed);
+                            _2.UpdateTestResult(TestResult.FAIL);
                         }
                         // Subtest 2 is added after the response check, so the failure text written
                         // in the else branch below is kept in it.
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     else
                     {
                         _2.UpdateTestDesc($"Tester unable to send Specific request packet,Verify the set up and rerun");
-                        _2.UpdateTestResult(TestResult.Failed);
+                        _2.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(_2);
                     }
                 }
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     // Reached when no negotiation phase with an SRQ/FSK exists; the text blames
                     // the tester rather than the BSUT.
                     _1.UpdateTestDesc($"Tester unable to send SRQ/FSK data packet, Verify the setup and rerun");
-                    _1.UpdateTestResult(TestResult.Failed);
+                    _1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(_1);
                 }
             }

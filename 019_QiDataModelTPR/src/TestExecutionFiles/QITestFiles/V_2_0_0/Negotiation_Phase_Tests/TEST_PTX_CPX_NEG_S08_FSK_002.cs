@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return functionReturnValue;
@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 QIPhaseControl _QIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Neg, MsgType.SRQFSK, 1); ;
                 if (_QIPhaseControl != null)
                 {
-                    _1.UpdateTestResult(TestResult.Passed);
+                    _1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(_1);
 
                     // Takes the first SRQ/FSK with power class 2; the packet right after it must
@@ -86,13 +86,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                             }
                             else
                             {
-                                _2.UpdateTestResult(TestResult.Failed);
+                                _2.UpdateTestResult(TestResult.FAIL);
                                 _2.UpdateTestDesc($"SRQ/fsk is not sent next immediate to SRQ/rpr packet");
                             }
                         }
                         else
                         {
-                            _2.UpdateTestResult(TestResult.Failed);
+                            _2.UpdateTestResult(TestResult.FAIL);
                             _2.UpdateTestDesc($"Tester sent {_qIMsgTemp?.msgType} as next immediate packet to SRQ/rpr packet");
                         }
                         // The response is still graded when the following packet is the wrong type
@@ -106,13 +106,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                 // reply leaves subtest 3 with no result set.
                                 if (_SRQrqiMsgRecd.msgType == MsgType.NEACK)
                                 {
-                                    _3.UpdateTestResult(TestResult.Passed);
+                                    _3.UpdateTestResult(TestResult.PASS);
                                 }
                                 else if ((_SRQrqiMsgRecd.msgType == MsgType.CHGRQ)
                                     || (_SRQrqiMsgRecd.msgType == MsgType.EOC)
                                     || (_SRQrqiMsgRecd.msgType == MsgType.EPT))
                                 {
-                                    _3.UpdateTestResult(TestResult.NotApplicable);
+                                    _3.UpdateTestResult(TestResult.NA);
                                 }
 
                                 _3.UpdateTestDesc($"Response for SRQ/FSK packet is {_SRQrqiMsgRecd.msgType}");
@@ -120,14 +120,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                             }
                             else
                             {
-                                _3.UpdateTestResult(TestResult.Failed);
+                                _3.UpdateTestResult(TestResult.FAIL);
                                 _3.UpdateTestDesc($"No response was generated for SRQ/FSK packet, verify the setup and rerun");
                             }
                         }
                         else
                         {
                             _2.UpdateTestDesc($"Tester unable to send SRQ/FSK packet ,Verify the setup and rerun");
-                            _2.UpdateTestResult(TestResult.Failed);
+                            _2.UpdateTestResult(TestResult.FAIL);
                         }
                         // Both subtests are added only after the response branch has finished
                         // writing to them.
@@ -137,14 +137,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     else
                     {
                         _2.UpdateTestDesc($"Tester unable to send Specific request packet,Verify the set up and rerun");
-                        _2.UpdateTestResult(TestResult.Failed);
+                        _2.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(_2);
                     }
                 }
                 else
                 {
                     _1.UpdateTestDesc($"Tester unable to send SRQ/FSK data packet, Verify the setup and rerun");
-                    _1.UpdateTestResult(TestResult.Failed);
+                    _1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(_1);
                 }
             }

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                 if (NGPhase != null)
                 {
-                    NegoPhase.UpdateTestResult(TestResult.Pass);
+                    NegoPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NegoPhase, true);
                     QIMsg SrqRev = ObjComm.objhelper.GetExpectedQIMessage(NGPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Decoded_Type_Request, 2);
                     if (SrqRev != null)
@@ -117,9 +117,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                 // NAK passes and the end-power and calibration responses fail;
                                 // other types only get a description.
                                 if (Response.msgType == MsgType.NAK)
-                                    VerifyResp.UpdateTestResult(TestResult.Pass);
+                                    VerifyResp.UpdateTestResult(TestResult.PASS);
                                 else if (Response.msgType == MsgType.EPT_sr || Response.msgType == MsgType.EPT_id || Response.msgType == MsgType.BSUT_Entered_Calibration)
-                                    VerifyResp.UpdateTestResult(TestResult.Fail);
+                                    VerifyResp.UpdateTestResult(TestResult.FAIL);
                                 VerifyResp.UpdateTestDesc("Response for SRQ/FSK packet is " + Response.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyResp, Response.GlobalPktIndex, Response.dStartTime, Response.dStopTime);
                             }

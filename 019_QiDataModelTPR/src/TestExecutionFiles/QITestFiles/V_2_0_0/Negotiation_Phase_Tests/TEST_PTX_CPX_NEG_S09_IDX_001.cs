@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 QIPhaseControl NegoPhaseResult = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase, MsgType.GRQ, (byte)MsgDecodedEnum.GRQ_Data_PT_ID, MsgDecodedEnum.Decoded_Type_Request, false);
                 if (NegoPhaseResult != null)
                 {
-                    NegoPhase.UpdateTestResult(TestResult.Pass);
+                    NegoPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NegoPhase, true);
 
 
@@ -101,14 +101,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     }
                     else
                     {
-                        GRQ_cap.UpdateTestResult(TestResult.Pass);
+                        GRQ_cap.UpdateTestResult(TestResult.PASS);
                         GRQ_cap.UpdateTestDesc("No GRQ_cap data packet is observed.");
                     }
                     qITest.AddTest(GRQ_cap, true);
                     if (GRQ_ID != null)
                     {
                         GRQ_id.UpdateTestDesc("GRQ/id data packet is observed at " + StaticHelpers.FormatTime(GRQ_ID.dStartTime, Units.Micro));
-                        GRQ_id.UpdateTestResult(TestResult.Pass);
+                        GRQ_id.UpdateTestResult(TestResult.PASS);
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(GRQ_id, GRQ_ID.GlobalPktIndex, GRQ_ID.dStartTime, GRQ_ID.dStopTime);
                         qITest.AddTest(GRQ_id, true);
@@ -126,15 +126,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                 // turn, so only the last of them, the manufacturer code, decides
                                 // the final grade; the version checks add descriptions only.
                                 if (major_decode.ParamValue == 2)
-                                    OBSGRQ_id.UpdateTestResult(TestResult.Pass);
+                                    OBSGRQ_id.UpdateTestResult(TestResult.PASS);
                                 else
-                                    OBSGRQ_id.UpdateTestResult(TestResult.Fail);
+                                    OBSGRQ_id.UpdateTestResult(TestResult.FAIL);
                                 OBSGRQ_id.UpdateTestDesc("Major version of Power Transmitter identification packet is " + major_decode.DecodedVal.ToString() + " Expected is 2");
                                 QIMsgElement minorVersion = ObjComm.objhelper.GetQIdecodedElement(PT_ID_rev.iMsgElements, MsgDecodedEnum.Decoded_Minor_Version);
                                 if (minorVersion.ParamValue == 0)
-                                    OBSGRQ_id.UpdateTestResult(TestResult.Pass);
+                                    OBSGRQ_id.UpdateTestResult(TestResult.PASS);
                                 else
-                                    OBSGRQ_id.UpdateTestResult(TestResult.Fail);
+                                    OBSGRQ_id.UpdateTestResult(TestResult.FAIL);
                                 OBSGRQ_id.UpdateTestDesc("Minor version of Power Transmitter identification packet is " + minorVersion.DecodedVal.ToString() + " Expected is 0");
 
                                 QIMsgElement PTMC = ObjComm.objhelper.GetQIdecodedElement(PT_ID_rev.iMsgElements, MsgDecodedEnum.Manufacture_Code);
@@ -151,12 +151,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                     Int32 decimalNum = Convert.ToInt32(SdfPTMCVal.Replace("0x", ""), 16);
                                     if (decimalNum == PTMC.ParamValue)
                                     {
-                                        OBSGRQ_id.UpdateTestResult(TestResult.Pass);
+                                        OBSGRQ_id.UpdateTestResult(TestResult.PASS);
                                         OBSGRQ_id.UpdateTestDesc(" Manufacturer code in the Identification data packet and the self declaration form are equal");
                                     }
                                     else
                                     {
-                                        OBSGRQ_id.UpdateTestResult(TestResult.Fail);
+                                        OBSGRQ_id.UpdateTestResult(TestResult.FAIL);
                                         OBSGRQ_id.UpdateTestDesc("Manufacturer code in the Identification data packet and the self declaration form are different");
                                     }
                                     // Packet timing is mapped only when a declared code was
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                             {
                                 // Any reply that is not an identification packet fails rather than
                                 // being inconclusive.
-                                OBSGRQ_id.UpdateTestResult(TestResult.Fail);
+                                OBSGRQ_id.UpdateTestResult(TestResult.FAIL);
                                 OBSGRQ_id.UpdateTestDesc("Observed Response for GRQ PT-ID data packet is " + EnumHelper.GetEnumDescription(PT_ID_rev.msgType, true) + ", Expected response is Power Transmitter identification packet");
 
                                 qITest.AddTest(OBSGRQ_id, true);

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                 if (Phase_NS_list != null)
                 {
-                    qiTestNS1.UpdateTestResult(TestResult.TEST_PASSED);
+                    qiTestNS1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qiTestNS1, true);
                     // qiMsgsList is built but nothing below reads it.
                     List<QIMsg> qiMsgsList = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(Phase_NS_list.qIMsgs, MsgType.QI_WPT_CPX_NEGOTIATIONS);
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     // requested payload.
                     if (qiMsgFSK != null && qiMsgFSK.msgType == MsgType.QI_WPT_CPX_NEGOTIATIONS)
                     {
-                        qiTestNS2.UpdateTestResult(TestResult.TEST_PASSED);
+                        qiTestNS2.UpdateTestResult(TestResult.PASS);
 
                         qiTestNS2.UpdateTestDesc("Tester sent SRQ/fsk packet at " + StaticHelpers.FormatTime(qiMsgFSK.dStartTime, Units.TIME_MS), -1); //QQQSE_42097
                         //QQQSE_43396 - Update PTx CPx SRQ verification - starts
@@ -161,9 +161,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                                 if (ResponseEN != null)
                                                 {
                                                     if (ResponseEN.msgType == MsgType.QI_WPT_CPX_ACK_OK)
-                                                        qiTestNS4.UpdateTestResult(TestResult.TEST_PASSED);
+                                                        qiTestNS4.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        qiTestNS4.UpdateTestResult(TestResult.TEST_FAILED);
+                                                        qiTestNS4.UpdateTestResult(TestResult.FAIL);
                                                     qiTestNS4.UpdateTestDesc("Response obtained for SRQ/en data packet is " + ResponseEN.msgType.ToString(), -1);
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestNS4, ResponseEN.GlobalPktIndex, ResponseEN.dStartTime, ResponseEN.dStopTime);
                                                 }

@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     // found the sequence, so every other subresult is skipped.
                     if (previous != null)
                 {
-                    EnsureNeogiationPhase.UpdateTestResult(TestResult.Pass);
+                    EnsureNeogiationPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(EnsureNeogiationPhase);
                     // Searches use previous.qIMsgs, the messages of the chosen power-transfer
                     // phase only. Packets outside that phase are not considered.
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     SrqfskMessage = ObjComm.objhelper.GetExpectedQIMessage(previous.qIMsgs, MsgType.SRQ, MsgDecodedEnum.External_Object_Detection_Packet, 3);
                     if (SrqfskMessage != null && SrqfskMessage.msgType == MsgType.SRQ)
                     {
-                        SeqPacketTest.UpdateTestResult(TestResult.Pass);
+                        SeqPacketTest.UpdateTestResult(TestResult.PASS);
                         SeqPacketTest.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(SrqfskMessage.dStartTime,Units.mSec));
                         // The first fsk request is checked with the V2_0 overload and the values
                         // 3, 1, 0. The second fsk request below is checked with 0, 0, 0.
@@ -223,16 +223,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                                                 // acknowledgement. Any other decoded response is a
                                                                 // Fail, and no response at all is Inconclusive.
                                                                 if(en_Response.msgType == MsgType.srqfsk)
-                                                                DataResponse.UpdateTestResult(TestResult.Pass);
+                                                                DataResponse.UpdateTestResult(TestResult.PASS);
                                                                 else
-                                                                    DataResponse.UpdateTestResult(TestResult.Fail);
+                                                                    DataResponse.UpdateTestResult(TestResult.FAIL);
 
                                                                 DataResponse.UpdateTestDesc("Response obtained for SRQ/en data packet is " + en_Response.msgType.ToString());
                                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(DataResponse, en_Response.GlobalPktIndex, en_Response.dStartTime, en_Response.dStopTime);
                                                             }
                                                             else
                                                             {
-                                                                DataResponse.UpdateTestResult(TestResult.Inconclusive);
+                                                                DataResponse.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                                 DataResponse.UpdateTestDesc("No Response obtained for SRQ/en data packet");
                                                             }
 
@@ -246,13 +246,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                                             // SeqPacketTest was already set to Pass when the
                                                             // first fsk request was found. Each failure branch
                                                             // overrides that result with Inconclusive.
-                                                            SeqPacketTest.UpdateTestResult(TestResult.Inconclusive);
+                                                            SeqPacketTest.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                             SeqPacketTest.UpdateTestDesc("Tester unable to send SRQ/en, Verify the setup and rerun");
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        SeqPacketTest.UpdateTestResult(TestResult.Inconclusive);
+                                                        SeqPacketTest.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                         SeqPacketTest.UpdateTestDesc("Tester unable to send SRQ/rep, Verify the setup and rerun");
                                                     }
                                                 }
@@ -261,49 +261,49 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                                     // The tester did send this packet, so the missing
                                                     // acknowledgement is recorded on SeqPackets, not on
                                                     // SeqPacketTest.
-                                                    SeqPackets.UpdateTestResult(TestResult.Inconclusive);
+                                                    SeqPackets.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                     SeqPackets.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                                                 }
                                             }
                                             else
                                             {
-                                                SeqPacketTest.UpdateTestResult(TestResult.Inconclusive);
+                                                SeqPacketTest.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                 SeqPacketTest.UpdateTestDesc("Tester unable to send SRQ/fsk, Verify the setup and rerun");
                                             }
                                         }
                                         else
                                         {
-                                            SeqPacketTest.UpdateTestResult(TestResult.Inconclusive);
+                                            SeqPacketTest.UpdateTestResult(TestResult.INCONCLUSIVE);
                                             SeqPacketTest.UpdateTestDesc("Tester unable to send SRQ/rpr, Verify the setup and rerun");
                                         }
                                     }
                                     else
                                     {
-                                        SeqPacketTest.UpdateTestResult(TestResult.Inconclusive);
+                                        SeqPacketTest.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         SeqPacketTest.UpdateTestDesc("Tester unable to send SRQ/rp, Verify the setup and rerun");
                                     }
                                 }
                                 else
                                 {
-                                    SeqPacketTest.UpdateTestResult(TestResult.Inconclusive);
+                                    SeqPacketTest.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     SeqPacketTest.UpdateTestDesc("Tester unable to send SRQ/rep, Verify the setup and rerun");
                                 }
                             }
                             else
                             {
-                                SeqPacketTest.UpdateTestResult(TestResult.Inconclusive);
+                                SeqPacketTest.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 SeqPacketTest.UpdateTestDesc("Tester unable to send SRQ/gp, Verify the setup and rerun");
                             }
                         }
                         else
                         {
-                            SeqPackets.UpdateTestResult(TestResult.Inconclusive);
+                            SeqPackets.UpdateTestResult(TestResult.INCONCLUSIVE);
                             SeqPackets.UpdateTestDesc("BSUT does not support FSK parameter as requested in SRQ/fsk packet");
                         }
                     }
                     else
                     {
-                        SeqPacketTest.UpdateTestResult(TestResult.Inconclusive);
+                        SeqPacketTest.UpdateTestResult(TestResult.INCONCLUSIVE);
                         SeqPacketTest.UpdateTestDesc("Tester unable to send SRQ/fsk, Verify the setup and rerun");
                     }
 
@@ -316,7 +316,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 {
                     // Without the phase only this one subresult is reported, and it is marked
                     // Inconclusive.
-                    EnsureNeogiationPhase.UpdateTestResult(TestResult.Inconclusive);
+                    EnsureNeogiationPhase.UpdateTestResult(TestResult.INCONCLUSIVE);
                     EnsureNeogiationPhase.UpdateTestDesc("BSUT could not enter into Negotiation phase with SRQ/en packet, Verify the setup and rerun.");
                     qITest.AddTest(EnsureNeogiationPhase);
                 }

@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 result = ValidateSubTest(testCase.TestResultObject,qIvalidationhelpers[0]);
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Skip)
+            else if (testCase.TestResultObject.TestResult != TestResult.SKIPPED)
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.APP_ERR);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 
                 if (profile_Send_Phase != null)
                 {
-                    negotiationPhase.UpdateTestResult(TestResult.Pass);
+                    negotiationPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(negotiationPhase);
 
                     // The SRQ list and the response types below are not read afterwards.
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                     if (expectedLastSRQfsk != null && expectedLastSRQfsk.msgType == MsgType.MSG_SRQ)
                     {
-                        insertedPacket.UpdateTestResult(TestResult.Pass);
+                        insertedPacket.UpdateTestResult(TestResult.PASS);
                         insertedPacket.UpdateTestDesc($"Tester sent SRQ/fsk at {StaticHelpers.FormatTime(expectedLastSRQfsk.dStartTime)}");
 
                         ObjComm.objhelper.VerifySpecificRequest_V2_0(insertedPacketSequence, expectedLastSRQfsk, 3, -1, 3);
@@ -199,9 +199,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                                         // Only ACK passes; a NAK or any other reply fails
                                                         // the case, and no reply is an application error.
                                                         if (expectedendResponse.msgType == MsgType.MSG_ACK)
-                                                            response.UpdateTestResult(TestResult.Pass);
+                                                            response.UpdateTestResult(TestResult.PASS);
                                                         else
-                                                            response.UpdateTestResult(TestResult.Fail);
+                                                            response.UpdateTestResult(TestResult.FAIL);
                                                         response.UpdateTestDesc($"Response obtained for SRQ/en data packet is {expectedendResponse.msgType}");
                                                         ModuleHelperTPR.Map_TestResult_Index_Timing(response, expectedendResponse.GlobalPktIndex, expectedendResponse.dStartTime, expectedendResponse.dStopTime);
                                                     }

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 // checks run and only the first subresult is reported.
                 if (profile_Send_Phase != null)
                 {
-                    qIPreprepNegotiationPhase.UpdateTestResult(TestResult.Pass);
+                    qIPreprepNegotiationPhase.UpdateTestResult(TestResult.PASS);
 
                     qITest.AddTest(qIPreprepNegotiationPhase);
 
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     // step ends the walk.
                     if (expectedLastSRQfsk != null && expectedLastSRQfsk.msgType == MsgType.MSG_SRQ)
                     {
-                        qIPreprepNegotiationPhase_1.UpdateTestResult(TestResult.Pass);
+                        qIPreprepNegotiationPhase_1.UpdateTestResult(TestResult.PASS);
                         qIPreprepNegotiationPhase_1.UpdateTestDesc($"Tester sent SRQ/fsk at {StaticHelpers.FormatTime(expectedLastSRQfsk.dStartTime)}");
 
                         // FSK uses the V2_0 verifier, which differs from the VerifySpecificRequest
@@ -207,9 +207,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                                     // Only NAK passes; an ACK or any other reply fails
                                                     // the case, and no reply is an application error.
                                                     if (expectedendResponse.msgType == MsgType.MSG_NAK)
-                                                        qIPreprepNegotiationPhase_4.UpdateTestResult(TestResult.Pass);
+                                                        qIPreprepNegotiationPhase_4.UpdateTestResult(TestResult.PASS);
                                                     else
-                                                        qIPreprepNegotiationPhase_4.UpdateTestResult(TestResult.Fail);
+                                                        qIPreprepNegotiationPhase_4.UpdateTestResult(TestResult.FAIL);
                                                     qIPreprepNegotiationPhase_4.UpdateTestDesc($"Response obtained for SRQ/en data packet is {expectedendResponse.msgType}");
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qIPreprepNegotiationPhase_4, expectedendResponse.GlobalPktIndex, expectedendResponse.dStartTime, expectedendResponse.dStopTime);
                                                 }

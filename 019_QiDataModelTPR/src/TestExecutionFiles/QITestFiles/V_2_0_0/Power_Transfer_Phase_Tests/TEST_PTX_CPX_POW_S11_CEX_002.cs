@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             else
             {
                 //Could not capture complete messages, verify setup and re-run
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal;
@@ -105,12 +105,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             ctrlErr_interval < 1.829)
                         {
                             //do analysis for Timing between Control Error packets
-                            qiRes1.UpdateTestResult(TestResult.TEST_PASSED);
+                            qiRes1.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
                             // Test Failed
-                            qiRes1.UpdateTestResult(TestResult.TEST_FAILED);
+                            qiRes1.UpdateTestResult(TestResult.FAIL);
                         }
                         //"Measured T_interval is 1.8s, Limits (1,828 ± 0.1)ms"
                         qiRes1.UpdateTestDesc("Measured T_interval is " + StaticHelpers.FormatTime(ctrlErr_interval) + ", Limits (1,828 ± 0.1)ms", -1);
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     else
                     {
                         //"Tester cannot send second Control Error packet"
-                        qiRes.UpdateTestResult(TestResult.TEST_PASSED);
+                        qiRes.UpdateTestResult(TestResult.PASS);
                         qiRes.UpdateTestDesc("Tester cannot send second Control error packet", -1);
                         qITest.AddTest(qiRes);
                     }
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 else
                 {
                     //"BSUT couldn't enter Power Transfer Phase."
-                    qiRes.UpdateTestResult(TestResult.TEST_FAILED);
+                    qiRes.UpdateTestResult(TestResult.FAIL);
                     qiRes.UpdateTestDesc("BSUT couldn't enter Power Transfer Phase.", -1);
                     qITest.AddTest(qiRes);
                 }

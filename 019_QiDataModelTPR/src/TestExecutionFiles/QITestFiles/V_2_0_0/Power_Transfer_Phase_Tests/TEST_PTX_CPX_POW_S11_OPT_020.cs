@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             else
             {
                 //Could not capture complete messages, verify setup and re-run
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal;
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QIPhaseControl pod = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, ExpectedmsginPhase: MsgType.Renegotiate);
                 if (pod != null)
                 {
-                    qiRes.UpdateTestResult(TestResult.TEST_PASSED);
+                    qiRes.UpdateTestResult(TestResult.PASS);
                     // qiRes is set to passed before this lookup; if the packet is missing it is
                     // overwritten with no-result.
                     QIMsg rp_pack = ObjComm.objhelper.GetExpectedPacketfromPhase(pod, MsgType.Renegotiate, 1);
@@ -95,21 +95,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             // always written to the description, including zero.
                             if (optxpkts.Count >= 3)
                             {
-                                qiRes1.UpdateTestResult(TestResult.TEST_PASSED);
+                                qiRes1.UpdateTestResult(TestResult.PASS);
                                 // Start and end are both the first packet's start time, so the
                                 // mark is a single point.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qiRes1, optxpkts.First().GlobalPktIndex, optxpkts.First().dStartTime, optxpkts.First().dStartTime);
                             }
                             else
                             {
-                                qiRes1.UpdateTestResult(TestResult.TEST_FAILED);
+                                qiRes1.UpdateTestResult(TestResult.FAIL);
                             }
                             qiRes1.UpdateTestDesc("Tester sent " + optxpkts.Count + " PROP/1e packets");
                         }
                         else
                         {
                             qiRes1.UpdateTestDesc("BSUT could not enter into Calibration Phase.");
-                            qiRes1.UpdateTestResult(TestResult.TEST_FAILED);
+                            qiRes1.UpdateTestResult(TestResult.FAIL);
                         }
                         qITest.AddTest(qiRes1);
 
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         else
                         {
                             qiRes2.UpdateTestDesc("BSUT could not enter into Configuration Phase.");
-                            qiRes2.UpdateTestResult(TestResult.TEST_FAILED);
+                            qiRes2.UpdateTestResult(TestResult.FAIL);
                         }
                         qITest.AddTest(qiRes2);
                     }

@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             else
             {
                 //Could not capture complete messages, verify setup and re-run
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_FAILED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return retVal;
@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QIPhaseControl pod = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, ExpectedmsginPhase: MsgType.Renegotiate);
                 if (pod != null)
                 {
-                    qiRes.UpdateTestResult(TestResult.TEST_PASSED);
+                    qiRes.UpdateTestResult(TestResult.PASS);
                     QIMsg rp_pack = ObjComm.objhelper.GetExpectedPacketfromPhase(pod, MsgType.Renegotiate, 1);
                     if (rp_pack != null)
                     {
@@ -86,21 +86,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             // way.
                             if (offSettxpkts.Count >= 3)
                             {
-                                qiRes1.UpdateTestResult(TestResult.TEST_PASSED);
+                                qiRes1.UpdateTestResult(TestResult.PASS);
                                 // Start and end are both the first packet's start time, so a
                                 // single point is marked.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qiRes1, offSettxpkts.First().GlobalPktIndex, offSettxpkts.First().dStartTime, offSettxpkts.First().dStartTime);
                             }
                             else
                             {
-                                qiRes1.UpdateTestResult(TestResult.TEST_FAILED);
+                                qiRes1.UpdateTestResult(TestResult.FAIL);
                             }
                             qiRes1.UpdateTestDesc("Tester sent " + offSettxpkts.Count + " PROP/2e packets");
                         }
                         else
                         {
                             qiRes1.UpdateTestDesc("BSUT could not enter into Calibration Phase.");
-                            qiRes1.UpdateTestResult(TestResult.TEST_FAILED);
+                            qiRes1.UpdateTestResult(TestResult.FAIL);
                         }
                         qITest.AddTest(qiRes1);
 
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         else
                         {
                             qiRes2.UpdateTestDesc("BSUT could not enter into Configuration Phase.");
-                            qiRes2.UpdateTestResult(TestResult.TEST_FAILED);
+                            qiRes2.UpdateTestResult(TestResult.FAIL);
                         }
                         qITest.AddTest(qiRes2);
                     }

@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bStatus;
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 {
                     // None is set on the success path instead of a pass result, so the final
                     // verdict is left to the result object.
-                    qITestResult1.UpdateTestResult(TestResult.None);
+                    qITestResult1.UpdateTestResult(TestResult.NONE);
                     QIMsg lastValPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(power, MsgType.Power_Transfer, 1);
                     if (lastValPkt != null)
                     {
@@ -116,20 +116,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             // description records the count either way.
                             if (lstPropContainingFP.Count >= 3)
                             {
-                                qITestResult2.UpdateTestResult(TestResult.None);
+                                qITestResult2.UpdateTestResult(TestResult.NONE);
                                 // The reported index and both timing values come from the first
                                 // PROP/5 packet found, so the start and end times are the same.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, lstPropContainingFP.First().GlobalPktIndex, lstPropContainingFP.First().dStartTime, lstPropContainingFP.First().dStartTime);
                             }
                             else
-                                qITestResult2.UpdateTestResult(TestResult.Inconclusive);
+                                qITestResult2.UpdateTestResult(TestResult.INCONCLUSIVE);
                             qITestResult2.UpdateTestDesc("Tester sent " + lstPropContainingFP.Count + " PROP/5 packets");
 
                         }
                         else
                         {
                             qITestResult2.UpdateTestDesc("BSUT could not enter into Calibration Phase.");
-                            qITestResult2.UpdateTestResult(TestResult.Inconclusive);
+                            qITestResult2.UpdateTestResult(TestResult.INCONCLUSIVE);
                         }
                         qITest.AddTest(qITestResult2);
                         // Configuration Phase Validation
@@ -143,13 +143,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         else
                         {
                             qITestResult3.UpdateTestDesc("BSUT could not enter into Configuration Phase.");
-                            qITestResult3.UpdateTestResult(TestResult.Inconclusive);
+                            qITestResult3.UpdateTestResult(TestResult.INCONCLUSIVE);
                         }
                         qITest.AddTest(qITestResult3);
                     }
                     else
                     {
-                        qITestResult1.UpdateTestResult(TestResult.Failed);
+                        qITestResult1.UpdateTestResult(TestResult.FAIL);
                         qITestResult1.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(qITestResult1);
                     }
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 else
                 {
                     qITestResult1.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    qITestResult1.UpdateTestResult(TestResult.Failed);
+                    qITestResult1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(qITestResult1);
                 }
             }

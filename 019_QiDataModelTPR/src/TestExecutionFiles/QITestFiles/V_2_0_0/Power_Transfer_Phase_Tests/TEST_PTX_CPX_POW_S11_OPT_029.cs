@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return val;
@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 {
                     // t1 passes as soon as the phase exists; it is downgraded to Fail only if the
                     // RP/0 packet itself is absent.
-                    t1.UpdateTestResult(TestResult.Pass);
+                    t1.UpdateTestResult(TestResult.PASS);
                     QIMsg rp0Msg = ObjComm.objhelper.GetExpectedPacketfromPhase(Rp0QiPhase, MsgType.RP0, 1);
                     if (rp0Msg != null)
                     {
@@ -96,18 +96,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             // timing is taken from the first packet, used as both start and end.
                             if (propMsgs.Count >= 3)
                             {
-                                t2.UpdateTestResult(TestResult.Pass);
+                                t2.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(t2, propMsgs.First().GlobalPktIndex, propMsgs.First().dStartTime, propMsgs.First().dStartTime);
                             }
                             else
-                                t2.UpdateTestResult(TestResult.NotApplicable);
+                                t2.UpdateTestResult(TestResult.NA);
 
                             t2.UpdateTestDesc(string.Format("Tester sent {0} PROP/8 packets", propMsgs.Count));
                         }
                         else
                         {
                             t2.UpdateTestDesc("BSUT could not enter into Calibration Phase.");
-                            t2.UpdateTestResult(TestResult.NotApplicable);
+                            t2.UpdateTestResult(TestResult.NA);
                         }
                         qITest.AddTest(t2);
 
@@ -121,14 +121,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         else
                         {
                             t3.UpdateTestDesc("BSUT could not enter into Configuration Phase.");
-                            t3.UpdateTestResult(TestResult.NotApplicable);
+                            t3.UpdateTestResult(TestResult.NA);
                         }
 
                         qITest.AddTest(t3);
                     }
                     else
                     {
-                        t1.UpdateTestResult(TestResult.Fail);
+                        t1.UpdateTestResult(TestResult.FAIL);
                         t1.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(t1);
                     }
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 else
                 {
                     t1.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    t1.UpdateTestResult(TestResult.Fail);
+                    t1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(t1);
                 }
             }

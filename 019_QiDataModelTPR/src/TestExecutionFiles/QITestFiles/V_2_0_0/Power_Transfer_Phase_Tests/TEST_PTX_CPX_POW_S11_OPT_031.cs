@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return val;
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QIPhase Rp0QiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.RP0);
                 if (Rp0QiPhase != null)
                 {
-                    t1.UpdateTestResult(TestResult.Pass);
+                    t1.UpdateTestResult(TestResult.PASS);
                     QIMsg rp0Msg = ObjComm.objhelper.GetExpectedPacketfromPhase(Rp0QiPhase, MsgType.RP0, 1);
                     if (rp0Msg != null)
                     {
@@ -91,18 +91,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             // NotApplicable, with the first packet's time used for timing.
                             if (propMsgs.Count >= 3)
                             {
-                                t2.UpdateTestResult(TestResult.Pass);
+                                t2.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(t2, propMsgs.First().GlobalPktIndex, propMsgs.First().dStartTime, propMsgs.First().dStartTime);
                             }
                             else
-                                t2.UpdateTestResult(TestResult.NotApplicable);
+                                t2.UpdateTestResult(TestResult.NA);
 
                             t2.UpdateTestDesc(string.Format("Tester sent {0} PROP/16 packets", propMsgs.Count));
                         }
                         else
                         {
                             t2.UpdateTestDesc("BSUT could not enter into Calibration Phase.");
-                            t2.UpdateTestResult(TestResult.NotApplicable);
+                            t2.UpdateTestResult(TestResult.NA);
                         }
                         qITest.AddTest(t2);
 
@@ -116,14 +116,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         else
                         {
                             t3.UpdateTestDesc("BSUT could not enter into Configuration Phase.");
-                            t3.UpdateTestResult(TestResult.NotApplicable);
+                            t3.UpdateTestResult(TestResult.NA);
                         }
 
                         qITest.AddTest(t3);
                     }
                     else
                     {
-                        t1.UpdateTestResult(TestResult.Fail);
+                        t1.UpdateTestResult(TestResult.FAIL);
                         t1.UpdateTestDesc("Tester failed to send RP/0 Packet .");
                         qITest.AddTest(t1);
                     }
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 else
                 {
                     t1.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
-                    t1.UpdateTestResult(TestResult.Fail);
+                    t1.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(t1);
                 }
             }

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bTestResult;
@@ -94,14 +94,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qit_prop_20_reserved_encoded, propPackets.First().GlobalPktIndex, propPackets.First().dStartTime, propPackets.First().dStartTime);
                             }
                             else
-                                qit_prop_20_reserved_encoded.UpdateTestResult(TestResult.Fail);
+                                qit_prop_20_reserved_encoded.UpdateTestResult(TestResult.FAIL);
                             // The count is reported in both the pass and fail cases.
                             qit_prop_20_reserved_encoded.UpdateTestDesc("Tester sent " + propPackets.Count.ToString() + " Reserved packets");
                         }
                         else
                         {
                             qit_prop_20_reserved_encoded.UpdateTestDesc("BSUT could not enter into Calibration Phase.");
-                            qit_prop_20_reserved_encoded.UpdateTestResult(TestResult.Fail);
+                            qit_prop_20_reserved_encoded.UpdateTestResult(TestResult.FAIL);
                         }
                         qITest.AddTest(qit_prop_20_reserved_encoded);
 
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         else
                         {
                             qit_id.UpdateTestDesc("BSUT could not enter into Configuration Phase.");
-                            qit_id.UpdateTestResult(TestResult.Fail);
+                            qit_id.UpdateTestResult(TestResult.FAIL);
                         }
                         qITest.AddTest(qit_id);
                     }

@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QIPhaseControl pwrtransphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Carrier, 0, 4, default(MsgType));
                 if (pwrtransphase != null)
                 {
-                    PowerTransfer.UpdateTestResult(TestResult.Pass);
+                    PowerTransfer.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PowerTransfer);
                     // Reads qIvalidationhelpers[0] instead of the parameter; the two match only
                     // because ValidateTest passes element 0.
@@ -103,35 +103,35 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     // Only an ACK passes; any other response type, including a
                                     // NAK, fails the inserted packet.
                                     if ((MsgType)SRQFSKresponse.msgType == MsgType.QIMsg20B6_V1_0_ACK)
-                                        InsertedpktValid.UpdateTestResult(TestResult.Pass);
+                                        InsertedpktValid.UpdateTestResult(TestResult.PASS);
                                     else
-                                        InsertedpktValid.UpdateTestResult(TestResult.Fail);
+                                        InsertedpktValid.UpdateTestResult(TestResult.FAIL);
                                     InsertedpktValid.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", SRQFSKresponse.msgType, AppFrameWork.StaticHelpers.FormatTime(SRQFSKresponse.dStartTime)));
                                 }
                                 else
                                 {
                                     InsertedpktValid.UpdateTestDesc("No response received for SRQ/fsk data packet");
-                                    InsertedpktValid.UpdateTestResult(TestResult.Fail);
+                                    InsertedpktValid.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITest.AddTest(InsertedpktValid);
                             }
                             else
                             {
-                                InsertedpktValid.UpdateTestResult(TestResult.Fail);
+                                InsertedpktValid.UpdateTestResult(TestResult.FAIL);
                                 InsertedpktValid.UpdateTestDesc("Tester failed to send SRQ/fsk packet");
                                 qITest.AddTest(InsertedpktValid);
                             }
                         }
                         else
                         {
-                            InsertedpktValid.UpdateTestResult(TestResult.Fail);
+                            InsertedpktValid.UpdateTestResult(TestResult.FAIL);
                             InsertedpktValid.UpdateTestDesc("Tester failed to send SRQ/rpr packet");
                             qITest.AddTest(InsertedpktValid);
                         }
                     }
                     else
                     {
-                        InsertedpktValid.UpdateTestResult(TestResult.Fail);
+                        InsertedpktValid.UpdateTestResult(TestResult.FAIL);
                         InsertedpktValid.UpdateTestDesc("BSUT failed to enter Negotiation phase");
                         qITest.AddTest(InsertedpktValid);
                     }
@@ -150,16 +150,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             similarRP1Msgs.Add(httpmsg);
                     }
                     if (similarRP1Msgs.Count > 0)
-                        RP1pktValid.UpdateTestResult(TestResult.Pass);
+                        RP1pktValid.UpdateTestResult(TestResult.PASS);
                     else
-                        RP1pktValid.UpdateTestResult(TestResult.Fail);
+                        RP1pktValid.UpdateTestResult(TestResult.FAIL);
                     RP1pktValid.UpdateTestDesc("Tester sent " + similarRP1Msgs.Count + " RP/1 packets");
                     // The RP/1 result is mapped to the first matching packet's index and timing
                     // only, even when several were sent.
                     if (similarRP1Msgs.Count > 0)
                         ModuleHelperTPR.Map_TestResult_Index_Timing(RP1pktValid, similarRP1Msgs.First().GlobalPktIndex, similarRP1Msgs.First().dStartTime, similarRP1Msgs.First().dStopTime);
                     qITest.AddTest(RP1pktValid);
-                    if (RP1pktValid.TestResult == TestResult.Pass)
+                    if (RP1pktValid.TestResult == TestResult.PASS)
                     {
                         foreach (QIMsg rp1 in similarRP1Msgs)
                         {
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 // default result; any other response type keeps whatever result a
                                 // new QITestResult starts with.
                                 if (qiresponse.msgType == MsgType.QIMsg3F4E_V1_0_RejectAttachRP || qiresponse.msgType == MsgType.QIMsg281F_V1_0_RejectAttachRP)
-                                    RPRespValid.UpdateTestResult(TestResult.Pass);
+                                    RPRespValid.UpdateTestResult(TestResult.PASS);
                                 else if (qiresponse.msgType == MsgType.QIMsg3F51_V1_1_RejectAttachRP || qiresponse.msgType == MsgType.QIMsg287A_V1_1_RejectAttachRP)
                                     RPRespValid.UpdateTestResult(default(TestResult));
                                 RPRespValid.UpdateTestDesc("Response observed for RP/1 packet at " + AppFrameWork.StaticHelpers.FormatTime(rp1.dStartTime) + " is " + qiresponse.msgType);
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             }
                             else
                             {
-                                RPRespValid.UpdateTestResult(TestResult.Fail);
+                                RPRespValid.UpdateTestResult(TestResult.FAIL);
                                 RPRespValid.UpdateTestDesc("No response observed for RP/1 packet at " + AppFrameWork.StaticHelpers.FormatTime(rp1.dStartTime));
                             }
                             qITest.AddTest(RPRespValid);
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 else
                 {
                     PowerTransfer.UpdateTestDesc("BSUT could not able to enter into Power Transfer phase");
-                    PowerTransfer.UpdateTestResult(TestResult.Fail);
+                    PowerTransfer.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(PowerTransfer);
                 }
             }

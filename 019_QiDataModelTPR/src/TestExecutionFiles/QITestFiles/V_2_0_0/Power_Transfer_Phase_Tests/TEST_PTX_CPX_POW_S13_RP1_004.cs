@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bStatus;
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     if ((MsgType)msgresRP.msgType == MsgType.Res_ACK)
                                         InsertedPacket.UpdateTestResult(TestResult.PASS);
                                     else
-                                        InsertedPacket.UpdateTestResult(TestResult.INVALID);
+                                        InsertedPacket.UpdateTestResult(TestResult.Invalid);
 
                                     // The description reports the response start time in
                                     // milliseconds.
@@ -141,13 +141,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 else
                                 {
                                     InsertedPacket.UpdateTestDesc("No response received for SRQ/fsk data packet");
-                                    InsertedPacket.UpdateTestResult( TestResult.INVALID);
+                                    InsertedPacket.UpdateTestResult( TestResult.Invalid);
                                 }
                                 qITest.AddTest(InsertedPacket);
                             }
                             else
                             {
-                                InsertedPacket.UpdateTestResult(TestResult.INVALID);
+                                InsertedPacket.UpdateTestResult(TestResult.Invalid);
                                 InsertedPacket.UpdateTestDesc("Tester failed to send SRQ/fsk packet");
                                 qITest.AddTest(InsertedPacket);
                             }
@@ -155,14 +155,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                         else
                         {
-                            InsertedPacket.UpdateTestResult(TestResult.INVALID);
+                            InsertedPacket.UpdateTestResult(TestResult.Invalid);
                             InsertedPacket.UpdateTestDesc("Tester failed to send SRQ/rpr packet");
                             qITest.AddTest(InsertedPacket);
                         }
                     }
                     else
                     {
-                        InsertedPacket.UpdateTestResult(TestResult.INVALID);
+                        InsertedPacket.UpdateTestResult(TestResult.Invalid);
                         InsertedPacket.UpdateTestDesc("BSUT failed to enter Negotiation phase");
                         qITest.AddTest(InsertedPacket);
                     }
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     if (temp.Count >= 1)
                         RP1cnt.UpdateTestResult(TestResult.PASS);
                     else
-                        RP1cnt.UpdateTestResult(TestResult.INVALID);
+                        RP1cnt.UpdateTestResult(TestResult.Invalid);
                     RP1cnt.UpdateTestDesc("Tester sent " + temp.Count.ToString() + " RP/1 packets");
                     // Timing is mapped to the first RP/1 packet only, and only when there is one,
                     // because First() throws on an empty list.
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             }
                             else
                             {
-                                RP1res.UpdateTestResult(TestResult.INVALID);
+                                RP1res.UpdateTestResult(TestResult.Invalid);
                                 RP1res.UpdateTestDesc("No response observed for RP/1 packet at " + StaticHelpers.FormatTime(msg.dStartTime, Units.milliSecond));
                             }
                             qITest.AddTest(RP1res);
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 else
                 {
                     powertransferphase.UpdateTestDesc("BSUT could not able to enter into Power Transfer phase");
-                    powertransferphase.UpdateTestResult(TestResult.INVALID);
+                    powertransferphase.UpdateTestResult(TestResult.Invalid);
                     qITest.AddTest(powertransferphase);
                 }              
             }

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return bStatus;
@@ -174,13 +174,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                         else
                         {
-                            Response.UpdateTestResult( TestResult.INVALID);
+                            Response.UpdateTestResult( TestResult.Invalid);
                             Response.UpdateTestDesc("No response received for RP/0 packet at " + StaticHelpers.FormatTime(RPRespair[0][0].dStartTime, Units.milliSecond));
                         }
                     }
                     else
                     {
-                        Response.UpdateTestResult( TestResult.INVALID);
+                        Response.UpdateTestResult( TestResult.Invalid);
                         Response.UpdateTestDesc("No RP/0 packet is sent .");
                     }
                     if (RP1Respair.Count > 0)
@@ -200,13 +200,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                         else
                         {                            
-                            Response.UpdateTestResult(TestResult.INVALID);
+                            Response.UpdateTestResult(TestResult.Invalid);
                             Response.UpdateTestDesc("No response received for RP/1 packet at " + StaticHelpers.FormatTime(RP1Respair[0][0].dStartTime, Units.milliSecond));
                         }
                     }
                     else
                     {
-                        Response.UpdateTestResult(TestResult.INVALID);
+                        Response.UpdateTestResult(TestResult.Invalid);
                         Response.UpdateTestDesc("No RP/1 packet is sent .");
                     }
                     if (RP2Respair.Count > 0)
@@ -226,13 +226,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                         else
                         {                           
-                            Response.UpdateTestResult(TestResult.INVALID);
+                            Response.UpdateTestResult(TestResult.Invalid);
                             Response.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(RP2Respair[0][0].dStartTime, Units.milliSecond));
                         }
                     }
                     else
                     {
-                        Response.UpdateTestResult(TestResult.INVALID);
+                        Response.UpdateTestResult(TestResult.Invalid);
                         Response.UpdateTestDesc("No RP/2 packet is sent .");
                     }
                     // Picks a second pair by priority RP/1, then RP/2, then RP/0, and otherwise an
@@ -256,13 +256,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                         else
                         {                            
-                            Response.UpdateTestResult( TestResult.INVALID);
+                            Response.UpdateTestResult( TestResult.Invalid);
                             Response.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(RPrespair[0].dStartTime, Units.milliSecond));
                         }
                     }
                     else
                     {
-                        Response.UpdateTestResult( TestResult.INVALID);
+                        Response.UpdateTestResult( TestResult.Invalid);
                         Response.UpdateTestDesc("No RP/2 packet is sent .");
                     }
                     // One combined Response step is added, holding every description and the last
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 else
                 {
                     PowTransferPhase.UpdateTestDesc("BSUT could not able to enter into Power Transfer phase with atleast 1 RP/0 packet..");
-                    PowTransferPhase.UpdateTestResult(TestResult.INVALID);
+                    PowTransferPhase.UpdateTestResult(TestResult.Invalid);
                     qITest.AddTest(PowTransferPhase);
                 }
 

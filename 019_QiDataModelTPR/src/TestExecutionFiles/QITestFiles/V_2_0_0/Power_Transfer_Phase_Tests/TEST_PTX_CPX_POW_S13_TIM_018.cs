@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.RPT);
                 if (Power_Tranfer_with_rp_srq_send != null)
                 {
-                    power_transfer_phase.UpdateTestResult(TestResult.Passed);
+                    power_transfer_phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(power_transfer_phase, true);
 
                     // Negotiation is searched backwards from the power transfer phase's index, so
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     // Only an SSQ_ACK counts as a pass; any other reply type gives
                                     // Questionable rather than Failed.
                                     if(msg.msgType == MsgType.SSQ_ACK)
-                                        srq_inserted.UpdateTestResult(TestResult.Passed);
+                                        srq_inserted.UpdateTestResult(TestResult.PASS);
                                     else
                                         srq_inserted.UpdateTestResult(TestResult.Questionable);
 
@@ -239,9 +239,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 // Both bounds are inclusive, so a reply landing exactly on
                                 // t_Response_min or t_Response_max still passes.
                                 if (diff <= queryParams.t_Response_max && diff >= queryParams.t_Response_min)
-                                    rpr_RPT_resp.UpdateTestResult(TestResult.Passed);
+                                    rpr_RPT_resp.UpdateTestResult(TestResult.PASS);
                                 else
-                                    rpr_RPT_resp.UpdateTestResult(TestResult.Failed);
+                                    rpr_RPT_resp.UpdateTestResult(TestResult.FAIL);
 
                                 rpr_RPT_resp.UpdateTestDesc(
                                     $"Measured Tresponse for RP/0 packet is {StaticHelpers.FormatTime(diff,Units.Millseconds )} at " +
@@ -279,9 +279,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             {
                                 diff = item.dStartTime - rp1packets[0][0].dStopTime;
                                 if (diff <= queryParams.t_Response_max && diff >= queryParams.t_Response_min)
-                                    rpr_RPT_resp.UpdateTestResult(TestResult.Passed);
+                                    rpr_RPT_resp.UpdateTestResult(TestResult.PASS);
                                 else
-                                    rpr_RPT_resp.UpdateTestResult(TestResult.Failed);
+                                    rpr_RPT_resp.UpdateTestResult(TestResult.FAIL);
 
                                 rpr_RPT_resp.UpdateTestDesc(
                                     $"Measured response for RP/1 packet is {StaticHelpers.FormatTime(diff,Units.Millseconds)} at " +
@@ -317,9 +317,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             {
                                 diff = item.dStartTime - rp2packets[0][0].dStopTime;
                                 if (diff <= queryParams.t_Response_max && diff >= queryParams.t_Response_min)
-                                    rpr_RPT_resp.UpdateTestResult(TestResult.Passed);
+                                    rpr_RPT_resp.UpdateTestResult(TestResult.PASS);
                                 else
-                                    rpr_RPT_resp.UpdateTestResult(TestResult.Failed);
+                                    rpr_RPT_resp.UpdateTestResult(TestResult.FAIL);
 
                                 rpr_RPT_resp.UpdateTestDesc(
                                     $"Measured response for RP/2 packet is {StaticHelpers.FormatTime(diff,Units.Millseconds)} at " +
@@ -358,9 +358,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             {
                                 diff = item.dStartTime - rpPacket[0].dStopTime;
                                 if (diff <= queryParams.t_Response_max && diff >= queryParams.t_Response_min)
-                                    rpr_RPT_resp.UpdateTestResult(TestResult.Passed);
+                                    rpr_RPT_resp.UpdateTestResult(TestResult.PASS);
                                 else
-                                    rpr_RPT_resp.UpdateTestResult(TestResult.Failed);
+                                    rpr_RPT_resp.UpdateTestResult(TestResult.FAIL);
 
                                 rpr_RPT_resp.UpdateTestDesc(
                                     $"Measured response for RP/2 packet is {StaticHelpers.FormatTime(diff,Units.Millseconds)} at " +

@@ -231,7 +231,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 if ((diff <= params1.t_Response_max) && (diff >= params1.t_Response_min))
                                     validate_test2.UpdateTestResult(TestResult.Go);
                                 else
-                                    validate_test2.UpdateTestResult(TestResult.Fail);
+                                    validate_test2.UpdateTestResult(TestResult.FAIL);
 
                                 validate_test2.UpdateTestDesc("Measured Tresponse for RP/0 packet is " + StaticHelpers.FormatTime(diff, Units.miliseconds) +
                                     " at " + StaticHelpers.FormatTime(rp0_pairs[0][0].dStopTime, Units.miliseconds));
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 if ((diff <= params1.t_Response_max) && (diff >= params1.t_Response_min))
                                     validate_test2.UpdateTestResult(TestResult.Go);
                                 else
-                                    validate_test2.UpdateTestResult(TestResult.Fail);
+                                    validate_test2.UpdateTestResult(TestResult.FAIL);
                                 validate_test2.UpdateTestDesc("Measured response for RP/1 packet is " + StaticHelpers.FormatTime(diff, Units.miliseconds) +
                                     " at " + StaticHelpers.FormatTime(rp1_pairs[0][0].dStopTime, Units.miliseconds));
 
@@ -296,7 +296,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 if ((diff <= params1.t_Response_max) && (diff >= params1.t_Response_min))
                                     validate_test2.UpdateTestResult(TestResult.Go);
                                 else
-                                    validate_test2.UpdateTestResult(TestResult.Fail);
+                                    validate_test2.UpdateTestResult(TestResult.FAIL);
 
                                 validate_test2.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(diff, Units.miliseconds) +
                                     " at " + StaticHelpers.FormatTime(rp2_pairs[0][0].dStopTime, Units.miliseconds));
@@ -332,7 +332,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 if ((diff <= params1.t_Response_max) && (diff >= params1.t_Response_min))
                                     validate_test2.UpdateTestResult(TestResult.Go);
                                 else
-                                    validate_test2.UpdateTestResult(TestResult.Fail);
+                                    validate_test2.UpdateTestResult(TestResult.FAIL);
                                 validate_test2.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(diff, Units.miliseconds) +
                                     " at " + StaticHelpers.FormatTime(qIMsgs1[0].dStopTime, Units.miliseconds));
                                 validate_test2.UpdateTestDesc("Response received for RP/2 packet is " + qIMsg1.msgType.ToString() +

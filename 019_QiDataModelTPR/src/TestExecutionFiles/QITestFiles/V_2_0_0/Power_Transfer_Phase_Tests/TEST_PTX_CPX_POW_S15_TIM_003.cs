@@ -73,7 +73,7 @@ internal class TEST_PTX_CPX_POW_S15_TIM_001 : TCExecutionAbstract
         }
         else
         {
-            this.testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+            this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
         }
         return flag;
@@ -93,7 +93,7 @@ internal class TEST_PTX_CPX_POW_S15_TIM_001 : TCExecutionAbstract
             QIPhaseControl expectedQIphase = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 10, MsgType.None);
             if (expectedQIphase != null)
             {
-                qITestResult.UpdateTestResult(TestResult.Pass);
+                qITestResult.UpdateTestResult(TestResult.PASS);
                 qITest.AddTest(qITestResult, true);
                 // The negotiation phase is searched for from the index of the power transfer
                 // phase. Without it, none of the request, poll or timing checks run.
@@ -118,31 +118,31 @@ internal class TEST_PTX_CPX_POW_S15_TIM_001 : TCExecutionAbstract
                                 // its type in the description.
                                 if ((int)qImessageResponse.msgType == 43751)
                                 {
-                                    qITestResult4.UpdateTestResult(TestResult.Pass);
+                                    qITestResult4.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    qITestResult4.UpdateTestResult(TestResult.Fail);
+                                    qITestResult4.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITestResult4.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", qImessageResponse.msgType, StaticHelpers.FormatTime(qImessageResponse.dStartTime, Units.milliSec)));
                             }
                             else
                             {
                                 qITestResult4.UpdateTestDesc("No response received for SRQ/fsk data packet");
-                                qITestResult4.UpdateTestResult(TestResult.Fail);
+                                qITestResult4.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(qITestResult4, true);
                         }
                         else
                         {
-                            qITestResult4.UpdateTestResult(TestResult.Fail);
+                            qITestResult4.UpdateTestResult(TestResult.FAIL);
                             qITestResult4.UpdateTestDesc("Tester failed to send SRQ/fsk packet");
                             qITest.AddTest(qITestResult4, true);
                         }
                     }
                     else
                     {
-                        qITestResult4.UpdateTestResult(TestResult.Fail);
+                        qITestResult4.UpdateTestResult(TestResult.FAIL);
                         qITestResult4.UpdateTestDesc("Tester failed to send SRQ/rpr packet");
                         qITest.AddTest(qITestResult4, true);
                     }
@@ -160,24 +160,24 @@ internal class TEST_PTX_CPX_POW_S15_TIM_001 : TCExecutionAbstract
                             // at 104.5 passes, and a poll at 105.0 fails.
                             if (expectedQIMessage4.dStartTime < expectedQIMessage3.dStartTime + 5.0)
                             {
-                                qITestResult2.UpdateTestResult(TestResult.Pass);
+                                qITestResult2.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
-                                qITestResult2.UpdateTestResult(TestResult.Fail);
+                                qITestResult2.UpdateTestResult(TestResult.FAIL);
                             }
                             qITestResult2.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(expectedQIMessage4.dStartTime, Units.milliSec) + " Limits[ " + StaticHelpers.FormatTime(expectedQIMessage3.dStartTime + 1.0, Units.milliSec) + "~" + StaticHelpers.FormatTime(expectedQIMessage3.dStartTime + 5.0, Units.milliSec) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, expectedQIMessage4.GlobalPktIndex, expectedQIMessage4.dStartTime, expectedQIMessage4.dStopTime);
                         }
                         else
                         {
-                            qITestResult2.UpdateTestResult(TestResult.Fail);
+                            qITestResult2.UpdateTestResult(TestResult.FAIL);
                             qITestResult2.UpdateTestDesc("Tester unable to send DSR/Poll data packet .");
                         }
                     }
                     else
                     {
-                        qITestResult2.UpdateTestResult(TestResult.Fail);
+                        qITestResult2.UpdateTestResult(TestResult.FAIL);
                         qITestResult2.UpdateTestDesc("Tester unable to send RP/0 data packet .");
                     }
                     List<QIMsg> listOfSimilarPacketsinPhase = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(previousQIPhase.qIMsgs, (MsgType)21);
@@ -209,7 +209,7 @@ internal class TEST_PTX_CPX_POW_S15_TIM_001 : TCExecutionAbstract
                                 // its own.
                                 if (num <= qIProtocolTimeParams.t_Response_max && num >= qIProtocolTimeParams.t_Response_min)
                                 {
-                                    qITestResult3.UpdateTestResult(TestResult.Pass);
+                                    qITestResult3.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
@@ -224,7 +224,7 @@ internal class TEST_PTX_CPX_POW_S15_TIM_001 : TCExecutionAbstract
                             }
                             else
                             {
-                                qITestResult3.UpdateTestResult(TestResult.Fail);
+                                qITestResult3.UpdateTestResult(TestResult.FAIL);
                                 qITestResult3.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(listOfSimilarPacketsinPhase[i].dStartTime, Units.milliSec));
                             }
                             qITest.AddTest(qITestResult3, true);
@@ -232,21 +232,21 @@ internal class TEST_PTX_CPX_POW_S15_TIM_001 : TCExecutionAbstract
                     }
                     else
                     {
-                        qITestResult3.UpdateTestResult(TestResult.Fail);
+                        qITestResult3.UpdateTestResult(TestResult.FAIL);
                         qITestResult3.UpdateTestDesc("Tester failed to send atleast 5 DSR/Poll data packets");
                         qITest.AddTest(qITestResult3, true);
                     }
                 }
                 else
                 {
-                    qITestResult4.UpdateTestResult(TestResult.Fail);
+                    qITestResult4.UpdateTestResult(TestResult.FAIL);
                     qITestResult4.UpdateTestDesc("BSUT failed to enter Negotiation phase");
                     qITest.AddTest(qITestResult4, true);
                 }
             }
             else
             {
-                qITestResult.UpdateTestResult(TestResult.Fail);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                 qITest.AddTest(qITestResult, true);
             }
@@ -334,7 +334,7 @@ internal class TEST_PTX_CPX_POW_S15_TIM_003 : TCExecutionAbstract
         }
         else
         {
-            this.testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+            this.testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
             this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
         }
         return flag;
@@ -354,7 +354,7 @@ internal class TEST_PTX_CPX_POW_S15_TIM_003 : TCExecutionAbstract
             QIPhaseControl expectedQIphase = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 10, MsgType.None);
             if (expectedQIphase != null)
             {
-                qITestResult.UpdateTestResult(TestResult.Pass);
+                qITestResult.UpdateTestResult(TestResult.PASS);
                 qITest.AddTest(qITestResult, true);
                 // The negotiation phase is searched for from the index of the power transfer
                 // phase. Without it, none of the request, poll or timing checks run.
@@ -381,31 +381,31 @@ internal class TEST_PTX_CPX_POW_S15_TIM_003 : TCExecutionAbstract
                                 // its type in the description.
                                 if ((int)qImessageResponse.msgType == 43751)
                                 {
-                                    qITestResult4.UpdateTestResult(TestResult.Pass);
+                                    qITestResult4.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    qITestResult4.UpdateTestResult(TestResult.Fail);
+                                    qITestResult4.UpdateTestResult(TestResult.FAIL);
                                 }
                                 qITestResult4.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", qImessageResponse.msgType, StaticHelpers.FormatTime(qImessageResponse.dStartTime, Units.milliSec)));
                             }
                             else
                             {
                                 qITestResult4.UpdateTestDesc("No response received for SRQ/fsk data packet");
-                                qITestResult4.UpdateTestResult(TestResult.Fail);
+                                qITestResult4.UpdateTestResult(TestResult.FAIL);
                             }
                             qITest.AddTest(qITestResult4, true);
                         }
                         else
                         {
-                            qITestResult4.UpdateTestResult(TestResult.Fail);
+                            qITestResult4.UpdateTestResult(TestResult.FAIL);
                             qITestResult4.UpdateTestDesc("Tester failed to send SRQ/fsk packet");
                             qITest.AddTest(qITestResult4, true);
                         }
                     }
                     else
                     {
-                        qITestResult4.UpdateTestResult(TestResult.Fail);
+                        qITestResult4.UpdateTestResult(TestResult.FAIL);
                         qITestResult4.UpdateTestDesc("Tester failed to send SRQ/rpr packet");
                         qITest.AddTest(qITestResult4, true);
                     }
@@ -423,24 +423,24 @@ internal class TEST_PTX_CPX_POW_S15_TIM_003 : TCExecutionAbstract
                             // at 104.5 passes, and a poll at 105.0 fails.
                             if (expectedQIMessage4.dStartTime < expectedQIMessage3.dStartTime + 5.0)
                             {
-                                qITestResult2.UpdateTestResult(TestResult.Pass);
+                                qITestResult2.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
-                                qITestResult2.UpdateTestResult(TestResult.Fail);
+                                qITestResult2.UpdateTestResult(TestResult.FAIL);
                             }
                             qITestResult2.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(expectedQIMessage4.dStartTime, Units.milliSec) + " Limits[ " + StaticHelpers.FormatTime(expectedQIMessage3.dStartTime + 1.0, Units.milliSec) + "~" + StaticHelpers.FormatTime(expectedQIMessage3.dStartTime + 5.0, Units.milliSec) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, expectedQIMessage4.GlobalPktIndex, expectedQIMessage4.dStartTime, expectedQIMessage4.dStopTime);
                         }
                         else
                         {
-                            qITestResult2.UpdateTestResult(TestResult.Fail);
+                            qITestResult2.UpdateTestResult(TestResult.FAIL);
                             qITestResult2.UpdateTestDesc("Tester unable to send DSR/Poll data packet .");
                         }
                     }
                     else
                     {
-                        qITestResult2.UpdateTestResult(TestResult.Fail);
+                        qITestResult2.UpdateTestResult(TestResult.FAIL);
                         qITestResult2.UpdateTestDesc("Tester unable to send RP/0 data packet .");
                     }
                     List<QIMsg> listOfSimilarPacketsinPhase = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(previousQIPhase.qIMsgs, (MsgType)21);
@@ -472,7 +472,7 @@ internal class TEST_PTX_CPX_POW_S15_TIM_003 : TCExecutionAbstract
                                 // its own.
                                 if (num <= qIProtocolTimeParams.t_Response_max && num >= qIProtocolTimeParams.t_Response_min)
                                 {
-                                    qITestResult3.UpdateTestResult(TestResult.Pass);
+                                    qITestResult3.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
@@ -487,7 +487,7 @@ internal class TEST_PTX_CPX_POW_S15_TIM_003 : TCExecutionAbstract
                             }
                             else
                             {
-                                qITestResult3.UpdateTestResult(TestResult.Fail);
+                                qITestResult3.UpdateTestResult(TestResult.FAIL);
                                 qITestResult3.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(listOfSimilarPacketsinPhase[i].dStartTime, Units.milliSec));
                             }
                             qITest.AddTest(qITestResult3, true);
@@ -495,21 +495,21 @@ internal class TEST_PTX_CPX_POW_S15_TIM_003 : TCExecutionAbstract
                     }
                     else
                     {
-                        qITestResult3.UpdateTestResult(TestResult.Fail);
+                        qITestResult3.UpdateTestResult(TestResult.FAIL);
                         qITestResult3.UpdateTestDesc("Tester failed to send atleast 5 DSR/Poll data packets");
                         qITest.AddTest(qITestResult3, true);
                     }
                 }
                 else
                 {
-                    qITestResult4.UpdateTestResult(TestResult.Fail);
+                    qITestResult4.UpdateTestResult(TestResult.FAIL);
                     qITestResult4.UpdateTestDesc("BSUT failed to enter Negotiation phase");
                     qITest.AddTest(qITestResult4, true);
                 }
             }
             else
             {
-                qITestResult.UpdateTestResult(TestResult.Fail);
+                qITestResult.UpdateTestResult(TestResult.FAIL);
                 qITestResult.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                 qITest.AddTest(qITestResult, true);
             }

@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             else
             {
                 /// Error Status
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -161,28 +161,28 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     if (SRQA_Response.msgType == MsgType.RESPONSE_ACK)
                                         qITSRQPacket.UpdateTestResult(TestResult.PASS);
                                     else
-                                        qITSRQPacket.UpdateTestResult(TestResult.ERROR);
+                                        qITSRQPacket.UpdateTestResult(TestResult.Error);
 
                                     qITSRQPacket.UpdateTestDesc(String.Format("Received {0} response for SRQ/fsk packet at {1}", SRQA_Response.msgType, StaticHelpers.FormatTime(SRQA_Response.dStartTime, Units.Sec)));
                                 }
                                 else
                                 {
                                     qITSRQPacket.UpdateTestDesc("No response received for SRQ/fsk data packet");
-                                    qITSRQPacket.UpdateTestResult(TestResult.ERROR);
+                                    qITSRQPacket.UpdateTestResult(TestResult.Error);
                                 }
 
                                 qITest.AddTest(qITSRQPacket);
                             }
                             else
                             {
-                                qITSRQPacket.UpdateTestResult(TestResult.ERROR);
+                                qITSRQPacket.UpdateTestResult(TestResult.Error);
                                 qITSRQPacket.UpdateTestDesc("Tester failed to send SRQ/fsk packet");
                                 qITest.AddTest(qITSRQPacket);
                             }
                         }
                         else
                         {
-                            qITSRQPacket.UpdateTestResult(TestResult.ERROR);
+                            qITSRQPacket.UpdateTestResult(TestResult.Error);
                             qITSRQPacket.UpdateTestDesc("Tester failed to send SRQ/rpr packet");
                             qITest.AddTest(qITSRQPacket);
                         }
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 if (RPPacket.dStartTime < loopPacket10.dStartTime + 5.00)
                                     qITRPPacket.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITRPPacket.UpdateTestResult(TestResult.ERROR);
+                                    qITRPPacket.UpdateTestResult(TestResult.Error);
 
                                 qITRPPacket.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(RPPacket.dStartTime, Units.Sec) + " Limits[ " + StaticHelpers.FormatTime(loopPacket10.dStartTime + 1, Units.Sec) + "~" + StaticHelpers.FormatTime(loopPacket10.dStartTime + 5, Units.Sec) + " ]");
 
@@ -211,14 +211,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             }
                             else
                             {
-                                qITRPPacket.UpdateTestResult(TestResult.ERROR);
+                                qITRPPacket.UpdateTestResult(TestResult.Error);
                                 qITRPPacket.UpdateTestDesc("Tester unable to send DSR/Poll data packet .");
                             }
 
                         }
                         else
                         {
-                            qITRPPacket.UpdateTestResult(TestResult.ERROR);
+                            qITRPPacket.UpdateTestResult(TestResult.Error);
                             qITRPPacket.UpdateTestDesc("Tester unable to send RP/0 data packet .");
                         }
 
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 }
                                 else
                                 {
-                                    qITResponseDelay.UpdateTestResult(TestResult.ERROR);
+                                    qITResponseDelay.UpdateTestResult(TestResult.Error);
                                     qITResponseDelay.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(polllist[i].dStartTime, Units.Sec));
                                 }
                                 qITest.AddTest(qITResponseDelay);
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                         else
                         {
-                            qITResponseDelay.UpdateTestResult(TestResult.ERROR);
+                            qITResponseDelay.UpdateTestResult(TestResult.Error);
                             qITResponseDelay.UpdateTestDesc("Tester failed to send atleast 5 DSR/Poll data packets");
                             qITest.AddTest(qITResponseDelay);
                         }
@@ -281,14 +281,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                     else
                     {
-                        qITSRQPacket.UpdateTestResult(TestResult.ERROR);
+                        qITSRQPacket.UpdateTestResult(TestResult.Error);
                         qITSRQPacket.UpdateTestDesc("BSUT failed to enter Negotiation phase");
                         qITest.AddTest(qITSRQPacket);
                     }
                 }
                 else
                 {
-                    qITPwrTransferPhase.UpdateTestResult(TestResult.ERROR);
+                    qITPwrTransferPhase.UpdateTestResult(TestResult.Error);
                     qITPwrTransferPhase.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
                     qITest.AddTest(qITPwrTransferPhase);
                 }

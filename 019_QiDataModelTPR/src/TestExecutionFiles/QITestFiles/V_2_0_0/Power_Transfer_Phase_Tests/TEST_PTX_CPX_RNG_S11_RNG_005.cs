@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return result;
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     // The list from the time window is overwritten by this out parameter before
                     // any sequence is searched.
                     ObjComm.objhelper.GetAttachToShutdownGroups(qIvalidationhelper, out PT_Msgs);
-                    _ = _mainTestEntry.UpdateTestResult(TestResult.Passed);
+                    _ = _mainTestEntry.UpdateTestResult(TestResult.PASS);
                     _ = qITest.AddTest(_mainTestEntry);
 
                     List<List<QIMsg>> rseq = ObjComm.objhelper.GetRenegotiateSequence(PT_Msgs);
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                     if (rseq.Count > 4)
                     {
-                        _sequenceCheck.UpdateTestResult(TestResult.Passed);
+                        _sequenceCheck.UpdateTestResult(TestResult.PASS);
                         _sequenceCheck.UpdateTestDesc("Tester sent NEGO - SRQ/fsk - SRQ/en sequence for 5 times.");
 
                         /// Verify response to SRQ/fsk.            
@@ -118,15 +118,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 if (fskresponse != null)
                                 {
                                     if (fskresponse.msgType == MsgType.ACK)
-                                        _SRQfskTest.UpdateTestResult(TestResult.Passed);
+                                        _SRQfskTest.UpdateTestResult(TestResult.PASS);
                                     else
-                                        _SRQfskTest.UpdateTestResult(TestResult.Failed);
+                                        _SRQfskTest.UpdateTestResult(TestResult.FAIL);
 
                                     _SRQfskTest.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", fskresponse.msgType, StaticHelpers.FormatTime(fskresponse.dStartTime)));
                                 }
                                 else
                                 {
-                                    _SRQfskTest.UpdateTestResult(TestResult.Failed);
+                                    _SRQfskTest.UpdateTestResult(TestResult.FAIL);
                                     _SRQfskTest.UpdateTestDesc("No response received for SRQ/fsk data packet");
                                 }
                             }
@@ -161,17 +161,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             {
                                 if (resSeq_En.First()[1].msgType == MsgType.ACK || resSeq_En.First()[1].msgType == MsgType.ATN)
                                 {
-                                    _powerTransferTest.UpdateTestResult(TestResult.Passed);
+                                    _powerTransferTest.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    _powerTransferTest.UpdateTestResult(TestResult.Fail);
+                                    _powerTransferTest.UpdateTestResult(TestResult.FAIL);
                                 }
                                 _powerTransferTest.UpdateTestDesc(string.Format("Logged Response for 1st inserted SRQ/en is {0}", resSeq_En.First()[1].msgType));
                             }
                             else
                             {
-                                _powerTransferTest.UpdateTestResult(TestResult.Fail);
+                                _powerTransferTest.UpdateTestResult(TestResult.FAIL);
                                 _powerTransferTest.UpdateTestDesc("No response for 1st inserted SRQ/en data packet");
                             }
 
@@ -189,17 +189,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             }
                             if (numACK > 1)
                             {
-                                _sequenceCheck.UpdateTestResult(TestResult.Fail);
+                                _sequenceCheck.UpdateTestResult(TestResult.FAIL);
                                 _sequenceCheck.UpdateTestDesc("Tester seen more then 1 ACK response");
                             }
                             else if (numACK == 0)
                             {
-                                _sequenceCheck.UpdateTestResult(TestResult.Fail);
+                                _sequenceCheck.UpdateTestResult(TestResult.FAIL);
                                 _sequenceCheck.UpdateTestDesc("No ACK Response is observed");
                             }
                             else
                             {
-                                _sequenceCheck.UpdateTestResult(TestResult.Passed);
+                                _sequenceCheck.UpdateTestResult(TestResult.PASS);
                                 _sequenceCheck.UpdateTestDesc(string.Format("Tester seen {0} ACK response", numACK));
                             }
 
@@ -216,13 +216,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             }
                             if (numNAK < 4)
                             {
-                                _SRQenTest.UpdateTestResult(TestResult.Fail);
+                                _SRQenTest.UpdateTestResult(TestResult.FAIL);
                                 _SRQenTest.UpdateTestDesc("Tester seen less than 4 NAK responses");
 
                             }
                             else
                             {
-                                _SRQenTest.UpdateTestResult(TestResult.Passed);
+                                _SRQenTest.UpdateTestResult(TestResult.PASS);
                                 _SRQenTest.UpdateTestDesc(string.Format("Tester seen upto {0} NAK responses", numNAK));
                             }
                         }
@@ -238,12 +238,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                         if (checkReply.Count > 4)
                         {
-                            _sequenceCheck.UpdateTestResult(TestResult.Fail);
+                            _sequenceCheck.UpdateTestResult(TestResult.FAIL);
                             _sequenceCheck.UpdateTestDesc("Tester failed to receive ACK/ATN and upto 4 NAK sequence.");
                         }
                         else
                         {
-                            _sequenceCheck.UpdateTestResult(TestResult.Failed);
+                            _sequenceCheck.UpdateTestResult(TestResult.FAIL);
                             _sequenceCheck.UpdateTestDesc("Tester failed to send NEGO - SRQ/fsk - SRQ/en sequence for 5 times.");
                         }
                     }
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 else
                 {
                     _ = _mainTestEntry.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
-                    _ = _mainTestEntry.UpdateTestResult(TestResult.Failed);
+                    _ = _mainTestEntry.UpdateTestResult(TestResult.FAIL);
                     _ = qITest.AddTest(_mainTestEntry);
                 }
             }

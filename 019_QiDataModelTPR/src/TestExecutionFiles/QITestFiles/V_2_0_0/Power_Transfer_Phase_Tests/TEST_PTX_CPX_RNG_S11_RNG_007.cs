@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     // The out argument overwrites the windowed list built above.
                     ObjComm.objhelper.GetAttachToShutdownGroups(qIvalidationhelper, out QIMsgs_In_PT);
 
-                    qITestResult.UpdateTestResult(TestResult.Test_Passed);
+                    qITestResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestResult, true);
                     QIMsg SRQ_FSK_QIMSG = null;
                     
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     && msg.iMsgElements.Any(el => el.msgDecoded == MsgDecodedEnum.NegotiatedPower && el.ParamValue == 3)))).ToList();
                     if(ALL_SEQ.Count > 4)
                     {
-                        SEQ_OF_PACKET.UpdateTestResult(TestResult.Test_Passed);
+                        SEQ_OF_PACKET.UpdateTestResult(TestResult.PASS);
                         SEQ_OF_PACKET.UpdateTestDesc("Tester sent NEGO - SRQ/fsk - SRQ/en sequence for 5 times.", -1);
                         
                         // The last sequence with an FSK packet decides the SRQ/fsk verdict. If
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 if(response_SRQ_FSK != null)
                                 {
                                     if (response_SRQ_FSK.msgType == (MsgType)(0xaae7))
-                                        qITest_SRQ_FSK_SMARTRNG.UpdateTestResult(TestResult.Test_Passed);
+                                        qITest_SRQ_FSK_SMARTRNG.UpdateTestResult(TestResult.PASS);
                                     else 
                                         qITest_SRQ_FSK_SMARTRNG.UpdateTestResult(TestResult.Test_CouldNotBeExecuted);
                                     qITest_SRQ_FSK_SMARTRNG.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}",response_SRQ_FSK.msgType,StaticHelpers.FormatTime(response_SRQ_FSK.dStartTime, Units.msec)), -1);
@@ -175,14 +175,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             if (ALL_SEQ_REQ[0].Count > 1)
                             {
                                 if(ALL_SEQ_REQ[0][1].msgType == (MsgType)0xaae7 || ALL_SEQ_REQ[0][1].msgType == (MsgType)0xaaff)
-                                    qITest_NEG_RESPONSE.UpdateTestResult(TestResult.Test_Passed);
+                                    qITest_NEG_RESPONSE.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITest_NEG_RESPONSE.UpdateTestResult(TestResult.Test_Failed);
+                                    qITest_NEG_RESPONSE.UpdateTestResult(TestResult.FAIL);
                                 qITest_NEG_RESPONSE.UpdateTestDesc(string.Format("Logged Response for 1st inserted SRQ/en is {0}", ALL_SEQ_REQ[0][1].msgType), -1);
                             }
                             else
                             {
-                                qITest_NEG_RESPONSE.UpdateTestResult(TestResult.Test_Failed);
+                                qITest_NEG_RESPONSE.UpdateTestResult(TestResult.FAIL);
                                 qITest_NEG_RESPONSE.UpdateTestDesc("No response for 1st inserted SRQ/en data packet", -1);
                             }
 
@@ -199,17 +199,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             }
                             if (count_ACK > 1)
                             {
-                                SEQ_OF_PACKET.UpdateTestResult(TestResult.Test_Failed);
+                                SEQ_OF_PACKET.UpdateTestResult(TestResult.FAIL);
                                 SEQ_OF_PACKET.UpdateTestDesc("Tester seen more then 1 ACK response", -1);
                             }
                             else if (count_ACK == 0)
                             {
-                                SEQ_OF_PACKET.UpdateTestResult(TestResult.Test_Failed);
+                                SEQ_OF_PACKET.UpdateTestResult(TestResult.FAIL);
                                 SEQ_OF_PACKET.UpdateTestDesc("No ACK Response is observed", -1);
                             }
                             else
                             {
-                                SEQ_OF_PACKET.UpdateTestResult(TestResult.Test_Passed);
+                                SEQ_OF_PACKET.UpdateTestResult(TestResult.PASS);
                                 SEQ_OF_PACKET.UpdateTestDesc(string.Format("Tester seen {0} ACK response",count_ACK), -1);
                             }
 
@@ -226,12 +226,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             }
                             if(count_NAK < 4)
                             {
-                                qITest_SEQ_OF_RESPONSE_SMARTRNG.UpdateTestResult(TestResult.Test_Failed);
+                                qITest_SEQ_OF_RESPONSE_SMARTRNG.UpdateTestResult(TestResult.FAIL);
                                 qITest_SEQ_OF_RESPONSE_SMARTRNG.UpdateTestDesc(string.Format("Tester seen less than 4 NAK responses",count_NAK), -1);
                             }
                             else
                             {
-                                qITest_SEQ_OF_RESPONSE_SMARTRNG.UpdateTestResult(TestResult.Test_Passed);
+                                qITest_SEQ_OF_RESPONSE_SMARTRNG.UpdateTestResult(TestResult.PASS);
                                 qITest_SEQ_OF_RESPONSE_SMARTRNG.UpdateTestDesc(string.Format("Tester seen upto {0} NAK responses", count_NAK), -1);
                             }
 
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         List<QIMsg> SRQ_FSK_packets = QIMsgs_In_PT.FindAll(x => x.msgType == MsgType.SRQ_FSK);
                         if(SRQ_FSK_packets.Count > 4)
                         {
-                            SEQ_OF_PACKET.UpdateTestResult(TestResult.Test_Failed);
+                            SEQ_OF_PACKET.UpdateTestResult(TestResult.FAIL);
                             SEQ_OF_PACKET.UpdateTestDesc("Tester failed to receive ACK/ATN and upto 4 NAK sequence.", -1);
                         }
                         else

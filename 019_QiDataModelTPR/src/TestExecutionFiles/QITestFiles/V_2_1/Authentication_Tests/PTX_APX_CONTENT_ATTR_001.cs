@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
 
                     // A Pass left by the field check becomes WorksAsExpected, with a line for each
                     // field that was checked.
-                    if (testCase.TestResult == TestResult.Pass)
+                    if (testCase.TestResult == TestResult.PASS)
                     {
                         testCase.UpdateTestResult(TestResult.WorksAsExpected);
                         testCase.UpdateTestDesc("Leaf Certificates Signature is ECDSA-SHA256");

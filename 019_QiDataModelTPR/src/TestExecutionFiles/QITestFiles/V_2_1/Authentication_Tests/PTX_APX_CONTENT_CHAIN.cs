@@ -253,7 +253,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         //Decode you certificate validation. All Are mandatory fields.
                          ObjComm.objhelper.validateAuthenticationCertificateFields( AuthCert, manufacturerCACert, productCert);
                         // The combined field check is reported only when it actually set a result.
-                        if (AuthCert.TestResult != TestResult.N_A)
+                        if (AuthCert.TestResult != TestResult.NA)
                             qITest.AddTest(AuthCert);
                         qITest.AddTest(testResult);
                         qITest.AddTest(roothash);

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                 // by NotExecuted.
                 if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                 // are still checked and the key comparison still runs below.
                 if (SortedAuthMesg?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.NotExecuted);
+                    qITest.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
                 }
                 string PubShareKey1 = "";
@@ -167,12 +167,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                     }
                     else
                     {
-                        TestRes.UpdateTestResult(TestResult.NotExecuted);
+                        TestRes.UpdateTestResult(TestResult.NOT_EXECUTED);
                         TestRes.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", inc));
                     }
                     // A Fail from the field check is reported as MessageException with the
                     // expected public key condition as its description.
-                    if (TestRes.TestResult == TestResult.Fail)
+                    if (TestRes.TestResult == TestResult.FAIL)
                     {
                         TestRes.UpdateTestResult(TestResult.MessageException);
                         TestRes.UpdateTestDesc("Leaf certificate contains an unique and valid ECC public key value.");
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                 }
                 else
                 {
-                    TestRes2.UpdateTestResult(TestResult.NotExecuted);
+                    TestRes2.UpdateTestResult(TestResult.NOT_EXECUTED);
                     TestRes2.UpdateTestDesc("Tester unable to find two Certificates");
                 }
                 // The key comparison result is added after the per-certificate results.

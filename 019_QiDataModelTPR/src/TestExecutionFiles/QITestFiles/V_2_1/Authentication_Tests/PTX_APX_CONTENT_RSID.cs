@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
             {
                 if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.UNDEFINED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Undefined);
                     testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun", TestResultID.CUSTOM_1000);
                 }
             }
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                 // FindAll never returns null.
                 if (validAuthMsgs?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.UNDEFINED);
+                    qITest.UpdateTestResult(TestResult.Undefined);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun", TestResultID.CUSTOM_1000);
 
                 }
@@ -257,13 +257,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                     }
                     else
                     {
-                        test.UpdateTestResult(TestResult.UNDEFINED);
+                        test.UpdateTestResult(TestResult.Undefined);
                         test.UpdateTestDesc($"Tester unable to find Certificate {i}", TestResultID.CUSTOM_1000);
                     }
 
                     // An INFORMATION result left by the field validation is promoted to PASS, with
                     // the decoded serial number shown.
-                    if (test.TestResult == TestResult.INFORMATION)
+                    if (test.TestResult == TestResult.Info)
                     {
                         test.UpdateTestResult(TestResult.PASS);
                         test.UpdateTestDesc($"RSID value is {messageContent.DecodedData}", TestResultID.CUSTOM_1000);
@@ -289,7 +289,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                 }
                 else
                 {
-                    testB.UpdateTestResult(TestResult.UNDEFINED);
+                    testB.UpdateTestResult(TestResult.Undefined);
                     testB.UpdateTestDesc("Tester unable to find two Certificates", TestResultID.CUSTOM_1000);
                 }
 

@@ -256,7 +256,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         testCase.UpdateTestDesc($"Tester unable to find Certificate {count}");
                     }
                     // A Pass left by the SERIAL_NO field check becomes WorksAsExpected.
-                    if (testCase.TestResult == TestResult.Pass)
+                    if (testCase.TestResult == TestResult.PASS)
                     {
                         testCase.UpdateTestResult(TestResult.WorksAsExpected);
                         testCase.UpdateTestDesc("Leaf certificate Serial Number is positive");
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                 qITest.AddTest(testCase_134);
                 // The overall result is only rewritten when the results added so far leave it at
                 // Pass.
-                if (qITest.TestResult == TestResult.Pass)
+                if (qITest.TestResult == TestResult.PASS)
                 {
                     qITest.UpdateTestResult(TestResult.WorksAsExpected);
                     qITest.UpdateTestDesc("Leaf certificates Serial numbers are unique and positive");

@@ -228,7 +228,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                     }
                     // N_A here means neither the field check nor the challenge status set a
                     // result, which is taken as a pass.
-                    if (AuthCert.TestResult == TestResult.N_A)
+                    if (AuthCert.TestResult == TestResult.NA)
                     {
                         AuthCert.UpdateTestResult(TestResult.PASS);
                         AuthCert.UpdateTestDesc("Validated manufacturer certificate against WPC production root CA certificate");

@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
             {
                 if (testCase.TestResultObject.TestResult != TestResult.NA)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                 // certificate that is present is still checked below.
                 if (SortedAuthMesg?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.NotExecuted);
+                    qITest.UpdateTestResult(TestResult.NOT_EXECUTED);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
                 }
                 foreach (AuthMsg itrAuthMsg in SortedAuthMesg)
@@ -164,12 +164,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                     }
                     else
                     {
-                        TestRes.UpdateTestResult(TestResult.NotExecuted);
+                        TestRes.UpdateTestResult(TestResult.NOT_EXECUTED);
                         TestRes.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", inc));
                     }
                     // A Fail from the field check is reported as MessageException with the
                     // expected subject DN content as its description.
-                    if (TestRes.TestResult == TestResult.Fail)
+                    if (TestRes.TestResult == TestResult.FAIL)
                     {
                         TestRes.UpdateTestResult(TestResult.MessageException);
                         TestRes.UpdateTestDesc("Leaf Certificate subject DN contains X.500 common name attribute, X.500 tagAfi attribute and LDAP userID attribute");

@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
             {
                 if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.UNDEFINED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Undefined);
                     testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun", TestResultID.CUSTOM_1000);
                 }
             }
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                 // is still checked below.
                 if (validAuthMsgs?.Count < 2)
                 {
-                    qITest.UpdateTestResult(TestResult.UNDEFINED);
+                    qITest.UpdateTestResult(TestResult.Undefined);
                     qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun", TestResultID.CUSTOM_1000);
 
                 }
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                                     }
                                     else
                                     {
-                                        testA.UpdateTestResult(TestResult.UNDEFINED);
+                                        testA.UpdateTestResult(TestResult.Undefined);
                                         testA.UpdateTestDesc($"Tester failed to receive PTMC from Power Transmitter Identification packet/SDF", TestResultID.CUSTOM_1000);
 
                                     }
@@ -323,7 +323,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                                     }
                                     else
                                     {
-                                        testA.UpdateTestResult(TestResult.UNDEFINED);
+                                        testA.UpdateTestResult(TestResult.Undefined);
                                         testA.UpdateTestDesc($"Tester failed to receive PTMC from Power Transmitter Identification packet/SDF", TestResultID.CUSTOM_1000);
 
                                     }
@@ -359,7 +359,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         }
                         else
                         {
-                            testA.UpdateTestResult(TestResult.UNDEFINED);
+                            testA.UpdateTestResult(TestResult.Undefined);
                             testA.UpdateTestDesc($"PTMC value from Leaf Issuer field is improper", TestResultID.CUSTOM_1000);
                         }
                         #endregion
@@ -421,7 +421,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         }
                         else
                         {
-                            testB.UpdateTestResult(TestResult.UNDEFINED);
+                            testB.UpdateTestResult(TestResult.Undefined);
                             testB.UpdateTestDescWithoutDecimalRounding("The given Qi-ID in the ESDF is not in a valid format.", TestResultID.CUSTOM_1000);
                         }
 
@@ -431,13 +431,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                     }
                     else
                     {
-                        test.UpdateTestResult(TestResult.UNDEFINED);
+                        test.UpdateTestResult(TestResult.Undefined);
                         test.UpdateTestDesc($"Tester unable to find Certificate {i}", TestResultID.CUSTOM_1000);
                     }
 
                     // An INFORMATION result left by the field check becomes PASS only when a Qi-ID
                     // is configured, and UNDEFINED otherwise.
-                    if (test.TestResult == TestResult.INFORMATION)
+                    if (test.TestResult == TestResult.Info)
                     {
                         if (!string.IsNullOrEmpty(qiID))
                         {
@@ -446,7 +446,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         }
                         else
                         {
-                            test.UpdateTestResult(TestResult.UNDEFINED);
+                            test.UpdateTestResult(TestResult.Undefined);
                             test.UpdateTestDesc("QI-ID is not present in the ESDF.", TestResultID.CUSTOM_1000);
                         }
                     }

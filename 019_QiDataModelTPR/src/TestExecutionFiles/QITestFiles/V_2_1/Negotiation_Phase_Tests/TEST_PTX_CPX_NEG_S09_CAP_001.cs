@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
             {
                 if (testCase.TestResultObject.TestResult == TestResult.UserDefinedStop)
                 {
-                    testCase.TestResultObject.TestResult = TestResult.Skip;
+                    testCase.TestResultObject.TestResult = TestResult.SKIPPED;
                 }
                 else
                 {
@@ -110,17 +110,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                     Phase_Type.Negotiation, MsgType.CCIDPCI, 0x31, MsgDecodedEnum.MSG_DATA, false);
                 if (phaseControl != null)
                 {
-                    qITestResult.UpdateTestResult(TestResult.Passed);
+                    qITestResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestResult);
                     QIMsg qIMsg = ObjComm.objhelper.GetExpectedQIMessage(phaseControl.qIMsgs, MsgType.CCIDPCI, MsgDecodedEnum.MSG_DATA, 0x31);
                     if (qIMsg != null)
                     {
-                        qITestResult1.UpdateTestResult(TestResult.Passed);
+                        qITestResult1.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult1, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                     }
                     else
                     {
-                        qITestResult1.UpdateTestResult(TestResult.Failed);
+                        qITestResult1.UpdateTestResult(TestResult.FAIL);
                         qITestResult1.UpdateTestDesc("GRQ_cap data packet is not observed.");
                     }
                     qITest.AddTest(qITestResult1);
@@ -147,37 +147,37 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                                 // The pass test uses the raw ParamValue against 10, 16, 24 and 30,
                                 // while the description shows DecodedVal in watts.
                                 if (qIdecodedElement.ParamValue == 10 || qIdecodedElement.ParamValue == 16 || qIdecodedElement.ParamValue == 24 || qIdecodedElement.ParamValue == 30)
-                                    qITestResult2.UpdateTestResult(TestResult.Passed);
+                                    qITestResult2.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITestResult2.UpdateTestResult(TestResult.Failed);
+                                    qITestResult2.UpdateTestResult(TestResult.FAIL);
                                 qITestResult2.UpdateTestDesc("Negotiable Load Power of Power Transmitter Capability packet is " + qIdecodedElement.DecodedVal.ToString() + " W");
 
                                 QIMsgElement qIdecodedElement1 = ObjComm.objhelper.GetQIdecodedElement(qIMsgRes.iMsgElements, MsgDecodedEnum.POWER_TRANS_POTENTIAL_POWER);
                                 if (qIdecodedElement1.ParamValue == 10 || qIdecodedElement1.ParamValue == 16 || qIdecodedElement1.ParamValue == 24 || qIdecodedElement1.ParamValue == 30)
 
-                                    qITestResult3.UpdateTestResult(TestResult.Passed);
+                                    qITestResult3.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITestResult3.UpdateTestResult(TestResult.Failed);
+                                    qITestResult3.UpdateTestResult(TestResult.FAIL);
                                 qITestResult3.UpdateTestDesc("Potential Load Power of Power Transmitter Capability packet is " + qIdecodedElement1.DecodedVal.ToString() + " W");
                                 // Only a strictly larger negotiable value fails; equal values
                                 // pass.
                                 if (qIdecodedElement.DecodedVal > qIdecodedElement1.DecodedVal)
                                 {
-                                    qITestResult4.UpdateTestResult(TestResult.Failed);
+                                    qITestResult4.UpdateTestResult(TestResult.FAIL);
                                     qITestResult4.UpdateTestDesc("The Potential Load Power is Lesser than or equal to the Negotiable Load Power");
                                 }
                                 else
                                 {
-                                    qITestResult4.UpdateTestResult(TestResult.Passed);
+                                    qITestResult4.UpdateTestResult(TestResult.PASS);
                                     qITestResult4.UpdateTestDesc("The Potential Load Power is greater than or equal to the Negotiable Load Power.");
                                 }
 
                                 // Passes only if the value exactly matches the potential power
                                 // taken from QIHelper.
                                 if (qIdecodedElement1.DecodedVal != QIHelper.PotentialPowerValue)
-                                    qITestResult5.UpdateTestResult(TestResult.Failed);
+                                    qITestResult5.UpdateTestResult(TestResult.FAIL);
                                 else
-                                    qITestResult5.UpdateTestResult(TestResult.Passed);
+                                    qITestResult5.UpdateTestResult(TestResult.PASS);
                                 qITestResult5.UpdateTestDesc($"Measured Potential Load Power: " +
                                     $"{qIdecodedElement1.DecodedVal}W, " +
                                     $"Listed on Self-Declaration Form is: {QIHelper.PotentialPowerValue}W");
@@ -192,17 +192,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                                 qIdecodedElement = ObjComm.objhelper.GetQIdecodedElement(qIMsgRes.iMsgElements, MsgDecodedEnum.POWER_TRANS_AR);
                                 uint intValue = isMobileDevice ? (uint)1 : (uint)0;
                                 if (qIdecodedElement.ParamValue == intValue)
-                                    qITestResult6.UpdateTestResult(TestResult.Passed);
+                                    qITestResult6.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITestResult6.UpdateTestResult(TestResult.Failed);
+                                    qITestResult6.UpdateTestResult(TestResult.FAIL);
                                 qITestResult6.UpdateTestDesc("AR of Power Transmitter Capability packet is " + qIdecodedElement.DecodedVal.ToString() +
                                     ", Listed on Self-Declaration Form is: " + (isMobileDevice ? "1" : "0"));
 
                                 qIdecodedElement = ObjComm.objhelper.GetQIdecodedElement(qIMsgRes.iMsgElements, MsgDecodedEnum.POWER_TRANS_OUT_BAND);
                                 if (qIdecodedElement.ParamValue == 0)
-                                    qITestResult7.UpdateTestResult(TestResult.Passed);
+                                    qITestResult7.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITestResult7.UpdateTestResult(TestResult.Failed);
+                                    qITestResult7.UpdateTestResult(TestResult.FAIL);
                                 qITestResult7.UpdateTestDesc("Out of Band of Power Transmitter Capability packet is " + qIdecodedElement.DecodedVal.ToString() + ", Expected is 0");
 
                                 // Same as above: a missing WPID entry makes the expected bit 0.
@@ -213,9 +213,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                                 qIdecodedElement = ObjComm.objhelper.GetQIdecodedElement(qIMsgRes.iMsgElements, MsgDecodedEnum.POWER_TRANS_WPID_SUPPORT);
                                 uint intValue1 = WPIDSupport ? (uint)1 : (uint)0;
                                 if (qIdecodedElement.ParamValue == intValue1)
-                                    qITestResult8.UpdateTestResult(TestResult.Passed);
+                                    qITestResult8.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITestResult8.UpdateTestResult(TestResult.Failed);
+                                    qITestResult8.UpdateTestResult(TestResult.FAIL);
                                 qITestResult8.UpdateTestDesc("WPID of Power Transmitter Capability packet is " + qIdecodedElement.DecodedVal.ToString() +
                                     ", Listed on Self-Declaration Form is: " + (WPIDSupport ? "1" : "0"));
 
@@ -224,16 +224,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                                 // again.
                                 qIdecodedElement = ObjComm.objhelper.GetQIdecodedElement(qIMsgRes.iMsgElements, MsgDecodedEnum.POWER_TRANS_RESERVED_1);
                                 if (qIdecodedElement.ParamValue == 0)
-                                    qITestResult9.UpdateTestResult(TestResult.Passed);
+                                    qITestResult9.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITestResult9.UpdateTestResult(TestResult.Failed);
+                                    qITestResult9.UpdateTestResult(TestResult.FAIL);
                                 qITestResult9.UpdateTestDesc("Bits b6 and b7 of byte B0 of Power Transmitter capability packet is " + qIdecodedElement.DecodedVal.ToString() + " Expected is 0");
 
                                 qIdecodedElement = ObjComm.objhelper.GetQIdecodedElement(qIMsgRes.iMsgElements, MsgDecodedEnum.POWER_TRANS_RESERVED_2_0);
                                 if (qIdecodedElement.ParamValue == 0)
-                                    qITestResult9.UpdateTestResult(TestResult.Passed);
+                                    qITestResult9.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITestResult9.UpdateTestResult(TestResult.Failed);
+                                    qITestResult9.UpdateTestResult(TestResult.FAIL);
                                 qITestResult9.UpdateTestDesc("Reserved bits of Power Transmitter Capability packet is " + qIdecodedElement.DecodedVal.ToString() + ", Expected is 0");
 
                                 // Sub-results are added only once every field is evaluated, so an
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                             else
                             {
                                 qITestResult2.UpdateTestDesc("Received response for GRQ/cap packet is " + qIMsgRes.msgType.ToString());
-                                qITestResult2.UpdateTestResult(TestResult.Failed);
+                                qITestResult2.UpdateTestResult(TestResult.FAIL);
                                 qITest.AddTest(qITestResult2);
                             }
                         }

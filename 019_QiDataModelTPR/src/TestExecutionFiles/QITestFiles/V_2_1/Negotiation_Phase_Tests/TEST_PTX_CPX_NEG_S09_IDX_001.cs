@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                 MsgType.GRQ, 48, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD);
                 if (NPhase != null)
                 {
-                    NEGOTIATION_PHASE.UpdateTestResult(TestResult.Pass);
+                    NEGOTIATION_PHASE.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NEGOTIATION_PHASE);
                     // grqmsgs is not read anywhere below.
                     List<QIMsg> grqmsgs= ObjComm.objhelper.GetListOfSimilarPacketsinPhase(NPhase.qIMsgs, MsgType.GRQ);
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                     }
                     else
                     {
-                        Getconfigurationrequest.UpdateTestResult(TestResult.Pass);
+                        Getconfigurationrequest.UpdateTestResult(TestResult.PASS);
                         Getconfigurationrequest.UpdateTestDesc("No GRQ_cap data packet is observed.");
                         
                     }
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                     if (GRQID != null)
                     {
                         GrqidData.UpdateTestDesc("GRQ/id data packet is observed at " + StaticHelpers.FormatTime(GRQID.dStartTime));
-                        GrqidData.UpdateTestResult(TestResult.Pass);
+                        GrqidData.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(GrqidData, GRQID.GlobalPktIndex, GRQID.dStartTime, GRQID.dStopTime);
 
                         qITest.AddTest(GrqidData);
@@ -126,10 +126,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                                QIMsgElement qIMsgElement= ObjComm.objhelper.GetQIdecodedElement(PTID.iMsgElements, MsgDecodedEnum.MSG_MAJOR_VERSION);
                                 // The decision uses ParamValue while the description prints
                                 // DecodedVal; the two may differ in form.
-                                if (qIMsgElement.ParamValue == 2) { PTidData.UpdateTestResult(TestResult.Pass); } else { PTidData.UpdateTestResult(TestResult.Fail); }
+                                if (qIMsgElement.ParamValue == 2) { PTidData.UpdateTestResult(TestResult.PASS); } else { PTidData.UpdateTestResult(TestResult.FAIL); }
                                 PTidData.UpdateTestDesc("Major version of Power Transmitter identification packet is " + qIMsgElement.DecodedVal.ToString() + " Expected is 2");
                                 qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(PTID.iMsgElements, MsgDecodedEnum.MSG_MINOR_VERSION);
-                                if (qIMsgElement.ParamValue == 1) { PTidData.UpdateTestResult(TestResult.Pass); } else { PTidData.UpdateTestResult(TestResult.Fail); }
+                                if (qIMsgElement.ParamValue == 1) { PTidData.UpdateTestResult(TestResult.PASS); } else { PTidData.UpdateTestResult(TestResult.FAIL); }
                                 PTidData.UpdateTestDesc("Minor version of Power Transmitter identification packet is " + qIMsgElement.DecodedVal.ToString() + " Expected is 1");
                                  qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(PTID.iMsgElements, MsgDecodedEnum.MSG_MANUFACTURER_ID);
                                 // The manufacturer code comes from the self-declaration data as
@@ -143,13 +143,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                                     int ptmcValue = Convert.ToInt32((ptmchex.Replace("0x", "")), 16);
                                     if (ptmcValue == qIMsgElement.ParamValue)
                                     {
-                                       PTidData.UpdateTestResult(TestResult.Pass);
+                                       PTidData.UpdateTestResult(TestResult.PASS);
                                         PTidData.UpdateTestDesc(" Manufacturer code in the Identification data packet and the self declaration form are equal");
                                         
                                     }
                                     else
                                     {
-                                        PTidData.UpdateTestResult(TestResult.Fail);
+                                        PTidData.UpdateTestResult(TestResult.FAIL);
                                         PTidData.UpdateTestDesc("Manufacturer code in the Identification data packet and the self declaration form are different");
                                         
                                     }
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                             }
                             else
                             {
-                                PTidData.UpdateTestResult(TestResult.Fail);
+                                PTidData.UpdateTestResult(TestResult.FAIL);
                                 // Any response other than a PTID packet is a Fail, and its type is
                                 // named in the description.
                                 PTidData.UpdateTestDesc("Observed Response for GRQ PT-ID data packet is "+ EnumHelper.GetEnumDescription(PTID.msgType) + ", Expected response is Power Transmitter identification packet");

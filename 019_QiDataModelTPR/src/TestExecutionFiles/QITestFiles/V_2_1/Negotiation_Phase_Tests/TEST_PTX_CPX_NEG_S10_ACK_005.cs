@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                 }
                 if (lPhase != null)
                 {
-                    NEGOTIATION_PHASE.UpdateTestResult(TestResult.Pass);
+                    NEGOTIATION_PHASE.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NEGOTIATION_PHASE);
                     // When more than one SRQ with packet number 7 is present, the last one is
                     // taken.
@@ -129,10 +129,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                                 // fails.
                                 if (ResponseBSUT.msgType==MsgType.NAK)
                                 {
-                                    SRQ_PACKET_EN.UpdateTestResult(TestResult.Pass);
+                                    SRQ_PACKET_EN.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
-                                { SRQ_PACKET_EN.UpdateTestResult(TestResult.Fail); }
+                                { SRQ_PACKET_EN.UpdateTestResult(TestResult.FAIL); }
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(SRQ_PACKET_EN, ResponseBSUT.GlobalPktIndex, ResponseBSUT.dStartTime, ResponseBSUT.dStopTime);
                                 // Written after the timing is mapped; the description names the
                                 // response type that was observed.

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                 }
                 if (lPhase != null)
                 {
-                    NEGOTIATION_PHASE.UpdateTestResult(TestResult.Pass);
+                    NEGOTIATION_PHASE.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NEGOTIATION_PHASE);
                     // When more than one SRQ with packet number 7 is present, the last one is
                     // taken.
@@ -126,10 +126,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                                 // fails.
                                 if (ResponseBSUT.msgType==MsgType.NAK)
                                 {
-                                    SRQ_PACKET_EN.UpdateTestResult(TestResult.Pass);
+                                    SRQ_PACKET_EN.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
-                                { SRQ_PACKET_EN.UpdateTestResult(TestResult.Fail); }
+                                { SRQ_PACKET_EN.UpdateTestResult(TestResult.FAIL); }
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(SRQ_PACKET_EN, ResponseBSUT.GlobalPktIndex, ResponseBSUT.dStartTime, ResponseBSUT.dStopTime);
                                 SRQ_PACKET_EN.UpdateTestDesc(string.Format("Response obtained for SRQen data packet is {0}",ResponseBSUT.msgType));
                                

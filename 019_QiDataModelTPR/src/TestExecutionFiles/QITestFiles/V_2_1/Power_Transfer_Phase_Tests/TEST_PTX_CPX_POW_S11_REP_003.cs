@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             //Return Final Result
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                 // branch looks for why.
                 if (qIPhaseEPT != null)
                 {
-                    qITest_1.UpdateTestResult(TestResult.Pass);
+                    qITest_1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest_1, true);
 
                     //Get the first CE packet
@@ -165,11 +165,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                 // sub-test 2 incomplete instead of failed.
                                 if (alrttype?.DecodedVal== 5)
                                 {
-                                    qITest_2.UpdateTestResult(TestResult.Pass);
+                                    qITest_2.UpdateTestResult(TestResult.PASS);
                                     qITest_2.UpdateTestDesc("Tester sent SRQ/rep data packet request is " + alrttype.ParamValue.ToString() + " with re-ping value " + repettoust.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(SRQ.dStartTime));
                                 }
                                 else
-                                    qITest_2.UpdateTestResult(TestResult.Incomplete);
+                                    qITest_2.UpdateTestResult(TestResult.INCOMPLETE);
 
                                 qITest.AddTest(qITest_2, true);
 
@@ -180,9 +180,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                     // Any response other than ACK fails, because the transmitter
                                     // has to accept the re-ping request.
                                     if (SRQResp.msgType == MsgType.ACK)
-                                        qITest_3.UpdateTestResult(TestResult.Pass);
+                                        qITest_3.UpdateTestResult(TestResult.PASS);
                                     else
-                                        qITest_3.UpdateTestResult(TestResult.Fail);
+                                        qITest_3.UpdateTestResult(TestResult.FAIL);
 
                                     //Verify Communication
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_3, SRQResp.GlobalPktIndex, SRQResp.dStartTime, SRQResp.dStartTime);
@@ -190,21 +190,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                 }
                                 else
                                 {
-                                    qITest_3.UpdateTestResult(TestResult.Incomplete);
+                                    qITest_3.UpdateTestResult(TestResult.INCOMPLETE);
                                     qITest_3.UpdateTestDesc("No response is observed for SRQ/rep data packet");
                                 }
                                 qITest.AddTest(qITest_3, true);
                             }
                             else
                             {
-                                qITest_2.UpdateTestResult(TestResult.Incomplete);
+                                qITest_2.UpdateTestResult(TestResult.INCOMPLETE);
                                 qITest_2.UpdateTestDesc("Tester failed to send SRQ/rep packet.");
                                 qITest.AddTest(qITest_2, true);
                             }
                         }
                         else
                         {
-                            qITest_2.UpdateTestResult(TestResult.Incomplete);
+                            qITest_2.UpdateTestResult(TestResult.INCOMPLETE);
                             qITest_2.UpdateTestDesc("Tester unable to send SRQ/rep packet.");
                             qITest.AddTest(qITest_2, true);
                         }
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                         SRQEN = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseNego.qIMsgs, MsgType.SRQ, MsgDecodedEnum.End_negotiation_2, 2);
                         if (SRQEN != null)
                         {
-                            qITest_4.UpdateTestResult(TestResult.Pass);
+                            qITest_4.UpdateTestResult(TestResult.PASS);
                             qITest_4.UpdateTestDesc("Tester sent SRQ/en data packet ,observed at " + StaticHelpers.FormatTime(SRQEN.dStartTime));
 
                             //Verify Communication
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                         }
                         else
                         {
-                            qITest_4.UpdateTestResult(TestResult.Incomplete);
+                            qITest_4.UpdateTestResult(TestResult.INCOMPLETE);
                             qITest_4.UpdateTestDesc("Tester unable to send SRQ/en packet with end negotiation value as 2.");
                         }
                         qITest.AddTest(qITest_4, true);
@@ -237,12 +237,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                             // Reason code 12 matches the payload looped in ExecuteTestcase.
                             if (EndPowerTransferreasoncode?.ParamValue==12)
                             {
-                                qITest_5.UpdateTestResult(TestResult.Pass);
+                                qITest_5.UpdateTestResult(TestResult.PASS);
                                 qITest_5.UpdateTestDesc("Tester sent EPT/rep data packet at " + StaticHelpers.FormatTime(EPT.dStartTime));
                             }
                             else
                             {
-                                qITest_5.UpdateTestResult(TestResult.Incomplete);
+                                qITest_5.UpdateTestResult(TestResult.INCOMPLETE);
                                 qITest_5.UpdateTestDesc("Tester unable to send EPT/rep data packet at " + StaticHelpers.FormatTime(EPT.dStartTime));
                             }
                             //Timing window check
@@ -254,9 +254,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                             // The EPT must fall strictly between 2 s and 8 s after the first CE,
                             // which is the 5 ± 3 s shown in the description.
                             if (EPT.dStartTime < (firstCEMsg.dStartTime + 8) && EPT.dStartTime > (firstCEMsg.dStartTime + 2))
-                                qITest_5.UpdateTestResult(TestResult.Pass);
+                                qITest_5.UpdateTestResult(TestResult.PASS);
                             else
-                                qITest_5.UpdateTestResult(TestResult.Incomplete);
+                                qITest_5.UpdateTestResult(TestResult.INCOMPLETE);
 
                             double diffrence = EPT.dStartTime - firstCEMsg.dStartTime;
                             qITest_5.UpdateTestDesc("Tester sent EPT/rep packet at " + StaticHelpers.FormatTime(EPT.dStartTime) + " and " + StaticHelpers.FormatTime(diffrence) + " after first CE data packet, Limit is [5 ± 3]Sec");
@@ -297,9 +297,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                 // The tolerance is ±20 % of RepingValue. For a 2.0 s re-ping, the
                                 // passing range is 1.6 s to 2.4 s.
                                 if (nextping >= (RepingValue * (1 - 0.2)) && nextping <= (RepingValue * (1 + 0.2)))
-                                    qITest_6.UpdateTestResult(TestResult.Pass);
+                                    qITest_6.UpdateTestResult(TestResult.PASS);
                                 else
-                                    qITest_6.UpdateTestResult(TestResult.Fail);
+                                    qITest_6.UpdateTestResult(TestResult.FAIL);
                                 qITest_6.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(nextping) +
                                     string.Format(" Limts[ {0}Sec ~ {1} Sec]", RepingValue * (1 - 0.2), RepingValue * (1 + 0.2)));
                                 // The measurement is stored in milliseconds.
@@ -307,14 +307,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                             }
                             else
                             {
-                                qITest_6.UpdateTestResult(TestResult.Incomplete);
+                                qITest_6.UpdateTestResult(TestResult.INCOMPLETE);
                                 qITest_6.UpdateTestDesc("BSUT could not attach after EPT packet.");
                             }
                             qITest.AddTest(qITest_6, true);
                         }
                         else
                         {
-                            qITest_5.UpdateTestResult(TestResult.Incomplete);
+                            qITest_5.UpdateTestResult(TestResult.INCOMPLETE);
                             qITest_5.UpdateTestDesc("Tester unable to send EPT packet..");
                             qITest.AddTest(qITest_5, true);
                         }
@@ -322,7 +322,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                     else
                     {
                         qITest_1.UpdateTestDesc("BSUT could not enter into Negotiation phase..");
-                        qITest_1.UpdateTestResult(TestResult.Incomplete);
+                        qITest_1.UpdateTestResult(TestResult.INCOMPLETE);
                         qITest.AddTest(qITest_1, true);
                     }
 
@@ -365,20 +365,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                         if (firstResp.msgType != MsgType.ACK)
                         {
                             qITest_1.UpdateTestDesc(string.Format("Transmitter sent {0} response for SRQ/rep data packet.", firstResp.msgType));
-                            qITest_1.UpdateTestResult(TestResult.Fail);
+                            qITest_1.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(qITest_1, true);
                         }
                         else
                         {
                             qITest_1.UpdateTestDesc("Tester unable to send EPT/rep data packet with SRQ/Rep - ACK response.");
-                            qITest_1.UpdateTestResult(TestResult.Incomplete);
+                            qITest_1.UpdateTestResult(TestResult.INCOMPLETE);
                             qITest.AddTest(qITest_1, true);
                         }
                     }
                     else
                     {
                         qITest_1.UpdateTestDesc("Tester unable to send EPT/rep data packet..");
-                        qITest_1.UpdateTestResult(TestResult.Incomplete);
+                        qITest_1.UpdateTestResult(TestResult.INCOMPLETE);
                         qITest.AddTest(qITest_1, true);
                     }
                 }

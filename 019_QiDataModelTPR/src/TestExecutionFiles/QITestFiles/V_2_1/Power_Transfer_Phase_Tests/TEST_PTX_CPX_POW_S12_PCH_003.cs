@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult( TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult( TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }            
             
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                         }
                         else
                         {
-                            s_SRQ_PCH_Data_PacketTest.UpdateTestResult( TestResult.Incomplete);
+                            s_SRQ_PCH_Data_PacketTest.UpdateTestResult( TestResult.INCOMPLETE);
                             s_SRQ_PCH_Data_PacketTest.UpdateTestDesc("Tester failed to send SRQ/pch data packet");
                             qITest.AddTest(s_SRQ_PCH_Data_PacketTest, true);
 
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                 // errors sent during start-up are not counted.
                                 _basketqiMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime > VoltageRegulationAfter87R.dStartTime);
 
-                                itest1.UpdateTestResult( TestResult.Pass);
+                                itest1.UpdateTestResult( TestResult.PASS);
                                 qITest.AddTest(itest1, true);
                                 List<MsgType> phasefailTypes = new List<MsgType>();
 
@@ -133,11 +133,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                 var ct = ObjComm.objhelper.GetCEMsgswithExpectedValues(_basketqiMsgs, qIvalidationhelper.qIMsgs[0].iMsgInd, new List<int> { -60 }, 5);
                                 if (ct.Count >= 5)
                                 {
-                                    s_Configuartion_PacketTest.UpdateTestResult( TestResult.Pass);
+                                    s_Configuartion_PacketTest.UpdateTestResult( TestResult.PASS);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(s_Configuartion_PacketTest, ct.First().GlobalPktIndex, ct.First().dStartTime, ct.Last().dStartTime);
                                 }
                                 else
-                                    s_Configuartion_PacketTest.UpdateTestResult( TestResult.Incomplete);
+                                    s_Configuartion_PacketTest.UpdateTestResult( TestResult.INCOMPLETE);
                                 s_Configuartion_PacketTest.UpdateTestDesc($"Tester sent {ct.Count.ToString()} CE packets with -60 value");
                                 qITest.AddTest(s_Configuartion_PacketTest, true);
 
@@ -165,12 +165,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                         QITestResult ControlErrorRange = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify the Voltage difference Uro{loopint} - Vro{loopint}", 4);
                                         QITestResult ControlErrorRangeTestomnter = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Measure Voltage Vro{loopint}", 8);
                                         #endregion
-                                        ControlError.UpdateTestResult( TestResult.Pass);
+                                        ControlError.UpdateTestResult( TestResult.PASS);
                                         ControlError.UpdateTestDesc($"Measured Uro{loopint} is {avgValue.FormatVolt()} at {(_basketqiMsgs[i].dStartTime - 0.01).FormatTime()}");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(ControlError, _basketqiMsgs[i].GlobalPktIndex, _basketqiMsgs[i].dStartTime - 0.01, _basketqiMsgs[i].dStartTime - 0.009);
                                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.PTx_ControlPacket_RegulationPointVoltage, (_basketqiMsgs[i]?.dStartTime - 0.01).ToString(), avgValue * 1000, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
 
-                                        ControlErrorRangeTestomnter.UpdateTestResult( TestResult.Pass);
+                                        ControlErrorRangeTestomnter.UpdateTestResult( TestResult.PASS);
                                         ControlErrorRangeTestomnter.UpdateTestDesc($"Measured Vro{loopint} is {avgValueToomnter.FormatVolt()} at {(_basketqiMsgs[i].dStopTime + 0.0995).FormatTime()}");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(ControlErrorRangeTestomnter, _basketqiMsgs[i].GlobalPktIndex, _basketqiMsgs[i].dStopTime + 0.0995, _basketqiMsgs[i].dStopTime + 0.0996);
                                         // This record's time label is built from dStartTime +
@@ -183,9 +183,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                         // difference of 0.101 V, which fails the 0.1 V limit.
                                         double diff = Math.Abs(Math.Round(avgValue, 3) - Math.Round(avgValueToomnter, 3));
                                         if (diff > 0.1)
-                                            ControlErrorRange.UpdateTestResult( TestResult.Fail);
+                                            ControlErrorRange.UpdateTestResult( TestResult.FAIL);
                                         else
-                                            ControlErrorRange.UpdateTestResult( TestResult.Pass);
+                                            ControlErrorRange.UpdateTestResult( TestResult.PASS);
                                         // diff is in volts; multiplying by 1000 gives millivolts
                                         // for the report and the measurement record.
                                         ControlErrorRange.UpdateTestDesc($"Measured Voltage difference Uro{loopint} - Vro{loopint} is {(diff * 1000).FormatVolt(Units.microV)}");
@@ -200,28 +200,28 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                             }
                             else
                             {
-                                itest1.UpdateTestResult( TestResult.Incomplete);
+                                itest1.UpdateTestResult( TestResult.INCOMPLETE);
                                 itest1.UpdateTestDesc("TPR unable to regulate the power level to its target operating point.");
                                 qITest.AddTest(itest1, true);
                             }
                         }
                         else
                         {
-                            itest1.UpdateTestResult( TestResult.Incomplete);
+                            itest1.UpdateTestResult( TestResult.INCOMPLETE);
                             itest1.UpdateTestDesc("TPR unable to regulate the power level to its target operating point.");
                             qITest.AddTest(itest1, true);
                         }
                     }
                     else
                     {
-                        itest1.UpdateTestResult( TestResult.Incomplete);
+                        itest1.UpdateTestResult( TestResult.INCOMPLETE);
                         itest1.UpdateTestDesc("BSUT could not enter into Negotiation Phase, verify setup and rerun");
                         qITest.AddTest(itest1, true);
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult( TestResult.Incomplete);
+                    itest1.UpdateTestResult( TestResult.INCOMPLETE);
                     itest1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with CE -60.");
                     qITest.AddTest(itest1, true);
                 }

@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Valmedex_Tests
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Notapplicable);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOTAPPLICABLE);
                 testCase.TestResultObject.UpdateTestDesc("Test case is applicable only when Valmedex CR1206 checkbox is checked", -1);
             }
             return isCompleted;
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Valmedex_Tests
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
 
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Fail && !(testCase.TestResultObject.TestResult == TestResult.Notapplicable))
+            else if (testCase.TestResultObject.TestResult != TestResult.FAIL && !(testCase.TestResultObject.TestResult == TestResult.NOTAPPLICABLE))
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.Testerfailure);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);

@@ -65,8 +65,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Authentication_T
                     QITestResult tc = testCase.TestResultObject;
                     // A run that is still Incomplete is marked Pending and not validated, so a
                     // partial capture never yields Pass or Fail.
-                    if (tc.TestResult == TestResult.Incomplete)
-                        tc.TestResult = TestResult.Pending;
+                    if (tc.TestResult == TestResult.INCOMPLETE)
+                        tc.TestResult = TestResult.PENDING;
                     else
                         ValidateSubTest(tc, qIvalidationhelpers[0]);
 
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Authentication_T
                 {
                     // An earlier Fail is kept; only other states are turned into Error when
                     // nothing was captured.
-                    if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                    if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
@@ -128,12 +128,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Authentication_T
                             {
                                 if (policyMatches)
                                 {
-                                    testcase.UpdateTestResult(TestResult.Pass);
+                                    testcase.UpdateTestResult(TestResult.PASS);
                                     testcase.UpdateTestDescWithoutDecimalRounding("The extnValue sub-object of the wpc-qi-policy extension contains bits zero and one set (b0, b1), as required\nExpected Value: The two least significant bits should be set 0x00 00 00 03\nReceived Value: 0x00 00 00 03", -1);
                                 }
                                 else
                                 {
-                                    testcase.UpdateTestResult(TestResult.Fail);
+                                    testcase.UpdateTestResult(TestResult.FAIL);
                                     // The Received text shows at most the last four octets, the
                                     // same ones the check compared.
                                     testcase.UpdateTestDescWithoutDecimalRounding("The extnValue sub-object of the wpc-qi-policy extension does not contain both bits zero and one set (b0, b1), which is required\nExpected Value: The two least significant bits should be set 0x00 00 00 03\nReceived Value: 0x" + string.Join(" ", cfield.Skip(Math.Max(0, cfield.Count - 4)).Select(b => b.ToString("X2"))), -1);

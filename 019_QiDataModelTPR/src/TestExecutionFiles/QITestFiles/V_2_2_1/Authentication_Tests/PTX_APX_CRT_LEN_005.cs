@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Authentication_T
             {
                 // An earlier Fail is kept; only other states are turned into Error when nothing
                 // was captured.
-                if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);

@@ -50,8 +50,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.CommonTCHelper
                 int previousLength = 0;
                 if (Certificates_List == null || Certificates_List.Count == 0)
                 {
-                    itest1.UpdateTestResult( TestResult.Incomplete);
-                    itest2.UpdateTestResult( TestResult.Incomplete);
+                    itest1.UpdateTestResult( TestResult.INCOMPLETE);
+                    itest2.UpdateTestResult( TestResult.INCOMPLETE);
 
                     itest1.UpdateTestDesc("BSUT failed to send Certificate");
                     itest2.UpdateTestDesc("BSUT failed to send Certificate");
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.CommonTCHelper
                     }
                     else
                     {
-                        itest1.UpdateTestResult( TestResult.Incomplete);
+                        itest1.UpdateTestResult( TestResult.INCOMPLETE);
                         itest1.UpdateTestDesc("PTx DUT failed to send valid Certificate");
                         qITest.AddTest(itest1, true);
 
@@ -143,13 +143,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.CommonTCHelper
                 cmpRes = SHD_hashValue.SequenceEqual(_Hash_val);
             if (cmpRes)
             {
-                itest3.UpdateTestResult( TestResult.Pass);
+                itest3.UpdateTestResult( TestResult.PASS);
                 itest3.UpdateTestDesc("Certificate chain signed by WPC root certificate key");
             }
             else
             {
                 FailFlag = true;
-                itest3.UpdateTestResult( TestResult.Fail);
+                itest3.UpdateTestResult( TestResult.FAIL);
                 itest3.UpdateTestDesc("Certificate chain not signed by WPC root certificate key");
             }
 
@@ -182,12 +182,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.CommonTCHelper
                     // shows the limit as 1.
                     if (LengthValue > 1 && !(LengthValue > expectedCertLength))
                     {
-                        itest2.UpdateTestResult( TestResult.Pass);
+                        itest2.UpdateTestResult( TestResult.PASS);
                     }
                     else
                     {
                         FailFlag = true;
-                        itest2.UpdateTestResult( TestResult.Fail);
+                        itest2.UpdateTestResult( TestResult.FAIL);
                     }
 
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, cert.QiMsgs.FirstOrDefault().GlobalPktIndex, cert.QiMsgs.FirstOrDefault().dStartTime, cert.QiMsgs.LastOrDefault().dStartTime, $"Length of Certificate Chain Segment: {LengthValue}, Limit[ 1 ~ {expectedCertLength}]");
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.CommonTCHelper
 
                 if (expectedheaderQiElement != null && expectedtotalLenElement != null && expectedheaderQiElement.ParamValue == 1 && expectedtotalLenElement.ParamValue == 2)
                 {
-                    itest1.UpdateTestResult( TestResult.Pass);
+                    itest1.UpdateTestResult( TestResult.PASS);
                     // Throws if cert.QiMsgs is empty because FirstOrDefault returns null; the
                     // catch below then logs the error and the result is not added.
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, cert.QiMsgs.FirstOrDefault().GlobalPktIndex, cert.QiMsgs.FirstOrDefault().dStartTime, cert.QiMsgs.LastOrDefault().dStartTime, "Certificate response starts with header 0x12");
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.CommonTCHelper
                 else
                 {
                     FailFlag = true;
-                    itest1.UpdateTestResult( TestResult.Fail);
+                    itest1.UpdateTestResult( TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, cert.QiMsgs.FirstOrDefault().GlobalPktIndex, cert.QiMsgs.FirstOrDefault().dStartTime, cert.QiMsgs.LastOrDefault().dStartTime, "Certificate response does not starts with header 0x12");
 
                 }

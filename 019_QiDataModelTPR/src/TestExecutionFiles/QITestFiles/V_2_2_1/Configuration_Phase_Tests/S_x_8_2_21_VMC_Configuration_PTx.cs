@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             {
                 // With nothing captured, the case is marked Retest rather than failed, since the
                 // transmitter was never observed.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Retest);
+                testCase.TestResultObject.UpdateTestResult(TestResult.RETEST);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Retest);
+                testCase.TestResultObject.UpdateTestResult(TestResult.RETEST);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -376,7 +376,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Retest);
+                testCase.TestResultObject.UpdateTestResult(TestResult.RETEST);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -504,7 +504,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Retest);
+                testCase.TestResultObject.UpdateTestResult(TestResult.RETEST);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -631,7 +631,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Retest);
+                testCase.TestResultObject.UpdateTestResult(TestResult.RETEST);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;
@@ -763,9 +763,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 retVal = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 this.testCase.TestResultObject.UpdateTestResult(this.testCase.TestResultObject.TestResult);
             }
-            else if (testCase.TestResultObject.TestResult != TestResult.Selected && testCase.TestResultObject.TestResult != TestResult.Passed)
+            else if (testCase.TestResultObject.TestResult != TestResult.SELECTED && testCase.TestResultObject.TestResult != TestResult.PASS)
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Retest);
+                testCase.TestResultObject.UpdateTestResult(TestResult.RETEST);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return retVal;

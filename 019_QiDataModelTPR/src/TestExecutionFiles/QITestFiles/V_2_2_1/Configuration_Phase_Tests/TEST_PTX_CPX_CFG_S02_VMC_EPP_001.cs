@@ -83,9 +83,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             else
             {
                 // An NA or Pass result already set is kept; any other result becomes Not_Tested.
-                if (testCase.TestResultObject.TestResult != TestResult.NA && testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.NA && testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                 }
             }

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             else
             {
                 //condition modified for A27
-                if (testCase.TestResultObject.TestResult != TestResult.Inconclusive && testCase.TestResultObject.TestResult != TestResult.inconclusiveType2)
+                if (testCase.TestResultObject.TestResult != TestResult.INCONCLUSIVE && testCase.TestResultObject.TestResult != TestResult.inconclusiveType2)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");

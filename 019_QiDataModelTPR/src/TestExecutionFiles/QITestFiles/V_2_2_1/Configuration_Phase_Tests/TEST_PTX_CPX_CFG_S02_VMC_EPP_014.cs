@@ -69,9 +69,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             else
             {
                 // Results already set to NA or Pass are left unchanged when nothing was captured.
-                if (testCase.TestResultObject.TestResult != TestResult.NA && testCase.TestResultObject.TestResult != TestResult.Pass)
+                if (testCase.TestResultObject.TestResult != TestResult.NA && testCase.TestResultObject.TestResult != TestResult.PASS)
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
                 }
             }

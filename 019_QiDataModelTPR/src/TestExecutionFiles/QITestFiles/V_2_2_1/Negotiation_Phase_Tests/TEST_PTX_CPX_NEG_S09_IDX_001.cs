@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Not_complete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_COMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return status;
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
                     , MsgDecodedEnum.GRQ_DATA_ID_TX, false);
                 if (negotiationPhase != null)
                 {
-                    Test2_1.UpdateTestResult(TestResult.Pass);
+                    Test2_1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Test2_1);
                     var grqPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(negotiationPhase.qIMsgs, MsgType.MSG_GRQ);
                     // A GRQ asking for capabilities (value 49) is not expected here; seeing one
@@ -99,13 +99,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
                     var grq_idPacket = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.MSG_GRQ, MsgDecodedEnum.GRQ_DATA_ID_TX, 48);
                     if (grq_capPacket != null)
                     {
-                        Test3.UpdateTestResult(TestResult.Not_complete);
+                        Test3.UpdateTestResult(TestResult.NOT_COMPLETE);
                         Test3.UpdateTestDesc($"GRQ/cap data packet is observed at {StaticHelpers.FormatTime(grq_capPacket.dStartTime, Units.MilliSeconds)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test3, grq_capPacket.GlobalPktIndex, grq_capPacket.dStartTime, grq_capPacket.dStopTime);
                     }
                     else
                     {
-                        Test3.UpdateTestResult(TestResult.Pass);
+                        Test3.UpdateTestResult(TestResult.PASS);
                         Test3.UpdateTestDesc("No GRQ_cap data packet is observed.");
                     }
                     qITest.AddTest(Test3);
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
                     if (grq_idPacket != null)
                     {
                         Test4.UpdateTestDesc($"GRQ/id data packet is observed at {StaticHelpers.FormatTime(grq_idPacket.dStartTime, Units.MilliSeconds)}");
-                        Test4.UpdateTestResult(TestResult.Pass);
+                        Test4.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test4, grq_idPacket.GlobalPktIndex, grq_idPacket.dStartTime, grq_idPacket.dStopTime);
                         qITest.AddTest(Test4);
                         // Searches the whole capture, not only the negotiation phase, because the
@@ -129,16 +129,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
                                 // result and description, so only the last one reached stays in
                                 // Test5.
                                 if (element.ParamValue == 2)
-                                    Test5.UpdateTestResult(TestResult.Pass);
+                                    Test5.UpdateTestResult(TestResult.PASS);
                                 else
-                                    Test5.UpdateTestResult(TestResult.Fail);
+                                    Test5.UpdateTestResult(TestResult.FAIL);
                                 Test5.UpdateTestDesc("Major version of Power Transmitter identification packet is " + element.DecodedVal.ToString() + " Expected is 2");
 
                                 element = ObjComm.objhelper.GetQIdecodedElement(packetresponse.iMsgElements, MsgDecodedEnum.ID_BYTE_0_MINOR_VERSION_NR);
                                 if (element.ParamValue == 2)
-                                    Test5.UpdateTestResult(TestResult.Pass);
+                                    Test5.UpdateTestResult(TestResult.PASS);
                                 else
-                                    Test5.UpdateTestResult(TestResult.Fail);
+                                    Test5.UpdateTestResult(TestResult.FAIL);
                                 Test5.UpdateTestDesc("Minor version of Power Transmitter identification packet is " + element.DecodedVal.ToString() + " Expected is 2");
 
                                 element = ObjComm.objhelper.GetQIdecodedElement(packetresponse.iMsgElements, MsgDecodedEnum.ID_PTMC);
@@ -154,12 +154,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
                                     int forminValuehex = Convert.ToInt32(esdfValue.Replace("0x", ""), 16);
                                     if (forminValuehex == element.ParamValue)
                                     {
-                                        Test5.UpdateTestResult(TestResult.Pass);
+                                        Test5.UpdateTestResult(TestResult.PASS);
                                         Test5.UpdateTestDesc(" Manufacturer code in the Identification data packet and the self declaration form are equal");
                                     }
                                     else
                                     {
-                                        Test5.UpdateTestResult(TestResult.Fail);
+                                        Test5.UpdateTestResult(TestResult.FAIL);
                                         Test5.UpdateTestDesc("Manufacturer code in the Identification data packet and the self declaration form are different");
                                     }
                                     // The packet index and timing are attached only when a code
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
                                 }
                                 else
                                 {
-                                    Test5.UpdateTestResult(TestResult.Not_complete);
+                                    Test5.UpdateTestResult(TestResult.NOT_COMPLETE);
                                     Test5.UpdateTestDesc("PTMC field is empty in SDF, Verify and Rerun testcase");
                                 }
                                 qITest.AddTest(Test5);
@@ -177,21 +177,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
                             {
                                 // Any reply other than an identification packet is a fail, with
                                 // the type that was received put in the description.
-                                Test5.UpdateTestResult(TestResult.Fail);
+                                Test5.UpdateTestResult(TestResult.FAIL);
                                 Test5.UpdateTestDesc($"Observed Response for GRQ PT-ID data packet is {EnumHelper.GetEnumDescription(packetresponse.msgType)}, Expected response is Power Transmitter identification packet");
                                 qITest.AddTest(Test5);
                             }
                         }
                         else
                         {
-                            Test5.UpdateTestResult(TestResult.Not_complete);
+                            Test5.UpdateTestResult(TestResult.NOT_COMPLETE);
                             Test5.UpdateTestDesc("No response is logged for GRQ/id packet, Verify the setup and rerun.");
                             qITest.AddTest(Test5);
                         }
                     }
                     else
                     {
-                        Test4.UpdateTestResult(TestResult.Not_complete);
+                        Test4.UpdateTestResult(TestResult.NOT_COMPLETE);
                         Test4.UpdateTestDesc("Could not find GRQ/id packet");
                         qITest.AddTest(Test4);
                     }
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
                 {
                     // No negotiation phase at all is reported as incomplete against the same
                     // result line as a pass would be.
-                    Test2_1.UpdateTestResult(TestResult.Not_complete);
+                    Test2_1.UpdateTestResult(TestResult.NOT_COMPLETE);
                     Test2_1.UpdateTestDesc("Could not find GRQ/id packet");
                     qITest.AddTest(Test2_1);
                 }

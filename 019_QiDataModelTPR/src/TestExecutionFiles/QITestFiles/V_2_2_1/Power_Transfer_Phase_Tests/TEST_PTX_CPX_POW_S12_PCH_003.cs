@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
 			{
 				// Unlike the other cases, an empty capture is Reserved even when the case was
 				// never run.
-				testCase.TestResultObject.UpdateTestResult(TestResult.Reserved);
+				testCase.TestResultObject.UpdateTestResult(TestResult.RESERVED);
 				testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
 			}
 			return bRet;
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
 						}
 						else
 						{
-							ndPchdataResult.UpdateTestResult(TestResult.Reserved);
+							ndPchdataResult.UpdateTestResult(TestResult.RESERVED);
 							ndPchdataResult.UpdateTestDesc("Tester failed to send SRQ/pch data packet",-1);
 							qITest.AddTest(ndPchdataResult, true);
 						}
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
 							if (VoltageRegulationAfter19_6R != null)
 							{
 								QIMsgToAnalyse = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime > VoltageRegulationAfter19_6R.dStartTime);
-								ndVoltageDiffResult.UpdateTestResult(TestResult.Passed);
+								ndVoltageDiffResult.UpdateTestResult(TestResult.PASS);
 								qITest.AddTest(ndVoltageDiffResult, true);
 
 								List<QIMsg> CE_CE_Sequence = ObjComm.objhelper.GetQImsgSequencefromList(objPwrTnsPhs.qIMsgs,
@@ -132,12 +132,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
 								// description still reports the actual count.
 								if (ceValuesMatch.Count >= 5)
 								{
-									ndCeResult.UpdateTestResult(TestResult.Passed);
+									ndCeResult.UpdateTestResult(TestResult.PASS);
 									ndCeResult.Map_TestResult_Index_Timing(ceValuesMatch.First().GlobalPktIndex, ceValuesMatch.First().dStartTime, ceValuesMatch.Last().dStartTime);
 								}
 								else
 								{
-									ndCeResult.UpdateTestResult(TestResult.Reserved);
+									ndCeResult.UpdateTestResult(TestResult.RESERVED);
 								}
 								ndCeResult.UpdateTestDesc("Tester sent " + ceValuesMatch.Count.ToString() + " CE packets with -60 value", -1);
 								qITest.AddTest(ndCeResult, true);
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
 										// stop at 12.510 s samples 12.6095 s.
 										double VroMeasurementVal = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, QIMsgToAnalyse[index].dStopTime + 0.0995, 0.0001, "");
 
-										ndUroResult.UpdateTestResult(TestResult.Passed);
+										ndUroResult.UpdateTestResult(TestResult.PASS);
 										ndUroResult.UpdateTestDesc(string.Format("Measured Uro{0} is ",Count) + 
 											StaticHelpers.FormatVolt(UroMeasurementVal, Units.Volt, 3) + " at " + StaticHelpers.FormatTime(QIMsgToAnalyse[index].dStartTime - 0.01, Units.S), -1);
 										ndUroResult.Map_TestResult_Index_Timing(QIMsgToAnalyse[index].GlobalPktIndex, QIMsgToAnalyse[index].dStartTime - 0.01, QIMsgToAnalyse[index].dStartTime - 0.009);
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
 										testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Uro, 
 											(QIMsgToAnalyse[index]?.dStartTime - 0.01).ToString(), UroMeasurementVal * 1000, Measurement_Unit.V, Measurement_Unit_Prefix.m));
 
-										ndVroResult.UpdateTestResult(TestResult.Passed);
+										ndVroResult.UpdateTestResult(TestResult.PASS);
 										ndVroResult.UpdateTestDesc(string.Format("Measured Vro{0} is ", Count) + 
 											StaticHelpers.FormatVolt(VroMeasurementVal, Units.Volt, 3) + " at " + StaticHelpers.FormatTime(QIMsgToAnalyse[index].dStopTime + 0.0995, Units.S), -1);
 										ndVroResult.Map_TestResult_Index_Timing(QIMsgToAnalyse[index].GlobalPktIndex, QIMsgToAnalyse[index].dStopTime + 0.0995, QIMsgToAnalyse[index].dStopTime + 0.0996);
@@ -189,9 +189,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
                                         // A difference over 0.1 V (100 mV) fails; exactly 100 mV
                                         // passes.
                                         if (cnt > 0.1)
-											ndDiffUroVroResult.UpdateTestResult(TestResult.Failed);
+											ndDiffUroVroResult.UpdateTestResult(TestResult.FAIL);
                                         else
-											ndDiffUroVroResult.UpdateTestResult(TestResult.Passed);
+											ndDiffUroVroResult.UpdateTestResult(TestResult.PASS);
 										ndDiffUroVroResult.UpdateTestDesc(string.Format("Measured Voltage difference Uro{0} - Vro{1} is ", Count, Count) + StaticHelpers.FormatVolt(cnt * 1000, Units.mV, 3), -1);
 										testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Diff_Uro_Vro, 
 											(QIMsgToAnalyse[index]?.dStartTime + 0.0995).ToString(), (cnt * 1000), Measurement_Unit.V, Measurement_Unit_Prefix.m));
@@ -207,28 +207,28 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
 							{
 								// A missing voltage regulation and a missing eload step report the
 								// same Reserved message.
-								ndVoltageDiffResult.UpdateTestResult(TestResult.Reserved);
+								ndVoltageDiffResult.UpdateTestResult(TestResult.RESERVED);
 								ndVoltageDiffResult.UpdateTestDesc("TPR unable to regulate the power level to its target operating point.",-1);
 								qITest.AddTest(ndVoltageDiffResult, true);
 							}
 						}
 						else
 						{
-							ndVoltageDiffResult.UpdateTestResult(TestResult.Reserved);
+							ndVoltageDiffResult.UpdateTestResult(TestResult.RESERVED);
 							ndVoltageDiffResult.UpdateTestDesc("TPR unable to regulate the power level to its target operating point.",-1);
 							qITest.AddTest(ndVoltageDiffResult, true);
 						}
 					}
 					else
 					{
-						ndVoltageDiffResult.UpdateTestResult(TestResult.Reserved);
+						ndVoltageDiffResult.UpdateTestResult(TestResult.RESERVED);
 						ndVoltageDiffResult.UpdateTestDesc("BSUT could not enter into Negotiation Phase, verify setup and rerun", -1);
 						qITest.AddTest(ndVoltageDiffResult, true);
 					}
 				}
 				else
 				{
-					ndVoltageDiffResult.UpdateTestResult(TestResult.Reserved);
+					ndVoltageDiffResult.UpdateTestResult(TestResult.RESERVED);
 					ndVoltageDiffResult.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with CE -60.",-1);
 					qITest.AddTest(ndVoltageDiffResult, true);
 				}

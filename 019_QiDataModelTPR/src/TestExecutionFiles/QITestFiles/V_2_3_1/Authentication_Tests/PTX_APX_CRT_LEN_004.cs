@@ -57,9 +57,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Authentication_T
 				// through UpdateTestResult.
 				testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
 			}
-			else if (testCase.TestResultObject.TestResult != TestResult.Not_Tested)
+			else if (testCase.TestResultObject.TestResult != TestResult.NotTested)
 			{
-				testCase.TestResultObject.UpdateTestResult(TestResult.Reserved);
+				testCase.TestResultObject.UpdateTestResult(TestResult.RESERVED);
 				testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
 			}
 			return bRet;

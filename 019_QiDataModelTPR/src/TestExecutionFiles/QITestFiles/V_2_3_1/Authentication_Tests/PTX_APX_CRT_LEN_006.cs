@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Authentication_T
             else
             {
                 // An earlier Failed result is kept rather than turned into inconclusive.
-                if (testCase.TestResultObject.TestResult != TestResult.Failed)
+                if (testCase.TestResultObject.TestResult != TestResult.FAIL)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Cant_Measure_Inconclusive);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");

@@ -71,9 +71,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Authentication_T
 					else
 						ValidateSubTest(ndDRX002Result, qIvalidationhelpers[0]);
 				}
-				else if (testCase.TestResultObject.TestResult != TestResult.Not_Tested)
+				else if (testCase.TestResultObject.TestResult != TestResult.NotTested)
 				{
-					testCase.TestResultObject.UpdateTestResult(TestResult.Reserved);
+					testCase.TestResultObject.UpdateTestResult(TestResult.RESERVED);
 					testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
 
 				}

@@ -52,7 +52,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
 
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 {
                     // A missing ID packet points to a setup problem, so it gives incomplete, not
                     // fail.
-                    idMsgTest.UpdateTestResult(TestResult.INC);
+                    idMsgTest.UpdateTestResult(TestResult.INCOMPLETE);
                     idMsgTest.UpdateTestDesc("Tester failed to send ID packet, Verify the setup and rerun", -1);
                 }
                 qITest.AddTest(idMsgTest, true);

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 if (qimsgsRxed != null) ObjComm.objhelper.VerifyManufacturerCode(testresultId, username, qimsgsRxed);
                 else
                 {
-                    testresultId.UpdateTestResult(TestResult.Inconclusive);
+                    testresultId.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testresultId.UpdateTestDesc("Tester failed to send ID packet, Verify the setup and rerun");
                 }
                 // The ID sub-test is added before the phase check runs, so it is still reported if

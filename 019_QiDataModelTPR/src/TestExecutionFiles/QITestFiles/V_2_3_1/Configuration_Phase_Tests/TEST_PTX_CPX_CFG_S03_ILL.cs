@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NoTestResult);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NoResult);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
             }
             return baseres;
@@ -311,9 +311,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                             }
 
                             if (result)
-                                itest1.UpdateTestResult(TestResult.Pass);
+                                itest1.UpdateTestResult(TestResult.PASS);
                             else
-                                itest1.UpdateTestResult(TestResult.NoTestResult);
+                                itest1.UpdateTestResult(TestResult.NoResult);
                             // Links the result to the packet's global index and its start and stop
                             // times so the trace can locate it.
                             ModuleHelperTPR.Map_TestResult_Index_Timing(itest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -389,13 +389,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
         {
             itest3.UpdateTestDesc("No Illegal packet found, unable to measure tterminate",
                                   -1);
-            itest3.UpdateTestResult(TestResult.NoTestResult);
+            itest3.UpdateTestResult(TestResult.NoResult);
             itest4.UpdateTestDesc("No Illegal packet found, unable to measure trestart_after_illegal",
                                   -1);
-            itest4.UpdateTestResult(TestResult.NoTestResult);
+            itest4.UpdateTestResult(TestResult.NoResult);
             itest5.UpdateTestDesc("No Illegal packet found, unable to measure VRECT",
                                   -1);
-            itest5.UpdateTestResult(TestResult.NoTestResult);
+            itest5.UpdateTestResult(TestResult.NoResult);
             qITest.AddTest(itest3, true);
             qITest.AddTest(itest4, true);
             qITest.AddTest(itest5, true);
@@ -413,15 +413,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
             itest3.UpdateTestDesc("PTx failed to detach," +
                                  $"unable to measure {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.tTerminate, true)}",
                                  -1);
-            itest3.UpdateTestResult(TestResult.Fail);
+            itest3.UpdateTestResult(TestResult.FAIL);
             itest4.UpdateTestDesc("Unable to measure trestart_after_illegal" +
                                   " as PTx did not remove the power signal",
                                   -1);
-            itest4.UpdateTestResult(TestResult.NoTestResult);
+            itest4.UpdateTestResult(TestResult.NoResult);
 
             itest5.UpdateTestDesc("Tester did not send the next Signal strength data packet, unable to measure VRECT",
                                                      -1);
-            itest5.UpdateTestResult(TestResult.NoTestResult);
+            itest5.UpdateTestResult(TestResult.NoResult);
         }
 
         /// <summary>

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             return result;
@@ -264,8 +264,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                             iTestIllegalCheck.UpdateTestDesc("Tester sent " + illegalPktName + " packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                         }
                         // A mismatch is reported as Inconclusive, not as a failure.
-                        if (testResult) iTestIllegalCheck.UpdateTestResult(TestResult.Pass);
-                        else iTestIllegalCheck.UpdateTestResult(TestResult.Inconclusive);
+                        if (testResult) iTestIllegalCheck.UpdateTestResult(TestResult.PASS);
+                        else iTestIllegalCheck.UpdateTestResult(TestResult.INCONCLUSIVE);
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(iTestIllegalCheck, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITest.AddTest(iTestIllegalCheck);
@@ -329,7 +329,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 }
                 else
                 {
-                    iTestIllegalCheck.UpdateTestResult(TestResult.Inconclusive);
+                    iTestIllegalCheck.UpdateTestResult(TestResult.INCONCLUSIVE);
                     iTestIllegalCheck.UpdateTestDesc("Tester unable to send " + illegalPktName + " packet,Verify the setup and rerun");
                     qITest.AddTest(iTestIllegalCheck);
                 }
@@ -351,10 +351,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
             itest2.UpdateTestResult(TestResult.ManualCheck);
 
             itest3.UpdateTestDesc("Unable to measure trestart_after_illegal as PTx did not remove the power signal");
-            itest3.UpdateTestResult(TestResult.Inconclusive);
+            itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
 
             itest4.UpdateTestDesc("Tester did not send the next Signal strength data packet, unable to measure VRECT");
-            itest4.UpdateTestResult(TestResult.Inconclusive);
+            itest4.UpdateTestResult(TestResult.INCONCLUSIVE);
         }
         /// <summary>
         /// Sets all three timing results to Inconclusive, adds them to qITest, and always returns
@@ -363,11 +363,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
         private bool UpdateInconclusiveResult(QITestResult qITest, QITestResult itest2,QITestResult itest3, QITestResult itest4)
         {
             itest2.UpdateTestDesc("No Illegal packet found, unable to measure tterminate");
-            itest2.UpdateTestResult(TestResult.Inconclusive);
+            itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
             itest3.UpdateTestDesc("No Illegal packet found, unable to measure trestart_after_illegal");
-            itest3.UpdateTestResult(TestResult.Inconclusive);
+            itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
             itest4.UpdateTestDesc("No Illegal packet found, unable to measure VRECT");
-            itest4.UpdateTestResult(TestResult.Inconclusive);
+            itest4.UpdateTestResult(TestResult.INCONCLUSIVE);
             qITest.AddTest(itest2);
             qITest.AddTest(itest3);
             qITest.AddTest(itest4);

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.N_A);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
 
@@ -252,9 +252,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                     if (illegalPktType != MsgType.RPP)
                     {
                         if (fialvalidation)
-                            itest1.UpdateTestResult(TestResult.Pass);
+                            itest1.UpdateTestResult(TestResult.PASS);
                         else
-                            itest1.UpdateTestResult(TestResult.N_A);
+                            itest1.UpdateTestResult(TestResult.NA);
                     }
 
                     if (CFG != null)
@@ -267,14 +267,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         {
                             // An earlier not-applicable or failing payload check is kept rather
                             // than upgraded to Pass.
-                            if (itest1.TestResult != TestResult.N_A && itest1.TestResult != TestResult.FAIL)
-                                itest1.UpdateTestResult(TestResult.Pass);
+                            if (itest1.TestResult != TestResult.NA && itest1.TestResult != TestResult.FAIL)
+                                itest1.UpdateTestResult(TestResult.PASS);
                             itest1.UpdateTestDesc(illegalpktname + " packet is sent next immediate to CFG packet");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(itest1, justImmediate.GlobalPktIndex, justImmediate.dStartTime, justImmediate.dStopTime);
                         }
                         else
                         {
-                            itest1.UpdateTestResult(TestResult.N_A);
+                            itest1.UpdateTestResult(TestResult.NA);
                             itest1.UpdateTestDesc(illegalpktname + " packet is not sent next immediate to CFG packet, Verify the setup and rerun");
                         }
 
@@ -328,7 +328,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                     }
                     else
                     {
-                        itest3.UpdateTestResult(TestResult.N_A);
+                        itest3.UpdateTestResult(TestResult.NA);
                         itest3.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
                         qITest.AddTest(itest3, true);
                     }
@@ -348,11 +348,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
         private static bool UpdateInconclusiveResult(QITestResult qITest, QITestResult itest2, QITestResult itest4, QITestResult itest5)
         {
             itest2.UpdateTestDesc("No Illegal packet found, unable to measure tterminate");
-            itest2.UpdateTestResult(TestResult.N_A);
+            itest2.UpdateTestResult(TestResult.NA);
             itest4.UpdateTestDesc("No Illegal packet found, unable to measure trestart_after_illegal");
-            itest4.UpdateTestResult(TestResult.N_A);
+            itest4.UpdateTestResult(TestResult.NA);
             itest5.UpdateTestDesc("No Illegal packet found, unable to measure VRECT");
-            itest5.UpdateTestResult(TestResult.N_A);
+            itest5.UpdateTestResult(TestResult.NA);
 
             qITest.AddTest(itest2, true);
             qITest.AddTest(itest4, true);
@@ -367,9 +367,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
             itest2.UpdateTestDesc("PTx failed to detach,unable to measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_terminate, true));
             itest2.UpdateTestResult(TestResult.FAIL);
             itest4.UpdateTestDesc("Unable to measure trestart_after_illegal as PTx did not remove the power signal");
-            itest4.UpdateTestResult(TestResult.N_A);
+            itest4.UpdateTestResult(TestResult.NA);
             itest5.UpdateTestDesc("Tester did not send the next Signal strength data packet, unable to measure VRECT");
-            itest5.UpdateTestResult(TestResult.N_A);
+            itest5.UpdateTestResult(TestResult.NA);
         }
 
         /// <summary>

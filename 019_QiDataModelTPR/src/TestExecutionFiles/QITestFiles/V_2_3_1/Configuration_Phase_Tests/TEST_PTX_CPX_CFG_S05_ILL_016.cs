@@ -235,7 +235,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 if ((int)illegalPktType != 0xFC31)
                 {
                     if (isDecoded)
-                        subQIresult.UpdateTestResult(TestResult.Passed);
+                        subQIresult.UpdateTestResult(TestResult.PASS);
                     else
                         subQIresult.UpdateTestResult(TestResult.Cant_Measure_Inconclusive);
 
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                     // Here 0xF000002 is the same value as 0x0F000002 used above.
                     if (msg.msgType == Illegal_pkt.msgType || (int)msg.msgType == 0xF000002)
                     {
-                        subQIresult.UpdateTestResult(TestResult.Passed);
+                        subQIresult.UpdateTestResult(TestResult.PASS);
                         subQIresult.UpdateTestDesc(illegalpktname + " packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
                         qITest.AddTest(subQIresult, true);
                     }
@@ -339,7 +339,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
         {
             itest2.UpdateTestDesc("PTx failed to detach,unable to measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.Tt_terminate, true));
             // Failing to remove power is a failure, not an inconclusive result, for t_terminate.
-            itest2.UpdateTestResult(TestResult.Failed);
+            itest2.UpdateTestResult(TestResult.FAIL);
             itest4.UpdateTestDesc("Unable to measure trestart_after_illegal as PTx did not remove the power signal");
             itest4.UpdateTestResult(TestResult.Cant_Measure_Inconclusive);
             itest5.UpdateTestDesc("Tester did not send the next Signal strength data packet, unable to measure VRECT");

@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return bresult;
@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                 QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.EXT, 0x30, MsgDecodedEnum.EXT_X, false);
                 if (NegotiationPhase != null)
                 {
-                    L4_1_Test.UpdateTestResult(TestResult.INFORMATION);
+                    L4_1_Test.UpdateTestResult(TestResult.Info);
                     qITest.AddTest(L4_1_Test,true);
 
                     // To Verify GRQ/cap and GRQ/id based on the number of identification phases in capture
@@ -92,13 +92,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                     // absence is only informational.
                     if (capturedCAP != null)
                     {
-                        L4_2_Test.UpdateTestResult(TestResult.ERROR);
+                        L4_2_Test.UpdateTestResult(TestResult.Error);
                         L4_2_Test.UpdateTestDesc("GRQ/cap data packet is observed at " + StaticHelpers.FormatTime(capturedCAP.dStartTime, Units.NANOSECONDS), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(L4_2_Test, capturedCAP.GlobalPktIndex, capturedCAP.dStartTime, capturedCAP.dStopTime);
                     }
                     else
                     {
-                        L4_2_Test.UpdateTestResult(TestResult.INFORMATION);
+                        L4_2_Test.UpdateTestResult(TestResult.Info);
                         L4_2_Test.UpdateTestDesc("No GRQ_cap data packet is observed.", -1);
                     }
 
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                     if (capturedID != null)
                     {
                         L4_3_Test.UpdateTestDesc("GRQ/id data packet is observed at " + StaticHelpers.FormatTime(capturedID.dStartTime, Units.NANOSECONDS), -1);
-                        L4_3_Test.UpdateTestResult(TestResult.INFORMATION);
+                        L4_3_Test.UpdateTestResult(TestResult.Info);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(L4_3_Test, capturedID.GlobalPktIndex, capturedID.dStartTime, capturedID.dStopTime);
                         qITest.AddTest(L4_3_Test,true);
 
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                                 // major-version FAIL can be replaced by INFORMATION from the minor
                                 // or manufacturer check; only the descriptions accumulate.
                                 if (_MajorVersion.ParamValue == 2)
-                                    L4_4_Test.UpdateTestResult(TestResult.INFORMATION);
+                                    L4_4_Test.UpdateTestResult(TestResult.Info);
                                 else
                                     L4_4_Test.UpdateTestResult(TestResult.FAIL);
                                 L4_4_Test.UpdateTestDesc("Major version of Power Transmitter identification packet is " + _MajorVersion.DecodedVal.ToString() + " Expected is 2",-1);
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                                 // minor 3.
                                 _MajorVersion = ObjComm.objhelper.GetQIdecodedElement(capturedresponse.iMsgElements, MsgDecodedEnum.id_Minor);
                                 if (_MajorVersion.ParamValue == 3)
-                                    L4_4_Test.UpdateTestResult(TestResult.INFORMATION);
+                                    L4_4_Test.UpdateTestResult(TestResult.Info);
                                 else
                                     L4_4_Test.UpdateTestResult(TestResult.FAIL);
                                 L4_4_Test.UpdateTestDesc("Minor version of Power Transmitter identification packet is " + _MajorVersion.DecodedVal.ToString() + " Expected is 3",-1);
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                                     int expectedPTMC = Convert.ToInt32((RxPTMCValue.Replace("0x", "")), 16);
                                     if (expectedPTMC == _MajorVersion.ParamValue)
                                     {
-                                        L4_4_Test.UpdateTestResult(TestResult.INFORMATION);
+                                        L4_4_Test.UpdateTestResult(TestResult.Info);
                                         L4_4_Test.UpdateTestDesc(" Manufacturer code in the Identification data packet and the self declaration form are equal",-1);
                                     }
                                     else
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                                 }
                                 else
                                 {
-                                    L4_4_Test.UpdateTestResult(TestResult.ERROR);
+                                    L4_4_Test.UpdateTestResult(TestResult.Error);
                                     L4_4_Test.UpdateTestDesc("PTMC field is empty in SDF, Verify and Rerun testcase",-1);
                                 }
 
@@ -180,21 +180,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                         }
                         else
                         {
-                            L4_4_Test.UpdateTestResult(TestResult.ERROR);
+                            L4_4_Test.UpdateTestResult(TestResult.Error);
                             L4_4_Test.UpdateTestDesc("No response is logged for GRQ/id packet, Verify the setup and rerun.",-1);
                             qITest.AddTest(L4_4_Test,true);
                         }
                     }
                     else
                     {
-                        L4_3_Test.UpdateTestResult(TestResult.ERROR);
+                        L4_3_Test.UpdateTestResult(TestResult.Error);
                         L4_3_Test.UpdateTestDesc("Could not find GRQ/id packet", -1);
                         qITest.AddTest(L4_3_Test, true);
                     }
                 }
                 else
                 {
-                    L4_1_Test.UpdateTestResult(TestResult.ERROR);
+                    L4_1_Test.UpdateTestResult(TestResult.Error);
                     L4_1_Test.UpdateTestDesc("Could not find GRQ/id packet", -1);
                     qITest.AddTest(L4_1_Test, true);
                 }

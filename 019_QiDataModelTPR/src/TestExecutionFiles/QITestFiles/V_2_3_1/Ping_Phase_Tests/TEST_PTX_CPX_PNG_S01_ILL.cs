@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Ping_Phase_Tests
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
 
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
 
@@ -166,10 +166,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Ping_Phase_Tests
                     QITestResult trestart = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.trestart_after_illegal)}", MeasurementType_C3_TPR.trestart_after_illegal);
                     QITestResult vrect = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.vrect_max)}", MeasurementType_C3_TPR.vrect_max);
 
-                    trestart.UpdateTestResult(TestResult.Failed);
+                    trestart.UpdateTestResult(TestResult.FAIL);
                     trestart.UpdateTestDesc($"No Illegal packet sequence found, unable to measure {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.trestart_after_illegal)}", -1);
 
-                    vrect.UpdateTestResult(TestResult.Failed);
+                    vrect.UpdateTestResult(TestResult.FAIL);
                     vrect.UpdateTestDesc($"No Illegal packet sequence found, unable to measure {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.vrect_max)}", -1);
 
                     qITest.AddTest(trestart, true);
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Ping_Phase_Tests
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Failed);
+                    qITest.UpdateTestResult(TestResult.FAIL);
 
                     qITest.UpdateTestDesc("Unable to measure trestart_after_illegal since no valid packet after shutdown was found", -1);
                 }
@@ -306,7 +306,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Ping_Phase_Tests
                 }
                 else
                 {
-                    qITest.UpdateTestResult(TestResult.Failed);
+                    qITest.UpdateTestResult(TestResult.FAIL);
 
                     qITest.UpdateTestDesc("Unable to measure VRECT since no valid packet after shutdown was found", -1);
                 }

@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Power_Transfer_P
                                     temp_QIMsg_CE = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.MsgID_Control_Error);
                 if (temp_QIMsg_CE != null)
                 {
-                    qq_error.UpdateTestResult(TestResult.Pass);
+                    qq_error.UpdateTestResult(TestResult.PASS);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qq_error, temp_QIMsg_CE.GlobalPktIndex, temp_QIMsg_CE.dStartTime, temp_QIMsg_CE.dStartTime);
                 }
                 else
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Power_Transfer_P
                         // and a packet at 18.0 falls outside it. Timing outside the window gives
                         // Error, not Fail.
                         if (Illegal_pkt.dStartTime < temp_QIMsg_CE.dStartTime + 8 && Illegal_pkt.dStartTime > temp_QIMsg_CE.dStartTime + 2)
-                            qq_illpkt.UpdateTestResult(TestResult.Pass);
+                            qq_illpkt.UpdateTestResult(TestResult.PASS);
                         else
                             qq_illpkt.UpdateTestResult(TestResult.Error);
                         qq_illpkt.UpdateTestDesc(illegalpktname + " packet observed at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime) + " Limits[" + StaticHelpers.FormatTime(temp_QIMsg_CE.dStartTime + 2) + "~" + StaticHelpers.FormatTime(temp_QIMsg_CE.dStartTime + 8) + "]");
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Power_Transfer_P
                             }
                             else
                             {
-                                qq_illpkt.UpdateTestResult(TestResult.Fail);
+                                qq_illpkt.UpdateTestResult(TestResult.FAIL);
                                 qq_illpkt.UpdateTestDesc(string.Format("Tester sent {0} but missing payload {1:X}", illegalpktname, expectedDecodedEnum.Value));
                             }
                         }
@@ -287,7 +287,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Power_Transfer_P
                         // t_terminate a Fail, while the two dependent measurements are Error
                         // because they cannot be taken.
                         tterminate.UpdateTestDesc("PTx failed to detach,unable to measure tterminate");
-                        tterminate.UpdateTestResult(TestResult.Fail);
+                        tterminate.UpdateTestResult(TestResult.FAIL);
                         qITest.AddTest(tterminate,true);
                         trestart_illl.UpdateTestDesc("Unable to measure trestart_after_illegal as PTx did not remove the power signal");
                         trestart_illl.UpdateTestResult(TestResult.Error);

@@ -109,7 +109,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -146,26 +146,26 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                             if(b_PRx_entered_Cloak)
                                 verify_report_resending(QiPktData);
                             else
-                                itest2.UpdateTestResult(TestResult.Inconclusive);
+                                itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                         }
                         else
                         {
-                            itest2.UpdateTestResult(TestResult.Inconclusive);
+                            itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                         }
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Inconclusive);
+                        itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest1.UpdateTestDesc("[INC]:Couldn't capture Ping detected assertion message for 360kHz", -1);
 
-                        itest2.UpdateTestResult(TestResult.Inconclusive);
+                        itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest1.UpdateTestDesc("[INC]:Couldn't capture Ping detected assertion message for 128kHz", -1);
-                    itest2.UpdateTestResult(TestResult.Inconclusive);
+                    itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                 }
             }
             catch (Exception ex)
@@ -217,12 +217,12 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 if (isPTPhaseAfterCloak)
                 {
-                    itest2.UpdateTestResult(TestResult.Inconclusive);
+                    itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest2.UpdateTestDesc($"[INC]: PRx did not enter power transfer phase after cloak phase", -1);
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest1.UpdateTestDesc($"[INC]: PRx did not enter power transfer phase", -1);
                 }
             }
@@ -251,7 +251,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Inconclusive);
+                itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                 if (cloak_packets.Count == 1)
                 {
                     itest1.UpdateTestDesc($"[INC]: Only one cloak with reason as generic at {cloak_packets.First().dStartTime}s", -1);
@@ -304,7 +304,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         {
                             // A gap under 15 ms fails. The description is still written, with the
                             // failing value prefixed.
-                            itest2.UpdateTestResult(TestResult.Fail);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             msg_desc = "[FAIL]: ";
                         }
 
@@ -314,7 +314,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         // even when the timing passed.
                         if (val != val2)
                         {
-                            itest2.UpdateTestResult(TestResult.Fail);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             itest2.UpdateTestDesc($"[FAIL]: IDs are different in REPORT packets sent", -1);
                         }
                         else
@@ -334,21 +334,21 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         }
                         else
                         {
-                            itest2.UpdateTestResult(TestResult.Fail);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             itest2.UpdateTestDesc($"[FAIL]: ACK response for second REPORT was not found", -1);
                         }
                                                 
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.Fail);
+                        itest2.UpdateTestResult(TestResult.FAIL);
                         itest2.UpdateTestDesc($"[FAIL]: PRx sent  {report_msg_resend.msgType.ToString()} after first REPORT[PRx ID] packet at {report_msg_resend.dStartTime}s", -1);
                     }
                 }
                 else
                 {
                     itest2.UpdateTestDesc($"{report_msg.msgType.ToString()} response is missing at {report_msg.iMsgInd}", -1);
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, report_msg);
                 }
 
@@ -356,7 +356,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc($"[FAIL]: PRx did not send first REPORT[PRx ID] packet", -1);
             }
         }
@@ -394,13 +394,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     itest2.UpdateTestDesc($"[FAIL]: PTx did not respond with XID packet", -1);
                 }
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc($"[FAIL]: PRx did not send GET[PTx XID] packet", -1);
             }
         }

@@ -83,7 +83,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }          
             
@@ -177,9 +177,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                         VerifyReasonTptxcloak(itest2, itest5, Tx_cloak_start_message, QiPktData.allmgs[START_INDEX]);
                                         break;
                                     }
-                                    else if (itest2.TestResult == TestResult.Inconclusive || startMsgIndex == START_INDEX)
+                                    else if (itest2.TestResult == TestResult.INCONCLUSIVE || startMsgIndex == START_INDEX)
                                     {
-                                        itest2.UpdateTestResult(TestResult.Fail);
+                                        itest2.UpdateTestResult(TestResult.FAIL);
                                         itest2.UpdateTestDesc("[FAIL] PRx failed to send Cloak: PTx initiated", -1);
                                         break;
                                     }
@@ -191,7 +191,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         }
                         else
                         {
-                            itest4.UpdateTestResult(TestResult.Fail);
+                            itest4.UpdateTestResult(TestResult.FAIL);
                             itest4.UpdateTestDesc("PTx failed to send Cloak: Coex Mitigation ", -1);
                         }
                     }
@@ -219,7 +219,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     AskReasonTest.UpdateTestResult(TestResult.PASS);
                 else
                 {
-                    AskReasonTest.UpdateTestResult(TestResult.Fail);                    
+                    AskReasonTest.UpdateTestResult(TestResult.FAIL);                    
                     AskReasonTest.UpdateTestDesc("PRx failed to send Cloak: PTx initiated", -1);
                 }
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AskReasonTest, ASKCloak, $"PRx responded with ASK Cloak at " + ASKCloak.dStartTime.FormatTime(Units.Seconds));
@@ -242,7 +242,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (Tptxcloak <= 500)
                     itest5.UpdateTestResult(TestResult.PASS);
                 else
-                    itest5.UpdateTestResult(TestResult.Fail);
+                    itest5.UpdateTestResult(TestResult.FAIL);
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, FSKCloak.GlobalPktIndex, FSKCloak.dStopTime, ASKCloak.dStartTime, "Expected Limit: [<= 500ms] \n Measured Tptxcloak is " + Tptxcloak.FormatTime(Units.Milliseconds));
             }

@@ -249,7 +249,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 ret = true;
                 start_index = ask_pt_phase.iMsgInd;
-                itest1.UpdateTestResult(TestResult.Passed);
+                itest1.UpdateTestResult(TestResult.PASS);
                 itest1.UpdateTestDesc("PRx did entered power transfer phase", -1);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, ask_pt_phase);
             }
@@ -302,14 +302,14 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         }
                         else
                         {
-                            itest2.UpdateTestResult(TestResult.Failed);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             itest2.UpdateTestDesc(string.Format("[FAIL]: Please check ping detected between {0}s and {1}s.", ask_cloak[i - 1].dStartTime, ask_cloak[i].dStartTime), -1);
                         }
                     }
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Failed);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     itest2.UpdateTestDesc(string.Format("[FAIL]: Expected count of cloak packets with reason {0}: > 3 , obtained count: {1}.", stringDict_prxCloak_Reason_support[reason], ask_cloak.Count), -1);
                 }
             }
@@ -333,11 +333,11 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             // packet at 1.245 s gives 45 ms, which passes.
             if (ms >= 0.019 && ms <= 0.064)
             {
-                itest2.UpdateTestResult(TestResult.Passed);
+                itest2.UpdateTestResult(TestResult.PASS);
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Failed);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 str = "[FAIL]: ";
             }
             itest2.UpdateTestDesc(str + string.Format("Measurement between packets at {0}s and {1}s", claok_1.dStartTime,

@@ -228,7 +228,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (isAfterCloakPtPhase)
                 {
                     itest2.UpdateTestDesc(string.Format("PRx entered power transfer phase after cloak phase at {0}s", ask_pt_phase.dStartTime), -1);
-                    itest2.UpdateTestResult(TestResult.Passed);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, ask_pt_phase);
                 }
                 else
@@ -236,7 +236,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     // Only the pre-cloak call moves START_INDEX. The post-cloak call leaves it
                     // alone, because nothing is searched after it.
                     START_INDEX = ask_pt_phase.iMsgInd;
-                    itest1.UpdateTestResult(TestResult.Passed);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc(string.Format("PRx entered power transfer phase at {0}s", ask_pt_phase.dStartTime), -1);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, ask_pt_phase);
                 }
@@ -270,7 +270,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (ask_cloak.Count > 1)
             {
                 START_INDEX = ask_cloak.Last().iMsgInd;
-                itest1.UpdateTestResult(TestResult.Passed);
+                itest1.UpdateTestResult(TestResult.PASS);
                 itest1.UpdateTestDesc(String.Format("PRx entered cloak phase at {0}s", ask_cloak.First().dStartTime), -1);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, ask_cloak.First());
                 ret = true;
@@ -338,29 +338,29 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                             // If power transfer is not reached afterwards, verify_pt_phase has
                             // already set itest2 to Warning, so no Passed is written here.
-                            if (pt_entered) itest2.UpdateTestResult(TestResult.Passed);
+                            if (pt_entered) itest2.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
-                            itest2.UpdateTestResult(TestResult.Failed);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             itest2.UpdateTestDesc("[FAIL]: PTx did not respond with XID packet", -1);
                         }
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.Failed);
+                        itest2.UpdateTestResult(TestResult.FAIL);
                         itest2.UpdateTestDesc("[FAIL]: PRx did not send GET[PTx XID] packet", -1);
                     }
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Failed);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     itest2.UpdateTestDesc("[FAIL]: ACK response was not found", -1);
                 }
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Failed);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc("[FAIL]: PRx did not send REPORT[PRx ID] packet", -1);
             }
         }

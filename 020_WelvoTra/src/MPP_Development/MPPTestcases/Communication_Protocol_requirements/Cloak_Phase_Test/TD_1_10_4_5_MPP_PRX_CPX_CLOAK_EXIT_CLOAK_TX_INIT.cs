@@ -92,7 +92,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return functionReturnValue;
@@ -177,14 +177,14 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                                 // The PLA packet is used for the timestamp only when
                                                 // no XCE follows.
                                                 if (Msg_XCE1 == null) Msg_XCE1 = QiMsg_PLA1;
-                                                itest6.UpdateTestResult(TestResult.Pass);
+                                                itest6.UpdateTestResult(TestResult.PASS);
                                                 itest6.UpdateTestDesc("System goes back to Power transfer phase");
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest6, Msg_XCE1, "Received XCE/PLA packet at " + StaticHelpers.FormatTime(Msg_XCE1.dStartTime));
 
                                             }
                                             else
                                             {
-                                                itest6.UpdateTestResult(TestResult.Fail);
+                                                itest6.UpdateTestResult(TestResult.FAIL);
                                                 itest6.UpdateTestDesc("[FAIL]:System failed to go back to Power transfer phase.Couldn't capture XCE/PLA packet");
                                             }
 
@@ -202,7 +202,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     {
                         // No XCE/PLA before cloak is reported against itest2 as Incomplete, while
                         // itest1 keeps only its initial state.
-                        itest2.UpdateTestResult(TestResult.Incomplete);
+                        itest2.UpdateTestResult(TestResult.INCOMPLETE);
                         itest2.UpdateTestDesc("[INC]:System failed to enter power transfer phase. Couldn't capture XCE/PLA packet");
                     }
                 }
@@ -240,12 +240,12 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 {
                     functionReturnValue = true;
                     StInd = respmsg.iMsgInd;
-                    itest4.UpdateTestResult(TestResult.Pass);
+                    itest4.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, respmsg, "Received Extended_Power_Transmitter_Identification response at " + StaticHelpers.FormatTime(respmsg.dStartTime));
                 }
                 else
                 {
-                    itest4.UpdateTestResult(TestResult.Incomplete);
+                    itest4.UpdateTestResult(TestResult.INCOMPLETE);
                     // The time is printed raw here, not through FormatTime as in the other
                     // messages.
                     itest4.UpdateTestDesc("[INC]:PTx failed to send Extended_Power_Transmitter_Identification response " + String.Format("to GetRequest[PTx, ID] at {0}s", Msg_GetReq1.dStartTime));
@@ -254,7 +254,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                itest4.UpdateTestResult(TestResult.Fail);
+                itest4.UpdateTestResult(TestResult.FAIL);
                 itest4.UpdateTestDesc("[FAIL]:PRx failed to send GetRequest[PTx, ID]");
             }
             return functionReturnValue;
@@ -278,19 +278,19 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 {
                     functionReturnValue = true;
                     StInd = cr2.iMsgInd;
-                    itest3.UpdateTestResult(TestResult.Pass);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, cr2, "Recieved ACK response at " + StaticHelpers.FormatTime(cr2.dStartTime));
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.Incomplete);
+                    itest3.UpdateTestResult(TestResult.INCOMPLETE);
                     itest3.UpdateTestDesc("[INC]:PTx failed to send ACK response " + String.Format("to Report[PRx, ID] at {0}s", Msg_Report.dStartTime));
                     return functionReturnValue;
                 }
             }
             else
             {
-                itest3.UpdateTestResult(TestResult.Fail);
+                itest3.UpdateTestResult(TestResult.FAIL);
                 itest3.UpdateTestDesc("[FAIL]:PRx failed to send Report[PRx, ID]");
             }
             return functionReturnValue;
@@ -315,20 +315,20 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 {
                     StInd = cr2.iMsgInd;
                     functionReturnValue = true;
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, cr2, "Recieved ATN response at " + StaticHelpers.FormatTime(cr2.dStartTime));
 
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Incomplete);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
                     itest2.UpdateTestDesc("[INC]:PTx failed to send ATN response to initiate cloak exit handshake");
 
                 }
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Incomplete);
+                itest2.UpdateTestResult(TestResult.INCOMPLETE);
                 itest2.UpdateTestDesc("[INC]:PRx failed to send ASK cloak after 3 cloak cycles");
 
             }

@@ -77,7 +77,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return functionReturnValue;
@@ -147,7 +147,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                     }
                                     else
                                     {
-                                        itest4.UpdateTestResult(TestResult.Incomplete);
+                                        itest4.UpdateTestResult(TestResult.INCOMPLETE);
                                         itest4.UpdateTestDesc("[INC]:PTx failed to send cloak ping after ASK cloak retry");
                                     }
 
@@ -159,7 +159,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.Fail);
+                        itest2.UpdateTestResult(TestResult.FAIL);
                         itest2.UpdateTestDesc("[FAIL]:System failed to entert power transfer phase. Couldn't capture XCE packet");
                     }
 
@@ -212,13 +212,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         if (PTx2Cloak2Resp == null)
                         {
                             functionReturnValue = true;
-                            itest3.UpdateTestResult(TestResult.Pass);
+                            itest3.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, TPTCloak2Resp, "PTx did not respond to PRx cloak packet");
 
                         }
                         else
                         {
-                            itest3.UpdateTestResult(TestResult.Incomplete);
+                            itest3.UpdateTestResult(TestResult.INCOMPLETE);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, PTx2Cloak2Resp, "[INC]: PTx responds to PRx cloak packet at " + StaticHelpers.FormatTime(PTx2Cloak2Resp.dStartTime));
 
                         }
@@ -226,7 +226,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     }
                     else
                     {
-                        itest3.UpdateTestResult(TestResult.Fail);
+                        itest3.UpdateTestResult(TestResult.FAIL);
                         itest3.UpdateTestDesc("[FAIL]:PRx failed to send ASK retry cloak packet");
 
                     }
@@ -234,7 +234,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.Incomplete);
+                    itest3.UpdateTestResult(TestResult.INCOMPLETE);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, TPTCloak2Resp, "[INC]: PTx responds to PRx cloak at " + StaticHelpers.FormatTime(TPTCloak2Resp.dStartTime));
 
                 }
@@ -242,7 +242,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                itest3.UpdateTestResult(TestResult.Fail);
+                itest3.UpdateTestResult(TestResult.FAIL);
                 itest3.UpdateTestDesc("[FAIL]:PRx failed to send ASK cloak packet");
             }
 

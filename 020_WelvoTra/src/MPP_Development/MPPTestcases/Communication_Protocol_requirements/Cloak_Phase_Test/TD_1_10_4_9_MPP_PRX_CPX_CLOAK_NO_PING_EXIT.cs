@@ -197,7 +197,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         if (diff >= ExpectedTime)
                         {
                             StInd = spiltimeAssertion.iMsgInd;
-                            itest6.UpdateTestResult(TestResult.Passed);
+                            itest6.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest6, PTXRes.GlobalPktIndex, PTXRes.dStartTime, spiltimeAssertion.dStartTime, $"PTx waited for expected time to send cloak ping");
                         }
                         else
@@ -264,7 +264,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // Passed.
                 if (String.IsNullOrEmpty(script))
                 {
-                    itest5.UpdateTestResult(TestResult.Passed);
+                    itest5.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, CloakPing[0].GlobalPktIndex, CloakPing[0].dStartTime, CloakPing[1].dStartTime, $"PTx responded with ACK for 2 cycles PRx Cloak pings");
                 }
                 else

@@ -63,7 +63,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -101,7 +101,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (DcaRespfound)
                 {
                     StInd = dcaTrMsg.iMsgInd;
-                    itest0.UpdateTestResult(TestResult.Pass);
+                    itest0.UpdateTestResult(TestResult.PASS);
                     itest0.UpdateTestDesc("System enterted negotiation phase");
                     // ValidateEDS takes StInd by reference and may move it forward before the XCE
                     // search.
@@ -119,14 +119,14 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.INC);
+                        itest1.UpdateTestResult(TestResult.INCOMPLETE);
                         itest1.UpdateTestDesc("[INC]:System failed to entert power transfer phase. Couldn't capture XCE packet");
                     }
 
                }
                else
                {
-                        itest0.UpdateTestResult(TestResult.INC);
+                        itest0.UpdateTestResult(TestResult.INCOMPLETE);
                         itest0.UpdateTestDesc("[INC]:System failed to enter negitiation phase");
                }
 
@@ -177,13 +177,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.INC);
+                        itest2.UpdateTestResult(TestResult.INCOMPLETE);
                         itest2.UpdateTestDesc("[INC]:PTx failed to respond to 1st Authetication request with SADC Ack[Stream Number=0]");
                     }
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.INC);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
                     itest2.UpdateTestDesc("[INC]:PRx failed to send 1st Authetication request SADC open");
                 }
                 
@@ -215,20 +215,20 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     if (ADPtxackMsg_ErrCRC != null)
                     {
                         StInd = ADPtxackMsg_ErrCRC.iMsgInd;
-                        itest2.UpdateTestResult(TestResult.Pass);
+                        itest2.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, ADPtxackMsg_ErrCRC, "PTx responds S-DSR with ERR_CRC S-DSR[Type=3] at " + StaticHelpers.FormatTime(ADPtxackMsg_ErrCRC.dStartTime));
                         /// request PRx retake permission to send the packet again
                         StInd = VerifyRxResendsPayload(QiPktData, itest3, StInd, SpInd);
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.INC);
+                        itest2.UpdateTestResult(TestResult.INCOMPLETE);
                         itest2.UpdateTestDesc("[INC]:PTx failed to respond S-DSR with ERR_CRC S-DSR[Type=3]");
                     }
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.INC);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
                     itest2.UpdateTestDesc("[INC]:PRx failed to send SADC close packet with [Request=3]");
                 }
             }
@@ -263,24 +263,24 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         var ADCPrxReSendPayloadMsg =QiPktData.qIMsgs.Find(x => x.iMsgInd > StInd && x.iMsgInd < SpInd && Constants_MPP_TPT.SADTMessagesList.Contains(x.msgType) && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.StreamNumber)?.DecodedVal == 1);
                         if (ADCPrxReSendPayloadMsg != null)
                         {
-                            itest3.UpdateTestResult(TestResult.Pass);
+                            itest3.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, ADCPrxReSendPayloadMsg, "PRx resends payload at " + StaticHelpers.FormatTime(ADCPrxReSendPayloadMsg.dStartTime));
                         }
                         else
                         {
-                            itest3.UpdateTestResult(TestResult.Fail);
+                            itest3.UpdateTestResult(TestResult.FAIL);
                             itest3.UpdateTestDesc("[FAIL]:PRx failed to resend the payload");
                         }
                     }
                     else
                     {
-                        itest3.UpdateTestResult(TestResult.INC);
+                        itest3.UpdateTestResult(TestResult.INCOMPLETE);
                         itest3.UpdateTestDesc("[INC]:PTx failed to respond with S-DSR ACK to S-ADC open request to resend payload");
                     }
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.INC);
+                    itest3.UpdateTestResult(TestResult.INCOMPLETE);
                     itest3.UpdateTestDesc("[INC]:PRx failed to send S-ADC open request to resend payload");
                 }
             }

@@ -140,7 +140,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -260,7 +260,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (SADCPkt != null && SADC1st != null && SADC2nd != null && SDSRResponse1 != null && SDSRResponse2 != null
                     && Proceed)
                 {
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     var ReQResult = $"1st SADC/{reqType} found at {StaticHelpers.FormatTime(SADC1st.dStartTime)} and " +
                         "SDSR/ACK response found at " + StaticHelpers.FormatTime(SDSRResponse1.dStartTime) + " \n" +
                         $"2nd SADC/{reqType} found at {StaticHelpers.FormatTime(SADC2nd.dStartTime)} and " +
@@ -298,7 +298,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Incomplete);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
                     itest2.UpdateTestDesc("[INC] PTx failed to send required number of SADC Auth packet");
                 }
             }
@@ -347,13 +347,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.Incomplete);
+                        itest2.UpdateTestResult(TestResult.INCOMPLETE);
                         itest2.UpdateTestDesc($"[INC] PTx failed to send SADC/{reqType} request");
                     }
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Incomplete);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
                     itest2.UpdateTestDesc($"[INC] PTx failed to send SADC/{reqType} request");
                 }
             }
@@ -384,7 +384,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     // than failed.
                     if (reqType == RequestType.Close && FirstSADTPkt.iMsgInd > SADC1st.iMsgInd)
                     {
-                        itest2.UpdateTestResult(TestResult.Incomplete);
+                        itest2.UpdateTestResult(TestResult.INCOMPLETE);
                         itest2.UpdateTestDesc($"[INC] PTx failed to send SADT before SADC/{reqType} at " + StaticHelpers.FormatTime(SADC1st.dStartTime));
                         return;
                     }
@@ -396,7 +396,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Incomplete);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
                     itest2.UpdateTestDesc("[INC] PTx failed to send SADT Auth packet");
                 }
             }
@@ -460,13 +460,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                 if (SDSRResponse1 == null)
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, SADC1st, $"[FAIl] PTx failed to send Reponse for SADC/{reqType} packet at " + StaticHelpers.FormatTime(SADC1st.dStartTime));
                 }
 
                 // This also stops when an earlier step already set Fail on itest2. Proceed then
                 // keeps its incoming value and the second ACK is not searched.
-                if (itest2.TestResult != TestResult.Fail)
+                if (itest2.TestResult != TestResult.FAIL)
                 {
                     // For Open, the second ACK must arrive before the first READY SADT. Streaming
                     // should only start once both opens have been acknowledged.
@@ -491,7 +491,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     if (SDSRResponse2 == null)
                     {
                         Proceed = false;
-                        itest2.UpdateTestResult(TestResult.Fail);
+                        itest2.UpdateTestResult(TestResult.FAIL);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, SADC2nd, $"[FAIL] PTx failed to send Reponse for SADC/{reqType} packet at " + StaticHelpers.FormatTime(SADC2nd.dStartTime));
                     }
                     else Proceed = true;
@@ -528,7 +528,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     {
                         Proceed = true;
 
-                        itest3.UpdateTestResult(TestResult.Pass);
+                        itest3.UpdateTestResult(TestResult.PASS);
                         var rEq = $"SADC/open packet: {StaticHelpers.FormatTime(SADTStart.dStartTime)}" +
                                    $" \nSADT packet: [{StaticHelpers.FormatTime(SADTPkts.First().dStartTime)} ~ {StaticHelpers.FormatTime(SADTPkts.Last().dStartTime)}]" +
                                    $" \nSADC/close: {StaticHelpers.FormatTime(SADTStop.dStartTime)}";
@@ -538,14 +538,14 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     }
                     else
                     {
-                        itest3.UpdateTestResult(TestResult.Fail);
+                        itest3.UpdateTestResult(TestResult.FAIL);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SADTStart.GlobalPktIndex, SADTStart.dStartTime,
                            SADTStop.dStartTime, "PTx failed to send SADT packets between [" + StaticHelpers.FormatTime(SADTStart.dStartTime) + " ~ " + StaticHelpers.FormatTime(SADTStop.dStartTime) + "]");
                     }
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.Fail);
+                    itest3.UpdateTestResult(TestResult.FAIL);
                     itest3.UpdateTestDesc($"PTx failed to send Reponse for SADC/{reqType} packet at " + StaticHelpers.FormatTime(SADTStart.dStartTime));
                 }
             }

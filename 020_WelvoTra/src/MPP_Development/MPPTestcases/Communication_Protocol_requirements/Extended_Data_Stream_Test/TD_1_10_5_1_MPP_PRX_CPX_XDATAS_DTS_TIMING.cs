@@ -204,7 +204,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // measured and the check fails outright.
                 if (adc_t_dts_pkt.Count <= 1)
                     {
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("[FAIL]:Insufficient SADC and SADT packet was found, verify setup and rerun", -1);
                     return;
                     }
@@ -305,12 +305,12 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     {
                     // Each gap sets the result again, so the final verdict depends on how
                     // UpdateTestResult combines a Pass after an earlier Fail.
-                    testobj.UpdateTestResult(TestResult.Pass);
+                    testobj.UpdateTestResult(TestResult.PASS);
                     }
                 else
                     {
                     passMsg = "[FAIL]:";
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     }
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, nextPkt);
                 string desc = passMsg + $"Measured Tdts is {StaticHelpers.FormatTime(tdts, Units.ms)} " +

@@ -163,7 +163,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     // negotiation are never matched.
                     start = ActiveDevEngageMsgPkt.iMsgInd;
 
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc("System enterted negotiation phase", -1);
 
 
@@ -230,7 +230,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             QIMsg QiMsgPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.AppDevAuthStatus, StInd, SpInd, false, MsgCategory.PTU_to_PRU);
             if (QiMsgPkt != null)
                 {
-                itest2.UpdateTestResult(TestResult.Pass);
+                itest2.UpdateTestResult(TestResult.PASS);
 
                 StInd = QiMsgPkt.iMsgInd;
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, QiMsgPkt, "PTx sent ATN at "
@@ -268,7 +268,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     StInd = SADCOpenCommadMsg.iMsgInd;
 
 
-                    itest3.UpdateTestResult(TestResult.Pass);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SADCOpenCommadMsg, $"PTx sends {"S-ADC open [Request=4]"} at {StaticHelpers.FormatTime(SADCOpenCommadMsg.dStartTime, Units.us)}");
 
 
@@ -327,7 +327,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                 flag = true;
                 StInd = SDSRpkt.iMsgInd;
-                itest3.UpdateTestResult(TestResult.Pass);
+                itest3.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRpkt, $"PRx sends S-DSR Ack [Type=0] at {StaticHelpers.FormatTime(SDSRpkt.dStartTime, Units.us)}");
 
                 }
@@ -374,7 +374,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (SDSRpkt != null)
                     {
                     StInd = SDSRpkt.iMsgInd;
-                    itest3.UpdateTestResult(TestResult.Pass);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRpkt, $"PRx sends S-DSR Ack [Type=0] at {StaticHelpers.FormatTime(SDSRpkt.dStartTime, Units.us)}");
 
                     // The resend result goes to itest4, while the ACK result stays on itest3.
@@ -409,7 +409,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (DSPPollMsg != null)
                 {
                 flag = true;
-                itest3.UpdateTestResult(TestResult.Pass);
+                itest3.UpdateTestResult(TestResult.PASS);
                 StInd = DSPPollMsg.iMsgInd;
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, DSPPollMsg, $"PRx {desc} DSR/Poll at {StaticHelpers.FormatTime(DSPPollMsg.dStartTime, Units.us)}");
                 }
@@ -417,7 +417,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 {
                 // A missing poll is reported as Fail, not MarginalFail, because the receiver is
                 // required to send it.
-                itest3.UpdateTestResult(TestResult.Fail);
+                itest3.UpdateTestResult(TestResult.FAIL);
                 itest3.UpdateTestDesc($"[FAIL]:PRx failed to {desc} DSR/Poll");
                 }
             return flag;

@@ -117,7 +117,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     // Each found message moves stInd forward, so every later search starts after
                     // it and keeps the order digital ping, EDS, XPC, S-ADC, reply.
                     stInd = retmsg.iMsgInd;
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc("System enterted negotiation phase");
 
                     //Verify EDS
@@ -140,7 +140,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         if (sadcRetVal != null)
                         {
                             stInd = sadcRetVal.iMsgInd;
-                            itest2.UpdateTestResult(TestResult.Pass);
+                            itest2.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, sadcRetVal, "Recived PRx S-ADC at " + StaticHelpers.FormatTime(sadcRetVal.dStartTime, Units.Sec));
 
                             // The reply is matched to this specific S-ADC against the expected
@@ -149,7 +149,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                             if (retVaSADC != null)
                             {
                                 stInd = retVaSADC.iMsgInd;
-                                itest2.UpdateTestResult(TestResult.Pass);
+                                itest2.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, retVaSADC, currPassDescMsg + " at " + StaticHelpers.FormatTime(retVaSADC.dStartTime, Units.Sec));
 
                                 // The error and busy variants expect the PRx to send S-ADC open
@@ -256,13 +256,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (retRetryVal != null)
             {
                 StInd = retRetryVal.iMsgInd;
-                itest3.UpdateTestResult(TestResult.Pass);
+                itest3.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retRetryVal, "Recived PRx retry S-ADC at " + StaticHelpers.FormatTime(retRetryVal.dStartTime, Units.Sec));
 
                 QIMsg retRetryRes = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, retRetryVal, Constants_MPP_TPT.SADCAuthOpenExpMsgEle, Constants_MPP_TPT.SDSRAuthACKExpMsgEle, default(MsgType), true);
                 if (retRetryRes != null)
                 {
-                    itest3.UpdateTestResult(TestResult.Pass);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retRetryRes, "PTx responds S-DSR ack at " + StaticHelpers.FormatTime(retRetryRes.dStartTime, Units.Sec));
                 }
                 else
@@ -275,7 +275,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 // A missing PRx retry is a failure, while a missing PTx reply below is only
                 // inconclusive because the transmitter side is not under test.
-                itest3.UpdateTestResult(TestResult.Fail);
+                itest3.UpdateTestResult(TestResult.FAIL);
                 itest3.UpdateTestDesc("[FAIL]:PRx failed to retry S-ADC open");
             }
 
@@ -307,7 +307,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     if (retNack != null)
                     {
                         isNakReceived = true;
-                        itest2.UpdateTestResult(TestResult.Pass);
+                        itest2.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, packet, "Received S-ADT packet with FSK NAK ressponse at " + StaticHelpers.FormatTime(packet.dStartTime, Units.Sec));
                         // retry after ADT nak send - retry is also a first packet ?
                         if (sadtCnt + 1 < sadtFirstPackets.Count)
@@ -329,7 +329,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 // No first S-ADT packet is a PRx failure, which differs from a missing NAK. A
                 // missing NAK counts as inconclusive.
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc("[FAIL]:PRx failed to send S-ADT packet");
             }
             return SpInd;
@@ -342,12 +342,12 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
             if (isRetry)
             {
-                itest3.UpdateTestResult(TestResult.Pass);
+                itest3.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, nextQIMsg, "Received PRX S-ADT retry packet at " + StaticHelpers.FormatTime(nextQIMsg.dStartTime, Units.Sec));
                 QIMsg retSDSRack = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, nextQIMsg, Constants_MPP_TPT.SDSRAuthUnexpectedExpMsgEle, null, default(MsgType), true);
                 if (retSDSRack != null)
                 {
-                    itest3.UpdateTestResult(TestResult.Pass);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retSDSRack, "Received PTx S-DSR:ACK response for PRx retry SADT at " + StaticHelpers.FormatTime(retSDSRack.dStartTime, Units.Sec));
                 }
                 else
@@ -358,7 +358,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                itest3.UpdateTestResult(TestResult.Fail);
+                itest3.UpdateTestResult(TestResult.FAIL);
                 itest3.UpdateTestDesc("[FAIL]:PRx failed to send S-ADT retry packet");
             }
         }

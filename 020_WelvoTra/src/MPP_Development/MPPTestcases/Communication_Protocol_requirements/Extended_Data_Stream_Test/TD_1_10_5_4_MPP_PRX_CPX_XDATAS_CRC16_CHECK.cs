@@ -308,7 +308,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.WARN);
+                itest1.UpdateTestResult(TestResult.Warning);
             }
         }
 
@@ -451,7 +451,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 itest1.UpdateTestDesc(string.Format("SADC/CLOSE was not found"));
                 // A missing SADC/CLOSE gives WARN rather than FAIL, so a truncated capture is not
                 // judged as a device failure.
-                itest1.UpdateTestResult(TestResult.WARN);
+                itest1.UpdateTestResult(TestResult.Warning);
             }
 
             return verify_sdsr;

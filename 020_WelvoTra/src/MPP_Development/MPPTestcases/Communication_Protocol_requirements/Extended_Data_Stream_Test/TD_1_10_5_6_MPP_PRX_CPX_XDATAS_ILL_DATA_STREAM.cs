@@ -97,7 +97,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -183,7 +183,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         var pki = ObjComm.obj_MPPhelper.GetQImessageResponse(qiList, item, MsgDecodedEnum.Auth_Packet_Count_In_Session, MsgDecodedEnum.Auth_Packet_Count_In_Session, -1, MsgType.Unknown_);
                         if (pki == null)
                         {
-                            itest2.UpdateTestResult(TestResult.Incomplete);
+                            itest2.UpdateTestResult(TestResult.INCOMPLETE);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, item, "[INC] PTx failed to respond for PRx Auth Packet(" + StaticHelpers.FormatTime(item.dStartTime) + ")");
 
                             break;
@@ -192,9 +192,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                     // Incomplete here can only come from the loop, because itest2 is not set to
                     // Incomplete anywhere else before this point in this method.
-                    if (itest2.TestResult != TestResult.Incomplete)
+                    if (itest2.TestResult != TestResult.INCOMPLETE)
                     {
-                        itest2.UpdateTestResult(TestResult.Pass);
+                        itest2.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, AuthenticationPktsPRx.First().GlobalPktIndex, AuthenticationPktsPRx.First().dStartTime, AuthenticationPktsPRx.Last().dStartTime, "PTx responded for all the PRx Auth packets \n Last Auth packet found at " + StaticHelpers.FormatTime(AuthenticationPktsPRx.Last().dStartTime));
                     }
                 }
@@ -202,7 +202,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 {
                     // An empty list counts as Incomplete, not Fail, because there was nothing to
                     // check responses against.
-                    itest2.UpdateTestResult(TestResult.Incomplete);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
                     itest2.UpdateTestDesc("[INC]: PRx failed to send Auth packets");
                 }
             }
@@ -275,13 +275,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 if (eppPktslst.Count > 0)
                 {
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, eppPktslst.First().iMsgInd, eppPktslst.First().dStartTime, eppPktslst.Last().dStopTime, "[FAIL] QI EPP Packets are found at " + StaticHelpers.FormatTime(eppPktslst.First().dStartTime));
                 }
 
                 else
                 {
-                    itest.UpdateTestResult(TestResult.Pass);
+                    itest.UpdateTestResult(TestResult.PASS);
                     itest.UpdateTestDesc("QI EPP are not Supported");
                     bSuccess = true;
                 }

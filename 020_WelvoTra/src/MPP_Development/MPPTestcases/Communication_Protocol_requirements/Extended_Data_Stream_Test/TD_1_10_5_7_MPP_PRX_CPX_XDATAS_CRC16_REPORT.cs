@@ -91,7 +91,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -190,26 +190,26 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                             if (CrcCheck?.DecodedVal == 0)
                                             {
                                                
-                                                itest2.UpdateTestResult(TestResult.Pass);
+                                                itest2.UpdateTestResult(TestResult.PASS);
                                                 value = "proper";
                                             }
                                            else
                                             {
                                                
-                                                itest2.UpdateTestResult(TestResult.Fail);
+                                                itest2.UpdateTestResult(TestResult.FAIL);
                                                 value = "not proper";
                                             }
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, SDSR, "Computed CRC is " + value + " - " + CrcCheck?.ElementDes + " [" + StaticHelpers.FormatTime(SDSR.dStartTime) + "]");
                                         }
                                         else
                                         {
-                                            itest2.UpdateTestResult(TestResult.Incomplete);
+                                            itest2.UpdateTestResult(TestResult.INCOMPLETE);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, SDSR, "[INC] PTx failed to respond with SDSR packet");
                                         }
                                     }
                                     else
                                     {
-                                        itest2.UpdateTestResult(TestResult.Incomplete);
+                                        itest2.UpdateTestResult(TestResult.INCOMPLETE);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, SADTPktes[i], "[INC] Response not found for SADC at " + StaticHelpers.FormatTime(SADTPktes[i].dStartTime));
                                     }
                                 }
@@ -218,7 +218,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                             {
                                 // A skip flag other than 1 on any control packet marks Incomplete.
                                 // A later packet can still overwrite that result.
-                                itest2.UpdateTestResult(TestResult.Incomplete);
+                                itest2.UpdateTestResult(TestResult.INCOMPLETE);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, SADTPktes[i], "[INC] PRx failed to use Qi Auth Streamer at " + StaticHelpers.FormatTime(SADTPktes[i].dStartTime));
                             }
                         }
@@ -227,7 +227,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Incomplete);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
                     itest2.UpdateTestDesc("Less than two SADC/CLOSE packets found");
                 }
 

@@ -117,7 +117,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -166,31 +166,31 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                     // The same itest result is overwritten on every message, so
                                     // the final Pass or Fail reflects only the last message
                                     // checked. Each message still gets its own mapped entry.
-                                    itest.UpdateTestResult(check ? TestResult.Pass : TestResult.Fail);
+                                    itest.UpdateTestResult(check ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, PrxPktMsgs[i], string.Format("{0} {1} Message from PRx at {2}", PrxPktMsgs[i].msgType, PrxPktMsgs[i].MsgDesc, PrxPktMsgs[i].dStartTime.FormatTime()));
                                 }
                             }
                             else
                             {
-                                itest.UpdateTestResult(TestResult.NotExecuted);
+                                itest.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 itest.UpdateTestDesc("QiMsg was not found sent from PRx");
                             }
                         }
                         else
                         {
-                            itest.UpdateTestResult(TestResult.NotExecuted);
+                            itest.UpdateTestResult(TestResult.NOT_EXECUTED);
                             itest.UpdateTestDesc("Negotiation Phase was not found, verify the setup and rerun");
                         }
                     }
                     else
                     {
-                        itest.UpdateTestResult(TestResult.NotExecuted);
+                        itest.UpdateTestResult(TestResult.NOT_EXECUTED);
                         itest.UpdateTestDesc("ConFiguration Packet was not found, verify the setup and rerun");
                     }
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.NotExecuted);
+                    itest.UpdateTestResult(TestResult.NOT_EXECUTED);
                     itest.UpdateTestDesc("PT Phase at 128kHz was not found, verify the setup and rerun");
                 }
                 // The subtest is added on every path that does not throw. If an exception is
@@ -239,7 +239,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // grades each sequence that was found.
                 if (negMessages.Count < 7)
                 {
-                    itest1.UpdateTestResult(TestResult.NotExecuted);
+                    itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     itest1.UpdateTestDesc("Less than 7 negotiation phase sequences");
                 }
                 for (int i = 0; i < negMessages.Count; i++)
@@ -279,7 +279,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.NotExecuted);
+                itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                 itest1.UpdateTestDesc("[INC]: PRx remove assertion was not found");
             }
             return bResult;
@@ -304,7 +304,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 {
                     itest1.UpdateTestDesc(string.Format("CFG: {0}s, SRQ/en: {1}s", confMsg.dStartTime, srqMsg.dStartTime));
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, srqMsg, "");
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     // The allowed-packet window is narrowed to the range after CFG up to and
                     // including SRQ/en.
                     stop_index = srqMsg.iMsgInd;
@@ -324,13 +324,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 else
                 {
                     itest1.UpdateTestDesc($"[FAIL]: SRQ/en packet was not found, CFG: {confMsg.dStartTime}s");
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                 }
             }
             else
             {
                 itest1.UpdateTestDesc("[FAIL]: CFG packet was not found");
-                itest1.UpdateTestResult(TestResult.Fail);
+                itest1.UpdateTestResult(TestResult.FAIL);
             }
             return bResult;
         }
@@ -348,14 +348,14 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 List<QIMsg> notallowed_msgs = PrxMsgs.FindAll(x => !(Constants_MPP_TPT.neg_allowed_packets.Contains(x.msgType)) && !(CommonHelper.allPropMsgTypes.Contains(x.msgType)));
                 if (notallowed_msgs.Count == 0)
                 {
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     // On Pass, the first PRx message in the window is mapped as a reference point
                     // for the result.
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, PrxMsgs.First(), "");
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     bResult = true;
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, notallowed_msgs.First(), "");
                     foreach (var PrxMsg in notallowed_msgs)
@@ -370,7 +370,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 // A window with no PRx messages at all counts as Fail, not NotExecuted.
                 itest2.UpdateTestDesc("[FAIL]: PRx negotiation packets were not found");
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
             }
             return bResult;
         }

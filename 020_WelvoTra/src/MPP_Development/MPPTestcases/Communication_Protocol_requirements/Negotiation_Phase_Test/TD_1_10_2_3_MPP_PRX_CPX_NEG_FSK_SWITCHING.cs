@@ -108,7 +108,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return validationCompleted;
@@ -146,7 +146,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                             // skipped.
                             if (fsk_cycles >= (512 - 22) && fsk_cycles <= (512 + 22))
                             {
-                                qITest1.UpdateTestResult(TestResult.Pass);
+                                qITest1.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qITest1, m_ack_valid, "Measured one bit length in the MPP-ACK response is in 512 range");
                                 testobj.AddTest(qITest1);
                                 // The detach phase is searched from the identification phase index
@@ -160,47 +160,47 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                     QIPhaseControl ping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ExtendedPing, dc_ping.index, 0, MsgType.DC_PING_PING_V2);
                                     if (ping != null)
                                     {
-                                        qITest2.UpdateTestResult(TestResult.Pass);
+                                        qITest2.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qITest2, ping.qIMsgs.First(), "Ping After Invalid Response at " + ping.qIMsgs.First().dStartTime.FormatTime(Units.micro_Seconds));
                                     }
                                     else
                                     {
-                                        qITest2.UpdateTestResult(TestResult.Fail);
+                                        qITest2.UpdateTestResult(TestResult.FAIL);
                                         qITest2.UpdateTestDesc("Digital Ping Phase was not found, Verify setup and rerun");
                                     }
                                     testobj.AddTest(qITest2);
                                 }
                                 else
                                 {
-                                    qITest2.UpdateTestResult(TestResult.Fail);
+                                    qITest2.UpdateTestResult(TestResult.FAIL);
                                     qITest2.UpdateTestDesc("Detach Phase was not found, Verify setup and rerun");
                                     testobj.AddTest(qITest2);
                                 }
                             }
                             else
                             {
-                                qITest1.UpdateTestResult(TestResult.Fail);
+                                qITest1.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qITest1, m_ack_valid, "Measured one bit length in the MPP-ACK response is not in 512 range");
                                 testobj.AddTest(qITest1);
                             }
                         }
                         else
                         {
-                            qITest1.UpdateTestResult(TestResult.Inconclusive);
+                            qITest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                             qITest1.UpdateTestDesc("MPP ACK FSK response was not found, Verify setup and rerun");
                             testobj.AddTest(qITest1);
                         }
                     }
                     else
                     {
-                        qITest1.UpdateTestResult(TestResult.Inconclusive);
+                        qITest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITest1.UpdateTestDesc("MPP ACK FSK response was not found, Verify setup and rerun");
                         testobj.AddTest(qITest1);
                     }
                 }
                 else
                 {
-                    qITest1.UpdateTestResult(TestResult.Inconclusive);
+                    qITest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest1.UpdateTestDesc("Identification Phase was not found, verify the setup and rerun");
                     testobj.AddTest(qITest1);
                 }
@@ -244,7 +244,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                 // test 2 is never added.
                                 if (fsk_cycles >= (512 - 22) && fsk_cycles <= (512 + 22))
                                 {
-                                    qITest1.UpdateTestResult(TestResult.Pass);
+                                    qITest1.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qITest1, m_ack_valid, "Measured one bit length in the MPP-ACK response is in 512 range");
                                     testobj.AddTest(qITest1);
                                     // The search starts at the identification index found after
@@ -256,54 +256,54 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                         QIPhaseControl ping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ExtendedPing, dc_ping.index, 0, MsgType.DC_PING_PING_V2);
                                         if (ping != null)
                                         {
-                                            qITest2.UpdateTestResult(TestResult.Pass);
+                                            qITest2.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qITest2, ping.qIMsgs.First(), "Ping After Invalid Response at " + ping.qIMsgs.First().dStartTime.FormatTime(Units.micro_Seconds));
                                         }
                                         else
                                         {
-                                            qITest2.UpdateTestResult(TestResult.Fail);
+                                            qITest2.UpdateTestResult(TestResult.FAIL);
                                             qITest2.UpdateTestDesc("Digital Ping Phase was not found, Verify setup and rerun");
                                         }
                                         testobj.AddTest(qITest2);
                                     }
                                     else
                                     {
-                                        qITest2.UpdateTestResult(TestResult.Fail);
+                                        qITest2.UpdateTestResult(TestResult.FAIL);
                                         qITest2.UpdateTestDesc("Detach Phase was not found, Verify setup and rerun");
                                         testobj.AddTest(qITest2);
                                     }
                                 }
                                 else
                                 {
-                                    qITest1.UpdateTestResult(TestResult.Fail);
+                                    qITest1.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qITest1, m_ack_valid, "Measured one bit length in the MPP-ACK response is not in 512 range");
                                     testobj.AddTest(qITest1);
                                 }
                             }
                             else
                             {
-                                qITest1.UpdateTestResult(TestResult.Inconclusive);
+                                qITest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 qITest1.UpdateTestDesc("MPP ACK FSK response was not found, Verify setup and rerun");
                                 testobj.AddTest(qITest1);
                             }
                         }
                         else
                         {
-                            qITest1.UpdateTestResult(TestResult.Inconclusive);
+                            qITest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                             qITest1.UpdateTestDesc("MPP ACK FSK response was not found, Verify setup and rerun");
                             testobj.AddTest(qITest1);
                         }
                     }
                     else
                     {
-                        qITest1.UpdateTestResult(TestResult.Inconclusive);
+                        qITest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         qITest1.UpdateTestDesc("Identification Phase was not found, verify the setup and rerun");
                         testobj.AddTest(qITest1);
                     }
                 }
                 else
                 {
-                    qITest1.UpdateTestResult(TestResult.Inconclusive);
+                    qITest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     qITest1.UpdateTestDesc("PT Phase was not found at 128kHz, verify the setup and rerun");
                     testobj.AddTest(qITest1);
                 }
@@ -377,18 +377,18 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     // Without an ACK the negotiation and retry checks cannot run, so test 2 is
                     // also marked Inconclusive.
                     itest1.UpdateTestDesc($"CFG: {cfgMsg.dStartTime}s \n[INC]: Response not found.", -1);
-                    itest2.UpdateTestResult(TestResult.Inconclusive);
+                    itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                 }
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Inconclusive);
+                itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest1.UpdateTestDesc("[INC]: CFG packet not found");
-                itest2.UpdateTestResult(TestResult.Inconclusive);
+                itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
             }
             return status;
         }
@@ -408,15 +408,15 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     // START_INDEX moves to the first negotiation packet, which limits the retry
                     // check to traffic after negotiation began.
                     START_INDEX = neg_pkts.First().iMsgInd;
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc($"PRx entered negotiation phase at {neg_pkts.First().dStartTime}s");
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, neg_pkts.First());
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest1.UpdateTestDesc("[INC]: PRx did not enter negotiation phase");
-                    itest2.UpdateTestResult(TestResult.Inconclusive);
+                    itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                 }
             }
             return status;
@@ -464,20 +464,20 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                         $" 512 ACK: {PTn_Ach_512.dStartTime}s,");
                                     if (isSame)
                                     {
-                                        itest2.UpdateTestResult(TestResult.Pass);
+                                        itest2.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, retry, $"Retry: {retry.dStartTime}s");
                                         break;
                                     }
                                     else
                                     {
-                                        itest2.UpdateTestResult(TestResult.Fail);
+                                        itest2.UpdateTestResult(TestResult.FAIL);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, retry, $"[FAIL] Retry: {retry.dStartTime}s, not same.");
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    itest2.UpdateTestResult(TestResult.Fail);
+                                    itest2.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, qiMsg, $"[FAIL]: Expected packet: {qiMsg.msgType} [{qiMsg.dStartTime}s], Retry: Not found.");
                                     break;
                                 }
@@ -485,26 +485,26 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                             else
                             {
                                 itest2.UpdateTestDesc($"PRx:{qiMsg.msgType.ToString()}, {qiMsg.dStartTime}s, [INC]: No ACK response");
-                                itest2.UpdateTestResult(TestResult.Inconclusive);
+                                itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                             }
                         }
                         else
                         {
                             itest2.UpdateTestDesc($"[INC]: No PTx message before {cycle_512.dStartTime}s");
-                            itest2.UpdateTestResult(TestResult.Inconclusive);
+                            itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                         }
                     }
                 }
                 else
                 {
                     itest2.UpdateTestDesc("[INC]: PTx 128 cycle response was not found");
-                    itest2.UpdateTestResult(TestResult.Inconclusive);
+                    itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                 }
             }
             else
             {
                 itest2.UpdateTestDesc("[INC]: FSK Cycle assertion not found");
-                itest2.UpdateTestResult(TestResult.Inconclusive);
+                itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
             }
         }
     }

@@ -111,7 +111,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
 
@@ -213,25 +213,25 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     {
                         // A Control Error packet after the ACK is taken as proof that the receiver
                         // reached BPP power transfer.
-                        itest2.UpdateTestResult(TestResult.Pass);
+                        itest2.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, ControlErrorPkt, "PRx enters BBP mode. Received CE packet at " + StaticHelpers.FormatTime(ControlErrorPkt.dStartTime, Units.milli));
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.Fail);
+                        itest2.UpdateTestResult(TestResult.FAIL);
                         itest2.UpdateTestDesc("[FAIL]:PRx failed to enter BBP mode.Couldn't capture control error packet", -1);
                     }
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Inconclusive);
+                    itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest2.UpdateTestDesc("[INC]:PTx failed to respond MPP ACK using 128 switching cycle", -1);
 
                 }
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Inconclusive);
+                itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest2.UpdateTestDesc("[INC]:PRx failed to send configration packet", -1);
             }
         }
@@ -277,19 +277,19 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Inconclusive);
+                        itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest1.UpdateTestDesc("[INC]:PTx failed to send ACK to SRQ/freqsel packet", -1);
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest1.UpdateTestDesc("[INC]:PRx failed to send SRQ/freqsel packet", -1);
                 }
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Inconclusive);
+                itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest1.UpdateTestDesc("[INC]:PTx failed to send 128kHz ping detected assertion", -1);
             }
             return result;
@@ -312,20 +312,20 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     result = true;
                     // Pass is set only here, so itest1 passes only when the re-ping is seen after
                     // power is removed.
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     StInd = OpFreqAss.iMsgInd;
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, OpFreqAss, "TPT re-enters ping phase at " + StaticHelpers.FormatTime(OpFreqAss.dStartTime, Units.milli));
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest1.UpdateTestDesc("[INC]:TPT failed to re-enter ping phase", -1);
                 }
 
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Inconclusive);
+                itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest1.UpdateTestDesc("[INC]:TPT failed to remove power signal", -1);
             }
             return result;

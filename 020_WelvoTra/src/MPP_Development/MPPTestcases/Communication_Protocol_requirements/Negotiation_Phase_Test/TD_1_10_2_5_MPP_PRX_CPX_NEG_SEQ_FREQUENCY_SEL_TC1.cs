@@ -101,7 +101,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
 
@@ -177,18 +177,18 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // element is used without a null check.
                 if (MsgElemB1.ParamValue == 1)
                 {
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, SRQ_FreqSelPacket, "PRx sent SRQ/freqsel set to 360kHz B1:b1-b0=1 before the end of negotiation sequence at " + StaticHelpers.FormatTime(SRQ_FreqSelPacket.dStartTime, Units.milli));
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc("[FAIL]:PRx failed to send SRQ/freqsel B1:b1-b0=1 before the end of negotiation sequence", -1);
                 }
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Fail);
+                itest1.UpdateTestResult(TestResult.FAIL);
                 itest1.UpdateTestDesc("[FAIL]:PRx failed to send SRQ/freqsel packet", -1);
             }
         }

@@ -98,7 +98,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
 
@@ -141,7 +141,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                 if (SRQ_FreqSelPacket != null)
                 {
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, SRQ_FreqSelPacket, "PRx sent SRQ/freqsel set to 360kHz B1:b1-b0=1 at " + StaticHelpers.FormatTime(SRQ_FreqSelPacket.dStartTime, Units.milli));
 
                     StInd = SRQ_FreqSelPacket.iMsgInd;
@@ -153,7 +153,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     if (SRQ_FreqSelPacket != null)
                     {
                         StInd = SRQ_FreqSelPacket.iMsgInd;
-                        itest1.UpdateTestResult(TestResult.Pass);
+                        itest1.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, SRQ_FreqSelPacket, "PRx terminates negotiation at 128kHz with SRQ/en Packet at " + StaticHelpers.FormatTime(SRQ_FreqSelPacket.dStartTime, Units.milli));
 
                         // EPT with value 12 is taken as the re-ping request, and it must come
@@ -161,24 +161,24 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         QIMsg EPTrepPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.EPT, MsgDecodedEnum.EPTREP, 12, out SRQ_FreqSel, StInd, SpInd, true, MsgCategory.FullCoilDetection);
                         if (EPTrepPkt != null)
                         {
-                            itest1.UpdateTestResult(TestResult.Pass);
+                            itest1.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, EPTrepPkt, "PRx requests re-ping using EPT/rep Packet at " + StaticHelpers.FormatTime(EPTrepPkt.dStartTime, Units.milli));
                         }
                         else
                         {
-                            itest1.UpdateTestResult(TestResult.Fail);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                             itest1.UpdateTestDesc("[FAIL]:PRx failed to initiate EPT/rep request", -1);
                         }
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Fail);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         itest1.UpdateTestDesc("[FAIL]:PRx failed initiate SRQ/en reqest to end 128kHz negotiation phase", -1);
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest1.UpdateTestDesc("[INC]:PRx failed selcted 360kHz from SRQ/freqsel packet", -1);
                 }
             }

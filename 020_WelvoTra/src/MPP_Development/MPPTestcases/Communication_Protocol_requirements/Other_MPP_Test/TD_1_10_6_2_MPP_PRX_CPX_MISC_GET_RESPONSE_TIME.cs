@@ -404,13 +404,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                             resp = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.MT_SDF_GET_TIME, MsgDecodedEnum.NO_DATA_AFTER_REQUEST, 85, out qiele, StInd, Spind, false, MsgCategory.CTS);
                             if (resp != null)//Added to ensure we got reponse
                             {
-                                testobj.UpdateTestResult(TestResult.Pass);
+                                testobj.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, resp);
                                 testobj.UpdateTestDesc($"PRx: DSR/nd at {resp.dStartTime}s");
                             }
                             else
                             {
-                                testobj.UpdateTestResult(TestResult.Fail);
+                                testobj.UpdateTestResult(TestResult.FAIL);
                                 testobj.UpdateTestDesc($"[{TestDescriptionStatus.NRP}]: PRx response not found");
                             }
                         }
@@ -430,7 +430,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Fail);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc($"[{TestDescriptionStatus.NRP}]: PRx DSR/nd not found");
                         }
                     }
@@ -469,11 +469,11 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     //%After receiving a FSK PRx SHALL respond to the FSK request no later than tgetresponse
                     if (tgetresponse <= 1000)
                     {
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         no = $"[{TestDescriptionStatus.NRP}] ";
                     }
                     testobj.UpdateTestDesc($"{no}tgetresponse: obtained [{tgetresponse}ms], limit[≤1000ms]");

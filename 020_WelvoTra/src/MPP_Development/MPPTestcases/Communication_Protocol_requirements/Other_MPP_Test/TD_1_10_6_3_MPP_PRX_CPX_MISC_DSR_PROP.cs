@@ -296,12 +296,12 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (response!=null&&response.msgType==MsgType.MT_SDF_GET_TIME && ObjComm.obj_MPPhelper.GetQIdecodedElement(response.iMsgElements, MsgDecodedEnum.NO_DATA_AFTER_REQUEST).DecodedVal == 85)
             {
                 map_update_itest(response, testobj);
-                testobj.UpdateTestResult(TestResult.Pass);
+                testobj.UpdateTestResult(TestResult.PASS);
                 testobj.UpdateTestDesc($"PRx: DSR/nd, {response.dStartTime}s");
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.Fail);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc($"[{TestDescriptionStatus.NRP}]: DSR/nd response was not found");
             }
         }

@@ -103,7 +103,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return rval;
@@ -146,42 +146,42 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                                 if (XIDPkt != null)
                                 {
-                                    MainTestObj.UpdateTestResult(TestResult.PASSED);
+                                    MainTestObj.UpdateTestResult(TestResult.PASS);
                                     // Maps using GlobalPktIndex, whereas the _002 variant passes
                                     // iMsgInd.
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MainTestObj, SIGPkt.GlobalPktIndex, SIGPkt.dStartTime, XIDPkt.dStopTime, "The ID Phase Contains proper sequence  Digital Ping - SIG - ID - XID");
                                 }
                                 else
                                 {
-                                    MainTestObj.UpdateTestResult(TestResult.ERROR);
+                                    MainTestObj.UpdateTestResult(TestResult.Error);
                                     MainTestObj.UpdateTestDesc("Extended Identification Packet was not found");
                                 }
                                 testobj.AddTest(MainTestObj);
                             }
                             else
                             {
-                                MainTestObj.UpdateTestResult(TestResult.ERROR);
+                                MainTestObj.UpdateTestResult(TestResult.Error);
                                 MainTestObj.UpdateTestDesc("Identification Packet was not found");
                                 testobj.AddTest(MainTestObj);
                             }
                         }
                         else
                         {
-                            MainTestObj.UpdateTestResult(TestResult.ERROR);
+                            MainTestObj.UpdateTestResult(TestResult.Error);
                             MainTestObj.UpdateTestDesc("Identification Phase was not found, verify setup and rerun");
                             testobj.AddTest(MainTestObj);
                         }
                     }
                     else
                     {
-                        MainTestObj.UpdateTestResult(TestResult.ERROR);
+                        MainTestObj.UpdateTestResult(TestResult.Error);
                         MainTestObj.UpdateTestDesc("Signal Strength Packet was not found");
                         testobj.AddTest(MainTestObj);
                     }
                 }
                 else
                 {
-                    MainTestObj.UpdateTestResult(TestResult.ERROR);
+                    MainTestObj.UpdateTestResult(TestResult.Error);
                     MainTestObj.UpdateTestDesc("Signal Strength Packet was not found");
                     testobj.AddTest(MainTestObj);
                 }

@@ -110,7 +110,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return rval;
@@ -159,7 +159,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                                     if (XIDPkt != null)
                                     {
-                                        MainTestObj.UpdateTestResult(TestResult.PASSED);
+                                        MainTestObj.UpdateTestResult(TestResult.PASS);
                                         // Maps the result to the span from the start of the SIG
                                         // packet to the end of the XID packet, using the packet's
                                         // iMsgInd.
@@ -167,42 +167,42 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                     }
                                     else
                                     {
-                                        MainTestObj.UpdateTestResult(TestResult.ERROR);
+                                        MainTestObj.UpdateTestResult(TestResult.Error);
                                         MainTestObj.UpdateTestDesc("Extended Identification Packet was not found");
                                     }
                                     testobj.AddTest(MainTestObj);
                                 }
                                 else
                                 {
-                                    MainTestObj.UpdateTestResult(TestResult.ERROR);
+                                    MainTestObj.UpdateTestResult(TestResult.Error);
                                     MainTestObj.UpdateTestDesc("Identification Packet was not found");
                                     testobj.AddTest(MainTestObj);
                                 }
                             }
                             else
                             {
-                                MainTestObj.UpdateTestResult(TestResult.ERROR);
+                                MainTestObj.UpdateTestResult(TestResult.Error);
                                 MainTestObj.UpdateTestDesc("Identification Phase was not found, verify setup and rerun");
                                 testobj.AddTest(MainTestObj);
                             }
                         }
                         else
                         {
-                            MainTestObj.UpdateTestResult(TestResult.ERROR);
+                            MainTestObj.UpdateTestResult(TestResult.Error);
                             MainTestObj.UpdateTestDesc("Signal Strength Packet was not found");
                             testobj.AddTest(MainTestObj);
                         }
                     }
                     else
                     {
-                        MainTestObj.UpdateTestResult(TestResult.ERROR);
+                        MainTestObj.UpdateTestResult(TestResult.Error);
                         MainTestObj.UpdateTestDesc("Signal Strength Packet was not found");
                         testobj.AddTest(MainTestObj);
                     }
                 }
                 else
                 {
-                    MainTestObj.UpdateTestResult(TestResult.ERROR);
+                    MainTestObj.UpdateTestResult(TestResult.Error);
                     // This branch is reached when the ID phase with power control is missing.
                     MainTestObj.UpdateTestDesc("128 PT phase was not found, verify setup and rerun");
                     testobj.AddTest(MainTestObj);

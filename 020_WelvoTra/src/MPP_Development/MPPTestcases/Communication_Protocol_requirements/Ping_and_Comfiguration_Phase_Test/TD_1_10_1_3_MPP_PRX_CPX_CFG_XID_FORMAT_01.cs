@@ -103,7 +103,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return rval;
@@ -149,7 +149,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                     QIMsg XIDPkt = DigPingPhase.qIMsgs.Find(x => x.msgType == MsgType.EXTENDED_ID && x.iMsgInd > IDPkt.iMsgInd);
                                     if (XIDPkt != null)
                                     {
-                                        subTestObj.UpdateTestResult(TestResult.PASSED);
+                                        subTestObj.UpdateTestResult(TestResult.PASS);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTestObj, SIGPkt.iMsgInd, SIGPkt.dStartTime, XIDPkt.dStopTime, "The ID Phase Contains proper sequence  Digital Ping - SIG - ID - XID");
                                         testobj.AddTest(subTestObj);
 
@@ -163,42 +163,42 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                     {
                                         // A missing XID is recorded on the format subtest, while
                                         // the sequence subtest is left unadded in this branch.
-                                        subTestObj1.UpdateTestResult(TestResult.ERROR);
+                                        subTestObj1.UpdateTestResult(TestResult.Error);
                                         subTestObj1.UpdateTestDesc("XID Packet was not found, Verify setup and rerun");
                                         testobj.AddTest(subTestObj1);
                                     }
                                 }
                                 else
                                 {
-                                    subTestObj.UpdateTestResult(TestResult.ERROR);
+                                    subTestObj.UpdateTestResult(TestResult.Error);
                                     subTestObj.UpdateTestDesc("Identification Packet was not found");
                                     testobj.AddTest(subTestObj);
                                 }
                             }
                             else
                             {
-                                MainTestObj.UpdateTestResult(TestResult.ERROR);
+                                MainTestObj.UpdateTestResult(TestResult.Error);
                                 MainTestObj.UpdateTestDesc("Identification Phase was not found, verify setup and rerun");
                                 testobj.AddTest(MainTestObj);
                             }
                         }
                         else
                         {
-                            subTestObj.UpdateTestResult(TestResult.ERROR);
+                            subTestObj.UpdateTestResult(TestResult.Error);
                             subTestObj.UpdateTestDesc("Signal Strength Packet was not found");
                             testobj.AddTest(subTestObj);
                         }
                     }
                     else
                     {
-                        subTestObj.UpdateTestResult(TestResult.ERROR);
+                        subTestObj.UpdateTestResult(TestResult.Error);
                         subTestObj.UpdateTestDesc("Signal Strength Packet was not found");
                         testobj.AddTest(subTestObj);
                     }
                 }
                 else
                 {
-                    MainTestObj.UpdateTestResult(TestResult.ERROR);
+                    MainTestObj.UpdateTestResult(TestResult.Error);
                     MainTestObj.UpdateTestDesc("128 PT phase was not found, verify setup and rerun");
                     testobj.AddTest(MainTestObj);
                 }

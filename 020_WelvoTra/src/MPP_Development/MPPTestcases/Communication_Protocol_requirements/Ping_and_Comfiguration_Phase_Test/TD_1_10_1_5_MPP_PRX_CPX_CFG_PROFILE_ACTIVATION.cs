@@ -98,7 +98,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 // With no captured data, the result is left to manual judgement instead of being
                 // failed.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Manual);
+                testCase.TestResultObject.UpdateTestResult(TestResult.MANUAL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return RetVal;
@@ -192,7 +192,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             // harmless here, since both are already computed values.
             if (_360kHzAssertion != null & res1_)
             {
-                itest2_1.UpdateTestResult(TestResult.Pass);
+                itest2_1.UpdateTestResult(TestResult.PASS);
                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2_1, _360kHzAssertion, "TPT repings at 360kHz at " + StaticHelpers.FormatTime(_360kHzAssertion.dStartTime));
                 itest2.AddTest(itest2_1);
                 QITestResult itest2_2 = new QITestResult("Verify MPP negotiation packets", 2);
@@ -201,7 +201,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                itest2_1.UpdateTestResult(TestResult.Manual);
+                itest2_1.UpdateTestResult(TestResult.MANUAL);
                 itest2_1.UpdateTestDesc("TPT failed to reping at 360kHz");
                 itest2.AddTest(itest2_1);
             }
@@ -209,12 +209,12 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             // when both the 128kHz sequence and the 360kHz negotiation succeed.
             if (res1_ & res1)
             {
-                itest2.UpdateTestResult(TestResult.Pass);
+                itest2.UpdateTestResult(TestResult.PASS);
                 itest2.UpdateTestDesc("MPP proceeds full mode as advertised by MPP-XID");
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc("MPP failed to proceed full mode as advertised by MPP-XID");
             }
         }
@@ -244,18 +244,18 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (negores)
                 {
                     testRes = true;
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     itest2.UpdateTestDesc("Verified negotiation phase packets at 360kHz");
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     itest2.UpdateTestDesc("Couldn't capture the negotiation phase packets at 360kHz");
                 }
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc("Couldn't capture CFG packet at 360kHz");
             }
             return testRes;
@@ -321,18 +321,18 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 {
                     res1 = true;
                     stInd = tempmsg2.iMsgInd;
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, tempmsg1, desc + " packet found at " + StaticHelpers.FormatTime(tempmsg1.dStartTime));
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     itest2.UpdateTestDesc("Couldn't capture ACK response for "+ desc + " packet");
                 }
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc("Couldn't capture " + desc + " packet");
             }
             return res1;
@@ -358,12 +358,12 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 stInd = tempmsg1.iMsgInd;
                     res1 = true;
-                itest2.UpdateTestResult(TestResult.Pass);
+                itest2.UpdateTestResult(TestResult.PASS);
                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, tempmsg1, desc + " packet found at " + StaticHelpers.FormatTime(tempmsg1.dStartTime));
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc("Couldn't capture " + desc + " packet");
             }
             return res1;
@@ -388,18 +388,18 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (tempmsg2 != null)
                 {
                     res1 = true;
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, tempmsg2, "MPP-pattern found at " + StaticHelpers.FormatTime(tempmsg2.dStartTime));
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     itest2.UpdateTestDesc("Couldn't capture MPP-Pattern after CFG");
                 }
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc("Couldn't capture CFG packet");
             }
             return res1;
@@ -419,7 +419,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             bool res2 = false;
             if(_360kHzAssertion != null & res1)
             {
-                itest2_2.UpdateTestResult(TestResult.Pass);
+                itest2_2.UpdateTestResult(TestResult.PASS);
                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2_2, _360kHzAssertion, "TPT repings at 360kHz at " + StaticHelpers.FormatTime(_360kHzAssertion.dStartTime));
                 itest2.AddTest(itest2_1);
                 itest2.AddTest(itest2_2);
@@ -431,7 +431,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                itest2_1.UpdateTestResult(TestResult.Manual);
+                itest2_1.UpdateTestResult(TestResult.MANUAL);
                 itest2_1.UpdateTestDesc("TPT failed to reping at 360kHz");
                 itest2.AddTest(itest2_1);
             }
@@ -439,12 +439,12 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             // power removal at 128kHz and CE/RP8 at 360kHz are both confirmed.
             if(res1 & res2)
             {
-                itest2.UpdateTestResult(TestResult.Pass);
+                itest2.UpdateTestResult(TestResult.PASS);
                 itest2.UpdateTestDesc("MPP proceeds restricted mode as advertised by MPP-XID");
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc("MPP failed to proceed restricted mode as advertised by MPP-XID");
             }
         }
@@ -474,7 +474,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc("Couldn't capture CFG packet at 360kHz");
             }
             return Res;
@@ -495,13 +495,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (tempmsg1 != null)
             {
                 Res = true;
-                itest2.UpdateTestResult(TestResult.Pass);
+                itest2.UpdateTestResult(TestResult.PASS);
                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, tempmsg1, string.Format("{0} packet found at ", msgType) + StaticHelpers.FormatTime(tempmsg1.dStartTime));
             }
             else
             {
                 Res = false;
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc(string.Format("Couldn't capture {0} packet", msgType));
             }
             return Res;
@@ -520,14 +520,14 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (tempmsg1 != null)
             {
                 Res = true;
-                itest2_1.UpdateTestResult(TestResult.Pass);
+                itest2_1.UpdateTestResult(TestResult.PASS);
                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2_1, tempmsg1, "TPT removes power signal at 128kHz at " + StaticHelpers.FormatTime(tempmsg1.dStartTime));
             }
             else
             {
                 // A missing power removal is reported as Manual rather than Fail, so that the
                 // operator can judge it.
-                itest2_1.UpdateTestResult(TestResult.Manual);
+                itest2_1.UpdateTestResult(TestResult.MANUAL);
                 itest2_1.UpdateTestDesc("TPT failed to remove power signal at 128kHz");
             }
             return Res;
@@ -551,7 +551,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (tempmsg1 != null)
             {
                 PktFnd = true;
-                itest1.UpdateTestResult(TestResult.Pass);
+                itest1.UpdateTestResult(TestResult.PASS);
                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, tempmsg1, "XID Packet found at " + StaticHelpers.FormatTime(tempmsg1.dStartTime) + string.Format(" with B1/b7 = {0}", Temp_Elm.ParamValue));
                 // B1/b7 equal to 1 selects restricted mode; any other value, including a missing
                 // element, falls through to full mode. The mode check only runs when the XID
@@ -563,7 +563,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Fail);
+                itest1.UpdateTestResult(TestResult.FAIL);
                 itest1.UpdateTestDesc("Extended identification packet is not found, verify setup and rerun");
             }
             return Res;

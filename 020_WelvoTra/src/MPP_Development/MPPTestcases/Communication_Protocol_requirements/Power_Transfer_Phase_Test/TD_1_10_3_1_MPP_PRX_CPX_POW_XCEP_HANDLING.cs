@@ -95,7 +95,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return boolReturn;
@@ -149,7 +149,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testObj.TestResultObject.UpdateTestDesc("[INC]:Couldn't capture the packets");
                 }
 
@@ -177,7 +177,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
         private int Step_2_3_UpdatetDelayValue(QITestResult testobj, ref int StInd)
         {
             // Starts as Pass; this step only reports which tdelay is used and never fails.
-            testobj.UpdateTestResult(TestResult.Pass);
+            testobj.UpdateTestResult(TestResult.PASS);
             int TDelay;
             if (LastPCHPkt != null)
             {
@@ -244,7 +244,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 else
                 {
                     // Can be overwritten by the final verdict if other packets were measured.
-                    testobj.UpdateTestResult(TestResult.Inconclusive);
+                    testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testobj.UpdateTestDesc("[INC]:PRx failed to send ASK Packet after XCE packet at " + StaticHelpers.FormatTime(XceMsgs[i].dStartTime, Units.s));
                 }
             }
@@ -256,17 +256,17 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             // One short interval is enough to fail.
             if (failCount > 0)
             {
-                testobj.UpdateTestResult(TestResult.Fail);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc(string.Format("[FAIL]: {0}, Pass: {1} of time intervals measured (tdelay + tcontrol + txce_responsetimeout) is not ", failCount, passCount) +
                     string.Format(">= (tdelay + 24 + 19) {0}ms", ExpectedDelay));
             }
             else if (passCount == 0 && failCount == 0)
             {
-                testobj.UpdateTestResult(TestResult.Inconclusive);
+                testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.Pass);
+                testobj.UpdateTestResult(TestResult.PASS);
                 testobj.UpdateTestDesc("All measured time intervals satisfy tdelay + tcontrol + txce_responsetimeout " +
                 string.Format(">= (tdelay + 24 + 19) {0}ms", ExpectedDelay));
             }

@@ -90,7 +90,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return boolReturn;
@@ -136,7 +136,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testObj.TestResultObject.UpdateTestDesc("[INC]:Couldn't capture the packets");
                 }
 
@@ -196,14 +196,14 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // Fires only when exactly 100 packets were captured, i.e. 99 intervals.
                 if (count == 100)
                 {
-                    testobj.UpdateTestResult(TestResult.Inconclusive);
+                    testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testobj.UpdateTestDesc("[INC]:PRx failed to send XCE Packet after XCE packet at " + StaticHelpers.FormatTime(xcePkts[count - 1].dStartTime, Units.s));
                 }
                 UpdateTestResult(testobj, TcHzPassCount, TcHzFailCount, MinTime, MaxTime, MinTimePkt, MaxTimePkt);
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.Inconclusive);
+                testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testobj.UpdateTestDesc("[INC]:Couldn't capture XCE messages");
             }
         }
@@ -216,18 +216,18 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // passes, 6 of 100 fails.
                 if ((double)failCount / (double)(passCount + failCount) > 0.05)
                 {
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("[FAIL]:More than 5% of measured txce_interval > 1000ms");
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Pass);
+                    testobj.UpdateTestResult(TestResult.PASS);
                     testobj.UpdateTestDesc("95% of measured txce_interval <= 1000ms");
                 }
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.Pass);
+                testobj.UpdateTestResult(TestResult.PASS);
                 testobj.UpdateTestDesc("100% of measured txce_interval <= 1000ms");
             }
 

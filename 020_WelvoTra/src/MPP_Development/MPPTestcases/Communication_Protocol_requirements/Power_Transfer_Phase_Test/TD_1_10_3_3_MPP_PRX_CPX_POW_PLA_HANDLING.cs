@@ -102,7 +102,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return boolReturn;
@@ -160,13 +160,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     }
                     else
                     {
-                        _128khzResultObj.UpdateTestResult(TestResult.Inconclusive);
+                        _128khzResultObj.UpdateTestResult(TestResult.INCONCLUSIVE);
                         _128khzResultObj.UpdateTestDesc("[INC]:System failed to enter power tranfer phase. Couldn't capture XCE packet.");
                     }
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testObj.TestResultObject.UpdateTestDesc("[INC]:Couldn't capture the packets");
                 }
 
@@ -238,7 +238,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 {
                     // A missing reply marks the step inconclusive, but UpdateTestResult below can
                     // still overwrite it with Pass or Fail from the other packets.
-                    testobj.UpdateTestResult(TestResult.Inconclusive);
+                    testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testobj.UpdateTestDesc("[INC]:PRx failed to send ASK Packet after PLA packet at " + StaticHelpers.FormatTime(AllPLAMsg[i].dStartTime, Units.s));
                 }
             }
@@ -250,17 +250,17 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             // Any single short delay fails the step; there is no tolerance here.
             if (failCount > 0)
             {
-                testobj.UpdateTestResult(TestResult.Fail);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc(string.Format("[FAIL]:{0}, Pass: {1} of PRx failed to wait for atleast ", failCount, passCount) +
                     string.Format("{0}ms before sending ASK Preamble packet after sending PLA packet.", expectedDelay));
             }
             else if (passCount == 0 && failCount == 0)
             {
-                testobj.UpdateTestResult(TestResult.Inconclusive);
+                testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.Pass);
+                testobj.UpdateTestResult(TestResult.PASS);
                 testobj.UpdateTestDesc(string.Format("PRx waited for atleast {0}ms before sending ASK Preamble", expectedDelay) +
                 " packet after sending PLA packet.");
             }

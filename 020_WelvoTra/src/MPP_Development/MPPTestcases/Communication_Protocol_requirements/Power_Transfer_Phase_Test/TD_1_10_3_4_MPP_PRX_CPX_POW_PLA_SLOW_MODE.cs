@@ -115,7 +115,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.SETUP_FAIL);
+                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_SETUP_FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return Status;
@@ -205,7 +205,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     // Count is never negative, so this branch only fires when assMsg is null.
                     if (assMsg == null || assMsg.Count < 0)
                     {
-                        itest2.UpdateTestResult(TestResult.SETUP_FAIL);
+                        itest2.UpdateTestResult(TestResult.TEST_SETUP_FAIL);
                         itest2.UpdateTestDesc("[INC]:Couldn't capture Remove PRx assertion", -1);
                         Repeatitest.Add(itest2);
                         // Stops all repeats at once; the single SETUP_FAIL entry stands for every
@@ -252,7 +252,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     {
                         // A missing assertion for this id fails only this repeat; the loop goes on
                         // to the next id.
-                        itest1.UpdateTestResult(TestResult.SETUP_FAIL);
+                        itest1.UpdateTestResult(TestResult.TEST_SETUP_FAIL);
                         itest1.UpdateTestDesc($"[INC]:Couldn't capture Remove Prx assertion for count {i}", -1);
                     }
                     Repeatitest.Add(itest1);
@@ -311,13 +311,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.SETUP_FAIL);
+                        itest2.UpdateTestResult(TestResult.TEST_SETUP_FAIL);
                         itest2.UpdateTestDesc($"[INC]:Power Loass Accounting Packet was not found, verify the setup and rerun", -1);
                     }
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.SETUP_FAIL);
+                    itest2.UpdateTestResult(TestResult.TEST_SETUP_FAIL);
                     itest2.UpdateTestDesc($"[INC]:SRQ/en Packet was not found, verify the setup and rerun", -1);
                 }
             }

@@ -122,7 +122,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.SETUP_FAIL);
+                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_SETUP_FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return Status;
@@ -186,7 +186,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.SETUP_FAIL);
+                    itest3.UpdateTestResult(TestResult.TEST_SETUP_FAIL);
                     itest3.UpdateTestDesc($"[INC] PRx failed to send atleast 15 PLA packets", -1);
                 }
                 
@@ -236,7 +236,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // any mismatch. A mismatch is reported as SETUP_FAIL, not FAIL.
                 if (!Status1 && !string.IsNullOrEmpty(testDesc))
                 {
-                    itest3.UpdateTestResult(TestResult.SETUP_FAIL);
+                    itest3.UpdateTestResult(TestResult.TEST_SETUP_FAIL);
                     itest3.UpdateTestDesc(testDesc, -1);
 
                 }

@@ -85,7 +85,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return result;
@@ -184,7 +184,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     // goes through to the per-counter lookup and marks each repeat Inconclusive.
                     if (assMsg == null || assMsg.Count < 0)
                     {
-                        itest2.UpdateTestResult(TestResult.Inconclusive);
+                        itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest2.UpdateTestDesc("[INC]:Couldn't capture Remove PRx assertion");
                         Itestres.Add(itest2);
                         break;
@@ -220,7 +220,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Inconclusive);
+                        itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest1.UpdateTestDesc(string.Format("[INC]:Couldn't capture Remove Prx assertion for count {0}", counter));
                     }
                     Itestres.Add(itest1);

@@ -73,7 +73,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return result;
@@ -113,7 +113,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 else
                 {
                     test1.UpdateTestDesc("[INC] PRx failed to enter MPP power transfer phase");
-                    test1.UpdateTestResult(TestResult.Inconclusive);
+                    test1.UpdateTestResult(TestResult.INCONCLUSIVE);
                 }
 
             }
@@ -147,14 +147,14 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     List<QIMsg> txPkts = _360kHzMsgs.FindAll(x => x.msgType == MsgType.CEP || x.msgType == MsgType.RPP || x.msgType == (MsgType)(0xFC31) || x.msgType == MsgType.BXM);
                     if (txPkts != null && txPkts.Count > 0)
                     {
-                        itest2.UpdateTestResult(TestResult.Pass);
+                        itest2.UpdateTestResult(TestResult.PASS);
                         // The first matching packet alone is reported, with its type and start
                         // time in milliseconds.
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, txPkts.First(), string.Format("Received {0} on Full Mode at {1}", txPkts.First().msgType, StaticHelpers.FormatTime(txPkts.First().dStartTime, Units.ms)));
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.Fail);
+                        itest2.UpdateTestResult(TestResult.FAIL);
                         // On Fail, the mapped range runs from the phase-entry packet to the last
                         // 360 kHz packet.
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, QiPktData.allmgs[StIndex].GlobalPktIndex, QiPktData.allmgs[StIndex].dStartTime, _360kHzMsgs.Last().dStartTime, "Received only XCE and PLA Packets on Full Mode");
@@ -163,7 +163,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 else
                 {
                     itest1.UpdateTestDesc("[INC] PRx failed to enter MPP power transfer phase.");
-                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                 }
             }
             catch (Exception e)

@@ -101,7 +101,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -130,12 +130,12 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                         {
                             (double decVal, bool isrejectset1, string rejectmsg1) = ObjComm.obj_MPPhelper.GetAssrtEleDecodedMsg(_TestHaltAssertion.assertionMsgElements, MsgDecodedEnum.REASON_CODE);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ConditionRes, _TestHaltAssertion, string.Format("Couldn't able to execute due to {0} in P{1} execution", rejectmsg1, _failedIndex));
-                            ConditionRes.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                            ConditionRes.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                         else
                         {
                             ConditionRes.UpdateTestDesc(string.Format("Couldn't able to execute due to Incomplete execution at P{0}", _failedIndex));
-                            ConditionRes.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                            ConditionRes.UpdateTestResult(TestResult.INCOMPLETE);
                             
                         }
 
@@ -219,7 +219,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                 }
                 else
                 {
-                    ConditionRes.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                    ConditionRes.UpdateTestResult(TestResult.INCOMPLETE);
                     ConditionRes.UpdateTestDesc("Start Assertion was not found");
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.AppLogFile, testCase.TestId + " => Start Assertion is not found at " + ConditionRes.TestName);
                 }
@@ -294,7 +294,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                 {
                     // #Step 6 #Step 7
                     powerStalisedIndex = ObjComm.obj_MPPhelper.VerifyControlStatbilizes(StartIndex, QiPktData.allmgs, itest2, out AssersionMsg ctrlstsMsg, StopIndex);
-                    if (itest2.TestResult == TestResult.TEST_RESULT_PASS && powerStalisedIndex >= 0)
+                    if (itest2.TestResult == TestResult.PASS && powerStalisedIndex >= 0)
                     {
                         // PLA packet counting starts from the point where control stabilised, not
                         // from the PLAP packets.
@@ -318,7 +318,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                                     UpdatePassACCTS();
                                 else
                                 {
-                                    itest5.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                                    itest5.UpdateTestResult(TestResult.INCOMPLETE);
                                     itest5.UpdateTestDesc("[INC] Ploss couldn't capture for all 3 Positions");
                                 }
 
@@ -330,8 +330,8 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                     }
                     else
                     {
-                        itest3.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
-                        itest4.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                        itest3.UpdateTestResult(TestResult.INCOMPLETE);
+                        itest4.UpdateTestResult(TestResult.INCOMPLETE);
                     }
                 }
             }
@@ -363,9 +363,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                
 
                 if (part2 & part1)
-                    itest5.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                    itest5.UpdateTestResult(TestResult.PASS);
                 else
-                    itest5.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                    itest5.UpdateTestResult(TestResult.FAIL);
 
                 Message += "PLoss_ave_RX_P2 > PLoss_ave_RX_P1";
 
@@ -482,11 +482,11 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
 
                 if (retval1 && retval2 && retval3)
                 {
-                    itest4.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                    itest4.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
-                    itest4.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                    itest4.UpdateTestResult(TestResult.FAIL);
                 }
 
                 itest4.UpdateTestDesc(outMessage);
@@ -628,13 +628,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                         }
                         else
                         {
-                            testObj.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                            testObj.UpdateTestResult(TestResult.INCOMPLETE);
                             testObj.UpdateTestDesc("[INC] Couldn't capture Ping detected assertion message for 360kHz");
                         }
                     }
                     else
                     {
-                        testObj.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                        testObj.UpdateTestResult(TestResult.INCOMPLETE);
                         testObj.UpdateTestDesc("[INC] Couldn't capture Ping detected assertion message for 128kHz");
                     }
                 }

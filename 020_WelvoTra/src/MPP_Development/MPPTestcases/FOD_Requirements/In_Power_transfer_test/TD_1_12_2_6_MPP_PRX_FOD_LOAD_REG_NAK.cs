@@ -74,7 +74,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
             {
                 // An empty list means ExecuteTestcase captured nothing, so the result is
                 // Inconclusive rather than Fail.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -135,7 +135,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
 
                         if (ValPowerRampDwn != null)
                         {
-                            itest5.UpdateTestResult(TestResult.Pass);
+                            itest5.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, ValPowerRampDwn, "Control stabilises after power ramp down at at " + StaticHelpers.FormatTime(ValPowerRampDwn.dStartTime));
 
                             // Each step moves StInd to the message just found, so CE, CC and the
@@ -159,26 +159,26 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                                 }
                                 else
                                 {
-                                    itest6.UpdateTestResult(TestResult.Inconclusive);
+                                    itest6.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     itest6.UpdateTestDesc("[INC]:TPT failed to re-negotiate 50% of the negotiated power to the PRx");
                                 }
                             }
                             else
                             {
-                                itest6.UpdateTestResult(TestResult.Inconclusive);
+                                itest6.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 itest6.UpdateTestDesc("[INC]:PTx failed to send ATN after power ramp down");
                             }
                         }
                         else
                         {
-                            itest5.UpdateTestResult(TestResult.Fail);
+                            itest5.UpdateTestResult(TestResult.FAIL);
                             itest5.UpdateTestDesc("[FAIL]:System failed to stabilize after power ramp down");
 
                         }
                     }
                     else
                     {
-                        itest3.UpdateTestResult(TestResult.Inconclusive);
+                        itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest3.UpdateTestDesc("[INC]:TPT failed to initiate fake FO detection by sending NAK reply from PLA packet.");
                         itest3.UpdateTestDesc("[INC]:Couldn't capture Force response change assertion.");
                     }
@@ -215,7 +215,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
             }
             else
             {
-                itest4.UpdateTestResult(TestResult.Inconclusive);
+                itest4.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest4.UpdateTestDesc("[INC]:TPT failed to send ACK after renegotiation is done");
             }
             // Returns the ACK index when one is found, otherwise the StInd that was passed in.
@@ -270,19 +270,19 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                 // give 4 intervals, so 2 fast ones are enough.
                 if (nRatecnt >= (((receivedNegratiationPkt.Count - 1.0) / 2.0)))
                 {
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     itest2.UpdateTestDesc("PLA packet(0x58) satisfies interval tpla_fast ≤ 300ms for 50% of PLA intervals");
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     itest2.UpdateTestDesc("[FAIL]:PLA packet (0x58) interval did not satisfies tpla_fast ≤ 300ms for 50% of PLA intervals");
                 }
 
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Inconclusive);
+                itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest2.UpdateTestDesc("[INC]:PRx failed to send at least two PLA packets");
             }
             // Only the Precovery assertion is returned; if the window ended at HW_Prentdet the
@@ -328,25 +328,25 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                     {
                         // An undecodable pair marks the subtest Inconclusive, but the verdict
                         // after the loop still sets Pass or Fail.
-                        itest3.UpdateTestResult(TestResult.Inconclusive);
+                        itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest3.UpdateTestDesc("[INC]:Couldn't decode PRECT value");
                     }
                 }
                 if (Res)
                 {
-                    itest3.UpdateTestResult(TestResult.Pass);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     itest3.UpdateTestDesc("PRx responds to NAK by reducing its PRECT until an ACK reply is received");
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.Fail);
+                    itest3.UpdateTestResult(TestResult.FAIL);
                     itest3.UpdateTestDesc("[FAIL]:PRx failed to reduce its PRECT value");
                 }
 
             }
             else
             {
-                itest3.UpdateTestResult(TestResult.Inconclusive);
+                itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest3.UpdateTestDesc("[INC]:PRx failed to send at least two PLA packets");
             }
         }
@@ -375,7 +375,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest1.UpdateTestDesc("[INC]:System failed to entert power transfer phase. Couldn't capture XCE packet");
                 }
             }

@@ -94,13 +94,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.Pre_Power_trans
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                         testCase.TestResultObject.UpdateTestDesc("Tester failed to poll Coil_Place_On_Base_Station action");
                     }
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Tester failed to poll Coil_Remove_From_Base_Station action");
                 }
             }
@@ -119,7 +119,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.Pre_Power_trans
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bReturn;
@@ -160,9 +160,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.Pre_Power_trans
                             q_Def = (1 - (QPRX / Qopen)) * 100;
                             //perform validation of the value captured is similar to testcase requirement if yes pass
                             if (q_Def > 20)
-                                itest1.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                itest1.UpdateTestResult(TestResult.PASS);
                             else
-                                itest1.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                itest1.UpdateTestResult(TestResult.FAIL);
 
                             var mapRes1 = "Expected Range (> 20%) Measured Q-Def: " + q_Def.ToString() + Environment.NewLine + $"Qopen: {Qopen}" + $"\nQPRX: {QPRX}";
                             // Last() is safe here because proceed is true only when QPRXAsser was
@@ -174,13 +174,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.Pre_Power_trans
                     {
                         // These failures are written to the main result, not itest1, so the
                         // finally block still merges an itest1 with no result set.
-                        testObj.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                        testObj.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                         testObj.TestResultObject.UpdateTestDesc("Coil place assertion message was not found.");
                     }
                 }
                 else
                 {
-                    testObj.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                    testObj.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testObj.TestResultObject.UpdateTestDesc("Coil remove assertion message was not found.");
                 }
 
@@ -211,7 +211,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.Pre_Power_trans
                 if (QopenAsser.Count == 0)
                 {
                     proceed = false;
-                    itest1.UpdateTestResult(TestResult.TEST_RESULT_INCOMPLETE);
+                    itest1.UpdateTestResult(TestResult.INCOMPLETE);
                     itest1.UpdateTestDesc("Couldn't measure " + type + " value");
                 }
                 else

@@ -94,7 +94,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
 
@@ -191,14 +191,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                                 // before the reply and packet checks.
                                 if (ezp.DecodedVal == 0)
                                 {
-                                    tObj1.UpdateTestResult(TestResult.Fail);
+                                    tObj1.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(tObj1, cfg.GlobalPktIndex, cfg.dStartTime, cfg.dStopTime, "TPT logged CFG/bp packet");
                                     testobj.AddTest(tObj1);
                                     return false;
                                 }
                                 else
                                 {
-                                    tObj1.UpdateTestResult(TestResult.Pass);
+                                    tObj1.UpdateTestResult(TestResult.PASS);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(tObj1, cfg.GlobalPktIndex, cfg.dStartTime, cfg.dStopTime, "TPT logged CFG/ep packet");
                                     testobj.AddTest(tObj1);
                                     // Validate the 2nd subtest vaidation
@@ -217,18 +217,18 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                                         if (responsePattern == MsgType.ACK || responsePattern == MsgType.NAK_1 ||
                                             responsePattern == MsgType.ND)
                                         {
-                                            tObj2.UpdateTestResult(sr.msgType == responsePattern ? TestResult.Pass : TestResult.Fail);
+                                            tObj2.UpdateTestResult(sr.msgType == responsePattern ? TestResult.PASS : TestResult.FAIL);
                                             ObjComm.objhelper.UpdateTestResultswithMapping(tObj2, sr, $"TPT transmitted {sr.msgType} as response for CFG/ep data packet");
                                         }
                                         else
                                         {
                                             if (sr.msgType == responsePattern)
                                             {
-                                                tObj2.UpdateTestResult(TestResult.Pass);
+                                                tObj2.UpdateTestResult(TestResult.PASS);
                                             }
                                             else
                                             {
-                                                tObj2.UpdateTestResult(TestResult.Fail);
+                                                tObj2.UpdateTestResult(TestResult.FAIL);
                                             }
                                             ObjComm.objhelper.UpdateTestResultswithMapping(tObj2, sr, "TPT transmitted " + ResponseString + " as response for CFG/ep data packet");
                                         }
@@ -270,12 +270,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                                                     break;
                                                 }
                                                 else
-                                                    tObj3.UpdateTestResult(TestResult.Pass);
+                                                    tObj3.UpdateTestResult(TestResult.PASS);
                                             }
                                             // Pass is recorded only if no packet outside the set
                                             // was found; the mapping covers CFG stop up to the
                                             // start of the second RP8.
-                                            if (tObj3.TestResult == TestResult.Pass)
+                                            if (tObj3.TestResult == TestResult.PASS)
                                             {
                                                 ObjComm.objhelper.UpdateTestResultswithTimeMapping(tObj3, cfg.dStopTime, secondRP8.dStartTime, "TPT logged data packets in power transfer phase are in set of {CE, RP8, CHS, PROP}");
                                                 testobj.AddTest(tObj3);
@@ -283,7 +283,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                                         }
                                         else
                                         {
-                                            tObj3.UpdateTestResult(TestResult.Fail);
+                                            tObj3.UpdateTestResult(TestResult.FAIL);
                                             tObj3.UpdateTestDesc("TPT didn't logged packets after CFG/ep data packet", -1);
                                             testobj.AddTest(tObj3);
                                         }
@@ -299,14 +299,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             else
                             {
                                 tObj1.UpdateTestDesc("TPT didn't logged CFG packet", -1);
-                                tObj1.UpdateTestResult(TestResult.Fail);
+                                tObj1.UpdateTestResult(TestResult.FAIL);
                                 testobj.AddTest(tObj1);
                             }
                         }
                         else
                         {
                             tObj1.UpdateTestDesc("TPT didn't logged CFG packet", -1);
-                            tObj1.UpdateTestResult(TestResult.Fail);
+                            tObj1.UpdateTestResult(TestResult.FAIL);
                             testobj.AddTest(tObj1);
                         }
                     }
@@ -315,13 +315,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                         // These failures go to the parent result because no subtest object exists
                         // yet at this point.
                         testobj.UpdateTestDesc("TPT didn't logged 2nd RP packet", -1);
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("TPT didn't logged RP8 packet", -1);
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                 }
             }
             catch (Exception ex)

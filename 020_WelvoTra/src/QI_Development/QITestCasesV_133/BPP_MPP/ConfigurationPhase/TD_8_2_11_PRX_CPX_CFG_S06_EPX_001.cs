@@ -75,7 +75,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
 
@@ -108,7 +108,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                     // An EZP value of 0 means the packet is CFG/bp, and the case fails at step 1.
                     if (ezp.DecodedVal == 0)
                     {
-                        tObj1.UpdateTestResult(TestResult.Fail);
+                        tObj1.UpdateTestResult(TestResult.FAIL);
                         ObjComm.objhelper.UpdateTestResultswithMapping(tObj1, cfg.GlobalPktIndex, cfg.dStartTime, cfg.dStopTime, "TPT didn't logged CFG/ep packet");
                         testobj.AddTest(tObj1);
                         return false;
@@ -117,14 +117,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                     {
 
                         ObjComm.objhelper.UpdateTestResultswithMapping(tObj1, cfg.GlobalPktIndex, cfg.dStartTime, cfg.dStopTime, "TPT logged CFG/ep packet");
-                        tObj1.UpdateTestResult(TestResult.Pass);
+                        tObj1.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(tObj1);
                         // The reply found through the SRP element is judged by its message type,
                         // so any type other than ACK fails step 2.
                         QIMsg ack = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, cfg, MsgDecodedEnum.SRP);
                         if (ack != null)
                         {
-                            tObj2.UpdateTestResult(ack.msgType == MsgType.ACK ? TestResult.Pass : TestResult.Fail);
+                            tObj2.UpdateTestResult(ack.msgType == MsgType.ACK ? TestResult.PASS : TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(tObj2, ack, $"TPT sent {ack.msgType} as response for CFG/ep data packet");
                             testobj.AddTest(tObj2);
                             //Automated power transfer phase
@@ -143,7 +143,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                                 // set gives NA, not Fail.
                                 if (supportedPackets.Contains(newlist[0].msgType) || CommonHelper.allPropMsgTypes.Contains(newlist[0].msgType))
                                 {
-                                    tObj3.UpdateTestResult(TestResult.Pass);
+                                    tObj3.UpdateTestResult(TestResult.PASS);
                                     ObjComm.objhelper.UpdateTestResultswithTimeMapping(tObj3, newlist[0].dStartTime, newlist[0].dStopTime,
                                    $"TPT logged first data packet after CFG/ep is {newlist[0].msgType} packet the in set of (SRQ, FOD, GRQ, WPID, PROP)");
                                 }
@@ -157,14 +157,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             }
                             else
                             {
-                                tObj3.UpdateTestResult(TestResult.Fail);
+                                tObj3.UpdateTestResult(TestResult.FAIL);
                                 tObj3.UpdateTestDesc("TPT didn't logged packets after CFG/ep data packet", -1);
                                 testobj.AddTest(tObj3);
                             }
                         }
                         else
                         {
-                            tObj2.UpdateTestResult(TestResult.Fail);
+                            tObj2.UpdateTestResult(TestResult.FAIL);
                             tObj2.UpdateTestDesc("TPT unable to send ACK response for CFG/ep data packet", -1);
                             testobj.AddTest(tObj2);
                         }
@@ -173,7 +173,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    tObj1.UpdateTestResult(TestResult.Fail);
+                    tObj1.UpdateTestResult(TestResult.FAIL);
                     tObj1.UpdateTestDesc("TPT didn't logged CFG packet", -1);
                     testobj.AddTest(tObj1);
                 }

@@ -73,7 +73,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
 
@@ -107,7 +107,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                     QIMsgElement ezp = cfg.iMsgElements.GetMsgElement(MsgDecodedEnum.EZP);
                     if (ezp.DecodedVal == 0)
                     {
-                        tObj1.UpdateTestResult(TestResult.Fail);
+                        tObj1.UpdateTestResult(TestResult.FAIL);
                         ObjComm.objhelper.UpdateTestResultswithMapping(tObj1, cfg.GlobalPktIndex, cfg.dStartTime, cfg.dStopTime, "TPT didn't logged CFG/ep packet");
                         testobj.AddTest(tObj1);
                         return false;
@@ -116,12 +116,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                     {
 
                         ObjComm.objhelper.UpdateTestResultswithMapping(tObj1, cfg.GlobalPktIndex, cfg.dStartTime, cfg.dStopTime, "TPT logged CFG/ep packet");
-                        tObj1.UpdateTestResult(TestResult.Pass);
+                        tObj1.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(tObj1);
                         QIMsg ack = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, cfg, MsgDecodedEnum.SRP);
                         if (ack != null)
                         {
-                            tObj2.UpdateTestResult(ack.msgType == MsgType.ACK ? TestResult.Pass : TestResult.Fail);
+                            tObj2.UpdateTestResult(ack.msgType == MsgType.ACK ? TestResult.PASS : TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(tObj2, ack, $"TPT sent {ack.msgType} as response for CFG/ep data packet");
                             testobj.AddTest(tObj2);
                             // Measured in seconds from the end of CFG to the start of the reply,
@@ -139,7 +139,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             // The inclusive window runs from 14.4 ms to 15.0 ms, and a value
                             // outside it gives NA rather than Fail.
                             if (timedelay >= 0.0144 && timedelay <= 0.0150)
-                                tObj4.UpdateTestResult(TestResult.Pass);
+                                tObj4.UpdateTestResult(TestResult.PASS);
                             else
                                 tObj4.UpdateTestResult(TestResult.NA);
                             testobj.AddTest(tObj4);
@@ -157,7 +157,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                                 // set used in 8.2.11, including the proprietary types.
                                 if (supportedPackets.Contains(newlist[0].msgType) || CommonHelper.allPropMsgTypes.Contains(newlist[0].msgType))
                                 {
-                                    tObj3.UpdateTestResult(TestResult.Pass);
+                                    tObj3.UpdateTestResult(TestResult.PASS);
                                     ObjComm.objhelper.UpdateTestResultswithTimeMapping(tObj3, newlist[0].dStartTime, newlist[0].dStopTime,
                                    $"TPT logged first data packet after CFG/ep is {newlist[0].msgType} packet the in set of (SRQ, FOD, GRQ, WPID, PROP)");
                                 }
@@ -171,14 +171,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             }
                             else
                             {
-                                tObj3.UpdateTestResult(TestResult.Fail);
+                                tObj3.UpdateTestResult(TestResult.FAIL);
                                 tObj3.UpdateTestDesc("TPT didn't logged packets after CFG/ep data packet", -1);
                                 testobj.AddTest(tObj3);
                             }
                         }
                         else
                         {
-                            tObj2.UpdateTestResult(TestResult.Fail);
+                            tObj2.UpdateTestResult(TestResult.FAIL);
                             tObj2.UpdateTestDesc("TPT unable to send ACK response for CFG/ep data packet", -1);
                             testobj.AddTest(tObj2);
                         }
@@ -186,7 +186,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    tObj1.UpdateTestResult(TestResult.Fail);
+                    tObj1.UpdateTestResult(TestResult.FAIL);
                     tObj1.UpdateTestDesc("TPT didn't logged CFG packet", -1);
                     testobj.AddTest(tObj1);
                 }

@@ -104,7 +104,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail_to_run);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAILED_TO_RUN);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -175,7 +175,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             measuredTstart = BetweenTwoDigitalpings[j + 1].dStartheaderTime - BetweenTwoDigitalpings[j].dStopTime;
                             if (measuredTstart < 0.0115 || measuredTstart > 0.019)
                             {
-                                TStartResults.UpdateTestResult(TestResult.Fail);
+                                TStartResults.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithTimeMapping(TStartResults,BetweenTwoDigitalpings[j].dStopTime, BetweenTwoDigitalpings[j + 1].dStartheaderTime, "Measured Tstart is " + measuredTstart.FormatTime(Units.MilliSec) + " expected limit is [11.5ms - 19ms]");
                                 testobj.AddTest(TStartResults);
                                 // Only the first out-of-range gap is reported. Later gaps are not
@@ -186,9 +186,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                         }
                         // Pass is set only when no gap failed. The mapped time is the first gap,
                         // used as a representative.
-                        if (TStartResults.TestResult != TestResult.Fail)
+                        if (TStartResults.TestResult != TestResult.FAIL)
                         {
-                            TStartResults.UpdateTestResult(TestResult.Pass);
+                            TStartResults.UpdateTestResult(TestResult.PASS);
                             if (BetweenTwoDigitalpings.Count > 1)
                                 ObjComm.objhelper.UpdateTestResultswithTimeMapping(TStartResults, BetweenTwoDigitalpings[0].dStopTime, BetweenTwoDigitalpings[1].dStartheaderTime, "");
                             TStartResults.UpdateTestDesc("All measured time intervals Tstart satisfy 11.5 ms ≤ tstart ≤ 19 ms");
@@ -204,16 +204,16 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             // There is no upper bound here; only gaps under 6 ms fail.
                             if (measuredTsilent < 0.006)
                             {
-                                TSilentResults.UpdateTestResult(TestResult.Fail);
+                                TSilentResults.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithTimeMapping(TSilentResults,BetweenTwoDigitalpings[j].dStopTime, BetweenTwoDigitalpings[j + 1].dStartTime, "Measured Tsilent is " + measuredTsilent.FormatTime(Units.MilliSec));
                                 testobj.AddTest(TSilentResults);
                                 break;
                             }
                             TSilent_list.Append(string.Format("{0},{1},{2}\n", BetweenTwoDigitalpings[j + 1].dStartTime, BetweenTwoDigitalpings[j].dStopTime, measuredTsilent.ToString()));
                         }
-                        if (TSilentResults.TestResult != TestResult.Fail)
+                        if (TSilentResults.TestResult != TestResult.FAIL)
                         {
-                            TSilentResults.UpdateTestResult(TestResult.Pass);
+                            TSilentResults.UpdateTestResult(TestResult.PASS);
                             if (BetweenTwoDigitalpings.Count > 1)
                                 ObjComm.objhelper.UpdateTestResultswithTimeMapping(TSilentResults, BetweenTwoDigitalpings[0].dStopTime, BetweenTwoDigitalpings[1].dStartTime, "");
                             TSilentResults.UpdateTestDesc("All measured time intervals tsilent satisfy tsilent > 6 ms");
@@ -243,13 +243,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail_to_run);
+                        testobj.UpdateTestResult(TestResult.FAILED_TO_RUN);
                         testobj.UpdateTestDesc("TPT didn't logged Configuration packet");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Fail_to_run);
+                    testobj.UpdateTestResult(TestResult.FAILED_TO_RUN);
                     testobj.UpdateTestDesc("TPT unable to send the Digital Ping");
                 }
             }

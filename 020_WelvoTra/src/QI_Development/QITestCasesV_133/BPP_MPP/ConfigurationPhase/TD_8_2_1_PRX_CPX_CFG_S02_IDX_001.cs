@@ -97,7 +97,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail_to_run);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAILED_TO_RUN);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -122,18 +122,18 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 if (IDrequiredMsgs.Count > 1)
                 {
                     IDResults.UpdateTestDesc("The second logged data packet as an ID data packet at " + IDrequiredMsgs[1].dStartTime.FormatTime(Units.MilliSec));
-                    IDResults.UpdateTestResult(TestResult.Pass);
+                    IDResults.UpdateTestResult(TestResult.PASS);
                     ModuleHelperTPT.Map_TestResult_Index_Timing(IDResults, IDrequiredMsgs[1].GlobalPktIndex, IDrequiredMsgs[1].dStartTime, IDrequiredMsgs[1].dStopTime);
                 }
                 else if (QiPktData.qIMsgs.Count > 1)
                 {
                     IDResults.UpdateTestDesc("The second logged data packet not as an ID data packet");
-                    IDResults.UpdateTestResult(TestResult.Fail);
+                    IDResults.UpdateTestResult(TestResult.FAIL);
                 }
                 else
                 {
                     IDResults.UpdateTestDesc("TPT failed to log second data packet");
-                    IDResults.UpdateTestResult(TestResult.Fail_to_run);
+                    IDResults.UpdateTestResult(TestResult.FAILED_TO_RUN);
                 }
                 // The result is added on every branch, so the report always shows this check.
                 testobj.AddTest(IDResults);

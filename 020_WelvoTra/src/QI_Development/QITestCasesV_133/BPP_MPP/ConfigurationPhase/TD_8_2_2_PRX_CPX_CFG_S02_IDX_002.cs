@@ -96,7 +96,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail_to_run);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAILED_TO_RUN);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -140,26 +140,26 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             case 0:
                                 expIDminor = 0; expIDmajor = 2;
                                 if (majorversion == 2)
-                                    MajorVerResults.UpdateTestResult(TestResult.Pass);
+                                    MajorVerResults.UpdateTestResult(TestResult.PASS);
                                 else
-                                    MajorVerResults.UpdateTestResult(TestResult.Fail);
+                                    MajorVerResults.UpdateTestResult(TestResult.FAIL);
                                 break;
                             case 2:
                                 expIDminor = 2; expIDmajor = 1;
                                 if (majorversion == 1)
-                                    MajorVerResults.UpdateTestResult(TestResult.Pass);
+                                    MajorVerResults.UpdateTestResult(TestResult.PASS);
                                 else
-                                    MajorVerResults.UpdateTestResult(TestResult.Fail);
+                                    MajorVerResults.UpdateTestResult(TestResult.FAIL);
                                 break;
                             case 3:
                                 expIDminor = 3; expIDmajor = 1;
                                 if (majorversion == 1)
-                                    MajorVerResults.UpdateTestResult(TestResult.Pass);
+                                    MajorVerResults.UpdateTestResult(TestResult.PASS);
                                 else
-                                    MajorVerResults.UpdateTestResult(TestResult.Fail);
+                                    MajorVerResults.UpdateTestResult(TestResult.FAIL);
                                 break;
                             default:
-                                MajorVerResults.UpdateTestResult(TestResult.Fail);
+                                MajorVerResults.UpdateTestResult(TestResult.FAIL);
                                 break;
                         }
                         // In the default case the expected values stay -1, so the description
@@ -196,7 +196,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                     {
                         // An empty code gives Fail_to_run, not Fail, because the expected value is
                         // unknown.
-                        ManuIDResults.UpdateTestResult(TestResult.Fail_to_run);
+                        ManuIDResults.UpdateTestResult(TestResult.FAILED_TO_RUN);
                         ManuIDResults.UpdateTestDesc("Update PRMC Code in PRx information section");
                     }
                     testobj.AddTest(ManuIDResults);
@@ -205,7 +205,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 {
                     // Without an ID packet neither subtest is added; the whole case is marked
                     // Fail_to_run.
-                    testobj.UpdateTestResult(TestResult.Fail_to_run);
+                    testobj.UpdateTestResult(TestResult.FAILED_TO_RUN);
                     testobj.UpdateTestDesc("TPT didn't logged ID packet");
                 }
             }

@@ -100,7 +100,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive, -1, -1);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE, -1, -1);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -143,7 +143,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                     // DecodedVal. A mismatch gives a Warning, not a failure.
                     if (msgvalue == msgvalue1)
                     {
-                        TestSubobj1.UpdateTestResult(TestResult.Pass);
+                        TestSubobj1.UpdateTestResult(TestResult.PASS);
                         ObjComm.objhelper.UpdateTestResultswithTimeMapping(TestSubobj1, getIdentity[0].dStartTime, getIdentity[1].dStartTime,
                             "Logged Basic Device Identifiers are identical");
                     }
@@ -192,7 +192,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                                     // After the first out-of-range pair, b1 stops later pairs from
                                     // being measured or written to the CSV.
                                     b1 = true;
-                                    TestSubobj2.UpdateTestResult(TestResult.Inconclusive);
+                                    TestSubobj2.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(TestSubobj2, first.GlobalPktIndex, first.dStartTime, last.dStopTime,
                                         "TPT failed to remove the power signal within limits at " + StaticHelpers.FormatTime(first.dStartTime) + " Measured " + StaticHelpers.FormatTime(d1t));
                                 }
@@ -223,7 +223,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                                     else
                                     {
                                         c1 = true;
-                                        TestSubobj3.UpdateTestResult(TestResult.Inconclusive);
+                                        TestSubobj3.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         ObjComm.objhelper.UpdateTestResultswithMapping(TestSubobj3,
                                             sub2.GlobalPktIndex, sub2.dStopTime, idx[i + 1].First().dStartTime,
                                             "TPT failed to initiate next digital ping within limits at " + StaticHelpers.FormatTime(sub2.dStopTime) + " Measured " + StaticHelpers.FormatTime(d2t));
@@ -234,7 +234,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                                     // With no such message after the ping, the interval cannot be
                                     // measured and the subtest is marked Inconclusive.
                                     c1 = true;
-                                    TestSubobj3.UpdateTestResult(TestResult.Inconclusive);
+                                    TestSubobj3.UpdateTestResult(TestResult.INCONCLUSIVE);
                                     ObjComm.objhelper.UpdateTestResultswithTimeMapping(TestSubobj3, last.dStartTime, last.dStopTime, "TPT failed to measure 1V pk-pk");
                                 }
 
@@ -248,18 +248,18 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
 
                         // A Pass is given only when no pair set Inconclusive; the mapping always
                         // points at the first pair's times.
-                        if (TestSubobj2.TestResult != TestResult.Inconclusive)
+                        if (TestSubobj2.TestResult != TestResult.INCONCLUSIVE)
                         {
-                            TestSubobj2.UpdateTestResult(TestResult.Pass);
+                            TestSubobj2.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(TestSubobj2, idx[0].First().dStopTime, idx[0].Last().dStartTime);
                             TestSubobj2.UpdateTestDesc("TPT removed the power signals at (160±10)ms after initiating Digital Ping");
                         }
 
                         testobj.AddTest(TestSubobj2);
 
-                        if (TestSubobj3.TestResult != TestResult.Inconclusive)
+                        if (TestSubobj3.TestResult != TestResult.INCONCLUSIVE)
                         {
-                            TestSubobj3.UpdateTestResult(TestResult.Pass);
+                            TestSubobj3.UpdateTestResult(TestResult.PASS);
                             TestSubobj3.UpdateTestDesc("TPT initiated next Digital Ping at (1999±1)ms");
                         }
                         testobj.AddTest(TestSubobj3);
@@ -288,7 +288,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                     else
                     {
                         TestSubobj2.UpdateTestDesc("TPT unable to send atleast two Digital Pings");
-                        TestSubobj2.UpdateTestResult(TestResult.Inconclusive);
+                        TestSubobj2.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testobj.AddTest(TestSubobj2);
                     }
 
@@ -296,7 +296,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 else
                 {
                     testobj.UpdateTestDesc("TPT unable to receive two Identification packets");
-                    testobj.UpdateTestResult(TestResult.Inconclusive);
+                    testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
                 }
             }
             catch (Exception ex)

@@ -84,7 +84,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
             }
             else
             {
-                testCase.TestResultObject.TestResult = TestResult.N_A;
+                testCase.TestResultObject.TestResult = TestResult.NA;
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PRx, which supports ID/x packet", 1);
             }
             return result;
@@ -104,7 +104,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive, -1, -1);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE, -1, -1);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 

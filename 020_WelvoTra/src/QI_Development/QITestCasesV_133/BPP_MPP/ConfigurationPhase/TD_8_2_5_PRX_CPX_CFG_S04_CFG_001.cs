@@ -100,7 +100,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -160,7 +160,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                         var listCFG = sulitedList.Find(x => x.msgType == MsgType.Configuration);
                         if (listCFG != null)
                         {
-                            Config_PktVerification.UpdateTestResult(TestResult.Pass);
+                            Config_PktVerification.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPT.Map_TestResult_Index_Timing(Config_PktVerification, listCFG.GlobalPktIndex, listCFG.dStartTime, listCFG.dStopTime);
 
                             testobj.AddTest(Config_PktVerification);
@@ -204,9 +204,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
 
                             // The limit of 10 is inclusive, so exactly 10 W passes.
                             if (copyVal <= 10d)
-                                verifyRefPwr.UpdateTestResult(TestResult.Pass);
+                                verifyRefPwr.UpdateTestResult(TestResult.PASS);
                             else
-                                verifyRefPwr.UpdateTestResult(TestResult.Fail);
+                                verifyRefPwr.UpdateTestResult(TestResult.FAIL);
 
                             ObjComm.objhelper.UpdateTestResultswithMapping(verifyRefPwr, listCFG.GlobalPktIndex, listCFG.dStartTime, listCFG.dStopTime, "Reference power is set to " + copyVal.ToString("0.##") + "W");
                             testobj.AddTest(verifyRefPwr);
@@ -216,12 +216,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             // decoded values.
                             if (resVal == 0)
                             {
-                                verifyReservedBits.UpdateTestResult(TestResult.Pass);
+                                verifyReservedBits.UpdateTestResult(TestResult.PASS);
                                 auxMsg = "Reserved bits are set to 0";
                             }
                             else
                             {
-                                verifyReservedBits.UpdateTestResult(TestResult.Fail);
+                                verifyReservedBits.UpdateTestResult(TestResult.FAIL);
                                 auxMsg = "Reserved bits are not set to 0";
                             }
                             ObjComm.objhelper.UpdateTestResultswithMapping(verifyReservedBits, listCFG.GlobalPktIndex, listCFG.dStartTime, listCFG.dStopTime, auxMsg);
@@ -230,10 +230,10 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             // The result starts as Fail, and only the branch where both bits are
                             // zero sets it to Pass. The other branches only choose the report
                             // text.
-                            verifyapo_fod_pol_sel.UpdateTestResult(TestResult.Fail);
+                            verifyapo_fod_pol_sel.UpdateTestResult(TestResult.FAIL);
                             if (apo_fod == 0 && pol_sel == 0)
                             {
-                                verifyapo_fod_pol_sel.TestResult = TestResult.Pass;
+                                verifyapo_fod_pol_sel.TestResult = TestResult.PASS;
                                 auxMsg = "Byte B2, bits b3 and b7 are set to ZERO";
                             }
                             else if (apo_fod == 0 && pol_sel != 0)
@@ -255,12 +255,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             // of PCH packets is a failure. With no PCH packets, Count must be 0.
                             if (rfPwr == _PTPList.Count)
                             {
-                                verifyCountVsPCH.UpdateTestResult(TestResult.Pass);
+                                verifyCountVsPCH.UpdateTestResult(TestResult.PASS);
                                 bitMsg = string.Format("Count({0}) field matches the number of PCH packets({1}) received", rfPwr, _PTPList.Count);
                             }
                             else
                             {
-                                verifyCountVsPCH.UpdateTestResult(TestResult.Fail);
+                                verifyCountVsPCH.UpdateTestResult(TestResult.FAIL);
                                 bitMsg = string.Format("Count({0}) field doesn't match the number of PCH packets({1}) received", rfPwr, _PTPList.Count);
                             }
                             ObjComm.objhelper.UpdateTestResultswithMapping(verifyCountVsPCH, listCFG.GlobalPktIndex, listCFG.dStartTime, listCFG.dStopTime, bitMsg);
@@ -270,11 +270,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             // fail.
                             if (winSize >= 2)
                             {
-                                verifyWinSize.UpdateTestResult(TestResult.Pass);
+                                verifyWinSize.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
-                                verifyWinSize.UpdateTestResult(TestResult.Fail);
+                                verifyWinSize.UpdateTestResult(TestResult.FAIL);
                             }
                             ObjComm.objhelper.UpdateTestResultswithMapping(verifyWinSize, listCFG.GlobalPktIndex, listCFG.dStartTime, listCFG.dStopTime, string.Format("Window Size is set to {0}", winSize));
                             testobj.AddTest(verifyWinSize);
@@ -282,29 +282,29 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             // Each flag bit is compared with the matching boolean from the device
                             // declaration, with true mapped to 1 and false to 0.
                             if (aiVal == (isAuthSup ? 1 : 0))
-                                verifyConfigBitsSetting.UpdateTestResult(TestResult.Pass);
+                                verifyConfigBitsSetting.UpdateTestResult(TestResult.PASS);
                             else
-                                verifyConfigBitsSetting.UpdateTestResult(TestResult.Fail);
+                                verifyConfigBitsSetting.UpdateTestResult(TestResult.FAIL);
                             // All four flag comparisons use the same sub-result object, and each
                             // one writes its own mapping entry before the object is added once.
                             ObjComm.objhelper.UpdateTestResultswithMapping(verifyConfigBitsSetting, listCFG.GlobalPktIndex, listCFG.dStartTime, listCFG.dStopTime, string.Format("AI bit set to {0}, SDF AI set to {1}", aiVal, (isAuthSup ? 1 : 0)));
 
                             if (obVal == (isOutOfBand ? 1 : 0))
-                                verifyConfigBitsSetting.UpdateTestResult(TestResult.Pass);
+                                verifyConfigBitsSetting.UpdateTestResult(TestResult.PASS);
                             else
-                                verifyConfigBitsSetting.UpdateTestResult(TestResult.Fail);
+                                verifyConfigBitsSetting.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(verifyConfigBitsSetting, listCFG.GlobalPktIndex, listCFG.dStartTime, listCFG.dStopTime, string.Format("Ob bit set to {0}, SDF OB set to {1}", obVal, (isOutOfBand ? 1 : 0)));
 
                             if (dupVaL == (isSimulIncomingAndOutgng ? 1 : 0))
-                                verifyConfigBitsSetting.UpdateTestResult(TestResult.Pass);
+                                verifyConfigBitsSetting.UpdateTestResult(TestResult.PASS);
                             else
-                                verifyConfigBitsSetting.UpdateTestResult(TestResult.Fail);
+                                verifyConfigBitsSetting.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(verifyConfigBitsSetting, listCFG.GlobalPktIndex, listCFG.dStartTime, listCFG.dStopTime, string.Format("Dup bit set to {0}, SDF Dup set to {1}", dupVaL, (isSimulIncomingAndOutgng ? 1 : 0)));
 
                             if (Neg == (isNegSup ? 1 : 0))
-                                verifyConfigBitsSetting.UpdateTestResult(TestResult.Pass);
+                                verifyConfigBitsSetting.UpdateTestResult(TestResult.PASS);
                             else
-                                verifyConfigBitsSetting.UpdateTestResult(TestResult.Fail);
+                                verifyConfigBitsSetting.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(verifyConfigBitsSetting, listCFG.GlobalPktIndex, listCFG.dStartTime, listCFG.dStopTime, string.Format("Neg bit set to {0}, SDF Neg set to {1}", Neg, (isNegSup ? 1 : 0)));
 
                             testobj.AddTest(verifyConfigBitsSetting);
@@ -318,7 +318,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                                 // fields fail only on the value 1.
                                 if (aiVal == 1 || obVal == 1 || dupVaL == 1 || bufferSize > 0 || depth > 0 || polarity == 1)
                                 {
-                                    verifyNegBit.UpdateTestResult(TestResult.Fail);
+                                    verifyNegBit.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(verifyNegBit, listCFG.GlobalPktIndex, listCFG.dStartTime, listCFG.dStopTime, "Neg field set to 0" +
                                         string.Format("\nAi field is set to {0}", aiVal) + string.Format("\nOB field is set to {0}", obVal) + string.Format("\nDup field is set to {0}", dupVaL) +
                                     string.Format("\nbuffer size is set to {0}", bufferSize) + string.Format("\ndepth field to {0}", depth) + string.Format("\npol field set to {0}", polarity));
@@ -331,20 +331,20 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             // A session contained a Configuration packet as some message type, but
                             // no QIMsg of that type remained after filtering by category.
                             Config_PktVerification.UpdateTestDesc("TPT unable to receive Configuration packet");
-                            Config_PktVerification.UpdateTestResult(TestResult.Inconclusive);
+                            Config_PktVerification.UpdateTestResult(TestResult.INCONCLUSIVE);
                             testobj.AddTest(Config_PktVerification);
                         }
                     }
                     else
                     {
-                        Config_PktVerification.UpdateTestResult(TestResult.Inconclusive);
+                        Config_PktVerification.UpdateTestResult(TestResult.INCONCLUSIVE);
                         Config_PktVerification.UpdateTestDesc("BSUT failed to send Configuration packet");
                         testobj.AddTest(Config_PktVerification);
                     }
                 }
                 else
                 {
-                    Config_PktVerification.UpdateTestResult(TestResult.Inconclusive);
+                    Config_PktVerification.UpdateTestResult(TestResult.INCONCLUSIVE);
                     Config_PktVerification.UpdateTestDesc("TPT unable to send the Digital Ping");
                     testobj.AddTest(Config_PktVerification);
                 }

@@ -81,7 +81,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -137,7 +137,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                         }
 
                         log_Pkts.UpdateTestDesc(resultingMsg);
-                        log_Pkts.UpdateTestResult(TestResult.Pass);
+                        log_Pkts.UpdateTestResult(TestResult.PASS);
 
 
                         var dataFilter = new List<QIMsg>();
@@ -176,12 +176,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             var PCHList = dataFilter.FindAll(x => x.msgType == MsgType.PowerControlHold);
                             if (PCHList.Count > 0)
                             {
-                                verifyPCH.UpdateTestResult(TestResult.Pass);
+                                verifyPCH.UpdateTestResult(TestResult.PASS);
                                 verifyPCH.UpdateTestDesc(string.Format("PTx received {0} PCH packets", PCHList.Count));
                             }
                             else
                             {
-                                verifyPCH.UpdateTestResult(TestResult.Fail);
+                                verifyPCH.UpdateTestResult(TestResult.FAIL);
                                 verifyPCH.UpdateTestDesc("PTx didn't received PCH packet");
                             }
                             testobj.AddTest(verifyPCH);
@@ -190,11 +190,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             // and 8 packets of any type fail.
                             if (dataFilter.Count > 7)
                             {
-                                verifyPowerLossPackets.UpdateTestResult(TestResult.Fail);
+                                verifyPowerLossPackets.UpdateTestResult(TestResult.FAIL);
                             }
                             else
                             {
-                                verifyPowerLossPackets.UpdateTestResult(TestResult.Pass);
+                                verifyPowerLossPackets.UpdateTestResult(TestResult.PASS);
                             }
                             verifyPowerLossPackets.UpdateTestDesc(string.Format("PTx received {0} packets between ID or XID data packets and CFG packet", dataFilter.Count));
                             testobj.AddTest(verifyPowerLossPackets);
@@ -203,7 +203,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                         {
                             // An empty window is reported as Pass with a note, and the count check
                             // is not added.
-                            verifyPCH.UpdateTestResult(TestResult.Pass);
+                            verifyPCH.UpdateTestResult(TestResult.PASS);
                             verifyPCH.UpdateTestDesc("PTx didn't logged any packets between ID/XID - CFG.");
                             testobj.AddTest(verifyPCH);
                         }
@@ -212,13 +212,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                     {
                         // These Inconclusive results are set on the parent result directly; no
                         // sub-result is added.
-                        testobj.UpdateTestResult(TestResult.Inconclusive);
+                        testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testobj.UpdateTestDesc("RPx failed to send CFG packet");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Inconclusive);
+                    testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testobj.UpdateTestDesc("PTx unable to send the Digital Ping");
                 }
             }

@@ -61,7 +61,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
             }
             else
             {
-                testObj.TestResultObject.TestResult = TestResult.Inconclusive;
+                testObj.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                 testObj.TestResultObject.UpdateTestDesc("Testcase is applicable to PRx, which supports PCH packet", 1);
             }
             // Always returns false; callers get no signal from this value.
@@ -105,7 +105,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
             // happens when PCH is supported.
             string PCHstatus = (isPCHSupported) ? "Enabled" : "Disabled";
             QITestResult enhancedlog = new QITestResult($"Info : PCH field is {PCHstatus} in SDF", 2);
-            enhancedlog.UpdateTestResult(TestResult.Information);
+            enhancedlog.UpdateTestResult(TestResult.Info);
             testobj.AddTest(enhancedlog);
             try
             {
@@ -122,9 +122,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                         var pchTimeElem = pchPkt.iMsgElements.GetMsgElement(MsgDecodedEnum.PCH_Time);
                         // Inclusive range: 5 and 100 ms pass, 4 or 101 ms fail.
                         if (pchTimeElem.DecodedVal >= 5 && pchTimeElem.DecodedVal <= 100)
-                            subtest.UpdateTestResult(TestResult.Pass);
+                            subtest.UpdateTestResult(TestResult.PASS);
                         else
-                            subtest.UpdateTestResult(TestResult.Fail);
+                            subtest.UpdateTestResult(TestResult.FAIL);
                         ObjComm.objhelper.UpdateTestResultswithMapping(subtest, pchPkt.GlobalPktIndex, pchPkt.dStartTime, pchPkt.dStopTime, $"TPT logged PCH Time is {pchTimeElem.DecodedVal} ms, limit is 5 to 100 (both inclusive)");
                         testobj.AddTest(subtest);
                     }

@@ -107,9 +107,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             var negBitStatus = cfgpkt.iMsgElements.GetMsgElement(MsgDecodedEnum.Negotiable_Bit_Set);
                             // Any value other than 1, including 0, passes.
                             if (negBitStatus.DecodedVal == 1)
-                                subtest.UpdateTestResult(TestResult.Fail);
+                                subtest.UpdateTestResult(TestResult.FAIL);
                             else
-                                subtest.UpdateTestResult(TestResult.Pass);
+                                subtest.UpdateTestResult(TestResult.PASS);
 
                             ObjComm.objhelper.UpdateTestResultswithMapping(subtest, cfgpkt.GlobalPktIndex, cfgpkt.dStartTime, cfgpkt.dStopTime, $"Neg bit set to {negBitStatus.DecodedVal}");
                         }
@@ -141,18 +141,18 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                         // scan, so only one offender is reported.
                         if (!(msg.msgType == MsgType.CommunicationsandControl || msg.msgType == MsgType.ReceivedPowerSeg8 || msg.msgType == MsgType.CHS || CommonHelper.allPropMsgTypes.Contains(msg.msgType)))
                         {
-                            subtest2.UpdateTestResult(TestResult.Fail);
+                            subtest2.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(subtest2, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, $"TPT logged {msg.msgType} at {StaticHelpers.FormatTime(msg.dStartTime, Units.Seconds)}");
                             testobj.AddTest(subtest2);
                             break;
                         }
                         else
-                            subtest2.UpdateTestResult(TestResult.Pass);
+                            subtest2.UpdateTestResult(TestResult.PASS);
                     }
 
                     // On a failure the subtest was already added in the loop; this adds it only on
                     // pass, so it is never added twice.
-                    if (subtest2.TestResult == TestResult.Pass)  //Add mapping results on pass case, to avoid visibility issue
+                    if (subtest2.TestResult == TestResult.PASS)  //Add mapping results on pass case, to avoid visibility issue
                     {
                         // The mapping spans the whole phase, from its first packet start to its
                         // last packet stop, not just up to the second RP8.

@@ -103,7 +103,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
 
@@ -141,12 +141,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
                     if (ptPhase.qIMsgs.Last().dStopTime - ptPhase.qIMsgs.First().dStartTime > 120)
                     {
                         result.UpdateTestDesc("PRx stayed in Power Transfer Phase for atleast 2mins", -1);
-                        result.UpdateTestResult(TestResult.Passed);
+                        result.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
                         result.UpdateTestDesc("PRx failed to stay in Power Transfer Phase for atleast 2mins", -1);
-                        result.UpdateTestResult(TestResult.Failed);
+                        result.UpdateTestResult(TestResult.FAIL);
                     }
                     // Update test result with time mapping
                     ObjComm.objhelper.UpdateTestResultswithTimeMapping(result, ptPhase.qIMsgs.First().dStartTime, ptPhase.qIMsgs.Last().dStopTime, "");
@@ -168,21 +168,21 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
                         else
                         {
                             result1.UpdateTestDesc("All logged Estimated Transmitted Power values are below 7500mW", -1);
-                            result1.UpdateTestResult(TestResult.Passed);
+                            result1.UpdateTestResult(TestResult.PASS);
                         }
                         testobj.AddTest(result1, true);
                     }
                     else
                     {
                         result1.UpdateTestDesc("TPT unable to log Estimated Transmitted Power values", -1);
-                        result1.UpdateTestResult(TestResult.Failed);
+                        result1.UpdateTestResult(TestResult.FAIL);
                         testobj.AddTest(result1, true);
                     }
                 }
                 else
                 {
                     result.UpdateTestDesc("TPT didn't logged any Power Transfer Phase packets", -1);
-                    result.UpdateTestResult(TestResult.Failed);
+                    result.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(result, true);
                 }
             }
@@ -261,12 +261,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
                             if (ptPhase.qIMsgs.Last().dStopTime - RP8.dStopTime > 120)
                             {
                                 result.UpdateTestDesc("PRx stayed in Power Transfer Phase for atleast 2mins", -1);
-                                result.UpdateTestResult(TestResult.Passed);
+                                result.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 result.UpdateTestDesc("PRx failed to stay in Power Transfer Phase for atleast 2mins", -1);
-                                result.UpdateTestResult(TestResult.Failed);
+                                result.UpdateTestResult(TestResult.FAIL);
                             }
                             // Update test result with time mapping
                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(result,RP8.dStopTime, ptPhase.qIMsgs.Last().dStopTime, "");
@@ -274,13 +274,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
                         else
                         {
                             result.UpdateTestDesc("TPT unable to log Configuration packet", -1);
-                            result.UpdateTestResult(TestResult.Failed);
+                            result.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         result.UpdateTestDesc("PRx unable to enter Configuration phase", -1);
-                        result.UpdateTestResult(TestResult.Failed);
+                        result.UpdateTestResult(TestResult.FAIL);
                     }
                     testobj.AddTest(result, true);
 
@@ -325,7 +325,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
                                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, string.Format("{0} 621 MAP {1}", MethodBase.GetCurrentMethod().Name, ex));
                             }
 
-                            result1.UpdateTestResult(TestResult.Passed);
+                            result1.UpdateTestResult(TestResult.PASS);
                         }
 
                         testobj.AddTest(result1, true);
@@ -333,14 +333,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
                     else
                     {
                         result1.UpdateTestDesc("TPT unable to log Estimated Transmitted Power values", -1);
-                        result1.UpdateTestResult(TestResult.Failed);
+                        result1.UpdateTestResult(TestResult.FAIL);
                         testobj.AddTest(result1, true);
                     }
                 }
                 else
                 {
                     result.UpdateTestDesc("TPT didn't logged any Power Transfer Phase packets", -1);
-                    result.UpdateTestResult(TestResult.Failed);
+                    result.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(result, true);
                 }
             }

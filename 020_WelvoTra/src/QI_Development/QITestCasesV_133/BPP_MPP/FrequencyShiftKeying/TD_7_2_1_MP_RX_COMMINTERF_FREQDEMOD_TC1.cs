@@ -157,7 +157,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.FrequencyShiftKeying
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }

@@ -84,7 +84,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -130,12 +130,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                             {
                                 //pass
                                 verifyPTPhase.UpdateTestDesc("PRx stayed in Power Transfer Phase for atleast 1min");
-                                verifyPTPhase.UpdateTestResult(TestResult.Pass);
+                                verifyPTPhase.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 verifyPTPhase.UpdateTestDesc("PRx failed to stay Power Transfer Phase for atleast 1min");
-                                verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                                verifyPTPhase.UpdateTestResult(TestResult.FAIL);
                             }
                             //get response time
                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(verifyPTPhase, rp8pkt.dStopTime, mxPts.qIMsgs.Last().dStopTime, "");
@@ -143,13 +143,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                         else
                         {
                             verifyPTPhase.UpdateTestDesc("TPT unable to log Configuration packet");
-                            verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                            verifyPTPhase.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         verifyPTPhase.UpdateTestDesc("PRx unable to enter Configuration phase");
-                        verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                        verifyPTPhase.UpdateTestResult(TestResult.FAIL);
                     }
                     // Added in every branch where a power transfer phase was found, including the
                     // failure branches above it.
@@ -163,7 +163,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                     // Reached only when no power transfer phase was found, even though the text
                     // speaks of an RP8 packet.
                     verifyPTPhase.UpdateTestDesc("TPT didn't logged atleast one RP8 packet");
-                    verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                    verifyPTPhase.UpdateTestResult(TestResult.FAIL);
 
                     testobj.AddTest(verifyPTPhase, true);
                 }
@@ -248,7 +248,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -287,12 +287,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                             {
                                 //pass
                                 verifyPTPhase.UpdateTestDesc("PRx stayed in Power Transfer Phase for atleast 1min");
-                                verifyPTPhase.UpdateTestResult(TestResult.Pass);
+                                verifyPTPhase.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 verifyPTPhase.UpdateTestDesc("PRx failed to stay Power Transfer Phase for atleast 1min");
-                                verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                                verifyPTPhase.UpdateTestResult(TestResult.FAIL);
                             }
                             //get response time
                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(verifyPTPhase, rp8pkt.dStopTime, mxPts.qIMsgs.Last().dStopTime, "");
@@ -300,13 +300,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                         else
                         {
                             verifyPTPhase.UpdateTestDesc("TPT unable to log Configuration packet");
-                            verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                            verifyPTPhase.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         verifyPTPhase.UpdateTestDesc("PRx unable to enter Configuration phase");
-                        verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                        verifyPTPhase.UpdateTestResult(TestResult.FAIL);
                     }
                     testobj.AddTest(verifyPTPhase, true);
                     // Skipped when no power transfer phase was found, so no power pairs appear in
@@ -316,7 +316,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 else
                 {
                     verifyPTPhase.UpdateTestDesc("TPT didn't logged atleast one RP8 packet");
-                    verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                    verifyPTPhase.UpdateTestResult(TestResult.FAIL);
 
                     testobj.AddTest(verifyPTPhase, true);
                 }
@@ -396,7 +396,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -430,12 +430,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                             {
                                 //pass
                                 verifyPTPhase.UpdateTestDesc("PRx stayed in Power Transfer Phase for atleast 1min");
-                                verifyPTPhase.UpdateTestResult(TestResult.Pass);
+                                verifyPTPhase.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 verifyPTPhase.UpdateTestDesc("PRx failed to stay Power Transfer Phase for atleast 1min");
-                                verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                                verifyPTPhase.UpdateTestResult(TestResult.FAIL);
                             }
                             //get response time
                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(verifyPTPhase, rp8pkt.dStopTime, mxPts.qIMsgs.Last().dStopTime, "");
@@ -443,13 +443,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                         else
                         {
                             verifyPTPhase.UpdateTestDesc("TPT unable to log Configuration packet");
-                            verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                            verifyPTPhase.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         verifyPTPhase.UpdateTestDesc("PRx unable to enter Configuration phase");
-                        verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                        verifyPTPhase.UpdateTestResult(TestResult.FAIL);
                     }
                     testobj.AddTest(verifyPTPhase, true);
                     QI_Helper.VerifyEstimatedPR_Pt(testCase, QiPktData, estimatedPRPT, null, null, mxPts);
@@ -457,7 +457,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 else
                 {
                     verifyPTPhase.UpdateTestDesc("TPT didn't logged atleast one RP8 packet");
-                    verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                    verifyPTPhase.UpdateTestResult(TestResult.FAIL);
 
                     testobj.AddTest(verifyPTPhase, true);
                 }
@@ -536,7 +536,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -570,12 +570,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                             {
                                 //pass
                                 verifyPTPhase.UpdateTestDesc("PRx stayed in Power Transfer Phase for atleast 1min");
-                                verifyPTPhase.UpdateTestResult(TestResult.Pass);
+                                verifyPTPhase.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 verifyPTPhase.UpdateTestDesc("PRx failed to stay Power Transfer Phase for atleast 1min");
-                                verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                                verifyPTPhase.UpdateTestResult(TestResult.FAIL);
                             }
                             //get response time
                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(verifyPTPhase, rp8pkt.dStopTime, mxPts.qIMsgs.Last().dStopTime, "");
@@ -583,13 +583,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                         else
                         {
                             verifyPTPhase.UpdateTestDesc("TPT unable to log Configuration packet");
-                            verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                            verifyPTPhase.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         verifyPTPhase.UpdateTestDesc("PRx unable to enter Configuration phase");
-                        verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                        verifyPTPhase.UpdateTestResult(TestResult.FAIL);
                     }
                     testobj.AddTest(verifyPTPhase, true);
                     QI_Helper.VerifyEstimatedPR_Pt(testCase, QiPktData, estimatedPRPT, null, null, mxPts);
@@ -597,7 +597,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 else
                 {
                     verifyPTPhase.UpdateTestDesc("TPT didn't logged atleast one RP8 packet");
-                    verifyPTPhase.UpdateTestResult(TestResult.Fail);
+                    verifyPTPhase.UpdateTestResult(TestResult.FAIL);
 
                     testobj.AddTest(verifyPTPhase, true);
                 }

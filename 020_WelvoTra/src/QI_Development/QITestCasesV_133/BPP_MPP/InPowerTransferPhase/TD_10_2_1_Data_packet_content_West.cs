@@ -99,7 +99,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }         
             }
@@ -144,12 +144,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                             if (minpowertransfeRrep.qIMsgs.Last().dStopTime - maxscram.dStopTime > 60)
                             {
                                 subtestresult1.UpdateTestDesc("PRx stayed in Power Transfer Phase for atleast 1min");
-                                subtestresult1.UpdateTestResult(TestResult.Pass);
+                                subtestresult1.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 subtestresult1.UpdateTestDesc("PRx failed to stay Power Transfer Phase for atleast 1min");
-                                subtestresult1.UpdateTestResult(TestResult.Fail);
+                                subtestresult1.UpdateTestResult(TestResult.FAIL);
                             }
                             // The time window is mapped only when the Configuration packet was
                             // found, because both of its endpoints must exist.
@@ -158,13 +158,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                         else
                         {
                             subtestresult1.UpdateTestDesc("TPT unable to log Configuration packet");
-                            subtestresult1.UpdateTestResult(TestResult.Fail);
+                            subtestresult1.UpdateTestResult(TestResult.FAIL);
                         }                            
                     }
                     else
                     {
                         subtestresult1.UpdateTestDesc("PRx unable to enter Configuration phase");
-                        subtestresult1.UpdateTestResult(TestResult.Fail);
+                        subtestresult1.UpdateTestResult(TestResult.FAIL);
                     }
                     // subtestresult1 is added before the power estimate check runs. The phase
                     // result is therefore always recorded, whatever VerifyEstimatedPR_Pt does.
@@ -174,7 +174,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 else
                 {
                     subtestresult1.UpdateTestDesc("TPT didn't logged atleast one RP8 packet");
-                    subtestresult1.UpdateTestResult(TestResult.Fail);
+                    subtestresult1.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(subtestresult1);
                 }
             }

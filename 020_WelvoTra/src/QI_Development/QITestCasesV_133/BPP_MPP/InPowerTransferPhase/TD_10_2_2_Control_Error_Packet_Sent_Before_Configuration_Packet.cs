@@ -95,7 +95,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }         
             }
@@ -158,25 +158,25 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                                 else
                                 {
                                     subtestresult1.UpdateTestDesc("PRx failed to log ACK response");
-                                    subtestresult1.UpdateTestResult(TestResult.Fail);
+                                    subtestresult1.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 subtestresult1.UpdateTestDesc("PRx failed to log ACK response");
-                                subtestresult1.UpdateTestResult(TestResult.Fail);
+                                subtestresult1.UpdateTestResult(TestResult.FAIL);
                             }                               
                         }
                         else
                         {
                             subtestresult1.UpdateTestDesc("TPT unable to log SRQ/en packet");
-                            subtestresult1.UpdateTestResult(TestResult.Fail);
+                            subtestresult1.UpdateTestResult(TestResult.FAIL);
                         }                            
                     }
                     else
                     {
                         subtestresult1.UpdateTestDesc("PRx unable to enter Negotiation phase");
-                        subtestresult1.UpdateTestResult(TestResult.Fail);
+                        subtestresult1.UpdateTestResult(TestResult.FAIL);
                     }
                     // subtestresult1 is added before the power estimate check, so the phase
                     // outcome is recorded even when later steps throw.
@@ -186,7 +186,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 else
                 {
                     subtestresult1.UpdateTestDesc("TPT didn't logged atleast one RP packet");
-                    subtestresult1.UpdateTestResult(TestResult.Fail);
+                    subtestresult1.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(subtestresult1);
                 }
             }
@@ -290,7 +290,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }         
             }
@@ -334,25 +334,25 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                                 else
                                 {
                                     subtestresult1.UpdateTestDesc("PRx failed to log ACK response");
-                                    subtestresult1.UpdateTestResult(TestResult.Fail);
+                                    subtestresult1.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 subtestresult1.UpdateTestDesc("PRx failed to log ACK response");
-                                subtestresult1.UpdateTestResult(TestResult.Fail);
+                                subtestresult1.UpdateTestResult(TestResult.FAIL);
                             }                               
                         }
                         else
                         {
                             subtestresult1.UpdateTestDesc("TPT unable to log SRQ/en packet");
-                            subtestresult1.UpdateTestResult(TestResult.Fail);
+                            subtestresult1.UpdateTestResult(TestResult.FAIL);
                         }                            
                     }
                     else
                     {
                         subtestresult1.UpdateTestDesc("PRx unable to enter Negotiation phase");
-                        subtestresult1.UpdateTestResult(TestResult.Fail);
+                        subtestresult1.UpdateTestResult(TestResult.FAIL);
                     }
                     // The phase result is added before the estimate subtests, so it is recorded
                     // even if they throw.
@@ -362,7 +362,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 else
                 {
                     subtestresult1.UpdateTestDesc("TPT didn't logged atleast one RP packet");
-                    subtestresult1.UpdateTestResult(TestResult.Fail);
+                    subtestresult1.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(subtestresult1);
                 }
             }
@@ -462,7 +462,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }         
             }
@@ -504,25 +504,25 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                                 else
                                 {
                                     subtestresult1.UpdateTestDesc("PRx failed to log ACK response");
-                                    subtestresult1.UpdateTestResult(TestResult.Fail);
+                                    subtestresult1.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 subtestresult1.UpdateTestDesc("PRx failed to log ACK response");
-                                subtestresult1.UpdateTestResult(TestResult.Fail);
+                                subtestresult1.UpdateTestResult(TestResult.FAIL);
                             }                               
                         }
                         else
                         {
                             subtestresult1.UpdateTestDesc("TPT unable to log SRQ/en packet");
-                            subtestresult1.UpdateTestResult(TestResult.Fail);
+                            subtestresult1.UpdateTestResult(TestResult.FAIL);
                         }                            
                     }
                     else
                     {
                         subtestresult1.UpdateTestDesc("PRx unable to enter Negotiation phase");
-                        subtestresult1.UpdateTestResult(TestResult.Fail);
+                        subtestresult1.UpdateTestResult(TestResult.FAIL);
                     }
                     // This is added before the estimate subtests.
                     testobj.AddTest(subtestresult1);
@@ -531,7 +531,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 else
                 {
                     subtestresult1.UpdateTestDesc("TPT didn't logged atleast one RP packet");
-                    subtestresult1.UpdateTestResult(TestResult.Fail);
+                    subtestresult1.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(subtestresult1);
                 }
             }
@@ -631,7 +631,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }         
             }
@@ -673,25 +673,25 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                                 else
                                 {
                                     subtestresult1.UpdateTestDesc("PRx failed to log ACK response");
-                                    subtestresult1.UpdateTestResult(TestResult.Fail);
+                                    subtestresult1.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 subtestresult1.UpdateTestDesc("PRx failed to log ACK response");
-                                subtestresult1.UpdateTestResult(TestResult.Fail);
+                                subtestresult1.UpdateTestResult(TestResult.FAIL);
                             }                               
                         }
                         else
                         {
                             subtestresult1.UpdateTestDesc("TPT unable to log SRQ/en packet");
-                            subtestresult1.UpdateTestResult(TestResult.Fail);
+                            subtestresult1.UpdateTestResult(TestResult.FAIL);
                         }                            
                     }
                     else
                     {
                         subtestresult1.UpdateTestDesc("PRx unable to enter Negotiation phase");
-                        subtestresult1.UpdateTestResult(TestResult.Fail);
+                        subtestresult1.UpdateTestResult(TestResult.FAIL);
                     }
                     // This is added before the estimate subtests.
                     testobj.AddTest(subtestresult1);
@@ -700,7 +700,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 else
                 {
                     subtestresult1.UpdateTestDesc("TPT didn't logged atleast one RP packet");
-                    subtestresult1.UpdateTestResult(TestResult.Fail);
+                    subtestresult1.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(subtestresult1);
                 }
             }

@@ -124,7 +124,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -191,25 +191,25 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                                 else
                                 {
                                     test1.UpdateTestDesc("PRx failed to log ACK response", -1);
-                                    test1.UpdateTestResult(TestResult.Failed);
+                                    test1.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 test1.UpdateTestDesc("PRx failed to log ACK response", -1);
-                                test1.UpdateTestResult(TestResult.Failed);
+                                test1.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             test1.UpdateTestDesc("TPT unable to log SRQ/en packet", -1);
-                            test1.UpdateTestResult(TestResult.Failed);
+                            test1.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         test1.UpdateTestDesc("PRx unable to enter Negotiation phase", -1);
-                        test1.UpdateTestResult(TestResult.Failed);
+                        test1.UpdateTestResult(TestResult.FAIL);
                     }
                     // test1 is added on every branch before the power checks run, so its outcome
                     // is recorded even if those checks throw.
@@ -223,7 +223,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                     // Without a power transfer phase, the band sub tests test2 to test4 are never
                     // created in the result.
                     test1.UpdateTestDesc("TPT didn't logged atleast one RP packet", -1);
-                    test1.UpdateTestResult(TestResult.Failed);
+                    test1.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(test1, true);
                 }
             }

@@ -97,7 +97,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                 {
                     // Helpers are only added in ExecuteTestcase when the test is selected, so an
                     // unselected or skipped run lands here.
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -149,19 +149,19 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                         {
                             // Signal-strength data has already been added to text at this point,
                             // so the CSV is still written with just the SS row.
-                            testobj.UpdateTestResult(TestResult.NotApplicable);
+                            testobj.UpdateTestResult(TestResult.NA);
                             testobj.UpdateTestDesc("TPT didn't logged data for CE packets");
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NotApplicable);
+                        testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("TPT didn't logged SS packet");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.NotApplicable);
+                    testobj.UpdateTestResult(TestResult.NA);
                     testobj.UpdateTestDesc("TPT didn't logged any Power Transfer Phase packets");
                 }
             }
@@ -445,20 +445,20 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                                 {
                                     // The comparison is in volts: 0.2 V matches the 200 mV text,
                                     // and exactly 0.2 gives Pass_1.
-                                    if (_umd1 > 0.2) tempTest_Umd1.UpdateTestResult(TestResult.Pass_2); else tempTest_Umd1.UpdateTestResult(TestResult.Pass_1);
+                                    if (_umd1 > 0.2) tempTest_Umd1.UpdateTestResult(TestResult.Pass_2); else tempTest_Umd1.UpdateTestResult(TestResult.Pass1);
                                     tempTest_Umd1.UpdateTestDesc("Measured Umd1 is " + (_umd1 * 1000).ToString("0.##") + "mV, Limit: > 200mV");
                                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, string.Format("Umd1 = {0}", (_umd1 * 1000)));
                                 }
                                 else
                                 {
-                                    tempTest_Umd1.UpdateTestResult(TestResult.NotApplicable);
+                                    tempTest_Umd1.UpdateTestResult(TestResult.NA);
                                     tempTest_Umd1.UpdateTestDesc("TPT unable to measure Umd1");
                                 }
                             }
                             else
                             {
                                 tempTest_Umd1.UpdateTestDesc("TPT unable to log Coil Voltage");
-                                tempTest_Umd1.UpdateTestResult(TestResult.NotApplicable);
+                                tempTest_Umd1.UpdateTestResult(TestResult.NA);
                             }
                             // Curr Data
                             if (mag2.Count > 0)
@@ -594,13 +594,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                                 {
                                     // The comparison is in amps: 0.015 A is 15 mA, and exactly
                                     // 0.015 gives Pass_1.
-                                    if (_imd1 > 0.015) tempTest_imd1.UpdateTestResult(TestResult.Pass_2); else tempTest_imd1.UpdateTestResult(TestResult.Pass_1);
+                                    if (_imd1 > 0.015) tempTest_imd1.UpdateTestResult(TestResult.Pass_2); else tempTest_imd1.UpdateTestResult(TestResult.Pass1);
                                     tempTest_imd1.UpdateTestDesc("Measured imd1 is " + (_imd1 * 1000).ToString("0.##") + "mA, Limits: > 15mA");
                                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, string.Format("imd1 = {0}", (_imd1 * 1000)));
                                 }
                                 else
                                 {
-                                    tempTest_imd1.UpdateTestResult(TestResult.NotApplicable);
+                                    tempTest_imd1.UpdateTestResult(TestResult.NA);
                                     tempTest_imd1.UpdateTestDesc("TPT unable to measure imd1");
                                 }
 
@@ -731,22 +731,22 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                                 }
                                 if (_imd2 != -1)
                                 {
-                                    if (_imd2 > 0.015) tempTest_imd2.UpdateTestResult(TestResult.Pass_2); else tempTest_imd2.UpdateTestResult(TestResult.Pass_1);
+                                    if (_imd2 > 0.015) tempTest_imd2.UpdateTestResult(TestResult.Pass_2); else tempTest_imd2.UpdateTestResult(TestResult.Pass1);
                                     tempTest_imd2.UpdateTestDesc("Measured imd2 is " + (_imd2 * 1000).ToString("0.##") + "mA, Limits: > 15mA");
                                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, string.Format("imd2 = {0}", (_imd2 * 1000)));
                                 }
                                 else
                                 {
-                                    tempTest_imd2.UpdateTestResult(TestResult.NotApplicable);
+                                    tempTest_imd2.UpdateTestResult(TestResult.NA);
                                     tempTest_imd2.UpdateTestDesc("TPT unable to measure imd2");
                                 }
                             }
                             else
                             {
                                 tempTest_imd1.UpdateTestDesc("TPT unable to log Coil Current");
-                                tempTest_imd1.UpdateTestResult(TestResult.NotApplicable);
+                                tempTest_imd1.UpdateTestResult(TestResult.NA);
                                 tempTest_imd2.UpdateTestDesc("TPT unable to log Coil Current");
-                                tempTest_imd2.UpdateTestResult(TestResult.NotApplicable);
+                                tempTest_imd2.UpdateTestResult(TestResult.NA);
                             }
                             // Same selection as the DMA path: the first Pass_2 among Umd1, imd1
                             // and imd2 is the only one attached; otherwise all three are attached.
@@ -900,7 +900,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                         // still evaluated and written to the CSV.
                         if (controlErrorPackets.Count < 5)
                         {
-                            testobj.UpdateTestResult(TestResult.NotApplicable);
+                            testobj.UpdateTestResult(TestResult.NA);
                             testobj.UpdateTestDesc("TPT has not logged 5 CE packets");
                         }
                         if (controlErrorPackets.Count > 0)
@@ -913,19 +913,19 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.NotApplicable);
+                            testobj.UpdateTestResult(TestResult.NA);
                             testobj.UpdateTestDesc("TPT didn't logged data for CE packets");
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.NotApplicable);
+                        testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("TPT didn't logged SS packet");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.NotApplicable);
+                    testobj.UpdateTestResult(TestResult.NA);
                     testobj.UpdateTestDesc("TPT didn't logged any Power Transfer Phase packets");
                 }
             }
@@ -983,7 +983,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                         var identificationPkt = identificationPhaseSeq.qIMsgs.Find(x => x.msgType == MsgType.Identification);
                         if (identificationPkt == null)
                         {
-                            testobj.UpdateTestResult(TestResult.NotApplicable);
+                            testobj.UpdateTestResult(TestResult.NA);
                             testobj.UpdateTestDesc(string.Format("{0} is missing in the Identification phase sequence. Verify setup and rerun.", MsgType.Identification));
                         }
                         else
@@ -1016,7 +1016,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                     else
                     {
                         // Identification sequence not found
-                        testobj.UpdateTestResult(TestResult.NotApplicable);
+                        testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc("Identification phase sequence was not found. Verify setup and rerun.");
                     }
 
@@ -1212,9 +1212,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                 else
                 {
                     tempTest_imd1.UpdateTestDesc("TPT unable to log Coil Current");
-                    tempTest_imd1.UpdateTestResult(TestResult.NotApplicable);
+                    tempTest_imd1.UpdateTestResult(TestResult.NA);
                     tempTest_imd2.UpdateTestDesc("TPT unable to log Coil Current");
-                    tempTest_imd2.UpdateTestResult(TestResult.NotApplicable);
+                    tempTest_imd2.UpdateTestResult(TestResult.NA);
                 }
             }
             catch (Exception ex)
@@ -1343,13 +1343,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                 {
                     // A value exactly at 15 gets Pass_1. Only a value strictly above 15 gets
                     // Pass_2.
-                    if (_imd1 > 15) tempTest_imd1.UpdateTestResult(TestResult.Pass_2); else tempTest_imd1.UpdateTestResult(TestResult.Pass_1);
+                    if (_imd1 > 15) tempTest_imd1.UpdateTestResult(TestResult.Pass_2); else tempTest_imd1.UpdateTestResult(TestResult.Pass1);
                     tempTest_imd1.UpdateTestDesc("Measured imd1 is " + (_imd1).ToString("0.##") + "mA, Limits: > 15mA");
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, string.Format("imd1 = {0}", _imd1));
                 }
                 else
                 {
-                    tempTest_imd1.UpdateTestResult(TestResult.NotApplicable);
+                    tempTest_imd1.UpdateTestResult(TestResult.NA);
                     tempTest_imd1.UpdateTestDesc("TPT unable to measure imd1");
                 }
             }
@@ -1453,13 +1453,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
 
                 if (_imd2 != -1)
                 {
-                    if (_imd2 > 15) tempTest_imd2.UpdateTestResult(TestResult.Pass_2); else tempTest_imd2.UpdateTestResult(TestResult.Pass_1);
+                    if (_imd2 > 15) tempTest_imd2.UpdateTestResult(TestResult.Pass_2); else tempTest_imd2.UpdateTestResult(TestResult.Pass1);
                     tempTest_imd2.UpdateTestDesc("Measured imd2 is " + (_imd2).ToString("0.##") + "mA, Limits: > 15mA");
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, string.Format("imd2 = {0}", _imd2));
                 }
                 else
                 {
-                    tempTest_imd2.UpdateTestResult(TestResult.NotApplicable);
+                    tempTest_imd2.UpdateTestResult(TestResult.NA);
                     tempTest_imd2.UpdateTestDesc("TPT unable to measure imd2");
                 }
             }
@@ -1487,20 +1487,20 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                                          ref histogramData);
                     if (_umd1 != -1)
                     {
-                        if (_umd1 > 200) tempTest_Umd1.UpdateTestResult(TestResult.Pass_2); else tempTest_Umd1.UpdateTestResult(TestResult.Pass_1);
+                        if (_umd1 > 200) tempTest_Umd1.UpdateTestResult(TestResult.Pass_2); else tempTest_Umd1.UpdateTestResult(TestResult.Pass1);
                         tempTest_Umd1.UpdateTestDesc("Measured Umd1 is " + (_umd1).ToString("0.##") + "mV, Limit: > 200mV");
                         FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, string.Format("Umd1 = {0}", ((_umd1))));
                     }
                     else
                     {
-                        tempTest_Umd1.UpdateTestResult(TestResult.NotApplicable);
+                        tempTest_Umd1.UpdateTestResult(TestResult.NA);
                         tempTest_Umd1.UpdateTestDesc("TPT unable to measure Umd1");
                     }
                 }
                 else
                 {
                     tempTest_Umd1.UpdateTestDesc("TPT unable to log Coil Voltage");
-                    tempTest_Umd1.UpdateTestResult(TestResult.NotApplicable);
+                    tempTest_Umd1.UpdateTestResult(TestResult.NA);
                 }
             }
             catch (Exception ex)

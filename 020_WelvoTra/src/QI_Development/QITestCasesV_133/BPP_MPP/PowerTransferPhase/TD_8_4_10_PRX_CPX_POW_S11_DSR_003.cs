@@ -95,7 +95,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -140,7 +140,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         if (DSRMsg.Count >= DSRLoggedLimit)
                         {
                             DSRMsg = DSRMsg.Take(DSRLoggedLimit).ToList();
-                            test1_subtest1.UpdateTestResult(TestResult.Passed);
+                            test1_subtest1.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
@@ -149,12 +149,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             List<QIMsg> extraReceives = ObjComm.objhelper.FilterRP0ResponsePattern(QiPktData.qIMsgs, test1_subtest1);
                             if (extraReceives?.Count > timeout)
                             {
-                                test1_subtest1.UpdateTestResult(TestResult.Incomplete);
+                                test1_subtest1.UpdateTestResult(TestResult.INCOMPLETE);
                                 test1_subtest1.UpdateTestDesc("TPT failed to log minimum of 40 DSR. \n " + string.Format("Even after waiting for more than {0} response patterns", timeout));
                             }
                             else
                             {
-                                test1_subtest1.UpdateTestResult(TestResult.Failed);
+                                test1_subtest1.UpdateTestResult(TestResult.FAIL);
                                 test1_subtest1.UpdateTestDesc("TPT failed to log 40 DSR data packets");
                             }
                         }//eleseloop
@@ -183,12 +183,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                         // Passed is set again for each good packet, so a later
                                         // good packet could overwrite an earlier Failed;
                                         // nonPollFlags is what keeps the final outcome.
-                                        test1_subtest2.UpdateTestResult(TestResult.Passed);
+                                        test1_subtest2.UpdateTestResult(TestResult.PASS);
                                         break;
                                     default:
                                         {
                                             nonPollFlags = nonPollFlags + 1;
-                                            test1_subtest2.UpdateTestResult(TestResult.Failed);
+                                            test1_subtest2.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.objhelper.UpdateTestResultswithMapping(test1_subtest2, msg, "UUT sent DSR/" + dsrResponse.ElementDes + " at " + msg.dStartTime.FormatTime());
                                             break;
                                         }
@@ -200,7 +200,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         // allowed set.
                         if (nonPollFlags == 0)
                         {
-                            test1_subtest2.UpdateTestResult(TestResult.Passed);
+                            test1_subtest2.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithMapping(test1_subtest2, DSRMsg.First().GlobalPktIndex, DSRMsg.First().dStartTime, DSRMsg.Last().dStopTime, "PRx sent DSR in a set of {DSR/poll, DSR/ack, DSR/nak, DSR/nd}");
                         }
 
@@ -209,14 +209,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     }
                     else
                     {
-                        test1_subtest1.UpdateTestResult(TestResult.Incomplete);
+                        test1_subtest1.UpdateTestResult(TestResult.INCOMPLETE);
                         test1_subtest1.UpdateTestDesc("TPT failed to log DSR data packets");
                         testobj.AddTest(test1_subtest1, true);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Incomplete);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
                     testobj.UpdateTestDesc("Tester failed to enter power transfer phase, verify the setup and rerun");
                 }
             }

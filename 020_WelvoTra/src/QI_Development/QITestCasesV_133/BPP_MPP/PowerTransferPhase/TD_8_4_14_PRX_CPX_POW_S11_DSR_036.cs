@@ -92,7 +92,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 // Adds a skipped sub result instead of running; ValidateTest then leaves the
                 // result unchanged.
                 QITestResult NA = new QITestResult("Testcase is applicable to PRx's not supporting PROP/1e Power Transmitter data packets");
-                NA.UpdateTestResult(TestResult.Skipped);
+                NA.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.AddTest(NA);
             }
             // Always false; the outcome is reported through TestResultObject.

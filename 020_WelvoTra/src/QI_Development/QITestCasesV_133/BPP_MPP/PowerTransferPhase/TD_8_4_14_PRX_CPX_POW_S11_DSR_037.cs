@@ -92,7 +92,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 // Adds a skipped sub result; ValidateTest leaves the result unchanged for this
                 // case.
                 QITestResult NA = new QITestResult("Testcase is applicable to PRx's not supporting PROP/1o Power Transmitter data packets");
-                NA.UpdateTestResult(TestResult.Skipped);
+                NA.UpdateTestResult(TestResult.SKIPPED);
                 testCase.TestResultObject.AddTest(NA);
             }
             // Always false; the result goes through TestResultObject.

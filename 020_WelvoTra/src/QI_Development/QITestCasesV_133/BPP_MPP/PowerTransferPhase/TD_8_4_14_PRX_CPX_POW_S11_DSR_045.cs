@@ -87,7 +87,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             else
             {
                 QITestResult localresult = new QITestResult(String.Format("Testcase is applicable to PRx's not supporting PROP/9 Power Transmitter data packets"), 1);
-                localresult.UpdateTestResult(TestResult.Not_Applicable);
+                localresult.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.AddTest(localresult);
             }
             return result;
@@ -117,7 +117,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                     }
                 }

@@ -87,7 +87,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             }
             else
             {
-                testCase.TestResultObject.TestResult = TestResult.NotApplicable;
+                testCase.TestResultObject.TestResult = TestResult.NA;
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable for Power Receiver Products supporting authentication");
             }
             return teststatus;
@@ -108,7 +108,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -142,7 +142,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 List<QIMsg> DataPackets = QiPktData.qIMsgs.FindAll(s => s.msgCategory == MsgCategory.Data_Packet).Take(1000).ToList();
                 // Fewer than 1000 data packets makes subtest 1 Incomplete. The count is capped at
                 // 1000 by Take, so it never exceeds that.
-                TD_8_4_16_Test1.UpdateTestResult((DataPackets?.Count >= 1000) ? TestResult.Pass : TestResult.Incomplete);
+                TD_8_4_16_Test1.UpdateTestResult((DataPackets?.Count >= 1000) ? TestResult.PASS : TestResult.INCOMPLETE);
                 
                 // First() and Last() would throw on an empty list, so the mapping is only done
                 // when at least one packet exists.
@@ -152,7 +152,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    TD_8_4_16_Test1.UpdateTestResult(TestResult.Incomplete);
+                    TD_8_4_16_Test1.UpdateTestResult(TestResult.INCOMPLETE);
                 }
                 TD_8_4_16_Test1.UpdateTestDesc(string.Format("TPT logged first {0} received data packets", DataPackets?.Count));
                 testobj.AddTest(TD_8_4_16_Test1);
@@ -186,11 +186,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                 // passes and 0x13 fails).
                                 if (Alladttpkts.First().PktByteList[0] % 2 == 0)
                                 {
-                                    TD_8_4_16_Test2.UpdateTestResult(TestResult.Pass);
+                                    TD_8_4_16_Test2.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    TD_8_4_16_Test2.UpdateTestResult(TestResult.Fail);
+                                    TD_8_4_16_Test2.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(TD_8_4_16_Test2, Alladttpkts.First(), "logged ADT data packets have an odd header");
                                     // The first failure stops the loop, so only the first
                                     // odd-header window is reported.
@@ -199,7 +199,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             }
                             else
                             {
-                                TD_8_4_16_Test2.UpdateTestResult(TestResult.Incomplete);
+                                TD_8_4_16_Test2.UpdateTestResult(TestResult.INCOMPLETE);
                                 ObjComm.objhelper.UpdateTestResultswithTimeMapping(TD_8_4_16_Test2, AllADCauth[j].dStartTime, nextPkt.dStartTime, "TPT failed to log ADT data packet after ADC/auth");
                                 // A window with no ADT packet makes the result Incomplete and
                                 // stops the loop, even if earlier windows passed.
@@ -209,7 +209,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     }
                     // Pass here means every window was checked without a break, because any break
                     // leaves Fail or Incomplete.
-                    if (TD_8_4_16_Test2.TestResult == TestResult.Pass)
+                    if (TD_8_4_16_Test2.TestResult == TestResult.PASS)
                     {
                         TD_8_4_16_Test2.UpdateTestDesc("All logged ADT data packet have an even header");
                         ModuleHelperTPT.Map_TestResult_Index_Timing(TD_8_4_16_Test2, AllADCauth.First().GlobalPktIndex, AllADCauth.First().dStartheaderTime, AllADCauth.Last().dStopTime);
@@ -219,7 +219,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    TD_8_4_16_Test2.UpdateTestResult(TestResult.Incomplete);
+                    TD_8_4_16_Test2.UpdateTestResult(TestResult.INCOMPLETE);
                     TD_8_4_16_Test2.UpdateTestDesc("TPT failed to log ADC/auth packets");
                     testobj.AddTest(TD_8_4_16_Test2);
                 }

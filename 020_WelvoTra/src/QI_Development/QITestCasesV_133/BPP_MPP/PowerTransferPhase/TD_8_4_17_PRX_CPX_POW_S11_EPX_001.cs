@@ -81,7 +81,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return testresult;
@@ -144,7 +144,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 // Fail takes precedence over Incomplete.
                 if (wrongPackets.Count > 0)
                 {
-                    TD_8_4_17_Test1.UpdateTestResult(TestResult.Fail);
+                    TD_8_4_17_Test1.UpdateTestResult(TestResult.FAIL);
                     ObjComm.objhelper.UpdateTestResultswithMapping(TD_8_4_17_Test1, wrongPackets.First().GlobalPktIndex, wrongPackets.First().dStartTime, wrongPackets.Last().dStopTime, "The tests fails as the logged data packets are outside the set { ADC, ADT, CE, CHS, DSR, EPT, PROP, RP }");
                 }
                 else
@@ -154,12 +154,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     // came after calibration.
                     if (packetindexes.Count >= 500)
                     {
-                        TD_8_4_17_Test1.UpdateTestResult(TestResult.Pass);
+                        TD_8_4_17_Test1.UpdateTestResult(TestResult.PASS);
                         ObjComm.objhelper.UpdateTestResultswithMapping(TD_8_4_17_Test1, packetindexes.First().GlobalPktIndex, packetindexes.First().dStartTime, packetindexes.Last().dStopTime, "The tests passes as the logged data packets are in the set { ADC, ADT, CE, CHS, DSR, EPT, PROP, RP }");
                     }
                     else
                     {
-                        TD_8_4_17_Test1.UpdateTestResult(TestResult.Incomplete);
+                        TD_8_4_17_Test1.UpdateTestResult(TestResult.INCOMPLETE);
                         TD_8_4_17_Test1.UpdateTestDesc("TPR fails to log first 500 received data packets");
                     }                        
                 }

@@ -70,7 +70,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             else
             {
                 QITestResult QiTestResult = new QITestResult("Testcase is applicable to PRx's supporting Authentication", 1);
-                QiTestResult.UpdateTestResult(TestResult.NOT_APPLICABLE);
+                QiTestResult.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.AddTest(QiTestResult, true);
             }
             return status;
@@ -190,7 +190,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         // reached. An ADC/auth with no matching end fails the check.
                         if (!isSequenceCompleted)
                         {
-                            itest2.UpdateTestResult(TestResult.FAILED);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             itest2.UpdateTestDesc("TPT failed to log the following sequence of ADC/auth, <...>, ADC/end", -1);
                         }
                     }
@@ -245,7 +245,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 // The flag only ever moves from false to true. The caller keeps the returned
                 // value, so one failure persists.
                 isCorroupted = true;
-                itest2.UpdateTestResult(TestResult.FAILED);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc("TPT logged consecutive " + EnumHelper.GetEnumDescription(item.msgType, true) + " data packets having identical-parity headers at " + StaticHelpers.FormatTime(_PreviousADT.dStartTime, Units.Millisecond) + " and " + StaticHelpers.FormatTime(item.dStartTime, Units.Millisecond), -1);
             }
 
@@ -297,9 +297,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     isSequenceCompleted = true;
                     isSDCAuthFound = false;
                     //Y. 1- the PRx followed headers of the ADT data packets alternate between even and odd parities between ADC/auth and ADC/end.
-                    if (!isCorroupted && itest2.TestResult != TestResult.FAILED)
+                    if (!isCorroupted && itest2.TestResult != TestResult.FAIL)
                     {
-                        itest2.UpdateTestResult(TestResult.PASSED);
+                        itest2.UpdateTestResult(TestResult.PASS);
                         itest2.UpdateTestDesc("PRx followed headers of the ADT data packets alternate between even and odd", -1);
                     }
                     itest2.UpdateTestDesc("ADC/end found at " + StaticHelpers.FormatTime(item.dStartTime, Units.Millisecond), -1);
@@ -329,7 +329,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 else if (_1000dataPkts.Count >= reqPktCnt)
                 {
                     _1000dataPkts = _1000dataPkts.Take(reqPktCnt).ToList();
-                    itest1.UpdateTestResult(TestResult.PASSED);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest1, _1000dataPkts.First().GlobalPktIndex, _1000dataPkts.First().dStartTime, _1000dataPkts.Last().dStartTime, string.Format("TPT logged first {0} data packets", reqPktCnt));
                 }
                 else

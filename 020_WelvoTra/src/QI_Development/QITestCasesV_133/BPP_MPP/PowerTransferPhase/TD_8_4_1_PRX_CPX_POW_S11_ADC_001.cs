@@ -96,7 +96,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
 
@@ -134,10 +134,10 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     if (dataPackets.Count >= 1000)
                     {
                         dataPackets = dataPackets.GetRange(0, 1000);
-                        subtest1.UpdateTestResult(TestResult.Pass);
+                        subtest1.UpdateTestResult(TestResult.PASS);
                     }
                     else
-                        subtest1.UpdateTestResult(TestResult.Fail);
+                        subtest1.UpdateTestResult(TestResult.FAIL);
 
                     // On Fail, the mapping and the count cover every data packet that was logged.
                     ObjComm.objhelper.UpdateTestResultswithMapping(subtest1, dataPackets.First().GlobalPktIndex, dataPackets.First().dStartTime,
@@ -167,7 +167,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                 // overrides it with Critical_Fail and stops the loop, so one bad
                                 // packet decides the result.
                                 if (PRXREQclassGAndfHashset.Contains(request.DecodedVal) || (request.DecodedVal >= 0x10 && request.DecodedVal <= 0x1F))                                
-                                    subtest3.UpdateTestResult(TestResult.Pass);
+                                    subtest3.UpdateTestResult(TestResult.PASS);
 
                                 if (PRXREQclassDHashset.Contains(request.DecodedVal) || (request.DecodedVal >= 0x06 && request.DecodedVal <= 0x0F))
                                 {
@@ -194,7 +194,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
 
                             // subtest3 is added at most once: either at the break above or here.
                             // If no ADC packet sets it to Pass, subtest3 is not added at all.
-                            if (subtest3.TestResult == TestResult.Pass)
+                            if (subtest3.TestResult == TestResult.PASS)
                             {
                                 ObjComm.objhelper.UpdateTestResultswithMapping(subtest3, admpackets.First().GlobalPktIndex, admpackets.First().dStartTime,
                                 admpackets.Last().dStopTime, "Request fields in the logged ADC data packets are in the set { 0x00, 0x02, 0x05 } or in the range 0x10 to 0x1F ");
@@ -204,14 +204,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         else
                         {
                             // Having no ADC packet is a Pass. subtest2 is added only in this case.
-                            subtest2.UpdateTestResult(TestResult.Pass);
+                            subtest2.UpdateTestResult(TestResult.PASS);
                             subtest2.UpdateTestDesc("TPT has not logged an ADC data packet");
                             testobj.AddTest(subtest2);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("TPT unable to log data packets");
                     }
 
@@ -221,7 +221,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("TPT unable to send the Digital Ping");
 
                 }

@@ -89,7 +89,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -125,9 +125,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     // At least 100 control error packets are needed, the same number that subtest2
                     // checks intervals for.
                     if (CEPackets.Count < 100)
-                        subtest1.UpdateTestResult(TestResult.Fail);
+                        subtest1.UpdateTestResult(TestResult.FAIL);
                     else
-                        subtest1.UpdateTestResult(TestResult.Pass);
+                        subtest1.UpdateTestResult(TestResult.PASS);
 
                     if (CEPackets.Count > 0)
                         ObjComm.objhelper.UpdateTestResultswithMapping(subtest1, CEPackets.First().GlobalPktIndex, CEPackets.First().dStartTime,
@@ -144,7 +144,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    subtest1.UpdateTestResult(TestResult.Fail);
+                    subtest1.UpdateTestResult(TestResult.FAIL);
                     subtest1.UpdateTestDesc("TPT didn't logged Digital Ping");
                     testobj.AddTest(subtest1);
                 }

@@ -110,7 +110,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -151,12 +151,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     string finalMesg = "";
                     if (responseCount > 0)
                     {
-                        test1_subtest1_24.UpdateTestResult(TestResult.Incomplete);
+                        test1_subtest1_24.UpdateTestResult(TestResult.INCOMPLETE);
                         finalMesg = "TPT Responded to ADC , ADT and DSR packets";
                     }
                     else
                     {
-                        test1_subtest1_24.UpdateTestResult(TestResult.Passed);
+                        test1_subtest1_24.UpdateTestResult(TestResult.PASS);
                         finalMesg = "TPT didn't Responded to ADC , ADT and DSR packets";
                     }
                     // Maps the subtest to the whole capture, from its first packet to its last.
@@ -170,12 +170,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     // Fewer than 100 CE packets gives Incomplete, not Failed; exactly 100 passes.
                     if (controlErrorMsgs.Count < minPRxControlErrorHistory)
                     {
-                        test1_subtest2.UpdateTestResult(TestResult.Incomplete);
+                        test1_subtest2.UpdateTestResult(TestResult.INCOMPLETE);
                         test1_subtest2.UpdateTestDesc(string.Format("TPT logged {0} CE data packets in Power Transfer phase", controlErrorMsgs.Count));
                     }
                     else
                     {
-                        test1_subtest2.UpdateTestResult(TestResult.Passed);
+                        test1_subtest2.UpdateTestResult(TestResult.PASS);
 
                         test1_subtest2.UpdateTestDesc("TPT logged more than 100 CE data packets in Power Transfer phase");
                     }
@@ -196,7 +196,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    test1_subtest2.UpdateTestResult(TestResult.Incomplete);
+                    test1_subtest2.UpdateTestResult(TestResult.INCOMPLETE);
                     test1_subtest2.UpdateTestDesc("TPT didn't logged Control error packet");
                     testobj.AddTest(test1_subtest2, true);
                 }

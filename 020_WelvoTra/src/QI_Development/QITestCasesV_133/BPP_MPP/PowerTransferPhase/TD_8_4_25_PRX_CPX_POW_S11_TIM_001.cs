@@ -89,7 +89,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -147,7 +147,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     }
                     // subtest2 is always Pass, because it only reports the tdelay value that was
                     // used.
-                    subtest2.UpdateTestResult(TestResult.Pass);
+                    subtest2.UpdateTestResult(TestResult.PASS);
                     testobj.AddTest(subtest2);
                     #endregion
 
@@ -160,7 +160,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     if (CEPackets.Count >= 100)
                     {
                         logPackets = CEPackets.GetRange(0, count);
-                        subtest3.UpdateTestResult(TestResult.Pass);
+                        subtest3.UpdateTestResult(TestResult.PASS);
                         description = "TPT logged more than 100 CE data packets";
                     }
                     else
@@ -168,7 +168,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         // With fewer than 100, every control error packet logged is still used for
                         // the timing check.
                         logPackets.AddRange(CEPackets);
-                        subtest3.UpdateTestResult(TestResult.Fail);
+                        subtest3.UpdateTestResult(TestResult.FAIL);
                         description = $"TPT logged {CEPackets.Count} CE data packets";
                     }
 
@@ -202,7 +202,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 else
                 {
                     // subtest0 is added only when nothing was captured.
-                    subtest0.UpdateTestResult(TestResult.Fail);
+                    subtest0.UpdateTestResult(TestResult.FAIL);
                     subtest0.UpdateTestDesc("TPT didn't logged Digital Ping");
                     testobj.AddTest(subtest0);
                 }

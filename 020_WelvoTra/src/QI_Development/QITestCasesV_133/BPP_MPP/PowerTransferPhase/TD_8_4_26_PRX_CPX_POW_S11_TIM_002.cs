@@ -96,7 +96,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    this.testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                    this.testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -145,13 +145,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     // them are measured and the count check is Not_Tested.
                     if (validatemsgs.Count >= 40)
                     {
-                        result_pwrtransfer.UpdateTestResult(TestResult.Pass);
+                        result_pwrtransfer.UpdateTestResult(TestResult.PASS);
                         getPacketcounts = validatemsgs.GetRange(0, 40);
                         ObjComm.objhelper.UpdateTestResultswithMapping(result_pwrtransfer, validatemsgs.First().GlobalPktIndex, validatemsgs.First().dStartTime, validatemsgs.First().dStopTime, "TPT logged more than 40 (RP8, CHS, and/or PROP) data packets.");
                     }
                     else
                     {
-                        result_pwrtransfer.UpdateTestResult(TestResult.Not_Tested);
+                        result_pwrtransfer.UpdateTestResult(TestResult.NotTested);
                         getPacketcounts.AddRange(validatemsgs);
                         if (validatemsgs.Count > 0)
                             ObjComm.objhelper.UpdateTestResultswithMapping(result_pwrtransfer, validatemsgs.First().GlobalPktIndex, validatemsgs.First().dStartTime, validatemsgs.First().dStopTime, String.Format("TPT logged {0} (RP8, CHS, and/or PROP) data packets.", validatemsgs.Count));
@@ -204,7 +204,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                 if (time < 0.006)
                                 {
                                     flag = false;
-                                    result_Packet.UpdateTestResult(TestResult.Fail);
+                                    result_Packet.UpdateTestResult(TestResult.FAIL);
                                     result_Packet.UpdateTestDesc("Measured time interval doesn't satisfy tsilent(" + time.FormatTime(Units.Milliseconds) + ") ≥ 6 ms");
                                     ModuleHelperTPT.Map_TestResult_Index_Timing(result_Packet, getPacketcounts[i].GlobalPktIndex, getPacketcounts[i].dStopTime, nextMsg.dStartTime);
                                     // Stops at the first violation, so min and max only cover the
@@ -216,7 +216,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
 
                         if (flag)
                         {
-                            result_Packet.UpdateTestResult(TestResult.Pass);
+                            result_Packet.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPT.Map_TestResult_Timing(result_Packet, getPacketcounts.First().dStartTime, getPacketcounts.Last().dStopTime);
                             result_Packet.UpdateTestDesc("All measured time intervals satisfy tsilent ≥ 6 ms");
                         }
@@ -242,7 +242,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     }
                     else
                     {
-                        result_Packet.UpdateTestResult(TestResult.Not_Tested);
+                        result_Packet.UpdateTestResult(TestResult.NotTested);
                         result_Packet.UpdateTestDesc("TPT didn't logged any of the packet(RP8,CHS and/or PROP)");
                     }
 
@@ -250,7 +250,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    result_Validation.UpdateTestResult(TestResult.Not_Tested);
+                    result_Validation.UpdateTestResult(TestResult.NotTested);
                     result_Validation.UpdateTestDesc("TPT didn't logged any Power Transfer Phase packets");
                     testobj.AddTest(result_Validation);
                 }

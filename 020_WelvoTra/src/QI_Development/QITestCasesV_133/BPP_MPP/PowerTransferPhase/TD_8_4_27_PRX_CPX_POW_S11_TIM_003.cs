@@ -101,7 +101,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -157,7 +157,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         ObjComm.objhelper.UpdateTestResultswithMapping(test1_subtest3, lastPCHMsg as QIMsg, "Measured tdelay is " + tdelay.ToString("0.###") + "ms");
                     }
                     // This subtest only reports a measurement, so it is always Passed.
-                    test1_subtest3.UpdateTestResult(TestResult.Passed);
+                    test1_subtest3.UpdateTestResult(TestResult.PASS);
                     testobj.AddTest(test1_subtest3, true);
                     #endregion tdelay
 
@@ -171,7 +171,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         // When the count is short, every CE packet logged goes on to the timing
                         // check.
                         controlError_Dplus0_msgs = controlErrorMsgs.ToList<iMsg>();
-                        test1_subtest4.UpdateTestResult(TestResult.Incomplete);
+                        test1_subtest4.UpdateTestResult(TestResult.INCOMPLETE);
                         finalMesg = string.Format("TPT logged {0} CE data packets", controlErrorMsgs.Count);
                     }
                     else
@@ -179,7 +179,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         // Only the first 200 CE packets are timed, so later ones cannot change the
                         // timing result.
                         controlError_Dplus0_msgs = controlErrorMsgs.Take(minCEPacketsLoggedinHistory_min).ToList();
-                        test1_subtest4.UpdateTestResult(TestResult.Passed);
+                        test1_subtest4.UpdateTestResult(TestResult.PASS);
                         finalMesg = string.Format("TPT logged more than {0} CE data packets", minCEPacketsLoggedinHistory_min);
                     }
 
@@ -213,7 +213,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    test1_subtest1.UpdateTestResult(TestResult.Incomplete);
+                    test1_subtest1.UpdateTestResult(TestResult.INCOMPLETE);
                     test1_subtest1.UpdateTestDesc("TPT didn't logged Control error packet");
                     testobj.AddTest(test1_subtest1, true);
                 }

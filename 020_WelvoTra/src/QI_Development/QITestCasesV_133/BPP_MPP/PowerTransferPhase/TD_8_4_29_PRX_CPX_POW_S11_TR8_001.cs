@@ -94,7 +94,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    this.testCase.TestResultObject.UpdateTestResult(TestResult.Not_Tested);
+                    this.testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -145,13 +145,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     // and the count check is Not_Tested.
                     if (validatemsgs.Count >= 50)
                     {
-                        result_RP8.UpdateTestResult(TestResult.Pass);
+                        result_RP8.UpdateTestResult(TestResult.PASS);
                         RP8PacketsValidator = validatemsgs.GetRange(0, 50);
                         Updatemsg = "TPT logged more than 50 RP8 packets";
                     }
                     else
                     {
-                        result_RP8.UpdateTestResult(TestResult.Not_Tested);
+                        result_RP8.UpdateTestResult(TestResult.NotTested);
                         RP8PacketsValidator.AddRange(validatemsgs);
                         Updatemsg = String.Format("TPT logged {0} RP8 packets", validatemsgs.Count);
                     }
@@ -201,7 +201,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             else
                             {
                                 result_Packetcount.UpdateTestDesc("TPT didn't logged CFG packet");
-                                result_Packetcount.UpdateTestResult(TestResult.Not_Tested);
+                                result_Packetcount.UpdateTestResult(TestResult.NotTested);
                                 testobj.AddTest(result_Packetcount);
                             }
                             // N packets give N-1 intervals, for example 50 packets give 49
@@ -247,12 +247,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             // Exactly 5% still passes; only values above 5 fail.
                             if (failpercentage > 5)
                             {
-                                result_Packet.UpdateTestResult(TestResult.Fail);
+                                result_Packet.UpdateTestResult(TestResult.FAIL);
                                 result_Packet.UpdateTestDesc("More than 5% of the measured time intervals satisfy treceived > 4050 ms.");
                             }
                             else
                             {
-                                result_Packet.UpdateTestResult(TestResult.Pass);
+                                result_Packet.UpdateTestResult(TestResult.PASS);
                                 result_Packet.UpdateTestDesc("More than 95% of the measured time intervals satisfy  treceived ≤ 4050 ms.");
                             }
                             ObjComm.objhelper.Treceived_MinMax(result_Packet, Timings, passpercentage, TminPkts, TmaxPkts);
@@ -277,21 +277,21 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         }
                         else
                         {
-                            result_Packet.UpdateTestResult(TestResult.Not_Tested);
+                            result_Packet.UpdateTestResult(TestResult.NotTested);
                             result_Packet.UpdateTestDesc("TPT didn't logged any Configuration phase packets");
                             testobj.AddTest(result_Packet);
                         }
                     }
                     else
                     {
-                        result_Packet.UpdateTestResult(TestResult.Not_Tested);
+                        result_Packet.UpdateTestResult(TestResult.NotTested);
                         result_Packet.UpdateTestDesc("TPT didn't logged atleast two RP8 data packet for measuring treceived");
                         testobj.AddTest(result_Packet);
                     }
                 }
                 else
                 {
-                    result_Validation.UpdateTestResult(TestResult.Not_Tested);
+                    result_Validation.UpdateTestResult(TestResult.NotTested);
                     result_Validation.UpdateTestDesc("TPT didn't logged atleast one RP8 data packet");
                     testobj.AddTest(result_Validation);
                 }

@@ -70,7 +70,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             else
             {
                 QITestResult objResTestStart = new QITestResult("Testcase is applicable to PRx's supporting Authentication", 1);
-                objResTestStart.UpdateTestResult(TestResult.TEST_RESULT_NA);
+                objResTestStart.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.AddTest(objResTestStart, true);
             }
            
@@ -96,7 +96,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                     }
                 }
@@ -137,7 +137,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         // 1500 logged, packets 1001 to 1500 are ignored for subtests 2 to 4.
                         datamsglst = dataMsgs.Count > 1000 ? dataMsgs.GetRange(0, 1000) : dataMsgs;
                         //Sub test 1
-                        objResSubTest1.UpdateTestResult(dataMsgs.Count > 1000 ? TestResult.TEST_RESULT_PASS : TestResult.TEST_RESULT_FAIL);                        
+                        objResSubTest1.UpdateTestResult(dataMsgs.Count > 1000 ? TestResult.PASS : TestResult.FAIL);                        
                         // The mapping and the logged count come from the truncated list, so the
                         // message can say 1000 even when more were received.
                         m_ObjComm.objhelper.UpdateTestResultswithMapping(objResSubTest1, datamsglst.First().GlobalPktIndex, datamsglst.First().dStartTime, datamsglst.Last().dStopTime, String.Format("TPT logged {0} data packets", datamsglst.Count));
@@ -154,12 +154,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             QIMsg Auth_Msg = Packtets_250.Find(x => allADTpackets.Contains(x.msgType));
                             if (Auth_Msg != null)
                             {
-                                objResSubTest4.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                objResSubTest4.UpdateTestResult(TestResult.PASS);
                                 m_ObjComm.objhelper.UpdateTestResultswithMapping(objResSubTest4, Auth_Msg , "PRx initiated Authentication in the first 250 data packets");
                             }
                             else
                             {
-                                objResSubTest4.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                objResSubTest4.UpdateTestResult(TestResult.FAIL);
                                 objResSubTest4.UpdateTestDesc("PRx failed to initiate Authentication in the first 250 data packets", -1);
                             }                           
                             testobj.AddTest(objResSubTest4, true);
@@ -186,7 +186,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                     if (validResponse_Msg == null) validResponse_Msg = qIMsg_Nak;
                                     // A single NAK anywhere is enough to pass subtest 2. Gaps
                                     // between NAKs are not checked.
-                                    objResSubTest2.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                    objResSubTest2.UpdateTestResult(TestResult.PASS);
                                     // A NAK on the last ADT forms no pair, because there is no
                                     // following packet to compare.
                                     if (i + 1 < qIMsg_ADTpackets.Count)
@@ -213,30 +213,30 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                 // every packet byte match.
                                 if (identical1stadtpacket.msgType == identical2ndedtpacket.msgType && identical1stadtpacket.PktByteList.SequenceEqual(identical2ndedtpacket.PktByteList))
                                 {
-                                    objResSubTest3.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                                    objResSubTest3.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
                                     // The first mismatching pair is reported and ends the scan.
                                     // The result stays NONE, not FAIL, and subtest 3 is added here
                                     // only.
-                                    objResSubTest3.UpdateTestResult(TestResult.TEST_RESULT_NONE);
+                                    objResSubTest3.UpdateTestResult(TestResult.NONE);
                                     m_ObjComm.objhelper.UpdateTestResultswithTimeMapping(objResSubTest3, identical1stadtpacket.dStartTime, identical2ndedtpacket.dStartTime, "Logged data pair consists of different data packets (header and/or data content)");
                                     testobj.AddTest(objResSubTest3, true);
                                     break;
                                 }
                             }
-                            if(objResSubTest2.TestResult == TestResult.TEST_RESULT_PASS)
+                            if(objResSubTest2.TestResult == TestResult.PASS)
                                 m_ObjComm.objhelper.UpdateTestResultswithMapping(objResSubTest2, validResponse_Msg, "TPT responded with NAK to every second ADT data packet");
                             else
                             {
-                                objResSubTest2.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                                objResSubTest2.UpdateTestResult(TestResult.FAIL);
                                 objResSubTest2.UpdateTestDesc("TPT failed to send NAK response to every second ADT data packet", -1);
                             }
                             testobj.AddTest(objResSubTest2, true);
                             // Pass mapping uses the last pair examined. Subtest 3 is added on this
                             // path only when no mismatch was found before.
-                            if (objResSubTest3.TestResult == TestResult.TEST_RESULT_PASS)
+                            if (objResSubTest3.TestResult == TestResult.PASS)
                             {
                                 m_ObjComm.objhelper.UpdateTestResultswithMapping(objResSubTest3, identical1stadtpacket.GlobalPktIndex, identical1stadtpacket.dStartTime, identical2ndedtpacket.dStopTime, "All logged data packet pairs consist of two identical ADT data packets (both header and Data content)");
                                 testobj.AddTest(objResSubTest3, true);
@@ -246,20 +246,20 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         {
                             // With no ADT pair logged, subtest 2 is reported as a pass and subtest
                             // 3 is never recorded.
-                            objResSubTest2.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                            objResSubTest2.UpdateTestResult(TestResult.PASS);
                             objResSubTest2.UpdateTestDesc("TPT has not logged a pair of ADT data packets", -1);
                             testobj.AddTest(objResSubTest2, true);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("TPT unable to log Data packets", -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("TPT unable to send the Digital Ping", -1);
                 }
             }

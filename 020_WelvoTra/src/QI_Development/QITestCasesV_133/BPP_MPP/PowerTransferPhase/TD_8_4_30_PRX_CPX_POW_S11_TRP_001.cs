@@ -68,7 +68,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -152,7 +152,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         // available count. The verdict set further down then overwrites that FAIL.
                         if (tmpRPMsgs.Count < 10)
                         {
-                            objResSubTest.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                            objResSubTest.UpdateTestResult(TestResult.FAIL);
                             objResSubTest.UpdateTestDesc(String.Format("Received RP/1 packet count is {0}",tmpRPMsgs.Count),-1);
                             if(tmpRPMsgs.Count>0)
                                 ModuleHelperTPT.Map_TestResult_Index_Timing(objResSubTest,tmpRPMsgs.First().GlobalPktIndex, tmpRPMsgs.First().dStartTime, tmpRPMsgs.Last().dStopTime);
@@ -202,12 +202,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         {
                             // More than 20% of intervals over the limit yields NONE rather than
                             // FAIL.
-                            objResSubTest.UpdateTestResult(TestResult.TEST_RESULT_NONE);
+                            objResSubTest.UpdateTestResult(TestResult.NONE);
                             objResSubTest.UpdateTestDesc("More than 20% of the measured time intervals satisfy treceived > 500 ms.", -1);
                         }
                         else
                         {
-                            objResSubTest.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                            objResSubTest.UpdateTestResult(TestResult.PASS);
                             objResSubTest.UpdateTestDesc("More than 80% of the measured time intervals satisfy  treceived ≤ 500 ms.", -1);
                         }
                         m_ObjComm.objhelper.Treceived_MinMax(objResSubTest, lstTintervals, iper80, lstTmin, lstTmax);
@@ -216,14 +216,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     }
                     else
                     {
-                        objResSubTest.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                        objResSubTest.UpdateTestResult(TestResult.FAIL);
                         objResSubTest.UpdateTestDesc("RP/1 data packet is missing", -1);
                         testobj.AddTest(objResSubTest, true);
                     }
                 }
                 else
                 {
-                    objResSubTest.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                    objResSubTest.UpdateTestResult(TestResult.FAIL);
                     objResSubTest.UpdateTestDesc("SRQ/en data packet is missing", -1);
                     testobj.AddTest(objResSubTest, true);
                 }

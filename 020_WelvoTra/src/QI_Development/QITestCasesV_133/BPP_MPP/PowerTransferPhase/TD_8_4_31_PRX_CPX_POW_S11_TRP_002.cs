@@ -110,7 +110,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     // there are at least two.
                     if (askList?.Count >= 4)
                     {
-                        itest1.UpdateTestResult(TestResult.Passed);
+                        itest1.UpdateTestResult(TestResult.PASS);
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest1, askList.First().GlobalPktIndex, askList.First().dStartTime,
                              askList.Last().dStopTime, string.Format("TPT logged {0} RP/2 packets in 100 received data packet", askList.Count));
                         testobj.AddTest(itest1);
@@ -249,12 +249,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     RP2Msgs.Last().dStopTime, "");
                 if (treceivePassPercentage > 50)
                 {
-                    itest1.UpdateTestResult(TestResult.Passed);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     teststr = "More than 50% of the measured time intervals satisfy treceived ≤ 2050 ms";
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Failed);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     teststr = "More than 50% of the measured time intervals satisfy treceived > 2050 ms";
                 }
                 itest1.UpdateTestDesc(teststr);

@@ -140,7 +140,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     // Only the first 20 packets are timed, so any extra packets do not affect the
                     // percentage. With 20 packets plus RP2 there are 21 packets and 20 intervals.
                     RequiredRPPkts.AddRange(RP0RP4Pkts.Take(RequiredRPCount).ToList());
-                    itest1.UpdateTestResult(TestResult.Passed);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest1, RP0RP4Pkts.First(),
                        "TPT logged 20 RP0 or RP4 data packets");
                 }
@@ -246,13 +246,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 // gives 90%, which fails.
                 if (passPercentage >= ReqPassPercent)
                 {
-                    itest2.UpdateTestResult(TestResult.Passed);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest2, RequiredRPPkts.Last().GlobalPktIndex, RequiredRPPkts.First().dStartTime,
                             RequiredRPPkts.Last().dStopTime, string.Format("{0}% of the measured time intervals satisfy treceived ≤ 2050 ms ", ReqPassPercent));
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Failed);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest2, RequiredRPPkts.Last().GlobalPktIndex, RequiredRPPkts.First().dStartTime,
                            RequiredRPPkts.Last().dStopTime, string.Format("{0}% of the measured time intervals not satisfy treceived ≤ 2050 ms ", ReqFailPercent));
                 }

@@ -100,7 +100,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -220,7 +220,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                     }
                                     else
                                     {
-                                        itest3.UpdateTestResult(TestResult.ERROR);
+                                        itest3.UpdateTestResult(TestResult.Error);
                                     }
                                 }
 
@@ -241,7 +241,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest3, allNegoDataPackets.First().GlobalPktIndex, allNegoDataPackets.First().dStartTime, allNegoDataPackets.Last().dStopTime, string.Format("TPT has logged Nego data packet with {0} response", ExpectedResponse));
                                     testobj.AddTest(itest3, true);
                                 }
-                                else if (itest3.TestResult == TestResult.ERROR)
+                                else if (itest3.TestResult == TestResult.Error)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest3, allNegoDataPackets.First().GlobalPktIndex, allNegoDataPackets.First().dStartTime, allNegoDataPackets.Last().dStopTime, string.Format("TPT has not logged Nego data packet with {0} response ", ExpectedResponse));
                                     testobj.AddTest(itest3, true);
@@ -258,13 +258,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.ERROR);
+                            testobj.UpdateTestResult(TestResult.Error);
                             testobj.UpdateTestDesc("TPT unable to log data packets");
                         }
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.ERROR);
+                        itest1.UpdateTestResult(TestResult.Error);
                         itest1.UpdateTestDesc("TPT logged " + Pkts500.Count + " data packet");
                         testobj.AddTest(itest1, true);
                     }
@@ -272,7 +272,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.ERROR);
+                    testobj.UpdateTestResult(TestResult.Error);
                     testobj.UpdateTestDesc("TPT unable to send the Digital Ping");
                 }
             }

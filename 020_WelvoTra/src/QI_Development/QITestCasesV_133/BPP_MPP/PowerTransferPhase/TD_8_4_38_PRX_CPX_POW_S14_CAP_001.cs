@@ -85,7 +85,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -130,7 +130,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         else
                             itest1.UpdateTestDesc("Tester failed to send ATN Response");
 
-                        itest1.UpdateTestResult(TestResult.ERROR);
+                        itest1.UpdateTestResult(TestResult.Error);
                     }
                     else
                     {

@@ -83,7 +83,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -140,7 +140,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else if (ATNResPatList.Count >= WaitresPatterns)
                 {
-                    itest1.UpdateTestResult(TestResult.ERROR);
+                    itest1.UpdateTestResult(TestResult.Error);
                     // The mapped range ends at the start time of the last pattern, not its stop
                     // time.
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest1, ATNResPatList.First().GlobalPktIndex, ATNResPatList.First().dStartTime, ATNResPatList.Last().dStartTime, string.Format("TPT has not transmitted {0} NULL data packets after sending {1} ATN response patterns", RequiredNullCnt, WaitresPatterns));

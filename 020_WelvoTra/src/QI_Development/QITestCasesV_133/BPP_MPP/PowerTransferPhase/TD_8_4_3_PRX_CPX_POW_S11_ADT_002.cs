@@ -81,7 +81,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             else
             {
                 QITestResult qITestResult = new QITestResult("Testcase is applicable to PRx's supporting Authentication", 1);
-                qITestResult.UpdateTestResult(TestResult.NotSupported);
+                qITestResult.UpdateTestResult(TestResult.TestNotSupported);
                 testCase.TestResultObject.AddTest(qITestResult, true);
             }
             return retVal;

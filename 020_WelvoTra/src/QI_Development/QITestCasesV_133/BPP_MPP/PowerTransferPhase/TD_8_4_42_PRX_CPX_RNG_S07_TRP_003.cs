@@ -132,7 +132,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             {
                 // applicable stays false if CheckGLPApplicability throws, so no sub-test is added
                 // in that case.
-                if (applicable && SRQsent_NEGOprdTider.TestResult != TestResult.NotApplicable)
+                if (applicable && SRQsent_NEGOprdTider.TestResult != TestResult.NA)
                     testobj.AddTest(SRQsent_NEGOprdTider, true);
             }
         }

@@ -92,7 +92,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -127,13 +127,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     if (powerPhaseMsgs.qIMsgs.Count >= 500)
                     {
                         powerPhaseData = powerPhaseMsgs.qIMsgs.GetRange(0, 500);
-                        P_1_Obj.UpdateTestResult(TestResult.Pass);
+                        P_1_Obj.UpdateTestResult(TestResult.PASS);
                         P_1_Obj.UpdateTestDesc($"TPT logged more than 500 data packets in Power Transfer phase");
                     }
                     else
                     {
                         powerPhaseData.AddRange(powerPhaseMsgs.qIMsgs);
-                        P_1_Obj.UpdateTestResult(TestResult.TestError);
+                        P_1_Obj.UpdateTestResult(TestResult.Error);
                         P_1_Obj.UpdateTestDesc($"TPT logged {powerPhaseMsgs.qIMsgs.Count} data packets in Power Transfer phase");
                     }
 
@@ -161,7 +161,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             // check for 0 to 100 values or 255
                             if ((Element1.ParamValue >= 0 && Element1.ParamValue <= 100) || Element1.ParamValue == 0xFF)
                             {
-                                SubTest_1_Obj.UpdateTestResult(TestResult.Pass);
+                                SubTest_1_Obj.UpdateTestResult(TestResult.PASS);
                                 if (FirstFailure)
                                 {
                                     FirstFailure = false;
@@ -170,7 +170,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             }
                             else
                             {
-                                SubTest_1_Obj.UpdateTestResult(TestResult.Fail);
+                                SubTest_1_Obj.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(SubTest_1_Obj, Reqpackets[i],
                                     $"Logged Charge Status value {Element1.ParamValue}, limit is 0 to 100 (inclusive) or is equal to 0xFF");
                                 // Stops at the first bad value, so the recorded fail maps to that
@@ -178,7 +178,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                 break;
                             }
                         }
-                        if (SubTest_1_Obj.TestResult == TestResult.Pass)
+                        if (SubTest_1_Obj.TestResult == TestResult.PASS)
                         {
                             SubTest_1_Obj.UpdateTestDesc($"All Logged CHS values are in range of 0 to 100 (inclusive) or is equal to 0xFF.");
                         }
@@ -188,7 +188,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     {
                         // When no CHS packet appears in the first 500, the subtest passes rather
                         // than erroring.
-                        SubTest_1_Obj.UpdateTestResult(TestResult.Pass);
+                        SubTest_1_Obj.UpdateTestResult(TestResult.PASS);
                         SubTest_1_Obj.UpdateTestDesc($"TPT has not logged CHS data packets in Power transfer phase");
                         testobj.AddTest(SubTest_1_Obj);
                     }
@@ -196,7 +196,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    P_1_Obj.UpdateTestResult(TestResult.TestError);
+                    P_1_Obj.UpdateTestResult(TestResult.Error);
                     P_1_Obj.UpdateTestDesc($"TPT didn't logged any Power transfer phase packets");
                     testobj.AddTest(P_1_Obj);
                 }

@@ -84,7 +84,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -128,14 +128,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     // reported as TestError but they are still timed.
                     if (responsePatternsList.Count >= 40)
                     {
-                        P_1_Obj.UpdateTestResult(TestResult.Pass);
+                        P_1_Obj.UpdateTestResult(TestResult.PASS);
                         AllATNrespones = responsePatternsList.Take(40).ToList();
                         ObjComm.objhelper.UpdateTestResultswithMapping(P_1_Obj,
                             AllATNrespones.First().GlobalPktIndex, AllATNrespones.First().dStartTime, AllATNrespones.First().dStopTime, "TPT transmitted 40 ATN response patterns");
                     }
                     else
                     {
-                        P_1_Obj.UpdateTestResult(TestResult.TestError);
+                        P_1_Obj.UpdateTestResult(TestResult.Error);
                         AllATNrespones = responsePatternsList;
                         if (AllATNrespones.Count > 0)
                             ObjComm.objhelper.UpdateTestResultswithMapping(P_1_Obj,
@@ -200,7 +200,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                 // A missing DSR stops the loop and fails the subtest outright,
                                 // with no percentage applied.
                                 bATN_NotvalidFound = true;
-                                SubTest_3_Obj.UpdateTestResult(TestResult.Fail);
+                                SubTest_3_Obj.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(SubTest_3_Obj, AllATNrespones[i],
                                      "PRx failed to send DSR packet after ATN message, tdsr = -1ms");
 
@@ -224,12 +224,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             // passes and 3 of 40 (7.5%) fails.
                             if (failstpercent > 5)
                             {
-                                SubTest_3_Obj.UpdateTestResult(TestResult.Fail);
+                                SubTest_3_Obj.UpdateTestResult(TestResult.FAIL);
                                 SubTest_3_Obj.UpdateTestDesc($"More than 5% of the measured time intervals satisfy tatn > 500ms");
                             }
                             else
                             {
-                                SubTest_3_Obj.UpdateTestResult(TestResult.Pass);
+                                SubTest_3_Obj.UpdateTestResult(TestResult.PASS);
                                 SubTest_3_Obj.UpdateTestDesc($"Measured time intervals satisfy 0 < tatn ≤ 500 ms");
                             }
                         }
@@ -237,7 +237,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     }
                     else
                     {
-                        SubTest_3_Obj.UpdateTestResult(TestResult.TestError);
+                        SubTest_3_Obj.UpdateTestResult(TestResult.Error);
                         SubTest_3_Obj.UpdateTestDesc("TPT failed to transmit ATN response pattern");
                         testobj.AddTest(SubTest_3_Obj);
                     }
@@ -245,7 +245,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    P_1_Obj.UpdateTestResult(TestResult.TestError);
+                    P_1_Obj.UpdateTestResult(TestResult.Error);
                     P_1_Obj.UpdateTestDesc($"Tester failed to enter power transfer, verify the setup and rerun");
                     testobj.AddTest(P_1_Obj);
                 }

@@ -82,7 +82,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TestError);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -121,12 +121,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     if (ResponsePatternsList.Count >= countofframesToCheck)
                     {
                         ResponsePatternsList = ResponsePatternsList.Take(countofframesToCheck).ToList();
-                        P_1_Obj.UpdateTestResult(TestResult.Pass);
+                        P_1_Obj.UpdateTestResult(TestResult.PASS);
                         P_1_Obj.UpdateTestDesc($"TPT transmitted {countofframesToCheck} ATN Responses for RP/0");
                     }
                     else
                     {
-                        P_1_Obj.UpdateTestResult(TestResult.TestError);
+                        P_1_Obj.UpdateTestResult(TestResult.Error);
                         P_1_Obj.UpdateTestDesc($"TPT transmitted only {ResponsePatternsList.Count} ATN Responses for RP/0");
                     }
                     // The mapping spans from the first response's start to the last response's
@@ -188,13 +188,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                         }
                                         else
                                         {
-                                            SubTest_3_Obj.UpdateTestResult(TestResult.Fail);
+                                            SubTest_3_Obj.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.objhelper.UpdateTestResultswithMapping(SubTest_3_Obj, PTx_RespondWithPkt.GlobalPktIndex, before, after, "Measured tdsr is " + StaticHelpers.FormatTime(tdsrpackets, Units.MilliSeconds) + " " + $"at [ {before}s ~ {after}s ]");
                                         }
                                     }
                                     else
                                     {
-                                        SubTest_3_Obj.UpdateTestResult(TestResult.Fail);
+                                        SubTest_3_Obj.UpdateTestResult(TestResult.FAIL);
                                         SubTest_3_Obj.UpdateTestDesc($"PRx failed to send DSR packet before the start of next ATN at {PTx_RespondWithPkt.dStartTime}s, " +
                                             $"tdsr = -1ms");
                                         ObjComm.objhelper.UpdateTestResultswithMapping(SubTest_3_Obj, PTx_RespondWithPkt);
@@ -207,14 +207,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                     // A missing PTx response or ID packet marks TestError and
                                     // moves to the next window; these windows still count in the
                                     // denominator below.
-                                    SubTest_3_Obj.UpdateTestResult(TestResult.TestError);
+                                    SubTest_3_Obj.UpdateTestResult(TestResult.Error);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(SubTest_3_Obj, PTXid_DataPkt,
                                         $"TPT failed to transmit response as PTx ID data packet for DSR/poll at {PTXid_DataPkt.dStartTime}s");
                                 }
                             }
                             else
                             {
-                                SubTest_3_Obj.UpdateTestResult(TestResult.TestError);
+                                SubTest_3_Obj.UpdateTestResult(TestResult.Error);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(SubTest_3_Obj, packetsBtwnResponsePattern.Last().GlobalPktIndex,
                                                                        packetsBtwnResponsePattern.First().dStartTime,
                                                                        packetsBtwnResponsePattern.Last().dStartTime, "TPT failed to log DSR/poll data packet");
@@ -222,7 +222,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         }
                         else
                         {
-                            SubTest_3_Obj.UpdateTestResult(TestResult.TestError);
+                            SubTest_3_Obj.UpdateTestResult(TestResult.Error);
                             ObjComm.objhelper.UpdateTestResultswithMapping(SubTest_3_Obj, packetsBtwnResponsePattern.Last().GlobalPktIndex,
                                                                        packetsBtwnResponsePattern.First().dStartTime,
                                                                        packetsBtwnResponsePattern.Last().dStartTime, $"PRx failed to send data packets " +
@@ -232,7 +232,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     }
                     // Any Fail set in the loop is final; TestError windows fall through to the
                     // percentage, which can then overwrite the TestError.
-                    if (SubTest_3_Obj.TestResult != TestResult.Fail)
+                    if (SubTest_3_Obj.TestResult != TestResult.FAIL)
                     {
                         if (ResponsePatternsList.Count > 0)
                         {
@@ -244,12 +244,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                ResponsePatternsList.Last().dStartTime, $"Pass percentage: {rightpercent}%");
                             if (rightpercent >= 95)
                             {
-                                SubTest_3_Obj.UpdateTestResult(TestResult.Pass);
+                                SubTest_3_Obj.UpdateTestResult(TestResult.PASS);
                                 SubTest_3_Obj.UpdateTestDesc($"Measured time intervals satisfy the condition 0 < tdsr ≤ 1000 ms.");
                             }
                             else
                             {
-                                SubTest_3_Obj.UpdateTestResult(TestResult.Fail);
+                                SubTest_3_Obj.UpdateTestResult(TestResult.FAIL);
                                 SubTest_3_Obj.UpdateTestDesc($"More than 5% of the measured time intervals satisfy tdsr > 1000 ms or tdsr = –1 ms");
                             }
                         }

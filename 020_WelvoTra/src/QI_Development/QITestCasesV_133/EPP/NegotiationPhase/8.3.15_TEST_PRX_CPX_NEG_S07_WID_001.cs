@@ -128,7 +128,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                     }
 
@@ -186,11 +186,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                     // response equals 1.
                                     if (ptxCapBit5.DecodedVal == 0x01)
                                     {
-                                        step1Result.UpdateTestResult(TestResult.Pass);
+                                        step1Result.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
-                                        step1Result.UpdateTestResult(TestResult.Fail);
+                                        step1Result.UpdateTestResult(TestResult.FAIL);
 
                                     }
                                     ObjComm.objhelper.UpdateTestResultswithMapping(step1Result, Respmsg, "TPT logged CAP data packet with WPID bit set to 0x01");
@@ -198,7 +198,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 }
                                 else
                                 {
-                                    step1Result.UpdateTestResult(TestResult.Fail);
+                                    step1Result.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(step1Result, Respmsg, "TPT responded with " + Respmsg.msgType.GetEnumDescription() + " for GRQ/PTxCAP data packet");
                                     testobj.AddTest(step1Result);
                                 }
@@ -206,14 +206,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             }
                             else
                             {
-                                step1Result.UpdateTestResult(TestResult.Fail);
+                                step1Result.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(step1Result, msg, "CAP data packet was not found");
                                 testobj.AddTest(step1Result);
                             }
                         }
                         else
                         {
-                            step1Result.UpdateTestResult(TestResult.Fail);
+                            step1Result.UpdateTestResult(TestResult.FAIL);
                             step1Result.UpdateTestDesc("TPT failed to log GRQ/PTxcap packet");
                             // Uses the first and last packets of the window as the mapping span.
                             // The window is known to be non-empty at this point.
@@ -230,7 +230,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         {
                             if (WPID_lo_data.Count > 0)
                             {
-                                step2Result.UpdateTestResult(TestResult.Pass);
+                                step2Result.UpdateTestResult(TestResult.PASS);
                                 step2Result.UpdateTestDesc(string.Format("TPT logged {0} WPID/hi data packets and {1} WPID/lo data packets", WPID_hi_data.Count, WPID_lo_data.Count));
                                 // The list is hi packets followed by lo packets, not sorted by
                                 // time. First and Last give the mapping span in that order.
@@ -248,18 +248,18 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                     {
                                         if (WIDpktResponse.msgType == MsgType.ACK)
                                         {
-                                            step3Result.UpdateTestResult(TestResult.Pass);
+                                            step3Result.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
-                                            step3Result.UpdateTestResult(TestResult.Fail);
+                                            step3Result.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.objhelper.UpdateTestResultswithMapping(step3Result, WIDpktResponse, "TPT responded with " + WIDpktResponse.msgType.GetEnumDescription() + " for WPID packet");
                                             break;
                                         }
                                     }
                                     else
                                     {
-                                        step3Result.UpdateTestResult(TestResult.Fail);
+                                        step3Result.UpdateTestResult(TestResult.FAIL);
                                         step3Result.UpdateTestDesc("TPT didn't respond for WPID data packet at logged at " + StaticHelpers.FormatTime(WIDpacket.dStartTime));
 
                                     }
@@ -267,7 +267,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 }
                                 // The all-ACK description is written only if the last update left
                                 // step 3 at Pass.
-                                if(step3Result.TestResult == TestResult.Pass)
+                                if(step3Result.TestResult == TestResult.PASS)
                                 {
                                     step3Result.UpdateTestDesc("TPT responded with ACK response for all WPID data packets");
 
@@ -292,13 +292,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     else
                     {
                         testobj.UpdateTestDesc("TPT failed to log data packets between the CFG and SRQ/en data packet");
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                 }
 
 

@@ -118,7 +118,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -167,11 +167,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                     // same check as in WID_001.
                                     if (ptxCapBit5.DecodedVal == 0x01)
                                     {
-                                        step1Result.UpdateTestResult(TestResult.Pass);
+                                        step1Result.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
-                                        step1Result.UpdateTestResult(TestResult.Fail);
+                                        step1Result.UpdateTestResult(TestResult.FAIL);
 
                                     }
                                     ObjComm.objhelper.UpdateTestResultswithMapping(step1Result, Respmsg, "TPT has transmitted CAP data packet with WPID bit set to 0x01");
@@ -179,7 +179,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 }
                                 else
                                 {
-                                    step1Result.UpdateTestResult(TestResult.Fail);
+                                    step1Result.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(step1Result, Respmsg, "TPT responded with " + Respmsg.msgType.GetEnumDescription() + " for GRQ/PTxCAP data packet");
                                     testobj.AddTest(step1Result);
                                 }
@@ -187,14 +187,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             }
                             else
                             {
-                                step1Result.UpdateTestResult(TestResult.Fail);
+                                step1Result.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(step1Result, msg, "CAP data packet was not found");
                                 testobj.AddTest(step1Result);
                             }
                         }
                         else
                         {
-                            step1Result.UpdateTestResult(TestResult.Fail);
+                            step1Result.UpdateTestResult(TestResult.FAIL);
                             step1Result.UpdateTestDesc("TPT failed to log GRQ/ptXcap packet");
                             ObjComm.objhelper.UpdateTestResultswithMapping(step1Result, sequence.First().GlobalPktIndex, sequence.First().dStartTime, sequence.Last().dStopTime);
                             testobj.AddTest(step1Result);
@@ -221,24 +221,24 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 {
                                     if (WIDpktResponse.msgType == MsgType.ACK)
                                     {
-                                        step3Result.UpdateTestResult(TestResult.Pass);
+                                        step3Result.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
-                                        step3Result.UpdateTestResult(TestResult.Fail);
+                                        step3Result.UpdateTestResult(TestResult.FAIL);
                                         ObjComm.objhelper.UpdateTestResultswithMapping(step3Result, WIDpktResponse, "TPT responded with " + WIDpktResponse.msgType.GetEnumDescription() + " for WPID packet");
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    step3Result.UpdateTestResult(TestResult.Fail);
+                                    step3Result.UpdateTestResult(TestResult.FAIL);
                                     step3Result.UpdateTestDesc("TPT didn't respond for WPID data packet at logged at " + StaticHelpers.FormatTime(WIDpacket.dStartTime));
 
                                 }
 
                             }
-                            if (step3Result.TestResult == TestResult.Pass)
+                            if (step3Result.TestResult == TestResult.PASS)
                             {
                                 step3Result.UpdateTestDesc("TPT responded with ACK response for all WPID data packets");
 
@@ -253,7 +253,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         {
                             // Finding no WPID packet is the passing outcome for this test, even
                             // though the description reads as a failure.
-                            step2Result.UpdateTestResult(TestResult.Pass);
+                            step2Result.UpdateTestResult(TestResult.PASS);
                             step2Result.UpdateTestDesc("TPT failed to log a WPID data packet");
                         }
                         testobj.AddTest(step2Result);
@@ -261,13 +261,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     else
                     {
                         testobj.UpdateTestDesc("TPT failed to log data packets between the CFG and SRQ/en data packet");
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                 }
 
 

@@ -84,7 +84,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestIncomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return retVal;
@@ -128,7 +128,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             // Stops at the first disallowed packet, so only that one is reported.
                             if (!negcommonMsgtypes.Contains(nxt.msgType) && !CommonHelper.allPropMsgTypes.Contains(nxt.msgType))
                             {
-                                itest1.UpdateTestResult(TestResult.Failed);
+                                itest1.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithTimeMapping(itest1, nxt.dStartTime, nxt.dStopTime, (FWAppObj.FWHost.appModeState == QIAppMode.QiAppMode_MPP) ? "TPT logged " + EnumHelper.GetEnumDescription(nxt.msgType) + " not in the set of (FOD, SRQ, GRQ, WPID, PROP data packets)" 
                                     :
                                     "TPT logged " + EnumHelper.GetEnumDescription(nxt.msgType) + " not in the set of (EPT, FOD, SRQ, GRQ, WPID, PROP data packets)");
@@ -139,10 +139,10 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             {
                                 // Passed is set for each allowed packet. With a non-empty window,
                                 // a run with no disallowed packet always ends as Passed.
-                                itest1.UpdateTestResult(TestResult.Passed);
+                                itest1.UpdateTestResult(TestResult.PASS);
                             }
                         }
-                        if (itest1.TestResult == TestResult.Passed)
+                        if (itest1.TestResult == TestResult.PASS)
                             itest1.UpdateTestDesc((FWAppObj.FWHost.appModeState == QIAppMode.QiAppMode_MPP) ? "All logged data packets are in set of (FOD, SRQ, GRQ, WPID, PROP data packets)"
                                  :
                                  "All logged data packets are in set of (EPT, FOD, SRQ, GRQ, WPID, PROP data packets)");
@@ -152,14 +152,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     {
                         // These paths mark the parent result and never add itest1.
                         testobj.UpdateTestDesc("TPT failed to log data packets in Negotiation Phase");
-                        testobj.UpdateTestResult(TestResult.TestIncomplete);
+                        testobj.UpdateTestResult(TestResult.INCOMPLETE);
 
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
-                    testobj.UpdateTestResult(TestResult.TestIncomplete);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
 
                 }
             }

@@ -79,7 +79,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TestIncomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return retVal;
@@ -112,7 +112,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         List<QIMsg> BeforeSRQrpr_Ack = BeforeSRQrpr.FindAll(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Param).DecodedVal == 2);
                         if (BeforeSRQrpr_Ack.Count > 0)
                         {
-                            itest3.UpdateTestResult(TestResult.Passed);
+                            itest3.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest3, BeforeSRQrpr_Ack.First().GlobalPktIndex, BeforeSRQrpr_Ack.First().dStartTime, BeforeSRQrpr_Ack.Last().dStopTime, string.Format("TPT logged {0} SRQ/rpr data packets", BeforeSRQrpr_Ack.Count));
                             // itest3 is added before the parameter check, so a failure in itest1
                             // still leaves itest3 passed.
@@ -124,10 +124,10 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 ssPkt = nxt.iMsgElements.GetMsgElement(MsgDecodedEnum.Interrogation).DecodedVal;
                                 // 49 is the decimal value of 0x31.
                                 if (ssPkt == 49)
-                                    itest1.UpdateTestResult(TestResult.Passed);
+                                    itest1.UpdateTestResult(TestResult.PASS);
                                 else
                                 {
-                                    itest1.UpdateTestResult(TestResult.Failed);
+                                    itest1.UpdateTestResult(TestResult.FAIL);
                                     // The parameter is shown in hex. For example, 48 is logged as
                                     // 0x30.
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest1, nxt, string.Format("TPT logged SRQ/rpr with parameter as 0x{0:X}", (long)ssPkt));
@@ -137,7 +137,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                     return false;
                                 }
                             }
-                            if (itest1.TestResult == TestResult.Passed)
+                            if (itest1.TestResult == TestResult.PASS)
                             {
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest1, BeforeSRQrpr_Ack.First().GlobalPktIndex, BeforeSRQrpr_Ack.First().dStartTime, BeforeSRQrpr_Ack.Last().dStopTime, "TPT logged all SRQ/rpr with parameter as 0x31");
                                 testobj.AddTest(itest1, true);
@@ -147,7 +147,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         else
                         {
                             // With no SRQ/rpr present, itest1 is never added.
-                            itest3.UpdateTestResult(TestResult.Failed);
+                            itest3.UpdateTestResult(TestResult.FAIL);
                             itest3.UpdateTestDesc("TPT failed to log SRQ/rpr data packet");
                             testobj.AddTest(itest3, true);
                         }
@@ -157,14 +157,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     else
                     {
                         testobj.UpdateTestDesc("TPT failed to log data packets in Negotiation Phase");
-                        testobj.UpdateTestResult(TestResult.TestIncomplete);
+                        testobj.UpdateTestResult(TestResult.INCOMPLETE);
 
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
-                    testobj.UpdateTestResult(TestResult.TestIncomplete);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
                 }
             }
             

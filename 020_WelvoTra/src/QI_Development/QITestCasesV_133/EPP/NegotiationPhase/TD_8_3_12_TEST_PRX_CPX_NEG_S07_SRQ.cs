@@ -105,7 +105,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             }
             else {
                 // An empty helper list means ExecuteTestcase skipped the capture or was never run.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return result;
@@ -163,7 +163,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 // request values above 0x06 and below 0xF0 are reserved
                                 if (reserved > lower_limit && reserved < upper_limit)
                                 {
-                                    itest.UpdateTestResult(TestResult.Fail);
+                                    itest.UpdateTestResult(TestResult.FAIL);
 
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest, srq, string.Format("TPT logged SRQ data packet with request as 0x{0:X}", (int)reserved));
                                     testobj.AddTest(itest, true);
@@ -177,14 +177,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 {
                                     // Pass is written on every non-reserved packet. Because of the
                                     // break above, a Fail is never overwritten.
-                                    itest.UpdateTestResult(TestResult.Pass);
+                                    itest.UpdateTestResult(TestResult.PASS);
                                 }
 
                             }
 
                             // The Pass mapping spans from the first SRQ checked to the last one,
                             // so the report points at the whole checked range.
-                            if (itest.TestResult == TestResult.Pass)
+                            if (itest.TestResult == TestResult.PASS)
                             {
                          
                                     // The message prints lower_limit as a double, so it reads "6"
@@ -205,7 +205,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         {
                             // No SRQ packets before SRQ/en counts as Incomplete, not Fail, because
                             // this check has nothing to judge.
-                            itest.UpdateTestResult(TestResult.Incomplete);
+                            itest.UpdateTestResult(TestResult.INCOMPLETE);
                             itest.UpdateTestDesc("TPT failed to log mandatory SRQ data packets in the Negotiation Phase");
 
                             testobj.AddTest(itest, true);
@@ -217,14 +217,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         // These failures set the parent result directly and do not add the
                         // subtest.
                         testobj.UpdateTestDesc("TPT failed to log data packets in Negotiation Phase");
-                        testobj.UpdateTestResult(TestResult.Incomplete);
+                        testobj.UpdateTestResult(TestResult.INCOMPLETE);
 
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
-                    testobj.UpdateTestResult(TestResult.Incomplete);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
 
                 }
             }
@@ -339,7 +339,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -396,11 +396,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             QIMsgElement srq_reserved_bits = ObjComm.objhelper.GetQIdecodedElement(srq.iMsgElements, MsgDecodedEnum.Reserved);
                             if (srq_reserved_bits.DecodedVal == 0)
                             {
-                                itest1.UpdateTestResult(TestResult.Pass);
+                                itest1.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
-                                itest1.UpdateTestResult(TestResult.Fail);
+                                itest1.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest1, srq, string.Format("Reserved bits for {0} data packet is set to {1}", SpecificRequestField, srq_reserved_bits.DecodedVal));
                                 testobj.AddTest(itest1, true);
                                 // Stops at the first packet whose reserved bits are not zero; that
@@ -409,7 +409,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             }
                         }
 
-                        if (itest1.TestResult == TestResult.Pass)
+                        if (itest1.TestResult == TestResult.PASS)
                         {
 
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest1, srq_pkts_maxphase.First().GlobalPktIndex, srq_pkts_maxphase.First().dStartTime, srq_pkts_maxphase.Last().dStopTime, string.Format("All reserved bits set in all logged {0} data packets are set to ZERO", SpecificRequestField));
@@ -423,7 +423,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
 
                         // The Pass result here is kept together with a "failed to log"
                         // description.
-                        itest0.UpdateTestResult(TestResult.Pass);
+                        itest0.UpdateTestResult(TestResult.PASS);
                         itest0.UpdateTestDesc(string.Format("TPT failed to log {0} data packet", SpecificRequestField));
                         // This assumes the negotiation phase holds at least one message; First()
                         // throws on an empty list, and the exception is only logged.
@@ -436,7 +436,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 else
                 {
 
-                    itest0.UpdateTestResult(TestResult.Incomplete);
+                    itest0.UpdateTestResult(TestResult.INCOMPLETE);
                     itest0.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
                     testobj.AddTest(itest0, true);
 

@@ -92,7 +92,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -161,30 +161,30 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
 
                                         // Once Fail is set it is never overwritten, so the first
                                         // out-of-range packet is the one reported.
-                                        if (Tstart.TestResult != TestResult.Fail)
+                                        if (Tstart.TestResult != TestResult.FAIL)
                                         {
                                             // The allowed window is 11.5 ms to 19 ms inclusive;
                                             // only values outside it fail.
                                             if (T_start < 0.0115 || T_start > 0.019)
                                             {
-                                                Tstart.UpdateTestResult(TestResult.Fail);
+                                                Tstart.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.objhelper.UpdateTestResultswithMapping(Tstart, prepkt.GlobalPktIndex, prepkt.dStopTime, pkt.dStartheaderTime, "Measured Tstart is " + StaticHelpers.FormatTime(T_start, Units.ms));
                                             }
                                             else
                                             {
 
-                                                Tstart.UpdateTestResult(TestResult.Pass);
+                                                Tstart.UpdateTestResult(TestResult.PASS);
 
                                             }
                                         }
 
-                                        if (Tsilent.TestResult != TestResult.Fail)
+                                        if (Tsilent.TestResult != TestResult.FAIL)
                                         {
                                             // A value of exactly 6 ms passes here, although the
                                             // pass message says "Tsilent > 6 ms".
                                             if (T_silent < 0.006)
                                             {
-                                                Tsilent.UpdateTestResult(TestResult.Fail);
+                                                Tsilent.UpdateTestResult(TestResult.FAIL);
 
                                                 ObjComm.objhelper.UpdateTestResultswithMapping(Tsilent, prepkt.GlobalPktIndex, prepkt.dStopTime, pkt.dStartTime, "Measured Tsilent is " + StaticHelpers.FormatTime(T_silent, Units.ms));
 
@@ -193,7 +193,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                             else
                                             {
 
-                                                Tsilent.UpdateTestResult(TestResult.Pass);
+                                                Tsilent.UpdateTestResult(TestResult.PASS);
 
                                             }
                                         }
@@ -205,17 +205,17 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                         // whole test Incomplete and stops the loop. The subtests
                                         // are still added with whatever verdicts they already had.
                                         ObjComm.objhelper.UpdateTestResultswithMapping(testobj, pkt, "TPT failed to transmit response before " + EnumHelper.GetEnumDescription(pkt.msgType, true) + " packet");
-                                        testobj.UpdateTestResult(TestResult.Incomplete);
+                                        testobj.UpdateTestResult(TestResult.INCOMPLETE);
                                         break;
                                     }
                                 }
 
-                                if (Tstart.TestResult == TestResult.Pass)
+                                if (Tstart.TestResult == TestResult.PASS)
                                 {
 
                                     ObjComm.objhelper.UpdateTestResultswithMapping(Tstart, data_pkts.First().GlobalPktIndex, data_pkts.First().dStartTime, data_pkts.Last().dStopTime, "All measured time intervals Tstart satisfy 11.5 ms ≤ Tstart ≤ 19 ms");
                                 }
-                                if (Tsilent.TestResult == TestResult.Pass)
+                                if (Tsilent.TestResult == TestResult.PASS)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(Tsilent, data_pkts.First().GlobalPktIndex, data_pkts.First().dStartTime, data_pkts.Last().dStopTime, "All measured time intervals Tsilent satisfy Tsilent > 6 ms");
                                 }
@@ -230,28 +230,28 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             {
 
                                 testobj.UpdateTestDesc("TPT failed to log CFG packet");
-                                testobj.UpdateTestResult(TestResult.Incomplete);
+                                testobj.UpdateTestResult(TestResult.INCOMPLETE);
 
                             }
                         }
                         else
                         {
                             testobj.UpdateTestDesc("PRx failed to enter configuration phase, verify the setup and rerun");
-                            testobj.UpdateTestResult(TestResult.Incomplete);
+                            testobj.UpdateTestResult(TestResult.INCOMPLETE);
 
                         }
                     }
                     else
                     {
                         testobj.UpdateTestDesc("TPT failed to log data packets in Negotiation Phase");
-                        testobj.UpdateTestResult(TestResult.Incomplete);
+                        testobj.UpdateTestResult(TestResult.INCOMPLETE);
                     }
                 }
                 else
                 {
 
                     testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
-                    testobj.UpdateTestResult(TestResult.Incomplete);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
 
                 }
             }

@@ -114,7 +114,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             {
                 //Create specific Subtest to notify the user on the error
                 var subtests_result = new QITestResult("Testcase is applicable to PRx, which supports Wireless Power ID functionality", 1);                
-                subtests_result.UpdateTestResult(TestResult.Not_Applicable);
+                subtests_result.UpdateTestResult(TestResult.NA);
                 this.testCase.TestResultObject.AddTest(subtests_result, true);
 
             }
@@ -138,7 +138,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Selected);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotSelected);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -213,28 +213,28 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                     }
                                     else
                                     {
-                                        case1_result.UpdateTestResult(TestResult.Not_Selected);
+                                        case1_result.UpdateTestResult(TestResult.NotSelected);
                                     }
                                     ObjComm.objhelper.UpdateTestResultswithMapping(case1_result, capresponse, "WPID bit set to 0x01 in CAP data packet");
                                     testobj.AddTest(case1_result, true);
                                 }
                                 else
                                 {
-                                    case1_result.UpdateTestResult(TestResult.Not_Selected);
+                                    case1_result.UpdateTestResult(TestResult.NotSelected);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(case1_result, capresponse, "TPT responded with " + EnumHelper.GetEnumDescription((Enum)capresponse.msgType, true) + " for GRQ/CAP data packet");
                                     testobj.AddTest(case1_result, true);
                                 }
                             }
                             else
                             {
-                                case1_result.UpdateTestResult(TestResult.Not_Selected);
+                                case1_result.UpdateTestResult(TestResult.NotSelected);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(case1_result, cap, "CAP data packet was not found");
                                 testobj.AddTest(case1_result, true);
                             }
                         }
                         else
                         {
-                            case1_result.UpdateTestResult(TestResult.Not_Selected);
+                            case1_result.UpdateTestResult(TestResult.NotSelected);
                             case1_result.UpdateTestDesc("TPT failed to log GRQ/CAP packet", -1);
                             // negMessages is known to be non-empty here, so First and Last are
                             // safe.
@@ -261,7 +261,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 // Once one packet fails the ACK check, later packets skip the
                                 // response lookup, so the first failure stays on record; the
                                 // checksum check still runs for every packet.
-                                if (case3_result.TestResult != TestResult.Not_Selected)
+                                if (case3_result.TestResult != TestResult.NotSelected)
                                 {
                                     var capresponse = (ObjComm.objhelper).GetQImessageResponse(negMessages, item, MsgDecodedEnum.RespMsg);
                                     if(capresponse != null)
@@ -272,13 +272,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                         }
                                         else
                                         {
-                                            case3_result.UpdateTestResult(TestResult.Not_Selected);
+                                            case3_result.UpdateTestResult(TestResult.NotSelected);
                                             ObjComm.objhelper.UpdateTestResultswithMapping(case3_result, capresponse, "TPT responded with " + EnumHelper.GetEnumDescription((Enum)capresponse.msgType, true) + " for WPID packet");
                                         }
                                     }
                                     else
                                     {
-                                        case3_result.UpdateTestResult(TestResult.Not_Selected);
+                                        case3_result.UpdateTestResult(TestResult.NotSelected);
                                         case3_result.UpdateTestDesc("TPT didn't respond for WPID data packet at logged at " + StaticHelpers.FormatTime(item.dStartTime), -1);
                                     }                                     
                                 }
@@ -325,7 +325,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         }
                         else
                         {
-                            case2_result.UpdateTestResult(TestResult.Not_Selected);
+                            case2_result.UpdateTestResult(TestResult.NotSelected);
                             case2_result.UpdateTestDesc("TPT failed to log WPID data packets", -1);
                             ObjComm.objhelper.UpdateTestResultswithMapping(case2_result, negMessages.First().GlobalPktIndex, negMessages.First().dStartTime, negMessages.Last().dStopTime);
                             testobj.AddTest(case2_result, true);
@@ -334,13 +334,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     else
                     {
                         testobj.UpdateTestDesc("TPT failed to log data packets between the CFG and SRQ/en data packet", -1);
-                        testobj.UpdateTestResult(TestResult.Not_Selected);
+                        testobj.UpdateTestResult(TestResult.NotSelected);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun", -1);
-                    testobj.UpdateTestResult(TestResult.Not_Selected);
+                    testobj.UpdateTestResult(TestResult.NotSelected);
                 }
 
             }

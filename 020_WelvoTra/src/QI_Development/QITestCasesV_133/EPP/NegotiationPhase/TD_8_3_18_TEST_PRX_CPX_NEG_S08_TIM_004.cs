@@ -114,7 +114,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Selected);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotSelected);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -182,7 +182,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         }
                         else
                         {
-                            subtestresult.UpdateTestResult(TestResult.Not_Selected);
+                            subtestresult.UpdateTestResult(TestResult.NotSelected);
                             subtestresult.UpdateTestDesc("TPT failed to log RP data packets" , -1);
                         }
                         testobj.AddTest(subtestresult, true);
@@ -190,7 +190,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 }
                 else
                 {
-                    subtestresult.UpdateTestResult(TestResult.Not_Selected);
+                    subtestresult.UpdateTestResult(TestResult.NotSelected);
                     subtestresult.UpdateTestDesc("TPT failed to log RP data packet", -1);
                     testobj.AddTest(subtestresult, true);
                 }
@@ -198,7 +198,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             }
             catch (Exception e)
             {
-                subtestresult.UpdateTestResult(TestResult.Not_Selected);
+                subtestresult.UpdateTestResult(TestResult.NotSelected);
                 testobj.AddTest(subtestresult, true);
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, string.Format("{0} {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e));
             }
@@ -236,7 +236,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             tresponse_5ms_15ms.UpdateTestResult(TestResult.PASS);
                         else
                         {
-                            tresponse_5ms_15ms.UpdateTestResult(TestResult.Not_Selected);
+                            tresponse_5ms_15ms.UpdateTestResult(TestResult.NotSelected);
                             ObjComm.objhelper.UpdateTestResultswithMapping(tresponse_5ms_15ms, item.GlobalPktIndex, item.dStopTime, targetMessage.dStartTime, "TPT transmitted with tresponse of " + StaticHelpers.FormatTime(diff));
                             testobj.AddTest(tresponse_5ms_15ms, true);
                             break;
@@ -273,7 +273,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             {
                 // This result is never added to testobj, so the message is not shown.
                 tresponse_5ms_15ms.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun", -1);
-                tresponse_5ms_15ms.UpdateTestResult(TestResult.Not_Selected);
+                tresponse_5ms_15ms.UpdateTestResult(TestResult.NotSelected);
             }
         }
         #endregion Validation 

@@ -87,7 +87,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -124,7 +124,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     if (cfg != null)
                     {
                         ObjComm.objhelper.UpdateTestResultswithMapping(tr3_result, cfg, "TPT transmitted CFG data packet");
-                        tr3_result.UpdateTestResult(TestResult.Pass);
+                        tr3_result.UpdateTestResult(TestResult.PASS);
 
                         testobj.AddTest(tr3_result);
 
@@ -144,11 +144,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 // runs to the last message of the pair.
                                 stopindex = (int)Attachdetach.FindIndex(x => x == askList[63]);
 
-                                tr1_result.UpdateTestResult(TestResult.Pass);
+                                tr1_result.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
-                                tr1_result.UpdateTestResult(TestResult.Fail);
+                                tr1_result.UpdateTestResult(TestResult.FAIL);
                             }
                             tr1_result.UpdateTestDesc(string.Format("TPT logged {0} CE data packets", askList.Count));
 
@@ -181,12 +181,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                         // stops the loop, so later replies are not checked.
                                         if (response?.msgType == MsgType.SRQ)
                                         {
-                                            tr2_result.UpdateTestResult(TestResult.Pass);
+                                            tr2_result.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
                                             ObjComm.objhelper.UpdateTestResultswithMapping(tr2_result, response, string.Format("TPT logged {0} response to SRQ/en data packet", EnumHelper.GetEnumDescription(response.msgType)));
-                                            tr2_result.UpdateTestResult(TestResult.Fail);
+                                            tr2_result.UpdateTestResult(TestResult.FAIL);
                                             testobj.AddTest(tr2_result);
                                             break;
                                         }
@@ -195,7 +195,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                     // SRQ. If no SRQ asked for a reply, the loop never runs, and
                                     // whether subtest 2 is added depends on the result it was
                                     // created with.
-                                    if (tr2_result.TestResult == TestResult.Pass)
+                                    if (tr2_result.TestResult == TestResult.PASS)
                                     {
                                         ObjComm.objhelper.UpdateTestResultswithMapping(tr2_result, repPkts.First().GlobalPktIndex, repPkts.First().dStartTime, repPkts.Last().dStopTime, "TPT responded with NAK for all SRQ/en packets");
                                         testobj.AddTest(tr2_result);
@@ -217,14 +217,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                     if (ce == null)
                                     {
                                         tr4_result.UpdateTestDesc("TPT failed to log CE data packet within 60 sec of transmitting CFG data packet");
-                                        tr4_result.UpdateTestResult(TestResult.Fail);
+                                        tr4_result.UpdateTestResult(TestResult.FAIL);
                                         testobj.AddTest(tr4_result);
                                     }
                                 }
                                 else
                                 {
                                     tr4_result.UpdateTestDesc("TPT failed to log data packets");
-                                    tr4_result.UpdateTestResult(TestResult.Fail);  testobj.AddTest(tr4_result);
+                                    tr4_result.UpdateTestResult(TestResult.FAIL);  testobj.AddTest(tr4_result);
                                 }
 
                                 var rp8 = SelectRange.Find(x => x.msgType == MsgType.RP);
@@ -234,12 +234,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 if (rp != null)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(tr5_result, rp, "TPT logged RP data packet");
-                                    tr5_result.UpdateTestResult(TestResult.Pass);
+                                    tr5_result.UpdateTestResult(TestResult.PASS);
                                 }
                                 else if (rp8 != null)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(tr5_result, rp8, "TPT logged RP8 data packet");
-                                    tr5_result.UpdateTestResult(TestResult.Fail);
+                                    tr5_result.UpdateTestResult(TestResult.FAIL);
                                 }
                                 else
                                 {
@@ -247,7 +247,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                     // CFG-to-stop window is mapped as the evidence for the
                                     // failure.
                                     ObjComm.objhelper.UpdateTestResultswithMapping(tr5_result, SelectRange.First().GlobalPktIndex, SelectRange.First().dStopTime, SelectRange.Last().dStartTime, "TPT unable to log RP and RP8 data packets");
-                                    tr5_result.UpdateTestResult(TestResult.Fail);
+                                    tr5_result.UpdateTestResult(TestResult.FAIL);
 
                                 }
 
@@ -256,7 +256,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             else
                             {
                                 tr5_result.UpdateTestDesc("TPT failed to log data packets");
-                                tr5_result.UpdateTestResult(TestResult.Fail);  testobj.AddTest(tr5_result);
+                                tr5_result.UpdateTestResult(TestResult.FAIL);  testobj.AddTest(tr5_result);
                             }
                        
                            
@@ -265,7 +265,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         {
                             // No alert CE packet at all. Subtests 2, 4 and 5 are not evaluated.
                             tr1_result.UpdateTestDesc("TPT failed to log CE data packet");
-                            tr1_result.UpdateTestResult(TestResult.Fail);   testobj.AddTest(tr1_result);
+                            tr1_result.UpdateTestResult(TestResult.FAIL);   testobj.AddTest(tr1_result);
                         }
                        
                     }
@@ -274,13 +274,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         // Without CFG, none of the other subtests can be located, so only subtest
                         // 3 is recorded.
                         tr3_result.UpdateTestDesc("TPT failed to log CFG packet");
-                        tr3_result.UpdateTestResult(TestResult.Fail); testobj.AddTest(tr3_result);
+                        tr3_result.UpdateTestResult(TestResult.FAIL); testobj.AddTest(tr3_result);
                     }
                 }
                 else
                 {
                     // The failure is written on the parent result, not on a numbered subtest.
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("TPT failed to transmit the Digital Ping");
                     flag = false;
                 }

@@ -82,7 +82,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -207,7 +207,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                             ss2.UpdateTestResult(TestResult.PASS);
                                         else
                                         {
-                                            ss2.UpdateTestResult(TestResult.ERROR);
+                                            ss2.UpdateTestResult(TestResult.Error);
                                             ObjComm.objhelper.UpdateTestResultswithMapping(ss2, response, "TPT responded with " + EnumHelper.GetEnumDescription(response.msgType) + " for "+FODField+" packet");
                                             testobj.AddTest(ss2);
                                             break;
@@ -215,7 +215,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                     }
                                     else
                                     {
-                                        ss2.UpdateTestResult(TestResult.ERROR);
+                                        ss2.UpdateTestResult(TestResult.Error);
                                         ObjComm.objhelper.UpdateTestResultswithMapping(ss2, item, "TPT failed to transmit response for " + FODField + " packet");
                                         testobj.AddTest(ss2);
                                         break;
@@ -311,7 +311,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(ss3, Fodfields[0].GlobalPktIndex, Fodfields[0].dStartTime,
                                         _2ndRPOrLastMsg.dStartTime, "TPT failed to log packets between " + FODField + " and 2nd RP8 data packet");
-                                    ss3.UpdateTestResult(TestResult.ERROR);
+                                    ss3.UpdateTestResult(TestResult.Error);
                                     testobj.AddTest(ss3);
                                 }
                             }
@@ -321,14 +321,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 // FOD packet with the expected value was logged.
                                 ObjComm.objhelper.UpdateTestResultswithMapping(ss1, nsn.qIMsgs.First().GlobalPktIndex,
                                     nsn.qIMsgs.First().dStartTime, nsn.qIMsgs.Last().dStopTime, "TPT failed to log " + FODField + " packet");
-                                ss1.UpdateTestResult(TestResult.ERROR);
+                                ss1.UpdateTestResult(TestResult.Error);
                                 testobj.AddTest(ss1);
                             }
                         }
                         else
                         {
                             ss1.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
-                            ss1.UpdateTestResult(TestResult.ERROR);
+                            ss1.UpdateTestResult(TestResult.Error);
                             testobj.AddTest(ss1);
                         }
                     }
@@ -336,13 +336,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     {
                         // RP8 packets were not found in the phase that was returned.
                         testobj.UpdateTestDesc("TPT didn't logged RP packet");
-                        testobj.UpdateTestResult(TestResult.ERROR);
+                        testobj.UpdateTestResult(TestResult.Error);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("TPT didn't logged RP8 packet");
-                    testobj.UpdateTestResult(TestResult.ERROR);
+                    testobj.UpdateTestResult(TestResult.Error);
                 }
             }
             catch (Exception ex)

@@ -84,7 +84,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -150,7 +150,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 // request itself, so the report always points at a captured
                                 // packet.
                                 ObjComm.objhelper.UpdateTestResultswithMapping(ss2, response ?? item, "TPT logged " + (response != null ? EnumHelper.GetEnumDescription(response.msgType) : "no") + " response to SRQ/en data packet");
-                                ss2.UpdateTestResult(TestResult.ERROR);
+                                ss2.UpdateTestResult(TestResult.Error);
                                 testobj.AddTest(ss2);
                                 break;
                             }
@@ -183,7 +183,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                 }
                                 else
                                 {
-                                    ss3.UpdateTestResult(TestResult.ERROR);
+                                    ss3.UpdateTestResult(TestResult.Error);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(ss3, nextPackets.First().GlobalPktIndex, nextPackets.First().dStartTime,
                                         nextPackets.Last().dStopTime, string.Format("{0} 64 data packets after last sent {1} response pattern", "TPT failed to log", ExpectedResponse));
                                 }
@@ -215,7 +215,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             }
                             else
                             {
-                                ss3.UpdateTestResult(TestResult.ERROR);
+                                ss3.UpdateTestResult(TestResult.Error);
                                 ss3.UpdateTestDesc(string.Format("{0} data packets after last sent {1} response pattern", "TPT failed to log", ExpectedResponse));
                                 testobj.AddTest(ss3);
                             }
@@ -225,13 +225,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
 
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.ERROR);
+                        testobj.UpdateTestResult(TestResult.Error);
                         testobj.UpdateTestDesc("TPT failed to log SRQ data packet", -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.ERROR);
+                    testobj.UpdateTestResult(TestResult.Error);
                     testobj.UpdateTestDesc("TPT failed to transmit the Digital Ping", -1);
                 }
 

@@ -115,12 +115,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             int firstRPindex = _rprLst.FindIndex(0, x => x.iMsgInd == RPS[0].iMsgInd);
                             if (firstRPindex > 64)
                             {
-                                dataPktCnt_Log.UpdateTestResult(TestResult.Fail);
+                                dataPktCnt_Log.UpdateTestResult(TestResult.FAIL);
                                 dataPktCnt_Log.UpdateTestDesc("TPT failed to log RP data packet within the first 64 received data packets", -1);
                             }
                             else
                             {
-                                dataPktCnt_Log.UpdateTestResult(TestResult.Pass);
+                                dataPktCnt_Log.UpdateTestResult(TestResult.PASS);
                                 dataPktCnt_Log.UpdateTestDesc(string.Format("TPT has received {0} RP data packets", RPS.Count), -1);
                             }
                         }
@@ -135,7 +135,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             }
                             else
                             {
-                                dataPktCnt_Log.UpdateTestResult(TestResult.Fail);
+                                dataPktCnt_Log.UpdateTestResult(TestResult.FAIL);
                                 dataPktCnt_Log.UpdateTestDesc("TPT failed to log RP data packets", -1);
                             }
                         }

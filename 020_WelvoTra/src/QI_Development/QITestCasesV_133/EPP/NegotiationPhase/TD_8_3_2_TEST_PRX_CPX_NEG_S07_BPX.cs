@@ -129,7 +129,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 if (srq_fsk != null)
                 {
                     outcome = true;
-                    srqDataPktLogged.UpdateTestResult(TestResult.Pass);
+                    srqDataPktLogged.UpdateTestResult(TestResult.PASS);
                     ObjComm.objhelper.UpdateTestResultswithMapping(srqDataPktLogged, srq_fsk, "TPT logged " + SpecificRequestField + " at " + srq_fsk.dStartTime.FormatTime(Units.sec));
                     bool responseCombiLogged = false;
                     iMsg shutDown = QiPktData.allmgs.Find(x => x.msgType == MsgType.SHUTDOWN && x.dStartTime > srq_fsk.dStopTime);
@@ -175,7 +175,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     // still marked Pass, with a description stating the request was not logged.
                     if (_ppt != null && (_ppt.qIMsgs?.Count > 0))
                     {
-                        srqDataPktLogged.UpdateTestResult(TestResult.Pass);
+                        srqDataPktLogged.UpdateTestResult(TestResult.PASS);
                         ObjComm.objhelper.UpdateTestResultswithMapping(srqDataPktLogged, _ppt.qIMsgs.First().GlobalPktIndex, _ppt.qIMsgs.First().dStartTime, _ppt.qIMsgs.Last().dStopTime, "TPT failed to log " + SpecificRequestField+" data packet");
                     }
                     else
@@ -213,7 +213,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     // count row is Marginal.
                     if (_64DataPkts.Count >= ReqPktsCntToLog)
                     {
-                        itest64Datachk.UpdateTestResult(TestResult.Pass);
+                        itest64Datachk.UpdateTestResult(TestResult.PASS);
                         _64DataPkts = _64DataPkts.Take(ReqPktsCntToLog).ToList();
                         ValidateReceivedDataPkts(loggedpktsInSet, ReqPktsCntToLog, _64DataPkts);
                     }
@@ -254,13 +254,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     if (!subSetMsgTypes.Contains(_64DataPkts[j].msgType))
                     {
                         isdatapktInSet = false;
-                        loggedpktsInSet.UpdateTestResult(TestResult.Fail);
+                        loggedpktsInSet.UpdateTestResult(TestResult.FAIL);
                         ObjComm.objhelper.UpdateTestResultswithMapping(loggedpktsInSet, _64DataPkts[j], "TPT logged " + _64DataPkts[j].msgType.GetEnumDescription() + " at " + _64DataPkts[j].dStartTime.FormatTime(Units.sec));
                     }
                 }
                 if (isdatapktInSet)
                 {
-                    loggedpktsInSet.UpdateTestResult(TestResult.Pass);
+                    loggedpktsInSet.UpdateTestResult(TestResult.PASS);
                     ObjComm.objhelper.UpdateTestResultswithMapping(loggedpktsInSet, _64DataPkts.First().GlobalPktIndex, _64DataPkts.First().dStartTime, _64DataPkts.Last().dStopTime
                         , "All logged data packets are in the set {CE, CHS, EPT, PROP, RP8}");
                 }

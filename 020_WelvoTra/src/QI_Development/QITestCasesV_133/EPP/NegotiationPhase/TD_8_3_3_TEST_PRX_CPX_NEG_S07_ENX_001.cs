@@ -115,12 +115,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         // negotiation, which counts as a pass.
                         if (srq_ack.msgType == MsgType.ReceiveSignalStrengthAmbSignal)
                         {
-                            itest1.UpdateTestResult(TestResult.Pass);
+                            itest1.UpdateTestResult(TestResult.PASS);
                             itest1.UpdateTestDesc("Logged SRQ/en data packet is equals the number Nchanged of elements changes in Power transfer contract");
                         }
                         else if (srq_ack.msgType == MsgType.ReceiveSpecificAcknowledgement)
                         {
-                            itest1.UpdateTestResult(TestResult.Fail);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                             itest1.UpdateTestDesc("Logged SRQ/en data packet is not equals the number Nchanged of elements changes in Power transfer contract");
                         }
                         else

@@ -113,14 +113,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         // 5 W.
                         if (cap.iMsgElements.GetMsgElement(MsgDecodedEnum.NegotiablePowerValue).DecodedVal == (int)Negotiable_Load_Power.Negotiable_Load_Power_5W)
                         {
-                            itest2.UpdateTestResult(TestResult.Pass);
+                            itest2.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest2, cap);
                             itest2.UpdateTestDesc("TPT set Negotiable Load Power in the CAP data packet with 10 (5W)");
                             testobj.AddTest(itest2, true);
                         }
                         else
                         {
-                            itest2.UpdateTestResult(TestResult.Fail);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest2, cap);
                             itest2.UpdateTestDesc("TPT didn't set Negotiable Load Power in the CAP data packet with 10 (5W)");
                             testobj.AddTest(itest2, true);
@@ -130,14 +130,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         // element, and itest2 does the reverse; both expect 10.
                         if (cap.iMsgElements.GetMsgElement(MsgDecodedEnum.PotentialPowerValue).DecodedVal == (int)Negotiable_Load_Power.Negotiable_Load_Power_5W)
                         {
-                            itest3.UpdateTestResult(TestResult.Pass);
+                            itest3.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest3, cap);
                             itest3.UpdateTestDesc("TPT set Potential Load Power in the CAP data packet with 10 (5W)");
                             testobj.AddTest(itest3, true);
                         }
                         else
                         {
-                            itest3.UpdateTestResult(TestResult.Fail);
+                            itest3.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest3, cap);
                             itest3.UpdateTestDesc("TPT didn't set Potential Load Power in the CAP data packet with 10 (5W)");
                             testobj.AddTest(itest3, true);
@@ -164,7 +164,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             // for this request.
                             if (srq_gpAckRcvdMsg != null && srq_gpAckRcvdMsg.msgType == MsgType.ReceiveSpecificAcknowledgement)
                             {
-                                itest4.UpdateTestResult(TestResult.Pass);
+                                itest4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest4, srq_gp);
                                 itest4.UpdateTestDesc("PRx responded NAK for SRQ/gp");
                                 testobj.AddTest(itest4, true);
@@ -182,7 +182,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             // otherwise it is omitted.
                             if (srq_repAckRcvdMsg != null && srq_repAckRcvdMsg.msgType == MsgType.ReceiveSpecificAcknowledgement)
                             {
-                                itest5.UpdateTestResult(TestResult.Pass);
+                                itest5.UpdateTestResult(TestResult.PASS);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest5, srq_rep);
                                 itest5.UpdateTestDesc("PRx responded NAK for SRQ/rep");
                                 testobj.AddTest(itest5, true);
@@ -203,12 +203,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             // of negotiation.
                             if (srq_ack.msgType == MsgType.ReceiveSignalStrengthAmbSignal)
                             {
-                                itest1.UpdateTestResult(TestResult.Pass);
+                                itest1.UpdateTestResult(TestResult.PASS);
                                 itest1.UpdateTestDesc("Logged SRQ/en data packet is equals the number Nchanged of elements changes in Power transfer contract");
                             }
                             else if (srq_ack.msgType == MsgType.ReceiveSpecificAcknowledgement)
                             {
-                                itest1.UpdateTestResult(TestResult.Fail);
+                                itest1.UpdateTestResult(TestResult.FAIL);
                                 itest1.UpdateTestDesc("Logged SRQ/en data packet is not equals the number Nchanged of elements changes in Power transfer contract");
                             }
                             else

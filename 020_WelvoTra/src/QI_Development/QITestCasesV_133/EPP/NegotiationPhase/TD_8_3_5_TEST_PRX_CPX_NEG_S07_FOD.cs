@@ -83,7 +83,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Error);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return Result;
@@ -142,12 +142,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     && x.iMsgElements.GetMsgElement(MsgDecodedEnum.FODType).DecodedVal == FOD_Value);
                     if(QF_packet!=null)
                     {
-                        itest1.UpdateTestResult(TestResult.Passed);
+                        itest1.UpdateTestResult(TestResult.PASS);
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest1, QF_packet, "TPT logged " + FOD_status + " packet at " + StaticHelpers.FormatTime(QF_packet.dStartTime));
                     }
                         else
                     {
-                        itest1.UpdateTestResult(TestResult.Failed);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         // A failure is mapped across the span from the first to the last data
                         // packet because no single packet can be pointed to.
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest1, fod_qf_lst.First().GlobalPktIndex, fod_qf_lst.First().dStartTime, fod_qf_lst.Last().dStopTime, "TPT failed to log the " + FOD_status + " packet");
@@ -157,13 +157,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 else
                 {
                     testobj.UpdateTestDesc("TPT failed to log data packets in Negotiation Phase");
-                    testobj.UpdateTestResult(TestResult.Test_Error);
+                    testobj.UpdateTestResult(TestResult.Error);
                 }
             }
             else
             {
                 testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
-                testobj.UpdateTestResult(TestResult.Test_Error);
+                testobj.UpdateTestResult(TestResult.Error);
             }
 
         }

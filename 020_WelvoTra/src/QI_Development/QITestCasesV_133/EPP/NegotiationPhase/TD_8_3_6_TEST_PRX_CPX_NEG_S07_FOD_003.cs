@@ -76,7 +76,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Error);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return Result;
@@ -124,11 +124,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             // at the first packet with non-zero reserved bits, so that failure
                             // stands.
                             if (ele.DecodedVal == 0)
-                                qi_test1_1.UpdateTestResult(TestResult.Passed);
+                                qi_test1_1.UpdateTestResult(TestResult.PASS);
                             else
                             {
                                 wrng_qiFod = qi;
-                                qi_test1_1.UpdateTestResult(TestResult.Failed);
+                                qi_test1_1.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(qi_test1_1, wrng_qiFod, $"Reserved bits set to {ele.DecodedVal} in FOD packet at {StaticHelpers.FormatTime(wrng_qiFod.dStartTime)}");
                                 // Packets after the first failure are never examined, so a qf or
                                 // rf packet that comes after it is reported as not logged.
@@ -140,14 +140,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         // This runs after the loop, so a missing type replaces Passed or Failed
                         // with Test_Error.
                         VerifyFODqf(qi_test1_1, qf_FODpkt, rf_FODpkt);
-                        if (qi_test1_1.TestResult == TestResult.Passed)
+                        if (qi_test1_1.TestResult == TestResult.PASS)
                             qi_test1_1.UpdateTestDesc($"Reserved bits in all logged FOD data packet are set to zero");
                         testobj.AddTest(qi_test1_1);
                     }
                     else
                     {
                         testobj.UpdateTestDesc("TPT failed to log FOD data packets");
-                        testobj.UpdateTestResult(TestResult.Test_Error);
+                        testobj.UpdateTestResult(TestResult.Error);
                     }
                 }
                 else
@@ -155,7 +155,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     // A missing negotiation phase is reported with the same text as having no FOD
                     // packets.
                     testobj.UpdateTestDesc("TPT failed to log FOD data packets");
-                    testobj.UpdateTestResult(TestResult.Test_Error);
+                    testobj.UpdateTestResult(TestResult.Error);
                 }
             }
             catch(Exception ex)
@@ -174,12 +174,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
         {
             if (FOD_qf == null)
             {
-                itest1.UpdateTestResult(TestResult.Test_Error);
+                itest1.UpdateTestResult(TestResult.Error);
                 itest1.UpdateTestDesc("FOD/qf is not logged",-1);
             }
             if (FOD_rf == null)
             {
-                itest1.UpdateTestResult(TestResult.Test_Error);
+                itest1.UpdateTestResult(TestResult.Error);
                 itest1.UpdateTestDesc("FOD/rf is not logged",-1);
             }
 

@@ -76,7 +76,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Error);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return Result;
@@ -124,7 +124,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             else
                             {
                                 otherpkt = item;
-                                itest1.UpdateTestResult(TestResult.Failed);
+                                itest1.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest1, otherpkt, $"Type field set to {ele.DecodedVal} in FOD data packet at {StaticHelpers.FormatTime(otherpkt.dStartTime)}");
                                 testobj.AddTest(itest1);
                                 // Returning early skips the qf and rf sub-checks, so only the type
@@ -138,7 +138,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
 
                         if (qfpkt != null)
                         {
-                            itest2.UpdateTestResult(TestResult.Passed);
+                            itest2.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest2, qfpkt, "TPT logged FOD/qf data packet at " + StaticHelpers.FormatTime(qfpkt.dStartTime));
                             testobj.AddTest(itest2);
                         }
@@ -148,7 +148,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         }
                         if (rfpkt != null)
                         {
-                            itest3.UpdateTestResult(TestResult.Passed);
+                            itest3.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest3, rfpkt, "TPT logged FOD/rf data packet at " + StaticHelpers.FormatTime(rfpkt.dStartTime));
                             testobj.AddTest(itest3);
                         }
@@ -158,9 +158,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         }
                         // A missing type is recorded as Test_Error on itest1, not as a fail of
                         // itest2 or itest3, which are left out of the report.
-                        if (itest2.TestResult != TestResult.Passed || itest3.TestResult != TestResult.Passed)
+                        if (itest2.TestResult != TestResult.PASS || itest3.TestResult != TestResult.PASS)
                         {
-                            itest1.UpdateTestResult(TestResult.Test_Error);
+                            itest1.UpdateTestResult(TestResult.Error);
                             itest1.UpdateTestDesc(failure);
                             testobj.AddTest(itest1);
                         }
@@ -168,13 +168,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     else
                     {
                         testobj.UpdateTestDesc("TPT failed to log FOD data packets");
-                        testobj.UpdateTestResult(TestResult.Test_Error);
+                        testobj.UpdateTestResult(TestResult.Error);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("TPT failed to log FOD data packets");
-                    testobj.UpdateTestResult(TestResult.Test_Error);
+                    testobj.UpdateTestResult(TestResult.Error);
                 }
             }
             catch(Exception ex)

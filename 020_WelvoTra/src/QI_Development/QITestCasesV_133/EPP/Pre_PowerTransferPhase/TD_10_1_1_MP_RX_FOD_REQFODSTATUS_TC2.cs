@@ -133,7 +133,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.Pre_PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TestIncomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -212,12 +212,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.Pre_PowerTransferPhase
                             double dmargin1 = _Qval * 1.1;
                             if (_QfVal >= dmargin2 && _QfVal <= dmargin1)
                             {
-                                itest1.UpdateTestResult(TestResult.Passed);
+                                itest1.UpdateTestResult(TestResult.PASS);
                                 itest1.UpdateTestDesc("The measured Reference Quality Factor is within ±10% of the value reported in the FOD / qf data packet");
                             }
                             else
                             {
-                                itest1.UpdateTestResult(TestResult.Failed);
+                                itest1.UpdateTestResult(TestResult.FAIL);
                                 itest1.UpdateTestDesc("The measured Reference Quality Factor is not within ±10% of the value reported in the FOD / qf data packet");
 
                             }
@@ -226,13 +226,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.Pre_PowerTransferPhase
                             // says "greater than".
                             if (_Qval<25)
                             {
-                                itest3.UpdateTestResult(TestResult.Failed);
+                                itest3.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithTimeMapping(itest3, frqmsg.dStartTime, frqmsg.dStopTime, string.Format("The value reported in the FOD/qf data packet is {0} which is less than 25",_Qval));
 
                             }
                             else
                             {
-                                itest3.UpdateTestResult(TestResult.Passed);
+                                itest3.UpdateTestResult(TestResult.PASS);
                                 ObjComm.objhelper.UpdateTestResultswithTimeMapping(itest3, frqmsg.dStartTime, frqmsg.dStopTime, string.Format("The value reported in the FOD/qf data packet is {0} which is greater than 25", _Qval));
 
                             }
@@ -242,7 +242,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.Pre_PowerTransferPhase
                         else
                         {
                             // A missing FOD/qf fails itest1 and skips itest3 entirely.
-                            itest1.UpdateTestResult(TestResult.Failed);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                             itest1.UpdateTestDesc("TPT did not receive the FOD/qf from receiver");
 
                         }
@@ -259,12 +259,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.Pre_PowerTransferPhase
                             double dmargin1 = _rfval * 1.02;
                             if (_RfVal >= dmargin2 && _RfVal <= dmargin1)
                             {
-                                itest2.UpdateTestResult(TestResult.Passed);
+                                itest2.UpdateTestResult(TestResult.PASS);
                                 itest2.UpdateTestDesc("The measured Reference Resonance Frequency is within ±2% of the value reported in the FOD / rf data packet");
                             }
                             else
                             {
-                                itest2.UpdateTestResult(TestResult.Failed);
+                                itest2.UpdateTestResult(TestResult.FAIL);
                                 itest2.UpdateTestDesc("The measured Reference Resonance Frequency is not within ±2% of the value reported in the FOD / rf data packet");
 
                             }
@@ -272,7 +272,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.Pre_PowerTransferPhase
                         }
                         else
                         {
-                            itest2.UpdateTestResult(TestResult.Failed);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             itest2.UpdateTestDesc("TPT did not receive the FOD/rf from receiver");
 
                         }
@@ -287,13 +287,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.Pre_PowerTransferPhase
                         // No received packets before SRQ/en makes the result incomplete. In that
                         // case itest2 and itest3 are never added.
                         itest1.UpdateTestDesc("TPT unable to log data packets in Negotiation Phase");
-                        itest1.UpdateTestResult(TestResult.TestIncomplete);
+                        itest1.UpdateTestResult(TestResult.INCOMPLETE);
 
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.TestIncomplete);
+                    itest1.UpdateTestResult(TestResult.INCOMPLETE);
 
                     itest1.UpdateTestDesc("Testcase not enter into Negotiation Phase, verify setup and re-run");
                 }

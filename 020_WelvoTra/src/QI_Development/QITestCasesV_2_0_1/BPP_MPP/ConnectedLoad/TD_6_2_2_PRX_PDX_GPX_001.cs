@@ -57,7 +57,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.ConnectedLoad
                 // Extended products get a not applicable result here, and ValidateTest skips them,
                 // so no other result is recorded.
                 QITestResult result = new QITestResult("Testcase is applicable only for BPP/EPP power receiver products", 1);
-                result.UpdateTestResult(TestResult.Not_Applicable);
+                result.UpdateTestResult(TestResult.NA);
                 testCase.TestResultObject.AddTest(result);
             }
 
@@ -120,7 +120,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.ConnectedLoad
                         // An empty qIMsgs list throws here, and the catch below only logs it.
                         if ((item.qIMsgs.Last().dStopTime - item.qIMsgs.First().dStartTime) >= 5 * 60d)
                         {
-                            subTestObj.UpdateTestResult(TestResult.Passed);
+                            subTestObj.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(subTestObj, item.qIMsgs.First().dStartTime, item.qIMsgs.Last().dStopTime, "PRx stayed in Power Transfer Phase for 5 min without interruption");
                             // The first qualifying segment decides the pass and sets the time
                             // mapping for the report; later segments are not checked.
@@ -128,9 +128,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.ConnectedLoad
                         }
                     }
                     // Anything not marked passed by the loop counts as a fail.
-                    if (subTestObj.TestResult != TestResult.Passed)
+                    if (subTestObj.TestResult != TestResult.PASS)
                     {
-                        subTestObj.UpdateTestResult(TestResult.Failed);
+                        subTestObj.UpdateTestResult(TestResult.FAIL);
                         subTestObj.UpdateTestDesc("PRx didn't stayed in Power Transfer Phase for 5 min");
                     }
                     testobj.AddTest(subTestObj);

@@ -115,7 +115,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.InPowerTransferPhas
                     if (pTPhase.qIMsgs.Last().dStopTime - pTPhase.qIMsgs.First().dStartTime > 60.0)
                     {
                         PTfrmwrk.UpdateTestDesc("BSUT stayed in Power Transfer Phase for atleast 1min");
-                        PTfrmwrk.UpdateTestResult(TestResult.Pass);
+                        PTfrmwrk.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
@@ -147,11 +147,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.InPowerTransferPhas
                                     // time-mapped in the result.
                                     if (recvpowerval <= signalstrength)
                                     {
-                                        recvpwr.UpdateTestResult(TestResult.Pass);
+                                        recvpwr.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
-                                        recvpwr.UpdateTestResult(TestResult.Fail);
+                                        recvpwr.UpdateTestResult(TestResult.FAIL);
                                         ObjComm.objhelper.UpdateTestResultswithTimeMapping(recvpwr, assm.dStartTime, item.dStopTime, $"Pr({signalstrength.ToString("0.##")}W) < Pt({recvpowerval.ToString("0.##")}W)");
                                         break;
                                     }
@@ -160,11 +160,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.InPowerTransferPhas
                                     // 5.35 W.
                                     if (signalstrength <= (recvpowerval + 0.35))
                                     {
-                                        recvpwr.UpdateTestResult(TestResult.Pass);
+                                        recvpwr.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
-                                        recvpwr.UpdateTestResult(TestResult.Fail);
+                                        recvpwr.UpdateTestResult(TestResult.FAIL);
                                         ObjComm.objhelper.UpdateTestResultswithTimeMapping(recvpwr, assm.dStartTime, item.dStopTime, $"Pr({signalstrength.ToString("0.##")}W) > Pt({recvpowerval.ToString("0.##")}W + 350mW)");
                                         break;
                                     }
@@ -174,7 +174,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.InPowerTransferPhas
                         }
                         // If no RP8 ever had an earlier estimate, recvpwr was never set, and the
                         // pass description is not written.
-                        if (recvpwr.TestResult == TestResult.Pass)
+                        if (recvpwr.TestResult == TestResult.PASS)
                         {
                             recvpwr.UpdateTestDesc("Each logged Estimated Transmitted Power and Estimated Received Power pair satisfies : Pt ≤ Pr ≤ Pt + 350mW");
                         }

@@ -72,7 +72,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Abort);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -119,12 +119,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
                             {
                                 if (minverobtained == 1 || minverobtained == 2 || minverobtained == 3)
                                 {
-                                    TD_8_2_2_02.UpdateTestResult(TestResult.Pass);
+                                    TD_8_2_2_02.UpdateTestResult(TestResult.PASS);
                                     TD_8_2_2_02.UpdateTestDesc("Major Version is set to 1, the Minor Version is set to either 1, 2, or 3", -1);
                                 }
                                 else
                                 {
-                                    TD_8_2_2_02.UpdateTestResult(TestResult.Fail);
+                                    TD_8_2_2_02.UpdateTestResult(TestResult.FAIL);
                                     TD_8_2_2_02.UpdateTestDesc("Major Version is set to 1, the Minor Version is set to any value other than 1, 2, or 3", -1);
                                 }
                                 // The received values are appended after the verdict text, so the
@@ -135,12 +135,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
                             {
                                 if (minverobtained == 0 || minverobtained == 1)
                                 {
-                                    TD_8_2_2_02.UpdateTestResult(TestResult.Pass);
+                                    TD_8_2_2_02.UpdateTestResult(TestResult.PASS);
                                     TD_8_2_2_02.UpdateTestDesc("Major Version is set to 2, the Minor Version is set to either 0 or 1", -1);
                                 }
                                 else
                                 {
-                                    TD_8_2_2_02.UpdateTestResult(TestResult.Fail);
+                                    TD_8_2_2_02.UpdateTestResult(TestResult.FAIL);
                                     TD_8_2_2_02.UpdateTestDesc("Major Version is set to 2, the Minor Version is set to any value other than 0 or 1", -1);
                                 }
                                 TD_8_2_2_02.UpdateTestDesc(string.Format("Major Version {0} and the Minor Version {1}", majverobtained, minverobtained), -1);
@@ -149,7 +149,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
                         else
                         {
                             TD_8_2_2_02.UpdateTestDesc(string.Format("TPT received Major version field as {0}, Expected : 1 or 2", majverobtained), -1);
-                            TD_8_2_2_02.UpdateTestResult(TestResult.Fail);
+                            TD_8_2_2_02.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
@@ -163,28 +163,28 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
                                 minorver = 0;
                                 majorver = 2;
                                 if (majverobtained == 2)
-                                    TD_8_2_2_02.UpdateTestResult(TestResult.Pass);
+                                    TD_8_2_2_02.UpdateTestResult(TestResult.PASS);
                                 else
-                                    TD_8_2_2_02.UpdateTestResult(TestResult.Fail);
+                                    TD_8_2_2_02.UpdateTestResult(TestResult.FAIL);
                                 break;
                             case 2:
                                 minorver = 2;
                                 majorver = 1;
                                 if (majverobtained == 1)
-                                    TD_8_2_2_02.UpdateTestResult(TestResult.Pass);
+                                    TD_8_2_2_02.UpdateTestResult(TestResult.PASS);
                                 else
-                                    TD_8_2_2_02.UpdateTestResult(TestResult.Fail);
+                                    TD_8_2_2_02.UpdateTestResult(TestResult.FAIL);
                                 break;
                             case 3:
                                 minorver = 3;
                                 majorver = 1;
                                 if (majverobtained == 1)
-                                    TD_8_2_2_02.UpdateTestResult(TestResult.Pass);
+                                    TD_8_2_2_02.UpdateTestResult(TestResult.PASS);
                                 else
-                                    TD_8_2_2_02.UpdateTestResult(TestResult.Fail);
+                                    TD_8_2_2_02.UpdateTestResult(TestResult.FAIL);
                                 break;
                             default:
-                                TD_8_2_2_02.UpdateTestResult(TestResult.Fail);
+                                TD_8_2_2_02.UpdateTestResult(TestResult.FAIL);
                                 break;
                         }
                         // For a minor version outside the switch, the expected values stay at -1,
@@ -218,7 +218,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
                     {
                         // Without a configured code there is nothing to compare against, so only
                         // this subtest aborts. The version result is kept.
-                        TD_8_2_2_03.UpdateTestResult(TestResult.Abort);
+                        TD_8_2_2_03.UpdateTestResult(TestResult.Aborted);
                         TD_8_2_2_03.UpdateTestDesc("Update PRMC Code in PRx information section", -1);
                     }
                     testobj.AddTest(TD_8_2_2_03);
@@ -226,7 +226,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
                 else
                 {
                     // A missing ID packet aborts the whole case, and neither subtest is added.
-                    testobj.UpdateTestResult(TestResult.Abort);
+                    testobj.UpdateTestResult(TestResult.Aborted);
                     testobj.UpdateTestDesc("TPT didn't logged ID packet");
                 }
             }

@@ -69,7 +69,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Abort);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -103,12 +103,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
 
                     if (majverobtained == majorver)
                     {
-                        TD_8_2_4_01.UpdateTestResult(TestResult.Pass);
+                        TD_8_2_4_01.UpdateTestResult(TestResult.PASS);
                         TD_8_2_4_01.UpdateTestDesc(string.Format("The Major Version is set to {0}", majorver),-1);
                     }
                     else
                     {
-                        TD_8_2_4_01.UpdateTestResult(TestResult.Fail);
+                        TD_8_2_4_01.UpdateTestResult(TestResult.FAIL);
                         TD_8_2_4_01.UpdateTestDesc(string.Format("The Major Version is set to any value other than {0}, Obtained Major Version {1}", majorver, majverobtained), -1);
                     }
                     // Each subtest is mapped to the ID packet's index and timing, so results link
@@ -118,12 +118,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
 
                     if (minverobtained == minorver)
                     {
-                        TD_8_2_4_02.UpdateTestResult(TestResult.Pass);
+                        TD_8_2_4_02.UpdateTestResult(TestResult.PASS);
                         TD_8_2_4_02.UpdateTestDesc(string.Format("The Minor Version is set to {0}", minorver), -1);
                     }
                     else
                     {
-                        TD_8_2_4_02.UpdateTestResult(TestResult.Fail);
+                        TD_8_2_4_02.UpdateTestResult(TestResult.FAIL);
                         TD_8_2_4_02.UpdateTestDesc(string.Format("The Minor Version is set to any value other than {0}, Obtained Major Version {1}", minorver, majverobtained),-1);
                     }
                     ModuleHelperTPT.Map_TestResult_Index_Timing(TD_8_2_4_02, idmsg.GlobalPktIndex, idmsg.dStartTime, idmsg.dStopTime);
@@ -139,14 +139,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
                         // value do not matter.
                         if (manufacturecodefromsdf == gval.ParamValue)
                         {
-                            TD_8_2_4_03.UpdateTestResult(TestResult.Pass);
+                            TD_8_2_4_03.UpdateTestResult(TestResult.PASS);
                             TD_8_2_4_03.UpdateTestDesc("Manufacturer ID is set to the value on the Self-Declaration Form", -1);
                             ModuleHelperTPT.Map_TestResult_Index_Timing(TD_8_2_4_03, idmsg.GlobalPktIndex, idmsg.dStartTime, idmsg.dStopTime);
                             testobj.AddTest(TD_8_2_4_03);
                         }
                         else
                         {
-                            TD_8_2_4_03.UpdateTestResult(TestResult.Fail);
+                            TD_8_2_4_03.UpdateTestResult(TestResult.FAIL);
                             TD_8_2_4_03.UpdateTestDesc("Manufacturer ID is set to a value other than the one on the Self-Declaration Form", -1);
                             TD_8_2_4_03.UpdateTestDesc(string.Format("Manufacturer ID obtained is {0} but value in the Self-Declaration Form is {1}", gval.ParamValue, manufacturecodefromsdf), -1);
 
@@ -156,7 +156,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
                     }
                     else
                     {
-                        TD_8_2_4_03.UpdateTestResult(TestResult.Abort);
+                        TD_8_2_4_03.UpdateTestResult(TestResult.Aborted);
                         TD_8_2_4_03.UpdateTestDesc("Manufacturer ID field is empty in SDF, Verify and Rerun testcase", -1);
 
                         ModuleHelperTPT.Map_TestResult_Index_Timing(TD_8_2_4_03, idmsg.GlobalPktIndex, idmsg.dStartTime, idmsg.dStopTime);
@@ -165,7 +165,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Abort);
+                    testobj.UpdateTestResult(TestResult.Aborted);
                     testobj.UpdateTestDesc("TPT didn't logged ID packet");
                 }
             }

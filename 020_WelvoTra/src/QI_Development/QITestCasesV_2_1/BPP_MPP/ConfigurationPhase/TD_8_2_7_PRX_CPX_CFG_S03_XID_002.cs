@@ -94,7 +94,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_IMPLEMENTED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotImplemented);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -131,18 +131,18 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
                     int XIDMSB = packetValidationMessage.iMsgElements.Find(x => x.ByteIndex == ByteInd.B1).ParamValue;
                     if (XIDMSB == 0xFE)
                     {
-                        _subtest.UpdateTestResult(TestResult.PASSED);
+                        _subtest.UpdateTestResult(TestResult.PASS);
                         _subtest.UpdateTestDesc("The logged XID data packet byte B0 contains the value 0xFE");
                     }
                     else
                     {
-                        _subtest.UpdateTestResult(TestResult.FAILED);
+                        _subtest.UpdateTestResult(TestResult.FAIL);
                         _subtest.UpdateTestDesc("The logged XID data packet byte B0 does not contain the value 0xFE");
                     }
                 }
                 else 
                 {
-                    _subtest.UpdateTestResult(TestResult.FAILED);
+                    _subtest.UpdateTestResult(TestResult.FAIL);
                     _subtest.UpdateTestDesc("The TPT does not receive an XID data packet");
                 }
                 //Append _subtest obj to testCaseObj

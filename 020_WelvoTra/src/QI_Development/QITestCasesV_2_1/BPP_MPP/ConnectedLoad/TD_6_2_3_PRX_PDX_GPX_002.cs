@@ -65,7 +65,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConnectedLoad
             else
             {
                 QITestResult TD_622_F = new QITestResult("Testcase is applicable only for BPP/EPP power receiver products", 1);
-                TD_622_F.UpdateTestResult(TestResult.Inconclusive);
+                TD_622_F.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.AddTest(TD_622_F);
             }
             return status;
@@ -86,7 +86,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConnectedLoad
                     }
                     else
                     {
-                        testCase.TestResultObject.UpdateTestResult(TestResult.Abort);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                         testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                     }
                 }
@@ -116,7 +116,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConnectedLoad
                         // fail.
                         if (item.qIMsgs.Last().dStopTime - item.qIMsgs.First().dStartTime >= 300.0)
                         {
-                            TD_621_02.UpdateTestResult(TestResult.Pass);
+                            TD_621_02.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(TD_621_02, item.qIMsgs.First().dStartTime, item.qIMsgs.Last().dStopTime, "PRx stayed in Power Transfer Phase for 5 min without interruption");
                             // The first stretch that qualifies decides the pass, and later
                             // stretches are ignored.
@@ -124,9 +124,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConnectedLoad
                         }
                     }
                     // Anything other than Pass here means no stretch reached 300 s.
-                    if (TD_621_02.TestResult != TestResult.Pass)
+                    if (TD_621_02.TestResult != TestResult.PASS)
                     {
-                        TD_621_02.UpdateTestResult(TestResult.Fail);
+                        TD_621_02.UpdateTestResult(TestResult.FAIL);
                         TD_621_02.UpdateTestDesc("PRx didn't stayed in Power Transfer Phase for 5 min", -1);
                     }
                     testobj.AddTest(TD_621_02);
@@ -135,7 +135,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConnectedLoad
                 {
                     // With no power transfer packets there is nothing to time, so the case aborts.
                     testobj.UpdateTestDesc("TPT didn't logged any Power Transfer Phase packets",-1);
-                    testobj.UpdateTestResult(TestResult.Abort);
+                    testobj.UpdateTestResult(TestResult.Aborted);
                 }
             }
             catch (Exception ex)

@@ -71,7 +71,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.EPP.NegotiationPhase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Abort);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return status;
@@ -114,14 +114,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.EPP.NegotiationPhase
                                 // pass.
                                 if (numaval <= reservedreq || numaval >= RANGEreservedreq)
                                 {
-                                    TD_8312.UpdateTestResult(TestResult.Pass);
+                                    TD_8312.UpdateTestResult(TestResult.PASS);
                                     continue;
                                 }
                                 else
                                 {
                                     // The first reserved request ends the check, and its result is
                                     // mapped to that packet's timing.
-                                    TD_8312.UpdateTestResult(TestResult.Fail);
+                                    TD_8312.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(TD_8312, item, string.Format("TPT logged SRQ data packet with request as 0x{0:X}", (int)numaval) );
                                     testobj.AddTest(TD_8312);
                                     status = false;
@@ -130,7 +130,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.EPP.NegotiationPhase
                             }
                             // The pass result covers the time from the first checked SRQ to the
                             // last.
-                            if(TD_8312.TestResult == TestResult.Pass)
+                            if(TD_8312.TestResult == TestResult.PASS)
                             {
                                 ObjComm.objhelper.UpdateTestResultswithMapping(TD_8312, srqmsg.First().GlobalPktIndex, srqmsg.First().dStartTime, srqmsg.Last().dStopTime, "TPT has not logged SRQ data packets containing a reserved Request," +
                                 string.Format(" Requests comprise values in the range of {0} up to and including 0xEF", reservedreq));
@@ -142,7 +142,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.EPP.NegotiationPhase
                         {
                             // Fixed-length packets without any SRQ abort the check, because SRQ
                             // packets are mandatory in this phase.
-                            TD_8312.UpdateTestResult(TestResult.Abort);
+                            TD_8312.UpdateTestResult(TestResult.Aborted);
                             TD_8312.UpdateTestDesc("TPT failed to log mandatory SRQ data packets in the Negotiation Phase",-1);
                             testobj.AddTest(TD_8312);
                         }
@@ -151,14 +151,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.EPP.NegotiationPhase
                     else
                     {
                         testobj.UpdateTestDesc("TPT failed to log data packets in Negotiation Phase",-1);
-                        testobj.UpdateTestResult(TestResult.Abort);
+                        testobj.UpdateTestResult(TestResult.Aborted);
                     }
 
                 }
                 else
                 {
                     testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun",-1);
-                    testobj.UpdateTestResult(TestResult.Abort);
+                    testobj.UpdateTestResult(TestResult.Aborted);
                 }
             }
             catch (Exception ex)

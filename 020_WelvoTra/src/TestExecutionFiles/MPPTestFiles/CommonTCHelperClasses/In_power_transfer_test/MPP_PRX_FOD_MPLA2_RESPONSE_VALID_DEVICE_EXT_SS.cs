@@ -49,7 +49,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
             else
             {
                 // No captured packet groups, so nothing can be checked.
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun.");
             }
 
@@ -75,7 +75,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                 ptPhase = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.PTX_In_Power_Transfer_Phase);
                 if (ptPhase == null)
                 {
-                    pfoAverageRes.UpdateTestResult(TestResult.Inconclusive);
+                    pfoAverageRes.UpdateTestResult(TestResult.INCONCLUSIVE);
                     pfoAverageRes.UpdateTestDesc("TPT failed to log power transfer phase");
                     return iStatus;
                 }
@@ -88,7 +88,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                     var asstNegObjct = ObjComm.obj_MPPhelper_2_2.GetExpectedAssertionMessage(ptPhase.assertMsgs, MsgType.AMD);                    
                     if (asstNegObjct == null)
                     {
-                        pfoAverageRes.UpdateTestResult(TestResult.Inconclusive);
+                        pfoAverageRes.UpdateTestResult(TestResult.INCONCLUSIVE);
                         ObjComm.obj_MPPhelper_2_2.UpdateTestResultswithMapping(pfoAverageRes, ptPhase, "Control did not stabilize");
                         return iStatus;
                     }
@@ -146,7 +146,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
 
                             if (pfoInfoList.Count == 0)
                             {
-                                pfoAverageRes.UpdateTestResult(TestResult.Inconclusive);
+                                pfoAverageRes.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 pfoAverageRes.UpdateTestDesc("Couldn't compute PFO from test MPP.PRX.FOD.MPLA2_RESPONSE_VALID_DEVICE");
                                 return iStatus;
                             }
@@ -179,18 +179,18 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                                 // loss; equal values pass, e.g. 240 ≥ 240.
                                 if (avgPFO >= maxPFoValue.pfoValue)
                                 {
-                                    pfoAverageRes.UpdateTestResult(TestResult.Pass);
+                                    pfoAverageRes.UpdateTestResult(TestResult.PASS);
                                     pfoAverageRes.UpdateTestDesc($"Calculated average PFO {avgPFO} mW is ≥ the maximum {specLabel} from test {maxPFoValue.pfoDesc}");
                                 }
                                 else
                                 {
-                                    pfoAverageRes.UpdateTestResult(TestResult.Fail);
+                                    pfoAverageRes.UpdateTestResult(TestResult.FAIL);
                                     pfoAverageRes.UpdateTestDesc($"Calculated average PFO {avgPFO} mW is < the maximum {specLabel} from test {maxPFoValue.pfoDesc}");
                                 }
                             }
                             else
                             {
-                                pfoAverageRes.UpdateTestResult(TestResult.Inconclusive);
+                                pfoAverageRes.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 pfoAverageRes.UpdateTestDesc("Couldn't compute PFO from test MPP.PRX.FOD.MPLA2_RESPONSE_VALID_DEVICE");
                             }
 
@@ -200,7 +200,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                     }
                     else
                     {
-                        pfoAverageRes.UpdateTestResult(TestResult.Inconclusive);
+                        pfoAverageRes.UpdateTestResult(TestResult.INCONCLUSIVE);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(pfoAverageRes, rcvdQIObjct, "TPT logged MSR packet after control stabilized");
                     }
                 }
@@ -250,7 +250,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                 }
                 else
                 {
-                    cloakState.UpdateTestResult(TestResult.Pass);
+                    cloakState.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(cloakState, AskCloakPkt, "PRx enters cloak mode at " + UnitFormatter.FormatValue(AskCloakPkt.dStartTime, Measurement_Unit.Seconds));
                 }
                 

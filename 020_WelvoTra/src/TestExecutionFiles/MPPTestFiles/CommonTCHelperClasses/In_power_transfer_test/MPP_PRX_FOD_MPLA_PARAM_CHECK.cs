@@ -133,7 +133,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return retval;
@@ -179,10 +179,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                             var reason = res.enumeratedMsg;
                             
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ConditionRes, _TestHaltAssertion, $"Couldn't able to execute due to {reason} in P{FailedPowerConditionInd} execution");
-                        ConditionRes.UpdateTestResult(TestResult.Incomplete);
+                        ConditionRes.UpdateTestResult(TestResult.INCOMPLETE);
                         } else {
                             ConditionRes.UpdateTestDesc($"Couldn't able to execute due to Incomplete execution at P{FailedPowerConditionInd}");
-                            ConditionRes.UpdateTestResult(TestResult.Incomplete);
+                            ConditionRes.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                     }
                     else
@@ -273,7 +273,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                 }
                 else
                 {
-                    ConditionRes.UpdateTestResult(TestResult.Incomplete);
+                    ConditionRes.UpdateTestResult(TestResult.INCOMPLETE);
                     ConditionRes.UpdateTestDesc("Start Assertion was not found");
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " => Start Assertion is not found at " + ConditionRes.TestName);  
                 }
@@ -382,7 +382,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                     powerStalisedIndex = ObjComm.obj_MPPhelper.VerifyControlStatbilizes(StartIndex, QiPktData.allmgs, itest2, out _, StopIndex);
                     // A pass with index -1 means no stability point was located, so the window
                     // start is not moved and the later steps are not run.
-                    if (itest2.TestResult == TestResult.Passed && powerStalisedIndex >= 0) //is -1; Because of Cloak Exit or if we/PRU dont have CTLStability messages returns 
+                    if (itest2.TestResult == TestResult.PASS && powerStalisedIndex >= 0) //is -1; Because of Cloak Exit or if we/PRU dont have CTLStability messages returns 
                     {
                         StartIndex = powerStalisedIndex;
                         //Step-6. No need of covering.
@@ -420,14 +420,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                                 }
                                 else
                                 {
-                                    itest5.UpdateTestResult(TestResult.Incomplete);
+                                    itest5.UpdateTestResult(TestResult.INCOMPLETE);
                                     itest5.UpdateTestDesc("[INC] Ploss couldn't capture for all 3 Positions");
                                 }
                             }
                         }
                     } else {
-                        itest3.UpdateTestResult(TestResult.Incomplete);
-                        itest4.UpdateTestResult(TestResult.Incomplete);
+                        itest3.UpdateTestResult(TestResult.INCOMPLETE);
+                        itest4.UpdateTestResult(TestResult.INCOMPLETE);
                     }
                 }
             }
@@ -455,9 +455,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                     step6 = true;
                 string desc = $"PLoss_ave_RX_P1: {PLoss_ave_RX_P1}, PLoss_ave_RX_P2: {PLoss_ave_RX_P2}, PLoss_ave_RX_P3: {PLoss_ave_RX_P3} \n";
                 if (step5 && step6)
-                    itest5.UpdateTestResult(TestResult.Passed);
+                    itest5.UpdateTestResult(TestResult.PASS);
                 else
-                    itest5.UpdateTestResult(TestResult.Failed);
+                    itest5.UpdateTestResult(TestResult.FAIL);
 				
                 desc += $"PLoss_ave_RX_P2 > PLoss_ave_RX_P1"; if (!step5) desc += $" => Failed \n"; else desc += $" => Passed \n";
                 desc += $"PLoss_ave_RX_P1 > PLoss_ave_RX_P3"; if (!step6) desc += $" => Failed \n"; else desc += $" => Passed \n";
@@ -538,8 +538,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                 desc += VerifyValueInRange(-3.2768, 3.2767, MsgDecodedEnum.Theta_RX_AVE, out theta);
 
                 if (gamma && Kappa && theta)
-                    itest4.UpdateTestResult(TestResult.Passed);
-                else itest4.UpdateTestResult(TestResult.Failed);
+                    itest4.UpdateTestResult(TestResult.PASS);
+                else itest4.UpdateTestResult(TestResult.FAIL);
                 itest4.UpdateTestDesc(desc);
                 // Links the result to the PRx PLAP packet found in GetPLAPPackets_Step_3_4_5.
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, this.PLAPPRx, "");
@@ -687,9 +687,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                 var value = ele.DecodedVal*0.0001;
             // An exact floating-point comparison against 1.
             if (value == 1) {
-                itest6.UpdateTestResult(TestResult.Passed);
+                itest6.UpdateTestResult(TestResult.PASS);
             } else {
-                itest6.UpdateTestResult(TestResult.Failed);
+                itest6.UpdateTestResult(TestResult.FAIL);
             }
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest6, this.PLAPPRx, $"Recorded value for gcoil,t is {value}");
             }

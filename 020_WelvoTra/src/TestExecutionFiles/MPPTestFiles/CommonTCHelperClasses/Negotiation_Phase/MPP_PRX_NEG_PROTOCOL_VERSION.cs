@@ -60,7 +60,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed_Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -98,7 +98,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
                 QIPhaseControl negPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation, OperatingFrequency.kHz360, MsgType.DigitalPingResponse);
                 if (negPhase == null)
                 {
-                    iTestResOb.UpdateTestResult(TestResult.Failed_Inconclusive);
+                    iTestResOb.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                     iTestResOb.UpdateTestDesc("TPT failed to log 360kHz negotiation phase");
                     return retValue;
                 }
@@ -107,7 +107,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
                 var SRQ = this.ValidateSRQverSel(iTestResOb, negPhase);
                 if (SRQ == null) //expected packet is not found
                 {
-                    iTestTR1.UpdateTestResult(TestResult.Failed);
+                    iTestTR1.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper_2_2.UpdateTestResultswithMapping(iTestTR1, negPhase, "TPT failed to log " + this.SRQShortName + " packet during 360 kHz negotiation phase");
                 }
                 else
@@ -158,7 +158,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
                 // renegotiation may be missing without failing.
                 if (negPhase == null && phaseType != Phase_Type.Renegotiation)
                 {
-                    iTestTR1.UpdateTestResult(TestResult.Failed_Inconclusive);
+                    iTestTR1.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                     iTestTR1.UpdateTestDesc("TPT failed to log " + phaseName);
                     return retValue;
                 }
@@ -169,7 +169,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
                     if (SRQ != null)
                     {
                         isPktLogged = true;
-                        iTestTR1.UpdateTestResult(TestResult.Passed);
+                        iTestTR1.UpdateTestResult(TestResult.PASS);
                         iTestTR1.UpdateTestDesc($"TPT logged {this.SRQShortName} packet at " + UnitFormatter.FormatValue(SRQ.dStartTime, Measurement_Unit.ms));
                         // The packet start time is recorded as the sec1BaseTime measurement and
                         // serves as the timing reference for later checks.
@@ -181,7 +181,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
             }
             if (!isPktLogged)
             {
-                iTestTR1.UpdateTestResult(TestResult.Failed);
+                iTestTR1.UpdateTestResult(TestResult.FAIL);
                 iTestTR1.UpdateTestDesc($"TPT doesn't logged {this.SRQShortName} packet on any negotiation or renegotiation phase");
             }
 
@@ -197,12 +197,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
             QIMsg SRQ = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(negPhase.qIMsgs, MsgType.KeyInformationOperatingPoint, MsgDecodedEnum.KIop_MessageMajor, MsgCategory.Received, 0x0A7, -1, -1, false);
             if (SRQ == null)//expected packet is not found
             {
-                iTestTR1.UpdateTestResult(TestResult.Failed);
+                iTestTR1.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper_2_2.UpdateTestResultswithMapping(iTestTR1, negPhase, "TPT failed to log " + this.SRQShortName + " packet during 360 kHz negotiation phase");
             }
             else
             {
-                iTestTR1.UpdateTestResult(TestResult.Passed);
+                iTestTR1.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iTestTR1, SRQ, $"TPT logged {this.SRQShortName} packet at " + UnitFormatter.FormatValue(SRQ.dStartTime, Measurement_Unit.ms));
                 testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.sec1BaseTime, SRQ.dStartTime, 0.0, Measurement_Unit.None));
             }
@@ -246,7 +246,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
             // missing-packet list is never reported.
             if (val1 != this.MajorVersion || val2 != this.MinorVersion)
             {
-                iTestTR2.UpdateTestResult(TestResult.Failed);
+                iTestTR2.UpdateTestResult(TestResult.FAIL);
                 iTestTR2.UpdateTestDesc($"Expected: {this.SRQShortName}[{this.MajorVersion}.{this.MinorVersion}]");
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iTestTR2, SRQ, $"TPT logged {this.SRQShortName} packet with Major Version: {val1}, Minor Version: {val2}");
             }
@@ -254,12 +254,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
             {
                 if (SRQid == null || GET_ECAP == null || ECAP == null || GET_PLAP == null || PLAP == null || SRQen == null)
                 {
-                    iTestTR2.UpdateTestResult(TestResult.Failed);
+                    iTestTR2.UpdateTestResult(TestResult.FAIL);
                     iTestTR2.UpdateTestDesc("TPT failed to log " + string.Join(", ", missingPackets) + " packets during 360 kHz negotiation phase");
                 }
                 else
                 {
-                    iTestTR2.UpdateTestResult(TestResult.Passed);
+                    iTestTR2.UpdateTestResult(TestResult.PASS);
                     iTestTR2.UpdateTestDesc("TPT logged expected packets during 360 kHz negotiation phase");
                 }
                 ObjComm.obj_MPPhelper_2_2.UpdateTestResultswithMapping(iTestTR2, negPhase, "");
@@ -274,7 +274,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
             QIPhaseControl powerPhase = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.PowerTransfer, OperatingFrequency.kHz360, -1);
             if (powerPhase == null)
             {
-                iTestTR3.UpdateTestResult(TestResult.Failed_Inconclusive);
+                iTestTR3.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                 iTestTR3.UpdateTestDesc("TPT failed to log power transfer phase");
                 return;
             }
@@ -282,12 +282,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
             AssersionMsg StabilizedAssn = ObjComm.obj_MPPhelper_2_2.GetExpectedAssertionMessage(powerPhase.assertMsgs, MsgType.PTstableData, -1, -1, false);
             if (StabilizedAssn == null)
             {
-                iTestTR3.UpdateTestResult(TestResult.Failed);
+                iTestTR3.UpdateTestResult(TestResult.FAIL);
                 ObjComm.obj_MPPhelper_2_2.UpdateTestResultswithMapping(iTestTR3, powerPhase, "Control did not stabilize");
             }
             else
             {
-                iTestTR3.UpdateTestResult(TestResult.Passed);
+                iTestTR3.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iTestTR3, StabilizedAssn, "Control stabilized at " + UnitFormatter.FormatValue(StabilizedAssn.dStartTime, Measurement_Unit.ms));
             }
         }

@@ -57,7 +57,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Other_M
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed_Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return retValue;
@@ -84,7 +84,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Other_M
                 {
                     foreach (var iTestTR in retsTestResLst)
                     {
-                        iTestTR.UpdateTestResult(TestResult.Failed_Inconclusive);
+                        iTestTR.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                         iTestTR.UpdateTestDesc("TPT failed to enter Power Transfer Phase");
                     }
                     return retValue = false;
@@ -96,7 +96,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Other_M
                 if (pktCountRes == true)
                     ValidateTdsr(iTestTR2, powerPhaseMsgs.qIMsgs);
                 else
-                    iTestTR2.UpdateTestResult(TestResult.Failed_Inconclusive);
+                    iTestTR2.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
             }
             catch (Exception e)
             {
@@ -137,7 +137,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Other_M
             {
                 if (ptxPackets.Count >= this.expectedPtxPktCount)
                 {
-                    ptxPktCount.UpdateTestResult(TestResult.Passed);
+                    ptxPktCount.UpdateTestResult(TestResult.PASS);
                     ptxPktCount.UpdateTestDesc($"TPT logged {ptxPackets.Count} {this.expectedPTxDataPacketTypeShortForm} data packets");
                     ptxPackets = ptxPackets.Take(this.expectedPtxPktCount).ToList();
                     retValue = true;
@@ -145,7 +145,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Other_M
                 else
                 {
                     retValue = false;
-                    ptxPktCount.UpdateTestResult(TestResult.Failed_Inconclusive);
+                    ptxPktCount.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                     ptxPktCount.UpdateTestDesc($"{"TPT failed to log"} {this.expectedPtxPktCount} {this.expectedPTxDataPacketTypeShortForm} data packets.\nReceived {ptxPackets.Count}");
                 }
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ptxPktCount, ptxPackets.Count > 0 ? ptxPackets.FirstOrDefault().GlobalPktIndex : 0, ptxPackets.Count > 0 ? ptxPackets.FirstOrDefault().dStartTime : 0, ptxPackets.Count > 0 ? ptxPackets.LastOrDefault().dStopTime : 0, "");
@@ -173,7 +173,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Other_M
                 var detectedEvent = GroupMessages(PTPhasePkts, this.expectedPTxDataPacketType, MsgType.TRT_Report_Request, this.expectedPtxPktCount);
                 if (detectedEvent.Count != this.expectedPtxPktCount)
                 {
-                    itest1.UpdateTestResult(TestResult.Failed_Inconclusive);
+                    itest1.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                     itest1.UpdateTestDesc("TPT failed to log expected protocol sequence." + $"\n Obtained {detectedEvent.Count} protocol sequences, expected {this.expectedPtxPktCount}");
                     if (detectedEvent.Count > 0)
                         ObjComm.objhelper.UpdateTestResultswithTimeMapping(itest1, detectedEvent.LastOrDefault().FirstOrDefault().dStartTime, detectedEvent.LastOrDefault().LastOrDefault().dStopTime, "");
@@ -221,12 +221,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Other_M
                     double FailPercentage = ((double)cNotRecPkts / (double)this.expectedPtxPktCount) * 100.00;
                     if (PassPercantag >= this.passLimit)
                     {
-                        itest1.UpdateTestResult(TestResult.Passed);
+                        itest1.UpdateTestResult(TestResult.PASS);
                         itest1.UpdateTestDesc($"More than {UnitFormatter.FormatValue(this.passLimit, Measurement_Unit.percent)} of measured time intervals satisfy {this.tdsr_limits.lrlimit} < tdsr <= {this.tdsr_limits.ulimit} ms.");
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Failed);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         itest1.UpdateTestDesc($"More than {UnitFormatter.FormatValue(this.failLimit, Measurement_Unit.percent)} of measured time intervals does not satisfy {this.tdsr_limits.lrlimit} < tdsr <= {this.tdsr_limits.ulimit} ms." + "\n Pass Percentage: " + UnitFormatter.FormatValue(PassPercantag, Measurement_Unit.percent) + ", Fail Percentage: " + UnitFormatter.FormatValue(FailPercentage, Measurement_Unit.percent));
                     }
                     if (minTdsrVar.Val != double.MaxValue && maxTdsrVar.Val != double.MinValue)

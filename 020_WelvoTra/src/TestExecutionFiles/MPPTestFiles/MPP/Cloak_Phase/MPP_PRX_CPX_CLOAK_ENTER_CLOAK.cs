@@ -95,7 +95,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -182,13 +182,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 /// Verify PRx enter power transfer phase
                 status = true;
                 start_index = pt_phase.iMsgInd;
-                itest1.UpdateTestResult(TestResult.Pass);
+                itest1.UpdateTestResult(TestResult.PASS);
                 itest1.UpdateTestDesc("PRx did entered power transfer phase");
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, pt_phase, "");
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Inconclusive);
+                itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest1.UpdateTestDesc("[INC]: PRx did not enter power transfer phase");
             }
 
@@ -230,7 +230,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         }
                         else
                         {
-                            itest2.UpdateTestResult(TestResult.Fail);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             itest2.UpdateTestDesc(String.Format("[FAIL]: Please check ping detected between {0}s and {1}s.", ask_cloak[i - 1].dStartTime, ask_cloak[i].dStartTime));
                         }
                     }
@@ -240,7 +240,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     itest2.UpdateTestDesc(String.Format("[FAIL]: Expected count of cloak packets with reason {0}: > 3 , obtained count: {1}.", stringDict_prxCloak_Reason_support[reason], ask_cloak.Count));
                 }
 
@@ -248,7 +248,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
             else
             {
-                itest2.UpdateTestResult(TestResult.Inconclusive);
+                itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest2.UpdateTestDesc("DUT does not support cloak init reason " + stringDict_prxCloak_Reason_support[reason]);
             }
         }
@@ -263,11 +263,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             string res = "";
             if (twake >= 0.019 && twake <= 0.064)
             {
-                itest2.UpdateTestResult(TestResult.Pass);
+                itest2.UpdateTestResult(TestResult.PASS);
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 res = "[FAIL]: ";
             }
             itest2.UpdateTestDesc(String.Format("{0}Measured twake is {1}ms at {2}s for {3} cloak ping", res, twake * 1000, claok_2.dStartTime, currentIndex.GetOrdinal()));

@@ -74,7 +74,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
 
@@ -131,7 +131,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         QIMsg FSKCloak = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.FSK_Cloak, MsgDecodedEnum.Mod_Index, 4, out QIMsgElement _, StInd, SpInd, false);
                         if (FSKCloak != null)
                         {
-                            itest3.UpdateTestResult(TestResult.Pass);
+                            itest3.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, FSKCloak, "PTx sent FSK Cloak at " + StaticHelpers.FormatTime(FSKCloak.dStartTime, Units.msec));
                             // The receiver's reply must be found within the 0.6 limit after the
                             // FSK Cloak; the category and type are checked again on the returned
@@ -173,9 +173,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                         // An unchanged cursor means the retry found nothing new;
                                         // stopping here keeps the loop from repeating with the
                                         // same result.
-                                        if (itest4.TestResult == TestResult.INC || oldInd == StInd)
+                                        if (itest4.TestResult == TestResult.INCOMPLETE || oldInd == StInd)
                                         {
-                                            itest4.UpdateTestResult(TestResult.Fail);
+                                            itest4.UpdateTestResult(TestResult.FAIL);
                                             itest4.UpdateTestDesc("[FAIL] PRx failed to send Cloak: PTx initiated", -1);
                                             break;
                                         }
@@ -183,15 +183,15 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                 }
                                 else
                                 {
-                                    itest4.UpdateTestResult(TestResult.Fail);
-                                    itest5.UpdateTestResult(TestResult.Fail);
+                                    itest4.UpdateTestResult(TestResult.FAIL);
+                                    itest5.UpdateTestResult(TestResult.FAIL);
                                     itest4.UpdateTestDesc("[FAIL] PRx failed to send Cloak: PTx initiated", -1);
                                 }
                             }
                         }
                         else
                         {
-                            itest3.UpdateTestResult(TestResult.Fail);
+                            itest3.UpdateTestResult(TestResult.FAIL);
                             itest3.UpdateTestDesc("PTx failed to send Cloak: Coex Mitigation ", -1);
                         }
                     }
@@ -227,10 +227,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             {
                 QIMsgElement ifld = ObjComm.obj_MPPhelper.GetQIdecodedElement(ASKCloak.iMsgElements, MsgDecodedEnum.Mod_Index);
                 if (ifld != null && ifld.DecodedVal == 6)
-                    AskReasonTest.UpdateTestResult(TestResult.Pass);
+                    AskReasonTest.UpdateTestResult(TestResult.PASS);
                 else
                 {
-                    AskReasonTest.UpdateTestResult(TestResult.Fail);
+                    AskReasonTest.UpdateTestResult(TestResult.FAIL);
                     AskReasonTest.UpdateTestDesc("PRx failed to send Cloak: PTx initiated", -1);
                 }
                 if (!isRetryCase)
@@ -255,9 +255,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 double Tcloak = (ASKCloak.dStartTime - FSKCloak.dStopTime) * 1000;//ms
                 // The limit is inclusive: exactly 500 ms passes.
                 if (Tcloak <= 500)
-                    itest5.UpdateTestResult(TestResult.Pass);
+                    itest5.UpdateTestResult(TestResult.PASS);
                 else
-                    itest5.UpdateTestResult(TestResult.Fail);
+                    itest5.UpdateTestResult(TestResult.FAIL);
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, FSKCloak.GlobalPktIndex, FSKCloak.dStopTime, ASKCloak.dStartTime, "Expected Limit: [<= 500ms] \n Measured Tptxcloak is " + StaticHelpers.FormatTime(Tcloak, Units.sec));
                 // The measurement is recorded at the FSK stop time whether the check passed or

@@ -97,7 +97,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", reqInd: -1);
                 }
             }
@@ -134,30 +134,30 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                             {
                                 // Exit cannot be judged without a confirmed cloak entry, so itest2
                                 // becomes INC rather than FAIL.
-                                itest2.UpdateTestResult(TestResult.INC);
+                                itest2.UpdateTestResult(TestResult.INCOMPLETE);
                             }
                         }
                         else
                         {
                             // Without an initial power transfer phase, cloak exit is not
                             // evaluated.
-                            itest2.UpdateTestResult(TestResult.INC);
+                            itest2.UpdateTestResult(TestResult.INCOMPLETE);
                         }
 
 
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.INC);
+                        itest1.UpdateTestResult(TestResult.INCOMPLETE);
                         itest1.UpdateTestDesc("[INC]:Couldn't capture Ping detected assertion message for 360kHz", reqInd: -1);
-                        itest2.UpdateTestResult(TestResult.INC);
+                        itest2.UpdateTestResult(TestResult.INCOMPLETE);
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.INC);
+                    itest1.UpdateTestResult(TestResult.INCOMPLETE);
                     itest1.UpdateTestDesc("[INC]:Couldn't capture Ping detected assertion message for 128kHz", reqInd: -1);
-                    itest2.UpdateTestResult(TestResult.INC);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
                 }
 
             }
@@ -222,13 +222,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 {
                     if (isAfterCloakPtPhase)
                     {
-                        itest2.UpdateTestResult(TestResult.INC);
+                        itest2.UpdateTestResult(TestResult.INCOMPLETE);
 
                         itest2.UpdateTestDesc("[INC]: PRx did not enter power transfer phase after cloak phase", reqInd: -1);
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.INC);
+                        itest1.UpdateTestResult(TestResult.INCOMPLETE);
 
                         itest1.UpdateTestDesc("[INC]: PRx did not enter power transfer phase", reqInd: -1);
                     }
@@ -260,7 +260,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.INC);
+                itest1.UpdateTestResult(TestResult.INCOMPLETE);
                 if (REPORT_CLOAK_MSGS.Count == 1)
                 {
                     itest1.UpdateTestDesc(string.Format("[INC]: Only one cloak with reason as generic at {0}s", REPORT_CLOAK_MSGS.First().dStartTime), reqInd: -1);

@@ -71,7 +71,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
 
@@ -152,13 +152,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                             if (mHS == null)
                                                 mHS = mPayLoads;
 
-                                            itest6.UpdateTestResult(TestResult.Pass);
+                                            itest6.UpdateTestResult(TestResult.PASS);
                                             itest6.UpdateTestDesc("System goes back to Power transfer phase", -1);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest6, mHS, "Received XCE/PLA packet at " + StaticHelpers.FormatTime(mHS.dStartTime, Units.msec));
                                         }
                                         else
                                         {
-                                            itest6.UpdateTestResult(TestResult.Fail);
+                                            itest6.UpdateTestResult(TestResult.FAIL);
                                             itest6.UpdateTestDesc("[FAIL]:System failed to go back to Power transfer phase.Couldn't capture XCE/PLA packet", -1);
                                         }
                                     }
@@ -172,7 +172,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 {
                     // A missing first XCE/PLA makes the case inconclusive, not failed, because the
                     // precondition for cloak was never reached.
-                    itest2.UpdateTestResult(TestResult.INC);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
                     itest2.UpdateTestDesc("[INC]:System failed to enter power transfer phase. Couldn't capture XCE/PLA packet", -1);
                 }
             }
@@ -213,14 +213,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 {
                     bRetVal = true;
                     StInd = mExdenPTxResponse.iMsgInd;
-                    itest4.UpdateTestResult(TestResult.Pass);
+                    itest4.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, mExdenPTxResponse, "Received Extended_Power_Transmitter_Identification response at " + StaticHelpers.FormatTime(mExdenPTxResponse.dStartTime, Units.msec));
                 }
                 else
                 {
                     // A missing response is counted as inconclusive, since it is the transmitter's
                     // fault and not the receiver's.
-                    itest4.UpdateTestResult(TestResult.INC);
+                    itest4.UpdateTestResult(TestResult.INCOMPLETE);
                     itest4.UpdateTestDesc($"[INC]:PTx failed to send Extended_Power_Transmitter_Identification response " +
                         $"to GetRequest[PTx, ID] at {mGetPTxXid.dStartTime}s", -1);
                 }
@@ -228,7 +228,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             }
             else
             {
-                itest4.UpdateTestResult(TestResult.Fail);
+                itest4.UpdateTestResult(TestResult.FAIL);
                 itest4.UpdateTestDesc("[FAIL]:PRx failed to send GetRequest[PTx, ID]", -1);
             }
 
@@ -253,12 +253,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 {
                     bRetVal = true;
                     StInd = mAckResponse.iMsgInd;
-                    itest3.UpdateTestResult(TestResult.Pass);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, mAckResponse, "Received ACK response at " + StaticHelpers.FormatTime(mAckResponse.dStartTime, Units.msec));
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.INC);
+                    itest3.UpdateTestResult(TestResult.INCOMPLETE);
                     itest3.UpdateTestDesc($"[INC]:PTx failed to send ACK response " +
                         $"to Report[PRx, ID] at {mReportPrx.dStartTime}s", -1);
                 }
@@ -266,7 +266,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             }
             else
             {
-                itest3.UpdateTestResult(TestResult.Fail);
+                itest3.UpdateTestResult(TestResult.FAIL);
                 itest3.UpdateTestDesc("[FAIL]:PRx failed to send Report[PRx, ID]", -1);
             }
 
@@ -291,19 +291,19 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 {
                     StInd = mAtnResponse.iMsgInd;
                     bRetVal = true;
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, mAtnResponse, "Received ATN response at " + StaticHelpers.FormatTime(mAtnResponse.dStartTime, Units.msec));
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.INC);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
                     itest2.UpdateTestDesc($"[INC]:PTx failed to send ATN response to initiate cloak exit handshake", -1);
                 }
 
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.INC);
+                itest2.UpdateTestResult(TestResult.INCOMPLETE);
                 itest2.UpdateTestDesc($"[INC]:PRx failed to send ASK cloak after 3 cloak cycles", -1);
             }
 

@@ -63,7 +63,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return retResult;
@@ -189,19 +189,19 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         }
                         else
                         {
-                            itest6.UpdateTestResult(TestResult.INC);
+                            itest6.UpdateTestResult(TestResult.INCOMPLETE);
                             itest6.UpdateTestDesc($"[INC] PRx failed to send cloak ping after expected delay");
                         }
                     }
                     else
                     {
-                        itest6.UpdateTestResult(TestResult.INC);
+                        itest6.UpdateTestResult(TestResult.INCOMPLETE);
                         itest6.UpdateTestDesc($"[INC] DUT failed to send CLOAK packet");
                     }
                 }
                 else
                 {
-                    itest6.UpdateTestResult(TestResult.INC);
+                    itest6.UpdateTestResult(TestResult.INCOMPLETE);
                     itest6.UpdateTestDesc($"[INC] PTx failed to send delayed cloak ping");
                 }
             }
@@ -241,7 +241,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                     {
                         // A missing ASK Cloak marks the step INC but does not add to strTestDesc,
                         // so the PASS branch below can still overwrite this result.
-                        itest5.UpdateTestResult(TestResult.INC);
+                        itest5.UpdateTestResult(TestResult.INCOMPLETE);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, CloakPing[i], "[INC] PRx failed to send ASK Cloak for cloak ping at " + StaticHelpers.FormatTime(CloakPing[i].dStartTime, Units.Milli));
                     }
                 }
@@ -254,7 +254,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 }
                 else
                 {
-                    itest5.UpdateTestResult(TestResult.INC);
+                    itest5.UpdateTestResult(TestResult.INCOMPLETE);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, CloakPing.First(), strTestDesc);
                 }
             }

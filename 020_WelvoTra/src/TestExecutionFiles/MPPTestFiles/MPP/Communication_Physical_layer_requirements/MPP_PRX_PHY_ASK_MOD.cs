@@ -103,7 +103,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -173,8 +173,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                         QIMsg QISTD_ASKPkt = QiPktData.qIMsgs.Find(x => x.msgCategory == MsgCategory.ASK && x.dStartTime > XCEStabilizedPkt.dStopTime);
                         if (QISTD_ASKPkt == null)
                         {
-                            test1.UpdateTestResult(TestResult.NOT_TESTED);
-                            test2.UpdateTestResult(TestResult.NOT_TESTED);
+                            test1.UpdateTestResult(TestResult.NotTested);
+                            test2.UpdateTestResult(TestResult.NotTested);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test1, AssertedMessage,
                                 $"TPT failed to log ASK packet after control stabilized");
                             return function_passed;
@@ -203,7 +203,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                                 if (testcase_aborted)
                                 {
                                     test1.UpdateTestDesc("[INC]:User stopped or skipped the test case");
-                                    test1.UpdateTestResult(TestResult.NOT_TESTED);
+                                    test1.UpdateTestResult(TestResult.NotTested);
                                 }
 
                                 // Ntotal is never zero here, because the list was checked as
@@ -220,9 +220,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                                 // A user abort sets NOT_TESTED above, but this comparison
                                 // overwrites it with PASSED or FAILED.
                                 if (Npass >= Npass_limit)
-                                    test1.UpdateTestResult(TestResult.PASSED);
+                                    test1.UpdateTestResult(TestResult.PASS);
                                 else
-                                    test1.UpdateTestResult(TestResult.FAILED);
+                                    test1.UpdateTestResult(TestResult.FAIL);
 
                                 test1.UpdateTestDesc($"max( floor(Ntotal* 95%), 1 ): {Npass_limit}");
                                 test1.UpdateTestDesc($"Npass_mag: {Npass_mag}\n" +
@@ -234,7 +234,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                         else
                         {
                             test1.UpdateTestDesc("[INC]:PRx failed to send ASK packets after stablization for 5 second interval");
-                            test1.UpdateTestResult(TestResult.NOT_TESTED);
+                            test1.UpdateTestResult(TestResult.NotTested);
                         }
                     }
                 }

@@ -75,7 +75,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return result;
@@ -127,7 +127,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                 if (isTestCaseInterrupted)
                 {
                     passCnt.UpdateTestDesc("[INC]:User stopped or skipped the test case");
-                    passCnt.UpdateTestResult(TestResult.INC);
+                    passCnt.UpdateTestResult(TestResult.INCOMPLETE);
                 }
 
 
@@ -211,7 +211,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.INC);
+                    itest.UpdateTestResult(TestResult.INCOMPLETE);
                     itest.UpdateTestDesc("PRx failed to Extended identification packet");
                 }
 
@@ -222,7 +222,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.INC);
+                    itest.UpdateTestResult(TestResult.INCOMPLETE);
                     itest.UpdateTestDesc("PRx failed to Configuration packet");
                 }
             }

@@ -61,7 +61,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return result;
@@ -119,7 +119,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                 if (isTestCaseInterrupted)
                 {
                     passCnt.UpdateTestDesc("[INC]:User stopped or skipped the test case");
-                    passCnt.UpdateTestResult(TestResult.INC);
+                    passCnt.UpdateTestResult(TestResult.INCOMPLETE);
                 }
 
 
@@ -189,7 +189,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.INC);
+                    itest.UpdateTestResult(TestResult.INCOMPLETE);
                     itest.UpdateTestDesc("TPT failed to log Extended identification packet");
                 }
                 reqPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.CC, StInd, SpInd, false, MsgCategory.PRx);
@@ -199,7 +199,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.INC);
+                    itest.UpdateTestResult(TestResult.INCOMPLETE);
                     itest.UpdateTestDesc("TPT failed to log Configuration packet");
                 }
             }

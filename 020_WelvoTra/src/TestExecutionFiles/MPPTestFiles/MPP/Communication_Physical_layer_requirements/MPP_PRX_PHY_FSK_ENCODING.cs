@@ -148,12 +148,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                 if (ext_msg == null)
                 {
                     proceed = true;
-                    itest2.UpdateTestResult(TestResult.Passed);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     itest2.UpdateTestDesc("[PASS] PRx does not send SRQ/en packet");
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Failed);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, ext_msg, "[FAIL] SRQ/en packet found at " + ext_msg.dStartTime.FormatTime(Units.ms));
                 }
             }

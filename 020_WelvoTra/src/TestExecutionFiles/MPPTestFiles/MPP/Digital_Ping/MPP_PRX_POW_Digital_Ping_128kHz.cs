@@ -106,7 +106,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_TESTED);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotTested);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -158,7 +158,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                 }
                 else
                 {
-                    test1.UpdateTestResult(TestResult.NOT_TESTED);
+                    test1.UpdateTestResult(TestResult.NotTested);
                     test1.UpdateTestDesc("Couldn't capture 128kHz operating frequency packets");
                 }
 
@@ -199,13 +199,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                 // The limit is inclusive: a value of 28 passes and 29 fails.
                 if (Element.DecodedVal > 28)
                 {
-                    itest2.UpdateTestResult(TestResult.FAILED);
+                    itest2.UpdateTestResult(TestResult.FAIL);
 
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, expSigStrPkt, "PRx sent SIG packet with value > 28." + $"Obtained value:{Element.DecodedVal}" + " at " + expSigStrPkt.dStartTime.FormatTime(Units.SEC));
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.PASSED);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     itest2.UpdateTestDesc($"Signal strength value is not greater than 28.Obtaine value:{Element.DecodedVal}");
 
                 }
@@ -216,7 +216,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
             }
             else //Not Received
             {
-                itest2.UpdateTestResult(TestResult.NOT_TESTED);
+                itest2.UpdateTestResult(TestResult.NotTested);
                 itest2.UpdateTestDesc("Signal strength packet is not found, verify setup and rerun");
             }
             // Returns null when the packet is missing, so the caller leaves the search start where
@@ -239,13 +239,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                 // Fails only when the EXT bit decodes to exactly 1. Any other value passes.
                 if (Element.DecodedVal == 1)
                 {
-                    itest3.UpdateTestResult(TestResult.FAILED);
+                    itest3.UpdateTestResult(TestResult.FAIL);
 
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, expIdPkt, "PRx sent ID packet with EXT bit set to 1." + $"Obtained value:{Element.DecodedVal}" + " at " + expIdPkt.dStartTime.FormatTime(Units.SEC));
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.PASSED);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     itest3.UpdateTestDesc($"Ext bit of identification packet is not set to 1.Obtaine value:" + $"{Element.DecodedVal}");
                 }
 
@@ -253,7 +253,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
             }
             else //Not Received
             {
-                itest3.UpdateTestResult(TestResult.NOT_TESTED);
+                itest3.UpdateTestResult(TestResult.NotTested);
                 itest3.UpdateTestDesc("Identification packet is not found, verify setup and rerun");
             }
             return receivedIDPkt;
@@ -273,13 +273,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                 // Fails only when byte 0 decodes to 254 (0xFE). Any other value passes.
                 if (Element.DecodedVal == 254)
                 {
-                    itest4.UpdateTestResult(TestResult.FAILED);
+                    itest4.UpdateTestResult(TestResult.FAIL);
 
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, expExIDPkt, "PRx sent XID packet with byte 0 set to 0xFE, at " + expExIDPkt.dStartTime.FormatTime(Units.SEC));
                 }
                 else
                 {
-                    itest4.UpdateTestResult(TestResult.PASSED);
+                    itest4.UpdateTestResult(TestResult.PASS);
                     itest4.UpdateTestDesc("Byte 0 of extended identification packet is not set to 0xFE, at " + expExIDPkt.dStartTime.FormatTime(Units.SEC));
                 }
 
@@ -287,7 +287,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
             }
             else //Not Received
             {
-                itest4.UpdateTestResult(TestResult.NOT_TESTED);
+                itest4.UpdateTestResult(TestResult.NotTested);
                 itest4.UpdateTestDesc("Extended identification packet is not found, verify setup and rerun");
             }
             return receivedExIDPkt;

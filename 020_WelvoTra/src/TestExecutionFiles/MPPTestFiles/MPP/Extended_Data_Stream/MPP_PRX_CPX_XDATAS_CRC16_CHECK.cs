@@ -76,7 +76,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -247,7 +247,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                         if (msg_next.msgType == (int)PRx.ExtdnDataXCErrMsgType && ObjComm.obj_MPPhelper.GetQIdecodedElement(msg_next.iMsgElements, MsgDecodedEnum.ExtdnDataXCStatusCode)?.DecodedVal == response_value)
                         {
                             BoolRet = true;
-                            qITest.UpdateTestResult(TestResult.Pass);
+                            qITest.UpdateTestResult(TestResult.PASS);
                             qITest.UpdateTestDesc(string.Format("SDSR/{0} response for packet received at {1}s, found at {2}s", response_string, msg_start.dStartTime, msg_next.dStartTime));
                             // Response time is recorded only on a pass, taken from the reply
                             // packet's start time.
@@ -255,13 +255,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                         }
                         else
                         {
-                            qITest.UpdateTestResult(TestResult.Fail);
+                            qITest.UpdateTestResult(TestResult.FAIL);
                             qITest.UpdateTestDesc(string.Format("SDSR/{0} response for packet received at {1}s was not found", response_string, msg_start.dStartTime));
                         }
                     }
                     else
                     {
-                        qITest.UpdateTestResult(TestResult.Incomplete);
+                        qITest.UpdateTestResult(TestResult.INCOMPLETE);
                         qITest.UpdateTestDesc(string.Format("SDSR/{0} response for packet received at {1}s was not found", response_string, msg_start.dStartTime));
                     }
                 }
@@ -302,7 +302,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 else
                 {
                     qITest.UpdateTestDesc("SADC/CLOSE was not found");
-                    qITest.UpdateTestResult(TestResult.Fail);
+                    qITest.UpdateTestResult(TestResult.FAIL);
                 }
             }
             catch (Exception e)
@@ -352,7 +352,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 {
                     // With no candidates the start index is returned unchanged and the result is
                     // Incomplete.
-                    qITest.UpdateTestResult(TestResult.Incomplete);
+                    qITest.UpdateTestResult(TestResult.INCOMPLETE);
                     qITest.UpdateTestDesc($"[INC]: TPT failed to log SADC[open]");
                 }
             }

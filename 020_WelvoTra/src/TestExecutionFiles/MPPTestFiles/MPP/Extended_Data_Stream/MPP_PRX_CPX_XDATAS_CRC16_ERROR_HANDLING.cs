@@ -81,7 +81,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -145,14 +145,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.INC);
+                        itest2.UpdateTestResult(TestResult.INCOMPLETE);
                         itest2.UpdateTestDesc("[INC]:System failed to entert power transfer phase. Couldn't capture XCE packet");
                     }
 
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.INC);
+                    itest1.UpdateTestResult(TestResult.INCOMPLETE);
                     itest1.UpdateTestDesc("[INC]:System failed to enter negitiation phase");
                 }
 
@@ -198,13 +198,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.INC);
+                        itest2.UpdateTestResult(TestResult.INCOMPLETE);
                         itest2.UpdateTestDesc("[INC]:PTx failed to respond to 1st Authetication request with SADC Ack[Stream Number=0]");
                     }
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.INC);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
                     itest2.UpdateTestDesc("[INC]:PRx failed to send 1st Authetication request SADC open");
                 }
             }
@@ -243,13 +243,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.INC);
+                        itest2.UpdateTestResult(TestResult.INCOMPLETE);
                         itest2.UpdateTestDesc("[INC]:PTx failed to respond S-DSR with ERR_CRC S-DSR[Type=3]");
                     }
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.INC);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
                     itest2.UpdateTestDesc("[INC]:PRx failed to send SADC close packet with [Request=3]");
                 }
             }
@@ -294,13 +294,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     }
                     else
                     {
-                        itest3.UpdateTestResult(TestResult.INC);
+                        itest3.UpdateTestResult(TestResult.INCOMPLETE);
                         itest3.UpdateTestDesc("[INC]:PTx failed to respond with S-DSR ACK to S-ADC open request to resend payload");
                     }
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.INC);
+                    itest3.UpdateTestResult(TestResult.INCOMPLETE);
                     itest3.UpdateTestDesc("[INC]:PRx failed to send S-ADC open request to resend payload");
                 }
             }

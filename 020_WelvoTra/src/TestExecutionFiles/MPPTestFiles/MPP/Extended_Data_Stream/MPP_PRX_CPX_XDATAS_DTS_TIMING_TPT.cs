@@ -67,7 +67,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_NA);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -249,7 +249,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.TEST_FAIL);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("[FAIL]:Insufficient SADC and SADT packet was found, verify setup and rerun", -1);
                 }
             }
@@ -279,12 +279,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 // goes to the fail branch even though the text reads "≤".
                 if (tdts < 5)
                 {
-                    testobj.UpdateTestResult(TestResult.TEST_PASS);
+                    testobj.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
                     desc = "[FAIL]:";
-                    testobj.UpdateTestResult(TestResult.TEST_FAIL);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                 }
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, nextPkt);
                 string message = desc + "Measured Tdts is " + StaticHelpers.FormatTime(tdts,Units.Second) + " "+
@@ -317,14 +317,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                         $"{stop_packet.msgType} received at {StaticHelpers.FormatTime(stop_packet.dStartTime)}," + "\n" +
                         "Time interval is " + StaticHelpers.FormatTime(_TdtsTime));
 
-                    testobj.UpdateTestResult(TestResult.TEST_FAIL);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     check = false;
                 }
             }
             else
             {
                 testobj.UpdateTestDesc($"Packets not found");
-                testobj.UpdateTestResult(TestResult.TEST_FAIL);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 check = false;
             }
 

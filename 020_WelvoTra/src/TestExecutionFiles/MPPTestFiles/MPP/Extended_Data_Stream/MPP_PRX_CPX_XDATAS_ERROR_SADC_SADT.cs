@@ -73,7 +73,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -111,7 +111,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     // Each later search starts at the message just found, so the sequence must
                     // appear in order: negotiation, EDS, XCE, S-ADC, response, retry.
                     StInd = QIMsgNegotiation.iMsgInd;
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc("System entered negotiation phase", -1);
                     ObjComm.obj_MPPhelper.ValidateEDS(itest1, QiPktData, ref StInd, SpInd);
 
@@ -135,7 +135,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                         if (QIMsgSADC != null)
                         {
                             StInd = QIMsgSADC.iMsgInd;
-                            itest2.UpdateTestResult(TestResult.Pass);
+                            itest2.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, QIMsgSADC, "Received PRx S-ADC at " + QIMsgSADC.dStartTime.FormatTime(Units.Milli));
 
                             // The expected response content depends on the test case:
@@ -144,7 +144,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                             if (retryQIMsg != null)
                             {
                                 StInd = retryQIMsg.iMsgInd;
-                                itest2.UpdateTestResult(TestResult.Pass);
+                                itest2.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, retryQIMsg, passMsg + " at " + retryQIMsg.dStartTime.FormatTime(Units.Milli));
                                 // In the 1412 and 1413 cases the error targets the S-ADC itself,
                                 // so the retry looked for is another S-ADC. In the 1414 case the
@@ -164,26 +164,26 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                             }
                             else
                             {
-                                itest2.UpdateTestResult(TestResult.Inconclusive);
+                                itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 itest2.UpdateTestDesc(failIncMsg, -1);
                             }
 
                         }
                         else
                         {
-                            itest2.UpdateTestResult(TestResult.Inconclusive);
+                            itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                             itest2.UpdateTestDesc("[INC]:PRx failed to send S-ADC open", -1);
                         }
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Inconclusive);
+                        itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest1.UpdateTestDesc("[INC]:System failed to entert power transfer phase. Couldn't capture XCE packet", -1);
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest1.UpdateTestDesc("[INC]:System failed to enter negitiation phase", -1);
                 }
             }
@@ -259,7 +259,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             if (QIMsgReAuthRequest != null)
             {
                 retIndex = QIMsgReAuthRequest.iMsgInd;
-                itest3.UpdateTestResult(TestResult.Pass);
+                itest3.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, QIMsgReAuthRequest, "Received PRx retry S-ADC at " + QIMsgReAuthRequest.dStartTime.FormatTime(Units.Milli));
 
                 // A retry counts as fully passed only when the PTx answers it with S-DSR ACK. A
@@ -267,18 +267,18 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 QIMsg retAuthSuccQIMsg = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, QIMsgReAuthRequest, Constants_MPP_TPT.SADCAuthOpenExpMsgEle, Constants_MPP_TPT.SDSRAuthACKExpMsgEle, MsgType.ShortRPP, true);
                 if (retAuthSuccQIMsg != null)
                 {
-                    itest3.UpdateTestResult(TestResult.Pass);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retAuthSuccQIMsg, "PTx responds S-DSR ack at " + retAuthSuccQIMsg.dStartTime.FormatTime(Units.Milli));
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.Inconclusive);
+                    itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest3.UpdateTestDesc("[INC]:PTx failed to respond S-DSR ACK", -1);
                 }
             }
             else
             {
-                itest3.UpdateTestResult(TestResult.Fail);
+                itest3.UpdateTestResult(TestResult.FAIL);
                 itest3.UpdateTestDesc("[FAIL]:PRx failed to retry S-ADC open", -1);
             }
             return retIndex;
@@ -324,7 +324,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     if (QIMsgRspNak != null)
                     {
                         IsNakRecdAnySADTPkt = true;
-                        itest2.UpdateTestResult(TestResult.Pass);
+                        itest2.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, rspNakMessage, "Received S-ADT packet with FSK NAK ressponse at " + rspNakMessage.dStartTime.FormatTime(Units.Milli));
                         // No need to process apart from SADT
                         if (i + 1 < lstSADTPkt.Count)
@@ -341,7 +341,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 // and the result is Inconclusive, not Fail.
                 if (!IsNakRecdAnySADTPkt)
                 {
-                    itest2.UpdateTestResult(TestResult.Inconclusive);
+                    itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest2.UpdateTestDesc("[INC]:PTx failed to send NAK to S-ADT packet", -1);
                 }
             }
@@ -349,7 +349,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             {
                 // Fail is used because the PRx never sent a qualifying S-ADT request inside the
                 // window.
-                itest2.UpdateTestResult(TestResult.Fail);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc("[FAIL]:PRx failed to send S-ADT packet", -1);
             }
             return SpInd;
@@ -368,24 +368,24 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             bool IsMessageRetryed = CheckIfRetry(currnSADTPkt, nextQIMsg);
             if (IsMessageRetryed)
             {
-                itest3.UpdateTestResult(TestResult.Pass);
+                itest3.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, nextQIMsg, "Received PRX S-ADT retry packet at " + nextQIMsg.dStartTime.FormatTime(Units.Milli));
 
                 QIMsg retAuthSuccQIMsg = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, nextQIMsg, Constants_MPP_TPT.SDSRAuthUnexpectedExpMsgEle, null, MsgType.ShortRPP, true);
                 if (retAuthSuccQIMsg != null)
                 {
-                    itest3.UpdateTestResult(TestResult.Pass);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retAuthSuccQIMsg, "Received PTx S-DSR:ACK response for PRx retry SADT at " + retAuthSuccQIMsg.dStartTime.FormatTime(Units.Milli));
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.Inconclusive);
+                    itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest3.UpdateTestDesc("[INC]:PTx failed to send S-DSR:ACK for PRx SADT retry packet", -1);
                 }
             }
             else
             {
-                itest3.UpdateTestResult(TestResult.Fail);
+                itest3.UpdateTestResult(TestResult.FAIL);
                 itest3.UpdateTestDesc("[FAIL]:PRx failed to send S-ADT retry packet", -1);
             }
         }

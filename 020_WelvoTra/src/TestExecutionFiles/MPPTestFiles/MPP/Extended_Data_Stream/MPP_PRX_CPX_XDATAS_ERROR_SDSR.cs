@@ -73,7 +73,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 else
                 {
                     // Could not capture packets
-                    testCase.TestResultObject.UpdateTestResult(TestResult.BLOCKED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Blocked);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -121,7 +121,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     // steps must match in capture order. Reordering the calls would let a later
                     // packet satisfy an earlier step.
                     StInd = negPhase.iMsgInd;
-                    iTest1.UpdateTestResult(TestResult.PASSED);
+                    iTest1.UpdateTestResult(TestResult.PASS);
                     iTest1.UpdateTestDesc("System enterted negotiation phase");
                     ObjComm.obj_MPPhelper.ValidateEDS(iTest1, QiPktData, ref StInd, SpInd);
 
@@ -139,14 +139,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     else
                     {
                         //XCE packet is not captured
-                        iTest1.UpdateTestResult(TestResult.BLOCKED);
+                        iTest1.UpdateTestResult(TestResult.Blocked);
                         iTest1.UpdateTestDesc("[INC]:System failed to entert power transfer phase. Couldn't capture XCE packet");
                     }
                 }
                 else
                 {
                     //System failed to enter negotiation Phase
-                    iTest1.UpdateTestResult(TestResult.BLOCKED);
+                    iTest1.UpdateTestResult(TestResult.Blocked);
                     iTest1.UpdateTestDesc("[INC]:System failed to enter negitiation phase");
                 }
             }
@@ -173,7 +173,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             QIMsg S_Attention = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.SDF_ATTEN_PKT, StInd, SpInd, false, MsgCategory.eMES);
             if (S_Attention != null)
             {
-                itest2.UpdateTestResult(TestResult.PASSED);
+                itest2.UpdateTestResult(TestResult.PASS);
                 StInd = S_Attention.iMsgInd;
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, S_Attention, "PTx sent ATN at " + StaticHelpers.FormatTime(S_Attention.dStartTime, Units.MILLISECOND));
                 // The PRx poll is searched only after the ATN, and the channel-open steps run only
@@ -186,7 +186,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.BLOCKED);
+                itest2.UpdateTestResult(TestResult.Blocked);
                 itest2.UpdateTestDesc("[INC]:PTx failed to send ATN");
             }
 
@@ -204,7 +204,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 {
                     //6. PTx sends SADC channel opening
                     StInd = SADCmsg.iMsgInd;
-                    itest3.UpdateTestResult(TestResult.PASSED);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SADCmsg, "PTx sends S-ADC open [Request=4] at " + StaticHelpers.FormatTime(SADCmsg.dStartTime, Units.MILLISECOND));
 
                     QIMsg SADCmsgClose = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.MPP_AUTH_CHALLENGE_PKT,
@@ -238,7 +238,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.BLOCKED);
+                    itest3.UpdateTestResult(TestResult.Blocked);
                     itest3.UpdateTestDesc("[INC]:PTx failed to send S-ADC open [Request=4]");
                 }
             }
@@ -264,12 +264,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 StInd = SDSRAck.iMsgInd;
                 // iTest3 is updated several times along the chain, and its final state is the one
                 // from the last step reached.
-                itest3.UpdateTestResult(TestResult.PASSED);
+                itest3.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRAck, "PRx sends S-DSR Ack [Type=0] at " + StaticHelpers.FormatTime(SDSRAck.dStartTime, Units.MILLISECOND));
             }
             else
             {
-                itest3.UpdateTestResult(TestResult.BLOCKED);
+                itest3.UpdateTestResult(TestResult.Blocked);
                 itest3.UpdateTestDesc("[INC]:PRx failed to send S-DSR ACK [Type=0]");
             }
             return isvalid;
@@ -296,7 +296,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 {
                     //10. PRx sends S-DSR Ack 0
                     StInd = SDSRAck.iMsgInd;
-                    itest3.UpdateTestResult(TestResult.PASSED);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRAck, "PRx sends S-DSR Ack [Type=0] at " + StaticHelpers.FormatTime(SDSRAck.dStartTime, Units.MILLISECOND));
 
                     //11.PRx sends  resends its DSR/Poll 
@@ -304,13 +304,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.BLOCKED);
+                    itest3.UpdateTestResult(TestResult.Blocked);
                     itest3.UpdateTestDesc("[INC]:PRx failed to send S-DSR ACK [Type=0]");
                 }
             }
             else
             {
-                itest3.UpdateTestResult(TestResult.BLOCKED);
+                itest3.UpdateTestResult(TestResult.Blocked);
                 itest3.UpdateTestDesc("[INC]:PTx failed to send S-ADT packet");
             }
             return StInd;
@@ -331,7 +331,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             if (DSRPollMsgFound != null)
             {
                 isvalid = true;
-                itest3.UpdateTestResult(TestResult.PASSED);
+                itest3.UpdateTestResult(TestResult.PASS);
                 StInd = DSRPollMsgFound.iMsgInd;
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, DSRPollMsgFound, "PRx " + desc + " DSR/Poll at " + StaticHelpers.FormatTime(DSRPollMsgFound.dStartTime, Units.MILLISECOND));
                 // Records the DSR/Poll start time as a DSR_POLL_PD measurement, once for the first
@@ -342,7 +342,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             {
                 // A missing DSR/Poll is a FAILED result rather than BLOCKED, because the PRx
                 // itself did not respond, not the capture or the PTx.
-                itest3.UpdateTestResult(TestResult.FAILED);
+                itest3.UpdateTestResult(TestResult.FAIL);
                 itest3.UpdateTestDesc("[FAIL]:PRx failed to " + desc + " DSR/Poll");
             }
             return isvalid;

@@ -82,7 +82,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -207,7 +207,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.ERROR);
+                    itest2.UpdateTestResult(TestResult.Error);
                     itest2.UpdateTestDesc("[INC] PTx failed to send required number of SADC Auth packet");
                 }
             }
@@ -240,13 +240,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.ERROR);
+                        itest2.UpdateTestResult(TestResult.Error);
                         itest2.UpdateTestDesc($"[INC] PTx failed to send SADC/{reqType} request");
                     }
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.ERROR);
+                    itest2.UpdateTestResult(TestResult.Error);
                     itest2.UpdateTestDesc($"[INC] PTx failed to send SADC/{reqType} request");
                 }
             }
@@ -272,7 +272,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     // an SADT found later makes the run inconclusive and stops the checks here.
                     if (reqType == RequestType.Close && firstSADTPkt.iMsgInd > SADC1st.iMsgInd)
                     {
-                        itest2.UpdateTestResult(TestResult.ERROR);
+                        itest2.UpdateTestResult(TestResult.Error);
                         itest2.UpdateTestDesc($"[INC] PTx failed to send SADT before SADC/{reqType} at {StaticHelpers.FormatTime(SADC1st.dStartTime)}");
                         return;
                     }
@@ -283,7 +283,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.ERROR);
+                    itest2.UpdateTestResult(TestResult.Error);
                     itest2.UpdateTestDesc("[INC] PTx failed to send SADT Auth packet");
                 }
             }

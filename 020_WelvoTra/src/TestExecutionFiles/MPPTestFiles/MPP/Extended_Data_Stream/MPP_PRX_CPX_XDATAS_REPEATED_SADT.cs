@@ -64,7 +64,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -106,7 +106,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 if (isSDSRRecvd)
                 {
                     StIndex = qIMsg.iMsgInd;
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc("System entered negotiation phase");
                     ObjComm.obj_MPPhelper.ValidateEDS(itest1, QiPktData, ref StIndex, StopIndex);
                     QIMsg qIMsg_SADCOpen =  ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.XCE_67554, StIndex, StopIndex, false, MsgCategory.NegotiationPhase);
@@ -118,13 +118,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.Inconclusive);
+                        itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest2.UpdateTestDesc("[INC]:System failed to enter power transfer phase. Couldn't capture XCE packet");
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Inconclusive);
+                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest1.UpdateTestDesc("[INC]:System failed to enter negitiation phase");
                 }
                 
@@ -162,7 +162,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             QIMsg qIMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.ATN_PRx2PTx_65361, StInd, SpInd, false, MsgCategory.PRx2PTxControlPackets);
             if (qIMsg != null)
             {
-                itest2.UpdateTestResult(TestResult.Pass);
+                itest2.UpdateTestResult(TestResult.PASS);
                 StInd = qIMsg.iMsgInd;
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, qIMsg, "PTx sent ATN at " + qIMsg.dStartTime.FormatTime(Units.ms));
                 QIMsgElement qIMsgElement;
@@ -171,20 +171,20 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
 
                 if (qIMsg != null)
                 {
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     StInd = qIMsg.iMsgInd;
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, qIMsg, "PRx sends DSR/Poll at " + qIMsg.dStartTime.FormatTime(Units.ms));
                     StInd = ValStep7To9_PtxOpen(QiPktData, itest3, StInd, SpInd);
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Inconclusive);
+                    itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest2.UpdateTestDesc("[INC]:PRx failed to send DSR/Poll");
                 }
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Inconclusive);
+                itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest2.UpdateTestDesc("[INC]:PTx failed to send ATN");
             }
             return StInd;
@@ -202,7 +202,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 if (SADCOpen != null)
                 {
                     StInd = SADCOpen.iMsgInd;
-                    itest3.UpdateTestResult(TestResult.Pass);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SADCOpen, "PTx sends S-ADC open [Request=4] at " + SADCOpen.dStartTime.FormatTime(Units.ms));
 
                     // Falls back to the capture stop index when no S-ADC close is found, so the
@@ -244,7 +244,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     if (SDSRAckForSADCOpen != null)
                     {
                         StInd = SDSRAckForSADCOpen.iMsgInd;
-                        itest3.UpdateTestResult(TestResult.Pass);
+                        itest3.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRAckForSADCOpen, "PRx sends S-DSR Ack [Type=0] at " + SDSRAckForSADCOpen.dStartTime.FormatTime(Units.ms));
                         // The ADT search is bounded by the S-ADC close index, so only packets
                         // between the open acknowledgement and the close are counted toward the
@@ -254,13 +254,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     }
                     else
                     {
-                        itest3.UpdateTestResult(TestResult.Inconclusive);
+                        itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest3.UpdateTestDesc("[INC]:PRx failed to send S-DSR ACK [Type=0]");
                     }
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.Inconclusive);
+                    itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest3.UpdateTestDesc("[INC]:PTx failed to send S-ADC open [Request=4]");
                 }
             }
@@ -301,13 +301,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 }
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.Inconclusive);
+                    itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest3.UpdateTestDesc("[INC]:PTx failed to send 3x S-ADT/even packet on the same stream");
                 }
             }
             else
             {
-                itest3.UpdateTestResult(TestResult.Inconclusive);
+                itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest3.UpdateTestDesc("[INC]:PTx failed to send S-ADT packet");
             }
             return StInd;
@@ -365,26 +365,26 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 if (SADCClose != null)
                 {
                     StInd = SADCClose.iMsgInd;
-                    itest3.UpdateTestResult(TestResult.Pass);
+                    itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SADCClose, "PTx sends S-ADC close with CRC16 [Request=3] at " + SADCClose.dStartTime.FormatTime(Units.ms));
                     QIMsg SDSRAckForSADCClose = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.SS_DSR_PRx2PTx_FF81,
                     Constants_MPP_TPT.SDSRAuthACKExpMsgEle, StInd, SpInd, false, MsgCategory.Ping);
 
                     if (SDSRAckForSADCClose != null)
                     {
-                        itest3.UpdateTestResult(TestResult.Pass);
+                        itest3.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRAckForSADCClose, "PRx sends S-DSR ACK [Type=0] to acknowledge SADC[Request=3] CRC16 is correct at "
                             + SDSRAckForSADCClose.dStartTime.FormatTime(Units.ms));
                     }
                     else
                     {
-                        itest3.UpdateTestResult(TestResult.Fail);
+                        itest3.UpdateTestResult(TestResult.FAIL);
                         itest3.UpdateTestDesc("[FAIL]:PRx failed to send S-DSR ACK [Type=0]");
                     }
                 }    
                 else
                 {
-                    itest3.UpdateTestResult(TestResult.Inconclusive);
+                    itest3.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest3.UpdateTestDesc("[INC]:PTx failed to S-ADC close with CRC16 [Request=3]");
                 }
             }

@@ -151,9 +151,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                     // Only the exact pair of window size 32 ms and window offset 16 ms passes; any
                     // other value fails.
                     if (dWindSize == 32 && dWindOffset == 16)
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                     else
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
 
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, info_msg, "Configuration found at " + StaticHelpers.FormatTime(info_msg.dStartTime, Units.SECONDS_) + "\n" + string.Format("Measured value: Window size: {0}ms, Window offset: {1}ms.", dWindSize, dWindOffset));
 

@@ -160,7 +160,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                         // failctr counts them.
                         if (intervalSeconds > 2.05)
                         {
-                            itesta.UpdateTestResult(TestResult.Fail);
+                            itesta.UpdateTestResult(TestResult.FAIL);
                             string sres = string.Format("[FAIL] Interval: {0}s, Between PLA Pkt [{1}s ~ {2}s]", intervalSeconds, pla_pkt_1.dStartTime, pla_pkt_2.dStartTime);
 
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itesta, SelData[i].iMsgInd, pla_pkt_1.dStartTime, pla_pkt_2.dStartTime, sres);
@@ -183,7 +183,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
 
                     if (failctr == 0)
                     {
-                        itesta.UpdateTestResult(TestResult.Pass);
+                        itesta.UpdateTestResult(TestResult.PASS);
                         itesta.UpdateTestDesc("Interval between PLA packets is within limit [<=2.05]s.", -1);
 
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itesta, SelData.First().GlobalPktIndex, SelData.First().dStartTime, SelData.Last().dStartTime, "");
@@ -196,19 +196,19 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                     // A single failing pair fails the whole check, even if other pairs passed.
                     if (PRECTFail.Count > 0)
                     {
-                        itestb.UpdateTestResult(TestResult.Fail);
+                        itestb.UpdateTestResult(TestResult.FAIL);
                         final_pair_list = PRECTFail;
                     }
                     else if (PRECTPass.Count > 0)
                     {
-                        itestb.UpdateTestResult(TestResult.Pass);
+                        itestb.UpdateTestResult(TestResult.PASS);
                         itestb.UpdateTestDesc("PRECT_delta is less than 1W", -1);
                         final_pair_list = PRECTPass;
                     }
                     // When no pair is above 7.5 W on both packets, the check passes by default.
                     if (final_pair_list == null)
                     {
-                        itestb.UpdateTestResult(TestResult.Pass);
+                        itestb.UpdateTestResult(TestResult.PASS);
                         itestb.UpdateTestDesc("All Pla packets observed is <= 7.5W", -1);
                     }
                     else

@@ -227,7 +227,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                     pAveSum = pAveSum / count;
                 }
                 // This overwrites any ValidationIncomplete set in the loop with Pass.
-                itest3.UpdateTestResult(TestResult.Pass);
+                itest3.UpdateTestResult(TestResult.PASS);
                 itest3.UpdateTestDesc(string.Format("Measured average Prect:{0}W", PrectValAvg) +
                     string.Format("\nAverage PinTx:{0}W \nAverage received power {1}W \nAverage PFO Loss:{2}mW", pAveSum, pInAvg, PFOLossAvg));
             }
@@ -268,24 +268,24 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                 // One outlier is tolerated, so 2 or more values out of range cause a fail.
                 if (numOutOfRange <= 1)
                 {
-                    PFOValuesTest.UpdateTestResult(TestResult.Pass);
+                    PFOValuesTest.UpdateTestResult(TestResult.PASS);
                     PFOValuesTest.UpdateTestDesc("PFO Values: no more than 1 value is outside the range");
                 }
                 else
                 {
-                    PFOValuesTest.UpdateTestResult(TestResult.Fail);
+                    PFOValuesTest.UpdateTestResult(TestResult.FAIL);
                     PFOValuesTest.UpdateTestDesc(string.Format("{0} out of {1} PFO Values are outside the range", numOutOfRange, PFOLossList.Count));
                 }
 
                 PFOAvgTest.UpdateTestDesc(string.Format("Expected range: {0}mW <= PFO_Avg <= {1}mW", pfoAvgMin, pfoAvgMax));
                 if (pFOLossAvg >= pfoAvgMin && pFOLossAvg <= pfoAvgMax)
                 {
-                    PFOAvgTest.UpdateTestResult(TestResult.Pass);
+                    PFOAvgTest.UpdateTestResult(TestResult.PASS);
                     PFOAvgTest.UpdateTestDesc("PFO_Avg is within the range");
                 }
                 else
                 {
-                    PFOAvgTest.UpdateTestResult(TestResult.Fail);
+                    PFOAvgTest.UpdateTestResult(TestResult.FAIL);
                     PFOAvgTest.UpdateTestDesc("PFO_Avg is not within the range");
                 }
                 // XCEStable comes from the control-stability check; if it is null, this throws and

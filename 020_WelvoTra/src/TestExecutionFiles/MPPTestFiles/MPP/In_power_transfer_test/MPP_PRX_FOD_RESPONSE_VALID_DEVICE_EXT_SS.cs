@@ -172,13 +172,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                 }
                 else
                 {
-                    clockPktRec.UpdateTestResult(TestResult.Pass);
+                    clockPktRec.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(clockPktRec, SrqFow, string.Format("PRx enters cloak mode at {0}s", SrqFow.dStartTime));
                 }
             }
             else
             {
-                clockPktRec.UpdateTestResult(TestResult.Fail);
+                clockPktRec.UpdateTestResult(TestResult.FAIL);
                 clockPktRec.UpdateTestDesc("[FAIL]:Couldn't capture SRQ/en packet");
             }
             return isSSvalidation;
@@ -262,7 +262,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                 }
                 // Pass here overwrites any earlier ValidationIncomplete, including the one for too
                 // few packets.
-                itest3.UpdateTestResult(TestResult.Pass);
+                itest3.UpdateTestResult(TestResult.PASS);
                 itest3.UpdateTestDesc(string.Format("Measured average PinTx:{0}W",  pAveSum) +
                     string.Format(" \nAvg received power {0}W \nAvg PFO Loss:{1}mW", pInAvg, PFOLossAvg));
             }
@@ -277,12 +277,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
             // Zero counts as a fail; the loss must be strictly positive.
             if (pFOLossAvg > 0)
             {
-                itest3.UpdateTestResult(TestResult.Pass);
+                itest3.UpdateTestResult(TestResult.PASS);
                 itest3.UpdateTestDesc("PFO losses is greater than 0mW");
             }
             else
             {
-                itest3.UpdateTestResult(TestResult.Fail);
+                itest3.UpdateTestResult(TestResult.FAIL);
                 itest3.UpdateTestDesc("[FAIL]:PFO losses is not greater than 0mW");
             }
         }

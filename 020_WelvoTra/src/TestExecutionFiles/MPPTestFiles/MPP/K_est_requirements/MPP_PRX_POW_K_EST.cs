@@ -63,7 +63,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.K_est_requirements
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.MSG_NOT_FOUND);
+                testCase.TestResultObject.UpdateTestResult(TestResult.ResultNotFound);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify the setup and rerun.", -1);
             }
             return status;
@@ -101,7 +101,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.K_est_requirements
                     }
                     else
                     {
-                        kest_err_value.UpdateTestResult(TestResult.MSG_NOT_FOUND);
+                        kest_err_value.UpdateTestResult(TestResult.ResultNotFound);
                         kest_err_value.UpdateTestDesc($"Couldn't measure K(est) value at {_kestAssersion.dStartTime}");
                     }
                     // A sub test id of -1 means the enum has no mapping. Ids 0 and 1 select
@@ -124,7 +124,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.K_est_requirements
                             // suspect rather than as a pass.
                             if (KestErr <= 0)
                             {
-                                kest_err_value.UpdateTestResult(TestResult.MSG_NOT_FOUND);
+                                kest_err_value.UpdateTestResult(TestResult.ResultNotFound);
                                 kest_err_value.UpdateTestDesc("Verify alpha co-efficients, test setup and rerun");
                             }
                             else
@@ -147,20 +147,20 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.K_est_requirements
                         }
                         else
                         {
-                            kest_err_value.UpdateTestResult(TestResult.MSG_NOT_FOUND);
+                            kest_err_value.UpdateTestResult(TestResult.ResultNotFound);
                             kest_err_value.UpdateTestDesc($"k_actual value is {hi_Actual} not within the range [0.4, 0.96], enter proper input and rerun");
                         }
                     }
                     else
                     {
-                        kest_err_value.UpdateTestResult(TestResult.MSG_NOT_FOUND);
+                        kest_err_value.UpdateTestResult(TestResult.ResultNotFound);
                         kest_err_value.UpdateTestDesc("Incorrect sub test id passed. Verify setup and rerun.");
                     }
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(kest_err_value, _kestAssersion);
                 }
                 else
                 {
-                    kest_err_value.UpdateTestResult(TestResult.MSG_NOT_FOUND);
+                    kest_err_value.UpdateTestResult(TestResult.ResultNotFound);
                     kest_err_value.UpdateTestDesc($"k estimate assertion message was not found. Verify setup and rerun.");
                 }
                 // The estimate is appended last with no trailing comma, which closes the table

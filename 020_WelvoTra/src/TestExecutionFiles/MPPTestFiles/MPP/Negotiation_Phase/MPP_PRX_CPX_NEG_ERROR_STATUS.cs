@@ -75,7 +75,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bRetVal;
@@ -115,8 +115,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 {
                     // Without a NAK the later steps have no start point, so they are marked
                     // inconclusive and not failed.
-                    itest2.UpdateTestResult(TestResult.INC);
-                    itest3.UpdateTestResult(TestResult.INC);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
+                    itest3.UpdateTestResult(TestResult.INCOMPLETE);
                 }
 
             }
@@ -169,7 +169,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     else
                     {
                         err_info = "[INC]: ";
-                        itest1.UpdateTestResult(TestResult.INC);
+                        itest1.UpdateTestResult(TestResult.INCOMPLETE);
                     }
                     itest1.UpdateTestDesc($"{err_info}{MessageResp.msgType} FSK response at {MessageResp.dStartTime}s for CFG packet at {CFG_pkt.dStartTime}s");
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, MessageResp);
@@ -177,7 +177,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 else
                 {
                     itest1.UpdateTestDesc($"[INC]: No FSK response for CFG packet at {CFG_pkt.dStartTime}s");
-                    itest1.UpdateTestResult(TestResult.INC);
+                    itest1.UpdateTestResult(TestResult.INCOMPLETE);
                 }
             }
             else
@@ -297,7 +297,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                             }
                         }
                         else
-                            itest3.UpdateTestResult(TestResult.INC);
+                            itest3.UpdateTestResult(TestResult.INCOMPLETE);
                     }
                     else
                     {

@@ -163,7 +163,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     QIMsg cmc = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qiPktData.allmgs, MsgType.SPP_Control_Error_Packet, stInd, spInd);
                     if (cmc != null)
                     {
-                        itest2.UpdateTestResult(TestResult.Passed);
+                        itest2.UpdateTestResult(TestResult.PASS);
 
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, cmc, "PRx enters BBP mode. Received CE packet at " + StaticHelpers.FormatTime(cmc.dStartTime));
                         // The reset time is recorded as the time of the first control error packet
@@ -172,7 +172,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.Failed);
+                        itest2.UpdateTestResult(TestResult.FAIL);
                         itest2.UpdateTestDesc("[FAIL]:PRx failed to enter BBP mode.Couldn't capture control error packet");
                     }
                 }
@@ -279,7 +279,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 if (the128kHzAssertion != null)
                 {
                     flag = true;
-                    itest1.UpdateTestResult(TestResult.Passed);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     // Updating Index
                     StInd = the128kHzAssertion.iMsgInd;
 

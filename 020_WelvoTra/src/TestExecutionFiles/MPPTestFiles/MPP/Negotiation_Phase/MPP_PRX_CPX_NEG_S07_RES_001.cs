@@ -66,7 +66,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bRetVal;
@@ -108,7 +108,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 // sequences that were captured are still checked.
                 if (remove_assertion_list.Count < 7)
                 {
-                    itest1.UpdateTestResult(TestResult.INC);
+                    itest1.UpdateTestResult(TestResult.INCOMPLETE);
                     itest1.UpdateTestDesc($"Less than 7 negotiation phase sequences");
                 }
                 for (int j = 0; j < remove_assertion_list.Count; j++)
@@ -150,7 +150,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.INC);
+                itest1.UpdateTestResult(TestResult.INCOMPLETE);
                 itest1.UpdateTestDesc($"[INC]: PRx remove assertion was not found");
             }
 

@@ -140,12 +140,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 // The test passes only when POWER_RATING_MODE is 1; any other value fails.
                 if (en.ParamValue == 1)
                 {
-                    itest1.UpdateTestResult(TestResult.Passed);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, msg1, "PRx sent SRQ/freqsel set to 360kHz B1:b1-b0=1 before the end of negotiation sequence at " + StaticHelpers.FormatTime(msg1.dStartTime));
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Failed);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc("[FAIL]:PRx failed to send SRQ/freqsel B1:b1-b0=1 before the end of negotiation sequence");
                 }
 
@@ -154,7 +154,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.Failed);
+                itest1.UpdateTestResult(TestResult.FAIL);
                 itest1.UpdateTestDesc("[FAIL]:PRx failed to send SRQ/freqsel packet");
             }
         }

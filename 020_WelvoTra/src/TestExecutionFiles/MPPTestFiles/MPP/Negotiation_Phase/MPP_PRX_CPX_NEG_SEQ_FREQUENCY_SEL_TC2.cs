@@ -100,7 +100,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 {
                     // Marked passed at each step, and a later missing packet changes it back to
                     // Failed.
-                    itest1.UpdateTestResult(TestResult.Passed);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, msg1, "PRx sent SRQ/freqsel set to 360kHz B1:b1-b0=1 at " + StaticHelpers.FormatTime(msg1.dStartTime));
                     // The next two searches only look after the freqsel packet, so the order
                     // freqsel, SRQ/en, EPT/rep is enforced.
@@ -114,7 +114,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     {
                         StInd = msg.iMsgInd;
 
-                        itest1.UpdateTestResult(TestResult.Passed);
+                        itest1.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, msg, "PRx terminates negotiation at 128kHz with SRQ/en Packet at " + StaticHelpers.FormatTime(msg.dStartTime));
 
                         // Checking  EPT/rep packet received
@@ -123,7 +123,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                         eptResetpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.EPT_reply, MsgDecodedEnum.CAUSE_OF_TERMINATION, VALUE.VALUE_12, out eptResetElement, StInd, SpInd);
                         if (eptResetpkt != null)
                         {
-                            itest1.UpdateTestResult(TestResult.Passed);
+                            itest1.UpdateTestResult(TestResult.PASS);
 
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, eptResetpkt, "PRx requests re-ping using EPT/rep Packet at " + StaticHelpers.FormatTime(eptResetpkt.dStartTime));
 
@@ -132,13 +132,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                         }
                         else
                         {
-                            itest1.UpdateTestResult(TestResult.Failed);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                             itest1.UpdateTestDesc("[FAIL]:PRx failed to initiate EPT/rep request");
                         }
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Failed);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         itest1.UpdateTestDesc("[FAIL]:PRx failed initiate SRQ/en reqest to end 128kHz negotiation phase");
                     }
                 }

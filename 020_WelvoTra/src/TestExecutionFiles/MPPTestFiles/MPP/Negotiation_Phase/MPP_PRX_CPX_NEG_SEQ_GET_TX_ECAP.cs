@@ -71,7 +71,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             else
             {
                 // Comm Error validation
-                testCase.TestResultObject.UpdateTestResult(TestResult.MSG_NOT_FOUND);
+                testCase.TestResultObject.UpdateTestResult(TestResult.ResultNotFound);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return status;

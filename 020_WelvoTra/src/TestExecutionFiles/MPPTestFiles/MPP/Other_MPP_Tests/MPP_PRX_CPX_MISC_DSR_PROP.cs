@@ -90,7 +90,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc(@"Could not capture complete messages, Verify the setup and rerun");
             }
             return functionReturn;
@@ -204,7 +204,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                     PROP_list = PROP_list.Take(10).ToList();
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Incomplete);
+                    itest2.UpdateTestResult(TestResult.INCOMPLETE);
                     itest2.UpdateTestDesc($"[{TestDescriptionStatus.INC}]: {PROP_list.Count}/10 {prop_packet} packets were found");
                     itest2.UpdateTestDesc($"{atnlst.Count} ATN packets were found");
                     // In that case START_INDEX moves to the first ATN packet, which can also
@@ -235,7 +235,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.Incomplete);
+                itest2.UpdateTestResult(TestResult.INCOMPLETE);
                 itest2.UpdateTestDesc($"[{TestDescriptionStatus.INC}]:{prop_packet} packets were not found");
                 itest2.UpdateTestDesc($"{atnlst.Count} ATN packets were found");
                 if (atnlst.Count > 0) map_update_itest(atnlst.First(), itest2);
@@ -249,7 +249,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             if (resp != null && resp.msgType == MsgType.DataReq && ObjComm.obj_MPPhelper.GetQIdecodedElement(resp.iMsgElements, MsgDecodedEnum.DataReq).DecodedVal == 0x55)
             {
                 map_update_itest(resp, testobj);
-                testobj.UpdateTestResult(TestResult.Pass);
+                testobj.UpdateTestResult(TestResult.PASS);
                 testobj.UpdateTestDesc($"PRx: DSR/nd, {resp.dStartTime}s");
                 // The measurement holds only the response time stamp, with a value of 0 and no
                 // unit.
@@ -257,7 +257,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.Fail);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc($"[{TestDescriptionStatus.FAIL}]: DSR/nd response was not found");
             }
         }

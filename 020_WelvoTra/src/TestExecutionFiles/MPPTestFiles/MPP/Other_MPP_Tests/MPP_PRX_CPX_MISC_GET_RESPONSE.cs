@@ -184,14 +184,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             // Exactly 2000ms counts as a pass.
             if (getTresponse <= 2000)
             {
-                testobj.UpdateTestResult(TestResult.PASSED);
+                testobj.UpdateTestResult(TestResult.PASS);
                 testobj.UpdateTestDesc($"PRx: {msgNameUI} response logged at {prx_response.dStartTime}s \n" +
                                        $"Response obtained within {getTresponse}ms [<= 2000ms]");
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, prx_response);
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.FAILED);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc($"PRx: {msgNameUI} response logged at {prx_response.dStartTime}s \n" +
                                        $"Response obtained within {getTresponse}ms [>= 2000ms]");
                 // On failure the Get packet is mapped instead of the response. The returned index
@@ -325,7 +325,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.FAILED);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc($"[{TestDescriptionStatus.ERROR}]: PRx failed to responsd with {msgNameUI}");
                 }
 

@@ -122,7 +122,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc(@"Could not capture complete messages, Verify the setup and rerun");
             }
             return functionReturn;
@@ -196,7 +196,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                     {
                         // A missing extended control error gives Incomplete instead of Fail,
                         // because the PTx side of the exchange is absent.
-                        testobj.UpdateTestResult(TestResult.Incomplete);
+                        testobj.UpdateTestResult(TestResult.INCOMPLETE);
                         testobj.UpdateTestDesc(String.Format(@"[{0}]: Extended control error packet was not found, verify the setup and rerun", TestDescriptionStatus.INC), -1);
                     }
                 }
@@ -246,11 +246,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                     // The limit is inclusive, so exactly 1000 ms passes.
                     if (value <= 1000)
                     {
-                        testobj.UpdateTestResult(TestResult.Pass);
+                        testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Fail);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                     }
                     testobj.UpdateTestDesc(String.Format("PRx: {0} response logged at {1}s \n", msgNameUI, response.dStartTime) +
                         String.Format("tgetresponse: obtained [{0}ms], limit[<=1000ms]", value), -1);
@@ -280,7 +280,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                 // Check if at least 4 assertions are present
                 if (assertions.Count < TotalSelectedCnt)
                 {
-                    itest1.UpdateTestResult(TestResult.Incomplete);
+                    itest1.UpdateTestResult(TestResult.INCOMPLETE);
                     itest1.UpdateTestDesc($"[{TestDescriptionStatus.INC}]: Required number of initiates for Get request was not found");
                     return;
                 }
@@ -296,7 +296,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                 if (SupportedParamValue.Count > 0)
                 {
                     string missingSequences = string.Join(", ", SupportedParamValue.Select(num => GetOrdinal(num).ToString()));
-                    itest1.UpdateTestResult(TestResult.Incomplete);
+                    itest1.UpdateTestResult(TestResult.INCOMPLETE);
                     itest1.UpdateTestDesc($"PTx: Did not request for {missingSequences} sequence");
                 }
             }
@@ -323,7 +323,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             iMsg reason_getreq = ObjComm.obj_MPPhelper.HandleAssertionStartIndex(qiPktData.allmgs, MsgType.ExtCapsError, startIdx, stopIdx);
             if (reason_getreq == null)
             {
-                itest1.UpdateTestResult(TestResult.Incomplete);
+                itest1.UpdateTestResult(TestResult.INCOMPLETE);
                 itest1.UpdateTestDesc($"[INC]PTx: Get Request assertion was not found");
                 return false;
             }
@@ -375,7 +375,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                 QIMsg get = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.GetRequest, MsgDecodedEnum.AssertionValue, getParameter, out _, Stind, Spind, false, MsgCategory.XPlrReduced);
                 if (get == null)
                 {
-                    testobj.UpdateTestResult(TestResult.Incomplete);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
                     testobj.UpdateTestDesc($"[{TestDescriptionStatus.INC}]: PTx failed to send Get request of {msgNameUI} after DSR/POLL");
                     return;
                 }
@@ -394,7 +394,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc($"[{TestDescriptionStatus.FAIL}]: PRx failed to responsd with {msgNameUI}");
                 }
             }

@@ -75,7 +75,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
             }
@@ -168,7 +168,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             // otherwise it is recorded as an error and negotiation is not checked.
             if ((_360kHzAssertion != null)  && bIs128KHzexpectedPktsrec)
             {
-                itest2_1.UpdateTestResult(TestResult.SUCCESS);
+                itest2_1.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2_1, _360kHzAssertion, "TPT repings at 360kHz at " + StaticHelpers.FormatTime(_360kHzAssertion.dStartTime, Units.MilliSec));
                 itest2.AddTest(itest2_1, true);
                
@@ -179,7 +179,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             }
             else
             {
-                itest2_1.UpdateTestResult(TestResult.ERROR);
+                itest2_1.UpdateTestResult(TestResult.Error);
                 itest2_1.UpdateTestDesc("TPT failed to reping at 360kHz");
                 itest2.AddTest(itest2_1, true);
             }
@@ -188,7 +188,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             // fails whenever either half fails.
             if (bIs128KHzexpectedPktsrec & result)
             {
-                itest2.UpdateTestResult(TestResult.SUCCESS);
+                itest2.UpdateTestResult(TestResult.PASS);
                 itest2.UpdateTestDesc("MPP proceeds full mode as advertised by "+XidPktDescrption);
             }
             else
@@ -228,7 +228,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
                 if ((ObjComm.obj_MPPhelper.ValidateNegotiationflowCheck(qITestResult, _360PktLst,false)) && (NegPhaseAsser!=null))
                 {
                     result=true;
-                    itest2_2.UpdateTestResult(TestResult.SUCCESS);
+                    itest2_2.UpdateTestResult(TestResult.PASS);
                     itest2_2.UpdateTestDesc("Verified negotiation phase packets at 360kHz");
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2_2, NegPhaseAsser.GlobalPktIndex,NegPhaseAsser.dStartTime,NegRspPkt.dStopTime);
 
@@ -295,7 +295,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
                 {
                     result = true;
                     stInd = nextMsg.iMsgInd;
-                    itest2.UpdateTestResult(TestResult.SUCCESS);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, res, $"{desc} packet found at {StaticHelpers.FormatTime(res.dStartTime, Units.MilliSec)}");
                 }
                 else
@@ -321,7 +321,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             {
                 stInd = res.iMsgInd;
                 result = true;
-                itest2.UpdateTestResult(TestResult.SUCCESS);
+                itest2.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, res, $"{desc} packet found at {StaticHelpers.FormatTime(res.dStartTime, Units.MilliSec)}");
             }
             else
@@ -345,7 +345,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
                 if (res2 != null)
                 {
                     result = true;
-                    itest2.UpdateTestResult(TestResult.SUCCESS);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, res2, $"MPP-pattern found at {StaticHelpers.FormatTime(res2.dStartTime, Units.MilliSec)}");
                 }
                 else
@@ -377,7 +377,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             // itest2_2 is never added.
             if ((_360kHzAssertion != null) && bTpt128kHzPwrSignalRemved)
             {
-                itest2_2.UpdateTestResult(TestResult.SUCCESS);
+                itest2_2.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2_2, _360kHzAssertion, "TPT repings at 360kHz at " + StaticHelpers.FormatTime(_360kHzAssertion.dStartTime, Units.MilliSec));
                 itest2.AddTest(itest2_1, true);
                 itest2.AddTest(itest2_2, true);
@@ -391,7 +391,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             }
             else
             {
-                itest2_1.UpdateTestResult(TestResult.ERROR);
+                itest2_1.UpdateTestResult(TestResult.Error);
                 itest2_1.UpdateTestDesc("TPT failed to reping at 360kHz");
                 itest2.AddTest(itest2_1, true);
             }
@@ -400,7 +400,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             // needed for success.
             if (bTpt128kHzPwrSignalRemved && bCEandRP8Pkts)
             {
-                itest2.UpdateTestResult(TestResult.SUCCESS);
+                itest2.UpdateTestResult(TestResult.PASS);
                 itest2.UpdateTestDesc("MPP proceeds restricted mode as advertised by "+ XidPktDescrption);
             }
             else
@@ -446,7 +446,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             if (res != null)
             {
                 result = true;
-                itest2.UpdateTestResult(TestResult.SUCCESS);
+                itest2.UpdateTestResult(TestResult.PASS);
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, res, $"CE packet found at {StaticHelpers.FormatTime(res.dStartTime, Units.MilliSec)}");
             }
@@ -469,13 +469,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             if (res != null)
             {
                 result = true;
-                itest2_1.UpdateTestResult(TestResult.SUCCESS);
+                itest2_1.UpdateTestResult(TestResult.PASS);
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2_1, res, $"TPT removes power signal at 128kHz at {StaticHelpers.FormatTime(res.dStartTime, Units.MilliSec)}");
             }
             else
             {
-                itest2_1.UpdateTestResult(TestResult.ERROR);
+                itest2_1.UpdateTestResult(TestResult.Error);
                 itest2_1.UpdateTestDesc($"TPT failed to remove power signal at 128kHz");
             }
             return result;
@@ -493,7 +493,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             if (xidPkt != null)
             {
                 PktFnd = true;
-                itest1.UpdateTestResult(TestResult.SUCCESS);
+                itest1.UpdateTestResult(TestResult.PASS);
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, xidPkt, "XID Packet found at " + StaticHelpers.FormatTime(xidPkt.dStartTime, Units.MilliSec) + $" with B1/b7 = {msgElement.ParamValue}");
                 

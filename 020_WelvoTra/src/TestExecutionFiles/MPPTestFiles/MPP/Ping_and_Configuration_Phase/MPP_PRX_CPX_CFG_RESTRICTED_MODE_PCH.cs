@@ -99,7 +99,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -224,7 +224,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.INC);
+                itest1.UpdateTestResult(TestResult.INCOMPLETE);
                 itest1.UpdateTestDesc("[INC]: PCH packet not found.");
             }
         }
@@ -319,7 +319,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             else
             {
                 // A missing renegotiation gives INC, while a missing XCE or PLA gives FAIL.
-                itest3.UpdateTestResult(TestResult.INC);
+                itest3.UpdateTestResult(TestResult.INCOMPLETE);
                 itest3.UpdateTestDesc("Failed to switch from restricted mode to full mode");
             }
             return status;

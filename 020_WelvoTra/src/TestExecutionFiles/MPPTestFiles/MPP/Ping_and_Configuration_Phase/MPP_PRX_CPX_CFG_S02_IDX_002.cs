@@ -79,7 +79,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 

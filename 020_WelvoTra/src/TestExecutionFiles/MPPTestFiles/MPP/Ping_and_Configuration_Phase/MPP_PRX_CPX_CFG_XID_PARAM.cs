@@ -196,12 +196,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
                                                                                  out elem_ept, StInd, _360StInd, true, MsgCategory.ALL);
             if (msg != null)
             {
-                itest1.UpdateTestResult(TestResult.PASSED);
+                itest1.UpdateTestResult(TestResult.PASS);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, msg, "PRx requests re-ping using EPT/rep Packet at " + StaticHelpers.FormatTime(msg.dStartTime, Units.Sec));
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.FAILED);
+                itest1.UpdateTestResult(TestResult.FAIL);
                 itest1.UpdateTestDesc("PRx failed to initiate EPT/rep request");
             }
         }

@@ -219,7 +219,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                 if (aie_0 != null && aie_0.ParamValue == 1)
                 {
                     itest_6.UpdateTestDesc(String.Format("[{0}]:PRx failed to reach the negotiated power", TestDescriptionStatus.Fail));
-                    itest_6.UpdateTestResult(TestResult.Fail);
+                    itest_6.UpdateTestResult(TestResult.FAIL);
                 }
                 else
                 {
@@ -235,7 +235,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                 if (XCEStable != null)
                 {
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest_6, XCEStable, "PRx reached the negotiated power");
-                    itest_6.UpdateTestResult(TestResult.Pass);
+                    itest_6.UpdateTestResult(TestResult.PASS);
                 }
             }
         }
@@ -263,12 +263,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                     testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PDelta, Mppla_qiMsg.dStartTime, p_diff, Measurement_Unit.Power, Measurement_Unit_Prefix.Raw));
                     if (p_diff < errRange)
                     {
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
 
                     }
                     else
                     {
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
 
                         failString = "[FAIL]:";
                     }
@@ -307,11 +307,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                     // The stable error passes at exactly 1, because the limit is inclusive.
                     if (maxAbsXCEV <= 1)
                     {
-                        itest.UpdateTestResult(TestResult.Pass);
+                        itest.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        itest.UpdateTestResult(TestResult.Fail);
+                        itest.UpdateTestResult(TestResult.FAIL);
                         failString = "[FAIL]:";
                     }
                     itest.UpdateTestDesc($"{failString}Expected range: |XCEV|stable <= 1 \nObtained |XCEV|stable: {maxAbsXCEV}");
@@ -415,7 +415,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                 }
                 else
                 {
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
                     itest.UpdateTestDesc($"[FAIL]:ASK packets are not found between {startPkt.dStartTime}s and {stopPkt.dStartTime}s");
                 }
 
@@ -489,7 +489,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                 else
                 {
                     itest.UpdateTestDesc("[FAIL]:Couldn't capture current (rms over 1 ms window) bewteen " + $"{startPkt.dStartTime}s and {stopPkt.dStartTime}s");
-                    itest.UpdateTestResult(TestResult.Fail);
+                    itest.UpdateTestResult(TestResult.FAIL);
                 }
             }
             catch (Exception ex)
@@ -503,12 +503,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
             // The limit is strict, so exactly 3.5 A fails.
             if (max < 3.5)
             {
-                itest.UpdateTestResult(TestResult.Pass);
+                itest.UpdateTestResult(TestResult.PASS);
                 itest.UpdateTestDesc("ITPT_Max value is within the limit [ITPT_Max_" + condition + " < 3.5 A]");
             }
             else
             {
-                itest.UpdateTestResult(TestResult.Fail);
+                itest.UpdateTestResult(TestResult.FAIL);
                 itest.UpdateTestDesc("[FAIL]:ITPT_Max value is not within the limit [ITPT_Max_" + condition + " < 3.5 A]");
             }
         }

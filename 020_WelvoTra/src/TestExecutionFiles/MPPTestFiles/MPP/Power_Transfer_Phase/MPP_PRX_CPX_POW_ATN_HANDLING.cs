@@ -63,7 +63,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return functionReturnValue;
@@ -155,7 +155,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     // adds one inconclusive entry and stops all repeats.
                     if (assMsg == null || assMsg.Count < 0)
                     {
-                        itest1.UpdateTestResult(TestResult.INC);
+                        itest1.UpdateTestResult(TestResult.INCOMPLETE);
                         itest1.UpdateTestDesc("[INC]:Couldn't capture Remove PRx assertion", -1);
                         functionReturnValue.Add(itest1);
                         break;
@@ -194,7 +194,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     {
                         // If a repeat's start assertion is missing, only that repeat is
                         // inconclusive and the loop continues.
-                        MainTestRes.UpdateTestResult(TestResult.INC);
+                        MainTestRes.UpdateTestResult(TestResult.INCOMPLETE);
                         MainTestRes.UpdateTestDesc($"[INC]:Couldn't capture Remove Prx assertion for count {i}", -1);
                     }
                     functionReturnValue.Add(MainTestRes);

@@ -85,7 +85,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return functionReturnValue;
@@ -134,7 +134,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 // inconclusive rather than failed.
                 if (AllPLAPkts == null || AllPLAPkts.Count < 15)
                 {
-                    itest3.UpdateTestResult(TestResult.INC);
+                    itest3.UpdateTestResult(TestResult.INCOMPLETE);
                     itest3.UpdateTestDesc("[INC] PRx failed to send atleast 15 PLA packets", -1);
                     return;
                 }
@@ -183,7 +183,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 // accumulated per-packet details.
                 if (!Status1 && !string.IsNullOrEmpty(testDesc))
                 {
-                    itest3.UpdateTestResult(TestResult.INC);
+                    itest3.UpdateTestResult(TestResult.INCOMPLETE);
                     itest3.UpdateTestDesc(testDesc, -1);
                 }
                 else

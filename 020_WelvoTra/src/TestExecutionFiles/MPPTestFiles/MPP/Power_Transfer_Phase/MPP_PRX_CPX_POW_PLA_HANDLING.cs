@@ -85,7 +85,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             else
             {
                 //Update error result
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return ret;
@@ -154,14 +154,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     else
                     {
                         //Update error result
-                        itest1.UpdateTestResult(TestResult.Inconclusive);
+                        itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest1.UpdateTestDesc("[INC]:System failed to enter power tranfer phase. Couldn't capture XCE packet.");
                     }
                 }
                 else
                 {
                     //Update error result
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("[INC]:Couldn't capture the packets");
                 }
             }
@@ -235,7 +235,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 {
                     //Error. PRx did not send XCEv
                     //Update error result
-                    testobj.UpdateTestResult(TestResult.Inconclusive);
+                    testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
                     // A PLA with no later X packet is counted neither as pass nor as fail.
                     testobj.UpdateTestDesc("[INC]:PRx failed to send ASK Packet after PLA packet at " + StaticHelpers.FormatTime(AllPLAMsg[k].dStartTime));
                 }
@@ -250,7 +250,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             // A single short gap makes the whole check fail, whatever the pass count.
             if (failCount > 0)
             {
-                testobj.UpdateTestResult(TestResult.Fail);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc($"[FAIL]:{failCount}, Pass: {passCount} of PRx failed to wait for atleast " +
                                         $"{expectedDelay}ms before sending ASK Preamble packet after sending PLA packet.");
             }
@@ -258,11 +258,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             {
                 // No gap was measured at all, so the result is Inconclusive and no description is
                 // added.
-                testobj.UpdateTestResult(TestResult.Inconclusive);
+                testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.Pass);
+                testobj.UpdateTestResult(TestResult.PASS);
                 testobj.UpdateTestDesc($"PRx waited for atleast {expectedDelay}ms before sending ASK Preamble" +
                     $" packet after sending PLA packet.");
             }

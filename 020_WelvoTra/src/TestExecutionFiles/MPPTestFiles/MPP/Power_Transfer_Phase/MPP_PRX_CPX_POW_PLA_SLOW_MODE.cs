@@ -80,7 +80,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             else
             {
                 //Update error result
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return ret;
@@ -202,7 +202,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     {
                         // This branch runs only when the list is null, because a count is never
                         // below zero.
-                        itest.UpdateTestResult(TestResult.Inconclusive);
+                        itest.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest.UpdateTestDesc("[INC]:Couldn't capture Remove PRx assertion");
                         test5XList.Add(itest);
                         break;
@@ -259,7 +259,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     }
                     else
                     {
-                        testparent.UpdateTestResult(TestResult.Inconclusive);
+                        testparent.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testparent.UpdateTestDesc($"[INC]:Couldn't capture Remove Prx assertion for count {k}");
                     }
                     test5XList.Add(testparent);
@@ -324,13 +324,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     }
                     else
                     {
-                        itest2.UpdateTestResult(TestResult.Inconclusive);
+                        itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest2.UpdateTestDesc("[INC]:Power Loass Accounting Packet was not found, verify the setup and rerun");
                     }
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.Inconclusive);
+                    itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest2.UpdateTestDesc($"[INC]:SRQ/en Packet was not found, verify the setup and rerun");
                 }
                 #endregion
@@ -354,11 +354,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 // Exactly 2050 ms fails here, even though the message text gives the limit as ≤
                 // 2050 ms.
                 if (TimeInterval < 2050)
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                 else
                 {
                     FailStr = "[FAIL]: ";
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                 }
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, _1stPLA.GlobalPktIndex, Srq_en.dStartTime, _1stPLA.dStartTime,

@@ -70,7 +70,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", reqInd: -1);
             }
             return retVal;
@@ -135,7 +135,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INC);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("[INC]:Couldn't capture the packets", -1);
                 }
             }
@@ -162,7 +162,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
         private int Step_2_3_UpdatetDelayValue(QITestResult testobj, ref int StInd)
         {
             #region --- Initialization of First subTest res---
-            testobj.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+            testobj.UpdateTestResult(TestResult.PASS);
             #endregion --- Initialization of First subTest res---
 
             #region --- Get the last PCH and update tDelay value ---
@@ -229,7 +229,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 {
                     // A missing response marks the step inconclusive, but a later call to
                     // UpdateTestResult can overwrite that.
-                    testobj.UpdateTestResult(TestResult.TEST_RESULT_INC);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
                     testobj.UpdateTestDesc("[INC]:PRx failed to send ASK Packet after XCE packet at " + StaticHelpers.FormatTime(XceMsgs[cnt].dStartTime, Units.Seconds), -1);
                 }
             }
@@ -244,17 +244,17 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             // step is inconclusive.
             if (failCount > 0)
             {
-                testobj.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                testobj.UpdateTestResult(TestResult.FAIL);
                 testobj.UpdateTestDesc(string.Format("[FAIL]: {0}, Pass: {1} of time intervals measured (tdelay + tcontrol + txce_responsetimeout) is not ", failCount, passCount) +
                     string.Format(">= (tdelay + 24 + 19) {0}ms", ExpectedDelay), -1);
             }
             else if (passCount == 0 && failCount == 0)
             {
-                testobj.UpdateTestResult(TestResult.TEST_RESULT_INC);
+                testobj.UpdateTestResult(TestResult.INCOMPLETE);
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                testobj.UpdateTestResult(TestResult.PASS);
                 testobj.UpdateTestDesc("All measured time intervals satisfy tdelay + tcontrol + txce_responsetimeout " + string.Format(">= (tdelay + 24 + 19) {0}ms", ExpectedDelay), -1);
             }
             if (MinTimePkt != null && MaxTimePkt != null)

@@ -61,7 +61,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", reqInd: -1);
             }
 
@@ -113,7 +113,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INC);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("[INC]:Couldn't capture the packets", -1);
                 }
                 #endregion --- Check for at least no fo XCE's to compare ---
@@ -179,7 +179,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 if (count < 100)
                 {
                     QIMsg qIMsg1 = xcePktswithCloak.LastOrDefault(x => x.msgType == MsgType.Extended_Control_End_Power_Transfer);
-                    testobj.UpdateTestResult(TestResult.TEST_RESULT_INC);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
                     testobj.UpdateTestDesc("[INC]:PRx failed to send XCE Packet after XCE packet at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.Seconds), -1);
                 }
                 #endregion --- this Subtest is not worth to check, so can be removed ---
@@ -187,7 +187,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             }
             else
             {
-                testobj.UpdateTestResult(TestResult.TEST_RESULT_INC);
+                testobj.UpdateTestResult(TestResult.INCOMPLETE);
                 testobj.UpdateTestDesc("[INC]:Couldn't capture XCE messages", -1);
             }
         }
@@ -202,12 +202,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 // fails, while 5 of 100 passes.
                 if ((double)failCount / (passCount + failCount) > 0.05)
                 {
-                    testobj.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("[FAIL]:More than 5% of measured txce_interval > 1000ms", -1);
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                    testobj.UpdateTestResult(TestResult.PASS);
                     testobj.UpdateTestDesc("95% of measured txce_interval <= 1000ms", -1);
                 }
                 testCase.m_MeasurementObj.Add(item: ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.AverageXceIntervalPercentage, 0, val1 * 100, Measurement_Unit.Percentage, Measurement_Unit_Prefix.none));
@@ -215,7 +215,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             else
             {
                 // No measurement is recorded when all gaps pass.
-                testobj.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                testobj.UpdateTestResult(TestResult.PASS);
                 testobj.UpdateTestDesc("100% of measured txce_interval <= 1000ms", -1);
             }
             if (MaxTimePkt != null && MinTimePkt != null)

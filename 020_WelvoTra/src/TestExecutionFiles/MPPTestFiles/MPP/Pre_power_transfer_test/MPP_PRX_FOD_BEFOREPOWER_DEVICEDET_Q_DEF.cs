@@ -156,9 +156,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_test
                             Q_def = (1 - (QPRX / Qopen)) * 100;
 
                             if (Q_def > 20)
-                                itest1.UpdateTestResult(TestResult.Passed);
+                                itest1.UpdateTestResult(TestResult.PASS);
                             else
-                                itest1.UpdateTestResult(TestResult.Failed);
+                                itest1.UpdateTestResult(TestResult.FAIL);
 
                             string details = $"Expected Range (> 20 %) Measured Q-Def: {Q_def} %" +
                                                 $"\n{QMeasurementType.Qopen.GetEnumDescription(true)}: {Qopen}" +

@@ -49,7 +49,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.TD_TTV
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return status;

@@ -58,7 +58,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.TD_TTV
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INC);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", reqInd: -1);
             }
             return retVal;

@@ -172,11 +172,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2.Communication_Physic
                             int Noffset = (int)Math.Max(Math.Floor(tempFECnt * 0.95), 1); //Pass criteria
                             if (NpassCount >= Noffset)
                             {
-                                blockTest.UpdateTestResult(TestResult.Passed);
+                                blockTest.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
-                                blockTest.UpdateTestResult(TestResult.Failed);
+                                blockTest.UpdateTestResult(TestResult.FAIL);
 
                             }
                             

@@ -107,7 +107,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return status;
@@ -150,7 +150,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
                 {
                     foreach (QITestResult QObjhpm3P1ASKMod in subTestResults)
                     {
-                        QObjhpm3P1ASKMod.UpdateTestResult(TestResult.Inconclusive);
+                        QObjhpm3P1ASKMod.UpdateTestResult(TestResult.INCONCLUSIVE);
                         QObjhpm3P1ASKMod.UpdateTestDesc("TPT failed to log power transfer phase");
                     }
                     return status;
@@ -159,8 +159,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
                 AssersionMsg controlStabilize = ObjComm.obj_MPPhelper_2_2.GetExpectedAssertionMessage(power_360k.assertMsgs, MsgType.ASK_w_XCEtoCloseLoop_360k);
                 if (controlStabilize == null)
                 {
-                    validateNpass360.UpdateTestResult(TestResult.Inconclusive);
-                    validateAsk360.UpdateTestResult(TestResult.Inconclusive);
+                    validateNpass360.UpdateTestResult(TestResult.INCONCLUSIVE);
+                    validateAsk360.UpdateTestResult(TestResult.INCONCLUSIVE);
                     ObjComm.obj_MPPhelper_2_2.UpdateTestResultswithMapping(validateNpass360, power_360k, "Control did not stabilize");
                     return status;
                 }
@@ -170,8 +170,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
                 QIMsg firstAskPkt = power_360k.qIMsgs.Find(x => x.msgCategory == MsgCategory.ImplicitPkts && x.dStartTime > controlStabilize.dStopTime);
                 if (firstAskPkt == null)
                 {
-                    validateNpass360.UpdateTestResult(TestResult.Inconclusive);
-                    validateAsk360.UpdateTestResult(TestResult.Inconclusive);
+                    validateNpass360.UpdateTestResult(TestResult.INCONCLUSIVE);
+                    validateAsk360.UpdateTestResult(TestResult.INCONCLUSIVE);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(validateNpass360, controlStabilize, "TPT failed to log ASK packet after control stabilized");
                     return status;
                 }
@@ -193,7 +193,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
                     if (skipExecution)
                     {
                         validateNpass360.UpdateTestDesc("User stopped or skipped the test case");
-                        validateNpass360.UpdateTestResult(TestResult.Inconclusive);
+                        validateNpass360.UpdateTestResult(TestResult.INCONCLUSIVE);
                     }
                     // Example: 37 packets gives floor(35.15) = 35. The lower bound of 1 means that
                     // with 0 packets, Npass 0 is compared against 1.
@@ -203,7 +203,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
                     {
                         testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.ASK_Npass, askPktsin3sec_360.FirstOrDefault().dStartTime, Npass, Measurement_Unit.Hexidecimal));
                     }
-                    validateNpass360.UpdateTestResult(Npass >= maxfloor95 ? TestResult.Passed : TestResult.Failed);
+                    validateNpass360.UpdateTestResult(Npass >= maxfloor95 ? TestResult.PASS : TestResult.FAIL);
                     validateNpass360.UpdateTestDesc($"Npass_mag: {NpassMag}\n" +
                                 $"Npass_phase: {NpassPhase}\n" +
                                 $"Ntotal: {NTotal}\n" +

@@ -118,7 +118,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return CurrAppRetCode;
@@ -149,14 +149,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
                 QIPhaseControl IdPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.IdentificationConfiguration, OperatingFrequency.Frequency_115_to_200, MsgType.NONE);
                 if (IdPhase == null)
                 {
-                    MainSubTest.UpdateTestResult(TestResult.Failed);
+                    MainSubTest.UpdateTestResult(TestResult.FAIL);
                     MainSubTest.UpdateTestDesc("TPT failed to log identification and configuration phase");
                     return CurrAppRetCode;
                 }
                 QIPhaseControl NeogoPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation, OperatingFrequency.Frequency_115_to_200, MsgType.NONE);
                 if (NeogoPhase == null)
                 {
-                    MainSubTest.UpdateTestResult(TestResult.Failed);
+                    MainSubTest.UpdateTestResult(TestResult.FAIL);
                     MainSubTest.UpdateTestDesc("TPT failed to log negotiation phase");
                     return CurrAppRetCode;
                 }
@@ -177,7 +177,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
                 if (skip)
                 {
                     MainSubTest.UpdateTestDesc("User stopped or skipped the test case");
-                    MainSubTest.UpdateTestResult(TestResult.Failed);
+                    MainSubTest.UpdateTestResult(TestResult.FAIL);
                 }
                 if (finalEyeQipkts?.Count > 0)
                 {
@@ -191,7 +191,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
                 // Ntotal = 12, Npass = 10 passes and Npass = 9 does not. A shortfall is reported
                 // as NotTested, not Failed. When Ntotal is 0 or 1, Ntotal - 2 is negative, so the
                 // test passes even with Npass = 0.
-                if (Npass >= (Ntotal - 2)) MainSubTest.UpdateTestResult(TestResult.Passed); else MainSubTest.UpdateTestResult(TestResult.NotTested);
+                if (Npass >= (Ntotal - 2)) MainSubTest.UpdateTestResult(TestResult.PASS); else MainSubTest.UpdateTestResult(TestResult.NotTested);
                 MainSubTest.UpdateTestDesc($"Npass_mag: {NpassMag}\n" +
               $"Npass_phase: {NpassSlew}\n" +
               $"Ntotal: {Ntotal}\n" +
@@ -289,7 +289,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
             }
             else
             {
-                itest.UpdateTestResult(TestResult.Failed);
+                itest.UpdateTestResult(TestResult.FAIL);
                 itest.UpdateTestDesc("TPT failed to log " + msgType.GetPacketShortForm() + " packet");
             }
         }
@@ -338,7 +338,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return CurrAppRetCode;
@@ -364,14 +364,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
                 QIPhaseControl IdPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.IdentificationConfiguration, OperatingFrequency.Frequency_115_to_200, MsgType.NONE);
                 if (IdPhase == null)
                 {
-                    MainSubTest.UpdateTestResult(TestResult.Failed);
+                    MainSubTest.UpdateTestResult(TestResult.FAIL);
                     MainSubTest.UpdateTestDesc("TPT failed to log identification and configuration phase");
                     return CurrAppRetCode;
                 }
                 QIPhaseControl NeogoPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation, OperatingFrequency.Frequency_115_to_200, MsgType.NONE);
                 if (NeogoPhase == null)
                 {
-                    MainSubTest.UpdateTestResult(TestResult.Failed);
+                    MainSubTest.UpdateTestResult(TestResult.FAIL);
                     MainSubTest.UpdateTestDesc("TPT failed to log negotiation phase");
                     return CurrAppRetCode;
                 }
@@ -386,7 +386,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
                 if (skip)
                 {
                     MainSubTest.UpdateTestDesc("User stopped or skipped the test case");
-                    MainSubTest.UpdateTestResult(TestResult.Failed);
+                    MainSubTest.UpdateTestResult(TestResult.FAIL);
                 }
                 if (finalEyeQipkts?.Count > 0)
                 {
@@ -394,7 +394,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
                 }
                 // Same rule as the full-position variant: Npass must reach Ntotal - 2. With Ntotal
                 // = 5 that means at least 3 passing packets. A shortfall is reported as NotTested.
-                if (Npass >= (Ntotal - 2)) MainSubTest.UpdateTestResult(TestResult.Passed); else MainSubTest.UpdateTestResult(TestResult.NotTested);
+                if (Npass >= (Ntotal - 2)) MainSubTest.UpdateTestResult(TestResult.PASS); else MainSubTest.UpdateTestResult(TestResult.NotTested);
                 MainSubTest.UpdateTestDesc($"Npass_mag: {NpassMag}\n" +
               $"Npass_phase: {NpassSlew}\n" +
               $"Ntotal: {Ntotal}\n" +
@@ -487,7 +487,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
             }
             else
             {
-                itest.UpdateTestResult(TestResult.Failed);
+                itest.UpdateTestResult(TestResult.FAIL);
                 itest.UpdateTestDesc("TPT failed to log " + msgType.GetPacketShortForm() + " packet");
             }
         }

@@ -86,7 +86,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bResult;
@@ -176,13 +176,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                     }
                     else
                     {
-                        matedQCoeffTest.UpdateTestResult(TestResult.Fail);
+                        matedQCoeffTest.UpdateTestResult(TestResult.FAIL);
                         ObjComm.obj_MPPhelper_2_2.UpdateTestResultswithMapping(matedQCoeffTest, phaseMsgs, $"TPT failed to log Negotiation Phase with {matedQCoeffShortName} packet");
                     }
                 }
                 else
                 {
-                    matedQCoeffTest.UpdateTestResult(TestResult.Inconclusive);
+                    matedQCoeffTest.UpdateTestResult(TestResult.INCONCLUSIVE);
                     matedQCoeffTest.UpdateTestDesc($"TPT failed to log Negotiation Phase with {matedQCoeffShortName} packet");
                 }
             }
@@ -215,7 +215,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                         }
                         else
                         {
-                            foPresenceTest.UpdateTestResult(TestResult.Fail);
+                            foPresenceTest.UpdateTestResult(TestResult.FAIL);
                             foPresenceTest.UpdateTestDescWithoutDecimalRounding($"FO was not detected at {RFOPositionInfo} mm from centre with RFO MPP1A");
                         }
                     }
@@ -225,7 +225,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                 }
                 else
                 {
-                    foPresenceTest.UpdateTestResult(TestResult.Inconclusive);
+                    foPresenceTest.UpdateTestResult(TestResult.INCONCLUSIVE);
                     foPresenceTest.UpdateTestDesc($"TPT failed to log Negotiation Phase with {matedQCoeffShortName} packet");
                 }
             }

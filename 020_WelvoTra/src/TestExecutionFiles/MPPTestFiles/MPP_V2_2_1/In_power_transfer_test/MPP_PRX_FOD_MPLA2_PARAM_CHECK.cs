@@ -98,7 +98,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return retval;
@@ -131,12 +131,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                         {
                             var (value, isDecoded, decodeStr) = ObjComm.obj_MPPhelper.GetAssrtEleDecodedMsg(_TestHaltAssertion.assertionMsgElements, MsgDecodedEnum.TxRpFreePwrErr);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ConditionRes, _TestHaltAssertion, $"Couldn't able to execute due to {decodeStr} in P{conditionFailed} execution");
-                            ConditionRes.UpdateTestResult(TestResult.Incomplete);
+                            ConditionRes.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                         else
                         {
                             ConditionRes.UpdateTestDesc($"Couldn't able to execute due to Incomplete execution at P{conditionFailed}");
-                            ConditionRes.UpdateTestResult(TestResult.Incomplete);
+                            ConditionRes.UpdateTestResult(TestResult.INCOMPLETE);
                         }
                     }
                     else
@@ -215,7 +215,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                 }
                 else
                 {
-                    ConditionRes.UpdateTestResult(TestResult.Incomplete);
+                    ConditionRes.UpdateTestResult(TestResult.INCOMPLETE);
                     ConditionRes.UpdateTestDesc("Start Assertion was not found");
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Release, testCase.TestId + " => Start Assertion is not found at " + ConditionRes.TestName);
                 }
@@ -327,7 +327,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                     // there was one, otherwise from after the PLAP_2 exchange.
                     StartIndex = cloakInterruptExitIndex == -1 ? StartIndex : cloakInterruptExitIndex;
                     powerStalisedIndex = ObjComm.obj_MPPhelper.VerifyControlStatbilizes(StartIndex, QiPktData.allmgs, itest2, out _, StopIndex);
-                    if (itest2.TestResult == TestResult.Pass && powerStalisedIndex >= 0)
+                    if (itest2.TestResult == TestResult.PASS && powerStalisedIndex >= 0)
                     {
                         // PLA_2 packets are counted only from the point where control has
                         // stabilised. Packets sent during settling therefore do not enter the
@@ -359,7 +359,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                                 }
                                 else
                                 {
-                                    itest5.UpdateTestResult(TestResult.Incomplete);
+                                    itest5.UpdateTestResult(TestResult.INCOMPLETE);
                                     itest5.UpdateTestDesc("[INC] Ploss couldn't capture for all 3 Positions");
                                 }
                             }
@@ -370,9 +370,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                     {
                         // When control does not stabilise, the checks that depend on the stable
                         // window are marked Incomplete rather than Fail.
-                        itest3.UpdateTestResult(TestResult.Incomplete);
-                        itest4.UpdateTestResult(TestResult.Incomplete);
-                        PLA2TimeInterval.UpdateTestResult(TestResult.Incomplete);
+                        itest3.UpdateTestResult(TestResult.INCOMPLETE);
+                        itest4.UpdateTestResult(TestResult.INCOMPLETE);
+                        PLA2TimeInterval.UpdateTestResult(TestResult.INCOMPLETE);
 
                     }
                 }
@@ -400,16 +400,16 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                 // Check if interval > 2050 ms 
                 if (intervalMs > 2050)
                 {
-                    PLA2TimeInterval.UpdateTestResult(TestResult.Fail);
+                    PLA2TimeInterval.UpdateTestResult(TestResult.FAIL);
                     failureMsg += $"Recorded Interval: {intervalMs} ms [{firstTime} s, {secondTime} s]\n";
                 }
             }
             // A single interval over the limit fails the whole check. All offending intervals are
             // listed in the description.
-            if(string.IsNullOrEmpty(failureMsg) && PLA2TimeInterval.TestResult != TestResult.Fail)
+            if(string.IsNullOrEmpty(failureMsg) && PLA2TimeInterval.TestResult != TestResult.FAIL)
             {
                 PLA2TimeInterval.UpdateTestDesc("All recorded PLA2 data packet interval are within the limits");
-                PLA2TimeInterval.UpdateTestResult(TestResult.Pass);
+                PLA2TimeInterval.UpdateTestResult(TestResult.PASS);
             }
             else
             {
@@ -437,9 +437,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                 // Both orderings must hold, P2 > P1 > P3, and both are strict. Equal averages
                 // fail.
                 if (PLoss_ave_RX_P1_greater && PLoss_ave_RX_P2_greater)
-                    itest5.UpdateTestResult(TestResult.Pass);
+                    itest5.UpdateTestResult(TestResult.PASS);
                 else
-                    itest5.UpdateTestResult(TestResult.Fail);
+                    itest5.UpdateTestResult(TestResult.FAIL);
 
                 desc += $"PLoss_ave_RX_P2 > PLoss_ave_RX_P1";
                 if (!PLoss_ave_RX_P2_greater)
@@ -550,9 +550,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                 }
                 
                 if (pRxValidFlag && pRxAvgDriftValid && pRxMaxDriftValid && pRxActErrValid)
-                    itest4.UpdateTestResult(TestResult.Pass);
+                    itest4.UpdateTestResult(TestResult.PASS);
                 else
-                    itest4.UpdateTestResult(TestResult.Fail);
+                    itest4.UpdateTestResult(TestResult.FAIL);
 
                 itest4.UpdateTestDesc(resp);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, PLAP2PRx);
@@ -664,12 +664,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
             PrectAverage.UpdateTestDesc("P1: " + UnitFormatter.FormatValue(PRECT_ave_P1, Measurement_Unit.W) + ", P2: " + UnitFormatter.FormatValue(PRECT_ave_P2, Measurement_Unit.W) + ", P3: " + UnitFormatter.FormatValue(PRECT_ave_P3, Measurement_Unit.W));
             if(p1p2 && p1p3)
             {
-                PrectAverage.UpdateTestResult(TestResult.Pass);
+                PrectAverage.UpdateTestResult(TestResult.PASS);
                 PrectAverage.UpdateTestDesc("PRECT_AVE from Tests P2 and P3 are within ±5% of PRECT_AVE from Test P1");
             }
             else
             {
-                PrectAverage.UpdateTestResult(TestResult.Fail);
+                PrectAverage.UpdateTestResult(TestResult.FAIL);
                 PrectAverage.UpdateTestDesc("PRECT_AVE from Tests P2 and P3 are not within ±5% of PRECT_AVE from Test P1");
             }
         }

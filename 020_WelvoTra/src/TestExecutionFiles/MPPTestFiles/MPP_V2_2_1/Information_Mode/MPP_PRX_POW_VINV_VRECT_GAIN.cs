@@ -78,7 +78,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Information_Mode
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun.", -1);
             }
 
@@ -108,7 +108,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Information_Mode
                 {
                     foreach (var item in iTestTRs)
                     {
-                        item.UpdateTestResult(TestResult.NotExecuted);
+                        item.UpdateTestResult(TestResult.NOT_EXECUTED);
                         item.UpdateTestDesc($"TPT failed to log power transfer phase", -1);
                     }
                     return returnResult;
@@ -121,7 +121,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Information_Mode
                 {
                     foreach (var item in iTestTRs)
                     {
-                        item.UpdateTestResult(TestResult.NotExecuted);
+                        item.UpdateTestResult(TestResult.NOT_EXECUTED);
                         ObjComm.obj_MPPhelper_2_2.UpdateTestResultswithMapping(item, iPowertransferMsgs, $"Control did not stabilize");
                     }
                     return returnResult;
@@ -166,15 +166,15 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Information_Mode
                 //setting the gain test result
                 if (dGain >= gainLimit)
                 {
-                    iTestTR1.UpdateTestResult(TestResult.Pass);
+                    iTestTR1.UpdateTestResult(TestResult.PASS);
                 }
-                else { iTestTR1.UpdateTestResult(TestResult.Fail); }
+                else { iTestTR1.UpdateTestResult(TestResult.FAIL); }
 
                 //setting the imprendence test result
                 if(dImpedance <= resistanceLimit)
                 {
-                    iTestTR2.UpdateTestResult(TestResult.Pass);
-                }else { iTestTR2.UpdateTestResult(TestResult.Fail); }
+                    iTestTR2.UpdateTestResult(TestResult.PASS);
+                }else { iTestTR2.UpdateTestResult(TestResult.FAIL); }
 
                 //updating the test observations for both cases
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iTestTR1, iAssertionMsg, $"Calculated Gain: {dGain}");

@@ -100,7 +100,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requirements
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun", -1);
             }
 
@@ -185,7 +185,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requirements
                 QIMsg iKestCoffMsg = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(QiPktData.qIMsgs, MsgType.KEST_COEFF, MsgDecodedEnum.Kest_Selector, MsgCategory.PRx);
                 if (iKestCoffMsg == null)
                 {
-                    iTestTR1.UpdateTestResult(TestResult.NotExecuted);
+                    iTestTR1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     iTestTR1.UpdateTestDesc($"PTx failed to log KEST COEFF data packet", -1);
                 }
                 else
@@ -195,12 +195,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requirements
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iTestTR1, iKestCoffMsg);
                     if (Kest_Selector == _selectorValue)
                     {
-                        iTestTR1.UpdateTestResult(TestResult.Pass);
+                        iTestTR1.UpdateTestResult(TestResult.PASS);
                         iTestTR1.UpdateTestDesc($"The selector field of the KEST COEFF packet is set to {_selectorValue}", -1);
                     }
                     else
                     {
-                        iTestTR1.UpdateTestResult(TestResult.Fail);
+                        iTestTR1.UpdateTestResult(TestResult.FAIL);
                         iTestTR1.UpdateTestDesc($"The selector field of the KEST COEFF packet is not set to {_selectorValue}", -1);
                     }
                 }
@@ -227,7 +227,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requirements
         // rather than Fail.
         if (assersionMsgKest == null)
         {
-            iTestTR2.UpdateTestResult(TestResult.NotExecuted);
+            iTestTR2.UpdateTestResult(TestResult.NOT_EXECUTED);
             iTestTR2.UpdateTestDesc("PTx failed to compute k(est) value", -1);
             return;
         }
@@ -277,12 +277,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requirements
         // Determine pass/fail
         if (kEstErr < _kestPassLimit)
         {
-            iTestTR2.UpdateTestResult(TestResult.Pass);
+            iTestTR2.UpdateTestResult(TestResult.PASS);
             iTestTR2.UpdateTestDesc($"k(est)_err value is lesser than {_kestPassLimit}", -1);
         }
         else
         {
-            iTestTR2.UpdateTestResult(TestResult.Fail);
+            iTestTR2.UpdateTestResult(TestResult.FAIL);
             iTestTR2.UpdateTestDesc($"k(est)_err value is greater than or equal to {_kestPassLimit}", -1);
         }
     }

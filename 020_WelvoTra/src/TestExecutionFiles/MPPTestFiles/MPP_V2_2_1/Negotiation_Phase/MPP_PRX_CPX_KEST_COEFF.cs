@@ -121,9 +121,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_Phase
                 // An exact comparison of doubles is enough here because the decoded selector is
                 // compared with the whole number 0.
                 if (selectorValue == this.expectedSelectorValue)
-                    kestCoeffTestResult.UpdateTestResult(TestResult.Pass);
+                    kestCoeffTestResult.UpdateTestResult(TestResult.PASS);
                 else
-                    kestCoeffTestResult.UpdateTestResult(TestResult.Fail);
+                    kestCoeffTestResult.UpdateTestResult(TestResult.FAIL);
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(kestCoeffTestResult, kestCoeffPacket, string.Format("The selector field of {0}: {1}", this.KestCoeffShortName, selectorValue));
 

@@ -96,7 +96,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun", -1);
             }
 
@@ -123,7 +123,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                 QIPhaseControl iPowertransferMsgs = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.Power_Transfer_Phase, OperatingFrequency.Freq_360kHzTo480kHz, -1);
                 if (iPowertransferMsgs == null)
                 {
-                    iTestTR1.UpdateTestResult(TestResult.NotExecuted);
+                    iTestTR1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     iTestTR1.UpdateTestDesc($"TPT failed to log power transfer phase", -1);
                 }
                 else
@@ -131,7 +131,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                     QIMsg iCalExitMsg = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(iPowertransferMsgs.qIMsgs, MsgType.CAL_EXIT, MsgDecodedEnum.Command_Reserved, MsgCategory.PRx);
                     if (iCalExitMsg == null)
                     {
-                        iTestTR1.UpdateTestResult(TestResult.NotExecuted);
+                        iTestTR1.UpdateTestResult(TestResult.NOT_EXECUTED);
                         ObjComm.obj_MPPhelper_2_2.UpdateTestResultswithMapping(iTestTR1, iPowertransferMsgs, $"TPT failed to log {CALExitShortName} packet");
                     }
                     else
@@ -141,7 +141,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                         QIMsg iCalEnterMsg = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(iPowertransferMsgs.qIMsgs, MsgType.CAL_ENTER, MsgDecodedEnum.Marked_for_Cal_Instability, MsgCategory.PRx, -1, -1, iCalExitMsg.iMsgInd, true);
                         if (iCalEnterMsg == null)
                         {
-                            iTestTR1.UpdateTestResult(TestResult.NotExecuted);
+                            iTestTR1.UpdateTestResult(TestResult.NOT_EXECUTED);
                             ObjComm.obj_MPPhelper_2_2.UpdateTestResultswithMapping(iTestTR1, iPowertransferMsgs, $"TPT failed to log {CALEnterShortName} packet");
                         }
                         else
@@ -153,7 +153,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                             //Mandatory packet validation
                             if (iCalOPMsg == null)
                             {
-                                iTestTR1.UpdateTestResult(TestResult.NotExecuted);
+                                iTestTR1.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 ObjComm.obj_MPPhelper_2_2.UpdateTestResultswithMapping(iTestTR1, iPowertransferMsgs, $"TPT failed to log {CALOPShortName}[CMT] data packet");
                             }
                             else
@@ -161,7 +161,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                                 QIMsg iQimsgResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(iPowertransferMsgs.qIMsgs, iCalOPMsg, MsgDecodedEnum.Command_Reserved, MsgDecodedEnum.DSRPoll_Status, 4, MsgType.CAL_OP_RSP);
                                 if (iQimsgResponse == null)
                                 {
-                                    iTestTR1.UpdateTestResult(TestResult.NotExecuted);
+                                    iTestTR1.UpdateTestResult(TestResult.NOT_EXECUTED);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iTestTR1, iCalOPMsg, $"TPT failed to respond with {CALOPRSPShortName}[Status = PENDING] to the first {CALOPShortName}[CMT] data packet");
                                 }
                                 else
@@ -186,13 +186,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
 
                                         if (dsrPPMsg == null)
                                         {
-                                            iTestTR1.UpdateTestResult(TestResult.Fail);
+                                            iTestTR1.UpdateTestResult(TestResult.FAIL);
                                             iTestTR1.UpdateTestDesc($"TPT failed to respond with {CALOPRSPShortName}[Status = ACCEPTED] at {DSRPollatn.dStartTime.FormatValue(Measurement_Unit.second_s)}", -1);
 
                                         }
                                         else
                                         {
-                                            iTestTR1.UpdateTestResult(TestResult.Pass);
+                                            iTestTR1.UpdateTestResult(TestResult.PASS);
                                             iTestTR1.UpdateTestDesc($"TPT responded with {CALOPRSPShortName}[Status = ACCEPTED] at {dsrPPMsg.dStartTime.FormatValue(Measurement_Unit.second_s)}", -1);
 
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iTestTR1, dsrPPMsg);
@@ -215,19 +215,19 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                                             var iQimsg = ObjComm.obj_MPPhelper.GetQImessageResponse(iPowertransferMsgs.qIMsgs, iAllCalOPMsgs[i], MsgDecodedEnum.Command_Reserved, MsgDecodedEnum.DSRPoll_Status, 0, MsgType.CAL_OP_RSP);
                                             if (iQimsg == null)
                                             {
-                                                iTestTR1.UpdateTestResult(TestResult.Fail);
+                                                iTestTR1.UpdateTestResult(TestResult.FAIL);
                                                 timings.Add(iAllCalOPMsgs[i].dStartTime.FormatValue(Measurement_Unit.second_s));
                                             }
                                             else
                                             {
-                                                iTestTR1.UpdateTestResult(TestResult.Pass);
+                                                iTestTR1.UpdateTestResult(TestResult.PASS);
                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Control_Update_Response_Timing, iQimsg.dStartTime, 0, Measurement_Unit.NoUnit, Measurement_Unit_Prefix.Factor_1E_0));
                                             }
                                         }
 
                                         if (timings.Any())
                                             iTestTR1.UpdateTestDesc($"TPT failed to respond with {CALOPRSPShortName}[Status = ACCEPTED] at {string.Join(", ", timings)}", -1);
-                                        else if (iTestTR1.TestResult == TestResult.Pass)
+                                        else if (iTestTR1.TestResult == TestResult.PASS)
                                         {
                                              iTestTR1.UpdateTestDesc($"TPT responded with {CALOPRSPShortName}[Status = ACCEPTED] for all {CALOPShortName}[CMT] data packets", -1);
 

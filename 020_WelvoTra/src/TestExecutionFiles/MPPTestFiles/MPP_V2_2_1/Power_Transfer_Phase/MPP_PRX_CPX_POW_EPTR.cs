@@ -178,12 +178,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
             int sourceFinalEPTValue = (int)ObjComm.obj_MPPhelper_2_2.GetQIdecodedElement(eptPacket.iMsgElements, MsgDecodedEnum.MsgDecodedElement_EPTC).DecodedVal;
             if (sourceFinalEPTValue == this.expectedEPTValue)
             {
-                iTestTR1.UpdateTestResult(TestResult.Pass);
+                iTestTR1.UpdateTestResult(TestResult.PASS);
                 iTestTR1.UpdateTestDesc("TPT logged " + this.eptShortName + " data packet");
             }
             else
             {
-                iTestTR1.UpdateTestResult(TestResult.Fail);
+                iTestTR1.UpdateTestResult(TestResult.FAIL);
                 iTestTR1.UpdateTestDesc("TPT failed to log " + this.eptShortName + " data packet");
             }
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iTestTR1, eptPacket);
@@ -197,9 +197,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
             // give 750 ms, which is within 1000.
             double timeDiff = (eptPacket.dStartTime - eptrPacket.dStartTime) * 1000;
             if (timeDiff <= this.timeout)
-                iTestTR2.UpdateTestResult(TestResult.Pass);
+                iTestTR2.UpdateTestResult(TestResult.PASS);
             else
-                iTestTR2.UpdateTestResult(TestResult.Fail);
+                iTestTR2.UpdateTestResult(TestResult.FAIL);
 
             iTestTR2.UpdateTestDesc("Measured t_eptc: " + UnitFormatter.FormatValue(timeDiff, Measurement_Unit.milli_seconds));
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iTestTR2, eptrPacket.GlobalPktIndex, eptrPacket.dStartTime, eptPacket.dStartTime);

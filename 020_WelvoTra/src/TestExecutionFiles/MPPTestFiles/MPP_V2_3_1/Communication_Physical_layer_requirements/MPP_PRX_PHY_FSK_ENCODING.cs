@@ -118,12 +118,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Communication_Phys
                 if (eQIMsg == null)
                 {
                     bResult = true;
-                    itest2.UpdateTestResult(TestResult.TEST_RESULT_PASS);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     itest2.UpdateTestDesc("[PASS] PRx does not send SRQ/en packet");
                 }
                 else
                 {
-                    itest2.UpdateTestResult(TestResult.TEST_RESULT_FAIL);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     // The mapping call ties the failure to the offending message so its time
                     // appears in the report.
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, eQIMsg, "[FAIL] SRQ/en packet found at " + StaticHelpers.FormatTime(eQIMsg.dStartTime, Units.ms));

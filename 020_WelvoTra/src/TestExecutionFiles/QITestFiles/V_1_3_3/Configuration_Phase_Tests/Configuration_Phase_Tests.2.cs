@@ -167,9 +167,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                             // Pass needs a non-zero negotiation bit; the helper used by the first
                             // case inverts this.
                             if (ele.DecodedVal == 0)
-                                iTest1.UpdateTestResult(TestResult.Fail);
+                                iTest1.UpdateTestResult(TestResult.FAIL);
                             else
-                                iTest1.UpdateTestResult(TestResult.Pass);
+                                iTest1.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithMapping(iTest1, cfg.GlobalPktIndex, cfg.dStartTime, cfg.dStopTime, string.Format("Neg bit set to {0}", ele.DecodedVal));
                         }
                         else
@@ -203,19 +203,19 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                         // type fails the sub-test and ends the scan.
                         if (msg.msgType != MsgType.CE && msg.msgType != MsgType.RP8 && msg.msgType != MsgType.CHS && !CommonHelper.allPropMsgTypes.Contains(msg.msgType))
                         {
-                            iTest2.UpdateTestResult(TestResult.Fail);
+                            iTest2.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(iTest2, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, string.Format("TPT logged {0} at {1}", msg.msgType, msg.dStartTime.FormatTime(Units.ms)));
                             testobj.AddTest(iTest2, true);
                             break;
                         }
                         else
-                            iTest2.UpdateTestResult(TestResult.Pass);
+                            iTest2.UpdateTestResult(TestResult.PASS);
 
 
                     }
                     // A Pass here means no message was rejected and at least one was checked,
                     // since the result starts unset.
-                    if (iTest2.TestResult == TestResult.Pass)
+                    if (iTest2.TestResult == TestResult.PASS)
                     {
                         // The pass is mapped to the time span from the first to the last message
                         // of the whole phase, not only up to the second RP8.

@@ -78,13 +78,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                 if (msgsequence.Count > 1)
                 {
                     tmpresItem0.UpdateTestDesc($"The second logged data packet as an ID data packet at {StaticHelpers.FormatTime(msgsequence[1].dStartTime)}");
-                    tmpresItem0.UpdateTestResult(TestResult.Pass);
+                    tmpresItem0.UpdateTestResult(TestResult.PASS);
                     ModuleHelperTPT.Map_TestResult_Index_Timing(tmpresItem0, msgsequence[1].GlobalPktIndex, msgsequence[1].dStartTime, msgsequence[1].dStopTime);
                 }
                 else if (QiPktData.qIMsgs.Count > 1)
                 {
                     tmpresItem0.UpdateTestDesc($"The second logged data packet not as an ID data packet");
-                    tmpresItem0.UpdateTestResult(TestResult.Fail);
+                    tmpresItem0.UpdateTestResult(TestResult.FAIL);
                 }
                 else
                 {
@@ -323,12 +323,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                     // equal.
                     if (bdi1 == bdi2)
                     {
-                        tmpresItem0.UpdateTestResult(TestResult.Pass);
+                        tmpresItem0.UpdateTestResult(TestResult.PASS);
                         ObjComm.objhelper.UpdateTestResultswithTimeMapping(tmpresItem0, msgsequence[0].dStartTime, msgsequence[1].dStartTime, $"Logged Basic Device Identifiers are identical");
                     }
                     else
                     {
-                        tmpresItem0.UpdateTestResult(TestResult.Fail);
+                        tmpresItem0.UpdateTestResult(TestResult.FAIL);
                         ObjComm.objhelper.UpdateTestResultswithTimeMapping(tmpresItem0, msgsequence[0].dStartTime, msgsequence[1].dStartTime, $"Logged Basic Device Identifiers are different");
                     }
                     testobj.AddTest(tmpresItem0);
@@ -427,7 +427,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                         // failures; any result other than Not_Evaluated becomes Pass.
                         if (tmpresItem1.TestResult != TestResult.Not_Evaluated)
                         {
-                            tmpresItem1.UpdateTestResult(TestResult.Pass);
+                            tmpresItem1.UpdateTestResult(TestResult.PASS);
                             // The pass mapping always points at the first ping pair, even though
                             // two pings were checked.
                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(tmpresItem1, attachDetachPair[0].First().dStopTime, attachDetachPair[0].Last().dStartTime);
@@ -436,7 +436,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                         testobj.AddTest(tmpresItem1);
                         if (tmpresItem2.TestResult != TestResult.Not_Evaluated)
                         {
-                            tmpresItem2.UpdateTestResult(TestResult.Pass);
+                            tmpresItem2.UpdateTestResult(TestResult.PASS);
                             tmpresItem2.UpdateTestDesc($"TPT initiated next Digital Ping at (1999±1)ms");
                         }
                         testobj.AddTest(tmpresItem2);

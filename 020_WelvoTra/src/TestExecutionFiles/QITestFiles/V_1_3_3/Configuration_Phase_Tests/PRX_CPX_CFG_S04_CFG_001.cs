@@ -133,7 +133,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                         QIMsg msg = allpkts.Find(x => x.msgType == MsgType.CFG);
                         if (msg != null)
                         {
-                            Test_Config_Check.UpdateTestResult(TestResult.Pass);
+                            Test_Config_Check.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPT.Map_TestResult_Index_Timing(Test_Config_Check, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime);
                             testobj.AddTest(Test_Config_Check);
 
@@ -162,9 +162,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                             // Reference power up to and including 10 W passes; for example 10
                             // passes and 10.5 fails.
                             if (pwrlevel <= 10)
-                                Test_Powerlevelcheck.UpdateTestResult(TestResult.Pass);
+                                Test_Powerlevelcheck.UpdateTestResult(TestResult.PASS);
                             else
-                                Test_Powerlevelcheck.UpdateTestResult(TestResult.Fail);                        
+                                Test_Powerlevelcheck.UpdateTestResult(TestResult.FAIL);                        
                             ObjComm.objhelper.UpdateTestResultswithMapping(Test_Powerlevelcheck, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, string.Format("Reference power is set to {0}W", pwrlevel.ToString("0.##")));
                             testobj.AddTest(Test_Powerlevelcheck);
                             //Reserved bits - (resbits Enum RCEF - Reserved check with entire all fields)
@@ -176,13 +176,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                             // the single reserved check.
                             if (ReservedB2 == 0 && ReservedB3 == 0)
                             {
-                                validate_reserved.UpdateTestResult(TestResult.Pass);
+                                validate_reserved.UpdateTestResult(TestResult.PASS);
                                 desc = "Reserved bits are set to 0";
                             }
                             else
                             {
 
-                                validate_reserved.UpdateTestResult(TestResult.Fail);
+                                validate_reserved.UpdateTestResult(TestResult.FAIL);
                                 desc = "Reserved bits are not set to 0";
                             }
                             ObjComm.objhelper.UpdateTestResultswithMapping(validate_reserved, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, desc);
@@ -191,10 +191,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                             // Starts as Fail and is switched to Pass only when both bits are
                             // clear, so every other combination reports Fail with a text naming
                             // the set bits.
-                            Test_CFGB2_Bit3_7.UpdateTestResult(TestResult.Fail); 
+                            Test_CFGB2_Bit3_7.UpdateTestResult(TestResult.FAIL); 
                             if (B2_Bit7 == 0 && B2_Bit3 == 0)  //Additional checks for B2_B7 - an optional test
                             {
-                                Test_CFGB2_Bit3_7.TestResult = TestResult.Pass;
+                                Test_CFGB2_Bit3_7.TestResult = TestResult.PASS;
                                 desc1 = "Byte B2, bits b3 and b7 are set to ZERO";
                             }
                            
@@ -210,7 +210,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                             //Optionl test to check a PCH is received befor ea CFG
                             if (count == pchmsg.Count)
                             {
-                                Test_Config_Cnt3.UpdateTestResult(TestResult.Pass);                           
+                                Test_Config_Cnt3.UpdateTestResult(TestResult.PASS);                           
                                 desc2 = string.Format("Count({0}) field matches the number of PCH packets({1}) received", count, pchmsg.Count);
                                 //1) if the count(is there) in the CFG means platform supports the transmitting of PCH packet
                                 //2 if the count is there in CFG means we need to check whether PCH is received before each CFG.
@@ -219,7 +219,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                             }
                             else
                             {
-                                Test_Config_Cnt3.UpdateTestResult(TestResult.Fail);
+                                Test_Config_Cnt3.UpdateTestResult(TestResult.FAIL);
                                 desc2 = string.Format("Count({0}) field doesn't match the number of PCH packets({1}) received", count, pchmsg.Count);
 
                             }
@@ -229,38 +229,38 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                             //Additional test - to verifuy more infor of Cfg Window Size
                             if (window_size >= 2)
                             {
-                                Test_WindowSize.UpdateTestResult(TestResult.Pass);
+                                Test_WindowSize.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
-                                Test_WindowSize.UpdateTestResult(TestResult.Fail);
+                                Test_WindowSize.UpdateTestResult(TestResult.FAIL);
                             }
                             ObjComm.objhelper.UpdateTestResultswithMapping(Test_WindowSize, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, string.Format("Window Size is set to {0}", window_size));
                             testobj.AddTest(Test_WindowSize);
 
                             //Check SDF field value with CFG value
                             if ((ai == (isAuthSup ? 1 : 0)))
-                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.Pass);
+                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.PASS);
                             else
-                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.Fail);
+                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(Test_OptionalFdbkBits, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, string.Format("AI bit set to {0}, SDF AI set to {1}", ai, (isAuthSup ? 1 : 0)));
 
                             if ((ob == (isOutOfBand ? 1 : 0)))
-                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.Pass);
+                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.PASS);
                             else
-                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.Fail);
+                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(Test_OptionalFdbkBits, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, string.Format("Ob bit set to {0}, SDF OB set to {1}", ob, (isOutOfBand ? 1 : 0)));
 
                             if ((duplex == (isSimulIncomingAndOutgng ? 1 : 0)))
-                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.Pass);
+                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.PASS);
                             else
-                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.Fail);
+                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(Test_OptionalFdbkBits, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, string.Format("Dup bit set to {0}, SDF Dup set to {1}", duplex, (isSimulIncomingAndOutgng ? 1 : 0)));
 
                             if ((neg == (isNegSup ? 1 : 0)))
-                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.Pass);
+                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.PASS);
                             else
-                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.Fail);
+                                Test_OptionalFdbkBits.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(Test_OptionalFdbkBits, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, string.Format("Neg bit set to {0}, SDF Neg set to {1}", neg, (isNegSup ? 1 : 0)));
                             testobj.AddTest(Test_OptionalFdbkBits);
                             // With negotiation off, any optional field in use is a Fail; this
@@ -268,7 +268,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                             // fields are consistent.
                             if (neg == 0 && (ai == 1 || ob == 1 || duplex == 1 || buffer > 0 || depth > 0 || pol == 1))
                             {
-                                Test_NegStatuscheck.UpdateTestResult(TestResult.Fail);
+                                Test_NegStatuscheck.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(Test_NegStatuscheck, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime,
                                     "Neg field set to 0" +
                                     string.Format("\nAi field is set to {0}", ai) +

@@ -98,7 +98,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                             dispmsg = dispmsg + EnumHelper.GetEnumDescription(item.msgType) + ", ";
                         }
                         Test_Config_Check.UpdateTestDesc(dispmsg);
-                        Test_Config_Check.UpdateTestResult(TestResult.Pass);
+                        Test_Config_Check.UpdateTestResult(TestResult.PASS);
 
                         //get the first identification packet
                         var rsq = new List<QIMsg>();
@@ -134,12 +134,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                             // the number itself is not checked here.
                             if (msgpchlist.Count > 0)
                             {
-                                Test_countpck.UpdateTestResult(TestResult.Pass);
+                                Test_countpck.UpdateTestResult(TestResult.PASS);
                                 Test_countpck.UpdateTestDesc(string.Format("PTx received {0} PCH packets", msgpchlist.Count));
                             }
                             else
                             {
-                                Test_countpck.UpdateTestResult(TestResult.Fail);
+                                Test_countpck.UpdateTestResult(TestResult.FAIL);
                                 Test_countpck.UpdateTestDesc("PTx didn't received PCH packet");
                             }
                             testobj.AddTest(Test_countpck);
@@ -147,11 +147,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                             //this test case is an additional test case
                             if (rsq.Count > 7)
                             {
-                                Test_interframe.UpdateTestResult(TestResult.Fail);
+                                Test_interframe.UpdateTestResult(TestResult.FAIL);
                             }
                             else
                             {
-                                Test_interframe.UpdateTestResult(TestResult.Pass);
+                                Test_interframe.UpdateTestResult(TestResult.PASS);
                             }
                             Test_interframe.UpdateTestDesc(string.Format("PTx received {0} packets between ID or XID data packets and CFG packet", rsq.Count));
                             testobj.AddTest(Test_interframe);
@@ -161,7 +161,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                         {
                             // With no packets in between, the PCH check is still recorded as Pass
                             // and the packet count check is not added.
-                            Test_countpck.UpdateTestResult(TestResult.Pass);
+                            Test_countpck.UpdateTestResult(TestResult.PASS);
                             Test_countpck.UpdateTestDesc("PTx didn't logged any packets between ID/XID - CFG.");
                             testobj.AddTest(Test_countpck);
                         }

@@ -94,9 +94,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                         // Inclusive range of 5 to 100 ms; for example 5 and 100 pass, while 4 and
                         // 101 fail.
                         if (chval.DecodedVal >= 5 && chval.DecodedVal <= 100)//value updated on 13th Jan 2020 as per spec 1.2.1 
-                            Test_Config_Check.UpdateTestResult(TestResult.Pass);
+                            Test_Config_Check.UpdateTestResult(TestResult.PASS);
                         else
-                            Test_Config_Check.UpdateTestResult(TestResult.Fail);
+                            Test_Config_Check.UpdateTestResult(TestResult.FAIL);
                         ObjComm.objhelper.UpdateTestResultswithMapping(Test_Config_Check, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, string.Format("TPT logged PCH Time is {0} ms, limit is 5 to 100 (both inclusive)", chval.DecodedVal));
                         // Recorded as a milliseconds measurement at the packet's start time,
                         // alongside the pass or fail result.

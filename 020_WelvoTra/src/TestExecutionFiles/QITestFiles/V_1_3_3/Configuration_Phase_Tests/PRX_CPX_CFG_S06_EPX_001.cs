@@ -61,7 +61,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -101,7 +101,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                     // returns early and the later subtests are never added.
                     if (isleavingpkt.DecodedVal == 0)
                     {
-                        testVerifyCFG.UpdateTestResult(TestResult.INC);
+                        testVerifyCFG.UpdateTestResult(TestResult.INCOMPLETE);
                         ObjComm.objhelper.UpdateTestResultswithMapping(testVerifyCFG, CFGMsg.GlobalPktIndex, CFGMsg.dStartTime, CFGMsg.dStopTime, "TPT didn't logged CFG/ep packet");
                         testobj.AddTest(testVerifyCFG);
                         return retVal;
@@ -116,7 +116,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                     {
                         // A response that is not an ACK is recorded as incomplete rather than
                         // failed, but the next-packet check still runs.
-                        testAckResponse.UpdateTestResult(((DocType)RespMsg.msgType) == DocType.ACK ? TestResult.PASS : TestResult.INC);
+                        testAckResponse.UpdateTestResult(((DocType)RespMsg.msgType) == DocType.ACK ? TestResult.PASS : TestResult.INCOMPLETE);
                         ObjComm.objhelper.UpdateTestResultswithMapping(testAckResponse, RespMsg, $"TPT sent {RespMsg.msgType} as response for CFG/ep data packet");
                         testobj.AddTest(testAckResponse);
 
@@ -149,21 +149,21 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                         }
                         else
                         {
-                            testFirstPacketafterCFG.UpdateTestResult(TestResult.INC);
+                            testFirstPacketafterCFG.UpdateTestResult(TestResult.INCOMPLETE);
                             testFirstPacketafterCFG.UpdateTestDesc($"TPT didn't logged packets after CFG/ep data packet");
                             testobj.AddTest(testFirstPacketafterCFG);
                         }
                     }
                     else
                     {
-                        testAckResponse.UpdateTestResult(TestResult.INC);
+                        testAckResponse.UpdateTestResult(TestResult.INCOMPLETE);
                         testAckResponse.UpdateTestDesc("TPT unable to send ACK response for CFG/ep data packet");
                         testobj.AddTest(testAckResponse);
                     }
                 }
                 else
                 {
-                    testVerifyCFG.UpdateTestResult(TestResult.INC);
+                    testVerifyCFG.UpdateTestResult(TestResult.INCOMPLETE);
                     testVerifyCFG.UpdateTestDesc("TPT didn't logged CFG packet");
                     testobj.AddTest(testVerifyCFG);
                 }

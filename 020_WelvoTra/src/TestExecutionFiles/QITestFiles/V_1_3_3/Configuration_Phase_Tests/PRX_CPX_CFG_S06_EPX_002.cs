@@ -49,7 +49,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -86,7 +86,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                     var isleavingpkt = CFGMsg.iMsgElements.GetMsgElement(MsgDecodedEnum.C_Data) as QIMsgElement;
                     if (isleavingpkt.DecodedVal == 0)
                     {
-                        testVerifyCFG.UpdateTestResult(TestResult.INC);
+                        testVerifyCFG.UpdateTestResult(TestResult.INCOMPLETE);
                         ObjComm.objhelper.UpdateTestResultswithMapping(testVerifyCFG, CFGMsg.GlobalPktIndex, CFGMsg.dStartTime, CFGMsg.dStopTime, "TPT didn't logged CFG/ep packet");
                         testobj.AddTest(testVerifyCFG);
                         // Returns before the ACK and timing subtests are created in the result, so
@@ -101,7 +101,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                     QIMsg RespMsg = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, CFGMsg, MsgDecodedEnum.DocumentID);
                     if (RespMsg != null)
                     {
-                        testAckResponse.UpdateTestResult(((DocType)RespMsg.msgType) == DocType.ACK ? TestResult.PASS : TestResult.INC);
+                        testAckResponse.UpdateTestResult(((DocType)RespMsg.msgType) == DocType.ACK ? TestResult.PASS : TestResult.INCOMPLETE);
                         ObjComm.objhelper.UpdateTestResultswithMapping(testAckResponse, RespMsg, $"TPT sent {RespMsg.msgType} as response for CFG/ep data packet");
                         testobj.AddTest(testAckResponse);
 
@@ -140,7 +140,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                         }
                         else
                         {
-                            testFirstPacketafterCFG.UpdateTestResult(TestResult.INC);
+                            testFirstPacketafterCFG.UpdateTestResult(TestResult.INCOMPLETE);
                             testFirstPacketafterCFG.UpdateTestDesc($"TPT didn't logged packets after CFG/ep data packet");
                             testobj.AddTest(testFirstPacketafterCFG);
                         }
@@ -148,14 +148,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                     }
                     else
                     {
-                        testAckResponse.UpdateTestResult(TestResult.INC);
+                        testAckResponse.UpdateTestResult(TestResult.INCOMPLETE);
                         testAckResponse.UpdateTestDesc("TPT unable to send ACK response for CFG/ep data packet");
                         testobj.AddTest(testAckResponse);
                     }
                 }
                 else
                 {
-                    testVerifyCFG.UpdateTestResult(TestResult.INC);
+                    testVerifyCFG.UpdateTestResult(TestResult.INCOMPLETE);
                     testVerifyCFG.UpdateTestDesc("TPT didn't logged CFG packet");
                     testobj.AddTest(testVerifyCFG);
                 }

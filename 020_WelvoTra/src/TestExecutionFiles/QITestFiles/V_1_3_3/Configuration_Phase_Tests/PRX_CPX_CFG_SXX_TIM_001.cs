@@ -49,7 +49,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.INC);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -203,14 +203,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                     {
                         // This marks the parent result instead of adding a subtest, so no Tstart
                         // or Tsilent entries appear.
-                        testobj.UpdateTestResult(TestResult.INC);
+                        testobj.UpdateTestResult(TestResult.INCOMPLETE);
                         testobj.UpdateTestDesc("TPT didn't logged Configuration packet");
                     }
                 }
                 else
                 {
                     // An empty group list means no attach/detach pair was found in the capture.
-                    testobj.UpdateTestResult(TestResult.INC);
+                    testobj.UpdateTestResult(TestResult.INCOMPLETE);
                     testobj.UpdateTestDesc("TPT unable to send the Digital Ping");
                 }
             }

@@ -78,7 +78,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -118,7 +118,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
                     else
                     {
                         testResult1.UpdateTestDesc("PRx failed to stay in Power Transfer Phase for atleast 2mins");
-                        testResult1.UpdateTestResult(TestResult.Fail);
+                        testResult1.UpdateTestResult(TestResult.FAIL);
                     }
                     ObjComm.objhelper.UpdateTestResultswithTimeMapping(testResult1, PtPhase.qIMsgs.First().dStartTime, PtPhase.qIMsgs.Last().dStopTime);
                     testobj.AddTest(testResult1);
@@ -135,7 +135,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
                         {
                             testResult2.UpdateTestDesc("TPT logged Estimated Transmitted Power value > 7.5");
                             ObjComm.objhelper.UpdateTestResultswithMapping(testResult2, ett.GlobalPktIndex, ett.dStartTime, ett.dStopTime);
-                            testResult2.UpdateTestResult(TestResult.Pass);
+                            testResult2.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
@@ -147,7 +147,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
                     else
                     {
                         testResult2.UpdateTestDesc("TPT unable to log Estimated Transmitted Power values");
-                        testResult2.UpdateTestResult(TestResult.Fail);
+                        testResult2.UpdateTestResult(TestResult.FAIL);
                         testobj.AddTest(testResult2);
                     }
                     #endregion
@@ -155,7 +155,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
                 else
                 {
                     testResult1.UpdateTestDesc("TPT didn't logged any Power Transfer Phase packets");
-                    testResult1.UpdateTestResult(TestResult.Fail);
+                    testResult1.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(testResult1);
                 }
             }
@@ -236,20 +236,20 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
                                 else
                                 {
                                     testResult1.UpdateTestDesc("PRx failed to stay in Power Transfer Phase for atleast 2mins");
-                                    testResult1.UpdateTestResult(TestResult.Fail);
+                                    testResult1.UpdateTestResult(TestResult.FAIL);
                                 }
                                 ObjComm.objhelper.UpdateTestResultswithTimeMapping(testResult1, currPRx8.dStopTime, PtPhase.qIMsgs.Last().dStopTime);
                             }
                             else
                             {
                                 testResult1.UpdateTestDesc("TPT unable to log Configuration packet");
-                                testResult1.UpdateTestResult(TestResult.Fail);
+                                testResult1.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             testResult1.UpdateTestDesc("PRx unable to enter Configuration phase");
-                            testResult1.UpdateTestResult(TestResult.Fail);
+                            testResult1.UpdateTestResult(TestResult.FAIL);
                         }
                         testobj.AddTest(testResult1);
                     }
@@ -276,7 +276,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
                             measValue = ett.PEST * 1000;
                             testResult2.UpdateTestDesc("TPT logged Estimated Transmitted Power Value > 7.5W");
                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(testResult2, ett.TimeStamp, ett.stopTimeStamp);
-                            testResult2.UpdateTestResult(TestResult.Pass);
+                            testResult2.UpdateTestResult(TestResult.PASS);
                         }
                         else
                         {
@@ -319,7 +319,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
                     else
                     {
                         testResult2.UpdateTestDesc("TPT unable to log Estimated Transmitted Power values");
-                        testResult2.UpdateTestResult(TestResult.Fail);
+                        testResult2.UpdateTestResult(TestResult.FAIL);
                         testobj.AddTest(testResult2);
                     }
                     #endregion
@@ -327,7 +327,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
                 else
                 {
                     testResult1.UpdateTestDesc("TPT didn't logged any Power Transfer Phase packets");
-                    testResult1.UpdateTestResult(TestResult.Fail);
+                    testResult1.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(testResult1);
                 }
             }

@@ -139,7 +139,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
                                             // The limit is 0.02 s (20 ms). A value at or above it
                                             // marks the subtest Aborted, not Failed.
                                             if (s18Removetime < .02)
-                                                subtest6.UpdateTestResult(TestResult.Passed);
+                                                subtest6.UpdateTestResult(TestResult.PASS);
                                             else
                                                 subtest6.UpdateTestResult(TestResult.Aborted);
 
@@ -153,7 +153,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
                                         }
 
 
-                                        subtest1.UpdateTestResult(TestResult.Passed);
+                                        subtest1.UpdateTestResult(TestResult.PASS);
                                         ObjComm.objhelper.UpdateTestResultswithMapping(subtest1, S18qimsg, "TPT is set to " + FormatVolt(tptvoltage, Units.Msec, 3) +
                                             " at " + StaticHelpers.FormatTime(readValueAtpingDetach.dStartTime, Units.Msec));
 
@@ -165,9 +165,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
                                         // A reading of exactly 255 fails. A lower reading,
                                         // including zero, passes this step.
                                         if (S18Val == 255)
-                                            subtest2.UpdateTestResult(TestResult.Failed);
+                                            subtest2.UpdateTestResult(TestResult.FAIL);
                                         else
-                                            subtest2.UpdateTestResult(TestResult.Passed);
+                                            subtest2.UpdateTestResult(TestResult.PASS);
 
                                         ObjComm.objhelper.UpdateTestResultswithMapping(subtest2, S18PingTime,
                                             string.Format("Measured s18 is {0}", S18Val));
@@ -202,7 +202,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
                                             double s20Removetime = s20RemovetimeQiMsg.dStartTime - S20PingTime.dStopTime;
 
                                             if (s20Removetime < .02)
-                                                subtest7.UpdateTestResult(TestResult.Passed);
+                                                subtest7.UpdateTestResult(TestResult.PASS);
                                             else
                                                 subtest7.UpdateTestResult(TestResult.Aborted);
 
@@ -216,16 +216,16 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
                                         }
 
 
-                                        subtest3.UpdateTestResult(TestResult.Passed);
+                                        subtest3.UpdateTestResult(TestResult.PASS);
                                         ObjComm.objhelper.UpdateTestResultswithMapping(subtest3, S20qimsg, "TPT is set to " + FormatVolt(tptvoltage, Units.Msec, 3) +
                                             " at " + StaticHelpers.FormatTime(readValueAtpingDetach.dStartTime, Units.Msec));
 
                                         S20Val = S20PingTime.iMsgElements.GetMsgElement(MsgDecodedEnum.SingleStrength).DecodedVal;
 
                                         if (S20Val == 255)
-                                            subtest4.UpdateTestResult(TestResult.Failed);
+                                            subtest4.UpdateTestResult(TestResult.FAIL);
                                         else
-                                            subtest4.UpdateTestResult(TestResult.Passed);
+                                            subtest4.UpdateTestResult(TestResult.PASS);
 
                                         ObjComm.objhelper.UpdateTestResultswithMapping(subtest4, S20PingTime,
                                             string.Format("Measured s20 is {0}", S20Val));
@@ -246,14 +246,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
                         // A voltage subtest that was never reached keeps its starting result, so
                         // it is turned into an abort and added here; passed subtests were already
                         // added inside the loop.
-                        if (subtest1.TestResult != TestResult.Passed)
+                        if (subtest1.TestResult != TestResult.PASS)
                         {
                             subtest1.UpdateTestResult(TestResult.Aborted);
                             subtest1.UpdateTestDesc("TPT didn't logged S18 packet");
                             testobj.AddTest(subtest1);
                         }
 
-                        if (subtest3.TestResult != TestResult.Passed)
+                        if (subtest3.TestResult != TestResult.PASS)
                         {
                             subtest3.UpdateTestResult(TestResult.Aborted);
                             subtest3.UpdateTestDesc("TPT didn't logged S20 packet");
@@ -274,18 +274,18 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
                                 {
                                     if (S20Val < 255)
                                     {
-                                        subtest5.UpdateTestResult(TestResult.Passed);
+                                        subtest5.UpdateTestResult(TestResult.PASS);
                                         subtest5.UpdateTestDesc("S18 < S20 < 255");
                                     }
                                     else
                                     {
-                                        subtest5.UpdateTestResult(TestResult.Failed);
+                                        subtest5.UpdateTestResult(TestResult.FAIL);
                                         subtest5.UpdateTestDesc("S20 >= 255");
                                     }
                                 }
                                 else
                                 {
-                                    subtest5.UpdateTestResult(TestResult.Failed);
+                                    subtest5.UpdateTestResult(TestResult.FAIL);
                                     subtest5.UpdateTestDesc("S18 >= S20");
                                 }
 

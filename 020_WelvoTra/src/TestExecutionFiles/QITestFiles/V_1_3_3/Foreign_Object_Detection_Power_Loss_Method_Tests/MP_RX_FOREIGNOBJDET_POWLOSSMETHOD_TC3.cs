@@ -63,7 +63,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Foreign_Object_Detecti
                 }
                 else
                 {
-                    this.testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                    this.testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }

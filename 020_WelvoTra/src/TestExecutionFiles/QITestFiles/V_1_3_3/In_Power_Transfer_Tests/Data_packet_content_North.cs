@@ -78,7 +78,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, " +
                                                               "Verify the setup and rerun", -1);
                 }
@@ -121,12 +121,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                             if ((qiSSPhaseControl.qIMsgs.Last().dStopTime - ptMsg.dStopTime)>60)
                             {
                                 qiCeRes.UpdateTestDesc("PRx stayed in Power Transfer Phase for atleast 1min", -1);
-                                qiCeRes.UpdateTestResult(TestResult.Pass);
+                                qiCeRes.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 qiCeRes.UpdateTestDesc("PRx failed to stay Power Transfer Phase for atleast 1min", -1);
-                                qiCeRes.UpdateTestResult(TestResult.Fail);
+                                qiCeRes.UpdateTestResult(TestResult.FAIL);
                             }
                             // Time mapping is recorded for both pass and fail.
                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(qiCeRes,
@@ -135,13 +135,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                         else
                         {
                             qiCeRes.UpdateTestDesc("TPT unable to log Configuration packet", -1);
-                            qiCeRes.UpdateTestResult(TestResult.Fail);
+                            qiCeRes.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         qiCeRes.UpdateTestDesc("PRx unable to enter Configuration phase", -1);
-                        qiCeRes.UpdateTestResult(TestResult.Fail);
+                        qiCeRes.UpdateTestResult(TestResult.FAIL);
                     }
                     
                     // Step 1 is added in every branch where a power transfer phase was found.
@@ -156,7 +156,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                     // Without such a phase the power-level step is skipped and only step 1 is
                     // reported.
                     qiCeRes.UpdateTestDesc("TPT didn't logged atleast one RP8 packet", -1);
-                    qiCeRes.UpdateTestResult(TestResult.Fail);
+                    qiCeRes.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(qiCeRes);
                 }
             }

@@ -65,7 +65,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -112,12 +112,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                             if (powerPhase.qIMsgs.Last().dStopTime - configPacket.dStopTime > 60)
                             {
                                 TestSubtest_1.UpdateTestDesc("PRx stayed in Power Transfer Phase for atleast 1min", -1);
-                                TestSubtest_1.UpdateTestResult(TestResult.Pass);
+                                TestSubtest_1.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 TestSubtest_1.UpdateTestDesc("PRx failed to stay Power Transfer Phase for atleast 1min", -1);
-                                TestSubtest_1.UpdateTestResult(TestResult.Fail);
+                                TestSubtest_1.UpdateTestResult(TestResult.FAIL);
                             }
                             // The time window is recorded only when both end points exist, that is
                             // only in this branch.
@@ -126,13 +126,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                         else
                         {
                             TestSubtest_1.UpdateTestDesc("TPT unable to log Configuration packet", -1);
-                            TestSubtest_1.UpdateTestResult(TestResult.Fail);
+                            TestSubtest_1.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         TestSubtest_1.UpdateTestDesc("PRx unable to enter Configuration phase", -1);
-                        TestSubtest_1.UpdateTestResult(TestResult.Fail);
+                        TestSubtest_1.UpdateTestResult(TestResult.FAIL);
                     }
                     // Subtest 1 is added whatever its outcome, and the power check below still
                     // runs after a phase failure.
@@ -145,7 +145,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                 {
                     // Without a power phase the power pair subtest is never created in the result.
                     TestSubtest_1.UpdateTestDesc("TPT didn't logged atleast one RP8 packet", -1);
-                    TestSubtest_1.UpdateTestResult(TestResult.Fail);
+                    TestSubtest_1.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(TestSubtest_1, true);
                 }
             }

@@ -63,7 +63,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -119,25 +119,25 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                                 else
                                 {
                                     TestSubtest_1.UpdateTestDesc("PRx failed to log ACK response", -1);
-                                    TestSubtest_1.UpdateTestResult(TestResult.Fail);
+                                    TestSubtest_1.UpdateTestResult(TestResult.FAIL);
                                 }
                             }
                             else
                             {
                                 TestSubtest_1.UpdateTestDesc("PRx failed to log ACK response", -1);
-                                TestSubtest_1.UpdateTestResult(TestResult.Fail);
+                                TestSubtest_1.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
                             TestSubtest_1.UpdateTestDesc("TPT unable to log SRQ/en packet", -1);
-                            TestSubtest_1.UpdateTestResult(TestResult.Fail);
+                            TestSubtest_1.UpdateTestResult(TestResult.FAIL);
                         }
                     }
                     else
                     {
                         TestSubtest_1.UpdateTestDesc("PRx unable to enter Negotiation phase", -1);
-                        TestSubtest_1.UpdateTestResult(TestResult.Fail);
+                        TestSubtest_1.UpdateTestResult(TestResult.FAIL);
                     }
                     // Subtest 1 is added in every branch, and the power band check below still
                     // runs after a phase failure.
@@ -150,7 +150,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                 {
                     // Without a power phase, subtests 2 to 4 are never added to the result.
                     TestSubtest_1.UpdateTestDesc("TPT didn't logged atleast one RP packet", -1);
-                    TestSubtest_1.UpdateTestResult(TestResult.Fail);
+                    TestSubtest_1.UpdateTestResult(TestResult.FAIL);
                     testobj.AddTest(TestSubtest_1, true);
                 }
             }

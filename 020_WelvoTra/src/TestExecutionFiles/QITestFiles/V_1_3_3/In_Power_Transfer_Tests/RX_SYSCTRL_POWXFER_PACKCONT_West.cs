@@ -68,7 +68,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                 }
                 else
                 {
-                    this.testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                    this.testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -127,25 +127,25 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                                 else
                                 {
                                     subTest1Obj.UpdateTestDesc("PRx failed to log ACK response");
-                                    subTest1Obj.UpdateTestResult(TestResult.ERROR);
+                                    subTest1Obj.UpdateTestResult(TestResult.Error);
                                 }
                             }
                             else
                             {
                                 subTest1Obj.UpdateTestDesc("PRx failed to log ACK response");
-                                subTest1Obj.UpdateTestResult(TestResult.ERROR);
+                                subTest1Obj.UpdateTestResult(TestResult.Error);
                             }
                         }
                         else
                         {
                             subTest1Obj.UpdateTestDesc("TPT unable to log SRQ/en packet");
-                            subTest1Obj.UpdateTestResult(TestResult.ERROR);
+                            subTest1Obj.UpdateTestResult(TestResult.Error);
                         }
                     }
                     else
                     {
                         subTest1Obj.UpdateTestDesc("PRx unable to enter Negotiation phase");
-                        subTest1Obj.UpdateTestResult(TestResult.ERROR);
+                        subTest1Obj.UpdateTestResult(TestResult.Error);
                     }
 
                     // Subtest 1 is added in every branch, before the power-level checks run.
@@ -158,7 +158,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                 else
                 {
                     subTest1Obj.UpdateTestDesc("TPT didn't logged atleast one RP packet");
-                    subTest1Obj.UpdateTestResult(TestResult.ERROR);
+                    subTest1Obj.UpdateTestResult(TestResult.Error);
                     testobj.AddTest(subTest1Obj, true);
                 }
             }

@@ -435,9 +435,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                         {
                             //umd1 > 200mV
                             if (_umd1 > 0.2)
-                                tempTest_Umd1.UpdateTestResult(TestResult.Passed);
+                                tempTest_Umd1.UpdateTestResult(TestResult.PASS);
                             else
-                                tempTest_Umd1.UpdateTestResult(TestResult.Failed);
+                                tempTest_Umd1.UpdateTestResult(TestResult.FAIL);
                             tempTest_Umd1.UpdateTestDesc("Measured Umd1 is " + (_umd1 * 1000).ToString("0.##") + "mV, Limit: > 200mV", -1);
                             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Screen, string.Format("Umd1 = {0}", _umd1 * 1000));
                         }
@@ -598,9 +598,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                         {
                             //imd1 > 15mA
                             if (_imd1 > 0.015)
-                                tempTest_imd1.UpdateTestResult(TestResult.Passed);
+                                tempTest_imd1.UpdateTestResult(TestResult.PASS);
                             else
-                                tempTest_imd1.UpdateTestResult(TestResult.Failed);
+                                tempTest_imd1.UpdateTestResult(TestResult.FAIL);
                             tempTest_imd1.UpdateTestDesc("Measured imd1 is " + (_imd1 * 1000).ToString("0.##") + "mA, Limits: > 15mA", -1);
                             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Screen, string.Format("imd1 = {0}", _imd1 * 1000));
                         }
@@ -756,9 +756,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                         {
                             //imd2 > 15mA
                             if (_imd2 > 0.015)
-                                tempTest_imd2.UpdateTestResult(TestResult.Passed);
+                                tempTest_imd2.UpdateTestResult(TestResult.PASS);
                             else
-                                tempTest_imd2.UpdateTestResult(TestResult.Failed);
+                                tempTest_imd2.UpdateTestResult(TestResult.FAIL);
                             tempTest_imd2.UpdateTestDesc("Measured imd2 is " + (_imd2 * 1000).ToString("0.##") + "mA, Limits: > 15mA", -1);
                             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Screen, string.Format("imd2 = {0}", _imd2 * 1000));
                         }
@@ -779,11 +779,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
 
                     // Only the first failing sub-result is attached, checked in the order imd2,
                     // imd1, Umd1. All three are attached only when none failed.
-                    if (tempTest_imd2.TestResult == TestResult.Failed)
+                    if (tempTest_imd2.TestResult == TestResult.FAIL)
                         ptr.AddTest(tempTest_imd2, true);
-                    else if (tempTest_imd1.TestResult == TestResult.Failed)
+                    else if (tempTest_imd1.TestResult == TestResult.FAIL)
                         ptr.AddTest(tempTest_imd1, true);
-                    else if (tempTest_Umd1.TestResult == TestResult.Failed)
+                    else if (tempTest_Umd1.TestResult == TestResult.FAIL)
                         ptr.AddTest(tempTest_Umd1, true);
                     else
                     {
@@ -1056,11 +1056,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                     VoltageValidation(packeName, tempTest_Umd1, out _umd1, out Ut1, out Ut2, convertedDataVolt, out histogramDataForVoltage, packet);
                     CurrentValidation(packeName, tempTest_imd1, tempTest_imd2, out it1, out it2, out _imd1, out it3, out it4, out _imd2, convertedDataCurr, convertedDataCurr2, out histogramDataForCurrent0, out histogramDataForCurrent1, packet);
                     
-                    if (tempTest_imd2.TestResult == TestResult.Failed)
+                    if (tempTest_imd2.TestResult == TestResult.FAIL)
                         ptr.AddTest(tempTest_imd2, true);
-                    else if (tempTest_imd1.TestResult == TestResult.Failed)
+                    else if (tempTest_imd1.TestResult == TestResult.FAIL)
                         ptr.AddTest(tempTest_imd1, true);
-                    else if (tempTest_Umd1.TestResult == TestResult.Failed)
+                    else if (tempTest_Umd1.TestResult == TestResult.FAIL)
                         ptr.AddTest(tempTest_Umd1, true);
                     else
                     {
@@ -1281,9 +1281,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                 {
                     //imd1 > 15mA
                     if (_imd1 > 15)
-                        tempTest_imd1.UpdateTestResult(TestResult.Passed);
+                        tempTest_imd1.UpdateTestResult(TestResult.PASS);
                     else
-                        tempTest_imd1.UpdateTestResult(TestResult.Failed);
+                        tempTest_imd1.UpdateTestResult(TestResult.FAIL);
                     tempTest_imd1.UpdateTestDesc("Measured imd1 is " + (_imd1).ToString("0.##") + "mA, Limits: > 15mA", -1);
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Screen, string.Format("imd1 = {0}", _imd1));
                     testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Ilm_mA, packet.dStartTime, _imd1, Measurement_Unit.milli, Measurement_Unit_Prefix.milli));
@@ -1405,9 +1405,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                 {
                     //imd2 > 15mA
                     if (_imd2 > 15)
-                        tempTest_imd2.UpdateTestResult(TestResult.Passed);
+                        tempTest_imd2.UpdateTestResult(TestResult.PASS);
                     else
-                        tempTest_imd2.UpdateTestResult(TestResult.Failed);
+                        tempTest_imd2.UpdateTestResult(TestResult.FAIL);
                     tempTest_imd2.UpdateTestDesc("Measured imd2 is " + (_imd2).ToString("0.##") + "mA, Limits: > 15mA", -1);
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Screen, string.Format("imd2 = {0}", _imd2));
                     testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Ilm2_mA, packet.dStartTime, _imd2, Measurement_Unit.milli, Measurement_Unit_Prefix.milli));
@@ -1446,9 +1446,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                     {
                         //umd1 > 200mV
                         if (_umd1 > 200)
-                            tempTest_Umd1.UpdateTestResult(TestResult.Passed);
+                            tempTest_Umd1.UpdateTestResult(TestResult.PASS);
                         else
-                            tempTest_Umd1.UpdateTestResult(TestResult.Failed);
+                            tempTest_Umd1.UpdateTestResult(TestResult.FAIL);
                         tempTest_Umd1.UpdateTestDesc("Measured Umd1 is " + (_umd1).ToString("0.##") + "mV, Limit: > 200mV", -1);
                         FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Screen, string.Format("Umd1 = {0}", _umd1));
                         testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Umd_mV, packet.dStartTime, _umd1, Measurement_Unit.V, Measurement_Unit_Prefix.milli));

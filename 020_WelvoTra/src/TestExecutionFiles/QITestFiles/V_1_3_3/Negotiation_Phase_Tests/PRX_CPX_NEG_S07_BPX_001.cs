@@ -59,7 +59,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -193,10 +193,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                     if (resp is null == false)
                                     {
                                         if (resp.msgType == ExpectedResponse)
-                                            T1_7.UpdateTestResult(TestResult.Passed);
+                                            T1_7.UpdateTestResult(TestResult.PASS);
                                         else
                                         {
-                                            T1_7.UpdateTestResult(TestResult.Failed);
+                                            T1_7.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.objhelper.UpdateTestResultswithMapping(T1_7, resp, "TPT responded with " + EnumHelper.GetEnumDescription(resp.msgType) + " for " + FODField + " packet");
                                             testobj.AddTest(T1_7);
                                             break;
@@ -204,14 +204,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                     }
                                     else
                                     {
-                                        T1_7.UpdateTestResult(TestResult.Failed);
+                                        T1_7.UpdateTestResult(TestResult.FAIL);
                                         ObjComm.objhelper.UpdateTestResultswithMapping(T1_7, fodpkt, "TPT failed to transmit response for " + FODField + " packet");
                                         testobj.AddTest(T1_7);
                                         break;
                                     }
                                     // This runs inside the loop, so on a full pass T1_7 is mapped
                                     // and added once per matching FOD packet, not once in total.
-                                    if (T1_7.TestResult == TestResult.Passed)
+                                    if (T1_7.TestResult == TestResult.PASS)
                                     {
                                         ObjComm.objhelper.UpdateTestResultswithMapping(T1_7, Fodfields.First().GlobalPktIndex, Fodfields.First().dStartTime, Fodfields.Last().dStopTime, $"TPT responded with {ExpectedResponse} for all received {FODField} packets");
                                         testobj.AddTest(T1_7);
@@ -235,7 +235,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                         // lists FOD as allowed.
                                         if (ExpPktTypes.Contains(msg.msgType) || CommonHelper.allPropMsgTypes.Contains(msg.msgType))
                                         {
-                                            T1_8.UpdateTestResult(TestResult.Passed);
+                                            T1_8.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
@@ -245,7 +245,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                             break;
                                         }
                                     }
-                                    if (T1_8.TestResult == TestResult.Passed)
+                                    if (T1_8.TestResult == TestResult.PASS)
                                     {
                                         ObjComm.objhelper.UpdateTestResultswithMapping(T1_8, _2ndRP_or_lastMsgs.First().GlobalPktIndex, _2ndRP_or_lastMsgs.First().dStartTime, _2ndRP_or_lastMsgs.Last().dStopTime, $"All logged data packet consists of a sequence of zero or more FOD data packets followed by a sequence of one or more data packets are in set of (CE, CHS, EPT, PROP, RP8)");
                                         testobj.AddTest(T1_8);
@@ -275,7 +275,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                                 }
                                             }
                                         }
-                                        if (T1_9.TestResult == TestResult.Passed)
+                                        if (T1_9.TestResult == TestResult.PASS)
                                         {
 
                                             ObjComm.objhelper.UpdateTestResultswithMapping(T1_9, _2ndRP_or_lastMsgs.First().GlobalPktIndex, _2ndRP_or_lastMsgs.First().dStartTime, _2ndRP_or_lastMsgs.Last().dStopTime, $"All logged FOD data packet follows directly after a logged data packet that is not an FOD data packet");
@@ -287,13 +287,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                         ObjComm.objhelper.UpdateTestResultswithMapping(T1_9, Fodfields[0], "TPT failed to log FOD packet after logging " + FODField + " packet");
                                         // Passed is set after the mapping call, so the mapping
                                         // text is attached to a result recorded as Passed.
-                                        T1_9.UpdateTestResult(TestResult.Passed);
+                                        T1_9.UpdateTestResult(TestResult.PASS);
                                     }
                                 }
                                 else
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(T1_8, Fodfields[0].GlobalPktIndex, Fodfields[0].dStartTime, _2ndRPOrLastMsg.dStartTime, "TPT failed to log packets between " + FODField + " and 2nd RP8 data packet");
-                                    T1_8.UpdateTestResult(TestResult.Failed);
+                                    T1_8.UpdateTestResult(TestResult.FAIL);
                                     testobj.AddTest(T1_8);
                                 }
 
@@ -303,7 +303,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                 // The mapping spans the whole negotiation phase, from its first to
                                 // its last message.
                                 ObjComm.objhelper.UpdateTestResultswithMapping(T1_6, negQIphase.qIMsgs.First().GlobalPktIndex, negQIphase.qIMsgs.First().dStartTime, negQIphase.qIMsgs.Last().dStopTime, "TPT failed to log " + FODField + " packet");
-                                T1_6.UpdateTestResult(TestResult.Failed);
+                                T1_6.UpdateTestResult(TestResult.FAIL);
                                 testobj.AddTest(T1_6);
                             }
                         }
@@ -312,20 +312,20 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                             // A null negotiation phase is reported as the receiver not entering
                             // negotiation.
                             T1_6.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
-                            T1_6.UpdateTestResult(TestResult.Failed);
+                            T1_6.UpdateTestResult(TestResult.FAIL);
                             testobj.AddTest(T1_6);
                         }
                     }
                     else
                     {
                         testobj.UpdateTestDesc("TPT didn't logged RP packet");
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("TPT didn't logged RP8 packet");
-                    testobj.UpdateTestResult(TestResult.Failed);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                 }
             }
             catch (Exception e)

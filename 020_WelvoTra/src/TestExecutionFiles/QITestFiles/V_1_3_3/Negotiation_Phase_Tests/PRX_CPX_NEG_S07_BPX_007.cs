@@ -53,7 +53,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.LogError);
+                testCase.TestResultObject.UpdateTestResult(TestResult.eLogError);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
 
@@ -117,7 +117,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     // b becomes true as soon as a request is found, even if no matching reply
                     // follows; only then are the data checks reported.
                     b = true;
-                    srqDataPktLogged.UpdateTestResult(TestResult.Pass);
+                    srqDataPktLogged.UpdateTestResult(TestResult.PASS);
                     ObjComm.objhelper.UpdateTestResultswithMapping(srqDataPktLogged, srq_fsk, "TPT logged " + SpecificRequestField + " at " + StaticHelpers.FormatTime(srq_fsk.dStartTime, Units.mSec));
                     Boolean Pktfound_cpt = false;
 
@@ -145,14 +145,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         // to LogError.
                         if (!Pktfound_cpt && SRQ_FskList.Count > 0)
                         {
-                            srqDataPktLogged.UpdateTestResult(TestResult.LogError);
+                            srqDataPktLogged.UpdateTestResult(TestResult.eLogError);
                             ObjComm.objhelper.UpdateTestResultswithMapping(srqDataPktLogged, SRQ_FskList.First().GlobalPktIndex, SRQ_FskList.First().dStartTime,
                                 SRQ_FskList.First().dStopTime, "TPT failed to transmit " + expectedResponse + " response for " + SpecificRequestField + " data packet");
                         }
                     }
                     else
                     {
-                        itest64Datachk.UpdateTestResult(TestResult.LogError);
+                        itest64Datachk.UpdateTestResult(TestResult.eLogError);
                         itest64Datachk.UpdateTestDesc("TPT failed to log shutdown, verify the setup and rerun");
                     }
                 }
@@ -163,13 +163,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     {
                         // No request of this field in the negotiation phase is a Pass, mapped over
                         // the whole phase.
-                        srqDataPktLogged.UpdateTestResult(TestResult.Pass);
+                        srqDataPktLogged.UpdateTestResult(TestResult.PASS);
                         ObjComm.objhelper.UpdateTestResultswithMapping(srqDataPktLogged, QIPhaseControl.qIMsgs.First().GlobalPktIndex, QIPhaseControl.qIMsgs.First().dStartTime, QIPhaseControl.qIMsgs.Last().dStopTime, "The TPT has not received an " + SpecificRequestField + " data packet");
 
                     }
                     else
                     {
-                        srqDataPktLogged.UpdateTestResult(TestResult.LogError);
+                        srqDataPktLogged.UpdateTestResult(TestResult.eLogError);
                         srqDataPktLogged.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
                     }
 
@@ -199,21 +199,21 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     // the type check.
                     if (!(responsePkts.Count < ReqPktsCntToLog))
                     {
-                        itest64Datachk.UpdateTestResult(TestResult.Pass);
+                        itest64Datachk.UpdateTestResult(TestResult.PASS);
 
                         responsePkts = responsePkts.Take(ReqPktsCntToLog).ToList();
                         ValidateReceivedDataPkts(loggedpktsInSet, ReqPktsCntToLog, responsePkts);
                     }
                     else
                     {
-                        itest64Datachk.UpdateTestResult(TestResult.LogError);
+                        itest64Datachk.UpdateTestResult(TestResult.eLogError);
                         // With fewer than 64, every packet collected still goes through the type
                         // check.
                         ValidateReceivedDataPkts(loggedpktsInSet, ReqPktsCntToLog, responsePkts);
                     }
                 }
                 else
-                    itest64Datachk.UpdateTestResult(TestResult.LogError);
+                    itest64Datachk.UpdateTestResult(TestResult.eLogError);
             }
             catch (Exception ex)
             {
@@ -237,13 +237,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     if (!tPPts.Contains(_64DataPkts[i].msgType))
                     {
                         ItestResult = false;
-                        loggedpktsInSet.UpdateTestResult(TestResult.Fail);
+                        loggedpktsInSet.UpdateTestResult(TestResult.FAIL);
                         ObjComm.objhelper.UpdateTestResultswithMapping(loggedpktsInSet, _64DataPkts[i], "TPT logged " + _64DataPkts[i].msgType.GetEnumDescription(true) + " at " + StaticHelpers.FormatTime(_64DataPkts[i].dStartTime, Units.mSec));
                     }
                 }
                 if (ItestResult)
                 {
-                    loggedpktsInSet.UpdateTestResult(TestResult.Pass);
+                    loggedpktsInSet.UpdateTestResult(TestResult.PASS);
                     // Pass maps the whole checked range, first to last packet.
                     ObjComm.objhelper.UpdateTestResultswithMapping(loggedpktsInSet, (_64DataPkts.First().GlobalPktIndex), (_64DataPkts.First().dStartTime), (_64DataPkts.Last().dStopTime), "All logged data packets are in the set " + "{CE, CHS, EPT, PROP, RP8}");
                 }

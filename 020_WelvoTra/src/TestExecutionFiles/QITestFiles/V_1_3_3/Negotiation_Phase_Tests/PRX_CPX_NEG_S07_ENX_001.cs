@@ -109,12 +109,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     {
                         if (resp.msgType == MsgType.DP_Ack)
                         {
-                            itest1.UpdateTestResult(TestResult.Pass);
+                            itest1.UpdateTestResult(TestResult.PASS);
                             itest1.UpdateTestDesc("Logged SRQ/en data packet is equals the number Nchanged of elements changes in Power transfer contract", -1);
                         }
                         else if (resp.msgType == MsgType.DP_Nak)
                         {
-                            itest1.UpdateTestResult(TestResult.Fail);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                             itest1.UpdateTestDesc("Logged SRQ/en data packet is not equals the number Nchanged of elements changes in Power transfer contract", -1);
                         }
                         else
@@ -196,7 +196,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 ObjComm.objhelper.UpdateTestResultswithMapping(itest1, EN_data, "");
                 double Payload = EN_data.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQengnx_Nchanged).DecodedVal;
                 
-                itest1.UpdateTestResult(Payload == ackcount ? TestResult.Pass : TestResult.Fail);
+                itest1.UpdateTestResult(Payload == ackcount ? TestResult.PASS : TestResult.FAIL);
                 itest1.UpdateTestDesc(Payload == ackcount ? " Parameter of all logged SRQ/en data packet equals the number Nchanged of elements changed in the Power Transfer Contract" : "Parameter of all logged SRQ/en data packet differs from the number Nchanged of elements changed in the Power Transfer Contract", -1);
             }
             testobj.AddTest(itest1);

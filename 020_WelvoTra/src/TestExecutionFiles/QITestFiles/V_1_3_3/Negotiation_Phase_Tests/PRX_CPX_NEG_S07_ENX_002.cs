@@ -104,7 +104,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         // refers to the raw field, which has half-watt steps.
                         if (PTCAP.iMsgElements.GetMsgElement(MsgDecodedEnum.PTCAP_PLP).DecodedVal == 5.0) //10 = 5 W
                         {
-                            itest2.UpdateTestResult(TestResult.Pass);
+                            itest2.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest2, PTCAP, "");
                             // The description names the other field: this branch checks PLP while
                             // the text says Negotiable, and the NLP branch below says Potential.
@@ -114,7 +114,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         }
                         else
                         {
-                            itest2.UpdateTestResult(TestResult.Fail);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest2, PTCAP, "");
                             itest2.UpdateTestDesc("TPT didn't set Negotiable Load Power in the CAP data packet with 10 (5W)", -1);
                             testobj.AddTest(itest2);
@@ -122,7 +122,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
 
                         if (PTCAP.iMsgElements.GetMsgElement(MsgDecodedEnum.PTCAP_NLP).DecodedVal == 5.0) //10 = 5 W
                         {
-                            itest3.UpdateTestResult(TestResult.Pass);
+                            itest3.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest3, PTCAP, "");
                             itest3.UpdateTestDesc("TPT set Potential Load Power in the CAP data packet with 10 (5W)", -1);
                             testobj.AddTest(itest3);
@@ -130,7 +130,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         }
                         else
                         {
-                            itest3.UpdateTestResult(TestResult.Fail);
+                            itest3.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest3, PTCAP, "");
                             itest3.UpdateTestDesc("TPT didn't set Potential Load Power in the CAP data packet with 10 (5W)", -1);
                             testobj.AddTest(itest3);
@@ -163,7 +163,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                             QIMsg resp = ObjComm.objhelper.GetQImessageResponse( Negphase.qIMsgs, SRQ_GP_UX, MsgDecodedEnum.DP_Ack_Sel);
                             if (resp != null && resp.msgType == MsgType.DP_Nak)
                             {
-                                itest4.UpdateTestResult(TestResult.Pass);
+                                itest4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest4, SRQ_GP_UX, "");
                                 itest4.UpdateTestDesc("PRx responded NAK for SRQ/gp", -1);
                                 testobj.AddTest(itest4);
@@ -190,7 +190,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                             QIMsg resp = ObjComm.objhelper.GetQImessageResponse( Negphase.qIMsgs, SRQ_REP, MsgDecodedEnum.DP_Ack_Sel);
                             if (resp != null && resp.msgType == MsgType.DP_Nak)
                             {
-                                itest5.UpdateTestResult(TestResult.Pass);
+                                itest5.UpdateTestResult(TestResult.PASS);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest5, SRQ_REP, "");
                                 itest5.UpdateTestDesc("PRx responded NAK for SRQ/rep", -1);
                                 testobj.AddTest(itest5);
@@ -215,12 +215,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         {
                             if (resp.msgType == MsgType.DP_Ack)
                             {
-                                itest1.UpdateTestResult(TestResult.Pass);
+                                itest1.UpdateTestResult(TestResult.PASS);
                                 itest1.UpdateTestDesc("Logged SRQ/en data packet is equals the number Nchanged of elements changes in Power transfer contract", -1);
                             }
                             else if (resp.msgType == MsgType.DP_Nak)
                             {
-                                itest1.UpdateTestResult(TestResult.Fail);
+                                itest1.UpdateTestResult(TestResult.FAIL);
                                 itest1.UpdateTestDesc("Logged SRQ/en data packet is not equals the number Nchanged of elements changes in Power transfer contract", -1);
                             }
                             else
@@ -342,7 +342,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     // to be 0.
                     if (ackCount == nChangedPayloadValue)
                     {
-                        itest1.UpdateTestResult(TestResult.Pass);
+                        itest1.UpdateTestResult(TestResult.PASS);
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest1, SRQ_EN, "");
                         itest1.UpdateTestDesc(" Parameter of all logged SRQ/en data packet equals the number Nchanged of elements changed in the Power Transfer Contract", -1);
                         testobj.AddTest(itest1);
@@ -350,7 +350,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
 
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Fail);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest1, SRQ_EN, "");
                         itest1.UpdateTestDesc("Parameter of all logged SRQ/en data packet differs from the number Nchanged of elements changed in the Power Transfer Contract", -1);
                         testobj.AddTest(itest1);

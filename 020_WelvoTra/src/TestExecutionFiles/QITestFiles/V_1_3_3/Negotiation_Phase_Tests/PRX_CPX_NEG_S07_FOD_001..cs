@@ -60,7 +60,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bRet;
@@ -136,13 +136,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 else
                 {
                     testobj.UpdateTestDesc("TPT failed to log data packets in Negotiation Phase");
-                    testobj.UpdateTestResult(TestResult.ERROR);
+                    testobj.UpdateTestResult(TestResult.Error);
                 }
             }
             else
             {
                 testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
-                testobj.UpdateTestResult(TestResult.ERROR);
+                testobj.UpdateTestResult(TestResult.Error);
             }
         }
 

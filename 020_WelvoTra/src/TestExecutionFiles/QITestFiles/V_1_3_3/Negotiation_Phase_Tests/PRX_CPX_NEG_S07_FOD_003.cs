@@ -49,7 +49,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bRet;
@@ -120,13 +120,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     else
                     {
                         testobj.UpdateTestDesc("TPT failed to log FOD data packets");
-                        testobj.UpdateTestResult(TestResult.ERROR);
+                        testobj.UpdateTestResult(TestResult.Error);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("TPT failed to log FOD data packets");
-                    testobj.UpdateTestResult(TestResult.ERROR);
+                    testobj.UpdateTestResult(TestResult.Error);
                 }
             }
             catch (Exception ex)
@@ -144,12 +144,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             string additionalMsg = "";
             if (FOD_qf is null)
             {
-                itest1.UpdateTestResult(TestResult.ERROR);
+                itest1.UpdateTestResult(TestResult.Error);
                 itest1.UpdateTestDesc("FOD/qf is not logged");
             }
             if (FOD_rf is null)
             {
-                itest1.UpdateTestResult(TestResult.ERROR);
+                itest1.UpdateTestResult(TestResult.Error);
                 itest1.UpdateTestDesc("FOD/rf is not logged");
             }
         }

@@ -47,7 +47,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bRet;
@@ -128,7 +128,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         // just the qf and rf sub tests.
                         if (testResult2.TestResult != TestResult.PASS || testResult3.TestResult != TestResult.PASS)
                         {
-                            testResult1.UpdateTestResult(TestResult.ERROR);
+                            testResult1.UpdateTestResult(TestResult.Error);
                             testResult1.UpdateTestDesc(FODpktResult);
                             testobj.AddTest(testResult1);
 
@@ -137,13 +137,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     else
                     {
                         testobj.UpdateTestDesc("TPT failed to log FOD data packets");
-                        testobj.UpdateTestResult(TestResult.ERROR);
+                        testobj.UpdateTestResult(TestResult.Error);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("TPT failed to log FOD data packets");
-                    testobj.UpdateTestResult(TestResult.ERROR);
+                    testobj.UpdateTestResult(TestResult.Error);
                 }
             }
             catch (Exception ex)

@@ -44,7 +44,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bRet;
@@ -140,7 +140,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     }
                     else
                     { 
-                        testResult1.UpdateTestResult(TestResult.ERROR);
+                        testResult1.UpdateTestResult(TestResult.Error);
                         testResult1.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
                     }
                     testobj.AddTest(testResult1);

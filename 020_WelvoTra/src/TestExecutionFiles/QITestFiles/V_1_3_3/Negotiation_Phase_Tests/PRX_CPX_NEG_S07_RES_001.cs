@@ -57,7 +57,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return ret;
@@ -118,7 +118,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                             // Proprietary packet types are always allowed, whatever the app mode.
                             if (!(acceptableMsgs.Contains(msg.msgType) || CommonHelper.allPropMsgTypes.Contains(msg.msgType)))
                             {
-                                itest1.UpdateTestResult(TestResult.Fail);
+                                itest1.UpdateTestResult(TestResult.FAIL);
                                 // The first disallowed packet ends the check. Later packets are
                                 // not examined.
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest1, msg?.GlobalPktIndex ?? 0, msg?.dStartTime ?? 0, msg?.dStopTime ?? 0, FWAppObj.FWHost.appModeState == QIAppMode.WPT_MP_PROTOCOL ? "TPT logged " + msg.msgType.GetEnumDescription(true) + " not in the set of (FOD, SRQ, GRQ, WPID, PROP data packets)" : "TPT logged " + msg.msgType.GetEnumDescription(true) + " not in the set of (EPT, FOD, SRQ, GRQ, WPID, PROP data packets)");
@@ -127,12 +127,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                             }
                             else
                             {
-                                itest1.UpdateTestResult(TestResult.Pass);
+                                itest1.UpdateTestResult(TestResult.PASS);
                             }
                         }
                         // With at least one pre-calibration packet, reaching this point means
                         // every packet passed.
-                        if(itest1.TestResult == TestResult.Pass)
+                        if(itest1.TestResult == TestResult.PASS)
                         {
                             itest1.UpdateTestDesc(FWAppObj.FWHost.appModeState == QIAppMode.WPT_MP_PROTOCOL ? "All logged data packets are in set of (FOD, SRQ, GRQ, WPID, PROP data packets)" : "All logged data packets are in set of (EPT, FOD, SRQ, GRQ, WPID, PROP data packets)",-1);
                         }

@@ -44,7 +44,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return ret;
@@ -78,7 +78,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
 
                         if (SRQrpr.Count > 0)
                         {
-                            itest1.UpdateTestResult(TestResult.Pass);
+                            itest1.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest1, SRQrpr.First().GlobalPktIndex, SRQrpr.First().dStartTime, SRQrpr.Last().dStopTime, "TPT logged " + SRQrpr.Count + " SRQ/rpr data packets");
                             testobj.AddTest(itest1, true);
                             // Declared outside the loop. A packet without the parameter element is
@@ -96,11 +96,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                 // subtest title.
                                 if (value == 49)
                                 {
-                                    itest2.UpdateTestResult(TestResult.Pass);
+                                    itest2.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    itest2.UpdateTestResult(TestResult.Fail);
+                                    itest2.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest2, msg, string.Format("TPT logged SRQ/rpr with parameter as 0x{0:X}", value));
                                     testobj.AddTest(itest2, true);
                                     // The first mismatch ends the check, and later packets are not
@@ -108,7 +108,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                     return ret;
                                 }
                             }
-                            if (itest2.TestResult == TestResult.Pass)
+                            if (itest2.TestResult == TestResult.PASS)
                             {
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest2, SRQrpr.First().GlobalPktIndex, SRQrpr.First().dStartTime, SRQrpr.Last().dStopTime, "TPT logged all SRQ/rpr with parameter as 0x31");
                                 testobj.AddTest(itest2, true);
@@ -116,7 +116,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         }
                         else
                         {
-                            itest1.UpdateTestResult(TestResult.Fail);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                             itest1.UpdateTestDesc("TPT failed to log SRQ/rpr data packet",-1);
                             testobj.AddTest(itest1, true);
                         }

@@ -99,7 +99,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                 string SRQVal = ((int)SRQValue).ToString("X2");
                                 if (SRQValue >=lb && SRQValue <= ub)
                                 {
-                                    itest2.UpdateTestResult(TestResult.Fail);
+                                    itest2.UpdateTestResult(TestResult.FAIL);
                                     itest2.UpdateTestDescWithoutDecimalRounding($"TPT logged SRQ data packet with request as 0x{ SRQVal}");
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest2, x);
                                     testobj.AddTest(itest2);
@@ -109,12 +109,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                 }
                                 else
                                 {
-                                    itest2.UpdateTestResult(TestResult.Pass);
+                                    itest2.UpdateTestResult(TestResult.PASS);
                                 }
                             }
                             // Still Pass here only when every request was outside the reserved
                             // range, because any reserved code has already returned.
-                            if (itest2.TestResult == TestResult.Pass)
+                            if (itest2.TestResult == TestResult.PASS)
                             {
                                 // The message prints lb in decimal (7) while the upper bound is
                                 // shown as 0xEF.

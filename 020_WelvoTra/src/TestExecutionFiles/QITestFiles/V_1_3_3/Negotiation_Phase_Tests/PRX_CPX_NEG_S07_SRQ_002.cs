@@ -113,7 +113,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                             if (_res.DecodedVal != 0)
                             {
 
-                                itest1.UpdateTestResult(TestResult.Fail);
+                                itest1.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest1, x, $"Reserved bits for {SpecificRequestField} data packet is set to {_res.DecodedVal}");
                                 testobj.AddTest(itest1);
                                 // The first packet with nonzero reserved bits ends the check and
@@ -122,10 +122,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                             }
                             else
                             {
-                                itest1.UpdateTestResult(TestResult.Pass);
+                                itest1.UpdateTestResult(TestResult.PASS);
                             }
                         }
-                        if (itest1.TestResult == TestResult.Pass)
+                        if (itest1.TestResult == TestResult.PASS)
                         {
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest1, SRQMsg.First().GlobalPktIndex, SRQMsg.First().dStartTime, SRQMsg.Last().dStopTime, $"All reserved bits set in all logged {SpecificRequestField} data packets are set to ZERO");
                             testobj.AddTest(itest1);
@@ -134,7 +134,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     }
                     else
                     {
-                        itest0.UpdateTestResult(TestResult.Pass);
+                        itest0.UpdateTestResult(TestResult.PASS);
                         itest0.UpdateTestDesc($"The TPT has not logged an {SpecificRequestField} data packet");
                         // Maps the whole phase span; this assumes the phase holds at least one
                         // message, because First and Last throw on an empty list.

@@ -106,36 +106,36 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                         // After the first failure, later packets are neither
                                         // re-judged nor measured, so the failing value is the one
                                         // kept in the report.
-                                        if (tStart.TestResult != TestResult.Fail)
+                                        if (tStart.TestResult != TestResult.FAIL)
                                         {
                                             // Limits are inclusive from 11.5 ms to 19 ms; for
                                             // example 0.012 s passes and 0.0195 s fails.
                                             if (Tstart < 0.0115 || Tstart > 0.019)
                                             {
-                                                tStart.UpdateTestResult(TestResult.Fail);
+                                                tStart.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.objhelper.UpdateTestResultswithMapping(tStart, preMsg.GlobalPktIndex, preMsg.dStopTime, x.dStartheaderTime, "Measured Tstart is " + Tstart.FormatTime(Units.ms));
                                             }
                                             else
                                             {
-                                                tStart.UpdateTestResult(TestResult.Pass);                                               
+                                                tStart.UpdateTestResult(TestResult.PASS);                                               
                                             }
                                             // The measurement is stored in milliseconds, so 0.012
                                             // s is recorded as 12.
                                             testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PRX_T_START, preMsg.dStopTime, Tstart * 1000, Measurement_Unit.Sec, Measurement_Unit_Prefix.m));
                                         }
 
-                                        if (tSilent.TestResult != TestResult.Fail)
+                                        if (tSilent.TestResult != TestResult.FAIL)
                                         {
                                             // Only a lower bound applies; exactly 6 ms passes even
                                             // though the summary text says greater than 6 ms.
                                             if (Tsilent < 0.006)
                                             {
-                                                tSilent.UpdateTestResult(TestResult.Fail);
+                                                tSilent.UpdateTestResult(TestResult.FAIL);
                                                 ObjComm.objhelper.UpdateTestResultswithMapping(tSilent, preMsg.GlobalPktIndex, preMsg.dStopTime, x.dStartTime, "Measured Tsilent is " + Tsilent.FormatTime(Units.ms));
                                             }
                                             else
                                             {
-                                                tSilent.UpdateTestResult(TestResult.Pass);                                                
+                                                tSilent.UpdateTestResult(TestResult.PASS);                                                
                                             }
                                             testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PRX_T_SILENT, preMsg.dStopTime, Tsilent * 1000, Measurement_Unit.Sec, Measurement_Unit_Prefix.m));
 
@@ -152,11 +152,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                         break;
                                     }
                                 }
-                                if (tStart.TestResult == TestResult.Pass)
+                                if (tStart.TestResult == TestResult.PASS)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(tStart, negMsgs.First().GlobalPktIndex, negMsgs.First().dStartTime, negMsgs.Last().dStopTime, "All measured time intervals Tstart satisfy 11.5 ms ≤ Tstart ≤ 19 ms");
                                 }
-                                if (tSilent.TestResult == TestResult.Pass)
+                                if (tSilent.TestResult == TestResult.PASS)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(tSilent, negMsgs.First().GlobalPktIndex, negMsgs.First().dStartTime, negMsgs.Last().dStopTime, "All measured time intervals Tsilent satisfy Tsilent > 6 ms");
                                 }

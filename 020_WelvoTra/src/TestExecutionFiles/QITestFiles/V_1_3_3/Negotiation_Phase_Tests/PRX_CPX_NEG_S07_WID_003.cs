@@ -64,7 +64,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 else
                 {
 
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
 
                     return res;
@@ -119,30 +119,30 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                     var wpid_supp_bit = cap_res.iMsgElements.GetMsgElement(MsgDecodedEnum.PTX_power_Source);
 
                                     if (wpid_supp_bit.DecodedVal == 1)
-                                        Test_WPID_Bit.UpdateTestResult(TestResult.Passed);
+                                        Test_WPID_Bit.UpdateTestResult(TestResult.PASS);
                                     else
-                                        Test_WPID_Bit.UpdateTestResult(TestResult.Failed);
+                                        Test_WPID_Bit.UpdateTestResult(TestResult.FAIL);
 
                                     ObjComm.objhelper.UpdateTestResultswithMapping(Test_WPID_Bit, cap_res, "WPID bit set to 0x01 in CAP data packet");
                                     testobj.AddTest(Test_WPID_Bit, true);
                                 }
                                 else
                                 {
-                                    Test_WPID_Bit.UpdateTestResult(TestResult.Failed);
+                                    Test_WPID_Bit.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(Test_WPID_Bit, cap_res, $"TPT responded with {cap_res.msgType.GetEnumDescription()} for GRQ/CAP data packet");
                                     testobj.AddTest(Test_WPID_Bit, true);
                                 }
                             }
                             else
                             {
-                                Test_WPID_Bit.UpdateTestResult(TestResult.Failed);
+                                Test_WPID_Bit.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(Test_WPID_Bit, CAP, "CAP data packet was not found");
                                 testobj.AddTest(Test_WPID_Bit, true);
                             }
                         }
                         else
                         {
-                            Test_WPID_Bit.UpdateTestResult(TestResult.Failed);
+                            Test_WPID_Bit.UpdateTestResult(TestResult.FAIL);
                             Test_WPID_Bit.UpdateTestDesc("TPT failed to log GRQ/CAP packet", -1);
                             // The result is mapped to the span of the whole window, from its first
                             // start time to its last stop time, because no CAP packet exists to
@@ -168,24 +168,24 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                 // Once one packet fails the ACK check, later packets are not
                                 // checked for ACK, so the first failure stays recorded; the
                                 // checksum check below still runs for every packet.
-                                if (Test_WPID_Ack.TestResult != TestResult.Failed)
+                                if (Test_WPID_Ack.TestResult != TestResult.FAIL)
                                 {
                                     var resp = ObjComm.objhelper.GetQImessageResponse(NegPacketsUpToSLPREQ, wpid);
                                     if (resp != null)
                                     {
                                         if (resp.msgType == MsgType.PRU_ACK)
                                         {
-                                            Test_WPID_Ack.UpdateTestResult(TestResult.Passed);
+                                            Test_WPID_Ack.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
-                                            Test_WPID_Ack.UpdateTestResult(TestResult.Failed);
+                                            Test_WPID_Ack.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.objhelper.UpdateTestResultswithMapping(Test_WPID_Ack, resp, $"TPT responded with {resp.msgType.GetEnumDescription()} for WPID packet");
                                         }
                                     }
                                     else
                                     {
-                                        Test_WPID_Ack.UpdateTestResult(TestResult.Failed);
+                                        Test_WPID_Ack.UpdateTestResult(TestResult.FAIL);
                                         Test_WPID_Ack.UpdateTestDesc($"TPT didn't respond for WPID data packet at logged at {StaticHelpers.FormatTime(wpid.dStartTime, Units.ms)}", -1);
                                     }
 
@@ -202,11 +202,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
 
                                 if (WPID_wpidCrc.DecodedVal == calcCRC)
                                 {
-                                    Test_WPID_CRC.UpdateTestResult(TestResult.Passed);
+                                    Test_WPID_CRC.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    Test_WPID_CRC.UpdateTestResult(TestResult.Fail);
+                                    Test_WPID_CRC.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(Test_WPID_CRC, wpid, "CRC in WPID data packet is not consistent with the WPID Segment");
                                     // Stops at the first checksum mismatch, so the result points
                                     // at that packet and later packets are neither checked for ACK
@@ -216,13 +216,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                             }
                             // The ACK result is only mapped to the full span when it passed; a
                             // failure keeps the mapping to the packet that caused it.
-                            if (Test_WPID_Ack.TestResult == TestResult.Passed)
+                            if (Test_WPID_Ack.TestResult == TestResult.PASS)
                             {
                                 ModuleHelperTPT.Map_TestResult_Index_Timing(Test_WPID_Ack, WPID_msgs.First().GlobalPktIndex, WPID_msgs.First().dStartTime, WPID_msgs.Last().dStartTime);
                                 Test_WPID_Ack.UpdateTestDesc("TPT responded with ACK response for all WPID data packets", -1);
                             }
                             testobj.AddTest(Test_WPID_Ack, true);
-                            if (Test_WPID_CRC.TestResult == TestResult.Passed)
+                            if (Test_WPID_CRC.TestResult == TestResult.PASS)
                             {
                                 ModuleHelperTPT.Map_TestResult_Index_Timing(Test_WPID_CRC, WPID_msgs.First().GlobalPktIndex, WPID_msgs.First().dStartTime, WPID_msgs.Last().dStartTime);
                                 Test_WPID_CRC.UpdateTestDesc("CRC in all logged WPID data packet is consistent with the WPID Segment", -1);
@@ -233,7 +233,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         {
                             // The data-packet sub-result is added only when neither identification
                             // data nor status packets were logged.
-                            Test_WPID_DataPkt.UpdateTestResult(TestResult.Failed);
+                            Test_WPID_DataPkt.UpdateTestResult(TestResult.FAIL);
                             Test_WPID_DataPkt.UpdateTestDesc("TPT failed to log WPID data packets", -1);
                             ObjComm.objhelper.UpdateTestResultswithMapping(Test_WPID_DataPkt, NegPacketsUpToSLPREQ.First().GlobalPktIndex, NegPacketsUpToSLPREQ.First().dStartTime, NegPacketsUpToSLPREQ.Last().dStopTime, "");
                             testobj.AddTest(Test_WPID_DataPkt, true);
@@ -242,13 +242,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     else
                     {
                         testobj.UpdateTestDesc("TPT failed to log data packets between the CFG and SRQ/en data packet", -1);
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun", -1);
-                    testobj.UpdateTestResult(TestResult.Failed);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                 }
 
             }

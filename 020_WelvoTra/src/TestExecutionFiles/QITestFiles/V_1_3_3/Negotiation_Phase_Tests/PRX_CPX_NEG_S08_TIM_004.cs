@@ -53,7 +53,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 else
                 {
 
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
 
                     return res;
@@ -113,17 +113,17 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                             if (tDiff <= 20)
                             {
                                 Test_RP_timeout.UpdateTestDesc("TPT logged an RP data packet within 20 seconds ", -1);
-                                Test_RP_timeout.UpdateTestResult(TestResult.Passed);
+                                Test_RP_timeout.UpdateTestResult(TestResult.PASS);
                             }
                             else
                             {
                                 Test_RP_timeout.UpdateTestDesc("TPT did't logged RP data packet within 20 seconds", -1);
-                                Test_RP_timeout.UpdateTestResult(TestResult.Fail);
+                                Test_RP_timeout.UpdateTestResult(TestResult.FAIL);
                             }
                         }
                         else
                         {
-                            Test_RP_timeout.UpdateTestResult(TestResult.Failed);
+                            Test_RP_timeout.UpdateTestResult(TestResult.FAIL);
                             Test_RP_timeout.UpdateTestDesc("TPT failed to log RP data packets", -1);
                         }
 
@@ -133,7 +133,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 }
                 else
                 {
-                    Test_RP_timeout.UpdateTestResult(TestResult.Failed);
+                    Test_RP_timeout.UpdateTestResult(TestResult.FAIL);
                     Test_RP_timeout.UpdateTestDesc("TPT failed to log RP data packet", -1);
                     testobj.AddTest(Test_RP_timeout, true);
                 }
@@ -142,7 +142,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             {
                 // Any exception, including a missing status report, records a failed timeout
                 // sub-result so the test does not end without one.
-                Test_RP_timeout.UpdateTestResult(TestResult.Failed);
+                Test_RP_timeout.UpdateTestResult(TestResult.FAIL);
                 testobj.AddTest(Test_RP_timeout, true);
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Manual, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, exp));
             }

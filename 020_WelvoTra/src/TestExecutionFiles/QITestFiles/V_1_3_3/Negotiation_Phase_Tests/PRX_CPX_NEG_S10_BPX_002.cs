@@ -50,7 +50,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -113,12 +113,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                         // Keeps the last SRQ/en answered as expected; it anchors
                                         // the 64-packet window below.
                                         atnedSrq = srqpkt;
-                                        T2_0.UpdateTestResult(TestResult.Passed);
+                                        T2_0.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
                                         ObjComm.objhelper.UpdateTestResultswithMapping(T2_0, response, "TPT logged " + EnumHelper.GetEnumDescription(response.msgType) + " response to SRQ/en data packet");
-                                        T2_0.UpdateTestResult(TestResult.Failed);
+                                        T2_0.UpdateTestResult(TestResult.FAIL);
                                         testobj.AddTest(T2_0);
                                         break;
                                     }
@@ -128,11 +128,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                     // A missing response fails the top-level result but does not
                                     // break the loop, so later requests are still checked and can
                                     // set T2_0 to Passed.
-                                    testobj.UpdateTestResult(TestResult.Failed);
+                                    testobj.UpdateTestResult(TestResult.FAIL);
                                     testobj.UpdateTestDesc("TPT failed to transmit response for SRQ/en data packet");
                                 }
                             }
-                            if (T2_0.TestResult == TestResult.Passed)
+                            if (T2_0.TestResult == TestResult.PASS)
                             {
                                 ObjComm.objhelper.UpdateTestResultswithMapping(T2_0, SRQenpkts.First().GlobalPktIndex, SRQenpkts.First().dStartTime, SRQenpkts.Last().dStopTime, $"TPT responded with {ExpectedResponse} for all SRQ/en packets");
                                 testobj.AddTest(T2_0);
@@ -151,11 +151,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                     {
                                         data = data.GetRange(0, 64);
                                         ObjComm.objhelper.UpdateTestResultswithMapping(T2_1, data.First().GlobalPktIndex, data.First().dStartTime, data.Last().dStopTime, $"TPT logged 64 data packets after last sent {ExpectedResponse} response pattern");
-                                        T2_1.UpdateTestResult(TestResult.Passed);
+                                        T2_1.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
-                                        T2_1.UpdateTestResult(TestResult.Failed);
+                                        T2_1.UpdateTestResult(TestResult.FAIL);
                                         ObjComm.objhelper.UpdateTestResultswithMapping(T2_1, data.First().GlobalPktIndex, data.First().dStartTime, data.Last().dStopTime, $"{"TPT failed to log"} {64} data packets after last sent {ExpectedResponse} response pattern");
                                     }
                                     testobj.AddTest(T2_1);
@@ -166,7 +166,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                     {
                                         if (ExpPktTypes.Contains(msg.msgType) || CommonHelper.allPropMsgTypes.Contains(msg.msgType))
                                         {
-                                            T2_2.UpdateTestResult(TestResult.Passed);
+                                            T2_2.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
@@ -176,7 +176,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                             break;
                                         }
                                     }
-                                    if (T2_2.TestResult == TestResult.Passed)
+                                    if (T2_2.TestResult == TestResult.PASS)
                                     {
                                         ObjComm.objhelper.UpdateTestResultswithMapping(T2_2, data.First().GlobalPktIndex, data.First().dStartTime, data.Last().dStopTime, $"All logged packets are in set of (CE, CHS, EPT, PROP, RP8)");
                                         testobj.AddTest(T2_2);
@@ -186,7 +186,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                 {
                                     // With no packets after the anchor, T2_2 is never evaluated or
                                     // added.
-                                    T2_1.UpdateTestResult(TestResult.Failed);
+                                    T2_1.UpdateTestResult(TestResult.FAIL);
                                     T2_1.UpdateTestDesc($"{"TPT failed to log"} data packets after last sent {ExpectedResponse} response pattern");
                                     testobj.AddTest(T2_1);
                                 }
@@ -194,19 +194,19 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Failed);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("TPT failed to log SRQ/en data packet");
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("TPT failed to log SRQ data packet");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Failed);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("TPT failed to transmit the Digital Ping");
                 }
             }

@@ -63,7 +63,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.LogError);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.eLogError);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -104,12 +104,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                             var pktInd = pt_onlyData_msgs.FindIndex(0, x => x.iMsgInd == RPS[0].iMsgInd);
                             if (pktInd > 64)
                             {
-                                testResult_1_3_3_3_3_32_6_8_CPX.UpdateTestResult(TestResult.Fail);
+                                testResult_1_3_3_3_3_32_6_8_CPX.UpdateTestResult(TestResult.FAIL);
                                 testResult_1_3_3_3_3_32_6_8_CPX.UpdateTestDesc("TPT failed to log RP data packet within the first 64 received data packets");
                             }
                             else
                             {
-                                testResult_1_3_3_3_3_32_6_8_CPX.UpdateTestResult(TestResult.Pass);
+                                testResult_1_3_3_3_3_32_6_8_CPX.UpdateTestResult(TestResult.PASS);
                                 testResult_1_3_3_3_3_32_6_8_CPX.UpdateTestDesc(string.Format("TPT has received {0} RP data packets", RPS.Count));
                             }
                         }
@@ -119,12 +119,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                             // capture is inconclusive rather than a failure.
                             if (pt_onlyData_msgs.Count < 64)
                             {
-                                testResult_1_3_3_3_3_32_6_8_CPX.UpdateTestResult(TestResult.LogError);
+                                testResult_1_3_3_3_3_32_6_8_CPX.UpdateTestResult(TestResult.eLogError);
                                 testResult_1_3_3_3_3_32_6_8_CPX.UpdateTestDesc(String.Format("TPT logged {0} data packet in power transfer phase", pt_onlyData_msgs.Count));
                             }
                             else
                             {
-                                testResult_1_3_3_3_3_32_6_8_CPX.UpdateTestResult(TestResult.Fail);
+                                testResult_1_3_3_3_3_32_6_8_CPX.UpdateTestResult(TestResult.FAIL);
                                 testResult_1_3_3_3_3_32_6_8_CPX.UpdateTestDesc("TPT failed to log RP data packets");
                             }
                         }
@@ -135,14 +135,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult.LogError);
+                        testobj.UpdateTestResult(TestResult.eLogError);
                         testobj.UpdateTestDesc("TPT failed to log data packets");
                     }
 
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.LogError);
+                    testobj.UpdateTestResult(TestResult.eLogError);
                     testobj.UpdateTestDesc("TPT failed to transmit the Digital Ping");
                 }
 

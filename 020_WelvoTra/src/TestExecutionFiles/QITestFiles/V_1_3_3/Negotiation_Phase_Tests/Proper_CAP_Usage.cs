@@ -58,7 +58,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 {
                     // No helper means the test case was not selected or nothing was captured, so
                     // the test fails with a setup message.
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 } 
             }
@@ -112,25 +112,25 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                     // Test_1, but the CAP packet is still mapped to the result.
                                     if(wpid.DecodedVal == 1)
                                     {
-                                        Test_1.UpdateTestResult(TestResult.Passed);
+                                        Test_1.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
-                                        Test_1.UpdateTestResult(TestResult.Failed);
+                                        Test_1.UpdateTestResult(TestResult.FAIL);
                                     }
                                     ObjComm.objhelper.UpdateTestResultswithMapping(Test_1, cap, "TPT logged CAP data packet with WPID bit set to 0x01");
                                     testobj.AddTest(Test_1,true);
                                 }
                                 else
                                 {
-                                    Test_1.UpdateTestResult(TestResult.Failed);
+                                    Test_1.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(Test_1, cap, "TPT responded with "+cap.msgType.GetEnumDescription()+ " for GRQ/PTxCAP data packet");
                                     testobj.AddTest(Test_1,true);
                                 }
                             }
                             else
                             {
-                                Test_1.UpdateTestResult(TestResult.Failed);
+                                Test_1.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(Test_1, grq_ptxcap, "CAP data packet was not found");
                                 testobj.AddTest(Test_1,true);
                             }
@@ -138,7 +138,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         }
                         else
                         {
-                            Test_1.UpdateTestResult(TestResult.Failed);
+                            Test_1.UpdateTestResult(TestResult.FAIL);
                             Test_1.UpdateTestDesc("TPT failed to log GRQ/PTxcap packet");
                             // First() and Last() cannot throw here because the window was checked
                             // to be non-empty. With no GRQ, the failure is mapped across the whole
@@ -153,7 +153,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         {
                             if (wpid_lo.Count > 0)
                             {
-                                Test_2.UpdateTestResult(TestResult.Passed);
+                                Test_2.UpdateTestResult(TestResult.PASS);
                                 Test_2.UpdateTestDesc(string.Format("TPT logged {0} WPID/hi data packets and {1} WPID/lo data packets", wpid_hi.Count, wpid_lo.Count));
                                 // WPID/hi packets are concatenated before WPID/lo. The span mapped
                                 // to Test_3 therefore starts at the first hi packet and ends at
@@ -170,25 +170,25 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                     {
                                         if(response.msgType == MsgType.ACK)
                                         {
-                                            Test_3.UpdateTestResult(TestResult.Passed);
+                                            Test_3.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
                                         {
-                                            Test_3.UpdateTestResult(TestResult.Failed);
+                                            Test_3.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.objhelper.UpdateTestResultswithMapping(Test_3, response, "TPT responded with " + response.msgType.GetEnumDescription()+ " for WPID packet");
                                             break;
                                         }
                                     }
                                     else
                                     {
-                                        Test_3.UpdateTestResult(TestResult.Failed);
+                                        Test_3.UpdateTestResult(TestResult.FAIL);
                                         Test_3.UpdateTestDesc("TPT didn't respond for WPID data packet at logged at "+ wpidmsg.dStartTime.FormatTime());
                                     }
                                 }
                                 // The summary text is written only when Test_3 ends the loop as
                                 // Passed. Otherwise it keeps the failure description set inside
                                 // the loop.
-                                if(Test_3.TestResult == TestResult.Passed)
+                                if(Test_3.TestResult == TestResult.PASS)
                                 {
                                     Test_3.UpdateTestDesc("TPT responded with ACK response for all WPID data packets");
                                 }
@@ -198,13 +198,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                             {
                                 // Test_2 is NotApplicable here, not Failed. Test_3 is never added
                                 // when either packet type is missing.
-                                Test_2.UpdateTestResult(TestResult.NotApplicable);
+                                Test_2.UpdateTestResult(TestResult.NA);
                                 Test_2.UpdateTestDesc("TPT failed to log a WPID/lo data packet");
                             }
                         }
                         else
                         {
-                            Test_2.UpdateTestResult(TestResult.NotApplicable);
+                            Test_2.UpdateTestResult(TestResult.NA);
                             Test_2.UpdateTestDesc("TPT failed to log a WPID/hi data packet");
                         }
                         // Test_2 is added in every branch where the window held messages, so the
@@ -216,7 +216,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         // When the window is empty, no subtests are added. The failure is written
                         // on the parent result object instead.
                         testobj.UpdateTestDesc("TPT failed to log data packets between the CFG and SRQ/en data packet");
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                     }
                 }
                 else
@@ -224,7 +224,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     // GetMaxPhaseMsgs returned no negotiation phase, so the capture is treated as
                     // a setup problem and the whole test fails.
                     testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
-                    testobj.UpdateTestResult(TestResult.Failed);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                 }
             }
             catch (Exception e)
@@ -307,7 +307,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -348,32 +348,32 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                     QIMsgElement wpid = cap.iMsgElements.GetMsgElement(MsgDecodedEnum.WPID);
                                     if (wpid.DecodedVal == 1)
                                     {
-                                        Test_1.UpdateTestResult(TestResult.Passed);
+                                        Test_1.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
-                                        Test_1.UpdateTestResult(TestResult.Failed);
+                                        Test_1.UpdateTestResult(TestResult.FAIL);
                                     }
                                     ObjComm.objhelper.UpdateTestResultswithMapping(Test_1, cap, "TPT has transmitted CAP data packet with WPID bit set to 0x01");
                                     testobj.AddTest(Test_1,true);
                                 }
                                 else
                                 {
-                                    Test_1.UpdateTestResult(TestResult.Failed);
+                                    Test_1.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(Test_1, cap, "TPT responded with " + cap.msgType.GetEnumDescription() + " for GRQ/PTxCAP data packet");
                                     testobj.AddTest(Test_1,true);
                                 }
                             }
                             else
                             {
-                                Test_1.UpdateTestResult(TestResult.Failed);
+                                Test_1.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(Test_1, grq_ptxcap, "CAP data packet was not found");
                                 testobj.AddTest(Test_1,true);
                             }
                         }
                         else
                         {
-                            Test_1.UpdateTestResult(TestResult.Failed);
+                            Test_1.UpdateTestResult(TestResult.FAIL);
                             Test_1.UpdateTestDesc("TPT failed to log GRQ/ptXcap packet");
                             // The window is non-empty here, so First() and Last() map the failure
                             // across the whole window.
@@ -402,38 +402,38 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                 {
                                     if (response.msgType == MsgType.ACK)
                                     {
-                                        Test_3.UpdateTestResult(TestResult.Passed);
+                                        Test_3.UpdateTestResult(TestResult.PASS);
                                     }
                                     else
                                     {
-                                        Test_3.UpdateTestResult(TestResult.Failed);
+                                        Test_3.UpdateTestResult(TestResult.FAIL);
                                         ObjComm.objhelper.UpdateTestResultswithMapping(Test_3, response, "TPT responded with " + response.msgType.GetEnumDescription() + " for WPID packet");
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    Test_3.UpdateTestResult(TestResult.Failed);
+                                    Test_3.UpdateTestResult(TestResult.FAIL);
                                     Test_3.UpdateTestDesc("TPT didn't respond for WPID data packet at logged at "+ wpidmsg.dStartTime.FormatTime());
                                 }
                             }
                             // The ACK summary is written only when Test_3 is still Passed after
                             // the loop.
-                            if (Test_3.TestResult == TestResult.Passed)
+                            if (Test_3.TestResult == TestResult.PASS)
                             {
                                 Test_3.UpdateTestDesc("TPT responded with ACK response for all WPID data packets");
                             }
                             testobj.AddTest(Test_3,true);
                             // The counts are written into Test_2's description so the report shows
                             // what was found, even though it is not graded.
-                            Test_2.UpdateTestResult(TestResult.NotApplicable);                        
+                            Test_2.UpdateTestResult(TestResult.NA);                        
                             Test_2.UpdateTestDesc(string.Format("The TPT has logged {0} WPID/hi data packet and {1} WPID/lo data packet", wpid_hi.Count, wpid_lo.Count));
                         }
                         else
                         {
                             // Test_2 passes only when neither WPID/hi nor WPID/lo was logged in
                             // the window.
-                            Test_2.UpdateTestResult(TestResult.Passed);
+                            Test_2.UpdateTestResult(TestResult.PASS);
                             Test_2.UpdateTestDesc("The TPT has not logged a WPID/hi and/or a WPID/lo data packet");
                             // The null-conditional chain falls back to index 0 and times 0.
                             // NegPhaseMsgs is non-empty here, so the real first and last packets
@@ -445,13 +445,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     else
                     {
                         testobj.UpdateTestDesc("TPT failed to log data packets between the CFG and SRQ/en data packet");
-                        testobj.UpdateTestResult(TestResult.Failed);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
-                    testobj.UpdateTestResult(TestResult.Failed);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                 }
             }
             catch (Exception e)

@@ -52,7 +52,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 {
                     // No helper means ExecuteTestcase skipped capture, either because the test
                     // case was not selected or because nothing was added.
-                    testCase.TestResultObject.UpdateTestResult(TestResult.FAILED);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -107,7 +107,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                             {
                                 // update test result.
                                 AlreadyOneFailed = true;
-                                SubTestA.UpdateTestResult(TestResult.FAILED);
+                                SubTestA.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(SubTestA, currentAttachedPkt.GlobalPktIndex, currentAttachedPkt.dStartTime, currentAttachedPkt.dStopTime, "TPT didn't logged data packet for digital ping at " + StaticHelpers.FormatTime(currentAttachedPkt.dStartTime, Units.Seconds));
                             }
                             else if (sigStgPkt != null && !AlreadyOneFailed && !_SubTestAreasonUpdated)
@@ -132,7 +132,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                 else
                                 {
                                     AlreadyTSilenceFailed = true;
-                                    SubTestB.UpdateTestResult(TestResult.FAILED);
+                                    SubTestB.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(SubTestB, currentAttachedPkt.GlobalPktIndex, currentAttachedPkt.dStartTime, currentDetachedPkt.dStopTime, "TPT failed to remove the power signal within limits at " + StaticHelpers.FormatTime(currentAttachedPkt.dStartTime, Units.Seconds) + " Measured " + StaticHelpers.FormatTime(tSilentMsTime, Units.Seconds));
                                 }
                             }
@@ -160,11 +160,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                     else
                                     {
                                         AlreadyTnextPingFailed = true;
-                                        SubTestC.UpdateTestResult(TestResult.FAILED);
+                                        SubTestC.UpdateTestResult(TestResult.FAIL);
                                         ObjComm.objhelper.UpdateTestResultswithMapping(SubTestC, nextdigitalPinRq.GlobalPktIndex, nextdigitalPinRq.dStopTime, DigitalPingPktGroup[(i + 1)].First().dStartTime, "TPT failed to initiate next digital ping within limits at " + StaticHelpers.FormatTime(nextdigitalPinRq.dStopTime, Units.Seconds) + ", Measured " + StaticHelpers.FormatTime((double)tnextPingMsTime, Units.Seconds));
                                     }
                                 }
-                                else { AlreadyTnextPingFailed = true; SubTestC.UpdateTestResult(TestResult.FAILED); ObjComm.objhelper.UpdateTestResultswithTimeMapping(SubTestC, currentDetachedPkt.dStartTime, currentDetachedPkt.dStopTime, "TPT failed to measure 1V pk-pk"); }
+                                else { AlreadyTnextPingFailed = true; SubTestC.UpdateTestResult(TestResult.FAIL); ObjComm.objhelper.UpdateTestResultswithTimeMapping(SubTestC, currentDetachedPkt.dStartTime, currentDetachedPkt.dStopTime, "TPT failed to measure 1V pk-pk"); }
                                 // Appended whether or not the timing passed; when no 4105 message
                                 // was found, the first column is empty and the last column repeats
                                 // the previous tnextPingMsTime, or 0 on the first ping.
@@ -174,13 +174,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                         // A sub-test that was never marked FAILED is set to PASSED here, so the
                         // loop only ever needs to record failures.
-                        if (SubTestA.TestResult != TestResult.FAILED) { SubTestA.UpdateTestResult(TestResult.PASSED); SubTestA.UpdateTestDesc("TPT received SIG packets for the first ten Digital Pings"); }
+                        if (SubTestA.TestResult != TestResult.FAIL) { SubTestA.UpdateTestResult(TestResult.PASS); SubTestA.UpdateTestDesc("TPT received SIG packets for the first ten Digital Pings"); }
                         testobj.AddTest(SubTestA, true);
 
-                        if (SubTestB.TestResult != TestResult.FAILED) { SubTestB.UpdateTestResult(TestResult.PASSED); SubTestB.UpdateTestDesc("TPT removed the power signals at (95±10)ms after initiating Digital Ping"); }
+                        if (SubTestB.TestResult != TestResult.FAIL) { SubTestB.UpdateTestResult(TestResult.PASS); SubTestB.UpdateTestDesc("TPT removed the power signals at (95±10)ms after initiating Digital Ping"); }
                         testobj.AddTest(SubTestB, true);
 
-                        if (SubTestC.TestResult != TestResult.FAILED) { SubTestC.UpdateTestResult(TestResult.PASSED); SubTestC.UpdateTestDesc("TPT initiated next Digital Ping at (28.1±0.1)ms"); }
+                        if (SubTestC.TestResult != TestResult.FAIL) { SubTestC.UpdateTestResult(TestResult.PASS); SubTestC.UpdateTestDesc("TPT initiated next Digital Ping at (28.1±0.1)ms"); }
                         testobj.AddTest(SubTestC, true);
 
                         // CSV export happens only when this property is set; it is read with a
@@ -206,13 +206,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                     else
                     {
                         testobj.UpdateTestDesc("TPT has obtained less than ten SIG data packets");
-                        testobj.UpdateTestResult(TestResult.WARNING);
+                        testobj.UpdateTestResult(TestResult.Warning);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("TPT has obtained less than ten SIG data packets");
-                    testobj.UpdateTestResult(TestResult.WARNING);
+                    testobj.UpdateTestResult(TestResult.Warning);
                 }
             }
             catch (Exception ex)

@@ -88,7 +88,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     if (msgs.Count >= 1000)
                     {
                         msgs = msgs.GetRange(0, 1000);
-                        itest1.UpdateTestResult(TestResult.Pass);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     }
                     else
                         itest1.UpdateTestResult(TestResult.NC);
@@ -120,12 +120,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                 // A value in neither set nor range, such as 0x20, changes neither
                                 // result, so itest3 keeps whatever an earlier packet gave it.
                                 if (type1.Contains(Request.DecodedVal) || (Request.DecodedVal >= 0x10 && Request.DecodedVal <= 0x1F))
-                                    itest3.UpdateTestResult(TestResult.Pass);
+                                    itest3.UpdateTestResult(TestResult.PASS);
 
 
                                 if (type2.Contains(Request.DecodedVal) || (Request.DecodedVal >= 0x06 && Request.DecodedVal <= 0x0F))
                                 {
-                                    itest3.UpdateTestResult(TestResult.Fail);
+                                    itest3.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest3, iMsg.GlobalPktIndex, iMsg.dStartTime, iMsg.dStopTime, "Request fields in the logged data packets are in the set { 0x01,0x03, 0x04 } or in the range 0x06 to 0x0F");
                                     testobj.AddTest(itest3);
                                     // The first failing packet ends the scan so that the failure
@@ -140,7 +140,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                 if (Request.DecodedVal == 0x02 && AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.Supports_Authentication, out supportsAuthentication, null) && !supportsAuthentication && QIHelper.QIAppmodeTPT != QIAppMode.ProPlus_Mode)
                                 {
 
-                                    itest3.UpdateTestResult(TestResult.Fail);
+                                    itest3.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest3, iMsg.GlobalPktIndex, iMsg.dStartTime, iMsg.dStopTime, "The Requested fields in the logged ADC data packets is 0x02 and the Self–Declaration Form does not indicate support for Authentication");
                                     testobj.AddTest(itest3);
                                     break;
@@ -148,7 +148,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             }
                             // Reached only when no packet failed, because each failure path sets
                             // Fail before leaving the loop.
-                            if (itest3.TestResult == TestResult.Pass)
+                            if (itest3.TestResult == TestResult.PASS)
                             {
 
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest3, adcpackets.First().GlobalPktIndex, adcpackets.First().dStartTime, adcpackets.Last().dStopTime, "Request fields in the logged ADC data packets are in the set { 0x00, 0x02, 0x05 } or in the range 0x10 to 0x1F ");
@@ -161,7 +161,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         {
                             // Having no ADC packet counts as a pass for this test, not as
                             // inconclusive.
-                            itest2.UpdateTestResult(TestResult.Pass);
+                            itest2.UpdateTestResult(TestResult.PASS);
                             itest2.UpdateTestDesc("TPT has not logged an ADC data packet");
                             testobj.AddTest(itest2);
                         }

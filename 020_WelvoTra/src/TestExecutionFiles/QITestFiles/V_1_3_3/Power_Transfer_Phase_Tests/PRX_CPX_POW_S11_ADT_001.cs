@@ -113,7 +113,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         }
                         // Uses the uncapped count with a strict comparison, so exactly 1000 logged
                         // packets yields Not Tested, not Passed.
-                        tc601TestResult.UpdateTestResult(LoggedADTEnMsgs.Count > 1000 ? TestResult.TR_Passed : TestResult.TR_Not_Tested);
+                        tc601TestResult.UpdateTestResult(LoggedADTEnMsgs.Count > 1000 ? TestResult.TR_PASS : TestResult.TR_Not_Tested);
                         ObjComm.objhelper.UpdateTestResultswithMapping(tc601TestResult, LoggedqiMsgs.First().GlobalPktIndex, LoggedqiMsgs.First().dStartTime, LoggedqiMsgs.Last().dStopTime, $"TPT logged {LoggedqiMsgs.Count} data packets");
                         testobj.AddTest(tc601TestResult);
 
@@ -126,7 +126,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             QIMsg firstADTqiMsg = first250LoggedqiMsgs.Find(x => CommonHelper.allADTpackets.Contains(x.msgType));
                             if (firstADTqiMsg != null)
                             {
-                                tc604TestResult.UpdateTestResult(TestResult.TR_Passed);
+                                tc604TestResult.UpdateTestResult(TestResult.TR_PASS);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(tc604TestResult, firstADTqiMsg, @"PRx initiated Authentication in the first 250 data packets");
                             }
                             else
@@ -156,7 +156,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
                                     // A single NAK is enough to mark result 2 passed; packets
                                     // without a NAK are not counted against it.
-                                    tc602TestResult.UpdateTestResult(TestResult.TR_Passed);
+                                    tc602TestResult.UpdateTestResult(TestResult.TR_PASS);
                                     //603
                                     if (iInd + 1 < ADTqiMsgs.Count)
                                     {
@@ -182,11 +182,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                 // packet bytes, header included.
                                 if (First_ADT.msgType == Second_ADT.msgType && First_ADT.PktByteList.SequenceEqual(Second_ADT.PktByteList))
                                 {
-                                    tc603TestResult.UpdateTestResult(TestResult.TR_Passed);
+                                    tc603TestResult.UpdateTestResult(TestResult.TR_PASS);
                                 }
                                 else
                                 {
-                                    tc603TestResult.UpdateTestResult(TestResult.TR_Failed);
+                                    tc603TestResult.UpdateTestResult(TestResult.TR_FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithTimeMapping(tc603TestResult, First_ADT.dStartTime, Second_ADT.dStartTime, $"Logged data pair consists of different data packets (header and/or data content)");
                                     // The first mismatching pair fails result 3 and ends the
                                     // check; later pairs are not examined.
@@ -195,7 +195,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                     break;
                                 }
                             }
-                            if (tc602TestResult.TestResult == TestResult.TR_Passed)
+                            if (tc602TestResult.TestResult == TestResult.TR_PASS)
                                 ObjComm.objhelper.UpdateTestResultswithMapping(tc602TestResult, firstNAK, @"TPT responded with NAK to every second ADT data packet");
                             else
                             {
@@ -206,7 +206,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
                             // On pass, the mapping uses the last pair checked, which is the final
                             // pair in the list.
-                            if (tc603TestResult.TestResult == TestResult.TR_Passed)
+                            if (tc603TestResult.TestResult == TestResult.TR_PASS)
                             {
                                 ObjComm.objhelper.UpdateTestResultswithMapping(tc603TestResult, First_ADT.GlobalPktIndex, First_ADT.dStartTime, Second_ADT.dStopTime, $"All logged data packet pairs consist of two identical ADT data packets (both header and Data content)");
                                 testobj.AddTest(tc603TestResult);

@@ -58,7 +58,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                     testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -100,13 +100,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         {
                             ADtPkts = filAD_Pkts.GetRange(0, 1000);
 
-                            itest1.UpdateTestResult(TestResult.Pass);
+                            itest1.UpdateTestResult(TestResult.PASS);
                             itest1.UpdateTestDesc($"TPT logged 1000 data packets");
                         }
                         else
                         {
                             itest1.UpdateTestDesc($"TPT logged {ADtPkts.Count} data packets");
-                            itest1.UpdateTestResult(TestResult.NotApplicable);
+                            itest1.UpdateTestResult(TestResult.NA);
                         }
                         // ADtPkts is non-empty here, so the zero fallbacks are not used on this
                         // path.
@@ -125,12 +125,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
                             if (AuthMsg != null)
                             {
-                                itest4.UpdateTestResult(TestResult.Pass);
+                                itest4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest4, AuthMsg, $"PRx initiated Authentication in the first 250 data packets");
                             }
                             else
                             {
-                                itest4.UpdateTestResult(TestResult.NotApplicable);
+                                itest4.UpdateTestResult(TestResult.NA);
                                 itest4.UpdateTestDesc($"PRx failed to initiate Authentication in the first 250 data packets");
                             }
                             testobj.AddTest(itest4, true);
@@ -160,7 +160,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
                                     // Pass is set on every ATN found, so itest2 passes as long as
                                     // at least one ATN is seen.
-                                    itest2.UpdateTestResult(TestResult.Pass);
+                                    itest2.UpdateTestResult(TestResult.PASS);
                                     if (i + 1 < RPX_ADT_Pkts.Count)
                                     {
                                         QIMsg nextItest = RPX_ADT_Pkts[i + 1];
@@ -187,11 +187,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                 // stops the loop.
                                 if (pkt1QImsg.msgType == pkt2QImsg.msgType && pkt1QImsg.PktByteList.SequenceEqual(pkt2QImsg.PktByteList))
                                 {
-                                    itest3.UpdateTestResult(TestResult.Pass);
+                                    itest3.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    itest3.UpdateTestResult(TestResult.Fail);
+                                    itest3.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest3, pkt1QImsg?.GlobalPktIndex ?? 0, pkt1QImsg?.dStartTime ?? 0, pkt2QImsg?.dStartTime ?? 0, $"Logged data pair consists of different data packets (header and/or data content)");
                                     testobj.AddTest(itest3, true);
                                     break;
@@ -199,18 +199,18 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             }
                             // If pairs exist, at least one ATN was found, so this branch normally
                             // passes.
-                            if (itest2.TestResult == TestResult.Pass)
+                            if (itest2.TestResult == TestResult.PASS)
                             {
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest2, TPXFirstAtn, $"TPT responded with ATN to every second ADT data packet");
                             }
                             else
                             {
-                                itest2.UpdateTestResult(TestResult.NotApplicable);
+                                itest2.UpdateTestResult(TestResult.NA);
                                 itest2.UpdateTestDesc($"TPT failed to send ATN response to every second ADT data packet");
                             }
                             testobj.AddTest(itest2, true);
 
-                            if (itest3.TestResult == TestResult.Pass)
+                            if (itest3.TestResult == TestResult.PASS)
                             {
                                 // The mapping covers only the last pair checked, not the whole
                                 // range of pairs.
@@ -221,7 +221,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         else
                         {
                             // When no pair was formed, itest2 passes and itest3 is never added.
-                            itest2.UpdateTestResult(TestResult.Pass);
+                            itest2.UpdateTestResult(TestResult.PASS);
                             itest2.UpdateTestDesc($"TPT has not logged a pair of ADT data packets");
                             testobj.AddTest(itest2, true);
                         }
@@ -230,14 +230,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     else
                     {
                         // The session reached packets, but none of them were in the AD category.
-                        testobj.UpdateTestResult(TestResult.NotApplicable);
+                        testobj.UpdateTestResult(TestResult.NA);
                         testobj.UpdateTestDesc($"TPT unable to log Data packets");
                     }
 
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.NotApplicable);
+                    testobj.UpdateTestResult(TestResult.NA);
                     testobj.UpdateTestDesc($"TPT unable to send the Digital Ping");
                 }
             }

@@ -115,13 +115,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 var invalidDataPackeys = Allmsg.FindAll(x => !lsExpectedMsg.Contains(x.msgType));//if any invalid packtet is taking place
                 if(invalidDataPackeys.Count>0)
                 {
-                    testResulte.UpdateTestResult(TestResult.Fail);
+                    testResulte.UpdateTestResult(TestResult.FAIL);
                     ObjComm.objhelper.UpdateTestResultswithMapping(testResulte, invalidDataPackeys.First().GlobalPktIndex, invalidDataPackeys.First().dStartTime, invalidDataPackeys.Last().dStopTime, "The tests fails as the logged data packets are outside the set { ADC, ADT, CE, CHS, DSR, EPT, PROP, RP }"); //upatating test result table with indexes.
 
                 }
                 else if (iMsgElements.Count >= 500)//if at least 500 packets are logged, pass it
                 {
-                    testResulte.UpdateTestResult(TestResult.Pass);
+                    testResulte.UpdateTestResult(TestResult.PASS);
                     
                     ObjComm.objhelper.UpdateTestResultswithMapping(testResulte, iMsgElements.First().GlobalPktIndex, iMsgElements.First().dStartTime, iMsgElements.Last().dStopTime, "The tests passes as the logged data packets are in the set { ADC, ADT, CE, CHS, DSR, EPT, PROP, RP }"); //upatating test result table with indexes.
                 }

@@ -89,7 +89,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 // are and judged below.
                 var iMsgElements = QiPktData.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.DataPkt).Take(1000).ToList();
                 // Only an exact 1000 passes, for example 999 logged packets gives FM.
-                multiADCResult.UpdateTestResult(iMsgElements?.Count>=1000?TestResult.Pass:TestResult.FM);
+                multiADCResult.UpdateTestResult(iMsgElements?.Count>=1000?TestResult.PASS:TestResult.FM);
                 if (iMsgElements.Count > 0)
                     ObjComm.objhelper.UpdateTestResultswithMapping(multiADCResult, iMsgElements.First().GlobalPktIndex, iMsgElements.First().dStartTime, iMsgElements.Last().dStopTime); //upatating test result table with indexes.
                 else
@@ -125,11 +125,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                 // is checked.
                                 if (ADTdata.First().PktByteList[0] % 2 == 0)
                                 {
-                                    odd.UpdateTestResult(TestResult.Pass);
+                                    odd.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    odd.UpdateTestResult(TestResult.Fail);
+                                    odd.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(odd, ADTdata.First(), "logged ADT data packets have an odd header"); //upatating test result table with indexes.
                                     // Stops at the first odd header, so the Fail and its mapping
                                     // refer to that one window.
@@ -148,7 +148,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     }
                     // Summary text and the overall mapping from first to last ADC/auth are added
                     // only when every window passed.
-                    if(odd.TestResult== TestResult.Pass)
+                    if(odd.TestResult== TestResult.PASS)
                     {
                         odd.UpdateTestDesc("All logged ADT data packet have an even header");
                         ModuleHelperTPT.Map_TestResult_Index_Timing(odd, AllADCauth.First().GlobalPktIndex, AllADCauth.First().dStartheaderTime, AllADCauth.Last().dStopTime);

@@ -61,7 +61,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult._FAIL);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -96,11 +96,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         data500Pkts = data500Pkts.GetRange(0, 500);
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest1, data500Pkts.First().GlobalPktIndex, data500Pkts.First().dStartTime,
                             data500Pkts.Last().dStopTime, $"TPT logged more than 500 data packet");
-                        itest1.UpdateTestResult(TestResult._PASS);
+                        itest1.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult._FAIL);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         if (data500Pkts.Count > 0)
                         {
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest1, data500Pkts.First().GlobalPktIndex, data500Pkts.First().dStartTime,
@@ -116,7 +116,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         negoMsg = data500Pkts.FindAll(s => s.msgType == MsgType.Nego);
                         if (negoMsg.Count > 0)
                         {
-                            itest2.UpdateTestResult(TestResult._PASS);
+                            itest2.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest2, negoMsg.First().GlobalPktIndex, negoMsg.First().dStartTime,
                                 negoMsg.Last().dStopTime, $"TPT has logged Reneg data packet");
                             testobj.AddTest(itest2);
@@ -127,11 +127,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             {
                                QIMsgElement element = item.iMsgElements.GetMsgElement(MsgDecodedEnum.ReservedBit);
                                if (element.DecodedVal == 0)
-                                    itest3.UpdateTestResult(TestResult._PASS);
+                                    itest3.UpdateTestResult(TestResult.PASS);
 
                                 if (element.DecodedVal == 1)
                                 {
-                                    itest3.UpdateTestResult(TestResult._WARNING);
+                                    itest3.UpdateTestResult(TestResult.Warning);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest3, item.GlobalPktIndex, item.dStartTime, 
                                         item.dStopTime, "ReservedBit fields in the logged data packets are are set to ONE");
                                     testobj.AddTest(itest3);
@@ -140,7 +140,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             }
                             // Added here only when no packet had the bit set, because the warning
                             // path has already added itest3.
-                            if (itest3.TestResult == TestResult._PASS)
+                            if (itest3.TestResult == TestResult.PASS)
                             {
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest3, negoMsg.First().GlobalPktIndex, negoMsg.First().dStartTime, 
                                     negoMsg.First().dStopTime, "Reserved Bit fields in the logged Reneg data packets are set to ZERO");
@@ -151,20 +151,20 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         {
                             // Having no renegotiation packet still passes; the description records
                             // that none was logged.
-                            itest2.UpdateTestResult(TestResult._PASS);
+                            itest2.UpdateTestResult(TestResult.PASS);
                             itest2.UpdateTestDesc("TPT has not logged an Reneg data packet", -1);
                             testobj.AddTest(itest2);
                         }
                     }
                     else
                     {
-                        testobj.UpdateTestResult(TestResult._FAIL);
+                        testobj.UpdateTestResult(TestResult.FAIL);
                         testobj.UpdateTestDesc("TPT unable to log data packets", -1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult._FAIL);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("TPT unable to send the Digital Ping", -1);
                 }
             }

@@ -66,7 +66,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult._FAIL);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -97,7 +97,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     List<QIMsg> all_ADC_ADT_Msg = _1000dataPkts.FindAll(x => (CommonHelper.allADTpackets.Contains(x.msgType) || (x.msgType == MsgType.ADC)));
                     if (all_ADC_ADT_Msg.Count == 0)
                     {
-                        itest2.UpdateTestResult(TestResult._FAIL);
+                        itest2.UpdateTestResult(TestResult.FAIL);
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest2, _1000dataPkts.First().GlobalPktIndex, _1000dataPkts.First().dStartTime, _1000dataPkts.Last().dStartTime, $"TPT failed to log Auth data packets");
                     }
                     else
@@ -154,7 +154,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                         // ACK.
                                         if (_unackedADT.msgType != item.msgType)
                                         {
-                                            itest2.UpdateTestResult(TestResult._FAIL);
+                                            itest2.UpdateTestResult(TestResult.FAIL);
                                             ObjComm.objhelper.UpdateTestResultswithMapping(itest2, _unackedADT, $"TPT logged {EnumHelper.GetEnumDescription(item.msgType, true) } instead of {EnumHelper.GetEnumDescription(_unackedADT.msgType, true)} without ACK response");
                                         }
                                     }
@@ -164,7 +164,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         // A WARNING here overrides any earlier PASS or FAIL from the loop.
                         if (!isSequenceCompleted)
                         {
-                            itest2.UpdateTestResult(TestResult._WARNING);
+                            itest2.UpdateTestResult(TestResult.Warning);
                             itest2.UpdateTestDesc($"TPT failed to log the following sequence of ADC/auth, <...>, ADC/end");
                         }
                     }
@@ -208,7 +208,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             }
             else
             {
-                itest2.UpdateTestResult(TestResult._FAIL);
+                itest2.UpdateTestResult(TestResult.FAIL);
                 itest2.UpdateTestDesc($"TPT logged {EnumHelper.GetEnumDescription(item.msgType, true)} before ADC/auth at {item.dStartTime.FormatTime(Units.MicroSecond)}");
             }
         }
@@ -221,7 +221,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             if (isEven == isPrevEven)
             {
                 isCorroupted = true;
-                itest2.UpdateTestResult(TestResult._WARNING);
+                itest2.UpdateTestResult(TestResult.Warning);
                 itest2.UpdateTestDesc($"TPT logged consecutive {EnumHelper.GetEnumDescription(item.msgType, true)} " +
                     $"data packets having identical-parity headers at {_PreviousADT.dStartTime.FormatTime(Units.MicroSecond)} and {item.dStartTime.FormatTime(Units.MicroSecond)}");
             }
@@ -270,7 +270,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     {
                         if (!isSDCAuthFound)
                         {
-                            itest2.UpdateTestResult(TestResult._FAIL);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             itest2.UpdateTestDesc($"ADC/end is logged before ADC/auth");
                         }
 
@@ -281,9 +281,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         // Passes only when this sequence was not corrupted and no warning was set
                         // earlier. The corruption flag is passed by value, so only the warning
                         // state really carries over.
-                        if (!isCorroupted && itest2.TestResult != TestResult._WARNING)
+                        if (!isCorroupted && itest2.TestResult != TestResult.Warning)
                         {
-                            itest2.UpdateTestResult(TestResult._PASS);
+                            itest2.UpdateTestResult(TestResult.PASS);
                             itest2.UpdateTestDesc($"PRx followed headers of the ADT data packets alternate between even and odd");
                         }
                         itest2.UpdateTestDesc($"ADC/end found at {item.dStartTime.FormatTime(Units.MicroSecond)}");
@@ -311,7 +311,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             {
                 if (_1000dataPkts == null)
                 {
-                    itest1.UpdateTestResult(TestResult._FAIL);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc($"{"TPT failed to log"} {reqPktCnt} data packets");
                 }
                 else if (_1000dataPkts.Count >= reqPktCnt)
@@ -319,13 +319,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // For example, 1200 logged packets become the first 1000; the time mapping
                     // uses the start times of the first and last of them.
                     _1000dataPkts = _1000dataPkts.Take(reqPktCnt).ToList();
-                    itest1.UpdateTestResult(TestResult._PASS);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest1, _1000dataPkts.First().GlobalPktIndex, _1000dataPkts.First().dStartTime,
                         _1000dataPkts.Last().dStartTime, $"TPT logged first {reqPktCnt} data packets");
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult._FAIL);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest1, _1000dataPkts.First().GlobalPktIndex, _1000dataPkts.First().dStartTime,
                         _1000dataPkts.Last().dStartTime, $"TPT logged first {_1000dataPkts.Count} data packets");
                 }

@@ -86,7 +86,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // With fewer than 50 packets the list is left whole, so the order is still
                     // checked on what was captured.
                     filteredPackets = filteredPackets.Take(ReqCountForRPSequence).ToList();
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                 }
                 if (filteredPackets.Count > 0)
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest1,
@@ -183,7 +183,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
                         if (!RPFound)
                         {
-                            itest2.UpdateTestResult(TestResult.Fail);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             itest2.UpdateTestDesc("TPT failed to log RP0/RP4 data packets");
                         }
                     }
@@ -208,7 +208,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             if (rp.RpPkts?.Count >= requiredCount)
                 return true;
 
-            itest2.UpdateTestResult(TestResult.Fail);
+            itest2.UpdateTestResult(TestResult.FAIL);
             if (rp.RpPkts != null)
             {
                 itest2.UpdateTestDesc(string.Format("PRx logged only {0} out of {1} for {2} data packet", rp.RpPkts?.Count, requiredCount, rpName));
@@ -229,7 +229,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             {
                 if (rpLast2.RpResponse.msgType == MsgType.RXACK)
                 {
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     // Maps the pass to the index of the last packet but spans the time from the
                     // first packet to the last.
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest2, RpPackets.Last().GlobalPktIndex, RpPackets.First().dStartTime, RpPackets.Last().dStartTime,
@@ -247,12 +247,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
         }
         private void UpdateFailCases(QIMsg _qiMsg, string message, QITestResult itest2)
         {
-            itest2.UpdateTestResult(TestResult.Fail);
+            itest2.UpdateTestResult(TestResult.FAIL);
             ObjComm.objhelper.UpdateTestResultswithMapping(itest2, _qiMsg, "TPT logged " + message);
         }
         private void FailTestWithoutPackets(QITestResult itest2, RPInsfoInSet RP_None)
         {
-            itest2.UpdateTestResult(TestResult.Fail);
+            itest2.UpdateTestResult(TestResult.FAIL);
             foreach (RPInfo info in RP_None.RpPkts)
             {
                 itest2.UpdateTestDesc(string.Format("TPT logged {0} at {1}", info.RPDetail, info.RpInit.dStartTime));

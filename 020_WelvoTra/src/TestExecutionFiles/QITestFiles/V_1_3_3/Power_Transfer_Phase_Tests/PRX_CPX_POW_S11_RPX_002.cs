@@ -86,7 +86,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     {
                         msgs = msgs.GetRange(0, 50);
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest1, msgs.First().GlobalPktIndex, msgs.First().dStartTime, msgs.Last().dStopTime, "TPT logged 50 RP data packets");
-                        itest1.UpdateTestResult(TestResult.Pass);
+                        itest1.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(itest1);
 
                         foreach (var iMsg in msgs)
@@ -95,12 +95,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             // A value other than 0 or 1 leaves the result unchanged.
                             if (ReservedBit.DecodedVal == 0)
                             {
-                                itest3.UpdateTestResult(TestResult.Pass);
+                                itest3.UpdateTestResult(TestResult.PASS);
                             }
 
                             if (ReservedBit.DecodedVal == 1)
                             {
-                                itest3.UpdateTestResult(TestResult.Fail);
+                                itest3.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest3, iMsg.GlobalPktIndex, iMsg.dStartTime, iMsg.dStopTime, "ReservedBit fields in the logged data packets are are set to ONE");
                                 testobj.AddTest(itest3);
                                 // Stops at the first packet with the bit set, so the failure is
@@ -111,7 +111,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         }
                         // Pass is reached only if some packet had the bit at zero and none had it
                         // at one.
-                        if (itest3.TestResult == TestResult.Pass)
+                        if (itest3.TestResult == TestResult.PASS)
                         {
                             itest3.UpdateTestDesc("ReservedBit fields in the logged RP data packets are set to ZERO ");
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest3, msgs?.FirstOrDefault()?.GlobalPktIndex ?? 0, msgs?.FirstOrDefault()?.dStartTime ?? 0, msgs?.LastOrDefault()?.dStopTime ?? 0, "");

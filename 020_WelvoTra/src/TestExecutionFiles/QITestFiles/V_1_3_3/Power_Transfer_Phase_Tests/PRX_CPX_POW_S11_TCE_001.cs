@@ -58,7 +58,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -95,11 +95,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // Pass.
                     if (pdataCE.Count < sampleCount)//assume first 100 
                     {
-                        testResultA.UpdateTestResult(TestResult.Inconclusive);
+                        testResultA.UpdateTestResult(TestResult.INCONCLUSIVE);
                     }
                     else
                     {
-                        testResultA.UpdateTestResult(TestResult.Pass);
+                        testResultA.UpdateTestResult(TestResult.PASS);
                     }
                     // First() and Last() throw on an empty list, hence the count guard. The
                     // mapping spans from the first CE start to the last CE stop.
@@ -115,7 +115,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testResultA.UpdateTestResult(TestResult.Inconclusive);
+                    testResultA.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testResultA.UpdateTestDesc("TPT didn't logged Digital Ping");
                     testobj.AddTest(testResultA, true);
                 }

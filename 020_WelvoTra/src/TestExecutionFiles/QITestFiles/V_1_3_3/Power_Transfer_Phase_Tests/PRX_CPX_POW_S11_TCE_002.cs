@@ -54,7 +54,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -92,11 +92,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         // 199 packets gives Inconclusive and 200 or more gives Pass.
                         if (pdataCE.Count < sampleCount)
                         {
-                            testResultA.UpdateTestResult(TestResult.Inconclusive);
+                            testResultA.UpdateTestResult(TestResult.INCONCLUSIVE);
                         }
                         else
                         {
-                            testResultA.UpdateTestResult(TestResult.Pass);
+                            testResultA.UpdateTestResult(TestResult.PASS);
                         }
                         // This is safe to call here because the count is known to be above zero.
                         ObjComm.objhelper.UpdateTestResultswithMapping(testResultA, pdataCE.First().GlobalPktIndex, (pdataCE.First().dStartTime), (pdataCE.Last().dStopTime), string.Format("TPT logged {0} CE data packets in Power Transfer phase", pdataCE.Count));
@@ -110,7 +110,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     }
                     else
                     {
-                        testResultA.UpdateTestResult(TestResult.Inconclusive);
+                        testResultA.UpdateTestResult(TestResult.INCONCLUSIVE);
                         // The PT phase was reached through attach, but no CE packets were found.
                         testResultA.UpdateTestDesc("PRx didn't send CE packets");
                         testobj.AddTest(testResultA, true);
@@ -118,7 +118,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testResultA.UpdateTestResult(TestResult.Inconclusive);
+                    testResultA.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testResultA.UpdateTestDesc("PRx failed to log Digital Ping");
                     testobj.AddTest(testResultA, true);
                 }

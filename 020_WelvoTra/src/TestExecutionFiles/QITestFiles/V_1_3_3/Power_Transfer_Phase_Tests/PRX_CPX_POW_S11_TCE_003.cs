@@ -53,7 +53,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -91,12 +91,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // Any response at all marks the check Inconclusive, not Fail.
                     if (responseCount > 0)
                     {
-                       testCaseA.UpdateTestResult(TestResult.Inconclusive);
+                       testCaseA.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testCaseA.UpdateTestDesc("TPT Responded to ADC, ADT and DSR packets");
                     }
                     else
                     {
-                        testCaseA.UpdateTestResult(TestResult.Pass);
+                        testCaseA.UpdateTestResult(TestResult.PASS);
                         testCaseA.UpdateTestDesc("TPT didn't Responded to ADC, ADT and DSR packets");
                     }
                     // The mapping runs from the first request to the end of the whole capture; the
@@ -111,12 +111,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // 99 packets gives Inconclusive and 100 gives Pass.
                     if (pdataCE.Count < sampleCount)
                     {                        
-                        testResultA.UpdateTestResult(TestResult.Inconclusive);
+                        testResultA.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testResultA.UpdateTestDesc(string.Format("TPT logged {0} CE data packets in Power Transfer phase", pdataCE.Count));
                     }
                     else
                     {                        
-                        testResultA.UpdateTestResult(TestResult.Pass);
+                        testResultA.UpdateTestResult(TestResult.PASS);
                         testResultA.UpdateTestDesc(string.Format("TPT logged more than 100 CE data packets in Power Transfer phase"));
                     }
                     // The guard avoids First() throwing on an empty list.
@@ -130,7 +130,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {                    
-                    testResultA.UpdateTestResult(TestResult.Inconclusive);
+                    testResultA.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testResultA.UpdateTestDesc("TPT didn't logged Control error packet");
                     testobj.AddTest(testResultA, true);
                 }

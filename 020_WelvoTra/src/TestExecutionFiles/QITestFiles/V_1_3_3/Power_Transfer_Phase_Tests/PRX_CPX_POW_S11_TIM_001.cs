@@ -55,7 +55,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -111,12 +111,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // Inconclusive.
                     if (CE_temp.Count < 100)
                     {
-                        testCaseD.UpdateTestResult(TestResult.Inconclusive);
+                        testCaseD.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testCaseD.UpdateTestDesc(string.Format("TPT logged {0} CE data packets", CE_temp.Count));
                     }
                     else
                     {
-                        testCaseD.UpdateTestResult(TestResult.Pass);
+                        testCaseD.UpdateTestResult(TestResult.PASS);
                         testCaseD.UpdateTestDesc("TPT logged more than 100 CE data packets");
                     }
                     if(CE_temp.Count>0)ObjComm.objhelper.UpdateTestResultswithMapping(testCaseD, CE_temp.First().GlobalPktIndex, CE_temp.First().dStartTime, CE_temp.Last().dStopTime, "");
@@ -127,7 +127,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     if(CE_temp.Count>0)ObjComm.objhelper.UpdateTdelay_MinMAx(testCaseB, CE_temp, pdata, tdelayminus, containsData, testCase.m_MeasurementObj);
                     else
                     { 
-                    testCaseB.UpdateTestResult(TestResult.Inconclusive);
+                    testCaseB.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCaseB.UpdateTestDesc(string.Format("TPT logged {0} CE data packets", CE_temp.Count));
                     }
                     testobj.AddTest(testCaseB, true);
@@ -153,7 +153,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 {
                     // With no attach/detach pair, only result A is added, and B, C and D are left
                     // out.
-                    testCaseA.UpdateTestResult(TestResult.Inconclusive);
+                    testCaseA.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCaseA.UpdateTestDesc("TPT didn't logged Digital Ping");
                     testobj.AddTest(testCaseA, true);
                 }

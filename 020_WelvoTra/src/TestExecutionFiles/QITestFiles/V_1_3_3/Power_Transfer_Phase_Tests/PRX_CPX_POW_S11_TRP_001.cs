@@ -169,13 +169,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             // The recorded measurement is the fail percentage on failure and the
                             // pass percentage on success.
                             criteriaval = failval;
-                            oTestResult.UpdateTestResult(TestResult.TR_Failed);
+                            oTestResult.UpdateTestResult(TestResult.TR_FAIL);
                             oTestResult.UpdateTestDesc("More than 20% of the measured time intervals satisfy treceived > 500 ms.");
                         }
                         else
                         {
                             criteriaval = passval;
-                            oTestResult.UpdateTestResult(TestResult.TR_Passed);
+                            oTestResult.UpdateTestResult(TestResult.TR_PASS);
                             oTestResult.UpdateTestDesc("More than 80% of the measured time intervals satisfy  treceived ≤ 500 ms.");
                         }
                         //MEASURMENT

@@ -59,7 +59,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
                 }
@@ -104,13 +104,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // timing check may still run below.
                     if (RP2Msgs?.Count >= 4) //Verify atleast four  RP/2 packets
                     {
-                        tresult1.UpdateTestResult(TestResult.Pass);
+                        tresult1.UpdateTestResult(TestResult.PASS);
                         ObjComm.objhelper.UpdateTestResultswithMapping(tresult1, RP2Msgs.First().GlobalPktIndex, RP2Msgs.First().dStartTime, RP2Msgs.Last().dStopTime, string.Format("TPT logged {0} RP/2 packets in 100 received data packet", RP2Msgs.Count));
                         testobj.AddTest(tresult1);
                     }
                     else
                     {
-                        tresult1.UpdateTestResult(TestResult.Not_Executed);
+                        tresult1.UpdateTestResult(TestResult.NOT_EXECUTED);
                         tresult1.UpdateTestDesc("PRx failed to send atleast four RP/2 packets");
                         testobj.AddTest(tresult1);
                     }
@@ -124,7 +124,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    tresult1.UpdateTestResult(TestResult.Not_Executed);
+                    tresult1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     tresult1.UpdateTestDesc("TPT failed to enter Power Transfer Phase");
                     testobj.AddTest(tresult1);
                 }
@@ -216,14 +216,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         {
                             // Without an RP/0 or RP/4 packet, the intervals worked out above are
                             // dropped and no verdict is given.
-                            itest1.UpdateTestResult(TestResult.Not_Executed);
+                            itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                             itest1.UpdateTestDesc("PRx failed to log RP0 or RP4 data packet");
 
                         }
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Not_Executed);
+                        itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                         itest1.UpdateTestDesc("PRx failed to log RP2 following by last RP1 data packet");
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest1, RP1Msg);
 
@@ -231,7 +231,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Not_Executed);
+                    itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     itest1.UpdateTestDesc("PRx failed to log RP1 data packet");
                 }
             }
@@ -266,12 +266,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 // while 4 of 6 gives 66.7% and passes.
                 if (dPercentTime > 50)
                 {
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc("More than 50% of the measured time intervals satisfy treceived ≤ 2050 ms");
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc("More than 50% of the measured time intervals satisfy treceived > 2050 ms");
                 }
                 ObjComm.objhelper.Treceived_MinMax(itest1, TreceivedIntervallst, dPercentTime, MinTReceivedPair, MaxTReceivedPair);

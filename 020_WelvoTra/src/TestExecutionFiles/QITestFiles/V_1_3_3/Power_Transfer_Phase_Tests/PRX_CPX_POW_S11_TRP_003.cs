@@ -53,7 +53,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
 
                 }
@@ -103,14 +103,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     }
                     else
                     {
-                        tresult1.UpdateTestResult(TestResult.Not_Executed);
+                        tresult1.UpdateTestResult(TestResult.NOT_EXECUTED);
                         tresult1.UpdateTestDesc("TPT didn't logged any RP0 or RP4 packets");
                         testobj.AddTest(tresult1);
                     }
                 }
                 else
                 {
-                    tresult1.UpdateTestResult(TestResult.Not_Executed);
+                    tresult1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     tresult1.UpdateTestDesc("TPT didn't logged RP2 packet");
                     testobj.AddTest(tresult1);
                 }
@@ -148,7 +148,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 if (RP0RP4Pkts?.Count >= RequiredRPCount)
                 {
                     RequiredRPPkts.AddRange(RP0RP4Pkts.Take(RequiredRPCount).ToList()); // Last RP/2 + 20 RP0/RP4 packets should be considered to valiadte treceived
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     // The mapping still spans every collected packet, not only the 20 that were
                     // taken.
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest1, RP0RP4Pkts?.FirstOrDefault()?.GlobalPktIndex ?? 0, RP0RP4Pkts?.FirstOrDefault()?.dStartTime ?? 0, RP0RP4Pkts?.LastOrDefault()?.dStopTime ?? 0, "TPT logged 20 RP0 or RP4 data packets");
@@ -156,7 +156,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 else
                 {
                     RequiredRPPkts.AddRange(RP0RP4Pkts); //  RP0/RP4 packets should be considered to valiadte treceived
-                    itest1.UpdateTestResult(TestResult.Not_Executed);
+                    itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     // The count shown includes the RP/2 packet. For example, 5 RP/0/RP/4 packets
                     // are reported as 6.
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest1, RP0RP4Pkts?.FirstOrDefault()?.GlobalPktIndex ?? 0, RP0RP4Pkts?.FirstOrDefault()?.dStartTime ?? 0, RP0RP4Pkts?.LastOrDefault()?.dStopTime ?? 0, string.Format("TPT logged {0} RP0 or RP4 data packets", RequiredRPPkts.Count));
@@ -169,7 +169,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Not_Executed);
+                    itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     itest1.UpdateTestDesc("Insufficient Packets to measure tinterval");
                 }
                 testobj.AddTest(itest1);
@@ -266,14 +266,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 if (dPassTreceivedTime >= ReqPassPercent) //Atleast 95%
                 {
                     dPercentTime = dPassTreceivedTime;
-                    itest2.UpdateTestResult(TestResult.Pass);
+                    itest2.UpdateTestResult(TestResult.PASS);
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest2, RequiredRPPkts.Last().GlobalPktIndex, RequiredRPPkts.First().dStartTime, RequiredRPPkts.Last().dStopTime, string.Format("{0}% of the measured time intervals satisfy treceived ≤ 2050 ms ", ReqPassPercent));
 
                 }
                 else
                 {
                     dPercentTime = dFailTreceivedTime;
-                    itest2.UpdateTestResult(TestResult.Fail);
+                    itest2.UpdateTestResult(TestResult.FAIL);
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest2, RequiredRPPkts.Last().GlobalPktIndex, RequiredRPPkts.First().dStartTime, RequiredRPPkts.Last().dStopTime, string.Format("{0}% of the measured time intervals not satisfy treceived ≤ 2050 ms ", ReqFailPercent));
 
                 }

@@ -67,7 +67,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else 
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Completed);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotCompleted);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -112,7 +112,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         tWindow = ((QIMsg)confignPkt).iMsgElements.GetMsgElement(MsgDecodedEnum.WindowSizeCalculatedMS).DecodedVal;
                         tOffset = ((QIMsg)confignPkt).iMsgElements.GetMsgElement(MsgDecodedEnum.WindowOffsetCalculatedMS).DecodedVal;
 
-                        iTest3.UpdateTestResult(TestResult.Passed);
+                        iTest3.UpdateTestResult(TestResult.PASS);
                         ObjComm.objhelper.UpdateTestResultswithMapping(iTest3, (QIMsg)confignPkt, $"Measured twindow {tWindow.ToString("0.###")}ms , toffset {tOffset.ToString("0.###")}ms");
                         testobj.AddTest(iTest3);
                       
@@ -129,14 +129,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     }
                     else
                     {
-                        iTest3.UpdateTestResult(TestResult.Not_Completed);
+                        iTest3.UpdateTestResult(TestResult.NotCompleted);
                         iTest3.UpdateTestDesc("TPT didn't logged Configuration packet");
                         testobj.AddTest(iTest3);
                     }
                 }
                 else
                 {
-                    iTest1.UpdateTestResult(TestResult.Not_Completed);
+                    iTest1.UpdateTestResult(TestResult.NotCompleted);
                     iTest1.UpdateTestDesc("TPT didn't logged atleast one RP8 packet");
                     testobj.AddTest(iTest1);
                 }
@@ -171,13 +171,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 if (RP8List.Count >= 50)
                 {
                     rngMsg = RP8List.GetRange(0, 50);
-                    subTest2.UpdateTestResult(TestResult.Passed);
+                    subTest2.UpdateTestResult(TestResult.PASS);
                     subTest2.UpdateTestDesc("TPT logged more than 50 RP8 packets");
                 }
                 else
                 {
                     rngMsg.AddRange(RP8List);
-                    subTest2.UpdateTestResult(TestResult.Not_Completed);
+                    subTest2.UpdateTestResult(TestResult.NotCompleted);
                     subTest2.UpdateTestDesc($"TPT logged {RP8List.Count} RP8 packets");
                 }
 

@@ -57,7 +57,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc(
                         "Could not capture complete messages, Verify the setup and rerun", -1);
                 }
@@ -248,7 +248,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             }
                             else
                             {
-                                ValidatePacketsafter50Patt.UpdateTestResult(TestResult.Fail);
+                                ValidatePacketsafter50Patt.UpdateTestResult(TestResult.FAIL);
                                 // This applies the same guard as the pattern failure. First and
                                 // Last would throw on an empty list.
                                 if (LoggedPktsafter50Patt.Count > 0)
@@ -265,7 +265,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         }
                         else
                         {
-                            Validate50Patt.UpdateTestResult(TestResult.Fail);
+                            Validate50Patt.UpdateTestResult(TestResult.FAIL);
                             // Mapping needs at least one packet for First and Last. With zero
                             // patterns, only a description is set.
                             if (Response50Patt.Count > 0)
@@ -281,7 +281,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     }
                     else
                     {
-                        ValidateCE.UpdateTestResult(TestResult.Fail);
+                        ValidateCE.UpdateTestResult(TestResult.FAIL);
                         ValidateCE.UpdateTestDesc("TPT didn't logged CE data packet", -1);
                         testobj.AddTest(ValidateCE);
                     }
@@ -325,7 +325,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     }
                     else
                     {
-                        ValidateRespond.UpdateTestResult(TestResult.Fail);
+                        ValidateRespond.UpdateTestResult(TestResult.FAIL);
                         ValidateRespond.UpdateTestDesc(
                             "TPT failed to send ATN response to every second RP/0 data packet", -1);
                     }
@@ -337,7 +337,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("TPT unable to send the Digital Ping", -1);
                 }
             }

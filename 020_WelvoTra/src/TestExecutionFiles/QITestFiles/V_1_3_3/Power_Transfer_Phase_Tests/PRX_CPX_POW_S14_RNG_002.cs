@@ -58,7 +58,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -107,7 +107,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     {
                         //---Test 1: Verify PRx Sent 500 data packets---//
                         ObjComm.objhelper.UpdateTestResultswithMapping(test1, DtMsgs.First().GlobalPktIndex, DtMsgs.First().dStartTime, DtMsgs.Last().dStopTime, "TPT logged more than 500 data packet");
-                        test1.UpdateTestResult(TestResult.Pass);
+                        test1.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(test1);
 
                         List<MsgType> RespCapMsg = CommonHelper.allPropMsgTypes;
@@ -123,7 +123,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             if (ReneMessages.Count > 0)
                             {
                                 ObjComm.objhelper.UpdateTestResultswithMapping(test2, (QIMsg)ReneMessages.First(), "TPT logged Reneg data packet");
-                                test2.UpdateTestResult(TestResult.Pass);
+                                test2.UpdateTestResult(TestResult.PASS);
                                 testobj.AddTest(test2);
 
                                 // Test 3 and test 4 are set again for each renegotiation, so the
@@ -134,7 +134,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                     QIMsg QiresponseMsg = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, iMsgNego, MsgDecodedEnum.REWR);
                                     if (QiresponseMsg.msgType == ExpectedResponse)
                                     {
-                                        test3.UpdateTestResult(TestResult.Pass);
+                                        test3.UpdateTestResult(TestResult.PASS);
                                         // IndexOf matches by reference, so this works only if the
                                         // renegotiation message is the same object as the one in
                                         // DtMsgs; -1 skips the follow-up check.
@@ -151,7 +151,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                                 bool rest = CheckADTResult(nextmsg);
                                                 if (rest)
                                                 {
-                                                    test4.UpdateTestResult(TestResult.Pass);
+                                                    test4.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 else
                                                 {
@@ -162,14 +162,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                     }
                                     else
                                     {
-                                        test3.UpdateTestResult(TestResult.Fail);
+                                        test3.UpdateTestResult(TestResult.FAIL);
                                     }
                                 }
 
 
 
                                 //---Test 4: Verify TPT Logged all data packets are in the set { ADC, ADT, CE, CHS, DSR,RP} ---//
-                                if (test4.TestResult == TestResult.Pass)
+                                if (test4.TestResult == TestResult.PASS)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(test4, ReneMessages.First().GlobalPktIndex, ReneMessages.First().dStartTime, ReneMessages.Last().dStopTime, "All logged data packets are in the set { ADC, ADT, CE, CHS, DSR, RP }");
                                     testobj.AddTest(test4);
@@ -182,12 +182,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
 
                                 //---Test 3: Verify TPT logs Nego with expected response---//
-                                if (test3.TestResult == TestResult.Pass)
+                                if (test3.TestResult == TestResult.PASS)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(test3, ReneMessages.First().GlobalPktIndex, ReneMessages.First().dStartTime, ReneMessages.Last().dStopTime, string.Format("TPT has logged Nego data packet with {0} response", ExpectedResponse));
                                     testobj.AddTest(test3);
                                 }
-                                else if (test3.TestResult == TestResult.Fail)
+                                else if (test3.TestResult == TestResult.FAIL)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(test3, ReneMessages.First().GlobalPktIndex, ReneMessages.First().dStartTime, ReneMessages.Last().dStopTime, string.Format("TPT has not logged Nego data packet with {0} response ", ExpectedResponse));
                                     testobj.AddTest(test3);
@@ -195,27 +195,27 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             }
                             else
                             {
-                                test2.UpdateTestResult(TestResult.Fail);
+                                test2.UpdateTestResult(TestResult.FAIL);
                                 test2.UpdateTestDesc("TPT has not logged an Reneg data packet");
                                 testobj.AddTest(test2);
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(TestResult.Fail);
+                            testobj.UpdateTestResult(TestResult.FAIL);
                             testobj.UpdateTestDesc("TPT unable to log data packets");
                         }
                     }
                     else
                     {
-                        test1.UpdateTestResult(TestResult.Fail);
+                        test1.UpdateTestResult(TestResult.FAIL);
                         test1.UpdateTestDesc("TPT logged " + DtMsgs.Count + " data packet");
                         testobj.AddTest(test1);
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Fail);
+                    testobj.UpdateTestResult(TestResult.FAIL);
                     testobj.UpdateTestDesc("TPT unable to send the Digital Ping");
                 }
             }

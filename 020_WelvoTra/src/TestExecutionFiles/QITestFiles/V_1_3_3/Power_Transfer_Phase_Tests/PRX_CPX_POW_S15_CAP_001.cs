@@ -48,7 +48,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -75,7 +75,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // Exactly the first 10 are kept so the mapped time range covers those 10
                     // packets only.
                     capmsgs = capmsgs.GetRange(0, 10);
-                    test1.UpdateTestResult(TestResult.Pass);
+                    test1.UpdateTestResult(TestResult.PASS);
                     test1.UpdateTestDesc("TPT transmitted 10 CAP data packets");
                     ModuleHelperTPT.Map_TestResult_Index_Timing(test1, capmsgs.First().GlobalPktIndex, capmsgs.First().dStartTime, capmsgs.Last().dStopTime);
                 }
@@ -92,7 +92,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             ObjComm.objhelper.UpdateTestResultswithMapping(test1, qIMsg.First(), "Tester failed to send 50 ATN Response Patterns");
                         else
                             test1.UpdateTestDesc("Tester failed to send ATN Response");
-                        test1.UpdateTestResult(TestResult.Fail);
+                        test1.UpdateTestResult(TestResult.FAIL);
                     }
                     else
                     {

@@ -47,7 +47,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -93,7 +93,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             {
                 if (PTNullDataPkt.Count >= RequiredNullCnt)
                 {
-                    itest1.UpdateTestResult(TestResult.Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest1, PTNullDataPkt.First().GlobalPktIndex, PTNullDataPkt.First().dStartTime, PTNullDataPkt.Last().dStopTime, string.Format("TPT transmitted {0} NULL data packets", RequiredNullCnt));
                 }
                 else
@@ -102,7 +102,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // patterns the device may not have had enough chances, so only a Warning.
                     if (ATNResPatList.Count >= WaitresPatterns)
                     {
-                        itest1.UpdateTestResult(TestResult.Fail);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         // The mapped range ends at the start time of the last pattern, not its
                         // stop time.
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest1, ATNResPatList.First().GlobalPktIndex, ATNResPatList.First().dStartTime, ATNResPatList.Last().dStartTime, string.Format("TPT has not transmitted {0} NULL data packets after sending {1} ATN response patterns", RequiredNullCnt, WaitresPatterns));

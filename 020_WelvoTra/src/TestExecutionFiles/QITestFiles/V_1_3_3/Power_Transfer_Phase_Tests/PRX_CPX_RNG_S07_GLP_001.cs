@@ -47,7 +47,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                     testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -98,7 +98,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
                             // Exactly one subtest is added: EPT/null when it passed, otherwise the
                             // power level subtest.
-                            if (itest1.TestResult == TestResult.Pass)
+                            if (itest1.TestResult == TestResult.PASS)
                             {
                                 testobj.AddTest(itest1, true);
                             }
@@ -110,7 +110,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         }
                         else
                         {
-                            itest2.UpdateTestResult(TestResult.NotApplicable);
+                            itest2.UpdateTestResult(TestResult.NA);
                             itest2.UpdateTestDesc($"TPT failed to transmit Power Transmitter Capability data packet");
                             testobj.AddTest(itest2, true);
                         }
@@ -141,7 +141,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
                 if (ATNResPatList.Count >= WaitresPatternCnt) // if no of response pattern found above >=10
                 {
-                    itest1.UpdateTestResult(TestResult.NotApplicable);
+                    itest1.UpdateTestResult(TestResult.NA);
                     itest1.UpdateTestDesc($"{"TPT failed to transmit"} Power Transmitter Capability data packet even after waiting for {WaitresPatternCnt} response patterns");
                 }
             }
@@ -160,7 +160,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 // A matching EPT ends grading here and leaves the power subtest unset.
                 if (ept != null)
                 {
-                    EPT_NULItest.UpdateTestResult(TestResult.Pass);
+                    EPT_NULItest.UpdateTestResult(TestResult.PASS);
                     ObjComm.objhelper.UpdateTestResultswithMapping(EPT_NULItest,ept, $"TPT logged EPT/null during trenegotiate interval");
                     return;
                 }
@@ -179,7 +179,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             Pkt = SRQpkt;
                             if (GLPEle?.DecodedVal == GuarantedLoadPowerLevel)
                             {
-                                itest1.UpdateTestResult(TestResult.Pass);
+                                itest1.UpdateTestResult(TestResult.PASS);
                                 itest1.UpdateTestDesc($"Logged Guaranteed Load Power level is {GuarantedLoadPowerLevel}W in the Power Transfer Contract at (5.1±0.1) seconds from the end of the first transmitted CAP data packet");
                                 loggedpktinRange = true;
                                 break;
@@ -187,7 +187,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         }
                         if (!loggedpktinRange)
                         {
-                            itest1.UpdateTestResult(TestResult.Fail);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                             // No candidate matched, so Pkt is the last one tried. It is non-null
                             // because the list was non-empty.
                             QIMsgElement GLPEle = Pkt.iMsgElements.GetMsgElement(MsgDecodedEnum.Power_Level);
@@ -196,14 +196,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.NotApplicable);
+                        itest1.UpdateTestResult(TestResult.NA);
                         itest1.UpdateTestDesc($"{"TPT has not logged SRQ/gp data packet in renegotiation phase"}");
                     }
                 }
             }
             else
             {
-                itest1.UpdateTestResult(TestResult.NotApplicable);
+                itest1.UpdateTestResult(TestResult.NA);
                 itest1.UpdateTestDesc($"{"TPT failed to log Renegotiation phase after transmission of" + " " + "Power Transmitter Capability data packet"}");
             }
 

@@ -46,7 +46,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                     testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -89,7 +89,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             {
                 // itest1 is added only when the test applied and its result is not Incomplete.
                 // Otherwise nothing is added here, even after an exception.
-                if (testApplicableCheck == true && itest1.TestResult != TestResult.Incomplete)
+                if (testApplicableCheck == true && itest1.TestResult != TestResult.INCOMPLETE)
                     testobj.AddTest(itest1, true);
             }
         }

@@ -71,7 +71,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Result_Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -109,7 +109,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         // Exactly 1000 packets is Inconclusive, because the check is strictly
                         // greater than 1000. A capture of 1200 packets passes and keeps the first
                         // 1000; a capture of 1000 keeps all of them but does not pass.
-                        itest1.UpdateTestResult(dataMsgs.Count > 1000 ? TestResult.Result_Pass : TestResult.Result_Inconclusive);
+                        itest1.UpdateTestResult(dataMsgs.Count > 1000 ? TestResult.PASS : TestResult.INCONCLUSIVE);
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest1, msgs1000.First().GlobalPktIndex, msgs1000.First().dStartTime, msgs1000.Last().dStopTime,
                             string.Format("TPT logged {0} data packets", msgs1000.Count));
                         testobj.AddTest(itest1);
@@ -123,12 +123,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             QIMsg authmsg = msgs1000.GetRange(0, 250).Find(x => (x.msgType == MsgType.PROP && x.iMsgElements[0].DecodedVal == 2));
                             if (authmsg != null)
                             {
-                                itest4.UpdateTestResult(TestResult.Result_Pass);
+                                itest4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest4, authmsg, "PRx initiated Authentication in the first 250 data packets");
                             }
                             else
                             {
-                                itest4.UpdateTestResult(TestResult.Result_Inconclusive);
+                                itest4.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest4, authmsg, "PRx failed to initiate Authentication in the first 250 data packets");
                             }
                             testobj.AddTest(itest4);
@@ -150,7 +150,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             {
                                 // One unanswered ADT packet is enough for sub-test 2 to pass, even
                                 // if it is the last one and cannot form a pair.
-                                itest2.UpdateTestResult(TestResult.Result_Pass);
+                                itest2.UpdateTestResult(TestResult.PASS);
                                 if ((i + 1) < adtmsgs.Count)
                                 {
                                     QIMsg pairmsg = adtmsgs[i + 1];
@@ -175,11 +175,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                 // is added at once, and stops the loop.
                                 if (reqmsg.msgType == respmsg.msgType && reqmsg.PktByteList.SequenceEqual(respmsg.PktByteList) )
                                 {
-                                    itest3.UpdateTestResult(TestResult.Result_Pass);
+                                    itest3.UpdateTestResult(TestResult.PASS);
                                 }
                                 else
                                 {
-                                    itest3.UpdateTestResult(TestResult.Result_Fail);
+                                    itest3.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest3, reqmsg?.GlobalPktIndex ?? 0, reqmsg?.dStartTime ?? 0, respmsg?.dStartTime ?? 0, "Logged data pair consists of different data packets (header and/or data content)");
                                     testobj.AddTest(itest3);
                                     break;
@@ -187,19 +187,19 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             }
                             // If no pairs were formed, sub-test 2 never reaches this point and is
                             // reported as passing in the else branch below.
-                            if (itest2.TestResult == TestResult.Result_Pass)
+                            if (itest2.TestResult == TestResult.PASS)
                             {
                                 itest2.UpdateTestDesc("TPT didn't respond to every second ADT data packet");
                             }
                             else
                             {
-                                itest2.UpdateTestResult(TestResult.Result_Inconclusive);
+                                itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                                 itest2.UpdateTestDesc("TPT transmitted response to every second ADT data packet");
                             }
                             testobj.AddTest(itest2);
 
                             // On a pass, the mapping uses the last pair visited by the loop.
-                            if (itest3.TestResult == TestResult.Result_Pass)
+                            if (itest3.TestResult == TestResult.PASS)
                             {
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest3, reqmsg?.GlobalPktIndex ?? 0, reqmsg?.dStartTime ?? 0, respmsg?.dStartTime ?? 0, "All logged data packet pairs consist of two identical ADT data packets (both header and Data content)");
                                 testobj.AddTest(itest3);
@@ -207,7 +207,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         }
                         else
                         {
-                            itest2.UpdateTestResult(TestResult.Result_Pass);
+                            itest2.UpdateTestResult(TestResult.PASS);
                             itest2.UpdateTestDesc("TPT has not logged a pair of ADT data packets");
                             testobj.AddTest(itest2);
                         }
@@ -215,13 +215,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     else
                     {
                         // Sets only the overall result, so no sub-tests are added in this case.
-                        testobj.UpdateTestResult(TestResult.Result_Inconclusive);
+                        testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
                         testobj.UpdateTestDesc("TPT unable to log Data packets");
                     }
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Result_Inconclusive);
+                    testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testobj.UpdateTestDesc("TPT unable to send the Digital Ping");
                 }
             }

@@ -59,7 +59,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Result_Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -102,7 +102,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // The threshold is inclusive: exactly 500 packets passes, and 499 is
                     // Inconclusive. The count covers every packet in the phase, not only data
                     // packets.
-                    itest2.UpdateTestResult(MaxqiPhase.qIMsgs.Count >= 500 ? TestResult.Result_Pass : TestResult.Result_Inconclusive);
+                    itest2.UpdateTestResult(MaxqiPhase.qIMsgs.Count >= 500 ? TestResult.PASS : TestResult.INCONCLUSIVE);
                     _desc = MaxqiPhase.qIMsgs.Count >= 500 ? "TPT logged more than 500 data packets in Power transfer Phase" : String.Format("TPT logged {0} data packets in Power transfer Phase", MaxqiPhase.qIMsgs.Count);
                     // This assumes the phase holds at least one message. If it is empty, First
                     // throws, the exception is logged, and neither sub-test is added.
@@ -113,7 +113,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Result_Inconclusive);
+                    testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testobj.UpdateTestDesc("TPT didn't logged any Power Transfer phase packets");
                 }
             }
@@ -136,12 +136,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 vaildMsgs = qIMsgsPT.FindAll(x => x.msgType != MsgType.CE && x.msgType != MsgType.CHS_5BYTE && x.msgType != MsgType.EPT && x.msgType != MsgType.RP8 && x.msgType != ObjComm.objhelper.GetNullPkt() && !CommonHelper.allPropMsgTypes.Contains(x.msgType));
                 if (vaildMsgs.Count > 0)
                 {
-                    itest1.UpdateTestResult(TestResult.Result_Fail);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest1, vaildMsgs[0], "TPT logged packets which are not in the set of {CE, CHS, EPT, PROP, RP8}");
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Result_Pass);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc("TPT logged packet which are in the set of {CE, CHS, EPT, PROP, RP8}");
                 }
             }

@@ -62,7 +62,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Result_Inconclusive);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -93,7 +93,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     //need to exclude CE packets
                     if (vaildMsgs.Count > 0)
                     {
-                        itest1.UpdateTestResult(TestResult.Result_Pass);
+                        itest1.UpdateTestResult(TestResult.PASS);
                         foreach (var item in vaildMsgs)
                         {
                             // CE and NULL packets are allowed and skipped without being checked.
@@ -127,7 +127,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                 break;
                             }
                         }
-                        if (itest1.TestResult == TestResult.Result_Pass)
+                        if (itest1.TestResult == TestResult.PASS)
                         {
                             // The mapped range covers all data packets in the phase, including any
                             // left unchecked after an early break.
@@ -138,14 +138,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     }
                     else
                     {
-                        itest1.UpdateTestResult(TestResult.Result_Inconclusive);
+                        itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                         itest1.UpdateTestDesc("Calibration Phase not found");
                         testobj.AddTest(itest1);
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.Result_Inconclusive);
+                    itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
                     itest1.UpdateTestDesc("Calibration Phase not found");
                     testobj.AddTest(itest1);
                 }
@@ -163,7 +163,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
         /// </summary>
         private void updateFailCriteria(QITestResult itest1, QIMsg item)
         {
-            itest1.UpdateTestResult(TestResult.Result_Fail);
+            itest1.UpdateTestResult(TestResult.FAIL);
             ObjComm.objhelper.UpdateTestResultswithMapping(itest1, item, "logged data packets contains one or more data packets that are not in the set { CE,RP/1, RP/2 }.");
         }
         /// <summary>

@@ -93,7 +93,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     if(PowerTrnsfrctrl.qIMsgs.Count >= 500)
                     {
                         CHSPkts = PowerTrnsfrctrl.qIMsgs.GetRange(0, 500);
-                        subTestresult1.UpdateTestResult(TestResult.Pass);
+                        subTestresult1.UpdateTestResult(TestResult.PASS);
                         subTestresult1.UpdateTestDesc("TPT logged more than 500 data packets in Power Transfer phase");
                     }
                     else
@@ -121,7 +121,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             // else-if below is always true when it is reached.
                             if ((ChargeStatus.ParamValue >= 0 && ChargeStatus.ParamValue <= 100) || ChargeStatus.ParamValue == 0xFF)
                             {
-                                subTestresult2.UpdateTestResult(TestResult.Pass);
+                                subTestresult2.UpdateTestResult(TestResult.PASS);
                                 // A CHS packet calls UpdateTestResult(Pass) on every pass of the
                                 // loop, but only the first valid packet is mapped into the result.
                                 // The firstfail flag marks the first pass, not a failure.
@@ -134,7 +134,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             }
                             else if (ChargeStatus.ParamValue != 0xFF)
                             {
-                                subTestresult2.UpdateTestResult(TestResult.Fail);
+                                subTestresult2.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(subTestresult2, CHSmsg[i],
                                     $"Logged Charge Status value {ChargeStatus.ParamValue}, limit is 0 to 100 (inclusive) or is equal to 0xFF");
                                 // The first CHS value out of range fails the subtest and stops the
@@ -144,7 +144,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         }
                         // This re-reads the result because the loop may have ended on a Fail. The
                         // summary text is only written when every CHS packet was valid.
-                        if (subTestresult2.TestResult == TestResult.Pass)
+                        if (subTestresult2.TestResult == TestResult.PASS)
                         {
                             subTestresult2.UpdateTestDesc("All Logged CHS values are in range of 0 to 100 (inclusive) or is equal to 0xFF.");
                         }
@@ -154,7 +154,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     {
                         // When no CHS packet was logged, that counts as a pass. The mapping falls
                         // back to index and times of 0 if the checked list is empty.
-                        subTestresult2.UpdateTestResult(TestResult.Pass);
+                        subTestresult2.UpdateTestResult(TestResult.PASS);
                         subTestresult2.UpdateTestDesc("TPT has not logged CHS data packets in Power transfer phase");
                         ObjComm.objhelper.UpdateTestResultswithMapping(subTestresult2,
                             CHSPkts?.FirstOrDefault()?.GlobalPktIndex ?? 0,
@@ -306,7 +306,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // but the pattern check becomes ManualVerify.
                     if (AllInitialATNRespones.Count >= 40)
                     {
-                        subTestresult1.UpdateTestResult(TestResult.Pass);
+                        subTestresult1.UpdateTestResult(TestResult.PASS);
                         AllATNrespones = AllInitialATNRespones.Take(40).ToList();
 
                         ObjComm.objhelper.UpdateTestResultswithMapping(subTestresult1,
@@ -388,7 +388,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                 // once and stops the loop. The percentage summary below is then
                                 // skipped, so its Fail verdict stands.
                                 bsentatn = true;
-                                subTestresult2.UpdateTestResult(TestResult.Fail);
+                                subTestresult2.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithMapping(subTestresult2,AllATNrespones[j], $"PRx failed to send DSR packet after ATN message, tdsr = -1ms");
                                 break;
                             }
@@ -420,14 +420,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                 // when the test fails and the pass share when it passes. Either
                                 // way it is a percentage, not a time in milliseconds.
                                 passtestpercentage = failindicator;
-                                subTestresult2.UpdateTestResult(TestResult.Fail);
+                                subTestresult2.UpdateTestResult(TestResult.FAIL);
                                 subTestresult2.UpdateTestDesc(
                                         $"More than 5% of the measured time intervals satisfy tatn > 500ms");
                             }
                             else
                             {
                                 passtestpercentage = passindicator;
-                                subTestresult2.UpdateTestResult(TestResult.Pass);
+                                subTestresult2.UpdateTestResult(TestResult.PASS);
                                 subTestresult2.UpdateTestDesc(
                                         $"Measured time intervals satisfy 0 < tatn ≤ 500 ms");
                             }

@@ -103,7 +103,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transfer_Tes
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
@@ -187,12 +187,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transfer_Tes
                             double fix2 = (valuereported * 1.1);
                             if (referencequality >= fix1 && referencequality <= fix2)
                             {
-                                itest1.UpdateTestResult(TestResult.Pass);
+                                itest1.UpdateTestResult(TestResult.PASS);
                                 itest1.UpdateTestDesc("The measured Reference Quality Factor is within ±10% of the value reported in the FOD / qf data packet",-1);
                             }
                             else
                             {
-                                itest1.UpdateTestResult(TestResult.Fail);
+                                itest1.UpdateTestResult(TestResult.FAIL);
                                 itest1.UpdateTestDesc("The measured Reference Quality Factor is not within ±10% of the value reported in the FOD / qf data packet",-1);
                             }
                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(itest1, FODQfmsg.dStartTime, FODQfmsg.dStopTime, "Measured value: " + referencequality + " and value reported in FOD/qf data packet: " + valuereported);
@@ -201,19 +201,19 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transfer_Tes
                             // "greater than 25".
                             if (valuereported < 25)
                             {
-                                itest3.UpdateTestResult(TestResult.Fail);
+                                itest3.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.objhelper.UpdateTestResultswithTimeMapping(itest3, FODQfmsg.dStartTime, FODQfmsg.dStopTime, "The value reported in the FOD/qf data packet is " + valuereported + " which is less than 25");
                             }
                             else
                             {
-                                itest3.UpdateTestResult(TestResult.Pass);
+                                itest3.UpdateTestResult(TestResult.PASS);
                                 ObjComm.objhelper.UpdateTestResultswithTimeMapping(itest3, FODQfmsg.dStartTime, FODQfmsg.dStopTime, "The value reported in the FOD/qf data packet is " + valuereported + " which is greater than 25");
                             }
                             testCase.TestResultObject.AddTest(itest3, true);
                         }
                         else
                         {
-                            itest1.UpdateTestResult(TestResult.Fail);
+                            itest1.UpdateTestResult(TestResult.FAIL);
                             itest1.UpdateTestDesc("TPT did not receive the FOD/qf from receiver",-1);
                         }
 
@@ -231,19 +231,19 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transfer_Tes
                             double fix2 = (valuereported * 1.02);
                             if (referenceResonance >= fix1 && referenceResonance <= fix2)
                             {
-                                itest2.UpdateTestResult(TestResult.Pass);
+                                itest2.UpdateTestResult(TestResult.PASS);
                                 itest2.UpdateTestDesc("The measured Reference Resonance Frequency is within ±2% of the value reported in the FOD / rf data packet",-1);
                             }
                             else
                             {
-                                itest2.UpdateTestResult(TestResult.Fail);
+                                itest2.UpdateTestResult(TestResult.FAIL);
                                 itest2.UpdateTestDesc("The measured Reference Resonance Frequency is not within ±2% of the value reported in the FOD / rf data packet",-1);
                             }
                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(itest2, FODRfmsg.dStartTime, FODRfmsg.dStopTime, string.Format("Measured value: {0} kHz and value reported in FOD/rf data packet: {1} kHz", referenceResonance, valuereported));
                         }
                         else
                         {
-                            itest2.UpdateTestResult(TestResult.Fail);
+                            itest2.UpdateTestResult(TestResult.FAIL);
                             itest2.UpdateTestDesc("TPT did not receive the FOD/rf from receiver",-1);
                         }
                         // Subtest 2 is added even when the rf packet is missing, so a missing
@@ -255,12 +255,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transfer_Tes
                         // Subtest 3 is not added on this path, and subtest 1 is still added by the
                         // caller as NotExecuted.
                         itest1.UpdateTestDesc("TPT unable to log data packets in Negotiation Phase",-1);
-                        itest1.UpdateTestResult(TestResult.NotExecuted);
+                        itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     }
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.NotExecuted);
+                    itest1.UpdateTestResult(TestResult.NOT_EXECUTED);
                     itest1.UpdateTestDesc("Testcase not enter into Negotiation Phase, verify setup and re-run",-1);
                 }
             }

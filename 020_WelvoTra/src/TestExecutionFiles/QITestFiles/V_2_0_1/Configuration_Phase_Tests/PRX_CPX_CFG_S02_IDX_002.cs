@@ -59,7 +59,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_0_1.Configuration_Phase_Te
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Complete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_COMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -91,7 +91,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_0_1.Configuration_Phase_Te
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.Not_Complete);
+                    testobj.UpdateTestResult(TestResult.NOT_COMPLETE);
                     // Without an ID packet neither sub-result is added.
                     testobj.UpdateTestDesc("TPT didn't logged ID packet");
                 }

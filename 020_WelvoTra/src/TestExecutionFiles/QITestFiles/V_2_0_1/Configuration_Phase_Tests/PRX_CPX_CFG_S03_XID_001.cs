@@ -50,7 +50,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_0_1.Configuration_Phase_Te
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Complete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_COMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }

@@ -52,7 +52,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_0_1.Connected_Load_Tests
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Complete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_COMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -86,7 +86,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_0_1.Connected_Load_Tests
                         // a phase with no messages.
                         if (qiPh.qIMsgs.Last().dStopTime - qiPh.qIMsgs.First().dStartTime >= 300)
                         {
-                            t1.UpdateTestResult(TestResult.Fail);
+                            t1.UpdateTestResult(TestResult.FAIL);
                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(t1, qiPh.qIMsgs.First().dStartTime, qiPh.qIMsgs.Last().dStopTime, "PRx stayed in Power Transfer Phase for 5 min without interruption");
                             // One phase of five minutes or longer is enough to fail, so the
                             // remaining phases are skipped.
@@ -94,9 +94,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_0_1.Connected_Load_Tests
                         }
                     }
                     // Pass is written only when no phase reached the limit.
-                    if (t1.TestResult != TestResult.Fail)
+                    if (t1.TestResult != TestResult.FAIL)
                     {
-                        t1.UpdateTestResult(TestResult.Pass);
+                        t1.UpdateTestResult(TestResult.PASS);
                         t1.UpdateTestDesc("PRx didn't stayed in Power Transfer Phase for 5 min");
                     }
                     testobj.AddTest(t1);
@@ -107,7 +107,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_0_1.Connected_Load_Tests
                     // With no power-transfer phase at all, no sub-result is added and the case is
                     // Not_Complete.
                     testobj.UpdateTestDesc("TPT didn't logged any Power Transfer Phase packets");
-                    testobj.UpdateTestResult(TestResult.Not_Complete);
+                    testobj.UpdateTestResult(TestResult.NOT_COMPLETE);
                 }
 
             }

@@ -82,7 +82,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.ERR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -115,7 +115,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
                 else
                 {
                     // A missing ID packet marks the whole case ERR, and no subtest is added.
-                    testobj.UpdateTestResult(TestResult.ERR);
+                    testobj.UpdateTestResult(TestResult.Error);
                     testobj.UpdateTestDesc("TPT didn't logged ID packet");
                 }
             }

@@ -80,7 +80,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Complete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_COMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -119,7 +119,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
                 {
                     // With no ID packet none of the three sub-results is added, so the case is
                     // reported Not_Complete rather than Fail.
-                    testobj.UpdateTestResult(TestResult.Not_Complete);
+                    testobj.UpdateTestResult(TestResult.NOT_COMPLETE);
                     testobj.UpdateTestDesc("TPT didn't logged ID packet");
                 }
 

@@ -70,7 +70,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
             }
             else
             {
-                testCase.TestResultObject.TestResult = TestResult.NotSupported;
+                testCase.TestResultObject.TestResult = TestResult.TestNotSupported;
                 testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PRx, which supports ID/x packet", 1);
             }
             // This always returns false. The results are carried on TestResultObject.

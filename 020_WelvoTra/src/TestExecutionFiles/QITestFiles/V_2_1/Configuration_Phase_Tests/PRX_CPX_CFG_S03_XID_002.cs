@@ -58,7 +58,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.Not_Complete);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NOT_COMPLETE);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -91,12 +91,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
                     // refer to it as byte B0.
                     if (intValue == 0xFE)
                     {
-                        te.UpdateTestResult(TestResult.Pass);
+                        te.UpdateTestResult(TestResult.PASS);
                         te.UpdateTestDesc($"The logged XID data packet byte B0 contains the value 0xFE");
                     }
                     else
                     {
-                        te.UpdateTestResult(TestResult.Fail);
+                        te.UpdateTestResult(TestResult.FAIL);
                         te.UpdateTestDesc($"The logged XID data packet byte B0 does not contain the value 0xFE");
                     }
                     // The raw byte value is stored as a unitless measurement whether the check
@@ -108,7 +108,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
                 {
                     // A missing XID packet is a Fail here, not Not_Complete as in the ID-packet
                     // tests.
-                    te.UpdateTestResult(TestResult.Fail);
+                    te.UpdateTestResult(TestResult.FAIL);
                     te.UpdateTestDesc("The TPT does not receive an XID data packet");
                 }                
                 // Adds to the test case's own result object rather than the testobj parameter; the

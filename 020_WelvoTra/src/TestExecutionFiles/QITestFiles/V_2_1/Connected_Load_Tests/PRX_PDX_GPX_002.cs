@@ -50,7 +50,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tests
                 }
                 else
                 {
-                    this.testCase.TestResultObject.UpdateTestResult(TestResult.ERR);
+                    this.testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -99,7 +99,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tests
                     QIMsg raw_RP8 = ph0.qIMsgs.FirstOrDefault(x => x.msgType == MsgType.RP_8_RAW_PWR_DATA);
                     if (raw_RP8 == null)
                     {
-                        mainTestResult.UpdateTestResult(TestResult.ERR);
+                        mainTestResult.UpdateTestResult(TestResult.Error);
                         mainTestResult.UpdateTestDesc($"{MsgType.RP_8_RAW_PWR_DATA} is missing. Please verify the setup and rerun the test.");
                     }
                     else
@@ -126,14 +126,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tests
                         }
                         else
                         {
-                            mainTestResult.UpdateTestResult(TestResult.ERR);
+                            mainTestResult.UpdateTestResult(TestResult.Error);
                             mainTestResult.UpdateTestDesc("Unable to locate the configuration message in the sequence. Verify the message list.");
                         }
                     }
                 }
                 else
                 {
-                    mainTestResult.UpdateTestResult(TestResult.ERR);
+                    mainTestResult.UpdateTestResult(TestResult.Error);
                     mainTestResult.UpdateTestDesc($"Identification phase is missing. Please verify the setup and rerun the test.");
                 }
 
@@ -189,7 +189,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tests
                 else
                 {
                     itest1.UpdateTestDesc("TPT didn't logged any Power Transfer Phase packets");
-                    itest1.UpdateTestResult(TestResult.ERR);
+                    itest1.UpdateTestResult(TestResult.Error);
                 }
             }
             catch (Exception e)

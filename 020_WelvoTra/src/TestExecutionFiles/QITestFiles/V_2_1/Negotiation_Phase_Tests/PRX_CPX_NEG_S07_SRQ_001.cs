@@ -52,7 +52,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_Tests
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(TestResult.ERR);
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return retValue;
@@ -130,7 +130,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_Tests
                         else
                         {
                             // Having packets but no SRQ among them is reported as ERR, not FAIL.
-                            subTestResult.UpdateTestResult(TestResult.ERR);
+                            subTestResult.UpdateTestResult(TestResult.Error);
                             subTestResult.UpdateTestDesc("TPT failed to log mandatory SRQ data packets in the Negotiation Phase");
                             testobj.AddTest(subTestResult);
                         }
@@ -139,13 +139,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_Tests
                     {
                         // ERR is set on the parent result here, and no subtest is added.
                         testobj.UpdateTestDesc("TPT failed to log data packets in Negotiation Phase");
-                        testobj.UpdateTestResult(TestResult.ERR);
+                        testobj.UpdateTestResult(TestResult.Error);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun");
-                    testobj.UpdateTestResult(TestResult.ERR);
+                    testobj.UpdateTestResult(TestResult.Error);
                 }
             }
             catch (Exception e)

@@ -76,7 +76,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Phase_Te
                 }
                 else
                 {
-                    this.testCase.TestResultObject.UpdateTestResult(TestResult.ERR);
+                    this.testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -110,7 +110,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Phase_Te
                 else
                 {
                     // Without an ID packet no subtest is added, and the whole case is marked ERR.
-                    testobj.UpdateTestResult(TestResult.ERR);
+                    testobj.UpdateTestResult(TestResult.Error);
                     testobj.UpdateTestDesc("TPT didn't logged ID packet");
                 }
             }

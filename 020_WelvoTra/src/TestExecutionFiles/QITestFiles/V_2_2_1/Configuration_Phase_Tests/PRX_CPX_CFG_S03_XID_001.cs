@@ -59,7 +59,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Phase_Te
                 }
                 else
                 {
-                    this.testCase.TestResultObject.UpdateTestResult(TestResult.ERR);
+                    this.testCase.TestResultObject.UpdateTestResult(TestResult.Error);
                     this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }

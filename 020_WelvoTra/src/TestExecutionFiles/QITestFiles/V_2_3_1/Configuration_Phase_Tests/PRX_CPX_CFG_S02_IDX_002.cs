@@ -82,7 +82,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Phase_Te
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
             }
@@ -115,7 +115,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Phase_Te
                 }
                 else
                 {
-                    testobj.UpdateTestResult(TestResult.INVALID);
+                    testobj.UpdateTestResult(TestResult.Invalid);
                     testobj.UpdateTestDesc("TPT didn't logged ID packet");
                 }
             }

@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex.Communicat
                             string TestShort = EnumHelper.GetTestCaseShortNameFromEnum(testCase.TestCaseEnum);
                             if (FSKEyeDatavalues.Count > 0)
                             {
-                                QITest0.UpdateTestResult(TestResult.Pass);
+                                QITest0.UpdateTestResult(TestResult.PASS);
                                 QITest0.UpdateTestDesc(string.Format("Captured MPP-ACK Response"));
                                 testCase.TestResultObject.AddTest(QITest0);
                                 this.ValidateFSKParameters(FSKEyeDatavalues, TestShort, mppReq.msgType);
@@ -261,9 +261,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex.Communicat
                             double val = eyesignal.VerticalEyeMeas.fop;
                             QITest3_neg_ch1.UpdateTestDesc(string.Format("Logged Frequency is {0}kHz, Limits : 127.5kHz ≤ fop ≤ 128.5kHz", val));
                             if (val >= 127.5 && val <= 128.5)
-                                QITest3_neg_ch1.UpdateTestResult(TestResult.Pass);
+                                QITest3_neg_ch1.UpdateTestResult(TestResult.PASS);
                             else
-                                QITest3_neg_ch1.UpdateTestResult(TestResult.Fail);
+                                QITest3_neg_ch1.UpdateTestResult(TestResult.FAIL);
 
                             // Converts the mean high period into a frequency: a uHi of 7960 gives
                             // 1/7960 × 1e6 ≈ 125.63 kHz. This assumes uHi is in ns, in line with
@@ -271,9 +271,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex.Communicat
                             double val1 = Math.Round(1 / eyesignal.VerticalEyeMeas.uHi * 1000000, 2);
                             QITest3_neg_ch1.UpdateTestDesc(string.Format("Logged 1/µhi is {0}kHz , Limits : 125.2kHz ≤ (1/μHI) ≤ 125.7kHz", val1));
                             if (val1 >= 125.2 && val1 <= 125.7)
-                                QITest3_neg_ch1.UpdateTestResult(TestResult.Pass);
+                                QITest3_neg_ch1.UpdateTestResult(TestResult.PASS);
                             else
-                                QITest3_neg_ch1.UpdateTestResult(TestResult.Fail);
+                                QITest3_neg_ch1.UpdateTestResult(TestResult.FAIL);
 
                             double val2 = eyesignal.VerticalEyeMeas.EyeAmplitude;
                             QITest3_neg_ch1.UpdateTestDesc(string.Format("Logged (µhi-µlo) is {0}ns, Limits : 139ns ≤ (μHI-μLO) ≤ 153ns", val2));
@@ -281,16 +281,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex.Communicat
                             // TestResult depends on how QITestResult merges repeated updates; the
                             // Npass decision reads only that final value.
                             if (val2 >= 139 && val2 <= 153)
-                                QITest3_neg_ch1.UpdateTestResult(TestResult.Pass);
+                                QITest3_neg_ch1.UpdateTestResult(TestResult.PASS);
                             else
-                                QITest3_neg_ch1.UpdateTestResult(TestResult.Fail);
+                                QITest3_neg_ch1.UpdateTestResult(TestResult.FAIL);
 
                             double val3 = eyesignal.VerticalEyeMeas.SNR;
                             QITest3_neg_ch1.UpdateTestDesc(string.Format("Logged SNR is {0} dB, Limits : ≥ 20 dB", val3));
                             if (val3 >= 20)
-                                QITest3_neg_ch1.UpdateTestResult(TestResult.Pass);
+                                QITest3_neg_ch1.UpdateTestResult(TestResult.PASS);
                             else
-                                QITest3_neg_ch1.UpdateTestResult(TestResult.Fail);
+                                QITest3_neg_ch1.UpdateTestResult(TestResult.FAIL);
 
                             if ((int)idata[index].PacketType == 0xFF4600)
                             {
@@ -301,17 +301,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex.Communicat
                                 {
                                     QITest3_neg_ch1.UpdateTestDesc(string.Format("Logged µt2-µt1 is {0} cycles, Limits : 254 cycles ≤ (μt2 - μ1) ≤ 258 cycles", val4));
                                     if (val4 >= 254 && val4 <= 258)
-                                        QITest3_neg_ch1.UpdateTestResult(TestResult.Pass);
+                                        QITest3_neg_ch1.UpdateTestResult(TestResult.PASS);
                                     else
-                                        QITest3_neg_ch1.UpdateTestResult(TestResult.Fail);
+                                        QITest3_neg_ch1.UpdateTestResult(TestResult.FAIL);
                                 }
                                 else
                                 {
                                     QITest3_neg_ch1.UpdateTestDesc(string.Format("Logged µt2-µt1 is {0} cycles, Limits : 63 cycles ≤ (μt2 - μ1) ≤ 65 cycles", val4));
                                     if (val4 >= 63 && val4 <= 65)
-                                        QITest3_neg_ch1.UpdateTestResult(TestResult.Pass);
+                                        QITest3_neg_ch1.UpdateTestResult(TestResult.PASS);
                                     else
-                                        QITest3_neg_ch1.UpdateTestResult(TestResult.Fail);
+                                        QITest3_neg_ch1.UpdateTestResult(TestResult.FAIL);
                                 }
                                 double val5 = Math.Round(eyesignal.HorizontalEyeMeas.Sigmat1, 5);
                                 QITest3_neg_ch1.UpdateTestDesc(string.Format("Logged σt1 is {0} cycles, Limits : ≤ 2 Cycles", val5));
@@ -321,33 +321,33 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex.Communicat
                                 if (double.IsNaN(val5))
                                     val5 = 0;
                                 if (val5 <= 2)
-                                    QITest3_neg_ch1.UpdateTestResult(TestResult.Pass);
+                                    QITest3_neg_ch1.UpdateTestResult(TestResult.PASS);
                                 else
-                                    QITest3_neg_ch1.UpdateTestResult(TestResult.Fail);
+                                    QITest3_neg_ch1.UpdateTestResult(TestResult.FAIL);
 
                                 double val6 = Math.Round(eyesignal.HorizontalEyeMeas.Sigmat2, 5);
                                 if (double.IsNaN(val6))
                                     val6 = 0;
                                 QITest3_neg_ch1.UpdateTestDesc(string.Format("Logged σt2 is {0} cycles, Limits : ≤ 2 Cycles", val6));
                                 if (val6 <= 2)
-                                    QITest3_neg_ch1.UpdateTestResult(TestResult.Pass);
+                                    QITest3_neg_ch1.UpdateTestResult(TestResult.PASS);
                                 else
-                                    QITest3_neg_ch1.UpdateTestResult(TestResult.Fail);
+                                    QITest3_neg_ch1.UpdateTestResult(TestResult.FAIL);
 
                             }
 
-                            if (QITest3_neg_ch1.TestResult == TestResult.Pass)
+                            if (QITest3_neg_ch1.TestResult == TestResult.PASS)
                             {
                                 // Only passing 0xFF4600 responses count toward Npass; other
                                 // allowed packets are reported but not counted.
                                 if ((int)idata[index].PacketType == 0xFF4600)
                                     count_npass++;
-                                QITest3_neg_ch1.UpdateTestResult(TestResult.Pass);
+                                QITest3_neg_ch1.UpdateTestResult(TestResult.PASS);
                                 QITest3_neg_ch1.UpdateTestDesc("MPPResponsePass = True");
                             }
                             else
                             {
-                                QITest3_neg_ch1.UpdateTestResult(TestResult.Fail);
+                                QITest3_neg_ch1.UpdateTestResult(TestResult.FAIL);
                                 QITest3_neg_ch1.UpdateTestDesc("MPPResponsePass = False");
                             }
 
@@ -363,17 +363,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex.Communicat
                 }
                 // Exactly one is required; both zero and more than one 0xFF4600 response fail.
                 if (ntotal == 1)
-                    QITest5_neg_ch1.UpdateTestResult(TestResult.Pass);
+                    QITest5_neg_ch1.UpdateTestResult(TestResult.PASS);
                 else
-                    QITest5_neg_ch1.UpdateTestResult(TestResult.Fail);
+                    QITest5_neg_ch1.UpdateTestResult(TestResult.FAIL);
 
                 QITest5_neg_ch1.UpdateTestDesc(string.Format("Ntotal Count: {0}, Limit [Ntotal = 1]", ntotal));
                 testCase.TestResultObject.AddTest(QITest5_neg_ch1);
 
                 if (count_npass == 1)
-                    QITest4_neg_ch1.UpdateTestResult(TestResult.Pass);
+                    QITest4_neg_ch1.UpdateTestResult(TestResult.PASS);
                 else
-                    QITest4_neg_ch1.UpdateTestResult(TestResult.Fail);
+                    QITest4_neg_ch1.UpdateTestResult(TestResult.FAIL);
 
                 QITest4_neg_ch1.UpdateTestDesc(string.Format("Npass Count: {0}, Limit [Npass = 1]", count_npass));
                 testCase.TestResultObject.AddTest(QITest4_neg_ch1);

@@ -209,14 +209,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                     }
                     else if (isexpectedresponserecieved && !isnakvalidated)
                     {
-                        qITestNAK.UpdateTestResult(TestResult.WARNING);
-                        qITestThrottle.UpdateTestResult(TestResult.WARNING);
+                        qITestNAK.UpdateTestResult(TestResult.Warning);
+                        qITestThrottle.UpdateTestResult(TestResult.Warning);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qITestNAK, lastReceivedresponse, "PTxDUT failed to responds with NAK to PLA_2 data packets after POFFSET");
                     }
                     else if (!isnakvalidated)
                     {
-                        qITestNAK.UpdateTestResult(TestResult.WARNING);
-                        qITestThrottle.UpdateTestResult(TestResult.WARNING);
+                        qITestNAK.UpdateTestResult(TestResult.Warning);
+                        qITestThrottle.UpdateTestResult(TestResult.Warning);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qITestNAK, lastReceivedresponse, "PTxDUT failed to responds with NAK to PLA_2 data packets after POFFSET");
                     }
                     else
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
 
                         if (result == 0)
                         {
-                            qITestThrottle.UpdateTestResult(TestResult.WARNING);
+                            qITestThrottle.UpdateTestResult(TestResult.Warning);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qITestThrottle, allpla2packets.First().GlobalPktIndex, allpla2packets.First().dStartTime, allpla2packets.Last().dStopTime, "PTx does not throttle for any PLA_2 packet");
                         }
                         else
@@ -269,7 +269,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 // For example, a decoded value of 12 gives a WARNING, and the message reports "12
                 // W" against an expected 15 W.
                 if (expectedRENEG_power == 15) qITestRENEG.UpdateTestResult(TestResult.PASS);
-                else qITestRENEG.UpdateTestResult(TestResult.WARNING);
+                else qITestRENEG.UpdateTestResult(TestResult.Warning);
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qITestRENEG, Mpp_RENEG, string.Format("Recorded the RENEG_POWER in the ECAP is {0} W,[Expected: 15W]", expectedRENEG_power));
             }
@@ -298,7 +298,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 var isdPcalUnvailable = Mpp_dPCAL_PARAM.iMsgElements.GetMsgElement(MsgDecodedEnum.Optional_Fields_Available).DecodedVal;
 
                 if (isdPcalUnvailable == 1 && dPlossAlpha == 0 && dPlossBeta == 0) qITestdPCAL_PARAM.UpdateTestResult(TestResult.PASS);
-                else qITestdPCAL_PARAM.UpdateTestResult(TestResult.WARNING);
+                else qITestdPCAL_PARAM.UpdateTestResult(TestResult.Warning);
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qITestdPCAL_PARAM, Mpp_dPCAL_PARAM, string.Format("Recorded the data in the dPCAL_PARAM packet is Invalid:{0} dPLoss-Alpha:{1} dPLoss-Beta:{2},[Expected:[Unavailable=1, dPLoss-Alpha=0, dPLoss-Beta=0]]", isdPcalUnvailable, dPlossAlpha, dPlossBeta));
             }

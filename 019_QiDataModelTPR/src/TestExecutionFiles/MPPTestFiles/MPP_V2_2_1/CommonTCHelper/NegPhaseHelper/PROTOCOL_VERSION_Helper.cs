@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 // results become Not_Tested rather than Fail.
                 if (negPhase == null)
                 {
-                    ObjComm.obj_MPPhelper.UpdateSameTestResultsDescWithOutMapping(new List<QITestResult>() { itest1, itest2 }, TestResult.Not_Tested, "360kHz negotiation phase not observed");
+                    ObjComm.obj_MPPhelper.UpdateSameTestResultsDescWithOutMapping(new List<QITestResult>() { itest1, itest2 }, TestResult.NotTested, "360kHz negotiation phase not observed");
                     return;
                 }
                 List<QIMsg> SRQ_PLA_list = new List<QIMsg>();
@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
 
                 if (negPhase == null)
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.Not_Tested, "360kHz negotiation phase not observed");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.NotTested, "360kHz negotiation phase not observed");
                 }
                 else
                 {
@@ -86,11 +86,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                         QIMsg ECAP = QiPktData.qIMsgs.FindLast(x => x.msgType == MsgType.ECAP);
                        
                         if (MODECAP == null)
-                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.Not_Tested, "MODECAP packet not found");
+                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.NotTested, "MODECAP packet not found");
                         else if (ECAP == null)
-                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.Not_Tested, "ECAP packet not found");
+                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.NotTested, "ECAP packet not found");
                         else if (Prect_2 == null)
-                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Fail, "TPR not able to ramp up to PRect_2", ObjPSB.id2SRQ_PLA);
+                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "TPR not able to ramp up to PRect_2", ObjPSB.id2SRQ_PLA);
                         else
                         {
                             double Prect_2Value = Prect_2.iMsgElements.GetMsgElement(MsgDecodedEnum.RP).DecodedVal;
@@ -104,9 +104,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                             ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(CapPower, 2, out double min, out double max);
 
                             if (Prect_2Value >= min)
-                                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Pass, "Prect_2 : " + StaticHelpers.FormatPower(Prect_2Value) + ", ECAP [PotentialLoad Power] : " + StaticHelpers.FormatPower(CapPower) + Limit, Prect_2);
+                                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.PASS, "Prect_2 : " + StaticHelpers.FormatPower(Prect_2Value) + ", ECAP [PotentialLoad Power] : " + StaticHelpers.FormatPower(CapPower) + Limit, Prect_2);
                             else
-                                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Fail, "Prect_2 : " + StaticHelpers.FormatPower(Prect_2Value) + ", ECAP [PotentialLoad Power] : " + StaticHelpers.FormatPower(CapPower) + Limit, Prect_2);
+                                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "Prect_2 : " + StaticHelpers.FormatPower(Prect_2Value) + ", ECAP [PotentialLoad Power] : " + StaticHelpers.FormatPower(CapPower) + Limit, Prect_2);
 
                             // Add the measurement results                       
                             testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Prect_2, Prect_2.dStartTime.ToString(), Prect_2Value, Measurement_Unit.WATTAGE, Measurement_Unit_Prefix.milli));
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 // Fail rather than Not_Tested.
                 if (pla_2 == null)
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.Fail, "TPR not able to ramp up to Prect_1");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.FAIL, "TPR not able to ramp up to Prect_1");
                     return;
                 }
 
@@ -172,9 +172,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 // The limit is inclusive, so exactly 14.7 passes. The value must be in the same
                 // unit the limit text uses.
                 if (Prect_1Value >= 14.7)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Pass, "Prect_1: " + StaticHelpers.FormatPower(Prect_1Value) + Limit, pla_2);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.PASS, "Prect_1: " + StaticHelpers.FormatPower(Prect_1Value) + Limit, pla_2);
                 else
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Fail, "Prect_1: " + StaticHelpers.FormatPower(Prect_1Value) + Limit, pla_2);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "Prect_1: " + StaticHelpers.FormatPower(Prect_1Value) + Limit, pla_2);
 
                 testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Prect_1, pla_2.dStartTime.ToString(), Prect_1Value, Measurement_Unit.WATTAGE, Measurement_Unit_Prefix.milli));
 
@@ -204,12 +204,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                     pla_2 = QiPktData.qIMsgs.Find(x => x.iMsgInd > ObjPSB.id2SRQ_PLA.iMsgInd && x.msgType == MsgType.An_DATA);
 
                     if (pla_2 == null)
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Fail, "TPR not able to ramp up to PRect_1", ObjPSB.id2SRQ_PLA);
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "TPR not able to ramp up to PRect_1", ObjPSB.id2SRQ_PLA);
                     else
                     {
                         double pla_2value = pla_2.iMsgElements.GetMsgElement(MsgDecodedEnum.RP).DecodedVal;
 
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Pass, "TPR able to ramp up to PRect_1 : " + StaticHelpers.FormatPower(pla_2value), pla_2);
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.PASS, "TPR able to ramp up to PRect_1 : " + StaticHelpers.FormatPower(pla_2value), pla_2);
                     }
                 }
             }
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
 
                         if (srq_en_response == null)
                         {
-                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Fail, "Response not observed for SRQ/en packet", qIMsgs_2_List);
+                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "Response not observed for SRQ/en packet", qIMsgs_2_List);
                             NotObservedOccured = true;
                             break;
                         }
@@ -264,7 +264,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                         {
                             if (!expectedResponse.Any(x => x == srq_en_response.msgType))
                             {
-                                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Fail, String.Join(", ", expectedResponse) + " response not observed for all SRQ/en packet", qIMsgs_2_List);
+                                ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, String.Join(", ", expectedResponse) + " response not observed for all SRQ/en packet", qIMsgs_2_List);
                                 NotObservedOccured = true;
                                 break;
                             }
@@ -284,14 +284,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 {
                     // The pass text names the type of the last response, and the mapped time span
                     // runs from the first good response to the last.
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Pass, String.Format("{0} response observed for all SRQ/en packet", srq_en_response.msgType), Passresult_packet.FirstOrDefault(), Passresult_packet.FirstOrDefault().dStartTime, Passresult_packet.LastOrDefault().dStartTime);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.PASS, String.Format("{0} response observed for all SRQ/en packet", srq_en_response.msgType), Passresult_packet.FirstOrDefault(), Passresult_packet.FirstOrDefault().dStartTime, Passresult_packet.LastOrDefault().dStartTime);
 
                     foreach (var item in Passresult_packet)
                         itest.UpdateTestDesc(String.Format("{0} at {1}", item.msgType, StaticHelpers.FormatTime(item.dStartTime)));
                 }
                 else if (!NotObservedOccured)
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Not_Tested, "SRQ/en packet not found. Verify setup and rerun", null);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.NotTested, "SRQ/en packet not found. Verify setup and rerun", null);
 
                 }
             }
@@ -327,18 +327,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                     ResponsePacket = ObjComm.obj_MPPhelper.GetQImessageResponse(qIMsgs_2, qIMsgs_2_List, MsgDecodedEnum.ERR);
 
                     if (ResponsePacket == null)
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Fail, "Response not observed for " + reqPacketDesc + " packet", qIMsgs_2_List);
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "Response not observed for " + reqPacketDesc + " packet", qIMsgs_2_List);
                     else
                     {
                         if (!expectedResponse.Any(x => x == ResponsePacket.msgType))
-                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Fail, String.Join(", ", expectedResponse) + " response not observed for " + reqPacketDesc + " packet", ResponsePacket);
+                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, String.Join(", ", expectedResponse) + " response not observed for " + reqPacketDesc + " packet", ResponsePacket);
                         else
-                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Pass, String.Format("{0} response observed for {1} packet", ResponsePacket.msgType, reqPacketDesc), ResponsePacket);
+                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.PASS, String.Format("{0} response observed for {1} packet", ResponsePacket.msgType, reqPacketDesc), ResponsePacket);
                     }
 
                 }
                 else
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Not_Tested, reqPacketDesc + " packet not found. Verify setup and rerun", qIMsgs_2_List);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.NotTested, reqPacketDesc + " packet not found. Verify setup and rerun", qIMsgs_2_List);
             }
             catch (Exception ex)
             {
@@ -370,16 +370,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                         if ((SRQ_en != null) && (SRQ_en.msgType == MsgType.An_NAK))
                         {
                             BInitialTx_only = true;
-                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Fail, " PTxDUT replies NAK to SRQ/en",SRQ_en);
+                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, " PTxDUT replies NAK to SRQ/en",SRQ_en);
                         }
                         else 
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Pass, " 360kHz negotiation phase completed successfully", _360NegPhase.qIMsgs.FirstOrDefault(), _360NegPhase.qIMsgs.FirstOrDefault().dStartTime, _360NegPhase.qIMsgs.LastOrDefault().dStartTime);
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.PASS, " 360kHz negotiation phase completed successfully", _360NegPhase.qIMsgs.FirstOrDefault(), _360NegPhase.qIMsgs.FirstOrDefault().dStartTime, _360NegPhase.qIMsgs.LastOrDefault().dStartTime);
                     }
                     else
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.Fail, " 360kHz negotiation phase not completed successfully", _360NegPhase.qIMsgs.FirstOrDefault(), _360NegPhase.qIMsgs.FirstOrDefault().dStartTime, _360NegPhase.qIMsgs.LastOrDefault().dStartTime);
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, " 360kHz negotiation phase not completed successfully", _360NegPhase.qIMsgs.FirstOrDefault(), _360NegPhase.qIMsgs.FirstOrDefault().dStartTime, _360NegPhase.qIMsgs.LastOrDefault().dStartTime);
                 }
                 else
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.Fail, " 360kHz negotiation phase not completed successfully");
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.FAIL, " 360kHz negotiation phase not completed successfully");
 
 
             }

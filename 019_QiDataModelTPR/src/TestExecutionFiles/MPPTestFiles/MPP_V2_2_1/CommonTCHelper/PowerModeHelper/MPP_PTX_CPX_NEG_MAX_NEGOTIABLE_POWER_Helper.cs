@@ -76,17 +76,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             // Later lookups may still be null here.
             if (Neg128 == null)
             {
-                itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                itest1.UpdateTestResult(TestResult.Error);
                 itest1.UpdateTestDesc("PTx unable to enter Negotiation Phase at 128kHz");
             }
             else if (modeCapResponse == null)
             {
-                itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                itest1.UpdateTestResult(TestResult.Error);
                 itest1.UpdateTestDesc("TPR did not receive the MODECAP packet");
             }
             else if (modeXCapResponse == null)
             {
-                itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                itest1.UpdateTestResult(TestResult.Error);
                 itest1.UpdateTestDesc("TPR did not receive the MODEXCAP packet");
             }
             else
@@ -123,22 +123,22 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 {
                     if (Neg360 == null)
                     {
-                        itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                        itest1.UpdateTestResult(TestResult.Error);
                         itest1.UpdateTestDesc("PTx unable to enter Negotiation Phase at 360Khz");
                     }
                     else if (modeCapResponse_360 == null)
                     {
-                        itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                        itest1.UpdateTestResult(TestResult.Error);
                         itest1.UpdateTestDesc("TPR did not receive the MODECAP packet in 360kHz");
                     }
                     else if (modeXCapResponse_360 == null)
                     {
-                        itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                        itest1.UpdateTestResult(TestResult.Error);
                         itest1.UpdateTestDesc("TPR did not receive the MODEXCAP packet in 360kHz");
                     }
                     else if (eCap == null)
                     {
-                        itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                        itest1.UpdateTestResult(TestResult.Error);
                         itest1.UpdateTestDesc("ECAP packet was not found in test sequence");
                     }
                     else
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 }
                 else
                 {
-                    itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                    itest1.UpdateTestResult(TestResult.Error);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, modeCapResponse, "SDF conflicts between PTx " + response.ToString() + " support and MODECAP packet value");
                 }
             }
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             // stabilization is a FAIL of the device, not a test error.
             if (PTphase == null)
             {
-                itest2.UpdateTestResult(TestResult.TEST_ERROR);
+                itest2.UpdateTestResult(TestResult.Error);
                 itest2.UpdateTestDesc("PTx unable to enter PT phase");
             }
             else if (XceStable == null)
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             }
             else if (pla == null)
             {
-                itest2.UpdateTestResult(TestResult.TEST_ERROR);
+                itest2.UpdateTestResult(TestResult.Error);
                 itest2.UpdateTestDesc("TPR did not receive the PLA_2 packet");
             }
             else
@@ -233,12 +233,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             ECap = QiPktData.qIMsgs.FindLast(x => x.msgType == MsgType.HPM_ESA && !x.IsTesterMsg);
             if (PTphase == null)
             {
-                itest3.UpdateTestResult(TestResult.TEST_ERROR);
+                itest3.UpdateTestResult(TestResult.Error);
                 itest3.UpdateTestDesc("PTx unable to enter 360kHz negotiation phase");
             }
             else if (ECap == null)
             {
-                itest3.UpdateTestResult(TestResult.TEST_ERROR);
+                itest3.UpdateTestResult(TestResult.Error);
                 itest3.UpdateTestDesc("TPR did not receive the ECAP packet");
             }
             else

@@ -52,15 +52,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
 
                 // ReqMsg stays null only if no matching request exists at all, which is a warning;
                 // a request with no response is a fail.
-                if (ReqMsg == null) ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest5, TestResult.TEST_RESULT_WARNING, "CAL_ENTER packet not found in Power transfer phase");
+                if (ReqMsg == null) ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest5, TestResult.Warning, "CAL_ENTER packet not found in Power transfer phase");
                 else
                 {
-                    if (RequestResponseMsg == null) ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest5, TestResult.TEST_RESULT_FAIL, "CAL_ENTER_RSP not found in Power transfer phase", ReqMsg);
+                    if (RequestResponseMsg == null) ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest5, TestResult.FAIL, "CAL_ENTER_RSP not found in Power transfer phase", ReqMsg);
                     else
                         {
                         double status_cal_enter = RequestResponseMsg.iMsgElements.GetMsgElement(MsgDecodedEnum.CAL_Status).DecodedVal;
                         // Only a CAL_Status of exactly 1 passes; any other decoded value fails.
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest5, status_cal_enter == 1 ? TestResult.TEST_RESULT_PASS : TestResult.TEST_RESULT_FAIL, string.Format(" PTxDUT sent CAL_ENTER_RSP[Response ={0}]", status_cal_enter), RequestResponseMsg);
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest5, status_cal_enter == 1 ? TestResult.PASS : TestResult.FAIL, string.Format(" PTxDUT sent CAL_ENTER_RSP[Response ={0}]", status_cal_enter), RequestResponseMsg);
                     }
 
                     }
@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             // Step 1: Find all RpTData packets
             var rpTDataPackets = mpp_PowerTransferPhase.qIMsgs.FindAll(x => x.msgType == MsgType.RpTData);
             if (rpTDataPackets.Count == 0){
-                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.TEST_RESULT_WARNING, "CAL_ENTER_RSP not found in Power transfer phase, verify setup and rerun");}
+                ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.Warning, "CAL_ENTER_RSP not found in Power transfer phase, verify setup and rerun");}
 
             else
             {
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                     if (isCalib_3 ? ParameterA < 80 || ParameterB > 10 : ParameterA < 80 || ParameterB != 10)
                     { 
                         validateParameter = true;
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, TestResult.TEST_RESULT_FAIL, string.Format(isCalib_3 ? "PTxDUT sent CAL_ENTER_RSP[ParameterA :{0}], [ParameterB: {1}], Limit[Parameter A ≥ 80, Parameter B ≤ 10]" : "PTxDUT sent CAL_ENTER_RSP[ParameterA :{0}], [ParameterB: {1}], Limit[Parameter A ≥ 80, Parameter B = 10]", ParameterA, ParameterB), null);
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, TestResult.FAIL, string.Format(isCalib_3 ? "PTxDUT sent CAL_ENTER_RSP[ParameterA :{0}], [ParameterB: {1}], Limit[Parameter A ≥ 80, Parameter B ≤ 10]" : "PTxDUT sent CAL_ENTER_RSP[ParameterA :{0}], [ParameterB: {1}], Limit[Parameter A ≥ 80, Parameter B = 10]", ParameterA, ParameterB), null);
                         // The first out-of-limit packet records the fail and stops, so later
                         // packets are not reported.
                         break;
@@ -101,8 +101,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
 
                 // Step 3: Update test result based on findings
                 if (!validateParameter)
-                {  if(isCalib_3) ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, TestResult.TEST_RESULT_PASS, "PTxDUT sent CAL_ENTER_RSP[ParameterA ≥ 80],[ParameterB ≤ 10]", rpTDataPackets.FirstOrDefault());
-                    else ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, TestResult.TEST_RESULT_PASS, "PTxDUT sent CAL_ENTER_RSP[ParameterA ≥ 80],[ParameterB = 10]", rpTDataPackets.FirstOrDefault());
+                {  if(isCalib_3) ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, TestResult.PASS, "PTxDUT sent CAL_ENTER_RSP[ParameterA ≥ 80],[ParameterB ≤ 10]", rpTDataPackets.FirstOrDefault());
+                    else ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, TestResult.PASS, "PTxDUT sent CAL_ENTER_RSP[ParameterA ≥ 80],[ParameterB = 10]", rpTDataPackets.FirstOrDefault());
                 }
                 
 
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 }
             } while (CalCaptureMSG != null);
 
-            if (calCaptureMessages.Count == 0){ ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest2, TestResult.TEST_RESULT_WARNING, "CAL_CAPTURE not found, verify setup and rerun"); }
+            if (calCaptureMessages.Count == 0){ ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest2, TestResult.Warning, "CAL_CAPTURE not found, verify setup and rerun"); }
             else 
             {
                 QIMsg response = null;
@@ -148,13 +148,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                     if (response == null)
                     {
                         failCheck = true;
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.TEST_RESULT_FAIL, "CAL_CAPTURE_RSP not found, verify setup and rerun", calCaptureMessages[i]);
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.FAIL, "CAL_CAPTURE_RSP not found, verify setup and rerun", calCaptureMessages[i]);
                         break;
                     }
                     if (response.iMsgElements.GetMsgElement(MsgDecodedEnum.Response_Status).DecodedVal != 0)
                     {
                         failCheck = true;
-                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.TEST_RESULT_FAIL, "CAL_CAPTURE_RSP[Status= 0("+ additionalLogNote +")] not found", calCaptureMessages[i]);
+                        ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.FAIL, "CAL_CAPTURE_RSP[Status= 0("+ additionalLogNote +")] not found", calCaptureMessages[i]);
                         break;
                     }
 
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                     // Reaching here means every capture had a response with status 0, so response
                     // holds the last one; the result spans from the first capture's start to the
                     // last capture's stop time.
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.TEST_RESULT_PASS, "PTxDUT sent CAL_CAPTURE_RSP[Status= 0(" + additionalLogNote + ")]", response == null ? calCaptureMessages.FirstOrDefault() : response, calCaptureMessages.FirstOrDefault().dStartTime, calCaptureMessages.LastOrDefault().dStopTime);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.PASS, "PTxDUT sent CAL_CAPTURE_RSP[Status= 0(" + additionalLogNote + ")]", response == null ? calCaptureMessages.FirstOrDefault() : response, calCaptureMessages.FirstOrDefault().dStartTime, calCaptureMessages.LastOrDefault().dStopTime);
 
                 }
             }

@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
 
                 if (Neg128 == null)
                 {
-                    itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                    itest1.UpdateTestResult(TestResult.Error);
                     itest1.UpdateTestDesc("TPR unable to enter 128kHz Negotiation phase");
                     return;
                 }
@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 // lookups elsewhere.
                 if ((Neg360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PHASE_3, Neg128.index, 0, default(MsgType), 0)) == null)
                 {
-                    itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                    itest1.UpdateTestResult(TestResult.Error);
                     itest1.UpdateTestDesc("TPR unable to enter 360kHz Negotiation phase");
                     return;
                 }
@@ -50,28 +50,28 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 // afterward.
                 if ((modeCap = VerifyGetRequestPMCPkt(Neg360.qIMsgs, ObjComm)) == null)
                 {
-                    itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                    itest1.UpdateTestResult(TestResult.Error);
                     itest1.UpdateTestDesc("TPR did not send Get Request [PTx Power Modes Capabilities] packet");
                     return;
                 }
 
                 if ((modeXCap = VerifyGetRequestPMECPkt(Neg360.qIMsgs, ObjComm)) == null)
                 {
-                    itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                    itest1.UpdateTestResult(TestResult.Error);
                     itest1.UpdateTestDesc("TPR did not send Get Request [PTx Power Modes Extended Capabilities] packet");
                     return;
                 }
 
                 if ((modeXCapResponse = VerifyResponseForGetRequestPMECPkt(Neg360.qIMsgs, modeXCap, ObjComm)) == null)
                 {
-                    itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                    itest1.UpdateTestResult(TestResult.Error);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, modeXCap, "TPR did not received PTx Power Modes Extended Capabilities packet");
                     return;
                 }
 
                 if ((XCEStable = VerifyControlStabilization(itest1, QiPktData, ObjComm)) == null)
                 {
-                    itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                    itest1.UpdateTestResult(TestResult.Error);
                     itest1.UpdateTestDesc("Extended control Error was not stabilized");
                     return;
                 }
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             // that carries the voltage reference.
             if (ModeXCAP.msgType != MsgType.BIST_REPORT_HPM_FOD_CXP_ESA)
             {
-                itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                itest1.UpdateTestResult(TestResult.Error);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, ModeXCAP, "TPR did not received Power Modes Extended Capabilities packet");
                 return;
             }
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                     // message.
                     if (ElapsedTime > 2.15)
                     {
-                        itest1.UpdateTestResult(TestResult.TEST_ERROR);
+                        itest1.UpdateTestResult(TestResult.Error);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, XCEAftrControlStable[i].GlobalPktIndex, firstTime_XCE, SecondTime_XCE, "XCE packet interval time is more than 2150 mS");
                     }
                 }
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             }
             else
             {
-                itest2.UpdateTestResult(TestResult.TEST_ERROR);
+                itest2.UpdateTestResult(TestResult.Error);
                 itest2.UpdateTestDesc("TPR unable to enter 360kHz Negotiation phase");
             }
         }
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
 
             if ((IDPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PHASE_2, Neg360.index, 0, MsgType.ID_REPORT, 0)) == null)
             {
-                itest2.UpdateTestResult(TestResult.TEST_ERROR);
+                itest2.UpdateTestResult(TestResult.Error);
                 itest2.UpdateTestDesc("TPR did not sent ID packet");
                 return;
             }
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 // test error.
                 if (IDPhase.qIMsgs?.Find(x => x.msgType == MsgType.EXTENDED_IDENTIFICATION) == null)
                 {
-                    itest2.UpdateTestResult(TestResult.TEST_ERROR);
+                    itest2.UpdateTestResult(TestResult.Error);
                     itest2.UpdateTestDesc("TPR did not sent XID packet");
                 }
                 else
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                     var iMsgElements = IDPhase.qIMsgs?.Find(x => x.msgType == MsgType.EXTENDED_IDENTIFICATION)?.iMsgElements[0];
                     if (iMsgElements?.DecodedVal == 0xFE)
                     {
-                        itest2.UpdateTestResult(TestResult.TEST_ERROR);
+                        itest2.UpdateTestResult(TestResult.Error);
                         itest2.UpdateTestDesc("TPR sent XID packet with first byte 0xFE");
                     }
                 }
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 QIMsg idPkt = IDPhase.qIMsgs?.Find(x => x.msgType == MsgType.ID_REPORT);
                 if (idPkt == null)
                 {
-                    itest2.UpdateTestResult(TestResult.TEST_ERROR);
+                    itest2.UpdateTestResult(TestResult.Error);
                     itest2.UpdateTestDesc("TPR did not sent ID packet");
                 }
                 else
@@ -269,7 +269,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                     // test error.
                     if (minorVer != 1 || majorver != 2)
                     {
-                        itest2.UpdateTestResult(TestResult.TEST_ERROR);
+                        itest2.UpdateTestResult(TestResult.Error);
                         itest2.UpdateTestDesc(string.Format("TPR sent ID packet with Major version: {0}, Minor version: {1}", majorver, minorVer));
                     }
                 }

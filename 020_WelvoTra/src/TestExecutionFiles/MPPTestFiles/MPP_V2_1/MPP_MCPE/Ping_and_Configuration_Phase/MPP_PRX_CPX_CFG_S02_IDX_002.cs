@@ -84,7 +84,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_1.MPP_MCPE.Ping_and_Co
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestResult(TestResult.INCONCLUSIVE);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return status;
@@ -154,7 +154,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_1.MPP_MCPE.Ping_and_Co
             }
             else
             {
-                testRes.UpdateTestResult(TestResult.Failed);
+                testRes.UpdateTestResult(TestResult.FAIL);
                 testRes.UpdateTestDesc("Couldn't capture Id packet, please rerun the setup and verify");
             }
         }
@@ -179,16 +179,16 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_1.MPP_MCPE.Ping_and_Co
                 {
                     if (minorVersionTstVal >= MinorVersion_min && minorVersionTstVal <= MinorVersion_max)
                     {
-                        testRes.UpdateTestResult(TestResult.Passed);
+                        testRes.UpdateTestResult(TestResult.PASS);
                     }
                     else
                     {
-                        testRes.UpdateTestResult(TestResult.Failed);
+                        testRes.UpdateTestResult(TestResult.FAIL);
                     }
                 }
                 else
                 {
-                    testRes.UpdateTestResult(TestResult.Failed);
+                    testRes.UpdateTestResult(TestResult.FAIL);
                 }
                 // Updating Measurement Obj
                 testRes.TestDesc = $"The Major Version is set to {majorVersionTstVal}, and the Minor version is set to {minorVersionTstVal}" +
@@ -198,7 +198,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_1.MPP_MCPE.Ping_and_Co
             }
             else
             {
-                testRes.UpdateTestResult(TestResult.Failed);
+                testRes.UpdateTestResult(TestResult.FAIL);
                 testRes.UpdateTestDesc("Couldn't capture ID packet with major and minor version field");
             }
         }
@@ -213,12 +213,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_1.MPP_MCPE.Ping_and_Co
                 // Only a decoded value of exactly 1 passes.
                 if (extBitValue == 1)
                 {
-                    testRes.UpdateTestResult(TestResult.Passed);
+                    testRes.UpdateTestResult(TestResult.PASS);
                     testRes.UpdateTestDesc($"ID packet with [Ext] bit is set to 1");
                 }
                 else
                 {
-                    testRes.UpdateTestResult(TestResult.Failed);
+                    testRes.UpdateTestResult(TestResult.FAIL);
                     testRes.UpdateTestDesc($"ID packet with [Ext] bit is not set to 1.Obtained value:{extBitValue}");
                 }
                 // Updating Measurement Obj
@@ -226,7 +226,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_1.MPP_MCPE.Ping_and_Co
             }
             else
             {
-                testRes.UpdateTestResult(TestResult.Failed);
+                testRes.UpdateTestResult(TestResult.FAIL);
                 testRes.UpdateTestDesc("Couldn't capture ID packet with ext field");
             }
         }
