@@ -14,7 +14,6 @@ namespace Tests.WebApp
     /// <summary>
     /// Starts the web back end in-process in the C3:TPR mode (the appconfiguration.bin copied next to the
     /// test assembly), on loopback, and reads the application state through its HTTP API.
-    /// Run with MONO_IOMAP=all: the Host's folders are %HOMEDRIVE%\BRIVATRA\... (HOMEDRIVE "./").
     /// </summary>
     public class WebHostTests
     {
