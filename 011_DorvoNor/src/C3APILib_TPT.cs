@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System;
 using AppFrameWork;
+using WelriNo;
 
 namespace DorvoNor
 {
@@ -103,7 +104,7 @@ namespace DorvoNor
 
         public bool EnableOCP(bool enableOCP)
         {
-            return false;
+            return ObjCommonAPILib.SendCommand(TesterCommand.EnableOCP, enableOCP);
         }
 
         public bool PWM_Configuration(double operatingFrequency, ModeConfiguration mode, byte deadDelay, int dutyCycle, PingType ping)
@@ -300,12 +301,12 @@ namespace DorvoNor
 
         public bool PrxOffsetConfig(int offset1, int offset2)
         {
-            return false;
+            return ObjCommonAPILib.SendCommand(TesterCommand.PrxOffsetConfig, offset1, offset2);
         }
 
         public bool PrxParametersConfig(int enable_disable, int ttvPrints, int rawAdcRegVal)
         {
-            return false;
+            return ObjCommonAPILib.SendCommand(TesterCommand.PrxParametersConfig, enable_disable, ttvPrints, rawAdcRegVal);
         }
 
         public bool PrxCEPowerAssertion(int enable_disable)
@@ -397,7 +398,7 @@ namespace DorvoNor
 
         public bool PowerModeSelection(PowerModeSelection powerMode)
         {
-            return false;
+            return ObjCommonAPILib.SendCommand(TesterCommand.PowerModeSelection, powerMode);
         }
 
         public bool PutGainLinearization(bool isGainEnabled)
@@ -454,7 +455,7 @@ namespace DorvoNor
         /// </summary>
         public bool C3EPPTPTCountConfiguration(double value)
         {
-            return false;
+            return ObjCommonAPILib.SendCommand(TesterCommand.C3EPPTPTCountConfiguration, value);
         }
 
         /// <summary>
@@ -593,7 +594,7 @@ namespace DorvoNor
         /// 1 - Configure C3 stages
         public bool V2_SetModeAndState_Calib(byte attach, byte state, byte mode)
         {
-            return false;
+            return ObjCommonAPILib.SendCommand(TesterCommand.V2_SetModeAndState_Calib, attach, state, mode);
         }
 
         /// <summary>
@@ -609,7 +610,7 @@ namespace DorvoNor
         /// <param name="currentInHex">Current in Hex</param>
         public bool V2_SetCEHandlingAndCurrentConfig_Calib(byte ceValue, byte ceType, byte currentConfig, ushort currentInHex)
         {
-            return false;
+            return ObjCommonAPILib.SendCommand(TesterCommand.V2_SetCEHandlingAndCurrentConfig_Calib, ceValue, ceType, currentConfig, currentInHex);
         }
 
         /// <summary>
@@ -672,7 +673,7 @@ namespace DorvoNor
 
         public bool OpenLoopConfiguration_C3TPT(int enDisable, int modeConfig, int powerFlow, int dataCapture, int tWindow, int tOffset, int loopPwrData)
         {
-            return false; 
+            return ObjCommonAPILib.SendCommand(TesterCommand.OpenLoopConfiguration_C3TPT, enDisable, modeConfig, powerFlow, dataCapture, tWindow, tOffset, loopPwrData);
         }
 
         public bool PutFreqPhaseDutyCtrl(int freqPhaseDutyMode, double modeConfigVale)
