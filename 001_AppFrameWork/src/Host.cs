@@ -295,6 +295,7 @@ namespace AppFrameWork
                 m_ProgressValue = 0;
                 m_HostState = HostState.READY;
                 m_Host_APIState = false;
+                WelriNo.EthernetEngine.ConnectionChanged += c => EthernetConnectionStatus = c ? EthernetConnectionState.CONNECTED : EthernetConnectionState.DISCONNECTED;
                 m_DebugMode = DebugModeType.STATUS;
                 // HOMEDRIVE is expected in the form "X:". An unset variable or any other length
                 // falls back to drive C:, so the temp root becomes "C:\BRIVATRA\".

@@ -8,13 +8,34 @@ namespace AppFrameWork
     public enum PropertyItem
     {
         CS_LicenseList,
+        LicInfo = CS_LicenseList,
+        LIC_SERIAL_NOS = CS_LicenseList,
+        LicenseInfo = CS_LicenseList,
         CS_C3IpAddress,
+        IpAddress = CS_C3IpAddress,
+        QI_IP_ADDRESS = CS_C3IpAddress,
+        IP_ADDRESS_NAME = CS_C3IpAddress,
         CS_C3PortNumber,
+        PowerConfigString = CS_C3PortNumber,
+        QI_PORT_ADDRESS = CS_C3PortNumber,
         CS_TesterStatus,
+        Connected = CS_TesterStatus,
+        C3_HW_CONN_STAUS = CS_TesterStatus,
+        BOARD_CONNECTED = CS_TesterStatus,
+        HWConnectionStatus = CS_TesterStatus,
         CS_FirmwareVersion,
+        Firmware = CS_FirmwareVersion,
+        C3_FW_VERSION = CS_FirmwareVersion,
+        FirmwareVersion = CS_FirmwareVersion,
         CS_SerialNumber,
+        SerialNo = CS_SerialNumber,
+        C3_SERIAL_NO = CS_SerialNumber,
+        SerialNumber = CS_SerialNumber,
         CS_IPConfigType,
+        IP_ADDRESS_TYPE = CS_IPConfigType,
+        ConfigIPMethod = CS_IPConfigType,
         CS_IPAddressHistory,
+        LastIps = CS_IPAddressHistory,
         RG_ReportSaveLocation,
         RG_Manufacturer,
         RG_Model_Number,
@@ -30,8 +51,11 @@ namespace AppFrameWork
         TC_MOI_Certification,
         P_TemperatureValues,
         C3_CalibrationData,
+        CalibStartDT = C3_CalibrationData,
         C3TesterStatus,
         C3_CalibrationDueData,
+        CalibEndDT = C3_CalibrationDueData,
+        CALIBRATION_DUE = C3_CalibrationDueData,
         SOURCETYPE,
         LANE0_FILE,
         CC_LINE_CHANNEL,
@@ -130,16 +154,9 @@ namespace AppFrameWork
         , ShortFWversion = 117
         , BMCSerial = 118
         , ShowDMXControl = 119
-        , Connected = 121
-        , Firmware = 122
         , SYS_PROP_DEBUG_RECT_FEM_LOG_FLAG = 155
         , TGUDisplayReceivedPowerStatus = 257
         , AWGFrequencyChange_DitherMode = 415
-        , SerialNo = 123
-        , IpAddress = 124
-        , PowerConfigString = 125
-        , CalibStartDT = 126
-        , LicInfo = 128
         , Enable_Plot_CSV_Log = 129
         , SYS_PROP_DEBUG_DSP_LOG_FLAG = 147
         , LatestRunPath = 130
@@ -160,7 +177,6 @@ namespace AppFrameWork
         , SYS_PROP_DEBUG_LOG_FLAG = 146
         , GRL_MPP_FW_VER = 214
         , SYS_PROP_DEBUG_PACKET_DECODER_LOG_FLAG = 148
-        , LIC_SERIAL_NOS = 160
         , TemperatureByThermomul = 192
         , SYS_PROP_DEBUG_EN_SEND_I2C = 150
         , SYS_PROP_DEBUG_EN_RCV_BMC_PKTS = 151
@@ -173,13 +189,8 @@ namespace AppFrameWork
         , SYS_PROP_DEBUG_I2C_READ_TIME_DELAY_mS = 157
         , DUTRemarks = 133
         , EXERCISER_CFG_WRITE_CONFIRM = 159
-        , C3_HW_CONN_STAUS = 161
-        , C3_FW_VERSION = 162
-        , C3_SERIAL_NO = 163
         , Calibration_Date = CalibrationDate
         , C3_DATA_AVAILABILE = 164
-        , QI_IP_ADDRESS = 165
-        , QI_PORT_ADDRESS = 166
         , CalibrationDate = C3_CalibrationData
         , CALIBRATION_DATE = CalibrationDate
         , ThermistorPlacementOutsideDUTEnable = 270
@@ -187,7 +198,6 @@ namespace AppFrameWork
         , READ_SHORT_FIXTURE_FW_VERSION = 170
         , QiModeWorking = 171
         , CaptureSignalCaptureFile = 172
-        , CALIBRATION_DUE = 168
         , isAuthentication = 174
         , EnablePlotLogs = 173
         , ExerciserRetainValue = 175
@@ -215,10 +225,7 @@ namespace AppFrameWork
         , IS_THERMOMUX_ENABLED = 199
         , TemperatureStreamEnable = 200
         , HwEloadFwVersion = 201
-        , IP_ADDRESS_TYPE = 203
-        , BOARD_CONNECTED = 204
         , BOARD_FWMODE = 205
-        , IP_ADDRESS_NAME = 206
         , MAC_Address = 207
         , MACAddress = MAC_Address
         , Unpopulated_Slot_Number = 208
@@ -230,7 +237,6 @@ namespace AppFrameWork
         , BOARD_FW_VERSION = 216
         , ELOAD_FW_VERSION = 217
         , BOARD_SITE_CONNECTED = 219
-        , LicenseInfo = 220
         , ThermalCutOffTemp = 221
         , LastCalibrationDate = 222
         , Enable_GuaranteedPower = Enable_Guaranteed_Power
@@ -345,13 +351,10 @@ namespace AppFrameWork
         , DevMode = 329
         , qaModeTest = 331
         , DisableCalibrationPhaseTimeOut = Disable_CalibrationPhase_Timeout
-        , FirmwareVersion = 333
         , dOscillationswing = 177
         , EnableOCPp = 334
         , PTM_PPS_Version = 335
-        , ConfigIPMethod = 337
         , Skip_negotiation = 314
-        , HWConnectionStatus = 338
         , CurrentTestCase = 339
         , HWPPSVersion = 341
         , BootOSVersion = 343
@@ -362,7 +365,6 @@ namespace AppFrameWork
         , HardwareVersion = 348
         , TurnOffTPRpowerAfterTestcase = 280
         , AutomationSWL = 350
-        , SerialNumber = 202
         , C3_ServerLicense = 351
         , SupportedPowerProfile = 352
         , C3_SupportedCTProfile = 353
@@ -393,7 +395,6 @@ namespace AppFrameWork
         , RandomResTrigSelectionChangeEvent = 378
         , Calib_FODResistance_Loadswitch = 379
         , Calib_K_FOD_QIFullLoadSwitchChange = 380
-        , CalibEndDT = 127
         , EnableFirmwarecheck = 381
         , EnableDither = 382
         , EnableDither128kHz = 383
@@ -405,7 +406,6 @@ namespace AppFrameWork
         , DisableCPDitherCal = 389
         , UnitTestCaseList = 266
         , DisableCoilPresentshort = 390
-        , LastIps = 120
         , EnableWPT_ModelSub = 392
         , UseCommonCTSB = 394
         , CommonCTSB_Value = 395

@@ -72,7 +72,7 @@ namespace TelroTra
             bool calibrationRead = false;
             try
             {
-                if (FWAppObj.FWHost.AppMode == AppModule.TPR)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                     calibrationRead = BoardCaliData.LoadSysDataFromFRAM();
                 else if (BoardCaliData_Mpp != null)
                     calibrationRead = BoardCaliData_Mpp.LoadSysDataFromFRAM();

@@ -2806,6 +2806,8 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.BOARD_FWMODE, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.SerialNumber, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.IP_ADDRESS_NAME, typeof(string), "192.168.255.1", "192.168.255.1"));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LastIps, typeof(List<string>), new List<string>(), new List<string>()));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.PowerConfigString, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.MAC_Address, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Unpopulated_Slot_Number, typeof(List<string>), new List<string>(), new List<string>()));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LICENSE_MSG, typeof(string), "", ""));
@@ -2823,6 +2825,7 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ThermalCutOffTemp, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LastCalibrationDate, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CalibrationDate, typeof(string), "", ""));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CalibEndDT, typeof(string), "", ""));
                 // The current value starts at EPP_PPP_1_3_4_0, while the default argument is
                 // EPP_1_3_1. These two differ.
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.currentQIAppmode, typeof(QIAppMode), QIAppMode.EPP_PPP_1_3_4_0, QIAppMode.EPP_1_3_1));

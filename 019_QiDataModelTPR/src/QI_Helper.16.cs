@@ -134,7 +134,7 @@ namespace QiDataModelTPR
         /// TPR. The prompts always return OK. Any exception, whether from the database lookup or
         /// from showing a message, is logged and turned into Cancel.
         /// </summary>
-        public DialogResult Show230FOMessages(ComplianceTestEnum TestCaseEnum, TestCaseAttributes RequiredAttribute)
+        public DialogResult Show230FOMessages(ComplianceTestEnum TestCaseEnum, TestCaseAttributes RequiredAttribute = TestCaseAttributes.RFO_POSITION_C3_TPR)
         {
             try
             {

@@ -260,7 +260,7 @@ namespace QiDataModelTPR
         /// message and its last falling below that level near stopmsg. Returns the plain message
         /// span when no samples are read.
         /// </summary>
-        public double Get50perStabletime(QIMsg Startmsg, QIMsg stopmsg, bool isheaderStart, bool isEndofPacket=false)
+        public double Get50perStabletime(QIMsg Startmsg, QIMsg stopmsg, bool isheaderStart = false, bool isEndofPacket=false)
         {
             double stabletime = -1;
             // The search start is the message start by default. isheaderStart moves it to the

@@ -260,6 +260,25 @@ namespace QiDataModelTPR
             return dT_terminate;
         }
         /// <summary>
+        /// 8.1.x illegal-packet check: finds the packet of msgType the tester sent (decoded element
+        /// MsgResults_x equal to actualvalue; -1 takes the first of that type) and judges T_terminate
+        /// from its end up to the next digital ping. ObjComm is the measurement list or the
+        /// QI_TesterCommCfg whose measurement list takes the reading.
+        /// </summary>
+        public void Validate812(QIvalidationhelper qIvalidationhelper, QITestResult qITest, MsgType msgType, int actualvalue, MsgDecodedEnum MsgResults_x = MsgDecodedEnum.NONE, object ObjComm = null)
+        {
+            List<Measurement> measurements = ObjComm as List<Measurement> ?? (ObjComm as QI_TesterCommCfg)?.m_MeasurementObj;
+            QIMsg illegalPkt = GetExpectedQIMessage(qIvalidationhelper.qIMsgs, msgType, MsgResults_x, actualvalue);
+            QIMsg nextPing = illegalPkt == null ? null : qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.DPING && x.dStartTime > illegalPkt.dStopTime);
+            if (nextPing == null)
+            {
+                qITest.UpdateTestResult(TestResult.FAIL);
+                qITest.UpdateTestDesc(illegalPkt == null ? "Tester unable to send Expected Message." : "Power Transmitter did not remove the power signal after the illegal packet", -1);
+                return;
+            }
+            GetT_terminate(qITest, nextPing, illegalPkt, measurements);
+        }
+        /// <summary>
         /// This method is to calculate the terminate time from coil voltage assertion
         /// </summary>
         /// <param name="qITest"></param>
@@ -444,7 +463,7 @@ namespace QiDataModelTPR
         /// <param name="qIPhase"></param>
         /// <param name="preamblebits"></param>
         /// <returns></returns>
-        public bool ValidatePreamble(QITestResult Qitestobj, QIPhaseControl qIPhase, int preamblebits)
+        public bool ValidatePreamble(QITestResult Qitestobj, QIPhaseControl qIPhase, int preamblebits = 11)
         {
             bool iStatus = false;
             for (int i = 0; i < qIPhase.qIMsgs.Count; i++)

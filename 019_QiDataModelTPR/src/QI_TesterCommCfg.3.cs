@@ -184,7 +184,7 @@ namespace QiDataModelTPR
         /// skipped, or, if isSkipiftestStop is set, when exactly one TestEnded assertion is seen.
         /// Exceptions are logged and never rethrown.
         /// </summary>
-        public void WaitFor(int waitTimeMilli, List<AssersionMsg> FwMsgs = null, bool isSkipiftestStop = true,
+        public void WaitFor(int waitTimeMilli = 500, List<AssersionMsg> FwMsgs = null, bool isSkipiftestStop = true,
             int iprevind = 0, StatusMessage StatusmsgData = null,bool ReadSsValue = false)
         {
             try

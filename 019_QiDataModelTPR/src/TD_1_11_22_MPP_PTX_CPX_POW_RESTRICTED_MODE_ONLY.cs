@@ -173,10 +173,10 @@ namespace QiDataModelTPR
                                                                         // The rounded value is used only in the description.
                                                                         // The range test uses the unrounded frequency, so
                                                                         // 360.544 fails even though it prints as 360.54.
-                                                                        double operatingfrequency = Math.Round(Fop.F_operatingFreq_KHz, 2);
+                                                                        double operatingfrequency = Math.Round(Fop.F_operatingFreq_kHz, 2);
                                                                         // The inclusive band is 360 kHz plus or minus 0.54
                                                                         // kHz, that is plus or minus 0.15 percent.
-                                                                        if (Fop.F_operatingFreq_KHz >= 359.46 && Fop.F_operatingFreq_KHz <= 360.54)
+                                                                        if (Fop.F_operatingFreq_kHz >= 359.46 && Fop.F_operatingFreq_kHz <= 360.54)
                                                                         {
                                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(FOP_Value, Fop, string.Format("Measured operating frequency  {0}KHz in expected Range (359.46KHz to 360.54KHz)",operatingfrequency));
                                                                             FOP_Value.UpdateTestResult(TestResult.PASS);

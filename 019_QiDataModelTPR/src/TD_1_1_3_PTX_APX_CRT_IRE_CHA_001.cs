@@ -62,7 +62,7 @@ namespace QiDataModelTPR
 
                     // Only the first helper is read by ValidateTest(), so one run per instance is
                     // assumed.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.COMPULSORY, CoilType.SECONDARY_PTU));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.COMPULSORY, CoilType.SECONDARY_PTU));
 
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                 }

@@ -48,7 +48,7 @@ namespace QiDataModelTPR
                     // Uses the authentication-specific wait, unlike the other cases.
                     ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.COMPULSORY, CoilType.SECONDARY_PTU));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.COMPULSORY, CoilType.SECONDARY_PTU));
                 }
 
                 ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);

@@ -218,7 +218,7 @@ namespace QiDataModelTPR
                             qITestResult.AddTest(OperatingFreqtestresult);
                             return blstatus;
                         }
-                        OperatingFreq = mostDominantOperatingFrequencymsg.F_operatingFreq_KHz;
+                        OperatingFreq = mostDominantOperatingFrequencymsg.F_operatingFreq_kHz;
                         // A value of -1 means the message carried no frequency. That is reported
                         // as SKIP rather than checked against the limits.
                         if (OperatingFreq == -1)
@@ -385,7 +385,7 @@ namespace QiDataModelTPR
                             qITestResult.AddTest(OperatingFreqtestresult);
                             return blstatus;
                         }
-                        OperatingFreq = mostDominantOperatingFrequencymsg.F_operatingFreq_KHz;
+                        OperatingFreq = mostDominantOperatingFrequencymsg.F_operatingFreq_kHz;
                         if (OperatingFreq == -1)
                         {
                             OperatingFreqtestresult.UpdateTestResult(TestResult.SKIPPED);

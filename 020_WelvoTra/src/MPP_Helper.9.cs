@@ -167,7 +167,7 @@ namespace WelvoTra
         #endregion
 
         #region TCParams Update
-        public bool UpdateTestCaseValParams(TestCaseDetails testObj, QIvalidationhelper qiVal, int testCond)
+        public bool UpdateTestCaseValParams(TestCaseDetails testObj, QIvalidationhelper qiVal, int testCond = -1)
         {
             bool retVal = false;
             QIvalidationhelper QiDataPkt = null;

@@ -14,6 +14,7 @@ namespace WelvoTra
         public static bool isMultipleCondition = false;
         public static int subTestId=1;
         public static int noOfTestCaseSel=1;
+        public static int RepeatCnt = 1;
         public static bool validateSeqFlow=false;
         public static bool isMainCheckReq=false;
         public static  ExpPhaseValidationParam expPhaseValParam;

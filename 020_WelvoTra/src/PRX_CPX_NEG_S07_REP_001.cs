@@ -39,7 +39,7 @@ namespace WelvoTra
 					ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
 					//update the result helpers from modified msg field
-					qIvalidationhelpers.Add(new QIvalidationhelper((List<QIMsg>)ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), testCase.TestResultObject.TestCoilType));
+					qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), testCase.TestResultObject.TestCoilType));
 
 
 				}

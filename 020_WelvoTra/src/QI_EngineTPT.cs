@@ -1948,6 +1948,7 @@ namespace WelvoTra
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.FirmwareVersion, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.SerialNumber, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.IpAddress, typeof(string), "192.168.255.1", "192.168.255.1"));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.LastIps, typeof(List<string>), new List<string>(), new List<string>()));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.MACAddress, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CurrentTestCase, typeof(List<string>), new List<string>(), new List<string>()));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CurrentTestID, typeof(string), "", ""));

@@ -15,7 +15,7 @@ namespace Tests.WebApp
     /// Starts the web back end in-process in the C3:TPR mode (the appconfiguration.bin copied next to the
     /// test assembly), on loopback, and reads the application state through its HTTP API.
     /// </summary>
-    public class WebHostTests
+    public partial class WebHostTests
     {
         [Fact]
         public void GetAppStateReturnsTheHostStateThroughHttp()

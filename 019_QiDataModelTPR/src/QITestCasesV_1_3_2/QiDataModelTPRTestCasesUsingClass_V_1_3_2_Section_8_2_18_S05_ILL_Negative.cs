@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> addtional_testcases_bytes = new List<byte>();
                 // The additional-test bytes come from the enum first. The extra byte is appended
                 // after them, so it must stay last.
-                addtional_testcases_bytes = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3._0X00000016, -1);
+                addtional_testcases_bytes = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3._0X00000016, -1);
                 addtional_testcases_bytes.Add(0x55);
                 // 18 and section 8 match the 8_2_18 numbering in the class name. The additional
                 // bytes are passed positionally after the named arguments.
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> addtional_testcases_bytes = new List<byte>();
                 // The additional-test bytes come from the enum first. The extra byte for this case
                 // is appended after them, so it must stay last.
-                addtional_testcases_bytes = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3._0X00000015, -1);
+                addtional_testcases_bytes = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3._0X00000015, -1);
                 addtional_testcases_bytes.Add(0x33);
                 ObjComm.StartTestCase_V_1_3(18, CoilType.PTX, _SectionID: SectionID._8, TestCallbackCheck: false, SelectDSP: true, additional_testcases_bytes, BatteryMonitorEnable: false);
                 ObjComm.Pol_UserInteractions(TestAction.AcquireQIHardwareHandshake, CoilType.PTX, true, true, false);
@@ -538,7 +538,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> addtional_testcases_bytes = new List<byte>();
                 // Unlike the ADT and DSR cases, no byte is appended here; the enum bytes are sent
                 // unchanged.
-                addtional_testcases_bytes = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3._0X00000900, -1);
+                addtional_testcases_bytes = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3._0X00000900, -1);
                 // 18 and section 8 match the 8_2_18 numbering in the class name.
                 ObjComm.StartTestCase_V_1_3(18, CoilType.PTX, _SectionID: SectionID._8, TestCallbackCheck: false, SelectDSP: true, additional_testcases_bytes, BatteryMonitorEnable: false);
                 ObjComm.Pol_UserInteractions(TestAction.AcquireQIHardwareHandshake, CoilType.PTX, true, true, false);

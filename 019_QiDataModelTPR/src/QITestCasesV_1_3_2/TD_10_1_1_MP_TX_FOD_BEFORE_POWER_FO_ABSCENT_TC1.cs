@@ -53,13 +53,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (testCase.TestResultObject.m_IsSelected == true)
                 {
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
-                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.TPR_CoilB_1);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.TPR_1B);
                     // Reference Q factor and resonance frequency are set here. ValidateTest reads
                     // them back from the helper to build the expected FOD values, so they must be
                     // configured before the capture.
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureRefQ_Factor(false, 10.0);
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureResonanse_Freq(true, 2);
-                    ObjComm.StartTestCase_V_1_3(1, CoilType.TPR_CoilB_1, SectionID.Section_15_5_1_1, true);
+                    ObjComm.StartTestCase_V_1_3(1, CoilType.TPR_1B, SectionID.Section_15_5_1_1, true);
                     var dialog = FWAppObj.FWHost.ShowMessage("Place the TPR#1F coil on the BSUT and click Ok ", FWAppObj.FWHost.AppDisplayName);
                     // If the operator cancels, no helper is added, and ValidateTest then reports
                     // NOT_TESTED.
@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // FOD packet and a control error) before the captured messages are
                         // snapshotted.
                         ObjComm.waitforvalidMsgs(60, 300, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.completecompliance, CoilType.TPR_CoilB_1));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.completecompliance, CoilType.TPR_1B));
                     }
                 }
                 ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -110,8 +110,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult negoTestResult = new QITestResult("TD_10_1_1 : Verify Negotiation Phase", 1);
                 QITestResult qiTestResult = new QITestResult("TD_10_1_1 : Verify Response of both FOD status packets", 2);
                 QITestResult FodTestCaseResult = new QITestResult("TD_10_1_1 : Verify FOD packets", 3);
-                double QFactor = this.ObjComm.objhelper.updateCoilQFactor(CoilType.TPR_CoilB_1);
-                double ResFreq = this.ObjComm.objhelper.updateCoilResonenseFreq(CoilType.TPR_CoilB_1);
+                double QFactor = this.ObjComm.objhelper.updateCoilQFactor(CoilType.TPR_1B);
+                double ResFreq = this.ObjComm.objhelper.updateCoilResonenseFreq(CoilType.TPR_1B);
                 QIPhaseControl requiredNegoPhase = null;
                 // The search first looks for a negotiation phase holding a FOD packet with
                 // selector 1, then falls back to selector 0, so either packet alone is enough to

@@ -86,7 +86,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     tempreached = true;
                                     tmperror = true;
                                     ObjComm.StartTestCase_V_1_3(2, coilType, SectionID.Section_11_6_1_4, true, true, null, false, -1, true);
-                                    ObjComm.Pol_UserInteractions(TestAction.SetFODQF, CoilType.TPR_CoilA_1, true, true);
+                                    ObjComm.Pol_UserInteractions(TestAction.SetFODQF, CoilType.TPR_1A, true, true);
                                     // Max-temperature tracking is enabled only around the long
                                     // wait, so TMax covers just the power-transfer run.
                                     FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;

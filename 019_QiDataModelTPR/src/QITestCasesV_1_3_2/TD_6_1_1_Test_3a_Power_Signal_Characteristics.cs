@@ -251,7 +251,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        dOpfreq = freqMsg.F_operatingFreq_KHz;
+                        dOpfreq = freqMsg.F_operatingFreq_kHz;
                         ModuleHelperTPR.Map_TestResult_Index_Timing(operFreq, freqMsg.GlobalPktIndex, freqMsg.dStartTime, freqMsg.dStartTime);
                     }
 
@@ -576,7 +576,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        dOpfreq = freqMsg.F_operatingFreq_KHz;
+                        dOpfreq = freqMsg.F_operatingFreq_kHz;
                         ModuleHelperTPR.Map_TestResult_Index_Timing(operFreq, freqMsg.GlobalPktIndex, freqMsg.dStartTime, freqMsg.dStartTime);
                     }
 

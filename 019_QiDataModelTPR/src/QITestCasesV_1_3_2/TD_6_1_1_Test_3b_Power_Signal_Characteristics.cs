@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITestResult.AddTest(testStep_s_1, true);
                         return false;
                     }
-                    dMeasFreq = objfreq.F_operatingFreq_KHz;
+                    dMeasFreq = objfreq.F_operatingFreq_kHz;
                     // A frequency of -1 means the message carries no frequency. It is handled the
                     // same way as having no message.
                     if (dMeasFreq == -1)
@@ -332,7 +332,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITestResult.AddTest(testStep_s_1, true);
                         return false;
                     }
-                    dMeasFreq = objfreq.F_operatingFreq_KHz;
+                    dMeasFreq = objfreq.F_operatingFreq_kHz;
                     if (dMeasFreq == -1)
                     {
                         testStep_s_1.UpdateTestResult(TestResult.NotTested);

@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         return false;
                     }
 
-                    dfreq = (objAssersionMsg1).F_operatingFreq_KHz;
+                    dfreq = (objAssersionMsg1).F_operatingFreq_kHz;
 
                     if (dfreq == -1)
                     {
@@ -365,7 +365,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         return false;
                     }
 
-                    dfreq = (objAssersionMsg1).F_operatingFreq_KHz;
+                    dfreq = (objAssersionMsg1).F_operatingFreq_kHz;
 
                     // A frequency of -1 is treated as "not measured", not as an out-of-range
                     // value.

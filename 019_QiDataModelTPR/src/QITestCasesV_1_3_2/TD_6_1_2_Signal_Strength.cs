@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         // Exactly one helper is added per run. ValidateTest reads only index 0 of
                         // this list.
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.None, cointype));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, cointype));
                     }
                     else
                     {
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             qITest.AddTest(measureActualF_opping, true);
                             return false;
                         }
-                        dactualopfreq = am_freq.F_operatingFreq_KHz;
+                        dactualopfreq = am_freq.F_operatingFreq_kHz;
                         // The range check is strict on both ends, so a frequency equal to
                         // dMinvalue or dmaxvalue counts as out of range. An out of range value
                         // makes the code try the next source.
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // dereferenced without a null check, so a missing message throws, and
                             // the outer catch then logs the error and returns false.
                             am_freq = m_ObjComm.objhelper.GetFrequencymsg(qIvalidationhelper.FWassersionMsgs, q_SS.iMsgInd, out T_start, MsgType.PingfrequencyV3);
-                            dactualopfreq = am_freq.F_operatingFreq_KHz;
+                            dactualopfreq = am_freq.F_operatingFreq_kHz;
                             if (dactualopfreq > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dactualopfreq < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue)
                             {
 

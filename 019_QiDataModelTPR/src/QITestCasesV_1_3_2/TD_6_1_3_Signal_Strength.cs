@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            dfreqKHZ = fSKfreqMsg.F_operatingFreq_KHz;
+                            dfreqKHZ = fSKfreqMsg.F_operatingFreq_kHz;
                             if (!(dfreqKHZ > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dfreqKHZ < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue))
                             {
                                 // The FreqPkt value fell outside the transmitter limits, so the
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // is dereferenced without a null check, so a missing packet ends
                                 // in the catch block and no frequency result is added.
                                 fSKfreqMsg = m_ObjComm.objhelper.GetFrequencymsg(qIvalidationhelper.FWassersionMsgs, pingRespData.iMsgInd, out timestamp, MsgType.PingFreqPkt);
-                                dfreqKHZ = fSKfreqMsg.F_operatingFreq_KHz;
+                                dfreqKHZ = fSKfreqMsg.F_operatingFreq_kHz;
                                 if (!(dfreqKHZ > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dfreqKHZ < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue))
                                 {
                                     FSKEyeData endTimeData = new FSKEyeData();

@@ -167,7 +167,7 @@ public class TD_6_1_4_Signal_Strength:iTestCase
                         qITest.AddTest(testOperationFreq);
                         return bRes;
                     }
-                    dMsgdata = frAssertion.F_operatingFreq_KHz;
+                    dMsgdata = frAssertion.F_operatingFreq_kHz;
                     // The limits are exclusive at both ends and come from the lookup entry for the
                     // current transmitter type; a value equal to either limit counts as out of
                     // range.
@@ -178,7 +178,7 @@ public class TD_6_1_4_Signal_Strength:iTestCase
                         // packet is used. Its result is dereferenced without a null check, so a
                         // missing message ends up in the catch block.
                         frAssertion = ObjComm.objhelper.GetFrequencymsg(qIvalidationhelper.FWassersionMsgs, ssmsgTPR.iMsgInd, out dMsgdataTime, MsgType.EPPoperatingFreqincase2);
-                        dMsgdata = frAssertion.F_operatingFreq_KHz;
+                        dMsgdata = frAssertion.F_operatingFreq_kHz;
                         if (!(dMsgdata > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dMsgdata < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue))
                         {
                             FSKEyeData fSKEyeDataFirstInstance = new FSKEyeData();

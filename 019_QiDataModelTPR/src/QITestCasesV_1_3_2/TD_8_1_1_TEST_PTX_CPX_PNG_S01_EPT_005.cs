@@ -58,7 +58,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte>   enumBytes = new List<byte>();
 
 
-                enumBytes = ObjComm.EnumDecodeV_1_3( QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.QITC_TD_8_1_1_TEST_PTX_CPX_PNG_S01_EPT_005);//-1
+                enumBytes = ObjComm.EnumDecodeV_1_3( AppFrameWork.AdditionalTestcasesEnum_V_1_3.QITC_TD_8_1_1_TEST_PTX_CPX_PNG_S01_EPT_005);//-1
 
                 ObjComm.StartTestCase_V_1_3   (1, CoilType.PRIMARY_COIL, SectionID.TEST_CASE_TPR_11, false, true, enumBytes);
                 // START_TESTCASE must be sent before END_TESTCASE, and both must come after

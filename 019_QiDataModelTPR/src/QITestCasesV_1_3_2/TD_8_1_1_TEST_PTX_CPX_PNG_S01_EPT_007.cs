@@ -51,7 +51,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Selects this case's bytes, which must be paired with reason code 6 in
                 // ValidateTest.
-                enumBytes = ObjComm.EnumDecodeV_1_3( QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.QITC_TD_8_1_1_TEST_PTX_CPX_PNG_S01_EPT_007);//-1
+                enumBytes = ObjComm.EnumDecodeV_1_3( AppFrameWork.AdditionalTestcasesEnum_V_1_3.QITC_TD_8_1_1_TEST_PTX_CPX_PNG_S01_EPT_007);//-1
 
                 ObjComm.StartTestCase_V_1_3   (1, CoilType.PRIMARY_COIL, SectionID.TEST_CASE_TPR_11, false, true, enumBytes);
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.START_TESTCASE, CoilType.PRIMARY_COIL,true );

@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Waits up to the one-minute delay for the ADT/2o status message to appear.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // One snapshot per selected run; ValidateTest reads index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.Mandatory, AppFrameWork.CoilType.Primary));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Mandatory, AppFrameWork.CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             // Always returns false; the result is judged later.
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Validate812 checks for ADT2o messages using the mandatory-or-ignored decode
                 // rule.
                 ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.ADT2o, -1,
-                    AppFrameWork.MsgDecodedEnum.MANDAORIGNORED, objComm: ObjComm);
+                    AppFrameWork.MsgDecodedEnum.MANDAORIGNORED, ObjComm: ObjComm);
  
             }
             catch (Exception ex)

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only this single helper is added, and ValidateTest reads index 0. An unselected
                 // run leaves the list empty, which leads to manual evaluation.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.Mandatory, AppFrameWork.CoilType.Primary));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Mandatory, AppFrameWork.CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             // Always returns false. The verdict is set later by ValidateTest through the test
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Validate812 checks that a Proprietary/7 message appears with the
                 // mandatory-or-ignored decode rule and writes the outcome into the test result
                 // object.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Proprietary7, -1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED, objComm: ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Proprietary7, -1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED, ObjComm: ObjComm);
  
             }
             catch (Exception ex)

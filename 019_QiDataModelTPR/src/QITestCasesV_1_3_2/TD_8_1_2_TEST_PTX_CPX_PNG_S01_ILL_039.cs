@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // EnumDecodeV_1_3 supplies the leading bytes for this case. The appended bytes
                 // must follow them, so the order of these two lines matters.
-                payload = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.TestCase_XID_8_1_2);
+                payload = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.TestCase_XID_8_1_2);
                 // UpdatePayload with 129 supplies the body bytes. The same pattern appears in the
                 // sibling cases with their own values.
                 payload.AddRange(ObjComm.objhelper.UpdatePayload((int)129));
@@ -74,7 +74,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // A single snapshot is captured per run. ValidateTest only ever reads the first
                 // entry.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.Mandatory, AppFrameWork.CoilType.Primary));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Mandatory, AppFrameWork.CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             // The return value carries no verdict; results come from ValidateTest.
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The check targets ExtIdentification messages under the mandatory-or-ignored
                 // decode rule, with the result written to TestResultObject.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.ExtIdentification, -1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED, objComm: ObjComm); 
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.ExtIdentification, -1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED, ObjComm: ObjComm); 
  
             }
             catch (Exception ex)

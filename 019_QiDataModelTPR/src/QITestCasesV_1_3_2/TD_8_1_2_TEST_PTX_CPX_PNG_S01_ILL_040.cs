@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The decoded enum bytes must lead the payload. UpdatePayload output is appended
                 // after them, never before.
-                payload = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.TestCase_PPP_8_1_2);
+                payload = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.TestCase_PPP_8_1_2);
                 payload.AddRange(ObjComm.objhelper.UpdatePayload((int)132));
 
                 // The arguments match the other TD_8_1_2 cases: primary coil and operational-data
@@ -74,7 +74,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Exactly one snapshot is added per selected run. The validation step reads index
                 // 0 only.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.Mandatory, AppFrameWork.CoilType.Primary));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Mandatory, AppFrameWork.CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             // Always returns false; the verdict lives in the test result object.
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Validate812 checks for Proprietary8 under the mandatory-or-ignored decode rule
                 // and stores the outcome in TestResultObject.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Proprietary8, -1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED, objComm: ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Proprietary8, -1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED, ObjComm: ObjComm);
  
             }
             catch (Exception ex)

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The leading bytes come from the PR_P_12 enum entry and must stay ahead of the
                 // appended body.
-                payload = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.TestCase_PR_P_12_8_1_2);
+                payload = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.TestCase_PR_P_12_8_1_2);
                 // The value 164 selects the body bytes passed to UpdatePayload. Each sibling case
                 // passes a different value.
                 payload.AddRange(ObjComm.objhelper.UpdatePayload((int)164));
@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // seen.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // One snapshot per run; the validation step reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.Mandatory, AppFrameWork.CoilType.Primary));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Mandatory, AppFrameWork.CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             // Always returns false; the pass or fail is decided in ValidateTest.
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The check targets Proprietary12 messages using the mandatory-or-ignored decode
                 // rule.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Proprietary12, -1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED, objComm: ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Proprietary12, -1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED, ObjComm: ObjComm);
  
             }
             catch (Exception ex)

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The PR_P_16 enum bytes must lead the payload. The body returned by UpdatePayload
                 // is appended after them.
-                payload = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.TestCase_PR_P_16_8_1_2);
+                payload = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.TestCase_PR_P_16_8_1_2);
                 // The value 196 selects this case's body bytes, distinct from the values used by
                 // the sibling cases.
                 payload.AddRange(ObjComm.objhelper.UpdatePayload((int)196));
@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // status message.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // A single snapshot is stored, and ValidateTest reads only the first element.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.Mandatory, AppFrameWork.CoilType.Primary));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Mandatory, AppFrameWork.CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             // The return value is always false; the verdict comes from ValidateTest.
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Validate812 checks for Proprietary16 under the mandatory-or-ignored decode rule
                 // and writes the verdict into TestResultObject.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Proprietary16, -1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED, objComm: ObjComm); 
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Proprietary16, -1, AppFrameWork.MsgDecodedEnum.MANDAORIGNORED, ObjComm: ObjComm); 
  
             }
             catch (Exception ex)

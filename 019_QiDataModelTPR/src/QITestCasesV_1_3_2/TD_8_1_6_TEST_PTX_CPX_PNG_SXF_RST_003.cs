@@ -36,7 +36,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //Test Case Implementation
                 List<byte> additional = new List<byte>();
                 // The decoded extra test bytes are passed into StartTestCase_V_1_3 for scenario 8.
-                additional = ObjComm.EnumDecodeV_1_3( QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.AV_9_1_28, -1);
+                additional = ObjComm.EnumDecodeV_1_3( AppFrameWork.AdditionalTestcasesEnum_V_1_3.AV_9_1_28, -1);
 
                 // Scenario 8 targets the GRQ/cap request; latestversion picks the newer tester
                 // protocol.

@@ -42,7 +42,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> additional = new List<byte>();
                 // The returned bytes are never passed on in this test; StartTestCase_V_1_3 below
                 // is called without them.
-                additional = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.AV_9_1_28, -1);
+                additional = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.AV_9_1_28, -1);
 
                 List<QiPacket> lstpackets = new List<QiPacket>();
                 // A single packet is looped by the tester before the test case starts.

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QiPacket newqipkt = new QiPacket(2.8, 0x00, 0x00, 0x00);
                 lstqipkt.Add(newqipkt);
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.Ping, lstqipkt);
-                ObjComm.StartTestCase_V_1_3(ID: 10, coilType: CoilType.HTX_CPX, section: SectionID.ContractPhase, isCompliance: false, applySRQ: false, lstcustPkts: null, isSpecEnhanced: false);
+                ObjComm.StartTestCase_V_1_3(ID: 10, coilType: CoilType.HTX_CPX, ID: SectionID.ContractPhase, isCompliance: false, applySRQ: false, lstcustPkts: null, isSpecEnhanced: false);
                 ObjComm.Pol_UserInteractions(TestAction.Pause);
                 ObjComm.Pol_UserInteractions(TestAction.Continue_HS, CoilType.HTX_CPX);
                 // Waits up to 180 against the status message from AddStatusMsgs, which looks for

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> param = new List<byte>();
                 // The decoded enum bytes are the parameter block that tells the tester which
                 // illegal packet to inject; it replaces the empty list made on the line above.
-                param = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.WPID_hi_Illegal_Packet);
+                param = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.WPID_hi_Illegal_Packet);
 
                 // Test number 17 in section 8 on the PTx coil; the two flags and param go to
                 // StartTestCase_V_1_3 unchanged.

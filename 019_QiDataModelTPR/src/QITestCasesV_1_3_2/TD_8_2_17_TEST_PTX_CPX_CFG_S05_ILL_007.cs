@@ -50,7 +50,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 List<byte> param = new List<byte>();
                 // Selects the WPID/lo illegal-packet parameter block for the tester.
-                param = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.WPID_lo_Illegal_Packet);
+                param = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.WPID_lo_Illegal_Packet);
 
                 ObjComm.StartTestCase_V_1_3(17, CoilType.PTx, SectionID._8, false, true, param);
                 ObjComm.Pol_UserInteractions(TestAction.RepositionCoil, CoilType.PTx);

@@ -42,7 +42,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> _additionalsettings = new List<byte>();
                 // The Illegal3 setting makes the tester send an FOD packet, shown as FOD/qf, after
                 // the configuration packet.
-                _additionalsettings = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.Test_PTx_Configuration_S5_Illegal3_in_InPowerTransfer);
+                _additionalsettings = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.Test_PTx_Configuration_S5_Illegal3_in_InPowerTransfer);
                 /*****  SET UP THE TEST *****/
                 ObjComm.StartTestCase_V_1_3(18, CoilType.PRIMARY_COIL, SectionID.PTX_In_Power_Transfer, false, true, _additionalsettings);
 

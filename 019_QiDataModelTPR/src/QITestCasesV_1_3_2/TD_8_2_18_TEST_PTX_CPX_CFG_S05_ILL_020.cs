@@ -42,7 +42,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> _additionalsettings = new List<byte>();
                 // The Illegal2 setting makes the tester send the combined charge status and
                 // hold-off packet, shown as WPID/hi, after the configuration packet.
-                _additionalsettings = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.Test_PTx_Configuration_S5_Illegal2_in_InPowerTransfer);
+                _additionalsettings = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.Test_PTx_Configuration_S5_Illegal2_in_InPowerTransfer);
                 /*****  SET UP THE TEST *****/
                 ObjComm.StartTestCase_V_1_3(18, CoilType.PRIMARY_COIL, SectionID.PTX_In_Power_Transfer, false, true, _additionalsettings);
 

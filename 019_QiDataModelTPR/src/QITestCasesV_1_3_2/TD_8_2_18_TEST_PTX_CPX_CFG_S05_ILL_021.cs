@@ -46,7 +46,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // This setting is what makes the tester follow the configuration packet with the
                 // WPID/lo illegal packet; the other cases in this family differ mainly in this
                 // enum value.
-                _additionalsettings = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.Test_PTx_Configuration_S5_Illegal_in_InPowerTransfer);
+                _additionalsettings = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.Test_PTx_Configuration_S5_Illegal_in_InPowerTransfer);
                 /*****  SET UP THE TEST *****/
                 ObjComm.StartTestCase_V_1_3(18, CoilType.PRIMARY_COIL, SectionID.PTX_In_Power_Transfer, false, true, _additionalsettings);
 

@@ -51,7 +51,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Waits for both the CFG and ACK status messages, up to the one-minute delay.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Stored under BudL so that validation matches the coil used in the capture.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.None, CoilType.BudL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, CoilType.BudL));
                
             }
             

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QiDataModelTPR.QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.unset, CoilType.A11));
+                qIvalidationhelpers.Add(new QiDataModelTPR.QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.unset, CoilType.A11));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return bRet;

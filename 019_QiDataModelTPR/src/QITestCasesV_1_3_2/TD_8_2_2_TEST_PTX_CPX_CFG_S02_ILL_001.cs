@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> UniqueIdbytes = new List<byte>();
                 // Selects the control-error injection for the controller; the bytes are forwarded
                 // unchanged to StartTestCase_V_1_3.
-                UniqueIdbytes = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.Control_error_packets_received_from_QP_power_phase, -1);
+                UniqueIdbytes = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.Control_error_packets_received_from_QP_power_phase, -1);
 
                 ObjComm.StartTestCase_V_1_3(2, CoilType.A11, SectionID.PTx_CPx, false, true, UniqueIdbytes, false, -1, true, 0);             //Start Test, Get parameters as from the controller container
                 ObjComm.Pol_UserInteractions(TestAction.red, CoilType.A11, true, true, false);
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.unset, CoilType.A11));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.unset, CoilType.A11));
             }
             // Runs whether or not the case is selected, matching the start call above.
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);

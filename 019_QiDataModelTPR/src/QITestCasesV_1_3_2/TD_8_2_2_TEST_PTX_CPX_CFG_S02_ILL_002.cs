@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The returned bytes tell the controller which extra behaviour to inject, here the
                 // invalid signal-strength packet; they are passed straight into
                 // StartTestCase_V_1_3.
-                UniqueIdbytes = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.InvalidSignalStrengthPackets, -1);
+                UniqueIdbytes = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.InvalidSignalStrengthPackets, -1);
 
                 ObjComm.StartTestCase_V_1_3(2, CoilType.A11, SectionID.PTx_CPx, false, true, UniqueIdbytes, false, -1, true, 0);             //Start Test, Get parameters as from the controller container
                 // Both user interactions run before the wait, so the capture only begins once
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is ever added per run, and ValidateTest reads index 0, so a
                 // second execute without clearing the list would leave the old capture in use.
-                qIvalidationhelpers.Add(new QiDataModelTPR.QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.unset, CoilType.A11));
+                qIvalidationhelpers.Add(new QiDataModelTPR.QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.unset, CoilType.A11));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             // Always false; the outcome is recorded in the test result object, not in this return

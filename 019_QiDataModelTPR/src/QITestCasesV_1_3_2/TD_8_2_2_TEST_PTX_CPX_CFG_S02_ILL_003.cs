@@ -78,7 +78,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Waits up to the one-minute delay for the EPT packet before the capture is taken.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.SubTest_1, CoilType.Primary));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.SubTest_1, CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return mRetVal;
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             // Only events after the packet start count; coil voltage is checked
                             // first, then the coil-off message.
-                            AssersionMsg coilVtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgEnum.CoilVoltage && x.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg coilVtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.CoilVoltage && x.dStartTime > Illegal_pkt.dStartTime);
                             if (coilVtg != null)
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(tr_Timing, coilVtg, Illegal_pkt, ObjComm.m_MeasurementObj);

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Waits up to the one-minute delay for the RP8 packet before taking the captured
                 // messages.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.SubTest_1, CoilType.Primary));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.SubTest_1, CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return mRetVal;
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             // The first coil voltage assertion after the packet is preferred over
                             // the coil-off message when measuring T_terminate.
-                            AssersionMsg coilVtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgEnum.CoilVoltage && x.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg coilVtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.CoilVoltage && x.dStartTime > Illegal_pkt.dStartTime);
                             if (coilVtg != null)
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(tr_Timing, coilVtg, Illegal_pkt, ObjComm.m_MeasurementObj);

@@ -80,7 +80,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Blocks until the CHS packet from AddStatusMsgs is seen, or until the one-minute
                 // delay runs out.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.SubTest_1, CoilType.Primary));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.SubTest_1, CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return mRetVal;
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             // Only events timed after the packet start count, so a coil drop
                             // before the packet is never taken as the termination.
-                            AssersionMsg coilVtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgEnum.CoilVoltage && x.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg coilVtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.CoilVoltage && x.dStartTime > Illegal_pkt.dStartTime);
                             if (coilVtg != null)
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(tr_Timing, coilVtg, Illegal_pkt, ObjComm.m_MeasurementObj);

@@ -86,7 +86,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Exactly one helper is added per run; ValidateTest reads only index 0, so a
                 // second run on the same instance would still be graded on the first capture.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.SubTest_1, CoilType.Primary));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.SubTest_1, CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return mRetVal;
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             // Coil voltage assertions after the packet are tried first; the
                             // internal coil-off message is only a fallback.
-                            AssersionMsg coilVtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgEnum.CoilVoltage && x.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg coilVtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.CoilVoltage && x.dStartTime > Illegal_pkt.dStartTime);
                             if (coilVtg != null)
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(tr_Timing, coilVtg, Illegal_pkt, ObjComm.m_MeasurementObj);

@@ -42,7 +42,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> validdata = new List<byte> { 22 };
                 validdata.AddRange(payload);
                 // The payload is built first because the test start call takes it as an argument.
-                ObjComm.StartTestCase_V_1_3(2, CoilType.Primary, SectionID.Section00, false, payload: validdata);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.Primary, SectionID.Section00, false, AdditionalBytes: validdata);
                 ObjComm.Pol_UserInteractions(TestAction.SetupStart, CoilType.Primary, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.SetupEnd, CoilType.Primary, true, true, false);
                 // Waits up to one minute for the ADT/1e status before the captured messages are

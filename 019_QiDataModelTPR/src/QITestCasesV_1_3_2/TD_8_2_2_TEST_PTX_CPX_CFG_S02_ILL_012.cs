@@ -46,7 +46,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 validdata.AddRange(payload);
                 // The payload has to be fully assembled before the test starts, because it is
                 // passed in here.
-                ObjComm.StartTestCase_V_1_3(2, CoilType.Primary, SectionID.Section00, false, payload: validdata);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.Primary, SectionID.Section00, false, AdditionalBytes: validdata);
                 ObjComm.Pol_UserInteractions(TestAction.SetupStart, CoilType.Primary, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.SetupEnd, CoilType.Primary, true, true, false);
                 // Captured messages are collected only after this wait ends, either on success or

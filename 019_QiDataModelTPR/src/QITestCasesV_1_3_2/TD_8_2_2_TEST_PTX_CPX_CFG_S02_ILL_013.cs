@@ -43,7 +43,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 validdata.AddRange(payload);
                 // The payload must be ready before the test start call, because it is handed over
                 // there.
-                ObjComm.StartTestCase_V_1_3(2, CoilType.Primary, SectionID.Section00, false, payload:validdata);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.Primary, SectionID.Section00, false, AdditionalBytes:validdata);
                 ObjComm.Pol_UserInteractions(TestAction.SetupStart, CoilType.Primary, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.SetupEnd, CoilType.Primary, true, true, false);
                 // Waits up to one minute for the status in AddStatusMsgs; the capture is read

@@ -47,7 +47,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 validdata.AddRange(payload);
                 // The payload is passed in at test start, so it has to be built before
                 // StartTestCase_V_1_3 is called.
-                ObjComm.StartTestCase_V_1_3(2, CoilType.Primary, SectionID.Section00, false, payload:validdata);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.Primary, SectionID.Section00, false, AdditionalBytes:validdata);
                 ObjComm.Pol_UserInteractions(TestAction.SetupStart, CoilType.Primary, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.SetupEnd, CoilType.Primary, true, true, false);
                 // Blocks until the status message built in AddStatusMsgs is met or the one-minute

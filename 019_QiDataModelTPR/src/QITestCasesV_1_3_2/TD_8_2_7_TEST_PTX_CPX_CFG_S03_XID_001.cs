@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<Byte> custompayload = new List<Byte>();
                 // The payload order matters: the flags byte comes first and the type 129 payload
                 // from UpdatePayload is appended after it.
-                custompayload = m_ObjComm.EnumDecodeV_1_3((QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.TESTCFG03XID001_FLAGBYTE),-1);
+                custompayload = m_ObjComm.EnumDecodeV_1_3((AppFrameWork.AdditionalTestcasesEnum_V_1_3.TESTCFG03XID001_FLAGBYTE),-1);
                 custompayload.AddRange(m_ObjComm.objhelper.UpdatePayload(129));
 
                 m_ObjComm.StartTestCase_V_1_3(7,

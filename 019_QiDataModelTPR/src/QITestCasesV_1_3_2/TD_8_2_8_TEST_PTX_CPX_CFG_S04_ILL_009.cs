@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Exactly one helper is added per selected run, and ValidateTest reads only the
                 // first entry. The list is not cleared here, so a second run leaves the first
                 // capture at index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.None, CoilType.OdL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, CoilType.OdL));
                
             }
             

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.ActionId_0, CoilType.OdL, true, true);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // One helper is added per selected run, and validation reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.None, CoilType.OdL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, CoilType.OdL));
                
             }
             

@@ -52,7 +52,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The bytes added below follow the WPID parameter id in this exact order;
                 // reordering them changes every field, and the commented values give the meaning
                 // of each group.
-                AdditionalTestParameters = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.WPID_TxParameters);
+                AdditionalTestParameters = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.WPID_TxParameters);
 
                 //1165 Dev-Vrect
                 AdditionalTestParameters.Add(0x05);

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.DisableRunningTestPing, CoilType.No_Coil);
                 ObjComm.Pol_UserInteractions(TestAction.EnableRunningTestPing, CoilType.Custom_1_Coil);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.Other, CoilType.Custom_1_Coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Other, CoilType.Custom_1_Coil));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return passfailresult;

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // this wait returns is stored for validation.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run, and ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.Other, CoilType.Custom_1_Coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Other, CoilType.Custom_1_Coil));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return passfailresult;

@@ -44,7 +44,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Only the first stored capture is read by ValidateTest; later runs on the same
                 // instance are ignored.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.NONE, CoilType.NONE));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, CoilType.NONE));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return ret;

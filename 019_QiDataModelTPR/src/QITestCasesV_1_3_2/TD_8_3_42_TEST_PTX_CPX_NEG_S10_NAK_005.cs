@@ -45,7 +45,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Only one capture is stored per run, and ValidateTest reads only index 0, so a
                 // second run on the same instance leaves the older capture in use.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.NONE, CoilType.NONE));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, CoilType.NONE));
             }
             ObjComm.Stop_Service(testCase.TestId);
             // Returns false even when a capture was stored; the outcome is carried by

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 List<byte> DataPacket = new List<byte>();
                 //Configuration of Power control hold off packet
-                DataPacket = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.PowerControlReptecoil, -1);
+                DataPacket = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.PowerControlReptecoil, -1);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(); //clears XID test case data stored in API buffer for sanity purpose
 
                 // Queued for the negotiation phase on Coil_2, so the PCH packet goes out in place
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // messages.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.Normal, CoilType.Coil_2));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Normal, CoilType.Coil_2));
             }
 
             // Stop testcase execution sequence

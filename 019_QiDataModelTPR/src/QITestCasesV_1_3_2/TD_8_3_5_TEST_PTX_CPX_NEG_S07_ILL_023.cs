@@ -90,7 +90,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // then reads is what validation works on.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one capture is ever added, and ValidateTest reads just index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.Normal, CoilType.Coil_2));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Normal, CoilType.Coil_2));
             }
 
             // Stop testcase execution sequence

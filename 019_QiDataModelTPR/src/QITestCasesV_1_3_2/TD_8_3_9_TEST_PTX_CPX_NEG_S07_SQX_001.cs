@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 fodmsg.Add(0x00);
                 fodmsg.Add(fodSupport);
                 // The crafted FOD packet is injected through the SRQ path during negotiation.
-                ObjComm.StartTestCase_V_1_3(ID: 9, coilType: CoilType.HTX_CPX, section: SectionID.NegCurrentLimit_Tpr, isCompliance: false, applySRQ: true, lstcustPkts: fodmsg,
+                ObjComm.StartTestCase_V_1_3(ID: 9, coilType: CoilType.HTX_CPX, ID: SectionID.NegCurrentLimit_Tpr, isCompliance: false, applySRQ: true, lstcustPkts: fodmsg,
                     isSpecEnhanced: false);
                 ObjComm.Pol_UserInteractions(TestAction.Pause);
                 ObjComm.Pol_UserInteractions(TestAction.Continue_HS, CoilType.HTX_CPX);

@@ -52,7 +52,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 srqmsg.Add(ObjComm.objhelper.getrandomData(1)[0]);
                 // applySRQ with lstcustPkts makes the tester inject the crafted SRQ/prop bytes
                 // during negotiation.
-                ObjComm.StartTestCase_V_1_3(ID: 9, coilType: CoilType.HTX_CPX, section: SectionID.NegCurrentLimit_Tpr, isCompliance: false, applySRQ: true, lstcustPkts: srqmsg,
+                ObjComm.StartTestCase_V_1_3(ID: 9, coilType: CoilType.HTX_CPX, ID: SectionID.NegCurrentLimit_Tpr, isCompliance: false, applySRQ: true, lstcustPkts: srqmsg,
                     isSpecEnhanced: false);
                 ObjComm.Pol_UserInteractions(TestAction.Pause);
                 ObjComm.Pol_UserInteractions(TestAction.Continue_HS, CoilType.HTX_CPX);

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.MPP_HPP, true, true, false);
                 ObjComm.waitforvalidMsgs(FWConstants.Ten, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // At most one helper is added per run, and ValidateTest reads only index zero.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.TPS, CoilType.MPP_HPP));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.TPS, CoilType.MPP_HPP));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
 

@@ -47,7 +47,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                          ObjComm.iFWmsupdateCount,
                                          AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
-                                                               QiDataResultsModel.ComplianceSubtestEnum.None,
+                                                               AppFrameWork.ComplianceSubtestEnum.None,
                                                                CoilType.LowPower));
             }
             ObjComm.Stop_Service(testCase.TestId);

@@ -65,7 +65,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                          AddStatusMsgs());
                 // Exactly one helper is added per run. ValidateTest reads only element 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
-                                                               QiDataResultsModel.ComplianceSubtestEnum.None,
+                                                               AppFrameWork.ComplianceSubtestEnum.None,
                                                                CoilType.LowPower));
             }
             ObjComm.Stop_Service(testCase.TestId);

@@ -106,7 +106,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Waits for the CE and ADC/prop status messages defined in AddStatusMsgs, so
                     // the capture covers at least one inserted packet before it is stored.
                     ObjComm.waitforvalidMsgs((int)CmdTimeouts.ForegroundCmdTimeOut_10_Sec, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.DefaultComplianceSubtest, coilType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.DefaultComplianceSubtest, coilType));
                 }
                 else
                 {

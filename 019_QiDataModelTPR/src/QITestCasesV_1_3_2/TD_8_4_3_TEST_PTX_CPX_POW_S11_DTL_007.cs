@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.EnableMsgLogging, CoilType.TESTER, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.AdjustPositionAndCoil, coilType, true, true);
                 ObjComm.waitforvalidMsgs((int)CmdTimeouts.ForegroundCmdTimeOut_10_Sec, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.DefaultComplianceSubtest, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.DefaultComplianceSubtest, coilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return execute;

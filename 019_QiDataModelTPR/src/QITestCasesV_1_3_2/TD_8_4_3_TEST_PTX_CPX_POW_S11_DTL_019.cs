@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Only the first helper is validated later, so this call must add exactly one
                 // entry per run.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.COMD1, testCoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.COMD1, testCoil));
 
 
             }

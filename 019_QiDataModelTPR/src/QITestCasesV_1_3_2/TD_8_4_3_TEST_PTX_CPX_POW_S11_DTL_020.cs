@@ -57,7 +57,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Only qIvalidationhelpers[0] is validated, so there should be one capture per
                 // run.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.COMD1, testCoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.COMD1, testCoil));
 
 
             }

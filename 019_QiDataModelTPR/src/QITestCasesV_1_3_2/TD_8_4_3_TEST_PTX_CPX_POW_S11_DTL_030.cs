@@ -7,7 +7,7 @@ using System.Linq;
 using AppFrameWork;
 
 using QiDataResultsModel;
-using static QiDataResultsModel.AdditionalTestcasesEnum_V_1_3;
+using static AppFrameWork.AdditionalTestcasesEnum_V_1_3;
 
 #endregion
 

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> testAddParams = new List<byte>();
 
                 // Select No PMU BIT
-                testAddParams = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.NO_PMU_BIT_SELECTED);
+                testAddParams = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.NO_PMU_BIT_SELECTED);
 
                 ObjComm.StartTestCase_V_1_3(44,
                             CoilType.Primary_Coil,
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // ValidateTest reads only the first helper, so each run is expected to add one
                 // entry here.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.PARENT, CoilType.Primary_Coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.PARENT, CoilType.Primary_Coil));
             }
 
             // The service stops even when the case is not selected, pairing with the unconditional
@@ -412,7 +412,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> testAddParams = new List<byte>();
 
                 // Select PMU BIT only
-                testAddParams = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.ONLY_PMU_BIT_SELECTED);
+                testAddParams = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.ONLY_PMU_BIT_SELECTED);
 
                 ObjComm.StartTestCase_V_1_3(44,
                             CoilType.Primary_Coil,
@@ -434,7 +434,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // ValidateTest reads only the first helper, so each run is expected to add one
                 // entry here.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.PARENT, CoilType.Primary_Coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.PARENT, CoilType.Primary_Coil));
             }
 
             // The service stops even when the case is not selected, pairing with the unconditional

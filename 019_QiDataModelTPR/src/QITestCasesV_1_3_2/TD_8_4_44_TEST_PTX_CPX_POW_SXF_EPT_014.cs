@@ -35,7 +35,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<byte> pingFreqbytes = new List<byte>();
-                pingFreqbytes = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.PingFrequeny_H522KHZ);
+                pingFreqbytes = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.PingFrequeny_H522KHZ);
                 ObjComm.StartTestCase_V_1_3(44, CoilType.CoilA, SectionID.SignalStrengthTests, false, true, pingFreqbytes, false, -1, true, 5);
                 ObjComm.Pol_UserInteractions(TestAction.PowerOff);
                 ObjComm.Pol_UserInteractions(TestAction.PowerOn);

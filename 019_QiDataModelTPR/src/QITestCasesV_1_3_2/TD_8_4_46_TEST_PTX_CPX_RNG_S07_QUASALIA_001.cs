@@ -261,7 +261,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // open range (-75.25, -15.25) fails the check and stops the loop.
                             for (int i = 0; i < 5; i++)
                             {
-                                double val = assersions[i].F_operatingFreq_KHz;
+                                double val = assersions[i].F_operatingFreq_kHz;
                                     if (val > -75.25 && val < -15.25)
                                     { itest5.UpdateTestResult(TestResult.PASS); }
                                     else

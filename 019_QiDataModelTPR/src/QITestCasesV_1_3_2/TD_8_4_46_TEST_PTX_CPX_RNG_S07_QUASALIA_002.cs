@@ -267,7 +267,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             for (int i = 0; i < 5; i++)
                             {
-                                double F_operatingFreq = modulationresponses[i].F_operatingFreq_KHz;
+                                double F_operatingFreq = modulationresponses[i].F_operatingFreq_kHz;
                                 // Both bounds are exclusive; a value of exactly -75.25 or -15.25
                                 // fails. The first out-of-range response fails the subtest and
                                 // stops the loop, so later responses are not examined.

@@ -243,7 +243,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             for (int i = 0; i < 5; i++)
                             {
-                                var actualval = assmsg[i].F_operatingFreq_KHz;
+                                var actualval = assmsg[i].F_operatingFreq_kHz;
                                 // The bounds are exclusive: -75.25 or -15.25 kHz exactly fails.
                                 // The first out-of-range value stops the loop and leaves the
                                 // result failed, with that packet's time.

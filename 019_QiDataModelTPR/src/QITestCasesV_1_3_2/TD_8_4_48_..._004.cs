@@ -42,7 +42,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<Byte> msg = new List<Byte> { };
                 // The tester-specific message list starts from the P entry of the enum and then
                 // gets two extra bytes appended, so the order of the Add calls matters.
-                msg = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.P, -1);
+                msg = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.P, -1);
                 msg.Add(0x05);
                 // 0x3E is the same value that the SRQ/rep status element below expects as its
                 // Spec, so the two must change together.

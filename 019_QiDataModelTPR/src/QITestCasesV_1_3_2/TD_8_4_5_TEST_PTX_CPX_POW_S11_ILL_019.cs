@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     QIMsg pingPack = ObjComm.objhelper.GetExpectedPacketfromPhase(PTPhase, MsgType.MSG_01H);
                                     // The illegal message length is passed so the termination
                                     // check can allow for how long the last packet lasted.
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Timterm, lastQIP, pingPack, GetMsgLengthfromEnum(MsgType.Illegal_54H));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Timterm, lastQIP, pingPack, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_54H));
                                 }
                                 else
                                 {

@@ -190,7 +190,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (PTPhase != null)
                             {
                                 QIMsg pingPack = ObjComm.objhelper.GetExpectedPacketfromPhase(PTPhase, MsgType.MSG_01H);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(Timterm, lastQIP, pingPack, GetMsgLengthfromEnum(MsgType.Illegal_55H));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination(Timterm, lastQIP, pingPack, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_55H));
                             }
                             else
                             {

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Unlike the 0x78 and 0x84 cases, no status message list is passed here, so
                 // AddStatusMsgs in this class is not used by this call.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount);
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(QiDataResultsModel.ComplianceSubtestEnum),coil:CoilType.LInductionCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(AppFrameWork.ComplianceSubtestEnum),coil:CoilType.LInductionCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return blnrestult;

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // which packet is still missing.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
                 // Only one helper is added per run, and ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(QiDataResultsModel.ComplianceSubtestEnum),coil:CoilType.LInductionCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(AppFrameWork.ComplianceSubtestEnum),coil:CoilType.LInductionCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return blnrestult;

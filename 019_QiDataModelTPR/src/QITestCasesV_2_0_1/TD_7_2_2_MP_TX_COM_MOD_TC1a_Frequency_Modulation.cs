@@ -78,7 +78,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // The MP_2 request bytes from the enum decode get two more bytes, 0x03
                         // then 0x00, appended in that order before the list goes to
                         // StartTestCase_V_1_3.
-                        lsrqs = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.MP_2, -1);
+                        lsrqs = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.MP_2, -1);
 
                         lsrqs.Add(0x03);
                         lsrqs.Add(0x00);
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // listed in AddStatusMsgs, then the captured messages are stored as the
                         // only validation entry; ValidateTest reads index 0.
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.None, coiltype));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, coiltype));
 
                         if (ModuleHelperTPR.scopeModeOfRun == AppFrameWork.ModeOfRunningScope.Automatic) // Automatic
                         {
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                             // extended msg for MP
                             List<byte> lsrqs = new List<byte>();
-                            lsrqs = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.MP_2, -1);
+                            lsrqs = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.MP_2, -1);
 
                             lsrqs.Add(0x03);
                             lsrqs.Add(0x00);
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.StartTestcase, coiltype, true, false, false);
 
                             ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.None, coiltype));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, coiltype));
 
                             AppFrameWork.FWAppObj.FWHost.ShowMessage("Verify scope acquired signal or not, if not yet acquired, remove and place the coil again.\n once captured click OK");
 

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                 // The test data is the FOD filter check code followed by two extra bytes that
                 // StartTestCase_V_1_3 passes to the tester.
-                List<byte> TestData = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.FODFilterCheck);
+                List<byte> TestData = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.FODFilterCheck);
                 TestData.Add(0x03);
                 TestData.Add(0x10);
                 ObjComm.StartTestCase_V_1_3(32, CoilType.RefCoil, SectionID.S4, false, true, TestData, false, -1);
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // Only one helper is ever added per run, and ValidateTest reads only index 0.
                 // Running the case again without clearing this list keeps the old capture first.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.SubTest_TIM, CoilType.RefCoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.SubTest_TIM, CoilType.RefCoil));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return bRetVal;

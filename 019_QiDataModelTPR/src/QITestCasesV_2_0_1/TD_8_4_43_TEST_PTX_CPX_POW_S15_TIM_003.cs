@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
 
                 CoilType CoilUnderTest = CoilType.RefCoil;
-                List<byte> TestData = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.FODFilterCheck);
+                List<byte> TestData = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.FODFilterCheck);
                 TestData.Add(0x03);
                 TestData.Add(0x08);
                 // Test number 42 is passed here even though this case is 8_4_43. The two boolean
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
 
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.SubTest_TIM, CoilType.RefCoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.SubTest_TIM, CoilType.RefCoil));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return bRetVal;

@@ -270,7 +270,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 // The depth is read from the F_operatingFreq_KHz field of the
                                 // response pattern message.
-                                double ModulationDepth = ResponsePatterns[pat].F_operatingFreq_KHz;
+                                double ModulationDepth = ResponsePatterns[pat].F_operatingFreq_kHz;
                                 // Open window (-75.25, -15.25). For example -40 passes and -15
                                 // fails. The PASS description quotes [-63.25, -30.25], which is
                                 // narrower than what is checked.

@@ -28,7 +28,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                 AppFrameWork.CoilType coilToActivate = AppFrameWork.CoilType.COIL2;
                 List<byte> enumSupport = new List<byte>();
-                enumSupport = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.SRQ_Fsk_Supported);
+                enumSupport = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.SRQ_Fsk_Supported);
                 enumSupport.Add((byte)AppFrameWork.QI_NegotiationConstraint.SRQ_Fsk_0_59);
                 enumSupport.Add((byte)AppFrameWork.QI_NegotiationConstraint.SRQ_En);
                 // The negotiation constraints ask the tester to send SRQ/fsk and then SRQ/en in
@@ -44,7 +44,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // interval given here, before the captured messages are read.
                 ObjComm.waitforvalidMsgs(10, 650, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.None, coilToActivate));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, coilToActivate));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return retVal;

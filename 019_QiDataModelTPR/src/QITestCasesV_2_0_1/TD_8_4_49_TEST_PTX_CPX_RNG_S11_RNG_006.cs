@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // The flag set is decoded into component bytes first, and the extra reference
                 // parameter and InvalidRPP bytes are appended after it, so the order of this list
                 // is the order handed to StartTestCase_V_1_3.
-                listofcomps = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.Force_FSK | QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.BLE);
+                listofcomps = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.Force_FSK | AppFrameWork.AdditionalTestcasesEnum_V_1_3.BLE);
                 listofcomps.Add((byte)QiDataResultsModel.ReferenceParameterEnum.PTx_Slave_Characteristics);
                 listofcomps.Add((byte)QiDataResultsModel.AdditionalTestcasesEnum.InvalidRPP);
 
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 ObjComm.waitforvalidMsgs(10, 650, ObjComm.iFWmsupdateCount, AddStatusMsgs()); //wait for the message to capture
                 // Only the first helper in this list is graded by ValidateTest(), so a second run
                 // on the same instance adds a capture that is never checked.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.NonStated, cointype)); //Add the capturedmsgs to list
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NonStated, cointype)); //Add the capturedmsgs to list
             }
 
             ObjComm.Stop_Service(testCase.TestId, null, false);

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // The component byte order is the decoded flags, then the reference parameter,
                 // then the case selector.
-                listofcomps = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.Force_FSK | QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.BLE);
+                listofcomps = ObjComm.EnumDecodeV_1_3(AppFrameWork.AdditionalTestcasesEnum_V_1_3.Force_FSK | AppFrameWork.AdditionalTestcasesEnum_V_1_3.BLE);
                 listofcomps.Add((byte)QiDataResultsModel.ReferenceParameterEnum.PTx_Slave_Characteristics);
                 listofcomps.Add((byte)QiDataResultsModel.AdditionalTestcasesEnum.NoResponseExceptRPP);
 
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // messages are read.
                 ObjComm.waitforvalidMsgs(10, 650, ObjComm.iFWmsupdateCount, AddStatusMsgs()); //wait for the message to capture
                 // Only the first helper in this list is graded by ValidateTest().
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.NonStated, cointype)); //Add the capturedmsgs to list
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NonStated, cointype)); //Add the capturedmsgs to list
             }
 
             ObjComm.Stop_Service(testCase.TestId, null, false);

@@ -74,7 +74,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         m_ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.StartTest, CoilID);
                         //waiting for valid messages by passing timeout period and number of updated message
                         m_ObjComm.waitforvalidMsgs(30, 300, m_ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                        qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.MessageValidation, CoilID));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.MessageValidation, CoilID));
                         m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }
                     else
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         m_ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.StartTest, AppFrameWork.CoilType.Apple);
                         //waiting for valid messages by passing timeout period and number of updated message
                         m_ObjComm.waitforvalidMsgs(30, m_ObjComm.QITimingParameters._5_MinutesDelay, m_ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.MessageValidation, AppFrameWork.CoilType.Apple));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.MessageValidation, AppFrameWork.CoilType.Apple));
                         m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);               
                     }
                 }

@@ -264,7 +264,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 ObjComm.HwCoilAction(testCase.TestCaseEnum);
                 // Waits up to ten minutes for the run, showing connection status from
                 // AddStatusMsgs_A and watching the temperature against maxTemp.
-                ObjComm.waitforvalidMsgs_PPDE_FOD(10, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, AddStatusMsgs_A(), maxTemp, true, testCase.TestCaseEnum);
+                ObjComm.waitforvalidMsgsFOD(10, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, AddStatusMsgs_A(), maxTemp, true);
                 // True when the capture still ends on a control error packet, neither detection
                 // timeout nor detection success was seen, and the temperature limit was not
                 // reached. In that case power is still flowing and the ten-minute window may not
@@ -285,7 +285,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     // 10 margin is waited.
                     if (totalA < ObjComm.QITimingParameters._10_MinutesDelay)
                         duration = ObjComm.QITimingParameters._10_MinutesDelay - ((int)totalA);
-                    ObjComm.waitforvalidMsgs_PPDE_FOD(10, duration + 10, iFWmsgCount, null, maxTemp, false, testCase.TestCaseEnum);
+                    ObjComm.waitforvalidMsgsFOD(10, duration + 10, iFWmsgCount, null, maxTemp, false);
                 }
                 // The maximum temperature is read only after max tracking is switched off, so the
                 // value is final for this run.

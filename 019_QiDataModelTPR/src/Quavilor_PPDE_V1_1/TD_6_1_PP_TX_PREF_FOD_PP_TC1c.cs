@@ -253,7 +253,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 m_ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, false);
 
                 ObjComm.HwCoilAction(testCase.TestCaseEnum);
-                ObjComm.waitforvalidMsgs_PPDE_FOD(10, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, AddStatusMsgs_A(), maxTemp, true,testCase.TestCaseEnum);
+                ObjComm.waitforvalidMsgsFOD(10, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, AddStatusMsgs_A(), maxTemp, true);
                 // If the capture ended while control error packets were still running, with no
                 // current-limit or removal event and no over-temperature, the transmitter is still
                 // powering. The wait is then extended so the foreign object is held under power
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     int ibufferdelay = 0;
                     if (dControlerr < ObjComm.QITimingParameters._10_MinutesDelay)
                         ibufferdelay = ObjComm.QITimingParameters._10_MinutesDelay - (int)dControlerr;
-                    ObjComm.waitforvalidMsgs_PPDE_FOD(10, ibufferdelay + 10, iFWmsgCount, null, maxTemp, false, testCase.TestCaseEnum);
+                    ObjComm.waitforvalidMsgsFOD(10, ibufferdelay + 10, iFWmsgCount, null, maxTemp, false);
                 }
                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
                 // This is the peak temperature seen since EnableTempMaxValue was set for this run.

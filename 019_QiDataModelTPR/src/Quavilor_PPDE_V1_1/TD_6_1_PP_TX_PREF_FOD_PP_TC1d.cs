@@ -284,7 +284,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 ObjComm.startTestCaseQuavilorPpdeV110(1,CoilType.QI_TPR_PP1_REFIV_West_FOD_reference, SectionID_PPDE_1_0.Section7and8,false,false,false);
                 m_ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, false);
                 ObjComm.HwCoilAction( testCase.TestCaseEnum);
-                ObjComm.waitforvalidMsgs_PPDE_FOD(10, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, AddStatusMsgs_A(), maxTemp, true, testCase.TestCaseEnum);
+                ObjComm.waitforvalidMsgsFOD(10, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, AddStatusMsgs_A(), maxTemp, true);
                 // The extra wait runs only when the capture ended on a control error with no
                 // force-stop, no abort and no over-temperature. It pads the Phase 7 run out to the
                 // ten-minute delay, plus 10.
@@ -297,7 +297,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     // 10-unit margin is waited.
                     if (testDuration < (ObjComm.QITimingParameters._10_MinutesDelay))
                         iwaittimeltl = ObjComm.QITimingParameters._10_MinutesDelay - (int)testDuration ;
-                    ObjComm.waitforvalidMsgs_PPDE_FOD(10, iwaittimeltl + 10, iFWmsgCount, null, maxTemp, false, testCase.TestCaseEnum);
+                    ObjComm.waitforvalidMsgsFOD(10, iwaittimeltl + 10, iFWmsgCount, null, maxTemp, false);
                 }
 
                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 ObjComm.Pol_UserInteractions(TestAction.Party_Approved, CoilType.R16, true, true, false);
                                 ObjComm.Pol_UserInteractions(TestAction.Apply_Full_Coil, coilType, true, true, false);
                                 //To Wait till Start_Power_Transfer 
-                                ObjComm.waitforvalidMsgsThermalTest(0, ObjComm.QITimingParameters._1_Hour_10_Minutes_Delay, listofMessages2Wait: AddStatusMsgs());
+                                ObjComm.waitforvalidMsgs(0, ObjComm.QITimingParameters._1_Hour_10_Minutes_Delay, statusmsgdatalst: AddStatusMsgs());
 
                                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
                                 TMax = FWAppObj.FWHost.RTDataManager.MaxTemperatureValue;

@@ -24,6 +24,10 @@ namespace WelvoTra.MPP_Development
 
 
         public const double RE_PING_DELAY_IN_SEC = 12.6;
+        public const int MPP_TEST_SUBTEST_1 = 1;
+        public const string _128kHz = "128kHz";
+        public const string _360kHz = "360kHz";
+        public const string FailureMsg_EmptyValidationHelper = "Could not capture complete messages, Verify the setup and rerun";
         /// <summary>
         /// The amplitude and SNR limits come in pairs, one for P1/P2 and one for P3/P4, plus a
         /// separate _194 pair. Keep each pair consistent when changing one value.

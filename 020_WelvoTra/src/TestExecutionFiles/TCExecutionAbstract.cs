@@ -39,6 +39,7 @@ namespace WelvoTra.TestExecutionFiles
         /// Default initial wait and longest wait, in seconds, for a test result (waitforvalidMsgs).
         /// </summary>
         protected const int _TestResultTimeOut_Sec = 10;
+        protected const int PHASE_MSG_COUNT_10 = 10;
         protected int _TestResultPollingPeriod_Sec
         {
             get { return m_ObjComm.QITimingParameters._10_MinutesDelay; }

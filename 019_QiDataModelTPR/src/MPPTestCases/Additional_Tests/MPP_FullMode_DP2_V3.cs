@@ -7,7 +7,7 @@ using QiDataResultsModel;
 using Newtonsoft.Json;
 using System.IO.Compression;
 using Newtonsoft.Json.Linq;
-using static LordeLix.QIHelper;
+using static ElteNor.QIHelper;
 
 namespace QiDataModelTPR.MPPTestCases.Additional_Tests
 {

@@ -141,7 +141,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             // Looks in that window for a run of consecutive CE packets, passing 3
                             // and 5 as the criteria. A value above zero is the message index where
                             // stability was found. Zero or less means not found.
-                            int MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep3, qIMsg_TartPT360, 3, 5);
+                            int MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep3, out _, out _, qIMsg_TartPT360, 3, 5);
                             if (MsgInd>0)
                             {
                                 testSubStep3.UpdateTestResult(TestResult.PASS);
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                      // This reuses the window variable. The window is bounded by
                                      // the 625mA and 536mA messages.
                                      qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > firstIrect_625.dStartTime && x.dStartTime < Irect_536.dStartTime);
-                                    MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep5, qIMsg_TartPT360, 3, 5);
+                                    MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep5, out _, out _, qIMsg_TartPT360, 3, 5);
                                     if (MsgInd > 0)
                                     {
                                         testSubStep5.UpdateTestResult(TestResult.PASS);
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                         if (Irect_1071 != null)
                                         {
                                             qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > Irect_536.dStartTime && x.dStartTime < Irect_1071.dStartTime);
-                                            MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep7, qIMsg_TartPT360, 3, 5);
+                                            MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep7, out _, out _, qIMsg_TartPT360, 3, 5);
                                             if (MsgInd > 0)
                                             {
                                                 testSubStep7.UpdateTestResult(TestResult.PASS);
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                                 // The final window has no upper bound. Every CE
                                                 // packet after the 1071mA message counts.
                                                 qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > Irect_1071.dStartTime);
-                                                MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep9, qIMsg_TartPT360, 3, 5);
+                                                MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep9, out _, out _, qIMsg_TartPT360, 3, 5);
                                                 if (MsgInd > 0)
                                                 {
                                                     testSubStep9.UpdateTestResult(TestResult.PASS);

@@ -126,7 +126,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             List<QIMsg> qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > firstIrect_312.dStartTime && x.dStartTime < firstIrect_625.dStartTime);
                             // A value above zero is the message index where consecutive CE packets
                             // met the criteria 3 and 5. Zero or less means no stable point.
-                            int MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep3, qIMsg_TartPT360, 3, 5);
+                            int MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep3, out _, out _, qIMsg_TartPT360, 3, 5);
                             if (MsgInd>0)
                             {
                                 testSubStep3.UpdateTestResult(TestResult.PASS);
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 if (Irect_536 != null)
                                 {
                                      qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > firstIrect_625.dStartTime && x.dStartTime < Irect_536.dStartTime);
-                                    MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep5, qIMsg_TartPT360, 3, 5);
+                                    MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep5, out _, out _, qIMsg_TartPT360, 3, 5);
                                     if (MsgInd > 0)
                                     {
                                         testSubStep5.UpdateTestResult(TestResult.PASS);
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                         if (Irect_1071 != null)
                                         {
                                             qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > Irect_536.dStartTime && x.dStartTime < Irect_1071.dStartTime);
-                                            MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep7, qIMsg_TartPT360, 3, 5);
+                                            MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep7, out _, out _, qIMsg_TartPT360, 3, 5);
                                             if (MsgInd > 0)
                                             {
                                                 testSubStep7.UpdateTestResult(TestResult.PASS);
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                                 // The last window is open-ended and takes all CE
                                                 // packets after the 1071mA message.
                                                 qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > Irect_1071.dStartTime);
-                                                MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep9, qIMsg_TartPT360, 3, 5);
+                                                MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep9, out _, out _, qIMsg_TartPT360, 3, 5);
                                                 if (MsgInd > 0)
                                                 {
                                                     testSubStep9.UpdateTestResult(TestResult.PASS);

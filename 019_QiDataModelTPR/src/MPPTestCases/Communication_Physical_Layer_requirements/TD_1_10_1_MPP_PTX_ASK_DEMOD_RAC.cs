@@ -185,7 +185,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             // A positive return is the message index where stability was found.
                             // Zero or less means stability was not found. The index is used to
                             // locate that message for the report mapping.
-                            int j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(Power_level_15_stable, FilteredMessages, 3, 5);
+                            int j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(Power_level_15_stable, out _, out _, FilteredMessages, 3, 5);
                             if (j > 0)
                             {
                                 Power_level_15_stable.UpdateTestResult(TestResult.PASS);
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 if (loadchange_536mA != null)
                                 {
                                     FilteredMessages = QIphase_PT_360.qIMsgs.FindAll(x => x.msgType == MsgType.Quantitative_UFOMessage && x.dStartTime > loadchange_625mA.dStartTime && x.dStartTime < loadchange_536mA.dStartTime);
-                                    j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(increased_power_stable, FilteredMessages, 3, 5);
+                                    j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(increased_power_stable, out _, out _, FilteredMessages, 3, 5);
                                     if (j > 0)
                                     {
                                         increased_power_stable.UpdateTestResult(TestResult.PASS);
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                         if (loadchange_1071mA != null)
                                         {
                                             FilteredMessages = QIphase_PT_360.qIMsgs.FindAll(x => x.msgType == MsgType.Quantitative_UFOMessage && x.dStartTime > loadchange_536mA.dStartTime && x.dStartTime < loadchange_1071mA.dStartTime);
-                                            j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(restored_power_stable, FilteredMessages, 3, 5);
+                                            j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(restored_power_stable, out _, out _, FilteredMessages, 3, 5);
                                             if (j > 0)
                                             {
                                                 restored_power_stable.UpdateTestResult(TestResult.PASS);
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                                 // quantitative message after the 1071 mA change is
                                                 // checked.
                                                 FilteredMessages = QIphase_PT_360.qIMsgs.FindAll(x => x.msgType == MsgType.Quantitative_UFOMessage && x.dStartTime > loadchange_1071mA.dStartTime);
-                                                j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(post_power_stable, FilteredMessages, 3, 5);
+                                                j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(post_power_stable, out _, out _, FilteredMessages, 3, 5);
                                                 if (j > 0)
                                                 {
                                                     post_power_stable.UpdateTestResult(TestResult.PASS);

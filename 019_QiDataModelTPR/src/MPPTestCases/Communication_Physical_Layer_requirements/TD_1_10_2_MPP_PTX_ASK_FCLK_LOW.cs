@@ -174,7 +174,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             // marker and the phase messages must share one index sequence.
                             List<QIMsg> FilteredMessages_360 = PT_Phase.qIMsgs.FindAll(x => x.iMsgInd > loadchange_Configure_625mA_end.iMsgInd && x.msgType == MsgType.Quantitative_UFOMessage);
                             // Uses 10 here, where the first case uses 5 for the same helper.
-                            int j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(PT_OPPoint_TEST, FilteredMessages_360, 3, 10);
+                            int j = ObjComm.obj_MPPhelper.IsconsecutiveXCE(PT_OPPoint_TEST, out _, out _, FilteredMessages_360, 3, 10);
                             if (j > 0)
                             {
                                 PT_OPPoint_TEST.UpdateTestResult(TestResult.PASS);

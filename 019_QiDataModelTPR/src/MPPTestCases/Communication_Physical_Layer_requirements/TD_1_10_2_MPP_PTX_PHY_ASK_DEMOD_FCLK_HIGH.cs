@@ -173,7 +173,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             List<QIMsg> msg = phasectrlPT.qIMsgs.FindAll(x => x.iMsgInd > laodRampEnd.iMsgInd && x.msgType == (MsgType)MsgType.WS_SS_PTMeasurements);
                             // Returns the packet index where the consecutive-measurement condition
                             // holds, or a value of zero or less when none is found.
-                            int Imsgind = ObjComm.obj_MPPhelper.IsconsecutiveXCE(VerifyOpeningpoint, msg, 3, 10);
+                            int Imsgind = ObjComm.obj_MPPhelper.IsconsecutiveXCE(VerifyOpeningpoint, out _, out _, msg, 3, 10);
                             if (Imsgind > 0)
                             {
                                 VerifyOpeningpoint.UpdateTestResult(TestResult.PASS);

@@ -202,7 +202,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 // Filters phasectrlPT, not phasectrlPT1, so the stable point
                                 // search always runs on the first measurement phase found.
                                 List<QIMsg> msg = phasectrlPT.qIMsgs.FindAll(x => x.iMsgInd > laodRampEnd.iMsgInd && x.msgType == (MsgType)MsgType.WS_SS_PTMeasurements);
-                                int Imsgind = ObjComm.obj_MPPhelper.IsconsecutiveXCE(VerifyOpeningpoint, msg, 3, 10);
+                                int Imsgind = ObjComm.obj_MPPhelper.IsconsecutiveXCE(VerifyOpeningpoint, out _, out _, msg, 3, 10);
                                 if (Imsgind > 0)
                                 {
                                     // If msg5 is null the Vrect read throws into the catch, so

@@ -174,7 +174,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                                 List<QIMsg> Xc_CE_msg = PT_Phase.qIMsgs.FindAll(x => x.iMsgInd > loadRamp.iMsgInd && (int)x.msgType == (int)MsgType.OperatingPoint);
                                 // Looks for consecutive operating point packets using the limits 3
                                 // and 5; a result of zero or less means none were found.
-                                int ImsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(Operatingpoint, Xc_CE_msg, 3, 5);
+                                int ImsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(Operatingpoint, out _, out _, Xc_CE_msg, 3, 5);
                                 if (ImsgInd > 0)
                                 {
                                     // opPkt is null-checked for the mapping but used without a

@@ -144,7 +144,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                         var PT_XCE_msgs = ptp_wired_beacon.qIMsgs.FindAll(x => x.msgType == MsgType.XCE);
                         // Looks for a consecutive XCE run using 3 and 5 and returns the index of
                         // the qualifying message; 0 or less means none was found.
-                        int ImsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(a_PC1_stable_Pow_Dev,PT_XCE_msgs, 3, 5);
+                        int ImsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(a_PC1_stable_Pow_Dev,out _, out _, PT_XCE_msgs, 3, 5);
                         if (ImsgInd > 0)
                         {
                             a_PC1_stable_Pow_Dev.UpdateTestResult(TestResult.PASS);

@@ -128,7 +128,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                         testobj.AddTest(a_PC1_15W);
                         // Only XCEs after the 1071 mA load step count towards the stable run.
                         var PT_XCE_msgs = ptp_wired_beacon.qIMsgs.FindAll(x => x.msgType == MsgType.XCE && x.iMsgInd > Irect.iMsgInd);
-                        int ImsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(a_PC1_stable_Pow_Dev,PT_XCE_msgs, 3, 5);
+                        int ImsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(a_PC1_stable_Pow_Dev,out _, out _, PT_XCE_msgs, 3, 5);
                         if (ImsgInd > 0)
                         {
                             a_PC1_stable_Pow_Dev.UpdateTestResult(TestResult.PASS);

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements
                         var ExpectedMsgs = _360KhzPhse.qIMsgs.FindAll(x => x.msgType == MsgType.ControlError && x.iMsgInd > msgAssersion_end.iMsgInd);
 
                         //Finding the Consecutive XCE messages  
-                        var XCEMsg = ObjComm.obj_MPPhelper.IsconsecutiveXCE(targetload_powerTest, ExpectedMsgs, 3, 5);
+                        var XCEMsg = ObjComm.obj_MPPhelper.IsconsecutiveXCE(targetload_powerTest, out _, out _, ExpectedMsgs, 3, 5);
                         if(XCEMsg>0)
                             targetload_powerTest.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(targetload_powerTest);

@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         // Looks for 5 consecutive XCE values of 3 or less and returns the index
                         // where they occur, or zero or less when none are found; it may set Test3
                         // itself.
-                        int iIndexConsecutive = ObjComm.obj_MPPhelper.IsconsecutiveXCE(Test3, xcMsgsFiltered, 3, 5);
+                        int iIndexConsecutive = ObjComm.obj_MPPhelper.IsconsecutiveXCE(Test3, out _, out _, xcMsgsFiltered, 3, 5);
 
                         if (iIndexConsecutive > 0)
                         {

@@ -163,7 +163,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         // Returns the message index at which 5 consecutive XCE values of 3 or less
                         // were seen, or zero or less when none were found. Test3 is handed over so
                         // the helper can fill in its own result.
-                        int iIndexConsecutive = ObjComm.obj_MPPhelper.IsconsecutiveXCE(Test3, xcMsgsFiltered, 3, 5);
+                        int iIndexConsecutive = ObjComm.obj_MPPhelper.IsconsecutiveXCE(Test3, out _, out _, xcMsgsFiltered, 3, 5);
 
                         // When no run is found, Test3 is added in whatever state IsconsecutiveXCE
                         // left it.

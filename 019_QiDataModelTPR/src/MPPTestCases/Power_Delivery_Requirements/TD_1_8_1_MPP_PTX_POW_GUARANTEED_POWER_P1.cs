@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                             // Returns the message index where the consecutive XCE run is found.
                             // Here the check is MsgInd > 0, so an index of 0 counts as not found,
                             // unlike the other levels which use > -1.
-                            int MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(TestStep3, lstQIMsg, 3, 10);
+                            int MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(TestStep3, out _, out _, lstQIMsg, 3, 10);
                             // On failure step 3 is added as left by IsconsecutiveXCE; no voltage
                             // or power steps follow.
                             if (MsgInd > 0)

@@ -121,7 +121,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                             List<QIMsg> lstQIMsg = phasectrl.qIMsgs.FindAll(x => x.msgType == MsgType.HDR_POWER_TRANSMITTER_ID && x.iMsgInd > msgLoadRampEnd.iMsgInd);
                             // Consecutive-XCE check with a count argument of 5 here, against 10 in
                             // the P1 class.
-                            int MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(TestStep3, lstQIMsg, 3, 5);
+                            int MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(TestStep3, out _, out _, lstQIMsg, 3, 5);
 
                             // An index of 0 is accepted here, unlike the P1 class which requires >
                             // 0.

@@ -118,7 +118,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         {
                             // 10.2.4.4 Validate that the TBD has been extended	
                             List<QIMsg> lstQIMsg = phasectrl.qIMsgs.FindAll(x => x.msgType == MsgType.HDR_POWER_TRANSMITTER_ID && x.iMsgInd > msgLoadRampEnd.iMsgInd);
-                            int MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(TestStep3, lstQIMsg, 3, 5);
+                            int MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(TestStep3, out _, out _, lstQIMsg, 3, 5);
 
                             // Index 0 is accepted as a found run.
                             if (MsgInd > -1)

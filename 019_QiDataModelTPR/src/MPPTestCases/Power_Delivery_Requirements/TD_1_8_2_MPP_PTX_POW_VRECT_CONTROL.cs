@@ -144,7 +144,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         // returns a positive message index on success. It also receives
                         // consec5XCE, so on failure that result is added with whatever state the
                         // helper left in it.
-                        int consecutiveIdeal = ObjComm.obj_MPPhelper.IsconsecutiveXCE(consec5XCE, XCE, 3, 5);
+                        int consecutiveIdeal = ObjComm.obj_MPPhelper.IsconsecutiveXCE(consec5XCE, out _, out _, XCE, 3, 5);
                         if (consecutiveIdeal > 0)
                         {
                             // consecutiveIdeal is used as a message index, not a count. If no
@@ -399,7 +399,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         testobj.AddTest(intialResult);
                         //get XCE After V_ctrl = 3 happend 
                         List<QIMsg> XCE = QIPhases.qIMsgs.FindAll(x => x.msgType == MsgType.XCE);
-                        int consecutiveIdeal = ObjComm.obj_MPPhelper.IsconsecutiveXCE(consec5XCE, XCE, 3, 5);
+                        int consecutiveIdeal = ObjComm.obj_MPPhelper.IsconsecutiveXCE(consec5XCE, out _, out _, XCE, 3, 5);
                         if (consecutiveIdeal > 0)
                         {
                             QIMsg MsgConsecutiveIdeal = QIPhases.qIMsgs.Find(x => x.iMsgInd == consecutiveIdeal);

@@ -155,7 +155,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         // The helper returns the message index at which 5 consecutive packets with
                         // value <= 3 finish, or a value <= 0 if no such run exists. Only a
                         // positive index counts as settled.
-                        int iConsecutiveIndex = ObjComm.obj_MPPhelper.IsconsecutiveXCE(verify_Consec5_XCE, qIMsgs, 3, 5);
+                        int iConsecutiveIndex = ObjComm.obj_MPPhelper.IsconsecutiveXCE(verify_Consec5_XCE, out _, out _, qIMsgs, 3, 5);
                         if (iConsecutiveIndex > 0)
                         {
                             QIMsg rxQmsg = xcePhase.qIMsgs.Find(x => x.iMsgInd == iConsecutiveIndex);

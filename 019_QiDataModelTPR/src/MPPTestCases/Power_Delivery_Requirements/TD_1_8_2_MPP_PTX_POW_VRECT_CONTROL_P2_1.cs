@@ -154,7 +154,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         List<QIMsg> XCEmsgs = expectedflow.qIMsgs.FindAll(x => x.msgType == MsgType.XCE);
                         // The arguments 3 and 5 ask for five consecutive XCE packets with a value
                         // of at most 3; a result of 0 or less means no such run was found.
-                        int iStartTime = ObjComm.obj_MPPhelper.IsconsecutiveXCE(curxcecount, XCEmsgs, 3, 5);//Verificaion Check 1
+                        int iStartTime = ObjComm.obj_MPPhelper.IsconsecutiveXCE(curxcecount, out _, out _, XCEmsgs, 3, 5);//Verificaion Check 1
                         if (iStartTime > 0) //returns the start time of 5 conscutive XCe packets index with value <=3
                         {
                             // iStartTime is compared against iMsgInd, so it holds a message index

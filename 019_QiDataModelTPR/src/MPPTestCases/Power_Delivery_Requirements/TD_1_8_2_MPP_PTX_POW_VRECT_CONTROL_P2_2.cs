@@ -142,7 +142,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         List<QIMsg> XCEmsgs = expectedflow.qIMsgs.FindAll(x => x.msgType == MsgType.XCE);
                         // A return of 0 or less means no five consecutive XCE packets with value
                         // at most 3 were found.
-                        int iStartTime = ObjComm.obj_MPPhelper.IsconsecutiveXCE(curxcecount, XCEmsgs, 3, 5);
+                        int iStartTime = ObjComm.obj_MPPhelper.IsconsecutiveXCE(curxcecount, out _, out _, XCEmsgs, 3, 5);
                         if (iStartTime > 0) //returns the start time of 5 conscutive XCe packets index with value <=3
                         {
                             // iStartTime is matched against iMsgInd, so it is a message index.

@@ -1084,7 +1084,7 @@ namespace WelvoTra.UIHelperFiles.Helper
                     #endregion
                     #region ENABLE DATA STREAM
                     case "EDS (0x2F)":
-                        var obj_EDS = new EnabledDataStream_TPT();
+                        var obj_EDS = new PacketModuleLib.MPP_TPT.MPP.EnabledDataStream_TPT();
                         SubHeader.Add(obj_EDS.Header);
                         retPayload = GetEDSPayloadData(qiPacketInfo, retPayload, obj_EDS);
                         obj_EDS.ClearPayloadData();
@@ -1100,7 +1100,7 @@ namespace WelvoTra.UIHelperFiles.Helper
                     #endregion
                     #region CALIBRATION CAPTURE
                     case "CAL_CAPTURE_RSP (0x14)":
-                        var obj_CAL_CAP_RSP = new Calibration_Capture_Response();
+                        var obj_CAL_CAP_RSP = new PacketModuleLib.MPP_TPT.MPP_V2_2.Calibration_Capture_Response();
                         SubHeader.Add(obj_CAL_CAP_RSP.Header);
                         retPayload = GetCALCaptureRspPayloadData(qiPacketInfo, retPayload, obj_CAL_CAP_RSP);
                         obj_CAL_CAP_RSP.ClearPayloadData();
@@ -1182,7 +1182,7 @@ namespace WelvoTra.UIHelperFiles.Helper
                     #endregion
                     #region XID
                     case "XID (0x8F)":
-                        var obj_XID = new XID_TPT();
+                        var obj_XID = new PacketModuleLib.MPP_TPT.MPP.XID_TPT();
                         SubHeader.Add(obj_XID.Header);
                         retPayload = GetXIDPayloadData(qiPacketInfo, retPayload, obj_XID);
                         obj_XID.ClearPayloadData();
@@ -1198,7 +1198,7 @@ namespace WelvoTra.UIHelperFiles.Helper
                     #endregion
                     #region PLAP
                     case "PLAP (0x5F)":
-                        var obj_PLAP = new PowerLossAccountingParametersTPT();
+                        var obj_PLAP = new PacketModuleLib.MPP_TPT.MPP.PowerLossAccountingParametersTPT();
                         SubHeader.Add(obj_PLAP.Header);
                         retPayload = GetPLAPayloadData(qiPacketInfo, retPayload, obj_PLAP);
                         obj_PLAP.ClearPayloadData();

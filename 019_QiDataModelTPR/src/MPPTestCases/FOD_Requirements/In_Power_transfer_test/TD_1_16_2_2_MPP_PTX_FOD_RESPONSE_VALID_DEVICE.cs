@@ -140,7 +140,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         // A positive return means the consecutive-message criterion with arguments
                         // 3 and 5 was met. Otherwise the result is left as the helper set it and
                         // is still added.
-                        var iTargetload = ObjComm.obj_MPPhelper.IsconsecutiveXCE(subtest2_2, msgPTVload, 3,5);
+                        var iTargetload = ObjComm.obj_MPPhelper.IsconsecutiveXCE(subtest2_2, out _, out _, msgPTVload, 3,5);
                         if (iTargetload>0)
                             subtest2_2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(subtest2_2);
@@ -350,7 +350,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 
                         // Same consecutive check on post-load Get_Sys_Op_Param messages, with
                         // arguments 3 and 5.
-                        var iTargetload = ObjComm.obj_MPPhelper.IsconsecutiveXCE(subtest2_2, msgPTVload, 3,5);
+                        var iTargetload = ObjComm.obj_MPPhelper.IsconsecutiveXCE(subtest2_2, out _, out _, msgPTVload, 3,5);
                         if (iTargetload>0)
                             subtest2_2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(subtest2_2);

@@ -124,7 +124,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 
                         // Any positive count marks step 3 as FAIL. Otherwise step 3 keeps whatever
                         // result the helper set.
-                        int ishaveConsecutiveXCE = ObjComm.obj_MPPhelper.IsconsecutiveXCE(TestStep3, phase4msgs, 3, 5);
+                        int ishaveConsecutiveXCE = ObjComm.obj_MPPhelper.IsconsecutiveXCE(TestStep3, out _, out _, phase4msgs, 3, 5);
                         if (ishaveConsecutiveXCE > 0)
                             TestStep3.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                         testobj.AddTest(TestStep3);

@@ -119,7 +119,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         List<QIMsg> moduationMsgs = power_Class.qIMsgs.FindAll(x => x.msgType == MsgType.TargetLoadPowerModulationMSG && x.iMsgInd > msgLOadEnd.iMsgInd);
                         // Any positive status from the consecutive-check helper marks result 2 as
                         // failed; zero leaves whatever result the helper set.
-                        int status = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testResult2, moduationMsgs, 3, 5);
+                        int status = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testResult2, out _, out _, moduationMsgs, 3, 5);
                         if (status > 0)
                             testResult2.UpdateTestResult(TestResult.FAIL);
 

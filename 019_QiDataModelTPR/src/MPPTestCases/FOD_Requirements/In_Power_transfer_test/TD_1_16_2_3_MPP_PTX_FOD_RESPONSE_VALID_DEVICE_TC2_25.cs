@@ -101,7 +101,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         // Only messages after the SetTargetLoad marker are judged against the new
                         // load.
                         List<QIMsg> moduationMsgs = power_Class.qIMsgs.FindAll(x => x.msgType == MsgType.TargetLoadPowerModulationMSG && x.iMsgInd > msgLOadEnd.iMsgInd);
-                        int status = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testResult2, moduationMsgs, 3, 5);
+                        int status = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testResult2, out _, out _, moduationMsgs, 3, 5);
                         if (status > 0)
                             testResult2.UpdateTestResult(TestResult.FAIL);
 

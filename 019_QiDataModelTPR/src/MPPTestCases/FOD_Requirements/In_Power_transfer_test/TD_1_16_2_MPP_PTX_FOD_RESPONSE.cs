@@ -77,7 +77,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 						List<QIMsg> qimsg = qiPhase360.qIMsgs.FindAll(item => item.msgType == (MsgType)0xFF19 && item.iMsgInd > msgLOadEnd.iMsgInd);
 						// Any positive return is treated as a pass; zero or a negative value
 						// leaves sub-test 2 without a Passed result, though it is still added.
-						int result = ObjComm.obj_MPPhelper.IsconsecutiveXCE(_objsubTest2, qimsg, 3, 5);
+						int result = ObjComm.obj_MPPhelper.IsconsecutiveXCE(_objsubTest2, out _, out _, qimsg, 3, 5);
 						if (result > 0)
 							_objsubTest2.UpdateTestResult(TestResult.PASS);
 						// The same sub-test object is added twice here, so the report receives it

@@ -21,7 +21,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
         #region Private member variables and  constructor
 
         private QI_TesterCommCfg m_ObjComm = null;
-        private TestCase.TestCaseDetails testObj = null;
+        private TestCaseDetails testObj = null;
         private List<QIvalidationhelper> _qivalidation = null;
         public TD_1_10_5_10_MPP_PTX_CPX_CLOAK_EXIT_OBJECT_REMOVAL()
         {
@@ -32,7 +32,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
 
         #region Public member variables and proprety initialisation
 
-        public TestCase.TestCaseDetails testCase
+        public TestCaseDetails testCase
         {
             get
             {

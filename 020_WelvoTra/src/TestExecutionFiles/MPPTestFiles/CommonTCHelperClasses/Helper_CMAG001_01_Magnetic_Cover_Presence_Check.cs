@@ -67,7 +67,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses
                 CoilType iCoiltype = CoilType.DUT_With_Magnetic_Cover;
                 if (CurrentProfile.Equals(DutProfile.MPP))
                 {
-                    ObjComm.startTestCase_MPP((UInt32)1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.MPP_TPT, notApplicableState: true);
+                    ObjComm.startTestCase_MPP(1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.MPP_TPT, notApplicableState: true);
                     // The "_MPP" suffix marks an MPP start. The skip check below requires it, and
                     // it is the id handed to Stop_Service unless it is reset first.
                     testId = EnumHelper.GetTestCaseShortNameFromEnum(testCase.TestCaseEnum) + "_MPP";

@@ -141,12 +141,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                 QITestResult monitorPLAResult = new QITestResult("TD_1_12_1_3 : Monitor PLA responses for atleast 1 minute", 7);
 
                 //Find the QIPhase during 360KHz Loop Closed
-                QIPhase loadQIPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_Power_Transfer_360KHz, 0, 0, MsgType.ASRegulationControl, 0);
+                QIPhaseControl loadQIPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_Power_Transfer_360KHz, 0, 0, MsgType.ASRegulationControl, 0);
                 if (loadQIPhase != null)
                 {
                     // The configuration-reading phase before the 360 kHz power transfer phase is
                     // where the ECAP (ExtendedIdentification) packet is expected.
-                    QIPhase loadnegQIPhase = m_ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.ReadingConfigurationPacketInformation, loadQIPhase.index);
+                    QIPhaseControl loadnegQIPhase = m_ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.ReadingConfigurationPacketInformation, loadQIPhase.index);
                     if (loadnegQIPhase != null)
                     {
                         QIMsg ECAPqImsg = loadnegQIPhase.qIMsgs.Find(x => x.msgType == MsgType.ExtendedIdentification);
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                             double loadPwr = ExtensionMethods.GetMsgElement(ECAPqImsg.iMsgElements, MsgDecodedEnum.ElementI_BIR_Protocol_Version).DecodedVal;
                             // The search for a power-removal phase starts at the power transfer
                             // phase index. Finding none means the power signal was maintained.
-                            QIPhase loadremoveQIPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_Power_Transfer_360KHz_LoadStability, loadQIPhase.index, 0, MsgType.EPTPacketIdPower, 0);
+                            QIPhaseControl loadremoveQIPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_Power_Transfer_360KHz_LoadStability, loadQIPhase.index, 0, MsgType.EPTPacketIdPower, 0);
                             if (loadremoveQIPhase == null)
                             {
                                 powerMaintained.UpdateTestResult(TestResult.PASS);

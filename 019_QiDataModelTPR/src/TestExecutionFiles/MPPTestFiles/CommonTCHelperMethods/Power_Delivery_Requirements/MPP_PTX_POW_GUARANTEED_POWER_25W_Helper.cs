@@ -259,7 +259,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.P
         {
             bool psls_condition = false;
             //Gain calculated after calibration is executed only
-            AssersionMsg GainAssetrionMsg = QiPktData.FWassersionMsgs.Find(x => x.msgType == AssertionMsgType.PLA_1);
+            AssersionMsg GainAssetrionMsg = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.PLA_1);
             if (GainAssetrionMsg != null)
             {
                 var CalcGain = GainAssetrionMsg.assertionMsgElements.GetMsgElement(MsgDecodedEnum.G).DecodedVal;

@@ -144,8 +144,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                     // The 128kHz sequences are the first (index 0) of each phase type in the
                     // capture.
-                    QIPhaseControl ConFigPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Configuration, iIndex: 0, MsgType: default(AppFrameWork.MsgType));
-                    QIPhaseControl CollPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Negotiation, iIndex: 0, MsgType: default(AppFrameWork.MsgType));
+                    QIPhaseControl ConFigPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Configuration, iIndex: 0, ExpectedmsginPhase: default(AppFrameWork.MsgType));
+                    QIPhaseControl CollPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Negotiation, iIndex: 0, ExpectedmsginPhase: default(AppFrameWork.MsgType));
                     QIPhaseControl CpReqPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_PowerTransfer, iIndex: 0, ExpectedmsginPhase: AppFrameWork.MsgType.REQ);
 
 
@@ -194,8 +194,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                         // The search starts at the 128kHz PT phase index, so the configuration and
                         // negotiation phases are the ones after the frequency switch.
-                        QIPhaseControl ConFigPktDetails360k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Configuration, iIndex: CpReqPktDetails128k.index, MsgType: default(AppFrameWork.MsgType));
-                        QIPhaseControl CollPktDetails360k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Negotiation, iIndex: CpReqPktDetails128k.index, MsgType: default(AppFrameWork.MsgType));
+                        QIPhaseControl ConFigPktDetails360k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Configuration, iIndex: CpReqPktDetails128k.index, ExpectedmsginPhase: default(AppFrameWork.MsgType));
+                        QIPhaseControl CollPktDetails360k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Negotiation, iIndex: CpReqPktDetails128k.index, ExpectedmsginPhase: default(AppFrameWork.MsgType));
                         // This uses index 0 and no message type, so it can return a different
                         // match from the 128kHz REQ lookup.
                         QIPhaseControl CpReqPktDetails360k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_PowerTransfer, iIndex: 0);

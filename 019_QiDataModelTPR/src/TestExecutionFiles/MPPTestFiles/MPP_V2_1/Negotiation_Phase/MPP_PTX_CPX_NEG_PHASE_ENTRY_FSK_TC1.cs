@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 var coil = CoilType.WPC;
                 // Passes the subtest ID taken from the test case enum so the capture session is
                 // tied to this case.
-                ObjComm.startTestCase_MPP(5, coil, MPP_TestCase_Phase.Neg_Phase, TestID: EnumHelper.GetSubTestIDFromENUM(this.testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP(5, coil, MPP_TestCase_Phase.Neg_Phase, SubTestID: EnumHelper.GetSubTestIDFromENUM(this.testCase.TestCaseEnum));
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoil);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, coil);
                 ObjComm.waitforvalidMsgs();

@@ -27,7 +27,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
             if (testCase.TestResultObject.m_IsSelected)
             {
                 var coil = CoilType.WPC;
-                ObjComm.startTestCase_MPP(5, coil, MPP_TestCase_Phase.Neg_Phase, TestID: EnumHelper.GetSubTestIDFromENUM(this.testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP(5, coil, MPP_TestCase_Phase.Neg_Phase, SubTestID: EnumHelper.GetSubTestIDFromENUM(this.testCase.TestCaseEnum));
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoil);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, coil);
                 ObjComm.waitforvalidMsgs();

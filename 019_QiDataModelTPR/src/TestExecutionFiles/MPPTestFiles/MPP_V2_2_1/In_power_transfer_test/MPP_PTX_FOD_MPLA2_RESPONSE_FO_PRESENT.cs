@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             ObjComm.Start_Service(testCase.TestId);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                string[] parameterArray = DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.lstParameters);
+                string[] parameterArray = AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.lstParameters);
                 // parameterArray[0] names the RFO and parameterArray[1] is the spacer thickness in
                 // mm; both are read below, so a one-element array would throw.
                 if (parameterArray != null && parameterArray.Length != 0)

@@ -26,7 +26,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
 
             if (testCase.TestResultObject.m_IsSelected)
             {
-                CoilType currentcoilType = DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.TestType);
+                CoilType currentcoilType = AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.TestType);
                 FWAppObj.FWHost.ShowMessage("Make sure the TPR and PTxDUT is positioned at 0,2 position");
 
                 // Reads measurement parameters first, then waits for charge status and a
@@ -380,7 +380,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
             if (QiPktData.qIMsgs != null)
                 QIMesg_160 = QiPktData.qIMsgs.FirstOrDefault(x => x.msgType == MsgType.PCH_160);
 
-            string subTest = DataBaseInfo.DBHelper.GetDBInfoFromEnum(testcaseEnum, TestCaseAttributes.SubTest);
+            string subTest = AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testcaseEnum, TestCaseAttributes.SubTest);
             switch (subTest)
             {
                 case "NPM":

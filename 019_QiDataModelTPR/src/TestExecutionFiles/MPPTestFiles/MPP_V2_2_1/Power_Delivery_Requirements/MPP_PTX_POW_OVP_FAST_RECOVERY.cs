@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                     CoilType coil = CoilType._100WTestCoil;
                     //15=load power limiting // 16= Overload
                     int testID = EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum);
-                    ObjComm.startTestCase_MPP_25W(5, coil, (int)MPP_TestCase_Phase_25W.PowerMeasurement,_testID:testID);
+                    ObjComm.startTestCase_MPP_25W(5, coil, (int)MPP_TestCase_Phase_25W.PowerMeasurement,itestId:testID);
 
                     ObjComm.Pol_UserInteractions(TestAction.ReducePowerAndIdle, CoilType._NXQ_25WTestCoil);
                     // The user must confirm this prompt before the tester mates the DUT at r = 0

@@ -301,7 +301,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
         /// </summary>
         public override void PreExecutionCheck()
         {
-            string[] strValue = DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.Position);
+            string[] strValue = AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.Position);
             if (strValue != null && strValue.Length != 0)
                 thresholdTemp = ObjComm.obj_MPPhelper.GetMaxTemperatureLimitBasedOnRFO(strValue[0]);
         }
@@ -554,7 +554,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                 // so the two calls are not interchangeable.
                 CoilType bCoilType = CoilType.TPR_MPP_TC_24_20_04;
                 ObjComm.startTestCase_MPP_25W(10, bCoilType, MPP_TestCase_Phase_25W.ThreshDetm, true, true, null, 0, 0, false, true);
-                ObjComm.Pol_UserInteractions(TestAction.DeMate, CoilType.TPR_MP_A1, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.DeMate, CoilType.TPR_MP1A, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Mate, bCoilType, true, true, false);
                 // The timeout argument is 10 * 60 = 600, passed in the helper's own units.
                 ObjComm.waitforvalidMsgs(10, 10 * 60, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));

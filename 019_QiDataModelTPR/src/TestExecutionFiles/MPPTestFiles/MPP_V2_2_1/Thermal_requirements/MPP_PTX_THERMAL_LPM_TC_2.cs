@@ -1,5 +1,6 @@
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper;
 using QiDataResultsModel;
+using AppFrameWork;
 using System;
 using System.Collections.Generic;
 using static System.Net.Mime.MediaTypeNames;

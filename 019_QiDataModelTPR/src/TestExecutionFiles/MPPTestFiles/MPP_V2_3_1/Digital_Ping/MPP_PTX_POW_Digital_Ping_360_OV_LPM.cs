@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Digital_Ping
                 CoilType coiltype = CoilType.Coil_5_Cell_Phone_Coil;
                 // Same profile 13 and phase 1 setup as the other 360 OV digital ping case; only
                 // the class differs.
-                ObjComm.startTestCase_MPP_25W(13, coiltype, MPP_TestCase_Phase_25W.Phase1_25W, true, true, SubTestID: DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.SubtestID));
+                ObjComm.startTestCase_MPP_25W(13, coiltype, MPP_TestCase_Phase_25W.Phase1_25W, true, true, SubTestID: AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.SubtestID));
                 // The reference PTx coil is placed, but messages are later tagged with the cell
                 // phone coil type.
                 ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.Coil_19_MPP_65mm_Reference_PTx_Compliance_Coil);

@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Digital_Ping
                 CoilType coiltype = CoilType.Coil_5_Cell_Phone_Coil;
                 // Profile 13 and phase 1 configure the tester; the sub-test ID is read from the
                 // database entry for this test case.
-                ObjComm.startTestCase_MPP_25W(13, coiltype, MPP_TestCase_Phase_25W.Phase1_25W, true, true, SubTestID: DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.SubtestID));
+                ObjComm.startTestCase_MPP_25W(13, coiltype, MPP_TestCase_Phase_25W.Phase1_25W, true, true, SubTestID: AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.SubtestID));
                 // The operator places the 65 mm reference coil, while the capture and launch use
                 // the cell phone coil type.
                 ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.Coil_19_MPP_65mm_Reference_PTx_Compliance_Coil);

@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_tra
                 CoilType _CoilTypeToFocusFinalApproachPT = CoilType.BothCoils;
 
                 ObjComm.startTestCase_MPP_25W(1, _CoilTypeToFocusFinalApproachPT, MPP_TestCase_Phase_25W.Perform_Calibration_Or_Control_Error,
-                    true, SubTestId: 0);
+                    true, SubTestID: 0);
 
                 GetOffsetandLoadPercnt(out int Offset,out int _LoadPercent);
 

@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_tra
                 CoilType _CoilTypeToFocusFinalApproachPT = CoilType.BothCoils;
 
                 ObjComm.startTestCase_MPP_25W(2, _CoilTypeToFocusFinalApproachPT, MPP_TestCase_Phase_25W.Perform_Calibration_Or_Control_Error,
-                    true, SubTestId: 0);
+                    true, SubTestID: 0);
 
                 GetOffsetandLoadPercnt(out int Offset, out int _LoadPercent);
 
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_tra
                 FWAppObj.FWHost.ShowMessage("Click Ok, then mate the TPR and PTx DUT\r\n", FWAppObj.FWHost.AppDisplayName);
 
                 ObjComm.startTestCase_MPP_25W(11, _CoilTypeToFocusFinalApproachPT, MPP_TestCase_Phase_25W.Perform_Calibration_Or_Control_Error,
-                    true, SubTestId: 0);
+                    true, SubTestID: 0);
 
                 GetOffsetandLoadPercnt(out int Offset, out int _LoadPercent);
                 ObjComm.objTester.ObjTesterAPI.configureMPP_LoadForPTXPotentialPower(_LoadPercent);

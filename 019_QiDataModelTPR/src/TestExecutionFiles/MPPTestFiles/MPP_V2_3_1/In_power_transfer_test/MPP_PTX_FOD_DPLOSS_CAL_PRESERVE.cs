@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_tra
                 FWAppObj.FWHost.ShowMessage("Click Ok, then mate the TPR and PTx DUT\r\n", FWAppObj.FWHost.AppDisplayName);
 
                 ObjComm.startTestCase_MPP_25W(8, _CoilTypeToFocusFinalApproachPT, MPP_TestCase_Phase_25W.Perform_Calibration_Or_Control_Error,
-                    true, SubTestId: 0);
+                    true, SubTestID: 0);
 
                 ObjComm.Pol_UserInteractions(TestAction.RemovePowerSource, CoilType.RxCoil);
                 ObjComm.Pol_UserInteractions(TestAction.ApplyPowerSource, _CoilTypeToFocusFinalApproachPT);

@@ -16,7 +16,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Ping_and_Con
         public override void PreExecutionCheck()
         {
             // Loaded from the test case data; not used afterwards in this class.
-            powerMode = DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.TCData);
+            powerMode = AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.TCData);
         }
         public override bool PreValidationCheck()
         {

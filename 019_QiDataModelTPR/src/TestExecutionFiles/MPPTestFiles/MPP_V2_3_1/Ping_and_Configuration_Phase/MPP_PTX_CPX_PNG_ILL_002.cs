@@ -19,7 +19,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Ping_and_Con
         String powerMode = String.Empty;
         public override void PreExecutionCheck()
         {
-            powerMode = DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.TCData);
+            powerMode = AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.TCData);
         }
         public override bool PreValidationCheck()
         {

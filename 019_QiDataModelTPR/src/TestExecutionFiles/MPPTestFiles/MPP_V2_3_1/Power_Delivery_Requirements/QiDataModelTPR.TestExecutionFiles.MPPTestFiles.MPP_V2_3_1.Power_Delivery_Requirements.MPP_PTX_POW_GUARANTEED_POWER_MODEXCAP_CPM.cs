@@ -23,7 +23,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Delive
         {
             // The power mode comes from the DocumentCrossRefIDForV3 column for this enum. If
             // PreExecutionCheck is not run, powerMode stays empty when it is passed to the helper.
-            powerMode =  DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.DocumentCrossRefIDForV3);;
+            powerMode =  AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.DocumentCrossRefIDForV3);;
         }
 
         public override bool PreValidationCheck()

@@ -21,7 +21,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Delive
         public override void PreExecutionCheck()
         {
             // Must run before ValidateSubTest, or else the helper receives an empty power mode.
-            powerMode =  DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.DocumentCrossRefIDForV3);;
+            powerMode =  AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.DocumentCrossRefIDForV3);;
         }
 
         public override bool PreValidationCheck()

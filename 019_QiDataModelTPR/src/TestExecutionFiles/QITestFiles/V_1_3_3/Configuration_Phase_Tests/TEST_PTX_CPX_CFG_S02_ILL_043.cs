@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
 					// If no configuration phase was decoded, the check uses the packet length of
 					// the type instead of its timing.
-					ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(verifyTC, qIvalidationhelper, GetMsgLengthfromEnum(MsgType.ProprietaryPkt16));
+					ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(verifyTC, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ProprietaryPkt16));
                     qITest.AddTest(verifyTC);
                 }
             }

@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // If no configuration phase was found, this checks termination by the length
                     // of the Prop/20 packet instead.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(verifyTC, qIvalidationhelper, GetMsgLengthfromEnum(MsgType.ProprietaryPkt20));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(verifyTC, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ProprietaryPkt20));
                     qITest.AddTest(verifyTC);
                 }
             }

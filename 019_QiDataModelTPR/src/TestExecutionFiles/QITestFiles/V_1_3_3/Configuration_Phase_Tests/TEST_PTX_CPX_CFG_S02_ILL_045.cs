@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // If no configuration phase was decoded, this checks by the length of the
                     // chosen reserved type.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(verifyTC, qIvalidationhelper, GetMsgLengthfromEnum(randomPacket.First()));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(verifyTC, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(randomPacket.First()));
                     qITest.AddTest(verifyTC);
                 }
             }

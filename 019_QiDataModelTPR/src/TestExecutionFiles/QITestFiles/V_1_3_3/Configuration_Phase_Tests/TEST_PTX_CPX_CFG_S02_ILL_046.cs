@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // If no configuration phase was decoded, the check falls back to the length of
                     // the chosen reserved type.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(verifyTC, qIvalidationhelper, GetMsgLengthfromEnum(randomPacket.First()));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(verifyTC, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(randomPacket.First()));
                     qITest.AddTest(verifyTC);
                 }
             }

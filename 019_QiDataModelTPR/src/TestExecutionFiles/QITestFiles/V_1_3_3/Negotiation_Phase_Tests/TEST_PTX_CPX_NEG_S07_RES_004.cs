@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // then 57, in that order; 57 is the same value later passed to VerifyFODPacket, so
                 // both places must change together.
                 List<byte> decode = new List<byte>();
-                decode = ObjComm.EnumDecodeV_1_3(additionalTestcasesEnum_V_1_3: AdditionalTestcasesEnum_V_1_3.FOD_Power3_POINT3);
+                decode = ObjComm.EnumDecodeV_1_3(enumvar: AdditionalTestcasesEnum_V_1_3.FOD_Power3_POINT3);
                 decode.Add(0xFF);
                 decode.Add(57);
                 // The test instance count is 6 here, while the two sibling checks use 7.

@@ -24,7 +24,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 List<byte> decode = new List<byte>();
                 // The LOWEST_FREQ prefix is followed by 0x03 and then 248; 3 is the modulation
                 // frequency select value that the validation later requires.
-                decode = ObjComm.EnumDecodeV_1_3(additionalTestcasesEnum_V_1_3: AdditionalTestcasesEnum_V_1_3.LOWEST_FREQ);
+                decode = ObjComm.EnumDecodeV_1_3(enumvar: AdditionalTestcasesEnum_V_1_3.LOWEST_FREQ);
                 decode.Add(0x03);
                 decode.Add(248);
                 // The test instance count is 7 here, while S07_RES_004 uses 6.

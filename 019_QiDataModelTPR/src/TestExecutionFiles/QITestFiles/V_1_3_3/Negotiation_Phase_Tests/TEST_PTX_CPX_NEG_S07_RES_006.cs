@@ -24,7 +24,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 List<byte> decode = new List<byte>();
                 // The LOWEST_FREQ prefix is followed by 0x01 and then 202; 1 is the select value
                 // that the validation requires.
-                decode = ObjComm.EnumDecodeV_1_3(additionalTestcasesEnum_V_1_3: AdditionalTestcasesEnum_V_1_3.LOWEST_FREQ);
+                decode = ObjComm.EnumDecodeV_1_3(enumvar: AdditionalTestcasesEnum_V_1_3.LOWEST_FREQ);
                 decode.Add(0x01);
                 decode.Add(202);
                 // The test instance count is 7, the same as in S07_RES_005.

@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         TR_01.UpdateTestDesc("Tester unable to send SRQ/prop data packet");
                     }
 
-                    ModuleHelperTPR.Map_TestResult_Index_Timing(TR_01, qI);
+                    ModuleHelperTPR.Map_TestResult_Index_Timing(TR_01, qI.GlobalPktIndex, qI.dStartTime, qI.dStopTime);
 
                     var savedmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.RX, 0, qI.iMsgInd);
 
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             else
                                 TR_02.UpdateTestResult(TestResult.TC);
                             TR_02.UpdateTestDesc("Response for SRQ/prop packet is " + saveresp.msgType.ToString());
-                            ModuleHelperTPR.Map_TestResult_Index_Timing(TR_02, saveresp);
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(TR_02, saveresp.GlobalPktIndex, saveresp.dStartTime, saveresp.dStopTime);
                         }
                         else
                         {

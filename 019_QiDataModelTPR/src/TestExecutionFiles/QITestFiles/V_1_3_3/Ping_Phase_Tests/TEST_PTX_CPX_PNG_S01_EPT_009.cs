@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 // The payload is decoded from EPT_AN here, and it must agree with the reason value
                 // 10 that ValidateSubTest expects.
                 payloads = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.EPT_AN);
-                ObjComm.StartTestCase_V_1_3(1, CoilType.ParallelPrimaryCoil, SectionID.QI1_3_3_PING_PHASE, PayLoads: payloads);
+                ObjComm.StartTestCase_V_1_3(1, CoilType.ParallelPrimaryCoil, SectionID.QI1_3_3_PING_PHASE, AdditionalBytes: payloads);
                 // Place then remove must stay in this order, because the ping and the EPT exchange
                 // happen while the transmitter sits on the tester.
                 ObjComm.Pol_UserInteractions(TestAction.Place_Tx_Ping);

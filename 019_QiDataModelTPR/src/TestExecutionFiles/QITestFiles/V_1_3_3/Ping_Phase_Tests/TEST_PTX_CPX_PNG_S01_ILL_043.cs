@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 QITestResult VerifyID = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Proprietary/20 packet");
                 QITestResult VerifyTterminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 1);
                 double dEPTtime = 0;                
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.ProprietaryPacketwithHeader, constPowerIndex: -1,m_Measurement:testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.ProprietaryPacketwithHeader, actualvalue: -1, ObjComm: testCase.m_MeasurementObj);
             }
             catch (System.Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex); }
             return result;

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 QITestResult VerifyTterminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 1);
                 double dEPTtime = 0;
                 ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, randomPacket.First(), 
-                    constPowerIndex: -1, m_Measurement: testCase.m_MeasurementObj);
+                    actualvalue: -1, ObjComm: testCase.m_MeasurementObj);
             }
             catch (System.Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex); }
             return result;

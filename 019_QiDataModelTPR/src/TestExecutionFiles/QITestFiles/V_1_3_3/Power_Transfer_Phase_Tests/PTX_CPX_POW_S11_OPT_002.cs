@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 // The payload must be fully built before this call, because it is handed over here
                 // as the test case payload.
-                ObjComm.StartTestCase_V_1_3(53, CoilType.Proximity_SizeMatch, SectionID.PLA, true, testcase_payload: payload);
+                ObjComm.StartTestCase_V_1_3(53, CoilType.Proximity_SizeMatch, SectionID.PLA, true, AdditionalBytes: payload);
                 ObjComm.Pol_UserInteractions(TestAction.PerformAction, CoilType.Default);
                 // Leaves a pause of 500 between the user action and the start of device detection.
                 ObjComm.WaitFor(500);

@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Clears the earlier run so its messages do not mix into this capture.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
 
-                ObjComm.StartTestCase_V_1_3(53, CoilType.LoadCoil, SectionID.BUTTON_COIL,testcase_specific_payload:payload);
+                ObjComm.StartTestCase_V_1_3(53, CoilType.LoadCoil, SectionID.BUTTON_COIL,AdditionalBytes:payload);
                 ObjComm.Pol_UserInteractions(TestAction.AlignCoil, CoilType.Load);
                 ObjComm.WaitFor(500);
                 ObjComm.Pol_UserInteractions(TestAction.RemoveOp, CoilType.LoadCoil);

@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Clears the state of the previous case before a new capture starts.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 // The payload is built in full before the case starts.
-                ObjComm.StartTestCase_V_1_3(53, CoilType.Proximity_SizeMatch, SectionID.PLA, true, testcase_payload: payload);
+                ObjComm.StartTestCase_V_1_3(53, CoilType.Proximity_SizeMatch, SectionID.PLA, true, AdditionalBytes: payload);
                 ObjComm.Pol_UserInteractions(TestAction.PerformAction, CoilType.Default);
                 ObjComm.WaitFor(500);
                 ObjComm.Pol_UserInteractions(TestAction.DeviceDetectionStart, CoilType.Proximity_SizeMatch);

@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 payload.AddRange(ObjComm.objhelper.UpdatePayload(231)); // Reserved Pkt Msg Payload
                 // Clears the previous case so that its messages do not enter this capture.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
-                ObjComm.StartTestCase_V_1_3(53, CoilType.Proximity_SizeMatch, SectionID.PLA, true, testcase_payload: payload);
+                ObjComm.StartTestCase_V_1_3(53, CoilType.Proximity_SizeMatch, SectionID.PLA, true, AdditionalBytes: payload);
                 ObjComm.Pol_UserInteractions(TestAction.PerformAction, CoilType.Default);
                 ObjComm.WaitFor(500);
                 ObjComm.Pol_UserInteractions(TestAction.DeviceDetectionStart, CoilType.Proximity_SizeMatch);

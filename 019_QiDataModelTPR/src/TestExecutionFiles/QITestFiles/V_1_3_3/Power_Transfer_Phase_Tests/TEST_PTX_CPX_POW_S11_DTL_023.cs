@@ -26,7 +26,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 List<byte> lstTestData = new List<byte>();
                 lstTestData = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TEST_PTX_CPX_POW_S11_DTL_023, -1);
-                CoilType coilType = CoilType.TPR_MP_A1;
+                CoilType coilType = CoilType.TPR_MP1A;
                 // The coil type is kept in a local because it is reused for the place step and for
                 // the validation helper. Those must match the coil set up here.
                 ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.Power_Transfer_Phase, true, true, lstTestData, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);

@@ -39,9 +39,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The loop is queued before the test case starts, so the packet repeats once power
                 // transfer is reached.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.Loop, listOfPackets1);
-                ObjComm.StartTestCase_V_1_3(6, CoilType.TPR_MP_A1, SectionID.Power_transfer_phase, false, false, null, false, -1, true, qi_1_3_PacketDecodeEnum.OneByteParameter, false, false, -1, QISpecVersion.v1_3_3);
-                ObjComm.Pol_UserInteractions(TestAction.Polling, CoilType.TPR_MP_A1, true, true);
-                ObjComm.Pol_UserInteractions(TestAction.CommunicationsV_1_3, CoilType.TPR_MP_A1, true, true);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.TPR_MP1A, SectionID.Power_transfer_phase, false, false, null, false, -1, true, qi_1_3_PacketDecodeEnum.OneByteParameter, false, false, -1, QISpecVersion.v1_3_3);
+                ObjComm.Pol_UserInteractions(TestAction.Polling, CoilType.TPR_MP1A, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.CommunicationsV_1_3, CoilType.TPR_MP1A, true, true);
                 // Blocks until the status conditions from AddStatusMsgs are met or the wait ends.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Exactly one helper is added per run, and ValidateTest reads only index 0.

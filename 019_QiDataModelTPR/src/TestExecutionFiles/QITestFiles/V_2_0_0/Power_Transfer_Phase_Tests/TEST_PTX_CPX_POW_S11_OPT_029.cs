@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                 // Finds the power transfer phase entered with RP/0; both later phase lookups use
                 // its index, so they look back from this point.
-                QIPhase Rp0QiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.RP0);
+                QIPhaseControl Rp0QiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.RP0);
                 if (Rp0QiPhase != null)
                 {
                     // t1 passes as soon as the phase exists; it is downgraded to Fail only if the
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         t1.UpdateTestDesc(string.Format("Tester sent RP/0 packet at {0}", rp0Msg.dStartTime.ToString("0.##")));
                         qITest.AddTest(t1);
 
-                        QIPhase calibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, Rp0QiPhase.index);
+                        QIPhaseControl calibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, Rp0QiPhase.index);
                         if (calibrationPhase != null)
                         {
                             var propMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(calibrationPhase.qIMsgs, MsgType.PROP8);
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                         qITest.AddTest(t2);
 
-                        QIPhase configurationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, Rp0QiPhase.index);
+                        QIPhaseControl configurationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, Rp0QiPhase.index);
                         if (configurationPhase != null)
                         {
                             // Find returns null when no IDH packet is in the configuration phase;

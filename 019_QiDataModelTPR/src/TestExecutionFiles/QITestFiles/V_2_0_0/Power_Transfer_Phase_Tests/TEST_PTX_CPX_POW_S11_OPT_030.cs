@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                 // The power transfer phase with RP/0 is the anchor; calibration and configuration
                 // are searched backwards from its index.
-                QIPhase Rp0QiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.RP0);
+                QIPhaseControl Rp0QiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.RP0);
                 if (Rp0QiPhase != null)
                 {
                     t1.UpdateTestResult(TestResult.PASS);
@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         t1.UpdateTestDesc(string.Format("Tester sent RP/0 packet at {0}", rp0Msg.dStartTime.ToString("0.##")));
                         qITest.AddTest(t1);
 
-                        QIPhase calibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, Rp0QiPhase.index);
+                        QIPhaseControl calibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, Rp0QiPhase.index);
                         if (calibrationPhase != null)
                         {
                             var propMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(calibrationPhase.qIMsgs, MsgType.PROP12);
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                         qITest.AddTest(t2);
 
-                        QIPhase configurationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, Rp0QiPhase.index);
+                        QIPhaseControl configurationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, Rp0QiPhase.index);
                         if (configurationPhase != null)
                         {
                             // If no IDH packet is present, Find returns null and that null goes to

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         CoilType coilType = CoilType.coilX1;
 
                        //Configure Product to run MPP926 Power Transfer Phase
-                        ObjComm.startTestCase_MPP(7, coilType: coilType, phase: MPP_TestCase_Phase.MPP926_PowerTransferPhase, sendDefaultReport: true, continuousSS : true, null, 0, 0, false, true, -1);
+                        ObjComm.startTestCase_MPP(7, coilType: coilType, enPhase: MPP_TestCase_Phase.MPP926_PowerTransferPhase, sendDefaultReport: true, continuousSS : true, null, 0, 0, false, true, -1);
 
                         // Caching stays enabled for the whole MPP capture window and is turned off
                         // again once the messages are collected.

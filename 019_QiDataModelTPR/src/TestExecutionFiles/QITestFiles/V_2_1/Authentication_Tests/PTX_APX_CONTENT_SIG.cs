@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         //Configure Product to run MPP926 Power Transfer Phase
                         ObjComm.startTestCase_MPP(7,
                                                                 coilType: coilType,
-                                                                phase: MPP_TestCase_Phase.MPP926_PowerTransferPhase,
+                                                                enPhase: MPP_TestCase_Phase.MPP926_PowerTransferPhase,
                                                                 sendDefaultReport: true,
                                                                 continuousSS: true, null, 0, 0, false, true, -1);
 

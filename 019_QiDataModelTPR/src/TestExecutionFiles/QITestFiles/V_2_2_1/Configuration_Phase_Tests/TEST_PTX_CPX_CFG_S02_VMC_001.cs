@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 // fully random.
                 data[0] = (byte)(data[0] & 0x7F);
                 finalPayload.AddRange(data);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Config_Phase,payload: finalPayload);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Config_Phase,AdditionalBytes: finalPayload);
                 //User Interaction
                 ObjComm.Pol_UserInteractions(TestAction.TestStart);
                 //User Interaction
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 // Keeps the first random data byte at or below 0x7F.
                 data[0] = (byte)(data[0] & 0x7F);
                 finalPayload.AddRange(data);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Config_Phase, payload: finalPayload);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Config_Phase, AdditionalBytes: finalPayload);
                 //User Interaction
                 ObjComm.Pol_UserInteractions(TestAction.TestStart);
                 //User Interaction
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 // Clearing the top bit keeps this byte between 0x00 and 0x7F.
                 data[0] = (byte)(data[0] & 0x7F); 
                 finalPayload.AddRange(data);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Config_Phase, payload: finalPayload);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Config_Phase, AdditionalBytes: finalPayload);
                 //User Interaction
                 ObjComm.Pol_UserInteractions(TestAction.TestStart);
                 //User Interaction

@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 finalPayload.AddRange(data);
                 // Tester scenario 5 on the receiver coil, run in the configuration phase with the
                 // payload built above.
-                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Config_Phase,payload: finalPayload);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Config_Phase,AdditionalBytes: finalPayload);
                 //User Interaction
                 ObjComm.Pol_UserInteractions(TestAction.TestStart);
                 //User Interaction

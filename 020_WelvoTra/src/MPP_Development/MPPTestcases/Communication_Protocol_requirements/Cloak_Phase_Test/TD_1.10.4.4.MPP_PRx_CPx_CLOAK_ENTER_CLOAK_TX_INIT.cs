@@ -126,7 +126,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                 if (AssertionStatus)
                 {
-                    START_INDEX = ObjComm.obj_MPPhelper.ValiadateATNWithDSRPOLL(QiPktData, itest1, START_INDEX, STOP_INDEX,(int)Constants_MPP_TPT.PTphasePkts);
+                    START_INDEX = ObjComm.obj_MPPhelper.ValiadateATNWithDSRPOLL(QiPktData, itest1, START_INDEX, STOP_INDEX,Constants_MPP_TPT.PTphasePkts);
 
                     // The helper returns -1 when the ATN with DSR/POLL check fails, and then
                     // nothing further is evaluated.
@@ -164,7 +164,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                 {
                                     itest2.UpdateTestDesc("[FAIL] PRx failed to send Cloak: PTx initiated for " + i.GetOrdinal() + " FSK Cloak at " + Tx_cloak_start_message.dStartTime.FormatTime(Units.Seconds), -1);
                                     int startMsgIndex = START_INDEX;
-                                    (AssertionStatus, index) = ObjComm.obj_MPPhelper.VerifyPTxInitiatesCloakPhase(QiPktdata: QiPktData, itest: itest2, compareMsgIndex: START_INDEX, QIStopIndex: STOP_INDEX);
+                                    (AssertionStatus, index) = ObjComm.obj_MPPhelper.VerifyPTxInitiatesCloakPhase(QiPktData: QiPktData, itest1: itest2, StInd: START_INDEX, SpInd: STOP_INDEX);
                                     START_INDEX = index;
                                     if (AssertionStatus)
                                     {
@@ -174,7 +174,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                         // helper found.
                                         Tx_cloak_start_message = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.CloakReasonMppSpecifc,
                                              MsgDecodedEnum.CLOAK_1_REASON, 4, out QIMsgEle, Tx_cloak_start_message.iMsgInd + 1, START_INDEX, false, MsgCategory.FromPTx);
-                                        VerifyReasonTptxcloak(itest2, itest5, Tx_cloak_start_message, QiPktData.allmgs[START_INDEX]);
+                                        VerifyReasonTptxcloak(itest2, itest5, Tx_cloak_start_message, (QIMsg)QiPktData.allmgs[START_INDEX]);
                                         break;
                                     }
                                     else if (itest2.TestResult == TestResult.INCONCLUSIVE || startMsgIndex == START_INDEX)

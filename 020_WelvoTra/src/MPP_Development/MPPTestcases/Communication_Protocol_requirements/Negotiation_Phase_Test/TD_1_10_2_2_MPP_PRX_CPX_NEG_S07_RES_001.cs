@@ -131,15 +131,15 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             QITestResult itest = new QITestResult("Validate the Packets sent from PRx is allowed in Negotiation Phase", 1);
             try
             {
-                QIPhaseControl ptPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT, MsgType: MsgType.EvtSysStatStp);
+                QIPhaseControl ptPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT, ExpectedmsginPhase: MsgType.EvtSysStatStp);
                 if (ptPhase != null)
                 {
-                    QIPhaseControl confCtrlPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ID, ptPhase.index, MsgType: MsgType.DataID);
+                    QIPhaseControl confCtrlPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ID, ptPhase.index, ExpectedmsginPhase: MsgType.DataID);
                     if (confCtrlPhase != null)
                     {
-                        QIMsg confSrqResp = ObjComm.obj_MPPhelper.GetQImessageResponse(confCtrlPhase.qIMsgs, MsgType: MsgType.DataID);
+                        QIMsg confSrqResp = ObjComm.obj_MPPhelper.GetQImessageResponse(confCtrlPhase.qIMsgs, msgType: MsgType.DataID);
 
-                        QIPhaseControl negPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NEG, confCtrlPhase.index, MsgType: MsgType.DataEN);
+                        QIPhaseControl negPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NEG, confCtrlPhase.index, ExpectedmsginPhase: MsgType.DataEN);
                         if (negPhase != null)
                         {
                             QIMsg lastnegMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(negPhase.qIMsgs, MsgType.DataEN, MsgDecodedEnum.DataEN_END, 0, -1);

@@ -104,7 +104,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     // Source mode 2 marks an RP/2 packet. GetMsgElement is dereferenced without a
                     // null check here, unlike in VerifyRPsequence, so a 0xFC31 packet without a
                     // SOURCE_MODE element throws.
-                    var askList = _pairList.FindAll(x => x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE).DecodedVal == 2);
+                    var askList = _pairList.FindAll(x => (int)x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE).DecodedVal == 2);
                     // FindAll never returns null, so the ?. has no effect. With fewer than four
                     // RP/2 packets this subtest fails, but the interval check below still runs if
                     // there are at least two.
@@ -150,14 +150,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             try
             {
                 var TreceivedIntervallst = new List<double>();
-                var RP1Msg = askList.FindLast(x => x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE).DecodedVal == 1);
+                var RP1Msg = askList.FindLast(x => (int)x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE).DecodedVal == 1);
                 // This takes the first RP0 or RP4 packet anywhere in the capture, not necessarily
                 // after RP1. If it comes before the RP2 packets, the filter below empties RP2Msgs.
-                var RP0RP4Pkts = askList.Find(x => (x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE)?.DecodedVal == 0) || (x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE)?.DecodedVal == 4));
+                var RP0RP4Pkts = askList.Find(x => ((int)x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE)?.DecodedVal == 0) || ((int)x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE)?.DecodedVal == 4));
                 if (RP1Msg != null)
                 {
 
-                    var RP2AfterRP1Msg = askList.Find(x => (x.dStartTime > RP1Msg.dStopTime && x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE).DecodedVal == 2));
+                    var RP2AfterRP1Msg = askList.Find(x => (x.dStartTime > RP1Msg.dStopTime && (int)x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE).DecodedVal == 2));
                     if (RP2AfterRP1Msg != null)
                     {
                         var Treceived = -1.0;

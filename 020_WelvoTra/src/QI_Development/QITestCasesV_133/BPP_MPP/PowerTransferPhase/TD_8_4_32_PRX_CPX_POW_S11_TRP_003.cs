@@ -92,12 +92,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
 
                 // Taking the last RP2 packet means the RP0/RP4 packets are counted only after the
                 // final RP2 packet in the capture.
-                QIMsg RP2Last = QiPktData.qIMsgs.FindLast(x => x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE)?.DecodedVal == 2);
+                QIMsg RP2Last = QiPktData.qIMsgs.FindLast(x => (int)x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE)?.DecodedVal == 2);
                 if (RP2Last != null)
                 {
                     // The RP0/RP4 packets must start strictly after the last RP2 starts. The ?. on
                     // SOURCE_MODE makes a packet without that element simply not match.
-                    List<QIMsg> RP0RP4Pkts = QiPktData.qIMsgs.FindAll(x => ((x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE)?.DecodedVal == 0) || (x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE)?.DecodedVal == 4)) && x.dStartTime > RP2Last.dStartTime);
+                    List<QIMsg> RP0RP4Pkts = QiPktData.qIMsgs.FindAll(x => (((int)x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE)?.DecodedVal == 0) || ((int)x.msgType == 0xFC31 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SOURCE_MODE)?.DecodedVal == 4)) && x.dStartTime > RP2Last.dStartTime);
                     if (RP0RP4Pkts?.Count > 0)
                     {
                         VerifyRPPacketsTimings(RP2Last, RP0RP4Pkts, ReqRPCount, ReqtimeInterval, ReqPassPercent, ReqFailPercent, itest1, itest2, testobj);

@@ -102,7 +102,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             List<MsgType> negcommonMsgtypes = new List<MsgType>();
             // In non-MPP mode the set holds EPT but not FOD. In MPP mode it holds FOD but not EPT.
             // Any type in CommonHelper.allPropMsgTypes is also accepted in both modes.
-            if ((FWAppObj.FWHost.appModeState != QIAppMode.QiAppMode_MPP))
+            if ((FWAppObj.FWHost.appModeState != QIAppMode.MPP))
             {
             negcommonMsgtypes = new List<MsgType> { MsgType.EPT, MsgType.SRQ, MsgType.GRQ, MsgType.WPID, MsgType.PROP };
             }
@@ -129,7 +129,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             if (!negcommonMsgtypes.Contains(nxt.msgType) && !CommonHelper.allPropMsgTypes.Contains(nxt.msgType))
                             {
                                 itest1.UpdateTestResult(TestResult.FAIL);
-                                ObjComm.objhelper.UpdateTestResultswithTimeMapping(itest1, nxt.dStartTime, nxt.dStopTime, (FWAppObj.FWHost.appModeState == QIAppMode.QiAppMode_MPP) ? "TPT logged " + EnumHelper.GetEnumDescription(nxt.msgType) + " not in the set of (FOD, SRQ, GRQ, WPID, PROP data packets)" 
+                                ObjComm.objhelper.UpdateTestResultswithTimeMapping(itest1, nxt.dStartTime, nxt.dStopTime, (FWAppObj.FWHost.appModeState == QIAppMode.MPP) ? "TPT logged " + EnumHelper.GetEnumDescription(nxt.msgType) + " not in the set of (FOD, SRQ, GRQ, WPID, PROP data packets)" 
                                     :
                                     "TPT logged " + EnumHelper.GetEnumDescription(nxt.msgType) + " not in the set of (EPT, FOD, SRQ, GRQ, WPID, PROP data packets)");
                                 testobj.AddTest(itest1, true);
@@ -143,7 +143,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             }
                         }
                         if (itest1.TestResult == TestResult.PASS)
-                            itest1.UpdateTestDesc((FWAppObj.FWHost.appModeState == QIAppMode.QiAppMode_MPP) ? "All logged data packets are in set of (FOD, SRQ, GRQ, WPID, PROP data packets)"
+                            itest1.UpdateTestDesc((FWAppObj.FWHost.appModeState == QIAppMode.MPP) ? "All logged data packets are in set of (FOD, SRQ, GRQ, WPID, PROP data packets)"
                                  :
                                  "All logged data packets are in set of (EPT, FOD, SRQ, GRQ, WPID, PROP data packets)");
                         testobj.AddTest(itest1, true);

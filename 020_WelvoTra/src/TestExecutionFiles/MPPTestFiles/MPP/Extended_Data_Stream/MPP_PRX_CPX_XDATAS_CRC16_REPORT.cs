@@ -88,7 +88,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 rtVal = ObjComm.obj_MPPhelper.CheckForAssertionStatus(itest1, _360kHzAssertion, ref iMsgStInd, "360kHz");
                 if (!rtVal) { return RetVal; }
                 // Its return value does not stop validation.
-                rtVal = ObjComm.obj_MPPhelper.ValidateEDS(testobj, QiPktData, ref iMsgStInd, iMsgSpInd);
+                ObjComm.obj_MPPhelper.ValidateEDS(testobj, QiPktData, ref iMsgStInd, iMsgSpInd);
 
                 ObjComm.obj_MPPhelper.ValiadateATNWithDSRPOLL(QiPktData, itest1, iMsgStInd, iMsgSpInd, Constants_MPP_TPT.PTphasePkts);
                 // Uses the index window as possibly advanced by the assertion checks.

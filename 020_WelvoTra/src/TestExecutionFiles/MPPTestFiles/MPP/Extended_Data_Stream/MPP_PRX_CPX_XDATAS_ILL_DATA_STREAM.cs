@@ -103,7 +103,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 rtVal = ObjComm.obj_MPPhelper.CheckForAssertionStatus(itest1, _360kHzAssertion, ref iMsgStInd, "360kHz");
                 if (!rtVal) { return RetVal; }
                 // Its return value is not used to stop validation; later checks still run.
-                rtVal = ObjComm.obj_MPPhelper.ValidateEDS(testobj, QiPktData, ref iMsgStInd, iMsgSpInd);
+                ObjComm.obj_MPPhelper.ValidateEDS(testobj, QiPktData, ref iMsgStInd, iMsgSpInd);
                 // Scans the whole capture (allmgs), not just the StInd..SpInd window used by the
                 // other checks.
                 ValidateQIEPPPkts(QiPktData.allmgs, itest3);

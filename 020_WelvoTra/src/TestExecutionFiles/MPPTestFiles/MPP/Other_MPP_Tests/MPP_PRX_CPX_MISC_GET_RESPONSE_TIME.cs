@@ -295,7 +295,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                 // Check if there are unsupported parameters in supported param value list
                 if (SupportedParamValue.Count > 0)
                 {
-                    string missingSequences = string.Join(", ", SupportedParamValue.Select(num => GetOrdinal(num).ToString()));
+                    string missingSequences = string.Join(", ", SupportedParamValue.Select(num => StaticHelpers.GetOrdinal(num).ToString()));
                     itest1.UpdateTestResult(TestResult.INCOMPLETE);
                     itest1.UpdateTestDesc($"PTx: Did not request for {missingSequences} sequence");
                 }

@@ -159,10 +159,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                         itest2.UpdateTestResult(TestResult.PASS);
                         // StIndex indexes allmgs here, while the window was filtered from qIMsgs,
                         // so the two lists must share the same index space.
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, system_pktIdx: QiPktData.allmgs[StIndex].GlobalPktIndex,
-                            startTime: QiPktData.allmgs[StIndex].dStartTime,
-                            stopTime: _360kHzMsgs.Last().dStartTime,
-                            displayTxt: $"Received only XCE and PLA Packets on Full Mode");
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, index: QiPktData.allmgs[StIndex].GlobalPktIndex,
+                            dstartTime: QiPktData.allmgs[StIndex].dStartTime,
+                            dstopTime: _360kHzMsgs.Last().dStartTime,
+                            msgDesc: $"Received only XCE and PLA Packets on Full Mode");
                     }
                 }
                 else

@@ -30,7 +30,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
 
             var operatingFreqType = OperatingFrequency.Freq_360kHz;
             var PhaseType = Phase_Type.PowerTransfer;
-            var exp_pkt_lst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(Constants.PowerLossAccounting);
+            var exp_pkt_lst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(MsgType.PowerLossAccounting);
             ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(operatingFreqType, PhaseType, exp_pkt_lst);
         }
 
@@ -145,7 +145,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                         var AllPLAMsgs = new List<QIMsg>();
                         // Fills AllPLAMsgs with the PLA packets found; the delays are measured
                         // only when the count check passes.
-                        var res = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(itest1, AllPLAMsg, out AllPLAMsgs, StInd, SpInd, Constants.PowerLossAccounting, 5);
+                        var res = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(itest1, AllPLAMsg, out AllPLAMsgs, StInd, SpInd, MsgType.PowerLossAccounting, 5);
                         if (res)
                         {
                             CalculateTimeInterval(itest2, AllPLAMsg, AllPLAMsgs);

@@ -29,7 +29,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
 
             var operatingFreqType = OperatingFrequency.Freq_360kHz;
             var PhaseType = Phase_Type.PowerTransfer;
-            var exp_pkt_lst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(Constants.PowerLossAccounting);
+            var exp_pkt_lst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(MsgType.PowerLossAccounting);
             ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(operatingFreqType, PhaseType, exp_pkt_lst);
             // Six runs in total, the main run plus five repetitions; this also scales the capture
             // timeout.
@@ -316,7 +316,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     // is not used.
                     var _1stPLA = (QIMsg)expMsgList.Find(x => x.iMsgInd > Srq_en.iMsgInd
                                                         && x.iMsgInd < SpInd
-                                                        && x.msgType == Constants.PowerLossAccounting);
+                                                        && x.msgType == MsgType.PowerLossAccounting);
                     if (_1stPLA != null)
                     {
                         itest2.UpdateTestDesc("Received 1st PLA packet at " + StaticHelpers.FormatTime(_1stPLA.dStartTime));

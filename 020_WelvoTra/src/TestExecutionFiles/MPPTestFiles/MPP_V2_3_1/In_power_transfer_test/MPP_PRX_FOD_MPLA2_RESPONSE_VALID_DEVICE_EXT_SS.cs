@@ -37,7 +37,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_transfer_
             // The wait limit grows with the number of selected cases, 15 minutes each; for 3 cases
             // it is 45 minutes.
             int iMaxDelay = ObjComm.QITimingParameters._15_MinutesDelay * MPP_Helper.noOfTestCaseSel;
-            ObjComm.startTestCase_MPP(MainTestID: 5, IntTCID,
+            ObjComm.startTestCase_MPP(subTestNumber: 5, IntTCID,
                                                     MPP_TestCase_Phase_TPT.MPP_ModTestID22, false);
             ObjComm.waitforvalidMsgs(10, iMaxDelay, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
             // Exactly one helper is added per run, which the wrapped validator reads.

@@ -154,7 +154,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
 
 
                                         subtest1.UpdateTestResult(TestResult.PASS);
-                                        ObjComm.objhelper.UpdateTestResultswithMapping(subtest1, S18qimsg, "TPT is set to " + FormatVolt(tptvoltage, Units.Msec, 3) +
+                                        ObjComm.objhelper.UpdateTestResultswithMapping(subtest1, S18qimsg, "TPT is set to " + StaticHelpers.FormatVolt(tptvoltage, Units.Msec, 3) +
                                             " at " + StaticHelpers.FormatTime(readValueAtpingDetach.dStartTime, Units.Msec));
 
                                         // S18Val starts at -1 as a "not logged" marker. The
@@ -217,7 +217,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
 
 
                                         subtest3.UpdateTestResult(TestResult.PASS);
-                                        ObjComm.objhelper.UpdateTestResultswithMapping(subtest3, S20qimsg, "TPT is set to " + FormatVolt(tptvoltage, Units.Msec, 3) +
+                                        ObjComm.objhelper.UpdateTestResultswithMapping(subtest3, S20qimsg, "TPT is set to " + StaticHelpers.FormatVolt(tptvoltage, Units.Msec, 3) +
                                             " at " + StaticHelpers.FormatTime(readValueAtpingDetach.dStartTime, Units.Msec));
 
                                         S20Val = S20PingTime.iMsgElements.GetMsgElement(MsgDecodedEnum.SingleStrength).DecodedVal;

@@ -9,7 +9,6 @@ using static WelvoTra.ModuleHelperTPT;
 using QiDataResultsModel;
 using TelroTra;
 using WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests;
-using qiCompliance_TestSuiteVersionEnum = WelvoTra.ModuleHelperTPT.qiCompliance_TestSuiteVersionEnum;
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {
     /// <summary>

@@ -143,13 +143,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         testobj.UpdateTestDesc("TPT failed to log data packets in Negotiation Phase",-1);
                         // Blocked rather than failed, because without packets nothing was
                         // verified.
-                        testobj.UpdateTestResult(Testcasebehaviors.BLOCK_STATUS);
+                        testobj.UpdateTestResult(TestResult.Blocked);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun",-1);
-                    testobj.UpdateTestResult(Testcasebehaviors.BLOCK_STATUS);
+                    testobj.UpdateTestResult(TestResult.Blocked);
                 }
             }
             catch (Exception ex)

@@ -124,13 +124,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     else
                     {
                         testobj.UpdateTestDesc("TPT failed to log data packets in Negotiation Phase",-1);
-                        testobj.UpdateTestResult(Testcasebehaviors.BLOCK_STATUS);
+                        testobj.UpdateTestResult(TestResult.Blocked);
                     }
                 }
                 else
                 {
                     testobj.UpdateTestDesc("PRx failed to enter negotiation phase, verify the setup and rerun",-1);
-                    testobj.UpdateTestResult(Testcasebehaviors.BLOCK_STATUS);
+                    testobj.UpdateTestResult(TestResult.Blocked);
                 }
             }
             catch (Exception ex)

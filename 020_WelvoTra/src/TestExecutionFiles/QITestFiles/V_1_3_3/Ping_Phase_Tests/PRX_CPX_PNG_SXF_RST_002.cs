@@ -27,8 +27,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 // Waits 10 to 120 for valid messages, ending early when the status list built by
                 // AddStatusMsgs is satisfied.
                 ObjComm.waitforvalidMsgs(iInitTimeoutSecs: 10,
-                                        maxTstime: 120,
-                                        validMsgCount: ObjComm.iFWmsupdateCount, statusMsgListEnd: AddStatusMsgs());
+                                        iEstTimeSecs: 120,
+                                        iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: AddStatusMsgs());
                 // Only one helper is added per run, and ValidateTest reads only index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ALL, testCase.TestResultObject.TestCoilType));
             }

@@ -26,7 +26,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_0_1.Configuration_Phase_Te
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // Test number 10 with the sub-test id from the MPP helper.
-                ObjComm.startTestCase_V201((int)SectionID.SectionID_V201_Configuration_Tests, 10, MPP_Helper.subTestId, testCase.TestResultObject.TestCoilType);
+                ObjComm.startTestCase_V201((SectionID_V201)SectionID.SectionID_V201_Configuration_Tests, 10, MPP_Helper.subTestId, testCase.TestResultObject.TestCoilType);
 
                 // Wait length is two minutes times the number of selected sub-cases, and the empty
                 // status list never ends it early.

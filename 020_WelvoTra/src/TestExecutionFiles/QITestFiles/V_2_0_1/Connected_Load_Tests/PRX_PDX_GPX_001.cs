@@ -24,7 +24,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_0_1.Connected_Load_Tests
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // Section Connected_Load, test 3, sub-test 1.
-                ObjComm.startTestCase_V201((int)SectionID.SectionID_V201_Connected_Load_Tests, 3, 1, testCase.TestResultObject.TestCoilType);
+                ObjComm.startTestCase_V201((SectionID_V201)SectionID.SectionID_V201_Connected_Load_Tests, 3, 1, testCase.TestResultObject.TestCoilType);
 
                 //Monitor for the message to return a response. Allow for additional 3 secs
                 ObjComm.waitforvalidMsgs(_TestResultTimeOut_Sec, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

@@ -31,7 +31,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
         {
             // The configuration-phase check flag is raised as soon as this test object is created.
             ModuleHelperTPT.testSpecificPhaseCheck.configPhaseCheck = true;
-            _helperClass = new HelperMthd_TestCase.QI_Development.PRX_CPX_CFG_S03_XID_001();
+            _helperClass = new HelperMthd_TestCase.QI_Development.PRX_CPX_CFG_S03_XID_001(testCase);
 
 
         }
@@ -117,7 +117,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
             bool validationResult = false;
             try
             {
-                validationResult = _helperClass.ValidateSubtest(testobj, QiPktData);
+                validationResult = _helperClass.VerifyXIDDataPacket(testobj, QiPktData);
             }
             catch (Exception e)
             {

@@ -31,7 +31,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
             {
                 // Test number 10; the sub-test id comes from the shared MPP helper rather than
                 // ConfigurationResponse.
-                ObjComm.startTestCase_V201((int)SectionID.SectionID_V201_Configuration_Tests, 10, MPP_Helper.subTestId, testCase.TestResultObject.TestCoilType);
+                ObjComm.startTestCase_V201((SectionID_V201)SectionID.SectionID_V201_Configuration_Tests, 10, MPP_Helper.subTestId, testCase.TestResultObject.TestCoilType);
 
                 // The wait grows with the number of selected sub-cases, two minutes each; for
                 // example 3 selected gives six minutes. The status message is empty, so no packet

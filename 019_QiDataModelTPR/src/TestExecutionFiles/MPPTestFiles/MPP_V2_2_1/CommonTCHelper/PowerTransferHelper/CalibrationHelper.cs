@@ -1,3 +1,4 @@
+using AppFrameWork;
 using System;
 using System.Collections.Generic;
 using System.Linq;

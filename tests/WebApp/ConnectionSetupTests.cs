@@ -1,0 +1,58 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using C3WebApp.Models;
+using Microsoft.AspNetCore.Hosting;
+using Newtonsoft.Json;
+using TesterStandIn;
+using WelriNo;
+using Xunit;
+
+namespace Tests.WebApp
+{
+    /// <summary>
+    /// Starts the tester stand-in on loopback and the web back end in-process in the C3:TPR mode, and
+    /// connects to the stand-in through the connection setup route. One class with the other web host test:
+    /// the web app's engine is a process-wide singleton, created once for both.
+    /// </summary>
+    public partial class WebHostTests
+    {
+        [Fact]
+        public void ConnectRouteReadsTheTesterAndListsNoLicence()
+        {
+            Environment.SetEnvironmentVariable("HOMEDRIVE", "./");
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string url = "http://127.0.0.1:" + port;
+
+            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0))
+            using (IWebHost host = C3WebApp.Program.CreateWebHostBuilder(new[] { "seed=C3:TPR", "IsElectron=false" }, url).Build())
+            using (HttpClient client = new HttpClient())
+            {
+                server.Start();
+                // Only the port is set: the link connects to the address the route is given.
+                Environment.SetEnvironmentVariable(BrivatraEthernetLink.AddressSetting, null);
+                Environment.SetEnvironmentVariable(BrivatraEthernetLink.PortSetting, server.Port.ToString());
+                try
+                {
+                    host.Start();
+                    string body = client.GetStringAsync(url + "/api/ConnectionSetup/127.0.0.1").Result;
+                    ConnectionSetupInfo info = JsonConvert.DeserializeObject<ConnectionSetupInfo>(body);
+
+                    Assert.Equal("Connected", info.TesterStatus);
+                    Assert.StartsWith(server.FirmwareVersion + " / ", info.FirmwareVersion);
+                    Assert.Empty(info.LicenseInfo);
+                }
+                finally
+                {
+                    EthernetEngine.EthernetCommunication.Dispose();
+                    Environment.SetEnvironmentVariable(BrivatraEthernetLink.PortSetting, null);
+                    host.StopAsync().Wait();
+                }
+            }
+        }
+    }
+}
