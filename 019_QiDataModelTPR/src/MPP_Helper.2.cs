@@ -32,7 +32,7 @@ namespace QiDataModelTPR
         /// if none is found. An ExpectedValue of -1 means "match any value", so the decoded element
         /// is not read at all.
         /// </summary>
-        public QIMsg GetExpectedQIMessage(List<QIMsg> qIMsgs, MsgType msgType, AppFrameWork.MsgDecodedEnum msgDecodedEnum, double ExpectedValue = -1)
+        public QIMsg GetExpectedQIMessage(List<QIMsg> qIMsgs, MsgType msgType, AppFrameWork.MsgDecodedEnum msgDecodedEnum = AppFrameWork.MsgDecodedEnum.NONE, double ExpectedValue = -1)
         {
             QIMsg qmsg = null;
 

@@ -2805,8 +2805,10 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.BOARD_CONNECTED, typeof(C3HWConnStatus), C3HWConnStatus.NotConnected, C3HWConnStatus.NotConnected));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.BOARD_FWMODE, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.SerialNumber, typeof(string), "", ""));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.IP_ADDRESS_NAME, typeof(string), "192.168.255.1", "192.168.255.1"));
+                WelriNo.BrivatraEthernetLink.GetTargetAddress(out string testerHost, out int testerPort);
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.IP_ADDRESS_NAME, typeof(string), testerHost, testerHost));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LastIps, typeof(List<string>), new List<string>(), new List<string>()));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEBUG_LOG, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.PowerConfigString, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.MAC_Address, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Unpopulated_Slot_Number, typeof(List<string>), new List<string>(), new List<string>()));

@@ -359,7 +359,7 @@ namespace QiDataModelTPR
             /// </summary>
             /// <param name="numofElementsTobeinList"></param>
             /// <returns></returns>
-            public List<MsgType> getRandomReservedPacket(int numofElementsTobeinList)
+            public List<MsgType> getRandomReservedPacket(int numofElementsTobeinList = 1)
             {
                 List<MsgType> QIProWord = new List<MsgType>() { MsgType.ADC, MsgType.ACK_FFF4, MsgType.NCK_FFF5, MsgType.PCH,MsgType.RES235, MsgType.ReservedForFutureVersion, MsgType.NAT, MsgType.SBH, MsgType.Attach_FFFC, MsgType.Detach_FFFD, MsgType.DET_0f, MsgType.DCT_11, MsgType.EPT_13, MsgType.GET_19, MsgType.GTI_1a};
                 List<MsgType> result = new List<MsgType>();

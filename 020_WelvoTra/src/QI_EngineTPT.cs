@@ -1947,7 +1947,8 @@ namespace WelvoTra
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.HWConnectionStatus, typeof(C3HWConnStatus), C3HWConnStatus.Disconnect, C3HWConnStatus.Disconnect));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.FirmwareVersion, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.SerialNumber, typeof(string), "", ""));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.IpAddress, typeof(string), "192.168.255.1", "192.168.255.1"));
+                WelriNo.BrivatraEthernetLink.GetTargetAddress(out string testerHost, out int testerPort);
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.IpAddress, typeof(string), testerHost, testerHost));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.LastIps, typeof(List<string>), new List<string>(), new List<string>()));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.MACAddress, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CurrentTestCase, typeof(List<string>), new List<string>(), new List<string>()));
@@ -2041,6 +2042,7 @@ namespace WelvoTra
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.AWGFrequencyChange, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.EnablePingRetryCounter, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.PrxOffsetConfig, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.DEBUG_LOG, typeof(bool), false, false));
             }
             catch (Exception)
             {

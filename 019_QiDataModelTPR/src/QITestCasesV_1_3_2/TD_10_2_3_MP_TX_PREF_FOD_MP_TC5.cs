@@ -211,15 +211,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
                     // Either a received negotiation-phase message, or a power packet right after
                     // the digital ping, counts as evidence that power transfer was reached.
-                    List<QIMsg> qIMsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == (int)MsgType.ReceivedMessage && x.phaseType == (int)Phase_Type.NegotiationPhase);
-                    QIMsg innerqIMsg = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == (int)MsgType.DigitalPing);
+                    List<QIMsg> qIMsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => (int)x.msgType == (int)MsgType.ReceivedMessage && x.phaseType == (int)Phase_Type.NegotiationPhase);
+                    QIMsg innerqIMsg = ObjComm.m_StrmSrv.QiMsgList.Find(x => (int)x.msgType == (int)MsgType.DigitalPing);
                     bool bchkres = false;
                     if (innerqIMsg != null)
                     {
                         QIMsg temp22 = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, innerqIMsg, false, tDB_ControlPacket.decodedMsgTypeID);
                         if (temp22 != null)
                         {
-                            if (temp22.msgType == (int)MsgType.PPMsg)
+                            if ((int)temp22.msgType == (int)MsgType.PPMsg)
                                 bchkres = true;
                         }
                     }

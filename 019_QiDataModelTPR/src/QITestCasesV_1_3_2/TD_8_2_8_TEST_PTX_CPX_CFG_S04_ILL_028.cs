@@ -118,11 +118,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Coil voltage going on after the packet is the first timing source; phase
                         // information is the fallback, and with neither the subtest fails.
-                        var _coilvtgMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (x.msgType == (int)MsgType.PTU_COIL_VOLTAGE_ON && (x.dStartTime > Illegal_pkt.dStartTime)));
+                        var _coilvtgMsg = qIvalidationhelper.FWassersionMsgs.Find(x => ((int)x.msgType == (int)MsgType.PTU_COIL_VOLTAGE_ON && (x.dStartTime > Illegal_pkt.dStartTime)));
                         if (_coilvtgMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(_subtestResults_SubTest2, _coilvtgMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else
                         {
-                            var _qiIlegal = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == (int)MsgType.PHASE_INFORMATION && (x.dStartTime > Illegal_pkt.dStartTime)));
+                            var _qiIlegal = qIvalidationhelper.qIMsgs.Find(x => ((int)x.msgType == (int)MsgType.PHASE_INFORMATION && (x.dStartTime > Illegal_pkt.dStartTime)));
                             if (_qiIlegal != null) ObjComm.objhelper.GetT_terminate(_subtestResults_SubTest2, _qiIlegal, Illegal_pkt, ObjComm.m_MeasurementObj);
                             else
                             {

@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (reply != null)
                                 {
                                     // ACK or NAK passes; any other reply type is Not_Determined.
-                                    if (reply != null && (reply.msgType == (int)MsgType.ACK || reply.msgType == (int)MsgType.NAK))
+                                    if (reply != null && ((int)reply.msgType == (int)MsgType.ACK || (int)reply.msgType == (int)MsgType.NAK))
                                         ADTrespTestCase.UpdateTestResult(TestResult.PASS);
                                     else ADTrespTestCase.UpdateTestResult(TestResult.Not_Determined);
                                     ADTrespTestCase.UpdateTestDesc("Response generated for ADT/1e data packet is " + reply.msgType.ToString() + " at " + StaticHelpers.FormatTime(reply.dStartTime));

@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     // Either ACK or NAK counts as a reply; any other packet type
                                     // is Not_Determined, not Failed.
-                                    if (reply != null && (reply.msgType == (int)MsgType.ACK || reply.msgType == (int)MsgType.NAK))
+                                    if (reply != null && ((int)reply.msgType == (int)MsgType.ACK || (int)reply.msgType == (int)MsgType.NAK))
                                         ADTrespTestCase.UpdateTestResult(TestResult.PASS);
                                     else ADTrespTestCase.UpdateTestResult(TestResult.Not_Determined);
                                     ADTrespTestCase.UpdateTestDesc("Response generated for ADT/7o data packet is " + reply.msgType.ToString() + " at " + StaticHelpers.FormatTime(reply.dStartTime));

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                 if (srqfsk_reply_msg != null)
                                 {
-                                    if (srqfsk_reply_msg.msgType == (int)MsgType.In_Ack)
+                                    if ((int)srqfsk_reply_msg.msgType == (int)MsgType.In_Ack)
                                         _SRQ_FSK_Packet.UpdateTestResult(TestResult.PASS);
                                     else
                                         _SRQ_FSK_Packet.UpdateTestResult(TestResult.Completewitherrors);
@@ -220,9 +220,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // ACK or specified ACK passes, and NAK or AkhPrime fails; any
                                 // other response type leaves the result unset but still records
                                 // the description.
-                                if (bsutmsg.msgType == (int)MsgType.In_Ack || bsutmsg.msgType == (int)MsgType.In_AckSpecified)
+                                if ((int)bsutmsg.msgType == (int)MsgType.In_Ack || (int)bsutmsg.msgType == (int)MsgType.In_AckSpecified)
                                     ResponsePackets.UpdateTestResult(TestResult.PASS);
-                                else if (bsutmsg.msgType == (int)MsgType.In_Nak || bsutmsg.msgType == (int)MsgType.In_AkhPrime)
+                                else if ((int)bsutmsg.msgType == (int)MsgType.In_Nak || (int)bsutmsg.msgType == (int)MsgType.In_AkhPrime)
                                     ResponsePackets.UpdateTestResult(TestResult.FAIL);
                                 ResponsePackets.UpdateTestDesc("Response observed for RP/1 packet at " + RP1PacketsList[i].dStartTime.FormatTime(Units.Millisec) + " is " + bsutmsg.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(ResponsePackets, bsutmsg.GlobalPktIndex, bsutmsg.dStartTime, bsutmsg.dStopTime);

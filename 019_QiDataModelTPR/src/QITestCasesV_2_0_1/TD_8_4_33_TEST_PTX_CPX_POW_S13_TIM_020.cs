@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 {
                                     // Only an ACK passes; any other reply marks the inserted
                                     // packet Completewitherrors instead of Fail.
-                                    if (srqfsk_reply_msg.msgType == (int)MsgType.In_Ack)
+                                    if ((int)srqfsk_reply_msg.msgType == (int)MsgType.In_Ack)
                                         SRQ_FSK_Packet.UpdateTestResult(TestResult.PASS);
                                     else
                                         SRQ_FSK_Packet.UpdateTestResult(TestResult.Completewitherrors);

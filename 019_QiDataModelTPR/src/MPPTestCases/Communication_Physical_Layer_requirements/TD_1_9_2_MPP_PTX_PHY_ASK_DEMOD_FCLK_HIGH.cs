@@ -184,7 +184,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     {
                         // The first decoded message of this type is the one graded; later ones are
                         // not looked at.
-                        AssersionMsg modclk = packetdetails.Find(x => x.msgType == (int)MsgType.PTX_DecodedMsg6);
+                        AssersionMsg modclk = packetdetails.Find(x => (int)x.msgType == (int)MsgType.PTX_DecodedMsg6);
                         if (modclk != null)
                         {
                             // An MPP_FCLR value of 2 is what this check treats as the 2.1 kHz

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     }
                     // The final-load step is located through its firmware assertion message. It is
                     // matched by this type code, and its index orders it against the packets.
-                    AssersionMsg msg_Load =QiPktData.FWassersionMsgs.Find(x => x.msgType == 4095);
+                    AssersionMsg msg_Load =QiPktData.FWassersionMsgs.Find(x => (int)x.msgType == 4095);
                   if(msg_Load != null)
                     {
                         // Takes the first PLA after the final-load assertion, which is the reading
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
 
                     // The FOD-offset step is located the same way, using a different assertion
                     // type code.
-                    AssersionMsg msg_MPPFOD = QiPktData.FWassersionMsgs.Find(x => x.msgType == 4097);
+                    AssersionMsg msg_MPPFOD = QiPktData.FWassersionMsgs.Find(x => (int)x.msgType == 4097);
                     if(msg_MPPFOD != null)
                     {
                         // This search is not limited to packets after the assertion. A PLAX

@@ -131,7 +131,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
 
                     // Find returns the first matching message. Its iMsgInd marks where the
                     // final-load PLA search starts.
-                    var Msg_final_MaxMppValue = QiPktData.FWassersionMsgs.Find(x => x.msgType == 4095);
+                    var Msg_final_MaxMppValue = QiPktData.FWassersionMsgs.Find(x => (int)x.msgType == 4095);
                     if (Msg_final_MaxMppValue != null)
                     {
                         // Only PLA packets inside the phase and after the marker count. FindLast

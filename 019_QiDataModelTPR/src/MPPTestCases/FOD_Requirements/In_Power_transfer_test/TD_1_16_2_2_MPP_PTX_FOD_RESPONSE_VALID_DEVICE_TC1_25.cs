@@ -115,13 +115,13 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                 {
                     // Only the first LOAD_END marker is used; packets are judged from that point
                     // on.
-                    AppFrameWork.AssersionMsg msgLOadEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == (ushort)AppFrameWork.MsgType.LOAD_END);
+                    AppFrameWork.AssersionMsg msgLOadEnd = QIPktData.FWassersionMsgs.Find(x => (ushort)x.msgType == (ushort)AppFrameWork.MsgType.LOAD_END);
                     if (msgLOadEnd != null)
                     {
                         
                         // Strictly later packets only, so packets sent while the load was still
                         // settling do not affect step 3.
-                        List<AppFrameWork.QIMsg> phase4msgs = qIPhaseControlpower360K.qIMsgs.FindAll(x => x.msgType == (ushort)AppFrameWork.MsgType.EPP_PRX_VALIDATION_PACKET && x.iMsgInd > msgLOadEnd.iMsgInd);
+                        List<AppFrameWork.QIMsg> phase4msgs = qIPhaseControlpower360K.qIMsgs.FindAll(x => (ushort)x.msgType == (ushort)AppFrameWork.MsgType.EPP_PRX_VALIDATION_PACKET && x.iMsgInd > msgLOadEnd.iMsgInd);
 
                         // Any positive count marks step 3 as FAIL. Otherwise step 3 keeps whatever
                         // result the helper set.
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         }
                         // FindAll returns an empty list, never null, when nothing matches. In that
                         // case the loop does not run and step 5 keeps its initial result.
-                        List<AppFrameWork.QIMsg> lstPLA = qIPhaseControlpower360K.qIMsgs.FindAll(x => x.msgType == (int)AppFrameWork.MsgDecodedEnum.incorrect_response);
+                        List<AppFrameWork.QIMsg> lstPLA = qIPhaseControlpower360K.qIMsgs.FindAll(x => (int)x.msgType == (int)AppFrameWork.MsgDecodedEnum.incorrect_response);
                         if (lstPLA != null)
                         {
                             AppFrameWork.QIMsg ResponceMsg = null;
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                 ResponceMsg = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhaseControlpower360K.qIMsgs, lstPLA[i], AppFrameWork.MsgDecodedEnum.target_load_power);
                                 if (ResponceMsg != null)
                                 {
-                                    if (ResponceMsg.msgType == (ushort)AppFrameWork.MsgType.RENEGOITATION_ST_LOAD_PWR_VP)
+                                    if ((ushort)ResponceMsg.msgType == (ushort)AppFrameWork.MsgType.RENEGOITATION_ST_LOAD_PWR_VP)
                                         TestStep5.UpdateTestResult(AppFrameWork.TestResult.FAIL);
                                     else
                                     {

@@ -250,7 +250,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                     // as a pass.
                     double offset = 101; //as we are using pla for rfompp
                     List<AssersionMsg> MppFod = QIPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > qIPhase_PT_360.qIMsgs.First().iMsgInd
-                    && x.msgType == (ushort)MsgType.MPP_PLA_PACKET);
+                    && (ushort)x.msgType == (ushort)MsgType.MPP_PLA_PACKET);
 
                     if (MppFod.Count > 0)
                     {

@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
         public override bool ExecuteTestcase()
         {
             bool Status = false;
-            bool m_SupportAuthentication = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.SupportAuthentication);
+            bool m_SupportAuthentication = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.AuthenticationSupport);
             DialogResult UserInput = DialogResult.None;
 
             // When the configuration says authentication is unsupported, the operator may still

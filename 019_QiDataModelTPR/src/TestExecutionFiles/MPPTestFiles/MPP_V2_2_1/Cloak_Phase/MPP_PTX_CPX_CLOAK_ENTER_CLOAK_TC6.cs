@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Cloak_Phase
         public override bool ExecuteTestcase()
         {
             bool termiantionflag = false;
-            ObjComm.Start_Service(testCase.TestId, null, false, 1M * 223);
+            ObjComm.Start_Service(testCase.TestId, null, false, (int)(1M * 223));
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType coilTobeUsed = CoilType.PTX_cloak_P940;

@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Cloak_Phase
             bool termiantionflag = false;
             // The last argument evaluates to the decimal 223. Stop_Service below runs even when
             // the case is unselected.
-            ObjComm.Start_Service(testCase.TestId, null, false, 1M * 223);
+            ObjComm.Start_Service(testCase.TestId, null, false, (int)(1M * 223));
             // If the case is not selected, the helper list stays empty, so ValidateTest reports
             // Not_Verified.
             if (testCase.TestResultObject.m_IsSelected)

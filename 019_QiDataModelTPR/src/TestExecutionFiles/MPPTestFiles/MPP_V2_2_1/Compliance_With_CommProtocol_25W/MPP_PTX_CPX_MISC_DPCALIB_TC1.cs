@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             bool termiantionflag = false;
             // The last argument evaluates to the decimal 223. Stop_Service runs at the end whether
             // or not the case is selected, so every Start_Service call has a matching stop.
-            ObjComm.Start_Service(testCase.TestId, null, false, 1M * 223);
+            ObjComm.Start_Service(testCase.TestId, null, false, (int)(1M * 223));
             // If the case is not selected, the sequence is skipped and qIvalidationhelpers stays
             // empty, so ValidateTest reports Not_Verified.
             if (testCase.TestResultObject.m_IsSelected)

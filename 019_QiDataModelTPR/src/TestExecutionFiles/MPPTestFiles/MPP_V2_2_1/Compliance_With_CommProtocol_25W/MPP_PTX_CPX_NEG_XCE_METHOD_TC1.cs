@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
         public override bool ExecuteTestcase()
         {
             bool termiantionflag = false;
-            ObjComm.Start_Service(testCase.TestId, null, false, 1M * 223);
+            ObjComm.Start_Service(testCase.TestId, null, false, (int)(1M * 223));
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType coilTobeUsed = CoilType.PTX_P9025AC_REV1;

@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
 
             List<AssersionMsg> msgCoilPlace = QiPktData.FWassersionMsgs.FindAll(x => x.testAction == TestAction.ACTION_PLACE_COIL);
             List<AssersionMsg> msgCoilRem = QiPktData.FWassersionMsgs.FindAll(x => x.testAction == TestAction.ACTION_REMOVE_COIL);
-            AssersionMsg execCount = QiPktData.FWassersionMsgs.Find(x=> x.msgType == (int)MsgType.GetStatus);
+            AssersionMsg execCount = QiPktData.FWassersionMsgs.Find(x=> (int)x.msgType == (int)MsgType.GetStatus);
             AssersionMsg testStop = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.STOPPED);
 
             // Any other count leaves the list empty, which callers report as incomplete rather
@@ -303,7 +303,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             offset = null;
 
             QIPhaseControl QIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(currSeq.QIPhaseControl, Phase_Type.Power_Transfer_Phase, ExpectedmsginPhase: MsgType.Prop_Def_PLA2);
-            AssersionMsg xceIdealState = currSeq.FWassersionMsgs.Find(x => x.msgType == (int)MsgType.PowerTransferStart);
+            AssersionMsg xceIdealState = currSeq.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.PowerTransferStart);
 
             List<QIMsg> propPLA_2TxMsgs = null;
             QIMsg respNak = null;
@@ -323,7 +323,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                     // requests that got other replies are skipped.
                     if (respNak != null && respNak.msgType == MsgType.DataRejected)
                     {
-                        offsetMsg = currSeq.FWassersionMsgs.FindLast(x => x.msgType == (int)MsgType.PowerControlStart && x.dStartTime < respNak.dStartTime);
+                        offsetMsg = currSeq.FWassersionMsgs.FindLast(x => (int)x.msgType == (int)MsgType.PowerControlStart && x.dStartTime < respNak.dStartTime);
                         if (offsetMsg != null)
                         {
                             propMsgElem = offsetMsg.assertionMsgElements.GetMsgElement(MsgDecodedEnum.OPERATING_FREQUENCY);

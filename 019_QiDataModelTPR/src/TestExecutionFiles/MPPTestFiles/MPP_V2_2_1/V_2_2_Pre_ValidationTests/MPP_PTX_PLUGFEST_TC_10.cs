@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                 Assume PLA 3*/
                 CoilType coilType = CoilType.Medium;
                 // Scenario 10 selects this case's scripted run.
-                ObjComm.startTestCase_MPP_25W(10, coilType, MPP_TestCase_Phase_25W.Charge, true, true, null, 0U, 0U, false, true);
+                ObjComm.startTestCase_MPP_25W(10, coilType, MPP_TestCase_Phase_25W.Charge, true, true, null, 0, 0, false, true);
                 // These UI actions should be placed  @ place of execution of 
                 // Test cases, such that which testing is going to be run
                 // These UI actions are availble in 

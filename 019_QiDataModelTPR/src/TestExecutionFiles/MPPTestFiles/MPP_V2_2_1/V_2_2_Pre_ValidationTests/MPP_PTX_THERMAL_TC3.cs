@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                 CoilType coilType = CoilType.Medium;
                 // Scenario 6 selects this case's scripted run. Everything else matches the other
                 // cases.
-                ObjComm.startTestCase_MPP_25W(6, coilType, MPP_TestCase_Phase_25W.Charge, true, true, null, 0U, 0U, false, true);
+                ObjComm.startTestCase_MPP_25W(6, coilType, MPP_TestCase_Phase_25W.Charge, true, true, null, 0, 0, false, true);
                 // These UI actions should be placed  @ place of execution of 
                 // Test cases, such that which testing is going to be run
                 // These UI actions are availble in 

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (expected != null)
                     {
                         QI_TT.UpdateTestResult(TestResult.PASS);
-                        QI_TT.UpdateTestDesc("Tester sent Configuration packet at " + Helpers.StaticHelpers.FormatTime(expected.dStartTime, Units.s), -1);
+                        QI_TT.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(expected.dStartTime, Units.s), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QI_TT, expected.GlobalPktIndex, expected.dStartTime, expected.dStopTime);
                     }
                     else

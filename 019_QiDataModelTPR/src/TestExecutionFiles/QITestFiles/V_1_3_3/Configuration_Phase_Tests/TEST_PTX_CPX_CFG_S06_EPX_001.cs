@@ -114,13 +114,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         if (time_ >= 3 && time_ <= 10) 
                                         {
                                             QI_T_Response.UpdateTestResult(TestResult.PASS);
-                                            QI_T_Response.UpdateTestDesc("Measured T_Response is " + Helpers.StaticHelpers.FormatTime(time_, Units.ms), -1);
+                                            QI_T_Response.UpdateTestDesc("Measured T_Response is " + StaticHelpers.FormatTime(time_, Units.ms), -1);
                                             qITest.AddTest(QI_T_Response, true);
                                         }
                                         else
                                         {
                                            QI_T_Response.UpdateTestResult(TestResult.FAIL);
-                                            QI_T_Response.UpdateTestDesc("Measured T_Response is " + Helpers.StaticHelpers.FormatTime(time_, Units.ms), -1);
+                                            QI_T_Response.UpdateTestDesc("Measured T_Response is " + StaticHelpers.FormatTime(time_, Units.ms), -1);
                                             qITest.AddTest(QI_T_Response, true);
                                         }
                                         break;
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QI_T_Response, data.GlobalPktIndex, data.dStartTime, data.dStopTime);
                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppEnum.MeasurementType_C3_TPR.meas_t_response, data != null ? data.dStartTime.ToString() : null, time_, Measurement_Unit.Seconds, Measurement_Unit_Prefix.Milli));
                                                 QI_T_Response.UpdateTestResult(TestResult.PASS);
-                                                QI_T_Response.UpdateTestDesc("Measured T_Response is " + Helpers.StaticHelpers.FormatTime(time_, Units.ms), -1);
+                                                QI_T_Response.UpdateTestDesc("Measured T_Response is " + StaticHelpers.FormatTime(time_, Units.ms), -1);
                                                 qITest.AddTest(QI_T_Response, true);
                                             }
                                             else

@@ -8,7 +8,7 @@ using QiDataResultsModel;
 using TelroTraTPR;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Tests
 {
-    public class Test_25a1 : QiDataModelTPR.TestExecutionAbstract.TCExecutionAbstract
+    public class Test_25a1 : QiDataModelTPR.TestExecutionFiles.TCExecutionAbstract
     {
         int icount = 0;
         int iFWmsgCount = 0;

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         CoilType coilType = CoilType.MPP_MFG;
                         // MPP mode uses its own start call, test number 17, and a five-minute wait
                         // (300) instead of the ten-minute delay used below.
-                        _ = ObjComm.startTestCase_MPP(17, coilType, MPP_TestCase_Phase.MM);
+                        ObjComm.startTestCase_MPP(17, coilType, MPP_TestCase_Phase.MM);
                         _ = ObjComm.Pol_UserInteractions(TestAction.SelectCoil, CoilType.INT_COIL);
                         _ = ObjComm.Pol_UserInteractions(TestAction.StartPing, coilType);
                         ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
 
                         // Half-second pause between selecting the internal coil and starting the
                         // ping.
-                        _ = ObjComm.WaitFor(500);
+                        ObjComm.WaitFor(500);
 
                         _ = ObjComm.Pol_UserInteractions(TestAction.StartPing, CoilType.APX_RECT);
 
@@ -133,11 +133,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 {
                     // The timing span is mapped twice: first from the request, then replaced by
                     // the response's first and last packets.
-                    _ = ModuleHelperTPR.Map_TestResult_Timing(t_GetCert, GetCertificate.QiMsgs.First().dStartTime, GetCertificate.QiMsgs.Last().dStopTime);
+                    ModuleHelperTPR.Map_TestResult_Timing(t_GetCert, GetCertificate.QiMsgs.First().dStartTime, GetCertificate.QiMsgs.Last().dStopTime);
                     AuthMsg Certificate = ObjComm.objhelper.GetAuthMsgResponse(authMsgs, GetCertificate);
                     if (Certificate != null && Certificate.AuthMsgType == AuthenticationMsgType.CERTIFICATE)
                     {
-                        _ = ModuleHelperTPR.Map_TestResult_Timing(t_GetCert, Certificate.QiMsgs.First().dStartTime, Certificate.QiMsgs.Last().dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Timing(t_GetCert, Certificate.QiMsgs.First().dStartTime, Certificate.QiMsgs.Last().dStopTime);
                         DecVal = Certificate.msgElements.GetMsgElement(MsgDecodedEnum.e_certificate_protocol_version).DecodedVal;
                         // Only protocol version 2 in the CERTIFICATE passes; any other decoded
                         // value fails.
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         else
                             t_GetCert.UpdateTestResult(TestResult.FAIL);
                         t_GetCert.UpdateTestDesc($"Authentication protocol version in Certificate is set to {DecVal}");
-                        _ = qITest.AddTest(t_GetCert);
+                        qITest.AddTest(t_GetCert);
 
                         // Packets are limited to the window from the request start to the response
                         // end, so the ADC and query found below belong to this exchange.
@@ -169,9 +169,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             else
                                 t_CertReady.UpdateTestResult(TestResult.FAIL);
                             t_CertReady.UpdateTestDesc($"Measured t_CertReady is {StaticHelpers.FormatTime(t_delta, Units.microseconds)}");
-                            _ = ModuleHelperTPR.Map_TestResult_Timing(t_CertReady, AdcEnd.dStopTime, iQiMsg.dStartTime);
-                            _ = qITest.AddTest(t_CertReady);
-                            _ = testCase.m_MeasurementObj.Add(
+                            ModuleHelperTPR.Map_TestResult_Timing(t_CertReady, AdcEnd.dStopTime, iQiMsg.dStartTime);
+                            qITest.AddTest(t_CertReady);
+                            testCase.m_MeasurementObj.Add(
                                 ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.APX_GET_CERTIFICATE_Timing, AdcEnd?.dStartTime.ToString(),
                                                 t_delta, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
                         }
@@ -181,21 +181,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             // fail, since nothing could be measured.
                             t_CertReady.UpdateTestResult(TestResult.BLANK);
                             t_CertReady.UpdateTestDesc("Unable to measure required timing measurements, verify setup and rerun");
-                            _ = qITest.AddTest(t_CertReady);
+                            qITest.AddTest(t_CertReady);
                         }
                     }
                     else
                     {
                         t_GetCert.UpdateTestResult(TestResult.BLANK);
                         t_GetCert.UpdateTestDesc("PTx failed to initiate CERTIFICATE");
-                        _ = qITest.AddTest(t_GetCert);
+                        qITest.AddTest(t_GetCert);
                     }
                 }
                 else
                 {
                     t_GetCert.UpdateTestResult(TestResult.BLANK);
                     t_GetCert.UpdateTestDesc("Tester unable to initiate GET_CERTIFICATE");
-                    _ = qITest.AddTest(t_GetCert);
+                    qITest.AddTest(t_GetCert);
                 }
             }
             catch (Exception ex)

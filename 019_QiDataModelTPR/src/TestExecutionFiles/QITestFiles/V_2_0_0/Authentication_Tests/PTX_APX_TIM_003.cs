@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         CoilType coilType = CoilType.MPP_MFG;
                         // MPP mode uses test number 18 with a five-minute wait, while the other
                         // path uses test number 17 and the ten-minute delay.
-                        _ = ObjComm.startTestCase_MPP(18, coilType, MPP_TestCase_Phase.MM);
+                        ObjComm.startTestCase_MPP(18, coilType, MPP_TestCase_Phase.MM);
                         _ = ObjComm.Pol_UserInteractions(TestAction.SelectCoil, CoilType.INT_COIL);
                         _ = ObjComm.Pol_UserInteractions(TestAction.StartPing, coilType);
                         ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
 
                         // Half-second pause between selecting the internal coil and starting the
                         // ping.
-                        _ = ObjComm.WaitFor(500);
+                        ObjComm.WaitFor(500);
 
                         _ = ObjComm.Pol_UserInteractions(TestAction.StartPing, CoilType.APX_RECT);
 
@@ -133,11 +133,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 {
                     // The timing span is first set from the CHALLENGE, then replaced by the
                     // CHALLENGE_AUTH packets once a reply is found.
-                    _ = ModuleHelperTPR.Map_TestResult_Timing(t_Challenge, CHALLENGE.QiMsgs.First().dStartTime, CHALLENGE.QiMsgs.Last().dStopTime);
+                    ModuleHelperTPR.Map_TestResult_Timing(t_Challenge, CHALLENGE.QiMsgs.First().dStartTime, CHALLENGE.QiMsgs.Last().dStopTime);
                     AuthMsg CHALLENGE_AUTH = ObjComm.objhelper.GetAuthMsgResponse(authMsgs, CHALLENGE);
                     if (CHALLENGE_AUTH != null && CHALLENGE_AUTH.AuthMsgType == AuthenticationMsgType.CHALLENGE_AUTH)
                     {
-                        _ = ModuleHelperTPR.Map_TestResult_Timing(t_Challenge, CHALLENGE_AUTH.QiMsgs.First().dStartTime, CHALLENGE_AUTH.QiMsgs.Last().dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Timing(t_Challenge, CHALLENGE_AUTH.QiMsgs.First().dStartTime, CHALLENGE_AUTH.QiMsgs.Last().dStopTime);
                         DecVal = CHALLENGE_AUTH.msgElements.GetMsgElement(MsgDecodedEnum.e_challenge_auth_protocol_version).DecodedVal;
                         // Only protocol version 3 in CHALLENGE_AUTH passes; any other decoded
                         // value fails.
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         else
                             t_Challenge.UpdateTestResult(TestResult.FAIL);
                         t_Challenge.UpdateTestDesc($"Authentication protocol version in CHALLENGE is set to {DecVal}");
-                        _ = qITest.AddTest(t_Challenge);
+                        qITest.AddTest(t_Challenge);
 
                         // Packets are restricted to the exchange window, from the CHALLENGE start
                         // to the CHALLENGE_AUTH end.
@@ -167,11 +167,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             else
                                 t_ChallengeAuthReady.UpdateTestResult(TestResult.FAIL);
                             t_ChallengeAuthReady.UpdateTestDesc($"Measured t_ChallengeAuthReady is {StaticHelpers.FormatTime(t_delta, Units.microseconds)}");
-                            _ = ModuleHelperTPR.Map_TestResult_Timing(t_ChallengeAuthReady, AdcEnd.dStopTime, iQiMsg.dStartTime);
-                            _ = qITest.AddTest(t_ChallengeAuthReady);
+                            ModuleHelperTPR.Map_TestResult_Timing(t_ChallengeAuthReady, AdcEnd.dStopTime, iQiMsg.dStartTime);
+                            qITest.AddTest(t_ChallengeAuthReady);
                             // The measurement is recorded under the GET_CERTIFICATE timing type,
                             // tagged with the ADC start time.
-                            _ = testCase.m_MeasurementObj.Add(
+                            testCase.m_MeasurementObj.Add(
                                 ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.APX_GET_CERTIFICATE_Timing, AdcEnd?.dStartTime.ToString(),
                                                 t_delta, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
                         }
@@ -181,21 +181,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             // following query is missing.
                             t_ChallengeAuthReady.UpdateTestResult(TestResult.BLANK);
                             t_ChallengeAuthReady.UpdateTestDesc("Unable to measure required timing measurements, verify setup and rerun");
-                            _ = qITest.AddTest(t_ChallengeAuthReady);
+                            qITest.AddTest(t_ChallengeAuthReady);
                         }
                     }
                     else
                     {
                         t_Challenge.UpdateTestResult(TestResult.BLANK);
                         t_Challenge.UpdateTestDesc("PTx failed to initiate CHALLENGE_AUTH");
-                        _ = qITest.AddTest(t_Challenge);
+                        qITest.AddTest(t_Challenge);
                     }
                 }
                 else
                 {
                     t_Challenge.UpdateTestResult(TestResult.BLANK);
                     t_Challenge.UpdateTestDesc("Tester unable to initiate CHALLENGE");
-                    _ = qITest.AddTest(t_Challenge);
+                    qITest.AddTest(t_Challenge);
                 }
             }
             catch (Exception ex)

@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     ObjComm.objhelper.GetAttachToShutdownGroups(qIvalidationhelper, out PT_Msgs);
                     _mainTestEntry.UpdateTestResult(TestResult.PASS);
 
-                    _ = qITest.AddTest(_mainTestEntry);
+                    qITest.AddTest(_mainTestEntry);
 
                     List<List<QIMsg>> rseq = ObjComm.objhelper.GetRenegotiateSequence(PT_Msgs);
                     // Only sequences holding an SRQ with request code 3, configuration 0 and
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 }
                             }
                         }
-                        _ = qITest.AddTest(_SRQfskTest);
+                        qITest.AddTest(_SRQfskTest);
 
 
 
@@ -247,8 +247,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             }
                         }
 
-                        _ = qITest.AddTest(_powerTransferTest);
-                        _ = qITest.AddTest(_SRQenTest);
+                        qITest.AddTest(_powerTransferTest);
+                        qITest.AddTest(_SRQenTest);
                     }
                     else
                     {
@@ -269,13 +269,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                     }
 
-                    _ = qITest.AddTest(_sequenceCheck);
+                    qITest.AddTest(_sequenceCheck);
                 }
                 else
                 {
-                    _ = _mainTestEntry.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
-                    _ = _mainTestEntry.UpdateTestResult(TestResult.FAIL);
-                    _ = qITest.AddTest(_mainTestEntry);
+                    _mainTestEntry.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
+                    _mainTestEntry.UpdateTestResult(TestResult.FAIL);
+                    qITest.AddTest(_mainTestEntry);
                 }
             }
             catch (Exception e)

@@ -91,8 +91,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     // The list from the time window is overwritten by this out parameter before
                     // any sequence is searched.
                     ObjComm.objhelper.GetAttachToShutdownGroups(qIvalidationhelper, out PT_Msgs);
-                    _ = _mainTestEntry.UpdateTestResult(TestResult.PASS);
-                    _ = qITest.AddTest(_mainTestEntry);
+                    _mainTestEntry.UpdateTestResult(TestResult.PASS);
+                    qITest.AddTest(_mainTestEntry);
 
                     List<List<QIMsg>> rseq = ObjComm.objhelper.GetRenegotiateSequence(PT_Msgs);
                     // A sequence qualifies only if one SRQ carries request code 3 and
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 }
                             }
                         }
-                        _ = qITest.AddTest(_SRQfskTest);
+                        qITest.AddTest(_SRQfskTest);
 
                         /// Verify response for end negotiation packets which is the end of each sequence
                         List<List<QIMsg>> resSeq_En = new List<List<QIMsg>>();
@@ -227,8 +227,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             }
                         }
 
-                        _ = qITest.AddTest(_powerTransferTest);
-                        _ = qITest.AddTest(_SRQenTest);
+                        qITest.AddTest(_powerTransferTest);
+                        qITest.AddTest(_SRQenTest);
                     }
                     else
                     {
@@ -248,13 +248,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                     }
 
-                    _ = qITest.AddTest(_sequenceCheck);
+                    qITest.AddTest(_sequenceCheck);
                 }
                 else
                 {
-                    _ = _mainTestEntry.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
-                    _ = _mainTestEntry.UpdateTestResult(TestResult.FAIL);
-                    _ = qITest.AddTest(_mainTestEntry);
+                    _mainTestEntry.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.");
+                    _mainTestEntry.UpdateTestResult(TestResult.FAIL);
+                    qITest.AddTest(_mainTestEntry);
                 }
             }
             catch (Exception e)

@@ -1,0 +1,72 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Http;
+using System.Threading;
+using C3WebApp.Models;
+using Newtonsoft.Json;
+using TesterStandIn;
+using WelriNo;
+using Xunit;
+
+namespace Tests.WebApp
+{
+    /// <summary>
+    /// The C3:TPT mode in a child process: the web back end runs from a temp copy of 003's bin/Debug with the
+    /// C3_TPT appconfiguration.bin (the Host reads its mode next to the exe, once per process), so its QI_Engine
+    /// builds the TPT side; it connects to the stand-in through the connection setup route (port 3004, set by Main).
+    /// </summary>
+    public class ConnectionSetupTptTests
+    {
+        [Fact]
+        public void ConnectRouteInTptModeReadsTheTester()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "003_C3BrowserApp"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
+            string app = Path.Combine(root, "003_C3BrowserApp");
+            string exeDir = Path.Combine(Path.GetTempPath(), "c3tpt-" + Guid.NewGuid().ToString("N"));
+            Process.Start("cp", "-r \"" + Path.Combine(app, "bin", "Debug") + "\" \"" + exeDir + "\"").WaitForExit();
+            File.Copy(Path.Combine(app, "appconfiguration", "C3_TPT", "appconfiguration.bin"), Path.Combine(exeDir, "appconfiguration.bin"), true);
+
+            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0))
+            using (HttpClient client = new HttpClient())
+            {
+                server.Start();
+                ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(exeDir, "C3BrowserApp.exe") + "\"")
+                {
+                    WorkingDirectory = exeDir,
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                };
+                start.EnvironmentVariables["HOMEDRIVE"] = "./";
+                start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(app, "monoregistry");
+                start.EnvironmentVariables[BrivatraEthernetLink.AddressSetting] = "127.0.0.1:" + server.Port;
+                Process web = Process.Start(start);
+                web.OutputDataReceived += (s, e) => { };
+                web.ErrorDataReceived += (s, e) => { };
+                web.BeginOutputReadLine();
+                web.BeginErrorReadLine();
+                try
+                {
+                    string body = null;
+                    for (int i = 0; i < 60 && body == null && !web.HasExited; i++)
+                    {
+                        try { body = client.GetStringAsync("http://127.0.0.1:3004/api/ConnectionSetup/127.0.0.1").Result; }
+                        catch (AggregateException) { Thread.Sleep(1000); }
+                    }
+                    ConnectionSetupInfo info = JsonConvert.DeserializeObject<ConnectionSetupInfo>(body);
+
+                    Assert.Equal("Connected", info.TesterStatus);
+                    Assert.StartsWith(server.FirmwareVersion + " / ", info.FirmwareVersion);
+                }
+                finally
+                {
+                    if (!web.HasExited) web.Kill();
+                    web.WaitForExit(10000);
+                    Directory.Delete(exeDir, true);
+                }
+            }
+        }
+    }
+}
