@@ -2831,6 +2831,8 @@ namespace QiDataModelTPR
                 // The current value starts at EPP_PPP_1_3_4_0, while the default argument is
                 // EPP_1_3_1. These two differ.
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.currentQIAppmode, typeof(QIAppMode), QIAppMode.EPP_PPP_1_3_4_0, QIAppMode.EPP_1_3_1));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Only_ThermomuxDevMode, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LastUserSelectedQIAppMode, typeof(QIAppMode), QIAppMode.V_1_2_4, QIAppMode.V_1_2_4));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ThermistorSettings, typeof(Dictionary<ThermoMuxChannel, int>), new Dictionary<ThermoMuxChannel, int>(), new Dictionary<ThermoMuxChannel, int>()));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ADC_TRACE_STATUS, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.HALLIs_AlignPad, typeof(bool), false, false));
