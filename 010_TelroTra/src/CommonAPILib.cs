@@ -190,7 +190,7 @@ namespace TelroTra
             return SendCommand(TesterCommand.DisableResistiveLoadSelection, resLoad);
         }
 
-        public bool CalibrationPathEnable(CalibPath path, ClaibChannelPath channel)
+        public bool CalibrationPathEnable(CalibPath path, Enum channel)
         {
             return SendCommand(TesterCommand.CalibrationPathEnable, path, channel);
         }
