@@ -2843,16 +2843,6 @@ namespace AppFrameWork
 
             return GetAverageValue((int)channelNumber, startClockTick, timeInterval, "");
         }
-        /// <summary>
-        /// Average over the window from dStartTime for dDuration seconds; the selected window is that same
-        /// window, so both outs carry its average.
-        /// </summary>
-        public double GetAverageValue(int channelNumber, double dStartTime, double dDuration, out double dWholeWindowsAvg, out double dSelectedWindowAvg, bool selectedWindow = true)
-        {
-            dWholeWindowsAvg = GetAverageValue(channelNumber, dStartTime, dDuration, out double minValue, out double maxValue);
-            dSelectedWindowAvg = dWholeWindowsAvg;
-            return dWholeWindowsAvg;
-        }
         public double GetAverageValue(int channelNumber, double startTime, double timeIntervalInSeconds, out double minValue, out double maxValue)
         {
             long startClockTick = GetTicksForTime(startTime);

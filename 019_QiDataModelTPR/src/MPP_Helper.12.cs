@@ -308,7 +308,7 @@ namespace QiDataModelTPR
                     // The start is pushed 5 ms later while the duration is unchanged, so the
                     // averaged window runs 5 ms beyond exptStoptime. Example: start 1.000 s and
                     // packet at 1.200 s give a window of 1.005 to 1.194 s.
-                    FWAppObj.FWHost.RTDataManager.GetAverageValue(channelNumber: 2, dStartTime: exptstartTime + 0.005, dDuration: exptduration, dWholeWindowsAvg: out double vrectdResult, dSelectedWindowAvg: out measuredVrect);
+                    measuredVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, exptstartTime + 0.005, exptduration, out double vrectMin, out double vrectMax);
                     measuredVrect = Math.Round(measuredVrect, 3);
 
                     if (measuredVrect <= VRECT_Limit) itest.UpdateTestResult(TestResult.PASS);
